@@ -1,0 +1,3 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion("7.4.29.102")]

@@ -1,0 +1,1144 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using SpreadsheetGear;
+using SpreadsheetGear.Themes;
+using SpreadsheetGear.Advanced.Cells;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrintable, IWorksheet, ISheet, IValues, ITabStyle, ITab
+{
+    internal partial class CellArea : IEnumerable, IPrintable, IRange, IHyperlinks
+    {
+        private sealed partial class FormatState
+        {
+            internal sealed partial class InteriorFormat : IInteriorStyle, IInterior
+            {
+                public int PatternColorIndex
+                {
+                    get
+                    {
+                        EnsureLoaded();
+                        return struct76_1.method_17(workbook, false);
+                    }
+                    set
+                    {
+                        BeginEdit();
+                        // -2 clears the pattern instead: it sets Pattern.None and writes no
+                        // colour.
+                        if (value != -2)
+                        {
+                            target.range.GetChangeFlags(false, false, false, true);
+                            bool changed = false;
+                            ColorValue2 color = ColorValue2.smethod_8(value);
+                            CellEnumerator cells = new CellEnumerator(target.range, false);
+                            // The loop moves on only through cells.Apply(), so Apply must run for
+                            // every cell, including ones left unchanged.
+                            while (cells.GetCurrent() != null)
+                            {
+                                // A cell is rewritten when the smethod_1 test on its background
+                                // passes or when its fill is not applied yet; either way ApplyFill
+                                // ends true.
+                                if (ColorValue2.smethod_1(cells.GetCurrent().Fill().GetBackground(), color) || !cells.GetCurrent().ApplyFill())
+                                {
+                                    CellFormat2 format = cells.GetOrLoadCell();
+                                    // The format's fill goes through method_13 and the edited
+                                    // result through method_15 before SetFill; the Fill2 from
+                                    // Fill() is not edited directly.
+                                    Fill2 fill = workbook.GetFillsState().method_13(format.Fill());
+                                    fill.SetBackgroundColor(color);
+                                    format.SetFill(workbook.GetFillsState().method_15(fill));
+                                    format.SetApplyFill(true);
+                                    changed = true;
+                                }
+                                cells.Apply();
+                            }
+                            // NotifyChanged runs at most once per call, and only if some cell
+                            // changed.
+                            if (changed)
+                            {
+                                NotifyChanged();
+                                return;
+                            }
+                        }
+                        else
+                        {
+                            Pattern = Pattern.None;
+                        }
+                    }
+                }
+
+                public ColorSchemeIndex PatternThemeColor
+                {
+                    get
+                    {
+                        EnsureLoaded();
+                        return struct76_1.method_10(false);
+                    }
+                    set
+                    {
+                        BeginEdit();
+                        target.range.GetChangeFlags(false, false, false, true);
+                        bool changed = false;
+                        CellEnumerator cells = new CellEnumerator(target.range, false);
+                        while (cells.GetCurrent() != null)
+                        {
+                            Fill2 fill = cells.GetCurrent().Fill();
+                            // The colour combines the new index with method_1 of the cell's own
+                            // background, so cells in one range can end up with different colours.
+                            ColorValue2 color = ColorValue2.smethod_13(value, fill.GetBackground().method_1());
+                            // Cells whose pattern is 0 are always rewritten, whatever the colour
+                            // test and ApplyFill say.
+                            if (ColorValue2.smethod_1(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                            {
+                                CellFormat2 format = cells.GetOrLoadCell();
+                                // From here fill refers to the method_13 result; the Fill2 read
+                                // above is not edited.
+                                fill = workbook.GetFillsState().method_13(fill);
+                                fill.SetBackgroundColor(color);
+                                format.SetFill(workbook.GetFillsState().method_15(fill));
+                                format.SetApplyFill(true);
+                                changed = true;
+                            }
+                            cells.Apply();
+                        }
+                        if (changed)
+                        {
+                            NotifyChanged();
+                        }
+                    }
+                }
+
+                public double PatternTintAndShade
+                {
+                    get
+                    {
+                        EnsureLoaded();
+                        return struct76_1.method_0();
+                    }
+                    set
+                    {
+                        BeginEdit();
+                        target.range.GetChangeFlags(false, false, false, true);
+                        bool changed = false;
+                        CellEnumerator cells = new CellEnumerator(target.range, false);
+                        while (cells.GetCurrent() != null)
+                        {
+                            Fill2 fill = cells.GetCurrent().Fill();
+                            // Only cells whose background is ColorKind.const_3 are touched; the
+                            // others are still advanced by Apply.
+                            if (fill.GetBackground().method_8() == ColorValue2.ColorKind.const_3)
+                            {
+                                // Built per cell from the background's method_10(true) and
+                                // smethod_3(value).
+                                ColorValue2 color = ColorValue2.smethod_13(fill.GetBackground().method_10(true), ColorValue2.smethod_3(value));
+                                if (ColorValue2.smethod_1(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                                {
+                                    CellFormat2 format = cells.GetOrLoadCell();
+                                    fill = workbook.GetFillsState().method_13(fill);
+                                    fill.SetBackground(color);
+                                    // A cell with no pattern is given Pattern.Solid;
+                                    // PatternThemeColor and ThemeColor leave the pattern as it is.
+                                    if (fill.GetPattern() == 0)
+                                    {
+                                        fill.SetPattern(Pattern.Solid);
+                                    }
+                                    format.SetFill(workbook.GetFillsState().method_15(fill));
+                                    format.SetApplyFill(true);
+                                    changed = true;
+                                }
+                            }
+                            cells.Apply();
+                        }
+                        if (changed)
+                        {
+                            NotifyChanged();
+                        }
+                    }
+                }
+
+                public ColorSchemeIndex ThemeColor
+                {
+                    get
+                    {
+                        EnsureLoaded();
+                        return struct76_0.method_10(true);
+                    }
+                    set
+                    {
+                        BeginEdit();
+                        target.range.GetChangeFlags(false, false, false, true);
+                        bool changed = false;
+                        CellEnumerator cells = new CellEnumerator(target.range, false);
+                        while (cells.GetCurrent() != null)
+                        {
+                            Fill2 fill = cells.GetCurrent().Fill();
+                            // Same per-cell scheme as PatternThemeColor, applied to the foreground
+                            // instead of the background.
+                            ColorValue2 color = ColorValue2.smethod_13(value, fill.GetForeground().method_1());
+                            if (ColorValue2.smethod_1(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                            {
+                                CellFormat2 format = cells.GetOrLoadCell();
+                                fill = workbook.GetFillsState().method_13(fill);
+                                fill.SetForegroundColor(color);
+                                format.SetFill(workbook.GetFillsState().method_15(fill));
+                                format.SetApplyFill(true);
+                                changed = true;
+                            }
+                            cells.Apply();
+                        }
+                        if (changed)
+                        {
+                            NotifyChanged();
+                        }
+                    }
+                }
+
+                public double TintAndShade
+                {
+                    get
+                    {
+                        EnsureLoaded();
+                        return struct76_0.method_0();
+                    }
+                    set
+                    {
+                        BeginEdit();
+                        target.range.GetChangeFlags(false, false, false, true);
+                        bool changed = false;
+                        CellEnumerator cells = new CellEnumerator(target.range, false);
+                        while (cells.GetCurrent() != null)
+                        {
+                            Fill2 fill = cells.GetCurrent().Fill();
+                            // Only cells whose foreground is ColorKind.const_3 get a new value;
+                            // others keep theirs.
+                            if (fill.GetForeground().method_8() == ColorValue2.ColorKind.const_3)
+                            {
+                                ColorValue2 color = ColorValue2.smethod_13(fill.GetForeground().method_10(true), ColorValue2.smethod_3(value));
+                                if (ColorValue2.smethod_1(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                                {
+                                    CellFormat2 format = cells.GetOrLoadCell();
+                                    fill = workbook.GetFillsState().method_13(fill);
+                                    fill.SetForegroundColor(color);
+                                    format.SetFill(workbook.GetFillsState().method_15(fill));
+                                    format.SetApplyFill(true);
+                                    changed = true;
+                                }
+                            }
+                            cells.Apply();
+                        }
+                        if (changed)
+                        {
+                            NotifyChanged();
+                        }
+                    }
+                }
+
+                internal InteriorFormat(Workbook2 A_0, FormatState A_1)
+                {
+                    workbook = A_0;
+                    target = A_1;
+                }
+
+                /// <summary>
+                /// A Defined flag is cleared when smethod_1 holds for the cached colour and this
+                /// cell's colour, or when the pattern differs. Nothing here sets a flag back to
+                /// true; only LoadFrom does.
+                /// </summary>
+                internal void ReconcileWith(CellFormat2 A_0)
+                {
+                    Fill2 fill = A_0.Fill();
+                    if (ColorValue2.smethod_1(struct76_0, fill.GetForeground()))
+                    {
+                        colorDefined = false;
+                    }
+                    if (pattern != fill.GetPattern())
+                    {
+                        patternDefined = false;
+                    }
+                    if (ColorValue2.smethod_1(struct76_1, fill.GetBackground()))
+                    {
+                        patternColorDefined = false;
+                    }
+                }
+
+                /// <summary>
+                /// Sends CalcRequest.const_2, the same request Commit uses when only Option1 is
+                /// restored.
+                /// </summary>
+                internal void NotifyChanged()
+                {
+                    target.range.NotifyChange(CalcRequest.const_2);
+                }
+
+                /// <summary>
+                /// Seeds the cached foreground, pattern and background from one format and marks
+                /// all three as defined.
+                /// </summary>
+                internal void LoadFrom(CellFormat2 A_0)
+                {
+                    Fill2 fill = A_0.Fill();
+                    struct76_0 = fill.GetForeground();
+                    colorDefined = true;
+                    pattern = fill.GetPattern();
+                    patternDefined = true;
+                    struct76_1 = fill.GetBackground();
+                    patternColorDefined = true;
+                }
+
+                /// <summary>
+                /// Getters call this before reading the cache. With pattern 0 both cached colours
+                /// are replaced by ColorValue2.struct76_1, so the colours stored in an empty fill
+                /// are not reported.
+                /// </summary>
+                private void EnsureLoaded()
+                {
+                    target.EnsureLoaded();
+                    if (pattern == 0)
+                    {
+                        struct76_0 = ColorValue2.struct76_1;
+                        struct76_1 = ColorValue2.struct76_1;
+                    }
+                }
+
+                /// <summary>
+                /// Every setter calls this before touching any cell, so a closed workbook is
+                /// refused before anything changes.
+                /// </summary>
+                private void BeginEdit()
+                {
+                    workbook.EnsureNotClosed();
+                }
+            }
+        }
+
+        internal partial class CellRangeSegment : IDisposable
+        {
+            /// <summary>
+            /// Snapshot of one range's state, taken in the constructor and written back by Commit.
+            /// Saved arrays are indexed relative to firstRow and firstColumn, the smallest top row
+            /// and first column across all areas.
+            /// </summary>
+            private RunStore[] rowBlocks;
+            private RangeMap[] columnFormats;
+            private int firstColumn;
+            private RangeMap2 savedColumns;
+            private RangeMap2 savedColumnsExtra;
+            private RangeMap savedColumnFormat;
+            private UpdateOptions options;
+            private List<CellRange> mergedAreas;
+            private List<PendingFormula> pendingFormulas;
+            private List<ConditionalRule> hyperlinks;
+            private List<PendingSink> pendingSinks;
+            private List<FillWriter> pendingFills;
+            private List<DrawingTypes.ShapeImpl.Class1402> shapeStates;
+            private ArrayFormulaLoader savedFilter;
+            private List<BorderCache.ConditionalFormat.ConditionalFormatCollection> conditionalFormats;
+            private List<DataValidationSet.DataValidation> validations;
+            private CellArea range;
+            private int firstRow;
+            private RangeMap2 savedRows;
+            private RangeMap2 savedRowsExtra;
+            private RangeMap savedRowFormat;
+            private ColumnOutline.RowFlags viewFlags;
+            private ColumnOutline.SplitState splitState;
+
+            internal CellRangeSegment(IRange A_0, UpdateOptions A_1)
+            {
+                // InvalidateRange reads the range field, so range has to be assigned before the
+                // call.
+                range = (CellArea)A_0;
+                InvalidateRange();
+                if ((A_1 & UpdateOptions.Option7) != 0)
+                {
+                    range = range.CloneRange();
+                }
+                options = A_1;
+                Worksheet2 sheet = range.worksheet;
+                CellRange area = range.struct96_0;
+                CellRange[] areas = range.GetAreaArray();
+                firstRow = area.Top();
+                firstColumn = area.FirstColumn();
+                sheet.OutlineSettings.GetViewState(out viewFlags, out splitState);
+                if (areas != null)
+                {
+                    // Starts at 1 because struct96_0 already seeded the minima; the loop below
+                    // treats it as areas[0].
+                    for (int i = 1; i < areas.Length; i++)
+                    {
+                        if (areas[i].Top() < firstRow)
+                        {
+                            firstRow = areas[i].Top();
+                        }
+                        if (areas[i].FirstColumn() < firstColumn)
+                        {
+                            firstColumn = areas[i].FirstColumn();
+                        }
+                    }
+                }
+                // The filter snapshot is taken once, before the per-area loop, and its row span
+                // goes into savedRows alongside any Option5 row copies.
+                if ((A_1 & UpdateOptions.Option12) != 0 && sheet.ProtectedRanges != null)
+                {
+                    savedFilter = new ArrayFormulaLoader(sheet, sheet.ProtectedRanges);
+                    CopyMap(ref sheet.struct8_2, ref savedRows, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
+                }
+                if ((A_1 & UpdateOptions.Option11) != 0)
+                {
+                    sheet.ConditionalFormats.CollectInRange(range, ref conditionalFormats);
+                }
+                if ((A_1 & UpdateOptions.Option9) != 0)
+                {
+                    sheet.DataValidations.CollectValidations(range, ref validations);
+                }
+                // index counts the areas done; it is 0 only while the first area, struct96_0, is
+                // processed.
+                int index = 0;
+                while (true)
+                {
+                    int rowStart = area.Top() - firstRow;
+                    int rowEnd = area.Bottom() - firstRow;
+                    if ((A_1 & UpdateOptions.Option1) != 0)
+                    {
+                        int count = columnFormats == null ? 0 : columnFormats.Length;
+                        // Columns past the end of struct10_0 are skipped. Walking down from the
+                        // last column means the first column stored has the largest offset, so
+                        // columnFormats usually grows once per area. Example: firstColumn 3 and
+                        // column 7 give offset 4 and an array of 5.
+                        for (int column = Math.Min(area.LastColumn(), sheet.struct10_0.Length - 1); column >= area.FirstColumn(); column--)
+                        {
+                            if (!sheet.struct10_0[column].CanFit(area.Top(), area.Bottom()))
+                            {
+                                int offset = column - firstColumn;
+                                if (offset >= count)
+                                {
+                                    RangeMap[] grown = new RangeMap[offset + 1];
+                                    if (count != 0)
+                                    {
+                                        ArrayUtil.CopyElements(columnFormats, grown, count);
+                                    }
+                                    // New slots are initialized before use; slots carried over
+                                    // from the old array keep their content.
+                                    while (count < grown.Length)
+                                    {
+                                        grown[count++].Initialize(sheet.parentWorkbook.GetNamesCollection(), null, 1048575);
+                                    }
+                                    columnFormats = grown;
+                                }
+                                // Rows are stored shifted by firstRow: sheet rows Top..Bottom land
+                                // at rowStart..rowEnd.
+                                columnFormats[offset].CopyRangeFrom(ref sheet.struct10_0[column], area.Top(), area.Bottom(), rowStart, rowEnd);
+                            }
+                        }
+                        // Row and column format maps are copied only for whole rows or whole
+                        // columns; CopyFormats checks this.
+                        CopyFormats(range.IsEntireRows(), area.IsFullRow(), ref sheet.struct10_2, ref savedRowFormat, area.Top(), area.Bottom(), 1048575);
+                        CopyFormats(range.IsEntireColumns(), area.IsFullColumn(), ref sheet.struct10_1, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), 16383);
+                    }
+                    if ((A_1 & UpdateOptions.Option10) != 0 && sheet.shapes != null)
+                    {
+                        sheet.shapes.method_26(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), ref shapeStates);
+                    }
+                    if ((A_1 & UpdateOptions.Option2) != 0)
+                    {
+                        // Offsets are relative to firstRow and firstColumn, so all areas share one
+                        // rowBlocks array.
+                        sheet.method_33(area.Top(), area.FirstColumn(), ref rowBlocks, area.Top() - firstRow, area.FirstColumn() - firstColumn, area.RowCount(), area.ColumnCount());
+                    }
+                    if ((A_1 & UpdateOptions.Option5) != 0)
+                    {
+                        CopyMap(ref sheet.struct8_2, ref savedRows, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref sheet.struct8_3, ref savedRowsExtra, area.Top(), area.Bottom(), 1048575);
+                    }
+                    if ((A_1 & UpdateOptions.Option6) != 0)
+                    {
+                        CopyMap(ref sheet.struct8_0, ref savedColumns, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref sheet.struct8_1, ref savedColumnsExtra, area.FirstColumn(), area.LastColumn(), 16383);
+                    }
+                    if ((A_1 & UpdateOptions.Option4) != 0)
+                    {
+                        for (int i = 0; i < sheet.mergedAreaCount; i++)
+                        {
+                            if (sheet.struct96_0[i].OverlapsRange(area))
+                            {
+                                if (mergedAreas == null)
+                                {
+                                    mergedAreas = new List<CellRange>();
+                                }
+                                // From the second area on, a merged area overlapping one already
+                                // saved is skipped, so a merge spanning two selected areas is
+                                // saved once.
+                                if (index != 0)
+                                {
+                                    bool found = false;
+                                    for (int j = 0; j < mergedAreas.Count; j++)
+                                    {
+                                        if (mergedAreas[j].OverlapsRange(sheet.struct96_0[i]))
+                                        {
+                                            found = true;
+                                            break;
+                                        }
+                                    }
+                                    if (found)
+                                    {
+                                        continue;
+                                    }
+                                }
+                                mergedAreas.Add(sheet.struct96_0[i]);
+                            }
+                        }
+                    }
+                    if ((A_1 & UpdateOptions.Option3) != 0)
+                    {
+                        ConditionalRule.ConditionalRuleList links = sheet.Hyperlinks2;
+                        for (int i = 0; i < links.method_0(); i++)
+                        {
+                            ConditionalRule link = links.method_7(i);
+                            if (link.method_9(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn()))
+                            {
+                                if (hyperlinks == null)
+                                {
+                                    hyperlinks = new List<ConditionalRule>();
+                                }
+                                // Same duplicate guard as for merged areas, matched through
+                                // method_10 on method_2.
+                                if (index != 0)
+                                {
+                                    bool found = false;
+                                    for (int j = 0; j < hyperlinks.Count; j++)
+                                    {
+                                        if (hyperlinks[j].method_10(link.method_2()))
+                                        {
+                                            found = true;
+                                            break;
+                                        }
+                                    }
+                                    if (found)
+                                    {
+                                        continue;
+                                    }
+                                }
+                                // A new ConditionalRule built from the live entry is stored, not
+                                // the live entry itself.
+                                hyperlinks.Add(new ConditionalRule(links, link.method_2(), link));
+                            }
+                        }
+                    }
+                    index++;
+                    if (areas == null || index == areas.Length)
+                    {
+                        break;
+                    }
+                    area = areas[index];
+                }
+                // Every live snapshot stays in linkedList_0 until Dispose removes it.
+                if (sheet.linkedList_0 == null)
+                {
+                    sheet.linkedList_0 = new LinkedList<CellRangeSegment>();
+                }
+                sheet.linkedList_0.AddLast(this);
+            }
+
+            internal void InvalidateRange()
+            {
+                range.InvalidateSheetCache();
+            }
+
+            public void Dispose()
+            {
+                // range is set to null at the end, so a second call, including one after Commit,
+                // returns here.
+                if (range == null)
+                {
+                    return;
+                }
+                InvalidateRange();
+                if (columnFormats != null)
+                {
+                    for (int i = 0; i < columnFormats.Length; i++)
+                    {
+                        columnFormats[i].Clear();
+                    }
+                    columnFormats = null;
+                }
+                if (rowBlocks != null)
+                {
+                    for (int i = 0; i < rowBlocks.Length; i++)
+                    {
+                        RunStore block = rowBlocks[i];
+                        block.SplitAt(0, block.Length(), true);
+                    }
+                    rowBlocks = null;
+                }
+                savedColumnFormat.Clear();
+                savedRowFormat.Clear();
+                mergedAreas = null;
+                hyperlinks = null;
+                // Commit applies these three lists but does not clear them, so their Release calls
+                // run here whether or not the snapshot was committed.
+                if (pendingFormulas != null)
+                {
+                    for (int i = 0; i < pendingFormulas.Count; i++)
+                    {
+                        pendingFormulas[i].Release();
+                    }
+                    pendingFormulas = null;
+                }
+                if (pendingSinks != null)
+                {
+                    for (int i = 0; i < pendingSinks.Count; i++)
+                    {
+                        pendingSinks[i].Release();
+                    }
+                    pendingSinks = null;
+                }
+                if (pendingFills != null)
+                {
+                    for (int i = 0; i < pendingFills.Count; i++)
+                    {
+                        pendingFills[i].Release();
+                    }
+                    pendingFills = null;
+                }
+                // Commit applies shapeStates, savedFilter, conditionalFormats and validations and
+                // sets them to null, so these calls run only for a snapshot that was never
+                // committed.
+                if (shapeStates != null)
+                {
+                    for (int i = 0; i < shapeStates.Count; i++)
+                    {
+                        shapeStates[i].method_0();
+                    }
+                    shapeStates = null;
+                }
+                if (savedFilter != null)
+                {
+                    savedFilter.method_27();
+                    savedFilter = null;
+                }
+                if (conditionalFormats != null)
+                {
+                    for (int i = 0; i < conditionalFormats.Count; i++)
+                    {
+                        conditionalFormats[i].Refresh();
+                    }
+                    conditionalFormats = null;
+                }
+                if (validations != null)
+                {
+                    for (int i = 0; i < validations.Count; i++)
+                    {
+                        validations[i].Reset9();
+                    }
+                    validations = null;
+                }
+                // Removes the entry added at the end of the constructor; range.worksheet is read
+                // before range is cleared.
+                range.worksheet.linkedList_0.Remove(this);
+                range = null;
+            }
+
+            /// <summary>
+            /// When the range can shift cells, an insert is done instead; A_0 selects the
+            /// directional form, mapping direction 0 to 0 and any other value to 1. Otherwise the
+            /// saved row map is shifted with the areas.
+            /// </summary>
+            internal void ShiftCells(bool A_0, DeleteShiftDirection A_1)
+            {
+                if (range.CanShiftCells())
+                {
+                    if (A_0)
+                    {
+                        GetRange().Insert((InsertShiftDirection)(A_1 == 0 ? 0 : 1));
+                        return;
+                    }
+                    GetRange().Insert();
+                    return;
+                }
+                range.ShiftAreas(ref savedRows, A_0, A_1);
+            }
+
+            /// <summary>
+            /// Writes the snapshot back area by area, then restores the collected lists, restores
+            /// the view, notifies and disposes. The segment is not usable afterwards.
+            /// </summary>
+            internal void Commit()
+            {
+                UpdateContext context = new UpdateContext();
+                context.Owner = this;
+                InvalidateRange();
+                context.Worksheet = range.worksheet;
+                int index = 0;
+                CellRange area;
+                // All areas are cleared before any is restored, so clearing a later area cannot
+                // wipe data already written back for an earlier, overlapping one.
+                if ((options & UpdateOptions.Option2) != 0)
+                {
+                    do
+                    {
+                        area = range.GetArea(index);
+                        context.Worksheet.ClearCellRange(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false);
+                    }
+                    while (++index < range.AreaCount());
+                    index = 0;
+                }
+                CalcRequest request;
+                // These are exact matches, not bit tests: any other option combined in, for
+                // example Option1 | Option4, gives const_9.
+                if (options == UpdateOptions.Option1)
+                {
+                    request = CalcRequest.const_2;
+                }
+                else if (options == UpdateOptions.Option2 || options == (UpdateOptions.Option1 | UpdateOptions.Option2))
+                {
+                    request = CalcRequest.const_1;
+                }
+                else
+                {
+                    request = CalcRequest.const_9;
+                }
+                do
+                {
+                    area = range.GetArea(index);
+                    int rowStart = area.Top() - firstRow;
+                    int rowEnd = area.Bottom() - firstRow;
+                    if ((options & UpdateOptions.Option1) != 0)
+                    {
+                        context.Worksheet.ClearRange(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false, false, false, false, false);
+                        if (columnFormats != null)
+                        {
+                            // Bounded by the saved columns; the sheet's columns are grown when a
+                            // saved column lies past struct10_0.
+                            for (int column = Math.Min(area.LastColumn(), columnFormats.Length + firstColumn - 1); column >= area.FirstColumn(); column--)
+                            {
+                                if (!columnFormats[column - firstColumn].CanFit(rowStart, rowEnd))
+                                {
+                                    if (column >= context.Worksheet.struct10_0.Length)
+                                    {
+                                        context.Worksheet.GrowColumns(column);
+                                    }
+                                    context.Worksheet.struct10_0[column].CopyRangeFrom(ref columnFormats[column - firstColumn], rowStart, rowEnd, area.Top(), area.Bottom());
+                                }
+                            }
+                        }
+                        CopyFormats(range.IsEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.struct10_2, area.Top(), area.Bottom(), 1048575);
+                        CopyFormats(range.IsEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.struct10_1, area.FirstColumn(), area.LastColumn(), 16383);
+                    }
+                    // rowBlocks covers every area, so it is written back during the first area and
+                    // then set to null, and later areas skip it.
+                    if ((options & UpdateOptions.Option2) != 0 && rowBlocks != null)
+                    {
+                        for (int i = 0; i < rowBlocks.Length; i++)
+                        {
+                            RowContext row = new RowContext();
+                            row.Context = context;
+                            row.Target = rowBlocks[i];
+                            int column = i + firstColumn;
+                            int length = row.Target.Length();
+                            if (length != 0)
+                            {
+                                RowCellUpdater updater = new RowCellUpdater();
+                                updater.Scope = row;
+                                updater.Owner = updater.Scope.Context.Worksheet.method_72(column)[column];
+                                // Each block is written starting at firstRow for its own length,
+                                // independent of the current area.
+                                updater.Owner.CopyRangeTo(updater.Scope.Target, 0, firstRow, length, length, false, true, null, true, false, false);
+                                updater.Owner.ForEachDelegate(firstRow, firstRow + length - 1, new ValueAction2(updater.ApplyToRow));
+                            }
+                        }
+                        rowBlocks = null;
+                    }
+                    if ((options & UpdateOptions.Option5) != 0)
+                    {
+                        CopyMap(ref savedRows, ref context.Worksheet.struct8_2, area.Top(), area.Bottom(), 1048575);
+                        context.Worksheet.OutlinePrefs.MarkRowsDirty();
+                        CopyMap(ref savedRowsExtra, ref context.Worksheet.struct8_3, area.Top(), area.Bottom(), 1048575);
+                    }
+                    if ((options & UpdateOptions.Option6) != 0)
+                    {
+                        CopyMap(ref savedColumns, ref context.Worksheet.struct8_0, area.FirstColumn(), area.LastColumn(), 16383);
+                        context.Worksheet.OutlinePrefs.MarkColumnsDirty();
+                        CopyMap(ref savedColumnsExtra, ref context.Worksheet.struct8_1, area.FirstColumn(), area.LastColumn(), 16383);
+                    }
+                    // Merges and links are only removed inside this loop and re-added after it, so
+                    // a saved merge spanning two areas is not removed by the later area's pass.
+                    if ((options & UpdateOptions.Option4) != 0)
+                    {
+                        context.Worksheet.RemoveMergedAreas(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                    }
+                    if ((options & UpdateOptions.Option3) != 0)
+                    {
+                        context.Worksheet.Hyperlinks2.method_11(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                    }
+                    if ((options & UpdateOptions.Option10) != 0)
+                    {
+                        context.Worksheet.MoveShapes(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                    }
+                    if ((options & UpdateOptions.Option11) != 0)
+                    {
+                        context.Worksheet.ConditionalFormats.UpdateRanges(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                    }
+                    if ((options & UpdateOptions.Option9) != 0)
+                    {
+                        context.Worksheet.SetColumnWidths(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                    }
+                }
+                while (++index < range.AreaCount());
+                if (mergedAreas != null)
+                {
+                    for (int i = 0; i < mergedAreas.Count; i++)
+                    {
+                        context.Worksheet.AddMergedArea(mergedAreas[i]);
+                    }
+                    mergedAreas = null;
+                }
+                if (hyperlinks != null)
+                {
+                    for (int i = 0; i < hyperlinks.Count; i++)
+                    {
+                        context.Worksheet.Hyperlinks2.method_3(hyperlinks[i]);
+                    }
+                    hyperlinks = null;
+                }
+                // Pending formulas, sinks and fills run after cell contents are restored, so they
+                // write over what was restored.
+                if (pendingFormulas != null)
+                {
+                    for (int i = 0; i < pendingFormulas.Count; i++)
+                    {
+                        pendingFormulas[i].Apply();
+                    }
+                }
+                if (pendingSinks != null)
+                {
+                    for (int i = 0; i < pendingSinks.Count; i++)
+                    {
+                        pendingSinks[i].Apply();
+                    }
+                }
+                if (pendingFills != null)
+                {
+                    for (int i = 0; i < pendingFills.Count; i++)
+                    {
+                        pendingFills[i].ApplyFill();
+                    }
+                }
+                if (shapeStates != null)
+                {
+                    for (int i = 0; i < shapeStates.Count; i++)
+                    {
+                        shapeStates[i].method_1();
+                    }
+                    shapeStates = null;
+                }
+                // The filter's row span is copied after the per-area Option5 restore, so its
+                // values win where the two overlap. With no saved filter, an existing one is
+                // removed.
+                if ((options & UpdateOptions.Option12) != 0)
+                {
+                    if (savedFilter != null)
+                    {
+                        CopyMap(ref savedRows, ref context.Worksheet.struct8_2, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
+                        // The filter being replaced gets method_12 and then method_27, the same
+                        // call Dispose makes on a saved filter that was never installed.
+                        if (context.Worksheet.ProtectedRanges != null)
+                        {
+                            context.Worksheet.ProtectedRanges.method_12();
+                            context.Worksheet.ProtectedRanges.method_27();
+                        }
+                        context.Worksheet.ProtectedRanges = savedFilter;
+                        savedFilter.method_9();
+                        context.Worksheet.RefreshAutoFilterState();
+                        savedFilter.method_12();
+                        savedFilter = null;
+                    }
+                    else if (context.Worksheet.ProtectedRanges != null)
+                    {
+                        context.Worksheet.RemoveAutoFilter(true);
+                    }
+                }
+                if (conditionalFormats != null)
+                {
+                    context.Worksheet.ConditionalFormats.RestoreEntries(conditionalFormats);
+                    conditionalFormats = null;
+                }
+                if (validations != null)
+                {
+                    context.Worksheet.DataValidations.MergeValidations(validations);
+                    validations = null;
+                }
+                // The view state captured in the constructor is restored last, after all content
+                // changes.
+                context.Worksheet.OutlineSettings.SetViewState(viewFlags, splitState);
+                range.NotifyChange(request);
+                // Dispose releases the pending lists left in place above and unregisters the
+                // snapshot.
+                Dispose();
+            }
+
+            internal CellArea GetRange()
+            {
+                return range;
+            }
+
+            /// <summary>
+            /// With Option11, the snapshot range is passed to method_34 on the entry's range index;
+            /// an entry that is still not empty has ResetRules run and is not saved. Otherwise, and
+            /// always without Option11, it is saved for Commit.
+            /// </summary>
+            internal void AddConditionalFormat(BorderCache.ConditionalFormat.ConditionalFormatCollection A_0)
+            {
+                if ((options & UpdateOptions.Option11) != 0)
+                {
+                    A_0.GetRangeIndex().method_34(range);
+                    if (!A_0.IsEmpty())
+                    {
+                        A_0.ResetRules();
+                        return;
+                    }
+                }
+                if (conditionalFormats == null)
+                {
+                    conditionalFormats = new List<BorderCache.ConditionalFormat.ConditionalFormatCollection>();
+                }
+                conditionalFormats.Add(A_0);
+            }
+
+            /// <summary>
+            /// With Option9, an entry left with no ranges after method_34 gets RebindFormulas and
+            /// is not saved; the rest are saved for Commit.
+            /// </summary>
+            internal void AddValidation(DataValidationSet.DataValidation A_0)
+            {
+                if ((options & UpdateOptions.Option9) != 0)
+                {
+                    A_0.GetRanges().method_34(range);
+                    if (!A_0.HasRanges())
+                    {
+                        A_0.RebindFormulas();
+                        return;
+                    }
+                }
+                if (validations == null)
+                {
+                    validations = new List<DataValidationSet.DataValidation>();
+                }
+                validations.Add(A_0);
+            }
+
+            /// <summary>
+            /// The AddRef taken here is paired with Release, which Dispose runs for every entry.
+            /// </summary>
+            internal void AddPendingFormula(Worksheet2 A_0, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode A_4)
+            {
+                if (pendingFormulas == null)
+                {
+                    pendingFormulas = new List<PendingFormula>();
+                }
+                PendingFormula pending = new PendingFormula(A_0, A_1, A_2, A_3, A_4);
+                pendingFormulas.Add(pending);
+                A_4.AddRef();
+            }
+
+            /// <summary>
+            /// A_2 may be null; then no AddRef is taken and Release skips it, but Apply still
+            /// passes the null on.
+            /// </summary>
+            internal void AddPendingSink(WorkbookContext A_0, FormulaNodes.IDataSeriesSink A_1, FormulaNodes.FormulaNode A_2)
+            {
+                if (pendingSinks == null)
+                {
+                    pendingSinks = new List<PendingSink>();
+                }
+                PendingSink pending = new PendingSink(A_0, A_1, A_2);
+                pendingSinks.Add(pending);
+                if (A_2 != null)
+                {
+                    A_2.AddRef();
+                }
+            }
+
+            internal void AddPendingFill(Worksheet2 A_0, int A_1, int A_2, ref RunStore.RunFilter A_3)
+            {
+                if (pendingFills == null)
+                {
+                    pendingFills = new List<FillWriter>();
+                }
+                FillWriter pending = new FillWriter(A_0, A_1, A_2, ref A_3);
+                pendingFills.Add(pending);
+            }
+
+            /// <summary>
+            /// On first use the target takes the source's default value and limit A_4; the same
+            /// span is copied to the same positions.
+            /// </summary>
+            private void CopyMap(ref RangeMap2 A_0, ref RangeMap2 A_1, int A_2, int A_3, int A_4)
+            {
+                if (A_1.SegmentCount() == 0)
+                {
+                    A_1.Initialize(A_0.GetDefaultValue(), A_4);
+                }
+                A_1.CopyRange(ref A_0, A_2, A_3, A_2, A_3);
+            }
+
+            /// <summary>
+            /// Runs only when the range is whole rows or columns (A_0) or the area is full (A_1).
+            /// The target is initialized once, from the source's default.
+            /// </summary>
+            private void CopyFormats(bool A_0, bool A_1, ref RangeMap A_2, ref RangeMap A_3, int A_4, int A_5, int A_6)
+            {
+                if (A_0 | A_1)
+                {
+                    if (A_3.Count() == 0)
+                    {
+                        A_3.Initialize(range.worksheet.parentWorkbook.GetNamesCollection(), A_2.DefaultValue(), A_6);
+                    }
+                    A_3.CopyRangeFrom(ref A_2, A_4, A_5, A_4, A_5);
+                }
+            }
+
+            internal class PendingFormula
+            {
+                private CellPosition position;
+                private int rowCount;
+                private CalcEngine calcEngine;
+                private Worksheet2 worksheet;
+                private FormulaNodes.FormulaNode formula;
+
+                internal PendingFormula(Worksheet2 A_0, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode A_4)
+                {
+                    worksheet = A_0;
+                    calcEngine = worksheet.method_70();
+                    position = new CellPosition(A_1, A_2);
+                    rowCount = A_3;
+                    formula = A_4;
+                }
+
+                internal void Release()
+                {
+                    formula.vmethod_49(calcEngine);
+                }
+
+                /// <summary>
+                /// Walks rowCount rows from position. Each pass advances done either by the count
+                /// Fill wrote or by the rest of an existing run.
+                /// </summary>
+                internal void Apply()
+                {
+                    int done = 0;
+                    while (done < rowCount)
+                    {
+                        RunStore.RangeCursor cursor = worksheet.method_27(position.Row() + done, position.Column());
+                        // Rows already holding this formula are skipped to the end of their run:
+                        // with int_8 at 14 and method_55 at 10, done grows by 5.
+                        if (!object.ReferenceEquals(cursor.method_84(), formula))
+                        {
+                            ResultSlot[] slots = cursor.method_50();
+                            int start = cursor.method_53();
+                            // Fill is capped at the rows still left, rowCount - done, and returns
+                            // how many it wrote.
+                            int filled = slots[start].Fill(worksheet.workbookSet, slots, start, cursor.method_55(), rowCount - done, formula);
+                            cursor.method_73().method_55(cursor.method_13());
+                            for (int k = 0; k < filled; k++)
+                            {
+                                slots[start + k].ClearPendingFlag();
+                            }
+                            calcEngine.MarkCellDirty(cursor.method_13());
+                            done += filled;
+                        }
+                        else
+                        {
+                            RunStore.RunBounds[] bounds = cursor.method_15();
+                            int boundIndex = cursor.method_13();
+                            done += bounds[boundIndex].int_8 - cursor.method_55() + 1;
+                        }
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Holds a sink and an optional formula; Commit hands both to imethod_3.
+            /// </summary>
+            internal class PendingSink
+            {
+                private WorkbookContext workbookSet;
+                private FormulaNodes.IDataSeriesSink sink;
+                private FormulaNodes.FormulaNode formula;
+
+                internal PendingSink(WorkbookContext A_0, FormulaNodes.IDataSeriesSink A_1, FormulaNodes.FormulaNode A_2)
+                {
+                    workbookSet = A_0;
+                    sink = A_1;
+                    formula = A_2;
+                }
+
+                internal void Release()
+                {
+                    if (formula != null)
+                    {
+                        formula.vmethod_49(workbookSet.calcEngine);
+                    }
+                }
+
+                internal void Apply()
+                {
+                    sink.imethod_3(workbookSet.calcEngine, formula);
+                }
+            }
+
+            internal partial class FillWriter
+            {
+                private double fillValue;
+                private Worksheet2 worksheet;
+                private FormulaNodes.FormulaNode fillSource;
+                private CellPosition position;
+                private RunStore.RunKind kind;
+
+                /// <summary>
+                /// What is kept depends on kind; only Formula and Text take something that Release
+                /// must give back.
+                /// </summary>
+                internal FillWriter(Worksheet2 A_0, int A_1, int A_2, ref RunStore.RunFilter A_3)
+                {
+                    worksheet = A_0;
+                    position = new CellPosition(A_1, A_2);
+                    RunStore store = A_0.method_26(A_2);
+                    kind = A_3.enum170_0;
+                    switch (kind)
+                    {
+                        case RunStore.RunKind.Number:
+                            fillValue = A_3.double_0;
+                            break;
+                        case RunStore.RunKind.Formula:
+                            fillSource = A_3.method_7(A_0.method_69());
+                            fillSource.AddRef();
+                            break;
+                        case RunStore.RunKind.Text:
+                            SetFillCount(A_3.int_0);
+                            // Release passes this same count to method_31.
+                            store.Sheet().method_3(GetFillCount(), store, A_1);
+                            break;
+                        case RunStore.RunKind.Boolean:
+                            SetFillOffset(A_3.method_0());
+                            break;
+                    }
+                }
+
+                internal void Release()
+                {
+                    RunStore store = worksheet.method_26(position.Column());
+                    switch (kind)
+                    {
+                        case RunStore.RunKind.Formula:
+                            fillSource.vmethod_49(store.Context());
+                            break;
+                        case RunStore.RunKind.Text:
+                            store.Rows()[GetFillCount()].method_31(store, position.Row(), GetFillCount());
+                            break;
+                    }
+                    // Setting kind to Error makes a repeated Release do nothing.
+                    kind = RunStore.RunKind.Error;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,861 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+using SpreadsheetGear.Windows.Forms;
+using SG = SpreadsheetGear;
+
+/// <summary>
+/// Implement support for editing cell text in place.
+/// </summary>
+internal class CellTextEditor : CellEditor
+{
+	#region Class EditorControl
+
+	/// <summary>
+	/// Hosts the text box over the edited cell; its own bounds stand one pixel inside the cell's
+	/// top and left so the grid lines stay visible around the text.
+	/// </summary>
+	internal class EditorControl : Control
+	{
+		internal EditorControl(CellTextEditor editor)
+		{
+			this.editor = editor;
+
+			SetStyle(ControlStyles.AllPaintingInWmPaint, true);
+			SetStyle(ControlStyles.UserPaint, true);
+			SetStyle(ControlStyles.ResizeRedraw, true);
+
+			// Layout stays suspended while the child text box is set up, and ResetLayout
+			// afterwards leaves the control hidden and empty until Show is called.
+			this.SuspendLayout();
+			this.Cursor = Cursors.IBeam;
+			this.DoubleBuffered = true;
+
+			// Clear the Margin and Padding since this Control is expected to
+			// be located with no space around the text box.
+			this.Margin = new Padding(0);
+			this.Padding = new Padding(0);
+
+			textBox = new CellEditorTextBox(this);
+			textBox.BorderStyle = BorderStyle.None;
+			textBox.Margin = new Padding(0);
+			textBox.Padding = new Padding(0);
+			// Multiline lets wrapped text and inserted line breaks show as several lines.
+			textBox.Multiline = true;
+			this.Controls.Add(textBox);
+			this.ResumeLayout(false);
+			ResetLayout();
+		}
+
+		internal CellEditorTextBox GetTextBox()
+		{
+			return textBox;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && textBox != null)
+			{
+				textBox.Dispose();
+				this.textBox = null;
+			}
+			base.Dispose(disposing);
+		}
+
+
+		#region Internal Methods
+
+		/// <summary>
+		/// Hides the control, gives it empty bounds and clears the text box text and font, ready
+		/// for the next edit.
+		/// </summary>
+		internal void ResetLayout()
+		{
+			Visible = false;
+			HideX();
+			textBox.Reset();
+		}
+
+		void HideX()
+		{
+			if (!Bounds.IsEmpty)
+				SetBounds(0, 0, 0, 0);
+		}
+
+		/// <summary>
+		/// Places the control over the merge area of the target cell, clipped to the visible pane,
+		/// and widens or deepens it over neighbouring cells when the text does not fit. With
+		/// growOnly the control never shrinks while typing, so the box does not jump back and forth
+		/// as text changes.
+		/// </summary>
+		internal void LayoutText(bool growOnly)
+		{
+			// Returns at once when method_15 is false, which also stops text-change notifications
+			// from re-entering layout.
+			if (!EditManager.method_15())
+				return;
+			if (!Visible)
+			{
+				HideX();
+				return;
+			}
+
+			// method_28 and method_30 bracket the layout work, and the finally block ensures the
+			// closing call runs even on early returns.
+			EditManager.method_28();
+			try
+			{
+				CellEditor.RangeEditor target = EditFontBase;
+				SheetContext sheet = target.GetCellOwner();
+				SG.IRange mergeArea = target.GetTargetCell().MergeArea;
+				CellHitInfo hitInfo = sheet.method_99().method_5(mergeArea.Row, mergeArea.Column, ScrollAlignment.const_2, true);
+				GridLayout layout = hitInfo.GetRangeView();
+				CellRange address = RangeHelper.smethod_58(mergeArea);
+
+				// A top-left cell that is not in the visible layout leaves nothing to place over,
+				// so the control is hidden.
+				if (!layout.method_40(address.Top(), address.FirstColumn(), address.Top(), address.FirstColumn()))
+				{
+					HideX();
+					return;
+				}
+
+				IntRectangle areaLayoutRegion = layout.method_36(address, true);
+				int intendedX = areaLayoutRegion.GetX();
+				int intendedY = areaLayoutRegion.GetY();
+				int intendedRight = areaLayoutRegion.GetRight();
+				int intendedBottom = areaLayoutRegion.GetBottom();
+
+				// While growing, keep at least the current bounds of the control.
+				const int minWidthInPixels = 1;
+				const int minHeightInPixels = 1;
+				if (growOnly)
+				{
+					if (!Size.IsEmpty)
+					{
+						// Subtracting the one-pixel inset undoes the offset added at the end, so
+						// the current bounds convert back to layout coordinates. For example,
+						// Location.X of 101 gives 100.
+						intendedX = System.Math.Min(intendedX, Location.X - minWidthInPixels);
+						intendedY = System.Math.Min(intendedY, Location.Y - minHeightInPixels);
+						intendedRight = System.Math.Max(intendedRight, Right);
+					}
+				}
+				SG.HAlign halign;
+				SG.VAlign valign;
+				bool wrapText;
+				target.GetAlignment(out halign, out valign, out wrapText);
+
+				// While method_5 reports suspended, the text is laid out left aligned whatever the
+				// cell format says.
+				if (EditManager.method_5().IsSuspended())
+					halign = SG.HAlign.Left;
+
+				// Wrapped text stays inside the cell's own columns; unwrapped text may spread to
+				// the edge of the visible layout.
+				int clippedIntendedX = wrapText ? intendedX : layout.method_1();
+				int clippedIntendedY = layout.method_3();
+
+				int clippedIntendedRight = System.Math.Min(wrapText ? intendedRight : layout.method_10(), hitInfo.GetViewportLastRow());
+				int clippedIntendedBottom = System.Math.Min(layout.method_9(), hitInfo.GetViewportLastColumn());
+
+				// Bringing the cell area inside the clip limits keeps the control from extending
+				// past the visible pane.
+				intendedX = System.Math.Max(intendedX, clippedIntendedX);
+				intendedY = System.Math.Max(intendedY, clippedIntendedY);
+				intendedRight = System.Math.Min(intendedRight, clippedIntendedRight);
+				intendedBottom = System.Math.Min(intendedBottom, clippedIntendedBottom);
+
+				int middleX = (intendedX + intendedRight) / 2;
+
+				int textBoxX, textBoxY, textBoxWidth, textBoxHeight;
+
+				switch (halign)
+				{
+					case SG.HAlign.Center:
+						// Centered text may only spread as far as the narrower side allows, so it
+						// stays centered. For example, with 30 px free on the left and 50 px on
+						// the right, 30 px is added to each side.
+						int leftWidth = intendedX - clippedIntendedX;
+						int rightWidth = clippedIntendedRight - intendedRight;
+						int tempWidth = System.Math.Min(leftWidth, rightWidth);
+						clippedIntendedX = intendedX - tempWidth;
+						clippedIntendedRight = intendedRight + tempWidth;
+						textBoxX = clippedIntendedX - intendedX;
+						textBoxWidth = clippedIntendedRight - clippedIntendedX;
+						textBox.TextAlign = HorizontalAlignment.Center;
+						break;
+					case SG.HAlign.Right:
+						textBoxX = clippedIntendedX - intendedX;
+						textBoxWidth = intendedRight - clippedIntendedX;
+						textBox.TextAlign = HorizontalAlignment.Right;
+						break;
+					default:
+						textBoxX = 0;
+						textBoxWidth = clippedIntendedRight - intendedX - textBoxX;
+						textBox.TextAlign = HorizontalAlignment.Left;
+						break;
+				}
+
+				int textBoxPreferredHeight = textBox.GetPreferredHeight();
+				switch (valign)
+				{
+					case SG.VAlign.Center:
+						textBoxY = (intendedBottom - intendedY - textBoxPreferredHeight) / 2;
+						textBoxHeight = clippedIntendedBottom - intendedY - textBoxY;
+						break;
+					case SG.VAlign.Bottom:
+						// The extra pixel keeps bottom-aligned text off the bottom grid line.
+						textBoxY = intendedBottom - intendedY - textBoxPreferredHeight - 1;
+						textBoxHeight = clippedIntendedBottom - intendedY - textBoxY;
+						break;
+					default:
+						textBoxY = 0;
+						textBoxHeight = clippedIntendedBottom - intendedY - textBoxY;
+						break;
+				}
+
+				textBox.Width = textBoxWidth;
+				textBox.Height = textBoxHeight;
+				// The text height is estimated as line count times one line height. For example, 3
+				// lines at 16 px give 48 px.
+				int lastLine = textBox.GetLineFromCharIndex(textBox.TextLength);
+				int textPreferredWidth = textBox.PreferredSize.Width;
+				int textHeight = (lastLine + 1) * textBoxPreferredHeight;
+
+				// Wrapped text that overflows the cell is shifted up, but never above the cell's
+				// top.
+				if (wrapText)
+				{
+					int textBoxRequiredExtentY = intendedY + textBoxY + textHeight;
+					if (intendedBottom < textBoxRequiredExtentY)
+						textBoxY -= textBoxRequiredExtentY - intendedBottom;
+					textBoxY = System.Math.Max(textBoxY, 0);
+				}
+				else
+				{
+					// A negative offset means centered or bottom text starts above the cell, so
+					// the area grows up to the row that holds the text's top.
+					int intendedYWithTextBoxY = intendedY + textBoxY;
+					if (intendedY > intendedYWithTextBoxY)
+					{
+						CellPosition intendedYWithTextBoxYPoint = layout.method_46(intendedX, intendedYWithTextBoxY);
+						address.Top(intendedYWithTextBoxYPoint.Row());
+
+						IntRectangle clippedAreaLayoutRegion = layout.method_36(address, true);
+						int moreThanNeeded = intendedY - clippedAreaLayoutRegion.GetY();
+						textBoxY += moreThanNeeded;
+						intendedY = clippedAreaLayoutRegion.GetY();
+						intendedBottom = clippedAreaLayoutRegion.GetBottom();
+					}
+				}
+
+				// Text that reaches past the cell bottom makes the area grow down to the row
+				// holding the text's last pixel.
+				int textBoxY2Pixels = intendedY + textBoxY + textHeight;
+				if (intendedBottom < textBoxY2Pixels)
+				{
+					CellPosition intendedBottomPoint = layout.method_46(intendedX, textBoxY2Pixels);
+					address.Bottom(intendedBottomPoint.Row());
+
+					IntRectangle clippedAreaLayoutRegion = layout.method_36(address, true);
+					intendedY = clippedAreaLayoutRegion.GetY();
+					intendedBottom = clippedAreaLayoutRegion.GetBottom();
+				}
+
+				// Extend the edit area over neighbouring cells when the text does not fit.
+				if (!wrapText)
+				{
+					switch (halign)
+					{
+						case SG.HAlign.Center:
+							int halfWidth = textPreferredWidth / 2;
+							int leftPixel = middleX - halfWidth;
+							int rightPixel2 = middleX + halfWidth;
+							// The area grows to the columns under both ends of the text, then is
+							// trimmed evenly about the middle so the text stays centered.
+							if (intendedX > leftPixel || intendedRight < rightPixel2)
+							{
+								CellPosition minPoint = layout.method_46(leftPixel, intendedY);
+								CellPosition maxPoint = layout.method_46(rightPixel2, intendedY);
+								address.FirstColumn(minPoint.Column());
+								address.LastColumn(maxPoint.Column());
+								IntRectangle areaLayoutRegion2 = layout.method_36(address, true);
+								int translationX1 = System.Math.Max(areaLayoutRegion2.GetX(), clippedIntendedX);
+								int translationX2 = System.Math.Min(areaLayoutRegion2.GetRight(), clippedIntendedRight);
+								int leftWidth2 = middleX - translationX1;
+								int rightWidth2 = translationX2 - middleX;
+								int min = System.Math.Min(leftWidth2, rightWidth2);
+								intendedX = middleX - min;
+								intendedRight = middleX + min;
+								textBoxX = clippedIntendedX - intendedX;
+							}
+							break;
+						case SG.HAlign.Right:
+							int leftPixel2 = intendedRight - textPreferredWidth;
+							if (intendedX > leftPixel2)
+							{
+								address.FirstColumn(layout.method_46(leftPixel2, intendedY).Column());
+								IntRectangle areaLayoutRegionX = layout.method_36(address, true);
+								intendedX = areaLayoutRegionX.GetX();
+								intendedRight = areaLayoutRegionX.GetRight();
+								textBoxX = clippedIntendedX - intendedX;
+							}
+							break;
+						default:
+							int rightPixel = intendedX + textPreferredWidth;
+							if (intendedRight < rightPixel)
+							{
+								CellPosition maxPoint = layout.method_46(rightPixel, intendedY);
+								address.LastColumn(maxPoint.Column());
+								IntRectangle areaLayoutRegion1 = layout.method_36(address, true);
+								intendedX = areaLayoutRegion1.GetX();
+								intendedRight = areaLayoutRegion1.GetRight();
+							}
+							break;
+					}
+				}
+
+				textBox.Location = new Point(textBoxX, textBoxY);
+
+				// The one-pixel inset leaves the cell's left and top grid lines uncovered.
+				intendedX = System.Math.Max(intendedX, clippedIntendedX) + minWidthInPixels;
+				intendedY = System.Math.Max(intendedY, clippedIntendedY) + minHeightInPixels;
+				intendedRight = System.Math.Min(intendedRight, clippedIntendedRight);
+				intendedBottom = System.Math.Min(intendedBottom, clippedIntendedBottom);
+
+				// Note that Control bounds are the text area, but don't include the grid lines,
+				// so these bounds are used to create the graphical effect of editing the cell's text in place.
+				this.SetBounds(intendedX, intendedY, intendedRight - intendedX, intendedBottom - intendedY);
+			}
+			finally
+			{
+				EditManager.method_30();
+			}
+		}
+
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus (e);
+			this.textBox.Focus();
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown (e);
+			this.Focus();
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			EditManager.ForwardMouseWheel(e);
+		}
+
+		/// <summary>
+		/// The style must be applied before layout, since layout reads the font's preferred height
+		/// and the text line count.
+		/// </summary>
+		internal new void Show()
+		{
+			this.textBox.ApplyStyle();
+			HideX();
+			Visible = true;
+			LayoutText(false);
+			this.textBox.Focus();
+		}
+
+		CellTextEditor EditManager
+		{
+			get { return this.editor; }
+		}
+
+		CellEditor.RangeEditor EditFontBase
+		{
+			get { return EditManager.GetRangeEditor(); }
+		}
+
+		#endregion
+
+		#region Class CellEditorTextBox
+
+		/// <summary>
+		/// Derived from standard .NET TextBox so that the keyboard input is forwarded to the edit controller when the editbox has the focus.
+		/// </summary>
+		internal class CellEditorTextBox : TextBox, ISynchronizedInvoke, ITextEditor
+		{
+			#region  Constructors
+
+			internal CellEditorTextBox(EditorControl parentControl)
+			{
+				this.parentControl = parentControl;
+			}
+
+			#endregion
+
+			#region Internal Methods
+
+			internal int GetPreferredHeight()
+			{
+				return preferredHeight;
+			}
+
+			/// <summary>
+			/// The font being replaced is a clone owned by this box, so it is disposed only after
+			/// the default font takes its place.
+			/// </summary>
+			internal void Reset()
+			{
+				this.Text = "";
+				this.ClearBounds();
+				if (this.font != null)
+				{
+					this.Font = System.Drawing.SystemFonts.DefaultFont;
+					this.font.Dispose();
+					this.font = null;
+				}
+			}
+
+			#endregion
+
+			#region Protected Methods
+
+			/// <summary>
+			/// Tab and Enter are treated as input keys so they reach OnKeyDown instead of moving
+			/// focus or pressing a default button.
+			/// </summary>
+			protected override bool IsInputKey(Keys keyData)
+			{
+				if (keyData == Keys.Tab)
+					return true;
+				if (keyData == Keys.Enter)
+					return true;
+				return base.IsInputKey(keyData);
+			}
+
+			/// <summary>
+			/// Left empty, so the base focus handling does not run when the box takes focus.
+			/// </summary>
+			protected override void OnGotFocus(EventArgs e)
+			{
+			}
+
+			protected override void OnKeyDown(KeyEventArgs e)
+			{
+				OptionsState keyData = ControlHelper.smethod_71(e);
+				// Let the edit controller go first in case it wants to process this KeyDown,
+				// and then after that we'll let the base do its thing.
+				EditManager.method_5().AddKeyHandler(this, keyData);
+				ControlHelper.smethod_72(e, keyData);
+				if (!e.Handled)
+					base.OnKeyDown(e);
+			}
+
+			protected override void OnKeyPress(KeyPressEventArgs e)
+			{
+				TextState keyPressEvent = ControlHelper.smethod_73(e);
+				// Let the edit controller go first in case it wants to process this KeyPress,
+				// and then after that we'll let the base do its thing.
+				EditManager.method_5().AddMouseHandler(this, keyPressEvent);
+				ControlHelper.smethod_74(e, keyPressEvent);
+				if (!e.Handled)
+					base.OnKeyPress(e);
+			}
+
+			protected override void OnKeyUp(KeyEventArgs e)
+			{
+				OptionsState keyData = ControlHelper.smethod_71(e);
+				// Let the edit controller go first in case it wants to process this KeyUp,
+				// and then after that we'll let the base do its thing.
+				EditManager.method_5().AddKeyUpHandler(this, keyData);
+				ControlHelper.smethod_72(e, keyData);
+				if (!e.Handled)
+					base.OnKeyUp(e);
+			}
+
+			protected override void OnMouseDown(MouseEventArgs e)
+			{
+				base.OnMouseDown(e);
+				EditManager.OnLeave(this, ControlHelper.smethod_75(e));
+			}
+
+			protected override void OnMouseWheel(MouseEventArgs e)
+			{
+				EditManager.ForwardMouseWheel(e);
+			}
+
+			/// <summary>
+			/// Each change regrows the layout before the snapshot goes to the controller, and only
+			/// while method_15 holds.
+			/// </summary>
+			protected override void OnTextChanged(EventArgs e)
+			{
+				base.OnTextChanged (e);
+				if (EditManager.method_15())
+				{
+					ParentControl.LayoutText(true);
+					EditManager.method_5().AddSnapshotHandler(this, CreateSnapshot());
+				}
+			}
+
+			#endregion
+
+
+			#region Internal Methods
+
+			internal void ApplyStyle()
+			{
+				ClearBounds();
+				CellEditor.RangeEditor target = ParentControl.EditFontBase;
+				this.BackColor = SG.Drawing.Color.GetDrawingColor(target.GetBackColor());
+				ParentControl.BackColor = this.BackColor;
+				this.ForeColor = SG.Drawing.Color.GetDrawingColor(target.GetFontColor());
+				GdiRenderer renderer = target.BeginUpdate() as GdiRenderer;
+				try
+				{
+					System.Drawing.Font gdipFont = renderer.GetFont(target.GetFormat());
+					// The renderer's font is cloned so this box owns the copy; Reset disposes it.
+					font = (System.Drawing.Font)gdipFont.Clone();
+					this.Font = font;
+				}
+				finally
+				{
+					target.EndUpdate();
+				}
+
+				// The preferred height is read after the font is set, because it depends on that
+				// font.
+				preferredHeight = this.PreferredHeight;
+				SetContent(target.method_6());
+			}
+
+			/// <summary>
+			/// Creates a snapshot of the current text of the text box.
+			/// </summary>
+			EditSnapshot CreateSnapshot()
+			{
+				return ParentControl.EditFontBase.method_6().CreateNamed(this.Text, false);
+			}
+
+			void ClearBounds()
+			{
+				if (!this.Bounds.IsEmpty)
+					this.SetBounds(0, 0, 0, 0);
+			}
+
+			void SetContent(EditSnapshot snapshot)
+			{
+				string @string = snapshot.Content;
+				this.Text = @string;
+				if (snapshot.IsRestored())
+				{
+					int start = snapshot.CaretOffset();
+					// A caret offset of -1 puts the caret after the last character.
+					if (start == -1)
+						start = @string.Length;
+					this.Select(start, 0);
+				}
+			}
+
+			#endregion
+
+			#region Private Methods
+
+			CellTextEditor EditManager
+			{
+				get { return ParentControl.EditManager; }
+			}
+
+			EditorControl ParentControl
+			{
+				get { return parentControl; }
+			}
+
+			#endregion
+
+			#region ISynchronizedInvoke Members
+
+			bool ISynchronizedInvoke.imethod_0()
+			{
+				return this.ContainsFocus;
+			}
+
+			bool ISynchronizedInvoke.imethod_1()
+			{
+				return this.Focused;
+			}
+
+			bool ISynchronizedInvoke.InvokeRequired
+			{
+				get { return false; }
+			}
+
+			FloatPoint2 ISynchronizedInvoke.imethod_2()
+			{
+				return FloatPoint2.struct138_0;
+			}
+
+			void ISynchronizedInvoke.imethod_3(FloatPoint2 point)
+			{
+			}
+
+			void ISynchronizedInvoke.BeginInvoke(Delegate method, object[] args)
+			{
+			}
+
+			void ISynchronizedInvoke.imethod_4()
+			{
+				this.Focus();
+			}
+
+			#endregion
+
+			#region ITextEditor Members
+
+			bool ITextEditor.imethod_5()
+			{
+				return false;
+			}
+
+			SpreadsheetGear.IFont ITextEditor.imethod_6()
+			{
+				return null;
+			}
+
+			int ITextEditor.SelectionLength
+			{
+				get { return this.SelectionLength; }
+			}
+
+			int ITextEditor.SelectionStart
+			{
+				get { return this.SelectionStart; }
+			}
+
+			void ITextEditor.imethod_7()
+			{
+				// Inserts a line break at the caret, replacing any selection.
+				this.SelectedText = "\r\n";
+			}
+
+			void ITextEditor.Cut()
+			{
+				this.Cut();
+			}
+
+			void ITextEditor.Copy()
+			{
+				this.Copy();
+			}
+
+			void ITextEditor.Paste()
+			{
+				base.Paste();
+			}
+
+			void ITextEditor.imethod_8()
+			{
+				this.Select(this.Text.Length, 0);
+			}
+
+			void ITextEditor.Select(int start, int length)
+			{
+				this.Select(start, length);
+			}
+
+			void ITextEditor.imethod_9(EditSnapshot snapshot)
+			{
+				SetContent(snapshot);
+			}
+
+			#endregion
+
+			#region Fields
+
+			EditorControl parentControl;
+			System.Drawing.Font font;
+			int preferredHeight;
+
+			#endregion
+		}
+
+		#endregion
+
+		#region Fields
+
+		CellEditorTextBox textBox;
+		CellTextEditor editor;
+
+		#endregion
+	}
+
+	#endregion
+
+	#region Constructors
+
+	internal CellTextEditor(CellEditController controller) : base(controller)
+	{
+		control = new EditorControl(this);
+	}
+
+	#endregion
+
+	#region Internal Properties
+
+	internal WorkbookView GetWorkbookView()
+	{
+		return (WorkbookView)this.method_0();
+	}
+
+	#endregion
+
+	#region Protected Properties
+	internal override ITextEditor GetActiveTextTarget()
+	{
+		if (method_20())
+			return method_12().imethod_1();
+		return EditorTextBox;
+	}
+	#endregion
+
+	#region Public Properties
+
+	internal WorkbookView GetWorkbookControl()
+	{
+		return (WorkbookView)this.method_10();
+	}
+
+	#endregion
+
+	#region Internal Methods
+	internal override LoadStage GetEditorKind2()
+	{
+		return LoadStage.Middle;
+	}
+
+	/// <summary>
+	/// Visible is only written when it differs, which avoids needless show and hide work on each
+	/// refresh.
+	/// </summary>
+	internal override void RefreshVisibility(bool relayout)
+	{
+		if (this.control.Visible != method_21())
+			this.control.Visible = method_21();
+		if (relayout)
+			this.control.LayoutText(false);
+	}
+
+	internal override void AttachToView(EditSession.EditSessionState state)
+	{
+		base.AttachToView(state);
+		GetWorkbookControl().Controls.Add(control);
+	}
+
+	internal override void DetachFromView()
+	{
+		GetWorkbookControl().Controls.Remove(control);
+		base.DetachFromView();
+	}
+
+	internal override void DisposeEditor()
+	{
+		// The workbook context is looked up before base.DisposeEditor runs, because afterwards it
+		// may no longer be reachable.
+		WorkbookSetContext workbookSetContext = method_23();
+		WorkbookContext workbookContext = (workbookSetContext != null) ? workbookSetContext.GetWorkbookSetExtension() : null;
+		base.DisposeEditor();
+		if (this.control != null)
+		{
+			if (workbookContext != null)
+				workbookContext.method_88();
+			// method_88 and method_89 bracket the disposal of the control, and the closing call
+			// runs even if Dispose throws.
+			try
+			{
+				this.control.Dispose();
+			}
+			finally
+			{
+				if (workbookContext != null)
+					workbookContext.method_89();
+			}
+			this.control = null;
+		}
+	}
+
+	internal override void Refresh()
+	{
+		this.control.ResetLayout();
+		base.Refresh();
+	}
+
+	internal override void OnKeyPress2(object sender, TextState e)
+	{
+		// Tab, LF and CR are marked as handled here so they never reach the text box as
+		// characters; the controller deals with them through the key-down path.
+		switch (e.FirstChar())
+		{
+			case '\t':	// Tab.
+			case '\n':	// LF.
+			case '\r':	// CR.
+				e.WriteActive(true);
+				return;
+		}
+
+		base.OnKeyPress2(sender, e);
+	}
+
+	/// <summary>
+	/// Forwards the given mouse wheel event to the WorkbookView.
+	/// </summary>
+	internal void ForwardMouseWheel(MouseEventArgs e)
+	{
+		GetWorkbookView().HandleMouseWheel(e);
+	}
+
+	internal override void SetEditorText(object sender, EditSnapshot text)
+	{
+		// Nothing is written when the current snapshot can merge with the new one.
+		if (!method_4().method_6().CanMergeWith(text))
+		{
+			method_4().vmethod_8(text);
+			EditSnapshot current = method_4().method_6();
+
+			// The source of the change is not refreshed with its own unchanged text, which would
+			// move its caret and retrigger change events.
+			if (sender != EditorTextBox || !ReferenceEquals(current, text))
+				EditorTextBox.imethod_9(current);
+
+			if (method_14())
+			{
+				if (!method_29(sender) || !ReferenceEquals(current, text))
+					method_12().imethod_11(current);
+			}
+		}
+	}
+
+	internal override void ShowEditor()
+	{
+		base.ShowEditor();
+		this.control.Show();
+		if (method_14())
+		{
+			method_12().imethod_11(method_4().method_6());
+		}
+	}
+	#endregion
+
+	#region Methods
+
+	ITextEditor EditorTextBox
+	{
+		get { return control.GetTextBox(); }
+	}
+
+	#endregion
+
+	#region Fields
+
+	EditorControl	control;
+	#endregion
+}

@@ -1,0 +1,1121 @@
+/// <summary>
+/// A view of the characters [start, start + length) of one cell's text; start and length are fixed
+/// at construction and clamped to the current text on each use, so a range past the end reads as
+/// empty.
+/// </summary>
+internal sealed class CharacterRange : SpreadsheetGear.ICharacters
+{
+	public SpreadsheetGear.IWorkbookSet WorkbookSet
+	{
+		get
+		{
+			return source.imethod_0().class1348_0;
+		}
+	}
+
+	public int Count
+	{
+		get
+		{
+			Touch();
+			CharBuffer buffer;
+			CharBuffer.TextRun[] runs;
+			source.imethod_2(out buffer, out runs);
+			// Count is clamped to the text still left after start, so a range reaching past the
+			// end reports only the existing characters.
+			return System.Math.Min(buffer.method_15() - start, length);
+		}
+	}
+
+	public SpreadsheetGear.IFont Font
+	{
+		get
+		{
+			return font;
+		}
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal CellFormat FirstFormat()
+	{
+		CharBuffer buffer;
+		CharBuffer.TextRun[] runs;
+		source.imethod_2(out buffer, out runs);
+		// The format in effect at start is the last run whose start is at or before it; runs[0] is
+		// used when none is.
+		CellFormat format = runs[0].method_0();
+		for (int index = 1; index < runs.Length; index++)
+		{
+			if (runs[index].method_2() > start)
+			{
+				break;
+			}
+			format = runs[index].method_0();
+		}
+		return format;
+	}
+
+	public string Text
+	{
+		get
+		{
+			Touch();
+			CharBuffer buffer;
+			CharBuffer.TextRun[] runs;
+			source.imethod_2(out buffer, out runs);
+			if (start < buffer.method_15())
+			{
+				return buffer.method_107(start, System.Math.Min(length, buffer.method_15() - start));
+			}
+			return "";
+		}
+		set
+		{
+			Touch();
+			CharBuffer buffer;
+			CharBuffer.TextRun[] runs;
+			source.imethod_2(out buffer, out runs);
+			bool wasEmpty = buffer.method_15() == 0;
+			if (value == null)
+			{
+				value = "";
+			}
+			// Clamp both ends so a range beyond the text appends at the end instead of failing;
+			// for example start 10, length 5 on 7 characters gives startIndex 7 and removedLength
+			// 0.
+			int startIndex = System.Math.Min(start, buffer.method_15());
+			int removedLength = System.Math.Min(length, buffer.method_15() - startIndex);
+			int insertedLength = value.Length;
+			// The resulting length is checked before anything is built, so an over-long result
+			// changes neither text nor runs.
+			SpreadsheetLimits.ValidateCellTextLength(buffer.method_15() - removedLength + insertedLength);
+			WorkbookContext context = source.imethod_0().class1348_0;
+			// The new text is assembled as prefix, replacement, then suffix in the shared builder
+			// on the workbook context.
+			context.struct98_2.method_54(ref buffer, 0, startIndex);
+			context.struct98_2.method_35(value);
+			context.struct98_2.method_34(ref buffer, startIndex + removedLength, buffer.method_15() - (startIndex + removedLength));
+			// When the lengths match, run starts stay valid and the array is passed on unchanged.
+			if (runs != null && insertedLength != removedLength)
+			{
+				int index;
+				for (index = 0; index < runs.Length; index++)
+				{
+					if (runs[index].method_2() >= startIndex)
+					{
+						break;
+					}
+				}
+				if (index < runs.Length)
+				{
+					CharBuffer.TextRun[] newRuns = new CharBuffer.TextRun[runs.Length];
+					ArrayUtil.smethod_8(runs, newRuns, index);
+					int count = index;
+					for (; index < runs.Length; index++)
+					{
+						CharBuffer.TextRun run = runs[index];
+						// Runs starting inside the replaced span keep their start if still within
+						// the new text; the first run of a text that was empty is kept as well.
+						if (run.method_2() < startIndex + removedLength || (index == 0 & wasEmpty))
+						{
+							if (run.method_2() < removedLength + insertedLength)
+							{
+								newRuns[count++] = new CharBuffer.TextRun(run.method_2(), run.method_0());
+								run.method_0().method_17();
+							}
+						}
+						else
+						{
+							// Runs after the replaced span shift by the length change; for example
+							// replacing 3 characters with 5 moves a run at 10 to 12.
+							int shiftedStart = run.method_2() - (removedLength - insertedLength);
+							newRuns[count++] = new CharBuffer.TextRun(shiftedStart, run.method_0());
+							run.method_0().method_17();
+						}
+						// Each copied run took its own reference above, so the reference held by
+						// the old run is released here.
+						run.method_0().method_21();
+					}
+					runs = newRuns;
+				}
+			}
+			source.imethod_3(ref context.struct98_2, runs);
+		}
+	}
+
+	public void Delete()
+	{
+		Text = "";
+	}
+
+	public void Insert(string text)
+	{
+		Text = text;
+	}
+
+	internal CharacterRange(IFileStream source, int start, int length)
+	{
+		this.source = source;
+		this.start = start;
+		this.length = length;
+		font = new CharacterRange.RangeFont(source.imethod_0(), this);
+	}
+
+	internal void RefreshFormats()
+	{
+		// Cached font values are reloaded only when the source's version differs from the one seen
+		// last, so repeated getters on an unchanged cell cost nothing.
+		if (version == source.imethod_1())
+		{
+			return;
+		}
+		Touch();
+		CharBuffer buffer;
+		CharBuffer.TextRun[] runs;
+		source.imethod_2(out buffer, out runs);
+		bool loaded = false;
+		if (runs != null)
+		{
+			int startIndex = System.Math.Min(buffer.method_15(), start);
+			int rangeLength = System.Math.Min(buffer.method_15() - startIndex, length);
+			for (int index = 0; index < runs.Length; index++)
+			{
+				// Stop once a run begins at or after the range end, but only after one run has
+				// been loaded, so an empty range still reports the format in effect at its start.
+				if (startIndex + rangeLength <= runs[index].method_2() && loaded)
+				{
+					break;
+				}
+				// A run counts only if the next run starts after the range start, i.e. it covers
+				// some character in the range; earlier runs are skipped.
+				if (index + 1 == runs.Length || startIndex < runs[index + 1].method_2())
+				{
+					CellFormat format = runs[index].method_0();
+					if (loaded)
+					{
+						// Each further run overlapping the range clears the Defined flag of every
+						// property that differs, so a mixed range reports that property as
+						// undefined.
+						font.ClearDifferingDefinitions(format);
+					}
+					else
+					{
+						font.LoadFormat(format);
+						loaded = true;
+					}
+				}
+			}
+		}
+		version = source.imethod_1();
+	}
+
+	internal void Touch()
+	{
+		source.imethod_0().method_38();
+	}
+
+	private readonly IFileStream source;
+
+	private readonly CharacterRange.RangeFont font;
+
+	private readonly int start;
+
+	private readonly int length;
+
+	private long version;
+
+	/// <summary>
+	/// Walks the formatting runs covering the owner's range one run at a time, splitting, inserting
+	/// and merging runs so a property change touches only the range's characters. Changes are
+	/// written back by Flush.
+	/// </summary>
+	internal struct RunCursor
+	{
+		internal RunCursor(CharacterRange.RangeFont font)
+		{
+			owner = font.Owner();
+			position = owner.start;
+			end = owner.start + owner.length;
+			runCount = 0;
+			currentFormat = null;
+			pendingFormat = null;
+			runs = null;
+			changedRuns = null;
+			owner.source.imethod_2(out buffer, out runs);
+			if (runs != null)
+			{
+				runCount = runs.Length;
+			}
+			// The end is clamped to the text length so runs are never created past the last
+			// character.
+			if (end > buffer.method_15())
+			{
+				end = buffer.method_15();
+			}
+			runIndex = 0;
+			while (runIndex < runCount)
+			{
+				if (runs[runIndex].method_2() > position)
+				{
+					// Landing between runs backs up one, so the cursor sits on the run that covers
+					// position.
+					if (runIndex != 0)
+					{
+						runIndex--;
+					}
+					return;
+				}
+				currentFormat = runs[runIndex].method_0();
+				if (runs[runIndex].method_2() == position)
+				{
+					return;
+				}
+				runIndex++;
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal CellFormat Current()
+		{
+			return currentFormat;
+		}
+
+		internal void Flush()
+		{
+			if (changedRuns != null)
+			{
+				int last = 0;
+				for (int index = 1; index < changedRuns.Length; index++)
+				{
+					CharBuffer.TextRun run = changedRuns[index];
+					// Adjacent runs sharing one format object are merged, except two runs both
+					// starting at the text end, which are kept.
+					bool emptyAtEnd = run.method_2() == changedRuns[last].method_2() && run.method_2() == buffer.method_15();
+					if (!object.ReferenceEquals(run.method_0(), changedRuns[last].method_0()) | emptyAtEnd)
+					{
+						changedRuns[last = last + 1] = run;
+					}
+					else
+					{
+						// A merged-away run's reference to its format is released.
+						run.method_0().method_21();
+					}
+				}
+				int count = last + 1;
+				if (changedRuns.Length != count)
+				{
+					CharBuffer.TextRun[] trimmed = new CharBuffer.TextRun[count];
+					ArrayUtil.smethod_8(changedRuns, trimmed, count);
+					changedRuns = trimmed;
+				}
+				owner.source.imethod_3(ref buffer, changedRuns);
+				changedRuns = null;
+			}
+		}
+
+		internal void ApplyChange()
+		{
+			if (pendingFormat != null)
+			{
+				// At position 0 with no run starting there, the default format covers the start; a
+				// change then only needs a run restoring currentFormat at end.
+				if (position == 0)
+				{
+					if (runCount == 0)
+					{
+						if (end < buffer.method_15())
+						{
+							runCount = 1;
+							CharBuffer.TextRun[] single = new CharBuffer.TextRun[1];
+							changedRuns = single;
+							runs = single;
+							runs[0].method_5(end, currentFormat);
+							currentFormat.method_17();
+						}
+						pendingFormat = null;
+						return;
+					}
+					if (runs[0].method_2() > end)
+					{
+						changedRuns = new CharBuffer.TextRun[runCount + 1];
+						ArrayUtil.smethod_9(runs, 0, changedRuns, 1, runCount);
+						runs = changedRuns;
+						runs[0].method_5(end, currentFormat);
+						currentFormat.method_17();
+						runCount++;
+						pendingFormat = null;
+						return;
+					}
+					// When the first run begins at 0 the normal path below replaces it; otherwise
+					// nothing more is done here.
+					if (runs[0].method_2() != 0)
+					{
+						pendingFormat = null;
+						return;
+					}
+				}
+				// The edited copy is exchanged for a shared equivalent, so later reference
+				// comparisons can detect equal neighbours.
+				pendingFormat = owner.source.imethod_0().method_54().method_15(pendingFormat);
+				if (runIndex < runCount)
+				{
+					// The cursor run began before position, so a new run must begin at position,
+					// reusing the next run if it already has the new format.
+					if (runs[runIndex].method_2() < position)
+					{
+						runIndex++;
+						if (runIndex < runCount && object.ReferenceEquals(runs[runIndex].method_0(), pendingFormat))
+						{
+							runs[runIndex].method_3(position);
+						}
+						else
+						{
+							// splitAfter adds a run restoring the old format at end when the range
+							// stops before the next run begins.
+							int splitAfter = (end < runs[runIndex].method_2()) ? 1 : 0;
+							changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
+							ArrayUtil.smethod_8(runs, changedRuns, runIndex);
+							changedRuns[runIndex].method_5(position, pendingFormat);
+							pendingFormat.method_17();
+							if (splitAfter != 0)
+							{
+								changedRuns[runIndex + 1].method_5(end, currentFormat);
+								currentFormat.method_17();
+							}
+							if (runIndex < runCount)
+							{
+								ArrayUtil.smethod_9(runs, runIndex, changedRuns, runIndex + 1 + splitAfter, runCount - runIndex);
+							}
+							runCount = runCount + 1 + splitAfter;
+							runs = changedRuns;
+						}
+					}
+					else if (runs[runIndex].method_2() > position)
+					{
+						int splitAfter = (end < runs[runIndex].method_2()) ? 1 : 0;
+						if (object.ReferenceEquals(runs[0].method_0(), pendingFormat) && splitAfter == 0)
+						{
+							runs[0].method_3(position);
+						}
+						else
+						{
+							changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
+							changedRuns[0].method_5(position, pendingFormat);
+							pendingFormat.method_17();
+							if (splitAfter != 0)
+							{
+								changedRuns[1].method_5(end, currentFormat);
+								currentFormat.method_17();
+							}
+							ArrayUtil.smethod_9(runs, 0, changedRuns, 1 + splitAfter, runCount);
+							runCount = runCount + 1 + splitAfter;
+							runs = changedRuns;
+						}
+					}
+				}
+				if (runIndex == runCount)
+				{
+					int splitAfter = (end < buffer.method_15()) ? 1 : 0;
+					changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
+					if (runs != null)
+					{
+						ArrayUtil.smethod_8(runs, changedRuns, runCount);
+					}
+					runs = changedRuns;
+					runs[runCount].method_5(position, pendingFormat);
+					pendingFormat.method_17();
+					if (splitAfter != 0)
+					{
+						runs[runCount + 1].method_5(end, currentFormat);
+						currentFormat.method_17();
+					}
+					runCount = runCount + 1 + splitAfter;
+					runIndex = runCount;
+				}
+				else
+				{
+					// When the range ends inside this run, the run is duplicated and the copy
+					// moved to start at end, so characters after the range keep the old format.
+					if (runIndex + 1 < runCount && runs[runIndex + 1].method_2() > end || runIndex + 1 == runCount && end < buffer.method_15())
+					{
+						changedRuns = new CharBuffer.TextRun[runCount + 1];
+						ArrayUtil.smethod_8(runs, changedRuns, runIndex + 1);
+						ArrayUtil.smethod_9(runs, runIndex, changedRuns, runIndex + 1, runCount - runIndex);
+						runs = changedRuns;
+						runs[runIndex + 1].method_3(end);
+						runs[runIndex + 1].method_0().method_17();
+						runCount++;
+					}
+					// The run takes a reference to the new format before dropping its old one.
+					pendingFormat.method_17();
+					runs[runIndex].method_0().method_21();
+					runs[runIndex].method_1(pendingFormat);
+				}
+			}
+			pendingFormat = null;
+		}
+
+		/// <summary>
+		/// Marks the run array as changed and returns a fresh copy of the current format for the
+		/// caller to edit before ApplyChange.
+		/// </summary>
+		internal CellFormat SplitRun()
+		{
+			changedRuns = runs;
+			return pendingFormat = owner.source.imethod_0().method_54().method_13(currentFormat);
+		}
+
+		internal void MoveNext()
+		{
+			if (++runIndex < runCount)
+			{
+				position = runs[runIndex].method_2();
+				if (position < end)
+				{
+					currentFormat = runs[runIndex].method_0();
+					return;
+				}
+			}
+			// Past the range end or the last run the changes are written back and Current becomes
+			// null, which ends the caller's loop.
+			Flush();
+			currentFormat = null;
+		}
+
+		private CharacterRange owner;
+
+		private int position;
+
+		private int runIndex;
+
+		private int end;
+
+		private CellFormat currentFormat;
+
+		private CellFormat pendingFormat;
+
+		private CharBuffer.TextRun[] changedRuns;
+
+		private int runCount;
+
+		private CharBuffer.TextRun[] runs;
+
+		private CharBuffer buffer;
+	}
+
+	internal sealed class RangeFont : IFontWithStyle, SpreadsheetGear.IFont
+	{
+		internal RangeFont(Workbook2 workbook, CharacterRange owner)
+		{
+			this.workbook = workbook;
+			this.owner = owner;
+		}
+
+		public SpreadsheetGear.IWorkbookSet WorkbookSet
+		{
+			get
+			{
+				return workbook.WorkbookSet;
+			}
+		}
+
+		public bool Bold
+		{
+			get
+			{
+				Refresh();
+				return bold;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					// Only runs whose value differs are split, so an unchanged range leaves the
+					// runs untouched.
+					if (cursor.Current().method_25() != value)
+					{
+						cursor.SplitRun().method_26(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool BoldDefined
+		{
+			get
+			{
+				Refresh();
+				return boldDefined;
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public ColorValue2 ColorValue()
+		{
+			Refresh();
+			return fontColor;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetColorValue(ColorValue2 color)
+		{
+			Touch();
+			CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+			while (cursor.Current() != null)
+			{
+				if (ColorValue2.smethod_1(cursor.Current().method_38(), color))
+				{
+					cursor.SplitRun().method_39(color);
+					cursor.ApplyChange();
+				}
+				cursor.MoveNext();
+			}
+		}
+
+		public SpreadsheetGear.Color Color
+		{
+			get
+			{
+				return ColorValue().method_16(workbook, true);
+			}
+			set
+			{
+				Touch();
+				SetColorValue(ColorValue2.smethod_12(value, true));
+			}
+		}
+
+		public bool ColorDefined
+		{
+			get
+			{
+				Refresh();
+				return colorDefined;
+			}
+		}
+
+		public int ColorIndex
+		{
+			get
+			{
+				Refresh();
+				return fontColor.method_17(workbook, true);
+			}
+			set
+			{
+				Touch();
+				ColorValue2 color = ColorValue2.smethod_7(value);
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (ColorValue2.smethod_1(cursor.Current().method_38(), color))
+					{
+						cursor.SplitRun().method_39(color);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool Italic
+		{
+			get
+			{
+				Refresh();
+				return italic;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_32() != value)
+					{
+						cursor.SplitRun().method_33(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool ItalicDefined
+		{
+			get
+			{
+				Refresh();
+				return italicDefined;
+			}
+		}
+
+		public string Name
+		{
+			get
+			{
+				Refresh();
+				return fontName;
+			}
+			set
+			{
+				Touch();
+				SpreadsheetLimits.ValidateFontName(value);
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (!workbook.class1348_0.method_79().method_31(cursor.Current().method_34(), value))
+					{
+						cursor.SplitRun().method_35(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool NameDefined
+		{
+			get
+			{
+				Refresh();
+				return nameDefined;
+			}
+		}
+
+		public bool OutlineFont
+		{
+			get
+			{
+				Refresh();
+				return outline;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_36() != value)
+					{
+						cursor.SplitRun().method_37(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool OutlineFontDefined
+		{
+			get
+			{
+				Refresh();
+				return outlineDefined;
+			}
+		}
+
+		public bool Shadow
+		{
+			get
+			{
+				Refresh();
+				return shadow;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_41() != value)
+					{
+						cursor.SplitRun().method_42(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool ShadowDefined
+		{
+			get
+			{
+				Refresh();
+				return shadowDefined;
+			}
+		}
+
+		public double Size
+		{
+			get
+			{
+				Refresh();
+				// Size is held in twentieths of a point; 2.5 twips per unit is not possible, so
+				// 11.5 points is stored as 230.
+				return (double)sizeTwips / 20.0;
+			}
+			set
+			{
+				Touch();
+				// The value is rounded to whole twips before validation; for example 10.03 points
+				// becomes 201 twips.
+				double twips = System.Math.Round(value * 20.0);
+				SpreadsheetLimits.ValidateFontSize(twips);
+				int newSize = (int)twips;
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_30() != newSize)
+					{
+						cursor.SplitRun().method_31(newSize);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool SizeDefined
+		{
+			get
+			{
+				Refresh();
+				return sizeDefined;
+			}
+		}
+
+		public bool Strikethrough
+		{
+			get
+			{
+				Refresh();
+				return strikethrough;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_43() != value)
+					{
+						cursor.SplitRun().method_44(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool StrikethroughDefined
+		{
+			get
+			{
+				Refresh();
+				return strikethroughDefined;
+			}
+		}
+
+		public bool Subscript
+		{
+			get
+			{
+				Refresh();
+				return subscript;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_45() != value)
+					{
+						cursor.SplitRun().method_46(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool SubscriptDefined
+		{
+			get
+			{
+				Refresh();
+				return subscriptDefined;
+			}
+		}
+
+		public bool Superscript
+		{
+			get
+			{
+				Refresh();
+				return superscript;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_47() != value)
+					{
+						cursor.SplitRun().method_48(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool SuperscriptDefined
+		{
+			get
+			{
+				Refresh();
+				return superscriptDefined;
+			}
+		}
+
+		public SpreadsheetGear.Themes.ColorSchemeIndex ThemeColor
+		{
+			get
+			{
+				Refresh();
+				return fontColor.method_10(true);
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					// The current color's second component is kept so only the theme color
+					// changes.
+					ColorValue2 color = ColorValue2.smethod_13(value, cursor.Current().method_38().method_1());
+					if (ColorValue2.smethod_1(cursor.Current().method_38(), color))
+					{
+						cursor.SplitRun().method_39(color);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public double TintAndShade
+		{
+			get
+			{
+				Refresh();
+				return fontColor.method_0();
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					ColorValue2 color = ColorValue2.smethod_13(cursor.Current().method_38().method_10(true), ColorValue2.smethod_3(value));
+					// Tint and shade are applied only to runs whose color comes out as the theme
+					// kind; other colors are left alone.
+					if (color.method_8() == ColorValue2.ColorKind.const_3 && ColorValue2.smethod_1(cursor.Current().method_38(), color))
+					{
+						cursor.SplitRun().method_39(color);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public SpreadsheetGear.UnderlineStyle Underline
+		{
+			get
+			{
+				Refresh();
+				return underline;
+			}
+			set
+			{
+				Touch();
+				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
+				while (cursor.Current() != null)
+				{
+					if (cursor.Current().method_51() != value)
+					{
+						cursor.SplitRun().method_52(value);
+						cursor.ApplyChange();
+					}
+					cursor.MoveNext();
+				}
+			}
+		}
+
+		public bool UnderlineDefined
+		{
+			get
+			{
+				Refresh();
+				return underlineDefined;
+			}
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal CharacterRange Owner()
+		{
+			return owner;
+		}
+
+		/// <summary>
+		/// Compares one more run's format with the loaded values and clears each Defined flag that
+		/// differs; values themselves stay those of the first run.
+		/// </summary>
+		internal void ClearDifferingDefinitions(CellFormat format)
+		{
+			if (bold != format.method_25())
+			{
+				boldDefined = false;
+			}
+			if (ColorValue2.smethod_1(fontColor, format.method_38()))
+			{
+				colorDefined = false;
+			}
+			if (sizeTwips != format.method_30())
+			{
+				sizeDefined = false;
+			}
+			if (italic != format.method_32())
+			{
+				italicDefined = false;
+			}
+			// Font names are compared without regard to case, so "Arial" and "ARIAL" count as the
+			// same.
+			if (string.Compare(fontName, format.method_34(), System.StringComparison.InvariantCultureIgnoreCase) != 0)
+			{
+				nameDefined = false;
+			}
+			if (outline != format.method_36())
+			{
+				outlineDefined = false;
+			}
+			if (shadow != format.method_41())
+			{
+				shadowDefined = false;
+			}
+			if (strikethrough != format.method_43())
+			{
+				strikethroughDefined = false;
+			}
+			if (subscript != format.method_45())
+			{
+				subscriptDefined = false;
+			}
+			if (superscript != format.method_47())
+			{
+				superscriptDefined = false;
+			}
+			if (underline != format.method_51())
+			{
+				underlineDefined = false;
+			}
+		}
+
+		/// <summary>
+		/// Takes every value from the first run in the range and marks all of them defined, before
+		/// later runs are compared.
+		/// </summary>
+		internal void LoadFormat(CellFormat format)
+		{
+			bold = format.method_25();
+			boldDefined = true;
+			fontColor = format.method_38();
+			colorDefined = true;
+			sizeTwips = format.method_30();
+			sizeDefined = true;
+			italic = format.method_32();
+			italicDefined = true;
+			fontName = format.method_34();
+			nameDefined = true;
+			outline = format.method_36();
+			outlineDefined = true;
+			shadow = format.method_41();
+			shadowDefined = true;
+			strikethrough = format.method_43();
+			strikethroughDefined = true;
+			subscript = format.method_45();
+			subscriptDefined = true;
+			superscript = format.method_47();
+			superscriptDefined = true;
+			underline = format.method_51();
+			underlineDefined = true;
+		}
+
+		private void Refresh()
+		{
+			owner.RefreshFormats();
+		}
+
+		private void Touch()
+		{
+			owner.Touch();
+		}
+
+		internal bool bold;
+
+		internal bool boldDefined;
+
+		internal ColorValue2 fontColor;
+
+		internal bool colorDefined;
+
+		internal int sizeTwips;
+
+		internal bool sizeDefined;
+
+		internal bool italic;
+
+		internal bool italicDefined;
+
+		internal string fontName;
+
+		internal bool nameDefined;
+
+		internal bool outline;
+
+		internal bool outlineDefined;
+
+		internal bool shadow;
+
+		internal bool shadowDefined;
+
+		internal bool strikethrough;
+
+		internal bool strikethroughDefined;
+
+		internal bool subscript;
+
+		internal bool subscriptDefined;
+
+		internal bool superscript;
+
+		internal bool superscriptDefined;
+
+		internal SpreadsheetGear.UnderlineStyle underline;
+
+		internal bool underlineDefined;
+
+		internal readonly CharacterRange owner;
+
+		private readonly Workbook2 workbook;
+	}
+}

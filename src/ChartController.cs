@@ -1,0 +1,261 @@
+using SpreadsheetGear;
+using SpreadsheetGear.Charts;
+using System.Windows.Forms;
+
+/// <summary>
+/// Shows a chart sheet inside the view: it keeps a cached viewport, draws the tab bar and chart,
+/// and sends hit tests to the builder first.
+/// </summary>
+internal abstract class ChartController : ChartElementBase, IChartHost, ICellView {
+    private ChartBuilderBase builder;
+    private ChartLayoutController layout;
+    private TabBarElement tabBar;
+    private IntRectangle viewport;
+    private InteractionTool hitTool;
+
+    internal abstract ChartBuilderBase CreateBuilder();
+
+    internal abstract InteractionTool CreateHitTesterForController();
+
+    /// <summary>
+    /// The layout is created before CreateBuilder runs, so the builder and hit tester can already
+    /// reach it.
+    /// </summary>
+    internal ChartController(ViewControllerBase controller)
+      : base(controller)
+    {
+        this.layout = new ChartLayoutController(this);
+        this.tabBar = new TabBarElement();
+        this.builder = this.CreateBuilder();
+        this.hitTool = this.CreateHitTesterForController();
+    }
+
+    internal IChart Chart2()
+    {
+        return this.ChartSheet().Chart;
+    }
+
+    internal ChartAdapter Settings()
+    {
+        return (ChartAdapter)this.Chart2();
+    }
+
+    internal ChartUpdateFlags ChartOptions()
+    {
+        return this.Model().GetUpdateState();
+    }
+
+    internal ChartLayoutController Model()
+    {
+        return this.layout;
+    }
+
+    internal IntRectangle Viewport()
+    {
+        return this.viewport;
+    }
+
+    internal IChartSheet ChartSheet()
+    {
+        return this.method_38().method_0();
+    }
+
+    internal ChartSheetView ChartSheetModel()
+    {
+        return (ChartSheetView)this.ChartSheet();
+    }
+
+    internal override IWorksheetWindowInfo WindowInfo()
+    {
+        return this.ChartSheetModel().method_0().method_106();
+    }
+
+    internal override bool IsLocked()
+    {
+        return this.ChartOptions().HasAnyFlag();
+    }
+
+    internal override string DisplayName()
+    {
+        return "";
+    }
+
+    internal override string FormatCode()
+    {
+        return ChartPositionHelper.GetElementName(this.builder.IsUpdating() ? this.builder.ModelMetrics().method_3() : this.Selection().method_1());
+    }
+
+    internal ChartAdapter.SelectionState Selection() {
+        return this.Settings().method_24();
+    }
+
+    /// <summary>
+    /// Bounds are always marked dirty, but the viewport is only computed while empty; ResetViewport
+    /// clears it so the next call measures again.
+    /// </summary>
+    internal override void UpdateViewport(PendingState state)
+    {
+        this.MarkBoundsDirty();
+        if (!this.viewport.IsEmpty())
+            return;
+        int num1 = this.method_20();
+        int num2 = this.method_21();
+        int num3 = this.method_25();
+        int num4 = this.method_24();
+        this.viewport = IntRectangle.FromLTRB(num1, num2, num3, num4);
+        this.layout.SetSize(this.viewport.GetWidth(), this.viewport.GetHeight());
+    }
+
+    internal override void ResetLayout()
+    {
+        this.layout.OnChanged();
+    }
+
+    internal override WorkbookCommandHandler GetRenderer()
+    {
+        return this.builder.AttachModel(this.Model());
+    }
+
+    /// <summary>
+    /// The builder receives the negated viewport origin so the slot moves into chart-local
+    /// coordinates; the controller's own tool is tried only when the builder declines.
+    /// </summary>
+    internal override InteractionTool HitTestAt(
+      SlotLayout slot)
+    {
+        InteractionTool tool = this.builder.HitTest(this.Model(), slot, -this.Viewport().GetX(), -this.Viewport().GetY());
+        if (tool != null)
+            return tool;
+        if (this.hitTool.CanHandle(slot))
+            return this.hitTool;
+        return null;
+    }
+
+    internal override void Invalidate(DirtyFlags flags)
+    {
+        this.method_29().method_34(flags);
+        this.MarkBoundsDirty();
+    }
+
+    internal override void AttachView(
+      ActiveSheetInfo sheetInfo,
+      IntRectangle bounds)
+    {
+        base.AttachView(sheetInfo, bounds);
+        // Attaching asks for a full flag set, which repaints when any flag is set, and then forces
+        // the viewport to be measured again.
+        this.ApplyFlags(BorderFlags.NoneBorder, ViewFlags.NoneView, BorderFlag.All);
+        this.ResetViewport();
+    }
+
+    internal override void ApplyFlags(
+      BorderFlags borderFlags,
+      ViewFlags viewFlags,
+      BorderFlag flag)
+    {
+        this.ChartOptions().SetFlags(flag);
+        if (!this.ChartOptions().HasAnyFlag())
+            return;
+        this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
+    }
+
+    internal override void RefreshLayout()
+    {
+        this.ResetViewport();
+        this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
+    }
+
+    internal override void MarkDirty()
+    {
+        this.ChartOptions().SetFlags(BorderFlag.Rebuild);
+        this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
+    }
+
+    internal override void Flush()
+    {
+        this.method_26().method_37();
+    }
+
+    internal override void Detach()
+    {
+    }
+
+    /// <summary>
+    /// Chart drawing is shifted to the viewport origin and shifted back afterwards; the reverse
+    /// shift must stay paired or later drawing lands offset.
+    /// </summary>
+    internal override void Draw(
+      PendingState state)
+    {
+        RenderContext context = state.PendingTarget();
+        int num1 = this.viewport.GetX();
+        int num2 = this.viewport.GetY();
+        switch (state.PendingKind())
+        {
+            case Track.Open:
+                BorderStyle2 plotArea = context.GetFillForKind(BorderKind.ChartBackground);
+                this.tabBar.Place(this.method_20(), this.method_21(), this.method_22(), this.method_23());
+                // The tab bar is drawn before the shift, in unshifted coordinates.
+                this.tabBar.vmethod_7(context, plotArea, null);
+                context.SetScale(num1, num2, false);
+                this.layout.Render(context);
+                context.SetScale(-num1, -num2, false);
+                break;
+            case Track.Closed:
+                context.SetScale(num1, num2, false);
+                this.layout.ValidateSelection(context);
+                context.SetScale(-num1, -num2, false);
+                break;
+        }
+    }
+
+    private void MarkBoundsDirty()
+    {
+        this.method_29().method_30(DirtyFlags.Bounds | DirtyFlags.Position | DirtyFlags.Size);
+    }
+
+    private void ResetViewport()
+    {
+        this.viewport = IntRectangle.struct132_0;
+    }
+
+    IChart IChartHost.Chart()
+    {
+        return this.Chart2();
+    }
+
+    ChartAdapter.SelectionState IChartHost.ChartInfo()
+    {
+        return this.Selection();
+    }
+
+    bool ICellView.Chart()
+    {
+        return false;
+    }
+
+    void ICellView.ChartInfo()
+    {
+    }
+
+    bool ICellView.imethod_2(out InteractionTool result, InteractionTool current, bool force)
+    {
+        result = null;
+        return false;
+    }
+
+    bool ICellView.imethod_3()
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Redraws the chart window first, then queues a paint for the given targets.
+    /// </summary>
+    void ICellView.imethod_4(Targets targets)
+    {
+        this.method_35().RefreshChartWindow();
+        this.method_45(targets, DirtyFlags.Paint);
+    }
+
+}

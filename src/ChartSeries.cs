@@ -1,0 +1,1225 @@
+using System;
+using System.Collections.Generic;
+using SpreadsheetGear;
+using SpreadsheetGear.Shapes;
+using SpreadsheetGear.Charts;
+
+#pragma warning disable 1591
+
+internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
+{
+    private readonly ChartLayoutController controller;
+    private readonly ChartSeries.LabelItem.SeriesLayout layout;
+    private PaperSize2 placement;
+    private IntRectangle bounds;
+
+    internal ChartSeries(ChartLayoutController controller)
+    {
+        this.controller = controller;
+        this.layout = new ChartSeries.LabelItem.SeriesLayout(this);
+    }
+
+    internal IChart GetChart()
+    {
+        return this.controller.GetChart();
+    }
+
+    internal ChartAdapter GetPlotArea()
+    {
+        return this.controller.GetChartView();
+    }
+
+    internal ChartLayoutController GetOwner()
+    {
+        return this.controller;
+    }
+
+    internal ChartSeries.LabelItem.SeriesLayout GetLayout()
+    {
+        return this.layout;
+    }
+
+    internal int GetHeight()
+    {
+        return this.bounds.GetHeight();
+    }
+
+    internal ILegend GetLegend()
+    {
+        return this.controller.GetLegend();
+    }
+
+    internal ChartLegend GetSeriesGroup()
+    {
+        return this.controller.GetLegendView();
+    }
+
+    internal IntRectangle GetBounds()
+    {
+        return this.bounds;
+    }
+
+    internal override ElementKind GetItemType()
+    {
+        return ElementKind.const_7;
+    }
+
+    internal int GetWidth()
+    {
+        return this.bounds.GetWidth();
+    }
+
+    internal int GetX()
+    {
+        return this.bounds.GetX();
+    }
+
+    internal int GetY()
+    {
+        return this.bounds.GetY();
+    }
+
+    internal void OnLegendChanged(ILegend legend)
+    {
+        this.layout.LoadItems(this.GetPlotArea().method_10(true));
+    }
+
+    internal void ApplyLayoutMode(ChartUpdateContext context, Orientation2 mode)
+    {
+        RenderContext renderContext = context.method_10();
+        // The two calls bracket the layout work with the same RenderContext; method_16 at the end
+        // must pair with this call. Draw uses the same pair with true.
+        this.method_17(renderContext, false);
+        switch (mode)
+        {
+            case Orientation2.Portrait:
+                this.GetPlotArea().method_10(true);
+                this.layout.LayoutLabels(context);
+                break;
+            case Orientation2.Landscape:
+                // A manually sized legend keeps the bounds set through SetBounds and spreads
+                // entries evenly over them (Tabloid). Otherwise the placement chosen by the last
+                // Auto pass is reused.
+                if (!this.GetSeriesGroup().Layout().IsAutoSize())
+                {
+                    this.placement = PaperSize2.Tabloid;
+                }
+                this.layout.ApplyPlacement(this.placement);
+                break;
+            case Orientation2.Auto:
+                // Start from an empty rectangle and the single-row placement. When the available
+                // space is zero or negative, the legend stays zero-sized and Draw skips it.
+                this.bounds = IntRectangle.struct132_0;
+                this.placement = PaperSize2.Letter;
+                int count = this.layout.GetCount();
+                int itemWidth = this.layout.GetMaxSpan();
+                int itemHeight = this.layout.GetStackSize();
+                int availableWidth = context.method_30();
+                int availableHeight = context.method_29();
+                if (availableWidth > 0 && availableHeight > 0)
+                {
+                    if (this.GetSeriesGroup().IsVertical())
+                    {
+                        // Assumes itemHeight is non-zero, which holds once LayoutLabels has run,
+                        // because itemHeight includes both paddings. Rows beyond what fits are cut
+                        // off rather than shrunk.
+                        int fitRows = availableHeight / itemHeight;
+                        int rows = Math.Min(count, fitRows);
+                        this.bounds.SetWidth(itemWidth);
+                        this.bounds.SetHeight(itemHeight * rows);
+                        this.placement = PaperSize2.Legal;
+                    }
+                    else
+                    {
+                        int totalWidth = this.layout.GetSumSpan();
+                        // Entries fit side by side in a single row only when their summed spans
+                        // fit. Otherwise they are placed in a fixed-pitch grid, which uses
+                        // placement A4.
+                        if (totalWidth > availableWidth)
+                        {
+                            // Wrapped grid: every cell is as wide as the widest entry. If even one
+                            // entry is wider than the available space, columns becomes 0, and the
+                            // legend collapses to zero size and is not drawn.
+                            int fitColumns = availableWidth / itemWidth;
+                            int columns = Math.Min(count, fitColumns);
+                            int rows;
+                            if (columns > 0)
+                            {
+                                // Ceiling division of items over columns: 7 items in 3 columns
+                                // need 3 rows. The result is then capped by how many rows fit
+                                // vertically, so any surplus items lie outside the bounds and are
+                                // skipped at render time.
+                                int neededRows = count / columns;
+                                if (count % columns > 0)
+                                {
+                                    neededRows++;
+                                }
+                                int fitRows = availableHeight / itemHeight;
+                                rows = Math.Min(neededRows, fitRows);
+                            }
+                            else
+                            {
+                                rows = 0;
+                            }
+                            this.bounds.SetWidth(itemWidth * columns);
+                            this.bounds.SetHeight(itemHeight * rows);
+                            this.placement = PaperSize2.A4;
+                        }
+                        else
+                        {
+                            this.bounds.SetWidth(totalWidth);
+                            this.bounds.SetHeight(itemHeight);
+                        }
+                    }
+                }
+                break;
+        }
+        this.method_16(renderContext, false);
+    }
+
+    internal void Draw(ChartUpdateContext context)
+    {
+        if (this.GetWidth() > 0 && this.GetHeight() > 0)
+        {
+            RenderContext renderContext = null;
+            IChartFormat chartFormat = null;
+            bool drawFrame = context.method_15();
+            if (drawFrame)
+            {
+                renderContext = context.method_10();
+                chartFormat = this.GetLegend().Format;
+                BorderStyle2 fill = context.method_65(chartFormat, this.bounds);
+                renderContext.FillRectangle(fill, this.bounds);
+                this.method_17(renderContext, true);
+                renderContext.Begin();
+                context.method_51();
+            }
+            // Entries are laid out relative to the legend's top-left corner. The origin is shifted
+            // there for rendering and shifted back by exactly the same amount afterward, so the
+            // calls must stay balanced.
+            context.method_79(this.GetX(), this.GetY());
+            this.layout.RenderItems(context);
+            context.method_79(-this.GetX(), -this.GetY());
+            // Restores the state saved before the entries were drawn, then strokes the border last
+            // so it sits on top of the entry content.
+            if (drawFrame)
+            {
+                context.method_56();
+                this.method_16(renderContext, true);
+                LineStyle2 line = context.method_69(chartFormat);
+                renderContext.StrokeRectangle(line, this.bounds);
+            }
+        }
+    }
+
+    internal void SetBounds(FloatRectangle rectangle)
+    {
+        this.bounds = IntRectangle.Round(rectangle);
+    }
+
+    ChartElementKind IEnumSource.imethod_0()
+    {
+        return ChartElementKind.const_16;
+    }
+
+    void IEnumSource.imethod_1(SelectionHandles handles)
+    {
+        handles.AddHandles(this.bounds, DrawFlags.flag_9);
+    }
+
+    bool IEnumSource.imethod_2(int x, int y)
+    {
+        return this.bounds.Contains(x, y);
+    }
+
+    #region Nested type: LabelItem
+
+    internal class LabelItem
+    {
+        private readonly ChartSeries.LabelItem.SeriesLayout owner;
+
+        private readonly ChartSeries.LabelItem.DataLabel label;
+
+        private readonly ChartSeries.LabelItem.LeaderLine leader;
+
+        private Class1761.Class1766.Class1767 series;
+
+        private Month2 kind;
+
+        private IntRectangle bounds;
+
+        internal LabelItem(ChartSeries.LabelItem.SeriesLayout owner)
+        {
+            this.owner = owner;
+            this.label = new ChartSeries.LabelItem.DataLabel();
+            this.leader = new ChartSeries.LabelItem.LeaderLine(this);
+        }
+
+        internal Class1761.Class1766.Class1767 GetSeries()
+        {
+            return this.series;
+        }
+
+        internal Month2 GetKind()
+        {
+            return this.kind;
+        }
+
+        internal int GetHeight()
+        {
+            return this.bounds.GetHeight();
+        }
+
+        internal IntRectangle GetBounds()
+        {
+            return this.bounds;
+        }
+
+        internal int GetWidth()
+        {
+            return this.bounds.GetWidth();
+        }
+
+        internal int GetX()
+        {
+            return this.bounds.GetX();
+        }
+
+        internal int GetY()
+        {
+            return this.bounds.GetY();
+        }
+
+        internal void SetSeries(Class1761.Class1766.Class1767 series)
+        {
+            this.series = series;
+            this.kind = this.series.method_0().method_2();
+        }
+
+        internal void Render(ChartUpdateContext context)
+        {
+            // Move the label and symbol rectangles from item-relative to legend-relative
+            // coordinates for drawing, then undo the move. Both offsets must be reversed, or
+            // repeated renders would drift.
+            this.label.vmethod_5(this.GetX(), this.GetY());
+            this.leader.SetOffset(this.GetX(), this.GetY());
+            FormatKind formatKind = context.method_34();
+            switch (formatKind)
+            {
+                case FormatKind.Currency:
+                    {
+                        RenderContext renderContext = context.method_10();
+                        this.label.vmethod_6(renderContext);
+                        this.leader.DrawLeader(context);
+                        break;
+                    }
+            }
+            this.label.vmethod_5(-this.GetX(), -this.GetY());
+            this.leader.SetOffset(-this.GetX(), -this.GetY());
+        }
+
+        internal void SetPosition(int x, int y)
+        {
+            this.bounds.SetX(x);
+            this.bounds.SetY(y);
+        }
+
+        internal void SetBounds(IntRectangle bounds)
+        {
+            this.bounds = bounds;
+        }
+
+        #region Nested type: LeaderLine
+
+        internal class LeaderLine
+        {
+            private readonly ChartSeries.LabelItem item;
+
+            private IntRectangle areaBounds;
+
+            private IntRectangle symbolBounds;
+
+            internal LeaderLine(ChartSeries.LabelItem item)
+            {
+                this.item = item;
+            }
+
+            internal Class1761.Class1766.Class1767 GetSeries()
+            {
+                return this.item.GetSeries();
+            }
+
+            internal void SetOffset(int dx, int dy)
+            {
+                this.areaBounds.Offset(dx, dy);
+                this.symbolBounds.Offset(dx, dy);
+            }
+
+            internal void DrawLeader(ChartUpdateContext context)
+            {
+                FormatKind formatKind = context.method_34();
+                if (formatKind != FormatKind.Currency)
+                {
+                    return;
+                }
+                RenderContext renderContext = context.method_10();
+                Class1754 seriesFormat = this.GetSeries().method_0();
+                IChartFormat chartFormat = seriesFormat.method_4();
+                Month2 kind = this.item.GetKind();
+                // The April and June kinds draw a horizontal line through the middle of the symbol
+                // area. April additionally draws a centered marker when one is set. All other
+                // kinds draw a filled, outlined swatch box.
+                if (kind == Month2.April || kind == Month2.June)
+                {
+                    LineStyle2 line = context.method_71(chartFormat.Line, 1.5f, LineCap2.const_2, LineJoin2.const_0);
+                    int left = this.symbolBounds.GetX();
+                    int right = this.symbolBounds.GetRight();
+                    int middleY = (this.symbolBounds.GetY() + this.symbolBounds.GetBottom()) / 2;
+                    renderContext.StrokeLine(line, left, middleY, right, middleY);
+                    if (kind == Month2.April)
+                    {
+                        Class1754.Class1756 markerFormat = seriesFormat.method_5();
+                        MarkerStyle markerStyle = markerFormat.method_12();
+                        if (markerStyle != default(MarkerStyle))
+                        {
+                            int middleX = (this.symbolBounds.GetX() + this.symbolBounds.GetRight()) / 2;
+                            // The marker is no taller than the symbol row and no larger than the
+                            // context's limit.
+                            int size = Math.Min(this.symbolBounds.GetHeight(), context.method_21());
+                            Marker marker = Marker.Empty;
+                            marker.Initialize(middleX, middleY, size, markerStyle, 0, LinkFlags.NoneLink);
+                            IChartFormat markerChartFormat = markerFormat.method_4();
+                            BorderStyle2 fill = context.method_67(markerChartFormat.Fill, marker.GetBounds(), false, false, false);
+                            LineStyle2 outline = context.method_71(markerChartFormat.Line, 2f, LineCap2.const_2, LineJoin2.const_0);
+                            marker.Draw(renderContext, fill, outline);
+                            return;
+                        }
+                    }
+                }
+                else
+                {
+                    BorderStyle2 fill = context.method_65(chartFormat, this.symbolBounds);
+                    LineStyle2 outline = context.method_71(chartFormat.Line, 2f, LineCap2.const_2, LineJoin2.const_0);
+                    renderContext.OutlineRectangle(fill, outline, this.symbolBounds);
+                }
+            }
+
+            internal void SetBounds(IntRectangle areaBounds, IntRectangle symbolBounds)
+            {
+                this.areaBounds = areaBounds;
+                this.symbolBounds = symbolBounds;
+            }
+        }
+
+        #endregion
+        #region Nested type: DataLabel
+
+        internal class DataLabel : LayoutElement
+        {
+            internal override ElementKind GetItemType()
+            {
+                return ElementKind.const_23;
+            }
+
+            protected override ChartElementKind GetTextFlags()
+            {
+                return ChartElementKind.const_17;
+            }
+        }
+
+        #endregion
+        #region Nested type: SeriesLayout
+
+        internal class SeriesLayout
+        {
+            private readonly ChartSeries owner;
+
+            private readonly List<ChartSeries.LabelItem> items;
+
+            private bool needsOffset;
+
+            private int maxSpan;
+
+            private int stackSize;
+
+            private int sumSpan;
+
+            internal SeriesLayout(ChartSeries owner)
+            {
+                this.owner = owner;
+                this.items = new List<ChartSeries.LabelItem>();
+            }
+
+            internal int GetCount()
+            {
+                return this.items.Count;
+            }
+
+            internal int GetStackSize()
+            {
+                return this.stackSize;
+            }
+
+            internal int GetMaxSpan()
+            {
+                return this.maxSpan;
+            }
+
+            internal int GetSumSpan()
+            {
+                return this.sumSpan;
+            }
+
+            internal bool GetNeedsOffset()
+            {
+                return this.needsOffset;
+            }
+
+            internal void LoadItems(Class1761.Class1766.Class1767.Class1768 source)
+            {
+                this.items.Clear();
+                List<Class1761.Class1766.Class1767> list = source.method_2();
+                int count = list.Count;
+                for (int i = 0; i < count; i++)
+                {
+                    Class1761.Class1766.Class1767 series = list[i];
+                    // Series for which method_1 is true get no legend entry. The item order
+                    // follows the source list.
+                    if (!series.method_1())
+                    {
+                        ChartSeries.LabelItem item = new ChartSeries.LabelItem(this);
+                        item.SetSeries(series);
+                        this.items.Add(item);
+                    }
+                }
+            }
+
+            internal void LayoutLabels(ChartUpdateContext context)
+            {
+                ChartLegend legend = this.owner.GetSeriesGroup();
+                ElementLayout legendLayout = legend.Layout();
+                ChartLayoutController controller = this.owner.GetOwner();
+                RenderContext renderContext = context.method_10();
+                ViewMetrics metrics = context.method_9();
+                // Set when any line-style series (April or June) has a flag false. Line entries
+                // then get a fixed wide symbol and a thin horizontal box instead of a square
+                // swatch.
+                this.needsOffset = false;
+                int padding = context.method_18();
+                int doublePadding = padding*2;
+                int maxTextWidth = 0;
+                int count = this.GetCount();
+                for (int i = 0; i < count; i++)
+                {
+                    ChartSeries.LabelItem item = this.items[i];
+                    Class1761.Class1766.Class1767 series = item.GetSeries();
+                    IFont font = series.method_5().method_19();
+                    string name = series.method_4();
+                    ChartSeries.LabelItem.DataLabel label = item.label;
+                    label.method_131(font, name, 0, TitleFlags.flag_2 | TitleFlags.flag_6);
+                    label.method_57(HAlign.Left);
+                    int textWidth = (int) renderContext.MeasureObject(label);
+                    maxTextWidth = Math.Max(maxTextWidth, textWidth);
+                    Month2 kind = item.GetKind();
+                    switch (kind)
+                    {
+                        case Month2.April:
+                        case Month2.June:
+                            this.needsOffset |= !series.method_0().method_4().method_73();
+                            break;
+                    }
+                }
+                int symbolWidth;
+                if (this.needsOffset)
+                {
+                    // Line entries use a fixed symbol width taken from the metrics at 20.0. Swatch
+                    // entries use three quarters of the widest text; for example, 200 px of text
+                    // gives a 150 px symbol.
+                    symbolWidth = metrics.GetIndentFromPosition(20.0);
+                }
+                else
+                {
+                    symbolWidth = maxTextWidth*75/100;
+                }
+                int maxWidth;
+                int maxHeight;
+                if (legendLayout.IsAutoSize())
+                {
+                    int availableWidth = context.method_30();
+                    int availableHeight = context.method_29();
+                    if (legend.IsVertical())
+                    {
+                        // In an auto-sized vertical legend, the text may use up to 36% of the
+                        // available width, minus the symbol width and both paddings. A horizontal
+                        // legend may use the full width but only half the height.
+                        maxWidth = availableWidth*36/100 - symbolWidth - doublePadding;
+                        maxHeight = availableHeight - doublePadding;
+                    }
+                    else
+                    {
+                        maxWidth = availableWidth - symbolWidth - doublePadding;
+                        maxHeight = availableHeight*50/100 - doublePadding;
+                    }
+                }
+                else
+                {
+                    FloatRectangle rectangle = controller.CreateRect(legendLayout);
+                    controller.ClampPlotBounds(ref rectangle);
+                    maxWidth = (int) rectangle.GetWidth() - symbolWidth - doublePadding;
+                    maxHeight = (int) rectangle.GetHeight() - doublePadding;
+                }
+                // Keep the wrap limits at least 1 so that a tiny or negative space still gives a
+                // valid measuring box.
+                maxWidth = Math.Max(maxWidth, 1);
+                maxHeight = Math.Max(maxHeight, 1);
+                int textHeight = 0;
+                int lineHeight = 0;
+                for (int j = 0; j < count; j++)
+                {
+                    ChartSeries.LabelItem.DataLabel label = this.items[j].label;
+                    label.method_133(renderContext, maxWidth, maxHeight);
+                    int height = label.method_16();
+                    int lines = label.method_94();
+                    int heightPerLine;
+                    if (lines > 0)
+                    {
+                        // Per-line height is used so the symbol aligns with the first text line of
+                        // a wrapped label. A label with no lines contributes 0.
+                        heightPerLine = height/lines;
+                    }
+                    else
+                    {
+                        heightPerLine = 0;
+                    }
+                    textHeight = Math.Max(textHeight, height);
+                    lineHeight = Math.Max(lineHeight, heightPerLine);
+                }
+                // No measurable text height: fall back to the widest text width, so that rows and
+                // symbols still get a non-zero size.
+                if (textHeight == 0)
+                {
+                    textHeight = maxTextWidth;
+                    lineHeight = maxTextWidth;
+                }
+                int left = 0;
+                int top = 0;
+                int itemHeight = textHeight + doublePadding;
+                int bottom = 0 + itemHeight;
+                int rowHeight = lineHeight;
+                // The gap is 10% of the widest text; 200 px of text gives a gap of 20. The symbol
+                // starts after the padding plus the gap. The text starts one gap before the
+                // symbol's right edge, so the two overlap by that amount.
+                int gap = maxTextWidth*10/100;
+                int symbolLeft = 0 + padding + gap;
+                int symbolTop = 0 + padding;
+                int symbolRight = symbolLeft + symbolWidth;
+                int symbolBottom = symbolTop + rowHeight;
+                IntRectangle symbolArea = IntRectangle.FromLTRB(symbolLeft, symbolTop, symbolRight, symbolBottom);
+                int boxX;
+                int boxY;
+                int boxWidth;
+                int boxHeight;
+                if (this.needsOffset)
+                {
+                    // Line-style box: full symbol width and 45% of the row height, vertically
+                    // centered and shifted down 1 px. The square swatch is 60% of the symbol
+                    // width, centered both ways; for example, a 150-wide symbol gives a 90 px
+                    // square at an offset of 31.
+                    boxHeight = rowHeight*45/100;
+                    boxY = symbolTop + (rowHeight - boxHeight)/2 + 1;
+                    boxX = symbolLeft;
+                    boxWidth = symbolWidth;
+                }
+                else
+                {
+                    boxWidth = boxHeight = symbolWidth*60/100;
+                    boxX = symbolLeft + (symbolWidth - boxWidth)/2 + 1;
+                    boxY = symbolTop + (rowHeight - boxHeight)/2 + 1;
+                }
+                IntRectangle symbolBox = new IntRectangle(boxX, boxY, boxWidth, boxHeight);
+                int textLeft = symbolRight - gap;
+                this.maxSpan = 0;
+                this.stackSize = itemHeight;
+                this.sumSpan = 0;
+                // Every item gets the same height and the same symbol rectangles, while its width
+                // varies with its own label. maxSpan and sumSpan feed the Auto sizing and the grid
+                // placements.
+                for (int k = 0; k < count; k++)
+                {
+                    ChartSeries.LabelItem item = this.items[k];
+                    ChartSeries.LabelItem.DataLabel label = item.label;
+                    ChartSeries.LabelItem.LeaderLine leader = item.leader;
+                    int labelWidth = label.method_23();
+                    int labelHeight = label.method_16();
+                    int span = symbolWidth + labelWidth + doublePadding;
+                    int right = left + span;
+                    IntRectangle itemBounds = IntRectangle.FromLTRB(left, top, right, bottom);
+                    item.SetBounds(itemBounds);
+                    leader.SetBounds(symbolArea, symbolBox);
+                    int textTop = top + padding;
+                    // A label shorter than a line row is centered on the symbol row. Otherwise it
+                    // starts at the top padding.
+                    if (labelHeight < rowHeight)
+                    {
+                        textTop = symbolTop + (rowHeight - labelHeight)/2;
+                    }
+                    label.method_26(textLeft);
+                    label.method_28(textTop);
+                    this.maxSpan = Math.Max(this.maxSpan, span);
+                    this.sumSpan += span;
+                }
+            }
+
+            internal void RenderItems(ChartUpdateContext context)
+            {
+                IntRectangle visible = IntRectangle.struct132_0;
+                visible.SetWidth(this.owner.GetWidth());
+                visible.SetHeight(this.owner.GetHeight());
+                int count = this.GetCount();
+                for (int i = 0; i < count; i++)
+                {
+                    ChartSeries.LabelItem item = this.items[i];
+                    // Only entries that touch the legend's current size are drawn; entries clipped
+                    // off by the row limit are skipped.
+                    if (visible.IntersectsWith(item.GetBounds()))
+                    {
+                        item.Render(context);
+                    }
+                }
+            }
+
+            internal void ApplyPlacement(PaperSize2 placement)
+            {
+                int count = this.GetCount();
+                if (count == 0)
+                {
+                    return;
+                }
+                int start = 0;
+                int x = 0;
+                int y = 0;
+                switch (placement)
+                {
+                    case PaperSize2.Letter:
+                    {
+                        for (int i = 0; i < count; i++)
+                        {
+                            ChartSeries.LabelItem item = this.items[i];
+                            item.SetPosition(x, y);
+                            x += item.GetWidth();
+                        }
+                        return;
+                    }
+                    case PaperSize2.Legal:
+                    {
+                        for (int j = 0; j < count; j++)
+                        {
+                            ChartSeries.LabelItem item = this.items[j];
+                            item.SetPosition(x, y);
+                            y += item.GetHeight();
+                        }
+                        return;
+                    }
+                    case PaperSize2.A4:
+                    {
+                        int limit = start + this.owner.GetWidth();
+                        for (int k = 0; k < count; k++)
+                        {
+                            this.items[k].SetPosition(x, y);
+                            x += this.maxSpan;
+                            // Wrap once the running x reaches the legend width. The owner's width
+                            // was sized as maxSpan times the column count, so with 3 columns the
+                            // wrap happens after every third item.
+                            if (x >= limit)
+                            {
+                                x = start;
+                                y += this.stackSize;
+                            }
+                        }
+                        return;
+                    }
+                    case PaperSize2.Tabloid:
+                    {
+                        int width = this.owner.GetWidth();
+                        int height = this.owner.GetHeight();
+                        int columns = width/this.maxSpan;
+                        // At least one column even when maxSpan exceeds the width, which also
+                        // keeps the divisions below from dividing by zero. This assumes maxSpan is
+                        // positive, which holds only after LayoutLabels has run with at least one
+                        // item.
+                        columns = Math.Max(columns, 1);
+                        columns = Math.Min(count, columns);
+                        // Ceiling division: 5 items in 2 columns gives 5 / 2 = 2 rows, plus one
+                        // for the remainder, so 3 rows.
+                        int rows = count/columns;
+                        if (count%columns > 0)
+                        {
+                            rows++;
+                        }
+                        int cellWidth = width/columns;
+                        int cellHeight = height/rows;
+                        int offsetX = (cellWidth - this.maxSpan)/2;
+                        // Centering within the cell: with a 300-wide, 2-column grid and maxSpan
+                        // 120, cellWidth is 150 and offsetX is (150 - 120) / 2 = 15. A negative
+                        // offset is possible when the cell is narrower than maxSpan, and then only
+                        // the vertical position is clamped.
+                        int offsetY = (cellHeight - this.stackSize)/2;
+                        int minY = 0;
+                        int maxY = height - this.stackSize;
+                        int column = 0;
+                        for (int index = 0; index < count; index++)
+                        {
+                            ChartSeries.LabelItem item = this.items[index];
+                            int itemX = x + offsetX;
+                            int itemY = y + offsetY;
+                            // Clamp the row position into [0, height - stackSize] so a short
+                            // legend box never pushes an entry above or below its frame. Max is
+                            // applied last, so when height is smaller than stackSize the entry
+                            // sits at 0.
+                            itemY = Math.Min(itemY, maxY);
+                            itemY = Math.Max(itemY, minY);
+                            item.SetPosition(itemX, itemY);
+                            x += cellWidth;
+                            if ((column = column + 1) == columns)
+                            {
+                                x = start;
+                                y += cellHeight;
+                                column = 0;
+                            }
+                        }
+                        return;
+                    }
+                }
+                return;
+            }
+        }
+
+        #endregion
+    }
+
+    #endregion
+}
+
+internal struct Marker
+{
+    private int centerX;
+
+    private int centerY;
+
+    private int size;
+
+    private int dataIndex;
+
+    private MarkerStyle style;
+
+    private LinkFlags flags;
+
+    internal static readonly Marker Empty;
+
+    internal int GetCenterX()
+    {
+        return this.centerX;
+    }
+
+    internal int GetCenterY()
+    {
+        return this.centerY;
+    }
+
+    internal IntRectangle GetBounds()
+    {
+        int half = this.size/2;
+        return new IntRectangle(this.centerX - half, this.centerY - half, this.size, this.size);
+    }
+
+    internal bool HasSize()
+    {
+        return this.size > 0;
+    }
+
+    internal bool HasStyle()
+    {
+        return this.style != default(MarkerStyle);
+    }
+
+    internal bool HasOutline()
+    {
+        return (this.flags & LinkFlags.External) != 0;
+    }
+
+    internal bool IsFlagged()
+    {
+        return (this.flags & LinkFlags.Internal) != 0;
+    }
+
+    internal void SetFlagged(bool value)
+    {
+        if (value)
+        {
+            this.flags |= LinkFlags.Internal;
+            return;
+        }
+        this.flags &= ~LinkFlags.Internal;
+    }
+
+    internal bool IsDrawable()
+    {
+        return this.HasSize() && this.HasStyle();
+    }
+
+    internal GridPoint GetCenter()
+    {
+        return new GridPoint(this.GetCenterX(), this.GetCenterY());
+    }
+
+    internal int GetDataIndex()
+    {
+        return this.dataIndex;
+    }
+
+    internal void Draw(RenderContext context, BorderStyle2 fill, LineStyle2 line)
+    {
+        int half = this.size/2;
+        MarkerStyle markerStyle = this.style;
+        switch (markerStyle)
+        {
+            case MarkerStyle.Square:
+            {
+                int x = this.centerX - half;
+                int y = this.centerY - half;
+                context.OutlineIntRect(fill, line, x, y, this.size, this.size);
+                break;
+            }
+            case MarkerStyle.Diamond:
+            {
+                int left = this.centerX - half;
+                int top = this.centerY - half;
+                int right = this.centerX + half;
+                int bottom = this.centerY + half;
+                GridPoint[] points = new GridPoint[4];
+                points[0].SetX(left);
+                points[0].SetY(this.centerY);
+                points[1].SetX(this.centerX);
+                points[1].SetY(top);
+                points[2].SetX(right);
+                points[2].SetY(this.centerY);
+                points[3].SetX(this.centerX);
+                points[3].SetY(bottom);
+                context.OutlinePolygon(fill, line, points);
+                break;
+            }
+            case MarkerStyle.Triangle:
+            {
+                // Force half to be odd so the triangle has an exact center apex; for example, size
+                // 8 gives half 4, which becomes 5.
+                half |= 1;
+                int left = this.centerX - half;
+                int top = this.centerY - half;
+                int right = this.centerX + half;
+                int bottom = this.centerY + half;
+                GridPoint[] points = new GridPoint[3];
+                points[0].SetX(left);
+                points[0].SetY(bottom);
+                points[1].SetX(this.centerX);
+                points[1].SetY(top);
+                points[2].SetX(right);
+                points[2].SetY(bottom);
+                context.OutlinePolygon(fill, line, points);
+                break;
+            }
+            case MarkerStyle.Dot:
+            {
+                // The dot spans from the center rightward, half the size wide and at least 2 px
+                // tall.
+                int width = (this.size + 1)/2;
+                int height = Math.Max(2, this.size/5);
+                int x = this.centerX;
+                int y = this.centerY - height/2;
+                context.OutlineIntRect(fill, line, x, y, width, height);
+                break;
+            }
+            case MarkerStyle.Dash:
+            {
+                int width = this.size + 1;
+                int height = Math.Max(2, this.size/4);
+                int x = this.centerX - width/2;
+                int y = this.centerY - height/2;
+                context.OutlineIntRect(fill, line, x, y, width, height);
+                break;
+            }
+            case MarkerStyle.Circle:
+            {
+                int x = this.centerX - half;
+                int y = this.centerY - half;
+                context.FillOutlineBox(fill, line, x, y, this.size, this.size);
+                break;
+            }
+            case MarkerStyle.X:
+            case MarkerStyle.Star:
+            case MarkerStyle.Plus:
+            {
+                int left = this.centerX - half;
+                int top = this.centerY - half;
+                int right = this.centerX + half;
+                int bottom = this.centerY + half;
+                if (fill != null)
+                {
+                    // Crosses have no closed area, so the fill is painted as a box 2 px larger on
+                    // each side behind the strokes.
+                    IntRectangle background = IntRectangle.FromLTRB(left, top, right, bottom);
+                    background.Inflate(2, 2);
+                    context.FillRectangle(fill, background);
+                }
+                if (line != null)
+                {
+                    bool isX = this.style == MarkerStyle.X;
+                    bool isPlus = this.style == MarkerStyle.Plus;
+                    bool isStar = this.style == MarkerStyle.Star;
+                    if (isX || isStar)
+                    {
+                        context.StrokeLine(line, left, top, right, bottom);
+                        context.StrokeLine(line, left, bottom, right, top);
+                    }
+                    if (isPlus || isStar)
+                    {
+                        context.StrokeLine(line, this.centerX, top, this.centerX, bottom);
+                        context.StrokeLine(line, left, this.centerY, right, this.centerY);
+                    }
+                }
+                break;
+            }
+        }
+    }
+
+    internal void Initialize(int centerX, int centerY, int size, MarkerStyle style, int dataIndex, LinkFlags flags)
+    {
+        this.centerX = centerX;
+        this.centerY = centerY;
+        this.size = size;
+        this.style = style;
+        this.dataIndex = dataIndex;
+        this.flags = flags;
+    }
+
+    #region Nested Types
+
+    #region Nested type: MarkerList
+
+    internal class MarkerList
+    {
+        private readonly SeriesRenderer.CartesianRenderer renderer;
+
+        private readonly List<Marker> markers;
+
+        private ProtectFlags flags;
+
+        internal MarkerList(SeriesRenderer.CartesianRenderer renderer)
+        {
+            this.renderer = renderer;
+            this.markers = new List<Marker>();
+        }
+
+        internal Marker this[int index]
+        {
+            get { return this.markers[index]; }
+        }
+
+        internal int GetCount()
+        {
+            return this.markers.Count;
+        }
+
+        internal bool HasConnectors()
+        {
+            return (this.flags & ProtectFlags.Locked) != 0;
+        }
+
+        internal bool HasSelectedMarkers()
+        {
+            return (this.flags & ProtectFlags.Formulas) != 0;
+        }
+
+        internal bool HasMarkerFills()
+        {
+            return (this.flags & ProtectFlags.Structure) != 0;
+        }
+
+        internal bool HasMarkerLines()
+        {
+            return (this.flags & ProtectFlags.Hidden) != 0;
+        }
+
+        internal void AddMarker(int centerX, int centerY, int size, MarkerStyle style, int dataIndex, LinkFlags linkFlags)
+        {
+            Marker marker = Marker.Empty;
+            marker.Initialize(centerX, centerY, size, style, dataIndex, linkFlags);
+            // The first marker can never be flagged, since no earlier point exists to connect to.
+            // The flags record whether any marker was flagged or drawable, which gates each
+            // drawing pass.
+            if (this.GetCount() == 0)
+            {
+                marker.SetFlagged(false);
+            }
+            if (marker.IsFlagged())
+            {
+                this.flags |= ProtectFlags.Formulas;
+            }
+            if (marker.IsDrawable())
+            {
+                this.flags |= ProtectFlags.Structure;
+            }
+            this.markers.Add(marker);
+        }
+
+        internal void ClearMarkers()
+        {
+            this.markers.Clear();
+        }
+
+        internal void DrawMarkers(ChartUpdateContext context)
+        {
+            bool isActive = context.method_41() == Weekday2.Wednesday;
+            RenderContext renderContext = context.method_10();
+            int count = this.GetCount();
+            ChartRecords.ChartRecord.Class1802.Class1803 record = this.renderer.ChartFormat().method_12();
+            Class1754 seriesFormat = record.method_50();
+            IChartFormat chartFormat = record.method_49();
+            ILineFormat line = chartFormat.Line;
+            LineStyle2 defaultLine = context.method_71(line, 1584f, LineCap2.const_0, LineJoin2.const_2);
+            // Connector polylines need an active context and at least two points. A flagged marker
+            // extends the current run from the previous center, while an unflagged one flushes the
+            // run and starts a new one at its own center.
+            if (this.HasSelectedMarkers() && isActive && count > 1)
+            {
+                List<GridPoint> points = context.method_72(0, count);
+                PolylineRun.PolylineRunBuilder builder = context.method_73();
+                float lineWidth = this.HasMarkerLines() ? 0.5f : 0f;
+                for (int i = 0; i < count; i++)
+                {
+                    Marker marker = this.markers[i];
+                    if (marker.IsFlagged())
+                    {
+                        LineStyle2 segmentLine = null;
+                        IChartFormat pointFormat = record.method_46(marker.GetDataIndex(), false, true, false);
+                        if (pointFormat != null)
+                        {
+                            ILineFormat pointLine = pointFormat.Line;
+                            segmentLine = context.method_71(pointLine, 1584f, LineCap2.const_0, LineJoin2.const_2);
+                        }
+                        else
+                        {
+                            segmentLine = defaultLine;
+                        }
+                        builder.AddSegment(segmentLine, lineWidth);
+                    }
+                    else
+                    {
+                        builder.Flush(points);
+                        points.Clear();
+                    }
+                    points.Add(marker.GetCenter());
+                }
+                builder.Flush(points);
+                builder.RenderAll(renderContext);
+            }
+            if (this.HasMarkerFills() && count > 0)
+            {
+                if (this.HasConnectors())
+                {
+                    // With connectors set, markers are drawn only in the active pass, with each
+                    // point's own format overriding the series format.
+                    if (!isActive)
+                    {
+                        return;
+                    }
+                    IFillFormat fill = chartFormat.Fill;
+                    for (int j = 0; j < count; j++)
+                    {
+                        Marker marker = this.markers[j];
+                        if (marker.IsDrawable())
+                        {
+                            IChartFormat pointFormat = record.method_46(marker.GetDataIndex(), true, false, false);
+                            IFillFormat pointFill;
+                            ILineFormat pointLine;
+                            if (pointFormat != null)
+                            {
+                                pointFill = pointFormat.Fill;
+                                pointLine = pointFormat.Line;
+                            }
+                            else
+                            {
+                                pointFill = fill;
+                                pointLine = line;
+                            }
+                            BorderStyle2 fillStyle = context.method_67(pointFill, marker.GetBounds(), false, false, marker.HasOutline());
+                            LineStyle2 lineStyle = context.method_70(pointLine);
+                            marker.Draw(renderContext, fillStyle, lineStyle);
+                        }
+                    }
+                    return;
+                }
+                // Without connectors, the series markers draw only when exactly one holds: the
+                // pass is active, or a default line exists. The draw is wrapped between method_53
+                // and method_52.
+                if (isActive ? defaultLine == null : defaultLine != null)
+                {
+                    return;
+                }
+                context.method_53();
+                ChartFormat seriesChartFormat = seriesFormat.method_5().method_4();
+                IFillFormat seriesFill = ((IChartFormat) seriesChartFormat).Fill;
+                ILineFormat seriesLine = ((IChartFormat) seriesChartFormat).Line;
+                for (int k = 0; k < count; k++)
+                {
+                    Marker marker = this.markers[k];
+                    if (marker.IsDrawable())
+                    {
+                        IFillFormat pointFill;
+                        ILineFormat pointLine;
+                        Class1754 pointSeriesFormat = record.method_45(marker.GetDataIndex(), false, true, true);
+                        if (pointSeriesFormat != null)
+                        {
+                            ChartFormat pointChartFormat = pointSeriesFormat.method_5().method_4();
+                            pointFill = ((IChartFormat) pointChartFormat).Fill;
+                            pointLine = ((IChartFormat) pointChartFormat).Line;
+                        }
+                        else
+                        {
+                            pointFill = seriesFill;
+                            pointLine = seriesLine;
+                        }
+                        BorderStyle2 fillStyle = context.method_67(pointFill, marker.GetBounds(), false, false, marker.HasOutline());
+                        LineStyle2 lineStyle = context.method_70(pointLine);
+                        marker.Draw(renderContext, fillStyle, lineStyle);
+                    }
+                }
+                context.method_52(0, 0);
+            }
+        }
+
+        /// <summary>
+        /// Clears the flags as well as the list, so the per-marker flags are rebuilt from the
+        /// markers added after this call.
+        /// </summary>
+        internal void Reset(int capacity, bool hasConnectors, bool hasMarkerLines)
+        {
+            this.ClearMarkers();
+            this.markers.Capacity = capacity;
+            this.flags = ProtectFlags.NoneProtect;
+            if (hasConnectors)
+            {
+                this.flags |= ProtectFlags.Locked;
+            }
+            if (hasMarkerLines)
+            {
+                this.flags |= ProtectFlags.Hidden;
+            }
+        }
+    }
+
+    #endregion
+
+    #endregion
+}
+
+#pragma warning restore 1591

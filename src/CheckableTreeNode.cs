@@ -1,0 +1,48 @@
+using System.Windows.Forms;
+
+/// <summary>
+/// Adapts a Windows Forms TreeNode to ITreeNode. Children added through imethod_4 must be
+/// CheckableTreeNode; any other type casts to null.
+/// </summary>
+internal class CheckableTreeNode : TreeNode, ITreeNode {
+    bool ITreeNode.imethod_0() {
+      return Checked;
+    }
+
+    void ITreeNode.imethod_1(bool A_0) {
+      // Assigns only on change, so setting the current value raises no check events.
+      if (Checked != A_0) {
+        Checked = A_0;
+      }
+    }
+
+    int ITreeNode.imethod_2() {
+      return Nodes.Count;
+    }
+
+    ITreeNode ITreeNode.imethod_3() {
+      return (Parent as ITreeNode);
+    }
+
+    object ITreeNode.Tag {
+      get { return base.Tag; }
+      set { base.Tag = value; }
+    }
+
+    string ITreeNode.Text {
+      get { return base.Text; }
+      set { base.Text = value; }
+    }
+
+    void ITreeNode.imethod_4(ITreeNode A_0) {
+      Nodes.Add(A_0 as CheckableTreeNode);
+    }
+
+    void ITreeNode.Expand() {
+      base.Expand();
+    }
+
+    ITreeNode ITreeNode.imethod_5(int A_0) {
+      return (Nodes[A_0] as ITreeNode);
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Drawing;
+
+/// <summary>
+/// Border style picker control; keeps the grid it creates so colour and style calls can reach it.
+/// </summary>
+internal class Control5 : Control3<BorderStyleItem>
+{
+    // Fields
+    private BorderStyleGrid grid;
+
+    // Methods
+    internal override PickerGrid<BorderStyleItem> CreateItems()
+    {
+        return (this.grid = new BorderStyleGrid());
+    }
+
+    // Properties
+    internal Color GetLineColor()
+    {
+        return this.grid.GetColor();
+    }
+
+    /// <summary>
+    /// Repaints only when the colour actually changes.
+    /// </summary>
+    internal void SetLineColor(Color A_0)
+    {
+        if (this.grid.GetColor() != A_0)
+        {
+            this.grid.SetColor(A_0);
+            this.Invalidate();
+        }
+    }
+
+    /// <summary>
+    /// With nothing selected this reports the style of item 0, the same value an item showing
+    /// "None" holds.
+    /// </summary>
+    internal BorderStyle3 GetBorderStyle()
+    {
+        BorderStyleItem class2 = this.GetSelectedItem();
+        if (class2 == null)
+        {
+            return BorderStyle3.const_0;
+        }
+        return class2.GetBorderStyle();
+    }
+
+    /// <summary>
+    /// Selection is by matching style; which item is picked when several or none match depends on
+    /// method_29.
+    /// </summary>
+    internal void SetBorderStyle(BorderStyle3 A_0)
+    {
+        Control5.BorderStyleFilter class2 = new Control5.BorderStyleFilter();
+        class2.borderStyle = A_0;
+        this.method_29(new Predicate<BorderStyleItem>(class2.Matches));
+    }
+
+    protected override Size DefaultSize
+    {
+        get
+        {
+            return BorderStyleGrid.PickerSize;
+        }
+    }
+
+    private BorderStyleItem GetSelectedItem()
+    {
+        return this.method_6();
+    }
+
+    // Nested Types
+    private sealed class BorderStyleFilter
+    {
+        // Fields
+        public BorderStyle3 borderStyle;
+
+        // Methods
+        internal bool Matches(BorderStyleItem A_0)
+        {
+            return (A_0.GetBorderStyle() == this.borderStyle);
+        }
+    }
+}

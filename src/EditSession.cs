@@ -1,0 +1,579 @@
+using SpreadsheetGear;
+
+/// <summary>
+/// Base for an in-cell editor. editMode starts Idle. A session is attached through SetSession and
+/// dropped by End.
+/// </summary>
+internal abstract class EditSession
+{
+
+	#region Class EditSessionState
+
+	/// <summary>
+	/// State of one edit, bound to a window. It starts in Entering mode with the Normal data type.
+	/// </summary>
+	internal abstract class EditSessionState
+	{
+		#region Variables
+
+		private EditSession _editBox;
+		private ActiveSheetInfo _workbookWindow;
+		private EditSnapshot _textEditor;
+		private EditMode _state;
+		private DataType _expandControl;
+		private bool _focusEditControlAfterFilteredListBox;
+
+		#endregion
+
+		#region Constructor
+
+		internal EditSessionState(EditSession owner, ActiveSheetInfo windowSupport)
+		{
+			_editBox = owner;
+			_workbookWindow = windowSupport;
+			SetState(EditMode.Entering);
+			SetMode(DataType.Normal);
+		}
+
+		#endregion
+
+		#region Public Properties
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal EditMode GetState()
+		{
+			return _state;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal void SetState(EditMode state)
+		{
+			_state = state;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal DataType GetMode()
+		{
+			return _expandControl;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal void SetMode(DataType mode)
+		{
+			_expandControl = mode;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal EditSession GetEditor()
+		{
+			return _editBox;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal CellEditController GetOwner()
+		{
+			return GetEditor().GetOwner();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal EditSnapshot GetChange()
+		{
+			return _textEditor;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal string GetChangeText()
+		{
+			return GetChange().method_103();
+		}
+
+		/// <summary>
+		/// True after Detach. The window lookups below then have nothing to go through, so check
+		/// this first.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		internal bool IsDetached()
+		{
+			return _workbookWindow == null;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal bool IsPending()
+		{
+			return _focusEditControlAfterFilteredListBox;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal void SetPending(bool pending)
+		{
+			_focusEditControlAfterFilteredListBox = pending;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal bool SupportsText()
+		{
+			return (GetEditor().GetCapabilities() & LoadStage.Inline) != 0;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal ISheet GetSheet()
+		{
+			return GetBook().method_16();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal ViewControllerBase GetSelection()
+		{
+			return GetHost().imethod_53();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal bool SupportsFormulas()
+		{
+			return (GetEditor().GetCapabilities() & LoadStage.Formula) != 0;
+		}
+
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal WorkbookSetContext GetBookSettings()
+		{
+			return GetHost().imethod_57();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal IWorkbook GetWorkbook()
+		{
+			return GetBook().method_22();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal IApplicationWindow GetHost()
+		{
+			return GetBook().method_24();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal ActiveSheetInfo GetBook()
+		{
+			return _workbookWindow;
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Does nothing when detached or when the window's method_4 is true. Otherwise the host
+		/// always gets imethod_58(true), and the pending view is applied only when apply is set.
+		/// </summary>
+		internal void ApplyPending(bool apply)
+		{
+			if (!IsDetached() && !GetBook().method_4())
+			{
+				GetHost().imethod_58(true);
+				if (apply)
+				{
+					GetBook().method_28(false);
+
+					GetSelection().ApplyPendingView();
+				}
+			}
+		}
+
+		internal virtual void Detach()
+		{
+			_workbookWindow = null;
+		}
+
+		/// <summary>
+		/// Line breaks are normalized only for editors that take inline text. Formula runs are
+		/// requested only for text longer than one character; otherwise one run at offset 0 uses
+		/// GetFormat. The caret is set to -1.
+		/// </summary>
+		internal virtual void SetText(string text)
+		{
+			if (SupportsText() && text != null)
+				text = TextAndByteHelpers.NormalizeToCrLf(text);
+			CharBuffer formulaOrString = new CharBuffer(text);
+			CharBuffer.TextRun[] structArray = null;
+			if (SupportsFormulas() &&
+				text != null &&
+				text.Length > 1)
+				GetRuns(out structArray);
+			if (structArray == null)
+			{
+				structArray = new CharBuffer.TextRun[1];
+				structArray[0] = new CharBuffer.TextRun(0, GetFormat());
+			}
+			EditSnapshot inner = new EditSnapshot();
+			inner.vmethod_4();
+			inner.method_129(ref formulaOrString, structArray);
+			inner.SetCaretOffset(-1);
+			SetChange(inner);
+		}
+
+
+		/// <summary>
+		/// Binds the snapshot to the owning editor, so the snapshot must not be null.
+		/// </summary>
+		internal virtual void SetChange(EditSnapshot editBox)
+		{
+			_textEditor = editBox;
+			_textEditor.Session(_editBox);
+		}
+
+		/// <summary>
+		/// Acquires the book lock. Pair this with Discard, which releases it.
+		/// </summary>
+		internal void Flush()
+		{
+			GetBookSettings().AcquireLock();
+		}
+
+		internal void Discard()
+		{
+			GetBookSettings().ReleaseLock5();
+		}
+
+		internal void ReportChange()
+		{
+			GetHost().imethod_68(EventKind.const_23);
+		}
+
+		#region InheritorGet
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal abstract SpreadsheetGear.Color GetFillColor();
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal abstract SpreadsheetGear.Color GetTextColor();
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal abstract SpreadsheetGear.Color GetBorderColor();
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal abstract CellFormat GetFormat();
+
+		[System.Runtime.CompilerServices.SpecialName]
+		internal abstract bool IsFormatted();
+
+		#endregion
+
+		#region InheritorSet
+
+		internal abstract void GetRuns(out CharBuffer.TextRun[] runs);
+
+		#endregion
+
+	}
+
+	#endregion
+
+	#region Variables
+
+	private CellEditController _workbookGui;
+	private EditSession.EditSessionState _editorHostContext;
+
+	/// <summary>
+	/// Derived classes drive this mode, and HasState and the Is checks read it.
+	/// </summary>
+	protected EditMode editMode;
+
+	#endregion
+
+	#region Constructor
+
+	internal EditSession(CellEditController workbookGui)
+	{
+		_workbookGui = workbookGui;
+		editMode = EditMode.Idle;
+	}
+
+	#endregion
+
+	#region Private Properties
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal abstract ITextEditor GetStyle();
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IApplicationWindow GetHost()
+	{
+		return GetOwner().CurrentCell();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal SpreadsheetGear.Commands.CommandManager GetCommandManager()
+	{
+		return GetBookView().GetCommandManager();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsStyleSet()
+	{
+		return GetStyle().imethod_5();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IFont GetStyleFont()
+	{
+		return GetStyle().imethod_6();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal EditSessionState GetSession()
+	{
+		return _editorHostContext;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal CellEditController GetOwner()
+	{
+		return _workbookGui;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal string GetSessionText()
+	{
+		return GetSession().GetChangeText();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal string GetSessionValue()
+	{
+		return GetSession().GetChange().method_44();
+	}
+	/// <summary>
+	/// The lookups from here on return null when there is no session.
+	/// </summary>
+	[System.Runtime.CompilerServices.SpecialName]
+	internal SpreadsheetGear.ISheet GetSheet()
+	{
+		if (!HasSession())
+			return null;
+		return GetSession().GetSheet();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal SpreadsheetGear.IWorkbook GetWorkbook()
+	{
+		if (!HasSession())
+			return null;
+		return GetSession().GetWorkbook();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IApplicationWindow GetHostView()
+	{
+		if (!HasSession())
+			return null;
+		return GetSession().GetHost();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal ActiveSheetInfo GetSessionTarget()
+	{
+		if (!HasSession())
+			return null;
+		return GetSession().GetBook();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IEditSession GetEditSource()
+	{
+		return GetBookView().GetChartWindow();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool HasSession()
+	{
+		return GetSession() != null;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsEditing()
+	{
+		return GetBookView().HasChartWindow();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool HasState()
+	{
+		return editMode != EditMode.Idle;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsEntering()
+	{
+		return editMode == EditMode.Entering;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsExiting()
+	{
+		return editMode == EditMode.Editing;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsTransitioning()
+	{
+		// Covers Entering and Editing, but not Committing or Idle.
+		return IsEntering() || IsExiting();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsCommitting()
+	{
+		return editMode == EditMode.Committing;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsRecalculating()
+	{
+		return GetOwner().IsSelectionLocked();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal bool IsSameSheet()
+	{
+		// Needs a session. Without one, GetHostView returns null and this call throws.
+		return GetHostView().imethod_5() == GetSessionTarget();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal CalculationSettings GetSettings()
+	{
+		return GetOwner().ViewOptions();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal WorkbookSetContext GetBookView()
+	{
+		return GetOwner().Host();
+	}
+
+	#endregion
+
+	/// <summary>
+	/// Tolerates a missing style, unlike the cut, copy and paste calls below.
+	/// </summary>
+	internal void Confirm()
+	{
+		if (GetStyle() != null)
+			GetStyle().imethod_4();
+	}
+
+	internal void CutSelection()
+	{
+		GetStyle().Cut();
+	}
+
+	internal void CopySelection()
+	{
+		GetStyle().Copy();
+	}
+
+	internal void PasteSelection()
+	{
+		GetStyle().Paste();
+	}
+
+	internal void RefreshView()
+	{
+		GetOwner().RefreshHost();
+	}
+
+	/// <summary>
+	/// The edit source is queried only while editing.
+	/// </summary>
+	internal bool IsSourceOf(object source)
+	{
+		return IsEditing() && source == GetEditSource().imethod_2();
+	}
+
+	#region InheritorGet
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal abstract LineStyle3 GetMode();
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal abstract LoadStage GetCapabilities();
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal virtual bool IsReadOnly()
+	{
+		return false;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal virtual bool CanEdit()
+	{
+		return false;
+	}
+
+	#endregion
+
+	#region InheritorSet
+
+	internal abstract bool Begin(EditSessionState state);
+
+	internal abstract bool HandleKey(EditOptions options);
+
+	internal abstract void SetDirty(bool dirty);
+
+	internal virtual void SetSession(EditSessionState editorHostContext)
+	{
+		_editorHostContext = editorHostContext;
+	}
+
+	/// <summary>
+	/// Needs a session. The host view is notified only when the owner is enabled, and it must be
+	/// fetched before the session is cleared, because GetHostView returns null afterward. A second
+	/// call throws.
+	/// </summary>
+	internal virtual void End()
+	{
+		if (GetOwner().IsEnabled())
+			GetHostView().imethod_4();
+		_editorHostContext.Detach();
+		_editorHostContext = null;
+	}
+
+	internal virtual void OnActivate()
+	{
+	}
+
+	internal abstract Direction ProcessInput(Axis axis, EditOptions options);
+
+	internal virtual void OnDeactivate()
+	{
+	}
+
+	internal virtual EditSnapshot GetPendingChange()
+	{
+		return null;
+	}
+
+	internal virtual void HandleEvent1(object sender, OptionsState state)
+	{
+	}
+
+	internal virtual void HandleEvent2(object sender, TextState state)
+	{
+	}
+
+	internal virtual void HandleEvent3(object sender, OptionsState state)
+	{
+	}
+
+
+	internal virtual void HandleEvent4(object sender, SlotLayout layout)
+	{
+	}
+
+	internal abstract void ApplyChange(object sender, EditSnapshot snapshot);
+	#endregion
+
+	internal void CommitChanges()
+	{
+		GetOwner().RefreshHostView();
+	}
+
+	internal virtual void OnReset()
+	{
+	}
+}

@@ -1,0 +1,2173 @@
+using System;
+using System.Collections.Generic;
+using SpreadsheetGear.Shapes;
+
+internal class FillFormat2
+{
+	private FillState state;
+
+	internal FillFormat2()
+	{
+		state = new NoFill2(this);
+	}
+
+	internal FillFormat2(ColorValue color)
+	{
+		state = new SolidFill(this, color);
+	}
+
+	internal FillFormat2(List<GradientStop> stops, float angle, bool scaled)
+	{
+		state = new GradientFill(this, stops, angle, scaled);
+	}
+
+	public override bool Equals(object obj)
+	{
+		if (this == obj)
+		{
+			return true;
+		}
+		if (obj != null && this.GetType() == obj.GetType())
+		{
+			FillFormat2 other = (FillFormat2)obj;
+			return this.state.Equals(other.state);
+		}
+		return false;
+	}
+
+	public override int GetHashCode()
+	{
+		return this.state.GetHashCode();
+	}
+
+	#region Fill Properties
+
+	internal ColorValue PrimaryColor
+	{
+		get { return state.PrimaryColor; }
+	}
+
+	internal double PrimaryAlpha
+	{
+		get { return state.PrimaryColor.method_7(); }
+		set { state.PrimaryColor = state.PrimaryColor.method_4(value); }
+	}
+
+	internal FillKind FillType
+	{
+		get { return state.FillType; }
+	}
+
+	internal bool HasFill
+	{
+		get { return !(state is NoFill2); }
+		// Turning a fill on from the no-fill state builds a solid fill from the stored colors.
+		// Setting the current value does nothing.
+		set
+		{
+			if (value != HasFill)
+			{
+				if (value)
+				{
+					SetSolidFill();
+					return;
+				}
+				SetNoFill();
+			}
+		}
+	}
+
+	internal void ToNoFill()
+	{
+		state = state.CreateNoFill();
+	}
+
+	internal static FillFormat2 Create(SpreadsheetGear.Color color, bool noFill)
+	{
+		FillFormat2 fill = new FillFormat2();
+		if (!noFill)
+		{
+			fill.SetSolidColor(new ColorValue(color));
+		}
+		return fill;
+	}
+
+	internal bool ResolveColor(Workbook2 workbook, ref SpreadsheetGear.Color color, ref int index, out bool isNone)
+	{
+		return state.TryResolveColor(workbook, ref color, ref index, out isNone);
+	}
+
+	internal void SetNoFill()
+	{
+		state = state.CreateNoFill();
+	}
+
+	internal void SetSolidFill()
+	{
+		state = state.CreateSolidFill();
+	}
+
+	internal void SetSolidColor(ColorValue color)
+	{
+		state = new SolidFill(this, color);
+	}
+
+	internal void SetSolidColor(SpreadsheetGear.Color color)
+	{
+		SetSolidColor(new ColorValue(color));
+	}
+
+	internal void SetGradient(PathKind pathType, PresetPosition position, float angle, List<GradientStop> stops)
+	{
+		state = new GradientFill(this, pathType, position, angle, stops);
+	}
+
+	internal void SetGradient(PathKind pathType, PresetPosition position, float angle, params GradientStop[] stops)
+	{
+		SetGradient(pathType, position, angle, new List<GradientStop>(stops));
+	}
+
+	internal void ToGradientFill()
+	{
+		state = state.CreateGradientFill();
+	}
+
+	internal void SetGradientStops(GradientStop[] stops)
+	{
+		// The current colors are kept when switching to a gradient. The stops are then replaced
+		// with a linear gradient using the given stops.
+		state = state.CreateGradientFill();
+		state.PathType = PathKind.Linear;
+		state.GradientStops.Clear();
+		state.GradientStops.AddRange(stops);
+	}
+
+	internal void CopyFrom(FillFormat2 source)
+	{
+		CopyFrom(source, null);
+	}
+
+	internal void CopyFrom(FillFormat2 source, ColorValue color)
+	{
+		state = source.state.CloneWithColor(this, color);
+	}
+
+	internal ColorValue FirstColor()
+	{
+		return state.PrimaryColor;
+	}
+
+	internal ColorValue LastColor()
+	{
+		return state.SecondaryColor;
+	}
+
+	internal SpreadsheetGear.Color GetPrimaryColorAt(ColorContext context)
+	{
+		return state.GetPrimaryColorAt(context);
+	}
+
+	internal SpreadsheetGear.Color GetSecondaryColorAt(ColorContext context)
+	{
+		return state.GetSecondaryColorAt(context);
+	}
+
+	internal void SetPrimaryColor(SpreadsheetGear.Color color)
+	{
+		state.SetPrimaryColor(color);
+	}
+
+	internal void SetSecondaryColor(SpreadsheetGear.Color color)
+	{
+		state.SetSecondaryColor(color);
+	}
+
+	internal void SetPrimary(ColorValue color)
+	{
+		state.PrimaryColor = color;
+	}
+
+	internal void SetSecondary(ColorValue color)
+	{
+		state.SecondaryColor = color;
+	}
+
+	#endregion
+	#region Gradient Properties
+
+	internal float Angle
+	{
+		get { return state.Angle; }
+		set { state.Angle = value; }
+	}
+
+	internal bool Scaled
+	{
+		get { return state.Scaled; }
+	}
+
+	internal Insets TileRect
+	{
+		get { return state.TileRect; }
+	}
+
+	internal List<GradientStop> GradientStops
+	{
+		get { return state.GradientStops; }
+	}
+
+	internal GradientColorType ColorType
+	{
+		get { return state.ColorType; }
+	}
+
+	internal ShadeFlags2 ShadeFlags()
+	{
+		return state.ShadeFlags;
+	}
+
+	internal PresetGradientType PresetType
+	{
+		get { return state.PresetType; }
+	}
+
+	internal FlipMode Flip
+	{
+		get { return state.Flip; }
+	}
+
+	internal PathKind PathType()
+	{
+		return state.PathType;
+	}
+
+	internal void PathType(PathKind pathType)
+	{
+		state.PathType = pathType;
+	}
+
+	internal PresetPosition Position
+	{
+		get { return state.Position; }
+		set { state.Position = value; }
+	}
+
+	#endregion
+	#region Xml Methods
+
+	internal void ReadNoFillFromXml(ElementReader reader)
+	{
+		state = new NoFill2(this, reader);
+	}
+
+	internal void ResetNoFill()
+	{
+		state = new NoFill2(this);
+	}
+
+	internal void ReadSolidFill(ElementReader reader)
+	{
+		state = new SolidFill(this, reader);
+	}
+
+	internal void ReadPatternFill(ElementReader reader)
+	{
+		state = new PatternFill(this, reader);
+	}
+
+	internal void ReadGroupFill(ElementReader reader)
+	{
+		state = new GroupFill(this, reader);
+	}
+
+	internal void ReadFill(ElementReader reader)
+	{
+		switch (reader.method_2())
+		{
+			case "noFill":
+				ReadNoFillFromXml(reader);
+				break;
+			case "solidFill":
+				ReadSolidFill(reader);
+				break;
+			case "gradFill":
+				ReadGradientFill(reader);
+				break;
+			case "blipFill":
+				// Picture fills are not kept. They are replaced with a solid Background1 fill and
+				// the element is skipped.
+				state = new SolidFill(this, new ColorValue(SpreadsheetGear.Themes.ColorSchemeIndex.Background1));
+				reader.method_12();
+				break;
+			case "pattFill":
+				ReadPatternFill(reader);
+				break;
+			case "grpFill":
+				ReadGroupFill(reader);
+				break;
+			default:
+				reader.method_38();
+				break;
+		}
+	}
+
+	internal void WriteFill(ElementWriter2 writer)
+	{
+		state.Write(writer);
+	}
+
+	internal void ReadGradientFill(ElementReader reader)
+	{
+		state = new GradientFill(this, reader);
+	}
+
+	#endregion
+	#region Xls Methods
+
+	internal void ApplyFill(PropertyBag.GradientStopOps props, ColorValue color)
+	{
+		// The property group must be selected before the fill flag and colors are written into it.
+		props.method_46(PropertyBag.PropertyGroup.const_6);
+		props.method_33(PropertyBag.XlsFlagId.flag_4, this.FillType != FillKind.NoFill, props.method_4());
+		if (this.FillType != FillKind.NoFill)
+		{
+			// The no-fill state writes nothing beyond the flag, so only filled states go on to
+			// emit colors.
+			state.ApplyToXls(props, color);
+		}
+	}
+
+	internal void ReadFillFromXls(PropertyBag.GradientStopOps props)
+	{
+		// If the legacy fill flag is off, the result is no fill, and no gradient or color
+		// properties are read.
+		if (!props.method_26(PropertyBag.XlsFlagId.flag_4, props.method_4()))
+		{
+			state = new NoFill2(this);
+			return;
+		}
+		DrawingTypes.XlsGradientType type = (DrawingTypes.XlsGradientType)props.method_1(PropertyBag.LinePropertyId.const_84).method_19();
+		switch (type)
+		{
+			case DrawingTypes.XlsGradientType.const_4:
+			case DrawingTypes.XlsGradientType.const_5:
+			case DrawingTypes.XlsGradientType.const_6:
+			case DrawingTypes.XlsGradientType.const_7:
+			case DrawingTypes.XlsGradientType.const_8:
+				// The five gradient-like legacy types are tried as a gradient first. If the type
+				// is not accepted, this falls through and the properties are read as a solid
+				// color.
+				state = new GradientFill(this);
+				if (state.TryApplyFromXls(type, props))
+				{
+					return;
+				}
+				break;
+		}
+		state = new SolidFill(this);
+		state.TryApplyFromXls(type, props);
+	}
+
+	#endregion
+	#region Flip Methods
+
+	internal static FlipMode ParseFlip(string value)
+	{
+		switch (value)
+		{
+			case "none":
+				return FlipMode.None;
+			case "x":
+				return FlipMode.FlipX;
+			case "y":
+				return FlipMode.FlipY;
+			case "xy":
+				return FlipMode.FlipXY;
+			default:
+				return FlipMode.None;
+		}
+	}
+
+	internal static string FormatFlip(FlipMode flip)
+	{
+		// This indexes by enum value, so the array order must stay in step with FlipMode.
+		return flipNames[(int)flip];
+	}
+
+	private static string[] flipNames = new string[] { "none", "x", "y", "xy" };
+
+	#endregion
+	#region Enums
+
+	internal enum FillKind
+	{
+		NoFill = 0,
+		Picture = 1,
+		Gradient = 2,
+		Group = 3,
+		Pattern = 4,
+		Solid = 5
+	}
+
+	internal enum FlipMode
+	{
+		None = 0,
+		FlipX = 1,
+		FlipY = 2,
+		FlipXY = 3
+	}
+
+	internal enum PathKind : byte
+	{
+		Linear = 0,
+		Shape = 1,
+		Circle = 2,
+		Rect = 3
+	}
+
+	internal enum PresetPosition
+	{
+		Full = 128,
+		Second = 96,
+		Third = 64,
+		Fourth = 32,
+		Default = 0
+	}
+
+	[Flags]
+	internal enum ShadeFlags2
+	{
+		AllMask = 31,
+		Bit16 = 16,
+		LowMask = 28,
+		HighMask = 224,
+		Vertical = 5,
+		DiagonalMask = 768,
+		Bit8 = 8,
+		Diagonal135 = 1,
+		Diagonal45 = 2,
+		Mixed = 3,
+		Ascending = 4,
+		Descending = 5,
+		Horizontal = 6,
+		Unknown = 30,
+		Bit32 = 32,
+		Bit64 = 64,
+		Bit96 = 96,
+		Bit128 = 128,
+		Reversed = 256,
+		Bit512 = 512
+	}
+
+	#endregion
+	#region FillState
+
+	internal abstract class FillState
+	{
+		/// <summary>
+		/// These two names are swapped relative to their values: DefaultAccentColor holds White and
+		/// WhiteColor holds Accent1. The primary defaults to Accent1 and the secondary to White.
+		/// </summary>
+		protected static readonly ColorValue DefaultAccentColor = new ColorValue(SpreadsheetGear.Colors.White);
+		protected static readonly ColorValue WhiteColor = new ColorValue(SpreadsheetGear.Themes.ColorSchemeIndex.Accent1);
+		protected readonly FillFormat2 owner;
+		private ColorValue primaryColor = WhiteColor;
+		private ColorValue secondaryColor = DefaultAccentColor;
+
+		protected FillState(FillFormat2 owner)
+		{
+			this.owner = owner;
+		}
+
+		protected FillState(FillFormat2 owner, ColorValue primary)
+			: this(owner)
+		{
+			this.primaryColor = primary;
+		}
+
+		protected FillState(FillFormat2 owner, ColorValue primary, ColorValue secondary)
+			: this(owner, primary)
+		{
+			this.secondaryColor = secondary;
+		}
+
+		protected FillState(FillFormat2 owner, FillState source)
+			: this(owner, source, null)
+		{
+		}
+
+		protected FillState(FillFormat2 owner, FillState source, ColorValue color)
+		{
+			this.owner = owner;
+			this.primaryColor = source.PrimaryColor.method_1(color);
+			// A null secondary stays null, and every other color is passed through the supplied
+			// color.
+			this.secondaryColor = (source.SecondaryColor == null ? null : source.SecondaryColor.method_1(color));
+		}
+
+		internal abstract FillKind FillType { get; }
+
+		internal abstract FillState CloneWithColor(FillFormat2 owner, ColorValue color);
+
+		internal abstract void Write(ElementWriter2 writer);
+
+		internal abstract void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color);
+
+		internal abstract bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props);
+
+		public override bool Equals(object obj)
+		{
+			if (this == obj)
+			{
+				return true;
+			}
+			if (obj != null && this.GetType() == obj.GetType())
+			{
+				FillState other = (FillState)obj;
+				return this.primaryColor.Equals(other.primaryColor)
+					&& this.secondaryColor.Equals(other.secondaryColor);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return this.primaryColor.GetHashCode()
+				^ this.secondaryColor.GetHashCode()
+				^ this.GetType().GetHashCode();
+		}
+
+		#region Conversion Methods
+
+		internal virtual FillState CreateNoFill()
+		{
+			return new NoFill2(this.owner, this);
+		}
+
+		internal virtual FillState CreateSolidFill()
+		{
+			return new SolidFill(this.owner, this);
+		}
+
+		internal virtual FillState CreatePatternFill()
+		{
+			return new PatternFill(this.owner, this);
+		}
+
+		internal virtual FillState CreateGradientFill()
+		{
+			return new GradientFill(this.owner, this);
+		}
+
+		/// <summary>
+		/// Only solid fills can report a match, and only when the resolved color equals the palette
+		/// entry at the chosen index. No fill reports isNone, and every other kind returns false.
+		/// </summary>
+		internal bool TryResolveColor(Workbook2 workbook, ref SpreadsheetGear.Color color, ref int index, out bool isNone)
+		{
+			isNone = false;
+			ColorValue primary = this.PrimaryColor;
+			color = primary.method_13(workbook.method_31());
+			index = workbook.method_99(color);
+
+			switch (this.FillType)
+			{
+				case FillKind.NoFill:
+					isNone = true;
+					return true;
+				case FillKind.Solid:
+					return color == workbook.method_117(index);
+				default:
+					return false;
+			}
+		}
+
+		#endregion
+		#region Color Methods
+
+		internal SpreadsheetGear.Color GetPrimaryColorAt(ColorContext context)
+		{
+			return this.PrimaryColor.method_13(context);
+		}
+
+		internal virtual ColorValue PrimaryColor
+		{
+			get { return this.primaryColor; }
+			set { this.primaryColor = value; }
+		}
+
+		internal SpreadsheetGear.Color GetSecondaryColorAt(ColorContext context)
+		{
+			return this.SecondaryColor.method_13(context);
+		}
+
+		internal virtual ColorValue SecondaryColor
+		{
+			get { return this.secondaryColor; }
+			set { this.secondaryColor = value; }
+		}
+
+		internal void SetPrimaryColor(SpreadsheetGear.Color color)
+		{
+			this.PrimaryColor = new ColorValue(color);
+		}
+
+		internal void SetSecondaryColor(SpreadsheetGear.Color color)
+		{
+			this.SecondaryColor = new ColorValue(color);
+		}
+
+		#endregion
+		#region Gradient Methods
+
+		internal virtual float Angle
+		{
+			get { return 0f; }
+			set { throw new NotSupportedException(); }
+		}
+
+		internal virtual bool Scaled
+		{
+			get { return false; }
+		}
+
+		internal virtual Insets TileRect
+		{
+			get { return new Insets(0f, 0f, 1f, 1f); }
+		}
+
+		internal virtual List<GradientStop> GradientStops
+		{
+			get { throw GradientStopsHelper.smethod_0(); }
+		}
+
+		internal virtual GradientColorType ColorType
+		{
+			get { return GradientColorType.Mixed; }
+		}
+
+		internal virtual ShadeFlags2 ShadeFlags
+		{
+			get { return ShadeFlags2.Unknown; }
+		}
+
+		internal virtual FlipMode Flip
+		{
+			get { return FlipMode.None; }
+		}
+
+		internal virtual PathKind PathType
+		{
+			get { return PathKind.Linear; }
+			set { throw new NotSupportedException(); }
+		}
+
+		internal virtual PresetPosition Position
+		{
+			get { return PresetPosition.Default; }
+			set { throw new NotSupportedException(); }
+		}
+
+		internal virtual PresetGradientType PresetType
+		{
+			get { return PresetGradientType.Mixed; }
+		}
+
+		#endregion
+	}
+
+	#endregion
+	#region FillLoader
+
+	internal class FillLoader
+	{
+		internal FillLoader()
+		{
+		}
+
+		internal void SkipFill(ElementReader reader)
+		{
+			reader.vmethod_0();
+			reader.method_10(() =>
+			{
+				reader.method_1();
+				reader.method_31();
+			});
+			reader.method_15(() =>
+			{
+				reader.method_2();
+				reader.method_38();
+			});
+		}
+
+		internal void ReadBlip(ElementReader reader)
+		{
+			reader.method_10(() =>
+			{
+				string name = reader.method_1();
+				if (name != "cstate" && name != "embed" && name != "link")
+				{
+					reader.method_31();
+				}
+			});
+			reader.method_12();
+		}
+	}
+
+	#endregion
+	#region GradientFill
+
+	internal class GradientFill : FillState
+	{
+		private FlipMode flip;
+
+		private PathKind pathType;
+
+		private float angle;
+
+		private bool scaled;
+
+		private Insets fillToRect;
+
+		private Insets tileRect;
+
+		private bool rotateWithShape = true;
+
+		private readonly List<GradientStop> stops
+			= new List<GradientStop>();
+
+		private static readonly Insets fullFillRect = new Insets(1f, 1f, 1f, 1f);
+		private static readonly Insets fullTileRect = new Insets(0f, 0f, 2f, 2f);
+		private static readonly Insets secondFillRect = new Insets(0f, 1f, 0f, 1f);
+		private static readonly Insets secondTileRect = new Insets(-1f, 0f, 1f, 2f);
+		private static readonly Insets thirdFillRect = new Insets(1f, 0f, 1f, 0f);
+		private static readonly Insets thirdTileRect = new Insets(0f, -1f, 2f, 1f);
+		private static readonly Insets fourthFillRect = new Insets(0f, 0f, 0f, 0f);
+		private static readonly Insets fourthTileRect = new Insets(-1f, -1f, 1f, 1f);
+		private static readonly Insets defaultFillRect = new Insets(0.5f, 0.5f, 0.5f, 0.5f);
+		private static readonly Insets defaultTileRect = new Insets(0f, 0f, 1f, 1f);
+
+		/// <summary>
+		/// The default stops are three Accent1 shades at 0, 0.5 and 1. The builder is reused, so
+		/// each method_9 call replaces the first transform's value before the next stop is built.
+		/// </summary>
+		internal GradientFill(FillFormat2 owner)
+			: base(owner)
+		{
+			// Default Excel 2007 outside non-angular linear gradient.
+			ColorValue.ColorBuilder builder = new ColorValue.ColorBuilder(SpreadsheetGear.Themes.ColorSchemeIndex.Accent1);
+			builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_27, 0.66f));
+			builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_24, 1.6f));
+			stops.Add(new GradientStop(0f, builder.method_0()));
+			builder.method_9(ColorValue.ColorTransform.ColorTransformKind.const_27, 0.445f);
+			stops.Add(new GradientStop(0.5f, builder.method_0()));
+			builder.method_9(ColorValue.ColorTransform.ColorTransformKind.const_27, 0.235f);
+			stops.Add(new GradientStop(1f, builder.method_0()));
+			angle = 90f;
+		}
+
+		/// <summary>
+		/// Converting from another state keeps its two colors as the end stops at 0 and 1, with the
+		/// angle set to 90.
+		/// </summary>
+		internal GradientFill(FillFormat2 owner, FillState source)
+			: base(owner, source)
+		{
+			stops.Add(new GradientStop(0f, source.PrimaryColor));
+			stops.Add(new GradientStop(1f, source.SecondaryColor));
+			angle = 90f;
+		}
+
+		internal GradientFill(FillFormat2 owner, GradientFill source, ColorValue color)
+			: base(owner, source, color)
+		{
+			angle = source.angle;
+			fillToRect = source.fillToRect;
+			// Every stop is rebuilt through the color argument, so the copy shares no stop objects
+			// with the source.
+			stops = new List<GradientStop>(source.stops.Count);
+			foreach (GradientStop stop in source.stops)
+			{
+				stops.Add(new GradientStop(stop, color));
+			}
+			rotateWithShape = source.rotateWithShape;
+			scaled = source.scaled;
+			pathType = source.pathType;
+			flip = source.flip;
+			tileRect = source.tileRect;
+		}
+
+		internal GradientFill(FillFormat2 owner, List<GradientStop> stops, float angle, bool scaled)
+			: base(owner)
+		{
+			// The given list is kept rather than copied, so later edits to it change this fill.
+			this.stops = stops;
+			this.angle = angle;
+			this.scaled = scaled;
+			rotateWithShape = true;
+		}
+
+		internal GradientFill(FillFormat2 owner, PathKind pathType, PresetPosition position, float angle, List<GradientStop> stops)
+			: base(owner)
+		{
+			this.pathType = pathType;
+			// The angle applies only to linear paths, and the preset position only to circle and
+			// rect paths. A shape path keeps neither.
+			switch (pathType)
+			{
+				case PathKind.Linear:
+					this.angle = angle;
+					break;
+				case PathKind.Circle:
+				case PathKind.Rect:
+					this.Position = position;
+					break;
+			}
+			this.stops = stops;
+		}
+
+		internal GradientFill(FillFormat2 owner, ElementReader reader)
+			: base(owner)
+		{
+			this.ReadGradient(reader);
+		}
+
+		public override bool Equals(object obj)
+		{
+			if (this == obj)
+			{
+				return true;
+			}
+			if (obj != null && this.GetType() == obj.GetType())
+			{
+				GradientFill other = (GradientFill)obj;
+				return base.Equals(other)
+					&& this.flip == other.flip
+					&& this.pathType == other.pathType
+					&& this.angle == other.angle
+					&& this.scaled == other.scaled
+					&& this.rotateWithShape == other.rotateWithShape
+					&& object.Equals(this.fillToRect, other.fillToRect)
+					&& object.Equals(this.tileRect, other.tileRect)
+					&& ArrayUtil.smethod_20<GradientStop>(this.stops, other.stops);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			// The hash reads stops[0] and stops[1], so it throws when there are fewer than two
+			// stops.
+			return base.GetHashCode()
+				^ (int)this.flip
+				+ (byte)this.pathType
+				+ (int)this.angle
+				+ this.stops.Count
+				^ this.stops[0].Color.GetHashCode()
+				^ this.stops[1].Color.GetHashCode();
+		}
+
+		internal override FillKind FillType
+		{
+			get { return FillKind.Gradient; }
+		}
+
+		internal override FillState CloneWithColor(FillFormat2 owner, ColorValue color)
+		{
+			return new GradientFill(owner, this, color);
+		}
+
+		#region Position Methods
+
+		internal override PresetPosition Position
+		{
+			get
+			{
+				// Position is matched by comparing both the fill rectangle and the tile rectangle
+				// against the preset pairs. Any mismatch reports Default.
+				if (this.fillToRect == fullFillRect && this.tileRect == fullTileRect)
+				{
+					return PresetPosition.Full;
+				}
+				if (this.fillToRect == secondFillRect && this.tileRect == secondTileRect)
+				{
+					return PresetPosition.Second;
+				}
+				if (this.fillToRect == thirdFillRect && this.tileRect == thirdTileRect)
+				{
+					return PresetPosition.Third;
+				}
+				if (this.fillToRect == fourthFillRect && this.tileRect == fourthTileRect)
+				{
+					return PresetPosition.Fourth;
+				}
+				return PresetPosition.Default;
+			}
+			set
+			{
+				switch (value)
+				{
+					default:
+						this.fillToRect = defaultFillRect;
+						this.tileRect = defaultTileRect;
+						break;
+					case PresetPosition.Second:
+						this.fillToRect = secondFillRect;
+						this.tileRect = secondTileRect;
+						break;
+					case PresetPosition.Third:
+						this.fillToRect = thirdFillRect;
+						this.tileRect = thirdTileRect;
+						break;
+					case PresetPosition.Fourth:
+						this.fillToRect = fourthFillRect;
+						this.tileRect = fourthTileRect;
+						break;
+					case PresetPosition.Full:
+						this.fillToRect = fullFillRect;
+						this.tileRect = fullTileRect;
+						break;
+				}
+			}
+		}
+
+		internal override PresetGradientType PresetType
+		{
+			get { return PresetGradients.FindPresetType(stops); }
+		}
+
+		#endregion
+		#region Color Properties
+
+		/// <summary>
+		/// Primary and secondary colors map to the first and last stops. These accessors throw when
+		/// the stop list is empty.
+		/// </summary>
+		internal override ColorValue PrimaryColor
+		{
+			get { return stops[0].Color; }
+			set { stops[0] = new GradientStop(stops[0].Position, value); }
+		}
+
+		internal override ColorValue SecondaryColor
+		{
+			get { return stops[stops.Count - 1].Color; }
+			set { stops[stops.Count - 1] = new GradientStop(stops[stops.Count - 1].Position, value); }
+		}
+
+		#endregion
+		#region Gradient Properties
+
+		internal override float Angle
+		{
+			get { return angle; }
+			set { angle = value; }
+		}
+
+		internal override bool Scaled
+		{
+			get { return scaled; }
+		}
+
+		internal override Insets TileRect
+		{
+			get { return tileRect; }
+		}
+
+		internal override List<GradientStop> GradientStops
+		{
+			get { return stops; }
+		}
+
+		internal override GradientColorType ColorType
+		{
+			get
+			{
+				// Exactly two stops count as one color or two, depending on whether the colors
+				// compare equal. Any other count is checked against the preset gradients.
+				if (stops.Count == 2)
+				{
+					if (!stops[1].Color.method_19(stops[0].Color))
+					{
+						return GradientColorType.TwoColors;
+					}
+					return GradientColorType.OneColor;
+				}
+				else
+				{
+					if (PresetGradients.FindPresetType(stops) != PresetGradientType.Mixed)
+					{
+						return GradientColorType.PresetColors;
+					}
+					return GradientColorType.MultiColor;
+				}
+			}
+		}
+
+		internal override ShadeFlags2 ShadeFlags
+		{
+			get
+			{
+				switch (pathType)
+				{
+					case PathKind.Linear:
+						// Shade flags apply only to whole-degree linear angles. Angles of 180 or
+						// more fold back by 180 and set Reversed; for example, 225 gives
+						// Diagonal45 | Reversed.
+						int degrees = (int)angle;
+						if (degrees == angle)
+						{
+							ShadeFlags2 flags = 0;
+							if (degrees >= 180)
+							{
+								degrees -= 180;
+								flags |= ShadeFlags2.Reversed;
+							}
+							switch (degrees)
+							{
+								case 45:
+									return flags | ShadeFlags2.Diagonal45;
+								case 90:
+									return flags | ShadeFlags2.Vertical;
+								case 135:
+									return flags | ShadeFlags2.Diagonal135;
+								case 0:
+									return flags | ShadeFlags2.Horizontal;
+							}
+						}
+						break;
+					case PathKind.Rect:
+						PresetPosition position = this.Position;
+						if (position != PresetPosition.Default)
+						{
+							// For rectangle paths, the preset position value is OR'ed into the
+							// upper bits together with Ascending.
+							return ShadeFlags2.Ascending | (ShadeFlags2)position;
+						}
+						return ShadeFlags2.Mixed;
+				}
+				return ShadeFlags2.Unknown;
+			}
+		}
+
+		internal override FlipMode Flip
+		{
+			get { return flip; }
+		}
+
+		internal override PathKind PathType
+		{
+			get { return pathType; }
+			set
+			{
+				// Changing the path type resets the position and angle to that path's defaults.
+				// Setting the same type again keeps the current values.
+				if (value != pathType)
+				{
+					pathType = value;
+					switch (pathType)
+					{
+						case PathKind.Linear:
+							this.Position = PresetPosition.Default;
+							angle = 90f;
+							break;
+						case PathKind.Circle:
+						case PathKind.Rect:
+							this.Position = PresetPosition.Full;
+							angle = 0f;
+							break;
+						case PathKind.Shape:
+							this.Position = PresetPosition.Default;
+							angle = 0f;
+							break;
+					}
+				}
+			}
+		}
+
+		#endregion
+		#region Save Methods
+
+		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
+		{
+			DrawingTypes.XlsGradientType xlsType = DrawingTypes.XlsGradientType.const_0;
+			switch (this.pathType)
+			{
+				case PathKind.Linear:
+					xlsType = (this.scaled ? DrawingTypes.XlsGradientType.const_7 : DrawingTypes.XlsGradientType.const_4);
+					// The angle goes out as (450 - angle) mod 360, the inverse of the mapping used
+					// on read, so 90 is written as 0 and 0 as 90.
+					props.method_24(PropertyBag.LinePropertyId.const_95, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2((450f - this.angle) % 360f)));
+					break;
+				case PathKind.Circle:
+					AssertHelper.WriteMessage("Circle gradient will not be converted to xls format");
+					xlsType = DrawingTypes.XlsGradientType.const_6;
+					break;
+				case PathKind.Shape:
+					xlsType = DrawingTypes.XlsGradientType.const_6;
+					break;
+				case PathKind.Rect:
+					xlsType = DrawingTypes.XlsGradientType.const_5;
+					break;
+			}
+			props.method_24(PropertyBag.LinePropertyId.const_84, (uint)xlsType);
+			if (stops.Count > 0)
+			{
+				// The first and last stops always go out as the two legacy colors. A separate stop
+				// record is only added when there are more than two stops.
+				props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_0, stops[0].Color, color);
+				props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_1, stops[stops.Count - 1].Color, color);
+				if (stops.Count > 2)
+				{
+					PropertyBag.XlsRecordBuilder builder = new PropertyBag.XlsRecordBuilder(stops.Count);
+					PropertyBag.XlsRecordItem item = new PropertyBag.XlsRecordItem();
+					foreach (GradientStop stop in stops)
+					{
+						builder.method_0(item.method_4(new PropertyBag.XlsColorStop(props.method_61().method_31(), stop.Color, color), stop.Position));
+					}
+					props.method_22(new PropertyBag((PropertyBag.LinePropertyId)407, builder.method_1()));
+				}
+			}
+			// Focus is always written as 100, whatever focus was read.
+			props.method_24(PropertyBag.LinePropertyId.const_96, 100u);
+			props.method_32(PropertyBag.XlsFlagId.flag_5, rotateWithShape);
+			if (!fillToRect.IsEmpty())
+			{
+				props.method_24(PropertyBag.LinePropertyId.const_97, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(fillToRect.leftInset)));
+				props.method_24(PropertyBag.LinePropertyId.const_98, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(fillToRect.topInset)));
+				// Right and bottom insets are stored as distances from the far edge, so they are
+				// written as 1 minus the inset.
+				props.method_24(PropertyBag.LinePropertyId.const_99, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(1f - fillToRect.rightInset)));
+				props.method_24(PropertyBag.LinePropertyId.const_100, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(1f - fillToRect.bottomInset)));
+			}
+		}
+
+		#endregion
+		#region Load Methods
+
+		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
+		{
+			scaled = false;
+			switch (type)
+			{
+				case DrawingTypes.XlsGradientType.const_4:
+					pathType = PathKind.Linear;
+					break;
+				case DrawingTypes.XlsGradientType.const_5:
+					pathType = PathKind.Rect;
+					break;
+				case DrawingTypes.XlsGradientType.const_6:
+					pathType = PathKind.Shape;
+					break;
+				case DrawingTypes.XlsGradientType.const_7:
+					scaled = true;
+					pathType = PathKind.Linear;
+					break;
+				default:
+					return false;
+			}
+
+			// Converts the legacy angle to the XML convention. Negative values map as (-a + 270)
+			// mod 360; others as (450 - a mod 360) mod 360, so a legacy 0 reads back as 90 and a
+			// legacy 90 as 0.
+			float xlsAngle = PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_95).method_19()));
+			if (xlsAngle < 0)
+			{
+				angle = ((-xlsAngle + 270f) % 360f);
+			}
+			else
+			{
+				angle = ((450f - xlsAngle % 360f) % 360f);
+			}
+
+			int focus = props.method_1(PropertyBag.LinePropertyId.const_96).method_15();
+			// Focus values outside -100..100 are treated as 0.
+			if (focus < -100 || focus > 100)
+			{
+				focus = 0;
+			}
+
+			stops.Clear();
+			PropertyBag stopRecord = props.method_7(PropertyBag.LinePropertyId.const_107);
+			if (stopRecord != null && stopRecord.method_10())
+			{
+				PropertyBag.XlsRecordReader recordReader = stopRecord.method_9();
+				PropertyBag.XlsRecordItem item = new PropertyBag.XlsRecordItem();
+				while (recordReader.method_1(item))
+				{
+					stops.Add(new GradientStop(item.method_2(), item.method_0().method_1(props, props.method_61())));
+				}
+			}
+
+			int count = stops.Count;
+			if (count > 0)
+			{
+				float startValue = PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_88).method_19()));
+				float valueRange = PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_86).method_19())) - startValue;
+				float firstPosition = stops[0].Position;
+				float positionRange = stops[count - 1].Position - firstPosition;
+
+				for (int i = 0; i < stops.Count; i++)
+				{
+					GradientStop stop = stops[i];
+					// Maps each stop position linearly onto the range between the two legacy
+					// values read above. For example, with start 0.2, end 1.0 and stops at 0 and
+					// 1, the stops map to 0.2 and 1.0. When the first and last stops share a
+					// position, positionRange is zero and the float division gives a non-finite
+					// value.
+					float value = startValue + (valueRange * (stop.Position - firstPosition) / positionRange);
+					// A value of exactly 1 leaves the stop color untouched. Any other value adds a
+					// transform carrying that value.
+					if (value != 1f)
+					{
+						ColorValue.ColorBuilder builder = ColorValue.ColorBuilder.smethod_0(stop.Color);
+						builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_0, value));
+						stops[i] = new GradientStop(stop.Position, builder.method_0());
+					}
+				}
+			}
+			else
+			{
+				ColorValue firstColor = props.method_11(props.method_61(), PropertyBag.XlsColorRole.struct111_0);
+				ColorValue secondColor = props.method_11(props.method_61(), PropertyBag.XlsColorRole.struct111_1);
+				// This branch only runs when no stop record exists. The two stored colors are then
+				// swapped based on focus, with a different test when the angle is exactly 90.
+				if ((angle == 90f ? focus < 0 : focus > 0 && focus < 100))
+				{
+					ColorValue swap = firstColor;
+					firstColor = secondColor;
+					secondColor = swap;
+				}
+				// A negative focus is shifted into 0..100. For example, -30 becomes 70, so the
+				// middle stop sits at 0.7.
+				if (focus < 0)
+				{
+					focus += 100;
+				}
+				// With focus 0 the first stop is dropped, and with focus 100 the last stop is
+				// dropped. Either way, two stops remain instead of three.
+				if (focus > 0)
+				{
+					stops.Add(new GradientStop(0f, firstColor));
+				}
+				stops.Add(new GradientStop(focus / 100f, secondColor));
+				if (focus < 100)
+				{
+					stops.Add(new GradientStop(1f, firstColor));
+				}
+			}
+
+			scaled = (type == DrawingTypes.XlsGradientType.const_7);
+			rotateWithShape = props.method_25(PropertyBag.XlsFlagId.flag_5);
+			// The scaled linear type never carries a focus rectangle, so fillToRect is cleared for
+			// it.
+			if (type == DrawingTypes.XlsGradientType.const_7)
+			{
+				fillToRect = default(Insets);
+			}
+			else
+			{
+				fillToRect = new Insets(
+					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_97).method_19())),
+					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_98).method_19())),
+					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_99).method_19())),
+					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_100).method_19())));
+				// Only fill rectangles that match a preset get a paired tile rectangle. Any other
+				// rectangle leaves tileRect as it was.
+				if (fillToRect == fullFillRect)
+				{
+					tileRect = fullTileRect;
+				}
+				else if (fillToRect == secondFillRect)
+				{
+					tileRect = secondTileRect;
+				}
+				else if (fillToRect == thirdFillRect)
+				{
+					tileRect = thirdTileRect;
+				}
+				else if (fillToRect == fourthFillRect)
+				{
+					tileRect = fourthTileRect;
+				}
+				else if (fillToRect == defaultFillRect)
+				{
+					tileRect = defaultTileRect;
+				}
+			}
+			return true;
+		}
+
+		internal override FillState CreateGradientFill()
+		{
+			return this;
+		}
+
+		#endregion
+		#region Xml Methods
+
+		internal void ReadGradient(ElementReader reader)
+		{
+			reader.method_10(() =>
+			{
+				switch (reader.method_1())
+				{
+					case "flip":
+						flip = FillFormat2.ParseFlip(reader.method_4().Value);
+						break;
+					case "rotWithShape":
+						rotateWithShape = reader.method_41();
+						break;
+					default:
+						reader.method_31();
+						break;
+				}
+			});
+
+			reader.method_15(() =>
+			{
+				switch (reader.method_2())
+				{
+					case "gsLst":
+						ReadGradientStops(reader);
+						break;
+					case "lin":
+						ReadLinear(reader);
+						break;
+					case "path":
+						this.ReadPath(reader);
+						break;
+					case "tileRect":
+						tileRect = reader.method_75();
+						break;
+					default:
+						reader.method_38();
+						break;
+				}
+			});
+		}
+
+		internal void ReadGradientStops(ElementReader reader)
+		{
+			reader.method_14(() =>
+			{
+				switch (reader.method_2())
+				{
+					case "gs":
+						this.stops.Add(new GradientStop(reader));
+						break;
+					default:
+						reader.method_38();
+						break;
+				}
+			});
+		}
+
+		internal void ReadLinear(ElementReader reader)
+		{
+			// A non-empty lin element has its content skipped, and only its attributes are read.
+			if (!reader.method_4().IsEmptyElement)
+			{
+				reader.vmethod_0();
+			}
+
+			this.pathType = PathKind.Linear;
+
+			reader.method_10(() =>
+			{
+				switch (reader.method_1())
+				{
+					case "ang":
+						angle = (float)reader.method_99();
+						break;
+					case "scaled":
+						scaled = reader.method_41();
+						break;
+					default:
+						reader.method_31();
+						break;
+				}
+			});
+		}
+
+		internal void WriteLinear(ElementWriter2 writer)
+		{
+			writer.method_18("ang", angle);
+			writer.method_15("scaled", scaled);
+		}
+
+		internal void ReadPath(ElementReader reader)
+		{
+			reader.method_10(() =>
+			{
+				switch (reader.method_1())
+				{
+					case "path":
+						// Unrecognized path strings are read as Circle, while unknown kinds are
+						// written as "shape".
+						pathType = GradientFill.ParsePath(reader.method_4().Value);
+						break;
+					default:
+						reader.method_31();
+						break;
+				}
+			});
+
+			reader.method_15(() =>
+			{
+				switch (reader.method_2())
+				{
+					case "fillToRect":
+						fillToRect = reader.method_75();
+						break;
+					default:
+						reader.method_38();
+						break;
+				}
+			});
+		}
+
+		internal override void Write(ElementWriter2 writer)
+		{
+			writer.method_47("a", "gradFill");
+			this.WriteGradient(writer);
+			writer.method_59();
+		}
+
+		internal void WriteGradient(ElementWriter2 writer)
+		{
+			writer.method_15("rotWithShape", rotateWithShape);
+			if (flip != FlipMode.None)
+				writer.method_27("flip", FillFormat2.FormatFlip(flip));
+			writer.method_47("a", "gsLst");
+			for (int i = 0; i < this.stops.Count; i++)
+			{
+				GradientStop stop = this.stops[i];
+				stop.Write(writer);
+			}
+			writer.method_59();
+			switch (pathType)
+			{
+				case PathKind.Linear:
+					writer.method_47("a", "lin");
+					this.WriteLinear(writer);
+					break;
+				default:
+					writer.method_47("a", "path");
+					this.WritePath(writer);
+					break;
+			}
+			// This closes whichever of lin or path was opened above.
+			writer.method_59();
+			if (!tileRect.IsEmpty())
+			{
+				writer.method_47("a", "tileRect");
+				writer.method_60(tileRect);
+				writer.method_59();
+			}
+		}
+
+		internal void WritePath(ElementWriter2 writer)
+		{
+			writer.method_27("path", GradientFill.FormatPath(pathType));
+			if (!fillToRect.IsEmpty())
+			{
+				writer.method_47("a", "fillToRect");
+				writer.method_60(fillToRect);
+				writer.method_59();
+			}
+		}
+
+		private static PathKind ParsePath(string value)
+		{
+			// &path=circle|rect|shape
+			switch (value)
+			{
+				case "circle":
+					return PathKind.Circle;
+				case "rect":
+					return PathKind.Rect;
+				case "shape":
+					return PathKind.Shape;
+				default:
+					return PathKind.Circle;
+			}
+		}
+
+		private static string FormatPath(PathKind pathType)
+		{
+			// &path=circle|rect|shape
+			switch (pathType)
+			{
+				case PathKind.Circle:
+					return "circle";
+				case PathKind.Rect:
+					return "rect";
+				default:
+					return "shape";
+			}
+		}
+
+		#endregion
+	}
+
+	#endregion
+	#region GradientStop
+
+	internal class GradientStop
+	{
+		private readonly ColorValue color;
+		private readonly float position;
+
+		internal GradientStop(float position, ColorValue color)
+		{
+			this.position = position;
+			this.color = color;
+		}
+
+		internal GradientStop(GradientStop source, ColorValue color)
+		{
+			this.position = source.position;
+			this.color = source.color.method_1(color);
+		}
+
+		internal GradientStop(ElementReader reader)
+		{
+			float readPosition = 0f;
+			reader.method_10(() =>
+			{
+				if (reader.method_1() == "pos")
+				{
+					readPosition = reader.method_101();
+					return;
+				}
+				reader.method_31();
+			});
+			this.position = readPosition;
+			this.color = ColorValue.ColorIo.smethod_0(reader, false);
+		}
+
+		internal static GradientStop Create(double position, ColorValue color, double alpha)
+		{
+			// An alpha of zero leaves the color unchanged and applies no alpha transform.
+			if (alpha != 0d)
+			{
+				color = color.method_4(alpha);
+			}
+			return new GradientStop((float)position, color);
+		}
+
+		public override bool Equals(object obj)
+		{
+			if (this == obj)
+			{
+				return true;
+			}
+			if (obj != null && this.GetType() == obj.GetType())
+			{
+				GradientStop other = (GradientStop)obj;
+				return this.position == other.position
+					&& this.color.Equals(other.color);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			// Position is scaled by 100 before truncation, so stops 0.011 apart can share a hash.
+			return (int)(this.position * 100d) ^ this.color.GetHashCode();
+		}
+
+		internal ColorValue Color
+		{
+			get { return color; }
+		}
+
+		internal float Position
+		{
+			get { return position; }
+		}
+
+		internal void Write(ElementWriter2 writer)
+		{
+			writer.method_47("a", "gs");
+			writer.method_19("pos", position);
+			ColorValue.ColorIo.smethod_1(color, writer);
+			writer.method_59();
+		}
+	}
+
+	#endregion
+	#region GroupFill
+
+	internal class GroupFill : FillState
+	{
+		internal GroupFill(FillFormat2 owner)
+			: base(owner)
+		{
+		}
+
+		internal GroupFill(FillFormat2 owner, GroupFill source, ColorValue color)
+			: base(owner, source, color)
+		{
+		}
+
+		internal GroupFill(FillFormat2 owner, ElementReader reader)
+			: base(owner)
+		{
+			// grpFill carries no data, so any attributes or content are skipped whole.
+			if (reader.method_4().AttributeCount != 0 || !reader.method_4().IsEmptyElement)
+			{
+				reader.vmethod_0();
+			}
+		}
+
+		internal override FillKind FillType
+		{
+			get { return FillKind.Group; }
+		}
+
+		internal override FillState CloneWithColor(FillFormat2 owner, ColorValue color)
+		{
+			return new GroupFill(owner, this, color);
+		}
+
+		internal override void Write(ElementWriter2 writer)
+		{
+			writer.method_47("a", "grpFill");
+			writer.method_59();
+		}
+
+		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
+		{
+			// Convert to a solid fill.
+			new SolidFill(this.owner, this).ApplyToXls(props, color);
+		}
+
+		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
+		{
+			return false;
+		}
+	}
+
+	#endregion
+	#region NoFill2
+
+	internal class NoFill2 : FillState
+	{
+		internal NoFill2(FillFormat2 owner)
+			: base(owner)
+		{
+		}
+
+		internal NoFill2(FillFormat2 owner, FillState source)
+			: base(owner, source)
+		{
+		}
+
+		internal NoFill2(FillFormat2 owner, FillState source, ColorValue color)
+			: base(owner, source, color)
+		{
+		}
+
+		internal NoFill2(FillFormat2 owner, ElementReader reader)
+			: base(owner)
+		{
+			// Attributes on noFill are ignored, and any child content is skipped.
+			if (reader.method_4().AttributeCount != 0)
+			{
+				reader.method_32();
+			}
+			if (!reader.method_4().IsEmptyElement)
+			{
+				reader.vmethod_0();
+			}
+		}
+
+		internal override FillKind FillType
+		{
+			get { return FillKind.NoFill; }
+		}
+
+		internal override FillState CloneWithColor(FillFormat2 owner, ColorValue color)
+		{
+			return new NoFill2(owner, this, color);
+		}
+
+		internal override void Write(ElementWriter2 writer)
+		{
+			writer.method_47("a", "noFill");
+			writer.method_59();
+		}
+
+		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
+		{
+			props.method_32(PropertyBag.XlsFlagId.flag_4, false);
+		}
+
+		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
+		{
+			return true;
+		}
+	}
+
+	#endregion
+	#region PatternFill
+
+	internal class PatternFill : FillState
+	{
+		private global::FillKind pattern;
+
+		internal PatternFill(FillFormat2 owner)
+			: base(owner)
+		{
+		}
+
+		internal PatternFill(FillFormat2 owner, ColorValue foreground, ColorValue background, global::FillKind pattern)
+			: base(owner, foreground, background)
+		{
+			this.pattern = pattern;
+		}
+
+		internal PatternFill(FillFormat2 owner, PatternFill source, ColorValue color)
+			: base(owner, source, color)
+		{
+			this.pattern = source.pattern;
+		}
+
+		internal PatternFill(FillFormat2 owner, FillState source)
+			: base(owner, source)
+		{
+		}
+
+		internal PatternFill(FillFormat2 owner, ElementReader reader)
+			: base(owner)
+		{
+			// fgClr replaces this default only when the element has content. bgClr keeps the base
+			// default otherwise.
+			this.PrimaryColor = FillState.WhiteColor;
+
+			reader.method_10(() =>
+			{
+				switch (reader.method_1())
+				{
+					case "prst":
+						this.pattern = PatternFill.ParsePattern(reader, reader.method_4().Value);
+						break;
+					default:
+						reader.method_31();
+						break;
+				}
+			});
+
+			reader.method_15(() =>
+			{
+				switch (reader.method_2())
+				{
+					case "fgClr":
+						if (!reader.method_4().IsEmptyElement)
+						{
+							this.PrimaryColor = ColorValue.ColorIo.smethod_0(reader, true);
+						}
+						break;
+					case "bgClr":
+						if (!reader.method_4().IsEmptyElement)
+						{
+							this.SecondaryColor = ColorValue.ColorIo.smethod_0(reader, false);
+						}
+						break;
+					default:
+						reader.method_38();
+						break;
+				}
+			});
+		}
+
+		public override bool Equals(object obj)
+		{
+			if (this == obj)
+			{
+				return true;
+			}
+			if (obj != null && this.GetType() == obj.GetType())
+			{
+				PatternFill other = (PatternFill)obj;
+				return base.Equals(other)
+					&& this.pattern == other.pattern;
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode() ^ (int)this.pattern;
+		}
+
+		internal override FillKind FillType
+		{
+			get { return FillKind.Pattern; }
+		}
+
+		internal override FillState CloneWithColor(FillFormat2 owner, ColorValue color)
+		{
+			return new PatternFill(owner, this, color);
+		}
+
+		internal override void Write(ElementWriter2 writer)
+		{
+			writer.method_47("a", "pattFill");
+			writer.method_27("prst", PatternFill.FormatPattern(this.pattern));
+			writer.method_47("a", "fgClr");
+			ColorValue.ColorIo.smethod_1(this.PrimaryColor, writer);
+			writer.method_59();
+			if (this.SecondaryColor != null)
+			{
+				writer.method_47("a", "bgClr");
+				ColorValue.ColorIo.smethod_1(this.SecondaryColor, writer);
+				writer.method_59();
+			}
+			writer.method_59();
+		}
+
+		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
+		{
+			// Convert to a solid fill.
+			new SolidFill(this.owner, this).ApplyToXls(props, color);
+		}
+
+		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
+		{
+			throw new NotSupportedException();
+		}
+
+		internal override FillState CreatePatternFill()
+		{
+			return this;
+		}
+
+		private static global::FillKind ParsePattern(ElementReader reader, string value)
+		{
+			switch (value)
+			{
+				case "pct5":
+					return global::FillKind.const_0;
+				case "pct10":
+					return global::FillKind.const_1;
+				case "pct20":
+					return global::FillKind.const_2;
+				case "pct25":
+					return global::FillKind.const_3;
+				case "pct30":
+					return global::FillKind.const_4;
+				case "pct40":
+					return global::FillKind.const_5;
+				case "pct50":
+					return global::FillKind.const_6;
+				case "pct60":
+					return global::FillKind.const_7;
+				case "pct70":
+					return global::FillKind.const_8;
+				case "pct75":
+					return global::FillKind.const_9;
+				case "pct80":
+					return global::FillKind.const_10;
+				case "pct90":
+					return global::FillKind.const_11;
+				case "horz":
+					return global::FillKind.const_12;
+				case "vert":
+					return global::FillKind.const_13;
+				case "ltHorz":
+					return global::FillKind.const_14;
+				case "ltVert":
+					return global::FillKind.const_15;
+				case "dkHorz":
+					return global::FillKind.const_16;
+				case "dkVert":
+					return global::FillKind.const_17;
+				case "narHorz":
+					return global::FillKind.const_18;
+				case "narVert":
+					return global::FillKind.const_19;
+				case "dashHorz":
+					return global::FillKind.const_20;
+				case "dashVert":
+					return global::FillKind.const_21;
+				case "cross":
+					return global::FillKind.const_22;
+				case "dnDiag":
+					return global::FillKind.const_23;
+				case "upDiag":
+					return global::FillKind.const_24;
+				case "ltDnDiag":
+					return global::FillKind.const_25;
+				case "ltUpDiag":
+					return global::FillKind.const_26;
+				case "dkDnDiag":
+					return global::FillKind.const_27;
+				case "dkUpDiag":
+					return global::FillKind.const_28;
+				case "wdDnDiag":
+					return global::FillKind.const_29;
+				case "wdUpDiag":
+					return global::FillKind.const_30;
+				case "dashDnDiag":
+					return global::FillKind.const_31;
+				case "dashUpDiag":
+					return global::FillKind.const_32;
+				case "diagCross":
+					return global::FillKind.const_33;
+				case "smCheck":
+					return global::FillKind.const_34;
+				case "lgCheck":
+					return global::FillKind.const_35;
+				case "smGrid":
+					return global::FillKind.const_36;
+				case "lgGrid":
+					return global::FillKind.const_37;
+				case "dotGrid":
+					return global::FillKind.const_38;
+				case "smConfetti":
+					return global::FillKind.const_39;
+				case "lgConfetti":
+					return global::FillKind.const_40;
+				case "horzBrick":
+					return global::FillKind.const_41;
+				case "diagBrick":
+					return global::FillKind.const_42;
+				case "solidDmnd":
+					return global::FillKind.const_43;
+				case "openDmnd":
+					return global::FillKind.const_44;
+				case "dotDmnd":
+					return global::FillKind.const_45;
+				case "plaid":
+					return global::FillKind.const_46;
+				case "sphere":
+					return global::FillKind.const_47;
+				case "weave":
+					return global::FillKind.const_48;
+				case "divot":
+					return global::FillKind.const_49;
+				case "shingle":
+					return global::FillKind.const_50;
+				case "wave":
+					return global::FillKind.const_51;
+				case "trellis":
+					return global::FillKind.const_52;
+				case "zigZag":
+					return global::FillKind.const_53;
+			}
+			// An unknown preset pattern is skipped in the reader and falls back to const_11.
+			reader.vmethod_0();
+			return global::FillKind.const_11;
+		}
+
+		private static string FormatPattern(global::FillKind pattern)
+		{
+			switch (pattern)
+			{
+				case global::FillKind.const_0:
+					return "pct5";
+				case global::FillKind.const_1:
+					return "pct10";
+				case global::FillKind.const_2:
+					return "pct20";
+				case global::FillKind.const_3:
+					return "pct25";
+				case global::FillKind.const_4:
+					return "pct30";
+				case global::FillKind.const_5:
+					return "pct40";
+				case global::FillKind.const_6:
+					return "pct50";
+				case global::FillKind.const_7:
+					return "pct60";
+				case global::FillKind.const_8:
+					return "pct70";
+				case global::FillKind.const_9:
+					return "pct75";
+				case global::FillKind.const_10:
+					return "pct80";
+				case global::FillKind.const_11:
+					return "pct90";
+				case global::FillKind.const_12:
+					return "horz";
+				case global::FillKind.const_13:
+					return "vert";
+				case global::FillKind.const_14:
+					return "ltHorz";
+				case global::FillKind.const_15:
+					return "ltVert";
+				case global::FillKind.const_16:
+					return "dkHorz";
+				case global::FillKind.const_17:
+					return "dkVert";
+				case global::FillKind.const_18:
+					return "narHorz";
+				case global::FillKind.const_19:
+					return "narVert";
+				case global::FillKind.const_20:
+					return "dashHorz";
+				case global::FillKind.const_21:
+					return "dashVert";
+				case global::FillKind.const_22:
+					return "cross";
+				case global::FillKind.const_23:
+					return "dnDiag";
+				case global::FillKind.const_24:
+					return "upDiag";
+				case global::FillKind.const_25:
+					return "ltDnDiag";
+				case global::FillKind.const_26:
+					return "ltUpDiag";
+				case global::FillKind.const_27:
+					return "dkDnDiag";
+				case global::FillKind.const_28:
+					return "dkUpDiag";
+				case global::FillKind.const_29:
+					return "wdDnDiag";
+				case global::FillKind.const_30:
+					return "wdUpDiag";
+				case global::FillKind.const_31:
+					return "dashDnDiag";
+				case global::FillKind.const_32:
+					return "dashUpDiag";
+				case global::FillKind.const_33:
+					return "diagCross";
+				case global::FillKind.const_34:
+					return "smCheck";
+				case global::FillKind.const_35:
+					return "lgCheck";
+				case global::FillKind.const_36:
+					return "smGrid";
+				case global::FillKind.const_37:
+					return "lgGrid";
+				case global::FillKind.const_38:
+					return "dotGrid";
+				case global::FillKind.const_39:
+					return "smConfetti";
+				case global::FillKind.const_40:
+					return "lgConfetti";
+				case global::FillKind.const_41:
+					return "horzBrick";
+				case global::FillKind.const_42:
+					return "diagBrick";
+				case global::FillKind.const_43:
+					return "solidDmnd";
+				case global::FillKind.const_44:
+					return "openDmnd";
+				case global::FillKind.const_45:
+					return "dotDmnd";
+				case global::FillKind.const_46:
+					return "plaid";
+				case global::FillKind.const_47:
+					return "sphere";
+				case global::FillKind.const_48:
+					return "weave";
+				case global::FillKind.const_49:
+					return "divot";
+				case global::FillKind.const_50:
+					return "shingle";
+				case global::FillKind.const_51:
+					return "wave";
+				case global::FillKind.const_52:
+					return "trellis";
+				case global::FillKind.const_53:
+					return "zigZag";
+			}
+			// Unknown pattern kinds are written as "trellis".
+			return "trellis";
+		}
+	}
+
+	#endregion
+	#region SolidFill
+
+	internal class SolidFill : FillState
+	{
+		internal SolidFill(FillFormat2 owner)
+			: base(owner)
+		{
+		}
+
+		internal SolidFill(FillFormat2 owner, ColorValue color)
+			: base(owner, color)
+		{
+		}
+
+		internal SolidFill(FillFormat2 owner, FillState source)
+			: base(owner, source)
+		{
+		}
+
+		internal SolidFill(FillFormat2 owner, FillState source, ColorValue color)
+			: base(owner, source, color)
+		{
+		}
+
+		internal SolidFill(FillFormat2 owner, ElementReader reader)
+			: base(owner)
+		{
+			if (reader.method_4().AttributeCount != 0)
+			{
+				reader.method_32();
+			}
+			// An empty solidFill element leaves the color at the base default.
+			this.PrimaryColor = FillState.WhiteColor;
+			if (!reader.method_4().IsEmptyElement)
+			{
+				this.PrimaryColor = ColorValue.ColorIo.smethod_0(reader, false);
+			}
+		}
+
+		internal override FillKind FillType
+		{
+			get { return FillKind.Solid; }
+		}
+
+		internal override FillState CloneWithColor(FillFormat2 owner, ColorValue color)
+		{
+			return new SolidFill(owner, this, color);
+		}
+
+		internal override void Write(ElementWriter2 writer)
+		{
+			writer.method_47("a", "solidFill");
+			ColorValue.ColorIo.smethod_1(this.PrimaryColor, writer);
+			writer.method_59();
+		}
+
+		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
+		{
+			props.method_24(PropertyBag.LinePropertyId.const_84, 0u);
+			props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_0, this.PrimaryColor, color);
+			// A non-zero alpha is stored in the legacy form as 1 minus alpha.
+			double alpha = this.PrimaryColor.method_7();
+			if (alpha != 0)
+			{
+				props.method_24(PropertyBag.LinePropertyId.const_86, PropertyBag.smethod_4(1 - alpha));
+			}
+		}
+
+		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
+		{
+			ColorValue.ColorBuilder builder = props.method_12(props.method_61(), PropertyBag.XlsColorRole.struct111_0);
+			// The legacy value is read back as 1 minus the stored value, mirroring the write step.
+			double alpha = 1 - props.method_1(PropertyBag.LinePropertyId.const_86).method_5();
+			if (alpha != 0)
+			{
+				builder.method_5(alpha);
+			}
+			this.PrimaryColor = builder.method_0();
+			return true;
+		}
+
+		internal override FillState CreateSolidFill()
+		{
+			return this;
+		}
+	}
+
+	#endregion
+}

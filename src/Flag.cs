@@ -1,0 +1,10 @@
+using System.Runtime;
+
+/// <summary>
+/// Clear is zero, so the default value is Clear.
+/// </summary>
+internal enum Flag
+{
+	Clear = 0,
+	Set = 1
+}

@@ -1,0 +1,1182 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+	internal partial class FormulaNodes
+	{
+		internal partial class NamedReference : CellReference2
+		{
+			protected override FormulaNode RebuildWithType(ref CalcEngine.CellLocation A_0, ArgumentTypes.FunctionKind A_1)
+			{
+				return A_0.GetEngine().CreateCellRef(A_1, nameTarget, base.Row(), base.isRowRelative, base.Column(), base.isColumnRelative, A_0.IsComplete());
+			}
+
+			private void SetCellBounds(ref CalcEngine.EvalState A_0)
+			{
+				// Collapses the row and column span to a single cell: both the start and the end
+				// take the same index.
+				A_0.ReferenceDepth = A_0.RowEnd = base.GetRowIndex(ref A_0);
+				A_0.ArgumentCount = A_0.ColumnEnd = base.GetColumnIndex(ref A_0);
+			}
+		}
+
+		internal sealed class AreaReferenceNode2 : FormulaNodes.NamedReference
+		{
+			internal AreaReferenceNode2(FormulaNodes.ArrayFormulaBlock A_0, int A_1, bool A_2, int A_3, bool A_4, bool A_5)
+				: base(ArgumentTypes.FunctionKind.const_68, A_0, A_1, A_2, A_3, A_4, A_5)
+			{
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				// Both binding and emitting forward to the name's cell source, so this node has no
+				// value of its own.
+				base.GetNameCellSource(ref A_0).method_82(ref A_0, A_1);
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				base.GetNameCellSource(ref A_0).method_82(ref A_0, A_1);
+			}
+		}
+
+		/// <summary>
+		/// Constant that yields #REF! on every read path. Numeric reads also return 0, so callers
+		/// must check the error state rather than the value.
+		/// </summary>
+		internal sealed class ErrorValueNode : LeafNode
+		{
+			internal ErrorValueNode(FormulaNodes.ArgumentTypes.FunctionKind A_0)
+				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11)
+			{
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_42(ref A_0, SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_42(ref A_0, SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				A_1.method_16(A_0.Book, SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+				return 0.0;
+			}
+
+			internal override void ReturnError(ref CalcEngine.EvalState A_0)
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+				A_1.method_16(0);
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				// A node with no sheet has nothing to remap, so it is copied only when the visitor
+				// asks for copies.
+				if (!A_0.method_2())
+				{
+					return this;
+				}
+				return A_0.method_8(new ErrorValueNode(this.GetNodeType()));
+			}
+
+			internal override void Accept(CalcEngine A_0)
+			{
+				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11);
+			}
+
+			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			{
+				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+				A_2.method_35(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
+				base.method_60(ref A_0, ref A_2);
+				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+			}
+
+			internal override void Encode(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct52_1.method_11(this.GetNodeType());
+				// The 4 is written after the kind in the same way in SheetErrorNode.Encode, so the
+				// two encodings stay in one shape.
+				A_0.struct52_1.method_13(4);
+			}
+		}
+
+		/// <summary>
+		/// A #REF! constant that still remembers its sheet. The sheet is used for matching,
+		/// hashing, formula text and encoding, not for the value.
+		/// </summary>
+		internal sealed class SheetErrorNode : LeafNode
+		{
+			private FormulaNodes.ArrayFormulaBlock sheet;
+
+			internal override bool MatchesNode(FormulaNodes.FormulaNode A_0)
+			{
+				// The cast assumes the base check has already confirmed A_0 is of the same node
+				// type.
+				return base.MatchesNode(A_0) && this.sheet == ((FormulaNodes.SheetErrorNode)A_0).sheet;
+			}
+
+			public override int GetHashCode()
+			{
+				return Hashing.Mix2(base.GetHashCode(), this.sheet.GetBaseHashCode());
+			}
+
+			internal SheetErrorNode(FormulaNodes.ArgumentTypes.FunctionKind A_0, FormulaNodes.ArrayFormulaBlock A_1)
+				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11)
+			{
+				this.sheet = A_1;
+			}
+
+			internal override void AddRef()
+			{
+				// Only the first reference calls sheet.method_17. Unregister calls method_21 only
+				// after the count returns to 0, so the two calls stay paired once per life of the
+				// node.
+				if (this.GetUseCount() == 0u)
+				{
+					this.sheet.method_17();
+				}
+				base.AddRef();
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_42(ref A_0, SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_42(ref A_0, SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				A_1.method_16(A_0.Book, SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+				return 0.0;
+			}
+
+			internal override void ReturnError(ref CalcEngine.EvalState A_0)
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+			}
+
+			internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+				A_1.method_16(0);
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				ArrayFormulaBlock target = A_0.vmethod_11(this.sheet);
+				// Even without a forced copy, a new node is built when the visitor maps the sheet
+				// to a different one.
+				if (!A_0.method_2() && target == this.sheet)
+				{
+					return this;
+				}
+				return A_0.method_8(new SheetErrorNode(this.GetNodeType(), target));
+			}
+
+			internal override FormulaNodes.ArrayFormulaBlock GetSheet()
+			{
+				return this.sheet;
+			}
+
+			internal override void Accept(CalcEngine A_0)
+			{
+				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11);
+			}
+
+			internal override void Unregister(CalcEngine A_0)
+			{
+				// The base runs first so that the use count is already lowered when it is tested.
+				base.Unregister(A_0);
+				if (this.GetUseCount() == 0u)
+				{
+					this.sheet.method_21();
+				}
+			}
+
+			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			{
+				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+				// The #REF! text is written only when method_42 returns true after writing the
+				// sheet part.
+				if (this.sheet.method_42(ref A_0, ref A_2))
+				{
+					A_2.method_35(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
+				}
+				base.method_60(ref A_0, ref A_2);
+				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+			}
+
+			internal override void Encode(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct52_1.method_11(this.GetNodeType());
+				A_0.struct52_1.method_4(this.sheet);
+				A_0.struct52_1.method_13(4);
+			}
+		}
+
+		internal class NumericConstantNode : FormulaNode
+		{
+			private CharBuffer value;
+
+			internal override bool MatchesNode(FormulaNodes.FormulaNode A_0)
+			{
+				FormulaNodes.NumericConstantNode other = (FormulaNodes.NumericConstantNode)A_0;
+				// Equal text alone is not enough: a 1904-date node never matches a plain one with
+				// the same text.
+				return this.value.method_72(ref other.value) && this.IsDate1904() == other.IsDate1904();
+			}
+
+			public override int GetHashCode()
+			{
+				// The 3 or 1 keeps the hash consistent with MatchesNode, so the two date variants
+				// of one text hash differently.
+				return Hashing.Mix3((int)this.GetNodeType(), this.IsDate1904() ? 3 : 1, this.value.GetHashCode());
+			}
+
+			internal NumericConstantNode(CharBuffer A_0)
+				: base(ArgumentTypes.FunctionKind.const_23, (FormulaNodes.FunctionFlags)320, 0)
+			{
+				// Text longer than 255 characters is cut to its first 255. Equality and hashing
+				// then see only the kept part, so two texts that differ only after character 255
+				// match.
+				if (A_0.method_15() <= 255)
+				{
+					this.value = new CharBuffer(ref A_0);
+					return;
+				}
+				this.value = new CharBuffer(ref A_0, 255);
+			}
+
+			internal NumericConstantNode(ref FormulaCursor A_0)
+				: base(ArgumentTypes.FunctionKind.const_23, (FormulaNodes.FunctionFlags)320, 0)
+			{
+				A_0.GetBufferSlice(out this.value, A_0.GetPosition(), A_0.GetEnd() - A_0.GetPosition());
+			}
+
+			[SpecialName]
+			internal virtual bool IsDate1904()
+			{
+				return false;
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_47(ref this.value);
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_47(ref this.value);
+			}
+
+			internal override int ReadCount(ref CalcEngine.EvalState A_0)
+			{
+				return FormulaNodes.ResultWriter.StringToOrder(ref this.value);
+			}
+
+			/// <summary>
+			/// A text constant never counts here, which is why this returns -1 whatever the flag.
+			/// </summary>
+			internal override int ReadCountFlagged(ref CalcEngine.EvalState A_0, bool A_1)
+			{
+				return -1;
+			}
+
+			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
+			{
+				return 1;
+			}
+
+			internal override int ReadValueInto(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			{
+				return A_0.GetWorkbookCalculator().method_17(ref this.value, ref A_1);
+			}
+
+			/// <summary>
+			/// The comparison is made from the other node's side, so the result is negated to keep
+			/// it oriented as this-versus-other.
+			/// </summary>
+			internal override int ReadNodeInto(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1)
+			{
+				return -A_1.ReadValueInto(ref A_0, ref this.value);
+			}
+
+			/// <summary>
+			/// Negated for the same reason: CompareStringTo measures the writer against this value.
+			/// </summary>
+			internal override int ReadCell(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				return -A_1.CompareStringTo(ref A_0, ref this.value);
+			}
+
+			internal override int ReadLength(ref CalcEngine.EvalState A_0)
+			{
+				return 1;
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				A_1.method_126(A_0.get_Formula(), ref this.value);
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				return A_0.GetNumericValue(ref this.value);
+			}
+
+			internal override void PushValue(ref CalcEngine.EvalState A_0)
+			{
+				// Replaces the current argument with a new level that holds this text.
+				A_0.PopArgument();
+				A_0.PushLevel();
+				A_0.CurrentNode2().method_47(ref this.value);
+			}
+
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct85_0.method_2(A_0.GetNumericValue(ref this.value));
+			}
+
+			internal override void StoreToArray(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			{
+				A_1.method_53(ref this.value);
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				Workbook2 workbook = A_0.method_1();
+				CalcEngine engine = A_0.method_0();
+				// The node is reused when no change is requested and either its date system
+				// already matches the workbook or the text is empty. An empty text is reused even
+				// across date systems. Otherwise a new node is built for the target workbook and
+				// interned.
+				if (!A_0.method_2() && (this.IsDate1904() == workbook.Date1904 || this.value.method_15() == 0))
+				{
+					return this;
+				}
+				return engine.Intern(engine.CreateStructRef(ref this.value, A_0.method_1()));
+			}
+
+			internal override void Accept(CalcEngine A_0)
+			{
+				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_9);
+			}
+
+			[SpecialName]
+			internal CharBuffer GetValue()
+			{
+				return this.value;
+			}
+
+			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			{
+				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+				A_2.method_30(ref this.value);
+				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+			}
+
+			internal override void Encode(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct52_1.method_11(this.GetNodeType());
+				A_0.struct52_1.method_10(ref this.value, true);
+			}
+
+			/// <summary>
+			/// Stands for an empty value, not an empty string. Writers receive method_40 instead of
+			/// the text, and its order count is 0.
+			/// </summary>
+			internal class BlankNode : NumericConstantNode
+			{
+				internal BlankNode()
+					: base(CharBuffer.struct98_0)
+				{
+				}
+
+				internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+				{
+					A_1.method_40();
+				}
+
+				internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+				{
+					A_1.method_40();
+				}
+
+				internal override int ReadCount(ref CalcEngine.EvalState A_0)
+				{
+					return 0;
+				}
+
+				/// <summary>
+				/// Returns minus the other value's length. An empty other value therefore compares
+				/// equal (0), and any non-empty one sorts after the blank.
+				/// </summary>
+				internal override int ReadValueInto(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+				{
+					return -A_1.method_15();
+				}
+
+				internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+				{
+					A_1.method_109(A_0.Book);
+				}
+
+				internal override void StoreToArray(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+				{
+					A_1.method_16(0);
+				}
+			}
+
+			/// <summary>
+			/// Same text constant, but flagged as using the 1904 date system. This affects
+			/// matching, hashing and whether CloneWith must rebuild for a workbook.
+			/// </summary>
+			internal class Date1904NumericNode : NumericConstantNode
+			{
+				internal Date1904NumericNode(CharBuffer A_0)
+					: base(A_0)
+				{
+				}
+
+				internal Date1904NumericNode(ref FormulaCursor A_0)
+					: base(ref A_0)
+				{
+				}
+
+				[SpecialName]
+				internal override bool IsDate1904()
+				{
+					return true;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Plain subtraction of two operands. ReadDouble and ReadNumberCount pass the difference
+		/// through ValidateNumber, while BindTo, ReadCoordinate and StoreNumber hand over the raw
+		/// difference.
+		/// </summary>
+		internal class SubtractNode : BinaryNode2
+		{
+			public override int GetHashCode()
+			{
+				return Hashing.Mix2(base.GetHashCode(), 31);
+			}
+
+			internal SubtractNode(FormulaNodes.FormulaNode A_0, FormulaNodes.FormulaNode A_1)
+				: base(ArgumentTypes.FunctionKind.const_4, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, A_0, A_1)
+			{
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_54(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override void ApplyPair(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2, FormulaNodes.ResultSink A_3)
+			{
+				A_3.method_54(ref A_0, A_1.EvaluateDouble(ref A_0) - A_2.EvaluateDouble(ref A_0));
+			}
+
+			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
+			{
+				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				return global::MathHelper.smethod_21(ref num, ref A_1);
+			}
+
+			/// <summary>
+			/// Returns only the sign of the difference: 5 - 3 gives 1, 3 - 5 gives -1, and equal
+			/// operands give 0.
+			/// </summary>
+			internal override int ReadLength(ref CalcEngine.EvalState A_0)
+			{
+				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				if (num > 0.0)
+				{
+					return 1;
+				}
+				if (num < 0.0)
+				{
+					return -1;
+				}
+				return 0;
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				A_1.method_116(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				return A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct85_0.method_2(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			/// <summary>
+			/// When the visitor leaves both operands unchanged, the same instance is returned, so
+			/// shared nodes keep their identity.
+			/// </summary>
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				FormulaNode first = this.class742_0;
+				FormulaNode second = this.class742_1;
+				if (!A_0.method_5(ref first, ref second))
+				{
+					return this;
+				}
+				return A_0.method_8(new SubtractNode(first, second));
+			}
+
+			protected override string GetOperatorSymbol(ref CalcEngine.EvalState A_0)
+			{
+				return "-";
+			}
+		}
+
+		/// <summary>
+		/// Subtraction that replaces near-cancellation and subnormal results with 0 and raises #NUM
+		/// on overflow. It shares its FunctionKind and flags with SubtractNode but mixes 23 into
+		/// its hash instead of 31, so the two do not collide when interned.
+		/// </summary>
+		internal sealed class RoundedSubtractNode : BinaryNode2
+		{
+			public override int GetHashCode()
+			{
+				return Hashing.Mix2(base.GetHashCode(), 23);
+			}
+
+			internal RoundedSubtractNode(FormulaNodes.FormulaNode A_0, FormulaNodes.FormulaNode A_1)
+				: base(ArgumentTypes.FunctionKind.const_4, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, A_0, A_1)
+			{
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				// SubtractRounded reports through A_0.DateSerial rather than a return value. The
+				// result must therefore be read right after the call, before anything else reuses
+				// that field.
+				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				A_1.method_15(A_0.DateSerial);
+			}
+
+			internal override void ApplyPair(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2, FormulaNodes.ResultSink A_3)
+			{
+				// When the sink reports method_2, the plain unrounded difference is written. Only
+				// the other path applies SubtractRounded and its #NUM and zeroing rules.
+				if (A_3.method_2())
+				{
+					A_3.method_54(ref A_0, A_1.EvaluateDouble(ref A_0) - A_2.EvaluateDouble(ref A_0));
+					return;
+				}
+				SubtractRounded(ref A_0, A_1.EvaluateDouble(ref A_0), A_2.EvaluateDouble(ref A_0));
+				A_3.method_15(A_0.DateSerial);
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				A_1.method_113(ref A_0);
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				return A_0.DateSerial;
+			}
+
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
+			{
+				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				A_0.struct85_0.method_2(A_0.DateSerial);
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				FormulaNode first = this.class742_0;
+				FormulaNode second = this.class742_1;
+				if (!A_0.method_5(ref first, ref second))
+				{
+					return this;
+				}
+				return A_0.method_8(new RoundedSubtractNode(first, second));
+			}
+
+			protected override string GetOperatorSymbol(ref CalcEngine.EvalState A_0)
+			{
+				return "-";
+			}
+
+			/// <summary>
+			/// Computes A_1 - A_2 into A_0.DateSerial and may replace it with 0. The test is
+			/// written as MaxValue &gt;= |d| so that infinity and NaN both fail it and reach the
+			/// #NUM branch. For example, 1e308 - (-1e308) overflows to infinity and yields #NUM
+			/// with 0.
+			/// </summary>
+			private static void SubtractRounded(ref CalcEngine.EvalState A_0, double A_1, double A_2)
+			{
+				A_0.DateSerial = A_1 - A_2;
+				double num = Math.Abs(A_0.DateSerial);
+				if (double.MaxValue >= num)
+				{
+					// A nonzero result is kept only if it is at least the smallest normal double
+					// (2.2250738585072014E-308) and smethod_10 of the result is no more than 49
+					// below smethod_10 of A_1. The second test is waived when either operand is
+					// exactly 0. An exact 0 result falls through and stays 0.
+					if (num >= 2.2250738585072014E-308 && (global::MathHelper.smethod_10(ref A_0.DateSerial) - global::MathHelper.smethod_10(ref A_1) >= -49 || A_1 == 0.0 || A_2 == 0.0))
+					{
+						return;
+					}
+				}
+				else
+				{
+					A_0.set_Error(SpreadsheetGear.ValueError.Num);
+				}
+				// Reached for a subnormal result, a result too small relative to A_1, or an
+				// overflow. In every case the stored value becomes 0, and only overflow also
+				// raises an error.
+				A_0.DateSerial = 0.0;
+			}
+		}
+
+		/// <summary>
+		/// Subtraction whose left side is the stored constant, so only the right operand is
+		/// evaluated. The left node is still kept so that cloning and formula text see both
+		/// operands.
+		/// </summary>
+		internal sealed class ConstantMinusNode : SubtractNode
+		{
+			private double constant;
+
+			internal ConstantMinusNode(FormulaNodes.FormulaNode A_0, FormulaNodes.FormulaNode A_1, double A_2)
+				: base(A_0, A_1)
+			{
+				this.constant = A_2;
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_54(ref A_0, this.constant - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override void EvaluateWith(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultSink A_2)
+			{
+				A_2.method_54(ref A_0, this.constant - A_1.EvaluateDouble(ref A_0));
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				// Only the right operand is varied, because the left side is fixed by the
+				// constant.
+				base.EvaluateSingle(ref A_0, A_1, this.class742_1);
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				A_1.method_116(ref A_0, this.constant - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				return A_0.ValidateNumber(this.constant - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct85_0.method_2(this.constant - this.class742_1.ReadDouble(ref A_0));
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				FormulaNode first = this.class742_0;
+				FormulaNode second = this.class742_1;
+				if (!A_0.method_5(ref first, ref second))
+				{
+					return this;
+				}
+				// The constant is carried into the clone unchanged, so a clone computes the same
+				// value.
+				return A_0.method_8(new ConstantMinusNode(first, second, this.constant));
+			}
+		}
+
+		/// <summary>
+		/// Subtraction whose right side is the stored constant, so only the left operand is
+		/// evaluated.
+		/// </summary>
+		internal sealed class MinusConstantNode : SubtractNode
+		{
+			private double constant;
+
+			internal MinusConstantNode(FormulaNodes.FormulaNode A_0, FormulaNodes.FormulaNode A_1, double A_2)
+				: base(A_0, A_1)
+			{
+				this.constant = A_2;
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_54(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.constant);
+			}
+
+			internal override void EvaluateWith(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultSink A_2)
+			{
+				A_2.method_54(ref A_0, A_1.EvaluateDouble(ref A_0) - this.constant);
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				// Only the left operand is varied, because the right side is fixed by the
+				// constant.
+				base.EvaluateSingle(ref A_0, A_1, this.class742_0);
+			}
+
+			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
+			{
+				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.constant);
+				return global::MathHelper.smethod_21(ref num, ref A_1);
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				A_1.method_116(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.constant);
+			}
+
+			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+			{
+				return A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.constant);
+			}
+
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
+			{
+				A_0.struct85_0.method_2(this.class742_0.ReadDouble(ref A_0) - this.constant);
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				FormulaNode first = this.class742_0;
+				FormulaNode second = this.class742_1;
+				if (!A_0.method_5(ref first, ref second))
+				{
+					return this;
+				}
+				return A_0.method_8(new MinusConstantNode(first, second, this.constant));
+			}
+		}
+
+		internal sealed partial class CellRangeNode : FormulaNode
+		{
+			private CellRange range;
+
+			private CellPosition start;
+
+			private CellPosition end;
+
+			private bool isWholeRow;
+
+			private bool isWholeColumn;
+
+			internal bool startInvalid;
+
+			internal bool endInvalid;
+
+			internal CellRangeNode(Worksheet2 A_0, int A_1, int A_2, int A_3, int A_4, CellPosition A_5, CellPosition A_6, bool A_7, bool A_8, bool A_9, bool A_10)
+				: base(ArgumentTypes.FunctionKind.const_2, (FormulaNodes.FunctionFlags)16408, 0)
+			{
+				// method_174 is called on the sheet before any field is set.
+				A_0.method_174();
+				this.range = new CellRange(A_1, A_2, A_3, A_4);
+				this.start = A_5;
+				this.end = A_6;
+				this.isWholeRow = A_7;
+				this.isWholeColumn = A_8;
+				this.startInvalid = A_9;
+				this.endInvalid = A_10;
+			}
+
+			internal override bool MatchesNode(FormulaNodes.FormulaNode A_0)
+			{
+				return this == A_0;
+			}
+
+			[SpecialName]
+			internal override CellRange GetBounds()
+			{
+				// Only the top and the first column are lowered by one; the bottom and the last
+				// column are passed as they are.
+				return new CellRange(this.range.Top() - 1, this.range.FirstColumn() - 1, this.range.Bottom(), this.range.LastColumn());
+			}
+
+			[SpecialName]
+			internal bool IsLeftBounded()
+			{
+				return this.isWholeColumn;
+			}
+
+			[SpecialName]
+			internal CellPosition GetTopLeft()
+			{
+				return this.start;
+			}
+
+			[SpecialName]
+			internal CellPosition GetBottomRight()
+			{
+				return this.end;
+			}
+
+			[SpecialName]
+			internal override bool IsReference()
+			{
+				return true;
+			}
+
+			[SpecialName]
+			internal bool IsRightBounded()
+			{
+				return this.isWholeColumn;
+			}
+
+			[SpecialName]
+			internal bool IsWholeRow()
+			{
+				return this.isWholeRow;
+			}
+
+			[SpecialName]
+			internal override bool IsMultiCell()
+			{
+				return true;
+			}
+
+			[SpecialName]
+			internal bool IsWholeSheet()
+			{
+				return this.isWholeColumn && this.isWholeRow;
+			}
+
+			[SpecialName]
+			internal CellRange GetBounds2()
+			{
+				return this.range;
+			}
+
+			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_42(ref A_0, SpreadsheetGear.ValueError.Name);
+			}
+
+			internal override void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			{
+				A_1.method_42(ref A_0, SpreadsheetGear.ValueError.Name);
+			}
+
+			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				this.WriteRangeToBuffer(ref A_0, ref A_1);
+			}
+
+			internal override void PushValue(ref CalcEngine.EvalState A_0)
+			{
+				// The range result is written into the current argument slot before that argument
+				// is popped and the state is reset.
+				this.WriteRangeToBuffer(ref A_0, ref A_0.struct69_0.method_50()[A_0.struct69_0.method_53()]);
+				A_0.PopArgument();
+				A_0.ResetState();
+			}
+
+			internal override FormulaNode CloneWith(NodeVisitor A_0)
+			{
+				return A_0.vmethod_9(this);
+			}
+
+			internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.EvalMode A_2)
+			{
+				FormulaNode.EvalResult result = A_0.CompareNodeLevel(A_0.get_Formula().class1299_0);
+				bool changed = false;
+				// Each method_178 call sees a different cell set in the row and column fields. The
+				// whole-sheet case adds an extra pass at the first column. The last pass spans A_1
+				// rows from RowBase.
+				A_0.ReferenceDepth = (A_0.RowEnd = this.range.Top() - 1);
+				if (this.IsWholeSheet())
+				{
+					A_0.ArgumentCount = (A_0.ColumnEnd = this.range.FirstColumn() - 1);
+					changed = A_0.get_Formula().method_178(ref A_0, null, A_2);
+				}
+				A_0.ArgumentCount = (A_0.ColumnEnd = A_0.CurrentRow());
+				changed |= A_0.get_Formula().method_178(ref A_0, null, A_2);
+				A_0.ReferenceDepth = A_0.RowBase();
+				A_0.RowEnd = A_0.ReferenceDepth + A_1 - 1;
+				A_0.ColumnEnd = (A_0.ArgumentCount = this.range.FirstColumn() - 1);
+				// When any pass reported a change, the mask is 0 and clears the result. Otherwise
+				// the result is ANDed with 3.
+				return result & (FormulaNode.EvalResult)(((changed |= A_0.get_Formula().method_178(ref A_0, null, A_2)) ? 0 : 3));
+			}
+
+			internal override void Accept(CalcEngine A_0)
+			{
+				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_15);
+			}
+
+			internal override void Register(ref CalcEngine.EvalState A_0)
+			{
+				A_0.PopArgument();
+				A_0.PushArgument(this);
+			}
+
+			internal override void Reset()
+			{
+			}
+
+			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			{
+				CalculationSettings settings = A_0.GetActiveCalculator();
+				A_2.method_35(settings.string_0);
+				A_2.method_18('(');
+				bool isR1C1 = A_0.ReferenceMode == SpreadsheetGear.ReferenceStyle.R1C1;
+				bool wholeSheet;
+				// The text has the form prefix(first,second). The first slot is written for
+				// whole-row or whole-sheet tables. The second slot holds the end cell for whole
+				// sheet, otherwise the start cell, and is left empty for whole-row tables. A slot
+				// whose cell is invalid prints #REF! instead.
+				if ((wholeSheet = this.IsWholeSheet()) || this.IsWholeRow())
+				{
+					if (this.startInvalid)
+					{
+						A_2.method_35(settings.method_51(SpreadsheetGear.ValueError.Ref));
+					}
+					else
+					{
+						A_0.Book.method_58(this.start, 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
+					}
+				}
+				A_2.method_18(settings.method_3());
+				if (wholeSheet || !this.IsWholeRow())
+				{
+					if (wholeSheet ? this.endInvalid : this.startInvalid)
+					{
+						A_2.method_35(settings.method_51(SpreadsheetGear.ValueError.Ref));
+					}
+					else
+					{
+						A_0.Book.method_58((wholeSheet ? this.end : this.start), 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
+					}
+				}
+				A_2.method_18(')');
+			}
+
+			/// <summary>
+			/// The rules by flags: without isWholeColumn the row is pinned to the top of the range.
+			/// With both flags the row is also pinned. With only isWholeColumn the column is pinned
+			/// to the first column instead. The caller's other coordinate is kept.
+			/// </summary>
+			internal CellPosition ClampStart(int A_0, int A_1)
+			{
+				if (!this.isWholeColumn)
+				{
+					A_0 = this.range.Top() - 1;
+				}
+				else if (this.isWholeRow)
+				{
+					A_0 = this.range.Top() - 1;
+				}
+				else
+				{
+					A_1 = this.range.FirstColumn() - 1;
+				}
+				return new CellPosition(A_0, A_1);
+			}
+
+			internal CellPosition GetRightEdge(int A_0, int A_1)
+			{
+				return new CellPosition(A_0, this.range.FirstColumn() - 1);
+			}
+
+			/// <summary>
+			/// The mirror of ClampStart: without isWholeColumn the column is pinned, with both
+			/// flags both are pinned, and with only isWholeColumn the row is pinned.
+			/// </summary>
+			internal CellPosition ClampEnd(int A_0, int A_1)
+			{
+				if (!this.isWholeColumn)
+				{
+					A_1 = this.range.FirstColumn() - 1;
+				}
+				else if (this.isWholeRow)
+				{
+					A_0 = this.range.Top() - 1;
+					A_1 = this.range.FirstColumn() - 1;
+				}
+				else
+				{
+					A_0 = this.range.Top() - 1;
+				}
+				return new CellPosition(A_0, A_1);
+			}
+
+			internal bool TryCalculate(ref CalcEngine.EvalState A_0, RunStore.RangeCursor A_1)
+			{
+				Worksheet2 sheet = A_1.method_76();
+				int row = A_1.method_55();
+				int column = A_1.method_58();
+				CalcEngine engine = A_0.Compiler;
+				bool wholeSheet = this.IsWholeSheet();
+				// A table with an invalid input cell is never calculated here and reports false.
+				if (this.startInvalid || this.endInvalid)
+				{
+					return false;
+				}
+				bool stopped;
+				try
+				{
+					// Row flags for the input columns are cleared for the duration and restored in
+					// finally from the lock states. A failure in CalculateRange must still reach
+					// that restore, or the flags would stay cleared.
+					sheet.SetRowFlag(this.start.Column(), false);
+					if (wholeSheet)
+					{
+						sheet.SetRowFlag(this.end.Column(), false);
+					}
+					this.CreateLock(ref A_0, sheet, this.ClampStart(row, column), this.start, out engine.struct61_0);
+					if (wholeSheet)
+					{
+						this.CreateLock(ref A_0, sheet, this.GetRightEdge(row, column), this.end, out engine.struct61_1);
+					}
+					stopped = this.CalculateRange(ref A_0, sheet, this.ClampEnd(row, column), A_1);
+				}
+				finally
+				{
+					// The state is read through method_2 before method_1 is called on it, because
+					// the restored flag is taken from the state as it was before the call.
+					bool startFlag = engine.struct61_0.method_2();
+					bool endFlag = false;
+					engine.struct61_0.method_1();
+					if (wholeSheet)
+					{
+						endFlag = engine.struct61_1.method_2();
+						engine.struct61_1.method_1();
+					}
+					sheet.SetRowFlag(this.start.Column(), startFlag);
+					if (wholeSheet)
+					{
+						sheet.SetRowFlag(this.end.Column(), endFlag);
+					}
+				}
+				return stopped;
+			}
+
+			private bool CalculateRange(ref CalcEngine.EvalState A_0, Worksheet2 A_1, CellPosition A_2, RunStore.RangeCursor A_3)
+			{
+				RunStore.RangeCursor cursor = A_1.method_27(A_2.Row(), A_2.Column());
+				// Pending work on the target cell is drained first. If a stop was requested
+				// meanwhile, true is returned and nothing is written.
+				if (!cursor.method_45() && cursor.method_70())
+				{
+					A_0.DrainChain(cursor);
+					if (A_0.Compiler.IsStopRequested())
+					{
+						return true;
+					}
+				}
+				A_0.struct67_0.method_1(A_1.method_26(A_2.Column()), A_2.Row()).method_92(ref A_0, ref A_3.method_50()[A_3.method_53()]);
+				// Clears the flag for the cursor's column after its value is written.
+				A_1.SetRowFlag(A_3.method_58(), false);
+				return false;
+			}
+
+			private void CreateLock(ref CalcEngine.EvalState A_0, Worksheet2 A_1, CellPosition A_2, CellPosition A_3, out FormulaNodes.CellRangeNode.ArrayState A_4)
+			{
+				A_4 = new CellRangeNode.ArrayState(A_1, A_2, A_3);
+			}
+
+			private void WriteRangeToBuffer(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			{
+				// Either invalid end makes the whole result #REF! without touching any cells.
+				if (this.startInvalid || this.endInvalid)
+				{
+					A_0.WriteResultOrError(ref A_1, SpreadsheetGear.ValueError.Ref);
+					return;
+				}
+				// Cells are applied only in phase 0 and when calculation is not SemiAutomatic. In
+				// any other case nothing is written and the node is not attached.
+				if ((int)A_0.Compiler.GetCalcPhase() == 0 && A_0.Book.method_0() != SpreadsheetGear.Calculation.SemiAutomatic)
+				{
+					if (!A_0.IsLocked())
+					{
+						int row = A_0.RowBase();
+						int column = A_0.CurrentRow();
+						this.ApplyCell(ref A_0, this.ClampStart(row, column));
+						if (this.IsWholeSheet())
+						{
+							this.ApplyCell(ref A_0, this.GetRightEdge(row, column));
+						}
+						this.ApplyCell(ref A_0, this.ClampEnd(row, column));
+						A_0.Compiler.AttachNode(A_0.struct69_0);
+						return;
+					}
+					object obj;
+					// When the state is locked, the cells are not applied and only the attach
+					// happens, under the pending-nodes lock so that concurrent attaches do not
+					// interleave.
+					Monitor.Enter(obj = A_0.Compiler.PendingNodes());
+					try
+					{
+						A_0.Compiler.AttachNode(A_0.struct69_0);
+					}
+					finally
+					{
+						Monitor.Exit(obj);
+					}
+				}
+			}
+
+			private void ApplyCell(ref CalcEngine.EvalState A_0, CellPosition A_1)
+			{
+				RunStore.RangeCursor cursor = A_0.get_Formula().method_27(A_1.Row(), A_1.Column());
+				if (!cursor.method_45())
+				{
+					int count = A_0.get_RowCount();
+					// With no rows on the stack the cursor handles itself through method_37.
+					// Otherwise a failed method_56 unwinds the ops back to the saved count.
+					if (count == 0)
+					{
+						cursor.method_37(ref A_0);
+						return;
+					}
+					A_0.struct67_0.method_5(cursor.method_54(), cursor.method_55());
+					if (!cursor.method_56(ref A_0))
+					{
+						A_0.UnwindOpsTo(count);
+					}
+				}
+			}
+		}
+	}

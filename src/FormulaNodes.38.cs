@@ -1,0 +1,970 @@
+#pragma warning disable CS0169, CS0649, IDE0049, IDE0051
+internal partial class FormulaNodes
+{
+	internal partial class NetworkDaysFunction : WeekendFunctionBase
+	{
+		private double AddWorkdays(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
+		{
+			bool			fValue2							= UseDate1904();
+			int				day_strt						= (int)A_1;
+			int				val_count						= (int)A_2;
+			// Only the start date is checked with smethod_7; the day count is bounded to plus or
+			// minus 2958465 instead. Any failure here, or an error already pending, gives #NUM and
+			// 0.
+			if (DateHelper.smethod_7(A_1, fValue2) && !(A_2 > 2958465.0) && !(A_2 < -2958465.0) && !A_0.HasError())
+			{
+				// A count of zero returns the start day unchanged, so no holiday list is read and
+				// no weekday walk is done.
+				if (val_count == 0)
+					return day_strt;
+				int				intPtr							= 0;
+				int				ptr								= -1;
+				int				count							= -1;
+				// method_10 here is paired with method_13 below, and every field saved in this
+				// block is put back before returning, so that a caller using the same accumulator
+				// finds its state as it left it.
+				A_0.struct49_0.method_10();
+				FormulaNode		savedNode						= A_0.struct49_0.class742_0;
+				IterationState.AccumulatorMode	savedMode		= A_0.struct49_0.enum148_0;
+				int				holidayStart					= A_0.struct49_0.method_28();
+				CharBuffer		savedPattern					= A_0.struct49_0.struct98_0;
+				bool			savedFlag						= A_0.struct49_0.bool_0;
+				if (A_5 != null && !A_5.method_3())
+				{
+					// The weekend pattern, mode and owning node are installed before PushArgument
+					// so the holiday values it collects are taken with this function's settings.
+					A_0.struct49_0.struct98_0			= A_3;
+					A_0.struct49_0.enum148_0			= IterationState.AccumulatorMode.const_0;
+					A_0.struct49_0.class742_0			= this;
+					A_0.struct49_0.bool_0				= false;
+					PushArgument(ref A_0, A_5);
+					if (!A_0.HasError() && A_0.struct49_0.method_28() > holidayStart)
+					{
+						// Only the holiday segment appended by this call, from holidayStart to the
+						// current end, is sorted; entries below holidayStart belong to outer
+						// callers.
+						IntrospectiveSort.SortDoubleSegment(A_0.struct49_0.method_27(), holidayStart, A_0.struct49_0.method_28() - holidayStart);
+						ptr								= A_0.struct49_0.method_28();
+						int				index			= holidayStart;
+						// This skips holidays that fall before the start day. In the backward
+						// direction count moves with index, starting at -1.
+						while (index < ptr && (int)A_0.struct49_0.method_27()[index] < day_strt)
+						{
+							if (val_count < 0) 
+								count++;
+							index++;
+						}
+						// For a forward walk, count becomes the first holiday after the start day,
+						// passing over one that falls on the start day itself. For a backward walk
+						// it becomes the last holiday before the start day.
+						if (index < ptr)
+						{
+							if (val_count < 0)
+								count			= index - 1;
+							else
+							{
+								count			= index;
+								if ((int)A_0.struct49_0.method_27()[index] == day_strt)
+									count++;
+							}
+						}
+						// If no holiday was found, ptr is set to -1 so that the forward loops
+						// below, which test count < ptr, never read the list.
+						if (count == -1)
+							ptr				= -1;
+					}
+				}
+				DateHelper		ConvFromCalendrical				= default(DateHelper);
+				ConvFromCalendrical.method_14(day_strt, fValue2);
+				int				DayOfWeek_Arg					= ConvFromCalendrical.method_16();
+				if (val_count > 0)
+				{
+					// The count is split into whole weeks and a remainder. An exact multiple keeps
+					// one week back as remainder so that the walk ends on a workday. For example,
+					// 10 with 5 workdays per week gives 1 week and 5 days, not 2 weeks and 0 days.
+					int				weeks						= val_count / A_4;
+					int				remaining					= val_count - weeks * A_4;
+					if (remaining == 0)
+					{
+						weeks--;
+						remaining					+= A_4;
+					}
+					// Counting starts the day after the start day, and the day-of-week index, 1 to
+					// 7, moves with it.
+					day_strt++;
+					if (++DayOfWeek_Arg >= 8)
+						DayOfWeek_Arg			= 1;
+					// The whole weeks are skipped in one step of 7 days each. Every holiday that
+					// falls inside the skipped span adds one day to the remainder.
+					intPtr						= day_strt + weeks * 7;
+					while (count < ptr)
+					{
+						if ((int)A_0.struct49_0.method_27()[count] > intPtr)
+							break;
+						count++;
+						remaining++;
+					}
+					// Beyond serial 2958465 the walk is not run, and the final range check below
+					// rejects the result.
+					if (intPtr <= 2958465)
+					{
+						while (remaining > 0)
+						{
+							// Only a day whose pattern character is '0' is a workday. A workday
+							// that matches the next holiday uses up that holiday instead of the
+							// remainder.
+							if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
+							{
+								if ((count < ptr) && ((int)A_0.struct49_0.method_27()[count] <= intPtr))
+									count++;
+								else if (--remaining <= 0)
+									break;
+							}
+							if (++DayOfWeek_Arg >= 8)
+								DayOfWeek_Arg		= 1;
+							intPtr++;
+						}
+					}
+				}
+				else
+				{
+					// The backward walk mirrors the forward one on the absolute count, moving down
+					// one day and one weekday index at a time.
+					val_count					= -val_count;
+					int				weeks						= val_count / A_4;
+					int				remaining					= val_count - weeks * A_4;
+					if (remaining == 0)
+					{
+						weeks--;
+						remaining					+= A_4;
+					}
+					day_strt--;
+					if (--DayOfWeek_Arg <= 0)
+						DayOfWeek_Arg			= 7;
+					intPtr						= day_strt - weeks * 7;
+					if (count > -1)
+					{
+						while (count >= holidayStart)
+						{
+							if ((int)A_0.struct49_0.method_27()[count] <= intPtr)
+								break;
+							count--;
+							remaining++;
+						}
+					}
+					// The walk is not run below serial 0, and the final range check below rejects
+					// the result.
+					if (intPtr >= 0)
+					{
+						while (remaining > 0)
+						{
+							if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
+							{
+								if ((count >= 0) && ((int)A_0.struct49_0.method_27()[count] >= intPtr))
+									count--;
+								else if (--remaining <= 0)
+									break;
+							}
+							if (--DayOfWeek_Arg <= 0)
+								DayOfWeek_Arg		= 7;
+							intPtr--;
+						}
+					}
+				}
+				// The saved state is restored in the reverse order it was installed. method_29
+				// trims the holiday values back to holidayStart.
+				A_0.struct49_0.bool_0			= savedFlag;
+				A_0.struct49_0.struct98_0		= savedPattern;
+				A_0.struct49_0.method_29(holidayStart);
+				A_0.struct49_0.enum148_0		= savedMode;
+				A_0.struct49_0.class742_0		= savedNode;
+				A_0.struct49_0.method_13();
+
+				// A result outside the valid date range becomes #NUM with 0.
+				if (DateHelper.smethod_5(intPtr, fValue2))
+					return							intPtr;
+				A_0.set_Error(SpreadsheetGear.ValueError.Num);
+				return								0;
+			}
+			A_0.set_Error(SpreadsheetGear.ValueError.Num);
+			return								0;
+		}
+	}
+
+	internal class NetworkDaysIntlFunction : WeekendFunctionBase
+	{
+		internal NetworkDaysIntlFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3, bool A_4) : 
+			base(A_0, A_1, A_2, A_3, A_4)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			// Arguments are start date, end date, an optional weekend code or pattern, and
+			// optional holidays. With 2 arguments the default is "0000011", which has 5 workdays.
+			if (CheckCountRange(ref A_0, 2, 4))
+			{
+				int				workdaysPerWeek					= 5;
+				CharBuffer		weekendPattern					= new CharBuffer("0000011");
+				if (ArgumentCount() > 2)
+				{
+					// One level is pushed for the weekend argument. A_1 receives the holidays, and
+					// only the weekend level is popped below.
+					A_0.PushLevel();
+					ResultWriter	weekendArg						= A_0.CurrentNode2();
+					// A node that returns a number is emitted into the slot; any other node is
+					// bound to it.
+					if (arguments[2].ReturnsNumber())
+						arguments[2].Emit(ref A_0, weekendArg);
+					else
+						arguments[2].BindTo(ref A_0, weekendArg);
+					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
+					if (A_0.IsErrorFree())
+						weekendPattern						= weekendArg.method_16();
+					if (ArgumentCount() == 4)
+					{
+						if (arguments[3].ReturnsNumber())
+							arguments[3].Emit(ref A_0, A_1);
+						else
+							arguments[3].BindTo(ref A_0, A_1);
+					}
+				}
+				// The end date is only read when an argument count is 4; otherwise the holidays
+				// argument passed is null.
+				StoreResult(ref A_0, EvaluateValue(ref A_0, arguments[0]), EvaluateValue(ref A_0, arguments[1]), weekendPattern, workdaysPerWeek, ArgumentCount() == 4 ? A_1 : null, A_1);
+				if (ArgumentCount() > 2)
+					A_0.PopLevel();
+			}
+		}
+		internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			if (IsInline() || A_0.get_IsRecursive())
+			{
+				if (CheckCountRange(ref A_0, 2, 4))
+				{
+					bool			savedIterating					= A_0.TakeFlag();
+					int				ptr								= A_0.get_SlotIndex();
+					bool			hasReference					= false;
+					// Each argument is evaluated into its own slot above ptr. If the weekend
+					// argument (index 2) turns out to be a reference, the range path is used
+					// instead of the direct BindTo.
+					for (int i = 0; i < ArgumentCount(); i++)
+					{
+						A_0.PushLevel();
+						ResultWriter	result						= A_0.CurrentNode2();
+						FormulaNode		argument					= arguments[i];
+						if (argument.ReturnsNumber())
+							argument.Emit(ref A_0, result);
+						else
+							argument.BindTo(ref A_0, result);
+						if (IsArgumentReference(i) && method_58(ref A_0, argument, result))
+							hasReference					= true;
+					}
+					if (A_0.IsErrorFree())
+					{
+						if (hasReference)
+						{
+							EvaluateRangeArgs(ref A_0, ptr + 1);
+							A_1.CopyFrom(ref A_0, A_0.get_Slots()[ptr + 1], false);
+						}
+						else
+							this.BindTo(ref A_0, A_1);
+					}
+					else
+						A_1.method_1(A_0.get_Error());
+					// All levels pushed in the loop are popped, whatever the outcome, and the
+					// iterating flag is put back.
+					A_0.PopLevels(A_0.get_SlotIndex() - ptr);
+					A_0.set_IsIterating(savedIterating);
+				}
+				else
+					A_1.method_42(ref A_0, A_0.get_Error());
+			}
+			else
+				BindTo(ref A_0, A_1);
+		}
+		internal override bool IsArgumentReference(int A_0)
+		{
+			// Only the weekend argument at index 2 is treated as a possible reference.
+			return A_0 == 2;
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 2, 4))
+			{
+				int				workdaysPerWeek					= 5;
+				CharBuffer		weekendPattern					= new CharBuffer("0000011");
+				if (ArgumentCount() >= 3)
+				{
+					// In this path the arguments are already in consecutive slots from A_1: start,
+					// end, weekend, holidays.
+					ResultWriter	weekendArg						= A_0.get_Slots()[A_1 + 2];
+					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
+					if (A_0.IsErrorFree())
+						weekendPattern						= weekendArg.method_16();
+				}
+				StoreResult(ref A_0, EvaluateNumber(ref A_0, A_0.get_Slots()[A_1]), EvaluateNumber(ref A_0, A_0.get_Slots()[A_1 + 1]), weekendPattern, workdaysPerWeek, ArgumentCount() == 4 ? A_0.get_Slots()[A_1 + 3] : null, A_2);
+			}
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 2, 4))
+			{
+				ResultWriter	holidays						= null;
+				int				workdaysPerWeek					= 5;
+				CharBuffer		weekendPattern					= new CharBuffer("0000011");
+				if (ArgumentCount() > 2)
+				{
+					A_0.PushLevel();
+					ResultWriter	weekendArg						= A_0.CurrentNode2();
+					if (arguments[2].ReturnsNumber())
+						arguments[2].Emit(ref A_0, weekendArg);
+					else
+						arguments[2].BindTo(ref A_0, weekendArg);
+					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
+					if (A_0.IsErrorFree())
+						weekendPattern						= weekendArg.method_16();
+					if (ArgumentCount() == 4)
+					{
+						A_0.PushLevel();
+						holidays								= A_0.CurrentNode2();
+						if (arguments[3].ReturnsNumber())
+							arguments[3].Emit(ref A_0, holidays);
+						else
+							arguments[3].BindTo(ref A_0, holidays);
+					}
+				}
+				A_1.method_114(ref A_0, CountWorkdaysBetween(ref A_0, EvaluateValue(ref A_0, arguments[0]), EvaluateValue(ref A_0, arguments[1]), weekendPattern, workdaysPerWeek, holidays));
+				// This pops the weekend level and, with 4 arguments, the holidays level. With 2
+				// arguments nothing was pushed.
+				A_0.PopLevels(ArgumentCount() - 2);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckCountRange(ref A_0, 2, 4))
+			{
+				ResultWriter	holidays						= null;
+				int				workdaysPerWeek					= 5;
+				CharBuffer		weekendPattern					= new CharBuffer("0000011");
+				if (ArgumentCount() > 2)
+				{
+					A_0.PushLevel();
+					ResultWriter	weekendArg					= A_0.CurrentNode2();
+					if (arguments[2].ReturnsNumber())
+						arguments[2].Emit(ref A_0, weekendArg);
+					else
+						arguments[2].BindTo(ref A_0, weekendArg);
+					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
+					if (A_0.IsErrorFree())
+						weekendPattern						= weekendArg.method_16();
+					if (ArgumentCount() == 4)
+					{
+						A_0.PushLevel();
+						holidays								= A_0.CurrentNode2();
+						if (arguments[3].ReturnsNumber())
+							arguments[3].Emit(ref A_0, holidays);
+						else
+							arguments[3].BindTo(ref A_0, holidays);
+					}
+				}
+				double		YIELD			= CountWorkdaysBetween(ref A_0, EvaluateValue(ref A_0, arguments[0]), EvaluateValue(ref A_0, arguments[1]), weekendPattern, workdaysPerWeek, holidays);
+				A_0.PopLevels(ArgumentCount() - 2);
+				return YIELD;
+			}
+			return 0;
+		}
+		private void StoreResult(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5, ResultSink A_6)
+		{
+			A_6.method_15(CountWorkdaysBetween(ref A_0, A_1, A_2, A_3, A_4, A_5));
+		}
+		private double CountWorkdaysBetween(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
+		{
+			bool			fValue2							= UseDate1904();
+			int				startDay						= (int)A_1;
+			int				endDay							= (int)A_2;
+			// Both dates must pass smethod_7, otherwise the result is #NUM with 0.
+			if (DateHelper.smethod_7(A_1, fValue2) && DateHelper.smethod_7(A_2, fValue2) && !A_0.HasError())
+			{
+				bool			flag							= false;
+				// The dates are swapped so the count always runs forward, and the sign is restored
+				// at the end. For example, end before start by 6 workdays gives -6.
+				if (endDay < startDay)
+				{
+					int				swap							= endDay;
+					endDay									= startDay;
+					startDay								= swap;
+					flag									= true;
+				}
+				DateHelper		date							= default(DateHelper);
+				date.method_14(startDay, fValue2);
+				// Whole weeks each add A_4 workdays. Then the start day and the leftover days up
+				// to endDay are checked one by one, so both ends count. For example, Monday to
+				// Friday of the same week with the default pattern gives 0*5 + 1 + 4 = 5.
+				int				val								= (endDay - startDay) / 7;
+				int				val_count						= val * A_4;
+				if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[date.method_16()]) == '0')
+					val_count++;
+				int				day								= startDay + val * 7;
+				while (endDay > day)
+				{
+					day++;
+					date.method_14(day, fValue2);
+					if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[date.method_16()]) == '0')
+						val_count++;
+				}
+				if (A_5 != null && !A_5.method_3())
+				{
+					A_0.struct49_0.method_10();
+					FormulaNode		savedNode						= A_0.struct49_0.class742_0;
+					IterationState.AccumulatorMode	savedMode		= A_0.struct49_0.enum148_0;
+					int				holidayStart					= A_0.struct49_0.method_28();
+					int				savedStart						= A_0.struct49_0.int_6;
+					int				savedEnd						= A_0.struct49_0.int_7;
+					CharBuffer		savedPattern					= A_0.struct49_0.struct98_0;
+					bool			savedFlag						= A_0.struct49_0.bool_0;
+					// The date bounds and bool_0 = true are set before PushArgument so that the
+					// holiday values gathered can be limited to this range and pattern.
+					A_0.struct49_0.int_6						= startDay;
+					A_0.struct49_0.int_7						= endDay;
+					A_0.struct49_0.bool_0						= true;
+					A_0.struct49_0.struct98_0					= A_3;
+					A_0.struct49_0.enum148_0					= IterationState.AccumulatorMode.const_0;
+					A_0.struct49_0.class742_0					= this;
+					PushArgument(ref A_0, A_5);
+					
+					if (!A_0.HasError() && A_0.struct49_0.method_28() > holidayStart)
+					{
+						IntrospectiveSort.SortDoubleSegment(A_0.struct49_0.method_27(), holidayStart, A_0.struct49_0.method_28() - holidayStart);
+						int				holidayEnd					= A_0.struct49_0.method_28();
+						int				distinct					= 0;
+						// Equal values are adjacent after sorting, so each distinct holiday is
+						// subtracted only once.
+						for (int index = holidayStart; index < holidayEnd; index++)
+						{
+							if (index == holidayStart || A_0.struct49_0.method_27()[index] != A_0.struct49_0.method_27()[index - 1])
+								distinct++;
+						}
+						val_count							-= distinct;
+					}
+					A_0.struct49_0.int_6						= savedStart;
+					A_0.struct49_0.int_7						= savedEnd;
+					A_0.struct49_0.bool_0						= savedFlag;
+					A_0.struct49_0.struct98_0					= savedPattern;
+					A_0.struct49_0.method_29(holidayStart);
+					A_0.struct49_0.enum148_0					= savedMode;
+					A_0.struct49_0.class742_0					= savedNode;
+					A_0.struct49_0.method_13();
+				}
+				if (flag)
+					val_count							= -val_count;
+				// ValidateNumber is applied to the signed count before it is returned.
+				return							A_0.ValidateNumber(val_count);
+			}
+			A_0.set_Error(SpreadsheetGear.ValueError.Num);
+			return							0;
+		}
+	}
+
+	internal class FloorFunction : ArgumentCheckedFunctionBase
+	{
+		internal FloorFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			// A divisor given in a slot falls back to 0, while an evaluated argument falls back to
+			// 1. A single argument uses 1.
+			if (CheckCountRange(ref A_0, 1, 2) && !A_0.HasError())
+				A_2.method_15(RoundDownToMultiple(ref A_0, FormulaNodes.GetContextValue(ref A_0, A_0.get_Slots()[A_1]), ArgumentCount() == 2 ? FormulaNodes.GetContextValueFallback(ref A_0, A_0.get_Slots()[A_1 + 1], 0d) : 1d));
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 1, 2))
+			{
+				if (!A_0.HasError())
+					A_1.method_114(ref A_0, RoundDownToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d));
+				else
+					A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			return CheckCountRange(ref A_0, 1, 2) ? RoundDownToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d) : 0;
+		}
+		private double RoundDownToMultiple(ref CalcEngine.EvalState A_0, double A_1, double A_2)
+		{
+			if (!A_0.HasError())
+			{
+				// The sign of the divisor is ignored. smethod_0 rounds the quotient, and the
+				// result is scaled back by the divisor. For example, 7.5 with divisor -2 gives
+				// quotient 3.75, then 3 times 2, which is 6.
+				A_2							= System.Math.Abs( A_2);
+				double			rounded							= global::MathHelper.RoundingHelper.smethod_0(A_1 / A_2);
+				if (rounded != 0)
+				{
+					rounded					*= A_2;
+					double			magnitude						= System.Math.Abs(rounded);
+					// If the product overflows to infinity, the code falls through to the error
+					// branch.
+					if (magnitude <= double.MaxValue)
+					{
+						// A magnitude below the smallest normal double, 2.2250738585072014e-308,
+						// returns 0 instead of a denormal value.
+						if (magnitude >= 2.2250738585072014e-308)
+							return					rounded;
+						return					0;
+					}
+				}
+				// A zero result is an error only when both the number and the divisor are nonzero,
+				// which is the case after an overflow. A zero number, or a zero divisor, returns 0
+				// with no error.
+				if (A_1 != 0 && A_2 != 0)
+					A_0.set_Error((SpreadsheetGear.ValueError)(A_2 == 0 ? 2 : 6));
+			}
+			return							0;
+		}
+	}
+
+	internal class CeilingFunction : ArgumentCheckedFunctionBase
+	{
+		internal CeilingFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{ }
+
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1) => A_1.method_15(ReadDouble(ref A_0));
+
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 1, 2) && !A_0.HasError())
+				A_2.method_15(RoundUpToMultiple(ref A_0, FormulaNodes.GetContextValue(ref A_0, A_0.get_Slots()[A_1]), ArgumentCount() == 2 ? FormulaNodes.GetContextValueFallback(ref A_0, A_0.get_Slots()[A_1 + 1], 0d) : 1d));
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 1, 2))
+			{
+				if (!A_0.HasError())
+					A_1.method_114(ref A_0, RoundUpToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d));
+				else
+					A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0) => CheckCountRange(ref A_0, 1, 2) ? RoundUpToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d) : 0;
+	
+		private double RoundUpToMultiple(ref CalcEngine.EvalState A_0, double A_1, double A_2)
+		{
+			if (!A_0.HasError())
+			{
+				// This mirrors RoundDownToMultiple but uses smethod_1 on the quotient. An overflow
+				// here returns 0 and sets no error.
+				A_2							= System.Math.Abs( A_2);
+				double			rounded							= global::MathHelper.RoundingHelper.smethod_1(A_1 / A_2);
+				if (rounded != 0)
+				{
+					rounded					*= A_2;
+					double			magnitude						= System.Math.Abs(rounded);
+					if (magnitude <= double.MaxValue)
+					{
+						if (magnitude >= 2.2250738585072014e-308)
+							return					rounded;
+						return					0;
+					}
+				}
+			}
+			return							0;
+		}
+	}
+
+	/// <summary>
+	/// This type only checks the argument count, 3 to 255, and then reports #NAME. The Begin and
+	/// Put handlers ignore their input.
+	/// </summary>
+	internal class UnimplementedThreeOrMoreFunction : DateFunctionBase
+	{
+		internal UnimplementedThreeOrMoreFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
+		{
+		}
+		internal override void Begin(ref CalcEngine.EvalState A_0)
+		{
+		}
+		internal override void PutBoolean(ref CalcEngine.EvalState A_0, bool A_1)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 3, 255))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 3, 255))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckCountRange(ref A_0, 3, 255))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return								GetZeroValue(ref A_0, 0);
+			}
+			return								0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+		private double GetZeroOffset(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	/// <summary>
+	/// Exactly 1 argument is allowed. A correct count reports #NAME, and a wrong count leaves the
+	/// error set by CheckExactCount.
+	/// </summary>
+	internal class UnimplementedSingleArgFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedSingleArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckExactCount(ref A_0, 1))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckExactCount(ref A_0, 1))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckExactCount(ref A_0, 1))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	/// <summary>
+	/// The argument count must be 3 or 4. A valid call still reports #NAME and returns 0.
+	/// </summary>
+	internal class UnimplementedThreeOrFourArgFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedThreeOrFourArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 3, 4))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 3, 4))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckCountRange(ref A_0, 3, 4))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	/// <summary>
+	/// The argument count must be 2 or 3. A valid call still reports #NAME and returns 0.
+	/// </summary>
+	internal class UnimplementedTwoToThreeArgFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedTwoToThreeArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 2, 3))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 2, 3))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckCountRange(ref A_0, 2, 3))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	/// <summary>
+	/// Exactly 3 arguments are allowed. A valid call still reports #NAME and returns 0.
+	/// </summary>
+	internal class UnimplementedThreeArgFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedThreeArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckExactCount(ref A_0, 3))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckExactCount(ref A_0, 3))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckExactCount(ref A_0, 3))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	internal class UnimplementedThreeOrFourArgAltFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedThreeOrFourArgAltFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 3, 4))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 3, 4))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckCountRange(ref A_0, 3, 4))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	/// <summary>
+	/// The argument count must be 2 to 5. A valid call still reports #NAME and returns 0.
+	/// </summary>
+	internal class UnimplementedTwoToFiveArgFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedTwoToFiveArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 2, 5))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 2, 5))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckCountRange(ref A_0, 2, 5))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	internal class UnimplementedSingleArgAltFunction : ArgumentCheckedFunctionBase
+	{
+		internal UnimplementedSingleArgAltFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckExactCount(ref A_0, 1))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckExactCount(ref A_0, 1))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (CheckExactCount(ref A_0, 1))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return							GetZeroValue(ref A_0, 0);
+			}
+			return							0;
+		}
+		private double GetZeroValue(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0;
+		}
+	}
+
+	internal partial class NumericFunction : ArgumentCheckedFunctionBase
+	{
+		internal NumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
+			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(ReadDouble(ref A_0));
+		}
+		/// <summary>
+		/// With 1 to 255 arguments the result is #NAME.
+		/// </summary>
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			if (CheckCountRange(ref A_0, 1, 255))
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+		}
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (CheckCountRange(ref A_0, 1, 255))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+				A_0.WriteResult(ref A_1);
+		}
+	}
+}

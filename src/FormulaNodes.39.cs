@@ -1,0 +1,1130 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+internal partial class FormulaNodes
+{
+	internal partial class NumericFunction : ArgumentCheckedFunctionBase
+	{
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			// When the count check returns true, the result is a #NAME? error with a zero value;
+			// otherwise the result is plain zero.
+			if (this.CheckCountRange(ref A_0, 1, 255))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return this.ComputeFallback(ref A_0, 0);
+			}
+			return 0.0;
+		}
+
+		private double ComputeFallback(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0.0;
+		}
+	}
+
+	internal class LimitedNumericFunction : ArgumentCheckedFunctionBase
+	{
+		internal LimitedNumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		{
+		}
+
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		{
+			A_1.method_15(this.ReadDouble(ref A_0));
+		}
+
+		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		{
+			// Here the argument count may be 1 to 5, where NumericFunction allows up to 255.
+			if (this.CheckCountRange(ref A_0, 1, 5))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+			}
+		}
+
+		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		{
+			if (this.CheckCountRange(ref A_0, 1, 5))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				A_0.WriteResult(ref A_1);
+			}
+			else
+			{
+				A_0.WriteResult(ref A_1);
+			}
+		}
+
+		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
+		{
+			if (this.CheckCountRange(ref A_0, 1, 5))
+			{
+				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				return this.ComputeFallback(ref A_0, 0);
+			}
+			return 0.0;
+		}
+
+		private double ComputeFallback(ref CalcEngine.EvalState A_0, int A_1)
+		{
+			return 0.0;
+		}
+	}
+
+	[DefaultMember("Item")]
+	internal sealed partial class ExternalLink : PooledItem<ExternalLink, ExternalLink.ExternalLinkCollection>, IKeyedSet<ExternalLink>
+	{
+		[DefaultMember("Item")]
+		internal sealed partial class ExternalLinkCollection : PooledItem<ExternalLink, ExternalLink.ExternalLinkCollection>.LocalPool
+		{
+			/// <summary>
+			/// Duplicates are allowed, so equal links can be held more than once without Swap
+			/// rejecting them.
+			/// </summary>
+			internal ExternalLinkCollection(Workbook2 A_0) : base(A_0, 0) {
+				this.AllowDuplicates = true;
+			}
+
+			internal ExternalLink FindLink(FormulaCursor A_0)
+			{
+				Class1224 finder = new Class1224();
+				finder.struct103_0 = A_0;
+				finder.class733_0 = null;
+				finder.class733_1 = null;
+				this.ForEachUnordered(new Action<ExternalLink>(finder.method_0));
+				// A match from the first slot wins over the second; when neither slot is set the
+				// result is null.
+				if (finder.class733_0 == null)
+				{
+					return finder.class733_1;
+				}
+				return finder.class733_0;
+			}
+
+			internal void InsertSheetInAll(Workbook2 A_0, int A_1)
+			{
+				Class1225 action = new Class1225();
+				action.class720_0 = A_0;
+				action.int_0 = A_1;
+				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
+			}
+
+			internal void MoveSheetInAll(Workbook2 A_0, int A_1, int A_2)
+			{
+				Class1226 action = new Class1226();
+				action.class720_0 = A_0;
+				action.int_0 = A_1;
+				action.int_1 = A_2;
+				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
+			}
+
+			internal void RemoveSheetInAll(Workbook2 A_0, int A_1, int A_2)
+			{
+				Class1227 action = new Class1227();
+				action.class720_0 = A_0;
+				action.int_0 = A_1;
+				action.int_1 = A_2;
+				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
+			}
+
+			internal void BeginUpdateAll()
+			{
+				this.ForEachUnordered(be.nw ?? (be.nw = new Action<ExternalLink>(be.nv.method_0)));
+			}
+
+			internal bool AnyLinkNeedsUpdate()
+			{
+				Class1228 check = new Class1228();
+				check.class1182_0 = this;
+				check.bool_0 = false;
+				this.ForEachUnordered(new Action<ExternalLink>(check.method_0));
+				return check.bool_0;
+			}
+
+			internal void EndUpdateAll()
+			{
+				// The pool is reset before each link ends its update.
+				this.OnReset();
+				this.ForEachUnordered(be.nx ?? (be.nx = new Action<ExternalLink>(be.nv.method_1)));
+			}
+
+			internal void ResetAll2()
+			{
+				this.ResetAll();
+				this.ForEachUnordered(be.ny ?? (be.ny = new Action<ExternalLink>(be.nv.method_2)));
+			}
+
+			internal ExternalLink AddDdeLink(Class1243 A_0)
+			{
+				ExternalLink link = this.Take();
+				link.SetLinkSource(A_0);
+				return this.Swap(link);
+			}
+
+			internal ExternalLink AddWorkbookLink(Workbook2 A_0, bool A_1, bool A_2, bool A_3, bool A_4)
+			{
+				ExternalLink link = this.Take();
+				link.LoadLink(null, A_0, A_1, A_2, A_3, A_4);
+				return this.Swap(link);
+			}
+
+			internal ExternalLink AddLinkCopy(ExternalLink A_0)
+			{
+				ExternalLink link = this.Take();
+				if (A_0.HasLinkSource())
+				{
+					link.SetLinkSource(A_0.linkSource.method_0());
+				}
+				else
+				{
+					Workbook2 book = A_0.LinkedBook();
+					PathSplitter reference = A_0.GetBookReference();
+					// A link from another registry, or one with no open book, is looked up again
+					// by path in this registry, so the copy binds to a book open here when there
+					// is one.
+					if (book == null || A_0.Registry() != this.GetRegistry())
+					{
+						book = this.GetRegistry().method_31(reference.DirectoryBuffer());
+						if (book != null)
+						{
+							reference = book.method_30();
+						}
+					}
+					// The attached flag is set only when the resolved book is this collection's
+					// own manager, and auto-update is carried over only in that case.
+					bool flag = book == link.Manager();
+					link.LoadLink(reference.Path(), book, flag, flag && A_0.AutoUpdate(), A_0.KeepAlive(), false);
+				}
+				ExternalLink result = this.Swap(link);
+				// Sheet links are copied only when Swap returned a link with no sheet links yet,
+				// so a link that already has them is not overwritten.
+				if (result.Count2() == 0u)
+				{
+					result.CopySheetLinks(A_0);
+				}
+				return result;
+			}
+
+			internal override ExternalLink CreateValue()
+			{
+				return new ExternalLink(this);
+			}
+
+			internal void RefreshAllCaches()
+			{
+				this.ForEachUnordered(be.nz ?? (be.nz = new Action<ExternalLink>(be.nv.method_3)));
+			}
+
+			internal void LoadLinkCollection(ElementReader A_0)
+			{
+				Class1229 reader = new Class1229();
+				reader.class1182_0 = this;
+				reader.class2_0 = A_0;
+				reader.class2_0.method_14(new ReaderCallback(reader.method_0));
+			}
+
+			internal void WriteAllLinks(ElementWriter2 A_0)
+			{
+				Class1230 writer = new Class1230();
+				writer.class576_0 = A_0;
+				// The counter starts at 1, and the closing element is written only when the
+				// callback changed it, so no end tag is written when nothing was opened.
+				writer.int_0 = 1;
+				base.ForEachValue(new Action<ExternalLink>(writer.method_0));
+				if (writer.int_0 != 1)
+				{
+					writer.class576_0.method_59();
+				}
+			}
+
+			internal void LoadExternalLinks(ElementReader A_0)
+			{
+				Class1231 reader = new Class1231();
+				reader.class1182_0 = this;
+				reader.class2_0 = A_0;
+				reader.class2_0.method_32();
+				reader.class2_0.method_19("externalLink", NameScope.string_8, new ReaderCallback(reader.method_0));
+			}
+
+			internal void LoadOleLinks(ElementReader A_0)
+			{
+				Class1232 reader = new Class1232();
+				reader.class2_0 = A_0;
+				reader.class1243_0 = new Class1243();
+				reader.class2_0.method_10(new ReaderCallback(reader.method_0));
+				ExternalLink link = this.Take();
+				link.SetLinkSource(reader.class1243_0);
+				// The link is registered under the result of Swap, and its cache is read from that
+				// same instance.
+				reader.class2_0.method_62().class1247_0.class1246_5.method_2(link = this.Swap(link));
+				link.GetOrCreateCacheData().method_26(reader.class2_0);
+			}
+
+			internal void LoadDdeLinks(ElementReader A_0)
+			{
+				Class1233 reader = new Class1233();
+				reader.class2_0 = A_0;
+				reader.class1243_0 = new Class1243();
+				reader.class1243_0.bool_0 = true;
+				reader.class2_0.method_10(new ReaderCallback(reader.method_0));
+				ExternalLink link = this.Take();
+				link.SetLinkSource(reader.class1243_0);
+				reader.class2_0.method_62().class1247_0.class1246_5.method_2(link = this.Swap(link));
+				link.GetOrCreateCacheData().method_28(reader.class2_0);
+			}
+
+			internal void LoadExternalLinkPart(ElementReader A_0)
+			{
+				Class1234 reader = new Class1234();
+				reader.class2_0 = A_0;
+				string attribute = reader.class2_0.method_4().GetAttribute("id", NameScope.string_9);
+				SpreadsheetGear.IO.Packaging.IPackageRelationship packageRelationship = reader.class2_0.method_67(attribute);
+				string text = packageRelationship.GetExternalTarget();
+				string relationshipType;
+				if ((relationshipType = packageRelationship.RelationshipType) != null)
+				{
+					if (relationshipType == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath" || relationshipType == "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlLibrary")
+					{
+						if (text.StartsWith("file:///"))
+						{
+							text = text.Substring(8);
+						}
+						else if (text.StartsWith("/"))
+						{
+							string fullName = this.GetManager().FullName;
+							if (fullName != null && fullName.Length > 2 && fullName[1] == ':')
+							{
+								char c = this.GetClock().method_49(fullName[0]);
+								if (c >= 'A' && c <= 'Z')
+								{
+									text = fullName.Substring(0, 2) + text;
+								}
+							}
+							text = text.Replace('/', '\\');
+						}
+					}
+					else if (relationshipType != "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing" && relationshipType == "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlStartup")
+					{
+						text = this.GetRegistry().StartupPath + text;
+					}
+				}
+				// The link is filled before Swap so that Swap can compare it by path and flags
+				// against links already held and return an existing equivalent one.
+				reader.class733_0 = this.Take();
+				reader.class733_0.LoadLink(text, null, false, false, false, false);
+				// The result of Swap, not the taken item, is registered and kept for the callback,
+				// because Swap may hand back a different, equivalent link.
+				reader.class2_0.method_62().class1247_0.class1246_5.method_2(reader.class733_0 = this.Swap(reader.class733_0));
+				reader.class2_0.method_15(new ReaderCallback(reader.method_0));
+			}
+		}
+		internal const char SentinelChar = '\u0003';
+
+		private AreaReference.ItemSetDeltaRecord linkCache;
+
+		private bool autoUpdate;
+
+		private bool keepAlive;
+
+		private bool isAttached;
+
+		private PathSplitter bookReference;
+
+		private Class1243 linkSource;
+
+		private ExternalLink.SelectionItem[] sheetLinks;
+
+		private Workbook2 linkedBook;
+
+		private static ExternalLink.SelectionItem[] emptySheetLinks = new ExternalLink.SelectionItem[0];
+
+		internal ExternalLink(ExternalLink.ExternalLinkCollection A_0) : base(A_0)
+		{
+			this.sheetLinks = ExternalLink.emptySheetLinks;
+		}
+
+		internal ExternalLink.SelectionItem GetSheetLinkAt(int A_0)
+		{
+			return this.sheetLinks[A_0];
+		}
+
+		internal ExternalLink.SelectionItem FindSheetLink(FormulaCursor A_0)
+		{
+			int position = A_0.GetPosition();
+			ExternalLink.SelectionItem[] items = this.sheetLinks;
+			for (int j = 0; j < items.Length; j++)
+			{
+				ExternalLink.SelectionItem item = items[j];
+				CharBuffer name = item.method_7();
+				if (A_0.TryMatchText(ref name))
+				{
+					if (A_0.IsEnd())
+					{
+						return item;
+					}
+					A_0.SetPosition(position);
+				}
+			}
+			return null;
+		}
+
+		internal Class1243 LinkSource()
+		{
+			return this.linkSource;
+		}
+
+		internal AreaReference.ItemSetDeltaRecord CacheData()
+		{
+			return this.linkCache;
+		}
+
+		internal bool HasOpenBook()
+		{
+			return this.GetBookReference() != null && this.GetBookReference().HasDirectory();
+		}
+
+		internal bool AutoUpdate()
+		{
+			return this.autoUpdate;
+		}
+
+		internal bool HasBookReference()
+		{
+			return this.bookReference != null;
+		}
+
+		internal bool IsDdeLink()
+		{
+			return this.linkSource != null && this.linkSource.method_12();
+		}
+
+		internal bool HasLinkSource()
+		{
+			return this.linkSource != null;
+		}
+
+		internal bool IsOleLink()
+		{
+			return this.linkSource != null && this.linkSource.bool_0;
+		}
+
+		internal bool KeepAlive()
+		{
+			return this.keepAlive;
+		}
+
+		internal bool IsAttached()
+		{
+			return this.isAttached;
+		}
+
+		internal override ExternalLink GetItem()
+		{
+			return this;
+		}
+
+		internal PathSplitter GetBookReference()
+		{
+			if (this.bookReference == null)
+			{
+				return null;
+			}
+			return this.bookReference;
+		}
+
+		/// <summary>
+		/// Sheet-link arrays are never null here; the constructor and ClearState set them to a
+		/// shared empty array.
+		/// </summary>
+		internal int SheetCount()
+		{
+			return this.sheetLinks.Length;
+		}
+
+		internal Workbook2 LinkedBook()
+		{
+			return this.linkedBook;
+		}
+
+		/// <summary>
+		/// Only links to the given book change; links to other books ignore sheet inserts.
+		/// </summary>
+		internal void InsertSheet(Workbook2 A_0, int A_1)
+		{
+			if (this.linkedBook == A_0)
+			{
+				// The array grows by one, with the new slot at the insert position, and every
+				// later item gets its index moved up by one to match its new slot.
+				ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[this.sheetLinks.Length + 1];
+				if (A_1 != 0)
+				{
+					ArrayUtil.smethod_9(this.sheetLinks, 0, array, 0, A_1);
+				}
+				array[A_1] = new ExternalLink.SelectionItem(this, A_0.method_35(A_1), A_1);
+				for (int i = A_1 + 1; i < array.Length; i++)
+				{
+					ExternalLink.SelectionItem item = this.sheetLinks[i - 1];
+					item.method_6(i);
+					array[i] = item;
+				}
+				this.sheetLinks = array;
+			}
+		}
+
+		/// <summary>
+		/// Items between the two positions shift one step toward the old position, then the moved
+		/// item goes into the target slot. Moving from 1 to 3 shifts items 2 and 3 down to slots 1
+		/// and 2. The array keeps its length.
+		/// </summary>
+		internal void MoveSheet(Workbook2 A_0, int A_1, int A_2)
+		{
+			if (this.linkedBook == A_0)
+			{
+				ExternalLink.SelectionItem moved = this.sheetLinks[A_1];
+				int num = Math.Sign(A_2 - A_1);
+				int num2 = A_1;
+				while (num2 != A_2)
+				{
+					ExternalLink.SelectionItem next = this.sheetLinks[num2 + num];
+					next.method_6(num2);
+					this.sheetLinks[num2] = next;
+					num2 += num;
+				}
+				moved.method_6(A_2);
+				this.sheetLinks[A_2] = moved;
+			}
+		}
+
+		internal void RemoveSheets(Workbook2 A_0, int A_1, int A_2)
+		{
+			if (this.linkedBook == A_0)
+			{
+				// The range from the first to the last index, both included, is removed: taking
+				// 1..2 from 5 items leaves 3. Every remaining item is then given its new slot
+				// index.
+				ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[this.sheetLinks.Length - (A_2 - A_1 + 1)];
+				if (A_1 != 0)
+				{
+					ArrayUtil.smethod_9(this.sheetLinks, 0, array, 0, A_1);
+				}
+				if (A_2 + 1 < this.sheetLinks.Length)
+				{
+					ArrayUtil.smethod_9(this.sheetLinks, A_2 + 1, array, A_1, this.sheetLinks.Length - (A_2 + 1));
+				}
+				this.sheetLinks = array;
+				for (int i = 0; i < array.Length; i++)
+				{
+					array[i].method_6(i);
+				}
+			}
+		}
+
+		internal override void Reset()
+		{
+			base.Reset();
+			this.ClearState();
+		}
+
+		/// <summary>
+		/// Each sheet link is cleared before the array goes back to the shared empty array, so
+		/// released links keep no sheets.
+		/// </summary>
+		private void ClearState()
+		{
+			this.linkCache = null;
+			this.bookReference = null;
+			this.linkSource = null;
+			for (int i = 0; i < this.sheetLinks.Length; i++)
+			{
+				this.sheetLinks[i].method_0();
+			}
+			this.sheetLinks = ExternalLink.emptySheetLinks;
+			this.linkedBook = null;
+			this.autoUpdate = (this.keepAlive = (this.isAttached = false));
+		}
+
+		internal override void Attach(ExternalLink A_0)
+		{
+		}
+
+		/// <summary>
+		/// The reference depth, argument count and row and column ends are saved and put back
+		/// before each later sheet, so every sheet in the range starts from the same state. The
+		/// range includes both ends.
+		/// </summary>
+		internal void EvaluateSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		{
+			int depth = A_0.ReferenceDepth;
+			int argumentCount = A_0.ArgumentCount;
+			int rowEnd = A_0.RowEnd;
+			int columnEnd = A_0.ColumnEnd;
+			this.GetSheetLinkAt(A_1).method_11(ref A_0);
+			while (++A_1 <= A_2)
+			{
+				A_0.ReferenceDepth = depth;
+				A_0.ArgumentCount = argumentCount;
+				A_0.RowEnd = rowEnd;
+				A_0.ColumnEnd = columnEnd;
+				this.GetSheetLinkAt(A_1).method_11(ref A_0);
+			}
+		}
+
+		/// <summary>
+		/// Links with a source never match a book reference. Attached links match on their flags
+		/// only, without comparing books.
+		/// </summary>
+		internal bool MatchesReference(PathSplitter A_0, Workbook2 A_1, bool A_2, bool A_3, bool A_4)
+		{
+			return !this.HasLinkSource() && this.isAttached == A_2 && (A_2 || this.SameBook(this.linkedBook, this.bookReference, A_1, A_0)) && this.autoUpdate == A_3 && this.KeepAlive() == A_4;
+		}
+
+		/// <summary>
+		/// Open books are compared as objects when both sides have one; otherwise paths are
+		/// compared by directory text.
+		/// </summary>
+		internal bool SameBook(Workbook2 A_0, PathSplitter A_1, Workbook2 A_2, PathSplitter A_3)
+		{
+			if (A_0 != null)
+			{
+				if (A_2 != null)
+				{
+					return A_0 == A_2;
+				}
+				return A_0.method_91(A_3.DirectoryBuffer(), false);
+			}
+			else
+			{
+				if (A_2 != null)
+				{
+					return A_2.method_91(A_1.DirectoryBuffer(), false);
+				}
+				return Workbook2.smethod_2(this.Registry(), A_1.DirectoryBuffer(), A_3.DirectoryBuffer(), false);
+			}
+		}
+
+		/// <summary>
+		/// Book links hash on the book, or on the path when no book is open, mixed with the three
+		/// flags. Source links use the source's own hash, so IsEquivalentTo and this hash agree on
+		/// the same fields.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			int num = 7;
+			if (this.linkedBook != null)
+			{
+				num = Hashing.Mix2(num, ((IdentifiedObject)this.linkedBook).GetBaseHashCode());
+			}
+			else
+			{
+				if (this.bookReference != null)
+				{
+					num = this.bookReference.DirectoryBuffer().method_84();
+					return Hashing.Mix4(num, this.isAttached ? 11 : 17, this.autoUpdate ? 19 : 23, this.keepAlive ? 29 : 31);
+				}
+				return this.linkSource.GetHashCode();
+			}
+			return Hashing.Mix4(num, this.isAttached ? 11 : 17, this.autoUpdate ? 19 : 23, this.keepAlive ? 29 : 31);
+		}
+
+		internal bool IsEquivalentTo(ExternalLink A_0)
+		{
+			if (this.HasLinkSource())
+			{
+				return A_0.HasLinkSource() && this.linkSource.method_1(A_0.linkSource, this.Clock());
+			}
+			return !A_0.HasLinkSource() && this.MatchesReference(A_0.bookReference, A_0.linkedBook, A_0.IsAttached(), A_0.autoUpdate, A_0.keepAlive);
+		}
+
+		bool IKeyedSet<ExternalLink>.IsEquivalentTo(ExternalLink A_0)
+		{
+			return this.IsEquivalentTo(A_0);
+		}
+
+		internal void BeginUpdate()
+		{
+			if (this.linkCache != null)
+			{
+				this.linkCache.method_8();
+			}
+		}
+
+		internal void EndUpdate()
+		{
+			if (this.linkCache != null)
+			{
+				this.linkCache.method_9();
+			}
+		}
+
+		internal void RefreshSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		{
+			this.GetSheetLinkAt(A_1).method_12(ref A_0);
+			while (++A_1 <= A_2)
+			{
+				this.GetSheetLinkAt(A_1).method_12(ref A_0);
+			}
+		}
+
+		internal ExternalLink.SelectionItem GetSheetLink(Worksheet2 A_0)
+		{
+			return this.sheetLinks[A_0.Index];
+		}
+
+		internal void SetLinkSource(Class1243 A_0)
+		{
+			this.linkSource = A_0;
+			this.MarkDirty();
+		}
+
+		/// <summary>
+		/// A book from another registry is kept only by its name, and its sheet names are taken
+		/// later when no sheets resolve.
+		/// </summary>
+		internal void LoadLink(string A_0, Workbook2 A_1, bool A_2, bool A_3, bool A_4, bool A_5)
+		{
+			Workbook2 otherBook = null;
+			if (A_1 != null && A_1.class1348_0 != this.Registry())
+			{
+				A_0 = A_1.Name;
+				otherBook = A_1;
+				A_1 = null;
+			}
+			if (A_1 != null)
+			{
+				this.bookReference = A_1.method_30();
+			}
+			else
+			{
+				this.bookReference = new PathSplitter();
+				this.bookReference.Path(A_0);
+			}
+			this.linkedBook = A_1;
+			this.autoUpdate = A_3;
+			this.keepAlive = A_4;
+			this.isAttached = A_2;
+			this.MarkDirty();
+			if (A_5)
+			{
+				this.RefreshSheetLinks();
+				if (this.SheetCount() == 0 && this.HasBookReference() && otherBook != null)
+				{
+					this.InitializeSheetLinks(otherBook);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The flags byte is used as the sheet cursor, and it never starts below the first sheet.
+		/// On each next sheet the row and column go back to the start of the area.
+		/// </summary>
+		internal bool SearchSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2, ResultWriter A_3)
+		{
+			if (A_3.Flags < A_1)
+			{
+				A_3.Flags = (byte)A_1;
+			}
+			while (this.GetSheetLinkAt((int)A_3.Flags).method_20(ref A_0, A_3))
+			{
+				if (A_3.Flags == A_2)
+				{
+					return true;
+				}
+				A_3.Flags += 1;
+				A_3.Row = A_3.FirstRow;
+				A_3.Column = A_3.ColStart;
+			}
+			return false;
+		}
+
+		internal AreaReference.ItemSetDeltaRecord GetOrCreateCacheData()
+		{
+			if (this.linkCache == null)
+			{
+				this.linkCache = new AreaReference.ItemSetDeltaRecord(this);
+			}
+			return this.linkCache;
+		}
+
+		internal void ClearSheetCaches()
+		{
+			ExternalLink.SelectionItem[] array = this.sheetLinks;
+			for (int i = 0; i < array.Length; i++)
+			{
+				array[i].method_17();
+			}
+		}
+
+		internal void LoadSheetLinks(ElementReader A_0)
+		{
+			Class1241 reader = new Class1241();
+			reader.class733_0 = this;
+			reader.class2_0 = A_0;
+			reader.list_0 = new List<ExternalLink.SelectionItem>();
+			reader.class2_0.method_14(new ReaderCallback(reader.method_0));
+			this.sheetLinks = reader.list_0.ToArray();
+		}
+
+		internal void LoadLinkReferences(ElementReader A_0)
+		{
+			Class1242 reader = new Class1242();
+			reader.class733_0 = this;
+			reader.class2_0 = A_0;
+			reader.class2_0.method_14(new ReaderCallback(reader.method_0));
+		}
+
+		internal void WriteExternalLink(ElementWriter2 A_0)
+		{
+			A_0.method_3().WriteStartElement("externalLink", NameScope.string_8);
+			if (this.IsDdeLink())
+			{
+				this.WriteDdeLink(A_0);
+			}
+			else if (this.IsOleLink())
+			{
+				this.WriteOleLink(A_0);
+			}
+			else
+			{
+				this.WriteExternalBook(A_0);
+			}
+			A_0.method_59();
+		}
+
+		internal void WriteDdeLink(ElementWriter2 A_0)
+		{
+			A_0.method_46("ddeLink");
+			this.linkSource.method_9(A_0);
+			this.linkCache.method_27(A_0);
+			A_0.method_59();
+		}
+
+		internal void WriteOleLink(ElementWriter2 A_0)
+		{
+			A_0.method_46("oleLink");
+			this.linkSource.method_10(A_0);
+			this.linkCache.method_29(A_0);
+			A_0.method_59();
+		}
+
+		internal void WriteExternalBook(ElementWriter2 A_0)
+		{
+			A_0.method_3().WriteStartElement("externalBook");
+			string text = A_0.method_9();
+			string text2 = this.GetBookReference().Path();
+			if (this.HasOpenBook())
+			{
+				string startupPath = this.Registry().StartupPath;
+				// A path under the startup folder is written relative to it with the startup
+				// relationship type, which matches how it is read back.
+				if (startupPath.Length > 0 && text2.StartsWith(startupPath))
+				{
+					text2 = text2.Substring(startupPath.Length);
+					A_0.method_12(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlStartup", text);
+				}
+				else
+				{
+					text2 = ElementWriter2.smethod_1(text2, this.Manager().FullName);
+					A_0.method_12(text2, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath", text);
+				}
+			}
+			else
+			{
+				A_0.method_12(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing", text);
+			}
+			A_0.method_3().WriteAttributeString("xmlns", "r", null, NameScope.string_9);
+			A_0.method_3().WriteAttributeString("r", "id", null, text);
+			if (this.SheetCount() != 0)
+			{
+				A_0.method_46("sheetNames");
+				for (int i = 0; i < this.SheetCount(); i++)
+				{
+					A_0.method_46("sheetName");
+					A_0.method_29("val", this.GetSheetLinkAt(i).method_7());
+					A_0.method_59();
+				}
+				A_0.method_59();
+			}
+			if (this.linkCache != null)
+			{
+				this.linkCache.method_31(A_0);
+			}
+			// A sheetDataSet element is opened only when at least one sheet has data, and each
+			// sheetData entry carries the sheet's index as its sheetId.
+			if (this.Manager().SaveLinkValues)
+			{
+				bool flag = false;
+				for (int j = 0; j < this.SheetCount(); j++)
+				{
+					WorksheetBase sheet = this.GetSheetLinkAt(j).method_4();
+					if (sheet != null)
+					{
+						if (!flag)
+						{
+							A_0.method_46("sheetDataSet");
+							flag = true;
+						}
+						A_0.method_46("sheetData");
+						A_0.method_20("sheetId", j);
+						sheet.method_68(A_0);
+						A_0.method_59();
+					}
+				}
+				if (flag)
+				{
+					A_0.method_59();
+				}
+			}
+			A_0.method_59();
+		}
+
+		internal override void OnReleased()
+		{
+			this.ClearState();
+		}
+
+		/// <summary>
+		/// The pool index is released and restored around the change because the hash depends on
+		/// the book. Dependent books are updated only once per detach pass, which the ref flag
+		/// tracks.
+		/// </summary>
+		internal void DetachFromBook(Workbook2 A_0, ref bool A_1)
+		{
+			if (this.linkedBook == A_0)
+			{
+				uint num = this.ReleaseAll();
+				if (!A_1)
+				{
+					A_0.method_56().class1265_0.struct84_0.UpdateLinks(this.Manager(), A_0);
+					A_1 = true;
+				}
+				this.bookReference = new PathSplitter();
+				this.bookReference.Path(A_0.FullName);
+				this.linkedBook = null;
+				for (int i = 0; i < this.sheetLinks.Length; i++)
+				{
+					this.sheetLinks[i].method_15(null);
+				}
+				if (this.linkCache != null)
+				{
+					this.linkCache.method_23(A_0);
+				}
+				this.Restore(num);
+			}
+		}
+
+		/// <summary>
+		/// Sheets are searched from the first to the last index, both included, and the search
+		/// stops at the first one that succeeds. A link with no open book always gives false.
+		/// </summary>
+		internal bool FindMatchingSheet(ref CalcEngine.EvalState A_0, int A_1, int A_2, FormulaNode A_3, EvalMode A_4)
+		{
+			if (this.LinkedBook() != null)
+			{
+				while (!this.GetSheetLinkAt(A_1).method_9().method_178(ref A_0, A_3, A_4))
+				{
+					if (++A_1 > A_2)
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+			return false;
+		}
+
+		internal void PrecalculateSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		{
+			int depth = A_0.ReferenceDepth;
+			int argumentCount = A_0.ArgumentCount;
+			int rowEnd = A_0.RowEnd;
+			int columnEnd = A_0.ColumnEnd;
+			this.GetSheetLinkAt(A_1).method_22(ref A_0);
+			while (++A_1 <= A_2)
+			{
+				A_0.ReferenceDepth = depth;
+				A_0.ArgumentCount = argumentCount;
+				A_0.RowEnd = rowEnd;
+				A_0.ColumnEnd = columnEnd;
+				this.GetSheetLinkAt(A_1).method_22(ref A_0);
+			}
+		}
+
+		/// <summary>
+		/// Sheet links are kept by object identity first, then by name. A link at the same index
+		/// with the same sheet keeps its slot and is not marked as changed; any other placement
+		/// marks the link updated.
+		/// </summary>
+		internal void RefreshSheetLinks()
+		{
+			if (this.HasBookReference())
+			{
+				var updated = false;
+				if (this.IsAttached() == false && this.linkedBook == null) {
+					var newBook = this.Registry().method_31(this.bookReference.DirectoryBuffer());
+					// A newly resolved book changes the hash, so the item is released and restored
+					// around the change.
+					if (newBook != null) {
+						var prevIndex = this.ReleaseAll();
+						this.bookReference = newBook.method_30();
+						this.linkedBook = newBook;
+						this.Restore(prevIndex);
+						newBook.class1348_0.class724_0.RecalculateDirty2();
+					}
+				}
+				if (this.linkedBook != null)
+				{
+					int count = this.linkedBook.Sheets.Count;
+					var newLinkSheets = this.sheetLinks;
+					var oldLinkSheets = newLinkSheets;
+					int oldCount = oldLinkSheets.Length;
+
+					if (count != oldCount) {
+						newLinkSheets = new ExternalLink.SelectionItem[count];
+					}
+
+					int foundSheets = 0;
+
+					for (int i = 0; i < count; i++)
+					{
+						var sheet = this.linkedBook.method_35(i);
+
+						ExternalLink.SelectionItem linkSheet;
+						if (i < oldCount)
+						{
+							linkSheet = oldLinkSheets[i];
+							if (linkSheet != null)
+							{
+								if (sheet == linkSheet.method_9())
+								{
+									// A match was found at the same index. No update is required.
+									oldLinkSheets[i] = null;
+									newLinkSheets[i] = linkSheet;
+									foundSheets++;
+									continue;
+								}
+								else if (linkSheet.method_9() == null && sheet.IsSameCellText(linkSheet.method_7()))
+								{
+									// Name matches but Sheet is null and used to be a match.
+									oldLinkSheets[i] = null;
+									newLinkSheets[i] = linkSheet;
+									linkSheet.method_15(sheet);
+									foundSheets++;
+									continue;
+								}
+							}
+							updated = true;
+						}
+
+						// The first time a mismatch occurs, a fresh array is made and the matched
+						// prefix is copied into it. The prefix slots in the old array are then
+						// cleared so the later search skips them.
+						if (newLinkSheets == oldLinkSheets)
+						{
+							newLinkSheets = new ExternalLink.SelectionItem[count];
+							if (i != 0)
+							{
+								ArrayUtil.smethod_8(oldLinkSheets, newLinkSheets, i);
+								for (int k = 0; k < i; k++) {
+									oldLinkSheets[k] = null;
+								}
+							}
+						}
+
+						ExternalLink.SelectionItem linkSheet2;
+						for (int j = 0; j < oldCount; j++)
+						{
+							linkSheet2 = oldLinkSheets[j];
+							if (linkSheet2 != null)
+							{
+								if (sheet == linkSheet2.method_9())
+								{
+									oldLinkSheets[j] = null;
+									linkSheet2.method_6(i);
+									newLinkSheets[i] = linkSheet2;
+									foundSheets++;
+									break;
+								}
+								else if (sheet.IsSameCellText(linkSheet2.method_7()))
+								{
+									oldLinkSheets[j] = null;
+									linkSheet2.method_6(i);
+									newLinkSheets[i] = linkSheet2;
+									linkSheet2.method_15(sheet);
+									foundSheets++;
+									break;
+								}
+							}
+						}
+
+						if (newLinkSheets[i] == null)
+						{
+							newLinkSheets[i] = new ExternalLink.SelectionItem(this, sheet, i);
+						}
+					}
+
+					this.sheetLinks = newLinkSheets;
+					// Old sheet links left unmatched get index -1 and cause the manager to be
+					// notified.
+					if (foundSheets < oldCount)
+					{
+						for (int i = 0; i < oldLinkSheets.Length; i++) {
+							var linkSheet = oldLinkSheets[i];
+							if (linkSheet != null) {
+								linkSheet.method_6(-1);
+								updated = true;
+							}
+						}
+					}
+					if (updated)
+					{
+						this.Manager().method_155();
+					}
+				}
+				else if (this.sheetLinks != null)
+				{
+					foreach (var ls in this.sheetLinks)
+						ls.method_15(null);
+				}
+				if (this.CacheData() != null)
+				{
+					this.CacheData().method_25();
+				}
+			}
+		}
+
+		internal void CopySheetLinks(ExternalLink A_0)
+		{
+			if (this.HasBookReference())
+			{
+				this.RefreshSheetLinks();
+				if (sheetLinks.Length == 0)
+				{
+					int num = A_0.SheetCount();
+					ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[num];
+					for (int i = 0; i < num; i++)
+					{
+						array[i] = new ExternalLink.SelectionItem(this, A_0.GetSheetLinkAt(i).method_7(), i);
+					}
+					this.sheetLinks = array;
+				}
+			}
+		}
+
+		internal void InitializeSheetLinks(Workbook2 A_0)
+		{
+			int num = A_0.method_67();
+			ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[num];
+			for (int i = 0; i < num; i++)
+			{
+				array[i] = new ExternalLink.SelectionItem(this, A_0.method_35(i).method_141(), i);
+			}
+			this.sheetLinks = array;
+		}
+
+		internal void OnLoaded()
+		{
+		}
+	}
+}

@@ -1,0 +1,396 @@
+using System;
+using System.IO;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using SpreadsheetGear.Charts;
+using SpreadsheetGear.Drawing;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Drawing.Text;
+
+/// <summary>
+/// GDI+ implementation of view metrics: measures text and builds shape paths, drawing through a
+/// Graphics that may be a private 1x1 bitmap.
+/// </summary>
+internal class GdiRenderer : ViewMetrics
+{
+  private System.Drawing.Graphics graphics;
+  private Bitmap bitmap;
+  internal static readonly StringFormat MeasureStringFormat = new StringFormat()
+  {
+    FormatFlags = StringFormatFlags.MeasureTrailingSpaces
+  };
+  internal static readonly StringFormat NoWrapStringFormat = new StringFormat()
+  {
+    FormatFlags = StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap | StringFormatFlags.NoClip
+  };
+  internal static readonly StringFormat LineLimitStringFormat = new StringFormat()
+  {
+    FormatFlags = StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.LineLimit
+  };
+  /// <summary>
+  /// Same one-way truncation switch as the one in BrushFill, kept separately.
+  /// </summary>
+  private static bool truncateLongText;
+
+  internal System.Drawing.Graphics GetGraphics() => this.graphics;
+
+  /// <summary>
+  /// Only three view modes are accepted; any other throws.
+  /// </summary>
+  internal override void ApplyViewMode(DrawingTypes.ViewMode mode)
+  {
+    switch (mode)
+    {
+      case DrawingTypes.ViewMode.const_2:
+      case DrawingTypes.ViewMode.const_5:
+      case DrawingTypes.ViewMode.const_6:
+        break;
+      default:
+        throw new InvalidOperationException("Unsupported image type: " + mode.ToString());
+    }
+  }
+
+  internal override ShapeRenderer CreateLayout() => (ShapeRenderer) new MatrixTransform();
+
+  internal override void Reset()
+  {
+    base.Reset();
+    // Graphics is disposed only when this class made its own bitmap; a Graphics passed to
+    // SetGraphics stays with the caller.
+    if (this.bitmap == null)
+      return;
+    this.bitmap.Dispose();
+    this.bitmap = (Bitmap) null;
+    if (this.graphics == null)
+      return;
+    this.graphics.Dispose();
+    this.graphics = (System.Drawing.Graphics) null;
+  }
+
+  internal override int GetColorIndex(SpreadsheetGear.Color.KnownColor knownColor)
+  {
+    return SpreadsheetGear.Drawing.Color.GetDrawingColor(knownColor).ToArgb();
+  }
+
+  internal System.Drawing.Font GetFont(CellFormat format) => this.GetFontHolder(format).GetFont();
+
+  internal CachedFont GetFontHolder(CellFormat format)
+  {
+    // The cached holder is reused only if it matches the current scale and is a CachedFont;
+    // otherwise it is disposed and replaced.
+    if (format.method_28() is FontHolderBase holder)
+    {
+      if (holder.method_0() == this.ScaleFactor() && holder.GetType() == typeof (CachedFont))
+        return holder as CachedFont;
+      holder.Dispose();
+    }
+    CachedFont font = new CachedFont(this, format);
+    format.method_29((FontHolderBase) font);
+    return font;
+  }
+
+  internal override int MeasureWidth(ElementKind kind, CellFormat format)
+  {
+    int width = this.GetFontHolder(format).GetHeight();
+    switch (kind)
+    {
+      case ElementKind.const_3:
+        width += 20;
+        break;
+      case ElementKind.const_21:
+        width += 30;
+        break;
+    }
+    return width;
+  }
+
+  internal override PictureHandle CreatePictureHandle(SpreadsheetGear.Shapes.IPictureFormat pictureFormat)
+  {
+    System.Drawing.Image image = SpreadsheetGear.Drawing.Image.GetImage(pictureFormat);
+    return image == null ? (PictureHandle) null : (PictureHandle) new ImageHolder(image);
+  }
+
+  internal override bool TryReadBounds(
+    byte[] data,
+    out float x,
+    out float y,
+    out float width,
+    out float height,
+    out float horizontalResolution,
+    out float verticalResolution)
+  {
+    using (MemoryStream memoryStream = new MemoryStream(data))
+    {
+      using (System.Drawing.Imaging.Metafile metafile = new System.Drawing.Imaging.Metafile((Stream) memoryStream))
+      {
+        GraphicsUnit pageUnit = GraphicsUnit.Display;
+        // Bounds are read in display units; the return value is always true, and bad data throws
+        // instead.
+        RectangleF bounds = metafile.GetBounds(ref pageUnit);
+        x = bounds.X;
+        y = bounds.Y;
+        width = bounds.Width;
+        height = bounds.Height;
+        horizontalResolution = metafile.HorizontalResolution;
+        verticalResolution = metafile.VerticalResolution;
+      }
+    }
+    return true;
+  }
+
+  internal override DrawingSurface CreateCanvas() => this.CreatePathShape(new GraphicsPath());
+
+  internal override DrawingSurface CreateAutoShape(SpreadsheetGear.Shapes.AutoShapeType shapeType)
+  {
+    return this.CreatePathShape(ShapeGeometry.CreateShapeOutline(shapeType));
+  }
+
+  internal override DrawingSurface CreateFilledAutoShape(
+    SpreadsheetGear.Shapes.AutoShapeType shapeType,
+    bool filled)
+  {
+    return this.CreatePathShape(ShapeGeometry.CreateArcPath(shapeType, filled));
+  }
+
+  internal override DrawingSurface CreateShape(SpreadsheetGear.Shapes.ShapeType shapeType)
+  {
+    return this.CreatePathShape(ShapeGeometry.CreateLinePath(shapeType));
+  }
+
+  internal override void GetPictureCrop(
+    SpreadsheetGear.Shapes.IPictureFormat pictureFormat,
+    out float width,
+    out float height,
+    out float horizontalResolution,
+    out float verticalResolution)
+  {
+    // GetImage may return null, in which case this throws.
+    using (System.Drawing.Image image = SpreadsheetGear.Drawing.Image.GetImage(pictureFormat))
+    {
+      width = (float) image.Width;
+      height = (float) image.Height;
+      horizontalResolution = image.HorizontalResolution;
+      verticalResolution = image.VerticalResolution;
+    }
+  }
+
+  internal override byte[] ConvertImage(byte[] data)
+  {
+    // The whole encoded image is re-saved as PNG regardless of the input format.
+    using (System.Drawing.Image image = System.Drawing.Image.FromStream((Stream) new MemoryStream(data)))
+    {
+      ChunkStream2 output = new ChunkStream2();
+      image.Save((Stream) output, ImageFormat.Png);
+      return output.ToArray();
+    }
+  }
+
+  internal override void ApplyPageSetup(SpreadsheetGear.IPageSetup pageSetup)
+  {
+    Worksheet2.PageSetup2 setup = pageSetup as Worksheet2.PageSetup2;
+    using (PrintDocument printDocument = new PrintDocument())
+    {
+      PageSettings defaultPageSettings = printDocument.DefaultPageSettings;
+      setup.SetOrientation(defaultPageSettings.Landscape ? SpreadsheetGear.PageOrientation.Landscape : SpreadsheetGear.PageOrientation.Portrait);
+      setup.PaperKind = (SpreadsheetGear.PaperSize) defaultPageSettings.PaperSize.Kind;
+      PrinterResolution printerResolution = defaultPageSettings.PrinterResolution;
+      setup.HorizontalDpi = (ushort) printerResolution.X;
+      // Vertical dpi is set only when it differs from horizontal.
+      if ((int) printerResolution.X == (int) printerResolution.Y)
+        return;
+      setup.VerticalDpi = (ushort) printerResolution.Y;
+    }
+  }
+
+  internal double GetMaxCharWidth(string text, int count, System.Drawing.Font font)
+  {
+    double maxWidth = 0.0;
+    for (int charIndex = 0; charIndex < count; ++charIndex)
+    {
+      DoublePoint size = this.MeasureFormatted(text[charIndex].ToString(), font, 0.0, GdiRenderer.NoWrapStringFormat);
+      // Widest single character times 1.5, used for stacked vertical text. Example: widest glyph 8
+      // gives 12.
+      maxWidth = Math.Max(maxWidth, (double) size.X() * 1.5);
+    }
+    return maxWidth;
+  }
+
+  internal override void ApplyWorkbook(Workbook2 workbook, bool flag, int value)
+  {
+    // A 1x1 bitmap is enough to provide a Graphics for measuring without a real device.
+    this.bitmap = new Bitmap(1, 1);
+    System.Drawing.Graphics bitmapGraphics = System.Drawing.Graphics.FromImage((System.Drawing.Image) this.bitmap);
+    this.SetGraphics(workbook, bitmapGraphics, flag, value);
+  }
+
+  internal void SetGraphics(Workbook2 workbook, System.Drawing.Graphics graphics, bool flag, int value)
+  {
+    this.graphics = graphics;
+    this.graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
+    this.Initialize(workbook, flag, value, graphics.DpiX, graphics.DpiY);
+  }
+
+  internal void InitializeFor(Worksheet2 worksheet, System.Drawing.Graphics graphics, bool flag, int value)
+  {
+    this.SetGraphics(worksheet.class720_0, graphics, flag, value);
+    worksheet.method_120((ViewMetrics) this);
+  }
+
+  internal override void RenderChart(IChart chart)
+  {
+    new ChartRendererFactory(chart).method_0((ViewMetrics) this);
+  }
+
+  internal override void MeasureText(ElementKind kind, string text, CellFormat format, out double width, out double height)
+  {
+    DoublePoint size = this.MeasureString2(text, this.GetFont(format));
+    width = (double) size.X();
+    height = (double) size.Y();
+  }
+
+  internal override void MeasureWrappedText(
+    ElementKind kind,
+    string text,
+    CellFormat format,
+    double maxWidth,
+    out double width,
+    out double height)
+  {
+    DoublePoint size = this.MeasureStringWrapped(text, this.GetFont(format), maxWidth);
+    width = (double) size.X();
+    height = (double) size.Y();
+  }
+
+  internal override DoublePoint MeasureRuns(
+    ElementKind kind,
+    CharBuffer.TextRun[] runs,
+    ref CharBuffer buffer,
+    CellFormat2 format,
+    double maxWidth)
+  {
+    DoublePoint size = DoublePoint.struct137_0;
+    CellFormat cellFormat = format.method_27();
+    int rotation = (int) format.method_47();
+    int runIndex = 0;
+    int start = 0;
+    int end = buffer.method_15();
+    while (start < end)
+    {
+      // The length taken is at least the rest of the buffer, so the whole remaining text is
+      // measured as one segment.
+      int length = Math.Max((runIndex < runs.Length ? runs[runIndex].method_2() : end) - start, end - start);
+      string segment = buffer.method_107(start, length);
+      double segmentWidth;
+      double segmentHeight;
+      // Rotation 255 means stacked text: widths take the maximum and heights add up; otherwise
+      // widths add and heights take the maximum.
+      if (rotation == (int) byte.MaxValue)
+      {
+        this.MeasureLabel(kind, segment, cellFormat, out segmentWidth, out segmentHeight);
+        if (segmentWidth > size.X())
+          size.X(segmentWidth);
+        size.Y(size.Y() + segmentHeight);
+      }
+      else
+      {
+        this.MeasureWrappedText(kind, segment, cellFormat, maxWidth, out segmentWidth, out segmentHeight);
+        size.X(size.X() + segmentWidth);
+        if (segmentHeight > size.Y())
+          size.Y(segmentHeight);
+      }
+      start += length;
+      // The next segment uses the format of the run just passed.
+      cellFormat = runs[runIndex].method_0();
+      ++runIndex;
+    }
+    this.RotateIfValid(rotation, ref size);
+    return size;
+  }
+
+  internal override void DrawShape(ShapeElement shape)
+  {
+  }
+
+  internal override void MeasureLabel(
+    ElementKind kind,
+    string text,
+    CellFormat format,
+    out double width,
+    out double height)
+  {
+    int length = text.Length;
+    System.Drawing.Font font = this.GetFont(format);
+    width = this.GetMaxCharWidth(text, length, font);
+    // Stacked text is one line per character, so height is line height times character count.
+    height = (double) font.GetHeight(this.GetGraphics()) * (double) length;
+  }
+
+  internal DoublePoint MeasureString2(string text, System.Drawing.Font font)
+  {
+    return this.MeasureStringWrapped(text, font, 0.0);
+  }
+
+  internal DoublePoint MeasureStringWrapped(string text, System.Drawing.Font font, double maxWidth)
+  {
+    return this.MeasureFormatted(text, font, maxWidth, GdiRenderer.MeasureStringFormat);
+  }
+
+  internal DoublePoint MeasureFormatted(
+    string text,
+    System.Drawing.Font font,
+    double maxWidth,
+    StringFormat format)
+  {
+    DoublePoint size;
+    while (true)
+    {
+      try
+      {
+        if (!GdiRenderer.truncateLongText || text.Length <= 32000)
+        {
+          // A maxWidth of 0 means no wrapping width.
+          size = ShapeGeometry.FromSizeF(this.GetGraphics().MeasureString(text, font, (int) maxWidth, format));
+          break;
+        }
+      }
+      catch
+      {
+        if (GdiRenderer.truncateLongText)
+          throw;
+      }
+      text = text.Substring(0, 32000);
+      GdiRenderer.truncateLongText = true;
+    }
+    return size;
+  }
+
+  internal DoublePoint MeasureStringInBox(
+    string text,
+    System.Drawing.Font font,
+    double width,
+    double height,
+    StringFormat format,
+    out int charactersFitted,
+    out int linesFilled)
+  {
+    SizeF layoutArea = new SizeF((float) width, (float) height);
+    return ShapeGeometry.FromSizeF(this.GetGraphics().MeasureString(text, font, layoutArea, format, out charactersFitted, out linesFilled));
+  }
+
+  internal override bool IsSupported() => false;
+
+  internal override void DrawFrame(
+    DrawingSurface surface,
+    IntRectangle bounds,
+    float angle,
+    bool flipX,
+    bool flipY)
+  {
+    GraphicsPath path = ShapeGeometry.GetPath(surface);
+    System.Drawing.Rectangle rectangle = ShapeGeometry.ToRectangle(bounds);
+    ShapeGeometry.ApplyTransform(path, rectangle, angle, flipX, flipY);
+  }
+
+  private DrawingSurface CreatePathShape(GraphicsPath path) => (DrawingSurface) new PathShape(path);
+}

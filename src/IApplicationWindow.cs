@@ -1,0 +1,178 @@
+using SpreadsheetGear;
+using SpreadsheetGear.Commands;
+using SpreadsheetGear.Shapes;
+
+/// <summary>
+/// The main spreadsheet window contract: active and current objects, selection, editing, clipboard,
+/// printing, scrolling and locking.
+/// </summary>
+internal interface IApplicationWindow : ISynchronizedInvoke
+{
+    IRange ActiveCell                           { get; }
+    CommandManager ActiveCommandManager         { get; }
+    ISheet ActiveSheet                          { get; set; }
+    int ActiveTabIndex                          { get; set; }
+    /// <summary>
+    /// Active objects are what the window shows; the Get*Current* members return the object being
+    /// worked on, which can differ.
+    /// </summary>
+    ActiveSheetInfo GetActiveSheetInfo();
+    IWorkbook ActiveWorkbook                    { get; set; }
+    IWorkbook GetDisplayedWorkbook();
+    IWorkbookSet ActiveWorkbookSet              { get; set; }
+    IWorkbookWindowInfo ActiveWorkbookWindowInfo{ get; }
+    IWorksheet ActiveWorksheet                  { get; set; }
+    IWorksheetWindowInfo ActiveWorksheetWindowInfo  { get; }
+    IWorksheetWindowInfo GetSheetWindowInfo();
+    bool AllowChartExplorer                     { get; set; }
+    bool AllowEditCommands                      { get; set; }
+    bool AllowRangeExplorer                     { get; set; }
+    bool AllowShapeExplorer                     { get; set; }
+    bool AllowWorkbookDesigner                  { get; set; }
+    bool AllowWorkbookExplorer                  { get; set; }
+    bool BackgroundCalculation                  { get; set; }
+    IRange GetCurrentCell();
+    ISheet GetCurrentSheet();
+    ChartElementBase GetChartElement();
+    IChartSheet GetChartSheet();
+    KeyHandlerBase GetKeyHandler();
+    SheetInputHandler GetInputHandler();
+    ActiveSheetInfo GetCurrentSheetInfo();
+    IWorkbook GetCurrentWorkbook();
+    IWorkbookWindowInfo GetCurrentWorkbookWindowInfo();
+    IWorksheet GetCurrentWorksheet();
+    SheetContext GetSheetContext();
+    IWorksheetWindowInfo GetCurrentWorksheetWindowInfo();
+    IRange GetCurrentSelection();
+    IShapeRange GetCurrentShapeSelection();
+    ICommandFactory GetCommandFactory();
+    Pattern2 GetPattern();
+    bool IsInCellEdit();
+    IShapeHost GetShapeHost();
+    bool IsReadOnly();
+    bool IsProtected();
+    bool IsCalculating();
+    string                  DisplayReference    { get; set; }
+    string                  DisplayReferenceName{ get; set; }
+    bool IsToolbarVisible();
+    void SetToolbarVisible(bool show);
+    IPageSource GetPageSource();
+    WindowInfo GetWindowInfo();
+    /// <summary>
+    /// Nesting depth of BeginUpdate calls not yet closed by EndUpdate.
+    /// </summary>
+    int GetUpdateDepth();
+    bool IsUpdating();
+    bool HasFocus();
+    bool CanCopy();
+    bool CanCut();
+    bool CanPaste();
+    bool GetAllowDragDrop();
+    void SetAllowDragDrop(bool value);
+    bool GetShowTabs();
+    void SetShowTabs(bool value);
+    bool CanUndo();
+    bool CanRedo();
+    bool CanDelete();
+    bool GetAutoScroll();
+    void SetAutoScroll(bool value);
+    KeyHandlerBase GetDefaultKeyHandler();
+    WorksheetState GetWorksheetState();
+    SheetInputHandler GetDefaultInputHandler();
+
+    object GetOwner();
+
+    IRange RangeSelection                       { get; set; }
+
+    SheetViewHost GetViewHost();
+    
+    IShapeRange ShapeSelection                  { get; set; }
+
+    ViewControllerBase GetViewController();
+    SheetTabBar GetTabBar();
+    WorkbookTabs GetWorkbookTabs();
+    IQueryTable GetQueryTable();
+    WorkbookSetContext GetWorkbookSetContext();
+    string WorkbookSetState                     { get; set; }
+    void Invalidate(bool immediate);
+    void UpdateScrollBars();
+    /// <summary>
+    /// Every BeginUpdate needs a matching EndUpdate, or the update depth stays raised.
+    /// </summary>
+    void BeginUpdate();
+    void Copy();
+    void Cut();
+    void Dispose();
+    void EndUpdate();
+    /// <summary>
+    /// Returns whether the command was executed.
+    /// </summary>
+    bool Execute(Command command);
+    IEditSession GetEditSession();
+    bool SelectSheet(ISheet sheet, int index);
+    /// <summary>
+    /// May rewrite text in place; returns whether it is valid for the data type.
+    /// </summary>
+    bool Validate(DataType dataType, ref string text);
+    /// <summary>
+    /// On refusal, message returns the reason for the user.
+    /// </summary>
+    bool CanMove(IRange source, IRange destination, ref string message);
+    bool CanFill(IRange source, IRange destination, ref string message);
+    bool CanEdit(IRange range);
+    bool CanEditShapes(IShapeRange shapeRange);
+    void RaiseEvent(EventKind kind);
+    void GetLock();
+    void ScrollIntoView(IntRectangle location, Lane lane, Targets targets);
+    /// <summary>
+    /// commit keeps the edited value, otherwise it is discarded; force ends the edit even when it
+    /// would otherwise stay open.
+    /// </summary>
+    bool EndCellEdit(bool commit, bool force);
+    IRange GetCell(int row, int column);
+    /// <summary>
+    /// Converts client coordinates to fractional row and column positions; RangeToLocation is the
+    /// inverse.
+    /// </summary>
+    void LocationToRange(double x, double y, out double row, out double column);
+    void LocationToRange(double xCoord, double yCoord, out double row, out double column, Codes codes);
+    void ScrollToActiveCell();
+    void ResetScroll();
+    void Paste();
+    /// <summary>
+    /// Applies a paste with the given type and operation, optionally skipping blanks and
+    /// transposing.
+    /// </summary>
+    void PasteSpecial(PasteType pasteType, PasteOperation pasteOperation, bool skipBlanks, bool transpose);
+    void Print(bool showPrintDialog);
+    void Print(SpreadsheetGear.Printing.PrintWhat printWhat, bool showPrintDialog);
+    void PrintPreview();
+    void PrintPreview(SpreadsheetGear.Printing.PrintWhat printWhat);
+    void RangeToLocation(double row, double col, out double x, out double y);
+    void RangeToLocation(double row, double column, out double xCoord, out double yCoord, Codes codes);
+    IntRectangle ClientToScreen(IntRectangle point);
+    IntRectangle ScreenToClient(IntRectangle location);
+    void Refresh();
+    /// <summary>
+    /// Releases one lock taken by GetLock.
+    /// </summary>
+    void ReleaseLock();
+    /// <summary>
+    /// Re-takes rewindCount locks, typically the count returned by UnwindLock.
+    /// </summary>
+    void RewindLock(int rewindCount);
+    void ScrollTo(IRange range, Speed speed, bool select);
+    void SelectShapes(IShapeRange shapeRange, Count2 count);
+    /// <summary>
+    /// Moves or extends the selection by the given row and column shifts.
+    /// </summary>
+    void MoveSelection(bool selectRows, bool selectColumns, bool extendRange, int rowShift, int columnShift, int extendedRowEdge, int extendedColumnEdge);
+    void SelectBlock(bool selectRows, bool selectColumns, int rowOffset, int columnOffset, int rowCount, int columnCount, int shift);
+    void ExtendSelection(bool selectRows, int offset, int rowOrColumnCount, int rowOrColumnShift, int extendedRowOrColumnEdge);
+    void SetCurrentSheet(ISheet value);
+    void OnHostChanged(object sender, HostEventArgs e);
+    /// <summary>
+    /// Releases all held locks and returns how many were held, so RewindLock can restore them.
+    /// </summary>
+    int UnwindLock();
+}

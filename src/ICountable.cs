@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that reports a count.
+/// </summary>
+internal interface ICountable
+{
+    int GetCount();
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// A chart element of a given kind that draws its handles and answers hit tests.
+/// </summary>
+internal interface IEnumSource
+{
+    ChartElementKind GetKind();
+
+    void DrawHandles(SelectionHandles handles);
+
+    bool HitTest(int x, int y);
+}

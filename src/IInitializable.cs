@@ -1,0 +1,7 @@
+/// <summary>
+/// Runs one initialization step.
+/// </summary>
+internal interface IInitializable
+{
+    void Run();
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Text bodies accessed by index, with refresh and change notification.
+/// </summary>
+internal interface IItemCollection 
+{
+    void Refresh();
+    TextBody GetItem(int index);
+    void NotifyState(ObjectChangeKind kind);
+    int Count { get; }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies a grid point.
+/// </summary>
+internal interface IProvider
+{
+    GridPoint GetPoint();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A unit of work run on request.
+/// </summary>
+internal interface IRunnable
+{
+    void Run();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that can refresh itself on request.
+/// </summary>
+internal interface IUpdatable
+{
+    void Update();
+}

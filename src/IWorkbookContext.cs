@@ -1,0 +1,10 @@
+/// <summary>
+/// Workbook and style set that apply marker styles.
+/// </summary>
+internal interface IWorkbookContext
+{
+    StyleSet Style { get; }
+    Workbook2 Workbook { get; }
+    void Apply(MarkerStyle2 option);
+    void Reset();
+}

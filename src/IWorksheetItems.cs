@@ -1,0 +1,12 @@
+/// <summary>
+/// Indexed worksheet items sharing a workbook and style set.
+/// </summary>
+internal interface IWorksheetItems
+{
+    PropertyBag.GradientStopOps this[int index] { get; }
+    int Count { get; }
+    StyleSet Style { get; }
+    Workbook2 Workbook { get; }
+    void Invalidate();
+
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Runtime;
+
+[Flags]
+internal enum Joins
+{
+	NoneJoin = 0,
+	Round = 1,
+	Miter = 1
+}

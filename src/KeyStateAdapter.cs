@@ -1,0 +1,6 @@
+internal class KeyStateAdapter : ModeKeyHandler
+{
+    internal KeyStateAdapter(KeyHandlerBase handler) : base(handler)
+    {
+    }
+}

@@ -1,0 +1,50 @@
+/// <summary>
+/// Creates the interaction handlers for a view controller and passes itself to each as the factory.
+/// </summary>
+internal class ObjectFactory: SheetContext
+{
+    internal ObjectFactory(ViewControllerBase controller) : base(controller)
+    {
+    }
+
+    internal override WorkbookCommandHandler CreatePrimaryHandler()
+    {
+        return new ContextItemBinder(this.GetCommandOwner(), this);
+    }
+
+    internal override InteractionTool CreateHandlerOfKind(Rating kind)
+    {
+        // Maps Rating Zero through Four to shape handlers. Any other kind returns null, so callers
+        // must check for it.
+        switch (kind)
+        {
+        case Rating.Zero:
+            return new ShapeLayer2(this.GetShapeOwner(), this);
+        case Rating.One:
+            return new ShapeGroup(this.GetShapeOwner(), this);
+        case Rating.Two:
+            return new RangeShapeRenderer(this.GetShapeOwner(), this);
+        case Rating.Three:
+            return new ChartShapeRenderer(this.GetShapeOwner(), this);
+        case Rating.Four:
+            return new ShapeFrame(this.GetShapeOwner(), this);
+        default:
+            return null;
+        }
+    }
+
+    internal override CellHitInfo CreateEditor()
+    {
+        return new ShapeRenderNode(this);
+    }
+
+    internal override ScrollControllerBase CreateRangeBuilder()
+    {
+        return new SnapshotRenderer(this.GetScrollOwner());
+    }
+
+    internal override ShapeEditorBase CreateFormatter()
+    {
+        return new ElementFactory(this.GetEditorOwner(), this);
+    }
+}

@@ -1,0 +1,93 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+/// <summary>
+/// Static help panel for the conditional formats node. Apply is empty; formats are added through
+/// the tree's context menu, as the note text explains.
+/// </summary>
+class PanelConditionalFormats : OptionsPanelBase
+{
+	System.ComponentModel.IContainer components;
+	System.Windows.Forms.TableLayoutPanel tableLayoutPanelMain;
+	System.Windows.Forms.Label labelNotes;
+	LineLabel lineLabelConditionalFormats;
+
+	/// <summary>
+	/// Parameterless constructor passes a null context, which the base class receives as is.
+	/// </summary>
+	public PanelConditionalFormats() : this((WorkbookSetContext)null)
+	{
+	}
+
+	internal PanelConditionalFormats(WorkbookSetContext context) : base(context)
+	{
+		this.InitializeComponent();
+	}
+
+	internal override void Apply()
+	{
+	}
+
+	internal override string GetTitle()
+	{
+		return "Right click Conditional Formats for available actions";
+	}
+
+	protected override void Dispose(bool disposing)
+	{
+		if (disposing && this.components != null)
+		{
+			this.components.Dispose();
+		}
+		base.Dispose(disposing);
+	}
+
+	private void InitializeComponent()
+	{
+		this.tableLayoutPanelMain = new System.Windows.Forms.TableLayoutPanel();
+		this.labelNotes = new System.Windows.Forms.Label();
+		this.lineLabelConditionalFormats = new LineLabel();
+		this.tableLayoutPanelMain.SuspendLayout();
+		base.SuspendLayout();
+		this.tableLayoutPanelMain.ColumnCount = 1;
+		this.tableLayoutPanelMain.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100f));
+		this.tableLayoutPanelMain.Controls.Add(this.labelNotes, 0, 1);
+		this.tableLayoutPanelMain.Controls.Add(this.lineLabelConditionalFormats, 0, 0);
+		this.tableLayoutPanelMain.Dock = System.Windows.Forms.DockStyle.Fill;
+		this.tableLayoutPanelMain.Location = new System.Drawing.Point(0, 0);
+		this.tableLayoutPanelMain.Margin = new System.Windows.Forms.Padding(0);
+		this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
+		this.tableLayoutPanelMain.Padding = new System.Windows.Forms.Padding(8, 5, 8, 8);
+		this.tableLayoutPanelMain.RowCount = 2;
+		this.tableLayoutPanelMain.RowStyles.Add(new System.Windows.Forms.RowStyle());
+		this.tableLayoutPanelMain.RowStyles.Add(new System.Windows.Forms.RowStyle());
+		this.tableLayoutPanelMain.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20f));
+		this.tableLayoutPanelMain.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20f));
+		this.tableLayoutPanelMain.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20f));
+		this.tableLayoutPanelMain.Size = new System.Drawing.Size(480, 480);
+		this.tableLayoutPanelMain.TabIndex = 0;
+		this.labelNotes.AutoSize = true;
+		this.labelNotes.Location = new System.Drawing.Point(11, 29);
+		this.labelNotes.Margin = new System.Windows.Forms.Padding(3);
+		this.labelNotes.Name = "labelNotes";
+		this.labelNotes.Size = new System.Drawing.Size(231, 13);
+		this.labelNotes.TabIndex = 1;
+		this.labelNotes.Text = "To Add a Conditional Format:\r\n\r\n  Right click on \"Conditional Formats\",\r\n\r\n  Choos" +
+			"e \"New Conditional Format\".\r\n\r\n  Set conditional format options.";
+		this.lineLabelConditionalFormats.Dock = System.Windows.Forms.DockStyle.Top;
+		this.lineLabelConditionalFormats.Location = new System.Drawing.Point(11, 8);
+		this.lineLabelConditionalFormats.Name = "lineLabelConditionalFormats";
+		this.lineLabelConditionalFormats.Size = new System.Drawing.Size(458, 15);
+		this.lineLabelConditionalFormats.TabIndex = 0;
+		this.lineLabelConditionalFormats.TabStop = false;
+		this.lineLabelConditionalFormats.Text = "Conditional Formats";
+		base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+		base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+		base.Controls.Add(this.tableLayoutPanelMain);
+		base.Name = "PanelConditionalFormats";
+		base.Size = new System.Drawing.Size(480, 480);
+		this.tableLayoutPanelMain.ResumeLayout(false);
+		this.tableLayoutPanelMain.PerformLayout();
+		base.ResumeLayout(false);
+	}
+}

@@ -1,0 +1,11 @@
+using System.Runtime;
+
+/// <summary>
+/// Auto is zero and so is the default mode.
+/// </summary>
+internal enum RecalcMode
+{
+	Auto = 0,
+	Manual = 1,
+	Semi = 2
+}

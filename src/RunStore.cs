@@ -1,0 +1,1266 @@
+internal partial class RunStore : IArraySearch
+{
+    /// <summary>
+    /// Single-entry segment list used to initialise every store on Reset. It holds one run of kind
+    /// const_4 starting at row 0, so a fresh store has one segment covering the whole column.
+    /// </summary>
+    private static RunStore.RunSpec[] defaultSegments;
+
+    internal SegmentList<RunStore.RunSpec> segments;
+
+    internal SharedStringStore<double, RunStore.RunItem> numbers;
+
+    /// <summary>
+    /// Result slots for formula cells. Runs of kind const_1 index into this store through their
+    /// cursor position.
+    /// </summary>
+    internal SharedStringStore<Worksheet2.ResultSlot, RunStore.RunItem> formulaSlots;
+
+    /// <summary>
+    /// Shared store of integers. Text runs (const_2) keep indices into the sheet's shared string
+    /// slots here, and logical/error runs (const_3) keep packed codes that smethod_9, smethod_5 and
+    /// smethod_6 decode.
+    /// </summary>
+    internal SharedStringStore<int, RunStore.RunItem> indexValues;
+
+    internal readonly WorksheetBase workbook;
+
+    internal readonly Worksheet2 calculator;
+
+    /// <summary>
+    /// Version stamp handed to filter callbacks in ApplyUpdates so each filter pass can tell which
+    /// evaluation it belongs to.
+    /// </summary>
+    internal int version;
+
+    private const int MinPriority = 0;
+
+    /// <summary>
+    /// Written to state.LastOperatorIndex in TryMergeSegment so that no later priority byte, which
+    /// is at most 255, can exceed it.
+    /// </summary>
+    private const int MaxPriority = 255;
+
+    private static readonly RunStore.RunSpec[] emptySegments;
+
+    /// <summary>
+    /// The calculator field is the owner cast to Worksheet2 and is null for any other
+    /// WorksheetBase. Members that use it, such as ApplyUpdates and HasCalcChain, need a Worksheet2
+    /// owner.
+    /// </summary>
+    internal RunStore(WorksheetBase owner, int initialVersion)
+    {
+        this.workbook = owner;
+        this.calculator = owner as Worksheet2;
+        this.Reset(initialVersion);
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal int SegmentCount()
+    {
+        return this.segments.method_9();
+    }
+
+    /// <summary>
+    /// Returns const_4 when the row lies past the end of the given segment, so callers can pass a
+    /// segment that does not reach the row.
+    /// </summary>
+    internal RunStore.RunKind GetRunKind(int row, int segment)
+    {
+        if (row <= this.segments.gparam_0[segment].method_9())
+        {
+            return this.segments.gparam_0[segment].enum170_0;
+        }
+        return RunStore.RunKind.const_4;
+    }
+
+    /// <summary>
+    /// Maps the row to its slot in the shared index store by adding the row's offset inside the
+    /// segment to the segment's base (int_2). For example, a segment starting at row 10 with base
+    /// 40 maps row 13 to slot 43. The segment must be a text run for the stored value to be a
+    /// string slot.
+    /// </summary>
+    internal string GetText(int row, int segment)
+    {
+        return this.Rows()[this.indexValues.gparam_1[this.segments.gparam_0[segment].int_2 + row - this.segments.gparam_0[segment].int_0]].method_23(this.Sheet());
+    }
+
+    /// <summary>
+    /// Logical/error runs (const_3) are split by smethod_9: codes it accepts give const_3 and all
+    /// others give const_4. Kinds with no case of their own read their type from the formula slot.
+    /// </summary>
+    internal Worksheet2.FilterKind GetResultType(ref RunStore.RunCursor cursor)
+    {
+        switch (cursor.enum170_0)
+        {
+            case RunStore.RunKind.const_0:
+                return Worksheet2.FilterKind.const_1;
+
+            default:
+                return this.formulaSlots.method_1(cursor.int_1).method_54();
+
+            case RunStore.RunKind.const_2:
+                return Worksheet2.FilterKind.const_2;
+
+            case RunStore.RunKind.const_3:
+                if (!RunStore.smethod_9(this.indexValues.method_1(cursor.int_1)))
+                {
+                    return Worksheet2.FilterKind.const_4;
+                }
+                return Worksheet2.FilterKind.const_3;
+        }
+    }
+
+    internal SpreadsheetGear.ValueType GetValue(int row)
+    {
+        return this.segments.gparam_0[this.method_116(row)].method_47(this, row);
+    }
+
+    /// <summary>
+    /// Clears all three value stores before restoring the default segment list, so no segment is
+    /// left pointing at released values.
+    /// </summary>
+    private void Reset(int newVersion)
+    {
+        this.version = newVersion;
+        this.numbers.method_4();
+        this.formulaSlots.method_4();
+        this.indexValues.method_4();
+        this.segments.method_16(RunStore.defaultSegments);
+    }
+
+    /// <summary>
+    /// Both segment arrays hold the same single const_4 run. The smethod_3 arguments 8, 1 and 4
+    /// match the byte sizes of double, byte and int for each store's element type.
+    /// </summary>
+    static RunStore()
+    {
+        RunStore.defaultSegments = new RunStore.RunSpec[]
+        {
+            new RunStore.RunSpec(RunStore.RunKind.const_4, 0)
+        };
+        RunStore.emptySegments = new RunStore.RunSpec[]
+        {
+            new RunStore.RunSpec(RunStore.RunKind.const_4, 0)
+        };
+        SharedStringStore<double, RunStore.RunItem>.smethod_3(8);
+        SharedStringStore<byte, RunStore.RunItem>.smethod_3(1);
+        SharedStringStore<int, RunStore.RunItem>.smethod_3(4);
+    }
+
+    /// <summary>
+    /// Same mapping as GetText, base plus offset within the segment, but the segment is found from
+    /// the row.
+    /// </summary>
+    internal int GetIndex(int row)
+    {
+        int segment = this.method_116(row);
+        return this.segments.gparam_0[segment].int_2 + (row - this.segments.gparam_0[segment].int_0);
+    }
+
+    internal int GetIndexWithSheet(int row, out int segmentIndex)
+    {
+        int segment = this.method_116(row);
+        segmentIndex = segment;
+        return this.segments.gparam_0[segment].int_2 + row - this.segments.gparam_0[segment].int_0;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal bool HasCalcChain()
+    {
+        return this.calculator.method_184();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal RunStore.RunBounds[] Lookups()
+    {
+        return this.workbook.class1348_0.method_78();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal Worksheet2.RefBounds[] Rows()
+    {
+        return this.workbook.class1306_0.GetSlots();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal SharedStringTable Sheet()
+    {
+        return this.workbook.class1306_0;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal CalcEngine Context()
+    {
+        return this.workbook.method_70();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal Workbook2 Settings()
+    {
+        return this.workbook.class720_0;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal WorkbookContext Tables()
+    {
+        return this.workbook.class1348_0;
+    }
+
+    /// <summary>
+    /// Inside the list the new entry is made by shifting existing segments up by one. At or past
+    /// the end the list is grown to position + 1 instead. Either way the slot is then overwritten
+    /// with spec.
+    /// </summary>
+    private void InsertSegment(int position, RunStore.RunSpec spec)
+    {
+        if (position < this.segments.method_9())
+        {
+            this.segments.method_22(position, 1);
+        }
+        else
+        {
+            this.segments.method_24(position + 1);
+        }
+        this.segments.method_6(position, spec);
+    }
+
+    /// <summary>
+    /// Inserts the segment first and then lets the stored spec allocate count items in the given
+    /// store. The position is re-resolved through method_0 because inserting may move the entry.
+    /// </summary>
+    private int InsertRun<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int count) where U : struct, ICountable
+    {
+        this.InsertSegment(position, new RunStore.RunSpec(kind, start));
+        return this.segments.gparam_0[this.segments.method_0(position)].method_44<T, U>(this, ref store, count);
+    }
+
+    /// <summary>
+    /// Records only the segment with its start, end and offset. No items are allocated in store, so
+    /// the caller must already own the referenced range.
+    /// </summary>
+    private void InsertRunRange<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int end, int offset) where U : struct, ICountable
+    {
+        this.InsertSegment(position, new RunStore.RunSpec(kind, start, end, offset));
+    }
+
+    internal bool IsFlagged(ref RunStore.RunFilter filter, int row)
+    {
+        return this.segments.gparam_0[this.method_116(row)].method_30(this, row, ref filter);
+    }
+
+    /// <summary>
+    /// Walks the rows in runs and sets or clears flag_1 on each row according to the filter's
+    /// verdict for the cell's kind. Rows that already carry flag_1 are skipped unless includeHidden
+    /// is set. method_123 is called only when the flag actually changes, which avoids redundant row
+    /// writes.
+    /// </summary>
+    internal void ApplyUpdates(int firstRow, int lastRow, bool includeHidden, Worksheet2.ArrayFormulaLoader.FilterColumn.Class628 filter)
+    {
+        RunStore.RunCursor cursor;
+        Worksheet2 sheet = this.calculator;
+        int currentVersion = this.version;
+        int count = this.method_60(out cursor, firstRow, lastRow);
+        while (count != 0)
+        {
+            int i = 0;
+            while (i < count)
+            {
+                Worksheet2.RowFlags flags = sheet.method_122(cursor.int_0);
+                if (includeHidden || (flags & Worksheet2.RowFlags.flag_1) == 0)
+                {
+                    bool visible;
+                    RunStore.RunKind kind = cursor.enum170_0;
+                    switch (kind)
+                    {
+                        default:
+                            visible = filter.vmethod_3(cursor.int_0, currentVersion);
+                            break;
+                        case RunStore.RunKind.const_0:
+                            visible = filter.vmethod_5(cursor.int_0, currentVersion, this.numbers.gparam_1[cursor.int_1]);
+                            break;
+                        case RunStore.RunKind.const_1:
+                            visible = this.formulaSlots.gparam_1[cursor.int_1].method_75(this.Tables(), cursor.int_0, filter);
+                            break;
+                        case RunStore.RunKind.const_2:
+                            // Loads the text into the shared scratch buffer struct98_2 on the
+                            // sheet's context, which the filter then reads. The buffer is
+                            // overwritten for every text cell.
+                            this.Rows()[this.indexValues.gparam_1[cursor.int_1]].method_25(this.Sheet(), ref sheet.class1348_0.struct98_2);
+                            visible = filter.vmethod_4(cursor.int_0, currentVersion, sheet.class1348_0.struct98_2);
+                            break;
+                        case RunStore.RunKind.const_3:
+                            {
+                                int code = this.indexValues.gparam_1[cursor.int_1];
+                                if (RunStore.smethod_9(code))
+                                {
+                                    visible = filter.vmethod_6(cursor.int_0, currentVersion, RunStore.smethod_5(code));
+                                }
+                                else
+                                {
+                                    visible = filter.vmethod_7(cursor.int_0, currentVersion, RunStore.smethod_6(code));
+                                }
+                                break;
+                            }
+                    }
+                    if (visible)
+                    {
+                        if ((flags & Worksheet2.RowFlags.flag_1) != 0)
+                        {
+                            flags &= ~Worksheet2.RowFlags.flag_1;
+                            sheet.method_123(cursor.int_0, flags);
+                        }
+                    }
+                    else if ((flags & Worksheet2.RowFlags.flag_1) == 0)
+                    {
+                        flags |= Worksheet2.RowFlags.flag_1;
+                        sheet.method_123(cursor.int_0, flags);
+                    }
+                }
+                i++;
+                cursor.method_4();
+            }
+            // Stops once the cursor has passed lastRow, so a run that reaches beyond the range is
+            // not followed into the next one.
+            if (cursor.int_0 > lastRow)
+            {
+                break;
+            }
+            count = this.method_61(ref cursor, lastRow);
+        }
+    }
+
+    /// <summary>
+    /// Sums the lengths contributed by each run. Formula cells add their own method_68 count, text
+    /// cells add their string slot's method_2, and const_4 runs add one per row. Numbers and
+    /// logical/error codes add nothing.
+    /// </summary>
+    internal int CountRuns(ref CalcEngine.EvalState state)
+    {
+        int total = 0;
+        for (int count = this.method_58(ref state); count != 0; count = this.method_59(ref state))
+        {
+            switch (state.struct67_0.enum170_0)
+            {
+                case RunStore.RunKind.const_1:
+                    // ScanRuns is called with evaluate=true, so pending formulas are brought up to
+                    // date and only cells from the first pending index onward are counted here.
+                    for (int i = this.ScanRuns(ref state, count, true); i < count; i++)
+                    {
+                        total += this.formulaSlots.gparam_1[state.struct67_0.int_1 + i].method_68();
+                    }
+                    break;
+                case RunStore.RunKind.const_2:
+                    for (int j = 0; j < count; j++)
+                    {
+                        total += this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1 + j]].method_2();
+                    }
+                    break;
+                case RunStore.RunKind.const_4:
+                    total += count;
+                    break;
+            }
+            // The cursor is advanced by the full run length before the range check, so a run that
+            // ends past RowEnd still ends the loop.
+            state.struct67_0.int_0 += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+        return total;
+    }
+
+    /// <summary>
+    /// Writes the single cell under the cursor into state. Text is written only when
+    /// struct49_0.method_0() holds, and const_4 writes nothing.
+    /// </summary>
+    internal void ApplyDirect(ref CalcEngine.EvalState state)
+    {
+        switch (this.method_117(ref state.struct67_0))
+        {
+            case RunStore.RunKind.const_0:
+                {
+                    state.WriteNumber(this.numbers.gparam_1[state.struct67_0.int_1]);
+                    return;
+                }
+            case RunStore.RunKind.const_1:
+                {
+                    this.formulaSlots.gparam_1[state.struct67_0.int_1].method_69(ref state);
+                    return;
+                }
+            case RunStore.RunKind.const_2:
+                {
+                    if (state.struct49_0.method_0())
+                    {
+                        this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_13(ref state);
+                        return;
+                    }
+                    return;
+                }
+            case RunStore.RunKind.const_3:
+                {
+                    RunStore.ApplyNumber(ref state, this.indexValues.gparam_1[state.struct67_0.int_1]);
+                    return;
+                }
+            default:
+                {
+                    return;
+                }
+        }
+    }
+
+    /// <summary>
+    /// Decodes a packed logical/error code. A logical becomes 1.0 or empty when
+    /// struct49_0.method_0() holds, and otherwise a boolean. An error sets the error, and
+    /// additionally writes empty in that same mode.
+    /// </summary>
+    internal static void ApplyNumber(ref CalcEngine.EvalState state, int code)
+    {
+        if (RunStore.smethod_9(code))
+        {
+            bool value = RunStore.smethod_5(code);
+            if (state.struct49_0.method_0())
+            {
+                if (value)
+                {
+                    state.WriteNumber(1.0);
+                    return;
+                }
+                state.WriteEmpty();
+                return;
+            }
+            else
+            {
+                state.WriteBool(value);
+            }
+            return;
+        }
+        state.set_Error(RunStore.smethod_6(code));
+        if (state.struct49_0.method_0())
+        {
+            state.WriteEmpty();
+        }
+    }
+
+    /// <summary>
+    /// Searches forward from position + 1 up to upperBound first, then backward from position - 1
+    /// down to lowerBound. On a backward hit upperBound is narrowed to the found position. Segment
+    /// 0 is never visited in the backward pass, because the loop stops at segment &gt; 0.
+    /// </summary>
+    internal bool FindNextSegment(ref CalcEngine.EvalState state, ref int position, int lowerBound, ref int upperBound, FormulaNodes.ArgumentKind kind)
+    {
+        int row = position + 1;
+        int segment = this.method_116(row);
+        int startSegment = segment;
+        if (row <= upperBound)
+        {
+            while (this.segments.gparam_0[segment].int_0 <= upperBound)
+            {
+                if (this.segments.gparam_0[segment].method_35(ref state, this, row, upperBound, kind, ref position, 1))
+                {
+                    return true;
+                }
+                if ((segment = this.segments.method_1(segment)) >= this.segments.gparam_0.Length)
+                {
+                    break;
+                }
+            }
+        }
+        row = position - 1;
+        if (row >= lowerBound)
+        {
+            for (segment = startSegment; segment > 0; segment = this.segments.method_3(segment))
+            {
+                if (this.segments.gparam_0[segment].int_0 <= row)
+                {
+                    while (this.segments.gparam_0[segment].method_9() >= lowerBound)
+                    {
+                        if (this.segments.gparam_0[segment].method_35(ref state, this, row, lowerBound, kind, ref position, -1))
+                        {
+                            upperBound = position;
+                            return true;
+                        }
+                        if ((segment = this.segments.method_3(segment)) <= 0)
+                        {
+                            break;
+                        }
+                    }
+                    break;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The result depends on the kind: the formula's own length, the text slot's length, 1 for
+    /// const_4, and 0 for numbers and logical/error codes.
+    /// </summary>
+    internal int GetRunLength(ref CalcEngine.EvalState state)
+    {
+        switch (this.method_117(ref state.struct67_0))
+        {
+            case RunStore.RunKind.const_1:
+                return this.formulaSlots.gparam_1[state.struct67_0.int_1].method_67(ref state);
+            case RunStore.RunKind.const_2:
+                return this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_2();
+            default:
+                return 0;
+            case RunStore.RunKind.const_4:
+                return 1;
+        }
+    }
+
+    /// <summary>
+    /// Steps through count formula cells, walking whole blocks at once when a block does not need
+    /// work. It returns the offset of the first cell that still needs individual handling, or count
+    /// if there is none. The cursor is rewound by the scanned total at the end, so callers index
+    /// from the run start.
+    /// </summary>
+    internal int ScanRuns(ref CalcEngine.EvalState state, int count, bool evaluate)
+    {
+        int firstPending = count;
+        int scanned = 0;
+        while (true)
+        {
+            int index = this.formulaSlots.gparam_1[state.struct67_0.int_1].method_21();
+            RunStore.RunBounds[] bounds = this.Lookups();
+            int step;
+            if (!state.IsLocked())
+            {
+                if (bounds[index].method_5(ref state))
+                {
+                    // When evaluate is false the scan stops at the first block that would need
+                    // evaluation and reports it as pending.
+                    if (!evaluate)
+                    {
+                        if (scanned < firstPending)
+                        {
+                            firstPending = scanned;
+                        }
+                        break;
+                    }
+                    this.formulaSlots.gparam_1[state.struct67_0.int_1].method_141(ref state);
+                    if (this.formulaSlots.gparam_1[state.struct67_0.int_1].method_23() && scanned < firstPending)
+                    {
+                        firstPending = scanned;
+                    }
+                    state.struct67_0.method_4();
+                    scanned++;
+                    if (scanned >= count)
+                    {
+                        break;
+                    }
+                    continue;
+                }
+                if (bounds[index].method_61() && scanned < firstPending)
+                {
+                    firstPending = scanned;
+                }
+                // Skips to the block's int_9 row. For example, with the cursor at row 5 and int_9
+                // at 9 the step is 5 rows, and scanned can then overshoot count.
+                step = bounds[index].int_9 - state.struct67_0.int_0 + 1;
+            }
+            else
+            {
+                if (bounds[index].method_61() && scanned < firstPending)
+                {
+                    firstPending = scanned;
+                }
+                // While the state is locked, blocks are skipped up to int_8 instead of int_9.
+                step = bounds[index].int_8 - state.struct67_0.int_0 + 1;
+            }
+            state.struct67_0.method_2(step);
+            scanned += step;
+            if (scanned >= count)
+            {
+                break;
+            }
+        }
+        state.struct67_0.method_3(scanned);
+        return firstPending;
+    }
+
+    /// <summary>
+    /// Pushes every cell in range into state. Cells before the first pending formula are written as
+    /// a bulk block and the rest are written one by one.
+    /// </summary>
+    internal void ApplyValues(ref CalcEngine.EvalState state)
+    {
+        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        {
+            switch (state.struct67_0.enum170_0)
+            {
+                default:
+                    {
+                        for (int j = 0; j < count; j++)
+                        {
+                            RunStore.ApplyNumber(ref state, this.indexValues.gparam_1[state.struct67_0.int_1 + j]);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_0:
+                    {
+                        state.WriteArrayRange(this.numbers.gparam_1, state.struct67_0.int_1, count);
+                        break;
+                    }
+                case RunStore.RunKind.const_1:
+                    {
+                        int pending = this.ScanRuns(ref state, count, true);
+                        if (pending != 0)
+                        {
+                            state.WriteValues(this.formulaSlots.gparam_1, state.struct67_0.int_1, pending);
+                        }
+                        for (int k = pending; k < count; k++)
+                        {
+                            this.formulaSlots.gparam_1[state.struct67_0.int_1 + k].method_71(ref state);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_2:
+                    {
+                        if (state.struct49_0.method_0())
+                        {
+                            for (int l = 0; l < count; l++)
+                            {
+                                this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1 + l]].method_13(ref state);
+                            }
+                        }
+                        break;
+                    }
+            }
+            state.struct67_0.int_0 += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+    }
+
+    internal void GetStyle(int row, bool flag, out CharBuffer text)
+    {
+        RunStore.RunSpec[] array = this.segments.gparam_0;
+        int segment = this.method_116(row);
+        array[segment].method_7(this, row, flag, out text);
+    }
+
+    internal void FormatReference(ref CalcEngine.EvalState state, int row, ref CharBuffer text, SpreadsheetGear.ReferenceStyle style, bool flag)
+    {
+        RunStore.RunSpec[] array = this.segments.gparam_0;
+        int segment = this.method_116(row);
+        array[segment].method_8(ref state, this, row, ref text, style, flag);
+    }
+
+    internal void CopyTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, FormulaNodes.ArgumentCheckedFunctionBase function)
+    {
+        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        {
+            switch (state.struct67_0.enum170_0)
+            {
+                default:
+                    {
+                        for (int j = 0; j < count; j++)
+                        {
+                            writer.method_10(this.indexValues.gparam_1[state.struct67_0.int_1 + j]);
+                            function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_0:
+                    {
+                        for (int k = 0; k < count; k++)
+                        {
+                            function.PutNumber(ref state, this.numbers.gparam_1[state.struct67_0.int_1 + k]);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_1:
+                    {
+                        int pending = this.ScanRuns(ref state, count, true);
+                        for (int l = 0; l < pending; l++)
+                        {
+                            function.PutNumber(ref state, this.formulaSlots.gparam_1[state.struct67_0.int_1 + l].method_50());
+                        }
+                        for (int m = pending; m < count; m++)
+                        {
+                            this.formulaSlots.gparam_1[state.struct67_0.int_1 + m].method_70(ref state, writer, function);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_2:
+                    {
+                        for (int n = 0; n < count; n++)
+                        {
+                            this.Sheet().GetSlots()[this.indexValues.gparam_1[state.struct67_0.int_1 + n]].method_28(this.Sheet(), writer);
+                            function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
+                        }
+                        break;
+                    }
+            }
+            state.struct67_0.int_0 += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+    }
+
+    internal void CopyValues(ref CalcEngine.EvalState state, FormulaNodes.AggregateFunction aggregate, FormulaNodes.AggregateFunction.AggregateKind kind)
+    {
+        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        {
+            switch (state.struct67_0.enum170_0)
+            {
+                default:
+                    {
+                        for (int j = 0; j < count; j++)
+                        {
+                            int code = this.indexValues.gparam_1[state.struct67_0.int_1 + j];
+                            if (RunStore.smethod_9(code))
+                            {
+                                aggregate.IncrementCount(ref state, kind);
+                            }
+                            else
+                            {
+                                aggregate.RecordError(ref state, kind, RunStore.smethod_6(code));
+                            }
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_0:
+                    {
+                        for (int k = 0; k < count; k++)
+                        {
+                            aggregate.AccumulateAggregateValue(ref state, kind, ref this.numbers.gparam_1[state.struct67_0.int_1 + k]);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_1:
+                    {
+                        // Each formula cell steps the cursor itself, so count is zeroed afterwards
+                        // and the shared advance after the switch does not move it a second time.
+                        for (int l = 0; l < count; l++)
+                        {
+                            this.formulaSlots.gparam_1[state.struct67_0.int_1].method_128(ref state, aggregate, kind);
+                            state.struct67_0.method_4();
+                        }
+                        count = 0;
+                        break;
+                    }
+                case RunStore.RunKind.const_2:
+                    {
+                        aggregate.AddCount(ref state, kind, count);
+                        break;
+                    }
+            }
+            state.struct67_0.int_0 += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns early with true whenever mode is non-zero and a decision is reached, so a non-zero
+    /// mode is a first-hit test and mode 0 scans the whole range. The caller's initial result is
+    /// returned unchanged when nothing in range changes it.
+    /// </summary>
+    internal bool TryMergeSegment(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node, FormulaNodes.EvalMode mode, bool initial)
+    {
+        BlockNode block;
+        bool result = initial;
+        if (mode != 0 && (result || mode == FormulaNodes.EvalMode.const_2))
+        {
+            return true;
+        }
+        RunStore.RunBounds[] bounds = this.Lookups();
+        for (int count = this.method_54(ref state); count != 0; count = this.method_55(ref state))
+        {
+            int end = state.struct67_0.int_0 + count;
+            if (state.struct67_0.enum170_0 == RunStore.RunKind.const_1)
+            {
+                while (true)
+                {
+                    int index = this.formulaSlots.gparam_1[state.struct67_0.int_1].method_21();
+                    block = bounds[index].method_35();
+                    int lastRow = bounds[index].int_8;
+                    int startRow = state.struct67_0.int_0;
+                    // Jumps to the last row of the block, clamped to RowEnd. The method_4 call at
+                    // the bottom of the loop then moves one row past it.
+                    state.struct67_0.method_2(System.Math.Min(lastRow, state.RowEnd) - startRow);
+                    if (block != null)
+                    {
+                        if (block.Kind() < state.FormulaSource().Kind())
+                        {
+                            if (block.GroupKind() > state.FormulaSource().GroupKind())
+                            {
+                                state.SetCurrentNode(block, index);
+                                if (mode != 0)
+                                {
+                                    return true;
+                                }
+                                result = true;
+                            }
+                        }
+                        else if (block == state.FormulaSource())
+                        {
+                            if (state.CurrentNode == null)
+                            {
+                                if (bounds[index].method_65())
+                                {
+                                    if (!result)
+                                    {
+                                        // Keeps the block with the highest priority byte. If two
+                                        // different blocks tie on priority, PendingCount is reset
+                                        // to 0, meaning there is no single candidate.
+                                        int priority = bounds[index].byte_1;
+                                        if (priority > state.LastOperatorIndex)
+                                        {
+                                            state.PendingCount = index;
+                                            state.LastOperatorIndex = priority;
+                                        }
+                                        else if (priority == state.LastOperatorIndex && state.PendingCount != 0 && state.PendingCount != index)
+                                        {
+                                            state.PendingCount = 0;
+                                        }
+                                    }
+                                }
+                                else if (!bounds[index].bool_1)
+                                {
+                                    int current = state.struct69_0.method_13();
+                                    if (index != current)
+                                    {
+                                        if (bounds[current].byte_0 != 0 && bounds[index].bool_0)
+                                        {
+                                            return true;
+                                        }
+                                        result = true;
+                                        bool swap = true;
+                                        if (!state.ResultIsArray)
+                                        {
+                                            state.ResultIsArray = true;
+                                        }
+                                        else
+                                        {
+                                            // Walks up the parent chain from the current block. If
+                                            // index is found before reaching ParentIndex it is an
+                                            // ancestor, and the nodes are not swapped.
+                                            int parent = current;
+                                            while (true)
+                                            {
+                                                parent = bounds[parent].method_28();
+                                                if (parent == state.ParentIndex)
+                                                {
+                                                    break;
+                                                }
+                                                if (parent == index)
+                                                {
+                                                    swap = false;
+                                                    break;
+                                                }
+                                            }
+                                        }
+                                        if (swap)
+                                        {
+                                            state.FormulaSource().SwapNodes(current, index);
+                                            bounds[index].bool_0 = true;
+                                        }
+                                        if (mode != 0)
+                                        {
+                                            return true;
+                                        }
+                                    }
+                                    else if (!result)
+                                    {
+                                        result = true;
+                                        if (!state.get_IsIterating())
+                                        {
+                                            int firstRow = bounds[index].int_7;
+                                            int endRow = bounds[index].int_8;
+                                            FormulaNodes.CellReference2 cellReference = node as FormulaNodes.CellReference2;
+                                            if (cellReference != null)
+                                            {
+                                                if (cellReference.isRowRelative && cellReference.RowWithOffset(firstRow) < firstRow)
+                                                {
+                                                    state.AllowSpill = true;
+                                                    result = false;
+                                                }
+                                            }
+                                            else
+                                            {
+                                                // A direct cast is used here, so a node that is
+                                                // neither a CellReference2 nor a RefNode throws
+                                                // rather than giving null.
+                                                FormulaNodes.RefNode reference = (FormulaNodes.RefNode)node;
+                                                if (reference != null && reference.method_79(firstRow, endRow))
+                                                {
+                                                    state.AllowSpill = true;
+                                                    result = false;
+                                                }
+                                            }
+                                        }
+                                        if (result && mode != 0)
+                                        {
+                                            return true;
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    if (mode != 0)
+                                    {
+                                        return true;
+                                    }
+                                    state.LastOperatorIndex = RunStore.MaxPriority;
+                                    state.PendingCount = 0;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            state.SetCurrentNode(block, index);
+                            if (mode != 0)
+                            {
+                                return true;
+                            }
+                            result = true;
+                        }
+                    }
+                    state.struct67_0.method_4();
+                    if (state.struct67_0.int_0 >= end)
+                    {
+                        break;
+                    }
+                }
+            }
+            if (end > state.RowEnd)
+            {
+                break;
+            }
+            state.struct67_0.method_2(end - state.struct67_0.int_0);
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// With checkCells false, it reports true when any formula block reaching into the range
+    /// extends past int_9, optionally ignoring slots flagged flag_1 or flag_3. With checkCells
+    /// true, only blocks whose method_37 passes are inspected, down to the cell level.
+    /// </summary>
+    internal bool HasRunOfKind(bool checkCells, int firstRow, int lastRow, bool skipFlagged)
+    {
+        RunStore.RunCursor cursor;
+        int count = this.method_56(out cursor, firstRow, lastRow);
+        while (count != 0)
+        {
+            if (cursor.enum170_0 == RunStore.RunKind.const_1)
+            {
+                RunStore.RunBounds[] bounds = this.Lookups();
+                if (!checkCells)
+                {
+                    int i = 0;
+                    while (i < count)
+                    {
+                        int index = this.formulaSlots.gparam_1[cursor.int_1 + i].method_21();
+                        int end = System.Math.Min(lastRow, bounds[index].int_8);
+                        if (end > bounds[index].int_9)
+                        {
+                            if (skipFlagged && (this.formulaSlots.gparam_1[cursor.int_1 + i].method_20() & (Worksheet2.ResultSlot.Enum122.flag_1 | Worksheet2.ResultSlot.Enum122.flag_3)) != 0)
+                            {
+                                i++;
+                                continue;
+                            }
+                            return true;
+                        }
+                        else
+                        {
+                            // Jumps past the rest of this block. For example, at cursor row 10
+                            // with i = 0 and end = 14, i advances by 5.
+                            i += end - (cursor.int_0 + i) + 1;
+                        }
+                    }
+                }
+                else
+                {
+                    int j = 0;
+                    while (j < count)
+                    {
+                        int index = this.formulaSlots.gparam_1[cursor.int_1 + j].method_21();
+                        int end = System.Math.Min(lastRow, bounds[index].int_8);
+                        if (bounds[index].method_37().vmethod_9())
+                        {
+                            if (end > bounds[index].int_9)
+                            {
+                                return true;
+                            }
+                            while (true)
+                            {
+                                if (this.formulaSlots.gparam_1[cursor.int_1 + j].method_147())
+                                {
+                                    return true;
+                                }
+                                j++;
+                                if (cursor.int_0 + j > end)
+                                {
+                                    break;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            j += end - (cursor.int_0 + j) + 1;
+                        }
+                    }
+                }
+            }
+            cursor.int_0 += count;
+            if (cursor.int_0 > lastRow)
+            {
+                return false;
+            }
+            count = this.method_57(ref cursor, lastRow);
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Copies the range as doubles into target starting at offset. Text and const_4 cells become
+    /// zero through ClearArray. Logical/error codes become 0.0 and may set an error.
+    /// </summary>
+    internal void FillDoubles(ref CalcEngine.EvalState state, double[] target, int offset)
+    {
+        for (int count = this.method_58(ref state); count != 0; count = this.method_59(ref state))
+        {
+            switch (state.struct67_0.enum170_0)
+            {
+                case RunStore.RunKind.const_0:
+                    {
+                        ArrayUtil.smethod_18(this.numbers.gparam_1, state.struct67_0.int_1, target, offset, count);
+                        break;
+                    }
+                case RunStore.RunKind.const_1:
+                    {
+                        int pending = this.ScanRuns(ref state, count, true);
+                        if (pending != 0)
+                        {
+                            Worksheet2.ResultSlot.smethod_1(this.formulaSlots.gparam_1, state.struct67_0.int_1, target, offset, pending);
+                        }
+                        for (int j = pending; j < count; j++)
+                        {
+                            target[offset + j] = this.formulaSlots.gparam_1[state.struct67_0.int_1 + j].method_85(ref state);
+                        }
+                        break;
+                    }
+                default:
+                    {
+                        for (int k = 0; k < count; k++)
+                        {
+                            RunStore.ReadCodeAsDouble(ref state, this.indexValues.gparam_1[state.struct67_0.int_1 + k], ref target[offset + k]);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.const_4:
+                    {
+                        state.ClearArray(target, offset, count);
+                        break;
+                    }
+            }
+            state.struct67_0.int_0 += count;
+            offset += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Always writes 0.0. A logical code sets a Value error only when state.HasErrorState, and an
+    /// error code propagates its own error.
+    /// </summary>
+    private static void ReadCodeAsDouble(ref CalcEngine.EvalState state, int code, ref double value)
+    {
+        value = 0.0;
+        if (RunStore.smethod_9(code))
+        {
+            if (state.HasErrorState)
+            {
+                state.set_Error(SpreadsheetGear.ValueError.Value);
+            }
+        }
+        else
+        {
+            state.set_Error(RunStore.smethod_6(code));
+        }
+    }
+
+    internal void FillSingleDouble(ref CalcEngine.EvalState state, double[] target, int offset)
+    {
+        switch (this.method_117(ref state.struct67_0))
+        {
+            case RunStore.RunKind.const_0:
+                {
+                    target[offset] = this.numbers.gparam_1[state.struct67_0.int_1];
+                    return;
+                }
+            case RunStore.RunKind.const_1:
+                {
+                    target[offset] = this.formulaSlots.gparam_1[state.struct67_0.int_1].method_84(ref state);
+                    return;
+                }
+            default:
+                {
+                    RunStore.ReadCodeAsDouble(ref state, this.indexValues.gparam_1[state.struct67_0.int_1], ref target[offset]);
+                    return;
+                }
+            case RunStore.RunKind.const_2:
+            case RunStore.RunKind.const_4:
+                {
+                    state.ClearArray(target, offset, 1);
+                    return;
+                }
+        }
+    }
+
+    internal void WriteValues(ref CalcEngine.EvalState state, FormulaNodes.ArrayResult values, int row, int column)
+    {
+        for (int count = this.method_58(ref state); count != 0; count = this.method_59(ref state))
+        {
+            int start = values.GetIndex(row, column);
+            switch (state.struct67_0.enum170_0)
+            {
+                default:
+                    {
+                        state.FillSlots(values, row, column, count);
+                        break;
+                    }
+                case RunStore.RunKind.const_0:
+                    {
+                        for (int j = 0; j < count; j++)
+                        {
+                            values.method_2(start + j).method_15(this.numbers.gparam_1[state.struct67_0.int_1 + j]);
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_1:
+                    {
+                        int pending = this.ScanRuns(ref state, count, true);
+                        for (int k = 0; k < pending; k++)
+                        {
+                            values.method_2(start + k).method_15(this.formulaSlots.gparam_1[state.struct67_0.int_1 + k].method_50());
+                        }
+                        for (int l = pending; l < count; l++)
+                        {
+                            this.formulaSlots.gparam_1[state.struct67_0.int_1 + l].method_80(ref state, values.method_2(start + l));
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_2:
+                    {
+                        for (int m = 0; m < count; m++)
+                        {
+                            this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1 + m]].method_20(this.Sheet(), values.method_2(start + m));
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_3:
+                    {
+                        for (int n = 0; n < count; n++)
+                        {
+                            values.method_2(start + n).method_11(ref state, this.indexValues.gparam_1[state.struct67_0.int_1 + n]);
+                        }
+                        break;
+                    }
+            }
+            state.struct67_0.int_0 += count;
+            row += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Compares the value in writer with the cell under the cursor. The sign is negated for the
+    /// plain kinds. found is false only for kinds with no value, such as const_4.
+    /// </summary>
+    internal int ComputeDelta(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, out bool found)
+    {
+        found = true;
+        switch (this.method_117(ref state.struct67_0))
+        {
+            default:
+                found = false;
+                return -writer.GetSignOfValue(ref state);
+            case RunStore.RunKind.const_0:
+                return -writer.CompareDoubleRounded(ref state, ref this.numbers.gparam_1[state.struct67_0.int_1]);
+            case RunStore.RunKind.const_1:
+                return this.formulaSlots.gparam_1[state.struct67_0.int_1].method_63(ref state, writer);
+            case RunStore.RunKind.const_2:
+                return this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_12(this.Sheet(), ref state, writer);
+            case RunStore.RunKind.const_3:
+                return -writer.CompareErrorCode(ref state, this.indexValues.gparam_1[state.struct67_0.int_1]);
+        }
+    }
+
+    /// <summary>
+    /// Returns the row of the first text or formula cell matching text under the compare mode
+    /// chosen by smethod_14, or -1 if none matches. Formula runs are scanned without evaluation, so
+    /// only cells from the first pending one onward are tested.
+    /// </summary>
+    internal int FindFirstMatch(ref CalcEngine.EvalState state, ref CharBuffer text)
+    {
+        CalculationSettings.CompareMode compareMode = (CalculationSettings.CompareMode)0;
+        CalculationSettings.smethod_14(ref text, ref compareMode);
+        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        {
+            switch (state.struct67_0.enum170_0)
+            {
+                case RunStore.RunKind.const_2:
+                    {
+                        SharedStringTable table = this.Sheet();
+                        if (CalculationSettings.smethod_15(compareMode))
+                        {
+                            for (int i = 0; i < count; i++)
+                            {
+                                if (table.GetSlots()[this.indexValues.gparam_1[state.struct67_0.int_1 + i]].method_15(ref state, ref text, table))
+                                {
+                                    return state.struct67_0.int_0 + i;
+                                }
+                            }
+                            break;
+                        }
+                        for (int j = 0; j < count; j++)
+                        {
+                            if (table.GetSlots()[this.indexValues.gparam_1[state.struct67_0.int_1 + j]].method_14(table, ref state, ref text, compareMode))
+                            {
+                                return state.struct67_0.int_0 + j;
+                            }
+                        }
+                        break;
+                    }
+                case RunStore.RunKind.const_1:
+                    {
+                        for (int k = this.ScanRuns(ref state, count, false); k < count; k++)
+                        {
+                            if (this.formulaSlots.gparam_1[state.struct67_0.int_1 + k].method_88(ref state, ref text, compareMode))
+                            {
+                                return state.struct67_0.int_0 + k;
+                            }
+                        }
+                        break;
+                    }
+            }
+            state.struct67_0.int_0 += count;
+            if (state.struct67_0.int_0 > state.RowEnd)
+            {
+                break;
+            }
+        }
+        return -1;
+    }
+}

@@ -1,0 +1,2609 @@
+using System;
+using System.Collections.Generic;
+using SpreadsheetGear;
+using SpreadsheetGear.Charts;
+using SpreadsheetGear.Shapes;
+
+/// <summary>
+/// Lays out one series of a chart and draws it in the phases run by RendererGroup. Subclasses fill
+/// DrawPoints for geometry and ProcessEvent for the series pass.
+/// </summary>
+internal abstract class SeriesRenderer
+
+{
+  private readonly SeriesRenderer.RendererGroup group;
+
+  private readonly SeriesRenderer.DataLabel.DataLabelCollection labels;
+
+  private SeriesRenderer.ErrorBar.ErrorBarCollection errorBars;
+
+  private SeriesRenderer.TrendLine.TrendLineCollection trendLines;
+
+  private Class1761.Class1769 series;
+
+  internal abstract void DrawPoints(ChartUpdateContext context);
+
+  internal abstract void ProcessEvent(ChartUpdateContext context);
+
+  internal SeriesRenderer(SeriesRenderer.RendererGroup group)
+
+  {
+    this.group = group;
+    labels = new SeriesRenderer.DataLabel.DataLabelCollection(this);
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal ChartContext ChartGroup()
+
+  {
+    return group.ChartGroup();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal Class1631 Plot()
+
+  {
+    return group.Plot();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal ChartLayoutController Owner()
+
+  {
+    return Options().method_4();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal Class1761.Class1764 Layout()
+
+  {
+    return group.Layout();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal ChartRecords.ChartRecord ChartFormat()
+
+  {
+    return SeriesData().method_12();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal SeriesRenderer.DataLabel.DataLabelCollection Labels()
+
+  {
+    return labels;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal bool IsBlanksNotPlotted()
+
+  {
+    return ChartGroup().method_15() == DisplayBlanksAs.NotPlotted;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal bool IsBlanksZero()
+
+  {
+    return ChartGroup().method_15() == DisplayBlanksAs.Zero;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal SeriesRenderer.ErrorBar.ErrorBarCollection ErrorBars()
+
+  {
+    return errorBars;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal ChartBuilder Options()
+
+  {
+    return group.Options();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal Position2.PositionList Points()
+
+  {
+    return Series().method_16();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal ChartRecords.ChartRecord.Class1802.Class1803 SeriesFormatInfo()
+
+  {
+    return ChartFormat().method_12();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal int RendererCount()
+
+  {
+    return group.Count();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal ChartRecords SeriesData()
+
+  {
+    return Series().method_17();
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal Class1761.Class1769 Series()
+
+  {
+    return series;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal SeriesRenderer.TrendLine.TrendLineCollection TrendLines()
+
+  {
+    return trendLines;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal bool HasErrorBars()
+
+  {
+    return errorBars != null;
+  }
+
+  [System.Runtime.CompilerServices.SpecialName]
+  internal bool HasTrendLines()
+
+  {
+    return trendLines != null;
+  }
+
+  internal virtual double ScaleValue(double value)
+
+  {
+    return value;
+  }
+
+  /// <summary>
+  /// Error bar and trend line collections exist only when the series has them. Their accessors
+  /// return null otherwise, so HasErrorBars or HasTrendLines must be checked first.
+  /// </summary>
+  private void Initialize(Class1761.Class1769 series)
+
+  {
+    this.series = series;
+    if (series.method_20())
+    {
+      this.errorBars = new SeriesRenderer.ErrorBar.ErrorBarCollection(this);
+      this.errorBars.Build();
+    }
+    if (series.method_21())
+    {
+      this.trendLines = new SeriesRenderer.TrendLine.TrendLineCollection(this);
+      this.trendLines.Build();
+    }
+  }
+
+  /// <summary>
+  /// Points are drawn before trend lines. BuildCurve runs here, so the trend points and labels
+  /// exist before the Friday and Saturday passes use them.
+  /// </summary>
+  private void Draw(ChartUpdateContext context)
+
+  {
+    this.DrawPoints(context);
+    if (this.HasTrendLines())
+    {
+      this.trendLines.DrawLines(context);
+    }
+  }
+
+  private void AddErrorBarPoint(ChartUpdateContext context, int index, int x, int y)
+
+  {
+    this.errorBars.DrawAll(context, index, x, y);
+  }
+
+  /// <summary>
+  /// Runs one drawing pass, chosen by the phase set on the context. Sunday formats the labels,
+  /// Monday and Tuesday draw error bars, Wednesday and Thursday draw the series, Friday draws trend
+  /// lines and Saturday draws trend label fills.
+  /// </summary>
+  private void Process(ChartUpdateContext context)
+
+  {
+    switch (context.method_41())
+    {
+      case Weekday2.Sunday:
+      this.Labels().ApplyFormatting(context);
+      return;
+      case Weekday2.Monday:
+      case Weekday2.Tuesday:
+      if (this.HasErrorBars())
+      {
+        this.errorBars.DrawCaps(context);
+        return;
+      }
+      break;
+      case Weekday2.Wednesday:
+      case Weekday2.Thursday:
+      this.ProcessEvent(context);
+      return;
+      case Weekday2.Friday:
+      if (this.HasTrendLines())
+      {
+        this.trendLines.DrawLabels(context);
+        return;
+      }
+      break;
+      case Weekday2.Saturday:
+      if (this.HasTrendLines())
+      {
+        this.trendLines.DrawFills(context);
+        return;
+      }
+      break;
+    }
+  }
+
+  /// <summary>
+  /// Loads the layout of every visible point label without placing any. Renderers that draw no
+  /// points use this.
+  /// </summary>
+  private void RefreshLabelLayouts()
+
+  {
+    List<ChartRecords.ChartRecord.Class1802> list = this.SeriesFormatInfo().method_19();
+    int count = list.Count;
+    int i = 0;
+    while (i < count)
+    {
+      if (list[i] != null)
+      {
+        ChartRecords.Class1711 labelInfo = list[i].method_5();
+        if (labelInfo != null)
+        {
+          if (labelInfo.method_43())
+          {
+            labelInfo.method_10().LoadLayout();
+          }
+        }
+      }
+      i++;
+    }
+  }
+
+  internal abstract class CartesianRenderer : SeriesRenderer
+
+  {
+    internal CartesianRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+    {
+    }
+
+    internal class AreaRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      private readonly Class1596.Class1597 drawer;
+
+      internal AreaRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+        drawer = new Class1596.Class1597(this);
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal Class1596.Class1597 Drawer()
+
+      {
+        return drawer;
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        ChartContext chartGroup = ChartGroup();
+        Class1600 categoryAxis = context.method_60(AxisType.Category);
+        Class1600 valueAxis = context.method_60(AxisType.Value);
+        Position2.PositionList points = Points();
+        bool blanksZero = IsBlanksZero();
+        bool baseOption = chartGroup.method_32();
+        bool hasErrorBars = HasErrorBars();
+        bool filterKinds = categoryAxis.method_1();
+        double baseValue = valueAxis.method_11(baseOption);
+        int count = points.GetCount();
+        count = categoryAxis.method_12(count);
+        List<GridPoint> upper = context.method_72(0, count);
+        List<GridPoint> lower = context.method_72(1, count);
+        drawer.method_3(1);
+        labels.Reserve(count);
+        if (hasErrorBars)
+        {
+          errorBars.ResetAll(count);
+        }
+        // Point rows that map to the same pixels as the previous point add nothing to the polygon.
+        // The int.MinValue seeds make sure the first point is kept.
+        int lastX = int.MinValue;
+        int lastY = int.MinValue;
+        int lastBaseY = int.MinValue;
+        for (int i = 0; i < count; i++)
+        {
+          Position2 point = points.method_0(i);
+          // When a point is filtered out or not plotted, the loop falls through. The polygon built
+          // so far is then flushed and cleared, which leaves a break in the area.
+          if (!filterKinds || point.GetKind() == Enum304.const_0)
+          {
+            if (point.IsClosed() | blanksZero)
+            {
+              double category = point.GetPrice();
+              double value = point.GetMargin();
+              double baseLine = point.HasLimit() ? point.GetLimit() : baseValue;
+              int x = categoryAxis.method_14(category);
+              int y = valueAxis.method_14(value);
+              int baseY = valueAxis.method_14(baseLine);
+              if (lastX == x && lastY == y && lastBaseY == baseY)
+              {
+                continue;
+              }
+              upper.Add(new GridPoint(x, y));
+              lower.Add(new GridPoint(x, baseY));
+              lastX = x;
+              lastY = y;
+              lastBaseY = baseY;
+              if (hasErrorBars)
+              {
+                AddErrorBarPoint(context, i, x, y);
+              }
+              // Labels are created only for closed points or points for which IsBuy holds. A blank
+              // drawn as zero gets no label otherwise.
+              if (!point.IsClosed() && !point.IsBuy())
+              {
+                continue;
+              }
+              SeriesRenderer.DataLabel label = labels.Create(context, point);
+              if (label == null)
+              {
+                continue;
+              }
+              int labelWidth = label.method_23();
+              int labelHeight = label.method_16();
+              // Area labels are centred between the value and its base line.
+              int centerY = (y + baseY) / 2;
+              int labelX = x - labelWidth / 2;
+              int labelY = centerY - labelHeight / 2;
+              label.MoveTo(labelX, labelY);
+              continue;
+            }
+          }
+          drawer.method_7(upper, lower);
+          upper.Clear();
+          lower.Clear();
+        }
+        drawer.method_7(upper, lower);
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+        if (context.method_41() == Weekday2.Thursday)
+        {
+          return;
+        }
+        FormatKind kind = context.method_34();
+        if (kind != FormatKind.Currency)
+        {
+          return;
+        }
+        drawer.method_4(context);
+      }
+    }
+
+    internal class BarRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      private readonly Struct144.Class1619 bars;
+
+      private int seriesCount;
+
+      private int seriesIndex;
+
+      private double gapWidth;
+
+      private double overlap;
+
+      private double barWidth;
+
+      private double gapOffset;
+
+      private double overlapOffset;
+
+      internal BarRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+        bars = new Struct144.Class1619(this);
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal Struct144.Class1619 Drawer()
+
+      {
+        return bars;
+      }
+
+      /// <summary>
+      /// With several series each bar is offset from the category centre. Values are moved to the
+      /// centre of this series' bar, so that trend lines line up with the bars.
+      /// </summary>
+      internal override double ScaleValue(double value)
+
+      {
+        if (seriesCount > 1)
+        {
+          double start;
+          double end;
+          GetBarRange(value, out start, out end);
+          value = (start + end) / 2.0;
+        }
+        return value;
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        ChartContext chartGroup = this.ChartGroup();
+        Class1600 categoryAxis = context.method_60(AxisType.Category);
+        Class1600 valueAxis = context.method_60(AxisType.Value);
+        Position2.PositionList points = this.Points();
+        bool blanksZero = this.IsBlanksZero();
+        bool baseOption = chartGroup.method_32();
+        bool isHorizontal = chartGroup.method_35();
+        bool categoryReversed = categoryAxis.method_6();
+        bool valueReversed = valueAxis.method_6();
+        bool hasErrorBars = this.HasErrorBars();
+        double baseValue = valueAxis.method_11(baseOption);
+        this.seriesCount = this.RendererCount();
+        this.seriesIndex = this.Series().method_18();
+        // GapWidth and Overlap are percentages, so 150 becomes 1.5. Overlap is negated, so a
+        // positive overlap shrinks the total width below and a negative one widens it.
+        this.gapWidth = chartGroup.GapWidth / 100.0;
+        this.overlap = -this.ChartGroup().Overlap / 100.0;
+        // Each category is one axis unit wide. It holds seriesCount bars, one gap and (seriesCount
+        // - 1) overlaps, all measured in bar widths. Example: 3 series, GapWidth 150, Overlap 0
+        // gives total = 3 + 1.5 + 0 = 4.5, barWidth ≈ 0.222 and gapOffset ≈ 0.167.
+        double slots = (double)this.seriesCount;
+        double gaps = this.gapWidth;
+        double overlaps = this.overlap * (double)(this.seriesCount - 1);
+        double total = slots + gaps + overlaps;
+        this.barWidth = 1.0 / total;
+        // Half the gap goes before the first bar, so the bars sit centred in the category slot.
+        this.gapOffset = this.gapWidth * this.barWidth / 2.0;
+        this.overlapOffset = this.overlap * this.barWidth;
+        int count = points.GetCount();
+        count = categoryAxis.method_12(count);
+        this.bars.method_3(count);
+        this.labels.Reserve(count);
+        if (hasErrorBars)
+        {
+          this.errorBars.ResetAll(count);
+        }
+        int spacing = context.method_19();
+        for (int i = 0; i < count; i++)
+        {
+          Position2 point = points.method_0(i);
+          if (point.IsClosed() || (point.IsBuy() && blanksZero))
+          {
+            double category = point.GetPrice();
+            double value = point.GetMargin();
+            double baseLine = point.HasLimit() ? point.GetLimit() : baseValue;
+            double start;
+            double end;
+            this.GetBarRange(category, out start, out end);
+            int startX = categoryAxis.method_14(start);
+            int endX = categoryAxis.method_14(end);
+            int valueY = valueAxis.method_14(value);
+            int baseY = valueAxis.method_14(baseLine);
+            // A bar that rounds to zero pixels wide is widened to one pixel so that it still
+            // draws.
+            if (startX == endX)
+            {
+              endX++;
+            }
+            int x1;
+            int x2;
+            int y1;
+            int y2;
+            if (isHorizontal)
+            {
+              x1 = valueY;
+              x2 = baseY;
+              y1 = startX;
+              y2 = endX;
+            }
+            else
+            {
+              x1 = startX;
+              x2 = endX;
+              y1 = valueY;
+              y2 = baseY;
+            }
+            int left = Math.Min(x1, x2);
+            int top = Math.Min(y1, y2);
+            int width = ArrayUtil.smethod_1(x2 - x1);
+            int height = ArrayUtil.smethod_1(y2 - y1);
+            this.bars.method_5(left, top, width, height, i);
+            if (hasErrorBars)
+            {
+              this.AddErrorBarPoint(context, i, (startX + endX) / 2, valueY);
+            }
+            SeriesRenderer.DataLabel label = this.labels.Create(context, point);
+            if (label != null)
+            {
+              DataLabelPosition position = label.Position();
+              int labelWidth = label.method_23();
+              int labelHeight = label.method_16();
+              int centerX = left + width / 2;
+              int centerY = top + height / 2;
+              int labelX = centerX - labelWidth / 2;
+              int labelY = centerY - labelHeight / 2;
+              // Center keeps the centred position. The other positions anchor on the value end or
+              // the base end and step out by spacing, on the side given by the bar's direction.
+              // Horizontal charts use >= where vertical ones use >, so a zero-height bar puts its
+              // label on opposite sides in the two orientations.
+              if (position != DataLabelPosition.Center)
+              {
+                int anchor;
+                bool after;
+                switch (position)
+                {
+                  case DataLabelPosition.OutsideEnd:
+                  anchor = valueY;
+                  after = (isHorizontal ? (valueY >= baseY) : (valueY > baseY));
+                  break;
+                  case DataLabelPosition.InsideEnd:
+                  anchor = valueY;
+                  after = (isHorizontal ? (valueY <= baseY) : (valueY < baseY));
+                  break;
+                  case DataLabelPosition.InsideBase:
+                  anchor = baseY;
+                  after = (isHorizontal ? (valueY >= baseY) : (valueY > baseY));
+                  break;
+                  default:
+                  anchor = 0;
+                  after = false;
+                  break;
+                }
+                if (isHorizontal)
+                {
+                  if (after)
+                  {
+                    labelX = anchor + spacing;
+                  }
+                  else
+                  {
+                    labelX = anchor - spacing - labelWidth;
+                  }
+                }
+                else if (after)
+                {
+                  labelY = anchor + spacing;
+                }
+                else
+                {
+                  labelY = anchor - spacing - labelHeight;
+                }
+              }
+              // When an axis is reversed, a manual label offset is mirrored so that it keeps
+              // pointing the same way relative to the bar.
+              bool flipX = isHorizontal ? valueReversed : categoryReversed;
+              bool flipY = isHorizontal ? categoryReversed : valueReversed;
+              label.SetPosition(labelX, labelY, flipX, flipY);
+            }
+          }
+        }
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+        if (context.method_41() == Weekday2.Thursday)
+        {
+          return;
+        }
+        FormatKind kind = context.method_34();
+        if (kind != FormatKind.Currency)
+        {
+          return;
+        }
+        bars.method_4(context);
+      }
+
+      /// <summary>
+      /// Gives the category-axis span of this series' bar within the slot [category - 0.5, category
+      /// + 0.5]. It needs barWidth, gapOffset, overlapOffset, seriesIndex and seriesCount, which
+      /// DrawPoints sets, so it is only meaningful after DrawPoints has run for the current layout.
+      /// </summary>
+      private void GetBarRange(double category, out double start, out double end)
+
+      {
+        double slotStart = category - 0.5 + this.gapOffset;
+        // Each earlier series shifts this bar by one bar width plus the signed overlap. With the
+        // example numbers, series 1 starts at category - 0.5 + 0.167 + 0.222.
+        double offset = (this.barWidth + this.overlapOffset) * (double)this.seriesIndex;
+        start = slotStart + offset;
+        end = start + this.barWidth;
+        // The last bar is clamped to the slot end, so rounding never pushes it into the next
+        // category. With no gap it is stretched to the slot end so that bars fill the slot.
+        if (this.seriesIndex == this.seriesCount - 1)
+        {
+          double slotEnd = slotStart + 1.0;
+          if (this.gapWidth == 0.0)
+          {
+            end = slotEnd;
+            return;
+          }
+          end = Math.Min(slotEnd, end);
+          return;
+        }
+        else
+        {
+          // Other bars end where the next series' bar begins when there is no overlap. This way
+          // adjacent bars share an edge and leave no hairline gap from rounding.
+          double nextOffset = (this.barWidth + this.overlapOffset) * (double)(this.seriesIndex + 1);
+          double nextStart = slotStart + nextOffset;
+          if (this.overlap == 0.0)
+          {
+            end = nextStart;
+            return;
+          }
+          if (this.overlap < 0.0)
+          {
+            end = Math.Max(nextStart, end);
+            return;
+          }
+          end = Math.Min(nextStart, end);
+          return;
+        }
+      }
+    }
+
+    internal class DataLabelsRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      internal DataLabelsRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class DataLabelsOnlyRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      internal DataLabelsOnlyRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class BubbleRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      private readonly Marker.MarkerList markers;
+
+      internal BubbleRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+        markers = new Marker.MarkerList(this);
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal Marker.MarkerList Drawer()
+
+      {
+        return markers;
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        ChartContext chartGroup = ChartGroup();
+        ViewMetrics metrics = context.method_9();
+        Class1761.Class1764 layout = Layout();
+        Class1600 xAxis = context.method_60(AxisType.Category);
+        Class1600 yAxis = context.method_60(AxisType.Value);
+        ChartRecords data = SeriesData();
+        Position2.PositionList points = Points();
+        ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = SeriesFormatInfo();
+        bool blanksZero = IsBlanksZero();
+        bool allPoints = chartGroup.method_29();
+        bool isBubble = chartGroup.method_23();
+        bool smooth = data.Smooth;
+        bool hasErrorBars = HasErrorBars();
+        int count = points.GetCount();
+        if (!allPoints)
+        {
+          count = xAxis.method_12(count);
+        }
+        bool sizeIsArea = chartGroup.SizeRepresents == SizeRepresents.Area;
+        bool showNegativeBubbles = chartGroup.ShowNegativeBubbles;
+        double bubbleScale = chartGroup.BubbleScale;
+        // maxSize comes from different layout values depending on whether negative bubbles count.
+        // When it is zero or less, no bubble is sized.
+        double maxSize = showNegativeBubbles ? layout.method_5() : layout.method_4();
+        double baseSize = context.method_26();
+        int lastX = int.MinValue;
+        int lastY = int.MinValue;
+        int spacing = context.method_19();
+        Class1754 lastFormat = null;
+        Class1754.Class1756 defaultMarker = formatInfo.method_50().method_5();
+        LinkFlags firstFlags;
+        LinkFlags gapFlags;
+        LinkFlags nextFlags;
+        // Bubbles are never linked to each other. Scatter markers link to the previous point, and
+        // across a blank only when blanks are not "not plotted".
+        if (isBubble)
+        {
+          firstFlags = LinkFlags.NoneLink;
+          gapFlags = LinkFlags.NoneLink;
+          nextFlags = LinkFlags.NoneLink;
+        }
+        else
+        {
+          firstFlags = LinkFlags.Internal;
+          gapFlags = (IsBlanksNotPlotted() ? LinkFlags.NoneLink : LinkFlags.Internal);
+          nextFlags = LinkFlags.Internal;
+        }
+        LinkFlags flags = firstFlags;
+        markers.Reset(count, isBubble, smooth);
+        labels.Reserve(count);
+        if (hasErrorBars)
+        {
+          errorBars.ResetAll(count);
+        }
+        for (int i = 0; i < count; i++)
+        {
+          Position2 point = points.method_0(i);
+          // These branches plot no marker and only set how the next plotted marker links back.
+          // After a plotted point the flags reset to firstFlags.
+          if (point.IsSell())
+          {
+            flags = nextFlags;
+          }
+          else if (point.IsHold())
+          {
+            flags = gapFlags;
+          }
+          else if (point.IsBuy() && !blanksZero)
+          {
+            flags = gapFlags;
+          }
+          else
+          {
+            bool add = false;
+            bool visible = false;
+            double xValue = point.GetPrice();
+            double yValue = point.GetMargin();
+            int x = xAxis.method_14(xValue);
+            int y = yAxis.method_14(yValue);
+            int size = 0;
+            MarkerStyle marker = MarkerStyle.None;
+            if (isBubble)
+            {
+              marker = MarkerStyle.Circle;
+              if (maxSize > 0.0)
+              {
+                double bubbleSize = point.GetLimit();
+                // Negative sizes are drawn only when ShowNegativeBubbles is set. They use the
+                // absolute size and are marked with the External flag. Otherwise a size of zero or
+                // less adds no marker.
+                if (bubbleSize < 0.0 & showNegativeBubbles)
+                {
+                  bubbleSize = Math.Abs(bubbleSize);
+                  flags |= LinkFlags.External;
+                }
+                if (bubbleSize > 0.0)
+                {
+                  add = true;
+                  visible = true;
+                  // Bubble sizes are taken relative to the largest size in the layout. The largest
+                  // bubble gets baseSize, then BubbleScale is applied as a further area scale.
+                  double percent = bubbleSize * 100.0 / maxSize;
+                  double diameter = baseSize;
+                  if (sizeIsArea)
+                  {
+                    diameter = ScaleBubble(diameter, percent);
+                  }
+                  else
+                  {
+                    diameter = diameter * percent / 100.0;
+                  }
+                  diameter = ScaleBubble(diameter, bubbleScale);
+                  size = (int)diameter;
+                }
+              }
+            }
+            else
+            {
+              Class1754 format = formatInfo.method_45(i, false, true, true);
+              // Consecutive points with the same pixel and the same format object would draw
+              // identical markers, so they are skipped. lastX/lastY start at int.MinValue so the
+              // first point is always added.
+              if (lastX != x || lastY != y || !ReferenceEquals(lastFormat, format))
+              {
+                add = true;
+                Class1754.Class1756 markerFormat;
+                if (format != null)
+                {
+                  markerFormat = format.method_5();
+                }
+                else
+                {
+                  markerFormat = defaultMarker;
+                }
+                int markerSize = markerFormat.method_9();
+                size = metrics.ToIndent(markerSize);
+                marker = markerFormat.method_12();
+                // A point outside either axis range keeps its place in the line but gets no marker
+                // and no label.
+                visible = (xAxis.method_16(xValue, true, true) && yAxis.method_16(yValue, true, true));
+                lastX = x;
+                lastY = y;
+                lastFormat = format;
+              }
+            }
+            if (add)
+            {
+              if (!visible)
+              {
+                marker = MarkerStyle.None;
+              }
+              markers.AddMarker(x, y, size, marker, i, flags);
+              if (visible)
+              {
+                SeriesRenderer.DataLabel label = labels.Create(context, point);
+                if (label != null)
+                {
+                  DataLabelPosition position = label.Position();
+                  int labelWidth = label.method_23();
+                  int labelHeight = label.method_16();
+                  int labelX = x - labelWidth / 2;
+                  int labelY = y - labelHeight / 2;
+                  int distance = size / 2 + spacing;
+                  switch (position)
+                  {
+                    case DataLabelPosition.Above:
+                    labelY = y - distance - labelHeight;
+                    break;
+                    case DataLabelPosition.Below:
+                    labelY = y + distance;
+                    break;
+                    case DataLabelPosition.Left:
+                    labelX = x - distance - labelWidth;
+                    break;
+                    case DataLabelPosition.Right:
+                    labelX = x + distance;
+                    break;
+                  }
+                  label.MoveTo(labelX, labelY);
+                }
+              }
+            }
+            if (hasErrorBars)
+            {
+              AddErrorBarPoint(context, i, x, y);
+            }
+            flags = firstFlags;
+          }
+        }
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+        FormatKind kind = context.method_34();
+        if (kind != FormatKind.Currency)
+        {
+          return;
+        }
+        markers.DrawMarkers(context);
+      }
+
+      /// <summary>
+      /// Scales a diameter so that the circle's area becomes percent% of the original. The pi terms
+      /// cancel, leaving 2r·sqrt(percent/100). Example: size 20 at 25% gives 10. The size is
+      /// truncated to whole pixels first, and 100% returns the input unchanged.
+      /// </summary>
+      private double ScaleBubble(double size, double percent)
+
+      {
+        if (percent != 100.0)
+        {
+          size = (int)size;
+          double radius = size / 2.0;
+          size = Math.Sqrt(3.141592653589793 * MathHelper.smethod_53(radius, 2.0) * percent / 100.0 / 3.141592653589793) * 2.0;
+        }
+        return size;
+      }
+    }
+
+    internal class PieRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      private readonly Struct146.Class1626 slices;
+
+      internal PieRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+        slices = new Struct146.Class1626(this);
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal Struct146.Class1626 Drawer()
+
+      {
+        return slices;
+      }
+
+      /// <summary>
+      /// Lays out pie slices inside the plot bounds. The radius is shrunk so that the most exploded
+      /// slice still fits. Example: radius 100 with Explosion 25 gives scale 0.8 and pieRadius 80.
+      /// </summary>
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        ChartContext chartGroup = this.ChartGroup();
+        ChartRecords data = this.SeriesData();
+        Position2.PositionList points = this.Points();
+        ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = this.SeriesFormatInfo();
+        bool blanksZero = this.IsBlanksZero();
+        IntRectangle bounds = this.Options().method_8();
+        int centerX = (bounds.GetX() + bounds.GetRight()) / 2;
+        int centerY = (bounds.GetY() + bounds.GetBottom()) / 2;
+        int radius = ArrayUtil.smethod_1(centerX - bounds.GetX());
+        double explosion = data.Explosion;
+        double whole = 1.0;
+        double extra = explosion * 0.01;
+        double total = whole + extra;
+        double scale = 1.0 / total;
+        int pieRadius = (int)((double)radius * scale);
+        int diameter = pieRadius * 2;
+        int count = points.GetCount();
+        double sum = 0.0;
+        // A total of zero or less would divide by zero in the sweep, so the pie is drawn with no
+        // slices.
+        if (count > 0)
+        {
+          sum = this.Series().method_15().method_16();
+          if (sum <= 0.0)
+          {
+            count = 0;
+          }
+        }
+        // The first slice angle is shifted back a quarter turn.
+        float angle = (float)((double)chartGroup.FirstSliceAngle - 90.0);
+        this.slices.method_3(count);
+        this.labels.Reserve(count);
+        for (int i = 0; i < count; i++)
+        {
+          Position2 point = points.method_0(i);
+          if (point.IsClosed() || (point.IsBuy() && blanksZero))
+          {
+            // Negative values take up the share of their absolute value. Each slice starts where
+            // the previous one ended, because angle advances only for plotted points.
+            float sweep = (float)(Math.Abs(point.GetMargin()) / sum * 360.0);
+            int sliceX;
+            int sliceY;
+            int explodePercent = formatInfo.method_44(i).method_6().method_0();
+            // An exploded slice's centre moves out along the slice's mid-angle by explodePercent%
+            // of the radius, scaled like the pie.
+            if (explodePercent > 0)
+            {
+              double distance = (double)explodePercent / 100.0 * scale;
+              this.GetPointOnArc(distance, (double)radius, angle, (double)sweep, centerX, centerY, out sliceX, out sliceY);
+            }
+            else
+            {
+              sliceX = centerX;
+              sliceY = centerY;
+            }
+            int left = sliceX - pieRadius;
+            int top = sliceY - pieRadius;
+            if (diameter > 0)
+            {
+              this.slices.method_5(left, top, diameter, diameter, angle, sweep, i);
+            }
+            SeriesRenderer.DataLabel label = this.labels.Create(context, point);
+            if (label != null)
+            {
+              label.Position();
+              int labelWidth = label.method_23();
+              int labelHeight = label.method_16();
+              double labelDistance = 0.5 * scale;
+              int labelCenterX;
+              int labelCenterY;
+              // The label is centred halfway out along the slice's mid-angle, measured from the
+              // slice's possibly exploded centre.
+              this.GetPointOnArc(labelDistance, (double)radius, (double)angle, (double)sweep, sliceX, sliceY, out labelCenterX, out labelCenterY);
+              int labelX = labelCenterX - labelWidth / 2;
+              int labelY = labelCenterY - labelHeight / 2;
+              label.MoveTo(labelX, labelY);
+            }
+            angle += sweep;
+          }
+        }
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+        if (context.method_41() == Weekday2.Thursday)
+        {
+          return;
+        }
+        FormatKind kind = context.method_34();
+        if (kind != FormatKind.Currency)
+        {
+          return;
+        }
+        slices.method_4(context);
+      }
+
+      /// <summary>
+      /// Returns the point at fraction × radius from the centre, along the middle of the arc from
+      /// startAngle to startAngle + sweep. The angle is mirrored by 360 - a and y is subtracted,
+      /// which converts between mathematical angles and screen y-down coordinates.
+      /// </summary>
+      private void GetPointOnArc(double fraction, double radius, double startAngle, double sweep, int centerX, int centerY, out int x, out int y)
+
+      {
+        double distance = fraction * radius;
+        double degrees = 360.0 - (startAngle + sweep / 2.0);
+        double radians = 3.141592653589793 * degrees / 180.0;
+        double sin = Math.Sin(radians);
+        double cos = Math.Cos(radians);
+        x = centerX + (int)(distance * cos);
+        y = centerY - (int)(distance * sin);
+      }
+    }
+
+    internal abstract class LabelPlacingRenderer : SeriesRenderer.CartesianRenderer
+
+    {
+      internal LabelPlacingRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      private void PlaceLabel(ChartUpdateContext context, Position2 point, int x, int y)
+
+      {
+        SeriesRenderer.DataLabel label = this.labels.Create(context, point);
+        if (label != null)
+        {
+          label.Position();
+          int labelWidth = label.method_23();
+          int labelHeight = label.method_16();
+          int labelX = x - labelWidth / 2;
+          int labelY = y - labelHeight / 2;
+          label.MoveTo(labelX, labelY);
+        }
+      }
+
+      internal class LineRenderer : SeriesRenderer.CartesianRenderer.LabelPlacingRenderer
+
+      {
+        private readonly Class1596.Class1597 drawer;
+
+        internal LineRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+        {
+          drawer = new Class1596.Class1597(this);
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal Class1596.Class1597 LineDrawer()
+
+        {
+          return drawer;
+        }
+
+        internal override void DrawPoints(ChartUpdateContext context)
+
+        {
+          this.ChartGroup();
+          RenderContext renderContext = context.method_10();
+          Class1600.Class1603 axis = context.method_61();
+          Position2.PositionList points = this.Points();
+          bool blanksZero = this.IsBlanksZero();
+          int count = points.GetCount();
+          List<GridPoint> line = context.method_72(0, count);
+          this.drawer.method_3(1);
+          this.labels.Reserve(count);
+          for (int i = 0; i < count; i++)
+          {
+            Position2 point = points.method_0(i);
+            if (point.IsClosed() | blanksZero)
+            {
+              double value = point.GetMargin();
+              int x;
+              int y;
+              int labelX;
+              int labelY;
+              axis.method_75(renderContext, i, value, out x, out y, out labelX, out labelY);
+              line.Add(new GridPoint(x, y));
+              this.PlaceLabel(context, point, labelX, labelY);
+            }
+          }
+          this.drawer.method_6(line);
+        }
+
+        internal override void ProcessEvent(ChartUpdateContext context)
+
+        {
+          if (context.method_41() == Weekday2.Thursday)
+          {
+            return;
+          }
+          FormatKind kind = context.method_34();
+          if (kind != FormatKind.Currency)
+          {
+            return;
+          }
+          drawer.method_4(context);
+        }
+      }
+
+      internal class LineMarkerRenderer : SeriesRenderer.CartesianRenderer.LabelPlacingRenderer
+
+      {
+        private readonly Marker.MarkerList markers;
+
+        internal LineMarkerRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+        {
+          markers = new Marker.MarkerList(this);
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal Marker.MarkerList MarkerDrawer()
+
+        {
+          return markers;
+        }
+
+        internal override void DrawPoints(ChartUpdateContext context)
+
+        {
+          this.ChartGroup();
+          RenderContext renderContext = context.method_10();
+          ViewMetrics metrics = context.method_9();
+          Class1600.Class1603 axis = context.method_61();
+          ChartRecords data = this.SeriesData();
+          Position2.PositionList points = this.Points();
+          ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = this.SeriesFormatInfo();
+          bool blanksZero = this.IsBlanksZero();
+          bool smooth = data.Smooth;
+          int count = points.GetCount();
+          // When the point count equals the axis' count, one extra iteration revisits point 0 with
+          // no marker, which closes the line back to its start.
+          bool closeLoop;
+          if (closeLoop = (count == axis.method_72()))
+          {
+            count++;
+          }
+          Class1754.Class1756 defaultMarker = formatInfo.method_50().method_5();
+          LinkFlags firstFlags = LinkFlags.Internal;
+          LinkFlags gapFlags = this.IsBlanksNotPlotted() ? LinkFlags.NoneLink : LinkFlags.Internal;
+          LinkFlags nextFlags = LinkFlags.Internal;
+          LinkFlags flags = firstFlags;
+          this.markers.Reset(count, false, smooth);
+          this.labels.Reserve(count);
+          for (int i = 0; i < count; i++)
+          {
+            // Only the extra closing pass maps back to index 0. Every other pass uses its own
+            // index.
+            bool isClosing = closeLoop && i == count - 1;
+            int index = isClosing ? 0 : i;
+            Position2 point = points.method_0(index);
+            if (point.IsSell())
+            {
+              flags = nextFlags;
+            }
+            else if (point.IsHold())
+            {
+              flags = gapFlags;
+            }
+            else if (point.IsBuy() && !blanksZero)
+            {
+              flags = gapFlags;
+            }
+            else
+            {
+              double value = point.GetMargin();
+              int x;
+              int y;
+              int labelX;
+              int labelY;
+              axis.method_75(renderContext, index, value, out x, out y, out labelX, out labelY);
+              int size;
+              MarkerStyle marker;
+              if (isClosing)
+              {
+                size = 0;
+                marker = MarkerStyle.None;
+              }
+              else
+              {
+                Class1754 format = formatInfo.method_45(index, false, true, true);
+                Class1754.Class1756 markerFormat;
+                if (format != null)
+                {
+                  markerFormat = format.method_5();
+                }
+                else
+                {
+                  markerFormat = defaultMarker;
+                }
+                int markerSize = markerFormat.method_9();
+                size = metrics.ToIndent(markerSize);
+                marker = markerFormat.method_12();
+                // An out-of-range value keeps its line vertex but loses its marker and label.
+                if (axis.method_16(value, false, true))
+                {
+                  this.PlaceLabel(context, point, labelX, labelY);
+                }
+                else
+                {
+                  marker = MarkerStyle.None;
+                }
+              }
+              markers.AddMarker(x, y, size, marker, index, flags);
+              flags = firstFlags;
+            }
+          }
+        }
+
+        internal override void ProcessEvent(ChartUpdateContext context)
+
+        {
+          if (context.method_41() == Weekday2.Thursday)
+          {
+            return;
+          }
+          FormatKind kind = context.method_34();
+          if (kind != FormatKind.Currency)
+          {
+            return;
+          }
+          markers.DrawMarkers(context);
+        }
+      }
+    }
+  }
+
+  internal abstract class NonCartesianRenderer : SeriesRenderer
+
+  {
+    internal NonCartesianRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+    {
+    }
+
+    internal class PlainRenderer : SeriesRenderer.NonCartesianRenderer
+
+    {
+      internal PlainRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        this.RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class HiddenRenderer : SeriesRenderer.NonCartesianRenderer
+
+    {
+      internal HiddenRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        this.RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class ShadowRenderer : SeriesRenderer.NonCartesianRenderer
+
+    {
+      internal ShadowRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        this.RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class ContourRenderer : SeriesRenderer.NonCartesianRenderer
+
+    {
+      internal ContourRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        this.RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class SurfaceRenderer : SeriesRenderer.NonCartesianRenderer
+
+    {
+      internal SurfaceRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        this.RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+
+    internal class WireframeRenderer : SeriesRenderer.NonCartesianRenderer
+
+    {
+      internal WireframeRenderer(SeriesRenderer.RendererGroup group) : base(group)
+
+      {
+      }
+
+      internal override void DrawPoints(ChartUpdateContext context)
+
+      {
+        this.RefreshLabelLayouts();
+      }
+
+      internal override void ProcessEvent(ChartUpdateContext context)
+
+      {
+      }
+    }
+  }
+
+  internal class RendererGroup
+
+  {
+    private readonly Class1631 plot;
+
+    private readonly List<SeriesRenderer> renderers;
+
+    private bool hasPlusErrorBars;
+
+    private bool hasMinusErrorBars;
+
+    private bool hasTrendLines;
+
+    internal RendererGroup(Class1631 plot)
+
+    {
+      this.plot = plot;
+      this.renderers = new List<SeriesRenderer>();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal SeriesRenderer GetRenderer(int index)
+
+    {
+      return this.renderers[index];
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal ChartContext ChartGroup()
+
+    {
+      return Plot().method_0();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal Class1631 Plot()
+
+    {
+      return this.plot;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal ChartKind GetChartKind()
+
+    {
+      return Plot().method_2();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal Class1761.Class1764 Layout()
+
+    {
+      return Plot().method_3();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal int Count()
+
+    {
+      return this.renderers.Count;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal bool HasRenderers()
+
+    {
+      return Count() > 0;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal ChartBuilder Options()
+
+    {
+      return Plot().method_7();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal bool HasPlusErrorBars()
+
+    {
+      return this.hasPlusErrorBars;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal bool HasMinusErrorBars()
+
+    {
+      return this.hasMinusErrorBars;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal bool HasTrendLines()
+
+    {
+      return this.hasTrendLines;
+    }
+
+    /// <summary>
+    /// Rebuilds one renderer per series. It also records whether any series has plus or minus error
+    /// bars or trend lines, so that callers can skip passes nobody needs.
+    /// </summary>
+    internal void Build()
+
+    {
+      this.renderers.Clear();
+      this.hasMinusErrorBars = false;
+      this.hasPlusErrorBars = false;
+      this.hasTrendLines = false;
+      bool firstOnly = false;
+      ChartKind kind = GetChartKind();
+      // For these two chart kinds only the first series gets a renderer.
+      if (kind == ChartKind.const_9 || kind == ChartKind.const_10)
+      {
+        firstOnly = true;
+      }
+      Class1761.Class1769.Class1770 seriesList = Layout().method_13();
+      int count = seriesList.method_4();
+      for (int i = 0; i < count; i++)
+      {
+        Class1761.Class1769 series = seriesList.method_0(i);
+        SeriesRenderer renderer = Plot().vmethod_1();
+        renderer.Initialize(series);
+        if (renderer.HasErrorBars())
+        {
+          if (renderer.ErrorBars().HasPlus())
+          {
+            this.hasPlusErrorBars = true;
+          }
+          if (renderer.ErrorBars().HasMinus())
+          {
+            this.hasMinusErrorBars = true;
+          }
+        }
+        if (renderer.HasTrendLines())
+        {
+          this.hasTrendLines = true;
+        }
+        this.renderers.Add(renderer);
+        if (firstOnly)
+        {
+          break;
+        }
+      }
+    }
+
+    internal void DrawAll(ChartUpdateContext context)
+
+    {
+      int count = this.renderers.Count;
+      for (int i = 0; i < count; i++)
+      {
+        this.renderers[i].Draw(context);
+      }
+    }
+
+    /// <summary>
+    /// Sets the phase on the context before looping, because each renderer's Process reads it back
+    /// to decide what to draw.
+    /// </summary>
+    internal void ProcessAll(ChartUpdateContext context, Weekday2 phase)
+
+    {
+      context.method_42(phase);
+      int count = this.renderers.Count;
+      for (int i = 0; i < count; i++)
+      {
+        this.renderers[i].Process(context);
+      }
+    }
+  }
+
+  /// <summary>
+  /// Used by multiple renderers to draw data labels for each series item.
+  /// </summary>
+
+  internal class DataLabel: LayoutElement
+
+  {
+
+    internal class DataLabelCollection
+
+    {
+      private readonly SeriesRenderer owner;
+
+      private readonly List<SeriesRenderer.DataLabel> items;
+
+      internal DataLabelCollection(SeriesRenderer owner)
+
+      {
+        this.owner = owner;
+        this.items = new List<SeriesRenderer.DataLabel>();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal ChartLayoutController ChartOwner()
+
+      {
+        return GetOwner().Owner();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal int Count()
+
+      {
+        return this.items.Count;
+      }
+
+      /// <summary>
+      /// Labels are rebuilt on each draw. Reserve drops the previous labels before the new capacity
+      /// is set.
+      /// </summary>
+      internal void Reserve(int capacity)
+
+      {
+        Clear();
+        this.items.Capacity = capacity;
+      }
+
+      /// <summary>
+      /// Returns a <see cref="SeriesRenderer.DataLabel"/> that represents a data label for the given series
+      /// item and sets up the parent and offsets as appropriate.  Returns 'null' if there
+      /// is no data label for the given series item.
+      /// </summary>
+
+      internal SeriesRenderer.DataLabel Create(ChartUpdateContext context, Position2 point)
+
+      {
+        // The label's point index is taken from the point's ask value, truncated to an int.
+        int index = (int)point.GetAsk();
+        SeriesRenderer.DataLabel label = null;
+        ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = GetOwner().SeriesFormatInfo();
+        ChartRecords.Class1711 labelInfo = formatInfo.method_53(index);
+        if (labelInfo != null)
+        {
+          if (labelInfo.method_43())
+          {
+            labelInfo.method_10().LoadLayout();
+            global::DataLabel labelFormat = labelInfo.method_13();
+            ITextFrame textFrame = null;
+            string text = null;
+            Color color = Colors.Empty;
+            if (labelInfo.method_5())
+            {
+              text = formatInfo.method_54(labelFormat, index, out color);
+            }
+            else
+            {
+              if (labelInfo.method_7())
+              {
+                textFrame = labelInfo.method_23();
+              }
+              else
+              {
+                text = labelInfo.method_25(false);
+              }
+            }
+            // Labels with neither text nor a text frame are not created, and the caller receives
+            // null.
+            if (!string.IsNullOrEmpty(text) || textFrame != null)
+            {
+              label = new SeriesRenderer.DataLabel(this);
+              label.Bind(labelInfo, index);
+              RenderContext renderContext = context.method_10();
+              int rotation = labelInfo.method_11();
+              int maxWidth = context.method_28();
+              int maxHeight = context.method_27();
+              if (textFrame != null)
+              {
+                label.method_134(renderContext, textFrame, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
+              }
+              else
+              {
+                IFont font = labelFormat.GetFont();
+                label.method_135(renderContext, font, text, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
+                if (!color.IsEmpty)
+                {
+                  label.method_46(color);
+                }
+              }
+              this.items.Add(label);
+            }
+          }
+        }
+        return label;
+      }
+
+      internal void ApplyFormatting(ChartUpdateContext context)
+
+      {
+        int count = this.Count();
+        if (count > 0)
+        {
+          ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = this.owner.SeriesFormatInfo();
+          IChartFormat defaultChartFormat = formatInfo.method_51();
+          IFillFormat defaultFill = (defaultChartFormat != null) ? defaultChartFormat.Fill : null;
+          ILineFormat defaultLine = (defaultChartFormat != null) ? defaultChartFormat.Line : null;
+          int i = 0;
+          while (i < count)
+          {
+            SeriesRenderer.DataLabel label = this.items[i];
+            IFillFormat fillFormat;
+            ILineFormat lineFormat;
+            // A point's own format takes precedence over the series default. Either fill or line
+            // may be null when no default format exists.
+            IChartFormat chartFormat = formatInfo.method_52(label.Index());
+            if (chartFormat != null)
+            {
+              fillFormat = chartFormat.Fill;
+              lineFormat = chartFormat.Line;
+            }
+            else
+            {
+              fillFormat = defaultFill;
+              lineFormat = defaultLine;
+            }
+            label.method_136(context, fillFormat, lineFormat);
+            i++;
+          }
+        }
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      private SeriesRenderer GetOwner()
+
+      {
+        return this.owner;
+      }
+
+      private void Clear()
+
+      {
+        this.items.Clear();
+      }
+    }
+
+    private readonly SeriesRenderer.DataLabel.DataLabelCollection collection;
+
+    private ChartRecords.Class1711 info;
+
+    private int index;
+
+    internal DataLabel(SeriesRenderer.DataLabel.DataLabelCollection collection)
+
+    {
+      this.collection = collection;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal DataLabelPosition Position()
+
+    {
+      return Info().method_46(false);
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal override ElementKind vmethod_0()
+
+    {
+      return ElementKind.const_22;
+    }
+
+    internal void MoveTo(int x, int y)
+
+    {
+      this.SetPosition(x, y, false, false);
+    }
+
+    /// <summary>
+    /// A label with a manual layout adds its stored left/top fractions, scaled by the plot size, to
+    /// the computed position. Example: left 0.1 with PlotWidth 500 moves it 50 pixels.
+    /// Auto-positioned labels keep x and y as given.
+    /// </summary>
+    internal void SetPosition(int x, int y, bool flipX, bool flipY)
+
+    {
+      ChartLayoutController controller = Controller();
+      ElementLayout layout = Info().method_10();
+      if (!layout.IsAutoPosition())
+      {
+        double left = layout.GetLeft();
+        double top = layout.GetTop();
+        if (flipX)
+        {
+          left = -left;
+        }
+        if (flipY)
+        {
+          top = -top;
+        }
+        x += (int)(left * controller.PlotWidth());
+        y += (int)(top * controller.BottomLimit());
+      }
+      this.method_26(x);
+      this.method_28(y);
+      controller.ApplyLayout(this);
+    }
+
+    internal void Bind(ChartRecords.Class1711 info, int index)
+
+    {
+      this.info = info;
+      this.index = index;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    protected override ChartElementKind vmethod_14()
+
+    {
+      return ChartElementKind.const_5;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private ChartLayoutController Controller()
+
+    {
+      return this.collection.ChartOwner();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private ChartRecords.Class1711 Info()
+
+    {
+      return this.info;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private int Index()
+
+    {
+      return this.index;
+    }
+  }
+
+  internal class ErrorBar
+
+  {
+
+    internal class ErrorBarCollection
+
+    {
+      private readonly SeriesRenderer owner;
+
+      private readonly List<SeriesRenderer.ErrorBar> items;
+
+      private bool hasPlus;
+
+      private bool hasMinus;
+
+      internal ErrorBarCollection(SeriesRenderer owner)
+
+      {
+        this.owner = owner;
+        this.items = new List<SeriesRenderer.ErrorBar>();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal int Count()
+
+      {
+        return this.items.Count;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal List<SeriesRenderer.ErrorBar> Items()
+
+      {
+        return this.items;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal Class1761.Class1769 Info()
+
+      {
+        return this.owner.Series();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal SeriesRenderer Owner()
+
+      {
+        return this.owner;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal bool HasPlus()
+
+      {
+        return this.hasPlus;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal bool HasMinus()
+
+      {
+        return this.hasMinus;
+      }
+
+      /// <summary>
+      /// Error bars are read from the series info in order. The flags record which passes, Monday
+      /// or Tuesday, any bar of this series needs.
+      /// </summary>
+      internal void Build()
+
+      {
+        this.hasMinus = false;
+        this.hasPlus = false;
+        Class1761.Class1769.Class1771.Class1772 infos = this.Info().method_10();
+        int count = infos.method_1();
+        int i = 0;
+        while (i < count)
+        {
+          Class1761.Class1769.Class1771 info = infos.method_0(i);
+          SeriesRenderer.ErrorBar errorBar = new SeriesRenderer.ErrorBar(this);
+          errorBar.Bind(info);
+          switch (errorBar.Direction())
+          {
+            case Weekday2.Monday:
+            this.hasPlus = true;
+            break;
+            case Weekday2.Tuesday:
+            this.hasMinus = true;
+            break;
+          }
+          this.items.Add(errorBar);
+          i++;
+        }
+      }
+
+      internal void DrawAll(ChartUpdateContext context, int index, int x, int y)
+
+      {
+        int count = this.Count();
+        int i = 0;
+        while (i < count)
+        {
+          this.items[i].AddPoint(context, index, x, y);
+          i++;
+        }
+      }
+
+      internal void DrawCaps(ChartUpdateContext context)
+
+      {
+        int count = this.Count();
+        int i = 0;
+        while (i < count)
+        {
+          this.items[i].DrawEndCaps(context);
+          i++;
+        }
+      }
+
+      internal void ResetAll(int capacity)
+
+      {
+        int count = this.Count();
+        int i = 0;
+        while (i < count)
+        {
+          this.items[i].Reset(capacity);
+          i++;
+        }
+      }
+    }
+
+    private readonly SeriesRenderer.ErrorBar.ErrorBarCollection collection;
+
+    private readonly Span.SpanList segments;
+
+    private Class1761.Class1769.Class1771 info;
+
+    private Weekday2 direction;
+
+    private bool alongValue;
+
+    private bool swapAxes;
+
+    private int lastX1;
+
+    private int lastY1;
+
+    private int lastX2;
+
+    private int lastY2;
+
+    internal ErrorBar(SeriesRenderer.ErrorBar.ErrorBarCollection collection)
+
+    {
+      this.collection = collection;
+      this.segments = new Span.SpanList();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal int SegmentCount()
+
+    {
+      return this.segments.GetCount();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal Weekday2 Direction()
+
+    {
+      return this.direction;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private ChartRecords.SeriesFormatting Formatting()
+
+    {
+      return this.info.method_0();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private SeriesRenderer Owner()
+
+    {
+      return this.collection.Owner();
+    }
+
+    private void Bind(Class1761.Class1769.Class1771 info)
+
+    {
+      this.info = info;
+      switch (this.info.method_0().method_8())
+      {
+        case Position3.Before:
+        case Position3.At:
+        this.alongValue = false;
+        break;
+        case Position3.After:
+        case Position3.Beyond:
+        this.alongValue = true;
+        break;
+      }
+      // Bars along the value axis of a vertical chart are drawn in the Tuesday pass, and all
+      // others in the Monday pass. DrawEndCaps draws only in the pass that matches.
+      this.swapAxes = Owner().ChartGroup().method_35();
+      if (this.alongValue && !this.swapAxes)
+      {
+        this.direction = Weekday2.Tuesday;
+        return;
+      }
+      this.direction = Weekday2.Monday;
+    }
+
+    /// <summary>
+    /// Adds one error-bar segment for point index at pixel (x, y). Only Start alignment produces a
+    /// segment. The bar spans low..high on the value or the category axis and is swapped for
+    /// horizontal charts.
+    /// </summary>
+    private void AddPoint(ChartUpdateContext context, int index, int x, int y)
+
+    {
+      double low;
+      double high;
+      Alignment2 alignment;
+      this.info.method_2(index, out low, out high, out alignment);
+      if (alignment == Alignment2.Start)
+      {
+        int endX = x;
+        int endY = y;
+        if (this.alongValue)
+        {
+          y = context.method_63(low);
+          endY = context.method_63(high);
+        }
+        else
+        {
+          x = context.method_62(low);
+          endX = context.method_62(high);
+        }
+        if (this.swapAxes)
+        {
+          int temp = x;
+          x = y;
+          y = temp;
+          int endTemp = endX;
+          endX = endY;
+          endY = endTemp;
+        }
+        // A segment identical to the previous one is not added again. Reset seeds the last values
+        // with int.MinValue so the first segment is always kept.
+        if (this.lastX1 != x || this.lastY1 != y || this.lastX2 != endX || this.lastY2 != endY)
+        {
+          this.segments.Add(x, y, endX, endY);
+        }
+        this.lastX1 = x;
+        this.lastY1 = y;
+        this.lastX2 = endX;
+        this.lastY2 = endY;
+      }
+    }
+
+    internal void DrawEndCaps(ChartUpdateContext context)
+
+    {
+      if (context.method_41() == this.Direction())
+      {
+        RenderContext renderContext = context.method_10();
+        ChartRecords.SeriesFormatting formatting = this.Formatting();
+        LineStyle2 line = context.method_69(formatting.method_0());
+        // Capped bars are drawn with DrawShifted, which takes an extra argument from the context,
+        // and uncapped bars with plain DrawAll.
+        if (formatting.method_6() == EndStyleCap.Cap)
+        {
+          this.segments.DrawShifted(renderContext, line, context.method_18());
+          return;
+        }
+        else
+        {
+          this.segments.DrawAll(renderContext, line);
+        }
+      }
+    }
+
+    private void Reset(int capacity)
+
+    {
+      this.segments.ClearAndSetCapacity(capacity);
+      this.lastX1 = int.MinValue;
+      this.lastY1 = int.MinValue;
+      this.lastX2 = int.MinValue;
+      this.lastY2 = int.MinValue;
+    }
+  }
+
+  internal class TrendLine
+
+  {
+
+    internal class TrendLineCollection
+
+    {
+      private readonly SeriesRenderer owner;
+
+      private readonly List<SeriesRenderer.TrendLine> items;
+
+      internal TrendLineCollection(SeriesRenderer owner)
+
+      {
+        this.owner = owner;
+        this.items = new List<SeriesRenderer.TrendLine>();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal ChartLayoutController Sheet()
+
+      {
+        return this.Owner().Owner();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal int Count()
+
+      {
+        return this.items.Count;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal Class1761.Class1769 Info()
+
+      {
+        return this.owner.Series();
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal SeriesRenderer Owner()
+
+      {
+        return this.owner;
+      }
+
+      internal void Build()
+
+      {
+        Class1761.Class1769.Class1773.Class1774 infos = this.Info().method_19();
+        int count = infos.method_1();
+        int i = 0;
+        while (i < count)
+        {
+          Class1761.Class1769.Class1773 info = infos.method_0(i);
+          // Only trend lines that pass this check get a renderer.
+          if (info.method_8())
+          {
+            SeriesRenderer.TrendLine trendLine = new SeriesRenderer.TrendLine(this);
+            trendLine.Bind(info);
+            this.items.Add(trendLine);
+          }
+          i++;
+        }
+      }
+
+      internal void DrawLines(ChartUpdateContext context)
+
+      {
+        int count = this.Count();
+        int i = 0;
+        while (i < count)
+        {
+          this.items[i].BuildCurve(context);
+          i++;
+        }
+      }
+
+      internal void DrawLabels(ChartUpdateContext context)
+
+      {
+        int count = this.Count();
+        int i = 0;
+        while (i < count)
+        {
+          this.items[i].DrawLine(context);
+          i++;
+        }
+      }
+
+      internal void DrawFills(ChartUpdateContext context)
+
+      {
+        int count = this.Count();
+        int i = 0;
+        while (i < count)
+        {
+          this.items[i].DrawLabelFill(context);
+          i++;
+        }
+      }
+    }
+
+    private class TrendLabel: LayoutElement
+
+    {
+      private readonly SeriesRenderer.TrendLine owner;
+
+      private ChartRecords.Class1711 info;
+
+      internal TrendLabel(SeriesRenderer.TrendLine owner)
+
+      {
+        this.owner = owner;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      internal override ElementKind vmethod_0()
+
+      {
+        return ElementKind.const_22;
+      }
+
+      internal void SetInfo(ChartRecords.Class1711 info)
+
+      {
+        this.info = info;
+      }
+
+      [System.Runtime.CompilerServices.SpecialName]
+      protected override ChartElementKind vmethod_14()
+
+      {
+        return ChartElementKind.const_25;
+      }
+    }
+
+    private readonly SeriesRenderer.TrendLine.TrendLineCollection collection;
+
+    private Class1761.Class1769.Class1773 info;
+
+    private SeriesRenderer.TrendLine.TrendLabel label;
+
+    private Class1600 xAxis;
+
+    private Class1600 yAxis;
+
+    private Matrix2 curve;
+
+    private GridPoint[] points;
+
+    private double lastX;
+
+    private bool swapAxes;
+
+    private bool scaleX;
+
+    internal TrendLine(SeriesRenderer.TrendLine.TrendLineCollection collection)
+
+    {
+      this.collection = collection;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    internal ChartLayoutController Sheet()
+
+    {
+      return this.collection.Sheet();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private bool HasLabel()
+
+    {
+      return this.label != null;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private bool HasPoints()
+
+    {
+      return this.points != null && this.points.Length != 0;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private SeriesRenderer Owner()
+
+    {
+      return this.collection.Owner();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private ChartRecords.ITrendlineLimits Limits()
+
+    {
+      return Info().method_12();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    private Class1761.Class1769.Class1773 Info()
+
+    {
+      return info;
+    }
+
+    /// <summary>
+    /// Reads one curve row. It returns false for NaN values or values outside either axis, and on
+    /// success stores the x value in lastX for use as the label fallback.
+    /// </summary>
+    private bool TryGetPoint(int row, out int pointX, out int pointY)
+
+    {
+      double x = curve.method_1(row, 0);
+      double y = curve.method_1(row, 1);
+      if (!double.IsNaN(x) && !double.IsNaN(y))
+      {
+        if (this.scaleX)
+        {
+          x = Owner().ScaleValue(x);
+        }
+        if (xAxis.method_15(x) && yAxis.method_15(y))
+        {
+          pointX = xAxis.method_14(lastX = x);
+          pointY = yAxis.method_14(y);
+          if (this.swapAxes)
+          {
+            int temp = pointX;
+            pointX = pointY;
+            pointY = temp;
+          }
+          return true;
+        }
+      }
+      pointY = 0;
+      pointX = 0;
+      return false;
+    }
+
+    private void Bind(Class1761.Class1769.Class1773 info)
+
+    {
+      this.info = info;
+    }
+
+    /// <summary>
+    /// Works out the trend curve's pixel points and its optional label. The axes and curve fields
+    /// are only valid inside this call; the finally block clears them and pairs the closing context
+    /// call with the opening one.
+    /// </summary>
+    private void BuildCurve(ChartUpdateContext context)
+
+    {
+      context.method_33().method_8();
+      try
+      {
+        ChartRecords.ITrendlineLimits limits = Limits();
+        ChartLayoutController controller = Sheet();
+        ChartBuilder builder = controller.GetBuilder();
+        SeriesRenderer owner = Owner();
+        RenderContext renderContext = context.method_10();
+        ViewMetrics metrics = context.method_9();
+        this.xAxis = context.method_60(AxisType.Category);
+        this.yAxis = context.method_60(AxisType.Value);
+        this.scaleX = this.info.method_10();
+        this.swapAxes = Owner().ChartGroup().method_35();
+        // Without a forecast range the curve is sampled at 2 points. With one, it gets about one
+        // sample per pixel of its axis span, never fewer than 2.
+        int steps = 2;
+        double start = Info().method_2();
+        double end = Info().method_1();
+        double rangeStart = start;
+        double rangeEnd = end;
+        if (Info().method_15())
+        {
+          double from = Info().method_4();
+          double to = Info().method_3();
+          // On this kind of x axis the range is recomputed by the axis and replaces both the
+          // sampling and the from/to span.
+          if (xAxis.method_2())
+          {
+            xAxis.method_13(ref rangeStart, ref rangeEnd);
+            from = rangeStart;
+            to = rangeEnd;
+          }
+          int fromX = xAxis.method_14(from);
+          int distance = Math.Abs(xAxis.method_14(to) - fromX);
+          int pixels = Math.Max(0, distance);
+          if (renderContext.Width() <= 144f)
+          {
+            steps = pixels;
+          }
+          else
+          {
+            steps = (int)metrics.GetColumnPoints(pixels);
+          }
+          steps = Math.Max(steps, 2);
+        }
+        this.curve = Info().method_16(context.method_33(), steps, rangeStart, rangeEnd);
+        int rows = this.curve.Rows();
+        List<GridPoint> list = context.method_72(0, rows);
+        int prevX;
+        int prevY;
+        prevX = (prevY = int.MinValue);
+        for (int i = 0; i < rows; i++)
+        {
+          int x;
+          int y;
+          if (this.TryGetPoint(i, out x, out y))
+          {
+            if (prevX != x || prevY != y)
+            {
+              list.Add(new GridPoint(x, y));
+            }
+            prevX = x;
+            prevY = y;
+          }
+        }
+        // A curve needs at least two distinct visible points. Otherwise points is set to null and
+        // nothing is drawn.
+        if (list.Count > 1)
+        {
+          this.points = list.ToArray();
+          bool hasText = false;
+          if (Info().method_9())
+          {
+            ChartRecords.Class1711 labelInfo = limits.method_7();
+            if (labelInfo != null && labelInfo.method_43())
+            {
+              labelInfo.method_10().LoadLayout();
+              Color color;
+              global::DataLabel labelFormat = labelInfo.method_13();
+              string text;
+              if (labelFormat.HasLeaderLines())
+              {
+                text = Info().method_17(labelFormat, out color);
+              }
+              else
+              {
+                text = labelInfo.method_25(false);
+                color = Colors.Empty;
+              }
+              if (!string.IsNullOrEmpty(text))
+              {
+                hasText = true;
+                if (this.label == null)
+                {
+                  this.label = new SeriesRenderer.TrendLine.TrendLabel(this);
+                }
+                this.label.SetInfo(labelInfo);
+                IFont font = labelFormat.GetFont();
+                IntRectangle bounds = builder.method_8();
+                int top = bounds.GetY();
+                int width = bounds.GetWidth();
+                int height = bounds.GetHeight();
+                int bottom = bounds.GetBottom();
+                int rotation = labelInfo.method_11();
+                int maxWidth = width;
+                int maxHeight = height;
+                this.label.method_135(renderContext, font, text, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
+                if (!color.IsEmpty)
+                {
+                  this.label.method_46(color);
+                }
+                // The curve is re-evaluated at just its start and end, and the label is anchored
+                // left of the end point. If that end is off the axes, the last x that was in range
+                // is used instead.
+                double labelStart = start;
+                double labelEnd = owner.ScaleValue(end);
+                this.curve = Info().method_16(context.method_33(), 2, labelStart, labelEnd);
+                int anchorX;
+                int anchorY;
+                if (!this.TryGetPoint(1, out anchorX, out anchorY))
+                {
+                  labelEnd = owner.ScaleValue(this.lastX);
+                  this.curve = Info().method_16(context.method_33(), 2, labelStart, labelEnd);
+                  this.TryGetPoint(1, out anchorX, out anchorY);
+                }
+                int spacing = context.method_20();
+                int labelWidth = this.label.method_23();
+                int labelHeight = this.label.method_16();
+                int labelX = anchorX - spacing - labelWidth;
+                int labelY = anchorY - labelHeight / 2;
+                // The label is kept inside the plot bounds vertically, spacing below the top, and
+                // moved up if it would cross the bottom.
+                labelY = Math.Max(labelY, top + spacing);
+                if (labelY + labelHeight > bottom)
+                {
+                  labelY = bottom - labelHeight;
+                }
+                this.label.method_26(labelX);
+                this.label.method_28(labelY);
+                controller.ApplyLayout(this.label);
+                ElementLayout layout = labelInfo.method_10();
+                // A manual layout offset is applied after the automatic position, as a fraction of
+                // the plot size, and layout is then applied again.
+                if (!layout.IsAutoPosition())
+                {
+                  double left = layout.GetLeft();
+                  double offsetTop = layout.GetTop();
+                  this.label.method_26(this.label.method_25() + (int)(left * (double)controller.PlotWidth()));
+                  this.label.method_28(this.label.method_27() + (int)(offsetTop * (double)controller.BottomLimit()));
+                  controller.ApplyLayout(this.label);
+                }
+              }
+            }
+          }
+          // When no label text was produced, a label left over from an earlier build is dropped so
+          // that it is not filled.
+          if (!hasText)
+          {
+            this.label = null;
+          }
+        }
+        else
+        {
+          this.points = null;
+        }
+      }
+      finally
+      {
+        this.xAxis = null;
+        this.yAxis = null;
+        this.curve = null;
+        context.method_33().method_7();
+      }
+    }
+
+    private void DrawLine(ChartUpdateContext context)
+
+    {
+      if (HasPoints())
+      {
+        RenderContext renderContext = context.method_10();
+        LineStyle2 line = context.method_71(this.Limits().Format.Line, 1584f, LineCap2.const_0, LineJoin2.const_2);
+        renderContext.StrokePolygon(line, this.points);
+      }
+    }
+
+    private void DrawLabelFill(ChartUpdateContext context)
+
+    {
+      if (HasLabel())
+      {
+        IChartFormat defaultChartFormat = Limits().method_7().method_0();
+        this.label.method_136(context, defaultChartFormat.Fill, defaultChartFormat.Line);
+      }
+    }
+  }
+}

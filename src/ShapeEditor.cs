@@ -1,0 +1,344 @@
+using System;
+using SpreadsheetGear;
+using SpreadsheetGear.Shapes;
+
+internal abstract class ShapeEditor : EditSession
+{
+    internal class ShapeEditContext : EditSession.EditSessionState
+    {
+        private ShapeEditorBase shapeEditor;
+
+        internal ShapeEditContext(EditSession session, ActiveSheetInfo sheetInfo, ShapeEditorBase editor, DataType dataType, EditMode mode, string text) : base(session, sheetInfo)
+        {
+            this.shapeEditor = editor;
+            if (text == null)
+            {
+                // When no text is passed in, the shape's current text is used as the starting
+                // value.
+                text = this.GetShape().TextFrame.Characters.Text;
+            }
+            this.method_3(dataType);
+            this.method_1(mode);
+            this.vmethod_7(text);
+        }
+
+        internal override Color GetFillColor()
+        {
+            return ColorPalette.smethod_18(this.GetShape().Fill);
+        }
+
+        internal override Color GetLineColor()
+        {
+            return ColorPalette.smethod_19(this.GetShape().Line);
+        }
+
+        internal override Color GetFontColor()
+        {
+            return ColorPalette.smethod_20(this.GetTextFrame().Characters.Font);
+        }
+
+        internal override CellFormat GetRichText()
+        {
+            return ((CharacterRange)this.GetTextFrame().Characters).FirstFormat();
+        }
+
+        internal HAlign GetHorizontalAlign()
+        {
+            // Distributed maps to Center, and any value without a mapping falls back to Left.
+            switch (this.GetTextFrame().HorizontalAlignment)
+            {
+            case HAlign.Left:
+                return HAlign.Left;
+            case HAlign.Center:
+            case HAlign.Distributed:
+                return HAlign.Center;
+            case HAlign.Right:
+                return HAlign.Right;
+            default:
+                return HAlign.Left;
+            }
+        }
+
+        internal VAlign GetVerticalAlign()
+        {
+            // Distributed maps to Center, and any value without a mapping falls back to Top.
+            switch (this.GetTextFrame().VerticalAlignment)
+            {
+            case VAlign.Top:
+                return VAlign.Top;
+            case VAlign.Center:
+            case VAlign.Distributed:
+                return VAlign.Center;
+            case VAlign.Bottom:
+                return VAlign.Bottom;
+            default:
+                return VAlign.Top;
+            }
+        }
+
+        internal override bool CanModify()
+        {
+            bool isProtected;
+            bool isLocked;
+            // Only the locked result decides the outcome; the protected result is read but
+            // ignored.
+            this.GetSheet().ShapeHost().imethod_8(this.GetShape(), out isProtected, out isLocked);
+            return !isLocked;
+        }
+
+        internal IShape GetShape()
+        {
+            IShapeRange shapeRange = this.GetSheet().ShapeRange();
+            if (shapeRange == null)
+            {
+                return null;
+            }
+            // Edits apply only to the first shape in the range. Callers receive null when there is
+            // no range.
+            return shapeRange[0];
+        }
+
+        internal ShapeEditorBase GetSheet()
+        {
+            return this.shapeEditor;
+        }
+
+        internal ITextFrame GetTextFrame()
+        {
+            return this.GetShape().TextFrame;
+        }
+
+        internal ShapeCommands.ShapeCommand CreateCommand(Axis axis)
+        {
+            IShape shape = this.GetShape();
+            if (shape != null)
+            {
+                return new ShapeCommands.ShapeCommand(shape, base.method_6(), axis);
+            }
+            return null;
+        }
+
+        internal override void Release()
+        {
+            base.Release();
+            this.shapeEditor = null;
+        }
+
+        internal EditSnapshot ApplyLayout(bool layout, bool inset)
+        {
+            // Bounds are reset before the layout step so the returned snapshot is never left with
+            // stale geometry, even when layout is false or no shape context is found.
+            base.method_6().ResetBounds();
+            if (layout)
+            {
+                this.method_20();
+                ViewMetrics metrics = this.BeginLayout();
+                try
+                {
+                    ShapeBase shapeBase = this.GetSheet().FindShapeContext(this.GetShape());
+                    if (shapeBase != null)
+                    {
+                        HAlign hAlign = this.GetHorizontalAlign();
+                        VAlign vAlign = this.GetVerticalAlign();
+                        IntRectangle clip = shapeBase.GetContainer().GetBounds();
+                        IntRectangle bounds = shapeBase.GetBounds();
+                        int clipLeft = clip.GetX();
+                        int clipTop = clip.GetY();
+                        int clipRight = clip.GetRight();
+                        int clipBottom = clip.GetBottom();
+                        int left = bounds.GetX();
+                        int top = bounds.GetY();
+                        if (inset)
+                        {
+                            // The inset moves the text origin 2 right and 1 down; right and bottom
+                            // stay fixed, so the width shrinks by 2 and the height by 1.
+                            left += 2;
+                            top++;
+                        }
+                        int right = bounds.GetRight();
+                        int bottom = bounds.GetBottom();
+                        int width = right - left;
+                        int height = bottom - top;
+                        base.method_6().ResetBounds();
+                        base.method_6().set_WidthLimit((double)width);
+                        metrics.DrawShape(base.method_6());
+                        // The placed rectangle is the shape clipped to its container. x and y are
+                        // zero or negative, giving the shape's offset when it starts above or left
+                        // of the clip; for example, left 5 with clipLeft 10 gives x -5.
+                        int visibleLeft = Math.Max(clipLeft, left);
+                        int visibleTop = Math.Max(clipTop, top);
+                        int visibleRight = Math.Min(clipRight, right);
+                        int visibleBottom = Math.Min(clipBottom, bottom);
+                        int w = visibleRight - visibleLeft;
+                        int h = visibleBottom - visibleTop;
+                        int x = Math.Min(0, left - clipLeft);
+                        int y = Math.Min(0, top - clipTop);
+                        int width_ = width;
+                        int height_ = height;
+                        base.method_6().Place(visibleLeft, visibleTop, w, h);
+                        base.method_6().Stamp(new IntRectangle(x, y, width_, height_));
+                        base.method_6().set_HorizontalAlign(hAlign);
+                        base.method_6().set_VerticalAlign(vAlign);
+                    }
+                }
+                finally
+                {
+                    // EndLayout and method_21 run even when layout throws, which keeps them paired
+                    // with method_20 and BeginLayout.
+                    this.EndLayout();
+                    this.method_21();
+                }
+            }
+            return base.method_6();
+        }
+
+        internal ViewMetrics BeginLayout()
+        {
+            return this.GetSheet().ShapeLayout();
+        }
+
+        internal void EndLayout()
+        {
+            this.GetSheet().RefreshHost();
+        }
+
+        internal override void GetRuns(out CharBuffer.TextRun[] textRuns)
+        {
+            CharBuffer buffer;
+            ColorPalette.smethod_31(this.GetTextFrame(), out buffer, out textRuns);
+        }
+    }
+
+    internal ShapeEditor(CellEditController controller) : base(controller)
+    {
+    }
+
+    internal ShapeEditor.ShapeEditContext GetShapeContext()
+    {
+        return (ShapeEditor.ShapeEditContext)this.method_4();
+    }
+
+    internal override LineStyle3 GetShapeKind()
+    {
+        switch (this.GetShapeContext().GetShape().Type)
+        {
+        case ShapeType.AutoShape:
+            return LineStyle3.Solid;
+        case ShapeType.Comment:
+            return LineStyle3.Dashed;
+        default:
+            return LineStyle3.Solid;
+        }
+    }
+
+    internal override bool TryApply(EditSession.EditSessionState state)
+    {
+        if (state.CanModify())
+        {
+            this.vmethod_8(state);
+            this.SetMode(EditMode.const_1);
+            this.vmethod_19();
+            return true;
+        }
+        // A locked shape leaves the mode unchanged and returns false; the user sees this message
+        // instead.
+        this.method_5().ShowEditError("Locked shapes cannot be modified when protection is enabled.");
+        return false;
+    }
+
+    internal override bool Dismiss(EditOptions options)
+    {
+        this.SetMode(EditMode.const_0);
+        return true;
+    }
+
+    internal override Direction ExecuteAction(Axis axis, EditOptions options)
+    {
+        // When const_2 is set, exceptions are not displayed, and a failed command reports Down
+        // rather than Right.
+        bool silent = (options & EditOptions.const_2) != 0;
+        Direction result = Direction.Right;
+        ShapeCommands.ShapeCommand command = this.GetShapeContext().CreateCommand(axis);
+        if (command != null)
+        {
+            command.DisplayException = !silent;
+            if (this.method_1().Execute(command))
+            {
+                result = Direction.Left;
+            }
+            else if (silent)
+            {
+                result = Direction.Down;
+            }
+        }
+        else
+        {
+            result = Direction.Down;
+        }
+        // Any result other than Right ends editing, whether the command succeeded, failed
+        // silently, or had no shape.
+        if (result != Direction.Right)
+        {
+            this.SetMode(EditMode.const_0);
+        }
+        return result;
+    }
+
+    internal override void OnKeyDown3(object sender, OptionsState e)
+    {
+        Key key = e.ReadMode();
+        if (key == Key.Tab || key == Key.Escape)
+        {
+            // method_28 and method_30 bracket the forwarding of the key, and the finally block
+            // ensures method_30 runs even if forwarding throws.
+            this.method_28();
+            try
+            {
+                this.method_10().imethod_12().method_5(e);
+                e.WriteAdvanced(true);
+                e.WriteTertiary(true);
+            }
+            finally
+            {
+                this.method_30();
+            }
+        }
+    }
+
+    internal override void OnKeyUp3(object sender, OptionsState e)
+    {
+        Key key = e.ReadMode();
+        if (key == Key.Tab || key == Key.Escape)
+        {
+            // Both flags are also set on key-up so the release of Tab or Escape is handled the
+            // same way as the press.
+            e.WriteTertiary(true);
+            e.WriteAdvanced(true);
+        }
+    }
+
+    private void SetMode(EditMode mode)
+    {
+        if (this.enum27_0 != mode)
+        {
+            // The activity state is captured before the change, so method_22 fires only when the
+            // switch actually changes it.
+            bool wasActive = base.method_15();
+            switch (this.enum27_0 = mode)
+            {
+            case EditMode.const_0:
+                this.vmethod_12();
+                break;
+            }
+            if (wasActive != base.method_15())
+            {
+                this.method_4().method_22();
+            }
+            if (!base.method_15())
+            {
+                this.vmethod_9();
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Adds no behavior of its own; construction passes straight to ShapeContainerBase.
+/// </summary>
+class ShapeGroup: ShapeContainerBase
+{
+    internal ShapeGroup(SheetInputHandler inputHandler, SheetContext context)
+        : base(inputHandler, context)
+    {
+    }
+}

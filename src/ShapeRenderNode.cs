@@ -1,0 +1,21 @@
+using SpreadsheetGear.Shapes;
+
+/// <summary>
+/// Builds form-control shapes for one pane, passing that pane's index.
+/// </summary>
+internal class ShapeRenderNode : CellHitInfo
+{
+    internal ShapeRenderNode(SheetContext context) : base(context)
+    {
+    }
+
+    internal override LockableControlShape BuildFillResult(ShapeBase.ShapeContainer container, IShape shape)
+    {
+        return FormControlShape.smethod_0(this.GetView().method_89(), container, shape, this.GetPaneIndex());
+    }
+
+    internal override LockableControlShape BuildStrokeResult(ShapeBase.ShapeContainer container, IShape shape)
+    {
+        return FormControlShape.smethod_1(this.GetView().method_89(), container, shape, this.GetPaneIndex());
+    }
+}

@@ -1,0 +1,2388 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using SpreadsheetGear;
+using SpreadsheetGear.Drawing;
+using SpreadsheetGear.Shapes;
+
+internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormulaHost, IShapeEditor
+{
+    private ShapeEditorBase shapeEditor;
+    private CellHitInfo.PaneElementList paneList;
+    private SelectionOverlay selectionOverlay;
+    private FormulaEditor formulaEditor;
+    private ShapeLayoutInfo cellSelectionInfo;
+    private ShapeLayoutInfo pendingSelectionInfo;
+    private Speed selectionSpeed;
+    private Modifiers selectionModifiers;
+    private WorkbookCommandHandler defaultHandler;
+    private InteractionTool headerTool;
+    private InteractionTool toolTwo;
+    private InteractionTool toolThree;
+    private InteractionTool toolOne;
+    private InteractionTool toolZero;
+    private CellHitInfo hitPane;
+    private CellHitInfo hoverPane;
+    protected bool hasColumnSplit;
+    protected bool hasRowSplit;
+    protected bool isFrozen;
+    private int rowHeaderWidth;
+    private int rowHeaderDigits;
+
+    internal abstract WorkbookCommandHandler CreatePrimaryHandler();
+    internal abstract InteractionTool CreateHandlerOfKind(Rating kind);
+    internal abstract CellHitInfo CreateEditor();
+    internal abstract ShapeEditorBase CreateFormatter();
+	/// <summary>
+	/// The abstract factories are called from this constructor. Derived overrides therefore run
+	/// before the derived constructor body and cannot rely on fields it sets.
+	/// </summary>
+	internal SheetContext(ViewControllerBase controller) : base(controller)
+	{
+		this.shapeEditor = this.CreateFormatter();
+		this.defaultHandler = this.CreatePrimaryHandler();
+		this.headerTool = this.CreateHandlerOfKind(Rating.Four);
+		this.toolTwo = this.CreateHandlerOfKind(Rating.Two);
+		this.toolThree = this.CreateHandlerOfKind(Rating.Three);
+		this.toolOne = this.CreateHandlerOfKind(Rating.One);
+		this.toolZero = this.CreateHandlerOfKind(Rating.Zero);
+		this.paneList = new CellHitInfo.PaneElementList(this);
+		this.selectionOverlay = new SelectionOverlay(this);
+		this.cellSelectionInfo = new ShapeLayoutInfo();
+		this.pendingSelectionInfo = new ShapeLayoutInfo();
+		this.selectionSpeed = Speed.Stopped;
+		this.selectionModifiers = Modifiers.NoneModifier;
+	}
+
+    internal IRange ActiveCell()
+    {
+        return this.ActiveWindowInfo().ActiveCell;
+    }
+
+    internal int ActiveCellAreaIndex()
+    {
+        return this.ActiveWindowInfo().ActiveCellAreaIndex;
+    }
+
+    internal int ActivePaneIndex()
+    {
+        return this.ActiveWindowInfo().ActivePane.Index;
+    }
+
+    internal CellHitInfo CurrentPane()
+    {
+        return this.LayoutPanes().FindPaneFor(ScrollAlignment.const_1);
+    }
+
+    /// <summary>
+    /// With a formula editor attached, selection gestures edit the pending reference selection
+    /// instead of the cell selection. Every selection accessor below goes through this choice.
+    /// </summary>
+    internal ShapeLayoutInfo ActiveSelection()
+    {
+        if (this.HasSharedOwner())
+        {
+            return this.EnsurePendingSelection();
+        }
+        return this.EnsureCellSelection();
+    }
+
+    internal ShapeLayout ViewSettingsState()
+    {
+        return this.SheetView().Selection();
+    }
+
+    internal CellRange SelectionAnchor()
+    {
+        return this.ActiveSelection().method_0();
+    }
+
+    internal int SelectionCount()
+    {
+        return this.ActiveSelection().method_1();
+    }
+
+    internal void SetSelectionIndex(int value)
+    {
+        this.ActiveSelection().method_2(value);
+    }
+
+    internal int SelectionIndex()
+    {
+        return this.ActiveSelection().method_3();
+    }
+
+    internal void SetSelectionCount(int value)
+    {
+        this.ActiveSelection().method_4(value);
+    }
+
+    internal RangeIndex SelectionRanges()
+    {
+        return this.ActiveSelection().method_9();
+    }
+
+    internal SelectionOverlay ScrollState()
+    {
+        return this.selectionOverlay;
+    }
+
+    internal override IWorksheetWindowInfo WindowInfo()
+    {
+        return this.ActiveWindowInfo();
+    }
+
+    internal bool IsFrozenColumns()
+    {
+        return this.HasColumnSplit() && this.IsFrozen();
+    }
+
+    internal bool IsFrozen()
+    {
+        return this.isFrozen;
+    }
+
+    internal bool IsFrozenRows()
+    {
+        return this.HasRowSplit() && this.IsFrozen();
+    }
+
+    internal override bool HasActiveUpdates()
+    {
+        int index = 0;
+        while (index < this.Panes().Count)
+        {
+            if (this.Panes()[index].GetSurfaceInfo().HasChanges())
+            {
+                return true;
+            }
+            index++;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True during a gesture, or when neither the default mode nor a shape selection is active.
+    /// </summary>
+    internal bool RequiresRefresh()
+    {
+        return this.IsRangeSelection() || (!this.IsDefaultSelection() && !this.HasShapeSelection());
+    }
+
+    internal bool IsTargetCompatible()
+    {
+        bool compatible = true;
+        if (this.method_26().method_16())
+        {
+            if (this.method_26().method_12() == this.method_37())
+            {
+                compatible = (this.method_26().method_13() == this.method_38());
+            }
+            else if (this.method_37().imethod_36() && this.method_26().method_26())
+            {
+                compatible = false;
+            }
+        }
+        return compatible;
+    }
+
+    internal bool IsExtendSelection()
+    {
+        return (this.selectionModifiers & Modifiers.Shift) != 0;
+    }
+
+    internal bool IsAddSelection()
+    {
+        return (this.selectionModifiers & Modifiers.Control) != 0;
+    }
+
+    internal bool IsRemoveSelection()
+    {
+        return (this.selectionModifiers & Modifiers.Alt) != 0;
+    }
+
+    internal bool IsToggleSelection()
+    {
+        return (this.selectionModifiers & Modifiers.Command) != 0;
+    }
+
+    internal bool IsRangeSelection()
+    {
+        return this.selectionSpeed != Speed.Stopped;
+    }
+
+    internal bool HasSharedOwner()
+    {
+        return this.formulaEditor != null;
+    }
+
+    internal bool HasShapeSelection()
+    {
+        return this.ShapeSelection() != null;
+    }
+
+    internal bool IsDefaultSelection()
+    {
+        return this.SheetView().IsModeActive();
+    }
+
+    /// <summary>
+    /// Last column of the frozen region. For example, ScrollColumn 0 with SplitColumns 3 gives 2.
+    /// It is meaningful only when frozen, as CanShowColumn checks.
+    /// </summary>
+    internal int LastVisibleColumn()
+    {
+        IWorksheetWindowInfo windowInfo = this.ActiveWindowInfo();
+        return windowInfo.Panes[0].ScrollColumn + windowInfo.SplitColumns - 1;
+    }
+
+    internal int LastVisibleRow()
+    {
+        IWorksheetWindowInfo windowInfo = this.ActiveWindowInfo();
+        return windowInfo.Panes[0].ScrollRow + windowInfo.SplitRows - 1;
+    }
+
+    internal int UsedLastColumn()
+    {
+        IRange usedRange = this.UsedRange();
+        return usedRange.Column + usedRange.ColumnCount - 1;
+    }
+
+    internal int UsedLastRow()
+    {
+        IRange usedRange = this.UsedRange();
+        return usedRange.Row + usedRange.RowCount - 1;
+    }
+
+    internal ShapeFrameBase HeaderStyleView()
+    {
+        return (ShapeFrameBase)this.headerTool;
+    }
+
+    /// <summary>
+    /// The hover pane, set only while frozen, overrides the last hit pane.
+    /// </summary>
+    internal CellHitInfo EffectivePane()
+    {
+        if (this.hoverPane != null)
+        {
+            return this.hoverPane;
+        }
+        return this.HitPaneOrDefault();
+    }
+
+    internal CellHitInfo HitPaneOrDefault()
+    {
+        return this.hitPane;
+    }
+
+    /// <summary>
+    /// The pane used for horizontal scrolling: the first column-scrollable of the effective and hit
+    /// panes, or null.
+    /// </summary>
+    internal CellHitInfo FindRowPane()
+    {
+        if (this.EffectivePane().IsColumnScrollable())
+        {
+            return this.EffectivePane();
+        }
+        if (this.HitPaneOrDefault().IsColumnScrollable())
+        {
+            return this.HitPaneOrDefault();
+        }
+        return null;
+    }
+
+    internal CellHitInfo FindColumnPane()
+    {
+        if (this.EffectivePane().IsRowScrollable())
+        {
+            return this.EffectivePane();
+        }
+        if (this.HitPaneOrDefault().IsRowScrollable())
+        {
+            return this.HitPaneOrDefault();
+        }
+        return null;
+    }
+
+    internal CellHitInfo.PaneElementList Panes()
+    {
+        return this.paneList;
+    }
+
+    internal SheetModel DrawState()
+    {
+        return this.method_29().GetHost();
+    }
+
+    internal IRange SelectionRange()
+    {
+        return this.ActiveWindowInfo().RangeSelection;
+    }
+
+    internal FormulaEditor SharedOwner()
+    {
+        return this.formulaEditor;
+    }
+
+    internal override string SelectionDescription()
+    {
+        if (!this.IsDefaultSelection() && !this.HasShapeSelection())
+        {
+            if (this.IsRangeSelection())
+            {
+                CellPosition position = this.SelectionAnchor().struct95_0;
+                return RangeHelper.GetCellAddressAt(this.ActiveWorksheet(), position.Row(), position.Column(), true);
+            }
+            return RangeHelper.GetCellAddressText(this.ActiveCell(), true);
+        }
+        return this.SheetView().DisplayName();
+    }
+
+
+    /// <summary>
+    /// Hidden names count as visible only when they refer to the selection's worksheet.
+    /// </summary>
+    internal bool IsVisibleName(IName name)
+    {
+        return name != null && name.Visible && (!RangeHelper.IsHiddenName(name) || RangeHelper.NameRefersToSheet(name, this.SelectionRange().Worksheet));
+    }
+
+    /// <summary>
+    /// During a Command-modified gesture, the box shows the last range's size. Full rows show "5R",
+    /// full columns show "3C", and anything else shows "5R x 3C". Otherwise it shows the anchor
+    /// address.
+    /// </summary>
+    internal override string NameBoxText()
+    {
+        if (this.IsDefaultSelection())
+        {
+            return this.SheetView().DisplayText();
+        }
+        if (this.IsRangeSelection())
+        {
+            if (this.IsToggleSelection())
+            {
+                CellRange range = this.SelectionRanges().method_14();
+                int rowCount = range.RowCount();
+                int columnCount = range.ColumnCount();
+                bool fullColumn = range.IsFullColumn();
+                bool fullRow = range.IsFullRow();
+                if (fullRow && !fullColumn)
+                {
+                    return string.Concat(rowCount, "R");
+                }
+                if (fullColumn && !fullRow)
+                {
+                    return string.Concat(columnCount, "C");
+                }
+                return string.Concat(new object[]
+				{
+					rowCount, 
+					"R x ", 
+					columnCount, 
+					"C"
+				});
+            }
+            else
+            {
+                CellRange anchor = this.SelectionAnchor();
+                return RangeHelper.GetA1Address(RangeHelper.GetCellAt(this.ActiveWorksheet(), anchor.struct95_0));
+            }
+        }
+        else
+        {
+            if (this.HasShapeSelection())
+            {
+                return this.SheetView().DisplayText();
+            }
+            // A visible name of the selection wins. For merged cells, the name of the top-left
+            // cell is tried next. The fallback is the active cell's A1 address.
+            IName name = this.SelectionRange().Name;
+            if (this.IsVisibleName(name))
+            {
+                return RangeHelper.GetShortName(name);
+            }
+            if (this.SelectionRange().MergeCells)
+            {
+                name = this.SelectionRange()[0, 0].Name;
+                if (this.IsVisibleName(name))
+                {
+                    return RangeHelper.GetShortName(name);
+                }
+            }
+            return RangeHelper.GetA1Address(this.ActiveCell());
+        }
+    }
+
+    internal ShapeLayoutInfo PendingSelection()
+    {
+        return this.pendingSelectionInfo;
+    }
+
+    internal ShapeLayoutInfo CellSelection()
+    {
+        return this.cellSelectionInfo;
+    }
+
+    internal ShapeEditorBase SheetView()
+    {
+        return this.shapeEditor;
+    }
+
+    internal IShapeRange ShapeSelection()
+    {
+        return this.ActiveWindowInfo().ShapeSelection;
+    }
+
+    internal bool HasColumnSplit()
+    {
+        return this.hasColumnSplit;
+    }
+
+    internal bool HasRowSplit()
+    {
+        return this.hasRowSplit;
+    }
+
+    internal IWorksheet ActiveWorksheet()
+    {
+        return this.method_38().method_19();
+    }
+
+    internal Worksheet2 WorksheetHost()
+    {
+        return (Worksheet2)this.ActiveWorksheet();
+    }
+
+    internal IWorksheetWindowInfo ActiveWindowInfo()
+    {
+        return this.method_38().method_21();
+    }
+
+    /// <summary>
+    /// While frozen, a point that hits no pane keeps the previous hover pane. Unfrozen views never
+    /// keep a hover pane.
+    /// </summary>
+    internal void SetHoverCell(int x, int y)
+    {
+        this.method_43();
+        try
+        {
+            if (this.IsFrozen())
+            {
+                CellHitInfo pane = this.LayoutPanes().FindPaneAt(x, y, true, false);
+                if (pane != null)
+                {
+                    this.hoverPane = pane;
+                    return;
+                }
+            }
+            else
+            {
+                this.hoverPane = null;
+            }
+        }
+        finally
+        {
+            this.method_46();
+        }
+    }
+
+    /// <summary>
+    /// Steps one row or column toward the point when it lies outside the pane, as during a drag
+    /// past the edge. ScrollMode.None moves toward the sheet start and Step toward the end, as in
+    /// EnsureCellVisible.
+    /// </summary>
+    internal void ScrollPaneIntoView(int x, int y, bool horizontal, bool vertical)
+    {
+        bool scrolled = false;
+        bool enabled = this.method_31().IsEnabled();
+        this.method_31().SetEnabled(false);
+        try
+        {
+            if (horizontal && this.FindRowPane() != null)
+            {
+                IntRectangle bounds = this.FindRowPane().GetPaneState().GetBounds();
+                if (x < bounds.GetX())
+                {
+                    scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.None, false, 1);
+                }
+                else if (x > bounds.GetRight())
+                {
+                    scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, 1);
+                }
+            }
+            if (vertical && this.FindColumnPane() != null)
+            {
+                IntRectangle bounds = this.FindColumnPane().GetPaneState().GetBounds();
+                if (y < bounds.GetY())
+                {
+                    scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.None, false, 1);
+                }
+                else if (y > bounds.GetBottom())
+                {
+                    scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, 1);
+                }
+            }
+        }
+        finally
+        {
+            this.method_31().SetEnabled(enabled);
+        }
+        if (scrolled)
+        {
+            this.method_44(Targets.Cells);
+        }
+    }
+
+    internal void ClearPendingPane()
+    {
+        this.hoverPane = null;
+    }
+
+    internal override void RefreshLayout(PendingState state)
+    {
+        this.LayoutPanes();
+        this.EnsureCellSelection();
+        this.SheetView().RefreshSelection();
+    }
+
+    internal CellHitInfo.PaneElementList LayoutPanes()
+    {
+        if (this.method_29().HasOptionTwo())
+        {
+            ViewMetrics metrics = this.method_41();
+            try
+            {
+                Worksheet2 sheet = this.WorksheetHost();
+                IWorksheetWindowInfo windowInfo = this.ActiveWindowInfo();
+                int paneCount = windowInfo.Panes.Count;
+                this.Panes().SetCount(paneCount);
+                this.isFrozen = windowInfo.FreezePanes;
+                bool displayHeadings = windowInfo.DisplayHeadings;
+                bool displayOutline = windowInfo.DisplayOutline;
+                int left = this.method_20();
+                int top = this.method_21();
+                int width = this.method_22();
+                int height = this.method_23();
+                int right = this.method_25();
+                int bottom = this.method_24();
+                int splitX = 0;
+                int splitY = 0;
+                int secondPaneX = 0;
+                int secondPaneY = 0;
+                int splitLineSize = 1;
+                int splitBarSize = 6;
+                int frozenWidth = 0;
+                int frozenHeight = 0;
+                if (this.isFrozen)
+                {
+                    IPane firstPane = windowInfo.Panes[0];
+                    int splitColumns = windowInfo.SplitColumns;
+                    int splitRows = windowInfo.SplitRows;
+                    // Frozen extent is the pixel sum from the later of method_10() and
+                    // ScrollColumn through ScrollColumn + SplitColumns - 1. For example,
+                    // ScrollColumn 3 and SplitColumns 2 cover indices 3..4.
+                    if (this.hasColumnSplit = (splitColumns > 0))
+                    {
+                        int firstFrozenColumn = this.method_38().method_10();
+                        int scrollColumn = firstPane.ScrollColumn;
+                        int startColumn = Math.Max(firstFrozenColumn, scrollColumn);
+                        int endColumn = scrollColumn + splitColumns - 1;
+                        frozenWidth = sheet.SumRowHeightsInRange(metrics, startColumn, endColumn);
+                    }
+                    if (this.hasRowSplit = (splitRows > 0))
+                    {
+                        int firstFrozenRow = this.method_38().method_11();
+                        int scrollRow = firstPane.ScrollRow;
+                        int startRow = Math.Max(firstFrozenRow, scrollRow);
+                        int endRow = scrollRow + splitRows - 1;
+                        frozenHeight = sheet.SumColumnWidthPixels(metrics, startRow, endRow);
+                    }
+                }
+                else
+                {
+                    // Unfrozen splits take their extent from the window's split positions. A value
+                    // of 0 means no split on that axis.
+                    double splitHorizontal = windowInfo.SplitHorizontal;
+                    double splitVertical = windowInfo.SplitVertical;
+                    if (this.hasColumnSplit = (splitHorizontal > 0.0))
+                    {
+                        frozenWidth = metrics.GetIndentFromPosition(splitHorizontal);
+                    }
+                    if (this.hasRowSplit = (splitVertical > 0.0))
+                    {
+                        frozenHeight = metrics.GetRowOverflow(splitVertical);
+                    }
+                }
+                this.rowHeaderWidth = (displayHeadings ? metrics.GetDigitWidth(this.rowHeaderDigits) : 0);
+                int columnHeaderHeight = displayHeadings ? metrics.PixelWidth() : 0;
+                int levelSize = ColorPalette.GetDefaultIterations(metrics);
+                int levelMargin = ColorPalette.GetMinimumIterations(metrics);
+                int rowOutlineWidth = 0;
+                if (displayOutline)
+                {
+                    int levels = sheet.GetColumnBreakCount();
+                    // An outline with a single level draws no bar. For example, levelSize 16, 3
+                    // levels and margin 2 give 16*3 + 2*2 = 52 px.
+                    if (levels > 1)
+                    {
+                        rowOutlineWidth = levelSize * levels + levelMargin * 2;
+                    }
+                }
+                int columnOutlineHeight = 0;
+                if (displayOutline)
+                {
+                    int levels = sheet.GetPageBreakCount();
+                    if (levels > 1)
+                    {
+                        columnOutlineHeight = levelSize * levels + levelMargin * 2;
+                    }
+                }
+                int contentLeft = left + rowOutlineWidth;
+                int contentTop = top + columnOutlineHeight;
+                if (this.hasColumnSplit)
+                {
+                    // secondPaneX and splitX start equal. In an unfrozen split, the first pane
+                    // gets 1 extra pixel for the split line and the second pane starts 6 px past
+                    // the split, leaving the gap for the split bar. For example, contentLeft 20,
+                    // header 40 and frozenWidth 300 give splitX 361 and secondPaneX 366. Frozen
+                    // panes abut with no bar.
+                    splitX = (secondPaneX = contentLeft + this.rowHeaderWidth + frozenWidth);
+                    if (!this.isFrozen)
+                    {
+                        splitX += splitLineSize;
+                        secondPaneX += splitBarSize;
+                    }
+                }
+                if (this.hasRowSplit)
+                {
+                    splitY = (secondPaneY = contentTop + columnHeaderHeight + frozenHeight);
+                    if (!this.isFrozen)
+                    {
+                        splitY += splitLineSize;
+                        secondPaneY += splitBarSize;
+                    }
+                }
+                this.ScrollState().SetBands(this.hasColumnSplit, this.hasRowSplit, splitX, splitY);
+                int maxDigits = 0;
+                for (int i = 0; i < paneCount; i++)
+                {
+                    bool showRowHeader = displayHeadings;
+                    bool showColumnHeader = displayHeadings;
+                    bool showRowOutline = displayOutline;
+                    bool showColumnOutline = displayOutline;
+                    int paneLeft;
+                    int paneTop;
+                    int paneWidth;
+                    int paneHeight;
+                    // Pane 0 is top-left. Pane 1 is the right pane when there is a column split
+                    // and otherwise the bottom pane. Pane 2 is bottom-left and pane 3 is
+                    // bottom-right. Headers and outline bars are drawn only on panes touching the
+                    // left or top edge.
+                    switch (i)
+                    {
+                    case 1:
+                        if (this.hasColumnSplit)
+                        {
+                            paneLeft = secondPaneX;
+                            paneTop = top;
+                            paneWidth = right - paneLeft;
+                            paneHeight = this.hasRowSplit ? splitY - paneTop : height;
+                            showRowHeader = false;
+                            showRowOutline = false;
+                        }
+                        else
+                        {
+                            paneLeft = left;
+                            paneTop = secondPaneY;
+                            paneWidth = width;
+                            paneHeight = bottom - paneTop;
+                            showColumnHeader = false;
+                            showColumnOutline = false;
+                        }
+                        break;
+                    case 2:
+                        paneLeft = left;
+                        paneTop = secondPaneY;
+                        paneWidth = splitX - paneLeft;
+                        paneHeight = bottom - paneTop;
+                        showColumnHeader = false;
+                        showColumnOutline = false;
+                        break;
+                    case 3:
+                        paneLeft = secondPaneX;
+                        paneTop = secondPaneY;
+                        paneWidth = right - paneLeft;
+                        paneHeight = bottom - paneTop;
+                        showRowHeader = false;
+                        showColumnHeader = false;
+                        showRowOutline = false;
+                        showColumnOutline = false;
+                        break;
+                    default:
+                        paneLeft = left;
+                        paneTop = top;
+                        paneWidth = this.hasColumnSplit ? splitX - paneLeft : width;
+                        paneHeight = this.hasRowSplit ? splitY - paneTop : height;
+                        break;
+                    }
+                    paneLeft = this.method_39(paneLeft);
+                    paneTop = this.method_40(paneTop);
+                    // Sizes are clamped to 0..full width or height, so a split beyond the visible
+                    // area yields an empty pane rather than a negative one.
+                    paneWidth = CommonHelpers.ClampToRange(0, paneWidth, width);
+                    paneHeight = CommonHelpers.ClampToRange(0, paneHeight, height);
+                    CellHitInfo pane = this.Panes()[i];
+                    IntRectangle bounds = new IntRectangle(paneLeft, paneTop, paneWidth, paneHeight);
+                    pane.Initialize(i, bounds, showRowHeader ? this.rowHeaderWidth : 0, showColumnHeader ? columnHeaderHeight : 0, showRowOutline ? rowOutlineWidth : 0, showColumnOutline ? columnOutlineHeight : 0);
+                    // The widest row-number digit count across header panes decides the shared
+                    // row-header width used on the next layout.
+                    if (showRowHeader)
+                    {
+                        pane.FlushRange();
+                        int digits = pane.GetRangeView().method_19();
+                        if (digits > maxDigits)
+                        {
+                            maxDigits = digits;
+                        }
+                    }
+                }
+                // flag_2 must be cleared before UpdateHeaderDigits. That method sets it again and
+                // calls back into LayoutPanes when the header width changes. rowHeaderDigits is
+                // already updated by then, so the recursion ends once the digit count stops
+                // changing.
+                this.method_29().RemoveOptions(DirtyFlags.flag_2);
+                if (maxDigits != this.rowHeaderDigits)
+                {
+                    this.UpdateHeaderDigits(maxDigits);
+                }
+            }
+            finally
+            {
+                this.method_42();
+            }
+        }
+        else
+        {
+            // When no relayout is pending, only the header digit count is rechecked.
+            this.RefreshHeaderDigits();
+        }
+        return this.Panes();
+    }
+
+    internal CellHitInfo.PaneElementList EnsurePanesLaid()
+    {
+        if (this.method_29().HasOptionTwo())
+        {
+            this.method_43();
+            try
+            {
+                this.LayoutPanes();
+            }
+            finally
+            {
+                this.method_46();
+            }
+        }
+        return this.paneList;
+    }
+
+    internal ShapeLayoutInfo EnsurePendingSelection()
+    {
+        // When method_5() is false, both rectangles are seeded with the active cell so the
+        // reference selection starts there.
+        if (!this.pendingSelectionInfo.method_5())
+        {
+            CellRange activeRect = RangeHelper.ToCellRect(this.ActiveCell());
+            this.pendingSelectionInfo.method_15(activeRect);
+            this.pendingSelectionInfo.method_17(activeRect);
+        }
+        return this.pendingSelectionInfo;
+    }
+
+    /// <summary>
+    /// The cell selection is reloaded from the window only when flag_5 is set and no gesture is
+    /// active, so an in-progress selection is not overwritten. The flag is cleared either way, and
+    /// the input hint is refreshed only after a reload.
+    /// </summary>
+    internal ShapeLayoutInfo EnsureCellSelection()
+    {
+        bool reloaded = false;
+        if (this.method_29().HasOptionFive())
+        {
+            if (!this.IsRangeSelection())
+            {
+                reloaded = true;
+                this.cellSelectionInfo.method_11(this.method_38().method_7());
+                this.cellSelectionInfo.method_19(this.ActiveWindowInfo());
+            }
+            this.method_29().RemoveOptions(DirtyFlags.flag_5);
+        }
+        if (reloaded)
+        {
+            this.UpdateInputMessage(true);
+        }
+        return this.cellSelectionInfo;
+    }
+
+    /// <summary>
+    /// Shows the validation input message of the selection's top-left cell, centered horizontally
+    /// and 5 px below the cell. For example, a cell spanning x 100..164 with bottom 40 puts the tip
+    /// at (132, 45). Any path that does not show it hides it, including an empty message or an
+    /// off-screen cell.
+    /// </summary>
+    internal void UpdateInputMessage(bool show)
+    {
+        if (this.method_26().method_16())
+        {
+            return;
+        }
+        bool shown = false;
+        if (show && this.RequiresRefresh() && this.method_37().imethod_36() && this.method_37().imethod_0())
+        {
+            CellRange anchor = this.SelectionAnchor();
+            IRange cell = this.ActiveWorksheet().Cells[anchor.Top(), anchor.FirstColumn()];
+            if (cell.HasValidation)
+            {
+                IValidation validation = cell.Validation;
+                if (validation.ShowInputMessage)
+                {
+                    string inputMessage = validation.InputMessage;
+                    if (inputMessage.Length > 0)
+                    {
+                        IntRectangle cellBounds = this.LayoutPanes().SelectPane(cell.Row, cell.Column, ScrollAlignment.const_1, true).GetRangeView().method_36(anchor, false);
+                        if (!cellBounds.IsEmpty())
+                        {
+                            string inputTitle = validation.InputTitle;
+                            int tipX = (cellBounds.GetX() + cellBounds.GetRight()) / 2;
+                            int tipY = cellBounds.GetBottom() + 5;
+                            this.method_37().imethod_56().imethod_4(Rotation.Full, Precision.Whole, inputTitle, inputMessage, tipX, tipY, 1000000, false);
+                            shown = true;
+                        }
+                    }
+                }
+            }
+        }
+        if (!shown)
+        {
+            this.method_37().imethod_56().imethod_1(Rotation.Full);
+        }
+    }
+
+    internal void ResetSelectionState()
+    {
+        this.selectionModifiers = Modifiers.NoneModifier;
+        this.selectionSpeed = Speed.Stopped;
+    }
+
+    internal override void ResetPanes()
+    {
+        this.paneList.ResetAllRanges();
+    }
+
+    internal int PreviousColumn(int column)
+    {
+        return this.FindPreviousColumn(column - 1);
+    }
+
+    internal int PreviousRow(int row)
+    {
+        return this.FindPreviousRow(row - 1);
+    }
+
+    internal int NextColumn(int column)
+    {
+        return this.FindNextColumn(column + 1);
+    }
+
+    internal int NextRow(int row)
+    {
+        return this.FindNextRow(row + 1);
+    }
+
+    /// <summary>
+    /// The search starts at index + 1, so PreviousColumn(c) searches from c itself. When nothing is
+    /// found, index is returned unchanged. The Find* methods all follow this pattern with their own
+    /// start offset.
+    /// </summary>
+    internal int FindPreviousColumn(int index)
+    {
+        ViewMetrics metrics = this.method_41();
+        int result;
+        try
+        {
+            Worksheet2 sheet = this.WorksheetHost();
+            int start = index + 1;
+            int limit = this.method_38().method_8();
+            int found;
+            int other;
+            if (ColorPalette.FindNextNonEmptyForward(metrics, sheet, start, limit, out found, out other))
+            {
+                index = found;
+            }
+            result = index;
+        }
+        finally
+        {
+            this.method_42();
+        }
+        return result;
+    }
+
+    internal int FindPreviousRow(int index)
+    {
+        ViewMetrics metrics = this.method_41();
+        int result;
+        try
+        {
+            Worksheet2 sheet = this.WorksheetHost();
+            int start = index + 1;
+            int limit = this.method_38().method_9();
+            int found;
+            int other;
+            if (ColorPalette.FindNextMatchForward(metrics, sheet, start, limit, out found, out other))
+            {
+                index = found;
+            }
+            result = index;
+        }
+        finally
+        {
+            this.method_42();
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// This search starts at index - 1, so NextColumn(c) searches from c itself.
+    /// </summary>
+    internal int FindNextColumn(int index)
+    {
+        ViewMetrics metrics = this.method_41();
+        int result;
+        try
+        {
+            Worksheet2 sheet = this.WorksheetHost();
+            int start = index - 1;
+            int limit = this.method_38().method_10();
+            int found;
+            int other;
+            if (ColorPalette.FindPrevNonEmptyBackward(metrics, sheet, start, limit, out found, out other))
+            {
+                index = found;
+            }
+            result = index;
+        }
+        finally
+        {
+            this.method_42();
+        }
+        return result;
+    }
+
+    internal int FindNextRow(int index)
+    {
+        ViewMetrics metrics = this.method_41();
+        int result;
+        try
+        {
+            Worksheet2 sheet = this.WorksheetHost();
+            int start = index - 1;
+            int limit = this.method_38().method_11();
+            int found;
+            int other;
+            if (ColorPalette.FindPrevMatchBackward(metrics, sheet, start, limit, out found, out other))
+            {
+                index = found;
+            }
+            result = index;
+        }
+        finally
+        {
+            this.method_42();
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Commits only while a selection gesture is in progress. With a formula editor attached, the
+    /// window selection is left alone; the modifier and speed state is reset in both cases.
+    /// </summary>
+    internal void ApplySelection()
+    {
+        if (this.IsRangeSelection())
+        {
+            bool hasOwner = this.HasSharedOwner();
+            if (!hasOwner)
+            {
+                this.ApplySelectionToWindow(this.ActiveSelection(), true);
+            }
+            this.ResetSelectionState();
+            if (!hasOwner && !this.method_28().vmethod_3())
+            {
+                this.method_35().method_64();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Writes a ShapeLayoutInfo selection into the window. When raiseEvents is false, no selection
+    /// events are raised, and a pane change reloads the cell selection from the window instead.
+    /// </summary>
+    private void ApplySelectionToWindow(ShapeLayoutInfo selection, bool raiseEvents)
+    {
+        IRange currentRange = this.SelectionRange();
+        IRange newRange = RangeHelper.GetRangeFromAreas(this.ActiveWorksheet(), selection.method_9());
+        IRange currentCell = this.ActiveCell();
+        IRange newCell = RangeHelper.GetCellAt(this.ActiveWorksheet(), selection.method_0().struct95_0);
+        int currentAreaIndex = this.ActiveCellAreaIndex();
+        int newAreaIndex = selection.method_1();
+        int currentPaneIndex = this.ActivePaneIndex();
+        int newPaneIndex = selection.method_3();
+        // The active pane is never switched while frozen.
+        bool paneChanged = currentPaneIndex != newPaneIndex && !this.IsFrozen();
+        if (paneChanged)
+        {
+            // Every window mutation is bracketed by const_21 and const_20.
+            this.method_37().imethod_68(EventKind.const_21);
+            this.ActiveWindowInfo().Panes[newPaneIndex].Activate();
+            this.method_37().imethod_68(EventKind.const_20);
+            if (raiseEvents)
+            {
+                this.method_37().imethod_68(EventKind.const_16);
+            }
+            else
+            {
+                this.CellSelection().method_19(this.ActiveWindowInfo());
+            }
+        }
+        bool selectionChanged = !currentRange.Equals(newRange) || !currentCell.Equals(newCell) || currentAreaIndex != newAreaIndex;
+        if (selectionChanged || paneChanged)
+        {
+            // If imethod_66 rejects the new range, const_29 is raised and the window is left
+            // unchanged.
+            if (raiseEvents && selectionChanged && !this.method_37().imethod_66(newRange))
+            {
+                this.method_37().imethod_68(EventKind.const_29);
+                return;
+            }
+            this.method_37().imethod_68(EventKind.const_21);
+            ((Worksheet2.ColumnOutline)this.ActiveWindowInfo()).SetSelectionInternal(newRange, newCell, newAreaIndex, false);
+            this.method_37().imethod_68(EventKind.const_20);
+            if (raiseEvents && selectionChanged)
+            {
+                this.method_37().imethod_68(EventKind.const_28);
+                return;
+            }
+        }
+        else if (raiseEvents && this.HasShapeSelection())
+        {
+            this.method_37().imethod_68(EventKind.const_21);
+            this.ActiveWindowInfo().SetSelection(null, true);
+            this.method_37().imethod_68(EventKind.const_20);
+            this.method_37().imethod_68(EventKind.const_31);
+        }
+    }
+
+    internal override WorkbookCommandHandler ActiveStyle()
+    {
+        WorkbookCommandHandler result = this.SheetView().GetChartElement();
+        if (result != null)
+        {
+            return result;
+        }
+        return this.defaultHandler;
+    }
+
+    /// <summary>
+    /// The hit pane is recorded even when null. Shape handles take precedence, then the tools in
+    /// this fixed order; the first whose CanHandle accepts wins, so reordering changes precedence.
+    /// </summary>
+    internal override InteractionTool ResolveCellStyle(SlotLayout args)
+    {
+        this.hitPane = this.EnsurePanesLaid().FindPaneAt(args.ReadOffsetX(), args.ReadOffsetY(), false, false);
+        if (this.hitPane != null)
+        {
+            InteractionTool tool = this.SheetView().ResolveHandle(this.hitPane.GetElementHost(), args);
+            if (tool != null)
+            {
+                return tool;
+            }
+            if (this.toolOne.CanHandle(args))
+            {
+                return this.toolOne;
+            }
+            if (this.toolTwo.CanHandle(args))
+            {
+                return this.toolTwo;
+            }
+            if (this.toolThree.CanHandle(args))
+            {
+                return this.toolThree;
+            }
+            if (this.toolZero.CanHandle(args))
+            {
+                return this.toolZero;
+            }
+            if (this.headerTool.CanHandle(args))
+            {
+                return this.headerTool;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Ranges for which method_36 or method_37 report true are not grown to cover merged cells.
+    /// </summary>
+    internal CellRange NormalizeRange(CellRange range)
+    {
+        bool columnsSpecial = this.method_38().method_36(range);
+        bool rowsSpecial = this.method_38().method_37(range);
+        if (!columnsSpecial && !rowsSpecial)
+        {
+            range = RangeHelper.GetMergedRect(this.ActiveWorksheet(), range);
+        }
+        return range;
+    }
+
+    /// <summary>
+    /// If the active cell is in the pane's layout, it is returned with the selection's entire-row
+    /// and entire-column flags. Otherwise the pane's center cell is used, not before the window's
+    /// scroll row or column, for example centerX 400 for x 0..800.
+    /// </summary>
+    internal override IRange GetVisibleRange(out bool entireRows, out bool entireColumns)
+    {
+        GridLayout layout = this.CurrentPane().FlushRangeNoLock();
+        IRange range = this.ActiveCell();
+        if (layout.method_39(range))
+        {
+            IRange selection = this.SelectionRange();
+            entireRows = selection.IsEntireRows;
+            entireColumns = selection.IsEntireColumns;
+        }
+        else
+        {
+            int centerX = (layout.method_1() + layout.method_10()) / 2;
+            int centerY = (layout.method_3() + layout.method_9()) / 2;
+            CellPosition position = layout.method_46(centerX, centerY);
+            position.Row(Math.Max(this.ActiveWindowInfo().ScrollRow, position.Row()));
+            position.Column(Math.Max(this.ActiveWindowInfo().ScrollColumn, position.Column()));
+            range = RangeHelper.GetCellAt(this.ActiveWorksheet(), position);
+            entireColumns = false;
+            entireRows = false;
+        }
+        return range;
+    }
+
+    internal override IRange GetLastRange()
+    {
+        GridLayout layout = this.CurrentPane().FlushRangeNoLock();
+        CellRange range = default(CellRange);
+        layout.method_34(ref range);
+        return RangeHelper.GetRectRange(this.ActiveWorksheet(), range);
+    }
+
+    /// <summary>
+    /// True only for frozen columns at or before the last frozen column.
+    /// </summary>
+    internal bool CanShowColumn(int column)
+    {
+        return this.IsFrozenColumns() && column <= this.LastVisibleColumn();
+    }
+
+    internal bool CanShowRow(int row)
+    {
+        return this.IsFrozenRows() && row <= this.LastVisibleRow();
+    }
+
+    /// <summary>
+    /// Order matters here: the base is initialized first, dirty flags are set so that the next
+    /// layout and selection reload run in full, and the formula reference is then pushed with its
+    /// anchor reset.
+    /// </summary>
+    internal override void Initialize(ActiveSheetInfo sheetInfo, IntRectangle bounds)
+    {
+        base.Initialize(sheetInfo, bounds);
+        this.method_29().AddBehaviorFlags(ViewSyncMode.flag_1);
+        this.AddStateFlags(DirtyFlags.flag_2 | DirtyFlags.flag_5 | DirtyFlags.flag_6);
+        this.UpdateFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
+        this.DrawState().ResetAll();
+        this.DrawState().SetModeA();
+        this.method_26().method_35(false);
+        this.UpdateSharedOwner(true);
+        this.Panes().EndAllRanges();
+        this.HeaderStyleView().method_44();
+    }
+
+    /// <summary>
+    /// Each base flag pulls in its companion whether it was just added or already set. flag_2 adds
+    /// flag_12, flag_5 adds flag_8, and flag_6 adds flag_10.
+    /// </summary>
+    internal override void AddStateFlags(DirtyFlags flags)
+    {
+        WorksheetState state = this.method_29();
+        state.AddOptions(flags);
+        if (state.HasOptionTwo())
+        {
+            state.AddOptions(DirtyFlags.flag_12);
+        }
+        if (state.HasOptionFive())
+        {
+            state.AddOptions(DirtyFlags.flag_8);
+        }
+        if (state.HasOptionSix())
+        {
+            state.AddOptions(DirtyFlags.flag_10);
+        }
+    }
+
+    internal override void UpdateFlags(BorderFlags borderFlags, ViewFlags viewFlags, BorderFlag stateFlags)
+    {
+        for (int i = 0; i < this.paneList.Count; i++)
+        {
+            CellHitInfo pane = this.paneList[i];
+            CellCalcState calcState = pane.GetSurfaceInfo();
+            calcState.ApplyFlags(borderFlags, viewFlags, stateFlags);
+            if (calcState.HasPrimaryFlags())
+            {
+                this.AddStateFlags(DirtyFlags.flag_7);
+            }
+            if (calcState.HasSecondaryFlags())
+            {
+                this.AddStateFlags(DirtyFlags.flag_9 | DirtyFlags.flag_10);
+            }
+            if (calcState.HasExtendedFlags() && pane.GetElementHost().HasChart())
+            {
+                this.AddStateFlags(DirtyFlags.flag_9);
+            }
+        }
+    }
+
+    internal override void ResetState()
+    {
+        this.method_29().ResetHost();
+        this.AddStateFlags(DirtyFlags.flag_2 | DirtyFlags.flag_3);
+        this.UpdateFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
+    }
+
+    internal override void RefreshStyleFlags()
+    {
+        for (int i = 0; i < this.paneList.Count; i++)
+        {
+            CellHitInfo pane = this.paneList[i];
+            ShapeBase.ShapeContainer container = pane.GetElementHost();
+            if (container.HasFormControl())
+            {
+                pane.GetSurfaceInfo().AddSecondaryFlags(ViewFlags.Grid);
+                this.AddStateFlags(DirtyFlags.flag_9);
+            }
+            if (container.HasChart())
+            {
+                pane.GetSurfaceInfo().AddStateFlags(BorderFlag.flag_12);
+                this.AddStateFlags(DirtyFlags.flag_9);
+            }
+        }
+    }
+
+    internal override void RefreshHeaders()
+    {
+        this.WorksheetHost().FlushPendingChanges(false);
+    }
+
+    internal override void ValidateFormulas()
+    {
+        if (this.method_29().IsHostReady())
+        {
+            return;
+        }
+        int count = this.paneList.Count;
+        // Nothing is rendered while formulas are displayed. The render context is disposed after
+        // the loop.
+        if (count > 0 && !this.ActiveWindowInfo().DisplayFormulas)
+        {
+            using (RenderContext context = this.method_34().vmethod_0())
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    SheetRenderer renderer = this.paneList[i].GetPaneState();
+                    if (renderer.TryRenderItem(context))
+                    {
+                        renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
+                        this.AddStateFlags(DirtyFlags.flag_7);
+                    }
+                }
+            }
+        }
+    }
+
+    internal override void RecalcFormulas()
+    {
+        if (this.method_29().IsHostReady())
+        {
+            return;
+        }
+        // FlushSecondary and ResetSecondary bracket the per-pane selection render.
+        SheetModel model = this.DrawState();
+        model.FlushSecondary();
+        for (int i = 0; i < this.paneList.Count; i++)
+        {
+            SheetRenderer renderer = this.paneList[i].GetPaneState();
+            if (renderer.RenderSelection())
+            {
+                renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
+                this.AddStateFlags(DirtyFlags.flag_7);
+            }
+        }
+        model.ResetSecondary();
+    }
+
+    internal override void ApplyEdits(int firstRow, int firstColumn, int lastRow, int lastColumn, bool force, bool updateRows)
+    {
+        if (this.method_29().IsHostReady())
+        {
+            return;
+        }
+        SheetModel model = this.DrawState();
+        for (int i = 0; i < this.paneList.Count; i++)
+        {
+            // A fresh range is built for each pane because method_40 rewrites it by reference.
+            CellRange range = new CellRange(firstRow, firstColumn, lastRow, lastColumn);
+            SheetRenderer renderer = this.paneList[i].GetPaneState();
+            renderer.GetRenderState().method_40(ref range);
+            GridLayout layout = renderer.GetCellModel();
+            if (layout.method_43(model, range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), force))
+            {
+                renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
+                this.AddStateFlags(DirtyFlags.flag_7);
+            }
+            else if (updateRows)
+            {
+                layout.method_44(model, range.Top(), range.Bottom());
+            }
+        }
+    }
+
+    /// <summary>
+    /// Stops at the first pane that contains the point and passes method_45, skipping panes whose
+    /// options have the secondary axis. On a hit, every pane's heading state is reset.
+    /// </summary>
+    internal override bool TryHitTest(int x, int y, out bool frozenRows)
+    {
+        bool hit = false;
+        frozenRows = false;
+        int i = 0;
+        while (i < this.paneList.Count)
+        {
+            SheetRenderer renderer = this.paneList[i].GetPaneState();
+            if (!renderer.GetOptions().HasSecondaryAxis())
+            {
+                GridLayout layout = renderer.GetCellModel();
+                if (layout.method_41(x, y))
+                {
+                    ViewMetrics metrics = this.method_41();
+                    try
+                    {
+                        if (layout.method_45(metrics))
+                        {
+                            hit = true;
+                            frozenRows = this.IsFrozenRows();
+                            break;
+                        }
+                    }
+                    finally
+                    {
+                        this.method_42();
+                    }
+                }
+            }
+            i++;
+        }
+        if (hit)
+        {
+            for (int j = 0; j < this.paneList.Count; j++)
+            {
+                this.paneList[j].GetPaneState().GetOptions().ApplyFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
+            }
+            this.AddStateFlags(DirtyFlags.flag_12);
+        }
+        return hit;
+    }
+
+    internal override void UpdateValidation()
+    {
+        if (!this.method_26().method_38())
+        {
+            return;
+        }
+        this.UpdateInputMessage(true);
+    }
+
+    internal override void ClearValidation()
+    {
+        this.UpdateInputMessage(false);
+    }
+
+    internal override void AddElement(PendingState state)
+    {
+        Track kind = state.PendingKind();
+        if (kind == Track.Open)
+        {
+            RenderContext context = state.PendingTarget();
+
+            // A newly opened target is registered with the panes and the overlay before the change
+            // is applied.
+            this.Panes().AddUIElement(context);
+            this.ScrollState().method_15(context);
+        }
+        this.Panes().ApplyChange(state);
+        this.ScrollState().Render(state);
+    }
+
+    internal override IRange GetRangeAt(int x, int y)
+    {
+        CellHitInfo pane = this.LayoutPanes().FindPaneAt(x, y, true, true);
+        if (pane != null)
+        {
+            CellPosition position = pane.GetRangeView().method_46(x, y);
+            CellRange range = new CellRange(position.Row(), position.Column());
+            pane.ApplyScrollBounds(ref range, x, y);
+            return RangeHelper.GetRectRange(this.ActiveWorksheet(), range);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Returns fractional row and column indices relative to the chosen pane's first visible cell.
+    /// With the header option, -1 marks the header strip on that axis. With the outline option, -2
+    /// marks the outline bar.
+    /// </summary>
+    internal override void PointToCell(double x, double y, out double row, out double column, Codes options)
+    {
+        CellHitInfo pane;
+        bool checkHeaders;
+        bool checkOutline;
+        this.ResolvePane(options, out pane, out checkHeaders, out checkOutline);
+        ViewMetrics metrics = this.method_41();
+        try
+        {
+            int pointX = (int)x;
+            int pointY = (int)y;
+            Worksheet2 sheet = this.WorksheetHost();
+            GridLayout layout = pane.GetRangeView();
+            int firstRow = layout.method_16();
+            int firstColumn = layout.method_18();
+            row = metrics.GetRowY(sheet, firstRow, y - layout.method_3());
+            column = metrics.GetColumnX(sheet, firstColumn, x - layout.method_1());
+            if (checkHeaders)
+            {
+                bool inRowHeader;
+                bool inColumnHeader;
+                bool inCorner;
+                pane.GetVisibilityFlags(pointX, pointY, out inRowHeader, out inColumnHeader, out inCorner);
+                if (inCorner || inRowHeader)
+                {
+                    column = -1.0;
+                }
+                if (inCorner || inColumnHeader)
+                {
+                    row = -1.0;
+                }
+            }
+            // Outline tests run after header tests, so outline sentinels override header ones. The
+            // row-outline header gives column -2 and row -1. The outline corner gives -2 on both
+            // axes.
+            if (checkOutline)
+            {
+                bool inRowOutline;
+                bool inRowOutlineHeader;
+                bool inColumnOutline;
+                bool inColumnOutlineHeader;
+                bool inOutlineCorner;
+                pane.GetPaneFlags(pointX, pointY, out inRowOutline, out inRowOutlineHeader, out inColumnOutline, out inColumnOutlineHeader, out inOutlineCorner);
+                if (inOutlineCorner || inRowOutline || inRowOutlineHeader)
+                {
+                    column = -2.0;
+                }
+                else if (inColumnOutlineHeader)
+                {
+                    column = -1.0;
+                }
+                if (inOutlineCorner || inColumnOutline || inColumnOutlineHeader)
+                {
+                    row = -2.0;
+                }
+                else if (inRowOutlineHeader)
+                {
+                    row = -1.0;
+                }
+            }
+        }
+        finally
+        {
+            this.method_42();
+        }
+    }
+
+    /// <summary>
+    /// Inverse of PointToCell. -1 and -2 are accepted as header and outline positions only when the
+    /// matching option bit is set. Any other value must pass SpreadsheetLimits validation.
+    /// </summary>
+    internal override void CellToPoint(double row, double column, out double x, out double y, Codes options)
+    {
+        CellHitInfo pane;
+        bool checkHeaders;
+        bool checkOutline;
+        this.ResolvePane(options, out pane, out checkHeaders, out checkOutline);
+        bool columnHeaderRow = checkHeaders && row == -1.0;
+        bool rowHeaderColumn = checkHeaders && column == -1.0;
+        bool columnOutlineRow = checkOutline && row == -2.0;
+        bool rowOutlineColumn = checkOutline && column == -2.0;
+        if (!columnHeaderRow && !columnOutlineRow)
+        {
+            SpreadsheetLimits.ValidateRow((int)row);
+        }
+        if (!rowHeaderColumn && !rowOutlineColumn)
+        {
+            SpreadsheetLimits.ValidateColumn((int)column);
+        }
+        ViewMetrics metrics = this.method_41();
+        try
+        {
+            Worksheet2 sheet = this.WorksheetHost();
+            GridLayout layout = pane.GetRangeView();
+            FormatStyle headers = pane.GetLayout();
+            OutlineRenderer outline = pane.GetPaintSurface();
+            if (columnHeaderRow)
+            {
+                // Asking for a header or outline position on a pane that does not show it throws
+                // rather than returning a coordinate.
+                if (!headers.HasSpan())
+                {
+                    throw new InvalidOperationException("Column header must be visible.");
+                }
+                y = headers.Start();
+            }
+            else if (columnOutlineRow)
+            {
+                if (!outline.HasHeight())
+                {
+                    throw new InvalidOperationException("Column outline must be visible.");
+                }
+                y = outline.Top();
+            }
+            else
+            {
+                int firstRow = layout.method_16();
+                y = metrics.GetColumnOffset(sheet, firstRow, row) + layout.method_3();
+            }
+            if (rowHeaderColumn)
+            {
+                if (!headers.GetEnd())
+                {
+                    throw new InvalidOperationException("Row header must be visible.");
+                }
+                x = headers.AltStart();
+            }
+            else if (rowOutlineColumn)
+            {
+                if (!outline.HasWidth())
+                {
+                    throw new InvalidOperationException("Row outline must be visible.");
+                }
+                x = outline.Left();
+            }
+            else
+            {
+                int firstColumn = layout.method_18();
+                x = metrics.GetRowOffset(sheet, firstColumn, column) + layout.method_1();
+            }
+        }
+        finally
+        {
+            this.method_42();
+        }
+    }
+
+    /// <summary>
+    /// Updates the active selection for one step of a selection gesture. speed chooses the update
+    /// rule and modifiers choose extend, add or remove. Returns whether anything changed; only then
+    /// does it repaint and refresh the input hint.
+    /// </summary>
+    internal bool ApplySelectionChange(CellRange anchor, CellRange active, Speed speed, Modifiers modifiers, Targets targets)
+    {
+        this.selectionSpeed = speed;
+        this.selectionModifiers = modifiers;
+        // Corners are normalized before method_31, so every branch below sees top-left before
+        // bottom-right.
+        anchor.NormalizeCorners();
+        active.NormalizeCorners();
+
+        anchor = this.method_38().method_31(anchor);
+        active = this.method_38().method_31(active);
+        bool changed;
+        switch (speed)
+        {
+        // Slow writes both rectangles and points the index at method_10() - 1.
+        case Speed.Slow:
+            anchor = this.NormalizeRange(anchor);
+            active = this.NormalizeRange(active);
+            this.ActiveSelection().method_12(anchor);
+            this.ActiveSelection().method_15(active);
+            this.ActiveSelection().method_2(this.ActiveSelection().method_10() - 1);
+            changed = true;
+            break;
+        // Normal and Fast grow the new anchor to also cover the current anchor or the current last
+        // range before normalizing.
+        case Speed.Normal:
+            anchor.GrowToInclude(this.SelectionAnchor());
+            anchor = this.NormalizeRange(anchor);
+            changed = this.ActiveSelection().method_21(anchor);
+            break;
+        case Speed.Fast:
+            anchor.GrowToInclude(this.SelectionRanges().method_14());
+            anchor = this.NormalizeRange(anchor);
+            changed = this.ActiveSelection().method_22(anchor);
+            break;
+        case Speed.Max:
+            active = this.NormalizeRange(active);
+            changed = this.ActiveSelection().method_15(active);
+            break;
+        // Any other speed replaces anchor and active and resets the index to 0.
+        default:
+            anchor = this.NormalizeRange(anchor);
+            active = this.NormalizeRange(active);
+            changed = this.ActiveSelection().method_17(anchor) | this.ActiveSelection().method_15(active);
+            this.ActiveSelection().method_2(0);
+            break;
+        }
+        // The compound assignment always evaluates ViewSettingsState().method_15(true), even when
+        // the selection itself did not change.
+        bool extend = (changed |= this.ViewSettingsState().method_15(true)) && this.IsExtendSelection();
+        bool add = this.IsAddSelection();
+        bool remove = this.IsRemoveSelection();
+        if (extend || add || remove)
+        {
+            int row = active.Top();
+            int column = active.FirstColumn();
+            // For Normal and Fast, a row or column can be pinned to the current anchor so that
+            // scrolling does not jump along that axis. This happens when method_36/method_37
+            // report it and method_6/method_5 do not.
+            if (speed == Speed.Normal || speed == Speed.Fast)
+            {
+                bool keepRow = !this.method_38().method_6() && this.method_38().method_36(anchor);
+                bool keepColumn = !this.method_38().method_5() && this.method_38().method_37(anchor);
+                if (keepRow)
+                {
+                    row = this.ActiveSelection().method_0().Top();
+                }
+                if (keepColumn)
+                {
+                    column = this.ActiveSelection().method_0().FirstColumn();
+                }
+            }
+            // Remove first scrolls to the anchor's bottom-right, then to the active cell, so the
+            // active cell is the one left in view.
+            if (remove)
+            {
+                this.EnsureCellVisible(anchor.Bottom(), anchor.LastColumn(), Targets.NoneTarget);
+            }
+            this.EnsureCellVisible(row, column, Targets.NoneTarget);
+        }
+        if (changed)
+        {
+            this.FinishSelection(targets);
+        }
+        return changed;
+    }
+
+    internal void SelectRange(IRange range, Speed speed)
+    {
+        // Layout and cell selection are refreshed first, so the areas are applied to the current
+        // window state.
+        this.RefreshLayout(null);
+        RangeIndex areas = new RangeIndex(1);
+        RangeHelper.CopyAreas(range, areas);
+        this.SelectAreas(areas, speed);
+    }
+
+    /// <summary>
+    /// Replays each area as one selection step. Only the first area keeps Crawl; later areas use
+    /// Slow. Only the last area carries modifiers and Cells|Shapes targets, so scrolling and
+    /// repaint happen once. An empty list does nothing and commits nothing.
+    /// </summary>
+    private void SelectAreas(RangeIndex areas, Speed speed)
+    {
+        bool firstIsCrawl = speed == Speed.Crawl;
+        int count = areas.method_15();
+        if (count > 0)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                CellRange area = areas.method_5(i);
+                bool isFirst = i == 0;
+                bool isLast = i == count - 1;
+                if (firstIsCrawl && !isFirst)
+                {
+                    speed = Speed.Slow;
+                }
+                Modifiers modifiers;
+                Targets targets;
+                if (isLast)
+                {
+                    if (speed == Speed.Crawl || speed == Speed.Slow)
+                    {
+                        modifiers = Modifiers.Alt;
+                    }
+                    else
+                    {
+                        modifiers = Modifiers.Control;
+                    }
+                    targets = (Targets.Cells | Targets.Shapes);
+                }
+                else
+                {
+                    modifiers = Modifiers.NoneModifier;
+                    targets = Targets.NoneTarget;
+                }
+                this.SelectCell(area, speed, modifiers, targets);
+            }
+            // Commits once after all areas are applied.
+            this.ApplySelection();
+        }
+    }
+
+    internal bool SelectCell(CellRange range, Speed speed, Modifiers modifiers, Targets targets)
+    {
+        // The active cell starts at the range's top-left. method_29 may then adjust both the range
+        // and the active cell.
+        CellRange activeCell = new CellRange(range.Top(), range.FirstColumn());
+        this.method_38().method_29(ref range, ref activeCell);
+        return this.ApplySelectionChange(range, activeCell, speed, modifiers, targets);
+    }
+
+    internal bool SelectCellLocked(CellRange range, Speed speed, Modifiers modifiers, Targets targets)
+    {
+        this.method_43();
+        bool result;
+        try
+        {
+            result = this.SelectCell(range, speed, modifiers, targets);
+        }
+        finally
+        {
+            this.method_46();
+        }
+        return result;
+    }
+
+    internal void EnsureActiveVisible(Targets targets)
+    {
+        this.EnsureRangeVisible(this.ActiveCell(), targets);
+    }
+
+    internal void EnsureRangeVisible(IRange range, Targets targets)
+    {
+        this.EnsureCellVisible(range.Row, range.Column, targets);
+    }
+
+    /// <summary>
+    /// Scrolls the chosen pane until the cell is in view. Scroll-controller notifications are
+    /// suppressed during the scroll and the previous enabled state is restored. The view repaints
+    /// only if a scroll happened.
+    /// </summary>
+    internal void EnsureCellVisible(int row, int column, Targets targets)
+    {
+        if (this.method_37().imethod_37())
+        {
+            return;
+        }
+        bool scrolled = false;
+        bool enabled = this.method_31().IsEnabled();
+        this.method_31().SetEnabled(false);
+        try
+        {
+            CellHitInfo pane = this.LayoutPanes().SelectPane(row, column, ScrollAlignment.const_1, true);
+            GridLayout layout = pane.GetRangeView();
+            int firstRow = layout.method_15();
+            // A first index of -1 means no row is laid out yet. method_32 scrolls once and the
+            // layout is re-read before comparing.
+            if (firstRow == -1)
+            {
+                scrolled = this.method_32().method_11(true, ScrollControllerBase.ScrollMode.None, true, 1);
+                layout = pane.GetRangeView();
+                firstRow = layout.method_15();
+            }
+            if (row < firstRow)
+            {
+                // Example: first visible row 10 and target row 4 scroll back 6 rows.
+                int rowsUp = firstRow - row;
+                scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.None, false, rowsUp);
+            }
+            else
+            {
+                int lastRow = layout.method_22();
+                if (row > lastRow)
+                {
+                    ViewMetrics metrics = this.method_41();
+                    try
+                    {
+                        // Forward scroll distance is method_61's result minus the current first
+                        // row. A result of 0 or less means no scroll.
+                        int rowsDown = layout.method_61(metrics, row) - firstRow;
+                        if (rowsDown > 0)
+                        {
+                            scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, rowsDown);
+                        }
+                    }
+                    finally
+                    {
+                        this.method_42();
+                    }
+                }
+            }
+            int firstColumn = layout.method_17();
+            if (firstColumn == -1)
+            {
+                scrolled = this.method_32().method_11(false, ScrollControllerBase.ScrollMode.None, true, 1);
+                layout = pane.GetRangeView();
+                firstColumn = layout.method_17();
+            }
+            if (column < firstColumn)
+            {
+                int columnsLeft = firstColumn - column;
+                scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.None, false, columnsLeft);
+            }
+            else
+            {
+                int lastColumn = layout.method_27();
+                if (column > lastColumn)
+                {
+                    ViewMetrics metrics = this.method_41();
+                    try
+                    {
+                        int columnsRight = layout.method_59(metrics, column) - firstColumn;
+                        if (columnsRight > 0)
+                        {
+                            scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, columnsRight);
+                        }
+                    }
+                    finally
+                    {
+                        this.method_42();
+                    }
+                }
+            }
+        }
+        finally
+        {
+            this.method_31().SetEnabled(enabled);
+        }
+        if (scrolled)
+        {
+            this.method_44(targets);
+        }
+    }
+
+    internal void EnsureShapeVisible(IShape shape, Targets targets)
+    {
+        this.EnsureRangeVisible(shape.TopLeftCell, targets);
+        this.EnsureRangeVisible(shape.BottomRightCell, targets);
+    }
+
+    /// <summary>
+    /// The formula editor's anchor is reset only for Crawl gestures.
+    /// </summary>
+    internal void FinishSelection(Targets targets)
+    {
+        this.UpdateSharedOwner(this.selectionSpeed == Speed.Crawl);
+        this.method_35().method_64();
+        this.method_45(targets, DirtyFlags.flag_8 | DirtyFlags.flag_10);
+        this.UpdateInputMessage(true);
+    }
+
+    private IRange UsedRange()
+    {
+        return this.ActiveWorksheet().UsedRange;
+    }
+
+    /// <summary>
+    /// method_43 is taken only when a pane needs flushing or the digit count changed, and method_46
+    /// is called only if it was taken.
+    /// </summary>
+    private void RefreshHeaderDigits()
+    {
+        bool locked = false;
+        try
+        {
+            int maxDigits = 0;
+            for (int i = 0; i < this.paneList.Count; i++)
+            {
+                CellHitInfo pane = this.paneList[i];
+                if (pane.GetLayout().GetEnd())
+                {
+                    if (pane.GetSurfaceInfo().HasSecondaryAxis())
+                    {
+                        if (!locked)
+                        {
+                            this.method_43();
+                            locked = true;
+                        }
+                        pane.FlushRange();
+                    }
+                    int digits = pane.GetRangeView().method_19();
+                    if (digits > maxDigits)
+                    {
+                        maxDigits = digits;
+                    }
+                }
+            }
+            if (maxDigits != this.rowHeaderDigits)
+            {
+                if (!locked)
+                {
+                    this.method_43();
+                    locked = true;
+                }
+                this.UpdateHeaderDigits(maxDigits);
+            }
+        }
+        finally
+        {
+            if (locked)
+            {
+                this.method_46();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The new count is stored and passed to the window first. Panes are relaid out only when the
+    /// header's pixel width actually changes.
+    /// </summary>
+    private void UpdateHeaderDigits(int digits)
+    {
+        this.rowHeaderDigits = digits;
+        ((Worksheet2.ColumnOutline)this.ActiveWindowInfo()).SetTopRow(digits);
+        ViewMetrics metrics = this.method_41();
+        try
+        {
+            if (this.rowHeaderWidth != metrics.GetDigitWidth(digits))
+            {
+                this.method_29().AddOptions(DirtyFlags.flag_2);
+                this.method_29().ResetHost();
+                for (int i = 0; i < this.paneList.Count; i++)
+                {
+                    CellHitInfo pane = this.paneList[i];
+                    pane.GetSurfaceInfo().ApplyFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
+                    pane.GetRangeView().method_30().method_1();
+                }
+                this.LayoutPanes();
+            }
+        }
+        finally
+        {
+            this.method_42();
+        }
+    }
+
+    private void ResolvePane(Codes options, out CellHitInfo pane, out bool checkHeaders, out bool checkOutline)
+    {
+        // The low two bits of options select pane 0..3. Extended enables header sentinels and
+        // Reserved enables outline sentinels. An index at or above the current pane count throws,
+        // for example 3 when only one pane exists.
+        int paneIndex = (int)options & 3;
+        CellHitInfo.PaneElementList panes = this.LayoutPanes();
+        if (paneIndex < 0 || paneIndex >= panes.Count)
+        {
+            throw new ArgumentOutOfRangeException("Invalid pane index.");
+        }
+        pane = panes[paneIndex];
+        pane.FlushRangeNoLock();
+        checkHeaders = ((options & Codes.Extended) != 0);
+        checkOutline = ((options & Codes.Reserved) != 0);
+    }
+
+    /// <summary>
+    /// Pushes the pending selection to the formula editor as a reference. Merged areas collapse to
+    /// their top-left cell, so merged A1:C2 is passed as A1. resetAnchor is true only for Crawl
+    /// selections and on Initialize.
+    /// </summary>
+    private void UpdateSharedOwner(bool resetAnchor)
+    {
+        if (this.HasSharedOwner())
+        {
+            bool sameTarget = this.method_33() == this.method_26().method_9();
+            bool inputChanged = this.method_36() != this.method_26().method_11();
+
+            this.SharedOwner().SetInputChanged(inputChanged);
+            
+			// Refreshing is requested only when the input is unchanged but the target differs.
+			if (!inputChanged && !sameTarget)
+            {
+                this.SharedOwner().SetRefreshing(true);
+            }
+            if (resetAnchor)
+            {
+                this.SharedOwner().SetAutoCompleting(inputChanged);
+                this.SharedOwner().SetAnchored(inputChanged);
+            }
+            RangeIndex areas = this.PendingSelection().method_9();
+            RangeIndex reference = new RangeIndex(areas.method_15());
+
+            for (int i = 0; i < areas.method_15(); i++)
+            {
+                CellRange area = areas.method_5(i);
+
+                if (!area.IsSingleCell())
+                {
+                    IRange range = RangeHelper.GetRectRange(this.ActiveWorksheet(), area);
+                    if (range.MergeCells && range.MergeCellsDefined)
+                    {
+                        area.SetBounds(area.Top(), area.FirstColumn(), area.Top(), area.FirstColumn());
+                    }
+                }
+                reference.method_1(area);
+            }
+            this.SharedOwner().ApplyFormulaReference(reference);
+        }
+    }
+
+    IWorksheet FormulaEditor.IFormulaHost.GetWorksheet()
+    {
+        return this.ActiveWorksheet();
+    }
+
+    void FormulaEditor.IFormulaHost.Detach()
+    {
+        if (this.HasSharedOwner())
+        {
+            this.formulaEditor = null;
+            this.PendingSelection().method_14();
+            this.method_45(Targets.Cells, DirtyFlags.flag_8);
+        }
+    }
+
+    void FormulaEditor.IFormulaHost.Attach(FormulaEditor editor)
+    {
+        // Attaching the same editor again is a no-op. Otherwise the pending selection is cleared
+        // and cells repaint.
+        if (this.formulaEditor != editor)
+        {
+            this.formulaEditor = editor;
+            this.PendingSelection().method_14();
+            this.method_45(Targets.Cells, DirtyFlags.flag_8);
+        }
+    }
+
+/// <summary>
+/// Uses the hit pane's index, so a hit test must have found a pane first. Applies without raising
+/// selection events.
+/// </summary>
+void IShapeEditor.RefreshSelection()
+{
+	ShapeLayoutInfo selection = this.ActiveSelection();
+	selection.method_4(this.HitPaneOrDefault().GetPaneIndex());
+	this.ApplySelectionToWindow(selection, false);
+}
+
+void IShapeEditor.SetHover(int x, int y)
+{
+	this.SetHoverCell(x, y);
+}
+
+void IShapeEditor.ScrollIntoView(int x, int y)
+{
+	this.ScrollPaneIntoView(x, y, true, true);
+}
+
+ShapeBase IShapeEditor.GetPaneForShape(IShape shape)
+{
+	return this.LayoutPanes().FindElement(shape);
+}
+
+void IShapeEditor.ClearPending()
+{
+	this.ClearPendingPane();
+}
+
+ViewMetrics IShapeEditor.GetCalcContext()
+{
+	return this.method_41();
+}
+
+void IShapeEditor.ReleaseCalc()
+{
+	this.method_42();
+}
+
+/// <summary>
+/// A paneIndex of -1 uses the current pane. Spin shapes measure the active cell's merge area and
+/// other kinds measure their top-left cell. The width spans every column of the range, but the
+/// height covers only its first row.
+/// </summary>
+IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int textLength)
+{
+	ViewMetrics metrics = this.method_41();
+	IntRectangle result;
+	try
+	{
+		Worksheet2 sheet = this.WorksheetHost();
+		CellHitInfo pane;
+		if (paneIndex != -1)
+		{
+			pane = this.LayoutPanes()[paneIndex];
+		}
+		else
+		{
+			pane = this.CurrentPane();
+		}
+		GridLayout layout = pane.GetRangeView();
+		IRange range;
+		switch (ShapeHelpers2.GetShapeKind(shape))
+		{
+		case ControlEnums.DropDownStyleKind.Multiple:
+		default:
+			range = shape.TopLeftCell;
+			textLength = sheet.MeasureTextLength(metrics, range.Row, range.Column, false);
+			break;
+		case ControlEnums.DropDownStyleKind.Spin:
+		{
+			IRange activeCell = this.ActiveCell();
+			range = activeCell.MergeArea;
+			textLength = sheet.MeasureTextLength(metrics, activeCell.Row, activeCell.Column, true);
+			break;
+		}
+		}
+		int row = range.Row;
+		int column = range.Column;
+		int lastColumn = column + range.ColumnCount - 1;
+		int firstRow = layout.method_16();
+		int firstColumn = layout.method_18();
+		double left = metrics.GetRowOffset(sheet, firstColumn, column) + layout.method_1();
+		double right = left + sheet.SumRowHeightsInRange(metrics, column, lastColumn);
+		double top = metrics.GetColumnOffset(sheet, firstRow, row) + layout.method_3();
+		double bottom = top + sheet.GetColumnWidthPixels(metrics, row);
+		IntRectangle bounds = new IntRectangle((int)left, (int)top, (int)(right - left), (int)(bottom - top));
+		result = bounds;
+	}
+	finally
+	{
+		this.method_42();
+	}
+	return result;
+}
+
+/// <summary>
+/// Converts each shape's point position to fractional rows and columns, then to pixels in the
+/// current pane offset by the container's top-left.
+/// </summary>
+List<RecordedShape> IShapeEditor.GetShapeBoundsList(IShapeRange shapes)
+{
+	List<RecordedShape> list = new List<RecordedShape>(shapes.Count);
+
+
+	ViewMetrics metrics = this.method_41();
+	try
+	{
+		Worksheet2 sheet = this.WorksheetHost();
+		Worksheet2.ColumnOutline window = (Worksheet2.ColumnOutline)this.ActiveWindowInfo();
+		CellHitInfo pane = this.CurrentPane();
+		GridLayout layout = pane.GetRangeView();
+		ShapeBase.ShapeContainer container = pane.GetElementHost();
+		int firstRow = layout.method_16();
+		int firstColumn = layout.method_18();
+		for (int i = 0; i < shapes.Count; i++)
+		{
+			IShape shape = shapes[i];
+			double top = shape.Top;
+			double height = shape.Height;
+			double left = shape.Left;
+			double width = shape.Width;
+			double topRow = window.PointsToRow(top);
+			double bottomRow = window.PointsToRow(top + height);
+			double leftColumn = window.PointsToColumn(left);
+			double rightColumn = window.PointsToColumn(left + width);
+			int topPixel;
+			int bottomPixel;
+			metrics.GetColumnSpan(sheet, firstRow, topRow, bottomRow, out topPixel, out bottomPixel);
+			int leftPixel;
+			int rightPixel;
+			metrics.GetRowSpan(sheet, firstColumn, leftColumn, rightColumn, out leftPixel, out rightPixel);
+			topPixel += container.GetBoundsTop();
+			bottomPixel += container.GetBoundsTop();
+			leftPixel += container.GetBoundsLeft();
+			rightPixel += container.GetBoundsLeft();
+			RecordedShape item = new RecordedShape(shape, leftPixel, topPixel, rightPixel, bottomPixel);
+			list.Add(item);
+		}
+		return list;
+	}
+	finally
+	{
+		this.method_42();
+	}
+}
+
+void IShapeEditor.GetShapeLocks(IShape shape, out bool lockedPosition, out bool lockedSize)
+{
+	ShapeHelpers2.GetLockState(this.ActiveWorksheet(), shape, out lockedPosition, out lockedSize);
+}
+
+IShapeRange IShapeEditor.GetShapeSelection()
+{
+	return this.ShapeSelection();
+}
+
+IShapes IShapeEditor.GetShapes()
+{
+	return this.ActiveWorksheet().Shapes;
+}
+
+bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded, int offsetLeft, int offsetTop, int offsetRight, int offsetBottom, LayoutRegion region)
+{
+	bool changed = false;
+	ViewMetrics metrics = this.method_41();
+	try
+	{
+		Worksheet2 sheet = this.WorksheetHost();
+		Worksheet2.ColumnOutline window = (Worksheet2.ColumnOutline)this.ActiveWindowInfo();
+		CellHitInfo pane = this.CurrentPane();
+		GridLayout layout = pane.GetRangeView();
+		ShapeBase.ShapeContainer container = pane.GetElementHost();
+		// When region is empty, the offsets are clamped so that no shape is dragged above or left
+		// of the sheet origin. minTop is the pane's content top minus the pixel height of the rows
+		// scrolled out of view. For example, a content top of 20 with 300 px of hidden rows gives
+		// -280. A shape at -270 moved by offsetTop -30 would land at -300, so the 20 px shortfall
+		// raises offsetTop to -10.
+		bool clampToSheet = region.IsEmpty();
+		int firstRow = layout.method_16();
+		int firstColumn = layout.method_18();
+		if (clampToSheet)
+		{
+			int minTop = container.GetBoundsTop();
+			if (firstRow > 0)
+			{
+				int startRow = this.method_38().method_11();
+				int hiddenHeight = sheet.SumColumnWidthPixels(metrics, startRow, firstRow - 1);
+				minTop -= hiddenHeight;
+			}
+			int minLeft = container.GetBoundsLeft();
+			if (firstColumn > 0)
+			{
+				int startColumn = this.method_38().method_10();
+				int hiddenWidth = sheet.SumRowHeightsInRange(metrics, startColumn, firstColumn - 1);
+				minLeft -= hiddenWidth;
+			}
+			for (int i = 0; i < shapes.Count; i++)
+			{
+				RecordedShape item = recorded[i];
+				double shapeTop = (double)(item.method_8() + offsetTop);
+				if (shapeTop < (double)minTop)
+				{
+					double shortfall = (double)minTop - shapeTop;
+					// offsetBottom is forced equal to offsetTop, so a clamped drag keeps the
+					// shape's height. Math.Max only ever raises the offset, so after the loop the
+					// most constrained shape decides it for the whole group.
+					offsetTop = (offsetBottom = Math.Max(offsetTop, (int)((double)offsetTop + shortfall)));
+				}
+				double shapeLeft = (double)(item.method_6() + offsetLeft);
+				if (shapeLeft < (double)minLeft)
+				{
+					double shortfall = (double)minLeft - shapeLeft;
+					offsetLeft = (offsetRight = Math.Max(offsetLeft, (int)((double)offsetLeft + shortfall)));
+				}
+			}
+		}
+		for (int j = 0; j < shapes.Count; j++)
+		{
+			IShape shape = shapes[j];
+			RecordedShape item = recorded[j];
+			bool canFlip = ShapeHelpers2.CanMove(shape);
+			// A zero offset reuses the recorded point position instead of converting from pixels,
+			// so an edge that did not move keeps its exact position and is not shifted by pixel
+			// rounding.
+			double topRow = (double)((offsetTop != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.method_8() + offsetTop - container.GetBoundsTop())) : window.PointsToRow((double)item.method_4()));
+			double bottomRow = (double)((offsetBottom != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.method_9() + offsetBottom - container.GetBoundsTop())) : window.PointsToRow((double)item.method_0()));
+			bool verticalFlip = item.method_11();
+			// If an edge is dragged past the opposite edge, the edges are swapped so the height
+			// stays positive. The flip is toggled only for shapes that ShapeHelpers2.CanMove
+			// accepts.
+			if (bottomRow < topRow)
+			{
+				if (canFlip)
+				{
+					verticalFlip = !verticalFlip;
+				}
+				double swap = topRow;
+				topRow = bottomRow;
+				bottomRow = swap;
+			}
+			double newTop = window.RowToPoints(topRow);
+			double newHeight = window.RowToPoints(bottomRow) - newTop;
+			double leftColumn = (double)((offsetLeft != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.method_6() + offsetLeft - container.GetBoundsLeft())) : window.PointsToColumn((double)item.method_2()));
+			double rightColumn = (double)((offsetRight != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.method_7() + offsetRight - container.GetBoundsLeft())) : window.PointsToColumn((double)item.method_3()));
+			bool horizontalFlip = item.method_10();
+			if (rightColumn < leftColumn)
+			{
+				if (canFlip)
+				{
+					horizontalFlip = !horizontalFlip;
+				}
+				double swap = leftColumn;
+				leftColumn = rightColumn;
+				rightColumn = swap;
+			}
+			double newLeft = window.ColumnToPoints(leftColumn);
+			double newWidth = window.ColumnToPoints(rightColumn) - newLeft;
+			// Shapes whose geometry and flips are unchanged are not written to, so they do not
+			// count toward the returned changed flag.
+			if (shape.Top != newTop || shape.Left != newLeft || shape.Width != newWidth || shape.Height != newHeight || shape.VerticalFlip != verticalFlip || shape.HorizontalFlip != horizontalFlip)
+			{
+				// The aspect-ratio lock is cleared before the size is written. Width and height
+				// are computed independently here and need not keep the old ratio.
+				if (shape.LockAspectRatio)
+				{
+					shape.LockAspectRatio = false;
+				}
+				if (shape.HorizontalFlip != horizontalFlip)
+				{
+					shape.HorizontalFlip = horizontalFlip;
+				}
+				if (shape.VerticalFlip != verticalFlip)
+				{
+					shape.VerticalFlip = verticalFlip;
+				}
+				shape.Top = newTop;
+				shape.Left = newLeft;
+				shape.Width = newWidth;
+				shape.Height = newHeight;
+				changed = true;
+			}
+		}
+	}
+	finally
+	{
+		this.method_42();
+	}
+	return changed;
+}
+
+void IShapeEditor.SetShapeSelection(IShapeRange shapes, bool replace)
+{
+	this.ActiveWindowInfo().SetSelection(shapes, replace);
+}
+
+void IShapeEditor.EnsureShapeVisibleImpl(IShape shape)
+{
+	this.EnsureShapeVisible(shape, Targets.NoneTarget);
+}
+
+void IShapeEditor.FinishSelectionImpl(Targets targets)
+{
+	this.FinishSelection(targets);
+}
+}

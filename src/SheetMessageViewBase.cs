@@ -1,0 +1,121 @@
+using System;
+using SpreadsheetGear;
+using SpreadsheetGear.Shapes;
+
+/// <summary>
+/// Placeholder view for a sheet that cannot be shown: it paints a message across its bounds and
+/// allows no selection.
+/// </summary>
+internal abstract class SheetMessageViewBase : ChartElementBase
+{
+	ShapeElement messageElement;
+	WorkbookCommandHandler fallbackElement;
+	InteractionTool fallbackHandle;
+
+	internal abstract WorkbookCommandHandler CreateFallbackElement();
+	internal abstract InteractionTool CreateFallbackHandle();
+
+	internal SheetMessageViewBase(ViewControllerBase controller) : base(controller)
+	{
+		messageElement = new ShapeElement();
+		messageElement.SetFont("Tahoma", 10f, FontStyle2.Regular, SpreadsheetGear.SystemColors.WindowText);
+		fallbackElement = this.CreateFallbackElement();
+		fallbackHandle = this.CreateFallbackHandle();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal override SpreadsheetGear.IWorksheetWindowInfo GetWindowInfo()
+	{
+		return null;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	internal override bool CanSelect()
+	{
+		return false;
+	}
+
+	internal override void OnSelectionChanged(PendingState state)
+	{
+		this.Invalidate();
+	}
+
+	internal override WorkbookCommandHandler GetElement()
+	{
+		return fallbackElement;
+	}
+
+	internal override InteractionTool ResolveHandle(SlotLayout slot)
+	{
+		if (fallbackHandle.CanHandle(slot))
+		{
+			return fallbackHandle;
+		}
+		return null;
+	}
+
+	internal override void ApplyUpdate(DirtyFlags flags)
+	{
+		this.RefreshState().Apply(flags);
+		this.Invalidate();
+	}
+
+	internal override void RequestRefresh()
+	{
+		this.ApplyUpdate(DirtyFlags.Full);
+	}
+
+	internal override void CommitEdit()
+	{
+		this.EditController().CanEnterEdit();
+	}
+
+	internal override void ClearState()
+	{
+	}
+
+	internal override void ShowMessage(PendingState state)
+	{
+		Track track = state.PendingKind();
+		if (track == Track.Open)
+		{
+			RenderContext context = state.PendingTarget();
+			// With no sheet the message uses the background fill; an unsupported sheet uses the
+			// alert fill.
+			BorderStyle2 border = (this.Sheet() == null) ? context.GetFillForKind(BorderKind.Background) : context.GetFillForKind(BorderKind.Alert);
+			this.messageElement.set_Content(this.MessageText());
+			this.messageElement.Place(this.GetLeft(), this.GetTop(), this.GetWidth(), this.GetHeight());
+			this.messageElement.PrepareForVisit(context);
+			this.messageElement.Render(context, border, null);
+		}
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	private string MessageText()
+	{
+		// Sheet types without a message here, and a null sheet, fall through to the
+		// invalid-reference text.
+		if (this.Sheet() != null)
+		{
+			switch (this.Sheet().Type)
+			{
+				case SheetType.Worksheet:
+					return "Dialog Sheet Not Supported";
+				case SheetType.Excel4MacroSheet:
+					return "Macro Sheet Not Supported";
+				case SheetType.VisualBasicModule:
+					return "Visual Basic Module Sheet Not Supported";
+			}
+		}
+		return "Invalid Workbook or Display Reference";
+	}
+
+	/// <summary>
+	/// Resets the bounds, paint and shape-selection dirty flags after every update or selection
+	/// change.
+	/// </summary>
+	private void Invalidate()
+	{
+		this.RefreshState().Reset(DirtyFlags.Bounds | DirtyFlags.Paint | DirtyFlags.ShapeSelection);
+	}
+}

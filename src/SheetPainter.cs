@@ -1,0 +1,188 @@
+internal class SheetPainter : UIElement.ElementBase
+{
+	private CellHitInfo owner;
+	private RowCache cellWriter;
+	private RangeSet rangeSet;
+
+	internal SheetPainter(CellHitInfo hitInfo)
+	{
+		this.owner = hitInfo;
+		this.cellWriter = new RowCache(this);
+		// The limits match the largest zero-based column (16383) and row (1048575) indexes of a
+		// sheet.
+		this.rangeSet = new RangeSet(16383, 1048575);
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal RowCache GetCellWriter()
+	{
+		return this.cellWriter;
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IntRectangle GetCellBounds()
+	{
+		IntRectangle result = this.GetSheetData().method_11(this.GetCurrentCell());
+		result.SetX(result.GetX() + 1);
+		result.SetY(result.GetY() + 1);
+		result.SetWidth(result.GetWidth() - 1);
+		result.SetHeight(result.GetHeight() - 1);
+		return result;
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal FormatStyle GetFormatting()
+	{
+		return this.GetOwner().GetLayout();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal CellHitInfo GetOwner()
+	{
+		return this.owner;
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal GridLayout GetSheetData()
+	{
+		return this.GetOwner().GetRangeView();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IntRectangle GetCurrentCell()
+	{
+		return this.GetOwner().GetViewport();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal IApplicationWindow GetRenderer()
+	{
+		return this.GetHostView().method_37();
+	}
+	[System.Runtime.CompilerServices.SpecialName]
+	internal SheetContext GetHostView()
+	{
+		return this.GetOwner().GetView();
+	}
+	/// <summary>
+	/// Inflates by 5 pixels for highlighted ranges when the renderer asks for it, leaving room for
+	/// thick borders.
+	/// </summary>
+	internal IntRectangle GetCellArea(CellRange range, bool highlighted)
+	{
+		IntRectangle result = this.GetSheetData().method_36(range, false);
+		if (highlighted && this.GetRenderer().imethod_41())
+		{
+			result.Inflate(5, 5);
+		}
+		return result;
+	}
+	internal override void PaintSheet(RenderContext context)
+	{
+		this.method_17(context, true);
+		context.Begin();
+		this.GetCellWriter().method_6();
+		ShapeLayoutInfo selection = this.GetHostView().method_102();
+		bool showSelection = this.GetHostView().method_63();
+		bool highlight = showSelection && this.GetHostView().method_64();
+		// The active cell area is excluded so highlight fills don't cover it.
+		if (showSelection)
+		{
+			context.RemoveRect(this.GetCellBounds());
+			if (highlight)
+			{
+				this.DrawSelection(context, selection);
+				this.GetCellWriter().method_4(context);
+			}
+			this.DrawMarkedRanges(context);
+			context.ClearRects();
+		}
+		// The highlight state is recorded even when the selection is not drawn.
+		selection.method_7(highlight);
+		context.AddRect(this.GetCurrentCell());
+		this.GetFormatting().method_40(context);
+		context.ClearRects();
+		this.method_16(context, true);
+	}
+	private void DrawRangeBorders(RenderContext context, ShapeLayoutInfo info, bool highlighted)
+	{
+		RangeIndex ranges = info.method_9();
+		for (int i = 0; i < info.method_10(); i++)
+		{
+			CellRange range = ranges.method_5(i);
+			IntRectangle bounds = this.GetCellArea(range, highlighted);
+			if (highlighted)
+			{
+				context.ApplyLine(bounds, context.GetLineForKind(FillMode2.const_4));
+			}
+			else
+			{
+				context.DrawBorderPair(bounds, context.GetFillForKind(BorderKind.const_9), context.GetFillForKind(BorderKind.const_10));
+			}
+		}
+	}
+	private void DrawMarkedRanges(RenderContext context)
+	{
+		ShapeLayoutInfo info = this.GetHostView().method_87();
+		this.DrawRangeBorders(context, info, false);
+	}
+	private void DrawSelection(RenderContext context, ShapeLayoutInfo selection)
+	{
+		if (this.GetRenderer().imethod_39())
+		{
+			this.DrawRangeBorders(context, selection, true);
+			return;
+		}
+		RangeIndex ranges = selection.method_9();
+		CellRange activeRange = selection.method_0();
+		bool hasFocus = this.GetOwner().HasActivePaneFocus();
+		int count = ranges.method_15();
+		// Ranges are merged into a set so overlapping selections fill once; with focus the active
+		// cell is cut out.
+		this.rangeSet.method_8();
+		for (int i = 0; i < count; i++)
+		{
+			this.rangeSet.method_3(ranges.method_5(i));
+		}
+		if (hasFocus)
+		{
+			this.rangeSet.method_32(activeRange);
+		}
+		DrawingSurface surface = context.CreateSurface();
+		try
+		{
+			surface.Clear();
+			RangeSet.RangeEnumerator enumerator = new RangeSet.RangeEnumerator(this.rangeSet);
+			while (enumerator.method_0())
+			{
+				CellRange range;
+				enumerator.method_2(out range);
+				IntRectangle bounds = this.GetCellArea(range, false);
+				if (!bounds.IsEmpty())
+				{
+					int size = bounds.GetWidth();
+					// Widened by one pixel so the fill reaches the right and bottom grid line.
+					bounds.SetWidth(size + 1);
+					size = bounds.GetHeight();
+					bounds.SetHeight(size + 1);
+					surface.SetClipRect(bounds);
+				}
+			}
+			BorderStyle2 fill = context.GetFillForKind(BorderKind.const_8);
+			context.FillSurface(fill, surface);
+		}
+		finally
+		{
+			surface.Flush();
+		}
+		// A single range gets a full border; several get only an inset outline around the active
+		// cell.
+		if (count == 1)
+		{
+			this.DrawRangeBorders(context, selection, true);
+			return;
+		}
+		if (count > 1)
+		{
+			IntRectangle activeBounds = this.GetCellArea(activeRange, false);
+			if (!activeBounds.IsEmpty())
+			{
+				activeBounds.Inflate(-2, -2);
+				context.StrokeRectangle(context.CreateLine(SpreadsheetGear.SystemColors.WindowText), activeBounds);
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+internal struct StringEntry : ICountable
+{
+	#region Public Methods
+
+	/// <summary>
+	/// Size cap for SharedStringStore growth, 0x400 below int.MaxValue.
+	/// </summary>
+	int ICountable.imethod_0()
+	{
+		return int.MaxValue - 0x400;
+	}
+
+	#endregion
+}

@@ -1,0 +1,1433 @@
+using System;
+using System.Runtime.CompilerServices;
+using SpreadsheetGear;
+using SpreadsheetGear.Shapes;
+
+/// <summary>
+/// Text of a drawing shape or cell note, held as characters plus formatted runs, with alignment,
+/// orientation and auto-fit packed into one flags word; the host supplies worksheet, default run
+/// format, rotation and shape properties.
+/// </summary>
+internal class TextBody : IFileStream {
+  internal class TextBodyWriter {
+    internal static void InitializeState(TextBody A_0, ChunkStream.ChunkCursor A_1) {
+      A_0.chunkRecord = new ChunkStream.ChunkRecord(A_1);
+    }
+
+    /// <summary>
+    /// Writes the chunk record, then a header record, then up to two Continue records (characters,
+    /// then runs), and finally opens a closing record. The run block byte count in the header must
+    /// match what the second Continue record actually writes.
+    /// </summary>
+    internal static void WriteState(TextBody A_0, ChunkStream.ChunkCursor A_1) {
+      A_0.chunkRecord.WriteTo(A_1);
+      BiffRecordWriter xlbiff8Record_0 = A_1.Source;
+      xlbiff8Record_0.FinishRecord();
+      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_164);
+      xlbiff8Record_0.WriteShort((ushort) A_0.flags);
+      xlbiff8Record_0.WriteShort((ushort) A_0.orientationKind);
+      xlbiff8Record_0.WritePadding(6); // reserved
+      int num = A_0.content.method_15();
+      xlbiff8Record_0.WriteShort(num);
+      // Runs must exist before the run count is taken; with any text this leaves at least one run,
+      // so runs[num2 - 1] below is never taken on an empty array.
+      A_0.EnsureRuns(false);
+      int num2 = 0;
+      int num3 = 0;
+      if (A_0.runs != null) {
+        num2 = A_0.runs.Length;
+        // If the last run starts before the end of the text, an extra terminator entry holding the
+        // text length is appended, so the count grows by one.
+        if (A_0.runs[num2 - 1].method_2() < A_0.content.method_15()) {
+          num3 = 1;
+        }
+      }
+      // Each run entry takes 8 bytes (2 for the start, 2 for the format reference, 4 reserved).
+      // Example: 3 runs plus a terminator gives (3 + 1) * 8 = 32. Empty text writes 0 even when
+      // runs exist.
+      xlbiff8Record_0.WriteShort(num != 0 && A_0.runs != null ? (num2 + num3) * 8 : 0);
+      xlbiff8Record_0.WritePadding(4); // reserved
+      xlbiff8Record_0.FinishRecord();
+      // Both Continue records are skipped for empty text, matching the zero byte count written
+      // above.
+      if (num != 0) {
+        xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Continue);
+        xlbiff8Record_0.WriteCellValueBlocks(num, -1, ref A_0.content);
+        xlbiff8Record_0.FinishRecord();
+        xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Continue);
+        for(int num4 = 0; num4 < num2; num4++) {
+          xlbiff8Record_0.WriteShort(A_0.runs[num4].method_2());
+          xlbiff8Record_0.WriteSheetReference(A_0.runs[num4].method_0());
+          xlbiff8Record_0.WritePadding(4); // reserved
+        }
+        if (num3 != 0) {
+          // The terminator entry has the text length as its start and 6 reserved bytes in place of
+          // a format reference.
+          xlbiff8Record_0.WriteShort(A_0.content.method_15());
+          xlbiff8Record_0.WritePadding(6); // reserved
+        }
+        xlbiff8Record_0.FinishRecord();
+      }
+      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_80);
+    }
+  }
+
+  internal enum TextOrientationKind : ushort {
+    Horizontal,
+    Vertical,
+    Upward,
+    Downward
+  }
+
+  /// <summary>
+  /// Horizontal alignment lives in bits 1-3 and vertical in bits 4-6, so several names share
+  /// values: HorizontalDistributed equals HorizontalMask (14) and VerticalSpan equals VerticalMask
+  /// (112). Members must be tested after masking, not one bit at a time.
+  /// </summary>
+  [Flags]
+  internal enum ParagraphFlags : ushort {
+    HorizontalDistributed = 14,
+    HorizontalLeft = 2,
+    HorizontalCenter = 4,
+    HorizontalRight = 6,
+    HorizontalJustify = 8,
+    HorizontalMask = 14,
+    VerticalMask = 112,
+    VerticalTop = 16,
+    VerticalCenter = 32,
+    VerticalBottom = 48,
+    VerticalJustify = 64,
+    VerticalSpan = 112,
+    AutoFit = 512
+  }
+
+  internal interface ITextBodyHost {
+    bool UseLegacyLayout {
+      get;
+    }
+
+    PropertyBag.GradientStopOps Properties {
+      get;
+    }
+
+    Worksheet2 Worksheet {
+      get;
+    }
+
+    bool HasCustomRunFormat(bool A_0);
+
+    void NotifyState(ObjectChangeKind A_0);
+
+    CellFormat GetDefaultRunFormat(bool A_0);
+
+    string GetFallbackText();
+
+    void Refresh();
+
+    void GetRotation(
+      out double A_0,
+      out bool A_1,
+      out bool A_2);
+
+    void SetRotation(double A_0, bool A_1);
+
+    void ApplyRunFormat(CellFormat A_0);
+  }
+
+  private sealed class RootElementHandler {
+    public ElementReader reader;
+    public Class569 paragraphState;
+    public TextBody owner;
+
+    public RootElementHandler() {  }
+
+    /// <summary>
+    /// Dispatches the children of the text body root: body properties, list style (skipped whole),
+    /// and paragraphs.
+    /// </summary>
+    internal void HandleRootElement() {
+      string text = reader.method_2();
+      if(!(text == "bodyPr")) {
+        if(!(text == "lstStyle")) {
+          if(!(text == "p")) {
+            reader.method_38();
+            return;
+          }
+          // From the second paragraph on, a newline is appended to join paragraphs into a single
+          // buffer; in the legacy layout a pending run format is flushed first so the newline
+          // takes it.
+          if(paragraphState.method_7()) {
+            if(paragraphState.method_3() && paragraphState.method_5()) {
+              owner.FlushPendingFormat(paragraphState);
+              owner.AddRun(paragraphState, paragraphState.method_17());
+            }
+            owner.content.method_35("\n");
+          }
+          else if(!owner.UseLegacyLayout) {
+            owner.HorizontalAlignment = HAlign.Left;
+          }
+          owner.BeginParagraphs(reader);
+          paragraphState.method_8(true);
+          return;
+        }
+        reader.method_12();
+        return;
+      }
+      owner.ReadBodyProperties(reader);
+    }
+  }
+
+  private sealed class BodyPropertiesHandler {
+    public ElementReader reader;
+    public Class569 paragraphState;
+    public double rotation;
+    public bool hasRotation;
+    public bool isWordArtVertical;
+    public TextBody owner;
+
+    public BodyPropertiesHandler() {  }
+
+    /// <summary>
+    /// Reads the attributes of bodyPr. In the legacy layout, rotation and vertical text are only
+    /// collected here and handed to the host afterwards; otherwise "vert" sets Orientation straight
+    /// away.
+    /// </summary>
+    internal void HandleBodyProperty() {
+      string text = reader.method_1();
+      switch(text) {
+        case "bIns":
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_12);
+          return;
+        case "rot":
+          if(paragraphState.method_3()) {
+            rotation = reader.method_97();
+            hasRotation = true;
+          }
+          return;
+        case "anchor":
+          switch(reader.method_51()) {
+            case "t":
+              // Top is already set by ReadBodyProperties before the attributes are read, so "t"
+              // needs no work.
+              return;
+            case "ctr":
+              owner.VerticalAlignment = VAlign.Center;
+              return;
+            case "b":
+              owner.VerticalAlignment = VAlign.Bottom;
+              return;
+            case "just":
+              owner.VerticalAlignment = VAlign.Justify;
+              return;
+            case "dist":
+              owner.VerticalAlignment = VAlign.Distributed;
+              return;
+            default:
+              reader.vmethod_0(); // Unsupported
+              return;
+          }
+        case "rIns":
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_11);
+          return;
+        case "lIns":
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_9);
+          return;
+        case "tIns":
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_10);
+          return;
+        case "vert": {
+          string value = reader.method_51();
+          if(paragraphState.method_3()) {
+            switch(value) {
+              case "wordArtVert":
+                isWordArtVertical = true;
+                break;
+              case "eaVert":
+              case "vert270":
+              case "horz":
+              case "wordArtVertRtl":
+              case "vert":
+              case "mongolianVert":
+                break;
+              default:
+                reader.vmethod_0(); // Unsupported
+                break;
+            }
+            // In the legacy layout any "vert" value, even "horz", marks rotation as present so the
+            // host gets SetRotation.
+            hasRotation = true;
+            return;
+          }
+          switch(value) {
+            case "wordArtVert":
+              owner.Orientation = TextOrientation.HorizontalRotatedFarEast;
+              return;
+            case "eaVert":
+              owner.Orientation = TextOrientation.VerticalFarEast;
+              return;
+            case "vert270":
+              owner.Orientation = TextOrientation.Upward;
+              return;
+            case "horz":
+              owner.Orientation = TextOrientation.Horizontal;
+              return;
+            case "wordArtVertRtl":
+              reader.method_11();
+              return;
+            case "vert":
+              owner.Orientation = TextOrientation.Downward;
+              return;
+            case "mongolianVert":
+              owner.Orientation = TextOrientation.Vertical;
+              return;
+            default:
+              reader.vmethod_0(); // Unsupported
+              return;
+          }
+        }
+        default:
+          reader.method_11();
+          return;
+      }
+    }
+
+    internal void HandleAutoFit() {
+      string text = reader.method_2();
+      if(!(text == "spAutoFit")) {
+        if(!(text == "extLst")) {
+          reader.method_12();
+          return;
+        }
+        reader.method_12();
+        return;
+      }
+      // Only spAutoFit is taken; its value is stored on the host's shape properties.
+      owner.host.Properties.method_6(reader.method_81());
+    }
+  }
+
+  private sealed class ParagraphElementHandler {
+    public ElementReader reader;
+    public Class569 paragraphState;
+    public TextBody owner;
+
+    public ParagraphElementHandler() {  }
+
+    /// <summary>
+    /// Handles the children of one paragraph: properties, line breaks, fields (skipped), text runs
+    /// and the end-of-paragraph run properties.
+    /// </summary>
+    internal void HandleParagraphElement() {
+      string text = reader.method_2();
+      if(!(text == "pPr")) {
+        if(!(text == "br")) {
+          if(!(text == "fld")) {
+            if(!(text == "r")) {
+              if(!(text == "endParaRPr")) {
+                reader.method_38();
+                return;
+              }
+              // In the legacy layout endParaRPr only updates the last read format without adding a
+              // run; otherwise the pending format is flushed and a run is added.
+              if(paragraphState.method_3()) {
+                owner.ReadRunProperties(reader, false);
+              }
+              else {
+                owner.FlushPendingFormat(paragraphState);
+                owner.ReadRunProperties(reader, true);
+              }
+              paragraphState.method_6(true);
+              return;
+            }
+            else {
+              paragraphState.method_1();
+              reader.method_15(new ReaderCallback(HandleTextElement));
+              return;
+            }
+          }
+          else {
+            reader.method_12();
+            return;
+          }
+        }
+        else {
+          reader.method_15(new ReaderCallback(HandleRunProperties));
+          // A line break becomes a newline inside the buffer; any rPr on it is applied before the
+          // newline is appended, so the newline carries that format.
+          owner.content.method_35("\n");
+          return;
+        }
+      }
+      else {
+        // Paragraph properties are taken only from the first paragraph; later ones are skipped,
+        // since alignment is kept once for the whole body.
+        if(!paragraphState.method_7()) {
+          owner.ReadParagraphProperties(reader);
+          paragraphState.method_16(paragraphState.method_19());
+          return;
+        }
+        reader.method_12();
+        return;
+      }
+    }
+
+    internal void HandleRunProperties() {
+      string text = reader.method_2();
+      if(text == "rPr") {
+        owner.FlushPendingFormat(paragraphState);
+        owner.ReadRunProperties(reader, true);
+        return;
+      }
+      reader.method_38();
+    }
+
+    internal void HandleTextElement() {
+      string text = reader.method_2();
+      if(!(text == "rPr")) {
+        if(!(text == "t")) {
+          reader.method_38();
+          return;
+        }
+        // A run that had no rPr still needs a run entry; it is created once per r element before
+        // its text is appended.
+        if(!paragraphState.method_9()) {
+          owner.FlushPendingFormat(paragraphState);
+          owner.BeginRun(paragraphState);
+          paragraphState.method_10(true);
+        }
+        string value;
+        // Which text read is used depends on two workbook format flags.
+        if((owner.Worksheet2.method_107().method_161() & (Workbook2.FormatFlags2.flag_2 | Workbook2.FormatFlags2.flag_3)) != 0)
+          value = reader.method_87();
+        else
+          value = reader.method_55();
+        owner.content.method_35(value);
+        return;
+      }
+      owner.FlushPendingFormat(paragraphState);
+      owner.ReadRunProperties(reader, true);
+      paragraphState.method_10(true);
+    }
+  }
+
+  private sealed class ParagraphPropertiesHandler {
+    public ElementReader reader;
+    public TextBody owner;
+
+    public ParagraphPropertiesHandler() {  }
+
+    internal void HandleParagraphProperty() {
+      string text = reader.method_1();
+      switch(text) {
+        case "hangingPunct":
+        case "eaLnBrk":
+        case "latinLnBrk":
+        case "rtl":
+        case "fontAlgn":
+        case "defTabSz":
+        case "lvl":
+        case "indent":
+        case "marL":
+        case "marR":
+          reader.method_11();
+          return;
+        case "algn":
+          // Only the horizontal bits are replaced; vertical alignment and AutoFit are kept.
+          owner.flags = (owner.flags & ~ParagraphFlags.HorizontalMask) | TextBody.ParseAlignment(reader.method_51());
+          return;
+        default:
+          reader.method_31();
+          return;
+      }
+    }
+
+    internal void HandleDefaultRunProperties() {
+      string text = reader.method_2();
+      if(!(text == "defRPr")) {
+        if(!(text == "extLst")) {
+          reader.method_12();
+          return;
+        }
+        reader.method_12();
+        return;
+      }
+      owner.ReadRunProperties(reader, true);
+    }
+  }
+
+  private sealed class RunPropertiesHandler {
+    public ElementReader reader;
+    public CellFormat runFormat;
+    public TextBody owner;
+
+    public RunPropertiesHandler() {  }
+
+    internal void HandleRunProperty() {
+      string text = reader.method_1();
+      switch(text) {
+        case "smtClean":
+        case "cap":
+        case "normalizeH":
+        case "altLang":
+        case "bmk":
+        case "lang":
+        case "err":
+        case "dirty":
+        case "smtId":
+        case "noProof":
+        case "kumimoji":
+        case "spc":
+        case "kern":
+          reader.method_11();
+          return;
+        case "strike":
+          runFormat.method_44(reader.method_51() == "sngStrike");
+          runFormat.method_100(true);
+          return;
+        case "sz":
+          // The size is stored in hundredths of a point and kept in twentieths: 1100 * 0.2 = 220.
+          runFormat.method_31((int) Math.Round(reader.method_46() * 0.2));
+          runFormat.method_96(true);
+          return;
+        case "baseline": {
+          int num2 = reader.method_46();
+          // Offsets of -25000 or less count as subscript and 30000 or more as superscript; values
+          // in between are dropped. WriteRunProperties writes back exactly these two values.
+          if(num2 <= -25000) {
+            runFormat.method_46(true);
+            runFormat.method_104(true);
+          }
+          else if(num2 >= 30000) {
+            runFormat.method_48(true);
+            runFormat.method_104(true);
+          }
+          return;
+        }
+        case "b":
+          runFormat.method_26(reader.method_41());
+          runFormat.method_89(true);
+          return;
+        case "u":
+          switch(reader.method_51()) {
+            case "sng":
+            case "words":
+              runFormat.method_52(UnderlineStyle.Single);
+              runFormat.method_102(true);
+              return;
+            case "dbl":
+              runFormat.method_52(UnderlineStyle.Double);
+              runFormat.method_102(true);
+              return;
+            // Underline styles other than single, words and double are ignored, leaving the format
+            // unchanged.
+            default:
+              return;
+          }
+        case "i":
+          runFormat.method_33(reader.method_41());
+          runFormat.method_92(true);
+          return;
+        default:
+          reader.method_31();
+          return;
+      }
+    }
+
+    internal void HandleRunFontOrFill() {
+      string text = reader.method_2();
+      if(!(text == "solidFill")) {
+        if(!(text == "latin")) {
+          if(!(text == "extLst")) {
+            reader.method_12();
+            return;
+          }
+          reader.method_12();
+          return;
+        }
+        string text2 = reader.method_4().GetAttribute("typeface");
+
+        // Typefaces that fail the font name check fall back to the workbook's default font.
+        if(!SpreadsheetLimits.IsValidFontName(text2))
+          text2 = owner.Worksheet2.class1348_0.DefaultFontName;
+        runFormat.method_35(text2);
+        runFormat.method_98(true);
+        return;
+      }
+      // An empty solidFill element yields a default color value instead of being parsed.
+      ColorValue color = (reader.method_4().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.smethod_0(reader, true));
+      runFormat.method_39(color.method_11(owner.Worksheet2.class720_0.method_31()));
+      runFormat.method_94(true);
+    }
+  }
+
+  private ParagraphFlags flags;
+  private ChunkStream.ChunkRecord chunkRecord;
+  private TextOrientationKind orientationKind;
+  private CharBuffer.TextRun[] runs;
+  private CharBuffer content;
+  private ITextBodyHost host;
+
+  public override string ToString() {
+    return content.ToString();
+  }
+
+  /// <summary>
+  /// Leaves flags, orientation, runs and the chunk record unset; used by Clone, which fills them
+  /// through CopyFrom.
+  /// </summary>
+  internal TextBody(ITextBodyHost A_0) {
+    content = CharBuffer.struct98_0;
+    host = A_0;
+  }
+
+  internal TextBody(ITextBodyHost A_0, string A_1, ParagraphFlags A_2) {
+    flags = A_2;
+    host = A_0;
+    content = CharBuffer.struct98_0;
+    // A fresh body carries an empty chunk record so WriteState always has one to write.
+    chunkRecord = new ChunkStream.ChunkRecord(0, ChunkStream.ChunkKind.KindF00D, TextAndByteHelpers.EmptyBytes, 0);
+
+    if(A_1 != null && A_1.Length != 0) {
+      SetText(A_1);
+      EnsureRuns(false);
+    }
+  }
+
+  /// <summary>
+  /// New bodies default to centered both ways with auto-fit on.
+  /// </summary>
+  internal TextBody(ITextBodyHost A_0, string A_1) : this(A_0, A_1, ParagraphFlags.HorizontalCenter | ParagraphFlags.VerticalCenter | ParagraphFlags.AutoFit) { }
+
+  internal ShapeNote AsRichText {
+    get { return (this as ShapeNote); }
+  }
+
+  internal CellFormat FirstRun {
+    // Throws when runs is null or empty; callers check HasRuns first.
+    get { return runs[0].method_0(); }
+  }
+
+  internal bool HasRuns {
+    get { return (runs != null && runs.Length != 0); }
+  }
+
+  internal bool HasMultipleRuns {
+    get { return (runs != null && runs.Length > 1); }
+  }
+
+  internal bool HasText {
+    get { return !content.method_13(); }
+  }
+
+  internal HAlign HorizontalAlignment {
+    get {
+      // Masked with 14 (the horizontal mask); a masked value of 0 also reads as Left.
+      switch(flags & ParagraphFlags.HorizontalDistributed) {
+        case ParagraphFlags.HorizontalDistributed:
+          return HAlign.Distributed;
+        case ParagraphFlags.HorizontalCenter:
+          return HAlign.Center;
+        case ParagraphFlags.HorizontalRight:
+          return HAlign.Right;
+        case ParagraphFlags.HorizontalJustify:
+          return HAlign.Justify;
+      }
+      return HAlign.Left;
+    }
+    set {
+      ParagraphFlags alignment;
+      switch(value) {
+        case HAlign.Left:
+          alignment = ParagraphFlags.HorizontalLeft;
+          break;
+        case HAlign.Distributed:
+          alignment = ParagraphFlags.HorizontalDistributed;
+          break;
+        case HAlign.Justify:
+          alignment = ParagraphFlags.HorizontalJustify;
+          break;
+        case HAlign.Center:
+          alignment = ParagraphFlags.HorizontalCenter;
+          break;
+        case HAlign.Right:
+          alignment = ParagraphFlags.HorizontalRight;
+          break;
+        default:
+          // Only five horizontal alignments map onto the flag bits; any other value throws.
+          throw new ArgumentOutOfRangeException("Unsupported horizontal alignment.");
+      }
+      flags = (flags & ~ParagraphFlags.HorizontalMask) | alignment;
+    }
+  }
+
+  internal bool IsAutoFit {
+    get { return (flags & ParagraphFlags.AutoFit) != 0; }
+    set {
+      if(value) {
+        flags |= ParagraphFlags.AutoFit;
+      }
+      else {
+        flags &= ~ParagraphFlags.AutoFit;
+      }
+    }
+  }
+
+  internal VAlign VerticalAlignment {
+    get {
+      ParagraphFlags alignment = flags & ParagraphFlags.VerticalMask;
+      switch(alignment) {
+        case ParagraphFlags.VerticalMask:
+          return VAlign.Distributed;
+        case ParagraphFlags.VerticalTop:
+          return VAlign.Top;
+        case ParagraphFlags.VerticalCenter:
+          return VAlign.Center;
+        case ParagraphFlags.VerticalBottom:
+          return VAlign.Bottom;
+        case ParagraphFlags.VerticalJustify:
+          return VAlign.Justify;
+      }
+      return VAlign.Top;
+    }
+    set {
+      // Justify and Distributed are stored as Center, so reading them back gives Center, and the
+      // writer emits "ctr" for all three.
+      ParagraphFlags alignment = flags & ~ParagraphFlags.VerticalSpan;
+      switch(value) {
+        case VAlign.Top:
+          alignment |= ParagraphFlags.VerticalTop;
+          break;
+        case VAlign.Center:
+        case VAlign.Justify:
+        case VAlign.Distributed:
+          alignment |= ParagraphFlags.VerticalCenter;
+          break;
+        case VAlign.Bottom:
+          alignment |= ParagraphFlags.VerticalBottom;
+          break;
+        default:
+          throw new ArgumentOutOfRangeException("Unsupported vertical alignment.");
+      }
+      flags = alignment;
+    }
+  }
+
+  /// <summary>
+  /// Calls method_17 on each run's format; ReadBinary and EnsureRuns call the same method after
+  /// taking a format.
+  /// </summary>
+  internal void FinishRuns() {
+    if(runs != null) {
+      for(int i = 0; i < runs.Length; i++)
+        runs[i].method_0().method_17();
+    }
+  }
+
+  /// <summary>
+  /// Each run's format is copied, merged with the given formats (either may be null), passed
+  /// through the workbook's format table, and swapped in; the old format gets method_21, as
+  /// DetachRuns does.
+  /// </summary>
+  internal void ApplyRunFormatting(CellFormat A_0, CellFormat A_1) {
+    if(runs != null) {
+      for(int i = 0; i < runs.Length; i++) {
+        CellFormat format = runs[i].method_0();
+        CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
+        CellFormat updated = formats.method_13(format);
+        if(A_0 != null)
+          updated.method_57(A_0);
+        if(A_1 != null)
+          updated.method_57(A_1);
+        updated.method_110();
+        updated.method_111();
+        updated = formats.method_15(updated);
+        updated.method_17();
+        format.method_21();
+        runs[i].method_1(updated);
+      }
+    }
+  }
+
+  /// <summary>
+  /// Releases run formats; with A_0 true the first run is kept unreleased and left alone at
+  /// position 0, so text stays formatted after a reset.
+  /// </summary>
+  internal void TrimRuns(bool A_0) {
+    if(runs != null) {
+      for(int i = A_0 ? 1 : 0; i < runs.Length; i++)
+        runs[i].method_0().method_21();
+      if(A_0 && HasRuns) {
+        CellFormat first = FirstRun;
+        runs = new CharBuffer.TextRun[1];
+        runs[0] = new CharBuffer.TextRun(0, first);
+      }
+      else
+        runs = null;
+    }
+  }
+
+  internal void ResetText() {
+    content = CharBuffer.struct98_0;
+    TrimRuns(true);
+  }
+
+  internal void SetSingleRun(CellFormat A_0) {
+    // Existing run formats are released before being replaced.
+    DetachRuns();
+    runs = new CharBuffer.TextRun[1];
+    runs[0] = new CharBuffer.TextRun(0, A_0);
+  }
+
+  internal void GetContents(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {
+    // The caller always gets at least one run, even for empty text.
+    EnsureRuns(true);
+    A_0 = content;
+    // In the legacy layout, empty text falls back to the host's text without changing the stored
+    // content.
+    if(A_0.method_13() && UseLegacyLayout) {
+      string text = host.GetFallbackText();
+      if(!string.IsNullOrEmpty(text))
+        A_0 = new CharBuffer(text);
+    }
+
+    A_1 = runs;
+  }
+
+  internal string GetPlainText() {
+    return content.ToString();
+  }
+
+  internal void SetText(string A_0) {
+    content = new CharBuffer(A_0);
+  }
+
+  internal void CopyFrom(TextBody A_0) {
+    flags = A_0.flags;
+    orientationKind = A_0.orientationKind;
+
+    // Runs are mapped from the source workbook into this host's workbook, since their formats
+    // belong to a workbook.
+    if(A_0.runs != null)
+      runs = host.Worksheet.class720_0.method_54().method_22(A_0.runs, A_0.Worksheet2.class720_0, true);
+
+    chunkRecord = A_0.chunkRecord;
+    content.method_55(A_0.content);
+  }
+
+  internal virtual TextBody Clone(ITextBodyHost A_0) {
+    TextBody textBody = new TextBody(A_0);
+    textBody.CopyFrom(this);
+    return textBody;
+  }
+
+  internal void DetachRuns() {
+    if(runs != null) {
+      for(int i = 0; i < runs.Length; i++)
+        runs[i].method_0().method_21();
+    }
+  }
+
+  internal bool RunsEqual(TextBody A_0) {
+    // The same array, or both null, counts as equal; one null array and one non-null do not.
+    if(runs == A_0.runs)
+      return true;
+    if(runs != null && A_0.runs != null) {
+      int num = runs.Length;
+      if(num == A_0.runs.Length) {
+        for(int i = 0; i < num; i++) {
+          if(!runs[i].method_4(ref A_0.runs[i]))
+            return false;
+        }
+        return true;
+      }
+    }
+    return false;
+  }
+
+  internal virtual void Render(FormulaNodes.NodeVisitor A_0, Worksheet2 A_1) { }
+
+  internal void BindToSource(ElementReader A_0) {
+    RootElementHandler handler = new RootElementHandler();
+    handler.owner = this;
+    handler.reader = A_0;
+    handler.paragraphState = handler.reader.method_63();
+    handler.paragraphState.method_2(UseLegacyLayout);
+    handler.reader.method_13(NameScope.string_5, new ReaderCallback(handler.HandleRootElement));
+  }
+
+  /// <summary>
+  /// Writes the body element, then one paragraph per line; "\r\n" and "\n" both end a line. The run
+  /// cursor is shared so each paragraph resumes from the last run used.
+  /// </summary>
+  internal void WriteLines(ElementWriter2 A_0, string A_1, string A_2) {
+    A_0.method_47(A_1, A_2);
+    WriteBodyProperties(A_0);
+    A_0.method_47("a", "lstStyle");
+    A_0.method_59();
+    char c = '\r';
+    char c2 = '\n';
+    int num = 0;
+    int num2 = 0;
+    for(;;) {
+      int num3;
+      if((num3 = content.method_77(c2, num)) == -1)
+        break;
+      int num4 = num3;
+      bool flag = num4 > 0 && content.method_0(num4 - 1) == c;
+      bool flag2;
+      if(flag2 = flag)
+        num4--;
+      WriteParagraph(A_0, num, num4, ref num2);
+      // Skips two characters after "\r\n" and one after a bare "\n". Example: "ab\r\ncd" gives
+      // paragraphs [0,2) and [4,6).
+      num = num4 + (flag2 ? 2 : 1);
+    }
+    // The text after the last newline, possibly empty, is always written as a final paragraph.
+    WriteParagraph(A_0, num, content.method_15(), ref num2);
+    A_0.method_59();
+  }
+
+  private void ReadBodyProperties(ElementReader A_0) {
+    BodyPropertiesHandler handler = new BodyPropertiesHandler();
+    handler.owner = this;
+    handler.reader = A_0;
+    handler.paragraphState = handler.reader.method_63();
+    handler.hasRotation = false;
+    handler.isWordArtVertical = false;
+    handler.rotation = 0;
+    // Top is the default whenever bodyPr is read, so a missing anchor attribute leaves the text
+    // top-aligned.
+    VerticalAlignment = VAlign.Top;
+    handler.reader.method_10(new ReaderCallback(handler.HandleBodyProperty));
+    if(handler.hasRotation) {
+      host.SetRotation(handler.rotation, handler.isWordArtVertical);
+      handler.reader.method_60().method_10();
+    }
+    // Without shape properties there is nowhere to store auto-fit, so the children are skipped.
+    if(host.Properties != null)
+      handler.reader.method_15(new ReaderCallback(handler.HandleAutoFit));
+    else
+      handler.reader.method_12();
+  }
+
+  private void ReadInset(ElementReader A_0, PropertyBag.LinePropertyId A_1) {
+    PropertyBag.GradientStopOps properties = host.Properties;
+    if(properties != null) {
+      int num = A_0.method_46();
+      // Insets are stored as unsigned values; a negative attribute is carried over through the
+      // cast.
+      properties.method_24(A_1, (uint) num);
+      return;
+    }
+    A_0.method_11();
+  }
+
+  private void WriteInset(ElementWriter2 A_0, string A_1, PropertyBag.GradientStopOps A_2, PropertyBag.LinePropertyId A_3) {
+    PropertyBag value = A_2.method_7(A_3);
+    if(value != null)
+      A_0.method_27(A_1, value.method_17().ToString());
+  }
+
+  private void WriteBodyProperties(ElementWriter2 A_0) {
+    A_0.method_47("a", "bodyPr");
+    if(UseLegacyLayout) {
+      double num;
+      bool flag;
+      bool flag2;
+      host.GetRotation(out num, out flag, out flag2);
+      // In the legacy layout rotation is written only when the host's third flag is false.
+      if(!flag2) {
+        A_0.method_18("rot", num);
+        string text = flag ? "wordArtVert" : "horz";
+        A_0.method_27("vert", text);
+      }
+    }
+    else {
+      PropertyBag.GradientStopOps properties = host.Properties;
+      string text = null;
+      switch(Orientation) {
+        case TextOrientation.VerticalFarEast:
+          text = "eaVert";
+          break;
+        case TextOrientation.Upward:
+          text = "vert270";
+          break;
+        case TextOrientation.Downward:
+          text = "vert";
+          break;
+        case TextOrientation.HorizontalRotatedFarEast:
+          text = "wordArtVert";
+          break;
+        case TextOrientation.Vertical:
+          text = "mongolianVert";
+          break;
+      }
+      if(text != null)
+        A_0.method_27("vert", text);
+      if(properties != null) {
+        WriteInset(A_0, "lIns", properties, PropertyBag.LinePropertyId.const_9);  // left
+        WriteInset(A_0, "tIns", properties, PropertyBag.LinePropertyId.const_10);  // top
+        WriteInset(A_0, "rIns", properties, PropertyBag.LinePropertyId.const_11);  // right
+        WriteInset(A_0, "bIns", properties, PropertyBag.LinePropertyId.const_12);  // bottom
+      }
+      // Always written as false; the reader ignores it.
+      A_0.method_15("rtlCol", false);
+      text = null;
+      switch(VerticalAlignment) {
+        case VAlign.Bottom:
+          text = "b";
+          break;
+        case VAlign.Center:
+        case VAlign.Justify:
+        case VAlign.Distributed:
+          text = "ctr";
+          break;
+      }
+      if(text != null)
+        A_0.method_27("anchor", text);
+      if(properties != null && properties.method_5())
+        A_0.method_32("a", "spAutoFit", true);
+    }
+    A_0.method_59();
+  }
+
+  internal void BeginParagraphs(ElementReader A_0) {
+    ParagraphElementHandler handler = new ParagraphElementHandler();
+    handler.owner = this;
+    handler.reader = A_0;
+    handler.paragraphState = handler.reader.method_63();
+    handler.paragraphState.method_0(GetDefaultRunFormat(true));
+    handler.reader.method_13(NameScope.string_5, new ReaderCallback(handler.HandleParagraphElement));
+  }
+
+  /// <summary>
+  /// Only acts when a format is pending; in the legacy layout the pending format is first copied
+  /// and kept in the state, then runs past the first are dropped and both pending entries cleared.
+  /// </summary>
+  private void FlushPendingFormat(Class569 A_0) {
+    if(A_0.method_15() != null) {
+      if(A_0.method_3())
+        A_0.method_14(Worksheet2.method_107().method_54().method_13(A_0.method_15()));
+      TrimRuns(false);
+      A_0.method_16(null);
+      A_0.method_20(null);
+    }
+  }
+
+  /// <summary>
+  /// Writes one paragraph for characters [A_1, A_2). A_3 indexes the run to start from and is
+  /// advanced so the next paragraph does not rescan finished runs.
+  /// </summary>
+  private void WriteParagraph(ElementWriter2 A_0, int A_1, int A_2, ref int A_3) {
+    A_0.method_47("a", "p");
+    bool flag = UseLegacyLayout;
+    CellFormat defaultFormat = GetDefaultRunFormat(true);
+    WriteParagraphProperties(A_0, defaultFormat, flag);
+    if(runs != null) {
+      int num = A_2 - A_1;
+      int num2 = runs.Length;
+      for(int i = A_3; i < num2; i++) {
+        int num3 = runs[i].method_2();
+        // Runs that start before the paragraph are skipped, except the last one, which is moved to
+        // the paragraph start so it still formats it.
+        if(num3 < A_1) {
+          if(i + 1 < num2)
+            continue;
+          num3 = A_1;
+        }
+        else if(num3 > A_1) {
+          num3 = A_1;
+          i--;
+        }
+        if(num3 >= A_2) {
+          // A run that would start at or past the paragraph end becomes the end-of-paragraph
+          // properties instead of a text run.
+          if(num == 0 || num3 >= A_2)
+            WriteRunProperties(A_0, "endParaRPr", runs[i].method_0(), defaultFormat, flag);
+          break;
+        }
+        A_0.method_47("a", "r");
+        CellFormat runFormat = runs[i].method_0();
+        WriteRunProperties(A_0, "rPr", runFormat, defaultFormat, flag);
+        int num4 = i + 1;
+        int num5;
+        if(num4 < num2) {
+          num5 = runs[num4].method_2();
+          // The run's text is cut at the paragraph end even if the next run starts later.
+          num5 = Math.Min(num5, A_2);
+          A_3 = num4;
+        }
+        else
+          num5 = A_2;
+
+        if(num5 > A_1) {
+          A_0.method_47("a", "t");
+          A_0.method_5(ref content, A_1, num5 - A_1);
+          A_1 = num5;
+          A_0.method_59();
+        }
+
+        A_0.method_59();
+      }
+    }
+    A_0.method_59();
+  }
+
+  private static string AlignmentToString(ParagraphFlags A_0) {
+    switch(A_0) {
+      case ParagraphFlags.HorizontalDistributed:
+        return "dist";
+      case ParagraphFlags.HorizontalLeft:
+        return "l";
+      case ParagraphFlags.HorizontalCenter:
+        return "ctr";
+      case ParagraphFlags.HorizontalRight:
+        return "r";
+      case ParagraphFlags.HorizontalJustify:
+        return "just";
+    }
+    // Any value outside the five known alignments is written as left.
+    return "l";
+  }
+
+  private static ParagraphFlags ParseAlignment(string A_0) {
+    if(!(A_0 == "dist")) {
+      if(!(A_0 == "just")) {
+        if(!(A_0 == "ctr")) {
+          if(!(A_0 == "l")) {
+            if(A_0 == "r")
+              return ParagraphFlags.HorizontalRight;
+            // Unknown alignment values are read as left.
+            return ParagraphFlags.HorizontalLeft;
+          }
+          return ParagraphFlags.HorizontalLeft;
+        }
+        return ParagraphFlags.HorizontalCenter;
+      }
+      return ParagraphFlags.HorizontalJustify;
+    }
+    return ParagraphFlags.HorizontalDistributed;
+  }
+
+  private void ReadParagraphProperties(ElementReader A_0) {
+    ParagraphPropertiesHandler handler = new ParagraphPropertiesHandler();
+    handler.owner = this;
+    handler.reader = A_0;
+    // Clears the state's last run format before reading, so the first run of the paragraph is
+    // always added.
+    handler.reader.method_63().method_20(null);
+    handler.reader.method_10(new ReaderCallback(handler.HandleParagraphProperty));
+    handler.reader.method_15(new ReaderCallback(handler.HandleDefaultRunProperties));
+  }
+
+  private void WriteParagraphProperties(ElementWriter2 A_0, CellFormat A_1, bool A_2) {
+    A_0.method_47("a", "pPr");
+    if(A_2) {
+      // In the legacy layout centered text omits algn, and an empty body keeps the first run's
+      // format in defRPr so it survives a round trip.
+      if(HorizontalAlignment != HAlign.Center)
+        A_0.method_27("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
+      if(HasRuns && !HasText)
+        WriteRunProperties(A_0, "defRPr", FirstRun, A_1, A_2);
+      else {
+        A_0.method_47("a", "defRPr");
+        A_0.method_59();
+      }
+    }
+    else
+      A_0.method_27("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
+    A_0.method_59();
+  }
+
+  private void ReadRunProperties(ElementReader A_0, bool A_1) {
+    RunPropertiesHandler handler = new RunPropertiesHandler();
+    handler.owner = this;
+    handler.reader = A_0;
+    Class569 paragraphState = handler.reader.method_63();
+    handler.runFormat = CreateRunFormat(paragraphState);
+    handler.reader.method_10(new ReaderCallback(handler.HandleRunProperty));
+    handler.reader.method_15(new ReaderCallback(handler.HandleRunFontOrFill));
+    paragraphState.method_18(handler.runFormat);
+    if(A_1)
+      AddRun(paragraphState, handler.runFormat);
+  }
+
+  private void WriteRunProperties(ElementWriter2 A_0, string A_1, CellFormat A_2, CellFormat A_3, bool A_4) {
+    bool flag;
+    // With no custom host format and a run equal to the default, an empty element is written.
+    if(!(flag = host.HasCustomRunFormat(false)) && A_3 == A_2) {
+      A_0.method_47("a", A_1);
+      A_0.method_59();
+      return;
+    }
+
+    A_0.method_47("a", A_1);
+
+    if(!A_4)
+      A_0.method_27("lang", "en-US");
+    if(flag || A_3.method_30() != A_2.method_30())
+      A_0.method_20("sz", A_2.method_30() * 5);
+    if(flag || A_3.method_25() != A_2.method_25())
+      A_0.method_15("b", A_2.method_25());
+    // Italic, underline, strike and baseline are written only when set, since a run without them
+    // matches the default.
+    if(A_2.method_32())
+      A_0.method_15("i", A_2.method_32());
+    if(A_2.method_51() != UnderlineStyle.None) {
+      string text = null;
+      switch(A_2.method_51()) {
+        case UnderlineStyle.Single:
+          text = "sng";
+          break;
+        case UnderlineStyle.Double:
+          text = "dbl";
+          break;
+      }
+      if(text != null)
+        A_0.method_27("u", text);
+    }
+    if(A_2.method_43())
+      A_0.method_27("strike", "sngStrike");
+    int num = 0;
+    if(A_2.method_45())
+      num = -25000;
+    else if(A_2.method_47())
+      num = 30000;
+    if(num != 0)
+      A_0.method_20("baseline", num);
+    if(ColorValue2.smethod_1(A_3.method_38(), A_2.method_38())) {
+      A_0.method_47("a", "solidFill");
+      ColorValue.ColorIo.smethod_1(A_2.method_38().method_19(Worksheet2.method_107(), true), A_0);
+      A_0.method_59();
+    }
+    if(A_3.method_34() != A_2.method_34()) {
+      A_0.method_47("a", "latin");
+      A_0.method_27("typeface", A_2.method_34());
+      A_0.method_59();
+    }
+
+    A_0.method_59();
+  }
+
+  internal void ApplyColor(BiffRecordWriter A_0, int A_1, bool A_2) {
+    CellFormat format = A_0.GetSheetReference();
+    CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
+    CellFormat updated = formats.method_13(format);
+    // A_1 packs red, green and blue in bits 16-23, 8-15 and 0-7; for example 0x336699 gives 51,
+    // 102, 153.
+    updated.method_39(ColorValue2.smethod_11((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
+    format = formats.method_15(updated);
+    if(A_2)
+      format.method_17();
+    SetSingleRun(format);
+  }
+
+  internal void WriteDefaultRunProperties(BiffRecordWriter A_0) {
+    if(HasRuns) {
+      CellFormat format = FirstRun;
+      // Written only when the first run's format differs from the default or the host forces
+      // custom formats.
+      if(host.HasCustomRunFormat(true) || format != GetDefaultRunFormat(false)) {
+        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_213);
+        A_0.WriteSheetReference(format);
+        A_0.FinishRecord();
+      }
+    }
+  }
+
+  internal void ReadRuns(BiffRecordWriter A_0) {
+    ushort num = A_0.ReadUInt16();
+    // The count is read as unsigned, so up to 65535 runs; an empty record gives an empty, non-null
+    // array.
+    runs = new CharBuffer.TextRun[num];
+    for(int i = 0; i < num; i++) {
+      int num2 = A_0.ReadInt16();
+      CellFormat format = A_0.GetSheetReference();
+      runs[i] = new CharBuffer.TextRun(num2, format);
+    }
+  }
+
+  internal void WriteRuns(BiffRecordWriter A_0) {
+    // A single run is already the default run, so the record is written only for two or more.
+    if(HasMultipleRuns) {
+      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_187);
+      int num = runs.Length;
+      A_0.WriteShort(num);
+      for(int i = 0; i < num; i++) {
+        A_0.WriteShort(runs[i].method_2());
+        A_0.WriteSheetReference(runs[i].method_0());
+      }
+      A_0.FinishRecord();
+    }
+  }
+
+  internal void ReadBinary(BiffRecordWriter A_0) {
+    flags = (ParagraphFlags) A_0.ReadUInt16();
+    orientationKind = (TextOrientationKind) A_0.ReadUInt16();
+    A_0.SkipBytes(6); // reserved
+    int num = A_0.ReadUInt16();
+    // The run block size is stored in bytes; 8 bytes per entry gives the run count.
+    int num2 = A_0.ReadUInt16() / 8;
+    A_0.SkipBytes(4); // reserved
+    // Any bytes left in the header record are skipped so reading starts at the continuation data.
+    if(A_0.AvailableBytes() != 0)
+      A_0.SkipBytes(A_0.AvailableBytes());
+    if(num != 0 || num2 != 0) {
+      int num3 = A_0.ReadByte();
+      A_0.ReadContinuedFlags(num, num3, ref content);
+      runs = new CharBuffer.TextRun[num2];
+      for(int i = 0; i < num2; i++) {
+        int num4 = A_0.ReadUInt16();
+        CellFormat format;
+        if(i < num2 - 1) {
+          format = A_0.GetSheetReference();
+        }
+        else {
+          format = A_0.Tracker.class1246_6.method_0(0);
+          A_0.SkipBytes(2); // reserved
+        }
+        runs[i] = new CharBuffer.TextRun(num4, format);
+        format.method_17();
+        A_0.SkipBytes(4); // reserved
+      }
+    }
+  }
+
+  internal TextOrientation Orientation {
+    get {
+      PropertyBag.GradientStopOps properties = host.Properties;
+      // When the host has shape properties, orientation is taken from them and orientationKind is
+      // ignored.
+      if(properties != null)
+        return (TextOrientation) properties.method_1(PropertyBag.LinePropertyId.const_16).method_15();
+
+      switch(orientationKind) {
+        case TextOrientationKind.Horizontal:
+          return TextOrientation.Horizontal;
+        case TextOrientationKind.Vertical:
+          return TextOrientation.Vertical;
+        case TextOrientationKind.Upward:
+          return TextOrientation.Upward;
+        case TextOrientationKind.Downward:
+          return TextOrientation.Downward;
+      }
+      // Values outside the four known kinds read as Vertical.
+      return TextOrientation.Vertical;
+    }
+    set {
+      switch(value) {
+        case TextOrientation.Horizontal:
+        // The binary format has only four kinds, so the far-east variants collapse onto Horizontal
+        // and Vertical; the full value survives only in the shape properties.
+        case TextOrientation.HorizontalRotatedFarEast:
+          orientationKind = TextOrientationKind.Horizontal;
+          break;
+        case TextOrientation.VerticalFarEast:
+        case TextOrientation.Vertical:
+          orientationKind = TextOrientationKind.Vertical;
+          break;
+        case TextOrientation.Upward:
+          orientationKind = TextOrientationKind.Upward;
+          break;
+        case TextOrientation.Downward:
+          orientationKind = TextOrientationKind.Downward;
+          break;
+        default:
+          throw new ArgumentOutOfRangeException();
+      }
+      PropertyBag.GradientStopOps properties = host.Properties;
+      if(properties != null)
+        properties.method_24(PropertyBag.LinePropertyId.const_16, (uint) value);
+    }
+  }
+
+  private void EnsureRuns(bool A_0) {
+    // Empty text gets a default run only when A_0 asks for one; otherwise runs stays null.
+    if(A_0 || content.method_15() != 0) {
+      if(runs == null) {
+        runs = new CharBuffer.TextRun[1];
+        Workbook2 workbook = host.Worksheet.class720_0;
+        CellFormat format = GetDefaultRunFormat(false);
+        runs[0] = new CharBuffer.TextRun(0, format);
+        format.method_17();
+      }
+    }
+  }
+
+  private void BeginRun(Class569 A_0) {
+    CellFormat format = CreateRunFormat(A_0);
+    AddRun(A_0, format);
+  }
+
+  private void AddRun(Class569 A_0, CellFormat A_1) {
+    // The paragraph's pending format is merged in, the host adjusts it, and the result is passed
+    // through the workbook's format table before comparing.
+    if(A_0.method_13() != null)
+      A_1.method_57(A_0.method_13());
+    host.ApplyRunFormat(A_1);
+    A_1 = Worksheet2.method_107().method_54().method_15(A_1);
+    // A run is added only when the format differs from the last one, so repeated identical formats
+    // do not split runs; the run starts at the current text end.
+    if(A_1 != A_0.method_19()) {
+      runs = CharBuffer.TextRun.Struct100.smethod_2(runs, content.method_15(), A_1);
+      A_0.method_20(A_1);
+    }
+  }
+
+  private CellFormat GetDefaultRunFormat(bool A_0) {
+    return host.GetDefaultRunFormat(A_0);
+  }
+
+  private CellFormat CreateRunFormat(Class569 A_0) {
+    CellFormat format = Worksheet2.method_107().method_54().method_13(A_0.method_11());
+    // In the legacy layout the copied format has two properties reset before the run's own
+    // attributes are applied.
+    if(A_0.method_3()) {
+      format.method_111();
+      format.method_109();
+    }
+
+    return format;
+  }
+
+  internal Worksheet2 Worksheet2 {
+    get { return host.Worksheet; }
+  }
+
+  [SpecialName]
+  Workbook2 IFileStream.imethod_0() {
+    return host.Worksheet.class720_0;
+  }
+
+  [SpecialName]
+  long IFileStream.imethod_1() {
+    return host.Worksheet.method_137();
+  }
+
+  void IFileStream.imethod_2(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {
+    GetContents(out A_0, out A_1);
+  }
+
+  void IFileStream.imethod_3(ref CharBuffer A_0, CharBuffer.TextRun[] A_1) {
+    // The incoming text replaces the current text only when method_72 reports a difference.
+    if(!content.method_72(ref A_0))
+      content.method_53(ref A_0);
+    runs = A_1;
+    // Run formats from the caller are taken as given; a default run is added only if none exist
+    // and text is present.
+    EnsureRuns(false);
+    host.NotifyState(ObjectChangeKind.const_2);
+  }
+
+  internal void NotifyChanged() {
+    host.Refresh();
+  }
+
+  internal bool UseLegacyLayout {
+    get { return Host.UseLegacyLayout; }
+  }
+
+  internal ITextBodyHost Host {
+    get { return host; }
+  }
+}

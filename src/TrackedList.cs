@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+[DefaultMember("Item")]
+internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSource, IRunnable, IKeyedSet<T> where U : PooledItem<T, U>.LocalPool
+{
+	private WorkbookContext context;
+
+	internal TrackedList(WorkbookContext context)
+	{
+		this.context = context;
+	}
+
+	[SpecialName]
+	internal T GetAt(int index)
+	{
+		// An index at or past Count calls context.method_28 before indexing, and List<T> still
+		// throws if that call returns.
+		if (index >= base.Count)
+		{
+			context.method_28();
+		}
+		return base[index];
+	}
+
+	/// <summary>
+	/// The incoming item gets imethod_0 before the outgoing one gets imethod_1, and only then is
+	/// the slot replaced.
+	/// </summary>
+	[SpecialName]
+	internal void SetAt(int index, T item)
+	{
+		((ICounterSource)item).imethod_0();
+		((ICounterSource)this[index]).imethod_1();
+		base[index] = item;
+	}
+
+	internal void AddAndInit(T item)
+	{
+		base.Add(item);
+		((ICounterSource)item).imethod_0();
+	}
+
+	/// <summary>
+	/// Adds without calling imethod_0, unlike AddAndInit.
+	/// </summary>
+	internal void AddRaw(T item)
+	{
+		base.Add(item);
+	}
+
+	internal void UpdateAll()
+	{
+		// Count is read once, so items added during the loop are not visited.
+		int count = base.Count;
+		for (int i = 0; i < count; i++)
+		{
+			((ICounterSource)GetAt(i)).imethod_1();
+		}
+	}
+}

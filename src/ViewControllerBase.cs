@@ -1,0 +1,975 @@
+using SpreadsheetGear;
+using SpreadsheetGear.Charts;
+using SpreadsheetGear.Commands;
+using SpreadsheetGear.Shapes;
+
+/// <summary>
+/// Holds three views (sheet, chart, shape) and keeps one active; host and workbook events are
+/// turned into dirty flags on the active view only, and RefreshAll later applies and reports them.
+/// </summary>
+internal abstract class ViewControllerBase
+{
+    private IApplicationWindow window;
+    private ChartElementBase activeView;
+    private ChartElementBase shapeView;
+    private ChartElementBase chartView;
+    private ChartElementBase sheetView;
+    private ChartElementBase previousView;
+    private WorksheetState state;
+    private PendingState pendingState;
+    private CellRange pendingRows;
+    private bool selectionSet;
+    private bool refreshAllPending;
+    private bool hasPendingRows;
+    private bool viewsInvalidated;
+    private bool refreshDeferred;
+
+    internal abstract RenderContext GetDocument();
+
+    internal abstract void SetDocument(RenderContext document);
+
+    protected abstract ChartElementBase CreateChartView();
+
+    protected abstract ChartElementBase CreateSheetView();
+
+    protected abstract ChartElementBase CreateShapeView();
+
+    /// <summary>
+    /// Views are created before pendingState and state, so the constructor never reads refresh
+    /// state while building views.
+    /// </summary>
+    internal ViewControllerBase(IApplicationWindow window)
+    {
+        this.window = window;
+        CreateViews();
+        pendingState = new PendingState(this);
+        state = new WorksheetState();
+        state.AddMainFlags(Access.Owner);
+        state.AddOptions(DirtyFlags.flag_13);
+        state.AddModes(Sharing.ReadWrite);
+        state.AddBehaviorFlags(ViewSyncMode.flag_3);
+    }
+
+    internal IntRectangle GetBounds()
+    {
+        return GetCurrentView().method_18();
+    }
+
+    internal int GetFirstRow()
+    {
+        return GetCurrentView().method_20();
+    }
+
+    internal int GetFirstColumn()
+    {
+        return GetCurrentView().method_21();
+    }
+
+    internal int GetLastRow()
+    {
+        return GetCurrentView().method_22();
+    }
+
+    internal int GetLastColumn()
+    {
+        return GetCurrentView().method_23();
+    }
+
+    internal int GetScrollRow()
+    {
+        return GetCurrentView().method_24();
+    }
+
+    internal int GetScrollColumn()
+    {
+        return GetCurrentView().method_25();
+    }
+
+    internal ViewMetrics GetRenderResult()
+    {
+        // Whatever method_41 begins, method_42 in the finally block always closes, even when the
+        // fallback below throws.
+        ViewMetrics metrics = GetCurrentView().method_41();
+        try
+        {
+            // When the view yields no metrics, they are built from the host workbook; with no
+            // workbook, null is returned.
+            if (metrics == null)
+            {
+                IWorkbook workbook = GetHost().imethod_6();
+                if (workbook != null)
+                {
+                    Workbook2 workbookImpl = (Workbook2)workbook;
+                    metrics = workbookImpl.class1348_0.method_63(metrics, workbookImpl, false, 100);
+                }
+            }
+            return metrics;
+        }
+        finally
+        {
+            GetCurrentView().method_42();
+        }
+    }
+
+    internal bool IsUpdating()
+    {
+        // True if the refresh state carries any option or host flag, or if the view itself reports
+        // pending work.
+        return GetRefreshState().HasAnyOptionOrHostFlag() || GetCurrentView().vmethod_11();
+    }
+
+    internal bool IsSelectionSet()
+    {
+        return selectionSet;
+    }
+
+    internal WorksheetState GetRefreshState()
+    {
+        return state;
+    }
+
+    /// <summary>
+    /// Before SelectActiveView has run, activeView is null and the sheet view stands in, so callers
+    /// always get a view once CreateViews has run.
+    /// </summary>
+    internal ChartElementBase GetCurrentView()
+    {
+        if (activeView == null)
+        {
+            return sheetView;
+        }
+        return activeView;
+    }
+
+    internal WorkbookSetContext GetSortService()
+    {
+        return GetHost().imethod_57();
+    }
+
+    internal IApplicationWindow GetHost()
+    {
+        return window;
+    }
+
+    internal SheetContext GetActiveSheetView()
+    {
+        return GetCurrentView() as SheetContext;
+    }
+
+    internal void DeferRefresh()
+    {
+        refreshDeferred = true;
+    }
+
+    /// <summary>
+    /// Views marked invalid by SuspendRefresh are rebuilt here; the old current view is kept in
+    /// previousView so PrepareViews can reset it with the next render context.
+    /// </summary>
+    internal void ApplyPendingView()
+    {
+        // The current view is read before ReleaseViews and CreateViews replace the fields; reading
+        // it afterwards would give a new view.
+        if (viewsInvalidated)
+        {
+            previousView = GetCurrentView();
+            ReleaseViews();
+            CreateViews();
+            viewsInvalidated = false;
+        }
+        SelectActiveView();
+    }
+
+    /// <summary>
+    /// Only acts when a selection was recorded by a window activation event; the sheet view is
+    /// cleared only if the current view is one.
+    /// </summary>
+    internal void ResetSelection()
+    {
+        if (IsSelectionSet())
+        {
+            if (GetActiveSheetView() != null)
+            {
+                GetActiveSheetView().method_123(Targets.NoneTarget);
+            }
+            ClearSelectionSet();
+        }
+    }
+
+    /// <summary>
+    /// Option four is removed only after the chart window refresh, so a throw from the refresh
+    /// leaves it set for a later call.
+    /// </summary>
+    internal void FlushPendingChanges()
+    {
+        if (GetRefreshState().HasOptionFour())
+        {
+            GetSortService().RefreshChartWindow();
+            GetRefreshState().RemoveOptions(DirtyFlags.flag_4);
+        }
+    }
+
+    internal void ClearSelectionSet()
+    {
+        selectionSet = false;
+    }
+
+    internal virtual void ReleaseViews()
+    {
+        chartView.vmethod_16();
+        sheetView.vmethod_16();
+        shapeView.vmethod_16();
+    }
+
+    /// <summary>
+    /// Redraws cells and shapes only when the host ran the command and the caller asked for a
+    /// refresh.
+    /// </summary>
+    internal bool ExecuteCommand(Command command, bool refresh)
+    {
+        bool executed = GetHost().imethod_60(command);
+        if (executed && refresh)
+        {
+            RefreshAll(Targets.Cells | Targets.Shapes);
+        }
+        return executed;
+    }
+
+    internal void SuspendRefresh()
+    {
+        viewsInvalidated = true;
+    }
+
+    internal void NotifyHost(Targets targets)
+    {
+        GetHost().imethod_69(GetBounds(), Lane.Middle, targets);
+    }
+
+    internal void NotifyWithFlags(Targets targets, DirtyFlags flags)
+    {
+        GetRefreshState().AddOptions(flags);
+        NotifyHost(targets);
+    }
+
+    /// <summary>
+    /// Order matters: views are prepared, the pending state is filled for the two view calls and
+    /// cleared straight after, so no context stays held between loads.
+    /// </summary>
+    protected void LoadContent(RenderContext context, Track track)
+    {
+        PrepareViews(context);
+        pendingState.Set(context, track);
+        GetCurrentView().vmethod_14(pendingState);
+        GetCurrentView().vmethod_36(pendingState);
+        pendingState.Clear();
+        FinishViews(context);
+    }
+
+    /// <summary>
+    /// Compares method_22 and method_23 against width and height; the view is resized and
+    /// OnViewChanged runs only when one differs.
+    /// </summary>
+    internal void SetBounds(IntRectangle bounds)
+    {
+        ChartElementBase view = GetCurrentView();
+        if (view.method_22() != bounds.GetWidth() || view.method_23() != bounds.GetHeight())
+        {
+            view.method_19(bounds);
+            OnViewChanged();
+        }
+    }
+
+    /// <summary>
+    /// Rows collected from row events and a pending full refresh are applied before the host view
+    /// update, and the host is told only while work is still pending.
+    /// </summary>
+    protected void RefreshAll(Targets targets)
+    {
+        UpdateView();
+        ApplyPendingRows();
+        ApplyFullRefresh();
+        UpdateHostView();
+        if (IsUpdating())
+        {
+            NotifyHost(targets);
+        }
+    }
+
+    protected virtual void OnViewChanged()
+    {
+        GetCurrentView().vmethod_24();
+    }
+
+    protected void MarkFullRefresh()
+    {
+        GetRefreshState().AddOptions(DirtyFlags.flag_7);
+    }
+
+    /// <summary>
+    /// Dispatches host events to the narrowest invalidation; kinds that are not listed are ignored.
+    /// </summary>
+    internal void HandleHostEvent(object sender, HostEventArgs e)
+    {
+        switch (e.method_0())
+        {
+            case EventKind.const_32:
+                // Selection events count only when they come from this controller's own host
+                // window.
+                if (GetHost() == e.method_39())
+                {
+                    InvalidateSelection(true);
+                }
+                return;
+            case EventKind.const_25:
+                if (GetHost() == e.method_39())
+                {
+                    MarkFullRefresh();
+                }
+                return;
+            case EventKind.const_26:
+                if (GetHost() == e.method_39())
+                {
+                    InvalidateSelection(false);
+                }
+                return;
+            case EventKind.const_29:
+                if (GetHost() == e.method_39())
+                {
+                    InvalidateSelection(true);
+                }
+                return;
+            case EventKind.const_0:
+                // Only flags the full refresh; it runs at the next RefreshAll.
+                refreshAllPending = true;
+                return;
+            case EventKind.const_1:
+                switch (e.method_6())
+                {
+                    case CellEventKind.const_1:
+                    case CellEventKind.const_3:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_1 | BorderFlag.flag_2 | BorderFlag.flag_8);
+                        return;
+                    case CellEventKind.const_4:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_5);
+                        return;
+                    case CellEventKind.const_8:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_11);
+                        return;
+                    case CellEventKind.const_9:
+                    case CellEventKind.const_10:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_3);
+                        return;
+                    case CellEventKind.const_11:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_6);
+                        return;
+                    case CellEventKind.const_12:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_12);
+                        return;
+                    case CellEventKind.const_13:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_13);
+                        return;
+                    case CellEventKind.const_0:
+                    case CellEventKind.const_5:
+                    case CellEventKind.const_6:
+                    case CellEventKind.const_14:
+                    case CellEventKind.const_15:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_8);
+                        return;
+                    case CellEventKind.const_2:
+                    case CellEventKind.const_16:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_8 | BorderFlag.flag_10);
+                        return;
+                    case CellEventKind.const_17:
+                        InvalidateChart(e.method_4(), BorderFlag.flag_6 | BorderFlag.flag_8 | BorderFlag.flag_10);
+                        return;
+                }
+                return;
+            case EventKind.const_3:
+                switch (e.method_12())
+                {
+                    case CalcRequest.const_1:
+                        InvalidateRange(e.method_10(), true, true, true, true, true);
+                        return;
+                    case CalcRequest.const_2:
+                        InvalidateRange(e.method_10(), false, true, true, true, true);
+                        return;
+                    case CalcRequest.const_3:
+                        InvalidateRange(e.method_10(), false, false, false, true, false);
+                        return;
+                    case CalcRequest.const_4:
+                    case CalcRequest.const_5:
+                        InvalidateSheet(e.method_10().Worksheet, true, true, true, true, false, true, false);
+                        return;
+                    case CalcRequest.const_6:
+                        InvalidateSheet(e.method_10().Worksheet, true, true, true, false, false, true, false);
+                        return;
+                    case CalcRequest.const_8:
+                        InvalidateSheet(e.method_10().Worksheet, true, true, true, false, false, false, false);
+                        return;
+                    case CalcRequest.const_9:
+                        InvalidateSheet(e.method_10().Worksheet, true, true, true, true, false, true, false);
+                        return;
+                    case CalcRequest.const_10:
+                        InvalidateSheet(e.method_10().Worksheet, true, true, true, false, false, true, true);
+                        return;
+                }
+                return;
+            case EventKind.const_4:
+                RefreshAll(Targets.Cells);
+                return;
+            case EventKind.const_5:
+                {
+                    // Row changes are merged into one pending span rather than redrawn per event.
+                    CellRange rows = e.method_8();
+                    AddPendingRows(e.method_22(), rows.Top(), rows.Bottom());
+                    return;
+                }
+            case EventKind.const_6:
+                switch (e.method_16())
+                {
+                    case ObjectChangeKind.const_2:
+                        InvalidateShapes(e.method_14(), false, false, true, false);
+                        return;
+                    case ObjectChangeKind.const_1:
+                    case ObjectChangeKind.const_3:
+                        {
+                            IWorksheetShapes shapes = e.method_14();
+                            InvalidateShapes(shapes, false, true, false, false);
+                            // Comment shapes also redraw the single cell they are anchored to,
+                            // given by the note's row and column.
+                            for (int i = 0; i < shapes.Count; i++)
+                            {
+                                DrawingTypes.ShapeImpl shape = shapes[i];
+                                if (shape.Type == ShapeType.Comment)
+                                {
+                                    ShapeNote note = shape.Note;
+                                    int row = note.method_55();
+                                    int column = note.method_53();
+                                    InvalidateCells(shapes.Worksheet, row, column, row, column, false, false, false);
+                                }
+                            }
+                            return;
+                        }
+                    case ObjectChangeKind.const_5:
+                        InvalidateShapes(e.method_14(), true, false, false, false);
+                        return;
+                    case ObjectChangeKind.const_7:
+                        InvalidateShapes(e.method_14(), false, false, false, true);
+                        return;
+                    case ObjectChangeKind.const_8:
+                        InvalidateSheetLayout(e.method_14().Worksheet);
+                        return;
+                    case ObjectChangeKind.const_0:
+                    case ObjectChangeKind.const_9:
+                        InvalidateShapes(e.method_14(), false, true, false, false);
+                        return;
+                }
+                return;
+            case EventKind.const_7:
+                switch (e.method_20())
+                {
+                    case SheetChangeKind.const_6:
+                        InvalidateSheetParts(e.method_18(), false, true, false, false);
+                        return;
+                    case SheetChangeKind.const_3:
+                        InvalidateSheet(e.method_18(), true, true, true, false, false, false, false);
+                        return;
+                    case SheetChangeKind.const_0:
+                        InvalidateSheetLayout(e.method_18());
+                        return;
+                }
+                return;
+            case EventKind.const_8:
+                {
+                    CellRange range = e.method_8();
+                    InvalidateCells(e.method_22(), range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true, true, true);
+                    return;
+                }
+            case EventKind.const_10:
+                switch (e.method_29())
+                {
+                    case EditOperation.const_4:
+                        InvalidateWorkbookLayout(e.method_27());
+                        return;
+                    case EditOperation.const_2:
+                    case EditOperation.const_5:
+                        InvalidateWorkbook(e.method_27());
+                        return;
+                    case EditOperation.const_6:
+                        InvalidateWorkbookParts(e.method_27(), true, false, false, false);
+                        return;
+                }
+                return;
+            case EventKind.const_14:
+                {
+                    WorkbookEventKind workbookEvent = e.method_33();
+                    if (workbookEvent == WorkbookEventKind.const_1 || workbookEvent == WorkbookEventKind.const_2)
+                    {
+                        InvalidateWorkbookContent(e.method_31().Workbook);
+                    }
+                    return;
+                }
+            case EventKind.const_15:
+                switch (e.method_25())
+                {
+                    case ActivateKind.const_7:
+                        InvalidateSheet(e.method_23().Worksheet, true, true, true, false, false, false, true);
+                        return;
+                    case ActivateKind.const_0:
+                        {
+                            IWorksheetWindowInfo windowInfo = e.method_23();
+                            IWorksheet worksheet = windowInfo.Worksheet;
+                            // Activations for sheets other than the one shown are ignored;
+                            // otherwise the selection counts as set only when no shape is
+                            // selected.
+                            if (GetCurrentView().method_33() != worksheet)
+                            {
+                                return;
+                            }
+                            selectionSet = windowInfo.ShapeSelection == null;
+                            InvalidateSheetSelection(worksheet, true);
+                            return;
+                        }
+                    case ActivateKind.const_1:
+                        InvalidateSheetSelection(e.method_23().Worksheet, false);
+                        return;
+                    case ActivateKind.const_2:
+                        InvalidateSheet(e.method_23().Worksheet, true, true, true, false, true, false, false);
+                        return;
+                    case ActivateKind.const_3:
+                        // The recorded selection is cleared before the redraw so it is not reused
+                        // afterwards.
+                        ClearSelectionSet();
+                        InvalidateSheet(e.method_23().Worksheet, false, true, true, false, true, false, false);
+                        return;
+                    case ActivateKind.const_4:
+                        InvalidateSheet(e.method_23().Worksheet, true, true, true, true, false, false, false);
+                        return;
+                    case ActivateKind.const_5:
+                        InvalidateSheet(e.method_23().Worksheet, false, false, false, false, false, false, false);
+                        return;
+                }
+                return;
+        }
+    }
+
+    /// <summary>
+    /// With option one set nothing is marked. Cells are marked area by area only while the host is
+    /// not ready; the dirty flags are set for the current sheet either way.
+    /// </summary>
+    private void InvalidateRange(IRange range, bool markSelection, bool markLayout, bool refreshAll, bool includeFormats, bool includeShapes)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_33() == range.Worksheet)
+            {
+                DirtyFlags flags;
+                if (!GetRefreshState().IsHostReady())
+                {
+                    for (int areaCount = range.AreaCount, i = 0; i < areaCount; i++)
+                    {
+                        IRange area = range.GetArea(i);
+                        // Converts each area to inclusive corners, e.g. Row 2 with RowCount 3
+                        // gives rows 2 to 4.
+                        view.vmethod_28(area.Row, area.Column, area.Row + area.RowCount - 1, area.Column + area.ColumnCount - 1, includeFormats, includeShapes);
+                    }
+                }
+                flags = DirtyFlags.flag_3;
+                if (markSelection)
+                {
+                    flags |= DirtyFlags.flag_4;
+                }
+                if (markLayout)
+                {
+                    flags |= DirtyFlags.flag_5;
+                }
+                view.vmethod_22(flags);
+            }
+            // The full repaint runs even when the range is on another sheet.
+            if (refreshAll)
+            {
+                view.vmethod_30();
+            }
+        }
+    }
+
+    private void InvalidateCells(IWorksheet worksheet, int top, int left, int bottom, int right, bool markSelection, bool refreshAll, bool includeShapes)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_33() == worksheet)
+            {
+                if (!GetRefreshState().IsHostReady())
+                {
+                    view.vmethod_28(top, left, bottom, right, false, includeShapes);
+                }
+                DirtyFlags flags = DirtyFlags.flag_3;
+                if (markSelection)
+                {
+                    flags |= DirtyFlags.flag_4;
+                }
+                view.vmethod_22(flags);
+            }
+            if (refreshAll)
+            {
+                view.vmethod_30();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Each bool adds one group of flags; the host readiness is reset before flags go to the view.
+    /// </summary>
+    private void InvalidateSheet(ISheet sheet, bool markContent, bool markBorders, bool markCells, bool markSelection, bool markLayout, bool refreshAll, bool markRuler)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_33() == sheet)
+            {
+                DirtyFlags flags = DirtyFlags.flag_0;
+                // Top is always included, so even with every bool false the view is still called.
+                BorderFlags borders = BorderFlags.Top;
+                ViewFlags viewFlags = ViewFlags.NoneView;
+                BorderFlag chartFlags = BorderFlag.flag_0;
+                if (markContent)
+                {
+                    flags |= DirtyFlags.flag_2;
+                }
+                if (markBorders)
+                {
+                    borders |= BorderFlags.Bottom | BorderFlags.Left | BorderFlags.Right;
+                    viewFlags |= ViewFlags.Headings;
+                }
+                if (markCells)
+                {
+                    flags |= DirtyFlags.flag_3;
+                }
+                if (markSelection)
+                {
+                    flags |= DirtyFlags.flag_4;
+                }
+                if (markLayout)
+                {
+                    flags |= DirtyFlags.flag_5;
+                    flags |= DirtyFlags.flag_6;
+                }
+                if (markRuler)
+                {
+                    viewFlags |= ViewFlags.Ruler;
+                }
+                GetRefreshState().ResetHost();
+                view.vmethod_22(flags);
+                view.vmethod_23(borders, viewFlags, chartFlags);
+            }
+            if (refreshAll)
+            {
+                view.vmethod_30();
+            }
+        }
+    }
+
+    private void InvalidateWorkbook(IWorkbook workbook)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_36() == workbook)
+            {
+                GetRefreshState().ResetHost();
+                view.vmethod_22(DirtyFlags.flag_3);
+                view.vmethod_23(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Only rows are tracked; columns stay 0. A second event grows the span, e.g. rows 3 to 5 then
+    /// 10 to 12 give 3 to 12.
+    /// </summary>
+    private void AddPendingRows(IWorksheet worksheet, int top, int bottom)
+    {
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == worksheet)
+        {
+            if (hasPendingRows)
+            {
+                pendingRows.GrowToIncludeArea(top, 0, bottom, 0);
+                return;
+            }
+            hasPendingRows = true;
+            pendingRows = new CellRange(top, 0, bottom, 0);
+        }
+    }
+
+    private void InvalidateSheetSelection(ISheet sheet, bool markSelection)
+    {
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == sheet)
+        {
+            InvalidateSelection(markSelection);
+        }
+    }
+
+    /// <summary>
+    /// Selection changes always mark flags five and six; flag four is added on request.
+    /// </summary>
+    private void InvalidateSelection(bool markSelection)
+    {
+        DirtyFlags flags = DirtyFlags.flag_5 | DirtyFlags.flag_6;
+        if (markSelection)
+        {
+            flags |= DirtyFlags.flag_4;
+        }
+        GetCurrentView().vmethod_22(flags);
+    }
+
+    private void InvalidateShapes(IWorksheetShapes shapes, bool zoom, bool headings, bool ruler, bool grid)
+    {
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == shapes.Worksheet)
+        {
+            InvalidateParts(zoom, headings, ruler, grid);
+        }
+    }
+
+    private void InvalidateSheetParts(ISheet sheet, bool zoom, bool headings, bool ruler, bool grid)
+    {
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == sheet)
+        {
+            InvalidateParts(zoom, headings, ruler, grid);
+        }
+    }
+
+    private void InvalidateWorkbookParts(IWorkbook workbook, bool zoom, bool headings, bool ruler, bool grid)
+    {
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_36() == workbook)
+        {
+            InvalidateParts(zoom, headings, ruler, grid);
+        }
+    }
+
+    private void InvalidateParts(bool zoom, bool headings, bool ruler, bool grid)
+    {
+        ViewFlags viewFlags = ViewFlags.NoneView;
+        if (zoom)
+        {
+            viewFlags |= ViewFlags.Zoom;
+        }
+        if (headings)
+        {
+            viewFlags |= ViewFlags.Headings;
+        }
+        if (ruler)
+        {
+            viewFlags |= ViewFlags.Ruler;
+        }
+        if (grid)
+        {
+            viewFlags |= ViewFlags.Grid;
+        }
+        GetCurrentView().vmethod_23(BorderFlags.NoneBorder, viewFlags, BorderFlag.flag_0);
+    }
+
+    private void InvalidateChart(IChart chart, BorderFlag chartFlags)
+    {
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == chart.Sheet)
+        {
+            InvalidateChartParts(chartFlags);
+        }
+    }
+
+    private void InvalidateChartParts(BorderFlag chartFlags)
+    {
+        GetCurrentView().vmethod_23(BorderFlags.NoneBorder, ViewFlags.NoneView, chartFlags);
+    }
+
+    private void InvalidateWorkbookContent(IWorkbook workbook)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_36() == workbook)
+            {
+                view.vmethod_22(DirtyFlags.flag_3);
+            }
+        }
+    }
+
+    private void InvalidateSheetLayout(ISheet sheet)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_33() == sheet)
+            {
+                view.vmethod_22(DirtyFlags.flag_4);
+            }
+        }
+    }
+
+    private void InvalidateWorkbookLayout(IWorkbook workbook)
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase view = GetCurrentView();
+            if (view.method_36() == workbook)
+            {
+                view.vmethod_22(DirtyFlags.flag_4);
+            }
+        }
+    }
+
+    private void UpdateView()
+    {
+        if (!GetRefreshState().HasOptionOne())
+        {
+            GetCurrentView().vmethod_25();
+        }
+    }
+
+    /// <summary>
+    /// A deferred refresh becomes a full refresh only if work is pending at this point; the
+    /// deferral is cleared either way.
+    /// </summary>
+    private void ApplyFullRefresh()
+    {
+        if (refreshDeferred)
+        {
+            if (IsUpdating())
+            {
+                refreshAllPending = true;
+            }
+            refreshDeferred = false;
+        }
+        // refreshAllPending is cleared even when option one blocks the repaint, so a skipped
+        // refresh is not retried.
+        if (refreshAllPending)
+        {
+            if (!GetRefreshState().HasOptionOne())
+            {
+                if (!GetRefreshState().IsHostReady())
+                {
+                    GetCurrentView().vmethod_26();
+                }
+                GetCurrentView().vmethod_30();
+            }
+            refreshAllPending = false;
+        }
+    }
+
+    private void UpdateHostView()
+    {
+        if (!GetRefreshState().HasOptionOne() && !GetRefreshState().IsHostReady() && GetRefreshState().GetHost().method_6())
+        {
+            GetCurrentView().vmethod_27();
+        }
+    }
+
+    /// <summary>
+    /// The span is reset even when option one skips it, so rows from before are never applied
+    /// later.
+    /// </summary>
+    private void ApplyPendingRows()
+    {
+        if (hasPendingRows)
+        {
+            if (!GetRefreshState().HasOptionOne())
+            {
+                bool rowsChanged;
+                ChartElementBase view = GetCurrentView();
+                // vmethod_29 reports whether any row in the span mattered; content flag two is
+                // added only when the rows themselves changed.
+                if (view.vmethod_29(pendingRows.Top(), pendingRows.Bottom(), out rowsChanged))
+                {
+                    DirtyFlags flags = DirtyFlags.flag_3;
+                    if (rowsChanged)
+                    {
+                        flags |= DirtyFlags.flag_2;
+                    }
+                    view.vmethod_22(flags);
+                    GetRefreshState().ResetHost();
+                }
+            }
+            pendingRows.SetBounds(0, 0, 0, 0);
+            hasPendingRows = false;
+        }
+    }
+
+    /// <summary>
+    /// Chooses the view only while option one is set: chart sheets use the chart view, worksheets
+    /// with method_19 use the shape view, and everything else uses the sheet view.
+    /// </summary>
+    private void SelectActiveView()
+    {
+        if (GetRefreshState().HasOptionOne())
+        {
+            ChartElementBase previous = GetCurrentView();
+            // Bounds are read from the old view first, so the new view takes over the same area.
+            IntRectangle bounds = GetBounds();
+            activeView = sheetView;
+            ActiveSheetInfo sheetInfo = GetHost().imethod_5();
+            if (sheetInfo != null)
+            {
+                switch (sheetInfo.method_16().Type)
+                {
+                    case SheetType.Chart:
+                        activeView = chartView;
+                        break;
+                    case SheetType.Worksheet:
+                        if (sheetInfo.method_19() != null)
+                        {
+                            activeView = shapeView;
+                        }
+                        break;
+                }
+            }
+            activeView.vmethod_21(sheetInfo, bounds);
+            // The view being left is released only when it differs from the new one.
+            if (previous != activeView)
+            {
+                previous.vmethod_16();
+            }
+            GetRefreshState().RemoveOptions(DirtyFlags.flag_1);
+        }
+    }
+
+    private void CreateViews()
+    {
+        shapeView = CreateShapeView();
+        chartView = CreateChartView();
+        sheetView = CreateSheetView();
+    }
+
+    private void FinishViews(RenderContext context)
+    {
+        GetCurrentView().method_16(context, true);
+    }
+
+    /// <summary>
+    /// After a rebuild only the old view is reset, with Custom; otherwise every view except the
+    /// current one is reset, with Unsorted.
+    /// </summary>
+    private void PrepareViews(RenderContext context)
+    {
+        if (previousView != null)
+        {
+            previousView.vmethod_8(context, SortOrder2.Custom);
+            previousView = null;
+        }
+        else
+        {
+            ResetInactiveView(context, shapeView);
+            ResetInactiveView(context, chartView);
+            ResetInactiveView(context, sheetView);
+        }
+        GetCurrentView().method_15(context);
+        GetCurrentView().method_17(context, true);
+    }
+
+    private void ResetInactiveView(RenderContext context, ChartElementBase view)
+    {
+        if (GetCurrentView() != view)
+        {
+            view.vmethod_8(context, SortOrder2.Unsorted);
+        }
+    }
+}

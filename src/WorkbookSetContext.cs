@@ -1,0 +1,1470 @@
+using SpreadsheetGear;
+using SpreadsheetGear.Charts;
+using SpreadsheetGear.Commands;
+using SpreadsheetGear.Shapes;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// One instance exists per workbook set and is stored on the set itself, so every caller asking for
+/// the same set gets the same context and the same notifier.
+/// </summary>
+internal class WorkbookSetContext : IWorkbookNotifier
+{
+	private delegate void EventArgsHandler(HostEventArgs A_0);
+
+	private delegate void StringHandler(string A_0);
+
+	private IShapeLabelProvider shapeInspector;
+
+	private IWorkbookSet workbookSet;
+
+	private IWorkbookForm host;
+
+	private IEditSession chartWindow;
+
+	private WorkbookStateManager workbookState;
+
+	private EventRegistry explorers;
+
+	private CellEditController cellEditController;
+
+	private CommandManager commandManager;
+
+	private SelectionCommands selectionCommands;
+
+	private HyperlinkOpener hyperlinkOpener;
+
+	private SortHistory sortHistory;
+
+	private LinkedList<IRange> recentRanges;
+
+	private WindowInfo windowInfo;
+
+	private bool suppressed;
+
+	private bool validationEnabled;
+
+	private bool savedFirstEditFlag;
+
+	private bool savedSecondEditFlag;
+
+	private bool pendingIsRangeChange;
+
+	private CellRange pendingRange;
+
+	private IWorksheet pendingWorksheet;
+
+	private const int MaxRecentRanges = 10;
+
+	private Joins changeFlags;
+
+	private string pendingOpenPath;
+
+	private bool firstActivation = true;
+
+	private WorkbookSetContext(IWorkbookSet A_0)
+	{
+		workbookSet = A_0;
+		workbookState = new WorkbookStateManager(this);
+		explorers = new EventRegistry(this);
+		cellEditController = new CellEditController(this);
+		selectionCommands = new SelectionCommands(this);
+		hyperlinkOpener = new HyperlinkOpener(this);
+		sortHistory = new SortHistory(this);
+		recentRanges = new LinkedList<IRange>();
+		validationEnabled = true;
+	}
+
+	internal static WorkbookSetContext GetForWorkbookSet(IWorkbookSet A_0)
+	{
+		if (A_0 == null)
+		{
+			throw new ArgumentException("IWorkbookSet cannot be null.");
+		}
+		// The cast throws InvalidCastException for any IWorkbookSet that is not a WorkbookContext,
+		// so only sets of that concrete type can carry a context.
+		WorkbookContext context = (WorkbookContext)A_0;
+		if (context.method_36() == null)
+		{
+			WorkbookSetContext setContext = new WorkbookSetContext(A_0);
+			// The context is stored on the set before the command manager is created, so anything
+			// CreateCommandManager reaches through the set already finds this context rather than
+			// building a second one.
+			context.method_37(setContext);
+			setContext.commandManager = CommandManager.CreateCommandManager(A_0);
+		}
+		return (WorkbookSetContext)context.method_36();
+	}
+
+	[SpecialName]
+	WindowInfo IWorkbookNotifier.GetWindowInfo()
+	{
+		return ResolveWindowInfo();
+	}
+
+	[SpecialName]
+	void IWorkbookNotifier.imethod_1(bool A_0)
+	{
+		// Status text updates are best effort. Any failure, including a host that cannot
+		// BeginInvoke, is swallowed so that calculation is never interrupted.
+		try
+		{
+			if (IsHosted())
+			{
+				string arg;
+				if (!A_0)
+				{
+					arg = ((WorkbookContext)GetWorkbookSet()).method_49();
+				}
+				else
+				{
+					arg = "Calculating";
+				}
+				// This always goes through BeginInvoke, even on the UI thread, so the status text
+				// is set later and never inside the calculation call.
+				GetHost().BeginInvoke(new StringHandler(SetStatusText), new object[]
+				{
+					arg
+				});
+			}
+		}
+		catch
+		{
+		}
+	}
+
+	void IWorkbookNotifier.imethod_2(CalculationState A_0)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_0);
+		eventArgs.method_3(A_0);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.NotifyIdle()
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_2);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_5(IRange A_0, CalcRequest A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_3);
+		eventArgs.method_11(A_0);
+		eventArgs.method_13(A_1);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_6(IWorksheetShapes A_0, ObjectChangeKind A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_6);
+		eventArgs.method_15(A_0);
+		eventArgs.method_17(A_1);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_3(IChart A_0, CellEventKind A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_1);
+		eventArgs.method_5(A_0);
+		eventArgs.method_7(A_1);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_7(bool A_0)
+	{
+		if (!A_0)
+		{
+			// Merged cell changes are flushed first so that they reach listeners before the event
+			// raised next.
+			FlushPending();
+			HostEventArgs eventArgs = CreateEventArgs(EventKind.const_4);
+			PostEvent(eventArgs);
+		}
+		else
+		{
+			GetWorkbookState().method_10();
+		}
+	}
+
+	void IWorkbookNotifier.imethod_8(IWorksheet A_0, int A_1, int A_2)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_5);
+		eventArgs.method_19(A_0);
+		eventArgs.method_9(new CellRange(A_1, 0, A_2, 0));
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_9(ISheet A_0, SheetChangeKind A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_7);
+		eventArgs.method_19(A_0);
+		eventArgs.method_21(A_1);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_10(IWorksheet A_0, int A_1, int A_2, bool A_3)
+	{
+		// Cell changes on the same worksheet are merged into one growing rectangle. For example,
+		// cells (2,3) and then (5,1) become rows 2 to 5, columns 1 to 3. Only a change on a
+		// different worksheet, or a flush, raises the merged event.
+		if (pendingWorksheet == A_0)
+		{
+			pendingRange.GrowToIncludeCell(A_1, A_2);
+			// Once any merged change asks for a range change it stays flagged until it is raised,
+			// so a later plain cell change cannot clear it.
+			pendingIsRangeChange = (pendingIsRangeChange || A_3);
+			return;
+		}
+		// The rectangle built for the previous worksheet has to be raised before it is replaced,
+		// or those changes would never be reported.
+		if (pendingWorksheet != null)
+		{
+			RaisePendingRangeEvent();
+		}
+		pendingRange = new CellRange(A_1, A_2);
+		pendingWorksheet = A_0;
+		pendingIsRangeChange = A_3;
+	}
+
+	void IWorkbookNotifier.imethod_11(IWorksheet A_0, int A_1, int A_2, int A_3, int A_4, bool A_5)
+	{
+		// This mirrors the single-cell overload, but the whole area passed in is added to the
+		// rectangle.
+		if (pendingWorksheet == A_0)
+		{
+			pendingRange.GrowToIncludeArea(A_1, A_2, A_3, A_4);
+			pendingIsRangeChange = (pendingIsRangeChange || A_5);
+			return;
+		}
+		if (pendingWorksheet != null)
+		{
+			RaisePendingRangeEvent();
+		}
+		pendingRange = new CellRange(A_1, A_2, A_3, A_4);
+		pendingWorksheet = A_0;
+		pendingIsRangeChange = A_5;
+	}
+
+	/// <summary>
+	/// Precondition: pendingWorksheet is not null. Both branches clear it before posting, so a
+	/// flush reached again while the event is being handled finds nothing pending and cannot raise
+	/// the same range twice.
+	/// </summary>
+	private void RaisePendingRangeEvent()
+	{
+		if (pendingIsRangeChange)
+		{
+			// The range object has to be taken from the worksheet before pendingWorksheet is
+			// cleared on the next line.
+			IRange value = pendingWorksheet.Cells[pendingRange.Top(), pendingRange.FirstColumn(), pendingRange.Bottom(), pendingRange.LastColumn()];
+			pendingWorksheet = null;
+			((IWorkbookNotifier)this).imethod_5(value, CalcRequest.const_1);
+			pendingIsRangeChange = false;
+		}
+		else
+		{
+			HostEventArgs eventArgs = CreateEventArgs(EventKind.const_8);
+			eventArgs.method_19(pendingWorksheet);
+			eventArgs.method_9(pendingRange);
+			pendingWorksheet = null;
+			PostEvent(eventArgs);
+		}
+	}
+
+	void IWorkbookNotifier.imethod_14(IWorkbook A_0)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_9);
+		eventArgs.method_28(A_0);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_13(IWorkbook A_0, EditOperation A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_10);
+		eventArgs.method_28(A_0);
+		eventArgs.method_30(A_1);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_12(IWorkbook A_0, WorkbookEmptyKind A_1)
+	{
+	}
+
+	void IWorkbookNotifier.imethod_15(IWorkbook A_0, ref bool A_1)
+	{
+	}
+
+	void IWorkbookNotifier.imethod_16(IWorkbook A_0)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_11);
+		eventArgs.method_28(A_0);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_17(IWorkbook A_0)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_12);
+		eventArgs.method_28(A_0);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_18(WorkbookSetChangeKind A_0)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_13);
+		eventArgs.method_36(GetWorkbookSet());
+		eventArgs.method_38(A_0);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_19(IWorkbookWindowInfo A_0, WorkbookEventKind A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_14);
+		eventArgs.method_32(A_0);
+		eventArgs.method_34(A_1);
+		PostEvent(eventArgs);
+	}
+
+	void IWorkbookNotifier.imethod_20(IWorksheetWindowInfo A_0, ActivateKind A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_15);
+		eventArgs.method_24(A_0);
+		eventArgs.method_26(A_1);
+		PostEvent(eventArgs);
+	}
+
+	internal void FlushPending()
+	{
+		if (pendingWorksheet != null)
+		{
+			RaisePendingRangeEvent();
+		}
+	}
+
+	/// <summary>
+	/// Events are handled right away on the UI thread and posted asynchronously from any other
+	/// thread. When there is neither an active workbook window nor a host, the event is dropped
+	/// without notice.
+	/// </summary>
+	private void PostEvent(HostEventArgs A_0)
+	{
+		ISynchronizedInvoke @interface = GetUiContext();
+		if (@interface != null)
+		{
+			if (@interface.InvokeRequired)
+			{
+				Delegate d = new EventArgsHandler(OnPostedEvent);
+				object[] args = new object[]
+				{
+					A_0
+				};
+				@interface.BeginInvoke(d, args);
+				return;
+			}
+			ProcessEvent(A_0);
+		}
+	}
+
+	private void OnPostedEvent(HostEventArgs A_0)
+	{
+		ProcessEvent(A_0);
+	}
+
+	private void SetStatusText(string A_0)
+	{
+		GetHost().imethod_23(A_0);
+	}
+
+	private HostEventArgs CreateEventArgs(EventKind A_0)
+	{
+		HostEventArgs eventArgs = new HostEventArgs();
+		eventArgs.method_1(A_0);
+		return eventArgs;
+	}
+
+	/// <summary>
+	/// Listeners are called while the workbook set lock is held. The command manager sees each
+	/// event first, then the local bookkeeping runs, then the workbook state, cell editing,
+	/// explorers, host and chart window, in that order.
+	/// </summary>
+	private void ProcessEvent(HostEventArgs A_0)
+	{
+		AcquireLock();
+		try
+		{
+			GetCommandManager().UIStateChange(this, A_0);
+			switch (A_0.method_0())
+			{
+			case EventKind.const_19:
+				// The chart window is not refreshed while a cell edit session is active.
+				if (!HasPendingNotifications())
+				{
+					RefreshChartWindow();
+				}
+				break;
+			case EventKind.const_20:
+				GetWorkbookState().method_5(null);
+				break;
+			case EventKind.const_21:
+				GetWorkbookState().method_5(A_0.method_39());
+				break;
+			case EventKind.const_7:
+				if (A_0.method_20() == SheetChangeKind.const_4)
+				{
+					MarkRangesStale();
+				}
+				break;
+			case EventKind.const_10:
+				if (A_0.method_29() == EditOperation.const_0)
+				{
+					MarkRangesStale();
+				}
+				break;
+			case EventKind.const_11:
+				MarkRangesStale();
+				break;
+			case EventKind.const_4:
+				ClearStaleRanges();
+				break;
+			}
+			GetWorkbookState().method_13(this, A_0);
+			GetNotifier().OnHostEvent(this, A_0);
+			GetExplorers().method_15(this, A_0);
+			if (IsHosted())
+			{
+				GetHost().imethod_24(this, A_0);
+			}
+			if (HasChartWindow())
+			{
+				GetChartWindow().imethod_9(this, A_0);
+			}
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+	}
+
+	/// <summary>
+	/// Recent ranges are only marked here. They are cleared when the next const_4 event arrives, so
+	/// one batch of structural changes clears them only once.
+	/// </summary>
+	private void MarkRangesStale()
+	{
+		this.changeFlags |= Joins.Round;
+	}
+
+	/// <summary>
+	/// The flags are reset on every const_4 event, whether or not the ranges were cleared.
+	/// </summary>
+	private void ClearStaleRanges()
+	{
+		if ((changeFlags & Joins.Round) != 0)
+		{
+			ClearRecentRanges();
+		}
+		this.changeFlags = Joins.NoneJoin;
+	}
+
+	internal void HandleExplorerEvent(object sender, StatusEventArgs e)
+	{
+		AcquireLock();
+		try
+		{
+			GetExplorers().method_14(sender, e);
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+	}
+
+	/// <summary>
+	/// These events are handled synchronously on the calling thread, with no marshalling. After
+	/// const_19 a const_4 event follows, so stale recent ranges are also cleared.
+	/// </summary>
+	internal void RaiseStateEvent(IApplicationWindow A_0, EventKind A_1)
+	{
+		HostEventArgs eventArgs = CreateEventArgs(A_1);
+		eventArgs.method_40(A_0);
+		ProcessEvent(eventArgs);
+		if (A_1 == EventKind.const_19)
+		{
+			eventArgs = CreateEventArgs(EventKind.const_4);
+			ProcessEvent(eventArgs);
+		}
+	}
+
+	[SpecialName]
+	internal IApplicationWindow ActiveWorkbookState()
+	{
+		return GetWorkbookState().method_0();
+	}
+
+	[SpecialName]
+	internal bool IsDesignerAvailable()
+	{
+		return IsHosted() || (HasWorkbookState() && ActiveWorkbookState().AllowWorkbookDesigner);
+	}
+
+	[SpecialName]
+	internal bool IsSuppressed()
+	{
+		return suppressed;
+	}
+
+	[SpecialName]
+	internal void SetSuppressed(bool A_0)
+	{
+		suppressed = A_0;
+	}
+
+	[SpecialName]
+	internal CommandManager GetCommandManager()
+	{
+		return commandManager;
+	}
+
+	[SpecialName]
+	internal void SetCommandManager(CommandManager A_0)
+	{
+		// Setting the same manager again does nothing. When a different manager replaces the
+		// current one, the current one's commands are cleared first. A_0 must not be null, because
+		// UpdateUndo is called on it.
+		if (commandManager != A_0)
+		{
+			if (commandManager != null)
+			{
+				commandManager.ClearCommands();
+			}
+			commandManager = A_0;
+			commandManager.UpdateUndo();
+		}
+	}
+
+	[SpecialName]
+	internal ICommandFactory GetSheetView()
+	{
+		if (!HasWorkbookState())
+		{
+			return null;
+		}
+		return ActiveWorkbookState().imethod_22();
+	}
+
+	/// <summary>
+	/// The active workbook window is used first. The host is used only when there is no active
+	/// window.
+	/// </summary>
+	[SpecialName]
+	internal ISynchronizedInvoke GetUiContext()
+	{
+		ISynchronizedInvoke @interface = ActiveWorkbookState();
+		if (@interface == null)
+		{
+			@interface = GetHost();
+		}
+		return @interface;
+	}
+
+	[SpecialName]
+	internal IShapeHost GetDialogService()
+	{
+		if (HasWorkbookState())
+		{
+			return ActiveWorkbookState().imethod_25();
+		}
+		if (IsHosted())
+		{
+			return GetHost().imethod_10();
+		}
+		return null;
+	}
+
+	[SpecialName]
+	internal CellEditController GetNotifier()
+	{
+		return cellEditController;
+	}
+
+	[SpecialName]
+	internal IPageSource GetFormulaView()
+	{
+		if (!HasWorkbookState())
+		{
+			return null;
+		}
+		return ActiveWorkbookState().imethod_31();
+	}
+
+	[SpecialName]
+	internal EventRegistry GetExplorers()
+	{
+		return explorers;
+	}
+
+	/// <summary>
+	/// A WindowInfo set through AttachWindowInfo takes precedence over the active window's own,
+	/// until ClearWindowInfo removes it.
+	/// </summary>
+	[SpecialName]
+	internal WindowInfo ResolveWindowInfo()
+	{
+		if (windowInfo != null)
+		{
+			return windowInfo;
+		}
+		if (!HasWorkbookState())
+		{
+			return null;
+		}
+		return ActiveWorkbookState().imethod_32();
+	}
+
+	[SpecialName]
+	internal IEditSession GetChartWindow()
+	{
+		return chartWindow;
+	}
+
+	[SpecialName]
+	internal void SetChartWindow(IEditSession A_0)
+	{
+		chartWindow = A_0;
+	}
+
+	[SpecialName]
+	internal bool HasWorkbookState()
+	{
+		return GetWorkbookState().method_1();
+	}
+
+	[SpecialName]
+	internal bool HasSheetView()
+	{
+		return GetSheetView() != null;
+	}
+
+	[SpecialName]
+	internal bool HasUiContext()
+	{
+		return GetUiContext() != null;
+	}
+
+	[SpecialName]
+	internal bool HasDialogService()
+	{
+		return GetDialogService() != null;
+	}
+
+	[SpecialName]
+	internal bool HasFormulaView()
+	{
+		return GetFormulaView() != null;
+	}
+
+	[SpecialName]
+	internal bool HasShapeInspector()
+	{
+		return GetShapeInspector() != null;
+	}
+
+	[SpecialName]
+	internal bool HasChartWindow()
+	{
+		return GetChartWindow() != null;
+	}
+
+	[SpecialName]
+	internal bool HasWorkbookLock()
+	{
+		return GetWorkbookSet().HasLock;
+	}
+
+	[SpecialName]
+	internal bool IsActive()
+	{
+		return IsHosted() || HasWorkbookState();
+	}
+
+	[SpecialName]
+	internal bool IsHosted()
+	{
+		return GetHost() != null;
+	}
+
+	[SpecialName]
+	internal HyperlinkOpener GetDataStore()
+	{
+		return hyperlinkOpener;
+	}
+
+	[SpecialName]
+	internal IntegrationFactory GetDataStoreHolder()
+	{
+		return GetViewStateHelper();
+	}
+
+	[SpecialName]
+	internal bool HasPendingNotifications()
+	{
+		return GetNotifier().HasActiveSession();
+	}
+
+	[SpecialName]
+	internal bool IsTrial()
+	{
+		return GetWorkbookSet().IsTrial;
+	}
+
+	[SpecialName]
+	internal bool IsTrialRestricted()
+	{
+		return IsTrial() && !WorkbookContext.bool_8;
+	}
+
+	[SpecialName]
+	internal CalculationSettings GetCalculationSettings()
+	{
+		return GetWorkbookSetExtension().method_79();
+	}
+
+	[SpecialName]
+	internal bool IsValidationEnabled()
+	{
+		return validationEnabled;
+	}
+
+	[SpecialName]
+	internal void SetValidationEnabled(bool A_0)
+	{
+		validationEnabled = A_0;
+	}
+
+	[SpecialName]
+	internal SelectionCommands GetSelectionTracker()
+	{
+		return selectionCommands;
+	}
+
+	[SpecialName]
+	internal SortHistory GetContext()
+	{
+		return sortHistory;
+	}
+
+	[SpecialName]
+	internal IShapeLabelProvider GetShapeInspector()
+	{
+		return shapeInspector;
+	}
+
+	[SpecialName]
+	internal void SetShapeInspector(IShapeLabelProvider A_0)
+	{
+		shapeInspector = A_0;
+	}
+
+	[SpecialName]
+	internal IWorkbookForm GetHost()
+	{
+		return host;
+	}
+
+	[SpecialName]
+	internal void SetHost(IWorkbookForm A_0)
+	{
+		// Removing the host may detach this context from the set when no workbook windows remain
+		// either.
+		host = A_0;
+		if (host == null)
+		{
+			ReleaseEmptyHost();
+		}
+	}
+
+	[SpecialName]
+	internal IWorkbooks GetWorkbooks()
+	{
+		return GetWorkbookSet().Workbooks;
+	}
+
+	[SpecialName]
+	internal IWorkbookSet GetWorkbookSet()
+	{
+		return workbookSet;
+	}
+
+	[SpecialName]
+	internal WorkbookContext GetWorkbookSetExtension()
+	{
+		return this.GetWorkbookSet() as WorkbookContext;
+	}
+
+	[SpecialName]
+	internal WorkbookStateManager GetWorkbookState()
+	{
+		return workbookState;
+	}
+
+	internal IApplicationWindow ActivateWorkbook(IWorkbook A_0, bool A_1)
+	{
+		if (IsHosted())
+		{
+			GetHost().imethod_26();
+		}
+		IApplicationWindow @interface = GetWorkbookState().method_11(A_0);
+		if (@interface != null)
+		{
+			RegisterWorkbookState(@interface, A_1);
+		}
+		return @interface;
+	}
+
+	internal void RegisterWorkbookState(IApplicationWindow A_0, bool A_1)
+	{
+		GetWorkbookState().method_6(A_0);
+		AttachChartWindowOf(A_0);
+		if (A_1 && IsHosted())
+		{
+			GetHost().imethod_14(A_0);
+		}
+	}
+
+	internal void UnregisterWorkbookState(IApplicationWindow A_0)
+	{
+		GetWorkbookState().method_7(A_0);
+	}
+
+	internal void AttachChartWindow(IEditSession A_0)
+	{
+		// Nothing happens if the session is already this window, or if the session already reports
+		// this context as its owner. Any chart window attached before is detached first.
+		if (chartWindow != A_0 && A_0.imethod_5() != this)
+		{
+			DetachChartWindow();
+			A_0.imethod_6(this);
+		}
+	}
+
+	internal void RemoveWorkbookState(IApplicationWindow A_0)
+	{
+		GetWorkbookState().method_9(A_0);
+		ReleaseEmptyHost();
+		GetCommandManager().ClearCommands(A_0);
+	}
+
+	/// <summary>
+	/// When no workbook windows remain and there is no host, the context is removed from the set.
+	/// The next GetForWorkbookSet call then builds a fresh context with a new command manager.
+	/// </summary>
+	internal void ReleaseEmptyHost()
+	{
+		if (GetWorkbookState().method_3().Count == 0 && !IsHosted())
+		{
+			AcquireLock();
+			try
+			{
+				GetWorkbookSetExtension().method_37(null);
+			}
+			finally
+			{
+				ReleaseLock5();
+			}
+			DetachChartWindow();
+		}
+	}
+
+	internal object GetShapeObject(IShape A_0)
+	{
+		if (HasShapeInspector())
+		{
+			return GetShapeInspector().imethod_0(A_0);
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// This runs only once for each context, and only attaches the chart window of the active
+	/// workbook window if none is attached yet.
+	/// </summary>
+	internal void InitializeFirstActivation(IApplicationWindow A_0)
+	{
+		if (firstActivation)
+		{
+			firstActivation = false;
+			if (!HasChartWindow())
+			{
+				AttachChartWindowOf(ActiveWorkbookState());
+			}
+		}
+	}
+
+	private void AttachChartWindowOf(IApplicationWindow A_0)
+	{
+		if (A_0 != null)
+		{
+			IEditSession @interface = A_0.imethod_61();
+			if (@interface != null)
+			{
+				AttachChartWindow(@interface);
+			}
+		}
+	}
+
+	private void DetachChartWindow()
+	{
+		// A disposed chart window is not called, and in that case the field keeps its value.
+		if (HasChartWindow() && !GetChartWindow().IsDisposed)
+		{
+			GetChartWindow().imethod_6(null);
+			chartWindow = null;
+		}
+	}
+
+	internal void RefreshChartWindow()
+	{
+		if (HasChartWindow())
+		{
+			GetChartWindow().imethod_10();
+		}
+	}
+
+	internal void AcquireLock()
+	{
+		GetWorkbookSet().GetLock();
+	}
+
+	internal void ReleaseLock5()
+	{
+		GetWorkbookSet().ReleaseLock();
+	}
+
+	internal void RefreshHostView()
+	{
+		if (HasUiContext())
+		{
+			GetUiContext().imethod_4();
+		}
+	}
+
+	internal ViewMetrics AttachWindowInfo(WindowInfo A_0, IWorksheetWindowInfo A_1)
+	{
+		windowInfo = A_0;
+		if (A_1 is Worksheet2.ColumnOutline)
+		{
+			return ((Worksheet2.ColumnOutline)A_1).method_59();
+		}
+		return null;
+	}
+
+	internal void ClearWindowInfo()
+	{
+		windowInfo = null;
+	}
+
+	internal IntegrationFactory GetViewStateHelper()
+	{
+		return IntegrationFactory.Create(this);
+	}
+
+	/// <summary>
+	/// SaveEditFlags and RestoreEditFlags are meant to be used as a pair. Both flags are forced to
+	/// true in between. Only one saved pair is kept, so nested calls overwrite the values saved
+	/// earlier.
+	/// </summary>
+	internal void SaveEditFlags()
+	{
+		IApplicationWindow @interface = ActiveWorkbookState();
+		if (@interface != null)
+		{
+			savedFirstEditFlag = @interface.imethod_39();
+			savedSecondEditFlag = @interface.imethod_41();
+			@interface.imethod_40(true);
+			@interface.imethod_42(true);
+		}
+	}
+
+	internal void RestoreEditFlags()
+	{
+		IApplicationWindow @interface = ActiveWorkbookState();
+		if (@interface != null)
+		{
+			@interface.imethod_40(savedFirstEditFlag);
+			@interface.imethod_42(savedSecondEditFlag);
+		}
+	}
+
+	/// <summary>
+	/// The list works as a most-recently-used list. A duplicate, found by Equals, is moved to the
+	/// end instead of being added again. It holds at most MaxRecentRanges entries, and the oldest
+	/// are removed first. For example, adding an 11th distinct range drops the first one.
+	/// </summary>
+	internal void RememberRecentRange(IRange A_0)
+	{
+		AcquireLock();
+		try
+		{
+			for (LinkedListNode<IRange> linkedListNode = recentRanges.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
+			{
+				if (linkedListNode.Value.Equals(A_0))
+				{
+					recentRanges.Remove(linkedListNode);
+					break;
+				}
+			}
+			recentRanges.AddLast(A_0);
+			TrimRecentRanges();
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+	}
+
+	private void ClearRecentRanges()
+	{
+		while (recentRanges.Count != 0)
+		{
+			recentRanges.RemoveFirst();
+		}
+	}
+
+	private void TrimRecentRanges()
+	{
+		while (recentRanges.Count > MaxRecentRanges)
+		{
+			recentRanges.RemoveFirst();
+		}
+	}
+
+	internal List<string> GetValidationAddresses(bool A_0)
+	{
+		AcquireLock();
+		List<string> result;
+		try
+		{
+			List<string> list = new List<string>();
+			IWorksheet worksheet = GetCommandManager().ActiveValidator.Worksheet();
+			if (worksheet != null)
+			{
+				if (A_0)
+				{
+					// The list is walked from newest to oldest, so the most recent range comes
+					// first in the result.
+					LinkedListNode<IRange> linkedListNode = recentRanges.Last;
+					while (linkedListNode != null)
+					{
+						IRange value = linkedListNode.Value;
+						// Ranges on another worksheet are written with an external reference so
+						// that they still evaluate relative to the validator's worksheet.
+						bool flag = value.Worksheet != worksheet;
+						string text = value.GetAddress(true, true, ReferenceStyle.A1, flag, null);
+						IRange range = worksheet.EvaluateRange(text);
+						if (range != null)
+						{
+							list.Add(text);
+						}
+						// The walk moves to the previous node before removing the current value,
+						// so the removal cannot break the walk. Ranges whose address no longer
+						// evaluates are removed from the recent list for good.
+						linkedListNode = linkedListNode.Previous;
+						if (range == null)
+						{
+							recentRanges.Remove(value);
+						}
+					}
+				}
+				INames names = worksheet.Workbook.Names;
+				for (int i = 0; i < names.Count; i++)
+				{
+					IName name = names[i];
+					if (name.Visible)
+					{
+						IRange refersToRange = name.RefersToRange;
+						if (refersToRange != null)
+						{
+							// Names whose scope is the workbook are added by their plain name.
+							// Names scoped to a sheet are added only when they apply to this
+							// worksheet, and a duplicate of such a name is skipped.
+							if (!RangeHelper.smethod_54(name))
+							{
+								string name2 = name.Name;
+								list.Add(name2);
+							}
+							else if (RangeHelper.smethod_55(name, worksheet))
+							{
+								string text2 = RangeHelper.smethod_36(name);
+								if (!list.Contains(text2))
+								{
+									list.Add(text2);
+								}
+							}
+						}
+					}
+				}
+			}
+			result = list;
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+		return result;
+	}
+
+	internal void ValidateInput(string A_0)
+	{
+		ValidateTarget(A_0, Speed.Crawl);
+	}
+
+	internal void ValidateTarget(string A_0, Speed A_1)
+	{
+		SelectionState activeValidator = GetCommandManager().ActiveValidator;
+		if (activeValidator.HasActiveWorksheet())
+		{
+			ApplyValidationRange(activeValidator.Worksheet(), A_0, A_1);
+		}
+	}
+
+	internal void ApplyValidationRange(IWorksheet A_0, string A_1, Speed A_2)
+	{
+		AcquireLock();
+		try
+		{
+			SelectionState activeValidator = GetCommandManager().ActiveValidator;
+			// A reference that cannot be resolved throws ArgumentException before the current
+			// selection is recorded or any workbook is activated.
+			IRange range = RangeHelper.smethod_38(A_0, A_1);
+			if (range == null)
+			{
+				throw new System.ArgumentException("Invalid range reference or defined name.");
+			}
+			if (activeValidator.HasSelectionRange())
+			{
+				// The selection before the jump is remembered, so the user can return to it from
+				// the recent ranges list.
+				RememberRecentRange(activeValidator.SelectionRange());
+			}
+			IApplicationWindow @interface = ActivateWorkbook(range.Worksheet.Workbook, true);
+			if (@interface != null)
+			{
+				@interface.imethod_78(range, A_2, true);
+				@interface.imethod_68(EventKind.const_27);
+			}
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+	}
+
+	/// <summary>
+	/// Without a dialog service this returns Checkbox, the value that callers such as SaveWorkbook
+	/// treat as not confirmed.
+	/// </summary>
+	internal ShapeKind RequestValidation(WorkbookHolder A_0)
+	{
+		if (HasDialogService())
+		{
+			return GetDialogService().ApplyStyle(A_0);
+		}
+		return ShapeKind.Checkbox;
+	}
+
+	/// <summary>
+	/// Without a dialog service this returns Button, which callers treat as consent, so closing
+	/// goes ahead without asking the user.
+	/// </summary>
+	internal ShapeKind PromptUser(string A_0, ResolveMode A_1)
+	{
+		if (HasDialogService())
+		{
+			return GetDialogService().ResolveName(A_0, A_1);
+		}
+		return ShapeKind.Button;
+	}
+
+	internal void ShowException(System.Exception A_0)
+	{
+		ShowMessage(A_0.Message);
+	}
+
+	internal void ShowMessage(string A_0)
+	{
+		if (HasDialogService())
+		{
+			GetDialogService().Remove(A_0);
+		}
+	}
+
+	internal void ShowValidationException(DataValidationException A_0)
+	{
+		if (HasDialogService())
+		{
+			GetDialogService().HandleError(A_0);
+		}
+	}
+
+	/// <summary>
+	/// Without a dialog service no password is asked for. A_3 is set to null and Checkbox is
+	/// returned.
+	/// </summary>
+	internal ShapeKind PromptPassword(PasswordRequestHandler A_0, string A_1, bool A_2, out string A_3)
+	{
+		if (HasDialogService())
+		{
+			return GetDialogService().Invoke(A_0, A_1, A_2, out A_3);
+		}
+		A_3 = null;
+		return ShapeKind.Checkbox;
+	}
+
+	internal IWindowBounds ShowExplorer(object A_0, string A_1)
+	{
+		return GetExplorers().method_10(A_0, A_1, true);
+	}
+
+	internal IWindowBounds ShowExplorerForType(object A_0, System.Type A_1)
+	{
+		return GetExplorers().method_11(A_0, A_1);
+	}
+
+	internal IWindowBounds ShowExplorerWithOptions(object A_0, string A_1, DialogArgs A_2)
+	{
+		return GetExplorers().method_12(A_0, A_1, A_2, true);
+	}
+
+	internal IWindowBounds ShowExplorerTypeWithOptions(object A_0, System.Type A_1, DialogArgs A_2)
+	{
+		return GetExplorers().method_13(A_0, A_1, A_2);
+	}
+
+	internal IWindowBounds ShowChartExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
+	{
+		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		return ShowExplorerWithOptions(A_0, "ChartExplorer", args);
+	}
+
+	internal IWindowBounds ShowRangeExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
+	{
+		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		return ShowExplorerWithOptions(A_0, "RangeExplorer", args);
+	}
+
+	internal IWindowBounds ShowShapeExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
+	{
+		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		return ShowExplorerWithOptions(A_0, "ShapeExplorer", args);
+	}
+
+	internal IWindowBounds ShowWorkbookExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
+	{
+		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		return ShowExplorerWithOptions(A_0, "WorkbookExplorer", args);
+	}
+
+	internal IWorkbookForm GetHostFor(object A_0)
+	{
+		if (HasDialogService())
+		{
+			return GetDialogService().Wrap(A_0);
+		}
+		return null;
+	}
+
+	internal IWorkbookForm GetHostForPair(object A_0, object A_1)
+	{
+		if (HasDialogService())
+		{
+			return GetDialogService().WrapPair(A_0, A_1);
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Returns true when A_0 is not in the set, since there is nothing to close. In the save
+	/// prompts, Checkbox cancels the close, Textbox saves first and closes only if the save
+	/// succeeds, and any other answer closes without saving.
+	/// </summary>
+	internal bool CloseWorkbook(IWorkbook A_0)
+	{
+		AcquireLock();
+		bool result;
+		try
+		{
+			bool flag = true;
+			if (GetWorkbooks().Contains(A_0))
+			{
+				if (IsValidationEnabled())
+				{
+					// When IsSuppressed is set, an unmodified workbook closes without any prompt.
+					// Otherwise the user is always warned that the workbook will be removed.
+					if (IsSuppressed())
+					{
+						if (A_0.IsModified)
+						{
+							string text = "Do you want to save the changes to " + A_0.FullName + "?";
+							ShapeKind enum48 = PromptUser(text, ResolveMode.Partial);
+							ShapeKind enum49 = enum48;
+							if (enum49 != ShapeKind.Checkbox)
+							{
+								if (enum49 == ShapeKind.Textbox)
+								{
+									flag = SaveWorkbook(A_0, false, false);
+								}
+							}
+							else
+							{
+								flag = false;
+							}
+						}
+					}
+					else if (A_0.IsModified)
+					{
+						string text2 = "This workbook will be permanently removed from the workbook set.\r\nDo you want to save the changes to " + A_0.FullName + "?";
+						ShapeKind enum48 = PromptUser(text2, ResolveMode.Partial);
+						ShapeKind enum49 = enum48;
+						if (enum49 != ShapeKind.Checkbox)
+						{
+							if (enum49 == ShapeKind.Textbox)
+							{
+								flag = SaveWorkbook(A_0, false, false);
+							}
+						}
+						else
+						{
+							flag = false;
+						}
+					}
+					else
+					{
+						flag = (PromptUser("This workbook will be permanently removed from the workbook set.", ResolveMode.Exact) == ShapeKind.Button);
+					}
+				}
+				if (flag)
+				{
+					flag = GetCommandManager().Execute(new WorkbookCommand.CloseWorkbookCommand(A_0));
+				}
+			}
+			result = flag;
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+		return result;
+	}
+
+	internal WorkbookSetCommand.AddWorkbookCommand SaveWorkbookAs(string A_0, out bool A_1)
+	{
+		WorkbookSetCommand.AddWorkbookCommand @class = new WorkbookSetCommand.AddWorkbookCommand(GetWorkbookSet(), A_0);
+		A_1 = GetCommandManager().Execute(@class);
+		if (A_1)
+		{
+			if (@class.HasFileName() && @class.HasWorkbook() && IsHosted())
+			{
+				GetHost().imethod_16();
+			}
+		}
+		else if (@class.IsMissingFile() && IsHosted())
+		{
+			GetHost().imethod_22(A_0);
+		}
+		return @class;
+	}
+
+	/// <summary>
+	/// A password-protected file is recognised only because the exception message equals the
+	/// settings' message text. Any other failure is rethrown to the caller.
+	/// </summary>
+	internal IWorkbook OpenWorkbook(string A_0)
+	{
+		try
+		{
+			GetWorkbooks().Open(A_0);
+		}
+		catch (System.Exception ex)
+		{
+			if (string.Equals(ex.Message, GetCalculationSettings().string_6))
+			{
+				// The path is stored because the password callback receives only the password and
+				// must know which file to open again.
+				this.pendingOpenPath = A_0;
+				string text;
+				try
+				{
+					text = Path.GetFileName(A_0);
+				}
+				catch
+				{
+					text = null;
+				}
+				if (string.IsNullOrEmpty(text))
+				{
+					text = "protected workbook";
+				}
+				else
+				{
+					text = "'" + text + "'";
+				}
+				string text2;
+				// Returns null when the user cancels or no dialog service is available. The
+				// callback sets Cancel when opening with a password fails, which lets the dialog
+				// ask again.
+				if (PromptPassword(new PasswordRequestHandler(OpenWithPassword), "&Password to open " + text + ":", false, out text2) != ShapeKind.Button)
+				{
+					return null;
+				}
+			}
+			else
+			{
+				throw ex;
+			}
+		}
+		// This assumes the workbook just opened is the last one in the collection.
+		return this.GetWorkbooks()[this.GetWorkbooks().Count - 1];
+	}
+
+	private void OpenWithPassword(object sender, PasswordEventArgs e)
+	{
+		try
+		{
+			GetWorkbooks().Open(pendingOpenPath, e.ReadPassword());
+		}
+		catch (System.Exception)
+		{
+			e.Cancel = true;
+		}
+	}
+
+	internal bool SaveWorkbook(IWorkbook workbook, bool allowSaveAs, bool showMsgsIfReadOnly)
+	{
+		// A direct save as Excel8 is attempted only when Save As is not allowed and the helper
+		// accepts the workbook. Every other case goes through the save dialog, and only a Button
+		// answer counts as saved.
+		if (!allowSaveAs && RangeHelper.smethod_53(workbook))
+		{
+			return GetCommandManager().Execute(new WorkbookCommand.SaveWorkbookCommand(workbook, FileFormat.Excel8, null, false));
+		}
+		WorkbookHolder @class = new WorkbookHolder();
+		@class.WriteWorkbook(workbook);
+		@class.WriteChanged(showMsgsIfReadOnly);
+		return RequestValidation(@class) == ShapeKind.Button;
+	}
+
+	internal bool SaveWorkbookLocked(IWorkbook workbook, bool allowSaveAs, bool showMsgsIfReadOnly)
+	{
+		AcquireLock();
+		try
+		{
+			return SaveWorkbook(workbook, allowSaveAs, showMsgsIfReadOnly);
+		}
+		finally
+		{
+			ReleaseLock5();
+		}
+	}
+}

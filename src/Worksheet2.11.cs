@@ -1,0 +1,1164 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using SpreadsheetGear;
+using SpreadsheetGear.Advanced.Cells;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrintable, IWorksheet, ISheet, IValues, ITabStyle, ITab
+{
+    private static IndexAction indexAction = new IndexAction(smethod_15);
+    private static RangeMap[] emptyColumnMaps = new RangeMap[0];
+
+    private bool TryExtendSharedFormula(RunStore.RangeCursor A_0, int A_1, int A_2, int A_3, out int A_4, out int A_5, RowState[] A_6, int A_7, int A_8, int A_9)
+    {
+        // Grows a shared-formula block from the anchor cell (row A_1, column A_2) down and then
+        // right, as long as the adjacent cells hold the same formula node instance. Returns true
+        // only when the block covers at least A_8 cells; on false both outputs equal the anchor.
+        int boundsIndex = A_0.method_13();
+        RunStore.RunBounds[] bounds = method_108().method_78();
+        FormulaNodes.FormulaNode formula = bounds[boundsIndex].method_37();
+        int boundEnd = bounds[boundsIndex].int_8;
+        // Extension is tried only when the setting in class1348_0.bool_3 is off, and only if the
+        // current run reaches past the anchor row or the formula node is used more than once. A
+        // single-use, single-row node has nothing to share.
+        if (!class1348_0.bool_3 && (A_1 < boundEnd || formula.GetUseCount() > 1u))
+        {
+            RunStore store = bounds[boundsIndex].class1256_0;
+            RunStore.RunSpec spec = store.struct18_0.gparam_0[A_6[A_2].int_2];
+            int limit = Math.Min(A_3, spec.method_9());
+            // Caps the height so the block never exceeds A_9 cells. For example, with A_9 = 255
+            // and A_1 = 10, the limit becomes 264 at most.
+            if (limit - A_1 >= A_9)
+            {
+                limit = A_1 + A_9 - 1;
+            }
+            int lastRow;
+            // Walks down through consecutive runs that reference the same formula node, stopping
+            // at the first row that holds a different node or at the limit.
+            while (true)
+            {
+                lastRow = Math.Min(limit, boundEnd);
+                if (lastRow == limit)
+                {
+                    break;
+                }
+                boundsIndex = store.struct16_1.gparam_1[spec.int_2 + (lastRow + 1 - spec.int_0)].method_21();
+                if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
+                {
+                    break;
+                }
+                boundEnd = bounds[boundsIndex].int_8;
+            }
+            int lastColumn = A_2;
+            RunStore.RunCursor cursor = default(RunStore.RunCursor);
+            // Widens one column at a time. The loop stops before the area would reach A_9 cells,
+            // or when the next column is still covered by an earlier shared block (its int_1 is at
+            // or past the anchor row).
+            for (; lastColumn + 1 < A_6.Length; lastColumn++)
+            {
+                if ((lastColumn - A_2 + 2) * (lastRow - A_1 + 1) >= A_9 || A_6[lastColumn + 1].int_1 >= A_1)
+                {
+                    break;
+                }
+                store = class1256_0[lastColumn + 1];
+                cursor.method_6(store, ref A_6[lastColumn + 1].int_2, A_1);
+                // A neighbouring column can join only if it holds a formula run (const_1) at the
+                // anchor row, and that run reaches at least to lastRow.
+                if (cursor.enum170_0 != RunStore.RunKind.const_1)
+                {
+                    break;
+                }
+                spec = store.struct18_0.gparam_0[cursor.int_2];
+                if (spec.method_9() < lastRow)
+                {
+                    break;
+                }
+                int scanRow = A_1;
+                // Every row of the candidate column, from A_1 to lastRow, must hold the identical
+                // node. scanRow stops short of lastRow + 1 when a different node appears.
+                while (true)
+                {
+                    boundsIndex = store.struct16_1.gparam_1[spec.int_2 + (scanRow - spec.int_0)].method_21();
+                    if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
+                    {
+                        break;
+                    }
+                    scanRow = bounds[boundsIndex].int_8 + 1;
+                    if (scanRow > lastRow)
+                    {
+                        break;
+                    }
+                }
+                if (scanRow <= lastRow)
+                {
+                    break;
+                }
+            }
+            // Rejects blocks smaller than A_8 cells. WriteSheetData passes 2, so a lone cell is
+            // never written as shared.
+            if ((lastRow - A_1 + 1) * (lastColumn - A_2 + 1) >= A_8)
+            {
+                A_4 = lastRow;
+                A_5 = lastColumn;
+                // Records the block on each covered column so later rows emit only the "t"/"si"
+                // reference: int_1 is the last covered row, int_0 is the shared index, and short_0
+                // is the first column.
+                for (int i = A_2; i <= lastColumn; i++)
+                {
+                    A_6[i].int_1 = lastRow;
+                    A_6[i].int_0 = A_7;
+                    A_6[i].short_0 = (short)A_2;
+                }
+                return true;
+            }
+        }
+        A_4 = A_1;
+        A_5 = A_2;
+        return false;
+    }
+
+    internal void WriteSheetData(ElementWriter2 A_0)
+    {
+        RowState[] states = new RowState[class1256_0.Length];
+        // When class1348_0.bool_2 is set, the step is so large that lastWritten + step never
+        // equals the current index, so every row and cell gets an explicit "r". Otherwise "r" is
+        // written only when an index is skipped.
+        int addressStep = class1348_0.bool_2 ? 1073741823 : 1;
+        for (int i = 0; i < states.Length; i++)
+        {
+            // -1 means that no shared block covers the column yet, so any row is past it.
+            states[i].int_1 = -1;
+        }
+        int sharedIndex = 0;
+        XmlWriter writer = A_0.method_3();
+        writer.WriteStartElement("sheetData");
+        FormulaNodes.ResultWriter result = new FormulaNodes.ResultWriter();
+        // Bit 0x100 is masked out of row flags before comparison, both here and for each row, so
+        // that bit alone never forces a row to be written.
+        RowFlags defaultRowFlags = (RowFlags)(ushort)(struct8_2.GetDefaultValue() & 0xFEFF);
+        int lastRowWritten = -1;
+        int firstColumn = struct96_3.FirstColumn();
+        int lastColumn = struct96_3.LastColumn();
+        RunStore.RunCursor cursor = default(RunStore.RunCursor);
+        RunStore.RangeCursor rangeCursor = RunStore.RangeCursor.smethod_0();
+        int nextDataRow = struct96_3.Top();
+        int nextSpanRow = nextDataRow;
+        int dataFirstColumn = 1;
+        int dataLastColumn = 0;
+        CellIndex spans = default(CellIndex);
+        spans.method_24(false, 16383);
+        // Rows run 0 to 1048575, one past the largest row index.
+        for (int row = 0; row < 1048576; row++)
+        {
+            if (row >= nextDataRow)
+            {
+                SortRowRange(ref firstColumn, ref lastColumn, ref nextDataRow, ref dataFirstColumn, ref dataLastColumn, row);
+            }
+            if (row >= nextSpanRow)
+            {
+                MarkRowSpans(firstColumn, lastColumn, ref nextSpanRow, ref spans, row);
+            }
+            int column = dataFirstColumn;
+            int endColumn = dataLastColumn;
+            int height = struct8_3.GetValue(row);
+            RowFlags rowFlags = (RowFlags)(ushort)(struct8_2.GetValue(row) & 0xFEFF);
+            CellFormat2 rowStyle = struct10_2.method_1(row);
+            // A row style equal to the column default adds nothing, but only if no column carries
+            // its own style.
+            if (column > endColumn && ReferenceEquals(rowStyle, struct10_1.DefaultValue()) && struct10_1.IsEmpty())
+            {
+                rowStyle = null;
+            }
+            if (column > endColumn && ((rowFlags & RowFlags.flag_3) == 0 || height == struct8_3.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
+            {
+                // Skips a whole stretch of empty rows at once by jumping to the nearest point
+                // where data, row style, flags or height can change. The -1 is there because the
+                // loop will increment.
+                row = ArrayUtil.smethod_3(nextDataRow, struct10_2.NextBoundary(row), struct8_2.NextBoundary(row), struct8_3.NextBoundary(row)) - 1;
+                continue;
+            }
+            writer.WriteStartElement("row");
+            if (lastRowWritten + addressStep != row)
+            {
+                A_0.method_20("r", row + 1);
+            }
+            lastRowWritten = row;
+            // Height is written when it differs from the default, or when either flag set carries
+            // CustomWidthFlag.
+            if (height != struct8_3.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
+            {
+                A_0.method_22("ht", height / 20d);
+            }
+            if ((rowFlags & RowFlags.flag_1) != 0)
+            {
+                A_0.method_15("hidden", true);
+            }
+            if ((rowFlags & RowFlags.flag_3) != 0)
+            {
+                A_0.method_15("customHeight", true);
+            }
+            if ((rowFlags & RowFlags.flag_0) != 0)
+            {
+                // The low three bits of the flags hold the outline level, 0 to 7.
+                A_0.method_20("outlineLevel", (int)rowFlags & 7);
+            }
+            if ((rowFlags & RowFlags.flag_2) != 0)
+            {
+                A_0.method_15("collapsed", true);
+            }
+            if ((rowFlags & RowFlags.flag_4) != 0)
+            {
+                A_0.method_15("thickTop", true);
+            }
+            if ((rowFlags & RowFlags.flag_5) != 0)
+            {
+                A_0.method_15("thickBot", true);
+            }
+            if (rowStyle != null)
+            {
+                // "s" is written only for a non-zero style index, but customFormat is set for any
+                // row style.
+                if (rowStyle.method_1() != 0)
+                {
+                    A_0.method_20("s", rowStyle.method_8());
+                }
+                A_0.method_15("customFormat", true);
+            }
+            int lastColumnWritten = -1;
+            CellFormat2 cellStyle = null;
+            for (; column <= endColumn; column++)
+            {
+                int searchEnd;
+                // Columns past the formula/value stores have no stored value. They fall through to
+                // the style-only search below.
+                if (column < states.Length)
+                {
+                    RunStore store = class1256_0[column];
+                    cursor.method_6(store, ref states[column].int_2, row);
+                    if (cursor.enum170_0 != RunStore.RunKind.const_4)
+                    {
+                        if (cursor.enum170_0 == RunStore.RunKind.const_1)
+                        {
+                            rangeCursor.method_7(store, ref cursor);
+                        }
+                        cellStyle = GetCellAt(row, column);
+                        writer.WriteStartElement("c");
+                        if (lastColumnWritten + addressStep != column)
+                        {
+                            writer.WriteAttributeString("r", class1348_0.GetAddress(row, column));
+                        }
+                        lastColumnWritten = column;
+                        int styleIndex = cellStyle.method_8();
+                        if (styleIndex != 0)
+                        {
+                            A_0.method_20("s", styleIndex);
+                        }
+                        store.struct18_0.gparam_0[cursor.int_2].method_36(store, row, result, false);
+                        switch (result.GetKind())
+                        {
+                            case FormulaNodes.ArgumentKind.Number2:
+                                break;
+
+                            case FormulaNodes.ArgumentKind.Name2:
+                                // A string result is a shared-string reference ("s") for a
+                                // constant, but an inline formula string ("str") for a formula
+                                // cell.
+                                writer.WriteAttributeString("t", cursor.enum170_0 != RunStore.RunKind.const_1 ? "s" : "str");
+                                break;
+
+                            case FormulaNodes.ArgumentKind.Boolean:
+                                writer.WriteAttributeString("t", "b");
+                                break;
+
+                            default:
+                                writer.WriteAttributeString("t", "e");
+                                break;
+                        }
+                        if (cursor.enum170_0 == RunStore.RunKind.const_1)
+                        {
+                            FormulaNodes.FormulaNode formula = rangeCursor.method_84();
+                            // Marks the formula for always-calculate if it is unevaluated, or if
+                            // either of the cursor checks reports so.
+                            bool alwaysCalculate = formula.IsUnevaluated() | rangeCursor.method_73().method_16() | rangeCursor.method_71();
+                            if (formula.IsRange())
+                            {
+                                CellRange arrayBounds = formula.GetBounds();
+                                // Array and data-table formulas are written only at their top-left
+                                // cell. Other cells in the range get at most a bare ca marker, or
+                                // nothing.
+                                if (arrayBounds.Top() == row && arrayBounds.FirstColumn() == column)
+                                {
+                                    A_0.method_46("f");
+                                    A_0.method_27("t", "array");
+                                    if (alwaysCalculate)
+                                    {
+                                        A_0.method_15("aca", true);
+                                    }
+                                    A_0.method_26("ref", class1348_0.method_23(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
+                                    if (alwaysCalculate)
+                                    {
+                                        A_0.method_15("ca", true);
+                                    }
+                                    class1348_0.struct98_1.method_16(0);
+                                    rangeCursor.method_69(ref class1348_0.class724_0.Context.struct84_0, ref class1348_0.struct98_1, ReferenceStyle.A1, false);
+                                    A_0.method_7(ref class1348_0.struct98_1, 1);
+                                    A_0.method_59();
+                                }
+                                else if (alwaysCalculate)
+                                {
+                                    A_0.method_46("f");
+                                    A_0.method_15("ca", true);
+                                    A_0.method_59();
+                                }
+                            }
+                            else if (formula.IsMultiCell())
+                            {
+                                FormulaNodes.CellRangeNode table = (FormulaNodes.CellRangeNode)formula;
+                                CellRange tableBounds = table.GetBounds2();
+                                int tableRow = tableBounds.Top();
+                                int tableColumn = tableBounds.FirstColumn();
+                                if (tableRow == row && tableColumn == column)
+                                {
+                                    A_0.method_46("f");
+                                    A_0.method_27("t", "dataTable");
+                                    if (alwaysCalculate)
+                                    {
+                                        A_0.method_15("aca", true);
+                                    }
+                                    A_0.method_26("ref", class1348_0.method_23(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
+                                    // The table is treated as two-dimensional only when both
+                                    // IsWholeRow and IsRightBounded hold, and only then is r2
+                                    // written.
+                                    bool twoDimensional = table.IsWholeRow() & table.IsRightBounded();
+                                    A_0.method_15("dt2D", twoDimensional);
+                                    A_0.method_15("dtr", table.IsWholeRow());
+                                    if (table.startInvalid)
+                                    {
+                                        A_0.method_15("del1", true);
+                                    }
+                                    if (table.endInvalid)
+                                    {
+                                        A_0.method_15("del2", true);
+                                    }
+                                    A_0.method_24("r1", table.GetTopLeft());
+                                    if (twoDimensional)
+                                    {
+                                        A_0.method_24("r2", table.GetBottomRight());
+                                    }
+                                    if (alwaysCalculate)
+                                    {
+                                        A_0.method_15("ca", true);
+                                    }
+                                    A_0.method_59();
+                                }
+                            }
+                            else
+                            {
+                                A_0.method_46("f");
+                                if (alwaysCalculate)
+                                {
+                                    A_0.method_15("ca", true);
+                                }
+                                // If the column is not covered by a shared block at this row, the
+                                // full formula text is written, possibly opening a new shared
+                                // block. Otherwise only the reference to the covering block is
+                                // written.
+                                if (states[column].int_1 < row)
+                                {
+                                    int sharedLastRow;
+                                    int sharedLastColumn;
+                                    // 1048575 is the last row index. 2 is the minimum block size
+                                    // and 255 is the maximum, both measured in cells.
+                                    if (!rangeCursor.method_84().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, 1048575, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
+                                    {
+                                        A_0.method_27("t", "shared");
+                                        A_0.method_20("si", sharedIndex);
+                                        A_0.method_26("ref", class1348_0.method_23(row, column, sharedLastRow, sharedLastColumn));
+                                        // The index is incremented only after the value has been
+                                        // used, so shared indexes run 0, 1, 2 in document order.
+                                        sharedIndex++;
+                                    }
+                                    class1348_0.struct98_1.method_16(0);
+                                    rangeCursor.method_69(ref class1348_0.class724_0.Context.struct84_0, ref class1348_0.struct98_1, ReferenceStyle.A1, false);
+                                    A_0.method_7(ref class1348_0.struct98_1, 1);
+                                }
+                                else
+                                {
+                                    A_0.method_27("t", "shared");
+                                    A_0.method_20("si", states[column].int_0);
+                                }
+                                A_0.method_59();
+                            }
+                        }
+                        switch (result.method_17())
+                        {
+                            case FormulaNodes.ArgumentKind.Number2:
+                                A_0.method_57("v", result.double_0);
+                                break;
+
+                            case FormulaNodes.ArgumentKind.Name2:
+                                if (cursor.enum170_0 != RunStore.RunKind.const_1)
+                                {
+                                    writer.WriteStartElement("v");
+                                    // Constant strings are written as their shared-string table
+                                    // index.
+                                    writer.WriteValue(A_0.method_2().method_30(store.struct16_2.gparam_1[cursor.int_1]));
+                                    writer.WriteEndElement();
+                                }
+                                else
+                                {
+                                    A_0.method_52("v", ref result.struct98_0);
+                                }
+                                break;
+
+                            case FormulaNodes.ArgumentKind.Boolean:
+                                writer.WriteElementString("v", result.method_12() ? "1" : "0");
+                                break;
+
+                            case FormulaNodes.ArgumentKind.ErrorValue:
+                                writer.WriteElementString("v", method_136().method_51(result.method_0()));
+                                break;
+                        }
+                        writer.WriteEndElement();
+                        continue;
+                    }
+                }
+                // Writes style-only cells over the contiguous span that SearchCellForward reports.
+                // When nothing styled is found, it jumps to searchEnd, and the loop's increment
+                // moves past it.
+                cellStyle = SearchCellForward(row, column, out searchEnd, ref spans);
+                if (cellStyle != null)
+                {
+                    while (true)
+                    {
+                        writer.WriteStartElement("c");
+                        if (lastColumnWritten + addressStep != column)
+                        {
+                            writer.WriteAttributeString("r", class1348_0.GetAddress(row, column));
+                        }
+                        lastColumnWritten = column;
+                        int styleIndex = cellStyle.method_8();
+                        if (styleIndex != 0)
+                        {
+                            A_0.method_20("s", styleIndex);
+                        }
+                        writer.WriteEndElement();
+                        if (column == searchEnd)
+                        {
+                            break;
+                        }
+                        column++;
+                    }
+                    continue;
+                }
+                column = searchEnd;
+            }
+            writer.WriteEndElement();
+        }
+        writer.WriteEndElement();
+    }
+
+    private void SortRowRange(ref int A_0, ref int A_1, ref int A_2, ref int A_3, ref int A_4, int A_5)
+    {
+        A_2 = 1048576;
+        A_3 = A_0;
+        A_4 = A_1;
+        while (true)
+        {
+            if (A_3 > A_4)
+            {
+                return;
+            }
+            if (HasDataAt(A_5, A_3))
+            {
+                break;
+            }
+            A_3 = A_3 + 1;
+            // Leading empty columns are trimmed from the shared bounds too, so they stay excluded
+            // for later rows.
+            A_0 = A_3;
+        }
+        while (A_4 > A_3 && !HasDataAt(A_5, A_4))
+        {
+            A_4 = A_4 - 1;
+            A_1 = A_4;
+        }
+        // This second pass narrows only the per-row window, not A_0/A_1.
+        while (A_3 <= A_4 && !TryGetNextChange(A_5, A_3, ref A_2))
+        {
+            A_3 = A_3 + 1;
+        }
+        if (A_3 > A_4)
+        {
+            return;
+        }
+        while (A_4 > A_3 && !TryGetNextChange(A_5, A_4, ref A_2))
+        {
+            A_4 = A_4 - 1;
+        }
+    }
+
+    private void MarkRowSpans(int A_0, int A_1, ref int A_2, ref CellIndex A_3, int A_4)
+    {
+        A_3.method_10();
+        A_2 = 1048576;
+        int spanStart = int.MaxValue;
+        // The scan stops at the last column that has any storage, or at A_1 + 1 if that comes
+        // first.
+        int limit = Math.Max(struct10_0.Length, class1256_0.Length);
+        if (A_1 + 1 < limit)
+        {
+            limit = A_1 + 1;
+        }
+        int column = A_0;
+        while (true)
+        {
+            bool hasContent = false;
+            if (column < struct10_0.Length)
+            {
+                int start;
+                int end;
+                CellFormat2 style;
+                struct10_0[column].TryGetRange(A_4, out start, out end, out style);
+                hasContent = style != null;
+                if (end + 1 < A_2)
+                {
+                    A_2 = end + 1;
+                }
+            }
+            if (column < class1256_0.Length)
+            {
+                int next;
+                hasContent |= class1256_0[column].method_43(A_4, out next);
+                if (next < A_2)
+                {
+                    A_2 = next;
+                }
+            }
+            if (hasContent)
+            {
+                if (spanStart > column)
+                {
+                    spanStart = column;
+                }
+                column++;
+                continue;
+            }
+            // A span is closed at the first column without content. Spans are flushed only on
+            // empty columns, so the scan runs one past the data to close the final span.
+            if (spanStart < column)
+            {
+                A_3.method_33(spanStart, column - 1, true);
+                spanStart = int.MaxValue;
+            }
+            if (++column > limit)
+            {
+                break;
+            }
+        }
+    }
+
+    internal void SetCellStyle(int A_0, int A_1, CellFormat2 A_2)
+    {
+        if (A_1 >= struct10_0.Length)
+        {
+            if (A_2 == null)
+            {
+                return;
+            }
+            GrowColumns(A_1);
+        }
+        struct10_0[A_1].method_2(A_0, A_2);
+    }
+
+    internal void SetCellStyleRange(int A_0, int A_1, int A_2, CellFormat2 A_3)
+    {
+        if (A_1 >= struct10_0.Length)
+        {
+            if (A_3 == null)
+            {
+                return;
+            }
+            GrowColumns(A_1);
+        }
+        struct10_0[A_1].SetRange(A_0, A_2, A_3);
+    }
+
+    internal void SetColumnStyleRange(int A_0, int A_1, int A_2, int A_3, CellFormat2 A_4)
+    {
+        if (A_3 >= struct10_0.Length)
+        {
+            if (A_4 != null)
+            {
+                GrowColumns(A_3);
+            }
+            else
+            {
+                // Clearing past the allocated columns touches only the existing ones.
+                A_3 = struct10_0.Length - 1;
+            }
+        }
+        for (; A_1 <= A_3; A_1++)
+        {
+            struct10_0[A_1].SetRange(A_0, A_2, A_4);
+        }
+    }
+
+    internal void SetEffectiveCellStyle(int A_0, int A_1, CellFormat2 A_2)
+    {
+        CellFormat2 inherited = struct10_2.method_1(A_0);
+        if (inherited == null)
+        {
+            inherited = struct10_1.method_1(A_1);
+        }
+        SetCellStyle(A_0, A_1, !ReferenceEquals(A_2, inherited) ? A_2 : null);
+    }
+
+    internal static ErrorCode ToErrorCode(ValueError A_0)
+    {
+        switch (A_0)
+        {
+            case ValueError.Null:
+                return ErrorCode.const_0;
+            case ValueError.Div0:
+                return ErrorCode.const_1;
+            case ValueError.Value:
+                return ErrorCode.const_2;
+            case ValueError.Ref:
+                return ErrorCode.const_3;
+            case ValueError.Name:
+                return ErrorCode.const_4;
+            case ValueError.Num:
+                return ErrorCode.const_5;
+            case ValueError.NA:
+                return ErrorCode.const_6;
+            // Unknown error values map to the same code as NA.
+            default:
+                return ErrorCode.const_6;
+        }
+    }
+
+    private void EnsureColumn(int A_0)
+    {
+        if (A_0 >= struct10_0.Length)
+        {
+            GrowColumns(A_0);
+        }
+    }
+
+    private CharBuffer.TextRun[] GetRowSpans(int A_0, int A_1)
+    {
+        if (A_1 < class1256_0.Length)
+        {
+            return class1256_0[A_1].method_128(A_0);
+        }
+        return null;
+    }
+
+    private void GrowColumns(int A_0)
+    {
+        // The new length is computed by WorksheetBase.smethod_3 from the requested column, the
+        // current length and int_1, capped at 16384. New columns start with the default style over
+        // rows 0 to 1048575.
+        RangeMap[] columns = new RangeMap[WorksheetBase.smethod_3(A_0, struct10_0.Length, int_1, 16384)];
+        ArrayUtil.smethod_8(struct10_0, columns, struct10_0.Length);
+        for (int i = struct10_0.Length; i < columns.Length; i++)
+        {
+            columns[i].Initialize(class720_0.method_70(), null, 1048575);
+        }
+        struct10_0 = columns;
+    }
+
+    internal ChartAdapter GetOrCreateChart()
+    {
+        DrawingTypes.ShapeImpl.ShapeCollection collection = GetShapes();
+        // The count is read from the shapes field, while the collection is read from GetShapes().
+        // A default 320 x 240 chart is added at the origin when there are none.
+        if (shapes.Count == 0)
+        {
+            collection.AddChart(0d, 0d, 320d, 240d);
+        }
+        return (ChartAdapter)collection[0].Chart;
+    }
+
+    internal void MarkRecalcPending()
+    {
+        recalcPending = true;
+    }
+
+    private bool IsFlag0Set()
+    {
+        return (enum128_0 & SheetStateFlags.flag_0) != 0;
+    }
+
+    private void SetFlag0()
+    {
+        enum128_0 |= SheetStateFlags.flag_0;
+    }
+
+    private void ResetStateFlags()
+    {
+        // Resetting sets both flags, not clears them.
+        enum128_0 = SheetStateFlags.flag_0 | SheetStateFlags.flag_1;
+    }
+
+    private void ClearFlag0()
+    {
+        enum128_0 &= ~SheetStateFlags.flag_0;
+    }
+
+    private bool IsFlag1Set()
+    {
+        return (enum128_0 & SheetStateFlags.flag_1) != 0;
+    }
+
+    private void SetFlag1()
+    {
+        enum128_0 |= SheetStateFlags.flag_1;
+    }
+
+    private void ClearFlag1()
+    {
+        enum128_0 &= ~SheetStateFlags.flag_1;
+    }
+
+    internal CellRange UsedRange()
+    {
+        return struct96_2;
+    }
+
+    internal int ObjectCount()
+    {
+        return ConditionalFormats.method_36();
+    }
+
+    internal bool ContainsShape(DrawingTypes.ShapeImpl A_0)
+    {
+        return DataValidations.TryMatchShape(A_0);
+    }
+
+    internal void RenderDrawings(IShapeLayout A_0, ViewMetrics A_1, ref CellRange A_2)
+    {
+        if (shapes != null)
+        {
+            // Widens the redraw bounds to cover every merged area that overlaps the requested
+            // range, so shapes anchored in those areas are included.
+            CellRange bounds = A_2;
+            for (int i = 0; i < mergedAreaCount; i++)
+            {
+                if (A_2.OverlapsRange(struct96_0[i]))
+                {
+                    bounds.GrowToInclude(struct96_0[i]);
+                }
+            }
+            // isLoading stays true only for the duration of the shapes call.
+            isLoading = true;
+            bool showDrawings = class720_0.DisplayDrawingObjects != DisplayDrawingObjects.Hide;
+            shapes.method_15(A_0, A_1, showDrawings, ref A_2, ref bounds);
+            isLoading = false;
+        }
+    }
+
+    int IKeyedSet<Worksheet2>.GetBaseHashCode()
+    {
+        return base.GetHashCode();
+    }
+
+    bool IKeyedSet<Worksheet2>.IsEquivalentTo(Worksheet2 A_0)
+    {
+        return method_100(A_0);
+    }
+
+    private void RenderDrawingObjects(ElementWriter2 A_0)
+    {
+        DrawingTypes.ShapeImpl.ShapeCollection.Class1371.smethod_1(shapes, A_0);
+    }
+
+    internal class CsvFile
+    {
+        private static System.Collections.Generic.Dictionary<char, byte> cp1252Map;
+
+        internal static void ParseCsv(Worksheet2 A_0, CsvSource A_1, char A_2)
+        {
+            int row = 0;
+            int column = 0;
+            CharBuffer text = A_0.class1348_0.struct98_1;
+            text.method_16(0);
+            bool atBeginning = false;
+            bool atStart = false;
+            int ch;
+            do
+            {
+                ch = A_1.Read();
+                if (ch == -1 || ch == 10 || ch == 13 || ch == A_2)
+                {
+                    // A non-empty field beyond the last row, any field two rows past it, or a
+                    // column beyond 16383 aborts with an IOException.
+                    if (row > 1048575 && text.method_15() != 0 || row > 1048576 || column > 16383)
+                    {
+                        throw new IOException("File too big.");
+                    }
+                    if (text.method_15() != 0)
+                    {
+                        // A leading apostrophe goes through method_99 instead of normal entry
+                        // parsing.
+                        if (text.method_0(0) == '\'')
+                        {
+                            A_0.method_99(row, column, ref text);
+                        }
+                        else
+                        {
+                            bool added;
+                            A_0.TrySetEntry(row, column, text, ReferenceStyle.A1, atBeginning, atStart, out added, false);
+                        }
+                    }
+                    text.method_16(0);
+                    atBeginning = false;
+                    atStart = false;
+                    if (ch == A_2)
+                    {
+                        column++;
+                    }
+                    if (ch == 13 || ch == 10)
+                    {
+                        row++;
+                        column = 0;
+                        if (ch == 13 && A_1.method_1() == 10)
+                        {
+                            A_1.Read();
+                        }
+                    }
+                }
+                else if (ch == 34 && text.method_13())
+                {
+                    while (true)
+                    {
+                        ch = A_1.Read();
+                        if (ch == 34)
+                        {
+                            if (A_1.method_1() != 34)
+                            {
+                                break;
+                            }
+                            A_1.Read();
+                        }
+                        // Fields are truncated at 32767 characters. NUL characters are dropped,
+                        // and so is CR inside quotes. The -1 that ends the input is also appended
+                        // before the loop stops.
+                        if (text.method_15() < 32767 && ch != 0 && ch != 13)
+                        {
+                            CharBuffer.smethod_15((char)ch, ref atBeginning, ref atStart);
+                            text.method_18((char)ch);
+                        }
+                        if (ch == -1)
+                        {
+                            break;
+                        }
+                    }
+                }
+                else if (text.method_15() < 32767 && ch != 0)
+                {
+                    CharBuffer.smethod_15((char)ch, ref atBeginning, ref atStart);
+                    text.method_18((char)ch);
+                }
+            }
+            while (ch >= 0);
+        }
+
+        private static System.Collections.Generic.Dictionary<char, byte> GetCp1252Map()
+        {
+            if (cp1252Map == null)
+            {
+                cp1252Map = new System.Collections.Generic.Dictionary<char, byte>(27)
+                {
+                    { 'Œ', 0x8c },
+                    { 'œ', 156 },
+                    { 'Š', 0x8a },
+                    { 'š', 0x9a },
+                    { 'Ÿ', 0x9f },
+                    { 'Ž', 0x8e },
+                    { 'ž', 0x9e },
+                    { 'ƒ', 0x83 },
+                    { 'ˆ', 0x88 },
+                    { '˜', 0x98 },
+                    { '–', 150 },
+                    { '—', 0x97 },
+                    { '‘', 0x91 },
+                    { '’', 0x92 },
+                    { '‚', 130 },
+                    { '“', 0x93 },
+                    { '”', 0x94 },
+                    { '„', 0x84 },
+                    { '†', 0x86 },
+                    { '‡', 0x87 },
+                    { '•', 0x95 },
+                    { '…', 0x85 },
+                    { '‰', 0x89 },
+                    { '‹', 0x8b },
+                    { '›', 0x9b },
+                    { '€', 0x80 },
+                    { '™', 0x99 }
+                };
+            }
+            return cp1252Map;
+        }
+
+        internal static void SaveCsv(Worksheet2 A_0, CellArea A_1, Stream A_2, Encoding A_3, bool A_4, char A_5)
+        {
+            int firstRow;
+            int firstColumn;
+            int lastRow;
+            int lastColumn;
+            if (A_1 == null)
+            {
+                A_0.RecalculateUsedRange();
+                firstRow = A_0.struct96_2.struct95_0.method_13();
+                firstColumn = A_0.struct96_2.struct95_0.method_3();
+                lastRow = A_0.struct96_2.struct95_1.method_13();
+                lastColumn = A_0.struct96_2.struct95_1.method_3();
+            }
+            else
+            {
+                firstRow = A_1.Row;
+                firstColumn = A_1.Column;
+                lastRow = firstRow + A_1.RowCount - 1;
+                lastColumn = firstColumn + A_1.ColumnCount - 1;
+            }
+            CalcEngine engine = A_0.method_107().method_56();
+            char[] chars = new char[1];
+            byte[] buffer = new byte[4];
+            Encoder encoder = (A_3 != null) ? A_3.GetEncoder() : null;
+            // EF BB BF is the UTF-8 byte order mark.
+            if (A_4)
+            {
+                A_2.WriteByte((byte)239);
+                A_2.WriteByte((byte)187);
+                A_2.WriteByte((byte)191);
+            }
+            // method_150 is paired with method_143 in the finally block, so it is undone even if
+            // writing fails.
+            engine.Context.struct84_0.method_150();
+            try
+            {
+                FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
+                int row = firstRow;
+                while (true)
+                {
+                    int column = firstColumn;
+                    while (true)
+                    {
+                        if (A_0.method_30(row, column, value, true))
+                        {
+                            A_0.GetCellAt(row, column).method_29().method_18(A_0.method_107(), value, ref A_0.method_108().struct2_0, 10, A_0.method_106().DisplayZeros);
+                            CharBuffer text = A_0.class1348_0.struct2_0.method_10();
+                            char[] textChars = text.method_9();
+                            int length = text.method_15();
+                            bool quoted = false;
+                            // The text is read from index 1 to length. A field is quoted if it
+                            // contains a tab, CR, LF, quote, comma or Arabic comma.
+                            for (int i = 1; i <= length; i++)
+                            {
+                                char c = textChars[i];
+                                if (c == '\t' || c == '\n' || c == '\r' || c == '"' || c == ',' || c == '،')
+                                {
+                                    A_2.WriteByte((byte)34);
+                                    quoted = true;
+                                    break;
+                                }
+                            }
+                            for (int j = 1; j <= length; j++)
+                            {
+                                char ch = textChars[j];
+                                // Below 0x80 the characters are written as raw bytes. 0x80 to 0xFF
+                                // is written raw only in single-byte mode; higher characters go
+                                // through the code-page map, or through the encoder when A_4 is
+                                // set.
+                                if (ch >= '\x0080' && (ch >= '\x0100' || A_4))
+                                {
+                                    if (!A_4)
+                                    {
+                                        byte code;
+                                        if (!GetCp1252Map().TryGetValue(ch, out code))
+                                        {
+                                            code = 0x3f;
+                                        }
+                                        A_2.WriteByte(code);
+                                    }
+                                    else
+                                    {
+                                        chars[0] = ch;
+                                        // A_4 true is the only path here that uses the encoder,
+                                        // which is null only when A_3 is null.
+                                        int count = encoder.GetBytes(chars, 0, 1, buffer, 0, true);
+                                        A_2.Write(buffer, 0, count);
+                                    }
+                                }
+                                else if (ch == '"')
+                                {
+                                    A_2.WriteByte((byte)34);
+                                    A_2.WriteByte((byte)34);
+                                }
+                                else
+                                {
+                                    A_2.WriteByte((byte)ch);
+                                }
+                            }
+                            if (quoted)
+                            {
+                                A_2.WriteByte((byte)34);
+                            }
+                        }
+                        // The delimiter is written between cells, never after the last one. Each
+                        // row ends with CRLF.
+                        if (++column > lastColumn)
+                        {
+                            break;
+                        }
+                        A_2.WriteByte((byte)A_5);
+                    }
+                    A_2.WriteByte((byte)13);
+                    A_2.WriteByte((byte)10);
+                    if (++row > lastRow)
+                    {
+                        break;
+                    }
+                }
+            }
+            finally
+            {
+                engine.Context.struct84_0.method_143();
+            }
+        }
+    }
+
+    internal partial class ArrayFormulaLoader : IAutoFilter
+    {
+        private Worksheet2 worksheet;
+        private CellRange filterRange;
+        private FilterColumn.FilterColumnList filterColumns;
+
+        internal ArrayFormulaLoader(Worksheet2 A_0, CellRange A_1)
+        {
+            this.worksheet = A_0;
+            this.filterRange = A_1;
+            int count = A_1.ColumnCount();
+            this.filterColumns = new FilterColumn.FilterColumnList(count);
+            for (int i = 0; i < count; i++)
+            {
+                this.filterColumns.Add(new FilterColumn(this, i));
+            }
+        }
+
+        internal int GetFirstRow()
+        {
+            return this.filterRange.Top();
+        }
+
+        internal int GetLastColumn()
+        {
+            // Bottom is returned despite the method name.
+            return this.filterRange.Bottom();
+        }
+
+        internal ArrayFormulaLoader(Worksheet2 A_0, ArrayFormulaLoader A_1) : this(A_0, A_1.filterRange)
+        {
+            for (int i = 0; i < this.filterColumns.Count; i++)
+            {
+                this.filterColumns[i].method_10(A_1.filterColumns[i]);
+            }
+        }
+
+        internal bool IsShapeFiltered(DrawingTypes.ShapeImpl A_0)
+        {
+            FilterColumn column = method_10(A_0.method_35().method_10());
+            return column != null && column.method_0(A_0);
+        }
+
+        private bool TryGetFilteredRange(int A_0, int A_1, int A_2, int A_3, out int A_4, out int A_5)
+        {
+            if ((A_0 <= this.filterRange.Top()) && (A_2 >= this.filterRange.Bottom()))
+            {
+                if (A_1 < this.filterRange.FirstColumn())
+                {
+                    A_1 = this.filterRange.FirstColumn();
+                }
+                if (A_1 <= this.filterRange.LastColumn())
+                {
+                    if (A_3 > this.filterRange.LastColumn())
+                    {
+                        A_3 = this.filterRange.LastColumn();
+                    }
+                    A_4 = A_1 - this.filterRange.FirstColumn();
+                    A_5 = (A_3 - A_1) + 1;
+                    if (A_5 > 0)
+                    {
+                        return true;
+                    }
+                }
+            }
+            A_5 = 0;
+            A_4 = 0;
+            return false;
+        }
+
+        private bool TryGetFilterRowSpan(int A_0, int A_1, int A_2, int A_3, out int A_4, out int A_5)
+        {
+            // Succeeds only when A_1 lies strictly after the first filter column. The count is not
+            // clipped.
+            if ((((A_0 <= this.filterRange.Top()) && (A_2 >= this.filterRange.Bottom())) && (A_1 > this.filterRange.FirstColumn())) && (A_1 <= this.filterRange.LastColumn()))
+            {
+                A_4 = A_1 - this.filterRange.FirstColumn();
+                A_5 = (A_3 - A_1) + 1;
+                return true;
+            }
+            A_5 = 0;
+            A_4 = 0;
+            return false;
+        }
+
+        internal bool IsCellFiltered(int A_0, int A_1)
+        {
+            return A_0 == this.filterRange.Top() && this.filterRange.ContainsColumn(A_1) && this.filterColumns[A_1 - this.filterRange.FirstColumn()].method_8();
+        }
+
+        internal void ApplyFilterChange(int A_0, int A_1, int A_2, int A_3, int A_4, int A_5)
+        {
+            // A non-zero A_4 or A_5 marks a row or column shift, whose effect extends to the sheet
+            // edge.
+            int lastRow = (A_4 != 0) ? 1048575 : A_2;
+            int lastColumn = (A_5 != 0) ? 16383 : A_3;
+            if (this.filterRange.Overlaps(A_0, A_1, lastRow, lastColumn))
+            {
+                int index;
+                int count;
+                if ((A_5 != 0) && this.TryGetFilteredRange(A_0, A_1, A_2, A_3, out index, out count))
+                {
+                    // Deleted filter columns are notified, removed, and the following columns are
+                    // renumbered to their new positions.
+                    for (int i = 0; i < count; i++)
+                    {
+                        this.filterColumns[index + i].method_18(true);
+                    }
+                    this.filterColumns.RemoveRange(index, count);
+                    for (; index < this.filterColumns.Count; index++)
+                    {
+                        this.filterColumns[index].method_2(index);
+                    }
+                    if (this.worksheet.IsRecalcPending)
+                    {
+                        this.worksheet.method_78();
+                        // All data is shown when the recalculation clears the pending state.
+                        if (!this.worksheet.IsRecalcPending)
+                        {
+                            ShowAllData();
+                        }
+                    }
+                }
+                this.filterRange.RemoveArea(A_0, A_1, A_2, A_3);
+                this.filterRange.AdjustForCellShift(A_0, A_1, lastRow, lastColumn, A_4, A_5);
+                this.worksheet.SetFlag1();
+            }
+        }
+    }
+}

@@ -1,0 +1,1130 @@
+using System;
+using System.Security.Permissions;
+using System.Text;
+
+internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, SpreadsheetGear.IPrintable, SpreadsheetGear.IWorksheet, SpreadsheetGear.ISheet, SpreadsheetGear.Advanced.Cells.IValues, ITabStyle, SpreadsheetGear.ITab {
+    internal partial struct RefBounds {
+        /// <summary>
+        /// Text sits in the shared byte table, one byte per char when compact and two bytes
+        /// little-endian otherwise. A wide char 0x263A is held as 0x3A then 0x26. Length and
+        /// compactness must both match before any byte is read.
+        /// </summary>
+        internal bool MatchesString(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4) {
+            if (Length != A_2.method_15() || IsCompact != A_3) {
+                return false;
+            }
+            // Extra runs take part in equality only when the stored side has them. A candidate
+            // with runs never matches a stored string without runs, and the reverse.
+            if (!HasDependents) {
+                if (A_4 != null) {
+                    return false;
+                }
+            } else {
+                if (A_4 == null) {
+                    return false;
+                }
+                if (!CharBuffer.TextRun.DependentHasher.smethod_1(A_0.GetExtraRuns(A_1), A_4)) {
+                    return false;
+                }
+            }
+            byte[] array = A_0.GetByteTable();
+            if (A_3) {
+                for (int i = 0; i < Length; i++) {
+                    if (array[DataOffset + i] != A_2.method_0(i)) {
+                        return false;
+                    }
+                }
+                return true;
+            }
+            for (int j = 0; j < Length; j++) {
+                if ((ushort)(array[DataOffset + j * 2] | (array[DataOffset + j * 2 + 1] << 8)) != A_2.method_0(j)) {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Two stored strings are equal only with the same length, compactness and run presence.
+        /// </summary>
+        internal bool IsEqualTo(SharedStringTable A_0, int A_1, ref RefBounds A_2, SharedStringTable A_3, int A_4) {
+            if (Length != A_2.Length || IsCompact != A_2.IsCompact || HasDependents != A_2.HasDependents) {
+                return false;
+            }
+            // Within one table, only identical offsets count as equal; the bytes are not compared.
+            if (A_0 == A_3) {
+                if (DataOffset != A_2.DataOffset) {
+                    return false;
+                }
+            } else if (!TextAndByteHelpers.RangeBytesEqual(A_0.GetByteTable(), DataOffset, A_3.GetByteTable(), A_2.DataOffset, IsCompact ? Length : (Length * 2))) {
+                return false;
+            }
+            if (HasDependents && !CharBuffer.TextRun.DependentHasher.smethod_1(A_0.GetExtraRuns(A_1), A_3.GetExtraRuns(A_4))) {
+                return false;
+            }
+            return true;
+        }
+
+        internal CharBuffer.TextRun[] GetRuns(SharedStringTable A_0, int A_1) {
+            if (!HasDependents) {
+                return null;
+            }
+            return A_0.GetExtraRuns(A_1);
+        }
+
+        internal bool Relate(SharedStringTable A_0, ref CalcEngine.EvalState A_1, ref CalcEngine.CriteriaMatch A_2) {
+            return A_2.MatchesSheetValue(A_0, ref A_1, ref this);
+        }
+
+        /// <summary>
+        /// The length is held as a ushort, so the text must be at most 65535 chars. Compact storage
+        /// keeps only the low byte of each char, so A_3 may be true only when every char fits in a
+        /// byte.
+        /// </summary>
+        internal void Store(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4, int A_5) {
+            IsCompact = A_3;
+            SheetIndex = A_5;
+            Length = (ushort)A_2.method_15();
+            // Empty text reserves no bytes and keeps its previous DataOffset; the copy loops then
+            // write nothing.
+            if (Length != 0) {
+                DataOffset = A_0.LookupValue(A_3 ? Length : (Length * 2));
+            }
+            HasDependents = false;
+            if (A_4 != null) {
+                HasDependents = true;
+                A_0.AddExtraRuns(A_1, A_4);
+            }
+            // The table is fetched after the reservation, so the writes land in the array that
+            // holds the new offset.
+            byte[] array = A_0.GetByteTable();
+            if (A_3) {
+                for (int i = 0; i < Length; i++) {
+                    array[DataOffset + i] = (byte)A_2.method_0(i);
+                }
+            } else {
+                for (int j = 0; j < Length; j++) {
+                    array[DataOffset + j * 2] = (byte)A_2.method_0(j);
+                    array[DataOffset + j * 2 + 1] = (byte)(A_2.method_0(j) >> 8);
+                }
+            }
+        }
+
+        internal void CopyFrom(SharedStringTable A_0, int A_1, ref RefBounds A_2, SharedStringTable A_3, CharBuffer.TextRun[] A_4, int A_5) {
+            IsCompact = A_2.IsCompact;
+            SheetIndex = A_5;
+            // Same sizing as Store: num becomes the byte count, doubled for wide text. With length
+            // 0, zero bytes are copied and DataOffset is left as it was.
+            int num = A_2.GetLength();
+            Length = (ushort)num;
+            if (num != 0) {
+                if (!IsCompact) {
+                    num *= 2;
+                }
+                DataOffset = A_0.LookupValue(num);
+            }
+            HasDependents = false;
+            if (A_4 != null) {
+                HasDependents = true;
+                A_0.AddExtraRuns(A_1, A_4);
+            }
+            ArrayUtil.CopyBytesAt(A_3.GetByteTable(), A_2.DataOffset, A_0.GetByteTable(), DataOffset, num);
+        }
+    }
+    internal partial struct ResultSlot {
+        /// <summary>
+        /// Kinds as read by this struct: NoBorder is empty and reads as number 0. Thin is a number
+        /// in Number. Thick is logical, Medium is text at string index get_IntegerValue, Dotted is
+        /// the empty string, and Double is an error.
+        /// </summary>
+        internal double Number;
+
+        private int NodeIndex;
+
+        private byte FlagBits;
+
+        private byte Extra;
+
+        internal SpreadsheetGear.ValueError GetError(ref RunStore.RangeCursor A_0) {
+            EnsureCalculated(A_0.method_63(), A_0.method_55());
+            if (Kind() != FilterKind.Double) {
+                return SpreadsheetGear.ValueError.None;
+            }
+            return ErrorValue();
+        }
+
+        /// <summary>
+        /// The result is built in a buffer owned by the workbook and reset first. It must be copied
+        /// out before another formatting call reuses it.
+        /// </summary>
+        internal string GetFormula(ref RunStore.RangeCursor A_0) {
+            WorkbookContext workbook = A_0.method_76().workbookSet;
+            workbook.struct98_2.method_16(0);
+            Format(workbook, ref workbook.calcEngine.Context.struct84_0, A_0.method_55(), ref workbook.struct98_2, workbook.GetReferenceStyle(), false);
+            return workbook.struct98_2.ToString();
+        }
+
+        internal bool GetLogical(ref RunStore.RangeCursor A_0) {
+            EnsureCalculated(A_0.method_63(), A_0.method_55());
+            if (Kind() != FilterKind.Thick) {
+                return false;
+            }
+            return LogicalValue();
+        }
+
+        /// <summary>
+        /// An empty cell reads as 0.0. Text, logical and error give NaN, so callers must test for
+        /// NaN rather than compare with 0.
+        /// </summary>
+        internal double GetNumber(ref RunStore.RangeCursor A_0) {
+            EnsureCalculated(A_0.method_63(), A_0.method_55());
+            switch (Kind()) {
+                case FilterKind.Thin:
+                    return NumberValue();
+                case FilterKind.NoBorder:
+                    return 0.0;
+                default:
+                    return double.NaN;
+            }
+        }
+
+        /// <summary>
+        /// Returns null for non-text kinds and "" for the empty-string kind, so the two can be told
+        /// apart.
+        /// </summary>
+        internal string GetTextValue(ref RunStore.RangeCursor A_0) {
+            EnsureCalculated(A_0.method_63(), A_0.method_55());
+            switch (Kind()) {
+                case FilterKind.Medium:
+                    return GetStringTableOf(A_0.method_76())[get_IntegerValue()].ToString();
+                case FilterKind.Dotted:
+                    return "";
+            }
+            return null;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        private int GetStringIndex() {
+            // Non-text kinds also return 0, so a 0 result alone does not prove the slot holds
+            // text.
+            if (Kind() != FilterKind.Medium) {
+                return 0;
+            }
+            return get_IntegerValue();
+        }
+
+        private CharBuffer[] GetStringTable(WorkbookContext A_0) {
+            return GetSheet(A_0).class578_0.Slots();
+        }
+
+        private CharBuffer[] GetStringTableOf(Worksheet2 A_0) {
+            return A_0.class578_0.Slots();
+        }
+
+        private SlotPool<CharBuffer> GetStringStoreOf(Worksheet2 A_0) {
+            return A_0.class578_0;
+        }
+
+        internal SpreadsheetGear.Advanced.Cells.ValueType GetValueType(WorkbookContext A_0, int A_1) {
+            EnsureCalculated(A_0, A_1);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                case FilterKind.Thin:
+                    return SpreadsheetGear.Advanced.Cells.ValueType.Number;
+                case FilterKind.Thick:
+                    return SpreadsheetGear.Advanced.Cells.ValueType.Logical;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    return SpreadsheetGear.Advanced.Cells.ValueType.Text;
+                default:
+                    return SpreadsheetGear.Advanced.Cells.ValueType.Error;
+            }
+        }
+
+        internal SpreadsheetGear.ValueType GetPublicValueType(WorkbookContext A_0, int A_1) {
+            EnsureCalculated(A_0, A_1);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                case FilterKind.Thin:
+                    return SpreadsheetGear.ValueType.Number;
+                case FilterKind.Thick:
+                    return SpreadsheetGear.ValueType.Logical;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    return SpreadsheetGear.ValueType.Text;
+                default:
+                    return SpreadsheetGear.ValueType.Error;
+            }
+        }
+
+        internal void GetFormulaInto(ref RunStore.RangeCursor A_0, StringBuilder A_1) {
+            WorkbookContext workbook = A_0.method_76().workbookSet;
+            workbook.struct98_2.method_16(0);
+            Format(A_0.method_63(), ref workbook.calcEngine.Context.struct84_0, A_0.method_55(), ref workbook.struct98_2, workbook.GetReferenceStyle(), false);
+            workbook.struct98_2.method_67(A_1);
+        }
+
+        /// <summary>
+        /// The builder is cleared first and stays empty for every kind but Medium, including the
+        /// empty-string kind.
+        /// </summary>
+        internal void GetTextInto(ref RunStore.RangeCursor A_0, StringBuilder A_1, int A_2) {
+            EnsureCalculated(A_0.method_63(), A_2);
+            A_1.Length = 0;
+            if (Kind() == FilterKind.Medium) {
+                GetStringTableOf(A_0.method_76())[get_IntegerValue()].method_67(A_1);
+            }
+        }
+
+        /// <summary>
+        /// Number and Extra start at 0. FlagBits starts at 2 only when the sheet's ShowFlagA is on.
+        /// </summary>
+        internal void Initialize(Worksheet2 A_0, int A_1) {
+            NodeIndex = A_1;
+            Number = 0.0;
+            FlagBits = (byte)(A_0.ShowFlagA() ? 2 : 0);
+            Extra = 0;
+        }
+
+        /// <summary>
+        /// A fresh node is allocated and set up to cover the single row A_1.
+        /// </summary>
+        internal void InitializeFrom(RunStore A_0, int A_1, FormulaNodes.FormulaNode A_2) {
+            WorkbookContext workbook = A_0.Tables();
+            NodeIndex = workbook.struct71_0.method_0();
+            workbook.GetStyleTables()[NodeIndex].method_0(A_0, A_1, A_1, -1, A_2);
+            Number = 0.0;
+            FlagBits = (byte)(A_0.calculator.ShowFlagA() ? 2 : 0);
+            Extra = 0;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal SpreadsheetGear.ValueError ErrorValue() {
+            return get_Error();
+        }
+
+        internal void SetError(WorkbookContext A_0, SpreadsheetGear.ValueError A_1) {
+            SetKind(A_0, FilterKind.Double);
+            set_Error(A_1);
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsLogicalValue() {
+            return get_HasPrimaryFlag();
+        }
+
+        internal void Unlink(WorkbookContext A_0) {
+            A_0.GetStyleTables()[GetNodeIndex()].method_48(GetNodeIndex());
+        }
+
+        /// <summary>
+        /// The dirty flag is held only while ReadCoordinate runs. If that call throws, the flag
+        /// stays set.
+        /// </summary>
+        internal void Visit(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1) {
+            SetDirtyFlag();
+            A_1.ReadCoordinate(ref A_0, ref this);
+            ClearDirtyFlag();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal ResultSlot.CellFlags GetFlags2() {
+            return (ResultSlot.CellFlags)FlagBits;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal int GetNodeIndex() {
+            return NodeIndex;
+        }
+
+        /// <summary>
+        /// Stored kinds add to the count on their new node; inline kinds do not.
+        /// </summary>
+        internal void SetNodeIndex(RunStore.RunBounds[] A_0, int A_1) {
+            NodeIndex = A_1;
+            if (IsStored()) {
+                A_0[A_1].method_62();
+            }
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsStored() {
+            // Relies on the FilterKind order: NoBorder and Thin are the only kinds at or below
+            // Thin. Reordering the enum changes IsStored, IsInline and the node counts kept by
+            // SetNodeIndex, Detach, Fill and ReplaceRange.
+            return Kind() > FilterKind.Thin;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsInline() {
+            return Kind() <= FilterKind.Thin;
+        }
+
+        internal int GetBlockLength(WorkbookContext A_0) {
+            return A_0.GetStyleTables()[NodeIndex].method_43();
+        }
+
+        internal void Accept(ref CalcEngine.EvalState A_0) {
+            A_0.get_Formula().method_69()[NodeIndex].method_37().ReadCoordinate(ref A_0, ref this);
+        }
+
+        internal FormulaNodes.FormulaNode GetNode(WorkbookContext A_0) {
+            return A_0.GetStyleTables()[GetNodeIndex()].method_37();
+        }
+
+        /// <summary>
+        /// When the node reports method_42 (the value IsShared returns), the formula is replaced on
+        /// that node directly. Otherwise row A_1 is moved into a new node of its own, which takes
+        /// the formula and this slot's NodeIndex.
+        /// </summary>
+        internal void Detach(WorkbookContext A_0, int A_1, FormulaNodes.FormulaNode A_2) {
+            int num = GetNodeIndex();
+            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            if (array[num].method_42()) {
+                array[num].method_38(A_2);
+                array[num].method_48(num);
+                return;
+            }
+            int num2 = A_0.struct71_0.method_0();
+            // The table is read again after allocating a node, because the allocation may replace
+            // the array. Earlier references into it must not be reused.
+            array = A_0.GetStyleTables();
+            array[num2].method_0(array[num].rowBlocks, A_1, A_1, -1, A_2);
+            if (IsStored()) {
+                array[num2].method_62();
+            }
+            NodeIndex = num2;
+            A_2.AddRef();
+            array[num].method_12(num, A_1);
+            array = A_0.GetStyleTables();
+            Rebalance(array, num2, num, true, true);
+        }
+
+        internal int Fill(WorkbookContext A_0, ResultSlot[] A_1, int A_2, int A_3, int A_4, FormulaNodes.FormulaNode A_5) {
+            int num = GetNodeIndex();
+            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            // When the node spans exactly the requested rows, the formula is swapped in place and
+            // no node is allocated.
+            if (array[num].int_7 == A_3 && array[num].method_49() == A_4) {
+                array[num].method_38(A_5);
+                array[num].method_48(num);
+            } else {
+                // Clamp the request to the rows left in the old node from A_3 on. For a node over
+                // rows 10..19, A_3 = 15 and A_4 = 10, only 5 rows (15..19) are covered. The
+                // clamped count is returned so the caller can advance and call again for the rest.
+                int num2 = array[num].int_8 - A_3 + 1;
+                if (A_4 > num2) {
+                    A_4 = num2;
+                }
+                int num3 = A_0.struct71_0.method_0();
+                array = A_0.GetStyleTables();
+                array[num3].method_0(array[num].rowBlocks, A_3, A_3 + A_4 - 1, -1, A_5);
+                A_5.AddRef();
+                array[num].method_13(num, A_3, A_3 + A_4 - 1);
+                array = A_0.GetStyleTables();
+                // Every slot in the covered run must point at the new node. Only stored
+                // (non-inline) kinds add to its count, matching SetNodeIndex.
+                for (int i = 0; i < A_4; i++) {
+                    A_1[A_2 + i].NodeIndex = num3;
+                    if (A_1[A_2 + i].IsStored()) {
+                        array[num3].method_62();
+                    }
+                }
+                Rebalance(array, num3, num, true, true);
+            }
+            return A_4;
+        }
+
+        internal int ReplaceRange(WorkbookContext A_0, int A_1, int A_2, FormulaNodes.FormulaNode A_3) {
+            int num = GetNodeIndex();
+            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            // Nothing changes when the node already spans exactly A_1..A_1+A_2-1. Unlike Fill, A_2
+            // is not clamped and is returned unchanged.
+            if (array[num].int_7 != A_1 || array[num].method_49() != A_2) {
+                array[num].method_14(num, A_1, A_1 + A_2 - 1);
+                int num2 = A_0.struct71_0.method_0();
+                array = A_0.GetStyleTables();
+                array[num2].method_0(array[num].rowBlocks, A_1, A_1 + A_2 - 1, -1, A_3);
+                // The new node takes over the old node's method_61 state.
+                if (array[num].method_61()) {
+                    array[num2].method_62();
+                }
+                NodeIndex = num2;
+                A_3.AddRef();
+                array[num].method_13(num, A_1, A_1 + A_2 - 1);
+                array = A_0.GetStyleTables();
+                Rebalance(array, num2, num, true, true);
+            }
+            return A_2;
+        }
+
+        /// <summary>
+        /// The new node goes before the old one in block order when it ends before the old one
+        /// starts, and after it otherwise. Nothing is linked when the old node has no block.
+        /// </summary>
+        private void Rebalance(RunStore.RunBounds[] A_0, int A_1, int A_2, bool A_3, bool A_4) {
+            BlockNode node = A_0[A_2].method_35();
+            if (node != null) {
+                if (A_0[A_1].int_8 < A_0[A_2].int_7) {
+                    node.InsertNodeBefore(A_1, A_2, A_3, A_4);
+                } else {
+                    node.InsertNodeAfter(A_1, A_2, A_3, A_4);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only range nodes give const_2, with A_1 set to the negation of method_64. Every other
+        /// node gives const_0 with A_1 false.
+        /// </summary>
+        internal static CalcMode2 ClassifyKind(FormulaNodes.FormulaNode A_0, out bool A_1) {
+            if (A_0.IsRange()) {
+                A_1 = !((FormulaNodes.ArrayProvider)A_0).method_64();
+                return CalcMode2.const_2;
+            }
+            A_1 = false;
+            return CalcMode2.const_0;
+        }
+
+        internal CalcMode2 GetKindOf(WorkbookContext A_0, out bool A_1) {
+            return ClassifyKind(GetNode(A_0), out A_1);
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal FilterKind GetValueKind() {
+            return Kind();
+        }
+
+        internal bool HasDependents(WorkbookContext A_0) {
+            return GetNode(A_0).IsReference();
+        }
+
+        internal void EnsureStart(WorkbookContext A_0, int A_1) {
+            if (!A_0.GetStyleTables()[GetNodeIndex()].method_39(A_1)) {
+                TrimStart(A_0, A_1);
+            }
+        }
+
+        /// <summary>
+        /// The row is carved into its own node only when the node does not report method_42. The
+        /// returned index is NodeIndex, which this call does not change.
+        /// </summary>
+        internal int SplitAt(WorkbookContext A_0, int A_1) {
+            int num = GetNodeIndex();
+            if (!A_0.GetStyleTables()[num].method_42()) {
+                int num2 = A_0.struct71_0.method_0();
+                RunStore.RunBounds[] array = A_0.GetStyleTables();
+                array[num2].method_1(ref array[num], num2, A_1, A_1);
+                array[num].method_12(num, A_1);
+                array = A_0.GetStyleTables();
+                Rebalance(array, num2, num, false, false);
+            }
+            return GetNodeIndex();
+        }
+
+        /// <summary>
+        /// Split the node so that some node starts at row A_1, and return that node's index. The
+        /// new node always takes the shorter side. For rows 0..9 and A_1 = 7, the front part (7) is
+        /// at least the back part (2), so the new node takes 7..9, the old one keeps 0..6, and the
+        /// new index is returned. For A_1 = 2, the new node takes 0..1 and the old one, now 2..9,
+        /// is returned. NodeIndex of this slot is not changed.
+        /// </summary>
+        internal int TrimStart(WorkbookContext A_0, int A_1) {
+            int num = GetNodeIndex();
+            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            if (array[num].int_7 != A_1) {
+                int num2 = A_0.struct71_0.method_0();
+                array = A_0.GetStyleTables();
+                if (A_1 - array[num].int_7 >= array[num].int_8 - A_1) {
+                    array[num2].method_1(ref array[num], num2, A_1, array[num].int_8);
+                    array[num].method_64(A_1 - 1);
+                    if (array[num].method_35() != null) {
+                        array[num].method_35().InsertNodeAfter(num2, num, false, false);
+                    }
+                    return num2;
+                }
+                array[num2].method_1(ref array[num], num2, array[num].int_7, A_1 - 1);
+                array[num].int_7 = A_1;
+                if (array[num].method_35() != null) {
+                    array[num].method_35().InsertNodeBefore(num2, num, false, false);
+                }
+                return num;
+            }
+            return GetNodeIndex();
+        }
+
+        /// <summary>
+        /// Mirror of TrimStart: split so that some node ends at row A_1, and return it. The new
+        /// node again takes the shorter side. For rows 0..9 and A_1 = 6, the new node takes 7..9
+        /// and the old index (0..6) is returned. For A_1 = 1, the new node takes 0..1 and is itself
+        /// returned.
+        /// </summary>
+        internal int TrimEnd(WorkbookContext A_0, int A_1) {
+            int num = GetNodeIndex();
+            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            if (array[num].int_8 != A_1) {
+                int num2;
+                if (A_1 + 1 - array[num].int_7 >= array[num].int_8 - (A_1 + 1)) {
+                    num2 = A_0.struct71_0.method_0();
+                    array = A_0.GetStyleTables();
+                    array[num2].method_1(ref array[num], num2, A_1 + 1, array[num].int_8);
+                    array[num].method_64(A_1);
+                    if (array[num].method_35() != null) {
+                        array[num].method_35().InsertNodeAfter(num2, num, false, false);
+                    }
+                    return num;
+                }
+                int num3 = A_0.struct71_0.method_0();
+                array = A_0.GetStyleTables();
+                array[num3].method_1(ref array[num], num3, array[num].int_7, A_1);
+                array[num].int_7 = A_1 + 1;
+                if (array[num].method_35() != null) {
+                    array[num].method_35().InsertNodeBefore(num3, num, false, false);
+                }
+                return num3;
+            }
+            return GetNodeIndex();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsEmpty() {
+            return Kind() == FilterKind.NoBorder;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsNumeric() {
+            return Kind() == FilterKind.Thin;
+        }
+
+        internal bool IsShared(WorkbookContext A_0) {
+            return A_0.GetStyleTables()[GetNodeIndex()].method_42();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsCalculated() {
+            return (GetFlags() & CellFlags.Tertiary) != 0;
+        }
+
+        /// <summary>
+        /// A collapsed or queued block always counts as volatile. Otherwise the formula node
+        /// decides.
+        /// </summary>
+        internal bool IsVolatile(WorkbookContext A_0) {
+            BlockNode node = GetBlock(A_0);
+            if (!node.IsCollapsed() && !node.IsQueued()) {
+                return GetNode(A_0).IsUnevaluated();
+            }
+            return true;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool LogicalValue() {
+            return get_HasValue();
+        }
+
+        internal void SetLogical(WorkbookContext A_0, bool A_1) {
+            SetKind(A_0, FilterKind.Thick);
+            set_HasValue(A_1);
+        }
+
+        /// <summary>
+        /// Truncates toward zero: 2.9 gives 2 and -2.9 gives -2.
+        /// </summary>
+        [System.Runtime.CompilerServices.SpecialName]
+        internal int GetInteger() {
+            return (int)Number;
+        }
+
+        internal bool IsPresent(WorkbookContext A_0, int A_1) {
+            return A_0.GetStyleTables()[GetNodeIndex()].method_6(A_1);
+        }
+
+        /// <summary>
+        /// True when the row is present, or else when the slot is marked dirty.
+        /// </summary>
+        internal bool IsPresentOrFlagged(WorkbookContext A_0, int A_1) {
+            if (!A_0.GetStyleTables()[GetNodeIndex()].method_6(A_1)) {
+                return IsMarkedDirty();
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Nothing is written unless the row is present. A numeric result of exactly 0.0 leaves
+        /// Number and Extra unchanged.
+        /// </summary>
+        internal void ApplyUpdate(WorkbookContext A_0, FormulaNodes.ResultSink A_1, int A_2) {
+            if (IsPresent(A_0, A_2)) {
+                switch (A_1.method_19()) {
+                    case FormulaNodes.ArgumentKind.Number2: {
+                        double num = A_1.NumericValue;
+                        if (num != 0.0) {
+                            Extra = 1;
+                            Number = num;
+                        }
+                        break;
+                    }
+                    case FormulaNodes.ArgumentKind.Name2:
+                        SetTextValue(GetSheet(A_0), ref A_1.struct98_0);
+                        break;
+                    case FormulaNodes.ArgumentKind.Boolean:
+                        SetLogical(A_0, A_1.method_12());
+                        break;
+                    case FormulaNodes.ArgumentKind.ErrorValue:
+                        SetError(A_0, A_1.method_0());
+                        break;
+                }
+                // A non-root block is refreshed after the write, whatever kind was written.
+                BlockNode node = GetBlock(A_0);
+                if (!node.IsRoot()) {
+                    node.Refresh(true);
+                }
+            }
+            // The sink's method_39 runs whether or not the row was present.
+            A_1.method_39();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal double NumberValue() {
+            return Number;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal bool IsDirty() {
+            return (GetFlags() & CellFlags.Secondary) != 0;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal void SetDirty(bool A_0) {
+            if (A_0) {
+                SetFlags(GetFlags() | CellFlags.Secondary);
+            } else {
+                SetFlags(GetFlags() & ~CellFlags.Secondary);
+            }
+        }
+
+        internal BlockNode GetBlock(WorkbookContext A_0) {
+            return A_0.GetStyleTables()[NodeIndex].method_35();
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        internal FilterKind GetKindNow() {
+            return Kind();
+        }
+
+        /// <summary>
+        /// With A_5 set and a range node, the output is wrapped as "{=...}". For any other node A_5
+        /// is cleared, so no closing brace is added.
+        /// </summary>
+        internal void Format(WorkbookContext A_0, ref CalcEngine.EvalState A_1, int A_2, ref CharBuffer A_3, SpreadsheetGear.ReferenceStyle A_4, bool A_5) {
+            A_3.method_16(0);
+            if (A_5) {
+                if (GetNode(A_0).IsRange()) {
+                    A_3.method_48('{');
+                } else {
+                    A_5 = false;
+                }
+            }
+            A_3.method_18('=');
+            A_0.calcEngine.EvaluateReferenceStyle(ref A_1, new RunStore.RangeCursor(GetOwnerCell(A_0), A_2), GetNode(A_0), A_4, ref A_3);
+            if (A_5) {
+                A_3.method_18('}');
+            }
+        }
+
+        /// <summary>
+        /// An error is recorded in the state before its rank is returned. Empty and the
+        /// empty-string kind both rank 0.
+        /// </summary>
+        internal int GetSortRank(ref CalcEngine.EvalState A_0) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return 0;
+                case FilterKind.Thin:
+                    return FormulaNodes.ResultWriter.DoubleToOrder(ref Number);
+                case FilterKind.Medium:
+                    return FormulaNodes.ResultWriter.StringToOrder(ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                case FilterKind.Thick:
+                    return FormulaNodes.ResultWriter.BoolToOrder(LogicalValue());
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return FormulaNodes.ResultWriter.ErrorToOrder(ErrorValue());
+                case FilterKind.Dotted:
+                    return 0;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Result codes: -2 for number or empty, -1 for text, 1 for error (also recorded in the
+        /// state), and GetInteger less one when A_1 is set for logical.
+        /// </summary>
+        internal int GetSearchRank(ref CalcEngine.EvalState A_0, bool A_1) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                case FilterKind.Thin:
+                    return -2;
+                case FilterKind.Thick:
+                    return GetInteger() - (A_1 ? 1 : 0);
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return 1;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    return -1;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Empty compares as 0: against 5 it gives -1, against -3 it gives 1. Logical gives 2 and
+        /// error gives 3. Text gives 1, the same code as greater.
+        /// </summary>
+        internal int CompareToDouble(ref CalcEngine.EvalState A_0, ref double A_1) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    if (0.0 < A_1) {
+                        return -1;
+                    }
+                    return (0.0 > A_1) ? 1 : 0;
+                case FilterKind.Thin:
+                    return MathHelper.smethod_21(ref Number, ref A_1);
+                case FilterKind.Thick:
+                    return 2;
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return 3;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    return 1;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Same codes as CompareToDouble but without EnsureReady, so the caller must have readied
+        /// the slot.
+        /// </summary>
+        internal int CompareDoubleOrdered(ref CalcEngine.EvalState A_0, ref double A_1) {
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    if (0.0 < A_1) {
+                        return -1;
+                    }
+                    return (0.0 > A_1) ? 1 : 0;
+                case FilterKind.Thin:
+                    return MathHelper.smethod_20(ref Number, ref A_1);
+                case FilterKind.Thick:
+                    return 2;
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return 3;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    return 1;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Number and empty give -1, logical 1, error 2. The empty-string kind compares the shared
+        /// empty buffer with A_1.
+        /// </summary>
+        internal int CompareToRef(ref CalcEngine.EvalState A_0, ref CharBuffer A_1) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                case FilterKind.Thin:
+                    return -1;
+                case FilterKind.Medium:
+                    return A_0.GetWorkbookCalculator().method_17(ref GetStringTable(A_0.Book)[get_IntegerValue()], ref A_1);
+                case FilterKind.Thick:
+                    return 1;
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return 2;
+                case FilterKind.Dotted:
+                    return CharBuffer.struct98_0.method_47(ref A_1);
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// The callee compares from the argument's side, so each result is negated to read as this
+        /// slot against the argument.
+        /// </summary>
+        internal int ApplyVisitorNegated(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return -A_1.ReadLength(ref A_0);
+                case FilterKind.Thin:
+                    return -A_1.ReadNumberCount(ref A_0, ref Number);
+                case FilterKind.Medium:
+                    return -A_1.ReadValueInto(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                case FilterKind.Thick:
+                    return -A_1.ReadCountFlagged(ref A_0, LogicalValue());
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return -1;
+                case FilterKind.Dotted:
+                    return -A_1.ReadValue(ref A_0, CharBuffer.struct98_0);
+                default:
+                    return 0;
+            }
+        }
+
+        internal int ApplyCalculatorNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return -A_1.CompareNumber(ref A_0);
+                case FilterKind.Thin:
+                    return -A_1.CompareDouble(ref A_0, ref Number);
+                case FilterKind.Medium:
+                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                case FilterKind.Thick:
+                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref A_0, ErrorValue());
+                case FilterKind.Dotted:
+                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                default:
+                    return 0;
+            }
+        }
+
+        internal int ApplyComparerNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return -A_1.CompareNumber(ref A_0);
+                case FilterKind.Thin:
+                    return -A_1.CompareDoubleRounded(ref A_0, ref Number);
+                case FilterKind.Medium:
+                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                case FilterKind.Thick:
+                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref A_0, ErrorValue());
+                case FilterKind.Dotted:
+                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Same as ApplyCalculatorNegated but without EnsureReady; the slot must already be ready.
+        /// </summary>
+        internal int ApplyCounterNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return -A_1.CompareNumber(ref A_0);
+                case FilterKind.Thin:
+                    return -A_1.CompareDouble(ref A_0, ref Number);
+                case FilterKind.Medium:
+                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                case FilterKind.Thick:
+                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref A_0, ErrorValue());
+                case FilterKind.Dotted:
+                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Rounded variant of ApplyCounterNegated, also without EnsureReady.
+        /// </summary>
+        internal int ApplyTallyNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return -A_1.CompareNumber(ref A_0);
+                case FilterKind.Thin:
+                    return -A_1.CompareDoubleRounded(ref A_0, ref Number);
+                case FilterKind.Medium:
+                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                case FilterKind.Thick:
+                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref A_0, ErrorValue());
+                case FilterKind.Dotted:
+                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Only numbers give a true sign; text gives 1, logical 2 and error 3.
+        /// </summary>
+        internal int GetSign(ref CalcEngine.EvalState A_0) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    return 0;
+                case FilterKind.Thin:
+                    if (!(Number > 0.0)) {
+                        return (Number < 0.0) ? (-1) : 0;
+                    }
+                    return 1;
+                case FilterKind.Thick:
+                    return 2;
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    return 3;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    return 1;
+                default:
+                    return 0;
+            }
+        }
+
+        internal int IsEmptyStringFlag(ref CalcEngine.EvalState A_0) {
+            EnsureReady(ref A_0);
+            if (Kind() != FilterKind.Dotted) {
+                return 0;
+            }
+            return 1;
+        }
+
+        internal int IsEmptyStringValue() {
+            if (Kind() != FilterKind.Dotted) {
+                return 0;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// When struct49_0.method_0() holds, a logical becomes 1.0 for true and empty for false,
+        /// and text or error become empty. Errors are recorded in the state in either mode.
+        /// </summary>
+        internal void WriteTo(ref CalcEngine.EvalState A_0) {
+            EnsureReady(ref A_0);
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    A_0.WriteEmpty();
+                    break;
+                case FilterKind.Thin:
+                    A_0.WriteNumber(Number);
+                    break;
+                case FilterKind.Thick:
+                    if (A_0.struct49_0.method_0()) {
+                        if (LogicalValue()) {
+                            A_0.WriteNumber(1.0);
+                        } else {
+                            A_0.WriteEmpty();
+                        }
+                    } else {
+                        A_0.WriteBool(LogicalValue());
+                    }
+                    break;
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    if (A_0.struct49_0.method_0()) {
+                        A_0.WriteEmpty();
+                    }
+                    break;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    if (A_0.struct49_0.method_0()) {
+                        A_0.WriteEmpty();
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// For an error, the error is taken from A_1, not from this slot. Text is written out first
+        /// and then passed on as the number A_2 evaluates from A_1.
+        /// </summary>
+        internal void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ArgumentCheckedFunctionBase A_2) {
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    A_2.PutNumber(ref A_0, 0.0);
+                    break;
+                case FilterKind.Thin:
+                    A_2.PutNumber(ref A_0, Number);
+                    break;
+                case FilterKind.Thick:
+                    A_2.PutBoolean(ref A_0, LogicalValue());
+                    break;
+                case FilterKind.Double:
+                    A_0.set_Error(A_1.method_0());
+                    if (A_0.struct49_0.method_0()) {
+                        A_0.WriteEmpty();
+                    }
+                    break;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    WriteValueDirect(ref A_0, A_1);
+                    A_2.PutNumber(ref A_0, A_2.EvaluateNumber(ref A_0, A_1));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Same output as WriteTo without EnsureReady.
+        /// </summary>
+        internal void WriteDirect(ref CalcEngine.EvalState A_0) {
+            switch (Kind()) {
+                case FilterKind.NoBorder:
+                    A_0.WriteEmpty();
+                    break;
+                case FilterKind.Thin:
+                    A_0.WriteNumber(Number);
+                    break;
+                case FilterKind.Thick:
+                    if (A_0.struct49_0.method_0()) {
+                        if (LogicalValue()) {
+                            A_0.WriteNumber(1.0);
+                        } else {
+                            A_0.WriteEmpty();
+                        }
+                    } else {
+                        A_0.WriteBool(LogicalValue());
+                    }
+                    break;
+                case FilterKind.Double:
+                    A_0.set_Error(ErrorValue());
+                    if (A_0.struct49_0.method_0()) {
+                        A_0.WriteEmpty();
+                    }
+                    break;
+                case FilterKind.Medium:
+                case FilterKind.Dotted:
+                    if (A_0.struct49_0.method_0()) {
+                        A_0.WriteEmpty();
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Only numbers and empty cells write anything; other kinds leave the state untouched.
+        /// </summary>
+        internal void WriteNumberOrZero(ref CalcEngine.EvalState A_0) {
+            if (Kind() == FilterKind.Thin) {
+                A_0.struct49_0.method_8(Number);
+            } else if (Kind() == FilterKind.NoBorder) {
+                A_0.struct49_0.method_9();
+            }
+        }
+    }
+}

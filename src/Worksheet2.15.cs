@@ -1,0 +1,1233 @@
+using System;
+using System.Collections.Generic;
+using SpreadsheetGear.Shapes;
+using SpreadsheetGear.Advanced.Cells;
+using SpreadsheetGear.Drawing;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, SpreadsheetGear.IPrintable, SpreadsheetGear.IWorksheet, SpreadsheetGear.ISheet, SpreadsheetGear.Advanced.Cells.IValues, ITabStyle, SpreadsheetGear.ITab {
+	internal partial class DataValidationSet {
+
+		internal  void WriteXml(ElementWriter2 writer)
+		{
+			int total = count;
+			if (total != 0)
+			{
+				writer.WriteStartElement("dataValidations");
+				// The anchor attributes are written only when either anchor is nonzero.
+				if ((anchorRow | anchorCol) != 0)
+				{
+					writer.WriteIntAttribute("xWindow", anchorRow);
+					writer.WriteIntAttribute("yWindow", anchorCol);
+				}
+				writer.WriteIntAttribute("count", total);
+				for (int j = 0; j < total; j++)
+				{
+					items[j].WriteXmlElement(writer);
+				}
+				writer.CloseElement();
+			}
+		}
+
+		internal  void ReadValidation(BiffRecordWriter reader)
+		{
+			if (reader.method_11().IsSupported())
+			{
+				DataValidation validation;
+				validation = new DataValidation(sheet);
+				validation.ReadBinary(reader);
+				// Appends to items; the array must already have room for another entry.
+				items[count++] = validation;
+			}
+		}
+
+		internal  void MergeValidations(System.Collections.Generic.List<DataValidation> validations)
+		{
+			for (int i = validations.Count, j = 0; j < i; j++)
+			{
+				DataValidation validation;
+				validation = validations[j];
+				this.ApplyRange(validation.GetRanges());
+				DataValidation existing;
+				// GetOrAddItem may return an existing equivalent rule. The incoming ranges are
+				// then merged into that rule instead of being added as a separate one.
+				existing = this.GetOrAddItem(validation);
+				if (existing != validation)
+				{
+					existing.CopyRangesFrom(validation);
+				}
+				existing.RefreshPromptShape();
+			}
+		}
+
+		internal  void CollectValidations(CellArea area, ref System.Collections.Generic.List<DataValidation> result)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				items[i].AddCopyTo(area, ref result);
+			}
+		}
+
+		internal  void UpdatePromptShape(bool deleteShape)
+		{
+			if (count != 0)
+			{
+				ColumnOutline outline = sheet.OutlineSettings;
+				SpreadsheetGear.IRange range;
+				range = outline.ActiveCell;
+				int row = range.Row;
+				int column = range.Column;
+
+				DataValidation match = null;
+				// The first list rule with its drop-down shown that covers the active cell wins.
+				for (int k = 0; k < count; k++)
+				{
+					DataValidation candidate = items[k];
+					if (candidate.ContainsPoint(row, column) && candidate.GetValidationType() == SpreadsheetGear.ValidationType.List && candidate.GetShowDropDown())
+					{
+						match = candidate;
+						break;
+					}
+				}
+
+				if (match != null)
+				{
+					double height;
+					double rowHeight;
+					EnsurePromptShape();
+					height = 19;
+					matchedShape.Height = height;
+					rowHeight = sheet.GetColumnWidthPoints(row);
+					double top;
+					// The drop-down is 19 points high, one point below the row top, or
+					// bottom-aligned in a taller row. For a row at 30 that is 15 high, max(31, 26)
+					// = 31. For a row 40 high it is max(31, 51) = 51.
+					top = outline.RowToPoints(row);
+					matchedShape.Top = System.Math.Max(top + (double)1,
+						top + (double)(rowHeight - height));
+
+					double width;
+					width = 15;
+					matchedShape.Width = width;
+					// The drop-down starts one point right of the active cell's right edge.
+					matchedShape.Left = outline.ColumnToPoints(column + 1) + (double)1;
+
+					ControlEnums control;
+					control = matchedShape.Obj;
+					if (control != null)
+					{
+						bool hasBlankItem;
+						control.SetItemStrings(match.GetListItems(row, column, out hasBlankItem));
+						control.SetItemFormulas(match.FormulaRefs);
+
+						WorkbookContext context;
+						context = sheet.GetWorkbookSet();
+						// The control is linked to an absolute single-cell address of the active
+						// cell.
+						control.LinkToFormula(((SpreadsheetGear.IWorkbookSet)context).GetAddress(row, column, row, column, 0, 0, true, true, true, true, false, context.GetReferenceStyle()), false);
+						matchedShape.imethod_3(ObjectChangeKind.const_7);
+					}
+					matchedShape.PoppedUp = DrawingTypes.ShapeImpl.PopState.const_1;
+					return;
+				}
+			}
+
+			if (!(objectId == -1))
+			{
+				if (matchedShape == null)
+				{
+					matchedShape = sheet.GetShapes().method_30(objectId);
+				}
+				if (matchedShape != null)
+				{
+					if (deleteShape)
+					{
+						matchedShape.Delete();
+						matchedShape = null;
+					}
+					else
+					{
+						matchedShape.Visible = false;
+						matchedShape.PoppedUp = DrawingTypes.ShapeImpl.PopState.const_0;
+					}
+				}
+				// Once no shape is left, the id and anchors go back to -1 and 0 so that no stale
+				// object is written out.
+				if (matchedShape == null)
+				{
+					objectId = -1;
+					DataValidationSet owner;
+					owner = this;
+					anchorCol = 0;
+					owner.anchorRow = 0;
+				}
+			}
+		}
+
+		internal  DrawingTypes.ShapeImpl GetPromptShape()
+		{
+			if (matchedShape != null)
+			{
+				return matchedShape;
+			}
+			// The shape is resolved lazily from the stored id. If that object no longer exists,
+			// the id and anchors are reset.
+			if (objectId != -1)
+			{
+				matchedShape = sheet.GetShapes().method_30(objectId);
+				if (matchedShape != null)
+				{
+					return matchedShape;
+				}
+				objectId = -1;
+				DataValidationSet owner;
+				owner = this;
+				anchorCol = 0;
+				owner.anchorRow = 0;
+			}
+			return null;
+		}
+
+		internal  bool IsPromptShape(IShape shape)
+		{
+			// This also returns true for a null shape while no prompt shape is cached.
+			return shape == matchedShape;
+		}
+
+		private  DrawingTypes.ShapeImpl EnsurePromptShape()
+		{
+			GetPromptShape();
+			if (matchedShape != null)
+			{
+				return matchedShape;
+			}
+			// The new shape's id is recorded so later lookups by id find it.
+			matchedShape = sheet.GetShapes().method_4();
+			objectId = matchedShape.ObjID;
+			return matchedShape;
+		}
+
+		internal  bool AreCellsValid(CellArea area)
+		{
+			int areaCount, index;
+			areaCount = area.AreaCount();
+			for (index = 0; index < areaCount; index++)
+			{
+				CellRange range;
+				range = area.GetArea(index);
+
+				DataValidation validation;
+
+				int j;
+				// Only the first rule containing the range is checked fully. A rule that only
+				// partly overlaps the range must pass for every cell it covers. An area with no
+				// ranges is valid.
+				for (j = 0; j < count; j++)
+				{
+					validation = items[j];
+					if (validation.ContainsRangeOf(range))
+					{
+						if (validation.ContainsCell(range))
+						{
+							if (!sheet.method_66(range, validation))
+							{
+								return false;
+							}
+							break;
+						}
+						if (!validation.CoversAllCells(range))
+						{
+							return false;
+						}
+					}
+				}
+			}
+			return true;
+		}
+
+		internal  void WriteBinary(BiffRecordWriter writer)
+		{
+			if (count != 0)
+			{
+				int blocks;
+				blocks = 0;
+				for (int i = 0; i < count; i++)
+				{
+					// (n + size - 1) / size rounds up, so 0 ranges give 0 blocks, size ranges give
+					// 1 block and size + 1 ranges give 2 blocks.
+					blocks += (items[i].CountRanges() + RecordBlockSize - 1) / RecordBlockSize;
+				}
+				// The header fields are written in record layout order. Each rule's records then
+				// follow.
+				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_40);
+				writer.method_66((ushort)enum134_0);
+				writer.method_60(anchorRow);
+				writer.method_60(anchorCol);
+				writer.method_60(objectId);
+				writer.method_60(blocks);
+				writer.FinishRecord();
+				for (int j = 0; j < count; j++)
+				{
+					items[j].Write(writer);
+				}
+			}
+		}
+
+		internal partial class DataValidation {
+
+			internal  int CachedRow;
+			internal  int CachedColumn;
+			internal  int CacheStamp;
+			internal  bool HasBlankListItem;
+			internal  string[] CachedFormulas;
+			internal  FormulaNodes.ResultSink[] FormulaRefs;
+			/// <summary>
+			/// Packed rule settings. Bits 0-3 hold the validation type, bits 4-6 the alert style,
+			/// bit 7 the strict flag, bit 8 allow-blank, bit 9 is set when the drop-down is hidden
+			/// (inverted), bit 18 show-input, bit 19 show-error and bits 20-23 the operator.
+			/// </summary>
+			private  uint Flags;
+			private  string PromptTitle;
+			private  string ErrorTitle2;
+			private  string Prompt;
+			private  string ErrorMessage2;
+			private  FormulaNodes.FormulaSlot Formula12;
+			private  FormulaNodes.FormulaSlot Formula22;
+			private  RangeSet Ranges;
+			private  Worksheet2 Owner;
+
+			private  FormulaNodes.ResultSink ComparisonValue;
+
+			internal DataValidation(Worksheet2 owner)
+			{
+				Owner = owner;
+				// The limits are the maximum column and row index, in the column-first order
+				// RangeSet uses throughout.
+				Ranges = new RangeSet(16383, 1048575);
+				// Strings start empty, never null, so the Length and Equals calls below are safe
+				// on a new rule.
+				ErrorMessage2 = (ErrorTitle2 = (Prompt = (PromptTitle = "")));
+				Formula12 = new FormulaNodes.FormulaSlot();
+				Formula22 = new FormulaNodes.FormulaSlot();
+			}
+
+			internal DataValidation(Worksheet2 owner, SpreadsheetGear.ValidationType type, SpreadsheetGear.ValidationAlertStyle alertStyle, SpreadsheetGear.ValidationOperator validationOperator, FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2) : this(owner)
+			{
+				// New rules default to allow-blank, show-input and show-error.
+				Flags = 256u | 262144u | 524288u;
+				SetValidationType(type);
+				SetErrorStyle(alertStyle);
+				SetOperator(validationOperator);
+				CalcEngine engine;
+				engine = owner.method_70();
+				Formula12.method_0(engine, formula1);
+				Formula22.method_0(engine, formula2);
+				// This must run after the type and formula1 are set, because it reads both.
+				UpdateListFlag();
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  SpreadsheetGear.ValidationAlertStyle GetErrorStyle()
+			{
+				return (SpreadsheetGear.ValidationAlertStyle)(int)((Flags >> 4) & 7);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetErrorStyle(SpreadsheetGear.ValidationAlertStyle value)
+			{
+				// Only values 0-7 fit the three bits, and the value is not masked.
+				Flags = ((Flags & 0xFFFFFF8F) | ((uint)value << 4));
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  bool GetShowDropDown()
+			{
+				return (Flags & 0x200) == 0;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetShowDropDown(bool value)
+			{
+				if (!value)
+				{
+					Flags |= 512 ;
+				}
+				else
+				{
+					Flags &= 0xFFFFFDFF;
+				}
+				// Drop-down visibility affects the prompt shape, so the sheet is marked.
+				RefreshPromptShape();
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  string GetErrorMessage()
+			{
+				return ErrorMessage2;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetErrorMessage(string value)
+			{
+				ErrorMessage2 = SpreadsheetLimits.ValidateStringLength(value);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  string GetErrorTitle()
+			{
+				return ErrorTitle2;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetErrorTitle(string value)
+			{
+				ErrorTitle2 = SpreadsheetLimits.ValidateStringLength(value);
+			}
+
+			internal  string GetFormula1Text(int row, int column)
+			{
+				return BuildFormulaText(Owner.GetFormatter(), Formula12.method_1(), row, column, false);
+			}
+
+			internal  string GetFormula2Text(int row, int column)
+			{
+				return BuildFormulaText(Owner.GetFormatter(), Formula22.method_1(), row, column, false);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  bool GetAllowBlank()
+			{
+				return (Flags & 0x100) != 0;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetAllowBlank(bool value)
+			{
+				if (value)
+				{
+					Flags |= 256 ;
+				}
+				else
+				{
+					Flags &= 0xFFFFFEFF;
+				}
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  string GetPrompt()
+			{
+				return Prompt;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetPrompt(string value)
+			{
+				Prompt = SpreadsheetLimits.ValidateStringLength(value);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  string GetPromptTitle()
+			{
+				return PromptTitle;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetPromptTitle(string value)
+			{
+				PromptTitle = SpreadsheetLimits.ValidateStringLength(value);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  SpreadsheetGear.ValidationOperator GetOperator()
+			{
+				return (SpreadsheetGear.ValidationOperator)(int)((Flags >> 20) & 15);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetOperator(SpreadsheetGear.ValidationOperator value)
+			{
+				Flags = ((Flags & 0xFF0FFFFF) | ((uint)value << 20));
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  RangeSet GetRanges()
+			{
+				return Ranges;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  bool GetShowErrorMessage()
+			{
+				return (Flags & 0x80000) != 0;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetShowErrorMessage(bool value)
+			{
+				if (value)
+				{
+					Flags |= 524288 ;
+				}
+				else
+				{
+					Flags &= 0xFFF7FFFF;
+				}
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  bool GetShowInputMessage()
+			{
+				return (Flags & 0x40000) != 0;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetShowInputMessage(bool value)
+			{
+				if (value)
+				{
+					Flags |= 262144 ;
+				}
+				else
+				{
+					Flags &= 4294705151u;
+				}
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  bool GetStrictFlag()
+			{
+				return (Flags & 0x80) != 0;
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetStrictFlag(bool value)
+			{
+				if (value)
+				{
+					Flags |= 128 ;
+				}
+				else
+				{
+					Flags &= 4294967167u;
+				}
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  SpreadsheetGear.ValidationType GetValidationType()
+			{
+				return (SpreadsheetGear.ValidationType)(int)(Flags & 15);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  void SetValidationType(SpreadsheetGear.ValidationType value)
+			{
+				// The sheet is marked both before and after the change, because RefreshPromptShape
+				// only acts on list rules. A rule that stops being a list, or becomes one, is
+				// covered both ways.
+				RefreshPromptShape();
+				SetTypeBits(value);
+				RefreshPromptShape();
+			}
+
+			internal void SetTypeBits(SpreadsheetGear.ValidationType value)
+			{
+				Flags = ((Flags & 4294967280u) | (uint)value);
+			}
+
+			[System.Runtime.CompilerServices.SpecialName]
+			internal  bool HasRanges()
+			{
+				return !Ranges.method_0();
+			}
+
+			internal  void ResetExtraFlags()
+			{
+				// Only CacheStamp is cleared; Flags are untouched.
+				CacheStamp = 0;
+			}
+
+			internal  void SetRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			{
+				Ranges.method_2(firstColumn, firstRow, lastColumn, lastRow);
+				RefreshPromptShape();
+			}
+
+			internal  void AddRanges(CellArea area)
+			{
+				Ranges.method_7(area);
+				RefreshPromptShape();
+			}
+
+			internal  void CopyRangesFrom(DataValidation source)
+			{
+				Ranges.method_6(source.Ranges);
+				RefreshPromptShape();
+			}
+
+			internal  void UpdateListFlag()
+			{
+				// The strict flag is set only for list rules whose first formula is a
+				// NumericConstantNode, and is cleared otherwise.
+				this.SetStrictFlag(GetValidationType() == SpreadsheetGear.ValidationType.List && Formula12.method_1() is FormulaNodes.NumericConstantNode);
+			}
+
+			internal  void RefreshPromptShape()
+			{
+				// Only list rules have a drop-down, so other types never mark the sheet.
+				if (GetValidationType() == SpreadsheetGear.ValidationType.List)
+				{
+					Owner.SetFlag0();
+				}
+			}
+
+			internal  void OffsetRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			{
+				Ranges.method_31(firstColumn, firstRow, lastColumn, lastRow);
+				RefreshPromptShape();
+			}
+
+			internal  void SetRanges(RangeSet ranges)
+			{
+				Ranges.method_33(ranges);
+				RefreshPromptShape();
+			}
+
+			internal  bool OverlapsRanges(CellArea area)
+			{
+				return Ranges.method_12(area);
+			}
+
+			internal  bool ContainsCell(CellRange range)
+			{
+				return Ranges.method_11(range);
+			}
+
+			internal  bool ContainsPoint(int row, int column)
+			{
+				return Ranges.method_9(column, row);
+			}
+
+			internal  void CopyFrom(FormulaNodes.ChartEventArgs translator, DataValidation source, bool copyRanges)
+			{
+				Flags = source.Flags;
+				PromptTitle = source.PromptTitle;
+				ErrorTitle2 = source.ErrorTitle2;
+				Prompt = source.Prompt;
+				ErrorMessage2 = source.ErrorMessage2;
+				CalcEngine engine;
+				engine = Owner.method_70();
+				FormulaNodes.FormulaNode formula;
+				formula = source.Formula12.method_1();
+				// A null source formula leaves this slot as it was, without clearing it.
+				if (formula != null)
+				{
+					if (translator != null)
+					{
+						this.Formula12.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.const_1, null, false));
+						translator.method_0().method_87();
+					}
+					else
+					{
+						this.Formula12.method_0(engine, formula);
+					}
+				}
+				formula = source.Formula22.method_1();
+				if (formula != null)
+				{
+					if (translator != null)
+					{
+						this.Formula22.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.const_1, null, false));
+						translator.method_0().method_87();
+					}
+					else
+					{
+						this.Formula22.method_0(engine, formula);
+					}
+				}
+				if (copyRanges)
+				{
+					Ranges.method_13(source.Ranges);
+				}
+				RefreshPromptShape();
+			}
+
+			/// <summary>
+			/// The copy starts with no ranges, and its formula nodes are shared with this rule, not
+			/// translated. Callers add ranges separately.
+			/// </summary>
+			internal  DataValidation Clone()
+			{
+				DataValidation copy;
+				copy = new DataValidation(Owner);
+				copy.Flags = Flags;
+				copy.PromptTitle = PromptTitle;
+				copy.ErrorTitle2 = ErrorTitle2;
+				copy.Prompt = Prompt;
+				copy.ErrorMessage2 = ErrorMessage2;
+				CalcEngine engine;
+				engine = Owner.method_70();
+				copy.Formula12.method_0(engine, Formula12.method_1());
+				copy.Formula22.method_0(engine, Formula22.method_1());
+				copy.RefreshPromptShape();
+				return copy;
+			}
+
+			internal  void ShiftRanges(DataValidation source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
+			{
+				Ranges.method_14(source.Ranges, sourceFirstColumn, sourceFirstRow, sourceLastColumn, sourceLastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
+				RefreshPromptShape();
+			}
+
+			internal  void TransformRanges(int value0, int value1, int value2, int value3, int value4, int value5)
+			{
+				Ranges = Ranges.method_17(value0, value1, value2, value3, value4, value5);
+				RefreshPromptShape();
+			}
+
+			internal  bool IsSameAs(DataValidation other)
+			{
+				// Formulas are compared by reference, and ranges are ignored.
+				return Flags == other.Flags && Formula12.method_1() == other.Formula12.method_1() && Formula22.method_1() == other.Formula22.method_1() && Prompt.Equals(other.Prompt) && PromptTitle.Equals(other.PromptTitle) && ErrorMessage2.Equals(other.ErrorMessage2) && ErrorTitle2.Equals(other.ErrorTitle2);
+			}
+
+			internal  bool MatchesSettings(SpreadsheetGear.ValidationType type, SpreadsheetGear.ValidationAlertStyle alertStyle, SpreadsheetGear.ValidationOperator validationOperator, FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2)
+			{
+				// Allow-blank, the message flags and the message texts are not compared.
+				if (GetValidationType() != type || GetErrorStyle() != alertStyle || GetOperator() != validationOperator || Formula12.method_1() != formula1)
+				{
+					return false;
+				}
+				return Formula22.method_1() == formula2;
+			}
+
+			internal  void SplitByFormula(FormulaNodes.NodeVisitor visitor, ref RangeSet coveredRanges)
+			{
+				FormulaNodes.FormulaNode first;
+				FormulaNodes.FormulaNode second;
+				first = this.Formula12.method_1();
+				second = this.Formula22.method_1();
+				CalcEngine engine;
+				engine = this.Owner.method_70();
+				// A lazy formula can resolve differently from cell to cell, so each column of each
+				// range is walked top-down in runs rather than resolved once for the whole rule.
+				if (((first != null && first.IsLazy()) || (second != null && second.IsLazy())))
+				{
+					RangeSet pending;
+					pending = new RangeSet(16383, 1048575);
+					pending.method_13(this.Ranges);
+					bool saved;
+					saved = false;
+					// On the first call the covered set starts as the whole sheet, with column
+					// limit first and then row limit.
+					if (coveredRanges == null)
+					{
+						coveredRanges = new RangeSet(16383, 1048575);
+						coveredRanges.method_2(0, 0, 16383, 1048575);
+					}
+					else
+					{
+						pending.method_23(coveredRanges);
+					}
+
+					CellRange area;
+
+					RangeSet.RangeEnumerator enumerator;
+					enumerator = new RangeSet.RangeEnumerator(pending);
+					DataValidationSet validations;
+					validations = this.Owner.DataValidations;
+					while (enumerator.method_0())
+					{
+						enumerator.method_2(out area);
+						for (int column = area.FirstColumn(); column <= area.LastColumn(); column++)
+						{
+							int row;
+							row = area.Top();
+							while (row <= area.Bottom())
+							{
+								FormulaNodes.FormulaNode newFirst;
+								FormulaNodes.FormulaNode newSecond;
+								// The second ResolveFormulaRange call takes visitor.int_0 from
+								// this first call as its row count, so the two calls must stay in
+								// this order.
+								newFirst = this.ResolveFormulaRange(first, row, column, area.Bottom() - row + 1, visitor);
+								newSecond = this.ResolveFormulaRange(second, row, column, visitor.int_0, visitor);
+								if (newFirst != first || newSecond != second)
+								{
+									// Undo state is saved once, before the first run that changes,
+									// so the snapshot holds the rule as it was before any split.
+									if (!saved)
+									{
+										this.SaveUndoState();
+										saved = true;
+									}
+
+									DataValidation copy;
+									copy = this.Clone();
+									copy.Formula12.method_0(engine, newFirst);
+									copy.Formula22.method_0(engine, newSecond);
+									// The run is carved out of this rule and given to a clone that
+									// carries the run's own resolved formulas.
+									this.OffsetRange(row, column, row + visitor.int_0 - 1, column);
+									validations.SetItemSpan(copy, row, column, visitor.int_0);
+								}
+								// visitor.int_0 is the length of the run just resolved; it must be
+								// at least 1 or this loop never ends.
+								row += visitor.int_0;
+							}
+						}
+					}
+					coveredRanges.method_33(pending);
+					return;
+				}
+				FormulaNodes.FormulaNode resolvedFirst;
+				FormulaNodes.FormulaNode resolvedSecond;
+				resolvedFirst = this.ResolveFormula(first, visitor);
+				resolvedSecond = this.ResolveFormula(second, visitor);
+				if (first != resolvedFirst || second != resolvedSecond)
+				{
+					SaveUndoState();
+					Formula12.method_0(engine, resolvedFirst);
+					Formula22.method_0(engine, resolvedSecond);
+				}
+			}
+
+			internal  void SaveUndoState()
+			{
+				CellArea.CellRangeSegment handler;
+				// With no change handler, nothing is recorded.
+				handler = Owner.class1348_0.GetChangeHandler();
+				if (handler != null)
+				{
+					DataValidation copy;
+					copy = this.Clone();
+					// Clone leaves ranges out, so they are copied here to make the snapshot
+					// complete.
+					copy.CopyRangesFrom(this);
+					handler.method_5(copy);
+				}
+			}
+
+			internal  FormulaNodes.FormulaNode ResolveFormula(FormulaNodes.FormulaNode formula, FormulaNodes.NodeVisitor visitor)
+			{
+				// A null formula passes through unchanged.
+				if (formula != null)
+				{
+					formula = visitor.vmethod_1(Owner, 0, 0, 1, false, CalcMode2.const_1, formula);
+				}
+				return formula;
+			}
+
+			internal  FormulaNodes.FormulaNode ResolveFormulaRange(FormulaNodes.FormulaNode formula, int row, int column, int rowCount, FormulaNodes.NodeVisitor visitor)
+			{
+				if (formula != null)
+				{
+					formula = visitor.vmethod_1(Owner, row, column, rowCount, true, CalcMode2.const_1, formula);
+				}
+				return formula;
+			}
+
+			internal  string BuildFormulaText(CalculationSettings settings, FormulaNodes.FormulaNode formula, int row, int column, bool forXml)
+			{
+				WorkbookContext context;
+				context = Owner.class1348_0;
+				// The workbook context shares one text buffer across calls. It is reset here, and
+				// the result must be turned into a string before BuildFormulaText runs again.
+				context.struct98_1.method_16(0);
+				if (formula != null)
+				{
+					SpreadsheetGear.ValidationType validationType;
+					validationType = GetValidationType();
+					switch (formula.GetNodeType())
+					{
+						case FormulaNodes.ArgumentTypes.FunctionKind.const_23:
+							{
+								if (validationType == SpreadsheetGear.ValidationType.List && forXml)
+								{
+									context.struct98_1.method_18('"');
+								}
+								CharBuffer text;
+								text = ((FormulaNodes.NumericConstantNode)formula).GetValue();
+								context.struct98_1.method_31(ref text);
+								// List items are stored separated by '\0'. Embedded quotes are
+								// doubled and each '\0' becomes ',' for XML or the settings'
+								// separator otherwise. For example, a\0b"c becomes "a,b""c" in
+								// XML, and a,b"c in the UI when the separator is a comma.
+								if (validationType == SpreadsheetGear.ValidationType.List)
+								{
+									int i;
+									for (i = 1; i < context.struct98_1.method_15(); i++)
+									{
+										switch (context.struct98_1.method_0(i))
+										{
+											case '"':
+												// The inserted quote is skipped by the pre-increment
+												// so it isn't doubled again.
+												context.struct98_1.method_88(++i, '"');
+												continue;
+											default:
+												continue;
+											case '\0':
+												break;
+										}
+										context.struct98_1.method_1(i, forXml ? ',' : settings.method_3());
+									}
+									if (forXml)
+									{
+										context.struct98_1.method_18('"');
+									}
+								}
+								formula = null;
+								break;
+							}
+						case FormulaNodes.ArgumentTypes.FunctionKind.const_28:
+						case FormulaNodes.ArgumentTypes.FunctionKind.const_29:
+							{
+								double number;
+								number = formula.ReadDouble(ref context.calcEngine.Context.struct84_0);
+								// In the UI, Date and Time rules show their bound as a formatted
+								// date or time and return early. XML always writes the raw number.
+								if (!forXml)
+								{
+									SpreadsheetGear.ValidationType currentType;
+									currentType = GetValidationType();
+									switch (currentType)
+									{
+										case SpreadsheetGear.ValidationType.Time:
+											{
+												CharBuffer timeText;
+												Owner.FormatNumericCell(Owner.class720_0.method_55().method_0(19), number, out timeText);
+												return timeText.ToString();
+											}
+										case SpreadsheetGear.ValidationType.Date:
+											{
+												CharBuffer dateText;
+												Owner.FormatNumericCell(Owner.class720_0.method_55().method_0(14), number, out dateText);
+												return dateText.ToString();
+											}
+									}
+								}
+								context.struct98_1.method_21(number, settings);
+								formula = null;
+								break;
+							}
+						default:
+							if (!forXml)
+							{
+								// Only UI text gets the leading '='. XML formula elements hold the
+								// bare expression.
+								context.struct98_1.method_18('=');
+							}
+							break;
+					}
+					if (formula != null)
+					{
+						SpreadsheetGear.ReferenceStyle referenceStyle;
+						if (forXml)
+						{
+							// XML always uses A1 references, whatever the workbook's reference
+							// style is.
+							referenceStyle = SpreadsheetGear.ReferenceStyle.A1;
+						}
+						else
+						{
+							referenceStyle = context.GetReferenceStyle();
+						}
+						context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, Owner, row, column, formula, referenceStyle, ref context.struct98_1);
+					}
+					if (context.struct98_1.method_15() != 0)
+					{
+						return context.struct98_1.ToString();
+					}
+				}
+				// A null formula or an empty buffer gives "".
+				return "";
+			}
+
+			internal  void ShiftRangesBy(int value0, int value1, int value2, int value3, int value4, int value5)
+			{
+				Ranges = Ranges.method_22(value0, value1, value2, value3, value4, value5);
+				RefreshPromptShape();
+			}
+
+			internal  bool CoversAllCells(CellRange range)
+			{
+				RangeSet.RangeEnumerator enumerator;
+				enumerator = new RangeSet.RangeEnumerator(Ranges);
+				while (enumerator.method_0())
+				{
+					CellRange current;
+					enumerator.method_2(out current);
+					if (current.ExpandToInclude(range) && !Owner.method_66(current, this))
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+
+			internal  bool HasRangeAt(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			{
+				return Ranges.method_26(firstColumn, firstRow, lastColumn, lastRow);
+			}
+
+			internal  bool IntersectsAny(CellArea area)
+			{
+				return Ranges.method_28(area);
+			}
+
+			internal  bool ContainsRangeOf(CellRange range)
+			{
+				return Ranges.method_27(range);
+			}
+
+			internal  bool HasRangesIn(CellArea area)
+			{
+				return Ranges.method_19(area);
+			}
+
+			internal  void Assign(SpreadsheetGear.ValidationType type, SpreadsheetGear.ValidationAlertStyle alertStyle, SpreadsheetGear.ValidationOperator validationOperator, FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2)
+			{
+				RefreshPromptShape();
+				SetValidationType(type);
+				SetErrorStyle(alertStyle);
+				SetOperator(validationOperator);
+				CalcEngine engine;
+				engine = Owner.method_70();
+				Formula12.method_0(engine, formula1);
+				Formula22.method_0(engine, formula2);
+				UpdateListFlag();
+				RefreshPromptShape();
+			}
+
+			internal  void ReadBinary(BiffRecordWriter reader)
+			{
+				Flags = reader.method_43();
+				// The four strings are read in the record's fixed order: prompt title, error
+				// title, prompt, error message.
+				GetFormulaText(reader, ref PromptTitle);
+				GetFormulaText(reader, ref ErrorTitle2);
+				GetFormulaText(reader, ref Prompt);
+				GetFormulaText(reader, ref ErrorMessage2);
+				int formula1Length;
+				formula1Length = reader.method_42(0);
+				// Lengths are read ahead at offsets from the current position. Formula1's length
+				// sits at 0 and formula2's at 4 plus formula1's length, so with a 5-byte formula1
+				// it sits at 9.
+				int formula2Length = reader.method_42(2 + formula1Length + 2);
+				int rangeOffset = reader.method_42(4 + formula1Length + 4 + formula2Length + 2);
+				int rangeLength = reader.method_42(4 + formula1Length + 4 + formula2Length + 2 + 2 + 2);
+				reader.method_48(rangeOffset, rangeLength);
+				// Skips formula1's length and the two bytes after it.
+				reader.method_50(4);
+				CalcEngine engine;
+				engine = reader.method_11().calcEngine;
+				// A zero length leaves the slot's formula null.
+				if (formula1Length != 0)
+				{
+					this.Formula12.method_0(engine, engine.DecodeFormula(formula1Length, reader, null, false, false, CalcMode2.const_1, reader.method_9(), false, true, false, false));
+				}
+				reader.method_50(4);
+				if (formula2Length != 0)
+				{
+					this.Formula22.method_0(engine, engine.DecodeFormula(formula2Length, reader, null, false, false, CalcMode2.const_1, reader.method_9(), false, true, false, false));
+				}
+				int rangeCount;
+				rangeCount = reader.method_41();
+				int i = 0;
+				while (i < rangeCount)
+				{
+					// The file stores ranges row-first, but RangeSet takes columns first, hence
+					// the swapped arguments.
+					int firstRow = reader.method_41();
+					int lastRow = reader.method_41();
+					int firstColumn = reader.method_41();
+					int lastColumn = reader.method_41();
+					Ranges.method_2(firstColumn, firstRow, lastColumn, lastRow);
+					i++;
+				}
+				RefreshPromptShape();
+				reader.method_47();
+			}
+
+			internal  void BindEvents(ElementReader reader, bool isExtended)
+			{
+				DataValidationEventHandler handler;
+				handler = new DataValidationEventHandler();
+				handler.Validation = this;
+				handler.Reader = reader;
+				handler.IsExtended = isExtended;
+				handler.FirstRow = 0;
+				handler.FirstColumn = 0;
+				handler.Reader.method_10(new ReaderCallback(handler.ReadAttribute));
+				handler.CurrentFormula = null;
+				handler.FormulaIndex = 0;
+				handler.Reader.method_15(new ReaderCallback(handler.ReadFormula));
+				UpdateListFlag();
+			}
+
+			internal  void WriteXmlElement(ElementWriter2 writer)
+			{
+
+				writer.WriteStartElement("dataValidation");
+				SpreadsheetGear.ValidationType validationType;
+				validationType = GetValidationType();
+				// Attributes at their default (0, false or empty) are omitted.
+				if (validationType != 0)
+				{
+					writer.WriteStringAttribute("type", DataValidation.FormatType(validationType));
+				}
+				SpreadsheetGear.ValidationAlertStyle validationAlertStyle;
+				validationAlertStyle = GetErrorStyle();
+				if ((int)validationAlertStyle != 0)
+				{
+					writer.WriteStringAttribute("errorStyle", DataValidation.FormatErrorStyle(validationAlertStyle));
+				}
+				SpreadsheetGear.ValidationOperator validationOperator;
+				validationOperator = GetOperator();
+				if ((int)validationOperator != 0)
+				{
+					writer.WriteStringAttribute("operator", DataValidation.FormatOperator(validationOperator));
+				}
+				if (GetAllowBlank())
+				{
+					writer.WriteBoolAttribute("allowBlank", true);
+				}
+				// The XML attribute means hide the drop-down, so it is written as true when bit 9
+				// is set.
+				if (!GetShowDropDown())
+				{
+					writer.WriteBoolAttribute("showDropDown", true);
+				}
+				if (GetShowInputMessage())
+				{
+					writer.WriteBoolAttribute("showInputMessage", true);
+				}
+				if (GetShowErrorMessage())
+				{
+					writer.WriteBoolAttribute("showErrorMessage", true);
+				}
+				if (ErrorTitle2.Length != 0)
+				{
+					writer.WriteEscapedStringAttribute("errorTitle", ErrorTitle2);
+				}
+				if (ErrorMessage2.Length != 0)
+				{
+					writer.WriteEscapedStringAttribute("error", ErrorMessage2);
+				}
+				if (PromptTitle.Length != 0)
+				{
+					writer.WriteEscapedStringAttribute("promptTitle", PromptTitle);
+				}
+				if (Prompt.Length != 0)
+				{
+					writer.WriteEscapedStringAttribute("prompt", Prompt);
+				}
+				// sqref must be the last attribute, because the formula child elements follow it.
+				// It also yields the top-left cell that the formulas are written relative to.
+				writer.Writer().WriteStartAttribute("sqref");
+				int firstRow;
+				int firstColumn;
+				Ranges.method_5(writer, out firstRow, out firstColumn);
+				writer.Writer().WriteEndAttribute();
+				this.WriteFormulaElement(writer, "formula1", Formula12, firstRow, firstColumn);
+				this.WriteFormulaElement(writer, "formula2", Formula22, firstRow, firstColumn);
+				writer.CloseElement();
+			}
+
+			private  void WriteFormulaElement(ElementWriter2 writer, string elementName, FormulaNodes.FormulaSlot slot, int row, int column)
+			{
+				FormulaNodes.FormulaNode formula;
+				formula = slot.method_1();
+				if (formula != null)
+				{
+					writer.WriteStartElement(elementName);
+					writer.Writer().WriteString(BuildFormulaText(writer.DefaultNamespaces(), formula, row, column, true));
+					writer.CloseElement();
+				}
+			}
+
+			internal static SpreadsheetGear.ValidationAlertStyle ParseErrorStyle(ElementReader reader, string value)
+			{
+				if (!(value == "information"))
+				{
+					if (!(value == "stop"))
+					{
+						if (!(value == "warning"))
+						{
+							// An unknown value is reported and read as Information.
+							reader.ReportError();
+							return SpreadsheetGear.ValidationAlertStyle.Information;
+						}
+						return SpreadsheetGear.ValidationAlertStyle.Warning;
+					}
+					return SpreadsheetGear.ValidationAlertStyle.Stop;
+				}
+				return SpreadsheetGear.ValidationAlertStyle.Information;
+			}
+
+			internal static string FormatErrorStyle(SpreadsheetGear.ValidationAlertStyle value)
+			{
+				// Zero maps to "stop" and Information maps to "information". Any other value is
+				// written as "warning".
+				if ((int)value != 0)
+				{
+					if (value == SpreadsheetGear.ValidationAlertStyle.Information)
+					{
+						return "information";
+					}
+					return "warning";
+				}
+				return "stop";
+			}
+
+			internal static SpreadsheetGear.ValidationOperator ParseOperator(ElementReader reader, string value)
+			{
+				switch (value)
+				{
+					case "lessThan":
+						return SpreadsheetGear.ValidationOperator.Less;
+					case "greaterThan":
+						return SpreadsheetGear.ValidationOperator.Greater;
+					case "equal":
+						return SpreadsheetGear.ValidationOperator.Equal;
+					case "notEqual":
+						return SpreadsheetGear.ValidationOperator.NotEqual;
+					case "notBetween":
+						return SpreadsheetGear.ValidationOperator.NotBetween;
+					case "between":
+						return SpreadsheetGear.ValidationOperator.Default;
+					case "lessThanOrEqual":
+						return SpreadsheetGear.ValidationOperator.LessEqual;
+					case "greaterThanOrEqual":
+						return SpreadsheetGear.ValidationOperator.GreaterEqual;
+				}
+				// An unknown operator is reported and falls back to Default, which is "between".
+				reader.ReportError();
+				return SpreadsheetGear.ValidationOperator.Default;
+			}
+
+			internal static string FormatOperator(SpreadsheetGear.ValidationOperator value)
+			{
+				switch (value)
+				{
+					case SpreadsheetGear.ValidationOperator.Default:
+						return "between";
+					case SpreadsheetGear.ValidationOperator.NotBetween:
+						return "notBetween";
+					case SpreadsheetGear.ValidationOperator.Equal:
+						return "equal";
+					case SpreadsheetGear.ValidationOperator.Greater:
+						return "greaterThan";
+					case SpreadsheetGear.ValidationOperator.Less:
+						return "lessThan";
+					case SpreadsheetGear.ValidationOperator.GreaterEqual:
+						return "greaterThanOrEqual";
+					case SpreadsheetGear.ValidationOperator.LessEqual:
+						return "lessThanOrEqual";
+					default:
+						// Any value not listed above is written as "notEqual".
+						return "notEqual";
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,767 @@
+using System;
+
+internal partial class Worksheet2 {
+    internal partial class CellArea :
+        System.Collections.IEnumerable,
+        SpreadsheetGear.IPrintable,
+        SpreadsheetGear.IRange,
+        SpreadsheetGear.IHyperlinks
+    {
+        public void AutoFill(
+            SpreadsheetGear.IRange destination,
+            SpreadsheetGear.AutoFillType autoFillType)
+        {
+            method_58();
+            method_64();
+            method_39(destination);
+            Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
+            target.method_64();
+            // fillArea is a copy of the destination bounds and is narrowed below. The destination
+            // range itself stays unchanged.
+            CellRange fillArea = target.struct96_0;
+            bool isValid = false;
+            Worksheet2.Struct44.Enum143 direction = Worksheet2.Struct44.Enum143.const_0;
+            // The destination must share the source's top-left corner, to fill down or right, or
+            // its bottom-right corner, to fill up or left. Afterwards fillArea holds only the
+            // cells outside the source.
+            if (this.struct96_0.Top() == fillArea.Top() && this.struct96_0.FirstColumn() == fillArea.FirstColumn()) {
+                // Filling down also requires the same last column. A wider destination with the
+                // same bottom row is taken as a fill to the right instead.
+                if (fillArea.Bottom() > this.struct96_0.Bottom()) {
+                    fillArea.Top(this.struct96_0.Bottom() + 1);
+                    if (fillArea.LastColumn() == this.struct96_0.LastColumn())
+                        isValid = true;
+                }
+                else if (fillArea.Bottom() == this.struct96_0.Bottom() && fillArea.LastColumn() > this.struct96_0.LastColumn()) {
+                    fillArea.FirstColumn(this.struct96_0.LastColumn() + 1);
+                    isValid = true;
+                    direction = Worksheet2.Struct44.Enum143.const_1;
+                }
+            }
+            else if (this.struct96_0.Bottom() == fillArea.Bottom() && this.struct96_0.LastColumn() == fillArea.LastColumn()) {
+                // Filling up requires the same first column. Direction is set even when that check
+                // fails, but isValid then stays false and the exception is thrown.
+                if (fillArea.Top() < this.struct96_0.Top()) {
+                    fillArea.Bottom(this.struct96_0.Top() - 1);
+                    if (fillArea.FirstColumn() == this.struct96_0.FirstColumn())
+                        isValid = true;
+                    direction = Worksheet2.Struct44.Enum143.const_2;
+                }
+                else if (fillArea.Top() == this.struct96_0.Top() && fillArea.FirstColumn() < this.struct96_0.FirstColumn()) {
+                    fillArea.LastColumn(this.struct96_0.FirstColumn() - 1);
+                    isValid = true;
+                    direction = Worksheet2.Struct44.Enum143.const_3;
+                }
+            }
+            if (!isValid)
+                throw new System.ArgumentException("AutoFill destination must contain source and extend it either down or right.");
+            // Series and copy fills reset only the cells to be filled. The two trend types first
+            // reset and mark the source range itself, because their result is fitted from the
+            // source values.
+            if (autoFillType != SpreadsheetGear.AutoFillType.GrowthTrend && autoFillType != SpreadsheetGear.AutoFillType.LinearTrend) {
+                this.worksheet.method_153(true, false, false, true, fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
+                this.worksheet.method_150(fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
+            }
+            else {
+                method_57(true, false, false, true);
+                this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
+            }
+            SpreadsheetGear.DataSeriesType seriesType = SpreadsheetGear.DataSeriesType.AutoFill;
+            SpreadsheetGear.DataSeriesDate seriesDate = SpreadsheetGear.DataSeriesDate.Day;
+            bool handled = false;
+            bool trend = false;
+            switch (autoFillType) {
+                case SpreadsheetGear.AutoFillType.FillCopy:
+                {
+                    CalcRequest request = CalcRequest.const_0;
+                    switch (direction) {
+                        case Worksheet2.Struct44.Enum143.const_0:
+                        case Worksheet2.Struct44.Enum143.const_1:
+                            this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                            break;
+                        case Worksheet2.Struct44.Enum143.const_2:
+                        {
+                            // An upward copy fill is aligned so the row touching the source keeps
+                            // the source's own sequence going backwards. With a 3-row source and 7
+                            // rows to fill, the remainder is 1: the lower 6 rows take two whole
+                            // copies of the source, and the top row takes only the last source
+                            // row.
+                            int remainder = fillArea.RowCount() % this.struct96_0.RowCount();
+                            // If the fill area is shorter than the source, it is all remainder and
+                            // no whole copy fits.
+                            if (fillArea.RowCount() > remainder)
+                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top() + remainder, fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                            // Only the leftover partial block is copied here, from the tail of the
+                            // source. A remainder of zero means the whole repeats above already
+                            // covered the fill area.
+                            if (remainder != 0)
+                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top() + (this.struct96_0.RowCount() - remainder), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Top() + remainder - 1, fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                            break;
+                        }
+                        default:
+                        {
+                            // The same alignment applies to a leftward fill, by columns. With a
+                            // 2-column source and 5 columns to fill, the remainder is 1: the right
+                            // 4 columns take two whole copies, and the leftmost column takes the
+                            // source's last column.
+                            int remainder = fillArea.ColumnCount() % this.struct96_0.ColumnCount();
+                            if (fillArea.ColumnCount() > remainder)
+                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn() + remainder, fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                            if (remainder != 0)
+                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn() + (this.struct96_0.ColumnCount() - remainder), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.FirstColumn() + remainder - 1, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                            break;
+                        }
+                    }
+                    handled = true;
+                    break;
+                }
+                case SpreadsheetGear.AutoFillType.FillDays:
+                    seriesType = SpreadsheetGear.DataSeriesType.Chronological;
+                    seriesDate = SpreadsheetGear.DataSeriesDate.Day;
+                    break;
+                case SpreadsheetGear.AutoFillType.FillDefault:
+                    seriesType = SpreadsheetGear.DataSeriesType.AutoFill;
+                    break;
+                case SpreadsheetGear.AutoFillType.FillFormats:
+                    // Formats are copied over the whole destination, source included, as a plain
+                    // paste.
+                    this.Copy(destination, SpreadsheetGear.PasteType.Formats, SpreadsheetGear.PasteOperation.None, false, false);
+                    handled = true;
+                    break;
+                case SpreadsheetGear.AutoFillType.FillMonths:
+                    seriesType = SpreadsheetGear.DataSeriesType.Chronological;
+                    seriesDate = SpreadsheetGear.DataSeriesDate.Month;
+                    break;
+                case SpreadsheetGear.AutoFillType.FillSeries:
+                case SpreadsheetGear.AutoFillType.FillValues:
+                    seriesType = SpreadsheetGear.DataSeriesType.DataSeriesLinear;
+                    break;
+                case SpreadsheetGear.AutoFillType.FillWeekdays:
+                    seriesType = SpreadsheetGear.DataSeriesType.Chronological;
+                    seriesDate = SpreadsheetGear.DataSeriesDate.Weekday;
+                    break;
+                case SpreadsheetGear.AutoFillType.FillYears:
+                    seriesType = SpreadsheetGear.DataSeriesType.Chronological;
+                    seriesDate = SpreadsheetGear.DataSeriesDate.Year;
+                    break;
+                case SpreadsheetGear.AutoFillType.GrowthTrend:
+                    seriesType = SpreadsheetGear.DataSeriesType.Growth;
+                    trend = true;
+                    break;
+                case SpreadsheetGear.AutoFillType.LinearTrend:
+                    seriesType = SpreadsheetGear.DataSeriesType.DataSeriesLinear;
+                    trend = true;
+                    break;
+            }
+            if (!handled) {
+                Worksheet2.Struct44 series = new Worksheet2.Struct44();
+                // The fill area is trimmed again by direction so that series generation never
+                // writes over the source cells.
+                if (this.struct96_0.OverlapsRange(fillArea)) {
+                    switch (direction) {
+                        case Worksheet2.Struct44.Enum143.const_0:
+                            if (fillArea.Bottom() > this.struct96_0.Bottom())
+                                fillArea.Top(this.struct96_0.Bottom() + 1);
+                            break;
+                        case Worksheet2.Struct44.Enum143.const_1:
+                            if (fillArea.LastColumn() > this.struct96_0.LastColumn())
+                                fillArea.FirstColumn(this.struct96_0.LastColumn() + 1);
+                            break;
+                        case Worksheet2.Struct44.Enum143.const_2:
+                            if (fillArea.Top() < this.struct96_0.Top())
+                                fillArea.Bottom(this.struct96_0.Top() - 1);
+                            break;
+                        case Worksheet2.Struct44.Enum143.const_3:
+                            if (fillArea.FirstColumn() < this.struct96_0.FirstColumn())
+                                fillArea.LastColumn(this.struct96_0.FirstColumn() - 1);
+                            break;
+                    }
+                }
+                series.method_0(this.worksheet, this.struct96_0, fillArea, direction, seriesType, seriesDate, trend);
+            }
+            // The source and the destination both end up marked for the calc request.
+            // Recalculation is requested over the whole destination, source included.
+            this.worksheet.SetRowsFlag(target.struct96_0.FirstColumn(), target.struct96_0.LastColumn(), false);
+            target.method_53(CalcRequest.const_1);
+        }
+
+        private void ThrowIfAutoFilterActive() {
+            // This check reads IsRecalcPending, the same flag that FillRange treats as an active
+            // autofilter.
+            if (this.worksheet.IsRecalcPending)
+                throw new System.InvalidOperationException("Operation cannot be performed on a worksheet with autofilters enabled.");
+        }
+
+        public void DataSeries(
+            bool fillDown,
+            SpreadsheetGear.DataSeriesType type,
+            SpreadsheetGear.DataSeriesDate date,
+            double step,
+            double stop,
+            bool trend)
+        {
+            this.method_58();
+            this.method_64();
+            this.ThrowIfAutoFilterActive();
+            this.method_57(true, false, false, true);
+            this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
+            // True fills along rows, which is the down direction; false fills along columns.
+            new Worksheet2.Struct44().method_1(this.worksheet, this.struct96_0, fillDown ? Worksheet2.Struct44.Enum143.const_0 : Worksheet2.Struct44.Enum143.const_1, type, date, step, stop, trend);
+            this.worksheet.SetRowsFlag(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), false);
+            this.method_53(CalcRequest.const_1);
+        }
+
+        public void FillDown() {
+            this.method_58();
+            this.method_64();
+            int first = this.struct96_0.Top();
+            int last = this.struct96_0.Bottom();
+            // A single-row selection fills from the row just above it. For example, row 5 alone is
+            // filled from row 4. On row 0 nothing happens.
+            if (first == last && first > 0)
+                --first;
+            if (first >= last)
+                return;
+            // The first row is the source, and every row below it down to last receives a copy.
+            this.FillRange(first, this.struct96_0.FirstColumn(), first, this.struct96_0.LastColumn(), first + 1, this.struct96_0.FirstColumn(), last, this.struct96_0.LastColumn(), true);
+        }
+
+        public void FillLeft() {
+            this.method_58();
+            this.method_64();
+            int first = this.struct96_0.FirstColumn();
+            int last = this.struct96_0.LastColumn();
+            // A single column fills from the column to its right. On the last column index, 16383,
+            // nothing happens.
+            if (first == last && last < 16383)
+                ++last;
+            if (first >= last)
+                return;
+            // The rightmost column is the source, copied into every column to its left.
+            this.FillRange(this.struct96_0.Top(), last, this.struct96_0.Bottom(), last, this.struct96_0.Top(), first, this.struct96_0.Bottom(), last - 1, false);
+        }
+
+        public void FillRight() {
+            this.method_58();
+            this.method_64();
+            int first = this.struct96_0.FirstColumn();
+            int last = this.struct96_0.LastColumn();
+            // A single column fills from the column to its left. On column 0 nothing happens.
+            if (first == last && first > 0)
+                --first;
+            if (first >= last)
+                return;
+            this.FillRange(this.struct96_0.Top(), first, this.struct96_0.Bottom(), first, this.struct96_0.Top(), first + 1, this.struct96_0.Bottom(), last, false);
+        }
+
+        public void FillUp() {
+            this.method_58();
+            this.method_64();
+            int first = this.struct96_0.Top();
+            int last = this.struct96_0.Bottom();
+            // A single row fills from the row below it. On the last row index, 1048575, nothing
+            // happens.
+            if (first == last && last < 1048575)
+                ++last;
+            if (first >= last)
+                return;
+            this.FillRange(last, this.struct96_0.FirstColumn(), last, this.struct96_0.LastColumn(), first, this.struct96_0.FirstColumn(), last - 1, this.struct96_0.LastColumn(), true);
+        }
+
+        public void AutoFilter() {
+            this.method_58();
+            // Calling this while a filter already exists toggles it through method_87. Otherwise a
+            // new one is created, and it is an error if none results.
+            if (this.worksheet.ProtectedRanges != null) {
+                this.worksheet.method_87(true);
+            }
+            else {
+                this.method_64();
+                this.worksheet.method_89(this.struct96_0);
+                if (this.worksheet.ProtectedRanges == null)
+                    throw new System.InvalidOperationException("Unable to apply an autofilter to the specified range.");
+                this.worksheet.ProtectedRanges.method_12();
+            }
+        }
+
+        public void AutoFilter(
+            int field,
+            object criteria1,
+            SpreadsheetGear.AutoFilterOperator op,
+            object criteria2,
+            bool visibleDropDown)
+        {
+            this.method_58();
+            this.method_64();
+            this.worksheet.method_90(this.struct96_0, field, criteria1, op, criteria2, visibleDropDown);
+            this.worksheet.ProtectedRanges.method_12();
+        }
+
+        public void AutoFit() {
+            this.method_58();
+            this.worksheet.ThrowIfProtected();
+            this.method_65();
+            this.method_74(this.method_34(), this.method_32(), false);
+            CalcEngine engine = this.worksheet.class1348_0.class724_0;
+            engine.Context.struct84_0.method_150();
+            FormulaNodes.ResultSink sink = engine.Context.struct84_0.method_15();
+            ViewMetrics metrics = this.method_49();
+            CellRange area = this.struct96_0;
+            int index = 0;
+            // The padding is 1/36 of the metric's paper width. It is added to the fitted width and
+            // subtracted from the column width when capping rotated text.
+            double padding = metrics.PaperWidth() * 0.027777777777777776;
+            while (true) {
+                bool hasMergedCells = this.worksheet.HasNonSingleAreaCell(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                if (this.method_32()) {
+                    // These masks are fixed bit patterns. The clear value is the bitwise
+                    // complement of 104, so it clears exactly the bits in 104, and the set value
+                    // is applied afterwards.
+                    const int widthFlagsClear = -105;
+                    const int widthFlagsSet = 96;
+                    for (int column = area.FirstColumn(); column <= area.LastColumn(); ++column) {
+                        double maxWidth = 0.0;
+                        RunStore cells = this.worksheet.method_26(column);
+                        // The scan stops at the last row the column store holds. Rows past it have
+                        // no cells to measure, which also bounds the work for full-column ranges.
+                        int lastRow = Math.Min(area.Bottom(), cells.method_129() - 1);
+                        RunStore.RunCursor cursor = new RunStore.RunCursor();
+                        for (int row = area.Top(); row <= lastRow; ++row) {
+                            // Rows with the hidden flag set do not count toward the width.
+                            if (!this.worksheet.IsColumnHiddenFlag(row)) {
+                                CellFormat2 format = this.worksheet.GetCellAt(row, column);
+                                if (!hasMergedCells || !this.worksheet.IsMultiCellRange(row, column)) {
+                                    if (format.method_39() != SpreadsheetGear.HAlign.CenterAcrossSelection) {
+                                        cursor.method_5(cells, row);
+                                        // Rotated numeric results are measured with their
+                                        // rotation. Only vertical text, at plus or minus 90, gets
+                                        // the row-based indent.
+                                        if (format.method_84() && cursor.enum170_0 != RunStore.RunKind.const_4 && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.const_2) {
+                                            int rotation = format.method_47();
+                                            bool vertical = Math.Abs(rotation) == 90;
+                                            int indent = vertical ? metrics.ToTwips(this.worksheet.struct8_3.method_1(row)) : 0;
+                                            double width;
+                                            double height;
+                                            metrics.RenderCellCore(cells, ref cursor, format, sink, indent, out width, out height, true);
+                                            // Angled text is capped at the current column width
+                                            // minus padding, so that rotation alone cannot widen
+                                            // the column. A rotation of 255 is left out of the
+                                            // cap.
+                                            if (!vertical && rotation != 255)
+                                                width = Math.Min(metrics.ToPixels(this.worksheet.struct8_1.method_1(column)) - padding, width);
+                                            if (width > maxWidth)
+                                                maxWidth = width;
+                                        }
+                                        else {
+                                            double width;
+                                            double height;
+                                            metrics.RenderCellCore(cells, ref cursor, format, sink, 0, out width, out height, true);
+                                            Worksheet2.ArrayFormulaLoader filters = this.worksheet.ProtectedRanges;
+                                            // Cells marked as filtered get extra width added, so
+                                            // the content still fits next to what is drawn in the
+                                            // cell.
+                                            if (filters != null && filters.IsCellFiltered(row, column))
+                                                width += this.worksheet.MeasureTextLength(metrics, row, column, true);
+                                            if (width > maxWidth)
+                                                maxWidth = width;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        // Columns with nothing measurable keep their width. Widths are clamped to
+                        // at most 65280.
+                        if (maxWidth != 0.0) {
+                            int pixels = metrics.ToPixelsRounded(maxWidth + padding);
+                            this.worksheet.struct8_1.method_2(column, Math.Min(pixels, 65280));
+                            this.worksheet.struct8_0.method_36(column, column, widthFlagsClear, widthFlagsSet);
+                        }
+                    }
+                }
+                if (this.method_34()) {
+                    int row = area.Top();
+                    // -297 is the bitwise complement of 296. ANDing with it clears exactly the
+                    // row-height bits tested below and leaves every other flag untouched.
+                    const int heightFlagsClear = -297;
+                    // The loop walks row runs that share flags rather than single rows, clamping
+                    // the last run to the area. This means a full-column area costs one step per
+                    // run.
+                    do {
+                        int runStart;
+                        int runEnd;
+                        int flags;
+                        this.worksheet.struct8_2.method_18(row, out runStart, out runEnd, out flags);
+                        if ((flags & 296) != 0) {
+                            if (runEnd > area.Bottom())
+                                runEnd = area.Bottom();
+                            this.worksheet.struct8_2.method_37(row, runEnd, flags & heightFlagsClear);
+                        }
+                        row = runEnd + 1;
+                    }
+                    while (row <= area.Bottom());
+                    // For a full-column area the sheet's default row flags are cleared too, so
+                    // rows that do not exist yet follow the same rule.
+                    if (area.IsFullColumn())
+                        this.worksheet.struct8_2.method_7(this.worksheet.struct8_2.method_6() & heightFlagsClear);
+                    this.worksheet.struct8_3.method_11(area.Top(), area.Bottom());
+                }
+                // The first pass uses struct96_0. Later passes take the remaining areas of a
+                // multi-area range, and the loop ends after vmethod_1() areas.
+                if (++index == this.vmethod_1())
+                    break;
+                area = this.GetAreaArray()[index];
+            }
+            // This closes the measurement context opened before the loop. An exception thrown in
+            // between skips it.
+            engine.Context.struct84_0.method_143();
+            this.method_53(CalcRequest.const_6);
+        }
+
+        internal void RefreshRanges() {
+            int index = 0;
+            CellRange range = this.struct96_0;
+            while (true) {
+                this.worksheet.method_170(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                if (++index == this.vmethod_1())
+                    break;
+                range = this.method_50(index);
+            }
+        }
+
+        public void Clear() {
+            this.method_58();
+            this.method_57(true, false, true, true);
+            Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
+            CellRange range;
+            while (enumerator.method_4(out range)) {
+                // Per area, the order is contents, then row and column formats, then cell formats,
+                // then the two further clear steps.
+                this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
+                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.method_34() || range.IsFullRow(), this.method_32() || range.IsFullColumn(), true, false, true);
+                this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.method_167(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+            }
+            this.method_53(CalcRequest.const_1);
+            // An existing autofilter is told about the cleared range after the calc request.
+            this.NotifyAutoFilter();
+        }
+
+        private void NotifyAutoFilter() {
+            Worksheet2 sheet = this.worksheet;
+            if (sheet.ProtectedRanges == null)
+                return;
+            sheet.ProtectedRanges.method_22(this);
+        }
+
+        public void ClearComments() {
+            this.method_58();
+            Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
+            CellRange range;
+            while (enumerator.method_4(out range))
+                this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+        }
+
+        public void ClearOutline() {
+            this.method_58();
+            this.method_64();
+            int firstRow = 0;
+            int lastRow = 1048575;
+            int firstColumn = 0;
+            int lastColumn = 16383;
+            bool rows;
+            // The non-short-circuit OR evaluates both checks. If the range is neither whole rows
+            // nor whole columns, both row and column outlines are cleared over the whole sheet.
+            if (rows = this.method_34() | this.IsEntireRows) {
+                firstRow = this.struct96_0.Top();
+                lastRow = this.struct96_0.Bottom();
+            }
+            bool columns;
+            if (columns = this.method_32() | this.IsEntireColumns) {
+                firstColumn = this.struct96_0.FirstColumn();
+                lastColumn = this.struct96_0.LastColumn();
+            }
+            // Rows are cleared when the range spans rows, and also when it spans neither rows nor
+            // columns.
+            if (rows || !columns) {
+                this.worksheet.method_110(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.bool_1);
+                this.worksheet.OutlinePrefs.method_5();
+            }
+            if (columns || !rows) {
+                this.worksheet.method_110(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.bool_2);
+                this.worksheet.OutlinePrefs.method_4();
+            }
+            this.worksheet.ApplyChange(SheetChangeKind.const_3);
+        }
+
+        internal void GetShapeFlags(out bool firstFlag, out bool secondFlag) {
+            secondFlag = false;
+            firstFlag = false;
+            DrawingTypes.ShapeImpl.ShapeCollection shapes = this.worksheet.shapes;
+            if (shapes == null)
+                return;
+            int index = 0;
+            // The do-while reads area 0 before it checks the count, so the range must have at
+            // least one area.
+            do {
+                CellRange range = this.method_50(index);
+                shapes.method_10(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), ref firstFlag, ref secondFlag);
+            }
+            while (++index < this.vmethod_1());
+        }
+
+        internal RangeSet CreateRangeSet() {
+            // The set is sized to the sheet's maximum column and row indexes.
+            RangeSet rangeSet = new RangeSet(16383, 1048575);
+            rangeSet.method_7(this);
+            return rangeSet;
+        }
+
+        internal void SetShapesLocked(bool locked) {
+            DrawingTypes.ShapeImpl.ShapeCollection shapes = this.worksheet.shapes;
+            if (shapes == null)
+                return;
+            int index = 0;
+            do {
+                CellRange range = this.method_50(index);
+                shapes.method_12(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
+            }
+            while (++index < this.vmethod_1());
+        }
+
+        public void ClearContents() {
+            this.method_58();
+            this.ClearValues();
+            this.method_53(CalcRequest.const_1);
+            this.NotifyAutoFilter();
+        }
+
+        internal void ClearValues() {
+            this.method_57(true, false, true, true);
+            Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
+            CellRange range;
+            while (enumerator.method_4(out range))
+                this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
+        }
+
+        public void ClearFormats() {
+            this.method_58();
+            this.method_57(false, false, false, true);
+            Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
+            CellRange range;
+            while (enumerator.method_4(out range)) {
+                this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.method_34() || range.IsFullRow(), this.method_32() || range.IsFullColumn(), true, false, true);
+            }
+            this.method_53(CalcRequest.const_2);
+            this.NotifyAutoFilter();
+        }
+
+        public void Copy(SpreadsheetGear.IRange destination) {
+            this.method_58();
+            this.method_64();
+            Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
+            Worksheet2.Enum123 prepared = target.method_57(true, false, true, true);
+            // A sheet that is still loading is recalculated over the source before copying.
+            if (this.worksheet.IsLoading)
+                this.UpdateCalculation(true);
+            CalcRequest request = CalcRequest.const_1;
+            this.worksheet.class720_0.method_128();
+            try {
+                int count = target.vmethod_1();
+                for (int index = 0; index < count; ++index) {
+                    CellRange targetRange = target.method_50(index);
+                    // When preparation reports const_0 and method_35 holds, the source is pasted
+                    // in two steps. The first step anchors at the top-left cell, and the second
+                    // copies formats over the whole area.
+                    if ((prepared & Worksheet2.Enum123.const_0) != 0 && this.method_35()) {
+                        target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Top(), targetRange.FirstColumn(), false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, true, false, false);
+                        target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, false, true, false);
+                    }
+                    else {
+                        bool skipped;
+                        bool changed = this.method_66(ref targetRange, false, out skipped);
+                        if (!skipped) {
+                            target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
+                            if (changed)
+                                target.worksheet.NotifyStructRange(ref targetRange, false);
+                        }
+                    }
+                }
+            }
+            finally {
+                this.worksheet.class720_0.method_129();
+            }
+            target.method_53(request);
+        }
+
+        public void Copy(
+            SpreadsheetGear.IRange destination,
+            SpreadsheetGear.PasteType pasteType,
+            SpreadsheetGear.PasteOperation pasteOperation,
+            bool skipBlanks,
+            bool transpose)
+        {
+            this.method_58();
+            this.PasteInternal(destination, pasteType, pasteOperation, skipBlanks, transpose, null);
+        }
+
+        private void UpdateCalculation(bool full) {
+            if (!this.worksheet.method_179(full, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn()))
+                return;
+            this.GetWorkbookData().class724_0.CalculateIfNeeded(false);
+        }
+
+        internal void PasteInternal(
+            SpreadsheetGear.IRange destination,
+            SpreadsheetGear.PasteType pasteType,
+            SpreadsheetGear.PasteOperation pasteOperation,
+            bool skipBlanks,
+            bool transpose,
+            Worksheet2.CellArea colOnly)
+        {
+            this.method_64();
+            Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
+            this.method_57(true, false, true, false);
+            bool hasSource = colOnly != null;
+            switch (pasteType) {
+                case SpreadsheetGear.PasteType.All:
+                case SpreadsheetGear.PasteType.AllExceptBorders:
+                case SpreadsheetGear.PasteType.Formulas:
+                case SpreadsheetGear.PasteType.FormulasAndNumberFormats:
+                    // In manual mode a sheet still loading is recalculated over the source before
+                    // formulas are copied.
+                    if (this.worksheet.IsLoading && this.GetWorkbookData().method_0() == SpreadsheetGear.Calculation.Manual)
+                        this.UpdateCalculation(true);
+                    break;
+                case SpreadsheetGear.PasteType.Values:
+                case SpreadsheetGear.PasteType.ValuesAndNumberFormats:
+                    // A values paste copies the computed results, so the source is recalculated
+                    // first unless calculation is automatic.
+                    if (this.GetWorkbookData().method_0() != SpreadsheetGear.Calculation.Automatic)
+                        this.UpdateCalculation(false);
+                    break;
+            }
+            CalcRequest request = CalcRequest.const_1;
+            // Every method_128 call is paired with a method_129 call in finally, even when pasting
+            // throws.
+            this.worksheet.class720_0.method_128();
+            try {
+                // Two passes are made over the target areas. The first only prepares every area,
+                // and cells are written only in the second pass, so all preparation is done before
+                // any area changes.
+                bool preparing = true;
+                while (true) {
+                    int count = target.vmethod_1();
+                    for (int index = 0; index < count; ++index) {
+                        CellRange targetRange = target.method_50(index);
+                        bool skipped;
+                        // Areas that method_66 marks as skipped are left out of both passes. The
+                        // changed flag is reported after the area is written.
+                        bool changed = this.method_66(ref targetRange, transpose, out skipped);
+                        if (skipped)
+                            continue;
+                        if (preparing) {
+                            target.method_37().method_153(true, pasteOperation != SpreadsheetGear.PasteOperation.None, true, true, targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn());
+                            continue;
+                        }
+                        switch (pasteType) {
+                            case SpreadsheetGear.PasteType.All:
+                            case SpreadsheetGear.PasteType.AllExceptBorders:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, pasteType == SpreadsheetGear.PasteType.AllExceptBorders, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, true, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.ColumnWidths:
+                                target.worksheet.method_195(this.worksheet, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), targetRange.FirstColumn(), targetRange.LastColumn());
+                                request = CalcRequest.const_6;
+                                break;
+                            case SpreadsheetGear.PasteType.Comments:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, true, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.Formats:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, skipBlanks, transpose, SpreadsheetGear.PasteOperation.None, false, ref request, hasSource, false, false, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.Formulas:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.FormulasAndNumberFormats:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, true, false, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.Validation:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, false, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.Values:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                break;
+                            case SpreadsheetGear.PasteType.ValuesAndNumberFormats:
+                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, true, false, false, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                break;
+                        }
+                        if (changed)
+                            target.worksheet.NotifyStructRange(ref targetRange, false);
+                    }
+                    if (!preparing)
+                        break;
+                    preparing = false;
+                }
+            }
+            finally {
+                this.worksheet.class720_0.method_129();
+            }
+            // Column-only state from colOnly is applied only when both ranges belong to the same
+            // workbook.
+            if (colOnly != null && object.ReferenceEquals(target.GetWorkbookData(), colOnly.GetWorkbookData()))
+                target.method_45(colOnly);
+            target.method_53(request);
+        }
+
+        internal void FillRange(int sourceTop, int sourceLeft, int sourceBottom, int sourceRight, int targetTop, int targetLeft, int targetBottom, int targetRight, bool vertical) {
+            this.method_64();
+            // The source is prepared with different flags from the target, which is prepared with
+            // all flags set.
+            this.worksheet.method_153(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
+            this.worksheet.method_153(true, true, true, true, targetTop, targetLeft, targetBottom, targetRight);
+            CalcRequest request = CalcRequest.const_1;
+            this.worksheet.class720_0.method_128();
+            try {
+                // While IsRecalcPending is set, the fill is written one row run at a time, as
+                // found by TryFindNextRowRunForward, instead of in a single block. The flag is
+                // cleared during the writes and is always restored in finally.
+                if (this.worksheet.IsRecalcPending) {
+                    this.worksheet.IsRecalcPending = false;
+                    try {
+                        int runStart = 0;
+                        // The search starts at targetTop. runEnd plus 1 is the next row to look
+                        // at, and the loop stops when no run is found or targetBottom is passed.
+                        int runEnd = targetTop - 1;
+                        while (runEnd < targetBottom) {
+                            if (!this.worksheet.TryFindNextRowRunForward(runEnd + 1, targetBottom, ref runStart, ref runEnd))
+                                break;
+                            // A horizontal fill copies from the same rows as each run. A vertical
+                            // fill keeps its single source row for every run.
+                            if (!vertical) {
+                                sourceTop = runStart;
+                                sourceBottom = runEnd;
+                            }
+                            this.worksheet.method_191(this.worksheet, sourceTop, sourceLeft, sourceBottom, sourceRight, runStart, targetLeft, runEnd, targetRight, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, false, false, false);
+                        }
+                    }
+                    finally {
+                        this.worksheet.IsRecalcPending = true;
+                    }
+                }
+                else {
+                    this.worksheet.method_191(this.worksheet, sourceTop, sourceLeft, sourceBottom, sourceRight, targetTop, targetLeft, targetBottom, targetRight, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, false, false, false);
+                }
+            }
+            finally {
+                this.worksheet.class720_0.method_129();
+            }
+            this.method_53(request);
+        }
+
+        public void CopyDown() {
+            // This is the same operation as FillDown.
+            this.FillDown();
+        }
+    }
+}

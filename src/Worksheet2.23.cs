@@ -1,0 +1,1481 @@
+using System;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, SpreadsheetGear.IPrintable, SpreadsheetGear.IWorksheet, SpreadsheetGear.ISheet, SpreadsheetGear.Advanced.Cells.IValues, ITabStyle, SpreadsheetGear.ITab
+{
+	internal partial class CellArea : SpreadsheetGear.IRange, System.Collections.IEnumerable, SpreadsheetGear.IHyperlinks, SpreadsheetGear.IPrintable
+	{
+		private sealed partial class FormatState
+		{
+			internal sealed partial class CharacterSpan : SpreadsheetGear.ICharacters
+			{
+				internal int FontIndex()
+				{
+					// Returns -1 when the cell's row falls outside a const_2 entry. For example,
+					// with int_0 = 10 and int_1 = 5, row 12 maps to slot int_2 + 2, while row 15
+					// gives an offset of 5, which is not below 5, and so returns -1.
+					RunStore store = this.range.worksheet.method_26(this.range.Column);
+					int specIndex = store.method_116(this.range.Row);
+					RunStore.RunSpec spec = store.struct18_0.gparam_0[specIndex];
+					if (spec.enum170_0 == RunStore.RunKind.const_2)
+					{
+						int num = this.range.Row - spec.int_0;
+						if (num < spec.int_1)
+						{
+							return store.struct16_2.gparam_1[spec.int_2 + num];
+						}
+					}
+					return -1;
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				internal Worksheet2.CellArea OwnerRange()
+				{
+					return this.range;
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				internal int Start()
+				{
+					return this.start;
+				}
+
+				/// <summary>
+				/// Builds the combined font for the characters [start, start + length). The first
+				/// contributing format loads every value as defined, and each later one can only
+				/// clear Defined flags. A flag therefore stays true only when all covered runs
+				/// agree on that setting.
+				/// </summary>
+				internal void RefreshRuns()
+				{
+					Worksheet2 sheet = this.range.worksheet;
+					// The cached result is reused until the sheet version moves. lastVersion is
+					// written only at the end, so a failure part-way leaves the cache stale and
+					// the next call retries.
+					if (this.lastVersion == sheet.method_137())
+					{
+						return;
+					}
+					// When the sheet protects contents and the cell's formula is hidden, the runs
+					// are ignored and only the cell's own format is reported.
+					CharBuffer.TextRun[] runs = this.IsLocked() ? null : sheet.GetRowSpans(this.range.Row, this.range.Column);
+					bool flag = false;
+					// Characters before the first run use the cell format. So does a cell with no
+					// runs at all, which means fontFormat is always loaded from something.
+					if (runs == null || this.start < runs[0].method_2())
+					{
+						this.fontFormat.LoadFrom(sheet.GetCellFormat(this.range.Row, this.range.Column));
+						flag = true;
+					}
+					if (runs != null)
+					{
+						for (int i = 0; i < runs.Length; i++)
+						{
+							// Runs are ordered by start offset. Once a run starts at or after the
+							// span end, no later run can overlap it.
+							if (this.start + this.length <= runs[i].method_2())
+							{
+								break;
+							}
+							// Run i covers the span start only if the next run begins after it.
+							// The last run reaches to the end of the text. For example, with runs
+							// at 0 and 4 and a span starting at 2, run 0 contributes and run 1 is
+							// then checked separately.
+							if (i + 1 == runs.Length || this.start < runs[i + 1].method_2())
+							{
+								CellFormat format = runs[i].method_0();
+								if (flag)
+								{
+									this.fontFormat.ReconcileWith(format);
+								}
+								else
+								{
+									this.fontFormat.LoadFrom(format);
+									flag = true;
+								}
+							}
+						}
+					}
+					this.lastVersion = sheet.method_137();
+				}
+				internal void Invalidate()
+				{
+					this.range.method_58();
+				}
+				internal void StoreRuns(ref CharBuffer text, CharBuffer.TextRun[] runs, int count)
+				{
+					this.range.worksheet.SetArrayValues(this.range.Row, this.range.Column, ref text, runs, count);
+				}
+				[System.Runtime.CompilerServices.SpecialName]
+				private bool IsLocked()
+				{
+					return this.range.worksheet.ProtectContents && this.range.FormulaHidden;
+				}
+				internal struct RunEditor
+				{
+					private int runIndex;
+
+					private Worksheet2.CellArea.FormatState.CharacterSpan span;
+
+					private readonly Worksheet2.CellArea range;
+
+					private int start;
+
+					private int cursor;
+
+					private int end;
+
+					private int runCount;
+
+					private CellFormat currentRun;
+
+					private CellFormat pendingRun;
+
+					private CharBuffer.TextRun[] ownedRuns;
+
+					private CharBuffer.TextRun[] runs;
+
+					private CharBuffer text;
+
+					internal CellFormat CurrentRun()
+					{
+						return this.currentRun;
+					}
+
+					[System.Runtime.CompilerServices.SpecialName]
+					internal Worksheet2 Worksheet()
+					{
+						return this.range.worksheet;
+					}
+
+					/// <summary>
+					/// Writes the edited runs back once, and only if this editor made its own copy.
+					/// ownedRuns is cleared afterwards, so a second call does nothing.
+					/// </summary>
+					internal void Flush()
+					{
+						if (this.ownedRuns != null)
+						{
+							int j = 0;
+							// Compacts the array in place, merging neighbours that hold the same
+							// format reference. Only the first start offset of each merged group
+							// is kept. Each dropped duplicate gets method_21 to match the
+							// method_17 it received when it was copied.
+							for (int i = 1; i < this.ownedRuns.Length; i++)
+							{
+								CellFormat format = this.ownedRuns[j].method_0();
+								if (format != this.ownedRuns[i].method_0())
+								{
+									this.ownedRuns[++j] = this.ownedRuns[i];
+								}
+								else
+								{
+									format.method_21();
+								}
+							}
+							int num = j + 1;
+							this.span.StoreRuns(ref this.text, this.ownedRuns, num);
+							// After storing, method_21 is called once for every kept entry, which
+							// balances the method_17 calls made when the entries entered
+							// ownedRuns.
+							for (int i = 0; i < num; i++)
+							{
+								this.ownedRuns[i].method_0().method_21();
+							}
+							this.ownedRuns = null;
+						}
+					}
+
+					/// <summary>
+					/// Adds a run that restores the given format at the span end, so characters
+					/// after the edited span keep their old font. With no runs, this happens only
+					/// when the span ends before the text does. With existing runs, it happens only
+					/// when the first run starts after the span end.
+					/// </summary>
+					internal void Insert2(CellFormat format)
+					{
+						if (this.runCount == 0)
+						{
+							if (this.end < this.text.method_15())
+							{
+								this.runCount = 1;
+								this.runs = (this.ownedRuns = new CharBuffer.TextRun[1]);
+								this.runs[0].method_5(this.end, format);
+								format.method_17();
+								return;
+							}
+						}
+						else
+						{
+							if (this.runs[0].method_2() > this.end)
+							{
+								// Prepends the new run by shifting the existing runs up by one.
+								// method_17 is then called on every entry, because the whole array
+								// is now owned by this editor.
+								this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
+								ArrayUtil.smethod_9(this.runs, 0, this.ownedRuns, 1, this.runCount);
+								this.runs = this.ownedRuns;
+								this.runs[0].method_5(this.end, format);
+								this.runCount++;
+								for (int i = 0; i < this.runCount; i++)
+								{
+									this.runs[i].method_0().method_17();
+								}
+							}
+						}
+					}
+
+					/// <summary>
+					/// Merges pendingRun into the run list at [start, end). The run list can grow
+					/// by one or two entries: one for the new format and one that resumes
+					/// currentRun at end. pendingRun is always cleared on exit, even when nothing
+					/// matched.
+					/// </summary>
+					internal void CommitPending()
+					{
+						if (this.pendingRun != null)
+						{
+							// The pending format is replaced by the instance returned from the
+							// workbook's format table. Reference comparisons against existing runs
+							// below depend on this.
+							this.pendingRun = this.range.worksheet.class720_0.method_54().method_15(this.pendingRun);
+							if (this.cursor < this.runCount)
+							{
+								// The cursor run starts before the span. The span either joins the
+								// next run when that run already has the same format, or a new run
+								// is inserted at start.
+								if (this.runs[this.cursor].method_2() < this.start)
+								{
+									// Reusing the next run only moves its start back to start, so
+									// no array copy is needed.
+									if (++this.cursor < this.runCount && this.runs[this.cursor].method_0() == this.pendingRun)
+									{
+										this.runs[this.cursor].method_3(this.start);
+									}
+									else
+									{
+										this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
+										ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.cursor);
+										this.ownedRuns[this.cursor].method_5(this.start, this.pendingRun);
+										this.pendingRun.method_17();
+										if (this.cursor < this.runCount)
+										{
+											ArrayUtil.smethod_9(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
+										}
+										this.runCount++;
+										this.runs = this.ownedRuns;
+									}
+								}
+								else
+								{
+									// The cursor sits on the first run, which starts after the
+									// span. A run for the span goes in front, followed by a run
+									// that resumes currentRun at end when the span ends before
+									// that first run.
+									if (this.runs[this.cursor].method_2() > this.start)
+									{
+										int num = (this.end < this.runs[this.cursor].method_2()) ? 1 : 0;
+										if (this.runs[0].method_0() == this.pendingRun && num == 0)
+										{
+											this.runs[0].method_3(this.start);
+										}
+										else
+										{
+											this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1 + num];
+											this.ownedRuns[0].method_5(this.start, this.pendingRun);
+											this.pendingRun.method_17();
+											if (num != 0)
+											{
+												this.ownedRuns[1].method_5(this.end, this.currentRun);
+												this.currentRun.method_17();
+											}
+											ArrayUtil.smethod_9(this.runs, 0, this.ownedRuns, 1 + num, this.runCount);
+											this.runCount += 1 + num;
+											this.runs = this.ownedRuns;
+										}
+									}
+								}
+							}
+							// The span lies past every existing run, so it is appended. A trailing
+							// run for currentRun is added only if text remains after end.
+							if (this.cursor == this.runCount)
+							{
+								int num = (this.end < this.text.method_15()) ? 1 : 0;
+								this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1 + num];
+								if (this.runs != null)
+								{
+									ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.runCount);
+								}
+								this.runs = this.ownedRuns;
+								this.runs[this.runCount].method_5(this.start, this.pendingRun);
+								this.pendingRun.method_17();
+								if (num != 0)
+								{
+									this.runs[this.runCount + 1].method_5(this.end, this.currentRun);
+									this.currentRun.method_17();
+								}
+								this.runCount += 1 + num;
+								this.cursor = this.runCount;
+							}
+							else
+							{
+								// When the cursor run extends past end, it is split so that the
+								// part after end keeps its old format. Only then is the cursor
+								// run's format replaced.
+								if ((this.cursor + 1 < this.runCount && this.runs[this.cursor + 1].method_2() > this.end) || (this.cursor + 1 == this.runCount && this.end < this.text.method_15()))
+								{
+									this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
+									ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.cursor + 1);
+									ArrayUtil.smethod_9(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
+									this.runs = this.ownedRuns;
+									this.runs[this.cursor + 1].method_3(this.end);
+									this.runs[this.cursor + 1].method_0().method_17();
+									this.runCount++;
+								}
+								// method_17 on the new format comes before method_21 on the old
+								// one, which keeps the format alive when both are the same
+								// instance.
+								this.pendingRun.method_17();
+								this.runs[this.cursor].method_0().method_21();
+								this.runs[this.cursor].method_1(this.pendingRun);
+							}
+						}
+						this.pendingRun = null;
+					}
+
+					/// <summary>
+					/// Copies the shared run array before the first change (copy-on-write). Every
+					/// copied format gets method_17, and Flush balances those calls. The returned
+					/// format starts from currentRun, and the caller edits it before CommitPending.
+					/// </summary>
+					internal CellFormat CreateRun()
+					{
+						if (this.runCount != 0 && this.ownedRuns == null)
+						{
+							this.ownedRuns = new CharBuffer.TextRun[this.runCount];
+							for (int i = 0; i < this.runCount; i++)
+							{
+								this.ownedRuns[i] = this.runs[i];
+								this.ownedRuns[i].method_0().method_17();
+							}
+							this.runs = this.ownedRuns;
+						}
+						return this.pendingRun = this.range.worksheet.class720_0.method_54().method_13(this.currentRun);
+					}
+
+					/// <summary>
+					/// Moves to the next run inside the span. On the first step, a leading gap
+					/// before runs[0] is skipped. When no run is left before end, the edits are
+					/// flushed and currentRun becomes null, which ends the caller's loop.
+					/// </summary>
+					internal void Advance()
+					{
+						if (this.start == 0 && this.runCount != 0 && this.runs[0].method_2() != 0)
+						{
+							this.start = this.runs[0].method_2();
+							if (this.start < this.end)
+							{
+								this.currentRun = this.runs[0].method_0();
+								return;
+							}
+						}
+						if (++this.cursor < this.runCount)
+						{
+							this.start = this.runs[this.cursor].method_2();
+							if (this.start < this.end)
+							{
+								this.currentRun = this.runs[this.cursor].method_0();
+								return;
+							}
+						}
+						this.Flush();
+						this.currentRun = null;
+					}
+
+					/// <summary>
+					/// Loads the cell's text and runs from the shared string table. A cell without
+					/// a rich-text slot (FontIndex of -1) leaves runCount at 0 and the text empty.
+					/// </summary>
+					internal RunEditor(Worksheet2.CellArea.FormatState.CharacterSpan span)
+					{
+						this.span = span;
+						this.range = span.range;
+						this.start = span.start;
+						this.end = span.start + span.length;
+						this.runCount = 0;
+						this.pendingRun = (this.currentRun = null);
+						this.runs = (this.ownedRuns = null);
+						this.text = CharBuffer.struct98_0;
+						this.runIndex = span.FontIndex();
+						if (this.runIndex >= 0)
+						{
+							SharedStringTable table = this.range.worksheet.class1306_0;
+							table.GetSlots()[this.runIndex].method_25(table, ref this.text);
+							this.runs = table.GetSlots()[this.runIndex].method_34(table, this.runIndex);
+							if (this.runs != null)
+							{
+								this.runCount = this.runs.Length;
+							}
+							this.currentRun = this.range.worksheet.GetCellAt(this.range.Row, this.range.Column).method_27();
+						}
+						// The span end is clamped to the text length. A span running past the text
+						// therefore edits only the existing characters.
+						if (this.end > this.text.method_15())
+						{
+							this.end = this.text.method_15();
+						}
+						this.cursor = 0;
+						// Positions the cursor on the run that contains start, or on the one
+						// starting exactly there. If start falls before the first run, the cursor
+						// stays at 0.
+						while (this.cursor < this.runCount)
+						{
+							if (this.runs[this.cursor].method_2() > this.start)
+							{
+								if (this.cursor != 0)
+								{
+									this.cursor--;
+								}
+								return;
+							}
+							this.currentRun = this.runs[this.cursor].method_0();
+							if (this.runs[this.cursor].method_2() == this.start)
+							{
+								return;
+							}
+							this.cursor++;
+						}
+					}
+				}
+			}
+
+			internal sealed class FontFormat : SpreadsheetGear.IFont, IFontWithStyle
+			{
+				internal bool boldValue;
+
+				internal bool boldDefined;
+
+				internal ColorValue2 color;
+				public SpreadsheetGear.IWorkbookSet WorkbookSet
+				{
+					get
+					{
+						return this.workbook.WorkbookSet;
+					}
+				}
+
+				internal bool colorDefined;
+
+				internal int sizeTwips;
+
+				internal bool sizeDefined;
+
+				internal bool italicValue;
+
+				internal bool italicDefined;
+
+				internal string name;
+
+				internal bool nameDefined;
+
+				internal bool outlineValue;
+
+				internal bool outlineDefined;
+
+				internal bool shadowValue;
+
+				internal bool shadowDefined;
+
+				internal bool strikethroughValue;
+
+				internal bool strikethroughDefined;
+
+				internal bool subscriptValue;
+
+				internal bool subscriptDefined;
+
+				internal bool superscriptValue;
+
+				internal bool superscriptDefined;
+
+				internal SpreadsheetGear.UnderlineStyle underlineStyle;
+
+				internal bool underlineDefined;
+
+				public bool Bold
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.boldValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						// Every setter follows one pattern. A cell or run is rewritten when its
+						// value differs or when walker.method_1() is false. The sheet is marked
+						// dirty only if something was written, so setting an unchanged value
+						// leaves it clean.
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_25() != value || !walker.method_1())
+							{
+								walker.method_2().method_26(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							// Bold, size, italic, name, strikethrough, sub/superscript and
+							// underline go through MarkDirtyFull, which also calls method_40 on
+							// the range. Color, outline and shadow use only MarkDirty.
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool BoldDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.boldDefined;
+					}
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public ColorValue2 ColorValue()
+				{
+					this.EnsureLoaded();
+					return this.color;
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public void SetColorValue(ColorValue2 value)
+				{
+					this.BeginEdit();
+					Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+					bool flag = false;
+					while (walker.method_0() != null)
+					{
+						if (ColorValue2.smethod_1(walker.method_0().method_38(), value) || !walker.method_1())
+						{
+							walker.method_2().method_39(value);
+							walker.method_3();
+							flag = true;
+						}
+						walker.method_4();
+					}
+					if (flag)
+					{
+						this.MarkDirty();
+					}
+				}
+
+				public SpreadsheetGear.Color Color
+				{
+					get
+					{
+						return this.ColorValue().method_16(this.workbook, true);
+					}
+					set
+					{
+						this.BeginEdit();
+						this.SetColorValue(ColorValue2.smethod_12(value, true));
+					}
+				}
+
+				public bool ColorDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.colorDefined;
+					}
+				}
+
+				public int ColorIndex
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.color.method_17(this.workbook, true);
+					}
+					set
+					{
+						this.BeginEdit();
+						ColorValue2 newColor = ColorValue2.smethod_7(value);
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (ColorValue2.smethod_1(walker.method_0().method_38(), newColor) || !walker.method_1())
+							{
+								walker.method_2().method_39(newColor);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirty();
+						}
+					}
+				}
+
+				public double Size
+				{
+					get
+					{
+						this.EnsureLoaded();
+						// The size is stored in twips, at 20 per point. For example, 11 pt is
+						// stored as 220.
+						return (double)this.sizeTwips / 20.0;
+					}
+					set
+					{
+						this.BeginEdit();
+						// The size is rounded to whole twips before validation. For example, 10.26
+						// pt becomes 205.2, which rounds to 205 and reads back as 10.25.
+						double num = Math.Round(value * 20.0);
+						SpreadsheetLimits.ValidateFontSize(num);
+						int size = (int)num;
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_30() != size || !walker.method_1())
+							{
+								walker.method_2().method_31(size);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool SizeDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.sizeDefined;
+					}
+				}
+
+				public bool Italic
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.italicValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_32() != value || !walker.method_1())
+							{
+								walker.method_2().method_33(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool ItalicDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.italicDefined;
+					}
+				}
+
+				public string Name
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.name;
+					}
+					set
+					{
+						this.BeginEdit();
+						SpreadsheetLimits.ValidateFontName(value);
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							// Names are compared through the workbook's comparer, not by ordinal
+							// equality.
+							if (!this.workbook.class1348_0.method_79().method_31(walker.method_0().method_34(), value) || !walker.method_1())
+							{
+								walker.method_2().method_35(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool NameDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.nameDefined;
+					}
+				}
+
+				public bool OutlineFont
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.outlineValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_36() != value || !walker.method_1())
+							{
+								walker.method_2().method_37(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirty();
+						}
+					}
+				}
+
+				public bool OutlineFontDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.outlineDefined;
+					}
+				}
+
+				public bool Shadow
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.shadowValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_41() != value || !walker.method_1())
+							{
+								walker.method_2().method_42(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirty();
+						}
+					}
+				}
+
+				public bool ShadowDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.shadowDefined;
+					}
+				}
+
+				public bool Strikethrough
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.strikethroughValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_43() != value || !walker.method_1())
+							{
+								walker.method_2().method_44(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool StrikethroughDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.strikethroughDefined;
+					}
+				}
+
+				public bool Subscript
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.subscriptValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_45() != value || !walker.method_1())
+							{
+								walker.method_2().method_46(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool SubscriptDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.subscriptDefined;
+					}
+				}
+
+				public bool Superscript
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.superscriptValue;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_47() != value || !walker.method_1())
+							{
+								walker.method_2().method_48(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool SuperscriptDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.superscriptDefined;
+					}
+				}
+
+				public SpreadsheetGear.Themes.ColorSchemeIndex ThemeColor
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.color.method_10(true);
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							// The new color keeps the second component (method_1) of each cell's
+							// existing color, so only the theme slot changes.
+							ColorValue2 newColor = ColorValue2.smethod_13(value, walker.method_0().method_38().method_1());
+							if (ColorValue2.smethod_1(walker.method_0().method_38(), newColor) || !walker.method_1())
+							{
+								walker.method_2().method_39(newColor);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirty();
+						}
+					}
+				}
+
+				public double TintAndShade
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.color.method_0();
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							// Only colors of kind const_3 are changed. Other colors are left as
+							// they are, and if none qualifies the sheet is not marked dirty.
+							if (walker.method_0().method_38().method_8() == ColorValue2.ColorKind.const_3)
+							{
+								ColorValue2 newColor = ColorValue2.smethod_13(walker.method_0().method_38().method_10(true), ColorValue2.smethod_3(value));
+								if (ColorValue2.smethod_1(walker.method_0().method_38(), newColor) || !walker.method_1())
+								{
+									walker.method_2().method_39(newColor);
+									walker.method_3();
+									flag = true;
+								}
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirty();
+						}
+					}
+				}
+
+				public SpreadsheetGear.UnderlineStyle Underline
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.underlineStyle;
+					}
+					set
+					{
+						this.BeginEdit();
+						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
+						bool flag = false;
+						while (walker.method_0() != null)
+						{
+							if (walker.method_0().method_51() != value || !walker.method_1())
+							{
+								walker.method_2().method_52(value);
+								walker.method_3();
+								flag = true;
+							}
+							walker.method_4();
+						}
+						if (flag)
+						{
+							this.MarkDirtyFull();
+						}
+					}
+				}
+
+				public bool UnderlineDefined
+				{
+					get
+					{
+						this.EnsureLoaded();
+						return this.underlineDefined;
+					}
+				}
+
+				internal readonly object owner;
+
+				private readonly Workbook2 workbook;
+
+				/// <summary>
+				/// This can only clear Defined flags and never sets them, so it must run after
+				/// LoadFrom. In this check smethod_1 returning true counts as a color mismatch.
+				/// </summary>
+				internal void ReconcileWith(CellFormat format)
+				{
+					if (this.boldValue != format.method_25())
+					{
+						this.boldDefined = false;
+					}
+					if (ColorValue2.smethod_1(this.color, format.method_38()))
+					{
+						this.colorDefined = false;
+					}
+					if (this.sizeTwips != format.method_30())
+					{
+						this.sizeDefined = false;
+					}
+					if (this.italicValue != format.method_32())
+					{
+						this.italicDefined = false;
+					}
+					// Font names are matched case-insensitively with the invariant culture.
+					if (string.Compare(this.name, format.method_34(), StringComparison.InvariantCultureIgnoreCase) != 0)
+					{
+						this.nameDefined = false;
+					}
+					if (this.outlineValue != format.method_36())
+					{
+						this.outlineDefined = false;
+					}
+					if (this.shadowValue != format.method_41())
+					{
+						this.shadowDefined = false;
+					}
+					if (this.strikethroughValue != format.method_43())
+					{
+						this.strikethroughDefined = false;
+					}
+					if (this.subscriptValue != format.method_45())
+					{
+						this.subscriptDefined = false;
+					}
+					if (this.superscriptValue != format.method_47())
+					{
+						this.superscriptDefined = false;
+					}
+					if (this.underlineStyle != format.method_51())
+					{
+						this.underlineDefined = false;
+					}
+				}
+
+				/// <summary>
+				/// Overwrites every value and marks each one as defined. It is the starting point
+				/// before ReconcileWith narrows the flags.
+				/// </summary>
+				internal void LoadFrom(CellFormat format)
+				{
+					this.boldValue = format.method_25();
+					this.boldDefined = true;
+					this.color = format.method_38();
+					this.colorDefined = true;
+					this.sizeTwips = format.method_30();
+					this.sizeDefined = true;
+					this.italicValue = format.method_32();
+					this.italicDefined = true;
+					this.name = format.method_34();
+					this.nameDefined = true;
+					this.outlineValue = format.method_36();
+					this.outlineDefined = true;
+					this.shadowValue = format.method_41();
+					this.shadowDefined = true;
+					this.strikethroughValue = format.method_43();
+					this.strikethroughDefined = true;
+					this.subscriptValue = format.method_45();
+					this.subscriptDefined = true;
+					this.superscriptValue = format.method_47();
+					this.superscriptDefined = true;
+					this.underlineStyle = format.method_51();
+					this.underlineDefined = true;
+				}
+
+				private void EnsureLoaded()
+				{
+					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
+					if (state != null)
+					{
+						state.method_35();
+						return;
+					}
+					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).RefreshRuns();
+				}
+
+				private void BeginEdit()
+				{
+					this.workbook.method_38();
+				}
+
+				private void MarkDirty()
+				{
+					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
+					if (state != null)
+					{
+						state.class670_0.method_53(CalcRequest.const_2);
+						return;
+					}
+					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().method_53(CalcRequest.const_2);
+				}
+
+				private void MarkDirtyFull()
+				{
+					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
+					Worksheet2.CellArea area = (state != null) ? state.class670_0 : ((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange();
+					area.method_40();
+					area.method_53(CalcRequest.const_2);
+				}
+
+				internal FontFormat(Workbook2 workbook, object owner)
+				{
+					this.workbook = workbook;
+					this.owner = owner;
+				}
+			}
+
+			internal sealed partial class InteriorFormat : SpreadsheetGear.IInterior, IInteriorStyle
+			{
+				internal ColorValue2 color;
+
+				internal bool colorDefined;
+
+				internal SpreadsheetGear.Pattern pattern;
+
+				internal bool patternDefined;
+
+				internal ColorValue2 patternColor;
+
+				internal bool patternColorDefined;
+
+				private readonly Workbook2 workbook;
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public SpreadsheetGear.IWorkbookSet WorkbookSet2()
+				{
+					return this.workbook.WorkbookSet;
+				}
+
+				public SpreadsheetGear.Color Color
+				{
+					get
+					{
+						this.method_4();
+						// The second argument depends on whether the pattern is Solid, so the same
+						// stored color can read differently for patterned fills.
+						return this.color.method_16(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
+					}
+					set
+					{
+						this.method_5();
+						this.target.class670_0.method_57(false, false, false, true);
+						bool flag = false;
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
+						while (cells.method_9() != null)
+						{
+							SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
+							// The new color is built for each cell, because its form depends on
+							// whether that cell's pattern is non-solid.
+							ColorValue2 newColor = ColorValue2.smethod_12(value, Fill2.HasNonSolidPattern(cellPattern));
+							if (ColorValue2.smethod_1(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63())
+							{
+								CellFormat2 format = cells.method_12();
+								// The fill is copied, edited, and then passed back through
+								// method_15 before it is assigned. The cell's existing fill object
+								// is never changed in place.
+								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								fill.SetForegroundColor(newColor);
+								format.method_46(this.workbook.method_72().method_15(fill));
+								format.method_64(true);
+								flag = true;
+							}
+							cells.method_14();
+						}
+						if (flag)
+						{
+							this.method_2();
+						}
+					}
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public ColorValue2 ColorSpec()
+				{
+					this.method_4();
+					return this.color;
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public void ColorSpec(ColorValue2 value)
+				{
+					this.method_5();
+					// A value for which method_7 is true is not stored as a color. It clears the
+					// pattern to None instead.
+					if (!value.method_7())
+					{
+						this.target.class670_0.method_57(false, false, false, true);
+						bool flag = false;
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
+						while (cells.method_9() != null)
+						{
+							SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
+							// Cells with pattern None are always rewritten, even when their color
+							// already matches.
+							if (ColorValue2.smethod_1(cells.method_9().method_45().GetForeground(), value) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+							{
+								CellFormat2 format = cells.method_12();
+								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								fill.SetForegroundColor(value);
+								format.method_46(this.workbook.method_72().method_15(fill));
+								format.method_64(true);
+								flag = true;
+							}
+							cells.method_14();
+						}
+						if (flag)
+						{
+							this.method_2();
+							return;
+						}
+					}
+					else
+					{
+						this.Pattern = SpreadsheetGear.Pattern.None;
+					}
+				}
+
+				public bool ColorDefined
+				{
+					get
+					{
+						this.method_4();
+						return this.colorDefined;
+					}
+				}
+
+				public int ColorIndex
+				{
+					get
+					{
+						this.method_4();
+						return this.color.method_17(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
+					}
+					set
+					{
+						this.method_5();
+						// The index -2 is not a color. It clears the pattern to None instead.
+						if (value != -2)
+						{
+							this.target.class670_0.method_57(false, false, false, true);
+							bool flag = false;
+							Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
+							while (cells.method_9() != null)
+							{
+								SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
+								ColorValue2 newColor = Fill2.HasNonSolidPattern(cellPattern) ? ColorValue2.smethod_7(value) : ColorValue2.smethod_8(value);
+								if (ColorValue2.smethod_1(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+								{
+									CellFormat2 format = cells.method_12();
+									Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+									fill.SetForegroundColor(newColor);
+									format.method_46(this.workbook.method_72().method_15(fill));
+									format.method_64(true);
+									flag = true;
+								}
+								cells.method_14();
+							}
+							if (flag)
+							{
+								this.method_2();
+								return;
+							}
+						}
+						else
+						{
+							this.Pattern = SpreadsheetGear.Pattern.None;
+						}
+					}
+				}
+
+				public SpreadsheetGear.Pattern Pattern
+				{
+					get
+					{
+						this.method_4();
+						return this.pattern;
+					}
+					set
+					{
+						this.method_5();
+						this.target.class670_0.method_57(false, false, false, true);
+						// Automatic is stored as Solid, and the change is made before validation,
+						// so validation never sees Automatic.
+						if (value == SpreadsheetGear.Pattern.Automatic)
+						{
+							value = SpreadsheetGear.Pattern.Solid;
+						}
+						SpreadsheetLimits.ValidatePattern(value);
+						bool flag = false;
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
+						while (cells.method_9() != null)
+						{
+							if (cells.method_9().method_45().GetPattern() != value || !cells.method_9().method_63())
+							{
+								CellFormat2 format = cells.method_12();
+								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								fill.ChangePattern(value);
+								format.method_46(this.workbook.method_72().method_15(fill));
+								format.method_64(true);
+								flag = true;
+							}
+							cells.method_14();
+						}
+						if (flag)
+						{
+							this.method_2();
+						}
+					}
+				}
+
+				public bool PatternDefined
+				{
+					get
+					{
+						this.method_4();
+						return this.patternDefined;
+					}
+				}
+
+				public SpreadsheetGear.Color PatternColor
+				{
+					get
+					{
+						this.method_4();
+						return this.patternColor.method_16(this.workbook, false);
+					}
+					set
+					{
+						this.method_5();
+						this.target.class670_0.method_57(false, false, false, true);
+						this.workbook.method_99(value);
+						bool flag = false;
+						ColorValue2 newColor = ColorValue2.smethod_12(value, false);
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
+						while (cells.method_9() != null)
+						{
+							// Cells with pattern None are always rewritten so that the background
+							// color is set.
+							if (ColorValue2.smethod_1(cells.method_9().method_45().GetBackground(), newColor) || cells.method_9().method_45().GetPattern() == SpreadsheetGear.Pattern.None || !cells.method_9().method_63())
+							{
+								CellFormat2 format = cells.method_12();
+								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								fill.SetBackgroundColor(newColor);
+								format.method_46(this.workbook.method_72().method_15(fill));
+								format.method_64(true);
+								flag = true;
+							}
+							cells.method_14();
+						}
+						if (flag)
+						{
+							this.method_2();
+						}
+					}
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public ColorValue2 PatternColorSpec()
+				{
+					this.method_4();
+					return this.patternColor;
+				}
+
+				[System.Runtime.CompilerServices.SpecialName]
+				public void PatternColorSpec(ColorValue2 value)
+				{
+					this.method_5();
+					if (!value.method_7())
+					{
+						this.target.class670_0.method_57(false, false, false, true);
+						bool flag = false;
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
+						while (cells.method_9() != null)
+						{
+							if (ColorValue2.smethod_1(cells.method_9().method_45().GetBackground(), value) || !cells.method_9().method_63())
+							{
+								CellFormat2 format = cells.method_12();
+								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								fill.SetBackgroundColor(value);
+								format.method_46(this.workbook.method_72().method_15(fill));
+								format.method_64(true);
+								flag = true;
+							}
+							cells.method_14();
+						}
+						if (flag)
+						{
+							this.method_2();
+							return;
+						}
+					}
+					else
+					{
+						this.Pattern = SpreadsheetGear.Pattern.None;
+					}
+				}
+
+				public bool PatternColorDefined
+				{
+					get
+					{
+						this.method_4();
+						return this.patternColorDefined;
+					}
+				}
+
+				internal readonly Worksheet2.CellArea.FormatState target;
+			}
+		}
+	}
+}

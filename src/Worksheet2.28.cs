@@ -1,0 +1,224 @@
+using System;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, SpreadsheetGear.IPrintable, SpreadsheetGear.IWorksheet, SpreadsheetGear.ISheet, SpreadsheetGear.Advanced.Cells.IValues, ITabStyle, SpreadsheetGear.ITab
+{
+	private sealed partial class ColumnAttributeParser
+	{
+		internal void ReadAttribute()
+		{
+			string text = this.Context.Reader.method_1();
+			switch (text)
+			{
+				case "outlineLevel":
+					// The level is ORed into the low three bits covered by OutlineLevelMask. A
+					// value above 7 would spill into Hidden and the higher flags.
+					this.ColumnFlags = (Worksheet2.ColumnFlags)((ushort)this.ColumnFlags | (ushort)this.Context.Reader.method_52(0, 7));
+					this.Context.Worksheet.OutlinePrefs.MarkColumnsDirty();
+					return;
+				case "bestFit":
+					if (!this.Context.Reader.method_41())
+					{
+						return;
+					}
+					// Flags are only ever set here, so a false value leaves any earlier bit
+					// unchanged.
+					this.ColumnFlags |= Worksheet2.ColumnFlags.BestFit;
+					return;
+				case "style":
+					this.Style = this.Context.Reader.method_46();
+					return;
+				case "customWidth":
+					if (!this.Context.Reader.method_41())
+					{
+						return;
+					}
+					this.ColumnFlags |= Worksheet2.ColumnFlags.CustomWidth;
+					return;
+				case "width":
+					// Width is stored in 1/256ths of a character, so width="8.43" gives 2158.08,
+					// which rounds to 2158.
+					this.Width = (int)Math.Round(this.Context.Reader.method_43() * 256.0);
+					return;
+				case "collapsed":
+					if (!this.Context.Reader.method_41())
+					{
+						return;
+					}
+					this.ColumnFlags |= Worksheet2.ColumnFlags.Collapsed;
+					return;
+				case "phonetic":
+					if (!this.Context.Reader.method_41())
+					{
+						return;
+					}
+					this.ColumnFlags |= Worksheet2.ColumnFlags.Phonetic;
+					return;
+				case "hidden":
+					if (!this.Context.Reader.method_41())
+					{
+						return;
+					}
+					this.ColumnFlags |= Worksheet2.ColumnFlags.Hidden;
+					return;
+				case "max":
+					this.MaxColumn = this.Context.Reader.method_46() - 1;
+					return;
+				case "min":
+					// The XML column numbers are 1-based and are stored zero-based, so min="1"
+					// becomes 0.
+					this.MinColumn = this.Context.Reader.method_46() - 1;
+					return;
+				default:
+					this.Context.Reader.method_31();
+					return;
+			}
+		}
+	}
+
+	private sealed class MergeCellReader
+	{
+		public ElementReader Reader;
+
+		public Worksheet2 Owner;
+
+		public MergeCellReader()
+		{
+		}
+
+		internal void ReadMergeCell()
+		{
+			if (this.Reader.method_2() == "mergeCell")
+			{
+				// Grow the array before writing so that index mergedAreaCount is in range.
+				if (this.Owner.mergedAreaCount == this.Owner.struct96_0.Length)
+				{
+					this.Owner.GrowMergeArray();
+				}
+				this.Reader.method_4().MoveToAttribute("ref");
+				this.Reader.ReadCellRef(out this.Owner.struct96_0[this.Owner.mergedAreaCount]);
+				// Return to the element so that reading continues from the mergeCell node rather
+				// than from its ref attribute.
+				this.Reader.method_4().MoveToElement();
+				// The count only goes up after the ref has been read into its slot.
+				this.Owner.mergedAreaCount++;
+				this.Reader.method_40();
+				return;
+			}
+			this.Reader.method_38();
+		}
+	}
+
+	internal enum ChangeFlags
+	{
+		Standard = 1,
+		Alternate
+	}
+
+	[Flags]
+	internal enum PasteFlags
+	{
+		Feature0 = 1,
+		Feature1 = 2,
+		Feature2 = 4,
+		Feature3 = 8,
+		Feature4 = 16,
+		Feature5 = 32,
+		Feature6 = 64,
+		Feature7 = 128,
+		Feature8 = 256,
+		Feature9 = 512,
+		Feature10 = 1024,
+		Feature11 = 2048,
+		Feature12 = 4096
+	}
+
+	private enum CellFormulaKind
+	{
+		None,
+		TopLeft,
+		TopRight,
+		BottomLeft
+	}
+
+	[Flags]
+	private enum CellFlags
+	{
+		RowNone = 0,
+		RowHidden = 1,
+		RowCollapsed = 2,
+		RowCustomHeight = 4,
+		RowBestFit = 8,
+		RowPhonetic = 16,
+		RowThickTop = 32,
+		RowThickBottom = 64,
+		RowShowPhonetic = 128,
+		RowOutlineSet = 256
+	}
+
+	private enum CellValueKind
+	{
+		Blank,
+		Number,
+		Text2,
+		Boolean,
+		Error,
+		Formula,
+		Shared
+	}
+
+	[Flags]
+	private enum SheetStateFlags
+	{
+		ShowGrid = 1,
+		ShowHeaders = 2
+	}
+
+	internal enum FilterKind
+	{
+		NoBorder,
+		Thin,
+		Medium,
+		Thick,
+		Double,
+		Dotted
+	}
+
+	private struct RowState
+	{
+		internal int FirstColumn;
+
+		internal int LastColumn;
+
+		internal int SpanWidth;
+
+		internal short SpanStyle;
+	}
+
+	[Flags]
+	internal enum ColumnFlags : ushort
+	{
+		/// <summary>
+		/// Bits 0 to 2 hold the outline level (0 to 7), and the flags start at bit 3.
+		/// </summary>
+		OutlineLevelMask = 7,
+		Hidden = 8,
+		Collapsed = 16,
+		CustomWidth = 32,
+		BestFit = 64,
+		Phonetic = 128,
+		AllColumnFlags = 255
+	}
+
+	[Flags]
+	internal enum RowFlags : ushort
+	{
+		OutlineLevelMaskStyle = 7,
+		HiddenStyle = 8,
+		CollapsedStyle = 16,
+		CustomWidthStyle = 32,
+		BestFitStyle = 64,
+		PhoneticStyle = 128,
+		ThickStyle = 256,
+		AllStyleFlags = 511
+	}
+}

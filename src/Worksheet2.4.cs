@@ -1,0 +1,1182 @@
+using System;
+using System.Collections.Generic;
+using SpreadsheetGear;
+using SpreadsheetGear.Advanced.Cells;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorksheet, ISheet, IPrintable, ITab, IValues, ITabStyle
+{
+	internal void DeleteCells(int A_0, int A_1, int A_2, int A_3, DeleteShiftDirection A_4)
+	{
+		int result = A_3 - A_1 + 1;
+		int result2 = A_2 - A_0 + 1;
+		int num = 0;
+		int num2 = 0;
+		this.ClearCellsInRange(A_0, A_1, A_2, A_3, false);
+		this.RemoveFormulasInRange(A_0, A_1, A_2, A_3);
+		this.RemoveArraysInRange(A_0, A_1, A_2, A_3);
+		this.InvalidateCellRange(A_0, A_1, A_2, A_3);
+		if (A_4 == 0)
+		{
+			this.UpdateDrawingObjects(A_0, A_1, A_2, 16383, false, true, true);
+			num2 = -result;
+			// The block spans all 1048576 rows, so whole columns go. Column-level stores are
+			// truncated and shifted instead of moving cells one by one.
+			if (result2 == 1048576)
+			{
+				this.struct8_1.TruncateRange(A_1, result);
+				this.struct8_0.TruncateRange(A_1, result);
+				this.OutlinePrefs.OnColumnsDeleted();
+				this.struct10_1.InsertGap(A_1, result);
+				this.OutlineSettings.DeleteColumns(A_1, result);
+				this.FirstPageHeaderFooter.DeleteColumns(A_1, result);
+				int i;
+				// num3 counts the columns to the right of the block that must slide left. Example:
+				// with 16384 stores, A_1 = 2 and A_3 = 4, the 16380 stores from index 5 onward
+				// move to index 2 and onward.
+				int num3 = this.columnStores.Length - 1 - A_3;
+				if (num3 > 0)
+				{
+					for (i = A_1; i < A_1 + num3; i++)
+					{
+						RunStore class2 = this.columnStores[i + result];
+						// The moved store is renumbered to its new column index before it is
+						// placed there.
+						class2.version = i;
+						this.columnStores[i] = class2;
+					}
+					// Tail slots vacated by the shift get fresh empty stores, so no store appears
+					// at two indices.
+					for (; i < this.columnStores.Length; i++)
+					{
+						this.columnStores[i] = new RunStore(this, i);
+					}
+				}
+				for (i = A_1; i <= A_3; i++)
+				{
+					if (i >= this.struct10_0.Length)
+					{
+						break;
+					}
+					this.struct10_0[i].Clear();
+				}
+				// Per-column formats right of the block are copied left over the deleted columns.
+				// The tail is then cleared and re-initialized so it does not hold duplicates of
+				// shifted entries.
+				num3 = this.struct10_0.Length - (A_3 + 1);
+				if (num3 > 0)
+				{
+					ArrayUtil.Copy(this.struct10_0, A_3 + 1, this.struct10_0, A_1, num3);
+				}
+				// Only slots at or after both the old tail start and A_1 still hold copied-from
+				// data. Those slots are cleared here.
+				for (i = Math.Max(this.struct10_0.Length - result, A_1); i <= A_3; i++)
+				{
+					if (i >= this.struct10_0.Length)
+					{
+						break;
+					}
+					this.struct10_0[i].Clear();
+				}
+				for (; i < this.struct10_0.Length; i++)
+				{
+					this.struct10_0[i] = default(RangeMap);
+					this.struct10_0[i].Initialize(this.workbook.GetCellFormats(), null, 1048575);
+				}
+			}
+			else
+			{
+				// Partial-height delete: for each column from A_1 on, rows A_0..A_2 are pulled in
+				// from the column result places to the right. Whatever part of the band has no
+				// source cells is removed.
+				for (int i = A_1; i < this.columnStores.Length; i++)
+				{
+					int num3 = 0;
+					if (i + result < this.columnStores.Length)
+					{
+						RunStore class2 = this.columnStores[i + result];
+						// num4 caps the copy at the source's used length, so empty source tails
+						// are not copied.
+						int num4 = Math.Min(A_2, class2.GetUsedLength() - 1);
+						if (num4 >= A_0 && class2.HasCellsInRange(A_0, num4))
+						{
+							num3 = num4 - A_0 + 1;
+							RunStore class3 = this.columnStores[i];
+							class3.CopyCellsFrom(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
+							class3.RefreshRange(A_0, num4);
+						}
+					}
+					// num3 is how many rows were filled from the source. The rest of the band,
+					// down to result2 rows, is emptied.
+					if (num3 < result2)
+					{
+						this.columnStores[i].RemoveCells(A_0 + num3, result2 - num3, false);
+					}
+				}
+				int num5 = Math.Max(this.struct10_0.Length - 1, this.struct10_1.LastEnd());
+				for (int i = A_1; i <= num5; i++)
+				{
+					if (i < this.struct10_0.Length)
+					{
+						this.struct10_0[i].ApplyRange(A_0, A_2);
+					}
+					for (int j = A_0; j <= A_2; j++)
+					{
+						// Columns past the grid edge have no source, so they take the default
+						// format.
+						CellFormat2 class4 = (i <= 16383) ? this.GetCellAt(j, i + result) : this.GetDefaultFormat();
+						// A format is only written when it differs. This avoids growing the
+						// per-column map for unchanged cells.
+						if (this.GetCellAt(j, i) != class4)
+						{
+							this.EnsureColumn(i);
+							this.struct10_0[i].SetValue(j, class4);
+						}
+					}
+				}
+			}
+			// Widens the affected block to the last column, because a left shift moves every cell
+			// to the right of the block. The merged-area, hyperlink and formula adjustments below
+			// then see the whole shifted band.
+			A_3 = 16383;
+		}
+		else
+		{
+			this.UpdateDrawingObjects(A_0, A_1, 1048575, A_3, true, false, true);
+			num = -result2;
+			// Row-level stores are truncated only when whole rows go, or when the recalc flag is
+			// set and the block touches a protected range.
+			if (result == 16384 || (this.IsRecalcPending && this.ProtectedRanges.Intersects(A_0, A_1, A_2, A_3)))
+			{
+				this.struct8_3.TruncateRange(A_0, result2);
+				this.struct8_2.TruncateRange(A_0, result2);
+				this.OutlinePrefs.OnRowsDeleted();
+				this.struct10_2.InsertGap(A_0, result2);
+			}
+			if (result == 16384)
+			{
+				this.OutlineSettings.DeleteRows(A_0, result2);
+				this.EvenOddHeaderFooter.DeleteRows(A_0, result2);
+			}
+			int num5 = Math.Max(this.columnStores.Length, this.struct10_0.Length) - 1;
+			num5 = Math.Max(num5, this.struct10_1.LastEnd());
+			if (num5 > A_3)
+			{
+				num5 = A_3;
+			}
+			for (int i = A_1; i <= num5; i++)
+			{
+				// Partial-width up shift: the run is rebuilt piece by piece between format
+				// boundaries, unless the row map can take the range directly. In that case the gap
+				// is inserted without walking.
+				if (result != 16384 && !this.struct10_2.CanFit(A_0, 1048575))
+				{
+					this.EnsureColumn(i);
+					int num6 = A_0;
+					while (true)
+					{
+						CellFormat2 class5 = (num6 + result2 <= 1048575) ? this.GetCellAt(num6 + result2, i) : this.struct10_1.GetValue(i);
+						CellFormat2 class6 = this.struct10_2.GetValue(num6);
+						if (class6 == null)
+						{
+							class6 = this.struct10_1.GetValue(i);
+						}
+						int num7 = num6;
+						this.FindNearestBoundary(ref num7, i);
+						// num8 is the length of the next run. It is limited by the next boundary
+						// at the destination and at the source row num6 + result2, so a single
+						// SetRange never crosses a change in either.
+						int num8 = num7 - num6;
+						int num9 = num6 + result2;
+						if (num9 < 1048576)
+						{
+							this.FindNearestBoundary(ref num9, i);
+							if (num8 > num9 - (num6 + result2))
+							{
+								num8 = num9 - (num6 + result2);
+							}
+						}
+						// null is stored where the cell format equals the row-level format, so the
+						// row format applies there instead of a copy.
+						this.struct10_0[i].SetRange(num6, num6 + num8 - 1, (class6 != class5) ? class5 : null);
+						// The walk stops once the boundary search reaches one past the last row.
+						if (num7 == 1048576)
+						{
+							break;
+						}
+						num6 += num8;
+					}
+				}
+				else if (i < this.struct10_0.Length)
+				{
+					this.struct10_0[i].InsertGap(A_0, result2);
+				}
+				if (i < this.columnStores.Length)
+				{
+					// Only rows that exist in the column store are deleted. Example: with a used
+					// length of 10, A_0 = 3 and A_2 = 20, 7 rows are removed.
+					int num6 = Math.Min(A_2 + 1, this.columnStores[i].GetUsedLength()) - A_0;
+					if (num6 > 0)
+					{
+						this.columnStores[i].DeleteRows(A_0, num6);
+					}
+				}
+			}
+			// Widens the affected block to the last row, because an up shift moves every cell
+			// below the block.
+			A_2 = 1048575;
+		}
+		int num10 = 0;
+		// Compacts merged areas in place: num10 is the write index and never passes k, so each
+		// kept area is copied down over slots already read. Areas that overlap the deleted block
+		// are shifted by the row or column delta. They are dropped when their shifted bottom or
+		// right edge falls before the block start.
+		for (int k = 0; k < this.mergedAreaCount; k++)
+		{
+			CellRange @struct = this.struct96_0[k];
+			if (@struct.Overlaps(A_0, A_1, A_2, A_3))
+			{
+				int int_ = @struct.Bottom() + num;
+				int int_2 = @struct.LastColumn() + num2;
+				if (int_ >= A_0 && int_2 >= A_1)
+				{
+					this.struct96_0[num10++].SetBounds(@struct.Top() + num, @struct.FirstColumn() + num2, int_, int_2);
+					this.OnMergedAreasChanged();
+				}
+			}
+			else
+			{
+				this.struct96_0[num10++] = @struct;
+			}
+		}
+		// The count shrinks by the number of dropped areas. Slots at and past num10 keep stale
+		// copies and are no longer read.
+		this.mergedAreaCount = num10;
+		this.Hyperlinks2.AdjustForDelete(A_0, A_1, A_2, A_3, num, num2);
+		this.ConditionalFormats.AdjustForDelete(A_0, A_1, A_2, A_3, num, num2);
+		this.DataValidations.OffsetItems(A_0, A_1, A_2, A_3, num, num2);
+		if (this.ProtectedRanges != null)
+		{
+			// Protected ranges are adjusted using the original block size, not the widened A_2 or
+			// A_3.
+			this.ProtectedRanges.ApplyFilterChange(A_0, A_1, A_0 + result2 - 1, A_1 + result - 1, num, num2);
+		}
+		// Formula references are rewritten after all structures have shifted, using the same
+		// deltas num and num2.
+		new FormulaNodes.RangeAction(this, A_0, A_1, A_2, A_3, num, num2).Run();
+		this.InvalidateRows(A_0, A_2);
+		this.SetRowsFlag(A_1, A_3, true);
+	}
+
+	internal bool IsSameCellValue(ref CharBuffer A_0)
+	{
+		return this.sharedState.GetSymbols().TextEquals(ref this.struct98_0, ref A_0);
+	}
+
+	internal bool IsSameCellText(CharBuffer A_0)
+	{
+		return this.sharedState.GetSymbols().TextEquals(ref this.struct98_0, ref A_0);
+	}
+
+	internal bool IsInSelection(FormulaCursor A_0)
+	{
+		return A_0.TryMatchText(ref this.struct98_0) && A_0.IsEnd();
+	}
+
+	internal static ValueError ToValueError(ErrorCode A_0)
+	{
+		switch (A_0)
+		{
+		case ErrorCode.Null:
+			return ValueError.Null;
+		case ErrorCode.Div0:
+			return ValueError.Div0;
+		case ErrorCode.Value:
+			return ValueError.Value;
+		case ErrorCode.Ref:
+			return ValueError.Ref;
+		case ErrorCode.Name:
+			return ValueError.Name;
+		case ErrorCode.Num:
+			return ValueError.Num;
+		case ErrorCode.NA:
+			return ValueError.NA;
+		default:
+			return ValueError.NA;
+		}
+	}
+
+	internal void AcceptFormatVisitor(FormulaNodes.NodeVisitor A_0)
+	{
+		if (this.shapes != null)
+		{
+			this.shapes.UpdateFormulas(A_0);
+		}
+		this.ConditionalFormats.UpdateFormulas(A_0);
+		this.DataValidations.RecalculateItems(A_0);
+	}
+
+	internal void GetPanePosition(out int A_0, out int A_1)
+	{
+		this.OutlineSettings.GetActivePane().GetTopLeft(out A_0, out A_1);
+	}
+
+	internal int FindNearestRangeEdge(int A_0, int A_1, int A_2, int A_3, bool A_4)
+	{
+		// With no merged areas, the edge is the requested start: the row when A_4 is set,
+		// otherwise the column.
+		if (this.mergedAreaCount == 0)
+		{
+			if (A_4)
+			{
+				return A_0;
+			}
+			return A_1;
+		}
+		else
+		{
+			RangeSet @class = new RangeSet(16383, 1048575);
+			@class.AddArea(A_1, A_0, A_3, A_2);
+			Array array = this.struct96_0;
+			for (int i = 0; i < this.mergedAreaCount; i++)
+			{
+				CellRange struct96_ = (CellRange)array.GetValue(i);
+				// Only merged areas that cross the rectangle's border are added. Areas fully
+				// inside it cannot move its edge.
+				if (struct96_.Overlaps(A_0, A_1, A_2, A_3) && !struct96_.IsWithinBounds(A_0, A_1, A_2, A_3))
+				{
+					@class.AddRange(struct96_);
+				}
+			}
+			RangeSet.RangeEnumerator struct2 = new RangeSet.RangeEnumerator(@class);
+			if (struct2.MoveNext())
+			{
+				CellRange struct97_;
+				struct2.GetCurrent(out struct97_);
+				if (A_4)
+				{
+					return struct97_.Top();
+				}
+				return struct97_.FirstColumn();
+			}
+			// -1 means the set produced no range.
+			return -1;
+		}
+	}
+
+	internal List<CellRange> GetRangesOverlapping(int A_0, int A_1, int A_2, int A_3)
+	{
+		// Returns null, not an empty list, when nothing overlaps. The Resolve and Contains helpers
+		// below accept null for that reason.
+		List<CellRange> ilist = null;
+		CellRange[] array = this.struct96_0;
+		int num = this.mergedAreaCount;
+		for (int i = 0; i < num; i++)
+		{
+			if (array[i].Overlaps(A_0, A_1, A_2, A_3))
+			{
+				if (ilist == null)
+				{
+					ilist = new List<CellRange>();
+				}
+				ilist.Add(array[i]);
+			}
+		}
+		return ilist;
+	}
+
+	internal IRange ResolveMergedRange(IRange A_0, List<CellRange> A_1)
+	{
+		if (A_1 != null)
+		{
+			int row = A_0.Row;
+			int column = A_0.Column;
+			int i = 0;
+			int count = A_1.Count;
+			while (i < count)
+			{
+				CellRange struct2 = A_1[i];
+				if (struct2.ContainsCell(row, column))
+				{
+					return new Worksheet2.CellArea(this, struct2);
+				}
+				i++;
+			}
+		}
+		return A_0;
+	}
+
+	internal void ResolveMergedCorner(ref int A_0, ref int A_1, List<CellRange> A_2)
+	{
+		if (A_2 != null)
+		{
+			int i = 0;
+			int count = A_2.Count;
+			while (i < count)
+			{
+				CellRange struct2 = A_2[i];
+				if (struct2.ContainsCell(A_0, A_1))
+				{
+					A_0 = struct2.Top();
+					A_1 = struct2.FirstColumn();
+					break;
+				}
+				i++;
+			}
+		}
+	}
+
+	internal bool ContainsCellIn(int A_0, int A_1, List<CellRange> A_2)
+	{
+		if (A_2 != null)
+		{
+			int i = 0;
+			int count = A_2.Count;
+			while (i < count)
+			{
+				if (A_2[i].ContainsCell(A_0, A_1))
+				{
+					return true;
+				}
+				i++;
+			}
+		}
+		return false;
+	}
+
+	internal void GetEffectiveBorders(int A_0, int A_1, int A_2, int A_3, bool A_4, Color A_5, Color A_6, out BorderStyle3 A_7, out Color A_8, out BorderStyle3 A_9, out Color A_10, ref bool A_11)
+	{
+		// flag and flag2 decide whether gridlines stay visible on the top and left edges. Any fill
+		// pattern on a bordering cell hides them.
+		bool flag = A_4;
+		bool flag2 = A_4;
+		BorderEdge struct3;
+		BorderEdge struct4;
+		BorderEdge struct5;
+		struct3 = default(BorderEdge);
+		struct4 = default(BorderEdge);
+		bool flag3 = false;
+		bool flag4 = false;
+		// Index bounds are checked because the edge may lie past the last row or column, where
+		// there is no cell.
+		if (A_0 <= 1048575 && A_1 <= 16383)
+		{
+			CellFormat2 @class = this.GetCellAt(A_0, A_1);
+			Pattern pattern = @class.GetInterior().GetPattern();
+			struct3 = @class.GetBorders().GetEdge(BordersIndex.EdgeTop);
+			struct4 = @class.GetBorders().GetEdge(BordersIndex.EdgeLeft);
+			this.ConditionalFormats.ApplyTopLeftBorders(A_0, A_1, ref struct3, ref flag3, ref struct4, ref flag4, ref pattern, ref A_11);
+			if (pattern != 0)
+			{
+				bool flag5 = false;
+				flag2 = false;
+				flag = flag5;
+			}
+		}
+		if (A_2 >= 0 && A_1 <= 16383)
+		{
+			CellFormat2 @class = this.GetCellAt(A_2, A_1);
+			Pattern pattern2 = @class.GetInterior().GetPattern();
+			BorderEdge struct6 = @class.GetBorders().GetEdge(BordersIndex.EdgeBottom);
+			bool flag5 = false;
+			this.ConditionalFormats.ApplyBottomBorder(A_2, A_1, ref struct6, ref flag5, ref pattern2, ref A_11);
+			// The neighbor's bottom border competes with this cell's top border for the shared
+			// edge. It wins only if CompareBorders ranks it higher.
+			if (struct6.CompareBorders(flag5, struct3, flag3, this.workbook) > 0)
+			{
+				struct3 = struct6;
+			}
+			if (pattern2 != 0)
+			{
+				flag = false;
+			}
+		}
+		if (A_3 >= 0 && A_0 <= 1048575)
+		{
+			CellFormat2 @class = this.GetCellAt(A_0, A_3);
+			Pattern pattern3 = @class.GetInterior().GetPattern();
+			struct5 = @class.GetBorders().GetEdge(BordersIndex.EdgeRight);
+			bool flag5 = false;
+			this.ConditionalFormats.ApplyRightBorder(A_0, A_3, ref struct5, ref flag5, ref pattern3, ref A_11);
+			if (struct5.CompareBorders(flag5, struct4, flag4, this.workbook) > 0)
+			{
+				struct4 = struct5;
+			}
+			if (pattern3 != 0)
+			{
+				flag2 = false;
+			}
+		}
+		// When HasColor is true, the passed color A_6 is used instead of the border's own color.
+		if (struct3.HasColor())
+		{
+			A_8 = A_6;
+		}
+		else
+		{
+			A_8 = struct3.GetColor(this.workbook);
+		}
+		if (struct4.HasColor())
+		{
+			A_10 = A_6;
+		}
+		else
+		{
+			A_10 = struct4.GetColor(this.workbook);
+		}
+		A_7 = struct3.GetStyle();
+		// With no explicit border and gridlines on, the edge falls back to a gridline. It is drawn
+		// or hidden per the fill checks above.
+		if (A_7 == BorderStyle3.None && A_4)
+		{
+			A_7 = (flag ? BorderStyle3.Gridline : BorderStyle3.GridlineHidden);
+			A_8 = A_5;
+		}
+		A_9 = struct4.GetStyle();
+		if (A_9 == BorderStyle3.None && A_4)
+		{
+			A_9 = (flag2 ? BorderStyle3.Gridline : BorderStyle3.GridlineHidden);
+			A_10 = A_5;
+		}
+	}
+
+	internal int GetRowFormatIndex(int A_0)
+	{
+		// The low three bits hold a 0-based index. Example: a stored value of 13 gives (13 & 7) +
+		// 1 = 6.
+		return (this.struct8_0.GetValue(A_0) & 7) + 1;
+	}
+
+	internal int GetPageBreakCount()
+	{
+		return this.OutlinePrefs.GetRowBreakCount();
+	}
+
+	internal int MeasureTextLength(ViewMetrics A_0, int A_1, int A_2, bool A_3)
+	{
+		int num = this.GetColumnWidthPixels(A_0, A_1);
+		int num2 = Math.Min(A_3 ? num : this.GetRowHeightPixels(A_0, A_2), num);
+		CellFormat @class = this.struct10_1.DefaultValue().GetBaseFormat();
+		int index = A_0.MeasureWidth(ElementKind.ColumnWidth, @class);
+		int num3 = A_0.ToTwips(index);
+		return Math.Max(Math.Min(num2, num3), 0);
+	}
+
+	internal int GetRowHeightRaw(int A_0)
+	{
+		return this.struct8_1.GetValue(A_0);
+	}
+
+	internal int GetRowHeightPixels(ViewMetrics A_0, int A_1)
+	{
+		if (A_1 != 16384 && !this.IsRowHidden(A_1))
+		{
+			return A_0.ToPixelsInt(this.struct8_1.GetValue(A_1));
+		}
+		return 0;
+	}
+
+	internal int SumRowHeightsInRange(ViewMetrics A_0, int A_1, int A_2)
+	{
+		int num = 0;
+		// Walks runs of equal height, cutting each step at the nearer end of the height run or the
+		// flag run. Spans with bit 8 set add nothing. The loop always runs once, so A_1 must not
+		// exceed A_2.
+		do
+		{
+			int num2 = A_2 + 1;
+			int num3;
+			int num4;
+			int num5;
+			int num6;
+			this.struct8_1.GetRangeAt(A_1, out num3, out num4, out num5);
+			if (num4 + 1 < num2)
+			{
+				num2 = num4 + 1;
+			}
+			this.struct8_0.GetRangeAt(A_1, out num3, out num4, out num6);
+			if (num4 + 1 < num2)
+			{
+				num2 = num4 + 1;
+			}
+			if ((num6 & 8) == 0)
+			{
+				num += A_0.ToPixelsInt(num5) * (num2 - A_1);
+			}
+			A_1 = num2;
+		}
+		while (A_1 <= A_2);
+		return num;
+	}
+
+	internal double GetRowHeightPoints(ViewMetrics A_0, int A_1)
+	{
+		if (A_1 != 16384 && !this.IsRowHidden(A_1))
+		{
+			return A_0.ColumnWidthScaled(this.struct8_1.GetValue(A_1));
+		}
+		return 0.0;
+	}
+
+	internal double GetRowHeightPointsRaw(ViewMetrics A_0, int A_1)
+	{
+		if (A_1 != 16384)
+		{
+			return A_0.ColumnWidthScaled(this.struct8_1.GetValue(A_1));
+		}
+		return 0.0;
+	}
+
+	internal double SumRowHeightPointsInRange(ViewMetrics A_0, int A_1, int A_2)
+	{
+		int num = 0;
+		do
+		{
+			int num2 = A_2 + 1;
+			int num3;
+			int num4;
+			int num5;
+			int num6;
+			this.struct8_1.GetRangeAt(A_1, out num3, out num4, out num5);
+			if (num4 + 1 < num2)
+			{
+				num2 = num4 + 1;
+			}
+			this.struct8_0.GetRangeAt(A_1, out num3, out num4, out num6);
+			if (num4 + 1 < num2)
+			{
+				num2 = num4 + 1;
+			}
+			if ((num6 & 8) == 0)
+			{
+				// Raw heights are summed first and scaled once at the end, so rounding is applied
+				// a single time.
+				num += num5 * (num2 - A_1);
+			}
+			A_1 = num2;
+		}
+		while (A_1 <= A_2);
+		return A_0.ColumnWidthScaled(num);
+	}
+
+	internal double SumRowHeightPointsBefore(ViewMetrics A_0, int A_1)
+	{
+		if (A_1 != 0)
+		{
+			return this.SumRowHeightPointsInRange(A_0, 0, A_1 - 1);
+		}
+		return 0.0;
+	}
+
+	internal string GetCellText(int A_0, int A_1, bool A_2)
+	{
+		CharBuffer struct2;
+		this.GetCellValue(A_0, A_1, A_2, out struct2);
+		if (struct2.GetLength() == 0)
+		{
+			return "";
+		}
+		return struct2.ToString();
+	}
+
+	internal void GetCellValue(int A_0, int A_1, bool A_2, out CharBuffer A_3)
+	{
+		this.GetColumnStore(A_1).GetStyle(A_0, A_2, out A_3);
+	}
+
+	internal void FormatNumericCell(NumberFormat2 A_0, double A_1, out CharBuffer A_2)
+	{
+		this.sharedState.textBuffer.SetLength(0);
+		// Date-like values with a date-first format are shown with built-in format 22 when the
+		// format has a time part, otherwise 14.
+		if (A_0.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.workbook.Date1904))
+		{
+			if (A_0.FirstHasTime())
+			{
+				A_0 = this.workbook.GetNumberFormats().GetBuiltIn(22);
+			}
+			else
+			{
+				A_0 = this.workbook.GetNumberFormats().GetBuiltIn(14);
+			}
+		}
+		else if (A_0.FirstHasTime() && DateHelper.IsTimeValue(A_1, this.workbook.Date1904))
+		{
+			A_0 = this.workbook.GetNumberFormats().GetBuiltIn(19);
+		}
+		else
+		{
+			// A percent format shows the value times 100 with a '%' suffix, but only when that
+			// product is whole. Example: 0.25 gives 25%. 0.255 falls through to plain number text.
+			if (A_0.StartsWithPercent() && MathHelper.IsWholeNumber(A_1 * 100.0))
+			{
+				A_1 *= 100.0;
+				this.sharedState.textBuffer.AppendNumber(A_1, this.GetNumberCulture());
+				this.sharedState.textBuffer.Append('%');
+				// The returned buffer is the shared text buffer. It is overwritten by the next
+				// call.
+				A_2 = this.sharedState.textBuffer;
+				return;
+			}
+			this.sharedState.textBuffer.AppendNumber(A_1, this.GetNumberCulture());
+			A_2 = this.sharedState.textBuffer;
+			return;
+		}
+		CalcEngine class2 = this.GetCalcEngine();
+		// A level is pushed so FormatValue can read the number from a result node. The level is
+		// popped before returning.
+		class2.Context.State.PushLevel();
+		FormulaNodes.ResultSink @class = class2.Context.State.CurrentNode2();
+		@class.SetNumber(A_1);
+		A_0.FormatValue(this.workbook, @class, ref this.sharedState.formatBuffer, 10, true);
+		class2.Context.State.PopLevel();
+		A_2 = this.sharedState.formatBuffer.ToCharBuffer();
+	}
+
+	internal int CountVisibleIndices(ref RangeMap2 A_0, int A_1, int A_2)
+	{
+		int num = 0;
+		do
+		{
+			int num2;
+			int num3;
+			int num4;
+			A_0.GetRangeAt(A_1, out num2, out num3, out num4);
+			if (num2 < A_1)
+			{
+				num2 = A_1;
+			}
+			if (num3 > A_2)
+			{
+				num3 = A_2;
+			}
+			if ((num4 & 8) == 0)
+			{
+				num += num3 - num2 + 1;
+			}
+			A_1 = num3 + 1;
+		}
+		while (A_1 <= A_2);
+		return num;
+	}
+
+	internal void CopyVisibleRangeStyle(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+	{
+		int int_ = A_0.ReferenceDepth;
+		int int_2 = A_0.RowEnd;
+		int int_3 = A_0.ArgumentCount;
+		int int_4 = A_0.ColumnEnd;
+		int num = this.CountVisibleIndices(ref this.struct8_2, int_, int_2);
+		int num2 = this.CountVisibleIndices(ref this.struct8_0, int_3, int_4);
+		// If nothing in the block is hidden, the plain copy is used.
+		if (num == int_2 - int_ + 1 && num2 == int_4 - int_3 + 1)
+		{
+			this.CopyRangeStyle(ref A_0, A_1);
+			return;
+		}
+		A_1.EnsureCellGrid(num, num2);
+		// The grid is sized to the visible counts before the early return. An all-hidden block
+		// still yields an empty grid.
+		if (num * num2 == 0)
+		{
+			return;
+		}
+		int i = int_;
+		int num3 = 0;
+		do
+		{
+			int num4;
+			int num6;
+			int num7;
+			this.struct8_2.GetRangeAt(i, out num4, out num6, out num7);
+			if (num4 < i)
+			{
+				num4 = i;
+			}
+			if (num6 > int_2)
+			{
+				num6 = int_2;
+			}
+			if ((num7 & 8) == 0)
+			{
+				int num8 = int_3;
+				int num9 = 0;
+				do
+				{
+					int num10;
+					int num12;
+					int num13;
+					this.struct8_0.GetRangeAt(num8, out num10, out num12, out num13);
+					if (num10 < num8)
+					{
+						num10 = num8;
+					}
+					if (num12 > int_4)
+					{
+						num12 = int_4;
+					}
+					if ((num13 & 8) == 0)
+					{
+						// The eval state is narrowed to each visible sub-block in turn. It is left
+						// holding the last sub-block when the method returns.
+						A_0.ReferenceDepth = num4;
+						A_0.RowEnd = num6;
+						A_0.ArgumentCount = num10;
+						A_0.ColumnEnd = num12;
+						this.CopyBlockStyle(ref A_0, A_1.GetSecondVector(), num3, num9);
+						// num9 and num3 are destination offsets that count only visible columns
+						// and rows, so hidden spans collapse out.
+						num9 += num12 - num10 + 1;
+					}
+					num8 = num12 + 1;
+				}
+				while (num8 <= int_4);
+				num3 += num6 - num4 + 1;
+			}
+			i = num6 + 1;
+		}
+		while (i <= int_2);
+	}
+
+	internal bool HasCellContent(int A_0, int A_1)
+	{
+		bool result;
+		try
+		{
+			FormulaNodes.FormulaNode @class = this.GetColumnStore(A_1).TryGetFormula(A_0);
+			if (@class != null && @class.IsHyperlinkCall())
+			{
+				result = true;
+			}
+			else
+			{
+				ConditionalRule.ConditionalRuleList rules = this.Hyperlinks2;
+				int num = rules.GetCount();
+				while (num != 0)
+				{
+					num--;
+					if (rules.GetAt(num).Contains(A_0, A_1))
+					{
+						return true;
+					}
+				}
+				DrawingTypes.ShapeImpl.ShapeCollection class2 = this.shapes;
+				if (class2 == null)
+				{
+					return false;
+				}
+				result = (class2.FindAt(A_0, A_1) != null);
+			}
+		}
+		catch
+		{
+			result = true;
+		}
+		return result;
+	}
+
+	internal ConditionalRule GetConditionalRuleAt(int A_0, int A_1)
+	{
+		FormulaNodes.FormulaNode @class = this.GetColumnStore(A_1).GetFormula(A_0);
+		if (@class != null && @class.IsHyperlinkCall())
+		{
+			string text = this.GetCalcEngine().EvaluateToString(this, @class, A_0, A_1);
+			string location = null;
+			if (text != null)
+			{
+				// Text after the first '#' becomes the location, and the part before it stays as
+				// the address.
+				int num = text.IndexOf('#');
+				if (num >= 0)
+				{
+					location = text.Substring(num + 1, text.Length - (num + 1));
+					text = text.Substring(0, num);
+				}
+			}
+			return new ConditionalRule(this.Hyperlinks2, new CellRange(A_0, A_1), null, false, null, location, text, null);
+		}
+		int num2 = this.Hyperlinks2.GetCount();
+		// Searched from the last rule backward, so a later rule covering the cell wins.
+		while (num2 != 0)
+		{
+			ConditionalRule class2;
+			num2--;
+			if ((class2 = this.Hyperlinks2.GetAt(num2)).Contains(A_0, A_1))
+			{
+				return class2;
+			}
+		}
+		return null;
+	}
+
+	internal NumberFormat2 GetCellStyle(int A_0, int A_1)
+	{
+		return this.GetCellAt(A_0, A_1).GetNumberFormat();
+	}
+
+	internal NumberFormat2 GetCellStyleOrDefault(int A_0, int A_1)
+	{
+		return this.FindCellAt(A_0, A_1).GetNumberFormat();
+	}
+
+	internal void GetSelectionRange(out FormulaCursor A_0)
+	{
+		A_0 = new FormulaCursor(this.sharedState.GetSymbols(), this.struct98_0);
+	}
+
+	internal int GetColumnFormatIndex(int A_0)
+	{
+		return (this.struct8_2.GetValue(A_0) & 7) + 1;
+	}
+
+	internal int GetColumnBreakCount()
+	{
+		return this.OutlinePrefs.GetColumnBreakCount();
+	}
+
+	internal int GetColumnWidthUnits(int A_0)
+	{
+		this.EnsureColumnWidths(A_0, A_0);
+		if (!this.IsColumnHiddenFlag(A_0))
+		{
+			return this.struct8_3.GetValue(A_0);
+		}
+		return 0;
+	}
+
+	internal int GetColumnWidthPixels(ViewMetrics A_0, int A_1)
+	{
+		if (A_1 != 1048576)
+		{
+			this.EnsureColumnWidths(A_1, A_1);
+			if (!this.IsColumnHiddenFlag(A_1))
+			{
+				return A_0.ToTwips(this.struct8_3.GetValue(A_1));
+			}
+		}
+		return 0;
+	}
+
+	internal int SumColumnWidthPixels(ViewMetrics A_0, int A_1, int A_2)
+	{
+		this.EnsureColumnWidths(A_1, A_2);
+		int num = 0;
+		do
+		{
+			int num2 = A_2 + 1;
+			int num3;
+			int num4;
+			int num5;
+			int num6;
+			this.struct8_3.GetRangeAt(A_1, out num3, out num4, out num5);
+			if (num4 + 1 < num2)
+			{
+				num2 = num4 + 1;
+			}
+			this.struct8_2.GetRangeAt(A_1, out num3, out num4, out num6);
+			if (num4 + 1 < num2)
+			{
+				num2 = num4 + 1;
+			}
+			if ((num6 & 8) == 0)
+			{
+				num += A_0.ToTwips(num5) * (num2 - A_1);
+			}
+			A_1 = num2;
+		}
+		while (A_1 <= A_2);
+		return num;
+	}
+
+	internal double GetColumnWidthPoints(int A_0)
+	{
+		if (A_0 != 1048576)
+		{
+			this.EnsureColumnWidths(A_0, A_0);
+			if (!this.IsColumnHiddenFlag(A_0))
+			{
+				// Stored widths are divided by 20. Example: 300 gives 15.0.
+				return this.struct8_3.GetValue(A_0) / 20.0;
+			}
+		}
+		return 0.0;
+	}
+
+	internal double GetColumnWidthPointsRaw(int A_0)
+	{
+		if (A_0 != 1048576)
+		{
+			this.EnsureColumnWidths(A_0, A_0);
+			return this.struct8_3.GetValue(A_0) / 20.0;
+		}
+		return 0.0;
+	}
+
+	internal double FindColumnAtOffset(ViewMetrics A_0, double A_1)
+	{
+		if (A_1 <= 0.0)
+		{
+			return 0.0;
+		}
+		int num = 0;
+		int num2 = 0;
+		do
+		{
+			int num3;
+			int num4;
+			int num5;
+			int num6;
+			this.struct8_1.GetRangeAt(num, out num3, out num4, out num5);
+			int num8 = num4 + 1;
+			this.struct8_0.GetRangeAt(num, out num3, out num4, out num6);
+			if (num8 > num4 + 1)
+			{
+				num8 = num4 + 1;
+			}
+			if ((num6 & 8) == 0 && num5 != 0)
+			{
+				num2 = num8;
+				double num10 = A_0.ToPixelsInt(num5);
+				int num9 = num8 - num;
+				double num11 = num10 * num9;
+				A_1 -= num11;
+				if (A_1 <= 0.0)
+				{
+					// The loop overshot into this run. num12 is zero or negative and backs out the
+					// whole units. The remainder becomes a fraction within the run.
+					int num12 = (int)(A_1 / num10);
+					num9 += num12;
+					double num13 = num12 * num10;
+					num11 += num13;
+					A_1 -= num13;
+					if (num11 != 0.0)
+					{
+						// The result is a fractional index, capped just below the grid end.
+						return Math.Min(num + num9 + A_1 / num11 * num9, 16383.9990234375);
+					}
+					return num + num9;
+				}
+			}
+			else if (num8 > 16383 && !(num2 >= 16383.9990234375))
+			{
+				return num2;
+			}
+			num = num8;
+		}
+		while (num <= 16383);
+		return 16383.9990234375;
+	}
+
+	internal double FindRowAtOffset(ViewMetrics A_0, double A_1)
+	{
+		if (A_1 <= 0.0)
+		{
+			return 0.0;
+		}
+		int num = 0;
+		int num2 = 0;
+		do
+		{
+			int num3;
+			int num4;
+			int num5;
+			int num6;
+			this.struct8_1.GetRangeAt(num, out num3, out num4, out num5);
+			int num8 = num4 + 1;
+			this.struct8_0.GetRangeAt(num, out num3, out num4, out num6);
+			if (num8 > num4 + 1)
+			{
+				num8 = num4 + 1;
+			}
+			if ((num6 & 8) == 0 && num5 != 0)
+			{
+				num2 = num8;
+				double num10 = A_0.ColumnWidthScaled(num5);
+				int num9 = num8 - num;
+				double num11 = num10 * num9;
+				A_1 -= num11;
+				if (A_1 <= 0.0)
+				{
+					int num12 = (int)(A_1 / num10);
+					num9 += num12;
+					double num13 = num12 * num10;
+					num11 += num13;
+					A_1 -= num13;
+					if (num11 != 0.0)
+					{
+						return Math.Min(num + num9 + A_1 / num11 * num9, 16383.9990234375);
+					}
+					return num + num9;
+				}
+			}
+			else if (num8 > 16383 && !(num2 >= 16383.9990234375))
+			{
+				return num2;
+			}
+			num = num8;
+		}
+		while (num <= 16383);
+		return 16383.9990234375;
+	}
+
+	internal double FindColumnAtPoint(ViewMetrics A_0, double A_1)
+	{
+		if (A_1 <= 0.0)
+		{
+			return 0.0;
+		}
+		int num = 0;
+		int num2 = 0;
+		do
+		{
+			int num3;
+			int num4;
+			int num5;
+			int num6;
+			this.struct8_3.GetRangeAt(num, out num3, out num4, out num5);
+			int num8 = num4 + 1;
+			this.struct8_2.GetRangeAt(num, out num3, out num4, out num6);
+			if (num8 > num4 + 1)
+			{
+				num8 = num4 + 1;
+			}
+			if (!this.IsWritingSheet && (num6 & 296) == 0)
+			{
+				this.AutoFitRows(num, num8 - 1, num4);
+				continue;
+			}
+			if ((num6 & 8) == 0 && num5 != 0)
+			{
+				num2 = num8;
+				int num9 = num8 - num;
+				double num10 = A_0.ToTwips(num5);
+				double num11 = num10 * num9;
+				A_1 -= num11;
+				if (A_1 <= 0.0)
+				{
+					int num12 = (int)(A_1 / num10);
+					num9 += num12;
+					double num13 = num12 * num10;
+					num11 += num13;
+					A_1 -= num13;
+					if (num11 != 0.0)
+					{
+						return Math.Min(num + num9 + A_1 / num11 * num9, 1048575.99609375);
+					}
+					return num + num9;
+				}
+			}
+			else if (num8 > 1048575 && !(num2 >= 1048575.99609375))
+			{
+				return num2;
+			}
+			num = num8;
+		}
+		while (num <= 1048575);
+		return 1048575.99609375;
+	}
+
+	internal void RefreshLayout(double A_0)
+	{
+		this.GetColumnFromPoints(A_0);
+	}
+}

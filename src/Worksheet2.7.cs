@@ -1,0 +1,1180 @@
+using System.Collections.Generic;
+using SpreadsheetGear;
+using Formatting=System.Xml.Formatting;
+using RD=SpreadsheetGear.Drawing;
+using SpreadsheetGear.Advanced.Cells;
+using SG=SpreadsheetGear;
+
+internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrintable, IWorksheet, ISheet, IValues, ITabStyle, ITab
+{
+	internal void LoadRecords(BiffRecordWriter A_0)
+	{
+		IsWritingSheet = true;
+		struct10_1.method_27(class720_0.method_70(), class720_0.method_167(), 0x3fff);
+		method_138().SetDefaultMargins();
+		WorkbookContext.LoadSettings2 settings = null;
+		if (class1348_0.method_43())
+		{
+			class1348_0.method_77(settings = new WorkbookContext.LoadSettings2());
+		}
+		else if (class1348_0.method_51() == 0)
+		{
+			settings = class1348_0.method_76();
+		}
+		bool hyperlinksPending = false;
+		class720_0.method_70();
+		CalcEngine calcEngine = method_70();
+		if (A_0.IsFinished)
+		{
+			calcEngine.RefreshDependents(A_0);
+		}
+		FormulaNodes.ResultSink result = new FormulaNodes.ResultSink(false);
+		A_0.SetContext(this);
+		BiffRecordWriter.RecordType2 previousType = A_0.RecordType();
+		List<DrawingTypes.ShapeImpl> shapes = null;
+		int nextColumn = 0;
+		bool reading = true;
+		while (reading)
+		{
+			if (A_0.RecordType() != BiffRecordWriter.RecordType2.Continue)
+			{
+				previousType = A_0.RecordType();
+			}
+			A_0.ReadRecordHeader();
+			switch (((int) A_0.RecordType()) & 0xff)
+			{
+				case 0:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_65)
+					{
+						if (hyperlinksPending)
+						{
+							Hyperlinks2.method_18(A_0);
+						}
+						break;
+					}
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_36)
+					{
+						break;
+					}
+					int firstUsedRow = A_0.PeekInt32(4);
+					A_0.PeekInt16(8);
+					int firstUsedColumn = A_0.PeekInt16(10);
+					this.int_0 = firstUsedRow;
+					this.int_1 = firstUsedColumn;
+					break;
+
+				case 1:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_9)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(6);
+					A_0.ReadCellReference(0);
+					break;
+
+				case 3:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_87)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(14);
+					A_0.ReadCellReference(0);
+					if (A_0.TryPeekDouble(6))
+					{
+						this.method_44(A_0.GetLength(), A_0.GetMark(), A_0.LastDouble, false);
+					}
+					else
+					{
+						this.method_49(A_0.GetLength(), A_0.GetMark(), SG.ValueError.Num);
+					}
+					break;
+
+				case 4:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_72)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(8);
+					A_0.ReadCellReference(0);
+					A_0.SkipBytes(6);
+					A_0.ReadRangeOperand(ref A_0.struct98_0);
+					this.method_48(A_0.GetLength(), A_0.GetMark(), class720_0.method_65().method_6(ref A_0.struct98_0));
+					if (A_0.AvailableBytes() == 2)
+					{
+						A_0.ReadUInt16();
+					}
+					break;
+
+				case 5:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_12)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(8);
+					A_0.ReadCellReference(0);
+					byte boolOrError = A_0.PeekByteOffset(6);
+					if (A_0.PeekByteOffset(7) == 0)
+					{
+						this.method_50(A_0.GetLength(), A_0.GetMark(), boolOrError != 0);
+					}
+					else
+					{
+						this.method_49(A_0.GetLength(), A_0.GetMark(), ToValueError((ErrorCode) boolOrError));
+					}
+					break;
+
+				case 6:
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_56) && (A_0.RecordType() != BiffRecordWriter.RecordType2.const_57))
+					{
+						break;
+					}
+					A_0.EnsureAvailable(0x16);
+					A_0.ReadCellReference(0);
+					if ((A_0.PeekByteAt(12) == 0xff) && (A_0.PeekByteAt(13) == 0xff))
+					{
+						switch (A_0.PeekByteAt(6))
+						{
+							case 1:
+								result.method_13(A_0.PeekByteAt(8) != 0);
+								break;
+
+							case 2:
+								result.method_1(ToValueError((ErrorCode) A_0.PeekByteAt(8)));
+								break;
+
+							case 0:
+							case 3:
+								result.method_40();
+								break;
+
+							default:
+								A_0.OnEndOfData();
+								break;
+						}
+					}
+					else
+					{
+						result.method_38(A_0, 6);
+					}
+					A_0.PeekIntFromBuffer(14);
+					int formulaLength = A_0.PeekIntFromBuffer(20);
+					A_0.Advance(0x16);
+					if ((formulaLength == 5) && ((A_0.PeekByteAt(0) == 1) || (A_0.PeekByteAt(0) == 2)))
+					{
+						A_0.EnsureAvailable(5);
+						int hostRow = A_0.PeekIntFromBuffer(1);
+						int hostColumn = A_0.PeekIntFromBuffer(3);
+						if ((hostRow == A_0.GetLength()) && (hostColumn == A_0.GetMark()))
+						{
+							A_0.ReadRecordHeader();
+							bool isShared = A_0.RecordType() == BiffRecordWriter.RecordType2.const_3;
+							bool isTable = A_0.RecordType() == BiffRecordWriter.RecordType2.const_161;
+							if (!isShared && !isTable && (A_0.RecordType() != BiffRecordWriter.RecordType2.const_122))
+							{
+								A_0.OnEndOfData();
+							}
+							CellRange range = new CellRange();
+							if (!isTable)
+							{
+								A_0.EnsureAvailable(6);
+								range.Top(A_0.PeekIntFromBuffer(0));
+								range.Bottom(A_0.PeekIntFromBuffer(2));
+								range.FirstColumn(A_0.PeekByteOffset(4));
+								range.LastColumn(A_0.PeekByteOffset(5));
+								A_0.Advance(6);
+							}
+							if (!range.IsValid())
+							{
+								A_0.OnEndOfData();
+							}
+							if (isShared)
+							{
+								A_0.EnsureAvailable(6);
+								A_0.PeekIntFromBuffer(0);
+								A_0.Advance(6);
+							}
+							else if (!isTable)
+							{
+								A_0.SkipBytes(2);
+							}
+							if (isTable)
+							{
+								A_0.EnsureAvailable(CollapsedFlag);
+								int tableFirstRow = A_0.PeekIntFromBuffer(0);
+								int tableLastRow = A_0.PeekIntFromBuffer(2);
+								int tableFirstColumn = A_0.PeekByteOffset(4);
+								int tableLastColumn = A_0.PeekByteOffset(5);
+								range.SetBounds(tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn);
+								range.struct95_0.Offset(-1, -1);
+								if (!SpreadsheetLimits.IsValidRangeAddress(tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn))
+								{
+									A_0.OnEndOfData();
+								}
+								int tableOptions = A_0.PeekIntFromBuffer(6);
+								bool alwaysCalc = (tableOptions & 12) != 0;
+								bool notRowInput = (tableOptions & 12) != 4;
+								bool noFirstInput = (tableOptions & CollapsedFlag) != 0;
+								bool noSecondInput = (tableOptions & CustomWidthFlag) != 0;
+								int firstInputRow = A_0.PeekIntFromBuffer(8);
+								int firstInputColumn = A_0.PeekIntFromBuffer(10);
+								int secondInputRow = A_0.PeekIntFromBuffer(12);
+								int secondInputColumn = A_0.PeekIntFromBuffer(14);
+								CellPosition firstInput;
+								CellPosition secondInput;
+								if (firstInputColumn != 0xffff)
+								{
+									firstInput = new CellPosition(firstInputRow, firstInputColumn);
+								}
+								else
+								{
+									firstInput = new CellPosition();
+									noFirstInput = true;
+								}
+								if (secondInputColumn != 0xffff)
+								{
+									secondInput = new CellPosition(secondInputRow, secondInputColumn);
+								}
+								else
+								{
+									secondInput = new CellPosition();
+									noSecondInput = true;
+								}
+								this.method_95(A_0.GetLength(), A_0.GetMark(), calcEngine.CreateArray(this, A_0.GetLength(), A_0.GetMark(), tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn, firstInput, secondInput, alwaysCalc, notRowInput, noFirstInput, noSecondInput));
+							}
+							else
+							{
+								formulaLength = A_0.ReadUInt16();
+							}
+							if (!isTable)
+							{
+								FormulaNodes.FormulaNode formula;
+								if (isShared)
+								{
+									formula = calcEngine.CreateRangeRef(formulaLength, A_0, range);
+								}
+								else
+								{
+									formula = calcEngine.CreateCellRef(formulaLength, A_0, false, A_0.GetContext(), true, false);
+								}
+								this.method_95(A_0.GetLength(), A_0.GetMark(), formula);
+							}
+						}
+						else
+						{
+							this.method_95(A_0.GetLength(), A_0.GetMark(), this.method_29(hostRow, hostColumn));
+						}
+					}
+					else
+					{
+						this.method_95(A_0.GetLength(), A_0.GetMark(), calcEngine.CreateCellRef(formulaLength, A_0, false, A_0.GetContext(), true, false));
+					}
+					this.method_31(A_0.GetLength(), A_0.GetMark(), result);
+					break;
+
+				case 7:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_127)
+					{
+						break;
+					}
+					A_0.ReadRangeOperand(ref result.struct98_0);
+					result.method_45();
+					this.method_31(A_0.GetLength(), A_0.GetMark(), result);
+					break;
+
+				case 8:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_112)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(CollapsedFlag);
+					int row = A_0.PeekIntFromBuffer(0);
+					int rowLastColumn = A_0.PeekIntFromBuffer(4);
+					if (!SpreadsheetLimits.IsValidRowPosition(row) || !SpreadsheetLimits.IsValidColumnBoundary(rowLastColumn))
+					{
+						A_0.OnEndOfData();
+					}
+					int rowHeight = A_0.PeekIntFromBuffer(6) & 0x7fff;
+					int rowOptions = A_0.PeekIntFromBuffer(12);
+					int rowExtra = A_0.PeekIntFromBuffer(14);
+					RowFlags rowFlags = (RowFlags) ((ushort) (rowOptions & 7));
+					if ((rowOptions & CollapsedFlag) != 0)
+					{
+						rowFlags |= RowFlags.flag_2;
+					}
+					if ((rowOptions & CustomWidthFlag) != 0)
+					{
+						rowFlags |= RowFlags.flag_1;
+					}
+					if ((rowOptions & 0x40) != 0)
+					{
+						rowFlags |= RowFlags.flag_3;
+					}
+					if ((rowExtra & 0x1000) != 0)
+					{
+						rowFlags |= RowFlags.flag_4;
+					}
+					if ((rowExtra & 0x2000) != 0)
+					{
+						rowFlags |= RowFlags.flag_5;
+					}
+					if (rowHeight == 0)
+					{
+						rowHeight = this.struct8_3.GetDefaultValue();
+						rowFlags |= RowFlags.flag_1;
+					}
+					this.struct8_2.SetIfDifferent(row, (ushort) rowFlags);
+					this.struct8_3.SetIfDifferent(row, rowHeight);
+					if ((rowOptions & 0x80) != 0)
+					{
+						int styleIndex = rowExtra & 0xfff;
+						this.struct10_2.method_39(row, A_0.Tracker.class1246_8.method_0(styleIndex));
+					}
+					break;
+
+				case 9:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Bof)
+					{
+						break;
+					}
+					if (A_0.ReadUInt16() != 0x600)
+					{
+						A_0.OnEndOfData();
+					}
+					BinaryBuffer.SheetKind sheetKind = (BinaryBuffer.SheetKind) A_0.ReadUInt16();
+					if (sheetKind != BinaryBuffer.SheetKind.Chart)
+					{
+						A_0.OnEndOfData();
+						reading = false;
+						break;
+					}
+					if (!class1348_0.ReadObjects || !this.GetShapes().method_40(A_0))
+					{
+						while (true)
+						{
+							A_0.ReadRecordHeader();
+							BiffRecordWriter.RecordType2 innerType = A_0.RecordType();
+							if (innerType == BiffRecordWriter.RecordType2.const_42)
+							{
+								break;
+							}
+							if (innerType == BiffRecordWriter.RecordType2.Bof)
+							{
+								A_0.OnEndOfData();
+								break;
+							}
+						}
+					}
+					break;
+
+				case 10:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_42)
+					{
+						break;
+					}
+					this.OutlineSettings.method_23(shapes);
+					this.method_25();
+					reading = false;
+					break;
+
+				case 12:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_15)
+					{
+						break;
+					}
+					ushort iterationCount = A_0.ReadUInt16();
+					if (settings != null)
+					{
+						settings.method_2(iterationCount);
+					}
+					break;
+
+				case 13:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_16)
+					{
+						break;
+					}
+					SG.Calculation calculation = (SG.Calculation) ((short) A_0.ReadUInt16());
+					if (!SpreadsheetLimits.IsValidCalculation(calculation))
+					{
+						A_0.OnEndOfData();
+					}
+					if (settings != null)
+					{
+						settings.calculation_0 = calculation;
+						this.class1348_0.method_15();
+					}
+					break;
+
+				case 15:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_108)
+					{
+						break;
+					}
+					SG.ReferenceStyle referenceStyle = (SG.ReferenceStyle) A_0.ReadInt16();
+					if (!SpreadsheetLimits.IsValidReferenceStyle(referenceStyle))
+					{
+						A_0.OnEndOfData();
+					}
+					if (settings != null)
+					{
+						settings.referenceStyle_0 = referenceStyle;
+					}
+					break;
+
+				case 0x10:
+					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.const_35) && (settings != null) && A_0.TryReadFiniteDouble())
+					{
+						this.class1348_0.MaxChange = A_0.LastDouble;
+					}
+					break;
+
+				case 0x11:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_71)
+					{
+						break;
+					}
+					bool iterate = A_0.ReadBool16();
+					if (settings != null)
+					{
+						settings.bool_1 = iterate;
+					}
+					break;
+
+				case 0x12:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_102)
+					{
+						break;
+					}
+					this.IsProtected = A_0.ReadBool16();
+					break;
+
+				case 0x13:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_96)
+					{
+						break;
+					}
+					this.ProtectionPasswordHash = A_0.ReadUInt16();
+					break;
+
+				case 20:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_62)
+					{
+						break;
+					}
+					method_138().ReadFooter(A_0);
+					break;
+
+				case 0x15:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_54)
+					{
+						break;
+					}
+					method_138().ReadHeader(A_0);
+					break;
+
+				case 0x1a:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_172)
+					{
+						break;
+					}
+					this.FirstPageHeaderFooter.ReadBreaks(A_0);
+					break;
+
+				case 0x1b:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_66)
+					{
+						break;
+					}
+					this.EvenOddHeaderFooter.ReadBreaks(A_0);
+					break;
+
+				case 0x1c:
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_86) || !this.class1348_0.ReadObjects)
+					{
+						break;
+					}
+					this.GetShapes().method_41(A_0);
+					break;
+
+				case 0x1d:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_119)
+					{
+						break;
+					}
+					ColumnOutline selectionOutline = this.OutlineSettings;
+					ColumnOutline.ColumnKind paneKind = (ColumnOutline.ColumnKind) A_0.ReadByte();
+					int activeRow = A_0.ReadUInt16();
+					int activeColumn = A_0.ReadUInt16();
+					ushort activeIndex = A_0.ReadUInt16();
+					ushort areaCount = A_0.ReadUInt16();
+					if (!ColumnOutline.smethod_2(paneKind) || !SpreadsheetLimits.IsValidCellAddress(activeRow, activeColumn) || (activeIndex >= areaCount))
+					{
+						A_0.OnEndOfData();
+					}
+					int firstRow = A_0.ReadUInt16();
+					int lastRow = A_0.ReadUInt16();
+					int firstColumn = A_0.ReadByte();
+					int lastColumn = A_0.ReadByte();
+					CellArea activeCell;
+					CellArea selection;
+					if ((areaCount == 1) && (firstRow == lastRow) && (firstColumn == lastColumn))
+					{
+						selection = activeCell = new CellArea(this, firstRow, firstColumn);
+					}
+					else
+					{
+						CellRange[] selectionAreas = new CellRange[areaCount];
+						int areaIndex = 0;
+						while (true)
+						{
+							if ((firstRow == 0) && ((lastRow == 0x3fff) || (lastRow == 0xffff)))
+							{
+								lastRow = 0xfffff;
+							}
+							if ((firstColumn == 0) && (lastColumn == 0xff))
+							{
+								lastColumn = 0x3fff;
+							}
+							if (!SpreadsheetLimits.IsValidRangeAddress(firstRow, firstColumn, lastRow, lastColumn))
+							{
+								A_0.OnEndOfData();
+							}
+							selectionAreas[areaIndex].SetBounds(firstRow, firstColumn, lastRow, lastColumn);
+							areaIndex++;
+							if (areaIndex == areaCount)
+							{
+								break;
+							}
+							firstRow = A_0.ReadUInt16();
+							lastRow = A_0.ReadUInt16();
+							firstColumn = A_0.ReadByte();
+							lastColumn = A_0.ReadByte();
+						}
+						selection = (areaCount == 1) ? new CellArea(this, selectionAreas[0]) : new CellArea.CellAreaList(this, selectionAreas);
+						if (!selection.method_41(activeRow, activeColumn))
+						{
+							activeRow = selection.Areas[0].Row;
+							activeColumn = selection.Areas[0].Column;
+						}
+						activeCell = new CellArea(this, activeRow, activeColumn);
+					}
+					selectionOutline.method_24(paneKind).method_8(activeCell, activeIndex, selection, false);
+					break;
+
+				case 0x21:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_3)
+					{
+						A_0.OnEndOfData();
+					}
+					break;
+
+				case 0x25:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_32)
+					{
+						break;
+					}
+					ushort defaultRowOptions = A_0.ReadUInt16();
+					int defaultRowHeight = A_0.ReadUInt16();
+					RowFlags defaultRowFlags = (RowFlags) 0;
+					if ((defaultRowOptions & 1) != 0)
+					{
+						defaultRowFlags = RowFlags.flag_3;
+					}
+					if ((defaultRowOptions & 2) != 0)
+					{
+						defaultRowFlags |= RowFlags.flag_1;
+					}
+					if ((defaultRowOptions & 4) != 0)
+					{
+						defaultRowFlags |= RowFlags.flag_4;
+					}
+					if ((defaultRowOptions & 8) != 0)
+					{
+						defaultRowFlags |= RowFlags.flag_5;
+					}
+					if (defaultRowHeight == 0)
+					{
+						defaultRowHeight = 0xff;
+						defaultRowFlags |= RowFlags.flag_1;
+					}
+					this.struct8_2.SetDefaultValue((ushort) defaultRowFlags);
+					this.struct8_3.SetDefaultValue(defaultRowHeight);
+					break;
+
+				case 0x26:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_74)
+					{
+						A_0.ReadDoubleIfValid(ref this.method_138().LeftMargin2);
+					}
+					break;
+
+				case 0x27:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_110)
+					{
+						A_0.ReadDoubleIfValid(ref this.method_138().RightMargin2);
+					}
+					break;
+
+				case 40:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_163)
+					{
+						A_0.ReadDoubleIfValid(ref this.method_138().PrintAreaMargin);
+					}
+					break;
+
+				case 0x29:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_13)
+					{
+						A_0.ReadDoubleIfValid(ref this.method_138().HeaderMargin2);
+					}
+					break;
+
+				case 0x2a:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_101)
+					{
+						this.method_138().PrintHeadings2 = A_0.ReadBool16();
+					}
+					break;
+
+				case 0x2b:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_100)
+					{
+						this.method_138().PrintGridLines = A_0.ReadBool16();
+					}
+					break;
+
+				case 60:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Continue)
+					{
+						break;
+					}
+					if ((previousType == BiffRecordWriter.RecordType2.const_80) || (previousType == BiffRecordWriter.RecordType2.const_88) || (previousType == BiffRecordWriter.RecordType2.const_164) || (previousType == BiffRecordWriter.RecordType2.const_42))
+					{
+						if (this.class1348_0.ReadObjects)
+						{
+							DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.smethod_0(this.GetShapes(), A_0.PrimaryBuffer());
+						}
+					}
+					else if (previousType == BiffRecordWriter.RecordType2.const_98)
+					{
+						this.method_138().AppendPrinterData(A_0);
+					}
+					break;
+
+				case 0x3e:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_174)
+					{
+						break;
+					}
+					ColumnOutline windowOutline = this.OutlineSettings;
+					ColumnOutline.RowFlags windowFlags = (ColumnOutline.RowFlags) A_0.ReadUInt16();
+					windowOutline.enum139_0 = windowFlags & ((ColumnOutline.RowFlags) 0xf9ff);
+					windowOutline.method_51(A_0.ReadUInt16());
+					windowOutline.method_49(A_0.ReadUInt16());
+					windowOutline.method_52(A_0.ReadInt16());
+					A_0.SkipBytes(2);
+					windowOutline.ushort_0 = A_0.ReadUInt16();
+					windowOutline.ushort_1 = A_0.ReadUInt16();
+					break;
+
+				case 0x41:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_94)
+					{
+						break;
+					}
+					this.OutlineSettings.struct43_0.int_1 = A_0.ReadUInt16();
+					this.OutlineSettings.struct43_0.int_2 = A_0.ReadUInt16();
+					this.OutlineSettings.struct43_0.method_4(A_0.ReadUInt16());
+					this.OutlineSettings.struct43_0.method_2(A_0.ReadByte());
+					A_0.SkipBytes(1);
+					ColumnOutline.ColumnKind activePane = (ColumnOutline.ColumnKind) A_0.ReadUInt16();
+					if (!ColumnOutline.smethod_2(activePane))
+					{
+						A_0.OnEndOfData();
+					}
+					this.OutlineSettings.method_66(activePane);
+					break;
+
+				case 0x4d:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_98)
+					{
+						break;
+					}
+					this.method_138().ReadPrinterData(A_0);
+					break;
+
+				case 0x55:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_33)
+					{
+						break;
+					}
+					int defaultWidth = A_0.ReadUInt16();
+					this.struct8_1.SetDefaultValue((defaultWidth * 0x100) + 0x16d);
+					this.HasDefaultColWidth = true;
+					break;
+
+				case 0x5d:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_88)
+					{
+						break;
+					}
+					if ((A_0.AvailableBytes() > 6) && (A_0.PeekIntFromBuffer(0) == 0x15) && (A_0.PeekIntFromBuffer(2) == 0x12) && (A_0.PeekIntFromBuffer(4) == 15))
+					{
+						this.bool_7 = true;
+					}
+					if (this.class1348_0.ReadObjects)
+					{
+						this.GetShapes().method_42(A_0);
+					}
+					break;
+
+				case 0x5f:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_114)
+					{
+						break;
+					}
+					bool saveRecalc = A_0.ReadBool16();
+					if (settings != null)
+					{
+						settings.bool_0 = saveRecalc;
+					}
+					break;
+
+				case 0x62:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_121)
+					{
+						break;
+					}
+					this.ReadTabColor(A_0);
+					break;
+
+				case 0x7d:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_22)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(10);
+					int columnFirst = A_0.PeekIntFromBuffer(0);
+					int columnLast = A_0.PeekIntFromBuffer(2);
+					int columnWidth = A_0.PeekIntFromBuffer(4);
+					A_0.ReadNameReference(6);
+					int columnOptions = A_0.PeekIntFromBuffer(8);
+					if (columnFirst > nextColumn)
+					{
+						this.struct10_1.method_36(nextColumn, columnFirst - 1, this.struct10_1.method_6());
+					}
+					if (columnLast == 0x100)
+					{
+						this.struct10_1.method_7(A_0.GetSink());
+						columnLast = 0x3fff;
+					}
+					if (!SpreadsheetLimits.IsValidColumnSpan(columnFirst, columnLast))
+					{
+						A_0.OnEndOfData();
+					}
+					ColumnFlags columnFlags = (ColumnFlags) ((ushort) ((columnOptions >> 8) & 7));
+					if ((columnOptions & 1) != 0)
+					{
+						columnFlags |= ColumnFlags.flag_1;
+					}
+					if ((columnOptions & 2) != 0)
+					{
+						columnFlags |= ColumnFlags.flag_3;
+					}
+					if ((columnOptions & 4) != 0)
+					{
+						columnFlags |= ColumnFlags.flag_4;
+					}
+					if ((columnOptions & 8) != 0)
+					{
+						columnFlags |= ColumnFlags.flag_5;
+					}
+					if ((columnOptions & 0x1000) != 0)
+					{
+						columnFlags |= ColumnFlags.flag_2;
+					}
+					if (columnLast == 0xff)
+					{
+						columnLast = 0x3fff;
+					}
+					this.struct10_1.method_36(columnFirst, columnLast, A_0.GetSink());
+					if (columnWidth != 0)
+					{
+						this.struct8_1.SetRangeValue(columnFirst, columnLast, columnWidth);
+					}
+					else
+					{
+						columnFlags |= ColumnFlags.flag_1;
+					}
+					this.struct8_0.SetRangeValue(columnFirst, columnLast, (ushort) columnFlags);
+					nextColumn = columnLast + 1;
+					break;
+
+				case 0x7e:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_111)
+					{
+						A_0.EnsureAvailable(10);
+						A_0.ReadCellReference(0);
+						if (((int) A_0.ReadRkValue(6)) == 0)
+						{
+							this.method_44(A_0.GetLength(), A_0.GetMark(), A_0.LastDouble, false);
+						}
+						else
+						{
+							this.method_49(A_0.GetLength(), A_0.GetMark(), SG.ValueError.Num);
+						}
+					}
+					else if ((A_0.RecordType() == BiffRecordWriter.RecordType2.const_6) && (this.ProtectedRanges != null))
+					{
+						this.ProtectedRanges.method_32(A_0);
+					}
+					break;
+
+				case 0x80:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_60)
+					{
+						break;
+					}
+					this.OutlinePrefs.method_6(A_0);
+					break;
+
+				case 0x81:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_178)
+					{
+						break;
+					}
+					ushort sheetOptions = A_0.ReadUInt16();
+					this.AutoPageBreaks = (sheetOptions & 1) != 0;
+					this.TransitionEvaluation = (sheetOptions & 0x4000) != 0;
+					this.TransitionEntry = (sheetOptions & 0x8000) != 0;
+					this.OutlinePrefs.bool_0 = (sheetOptions & CustomWidthFlag) != 0;
+					this.OutlinePrefs.bool_1 = (sheetOptions & 0x40) != 0;
+					this.OutlinePrefs.bool_2 = (sheetOptions & 0x80) != 0;
+					this.method_138().Draft2 = (sheetOptions & 0x100) != 0;
+					this.OutlineSettings.method_36((sheetOptions & 0x600) == 0x400);
+					break;
+
+				case 130:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_59)
+					{
+						break;
+					}
+					this.method_138().GridLinesSet = A_0.ReadBool16();
+					break;
+
+				case 0x83:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_61)
+					{
+						break;
+					}
+					this.method_138().CenterHorizontally2 = A_0.ReadBool16();
+					break;
+
+				case 0x84:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_171)
+					{
+						break;
+					}
+					this.method_138().CenterVertically2 = A_0.ReadBool16();
+					break;
+
+				case 0x99:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_126)
+					{
+						break;
+					}
+					ushort standardWidth = A_0.ReadUInt16();
+					if (standardWidth != 0)
+					{
+						this.struct8_1.SetDefaultValue(standardWidth);
+						this.HasDefaultColWidth = true;
+					}
+					else
+					{
+						this.struct8_0.SetDefaultValue(this.struct8_0.GetDefaultValue() | 8);
+					}
+					break;
+
+				case 0x9b:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_50)
+					{
+						break;
+					}
+					this.IsRecalcPending = true;
+					break;
+
+				case 0x9d:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_5)
+					{
+						break;
+					}
+					int filterColumnCount = A_0.ReadUInt16();
+					CellRange filterRange;
+					FormulaNodes.CellReference3 filterName;
+					if (this.method_88(out filterName, out filterRange) && (filterRange.ColumnCount() == filterColumnCount))
+					{
+						this.ProtectedRanges = new ArrayFormulaLoader(this, filterRange);
+					}
+					else
+					{
+						this.IsRecalcPending = false;
+						if (filterName != null)
+						{
+							filterName.Detach();
+						}
+					}
+					break;
+
+				case 0x9e:
+					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.const_4) && (this.ProtectedRanges != null))
+					{
+						this.ProtectedRanges.method_31(A_0);
+					}
+					break;
+
+				case 160:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_118)
+					{
+						break;
+					}
+					int zoomNumerator = A_0.ReadUInt16();
+					int zoomDenominator = A_0.ReadUInt16();
+					if (zoomDenominator != 0)
+					{
+						this.OutlineSettings.ushort_1 = (ushort) ((zoomNumerator * 100) / zoomDenominator);
+					}
+					break;
+
+				case 0xa1:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_120)
+					{
+						break;
+					}
+					this.method_138().ReadPageSetup(A_0);
+					break;
+
+				case 170:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_168)
+					{
+						break;
+					}
+					do
+					{
+						A_0.ReadRecordHeader();
+					}
+					while (A_0.RecordType() != BiffRecordWriter.RecordType2.const_169);
+					break;
+
+				case 0xb0:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_19)
+					{
+						break;
+					}
+					this.ConditionalFormats.method_29(A_0);
+					break;
+
+				case 0xb2:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_40)
+					{
+						break;
+					}
+					this.DataValidations.ReadHeader(A_0);
+					break;
+
+				case 0xb6:
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_164) || !this.class1348_0.ReadObjects)
+					{
+						break;
+					}
+					this.GetShapes().method_43(A_0);
+					break;
+
+				case 0xb8:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_64)
+					{
+						break;
+					}
+					hyperlinksPending = this.Hyperlinks2.method_17(A_0);
+					break;
+
+				case 0xba:
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_185) || !this.class1348_0.ReadVBA)
+					{
+						break;
+					}
+					A_0.ReadRangeOperand(ref this.struct98_1);
+					break;
+
+				case 0xbd:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_84)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(4);
+					int rkRow = A_0.PeekIntFromBuffer(0);
+					int rkColumn = A_0.PeekIntFromBuffer(2);
+					int rkLastColumn = rkColumn + ((A_0.AvailableBytes() - 4) / 6) - 1;
+					if (!SpreadsheetLimits.IsValidRowPosition(rkRow) || !SpreadsheetLimits.IsValidColumnSpan(rkColumn, rkLastColumn))
+					{
+						A_0.OnEndOfData();
+					}
+					int rkOffset = 4;
+					while (rkColumn <= rkLastColumn)
+					{
+						A_0.ReadNameReference(rkOffset);
+						this.SetCellStyle(rkRow, rkColumn, A_0.GetSink());
+						if (((int) A_0.ReadRkValue(rkOffset + 2)) == 0)
+						{
+							this.method_44(rkRow, rkColumn, A_0.LastDouble, false);
+						}
+						else
+						{
+							this.method_49(rkRow, rkColumn, SG.ValueError.Num);
+						}
+						rkColumn++;
+						rkOffset += 6;
+					}
+					break;
+
+				case 190:
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_83)
+					{
+						A_0.EnsureAvailable(4);
+						int blankRow = A_0.PeekIntFromBuffer(0);
+						int blankColumn = A_0.PeekByteAt(2);
+						int blankLastColumn = blankColumn + ((A_0.AvailableBytes() - 4) >> 1) - 2;
+						int blankOffset = 4;
+						while (blankColumn <= blankLastColumn)
+						{
+							A_0.ReadNameReference(blankOffset);
+							this.SetCellStyle(blankRow, blankColumn, A_0.GetSink());
+							blankColumn++;
+							blankOffset += 2;
+						}
+					}
+					else if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_39)
+					{
+						this.DataValidations.method_21(A_0);
+					}
+					break;
+
+				case 0xd6:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_113)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(8);
+					A_0.ReadCellReference(0);
+					A_0.SkipBytes(6);
+					A_0.ReadRangeOperand(ref A_0.struct98_0);
+					CharBuffer text = new CharBuffer(ref A_0.struct98_0);
+					int runCount = A_0.ReadUInt16();
+					CharBuffer.TextRun[] runs = A_0.ReadCellRanges(ref runCount, text.method_15());
+					int stringIndex = class720_0.method_65().method_12(ref text, runs);
+					this.method_48(A_0.GetLength(), A_0.GetMark(), stringIndex);
+					break;
+
+				case 0xe5:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_78)
+					{
+						break;
+					}
+					int mergedTotal = this.mergedAreaCount + A_0.ReadUInt16();
+					if (this.mergedAreaCount == 0)
+					{
+						this.struct96_0 = new CellRange[mergedTotal];
+					}
+					else
+					{
+						CellRange[] destinationArray = new CellRange[mergedTotal];
+						ArrayUtil.smethod_8(this.struct96_0, destinationArray, this.mergedAreaCount);
+						this.struct96_0 = destinationArray;
+					}
+					while (this.mergedAreaCount < mergedTotal)
+					{
+						int mergeFirstRow = A_0.ReadUInt16();
+						int mergeLastRow = A_0.ReadUInt16();
+						int mergeFirstColumn = A_0.ReadUInt16();
+						int mergeLastColumn = A_0.ReadUInt16();
+						if (!SpreadsheetLimits.IsValidRangeAddress(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn))
+						{
+							A_0.OnEndOfData();
+						}
+						this.struct96_0[this.mergedAreaCount].SetBounds(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn);
+						this.mergedAreaCount++;
+					}
+					this.method_147();
+					break;
+
+				case 0xec:
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_80) || !this.class1348_0.ReadObjects)
+					{
+						break;
+					}
+					DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.smethod_0(this.GetShapes(), A_0.PrimaryBuffer());
+					break;
+
+				case 0xed:
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_82) || !this.class1348_0.ReadObjects)
+					{
+						break;
+					}
+					A_0.SkipBytes(8);
+					int shapeCount = A_0.ReadInt32();
+					A_0.SkipBytes(8);
+					DrawingTypes.ShapeImpl.ShapeCollection shapeCollection = this.GetShapes();
+					for (int shapeIndex = 0; shapeIndex < shapeCount; shapeIndex++)
+					{
+						int shapeId = A_0.ReadInt32();
+						DrawingTypes.ShapeImpl shape = shapeCollection.method_31(shapeId);
+						if (shape != null)
+						{
+							if (shapes == null)
+							{
+								shapes = new List<DrawingTypes.ShapeImpl>();
+							}
+							shapes.Add(shape);
+						}
+					}
+					break;
+
+				case 0xfd:
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_73)
+					{
+						break;
+					}
+					A_0.EnsureAvailable(10);
+					A_0.ReadCellReference(0);
+					uint sharedStringIndex = A_0.PeekUInt32(6);
+					RunStore runStore = this.method_72(A_0.GetMark())[A_0.GetMark()];
+					runStore.method_106(A_0.GetLength(), A_0.DispatchPending(runStore, sharedStringIndex, A_0.GetLength()), true);
+					break;
+
+				default:
+					break;
+			}
+		}
+		this.method_78();
+		if (settings != null)
+		{
+			this.class1348_0.method_77(settings);
+		}
+		if ((this.class666_0 != null) && (this.class666_0.PrinterData != null) && (this.class666_0.PrinterData.Length == 0x2020))
+		{
+			this.class666_0.PrinterData = null;
+		}
+		if ((this.OutlineSettings.struct43_0.int_1 | this.OutlineSettings.struct43_0.int_2) == 0)
+		{
+			this.OutlineSettings.enum139_0 &= (ColumnOutline.RowFlags) 0xfff7;
+		}
+		for (int i = 0; i < this.struct8_1.SegmentCount(); i++)
+		{
+			RangeMap2.Segment segment = this.struct8_1.GetSegments()[i];
+			if (segment.GetValue() != this.struct8_1.GetDefaultValue())
+			{
+				this.struct8_0.ApplyMask(segment.GetStart(), segment.GetEnd(), 0xffdf, CustomWidthFlag);
+			}
+		}
+		IsWritingSheet = false;
+	}
+}

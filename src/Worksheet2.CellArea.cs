@@ -1,0 +1,1418 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Data;
+using SpreadsheetGear;
+using SpreadsheetGear.Data;
+using SpreadsheetGear.Advanced.Cells;
+using SpreadsheetGear.Drawing;
+
+internal partial class Worksheet2
+{
+	internal partial class CellArea : IEnumerable, IPrintable, IRange, IHyperlinks
+	{
+		public IRange Union(IRange range2)
+		{
+			CheckSameSheet(range2);
+
+			// The limits are the last column and row indexes of a sheet.
+			RangeSet args = new RangeSet(16383, 1048575);
+			args.Add(this);
+			// CheckSameSheet runs first. The cast throws InvalidCastException if range2 is not a
+			// CellArea.
+			args.Add((CellArea)range2);
+
+			return CellArea.FromCellSet(worksheet, args);
+		}
+
+		public void UnMerge()
+		{
+			InvalidateSheetCache();
+			SetMerged(false);
+		}
+
+		internal CellArea(Worksheet2 A_0, CellPosition A_1)
+		{
+			this.worksheet = A_0;
+			this.struct96_0.topLeft = A_1;
+			this.struct96_0.bottomRight = A_1;
+		}
+
+		internal CellArea(Worksheet2 A_0, int A_1, int A_2)
+		{
+			this.struct96_0.topLeft.Row(A_1);
+			this.struct96_0.bottomRight.Row(A_1);
+			this.struct96_0.topLeft.Column(A_2);
+			this.struct96_0.bottomRight.Column(A_2);
+
+			this.worksheet = A_0;
+		}
+
+		internal CellArea(Worksheet2 A_0, CellRange A_1)
+		{
+			this.struct96_0 = A_1;
+			this.worksheet = A_0;
+		}
+
+		internal CellArea(Worksheet2 A_0, CellRange A_1, RangeKind A_2)
+		{
+			this.worksheet = A_0;
+			this.struct96_0 = A_1;
+			SetRangeFlags(A_2);
+		}
+
+		/// <summary>
+		/// Semantic conversion.  I wish that C# functions took a super/derived argument
+		/// like Java.  Eliminates the need for this method.
+		/// </summary>
+		internal CellArea ForWorksheet(Worksheet2 A_0)
+		{
+			// A single area keeps its flags because the private constructor copies struct96_0, Tag
+			// included.
+			if(this.AreaCount() == 1)
+			{
+				return new CellArea(A_0, this);
+			}
+			else
+			{
+				return new CellAreaList(A_0, ((CellAreaList)this).GetAreaArray(), this.GetRangeFlags());
+			}
+		}
+
+		/// <summary>
+		/// Semantic conversion.  I wish that C# functions took a super/derived argument
+		/// like Java.  Eliminates the need for this method.
+		/// </summary>
+		private CellArea(Worksheet2 A_0, CellArea A_1)
+		{
+			worksheet	= A_0;
+			struct96_0	= A_1.struct96_0;
+		}
+
+		internal static CellArea FromAreas(Worksheet2 A_0, List<CellRange> A_1)
+		{
+			CellRange[] struct96Array = A_1.ToArray();
+
+			return new CellAreaList(A_0, struct96Array);
+		}
+
+
+		/// <summary>
+		/// A_1 must hold at least one range, since the first MoveNext result is not checked. A
+		/// single range gives a plain CellArea with no array.
+		/// </summary>
+		internal static CellArea FromCellSet(Worksheet2 A_0, RangeSet A_1)
+		{
+			RangeSet.RangeEnumerator @struct = new RangeSet.RangeEnumerator(A_1);
+			int len = A_1.GetCount();
+
+			@struct.MoveNext();
+			CellRange a1;
+			@struct.GetCurrent(out a1);
+
+			if(len == 1)
+			{
+				// This is for making small allocations of 1 element in length
+				return new CellArea(A_0, a1);
+			}
+
+			CellRange[] struct96Array = new CellRange[len];
+			struct96Array[0] = a1;
+			int i = 1;
+
+			while (@struct.MoveNext())
+			{
+				@struct.GetCurrent(out struct96Array[i]);
+				++i;
+			}
+
+			return new CellAreaList(A_0, struct96Array);
+		}
+
+
+		/// <summary>
+		/// Splits A_2 on single spaces, the format WriteAddress produces. Each token is parsed as
+		/// an A1 reference, and one that fails ends in ThrowCorruptStream. The shared scratch
+		/// buffer is emptied for each token.
+		/// </summary>
+		internal static CellArea Parse(Worksheet2 A_0, CalculationSettings A_1, string A_2)
+		{
+			CellRange c; c = new CellRange();
+			List<CellRange> list = null;
+
+			int i = 0;
+			int num = 0;
+			
+			WorkbookContext currentReusableParser = A_0.workbookContext;
+
+			while (i < A_2.Length)
+			{
+				currentReusableParser.scratchBuffer.SetLength(0);
+
+				while (i < A_2.Length)
+				{
+					int j = i;
+					++i;
+
+					char c2 = A_2[j];
+					if (c2 == ' ')
+						break;
+
+					currentReusableParser.scratchBuffer.Append(c2);
+				}
+
+				FormulaCursor @struct = new FormulaCursor(A_1, currentReusableParser.scratchBuffer);
+
+				CellRange parsed;
+				if(@struct.TryParseReference(0, 0, out parsed, ReferenceStyle.A1, false, false))
+				{
+					if( num == 0 )
+					{
+						c = parsed;
+					}
+					else 
+					{
+						// The list is created only at the second area, with the first added ahead
+						// of it so the order is kept.
+						if(list == null)
+						{
+							list = new List<CellRange>();
+							list.Add( c );
+						}
+						list.Add(parsed);
+					}
+
+					++num;
+				}
+				else
+				{
+					currentReusableParser.ThrowCorruptStream();
+				}
+			}
+
+			if(num == 1)
+			{
+				return new CellArea(A_0, c);
+			}
+
+			return FromAreas(A_0, list);
+		}
+
+
+		internal bool IsEntireColumns()
+		{
+			return (this.GetRangeFlags() & RangeKind.Primary) != 0;
+		}
+
+		internal bool HasHyperlinks()
+		{
+			return (this.Format != null) && this.Format.IsStale();
+		}
+
+		internal bool IsEntireRows()
+		{
+			return (this.GetRangeFlags() & RangeKind.Secondary) != 0;
+		}
+
+		internal bool IsSingleCell()
+		{
+			// A list holding one single-cell area still has an area array, so it does not count as
+			// a single cell.
+			return this.struct96_0.IsSingleCell() && (this.GetAreaArray() == null);
+		}
+
+		internal CalculationSettings GetFormulaContext()
+		{
+			return this.worksheet.GetFormatter();
+		}
+
+		internal virtual int AreaCount()
+		{
+			return 1;
+		}
+
+		internal Worksheet2 GetWorksheet2()
+		{
+			return this.worksheet;
+		}
+
+
+		internal void RequireSingleCell()
+		{
+			if (!this.IsSingleCell())
+				throw new InvalidOperationException("Active cell range must be a single cell.");
+		}
+
+
+		internal void CheckSameSheet(IRange A_0)
+		{
+			if(this.worksheet != A_0.Worksheet)
+			{
+				throw new InvalidOperationException("Unable to perform operation on separate sheets.");
+			}
+		}
+
+		internal void InvalidateAreas()
+		{
+			this.worksheet.ClearRowFlags(this.struct96_0.Top(), this.struct96_0.Bottom());
+
+			for (int i = 1; i < this.AreaCount(); i++)
+			{
+				CellRange c = this.GetAreaBounds(i);
+				this.worksheet.ClearRowFlags(c.Top(), c.Bottom());
+			}
+		}
+
+
+		internal bool ContainsCell(int A_0, int A_1)
+		{
+			if(this.struct96_0.ContainsCell(A_0, A_1))
+			{
+				return true;
+			}
+
+			CellRange[] structs = this.GetAreaArray();
+			if (structs != null)
+			{
+				int i = 0;
+				// Index 0 was already checked through struct96_0.
+				while(++i < structs.Length)
+				{
+					if (structs[i].ContainsCell(A_0, A_1))
+					{
+						return true;
+					}
+				}
+			}
+
+			return false;
+		}
+
+
+		/// <summary>
+		/// Searches from A_2 and wraps round, so with 3 areas and A_2 = 2 the order is 2, 0, 1. It
+		/// returns false after a full cycle. On success A_2 is set to the matching index. A_2 must
+		/// lie in 0 to AreaCount - 1.
+		/// </summary>
+		internal bool TryFindArea(int A_0, int A_1, ref int A_2)
+		{
+			int i = A_2;
+
+			int max = this.AreaCount();
+			while( false == GetAreaBounds(i).ContainsCell(A_0, A_1) )
+			{	
+				if (++i == max)
+				{
+					i = 0;
+				}
+
+				if (i == A_2)
+				{
+					return false;
+				}
+			}
+			A_2 = i;
+			return true;
+		}
+
+
+		/// <summary>
+		/// Equal only if the first area, the range flags, the sheet and every further area match in
+		/// order. A single area never equals a list.
+		/// </summary>
+		internal bool IsSameRange(CellArea A_0)
+		{
+			if (struct96_0.IsSameRangeRef(ref A_0.struct96_0) && GetRangeFlags() == A_0.GetRangeFlags() && worksheet == A_0.worksheet)
+			{
+				CellRange[] structs = GetAreaArray();
+				CellRange[] structsA = A_0.GetAreaArray();
+				
+				if (structs != null)
+				{
+					if (structsA != null && structs.Length == structsA.Length)
+					{
+						for (int i = 1; i < structs.Length; i++)
+						{
+							if (!structs[i].IsSameRangeRef(ref structsA[i]))
+								return false;
+						}
+						return true;
+					}
+				}
+				else if (structsA == null)
+					return true;
+			}
+			return false;
+		}
+
+		internal CellArea CloneRange()
+		{
+			CellRange[] structs = GetAreaArray();
+
+			if (structs == null)
+			{
+				CellRange @struct = struct96_0;
+				@struct.ExpandByOne();
+				return new CellArea(worksheet, @struct, GetRangeFlags());
+			}
+
+			CellRange[] structs2 = new CellRange[structs.Length];
+
+			for (int i = 0; i < structs.Length; i++)
+			{
+				CellRange @struct = structs[i];
+				@struct.ExpandByOne();
+				structs2[i] = @struct;
+			}
+			return new CellAreaList(worksheet, structs2, GetRangeFlags());
+		}
+
+		internal void MoveTo(CellArea A_0)
+		{
+			WorkbookContext settings = worksheet.workbookContext;
+			// Runs only when A_0 shares this workbook set, its workbook is in the context and
+			// changes are tracked on its sheet. Otherwise nothing happens.
+			if((object)A_0.GetWorkbookData() == (object)settings && settings.ContainsWorkbook(A_0.worksheet.workbook) && A_0.worksheet.workbook.TracksChanges(A_0.worksheet))
+			{
+				new FormulaNodes.MoveOperation(
+					A_0.worksheet, 
+					A_0.struct96_0.Top(),
+					A_0.struct96_0.FirstColumn(),
+					A_0.struct96_0.Bottom(),
+					A_0.struct96_0.LastColumn(),
+					this.worksheet, 
+					this.struct96_0.Top(),
+					this.struct96_0.FirstColumn(),
+					this.struct96_0.Bottom(),
+					this.struct96_0.LastColumn()).Execute();
+			}
+		}
+
+		internal void UnlockProtectedCells()
+		{
+			if (worksheet.ProtectContents)
+			{
+				CellArea.CellEnumerator struct37 = new CellArea.CellEnumerator(this, false);
+				while (struct37.GetCurrent() != null)
+				{
+					if (struct37.GetCurrent().Locked())
+					{
+						CellFormat2 class739 = struct37.GetOrLoadCell();
+						class739.SetLocked(false);
+						class739.SetApplyProtection(true);
+					}
+					struct37.Apply();
+				}
+			}
+		}
+
+		internal string GetAddress2()
+		{
+			CellRange @struct = this.struct96_0;
+
+			if (@struct.IsFullColumn() || @struct.IsFullRow())
+			{
+				// Can't use GetUsedRange() here, because it will mess up caching.
+				worksheet.RecalculateUsedRange();
+
+				if (@struct.IsFullColumn())
+				{
+					@struct.Bottom(worksheet.usedRange.Bottom());
+				}
+				if (@struct.IsFullRow())
+				{
+					@struct.LastColumn(worksheet.usedRange.LastColumn());
+				}
+			}
+
+			return worksheet.GetRangeText(@struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn());
+		}
+
+		internal DataTable ToDataTable(int A_0, GetDataFlags A_1)
+		{
+			DataTable dataTable = new DataTable();
+
+			CellRange struct2 = this.GetAreaBounds(A_0);
+			int method_ = struct2.Top();
+
+			// If we want column headers in the data
+			if ((A_1 & GetDataFlags.NoColumnHeaders) == GetDataFlags.None)
+			{
+				for(int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
+				{
+					string methodText = worksheet.GetCellText(method_, j);
+
+					dataTable.Columns.Add(methodText);
+				}
+
+				// The header row is consumed. If it was the last row, the table has columns but no
+				// rows and no types are derived.
+				++method_;
+			}
+			else
+			{
+				for (int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
+				{
+					// Names run Column1, Column2, … relative to the first column of the area.
+					dataTable.Columns.Add("Column" + (j - struct2.FirstColumn() + 1));
+				}
+			}
+
+			// If we want types derived from the actual data
+			if (((A_1 & GetDataFlags.NoColumnTypes) == GetDataFlags.None) && method_ <= struct2.Bottom())
+			{
+				// Column types come from the first data row only. Cells that have no value there
+				// leave the default string type. Types are set before any row is added, since
+				// DataTable rejects a type change once rows exist.
+				for(int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
+				{
+					DataColumn @struct = dataTable.Columns[j - struct2.FirstColumn()];
+					RunStore class2 = worksheet.GetColumnStore(j);
+
+					if( class2.IsWithinSegment(method_) )
+					{
+						// If we want formatted text only
+						if( (A_1 & GetDataFlags.FormattedText) != GetDataFlags.None )
+						{
+							@struct.DataType = typeof(string);
+						}
+						else
+						{
+							switch (class2.GetValue(method_))
+							{
+								case SpreadsheetGear.ValueType.Number:  @struct.DataType = typeof(double);  break;
+								case SpreadsheetGear.ValueType.Text:    @struct.DataType = typeof(string);   break;
+								case SpreadsheetGear.ValueType.Logical: @struct.DataType = typeof(bool);   break;
+							}
+						}
+					}
+				}
+			}
+
+			// If we want formatted text only
+			if( (A_1 & GetDataFlags.FormattedText) != GetDataFlags.None )
+			{
+				string[] args = new string[struct2.ColumnCount()];
+
+				while (method_ <= struct2.Bottom())
+				{
+					for(int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
+					{
+						args[j - struct2.FirstColumn()] = worksheet.GetCellText(method_, j);
+					}
+
+					// Reusing args is fine because DataRowCollection.Add copies the values into
+					// the new row.
+					dataTable.Rows.Add(args);
+					++method_;
+				}
+			}
+			else
+			{
+				object[] args = new object[struct2.ColumnCount()];
+
+				while (method_ <= struct2.Bottom())
+				{
+					for(int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
+					{
+						args[j - struct2.FirstColumn()] = worksheet.GetCellValue(method_, j);
+					}
+
+					dataTable.Rows.Add(args);
+					++method_;
+				}
+			}
+
+			return dataTable;
+		}
+
+		internal ViewMetrics GetFormatSet()
+		{
+			return this.worksheet.GetViewport();
+		}
+
+
+		internal CellRange GetAreaBounds(int A_0)
+		{
+			// Index 0 always comes from struct96_0, where the range flags live, not from the area
+			// array.
+			if (A_0 != 0)
+				return this.GetAreaArray()[A_0];
+			else
+				return this.struct96_0;
+		}
+
+		internal void SetOutlineLevel(int A_0)
+		{
+			this.CheckSingleArea();
+			this.CheckRowsOrColumns();
+
+			this.worksheet.ThrowIfProtected();
+			bool flag = false;
+
+			// Primary ranges adjust column outline levels and Secondary ranges adjust row levels.
+			// If neither AdjustIndent call reports a change, the level is already at its limit in
+			// the requested direction and this throws.
+			if ((this.GetRangeFlags() & RangeKind.Primary) != 0)
+			{
+				flag = this.worksheet.AdjustIndent(ref this.worksheet.columnInfo, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), A_0);
+				this.worksheet.OutlinePrefs.MarkColumnsDirty();
+			}
+			if ((this.GetRangeFlags() & RangeKind.Secondary) != 0)
+			{
+				flag |= this.worksheet.AdjustIndent(ref this.worksheet.rowInfo, this.struct96_0.Top(), this.struct96_0.Bottom(), A_0);
+				this.worksheet.OutlinePrefs.MarkRowsDirty();
+			}
+
+			if (!flag)
+			{
+				throw new InvalidOperationException("Outline level cannot be set " + (A_0 > 0 ? "higher." : "lower."));
+			}
+
+			this.NotifyChange(CalcRequest.Outline);
+		}
+
+
+		/// <summary>
+		/// Merges (A_0 true) or unmerges (false) every area. Each pass compacts the sheet's merged
+		/// list in place: num5 reads and num2 writes. Entries that miss the area keep their order.
+		/// Overlapping entries are dropped, except that the first one found while merging is
+		/// overwritten by the new area.
+		/// </summary>
+		internal void SetMerged(bool A_0)
+		{
+			this.CheckNotRowsOrColumns();
+			this.CheckNotSingleCells();
+
+			this.GetChangeFlags(true, true, true, true);
+
+			CellRange[] structs = this.worksheet.mergedAreas;
+			int num = this.worksheet.mergedAreaCount;
+
+			bool flag = false;
+
+			int num4 = 0;
+			while (num4 < this.AreaCount())
+			{
+				CellRange @struct = this.GetAreaBounds(num4);
+				int num2 = 0;
+				int num5 = 0;
+				while (num5 < num)
+				{
+					if (structs[num5].OverlapsRange(@struct))
+					{
+						if (!flag & A_0)
+						{
+							structs[num2++] = @struct;
+							flag = true;
+						}
+					}
+					else
+					{
+						if (num2 != num5)
+						{
+							structs[num2] = structs[num5];
+						}
+						num2++;
+					}
+					num5++;
+				}
+
+				// No overlapping entry took the area, so it is appended. When the list is full or
+				// null it grows to num2 * 3 / 2 + 1 slots: 4 becomes 7, and 0 becomes 1.
+				if (!flag & A_0)
+				{
+					if ((structs == null) || (num2 == structs.Length))
+					{
+						CellRange[] structArray = new CellRange[(num2 * 3) / 2 + 1];
+						if (num2 != 0)
+						{
+							ArrayUtil.CopyElements(structs, structArray, num2);
+						}
+						structs = structArray;
+					}
+					structs[num2++] = @struct;
+				}
+				num = num2;
+				if (A_0)
+				{
+					if ((@struct.RowCount() > 1) || (@struct.ColumnCount() > 1))
+					{
+						// The cells below the top-left in the first column, then all columns right
+						// of it, are the ones that lose their content.
+						if (@struct.RowCount() > 1)
+						{
+							this.worksheet.ResizeRows(@struct.Top() + 1, @struct.FirstColumn(), @struct.Bottom(), @struct.FirstColumn());
+							this.worksheet.SetColumnWidths(@struct.Top() + 1, @struct.FirstColumn(), @struct.Bottom(), @struct.FirstColumn());
+							this.worksheet.MoveShapes(@struct.Top() + 1, @struct.FirstColumn(), @struct.Bottom(), @struct.FirstColumn());
+						}
+						if (@struct.ColumnCount() > 1)
+						{
+							this.worksheet.ResizeRows(@struct.Top(), @struct.FirstColumn() + 1, @struct.Bottom(), @struct.LastColumn());
+							this.worksheet.SetColumnWidths(@struct.Top(), @struct.FirstColumn() + 1, @struct.Bottom(), @struct.LastColumn());
+							this.worksheet.MoveShapes(@struct.Top(), @struct.FirstColumn() + 1, @struct.Bottom(), @struct.LastColumn());
+						}
+
+						// Finds the first cell with a value in row-major order. Setting row to
+						// Bottom ends the outer loop, so only that one value is moved into the
+						// top-left cell.
+						for (int row = @struct.Top(); row <= @struct.Bottom(); row++)
+						{
+							int num7;
+							for (num7 = @struct.FirstColumn(); num7 <= @struct.LastColumn(); num7++)
+							{
+								if (this.worksheet.HasValue(row, num7))
+								{
+									break;
+								}
+							}
+
+							if (num7 <= @struct.LastColumn())
+							{
+								if ((row != @struct.Top()) || (num7 != @struct.FirstColumn()))
+								{
+									CalcRequest affected = CalcRequest.None;
+
+									// The paste must run before the ClearCellRange calls below,
+									// which empty every cell except the top-left. The other order
+									// would lose the value.
+									this.worksheet.PasteWithOptions(this.worksheet, row, num7, row, num7, @struct.Top(), @struct.FirstColumn(), @struct.Top(), @struct.FirstColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref affected, false, true, true, false, false);
+								}
+								row = @struct.Bottom();
+							}
+						}
+						if (@struct.RowCount() > 1)
+						{
+							this.worksheet.ClearCellRange(@struct.Top() + 1, @struct.FirstColumn(), @struct.Bottom(), @struct.FirstColumn(), true);
+						}
+						if (@struct.ColumnCount() > 1)
+						{
+							this.worksheet.ClearCellRange(@struct.Top(), @struct.FirstColumn() + 1, @struct.Bottom(), @struct.LastColumn(), true);
+						}
+						this.worksheet.ApplyBorderEdges(@struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn());
+					}
+				}
+				num4++;
+			}
+			this.worksheet.mergedAreas = structs;
+			this.worksheet.mergedAreaCount = num;
+			this.worksheet.MarkMergeChanged();
+
+			this.NotifyChange(CalcRequest.Merge);
+		}
+
+
+		internal void NotifyChange(CalcRequest A_0)
+		{
+			this.worksheet.NotifyRangeChanged(this, A_0);
+		}
+
+
+		internal void RaiseChangedEvent()
+		{
+			this.worksheet.ResetAndNotify(this);
+		}
+
+
+		private FormatState EnsureHyperlinks()
+		{
+			if (this.Format == null)
+			{
+				this.Format = new FormatState(this);
+			}
+			return this.Format;
+		}
+
+
+		private void ClearDirtyAreas()
+		{
+			if(this.worksheet.ShowFlagA())
+			{
+				for (int i = 0; i < this.AreaCount(); i++)
+				{
+					CellRange c = this.GetAreaBounds(i);
+					this.worksheet.ApplyRowStyle(c.Top(), c.FirstColumn(), c.Bottom(), c.LastColumn());
+				}
+			}
+		}
+
+
+		internal ChangeFlags GetChangeFlags(bool A_0, bool A_1, bool A_2, bool A_3)
+		{
+			ChangeFlags flags = this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
+			for (int i = 1; i < this.AreaCount(); i++)
+			{
+				CellRange @struct = this.GetAreaBounds(i);
+				flags |= this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, @struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn());
+				// Once a second area is folded in, Alternate is always cleared.
+				flags &= ~ChangeFlags.Alternate;
+			}
+			return flags;
+		}
+
+		private void InvalidateSheetCache()
+		{
+			this.worksheet.BeginAccess();
+		}
+
+		private void CheckNotRowsOrColumns()
+		{
+			if ((this.GetRangeFlags() & (RangeKind.Primary | RangeKind.Secondary)) != 0)
+			{
+				throw new InvalidOperationException("Operation is not valid for entire rows or columns.");
+			}
+		}
+
+		private void CheckNotSingleCells()
+		{
+			// Throws if any area, not just the first, is a single cell.
+			bool singleCell = this.struct96_0.IsSingleCell();
+			if (this.GetAreaArray() != null)
+			{
+				for (int i = 1; i < this.GetAreaArray().Length; i++)
+				{
+					singleCell |= this.GetAreaArray()[i].IsSingleCell();
+				}
+			}
+			if (singleCell)
+			{
+				throw new InvalidOperationException("Operation is not valid for single cells.");
+			}
+		}
+
+		internal void CheckSingleCell()
+		{
+			this.CheckNotRowsOrColumns();
+			if (!this.IsSingleCell())
+			{
+				throw new InvalidOperationException("Operation is valid only for single cells.");
+			}
+		}
+
+		private void CheckSingleColumn()
+		{
+			// Passes only for one area one column wide. Two one-column areas give 2 and throw.
+			if (this.AreaCount() * this.struct96_0.ColumnCount() != 1)
+			{
+				throw new InvalidOperationException("Operation is valid only for single columns.");
+			}
+		}
+
+		private void CheckSingleRow()
+		{
+			if (this.AreaCount() * this.struct96_0.RowCount() != 1)
+			{
+				throw new InvalidOperationException("Operation is valid only for single rows.");
+			}
+		}
+
+		internal void CheckSingleArea()
+		{
+			if (this.AreaCount() != 1)
+			{
+				throw new InvalidOperationException("Operation is invalid for multiple areas.");
+			}
+		}
+
+		private void CheckRowsOrColumns()
+		{
+			if ((this.GetRangeFlags() & (RangeKind.Primary | RangeKind.Secondary)) == 0)
+			{
+				throw new InvalidOperationException("Operation is valid only for rows or columns.");
+			}
+		}
+
+		private bool AlignToMergeGrid(ref CellRange A_0, bool A_1, out bool A_2)
+		{
+			A_2 = false;
+			int rows = this.struct96_0.RowCount();
+			int columns = this.struct96_0.ColumnCount();
+
+			// With a recalculation pending, only visible rows count. None visible sets A_2 and
+			// returns false without touching the target.
+			if (this.worksheet.IsRecalcPending)
+			{
+				rows = this.worksheet.CountVisibleRunLength(ref this.worksheet.rowInfo, this.struct96_0.Top(), this.struct96_0.Bottom());
+				if (rows == 0)
+				{
+					A_2 = true;
+					return false;
+				}
+			}
+
+			// A_1 swaps rows and columns so a transposed target is checked against the turned
+			// shape.
+			if (A_1)
+			{
+				int swap = rows;
+				rows = columns;
+				columns = swap;
+			}
+
+			// If the target is already a whole multiple of the source size, it is left alone.
+			// Otherwise it is cut to exactly the source size from its top-left: with a 2x3 source,
+			// a 4x6 target stays, and a 5x6 target becomes 2x3.
+			if (A_0.RowCount() % rows == 0 && A_0.ColumnCount() % columns == 0)
+			{
+				return false;
+			}
+
+			int bottom = A_0.Top() + rows - 1;
+			int lastColumn = A_0.FirstColumn() + columns - 1;
+			// Checked before the new bounds are written into A_0.
+			SpreadsheetLimits.ValidateRowColumn(bottom, lastColumn);
+			A_0.Bottom(bottom);
+			A_0.LastColumn(lastColumn);
+			return true;
+		}
+
+		internal void WriteAddress(ElementWriter2 A_0)
+		{
+			WorkbookContext setting = this.worksheet.GetWorkbookSet();
+			// Areas are written separated by single spaces, the form Parse reads back.
+			bool flag = true;
+			for (int i = 0; i < this.AreaCount(); i++)
+			{
+				CellRange @struct = this.GetAreaBounds(i);
+				if (flag)
+				{
+					flag = false;
+				}
+				else
+				{
+					A_0.Writer().WriteString(" ");
+				}
+				A_0.WriteBufferValue(setting.GetAddressBuffer(@struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn()));
+			}
+		}
+
+		private double GetColumnWidth(out bool A_0)
+		{
+			ViewMetrics c2 = this.GetFormatSet();
+			int i = this.struct96_0.FirstColumn();
+			int b = this.struct96_0.LastColumn();
+			int layoutType = -1;
+
+			A_0 = true;
+			int j = 0;
+			while(true)
+			{
+				int c = b + 1;
+				int start;
+				int end;
+				int width;
+				int attribs;
+
+				// Same run walk as GetRowHeight, over columns. Bit 8 in the column attributes
+				// makes the width read as 0.
+				this.worksheet.columnWidths.GetRangeAt(i, out start, out end, out width);
+				if (c > end + 1)
+					c = end + 1;
+
+				this.worksheet.columnInfo.GetRangeAt(i, out start, out end, out attribs);
+				if ((attribs & 8) != 0)
+					width = 0;
+				if (c > end + 1)
+					c = end + 1;
+
+				if (layoutType != width)
+				{
+					if (layoutType != -1)
+					{
+						A_0 = false;
+						break;
+					}
+					layoutType = width;
+				}
+
+				if ((i = c) > b)
+				{
+					CellRange[] structs = this.GetAreaArray();
+					if ((structs == null) || (++j == structs.Length))
+					{
+						break;
+					}
+					i = structs[j].FirstColumn();
+					b = structs[j].LastColumn();
+				}
+			}
+
+			return c2.GetOverflow(layoutType);
+		}
+
+
+		private IRange WithRangeFlags(RangeKind A_0)
+		{
+			CellRange[] structs = this.GetAreaArray();
+
+			if (structs == null)
+			{
+				CellRange @struct = this.struct96_0;
+
+				// Secondary means entire rows, so the columns are reset. Primary means entire
+				// columns, so the rows are reset.
+				if ((A_0 & RangeKind.Secondary) != 0)
+				{
+					@struct.ResetColumns();
+				}
+				if ((A_0 & RangeKind.Primary) != 0)
+				{
+					@struct.ResetRows();
+				}
+
+				return new CellArea(this.worksheet, @struct, A_0);
+			}
+
+			CellRange[] structs2 = new CellRange[structs.Length];
+			ArrayUtil.CopyElements(structs, structs2, structs.Length);
+
+			for (int i = 0; i < structs2.Length; i++)
+			{
+				if ((A_0 & RangeKind.Secondary) != 0)
+				{
+					structs2[i].ResetColumns();
+				}
+				if ((A_0 & RangeKind.Primary) != 0)
+				{
+					structs2[i].ResetRows();
+				}
+			}
+			return new CellAreaList(this.worksheet, structs2, A_0);
+		}
+
+
+		
+		private int GetOutlineLevel(out bool A_0)
+		{
+			A_0 = false;
+			int layoutType = 0;
+			bool flag = false;
+			for (int i = 0; i < 2; i++)
+			{
+				int num2;
+				int num3;
+				RangeMap2 struct2;
+				if (i == 0)
+				{
+					if ((this.GetRangeFlags() & RangeKind.Primary) == 0)
+					{
+						continue;
+					}
+					num2 = this.struct96_0.FirstColumn();
+					num3 = this.struct96_0.LastColumn();
+					struct2 = this.worksheet.columnInfo;
+				}
+				else
+				{
+					if ((this.GetRangeFlags() & RangeKind.Secondary) == 0)
+					{
+						continue;
+					}
+					num2 = this.struct96_0.Top();
+					num3 = this.struct96_0.Bottom();
+					struct2 = this.worksheet.rowInfo;
+				}
+				int num4 = 0;
+				while (true)
+				{
+					if (!flag)
+					{
+						// The low three bits hold the outline level. flag is shared by the column
+						// pass and the row pass, so a range that is both must match across them
+						// too. Once A_0 is false it stays false.
+						layoutType = struct2.GetValue(num2) & 7;
+						A_0 = true;
+						flag = true;
+					}
+					else if (layoutType != (struct2.GetValue(num2) & 7))
+					{
+						A_0 = false;
+						break;
+					}
+
+					num2 = struct2.NextBoundary(num2);
+					if (num2 <= num3)
+					{
+						continue;
+					}
+
+					CellRange[] structs = this.GetAreaArray();
+					if ((structs == null) || (++num4 == structs.Length))
+					{
+						break;
+					}
+					if (i == 0)
+					{
+						num2 = structs[num4].FirstColumn();
+						num3 = structs[num4].LastColumn();
+					}
+					else
+					{
+						num2 = structs[num4].Top();
+						num3 = structs[num4].Bottom();
+					}
+				}
+			}
+			return layoutType;
+		}
+
+
+		internal double GetRowHeight(out bool A_0)
+		{
+			int left = this.struct96_0.Top();
+			int right = this.struct96_0.Bottom();
+			int lastWidth = -1;
+			A_0 = true;
+
+			int j = 0;
+			while (true)
+			{
+				int tmp96 = right + 1;
+				int hidden;
+				int outline;
+				int attribs;
+
+				// Each pass covers one run where the row attributes and the stored height stay the
+				// same. tmp96 is clamped to the end of whichever run ends first, so a pass never
+				// crosses a change.
+				this.worksheet.rowInfo.GetRangeAt(left, out hidden, out outline, out attribs);
+
+				if (tmp96 > (outline + 1))
+				{
+					tmp96 = outline + 1;
+				}
+
+				int height;
+				// If attribute bit 8 is set, the height reads as 0. If neither bit 256 nor bit 32
+				// is set, the rows are auto-fitted first, so the height read below is current.
+				if ((attribs & 8) == 0)
+				{
+					if ((attribs & 288) == 0)
+					{
+						this.worksheet.AutoFitRows(left, Math.Min(right, outline), outline);
+					}
+
+					this.worksheet.rowHeights.GetRangeAt(left, out hidden, out outline, out height);
+
+					if (tmp96 > (outline + 1))
+					{
+						tmp96 = outline + 1;
+					}
+				}
+				else
+				{
+					height = 0;
+				}
+
+				// -1 marks that no run has been read yet. A_0 turns false at the first run that
+				// differs, and the value returned is then the first run's height.
+				if (lastWidth != height)
+				{
+					if (lastWidth != -1)
+					{
+						A_0 = false;
+						break;
+					}
+					lastWidth = height;
+				}
+
+				if ((left = tmp96) > right)
+				{
+					CellRange[] structs10 = this.GetAreaArray();
+					if ((structs10 == null) || (++j == structs10.Length))
+					{
+						break;
+					}
+					left = structs10[j].Top();
+					right = structs10[j].Bottom();
+				}
+			}
+
+			// Heights are kept in twentieths of a point: a stored 300 is returned as 15.0.
+			return ((double)lastWidth) / 20.0;
+		}
+
+
+		private void SetColumnWidth(double A_0)
+		{
+			SpreadsheetLimits.ValidateColumnWidth(A_0);
+
+			this.worksheet.ThrowIfProtected();
+			this.InvalidateFormatRange(false, true, false);
+			int width = this.GetFormatSet().ToPixelsClamped(A_0);
+
+			int row = this.struct96_0.FirstColumn();
+			int column = this.struct96_0.LastColumn();
+			// -105 clears bits 8, 32 and 64. For a zero width the bits set are 40, otherwise
+			// CustomWidthFlag. row and column here hold the first and last column.
+			int mask = -105;
+			int visibility = width == 0 ? 40 : CustomWidthFlag;
+
+			int i = 0;
+
+			while(true)
+			{
+				// A zero width writes no width run, so the earlier width stays and only the
+				// attribute bits change.
+				if (row != 0 || column != 16383)
+				{
+					if (width != 0)
+					{
+						worksheet.columnWidths.SetRangeValue(row, column, width);
+					}
+				}
+				else
+				{
+					// For the whole-sheet span, bit 32 is cleared from both values, so a zero
+					// width sets only bit 8 (40 becomes 8). The per-column widths are then dropped
+					// in favour of the new default.
+					mask &= -33;
+					visibility &= -33;
+					worksheet.columnInfo.SetDefaultValue(worksheet.columnInfo.GetDefaultValue() & mask | visibility);
+					worksheet.columnWidths.Reset();
+					worksheet.columnWidths.SetDefaultValue(width);
+					worksheet.HasDefaultColWidth = true;
+				}
+
+				worksheet.columnInfo.ApplyMask(row, column, mask, visibility);
+
+				CellRange[] structs4 = GetAreaArray();
+
+				if ((structs4 == null) || (++i == structs4.Length))
+				{
+					break;
+				}
+
+				row    = structs4[i].FirstColumn();
+				column = structs4[i].LastColumn();
+			}
+
+			NotifyChange(CalcRequest.Size);
+		}
+
+
+		private void SetIndentLevel(int A_0)
+		{
+			if ((this.GetRangeFlags() & RangeKind.Primary) != 0)
+			{
+				// -8 keeps every bit but the low three, the same bits GetOutlineLevel reads with &
+				// 7.
+				this.worksheet.columnInfo.ApplyMask(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), -8, A_0);
+				this.worksheet.OutlinePrefs.MarkColumnsDirty();
+			}
+			if ((this.GetRangeFlags() & RangeKind.Secondary) != 0)
+			{
+				this.worksheet.rowInfo.ApplyMask(this.struct96_0.Top(), this.struct96_0.Bottom(), -8, A_0);
+				this.worksheet.OutlinePrefs.MarkRowsDirty();
+			}
+		}
+
+
+		private void InvalidateFormatRange(bool A_0, bool A_1, bool A_2)
+		{
+			int left = this.struct96_0.Top();
+			int right = this.struct96_0.Bottom();
+			int column = this.struct96_0.FirstColumn();
+			int width = this.struct96_0.LastColumn();
+
+			int i = 0;
+			while (true)
+			{
+				// For entire rows the columns widen to 0 to 16383. For entire columns the rows
+				// widen to 0 to 1048575.
+				if (this.IsEntireRows())
+				{
+					column = 0;
+					width = 16383;
+				}
+
+				if (this.IsEntireColumns())
+				{
+					left = 0;
+					right = 1048575;
+				}
+
+				this.worksheet.UpdateDrawingObjects(left, column, right, width, A_0, A_1, A_2);
+
+				if (++i == this.AreaCount())
+				{
+					break;
+				}
+				
+				CellRange @struct = this.GetAreaBounds(i);
+				left = @struct.Top();
+				column = @struct.FirstColumn();
+				right = @struct.Bottom();
+				width = @struct.LastColumn();
+			}
+		}
+
+
+		private void SetRowHeight(double A_0)
+		{
+			SpreadsheetLimits.ValidateRowHeight(A_0);
+
+			worksheet.ThrowIfProtected();
+			InvalidateFormatRange(true, false, false);
+
+			// Converts points to twentieths: 15.75 becomes 315.
+			int rowHeight = (int)Math.Round(A_0 * 20);
+			int top = struct96_0.Top();
+			int bottom = struct96_0.Bottom();
+			int i = 0;
+			// -297 clears bits 8, 32 and 256. For a zero height the bits set are 40 (8 and 32),
+			// otherwise CustomWidthFlag.
+			int mask = -297;
+			int visibility = rowHeight == 0 ? 40 : CustomWidthFlag;
+
+			while (true)
+			{
+				// Both pane positions are worked out from rowInfo before it is changed below. They
+				// are stored only after ApplyMask.
+				int scrollRow = worksheet.ExpandRange(ref worksheet.rowInfo, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetVisibleScrollRow());
+				int lastPaneRow = worksheet.ExpandRange(ref worksheet.rowInfo, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetLastPaneRow());
+
+				// A span covering every row, 0 to 1048575, changes the sheet defaults instead of a
+				// run. For a zero height the stored heights are left as they were, and only the
+				// attribute bits change.
+				if (top != 0 || bottom != 1048575)
+				{
+					if (rowHeight != 0)
+					{
+						worksheet.rowHeights.SetRangeValue(top, bottom, rowHeight);
+					}
+				}
+				else
+				{
+					worksheet.rowInfo.SetDefaultValue(worksheet.rowInfo.GetDefaultValue() & mask | visibility);
+					if (rowHeight != 0)
+					{
+						worksheet.rowHeights.Reset();
+						worksheet.rowHeights.SetDefaultValue(rowHeight);
+					}
+				}
+
+				worksheet.rowInfo.ApplyMask(top, bottom, mask, visibility);
+				worksheet.OutlineSettings.SetVisibleScrollRow(scrollRow);
+				worksheet.OutlineSettings.SetLastPaneRow(lastPaneRow);
+
+				CellRange[] structs2 = GetAreaArray();
+				if (structs2 == null || ++i == structs2.Length)
+				{
+					break;
+				}
+				top = structs2[i].Top();
+				bottom = structs2[i].Bottom();
+			}
+
+			NotifyChange(CalcRequest.Size);
+		}
+
+
+		private RangeKind GetRangeFlags()
+		{
+			// The range kind is kept in the Tag byte of the first area's top-left cell. That is
+			// why every multi-area loop treats index 0 through struct96_0 and starts the array at
+			// 1.
+			return (RangeKind)this.struct96_0.topLeft.Tag;
+		}
+
+
+		private void SetRangeFlags(RangeKind A_0)
+		{
+			struct96_0.topLeft.Tag = (byte)A_0;
+		}
+
+
+		internal sealed class CellAreaList : CellArea
+		{
+			private readonly CellRange[] areas;
+
+			/// <summary>
+			/// The first area becomes struct96_0 and also stays at areas[0]. A_1 must hold at least
+			/// one element.
+			/// </summary>
+			internal CellAreaList(Worksheet2 A_0, CellRange[] A_1)
+				: base(A_0, A_1[0])
+			{
+				this.areas = A_1;
+			}
+
+			internal CellAreaList(Worksheet2 A_0, CellRange[] A_1, RangeKind A_2)
+				: base(A_0, A_1[0], A_2)
+			{
+				this.areas = A_1;
+			}
+
+			internal override CellRange[] GetAreaArray()
+			{
+				return this.areas;
+			}
+
+			internal override int AreaCount()
+			{
+				return this.areas.Length;
+			}
+		}
+
+
+		private sealed class AreaCollection : IAreas, IEnumerable
+		{
+			private CellArea range;
+
+			public IRange this[int index]
+			{
+				get { return range.GetArea(index); }
+			}
+
+			public IWorkbookSet WorkbookSet
+			{
+				get { return range.GetWorkbookData(); }
+			}
+
+			public int Count
+			{
+				get { return range.AreaCount(); }
+			}
+
+			public IEnumerator GetEnumerator()
+			{
+				CellRange[] structs = range.GetAreaArray();
+				int num = (structs == null) ? 1 : structs.Length;
+				CellArea[] aclass = new CellArea[num];
+
+				for (int i = 0; i < aclass.Length; i++)
+				{
+					aclass[i] = new CellArea(range.worksheet, (i == 0) ? range.struct96_0 : structs[i]);
+				}
+				return aclass.GetEnumerator();
+			}
+
+			internal AreaCollection(CellArea A_0)
+			{
+				this.range = A_0;
+			}
+		}
+
+		private sealed partial class BorderCollection : IBorders
+		{
+			public IBorder this[BordersIndex index]
+			{
+				get { return borderItems[(int)index]; }
+			}
+
+			internal bool				Loaded;
+			private readonly Border[]	borderItems;
+			private ColorValue2			color;
+			private bool				colorDefined;
+			private LineStyle			lineStyle;
+			private bool				isInside;
+			private long				colorValue;
+			private readonly CellArea	range;
+			private BorderWeight		borderWeight;
+			private bool				isLinked;
+		}
+	}
+}
