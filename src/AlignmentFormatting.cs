@@ -388,7 +388,7 @@ internal abstract class AlignmentFormatting
 			/// </summary>
 			internal override bool IsFormatted()
 			{
-				return GetActiveValidator().HasShapeSelection() && (GetActiveValidator().GetSelectionKind() & ShapeFlags2.HasTextFrame) != 0;
+				return GetActiveValidator().HasShapeSelection() && (GetActiveValidator().GetSelectionKind() & ShapeFlags2.Alignment) != 0;
 			}
 
 			internal override bool IsEnabled()

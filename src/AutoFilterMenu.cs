@@ -455,7 +455,7 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodQuarter4);
                 return;
             case "filterGreaterThanMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_4);
+                this.ShowCustomDialog(ComparisonKind.Greater);
                 return;
             case "filterTopItems1MenuItem":
                 this.ApplyTopItems(item, 1);
@@ -470,10 +470,10 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AboveAverage);
                 return;
             case "filterGreaterThanOrEqualMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_5);
+                this.ShowCustomDialog(ComparisonKind.GreaterOrEqual);
                 return;
             case "filterLessThanOrEqualMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_7);
+                this.ShowCustomDialog(ComparisonKind.LessOrEqual);
                 return;
             case "filterPeriodQ1MenuItem":
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodQuarter1);
@@ -494,7 +494,7 @@ internal class AutoFilterMenu
                 this.ApplyOperatorItem(item, AutoFilterOperator.AutomaticFontColor);
                 return;
             case "filterEndsWithMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_2);
+                this.ShowCustomDialog(ComparisonKind.EndsWith);
                 return;
             case "filterPeriodSepMenuItem":
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodSeptember);
@@ -546,7 +546,7 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.ThisQuarter);
                 return;
             case "filterLessThanMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_6);
+                this.ShowCustomDialog(ComparisonKind.Less);
                 return;
             case "filterPeriodMarMenuItem":
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodMarch);
@@ -555,7 +555,7 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.Today);
                 return;
             case "filterBeginsWithMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_0);
+                this.ShowCustomDialog(ComparisonKind.BeginsWith);
                 return;
             case "filterTopItems100MenuItem":
                 this.ApplyTopItems(item, 100);
@@ -564,7 +564,7 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.ThisWeek);
                 return;
             case "filterContainsMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_1);
+                this.ShowCustomDialog(ComparisonKind.Contains);
                 return;
             case "filterDateMenuItem":
                 this.ShowDateDialog();
@@ -594,7 +594,7 @@ internal class AutoFilterMenu
                 this.ApplyTopItems(item, 10);
                 return;
             case "filterEqualMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_3);
+                this.ShowCustomDialog(ComparisonKind.Equal);
                 return;
             case "filterTopPercent50MenuItem":
                 this.ApplyTopPercent(item, 50);
@@ -612,7 +612,7 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodJanuary);
                 return;
             case "filterBetweenMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_5, ComparisonKind.const_7);
+                this.ShowCustomDialog(ComparisonKind.GreaterOrEqual, ComparisonKind.LessOrEqual);
                 return;
             case "filterBelowAverageMenuItem":
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.BelowAverage);
@@ -624,7 +624,7 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodJune);
                 return;
             case "filterNotEqualMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_12);
+                this.ShowCustomDialog(ComparisonKind.NotEqual);
                 return;
             case "filterPeriodNovMenuItem":
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.AllDatesInPeriodNovember);
@@ -639,12 +639,12 @@ internal class AutoFilterMenu
                 this.ApplyDynamicFilter(item, DynamicFilterCriteria.NextMonth);
                 return;
             case "filterCustomMenuItem":
-                // Custom Filter opens with an equals first operator, the const_8 second operator
+                // Custom Filter opens with an equals first operator, the None second operator
                 // and customAnd set to true.
-                this.ShowCustomDialog(ComparisonKind.const_3, ComparisonKind.const_8, true);
+                this.ShowCustomDialog(ComparisonKind.Equal, ComparisonKind.None, true);
                 return;
             case "filterNotContainsMenuItem":
-                this.ShowCustomDialog(ComparisonKind.const_10);
+                this.ShowCustomDialog(ComparisonKind.NotContains);
                 return;
             case "clearFilterMenuItem":
                 this.ClearFilter();
@@ -747,7 +747,7 @@ internal class AutoFilterMenu
 
         switch (this.ValueKind())
         {
-            case CellKind2.const_1:
+            case CellKind2.Number:
                 {
                     text = "Number";
                     IControlItem greaterThanItem = this.CreateItem("filterGreaterThanMenuItem", "&Greater Than...");
@@ -830,29 +830,29 @@ internal class AutoFilterMenu
                             {
                                 switch (this.Criteria1Operator())
                                 {
-                                    case ComparisonKind.const_3:
+                                    case ComparisonKind.Equal:
                                         equalItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_4:
+                                    case ComparisonKind.Greater:
                                         greaterThanItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_5:
+                                    case ComparisonKind.GreaterOrEqual:
                                         greaterOrEqualItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_6:
+                                    case ComparisonKind.Less:
                                         lessThanItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_7:
+                                    case ComparisonKind.LessOrEqual:
                                         lessOrEqualItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_12:
+                                    case ComparisonKind.NotEqual:
                                         notEqualItem.imethod_3(true);
                                         break;
                                 }
                             }
                             break;
                         case AutoFilterOperator.And:
-                            if (bothCriteria && this.Criteria1Operator() == ComparisonKind.const_5 && this.Criteria2Operator() == ComparisonKind.const_7)
+                            if (bothCriteria && this.Criteria1Operator() == ComparisonKind.GreaterOrEqual && this.Criteria2Operator() == ComparisonKind.LessOrEqual)
                             {
                                 betweenItem.imethod_3(true);
                             }
@@ -972,7 +972,7 @@ internal class AutoFilterMenu
                     };
                     break;
                 }
-            case CellKind2.const_0:
+            case CellKind2.Date:
                 {
                     text = "Date";
                     IControlItem greaterThanItem = this.CreateItem("filterGreaterThanMenuItem", "&Greater Than...");
@@ -1115,7 +1115,7 @@ internal class AutoFilterMenu
                             }
                             break;
                         case AutoFilterOperator.And:
-                            if (bothCriteria && this.Criteria1Operator() == ComparisonKind.const_5 && this.Criteria2Operator() == ComparisonKind.const_7)
+                            if (bothCriteria && this.Criteria1Operator() == ComparisonKind.GreaterOrEqual && this.Criteria2Operator() == ComparisonKind.LessOrEqual)
                             {
                                 betweenItem.imethod_3(true);
                             }
@@ -1125,13 +1125,13 @@ internal class AutoFilterMenu
                             {
                                 switch (this.Criteria1Operator())
                                 {
-                                    case ComparisonKind.const_3:
+                                    case ComparisonKind.Equal:
                                         equalItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_4:
+                                    case ComparisonKind.Greater:
                                         greaterThanItem.imethod_3(true);
                                         break;
-                                    case ComparisonKind.const_6:
+                                    case ComparisonKind.Less:
                                         lessThanItem.imethod_3(true);
                                         break;
                                 }
@@ -1207,22 +1207,22 @@ internal class AutoFilterMenu
                     {
                         switch (this.Criteria1Operator())
                         {
-                            case ComparisonKind.const_12:
+                            case ComparisonKind.NotEqual:
                                 notEqualItem.imethod_3(true);
                                 break;
-                            case ComparisonKind.const_10:
+                            case ComparisonKind.NotContains:
                                 notContainsItem.imethod_3(true);
                                 break;
-                            case ComparisonKind.const_0:
+                            case ComparisonKind.BeginsWith:
                                 beginsWithItem.imethod_3(true);
                                 break;
-                            case ComparisonKind.const_1:
+                            case ComparisonKind.Contains:
                                 containsItem.imethod_3(true);
                                 break;
-                            case ComparisonKind.const_2:
+                            case ComparisonKind.EndsWith:
                                 endsWithItem.imethod_3(true);
                                 break;
-                            case ComparisonKind.const_3:
+                            case ComparisonKind.Equal:
                                 equalItem.imethod_3(true);
                                 break;
                         }
@@ -1273,8 +1273,8 @@ internal class AutoFilterMenu
         // alphabetical wording.
         switch (this.ValueKind())
         {
-            case CellKind2.const_0:
-            case CellKind2.const_1:
+            case CellKind2.Date:
+            case CellKind2.Number:
                 text2 = "Least to Greatest";
                 text3 = "Greatest to Least";
                 break;
@@ -1442,7 +1442,7 @@ internal class AutoFilterMenu
             // Date values become a Year, Month and Day chain. Hour, Minute and Second levels are
             // added only when the set holds date-times, so every date in one tree has the same
             // depth.
-            if (value.Kind() == CellKind2.const_0)
+            if (value.Kind() == CellKind2.Date)
             {
                 DateTime dateTime = value.Timestamp();
                 string year;
@@ -1847,12 +1847,12 @@ internal class AutoFilterMenu
     private void LoadCriteria(IFilter filter)
     {
         // All criteria state is reset before parsing, so nothing carries over from a previous
-        // column or refresh. const_8 is the "no comparison" value that ParseCriteria also starts
+        // column or refresh. None is the "no comparison" value that ParseCriteria also starts
         // with.
         this.filterOperator = filter.Operator;
         this.secondOperator = AutoFilterOperator.And;
         this.filterOn = filter.On;
-        this.customOperator1 = (this.customOperator2 = (this.criteria1Operator = (this.criteria2Operator = ComparisonKind.const_8)));
+        this.customOperator1 = (this.customOperator2 = (this.criteria1Operator = (this.criteria2Operator = ComparisonKind.None)));
         this.criteria1Text = (this.criteria2Text = null);
         this.dynamicCriteria = DynamicFilterCriteria.Today;
         this.cellColor = (this.fontColor = Colors.Empty);
@@ -1909,7 +1909,7 @@ internal class AutoFilterMenu
             case AutoFilterOperator.Or:
                 {
                     int count = 0;
-                    if (this.criteria1Operator == ComparisonKind.const_3)
+                    if (this.criteria1Operator == ComparisonKind.Equal)
                     {
                         if (this.criteria1Text != null && this.criteria1Text.Length == 0)
                         {
@@ -1920,13 +1920,13 @@ internal class AutoFilterMenu
                         {
                             // A second criterion that is present but not recognised cancels the
                             // value selection.
-                            case ComparisonKind.const_8:
+                            case ComparisonKind.None:
                                 if (criteria2 != null)
                                 {
                                     count = 0;
                                 }
                                 break;
-                            case ComparisonKind.const_3:
+                            case ComparisonKind.Equal:
                                 count++;
                                 break;
                             default:
@@ -1950,11 +1950,11 @@ internal class AutoFilterMenu
 
     /// <summary>
     /// Splits an operator-prefixed string such as "&gt;=10" into a comparison and its operand. A
-    /// non-string, empty or unprefixed criterion gives const_8 and null.
+    /// non-string, empty or unprefixed criterion gives None and null.
     /// </summary>
     private void ParseCriteria(object criteria, out ComparisonKind comparison, out string value)
     {
-        comparison = ComparisonKind.const_8;
+        comparison = ComparisonKind.None;
         value = null;
         if (criteria != null && criteria is string)
         {
@@ -1968,27 +1968,27 @@ internal class AutoFilterMenu
             // would read as greater than "=5".
             if (text.StartsWith("="))
             {
-                comparison = ComparisonKind.const_3;
+                comparison = ComparisonKind.Equal;
                 count = 1;
             }
             else if (text.StartsWith(">="))
             {
-                comparison = ComparisonKind.const_5;
+                comparison = ComparisonKind.GreaterOrEqual;
                 count = 2;
             }
             else if (text.StartsWith("<="))
             {
-                comparison = ComparisonKind.const_7;
+                comparison = ComparisonKind.LessOrEqual;
                 count = 2;
             }
             else if (text.StartsWith("<>"))
             {
-                comparison = ComparisonKind.const_12;
+                comparison = ComparisonKind.NotEqual;
                 count = 2;
             }
             else if (text.StartsWith(">"))
             {
-                comparison = ComparisonKind.const_4;
+                comparison = ComparisonKind.Greater;
                 count = 1;
             }
             else
@@ -1997,37 +1997,37 @@ internal class AutoFilterMenu
                 {
                     return;
                 }
-                comparison = ComparisonKind.const_6;
+                comparison = ComparisonKind.Less;
                 count = 1;
             }
             text = text.Remove(0, count);
             bool flag = text.StartsWith("*");
             // The Length > 1 test stops a lone "*" from counting as both a leading and a trailing
-            // wildcard. For example, "=ab*" gives const_0 with "ab", "=*ab*" gives const_1 with
-            // "ab", and "=*" gives const_2 with an empty operand.
+            // wildcard. For example, "=ab*" gives BeginsWith with "ab", "=*ab*" gives Contains with
+            // "ab", and "=*" gives EndsWith with an empty operand.
             bool flag2 = text.Length > 1 && text.EndsWith("*");
             // Wildcards change the kind only for equals and not-equals. For the other comparisons,
             // the stars are still stripped from the operand.
             switch (comparison)
             {
-                case ComparisonKind.const_12:
+                case ComparisonKind.NotEqual:
                     if (flag)
                     {
-                        comparison = (flag2 ? ComparisonKind.const_10 : ComparisonKind.const_11);
+                        comparison = (flag2 ? ComparisonKind.NotContains : ComparisonKind.NotEndsWith);
                     }
                     else if (flag2)
                     {
-                        comparison = ComparisonKind.const_9;
+                        comparison = ComparisonKind.NotBeginsWith;
                     }
                     break;
-                case ComparisonKind.const_3:
+                case ComparisonKind.Equal:
                     if (flag)
                     {
-                        comparison = (flag2 ? ComparisonKind.const_1 : ComparisonKind.const_2);
+                        comparison = (flag2 ? ComparisonKind.Contains : ComparisonKind.EndsWith);
                     }
                     else if (flag2)
                     {
-                        comparison = ComparisonKind.const_0;
+                        comparison = ComparisonKind.BeginsWith;
                     }
                     break;
             }
@@ -2113,7 +2113,7 @@ internal class AutoFilterMenu
 
     private void ShowCustomDialog(ComparisonKind operator1)
     {
-        this.ShowCustomDialog(operator1, ComparisonKind.const_8);
+        this.ShowCustomDialog(operator1, ComparisonKind.None);
     }
 
     private void ShowCustomDialog(ComparisonKind operator1, ComparisonKind operator2)

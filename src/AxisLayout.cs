@@ -4118,7 +4118,7 @@ internal abstract class AxisLayout
                         // 1 that lands in the ≤10 bucket, giving 0.1 × 10 = 10. At density 2 it is
                         // 14.6, giving 20. At density 5 it is 36.5, giving 50.
                         double exponent = MathHelper.Log(Math.Abs(high - low)) / MathHelper.Log(10.0);
-                        major = MathHelper.Pow(10.0, exponent - (double)((int)exponent));
+                        major = MathHelper.Power(10.0, exponent - (double)((int)exponent));
                         major *= (double)density;
                         if (major <= 0.1)
                         {
@@ -4163,7 +4163,7 @@ internal abstract class AxisLayout
                         // The int cast truncates toward zero, so for ranges below 1 the exponent
                         // is 0 and only the mantissa bucket applies. Example: range 0.35 gives
                         // 0.05.
-                        major *= MathHelper.Pow(10.0, (int)exponent);
+                        major *= MathHelper.Power(10.0, (int)exponent);
                     }
                     else
                     {

@@ -50,20 +50,20 @@ internal class BiffRecordWriter : BinaryBuffer {
         int start = ReadPos;
         positions = new Positions(start, Data, ReadPos, WritePos - ReadPos, Sync.class1680_0, Sync.method_79());
         if ((object)Book != null) {
-            Book.method_23(Sync.class1680_0, positions.enum308_0 == Positions.ContinuationKind.const_0);
+            Book.method_23(Sync.class1680_0, positions.Kind == Positions.ContinuationKind.Rc4);
         }
     }
     internal void BeginContinuationFrom(RecordSource source) {
         WriteRecordHeader(BiffRecordWriter.RecordType2.Deferred);
         int start = ReadPos;
-        positions = new Positions(Book.bool_9 ? Positions.ContinuationKind.const_0 : Positions.ContinuationKind.const_1, start, source);
-        positions.method_4(this);
+        positions = new Positions(Book.bool_9 ? Positions.ContinuationKind.Rc4 : Positions.ContinuationKind.Rc4CryptoApi, start, source);
+        positions.WriteFilePass(this);
         FinishRecord();
     }
     internal void GetContinuation(ref Positions.ContinuationPointer pointer) {
         if (positions != null) {
             // The 4 added to the pending bytes allows for a record header.
-            pointer = positions.method_0(PendingBytes() + 4);
+            pointer = positions.GetPointer(PendingBytes() + 4);
         }
     }
     internal uint GetStreamPosition() {
@@ -118,14 +118,14 @@ internal class BiffRecordWriter : BinaryBuffer {
         ValidStart = WritePos = ReadPos + length;
         if (positions != null) {
             int headerPos = ReadPos - 4;
-            positions.method_7(headerPos, length);
+            positions.BeginRecord(headerPos, length);
             // Blank and Bof bodies are passed to the tracker by length only. Other bodies are
             // passed as bytes.
             if (recordType == BiffRecordWriter.RecordType2.Blank || recordType == BiffRecordWriter.RecordType2.Bof) {
-                positions.method_6(length);
+                positions.SkipBody(length);
                 return;
             }
-            positions.method_9(Data, ReadPos, WritePos);
+            positions.DecryptBody(Data, ReadPos, WritePos);
         }
     }
     internal void ReadCellReference(int offset) {
@@ -171,17 +171,17 @@ internal class BiffRecordWriter : BinaryBuffer {
                 // byte is left behind.
                 chunk = System.Math.Min(count, WritePos - ReadPos >> 1);
                 if (continued) {
-                    text.method_37(Data, ReadPos, chunk);
+                    text.AppendUtf16(Data, ReadPos, chunk);
                 } else {
-                    text.method_61(Data, ReadPos, chunk);
+                    text.SetUtf16(Data, ReadPos, chunk);
                 }
                 ReadPos += chunk << 1;
             } else {
                 chunk = System.Math.Min(count, WritePos - ReadPos);
                 if (continued) {
-                    text.method_38(Data, ReadPos, chunk);
+                    text.AppendCompressed(Data, ReadPos, chunk);
                 } else {
-                    text.method_62(Data, ReadPos, chunk);
+                    text.SetCompressed(Data, ReadPos, chunk);
                 }
                 ReadPos += chunk;
             }
@@ -208,25 +208,25 @@ internal class BiffRecordWriter : BinaryBuffer {
     /// picks the width. The text is cleared and sized for count before reading.
     /// </summary>
     internal void ReadContinuedFlags(int count, int flags, ref CharBuffer text) {
-        text.method_16(0);
-        text.method_43(count);
+        text.SetLength(0);
+        text.EnsureCapacity(count);
         bool continued = false;
         while (true) {
             int chunk;
             if ((flags & 1) != 0) {
                 chunk = System.Math.Min(count, WritePos - ReadPos >> 1);
                 if (!continued) {
-                    text.method_61(Data, ReadPos, chunk);
+                    text.SetUtf16(Data, ReadPos, chunk);
                 } else {
-                    text.method_37(Data, ReadPos, chunk);
+                    text.AppendUtf16(Data, ReadPos, chunk);
                 }
                 ReadPos += chunk << 1;
             } else {
                 chunk = System.Math.Min(count, WritePos - ReadPos);
                 if (!continued) {
-                    text.method_62(Data, ReadPos, chunk);
+                    text.SetCompressed(Data, ReadPos, chunk);
                 } else {
-                    text.method_38(Data, ReadPos, chunk);
+                    text.AppendCompressed(Data, ReadPos, chunk);
                 }
                 ReadPos += chunk;
             }
@@ -267,7 +267,7 @@ internal class BiffRecordWriter : BinaryBuffer {
                     OnEndOfData();
                 }
                 if ((object)format != (object)previous) {
-                    runs[used++].method_5(position, format);
+                    runs[used++].Set(position, format);
                     previous = format;
                 }
             }
@@ -402,11 +402,11 @@ internal class BiffRecordWriter : BinaryBuffer {
             if (type != BiffRecordWriter.RecordType2.Deferred) {
                 // BytesFlushed turns the buffer offset into an absolute stream offset for the
                 // header.
-                positions.method_7(BytesFlushed + ReadPos - 4, length);
+                positions.BeginRecord(BytesFlushed + ReadPos - 4, length);
                 if (type == BiffRecordWriter.RecordType2.Blank || type == BiffRecordWriter.RecordType2.Bof) {
-                    positions.method_6(length);
+                    positions.SkipBody(length);
                 } else {
-                    positions.method_8(Data, ReadPos, WritePos);
+                    positions.EncryptBody(Data, ReadPos, WritePos);
                 }
             }
         }
@@ -422,26 +422,26 @@ internal class BiffRecordWriter : BinaryBuffer {
     /// value counts those 3 header bytes plus the character bytes.
     /// </summary>
     internal int WriteCellRange(ref CharBuffer text) {
-        int count = text.method_15();
+        int count = text.Length();
         WriteShort(count);
-        int wide = text.method_12() ? 0 : 1;
+        int wide = text.IsCompressible() ? 0 : 1;
         WriteByte(wide);
         return 3 + WriteCellValues(ref text, count, wide);
     }
     internal int WriteCellValues(ref CharBuffer text, int count, int wide) {
         if (wide == 0) {
             for (int i = 0; i < count; i++) {
-                WriteByte(text.method_0(i));
+                WriteByte(text.CharAt(i));
             }
             return count;
         }
         for (int i = 0; i < count; i++) {
-            WriteShort(text.method_0(i));
+            WriteShort(text.CharAt(i));
         }
         return count * 2;
     }
     internal void WriteCellRangeWithHeader(ref CharBuffer text) {
-        int count = text.method_15();
+        int count = text.Length();
         WriteShort(count);
         WriteCellValueBlocks(count, -1, ref text);
     }
@@ -457,7 +457,7 @@ internal class BiffRecordWriter : BinaryBuffer {
                 // The chunk is sized one byte short of the room left, so the option byte written
                 // just after still fits in the record.
                 int chunk = System.Math.Min(count, MaxRecordSize - (WritePos - ReadPos) - 1);
-                flags = text.method_11(index, chunk) ? 0 : 1;
+                flags = text.IsCompressible(index, chunk) ? 0 : 1;
                 WriteByte(flags & 1);
             }
             int written;
@@ -465,7 +465,7 @@ internal class BiffRecordWriter : BinaryBuffer {
                 written = System.Math.Min(count, MaxRecordSize - (WritePos - ReadPos));
                 int end = index + written;
                 while (index < end) {
-                    WriteByte(text.method_0(index++));
+                    WriteByte(text.CharAt(index++));
                 }
             } else {
                 // Wide characters take two bytes, so the room is halved. For example, 8223 free
@@ -473,7 +473,7 @@ internal class BiffRecordWriter : BinaryBuffer {
                 written = System.Math.Min(count, MaxRecordSize - (WritePos - ReadPos) >> 1);
                 int end = index + written;
                 while (index < end) {
-                    WriteShort(text.method_0(index++));
+                    WriteShort(text.CharAt(index++));
                 }
             }
             count -= written;
@@ -513,7 +513,7 @@ internal class BiffRecordWriter : BinaryBuffer {
             // WritePos, minus the pending bytes.
             uint flushed = GetStreamPosition() - (uint)PendingBytes();
             if (position < flushed) {
-                positions.method_1(ref pointer, Scratch, 0, 4);
+                positions.EncryptAt(ref pointer, Scratch, 0, 4);
             }
         }
         PatchBytes(Scratch, 0, 4, position);

@@ -52,12 +52,12 @@ internal abstract class BinaryBuffer
     internal BinaryBuffer(int capacity)
     {
         this.Capacity = capacity;
-        this.textBuffer = CharBuffer.struct98_0;
+        this.textBuffer = CharBuffer.Empty;
     }
 
     internal uint ComputeChecksum(uint seed)
     {
-        return MathHelper.smethod_18(seed, this.Data, this.ReadPos, this.AvailableBytes());
+        return MathHelper.UpdateChecksum(seed, this.Data, this.ReadPos, this.AvailableBytes());
     }
 
     protected void EnsureBuffered(int count)
@@ -383,7 +383,7 @@ internal abstract class BinaryBuffer
             this.ReadBytes(this.Scratch, 0, 8);
             this.LastDouble = BitConverter.ToDouble(this.Scratch, 0);
         }
-        return MathHelper.smethod_67(ref this.LastDouble);
+        return MathHelper.IsFinite(ref this.LastDouble);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -413,7 +413,7 @@ internal abstract class BinaryBuffer
     internal bool TryPeekFiniteDouble(int offset)
     {
         this.LastDouble = BitConverter.ToDouble(this.Data, this.ReadPos + offset);
-        return MathHelper.smethod_67(ref this.LastDouble);
+        return MathHelper.IsFinite(ref this.LastDouble);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -517,7 +517,7 @@ internal abstract class BinaryBuffer
         }
         if (bits != 0)
         {
-            this.LastDouble = MathHelper.smethod_4(((long) bits) << 0x20);
+            this.LastDouble = MathHelper.BitsToDouble(((long) bits) << 0x20);
             if ((rk & 1) != 0)
             {
                 this.LastDouble /= 100.0;
@@ -544,17 +544,17 @@ internal abstract class BinaryBuffer
         }
         // The first character resets the text buffer and each later one is appended; each byte is
         // widened straight into a character with no code page applied.
-        this.textBuffer.method_48((char) this.ReadByte());
+        this.textBuffer.SetChar((char) this.ReadByte());
         for (count--; count != 0; count--)
         {
-            this.textBuffer.method_18((char) this.ReadByte());
+            this.textBuffer.Append((char) this.ReadByte());
         }
         return this.textBuffer.ToString();
     }
 
     internal string ReadTerminatedString(int count)
     {
-        this.textBuffer.method_16(0);
+        this.textBuffer.SetLength(0);
         while (count != 0)
         {
             char ch = this.ReadChar();
@@ -566,7 +566,7 @@ internal abstract class BinaryBuffer
                 this.SkipBytes(count * 2);
                 break;
             }
-            this.textBuffer.method_18(ch);
+            this.textBuffer.Append(ch);
         }
         return this.textBuffer.ToString();
     }
@@ -799,7 +799,7 @@ internal abstract class BinaryBuffer
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal void WriteDouble(double value)
     {
-        ulong bits = (ulong) MathHelper.smethod_3(value);
+        ulong bits = (ulong) MathHelper.DoubleToBits(value);
         uint high = (uint) (bits >> 0x20);
         this.WriteUInt32((uint) bits);
         this.WriteUInt32(high);
@@ -808,7 +808,7 @@ internal abstract class BinaryBuffer
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal void WriteDoubleValue(double value)
     {
-        ulong bits = (ulong) MathHelper.smethod_3(value);
+        ulong bits = (ulong) MathHelper.DoubleToBits(value);
         uint high = (uint) (bits >> 0x20);
         this.WriteUInt32((uint) bits);
         this.WriteUInt32(high);
@@ -1012,7 +1012,7 @@ internal abstract class BinaryBuffer
                     {
                         return 0.0;
                     }
-                    value = MathHelper.smethod_4(((long) bits) << 0x20);
+                    value = MathHelper.BitsToDouble(((long) bits) << 0x20);
                     if ((rk & 1) == 0)
                     {
                         return value;
@@ -1036,7 +1036,7 @@ internal abstract class BinaryBuffer
         /// </summary>
         internal bool EncodeRk(double value)
         {
-            ulong bits = (ulong) MathHelper.smethod_3(value);
+            ulong bits = (ulong) MathHelper.DoubleToBits(value);
             this.LowBits = (uint) bits;
             this.HighBits = (uint) (bits >> 0x20);
             if ((this.LowBits == 0) && ((this.HighBits & 3) == 0))
@@ -1057,7 +1057,7 @@ internal abstract class BinaryBuffer
             if (Math.Abs(value) <= 1.7976931348623156E+306)
             {
                 value *= 100.0;
-                bits = (ulong) MathHelper.smethod_3(value);
+                bits = (ulong) MathHelper.DoubleToBits(value);
                 this.CompactBits = (uint) (bits >> 0x20);
                 // The scaled value may still go into the double-bits form, but it needs the low 32
                 // bits to be zero and the two flag bits to be free so that bit 0 can mark the

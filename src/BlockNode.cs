@@ -316,7 +316,7 @@ internal class BlockNode
 
     internal bool IsRoot()
     { // BlockNode.IsRoot
-        return Level() == CalcLevel.const_0;
+        return Level() == CalcLevel.None;
     } // BlockNode.IsRoot
 
     internal bool IsHidden()
@@ -1268,7 +1268,7 @@ internal class BlockNode
     { // BlockNode.VerifyLevel
         switch (Level())
         {
-        case CalcLevel.const_0:
+        case CalcLevel.None:
         case CalcLevel.const_11:
         case CalcLevel.const_12:
         case CalcLevel.const_13:

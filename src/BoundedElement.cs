@@ -33,7 +33,7 @@ internal class BoundedElement : UIElement
 		return bounds;
 	}
 
-	internal override ElementKind GetKind()
+	internal override ElementKind GetElementKind()
 	{
 		return ElementKind.Bounded;
 	}

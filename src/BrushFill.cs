@@ -44,42 +44,42 @@ internal class BrushFill : ShapeRendererBase
 
 	internal override void DrawRectangle(GraphicsContext context, System.Drawing.Rectangle bounds)
 	{
-		context.method_59().FillEllipse(this.brush, bounds);
+		context.GetGraphics().FillEllipse(this.brush, bounds);
 	}
 
 	internal override void DrawPath(GraphicsContext context, GraphicsPath path)
 	{
-		context.method_59().FillPath(this.brush, path);
+		context.GetGraphics().FillPath(this.brush, path);
 	}
 
 	internal override void DrawArc(GraphicsContext context, int x, int y, int width, int height, float startAngle, float sweepAngle)
 	{
-		context.method_59().FillPie(this.brush, x, y, width, height, startAngle, sweepAngle);
+		context.GetGraphics().FillPie(this.brush, x, y, width, height, startAngle, sweepAngle);
 	}
 
 	internal override void DrawPolygon(GraphicsContext context, System.Drawing.Point[] points)
 	{
-		context.method_59().FillPolygon(this.brush, points);
+		context.GetGraphics().FillPolygon(this.brush, points);
 	}
 
 	internal override void DrawPolygonPrecise(GraphicsContext context, System.Drawing.PointF[] points)
 	{
-		context.method_59().FillPolygon(this.brush, points);
+		context.GetGraphics().FillPolygon(this.brush, points);
 	}
 
 	internal override void FillRectangle2(GraphicsContext context, System.Drawing.Rectangle bounds)
 	{
-		context.method_59().FillRectangle(this.brush, bounds);
+		context.GetGraphics().FillRectangle(this.brush, bounds);
 	}
 
 	internal override void FillRectangleF(GraphicsContext context, RectangleF bounds)
 	{
-		context.method_59().FillRectangle(this.brush, bounds);
+		context.GetGraphics().FillRectangle(this.brush, bounds);
 	}
 
 	internal override void FillEllipse2(GraphicsContext context, int x, int y, int width, int height)
 	{
-		context.method_59().FillRectangle(this.brush, x, y, width, height);
+		context.GetGraphics().FillRectangle(this.brush, x, y, width, height);
 	}
 
 	internal override void Dispose()
@@ -101,7 +101,7 @@ internal class BrushFill : ShapeRendererBase
 				// front instead of first trying the full string.
 				if (!truncateLongText || text.Length <= 32000)
 				{
-					context.method_59().DrawString(text, font, this.brush, layoutRect, format);
+					context.GetGraphics().DrawString(text, font, this.brush, layoutRect, format);
 					break;
 				}
 			}
@@ -121,12 +121,12 @@ internal class BrushFill : ShapeRendererBase
 
 	internal override void DrawTextAt(string text, System.Drawing.Font font, GraphicsContext context, float x, float y, StringFormat format)
 	{
-		context.method_59().DrawString(text, font, this.brush, x, y, format);
+		context.GetGraphics().DrawString(text, font, this.brush, x, y, format);
 	}
 
 	internal override void DrawRectangleCoords(GraphicsContext context, int x, int y, int width, int height)
 	{
-		context.method_59().FillEllipse(this.brush, x, y, width, height);
+		context.GetGraphics().FillEllipse(this.brush, x, y, width, height);
 	}
 
 	private Brush brush;

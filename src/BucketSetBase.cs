@@ -327,7 +327,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
                 // The factor is 8/7, the inverse of GrowRatio, so the new table's grow point lands
                 // near the requested size. For size 70 it asks for 80 slots before rounding.
                 double num = size * 1.1428571428571428;
-                this.Grow(MathHelper.smethod_50((int) Math.Ceiling(num)));
+                this.Grow(MathHelper.NextPrime((int) Math.Ceiling(num)));
             }
         }
 
@@ -335,7 +335,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
         {
             // Enforces a floor of 6 before rounding, so tiny or zero requests still get a usable
             // table.
-            this.size = MathHelper.smethod_50(Math.Max(initialSize - 1, 6));
+            this.size = MathHelper.NextPrime(Math.Max(initialSize - 1, 6));
             this.table = new object[this.size];
             this.count = 0;
             this.growSize = this.NextGrowSize();
@@ -498,7 +498,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
 
         private void NextSize(int newSize)
         {
-            this.size = MathHelper.smethod_50(newSize);
+            this.size = MathHelper.NextPrime(newSize);
             this.growSize = this.NextGrowSize();
         }
 

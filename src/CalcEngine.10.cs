@@ -66,7 +66,7 @@ internal sealed partial class CalcEngine : CalcBase
                 reset = runs[reset].method_26();
             } while (reset != 0);
 
-            FormulaNodes.EvalMode mode = fullMode ? FormulaNodes.EvalMode.Normal : FormulaNodes.EvalMode.OnDemand;
+            FormulaNodes.EvalMode mode = fullMode ? FormulaNodes.EvalMode.Reference : FormulaNodes.EvalMode.OnDemand;
             while (true)
             {
                 if (runs[index].byte_0 >= threshold)
@@ -395,13 +395,13 @@ internal sealed partial class CalcEngine : CalcBase
                 if (node.GroupKind() > FormulaSource().GroupKind())
                 {
                     SetCurrentNode(node, 0);
-                    return FormulaNodes.FormulaNode.EvalResult.flag_0;
+                    return FormulaNodes.FormulaNode.EvalResult.None;
                 }
             }
             else if (node != FormulaSource())
             {
                 SetCurrentNode(node, 0);
-                return FormulaNodes.FormulaNode.EvalResult.flag_0;
+                return FormulaNodes.FormulaNode.EvalResult.None;
             }
             return FormulaNodes.FormulaNode.EvalResult.flag_1 | FormulaNodes.FormulaNode.EvalResult.flag_2;
         }
@@ -943,11 +943,11 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     if (magnitude >= 2.2250738585072014e-308)
                     {
-                        int lastExponent = MathHelper.smethod_10(ref last);
+                        int lastExponent = MathHelper.GetExponent(ref last);
                         // The check passes in three cases: the sum is within 49 binary exponents
                         // of the last term, no last term is recorded, or the last term exactly
                         // cancels the sum.
-                        if (MathHelper.smethod_10(ref sum) - lastExponent >= -49 || last == 0d || last == -sum)
+                        if (MathHelper.GetExponent(ref sum) - lastExponent >= -49 || last == 0d || last == -sum)
                         {
                             return sum;
                         }
@@ -974,8 +974,8 @@ internal sealed partial class CalcEngine : CalcBase
                     {
                         if (magnitude >= 2.2250738585072014e-308)
                         {
-                            int lastExponent = MathHelper.smethod_10(ref last);
-                            if (MathHelper.smethod_10(ref sum) - lastExponent >= -49 || last == 0d || last == -sum)
+                            int lastExponent = MathHelper.GetExponent(ref last);
+                            if (MathHelper.GetExponent(ref sum) - lastExponent >= -49 || last == 0d || last == -sum)
                             {
                                 slot.method_117(ref state, sum);
                                 return;

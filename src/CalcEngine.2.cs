@@ -28,14 +28,14 @@ internal sealed partial class CalcEngine : CalcBase
             reader.ReadBlock(length, out block, area);
             ushort leadingAttribute = 65535;
             ushort trailingAttribute = 65535;
-            FormulaNodes.ArgumentTypes.FunctionKind operatorKind = FormulaNodes.ArgumentTypes.FunctionKind.const_39;
+            FormulaNodes.ArgumentTypes.FunctionKind operatorKind = FormulaNodes.ArgumentTypes.FunctionKind.MemoryFunction;
             do
             {
                 FormulaNodes.ArgumentTypes.FunctionKind kind = block.method_7();
                 FormulaNodes.FormulaNode node = null;
                 switch (kind)
                 {
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_3:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Add:
                         {
                             // Binary operators pop one slot and combine slots top and top+1, so
                             // the result overwrites the left operand.
@@ -46,75 +46,75 @@ internal sealed partial class CalcEngine : CalcBase
                             node = (block.method_0() > 0 ? this.MakeBinaryOperator(stack[top], stack[top + 1], top) : new FormulaNodes.UnionOperatorToken(stack[top], stack[top + 1]));
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_4:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Subtract:
                         {
                             top = top - 1;
                             this.ResolveArrayRange(top, 2);
                             node = (block.method_0() > 0 ? this.CreateProduct(stack[top], stack[top + 1], top) : new FormulaNodes.RoundedSubtractNode(stack[top], stack[top + 1]));
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_5:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Multiply:
                         {
                             top = top - 1;
                             node = this.CreateDoubleComparison(stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_6:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Divide:
                         {
                             top = top - 1;
                             node = this.MakeCompareNode(stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_7:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Power:
                         {
                             top = top - 1;
                             node = this.CreateExponent(stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_8:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Concatenate:
                         {
                             top = top - 1;
                             this.ResolveArrayRange(top, 2);
                             node = new FormulaNodes.ConcatenateNode(stack[top], stack[top + 1]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_9:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
                         {
                             top = top - 1;
-                            node = this.CreateGenericComparison<FormulaNodes.LessThanPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.const_9, stack[top], stack[top + 1], top);
+                            node = this.CreateGenericComparison<FormulaNodes.LessThanPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.LessThan, stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_10:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual:
                         {
                             top = top - 1;
-                            node = this.CreateGenericComparison<FormulaNodes.LessOrEqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.const_10, stack[top], stack[top + 1], top);
+                            node = this.CreateGenericComparison<FormulaNodes.LessOrEqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual, stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_11:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
                         {
                             top = top - 1;
-                            node = this.CreateGenericComparison<FormulaNodes.EqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.const_11, stack[top], stack[top + 1], top);
+                            node = this.CreateGenericComparison<FormulaNodes.EqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.Equal, stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_12:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual:
                         {
                             top = top - 1;
-                            node = this.CreateGenericComparison<FormulaNodes.GreaterOrEqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.const_12, stack[top], stack[top + 1], top);
+                            node = this.CreateGenericComparison<FormulaNodes.GreaterOrEqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual, stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_13:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan:
                         {
                             top = top - 1;
-                            node = this.CreateGenericComparison<FormulaNodes.GreaterThanPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.const_13, stack[top], stack[top + 1], top);
+                            node = this.CreateGenericComparison<FormulaNodes.GreaterThanPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan, stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_14:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.NotEqual:
                         {
                             top = top - 1;
-                            node = this.CreateGenericComparison<FormulaNodes.NotEqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.const_14, stack[top], stack[top + 1], top);
+                            node = this.CreateGenericComparison<FormulaNodes.NotEqualPredicate>(FormulaNodes.ArgumentTypes.FunctionKind.NotEqual, stack[top], stack[top + 1], top);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_15:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Intersect:
                         {
                             top = top - 1;
                             // The three kinds below use the kind last set by the const_36 or
@@ -122,55 +122,55 @@ internal sealed partial class CalcEngine : CalcBase
                             node = new FormulaNodes.IntersectionOperator(operatorKind, stack[top], stack[top + 1]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_16:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Union:
                         {
                             top = top - 1;
                             node = new FormulaNodes.BinaryOperatorNode(operatorKind, stack[top], stack[top + 1]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_17:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Range:
                         {
                             top = top - 1;
                             node = new FormulaNodes.RangeNode(operatorKind, stack[top], stack[top + 1]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_18:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.UnaryPlus:
                         {
                             // Unary operators wrap the top node in place, so the stack depth does
                             // not change.
                             node = new FormulaNodes.UnaryPlusNode(stack[top]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_19:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.UnaryMinus:
                         {
                             node = new FormulaNodes.NegateNode(stack[top]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_20:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Percent:
                         {
                             node = new FormulaNodes.PercentNode(stack[top]);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_21:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis:
                         {
                             node = new FormulaNodes.ParenthesisNode(stack[top]);
                             break;
                         }
                     // This token pushes the shared blank node.
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_22:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MissingArgument:
                         {
                             top = top + 1;
                             node = this.BlankNode;
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_23:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.String:
                         {
                             block.method_6(this.Context2, ref this.Context2.struct98_2);
                             top = top + 1;
                             node = this.CreateStructRef(ref this.Context2.struct98_2, reader.GetBook());
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_24:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Extended:
                         {
                             reader.IsPrefetching = true;
                             top = top + 1;
@@ -209,21 +209,21 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.GetError(SpreadsheetGear.ValueError.Name);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_25:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Attribute:
                         {
                             FormulaNodes.ArgumentTypes.InstructionFlags flags = (FormulaNodes.ArgumentTypes.InstructionFlags)block.method_2();
                             ushort attribute = block.method_8();
                             // flag_1 skips a table of attribute+1 two-byte entries. For example,
                             // attribute 3 skips 8 bytes. No node is produced.
-                            if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.flag_1) != 0)
+                            if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.AttributeChoose) != 0)
                             {
                                 block.method_9((attribute + 1) * 2);
                             }
-                            else if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.flag_3) != 0)
+                            else if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.Sum) != 0)
                             {
-                                node = new FormulaNodes.Class1082(FormulaNodes.ArgumentTypes.FunctionKind.const_53, stack[top]);
+                                node = new FormulaNodes.Class1082(FormulaNodes.ArgumentTypes.FunctionKind.FunctionVarValue, stack[top]);
                             }
-                            else if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.flag_4) != 0)
+                            else if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.Space) != 0)
                             {
                                 // Bit 2 of the attribute decides whether it wraps the next node
                                 // built (leading) or waits for a suitable node (trailing). 65535
@@ -239,34 +239,34 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_26:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant:
                         {
                             top = top + 1;
                             node = this.GetError(Worksheet2.ToValueError((ErrorCode)block.method_2()));
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_27:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Boolean:
                         {
                             top = top + 1;
                             node = this.GetBool(block.method_2() != 0);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_28:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Integer:
                         {
                             top = top + 1;
                             int value = block.method_8();
                             node = this.GetInt(value);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_29:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Number:
                         {
                             top = top + 1;
                             node = block.method_4(this);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_30:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_51:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_72:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ArrayConstant:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ArrayConstantValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ArrayConstantArray:
                         {
                             // Both sizes are stored minus one, so a byte of 0 means one column.
                             // The cell values come from the reader stream, not the block, and the
@@ -287,9 +287,9 @@ internal sealed partial class CalcEngine : CalcBase
                             block.method_9(7);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_31:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_52:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_73:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Function:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.FunctionValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.FunctionArray:
                         {
                             int functionIndex = block.method_8();
                             FormulaNodes.FunctionBase function = this.GetFunctionInfo(reader, functionIndex);
@@ -306,9 +306,9 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.CreateToken(kind, functionIndex, top, argumentCount, reader.GetBook());
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_32:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_53:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_74:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.FunctionVar:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.FunctionVarValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.FunctionVarArray:
                         {
                             int argumentCount = block.method_2();
                             int functionIndex = block.method_8();
@@ -335,9 +335,9 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_33:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_54:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_75:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Name:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.NameValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.NameArray:
                         {
                             top = top + 1;
                             // The stored name index is one-based. It is converted to zero-based
@@ -346,9 +346,9 @@ internal sealed partial class CalcEngine : CalcBase
                             block.method_9(2);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_34:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_55:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_76:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Reference:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceArray:
                         {
                             int row = block.method_8();
                             int column = block.method_8();
@@ -370,9 +370,9 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.CreateReference(kind, reader.GetContext(), row, rowRelative, column, columnRelative, referenceOption);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_35:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_56:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_77:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Area:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaArray:
                         {
                             int firstRow = block.method_8();
                             int lastRow = block.method_8();
@@ -420,9 +420,9 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.MakeReferenceNode(kind, reader.GetContext(), firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_36:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_57:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_78:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemArea:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemAreaValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemAreaArray:
                         {
                             // This token sets the kind used by the next intersection, binary or
                             // range operator, three kinds above its own. With keepTrailingData
@@ -437,19 +437,19 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_37:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_58:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_79:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_38:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_59:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_80:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemError:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemErrorValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemErrorArray:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemNoMemory:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemNoMemoryValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemNoMemoryArray:
                         {
                             block.method_9(6);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_39:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_60:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_81:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemoryFunction:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemoryFunctionValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemoryFunctionArray:
                         {
                             // This token resets operatorKind to its own kind. Before any such
                             // token, operatorKind starts at const_39.
@@ -457,27 +457,27 @@ internal sealed partial class CalcEngine : CalcBase
                             block.method_9(2);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_40:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_61:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_82:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceErrorValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceErrorArray:
                         {
                             block.method_9(4);
                             top = top + 1;
                             node = new FormulaNodes.ErrorValueNode(kind);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_41:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_62:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_83:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaError:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaErrorValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaErrorArray:
                         {
                             block.method_9(8);
                             top = top + 1;
                             node = new FormulaNodes.Class776(kind);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_42:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_63:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_84:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceN:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceNValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceNArray:
                         {
                             int row = block.method_8();
                             int column = block.method_8();
@@ -507,9 +507,9 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.CreateReference((FormulaNodes.ArgumentTypes.FunctionKind)((int)kind - 8), reader.GetContext(), row, rowRelative, column, columnRelative, referenceOption);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_43:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_64:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_85:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaN:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaNValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaNArray:
                         {
                             int firstRow = block.method_8();
                             int lastRow = block.method_8();
@@ -571,19 +571,19 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.MakeReferenceNode((FormulaNodes.ArgumentTypes.FunctionKind)((int)kind - 8), reader.GetContext(), firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_44:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_65:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_86:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_45:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_66:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_87:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemAreaN:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemAreaNValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemAreaNArray:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemNoMemoryN:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemNoMemoryNValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.MemNoMemoryNArray:
                         {
                             block.method_9(2);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_46:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_67:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_88:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.NameX:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.NameXValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.NameXArray:
                         {
                             FormulaNodes.ArrayFormulaBlock arrayBlock = block.method_1(reader);
                             // The stored name index is one-based here too. With a non-empty list
@@ -612,9 +612,9 @@ internal sealed partial class CalcEngine : CalcBase
                             node = new FormulaNodes.AreaReferenceNode(kind, arrayBlock, areaReference, cellReference, sheet);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_47:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_68:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_89:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Reference3D:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Reference3DValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Reference3DArray:
                         {
                             FormulaNodes.ArrayFormulaBlock arrayBlock = block.method_1(reader);
                             int row = block.method_8();
@@ -634,9 +634,9 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.CreateCellRef(kind, arrayBlock, row, rowRelative, column, columnRelative, referenceOption);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_48:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_69:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_90:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Area3D:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Area3DValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Area3DArray:
                         {
                             FormulaNodes.ArrayFormulaBlock arrayBlock = block.method_1(reader);
                             int firstRow = block.method_8();
@@ -677,18 +677,18 @@ internal sealed partial class CalcEngine : CalcBase
                             node = this.MakeNameNode(kind, arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_49:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_70:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_91:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3DValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3DArray:
                         {
                             top = top + 1;
                             node = new FormulaNodes.SheetErrorNode(kind, block.method_1(reader));
                             block.method_9(4);
                             break;
                         }
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_50:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_71:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_92:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaError3D:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaError3DValue:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.AreaError3DArray:
                         {
                             top = top + 1;
                             node = new FormulaNodes.Class777(kind, block.method_1(reader));
@@ -778,7 +778,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             node = this.Intern(new FormulaNodes.ReferenceNode(node));
         }
-        if (node.IsInline() && mode != CalcMode2.const_2)
+        if (node.IsInline() && mode != CalcMode2.Array)
         {
             node = this.Intern(new FormulaNodes.ParenNode(node));
         }
@@ -866,9 +866,9 @@ internal sealed partial class CalcEngine : CalcBase
         FormulaNodes.FormulaNode result;
         if (sheet != null)
         {
-            result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_56 ? new FormulaNodes.Class771(kind, sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Class772(sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
+            result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.AreaValue ? new FormulaNodes.Class771(kind, sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Class772(sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
         }
-        else if (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_56)
+        else if (kind != FormulaNodes.ArgumentTypes.FunctionKind.AreaValue)
         {
             result = new FormulaNodes.RefNode(kind, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative);
         }
@@ -885,7 +885,7 @@ internal sealed partial class CalcEngine : CalcBase
     internal FormulaNodes.FormulaNode MakeNameNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.ArrayFormulaBlock arrayBlock, int firstRow, bool firstRowRelative, int firstColumn, bool firstColumnRelative, int lastRow, bool lastRowRelative, int lastColumn, bool lastColumnRelative, CalcMode2 mode)
     {
         FormulaNodes.FormulaNode result;
-        result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_69 ? new FormulaNodes.Class773(kind, arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Class774(arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
+        result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.Area3DValue ? new FormulaNodes.Class773(kind, arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Class774(arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
         return result;
     }
 

@@ -391,7 +391,7 @@ internal sealed partial class CalcEngine : CalcBase
 		FormulaNodes.FormulaNode result;
 		if (sheet == null)
 		{
-			if (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_55)
+			if (kind != FormulaNodes.ArgumentTypes.FunctionKind.ReferenceValue)
 			{
 				result = new FormulaNodes.CellReference2(kind, row, rowAbsolute, column, columnAbsolute);
 			}
@@ -402,7 +402,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		else if (rowAbsolute & columnAbsolute)
 		{
-			if (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_55)
+			if (kind != FormulaNodes.ArgumentTypes.FunctionKind.ReferenceValue)
 			{
 				result = new FormulaNodes.SheetOffsetReference(kind, sheet, row, column, external);
 			}
@@ -411,7 +411,7 @@ internal sealed partial class CalcEngine : CalcBase
 				result = new FormulaNodes.FixedSheetReference(sheet, row, column, external);
 			}
 		}
-		else if (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_55)
+		else if (kind != FormulaNodes.ArgumentTypes.FunctionKind.ReferenceValue)
 		{
 			result = new FormulaNodes.SheetCellReference(kind, sheet, row, rowAbsolute, column, columnAbsolute, external);
 		}
@@ -425,7 +425,7 @@ internal sealed partial class CalcEngine : CalcBase
 	internal FormulaNodes.FormulaNode CreateCellRef(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.ArrayFormulaBlock block, int row, bool rowAbsolute, int column, bool columnAbsolute, bool external)
 	{
 		FormulaNodes.FormulaNode result;
-		if (kind != FormulaNodes.ArgumentTypes.FunctionKind.const_68)
+		if (kind != FormulaNodes.ArgumentTypes.FunctionKind.Reference3DValue)
 		{
 			result = new FormulaNodes.NamedReference(kind, block, row, rowAbsolute, column, columnAbsolute, external);
 		}
@@ -443,7 +443,7 @@ internal sealed partial class CalcEngine : CalcBase
 	internal FormulaNodes.FormulaNode CreateStructRef(ref CharBuffer text, Workbook2 workbook)
 	{
 		FormulaNodes.FormulaNode result;
-		if (text.method_15() != 0)
+		if (text.Length() != 0)
 		{
 			if (!workbook.Date1904)
 			{
@@ -777,7 +777,7 @@ internal sealed partial class CalcEngine : CalcBase
 		// vmethod_53 runs.
 		if (node.IsUnevaluated())
 		{
-			this.Context.struct84_0.struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.const_25);
+			this.Context.struct84_0.struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
 			this.Context.struct84_0.struct52_1.method_3(1);
 			this.Context.struct84_0.struct52_1.method_13(2);
 		}

@@ -871,7 +871,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.Criterion = A_1;
 			this.isText = A_2;
 			this.compareMode = A_3;
-			this.compareKind = FormulaNodes.ArgumentTypes.FunctionKind.const_11;
+			this.compareKind = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
 			this.IsFormula = A_1.IsOptional();
 			this.MatchesBlank = false;
 			this.HasMatch = false;
@@ -883,7 +883,7 @@ internal sealed partial class CalcEngine : CalcBase
 				A_1.method_58(ref A_0, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
 				if (A_1.IsOptional())
 				{
-					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.const_11 && (this.Criterion.struct98_0.method_15() == 0 || !this.MatchesBlank))
+					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal && (this.Criterion.struct98_0.method_15() == 0 || !this.MatchesBlank))
 					{
 						this.compareMode |= CalculationSettings.CompareMode.flag_0;
 					}
@@ -918,7 +918,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.isPrepared)
 			{
-				if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.const_11)
+				if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal)
 				{
 					if (this.Criterion.struct98_0.method_15() == 0)
 					{
@@ -933,7 +933,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					return A_1.GetWorkbookCalculator().method_55(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
 				}
-				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
 					A_2.method_25(A_0, ref A_1.struct98_0);
 					int order = A_1.GetWorkbookCalculator().method_17(ref A_1.struct98_0, ref this.Criterion.struct98_0);
@@ -967,7 +967,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return false;
 					}
-					if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.const_11)
+					if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal)
 					{
 						if (this.ResultRef == null)
 						{
@@ -982,25 +982,25 @@ internal sealed partial class CalcEngine : CalcBase
 						A_1.SetError(valueError);
 						switch (this.compareKind)
 						{
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_9:
+						case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
 							if (order >= 0)
 							{
 								return false;
 							}
 							break;
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_10:
+						case FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual:
 							if (order > 0)
 							{
 								return false;
 							}
 							break;
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_11:
+						case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
 							if (order != 0 || this.HasMatch)
 							{
 								return false;
 							}
 							break;
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_12:
+						case FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual:
 							if (order < 0)
 							{
 								return false;
@@ -1012,7 +1012,7 @@ internal sealed partial class CalcEngine : CalcBase
 								return false;
 							}
 							break;
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_14:
+						case FormulaNodes.ArgumentTypes.FunctionKind.NotEqual:
 							if (order == 0 && !this.HasMatch)
 							{
 								return false;
@@ -1022,7 +1022,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					else
 					{
-						if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+						if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 						{
 							return false;
 						}
@@ -1035,11 +1035,11 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.isPrepared)
 			{
-				if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.const_11)
+				if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal)
 				{
 					if (this.Criterion.struct98_0.method_15() == 0)
 					{
-						if (A_1.method_15() == 0)
+						if (A_1.Length() == 0)
 						{
 							return !this.MatchesBlank;
 						}
@@ -1050,7 +1050,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					return A_0.GetWorkbookCalculator().method_54(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
 				}
-				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
 					int order = A_0.GetWorkbookCalculator().method_17(ref A_1, ref this.Criterion.struct98_0);
 					if (!this.AcceptsCompare(order))
@@ -1064,7 +1064,7 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				else
 				{
-					if (A_1.method_15() == 0 && this.Criterion.struct98_0.method_15() == 0)
+					if (A_1.Length() == 0 && this.Criterion.struct98_0.method_15() == 0)
 					{
 						return this.MatchesBlank;
 					}
@@ -1079,7 +1079,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return false;
 					}
-					if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.const_11)
+					if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal)
 					{
 						if (this.ResultRef == null)
 						{
@@ -1098,7 +1098,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					else
 					{
-						if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+						if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 						{
 							return false;
 						}
@@ -1115,7 +1115,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.isNumericCrit)
 			{
-				return this.AcceptsCompare(MathHelper.smethod_21(ref A_1, ref this.Criterion.NumericValue));
+				return this.AcceptsCompare(MathHelper.CompareRounded(ref A_1, ref this.Criterion.NumericValue));
 			}
 			if (this.Criterion != null)
 			{
@@ -1123,7 +1123,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					return false;
 				}
-				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
 					return false;
 				}
@@ -1145,7 +1145,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					return false;
 				}
-				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
 					return false;
 				}
@@ -1174,7 +1174,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return false;
 					}
-					if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+					if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 					{
 						return false;
 					}
@@ -1200,7 +1200,7 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				else
 				{
-					if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+					if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 					{
 						return false;
 					}
@@ -1221,14 +1221,14 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					if (kind != FormulaNodes.ArgumentKind.ErrorValue)
 					{
-						if (kind != default(FormulaNodes.ArgumentKind) && this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+						if (kind != default(FormulaNodes.ArgumentKind) && this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if (!this.IsFormula || this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.const_14)
+						if (!this.IsFormula || this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 						{
 							return false;
 						}
@@ -1238,13 +1238,13 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					switch (this.compareKind)
 					{
-					case FormulaNodes.ArgumentTypes.FunctionKind.const_14:
+					case FormulaNodes.ArgumentTypes.FunctionKind.NotEqual:
 						if (this.Criterion.struct98_0.method_15() == 0)
 						{
 							return false;
 						}
 						break;
-					case FormulaNodes.ArgumentTypes.FunctionKind.const_11:
+					case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
 						if (this.Criterion.struct98_0.method_15() != 0 || (this.isText && !this.MatchesBlank))
 						{
 							return false;
@@ -1266,25 +1266,25 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			switch (this.compareKind)
 			{
-			case FormulaNodes.ArgumentTypes.FunctionKind.const_9:
+			case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
 				if (A_0 >= 0)
 				{
 					return false;
 				}
 				break;
-			case FormulaNodes.ArgumentTypes.FunctionKind.const_10:
+			case FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual:
 				if (A_0 > 0)
 				{
 					return false;
 				}
 				break;
-			case FormulaNodes.ArgumentTypes.FunctionKind.const_11:
+			case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
 				if (A_0 != 0 || this.HasMatch)
 				{
 					return false;
 				}
 				break;
-			case FormulaNodes.ArgumentTypes.FunctionKind.const_12:
+			case FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual:
 				if (A_0 < 0)
 				{
 					return false;
@@ -1296,7 +1296,7 @@ internal sealed partial class CalcEngine : CalcBase
 					return false;
 				}
 				break;
-			case FormulaNodes.ArgumentTypes.FunctionKind.const_14:
+			case FormulaNodes.ArgumentTypes.FunctionKind.NotEqual:
 				if (A_0 == 0 && !this.HasMatch)
 				{
 					return false;

@@ -18,43 +18,43 @@ internal sealed partial class CalcEngine : CalcBase
                     nameEnd = this.struct103_0.GetPosition();
                     if (!hasPlus)
                     {
-                        if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.const_49)
+                        if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D)
                         {
                             if (this.struct103_0.Accept('('))
                             {
-                                if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.const_33)
+                                if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Name)
                                 {
                                     if (this.TryResolveFunctionName())
                                         return true;
                                     if (this.struct97_0.IsResolved() || !this.ReadOperand(true))
                                         return false;
                                 }
-                                else if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.const_34)
+                                else if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Reference)
                                 {
                                     this.struct97_0.struct103_1 = new FormulaCursor(ref this.struct103_0, nameStart, nameEnd);
                                     if (this.TryResolveFunctionName())
                                         return true;
                                     return false;
                                 }
-                                else if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.const_46 || !this.ReadOperand(true))
+                                else if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.NameX || !this.ReadOperand(true))
                                 {
                                     return false;
                                 }
                                 this.functionInfo = this.GetEngine().ReadFormula(ref this.struct97_0.struct103_1);
                                 if (this.functionInfo == null)
                                     this.functionInfo = CalcEngine.FunctionTable[255];
-                                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_32;
+                                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.FunctionVar;
                             }
                             else if (this.struct97_0.SuffixEmpty())
                             {
                                 if (this.struct97_0.struct103_1.TryParseBoolean(out this.boolValue))
                                 {
-                                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_27;
+                                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Boolean;
                                     return true;
                                 }
                                 if (this.HasFrame() && this.struct103_0.TrySkipBrackets())
                                 {
-                                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_26;
+                                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
                                     this.errorValue = SpreadsheetGear.ValueError.Ref;
                                     return true;
                                 }
@@ -65,9 +65,9 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 else if (this.struct103_0.TryParseDecimal(ref this.numberValue))
                 {
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_29;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Number;
                     if ((ushort)this.numberValue == this.numberValue)
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_28;
+                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Integer;
                     return true;
                 }
             }
@@ -75,7 +75,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 this.struct103_0.SetPosition(start);
                 this.currentPrecedence = 1;
-                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_18;
+                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.UnaryPlus;
                 return true;
             }
             char current = this.struct103_0.Current();
@@ -86,22 +86,22 @@ internal sealed partial class CalcEngine : CalcBase
                 case '#':
                     if (this.struct103_0.TryParseError(out this.errorValue))
                     {
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_26;
+                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
                         return true;
                     }
                     return false;
                 case '(':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_93;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.OpenParenthesis;
                     return true;
                 case ')':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_94;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis;
                     return true;
                 case '[':
                     if (this.HasFrame() && this.struct103_0.TrySkipBrackets())
                     {
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_26;
+                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
                         this.errorValue = SpreadsheetGear.ValueError.Ref;
                         return true;
                     }
@@ -109,28 +109,28 @@ internal sealed partial class CalcEngine : CalcBase
                 case '-':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 1;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_19;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.UnaryMinus;
                     return true;
                 case '{':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_95;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.OpenBrace;
                     return true;
                 case '}':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_96;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.CloseBrace;
                     return true;
             }
             CalculationSettings symbols = this.struct103_0.GetSymbols();
             if (current == symbols.method_3())
             {
                 this.struct103_0.Advance();
-                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_97;
+                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
                 return true;
             }
             if (current != symbols.method_9())
                 return false;
             this.struct103_0.Advance();
-            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_98;
+            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.RowSeparator;
             return true;
         }
 
@@ -138,7 +138,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             this.opCount = this.struct103_0.CountSpaces();
             this.currentPrecedence = -1;
-            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_0;
+            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.None;
             char current = this.struct103_0.Current();
             if (current == char.MinValue)
                 return true;
@@ -147,77 +147,77 @@ internal sealed partial class CalcEngine : CalcBase
                 case '%':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 1;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_20;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Percent;
                     return true;
                 case '&':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 6;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_8;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Concatenate;
                     return true;
                 case ')':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_94;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis;
                     return true;
                 case '*':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 4;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_5;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Multiply;
                     return true;
                 case '+':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 5;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_3;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Add;
                     return true;
                 case '-':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 5;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_4;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Subtract;
                     return true;
                 case '/':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 4;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_6;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Divide;
                     return true;
                 case ':':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 0;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_17;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Range;
                     return true;
                 case '<':
                     this.currentPrecedence = 7;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_9;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.LessThan;
                     this.struct103_0.Advance();
                     switch (this.struct103_0.Current())
                     {
                         case '=':
-                            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_10;
+                            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual;
                             this.struct103_0.Advance();
                             break;
                         case '>':
-                            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_14;
+                            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NotEqual;
                             this.struct103_0.Advance();
                             break;
                     }
                     return true;
                 case '=':
                     this.currentPrecedence = 7;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_11;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
                     this.struct103_0.Advance();
                     return true;
                 case '>':
                     this.currentPrecedence = 7;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_13;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan;
                     this.struct103_0.Advance();
                     if (this.struct103_0.Current() == '=')
                     {
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_12;
+                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual;
                         this.struct103_0.Advance();
                     }
                     return true;
                 case '^':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 3;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_7;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Power;
                     return true;
             }
             if (current == this.struct103_0.GetSymbols().method_3())
@@ -229,12 +229,12 @@ internal sealed partial class CalcEngine : CalcBase
                     case ParseMode.Primed:
                         return true;
                     case ParseMode.Locked:
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_97;
+                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
                         this.struct103_0.Advance();
                         return true;
                     default:
                         this.currentPrecedence = 0;
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_16;
+                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Union;
                         this.struct103_0.Advance();
                         return true;
                 }
@@ -245,7 +245,7 @@ internal sealed partial class CalcEngine : CalcBase
                     return false;
                 --this.opCount;
                 this.currentPrecedence = 0;
-                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_15;
+                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Intersect;
                 return true;
             }
         }
@@ -256,98 +256,98 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 case ArgumentKind.const_0:
                 case ArgumentKind.const_2:
-                    category = NodeCategory.const_2;
+                    category = NodeCategory.Value;
                     break;
-                case ArgumentKind.const_4:
-                    if (category == NodeCategory.const_2 && (this.hasResult || this.isVolatile))
+                case ArgumentKind.Reference:
+                    if (category == NodeCategory.Value && (this.hasResult || this.isVolatile))
                     {
-                        category = NodeCategory.const_3;
+                        category = NodeCategory.Array;
                         break;
                     }
                     break;
-                case ArgumentKind.const_5:
-                    category = NodeCategory.const_3;
+                case ArgumentKind.Array:
+                    category = NodeCategory.Array;
                     break;
                 case ArgumentKind.const_6:
-                    if (category == NodeCategory.const_3)
+                    if (category == NodeCategory.Array)
                     {
-                        category = NodeCategory.const_2;
+                        category = NodeCategory.Value;
                         break;
                     }
                     break;
                 case ArgumentKind.const_7:
                     if (this.hasResult || this.isVolatile)
-                        category = NodeCategory.const_3;
-                    else if (category == NodeCategory.const_1 || !node.IsInline())
+                        category = NodeCategory.Array;
+                    else if (category == NodeCategory.Reference || !node.IsInline())
                     {
-                        category = NodeCategory.const_2;
+                        category = NodeCategory.Value;
                         break;
                     }
                     break;
                 case ArgumentKind.const_8:
-                    if (!this.hasResult && !this.isVolatile && this.enum181_0 != CalcMode2.const_2)
+                    if (!this.hasResult && !this.isVolatile && this.enum181_0 != CalcMode2.Array)
                     {
-                        if (category != NodeCategory.const_3)
+                        if (category != NodeCategory.Array)
                         {
-                            category = NodeCategory.const_2;
+                            category = NodeCategory.Value;
                             break;
                         }
                         break;
                     }
-                    category = NodeCategory.const_3;
+                    category = NodeCategory.Array;
                     break;
                 case ArgumentKind.const_10:
-                    if (category != NodeCategory.const_3)
+                    if (category != NodeCategory.Array)
                     {
-                        category = this.enum181_0 == CalcMode2.const_0 ? NodeCategory.const_2 : NodeCategory.const_3;
+                        category = this.enum181_0 == CalcMode2.Cell ? NodeCategory.Value : NodeCategory.Array;
                         break;
                     }
                     break;
                 case ArgumentKind.const_11:
-                    if (category != NodeCategory.const_1)
+                    if (category != NodeCategory.Reference)
                     {
-                        category = NodeCategory.const_3;
+                        category = NodeCategory.Array;
                         break;
                     }
                     break;
-                case ArgumentKind.const_12:
-                    if (category == NodeCategory.const_2 && (this.hasResult || this.isVolatile))
+                case ArgumentKind.Any:
+                    if (category == NodeCategory.Value && (this.hasResult || this.isVolatile))
                     {
-                        category = NodeCategory.const_3;
+                        category = NodeCategory.Array;
                         break;
                     }
                     break;
-                case ArgumentKind.const_3:
+                case ArgumentKind.Value:
                 case ArgumentKind.const_9:
                 case ArgumentKind.const_13:
                     if (this.hasResult || this.isVolatile)
-                        category = NodeCategory.const_3;
+                        category = NodeCategory.Array;
                     else if (this.hasRangeOperand)
                     {
-                        if (category != NodeCategory.const_3)
+                        if (category != NodeCategory.Array)
                         {
-                            category = NodeCategory.const_2;
+                            category = NodeCategory.Value;
                             break;
                         }
                         break;
                     }
                     else
                     {
-                        category = NodeCategory.const_2;
+                        category = NodeCategory.Value;
                         break;
                     }
                     break;
                 case ArgumentKind.const_15:
-                    if (category != NodeCategory.const_1)
+                    if (category != NodeCategory.Reference)
                     {
                         if (this.hasResult || this.isVolatile)
                         {
-                            category = NodeCategory.const_3;
+                            category = NodeCategory.Array;
                             break;
                         }
                         if (!this.hasRangeOperand)
                         {
-                            category = NodeCategory.const_2;
+                            category = NodeCategory.Value;
                             break;
                         }
                         break;
@@ -415,15 +415,15 @@ internal sealed partial class CalcEngine : CalcBase
             this.argIndex = -1;
             this.opStack = engine.Arguments;
             FormulaNodes.FormulaNode result = null;
-            if (this.ReadNextToken() && this.TryParseHighestPrecedence() && this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.const_0)
+            if (this.ReadNextToken() && this.TryParseHighestPrecedence() && this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.None)
             {
                 result = this.opStack[0];
                 switch (result.GetNodeType())
                 {
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_3:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Add:
                         this.opStack[0] = new FormulaNodes.UnionOperatorToken(result.GetChild(0), result.GetChild(1));
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_4:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Subtract:
                         this.opStack[0] = new FormulaNodes.RoundedSubtractNode(result.GetChild(0), result.GetChild(1));
                         break;
                     default:
@@ -461,27 +461,27 @@ internal sealed partial class CalcEngine : CalcBase
                     return false;
                 switch (this.enum151_0)
                 {
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_23:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.String:
                         this.struct103_1.CopyRangeTo(ref cell.struct98_0);
                         cell.method_45();
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_26:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant:
                         cell.method_1(this.errorValue);
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_27:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Boolean:
                         cell.method_13(this.boolValue);
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_28:
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_29:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Integer:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Number:
                         cell.method_15(this.numberValue);
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_19:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.UnaryMinus:
                         if (!this.struct103_0.TryParseDecimal(ref cell.NumericValue))
                             return false;
                         cell.NumericValue = -cell.NumericValue;
                         cell.method_44();
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_18:
+                    case FormulaNodes.ArgumentTypes.FunctionKind.UnaryPlus:
                         if (!this.struct103_0.TryParseDecimal(ref cell.NumericValue))
                             return false;
                         cell.method_44();
@@ -519,7 +519,7 @@ internal sealed partial class CalcEngine : CalcBase
                     FormulaNodes.ArrayResult array = new FormulaNodes.ArrayResult(rows + 1, columns);
                     array.Transpose(values);
                     array.method_8(true);
-                    this.opStack[++this.argIndex] = new FormulaNodes.ArrayToken(FormulaNodes.ArgumentTypes.FunctionKind.const_72, array);
+                    this.opStack[++this.argIndex] = new FormulaNodes.ArrayToken(FormulaNodes.ArgumentTypes.FunctionKind.ArrayConstantArray, array);
                     this.FlushShift(savedCount);
                     return true;
                 }
@@ -533,7 +533,7 @@ internal sealed partial class CalcEngine : CalcBase
             FormulaNodes.CellReference3 definedName = null;
             FormulaNodes.AreaReference area = null;
             bool ownerWorkbookSet = this.GetEngine().Context.struct84_0.get_Parent() != null;
-            if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.const_33)
+            if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Name)
             {
                 Worksheet2 sheet = this.contextCell;
                 if (this.struct97_0.IsResolved() && (sheet = this.struct97_0.ResolveSheetOnly(sheet.class720_0)) == null)
@@ -550,9 +550,9 @@ internal sealed partial class CalcEngine : CalcBase
                         if (allowFunctions && !this.struct97_0.IsResolved() && ((function = this.GetEngine().ReadFormula(ref this.struct97_0.struct103_1)) != null && function.isAddInFunction))
                         {
                             CharBuffer functionName = function.Name();
-                            CharBuffer nameText = new CharBuffer(6 + functionName.method_15());
-                            nameText.method_56("");
-                            nameText.method_31(ref functionName);
+                            CharBuffer nameText = new CharBuffer(6 + functionName.Length());
+                            nameText.SetText("");
+                            nameText.Append(ref functionName);
                             this.struct97_0.struct103_1 = new FormulaCursor(this.GetGraph().method_79(), nameText);
                             if ((definedName = names.method_28(ref this.struct97_0.struct103_1, null, false)) == null)
                             {
@@ -580,7 +580,7 @@ internal sealed partial class CalcEngine : CalcBase
                 else if (this.allowImplicit && !ownerWorkbookSet)
                 {
                     block = sheet.class720_0.method_52().method_23(sheet);
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_46;
+                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
                 }
             }
             else
@@ -680,7 +680,7 @@ internal sealed partial class CalcEngine : CalcBase
                 area = cache.method_24(-1, nameText, errorNode, null, FormulaNodes.AreaReference.Enum149.flag_0);
             }
             engine.struct89_0.method_1(area);
-            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.const_46;
+            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
         }
 
         internal bool ParseExpression()
@@ -695,14 +695,14 @@ internal sealed partial class CalcEngine : CalcBase
             int savedCount = this.opCount;
             this.isArray = true;
             this.enum173_0 = ParseMode.Locked;
-            if (function.enum182_0 == ArgumentKind.const_3)
+            if (function.enum182_0 == ArgumentKind.Value)
                 kind += 32;
-            else if (function.enum182_0 == ArgumentKind.const_5)
+            else if (function.enum182_0 == ArgumentKind.Array)
                 kind += 64;
             FormulaNodes.FormulaNode node;
             if (function.maxArgs == 0)
             {
-                if (!this.ReadOperator() || this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.const_94)
+                if (!this.ReadOperator() || this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                 {
                     this.isArray = savedIsArray;
                     this.enum173_0 = savedMode;
@@ -719,11 +719,11 @@ internal sealed partial class CalcEngine : CalcBase
                     return false;
                 }
                 int count = 0;
-                while (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.const_94)
+                while (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                 {
                     ArgumentKind previous = this.enum182_0;
                     this.enum182_0 = function.GetArgType(count);
-                    if (previous == ArgumentKind.const_13 && this.enum182_0 == ArgumentKind.const_3)
+                    if (previous == ArgumentKind.const_13 && this.enum182_0 == ArgumentKind.Value)
                         this.enum182_0 = ArgumentKind.const_13;
                     switch (function.functionId)
                     {
@@ -751,8 +751,8 @@ internal sealed partial class CalcEngine : CalcBase
                                 this.hasRangeOperand = false;
                             break;
                         case 83:
-                            if (this.enum181_0 == CalcMode2.const_2)
-                                this.enum182_0 = ArgumentKind.const_5;
+                            if (this.enum181_0 == CalcMode2.Array)
+                                this.enum182_0 = ArgumentKind.Array;
                             break;
                         case 148:
                             if (previous != ArgumentKind.const_7 && previous != ArgumentKind.const_8)
@@ -765,24 +765,24 @@ internal sealed partial class CalcEngine : CalcBase
                     }
                     switch (this.enum181_0)
                     {
-                        case CalcMode2.const_2:
-                            if (this.enum182_0 == ArgumentKind.const_5)
+                        case CalcMode2.Array:
+                            if (this.enum182_0 == ArgumentKind.Array)
                                 this.hasResult = true;
-                            else if (this.enum182_0 == ArgumentKind.const_4 || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.const_12 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8)
+                            else if (this.enum182_0 == ArgumentKind.Reference || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8)
                                 this.isVolatile = true;
                             else if (this.enum182_0 == ArgumentKind.const_10)
                                 this.hasRangeOperand = true;
                             break;
-                        case CalcMode2.const_0:
-                            if (this.enum182_0 == ArgumentKind.const_5)
+                        case CalcMode2.Cell:
+                            if (this.enum182_0 == ArgumentKind.Array)
                                 this.hasResult = true;
                             else if (this.enum182_0 == ArgumentKind.const_11)
                                 this.isVolatile = true;
-                            else if (this.enum182_0 == ArgumentKind.const_10 || this.enum182_0 == ArgumentKind.const_12 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8)
+                            else if (this.enum182_0 == ArgumentKind.const_10 || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8)
                                 this.hasRangeOperand = true;
                             break;
                         default:
-                            if (this.enum182_0 == ArgumentKind.const_4 || this.enum182_0 == ArgumentKind.const_5 || this.enum182_0 == ArgumentKind.const_12 || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8 || this.enum182_0 == ArgumentKind.const_10 || (function.enum182_0 == ArgumentKind.const_3 && this.enum182_0 != ArgumentKind.const_13) || function.enum182_0 == ArgumentKind.const_5)
+                            if (this.enum182_0 == ArgumentKind.Reference || this.enum182_0 == ArgumentKind.Array || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8 || this.enum182_0 == ArgumentKind.const_10 || (function.enum182_0 == ArgumentKind.Value && this.enum182_0 != ArgumentKind.const_13) || function.enum182_0 == ArgumentKind.Array)
                                 this.hasResult = true;
                             break;
                     }
@@ -794,30 +794,30 @@ internal sealed partial class CalcEngine : CalcBase
                     this.isVolatile = savedIsVolatile;
                     this.hasRangeOperand = savedHasRangeOperand;
                     ++count;
-                    if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.const_97)
+                    if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator)
                     {
                         if (count == function.maxArgs || !this.ReadNextToken())
                             return false;
-                        if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.const_94)
+                        if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                         {
                             this.opStack[++this.argIndex] = this.compiler.BlankNode;
                             ++count;
                         }
                     }
-                    else if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.const_94)
+                    else if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                         return false;
                 }
                 if (count < function.minArgs)
                     return false;
                 this.argIndex -= count - 1;
-                if ((kind & FormulaNodes.ArgumentTypes.FunctionKind.const_1) != 0)
+                if ((kind & FormulaNodes.ArgumentTypes.FunctionKind.Expression) != 0)
                 {
                     node = this.compiler.CreateToken(kind, function.functionId, this.argIndex, count, this.document);
                 }
                 else
                 {
                     if (function.functionId == 1 || function.functionId == 100 || function.functionId == 255)
-                        kind = FormulaNodes.ArgumentTypes.FunctionKind.const_32;
+                        kind = FormulaNodes.ArgumentTypes.FunctionKind.FunctionVar;
                     node = this.compiler.CreateFunctionToken(kind, function.functionId, this.argIndex, count, this.enum181_0, this.document);
                     if (function.functionId == 255)
                         --this.argIndex;

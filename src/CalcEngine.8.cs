@@ -10,7 +10,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             switch (enum151_0)
             {
-                case FunctionKind.const_93:
+                case FunctionKind.OpenParenthesis:
                 {
                     // The nested parse runs outside array mode and in the suspended mode. The
                     // saved values are put back whether or not the group closes, so a failed group
@@ -22,7 +22,7 @@ internal sealed partial class CalcEngine : CalcBase
                     enum173_0 = ParseMode.Suspended;
                     // This is true only when the inner expression parses and the next token is the
                     // closing kind. Anything else fails the whole reduction.
-                    Boolean closed = ReadNextToken() && TryParseHighestPrecedence() && enum151_0 == FunctionKind.const_94;
+                    Boolean closed = ReadNextToken() && TryParseHighestPrecedence() && enum151_0 == FunctionKind.CloseParenthesis;
                     isArray = savedIsArray;
                     enum173_0 = savedMode;
                     if (closed)
@@ -38,10 +38,10 @@ internal sealed partial class CalcEngine : CalcBase
                     }
                     return false;
                 }
-                case FunctionKind.const_95:
+                case FunctionKind.OpenBrace:
                     return ReadArrayConstant() && ReadOperator();
-                case FunctionKind.const_94:
-                case FunctionKind.const_97:
+                case FunctionKind.CloseParenthesis:
+                case FunctionKind.ListSeparator:
                     // A closing token or separator in array mode stands for an empty argument, so
                     // a blank node is pushed and no operator is read afterwards. Outside array
                     // mode it is an error.
@@ -52,15 +52,15 @@ internal sealed partial class CalcEngine : CalcBase
                         return true;
                     }
                     return false;
-                case FunctionKind.const_99:
+                case FunctionKind.NameReference:
                     EmitNameReference();
                     FlushCurrentShift();
                     return ReadOperator();
-                case FunctionKind.const_23:
+                case FunctionKind.String:
                     opStack[++argIndex] = compiler.CreateStructRefFromRange(ref struct103_1, document);
                     FlushCurrentShift();
                     return ReadOperator();
-                case FunctionKind.const_26:
+                case FunctionKind.ErrorConstant:
                 {
                     FormulaNodes.FormulaNode errorNode;
                     // A reference error gets its own node here instead of the shared error node
@@ -71,42 +71,42 @@ internal sealed partial class CalcEngine : CalcBase
                     }
                     else
                     {
-                        errorNode = new FormulaNodes.ErrorValueNode(FunctionKind.const_40);
+                        errorNode = new FormulaNodes.ErrorValueNode(FunctionKind.ReferenceError);
                     }
                     opStack[++argIndex] = errorNode;
                     FlushCurrentShift();
                     return ReadOperator();
                 }
-                case FunctionKind.const_27:
+                case FunctionKind.Boolean:
                     opStack[++argIndex] = compiler.GetBool(boolValue);
                     FlushCurrentShift();
                     return ReadOperator();
-                case FunctionKind.const_28:
+                case FunctionKind.Integer:
                     // The number is truncated to Int32, so this branch relies on the tokenizer
                     // choosing this kind only for integral values.
                     opStack[++argIndex] = compiler.GetInt((Int32)numberValue);
                     FlushCurrentShift();
                     return ReadOperator();
-                case FunctionKind.const_29:
+                case FunctionKind.Number:
                     opStack[++argIndex] = new FormulaNodes.NumberNode(numberValue);
                     FlushCurrentShift();
                     return ReadOperator();
-                case FunctionKind.const_31:
-                case FunctionKind.const_32:
+                case FunctionKind.Function:
+                case FunctionKind.FunctionVar:
                     return ParseExpression();
-                case FunctionKind.const_33:
-                case FunctionKind.const_46:
+                case FunctionKind.Name:
+                case FunctionKind.NameX:
                     if (!ReadOperand(false))
                     {
                         return false;
                     }
                     FlushCurrentShift();
                     return ReadOperator();
-                case FunctionKind.const_34:
-                case FunctionKind.const_35:
-                case FunctionKind.const_47:
-                case FunctionKind.const_48:
-                case FunctionKind.const_49:
+                case FunctionKind.Reference:
+                case FunctionKind.Area:
+                case FunctionKind.Reference3D:
+                case FunctionKind.Area3D:
+                case FunctionKind.ReferenceError3D:
                     if (!EmitReference())
                     {
                         return false;
@@ -125,7 +125,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 return false;
             }
-            if (enum151_0 != FunctionKind.const_49)
+            if (enum151_0 != FunctionKind.ReferenceError3D)
             {
                 Int32 row = struct97_0.struct96_0.Top();
                 Int32 column = struct97_0.struct96_0.FirstColumn();
@@ -142,11 +142,11 @@ internal sealed partial class CalcEngine : CalcBase
                     // column 1 with an offset of 3 gives (1 - 3) & 16383 = 16382.
                     column = (column - columnOffset) & 16383;
                 }
-                if (enum151_0 == FunctionKind.const_34)
+                if (enum151_0 == FunctionKind.Reference)
                 {
-                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.const_34, contextCell, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), isArrayFormula);
                 }
-                else if (enum151_0 == FunctionKind.const_47)
+                else if (enum151_0 == FunctionKind.Reference3D)
                 {
                     opStack[++argIndex] = compiler.CreateCellRef(enum151_0, block, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), isArrayFormula);
                 }
@@ -164,7 +164,7 @@ internal sealed partial class CalcEngine : CalcBase
                     {
                         lastColumn = (lastColumn - columnOffset) & 16383;
                     }
-                    opStack[++argIndex] = enum151_0 == FunctionKind.const_35
+                    opStack[++argIndex] = enum151_0 == FunctionKind.Area
                         ? compiler.MakeReferenceNode(enum151_0, contextCell, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), lastRow, struct97_0.struct96_0.struct95_1.method_11(), lastColumn, struct97_0.struct96_0.struct95_1.method_5(), enum181_0)
                         : compiler.MakeNameNode(enum151_0, block, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), lastRow, struct97_0.struct96_0.struct95_1.method_11(), lastColumn, struct97_0.struct96_0.struct95_1.method_5(), enum181_0);
                 }
@@ -192,14 +192,14 @@ internal sealed partial class CalcEngine : CalcBase
         {
             switch (kind)
             {
-                case FunctionKind.const_15:
-                case FunctionKind.const_16:
-                case FunctionKind.const_17:
+                case FunctionKind.Intersect:
+                case FunctionKind.Union:
+                case FunctionKind.Range:
                     // The space, union and range operators need reference operands, so the state
                     // is set to the reference argument kind. Other operators set the value kind
                     // unless the state is already const_13.
                     hasResult |= allowImplicit;
-                    enum182_0 = ArgumentKind.const_4;
+                    enum182_0 = ArgumentKind.Reference;
                     break;
                 default:
                     if (enum182_0 != ArgumentKind.const_13)
@@ -236,7 +236,7 @@ internal sealed partial class CalcEngine : CalcBase
                     hasResult = savedHasResult;
                     enum182_0 = savedKind;
                     FormulaNodes.FormulaNode operand = opStack[argIndex];
-                    if (op == FunctionKind.const_19)
+                    if (op == FunctionKind.UnaryMinus)
                     {
                         Boolean wrap = true;
                         // Constant folding only happens when nothing is pending. A positive
@@ -291,7 +291,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     // The percent operator is postfix. It takes no right operand, so it is handled
                     // in the branch below and reads the next operator at once.
-                    if (enum151_0 != FunctionKind.const_20)
+                    if (enum151_0 != FunctionKind.Percent)
                     {
                         FunctionKind op = enum151_0;
                         Int32 count = opCount;
@@ -316,46 +316,46 @@ internal sealed partial class CalcEngine : CalcBase
                         enum182_0 = savedKind;
                         switch (op)
                         {
-                            case FunctionKind.const_3:
+                            case FunctionKind.Add:
                                 opStack[argIndex] = compiler.MakeBinaryOperator(opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_4:
+                            case FunctionKind.Subtract:
                                 opStack[argIndex] = compiler.CreateProduct(opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_5:
+                            case FunctionKind.Multiply:
                                 opStack[argIndex] = compiler.CreateDoubleComparison(opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_6:
+                            case FunctionKind.Divide:
                                 opStack[argIndex] = compiler.MakeCompareNode(opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_7:
+                            case FunctionKind.Power:
                                 opStack[argIndex] = compiler.CreateExponent(opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_8:
+                            case FunctionKind.Concatenate:
                                 // Concatenation first resolves both operand slots, the count of 2
                                 // starting at argIndex, before it joins them.
                                 compiler.ResolveArrayRange(argIndex, 2);
                                 opStack[argIndex] = new FormulaNodes.ConcatenateNode(opStack[argIndex], opStack[argIndex + 1]);
                                 break;
-                            case FunctionKind.const_9:
-                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.LessThanPredicate>(FunctionKind.const_9, opStack[argIndex], opStack[argIndex + 1], argIndex);
+                            case FunctionKind.LessThan:
+                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.LessThanPredicate>(FunctionKind.LessThan, opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_10:
-                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.LessOrEqualPredicate>(FunctionKind.const_10, opStack[argIndex], opStack[argIndex + 1], argIndex);
+                            case FunctionKind.LessOrEqual:
+                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.LessOrEqualPredicate>(FunctionKind.LessOrEqual, opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_11:
-                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.EqualPredicate>(FunctionKind.const_11, opStack[argIndex], opStack[argIndex + 1], argIndex);
+                            case FunctionKind.Equal:
+                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.EqualPredicate>(FunctionKind.Equal, opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_12:
-                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.GreaterOrEqualPredicate>(FunctionKind.const_12, opStack[argIndex], opStack[argIndex + 1], argIndex);
+                            case FunctionKind.GreaterOrEqual:
+                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.GreaterOrEqualPredicate>(FunctionKind.GreaterOrEqual, opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_13:
-                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.GreaterThanPredicate>(FunctionKind.const_13, opStack[argIndex], opStack[argIndex + 1], argIndex);
+                            case FunctionKind.GreaterThan:
+                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.GreaterThanPredicate>(FunctionKind.GreaterThan, opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_14:
-                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.NotEqualPredicate>(FunctionKind.const_14, opStack[argIndex], opStack[argIndex + 1], argIndex);
+                            case FunctionKind.NotEqual:
+                                opStack[argIndex] = compiler.CreateGenericComparison<FormulaNodes.NotEqualPredicate>(FunctionKind.NotEqual, opStack[argIndex], opStack[argIndex + 1], argIndex);
                                 break;
-                            case FunctionKind.const_15:
+                            case FunctionKind.Intersect:
                                 // The space, union and range operators are rejected unless both
                                 // operands are references, so something like "1:2" between values
                                 // fails.
@@ -363,21 +363,21 @@ internal sealed partial class CalcEngine : CalcBase
                                 {
                                     return false;
                                 }
-                                opStack[argIndex] = new FormulaNodes.IntersectionOperator(FunctionKind.const_39, opStack[argIndex], opStack[argIndex + 1]);
+                                opStack[argIndex] = new FormulaNodes.IntersectionOperator(FunctionKind.MemoryFunction, opStack[argIndex], opStack[argIndex + 1]);
                                 break;
-                            case FunctionKind.const_16:
+                            case FunctionKind.Union:
                                 if (!AreOperandsReferences())
                                 {
                                     return false;
                                 }
-                                opStack[argIndex] = new FormulaNodes.BinaryOperatorNode(FunctionKind.const_39, opStack[argIndex], opStack[argIndex + 1]);
+                                opStack[argIndex] = new FormulaNodes.BinaryOperatorNode(FunctionKind.MemoryFunction, opStack[argIndex], opStack[argIndex + 1]);
                                 break;
-                            case FunctionKind.const_17:
+                            case FunctionKind.Range:
                                 if (!AreOperandsReferences())
                                 {
                                     return false;
                                 }
-                                opStack[argIndex] = new FormulaNodes.RangeNode(FunctionKind.const_39, opStack[argIndex], opStack[argIndex + 1]);
+                                opStack[argIndex] = new FormulaNodes.RangeNode(FunctionKind.MemoryFunction, opStack[argIndex], opStack[argIndex + 1]);
                                 break;
                             default:
                                 return false;
@@ -436,7 +436,7 @@ internal sealed partial class CalcEngine : CalcBase
                 area = record.method_24(0, struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.flag_7);
             }
             compiler.struct89_0.method_1(area);
-            opStack[++argIndex] = new FormulaNodes.AreaReferenceNode(FunctionKind.const_46, block, area, null, null);
+            opStack[++argIndex] = new FormulaNodes.AreaReferenceNode(FunctionKind.NameX, block, area, null, null);
         }
 
         private Boolean TryResolveFunctionName()
@@ -466,16 +466,16 @@ internal sealed partial class CalcEngine : CalcBase
                 // A reference with a suffix that is not yet resolved is bound to the context
                 // cell's sheet in this result mode, unless spaces are allowed. Its kind is then
                 // switched to the sheet-qualified kind.
-                if (GetResultKind() == CalcMode2.const_1 && struct97_0.SuffixPresent() && !struct97_0.Resolved && !allowSpaces)
+                if (GetResultKind() == CalcMode2.Normal && struct97_0.SuffixPresent() && !struct97_0.Resolved && !allowSpaces)
                 {
                     struct97_0.BindSheet(contextCell);
-                    if (enum151_0 == FunctionKind.const_34)
+                    if (enum151_0 == FunctionKind.Reference)
                     {
-                        enum151_0 = FunctionKind.const_47;
+                        enum151_0 = FunctionKind.Reference3D;
                     }
                     else
                     {
-                        enum151_0 = FunctionKind.const_48;
+                        enum151_0 = FunctionKind.Area3D;
                     }
                 }
                 return true;
@@ -520,12 +520,12 @@ internal sealed partial class CalcEngine : CalcBase
             struct103_1 = new FormulaCursor(ref struct103_0, start, struct103_0.GetPosition() - 1);
             if (hasEscapedQuotes)
             {
-                CharBuffer text = CharBuffer.struct98_0;
+                CharBuffer text = CharBuffer.Empty;
                 // Each doubled quote is collapsed to one. For example, the content a""b is copied
                 // as a"b.
                 while (!struct103_1.IsEnd())
                 {
-                    text.method_18(struct103_1.Current());
+                    text.Append(struct103_1.Current());
                     if (struct103_1.Current() == '"')
                     {
                         struct103_1.Advance();
@@ -540,7 +540,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 return false;
             }
-            enum151_0 = FunctionKind.const_23;
+            enum151_0 = FunctionKind.String;
             return true;
         }
 
@@ -579,7 +579,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 // The union operator has no fixed table entry. Its token comes from the engine's
                 // context instead, which is why index 16 in the table is null.
-                if (kind != FunctionKind.const_16)
+                if (kind != FunctionKind.Union)
                 {
                     return operatorTable[(Int32)kind];
                 }
@@ -593,26 +593,26 @@ internal sealed partial class CalcEngine : CalcBase
             private static readonly LocationKey[] operatorTable = new LocationKey[]
                 {
                     null,
-                    new LocationKey(null, KeyMode.Operand, FunctionKind.const_1),
-                    new LocationKey(null, KeyMode.Operand, FunctionKind.const_2),
-                    new LocationKey("+", KeyMode.Binary, FunctionKind.const_3),
-                    new LocationKey("-", KeyMode.Binary, FunctionKind.const_4),
-                    new LocationKey("*", KeyMode.Binary, FunctionKind.const_5),
-                    new LocationKey("/", KeyMode.Binary, FunctionKind.const_6),
-                    new LocationKey("^", KeyMode.Binary, FunctionKind.const_7),
-                    new LocationKey("&", KeyMode.Binary, FunctionKind.const_8),
-                    new LocationKey("<", KeyMode.Binary, FunctionKind.const_9),
-                    new LocationKey("<=", KeyMode.Binary, FunctionKind.const_10),
-                    new LocationKey("=", KeyMode.Binary, FunctionKind.const_11),
-                    new LocationKey(">=", KeyMode.Binary, FunctionKind.const_12),
-                    new LocationKey(">", KeyMode.Binary, FunctionKind.const_13),
-                    new LocationKey("<>", KeyMode.Binary, FunctionKind.const_14),
-                    new LocationKey(" ", KeyMode.Binary, FunctionKind.const_15),
+                    new LocationKey(null, KeyMode.Operand, FunctionKind.Expression),
+                    new LocationKey(null, KeyMode.Operand, FunctionKind.Table),
+                    new LocationKey("+", KeyMode.Binary, FunctionKind.Add),
+                    new LocationKey("-", KeyMode.Binary, FunctionKind.Subtract),
+                    new LocationKey("*", KeyMode.Binary, FunctionKind.Multiply),
+                    new LocationKey("/", KeyMode.Binary, FunctionKind.Divide),
+                    new LocationKey("^", KeyMode.Binary, FunctionKind.Power),
+                    new LocationKey("&", KeyMode.Binary, FunctionKind.Concatenate),
+                    new LocationKey("<", KeyMode.Binary, FunctionKind.LessThan),
+                    new LocationKey("<=", KeyMode.Binary, FunctionKind.LessOrEqual),
+                    new LocationKey("=", KeyMode.Binary, FunctionKind.Equal),
+                    new LocationKey(">=", KeyMode.Binary, FunctionKind.GreaterOrEqual),
+                    new LocationKey(">", KeyMode.Binary, FunctionKind.GreaterThan),
+                    new LocationKey("<>", KeyMode.Binary, FunctionKind.NotEqual),
+                    new LocationKey(" ", KeyMode.Binary, FunctionKind.Intersect),
                     null,
-                    new LocationKey(":", KeyMode.Binary, FunctionKind.const_17),
-                    new LocationKey("+", KeyMode.Prefix, FunctionKind.const_18),
-                    new LocationKey("-", KeyMode.Prefix, FunctionKind.const_19),
-                    new LocationKey("%", KeyMode.Postfix, FunctionKind.const_20)
+                    new LocationKey(":", KeyMode.Binary, FunctionKind.Range),
+                    new LocationKey("+", KeyMode.Prefix, FunctionKind.UnaryPlus),
+                    new LocationKey("-", KeyMode.Prefix, FunctionKind.UnaryMinus),
+                    new LocationKey("%", KeyMode.Postfix, FunctionKind.Percent)
                 };
 
             internal enum KeyMode : int
@@ -804,7 +804,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         private Double Tolerance;
 
-        private MathHelper.Class9 identityTable;
+        private MathHelper.RandomGenerator identityTable;
 
         private static Int32 nextIdentity;
 
@@ -908,11 +908,11 @@ internal sealed partial class CalcEngine : CalcBase
             this.Sum = default(RunningTotal);
             this.LastNode = null;
             this.RefState = default(ReferenceState);
-            this.identityTable = new MathHelper.Class9();
+            this.identityTable = new MathHelper.RandomGenerator();
             // The identity seed mixes the engine hash, the tick count and a static counter that
             // increases each time, so states created in the same tick still get distinct seeds.
             // The counter is not incremented atomically.
-            this.identityTable.method_3(Hashing.Mix3(engine.GetBaseHashCode(), TextAndByteHelpers.CurrentTickCount(), ++EvalState.nextIdentity));
+            this.identityTable.Seed(Hashing.Mix3(engine.GetBaseHashCode(), TextAndByteHelpers.CurrentTickCount(), ++EvalState.nextIdentity));
             this.Areas = null;
             this.ReferenceMode = SpreadsheetGear.ReferenceStyle.A1;
             this.RowSeed = 0;
@@ -931,7 +931,7 @@ internal sealed partial class CalcEngine : CalcBase
             // the index has been set.
             this.SlotIndex = -1;
             this.depthLimit = 0;
-            this.Text = CharBuffer.struct98_0;
+            this.Text = CharBuffer.Empty;
             this.IsArrayMode = false;
             this.ResultNode = new FormulaNodes.ResultWriter();
             this.Scope = null;
@@ -979,12 +979,12 @@ internal sealed partial class CalcEngine : CalcBase
             }
             this.cachedFormula = new NumberFormat2();
             this.GetWorkbookCalculator().method_38(ref this.Text, 7);
-            Int32 num = this.Text.method_77('_', 0);
+            Int32 num = this.Text.IndexOf('_', 0);
             // An underscore directly followed by ')' is removed as a two-character pair before the
             // text is parsed.
-            if (num >= 0 && num + 1 < this.Text.method_15() && this.Text.method_0(num + 1) == ')')
+            if (num >= 0 && num + 1 < this.Text.Length() && this.Text.CharAt(num + 1) == ')')
             {
-                this.Text.method_69(num, 2);
+                this.Text.Remove(num, 2);
             }
             FormulaCursor cursor = new FormulaCursor(this.GetWorkbookCalculator(), this.Text);
             // The parse runs inside a pushed level, and the level is popped afterwards.

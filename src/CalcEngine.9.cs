@@ -463,7 +463,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// Rounds the quotient and multiplies back by the divisor. Overflowing or NaN products
 			// fall through to the error branch. When dividend or divisor is 0, no error is
 			// recorded and 0 is returned.
-			double num = MathHelper.RoundingHelper.smethod_0(dividend / divisor);
+			double num = MathHelper.RoundingHelper.Floor(dividend / divisor);
 			if (num >= 1 || divisor > 0)
 			{
 				num *= divisor;
@@ -762,8 +762,8 @@ internal sealed partial class CalcEngine : CalcBase
 					// exponent is more than 49 below it, the addition is treated as cancellation
 					// noise and returns 0. For example, 1 + (-1 + 1e-16) gives 0, not about 1e-16.
 					// A zero operand skips this test.
-					int exponent = MathHelper.smethod_10(ref left);
-					if (MathHelper.smethod_10(ref num) - exponent >= -49 || left == 0.0 || right == 0.0)
+					int exponent = MathHelper.GetExponent(ref left);
+					if (MathHelper.GetExponent(ref num) - exponent >= -49 || left == 0.0 || right == 0.0)
 					{
 						return num;
 					}
@@ -1294,7 +1294,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// input is floored first, so 5.9 is treated as 5.
 			if (num >= 0 && num < 171)
 			{
-				return MathHelper.smethod_28(num);
+				return MathHelper.Factorial(num);
 			}
 			this.set_Error(ValueError.Num);
 			return 0;
@@ -1347,7 +1347,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			// Same shape as Modulus but uses the other rounding helper, and it lets a non-negative
 			// quotient through for any divisor sign.
-			double num = MathHelper.RoundingHelper.smethod_1(dividend / divisor);
+			double num = MathHelper.RoundingHelper.Ceiling(dividend / divisor);
 			if (num >= 0 || divisor > 0)
 			{
 				num *= divisor;

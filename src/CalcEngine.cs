@@ -20,7 +20,7 @@ internal sealed partial class CalcEngine : CalcBase
 			: base(workbook, null, CalcLevel.Engine)
 		{
 			this.Context2 = workbook;
-			this.formulaContext = new CellLocation.LocationKey(workbook.GetWorkbookSet().GetCulture(), CellLocation.LocationKey.KeyMode.Binary, FormulaNodes.ArgumentTypes.FunctionKind.Operator);
+			this.formulaContext = new CellLocation.LocationKey(workbook.GetWorkbookSet().GetCulture(), CellLocation.LocationKey.KeyMode.Binary, FormulaNodes.ArgumentTypes.FunctionKind.Union);
 			this.customFunctions = new Dictionary<string, SpreadsheetGear.CustomFunctions.Function>();
 			this.Context = new EvalContext(this);
 			this.calcId = 1;
@@ -29,8 +29,8 @@ internal sealed partial class CalcEngine : CalcBase
 			this.Arguments = new FormulaNodes.FormulaNode[320];
 			this.FormulaCells = new BucketSetBase<FormulaNodes.FormulaNode>.BucketSet(7);
 			this.NameCells = new BucketSetBase<FormulaNodes.Formula>.BucketSet(7);
-			this.DirtyCells = new BlockNode(workbook, this, CalcLevel.None, NodeFlags.Root, 0);
-			this.CurrentCell = new BlockNode(workbook, this, CalcLevel.None, NodeFlags.Root, 0);
+			this.DirtyCells = new BlockNode(workbook, this, CalcLevel.None, NodeFlags.None, 0);
+			this.CurrentCell = new BlockNode(workbook, this, CalcLevel.None, NodeFlags.None, 0);
 			this.snapshot = new Snapshot();
 			this.cellLocation = new CellLocation();
 			this.notifyQueue = new LinkedList<RunStore.RangeCursor>();
@@ -347,7 +347,7 @@ internal sealed partial class CalcEngine : CalcBase
 					for (int index = start; index < start + count; ++index)
 					{
 						FormulaNodes.FormulaNode node = this.Arguments[index];
-						if ((node.GetFlags() & FormulaNodes.FunctionFlags.Evaluable) != 0 && FormulaNodes.MatchesFlagSet15Exact(node.GetFlags()))
+						if ((node.GetFlags() & FormulaNodes.FunctionFlags.Number) != 0 && FormulaNodes.MatchesFlagSet15Exact(node.GetFlags()))
 						{
 							this.Context.State.ClearError();
 							double value = node.ReadDouble(ref this.Context.State);

@@ -99,7 +99,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal double SafeCeiling(double value)
 		{
 			double ceiling = System.Math.Ceiling(value);
-			if (ceiling != 0.0 && MathHelper.smethod_21(ref ceiling, ref value) == 0)
+			if (ceiling != 0.0 && MathHelper.CompareRounded(ref ceiling, ref value) == 0)
 			{
 				return ceiling;
 			}
@@ -626,7 +626,7 @@ internal sealed partial class CalcEngine : CalcBase
 						// product loop, as long as n! stays finite (n < 171).
 						if (total < 171 && picked > 12)
 						{
-							return MathHelper.smethod_28(total) / MathHelper.smethod_28(total - picked);
+							return MathHelper.Factorial(total) / MathHelper.Factorial(total - picked);
 						}
 						double product = total;
 						// The pre-decrement multiplies by n-(k-1) through n-1. With k=3 the
@@ -679,7 +679,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			// The power is raised with the absolute exponent first. A negative power then takes
 			// the reciprocal, and a zero base with a negative power gives Div0.
-			double result = MathHelper.smethod_53(number, System.Math.Abs(power));
+			double result = MathHelper.Power(number, System.Math.Abs(power));
 			// 0^0 is reported as Num, and any other base to the power 0 gives 1.
 			if (power <= 0.0)
 			{
@@ -801,7 +801,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// </summary>
 		internal void RepeatText(ref CharBuffer text, double times)
 		{
-			int length = text.method_15();
+			int length = text.Length();
 			if (length == 0)
 			{
 				return;
@@ -817,14 +817,14 @@ internal sealed partial class CalcEngine : CalcBase
 						{
 							// A single character is simply appended count-1 more times, so the
 							// general copy loop is skipped.
-							text.method_19(text.method_0(0), count - 1);
+							text.Append(text.CharAt(0), count - 1);
 							return;
 						}
 						// Capacity is reserved once for the final length before the append loop.
-						text.method_87(length * count);
+						text.EnsureCapacity(length * count);
 						while (--count > 0)
 						{
-							text.method_34(ref text, 0, length);
+							text.Append(ref text, 0, length);
 						}
 						return;
 					}
@@ -837,7 +837,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					if (count == 0)
 					{
-						text.method_16(0);
+						text.SetLength(0);
 						return;
 					}
 				}
@@ -852,7 +852,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// </summary>
 		internal void AppendRoman(ref CharBuffer text, int number, int form)
 		{
-			text.method_16(0);
+			text.SetLength(0);
 			for (int i = 0; i < romanValues.Length; i++)
 			{
 				short unit = romanValues[i];
@@ -869,15 +869,15 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						continue;
 					}
-					text.method_18(symbol);
+					text.Append(symbol);
 					number -= unit;
 					continue;
 				case 2:
-					text.method_19(symbol, 2);
+					text.Append(symbol, 2);
 					number -= unit + unit;
 					continue;
 				case 3:
-					text.method_19(symbol, 3);
+					text.Append(symbol, 3);
 					number -= unit * 3;
 					continue;
 				}
@@ -885,8 +885,8 @@ internal sealed partial class CalcEngine : CalcBase
 				// copies.
 				if (count != 4 && count != 9)
 				{
-					text.method_18(romanSymbols[i - 1]);
-					text.method_19(symbol, count - 5);
+					text.Append(romanSymbols[i - 1]);
+					text.Append(symbol, count - 5);
 					number -= unit * count;
 					continue;
 				}
@@ -903,8 +903,8 @@ internal sealed partial class CalcEngine : CalcBase
 					steps++;
 					i++;
 				}
-				text.method_18(romanSymbols[i]);
-				text.method_18(romanSymbols[higher]);
+				text.Append(romanSymbols[i]);
+				text.Append(romanSymbols[higher]);
 				// The pair stands for higher-minus-subtrahend. Only that amount is taken off, and
 				// the loop goes on from index i.
 				number = number + romanValues[i] - romanValues[higher];
@@ -920,11 +920,11 @@ internal sealed partial class CalcEngine : CalcBase
 				if (exponent < 325.0)
 				{
 					int power = RoundToInt(exponent);
-					MathHelper.smethod_59(ref value, power);
+					MathHelper.ScaleByPowerOfTen(ref value, power);
 				}
 				else
 				{
-					MathHelper.smethod_63(ref value);
+					MathHelper.Overflow(ref value);
 				}
 				return value;
 			}
@@ -937,13 +937,13 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (digits < 325.0)
 				{
-					MathHelper.smethod_61(ref value, (int)digits, mode);
+					MathHelper.Round(ref value, (int)digits, mode);
 				}
 				return value;
 			}
 			// Digits below -309 round everything to 0. Only const_5 mode with a nonzero value
 			// reports this as the Num error.
-			if (mode == MathHelper.RoundMode.const_5 && value != 0.0)
+			if (mode == MathHelper.RoundMode.Up && value != 0.0)
 			{
 				set_Error(ValueError.Num);
 			}
@@ -1066,7 +1066,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal double NextRandom()
 		{
-			return identityTable.method_2();
+			return identityTable.NextDouble();
 		}
 
 		internal void ResetFlags()
@@ -1148,9 +1148,9 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (magnitude >= 2.2250738585072014E-308)
 				{
-					int otherExponent = MathHelper.smethod_10(ref other);
+					int otherExponent = MathHelper.GetExponent(ref other);
 					// This test keeps value when other is 0, or when other exactly cancels it.
-					if (MathHelper.smethod_10(ref value) - otherExponent >= -49 || other == 0.0 || other == -value)
+					if (MathHelper.GetExponent(ref value) - otherExponent >= -49 || other == 0.0 || other == -value)
 					{
 						return value;
 					}
@@ -1199,10 +1199,10 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (magnitude >= 2.2250738585072014E-308)
 				{
-					int minuendExponent = MathHelper.smethod_10(ref minuend);
+					int minuendExponent = MathHelper.GetExponent(ref minuend);
 					// A difference more than 49 binary orders below the minuend is treated as
 					// rounding noise and gives 0. For example, 1.1-1.0999999999999999 returns 0.
-					if (MathHelper.smethod_10(ref difference) - minuendExponent >= -49 || minuend == 0.0 || subtrahend == 0.0)
+					if (MathHelper.GetExponent(ref difference) - minuendExponent >= -49 || minuend == 0.0 || subtrahend == 0.0)
 					{
 						return difference;
 					}
@@ -1223,8 +1223,8 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (magnitude >= 2.2250738585072014E-308)
 				{
-					int minuendExponent = MathHelper.smethod_10(ref minuend);
-					if (MathHelper.smethod_10(ref difference) - minuendExponent >= -49 || minuend == 0.0 || subtrahend == 0.0)
+					int minuendExponent = MathHelper.GetExponent(ref minuend);
+					if (MathHelper.GetExponent(ref difference) - minuendExponent >= -49 || minuend == 0.0 || subtrahend == 0.0)
 					{
 						return difference;
 					}
@@ -1310,7 +1310,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (digits < 325.0)
 				{
-					MathHelper.smethod_61(ref value, (int)digits, MathHelper.RoundMode.const_2);
+					MathHelper.Round(ref value, (int)digits, MathHelper.RoundMode.Down);
 				}
 				return value;
 			}
@@ -1342,13 +1342,13 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void EmitPrologue()
 		{
-			struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.const_40);
+			struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError);
 			struct52_1.method_13(4);
 		}
 
 		internal void EmitConstant(FormulaNodes.ArrayFormulaBlock block)
 		{
-			struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.const_49);
+			struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D);
 			struct52_1.method_4(block);
 			struct52_1.method_13(4);
 		}

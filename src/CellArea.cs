@@ -431,8 +431,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         // Row and column format maps are copied only for whole rows or whole
                         // columns; CopyFormats checks this.
-                        CopyFormats(range.IsEntireRows(), area.IsFullRow(), ref sheet.struct10_2, ref savedRowFormat, area.Top(), area.Bottom(), 1048575);
-                        CopyFormats(range.IsEntireColumns(), area.IsFullColumn(), ref sheet.struct10_1, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref sheet.struct10_2, ref savedRowFormat, area.Top(), area.Bottom(), 1048575);
+                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref sheet.struct10_1, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), 16383);
                     }
                     if ((A_1 & UpdateOptions.Option10) != 0 && sheet.shapes != null)
                     {
@@ -678,7 +678,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         area = range.GetArea(index);
                         context.Worksheet.ClearCellRange(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false);
                     }
-                    while (++index < range.AreaCount());
+                    while (++index < range.GetAreaCount());
                     index = 0;
                 }
                 CalcRequest request;
@@ -720,8 +720,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                             }
                         }
-                        CopyFormats(range.IsEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.struct10_2, area.Top(), area.Bottom(), 1048575);
-                        CopyFormats(range.IsEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.struct10_1, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.struct10_2, area.Top(), area.Bottom(), 1048575);
+                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.struct10_1, area.FirstColumn(), area.LastColumn(), 16383);
                     }
                     // rowBlocks covers every area, so it is written back during the first area and
                     // then set to null, and later areas skip it.
@@ -782,7 +782,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         context.Worksheet.SetColumnWidths(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
                     }
                 }
-                while (++index < range.AreaCount());
+                while (++index < range.GetAreaCount());
                 if (mergedAreas != null)
                 {
                     for (int i = 0; i < mergedAreas.Count; i++)

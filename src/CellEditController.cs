@@ -229,7 +229,7 @@ internal class CellEditController
 
     internal bool BeginEdit(DataType dataType)
     {
-        return BeginEditSession(dataType, EditMode.const_1, EditOptions.const_0, null);
+        return BeginEditSession(dataType, EditMode.Edit, EditOptions.None, null);
     }
 
     internal bool BeginEditSession(DataType dataType, EditMode mode, EditOptions options, string initialText)
@@ -307,12 +307,12 @@ internal class CellEditController
 
     internal bool Commit()
     {
-        return CommitWithOptions(EditOptions.const_0);
+        return CommitWithOptions(EditOptions.None);
     }
 
     internal bool CommitPending()
     {
-        return CommitWithOptions(EditOptions.const_2);
+        return CommitWithOptions(EditOptions.Force);
     }
 
     internal bool IsCommitPendingFor(IApplicationWindow window)
@@ -372,7 +372,7 @@ internal class CellEditController
     /// </summary>
     internal bool CanEnterEdit()
     {
-        Direction result = RunSessionQuery(Axis.X, EditOptions.const_0);
+        Direction result = RunSessionQuery(Axis.X, EditOptions.None);
         if (result != Direction.Down)
         {
             if (result != Direction.Right)
@@ -399,7 +399,7 @@ internal class CellEditController
     internal bool RequestSessionClose()
     {
         // The query result is ignored, so a close request always reports true.
-        this.RunSessionQuery(Axis.X, EditOptions.const_2);
+        this.RunSessionQuery(Axis.X, EditOptions.Force);
         return true;
     }
 
@@ -518,7 +518,7 @@ internal class CellEditController
         switch (kind)
         {
         // For this event kind only operation 0 triggers the pending commit.
-        case EventKind.const_10:
+        case EventKind.WorkbookChanged:
         {
             EditOperation operation = e.method_29();
             if (operation != 0)

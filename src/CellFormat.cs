@@ -1009,8 +1009,8 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			CharBuffer.TextRun[] result = new CharBuffer.TextRun[runs.Length];
 			for (int i = 0; i < runs.Length; i++)
 			{
-				int position = runs[i].method_2();
-				CellFormat font = EnsureOwned(runs[i].method_0());
+				int position = runs[i].Position();
+				CellFormat font = EnsureOwned(runs[i].Font());
 				result[i] = new CharBuffer.TextRun(position, font);
 				// A reference is added only when the caller asks for it.
 				if (retain)
@@ -1102,7 +1102,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			CharBuffer buffer = text;
 			// The buffer is emptied first, so text from every t and r element is appended from
 			// position 0.
-			buffer.method_16(0);
+			buffer.SetLength(0);
 			CharBuffer.TextRun[] result = null;
 			reader.method_14(new ReaderCallback(() =>
 			{
@@ -1146,19 +1146,19 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			{
 				int position = 0;
 				int runIndex = 0;
-				while (position < text.method_15())
+				while (position < text.Length())
 				{
 					xml.WriteStartElement("r");
 					// A run's font is written only in the r element that starts at its position.
 					// Text before the first run gets an r with no rPr.
-					if (runIndex < runs.Length && position == runs[runIndex].method_2())
+					if (runIndex < runs.Length && position == runs[runIndex].Position())
 					{
-						runs[runIndex].method_0().WriteTo(xml, true, FontFlags.None);
+						runs[runIndex].Font().WriteTo(xml, true, FontFlags.None);
 						runIndex++;
 					}
 					// Each r ends where the next run starts, or at the end of the text after the
 					// last run.
-					int end = runIndex < runs.Length ? runs[runIndex].method_2() : text.method_15();
+					int end = runIndex < runs.Length ? runs[runIndex].Position() : text.Length();
 					xml.WriteBufferRangeElement("t", ref text, position, end - position);
 					position = end;
 					xml.CloseElement();
@@ -1177,7 +1177,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				string element = reader.method_2();
 				if (element == "t")
 				{
-					int start = buffer.method_15();
+					int start = buffer.Length();
 					bool preserve = false;
 					reader.method_39(ref preserve);
 					if (!reader.method_4().IsEmptyElement && reader.method_27())
@@ -1186,7 +1186,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 					// after an rPr gets it. An rPr with no later t is dropped.
 					if (font != null)
 					{
-						result = CharBuffer.TextRun.DependentHasher.smethod_2(result, start, font);
+						result = CharBuffer.TextRun.DependentHasher.Append(result, start, font);
 						font = null;
 					}
 				}

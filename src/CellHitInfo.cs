@@ -809,8 +809,8 @@ internal abstract class CellHitInfo :
     /// <summary>
     /// Does nothing while the window reports imethod_37. A split view on the fixed side scrolls the
     /// whole window; otherwise only this pane scrolls, and never before its minimum column. Each
-    /// change is wrapped in the const_21, then const_20 and const_30 events, and an unchanged
-    /// column raises none.
+    /// change is wrapped in the WindowInfoChanging, then WindowInfoChanged and
+    /// ScrollPositionChanged events, and an unchanged column raises none.
     /// </summary>
     void IGridView.imethod_3(int column)
     {
@@ -820,18 +820,18 @@ internal abstract class CellHitInfo :
         {
           if ((!IsSelectionActive() && (GetWindowInfo().ScrollColumn != column)))
           {
-            GetWindowLock().imethod_68(EventKind.const_21);
+            GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
             GetWindowInfo().ScrollColumn = column;
-            GetWindowLock().imethod_68(EventKind.const_20);
-            GetWindowLock().imethod_68(EventKind.const_30);
+            GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
+            GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
           }
         }
         else if ((column >= GetHorizontalScrollMin()) && (GetActivePane().ScrollColumn != column))
         {
-          GetWindowLock().imethod_68(EventKind.const_21);
+          GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
           GetActivePane().ScrollColumn = column;
-          GetWindowLock().imethod_68(EventKind.const_20);
-          GetWindowLock().imethod_68(EventKind.const_30);
+          GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
+          GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
         }
       }
     }
@@ -858,18 +858,18 @@ internal abstract class CellHitInfo :
         {
           if ((!CanSplitRows() && (GetWindowInfo().ScrollRow != row)))
           {
-            GetWindowLock().imethod_68(EventKind.const_21);
+            GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
             GetWindowInfo().ScrollRow = row;
-            GetWindowLock().imethod_68(EventKind.const_20);
-            GetWindowLock().imethod_68(EventKind.const_30);
+            GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
+            GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
           }
         }
         else if ((row >= GetVerticalScrollMin()) && (GetActivePane().ScrollRow != row))
         {
-          GetWindowLock().imethod_68(EventKind.const_21);
+          GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
           GetActivePane().ScrollRow = row;
-          GetWindowLock().imethod_68(EventKind.const_20);
-          GetWindowLock().imethod_68(EventKind.const_30);
+          GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
+          GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
         }
       }
     }

@@ -165,7 +165,7 @@ internal abstract class CellInputHandler : WorkbookCommandHandler
 
 	private bool HandleEscape(OptionsState args)
 	{
-		ApplyAction(ActionKind.Cancel, ActionFlags.None);
+		ApplyAction(ActionKind.Keyboard, ActionFlags.None);
 		return true;
 	}
 

@@ -61,7 +61,7 @@ internal class CellStyle
 				for (int i = 0; i < Count; i++)
 				{
 					string text = Runs[i].DisplayText;
-					buffer.method_35(text);
+					buffer.Append(text);
 				}
 				return buffer.ToString();
 			}
@@ -129,7 +129,7 @@ internal class CellStyle
 				for (int i = 0; i < Count; i++)
 				{
 					string text = Runs[i].Text;
-					buffer.method_35(text);
+					buffer.Append(text);
 				}
 				return buffer.ToString();
 			}
@@ -235,7 +235,7 @@ internal class CellStyle
 	{
 		get
 		{
-			return (style & FontStyle2.Bold2) != FontStyle2.None2;
+			return (style & FontStyle2.Bold2) != FontStyle2.Regular;
 		}
 		set
 		{
@@ -288,7 +288,7 @@ internal class CellStyle
 	{
 		get
 		{
-			return (style & FontStyle2.Italic2) != FontStyle2.None2;
+			return (style & FontStyle2.Italic2) != FontStyle2.Regular;
 		}
 		set
 		{
@@ -329,7 +329,7 @@ internal class CellStyle
 	{
 		get
 		{
-			return (style & FontStyle2.Strikethrough2) != FontStyle2.None2;
+			return (style & FontStyle2.Strikethrough2) != FontStyle2.Regular;
 		}
 		set
 		{
@@ -370,16 +370,16 @@ internal class CellStyle
 	{
 		get
 		{
-			return (style & FontStyle2.Underline2) != FontStyle2.None2;
+			return (style & FontStyle2.Underline) != FontStyle2.Regular;
 		}
 		set
 		{
 			if (value)
 			{
-				style |= FontStyle2.Underline2;
+				style |= FontStyle2.Underline;
 				return;
 			}
-			style &= ~FontStyle2.Underline2;
+			style &= ~FontStyle2.Underline;
 		}
 	}
 
@@ -422,7 +422,7 @@ internal class CellStyle
 		text = null;
 		fontName = "Arial";
 		fontSize = 10f;
-		style = FontStyle2.None2;
+		style = FontStyle2.Regular;
 		fontColor = SystemColors.WindowText;
 	}
 

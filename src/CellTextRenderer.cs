@@ -382,7 +382,7 @@ internal class CellTextRenderer
 		if (rotated)
 		{
 			element.AcceptVisitor(this.GetContext());
-			ShapeRenderer shape = this.GetContext().CreateRotation(rotation, bounds);
+			ShapeRenderer shape = this.GetContext().CreateLayoutSession(rotation, bounds);
 			this.GetContext().PushTransform(shape);
 			float x = bounds.GetX();
 			float y = bounds.GetY();

@@ -186,7 +186,7 @@ internal class CellValue2 : IEquatable<CellValue2>, IComparable
         // The display text is read before the switch, so every kind, including errors and
         // logicals, carries its shown text for equality and blank checks.
         worksheet.TryGetDisplayText(range.Row, range.Column, out buffer);
-        buffer.method_109();
+        buffer.Trim();
         this.text = buffer.ToString();
         switch (this.valueType)
         {
@@ -202,7 +202,7 @@ internal class CellValue2 : IEquatable<CellValue2>, IComparable
                     return;
                 }
                 IWorkbook workbook = worksheet.method_107();
-                if (DateHelper.smethod_7(this.number, workbook.Date1904))
+                if (DateHelper.IsValidSerial(this.number, workbook.Date1904))
                 {
                     this.dateTime = workbook.NumberToDateTime(this.number);
                     this.kind = CellKind2.Date;

@@ -23,7 +23,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			source.imethod_2(out buffer, out runs);
 			// Count is clamped to the text still left after start, so a range reaching past the
 			// end reports only the existing characters.
-			return System.Math.Min(buffer.method_15() - start, length);
+			return System.Math.Min(buffer.Length() - start, length);
 		}
 	}
 
@@ -43,14 +43,14 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		source.imethod_2(out buffer, out runs);
 		// The format in effect at start is the last run whose start is at or before it; runs[0] is
 		// used when none is.
-		CellFormat format = runs[0].method_0();
+		CellFormat format = runs[0].Font();
 		for (int index = 1; index < runs.Length; index++)
 		{
-			if (runs[index].method_2() > start)
+			if (runs[index].Position() > start)
 			{
 				break;
 			}
-			format = runs[index].method_0();
+			format = runs[index].Font();
 		}
 		return format;
 	}
@@ -63,9 +63,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			CharBuffer buffer;
 			CharBuffer.TextRun[] runs;
 			source.imethod_2(out buffer, out runs);
-			if (start < buffer.method_15())
+			if (start < buffer.Length())
 			{
-				return buffer.method_107(start, System.Math.Min(length, buffer.method_15() - start));
+				return buffer.ToString(start, System.Math.Min(length, buffer.Length() - start));
 			}
 			return "";
 		}
@@ -75,7 +75,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			CharBuffer buffer;
 			CharBuffer.TextRun[] runs;
 			source.imethod_2(out buffer, out runs);
-			bool wasEmpty = buffer.method_15() == 0;
+			bool wasEmpty = buffer.Length() == 0;
 			if (value == null)
 			{
 				value = "";
@@ -83,25 +83,25 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			// Clamp both ends so a range beyond the text appends at the end instead of failing;
 			// for example start 10, length 5 on 7 characters gives startIndex 7 and removedLength
 			// 0.
-			int startIndex = System.Math.Min(start, buffer.method_15());
-			int removedLength = System.Math.Min(length, buffer.method_15() - startIndex);
+			int startIndex = System.Math.Min(start, buffer.Length());
+			int removedLength = System.Math.Min(length, buffer.Length() - startIndex);
 			int insertedLength = value.Length;
 			// The resulting length is checked before anything is built, so an over-long result
 			// changes neither text nor runs.
-			SpreadsheetLimits.ValidateCellTextLength(buffer.method_15() - removedLength + insertedLength);
+			SpreadsheetLimits.ValidateCellTextLength(buffer.Length() - removedLength + insertedLength);
 			WorkbookContext context = source.imethod_0().class1348_0;
 			// The new text is assembled as prefix, replacement, then suffix in the shared builder
 			// on the workbook context.
 			context.struct98_2.method_54(ref buffer, 0, startIndex);
 			context.struct98_2.method_35(value);
-			context.struct98_2.method_34(ref buffer, startIndex + removedLength, buffer.method_15() - (startIndex + removedLength));
+			context.struct98_2.method_34(ref buffer, startIndex + removedLength, buffer.Length() - (startIndex + removedLength));
 			// When the lengths match, run starts stay valid and the array is passed on unchanged.
 			if (runs != null && insertedLength != removedLength)
 			{
 				int index;
 				for (index = 0; index < runs.Length; index++)
 				{
-					if (runs[index].method_2() >= startIndex)
+					if (runs[index].Position() >= startIndex)
 					{
 						break;
 					}
@@ -116,25 +116,25 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 						CharBuffer.TextRun run = runs[index];
 						// Runs starting inside the replaced span keep their start if still within
 						// the new text; the first run of a text that was empty is kept as well.
-						if (run.method_2() < startIndex + removedLength || (index == 0 & wasEmpty))
+						if (run.Position() < startIndex + removedLength || (index == 0 & wasEmpty))
 						{
-							if (run.method_2() < removedLength + insertedLength)
+							if (run.Position() < removedLength + insertedLength)
 							{
-								newRuns[count++] = new CharBuffer.TextRun(run.method_2(), run.method_0());
-								run.method_0().method_17();
+								newRuns[count++] = new CharBuffer.TextRun(run.Position(), run.Font());
+								run.Font().method_17();
 							}
 						}
 						else
 						{
 							// Runs after the replaced span shift by the length change; for example
 							// replacing 3 characters with 5 moves a run at 10 to 12.
-							int shiftedStart = run.method_2() - (removedLength - insertedLength);
-							newRuns[count++] = new CharBuffer.TextRun(shiftedStart, run.method_0());
-							run.method_0().method_17();
+							int shiftedStart = run.Position() - (removedLength - insertedLength);
+							newRuns[count++] = new CharBuffer.TextRun(shiftedStart, run.Font());
+							run.Font().method_17();
 						}
 						// Each copied run took its own reference above, so the reference held by
 						// the old run is released here.
-						run.method_0().method_21();
+						run.Font().method_21();
 					}
 					runs = newRuns;
 				}
@@ -176,21 +176,21 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		bool loaded = false;
 		if (runs != null)
 		{
-			int startIndex = System.Math.Min(buffer.method_15(), start);
-			int rangeLength = System.Math.Min(buffer.method_15() - startIndex, length);
+			int startIndex = System.Math.Min(buffer.Length(), start);
+			int rangeLength = System.Math.Min(buffer.Length() - startIndex, length);
 			for (int index = 0; index < runs.Length; index++)
 			{
 				// Stop once a run begins at or after the range end, but only after one run has
 				// been loaded, so an empty range still reports the format in effect at its start.
-				if (startIndex + rangeLength <= runs[index].method_2() && loaded)
+				if (startIndex + rangeLength <= runs[index].Position() && loaded)
 				{
 					break;
 				}
 				// A run counts only if the next run starts after the range start, i.e. it covers
 				// some character in the range; earlier runs are skipped.
-				if (index + 1 == runs.Length || startIndex < runs[index + 1].method_2())
+				if (index + 1 == runs.Length || startIndex < runs[index + 1].Position())
 				{
-					CellFormat format = runs[index].method_0();
+					CellFormat format = runs[index].Font();
 					if (loaded)
 					{
 						// Each further run overlapping the range clears the Defined flag of every
@@ -248,14 +248,14 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			}
 			// The end is clamped to the text length so runs are never created past the last
 			// character.
-			if (end > buffer.method_15())
+			if (end > buffer.Length())
 			{
-				end = buffer.method_15();
+				end = buffer.Length();
 			}
 			runIndex = 0;
 			while (runIndex < runCount)
 			{
-				if (runs[runIndex].method_2() > position)
+				if (runs[runIndex].Position() > position)
 				{
 					// Landing between runs backs up one, so the cursor sits on the run that covers
 					// position.
@@ -265,8 +265,8 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					}
 					return;
 				}
-				currentFormat = runs[runIndex].method_0();
-				if (runs[runIndex].method_2() == position)
+				currentFormat = runs[runIndex].Font();
+				if (runs[runIndex].Position() == position)
 				{
 					return;
 				}
@@ -290,15 +290,15 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					CharBuffer.TextRun run = changedRuns[index];
 					// Adjacent runs sharing one format object are merged, except two runs both
 					// starting at the text end, which are kept.
-					bool emptyAtEnd = run.method_2() == changedRuns[last].method_2() && run.method_2() == buffer.method_15();
-					if (!object.ReferenceEquals(run.method_0(), changedRuns[last].method_0()) | emptyAtEnd)
+					bool emptyAtEnd = run.Position() == changedRuns[last].Position() && run.Position() == buffer.Length();
+					if (!object.ReferenceEquals(run.Font(), changedRuns[last].Font()) | emptyAtEnd)
 					{
 						changedRuns[last = last + 1] = run;
 					}
 					else
 					{
 						// A merged-away run's reference to its format is released.
-						run.method_0().method_21();
+						run.Font().method_21();
 					}
 				}
 				int count = last + 1;
@@ -323,24 +323,24 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					if (runCount == 0)
 					{
-						if (end < buffer.method_15())
+						if (end < buffer.Length())
 						{
 							runCount = 1;
 							CharBuffer.TextRun[] single = new CharBuffer.TextRun[1];
 							changedRuns = single;
 							runs = single;
-							runs[0].method_5(end, currentFormat);
+							runs[0].Set(end, currentFormat);
 							currentFormat.method_17();
 						}
 						pendingFormat = null;
 						return;
 					}
-					if (runs[0].method_2() > end)
+					if (runs[0].Position() > end)
 					{
 						changedRuns = new CharBuffer.TextRun[runCount + 1];
 						ArrayUtil.smethod_9(runs, 0, changedRuns, 1, runCount);
 						runs = changedRuns;
-						runs[0].method_5(end, currentFormat);
+						runs[0].Set(end, currentFormat);
 						currentFormat.method_17();
 						runCount++;
 						pendingFormat = null;
@@ -348,7 +348,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					}
 					// When the first run begins at 0 the normal path below replaces it; otherwise
 					// nothing more is done here.
-					if (runs[0].method_2() != 0)
+					if (runs[0].Position() != 0)
 					{
 						pendingFormat = null;
 						return;
@@ -361,25 +361,25 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					// The cursor run began before position, so a new run must begin at position,
 					// reusing the next run if it already has the new format.
-					if (runs[runIndex].method_2() < position)
+					if (runs[runIndex].Position() < position)
 					{
 						runIndex++;
-						if (runIndex < runCount && object.ReferenceEquals(runs[runIndex].method_0(), pendingFormat))
+						if (runIndex < runCount && object.ReferenceEquals(runs[runIndex].Font(), pendingFormat))
 						{
-							runs[runIndex].method_3(position);
+							runs[runIndex].SetPosition(position);
 						}
 						else
 						{
 							// splitAfter adds a run restoring the old format at end when the range
 							// stops before the next run begins.
-							int splitAfter = (end < runs[runIndex].method_2()) ? 1 : 0;
+							int splitAfter = (end < runs[runIndex].Position()) ? 1 : 0;
 							changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
 							ArrayUtil.smethod_8(runs, changedRuns, runIndex);
-							changedRuns[runIndex].method_5(position, pendingFormat);
+							changedRuns[runIndex].Set(position, pendingFormat);
 							pendingFormat.method_17();
 							if (splitAfter != 0)
 							{
-								changedRuns[runIndex + 1].method_5(end, currentFormat);
+								changedRuns[runIndex + 1].Set(end, currentFormat);
 								currentFormat.method_17();
 							}
 							if (runIndex < runCount)
@@ -390,21 +390,21 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 							runs = changedRuns;
 						}
 					}
-					else if (runs[runIndex].method_2() > position)
+					else if (runs[runIndex].Position() > position)
 					{
-						int splitAfter = (end < runs[runIndex].method_2()) ? 1 : 0;
-						if (object.ReferenceEquals(runs[0].method_0(), pendingFormat) && splitAfter == 0)
+						int splitAfter = (end < runs[runIndex].Position()) ? 1 : 0;
+						if (object.ReferenceEquals(runs[0].Font(), pendingFormat) && splitAfter == 0)
 						{
-							runs[0].method_3(position);
+							runs[0].SetPosition(position);
 						}
 						else
 						{
 							changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
-							changedRuns[0].method_5(position, pendingFormat);
+							changedRuns[0].Set(position, pendingFormat);
 							pendingFormat.method_17();
 							if (splitAfter != 0)
 							{
-								changedRuns[1].method_5(end, currentFormat);
+								changedRuns[1].Set(end, currentFormat);
 								currentFormat.method_17();
 							}
 							ArrayUtil.smethod_9(runs, 0, changedRuns, 1 + splitAfter, runCount);
@@ -415,18 +415,18 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				}
 				if (runIndex == runCount)
 				{
-					int splitAfter = (end < buffer.method_15()) ? 1 : 0;
+					int splitAfter = (end < buffer.Length()) ? 1 : 0;
 					changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
 					if (runs != null)
 					{
 						ArrayUtil.smethod_8(runs, changedRuns, runCount);
 					}
 					runs = changedRuns;
-					runs[runCount].method_5(position, pendingFormat);
+					runs[runCount].Set(position, pendingFormat);
 					pendingFormat.method_17();
 					if (splitAfter != 0)
 					{
-						runs[runCount + 1].method_5(end, currentFormat);
+						runs[runCount + 1].Set(end, currentFormat);
 						currentFormat.method_17();
 					}
 					runCount = runCount + 1 + splitAfter;
@@ -436,20 +436,20 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					// When the range ends inside this run, the run is duplicated and the copy
 					// moved to start at end, so characters after the range keep the old format.
-					if (runIndex + 1 < runCount && runs[runIndex + 1].method_2() > end || runIndex + 1 == runCount && end < buffer.method_15())
+					if (runIndex + 1 < runCount && runs[runIndex + 1].Position() > end || runIndex + 1 == runCount && end < buffer.Length())
 					{
 						changedRuns = new CharBuffer.TextRun[runCount + 1];
 						ArrayUtil.smethod_8(runs, changedRuns, runIndex + 1);
 						ArrayUtil.smethod_9(runs, runIndex, changedRuns, runIndex + 1, runCount - runIndex);
 						runs = changedRuns;
-						runs[runIndex + 1].method_3(end);
-						runs[runIndex + 1].method_0().method_17();
+						runs[runIndex + 1].SetPosition(end);
+						runs[runIndex + 1].Font().method_17();
 						runCount++;
 					}
 					// The run takes a reference to the new format before dropping its old one.
 					pendingFormat.method_17();
-					runs[runIndex].method_0().method_21();
-					runs[runIndex].method_1(pendingFormat);
+					runs[runIndex].Font().method_21();
+					runs[runIndex].SetFont(pendingFormat);
 				}
 			}
 			pendingFormat = null;
@@ -469,10 +469,10 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		{
 			if (++runIndex < runCount)
 			{
-				position = runs[runIndex].method_2();
+				position = runs[runIndex].Position();
 				if (position < end)
 				{
-					currentFormat = runs[runIndex].method_0();
+					currentFormat = runs[runIndex].Font();
 					return;
 				}
 			}

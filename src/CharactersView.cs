@@ -23,8 +23,8 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			// Bit 8 of const_22 is set on every shape. Each shape is then notified with const_2.
-			ShapeHelpers.ApplyFillSetting(this.GetShapes(), PropertyBag.LinePropertyId.const_22, 8u, value, MarkerStyle2.const_2);
+			// Bit 8 of const_22 is set on every shape. Each shape is then notified with Text.
+			ShapeHelpers.ApplyFillSetting(this.GetShapes(), PropertyBag.LinePropertyId.const_22, 8u, value, MarkerStyle2.Text);
 		}
 	}
 
@@ -57,7 +57,7 @@ internal class CharactersView : ITextFrame
 			{
 				DrawingTypes.ShapeImpl shapeImpl = @interface[i];
 				shapeImpl.Properties.method_6(value);
-				shapeImpl.imethod_0(MarkerStyle2.const_2);
+				shapeImpl.imethod_0(MarkerStyle2.Text);
 			}
 		}
 	}
@@ -92,7 +92,7 @@ internal class CharactersView : ITextFrame
 	private void SetMargin(PropertyBag.LinePropertyId id, double value)
 	{
 		this.Validate();
-		ShapeHelpers.ApplyRemoval(this.GetShapes(), id, PropertyBag.smethod_8(value), MarkerStyle2.const_2);
+		ShapeHelpers.ApplyRemoval(this.GetShapes(), id, PropertyBag.smethod_8(value), MarkerStyle2.Text);
 	}
 
 	private bool IsMarginDefined(PropertyBag.LinePropertyId id)

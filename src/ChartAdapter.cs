@@ -111,7 +111,7 @@ internal class ChartAdapter : IPrintable, IChart
             // Volume stock types are stored as two groups. A ColumnClustered group on axis group 0
             // holds the first series, and a StockOHLC or StockHLC group on axis group 1 holds the
             // rest. ChartLayout's constructor maps a two-group chart (first group of
-            // ChartKind.const_4, second a stock type) back to StockVOHLC or StockVHLC.
+            // ChartKind.Column, second a stock type) back to StockVOHLC or StockVHLC.
             if (value == SpreadsheetGear.Charts.ChartType.StockVHLC || value == SpreadsheetGear.Charts.ChartType.StockVOHLC)
             {
                 SpreadsheetGear.Charts.ChartType chartType1 = SpreadsheetGear.Charts.ChartType.ColumnClustered;
@@ -217,16 +217,16 @@ internal class ChartAdapter : IPrintable, IChart
 
             int minElevation;
             bool updateGroup = false;
-            // const_10 allows elevations from 0 to 90; every other kind allows -90 to 90. const_13
+            // Pie3D allows elevations from 0 to 90; every other kind allows -90 to 90. Surface
             // also reflags the first group after the change.
             switch (GetChartKind())
             {
-                case ChartKind.const_13:
+                case ChartKind.Surface:
                     minElevation = -90;
                     updateGroup = true;
                     break;
 
-                case ChartKind.const_10:
+                case ChartKind.Pie3D:
                     minElevation = 0;
                     break;
 
@@ -441,13 +441,13 @@ internal class ChartAdapter : IPrintable, IChart
 
             if (HasSingleChartGroup())
             {
-                // For single-group charts of kinds const_6, const_9 and const_10, the angle is the
+                // For single-group charts of kinds Doughnut, Pie and Pie3D, the angle is the
                 // first group's FirstSliceAngle, not the 3-D rotation.
                 switch (GetChartKind())
                 {
-                    case ChartKind.const_6:
-                    case ChartKind.const_9:
-                    case ChartKind.const_10:
+                    case ChartKind.Doughnut:
+                    case ChartKind.Pie:
+                    case ChartKind.Pie3D:
                         return GetFirstChartGroup().FirstSliceAngle;
                 }
             }
@@ -462,13 +462,13 @@ internal class ChartAdapter : IPrintable, IChart
             bool updateGroup = false;
             switch (GetChartKind())
             {
-                case ChartKind.const_13:
+                case ChartKind.Surface:
                     updateGroup = true;
                     break;
 
-                // const_10 stores the angle on the group and skips the 0 to 360 check, view3D and
+                // Pie3D stores the angle on the group and skips the 0 to 360 check, view3D and
                 // MarkDirty here.
-                case ChartKind.const_10:
+                case ChartKind.Pie3D:
                     GetFirstChartGroup().FirstSliceAngle = value;
                     angleUpdated = true;
                     break;
@@ -1258,7 +1258,7 @@ internal class ChartAdapter : IPrintable, IChart
 
             return context.struct2_0.method_10();
         }
-        return CharBuffer.struct98_0;
+        return CharBuffer.Empty;
     }
 
     internal void ReadRangeFormula(FormulaNodes.ResultSink value, NumberFormat2 format, ref CharBuffer result)
@@ -1268,7 +1268,7 @@ internal class ChartAdapter : IPrintable, IChart
             WorkbookContext context = GetCalcContext();
             format.FormatValue(GetWorkbookSettings(), value, ref context.struct2_0, 10, true);
 
-            result.method_31(ref context.struct2_0.struct98_0);
+            result.Append(ref context.struct2_0.struct98_0);
         }
     }
 
@@ -1281,7 +1281,7 @@ internal class ChartAdapter : IPrintable, IChart
             WorkbookContext context = GetCalcContext();
             format.FormatValue(GetWorkbookSettings(), value, ref context.struct2_0, 10, true);
 
-            result.method_31(ref context.struct2_0.struct98_0);
+            result.Append(ref context.struct2_0.struct98_0);
 
             if (context.struct2_0.method_6())
                 color = context.struct2_0.method_0();
@@ -1303,7 +1303,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         engine.Context.struct84_0.method_143();
 
-        result.method_31(ref context.struct2_0.struct98_0);
+        result.Append(ref context.struct2_0.struct98_0);
     }
 
     internal NumberFormat2 GetAxisFormula()
@@ -2721,7 +2721,7 @@ internal class ChartAdapter : IPrintable, IChart
     {
         // The length is written as one byte, so the text is cut to 255 characters; 300 characters
         // write 255.
-        int length = Math.Min(text.method_15(), 255);
+        int length = Math.Min(text.Length(), 255);
         writer.WriteByte(length);
         writer.WriteByte(1);
         writer.WriteCellValues(ref text, length, 1);
@@ -3235,7 +3235,7 @@ internal class ChartAdapter : IPrintable, IChart
                     chartType = SpreadsheetGear.Charts.ChartType.Combination;
 
                     // column group followed by a stock group ...
-                    if (count == 2 && chartKind == ChartKind.const_4)
+                    if (count == 2 && chartKind == ChartKind.Column)
                     {
                         switch (groupType)
                         {
@@ -3252,12 +3252,12 @@ internal class ChartAdapter : IPrintable, IChart
                 // A single group of any listed kind turns the data table off for the whole chart.
                 switch (groupKind)
                 {
-                    case ChartKind.const_6:
-                    case ChartKind.const_9:
-                    case ChartKind.const_10:
-                    case ChartKind.const_11:
-                    case ChartKind.const_12:
-                    case ChartKind.const_13:
+                    case ChartKind.Doughnut:
+                    case ChartKind.Pie:
+                    case ChartKind.Pie3D:
+                    case ChartKind.Radar:
+                    case ChartKind.Scatter:
+                    case ChartKind.Surface:
                         supportsDataTable = false;
                         break;
                 }
@@ -3368,8 +3368,8 @@ internal class ChartAdapter : IPrintable, IChart
                 }
                 switch (group.GetChartTypeKind())
                 {
-                    case ChartKind.const_3:
-                    case ChartKind.const_5:
+                    case ChartKind.Bar3D:
+                    case ChartKind.Column3D:
                         hasCategoryAxis = true;
                         supportsGridlines = true;
                         supportsTickMarks = true;
@@ -3379,10 +3379,10 @@ internal class ChartAdapter : IPrintable, IChart
                         supportsAxisTitles = true;
                         break;
 
-                    case ChartKind.const_0:
-                    case ChartKind.const_2:
-                    case ChartKind.const_4:
-                    case ChartKind.const_7:
+                    case ChartKind.Area:
+                    case ChartKind.Bar:
+                    case ChartKind.Column:
+                    case ChartKind.Line:
                         hasCategoryAxis = true;
                         supportsDropLines = true;
                         supportsGridlines = true;
@@ -3391,8 +3391,8 @@ internal class ChartAdapter : IPrintable, IChart
                         supportsAxisTitles = true;
                         break;
 
-                    case ChartKind.const_1:
-                    case ChartKind.const_8:
+                    case ChartKind.Area3D:
+                    case ChartKind.Line3D:
                         hasCategoryAxis = true;
                         supportsDropLines = true;
                         supportsGridlines = true;
@@ -3403,21 +3403,21 @@ internal class ChartAdapter : IPrintable, IChart
                         supportsAxisTitles = true;
                         break;
 
-                    case ChartKind.const_11:
+                    case ChartKind.Radar:
                         hasRadarAxis = true;
                         hasValueAxis = true;
                         isRadar = true;
                         tier = Tier.Two;
                         break;
 
-                    case ChartKind.const_12:
+                    case ChartKind.Scatter:
                         hasCategoryAxis = true;
                         supportsTickMarks = true;
                         hasValueAxis = true;
                         supportsAxisTitles = true;
                         break;
 
-                    case ChartKind.const_13:
+                    case ChartKind.Surface:
                         hasCategoryAxis = true;
                         supportsDropLines = true;
                         supportsTickMarks = true;
@@ -3867,7 +3867,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void SelectDefault()
         {
-            Select(ChartElementKind.const_3);
+            Select(ChartElementKind.ChartArea);
         }
 
         internal void Select(ChartElementKind kind)
@@ -3924,7 +3924,7 @@ internal class ChartAdapter : IPrintable, IChart
         void ChartFormat.IChartLinesSource.GetLineColorState(out Color color, out LineDashStyle2 dashStyle, out Compare2 weight)
         {
             color = SystemColors.WindowText;
-            dashStyle = LineDashStyle2.Automatic2;
+            dashStyle = LineDashStyle2.Solid;
             weight = Compare2.Less;
         }
 
@@ -3939,9 +3939,9 @@ internal class ChartAdapter : IPrintable, IChart
             color = new ColorValue((ColorValue.LineFormatType)1);
 
             if (GetKind() == Balance.Debit)
-                dashStyle = LineDashStyle2.Automatic2;
+                dashStyle = LineDashStyle2.Solid;
             else
-                dashStyle = LineDashStyle2.const_5;
+                dashStyle = LineDashStyle2.None;
 
             weight = 0.75f;
         }
@@ -4044,7 +4044,7 @@ internal class ChartAdapter : IPrintable, IChart
 
     /// <summary>
     /// 3-D view settings. Flag bits: Underline is auto scaling, Italic is clustered, Bold is
-    /// perspective. Strike is set by Reset, and by WriteBinary for families other than const_4.
+    /// perspective. Strike is set by Reset, and by WriteBinary for families other than Pie.
     /// </summary>
     internal class View3D
     {
@@ -4229,7 +4229,7 @@ internal class ChartAdapter : IPrintable, IChart
             int rotY;
             ChartContext group = chart.GetFirstChartGroup();
             ChartFamily family = group.GetSeriesKind();
-            if (family == ChartFamily.const_4)
+            if (family == ChartFamily.Pie)
                 rotY = group.GetFirstSliceAngle();
             else
                 rotY = rotation;
@@ -4265,14 +4265,14 @@ internal class ChartAdapter : IPrintable, IChart
             // perspective 30. Every family other than const_4 turns auto scaling off.
             switch (group.GetSeriesKind())
             {
-                case ChartFamily.const_4:
+                case ChartFamily.Pie:
                     if (heightPercent == 100)
                         SetAutoScaling(true);
                     SetPerspectiveFlag(true);
                     perspective = 0;
                     group.SetFirstSliceAngle(rotation);
                     break;
-                case ChartFamily.const_1:
+                case ChartFamily.Bar:
                     if (group.IsHorizontalBar())
                     {
                         SetPerspectiveFlag(false);
@@ -4312,14 +4312,14 @@ internal class ChartAdapter : IPrintable, IChart
 
             switch (group.GetSeriesKind())
             {
-                case ChartFamily.const_4:
+                case ChartFamily.Pie:
                     rotY = (short)group.GetFirstSliceAngle();
                     usePerspective = false;
                     notPieChart = false;
                     autoScaling = false;
                     break;
 
-                case ChartFamily.const_1:
+                case ChartFamily.Bar:
                     if (group.IsHorizontalBar())
                     {
                         usePerspective = false;

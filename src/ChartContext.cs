@@ -1928,7 +1928,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         ChartAdapter chart = GetChartModel();
         ChartElementType element = ParseChartElement(A_0.GetLocalName());
         SeriesFlags flags = GetChartAttributes(element);
-        SeriesKind seriesKind = GetAxisKind(element);
+        SeriesChartGroup seriesKind = GetAxisKind(element);
         ChartFamily chartFamily = GetChartFamily(element);
         SetChartFamily(chartFamily);
         ChartBuilder2 builder = A_0.RootPackage();
@@ -2419,7 +2419,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         ChartAdapter chart = GetChartModel();
         ChartElementType element = GetChartKindFromModel();
         SeriesFlags flags = GetChartAttributes(element);
-        SeriesKind seriesKind = GetAxisKind(element);
+        SeriesChartGroup seriesKind = GetAxisKind(element);
         string elementName = GetChartElementName(element);
         bool is3D = chart.Is3D();
         bool isOfPie = (flags & SeriesFlags.OfPie) != 0;
@@ -2535,7 +2535,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         {
             dropLines.WriteTo(A_0, "dropLines");
         }
-        if ((flags & SeriesFlags.HiLowLines) != 0 && hiLoLines != null)
+        if ((flags & SeriesFlags.HiLoLines) != 0 && hiLoLines != null)
         {
             hiLoLines.WriteTo(A_0, "hiLowLines");
         }
@@ -2740,7 +2740,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 flags |= SeriesFlags.DataLabels | SeriesFlags.FirstSliceAngle | SeriesFlags.HoleSize | SeriesFlags.VaryColors;
                 break;
             case ChartElementType.LineChart:
-                flags |= SeriesFlags.AxisIds | SeriesFlags.DataLabels | SeriesFlags.DropLines | SeriesFlags.Grouping | SeriesFlags.HiLowLines | SeriesFlags.Marker | SeriesFlags.Smooth | SeriesFlags.UpDownBars | SeriesFlags.VaryColors;
+                flags |= SeriesFlags.AxisIds | SeriesFlags.DataLabels | SeriesFlags.DropLines | SeriesFlags.Grouping | SeriesFlags.HiLoLines | SeriesFlags.Marker | SeriesFlags.Smooth | SeriesFlags.UpDownBars | SeriesFlags.VaryColors;
                 break;
             case ChartElementType.Line3DChart:
                 flags |= SeriesFlags.AxisIds | SeriesFlags.DataLabels | SeriesFlags.DropLines | SeriesFlags.GapDepth | SeriesFlags.Grouping | SeriesFlags.VaryColors;
@@ -2761,7 +2761,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 flags |= SeriesFlags.AxisIds | SeriesFlags.DataLabels | SeriesFlags.ScatterStyle | SeriesFlags.VaryColors;
                 break;
             case ChartElementType.StockChart:
-                flags |= SeriesFlags.AxisIds | SeriesFlags.DataLabels | SeriesFlags.DropLines | SeriesFlags.HiLowLines | SeriesFlags.UpDownBars;
+                flags |= SeriesFlags.AxisIds | SeriesFlags.DataLabels | SeriesFlags.DropLines | SeriesFlags.HiLoLines | SeriesFlags.UpDownBars;
                 break;
             case ChartElementType.SurfaceChart:
                 flags |= SeriesFlags.AxisIds | SeriesFlags.BandFormats | SeriesFlags.Wireframe;
@@ -2967,45 +2967,45 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         return name;
     }
 
-    internal SeriesKind GetAxisKind(ChartElementType A_0)
+    internal SeriesChartGroup GetAxisKind(ChartElementType A_0)
     {
-        SeriesKind kind;
+        SeriesChartGroup kind;
         switch (A_0)
         {
             default:
-                kind = SeriesKind.Bar;
+                kind = SeriesChartGroup.Bar;
                 break;
             case ChartElementType.AreaChart:
             case ChartElementType.Area3DChart:
-                kind = SeriesKind.Area;
+                kind = SeriesChartGroup.Area;
                 break;
             case ChartElementType.BarChart:
             case ChartElementType.Bar3DChart:
-                kind = SeriesKind.Bar;
+                kind = SeriesChartGroup.Bar;
                 break;
             case ChartElementType.BubbleChart:
-                kind = SeriesKind.Bubble;
+                kind = SeriesChartGroup.Bubble;
                 break;
             case ChartElementType.DoughnutChart:
             case ChartElementType.OfPieChart:
             case ChartElementType.PieChart:
             case ChartElementType.Pie3DChart:
-                kind = SeriesKind.Pie;
+                kind = SeriesChartGroup.Pie;
                 break;
             case ChartElementType.RadarChart:
-                kind = SeriesKind.Radar;
+                kind = SeriesChartGroup.Radar;
                 break;
             case ChartElementType.ScatterChart:
-                kind = SeriesKind.Scatter;
+                kind = SeriesChartGroup.Scatter;
                 break;
             case ChartElementType.LineChart:
             case ChartElementType.Line3DChart:
             case ChartElementType.StockChart:
-                kind = SeriesKind.Line;
+                kind = SeriesChartGroup.Line;
                 break;
             case ChartElementType.SurfaceChart:
             case ChartElementType.Surface3DChart:
-                kind = SeriesKind.Surface;
+                kind = SeriesChartGroup.Surface;
                 break;
         }
         return kind;
@@ -4781,7 +4781,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             }
         }
 
-        internal void WriteSeries(ElementWriter2 A_0, ChartContext A_1, SeriesKind A_2)
+        internal void WriteSeries(ElementWriter2 A_0, ChartContext A_1, SeriesChartGroup A_2)
         {
             List<ChartRecords> series = GetSeriesList();
             for (int count = series.Count, i = 0; i < count; i++)
@@ -4860,7 +4860,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         void ChartFormat.IChartLinesSource.GetLineColorState(out SpreadsheetGear.Color A_0, out LineDashStyle2 A_1, out Compare2 A_2)
         {
             A_0 = SpreadsheetGear.SystemColors.WindowText;
-            A_1 = LineDashStyle2.Automatic2;
+            A_1 = LineDashStyle2.Solid;
             A_2 = Compare2.Less;
         }
 
@@ -4880,7 +4880,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         void ChartFormat.IChartLinesSource.GetLineWeightState(out ColorValue A_0, out LineDashStyle2 A_1, out float A_2)
         {
             A_0 = new ColorValue(ColorValue.LineFormatType.WindowText);
-            A_1 = LineDashStyle2.Automatic2;
+            A_1 = LineDashStyle2.Solid;
             A_2 = 0.75f;
         }
 

@@ -51,13 +51,13 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 	void ChartFormat.IChartLinesSource.imethod_4(out SpreadsheetGear.Color a_0, out LineDashStyle2 a_1, out Compare2 a_2)
 	{
 		a_0 = SpreadsheetGear.SystemColors.WindowText;
-		a_1 = LineDashStyle2.const_0;
+		a_1 = LineDashStyle2.Solid;
 		a_2 = Compare2.Less;
 	}
 
 	void ChartFormat.IChartLinesSource.imethod_5(out ColorValue a_0, out Flag a_1)
 	{
-		a_0 = new ColorValue(ColorValue.LineFormatType.const_0);
+		a_0 = new ColorValue(ColorValue.LineFormatType.Window);
 		Phase @enum = this.Kind();
 		switch (@enum)
 		{
@@ -92,19 +92,19 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 
 	void ChartFormat.IChartLinesSource.imethod_6(out ColorValue a_0, out LineDashStyle2 a_1, out float a_2)
 	{
-		a_0 = new ColorValue(ColorValue.LineFormatType.const_1);
+		a_0 = new ColorValue(ColorValue.LineFormatType.WindowText);
 		Phase @enum = this.Kind();
 		switch (@enum)
 		{
 		case Phase.Idle:
 		case Phase.Run:
 		default:
-			a_1 = LineDashStyle2.const_0;
+			a_1 = LineDashStyle2.Solid;
 			break;
 		case Phase.Start:
 		case Phase.Pause:
 		case Phase.Stop:
-			a_1 = LineDashStyle2.const_5;
+			a_1 = LineDashStyle2.None;
 			break;
 		}
 		// Default line weight is 0.75 for every kind.

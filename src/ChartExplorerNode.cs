@@ -1307,7 +1307,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 			if(hasDropLines)
 				Nodes.Add(new LineNode.DropLinesNode(GetMainForm(), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForSeries(ChartElementKind.DropLines, series))));
 			if(hasHiLoLines)
-				Nodes.Add(new LineNode.HighLowLinesNode(GetMainForm(), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForSeries(ChartElementKind.HighLowLines, series))));
+				Nodes.Add(new LineNode.HighLowLinesNode(GetMainForm(), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForSeries(ChartElementKind.HiLoLines, series))));
 			if(hasSeriesLines)
 			{
 				Nodes.Add(new FormattedAreaNode.UpBarsNode(GetMainForm(), new FillFormatCommands.FillFormatTarget.FillFormatAdapter(GetMainForm().GetContext(), ChartElementSelector.ForSeries(ChartElementKind.UpBars, series)), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForSeries(ChartElementKind.UpBars, series))));
@@ -1498,11 +1498,11 @@ internal abstract class ChartExplorerNode : ExplorerNode
 			{
 				case SpreadsheetGear.Charts.ErrorBarDirection.X:
 					text = "X Error Bars";
-					elementKind = ChartElementKind.ErrorBarsX;
+					elementKind = ChartElementKind.XErrorBars;
 					break;
 				default:
 					text = "Y Error Bars";
-					elementKind = ChartElementKind.ErrorBarsY;
+					elementKind = ChartElementKind.YErrorBars;
 					break;
 			}
 

@@ -59,17 +59,17 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	}
 
 	/// <summary>
-	/// Const_1 is the line and const_0 the fill. Making the part custom before notifying keeps a
+	/// Line is the line and Fill the fill. Making the part custom before notifying keeps a
 	/// pending default from replacing the edited values.
 	/// </summary>
 	void IWorkbookContext.imethod_0(MarkerStyle2 kind)
 	{
 		switch (kind)
 		{
-		case MarkerStyle2.const_1:
+		case MarkerStyle2.Line:
 			SetLineOverride(false);
 			break;
-		case MarkerStyle2.const_0:
+		case MarkerStyle2.Fill:
 			SetFillOverride(false);
 			break;
 		}
@@ -176,7 +176,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	{
 		EnsureWorksheet();
 		SetFillOverride(value);
-		NotifyChanged(MarkerStyle2.const_0);
+		NotifyChanged(MarkerStyle2.Fill);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -207,7 +207,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	{
 		EnsureWorksheet();
 		SetLineOverride(value);
-		NotifyChanged(MarkerStyle2.const_1);
+		NotifyChanged(MarkerStyle2.Line);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -496,7 +496,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		RezalvoTece();
 		SpreadsheetGear.Color color = SpreadsheetGear.SystemColors.WindowText;
 		int colorIndex = 77;
-		LineDashStyle2 style = LineDashStyle2.Automatic2;
+		LineDashStyle2 style = LineDashStyle2.Solid;
 		Compare2 weight = Compare2.Less;
 		method_59(ref color, ref colorIndex, ref style, ref weight);
 		int argb = color.ToArgb();
@@ -772,7 +772,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	private void NotifyChanged(MarkerStyle2 kind)
 	{
 		source.SetChangeKind(kind);
-		if (kind == MarkerStyle2.const_0 || kind == MarkerStyle2.const_1)
+		if (kind == MarkerStyle2.Fill || kind == MarkerStyle2.Line)
 		{
 			GetAdapter().MarkDirty(CellEventKind.const_8, EffectFlags.NoneEffect);
 		}
@@ -845,7 +845,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				float width;
 				source.GetLineWeightState(out colorValue, out style, out width);
 				LineFormat2 line = method_17();
-				if (style == LineDashStyle2.Automatic2)
+				if (style == LineDashStyle2.Solid)
 				{
 					line.method_18(SpreadsheetGear.Shapes.LineDashStyle.Solid, width, colorValue);
 				}
@@ -982,7 +982,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			{
 				GetItem(index).SetFillOverride(value);
 			}
-			NotifyChanged(MarkerStyle2.const_0);
+			NotifyChanged(MarkerStyle2.Fill);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1014,7 +1014,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			{
 				GetItem(index).SetLineOverride(value);
 			}
-			NotifyChanged(MarkerStyle2.const_1);
+			NotifyChanged(MarkerStyle2.Line);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1071,7 +1071,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		private void NotifyChanged(MarkerStyle2 kind)
 		{
 			source.ChangeState(kind, scale);
-			if (kind == MarkerStyle2.const_0 || kind == MarkerStyle2.const_1)
+			if (kind == MarkerStyle2.Fill || kind == MarkerStyle2.Line)
 			{
 				GetAdapter().MarkDirty(CellEventKind.const_8, EffectFlags.NoneEffect);
 			}

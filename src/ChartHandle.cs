@@ -59,9 +59,9 @@ internal abstract class ChartHandle : ThresholdDragTool
         }
         if (this.IsEditableText())
         {
-            return CursorKind.const_4;
+            return CursorKind.Text;
         }
-        return CursorKind.const_1;
+        return CursorKind.Move;
     }
 
     internal override bool CanHandle(SlotLayout slot)

@@ -1022,18 +1022,18 @@ internal class ChartLayout
 						{
 							switch (element.GetSeriesKind())
 							{
-							case ChartFamily.const_7:
+							case ChartFamily.Surface:
 								continue;
-							case ChartFamily.const_0:
+							case ChartFamily.Area:
 								byPoints = false;
 								continue;
-							case ChartFamily.const_4:
+							case ChartFamily.Pie:
 								byPoints = !hasSeveralLayouts;
 								continue;
-							case ChartFamily.const_1:
-							case ChartFamily.const_3:
-							case ChartFamily.const_5:
-							case ChartFamily.const_6:
+							case ChartFamily.Bar:
+							case ChartFamily.Line:
+							case ChartFamily.Radar:
+							case ChartFamily.Scatter:
 								byPoints = false;
 								if (!hasSeveralLayouts && !element.IsFilled())
 								{
@@ -1086,9 +1086,9 @@ internal class ChartLayout
 								bool reverse = false;
 								switch (element.GetSeriesKind())
 								{
-								case ChartFamily.const_0:
-								case ChartFamily.const_1:
-								case ChartFamily.const_3:
+								case ChartFamily.Area:
+								case ChartFamily.Bar:
+								case ChartFamily.Line:
 									if (element.IsHorizontalBar())
 									{
 										reverse = (!element.IsStackedAny() && !element.GetCategoryAxis().vmethod_0().vmethod_31());
@@ -1840,7 +1840,7 @@ internal class ChartLayout
 				SpreadsheetGear.Charts.TrendlineType type = this.GetEffectiveType();
 				ChartAdapter chart = this.GetChart();
 				CharBuffer buffer = chart.GetCalcContext().struct98_2;
-				buffer.method_16(0);
+				buffer.SetLength(0);
 				NumberFormat2 format = label.GetFormatting().Range();
 				if (format == null)
 				{
@@ -1853,7 +1853,7 @@ internal class ChartLayout
 					bool hasSlope = this.slope != 0.0;
 					bool hasIntercept = this.intercept != 0.0;
 					bool negativeIntercept = this.intercept < 0.0;
-					buffer.method_35("y = ");
+					buffer.Append("y = ");
 					switch (type)
 					{
 					case SpreadsheetGear.Charts.TrendlineType.Linear:
@@ -1863,20 +1863,20 @@ internal class ChartLayout
 							{
 								this.AppendNumber(this.slope, format, ref buffer);
 							}
-							buffer.method_35("x");
+							buffer.Append("x");
 						}
 						if (hasIntercept)
 						{
 							if (negativeIntercept)
 							{
-								buffer.method_35(" - ");
+								buffer.Append(" - ");
 								this.AppendNumber(System.Math.Abs(this.intercept), format, ref buffer);
 							}
 							else
 							{
 								if (hasSlope)
 								{
-									buffer.method_35(" + ");
+									buffer.Append(" + ");
 								}
 								this.AppendNumber(this.intercept, format, ref buffer);
 							}
@@ -1899,12 +1899,12 @@ internal class ChartLayout
 									{
 										if (isNegative)
 										{
-											buffer.method_35(" - ");
+											buffer.Append(" - ");
 											this.AppendNumber(System.Math.Abs(coefficient), format, ref buffer);
 										}
 										else
 										{
-											buffer.method_35(" + ");
+											buffer.Append(" + ");
 											this.AppendNumber(coefficient, format, ref buffer);
 										}
 									}
@@ -1913,10 +1913,10 @@ internal class ChartLayout
 										this.AppendNumber(coefficient, format, ref buffer);
 									}
 								}
-								buffer.method_35("x");
+								buffer.Append("x");
 								if (exponent > 1.0)
 								{
-									buffer.method_35("^" + exponent);
+									buffer.Append("^" + exponent);
 								}
 								hasTerm = true;
 							}
@@ -1925,14 +1925,14 @@ internal class ChartLayout
 						{
 							if (negativeIntercept)
 							{
-								buffer.method_35(" - ");
+								buffer.Append(" - ");
 								this.AppendNumber(System.Math.Abs(this.intercept), format, ref buffer);
 							}
 							else
 							{
 								if (hasTerm)
 								{
-									buffer.method_35(" + ");
+									buffer.Append(" + ");
 								}
 								this.AppendNumber(this.intercept, format, ref buffer);
 							}
@@ -1949,12 +1949,12 @@ internal class ChartLayout
 						}
 						if (hasSlope)
 						{
-							buffer.method_35("e^");
+							buffer.Append("e^");
 							if (this.slope != 1.0)
 							{
 								this.AppendFormattedNumber(this.slope, format, true, ref buffer);
 							}
-							buffer.method_35("x");
+							buffer.Append("x");
 						}
 						break;
 					case SpreadsheetGear.Charts.TrendlineType.Logarithmic:
@@ -1964,20 +1964,20 @@ internal class ChartLayout
 							{
 								this.AppendFormattedNumber(this.slope, format, true, ref buffer);
 							}
-							buffer.method_35("");
+							buffer.Append("");
 						}
 						if (hasIntercept)
 						{
 							if (negativeIntercept)
 							{
-								buffer.method_35(" - ");
+								buffer.Append(" - ");
 								this.AppendNumber(System.Math.Abs(this.intercept), format, ref buffer);
 							}
 							else
 							{
 								if (hasSlope)
 								{
-									buffer.method_35(" + ");
+									buffer.Append(" + ");
 								}
 								this.AppendNumber(this.intercept, format, ref buffer);
 							}
@@ -1988,10 +1988,10 @@ internal class ChartLayout
 						{
 							this.AppendNumber(this.intercept, format, ref buffer);
 						}
-						buffer.method_35("x");
+						buffer.Append("x");
 						if (hasSlope && this.slope != 1.0)
 						{
-							buffer.method_35("^");
+							buffer.Append("^");
 							this.AppendFormattedNumber(this.slope, format, true, ref buffer);
 						}
 						break;
@@ -2002,9 +2002,9 @@ internal class ChartLayout
 				{
 					if (hasEquation)
 					{
-						buffer.method_35("\r\n");
+						buffer.Append("\r\n");
 					}
-					buffer.method_35("R^2 = ");
+					buffer.Append("R^2 = ");
 					if (this.rSquared != 0.0)
 					{
 						this.AppendFormattedNumber(this.rSquared, format, true, ref buffer);
@@ -2220,18 +2220,18 @@ internal class ChartLayout
 						for (int j = 0; j < degree; j++)
 						{
 							double coefficient = fit.Item(j);
-							if (!MathHelper.smethod_43(ref coefficient))
+							if (!MathHelper.IsFinite(ref coefficient))
 							{
 								coefficient = 0.0;
 							}
 							this.coefficients.method_1(j, coefficient);
 						}
 					}
-					if (!MathHelper.smethod_43(ref this.slope))
+					if (!MathHelper.IsFinite(ref this.slope))
 					{
 						this.slope = 0.0;
 					}
-					if (!MathHelper.smethod_43(ref this.intercept))
+					if (!MathHelper.IsFinite(ref this.intercept))
 					{
 						this.intercept = 0.0;
 					}
@@ -2325,18 +2325,18 @@ internal class ChartLayout
 						{
 							double exponent = (double)(j + 1);
 							double coefficient = this.coefficients.Item(j);
-							y += coefficient * MathHelper.smethod_53(x, exponent);
+							y += coefficient * MathHelper.Power(x, exponent);
 						}
 						break;
 					}
 					case SpreadsheetGear.Charts.TrendlineType.Exponential:
-						y = this.intercept * MathHelper.smethod_53(2.718281828459045, this.slope * x);
+						y = this.intercept * MathHelper.Power(2.718281828459045, this.slope * x);
 						break;
 					case SpreadsheetGear.Charts.TrendlineType.Logarithmic:
-						y = this.slope * MathHelper.smethod_45(x) + this.intercept;
+						y = this.slope * MathHelper.Log(x) + this.intercept;
 						break;
 					case SpreadsheetGear.Charts.TrendlineType.Power:
-						y = this.intercept * MathHelper.smethod_53(x, this.slope);
+						y = this.intercept * MathHelper.Power(x, this.slope);
 						break;
 					}
 					if (target != null)
@@ -2384,7 +2384,7 @@ internal class ChartLayout
 						digits -= (int)System.Math.Floor(magnitude - 3.0);
 					}
 					digits = System.Math.Max(digits, 1);
-					MathHelper.smethod_64(ref value, digits);
+					MathHelper.RoundSignificant(ref value, digits);
 				}
 				this.GetChart().SetSeriesValue(value, format, width, ref buffer);
 			}
@@ -2627,7 +2627,7 @@ internal class ChartLayout
 					{
 						if (intercept > 0.0)
 						{
-							intercept = MathHelper.smethod_45(intercept);
+							intercept = MathHelper.Log(intercept);
 						}
 						else
 						{
@@ -2658,7 +2658,7 @@ internal class ChartLayout
 							}
 							if (term > 0)
 							{
-								x = MathHelper.smethod_53(x, term + 1);
+								x = MathHelper.Power(x, term + 1);
 							}
 							else
 							{
@@ -2668,7 +2668,7 @@ internal class ChartLayout
 									{
 										return false;
 									}
-									x = MathHelper.smethod_45(x);
+									x = MathHelper.Log(x);
 								}
 								if (logY)
 								{
@@ -2676,7 +2676,7 @@ internal class ChartLayout
 									{
 										return false;
 									}
-									y = MathHelper.smethod_45(y);
+									y = MathHelper.Log(y);
 								}
 								if (shiftIntercept)
 								{

@@ -745,12 +745,12 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 		}
 	}
 
-	ChartElementKind IEnumSource.GetSelectionKind()
+	ChartElementKind IEnumSource.GetElementKind()
 	{
 		return ChartElementKind.ChartArea;
 	}
 
-	void IEnumSource.AddSelectionHandles(SelectionHandles handles)
+	void IEnumSource.AddHandles(SelectionHandles handles)
 	{
 		handles.AddHandles(this.GetBoundsInset(), DrawFlags.Outline);
 	}

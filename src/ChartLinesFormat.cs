@@ -45,7 +45,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
   void ChartFormat.IChartLinesSource.GetDefaultLine(out SpreadsheetGear.Color color, out LineDashStyle2 dashStyle, out Compare2 compare)
   {
     color = SpreadsheetGear.SystemColors.WindowText;
-    dashStyle = LineDashStyle2.Automatic2;
+    dashStyle = LineDashStyle2.Solid;
     compare = Compare2.Less;
   }
 
@@ -59,7 +59,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
   void ChartFormat.IChartLinesSource.GetDefaultLineColor(out ColorValue color, out LineDashStyle2 dashStyle, out float weight)
   {
     color = new ColorValue(ColorValue.LineFormatType.Automatic);
-    dashStyle = LineDashStyle2.Automatic2;
+    dashStyle = LineDashStyle2.Solid;
     // Default stroke is 0.75 point, automatic colour and automatic dash.
     weight = 0.75f;
   }

@@ -763,10 +763,10 @@ internal class ChartPositionHelper
 		// that integer equals the value as processed by smethod_62, the whole number is returned.
 		// Otherwise the unrounded quotient is returned. This removes small floating-point noise
 		// only when the rounded result checks back exactly.
-		double num = MathHelper.smethod_46(value, step);
+		double num = MathHelper.Log(value, step);
 		int num2 = (int)Math.Round(num);
-		double num3 = MathHelper.smethod_53(step, num2);
-		if (MathHelper.smethod_62(value) == num3)
+		double num3 = MathHelper.Power(step, num2);
+		if (MathHelper.RoundSignificant(value) == num3)
 		{
 			num = (double)num2;
 		}
@@ -777,10 +777,10 @@ internal class ChartPositionHelper
 	{
 		// This is the mirror of RoundToStep with the operand roles swapped. The whole number is
 		// kept only when multiplying it back by left reproduces right as processed by smethod_62.
-		double num = MathHelper.smethod_53(left, right);
+		double num = MathHelper.Power(left, right);
 		int num2 = (int)Math.Round(num);
-		double num3 = MathHelper.smethod_46((double)num2, left);
-		if (MathHelper.smethod_62(right) == num3)
+		double num3 = MathHelper.Log((double)num2, left);
+		if (MathHelper.RoundSignificant(right) == num3)
 		{
 			num = (double)num2;
 		}
@@ -789,7 +789,7 @@ internal class ChartPositionHelper
 
 	internal static ChartFamily GetChartTypeFamily(ChartType chartType)
 	{
-		// Every ChartType not listed here, including the area types, falls into const_0.
+		// Every ChartType not listed here, including the area types, falls into Area.
 		switch (chartType)
 		{
 		case ChartType.ColumnClustered:
@@ -826,10 +826,10 @@ internal class ChartPositionHelper
 		case ChartType.CylinderBarClustered:
 		case ChartType.CylinderBarStacked:
 		case ChartType.CylinderBarStacked100:
-			return ChartFamily.const_1;
+			return ChartFamily.Bar;
 		case ChartType.PieOfPie:
 		case ChartType.BarOfPie:
-			return ChartFamily.const_2;
+			return ChartFamily.OfPie;
 		case ChartType.Line:
 		case ChartType.LineMarkers:
 		case ChartType.LineMarkersStacked:
@@ -841,18 +841,18 @@ internal class ChartPositionHelper
 		// listed, so they fall through to the default.
 		case ChartType.StockHLC:
 		case ChartType.StockOHLC:
-			return ChartFamily.const_3;
+			return ChartFamily.Line;
 		case ChartType.Pie:
 		case ChartType.PieExploded:
 		case ChartType.Pie3D:
 		case ChartType.PieExploded3D:
 		case ChartType.Doughnut:
 		case ChartType.DoughnutExploded:
-			return ChartFamily.const_4;
+			return ChartFamily.Pie;
 		case ChartType.Radar:
 		case ChartType.RadarMarkers:
 		case ChartType.RadarFilled:
-			return ChartFamily.const_5;
+			return ChartFamily.Radar;
 		case ChartType.XYScatter:
 		case ChartType.XYScatterSmooth:
 		case ChartType.XYScatterSmoothNoMarkers:
@@ -860,14 +860,14 @@ internal class ChartPositionHelper
 		case ChartType.XYScatterLinesNoMarkers:
 		case ChartType.Bubble:
 		case ChartType.Bubble3DEffect:
-			return ChartFamily.const_6;
+			return ChartFamily.Scatter;
 		case ChartType.Surface:
 		case ChartType.SurfaceWireframe:
 		case ChartType.SurfaceTopView:
 		case ChartType.SurfaceTopViewWireframe:
-			return ChartFamily.const_7;
+			return ChartFamily.Surface;
 		default:
-			return ChartFamily.const_0;
+			return ChartFamily.Area;
 		}
 	}
 
@@ -878,11 +878,11 @@ internal class ChartPositionHelper
 		case ChartType.ColumnClustered:
 		case ChartType.ColumnStacked:
 		case ChartType.ColumnStacked100:
-			return ChartKind.const_4;
+			return ChartKind.Column;
 		case ChartType.BarClustered:
 		case ChartType.BarStacked:
 		case ChartType.BarStacked100:
-			return ChartKind.const_2;
+			return ChartKind.Bar;
 		case ChartType.Line:
 		case ChartType.LineMarkers:
 		case ChartType.LineMarkersStacked:
@@ -891,10 +891,10 @@ internal class ChartPositionHelper
 		case ChartType.LineStacked100:
 		case ChartType.StockHLC:
 		case ChartType.StockOHLC:
-			return ChartKind.const_7;
+			return ChartKind.Line;
 		case ChartType.Pie:
 		case ChartType.PieExploded:
-			return ChartKind.const_9;
+			return ChartKind.Pie;
 		case ChartType.XYScatter:
 		case ChartType.XYScatterSmooth:
 		case ChartType.XYScatterSmoothNoMarkers:
@@ -902,23 +902,23 @@ internal class ChartPositionHelper
 		case ChartType.XYScatterLinesNoMarkers:
 		case ChartType.Bubble:
 		case ChartType.Bubble3DEffect:
-			return ChartKind.const_12;
+			return ChartKind.Scatter;
 		case ChartType.Area:
 		case ChartType.AreaStacked:
 		case ChartType.AreaStacked100:
-			return ChartKind.const_0;
+			return ChartKind.Area;
 		case ChartType.Doughnut:
 		case ChartType.DoughnutExploded:
-			return ChartKind.const_6;
+			return ChartKind.Doughnut;
 		case ChartType.Radar:
 		case ChartType.RadarMarkers:
 		case ChartType.RadarFilled:
-			return ChartKind.const_11;
+			return ChartKind.Radar;
 		case ChartType.Surface:
 		case ChartType.SurfaceWireframe:
 		case ChartType.SurfaceTopView:
 		case ChartType.SurfaceTopViewWireframe:
-			return ChartKind.const_13;
+			return ChartKind.Surface;
 		case ChartType.Column3D:
 		case ChartType.ColumnClustered3D:
 		case ChartType.ColumnStacked1003D:
@@ -935,7 +935,7 @@ internal class ChartPositionHelper
 		case ChartType.CylinderColClustered:
 		case ChartType.CylinderColStacked:
 		case ChartType.CylinderColStacked100:
-			return ChartKind.const_5;
+			return ChartKind.Column3D;
 		case ChartType.BarClustered3D:
 		case ChartType.BarStacked3D:
 		case ChartType.BarStacked1003D:
@@ -948,25 +948,25 @@ internal class ChartPositionHelper
 		case ChartType.CylinderBarClustered:
 		case ChartType.CylinderBarStacked:
 		case ChartType.CylinderBarStacked100:
-			return ChartKind.const_3;
+			return ChartKind.Bar3D;
 		case ChartType.Line3D:
-			return ChartKind.const_8;
+			return ChartKind.Line3D;
 		case ChartType.Area3D:
 		case ChartType.AreaStacked3D:
 		case ChartType.AreaStacked1003D:
-			return ChartKind.const_1;
+			return ChartKind.Area3D;
 		case ChartType.Pie3D:
 		case ChartType.PieExploded3D:
-			return ChartKind.const_10;
-		// PieOfPie and BarOfPie share const_9 with plain pie here, even though GetChartTypeFamily
+			return ChartKind.Pie3D;
+		// PieOfPie and BarOfPie share Pie with plain pie here, even though GetChartTypeFamily
 		// gives them a family of their own.
 		case ChartType.PieOfPie:
 		case ChartType.BarOfPie:
-			return ChartKind.const_9;
-		// Unlisted types return const_0, which is the same value as the 2-D area types. The
+			return ChartKind.Pie;
+		// Unlisted types return Area, which is the same value as the 2-D area types. The
 		// default cannot be told apart from Area.
 		default:
-			return ChartKind.const_0;
+			return ChartKind.Area;
 		}
 	}
 
@@ -1049,15 +1049,15 @@ internal class ChartPositionHelper
 	{
 		switch (elementKind)
 		{
-		case ChartElementKind.const_3:
+		case ChartElementKind.ChartArea:
 			return ChartPositionHelper.ChartAreaText;
-		case ChartElementKind.const_4:
+		case ChartElementKind.ChartTitle:
 			// Returns the literal "Chart Title", which equals both ChartTitleText and
 			// ChartTitleLabelText.
 			return "Chart Title";
-		case ChartElementKind.const_16:
+		case ChartElementKind.Legend:
 			return ChartPositionHelper.LegendText;
-		case ChartElementKind.const_19:
+		case ChartElementKind.PlotArea:
 			return ChartPositionHelper.PlotAreaText;
 		default:
 			// Unlisted element kinds get an empty name instead of an exception.
@@ -1151,24 +1151,24 @@ internal class ChartPositionHelper
 		first = false;
 		switch (kind)
 		{
-		case ChartKind.const_2:
-		case ChartKind.const_3:
-			// const_2 and const_3 are the only kinds that set all three flags.
+		case ChartKind.Bar:
+		case ChartKind.Bar3D:
+			// Bar and Bar3D are the only kinds that set all three flags.
 			third = true;
 			second = true;
 			first = true;
 			return;
-		case ChartKind.const_11:
+		case ChartKind.Radar:
 			second = true;
 			return;
-		case ChartKind.const_0:
-		case ChartKind.const_1:
-		case ChartKind.const_4:
-		case ChartKind.const_5:
-		case ChartKind.const_7:
-		case ChartKind.const_8:
-		case ChartKind.const_12:
-		case ChartKind.const_13:
+		case ChartKind.Area:
+		case ChartKind.Area3D:
+		case ChartKind.Column:
+		case ChartKind.Column3D:
+		case ChartKind.Line:
+		case ChartKind.Line3D:
+		case ChartKind.Scatter:
+		case ChartKind.Surface:
 			second = true;
 			first = true;
 			return;
@@ -1187,7 +1187,7 @@ internal class ChartPositionHelper
 		bool flag5;
 		bool flag6;
 		ChartPositionHelper.GetKindFlags(secondKind, out flag4, out flag5, out flag6);
-		// Two kinds match when all three flags agree. For example, const_0 and const_13 both give
+		// Two kinds match when all three flags agree. For example, Area and Surface both give
 		// (true, true, false), so they count as equal.
 		return flag == flag4 && flag2 == flag5 && flag3 == flag6;
 	}
@@ -1196,14 +1196,14 @@ internal class ChartPositionHelper
 	{
 		switch (kind)
 		{
-		case ChartKind.const_0:
-		case ChartKind.const_2:
-		case ChartKind.const_4:
-		case ChartKind.const_6:
-		case ChartKind.const_7:
-		case ChartKind.const_9:
-		case ChartKind.const_11:
-		case ChartKind.const_12:
+		case ChartKind.Area:
+		case ChartKind.Bar:
+		case ChartKind.Column:
+		case ChartKind.Doughnut:
+		case ChartKind.Line:
+		case ChartKind.Pie:
+		case ChartKind.Radar:
+		case ChartKind.Scatter:
 			return true;
 		default:
 			return false;
@@ -1212,16 +1212,16 @@ internal class ChartPositionHelper
 
 	internal static bool IsStackableKind(ChartKind kind)
 	{
-		// This is the same list as IsSingleAxisKind without const_12.
+		// This is the same list as IsSingleAxisKind without Scatter.
 		switch (kind)
 		{
-		case ChartKind.const_0:
-		case ChartKind.const_2:
-		case ChartKind.const_4:
-		case ChartKind.const_6:
-		case ChartKind.const_7:
-		case ChartKind.const_9:
-		case ChartKind.const_11:
+		case ChartKind.Area:
+		case ChartKind.Bar:
+		case ChartKind.Column:
+		case ChartKind.Doughnut:
+		case ChartKind.Line:
+		case ChartKind.Pie:
+		case ChartKind.Radar:
 			return true;
 		default:
 			return false;

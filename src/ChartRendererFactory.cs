@@ -14,7 +14,7 @@ internal class ChartRendererFactory : ChartRendererBase
 	{
 		GraphicsContext context = new GraphicsContext();
 		GdiRenderer renderer = metrics as GdiRenderer;
-		context.Attach(renderer.GetGraphics(), metrics, false, false, false);
+		context.Initialize(renderer.GetGraphics(), metrics, false, false, false);
 		context.SetChartMode(true);
 		return context;
 	}

@@ -59,7 +59,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
         return this.bounds;
     }
 
-    internal override ElementKind GetItemType()
+    internal override ElementKind GetElementKind()
     {
         return ElementKind.const_7;
     }
@@ -217,17 +217,17 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
         this.bounds = IntRectangle.Round(rectangle);
     }
 
-    ChartElementKind IEnumSource.imethod_0()
+    ChartElementKind IEnumSource.GetElementKind()
     {
-        return ChartElementKind.const_16;
+        return ChartElementKind.Legend;
     }
 
-    void IEnumSource.imethod_1(SelectionHandles handles)
+    void IEnumSource.AddHandles(SelectionHandles handles)
     {
         handles.AddHandles(this.bounds, DrawFlags.flag_9);
     }
 
-    bool IEnumSource.imethod_2(int x, int y)
+    bool IEnumSource.HitTest(int x, int y)
     {
         return this.bounds.Contains(x, y);
     }
@@ -371,7 +371,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 // kinds draw a filled, outlined swatch box.
                 if (kind == Month2.April || kind == Month2.June)
                 {
-                    LineStyle2 line = context.method_71(chartFormat.Line, 1.5f, LineCap2.const_2, LineJoin2.const_0);
+                    LineStyle2 line = context.method_71(chartFormat.Line, 1.5f, LineCap2.Flat, LineJoin2.Bevel);
                     int left = this.symbolBounds.GetX();
                     int right = this.symbolBounds.GetRight();
                     int middleY = (this.symbolBounds.GetY() + this.symbolBounds.GetBottom()) / 2;
@@ -390,7 +390,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                             marker.Initialize(middleX, middleY, size, markerStyle, 0, LinkFlags.NoneLink);
                             IChartFormat markerChartFormat = markerFormat.method_4();
                             BorderStyle2 fill = context.method_67(markerChartFormat.Fill, marker.GetBounds(), false, false, false);
-                            LineStyle2 outline = context.method_71(markerChartFormat.Line, 2f, LineCap2.const_2, LineJoin2.const_0);
+                            LineStyle2 outline = context.method_71(markerChartFormat.Line, 2f, LineCap2.Flat, LineJoin2.Bevel);
                             marker.Draw(renderContext, fill, outline);
                             return;
                         }
@@ -399,7 +399,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 else
                 {
                     BorderStyle2 fill = context.method_65(chartFormat, this.symbolBounds);
-                    LineStyle2 outline = context.method_71(chartFormat.Line, 2f, LineCap2.const_2, LineJoin2.const_0);
+                    LineStyle2 outline = context.method_71(chartFormat.Line, 2f, LineCap2.Flat, LineJoin2.Bevel);
                     renderContext.OutlineRectangle(fill, outline, this.symbolBounds);
                 }
             }
@@ -416,14 +416,14 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
 
         internal class DataLabel : LayoutElement
         {
-            internal override ElementKind GetItemType()
+            internal override ElementKind GetElementKind()
             {
                 return ElementKind.const_23;
             }
 
             protected override ChartElementKind GetTextFlags()
             {
-                return ChartElementKind.const_17;
+                return ChartElementKind.LegendEntry;
             }
         }
 
@@ -1085,7 +1085,7 @@ internal struct Marker
             Class1754 seriesFormat = record.method_50();
             IChartFormat chartFormat = record.method_49();
             ILineFormat line = chartFormat.Line;
-            LineStyle2 defaultLine = context.method_71(line, 1584f, LineCap2.const_0, LineJoin2.const_2);
+            LineStyle2 defaultLine = context.method_71(line, 1584f, LineCap2.Round, LineJoin2.Round);
             // Connector polylines need an active context and at least two points. A flagged marker
             // extends the current run from the previous center, while an unflagged one flushes the
             // run and starts a new one at its own center.
@@ -1104,7 +1104,7 @@ internal struct Marker
                         if (pointFormat != null)
                         {
                             ILineFormat pointLine = pointFormat.Line;
-                            segmentLine = context.method_71(pointLine, 1584f, LineCap2.const_0, LineJoin2.const_2);
+                            segmentLine = context.method_71(pointLine, 1584f, LineCap2.Round, LineJoin2.Round);
                         }
                         else
                         {

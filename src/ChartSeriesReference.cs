@@ -252,7 +252,7 @@ internal class ChartSeriesReference
     {
         if (formula != null)
         {
-            ReplaceFormula(visitor.vmethod_1(Sheet(), 0, 0, 1, false, CalcMode2.const_1, formula));
+            ReplaceFormula(visitor.vmethod_1(Sheet(), 0, 0, 1, false, CalcMode2.Normal, formula));
         }
     }
 
@@ -310,7 +310,7 @@ internal class ChartSeriesReference
         ReleaseFormula();
         if (other.formula != null)
         {
-            formula = args.method_15(other.formula, 0, 0, 0, 0, CalcMode2.const_1, Sheet(), false);
+            formula = args.method_15(other.formula, 0, 0, 0, 0, CalcMode2.Normal, Sheet(), false);
             formula.AddRef();
             args.method_0().ReleaseCallStack();
         }
@@ -763,7 +763,7 @@ internal class ChartSeriesReference
         formulaLength = record.ReadUInt16();
         if (formulaLength != 0)
         {
-            formula = record.GetSync().class724_0.DecodeFormula(formulaLength, record, null, false, false, CalcMode2.const_1, record.GetContext(), true, false, false, false);
+            formula = record.GetSync().class724_0.DecodeFormula(formulaLength, record, null, false, false, CalcMode2.Normal, record.GetContext(), true, false, false, false);
             formula.AddRef();
         }
         else
@@ -953,7 +953,7 @@ internal class ChartSeriesReference
             adapter = this.WorkbookContext();
             CharBuffer buffer;
             buffer = adapter.method_30().struct98_2;
-            buffer.method_16(0);
+            buffer.SetLength(0);
             int count;
             count = seriesData.Index();
             int i;
@@ -966,7 +966,7 @@ internal class ChartSeriesReference
                 adapter.method_50(value, format, ref buffer);
                 if (i < count - 1)
                 {
-                    buffer.method_18(' ');
+                    buffer.Append(' ');
                 }                    
             }
             return buffer.ToString();
@@ -1349,7 +1349,7 @@ internal class ChartSeriesReference
             try
             {
                 FormulaNodes.FormulaNode node;
-                node = engine.EvaluateFormulaText(settings, text, sheet, 0, 0, CalcMode2.const_1, style, null, CalcEngine.CellLocation.ParseMode.Suspended, false, false, false, false);
+                node = engine.EvaluateFormulaText(settings, text, sheet, 0, 0, CalcMode2.Normal, style, null, CalcEngine.CellLocation.ParseMode.Suspended, false, false, false, false);
                 if (node != null)
                 {
                     node = node.method_41(engine);

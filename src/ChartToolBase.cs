@@ -14,7 +14,7 @@ internal abstract class ChartToolBase : ObjectTool
 
     internal override CursorKind GetDefaultResult(SlotLayout slot)
     {
-        return CursorKind.const_1;
+        return CursorKind.Move;
     }
 
     internal override bool CanHandle(SlotLayout slot)
@@ -46,7 +46,7 @@ internal abstract class ChartToolBase : ObjectTool
             {
                 // The source is updated at the pointer before the view is asked again, this time
                 // passing this tool, so the view sees the new state.
-                this.GetSource().Update(slot.ReadOffsetX(), slot.ReadOffsetY(), ActionKind.const_2, ActionFlags.flag_0, Targets.Cells | Targets.Shapes);
+                this.GetSource().Update(slot.ReadOffsetX(), slot.ReadOffsetY(), ActionKind.Mouse, ActionFlags.flag_0, Targets.Cells | Targets.Shapes);
                 if (this.IsInEditMode())
                 {
                     this.GetSource().Sync();

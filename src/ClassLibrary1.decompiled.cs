@@ -405,16 +405,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter4:
                             {
                                 bool date = class627_0.class626_0.worksheet.class720_0.Date1904;
-                                if (DateHelper.smethod_7(A_2, date))
+                                if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
-                                    helper.method_14(A_2, date);
+                                    helper.SetSerial(A_2, date);
                                     // The four quarter members are taken to be consecutive enum
                                     // values starting at 17, so this yields 1 to 4 (for example 19
                                     // - 17 + 1 = 3). The result is compared with
                                     // helper.method_10(). Inserting or reordering enum members
                                     // breaks the match silently.
-                                    matches = helper.method_10() == (int)(criteria - 17 + 1);
+                                    matches = helper.Quarter() == (int)(criteria - 17 + 1);
                                 }
                                 break;
                             }
@@ -432,15 +432,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodDecember:
                             {
                                 bool date = class627_0.class626_0.worksheet.class720_0.Date1904;
-                                if (DateHelper.smethod_7(A_2, date))
+                                if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
-                                    helper.method_14(A_2, date);
+                                    helper.SetSerial(A_2, date);
                                     // The twelve month members are taken to be consecutive enum
                                     // values starting at 21, so January gives 1 and December gives
                                     // 12 (for example 23 - 21 + 1 = 3). The result is compared
                                     // with helper.method_9().
-                                    matches = helper.method_9() == (int)(criteria - 21 + 1);
+                                    matches = helper.Month() == (int)(criteria - 21 + 1);
                                 }
                                 break;
                             }
@@ -465,14 +465,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     bool date = class627_0.class626_0.worksheet.class720_0.Date1904;
                     // Flooring drops the time of day, so every bound falls on a day boundary. The
                     // workbook's Date1904 flag is passed along with the ticks.
-                    return Math.Floor(DateHelper.smethod_9(A_0.Ticks, date));
+                    return Math.Floor(DateHelper.SerialFromTicks(A_0.Ticks, date));
                 }
 
                 private double ToEndOfMonthSerial(DateTime A_0)
                 {
                     int month = A_0.Month - 1;
                     int year = A_0.Year;
-                    int lastDay = DateHelper.smethod_0(month, year);
+                    int lastDay = DateHelper.DaysInMonth(month, year);
                     A_0 = A_0.AddDays(lastDay - A_0.Day);
                     return ToSerial(A_0);
                 }

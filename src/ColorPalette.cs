@@ -501,7 +501,7 @@ internal class ColorPalette {
     /// </summary>
     internal static FontStyle2 GetFontStyle(IFont font)
     {
-        FontStyle2 style = FontStyle2.None2;
+        FontStyle2 style = FontStyle2.Regular;
         if (font.Bold)
         {
             style |= FontStyle2.Bold2;
@@ -516,7 +516,7 @@ internal class ColorPalette {
         }
         if (font.Underline == UnderlineStyle.Single)
         {
-            style |= FontStyle2.Underline2;
+            style |= FontStyle2.Underline;
         }
         return style;
     }
@@ -526,7 +526,7 @@ internal class ColorPalette {
     /// </summary>
     internal static FontStyle2 GetCellFontStyle(CellFormat format)
     {
-        FontStyle2 style = FontStyle2.None2;
+        FontStyle2 style = FontStyle2.Regular;
         if (format.IsBold())
         {
             style |= FontStyle2.Bold2;
@@ -541,7 +541,7 @@ internal class ColorPalette {
         }
         if (format.GetUnderlineStyle() == UnderlineStyle.Single)
         {
-            style |= FontStyle2.Underline2;
+            style |= FontStyle2.Underline;
         }
         return style;
     }
@@ -601,42 +601,42 @@ internal class ColorPalette {
         switch (pattern)
         {
             case Pattern.Automatic:
-                return FillKind.Automatic;
+                return FillKind.Percent75;
             case Pattern.None:
             case Pattern.Solid:
             case Pattern.Gray75:
             case Pattern.Gray25:
                 return FillKind.Solid;
             case Pattern.Gray50:
-                return FillKind.Gray50;
+                return FillKind.Percent50;
             case Pattern.Horizontal:
-                return FillKind.Horizontal;
+                return FillKind.DarkHorizontal;
             case Pattern.Vertical:
-                return FillKind.Vertical;
+                return FillKind.DarkVertical;
             case Pattern.Down:
-                return FillKind.Down;
+                return FillKind.DarkDownwardDiagonal;
             case Pattern.Up:
-                return FillKind.Up;
+                return FillKind.DarkUpwardDiagonal;
             case Pattern.Checker:
-                return FillKind.Checker;
+                return FillKind.SmallCheckerBoard;
             case Pattern.SemiGray75:
-                return FillKind.SemiGray75;
+                return FillKind.Trellis;
             case Pattern.LightHorizontal:
                 return FillKind.LightHorizontal;
             case Pattern.LightVertical:
                 return FillKind.LightVertical;
             case Pattern.LightDown:
-                return FillKind.LightDown;
+                return FillKind.LightDownwardDiagonal;
             case Pattern.LightUp:
-                return FillKind.LightUp;
+                return FillKind.LightUpwardDiagonal;
             case Pattern.Grid:
-                return FillKind.Grid;
+                return FillKind.SmallGrid;
             case Pattern.CrissCross:
-                return FillKind.CrissCross;
+                return FillKind.OutlinedDiamond;
             case Pattern.Gray16:
-                return FillKind.Gray16;
+                return FillKind.Percent20;
             case Pattern.Gray8:
-                return FillKind.Gray8;
+                return FillKind.Percent10;
             default:
                 return FillKind.Solid;
         }
@@ -734,7 +734,7 @@ internal class ColorPalette {
             if (runs != null)
             {
                 int count = runs.Length;
-                if (count > 0 && runs[0].GetStart() > 0)
+                if (count > 0 && runs[0].Position() > 0)
                 {
                     CellFormat format = sheet.GetCellFormat(row, column);
                     CharBuffer.TextRun[] extended = new CharBuffer.TextRun[count + 1];
@@ -760,7 +760,7 @@ internal class ColorPalette {
         if (runs != null)
         {
             int count = runs.Length;
-            if (count > 0 && runs[0].GetStart() > 0)
+            if (count > 0 && runs[0].Position() > 0)
             {
                 CharBuffer.TextRun[] extended = new CharBuffer.TextRun[count + 1];
                 ArrayUtil.CopyElementsAt(runs, 0, extended, 1, count);

@@ -684,7 +684,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		CellArea i = (CellArea)activeCell;
 		i.RequireSingleCell();
 		CellArea j = (CellArea)selection;
-		if (areaIndex >= 0 && areaIndex < j.AreaCount()) {
+		if (areaIndex >= 0 && areaIndex < j.GetAreaCount()) {
 			if (!j.GetArea(areaIndex).method_24(i.Row, i.Column)) throw new System.ArgumentOutOfRangeException("Active cell must be contained by active area of selection.");
 		} else
 			throw new System.ArgumentOutOfRangeException("Invalid activeCellAreaIndex.");

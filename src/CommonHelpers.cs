@@ -109,19 +109,19 @@ internal class CommonHelpers
     };
     internal static readonly ComparisonKind[] ComparisonKindOrder = new ComparisonKind[13]
     {
-      ComparisonKind.const_8,
-      ComparisonKind.const_3,
-      ComparisonKind.const_12,
-      ComparisonKind.const_4,
-      ComparisonKind.const_5,
-      ComparisonKind.const_6,
-      ComparisonKind.const_7,
-      ComparisonKind.const_0,
-      ComparisonKind.const_9,
-      ComparisonKind.const_2,
-      ComparisonKind.const_11,
-      ComparisonKind.const_1,
-      ComparisonKind.const_10
+      ComparisonKind.None,
+      ComparisonKind.Equal,
+      ComparisonKind.NotEqual,
+      ComparisonKind.Greater,
+      ComparisonKind.GreaterOrEqual,
+      ComparisonKind.Less,
+      ComparisonKind.LessOrEqual,
+      ComparisonKind.BeginsWith,
+      ComparisonKind.NotBeginsWith,
+      ComparisonKind.EndsWith,
+      ComparisonKind.NotEndsWith,
+      ComparisonKind.Contains,
+      ComparisonKind.NotContains
     };
     internal static readonly DynamicFilterCriteria[] DynamicFilterCriteriaOrder = new DynamicFilterCriteria[32]
     {
@@ -276,36 +276,36 @@ internal class CommonHelpers
     }
 
     /// <summary>
-    /// Display text for each filter operator. Kinds with no case here, such as const_8 (the first
+    /// Display text for each filter operator. Kinds with no case here, such as None (the first
     /// entry of ComparisonKindOrder), return a single space, so that entry shows as blank.
     /// </summary>
     internal static string GetFilterOperatorText(ComparisonKind kind)
     {
         switch (kind)
         {
-            case ComparisonKind.const_0:
+            case ComparisonKind.BeginsWith:
                 return "Begins with";
-            case ComparisonKind.const_1:
+            case ComparisonKind.Contains:
                 return "Contains";
-            case ComparisonKind.const_2:
+            case ComparisonKind.EndsWith:
                 return "Ends with";
-            case ComparisonKind.const_3:
+            case ComparisonKind.Equal:
                 return "Equals";
-            case ComparisonKind.const_4:
+            case ComparisonKind.Greater:
                 return "Greater than";
-            case ComparisonKind.const_5:
+            case ComparisonKind.GreaterOrEqual:
                 return "Greater than or equal to";
-            case ComparisonKind.const_6:
+            case ComparisonKind.Less:
                 return "Less than";
-            case ComparisonKind.const_7:
+            case ComparisonKind.LessOrEqual:
                 return "Less than or equal to";
-            case ComparisonKind.const_9:
+            case ComparisonKind.NotBeginsWith:
                 return "Does not begin with";
-            case ComparisonKind.const_10:
+            case ComparisonKind.NotContains:
                 return "Does not contain";
-            case ComparisonKind.const_11:
+            case ComparisonKind.NotEndsWith:
                 return "Does not end with";
-            case ComparisonKind.const_12:
+            case ComparisonKind.NotEqual:
                 return "Does not equal";
             default:
                 return " ";
@@ -322,8 +322,8 @@ internal class CommonHelpers
 
     /// <summary>
     /// Reverse lookup by exact, case-sensitive text over ComparisonKindOrder. Unknown text gives
-    /// const_3, shown as "Equals". Because ComparisonKindOrder lists const_8 first, the
-    /// single-space text maps back to const_8.
+    /// Equal, shown as "Equals". Because ComparisonKindOrder lists None first, the
+    /// single-space text maps back to None.
     /// </summary>
     internal static ComparisonKind ParseFilterOperator(string text)
     {
@@ -333,7 +333,7 @@ internal class CommonHelpers
             if (string.Equals(CommonHelpers.GetFilterOperatorText(kind), text))
                 return kind;
         }
-        return ComparisonKind.const_3;
+        return ComparisonKind.Equal;
     }
 
     /// <summary>

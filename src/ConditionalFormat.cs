@@ -257,9 +257,9 @@ internal partial class Worksheet2
 				// A zero length leaves the slot as it was. The formula bytes follow the blocks in
 				// the record.
 				if (firstLength != 0)
-					this.firstFormula.method_0(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(firstLength, record, null, false, false, CalcMode2.const_1, record.method_9(), false, true, false, false));
+					this.firstFormula.method_0(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(firstLength, record, null, false, false, CalcMode2.Normal, record.method_9(), false, true, false, false));
 				if (secondLength != 0)
-					this.secondFormula.method_0(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(secondLength, record, null, false, false, CalcMode2.const_1, record.method_9(), false, true, false, false));
+					this.secondFormula.method_0(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(secondLength, record, null, false, false, CalcMode2.Normal, record.method_9(), false, true, false, false));
 			}
 			private void WriteRecord(BiffRecordWriter record)
 			{

@@ -147,7 +147,7 @@ internal partial class BorderCache {
                 {
                     // A null formula, as in a rule with no second formula, passes through
                     // unchanged, so callers can compare results by reference.
-                    node = visitor.Visit(sheet, 0, 0, 1, false, CalcMode2.Adjust, node);
+                    node = visitor.Visit(sheet, 0, 0, 1, false, CalcMode2.Normal, node);
                 }
                 return node;
             }
@@ -157,7 +157,7 @@ internal partial class BorderCache {
                 {
                     // The true argument and the given row and column make the shift relative to
                     // that cell; RowCount both bounds and reports the run length.
-                    node = visitor.Visit(sheet, row, column, visitor.RowCount, true, CalcMode2.Adjust, node);
+                    node = visitor.Visit(sheet, row, column, visitor.RowCount, true, CalcMode2.Normal, node);
                 }
                 return node;
             }

@@ -335,7 +335,7 @@ internal class ColorSwatchItem : PickerItem
 			{
 				// A color that carries a shade amount becomes base color plus a clamped tint,
 				// instead of being converted through the theme.
-				return ColorValue2.FromColorWithTint(color.GetBaseColor(), ColorValue2.Tint.Clamp(ColorValue2.Tint.FromAmount(amount)));
+				return ColorValue2.FromColorWithTint(color.GetSchemeIndex(), ColorValue2.Tint.Clamp(ColorValue2.Tint.FromAmount(amount)));
 			}
 			if (GetWorkbook() != null)
 			{

@@ -480,7 +480,7 @@ internal class ControlEnums {
 							for (int i = 0; i < array.Length; i++) {
 								// The first item that matches the cell, by formula result or by
 								// text, becomes the selection.
-								if ((array2 != null && array2[i] != null && link.CompareDispatch(ref engine.Context.struct84_0, array2[i]) == 0) || (array[i] != null && text.method_74(array[i]))) {
+								if ((array2 != null && array2[i] != null && link.CompareDispatch(ref engine.Context.struct84_0, array2[i]) == 0) || (array[i] != null && text.Equals(array[i]))) {
 									num = (double)i;
 									break;
 								}
@@ -895,7 +895,7 @@ internal class ControlEnums {
 			FormulaCursor cursor = new FormulaCursor(context.GetLocale(), context.struct98_1);
 			cursor.Accept('=');
 			FormulaNodes.FormulaNode formula;
-			formula = context.calcEngine.EvaluateInternal(ref cursor, this.worksheet, 0, 0, CalcMode2.const_1, context.GetReferenceStyle(), null, CalcEngine.CellLocation.ParseMode.None, true, false, false, false);
+			formula = context.calcEngine.EvaluateInternal(ref cursor, this.worksheet, 0, 0, CalcMode2.Normal, context.GetReferenceStyle(), null, CalcEngine.CellLocation.ParseMode.None, true, false, false, false);
 			if (formula != null) {
 				return formula;
 			}
@@ -1089,7 +1089,7 @@ internal class ControlEnums {
 			int length = A_0.method_41() & 32767;
 			A_0.method_50(4);
 			if (length != 0) {
-				A_1 = A_0.method_11().calcEngine.DecodeFormula(length, A_0, null, false, false, CalcMode2.const_1, A_0.method_9(), true, false, false, false);
+				A_1 = A_0.method_11().calcEngine.DecodeFormula(length, A_0, null, false, false, CalcMode2.Normal, A_0.method_9(), true, false, false, false);
 				A_1.AddRef();
 			} else {
 				A_1 = null;
@@ -1153,7 +1153,7 @@ internal class ControlEnums {
 			internal ControlEnums.ControlRecord.ControlFormula Clone(FormulaNodes.ChartEventArgs A_0, Worksheet2 A_1) {
 				FormulaNodes.FormulaNode copy = null;
 				if (this.formula != null) {
-					copy = A_0.method_15(this.formula, 0, 0, 0, 0, CalcMode2.const_1, A_1, false);
+					copy = A_0.method_15(this.formula, 0, 0, 0, 0, CalcMode2.Normal, A_1, false);
 					copy.AddRef();
 					A_0.method_0().ReleaseCallStack();
 				}
@@ -1161,7 +1161,7 @@ internal class ControlEnums {
 			}
 			internal void Rebind(FormulaNodes.NodeVisitor A_0, Worksheet2 A_1) {
 				if (this.formula != null) {
-					this.SetFormula(A_0.vmethod_1(A_1, 0, 0, 1, false, CalcMode2.const_1, this.formula), A_1.method_70());
+					this.SetFormula(A_0.vmethod_1(A_1, 0, 0, 1, false, CalcMode2.Normal, this.formula), A_1.method_70());
 				}
 			}
 			internal void SetFormula(FormulaNodes.FormulaNode A_0, CalcEngine A_1) {
@@ -1211,7 +1211,7 @@ internal class ControlEnums {
 				if (A_1 != 0) {
 					int length = A_2.method_41();
 					A_2.method_50(4);
-					this.formula = A_2.method_11().calcEngine.DecodeFormula(length, A_2, null, false, false, CalcMode2.const_1, A_2.method_9(), true, false, false, false);
+					this.formula = A_2.method_11().calcEngine.DecodeFormula(length, A_2, null, false, false, CalcMode2.Normal, A_2.method_9(), true, false, false, false);
 					this.formula.AddRef();
 					A_2.method_50(1);
 				}
@@ -1232,7 +1232,7 @@ internal class ControlEnums {
 			internal override ControlEnums.ControlRecord Clone(FormulaNodes.ChartEventArgs A_0, Worksheet2 A_1) {
 				FormulaNodes.FormulaNode copy = null;
 				if (this.formula != null) {
-					copy = A_0.method_15(this.formula, 0, 0, 0, 0, CalcMode2.const_1, A_1, false);
+					copy = A_0.method_15(this.formula, 0, 0, 0, 0, CalcMode2.Normal, A_1, false);
 					copy.AddRef();
 					A_0.method_0().ReleaseCallStack();
 				}
@@ -1240,7 +1240,7 @@ internal class ControlEnums {
 			}
 			internal override void Rebind(FormulaNodes.NodeVisitor A_0) {
 				if (this.formula != null) {
-					this.SetFormula(A_0.vmethod_1(this.worksheet, 0, 0, 1, false, CalcMode2.const_1, this.formula));
+					this.SetFormula(A_0.vmethod_1(this.worksheet, 0, 0, 1, false, CalcMode2.Normal, this.formula));
 				}
 			}
 			internal FormulaNodes.ResultWriter ResolveCellRef() {

@@ -827,7 +827,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	internal void ReadLabelElement(ElementReader reader, Class554.Class557.Class558.Class559.ReadState state)
 	{
 		string name = reader.method_2();
-		switch (StringHasher.smethod_0(name))
+		switch (StringHasher.ComputeHash(name))
 		{
 		case 1787359420u:
 			if (name == "separator")
@@ -853,7 +853,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			{
 				DataLabelPosition labelPosition = DataLabelPosition.Automatic;
 				string gvmlString = reader.method_56();
-				switch (StringHasher.smethod_0(gvmlString))
+				switch (StringHasher.ComputeHash(gvmlString))
 				{
 				case 1791888364u:
 					if (gvmlString == "outEnd")

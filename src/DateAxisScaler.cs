@@ -163,7 +163,7 @@ internal class DateAxisScaler
 	/// </summary>
 	internal void Initialize(SpreadsheetGear.Charts.TimeUnit a_0, double a_1, int a_2)
 	{
-		this.baseDate.method_14(a_1, this.date1904);
+		this.baseDate.SetSerial(a_1, this.date1904);
 		this.stepSize = (double)a_2;
 		this.stepIndex = 1.0;
 		this.stepScale = 1.0;
@@ -173,7 +173,7 @@ internal class DateAxisScaler
 		{
 		case SpreadsheetGear.Charts.TimeUnit.Days:
 		default:
-			this.stepOffset = (double)this.baseDate.method_0() - this.stepScale;
+			this.stepOffset = (double)this.baseDate.SerialDay() - this.stepScale;
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Months:
 			this.stepOffset = (double)DateAxisScaler.ToMonthIndex(ref this.baseDate) - this.stepScale;
@@ -207,13 +207,13 @@ internal class DateAxisScaler
 		{
 			// Keeps the base day of month, at least 1, so monthly ticks land on the same day each
 			// month.
-			int int_ = sys.Math.Max(this.baseDate.method_1(), 1);
+			int int_ = sys.Math.Max(this.baseDate.Day(), 1);
 			int num2 = (int)sys.Math.Round(num);
 			// Splits the month index back into year and zero-based month. Example: 24303 gives
 			// year 2025 and month 3, passed on as April.
 			int num3 = num2 % 12;
 			int num4 = num2 / 12;
-			result = DateHelper.smethod_11(num4, num3 + 1, int_, this.date1904, true);
+			result = DateHelper.ToSerial(num4, num3 + 1, int_, this.date1904, true);
 			// A negative result means the day does not exist in the target month (for example the
 			// 31st in April). The day is lowered until the date is valid, but not below 28.
 			while (!(result >= 0.0))
@@ -224,12 +224,12 @@ internal class DateAxisScaler
 					break;
 				}
 				int_--;
-				result = DateHelper.smethod_11(num4, num3 + 1, int_, this.date1904, true);
+				result = DateHelper.ToSerial(num4, num3 + 1, int_, this.date1904, true);
 			}
 			break;
 		}
 		}
-		bool flag2 = !DateHelper.smethod_7(result, this.date1904);
+		bool flag2 = !DateHelper.IsValidSerial(result, this.date1904);
 		if (flag2)
 		{
 			// Any out-of-range date is clamped to this fixed serial, so stepping ends on a
@@ -244,20 +244,20 @@ internal class DateAxisScaler
 	/// </summary>
 	internal double Snap(SpreadsheetGear.Charts.TimeUnit a_0, double a_1)
 	{
-		this.workDate.method_14(a_1, this.date1904);
+		this.workDate.SetSerial(a_1, this.date1904);
 		SpreadsheetGear.Charts.TimeUnit timeUnit_ = a_0;
 		double result;
 		switch (timeUnit_)
 		{
 		case SpreadsheetGear.Charts.TimeUnit.Days:
 		default:
-			result = (double)this.workDate.method_0();
+			result = (double)this.workDate.SerialDay();
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Months:
-			result = DateHelper.smethod_11(this.workDate.method_17(), this.workDate.method_9(), 1, this.date1904, true);
+			result = DateHelper.ToSerial(this.workDate.Year(), this.workDate.Month(), 1, this.date1904, true);
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Years:
-			result = DateHelper.smethod_11(this.workDate.method_17(), 1, 1, this.date1904, true);
+			result = DateHelper.ToSerial(this.workDate.Year(), 1, 1, this.date1904, true);
 			break;
 		}
 		return result;
@@ -371,21 +371,21 @@ internal class DateAxisScaler
 
 	private int CountUnits(double a_0, double a_1)
 	{
-		this.baseDate.method_14(a_0, this.date1904);
-		this.workDate.method_14(a_1, this.date1904);
+		this.baseDate.SetSerial(a_0, this.date1904);
+		this.workDate.SetSerial(a_1, this.date1904);
 		SpreadsheetGear.Charts.TimeUnit timeUnit_ = this.baseUnit;
 		int result;
 		switch (timeUnit_)
 		{
 		case SpreadsheetGear.Charts.TimeUnit.Days:
 		default:
-			result = this.workDate.method_0() - this.baseDate.method_0();
+			result = this.workDate.SerialDay() - this.baseDate.SerialDay();
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Months:
 			result = DateAxisScaler.ToMonthIndex(ref this.workDate) - DateAxisScaler.ToMonthIndex(ref this.baseDate);
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Years:
-			result = this.workDate.method_17() - this.baseDate.method_17();
+			result = this.workDate.Year() - this.baseDate.Year();
 			break;
 		}
 		return result;
@@ -395,13 +395,13 @@ internal class DateAxisScaler
 	{
 		// Zero-based running month count: year*12 + month-1. Example: March of year 2 gives 2*12 +
 		// 3 - 1 = 26.
-		return a_0.method_17() * 12 + a_0.method_9() - 1;
+		return a_0.Year() * 12 + a_0.Month() - 1;
 	}
 
 	private bool TrySetBounds(double a_0, double a_1)
 	{
 		bool result;
-		bool flag = DateHelper.smethod_7(a_0, this.date1904) && DateHelper.smethod_7(a_1, this.date1904);
+		bool flag = DateHelper.IsValidSerial(a_0, this.date1904) && DateHelper.IsValidSerial(a_1, this.date1904);
 		if (flag)
 		{
 			// A reversed range collapses to a single point at the minimum instead of failing.

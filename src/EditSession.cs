@@ -31,7 +31,7 @@ internal abstract class EditSession
 		{
 			_editBox = owner;
 			_workbookWindow = windowSupport;
-			SetState(EditMode.Entering);
+			SetState(EditMode.Enter);
 			SetMode(DataType.Normal);
 		}
 
@@ -284,7 +284,7 @@ internal abstract class EditSession
 	internal EditSession(CellEditController workbookGui)
 	{
 		_workbookGui = workbookGui;
-		editMode = EditMode.Idle;
+		editMode = EditMode.Ready;
 	}
 
 	#endregion
@@ -395,19 +395,19 @@ internal abstract class EditSession
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool HasState()
 	{
-		return editMode != EditMode.Idle;
+		return editMode != EditMode.Ready;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool IsEntering()
 	{
-		return editMode == EditMode.Entering;
+		return editMode == EditMode.Enter;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool IsExiting()
 	{
-		return editMode == EditMode.Editing;
+		return editMode == EditMode.Edit;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -420,7 +420,7 @@ internal abstract class EditSession
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool IsCommitting()
 	{
-		return editMode == EditMode.Committing;
+		return editMode == EditMode.Point;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

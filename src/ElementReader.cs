@@ -645,7 +645,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal string UnescapeText(string text)
 	{
-		return CharBuffer.smethod_6(text);
+		return CharBuffer.Unescape(text);
 	}
 
 	/// <summary>
@@ -682,7 +682,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		else
 		{
 			// Clears the buffer so an empty element leaves no earlier text behind.
-			buffer.method_16(0);
+			buffer.SetLength(0);
 		}
 	}
 
@@ -700,8 +700,8 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal void ReadPlainText(ref CharBuffer buffer)
 	{
-		buffer.method_16(0);
-		buffer.method_8(method_4().Value);
+		buffer.SetLength(0);
+		buffer.AppendUnescaped(method_4().Value);
 	}
 
 	/// <summary>
@@ -730,7 +730,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		{
 			TrimWhitespace(value, ref start, ref length);
 		}
-		buffer.method_7(value, start, length);
+		buffer.AppendUnescaped(value, start, length);
 	}
 
 	internal int ResolveIndex(int index)

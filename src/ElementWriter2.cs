@@ -27,7 +27,7 @@ internal class ElementWriter2 : IDisposable
 		this.xmlWriter = xmlWriter;
 		this.stream = stream;
 		this.nextRelId = nextRelId;
-		this.rawBuffer = CharBuffer.struct98_0;
+		this.rawBuffer = CharBuffer.Empty;
 	}
 
 	internal void SetRelId(int id) 
@@ -52,17 +52,17 @@ internal class ElementWriter2 : IDisposable
 
 	internal void WriteBuffer(ref CharBuffer buffer)
 	{
-		buffer.method_3(this.xmlWriter);
+		buffer.WriteTo(this.xmlWriter);
 	}
 
 	internal void WriteBufferRange(ref CharBuffer buffer, int start, int count)
 	{
-		buffer.method_4(this.xmlWriter, start, count);
+		buffer.WriteTo(this.xmlWriter, start, count);
 	}
 
 	internal void WriteBufferValue(CharBuffer buffer)
 	{
-		buffer.method_3(this.xmlWriter);
+		buffer.WriteTo(this.xmlWriter);
 	}
 
 	/// <summary>
@@ -71,12 +71,12 @@ internal class ElementWriter2 : IDisposable
 	/// </summary>
 	internal void WriteBufferFrom(ref CharBuffer buffer, int start)
 	{
-		this.WriteBufferRangeContent(ref buffer, start, buffer.method_15() - start);
+		this.WriteBufferRangeContent(ref buffer, start, buffer.Length() - start);
 	}
 
 	internal void WriteEscapedText(string text)
 	{
-		xmlWriter.WriteString(CharBuffer.smethod_5(text));
+		xmlWriter.WriteString(CharBuffer.Escape(text));
 	}
 
 	/// <summary>
@@ -226,14 +226,14 @@ internal class ElementWriter2 : IDisposable
 	internal void WriteBufferAttribute(string name, ref CharBuffer buffer)
 	{
 		xmlWriter.WriteStartAttribute(name);
-		buffer.method_3(xmlWriter);
+		buffer.WriteTo(xmlWriter);
 		xmlWriter.WriteEndAttribute();
 	}
 
 	internal void WriteBufferAttributeByValue(string name, CharBuffer buffer)
 	{
 		xmlWriter.WriteStartAttribute(name);
-		buffer.method_3(xmlWriter);
+		buffer.WriteTo(xmlWriter);
 		xmlWriter.WriteEndAttribute();
 	}
 
@@ -244,7 +244,7 @@ internal class ElementWriter2 : IDisposable
 
 	internal void WriteEscapedStringAttribute(string name, string value)
 	{
-		xmlWriter.WriteAttributeString(name, CharBuffer.smethod_5(value));
+		xmlWriter.WriteAttributeString(name, CharBuffer.Escape(value));
 	}
 
 	internal void WriteBufferAttributeCopy(string name, CharBuffer buffer)
@@ -255,7 +255,7 @@ internal class ElementWriter2 : IDisposable
 	internal void WriteFullBufferAttribute(string name, ref CharBuffer buffer)
 	{
 		xmlWriter.WriteStartAttribute(name);
-		buffer.method_2(xmlWriter, 0, buffer.method_15());
+		buffer.WriteTo(xmlWriter, 0, buffer.Length());
 		xmlWriter.WriteEndAttribute();
 	}
 
@@ -495,7 +495,7 @@ internal class ElementWriter2 : IDisposable
 
 	internal void WriteBufferContent(ref CharBuffer buffer)
 	{
-		this.WriteBufferRangeContent(ref buffer, 0, buffer.method_15());
+		this.WriteBufferRangeContent(ref buffer, 0, buffer.Length());
 	}
 
 	internal void WriteBufferRangeContent(ref CharBuffer buffer, int start, int count)
@@ -515,10 +515,10 @@ internal class ElementWriter2 : IDisposable
 			if (checkSpace)
 			{
 				// Only the first and last characters are tested against smethod_0.
-				if (XmlReaderWrapper.smethod_0(buffer.method_0(start)) || XmlReaderWrapper.smethod_0(buffer.method_0(start + count - 1)))
+				if (XmlReaderWrapper.smethod_0(buffer.CharAt(start)) || XmlReaderWrapper.smethod_0(buffer.CharAt(start + count - 1)))
 					xmlWriter.WriteAttributeString("xml", "space", null, "preserve");
 			}
-			buffer.method_2(xmlWriter, start, count);
+			buffer.WriteTo(xmlWriter, start, count);
 		}
 	}
 
@@ -528,15 +528,15 @@ internal class ElementWriter2 : IDisposable
 	/// </summary>
 	internal void WriteRawDoubleElement(string name, double value)
 	{
-		rawBuffer.method_17();
-		rawBuffer.method_18('<');
-		rawBuffer.method_35(name);
-		rawBuffer.method_18('>');
-		rawBuffer.method_24(value);
-		rawBuffer.method_35("</");
-		rawBuffer.method_35(name);
-		rawBuffer.method_18('>');
-		xmlWriter.WriteRaw(rawBuffer.method_9(), 1, rawBuffer.method_15());
+		rawBuffer.Clear();
+		rawBuffer.Append('<');
+		rawBuffer.Append(name);
+		rawBuffer.Append('>');
+		rawBuffer.AppendXmlDouble(value);
+		rawBuffer.Append("</");
+		rawBuffer.Append(name);
+		rawBuffer.Append('>');
+		xmlWriter.WriteRaw(rawBuffer.GetStorage(), 1, rawBuffer.Length());
 	}
 
 	internal void WriteNsValueElement(string prefix, string name, string value)

@@ -267,7 +267,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
 
             // Maps the last stop's tint from -1..1 to 0..1. This is the inverse of the degree * 2
             // - 1 step in OneColorGradient. A tint of 0 gives 0.5.
-            return (first.LastColor().method_9() + 1) / 2;
+            return (first.LastColor().GetTintAndShade() + 1) / 2;
         }
     }
 
@@ -562,7 +562,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             val => val.FirstColor(),
             val =>
             {
-                var val2 = ColorValue.ColorBuilder.smethod_0(val.FirstColor());
+                var val2 = ColorValue.ColorBuilder.From(val.FirstColor());
                 val2.method_8(degree * 2 - 1);
                 return val2.method_0();
             });

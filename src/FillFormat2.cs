@@ -49,8 +49,8 @@ internal class FillFormat2
 
 	internal double PrimaryAlpha
 	{
-		get { return state.PrimaryColor.method_7(); }
-		set { state.PrimaryColor = state.PrimaryColor.method_4(value); }
+		get { return state.PrimaryColor.GetTransparency(); }
+		set { state.PrimaryColor = state.PrimaryColor.WithTransparency(value); }
 	}
 
 	internal FillKind FillType
@@ -499,10 +499,10 @@ internal class FillFormat2
 		protected FillState(FillFormat2 owner, FillState source, ColorValue color)
 		{
 			this.owner = owner;
-			this.primaryColor = source.PrimaryColor.method_1(color);
+			this.primaryColor = source.PrimaryColor.WithPlaceholder(color);
 			// A null secondary stays null, and every other color is passed through the supplied
 			// color.
-			this.secondaryColor = (source.SecondaryColor == null ? null : source.SecondaryColor.method_1(color));
+			this.secondaryColor = (source.SecondaryColor == null ? null : source.SecondaryColor.WithPlaceholder(color));
 		}
 
 		internal abstract FillKind FillType { get; }
@@ -567,7 +567,7 @@ internal class FillFormat2
 		{
 			isNone = false;
 			ColorValue primary = this.PrimaryColor;
-			color = primary.method_13(workbook.method_31());
+			color = primary.Resolve(workbook.method_31());
 			index = workbook.method_99(color);
 
 			switch (this.FillType)
@@ -587,7 +587,7 @@ internal class FillFormat2
 
 		internal SpreadsheetGear.Color GetPrimaryColorAt(ColorContext context)
 		{
-			return this.PrimaryColor.method_13(context);
+			return this.PrimaryColor.Resolve(context);
 		}
 
 		internal virtual ColorValue PrimaryColor
@@ -598,7 +598,7 @@ internal class FillFormat2
 
 		internal SpreadsheetGear.Color GetSecondaryColorAt(ColorContext context)
 		{
-			return this.SecondaryColor.method_13(context);
+			return this.SecondaryColor.Resolve(context);
 		}
 
 		internal virtual ColorValue SecondaryColor
@@ -756,13 +756,13 @@ internal class FillFormat2
 		{
 			// Default Excel 2007 outside non-angular linear gradient.
 			ColorValue.ColorBuilder builder = new ColorValue.ColorBuilder(SpreadsheetGear.Themes.ColorSchemeIndex.Accent1);
-			builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_27, 0.66f));
-			builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_24, 1.6f));
-			stops.Add(new GradientStop(0f, builder.method_0()));
-			builder.method_9(ColorValue.ColorTransform.ColorTransformKind.const_27, 0.445f);
-			stops.Add(new GradientStop(0.5f, builder.method_0()));
-			builder.method_9(ColorValue.ColorTransform.ColorTransformKind.const_27, 0.235f);
-			stops.Add(new GradientStop(1f, builder.method_0()));
+			builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.Tint, 0.66f));
+			builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.SatMod, 1.6f));
+			stops.Add(new GradientStop(0f, builder.Build()));
+			builder.SetTransform(ColorValue.ColorTransform.ColorTransformKind.Tint, 0.445f);
+			stops.Add(new GradientStop(0.5f, builder.Build()));
+			builder.SetTransform(ColorValue.ColorTransform.ColorTransformKind.Tint, 0.235f);
+			stops.Add(new GradientStop(1f, builder.Build()));
 			angle = 90f;
 		}
 
@@ -987,7 +987,7 @@ internal class FillFormat2
 				// compare equal. Any other count is checked against the preset gradients.
 				if (stops.Count == 2)
 				{
-					if (!stops[1].Color.method_19(stops[0].Color))
+					if (!stops[1].Color.HasSameBase(stops[0].Color))
 					{
 						return GradientColorType.TwoColors;
 					}
@@ -1220,9 +1220,9 @@ internal class FillFormat2
 					// transform carrying that value.
 					if (value != 1f)
 					{
-						ColorValue.ColorBuilder builder = ColorValue.ColorBuilder.smethod_0(stop.Color);
-						builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_0, value));
-						stops[i] = new GradientStop(stop.Position, builder.method_0());
+						ColorValue.ColorBuilder builder = ColorValue.ColorBuilder.From(stop.Color);
+						builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.Alpha, value));
+						stops[i] = new GradientStop(stop.Position, builder.Build());
 					}
 				}
 			}
@@ -1528,7 +1528,7 @@ internal class FillFormat2
 		internal GradientStop(GradientStop source, ColorValue color)
 		{
 			this.position = source.position;
-			this.color = source.color.method_1(color);
+			this.color = source.color.WithPlaceholder(color);
 		}
 
 		internal GradientStop(ElementReader reader)
@@ -1544,7 +1544,7 @@ internal class FillFormat2
 				reader.method_31();
 			});
 			this.position = readPosition;
-			this.color = ColorValue.ColorIo.smethod_0(reader, false);
+			this.color = ColorValue.ColorIo.Read(reader, false);
 		}
 
 		internal static GradientStop Create(double position, ColorValue color, double alpha)
@@ -1552,7 +1552,7 @@ internal class FillFormat2
 			// An alpha of zero leaves the color unchanged and applies no alpha transform.
 			if (alpha != 0d)
 			{
-				color = color.method_4(alpha);
+				color = color.WithTransparency(alpha);
 			}
 			return new GradientStop((float)position, color);
 		}
@@ -1592,7 +1592,7 @@ internal class FillFormat2
 		{
 			writer.method_47("a", "gs");
 			writer.method_19("pos", position);
-			ColorValue.ColorIo.smethod_1(color, writer);
+			ColorValue.ColorIo.Write(color, writer);
 			writer.method_59();
 		}
 	}
@@ -1818,12 +1818,12 @@ internal class FillFormat2
 			writer.method_47("a", "pattFill");
 			writer.method_27("prst", PatternFill.FormatPattern(this.pattern));
 			writer.method_47("a", "fgClr");
-			ColorValue.ColorIo.smethod_1(this.PrimaryColor, writer);
+			ColorValue.ColorIo.Write(this.PrimaryColor, writer);
 			writer.method_59();
 			if (this.SecondaryColor != null)
 			{
 				writer.method_47("a", "bgClr");
-				ColorValue.ColorIo.smethod_1(this.SecondaryColor, writer);
+				ColorValue.ColorIo.Write(this.SecondaryColor, writer);
 				writer.method_59();
 			}
 			writer.method_59();
@@ -1850,230 +1850,230 @@ internal class FillFormat2
 			switch (value)
 			{
 				case "pct5":
-					return global::FillKind.const_0;
+					return global::FillKind.Percent5;
 				case "pct10":
-					return global::FillKind.const_1;
+					return global::FillKind.Percent10;
 				case "pct20":
-					return global::FillKind.const_2;
+					return global::FillKind.Percent20;
 				case "pct25":
-					return global::FillKind.const_3;
+					return global::FillKind.Percent25;
 				case "pct30":
-					return global::FillKind.const_4;
+					return global::FillKind.Percent30;
 				case "pct40":
-					return global::FillKind.const_5;
+					return global::FillKind.Percent40;
 				case "pct50":
-					return global::FillKind.const_6;
+					return global::FillKind.Percent50;
 				case "pct60":
-					return global::FillKind.const_7;
+					return global::FillKind.Percent60;
 				case "pct70":
-					return global::FillKind.const_8;
+					return global::FillKind.Percent70;
 				case "pct75":
-					return global::FillKind.const_9;
+					return global::FillKind.Percent75;
 				case "pct80":
-					return global::FillKind.const_10;
+					return global::FillKind.Percent80;
 				case "pct90":
-					return global::FillKind.const_11;
+					return global::FillKind.Percent90;
 				case "horz":
-					return global::FillKind.const_12;
+					return global::FillKind.Horizontal;
 				case "vert":
-					return global::FillKind.const_13;
+					return global::FillKind.Vertical;
 				case "ltHorz":
-					return global::FillKind.const_14;
+					return global::FillKind.LightHorizontal;
 				case "ltVert":
-					return global::FillKind.const_15;
+					return global::FillKind.LightVertical;
 				case "dkHorz":
-					return global::FillKind.const_16;
+					return global::FillKind.DarkHorizontal;
 				case "dkVert":
-					return global::FillKind.const_17;
+					return global::FillKind.DarkVertical;
 				case "narHorz":
-					return global::FillKind.const_18;
+					return global::FillKind.NarrowHorizontal;
 				case "narVert":
-					return global::FillKind.const_19;
+					return global::FillKind.NarrowVertical;
 				case "dashHorz":
-					return global::FillKind.const_20;
+					return global::FillKind.DashedHorizontal;
 				case "dashVert":
-					return global::FillKind.const_21;
+					return global::FillKind.DashedVertical;
 				case "cross":
-					return global::FillKind.const_22;
+					return global::FillKind.Cross;
 				case "dnDiag":
-					return global::FillKind.const_23;
+					return global::FillKind.DownwardDiagonal;
 				case "upDiag":
-					return global::FillKind.const_24;
+					return global::FillKind.UpwardDiagonal;
 				case "ltDnDiag":
-					return global::FillKind.const_25;
+					return global::FillKind.LightDownwardDiagonal;
 				case "ltUpDiag":
-					return global::FillKind.const_26;
+					return global::FillKind.LightUpwardDiagonal;
 				case "dkDnDiag":
-					return global::FillKind.const_27;
+					return global::FillKind.DarkDownwardDiagonal;
 				case "dkUpDiag":
-					return global::FillKind.const_28;
+					return global::FillKind.DarkUpwardDiagonal;
 				case "wdDnDiag":
-					return global::FillKind.const_29;
+					return global::FillKind.WideDownwardDiagonal;
 				case "wdUpDiag":
-					return global::FillKind.const_30;
+					return global::FillKind.WideUpwardDiagonal;
 				case "dashDnDiag":
-					return global::FillKind.const_31;
+					return global::FillKind.DashedDownwardDiagonal;
 				case "dashUpDiag":
-					return global::FillKind.const_32;
+					return global::FillKind.DashedUpwardDiagonal;
 				case "diagCross":
-					return global::FillKind.const_33;
+					return global::FillKind.DiagonalCross;
 				case "smCheck":
-					return global::FillKind.const_34;
+					return global::FillKind.SmallCheckerBoard;
 				case "lgCheck":
-					return global::FillKind.const_35;
+					return global::FillKind.LargeCheckerBoard;
 				case "smGrid":
-					return global::FillKind.const_36;
+					return global::FillKind.SmallGrid;
 				case "lgGrid":
-					return global::FillKind.const_37;
+					return global::FillKind.LargeGrid;
 				case "dotGrid":
-					return global::FillKind.const_38;
+					return global::FillKind.DottedGrid;
 				case "smConfetti":
-					return global::FillKind.const_39;
+					return global::FillKind.SmallConfetti;
 				case "lgConfetti":
-					return global::FillKind.const_40;
+					return global::FillKind.LargeConfetti;
 				case "horzBrick":
-					return global::FillKind.const_41;
+					return global::FillKind.HorizontalBrick;
 				case "diagBrick":
-					return global::FillKind.const_42;
+					return global::FillKind.DiagonalBrick;
 				case "solidDmnd":
-					return global::FillKind.const_43;
+					return global::FillKind.SolidDiamond;
 				case "openDmnd":
-					return global::FillKind.const_44;
+					return global::FillKind.OutlinedDiamond;
 				case "dotDmnd":
-					return global::FillKind.const_45;
+					return global::FillKind.DottedDiamond;
 				case "plaid":
-					return global::FillKind.const_46;
+					return global::FillKind.Plaid;
 				case "sphere":
-					return global::FillKind.const_47;
+					return global::FillKind.Sphere;
 				case "weave":
-					return global::FillKind.const_48;
+					return global::FillKind.Weave;
 				case "divot":
-					return global::FillKind.const_49;
+					return global::FillKind.Divot;
 				case "shingle":
-					return global::FillKind.const_50;
+					return global::FillKind.Shingle;
 				case "wave":
-					return global::FillKind.const_51;
+					return global::FillKind.Wave;
 				case "trellis":
-					return global::FillKind.const_52;
+					return global::FillKind.Trellis;
 				case "zigZag":
-					return global::FillKind.const_53;
+					return global::FillKind.ZigZag;
 			}
 			// An unknown preset pattern is skipped in the reader and falls back to const_11.
 			reader.vmethod_0();
-			return global::FillKind.const_11;
+			return global::FillKind.Percent90;
 		}
 
 		private static string FormatPattern(global::FillKind pattern)
 		{
 			switch (pattern)
 			{
-				case global::FillKind.const_0:
+				case global::FillKind.Percent5:
 					return "pct5";
-				case global::FillKind.const_1:
+				case global::FillKind.Percent10:
 					return "pct10";
-				case global::FillKind.const_2:
+				case global::FillKind.Percent20:
 					return "pct20";
-				case global::FillKind.const_3:
+				case global::FillKind.Percent25:
 					return "pct25";
-				case global::FillKind.const_4:
+				case global::FillKind.Percent30:
 					return "pct30";
-				case global::FillKind.const_5:
+				case global::FillKind.Percent40:
 					return "pct40";
-				case global::FillKind.const_6:
+				case global::FillKind.Percent50:
 					return "pct50";
-				case global::FillKind.const_7:
+				case global::FillKind.Percent60:
 					return "pct60";
-				case global::FillKind.const_8:
+				case global::FillKind.Percent70:
 					return "pct70";
-				case global::FillKind.const_9:
+				case global::FillKind.Percent75:
 					return "pct75";
-				case global::FillKind.const_10:
+				case global::FillKind.Percent80:
 					return "pct80";
-				case global::FillKind.const_11:
+				case global::FillKind.Percent90:
 					return "pct90";
-				case global::FillKind.const_12:
+				case global::FillKind.Horizontal:
 					return "horz";
-				case global::FillKind.const_13:
+				case global::FillKind.Vertical:
 					return "vert";
-				case global::FillKind.const_14:
+				case global::FillKind.LightHorizontal:
 					return "ltHorz";
-				case global::FillKind.const_15:
+				case global::FillKind.LightVertical:
 					return "ltVert";
-				case global::FillKind.const_16:
+				case global::FillKind.DarkHorizontal:
 					return "dkHorz";
-				case global::FillKind.const_17:
+				case global::FillKind.DarkVertical:
 					return "dkVert";
-				case global::FillKind.const_18:
+				case global::FillKind.NarrowHorizontal:
 					return "narHorz";
-				case global::FillKind.const_19:
+				case global::FillKind.NarrowVertical:
 					return "narVert";
-				case global::FillKind.const_20:
+				case global::FillKind.DashedHorizontal:
 					return "dashHorz";
-				case global::FillKind.const_21:
+				case global::FillKind.DashedVertical:
 					return "dashVert";
-				case global::FillKind.const_22:
+				case global::FillKind.Cross:
 					return "cross";
-				case global::FillKind.const_23:
+				case global::FillKind.DownwardDiagonal:
 					return "dnDiag";
-				case global::FillKind.const_24:
+				case global::FillKind.UpwardDiagonal:
 					return "upDiag";
-				case global::FillKind.const_25:
+				case global::FillKind.LightDownwardDiagonal:
 					return "ltDnDiag";
-				case global::FillKind.const_26:
+				case global::FillKind.LightUpwardDiagonal:
 					return "ltUpDiag";
-				case global::FillKind.const_27:
+				case global::FillKind.DarkDownwardDiagonal:
 					return "dkDnDiag";
-				case global::FillKind.const_28:
+				case global::FillKind.DarkUpwardDiagonal:
 					return "dkUpDiag";
-				case global::FillKind.const_29:
+				case global::FillKind.WideDownwardDiagonal:
 					return "wdDnDiag";
-				case global::FillKind.const_30:
+				case global::FillKind.WideUpwardDiagonal:
 					return "wdUpDiag";
-				case global::FillKind.const_31:
+				case global::FillKind.DashedDownwardDiagonal:
 					return "dashDnDiag";
-				case global::FillKind.const_32:
+				case global::FillKind.DashedUpwardDiagonal:
 					return "dashUpDiag";
-				case global::FillKind.const_33:
+				case global::FillKind.DiagonalCross:
 					return "diagCross";
-				case global::FillKind.const_34:
+				case global::FillKind.SmallCheckerBoard:
 					return "smCheck";
-				case global::FillKind.const_35:
+				case global::FillKind.LargeCheckerBoard:
 					return "lgCheck";
-				case global::FillKind.const_36:
+				case global::FillKind.SmallGrid:
 					return "smGrid";
-				case global::FillKind.const_37:
+				case global::FillKind.LargeGrid:
 					return "lgGrid";
-				case global::FillKind.const_38:
+				case global::FillKind.DottedGrid:
 					return "dotGrid";
-				case global::FillKind.const_39:
+				case global::FillKind.SmallConfetti:
 					return "smConfetti";
-				case global::FillKind.const_40:
+				case global::FillKind.LargeConfetti:
 					return "lgConfetti";
-				case global::FillKind.const_41:
+				case global::FillKind.HorizontalBrick:
 					return "horzBrick";
-				case global::FillKind.const_42:
+				case global::FillKind.DiagonalBrick:
 					return "diagBrick";
-				case global::FillKind.const_43:
+				case global::FillKind.SolidDiamond:
 					return "solidDmnd";
-				case global::FillKind.const_44:
+				case global::FillKind.OutlinedDiamond:
 					return "openDmnd";
-				case global::FillKind.const_45:
+				case global::FillKind.DottedDiamond:
 					return "dotDmnd";
-				case global::FillKind.const_46:
+				case global::FillKind.Plaid:
 					return "plaid";
-				case global::FillKind.const_47:
+				case global::FillKind.Sphere:
 					return "sphere";
-				case global::FillKind.const_48:
+				case global::FillKind.Weave:
 					return "weave";
-				case global::FillKind.const_49:
+				case global::FillKind.Divot:
 					return "divot";
-				case global::FillKind.const_50:
+				case global::FillKind.Shingle:
 					return "shingle";
-				case global::FillKind.const_51:
+				case global::FillKind.Wave:
 					return "wave";
-				case global::FillKind.const_52:
+				case global::FillKind.Trellis:
 					return "trellis";
-				case global::FillKind.const_53:
+				case global::FillKind.ZigZag:
 					return "zigZag";
 			}
 			// Unknown pattern kinds are written as "trellis".
@@ -2117,7 +2117,7 @@ internal class FillFormat2
 			this.PrimaryColor = FillState.WhiteColor;
 			if (!reader.method_4().IsEmptyElement)
 			{
-				this.PrimaryColor = ColorValue.ColorIo.smethod_0(reader, false);
+				this.PrimaryColor = ColorValue.ColorIo.Read(reader, false);
 			}
 		}
 
@@ -2134,7 +2134,7 @@ internal class FillFormat2
 		internal override void Write(ElementWriter2 writer)
 		{
 			writer.method_47("a", "solidFill");
-			ColorValue.ColorIo.smethod_1(this.PrimaryColor, writer);
+			ColorValue.ColorIo.Write(this.PrimaryColor, writer);
 			writer.method_59();
 		}
 
@@ -2143,7 +2143,7 @@ internal class FillFormat2
 			props.method_24(PropertyBag.LinePropertyId.const_84, 0u);
 			props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_0, this.PrimaryColor, color);
 			// A non-zero alpha is stored in the legacy form as 1 minus alpha.
-			double alpha = this.PrimaryColor.method_7();
+			double alpha = this.PrimaryColor.GetTransparency();
 			if (alpha != 0)
 			{
 				props.method_24(PropertyBag.LinePropertyId.const_86, PropertyBag.smethod_4(1 - alpha));
@@ -2157,9 +2157,9 @@ internal class FillFormat2
 			double alpha = 1 - props.method_1(PropertyBag.LinePropertyId.const_86).method_5();
 			if (alpha != 0)
 			{
-				builder.method_5(alpha);
+				builder.SetTransparency(alpha);
 			}
-			this.PrimaryColor = builder.method_0();
+			this.PrimaryColor = builder.Build();
 			return true;
 		}
 

@@ -181,7 +181,7 @@ internal abstract class FillFormatCommands
 			/// <summary>
 			/// The selection must include shapes, and its kind must carry the CanFill flag.
 			/// </summary>
-			internal override bool HasFillFormat { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind() & ShapeFlags2.CanFill) != 0; } }
+			internal override bool HasFillFormat { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind() & ShapeFlags2.Fill) != 0; } }
 			internal override bool IsEditable { get { return GetValidator().CanEditShapesCharts; } }
 
 			internal override void CreateCommand(out Command command, out FillFormatState fillState)

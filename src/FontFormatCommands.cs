@@ -344,7 +344,7 @@ internal abstract class FontFormatCommands
 
 			private bool CanEditShapes { get { return GetValidator().CanEditShapesCharts; } }
 			private bool CanRunShapeTask { get { return GetValidator().CanRunShapeTask; } }
-			private bool HasTextShape { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind() & ShapeFlags2.CanFormatText) != 0; } }
+			private bool HasTextShape { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind() & ShapeFlags2.Font) != 0; } }
 			private IShapeRange ShapeRange { get { return GetValidator().ShapeSelection; } }
 
 			#endregion

@@ -33,17 +33,17 @@ internal struct FormulaCursor
 
     public override string ToString()
     {
-        return buffer.method_107(position, end - position);
+        return buffer.ToString(position, end - position);
     }
 
     internal int ToIntValue()
     {
-        return buffer.method_82(position, end - position);
+        return buffer.GetHash(position, end - position);
     }
 
     internal int ToLongValue()
     {
-        return buffer.method_83(position, end - position);
+        return buffer.GetHash(position, end - position);
     }
 
     internal static bool IsAsciiLetter(char c)
@@ -74,9 +74,9 @@ internal struct FormulaCursor
     internal FormulaCursor(CalculationSettings settings, int capacity)
     {
         this.settings = settings;
-        this.buffer = CharBuffer.struct98_0;
+        this.buffer = CharBuffer.Empty;
         this.position = this.end = 0;
-        this.buffer.method_43(capacity);
+        this.buffer.EnsureCapacity(capacity);
     }
 
     internal FormulaCursor(CalculationSettings settings, string text)
@@ -114,8 +114,8 @@ internal struct FormulaCursor
     /// </summary>
     internal void ReadXmlValue(XmlReader reader, bool normalize)
     {
-        buffer.method_17();
-        char[] chars = buffer.method_9();
+        buffer.Clear();
+        char[] chars = buffer.GetStorage();
         int length = 1;
         while (true)
         {
@@ -130,8 +130,8 @@ internal struct FormulaCursor
                 throw new Exception("XML Value too large to read.");
             }
             // The cap keeps lengths within the ushort range of position and end.
-            buffer.method_112(Math.Min(chars.Length * 3 / 2, 0xffff));
-            chars = buffer.method_9();
+            buffer.Resize(Math.Min(chars.Length * 3 / 2, 0xffff));
+            chars = buffer.GetStorage();
         }
         position = 0;
         end = (ushort)(length - 1);
@@ -139,14 +139,14 @@ internal struct FormulaCursor
         {
             // After normalisation the length is read back from the buffer, because method_6 can
             // change it.
-            buffer.method_6();
-            end = (ushort)buffer.method_15();
+            buffer.Unescape();
+            end = (ushort)buffer.Length();
         }
     }
 
     internal void SetText(string text)
     {
-        buffer.method_56(text);
+        buffer.SetText(text);
         end = (ushort)text.Length;
         position = 0;
     }
@@ -155,7 +155,7 @@ internal struct FormulaCursor
     {
         this.settings = settings;
         this.buffer = buffer;
-        this.end = (ushort)buffer.method_15();
+        this.end = (ushort)buffer.Length();
         this.position = 0;
     }
 
@@ -183,7 +183,7 @@ internal struct FormulaCursor
     {
         if (position + offset < end)
         {
-            return buffer.method_0(position + offset);
+            return buffer.CharAt(position + offset);
         }
         return '\0';
     }
@@ -203,7 +203,7 @@ internal struct FormulaCursor
     /// </summary>
     internal char Current()
     {
-        return (position < end) ? buffer.method_0(position) : '\0';
+        return (position < end) ? buffer.CharAt(position) : '\0';
     }
 
     internal int GetEnd()
@@ -238,7 +238,7 @@ internal struct FormulaCursor
 
     internal void CopyTokenTo(ref CharBuffer target)
     {
-        target.method_34(ref buffer, GetPosition(), GetEnd() - GetPosition());
+        target.Append(ref buffer, GetPosition(), GetEnd() - GetPosition());
     }
 
     /// <summary>
@@ -537,7 +537,7 @@ internal struct FormulaCursor
     /// </summary>
     internal bool TryMatchText(ref CharBuffer text)
     {
-        int length = text.method_15();
+        int length = text.Length();
         if (length > (end - position))
         {
             return false;
@@ -545,7 +545,7 @@ internal struct FormulaCursor
         CalculationSettings symbols = GetSymbols();
         for (int i = 0; i < length; i++)
         {
-            if (symbols.method_49(text.method_0(i)) != symbols.method_49(PeekAt(i)))
+            if (symbols.method_49(text.CharAt(i)) != symbols.method_49(PeekAt(i)))
             {
                 return false;
             }
@@ -623,7 +623,7 @@ internal struct FormulaCursor
     {
         if ((yearLength <= ((year < 100) ? 2 : 4)) && (monthLength <= 2) && (dayLength <= 2))
         {
-            return DateHelper.smethod_11(year, month, day, date1904, false);
+            return DateHelper.ToSerial(year, month, day, date1904, false);
         }
         return -1;
     }
@@ -849,7 +849,7 @@ internal struct FormulaCursor
             if (TryParseTime(out time, ref format))
             {
                 time += date;
-                if (DateHelper.smethod_7(time, date1904))
+                if (DateHelper.IsValidSerial(time, date1904))
                 {
                     value = time;
                     format = 22;
@@ -867,7 +867,7 @@ internal struct FormulaCursor
             if (TryParseDate(out date, ref format, date1904, defaultYear))
             {
                 time += date;
-                if (DateHelper.smethod_7(time, date1904))
+                if (DateHelper.IsValidSerial(time, date1904))
                 {
                     value = time;
                     format = 22;
@@ -968,33 +968,33 @@ internal struct FormulaCursor
         switch (Current())
         {
             case '<':
-                kind = FormulaNodes.ArgumentTypes.FunctionKind.const_9;
+                kind = FormulaNodes.ArgumentTypes.FunctionKind.LessThan;
                 Advance();
                 switch (Current())
                 {
                     case '>':
-                        kind = FormulaNodes.ArgumentTypes.FunctionKind.const_14;
+                        kind = FormulaNodes.ArgumentTypes.FunctionKind.NotEqual;
                         Advance();
                         break;
 
                     case '=':
-                        kind = FormulaNodes.ArgumentTypes.FunctionKind.const_10;
+                        kind = FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual;
                         Advance();
                         break;
                 }
                 return true;
 
             case '=':
-                kind = FormulaNodes.ArgumentTypes.FunctionKind.const_11;
+                kind = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
                 Advance();
                 return true;
 
             case '>':
-                kind = FormulaNodes.ArgumentTypes.FunctionKind.const_13;
+                kind = FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan;
                 Advance();
                 if (Current() == '=')
                 {
-                    kind = FormulaNodes.ArgumentTypes.FunctionKind.const_12;
+                    kind = FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual;
                     Advance();
                 }
                 return true;
@@ -1029,7 +1029,7 @@ internal struct FormulaCursor
         if (index <= end)
         {
             bool negative = false;
-            char[] chars = buffer.method_9();
+            char[] chars = buffer.GetStorage();
             int number = chars[index] - '0';
             // A leading '-' is accepted here. This is what lets R1C1 offsets such as "R[-1]"
             // parse. A '-' with nothing after it fails.
@@ -1537,9 +1537,9 @@ internal struct FormulaCursor
             if (exponent != 0)
             {
                 MathHelper.DoubleBits bits = default(MathHelper.DoubleBits);
-                bits.method_41((ulong)MathHelper.smethod_3(mantissa));
-                bits.method_52(exponent);
-                value = bits.method_72();
+                bits.SetBits((ulong)MathHelper.DoubleToBits(mantissa));
+                bits.ScaleByPowerOfTen(exponent);
+                value = bits.ToDouble();
                 if (value <= double.MaxValue)
                 {
                     // Results below the smallest normal double are flushed to 0.
@@ -1750,9 +1750,9 @@ internal struct FormulaCursor
         }
         if (exponent != 0)
         {
-            MathHelper.DoubleBits bits = MathHelper.DoubleBits.smethod_2(number);
-            bits.method_52(exponent);
-            value = bits.method_72();
+            MathHelper.DoubleBits bits = MathHelper.DoubleBits.FromDouble(number);
+            bits.ScaleByPowerOfTen(exponent);
+            value = bits.ToDouble();
             if (value <= double.MaxValue)
             {
                 if (value >= 2.2250738585072014E-308)
@@ -1811,7 +1811,7 @@ internal struct FormulaCursor
     {
         while (position < end)
         {
-            if (buffer.method_0(end - 1) != ' ')
+            if (buffer.CharAt(end - 1) != ' ')
             {
                 break;
             }
@@ -2122,16 +2122,16 @@ internal struct FormulaCursor
             }
             if (hasEscapedQuote)
             {
-                name.buffer = CharBuffer.struct98_0;
-                name.buffer.method_54(ref buffer, name.position, name.end - name.position);
+                name.buffer = CharBuffer.Empty;
+                name.buffer.Assign(ref buffer, name.position, name.end - name.position);
                 int length = name.GetEnd() - name.GetPosition();
                 int index = 0;
                 // Each quote in the copy is the first of an escaped pair, so the loop keeps it and
                 // skips its partner.
                 for (int i = 0; i < length; i++)
                 {
-                    c = name.buffer.method_0(i);
-                    name.buffer.method_1(index++, c);
+                    c = name.buffer.CharAt(i);
+                    name.buffer.SetCharAt(index++, c);
                     if (c == '\'')
                     {
                         i++;
@@ -2222,18 +2222,18 @@ internal struct FormulaCursor
     /// </summary>
     internal static int ParseReference(ref CharBuffer text, ref FormulaCursor cursor, CalculationSettings settings)
     {
-        return settings.method_18(text.method_9(), 1, text.method_15(), cursor.buffer.method_9(), cursor.GetPosition() + 1,
+        return settings.method_18(text.GetStorage(), 1, text.Length(), cursor.buffer.GetStorage(), cursor.GetPosition() + 1,
             cursor.GetEnd() - cursor.GetPosition());
     }
 
     internal void CopyRangeTo(ref CharBuffer target)
     {
-        target.method_54(ref buffer, GetPosition(), GetEnd() - GetPosition());
+        target.Assign(ref buffer, GetPosition(), GetEnd() - GetPosition());
     }
 
     internal void CopyRangeOffsetTo(ref CharBuffer target, int offset, int length)
     {
-        target.method_54(ref buffer, GetPosition() + offset, length);
+        target.Assign(ref buffer, GetPosition() + offset, length);
     }
 
     internal void SliceToEnd(out FormulaCursor slice)
@@ -2257,7 +2257,7 @@ internal struct FormulaCursor
         int index = position;
         for (; index < end; index++)
         {
-            char c = buffer.method_0(index);
+            char c = buffer.CharAt(index);
             if (c == close)
             {
                 if (depth == 0)
@@ -2280,7 +2280,7 @@ internal struct FormulaCursor
         int index = position;
         for (; index < end; index++)
         {
-            if (buffer.method_0(index) == c)
+            if (buffer.CharAt(index) == c)
             {
                 return index - position;
             }
@@ -2301,7 +2301,7 @@ internal struct FormulaCursor
         if (CalculationSettings.smethod_5(Current()) && !TryParseReference(0, 0, out range, context.method_6(), false, false))
         {
             int index = position + 1;
-            while (index < end && CalculationSettings.smethod_6(buffer.method_0(index)))
+            while (index < end && CalculationSettings.smethod_6(buffer.CharAt(index)))
             {
                 index++;
             }
@@ -2341,12 +2341,12 @@ internal struct FormulaCursor
 
     internal void GetBufferSlice(out CharBuffer slice, int start, int length)
     {
-        buffer.method_105(out slice, start, length);
+        buffer.Slice(out slice, start, length);
     }
 
     internal string Substring(int start, int length)
     {
-        return buffer.method_107(start, length);
+        return buffer.ToString(start, length);
     }
 
     /// <summary>
@@ -2444,7 +2444,7 @@ internal struct FormulaCursor
         uint index = position;
         if (index < end)
         {
-            char[] chars = buffer.method_9();
+            char[] chars = buffer.GetStorage();
             // The raw array is indexed one past the logical position because element 0 holds the
             // length. ReadXmlValue writes it there, and ParseReference passes offset 1 for the
             // same reason.

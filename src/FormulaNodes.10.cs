@@ -62,7 +62,7 @@ internal partial class FormulaNodes
     internal class GreaterEqualFunction : ArgumentCheckedFunctionBase
     {
         internal GreaterEqualFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) { }
+            base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) { }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
@@ -122,7 +122,7 @@ internal partial class FormulaNodes
     internal class ToDecimalDollarFunction : ArgumentCheckedFunctionBase
     {
         internal ToDecimalDollarFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) :
-            base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) { }
+            base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) { }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
@@ -185,7 +185,7 @@ internal partial class FormulaNodes
                 return 0d;
             // The digit count is the ceiling of log10. For fraction 10 that is 1, and for fraction
             // 1 it is 0, so the value is returned unchanged.
-            dbl = global::MathHelper.PowerOfTen((int)Math.Ceiling(Math.Log10(fraction))) * dbl / fraction;
+            dbl = global::MathHelper.Pow10((int)Math.Ceiling(Math.Log10(fraction))) * dbl / fraction;
             return state.ValidateNumber(dollar + dbl);
         }
     }
@@ -193,7 +193,7 @@ internal partial class FormulaNodes
     internal class ToFractionalDollarFunction : ArgumentCheckedFunctionBase
     {
         internal ToFractionalDollarFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) :
-            base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) { }
+            base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) { }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
@@ -254,7 +254,7 @@ internal partial class FormulaNodes
             if (state.HasError())
                 return 0d;
             int digits = (int)Math.Ceiling(Math.Log10(fraction));
-            dbl = dbl * fraction / global::MathHelper.PowerOfTen(digits);
+            dbl = dbl * fraction / global::MathHelper.Pow10(digits);
             return state.ValidateNumber(dollar + dbl);
         }
 
@@ -263,7 +263,7 @@ internal partial class FormulaNodes
     internal class ConvertFunction : ArgumentCheckedFunctionBase
     {
         internal ConvertFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) :
-            base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) { }
+            base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) { }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
@@ -332,8 +332,8 @@ internal partial class FormulaNodes
         {
             if (state.HasError())
                 return 0;
-            int fromLength = fromUnit.GetLength();
-            int toLength = toUnit.GetLength();
+            int fromLength = fromUnit.Length();
+            int toLength = toUnit.Length();
             // An empty unit name cannot match anything, so NA is set before any table lookup.
             if (fromLength == 0 || toLength == 0)
             {
@@ -367,7 +367,7 @@ internal partial class FormulaNodes
                 if (fromPrefixIndex >= 0)
                 {
                     fromScale = prefixScales[fromPrefixIndex];
-                    fromUnit.TakeRight(fromLength - 1);
+                    fromUnit.KeepRight(fromLength - 1);
                     item = GetUnitGroup(fromUnit);
                     // Some groups refuse prefixes; prefixAllowed is indexed by group, not by name,
                     // so a prefixed name in such a group becomes unknown and ends in NA.
@@ -382,7 +382,7 @@ internal partial class FormulaNodes
                 if (toPrefixIndex >= 0)
                 {
                     toScale = prefixScales[toPrefixIndex];
-                    toUnit.TakeRight(toLength - 1);
+                    toUnit.KeepRight(toLength - 1);
                     i = GetUnitGroup(toUnit);
                     if (i >= 0 && !prefixAllowed[i])
                         i = -1;
@@ -699,7 +699,7 @@ internal partial class FormulaNodes
                 }
                 // Whole days only, so a fractional year-fraction product does not leak into the
                 // ratios.
-                global::MathHelper.RoundTo(ref issueDays, 0);
+                global::MathHelper.RoundToDecimals(ref issueDays, 0);
                 double total = issueDays + accruedDays;
                 period.Price(issueDays / periodLength);
                 period.Yield(total / periodLength);

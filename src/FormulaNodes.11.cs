@@ -21,14 +21,14 @@ internal partial class FormulaNodes {
             }
             DateHelper maturityParts;
             maturityParts = default(DateHelper);
-            maturityParts.method_14(maturity, use1904);
+            maturityParts.SetSerial(maturity, use1904);
             DateHelper couponParts;
             couponParts = default(DateHelper);
-            couponParts.method_14(couponDate, use1904);
+            couponParts.SetSerial(couponDate, use1904);
             // The whole-month gap between the first boundary and maturity is scaled to periods,
             // with integer division truncating. For example, an 18-month gap at frequency 2 gives
             // 18*2/12 = 3 periods. Partial periods are dropped here.
-            int periodCount = (12 * (maturityParts.method_17() - couponParts.method_17()) + (maturityParts.method_9() - couponParts.method_9())) * frequency / 12;
+            int periodCount = (12 * (maturityParts.Year() - couponParts.Year()) + (maturityParts.Month() - couponParts.Month())) * frequency / 12;
             period.CouponCount(periodCount);
             double priceSum = 0d;
             double yieldSum = 0d;
@@ -179,7 +179,7 @@ internal partial class FormulaNodes {
         }
     }
     internal class PeriodicPriceFunction : FormulaNodes.BaseFinanceFunction {
-        internal PeriodicPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
+        internal PeriodicPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
             writer.method_15(ReadDouble(ref state));
@@ -214,7 +214,7 @@ internal partial class FormulaNodes {
                 // Frequency must be 1, 2 or 4, and basis must be in 0..4. Settlement must precede
                 // maturity, redemption must be positive and rate non-negative. Any violation gives
                 // a numeric error and a return of 0.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(rate < 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(rate < 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
                     FormulaNodes.BondPeriod period;
                     period = default(FormulaNodes.BondPeriod);
                     if (FillFirstPeriod(ref state, settlement, maturity, frequency, basis, ref period)) {
@@ -242,9 +242,9 @@ internal partial class FormulaNodes {
             // last index. The accrued coupon is then subtracted to give a clean price.
             if (period.DaysToSettlement() > 1) {
                 for (index = 0; index < period.DaysToSettlement(); index++) {
-                    total += 100d * couponRate / global::MathHelper.smethod_53(1d + periodYield, index + period.AccruedInterest());
+                    total += 100d * couponRate / global::MathHelper.Power(1d + periodYield, index + period.AccruedInterest());
                 }
-                total += redemption / global::MathHelper.smethod_53(1d + periodYield, period.DaysToSettlement() - 1 + period.AccruedInterest()) - 100d * couponRate * period.Price();
+                total += redemption / global::MathHelper.Power(1d + periodYield, period.DaysToSettlement() - 1 + period.AccruedInterest()) - 100d * couponRate * period.Price();
             } else {
                 // With a single period left, the formula discounts linearly over AccruedInterest
                 // periods instead of compounding.
@@ -257,7 +257,7 @@ internal partial class FormulaNodes {
         }
     }
     internal class OddFirstPriceFunction : FormulaNodes.BaseFinanceFunction {
-        internal OddFirstPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
+        internal OddFirstPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
             writer.method_15(ReadDouble(ref state));
@@ -287,7 +287,7 @@ internal partial class FormulaNodes {
         internal double EvaluateOddFirstPrice(ref CalcEngine.EvalState state, int settlement, int maturity, double rate, double price, double redemption, int frequency, int basis) {
             if (!state.HasError()) {
                 bool use1904 = Is1904System();
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(rate < 0d) && !(redemption <= 0d) && !(price <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(rate < 0d) && !(redemption <= 0d) && !(price <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
                     FormulaNodes.BondPeriod period;
                     period = default(FormulaNodes.BondPeriod);
                     if (FillFirstPeriod(ref state, settlement, maturity, frequency, basis, ref period)) {
@@ -317,7 +317,7 @@ internal partial class FormulaNodes {
         }
     }
     internal class OddLastPriceFunction : FormulaNodes.BaseFinanceFunction {
-        internal OddLastPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
+        internal OddLastPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
             writer.method_15(ReadDouble(ref state));
@@ -351,7 +351,7 @@ internal partial class FormulaNodes {
                 bool use1904 = Is1904System();
                 // The dates must satisfy issue < settlement < firstCoupon < maturity. This strict
                 // order is what FillPeriodSchedule relies on to build the odd period.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && DateHelper.smethod_7(issue, use1904) && DateHelper.smethod_7(firstCoupon, use1904) && issue < settlement && settlement < firstCoupon && firstCoupon < maturity && !(rate < 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && DateHelper.IsValidSerial(issue, use1904) && DateHelper.IsValidSerial(firstCoupon, use1904) && issue < settlement && settlement < firstCoupon && firstCoupon < maturity && !(rate < 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
                     FormulaNodes.BondPeriod period;
                     period = default(FormulaNodes.BondPeriod);
                     if (FillPeriodSchedule(ref state, settlement, maturity, issue, firstCoupon, frequency, basis, ref period)) {
@@ -376,17 +376,17 @@ internal partial class FormulaNodes {
             if (period.CouponCount() == 1) {
                 index = 1;
                 for (; index <= period.DaysToSettlement(); index++) {
-                    total += 100d * couponRate / global::MathHelper.smethod_53(1d + periodYield, index + period.AccruedInterest());
+                    total += 100d * couponRate / global::MathHelper.Power(1d + periodYield, index + period.AccruedInterest());
                 }
                 // The odd-period coupon is weighted by Yield and discounted at the fractional
                 // offset alone. The accrued coupon weighted by Price is then removed.
-                total += redemption / global::MathHelper.smethod_53(1d + periodYield, period.DaysToSettlement() + period.AccruedInterest()) + 100d * couponRate * period.Yield() / global::MathHelper.smethod_53(1d + periodYield, period.AccruedInterest()) - 100d * couponRate * period.Price();
+                total += redemption / global::MathHelper.Power(1d + periodYield, period.DaysToSettlement() + period.AccruedInterest()) + 100d * couponRate * period.Yield() / global::MathHelper.Power(1d + periodYield, period.AccruedInterest()) - 100d * couponRate * period.Price();
             } else {
                 index = 1;
                 for (; index <= period.DaysToSettlement(); index++) {
-                    total += 100d * couponRate / global::MathHelper.smethod_53(1d + periodYield, index + period.DaysAccrued() + period.AccruedInterest());
+                    total += 100d * couponRate / global::MathHelper.Power(1d + periodYield, index + period.DaysAccrued() + period.AccruedInterest());
                 }
-                total += redemption / global::MathHelper.smethod_53(1d + periodYield, period.DaysToSettlement() + period.DaysAccrued() + period.AccruedInterest()) + 100d * couponRate * period.Yield() / global::MathHelper.smethod_53(1d + periodYield, period.DaysAccrued() + period.AccruedInterest()) - 100d * couponRate * period.Price();
+                total += redemption / global::MathHelper.Power(1d + periodYield, period.DaysToSettlement() + period.DaysAccrued() + period.AccruedInterest()) + 100d * couponRate * period.Yield() / global::MathHelper.Power(1d + periodYield, period.DaysAccrued() + period.AccruedInterest()) - 100d * couponRate * period.Price();
             }
             return total;
         }
@@ -395,7 +395,7 @@ internal partial class FormulaNodes {
         }
     }
     internal class OddLastYieldFunction : FormulaNodes.BaseFinanceFunction {
-        internal OddLastYieldFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
+        internal OddLastYieldFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
             writer.method_15(ReadDouble(ref state));
@@ -427,7 +427,7 @@ internal partial class FormulaNodes {
                 bool use1904 = Is1904System();
                 // Price must be positive here as well, since the solver compares it against
                 // multiples of the computed price and divides by it in the convergence test.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && DateHelper.smethod_7(issue, use1904) && DateHelper.smethod_7(firstCoupon, use1904) && issue < settlement && settlement < firstCoupon && firstCoupon < maturity && !(rate < 0d) && !(redemption <= 0d) && !(price <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && DateHelper.IsValidSerial(issue, use1904) && DateHelper.IsValidSerial(firstCoupon, use1904) && issue < settlement && settlement < firstCoupon && firstCoupon < maturity && !(rate < 0d) && !(redemption <= 0d) && !(price <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
                     FormulaNodes.BondPeriod period;
                     period = default(FormulaNodes.BondPeriod);
                     if (FillPeriodSchedule(ref state, settlement, maturity, issue, firstCoupon, frequency, basis, ref period)) {
@@ -447,7 +447,7 @@ internal partial class FormulaNodes {
         }
     }
     internal class SecurityFunctions : FormulaNodes.BaseFinanceFunction {
-        internal SecurityFunctions(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
+        internal SecurityFunctions(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
             writer.method_15(ReadDouble(ref state));
@@ -481,7 +481,7 @@ internal partial class FormulaNodes {
                 // Yield must be strictly positive here, and lastCoupon must precede settlement,
                 // which must precede maturity. AccumulateAccrual receives lastCoupon in place of
                 // the issue date.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && DateHelper.smethod_7(lastCoupon, use1904) && lastCoupon < settlement && settlement < maturity && !(rate < 0d) && !(yieldRate <= 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && DateHelper.IsValidSerial(lastCoupon, use1904) && lastCoupon < settlement && settlement < maturity && !(rate < 0d) && !(yieldRate <= 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4) {
                     FormulaNodes.BondPeriod period;
                     period = default(FormulaNodes.BondPeriod);
                     if (AccumulateAccrual(ref state, settlement, maturity, lastCoupon, frequency, basis, ref period)) {
@@ -515,7 +515,7 @@ internal partial class FormulaNodes {
         }
     }
     internal partial class BondYieldFunction : FormulaNodes.BaseFinanceFunction {
-        internal BondYieldFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
+        internal BondYieldFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
             writer.method_15(ReadDouble(ref state));

@@ -23,7 +23,7 @@ internal partial class FormulaNodes
                 // must run strictly issue < settlement < maturity. Rate may be zero but redemption
                 // must be positive. Frequency may only be 1, 2 or 4 (3 is rejected explicitly),
                 // and basis must be 0 to 4.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && DateHelper.smethod_7(issue, use1904) && issue < settlement && settlement < maturity && !(rate < 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && DateHelper.IsValidSerial(issue, use1904) && issue < settlement && settlement < maturity && !(rate < 0d) && !(redemption <= 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4)
                 {
                     BondPeriod period = default(BondPeriod);
                     // AccumulateAccrual fills the period, which SolveYield then reads. A false
@@ -73,7 +73,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal DollarDecimalPrice(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -123,7 +123,7 @@ internal partial class FormulaNodes
                 bool use1904 = Is1904System();
                 // Issue must come before settlement and settlement before maturity. Zero rate and
                 // zero yield are accepted, but negatives are not.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && DateHelper.smethod_7(issue, use1904) && settlement < maturity && issue < settlement && !(rate < 0d) && !(yieldRate < 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && DateHelper.IsValidSerial(issue, use1904) && settlement < maturity && issue < settlement && !(rate < 0d) && !(yieldRate < 0d) && basis >= 0 && basis <= 4)
                 {
                     double issueToMaturity = DaySpanAmount.ComputeYearFraction(ref data, issue, maturity, basis, use1904);
                     double issueToSettlement = DaySpanAmount.ComputeYearFraction(ref data, issue, settlement, basis, use1904);
@@ -157,7 +157,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal TreasuryBillYield2(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -203,7 +203,7 @@ internal partial class FormulaNodes
                 bool use1904 = Is1904System();
                 // Price must be strictly positive, because the formula divides by price plus
                 // accrued interest.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && DateHelper.smethod_7(issue, use1904) && settlement < maturity && issue < settlement && !(rate < 0d) && !(price <= 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && DateHelper.IsValidSerial(issue, use1904) && settlement < maturity && issue < settlement && !(rate < 0d) && !(price <= 0d) && basis >= 0 && basis <= 4)
                 {
                     double issueToMaturity = DaySpanAmount.ComputeYearFraction(ref data, issue, maturity, basis, use1904);
                     double issueToSettlement = DaySpanAmount.ComputeYearFraction(ref data, issue, settlement, basis, use1904);
@@ -235,7 +235,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal DiscountedSecurityPrice(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -281,7 +281,7 @@ internal partial class FormulaNodes
                 bool use1904 = Is1904System();
                 // Discount must be strictly positive. A zero discount is rejected even though it
                 // would simply return the redemption value.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(discount <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(discount <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
                 {
                     double yearFraction = DaySpanAmount.ComputeYearFraction(ref data, settlement, maturity, basis, use1904);
                     // Worked example: redemption 100, discount 0.05, year fraction 0.5. That gives
@@ -312,7 +312,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal SimpleInterestRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -356,7 +356,7 @@ internal partial class FormulaNodes
             {
                 bool use1904 = Is1904System();
                 // Investment must be positive, because the formula divides by it.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(investment <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(investment <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
                 {
                     double yearFraction = DaySpanAmount.ComputeYearFraction(ref data, settlement, maturity, basis, use1904);
                     // Worked example: investment 97.5, redemption 100, year fraction 0.5. That
@@ -386,7 +386,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal SimpleYieldRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -429,7 +429,7 @@ internal partial class FormulaNodes
             if (!data.HasError())
             {
                 bool use1904 = Is1904System();
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(price <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(price <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
                 {
                     double yearFraction = DaySpanAmount.ComputeYearFraction(ref data, settlement, maturity, basis, use1904);
                     // The gain is divided by price, not by redemption. With price 97.5 and
@@ -459,7 +459,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal DiscountYieldRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -502,7 +502,7 @@ internal partial class FormulaNodes
             if (!data.HasError())
             {
                 bool use1904 = Is1904System();
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(price <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(price <= 0d) && !(redemption <= 0d) && basis >= 0 && basis <= 4)
                 {
                     double yearFraction = DaySpanAmount.ComputeYearFraction(ref data, settlement, maturity, basis, use1904);
                     // The gain is divided by redemption, which is what makes this a discount rate
@@ -532,7 +532,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal BillEquivalentPrice(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -575,7 +575,7 @@ internal partial class FormulaNodes
             if (!data.HasError())
             {
                 bool use1904 = Is1904System();
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(investment <= 0d) && !(discount <= 0d) && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(investment <= 0d) && !(discount <= 0d) && basis >= 0 && basis <= 4)
                 {
                     double yearFraction = DaySpanAmount.ComputeYearFraction(ref data, settlement, maturity, basis, use1904);
                     // Worked example: investment 97.5, discount 0.05, year fraction 0.5. That
@@ -605,7 +605,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal CompoundInterestRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -665,7 +665,7 @@ internal partial class FormulaNodes
             if (!data.HasError())
             {
                 // Coupon and yield may be zero but not negative. Frequency may only be 1, 2 or 4.
-                if (DateHelper.smethod_7(settlement, use1904) && DateHelper.smethod_7(maturity, use1904) && settlement < maturity && !(coupon < 0d) && !(yieldRate < 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4)
+                if (DateHelper.IsValidSerial(settlement, use1904) && DateHelper.IsValidSerial(maturity, use1904) && settlement < maturity && !(coupon < 0d) && !(yieldRate < 0d) && frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4)
                 {
                     // The coupon count is truncated to int. The loop runs once per remaining
                     // coupon. A zero count leaves only the redemption term.
@@ -676,7 +676,7 @@ internal partial class FormulaNodes
                     double fraction = AccruedDays.Calculate(ref data, settlement, maturity, frequency, basis, use1904) / CouponDayCount.Calculate(ref data, settlement, maturity, frequency, basis, use1904);
                     // The redemption of 100 is discounted to the time of the last coupon,
                     // couponCount − 1 + fraction periods. It is then weighted by that same time.
-                    double total = 100d / global::MathHelper.smethod_53(1d + yieldRate / frequency, couponCount - 1 + fraction);
+                    double total = 100d / global::MathHelper.Power(1d + yieldRate / frequency, couponCount - 1 + fraction);
                     double weighted = total * (couponCount - 1 + fraction);
                     for (int i = 0; i < couponCount; i++)
                     {
@@ -685,7 +685,7 @@ internal partial class FormulaNodes
                         double time = i + fraction;
                         // Each coupon is 100 × coupon / frequency per period, discounted at yield
                         // / frequency per period.
-                        double payment = 100d * coupon / (frequency * global::MathHelper.smethod_53(1d + yieldRate / frequency, time));
+                        double payment = 100d * coupon / (frequency * global::MathHelper.Power(1d + yieldRate / frequency, time));
                         total += payment;
                         weighted += payment * time;
                     }
@@ -715,7 +715,7 @@ internal partial class FormulaNodes
         #region Constructor
 
         internal CompoundPresentValue(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion
@@ -781,7 +781,7 @@ internal partial class FormulaNodes
         /// Accepts six or seven arguments. The seventh is basis and defaults to 0.
         /// </summary>
         internal ExtendedPeriodFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool option)
-            : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, option)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, option)
         { }
 
         #endregion

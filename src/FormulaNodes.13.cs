@@ -88,22 +88,22 @@ internal partial class FormulaNodes
 			{
 				case ArgumentKind.Number2:
 					// Numbers are written with 15 as the digits argument.
-					result.method_22(NumericValue, 15, settings);
+					result.AppendNumber(NumericValue, 15, settings);
 					break;
 
 				case ArgumentKind.Name2:
 					if (makeDeepCopy)
-						result.method_30(ref struct98_0);
+						result.AppendQuoted(ref struct98_0);
 					else
-						result.method_31(ref struct98_0);
+						result.Append(ref struct98_0);
 					break;
 
 				case ArgumentKind.Boolean:
-					result.method_35(settings.method_15(method_12()));
+					result.Append(settings.method_15(method_12()));
 					break;
 
 				case ArgumentKind.ErrorValue:
-					result.method_35(settings.method_51(method_0()));
+					result.Append(settings.method_51(method_0()));
 					break;
 			}
 		}

@@ -51,9 +51,9 @@ internal partial class FormulaNodes
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
 			right.EvaluateText(ref state, ref second.Buffer);
-			if (buffer.GetLength() + second.Buffer.GetLength() <= 32767)
+			if (buffer.Length() + second.Buffer.GetLength() <= 32767)
 			{
-				buffer.AppendBuffer(ref second.Buffer);
+				buffer.Append(ref second.Buffer);
 			}
 			else
 			{
@@ -78,7 +78,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			base.AcceptOperands(engine, FunctionFlags.Text | FunctionFlags.Scalar, left, right);
+			base.AcceptOperands(engine, FunctionFlags.Text | FunctionFlags.flag_15, left, right);
 		}
 
 		protected override string Operator(ref CalcEngine.EvalState state)
@@ -104,7 +104,7 @@ internal partial class FormulaNodes
 		/// This node wraps an existing node with a fixed numeric value. It keeps the wrapped node's
 		/// type and flags, minus Scalar.
 		/// </summary>
-		internal NumberNode2(FormulaNode node, double number) : base(node.GetNodeType(), node.GetFlags() & ~FunctionFlags.Scalar, node)
+		internal NumberNode2(FormulaNode node, double number) : base(node.GetNodeType(), node.GetFlags() & ~FunctionFlags.flag_15, node)
 		{
 			this.value = number;
 		}
@@ -159,7 +159,7 @@ internal partial class FormulaNodes
 		internal override void Accept(CalcEngine engine)
 		{
 			this.operand.Accept(engine);
-			base.AcceptFlags(engine, this.operand.GetFlags() & ~FunctionFlags.Scalar);
+			base.AcceptFlags(engine, this.operand.GetFlags() & ~FunctionFlags.flag_15);
 		}
 
 		internal override void Visit(ref CalcEngine.EvalState state)
@@ -212,7 +212,7 @@ internal partial class FormulaNodes
 
 	internal class DivideNode : BinaryNode2
 	{
-		internal DivideNode(FormulaNode first, FormulaNode second) : base(ArgumentTypes.FunctionKind.Divide, FunctionFlags.Numeric | FunctionFlags.Scalar, first, second)
+		internal DivideNode(FormulaNode first, FormulaNode second) : base(ArgumentTypes.FunctionKind.Divide, FunctionFlags.Number | FunctionFlags.flag_15, first, second)
 		{
 		}
 
@@ -504,7 +504,7 @@ internal partial class FormulaNodes
 		internal override void WriteFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
 		{
 			FormulaNode.WritePrefix(parent, ref buffer);
-			buffer.AppendString(state.GetActiveCalculator().GetErrorText(this.error));
+			buffer.Append(state.GetActiveCalculator().GetErrorText(this.error));
 			FormulaNode.WriteSuffix(parent, ref buffer);
 		}
 
@@ -623,7 +623,7 @@ internal partial class FormulaNodes
 		/// Scalar is cleared from the inherited flags. activeFlags starts at 1, so the key stays
 		/// nonzero once the cache is valid.
 		/// </summary>
-		internal CachedNode(FormulaNode inner) : base(inner.GetNodeType(), inner.GetFlags() & ~FunctionFlags.Scalar, 1)
+		internal CachedNode(FormulaNode inner) : base(inner.GetNodeType(), inner.GetFlags() & ~FunctionFlags.flag_15, 1)
 		{
 			this.innerNode = inner;
 			this.activeFlags = 1;
@@ -1024,7 +1024,7 @@ internal partial class FormulaNodes
 			FormulaNode rebuilt = this.innerNode.CloneWith(visitor);
 			// The wrapper is dropped unless the rebuilt inner node is Cacheable and Scalar and not
 			// Uncacheable. In that case the inner node is returned bare.
-			if ((rebuilt.GetFlags() & (FunctionFlags.Uncacheable | FunctionFlags.Cacheable | FunctionFlags.Scalar)) != (FunctionFlags.Cacheable | FunctionFlags.Scalar))
+			if ((rebuilt.GetFlags() & (FunctionFlags.flag_5 | FunctionFlags.flag_6 | FunctionFlags.flag_15)) != (FunctionFlags.flag_6 | FunctionFlags.flag_15))
 			{
 				return rebuilt;
 			}
@@ -1043,21 +1043,21 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			if ((this.GetFlags() & FunctionFlags.Tracked) != 0)
+			if ((this.GetFlags() & FunctionFlags.Volatile) != 0)
 			{
 				engine.RemoveFormulaCell(this);
 			}
 			this.GetFlags();
 			this.innerNode.Accept(engine);
-			base.AcceptFlags(engine, this.innerNode.GetFlags() & ~FunctionFlags.Scalar);
+			base.AcceptFlags(engine, this.innerNode.GetFlags() & ~FunctionFlags.flag_15);
 			// Uncacheable content sets pendingSign to -1. This makes every later cache-key check
 			// miss.
 			this.pendingSign = 0;
-			if ((this.GetFlags() & FunctionFlags.Uncacheable) != 0)
+			if ((this.GetFlags() & FunctionFlags.flag_5) != 0)
 			{
 				this.pendingSign = -1;
 			}
-			if ((this.GetFlags() & FunctionFlags.Tracked) != 0)
+			if ((this.GetFlags() & FunctionFlags.Volatile) != 0)
 			{
 				engine.AddTrackedExpression(this);
 			}

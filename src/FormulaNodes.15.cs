@@ -77,15 +77,15 @@ internal partial class FormulaNodes
             method_60(ref A_0, ref A_2);
             FormulaNode.smethod_7(A_1, ref A_2);
 
-            A_2.method_18('(');
+            A_2.Append('(');
             int num = ArgumentCount();
             for (int i = 0; i < num; i++)
             {
                 if (i > 0)
-                    A_2.method_18(A_0.GetActiveCalculator().method_3());
+                    A_2.Append(A_0.GetActiveCalculator().method_3());
                 GetChild(i).AppendFormula(ref A_0, null, ref A_2);
             }
-            A_2.method_18(')');
+            A_2.Append(')');
         }
 
         internal override void Prepare(ref CalcEngine.EvalState A_0)
@@ -112,13 +112,13 @@ internal partial class FormulaNodes
                 // fixed operands.
                 switch (NormalizeOperator(this.GetNodeType()))
                 {
-                    case ArgumentTypes.FunctionKind.const_32:
+                    case ArgumentTypes.FunctionKind.FunctionVar:
                     {
                         A_0.struct52_1.method_3(this.ArgumentCount());
                         A_0.struct52_1.method_7(this.FunctionId());
                         break;
                     }
-                    case ArgumentTypes.FunctionKind.const_31:
+                    case ArgumentTypes.FunctionKind.Function:
                     {
                         A_0.struct52_1.method_7(this.FunctionId());
                         break;
@@ -133,7 +133,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                A_0.struct52_1.method_11(ArgumentTypes.FunctionKind.const_26);
+                A_0.struct52_1.method_11(ArgumentTypes.FunctionKind.ErrorConstant);
                 A_0.struct52_1.method_3((int)Worksheet2.ToErrorCode(ValueError.Value));
             }
         }
@@ -145,7 +145,7 @@ internal partial class FormulaNodes
         protected virtual void ApplyFunctionInfo(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
         {
             CharBuffer str = CalcEngine.FunctionTable[FunctionId()].Name();
-            A_1.method_31(ref str);
+            A_1.Append(ref str);
         }
     }
 
@@ -155,7 +155,7 @@ internal partial class FormulaNodes
         /// Child flags are combined unless defaultValue is 255 and the modifiers carry flag_11. In
         /// that case only flag_0 is passed on.
         /// </summary>
-        internal VariadicFunction(ArgumentTypes.FunctionKind code, FunctionFlags modifiers, FormulaNode[] children, int defaultValue) : base(code, modifiers, defaultValue != 255 || (modifiers & FunctionFlags.flag_11) == 0 ? CombineFlags(children) : FunctionFlags.flag_0, children.Length)
+        internal VariadicFunction(ArgumentTypes.FunctionKind code, FunctionFlags modifiers, FormulaNode[] children, int defaultValue) : base(code, modifiers, defaultValue != 255 || (modifiers & FunctionFlags.Error) == 0 ? CombineFlags(children) : FunctionFlags.None, children.Length)
         {
             arguments = children;
             argumentCount = (short)defaultValue;
@@ -218,7 +218,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-             method_50(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, this.arguments);
+             method_50(A_0, FunctionFlags.Number | FunctionFlags.flag_15, this.arguments);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ internal partial class FormulaNodes
 
         private static FunctionFlags CombineFlags(FormulaNode[] children)
         {
-            FunctionFlags fOpType = FunctionFlags.flag_0;
+            FunctionFlags fOpType = FunctionFlags.None;
             for (int i = 0; i < children.Length; i++)
                 fOpType |= children[i].GetFlags();
             return fOpType;
@@ -351,7 +351,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		private static FunctionFlags ComputeFlags(FormulaNode[] children, bool propagateErrors, Function function)
 		{
-			FunctionFlags result = FunctionFlags.flag_3 | FunctionFlags.flag_7 | FunctionFlags.flag_11;
+			FunctionFlags result = FunctionFlags.flag_3 | FunctionFlags.Constant | FunctionFlags.Error;
 			int num = children.Length;
 			for (int num2 = 0; num2 < num; num2++)
 			{
@@ -363,30 +363,30 @@ internal partial class FormulaNodes
 			}
 			if (function != null)
 			{
-				result = (FunctionFlags.flag_3 | ((children.Length == 0) ? FunctionFlags.flag_7 : FunctionFlags.flag_15));
+				result = (FunctionFlags.flag_3 | ((children.Length == 0) ? FunctionFlags.Constant : FunctionFlags.flag_15));
 				if (function.Volatility != default(Volatility))
 				{
 					if (function.Volatility == Volatility.VolatileEveryInstance)
-						result |= (FunctionFlags.flag_5 | FunctionFlags.flag_14 | FunctionFlags.flag_15);
+						result |= (FunctionFlags.flag_5 | FunctionFlags.Volatile | FunctionFlags.flag_15);
 					else
-						result |= (FunctionFlags.flag_6 | FunctionFlags.flag_14 | FunctionFlags.flag_15);
+						result |= (FunctionFlags.flag_6 | FunctionFlags.Volatile | FunctionFlags.flag_15);
 				}
 				switch (function.ReturnType)
 				{
 					case SpreadsheetGear.CustomFunctions.ValueType.Error:
-						result |= FunctionFlags.flag_11;
+						result |= FunctionFlags.Error;
 						break;
 
 					case SpreadsheetGear.CustomFunctions.ValueType.Text:
-						result |= FunctionFlags.flag_9;
+						result |= FunctionFlags.Text;
 						break;
 
 					case SpreadsheetGear.CustomFunctions.ValueType.Number:
-						result |= FunctionFlags.flag_8;
+						result |= FunctionFlags.Number;
 						break;
 
 					case SpreadsheetGear.CustomFunctions.ValueType.Logical:
-						result |= FunctionFlags.flag_10;
+						result |= FunctionFlags.Boolean;
 						break;
 				}
 			}
@@ -468,7 +468,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class AddressNode : VariadicFunction
 	{
-		internal AddressNode(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15, A_1, 219)
+		internal AddressNode(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, 219)
 		{
 		}
 
@@ -515,7 +515,7 @@ internal partial class FormulaNodes
 			int colIndex = arguments[1].ReadIndex(ref A_0);
 			int arefStyle = 1;
 			bool defaultAbsolute = true;
-			A_1.method_16(0);
+			A_1.SetLength(0);
 			if (this.ArgumentCount() >= 3)
 			{
 				arefStyle = arguments[2].ReadIndexRange4(ref A_0, 1, 4, 1);
@@ -531,7 +531,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine A_0)
 		{
-			 method_50(A_0,  FunctionFlags.flag_9 | FunctionFlags.flag_15, this.arguments);
+			 method_50(A_0,  FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
 		}
 
 		/// <summary>
@@ -590,18 +590,18 @@ internal partial class FormulaNodes
 			// A_5 may already hold a sheet name from the fifth argument. A leading "[...]" part is
 			// scanned separately: num4/num5 span the text inside the brackets and i ends just past
 			// ']'.
-			int num3 = A_5.method_15();
+			int num3 = A_5.Length();
 			if (num3 != 0)
 			{
 				int num4 = 0;
 				int num5 = 0;
 				int i = 0;
-				if (A_5.method_0(0) == '[')
+				if (A_5.CharAt(0) == '[')
 				{
 					num4 = 1;
 					while (++i < num3)
 					{
-						if (A_5.method_0(i) == ']')
+						if (A_5.CharAt(i) == ']')
 						{
 							num5 = i - 1;
 							i++;
@@ -612,9 +612,9 @@ internal partial class FormulaNodes
 				// The whole prefix is quoted when either the bracketed part or the sheet part
 				// needs quoting. The separator character then follows it.
 				if (IsValidNameSpan(A_0.GetWorkbookCalculator(), ref A_5, num4, num5, true) || IsValidNameSpan(A_0.GetWorkbookCalculator(), ref A_5, i, num3 - i, false))
-				    A_5.method_97('\'');
+				    A_5.Quote('\'');
 
-				A_5.method_18(A_0.GetWorkbookCalculator().char_4);
+				A_5.Append(A_0.GetWorkbookCalculator().char_4);
 			}
 			A_0.Book.method_58(str, num, num2, A_3 <= 2, (A_3 & 1) != 0, false, false, A_4 ? ReferenceStyle.A1 : ReferenceStyle.R1C1, ref A_5);
         }
@@ -629,14 +629,14 @@ internal partial class FormulaNodes
 		private bool allArgumentsLogical;
 	
 
-		internal LogicalAndNode(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.flag_10 | FunctionFlags.flag_15, A_1, 36)
+		internal LogicalAndNode(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1, 36)
 		{
 		    // When every argument is already logical, EvaluateAll can read them directly as
 		    // booleans.
 		    allArgumentsLogical = true;
 		    for (int i = 0; i < this.ArgumentCount(); i++)
 		    {
-		        if ((A_1[i].GetFlags() & FunctionFlags.flag_10) == 0)
+		        if ((A_1[i].GetFlags() & FunctionFlags.Boolean) == 0)
 		        {
 		            allArgumentsLogical = false;
 		            return;
@@ -781,11 +781,11 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void Accept(CalcEngine A_0)
 		{
-			method_50(A_0,  FunctionFlags.flag_10 | FunctionFlags.flag_15, this.arguments);
+			method_50(A_0,  FunctionFlags.Boolean | FunctionFlags.flag_15, this.arguments);
 		    allArgumentsLogical = true;
 		    for (int i = 0; i < this.ArgumentCount(); i++)
 		    {
-		        if ((this.arguments[i].GetFlags() & FunctionFlags.flag_10) == 0)
+		        if ((this.arguments[i].GetFlags() & FunctionFlags.Boolean) == 0)
 		        {
 		            allArgumentsLogical = false;
 		            return;
@@ -843,7 +843,7 @@ internal partial class FormulaNodes
 
 	internal abstract partial class ArrayFunction : VariadicFunction
 	{
-		internal ArrayFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1, A_2)
+		internal ArrayFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
 		{
 		}
 
@@ -874,7 +874,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class AbsNode : UnaryFunction
 	{
-		internal AbsNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+		internal AbsNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
 		{
 		}
 
@@ -897,7 +897,7 @@ internal partial class FormulaNodes
 		internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
 		{
 			double num = Math.Abs(this.operand.ReadDouble(ref A_0));
-			return global::MathHelper.smethod_21(ref num, ref A_1);
+			return global::MathHelper.CompareRounded(ref num, ref A_1);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -918,7 +918,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class TruncateNode : UnaryFunction
 	{
-		internal TruncateNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+		internal TruncateNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
 		{
 		}
 
@@ -999,7 +999,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            method_46(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, this.operand);
+            method_46(A_0, FunctionFlags.Number | FunctionFlags.flag_15, this.operand);
         }
 
         /// <summary>
@@ -1014,7 +1014,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class RoundNode : UnaryFunction
 	{
-		internal RoundNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+		internal RoundNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
 		{
 		}
 

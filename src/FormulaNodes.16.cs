@@ -96,7 +96,7 @@ internal partial class FormulaNodes
 	internal sealed class CountFunction : UnaryFunction
 	{
 		internal CountFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, operand)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, operand)
 		{
 		}
 
@@ -168,7 +168,7 @@ internal partial class FormulaNodes
 	internal sealed class SingleArgumentFunction : UnaryFunction
 	{
 		internal SingleArgumentFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, operand)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, operand)
 		{
 		}
 
@@ -203,7 +203,7 @@ internal partial class FormulaNodes
 	internal sealed class SingleArgumentFunctionAlt : UnaryFunction
 	{
 		internal SingleArgumentFunctionAlt(ArgumentTypes.FunctionKind kind, FormulaNode operand)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, operand)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, operand)
 		{
 		}
 
@@ -238,7 +238,7 @@ internal partial class FormulaNodes
 	internal sealed class SingleArgumentFunctionAltTwo : UnaryFunction
 	{
 		internal SingleArgumentFunctionAltTwo(ArgumentTypes.FunctionKind kind, FormulaNode operand)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, operand)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, operand)
 		{
 		}
 
@@ -273,7 +273,7 @@ internal partial class FormulaNodes
 	internal sealed class TwoArgumentFunction : BinaryFunction
 	{
 		internal TwoArgumentFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, first, second)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, first, second)
 		{
 		}
 
@@ -368,7 +368,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptArguments(engine, FunctionFlags.Independent | FunctionFlags.Number, First, Second);
+			AcceptArguments(engine, FunctionFlags.flag_15 | FunctionFlags.Number, First, Second);
 		}
 
 		/// <summary>
@@ -386,7 +386,7 @@ internal partial class FormulaNodes
 	internal sealed class SingleArgumentFunctionAltThree : UnaryFunction
 	{
 		internal SingleArgumentFunctionAltThree(ArgumentTypes.FunctionKind kind, FormulaNode operand)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, operand)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, operand)
 		{
 		}
 
@@ -859,7 +859,7 @@ internal partial class FormulaNodes
 	internal sealed class InterpolatedFunction : VariadicFunction
 	{
 		internal InterpolatedFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, int functionId)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, arguments, functionId)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, arguments, functionId)
 		{
 		}
 
@@ -972,7 +972,7 @@ internal partial class FormulaNodes
 	internal sealed partial class FourArgumentFunction : FourArgFunctionBase
 	{
 		internal FourArgumentFunction(ArgumentTypes.FunctionKind kind, FormulaNode arg1, FormulaNode arg2, FormulaNode arg3, FormulaNode arg4)
-			: base(kind, FunctionFlags.Independent | FunctionFlags.Number, arg1, arg2, arg3, arg4)
+			: base(kind, FunctionFlags.flag_15 | FunctionFlags.Number, arg1, arg2, arg3, arg4)
 		{
 		}
 

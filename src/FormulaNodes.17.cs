@@ -117,7 +117,7 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15, new FormulaNodes.FormulaNode[] {
+            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, new FormulaNodes.FormulaNode[] {
                 this.FirstArgument,
                 this.SecondArgument,
                 this.ThirdArgument,
@@ -140,7 +140,7 @@ internal partial class FormulaNodes
 
     internal sealed class QuotientFunction : FormulaNodes.BinaryFunction
     {
-        internal QuotientFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15, first, second)
+        internal QuotientFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, first, second)
         {
         }
         internal override int FunctionId()
@@ -207,7 +207,7 @@ internal partial class FormulaNodes
             new CharBuffer("width")
         };
 
-        internal CellFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.Flag14 | FormulaNodes.FunctionFlags.Flag15, arguments, 125)
+        internal CellFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15, arguments, 125)
         {
         }
         internal override int FunctionId()
@@ -359,7 +359,7 @@ internal partial class FormulaNodes
                                             if (ownerSheet != null && ownerSheet != state.get_Formula())
                                             {
                                                 CharBuffer prefix = CharBuffer.Empty;
-                                                prefix.AppendString(ownerSheet.Workbook().Name);
+                                                prefix.Append(ownerSheet.Workbook().Name);
                                                 CharBuffer sheetName = ownerSheet.GetNameText();
                                                 // Quotes are needed if either the workbook name or
                                                 // the sheet name fails the plain name-token test.
@@ -367,13 +367,13 @@ internal partial class FormulaNodes
                                                 // the brackets do not affect it.
                                                 bool needsQuotes = FormulaNodes.IsValidNameToken(state.GetWorkbookCalculator(), ref prefix, true) || FormulaNodes.IsValidNameToken(state.GetWorkbookCalculator(), ref sheetName, false);
                                                 prefix.Insert(0, '[');
-                                                prefix.AppendChar(']');
-                                                prefix.AppendBuffer(ref sheetName);
+                                                prefix.Append(']');
+                                                prefix.Append(ref sheetName);
                                                 if (needsQuotes)
                                                 {
                                                     prefix.Quote('\'');
                                                 }
-                                                prefix.AppendChar('!');
+                                                prefix.Append('!');
                                                 sink.AppendText(ref prefix);
                                             }
                                             state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.Text);
@@ -534,7 +534,7 @@ internal partial class FormulaNodes
 
     internal sealed class PowerFunction : FormulaNodes.BinaryFunction
     {
-        internal PowerFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15, first, second)
+        internal PowerFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, first, second)
         {
         }
         internal override int FunctionId()
@@ -565,7 +565,7 @@ internal partial class FormulaNodes
 
     internal sealed class LogFunction : FormulaNodes.BinaryFunction
     {
-        internal LogFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15, first, second)
+        internal LogFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, first, second)
         {
         }
         internal override int FunctionId()
@@ -596,7 +596,7 @@ internal partial class FormulaNodes
 
     internal sealed class CellCombiner : FormulaNodes.BinaryFunction
     {
-        internal CellCombiner(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15, first, second)
+        internal CellCombiner(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode first, FormulaNodes.FormulaNode second) : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, first, second)
         {
         }
         internal override int FunctionId()
@@ -706,7 +706,7 @@ internal partial class FormulaNodes
 
     internal sealed class ChooseFunction : FormulaNodes.VariadicFunction
     {
-        internal ChooseFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.Flag0 | FormulaNodes.ChooseFunction.CommonFlags(arguments) | FormulaNodes.FunctionFlags.Flag15, arguments, 100)
+        internal ChooseFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.None | FormulaNodes.ChooseFunction.CommonFlags(arguments) | FormulaNodes.FunctionFlags.flag_15, arguments, 100)
         {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
@@ -848,7 +848,7 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArgumentArray(engine, FormulaNodes.FunctionFlags.Flag0 | FormulaNodes.ChooseFunction.CommonFlags(base.arguments) | FormulaNodes.FunctionFlags.Flag15, base.arguments);
+            this.AcceptArgumentArray(engine, FormulaNodes.FunctionFlags.None | FormulaNodes.ChooseFunction.CommonFlags(base.arguments) | FormulaNodes.FunctionFlags.flag_15, base.arguments);
         }
         internal override void Visit(ref CalcEngine.EvalState state)
         {
@@ -887,7 +887,7 @@ internal partial class FormulaNodes
                     sink.EmitPending(ref state);
                 }
                 state.Writer.WriteToken(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
-                state.Writer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.AttributeSkip);
+                state.Writer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.Skip);
                 // Scratch keeps the byte position of each skip operand so it can be patched once
                 // the end of the whole function is known. The position is stored as a char, so it
                 // must fit in 16 bits.
@@ -926,7 +926,7 @@ internal partial class FormulaNodes
             {
                 flags &= arguments[i].GetFlags();
             }
-            return flags & FormulaNodes.FunctionFlags.Flag18;
+            return flags & FormulaNodes.FunctionFlags.flag_18;
         }
     }
 
@@ -935,7 +935,7 @@ internal partial class FormulaNodes
         /// <summary>
         /// With no arguments, Flag8 is added to the node flags.
         /// </summary>
-        internal RowFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, (FormulaNodes.FunctionFlags)(16 | (ushort)((arguments.Length == 0) ? FormulaNodes.FunctionFlags.Flag8 : FormulaNodes.FunctionFlags.Flag0) | 16384), arguments, 9)
+        internal RowFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, (FormulaNodes.FunctionFlags)(16 | (ushort)((arguments.Length == 0) ? FormulaNodes.FunctionFlags.Number : FormulaNodes.FunctionFlags.None) | 16384), arguments, 9)
         {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)

@@ -36,13 +36,13 @@ internal partial class FormulaNodes
 		{
 			// A call with no argument is always a single number, so the Numeric flag is only added
 			// in that case.
-			RegisterOperandArray(engine, (FunctionFlags)16 | (arguments.Length == 0 ? FunctionFlags.Numeric : FunctionFlags.Default) | (FunctionFlags)16384, arguments);
+			RegisterOperandArray(engine, (FunctionFlags)16 | (arguments.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | (FunctionFlags)16384, arguments);
 		}
 	}
 
 	internal sealed class DimensionFunction : UnaryFunction
 	{
-		internal DimensionFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, operand) { }
+		internal DimensionFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
 		internal override int FunctionId { get { return 77; } }
 
@@ -125,7 +125,7 @@ internal partial class FormulaNodes
 
 	internal sealed class BinaryOperatorFunction : BinaryFunction
 	{
-		internal BinaryOperatorFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, first, second) { }
+		internal BinaryOperatorFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second) { }
 
 		internal override int FunctionId { get { return 276; } }
 
@@ -157,7 +157,7 @@ internal partial class FormulaNodes
 
 	internal sealed class TripleCombiner : BaseNode
 	{
-		internal TripleCombiner(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, first, second, third) { }
+		internal TripleCombiner(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second, third) { }
 
 		internal override int FunctionId { get { return 277; } }
 
@@ -277,7 +277,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			EmitWithFlags(engine, FunctionFlags.Numeric | FunctionFlags.Function);
+			EmitWithFlags(engine, FunctionFlags.Number | FunctionFlags.flag_15);
 		}
 
 		internal void EmitWithFlags(CalcEngine engine, FunctionFlags flags)
@@ -302,7 +302,7 @@ internal partial class FormulaNodes
 
 	internal sealed class ValueAppendFunction : UnaryFunction
 	{
-		internal ValueAppendFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Textual | FunctionFlags.Function, operand) { }
+		internal ValueAppendFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, operand) { }
 
 		internal override int FunctionId { get { return 111; } }
 
@@ -334,13 +334,13 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			RegisterOperand(engine, FunctionFlags.Textual | FunctionFlags.Function, operand);
+			RegisterOperand(engine, FunctionFlags.Text | FunctionFlags.flag_15, operand);
 		}
 	}
 
 	internal sealed class ReferenceFlattenFunction : UnaryFunction
 	{
-		internal ReferenceFlattenFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Textual | FunctionFlags.Function, operand) { }
+		internal ReferenceFlattenFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, operand) { }
 
 		internal override int FunctionId { get { return 162; } }
 
@@ -378,13 +378,13 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			RegisterOperand(engine, FunctionFlags.Textual | FunctionFlags.Function, operand);
+			RegisterOperand(engine, FunctionFlags.Text | FunctionFlags.flag_15, operand);
 		}
 	}
 
 	internal sealed class SingleValueFunction : UnaryFunction
 	{
-		internal SingleValueFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, operand) { }
+		internal SingleValueFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
 		internal override int FunctionId { get { return 121; } }
 
@@ -433,7 +433,7 @@ internal partial class FormulaNodes
 
 	internal sealed class RangeSumFunction : VariadicFunction
 	{
-		internal RangeSumFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Textual | FunctionFlags.Function, arguments, 336) { }
+		internal RangeSumFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, arguments, 336) { }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -515,7 +515,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			RegisterOperandArray(engine, FunctionFlags.Textual | FunctionFlags.Function, arguments);
+			RegisterOperandArray(engine, FunctionFlags.Text | FunctionFlags.flag_15, arguments);
 		}
 	}
 
@@ -523,7 +523,7 @@ internal partial class FormulaNodes
 	{
 		private short variantCode;
 
-		internal StatisticFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, int code) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, first, second)
+		internal StatisticFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, int code) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second)
 		{
 			variantCode = (short)code;
 		}
@@ -716,7 +716,7 @@ internal partial class FormulaNodes
 
 	internal sealed class UnaryMathFunction : UnaryFunction
 	{
-		internal UnaryMathFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, operand) { }
+		internal UnaryMathFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
 		internal override int FunctionId { get { return 16; } }
 
@@ -748,7 +748,7 @@ internal partial class FormulaNodes
 
 	internal sealed class CoshFunction : UnaryFunction
 	{
-		internal CoshFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, operand) { }
+		internal CoshFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
 		internal override int FunctionId { get { return 230; } }
 
@@ -940,7 +940,7 @@ internal partial class FormulaNodes
 
 	internal sealed partial class MathHelpers : BaseNode
 	{
-		internal MathHelpers(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third) : base(kind, FunctionFlags.Numeric | FunctionFlags.Function, first, second, third) { }
+		internal MathHelpers(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second, third) { }
 
 		internal override int FunctionId { get { return 278; } }
 

@@ -63,7 +63,7 @@ internal partial class FormulaNodes {
 
 	internal sealed class DateFunction : FlaggedFunction {
 		internal DateFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third, bool flag)
-            : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, first, second, third, flag) { }
+            : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second, third, flag) { }
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal override int FunctionId() { return 65; }
@@ -85,7 +85,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArguments(engine, FunctionFlags.Flag8 | FunctionFlags.Flag15, firstArgument, secondArgument, thirdArgument);
+			RegisterArguments(engine, FunctionFlags.Number | FunctionFlags.flag_15, firstArgument, secondArgument, thirdArgument);
 		}
 
 		private double ComputeDate(ref CalcEngine.EvalState state, double year, double month, double day) {
@@ -107,7 +107,7 @@ internal partial class FormulaNodes {
 
 	internal sealed class DateDifferenceFunction : FlaggedFunction {
 		internal DateDifferenceFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third, bool flag)
-            : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, first, second, third, flag) { }
+            : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second, third, flag) { }
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal override int FunctionId() { return 351; }
@@ -144,7 +144,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArguments(engine, FunctionFlags.Flag8 | FunctionFlags.Flag15, firstArgument, secondArgument, thirdArgument);
+			RegisterArguments(engine, FunctionFlags.Number | FunctionFlags.flag_15, firstArgument, secondArgument, thirdArgument);
 		}
 
 		private double ComputeDateDifference(ref CalcEngine.EvalState state, int startSerial, int endSerial, ResultWriter unitWriter) {
@@ -155,11 +155,11 @@ internal partial class FormulaNodes {
 			if (DateHelper.IsValidSerial(startSerial, use1904) && DateHelper.IsValidSerial(endSerial, use1904) && endSerial >= startSerial && unitWriter.IsText())
 			{
 				DateHelper start = default(DateHelper);
-				start.FromSerial(startSerial, use1904);
+				start.SetSerial(startSerial, use1904);
 				DateHelper end = default(DateHelper);
-				end.FromSerial(endSerial, use1904);
+				end.SetSerial(endSerial, use1904);
 				CharBuffer unit = unitWriter.GetText();
-				if (unit.GetLength() == 1)
+				if (unit.Length() == 1)
 				{
 					char value = char.ToUpper((char)unit.CharAt(0));
 					switch(value)
@@ -187,7 +187,7 @@ internal partial class FormulaNodes {
 							break;
 					}
 				}
-				else if (unit.GetLength() == 2)
+				else if (unit.Length() == 2)
 				{
 					if (char.ToUpper((char)unit.CharAt(0)) == 'Y')
 					{
@@ -317,7 +317,7 @@ internal partial class FormulaNodes {
 		public override int GetHashCode() { return Hashing.Mix2(base.GetHashCode(), Flag() ? 1 : 3); }
 
 		internal DateComponentFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand, int code, bool flag)
-            : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, operand) { componentCode = (short)code; this.flag = flag; }
+            : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { componentCode = (short)code; this.flag = flag; }
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal override int FunctionId() { return componentCode; }
@@ -343,7 +343,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArgument(engine, FunctionFlags.Flag8 | FunctionFlags.Flag15, operand);
+			RegisterArgument(engine, FunctionFlags.Number | FunctionFlags.flag_15, operand);
 		}
 
 		private double ComputeComponent(ref CalcEngine.EvalState state, double serial) {
@@ -368,7 +368,7 @@ internal partial class FormulaNodes {
 
 	internal sealed class PassThroughFunction : UnaryFunction {
 		internal PassThroughFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand)
-            : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, operand) { }
+            : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal override int FunctionId() { return 140; }
@@ -387,7 +387,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArgument(engine, FunctionFlags.Flag8 | FunctionFlags.Flag15, operand);
+			RegisterArgument(engine, FunctionFlags.Number | FunctionFlags.flag_15, operand);
 		}
 
 		private static void Assign(ref CalcEngine.EvalState state, ResultSink sink) {
@@ -414,7 +414,7 @@ internal partial class FormulaNodes {
 		public override int GetHashCode() { return Hashing.Mix2(base.GetHashCode(), Flag() ? 1 : 3); }
 
 		internal DayCountHelper(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, bool flag)
-            : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, 220) { this.flag = flag; }
+            : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, 220) { this.flag = flag; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer) {
 			// The third argument is read only when three are given. With two it is false.
@@ -434,7 +434,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArgumentList(engine, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments);
+			RegisterArgumentList(engine, FunctionFlags.Number | FunctionFlags.flag_15, arguments);
 		}
 
 		internal static double ComputeDays360(ref CalcEngine.EvalState state, double startSerial, double endSerial, bool european, bool use1904) {
@@ -624,7 +624,7 @@ internal partial class FormulaNodes {
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, EvalMode mode) {
 			// The base result is discarded, and Flag0 is always reported.
 			base.Resolve(ref state, index, mode);
-			return FormulaNode.EvalResult.Flag0;
+			return FormulaNode.EvalResult.None;
 		}
 
 		internal override bool IsArgumentReference(int index) {

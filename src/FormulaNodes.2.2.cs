@@ -48,7 +48,7 @@ internal partial class FormulaNodes
 				flags |= FunctionFlags.flag_13;
 			// The nodes inherit different bits depending on flag_7: flag_19 when flag_7 is clear,
 			// flag_4 when it is set.
-			if ((flags & FunctionFlags.flag_7) == 0)
+			if ((flags & FunctionFlags.Constant) == 0)
 				flags |= inheritedFlags & FunctionFlags.flag_19;
 			else
 				flags |= inheritedFlags & FunctionFlags.flag_4;
@@ -147,7 +147,7 @@ internal partial class FormulaNodes
 
 		internal bool IsDirty()
 		{
-			if ((GetFlags() & (FunctionFlags.flag_2 | FunctionFlags.flag_3 | FunctionFlags.flag_14)) != 0)
+			if ((GetFlags() & (FunctionFlags.flag_2 | FunctionFlags.flag_3 | FunctionFlags.Volatile)) != 0)
 				return true;
 			// Lazy nodes decide dirtiness by what they are: a cell reference, a RefNode, or else
 			// whether any child is dirty.
@@ -247,7 +247,7 @@ internal partial class FormulaNodes
 		{
 			// Inline or flag_12 nodes resolve to flag_0, and all other nodes to flag_1 | flag_2.
 			if ((flags & (FunctionFlags.flag_12 | FunctionFlags.flag_13)) != 0)
-				return EvalResult.flag_0;
+				return EvalResult.None;
 			return EvalResult.flag_1 | EvalResult.flag_2;
 		}
 
@@ -257,7 +257,7 @@ internal partial class FormulaNodes
 			if (IsSpecial())
 				return EvalResult.flag_1 | EvalResult.flag_2;
 			state.ResetFrame();
-			return EvalResult.flag_0;
+			return EvalResult.None;
 		}
 
 		protected virtual bool HasDependency(int row, int column)
@@ -305,12 +305,12 @@ internal partial class FormulaNodes
 				ArgumentTypes.FunctionKind kind = NormalizeOperator(node.method_62());
 				switch (kind)
 				{
-					case ArgumentTypes.FunctionKind.const_31:
+					case ArgumentTypes.FunctionKind.Function:
 						return method_61();
-					case ArgumentTypes.FunctionKind.const_40:
-					case ArgumentTypes.FunctionKind.const_41:
-					case ArgumentTypes.FunctionKind.const_49:
-					case ArgumentTypes.FunctionKind.const_50:
+					case ArgumentTypes.FunctionKind.ReferenceError:
+					case ArgumentTypes.FunctionKind.AreaError:
+					case ArgumentTypes.FunctionKind.ReferenceError3D:
+					case ArgumentTypes.FunctionKind.AreaError3D:
 						return true;
 				}
 				if (!(node is UnaryNode))
@@ -321,16 +321,16 @@ internal partial class FormulaNodes
 
 		internal bool IsUnevaluated()
 		{
-			return (GetFlags() & FunctionFlags.flag_14) != 0;
+			return (GetFlags() & FunctionFlags.Volatile) != 0;
 		}
 
 		internal FormulaNode Unwrap()
 		{
 			switch (GetNodeType())
 			{
-				case ArgumentTypes.FunctionKind.const_2:
+				case ArgumentTypes.FunctionKind.Table:
 					return null;
-				case ArgumentTypes.FunctionKind.const_1:
+				case ArgumentTypes.FunctionKind.Expression:
 					return GetChild(0);
 			}
 			if (this is ParenNode)

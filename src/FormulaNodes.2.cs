@@ -621,15 +621,15 @@ internal partial class FormulaNodes
 	{
 		switch (op)
 		{
-		case FormulaNodes.ArgumentTypes.FunctionKind.Less:
+		case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
 			return left < right;
-		case FormulaNodes.ArgumentTypes.FunctionKind.LessEqual:
+		case FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual:
 			return left <= right;
 		case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
 			return left == right;
-		case FormulaNodes.ArgumentTypes.FunctionKind.GreaterEqual:
+		case FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual:
 			return left >= right;
-		case FormulaNodes.ArgumentTypes.FunctionKind.Greater:
+		case FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan:
 			return left > right;
 		}
 		return left != right;
@@ -668,29 +668,29 @@ internal partial class FormulaNodes
 	{
 		// The flags outside the mask are ignored. Among Flag3, Flag5, Flag6 and Flag15, only
 		// Flag15 may be set.
-		return (flags & (FormulaNodes.FunctionFlags.Flag3 | FormulaNodes.FunctionFlags.Flag5 | FormulaNodes.FunctionFlags.Flag6 | FormulaNodes.FunctionFlags.Flag15)) == FormulaNodes.FunctionFlags.Flag15;
+		return (flags & (FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15)) == FormulaNodes.FunctionFlags.flag_15;
 	}
 
 	internal static bool MatchesFlagSet8And15(FormulaNodes.FunctionFlags flags)
 	{
-		return (flags & (FormulaNodes.FunctionFlags.Flag3 | FormulaNodes.FunctionFlags.Flag5 | FormulaNodes.FunctionFlags.Flag6 | FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15)) == (FormulaNodes.FunctionFlags.Flag8 | FormulaNodes.FunctionFlags.Flag15);
+		return (flags & (FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15)) == (FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15);
 	}
 
 	internal static bool MatchesFlagSet6And15(FormulaNodes.FunctionFlags flags)
 	{
 		// Flag3 and Flag8 are not tested here. Flag5 must be clear, and Flag6 and Flag15 must both
 		// be set.
-		return (flags & (FormulaNodes.FunctionFlags.Flag5 | FormulaNodes.FunctionFlags.Flag6 | FormulaNodes.FunctionFlags.Flag15)) == (FormulaNodes.FunctionFlags.Flag6 | FormulaNodes.FunctionFlags.Flag15);
+		return (flags & (FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15)) == (FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15);
 	}
 
 	internal static bool HasNoFlags3To6(FormulaNodes.FunctionFlags flags)
 	{
-		return (flags & (FormulaNodes.FunctionFlags.Flag3 | FormulaNodes.FunctionFlags.Flag5 | FormulaNodes.FunctionFlags.Flag6)) == 0;
+		return (flags & (FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6)) == 0;
 	}
 
 	internal static bool MatchesFlag8Only(FormulaNodes.FunctionFlags flags)
 	{
-		return (flags & (FormulaNodes.FunctionFlags.Flag3 | FormulaNodes.FunctionFlags.Flag5 | FormulaNodes.FunctionFlags.Flag6 | FormulaNodes.FunctionFlags.Flag8)) == FormulaNodes.FunctionFlags.Flag8;
+		return (flags & (FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.Number)) == FormulaNodes.FunctionFlags.Number;
 	}
 
 	internal static bool IsBelow32(FormulaNodes.ArgumentTypes.FunctionKind kind)

@@ -15,7 +15,7 @@ internal partial class FormulaNodes
                 FormulaNodes.ResultWriter branch = isTrue ? state.get_Slots()[index + 1] : this.thirdArgument != null ? state.get_Slots()[index + 2] : null;
                 if (branch != null)
                 {
-                    if (object.ReferenceEquals(condition, sink) && this.GetNodeType() != FormulaNodes.ArgumentTypes.FunctionKind.ArrayCall)
+                    if (object.ReferenceEquals(condition, sink) && this.GetNodeType() != FormulaNodes.ArgumentTypes.FunctionKind.FunctionVarArray)
                     {
                         condition.CopyFrom(ref state, branch, false);
                     }
@@ -237,7 +237,7 @@ internal partial class FormulaNodes
 
         internal static FormulaNodes.FunctionFlags ComputeFlags(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode trueBranch, FormulaNodes.FormulaNode falseBranch)
         {
-            FormulaNodes.FunctionFlags @enum = (trueBranch.GetFlags() & ((falseBranch != null) ? falseBranch.GetFlags() : FormulaNodes.FunctionFlags.BooleanResult) & FormulaNodes.FunctionFlags.ResultTypeMask) | (FormulaNodes.FunctionFlags.Standard | FormulaNodes.FunctionFlags.Conditional);
+            FormulaNodes.FunctionFlags @enum = (trueBranch.GetFlags() & ((falseBranch != null) ? falseBranch.GetFlags() : FormulaNodes.FunctionFlags.Boolean) & FormulaNodes.FunctionFlags.ResultTypeMask) | (FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_17);
             if (ConditionalNode.IsVolatile(kind, trueBranch, falseBranch))
             {
                 @enum |= FormulaNodes.FunctionFlags.Volatile;
@@ -320,7 +320,7 @@ internal partial class FormulaNodes
 
     internal sealed class SeriesFunction : FormulaNodes.VariadicFunction
     {
-        internal SeriesFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.Standard, arguments, 29)
+        internal SeriesFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.flag_15, arguments, 29)
         {
         }
 
@@ -361,7 +361,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.Standard, this.arguments);
+            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.flag_15, this.arguments);
         }
 
         private void ComputeSeries(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target, bool emit)
@@ -426,7 +426,7 @@ internal partial class FormulaNodes
 
     internal sealed class ReferenceFunction : FormulaNodes.VariadicFunction
     {
-        internal ReferenceFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.ReturnsReference | FormulaNodes.FunctionFlags.AcceptsText | FormulaNodes.FunctionFlags.ExternalAccess | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.DynamicReference | FormulaNodes.FunctionFlags.Standard | FormulaNodes.FunctionFlags.ContextDependent, arguments, 148)
+        internal ReferenceFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_19, arguments, 148)
         {
         }
 
@@ -506,7 +506,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.ReturnsReference | FormulaNodes.FunctionFlags.AcceptsText | FormulaNodes.FunctionFlags.ExternalAccess | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.DynamicReference | FormulaNodes.FunctionFlags.Standard | FormulaNodes.FunctionFlags.ContextDependent, this.arguments);
+            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_19, this.arguments);
         }
 
         private static void ResolveName(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target, bool a1Style, bool emit)
@@ -670,7 +670,7 @@ internal partial class FormulaNodes
 
     internal sealed class InfoFunction : FormulaNodes.UnaryFunction
     {
-        internal InfoFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operand) : base(kind, FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.DynamicReference | FormulaNodes.FunctionFlags.Standard, operand)
+        internal InfoFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operand) : base(kind, FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15, operand)
         {
         }
 
@@ -870,7 +870,7 @@ internal partial class FormulaNodes
 
     internal sealed class RoundingFunction : FormulaNodes.UnaryFunction
     {
-        internal RoundingFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operand) : base(kind, FormulaNodes.FunctionFlags.NumericResult | FormulaNodes.FunctionFlags.Standard, operand)
+        internal RoundingFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operand) : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, operand)
         {
         }
 
@@ -907,7 +907,7 @@ internal partial class FormulaNodes
 
     internal sealed class InterestFunction : FormulaNodes.VariadicFunction
     {
-        internal InterestFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments, int functionId) : base(kind, FormulaNodes.FunctionFlags.NumericResult | FormulaNodes.FunctionFlags.Standard, arguments, functionId)
+        internal InterestFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments, int functionId) : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, arguments, functionId)
         {
         }
 

@@ -446,7 +446,7 @@ internal partial class FormulaNodes
 
     internal sealed class ComputeRatioFunction : FormulaNodes.FourArgFunctionBase
     {
-        internal ComputeRatioFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1, A_2, A_3, A_4)
+        internal ComputeRatioFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
         {
         }
 
@@ -510,7 +510,7 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class BoolToNumberFunction : FormulaNodes.UnaryFunction
     {
-        internal BoolToNumberFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.ReturnsBoolean | FunctionFlags.Computed, A_1)
+        internal BoolToNumberFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -592,7 +592,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            this.AcceptWithFlags(A_0, FunctionFlags.ReturnsBoolean | FunctionFlags.Computed, this.operand);
+            this.AcceptWithFlags(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, this.operand);
         }
 
         internal override bool AcceptsRange(int A_0)
@@ -608,7 +608,7 @@ internal partial class FormulaNodes
     {
         private short errorKind;
 
-        internal ErrorTypeTestFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, int A_2) : base(A_0, FunctionFlags.ReturnsBoolean | FunctionFlags.Computed, A_1)
+        internal ErrorTypeTestFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, int A_2) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1)
         {
             this.errorKind = (short)A_2;
         }
@@ -697,7 +697,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            this.AcceptWithFlags(A_0, FunctionFlags.ReturnsBoolean | FunctionFlags.Computed, this.operand);
+            this.AcceptWithFlags(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, this.operand);
         }
 
         /// <summary>
@@ -737,7 +737,7 @@ internal partial class FormulaNodes
     {
         private readonly bool IsSpecialCode;
 
-        internal RangeAssignFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, FunctionFlags.ReturnsText | FunctionFlags.Computed, A_1, A_2)
+        internal RangeAssignFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, A_2)
         {
             this.IsSpecialCode = (A_2 == 115 || A_2 == 208);
         }
@@ -779,7 +779,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            this.AcceptWithFlags(A_0, FunctionFlags.ReturnsText | FunctionFlags.Computed, this.arguments);
+            this.AcceptWithFlags(A_0, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
         }
 
         private void ApplyDimension(ref CharBuffer A_0, int A_1)
@@ -806,7 +806,7 @@ internal partial class FormulaNodes
     {
         private short code;
 
-        internal CodedValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, int A_2) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1)
+        internal CodedValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, int A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
             this.code = (short)A_2;
         }
@@ -847,7 +847,7 @@ internal partial class FormulaNodes
 
     internal sealed class UnaryMathFunction2 : FormulaNodes.UnaryFunction
     {
-        internal UnaryMathFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1)
+        internal UnaryMathFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -884,7 +884,7 @@ internal partial class FormulaNodes
 
     internal sealed class OneOrTwoArgFunction : FormulaNodes.VariadicFunction
     {
-        internal OneOrTwoArgFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1, 109)
+        internal OneOrTwoArgFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, 109)
         {
         }
 
@@ -939,7 +939,7 @@ internal partial class FormulaNodes
 
     internal sealed class UnaryTransformFunction : FormulaNodes.UnaryFunction
     {
-        internal UnaryTransformFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1)
+        internal UnaryTransformFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -976,7 +976,7 @@ internal partial class FormulaNodes
 
     internal sealed class LogNormalFunction : FormulaNodes.BaseNode
     {
-        internal LogNormalFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1, A_2, A_3)
+        internal LogNormalFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
         {
         }
 
@@ -1041,7 +1041,7 @@ internal partial class FormulaNodes
 
     internal sealed partial class LogNormalInvFunction : FormulaNodes.BaseNode
     {
-        internal LogNormalInvFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.ReturnsNumber | FunctionFlags.Computed, A_1, A_2, A_3)
+        internal LogNormalInvFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
         {
         }
 

@@ -38,7 +38,7 @@ internal partial class FormulaNodes
                 {
                     // num7 is (rate + 1) raised to (A_1 − 1), and num8 is (rate + 1) raised to
                     // A_1. Both are reused in the numerator and denominator below.
-                    double num7 = global::MathHelper.smethod_53(A_6 + 1.0, A_1 - 1.0);
+                    double num7 = global::MathHelper.Power(A_6 + 1.0, A_1 - 1.0);
                     double num8 = num7 * (A_6 + 1.0);
                     if (!flag)
                     {
@@ -138,7 +138,7 @@ internal partial class FormulaNodes
     {
         private short functionCode;
 
-        internal MidFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4, int A_5) : base(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
+        internal MidFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4, int A_5) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
         {
             this.functionCode = (short)A_5;
         }
@@ -197,7 +197,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            base.method_49(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15, this.FirstArgument, this.SecondArgument, this.ThirdArgument, this.FourthArgument);
+            base.method_49(A_0, FunctionFlags.Text | FunctionFlags.flag_15, this.FirstArgument, this.SecondArgument, this.ThirdArgument, this.FourthArgument);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ internal partial class FormulaNodes
         /// </summary>
         private void SliceValues(ref CalcEngine.EvalState A_0, ref CharBuffer A_1, int A_2, int A_3, ref CharBuffer A_4)
         {
-            int num = A_1.method_15();
+            int num = A_1.Length();
             // A start below 1 or a negative length gives #VALUE! and clears the buffer to length
             // 0.
             if (A_2 >= 1 && A_3 >= 0)
@@ -223,17 +223,17 @@ internal partial class FormulaNodes
                 {
                     A_3 = num - A_2;
                 }
-                A_1.method_99(A_2, A_3, ref A_4);
+                A_1.Replace(A_2, A_3, ref A_4);
                 return;
             }
             A_0.set_Error(ValueError.Value);
-            A_1.method_16(0);
+            A_1.SetLength(0);
         }
     }
 
     internal sealed class ReferencedValueFunction : BinaryFunction
     {
-        internal ReferencedValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1, A_2)
+        internal ReferencedValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -282,7 +282,7 @@ internal partial class FormulaNodes
 
     internal sealed class RomanFunction : VariadicFunction
     {
-        internal RomanFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15, A_1, 354)
+        internal RomanFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, 354)
         {
         }
 
@@ -332,7 +332,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            base.method_50(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15, this.arguments);
+            base.method_50(A_0, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ internal partial class FormulaNodes
 
     internal sealed class PowerFunction2 : BinaryFunction
     {
-        internal PowerFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1, A_2)
+        internal PowerFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -397,7 +397,7 @@ internal partial class FormulaNodes
 
         private short functionCode;
 
-        internal RoundFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, int A_3) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1, A_2)
+        internal RoundFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, int A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
         {
             short num;
             this.functionCode = (num = (short)A_3);
@@ -406,10 +406,10 @@ internal partial class FormulaNodes
             switch (num)
             {
                 case 212:
-                    this.roundMode = global::MathHelper.RoundMode.const_5;
+                    this.roundMode = global::MathHelper.RoundMode.Up;
                     break;
                 case 213:
-                    this.roundMode = global::MathHelper.RoundMode.const_2;
+                    this.roundMode = global::MathHelper.RoundMode.Down;
                     break;
             }
         }
@@ -447,7 +447,7 @@ internal partial class FormulaNodes
 
     internal sealed class RowFunction2 : VariadicFunction
     {
-        internal RowFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15 | (A_1.Length == 0 ? FunctionFlags.flag_8 : FunctionFlags.flag_0) | FunctionFlags.flag_14, A_1, 8)
+        internal RowFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15 | (A_1.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, A_1, 8)
         {
         }
 
@@ -528,13 +528,13 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            base.method_50(A_0, FunctionFlags.flag_9 | FunctionFlags.flag_15 | (this.arguments.Length == 0 ? FunctionFlags.flag_8 : FunctionFlags.flag_0) | FunctionFlags.flag_14, this.arguments);
+            base.method_50(A_0, FunctionFlags.Text | FunctionFlags.flag_15 | (this.arguments.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, this.arguments);
         }
     }
 
     internal sealed class CountFunction2 : UnaryFunction
     {
-        internal CountFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+        internal CountFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -623,7 +623,7 @@ internal partial class FormulaNodes
 
     internal sealed class AbsoluteValueFunction : UnaryFunction
     {
-        internal AbsoluteValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+        internal AbsoluteValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -660,7 +660,7 @@ internal partial class FormulaNodes
 
     internal sealed class TrigonometricFunction : UnaryFunction
     {
-        internal TrigonometricFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+        internal TrigonometricFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -697,7 +697,7 @@ internal partial class FormulaNodes
 
     internal sealed class UnaryMathFunction3 : UnaryFunction
     {
-        internal UnaryMathFunction3(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+        internal UnaryMathFunction3(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 
@@ -734,7 +734,7 @@ internal partial class FormulaNodes
 
     internal sealed class RatioFunction : BaseNode
     {
-        internal RatioFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1, A_2, A_3)
+        internal RatioFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
         {
         }
 
@@ -977,7 +977,7 @@ internal partial class FormulaNodes
 
     internal sealed class SquareRootFunction : UnaryFunction
     {
-        internal SquareRootFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_1)
+        internal SquareRootFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
         {
         }
 

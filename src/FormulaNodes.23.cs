@@ -10,7 +10,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class RatioFunction2 : BaseNode
 	{
-		internal RatioFunction2(ArgumentTypes.FunctionKind kind, FormulaNode value, FormulaNode mean, FormulaNode deviation) : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, value, mean, deviation) { }
+		internal RatioFunction2(ArgumentTypes.FunctionKind kind, FormulaNode value, FormulaNode mean, FormulaNode deviation) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, value, mean, deviation) { }
 		internal override int FunctionId
 		{
 			get { return 297; }
@@ -297,7 +297,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class TripleRangeFunction : VariadicFunction
 	{
-		internal TripleRangeFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Flag9 | FunctionFlags.Flag15, arguments, 120) { }
+		internal TripleRangeFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, arguments, 120) { }
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
 			EvaluateIntoRange(ref state, ref writer.Buffer);
@@ -347,7 +347,7 @@ internal partial class FormulaNodes
 		}
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptArguments(engine, FunctionFlags.Flag9 | FunctionFlags.Flag15, arguments);
+			AcceptArguments(engine, FunctionFlags.Text | FunctionFlags.flag_15, arguments);
 		}
 		private void CombineRanges(ref CalcEngine.EvalState state, ref CharBuffer text, ref CharBuffer oldText, ref CharBuffer newText, int instance)
 		{
@@ -394,7 +394,7 @@ internal partial class FormulaNodes
 	#region Class AggregateFunction
 	internal sealed class AggregateFunction : VariadicFunction
 	{
-		internal AggregateFunction(WorkbookContext context, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, 344)
+		internal AggregateFunction(WorkbookContext context, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, 344)
 		{
 			// Each instance is registered with the workbook context when it is constructed.
 			context.RegisterSubtotal();
@@ -744,7 +744,7 @@ internal partial class FormulaNodes
 	#region Class ConditionalFunction
 	internal sealed partial class ConditionalFunction : VariadicFunction
 	{
-		internal ConditionalFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, int count) : base(kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, count) { }
+		internal ConditionalFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, int count) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, count) { }
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
 			arguments[0].BindTo(ref state, writer);

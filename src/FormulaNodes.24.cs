@@ -12,7 +12,7 @@ internal partial class FormulaNodes
     {
 
         internal BinaryArgumentNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] argumentNodes)
-            : base(kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, argumentNodes, 197)
+            : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, argumentNodes, 197)
         {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
@@ -42,7 +42,7 @@ internal partial class FormulaNodes
     {
 
         internal TrueLiteral(FormulaNodes.ArgumentTypes.FunctionKind kind)
-            : base(kind, FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_10)
+            : base(kind, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Boolean)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -82,7 +82,7 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.method_44(engine, FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_10);
+            this.method_44(engine, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Boolean);
         }
 
     }
@@ -90,7 +90,7 @@ internal partial class FormulaNodes
     {
 
         internal ReferenceValueNode(FormulaNodes.ArgumentTypes.FunctionKind kind)
-            : base(kind, FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_14 | FormulaNodes.FunctionFlags.flag_15)
+            : base(kind, FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -126,7 +126,7 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.method_44(engine, FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_14 | FormulaNodes.FunctionFlags.flag_15);
+            this.method_44(engine, FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15);
         }
 
     }
@@ -161,9 +161,9 @@ internal partial class FormulaNodes
             // Function 379 gets the extra flag_4. All other unsupported functions share the same
             // flags.
             if (functionId == 379)
-                return FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11;
+                return FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error;
             else
-                return FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11;
+                return FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error;
         }
         internal override void Accept(CalcEngine engine)
         {
@@ -179,7 +179,7 @@ internal partial class FormulaNodes
     {
 
         internal CriticalBinomialFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] argumentNodes)
-            : base(kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, argumentNodes, 222)
+            : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, argumentNodes, 222)
         {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
@@ -268,7 +268,7 @@ internal partial class FormulaNodes
                 int middle = (high + low) / 2;
                 // This is the book value at the start of period middle: cost * (1 - rate)^middle.
                 // Example: cost 1000, rate 0.4, middle 2 gives 1000 * 0.36 = 360.
-                double value = cost * global::MathHelper.smethod_53(1 - rate, middle);
+                double value = cost * global::MathHelper.Power(1 - rate, middle);
                 double drop = value * rate;
                 // The declining-balance drop is clamped so the value never falls below salvage.
                 if (value - drop < salvage)
@@ -311,7 +311,7 @@ internal partial class FormulaNodes
             if (period < switchPeriod)
             {
                 double wholePeriods = System.Math.Floor(period);
-                double value = cost * global::MathHelper.smethod_53(1 - rate, wholePeriods);
+                double value = cost * global::MathHelper.Power(1 - rate, wholePeriods);
                 return System.Math.Max(value - value * rate * (period - wholePeriods) - salvage, 0.0);
             }
             // After the switch, the value falls linearly from remaining at slope per period.
@@ -595,7 +595,7 @@ internal partial class FormulaNodes
     {
 
         internal ByteCountFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operandNode)
-            : base(kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, operandNode)
+            : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, operandNode)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -671,7 +671,7 @@ internal partial class FormulaNodes
     {
 
         internal CellReferenceNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operandNode)
-            : base(kind, FormulaNodes.FunctionFlags.flag_9 | FormulaNodes.FunctionFlags.flag_15, operandNode)
+            : base(kind, FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15, operandNode)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -708,11 +708,11 @@ internal partial class FormulaNodes
         internal override void EvaluateRef(ref CalcEngine.EvalState state, ref CharBuffer buffer)
         {
             this.operand.EvaluateRef(ref state, ref buffer);
-            buffer.method_110(state.GetWorkbookCalculator());
+            buffer.ToUpper(state.GetWorkbookCalculator());
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.method_46(engine, FormulaNodes.FunctionFlags.flag_9 | FormulaNodes.FunctionFlags.flag_15, this.operand);
+            this.method_46(engine, FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15, this.operand);
         }
 
     }
@@ -720,7 +720,7 @@ internal partial class FormulaNodes
     {
 
         internal ValueNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode operandNode)
-            : base(kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, operandNode)
+            : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, operandNode)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -803,7 +803,7 @@ internal partial class FormulaNodes
     {
 
         internal QuadArgumentFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode firstNode, FormulaNodes.FormulaNode secondNode, FormulaNodes.FormulaNode thirdNode, FormulaNodes.FormulaNode fourthNode)
-            : base(kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, firstNode, secondNode, thirdNode, fourthNode)
+            : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, firstNode, secondNode, thirdNode, fourthNode)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -847,7 +847,7 @@ internal partial class FormulaNodes
             return Hashing.Mix2(base.GetHashCode(), this.Use1904System() ? 1 : 3);
         }
         internal WeekdayFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] argumentNodes, bool date1904)
-            : base(kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, argumentNodes, 70)
+            : base(kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, argumentNodes, 70)
         {
             this.use1904System = date1904;
         }
@@ -870,13 +870,13 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.method_50(engine, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, this.arguments);
+            this.method_50(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, this.arguments);
         }
         internal double ComputeWeekday(ref CalcEngine.EvalState state, double serial, int returnType)
         {
             bool date1904 = this.Use1904System();
             // A serial that fails the date-system check gives #NUM! and returns 0.
-            if (DateHelper.smethod_7(serial, date1904))
+            if (DateHelper.IsValidSerial(serial, date1904))
             {
                 state.struct78_0.method_18(serial, date1904);
                 int day = state.struct78_0.method_16();

@@ -260,7 +260,7 @@ internal partial class FormulaNodes
         }
 
         internal NumberConstant(int A_0)
-            : base(ArgumentTypes.FunctionKind.Integer, FunctionFlags.Constant | FunctionFlags.Numeric, 0)
+            : base(ArgumentTypes.FunctionKind.Integer, FunctionFlags.Constant | FunctionFlags.Number, 0)
         {
             value = A_0;
             // The int is truncated to 16 bits, so only values in ushort range round-trip through
@@ -395,7 +395,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            AcceptWithFlags(A_0, FunctionFlags.Constant | FunctionFlags.Numeric);
+            AcceptWithFlags(A_0, FunctionFlags.Constant | FunctionFlags.Number);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -518,7 +518,7 @@ internal partial class FormulaNodes
         }
 
         internal BinaryNode(ArgumentTypes.FunctionKind A_0, ArgumentTypes.FunctionKind A_1, FunctionFlags A_2, FormulaNode A_3, FormulaNode A_4)
-            : base(FormulaNode.CombineKind(ArgumentTypes.FunctionKind.ReferenceOperator, FormulaNode.KindVariant(A_0)), A_2, A_3, A_4)
+            : base(FormulaNode.CombineKind(ArgumentTypes.FunctionKind.MemoryFunction, FormulaNode.KindVariant(A_0)), A_2, A_3, A_4)
         {
             operatorKind = A_1;
         }
@@ -567,7 +567,7 @@ internal partial class FormulaNodes
     internal sealed class IntersectionOperator : BinaryNode
     {
         internal IntersectionOperator(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2)
-            : base(A_0, ArgumentTypes.FunctionKind.Intersect, FunctionFlags.ReturnsReference | FunctionFlags.RangeOperand | FunctionFlags.Elementwise, A_1, A_2)
+            : base(A_0, ArgumentTypes.FunctionKind.Intersect, FunctionFlags.flag_12 | FunctionFlags.flag_4 | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -620,12 +620,12 @@ internal partial class FormulaNodes
             // intersection works on areas.
             base.Resolve(ref A_0, A_1, EvalMode.Reference);
             A_0.ResetFrame();
-            return FormulaNode.EvalResult.Reference;
+            return FormulaNode.EvalResult.None;
         }
 
         internal override void Accept(CalcEngine A_0)
         {
-            AcceptOperands(A_0, FunctionFlags.ReturnsReference | FunctionFlags.RangeOperand | FunctionFlags.Elementwise, First, Second);
+            AcceptOperands(A_0, FunctionFlags.flag_12 | FunctionFlags.flag_4 | FunctionFlags.flag_15, First, Second);
         }
 
         protected override string OperatorText(ref CalcEngine.EvalState A_0)
@@ -691,7 +691,7 @@ internal partial class FormulaNodes
     {
         protected static T comparer;
 
-        internal ComparisonNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Logical | FunctionFlags.Elementwise, A_1, A_2)
+        internal ComparisonNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -712,7 +712,7 @@ internal partial class FormulaNodes
 
         internal override bool ReadBool(ref CalcEngine.EvalState A_0)
         {
-            return Satisfies(First.ReadNodeInto(ref A_0, Second));
+            return Satisfies(left.ReadNodeInto(ref A_0, right));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -735,8 +735,8 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -746,7 +746,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            AcceptOperands(A_0, FunctionFlags.Logical | FunctionFlags.Elementwise, First, Second);
+            AcceptOperands(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, left, right);
         }
 
         protected override string OperatorText(ref CalcEngine.EvalState A_0)
@@ -785,13 +785,13 @@ internal partial class FormulaNodes
         {
             // Second compares itself against the stored constant, and the sign is negated to get
             // left-vs-right order.
-            return Satisfies(-Second.ReadNumberCount(ref A_0, ref constant));
+            return Satisfies(-right.ReadNumberCount(ref A_0, ref constant));
         }
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -811,13 +811,13 @@ internal partial class FormulaNodes
         {
             // The right operand's ReadLength acts as its sign against the left side. It is negated
             // for left-vs-right order, as in RightConstantComparison.
-            return Satisfies(-Second.ReadLength(ref A_0));
+            return Satisfies(-right.ReadLength(ref A_0));
         }
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -836,14 +836,14 @@ internal partial class FormulaNodes
 
         internal sealed override bool ReadBool(ref CalcEngine.EvalState A_0)
         {
-            int num = First.ReadNumberCount(ref A_0, ref constant);
+            int num = left.ReadNumberCount(ref A_0, ref constant);
             return Satisfies(num);
         }
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -861,13 +861,13 @@ internal partial class FormulaNodes
     {
         internal sealed override bool ReadBool(ref CalcEngine.EvalState A_0)
         {
-            return Satisfies(First.ReadLength(ref A_0));
+            return Satisfies(left.ReadLength(ref A_0));
         }
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -977,13 +977,13 @@ internal partial class FormulaNodes
 
     internal class MultiplyNode : BinaryNode2
     {
-        internal MultiplyNode(FormulaNode A_0, FormulaNode A_1) : base(ArgumentTypes.FunctionKind.Multiply, FunctionFlags.Numeric | FunctionFlags.Elementwise, A_0, A_1)
+        internal MultiplyNode(FormulaNode A_0, FormulaNode A_1) : base(ArgumentTypes.FunctionKind.Multiply, FunctionFlags.Number | FunctionFlags.flag_15, A_0, A_1)
         {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            double num = First.ReadDouble(ref A_0) * Second.ReadDouble(ref A_0);
+            double num = left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0);
             A_1.SetNumber(ref A_0, num);
         }
 
@@ -994,25 +994,25 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.WriteCheckedNumber(ref A_0, First.ReadDouble(ref A_0) * Second.ReadDouble(ref A_0));
+            A_1.WriteCheckedNumber(ref A_0, left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
         {
             // Only this read validates the product. PushValue adds it to the accumulator
             // unchecked.
-            return A_0.ValidateNumber(First.ReadDouble(ref A_0) * Second.ReadDouble(ref A_0));
+            return A_0.ValidateNumber(left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
 
         internal override void PushValue(ref CalcEngine.EvalState A_0)
         {
-            A_0.Accumulator.Add(First.ReadDouble(ref A_0) * Second.ReadDouble(ref A_0));
+            A_0.Accumulator.Add(left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -1071,8 +1071,8 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -1083,7 +1083,7 @@ internal partial class FormulaNodes
         [System.Runtime.CompilerServices.SpecialName]
         private FormulaNode RightOperand()
         {
-            return Second;
+            return right;
         }
     }
 
@@ -1132,8 +1132,8 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            FormulaNode class2 = First;
-            FormulaNode class3 = Second;
+            FormulaNode class2 = left;
+            FormulaNode class3 = right;
             if (!A_0.VisitOperands(ref class2, ref class3))
             {
                 return this;
@@ -1144,7 +1144,7 @@ internal partial class FormulaNodes
         [System.Runtime.CompilerServices.SpecialName]
         private FormulaNode LeftOperand()
         {
-            return First;
+            return left;
         }
     }
 

@@ -16,7 +16,7 @@ internal partial class FormulaNodes {
 			return this.hashCode;
 		}
 
-		internal CellReference(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.CellReference3 reference, Worksheet2 sheet) : base(kind, FormulaNodes.CellReference.ComputeFlags(kind, reference), reference.FormulaKind() & (FormulaNodes.FunctionFlags.flag_1 | FormulaNodes.FunctionFlags.flag_2 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_9 | FormulaNodes.FunctionFlags.flag_10 | FormulaNodes.FunctionFlags.flag_11 | FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_13 | FormulaNodes.FunctionFlags.flag_14 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_16), 0) {
+		internal CellReference(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.CellReference3 reference, Worksheet2 sheet) : base(kind, FormulaNodes.CellReference.ComputeFlags(kind, reference), reference.FormulaKind() & (FormulaNodes.FunctionFlags.flag_1 | FormulaNodes.FunctionFlags.flag_2 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.Boolean | FormulaNodes.FunctionFlags.Error | FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_13 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_16), 0) {
 			this.reference = reference;
 			this.sheet = sheet;
 			// The hash is cached because the reference and sheet it depends on change only through
@@ -156,7 +156,7 @@ internal partial class FormulaNodes {
 			}
 			// Flags are recomputed after any rebinding because they depend on the reference now
 			// held.
-			this.SetFlags(engine, FormulaNodes.CellReference.ComputeFlags(this.GetNodeType(), this.reference), this.reference.FormulaKind() & (FormulaNodes.FunctionFlags.flag_1 | FormulaNodes.FunctionFlags.flag_2 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_9 | FormulaNodes.FunctionFlags.flag_10 | FormulaNodes.FunctionFlags.flag_11 | FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_13 | FormulaNodes.FunctionFlags.flag_14 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_16));
+			this.SetFlags(engine, FormulaNodes.CellReference.ComputeFlags(this.GetNodeType(), this.reference), this.reference.FormulaKind() & (FormulaNodes.FunctionFlags.flag_1 | FormulaNodes.FunctionFlags.flag_2 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.Boolean | FormulaNodes.FunctionFlags.Error | FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_13 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_16));
 			this.UpdateHash();
 		}
 
@@ -215,7 +215,7 @@ internal partial class FormulaNodes {
 		private int ComputeHashCode() {
 			// Hash combines node type, sheet and name text; 79 stands in for the sheet when there
 			// is none, so the same name with and without a sheet usually hashes differently.
-			return Hashing.Mix3((int)this.GetNodeType(), (this.sheet != null) ? this.sheet.GetBaseHashCode() : 79, this.reference.NameText().ComputeHash());
+			return Hashing.Mix3((int)this.GetNodeType(), (this.sheet != null) ? this.sheet.GetBaseHashCode() : 79, this.reference.NameText().GetHash());
 		}
 	}
 
@@ -481,7 +481,7 @@ internal partial class FormulaNodes {
 				this.WriteReferenceSuffix(ref state, ref buffer);
 				bool needsQuotes = quotePrefix || FormulaNodes.IsValidNameSpan(state.GetActiveCalculator(), ref buffer, start, buffer.Length() - start, false);
 				if (needsQuotes) {
-					buffer.QuoteRange(start, buffer.Length() - start, '\'');
+					buffer.Quote(start, buffer.Length() - start, '\'');
 				}
 			}
 			else {
@@ -546,7 +546,7 @@ internal partial class FormulaNodes {
 			return Hashing.MixDouble((int)this.GetNodeType(), ref this.number);
 		}
 
-		internal NumberNode(double number) : base(FormulaNodes.ArgumentTypes.FunctionKind.const_29, FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_8, 0) {
+		internal NumberNode(double number) : base(FormulaNodes.ArgumentTypes.FunctionKind.Number, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Number, 0) {
 			this.number = number;
 		}
 
@@ -639,7 +639,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			this.UpdateFlags(engine, FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_8);
+			this.UpdateFlags(engine, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Number);
 		}
 
 		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer) {
@@ -676,7 +676,7 @@ internal partial class FormulaNodes {
 			return Hashing.Mix2(21, this.operand.GetBaseHashCode());
 		}
 
-		internal ParenthesisNode(FormulaNodes.FormulaNode operand) : base(FormulaNodes.ArgumentTypes.FunctionKind.const_21, operand) {
+		internal ParenthesisNode(FormulaNodes.FormulaNode operand) : base(FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis, operand) {
 		}
 
 		internal override FormulaNodes.FormulaNode CloneWith(FormulaNodes.NodeVisitor visitor) {
@@ -698,13 +698,13 @@ internal partial class FormulaNodes {
 		internal override void WriteBytecode(ref CalcEngine.EvalState state) {
 			// Operand first, then the kind, so bytecode is postfix.
 			this.operand.WriteBytecode(ref state);
-			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.const_21);
+			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis);
 		}
 
 		internal override void WriteBytecodeTo(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
 			this.operand.WriteBytecode(ref state);
 			sink.WriteMarker(ref state);
-			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.const_21);
+			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis);
 		}
 	}
 
@@ -721,7 +721,7 @@ internal partial class FormulaNodes {
 			return Hashing.Mix2((int)this.GetNodeType(), this.operand.GetBaseHashCode());
 		}
 
-		internal PercentNode(FormulaNodes.FormulaNode operand) : base(FormulaNodes.ArgumentTypes.FunctionKind.const_20, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, operand.GetFlags(), 1) {
+		internal PercentNode(FormulaNodes.FormulaNode operand) : base(FormulaNodes.ArgumentTypes.FunctionKind.Percent, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, operand.GetFlags(), 1) {
 			this.operand = operand;
 		}
 
@@ -773,7 +773,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			this.UpdateFlagsFrom(engine, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, this.operand);
+			this.UpdateFlagsFrom(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, this.operand);
 		}
 
 		internal override void PushOperand(ref CalcEngine.EvalState state) {
@@ -807,7 +807,7 @@ internal partial class FormulaNodes {
 	/// reuse its kind and operator text but compute from left alone.
 	/// </summary>
 	internal class OperatorNodeBase : FormulaNodes.BinaryNode2 {
-		internal OperatorNodeBase(FormulaNodes.FormulaNode left, FormulaNodes.FormulaNode right) : base(FormulaNodes.ArgumentTypes.FunctionKind.const_7, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, left, right) {
+		internal OperatorNodeBase(FormulaNodes.FormulaNode left, FormulaNodes.FormulaNode right) : base(FormulaNodes.ArgumentTypes.FunctionKind.Power, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, left, right) {
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {

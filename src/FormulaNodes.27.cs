@@ -44,7 +44,7 @@ internal partial class FormulaNodes
         /// A range is a binary node with the ':' operator; the same flag set is passed again in
         /// Accept(CalcEngine).
         /// </summary>
-        internal RangeNode(ArgumentTypes.FunctionKind kind, FormulaNode left, FormulaNode right) : base(kind, ArgumentTypes.FunctionKind.const_17, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, left, right)
+        internal RangeNode(ArgumentTypes.FunctionKind kind, FormulaNode left, FormulaNode right) : base(kind, ArgumentTypes.FunctionKind.Range, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, left, right)
         {
         }
 
@@ -100,11 +100,11 @@ internal partial class FormulaNodes
 
         internal override EvalResult Resolve(ref CalcEngine.EvalState state, int count, EvalMode mode)
         {
-            // The requested mode is raised to at least EvalMode.const_1 before the base resolves,
+            // The requested mode is raised to at least EvalMode.Value before the base resolves,
             // and the frame is reset afterwards. The result is always flag_0.
-            base.Resolve(ref state, count, FormulaNodes.MaxValueKind(EvalMode.const_1, mode));
+            base.Resolve(ref state, count, FormulaNodes.MaxValueKind(EvalMode.Value, mode));
             state.ResetFrame();
-            return EvalResult.flag_0;
+            return EvalResult.None;
         }
 
         internal override void Accept(CalcEngine engine)
@@ -119,11 +119,11 @@ internal partial class FormulaNodes
 
         internal override void AppendFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
         {
-            int start = buffer.method_15();
+            int start = buffer.Length();
             this.class742_0.vmethod_52(ref state, null, ref buffer);
             smethod_8(parent, ref buffer);
-            buffer.method_35(this.OperatorText(ref state));
-            int operatorEnd = buffer.method_15();
+            buffer.Append(this.OperatorText(ref state));
+            int operatorEnd = buffer.Length();
             // SpillColumn points at the operator end while the right operand is written. It is
             // restored on the single exit path below, so adding an early return would leak the
             // changed value.
@@ -136,7 +136,7 @@ internal partial class FormulaNodes
             // parentheses.
             if (this.class742_0.IsDeferred() || this.class742_1.IsDeferred())
             {
-                FormulaCursor cursor = new FormulaCursor(state.GetActiveCalculator(), buffer, start, buffer.method_15());
+                FormulaCursor cursor = new FormulaCursor(state.GetActiveCalculator(), buffer, start, buffer.Length());
                 CellRange range;
                 if (cursor.TryParseReference(0, 0, out range, ReferenceStyle.A1, false, false))
                 {
@@ -146,8 +146,8 @@ internal partial class FormulaNodes
                         // The '(' goes at the saved position just after the operator, and ')' is
                         // appended at the end of the buffer, so the operator and left operand stay
                         // outside the parentheses.
-                        buffer.method_88(operatorEnd, '(');
-                        buffer.method_18(')');
+                        buffer.Insert(operatorEnd, '(');
+                        buffer.Append(')');
                     }
                 }
             }
@@ -171,7 +171,7 @@ internal partial class FormulaNodes
         /// A mixed reference gets both flag groups: any relative part adds flag_1|flag_5 and any
         /// absolute part adds flag_2|flag_5.
         /// </summary>
-        internal CellReference2(ArgumentTypes.FunctionKind kind, int row, bool rowRelative, int column, bool columnRelative) : this(kind, (rowRelative || columnRelative ? (FunctionFlags.flag_1 | FunctionFlags.flag_5) : FunctionFlags.flag_0) | (!rowRelative || !columnRelative ? (FunctionFlags.flag_2 | FunctionFlags.flag_5) : FunctionFlags.flag_0), row, rowRelative, column, columnRelative)
+        internal CellReference2(ArgumentTypes.FunctionKind kind, int row, bool rowRelative, int column, bool columnRelative) : this(kind, (rowRelative || columnRelative ? (FunctionFlags.flag_1 | FunctionFlags.flag_5) : FunctionFlags.None) | (!rowRelative || !columnRelative ? (FunctionFlags.flag_2 | FunctionFlags.flag_5) : FunctionFlags.None), row, rowRelative, column, columnRelative)
         {
         }
 
@@ -317,7 +317,7 @@ internal partial class FormulaNodes
         {
             // Kinds other than const_55 push a new level holding the cell location. Only const_55
             // reads the cell's value through the run store.
-            if (this.GetNodeType() != ArgumentTypes.FunctionKind.const_55)
+            if (this.GetNodeType() != ArgumentTypes.FunctionKind.ReferenceValue)
             {
                 state.PopArgument();
                 state.PushLevel();
@@ -363,7 +363,7 @@ internal partial class FormulaNodes
                 RunStore store = sheet.method_26(columnIndex);
                 if (store.TryMergeSegment(ref state, this, mode, sheet.method_177(ref state, store)))
                 {
-                    return EvalResult.flag_0;
+                    return EvalResult.None;
                 }
             }
             else
@@ -375,7 +375,7 @@ internal partial class FormulaNodes
                 state.ColumnEnd = (columnIndex + state.ExpectedArgs - 1);
                 if (sheet.method_178(ref state, this, mode))
                 {
-                    return EvalResult.flag_0;
+                    return EvalResult.None;
                 }
             }
             // flag_1 | flag_2 is returned whenever neither the segment merge nor method_178
@@ -577,7 +577,7 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class DirectCellReference : CellReference2
     {
-        internal DirectCellReference(int row, bool rowRelative, int column, bool columnRelative) : base(ArgumentTypes.FunctionKind.const_55, row, rowRelative, column, columnRelative)
+        internal DirectCellReference(int row, bool rowRelative, int column, bool columnRelative) : base(ArgumentTypes.FunctionKind.ReferenceValue, row, rowRelative, column, columnRelative)
         {
         }
 
@@ -604,7 +604,7 @@ internal partial class FormulaNodes
         /// Relative parts add flag 1 plus 32 or 16, depending on alternate. Absolute parts add
         /// flag_2|flag_6.
         /// </summary>
-        internal SheetCellReference(ArgumentTypes.FunctionKind kind, Worksheet2 sheet, int row, bool rowRelative, int column, bool columnRelative, bool alternate) : base(kind, (FunctionFlags)((ushort)(((rowRelative || columnRelative) ? (1 | (alternate ? 32 : 16)) : 0) | (ushort)((!rowRelative || !columnRelative) ? (FunctionFlags.flag_2 | FunctionFlags.flag_6) : FunctionFlags.flag_0))), row, rowRelative, column, columnRelative)
+        internal SheetCellReference(ArgumentTypes.FunctionKind kind, Worksheet2 sheet, int row, bool rowRelative, int column, bool columnRelative, bool alternate) : base(kind, (FunctionFlags)((ushort)(((rowRelative || columnRelative) ? (1 | (alternate ? 32 : 16)) : 0) | (ushort)((!rowRelative || !columnRelative) ? (FunctionFlags.flag_2 | FunctionFlags.flag_6) : FunctionFlags.None))), row, rowRelative, column, columnRelative)
         {
             this.sheet = sheet;
         }
@@ -876,7 +876,7 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class FixedSheetReference : SheetOffsetReference
     {
-        internal FixedSheetReference(Worksheet2 sheet, int row, int column, bool alternate) : base(ArgumentTypes.FunctionKind.const_55, sheet, row, column, alternate)
+        internal FixedSheetReference(Worksheet2 sheet, int row, int column, bool alternate) : base(ArgumentTypes.FunctionKind.ReferenceValue, sheet, row, column, alternate)
         {
         }
 
@@ -896,7 +896,7 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class LinkedSheetReference : SheetCellReference
     {
-        internal LinkedSheetReference(Worksheet2 sheet, int row, bool rowRelative, int column, bool columnRelative, bool alternate) : base(ArgumentTypes.FunctionKind.const_55, sheet, row, rowRelative, column, columnRelative, alternate)
+        internal LinkedSheetReference(Worksheet2 sheet, int row, bool rowRelative, int column, bool columnRelative, bool alternate) : base(ArgumentTypes.FunctionKind.ReferenceValue, sheet, row, rowRelative, column, columnRelative, alternate)
         {
         }
 
@@ -919,7 +919,7 @@ internal partial class FormulaNodes
         /// Relative parts add 9 plus 32 or 16, depending on alternate. Absolute parts add
         /// flag_2|flag_4|flag_6.
         /// </summary>
-        internal NamedReference(ArgumentTypes.FunctionKind kind, ArrayFormulaBlock target, int row, bool rowRelative, int column, bool columnRelative, bool alternate) : base(kind, (FunctionFlags)((ushort)(((rowRelative || columnRelative) ? 9 | (alternate ? 32 : 16) : 0) | (ushort)((!rowRelative || !columnRelative) ? (FunctionFlags.flag_2 | FunctionFlags.flag_4 | FunctionFlags.flag_6) : FunctionFlags.flag_0))), row, rowRelative, column, columnRelative)
+        internal NamedReference(ArgumentTypes.FunctionKind kind, ArrayFormulaBlock target, int row, bool rowRelative, int column, bool columnRelative, bool alternate) : base(kind, (FunctionFlags)((ushort)(((rowRelative || columnRelative) ? 9 | (alternate ? 32 : 16) : 0) | (ushort)((!rowRelative || !columnRelative) ? (FunctionFlags.flag_2 | FunctionFlags.flag_4 | FunctionFlags.flag_6) : FunctionFlags.None))), row, rowRelative, column, columnRelative)
         {
             this.nameTarget = target;
         }
@@ -1030,7 +1030,7 @@ internal partial class FormulaNodes
         {
             // Here the value-reading kind is const_68. Other kinds push a level initialized from
             // the name target.
-            if (this.GetNodeType() != ArgumentTypes.FunctionKind.const_68)
+            if (this.GetNodeType() != ArgumentTypes.FunctionKind.Reference3DValue)
             {
                 state.PopArgument();
                 state.PushLevel();
@@ -1088,7 +1088,7 @@ internal partial class FormulaNodes
             EvalResult result;
             if (this.nameTarget.method_40(ref state, this, mode))
             {
-                result = EvalResult.flag_0;
+                result = EvalResult.None;
             }
             else
             {

@@ -22,7 +22,7 @@ using System.Threading;
 		internal sealed class AreaReferenceNode2 : FormulaNodes.NamedReference
 		{
 			internal AreaReferenceNode2(FormulaNodes.ArrayFormulaBlock A_0, int A_1, bool A_2, int A_3, bool A_4, bool A_5)
-				: base(ArgumentTypes.FunctionKind.const_68, A_0, A_1, A_2, A_3, A_4, A_5)
+				: base(ArgumentTypes.FunctionKind.Reference3DValue, A_0, A_1, A_2, A_3, A_4, A_5)
 			{
 			}
 
@@ -46,7 +46,7 @@ using System.Threading;
 		internal sealed class ErrorValueNode : LeafNode
 		{
 			internal ErrorValueNode(FormulaNodes.ArgumentTypes.FunctionKind A_0)
-				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11)
+				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
 			{
 			}
 
@@ -79,7 +79,7 @@ using System.Threading;
 			internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
 				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
-				A_1.method_16(0);
+				A_1.SetLength(0);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
@@ -95,13 +95,13 @@ using System.Threading;
 
 			internal override void Accept(CalcEngine A_0)
 			{
-				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11);
+				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error);
 			}
 
 			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
 				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
-				A_2.method_35(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
+				A_2.Append(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
 				base.method_60(ref A_0, ref A_2);
 				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
 			}
@@ -136,7 +136,7 @@ using System.Threading;
 			}
 
 			internal SheetErrorNode(FormulaNodes.ArgumentTypes.FunctionKind A_0, FormulaNodes.ArrayFormulaBlock A_1)
-				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11)
+				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
 			{
 				this.sheet = A_1;
 			}
@@ -182,7 +182,7 @@ using System.Threading;
 			internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
 				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
-				A_1.method_16(0);
+				A_1.SetLength(0);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
@@ -204,7 +204,7 @@ using System.Threading;
 
 			internal override void Accept(CalcEngine A_0)
 			{
-				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_11);
+				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error);
 			}
 
 			internal override void Unregister(CalcEngine A_0)
@@ -224,7 +224,7 @@ using System.Threading;
 				// sheet part.
 				if (this.sheet.method_42(ref A_0, ref A_2))
 				{
-					A_2.method_35(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
+					A_2.Append(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
 				}
 				base.method_60(ref A_0, ref A_2);
 				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
@@ -247,7 +247,7 @@ using System.Threading;
 				FormulaNodes.NumericConstantNode other = (FormulaNodes.NumericConstantNode)A_0;
 				// Equal text alone is not enough: a 1904-date node never matches a plain one with
 				// the same text.
-				return this.value.method_72(ref other.value) && this.IsDate1904() == other.IsDate1904();
+				return this.value.Equals(ref other.value) && this.IsDate1904() == other.IsDate1904();
 			}
 
 			public override int GetHashCode()
@@ -258,12 +258,12 @@ using System.Threading;
 			}
 
 			internal NumericConstantNode(CharBuffer A_0)
-				: base(ArgumentTypes.FunctionKind.const_23, (FormulaNodes.FunctionFlags)320, 0)
+				: base(ArgumentTypes.FunctionKind.String, (FormulaNodes.FunctionFlags)320, 0)
 			{
 				// Text longer than 255 characters is cut to its first 255. Equality and hashing
 				// then see only the kept part, so two texts that differ only after character 255
 				// match.
-				if (A_0.method_15() <= 255)
+				if (A_0.Length() <= 255)
 				{
 					this.value = new CharBuffer(ref A_0);
 					return;
@@ -272,7 +272,7 @@ using System.Threading;
 			}
 
 			internal NumericConstantNode(ref FormulaCursor A_0)
-				: base(ArgumentTypes.FunctionKind.const_23, (FormulaNodes.FunctionFlags)320, 0)
+				: base(ArgumentTypes.FunctionKind.String, (FormulaNodes.FunctionFlags)320, 0)
 			{
 				A_0.GetBufferSlice(out this.value, A_0.GetPosition(), A_0.GetEnd() - A_0.GetPosition());
 			}
@@ -363,7 +363,7 @@ using System.Threading;
 
 			internal override void StoreToArray(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
-				A_1.method_53(ref this.value);
+				A_1.Assign(ref this.value);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
@@ -374,7 +374,7 @@ using System.Threading;
 				// already matches the workbook or the text is empty. An empty text is reused even
 				// across date systems. Otherwise a new node is built for the target workbook and
 				// interned.
-				if (!A_0.method_2() && (this.IsDate1904() == workbook.Date1904 || this.value.method_15() == 0))
+				if (!A_0.method_2() && (this.IsDate1904() == workbook.Date1904 || this.value.Length() == 0))
 				{
 					return this;
 				}
@@ -383,7 +383,7 @@ using System.Threading;
 
 			internal override void Accept(CalcEngine A_0)
 			{
-				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_7 | FormulaNodes.FunctionFlags.flag_9);
+				this.method_44(A_0, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Text);
 			}
 
 			[SpecialName]
@@ -395,7 +395,7 @@ using System.Threading;
 			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
 				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
-				A_2.method_30(ref this.value);
+				A_2.AppendQuoted(ref this.value);
 				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
 			}
 
@@ -412,7 +412,7 @@ using System.Threading;
 			internal class BlankNode : NumericConstantNode
 			{
 				internal BlankNode()
-					: base(CharBuffer.struct98_0)
+					: base(CharBuffer.Empty)
 				{
 				}
 
@@ -437,7 +437,7 @@ using System.Threading;
 				/// </summary>
 				internal override int ReadValueInto(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 				{
-					return -A_1.method_15();
+					return -A_1.Length();
 				}
 
 				internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -447,7 +447,7 @@ using System.Threading;
 
 				internal override void StoreToArray(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 				{
-					A_1.method_16(0);
+					A_1.SetLength(0);
 				}
 			}
 
@@ -488,7 +488,7 @@ using System.Threading;
 			}
 
 			internal SubtractNode(FormulaNodes.FormulaNode A_0, FormulaNodes.FormulaNode A_1)
-				: base(ArgumentTypes.FunctionKind.const_4, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, A_0, A_1)
+				: base(ArgumentTypes.FunctionKind.Subtract, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, A_0, A_1)
 			{
 			}
 
@@ -505,7 +505,7 @@ using System.Threading;
 			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
 			{
 				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
-				return global::MathHelper.smethod_21(ref num, ref A_1);
+				return global::MathHelper.CompareRounded(ref num, ref A_1);
 			}
 
 			/// <summary>
@@ -575,7 +575,7 @@ using System.Threading;
 			}
 
 			internal RoundedSubtractNode(FormulaNodes.FormulaNode A_0, FormulaNodes.FormulaNode A_1)
-				: base(ArgumentTypes.FunctionKind.const_4, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, A_0, A_1)
+				: base(ArgumentTypes.FunctionKind.Subtract, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, A_0, A_1)
 			{
 			}
 
@@ -651,7 +651,7 @@ using System.Threading;
 					// (2.2250738585072014E-308) and smethod_10 of the result is no more than 49
 					// below smethod_10 of A_1. The second test is waived when either operand is
 					// exactly 0. An exact 0 result falls through and stays 0.
-					if (num >= 2.2250738585072014E-308 && (global::MathHelper.smethod_10(ref A_0.DateSerial) - global::MathHelper.smethod_10(ref A_1) >= -49 || A_1 == 0.0 || A_2 == 0.0))
+					if (num >= 2.2250738585072014E-308 && (global::MathHelper.GetExponent(ref A_0.DateSerial) - global::MathHelper.GetExponent(ref A_1) >= -49 || A_1 == 0.0 || A_2 == 0.0))
 					{
 						return;
 					}
@@ -762,7 +762,7 @@ using System.Threading;
 			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
 			{
 				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.constant);
-				return global::MathHelper.smethod_21(ref num, ref A_1);
+				return global::MathHelper.CompareRounded(ref num, ref A_1);
 			}
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -809,7 +809,7 @@ using System.Threading;
 			internal bool endInvalid;
 
 			internal CellRangeNode(Worksheet2 A_0, int A_1, int A_2, int A_3, int A_4, CellPosition A_5, CellPosition A_6, bool A_7, bool A_8, bool A_9, bool A_10)
-				: base(ArgumentTypes.FunctionKind.const_2, (FormulaNodes.FunctionFlags)16408, 0)
+				: base(ArgumentTypes.FunctionKind.Table, (FormulaNodes.FunctionFlags)16408, 0)
 			{
 				// method_174 is called on the sheet before any field is set.
 				A_0.method_174();
@@ -959,8 +959,8 @@ using System.Threading;
 			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
 				CalculationSettings settings = A_0.GetActiveCalculator();
-				A_2.method_35(settings.string_0);
-				A_2.method_18('(');
+				A_2.Append(settings.string_0);
+				A_2.Append('(');
 				bool isR1C1 = A_0.ReferenceMode == SpreadsheetGear.ReferenceStyle.R1C1;
 				bool wholeSheet;
 				// The text has the form prefix(first,second). The first slot is written for
@@ -971,26 +971,26 @@ using System.Threading;
 				{
 					if (this.startInvalid)
 					{
-						A_2.method_35(settings.method_51(SpreadsheetGear.ValueError.Ref));
+						A_2.Append(settings.method_51(SpreadsheetGear.ValueError.Ref));
 					}
 					else
 					{
 						A_0.Book.method_58(this.start, 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
 					}
 				}
-				A_2.method_18(settings.method_3());
+				A_2.Append(settings.method_3());
 				if (wholeSheet || !this.IsWholeRow())
 				{
 					if (wholeSheet ? this.endInvalid : this.startInvalid)
 					{
-						A_2.method_35(settings.method_51(SpreadsheetGear.ValueError.Ref));
+						A_2.Append(settings.method_51(SpreadsheetGear.ValueError.Ref));
 					}
 					else
 					{
 						A_0.Book.method_58((wholeSheet ? this.end : this.start), 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
 					}
 				}
-				A_2.method_18(')');
+				A_2.Append(')');
 			}
 
 			/// <summary>

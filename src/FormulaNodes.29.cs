@@ -207,7 +207,7 @@ internal partial class FormulaNodes
 	internal sealed class NegateNode : FormulaNodes.PrefixOperatorNode
 	{
 		internal NegateNode(FormulaNode operand):
-			base(ArgumentTypes.FunctionKind.UnaryMinus, FunctionFlags.Bit8 | FunctionFlags.Bit15, operand)
+			base(ArgumentTypes.FunctionKind.UnaryMinus, FunctionFlags.Number | FunctionFlags.flag_15, operand)
 		{
 		}
 
@@ -266,7 +266,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptOperand(engine, FunctionFlags.Bit8 | FunctionFlags.Bit15, this.operand);
+			AcceptOperand(engine, FunctionFlags.Number | FunctionFlags.flag_15, this.operand);
 		}
 
 		protected override string GetSymbol(ref CalcEngine.EvalState state)
@@ -282,7 +282,7 @@ internal partial class FormulaNodes
 	internal sealed class BinaryOperatorNode : FormulaNodes.BinaryNode
 	{
 		internal BinaryOperatorNode(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second):
-			base(kind, ArgumentTypes.FunctionKind.Union, FunctionFlags.Bit4 | FunctionFlags.Bit12 | FunctionFlags.Bit15, first, second)
+			base(kind, ArgumentTypes.FunctionKind.Union, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, first, second)
 		{
 		}
 
@@ -332,12 +332,12 @@ internal partial class FormulaNodes
 			// The frame is reset after the base resolve, and the union always reports Done.
 			base.Resolve(ref state, index, mode);
 			state.ResetFrame();
-			return FormulaNode.EvalResult.Done;
+			return FormulaNode.EvalResult.None;
 		}
 
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptOperands(engine, FunctionFlags.Bit4 | FunctionFlags.Bit12 | FunctionFlags.Bit15, left, right);
+			AcceptOperands(engine, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, left, right);
 		}
 
 		protected override string OperatorText(ref CalcEngine.EvalState state)

@@ -232,7 +232,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.method_50(engine, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, this.arguments);
+			this.method_50(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, this.arguments);
 		}
 	}
 
@@ -411,7 +411,7 @@ internal partial class FormulaNodes
 
 	internal class QuotientFunction2 : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal QuotientFunction2(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal QuotientFunction2(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -500,7 +500,7 @@ internal partial class FormulaNodes
 
 	internal class RandBetweenFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal RandBetweenFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_14 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal RandBetweenFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -553,7 +553,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.method_44(engine, FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_14 | FormulaNodes.FunctionFlags.flag_15);
+			this.method_44(engine, FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_15);
 		}
 
 		/// <summary>
@@ -584,7 +584,7 @@ internal partial class FormulaNodes
 
 	internal class SqrtPiFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal SqrtPiFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal SqrtPiFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -655,7 +655,7 @@ internal partial class FormulaNodes
 
 	internal class DoubleFactorialFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal DoubleFactorialFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal DoubleFactorialFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -734,7 +734,7 @@ internal partial class FormulaNodes
 
 	internal class RoundedDivisionFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal RoundedDivisionFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal RoundedDivisionFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -806,7 +806,7 @@ internal partial class FormulaNodes
 				state.ValidateNumber(num);
 				if (!state.HasError() && num >= 0.0)
 				{
-					num = state.RoundToDecimals(num, 0.0, global::MathHelper.RoundMode.const_4);
+					num = state.RoundToDecimals(num, 0.0, global::MathHelper.RoundMode.NearestHalfUp);
 					result = state.ValidateNumber(num * multiple);
 				}
 				else
@@ -821,7 +821,7 @@ internal partial class FormulaNodes
 
 	internal class IsEvenFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal IsEvenFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_10 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal IsEvenFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.Boolean | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -880,7 +880,7 @@ internal partial class FormulaNodes
 
 	internal class IsOddFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal IsOddFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.flag_10 | FormulaNodes.FunctionFlags.flag_15, args, target)
+		internal IsOddFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target) : base(engine, kind, FormulaNodes.FunctionFlags.Boolean | FormulaNodes.FunctionFlags.flag_15, args, target)
 		{
 		}
 
@@ -939,7 +939,7 @@ internal partial class FormulaNodes
 
 	internal class EdateFunction : FormulaNodes.BondFunctionBase
 	{
-		internal EdateFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target, bool use1904) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target, use1904)
+		internal EdateFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target, bool use1904) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target, use1904)
 		{
 		}
 
@@ -998,17 +998,17 @@ internal partial class FormulaNodes
 		private double AddMonths(ref CalcEngine.EvalState state, double serial, double months)
 		{
 			bool flag = this.Is1904System();
-			if (!DateHelper.smethod_7(serial, flag))
+			if (!DateHelper.IsValidSerial(serial, flag))
 			{
 				state.set_Error(ValueError.Num);
 			}
 			if (!state.HasError())
 			{
 				DateHelper date = default(DateHelper);
-				date.method_14(serial, flag);
-				int month = date.method_9() - 1;
-				int day = date.method_1();
-				int year = date.method_17();
+				date.SetSerial(serial, flag);
+				int month = date.Month() - 1;
+				int day = date.Day();
+				int year = date.Year();
 				bool isZeroDate = false;
 				// A zero-based month of 0 with day 0 in 1900 is the day-zero serial. It is rebased
 				// to 31 December 1899 so that month offsets count from that day, and isZeroDate
@@ -1046,7 +1046,7 @@ internal partial class FormulaNodes
 				{
 					day = lastDay;
 				}
-				serial = DateHelper.smethod_10(year, month, day, flag);
+				serial = DateHelper.ToSerial(year, month, day, flag);
 				// Results before 1900 or with a negative serial are reported as #NUM.
 				if (year < 1900 || serial < 0.0)
 				{
@@ -1060,7 +1060,7 @@ internal partial class FormulaNodes
 
 	internal class EomonthFunction : FormulaNodes.BondFunctionBase
 	{
-		internal EomonthFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target, bool use1904) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target, use1904)
+		internal EomonthFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target, bool use1904) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target, use1904)
 		{
 		}
 
@@ -1118,25 +1118,25 @@ internal partial class FormulaNodes
 		private double EndOfMonth(ref CalcEngine.EvalState state, double serial, double months)
 		{
 			bool flag = this.Is1904System();
-			if (!DateHelper.smethod_7(serial, flag))
+			if (!DateHelper.IsValidSerial(serial, flag))
 			{
 				state.set_Error(ValueError.Num);
 			}
 			if (!state.HasError())
 			{
 				DateHelper date = default(DateHelper);
-				date.method_14(serial, flag);
-				int month = date.method_9() - 1 + (int)months;
+				date.SetSerial(serial, flag);
+				int month = date.Month() - 1 + (int)months;
 				// The same floor-division carry as AddMonths. For example, December with 1 month
 				// added gives month 12, then yearShift 1, then January of the next year.
 				int yearShift = ((month >= 0) ? month : (month - 11)) / 12;
 				month -= yearShift * 12;
-				int year = date.method_17() + yearShift;
+				int year = date.Year() + yearShift;
 				month++;
 				byte lastDayByte;
 				// Leap-year lengths come from ArgCountTableB, except in 1900, which always takes
 				// ArgCountTableA.
-				if (DateHelper.smethod_2(year) && year != 1900)
+				if (DateHelper.IsLeapYear(year) && year != 1900)
 				{
 					lastDayByte = FormulaNodes.ArgCountTableB[month];
 				}
@@ -1145,7 +1145,7 @@ internal partial class FormulaNodes
 					lastDayByte = FormulaNodes.ArgCountTableA[month];
 				}
 				int lastDay = (int)lastDayByte;
-				serial = DateHelper.smethod_10(year, month, lastDay, flag);
+				serial = DateHelper.ToSerial(year, month, lastDay, flag);
 				// Reported as #NUM when the result falls before 1900 or the serial is negative.
 				if (serial < 0.0 || year < 1900)
 				{
@@ -1159,7 +1159,7 @@ internal partial class FormulaNodes
 
 	internal partial class ArgumentCountFunction : FormulaNodes.BondFunctionBase
 	{
-		internal ArgumentCountFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target, bool use1904) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, target, use1904)
+		internal ArgumentCountFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode target, bool use1904) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, target, use1904)
 		{
 		}
 

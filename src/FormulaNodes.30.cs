@@ -300,26 +300,26 @@ internal partial class FormulaNodes
             switch (@enum)
             {
                 case FormulaNodes.ArgumentKind.Empty2:
-                    A_1.method_16(0);
+                    A_1.SetLength(0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_1.method_16(0);
+                    A_1.SetLength(0);
                     // Numbers are written with 15 significant digits, using the workbook's
                     // formatting settings.
-                    A_1.method_22(this.NumericValue, 15, A_0.GetWorkbookCalculator());
+                    A_1.AppendNumber(this.NumericValue, 15, A_0.GetWorkbookCalculator());
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
-                    A_1.method_53(ref this.struct98_0);
+                    A_1.Assign(ref this.struct98_0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Boolean:
-                    A_1.method_56(A_0.GetWorkbookCalculator().method_15(this.method_12()));
+                    A_1.SetText(A_0.GetWorkbookCalculator().method_15(this.method_12()));
                     return;
 
                 case FormulaNodes.ArgumentKind.ErrorValue:
-                    A_1.method_16(0);
+                    A_1.SetLength(0);
                     A_0.set_Error(this.method_0());
                     return;
 
@@ -337,7 +337,7 @@ internal partial class FormulaNodes
 
                 case FormulaNodes.ArgumentKind.Reference:
                     A_0.set_Error(ValueError.Ref);
-                    A_1.method_16(0);
+                    A_1.SetLength(0);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
@@ -359,13 +359,13 @@ internal partial class FormulaNodes
                     break;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_1.method_16(0);
-                    A_1.method_22(A_0.ReadArrayNumber(this.NameRangeValue), 15, A_0.GetWorkbookCalculator());
+                    A_1.SetLength(0);
+                    A_1.AppendNumber(A_0.ReadArrayNumber(this.NameRangeValue), 15, A_0.GetWorkbookCalculator());
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_1.method_16(0);
-                    A_1.method_22(A_0.ReadArrayNumber(this.NameValue), 15, A_0.GetWorkbookCalculator());
+                    A_1.SetLength(0);
+                    A_1.AppendNumber(A_0.ReadArrayNumber(this.NameValue), 15, A_0.GetWorkbookCalculator());
                     return;
             }
             // Reached only when the grid element could not be resolved. The text stays as it was

@@ -828,7 +828,7 @@ internal partial class FormulaNodes
 
 		public override string ToString()
 		{
-			bool flag = this.Count2() != 0u && this.name.method_14() && this.name.method_15() != 0;
+			bool flag = this.Count2() != 0u && this.name.HasValue() && this.name.Length() != 0;
 			string result;
 			if (flag)
 			{
@@ -911,8 +911,8 @@ internal partial class FormulaNodes
 						return "";
 					case FormulaNodes.ArgumentKind.Number2:
 					{
-						CharBuffer text = CharBuffer.struct98_0;
-						text.method_21(value.NumericValue, this.Clock());
+						CharBuffer text = CharBuffer.Empty;
+						text.AppendNumber(value.NumericValue, this.Clock());
 						return text.ToString();
 					}
 					case FormulaNodes.ArgumentKind.Name2:
@@ -1000,20 +1000,20 @@ internal partial class FormulaNodes
 						int i;
 						for (i = 0; i != num; i++)
 						{
-							bool flag4 = i == sheetName.method_15() || this.Clock().method_49(sheetName.method_0(i)) != this.Clock().method_49(value[i]);
+							bool flag4 = i == sheetName.Length() || this.Clock().method_49(sheetName.CharAt(i)) != this.Clock().method_49(value[i]);
 							if (flag4)
 							{
 								break;
 							}
 						}
-						bool flag5 = i == num && i == sheetName.method_15();
+						bool flag5 = i == num && i == sheetName.Length();
 						if (flag5)
 						{
 							value = value.Substring(num + 1);
 						}
 					}
 				}
-				bool flag6 = this.name.method_74(value);
+				bool flag6 = this.name.Equals(value);
 				if (!flag6)
 				{
 					SpreadsheetGear.IName existing = ((sheet != null) ? sheet.Names : this.Manager().Names)[value];
@@ -1037,7 +1037,7 @@ internal partial class FormulaNodes
 					book.class724_0.class1299_0.method_66(true);
 					this.Registry().class724_0.MarkVolatile();
 					this.Registry().class724_0.MarkDeepCalc();
-					this.Manager().method_113(EditOperation.const_4);
+					this.Manager().method_113(EditOperation.DefinedNames);
 				}
 			}
 		}
@@ -1062,7 +1062,7 @@ internal partial class FormulaNodes
 				WorkbookContext book = this.Registry();
 				book.struct98_1.method_56(value);
 				this.method_74(book.struct98_1, book.method_79(), false, this.Registry().method_6());
-				this.Manager().method_113(EditOperation.const_4);
+				this.Manager().method_113(EditOperation.DefinedNames);
 			}
 		}
 
@@ -1086,7 +1086,7 @@ internal partial class FormulaNodes
 				WorkbookContext book = this.Registry();
 				book.struct98_1.method_56(value);
 				this.method_74(book.struct98_1, book.method_79(), false, SpreadsheetGear.ReferenceStyle.R1C1);
-				this.Manager().method_113(EditOperation.const_4);
+				this.Manager().method_113(EditOperation.DefinedNames);
 			}
 		}
 
@@ -1112,7 +1112,7 @@ internal partial class FormulaNodes
 				if (flag)
 				{
 					this.method_82(value);
-					this.Manager().method_113(EditOperation.const_4);
+					this.Manager().method_113(EditOperation.DefinedNames);
 				}
 			}
 		}
@@ -1121,7 +1121,7 @@ internal partial class FormulaNodes
 		{
 			this.Flush();
 			this.Detach();
-			this.Manager().method_113(EditOperation.const_4);
+			this.Manager().method_113(EditOperation.DefinedNames);
 		}
 
 		internal void Detach()
@@ -1131,7 +1131,7 @@ internal partial class FormulaNodes
 
 		internal CellReference3(FormulaNodes.CellReference3.CellRecordInfo A_0) : base(A_0)
 		{
-			this.name = CharBuffer.struct98_0;
+			this.name = CharBuffer.Empty;
 			this.cachedIndex = -1;
 			this.method_82(true);
 		}
@@ -1160,13 +1160,13 @@ internal partial class FormulaNodes
 
 		internal string FormatName(bool A_0)
 		{
-			return this.name.method_106((A_0 || !this.name.method_32()) ? 0 : 6);
+			return this.name.ToString((A_0 || !this.name.HasXlfnPrefix()) ? 0 : 6);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsHidden()
 		{
-			return (this.nameFlags & FormulaNodes.CellReference3.Enum160.const_0) > (FormulaNodes.CellReference3.Enum160)0;
+			return (this.nameFlags & FormulaNodes.CellReference3.Enum160.Hidden) > (FormulaNodes.CellReference3.Enum160)0;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1174,7 +1174,7 @@ internal partial class FormulaNodes
 		{
 			if (A_0)
 			{
-				this.nameFlags |= FormulaNodes.CellReference3.Enum160.const_0;
+				this.nameFlags |= FormulaNodes.CellReference3.Enum160.Hidden;
 			}
 			else
 			{
@@ -1215,7 +1215,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsEmpty2()
 		{
-			return this.name.method_75("");
+			return this.name.Equals("");
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1228,7 +1228,7 @@ internal partial class FormulaNodes
 		internal bool IsInScope()
 		{
 			bool flag = this.scope != null && this.scope.Index >= this.Manager().method_67();
-			return !flag && this.name.method_15() != 0;
+			return !flag && this.name.Length() != 0;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1262,7 +1262,7 @@ internal partial class FormulaNodes
 			FormulaNodes.FunctionFlags result;
 			if (flag)
 			{
-				result = FormulaNodes.FunctionFlags.flag_0;
+				result = FormulaNodes.FunctionFlags.None;
 			}
 			else
 			{
@@ -1302,26 +1302,26 @@ internal partial class FormulaNodes
 			bool flag = this.scope != null & A_1;
 			if (flag)
 			{
-				int num = A_0.method_15();
+				int num = A_0.Length();
 				this.scope.method_148(ref A_0);
-				bool flag2 = FormulaNodes.IsValidNameSpan(this.Clock(), ref A_0, num, A_0.method_15() - num, false);
+				bool flag2 = FormulaNodes.IsValidNameSpan(this.Clock(), ref A_0, num, A_0.Length() - num, false);
 				if (flag2)
 				{
-					A_0.method_98(num, A_0.method_15() - num, '\'');
+					A_0.Quote(num, A_0.Length() - num, '\'');
 				}
-				A_0.method_18('!');
-				A_0.method_31(ref this.name);
+				A_0.Append('!');
+				A_0.Append(ref this.name);
 			}
 			else
 			{
 				bool flag3 = !A_2;
 				if (flag3)
 				{
-					A_0.method_33(ref this.name);
+					A_0.AppendWithoutXlfnPrefix(ref this.name);
 				}
 				else
 				{
-					A_0.method_31(ref this.name);
+					A_0.Append(ref this.name);
 				}
 			}
 		}
@@ -1366,7 +1366,7 @@ internal partial class FormulaNodes
 		internal override void Reset()
 		{
 			base.Reset();
-			this.name.method_16(0);
+			this.name.SetLength(0);
 			this.formula = null;
 			this.scope = null;
 		}
@@ -1377,7 +1377,7 @@ internal partial class FormulaNodes
 			int result;
 			if (flag)
 			{
-				int num = CharBuffer.smethod_12(ref this.name, ref A_0.name, this.Registry().method_79());
+				int num = CharBuffer.Compare(ref this.name, ref A_0.name, this.Registry().method_79());
 				bool flag2 = num != 0;
 				if (flag2)
 				{
@@ -1438,7 +1438,7 @@ internal partial class FormulaNodes
 
 		public override int GetHashCode()
 		{
-			return Hashing.Mix3(this.name.method_84(), (this.scope != null) ? this.scope.GetBaseHashCode() : 7, this.method_87() ? 11 : 13);
+			return Hashing.Mix3(this.name.GetHash(), (this.scope != null) ? this.scope.GetBaseHashCode() : 7, this.method_87() ? 11 : 13);
 		}
 	}
 }

@@ -58,7 +58,7 @@ internal partial class FormulaNodes
 
 	internal sealed class AverageRangeNode : ArgumentCheckedFunctionBase
 	{
-		internal AverageRangeNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal AverageRangeNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -341,7 +341,7 @@ internal partial class FormulaNodes
 
 	internal class DistributionNode : ArgumentCheckedFunctionBase
 	{
-		internal DistributionNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal DistributionNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -486,7 +486,7 @@ internal partial class FormulaNodes
 
 	internal class InverseDistributionNode : ArgumentCheckedFunctionBase
 	{
-		internal InverseDistributionNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal InverseDistributionNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -619,7 +619,7 @@ internal partial class FormulaNodes
 
 	internal class FourArgumentNode : ArgumentCheckedFunctionBase
 	{
-		internal FourArgumentNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal FourArgumentNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -720,7 +720,7 @@ internal partial class FormulaNodes
 
 	internal class ThreeArgumentNode : ArgumentCheckedFunctionBase
 	{
-		internal ThreeArgumentNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal ThreeArgumentNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -824,7 +824,7 @@ internal partial class FormulaNodes
 
 	internal class FlaggedPairNode : ArgumentCheckedFunctionBase
 	{
-		internal FlaggedPairNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal FlaggedPairNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -954,7 +954,7 @@ internal partial class FormulaNodes
 
 	internal partial class PairArgumentNode : ArgumentCheckedFunctionBase
 	{
-		internal PairArgumentNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal PairArgumentNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 		}
 

@@ -24,7 +24,7 @@ internal partial class FormulaNodes
 	internal class TwoArgumentFunction2 : ArgumentCheckedFunctionBase
 	{
 		internal TwoArgumentFunction2(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -154,7 +154,7 @@ internal partial class FormulaNodes
 	internal class TwoArgumentTextFunction : ArgumentCheckedFunctionBase
 	{
 		internal TwoArgumentTextFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -267,7 +267,7 @@ internal partial class FormulaNodes
 	internal class ConcatenateFunction : ArgumentCheckedFunctionBase
 	{
 		internal ConcatenateFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -329,7 +329,7 @@ internal partial class FormulaNodes
 	internal sealed class ThreeArgumentFunction : ArgumentCheckedFunctionBase
 	{
 		internal ThreeArgumentFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -444,7 +444,7 @@ internal partial class FormulaNodes
 	internal sealed class StandardErrorFunction : ArgumentCheckedFunctionBase
 	{
 		internal StandardErrorFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -586,7 +586,7 @@ internal partial class FormulaNodes
 		private int SampleMode;
 
 		internal CovarianceFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner, int mode)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 			SampleMode = mode;
 		}
@@ -773,7 +773,7 @@ internal partial class FormulaNodes
 	internal sealed class ThreeArgumentSelectFunction : ArgumentCheckedFunctionBase
 	{
 		internal ThreeArgumentSelectFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -894,7 +894,7 @@ internal partial class FormulaNodes
 	internal sealed class ChiSquareFunction : ArgumentCheckedFunctionBase
 	{
 		internal ChiSquareFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 
@@ -1043,7 +1043,7 @@ internal partial class FormulaNodes
 	internal sealed partial class ChiSquareTestFunction : ArgumentCheckedFunctionBase
 	{
 		internal ChiSquareTestFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner)
-			: base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+			: base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
 		{
 		}
 

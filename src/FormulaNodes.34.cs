@@ -57,7 +57,7 @@ internal partial class FormulaNodes
     internal sealed class FDistributionFunction : ArgumentCheckedFunctionBase
     {
         internal FDistributionFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()
@@ -247,7 +247,7 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class FInverseSimpleFunction : ArgumentCheckedFunctionBase
     {
-        internal FInverseSimpleFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        internal FInverseSimpleFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
@@ -384,7 +384,7 @@ internal partial class FormulaNodes
     internal sealed class QuadrupleArgumentFunction : ArgumentCheckedFunctionBase
     {
         internal QuadrupleArgumentFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()
@@ -501,7 +501,7 @@ internal partial class FormulaNodes
     internal sealed class TripleArgumentFunction : ArgumentCheckedFunctionBase
     {
         internal TripleArgumentFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()
@@ -615,7 +615,7 @@ internal partial class FormulaNodes
     internal sealed class UnaryArgumentFunction : ArgumentCheckedFunctionBase
     {
         internal UnaryArgumentFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()
@@ -729,7 +729,7 @@ internal partial class FormulaNodes
     internal sealed class HypergeometricFunction : ArgumentCheckedFunctionBase
     {
         internal HypergeometricFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()
@@ -876,7 +876,7 @@ internal partial class FormulaNodes
     internal sealed class LogNormalFunction2 : ArgumentCheckedFunctionBase
     {
         internal LogNormalFunction2(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()
@@ -1011,7 +1011,7 @@ internal partial class FormulaNodes
     internal sealed partial class ArrayThreeArgumentFunction : ArgumentCheckedFunctionBase
     {
         internal ArrayThreeArgumentFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] argumentNodes, FormulaNode node)
-        : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, argumentNodes, node)
+        : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, argumentNodes, node)
         {
         }
         internal override bool ReturnsArray2()

@@ -97,7 +97,7 @@ internal partial class FormulaNodes {
 	}
 
 	internal sealed class SignedPowerFunction : FormulaNodes.ArgumentCheckedFunctionBase {
-		internal SignedPowerFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8|FormulaNodes.FunctionFlags.flag_15, args, owner) {
+		internal SignedPowerFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number|FormulaNodes.FunctionFlags.flag_15, args, owner) {
 		}
 		internal override bool ReturnsArray2() {
 			return true;
@@ -195,7 +195,7 @@ internal partial class FormulaNodes {
 	}
 
 	internal sealed class CalcPowerFunction : FormulaNodes.ArgumentCheckedFunctionBase {
-		internal CalcPowerFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8|FormulaNodes.FunctionFlags.flag_15, args, owner) {
+		internal CalcPowerFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number|FormulaNodes.FunctionFlags.flag_15, args, owner) {
 		}
 		internal override bool ReturnsArray2() {
 			return true;
@@ -271,7 +271,7 @@ internal partial class FormulaNodes {
 	}
 
 	internal sealed class SymmetricPowerFunction : FormulaNodes.ArgumentCheckedFunctionBase {
-		internal SymmetricPowerFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8|FormulaNodes.FunctionFlags.flag_15, args, owner) {
+		internal SymmetricPowerFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number|FormulaNodes.FunctionFlags.flag_15, args, owner) {
 		}
 		internal override bool ReturnsArray2() {
 			return true;
@@ -371,7 +371,7 @@ internal partial class FormulaNodes {
 	}
 
 	internal sealed class FourParameterFunction : FormulaNodes.ArgumentCheckedFunctionBase {
-		internal FourParameterFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8|FormulaNodes.FunctionFlags.flag_15, args, owner) {
+		internal FourParameterFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number|FormulaNodes.FunctionFlags.flag_15, args, owner) {
 		}
 		internal override bool ReturnsArray2() {
 			return true;
@@ -538,7 +538,7 @@ internal partial class FormulaNodes {
 
 	internal sealed class DeviationFunction : FormulaNodes.ArrayFunctionBase {
 		private int statisticMode;
-		internal DeviationFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, int mode) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner) {
+		internal DeviationFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, int mode) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner) {
 			this.statisticMode = mode;
 		}
 		internal override bool ReturnsArray2() {
@@ -750,7 +750,7 @@ internal partial class FormulaNodes {
 	}
 
 	internal sealed partial class FTest : FormulaNodes.ArrayFunctionBase {
-		internal FTest(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner) {
+		internal FTest(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner) {
 		}
 		internal override bool ReturnsArray2() {
 			return true;

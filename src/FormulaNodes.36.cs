@@ -125,7 +125,7 @@ internal partial class FormulaNodes
 
 	internal sealed class TTest : FormulaNodes.ArrayFunctionBase
 	{
-		internal TTest(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent)
+		internal TTest(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -497,7 +497,7 @@ internal partial class FormulaNodes
 
 	internal sealed class ZTest : FormulaNodes.ArrayFunctionBase
 	{
-		internal ZTest(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent)
+		internal ZTest(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent)
 		{
 		}
 
@@ -729,7 +729,7 @@ internal partial class FormulaNodes
 
 	internal sealed class Mode : FormulaNodes.ArrayFunctionBase
 	{
-		internal Mode(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, parent)
+		internal Mode(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent)
 		{
 		}
 

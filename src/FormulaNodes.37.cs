@@ -64,7 +64,7 @@ internal partial class FormulaNodes
         private int functionKind;
 
         internal PercentileFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner, int functionKind)
-            : base(engine, kind, FunctionFlags.Aggregating | FunctionFlags.ReturnsArray, args, owner)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
         {
             this.functionKind = functionKind;
         }
@@ -297,7 +297,7 @@ internal partial class FormulaNodes
         private int functionKind;
 
         internal PercentRankFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner, int functionKind)
-            : base(engine, kind, FunctionFlags.Aggregating | FunctionFlags.ReturnsArray, args, owner)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
         {
             this.functionKind = functionKind;
         }
@@ -576,7 +576,7 @@ internal partial class FormulaNodes
         private int functionKind;
 
         internal RankFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner, int functionKind)
-            : base(engine, kind, FunctionFlags.Aggregating | FunctionFlags.ReturnsArray, args, owner)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
         {
             this.functionKind = functionKind;
         }
@@ -850,7 +850,7 @@ internal partial class FormulaNodes
     internal class WeekendFunctionBase : DateFunctionBase2
     {
         internal WeekendFunctionBase(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner, bool useDate1904)
-            : base(engine, kind, FunctionFlags.Aggregating | FunctionFlags.ReturnsArray, args, owner, useDate1904)
+            : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner, useDate1904)
         {
         }
 
@@ -870,10 +870,10 @@ internal partial class FormulaNodes
                     if (!state.Iteration.HasRange || (serial >= state.Iteration.Low && serial <= state.Iteration.High))
                     {
                         DateHelper date = default(DateHelper);
-                        date.Initialize(serial, UseDate1904());
+                        date.SetSerial(serial, UseDate1904());
                         // weekendDayIndexes maps the DayOfWeek result to a position in the
                         // seven-character pattern, where '0' marks a working day.
-                        if (state.Iteration.Pattern.CharAt(weekendDayIndexes[date.DayOfWeek()]) == '0')
+                        if (state.Iteration.Pattern.CharAt(weekendDayIndexes[date.Weekday()]) == '0')
                         {
                             state.Iteration.AddNumber(value);
                         }

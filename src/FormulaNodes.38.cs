@@ -11,7 +11,7 @@ internal partial class FormulaNodes
 			// Only the start date is checked with smethod_7; the day count is bounded to plus or
 			// minus 2958465 instead. Any failure here, or an error already pending, gives #NUM and
 			// 0.
-			if (DateHelper.smethod_7(A_1, fValue2) && !(A_2 > 2958465.0) && !(A_2 < -2958465.0) && !A_0.HasError())
+			if (DateHelper.IsValidSerial(A_1, fValue2) && !(A_2 > 2958465.0) && !(A_2 < -2958465.0) && !A_0.HasError())
 			{
 				// A count of zero returns the start day unchanged, so no holiday list is read and
 				// no weekday walk is done.
@@ -75,8 +75,8 @@ internal partial class FormulaNodes
 					}
 				}
 				DateHelper		ConvFromCalendrical				= default(DateHelper);
-				ConvFromCalendrical.method_14(day_strt, fValue2);
-				int				DayOfWeek_Arg					= ConvFromCalendrical.method_16();
+				ConvFromCalendrical.SetSerial(day_strt, fValue2);
+				int				DayOfWeek_Arg					= ConvFromCalendrical.Weekday();
 				if (val_count > 0)
 				{
 					// The count is split into whole weeks and a remainder. An exact multiple keeps
@@ -113,7 +113,7 @@ internal partial class FormulaNodes
 							// Only a day whose pattern character is '0' is a workday. A workday
 							// that matches the next holiday uses up that holiday instead of the
 							// remainder.
-							if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
+							if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
 							{
 								if ((count < ptr) && ((int)A_0.struct49_0.method_27()[count] <= intPtr))
 									count++;
@@ -158,7 +158,7 @@ internal partial class FormulaNodes
 					{
 						while (remaining > 0)
 						{
-							if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
+							if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
 							{
 								if ((count >= 0) && ((int)A_0.struct49_0.method_27()[count] >= intPtr))
 									count--;
@@ -181,7 +181,7 @@ internal partial class FormulaNodes
 				A_0.struct49_0.method_13();
 
 				// A result outside the valid date range becomes #NUM with 0.
-				if (DateHelper.smethod_5(intPtr, fValue2))
+				if (DateHelper.IsValidSerial(intPtr, fValue2))
 					return							intPtr;
 				A_0.set_Error(SpreadsheetGear.ValueError.Num);
 				return								0;
@@ -385,7 +385,7 @@ internal partial class FormulaNodes
 			int				startDay						= (int)A_1;
 			int				endDay							= (int)A_2;
 			// Both dates must pass smethod_7, otherwise the result is #NUM with 0.
-			if (DateHelper.smethod_7(A_1, fValue2) && DateHelper.smethod_7(A_2, fValue2) && !A_0.HasError())
+			if (DateHelper.IsValidSerial(A_1, fValue2) && DateHelper.IsValidSerial(A_2, fValue2) && !A_0.HasError())
 			{
 				bool			flag							= false;
 				// The dates are swapped so the count always runs forward, and the sign is restored
@@ -398,20 +398,20 @@ internal partial class FormulaNodes
 					flag									= true;
 				}
 				DateHelper		date							= default(DateHelper);
-				date.method_14(startDay, fValue2);
+				date.SetSerial(startDay, fValue2);
 				// Whole weeks each add A_4 workdays. Then the start day and the leftover days up
 				// to endDay are checked one by one, so both ends count. For example, Monday to
 				// Friday of the same week with the default pattern gives 0*5 + 1 + 4 = 5.
 				int				val								= (endDay - startDay) / 7;
 				int				val_count						= val * A_4;
-				if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[date.method_16()]) == '0')
+				if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[date.Weekday()]) == '0')
 					val_count++;
 				int				day								= startDay + val * 7;
 				while (endDay > day)
 				{
 					day++;
-					date.method_14(day, fValue2);
-					if (A_3.method_0(WeekendFunctionBase.weekendDayIndexes[date.method_16()]) == '0')
+					date.SetSerial(day, fValue2);
+					if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[date.Weekday()]) == '0')
 						val_count++;
 				}
 				if (A_5 != null && !A_5.method_3())
@@ -470,7 +470,7 @@ internal partial class FormulaNodes
 	internal class FloorFunction : ArgumentCheckedFunctionBase
 	{
 		internal FloorFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -508,7 +508,7 @@ internal partial class FormulaNodes
 				// result is scaled back by the divisor. For example, 7.5 with divisor -2 gives
 				// quotient 3.75, then 3 times 2, which is 6.
 				A_2							= System.Math.Abs( A_2);
-				double			rounded							= global::MathHelper.RoundingHelper.smethod_0(A_1 / A_2);
+				double			rounded							= global::MathHelper.RoundingHelper.Floor(A_1 / A_2);
 				if (rounded != 0)
 				{
 					rounded					*= A_2;
@@ -537,7 +537,7 @@ internal partial class FormulaNodes
 	internal class CeilingFunction : ArgumentCheckedFunctionBase
 	{
 		internal CeilingFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{ }
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1) => A_1.method_15(ReadDouble(ref A_0));
@@ -568,7 +568,7 @@ internal partial class FormulaNodes
 				// This mirrors RoundDownToMultiple but uses smethod_1 on the quotient. An overflow
 				// here returns 0 and sets no error.
 				A_2							= System.Math.Abs( A_2);
-				double			rounded							= global::MathHelper.RoundingHelper.smethod_1(A_1 / A_2);
+				double			rounded							= global::MathHelper.RoundingHelper.Ceiling(A_1 / A_2);
 				if (rounded != 0)
 				{
 					rounded					*= A_2;
@@ -592,7 +592,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedThreeOrMoreFunction : DateFunctionBase
 	{
 		internal UnimplementedThreeOrMoreFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
@@ -649,7 +649,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedSingleArgFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedSingleArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -692,7 +692,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedThreeOrFourArgFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedThreeOrFourArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -735,7 +735,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedTwoToThreeArgFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedTwoToThreeArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -778,7 +778,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedThreeArgFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedThreeArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -818,7 +818,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedThreeOrFourArgAltFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedThreeOrFourArgAltFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -861,7 +861,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedTwoToFiveArgFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedTwoToFiveArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -901,7 +901,7 @@ internal partial class FormulaNodes
 	internal class UnimplementedSingleArgAltFunction : ArgumentCheckedFunctionBase
 	{
 		internal UnimplementedSingleArgAltFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -941,7 +941,7 @@ internal partial class FormulaNodes
 	internal partial class NumericFunction : ArgumentCheckedFunctionBase
 	{
 		internal NumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)

@@ -26,7 +26,7 @@ internal partial class FormulaNodes
 
 	internal class LimitedNumericFunction : ArgumentCheckedFunctionBase
 	{
-		internal LimitedNumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : base(A_0, A_1, FunctionFlags.flag_8 | FunctionFlags.flag_15, A_2, A_3)
+		internal LimitedNumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{
 		}
 

@@ -44,12 +44,12 @@ internal partial class FormulaNodes {
                 // that contains 1 January.
                 bool simpleSystem = returnType != 21;
                 DateHelper date = default(DateHelper);
-                date.FromSerial(serial, use1904);
+                date.SetSerial(serial, use1904);
                 int year = date.Year();
                 int weekday = date.Weekday();
                 int yearStart = DateHelper.ToSerial(year, 1, 1, use1904);
                 int dayOfYear = (int)serial - yearStart;
-                date.FromSerial(yearStart, use1904);
+                date.SetSerial(yearStart, use1904);
                 int yearStartWeekday = date.Weekday();
                 if (simpleSystem) {
                     // Starting estimate: full 7-day blocks since 1 January, plus one. For example,
@@ -166,7 +166,7 @@ internal partial class FormulaNodes {
     }
 
     internal class DaySpanAmount : FormulaNodes.BondFunctionBase {
-        internal DaySpanAmount(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
+        internal DaySpanAmount(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -259,10 +259,10 @@ internal partial class FormulaNodes {
                         double yearLength = 365.0;
                         int days = endSerial - startSerial;
                         DateHelper startDate = default(DateHelper);
-                        startDate.FromSerial(startSerial, use1904);
+                        startDate.SetSerial(startSerial, use1904);
                         int startYear = startDate.Year();
                         DateHelper endDate = default(DateHelper);
-                        endDate.FromSerial(endSerial, use1904);
+                        endDate.SetSerial(endSerial, use1904);
                         int endYear = endDate.Year();
                         if (startYear == endYear) {
                             yearLength = DateHelper.IsLeapYear(startYear) ? 366d : 365d;
@@ -317,7 +317,7 @@ internal partial class FormulaNodes {
     }
 
     internal class OddPeriodPriceFunction : FormulaNodes.BondFunctionBase {
-        internal OddPeriodPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
+        internal OddPeriodPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -372,9 +372,9 @@ internal partial class FormulaNodes {
                     // settlement. The later coupon helpers then work from a date after settlement.
                     if (settlement > firstInterest) {
                         DateHelper firstDate = default(DateHelper);
-                        firstDate.FromSerial(firstInterest, use1904);
+                        firstDate.SetSerial(firstInterest, use1904);
                         DateHelper settleDate = default(DateHelper);
-                        settleDate.FromSerial(settlement, use1904);
+                        settleDate.SetSerial(settlement, use1904);
                         int firstYear = firstDate.Year();
                         int candidate = DateHelper.ToSerial(settleDate.Year(), firstDate.Month(), firstDate.Day(), use1904);
                         // ToSerial returns a negative value for a date it cannot represent. That
@@ -383,14 +383,14 @@ internal partial class FormulaNodes {
                             state.Error = SpreadsheetGear.ValueError.Num;
                             return 0.0;
                         }
-                        firstDate.FromSerial(candidate, use1904);
+                        firstDate.SetSerial(candidate, use1904);
                         if (firstDate.Month() < settleDate.Month() || (firstDate.Month() == settleDate.Month() && firstDate.Day() < settleDate.Day())) {
                             candidate = DateHelper.ToSerial(settleDate.Year() + 1, firstDate.Month(), firstDate.Day(), use1904);
                             if (candidate < 0) {
                                 state.Error = SpreadsheetGear.ValueError.Num;
                                 return 0.0;
                             }
-                            firstDate.FromSerial(candidate, use1904);
+                            firstDate.SetSerial(candidate, use1904);
                         }
                         // A 29 February first interest date in a leap year is carried forward only
                         // to later leap years, so the day stays valid.
@@ -401,7 +401,7 @@ internal partial class FormulaNodes {
                                     state.Error = SpreadsheetGear.ValueError.Num;
                                     return 0.0;
                                 }
-                                firstDate.FromSerial(candidate, use1904);
+                                firstDate.SetSerial(candidate, use1904);
                             }
                         }
                         firstInterest = DateHelper.ToSerial(firstDate.Year(), firstDate.Month(), firstDate.Day(), use1904);
@@ -454,7 +454,7 @@ internal partial class FormulaNodes {
     }
 
     internal class AccruedInterestFunction : FormulaNodes.BondFunctionBase {
-        internal AccruedInterestFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
+        internal AccruedInterestFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -505,7 +505,7 @@ internal partial class FormulaNodes {
     }
 
     internal class CumulativeInterestFunction : FormulaNodes.ArgumentCheckedFunctionBase {
-        internal CumulativeInterestFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner) {
+        internal CumulativeInterestFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -586,7 +586,7 @@ internal partial class FormulaNodes {
     }
 
     internal class CumulativePrincipalFunction : FormulaNodes.ArgumentCheckedFunctionBase {
-        internal CumulativePrincipalFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner) {
+        internal CumulativePrincipalFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -623,7 +623,7 @@ internal partial class FormulaNodes {
     }
 
     internal class CleanPriceAmount : FormulaNodes.BondFunctionBase {
-        internal CleanPriceAmount(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
+        internal CleanPriceAmount(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -668,10 +668,10 @@ internal partial class FormulaNodes {
                         days = settlement - couponStart;
                     } else {
                         DateHelper settleDate = default(DateHelper);
-                        settleDate.FromSerial(settlement, use1904);
+                        settleDate.SetSerial(settlement, use1904);
                         days = (int)FormulaNodes.DayCountHelper.ComputeDays360(ref state, couponStart, settlement, basis == 4, use1904);
                         DateHelper maturityDate = default(DateHelper);
-                        maturityDate.FromSerial(maturity, use1904);
+                        maturityDate.SetSerial(maturity, use1904);
                         // Under basis 0 with an annual coupon, a February month-end maturity
                         // combined with a settlement on the 31st adds one day.
                         if (basis == 0 && frequency == 1 && maturityDate.Month() == 2 && maturityDate.Day() >= 28 && settleDate.Day() == 31) {
@@ -692,7 +692,7 @@ internal partial class FormulaNodes {
     }
 
     internal partial class CouponDayCount : FormulaNodes.BondFunctionBase {
-        internal CouponDayCount(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
+        internal CouponDayCount(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner, bool option) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, owner, option) {
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {

@@ -40,7 +40,7 @@ internal partial class FormulaNodes
 	internal class AccruedDays : FormulaNodes.BondFunctionBase
 	{
 		internal AccruedDays( CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, FormulaNode parameters, bool use1904System )
-			: base( engine, kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, parameters, use1904System )
+			: base( engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, parameters, use1904System )
 		{
 		}
 
@@ -190,7 +190,7 @@ internal partial class FormulaNodes
 	internal class PreviousCouponDate : FormulaNodes.BondFunctionBase
 	{
 		internal PreviousCouponDate( CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, FormulaNode parameters, bool use1904System )
-			: base( engine, kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, parameters, use1904System )
+			: base( engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, parameters, use1904System )
 		{
 		}
 
@@ -278,7 +278,7 @@ internal partial class FormulaNodes
 	internal class CouponCount : FormulaNodes.BondFunctionBase
 	{
 		internal CouponCount( CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, FormulaNode parameters, bool use1904System )
-			: base( engine, kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, parameters, use1904System )
+			: base( engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, parameters, use1904System )
 		{
 		}
 
@@ -350,7 +350,7 @@ internal partial class FormulaNodes
 	internal class CouponBoundaryHelper : FormulaNodes.BondFunctionBase
 	{
 		internal CouponBoundaryHelper( CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, FormulaNode parameters, bool use1904System )
-			: base( engine, kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, parameters, use1904System )
+			: base( engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, parameters, use1904System )
 		{
 		}
 
@@ -675,7 +675,7 @@ internal partial class FormulaNodes
 	internal partial class YearFrac : FormulaNodes.BondFunctionBase
 	{
 		internal YearFrac( CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, FormulaNode parameters, bool use1904System )
-			: base( engine, kind, FunctionFlags.Flag8 | FunctionFlags.Flag15, arguments, parameters, use1904System )
+			: base( engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, parameters, use1904System )
 		{
 		}
 

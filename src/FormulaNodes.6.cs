@@ -338,7 +338,7 @@ internal partial class FormulaNodes
 		/// NumberResult with ScalarArguments. The node yields one number and accepts only single
 		/// values, not ranges.
 		/// </summary>
-		internal ComplexModulus(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.NumberResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexModulus(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -416,7 +416,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexArgument : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexArgument(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.NumberResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexArgument(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -486,7 +486,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexReciprocal : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexReciprocal(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.NumberResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexReciprocal(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -561,7 +561,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// TextResult: every path writes characters into a buffer instead of setting a number.
 		/// </summary>
-		internal ComplexSqrt(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexSqrt(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -654,7 +654,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexLog10 : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexLog10(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexLog10(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -736,7 +736,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexDivide : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexDivide(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexDivide(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -832,7 +832,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexLog2 : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexLog2(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexLog2(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -913,7 +913,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexCosine : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexCosine(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexCosine(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -994,7 +994,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class ComplexSine : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ComplexSine(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexSine(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 
@@ -1075,7 +1075,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Cell-formula node that takes one complex argument and produces its tangent as text.
 		/// </summary>
-		internal ComplexTangent(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.TextResult | FormulaNodes.FunctionFlags.ScalarArguments), args, parent)
+		internal ComplexTangent(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
 		}
 

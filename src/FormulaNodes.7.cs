@@ -70,7 +70,7 @@ internal partial class FormulaNodes
     internal class PairedReferenceFunction : ArgumentCheckedFunctionBase
     {
         internal PairedReferenceFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -153,7 +153,7 @@ internal partial class FormulaNodes
     internal class ProductFunction : ArgumentCheckedFunctionBase
     {
         internal ProductFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -287,7 +287,7 @@ internal partial class FormulaNodes
     internal class ValueOnlyFunction : ArgumentCheckedFunctionBase
     {
         internal ValueOnlyFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -360,7 +360,7 @@ internal partial class FormulaNodes
     internal class NegatedReferenceFunction : ArgumentCheckedFunctionBase
     {
         internal NegatedReferenceFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -437,7 +437,7 @@ internal partial class FormulaNodes
     internal class ReciprocalReferenceFunction : ArgumentCheckedFunctionBase
     {
         internal ReciprocalReferenceFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -514,7 +514,7 @@ internal partial class FormulaNodes
     internal class BinaryOperatorFunction2 : ArgumentCheckedFunctionBase
     {
         internal BinaryOperatorFunction2(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -602,7 +602,7 @@ internal partial class FormulaNodes
     internal class SumFunction : ArgumentCheckedFunctionBase
     {
         internal SumFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -732,7 +732,7 @@ internal partial class FormulaNodes
     internal abstract class BinaryToDecimalBase : ArgumentCheckedFunctionBase
     {
         internal BinaryToDecimalBase(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -838,7 +838,7 @@ internal partial class FormulaNodes
     internal abstract class BaseFunction : ArgumentCheckedFunctionBase
     {
         internal BaseFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : 
-            base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, parent)
+            base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, parent)
         {
         }
 
@@ -1069,7 +1069,7 @@ internal partial class FormulaNodes
                 {
                     double weight = 1.0;
                     CharBuffer text = value.method_16();
-                    int index = text.method_15();
+                    int index = text.Length();
                     // Text longer than ten characters is #NUM!, matching the ten-digit cap on
                     // numeric input. Empty text skips the loop and yields 0.
                     if (index > 10)
@@ -1080,7 +1080,7 @@ internal partial class FormulaNodes
                     double result = 0.0;
                     if (index != 0)
                     {
-                        char ch = text.method_0(0);
+                        char ch = text.CharAt(0);
                         // The second lookup is tried only when the first returns -1. A character
                         // that neither lookup recognises, or one at or above the radix, gives
                         // #NUM!.
@@ -1098,7 +1098,7 @@ internal partial class FormulaNodes
                         // handled last.
                         while (index-- > 0)
                         {
-                            ch = text.method_0(index);
+                            ch = text.CharAt(index);
                             digit = struct98_0.method_77(ch, 0);
                             if (digit == -1)
                             {

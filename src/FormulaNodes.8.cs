@@ -26,8 +26,8 @@ internal partial class FormulaNodes
             }
             // With no places given, the buffer still has 10 positions and is trimmed afterwards.
             int position = places > 0 ? places : 10;
-            output.method_16(position);
-            output.method_87(position);
+            output.SetLength(position);
+            output.EnsureCapacity(position);
             while (position > 0)
             {
                 // Without places, stop once the value is used up. The position != 10 test still
@@ -44,7 +44,7 @@ internal partial class FormulaNodes
                     // magnitude.
                     digit = (radix - 1) - digit;
                 }
-                output.method_1(position, UpperHexDigits.method_0(digit));
+                output.SetCharAt(position, UpperHexDigits.CharAt(digit));
                 remaining = remaining / (long)radix;
             }
             // Digits are left over, so the value needs more than the available positions.
@@ -57,7 +57,7 @@ internal partial class FormulaNodes
             // the count is 3.
             if (places == 0 && position > 0)
             {
-                output.method_103(10 - position);
+                output.KeepRight(10 - position);
             }
         }
 
@@ -95,7 +95,7 @@ internal partial class FormulaNodes
     internal abstract class BaseConversionFunction : ArgumentCheckedFunctionBase
     {
         internal abstract void ComputeValue(ref CalcEngine.EvalState state, double value, int places, ref CharBuffer output);
-        internal BaseConversionFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.flag_9 | FunctionFlags.flag_15, args, owner)
+        internal BaseConversionFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.Text | FunctionFlags.flag_15, args, owner)
         {
 
         }
@@ -388,7 +388,7 @@ internal partial class FormulaNodes
 
         #region Constructors
 
-        internal GammaFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+        internal GammaFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
         {
 
         }
@@ -854,12 +854,12 @@ internal partial class FormulaNodes
             // divided by e^x, so the product stays finite.
             if (x > 143.01608)
             {
-                double halfPower = global::MathHelper.smethod_53(x, 0.5 * x - 0.25);
+                double halfPower = global::MathHelper.Power(x, 0.5 * x - 0.25);
                 power = halfPower * (halfPower / power);
             }
             else
             {
-                power = global::MathHelper.smethod_53(x, x - 0.5) / power;
+                power = global::MathHelper.Power(x, x - 0.5) / power;
             }
             return SqrtTwoPi * power * correction;
         }
@@ -956,7 +956,7 @@ internal partial class FormulaNodes
     {
         #region Constructors
 
-        internal GammaVariantFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, owner)
+        internal GammaVariantFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
         {
 
         }

@@ -216,7 +216,7 @@ internal partial class FormulaNodes
 
 	internal class BesselYFunction : ArgumentCheckedFunctionBase
 	{
-		internal BesselYFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) {}
+		internal BesselYFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) {}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
@@ -402,7 +402,7 @@ internal partial class FormulaNodes
 	{
 		internal abstract double ComputeYield(ref CalcEngine.EvalState state, double settlement, double maturity, double value);
 
-		internal YieldBase(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool flag) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent, flag) {}
+		internal YieldBase(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, bool flag) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent, flag) {}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
@@ -455,7 +455,7 @@ internal partial class FormulaNodes
 			settlement = Math.Floor(settlement);
 			maturity = Math.Floor(maturity);
 			bool date1904 = Is1904System();
-			if (DateHelper.smethod_7(settlement, date1904) && DateHelper.smethod_6(maturity, date1904) && !(value <= 0) && !(settlement > maturity)
+			if (DateHelper.IsValidSerial(settlement, date1904) && DateHelper.IsValidSerial(maturity, date1904) && !(value <= 0) && !(settlement > maturity)
 				&& DaySpanAmount.ComputeYearFraction(ref state, (int)settlement, (int)maturity, 1, date1904) <= 1)
 			{
 				return true;
@@ -547,7 +547,7 @@ internal partial class FormulaNodes
 	{
 		private int mode;
 
-		internal NormalDistribution(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, int mode) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent)
+		internal NormalDistribution(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent, int mode) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent)
 		{
 			this.mode = mode;
 		}
@@ -722,7 +722,7 @@ internal partial class FormulaNodes
 
 	internal class ErfFunction : ArgumentCheckedFunctionBase
 	{
-		internal ErfFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) {}
+		internal ErfFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) {}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
@@ -802,7 +802,7 @@ internal partial class FormulaNodes
 
 	internal class EffectiveRate : ArgumentCheckedFunctionBase
 	{
-		internal EffectiveRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) {}
+		internal EffectiveRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) {}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
@@ -853,7 +853,7 @@ internal partial class FormulaNodes
 			{
 				npery = Math.Floor(npery);
 				if (nominal_rate > 0 && npery >= 1)
-					return state.ValidateNumber(global::MathHelper.smethod_53(1 + nominal_rate / npery, npery) - 1);
+					return state.ValidateNumber(global::MathHelper.Power(1 + nominal_rate / npery, npery) - 1);
 
 				state.set_Error(ValueError.Num);
 			}
@@ -863,7 +863,7 @@ internal partial class FormulaNodes
 
 	internal class NominalRate : ArgumentCheckedFunctionBase
 	{
-		internal NominalRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) {}
+		internal NominalRate(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) {}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
@@ -914,7 +914,7 @@ internal partial class FormulaNodes
 			{
 				npery = Math.Floor(npery);
 				if (effect_rate > 0 && npery >= 1)
-					return state.ValidateNumber(npery * (global::MathHelper.smethod_53(effect_rate + 1, 1 / npery) - 1));
+					return state.ValidateNumber(npery * (global::MathHelper.Power(effect_rate + 1, 1 / npery) - 1));
 
 				state.set_Error(ValueError.Num);
 			}
@@ -924,7 +924,7 @@ internal partial class FormulaNodes
 
 	internal partial class EqualFunction : ArgumentCheckedFunctionBase
 	{
-		internal EqualFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.flag_8 | FunctionFlags.flag_15, args, parent) {}
+		internal EqualFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) {}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{

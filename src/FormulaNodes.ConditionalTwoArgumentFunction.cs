@@ -8,7 +8,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class ConditionalTwoArgumentFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ConditionalTwoArgumentFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, source)
+		internal ConditionalTwoArgumentFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, source)
 		{
 		}
 

@@ -8,7 +8,7 @@ internal partial class FormulaNodes
 		/// Takes a number and an integer count; this part declares the construction, array flag and
 		/// scalar binding.
 		/// </summary>
-		internal PowerFunction3(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, source)
+		internal PowerFunction3(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, source)
 		{
 		}
 

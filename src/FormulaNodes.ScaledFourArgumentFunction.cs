@@ -9,7 +9,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class ScaledFourArgumentFunction : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal ScaledFourArgumentFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, source)
+		internal ScaledFourArgumentFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, source)
 		{
 		}
 

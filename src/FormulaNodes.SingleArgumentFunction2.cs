@@ -7,7 +7,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class SingleArgumentFunction2 : FormulaNodes.ArgumentCheckedFunctionBase
 	{
-		internal SingleArgumentFunction2(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.flag_8 | FormulaNodes.FunctionFlags.flag_15, args, source)
+		internal SingleArgumentFunction2(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode source) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, source)
 		{
 		}
 

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 internal partial class FormulaNodes
 {
   internal const int SupportedVersion = 7;
-  private static byte[] ArgCountTableA;
-  private static byte[] ArgCountTableB;
 
   /// <summary>
   /// The table is passed by ref, so each call below adds to the caller's copy, not a local one.
@@ -518,7 +516,7 @@ internal partial class FormulaNodes
   /// </summary>
   private static int ReadMinArgCount(int value, int index)
   {
-    return !DateHelper.smethod_2(value) ? (int) FormulaNodes.ArgCountTableA[index] : (int) FormulaNodes.ArgCountTableB[index];
+    return !DateHelper.IsLeapYear(value) ? (int) FormulaNodes.ArgCountTableA[index] : (int) FormulaNodes.ArgCountTableB[index];
   }
 
   /// <summary>
@@ -527,7 +525,7 @@ internal partial class FormulaNodes
   /// </summary>
   private static int ReadMaxArgCount(int value, int index)
   {
-    return !DateHelper.smethod_3(value) ? (int) FormulaNodes.ArgCountTableA[index] : (int) FormulaNodes.ArgCountTableB[index];
+    return !DateHelper.IsLeapYear1900(value) ? (int) FormulaNodes.ArgCountTableA[index] : (int) FormulaNodes.ArgCountTableB[index];
   }
 
   /// <summary>
@@ -546,7 +544,7 @@ internal partial class FormulaNodes
       return false;
     // The buffer is updated only after a successful parse, using the cursor's position after the
     // operator.
-    buffer.method_103(buffer.method_15() - cursor.GetPosition());
+    buffer.KeepRight(buffer.Length() - cursor.GetPosition());
     return true;
   }
 }

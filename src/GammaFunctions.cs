@@ -269,7 +269,7 @@ internal class GammaFunctions
 					}
 					else if (p > 0.95)
 					{
-						x = -MathHelper.smethod_47(-p) + logGammaA;
+						x = -MathHelper.Log1p(-p) + logGammaA;
 					}
 					else
 					{
@@ -408,7 +408,7 @@ internal class GammaFunctions
 		// 171 is the largest integer whose gamma fits in a double.
 		if ((double)n == x && n >= 1 && n <= 171)
 		{
-			return MathHelper.smethod_28(n - 1);
+			return MathHelper.Factorial(n - 1);
 		}
 		return Math.Exp(LogGamma(x));
 	}
@@ -424,7 +424,7 @@ internal class GammaFunctions
 	internal static double LogGammaWithSign(double x, out int sign)
 	{
 		double reflection = 0.0;
-		long bits = MathHelper.smethod_3(x);
+		long bits = MathHelper.DoubleToBits(x);
 		int highWord = (int)(bits >> 32);
 		int lowWord = (int)bits;
 		sign = 1;
@@ -548,7 +548,7 @@ internal class GammaFunctions
 			int integerPart = (int)x;
 			if ((double)integerPart == x && integerPart >= 1 && integerPart <= 171)
 			{
-				return Math.Log(MathHelper.smethod_28(integerPart - 1));
+				return Math.Log(MathHelper.Factorial(integerPart - 1));
 			}
 			if (magnitudeWord < 1075838976)
 			{
@@ -594,7 +594,7 @@ internal class GammaFunctions
 	/// </summary>
 	private static double SinPi(double x)
 	{
-		int magnitudeWord = int.MaxValue & (int)(MathHelper.smethod_3(x) >> 32);
+		int magnitudeWord = int.MaxValue & (int)(MathHelper.DoubleToBits(x) >> 32);
 		if (magnitudeWord < 1070596096)
 		{
 			return Math.Sin(3.1415926535897931 * x);
@@ -623,7 +623,7 @@ internal class GammaFunctions
 				// the parity.
 				floor = y + TwoPow52;
 			}
-			octant = ((int)MathHelper.smethod_3(floor) & 1);
+			octant = ((int)MathHelper.DoubleToBits(floor) & 1);
 			y = (double)octant;
 			octant <<= 2;
 		}
@@ -653,7 +653,7 @@ internal class GammaFunctions
 	}
 	internal static double GammaDensity(double x, double alpha, double beta)
 	{
-		return MathHelper.smethod_53(x, alpha - One) / Math.Exp(x / beta) / MathHelper.smethod_53(beta, alpha) / Gamma(alpha);
+		return MathHelper.Power(x, alpha - One) / Math.Exp(x / beta) / MathHelper.Power(beta, alpha) / Gamma(alpha);
 	}
 	/// <summary>
 	/// P(X ≤ k) for a Poisson variable equals Q(k + 1, lambda).
@@ -684,7 +684,7 @@ internal class GammaFunctions
 			{
 				return Math.Exp(-lambda);
 			}
-			double probability = Math.Exp(-lambda) * MathHelper.smethod_53(lambda, k) / MathHelper.smethod_28(k);
+			double probability = Math.Exp(-lambda) * MathHelper.Power(lambda, k) / MathHelper.Factorial(k);
 			// An infinite or NaN direct quotient falls back to the same Stirling form.
 			if (Math.Abs(probability) <= double.MaxValue)
 			{

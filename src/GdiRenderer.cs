@@ -274,13 +274,13 @@ internal class GdiRenderer : ViewMetrics
     int rotation = (int) format.method_47();
     int runIndex = 0;
     int start = 0;
-    int end = buffer.method_15();
+    int end = buffer.Length();
     while (start < end)
     {
       // The length taken is at least the rest of the buffer, so the whole remaining text is
       // measured as one segment.
-      int length = Math.Max((runIndex < runs.Length ? runs[runIndex].method_2() : end) - start, end - start);
-      string segment = buffer.method_107(start, length);
+      int length = Math.Max((runIndex < runs.Length ? runs[runIndex].Position() : end) - start, end - start);
+      string segment = buffer.ToString(start, length);
       double segmentWidth;
       double segmentHeight;
       // Rotation 255 means stacked text: widths take the maximum and heights add up; otherwise
@@ -301,7 +301,7 @@ internal class GdiRenderer : ViewMetrics
       }
       start += length;
       // The next segment uses the format of the run just passed.
-      cellFormat = runs[runIndex].method_0();
+      cellFormat = runs[runIndex].Font();
       ++runIndex;
     }
     this.RotateIfValid(rotation, ref size);

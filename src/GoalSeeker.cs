@@ -165,7 +165,7 @@ class GoalSeeker
 				double num = this.solver.NextGuess(this.sourceValue, this.goalValue, this.targetValue, this.iteration);
 				// A guess equal to the current value would make no progress, so the loop ends
 				// instead of spinning.
-				if (num != this.targetValue && MathHelper.smethod_43(ref num))
+				if (num != this.targetValue && MathHelper.IsFinite(ref num))
 				{
 					this.SetTargetValue(num);
 					this.iteration++;
@@ -430,18 +430,18 @@ class GoalSeeker
 						{
 							this.secantCount = 0;
 						}
-						result = MathHelper.smethod_60(this.lastTarget, this.lastSource, targetValue, sourceValue, goalValue);
+						result = MathHelper.Interpolate(this.lastTarget, this.lastSource, targetValue, sourceValue, goalValue);
 						// A secant guess on or outside the bracket is retried against the opposite
 						// bracket end; if still outside, bisection is used.
 						if (result <= Math.Min(this.lowTarget, this.highTarget) || result >= Math.Max(this.lowTarget, this.highTarget))
 						{
 							if (sourceValue < goalValue)
 							{
-								result = MathHelper.smethod_60(this.highTarget, this.highSource, targetValue, sourceValue, goalValue);
+								result = MathHelper.Interpolate(this.highTarget, this.highSource, targetValue, sourceValue, goalValue);
 							}
 							else
 							{
-								result = MathHelper.smethod_60(this.lowTarget, this.lowSource, targetValue, sourceValue, goalValue);
+								result = MathHelper.Interpolate(this.lowTarget, this.lowSource, targetValue, sourceValue, goalValue);
 							}
 							if (result <= Math.Min(this.lowTarget, this.highTarget) || result >= Math.Max(this.lowTarget, this.highTarget))
 							{

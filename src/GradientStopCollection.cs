@@ -172,8 +172,8 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 	public void InsertAt(int index, Color rgb, double position, double transparency)
 	{
 		ColorValue.ColorBuilder builder = new ColorValue.ColorBuilder(rgb);
-		builder.method_5(transparency);
-		this.InsertAt(index, builder.method_0(), position);
+		builder.SetTransparency(transparency);
+		this.InsertAt(index, builder.Build(), position);
 	}
 
 	private void InsertAt(int index, ColorValue color, double position)

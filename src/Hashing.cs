@@ -172,13 +172,13 @@ class Hashing
 	/// </summary>
 	internal static int MixDouble(int seed, ref double value)
 	{
-		ulong num = (ulong)MathHelper.smethod_3(value);
+		ulong num = (ulong)MathHelper.DoubleToBits(value);
 		return Hashing.Mix3(seed, (int)(num >> 32), (int)num);
 	}
 
 	internal static int HashDouble(ref double value)
 	{
-		ulong num = (ulong)MathHelper.smethod_3(value);
+		ulong num = (ulong)MathHelper.DoubleToBits(value);
 		return Hashing.Mix2((int)(num >> 32), (int)num);
 	}
 }

@@ -1,13 +1,14 @@
 /// <summary>
-/// Writes bytes, Int32 values and skips into a buffer; Clone returns a separate writer.
+/// A stream cipher that works in place on byte ranges (Rc4Cipher); Clone returns a copy that goes
+/// on from the same keystream position.
 /// </summary>
 internal interface IBufferWriter
 {
-    void Write(byte[] buffer);
-    void WriteInt32(int value);
-    void Write(byte[] buffer, int offset, int count);
-    void CopyFrom(byte[] buffer, int offset, int count);
+    void SetKey(byte[] key);
     void Skip(int count);
-    void Flush();
+    void Encrypt(byte[] data, int start, int end);
+    void Decrypt(byte[] data, int start, int end);
+    void imethod_4(int value);
+    void Reset();
     IBufferWriter Clone();
 }

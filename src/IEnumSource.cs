@@ -3,9 +3,9 @@
 /// </summary>
 internal interface IEnumSource
 {
-    ChartElementKind GetKind();
+    ChartElementKind GetElementKind();
 
-    void DrawHandles(SelectionHandles handles);
+    void AddHandles(SelectionHandles handles);
 
     bool HitTest(int x, int y);
 }

@@ -1,13 +1,13 @@
 /// <summary>
-/// Walks cells of a range, reporting position, visibility and selection of the current cell.
+/// The print job a print area draws for: its render context, page numbers and page bounds.
 /// </summary>
 internal interface IRangeIterator
 {
-    RenderContext GetRenderContext();
-    bool IsVisible();
-    bool IsSelected();
-    int GetRow();
-    int GetColumn();
-    void GetHandles(out IntRectangle startCorner, out int handleCount, out int shapeHandleCount);
-    void Reset();
+    RenderContext GetGraphicsUI();
+    bool IsPrintCancelled();
+    bool IsPreview2();
+    int GetCurrentPage();
+    int GetPageCount();
+    void GetPageBounds(out IntRectangle bounds, out int hardMarginX, out int hardMarginY);
+    void RefreshGraphics();
 }

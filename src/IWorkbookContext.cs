@@ -3,7 +3,7 @@
 /// </summary>
 internal interface IWorkbookContext
 {
-    StyleSet Style { get; }
+    ShapeStyle Style { get; }
     Workbook2 Workbook { get; }
     void Apply(MarkerStyle2 option);
     void Reset();

@@ -5,7 +5,7 @@ internal interface IWorksheetItems
 {
     PropertyBag.GradientStopOps this[int index] { get; }
     int Count { get; }
-    StyleSet Style { get; }
+    ShapeStyle Style { get; }
     Workbook2 Workbook { get; }
     void Invalidate();
 

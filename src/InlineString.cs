@@ -85,7 +85,7 @@ internal struct InlineString
 	/// </summary>
 	internal static bool IsValidEncoded(ref CharBuffer buffer)
 	{
-		char[] array = buffer.method_9();
+		char[] array = buffer.GetStorage();
 		int num = array[0];
 		if (num > 8)
 		{
@@ -137,8 +137,8 @@ internal struct InlineString
 		this.byte_5 = 0;
 		this.byte_6 = 0;
 		this.byte_7 = 0;
-		char[] array = buffer.method_9();
-		switch (buffer.method_15())
+		char[] array = buffer.GetStorage();
+		switch (buffer.Length())
 		{
 			case 0:
 				return;
@@ -413,11 +413,11 @@ internal struct InlineString
 		int num = this.Length;
 		if (num != 0)
 		{
-			int startIndex = buffer.method_15();
-			buffer.method_16(startIndex + num);
+			int startIndex = buffer.Length();
+			buffer.SetLength(startIndex + num);
 			// The array is fetched only after the length change, so the writes land in the array
 			// that is current after resizing.
-			char[] array = buffer.method_9();
+			char[] array = buffer.GetStorage();
 			if (num >= 8)
 			{
 				array[startIndex + 8] = (char)this.byte_7;
@@ -454,8 +454,8 @@ internal struct InlineString
 	{
 		int num = this.Length;
 		// The length is set even when the text is empty, so the buffer ends up cleared.
-		buffer.method_16(num);
-		char[] array = buffer.method_9();
+		buffer.SetLength(num);
+		char[] array = buffer.GetStorage();
 		if (num < 1 || num > 8)
 		{
 			return;

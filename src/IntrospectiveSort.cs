@@ -98,7 +98,7 @@ internal class IntrospectiveSort
 			}
 			// The recursion budget is twice what MathHelper.smethod_5 returns for the narrowed
 			// count. IntroSort switches to heap sort when the budget runs out.
-			int depthLimit = MathHelper.smethod_5(count) * 2;
+			int depthLimit = MathHelper.Log2Floor(count) * 2;
 			SortState state = null;
 			IntrospectiveSort.IntroSort(items, start, start + count - 1, depthLimit, comparer, state);
 		}
@@ -659,7 +659,7 @@ internal class IntrospectiveSort
 				start = low;
 				count = high - low;
 			}
-			int depthLimit = MathHelper.smethod_5(count) * 2;
+			int depthLimit = MathHelper.Log2Floor(count) * 2;
 			SortState state = null;
 			IntrospectiveSort.IntroSortDouble(items, start, start + count - 1, depthLimit, state);
 		}

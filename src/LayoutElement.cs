@@ -174,7 +174,7 @@ internal abstract class LayoutElement : ShapeElement, IEnumSource
         return this.GetKind();
     }
 
-    void IEnumSource.AddSelectionHandles(SelectionHandles handles)
+    void IEnumSource.AddHandles(SelectionHandles handles)
     {
         handles.AddHandlesWithFlags(this.GetBounds(), DrawFlags.Bounds, false);
     }

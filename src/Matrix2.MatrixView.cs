@@ -115,7 +115,7 @@ partial class Matrix2 {
 		/// Positions are view-relative and are mapped through stride and offset.
 		/// </summary>
 		internal void SwapElements(int first, int second) {
-			MathHelper.smethod_14(ref data[first * stride + offset], ref data[second * stride + offset]);
+			MathHelper.Swap(ref data[first * stride + offset], ref data[second * stride + offset]);
 		}
 		#endregion
 

@@ -595,7 +595,7 @@ partial class Matrix2 {
 			int lower = ElementIndex(i, i - 1);
 			int k = i;
 			do {
-				MathHelper.smethod_14(ref values[upper], ref values[lower]);
+				MathHelper.Swap(ref values[upper], ref values[lower]);
 				upper += Stride;
 				lower += UnitStride;
 				k++;

@@ -73,7 +73,7 @@ internal abstract class MatrixFillBase : ShapeRendererBase
   /// <summary>
   /// Linear gradient fill that turns the format's stops into either a GDI+ Blend or a ColorBlend.
   /// </summary>
-  internal abstract class GradientFill : Class1533
+  internal abstract class GradientFill : global::GradientFill
   {
     internal GradientFill(
       SpreadsheetGear.Shapes.IFillFormat fillFormat,
@@ -87,7 +87,7 @@ internal abstract class MatrixFillBase : ShapeRendererBase
 
     internal override BorderStyle2 CreateBrush()
     {
-      Struct126[] stops = this.method_1();
+      GradientStop[] stops = this.method_1();
       int length = stops.Length;
       // GDI+ needs a ColorBlend to start at 0 and end at 1, so missing ends get a copy of the
       // nearest stop's color.

@@ -250,7 +250,7 @@ internal partial class RunStore : IArraySearch
         }
       }
       // This is reached by number, boolean and error runs as well as out-of-range positions.
-      return CharBuffer.struct98_0;
+      return CharBuffer.Empty;
     }
 
     internal object GetObjectValue(RunStore store, int position)

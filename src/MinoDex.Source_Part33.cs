@@ -52,9 +52,9 @@ internal struct RgbColor
 
   internal void ClampChannels()
   {
-    MathHelper.smethod_63(ref this.red);
-    MathHelper.smethod_63(ref this.green);
-    MathHelper.smethod_63(ref this.blue);
+    MathHelper.Overflow(ref this.red);
+    MathHelper.Overflow(ref this.green);
+    MathHelper.Overflow(ref this.blue);
   }
 
   [System.Runtime.CompilerServices.SpecialName]

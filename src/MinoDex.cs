@@ -1,5 +1,6 @@
 using System.ComponentModel.Design;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Drawing.Text;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
@@ -107,7 +108,7 @@ internal class ColorCell : PickerItem
 	}
 }
 
-internal class ColorPickerControl : PickerControl<ColorCell>
+internal class Control15 : PickerControl<ColorCell>
 {
 	private ColorPalette palette;
 

@@ -726,9 +726,9 @@ internal class NameScope : IDisposable
         this.sourceStream = sourceStream;
     }
 
-    private static Factory GetFactory()
+    private static SpreadsheetGear.Extensions.Factory GetFactory()
     {
-        Factory factory = Factory.GetFactory();
+        SpreadsheetGear.Extensions.Factory factory = SpreadsheetGear.Extensions.Factory.GetFactory();
         if (factory == null)
         {
             throw new InvalidOperationException("Unable to read and write Open XML workbooks because SpreadsheetGear.Extensions.Dotnet3.dll can not be loaded.");

@@ -146,7 +146,7 @@ internal class NumberFormat2 : IRunnable
     {
         if (sectionCount == 0)
         {
-            output.method_18('G');
+            output.Append('G');
         }
         else
         {
@@ -167,7 +167,7 @@ internal class NumberFormat2 : IRunnable
             }
             else
             {
-                output.method_18('G');
+                output.Append('G');
             }
             state.Reset();
             if (sectionCount > 1)
@@ -175,12 +175,12 @@ internal class NumberFormat2 : IRunnable
                 sections[1].ApplyColor(ref state, book);
                 if (state.HasColor() && !sections[1].IsTextKind())
                 {
-                    output.method_18('-');
+                    output.Append('-');
                 }
             }
             if (!sections[0].IsTextKind() && sections[0].HasLeadingLiteral())
             {
-                output.method_35("()");
+                output.Append("()");
             }
         }
         return true;
@@ -204,7 +204,7 @@ internal class NumberFormat2 : IRunnable
     {
         WorkbookContext context = book.class1348_0;
         state.SetSectionIndex(maxDigits);
-        state.text.method_16(0);
+        state.text.SetLength(0);
         if (value.method_3())
         {
             value.method_56();
@@ -223,7 +223,7 @@ internal class NumberFormat2 : IRunnable
             }
             if (section == 0 && sectionCount != 0)
             {
-                state.text.method_26(value.NumericValue, state.GetSectionIndex(), context.method_79());
+                state.text.AppendGeneral(value.NumericValue, state.GetSectionIndex(), context.method_79());
                 state.SetScaled(true);
                 return true;
             }
@@ -237,24 +237,24 @@ internal class NumberFormat2 : IRunnable
             }
             else
             {
-                state.text.method_53(ref value.struct98_0);
+                state.text.Assign(ref value.struct98_0);
             }
         }
         else if (value.method_6())
         {
             if ((sectionCount != 0 && sections[sectionCount - 1].IsTextKind()) || (sectionCount == 4 && (sections[3].IsEmptyKind() || sections[3].IsLiteralKind())))
             {
-                state.digits.method_56(context.method_79().method_15(value.method_12()));
+                state.digits.SetText(context.method_79().method_15(value.method_12()));
                 sections[sectionCount - 1].RenderText(book, ref state.digits, ref state, options);
             }
             else
             {
-                state.text.method_56(context.method_79().method_15(value.method_12()));
+                state.text.SetText(context.method_79().method_15(value.method_12()));
             }
         }
         else if (value.method_4())
         {
-            state.text.method_56(context.method_79().method_51(value.method_0()));
+            state.text.SetText(context.method_79().method_51(value.method_0()));
         }
         return true;
     }
@@ -312,7 +312,7 @@ internal class NumberFormat2 : IRunnable
                 return;
             }
         }
-        MathHelper.smethod_63(ref value);
+        MathHelper.Overflow(ref value);
     }
 
     internal string FormatToString(bool invariant)
@@ -328,7 +328,7 @@ internal class NumberFormat2 : IRunnable
         {
             if (i > 0)
             {
-                output.method_18(';');
+                output.Append(';');
             }
             sections[i].WriteSectionFormat(cache.book, ref output, invariant);
         }
@@ -472,9 +472,9 @@ internal class NumberFormat2 : IRunnable
                 }
                 if (result == null || !result.IsLoaded())
                 {
-                    CharBuffer text = CharBuffer.struct98_0;
+                    CharBuffer text = CharBuffer.Empty;
                     book.method_79().method_38(ref text, id);
-                    if (text.method_15() == 0)
+                    if (text.Length() == 0)
                     {
                         int fallback = 0;
                         switch (id)
@@ -1038,7 +1038,7 @@ internal class NumberFormat2 : IRunnable
         internal void CopyFrom(ref RenderState source)
         {
             Reset();
-            text.method_53(ref source.text);
+            text.Assign(ref source.text);
             for (int i = 0; i < source.repeatCount; i++)
             {
                 AddChar(source.repeatPositions[i], source.repeatChars[i]);
@@ -1050,7 +1050,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal bool SameAs(ref RenderState other)
         {
-            return text.method_72(ref other.text) && hasColor == other.hasColor && (!hasColor || color.Equals(other.GetColor())) && repeatCount == other.repeatCount && spacerCount == other.spacerCount && TextAndByteHelpers.CharsEqual(repeatChars, other.repeatChars, repeatCount) && TextAndByteHelpers.IntsEqual(repeatPositions, other.repeatPositions, repeatCount) && TextAndByteHelpers.IntsEqual(spacerPositions, other.spacerPositions, spacerCount);
+            return text.Equals(ref other.text) && hasColor == other.hasColor && (!hasColor || color.Equals(other.GetColor())) && repeatCount == other.repeatCount && spacerCount == other.spacerCount && TextAndByteHelpers.CharsEqual(repeatChars, other.repeatChars, repeatCount) && TextAndByteHelpers.IntsEqual(repeatPositions, other.repeatPositions, repeatCount) && TextAndByteHelpers.IntsEqual(spacerPositions, other.spacerPositions, spacerCount);
         }
         internal char GetChar(int i)
         {
@@ -1066,8 +1066,8 @@ internal class NumberFormat2 : IRunnable
         }
         internal void Reset()
         {
-            text = CharBuffer.struct98_0;
-            digits = CharBuffer.struct98_0;
+            text = CharBuffer.Empty;
+            digits = CharBuffer.Empty;
             repeatPositions = (spacerPositions = EmptyInts);
             repeatChars = EmptyChars;
             spacerCount = 0;
@@ -1077,12 +1077,12 @@ internal class NumberFormat2 : IRunnable
         {
             int current = fillIndex;
             int position = repeatPositions[current];
-            int length = text.method_15();
+            int length = text.Length();
             if (length + amount > 65535)
             {
                 amount = 65535 - length;
             }
-            text.method_89(position, repeatChars[current], amount);
+            text.Insert(position, repeatChars[current], amount);
             for (int i = current; i < repeatCount; i++)
             {
                 repeatPositions[i] += amount;
@@ -1107,7 +1107,7 @@ internal class NumberFormat2 : IRunnable
                 fillIndex = repeatCount - 1;
             }
             int position = repeatPositions[fillIndex] - 1;
-            text.method_68(position);
+            text.RemoveAt(position);
             for (int i = fillIndex; i < repeatPositions.Length; i++)
             {
                 repeatPositions[i]--;
@@ -1144,7 +1144,7 @@ internal class NumberFormat2 : IRunnable
             sectionIndex = 0;
             hasColor = false;
             scaled = false;
-            text.method_16(0);
+            text.SetLength(0);
             CalcEngine engine = sheet.method_70();
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
@@ -1159,14 +1159,14 @@ internal class NumberFormat2 : IRunnable
                     {
                         for (int i = 0; i + 1 < spacerCount; i++)
                         {
-                            text.method_1(spacerPositions[i], ' ');
+                            text.SetCharAt(spacerPositions[i], ' ');
                         }
                         spacerPositions[0] = spacerPositions[spacerCount - 1];
                         spacerCount = 1;
                     }
-                    if (spacerPositions[0] != text.method_15() - 1)
+                    if (spacerPositions[0] != text.Length() - 1)
                     {
-                        text.method_1(spacerPositions[0], ' ');
+                        text.SetCharAt(spacerPositions[0], ' ');
                         spacerCount = 0;
                     }
                 }
@@ -1178,7 +1178,7 @@ internal class NumberFormat2 : IRunnable
         {
             if (spacerCount != 0)
             {
-                text.method_1(spacerPositions[0], ' ');
+                text.SetCharAt(spacerPositions[0], ' ');
                 spacerCount = 0;
             }
         }
@@ -1202,7 +1202,7 @@ internal class NumberFormat2 : IRunnable
             spacerCount = 0;
             repeatCount = 0;
             hasColor = false;
-            text.method_16(0);
+            text.SetLength(0);
             CalcEngine engine = sheet.method_70();
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
@@ -1798,7 +1798,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal bool TryWriteSectionText(ref CharBuffer output)
         {
-            output.method_17();
+            output.Clear();
             if (tokens.Length == 0)
             {
                 return false;
@@ -1901,41 +1901,41 @@ internal class NumberFormat2 : IRunnable
             }
             if (code == -10)
             {
-                output.method_18('G');
+                output.Append('G');
                 return true;
             }
             if (code == -11)
             {
                 return false;
             }
-            output.method_18('D');
-            output.method_28(-code);
+            output.Append('D');
+            output.AppendInt(-code);
             return true;
         }
         internal void WriteSectionSign(ref CharBuffer output)
         {
             if ((Kind() & SectionKind.Date) != SectionKind.None)
             {
-                output.method_18('C');
+                output.Append('C');
             }
             else if (HasPercentFlag())
             {
-                output.method_18('P');
+                output.Append('P');
             }
             else if (HasFractionFlag())
             {
-                output.method_18('S');
+                output.Append('S');
             }
             else if (HasNumberFlag() && useThousands)
             {
-                output.method_18(',');
+                output.Append(',');
             }
             else
             {
-                output.method_18('F');
+                output.Append('F');
             }
             int digits = decimalDigits <= 15 ? (int)decimalDigits : 15;
-            output.method_28(digits);
+            output.AppendInt(digits);
         }
         internal bool HasLeadingLiteral()
         {
@@ -2223,11 +2223,11 @@ internal class NumberFormat2 : IRunnable
         }
         internal static long ToBitsScaled(ref double value, int digits)
         {
-            MathHelper.smethod_52(ref value, digits);
+            MathHelper.ScaleByPowerOfTen(ref value, digits);
             MathHelper.DoubleBits bits = default(MathHelper.DoubleBits);
-            bits.method_41((ulong)MathHelper.smethod_3(value));
-            bits.method_56(0);
-            return bits.method_74();
+            bits.SetBits((ulong)MathHelper.DoubleToBits(value));
+            bits.Round(0);
+            return bits.ToInt64();
         }
         internal bool RenderNumber(Workbook2 book, double value, ref RenderState state, RenderOptions options, bool showSign, int sectionIndex, bool showZero)
         {
@@ -2248,7 +2248,7 @@ internal class NumberFormat2 : IRunnable
             {
                 if (negative && showSign && sectionIndex != 1)
                 {
-                    output.method_18('-');
+                    output.Append('-');
                 }
                 return true;
             }
@@ -2271,7 +2271,7 @@ internal class NumberFormat2 : IRunnable
             {
                 if (scale != 0)
                 {
-                    MathHelper.smethod_52(ref value, scale * -3);
+                    MathHelper.ScaleByPowerOfTen(ref value, scale * -3);
                     if (value <= double.MaxValue)
                     {
                         if (!(value >= 2.2250738585072014e-308))
@@ -2293,7 +2293,7 @@ internal class NumberFormat2 : IRunnable
                         return false;
                     }
                 }
-                state.digits.method_16(0);
+                state.digits.SetLength(0);
                 if (HasScientificFlag())
                 {
                     double whole = Math.Floor(value);
@@ -2310,7 +2310,7 @@ internal class NumberFormat2 : IRunnable
                     }
                     else
                     {
-                        MathHelper.smethod_29(value, out value, out denominatorValue, MathHelper.smethod_37(Math.Min((int)decimalDigits, 7)) - 1.0);
+                        MathHelper.ApproximateFraction(value, out value, out denominatorValue, MathHelper.Pow10(Math.Min((int)decimalDigits, 7)) - 1.0);
                     }
                     if (denominatorValue == 1.0)
                     {
@@ -2321,8 +2321,8 @@ internal class NumberFormat2 : IRunnable
                     {
                         if (whole != 0.0 || (value == 0.0 && !leadingZeroDigit))
                         {
-                            state.digits.method_25(whole);
-                            integerLength = available = state.digits.method_15();
+                            state.digits.AppendWhole(whole);
+                            integerLength = available = state.digits.Length();
                         }
                     }
                     else
@@ -2340,10 +2340,10 @@ internal class NumberFormat2 : IRunnable
                 }
                 else if (!IsLiteralKind())
                 {
-                    uint bits = MathHelper.smethod_32(ref value);
+                    uint bits = MathHelper.HighBits(ref value);
                     if (bits != 0u)
                     {
-                        exponent = MathHelper.smethod_30(bits, ref value);
+                        exponent = MathHelper.DecimalExponent(bits, ref value);
                         if (HasFractionFlag())
                         {
                             int mantissaDigits = (int)integerDigits;
@@ -2355,8 +2355,8 @@ internal class NumberFormat2 : IRunnable
                             if (available != 0)
                             {
                                 long digits = ToBitsScaled(ref value, available - (exponent + 1));
-                                state.digits.method_29(digits);
-                                if (state.digits.method_15() > available)
+                                state.digits.AppendLong(digits);
+                                if (state.digits.Length() > available)
                                 {
                                     exponent++;
                                     if (integerDigits != 0)
@@ -2365,7 +2365,7 @@ internal class NumberFormat2 : IRunnable
                                     }
                                 }
                                 integerLength = Math.Min(mantissaDigits, available);
-                                while (available > integerLength && state.digits.method_0(available - 1) == '0')
+                                while (available > integerLength && state.digits.CharAt(available - 1) == '0')
                                 {
                                     available--;
                                 }
@@ -2377,15 +2377,15 @@ internal class NumberFormat2 : IRunnable
                             long digits = ToBitsScaled(ref value, (int)decimalDigits);
                             if (digits != 0L)
                             {
-                                state.digits.method_29(digits);
-                                integerLength = state.digits.method_15() - decimalDigits;
+                                state.digits.AppendLong(digits);
+                                integerLength = state.digits.Length() - decimalDigits;
                                 if (integerLength < 0)
                                 {
-                                    state.digits.method_89(0, '0', -integerLength);
+                                    state.digits.Insert(0, '0', -integerLength);
                                     integerLength = 0;
                                 }
-                                available = state.digits.method_15();
-                                while (available > integerLength && state.digits.method_0(available - 1) == '0')
+                                available = state.digits.Length();
+                                while (available > integerLength && state.digits.CharAt(available - 1) == '0')
                                 {
                                     available--;
                                 }
@@ -2398,37 +2398,37 @@ internal class NumberFormat2 : IRunnable
                         else
                         {
                             long digits = ToBitsScaled(ref value, 15 - (exponent + 1));
-                            state.digits.method_29(digits);
-                            if (state.digits.method_15() > 15)
+                            state.digits.AppendLong(digits);
+                            if (state.digits.Length() > 15)
                             {
                                 exponent++;
                             }
                             integerLength = exponent + 1;
                             if (integerLength < 0)
                             {
-                                state.digits.method_89(0, '0', -integerLength);
+                                state.digits.Insert(0, '0', -integerLength);
                                 integerLength = 0;
                             }
-                            available = state.digits.method_15();
+                            available = state.digits.Length();
                             if (available >= integerLength)
                             {
-                                while (available > integerLength && state.digits.method_0(available - 1) == '0')
+                                while (available > integerLength && state.digits.CharAt(available - 1) == '0')
                                 {
                                     available--;
                                 }
                             }
                             else
                             {
-                                state.digits.method_19('0', integerLength - available);
+                                state.digits.Append('0', integerLength - available);
                                 available = integerLength;
                             }
                         }
-                        state.digits.method_16(available);
+                        state.digits.SetLength(available);
                         available = integerLength;
                     }
-                    if (available <= 0 && HasFractionFlag() && state.digits.method_15() == 0 && ((int)integerDigits | (int)decimalDigits) != 0)
+                    if (available <= 0 && HasFractionFlag() && state.digits.Length() == 0 && ((int)integerDigits | (int)decimalDigits) != 0)
                     {
-                        state.digits.method_18('0');
+                        state.digits.Append('0');
                         integerLength = 1;
                         available = 1;
                     }
@@ -2436,7 +2436,7 @@ internal class NumberFormat2 : IRunnable
                 placesLeft = (int)integerDigits;
                 if (negative && showSign)
                 {
-                    output.method_18('-');
+                    output.Append('-');
                 }
             }
             else
@@ -2444,17 +2444,17 @@ internal class NumberFormat2 : IRunnable
                 bool use1904 = (options & RenderOptions.Use1904) != 0;
                 if ((dateFlags & DateFlags.Elapsed) == DateFlags.None)
                 {
-                    if (!negative && DateHelper.smethod_7(value, use1904))
+                    if (!negative && DateHelper.IsValidSerial(value, use1904))
                     {
                         if (scale == 0)
                         {
-                            date.method_18(value, use1904);
+                            date.SetSerial(value, use1904);
                         }
                         else
                         {
                             value *= 86400.0;
-                            MathHelper.smethod_58(ref value, (int)scale);
-                            date.method_14(value / 86400.0, use1904);
+                            MathHelper.RoundToDecimals(ref value, (int)scale);
+                            date.SetSerial(value / 86400.0, use1904);
                         }
                     }
                     else
@@ -2466,12 +2466,12 @@ internal class NumberFormat2 : IRunnable
                 {
                     if ((dateFlags != (DateFlags.SecondsOnly | DateFlags.Elapsed) && dateFlags != (DateFlags.MinutesOnly | DateFlags.Elapsed) && dateFlags != (DateFlags.HoursOnly | DateFlags.Elapsed)) || scale != 0)
                     {
-                        if (negative || !DateHelper.smethod_7(value, use1904))
+                        if (negative || !DateHelper.IsValidSerial(value, use1904))
                         {
                             return false;
                         }
                     }
-                    double unitsPerDay = 86400.0 * MathHelper.smethod_37((int)scale);
+                    double unitsPerDay = 86400.0 * MathHelper.Pow10((int)scale);
                     value = Math.Floor(value * unitsPerDay + 0.5);
                     double elapsedUnits;
                     if ((dateFlags & DateFlags.HoursOnly) != DateFlags.None)
@@ -2488,12 +2488,12 @@ internal class NumberFormat2 : IRunnable
                     }
                     if (unitsPerDay == elapsedUnits)
                     {
-                        date.method_14(0.0, use1904);
+                        date.SetSerial(0.0, use1904);
                     }
                     else
                     {
                         value *= elapsedUnits / unitsPerDay;
-                        date.method_14((value - Math.Floor(value)) / elapsedUnits, use1904);
+                        date.SetSerial((value - Math.Floor(value)) / elapsedUnits, use1904);
                         value = Math.Floor(value);
                     }
                 }
@@ -2509,50 +2509,50 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.DigitSpace:
                         if (exponentSign != '\0')
                         {
-                            output.method_18(exponentSign);
+                            output.Append(exponentSign);
                             exponentSign = '\0';
                         }
                         if (groupThousands)
                         {
                             for (; available > placesLeft; available--)
                             {
-                                if (wroteDigit && char.IsDigit(output.method_0(output.method_15() - 1)) && available % 3 == 0)
+                                if (wroteDigit && char.IsDigit(output.CharAt(output.Length() - 1)) && available % 3 == 0)
                                 {
-                                    output.method_18(NormalizeSpace(settings.method_11()));
+                                    output.Append(NormalizeSpace(settings.method_11()));
                                 }
-                                output.method_18(state.digits.method_0(digitIndex++));
+                                output.Append(state.digits.CharAt(digitIndex++));
                                 wroteDigit = true;
                             }
                         }
                         else if (available > placesLeft)
                         {
-                            output.method_34(ref state.digits, digitIndex, available - placesLeft);
+                            output.Append(ref state.digits, digitIndex, available - placesLeft);
                             wroteDigit = true;
                             digitIndex += available - placesLeft;
                             available = placesLeft;
                         }
                         if (available > 0 && (available == placesLeft || ((token == FormatToken.DigitZero) ? !padZero : !padPlaceholder)))
                         {
-                            if (groupThousands && wroteDigit && char.IsDigit(output.method_0(output.method_15() - 1)) && available % 3 == 0)
+                            if (groupThousands && wroteDigit && char.IsDigit(output.CharAt(output.Length() - 1)) && available % 3 == 0)
                             {
-                                output.method_18(NormalizeSpace(settings.method_11()));
+                                output.Append(NormalizeSpace(settings.method_11()));
                             }
-                            output.method_18(state.digits.method_0(digitIndex++));
+                            output.Append(state.digits.CharAt(digitIndex++));
                             wroteDigit = true;
                             available--;
                         }
                         else if (token == FormatToken.DigitZero)
                         {
-                            if (groupThousands && wroteDigit && char.IsDigit(output.method_0(output.method_15() - 1)) && placesLeft % 3 == 0)
+                            if (groupThousands && wroteDigit && char.IsDigit(output.CharAt(output.Length() - 1)) && placesLeft % 3 == 0)
                             {
-                                output.method_18(NormalizeSpace(settings.method_11()));
+                                output.Append(NormalizeSpace(settings.method_11()));
                             }
-                            output.method_18('0');
+                            output.Append('0');
                             wroteDigit = true;
                         }
                         else if (token == FormatToken.DigitSpace)
                         {
-                            output.method_18(' ');
+                            output.Append(' ');
                             wroteSpace = true;
                         }
                         placesLeft--;
@@ -2560,72 +2560,72 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.DecimalPoint:
                         if (HasDecimalOrTimeFlag())
                         {
-                            output.method_18(settings.method_7());
+                            output.Append(settings.method_7());
                             available = (int)tokens[i++];
                             if (available == 0)
                             {
                                 break;
                             }
-                            int millis = date.method_6();
+                            int millis = date.Millisecond();
                             if (available == 2)
                             {
                                 if (millis < 100)
                                 {
-                                    output.method_18('0');
+                                    output.Append('0');
                                 }
-                                output.method_28(millis / 10);
+                                output.AppendInt(millis / 10);
                                 break;
                             }
                             if (available == 1)
                             {
-                                output.method_28(millis / 100);
+                                output.AppendInt(millis / 100);
                                 break;
                             }
                             if (millis < 100)
                             {
                                 if (millis < 10)
                                 {
-                                    output.method_35("00");
+                                    output.Append("00");
                                 }
                                 else
                                 {
-                                    output.method_18('0');
+                                    output.Append('0');
                                 }
                             }
-                            output.method_28(millis);
+                            output.AppendInt(millis);
                             break;
                         }
                         if (!inFraction)
                         {
                             if (available > 0)
                             {
-                                output.method_34(ref state.digits, digitIndex, available);
+                                output.Append(ref state.digits, digitIndex, available);
                                 digitIndex += available;
                             }
                             placesLeft = (int)decimalDigits;
-                            available = state.digits.method_15() - digitIndex;
+                            available = state.digits.Length() - digitIndex;
                             padZero = false;
                             padPlaceholder = false;
                             inFraction = true;
                         }
                         groupThousands = false;
-                        output.method_18(settings.method_7());
+                        output.Append(settings.method_7());
                         break;
                     case FormatToken.FractionSlash:
-                        output.method_18('/');
+                        output.Append('/');
                         placesLeft = (int)decimalDigits;
-                        state.digits.method_16(0);
-                        state.digits.method_25(denominatorValue);
-                        available = state.digits.method_15();
+                        state.digits.SetLength(0);
+                        state.digits.AppendWhole(denominatorValue);
+                        available = state.digits.Length();
                         digitIndex = 0;
                         padPlaceholder = false;
                         padZero = true;
                         break;
                     case FormatToken.Percent:
-                        output.method_18('%');
+                        output.Append('%');
                         break;
                     case FormatToken.ScientificE:
-                        output.method_18('E');
+                        output.Append('E');
                         if (exponent >= 0 && (char)tokens[i] == '+')
                         {
                             exponentSign = '+';
@@ -2636,63 +2636,63 @@ internal class NumberFormat2 : IRunnable
                             exponent = -exponent;
                         }
                         i++;
-                        state.digits.method_16(0);
-                        state.digits.method_28(exponent);
-                        available = state.digits.method_15();
+                        state.digits.SetLength(0);
+                        state.digits.AppendInt(exponent);
+                        available = state.digits.Length();
                         placesLeft = (int)tokens[i++];
                         digitIndex = 0;
                         padZero = true;
                         padPlaceholder = true;
                         break;
                     case FormatToken.General:
-                        output.method_26(value, state.GetSectionIndex(), settings);
+                        output.AppendGeneral(value, state.GetSectionIndex(), settings);
                         state.SetScaled(true);
                         break;
                     case FormatToken.GeneralLower:
                     case FormatToken.CurrencyLocale:
                         break;
                     case FormatToken.MonthInitial:
-                        output.method_18(settings.method_40(date.method_9())[0]);
+                        output.Append(settings.method_40(date.Month())[0]);
                         break;
                     case FormatToken.MonthFullName:
-                        output.method_35(settings.method_40(date.method_9()));
+                        output.Append(settings.method_40(date.Month()));
                         break;
                     case FormatToken.MonthShortName:
-                        output.method_35(settings.method_43(date.method_9()));
+                        output.Append(settings.method_43(date.Month()));
                         break;
                     case FormatToken.MonthTwoDigit:
                     case FormatToken.MonthDigit:
                         {
-                            int number = ((int)tokens[i++] == 0) ? date.method_9() : date.method_7();
+                            int number = ((int)tokens[i++] == 0) ? date.Month() : date.Minute();
                             if (token == FormatToken.MonthTwoDigit && number < 10)
                             {
-                                output.method_18('0');
+                                output.Append('0');
                             }
-                            output.method_28(number);
+                            output.AppendInt(number);
                             break;
                         }
                     case FormatToken.DayFullName:
                     case FormatToken.WeekdayFull:
-                        output.method_35(settings.method_39(date.method_16()));
+                        output.Append(settings.method_39(date.Weekday()));
                         break;
                     case FormatToken.DayShortName:
                     case FormatToken.WeekdayShort:
-                        output.method_35(settings.method_42(date.method_16()));
+                        output.Append(settings.method_42(date.Weekday()));
                         break;
                     case FormatToken.DayTwoDigit:
-                        if (date.method_1() < 10)
+                        if (date.Day() < 10)
                         {
-                            output.method_18('0');
+                            output.Append('0');
                         }
-                        output.method_28(date.method_1());
+                        output.AppendInt(date.Day());
                         break;
                     case FormatToken.DayDigit:
-                        output.method_28(date.method_1());
+                        output.AppendInt(date.Day());
                         break;
                     case FormatToken.YearShort:
                     case FormatToken.YearFull:
                         {
-                            int year = date.method_17();
+                            int year = date.Year();
                             if (token == FormatToken.YearFull)
                             {
                                 year += 543;
@@ -2701,11 +2701,11 @@ internal class NumberFormat2 : IRunnable
                             {
                                 if (year == 0)
                                 {
-                                    output.method_35("0000");
+                                    output.Append("0000");
                                 }
                                 else
                                 {
-                                    output.method_28(year);
+                                    output.AppendInt(year);
                                 }
                             }
                             else
@@ -2713,16 +2713,16 @@ internal class NumberFormat2 : IRunnable
                                 year %= 100;
                                 if (year < 10)
                                 {
-                                    output.method_18('0');
+                                    output.Append('0');
                                 }
-                                output.method_28(year);
+                                output.AppendInt(year);
                             }
                             break;
                         }
                     case FormatToken.HourTwoDigit:
                     case FormatToken.HourDigit:
                         {
-                            int hour = date.method_4();
+                            int hour = date.Hour();
                             if ((kind & SectionKind.Meridiem) != SectionKind.None)
                             {
                                 hour %= 12;
@@ -2733,56 +2733,56 @@ internal class NumberFormat2 : IRunnable
                             }
                             if (token == FormatToken.HourTwoDigit && hour < 10)
                             {
-                                output.method_18('0');
+                                output.Append('0');
                             }
-                            output.method_28(hour);
+                            output.AppendInt(hour);
                             break;
                         }
                     case FormatToken.SecondTwoDigit:
-                        if (date.method_11() < 10)
+                        if (date.Second() < 10)
                         {
-                            output.method_18('0');
+                            output.Append('0');
                         }
-                        output.method_28(date.method_11());
+                        output.AppendInt(date.Second());
                         break;
                     case FormatToken.SecondDigit:
-                        output.method_28(date.method_11());
+                        output.AppendInt(date.Second());
                         break;
                     case FormatToken.MeridiemAmPm:
-                        output.method_35((date.method_4() >= 12) ? "PM" : "AM");
+                        output.Append((date.Hour() >= 12) ? "PM" : "AM");
                         break;
                     case FormatToken.MeridiemShort:
-                        output.method_35((date.method_4() >= 12) ? "P" : "A");
+                        output.Append((date.Hour() >= 12) ? "P" : "A");
                         break;
                     case FormatToken.UnderscoreSpacer:
                         if ((options & RenderOptions.NegativeSection) != 0)
                         {
                             char spacer = (char)tokens[i];
-                            state.AddFill(output.method_15());
-                            output.method_18(spacer);
+                            state.AddFill(output.Length());
+                            output.Append(spacer);
                         }
                         else if ((options & RenderOptions.PositiveSection) == 0)
                         {
-                            output.method_18(' ');
+                            output.Append(' ');
                         }
                         i++;
                         break;
                     case FormatToken.RepeatFill:
                         if ((options & RenderOptions.AllowColor) != 0)
                         {
-                            state.AddChar(output.method_15(), (char)tokens[i]);
+                            state.AddChar(output.Length(), (char)tokens[i]);
                         }
                         i++;
                         break;
                     case FormatToken.EscapedChar:
-                        output.method_18((char)tokens[i++]);
+                        output.Append((char)tokens[i++]);
                         break;
                     case FormatToken.QuotedLiteral:
                         {
                             int length = (int)tokens[i++];
                             while (length != 0)
                             {
-                                output.method_18((char)tokens[i++]);
+                                output.Append((char)tokens[i++]);
                                 length--;
                             }
                             break;
@@ -2793,14 +2793,14 @@ internal class NumberFormat2 : IRunnable
                         {
                             if (negative)
                             {
-                                output.method_18('-');
+                                output.Append('-');
                             }
-                            int start = output.method_15();
-                            output.method_25(value);
-                            int padding = (int)tokens[i++] - (output.method_15() - start);
+                            int start = output.Length();
+                            output.AppendWhole(value);
+                            int padding = (int)tokens[i++] - (output.Length() - start);
                             if (padding > 0)
                             {
-                                output.method_89(start, '0', padding);
+                                output.Insert(start, '0', padding);
                             }
                             break;
                         }
@@ -2821,7 +2821,7 @@ internal class NumberFormat2 : IRunnable
                                     switch (inner)
                                     {
                                         case FormatToken.FixedDenominator:
-                                            width += MathHelper.smethod_8((uint)denominator) + 1;
+                                            width += MathHelper.DigitCount((uint)denominator) + 1;
                                             break;
                                         case FormatToken.RepeatFill:
                                             scan++;
@@ -2867,7 +2867,7 @@ internal class NumberFormat2 : IRunnable
                                     i = end;
                                     if (hasSpacePlaceholder)
                                     {
-                                        output.method_19(' ', width);
+                                        output.Append(' ', width);
                                     }
                                     break;
                                 }
@@ -2885,13 +2885,13 @@ internal class NumberFormat2 : IRunnable
                                         case FormatToken.DigitHash:
                                             if (wroteSpace || integerDigits == 0)
                                             {
-                                                output.method_19(' ', width);
+                                                output.Append(' ', width);
                                             }
                                             i--;
                                             found = true;
                                             break;
                                         case FormatToken.DigitSpace:
-                                            output.method_19(' ', width);
+                                            output.Append(' ', width);
                                             i--;
                                             found = true;
                                             break;
@@ -2917,17 +2917,17 @@ internal class NumberFormat2 : IRunnable
                                     }
                                 }
                             }
-                            state.digits.method_16(0);
-                            state.digits.method_25(value);
-                            available = state.digits.method_15();
+                            state.digits.SetLength(0);
+                            state.digits.AppendWhole(value);
+                            available = state.digits.Length();
                             digitIndex = 0;
                             break;
                         }
                     case FormatToken.FixedDenominator:
-                        output.method_28(denominator);
+                        output.AppendInt(denominator);
                         digitIndex = 0;
                         available = 0;
-                        state.digits.method_16(0);
+                        state.digits.SetLength(0);
                         break;
                     case FormatToken.LocaleCode:
                         if (HasDecimalOrTimeFlag())
@@ -2938,14 +2938,14 @@ internal class NumberFormat2 : IRunnable
                         break;
                     case FormatToken.ScientificLower:
                         {
-                            int year = date.method_17();
+                            int year = date.Year();
                             if (year == 0)
                             {
-                                output.method_35("0000");
+                                output.Append("0000");
                             }
                             else
                             {
-                                output.method_28(year);
+                                output.AppendInt(year);
                             }
                             break;
                         }
@@ -2969,38 +2969,38 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.UnderscoreSpacer:
                         if ((options & RenderOptions.NegativeSection) != 0)
                         {
-                            state.AddFill(output.method_15());
-                            output.method_18((char)tokens[i]);
+                            state.AddFill(output.Length());
+                            output.Append((char)tokens[i]);
                         }
                         else if ((options & RenderOptions.PositiveSection) == 0)
                         {
-                            output.method_18(' ');
+                            output.Append(' ');
                         }
                         i++;
                         break;
                     case FormatToken.RepeatFill:
                         if ((options & RenderOptions.AllowColor) != 0)
                         {
-                            state.AddChar(output.method_15(), (char)tokens[i]);
+                            state.AddChar(output.Length(), (char)tokens[i]);
                         }
                         i++;
                         break;
                     case FormatToken.EscapedChar:
-                        output.method_18((char)tokens[i++]);
+                        output.Append((char)tokens[i++]);
                         break;
                     case FormatToken.QuotedLiteral:
                         {
                             int length = (int)tokens[i++];
                             while (length != 0)
                             {
-                                output.method_18((char)tokens[i++]);
+                                output.Append((char)tokens[i++]);
                                 length--;
                             }
                             break;
                         }
                     case FormatToken.General:
                     case FormatToken.TextPlaceholder:
-                        output.method_31(ref text);
+                        output.Append(ref text);
                         break;
                     default:
                         return false;
@@ -3055,7 +3055,7 @@ internal class NumberFormat2 : IRunnable
         {
             switch (condition)
             {
-                case FormulaNodes.ArgumentTypes.FunctionKind.const_9:
+                case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
                     if (conditionValue > 0.0)
                     {
                         showSign = true;
@@ -3066,7 +3066,7 @@ internal class NumberFormat2 : IRunnable
                         showSign = false;
                     }
                     return value < conditionValue;
-                case FormulaNodes.ArgumentTypes.FunctionKind.const_10:
+                case FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual:
                     if (conditionValue >= 0.0)
                     {
                         showSign = true;
@@ -3077,24 +3077,24 @@ internal class NumberFormat2 : IRunnable
                         showSign = false;
                     }
                     return value <= conditionValue;
-                case FormulaNodes.ArgumentTypes.FunctionKind.const_11:
+                case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
                     showSign = false;
                     return value == conditionValue;
-                case FormulaNodes.ArgumentTypes.FunctionKind.const_12:
+                case FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual:
                     showSign = true;
                     if (conditionValue <= 0.0)
                     {
                         allowSign = false;
                     }
                     return value >= conditionValue;
-                case FormulaNodes.ArgumentTypes.FunctionKind.const_13:
+                case FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan:
                     showSign = true;
                     if (conditionValue <= 0.0)
                     {
                         allowSign = false;
                     }
                     return value > conditionValue;
-                case FormulaNodes.ArgumentTypes.FunctionKind.const_14:
+                case FormulaNodes.ArgumentTypes.FunctionKind.NotEqual:
                     showSign = true;
                     if (conditionValue < 0.0)
                     {
@@ -3124,7 +3124,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal bool ParseSection(WorkbookContext context, ref FormulaCursor cursor, ref CharBuffer output, int sectionIndex, bool invariant)
         {
-            output.method_16(0);
+            output.SetLength(0);
             CalculationSettings settings = context.method_79();
             FormatToken previous = FormatToken.None;
             int lastDigit = int.MinValue;
@@ -3142,7 +3142,7 @@ internal class NumberFormat2 : IRunnable
                     {
                         return false;
                     }
-                    if ((HasFractionFlag() && output.method_0(exponentSlot) == '\0') || (HasScientificFlag() && output.method_0(fractionSlot) == '\0'))
+                    if ((HasFractionFlag() && output.CharAt(exponentSlot) == '\0') || (HasScientificFlag() && output.CharAt(fractionSlot) == '\0'))
                     {
                         return false;
                     }
@@ -3162,10 +3162,10 @@ internal class NumberFormat2 : IRunnable
                             return false;
                         }
                     }
-                    tokens = new FormatToken[output.method_15()];
+                    tokens = new FormatToken[output.Length()];
                     for (int j = 0; j < tokens.Length; j++)
                     {
-                        tokens[j] = (FormatToken)output.method_0(j);
+                        tokens[j] = (FormatToken)output.CharAt(j);
                     }
                     return true;
                 }
@@ -3176,7 +3176,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             cursor.Advance();
                             bool recognized = false;
-                            FormulaNodes.ArgumentTypes.FunctionKind comparison = FormulaNodes.ArgumentTypes.FunctionKind.const_0;
+                            FormulaNodes.ArgumentTypes.FunctionKind comparison = FormulaNodes.ArgumentTypes.FunctionKind.None;
                             if (cursor.Current() == '$')
                             {
                                 cursor.Advance();
@@ -3186,20 +3186,20 @@ internal class NumberFormat2 : IRunnable
                                     {
                                         return false;
                                     }
-                                    output.method_18((char)FormatToken.CurrencyLocale);
-                                    output.method_18((char)FormatToken.QuotedLiteral);
-                                    int lengthSlot = output.method_15();
-                                    output.method_18('\0');
+                                    output.Append((char)FormatToken.CurrencyLocale);
+                                    output.Append((char)FormatToken.QuotedLiteral);
+                                    int lengthSlot = output.Length();
+                                    output.Append('\0');
                                     int length = 0;
                                     current = cursor.Current();
                                     while (current != ']' && current != '-')
                                     {
                                         cursor.Advance();
-                                        output.method_18(current);
+                                        output.Append(current);
                                         length++;
                                         current = cursor.Current();
                                     }
-                                    output.method_1(lengthSlot, (char)length);
+                                    output.SetCharAt(lengthSlot, (char)length);
                                     recognized = true;
                                 }
                                 if (cursor.Current() == '-')
@@ -3210,9 +3210,9 @@ internal class NumberFormat2 : IRunnable
                                     {
                                         return false;
                                     }
-                                    output.method_18((char)FormatToken.LocaleCode);
-                                    output.method_18((char)localeId);
-                                    output.method_18((char)(localeId >> 16));
+                                    output.Append((char)FormatToken.LocaleCode);
+                                    output.Append((char)localeId);
+                                    output.Append((char)(localeId >> 16));
                                     recognized = true;
                                 }
                             }
@@ -3279,14 +3279,14 @@ internal class NumberFormat2 : IRunnable
                                         {
                                             return false;
                                         }
-                                        output.method_18((char)elapsed);
+                                        output.Append((char)elapsed);
                                         int repeat = 1;
                                         current = settings.method_49(current);
                                         while (cursor.Accept(current))
                                         {
                                             repeat++;
                                         }
-                                        output.method_18((char)repeat);
+                                        output.Append((char)repeat);
                                         recognized = true;
                                     }
                                 }
@@ -3298,7 +3298,7 @@ internal class NumberFormat2 : IRunnable
                             }
                             break;
                         }
-                        if (IsSeparatorChar(current, invariant, cursor.GetSymbols()) && lastDigit == output.method_15() - 1)
+                        if (IsSeparatorChar(current, invariant, cursor.GetSymbols()) && lastDigit == output.Length() - 1)
                         {
                             if (HasScientificFlag())
                             {
@@ -3334,8 +3334,8 @@ internal class NumberFormat2 : IRunnable
                                 {
                                     return false;
                                 }
-                                output.method_18((char)FormatToken.FixedDenominator);
-                                output.method_1(fractionSlot, (char)output.method_15());
+                                output.Append((char)FormatToken.FixedDenominator);
+                                output.SetCharAt(fractionSlot, (char)output.Length());
                                 break;
                             }
                             hasDigitLiteral = true;
@@ -3350,11 +3350,11 @@ internal class NumberFormat2 : IRunnable
                             if (matched == context.method_79().method_5().Length)
                             {
                                 TryMarkNumberDate();
-                                output.method_18((char)FormatToken.QuotedLiteral);
-                                output.method_18((char)matched);
+                                output.Append((char)FormatToken.QuotedLiteral);
+                                output.Append((char)matched);
                                 do
                                 {
-                                    output.method_18(cursor.Current());
+                                    output.Append(cursor.Current());
                                     cursor.Advance();
                                     matched--;
                                 }
@@ -3362,8 +3362,8 @@ internal class NumberFormat2 : IRunnable
                                 break;
                             }
                         }
-                        output.method_18((char)FormatToken.EscapedChar);
-                        output.method_18(current);
+                        output.Append((char)FormatToken.EscapedChar);
+                        output.Append(current);
                         cursor.Advance();
                         break;
                     case FormatToken.DigitSpace:
@@ -3381,11 +3381,11 @@ internal class NumberFormat2 : IRunnable
                         {
                             scale = 0;
                         }
-                        lastDigit = output.method_15();
-                        output.method_18((char)token);
+                        lastDigit = output.Length();
+                        output.Append((char)token);
                         if (exponentSlot >= 0)
                         {
-                            output.method_1(exponentSlot, (char)(output.method_0(exponentSlot) + 1));
+                            output.SetCharAt(exponentSlot, (char)(output.CharAt(exponentSlot) + 1));
                         }
                         else if (!hasDecimalPoint && !HasScientificFlag())
                         {
@@ -3397,12 +3397,12 @@ internal class NumberFormat2 : IRunnable
                         }
                         if (fractionSlot > 0)
                         {
-                            output.method_1(fractionSlot, (char)output.method_15());
+                            output.SetCharAt(fractionSlot, (char)output.Length());
                         }
                         break;
                     case FormatToken.DecimalPoint:
                         {
-                            output.method_18((char)FormatToken.DecimalPoint);
+                            output.Append((char)FormatToken.DecimalPoint);
                             if (!HasDecimalOrTimeFlag() && (!IsEmptyKind() || minuteSlot < 0))
                             {
                                 if (!TryMarkNumber())
@@ -3421,7 +3421,7 @@ internal class NumberFormat2 : IRunnable
                             {
                                 return false;
                             }
-                            output.method_18((char)fractionDigits);
+                            output.Append((char)fractionDigits);
                             if (fractionDigits > scale)
                             {
                                 scale = (byte)fractionDigits;
@@ -3432,7 +3432,7 @@ internal class NumberFormat2 : IRunnable
                             }
                             if (previous == FormatToken.MonthTwoDigit || previous == FormatToken.MonthDigit)
                             {
-                                output.method_1(minuteSlot, '\u0001');
+                                output.SetCharAt(minuteSlot, '\u0001');
                                 previous = FormatToken.None;
                                 dateFlags |= DateFlags.MinutesOnly;
                             }
@@ -3450,16 +3450,16 @@ internal class NumberFormat2 : IRunnable
                                 return false;
                             }
                             int numeratorDigits = 1;
-                            while (lastDigit > 0 && IsDigitToken((FormatToken)output.method_0(lastDigit - 1)))
+                            while (lastDigit > 0 && IsDigitToken((FormatToken)output.CharAt(lastDigit - 1)))
                             {
                                 lastDigit--;
                                 numeratorDigits++;
                             }
-                            leadingZeroDigit = output.method_0(lastDigit) == (char)FormatToken.DigitZero;
+                            leadingZeroDigit = output.CharAt(lastDigit) == (char)FormatToken.DigitZero;
                             integerDigits = (byte)(integerDigits - numeratorDigits);
                             if (integerDigits != 0)
                             {
-                                while (lastDigit > 0 && !IsDigitToken((FormatToken)output.method_0(lastDigit - 1)))
+                                while (lastDigit > 0 && !IsDigitToken((FormatToken)output.CharAt(lastDigit - 1)))
                                 {
                                     lastDigit--;
                                 }
@@ -3468,19 +3468,19 @@ internal class NumberFormat2 : IRunnable
                             {
                                 lastDigit = 0;
                             }
-                            output.method_88(lastDigit, (char)FormatToken.ConditionalSkip);
-                            output.method_88(lastDigit + 1, (char)numeratorDigits);
-                            output.method_88(lastDigit + 2, '\0');
+                            output.Insert(lastDigit, (char)FormatToken.ConditionalSkip);
+                            output.Insert(lastDigit + 1, (char)numeratorDigits);
+                            output.Insert(lastDigit + 2, '\0');
                             fractionSlot = lastDigit + 2;
                         }
-                        output.method_18((char)FormatToken.FractionSlash);
+                        output.Append((char)FormatToken.FractionSlash);
                         break;
                     case FormatToken.Percent:
                         if (!TryMarkPercent())
                         {
                             return false;
                         }
-                        output.method_18((char)FormatToken.Percent);
+                        output.Append((char)FormatToken.Percent);
                         break;
                     case FormatToken.ScientificE:
                         if (!char.IsUpper(current) || !TryMarkFraction())
@@ -3493,10 +3493,10 @@ internal class NumberFormat2 : IRunnable
                             return false;
                         }
                         cursor.Advance();
-                        output.method_18((char)FormatToken.ScientificE);
-                        output.method_18(current);
-                        exponentSlot = output.method_15();
-                        output.method_18('\0');
+                        output.Append((char)FormatToken.ScientificE);
+                        output.Append(current);
+                        exponentSlot = output.Length();
+                        output.Append('\0');
                         break;
                     case FormatToken.General:
                         if (kind != SectionKind.None)
@@ -3504,19 +3504,19 @@ internal class NumberFormat2 : IRunnable
                             return false;
                         }
                         kind = SectionKind.Literal;
-                        output.method_18((char)FormatToken.General);
+                        output.Append((char)FormatToken.General);
                         break;
                     case FormatToken.MonthTwoDigit:
                     case FormatToken.MonthDigit:
-                        output.method_18((char)token);
-                        minuteSlot = output.method_15();
+                        output.Append((char)token);
+                        minuteSlot = output.Length();
                         if (previous == FormatToken.HourTwoDigit || previous == FormatToken.HourDigit || previous == FormatToken.SecondTwoDigit || previous == FormatToken.SecondDigit || previous == FormatToken.DecimalPoint)
                         {
                             if (!TryMarkTime())
                             {
                                 return false;
                             }
-                            output.method_18('\u0001');
+                            output.Append('\u0001');
                             dateFlags |= DateFlags.MinutesOnly;
                         }
                         else
@@ -3525,7 +3525,7 @@ internal class NumberFormat2 : IRunnable
                             {
                                 return false;
                             }
-                            output.method_18('\0');
+                            output.Append('\0');
                         }
                         previous = token;
                         break;
@@ -3543,7 +3543,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             return false;
                         }
-                        output.method_18((char)token);
+                        output.Append((char)token);
                         previous = token;
                         break;
                     case FormatToken.YearFull:
@@ -3563,8 +3563,8 @@ internal class NumberFormat2 : IRunnable
                             {
                                 repeat++;
                             }
-                            output.method_18((char)token);
-                            output.method_18((char)(repeat > 2 ? 1 : 0));
+                            output.Append((char)token);
+                            output.Append((char)(repeat > 2 ? 1 : 0));
                             previous = token;
                             break;
                         }
@@ -3578,7 +3578,7 @@ internal class NumberFormat2 : IRunnable
                         while (cursor.Accept(current))
                         {
                         }
-                        output.method_18((char)token);
+                        output.Append((char)token);
                         previous = token;
                         dateFlags |= DateFlags.MinutesOnly;
                         break;
@@ -3592,11 +3592,11 @@ internal class NumberFormat2 : IRunnable
                         while (cursor.Accept(current))
                         {
                         }
-                        output.method_18((char)token);
+                        output.Append((char)token);
                         dateFlags |= DateFlags.SecondsOnly;
                         if (previous == FormatToken.MonthTwoDigit || previous == FormatToken.MonthDigit)
                         {
-                            output.method_1(minuteSlot, '\u0001');
+                            output.SetCharAt(minuteSlot, '\u0001');
                             previous = FormatToken.None;
                             dateFlags |= DateFlags.MinutesOnly;
                         }
@@ -3612,7 +3612,7 @@ internal class NumberFormat2 : IRunnable
                             return false;
                         }
                         kind |= SectionKind.Meridiem;
-                        output.method_18((char)token);
+                        output.Append((char)token);
                         previous = token;
                         break;
                     case FormatToken.TextPlaceholder:
@@ -3624,7 +3624,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             return false;
                         }
-                        output.method_18((char)FormatToken.TextPlaceholder);
+                        output.Append((char)FormatToken.TextPlaceholder);
                         break;
                     case FormatToken.UnderscoreSpacer:
                     case FormatToken.RepeatFill:
@@ -3633,15 +3633,15 @@ internal class NumberFormat2 : IRunnable
                         {
                             return false;
                         }
-                        output.method_18((char)token);
-                        output.method_18(cursor.Current());
+                        output.Append((char)token);
+                        output.Append(cursor.Current());
                         cursor.Advance();
                         break;
                     case FormatToken.QuotedLiteral:
                         {
-                            output.method_18((char)FormatToken.QuotedLiteral);
-                            int lengthSlot = output.method_15();
-                            output.method_18('\0');
+                            output.Append((char)FormatToken.QuotedLiteral);
+                            int lengthSlot = output.Length();
+                            output.Append('\0');
                             int length = 0;
                             bool matchesCurrency = true;
                             bool closed = false;
@@ -3658,14 +3658,14 @@ internal class NumberFormat2 : IRunnable
                                 {
                                     matchesCurrency = false;
                                 }
-                                output.method_18(current);
+                                output.Append(current);
                                 length++;
                             }
                             if (!closed)
                             {
                                 return false;
                             }
-                            output.method_1(lengthSlot, (char)length);
+                            output.SetCharAt(lengthSlot, (char)length);
                             if (matchesCurrency && length == context.method_79().method_5().Length)
                             {
                                 currencyLiterals++;
@@ -3681,7 +3681,7 @@ internal class NumberFormat2 : IRunnable
                         while (cursor.Accept(current))
                         {
                         }
-                        output.method_18((char)FormatToken.ScientificLower);
+                        output.Append((char)FormatToken.ScientificLower);
                         previous = token;
                         break;
                     default:
@@ -3695,7 +3695,7 @@ internal class NumberFormat2 : IRunnable
             {
                 if (scale != 0)
                 {
-                    MathHelper.smethod_52(ref value, scale * -3);
+                    MathHelper.ScaleByPowerOfTen(ref value, scale * -3);
                 }
                 if (HasPercentFlag())
                 {
@@ -3717,7 +3717,7 @@ internal class NumberFormat2 : IRunnable
                     {
                         double whole = Math.Floor(value);
                         double divisor;
-                        MathHelper.smethod_29(value - whole, out value, out divisor, MathHelper.smethod_37(Math.Min((int)decimalDigits, 7)) - 1.0);
+                        MathHelper.ApproximateFraction(value - whole, out value, out divisor, MathHelper.Pow10(Math.Min((int)decimalDigits, 7)) - 1.0);
                         value = whole + value / divisor;
                     }
                     if (negative && value != 0.0)
@@ -3727,11 +3727,11 @@ internal class NumberFormat2 : IRunnable
                 }
                 else if (HasFractionFlag())
                 {
-                    MathHelper.smethod_64(ref value, Math.Min(decimalDigits + 1, 15));
+                    MathHelper.RoundSignificant(ref value, Math.Min(decimalDigits + 1, 15));
                 }
                 else
                 {
-                    MathHelper.smethod_58(ref value, (int)decimalDigits);
+                    MathHelper.RoundToDecimals(ref value, (int)decimalDigits);
                 }
                 if (HasPercentFlag())
                 {
@@ -3739,13 +3739,13 @@ internal class NumberFormat2 : IRunnable
                 }
                 if (scale != 0)
                 {
-                    MathHelper.smethod_52(ref value, scale * 3);
+                    MathHelper.ScaleByPowerOfTen(ref value, scale * 3);
                     return;
                 }
             }
             else if (IsLiteralKind())
             {
-                MathHelper.smethod_63(ref value);
+                MathHelper.Overflow(ref value);
             }
         }
 
@@ -3858,44 +3858,44 @@ internal class NumberFormat2 : IRunnable
                     nameIndex = 9;
                 }
                 string name = ColorNames[nameIndex];
-                output.method_18('[');
-                output.method_18(name[0]);
+                output.Append('[');
+                output.Append(name[0]);
                 for (int c = 1; c < name.Length; c++)
                 {
-                    output.method_18(settings.method_50(name[c]));
+                    output.Append(settings.method_50(name[c]));
                 }
                 if (color > ColorIndex.Yellow)
                 {
-                    output.method_28(color - ColorIndex.Yellow);
+                    output.AppendInt(color - ColorIndex.Yellow);
                 }
-                output.method_18(']');
+                output.Append(']');
             }
             if (HasCondition())
             {
-                output.method_18('[');
+                output.Append('[');
                 switch (condition)
                 {
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_9:
-                        output.method_18('<');
+                    case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
+                        output.Append('<');
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_10:
-                        output.method_35("<=");
+                    case FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual:
+                        output.Append("<=");
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_11:
-                        output.method_18('=');
+                    case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
+                        output.Append('=');
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_12:
-                        output.method_35(">=");
+                    case FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual:
+                        output.Append(">=");
                         break;
-                    case FormulaNodes.ArgumentTypes.FunctionKind.const_13:
-                        output.method_18('>');
+                    case FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan:
+                        output.Append('>');
                         break;
                     default:
-                        output.method_35("<>");
+                        output.Append("<>");
                         break;
                 }
-                output.method_21(conditionValue, context.method_79());
-                output.method_18(']');
+                output.AppendNumber(conditionValue, context.method_79());
+                output.Append(']');
             }
             int placesLeft = (int)integerDigits;
             int i = 0;
@@ -3909,122 +3909,122 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.DigitSpace:
                         if (useThousands && placesLeft >= 3 && placesLeft % 3 == 0 && placesLeft < (int)integerDigits)
                         {
-                            output.method_18(invariant ? ',' : context.method_79().method_11());
+                            output.Append(invariant ? ',' : context.method_79().method_11());
                         }
                         switch (token)
                         {
                             case FormatToken.DigitZero:
-                                output.method_18('0');
+                                output.Append('0');
                                 break;
                             case FormatToken.DigitSpace:
-                                output.method_18('?');
+                                output.Append('?');
                                 break;
                             default:
-                                output.method_18('#');
+                                output.Append('#');
                                 break;
                         }
                         placesLeft--;
                         if (placesLeft == 0 && scale != 0)
                         {
-                            output.method_19(invariant ? ',' : context.method_79().method_11(), (int)scale);
+                            output.Append(invariant ? ',' : context.method_79().method_11(), (int)scale);
                         }
                         break;
                     case FormatToken.DecimalPoint:
-                        output.method_18(invariant ? '.' : context.method_79().method_7());
+                        output.Append(invariant ? '.' : context.method_79().method_7());
                         if (HasDecimalOrTimeFlag())
                         {
-                            output.method_19('0', (int)tokens[i++]);
+                            output.Append('0', (int)tokens[i++]);
                         }
                         break;
                     case FormatToken.FractionSlash:
-                        output.method_18('/');
+                        output.Append('/');
                         break;
                     case FormatToken.Percent:
-                        output.method_18('%');
+                        output.Append('%');
                         break;
                     case FormatToken.ScientificE:
-                        output.method_18('E');
-                        output.method_18((char)tokens[i]);
+                        output.Append('E');
+                        output.Append((char)tokens[i]);
                         i += 2;
                         break;
                     case FormatToken.General:
                         context.method_79().method_14(ref output);
                         break;
                     case FormatToken.GeneralLower:
-                        output.method_18('g');
+                        output.Append('g');
                         break;
                     case FormatToken.MonthInitial:
-                        output.method_35("");
+                        output.Append("");
                         break;
                     case FormatToken.MonthFullName:
-                        output.method_35("mmmm");
+                        output.Append("mmmm");
                         break;
                     case FormatToken.MonthShortName:
-                        output.method_35("mmm");
+                        output.Append("mmm");
                         break;
                     case FormatToken.MonthTwoDigit:
                         i++;
-                        output.method_35("mm");
+                        output.Append("mm");
                         break;
                     case FormatToken.MonthDigit:
                         i++;
-                        output.method_18('m');
+                        output.Append('m');
                         break;
                     case FormatToken.DayFullName:
-                        output.method_35("dddd");
+                        output.Append("dddd");
                         break;
                     case FormatToken.WeekdayFull:
-                        output.method_35("aaaa");
+                        output.Append("aaaa");
                         break;
                     case FormatToken.DayShortName:
-                        output.method_35("ddd");
+                        output.Append("ddd");
                         break;
                     case FormatToken.WeekdayShort:
-                        output.method_35("aaa");
+                        output.Append("aaa");
                         break;
                     case FormatToken.DayTwoDigit:
-                        output.method_35("dd");
+                        output.Append("dd");
                         break;
                     case FormatToken.DayDigit:
-                        output.method_18('d');
+                        output.Append('d');
                         break;
                     case FormatToken.YearShort:
                     case FormatToken.YearFull:
                         {
                             char yearChar = (token == FormatToken.YearShort) ? 'y' : 'b';
                             bool fourDigits = (int)tokens[i++] != 0;
-                            output.method_19(yearChar, fourDigits ? 4 : 2);
+                            output.Append(yearChar, fourDigits ? 4 : 2);
                             break;
                         }
                     case FormatToken.HourTwoDigit:
-                        output.method_35("hh");
+                        output.Append("hh");
                         break;
                     case FormatToken.HourDigit:
-                        output.method_18('h');
+                        output.Append('h');
                         break;
                     case FormatToken.SecondTwoDigit:
-                        output.method_18('s');
-                        output.method_18('s');
+                        output.Append('s');
+                        output.Append('s');
                         break;
                     case FormatToken.SecondDigit:
-                        output.method_18('s');
+                        output.Append('s');
                         break;
                     case FormatToken.MeridiemAmPm:
-                        output.method_35("AM/PM");
+                        output.Append("AM/PM");
                         break;
                     case FormatToken.MeridiemShort:
-                        output.method_35("A/P");
+                        output.Append("A/P");
                         break;
                     case FormatToken.UnderscoreSpacer:
-                        output.method_18('_');
-                        output.method_18((char)tokens[i++]);
+                        output.Append('_');
+                        output.Append((char)tokens[i++]);
                         break;
                     case FormatToken.RepeatFill:
-                        output.method_18('*');
-                        output.method_18((char)tokens[i++]);
+                        output.Append('*');
+                        output.Append((char)tokens[i++]);
                         break;
                     case FormatToken.TextPlaceholder:
-                        output.method_18('@');
+                        output.Append('@');
                         break;
                     case FormatToken.EscapedChar:
                         {
@@ -4082,9 +4082,9 @@ internal class NumberFormat2 : IRunnable
                             }
                             if (escape)
                             {
-                                output.method_18('\\');
+                                output.Append('\\');
                             }
-                            output.method_18(literal);
+                            output.Append(literal);
                             break;
                         }
                     case FormatToken.QuotedLiteral:
@@ -4094,16 +4094,16 @@ internal class NumberFormat2 : IRunnable
                             if (invariant || length != 1 || !context.method_79().method_20((char)tokens[i]))
                             {
                                 quoted = true;
-                                output.method_18('"');
+                                output.Append('"');
                             }
                             while (length != 0)
                             {
-                                output.method_18((char)tokens[i++]);
+                                output.Append((char)tokens[i++]);
                                 length--;
                             }
                             if (quoted)
                             {
-                                output.method_18('"');
+                                output.Append('"');
                             }
                             break;
                         }
@@ -4111,7 +4111,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.ElapsedMinutes:
                     case FormatToken.ElapsedSeconds:
                         {
-                            output.method_18('[');
+                            output.Append('[');
                             char unit;
                             switch (token)
                             {
@@ -4125,45 +4125,45 @@ internal class NumberFormat2 : IRunnable
                                     unit = 's';
                                     break;
                             }
-                            output.method_19(unit, (int)tokens[i++]);
-                            output.method_18(']');
+                            output.Append(unit, (int)tokens[i++]);
+                            output.Append(']');
                             break;
                         }
                     case FormatToken.ConditionalSkip:
                         i += 2;
                         break;
                     case FormatToken.FixedDenominator:
-                        output.method_28(denominator);
+                        output.AppendInt(denominator);
                         break;
                     case FormatToken.CurrencyLocale:
                         {
-                            output.method_35("[$");
+                            output.Append("[$");
                             int length = (int)tokens[i + 1];
                             i += 2;
                             while (length != 0)
                             {
-                                output.method_18((char)tokens[i++]);
+                                output.Append((char)tokens[i++]);
                                 length--;
                             }
                             if (i < tokens.Length && tokens[i] == FormatToken.LocaleCode)
                             {
                                 i++;
-                                output.method_18('-');
-                                output.method_39((int)tokens[i] | (int)tokens[i + 1] << 16);
+                                output.Append('-');
+                                output.AppendHex((int)tokens[i] | (int)tokens[i + 1] << 16);
                                 i += 2;
                             }
-                            output.method_18(']');
+                            output.Append(']');
                             break;
                         }
                     case FormatToken.LocaleCode:
-                        output.method_35("[$");
-                        output.method_18('-');
-                        output.method_39((int)tokens[i] | (int)tokens[i + 1] << 16);
+                        output.Append("[$");
+                        output.Append('-');
+                        output.AppendHex((int)tokens[i] | (int)tokens[i + 1] << 16);
                         i += 2;
-                        output.method_18(']');
+                        output.Append(']');
                         break;
                     case FormatToken.ScientificLower:
-                        output.method_18('e');
+                        output.Append('e');
                         break;
                     default:
                         return;

@@ -642,7 +642,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             }
 
             [SpecialName]
-            internal override ElementKind GetKind()
+            internal override ElementKind GetElementKind()
             {
                 return ElementKind.OutlineButton;
             }

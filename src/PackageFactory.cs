@@ -312,12 +312,12 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				PackageFactory.ZipPackage.RelationshipCollection.RelationshipsReader relationshipsReader = new PackageFactory.ZipPackage.RelationshipCollection.RelationshipsReader();
 				relationshipsReader.relationships = this;
 				// Rels parts are read on demand; a missing rels part makes the package invalid.
-				ZipContainer.ZipEntry entry = this.package.zip.method_0(relationshipsReader.relationships.GetRelsPartName());
+				ZipContainer.ZipEntry entry = this.package.zip.FindEntry(relationshipsReader.relationships.GetRelsPartName());
 				if (entry == null)
 				{
 					PackageFactory.ZipPackage.ThrowInvalidPackage();
 				}
-				relationshipsReader.reader = new XmlReaderWrapper(entry.method_15(), NameScope.smethod_15(), this.package.settings);
+				relationshipsReader.reader = new XmlReaderWrapper(entry.OpenRead(), NameScope.smethod_15(), this.package.settings);
 				relationshipsReader.reader.method_5();
 				relationshipsReader.reader.method_19("Relationships", NameScope.string_11, new ReaderCallback(relationshipsReader.ReadRelationshipElement));
 			}
@@ -610,12 +610,12 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 			{
 				PackageFactory.ZipPackage.ContentTypes.ContentTypesReader contentTypesReader = new PackageFactory.ZipPackage.ContentTypes.ContentTypesReader();
 				contentTypesReader.contentTypes = this;
-				ZipContainer.ZipEntry entry = this.package.zip.method_0("[Content_Types].xml");
+				ZipContainer.ZipEntry entry = this.package.zip.FindEntry("[Content_Types].xml");
 				if (entry == null)
 				{
 					PackageFactory.ZipPackage.ThrowInvalidPackage();
 				}
-				contentTypesReader.reader = new XmlReaderWrapper(entry.method_15(), NameScope.smethod_15(), this.package.settings);
+				contentTypesReader.reader = new XmlReaderWrapper(entry.OpenRead(), NameScope.smethod_15(), this.package.settings);
 				contentTypesReader.reader.method_5();
 				contentTypesReader.reader.method_19("Types", NameScope.string_10, new ReaderCallback(contentTypesReader.ReadTypesElement));
 			}
@@ -942,12 +942,12 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				System.IO.Stream stream = this.package.stream;
 				lock (stream)
 				{
-					ZipContainer.ZipEntry zipEntry = this.package.zip.method_0(this.uri.OriginalString);
+					ZipContainer.ZipEntry zipEntry = this.package.zip.FindEntry(this.uri.OriginalString);
 					if (zipEntry == null)
 					{
 						PackageFactory.ZipPackage.ThrowInvalidPackage();
 					}
-					return zipEntry.method_15();
+					return zipEntry.OpenRead();
 				}
 			}
 
@@ -963,7 +963,7 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 						text = text.Substring(1);
 					}
 					this.entry = ((ZipWriter)this.package.zip).AddEntry(text);
-					return this.entry.method_12();
+					return this.entry.OpenWrite();
 				}
 			}
 
@@ -976,7 +976,7 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				System.IO.Stream stream = this.package.stream;
 				lock (stream)
 				{
-					this.entry.method_11();
+					this.entry.FinishWriting();
 					this.entry = null;
 				}
 			}

@@ -7,8 +7,8 @@ internal class PathSplitter
     internal PathSplitter()
     {
         this.path = "";
-        this.fileNameBuffer = CharBuffer.struct98_0;
-        this.directoryBuffer = CharBuffer.struct98_0;
+        this.fileNameBuffer = CharBuffer.Empty;
+        this.directoryBuffer = CharBuffer.Empty;
     }
 
     internal string FileName
@@ -33,11 +33,11 @@ internal class PathSplitter
         {
             value = TextAndByteHelpers.GetFileName(value);
             this.path = value;
-            this.directoryBuffer.method_56(value);
+            this.directoryBuffer.SetText(value);
             // For "C:\dir\a.xls" (length 12) this is 7, so the file name covers the last 5
             // characters.
             int num = this.FindFileNameStart();
-            this.fileNameBuffer.method_54(ref this.directoryBuffer, num, this.path.Length - num);
+            this.fileNameBuffer.Assign(ref this.directoryBuffer, num, this.path.Length - num);
         }
     }
 
@@ -48,7 +48,7 @@ internal class PathSplitter
 
     internal bool HasDirectory
     {
-        get { return this.directoryBuffer.method_15() != this.fileNameBuffer.method_15(); }
+        get { return this.directoryBuffer.Length() != this.fileNameBuffer.Length(); }
     }
 
     internal string DirectoryName
@@ -57,7 +57,7 @@ internal class PathSplitter
         {
             // The directory part keeps its trailing separator, so "C:\dir\a.xls" gives "C:\dir\".
             // A path with no separator gives an empty string.
-            int num = this.path.Length - this.fileNameBuffer.method_15();
+            int num = this.path.Length - this.fileNameBuffer.Length();
             if (num <= 0)
                 return "";
             return this.path.Substring(0, num);

@@ -23,7 +23,7 @@ internal class PolylineElement : UIElement
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal override ElementKind GetKind()
+	internal override ElementKind GetElementKind()
 	{
 		return ElementKind.Polyline;
 	}

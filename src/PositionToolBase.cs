@@ -14,10 +14,10 @@ internal abstract class PositionToolBase : ThresholdDragTool
     {
         switch (this.GetHandlePosition())
         {
-            case HandlePosition.const_4: case HandlePosition.const_5: return CursorKind.const_9;
-            case HandlePosition.const_3: case HandlePosition.const_6: return CursorKind.const_6;
-            case HandlePosition.const_2: case HandlePosition.const_7: return CursorKind.const_7;
-            case HandlePosition.const_1: case HandlePosition.const_8: return CursorKind.const_8;
+            case HandlePosition.MiddleLeft: case HandlePosition.MiddleRight: return CursorKind.ResizeWE;
+            case HandlePosition.TopRight: case HandlePosition.BottomLeft: return CursorKind.ResizeNESW;
+            case HandlePosition.TopCenter: case HandlePosition.BottomCenter: return CursorKind.ResizeNS;
+            case HandlePosition.TopLeft: case HandlePosition.BottomRight: return CursorKind.ResizeNWSE;
         }
         return CursorKind.const_5;
     }
@@ -76,8 +76,8 @@ internal abstract class PositionToolBase : ThresholdDragTool
 
     /// <summary>
     /// Corner handles move two edges and side handles move one. The column value goes to left or
-    /// right, and the count goes to top or bottom. For example, const_1 moves left and top, and
-    /// const_8 moves right and bottom. Any other position passes all zeros.
+    /// right, and the count goes to top or bottom. For example, TopLeft moves left and top, and
+    /// BottomRight moves right and bottom. Any other position passes all zeros.
     /// </summary>
     private void UpdatePosition()
     {
@@ -87,38 +87,38 @@ internal abstract class PositionToolBase : ThresholdDragTool
         int bottomDelta = 0;
         switch (this.GetHandlePosition())
         {
-            case HandlePosition.const_1:
+            case HandlePosition.TopLeft:
                 leftDelta = this.GetFirstColumn();
                 topDelta = this.GetCellCount();
                 break;
 
-            case HandlePosition.const_2:
+            case HandlePosition.TopCenter:
                 topDelta = this.GetCellCount();
                 break;
 
-            case HandlePosition.const_3:
+            case HandlePosition.TopRight:
                 rightDelta = this.GetFirstColumn();
                 topDelta = this.GetCellCount();
                 break;
 
-            case HandlePosition.const_4:
+            case HandlePosition.MiddleLeft:
                 leftDelta = this.GetFirstColumn();
                 break;
 
-            case HandlePosition.const_5:
+            case HandlePosition.MiddleRight:
                 rightDelta = this.GetFirstColumn();
                 break;
 
-            case HandlePosition.const_6:
+            case HandlePosition.BottomLeft:
                 leftDelta = this.GetFirstColumn();
                 bottomDelta = this.GetCellCount();
                 break;
 
-            case HandlePosition.const_7:
+            case HandlePosition.BottomCenter:
                 bottomDelta = this.GetCellCount();
                 break;
 
-            case HandlePosition.const_8:
+            case HandlePosition.BottomRight:
                 rightDelta = this.GetFirstColumn();
                 bottomDelta = this.GetCellCount();
                 break;

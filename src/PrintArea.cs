@@ -105,7 +105,7 @@ internal abstract class PrintArea : UIElement.ElementBase
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal override ElementKind GetKind ()
+    internal override ElementKind GetElementKind()
     {
         return ElementKind.PrintArea;
     }
@@ -205,7 +205,7 @@ internal abstract class PrintArea : UIElement.ElementBase
     [System.Runtime.CompilerServices.SpecialName]
     private RenderContext GetIteratorContext ()
     {
-        return GetIterator ().imethod_0 ();
+        return GetIterator ().GetGraphicsUI ();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -223,13 +223,13 @@ internal abstract class PrintArea : UIElement.ElementBase
     [System.Runtime.CompilerServices.SpecialName]
     private bool IsIterationDone ()
     {
-        return GetIterator ().imethod_1 ();
+        return GetIterator ().IsPrintCancelled ();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     private bool SkipsPrinterOffset ()
     {
-        return GetIterator ().imethod_2 ();
+        return GetIterator ().IsPreview2 ();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -261,7 +261,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         double dpiX = context.Width ();
         double dpiY = context.Height ();
 
-        GetIterator ().imethod_5 (out pageBounds, out printerOffsetX, out printerOffsetY);
+        GetIterator ().GetPageBounds (out pageBounds, out printerOffsetX, out printerOffsetY);
         
         IPageSetup setup = get_PageSetup ();
         
@@ -438,7 +438,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                         CellFormat format = workbook.GetCellStyleHelper ();
                         string fontName = format.GetName ();
                         float fontSize = (float) format.GetSize () / 20;
-                        FontStyle2 fontStyle = FontStyle2.None2;
+                        FontStyle2 fontStyle = FontStyle2.Regular;
                         // Font codes (&B, &I, &U, &"…", &nn) take effect only while nothing has
                         // been appended yet. They apply to the whole part, and only when written
                         // before any text. A lone '&' at the very end is dropped.
@@ -481,7 +481,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                     continue;
                                 case 'P':
                                 {
-                                    int num2 = GetOwner ().GetIterator ().imethod_3 ();
+                                    int num2 = GetOwner ().GetIterator ().GetCurrentPage ();
                                     // &P+n or &P-n offsets the printed value and needs at least
                                     // the sign and one digit after P. Example: a value of 3 with
                                     // "&P+10" prints 13. If no digit follows the sign, the sign is
@@ -519,7 +519,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                     continue;
                                 }
                                 case 'N':
-                                    stringBuilder_.Append (GetOwner ().GetIterator ().imethod_4 ());
+                                    stringBuilder_.Append (GetOwner ().GetIterator ().GetPageCount ());
                                     continue;
                                 case 'T':
                                     stringBuilder_.Append (DateTime.Now.ToShortTimeString ());
@@ -527,7 +527,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                 case 'U':
                                     if (stringBuilder_.Length == 0)
                                     {
-                                        fontStyle |= FontStyle2.Underline2;
+                                        fontStyle |= FontStyle2.Underline;
                                     }
                                     continue;
                                 case '&':
@@ -784,7 +784,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             if (scaledZoom != savedZoom)
             {
                 zoom = scaledZoom;
-                GetIterator ().imethod_6 ();
+                GetIterator ().RefreshGraphics ();
             }
             
             // The centre offset is the fitted rectangle's position, applied as a SetScale shift
@@ -810,7 +810,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             if (savedZoom != zoom)
             {
                 zoom = savedZoom;
-                GetIterator ().imethod_6 ();
+                GetIterator ().RefreshGraphics ();
             }
 
             return false;
@@ -1258,7 +1258,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                         // minZoom. Example: 100 does not fit, so maxZoom = 99 and the next try is
                         // (10 + 99) >> 1 = 54. If 54 fits, minZoom = 54 and the next try is 76.
                         zoom = minZoom + 1 == maxZoom ? maxZoom : minZoom + maxZoom >> 1;
-                        GetIterator ().imethod_6 ();
+                        GetIterator ().RefreshGraphics ();
                         continue;
                     }
                 }
@@ -1382,7 +1382,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             }
 
             // Move on to the next page.
-            if (setup.Order == PageOrder.DownThenOver)
+            if (setup.Order == SpreadsheetGear.Order.DownThenOver)
             {
                 // method_20 and method_25 must come from the body layout, which is active because
                 // the body was painted last. This order moves down first and wraps to the next

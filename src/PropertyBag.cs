@@ -685,7 +685,7 @@ internal class PropertyBag
 
     internal ColorValue GetColorValue(Workbook2 workbook, XlsColorRole role)
     {
-      return this.GetColorBuilder(workbook, role).ToColorValue();
+      return this.GetColorBuilder(workbook, role).Build();
     }
 
     internal ColorValue.ColorBuilder GetColorBuilder(Workbook2 workbook, XlsColorRole role)
@@ -735,10 +735,10 @@ internal class PropertyBag
         }
         else
         {
-          ShapeStyleRef style = this.owner.Style;
+          ShapeStyle style = this.owner.Style;
           if (style != null)
           {
-            style.ApplyFill(this.owner.Workbook.GetColorContext(), this.fill);
+            style.ApplyFillStyle(this.owner.Workbook.GetColorContext(), this.fill);
             this.fillState = FormatState.Inherited;
           }
         }
@@ -765,10 +765,10 @@ internal class PropertyBag
         }
         else
         {
-          ShapeStyleRef style = this.owner.Style;
+          ShapeStyle style = this.owner.Style;
           if (style != null)
           {
-            style.ApplyLine(this.owner.Workbook.GetColorContext(), this.line);
+            style.ApplyLineStyle(this.owner.Workbook.GetColorContext(), this.line);
             this.lineState = FormatState.Inherited;
           }
         }
@@ -2111,7 +2111,7 @@ internal class PropertyBag
 
     internal ColorValue GetColor(GradientStopOps list, Workbook2 workbook, int visited)
     {
-      return this.GetColorBuilder(list, workbook, visited).ToColorValue();
+      return this.GetColorBuilder(list, workbook, visited).Build();
     }
 
     internal ColorValue.ColorBuilder GetColorBuilder(GradientStopOps list, Workbook2 workbook, int visited)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SpreadsheetGear;
 
 using ArrayResult = FormulaNodes.ArrayResult;
-using ArgumentKind = FormulaNodes.ArgumentKind;
 using ResultSink = FormulaNodes.ResultSink;
 
 /// <summary>
@@ -57,16 +56,16 @@ internal class RangeArea
 					ResultSink cell = range.method_2(j);
 					switch (cell.method_19())
 					{
-					case ArgumentKind.ErrorValue:
+					case FormulaNodes.ArgumentKind.ErrorValue:
 						if (cell.method_0() != ValueError.NA)
 						{
 							flags |= Bits.First;
 						}
 						break;
-					case ArgumentKind.Name2:
+					case FormulaNodes.ArgumentKind.Name2:
 						flags |= Bits.Second;
 						break;
-					case ArgumentKind.Empty2:
+					case FormulaNodes.ArgumentKind.Empty2:
 						break;
 					default:
 						flags |= Bits.First;
@@ -430,16 +429,16 @@ internal class RangeArea
 			{
 				switch (cell.method_19())
 				{
-				case ArgumentKind.Empty2:
+				case FormulaNodes.ArgumentKind.Empty2:
 					A_1 = Alignment2.Center;
 					break;
-				case ArgumentKind.Number2:
+				case FormulaNodes.ArgumentKind.Number2:
 					result = cell.NumericValue;
 					break;
-				case ArgumentKind.Boolean:
+				case FormulaNodes.ArgumentKind.Boolean:
 					result = (cell.LogicalValue ? 1.0 : 0.0);
 					break;
-				case ArgumentKind.ErrorValue:
+				case FormulaNodes.ArgumentKind.ErrorValue:
 					switch (cell.method_0())
 					{
 					case ValueError.Num:

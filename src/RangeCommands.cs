@@ -1087,7 +1087,7 @@ internal abstract class RangeCommands : CommandRange
 			BorderEdges edges = GetBorderOptions().GetEdges();
 			// Neighbours are touched only when at least one outer edge is part of the chosen
 			// edges.
-			if ((edges & BorderEdges.Outline) != 0)
+			if ((edges & BorderEdges.Outside) != 0)
 			{
 				IRange cells = Range.Worksheet.Cells;
 				// Each area of a multi-area selection gets its own neighbour strip.

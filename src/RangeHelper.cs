@@ -168,20 +168,20 @@ internal class RangeHelper : ColorPalette
     /// </summary>
     internal static string CreateUniqueName(SpreadsheetGear.INames names, bool forSheet)
     {
-        CharBuffer buffer = CharBuffer.struct98_0;
+        CharBuffer buffer = CharBuffer.Empty;
         int num = 1;
         string text;
         do
         {
             if (forSheet)
             {
-                buffer.method_56("SheetName");
+                buffer.SetText("SheetName");
             }
             else
             {
-                buffer.method_56("BookName");
+                buffer.SetText("BookName");
             }
-            buffer.method_28(num);
+            buffer.AppendInt(num);
             text = buffer.ToString();
             num++;
         }

@@ -230,7 +230,7 @@ internal struct ReferenceParser
         var start = cursor.GetPosition();
         if (this.TryParseReference(context, ref cursor, style))
         {
-            if (this.HasRangeSuffix) return FunctionKind.const_99;
+            if (this.HasRangeSuffix) return FunctionKind.NameReference;
 
             this.Resolved = true;
         }
@@ -242,9 +242,9 @@ internal struct ReferenceParser
             // range.
             if (context.bool_12) this.Range.ClearAllPinnedAndMarked();
 
-            if (this.Range.IsDirty) return this.Resolved ? FunctionKind.const_48 : FunctionKind.const_35;
+            if (this.Range.IsDirty) return this.Resolved ? FunctionKind.Area3D : FunctionKind.Area;
 
-            return this.Resolved ? FunctionKind.const_47 : FunctionKind.const_34;
+            return this.Resolved ? FunctionKind.Reference3D : FunctionKind.Reference;
         }
 
         if (cursor.TryReadName(out this.Suffix))
@@ -252,20 +252,20 @@ internal struct ReferenceParser
             if (cursor.Current == '|')
             {
                 this.BookPath = this.Suffix;
-                return !this.TryParseUnion(ref cursor) ? FunctionKind.const_0 : FunctionKind.const_99;
+                return !this.TryParseUnion(ref cursor) ? FunctionKind.None : FunctionKind.NameReference;
             }
 
             // A name is not allowed after a sheet span.
-            if (!this.LastSheet.IsEnd) return FunctionKind.const_0;
+            if (!this.LastSheet.IsEnd) return FunctionKind.None;
 
-            return this.Resolved ? FunctionKind.const_46 : FunctionKind.const_33;
+            return this.Resolved ? FunctionKind.NameX : FunctionKind.Name;
         }
 
         ValueError error;
-        if (this.Resolved && cursor.TryParseError(out error) && error == ValueError.Ref) return FunctionKind.const_49;
+        if (this.Resolved && cursor.TryParseError(out error) && error == ValueError.Ref) return FunctionKind.ReferenceError3D;
 
         cursor.SetPosition(start);
-        return FunctionKind.const_0;
+        return FunctionKind.None;
     }
 
     internal void AppendTo(ref CharBuffer buffer) => this.Suffix.CopyRangeTo(ref buffer);

@@ -16,7 +16,7 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return MathHelper.CompareNumbers(ref this.struct16_0.items[A_0.Cursor.Index], ref A_1);
+                return MathHelper.Compare(ref this.struct16_0.items[A_0.Cursor.Index], ref A_1);
             }
             case RunStore.RunKind.Formula:
             {

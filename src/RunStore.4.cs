@@ -205,8 +205,8 @@ internal partial class RunStore : IArraySearch
 				text = this.Worksheet().Name.ToString();
 			}
 			CharBuffer buffer = CharBuffer.Empty;
-			buffer.AppendString(text);
-			buffer.AppendChar('!');
+			buffer.Append(text);
+			buffer.Append('!');
 			WorkbookContext.AppendColumnLetters(this.Column(), ref buffer);
 			// Rows are zero-based here, so row 0 prints as 1. A missing store prints "null", and a
 			// missing worksheet prints "???" before the '!'.

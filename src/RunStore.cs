@@ -771,7 +771,7 @@ internal partial class RunStore : IArraySearch
     {
         BlockNode block;
         bool result = initial;
-        if (mode != 0 && (result || mode == FormulaNodes.EvalMode.const_2))
+        if (mode != 0 && (result || mode == FormulaNodes.EvalMode.OnDemand))
         {
             return true;
         }

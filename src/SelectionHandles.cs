@@ -154,7 +154,7 @@ internal class SelectionHandles
 
 	internal void DrawHandles(RenderContext context)
 	{
-		BorderStyle2 fill = context.CreateGradientFill(FillKind.Checkered, SpreadsheetGear.SystemColors.Window, SpreadsheetGear.SystemColors.WindowText);
+		BorderStyle2 fill = context.CreateGradientFill(FillKind.Percent50, SpreadsheetGear.SystemColors.Window, SpreadsheetGear.SystemColors.WindowText);
 		for (int i = 0; i < handles.Count; i++)
 		{
 			context.FillRectangle(fill, handles[i]);

@@ -941,7 +941,7 @@ internal abstract class SeriesRenderer
         {
           size = (int)size;
           double radius = size / 2.0;
-          size = Math.Sqrt(3.141592653589793 * MathHelper.smethod_53(radius, 2.0) * percent / 100.0 / 3.141592653589793) * 2.0;
+          size = Math.Sqrt(3.141592653589793 * MathHelper.Power(radius, 2.0) * percent / 100.0 / 3.141592653589793) * 2.0;
         }
         return size;
       }
@@ -1542,7 +1542,7 @@ internal abstract class SeriesRenderer
       bool firstOnly = false;
       ChartKind kind = GetChartKind();
       // For these two chart kinds only the first series gets a renderer.
-      if (kind == ChartKind.const_9 || kind == ChartKind.const_10)
+      if (kind == ChartKind.Pie || kind == ChartKind.Pie3D)
       {
         firstOnly = true;
       }
@@ -1786,7 +1786,7 @@ internal abstract class SeriesRenderer
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal override ElementKind vmethod_0()
+    internal override ElementKind GetElementKind()
 
     {
       return ElementKind.const_22;
@@ -1839,7 +1839,7 @@ internal abstract class SeriesRenderer
     protected override ChartElementKind vmethod_14()
 
     {
-      return ChartElementKind.const_5;
+      return ChartElementKind.DataLabels;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -2275,7 +2275,7 @@ internal abstract class SeriesRenderer
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      internal override ElementKind vmethod_0()
+      internal override ElementKind GetElementKind()
 
       {
         return ElementKind.const_22;
@@ -2291,7 +2291,7 @@ internal abstract class SeriesRenderer
       protected override ChartElementKind vmethod_14()
 
       {
-        return ChartElementKind.const_25;
+        return ChartElementKind.TrendlineLabel;
       }
     }
 
@@ -2591,7 +2591,7 @@ internal abstract class SeriesRenderer
       if (HasPoints())
       {
         RenderContext renderContext = context.method_10();
-        LineStyle2 line = context.method_71(this.Limits().Format.Line, 1584f, LineCap2.const_0, LineJoin2.const_2);
+        LineStyle2 line = context.method_71(this.Limits().Format.Line, 1584f, LineCap2.Round, LineJoin2.Round);
         renderContext.StrokePolygon(line, this.points);
       }
     }

@@ -63,7 +63,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 	void ChartFormat.IChartLinesSource.GetLineColorState(out SpreadsheetGear.Color color, out LineDashStyle2 dashStyle, out Compare2 compare)
 	{
 		color = SpreadsheetGear.Colors.Black;
-		dashStyle = LineDashStyle2.Automatic2;
+		dashStyle = LineDashStyle2.Solid;
 		compare = Compare2.Equal;
 		switch (GetSeriesMode())
 		{
@@ -94,7 +94,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 	void ChartFormat.IChartLinesSource.GetLineWeightState(out ColorValue color, out LineDashStyle2 dashStyle, out float weight)
 	{
 		color = new ColorValue(ColorValue.LineFormatType.Automatic);
-		dashStyle = LineDashStyle2.Automatic2;
+		dashStyle = LineDashStyle2.Solid;
 		weight = 0.75f;
 		// The weight stays 0.75 unless the mode changes it: 2.25 in April and 1 in May. March only
 		// removes the dash style.
@@ -383,8 +383,8 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 		double group = index / 6 + 1;
 		double groupCount = count / 6 + 2;
 		double tint = (-70.0 + 140.0 * (group / groupCount)) / 100.0;
-		builder.method_8(tint);
-		return builder.method_0();
+		builder.SetTintAndShade(tint);
+		return builder.Build();
 	}
 
 	[SpecialName]
@@ -703,7 +703,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			if (mode == Month2.April)
 			{
 				color = owner.GetAutoColor(forFill: false);
-				dashStyle = LineDashStyle2.Automatic2;
+				dashStyle = LineDashStyle2.Solid;
 			}
 			else
 			{
@@ -744,7 +744,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			if (mode == Month2.April)
 			{
 				color = owner.GetThemeColor();
-				dashStyle = LineDashStyle2.Automatic2;
+				dashStyle = LineDashStyle2.Solid;
 			}
 			else
 			{
@@ -1021,7 +1021,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 				format.SetLineOverride(false);
 				SpreadsheetGear.Color foreColor = record.method_37();
 				SpreadsheetGear.Color backColor = record.method_37();
-				LineDashStyle2 dashStyle = borderHidden ? LineDashStyle2.None : LineDashStyle2.Automatic2;
+				LineDashStyle2 dashStyle = borderHidden ? LineDashStyle2.None : LineDashStyle2.Solid;
 				Flag fill = interiorHidden ? Flag.Clear : Flag.Set;
 				format.method_60(foreColor, dashStyle, Compare2.Less);
 				format.method_58(backColor, fill);
@@ -1036,7 +1036,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			SpreadsheetGear.Color backColor = SpreadsheetGear.SystemColors.WindowText;
 			int foreIndex = 77;
 			int backIndex = 77;
-			LineDashStyle2 dashStyle = LineDashStyle2.Automatic2;
+			LineDashStyle2 dashStyle = LineDashStyle2.Solid;
 			Compare2 compare = Compare2.Less;
 			format.method_59(ref foreColor, ref foreIndex, ref dashStyle, ref compare);
 			format.method_57(ref backColor, ref backIndex, out bool interiorHidden);

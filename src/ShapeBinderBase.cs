@@ -128,29 +128,29 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 			if (HasShapes()) {
 				ShapeFlags2 flags = CurrentFlags();
 				SpreadsheetGear.Shapes.IControlFormat format = CurrentControlFormat();
-				if ((flags & ShapeFlags2.HasText) != 0) {
+				if ((flags & ShapeFlags2.Text) != 0) {
 					text = CurrentShapes().TextFrame.Characters.Text;
 				}
-				if ((flags & ShapeFlags2.HasLinkedCell) != 0) {
+				if ((flags & ShapeFlags2.LinkedCell) != 0) {
 					linkedCell = format.LinkedCell;
 				}
-				if ((flags & ShapeFlags2.HasListFillRange) != 0) {
+				if ((flags & ShapeFlags2.ListFillRange) != 0) {
 					fillRange = format.ListFillRange;
 				}
-				if ((flags & ShapeFlags2.HasDropDownLines) != 0) {
+				if ((flags & ShapeFlags2.DropDownLines) != 0) {
 					dropDownLines = System.Convert.ToString(format.DropDownLines);
 				}
-				if ((flags & ShapeFlags2.HasSpinValues) != 0) {
+				if ((flags & ShapeFlags2.ScrollValues) != 0) {
 					min = System.Convert.ToString(format.Min);
 					max = System.Convert.ToString(format.Max);
 					smallChange = System.Convert.ToString(format.SmallChange);
 					// The large step is read only when the selection has both spin values and a
 					// large change.
-					if ((flags & ShapeFlags2.HasLargeChange) != 0) {
+					if ((flags & ShapeFlags2.ScrollLargeChange) != 0) {
 						largeChange = System.Convert.ToString(format.LargeChange);
 					}					
 				}
-				if ((flags & ShapeFlags2.HasValue) != 0) {
+				if ((flags & ShapeFlags2.CheckedValue) != 0) {
 					// The value is truncated to an int; values other than 0 and 2 select the
 					// second button, so a value of 1.5 shows as button 1.
 					style = (int)format.Value;
@@ -384,7 +384,7 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 				
 				// Lock text is read from the text frame, which is touched only when the
 				// HasLockText flag is set.
-				if (showLocked = (flags & ShapeFlags2.HasLocked) != 0) {
+				if (showLocked = (flags & ShapeFlags2.Protection) != 0) {
 					locked = CurrentShapes().Locked;
 					lockedDefined = CurrentShapes().LockedDefined;
 				}

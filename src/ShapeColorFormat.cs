@@ -12,7 +12,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
     // MARK: Private Methods
     private void EditColor(Delegate14<ColorValue.ColorBuilder> edit)
     {
-        var value2 = ColorValue.ColorBuilder.smethod_0(colorBinding.GetColor());
+        var value2 = ColorValue.ColorBuilder.From(colorBinding.GetColor());
         edit(ref value2);
         colorBinding.SetColor(value2.method_0());
     }
@@ -43,7 +43,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
     {
         EditColor((ref ColorValue.ColorBuilder builder) =>
         {
-            builder = ColorValue.ColorBuilder.smethod_0(source);
+            builder = ColorValue.ColorBuilder.From(source);
         });
     }
 
@@ -54,7 +54,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
         {
             {
                 PrepareEdit();
-                return colorBinding.GetColor().method_12(workbook.method_31());
+                return colorBinding.GetColor().Resolve(workbook.method_31());
             }
         }
         set
@@ -62,7 +62,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
             PrepareEdit();
             EditColor((ref ColorValue.ColorBuilder builder) =>
             {
-                builder.method_14(value);
+                builder.SetRgb(value);
             });
         }
     }
@@ -89,7 +89,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
             {
                 PrepareEdit();
                 return workbook
-                    .method_99(colorBinding.GetColor().method_12(workbook.method_31()));
+                    .method_99(colorBinding.GetColor().Resolve(workbook.method_31()));
             }
         }
         // Indexes 64 and 65 map to the system window-text and window colors. The other indexes
@@ -102,15 +102,15 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
                 switch (value)
                 {
                     case 65:
-                        builder.method_14(SpreadsheetGear.SystemColors.Window);
+                        builder.SetRgb(SpreadsheetGear.SystemColors.Window);
                         break;
                     case 64:
-                        builder.method_14(SpreadsheetGear.SystemColors.WindowText);
+                        builder.SetRgb(SpreadsheetGear.SystemColors.WindowText);
                         break;
                     default:
                         if (value >= 0 && value <= 65)
                         {
-                            builder.method_14(workbook.method_117(value));
+                            builder.SetRgb(workbook.method_117(value));
                             break;
                         }
 
@@ -138,10 +138,10 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
         {
             PrepareEdit();
             var value2 = colorBinding.GetColor();
-            switch (value2.method_5())
+            switch (value2.GetSourceType())
             {
                 case ColorValue.ColorSourceType.Scheme:
-                    return value2.method_6();
+                    return value2.GetSchemeIndex();
                 default:
                     return SpreadsheetGear.Themes.ColorSchemeIndex.None;
             }
@@ -151,7 +151,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
             PrepareEdit();
             EditColor((ref ColorValue.ColorBuilder builder) =>
             {
-                builder.method_13(value);
+                builder.SetScheme(value);
             });
         }
     }
@@ -162,7 +162,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
         {
             {
                 PrepareEdit();
-                return colorBinding.GetColor().method_9();
+                return colorBinding.GetColor().GetTintAndShade();
             }
         }
         // The negated comparison also rejects NaN, because NaN fails the >= -1 test.
@@ -178,7 +178,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
 
             EditColor((ref ColorValue.ColorBuilder builder) =>
             {
-                builder.method_8(value);
+                builder.SetTintAndShade(value);
             });
         }
     }

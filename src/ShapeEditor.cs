@@ -236,7 +236,7 @@ internal abstract class ShapeEditor : EditSession
         if (state.CanModify())
         {
             this.vmethod_8(state);
-            this.SetMode(EditMode.const_1);
+            this.SetMode(EditMode.Edit);
             this.vmethod_19();
             return true;
         }
@@ -248,15 +248,15 @@ internal abstract class ShapeEditor : EditSession
 
     internal override bool Dismiss(EditOptions options)
     {
-        this.SetMode(EditMode.const_0);
+        this.SetMode(EditMode.Ready);
         return true;
     }
 
     internal override Direction ExecuteAction(Axis axis, EditOptions options)
     {
-        // When const_2 is set, exceptions are not displayed, and a failed command reports Down
+        // When Force is set, exceptions are not displayed, and a failed command reports Down
         // rather than Right.
-        bool silent = (options & EditOptions.const_2) != 0;
+        bool silent = (options & EditOptions.Force) != 0;
         Direction result = Direction.Right;
         ShapeCommands.ShapeCommand command = this.GetShapeContext().CreateCommand(axis);
         if (command != null)
@@ -279,7 +279,7 @@ internal abstract class ShapeEditor : EditSession
         // silently, or had no shape.
         if (result != Direction.Right)
         {
-            this.SetMode(EditMode.const_0);
+            this.SetMode(EditMode.Ready);
         }
         return result;
     }
@@ -326,7 +326,7 @@ internal abstract class ShapeEditor : EditSession
             bool wasActive = base.method_15();
             switch (this.enum27_0 = mode)
             {
-            case EditMode.const_0:
+            case EditMode.Ready:
                 this.vmethod_12();
                 break;
             }

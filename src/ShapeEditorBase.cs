@@ -351,14 +351,14 @@ internal abstract class ShapeEditorBase : ICellView
 			{
 				if (this.WorkbookCommands().CanChangeSelection(shapeRange2))
 				{
-					this.WorkbookCommands().RaiseEvent(EventKind.SelectionChanging);
+					this.WorkbookCommands().RaiseEvent(EventKind.WindowInfoChanging);
 					this.ShapeHost().Select(shapeRange2, true);
-					this.WorkbookCommands().RaiseEvent(EventKind.SelectionChanged);
+					this.WorkbookCommands().RaiseEvent(EventKind.WindowInfoChanged);
 					this.WorkbookCommands().RaiseEvent(EventKind.ShapeSelectionChanged);
 				}
 				else
 				{
-					this.WorkbookCommands().RaiseEvent(EventKind.SelectionCanceled);
+					this.WorkbookCommands().RaiseEvent(EventKind.ShapeSelectionCanceled);
 				}
 			}
 			if (flag)

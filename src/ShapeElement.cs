@@ -711,11 +711,11 @@ internal class ShapeElement : TabBarElement
     internal void ApplyRuns(ref CharBuffer buffer, CharBuffer.TextRun[] textRuns)
     {
         int count = textRuns.Length;
-        int textLength = buffer.method_15();
+        int textLength = buffer.Length();
         // Trailing runs that start at or after the end of the text carry no characters and are
         // dropped, but at least one run is always kept. For example, text length 10 with run
         // starts 0, 4, 10 leaves count 2.
-        while (count > 1 && textRuns[count - 1].method_2() >= textLength)
+        while (count > 1 && textRuns[count - 1].Position() >= textLength)
         {
             count--;
         }
@@ -726,11 +726,11 @@ internal class ShapeElement : TabBarElement
             for (int i = 0; i < count; i++)
             {
                 int next = i + 1;
-                int end = (next < count) ? textRuns[next].method_2() : textLength;
+                int end = (next < count) ? textRuns[next].Position() : textLength;
                 int length = end - start;
                 CellStyle style = this.get_Formatting().method_0(i);
-                style.method_30(textRuns[i].method_0());
-                style.method_18(buffer.method_107(start, length));
+                style.method_30(textRuns[i].Font());
+                style.method_18(buffer.ToString(start, length));
                 start = end;
             }
             this.ResetDefaults();
@@ -738,7 +738,7 @@ internal class ShapeElement : TabBarElement
         }
         // With one run, the whole buffer is formatted using that run's format. textRuns must not
         // be empty, or this line throws.
-        this.ApplyRichText(textRuns[0].method_0());
+        this.ApplyRichText(textRuns[0].Font());
         this.set_Content(buffer.ToString());
     }
 }

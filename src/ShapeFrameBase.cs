@@ -138,7 +138,7 @@ internal abstract class ShapeFrameBase : SheetTool
 		{
 			if (this.IsSelectionActive() && !this.IsSheetReadOnly() && !this.IsRangeLocked() && (this.hoverHyperlink == null))
 			{
-				this.GetRangeInfo().BeginEdit(DataType.Boolean, EditMode.Editing, EditOptions.None, null);
+				this.GetRangeInfo().BeginEdit(DataType.Boolean, EditMode.Edit, EditOptions.None, null);
 			}
 			return;
 		}

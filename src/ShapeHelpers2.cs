@@ -113,19 +113,19 @@ internal class ShapeHelpers2 : ColorPalette
 
 	/// <summary>
 	/// The flags for a range are the intersection of each member's flags, so a feature is offered
-	/// only when every selected shape supports it. A null or empty range yields flag_0.
+	/// only when every selected shape supports it. A null or empty range yields None.
 	/// </summary>
 	internal static ShapeFlags2 GetShapeRangeFlags(IShapeRange range)
 	{
-		ShapeFlags2 flags = ShapeFlags2.flag_0;
+		ShapeFlags2 flags = ShapeFlags2.None;
 		if (range != null)
 		{
 			int count = range.Count;
 			for (int i = 0; i < count; i++)
 			{
 				ShapeFlags2 itemFlags = GetShapeFlags(range[i]);
-				// The first item seeds the result. Starting from flag_0 and ANDing would always
-				// give flag_0.
+				// The first item seeds the result. Starting from None and ANDing would always
+				// give None.
 				if (i == 0)
 				{
 					flags = itemFlags;
@@ -140,7 +140,7 @@ internal class ShapeHelpers2 : ColorPalette
 			// for a multi-shape range.
 			if (count > 1)
 			{
-				flags &= ~ShapeFlags2.flag_9;
+				flags &= ~ShapeFlags2.Text;
 				flags &= ~ShapeFlags2.flag_12;
 				flags &= ~ShapeFlags2.flag_21;
 			}
@@ -160,45 +160,45 @@ internal class ShapeHelpers2 : ColorPalette
 		case ShapeType.Callout:
 		case ShapeType.Canvas:
 		default:
-			return ShapeFlags2.flag_0;
+			return ShapeFlags2.None;
 		case ShapeType.FormControl:
 			switch (controlType)
 			{
 			case FormControlType.ButtonControl:
-				return ShapeFlags2.flag_1 | ShapeFlags2.flag_9 | ShapeFlags2.flag_12 | ShapeFlags2.flag_14 | ShapeFlags2.flag_16 | ShapeFlags2.flag_18;
+				return ShapeFlags2.Font | ShapeFlags2.Text | ShapeFlags2.flag_12 | ShapeFlags2.Protection | ShapeFlags2.HasLockText | ShapeFlags2.HasPrintObject;
 			case FormControlType.CheckBox:
-				return ShapeFlags2.flag_2 | ShapeFlags2.flag_3 | ShapeFlags2.flag_5 | ShapeFlags2.flag_9 | ShapeFlags2.flag_10 | ShapeFlags2.flag_14;
+				return ShapeFlags2.CheckedValue | ShapeFlags2.Indeterminate | ShapeFlags2.LinkedCell | ShapeFlags2.Text | ShapeFlags2.Fill | ShapeFlags2.Protection;
 			case FormControlType.OptionButton:
-				return ShapeFlags2.flag_9 | ShapeFlags2.flag_10 | ShapeFlags2.flag_14;
+				return ShapeFlags2.Text | ShapeFlags2.Fill | ShapeFlags2.Protection;
 			case FormControlType.DropDown:
-				return ShapeFlags2.flag_4 | ShapeFlags2.flag_5 | ShapeFlags2.flag_6 | ShapeFlags2.flag_14;
+				return ShapeFlags2.DropDownLines | ShapeFlags2.LinkedCell | ShapeFlags2.ListFillRange | ShapeFlags2.Protection;
 			case FormControlType.GroupBox:
-				return ShapeFlags2.flag_9 | ShapeFlags2.flag_14;
+				return ShapeFlags2.Text | ShapeFlags2.Protection;
 			case FormControlType.Label:
-				return ShapeFlags2.flag_9 | ShapeFlags2.flag_14 | ShapeFlags2.flag_18;
+				return ShapeFlags2.Text | ShapeFlags2.Protection | ShapeFlags2.HasPrintObject;
 			case FormControlType.ListBox:
-				return ShapeFlags2.flag_5 | ShapeFlags2.flag_6 | ShapeFlags2.flag_14;
+				return ShapeFlags2.LinkedCell | ShapeFlags2.ListFillRange | ShapeFlags2.Protection;
 			case FormControlType.ScrollBar:
-				return ShapeFlags2.flag_5 | ShapeFlags2.flag_7 | ShapeFlags2.flag_8 | ShapeFlags2.flag_14;
+				return ShapeFlags2.LinkedCell | ShapeFlags2.ScrollValues | ShapeFlags2.ScrollLargeChange | ShapeFlags2.Protection;
 			case FormControlType.Spinner:
-				return ShapeFlags2.flag_5 | ShapeFlags2.flag_7 | ShapeFlags2.flag_14 | ShapeFlags2.flag_18;
+				return ShapeFlags2.LinkedCell | ShapeFlags2.ScrollValues | ShapeFlags2.Protection | ShapeFlags2.HasPrintObject;
 			default:
-				return ShapeFlags2.flag_0;
+				return ShapeFlags2.None;
 			}
-		// Every supported kind includes flag_14, so it is shared by every shape that has any
+		// Every supported kind includes Protection, so it is shared by every shape that has any
 		// flags.
 		case ShapeType.AutoShape:
-			return ShapeFlags2.flag_10 | ShapeFlags2.flag_11 | ShapeFlags2.flag_13 | ShapeFlags2.flag_14 | ShapeFlags2.flag_18 | ShapeFlags2.flag_19 | ShapeFlags2.flag_20;
+			return ShapeFlags2.Fill | ShapeFlags2.Shadow | ShapeFlags2.Line | ShapeFlags2.Protection | ShapeFlags2.HasPrintObject | ShapeFlags2.CanMoveAndSize | ShapeFlags2.AutoShape;
 		case ShapeType.Chart:
-			return ShapeFlags2.flag_14 | ShapeFlags2.flag_18 | ShapeFlags2.flag_19;
+			return ShapeFlags2.Protection | ShapeFlags2.HasPrintObject | ShapeFlags2.CanMoveAndSize;
 		case ShapeType.Line:
-			return ShapeFlags2.flag_11 | ShapeFlags2.flag_13 | ShapeFlags2.flag_14 | ShapeFlags2.flag_18 | ShapeFlags2.flag_19;
+			return ShapeFlags2.Shadow | ShapeFlags2.Line | ShapeFlags2.Protection | ShapeFlags2.HasPrintObject | ShapeFlags2.CanMoveAndSize;
 		case ShapeType.Comment:
-			return ShapeFlags2.flag_1 | ShapeFlags2.flag_10 | ShapeFlags2.flag_12 | ShapeFlags2.flag_13 | ShapeFlags2.flag_14 | ShapeFlags2.flag_15 | ShapeFlags2.flag_16 | ShapeFlags2.flag_18 | ShapeFlags2.flag_21;
+			return ShapeFlags2.Font | ShapeFlags2.Fill | ShapeFlags2.flag_12 | ShapeFlags2.Line | ShapeFlags2.Protection | ShapeFlags2.Alignment | ShapeFlags2.HasLockText | ShapeFlags2.HasPrintObject | ShapeFlags2.flag_21;
 		case ShapeType.Picture:
-			return ShapeFlags2.flag_10 | ShapeFlags2.flag_11 | ShapeFlags2.flag_13 | ShapeFlags2.flag_14 | ShapeFlags2.flag_17 | ShapeFlags2.flag_18 | ShapeFlags2.flag_19;
+			return ShapeFlags2.Fill | ShapeFlags2.Shadow | ShapeFlags2.Line | ShapeFlags2.Protection | ShapeFlags2.flag_17 | ShapeFlags2.HasPrintObject | ShapeFlags2.CanMoveAndSize;
 		case ShapeType.TextBox:
-			return ShapeFlags2.flag_1 | ShapeFlags2.flag_10 | ShapeFlags2.flag_12 | ShapeFlags2.flag_13 | ShapeFlags2.flag_14 | ShapeFlags2.flag_15 | ShapeFlags2.flag_16 | ShapeFlags2.flag_18 | ShapeFlags2.flag_19 | ShapeFlags2.flag_21;
+			return ShapeFlags2.Font | ShapeFlags2.Fill | ShapeFlags2.flag_12 | ShapeFlags2.Line | ShapeFlags2.Protection | ShapeFlags2.Alignment | ShapeFlags2.HasLockText | ShapeFlags2.HasPrintObject | ShapeFlags2.CanMoveAndSize | ShapeFlags2.flag_21;
 		}
 	}
 
@@ -731,7 +731,7 @@ internal class ShapeHelpers2 : ColorPalette
 
 	internal static bool CanMove(IShape shape)
 	{
-		return (GetShapeFlags(shape) & ShapeFlags2.flag_11) != 0;
+		return (GetShapeFlags(shape) & ShapeFlags2.Shadow) != 0;
 	}
 
 	/// <summary>

@@ -31,7 +31,8 @@ internal class ShapeStyle
 		internal StyleReference(ShapeStyle.StyleReference source)
 		{
 			this.index = source.index;
-			this.color = new ColorValue(source.color);
+			// Colours are immutable, so the copy shares the colour (or its absence).
+			this.color = source.color;
 		}
 
 		internal void SetIndexAndColor(int index, ColorValue color)
@@ -91,7 +92,7 @@ internal class ShapeStyle
 			// An empty element carries no color child, so color stays null, meaning no override.
 			if (!context.reader.method_4().IsEmptyElement)
 			{
-				value = ColorValue.ColorIo.smethod_0(context.reader, colorOption);
+				value = ColorValue.ColorIo.Read(context.reader, colorOption);
 			}
 			this.color = value;
 		}
@@ -111,7 +112,7 @@ internal class ShapeStyle
 			}
 			if (this.color != null)
 			{
-				ColorValue.ColorIo.smethod_1(this.color, writer);
+				ColorValue.ColorIo.Write(this.color, writer);
 			}
 			writer.CloseElement();
 		}
@@ -223,8 +224,8 @@ internal class ShapeStyle
 	internal void SetDefaults()
 	{
 		ColorValue.ColorBuilder builder = new ColorValue.ColorBuilder(ColorSchemeIndex.Accent1);
-		builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_26, 0.5f));
-		this.lineRef.SetIndexAndColor(2, builder.method_0());
+		builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.Shade, 0.5f));
+		this.lineRef.SetIndexAndColor(2, builder.Build());
 		this.fillRef.SetIndexAndColor(1, new ColorValue(ColorSchemeIndex.Accent1));
 		this.effectRef.SetIndexAndColor(0, new ColorValue(ColorSchemeIndex.Accent1));
 		this.fontRef.SetThemeFontAndColor(ThemeFont.Minor, new ColorValue(ColorSchemeIndex.Background1));

@@ -83,7 +83,7 @@ internal abstract class LineFormatting
             /// flag.
             /// </summary>
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool IsApplicable() { return (GetActiveValidator().HasShapeSelection() && ((GetActiveValidator().GetSelectionKind() & ShapeFlags2.flag_13) != 0)); }
+            internal override bool IsApplicable() { return (GetActiveValidator().HasShapeSelection() && ((GetActiveValidator().GetSelectionKind() & ShapeFlags2.Line) != 0)); }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsActive() { return (GetActiveValidator().CanEditShapesCharts()); }
             [System.Runtime.CompilerServices.SpecialName]

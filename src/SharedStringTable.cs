@@ -52,7 +52,7 @@ internal class SharedStringTable
 				{
 					for (int i = 0; i < rPrs.Length; i++)
 					{
-						rPrs[i].method_0().method_21();
+						rPrs[i].Font().method_21();
 					}
 				}
 				this.State.Table.slots[num2].method_5();
@@ -257,7 +257,7 @@ internal class SharedStringTable
 
 	internal int GetOrAddIndex(ref CharBuffer A_0, CharBuffer.TextRun[] A_1)
 	{
-		bool flag = A_0.method_12();
+		bool flag = A_0.IsCompressible();
 		int num = Worksheet2.RefBounds.smethod_0(ref A_0, A_1);
 		int num2 = 0;
 		int num3;
@@ -293,7 +293,7 @@ internal class SharedStringTable
 		int capacity = System.Math.Max(0, System.Math.Min(num, 3));
 		int[] array = new int[capacity];
 		this.Initialize(capacity);
-		CharBuffer buffer = CharBuffer.struct98_0;
+		CharBuffer buffer = CharBuffer.Empty;
 		for (int i = 0; i < num; i++)
 		{
 			int charCount = A_0.ReadUInt16();
@@ -367,7 +367,7 @@ internal class SharedStringTable
 			this.Initialize(capacity);
 			class2.State.Indices = new int[capacity];
 			class2.Count = 0;
-			class2.buffer = CharBuffer.struct98_0;
+			class2.buffer = CharBuffer.Empty;
 			class2.Context = class2.State.Reader.method_62().method_1();
 			class2.State.Reader.method_13(NameScope.string_12, new ReaderCallback(class2.OnElement));
 			// When the array has room left, -1 marks the end of the read indices, and ApplyIndices
@@ -510,12 +510,12 @@ internal class SharedStringTable
 				CharBuffer buffer = A_0.struct98_0;
 				CharBuffer.TextRun[] array3 = this.slots[i].method_34(this, i);
 				A_0.EnsureCapacity((array3 == null) ? 3 : 5);
-				A_0.WriteShort(buffer.method_15());
+				A_0.WriteShort(buffer.Length());
 				// Caps the characters written into the current record so the header, flag byte
 				// and, when runs exist, the 2-byte run count still fit within 8224 bytes, leaving
 				// the rest to the continuation writer.
 				int num6 = System.Math.Min(num5, 8224 - A_0.PendingBytes() - 1 - ((array3 != null) ? 2 : 0));
-				int num7 = buffer.method_11(0, num6) ? 0 : 1;
+				int num7 = buffer.IsCompressible(0, num6) ? 0 : 1;
 				if (array3 != null)
 				{
 					num7 |= 8;
@@ -531,8 +531,8 @@ internal class SharedStringTable
 					for (int j = 0; j < array3.Length; j++)
 					{
 						A_0.EnsureCapacity(4);
-						A_0.WriteShort(array3[j].method_2());
-						A_0.WriteSheetReference(array3[j].method_0());
+						A_0.WriteShort(array3[j].Position());
+						A_0.WriteSheetReference(array3[j].Font());
 					}
 				}
 				num++;

@@ -1046,13 +1046,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         bool paneChanged = currentPaneIndex != newPaneIndex && !this.IsFrozen();
         if (paneChanged)
         {
-            // Every window mutation is bracketed by const_21 and const_20.
-            this.method_37().imethod_68(EventKind.const_21);
+            // Every window mutation is bracketed by WindowInfoChanging and WindowInfoChanged.
+            this.method_37().imethod_68(EventKind.WindowInfoChanging);
             this.ActiveWindowInfo().Panes[newPaneIndex].Activate();
-            this.method_37().imethod_68(EventKind.const_20);
+            this.method_37().imethod_68(EventKind.WindowInfoChanged);
             if (raiseEvents)
             {
-                this.method_37().imethod_68(EventKind.const_16);
+                this.method_37().imethod_68(EventKind.PaneActivated);
             }
             else
             {
@@ -1062,28 +1062,28 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         bool selectionChanged = !currentRange.Equals(newRange) || !currentCell.Equals(newCell) || currentAreaIndex != newAreaIndex;
         if (selectionChanged || paneChanged)
         {
-            // If imethod_66 rejects the new range, const_29 is raised and the window is left
+            // If imethod_66 rejects the new range, RangeSelectionCanceled is raised and the window is left
             // unchanged.
             if (raiseEvents && selectionChanged && !this.method_37().imethod_66(newRange))
             {
-                this.method_37().imethod_68(EventKind.const_29);
+                this.method_37().imethod_68(EventKind.RangeSelectionCanceled);
                 return;
             }
-            this.method_37().imethod_68(EventKind.const_21);
+            this.method_37().imethod_68(EventKind.WindowInfoChanging);
             ((Worksheet2.ColumnOutline)this.ActiveWindowInfo()).SetSelectionInternal(newRange, newCell, newAreaIndex, false);
-            this.method_37().imethod_68(EventKind.const_20);
+            this.method_37().imethod_68(EventKind.WindowInfoChanged);
             if (raiseEvents && selectionChanged)
             {
-                this.method_37().imethod_68(EventKind.const_28);
+                this.method_37().imethod_68(EventKind.RangeSelectionChanged);
                 return;
             }
         }
         else if (raiseEvents && this.HasShapeSelection())
         {
-            this.method_37().imethod_68(EventKind.const_21);
+            this.method_37().imethod_68(EventKind.WindowInfoChanging);
             this.ActiveWindowInfo().SetSelection(null, true);
-            this.method_37().imethod_68(EventKind.const_20);
-            this.method_37().imethod_68(EventKind.const_31);
+            this.method_37().imethod_68(EventKind.WindowInfoChanged);
+            this.method_37().imethod_68(EventKind.ShapeSelectionChanged);
         }
     }
 

@@ -214,7 +214,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
             // is active.
             if (!this.IsLocked() && !this.IsObjectSelected() && !this.IsEditing())
             {
-              this.GetStatusBar().method_29(DataType.Text, EditMode.const_1, EditOptions.const_3, null);
+              this.GetStatusBar().method_29(DataType.Text, EditMode.Edit, EditOptions.const_3, null);
               return true;
             }
             break;
@@ -824,7 +824,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
       if (!this.IsObjectSelected() && !this.IsEditing())
       {
-        this.GetStatusBar().method_29(DataType.Text, EditMode.const_2, EditOptions.const_3, "");
+        this.GetStatusBar().method_29(DataType.Text, EditMode.Enter, EditOptions.const_3, "");
       }
       else
       {
@@ -858,7 +858,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         {
           // With an object selected, Enter goes to the status bar instead of moving. The axis
           // depends on whether editing is active.
-          this.GetStatusBar().method_41(this.IsEditing() ? Axis.Y : Axis.Z, EditOptions.const_0);
+          this.GetStatusBar().method_41(this.IsEditing() ? Axis.Y : Axis.Z, EditOptions.None);
           return true;
         }
       }

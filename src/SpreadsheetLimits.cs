@@ -1,7 +1,6 @@
 using System;
 using SpreadsheetGear;
 
-using ArgumentKind = FormulaNodes.ArgumentKind;
 
 internal class SpreadsheetLimits
 {
@@ -320,9 +319,9 @@ internal class SpreadsheetLimits
 
 	internal static bool IsValidCalculation(SpreadsheetGear.Calculation A_0)
 	{
-		if (A_0 >= SpreadsheetGear.Calculation.Automatic)
+		if (A_0 >= SpreadsheetGear.Calculation.SemiAutomatic)
 		{
-			return A_0 <= SpreadsheetGear.Calculation.Manual;
+			return A_0 <= SpreadsheetGear.Calculation.Automatic;
 		}
 		return false;
 	}
@@ -384,21 +383,21 @@ internal class SpreadsheetLimits
 		return false;
 	}
 
-	internal static bool IsValidCellType(ArgumentKind A_0)
+	internal static bool IsValidCellType(FormulaNodes.ArgumentKind A_0)
 	{
 		switch (A_0)
 		{
-		case ArgumentKind.Empty2:
-		case ArgumentKind.Number2:
-		case ArgumentKind.Name2:
-		case ArgumentKind.Boolean:
-		case ArgumentKind.ErrorValue:
-		case ArgumentKind.SheetCell:
-		case ArgumentKind.SheetArea:
-		case ArgumentKind.Array2:
-		case ArgumentKind.ArrayArea:
-		case ArgumentKind.CellRef:
-		case ArgumentKind.CellRangeRef:
+		case FormulaNodes.ArgumentKind.Empty2:
+		case FormulaNodes.ArgumentKind.Number2:
+		case FormulaNodes.ArgumentKind.Name2:
+		case FormulaNodes.ArgumentKind.Boolean:
+		case FormulaNodes.ArgumentKind.ErrorValue:
+		case FormulaNodes.ArgumentKind.SheetCell:
+		case FormulaNodes.ArgumentKind.SheetArea:
+		case FormulaNodes.ArgumentKind.Array2:
+		case FormulaNodes.ArgumentKind.ArrayArea:
+		case FormulaNodes.ArgumentKind.CellRef:
+		case FormulaNodes.ArgumentKind.CellRangeRef:
 			return true;
 		default:
 			return false;

@@ -90,7 +90,7 @@ internal abstract class SeriesRenderer2
 				RenderContext renderer = context.GetRenderer();
 				IntRectangle bounds = this.GetChart().GetSecondaryBounds();
 				ShapeElement element = new ShapeElement();
-				element.SetFont("Calibri", 10f, FontStyle2.None2, SystemColors.WindowText);
+				element.SetFont("Calibri", 10f, FontStyle2.Regular, SystemColors.WindowText);
 				element.set_Content(message);
 				element.SetBounds(bounds);
 				element.PrepareForVisit(renderer);

@@ -72,7 +72,7 @@ internal class Rc4Cipher : IBufferWriter
 
     internal Rc4Cipher(byte[] keyBytes)
     {
-        ((IBufferWriter)this).imethod_0(keyBytes);
+        ((IBufferWriter)this).SetKey(keyBytes);
     }
 
     internal Rc4Cipher(Rc4Cipher other)
@@ -83,12 +83,12 @@ internal class Rc4Cipher : IBufferWriter
         this.key = (byte[])other.key.Clone();
     }
 
-    IBufferWriter IBufferWriter.imethod_6()
+    IBufferWriter IBufferWriter.Clone()
     {
         return new Rc4Cipher(this);
     }
 
-    void IBufferWriter.imethod_0(byte[] keyBytes)
+    void IBufferWriter.SetKey(byte[] keyBytes)
     {
         this.key = keyBytes;
         Rc4Cipher cipher = this;
@@ -109,7 +109,7 @@ internal class Rc4Cipher : IBufferWriter
         }
     }
 
-    void IBufferWriter.imethod_1(int count)
+    void IBufferWriter.Skip(int count)
     {
         int x = this.x;
         int y = this.y;
@@ -126,7 +126,7 @@ internal class Rc4Cipher : IBufferWriter
         this.y = y;
     }
 
-    void IBufferWriter.imethod_2(byte[] data, int start, int end)
+    void IBufferWriter.Encrypt(byte[] data, int start, int end)
     {
         int x = this.x;
         int y = this.y;
@@ -145,18 +145,18 @@ internal class Rc4Cipher : IBufferWriter
         this.y = y;
     }
 
-    void IBufferWriter.imethod_3(byte[] data, int start, int end)
+    void IBufferWriter.Decrypt(byte[] data, int start, int end)
     {
-        ((IBufferWriter)this).imethod_2(data, start, end);
+        ((IBufferWriter)this).Encrypt(data, start, end);
     }
 
     void IBufferWriter.imethod_4(int value)
     {
     }
 
-    void IBufferWriter.imethod_5()
+    void IBufferWriter.Reset()
     {
-        ((IBufferWriter)this).imethod_0(this.key);
+        ((IBufferWriter)this).SetKey(this.key);
     }
 }
 

@@ -27,7 +27,7 @@ internal class TextBody : IFileStream {
       xlbiff8Record_0.WriteShort((ushort) A_0.flags);
       xlbiff8Record_0.WriteShort((ushort) A_0.orientationKind);
       xlbiff8Record_0.WritePadding(6); // reserved
-      int num = A_0.content.method_15();
+      int num = A_0.content.Length();
       xlbiff8Record_0.WriteShort(num);
       // Runs must exist before the run count is taken; with any text this leaves at least one run,
       // so runs[num2 - 1] below is never taken on an empty array.
@@ -38,7 +38,7 @@ internal class TextBody : IFileStream {
         num2 = A_0.runs.Length;
         // If the last run starts before the end of the text, an extra terminator entry holding the
         // text length is appended, so the count grows by one.
-        if (A_0.runs[num2 - 1].method_2() < A_0.content.method_15()) {
+        if (A_0.runs[num2 - 1].Position() < A_0.content.Length()) {
           num3 = 1;
         }
       }
@@ -56,14 +56,14 @@ internal class TextBody : IFileStream {
         xlbiff8Record_0.FinishRecord();
         xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Continue);
         for(int num4 = 0; num4 < num2; num4++) {
-          xlbiff8Record_0.WriteShort(A_0.runs[num4].method_2());
-          xlbiff8Record_0.WriteSheetReference(A_0.runs[num4].method_0());
+          xlbiff8Record_0.WriteShort(A_0.runs[num4].Position());
+          xlbiff8Record_0.WriteSheetReference(A_0.runs[num4].Font());
           xlbiff8Record_0.WritePadding(4); // reserved
         }
         if (num3 != 0) {
           // The terminator entry has the text length as its start and 6 reserved bytes in place of
           // a format reference.
-          xlbiff8Record_0.WriteShort(A_0.content.method_15());
+          xlbiff8Record_0.WriteShort(A_0.content.Length());
           xlbiff8Record_0.WritePadding(6); // reserved
         }
         xlbiff8Record_0.FinishRecord();
@@ -161,7 +161,7 @@ internal class TextBody : IFileStream {
               owner.FlushPendingFormat(paragraphState);
               owner.AddRun(paragraphState, paragraphState.method_17());
             }
-            owner.content.method_35("\n");
+            owner.content.Append("\n");
           }
           else if(!owner.UseLegacyLayout) {
             owner.HorizontalAlignment = HAlign.Left;
@@ -354,7 +354,7 @@ internal class TextBody : IFileStream {
           reader.method_15(new ReaderCallback(HandleRunProperties));
           // A line break becomes a newline inside the buffer; any rPr on it is applied before the
           // newline is appended, so the newline carries that format.
-          owner.content.method_35("\n");
+          owner.content.Append("\n");
           return;
         }
       }
@@ -401,7 +401,7 @@ internal class TextBody : IFileStream {
           value = reader.method_87();
         else
           value = reader.method_55();
-        owner.content.method_35(value);
+        owner.content.Append(value);
         return;
       }
       owner.FlushPendingFormat(paragraphState);
@@ -554,8 +554,8 @@ internal class TextBody : IFileStream {
         return;
       }
       // An empty solidFill element yields a default color value instead of being parsed.
-      ColorValue color = (reader.method_4().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.smethod_0(reader, true));
-      runFormat.method_39(color.method_11(owner.Worksheet2.class720_0.method_31()));
+      ColorValue color = (reader.method_4().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.Read(reader, true));
+      runFormat.method_39(color.ToStyle(owner.Worksheet2.class720_0.method_31()));
       runFormat.method_94(true);
     }
   }
@@ -576,14 +576,14 @@ internal class TextBody : IFileStream {
   /// through CopyFrom.
   /// </summary>
   internal TextBody(ITextBodyHost A_0) {
-    content = CharBuffer.struct98_0;
+    content = CharBuffer.Empty;
     host = A_0;
   }
 
   internal TextBody(ITextBodyHost A_0, string A_1, ParagraphFlags A_2) {
     flags = A_2;
     host = A_0;
-    content = CharBuffer.struct98_0;
+    content = CharBuffer.Empty;
     // A fresh body carries an empty chunk record so WriteState always has one to write.
     chunkRecord = new ChunkStream.ChunkRecord(0, ChunkStream.ChunkKind.KindF00D, TextAndByteHelpers.EmptyBytes, 0);
 
@@ -604,7 +604,7 @@ internal class TextBody : IFileStream {
 
   internal CellFormat FirstRun {
     // Throws when runs is null or empty; callers check HasRuns first.
-    get { return runs[0].method_0(); }
+    get { return runs[0].Font(); }
   }
 
   internal bool HasRuns {
@@ -616,7 +616,7 @@ internal class TextBody : IFileStream {
   }
 
   internal bool HasText {
-    get { return !content.method_13(); }
+    get { return !content.IsEmpty(); }
   }
 
   internal HAlign HorizontalAlignment {
@@ -719,7 +719,7 @@ internal class TextBody : IFileStream {
   internal void FinishRuns() {
     if(runs != null) {
       for(int i = 0; i < runs.Length; i++)
-        runs[i].method_0().method_17();
+        runs[i].Font().method_17();
     }
   }
 
@@ -731,7 +731,7 @@ internal class TextBody : IFileStream {
   internal void ApplyRunFormatting(CellFormat A_0, CellFormat A_1) {
     if(runs != null) {
       for(int i = 0; i < runs.Length; i++) {
-        CellFormat format = runs[i].method_0();
+        CellFormat format = runs[i].Font();
         CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
         CellFormat updated = formats.method_13(format);
         if(A_0 != null)
@@ -743,7 +743,7 @@ internal class TextBody : IFileStream {
         updated = formats.method_15(updated);
         updated.method_17();
         format.method_21();
-        runs[i].method_1(updated);
+        runs[i].SetFont(updated);
       }
     }
   }
@@ -755,7 +755,7 @@ internal class TextBody : IFileStream {
   internal void TrimRuns(bool A_0) {
     if(runs != null) {
       for(int i = A_0 ? 1 : 0; i < runs.Length; i++)
-        runs[i].method_0().method_21();
+        runs[i].Font().method_21();
       if(A_0 && HasRuns) {
         CellFormat first = FirstRun;
         runs = new CharBuffer.TextRun[1];
@@ -767,7 +767,7 @@ internal class TextBody : IFileStream {
   }
 
   internal void ResetText() {
-    content = CharBuffer.struct98_0;
+    content = CharBuffer.Empty;
     TrimRuns(true);
   }
 
@@ -784,7 +784,7 @@ internal class TextBody : IFileStream {
     A_0 = content;
     // In the legacy layout, empty text falls back to the host's text without changing the stored
     // content.
-    if(A_0.method_13() && UseLegacyLayout) {
+    if(A_0.IsEmpty() && UseLegacyLayout) {
       string text = host.GetFallbackText();
       if(!string.IsNullOrEmpty(text))
         A_0 = new CharBuffer(text);
@@ -811,7 +811,7 @@ internal class TextBody : IFileStream {
       runs = host.Worksheet.class720_0.method_54().method_22(A_0.runs, A_0.Worksheet2.class720_0, true);
 
     chunkRecord = A_0.chunkRecord;
-    content.method_55(A_0.content);
+    content.Assign(ref A_0.content);
   }
 
   internal virtual TextBody Clone(ITextBodyHost A_0) {
@@ -823,7 +823,7 @@ internal class TextBody : IFileStream {
   internal void DetachRuns() {
     if(runs != null) {
       for(int i = 0; i < runs.Length; i++)
-        runs[i].method_0().method_21();
+        runs[i].Font().method_21();
     }
   }
 
@@ -835,7 +835,7 @@ internal class TextBody : IFileStream {
       int num = runs.Length;
       if(num == A_0.runs.Length) {
         for(int i = 0; i < num; i++) {
-          if(!runs[i].method_4(ref A_0.runs[i]))
+          if(!runs[i].Equals(ref A_0.runs[i]))
             return false;
         }
         return true;
@@ -870,10 +870,10 @@ internal class TextBody : IFileStream {
     int num2 = 0;
     for(;;) {
       int num3;
-      if((num3 = content.method_77(c2, num)) == -1)
+      if((num3 = content.IndexOf(c2, num)) == -1)
         break;
       int num4 = num3;
-      bool flag = num4 > 0 && content.method_0(num4 - 1) == c;
+      bool flag = num4 > 0 && content.CharAt(num4 - 1) == c;
       bool flag2;
       if(flag2 = flag)
         num4--;
@@ -883,7 +883,7 @@ internal class TextBody : IFileStream {
       num = num4 + (flag2 ? 2 : 1);
     }
     // The text after the last newline, possibly empty, is always written as a final paragraph.
-    WriteParagraph(A_0, num, content.method_15(), ref num2);
+    WriteParagraph(A_0, num, content.Length(), ref num2);
     A_0.method_59();
   }
 
@@ -1027,7 +1027,7 @@ internal class TextBody : IFileStream {
       int num = A_2 - A_1;
       int num2 = runs.Length;
       for(int i = A_3; i < num2; i++) {
-        int num3 = runs[i].method_2();
+        int num3 = runs[i].Position();
         // Runs that start before the paragraph are skipped, except the last one, which is moved to
         // the paragraph start so it still formats it.
         if(num3 < A_1) {
@@ -1043,16 +1043,16 @@ internal class TextBody : IFileStream {
           // A run that would start at or past the paragraph end becomes the end-of-paragraph
           // properties instead of a text run.
           if(num == 0 || num3 >= A_2)
-            WriteRunProperties(A_0, "endParaRPr", runs[i].method_0(), defaultFormat, flag);
+            WriteRunProperties(A_0, "endParaRPr", runs[i].Font(), defaultFormat, flag);
           break;
         }
         A_0.method_47("a", "r");
-        CellFormat runFormat = runs[i].method_0();
+        CellFormat runFormat = runs[i].Font();
         WriteRunProperties(A_0, "rPr", runFormat, defaultFormat, flag);
         int num4 = i + 1;
         int num5;
         if(num4 < num2) {
-          num5 = runs[num4].method_2();
+          num5 = runs[num4].Position();
           // The run's text is cut at the paragraph end even if the next run starts later.
           num5 = Math.Min(num5, A_2);
           A_3 = num4;
@@ -1197,7 +1197,7 @@ internal class TextBody : IFileStream {
       A_0.method_20("baseline", num);
     if(ColorValue2.smethod_1(A_3.method_38(), A_2.method_38())) {
       A_0.method_47("a", "solidFill");
-      ColorValue.ColorIo.smethod_1(A_2.method_38().method_19(Worksheet2.method_107(), true), A_0);
+      ColorValue.ColorIo.Write(A_2.method_38().method_19(Worksheet2.method_107(), true), A_0);
       A_0.method_59();
     }
     if(A_3.method_34() != A_2.method_34()) {
@@ -1254,8 +1254,8 @@ internal class TextBody : IFileStream {
       int num = runs.Length;
       A_0.WriteShort(num);
       for(int i = 0; i < num; i++) {
-        A_0.WriteShort(runs[i].method_2());
-        A_0.WriteSheetReference(runs[i].method_0());
+        A_0.WriteShort(runs[i].Position());
+        A_0.WriteSheetReference(runs[i].Font());
       }
       A_0.FinishRecord();
     }
@@ -1343,7 +1343,7 @@ internal class TextBody : IFileStream {
 
   private void EnsureRuns(bool A_0) {
     // Empty text gets a default run only when A_0 asks for one; otherwise runs stays null.
-    if(A_0 || content.method_15() != 0) {
+    if(A_0 || content.Length() != 0) {
       if(runs == null) {
         runs = new CharBuffer.TextRun[1];
         Workbook2 workbook = host.Worksheet.class720_0;
@@ -1369,7 +1369,7 @@ internal class TextBody : IFileStream {
     // A run is added only when the format differs from the last one, so repeated identical formats
     // do not split runs; the run starts at the current text end.
     if(A_1 != A_0.method_19()) {
-      runs = CharBuffer.TextRun.Struct100.smethod_2(runs, content.method_15(), A_1);
+      runs = CharBuffer.TextRun.DependentHasher.Append(runs, content.Length(), A_1);
       A_0.method_20(A_1);
     }
   }
@@ -1410,8 +1410,8 @@ internal class TextBody : IFileStream {
 
   void IFileStream.imethod_3(ref CharBuffer A_0, CharBuffer.TextRun[] A_1) {
     // The incoming text replaces the current text only when method_72 reports a difference.
-    if(!content.method_72(ref A_0))
-      content.method_53(ref A_0);
+    if(!content.Equals(ref A_0))
+      content.Assign(ref A_0);
     runs = A_1;
     // Run formats from the caller are taken as given; a default run is added only if none exist
     // and text is present.

@@ -155,13 +155,13 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
             // A negative shade s darkens by scaling to 1 + s; for example -0.25 gives a factor of
             // 0.75.
             if (shade < 0f) {
-              builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_18, 1f + shade));
+              builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.LumMod, 1f + shade));
             }
             else if (shade > 0f) {
-              builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_18, 1f - shade));
-              builder.method_10(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.const_19, shade));
+              builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.LumMod, 1f - shade));
+              builder.AddTransform(new ColorValue.ColorTransform(ColorValue.ColorTransform.ColorTransformKind.LumOff, shade));
             }
-            item.SetColor(builder.method_0());
+            item.SetColor(builder.Build());
           }
         }
       }
@@ -172,13 +172,13 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
     /// and scale plus offset gives the offset (lighter). Any other shape gives 0.
     /// </summary>
     private static double GetLuminanceOffset(ColorValue color) {
-      if (color.method_16() == 1) {
-        if (color.method_17(0) == ColorValue.ColorTransform.ColorTransformKind.const_18) {
-          return color.method_18(0) - 1.0;
+      if (color.TransformCount() == 1) {
+        if (color.TransformKind(0) == ColorValue.ColorTransform.ColorTransformKind.LumMod) {
+          return color.TransformValue(0) - 1.0;
         }
       }
-      else if (color.method_16() == 2 && color.method_17(0) == ColorValue.ColorTransform.ColorTransformKind.const_18 && color.method_17(1) == ColorValue.ColorTransform.ColorTransformKind.const_19) {
-        return color.method_18(1);
+      else if (color.TransformCount() == 2 && color.TransformKind(0) == ColorValue.ColorTransform.ColorTransformKind.LumMod && color.TransformKind(1) == ColorValue.ColorTransform.ColorTransformKind.LumOff) {
+        return color.TransformValue(1);
       }
       return 0.0;
     }
@@ -272,7 +272,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
     }
 
     internal s::Color GetSelectedColor() {
-      return SpreadsheetGear.Drawing.Color.GetDrawingColor(GetAutomaticItem().GetColor().method_12((GetThemeSource()).method_31()));
+      return SpreadsheetGear.Drawing.Color.GetDrawingColor(GetAutomaticItem().GetColor().Resolve((GetThemeSource()).method_31()));
     }
 
     /// <summary>
@@ -424,7 +424,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
       }
       ColorValue color = item.GetColor();
       if (item.GetIndex() < 60) {
-        string name = SplitWords(GetNearestKnownColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(context.method_22(color.method_6()).RGB)).ToString());
+        string name = SplitWords(GetNearestKnownColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(context.method_22(color.GetSchemeIndex()).RGB)).ToString());
         name = name + ", " + ControlHelper.ThemeColorNames[item.GetIndex() % 10];
         if (item.GetIndex() >= 10) {
           double offset = GetLuminanceOffset(color);
@@ -439,7 +439,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
         }
         return name;
       }
-      return SplitWords(GetNearestKnownColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(color.method_12(context))).ToString());
+      return SplitWords(GetNearestKnownColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(color.Resolve(context))).ToString());
     }
 
     /// <summary>
@@ -449,16 +449,16 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
     /// </summary>
     internal static bool TryGetShadeAmount(ColorValue color, out float amount) {
       amount = 0f;
-      if (color.method_5() != ColorValue.ColorSourceType.Scheme) {
+      if (color.GetSourceType() != ColorValue.ColorSourceType.Scheme) {
         return false;
       }
-      if (color.method_15()) {
-        switch (color.method_16()) {
+      if (color.HasTransforms()) {
+        switch (color.TransformCount()) {
           case 2:
-            if (color.method_17(0) == ColorValue.ColorTransform.ColorTransformKind.const_18 && color.method_17(1) == ColorValue.ColorTransform.ColorTransformKind.const_19) {
-              float scale = color.method_18(0);
+            if (color.TransformKind(0) == ColorValue.ColorTransform.ColorTransformKind.LumMod && color.TransformKind(1) == ColorValue.ColorTransform.ColorTransformKind.LumOff) {
+              float scale = color.TransformValue(0);
               if (!(scale < 0f) && scale <= 1f) {
-                float offset = color.method_18(1);
+                float offset = color.TransformValue(1);
                 // A lighter shade is recognised only if the scale and offset sum to 1, compared at
                 // 5-decimal precision to tolerate float error.
                 if ((int)((1f - scale) * 100000f + 0.5) != (int)(offset * 100000f + 0.5)) {
@@ -470,10 +470,10 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
             }
             return false;
           case 1:
-            if (color.method_17(0) != ColorValue.ColorTransform.ColorTransformKind.const_18) {
+            if (color.TransformKind(0) != ColorValue.ColorTransform.ColorTransformKind.LumMod) {
               return false;
             }
-            float factor = color.method_18(0);
+            float factor = color.TransformValue(0);
             if (!(factor < 0f) && factor <= 1f) {
               // Rounded to 5 decimals; for example a factor of 0.75 gives -0.25.
               amount = (int)((factor - 1f) * 100000f + 0.5) / 100000f;

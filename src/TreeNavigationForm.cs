@@ -3,6 +3,8 @@ using SpreadsheetGear.Commands;
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using Color = System.Drawing.Color;
+using SystemColors = System.Drawing.SystemColors;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 

@@ -16,7 +16,7 @@ internal abstract class UIElement
 
 	#region InheritorGet
 
-	internal abstract ElementKind GetKind();
+	internal abstract ElementKind GetElementKind();
 
 	#endregion
 
@@ -136,7 +136,7 @@ internal abstract class UIElement
 
 	internal virtual ElementKind ResolveKind()
 	{
-		return GetKind();
+		return GetElementKind();
 	}
 
 	/// <summary>
@@ -614,7 +614,7 @@ internal abstract class UIElement
 
 		#region InheritorGet
 
-		internal override ElementKind GetKind()
+		internal override ElementKind GetElementKind()
 		{
 			return ElementKind.SurfaceKind;
 		}
@@ -638,7 +638,7 @@ internal abstract class UIElement
 
 		internal abstract class ChartElementBase : ElementBase
 		{
-			internal override ElementKind GetKind()
+			internal override ElementKind GetElementKind()
 			{
 				return ElementKind.DetailSurfaceKind;
 			}

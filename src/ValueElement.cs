@@ -21,7 +21,7 @@ internal class ValueElement : BoundedElement
 		return endIndex;
 	}
 
-	internal override ElementKind GetKind()
+	internal override ElementKind GetElementKind()
 	{
 		return ElementKind.Value;
 	}

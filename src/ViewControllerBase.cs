@@ -311,7 +311,7 @@ internal abstract class ViewControllerBase
     {
         switch (e.method_0())
         {
-            case EventKind.const_32:
+            case EventKind.ShapeSelectionCanceled:
                 // Selection events count only when they come from this controller's own host
                 // window.
                 if (GetHost() == e.method_39())
@@ -331,21 +331,21 @@ internal abstract class ViewControllerBase
                     InvalidateSelection(false);
                 }
                 return;
-            case EventKind.const_29:
+            case EventKind.RangeSelectionCanceled:
                 if (GetHost() == e.method_39())
                 {
                     InvalidateSelection(true);
                 }
                 return;
-            case EventKind.const_0:
+            case EventKind.Calculate:
                 // Only flags the full refresh; it runs at the next RefreshAll.
                 refreshAllPending = true;
                 return;
-            case EventKind.const_1:
+            case EventKind.ChartChanged:
                 switch (e.method_6())
                 {
-                    case CellEventKind.const_1:
-                    case CellEventKind.const_3:
+                    case CellEventKind.ChartColors:
+                    case CellEventKind.ChartLines:
                         InvalidateChart(e.method_4(), BorderFlag.flag_1 | BorderFlag.flag_2 | BorderFlag.flag_8);
                         return;
                     case CellEventKind.const_4:
@@ -367,23 +367,23 @@ internal abstract class ViewControllerBase
                     case CellEventKind.const_13:
                         InvalidateChart(e.method_4(), BorderFlag.flag_13);
                         return;
-                    case CellEventKind.const_0:
-                    case CellEventKind.const_5:
-                    case CellEventKind.const_6:
+                    case CellEventKind.Format:
+                    case CellEventKind.Marker:
+                    case CellEventKind.ErrorBars:
                     case CellEventKind.const_14:
-                    case CellEventKind.const_15:
+                    case CellEventKind.Trendline:
                         InvalidateChart(e.method_4(), BorderFlag.flag_8);
                         return;
-                    case CellEventKind.const_2:
-                    case CellEventKind.const_16:
+                    case CellEventKind.ChartGroup:
+                    case CellEventKind.SeriesData:
                         InvalidateChart(e.method_4(), BorderFlag.flag_8 | BorderFlag.flag_10);
                         return;
-                    case CellEventKind.const_17:
+                    case CellEventKind.Series:
                         InvalidateChart(e.method_4(), BorderFlag.flag_6 | BorderFlag.flag_8 | BorderFlag.flag_10);
                         return;
                 }
                 return;
-            case EventKind.const_3:
+            case EventKind.RangeChanged:
                 switch (e.method_12())
                 {
                     case CalcRequest.const_1:
@@ -416,14 +416,14 @@ internal abstract class ViewControllerBase
             case EventKind.const_4:
                 RefreshAll(Targets.Cells);
                 return;
-            case EventKind.const_5:
+            case EventKind.RowsChanged:
                 {
                     // Row changes are merged into one pending span rather than redrawn per event.
                     CellRange rows = e.method_8();
                     AddPendingRows(e.method_22(), rows.Top(), rows.Bottom());
                     return;
                 }
-            case EventKind.const_6:
+            case EventKind.ShapesChanged:
                 switch (e.method_16())
                 {
                     case ObjectChangeKind.const_2:
@@ -464,7 +464,7 @@ internal abstract class ViewControllerBase
                         return;
                 }
                 return;
-            case EventKind.const_7:
+            case EventKind.SheetChanged:
                 switch (e.method_20())
                 {
                     case SheetChangeKind.const_6:
@@ -478,28 +478,28 @@ internal abstract class ViewControllerBase
                         return;
                 }
                 return;
-            case EventKind.const_8:
+            case EventKind.CellsChanged:
                 {
                     CellRange range = e.method_8();
                     InvalidateCells(e.method_22(), range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true, true, true);
                     return;
                 }
-            case EventKind.const_10:
+            case EventKind.WorkbookChanged:
                 switch (e.method_29())
                 {
-                    case EditOperation.const_4:
+                    case EditOperation.DefinedNames:
                         InvalidateWorkbookLayout(e.method_27());
                         return;
-                    case EditOperation.const_2:
-                    case EditOperation.const_5:
+                    case EditOperation.Options:
+                    case EditOperation.Palette:
                         InvalidateWorkbook(e.method_27());
                         return;
-                    case EditOperation.const_6:
+                    case EditOperation.DrawingObjects:
                         InvalidateWorkbookParts(e.method_27(), true, false, false, false);
                         return;
                 }
                 return;
-            case EventKind.const_14:
+            case EventKind.WorkbookWindowChanged:
                 {
                     WorkbookEventKind workbookEvent = e.method_33();
                     if (workbookEvent == WorkbookEventKind.const_1 || workbookEvent == WorkbookEventKind.const_2)
@@ -508,7 +508,7 @@ internal abstract class ViewControllerBase
                     }
                     return;
                 }
-            case EventKind.const_15:
+            case EventKind.WorksheetWindowChanged:
                 switch (e.method_25())
                 {
                     case ActivateKind.const_7:

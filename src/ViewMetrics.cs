@@ -258,8 +258,8 @@ internal abstract class ViewMetrics
         /// </summary>
         internal void TransformPoint(double angle, ref double x, ref double y)
         {
-            projection.method_1(angle);
-            projection.method_3(ref x, ref y);
+            projection.SetAngle(angle);
+            projection.TransformPoint(ref x, ref y);
         }
 
         internal void RotateBounds(double angle, ref DoublePoint size) => size.ApplyTransform(ref projection, angle);

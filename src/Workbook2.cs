@@ -92,7 +92,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					case DisplayDrawingObjects.Placeholders:
 					case DisplayDrawingObjects.Hide:
 						displayDrawingObjects = value;
-						NotifyWorkbookChanged(EditOperation.const_6);
+						NotifyWorkbookChanged(EditOperation.DrawingObjects);
 						return;
 					default:
 						throw new ArgumentOutOfRangeException();
@@ -117,7 +117,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			CalcEngine engine = GetCalcEngine();
 			engine.MarkNeedsRecalc();
 			engine.RecalculateChildren();
-			NotifyWorkbookChanged(EditOperation.const_3);
+			NotifyWorkbookChanged(EditOperation.FullName);
 		}
 	}
 
@@ -154,7 +154,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					GetSheetByIndex(i).SetShowFlagA(value);
 				}
 				method_11();
-				NotifyWorkbookChanged(EditOperation.const_2);
+				NotifyWorkbookChanged(EditOperation.Options);
 			}
 		}
 	}
@@ -162,11 +162,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void SetLinkState(RecordSource key)
 	{
 		EnsureNotClosed();
-		if (RecordSource.smethod_1(encryptionKey, key) || linkStatePending)
+		if (RecordSource.NotEquals(encryptionKey, key) || linkStatePending)
 		{
 			encryptionKey = key;
 			linkStatePending = false;
-			NotifyWorkbookChanged(EditOperation.const_1);
+			NotifyWorkbookChanged(EditOperation.Protection);
 		}
 	}
 
@@ -190,7 +190,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			structureProtected = protectStructure;
 			windowsProtected = protectWindows;
 			passwordHash = (ushort)hash;
-			NotifyWorkbookChanged(EditOperation.const_1);
+			NotifyWorkbookChanged(EditOperation.Protection);
 		}
 	}
 
@@ -221,7 +221,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			windowsProtected = false;
 			structureProtected = false;
 			passwordHash = 0;
-			NotifyWorkbookChanged(EditOperation.const_1);
+			NotifyWorkbookChanged(EditOperation.Protection);
 		}
 	}
 
@@ -238,7 +238,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (structureProtected != value)
 			{
 				structureProtected = value;
-				NotifyWorkbookChanged(EditOperation.const_1);
+				NotifyWorkbookChanged(EditOperation.Protection);
 			}
 		}
 	}
@@ -264,7 +264,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (windowsProtected != value)
 			{
 				windowsProtected = value;
-				NotifyWorkbookChanged(EditOperation.const_1);
+				NotifyWorkbookChanged(EditOperation.Protection);
 			}
 		}
 	}
@@ -281,7 +281,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (readOnlyRecommended != value)
 			{
 				readOnlyRecommended = value;
-				NotifyWorkbookChanged(EditOperation.const_2);
+				NotifyWorkbookChanged(EditOperation.Options);
 			}
 		}
 	}
@@ -298,7 +298,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (saveLinkValues != value)
 			{
 				saveLinkValues = value;
-				NotifyWorkbookChanged(EditOperation.const_2);
+				NotifyWorkbookChanged(EditOperation.Options);
 			}
 		}
 	}
@@ -315,7 +315,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (updateLinks != value)
 			{
 				updateLinks = value;
-				NotifyWorkbookChanged(EditOperation.const_2);
+				NotifyWorkbookChanged(EditOperation.Options);
 			}
 		}
 	}
@@ -429,8 +429,8 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	public double DateTimeToNumber(DateTime dateTime)
 	{
 		bool date1904 = Date1904;
-		double num = DateHelper.smethod_9(dateTime.Ticks, date1904);
-		if (!DateHelper.smethod_7(num, date1904))
+		double num = DateHelper.SerialFromTicks(dateTime.Ticks, date1904);
+		if (!DateHelper.IsValidSerial(num, date1904))
 		{
 			throw new ArgumentOutOfRangeException("DateTime cannot be represented as a date-time serial number.");
 		}
@@ -440,11 +440,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	public DateTime NumberToDateTime(double number)
 	{
 		bool date1904 = Date1904;
-		if (!DateHelper.smethod_7(number, date1904))
+		if (!DateHelper.IsValidSerial(number, date1904))
 		{
 			throw new ArgumentOutOfRangeException("Invalid date-time serial number.");
 		}
-		return new DateTime(DateHelper.smethod_8(number, date1904));
+		return new DateTime(DateHelper.TicksFromSerial(number, date1904));
 	}
 
 	public System.Data.DataSet GetDataSet(GetDataFlags flags)
@@ -473,7 +473,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		try
 		{
 			Worksheet2 worksheet = this.GetActiveWorksheetState();
-			node = this.GetCalcEngine().EvaluateInternal(ref cursor, worksheet, 0, 0, CalcMode2.const_1, this.owningSet.GetReferenceStyle(), worksheet, CalcEngine.CellLocation.ParseMode.Suspended, false, false, false, false);
+			node = this.GetCalcEngine().EvaluateInternal(ref cursor, worksheet, 0, 0, CalcMode2.Normal, this.owningSet.GetReferenceStyle(), worksheet, CalcEngine.CellLocation.ParseMode.Suspended, false, false, false, false);
 			if (node != null)
 			{
 				node.AddRef();
@@ -507,7 +507,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		RecordSource previousKey = this.encryptionKey;
 		bool previousPending = this.linkStatePending;
-		this.encryptionKey = RecordSource.smethod_0(ref password);
+		this.encryptionKey = RecordSource.FromPassword(ref password);
 		this.linkStatePending = false;
 		try
 		{
@@ -563,7 +563,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		EnsureNotClosed();
 		RecordSource previousKey = this.encryptionKey;
 		bool previousPending = this.linkStatePending;
-		this.encryptionKey = RecordSource.smethod_0(ref password);
+		this.encryptionKey = RecordSource.FromPassword(ref password);
 		this.linkStatePending = false;
 		try
 		{
@@ -684,7 +684,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		location = new PathSplitter();
 		this.hasPath = hasPath;
-		workbookCodeName = CharBuffer.struct98_0;
+		workbookCodeName = CharBuffer.Empty;
 		namesHelperA = new FormulaNodes.ArrayFormulaBlock.ItemSetKappaRecord(this);
 		namesHelperB = new FormulaNodes.ArrayFormulaBlock.ItemSetKappaRecord(this);
 		location.Path(path);
@@ -875,8 +875,8 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		CharBuffer sheetName = owningSet.struct98_2;
 		while (true)
 		{
-			sheetName.method_56("Sheet");
-			sheetName.method_28(num);
+			sheetName.SetText("Sheet");
+			sheetName.AppendInt(num);
 			if (GetSheetByName(sheetName) == null)
 				break;
 			num++;
@@ -1158,7 +1158,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal static bool CursorMatchesBuffer(FormulaCursor cursor, CharBuffer path, bool exact)
 	{
 		int cursorIndex = cursor.Remaining();
-		int pathIndex = path.method_15();
+		int pathIndex = path.Length();
 		CalculationSettings settings = cursor.GetSymbols();
 		while (cursorIndex != 0)
 		{
@@ -1168,13 +1168,13 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					return CalculationSettings.smethod_3(cursor.PeekAt(cursorIndex - 1));
 				return false;
 			}
-			if (settings.method_49(cursor.PeekAt(--cursorIndex)) != settings.method_49(path.method_0(--pathIndex)))
+			if (settings.method_49(cursor.PeekAt(--cursorIndex)) != settings.method_49(path.CharAt(--pathIndex)))
 				return false;
 		}
 		if (pathIndex == 0)
-			return path.method_15() != 0;
+			return path.Length() != 0;
 		if (!exact)
-			return CalculationSettings.smethod_3(path.method_0(pathIndex - 1));
+			return CalculationSettings.smethod_3(path.CharAt(pathIndex - 1));
 		return false;
 	}
 
@@ -1211,7 +1211,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_13(this, EditOperation.const_7);
+		notifier.imethod_13(this, EditOperation.BeforeSave);
 	}
 
 	internal void SaveStateCommit()
@@ -1305,8 +1305,8 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal static int ComputePasswordHash(string password)
 	{
-		using (RecordSource key = RecordSource.smethod_0(ref password))
-			return RecordSource.smethod_1(key, null) ? Class1677.smethod_0(key, false) : 0;
+		using (RecordSource key = RecordSource.FromPassword(ref password))
+			return RecordSource.NotEquals(key, null) ? Class1677.smethod_0(key, false) : 0;
 	}
 
 	internal void InvalidateWorksheetCache()
@@ -1443,7 +1443,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			for (int index = 0; index < sheetCount; ++index)
 				sheetArray[index].MarkDirty(markSheets);
 		}
-		NotifyWorkbookChanged(EditOperation.const_2);
+		NotifyWorkbookChanged(EditOperation.Options);
 	}
 
 	internal void NotifyWindowChanged(IWorkbookWindowInfo info, WorkbookEventKind kind)
@@ -1553,7 +1553,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		RecordSource previousKey = this.encryptionKey;
 		bool previousPending = this.linkStatePending;
-		this.encryptionKey = RecordSource.smethod_0(ref password);
+		this.encryptionKey = RecordSource.FromPassword(ref password);
 		this.linkStatePending = false;
 		try
 		{
@@ -1620,15 +1620,15 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					switch (format)
 					{
 						case FileFormat.Excel8:
-							CompoundFileReader compoundFile = CompoundFileReader.smethod_0(stream);
-							CompoundStorage workbookStream = compoundFile.method_3("Workbook", 0);
+							CompoundFileReader compoundFile = CompoundFileReader.Create(stream);
+							CompoundStorage workbookStream = compoundFile.CreateStream("Workbook", 0);
 							BiffRecordWriter biffWriter = new BiffRecordWriter();
 							biffWriter.Initialize(owningSet, this, workbookStream, false);
 							WriteBiff(biffWriter);
 							workbookStream.Close();
 							if (vbaProject != null)
-								vbaProject.method_0(compoundFile.method_2(VbaProjectStream));
-							compoundFile.method_1();
+								vbaProject.method_0(compoundFile.CreateStorage(VbaProjectStream));
+							compoundFile.Close();
 							break;
 						case FileFormat.CSV:
 						case FileFormat.UnicodeText:
@@ -1642,9 +1642,9 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 						case FileFormat.OpenXMLWorkbook:
 						case FileFormat.OpenXMLWorkbookMacroEnabled:
 							RecordSource key = encryptionKey;
-							if (RecordSource.smethod_2(key, null) && structureProtected && passwordHash != 0)
-								key = Positions.class1680_0;
-							if (RecordSource.smethod_1(key, null))
+							if (RecordSource.AreEqual(key, null) && structureProtected && passwordHash != 0)
+								key = Positions.DefaultKey;
+							if (RecordSource.NotEquals(key, null))
 							{
 								NameScope.EncryptedPackageWriter packageWriter = new NameScope.EncryptedPackageWriter(stream, key);
 								WorkbookContext.QueueBackgroundWork(packageWriter);
@@ -2317,7 +2317,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			writer.WriteBoolAttribute("saveExternalLinkValues", false);
 		if (updateLinks != UpdateLinks.UserSetting)
 			writer.WriteStringAttribute("updateLinks", updateLinks == UpdateLinks.Always ? "always" : "never");
-		if (!workbookCodeName.method_13() && writer.PackageContext().IsMacroEnabled())
+		if (!workbookCodeName.IsEmpty() && writer.PackageContext().IsMacroEnabled())
 			writer.WriteBufferAttribute("codeName", ref workbookCodeName);
 		if (defaultThemeVersion != 0)
 			writer.WriteIntAttribute("defaultThemeVersion", defaultThemeVersion);
@@ -2850,21 +2850,21 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		SaveStateCommit();
 		writer.WriteBof(SheetKind.Dialog);
-		if (RecordSource.smethod_1(encryptionKey, null))
+		if (RecordSource.NotEquals(encryptionKey, null))
 			writer.BeginContinuationFrom(encryptionKey);
 		else if (structureProtected && GetPasswordHash() != 0)
-			writer.BeginContinuationFrom(Positions.class1680_0);
+			writer.BeginContinuationFrom(Positions.DefaultKey);
 		writer.WriteRecordHeader(RecordType2.const_176);
 		writer.WriteCellRange(ref WorkbookContext.struct98_0);
 		while (writer.PendingBytes() < 112)
 			writer.WriteByte(32);
 		writer.FinishRecord();
-		if (readOnlyRecommended || writeReservation != 0 || writeReservedBy.method_15() != 0)
+		if (readOnlyRecommended || writeReservation != 0 || writeReservedBy.Length() != 0)
 		{
 			writer.WriteRecordHeader(RecordType2.const_48);
 			writer.WriteBool16(readOnlyRecommended);
 			writer.WriteShort((int) writeReservation);
-			if (writeReservedBy.method_15() != 0)
+			if (writeReservedBy.Length() != 0)
 				writer.WriteCellRange(ref writeReservedBy);
 			else
 				writer.WriteShort(0);
@@ -2888,7 +2888,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				writer.FinishRecord();
 			}
 		}
-		if (this.workbookCodeName.method_15() != 0)
+		if (this.workbookCodeName.Length() != 0)
 		{
 			writer.WriteRecordHeader(RecordType2.const_185);
 			writer.WriteCellRange(ref workbookCodeName);

@@ -697,7 +697,7 @@ internal partial class Workbook2
 				Workbook2.WorkbookColors.ValidateIndex(index);
 				SpreadsheetLimits.ValidateColor(value);
 				this.parentWorkbook.SetPaletteColor(index + 8, value);
-				this.parentWorkbook.NotifyWorkbookChanged(EditOperation.const_5);
+				this.parentWorkbook.NotifyWorkbookChanged(EditOperation.Palette);
 			}
 		}
 
@@ -783,7 +783,7 @@ internal partial class Workbook2
 			this.parentWorkbook.ThrowIfStructureProtected();
 			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
 			this.parentWorkbook.AddSheetAt(this.parentWorkbook.GetSheetCount());
-			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.const_0);
+			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 		}
 
 		public bool Contains(ISheet sheet)
@@ -884,7 +884,7 @@ internal partial class Workbook2
 			this.parentWorkbook.ThrowIfStructureProtected();
 			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
 			Worksheet2 sheet = this.parentWorkbook.AddSheetAt(this.parentWorkbook.GetSheetCount());
-			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.const_0);
+			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 			return sheet;
 		}
 
@@ -894,7 +894,7 @@ internal partial class Workbook2
 			this.parentWorkbook.ThrowIfStructureProtected();
 			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
 			Worksheet2 newSheet = this.parentWorkbook.AddSheetAt(sheet.Index + 1);
-			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.const_0);
+			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 			return newSheet;
 		}
 
@@ -904,7 +904,7 @@ internal partial class Workbook2
 			this.parentWorkbook.ThrowIfStructureProtected();
 			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
 			Worksheet2 newSheet = this.parentWorkbook.AddSheetAt(sheet.Index);
-			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.const_0);
+			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 			return newSheet;
 		}
 

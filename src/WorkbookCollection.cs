@@ -111,7 +111,7 @@ internal partial class WorkbookContext
             {
                 // The password is visible to the loader only for the duration of this open. It is
                 // cleared even when opening fails.
-                workbookSet.openPassword = RecordSource.smethod_0(ref password);
+                workbookSet.openPassword = RecordSource.FromPassword(ref password);
                 return Open(filename);
             }
             finally
@@ -159,8 +159,8 @@ internal partial class WorkbookContext
                 // a consistent form.
                 if (filename.Length > 2 && ( char.IsLower (filename [0]) && filename [1] == ':'))
                 {
-                    workbookSet.addressBuffer.method_48(workbookSet.GetLocale().method_49(filename [0]));
-                    workbookSet.addressBuffer.method_36(filename, 1, filename.Length - 1);
+                    workbookSet.addressBuffer.SetChar(workbookSet.GetLocale().method_49(filename [0]));
+                    workbookSet.addressBuffer.Append(filename, 1, filename.Length - 1);
                     filename = workbookSet.addressBuffer.ToString();
                 }
                 return OpenWorkbook(filename, true, fileStream);
@@ -178,7 +178,7 @@ internal partial class WorkbookContext
             CheckAlive();
             try
             {
-                workbookSet.openPassword = RecordSource.smethod_0(ref password);
+                workbookSet.openPassword = RecordSource.FromPassword(ref password);
                 return OpenFromMemory(buffer);
             }
             finally
@@ -198,7 +198,7 @@ internal partial class WorkbookContext
             CheckAlive();
             try
             {
-                workbookSet.openPassword = RecordSource.smethod_0(ref password);
+                workbookSet.openPassword = RecordSource.FromPassword(ref password);
                 return OpenFromStream(stream);
             }
             finally
@@ -228,8 +228,8 @@ internal partial class WorkbookContext
             int n = 1;
             while (true)
             {
-                workbookSet.addressBuffer.method_56("Book");
-                workbookSet.addressBuffer.method_28(n);
+                workbookSet.addressBuffer.SetText("Book");
+                workbookSet.addressBuffer.AppendInt(n);
                 name = workbookSet.addressBuffer.ToString();
                 if (workbookSet.FindWorkbookByName(name) != null)
                     ++n;
@@ -256,12 +256,12 @@ internal partial class WorkbookContext
                 stream.Read(buffer, offset: 0, count: buffer.Length);
                 stream.Seek(0L, SeekOrigin.Begin);
 
-                if (CompoundFileReader.smethod_2 (buffer))
+                if (CompoundFileReader.IsCompoundFile(buffer))
                 {
-                    CompoundFileReader compoundFile = CompoundFileReader.smethod_3(stream);
+                    CompoundFileReader compoundFile = CompoundFileReader.Open(stream);
                     try
                     {
-                        CompoundStorage workbookDir   = compoundFile.method_5("Workbook", 0);
+                        CompoundStorage workbookDir   = compoundFile.OpenStream("Workbook", 0);
                         if (workbookDir != null)
                         {
                             Workbook2 workbook = new Workbook2(workbookSet, name, useName, compoundFile, workbookDir);
@@ -271,7 +271,7 @@ internal partial class WorkbookContext
                         }
                         else
                         {
-                            CompoundStorage encryptionInfo = compoundFile.method_5("EncryptionInfo", 0);
+                            CompoundStorage encryptionInfo = compoundFile.OpenStream("EncryptionInfo", 0);
                             if (encryptionInfo != null)
                             {
                                 var opc = AddFromPackage(NameScope.OpenEncryptedPackage(compoundFile, encryptionInfo, workbookSet), name, useName);
@@ -286,18 +286,18 @@ internal partial class WorkbookContext
 
                             // A compound file with a Book stream but no Workbook stream is
                             // rejected.
-                            if (compoundFile.method_5("Book", 0) != null)
+                            if (compoundFile.OpenStream("Book", 0) != null)
                             {
                                 throw new InvalidOperationException("Unable to open Excel 95 workbooks.\r\n\r\nOpen the workbook in Excel and save as an Excel 97 or later workbook.");
                             }
-                            CompoundFileReader.smethod_5();
+                            CompoundFileReader.ThrowInvalidFile();
                         }
                     }
                     finally
                     {
                         // The compound file is closed on every path, so the workbook must finish
                         // reading from it in its constructor.
-                        compoundFile.method_1();
+                        compoundFile.Close();
                     }
                 }
                 else if (NameScope.HasZipSignature(buffer))

@@ -248,13 +248,13 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     internal void FindListEntry(ref CharBuffer text, out List<string> entries, out int index)
     {
         List<List<string>> lists = BuildCustomLists();
-        int originalLength = text.method_15();
-        while (text.method_15() > 1)
+        int originalLength = text.Length();
+        while (text.Length() > 1)
         {
-            char last = text.method_0(text.method_15() - 1);
+            char last = text.CharAt(text.Length() - 1);
             if (last != '.' && !char.IsWhiteSpace(last))
                 break;
-            text.method_16(text.method_15() - 1);
+            text.SetLength(text.Length() - 1);
         }
         try
         {
@@ -276,7 +276,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         }
         finally
         {
-            text.method_16(originalLength);
+            text.SetLength(originalLength);
         }
     }
 
@@ -791,7 +791,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         EnsureLock();
         // addressBuffer is shared by every address helper. Each call resets it, so a string must
         // be taken before the next call.
-        addressBuffer.method_16(0);
+        addressBuffer.SetLength(0);
         SpreadsheetLimits.ValidateRowColumn(row, col);
         AppendReference(new CellPosition(row, col), 0, 0, false, false, false, false, SpreadsheetGear.ReferenceStyle.A1, ref addressBuffer);
         return addressBuffer.ToString();
@@ -800,7 +800,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     string SpreadsheetGear.IWorkbookSet.GetAddress(int firstRow, int firstColumn, int lastRow, int lastColumn, int baseRow, int baseColumn, bool firstRowAbsolute, bool firstColumnAbsolute, bool lastRowAbsolute, bool lastColumnAbsolute, bool forceRange, SpreadsheetGear.ReferenceStyle referenceStyle)
     {
         EnsureLock();
-        addressBuffer.method_16(0);
+        addressBuffer.SetLength(0);
         SpreadsheetLimits.ValidateRowColumnRange(firstRow, firstColumn, lastRow, lastColumn);
         SpreadsheetLimits.ValidateRowColumn(baseRow, baseColumn);
         AppendRange(firstRow, firstColumn, lastRow, lastColumn, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, lastRowAbsolute, lastColumnAbsolute, forceRange, false, referenceStyle, ref addressBuffer);
@@ -813,7 +813,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     /// </summary>
     internal CharBuffer GetAddressBuffer(int firstRow, int firstColumn, int lastRow, int lastColumn)
     {
-        addressBuffer.method_16(0);
+        addressBuffer.SetLength(0);
         // plainCells is true, so a full row or column is still written with both corners.
         AppendRange(firstRow, firstColumn, lastRow, lastColumn, 0, 0, false, false, false, false, false, true, SpreadsheetGear.ReferenceStyle.A1, ref addressBuffer);
         return addressBuffer;
@@ -821,7 +821,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal string GetSheetAddress(Worksheet2 sheet, bool includeWorkbook)
     {
-        addressBuffer.method_16(0);
+        addressBuffer.SetLength(0);
         AppendSheetName(sheet, includeWorkbook, ref addressBuffer);
         return addressBuffer.ToString();
     }
@@ -832,23 +832,23 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         int bookLength = 0;
         // Quoting covers everything appended from this point, including the bracketed workbook
         // name.
-        int start = buffer.method_15();
+        int start = buffer.Length();
         if (includeWorkbook)
         {
-            buffer.method_18('[');
-            bookStart = buffer.method_15();
-            buffer.method_35(sheet.parentWorkbook.Name);
-            bookLength = buffer.method_15() - bookStart;
-            buffer.method_18(']');
+            buffer.Append('[');
+            bookStart = buffer.Length();
+            buffer.Append(sheet.parentWorkbook.Name);
+            bookLength = buffer.Length() - bookStart;
+            buffer.Append(']');
         }
-        int sheetStart = buffer.method_15();
-        buffer.method_35(sheet.Name);
-        int sheetLength = buffer.method_15() - sheetStart;
+        int sheetStart = buffer.Length();
+        buffer.Append(sheet.Name);
+        int sheetLength = buffer.Length() - sheetStart;
         // When either span check reports true, the whole written span is wrapped in single quotes.
         if (FormulaNodes.IsValidNameSpan(GetLocale(), ref buffer, bookStart, bookLength, true) || FormulaNodes.IsValidNameSpan(GetLocale(), ref buffer, sheetStart, sheetLength, false))
-            buffer.method_98(start, buffer.method_15() - start, '\'');
+            buffer.Quote(start, buffer.Length() - start, '\'');
         // The locale's sheet separator goes after any closing quote.
-        buffer.method_18(GetLocale().char_4);
+        buffer.Append(GetLocale().char_4);
     }
 
     public void GetLock()
@@ -1041,7 +1041,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         nameBuffer = new CharBuffer(29);
         sheetsInNewWorkbook = 1;
         bufferMark = default(CharBuffer.BufferMark);
-        bufferMark.method_4(25);
+        bufferMark.EnsureCapacity(25);
         addressBuffer = new CharBuffer(127);
         renderState = default(NumberFormat2.RenderState);
         renderState.Reset();
@@ -1270,7 +1270,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         // Such a position is written as the locale's #REF! error text instead of an address.
         if (position.Highlighted())
         {
-            buffer.method_35(GetLocale().method_51(SpreadsheetGear.ValueError.Ref));
+            buffer.Append(GetLocale().method_51(SpreadsheetGear.ValueError.Ref));
             return;
         }
         AppendCellRange(position.Row(), position.Column(), baseRow, baseColumn, rowAbsolute, columnAbsolute, omitRow, omitColumn, referenceStyle, ref buffer);
@@ -1283,15 +1283,15 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             if (!omitColumn)
             {
                 if (columnAbsolute)
-                    buffer.method_18(GetLocale().char_0);
+                    buffer.Append(GetLocale().char_0);
                 AppendColumnLetters(column, ref buffer);
             }
             if (!omitRow)
             {
                 if (rowAbsolute)
-                    buffer.method_18(GetLocale().char_0);
+                    buffer.Append(GetLocale().char_0);
                 // Rows are stored zero-based. Row 0 is written as 1.
-                buffer.method_28(row + 1);
+                buffer.AppendInt(row + 1);
             }
         }
         else
@@ -1301,30 +1301,30 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 // In R1C1, an absolute index is written one-based. A relative offset is written in
                 // brackets, for example row 5 from base 3 gives [2]. With no offset, only the
                 // marker is written.
-                buffer.method_18(GetLocale().char_3);
+                buffer.Append(GetLocale().char_3);
                 if (rowAbsolute)
                 {
-                    buffer.method_28(row + 1);
+                    buffer.AppendInt(row + 1);
                 }
                 else if (row != baseRow)
                 {
-                    buffer.method_18('[');
-                    buffer.method_28(row - baseRow);
-                    buffer.method_18(']');
+                    buffer.Append('[');
+                    buffer.AppendInt(row - baseRow);
+                    buffer.Append(']');
                 }
             }
             if (!omitColumn)
             {
-                buffer.method_18(GetLocale().char_1);
+                buffer.Append(GetLocale().char_1);
                 if (columnAbsolute)
                 {
-                    buffer.method_28(column + 1);
+                    buffer.AppendInt(column + 1);
                 }
                 else if (column != baseColumn)
                 {
-                    buffer.method_18('[');
-                    buffer.method_28(column - baseColumn);
-                    buffer.method_18(']');
+                    buffer.Append('[');
+                    buffer.AppendInt(column - baseColumn);
+                    buffer.Append(']');
                 }
             }
         }
@@ -1343,7 +1343,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))
             || range.IsDirty() && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? range.RowCount() : range.ColumnCount()) > 1))
         {
-            buffer.method_18(GetLocale().char_2);
+            buffer.Append(GetLocale().char_2);
             AppendReference(range.struct95_1, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }
@@ -1362,14 +1362,14 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))
             || (firstRow != lastRow || firstColumn != lastColumn) && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? lastRow - firstRow : lastColumn - firstColumn) != 0))
         {
-            buffer.method_18(GetLocale().char_2);
+            buffer.Append(GetLocale().char_2);
             AppendCellRange(lastRow, lastColumn, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }
 
     internal string GetColumnLetters(int column)
     {
-        addressBuffer.method_16(0);
+        addressBuffer.SetLength(0);
         AppendColumnLetters(column, ref addressBuffer);
         return addressBuffer.ToString();
     }
@@ -1386,21 +1386,21 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             // For 16383 this gives (16383-26)/676 = 24, which is X. The remainder is 159, which
             // gives F (6) then D (3).
             int first = (column - 26) / 676;
-            buffer.method_18((char)(first + 'A' - 1));
+            buffer.Append((char)(first + 'A' - 1));
             column -= first * 676;
             hasThirdLetter = true;
         }
         if (column >= 26)
         {
             int second = column / 26;
-            buffer.method_18((char)(second + 'A' - 1));
+            buffer.Append((char)(second + 'A' - 1));
             column -= second * 26;
         }
         else if (hasThirdLetter)
         {
-            buffer.method_18('A');
+            buffer.Append('A');
         }
-        buffer.method_18((char)(column + 'A'));
+        buffer.Append((char)(column + 'A'));
     }
 
     internal ViewMetrics GetFormulaCache(ViewMetrics metrics, Workbook2 workbook, bool printing, int zoom)

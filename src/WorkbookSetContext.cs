@@ -138,7 +138,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_2(CalculationState A_0)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_0);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.Calculate);
 		eventArgs.method_3(A_0);
 		PostEvent(eventArgs);
 	}
@@ -151,7 +151,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_5(IRange A_0, CalcRequest A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_3);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.RangeChanged);
 		eventArgs.method_11(A_0);
 		eventArgs.method_13(A_1);
 		PostEvent(eventArgs);
@@ -159,7 +159,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_6(IWorksheetShapes A_0, ObjectChangeKind A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_6);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.ShapesChanged);
 		eventArgs.method_15(A_0);
 		eventArgs.method_17(A_1);
 		PostEvent(eventArgs);
@@ -167,7 +167,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_3(IChart A_0, CellEventKind A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_1);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.ChartChanged);
 		eventArgs.method_5(A_0);
 		eventArgs.method_7(A_1);
 		PostEvent(eventArgs);
@@ -191,7 +191,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_8(IWorksheet A_0, int A_1, int A_2)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_5);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.RowsChanged);
 		eventArgs.method_19(A_0);
 		eventArgs.method_9(new CellRange(A_1, 0, A_2, 0));
 		PostEvent(eventArgs);
@@ -199,7 +199,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_9(ISheet A_0, SheetChangeKind A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_7);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.SheetChanged);
 		eventArgs.method_19(A_0);
 		eventArgs.method_21(A_1);
 		PostEvent(eventArgs);
@@ -266,7 +266,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 		else
 		{
-			HostEventArgs eventArgs = CreateEventArgs(EventKind.const_8);
+			HostEventArgs eventArgs = CreateEventArgs(EventKind.CellsChanged);
 			eventArgs.method_19(pendingWorksheet);
 			eventArgs.method_9(pendingRange);
 			pendingWorksheet = null;
@@ -283,7 +283,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_13(IWorkbook A_0, EditOperation A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_10);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookChanged);
 		eventArgs.method_28(A_0);
 		eventArgs.method_30(A_1);
 		PostEvent(eventArgs);
@@ -313,7 +313,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_18(WorkbookSetChangeKind A_0)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_13);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookSetChanged);
 		eventArgs.method_36(GetWorkbookSet());
 		eventArgs.method_38(A_0);
 		PostEvent(eventArgs);
@@ -321,7 +321,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_19(IWorkbookWindowInfo A_0, WorkbookEventKind A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_14);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookWindowChanged);
 		eventArgs.method_32(A_0);
 		eventArgs.method_34(A_1);
 		PostEvent(eventArgs);
@@ -329,7 +329,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	void IWorkbookNotifier.imethod_20(IWorksheetWindowInfo A_0, ActivateKind A_1)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_15);
+		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorksheetWindowChanged);
 		eventArgs.method_24(A_0);
 		eventArgs.method_26(A_1);
 		PostEvent(eventArgs);
@@ -404,20 +404,20 @@ internal class WorkbookSetContext : IWorkbookNotifier
 					RefreshChartWindow();
 				}
 				break;
-			case EventKind.const_20:
+			case EventKind.WindowInfoChanged:
 				GetWorkbookState().method_5(null);
 				break;
-			case EventKind.const_21:
+			case EventKind.WindowInfoChanging:
 				GetWorkbookState().method_5(A_0.method_39());
 				break;
-			case EventKind.const_7:
+			case EventKind.SheetChanged:
 				if (A_0.method_20() == SheetChangeKind.const_4)
 				{
 					MarkRangesStale();
 				}
 				break;
-			case EventKind.const_10:
-				if (A_0.method_29() == EditOperation.const_0)
+			case EventKind.WorkbookChanged:
+				if (A_0.method_29() == EditOperation.SheetsChanged)
 				{
 					MarkRangesStale();
 				}

@@ -44,9 +44,9 @@ internal partial class Worksheet2
 			// DateTime ticks become a serial day number against the workbook's 1900 or 1904 date
 			// base, then go in as a plain number; a date format is added only when the cell lacks
 			// one.
-			double num = DateHelper.ToSerialDate(((System.DateTime)value).Ticks, this.workbook.Date1904);
+			double num = DateHelper.SerialFromTicks(((System.DateTime)value).Ticks, this.workbook.Date1904);
 			this.SetNumberValue(row, col, num, true);
-			if (DateHelper.IsValidSerialDate(num, this.workbook.Date1904) && this.GetCellAt(row, col).GetNumberFormat().IsDateTime() == false)
+			if (DateHelper.IsValidSerial(num, this.workbook.Date1904) && this.GetCellAt(row, col).GetNumberFormat().IsDateTime() == false)
 			{
 				// Serials below 1 carry only a time of day, so they get built-in format 21. A
 				// whole serial such as 45000.0 gets 14 (date only), and a serial with a fraction

@@ -620,22 +620,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         switch (A_0)
         {
             case ValueError.Null:
-                return ErrorCode.const_0;
+                return ErrorCode.Null;
             case ValueError.Div0:
-                return ErrorCode.const_1;
+                return ErrorCode.Div0;
             case ValueError.Value:
-                return ErrorCode.const_2;
+                return ErrorCode.Value;
             case ValueError.Ref:
-                return ErrorCode.const_3;
+                return ErrorCode.Ref;
             case ValueError.Name:
-                return ErrorCode.const_4;
+                return ErrorCode.Name;
             case ValueError.Num:
-                return ErrorCode.const_5;
+                return ErrorCode.Num;
             case ValueError.NA:
-                return ErrorCode.const_6;
+                return ErrorCode.NA;
             // Unknown error values map to the same code as NA.
             default:
-                return ErrorCode.const_6;
+                return ErrorCode.NA;
         }
     }
 
@@ -723,7 +723,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         enum128_0 &= ~SheetStateFlags.flag_1;
     }
 
-    internal CellRange UsedRange()
+    internal CellRange GetUsedRange()
     {
         return struct96_2;
     }
@@ -784,7 +784,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             int row = 0;
             int column = 0;
             CharBuffer text = A_0.class1348_0.struct98_1;
-            text.method_16(0);
+            text.SetLength(0);
             bool atBeginning = false;
             bool atStart = false;
             int ch;
@@ -795,15 +795,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     // A non-empty field beyond the last row, any field two rows past it, or a
                     // column beyond 16383 aborts with an IOException.
-                    if (row > 1048575 && text.method_15() != 0 || row > 1048576 || column > 16383)
+                    if (row > 1048575 && text.Length() != 0 || row > 1048576 || column > 16383)
                     {
                         throw new IOException("File too big.");
                     }
-                    if (text.method_15() != 0)
+                    if (text.Length() != 0)
                     {
                         // A leading apostrophe goes through method_99 instead of normal entry
                         // parsing.
-                        if (text.method_0(0) == '\'')
+                        if (text.CharAt(0) == '\'')
                         {
                             A_0.method_99(row, column, ref text);
                         }
@@ -813,7 +813,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             A_0.TrySetEntry(row, column, text, ReferenceStyle.A1, atBeginning, atStart, out added, false);
                         }
                     }
-                    text.method_16(0);
+                    text.SetLength(0);
                     atBeginning = false;
                     atStart = false;
                     if (ch == A_2)
@@ -830,7 +830,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                     }
                 }
-                else if (ch == 34 && text.method_13())
+                else if (ch == 34 && text.IsEmpty())
                 {
                     while (true)
                     {
@@ -846,10 +846,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         // Fields are truncated at 32767 characters. NUL characters are dropped,
                         // and so is CR inside quotes. The -1 that ends the input is also appended
                         // before the loop stops.
-                        if (text.method_15() < 32767 && ch != 0 && ch != 13)
+                        if (text.Length() < 32767 && ch != 0 && ch != 13)
                         {
-                            CharBuffer.smethod_15((char)ch, ref atBeginning, ref atStart);
-                            text.method_18((char)ch);
+                            CharBuffer.ScanEntryChar((char)ch, ref atBeginning, ref atStart);
+                            text.Append((char)ch);
                         }
                         if (ch == -1)
                         {
@@ -857,10 +857,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                     }
                 }
-                else if (text.method_15() < 32767 && ch != 0)
+                else if (text.Length() < 32767 && ch != 0)
                 {
-                    CharBuffer.smethod_15((char)ch, ref atBeginning, ref atStart);
-                    text.method_18((char)ch);
+                    CharBuffer.ScanEntryChar((char)ch, ref atBeginning, ref atStart);
+                    text.Append((char)ch);
                 }
             }
             while (ch >= 0);
@@ -952,8 +952,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             A_0.GetCellAt(row, column).method_29().method_18(A_0.method_107(), value, ref A_0.method_108().struct2_0, 10, A_0.method_106().DisplayZeros);
                             CharBuffer text = A_0.class1348_0.struct2_0.method_10();
-                            char[] textChars = text.method_9();
-                            int length = text.method_15();
+                            char[] textChars = text.GetStorage();
+                            int length = text.Length();
                             bool quoted = false;
                             // The text is read from index 1 to length. A field is quoted if it
                             // contains a tab, CR, LF, quote, comma or Arabic comma.

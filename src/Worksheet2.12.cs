@@ -10,7 +10,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// compactness must both match before any byte is read.
         /// </summary>
         internal bool MatchesString(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4) {
-            if (Length != A_2.method_15() || IsCompact != A_3) {
+            if (Length != A_2.Length() || IsCompact != A_3) {
                 return false;
             }
             // Extra runs take part in equality only when the stored side has them. A candidate
@@ -23,21 +23,21 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 if (A_4 == null) {
                     return false;
                 }
-                if (!CharBuffer.TextRun.DependentHasher.smethod_1(A_0.GetExtraRuns(A_1), A_4)) {
+                if (!CharBuffer.TextRun.DependentHasher.AreEqual(A_0.GetExtraRuns(A_1), A_4)) {
                     return false;
                 }
             }
             byte[] array = A_0.GetByteTable();
             if (A_3) {
                 for (int i = 0; i < Length; i++) {
-                    if (array[DataOffset + i] != A_2.method_0(i)) {
+                    if (array[DataOffset + i] != A_2.CharAt(i)) {
                         return false;
                     }
                 }
                 return true;
             }
             for (int j = 0; j < Length; j++) {
-                if ((ushort)(array[DataOffset + j * 2] | (array[DataOffset + j * 2 + 1] << 8)) != A_2.method_0(j)) {
+                if ((ushort)(array[DataOffset + j * 2] | (array[DataOffset + j * 2 + 1] << 8)) != A_2.CharAt(j)) {
                     return false;
                 }
             }
@@ -59,7 +59,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             } else if (!TextAndByteHelpers.RangeBytesEqual(A_0.GetByteTable(), DataOffset, A_3.GetByteTable(), A_2.DataOffset, IsCompact ? Length : (Length * 2))) {
                 return false;
             }
-            if (HasDependents && !CharBuffer.TextRun.DependentHasher.smethod_1(A_0.GetExtraRuns(A_1), A_3.GetExtraRuns(A_4))) {
+            if (HasDependents && !CharBuffer.TextRun.DependentHasher.AreEqual(A_0.GetExtraRuns(A_1), A_3.GetExtraRuns(A_4))) {
                 return false;
             }
             return true;
@@ -84,7 +84,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         internal void Store(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4, int A_5) {
             IsCompact = A_3;
             SheetIndex = A_5;
-            Length = (ushort)A_2.method_15();
+            Length = (ushort)A_2.Length();
             // Empty text reserves no bytes and keeps its previous DataOffset; the copy loops then
             // write nothing.
             if (Length != 0) {
@@ -100,12 +100,12 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             byte[] array = A_0.GetByteTable();
             if (A_3) {
                 for (int i = 0; i < Length; i++) {
-                    array[DataOffset + i] = (byte)A_2.method_0(i);
+                    array[DataOffset + i] = (byte)A_2.CharAt(i);
                 }
             } else {
                 for (int j = 0; j < Length; j++) {
-                    array[DataOffset + j * 2] = (byte)A_2.method_0(j);
-                    array[DataOffset + j * 2 + 1] = (byte)(A_2.method_0(j) >> 8);
+                    array[DataOffset + j * 2] = (byte)A_2.CharAt(j);
+                    array[DataOffset + j * 2 + 1] = (byte)(A_2.CharAt(j) >> 8);
                 }
             }
         }
@@ -480,10 +480,10 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         internal static CalcMode2 ClassifyKind(FormulaNodes.FormulaNode A_0, out bool A_1) {
             if (A_0.IsRange()) {
                 A_1 = !((FormulaNodes.ArrayProvider)A_0).method_64();
-                return CalcMode2.const_2;
+                return CalcMode2.Array;
             }
             A_1 = false;
-            return CalcMode2.const_0;
+            return CalcMode2.Cell;
         }
 
         internal CalcMode2 GetKindOf(WorkbookContext A_0, out bool A_1) {
@@ -717,18 +717,18 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// is cleared, so no closing brace is added.
         /// </summary>
         internal void Format(WorkbookContext A_0, ref CalcEngine.EvalState A_1, int A_2, ref CharBuffer A_3, SpreadsheetGear.ReferenceStyle A_4, bool A_5) {
-            A_3.method_16(0);
+            A_3.SetLength(0);
             if (A_5) {
                 if (GetNode(A_0).IsRange()) {
-                    A_3.method_48('{');
+                    A_3.SetChar('{');
                 } else {
                     A_5 = false;
                 }
             }
-            A_3.method_18('=');
+            A_3.Append('=');
             A_0.calcEngine.EvaluateReferenceStyle(ref A_1, new RunStore.RangeCursor(GetOwnerCell(A_0), A_2), GetNode(A_0), A_4, ref A_3);
             if (A_5) {
-                A_3.method_18('}');
+                A_3.Append('}');
             }
         }
 
@@ -793,7 +793,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     }
                     return (0.0 > A_1) ? 1 : 0;
                 case FilterKind.Thin:
-                    return MathHelper.smethod_21(ref Number, ref A_1);
+                    return MathHelper.CompareRounded(ref Number, ref A_1);
                 case FilterKind.Thick:
                     return 2;
                 case FilterKind.Double:
@@ -819,7 +819,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     }
                     return (0.0 > A_1) ? 1 : 0;
                 case FilterKind.Thin:
-                    return MathHelper.smethod_20(ref Number, ref A_1);
+                    return MathHelper.Compare(ref Number, ref A_1);
                 case FilterKind.Thick:
                     return 2;
                 case FilterKind.Double:
@@ -851,7 +851,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.set_Error(ErrorValue());
                     return 2;
                 case FilterKind.Dotted:
-                    return CharBuffer.struct98_0.method_47(ref A_1);
+                    return CharBuffer.Empty.CompareTo(ref A_1);
                 default:
                     return 0;
             }
@@ -876,7 +876,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.set_Error(ErrorValue());
                     return -1;
                 case FilterKind.Dotted:
-                    return -A_1.ReadValue(ref A_0, CharBuffer.struct98_0);
+                    return -A_1.ReadValue(ref A_0, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -897,7 +897,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.set_Error(ErrorValue());
                     return -A_1.CompareError(ref A_0, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -918,7 +918,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.set_Error(ErrorValue());
                     return -A_1.CompareError(ref A_0, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -941,7 +941,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.set_Error(ErrorValue());
                     return -A_1.CompareError(ref A_0, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -964,7 +964,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.set_Error(ErrorValue());
                     return -A_1.CompareError(ref A_0, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.struct98_0);
+                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
                 default:
                     return 0;
             }

@@ -50,7 +50,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case Worksheet2.FilterKind.Double:
                     return criteria.IsMatch(index, length, ErrorValue());
                 case Worksheet2.FilterKind.Dotted:
-                    return criteria.IsMatch(index, length, CharBuffer.struct98_0);
+                    return criteria.IsMatch(index, length, CharBuffer.Empty);
             }
         }
 
@@ -116,26 +116,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     return;
                 case Worksheet2.FilterKind.NoBorder:
                     // A NoBorder result is written as the digit 0.
-                    buffer.method_48('0');
+                    buffer.SetChar('0');
                     return;
                 case Worksheet2.FilterKind.Thin:
-                    buffer.method_16(0);
+                    buffer.SetLength(0);
                     // The number is written with 15 significant digits, using the workbook
                     // calculator's formatting.
-                    buffer.method_22(Number, 15, state.GetWorkbookCalculator());
+                    buffer.AppendNumber(Number, 15, state.GetWorkbookCalculator());
                     return;
                 case Worksheet2.FilterKind.Medium:
-                    buffer.method_53(ref GetStringTable(state.Book)[get_IntegerValue()]);
+                    buffer.Assign(ref GetStringTable(state.Book)[get_IntegerValue()]);
                     return;
                 case Worksheet2.FilterKind.Thick:
-                    buffer.method_56(state.GetWorkbookCalculator().method_15(LogicalValue()));
+                    buffer.SetText(state.GetWorkbookCalculator().method_15(LogicalValue()));
                     return;
                 case Worksheet2.FilterKind.Double:
-                    buffer.method_16(0);
+                    buffer.SetLength(0);
                     state.set_Error(ErrorValue());
                     return;
                 case Worksheet2.FilterKind.Dotted:
-                    buffer.method_16(0);
+                    buffer.SetLength(0);
                     return;
             }
         }
@@ -388,7 +388,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 return state.GetWorkbookCalculator().method_54(ref criteria, ref GetStringTable(state.Book)[get_IntegerValue()], mode);
             }
-            return Kind() == Worksheet2.FilterKind.Dotted && state.GetWorkbookCalculator().method_54(ref criteria, ref CharBuffer.struct98_0, mode);
+            return Kind() == Worksheet2.FilterKind.Dotted && state.GetWorkbookCalculator().method_54(ref criteria, ref CharBuffer.Empty, mode);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 return GetStringTable(context)[get_IntegerValue()];
             }
-            return CharBuffer.struct98_0;
+            return CharBuffer.Empty;
         }
 
         /// <summary>
@@ -648,7 +648,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case Worksheet2.FilterKind.Medium:
                 case Worksheet2.FilterKind.Dotted:
                     SharedStringTable strings = target.Sheet();
-                    int stringIndex = strings.GetOrAddIndex(Kind() == Worksheet2.FilterKind.Medium ? GetStringTableOf(source.calculator)[get_IntegerValue()] : CharBuffer.struct98_0);
+                    int stringIndex = strings.GetOrAddIndex(Kind() == Worksheet2.FilterKind.Medium ? GetStringTableOf(source.calculator)[get_IntegerValue()] : CharBuffer.Empty);
                     strings.ApplyFormat(stringIndex, target, index);
                     target.SetInt(index, stringIndex, notify);
                     return;
@@ -1045,7 +1045,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
             Worksheet2 sheet = GetSheet(context);
             int slot = AllocateText(sheet, length);
-            GetStringTableOf(sheet)[slot].method_56(text);
+            GetStringTableOf(sheet)[slot].SetText(text);
         }
 
         /// <summary>
@@ -1060,9 +1060,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 slot = get_IntegerValue();
                 CharBuffer buffer = pool.method_1(slot);
-                if (buffer.method_42() < length)
+                if (buffer.Capacity() < length)
                 {
-                    buffer.method_10(CharBuffer.smethod_2(length));
+                    buffer.SetStorage(CharBuffer.NewStorage(length));
                     pool.SetSlot(slot, buffer);
                 }
             }
@@ -1070,7 +1070,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 CharBuffer created;
                 created = default(CharBuffer);
-                created.method_10(CharBuffer.smethod_2(length));
+                created.SetStorage(CharBuffer.NewStorage(length));
                 slot = pool.Acquire(created);
                 Extra = 2;
                 set_IntegerValue(slot);
@@ -1086,7 +1086,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void SetTextValue(Worksheet2 sheet, ref CharBuffer text)
         {
-            int length = text.method_15();
+            int length = text.Length();
             // An empty buffer makes the slot blank rather than creating an empty Medium entry.
             if (length == 0)
             {
@@ -1094,7 +1094,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 return;
             }
             int slot = AllocateText(sheet, length);
-            GetStringTableOf(sheet)[slot].method_53(ref text);
+            GetStringTableOf(sheet)[slot].Assign(ref text);
         }
 
         internal void ClearNumber(WorkbookContext context)
@@ -1174,7 +1174,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case Worksheet2.FilterKind.Dotted:
                     // A blank is matched as empty text, through a local copy of the shared empty
                     // buffer.
-                    CharBuffer empty = CharBuffer.struct98_0;
+                    CharBuffer empty = CharBuffer.Empty;
                     return criteria.MatchesRange(ref state, ref empty);
             }
         }
@@ -1194,7 +1194,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 default:
                     return criteria.MatchesError(ref state, ErrorValue());
                 case Worksheet2.FilterKind.Dotted:
-                    CharBuffer empty = CharBuffer.struct98_0;
+                    CharBuffer empty = CharBuffer.Empty;
                     return criteria.MatchesRange(ref state, ref empty);
             }
         }

@@ -175,7 +175,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         /// </summary>
         internal void UpdateForRanges(CellArea area)
         {
-            for (int i = 0; i < area.AreaCount(); i++)
+            for (int i = 0; i < area.GetAreaCount(); i++)
             {
                 CellRange range = area.GetArea(i);
                 this.UpdateRanges(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
@@ -779,13 +779,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     FormulaNodes.FormulaNode node = this.firstFormula.GetNode();
                     if (node != null)
                     {
-                        copy.firstFormula.Assign(engine, context.CopyExpression(node, 0, 0, 0, 0, CalcMode2.Absolute, null, false));
+                        copy.firstFormula.Assign(engine, context.CopyExpression(node, 0, 0, 0, 0, CalcMode2.Normal, null, false));
                         context.GetEngine().ReleaseCallStack();
                     }
                     node = this.secondFormula.GetNode();
                     if (node != null)
                     {
-                        copy.secondFormula.Assign(engine, context.CopyExpression(node, 0, 0, 0, 0, CalcMode2.Absolute, null, false));
+                        copy.secondFormula.Assign(engine, context.CopyExpression(node, 0, 0, 0, 0, CalcMode2.Normal, null, false));
                         context.GetEngine().ReleaseCallStack();
                     }
                 }

@@ -209,7 +209,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		internal  bool AreCellsValid(CellArea area)
 		{
 			int areaCount, index;
-			areaCount = area.AreaCount();
+			areaCount = area.GetAreaCount();
 			for (index = 0; index < areaCount; index++)
 			{
 				CellRange range;
@@ -622,7 +622,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					if (translator != null)
 					{
-						this.Formula12.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.const_1, null, false));
+						this.Formula12.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
 						translator.method_0().method_87();
 					}
 					else
@@ -635,7 +635,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					if (translator != null)
 					{
-						this.Formula22.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.const_1, null, false));
+						this.Formula22.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
 						translator.method_0().method_87();
 					}
 					else
@@ -811,7 +811,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// A null formula passes through unchanged.
 				if (formula != null)
 				{
-					formula = visitor.vmethod_1(Owner, 0, 0, 1, false, CalcMode2.const_1, formula);
+					formula = visitor.vmethod_1(Owner, 0, 0, 1, false, CalcMode2.Normal, formula);
 				}
 				return formula;
 			}
@@ -820,7 +820,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				if (formula != null)
 				{
-					formula = visitor.vmethod_1(Owner, row, column, rowCount, true, CalcMode2.const_1, formula);
+					formula = visitor.vmethod_1(Owner, row, column, rowCount, true, CalcMode2.Normal, formula);
 				}
 				return formula;
 			}
@@ -838,7 +838,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					validationType = GetValidationType();
 					switch (formula.GetNodeType())
 					{
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_23:
+						case FormulaNodes.ArgumentTypes.FunctionKind.String:
 							{
 								if (validationType == SpreadsheetGear.ValidationType.List && forXml)
 								{
@@ -878,8 +878,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								formula = null;
 								break;
 							}
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_28:
-						case FormulaNodes.ArgumentTypes.FunctionKind.const_29:
+						case FormulaNodes.ArgumentTypes.FunctionKind.Integer:
+						case FormulaNodes.ArgumentTypes.FunctionKind.Number:
 							{
 								double number;
 								number = formula.ReadDouble(ref context.calcEngine.Context.struct84_0);
@@ -1023,12 +1023,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// A zero length leaves the slot's formula null.
 				if (formula1Length != 0)
 				{
-					this.Formula12.method_0(engine, engine.DecodeFormula(formula1Length, reader, null, false, false, CalcMode2.const_1, reader.method_9(), false, true, false, false));
+					this.Formula12.method_0(engine, engine.DecodeFormula(formula1Length, reader, null, false, false, CalcMode2.Normal, reader.method_9(), false, true, false, false));
 				}
 				reader.method_50(4);
 				if (formula2Length != 0)
 				{
-					this.Formula22.method_0(engine, engine.DecodeFormula(formula2Length, reader, null, false, false, CalcMode2.const_1, reader.method_9(), false, true, false, false));
+					this.Formula22.method_0(engine, engine.DecodeFormula(formula2Length, reader, null, false, false, CalcMode2.Normal, reader.method_9(), false, true, false, false));
 				}
 				int rangeCount;
 				rangeCount = reader.method_41();

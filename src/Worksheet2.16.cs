@@ -272,7 +272,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						return false;
 					}
 					number = value.NumericValue;
-					if (!DateHelper.smethod_7(number, Owner.class720_0.Date1904))
+					if (!DateHelper.IsValidSerial(number, Owner.class720_0.Date1904))
 					{
 						return false;
 					}
@@ -307,7 +307,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					return false;
 				}
-				int compareFirst = MathHelper.smethod_21(ref number, ref first);
+				int compareFirst = MathHelper.CompareRounded(ref number, ref first);
 				switch (GetOperator())
 				{
 				default:
@@ -320,7 +320,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						return false;
 					}
-					int compareSecond = MathHelper.smethod_21(ref number, ref second);
+					int compareSecond = MathHelper.CompareRounded(ref number, ref second);
 					if (GetOperator() == SpreadsheetGear.ValidationOperator.Default)
 					{
 						// Default is handled as between, with both ends inclusive. With limits 1
@@ -378,10 +378,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// Items in a literal list are separated by '\0', so the count is separators
 					// plus one. "a\0 b" gives two items.
 					int itemCount = 1;
-					int length = text.method_15();
+					int length = text.Length();
 					for (int i = 0; i < length; i++)
 					{
-						if (text.method_0(i) == '\0')
+						if (text.CharAt(i) == '\0')
 						{
 							itemCount++;
 						}
@@ -393,7 +393,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						context.struct98_2.method_16(0);
 						while (position < length)
 						{
-							char c = text.method_0(position++);
+							char c = text.CharAt(position++);
 							if (c == '\0')
 							{
 								break;
@@ -584,7 +584,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							for (int j = 0; j < refs.Length; j++)
 							{
 								FormulaNodes.ResultSink item = refs[j];
-								if (item != null && item.method_5() && MathHelper.smethod_21(ref item.NumericValue, ref ComparisonValue.NumericValue) == 0)
+								if (item != null && item.method_5() && MathHelper.CompareRounded(ref item.NumericValue, ref ComparisonValue.NumericValue) == 0)
 								{
 									return true;
 								}
@@ -597,7 +597,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							string formula = array[k];
 							writer.method_48(formula);
 							double num = writer.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.method_35() && MathHelper.smethod_21(ref num, ref ComparisonValue.NumericValue) == 0)
+							if (!engine.Context.struct84_0.method_35() && MathHelper.CompareRounded(ref num, ref ComparisonValue.NumericValue) == 0)
 							{
 								return true;
 							}
@@ -860,7 +860,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		internal WorksheetCollection(Workbook2 workbook) : base(3)
 		{
 			lookupKey = new Worksheet2(workbook.owningSet);
-			lookupKey.struct98_0 = CharBuffer.struct98_0;
+			lookupKey.struct98_0 = CharBuffer.Empty;
 		}
 	}
 

@@ -63,7 +63,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // The buffer is reset before the sections are written, so the output holds only this
             // header or footer. Sections are written in left, centre, right order to match
             // SectionCodes.
-            A_0.method_16(0);
+            A_0.SetLength(0);
             int index = 0;
             while (index < A_1.Length)
             {
@@ -413,9 +413,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // centre text writes just "&C..." and parses back to the same text.
             if (A_1.Length != 0)
             {
-                A_0.method_18('&');
-                A_0.method_18(A_2);
-                A_0.method_35(A_1);
+                A_0.Append('&');
+                A_0.Append(A_2);
+                A_0.Append(A_1);
             }
         }
 
@@ -871,10 +871,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             CellArea other = obj as CellArea;
             // Equal ranges need the same sheet, the same area count, the same kind and the same
             // first area; the later areas are then compared in order.
-            if (((other != null) && (this.worksheet == other.worksheet)) && ((this.vmethod_1() == other.vmethod_1()) && ((this.method_76() == other.method_76()) && this.range.IsSameRange(other.range))))
+            if (((other != null) && (this.worksheet == other.worksheet)) && ((this.GetAreaCount() == other.GetAreaCount()) && ((this.method_76() == other.method_76()) && this.range.IsSameRange(other.range))))
             {
                 // The loop starts at 1 because area 0 is already checked through this.range.
-                for (int i = 1; i < this.vmethod_1(); i++)
+                for (int i = 1; i < this.GetAreaCount(); i++)
                 {
                     if (!this.GetAreaArray()[i].IsSameRange(other.GetAreaArray()[i]))
                     {
@@ -1097,7 +1097,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.vmethod_1();
+                return this.GetAreaCount();
             }
         }
 

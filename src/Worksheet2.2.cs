@@ -1176,8 +1176,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				// The name is rebuilt from the source on every pass, so suffixes never stack.
 				// "Sheet1 (2)" becomes "Sheet1" again before " (3)" is added.
-				name.CopyFrom(source.sheetName);
-				int length = name.GetLength();
+				name.Assign(ref source.sheetName);
+				int length = name.Length();
 				// A trailing " (digits)" is stripped only if a space comes right before the '('.
 				// So "Data(2)" keeps its text and becomes "Data(2) (2)".
 				if (length >= 3 && name.CharAt(length - 1) == ')' && char.IsDigit(name.CharAt(length - 2)))
@@ -1192,16 +1192,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						name.SetLength(length = pos - 1);
 					}
 				}
-				name.AppendText(" (");
+				name.Append(" (");
 				name.AppendNumber(num);
-				name.AppendChar(')');
+				name.Append(')');
 				// Names are capped at 31 characters, and the excess is taken from the end of the
 				// base name so the " (n)" suffix survives. Example: a 30-character base plus "
 				// (2)" is 34 characters, so 3 base characters are removed.
-				int excess = name.GetLength() - 31;
+				int excess = name.Length() - 31;
 				if (excess > 0)
 				{
-					name.RemoveRange(length - excess, excess);
+					name.Remove(length - excess, excess);
 				}
 				if (parentWorkbook.GetSheetByName(name) == null)
 				{

@@ -406,8 +406,8 @@ internal partial class Worksheet2 {
                     this.worksheet.struct8_3.method_11(area.Top(), area.Bottom());
                 }
                 // The first pass uses struct96_0. Later passes take the remaining areas of a
-                // multi-area range, and the loop ends after vmethod_1() areas.
-                if (++index == this.vmethod_1())
+                // multi-area range, and the loop ends after GetAreaCount() areas.
+                if (++index == this.GetAreaCount())
                     break;
                 area = this.GetAreaArray()[index];
             }
@@ -422,7 +422,7 @@ internal partial class Worksheet2 {
             CellRange range = this.struct96_0;
             while (true) {
                 this.worksheet.method_170(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
-                if (++index == this.vmethod_1())
+                if (++index == this.GetAreaCount())
                     break;
                 range = this.method_50(index);
             }
@@ -507,7 +507,7 @@ internal partial class Worksheet2 {
                 CellRange range = this.method_50(index);
                 shapes.method_10(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), ref firstFlag, ref secondFlag);
             }
-            while (++index < this.vmethod_1());
+            while (++index < this.GetAreaCount());
         }
 
         internal RangeSet CreateRangeSet() {
@@ -526,7 +526,7 @@ internal partial class Worksheet2 {
                 CellRange range = this.method_50(index);
                 shapes.method_12(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
             }
-            while (++index < this.vmethod_1());
+            while (++index < this.GetAreaCount());
         }
 
         public void ClearContents() {
@@ -568,7 +568,7 @@ internal partial class Worksheet2 {
             CalcRequest request = CalcRequest.const_1;
             this.worksheet.class720_0.method_128();
             try {
-                int count = target.vmethod_1();
+                int count = target.GetAreaCount();
                 for (int index = 0; index < count; ++index) {
                     CellRange targetRange = target.method_50(index);
                     // When preparation reports const_0 and method_35 holds, the source is pasted
@@ -652,7 +652,7 @@ internal partial class Worksheet2 {
                 // any area changes.
                 bool preparing = true;
                 while (true) {
-                    int count = target.vmethod_1();
+                    int count = target.GetAreaCount();
                     for (int index = 0; index < count; ++index) {
                         CellRange targetRange = target.method_50(index);
                         bool skipped;

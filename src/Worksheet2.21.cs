@@ -185,10 +185,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				do
 				{
 					sheetName = sheet.workbook.context.scratch;
-					sheetName.CopyFrom(ref worksheet.nameText);
+					sheetName.Assign(ref worksheet.nameText);
 					sheetName.Append(" (");
 					sheetName.AppendInt(sheetNumber++);
-					sheetName.AppendChar(')');
+					sheetName.Append(')');
 				}
 				while (sheet.workbook.FindSheet(sheetName) != null);
 				sheet.Name = sheetName.ToString();
@@ -264,7 +264,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				{
 					if (usedArea == null)
 					{
-						usedArea = (CellArea)worksheet.GetUsedArea();
+						usedArea = (CellArea)worksheet.UsedRange;
 					}
 					if (value.IsFullColumn())
 					{
@@ -800,7 +800,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				{
 					break;
 				}
-				buffer.AppendChar(context.GetLocaleSettings().ListSeparator());
+				buffer.Append(context.GetLocaleSettings().ListSeparator());
 			}
 			// The scratch buffer may have been replaced while growing, so it is stored back into
 			// the context.

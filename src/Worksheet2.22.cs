@@ -575,7 +575,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.borderItems[i].loaded = false;
                 }
                 sheet.parentWorkbook.method_70();
-                int areaCount = this.range.AreaCount();
+                int areaCount = this.range.GetAreaCount();
                 for (int j = 0; j < areaCount; j++)
                 {
                     // Area 0 is held in struct96_0; the other areas come from GetAreaArray.
@@ -1165,7 +1165,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 this.areaWalker = new CellArea.CellRangeEnumerator(area);
                 this.owner = area;
-                this.cellCount = area.AreaCount();
+                this.cellCount = area.GetAreaCount();
                 this.fromRange = rangeMode;
                 this.column = (this.row = 0);
                 this.shrinking = (this.atEnd = false);

@@ -61,7 +61,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					bool flag = false;
 					// Characters before the first run use the cell format. So does a cell with no
 					// runs at all, which means fontFormat is always loaded from something.
-					if (runs == null || this.start < runs[0].method_2())
+					if (runs == null || this.start < runs[0].Position())
 					{
 						this.fontFormat.LoadFrom(sheet.GetCellFormat(this.range.Row, this.range.Column));
 						flag = true;
@@ -72,7 +72,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Runs are ordered by start offset. Once a run starts at or after the
 							// span end, no later run can overlap it.
-							if (this.start + this.length <= runs[i].method_2())
+							if (this.start + this.length <= runs[i].Position())
 							{
 								break;
 							}
@@ -80,9 +80,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// The last run reaches to the end of the text. For example, with runs
 							// at 0 and 4 and a span starting at 2, run 0 contributes and run 1 is
 							// then checked separately.
-							if (i + 1 == runs.Length || this.start < runs[i + 1].method_2())
+							if (i + 1 == runs.Length || this.start < runs[i + 1].Position())
 							{
-								CellFormat format = runs[i].method_0();
+								CellFormat format = runs[i].Font();
 								if (flag)
 								{
 									this.fontFormat.ReconcileWith(format);
@@ -162,8 +162,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// method_17 it received when it was copied.
 							for (int i = 1; i < this.ownedRuns.Length; i++)
 							{
-								CellFormat format = this.ownedRuns[j].method_0();
-								if (format != this.ownedRuns[i].method_0())
+								CellFormat format = this.ownedRuns[j].Font();
+								if (format != this.ownedRuns[i].Font())
 								{
 									this.ownedRuns[++j] = this.ownedRuns[i];
 								}
@@ -179,7 +179,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// ownedRuns.
 							for (int i = 0; i < num; i++)
 							{
-								this.ownedRuns[i].method_0().method_21();
+								this.ownedRuns[i].Font().method_21();
 							}
 							this.ownedRuns = null;
 						}
@@ -195,18 +195,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						if (this.runCount == 0)
 						{
-							if (this.end < this.text.method_15())
+							if (this.end < this.text.Length())
 							{
 								this.runCount = 1;
 								this.runs = (this.ownedRuns = new CharBuffer.TextRun[1]);
-								this.runs[0].method_5(this.end, format);
+								this.runs[0].Set(this.end, format);
 								format.method_17();
 								return;
 							}
 						}
 						else
 						{
-							if (this.runs[0].method_2() > this.end)
+							if (this.runs[0].Position() > this.end)
 							{
 								// Prepends the new run by shifting the existing runs up by one.
 								// method_17 is then called on every entry, because the whole array
@@ -214,11 +214,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
 								ArrayUtil.smethod_9(this.runs, 0, this.ownedRuns, 1, this.runCount);
 								this.runs = this.ownedRuns;
-								this.runs[0].method_5(this.end, format);
+								this.runs[0].Set(this.end, format);
 								this.runCount++;
 								for (int i = 0; i < this.runCount; i++)
 								{
-									this.runs[i].method_0().method_17();
+									this.runs[i].Font().method_17();
 								}
 							}
 						}
@@ -243,19 +243,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// The cursor run starts before the span. The span either joins the
 								// next run when that run already has the same format, or a new run
 								// is inserted at start.
-								if (this.runs[this.cursor].method_2() < this.start)
+								if (this.runs[this.cursor].Position() < this.start)
 								{
 									// Reusing the next run only moves its start back to start, so
 									// no array copy is needed.
-									if (++this.cursor < this.runCount && this.runs[this.cursor].method_0() == this.pendingRun)
+									if (++this.cursor < this.runCount && this.runs[this.cursor].Font() == this.pendingRun)
 									{
-										this.runs[this.cursor].method_3(this.start);
+										this.runs[this.cursor].SetPosition(this.start);
 									}
 									else
 									{
 										this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
 										ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.cursor);
-										this.ownedRuns[this.cursor].method_5(this.start, this.pendingRun);
+										this.ownedRuns[this.cursor].Set(this.start, this.pendingRun);
 										this.pendingRun.method_17();
 										if (this.cursor < this.runCount)
 										{
@@ -271,21 +271,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									// span. A run for the span goes in front, followed by a run
 									// that resumes currentRun at end when the span ends before
 									// that first run.
-									if (this.runs[this.cursor].method_2() > this.start)
+									if (this.runs[this.cursor].Position() > this.start)
 									{
-										int num = (this.end < this.runs[this.cursor].method_2()) ? 1 : 0;
-										if (this.runs[0].method_0() == this.pendingRun && num == 0)
+										int num = (this.end < this.runs[this.cursor].Position()) ? 1 : 0;
+										if (this.runs[0].Font() == this.pendingRun && num == 0)
 										{
-											this.runs[0].method_3(this.start);
+											this.runs[0].SetPosition(this.start);
 										}
 										else
 										{
 											this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1 + num];
-											this.ownedRuns[0].method_5(this.start, this.pendingRun);
+											this.ownedRuns[0].Set(this.start, this.pendingRun);
 											this.pendingRun.method_17();
 											if (num != 0)
 											{
-												this.ownedRuns[1].method_5(this.end, this.currentRun);
+												this.ownedRuns[1].Set(this.end, this.currentRun);
 												this.currentRun.method_17();
 											}
 											ArrayUtil.smethod_9(this.runs, 0, this.ownedRuns, 1 + num, this.runCount);
@@ -299,18 +299,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// run for currentRun is added only if text remains after end.
 							if (this.cursor == this.runCount)
 							{
-								int num = (this.end < this.text.method_15()) ? 1 : 0;
+								int num = (this.end < this.text.Length()) ? 1 : 0;
 								this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1 + num];
 								if (this.runs != null)
 								{
 									ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.runCount);
 								}
 								this.runs = this.ownedRuns;
-								this.runs[this.runCount].method_5(this.start, this.pendingRun);
+								this.runs[this.runCount].Set(this.start, this.pendingRun);
 								this.pendingRun.method_17();
 								if (num != 0)
 								{
-									this.runs[this.runCount + 1].method_5(this.end, this.currentRun);
+									this.runs[this.runCount + 1].Set(this.end, this.currentRun);
 									this.currentRun.method_17();
 								}
 								this.runCount += 1 + num;
@@ -321,22 +321,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// When the cursor run extends past end, it is split so that the
 								// part after end keeps its old format. Only then is the cursor
 								// run's format replaced.
-								if ((this.cursor + 1 < this.runCount && this.runs[this.cursor + 1].method_2() > this.end) || (this.cursor + 1 == this.runCount && this.end < this.text.method_15()))
+								if ((this.cursor + 1 < this.runCount && this.runs[this.cursor + 1].Position() > this.end) || (this.cursor + 1 == this.runCount && this.end < this.text.Length()))
 								{
 									this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
 									ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.cursor + 1);
 									ArrayUtil.smethod_9(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
 									this.runs = this.ownedRuns;
-									this.runs[this.cursor + 1].method_3(this.end);
-									this.runs[this.cursor + 1].method_0().method_17();
+									this.runs[this.cursor + 1].SetPosition(this.end);
+									this.runs[this.cursor + 1].Font().method_17();
 									this.runCount++;
 								}
 								// method_17 on the new format comes before method_21 on the old
 								// one, which keeps the format alive when both are the same
 								// instance.
 								this.pendingRun.method_17();
-								this.runs[this.cursor].method_0().method_21();
-								this.runs[this.cursor].method_1(this.pendingRun);
+								this.runs[this.cursor].Font().method_21();
+								this.runs[this.cursor].SetFont(this.pendingRun);
 							}
 						}
 						this.pendingRun = null;
@@ -355,7 +355,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							for (int i = 0; i < this.runCount; i++)
 							{
 								this.ownedRuns[i] = this.runs[i];
-								this.ownedRuns[i].method_0().method_17();
+								this.ownedRuns[i].Font().method_17();
 							}
 							this.runs = this.ownedRuns;
 						}
@@ -369,21 +369,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					/// </summary>
 					internal void Advance()
 					{
-						if (this.start == 0 && this.runCount != 0 && this.runs[0].method_2() != 0)
+						if (this.start == 0 && this.runCount != 0 && this.runs[0].Position() != 0)
 						{
-							this.start = this.runs[0].method_2();
+							this.start = this.runs[0].Position();
 							if (this.start < this.end)
 							{
-								this.currentRun = this.runs[0].method_0();
+								this.currentRun = this.runs[0].Font();
 								return;
 							}
 						}
 						if (++this.cursor < this.runCount)
 						{
-							this.start = this.runs[this.cursor].method_2();
+							this.start = this.runs[this.cursor].Position();
 							if (this.start < this.end)
 							{
-								this.currentRun = this.runs[this.cursor].method_0();
+								this.currentRun = this.runs[this.cursor].Font();
 								return;
 							}
 						}
@@ -404,7 +404,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						this.runCount = 0;
 						this.pendingRun = (this.currentRun = null);
 						this.runs = (this.ownedRuns = null);
-						this.text = CharBuffer.struct98_0;
+						this.text = CharBuffer.Empty;
 						this.runIndex = span.FontIndex();
 						if (this.runIndex >= 0)
 						{
@@ -419,9 +419,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						// The span end is clamped to the text length. A span running past the text
 						// therefore edits only the existing characters.
-						if (this.end > this.text.method_15())
+						if (this.end > this.text.Length())
 						{
-							this.end = this.text.method_15();
+							this.end = this.text.Length();
 						}
 						this.cursor = 0;
 						// Positions the cursor on the run that contains start, or on the one
@@ -429,7 +429,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// stays at 0.
 						while (this.cursor < this.runCount)
 						{
-							if (this.runs[this.cursor].method_2() > this.start)
+							if (this.runs[this.cursor].Position() > this.start)
 							{
 								if (this.cursor != 0)
 								{
@@ -437,8 +437,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								return;
 							}
-							this.currentRun = this.runs[this.cursor].method_0();
-							if (this.runs[this.cursor].method_2() == this.start)
+							this.currentRun = this.runs[this.cursor].Font();
+							if (this.runs[this.cursor].Position() == this.start)
 							{
 								return;
 							}

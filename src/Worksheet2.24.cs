@@ -445,7 +445,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             public void Delete()
             {
                 this.EnsureAccess();
-                for (int i = 0; i < this.cellRange.AreaCount(); ++i)
+                for (int i = 0; i < this.cellRange.GetAreaCount(); ++i)
                 {
                     CellRange area = this.cellRange.GetArea(i);
                     this.cellRange.worksheet.SetColumnWidths(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());

@@ -646,7 +646,7 @@ internal partial class Worksheet2
                         switch (_autoFill.SeriesType)
                         {
                             case DataSeriesType.Chronological:
-                                _dateTime.FromSerial(seedValue, Owner.parentWorkbook.Date1904);
+                                _dateTime.SetSerial(seedValue, Owner.parentWorkbook.Date1904);
                                 switch (_autoFill.SeriesDate)
                                 {
                                     case DataSeriesDate.Day:
@@ -669,7 +669,7 @@ internal partial class Worksheet2
                                         // Only seeds in [0, 1), or those that DateHelper reports
                                         // as early, take the Weekdays path; other seeds step by
                                         // plain days below.
-                                        if (seedValue >= 0 && seedValue < 1 || DateHelper.IsEarlySerial(seedValue, Owner.parentWorkbook.Date1904))
+                                        if (seedValue >= 0 && seedValue < 1 || DateHelper.IsValidSerial(seedValue, Owner.parentWorkbook.Date1904))
                                         {
                                             seedValue += serialEpochOffset;
                                             _kind = SeriesKind.Weekdays;
@@ -735,9 +735,9 @@ internal partial class Worksheet2
                         if (!_autoFill.TrendEnabled && sourceCell.StartsWithNumberOrLiteral())
                         {
                             bool date1904 = Owner.parentWorkbook.Date1904;
-                            _dateTime.FromSerial(seriesValues[0], date1904);
+                            _dateTime.SetSerial(seriesValues[0], date1904);
                             DateHelper dateTimeNext = default(DateHelper);
-                            dateTimeNext.FromSerial(seriesValues[1], date1904);
+                            dateTimeNext.SetSerial(seriesValues[1], date1904);
                             int monthStep = 0;
                             int dayDelta = dateTimeNext.Day() - _dateTime.Day();
                             endOfMonth = dateTimeNext.IsLastDayOfMonth() && _dateTime.IsLastDayOfMonth();
@@ -753,7 +753,7 @@ internal partial class Worksheet2
                                 int previousMonth = ToMonthIndex(ref dateTimeNext);
                                 int previousDay = dateTimeNext.Day();
                                 double previousSerial = dateTimeNext.GetSerial();
-                                dateTimeNext.FromSerial(seriesValues[d1], date1904);
+                                dateTimeNext.SetSerial(seriesValues[d1], date1904);
                                 if (monthStep != 0)
                                 {
                                     // A value that breaks the month pattern drops monthStep to 0.
@@ -773,7 +773,7 @@ internal partial class Worksheet2
                             {
                                 for (int d1 = 0; d1 < seriesValues.Count; d1++)
                                 {
-                                    dateTimeNext.FromSerial(seriesValues[d1], date1904);
+                                    dateTimeNext.SetSerial(seriesValues[d1], date1904);
                                     // Month series are refitted as month indices, so the fit below
                                     // runs over months, not days.
                                     seriesValues[d1] = ToMonthIndex(ref dateTimeNext);
@@ -864,7 +864,7 @@ internal partial class Worksheet2
                     {
                         seedValue += stepValue;
                         growthFactor = stepValue;
-                        stepValue = MathHelper.IntegerPower(stepValue, stepCount);
+                        stepValue = MathHelper.Power(stepValue, stepCount);
                     }
                 }
                 else if (_autoFill.SeriesType == DataSeriesType.Chronological)
@@ -948,7 +948,7 @@ internal partial class Worksheet2
                                     else
                                         parser.SetPosition(numberEnd);
                                     // Here prefixLength is the number of leading spaces.
-                                    text.AssignRange(ref value, 0, prefixLength = start);
+                                    text.Assign(ref value, 0, prefixLength = start);
                                     parser.CopyTokenTo(ref text);
                                     return SeriesKind.Yearly;
                                 }
@@ -973,7 +973,7 @@ internal partial class Worksheet2
                                     if (!parser.TryParseLong(out number))
                                         continue;
                                     digitCount = parser.GetPosition() - prefixLength;
-                                    text.AssignRange(ref value, 0, prefixLength);
+                                    text.Assign(ref value, 0, prefixLength);
                                     return SeriesKind.Yearly;
                                 }
                                 if (!char.IsWhiteSpace(c))

@@ -10,7 +10,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         private partial class FillSeries2
         {
             // Fields
-            private CharBuffer textBuffer = CharBuffer.struct98_0;
+            private CharBuffer textBuffer = CharBuffer.Empty;
 
             // Methods
             private double ComputeValue()
@@ -88,13 +88,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     // A false result ends the series with NaN for the linear, growth and monthly
                     // kinds alike.
-                    if (!MathHelper.smethod_43(ref value))
+                    if (!MathHelper.IsFinite(ref value))
                     {
                         return double.NaN;
                     }
                     if (enum144_0 == SeriesKind.Monthly)
                     {
-                        if (DateHelper.smethod_6(value, date1904))
+                        if (DateHelper.IsValidSerial(value, date1904))
                         {
                             // The day is at least 1 whatever method_1 returns.
                             int day = Math.Max(struct78_0.method_1(), 1);
@@ -106,15 +106,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             int year = months / 12;
                             if (endOfMonth)
                             {
-                                day = DateHelper.smethod_0(month, year);
+                                day = DateHelper.DaysInMonth(month, year);
                             }
-                            int serial = DateHelper.smethod_11(year, month + 1, day, date1904, true);
+                            int serial = DateHelper.ToSerial(year, month + 1, day, date1904, true);
                             // A negative serial is retried with the day lowered one at a time,
                             // never below 28. If it is still negative the series ends with NaN.
                             while (serial < 0 && day > 28)
                             {
                                 day--;
-                                serial = DateHelper.smethod_11(year, month + 1, day, date1904, true);
+                                serial = DateHelper.ToSerial(year, month + 1, day, date1904, true);
                             }
                             if (serial >= 0)
                             {
@@ -128,7 +128,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // below.
                     if (!sourceCell.StartsWithNumberOrLiteral())
                     {
-                        return MathHelper.smethod_62(value);
+                        return MathHelper.RoundSignificant(value);
                     }
                     // Only a step of exactly -5/120 of a day qualifies, which is -1/24, one hour
                     // back. Adding a whole day turns a result just below zero into a late time

@@ -719,7 +719,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								targetFormula = this.method_70().method_60(targetFormula);
 								operands[0] = (operands[1] = null);
-								targetFormula = this.method_70().method_58(targetFormula, CalcMode2.const_0, true);
+								targetFormula = this.method_70().method_58(targetFormula, CalcMode2.Cell, true);
 								this.SetCellFormula(targetRow, targetColumn, targetFormula);
 								changed = true;
 							}

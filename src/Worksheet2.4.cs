@@ -671,7 +671,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		CharBuffer struct2;
 		this.GetCellValue(A_0, A_1, A_2, out struct2);
-		if (struct2.GetLength() == 0)
+		if (struct2.Length() == 0)
 		{
 			return "";
 		}

@@ -467,7 +467,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int paneRow;
 			int paneColumn;
 			GetPanePosition(out paneRow, out paneColumn);
-			node = engine.EvaluateInternal(ref cursor, this, paneRow, paneColumn, CalcMode2.const_1, style, this, mode, true, false, false, false);
+			node = engine.EvaluateInternal(ref cursor, this, paneRow, paneColumn, CalcMode2.Normal, style, this, mode, true, false, false, false);
 			if (node != null)
 			{
 				// AddRef keeps the node alive during evaluation. The finally block releases the
@@ -496,7 +496,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int paneRow;
 			int paneColumn;
 			GetPanePosition(out paneRow, out paneColumn);
-			node = engine.EvaluateInternal(ref cursor, this, paneRow, paneColumn, CalcMode2.const_0, class1348_0.method_6(), this, mode, true, false, false, false);
+			node = engine.EvaluateInternal(ref cursor, this, paneRow, paneColumn, CalcMode2.Cell, class1348_0.method_6(), this, mode, true, false, false, false);
 			if (node != null)
 			{
 				node.AddRef();
@@ -1315,7 +1315,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		else
 		{
-			text = CharBuffer.struct98_0;
+			text = CharBuffer.Empty;
 		}
 		engine.Context.struct84_0.method_143();
 		return result;
@@ -1377,6 +1377,6 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void CopyEmptyText(ref CharBuffer text)
 	{
-		text.method_53(ref struct98_0);
+		text.Assign(ref struct98_0);
 	}
 }

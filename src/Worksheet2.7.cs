@@ -1069,7 +1069,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					A_0.ReadRangeOperand(ref A_0.struct98_0);
 					CharBuffer text = new CharBuffer(ref A_0.struct98_0);
 					int runCount = A_0.ReadUInt16();
-					CharBuffer.TextRun[] runs = A_0.ReadCellRanges(ref runCount, text.method_15());
+					CharBuffer.TextRun[] runs = A_0.ReadCellRanges(ref runCount, text.Length());
 					int stringIndex = class720_0.method_65().method_12(ref text, runs);
 					this.method_48(A_0.GetLength(), A_0.GetMark(), stringIndex);
 					break;

@@ -732,7 +732,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					// The leading apostrophe is removed from the stored text. The quote is kept
 					// only as the format flag handled below.
-					text.method_68(0);
+					text.RemoveAt(0);
 				}
 				this.method_48(row, column, this.class720_0.method_65().method_6(ref text));
 				markText = setTextFlag;

@@ -413,7 +413,7 @@ internal partial class Worksheet2
                 }
                 // On entering a new area MoveNext reports its first position without advancing, so
                 // that position is not skipped.
-                if (areaIndex + 1 < source.AreaCount())
+                if (areaIndex + 1 < source.GetAreaCount())
                 {
                     this.struct96_0 = source.GetArea(++areaIndex);
                     column = struct96_0.Top();
@@ -474,7 +474,7 @@ internal partial class Worksheet2
             internal void StartFromEnd()
             {
                 started = true;
-                rowIndex = owner.AreaCount();
+                rowIndex = owner.GetAreaCount();
             }
 
             internal CellRangeEnumerator(CellArea range)
@@ -497,7 +497,7 @@ internal partial class Worksheet2
             {
                 // A looping restart returns to where enumeration began: before the first area, or
                 // past the last one after StartFromEnd.
-                rowIndex = ((!started) ? (-1) : owner.AreaCount());
+                rowIndex = ((!started) ? (-1) : owner.GetAreaCount());
                 struct96_0 = default(CellRange);
                 columnEnd = (columnStart = 0);
             }
@@ -525,7 +525,7 @@ internal partial class Worksheet2
                         }
                         continue;
                     }
-                    if (rowIndex + 1 >= owner.AreaCount())
+                    if (rowIndex + 1 >= owner.GetAreaCount())
                     {
                         break;
                     }
@@ -1067,7 +1067,7 @@ internal partial class Worksheet2
                 // non-formula cells counting as false.
                 isStyled = true;
                 isShrunk = true;
-                int areaCount = range.AreaCount();
+                int areaCount = range.GetAreaCount();
                 CellRange area;
                 RunStore[] stores = worksheet.class1256_0;
                 RunStore store = null;
@@ -1178,13 +1178,13 @@ internal partial class Worksheet2
                                     // For the first cell a run at offset 0 or less loads the font
                                     // outright; every other run is reconciled into the shared
                                     // font.
-                                    if (!wasInitialized && runs[j].method_2() <= 0)
+                                    if (!wasInitialized && runs[j].Position() <= 0)
                                     {
-                                        font.LoadFrom(runs[j].method_0());
+                                        font.LoadFrom(runs[j].Font());
                                     }
                                     else
                                     {
-                                        font.ReconcileWith(runs[j].method_0());
+                                        font.ReconcileWith(runs[j].Font());
                                     }
                                 }
                             }
@@ -1309,24 +1309,24 @@ internal partial class Worksheet2
                         {
                             throw new System.InvalidOperationException();
                         }
-                        CharBuffer text = CharBuffer.struct98_0;
+                        CharBuffer text = CharBuffer.Empty;
                         SharedStringTable strings = range.worksheet.class1306_0;
                         strings.GetSlots()[num].LoadInto(strings, ref text);
                         CharBuffer.TextRun[] array = strings.GetSlots()[num].GetRuns(strings, num);
                         // The span is clipped to the current text. Example: 10 characters, start
                         // 12, length 3 give num2 = 10 and num3 = 0, so value is appended.
-                        int num2 = System.Math.Min(start, text.method_15());
-                        int num3 = System.Math.Min(length, text.method_15() - num2);
+                        int num2 = System.Math.Min(start, text.Length());
+                        int num3 = System.Math.Min(length, text.Length() - num2);
                         int num4 = value.Length;
                         // The new length is checked before anything is built. Example: 10
                         // characters with 3 replaced by 5 gives 12.
-                        SpreadsheetLimits.ValidateCellTextLength(text.method_15() - num3 + num4);
+                        SpreadsheetLimits.ValidateCellTextLength(text.Length() - num3 + num4);
                         WorkbookContext context = range.worksheet.class1348_0;
                         // The new text is the prefix up to num2, then value, then the rest from
                         // num2 + num3.
                         context.struct98_2.method_54(ref text, 0, num2);
                         context.struct98_2.method_35(value);
-                        context.struct98_2.method_34(ref text, num2 + num3, text.method_15() - (num2 + num3));
+                        context.struct98_2.method_34(ref text, num2 + num3, text.Length() - (num2 + num3));
                         int num5 = 0;
                         if (array != null)
                         {
@@ -1339,7 +1339,7 @@ internal partial class Worksheet2
                                 {
                                     // Runs before the first one at or after num2 keep their
                                     // entries; writing into array2 resumes at index i.
-                                    if (array[i].method_2() >= num2)
+                                    if (array[i].Position() >= num2)
                                     {
                                         CharBuffer.TextRun[] array2 = new CharBuffer.TextRun[array.Length];
                                         ArrayUtil.CopyElements(array, array2, i);
@@ -1347,12 +1347,12 @@ internal partial class Worksheet2
                                         for (; i < array.Length; i++)
                                         {
                                             CharBuffer.TextRun run = array[i];
-                                            if (run.method_2() >= num2 + num3)
+                                            if (run.Position() >= num2 + num3)
                                             {
                                                 // Runs after the replaced part move by num4 - num3.
                                                 // Example: num2 4, num3 3, num4 5: a run at 9 moves
                                                 // to 11.
-                                                int num7 = run.method_2() - (num3 - num4);
+                                                int num7 = run.Position() - (num3 - num4);
                                                 // A shifted offset of 0 only occurs when a span
                                                 // starting at 0 is replaced by empty text. That run
                                                 // is not kept; its font is written into the cell's
@@ -1360,26 +1360,26 @@ internal partial class Worksheet2
                                                 // keeps that font.
                                                 if (num7 != 0)
                                                 {
-                                                    array2[num6++] = new CharBuffer.TextRun(num7, run.method_0());
+                                                    array2[num6++] = new CharBuffer.TextRun(num7, run.Font());
                                                 }
                                                 else
                                                 {
                                                     CellEnumerator cursor = new CellEnumerator(OwnerRange(), false);
-                                                    if (cursor.GetCurrent().Font() != run.method_0())
+                                                    if (cursor.GetCurrent().Font() != run.Font())
                                                     {
-                                                        cursor.GetOrLoadCell().SetFont(run.method_0());
+                                                        cursor.GetOrLoadCell().SetFont(run.Font());
                                                         cursor.GetCell().SetApplyFont(true);
                                                         cursor.Apply();
                                                     }
                                                 }
                                             }
-                                            else if (run.method_2() < num2 + num4)
+                                            else if (run.Position() < num2 + num4)
                                             {
                                                 // Runs starting inside the replaced part survive
                                                 // only if they still fall inside the new text, at
                                                 // the same offset. Example: num2 4, num3 3, num4 1:
                                                 // a run at 4 stays, a run at 5 is dropped.
-                                                array2[num6++] = new CharBuffer.TextRun(run.method_2(), run.method_0());
+                                                array2[num6++] = new CharBuffer.TextRun(run.Position(), run.Font());
                                             }
                                         }
                                         array = array2;

@@ -71,7 +71,7 @@ internal partial class Worksheet2
 		{
 			// A single area keeps its flags because the private constructor copies struct96_0, Tag
 			// included.
-			if(this.AreaCount() == 1)
+			if(this.GetAreaCount() == 1)
 			{
 				return new CellArea(A_0, this);
 			}
@@ -201,7 +201,7 @@ internal partial class Worksheet2
 		}
 
 
-		internal bool IsEntireColumns()
+		internal bool CoversEntireColumns()
 		{
 			return (this.GetRangeFlags() & RangeKind.Primary) != 0;
 		}
@@ -211,7 +211,7 @@ internal partial class Worksheet2
 			return (this.Format != null) && this.Format.IsStale();
 		}
 
-		internal bool IsEntireRows()
+		internal bool CoversEntireRows()
 		{
 			return (this.GetRangeFlags() & RangeKind.Secondary) != 0;
 		}
@@ -228,7 +228,7 @@ internal partial class Worksheet2
 			return this.worksheet.GetFormatter();
 		}
 
-		internal virtual int AreaCount()
+		internal virtual int GetAreaCount()
 		{
 			return 1;
 		}
@@ -258,7 +258,7 @@ internal partial class Worksheet2
 		{
 			this.worksheet.ClearRowFlags(this.struct96_0.Top(), this.struct96_0.Bottom());
 
-			for (int i = 1; i < this.AreaCount(); i++)
+			for (int i = 1; i < this.GetAreaCount(); i++)
 			{
 				CellRange c = this.GetAreaBounds(i);
 				this.worksheet.ClearRowFlags(c.Top(), c.Bottom());
@@ -300,7 +300,7 @@ internal partial class Worksheet2
 		{
 			int i = A_2;
 
-			int max = this.AreaCount();
+			int max = this.GetAreaCount();
 			while( false == GetAreaBounds(i).ContainsCell(A_0, A_1) )
 			{	
 				if (++i == max)
@@ -594,7 +594,7 @@ internal partial class Worksheet2
 			bool flag = false;
 
 			int num4 = 0;
-			while (num4 < this.AreaCount())
+			while (num4 < this.GetAreaCount())
 			{
 				CellRange @struct = this.GetAreaBounds(num4);
 				int num2 = 0;
@@ -730,7 +730,7 @@ internal partial class Worksheet2
 		{
 			if(this.worksheet.ShowFlagA())
 			{
-				for (int i = 0; i < this.AreaCount(); i++)
+				for (int i = 0; i < this.GetAreaCount(); i++)
 				{
 					CellRange c = this.GetAreaBounds(i);
 					this.worksheet.ApplyRowStyle(c.Top(), c.FirstColumn(), c.Bottom(), c.LastColumn());
@@ -742,7 +742,7 @@ internal partial class Worksheet2
 		internal ChangeFlags GetChangeFlags(bool A_0, bool A_1, bool A_2, bool A_3)
 		{
 			ChangeFlags flags = this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
-			for (int i = 1; i < this.AreaCount(); i++)
+			for (int i = 1; i < this.GetAreaCount(); i++)
 			{
 				CellRange @struct = this.GetAreaBounds(i);
 				flags |= this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, @struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn());
@@ -794,7 +794,7 @@ internal partial class Worksheet2
 		private void CheckSingleColumn()
 		{
 			// Passes only for one area one column wide. Two one-column areas give 2 and throw.
-			if (this.AreaCount() * this.struct96_0.ColumnCount() != 1)
+			if (this.GetAreaCount() * this.struct96_0.ColumnCount() != 1)
 			{
 				throw new InvalidOperationException("Operation is valid only for single columns.");
 			}
@@ -802,7 +802,7 @@ internal partial class Worksheet2
 
 		private void CheckSingleRow()
 		{
-			if (this.AreaCount() * this.struct96_0.RowCount() != 1)
+			if (this.GetAreaCount() * this.struct96_0.RowCount() != 1)
 			{
 				throw new InvalidOperationException("Operation is valid only for single rows.");
 			}
@@ -810,7 +810,7 @@ internal partial class Worksheet2
 
 		internal void CheckSingleArea()
 		{
-			if (this.AreaCount() != 1)
+			if (this.GetAreaCount() != 1)
 			{
 				throw new InvalidOperationException("Operation is invalid for multiple areas.");
 			}
@@ -873,7 +873,7 @@ internal partial class Worksheet2
 			WorkbookContext setting = this.worksheet.GetWorkbookSet();
 			// Areas are written separated by single spaces, the form Parse reads back.
 			bool flag = true;
-			for (int i = 0; i < this.AreaCount(); i++)
+			for (int i = 0; i < this.GetAreaCount(); i++)
 			{
 				CellRange @struct = this.GetAreaBounds(i);
 				if (flag)
@@ -1222,13 +1222,13 @@ internal partial class Worksheet2
 			{
 				// For entire rows the columns widen to 0 to 16383. For entire columns the rows
 				// widen to 0 to 1048575.
-				if (this.IsEntireRows())
+				if (this.CoversEntireRows())
 				{
 					column = 0;
 					width = 16383;
 				}
 
-				if (this.IsEntireColumns())
+				if (this.CoversEntireColumns())
 				{
 					left = 0;
 					right = 1048575;
@@ -1236,7 +1236,7 @@ internal partial class Worksheet2
 
 				this.worksheet.UpdateDrawingObjects(left, column, right, width, A_0, A_1, A_2);
 
-				if (++i == this.AreaCount())
+				if (++i == this.GetAreaCount())
 				{
 					break;
 				}
@@ -1351,7 +1351,7 @@ internal partial class Worksheet2
 				return this.areas;
 			}
 
-			internal override int AreaCount()
+			internal override int GetAreaCount()
 			{
 				return this.areas.Length;
 			}
@@ -1374,7 +1374,7 @@ internal partial class Worksheet2
 
 			public int Count
 			{
-				get { return range.AreaCount(); }
+				get { return range.GetAreaCount(); }
 			}
 
 			public IEnumerator GetEnumerator()

@@ -776,7 +776,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	bool SpreadsheetGear.Advanced.Cells.IValues.IsValidNumber(double value)
 	{
-		return MathHelper.IsValidNumber(ref value);
+		return MathHelper.IsFinite(ref value);
 	}
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetError(int row, int column, SpreadsheetGear.ValueError error)
@@ -1093,7 +1093,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				throw new InvalidOperationException("Cannot fix sheet name for Open XML.");
 			}
 			this.BeginCopy();
-			this.sheetName.CopyFrom(ref this.workbookSet.nameBuffer);
+			this.sheetName.Assign(ref this.workbookSet.nameBuffer);
 			this.EndCopy();
 			this.GetCalcEngine().referenceGraph.Invalidate(true);
 			this.ApplyChange(SheetChangeKind.Renamed);
@@ -1455,7 +1455,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		workbook.NotifyBeforeChange(WorkbookEmptyKind.None);
 		Worksheet2 copy = workbook.CreateSheet(sheet.Index + 1, this.Type);
 		copy.CopyFrom(this);
-		workbook.NotifyWorkbookChanged(EditOperation.None);
+		workbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 		return Workbook2.WorkbookSheets.ToPublicSheet(copy);
 	}
 
@@ -1467,7 +1467,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		workbook.NotifyBeforeChange(WorkbookEmptyKind.None);
 		Worksheet2 copy = workbook.CreateSheet(sheet.Index, this.Type);
 		copy.CopyFrom(this);
-		workbook.NotifyWorkbookChanged(EditOperation.None);
+		workbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 		return Workbook2.WorkbookSheets.ToPublicSheet(copy);
 	}
 

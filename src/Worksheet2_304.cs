@@ -947,7 +947,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     CharBuffer.TextRun[] array = table.GetExtraRuns(slot);
                     for (int i = 0; i < array.Length; i++)
                     {
-                        array[i].method_0().method_17();
+                        array[i].Font().method_17();
                     }
                 }
                 this.LockCount += 1u;
@@ -970,7 +970,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 CharBuffer.TextRun[] array = table.GetExtraRuns(slot);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    array[i].method_0().method_17();
+                    array[i].Font().method_17();
                 }
             }
             this.LockCount += 1u;
@@ -1047,14 +1047,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal bool MatchesRange(SharedStringTable table, ref CalcEngine.EvalState state, ref CharBuffer pattern, CalculationSettings.CompareMode mode)
         {
-            return state.GetWorkbookCalculator().method_60(pattern.method_9(), 1, pattern.method_15() + 1, table.GetByteTable(), this.DataOffset, 0, this.GetLength(), mode, this.IsCompact);
+            return state.GetWorkbookCalculator().method_60(pattern.GetStorage(), 1, pattern.Length() + 1, table.GetByteTable(), this.DataOffset, 0, this.GetLength(), mode, this.IsCompact);
         }
 
         internal bool MatchesKey(ref CalcEngine.EvalState state, ref CharBuffer key, SharedStringTable table)
         {
             // Lengths are compared first, so the character comparison runs only on strings of
             // equal length.
-            return key.method_15() == (int)this.Length && (this.IsCompact ? state.GetWorkbookCalculator().method_58(ref key, table.GetByteTable(), this.DataOffset) : state.GetWorkbookCalculator().method_59(ref key, table.GetByteTable(), this.DataOffset));
+            return key.Length() == (int)this.Length && (this.IsCompact ? state.GetWorkbookCalculator().method_58(ref key, table.GetByteTable(), this.DataOffset) : state.GetWorkbookCalculator().method_59(ref key, table.GetByteTable(), this.DataOffset));
         }
 
         internal bool IsTrue(SharedStringTable table, ref CalcEngine.EvalState state)
@@ -1149,8 +1149,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void LoadInto(SharedStringTable table, ref CharBuffer buffer)
         {
-            buffer.method_16((int)this.Length);
-            char[] array = buffer.method_9();
+            buffer.SetLength((int)this.Length);
+            char[] array = buffer.GetStorage();
             byte[] array2 = table.GetByteTable();
             if (this.IsCompact)
             {
@@ -1168,9 +1168,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void AppendTo(SharedStringTable table, ref CharBuffer buffer)
         {
-            int num = buffer.method_15();
-            buffer.method_16(num + (int)this.Length);
-            char[] array = buffer.method_9();
+            int num = buffer.Length();
+            buffer.SetLength(num + (int)this.Length);
+            char[] array = buffer.GetStorage();
             byte[] array2 = table.GetByteTable();
             // The old length is advanced by one because characters start at index 1. A buffer
             // holding 3 characters at 1 to 3 gets 2 appended characters at 4 and 5.
@@ -1219,7 +1219,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
             if (this.HasDependents)
             {
-                num = Hashing.Mix2(num, CharBuffer.TextRun.DependentHasher.smethod_0(table.GetExtraRuns(slot)));
+                num = Hashing.Mix2(num, CharBuffer.TextRun.DependentHasher.Hash(table.GetExtraRuns(slot)));
             }
             return num;
         }
@@ -1231,7 +1231,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             int num = buffer.GetHashCode();
             if (runs != null)
             {
-                num = Hashing.Mix2(num, CharBuffer.TextRun.DependentHasher.smethod_0(runs));
+                num = Hashing.Mix2(num, CharBuffer.TextRun.DependentHasher.Hash(runs));
             }
             return num;
         }
@@ -1266,7 +1266,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     table.RemoveExtraRuns(slot);
                     for (int i = 0; i < array.Length; i++)
                     {
-                        array[i].method_0().method_21();
+                        array[i].Font().method_21();
                     }
                 }
             }
@@ -1291,7 +1291,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         table.RemoveExtraRuns(slot);
                         for (int i = 0; i < array.Length; i++)
                         {
-                            array[i].method_0().method_21();
+                            array[i].Font().method_21();
                         }
                     }
                     if (this.Length != 0)

@@ -34,55 +34,55 @@ internal class WorksheetState
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasBehaviorFlagOne()
     {
-        return (this.viewSyncMode & ViewSyncMode.BehaviorOne) != 0;
+        return (this.viewSyncMode & ViewSyncMode.flag_1) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasBehaviorFlagTwo()
     {
-        return (this.viewSyncMode & ViewSyncMode.BehaviorTwo) != 0;
+        return (this.viewSyncMode & ViewSyncMode.flag_2) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionFour()
     {
-        return (this.dirtyFlags & DirtyFlags.OptionFour) != 0;
+        return (this.dirtyFlags & DirtyFlags.flag_4) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionSeven()
     {
-        return (this.dirtyFlags & DirtyFlags.OptionSeven) != 0;
+        return (this.dirtyFlags & DirtyFlags.flag_7) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionEight()
     {
-        return (dirtyFlags & DirtyFlags.OptionEight) != 0;
+        return (dirtyFlags & DirtyFlags.flag_8) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionNine()
     {
-        return (dirtyFlags & DirtyFlags.OptionNine) != 0;
+        return (dirtyFlags & DirtyFlags.flag_9) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionTen()
     {
-        return (dirtyFlags & DirtyFlags.OptionTen) != 0;
+        return (dirtyFlags & DirtyFlags.flag_10) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionEleven()
     {
-        return (dirtyFlags & DirtyFlags.OptionEleven) != 0;
+        return (dirtyFlags & DirtyFlags.flag_11) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionTwo()
     {
-        return (dirtyFlags & DirtyFlags.OptionTwo) != 0;
+        return (dirtyFlags & DirtyFlags.flag_2) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -94,25 +94,25 @@ internal class WorksheetState
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionFive()
     {
-        return (dirtyFlags & DirtyFlags.OptionFive) != 0;
+        return (dirtyFlags & DirtyFlags.flag_5) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionThree()
     {
-        return (dirtyFlags & DirtyFlags.OptionThree) != 0;
+        return (dirtyFlags & DirtyFlags.flag_3) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionSix()
     {
-        return (dirtyFlags & DirtyFlags.OptionSix) != 0;
+        return (dirtyFlags & DirtyFlags.flag_6) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasOptionOne()
     {
-        return (dirtyFlags & DirtyFlags.OptionOne) != 0;
+        return (dirtyFlags & DirtyFlags.flag_1) != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]

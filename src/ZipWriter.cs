@@ -21,9 +21,9 @@ internal class ZipWriter : ZipContainer
 
 	internal ZipContainer.ZipEntry AddEntry(string name)
 	{
-		ZipContainer.ZipEntry entry = ZipContainer.ZipEntry.smethod_1(this, this.stream, name);
-		entry.method_1(this.timestamp);
-		this.list_0.Add(entry);
+		ZipContainer.ZipEntry entry = ZipContainer.ZipEntry.CreateForWriting(this, this.stream, name);
+		entry.SetTimestamp(this.timestamp);
+		this.entries.Add(entry);
 		this.currentEntry = entry;
 		return entry;
 	}
@@ -41,9 +41,9 @@ internal class ZipWriter : ZipContainer
 	{
 		long start = this.stream.Position;
 		int i = 0;
-		while (i < this.list_0.Count)
+		while (i < this.entries.Count)
 		{
-			this.list_0[i].method_17(this.stream);
+			this.entries[i].WriteCentralDirectoryEntry(this.stream);
 			i++;
 		}
 		long end = this.stream.Position;
@@ -62,8 +62,8 @@ internal class ZipWriter : ZipContainer
 		ArrayUtil.smethod_29(buffer, 4, 44L);
 		ArrayUtil.smethod_25(buffer, 12, 45);
 		ArrayUtil.smethod_25(buffer, 14, 45);
-		ArrayUtil.smethod_29(buffer, 24, (long)this.list_0.Count);
-		ArrayUtil.smethod_29(buffer, 32, (long)this.list_0.Count);
+		ArrayUtil.smethod_29(buffer, 24, (long)this.entries.Count);
+		ArrayUtil.smethod_29(buffer, 32, (long)this.entries.Count);
 		ArrayUtil.smethod_29(buffer, 40, end - start);
 		ArrayUtil.smethod_29(buffer, 48, start);
 		ArrayUtil.smethod_29(buffer, 56, 117853008L);
@@ -80,7 +80,7 @@ internal class ZipWriter : ZipContainer
 	/// </summary>
 	private void WriteEndOfCentralDirectory(long start, long end)
 	{
-		if (start >= 4294967295L || ZipEntry.bool_0)
+		if (start >= 4294967295L || ZipEntry.ForceZip64)
 		{
 			this.WriteZip64EndOfCentralDirectory(start, end);
 		}
@@ -96,10 +96,10 @@ internal class ZipWriter : ZipContainer
 		buffer[offset++] = 0;
 		// The classic record holds only 16-bit entry counts, so the count is truncated to its low
 		// two bytes.
-		buffer[offset++] = (byte)(this.list_0.Count & 255);
-		buffer[offset++] = (byte)((this.list_0.Count & 65280) >> 8);
-		buffer[offset++] = (byte)(this.list_0.Count & 255);
-		buffer[offset++] = (byte)((this.list_0.Count & 65280) >> 8);
+		buffer[offset++] = (byte)(this.entries.Count & 255);
+		buffer[offset++] = (byte)((this.entries.Count & 65280) >> 8);
+		buffer[offset++] = (byte)(this.entries.Count & 255);
+		buffer[offset++] = (byte)((this.entries.Count & 65280) >> 8);
 		uint size = (uint)(end - start);
 		buffer[offset++] = (byte)(size & 255u);
 		buffer[offset++] = (byte)((size & 65280u) >> 8);
@@ -107,7 +107,7 @@ internal class ZipWriter : ZipContainer
 		buffer[offset++] = (byte)((size & 4278190080u) >> 24);
 		// An offset of 0xFFFFFFFF tells readers to take the real offset from the Zip64 record
 		// written above.
-		uint directoryOffset = (start >= 4294967295L || ZipEntry.bool_0) ? uint.MaxValue : (uint)start;
+		uint directoryOffset = (start >= 4294967295L || ZipEntry.ForceZip64) ? uint.MaxValue : (uint)start;
 		buffer[offset++] = (byte)(directoryOffset & 255u);
 		buffer[offset++] = (byte)((directoryOffset & 65280u) >> 8);
 		buffer[offset++] = (byte)((directoryOffset & 16711680u) >> 16);

@@ -555,7 +555,7 @@ namespace SpreadsheetGear.Commands
 			// because the IsExecuting guard blocks it.
 			switch (e.method_0())
 			{
-				case EventKind.const_1:
+				case EventKind.ChartChanged:
 					ClearCommandsCoreEvents();
 					break;
 
@@ -564,7 +564,7 @@ namespace SpreadsheetGear.Commands
 					InvalidateValidator();
 					break;
 
-				case EventKind.const_3:
+				case EventKind.RangeChanged:
 					ClearCommandsCoreEvents();
 					InvalidateValidator();
 					break;
@@ -573,7 +573,7 @@ namespace SpreadsheetGear.Commands
 					ValidateUndo();
 					break;
 
-				case EventKind.const_6:
+				case EventKind.ShapesChanged:
 					bool choiceB = false;
 					ObjectChangeKind changeKind = e.method_16();
 
@@ -613,7 +613,7 @@ namespace SpreadsheetGear.Commands
 					}
 					break;
 
-				case EventKind.const_7:
+				case EventKind.SheetChanged:
 					switch (e.method_20())
 					{
 						case SheetChangeKind.const_1:
@@ -627,17 +627,17 @@ namespace SpreadsheetGear.Commands
 					InvalidateValidator();
 					break;
 
-				case EventKind.const_8:
+				case EventKind.CellsChanged:
 					ClearCommandsCoreEvents();
 					InvalidateValidator();
 					break;
 
-				case EventKind.const_10:
+				case EventKind.WorkbookChanged:
 					switch (e.method_29())
 					{
-						case EditOperation.const_1:
-						case EditOperation.const_5:
-						case EditOperation.const_6:
+						case EditOperation.Protection:
+						case EditOperation.Palette:
+						case EditOperation.DrawingObjects:
 							break;
 						default:
 							ClearCommandsCoreEvents();
@@ -658,9 +658,9 @@ namespace SpreadsheetGear.Commands
 					break;
 
 				case EventKind.const_9:
-				case EventKind.const_13:
-				case EventKind.const_14:
-				case EventKind.const_15:
+				case EventKind.WorkbookSetChanged:
+				case EventKind.WorkbookWindowChanged:
+				case EventKind.WorksheetWindowChanged:
 					InvalidateValidator();
 					break;
 
@@ -675,21 +675,21 @@ namespace SpreadsheetGear.Commands
 
 				case EventKind.const_17:
 				case EventKind.const_22:
-				case EventKind.const_28:
-				case EventKind.const_31:
+				case EventKind.RangeSelectionChanged:
+				case EventKind.ShapeSelectionChanged:
 					break;
 
-				case EventKind.const_5:
-				case EventKind.const_16:
+				case EventKind.RowsChanged:
+				case EventKind.PaneActivated:
 				case EventKind.const_18:
-				case EventKind.const_20:
-				case EventKind.const_21:
+				case EventKind.WindowInfoChanged:
+				case EventKind.WindowInfoChanging:
 				case EventKind.const_24:
 				case EventKind.const_25:
 				case EventKind.const_26:
 				case EventKind.const_27:
-				case EventKind.const_29:
-				case EventKind.const_30:
+				case EventKind.RangeSelectionCanceled:
+				case EventKind.ScrollPositionChanged:
 					break;
 
 				default:

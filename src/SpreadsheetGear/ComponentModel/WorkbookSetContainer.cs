@@ -55,7 +55,7 @@ namespace SpreadsheetGear.ComponentModel
 		{
 			// The buffer is read through ChunkReader, so bytes written by SaveToMemory must pass
 			// through it before the tokens can be read.
-			Stream stream = ChunkReader.smethod_0(new MemoryStream(data), false, -1L, data.Length);
+			Stream stream = ChunkReader.Create(new MemoryStream(data), false, -1L, data.Length);
 			IWorkbook workbook = null;
 			StringBuilder sb = new StringBuilder();
 
@@ -108,7 +108,7 @@ namespace SpreadsheetGear.ComponentModel
 		internal byte[] SaveToMemory()
 		{
 			ChunkStream2 ms = new ChunkStream2( );
-			Stream stream = StreamWrapper.smethod_0( ms );
+			Stream stream = StreamWrapper.Create( ms );
 			// The stream always opens with a Flags token of length 4 holding Flags.None, and ends
 			// with End and a count of zero.
 			WriteInt32( stream, (int)Token.Flags );
@@ -122,8 +122,8 @@ namespace SpreadsheetGear.ComponentModel
 				// change it. The finally block always puts both values back.
 				RecordSource oldCalcEngine = workbook.class1680_0;
 				bool truncateChecksLastSetValue = workbook.method_159();
-				if( RecordSource.smethod_1( oldCalcEngine, null ) )
-					workbook.class1680_0 = Positions.class1680_0;
+				if( RecordSource.NotEquals( oldCalcEngine, null ) )
+					workbook.class1680_0 = Positions.DefaultKey;
 				try
 				{
 					workbook.SaveToStream( wbDataStream, workbook.fileFormat_0 );

@@ -7,7 +7,7 @@ using SpreadsheetGear.Drawing;
 using SpreadsheetGear.Shapes;
 namespace SpreadsheetGear.Drawing
 {
-	public sealed class Image : IPaintContext
+	public sealed class Image : IGridView
 	{
 		private Worksheet2.CellArea _range;
 
@@ -31,12 +31,12 @@ namespace SpreadsheetGear.Drawing
 			set;
 		}
 
-		ViewMetrics IPaintContext.GetGraphicsCore()
+		ViewMetrics IGridView.GetViewMetrics()
 		{
 			return GraphicsCore;
 		}
 
-		void IPaintContext.GetGridlineStyle(out Color color, out int colorIndex, out bool display)
+		void IGridView.GetGridlineColor(out SpreadsheetGear.Color color, out int colorIndex, out bool display)
 		{
 			IWorksheetWindowInfo workbookView = WindowInfo;
 			color = workbookView.GridlineColor;
@@ -44,46 +44,46 @@ namespace SpreadsheetGear.Drawing
 			display = workbookView.DisplayGridlines;
 		}
 
-		void IPaintContext.ClearPaintState()
+		void IGridView.Invalidate()
 		{
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IPaintContext.IsFormulaDisplayed()
+		bool IGridView.ShowGridlines()
 		{
 			return WindowInfo.DisplayFormulas;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IPaintContext.AreZerosDisplayed()
+		bool IGridView.ShowHeadings()
 		{
 			return WindowInfo.DisplayZeros;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetColumn()
+		int IGridView.GetScrollRow()
 		{
 			return Range.Column;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		void IPaintContext.SetColumn(int value)
+		void IGridView.SetScrollRow(int value)
 		{
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetRow()
+		int IGridView.GetScrollColumn()
 		{
 			return Range.Row;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		void IPaintContext.SetRow(int value)
+		void IGridView.SetScrollColumn(int value)
 		{
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IPaintContext.IsSingleCell()
+		bool IGridView.IsFrozen()
 		{
 			// The range is always reported as a single visible item; the bounds come from the
 			// Get*Row/Column members.
@@ -91,82 +91,82 @@ namespace SpreadsheetGear.Drawing
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetLastColumn()
+		int IGridView.GetFirstVisibleRow()
 		{
 			return Range.Column + Range.ColumnCount - 1;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetLastRow()
+		int IGridView.GetFirstVisibleColumn()
 		{
 			return Range.Row + Range.RowCount - 1;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetFirstColumn()
+		int IGridView.GetLastVisibleRow()
 		{
 			return Range.Column;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetFirstRow()
+		int IGridView.GetLastVisibleColumn()
 		{
 			return Range.Row;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IPaintContext.IsVisibleRange()
+		bool IGridView.IsRightToLeft()
 		{
 			return true;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		SheetModel IPaintContext.GetRangeLayoutArea()
+		SheetModel IGridView.GetSheetModel()
 		{
 			return RangeLayoutArea;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		ShapeLayout IPaintContext.GetShapeLayout()
+		ShapeLayout IGridView.GetShapeLayout()
 		{
 			return null;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		ShapeLayoutInfo IPaintContext.GetShapeLayoutInfo()
+		ShapeLayoutInfo IGridView.GetShapeLayoutInfo()
 		{
 			return null;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		IWorksheet IPaintContext.GetWorksheet()
+		IWorksheet IGridView.GetWorksheet()
 		{
 			return Worksheet;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		IWorksheetWindowInfo IPaintContext.GetWorksheetWindowInfo()
+		IWorksheetWindowInfo IGridView.GetWindowInfo()
 		{
 			return WindowInfo;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IPaintContext.GetZoom()
+		int IGridView.GetZoom()
 		{
 			return WindowInfo.Zoom;
 		}
 
-		LockableControlShape IPaintContext.GetShapePainter(ShapeBase.ShapeContainer shapesPainter, IShape shape)
+		LockableControlShape IGridView.CreateShape(ShapeBase.ShapeContainer shapesPainter, IShape shape)
 		{
 			return null;
 		}
 
-		LockableControlShape IPaintContext.GetShapePainterAlt(ShapeBase.ShapeContainer shapesPainter, IShape shape)
+		LockableControlShape IGridView.CopyShape(ShapeBase.ShapeContainer shapesPainter, IShape shape)
 		{
 			return null;
 		}
 
-		bool IPaintContext.IsShapeHidden(IShape shape)
+		bool IGridView.IsShapeSelectable(IShape shape)
 		{
 			return false;
 		}
@@ -298,7 +298,7 @@ namespace SpreadsheetGear.Drawing
 				IsDisposeCoreGraphics = false;
 			}
 			_graphicsUI = new GraphicsContext();
-			_graphicsUI.Setup(_graphicsCore.GetGraphics(), _graphicsCore, IsPrinting, false, false);
+			_graphicsUI.Initialize(_graphicsCore.GetGraphics(), _graphicsCore, IsPrinting, false, false);
 			StartShared(FactoryType.Gdi);
 		}
 

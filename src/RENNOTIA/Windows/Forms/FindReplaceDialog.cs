@@ -578,22 +578,20 @@ namespace RENNOTIA.Windows.Forms
 		{
 			switch (e.GetKind())
 			{
-				case EventKind.WorkbookSet_ActiveObjectChanged:
-				case EventKind.WorkbookSet_WorkbooksAdded:
-				case EventKind.WorkbookSet_WorkbooksRemoved:
-				case EventKind.Workbook_WorksheetsAdded:
-				case EventKind.Workbook_WorksheetsDeleted:
-				case EventKind.Worksheet_ActiveChanged:
+				case EventKind.WorkbookSetChanged:
+				case EventKind.const_9:
+				case EventKind.const_11:
+				case EventKind.const_12:
 					return true;
 
-				case EventKind.UI_Activate:
+				case EventKind.WorksheetWindowChanged:
 					return e.GetActivateKind() == ActivateKind.Activate;
 
-				case EventKind.UI_WindowPositionChanged:
+				case EventKind.WorkbookWindowChanged:
 					InvalidateFlagRangeListText();
 					return true;
 
-				case EventKind.Cells_HyperlinksChanged:
+				case EventKind.RangeChanged:
 					switch (e.GetCalcRequest())
 					{
 						case CalcRequest.Font:
@@ -605,7 +603,7 @@ namespace RENNOTIA.Windows.Forms
 					}
 					break;
 
-				case EventKind.Worksheet_UsedRangeIndentColumnsChanged:
+				case EventKind.SheetChanged:
 					switch (e.GetSheetChangeKind())
 					{
 						case SheetChangeKind.Insert:
@@ -618,25 +616,25 @@ namespace RENNOTIA.Windows.Forms
 					}
 					break;
 
-				case EventKind.Worksheet_UsedRangeIndentRowsChanged:
+				case EventKind.RowsChanged:
 					InvalidateFlagRangeListText();
 					return true;
 
-				case EventKind.Worksheet_UsedRangeMoveChanged:
+				case EventKind.WorkbookChanged:
 					switch (e.GetEditOperation())
 					{
-						case EditOperation.Contents:
+						case EditOperation.SheetsChanged:
 							InvalidateFlagRangeListClear();
 							return true;
 
-						case EditOperation.FormatsContents:
-						case EditOperation.Formatting:
+						case EditOperation.FullName:
+						case EditOperation.Options:
 							InvalidateFlagRangeListText();
 							return true;
 					}
 					break;
 
-				case EventKind.Worksheet_UsedRangeSetValueChanged:
+				case EventKind.CellsChanged:
 					InvalidateFlagRangeListClear();
 					return true;
 			}

@@ -8,7 +8,7 @@ using SpreadsheetGear.Drawing.Printing;
 using SpreadsheetGear.Printing;
 namespace SpreadsheetGear.Drawing.Printing
 {
-	public class WorkbookPrintDocument : PrintDocument, IPrintContext
+	public class WorkbookPrintDocument : PrintDocument, IRangeIterator
 	{
 		private PrintJob _printJob;
 
@@ -24,34 +24,34 @@ namespace SpreadsheetGear.Drawing.Printing
 
 		private bool _copiedPageSettings;
 
-		RenderContext IPrintContext.GetGraphicsUI()
+		RenderContext IRangeIterator.GetGraphicsUI()
 		{
 			return Graphics;
 		}
 
-		bool IPrintContext.IsPrintCancelled()
+		bool IRangeIterator.IsPrintCancelled()
 		{
 			// Valid only during BeginPrint, EndPrint or QueryPageSettings, while _printEventArgs
 			// is set.
 			return _printEventArgs.Cancel;
 		}
 
-		bool IPrintContext.IsPreview2()
+		bool IRangeIterator.IsPreview2()
 		{
 			return PrintController.IsPreview;
 		}
 
-		int IPrintContext.GetPageCount()
+		int IRangeIterator.GetPageCount()
 		{
 			return PrintJob.GetPageCount();
 		}
 
-		int IPrintContext.GetCurrentPage()
+		int IRangeIterator.GetCurrentPage()
 		{
 			return PrintJob.GetCurrentPage();
 		}
 
-		void IPrintContext.GetPageBounds(out IntRectangle bounds, out int hardMarginX, out int hardMarginY)
+		void IRangeIterator.GetPageBounds(out IntRectangle bounds, out int hardMarginX, out int hardMarginY)
 		{
 			// The Width and Height of the context are treated as pixels per inch. Page settings
 			// are in hundredths of an inch, so 850 hundredths at 600 dpi gives 5100 pixels.
@@ -65,16 +65,16 @@ namespace SpreadsheetGear.Drawing.Printing
 			hardMarginY = (int)Math.Round(_pageSettings.HardMarginY * heightPixelsPerHundredth);
 		}
 
-		void IPrintContext.RefreshGraphics()
+		void IRangeIterator.RefreshGraphics()
 		{
 			PrintArea printArea = PrintArea;
 			IPageSetup pageSetup = PageSetupInitialized;
-			System.Drawing.Graphics systemGraphics = _graphics.GetSystemGraphics();
+			System.Drawing.Graphics systemGraphics = _graphics.GetGraphics();
 			GdiRenderer graphicsCore = new GdiRenderer();
 			// The renderer is rebuilt on the same system Graphics, with formulas off and at the
 			// print area's zoom.
 			graphicsCore.InitializeFor(printArea.GetWorksheet(), systemGraphics, false, printArea.GetZoom());
-			_graphics.Setup(systemGraphics, graphicsCore, true, pageSetup.BlackAndWhite, false);
+			_graphics.Initialize(systemGraphics, graphicsCore, true, pageSetup.BlackAndWhite, false);
 		}
 
 		public WorkbookPrintDocument(ICollection<IPrintable> printables)
@@ -592,7 +592,7 @@ namespace SpreadsheetGear.Drawing.Printing
 			// Each call creates a new renderer for the current print area's sheet and zoom.
 			// Callers dispose the returned context.
 			coreGraphics.InitializeFor(printArea.GetWorksheet(), systemGraphics, false, printArea.GetZoom());
-			v.Setup(systemGraphics, coreGraphics, true, pageSetup.BlackAndWhite, false);
+			v.Initialize(systemGraphics, coreGraphics, true, pageSetup.BlackAndWhite, false);
 			return v;
 		}
 

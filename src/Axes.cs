@@ -1,0 +1,6 @@
+internal class Axes
+{
+	internal class AxesImpl
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal class AxisHolder
+{
+	internal class ElementRedrawer
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+internal struct CellIndex
+{
+    internal struct Span
+    {
+    }
+}

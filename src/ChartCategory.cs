@@ -1,0 +1,15 @@
+/// <summary>
+/// The chart-type categories offered by the chart type picker.
+/// </summary>
+internal enum ChartCategory
+{
+	Column,
+	Bar,
+	Line,
+	Pie,
+	XYScatter,
+	Area,
+	Radar,
+	Bubble,
+	Stock
+}

@@ -1,0 +1,8 @@
+using System;
+
+internal struct ColorValue2
+{
+    internal enum ColorKind : byte
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+internal sealed class ConditionalRule
+{
+    internal sealed class ConditionalRuleList
+    {
+    }
+}

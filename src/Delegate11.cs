@@ -1,0 +1,1 @@
+internal delegate TResult Delegate11<T, TResult>(T arg);

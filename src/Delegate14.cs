@@ -1,0 +1,1 @@
+internal delegate void Delegate14<T>(ref T value);

@@ -1,0 +1,41 @@
+/// <summary>
+/// The kind of a view element; renderers choose fonts, margins and hit behaviour by it.
+/// </summary>
+internal enum ElementKind
+{
+	Bounded = 0,
+	Cell = 1,
+	Value = 2,
+	const_3 = 3,
+	ColumnWidth = 4,
+	const_5 = 5,
+	const_6 = 6,
+	const_7 = 7,
+	Polyline = 8,
+	SurfaceKind = 9,
+	DetailSurfaceKind = 10,
+	Chart = 11,
+	ChartTitle = 12,
+	const_13 = 13,
+	TickLabel = 14,
+	AxisTitle = 15,
+	Shape = 16,
+	Comment = 17,
+	const_18 = 18,
+	const_19 = 19,
+	const_20 = 20,
+	const_21 = 21,
+	const_22 = 22,
+	const_23 = 23,
+	const_24 = 24,
+	TextBox = 25,
+	PrintArea = 26,
+	OutlineButton = 27,
+	Rectangle = 28,
+	SheetTab = 29,
+	NavigationButton = 30,
+	SheetTabBar = 31,
+	Segment = 32,
+	Button = 33,
+	GroupBox = 34
+}

@@ -1,0 +1,4 @@
+internal enum Enum304
+{
+	const_0
+}

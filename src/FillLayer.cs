@@ -1,0 +1,6 @@
+internal class FillLayer
+{
+	internal class FillBatch
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal partial class FormulaNodes
+{
+	internal class AreaReference
+	{
+	}
+}

@@ -1,0 +1,13 @@
+internal partial class FormulaNodes
+{
+	internal static partial class ArgumentTypes
+	{
+		internal struct FormulaSerializer
+		{
+		}
+
+		internal struct BlockSlice
+		{
+		}
+	}
+}

@@ -1,0 +1,6 @@
+internal partial class FormulaNodes
+{
+	internal sealed class BoolValue : FormulaNodes.FormulaNode
+	{
+	}
+}

@@ -1,0 +1,9 @@
+internal partial class FormulaNodes
+{
+	internal sealed partial class ExternalLink
+	{
+		internal struct SelectionItem
+		{
+		}
+	}
+}

@@ -1,0 +1,6 @@
+internal partial class FormulaNodes
+{
+	internal abstract class FormulaSelector : FormulaNodes.FormulaNode
+	{
+	}
+}

@@ -1,0 +1,7 @@
+internal partial class FormulaNodes
+{
+	internal interface IComparisonPredicate
+	{
+		bool Test(int comparison);
+	}
+}

@@ -1,0 +1,9 @@
+internal partial class FormulaNodes
+{
+	internal struct IterationState
+	{
+		internal enum AccumulatorMode
+		{
+		}
+	}
+}

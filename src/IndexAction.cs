@@ -1,0 +1,1 @@
+internal delegate void IndexAction(WorkbookContext context, ref Worksheet2.ResultSlot slot);

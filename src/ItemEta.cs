@@ -1,0 +1,8 @@
+using System;
+
+internal sealed class ItemEta
+{
+    internal sealed class ItemEtaRecord
+    {
+    }
+}

@@ -1,0 +1,7 @@
+internal enum PrintSection
+{
+	Page,
+	Body,
+	Footer,
+	Header
+}

@@ -1,0 +1,287 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+using SpreadsheetGear;
+using SpreadsheetGear.Commands;
+
+namespace RENNOTIA.Windows.Forms
+{
+	/// <summary>
+	/// Base form of the dialogs of a workbook set. It registers with the set's dialog registry, turns
+	/// host events into CheckUIStateChange and ValidateUIStateEx calls, and keeps its size through
+	/// the Setting* members. Derived dialogs override the internal virtual members.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public class DialogFormBase : Form, IWindowBounds
+	{
+		private WorkbookSetContext context;
+		private DialogArgs pendingArgs;
+
+		/// <summary>
+		/// Shows validation messages next to the dialog's controls.
+		/// </summary>
+		internal ErrorProvider _errorProvider;
+
+		internal DialogFormBase(IWorkbookSet workbookSet)
+		{
+			context = WorkbookSetContext.GetForWorkbookSet(workbookSet);
+			_errorProvider = new ErrorProvider(this);
+			Load += new EventHandler(Form_Load);
+			Shown += new EventHandler(Form_Shown);
+			FormClosing += new FormClosingEventHandler(Form_Closing);
+			FormClosed += new FormClosedEventHandler(Form_Closed);
+			// Registering is what brings host and status events to this form.
+			context.GetExplorers().Register(this);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				_errorProvider.Dispose();
+			base.Dispose(disposing);
+		}
+
+		internal IWorkbookSet WorkbookSet
+		{
+			get { return context.GetWorkbookSet(); }
+		}
+
+		internal WorkbookSetContext Host
+		{
+			get { return context; }
+		}
+
+		/// <summary>
+		/// The state of the active window's selection, shared with the command manager.
+		/// </summary>
+		internal SelectionState Validator
+		{
+			get { return context.GetCommandManager().ActiveValidator; }
+		}
+
+		internal IWorkbook ActiveWorkbook
+		{
+			get { return Validator.Workbook; }
+		}
+
+		internal IWorksheet ActiveWorksheet
+		{
+			get { return Validator.Worksheet; }
+		}
+
+		internal IRange ActiveCell
+		{
+			get { return Validator.ActiveCellRange; }
+		}
+
+		internal IRange SelectedRange
+		{
+			get { return Validator.SelectionRange; }
+		}
+
+		/// <summary>
+		/// Locks the workbook set; every call must be paired with ReleaseLock.
+		/// </summary>
+		internal void GetLock()
+		{
+			context.AcquireLock();
+		}
+
+		internal void ReleaseLock()
+		{
+			context.ReleaseLock5();
+		}
+
+		internal bool ExecuteCommand(Command command)
+		{
+			return context.GetCommandManager().Execute(command);
+		}
+
+		internal virtual Size SettingDefaultSize
+		{
+			get { return Size; }
+		}
+
+		/// <summary>
+		/// True to scale SettingDefaultSize from 96 dpi to the screen's resolution.
+		/// </summary>
+		internal virtual bool SettingScaleDPI
+		{
+			get { return false; }
+		}
+
+		internal virtual Size SettingSize
+		{
+			get { return Size.Empty; }
+			set { }
+		}
+
+		/// <summary>
+		/// Returns true when a host event makes the dialog's state stale; ValidateUIStateEx then
+		/// runs.
+		/// </summary>
+		internal virtual bool CheckUIStateChange(HostEventArgs e)
+		{
+			return false;
+		}
+
+		internal virtual void ValidateUIStateEx()
+		{
+		}
+
+		internal virtual void InitEx()
+		{
+		}
+
+		internal virtual void LoadSettings()
+		{
+		}
+
+		internal virtual void SaveSettings()
+		{
+		}
+
+		internal virtual void Form_Load(object sender, EventArgs e)
+		{
+			ControlHelper.OnWindowLoad(sender, e);
+			InitEx();
+			ValidateUIStateEx();
+		}
+
+		internal virtual void Form_Shown(object sender, EventArgs e)
+		{
+		}
+
+		internal virtual void Form_Closing(object sender, FormClosingEventArgs e)
+		{
+		}
+
+		internal virtual void Form_Closed(object sender, FormClosedEventArgs e)
+		{
+			ControlHelper.OnWindowClosed(context, sender, e);
+			ControlHelper.ReleaseWindow(this);
+		}
+
+		DialogArgs IWindowBounds.GetPendingArgs()
+		{
+			return pendingArgs;
+		}
+
+		void IWindowBounds.SetPendingArgs(DialogArgs value)
+		{
+			pendingArgs = value;
+		}
+
+		string IWindowBounds.GetSettingsName()
+		{
+			return GetType().Name;
+		}
+
+		void IWindowBounds.GetBounds(out int left, out int top, out int width, out int height, out int defaultWidth, out int defaultHeight, out bool hasBounds)
+		{
+			Point location = Location;
+			Size settingSize = SettingSize;
+			Size defaultSize = SettingDefaultSize;
+			if (SettingScaleDPI)
+			{
+				using (Graphics graphics = CreateGraphics())
+				{
+					defaultSize = new Size((int)Math.Round(defaultSize.Width * graphics.DpiX / 96f), (int)Math.Round(defaultSize.Height * graphics.DpiY / 96f));
+				}
+			}
+			left = location.X;
+			top = location.Y;
+			width = settingSize.Width;
+			height = settingSize.Height;
+			defaultWidth = defaultSize.Width;
+			defaultHeight = defaultSize.Height;
+			hasBounds = true;
+		}
+
+		void IWindowBounds.LoadSettings()
+		{
+			LoadSettings();
+		}
+
+		void IWindowBounds.Restore()
+		{
+			if (WindowState == FormWindowState.Minimized)
+				WindowState = FormWindowState.Normal;
+			Activate();
+		}
+
+		void IWindowBounds.SaveSettings()
+		{
+			SaveSettings();
+		}
+
+		void IWindowBounds.SetBounds(int left, int top, int width, int height)
+		{
+			SettingSize = new Size(width, height);
+		}
+
+		void IWindowBounds.Navigate(object target)
+		{
+			ControlHelper.NavigateWindow(context, target, this, pendingArgs);
+		}
+
+		/// <summary>
+		/// A dialog has no status line, so status events are not shown.
+		/// </summary>
+		void IWindowBounds.OnStatusChanged(object sender, StatusEventArgs e)
+		{
+		}
+
+		void IWindowBounds.OnHostStateChanged(object sender, HostEventArgs e)
+		{
+			if (CheckUIStateChange(e))
+				ValidateUIStateEx();
+		}
+
+		int IWindowBounds.Bottom
+		{
+			get { return Bottom; }
+		}
+
+		int IWindowBounds.Height
+		{
+			get { return Height; }
+			set { Height = value; }
+		}
+
+		int IWindowBounds.Left
+		{
+			get { return Left; }
+			set { Left = value; }
+		}
+
+		int IWindowBounds.Right
+		{
+			get { return Right; }
+		}
+
+		int IWindowBounds.Top
+		{
+			get { return Top; }
+			set { Top = value; }
+		}
+
+		int IWindowBounds.Width
+		{
+			get { return Width; }
+			set { Width = value; }
+		}
+
+		void IWindowBounds.Close()
+		{
+			Close();
+		}
+
+		void IWindowBounds.Show()
+		{
+			Show();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+internal sealed class RangeSet
+{
+    internal struct RangeEnumerator
+    {
+    }
+}

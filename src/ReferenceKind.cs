@@ -1,0 +1,6 @@
+internal enum ReferenceKind
+{
+	Surface,
+	Points,
+	Rectangle
+}

@@ -1,0 +1,6 @@
+internal class RowRenderer
+{
+	internal class RowCollection
+	{
+	}
+}

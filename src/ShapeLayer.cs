@@ -1,0 +1,6 @@
+internal class ShapeLayer
+{
+	internal class ShapeItem
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace SpreadsheetGear.Charts
+{
+	/// <summary>
+	/// The chart area of a chart.
+	/// </summary>
+	public interface IChartArea
+	{
+		IFont Font { get; }
+		IChartFormat Format { get; }
+	}
+}

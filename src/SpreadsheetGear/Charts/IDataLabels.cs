@@ -1,0 +1,23 @@
+namespace SpreadsheetGear.Charts
+{
+	/// <summary>
+	/// The data labels of a series.
+	/// </summary>
+	public interface IDataLabels
+	{
+		IDataLabel this[int index] { get; }
+		int Count { get; }
+		bool AutoText { get; set; }
+		IFont Font { get; }
+		IChartFormat Format { get; }
+		string NumberFormat { get; set; }
+		bool NumberFormatLinked { get; set; }
+		int Orientation { get; set; }
+		DataLabelPosition Position { get; set; }
+		bool ShowBubbleSize { get; set; }
+		bool ShowCategoryName { get; set; }
+		bool ShowLegendKey { get; set; }
+		bool ShowPercentage { get; set; }
+		bool ShowValue { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace SpreadsheetGear.Charts
+{
+	/// <summary>
+	/// The error bars of a series.
+	/// </summary>
+	public interface IErrorBars
+	{
+		EndStyleCap EndStyle { get; set; }
+		IChartFormat Format { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace SpreadsheetGear.Charts
+{
+	/// <summary>
+	/// The floor of a 3-D chart.
+	/// </summary>
+	public interface IFloor
+	{
+		IChartFormat Format { get; }
+	}
+}

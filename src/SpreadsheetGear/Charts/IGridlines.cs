@@ -1,0 +1,10 @@
+namespace SpreadsheetGear.Charts
+{
+	/// <summary>
+	/// The gridlines of an axis.
+	/// </summary>
+	public interface IGridlines
+	{
+		IChartFormat Format { get; }
+	}
+}

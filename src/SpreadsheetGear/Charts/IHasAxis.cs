@@ -1,0 +1,10 @@
+namespace SpreadsheetGear.Charts
+{
+	/// <summary>
+	/// Whether a chart shows each axis.
+	/// </summary>
+	public interface IHasAxis
+	{
+		bool this[AxisType axisType, AxisGroup axisGroup] { get; set; }
+	}
+}

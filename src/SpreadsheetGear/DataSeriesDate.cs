@@ -1,0 +1,13 @@
+namespace SpreadsheetGear
+{
+    /// <summary>
+    /// Date unit of a chronological data series.
+    /// </summary>
+    public enum DataSeriesDate
+    {
+        Day,
+        Month,
+        Weekday,
+        Year,
+    }
+}

@@ -1,0 +1,4 @@
+namespace SpreadsheetGear
+{
+    public delegate void EndCalculateEventHandler(object sender, EndCalculateEventArgs e);
+}

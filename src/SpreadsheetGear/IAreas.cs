@@ -1,0 +1,7 @@
+namespace SpreadsheetGear
+{
+	public interface IAreas
+	{
+		IRange this[int index] { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace SpreadsheetGear
+{
+	public interface ICharacters
+	{
+		IFont Font { get; }
+		string Text { get; set; }
+		void Delete();
+	}
+}

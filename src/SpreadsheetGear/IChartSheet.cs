@@ -1,0 +1,9 @@
+using SpreadsheetGear.Charts;
+
+namespace SpreadsheetGear
+{
+	public interface IChartSheet
+	{
+		IChart Chart { get; }
+	}
+}

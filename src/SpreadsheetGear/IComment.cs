@@ -1,0 +1,9 @@
+using SpreadsheetGear.Shapes;
+
+namespace SpreadsheetGear
+{
+	public interface IComment
+	{
+		IShape Shape { get; }
+	}
+}

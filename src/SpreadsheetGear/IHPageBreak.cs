@@ -1,0 +1,8 @@
+namespace SpreadsheetGear
+{
+	public interface IHPageBreak
+	{
+		IRange Location { get; }
+		void Delete();
+	}
+}

@@ -1,0 +1,9 @@
+namespace SpreadsheetGear
+{
+	public interface IHPageBreaks
+	{
+		IHPageBreak this[int index] { get; }
+		int Count { get; }
+		IHPageBreak Add(IRange range);
+	}
+}

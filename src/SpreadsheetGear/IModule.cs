@@ -1,0 +1,6 @@
+namespace SpreadsheetGear
+{
+	public interface IModule
+	{
+	}
+}

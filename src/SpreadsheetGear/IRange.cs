@@ -1,0 +1,101 @@
+using System.Data;
+
+namespace SpreadsheetGear
+{
+	public interface IRange
+	{
+		IRange this[int row, int col] { get; }
+		IRange this[int row1, int column1, int row2, int column2] { get; }
+		IRange this[string reference] { get; }
+		string Address { get; }
+		int AreaCount { get; }
+		IAreas Areas { get; }
+		IBorders Borders { get; }
+		long CellCount { get; }
+		int Column { get; }
+		int ColumnCount { get; }
+		double ColumnWidth { set; }
+		IRange Columns { get; }
+		IComment Comment { get; }
+		IRange EndDown { get; }
+		IRange EndLeft { get; }
+		IRange EndRight { get; }
+		IRange EndUp { get; }
+		IRange EntireColumn { get; }
+		IRange EntireMergeArea { get; }
+		IRange EntireRow { get; }
+		IFont Font { get; }
+		IFormatConditions FormatConditions { get; }
+		bool FormatConditionsDefined { get; }
+		string Formula { get; set; }
+		string FormulaArray { set; }
+		bool FormulaHidden { get; set; }
+		bool FormulaHiddenDefined { get; }
+		bool HasFormula { get; }
+		bool HasValidation { get; }
+		bool Hidden { set; }
+		HAlign HorizontalAlignment { get; set; }
+		bool HorizontalAlignmentDefined { get; }
+		IHyperlinks Hyperlinks { get; }
+		IInterior Interior { get; }
+		bool IsEntireColumns { get; }
+		bool IsEntireRows { get; }
+		bool Locked { get; set; }
+		bool LockedDefined { get; }
+		IRange MergeArea { get; }
+		bool MergeCells { get; set; }
+		bool MergeCellsDefined { get; }
+		IName Name { get; }
+		string NumberFormat { get; set; }
+		bool NumberFormatDefined { get; }
+		NumberFormatType NumberFormatType { get; }
+		int Orientation { get; set; }
+		bool OrientationDefined { get; }
+		int Row { get; }
+		int RowCount { get; }
+		double RowHeight { set; }
+		IRange Rows { get; }
+		bool ShowDetail { set; }
+		string Text { get; }
+		IValidation Validation { get; }
+		bool ValidationDefined { get; }
+		object Value { get; set; }
+		VAlign VerticalAlignment { get; set; }
+		bool VerticalAlignmentDefined { get; }
+		IWorkbookSet WorkbookSet { get; }
+		IWorksheet Worksheet { get; }
+		bool WrapText { get; set; }
+		bool WrapTextDefined { get; }
+		void Activate();
+		IComment AddComment(string text);
+		void AutoFill(IRange destination, AutoFillType autoFillType);
+		void AutoFilter();
+		void AutoFilter(int field, object criteria1, AutoFilterOperator op, object criteria2, bool visibleDropDown);
+		void AutoFit();
+		void Clear();
+		void ClearComments();
+		void ClearContents();
+		void ClearFormats();
+		void ClearOutline();
+		void Copy(IRange destination, PasteType pasteType, PasteOperation pasteOperation, bool skipBlanks, bool transpose);
+		void DataSeries(bool fillDown, DataSeriesType type, DataSeriesDate date, double step, double stop, bool trend);
+		void Delete();
+		void Delete(DeleteShiftDirection shiftDirection);
+		void FillDown();
+		void FillLeft();
+		void FillRight();
+		void FillUp();
+		IRange Find(string what, IRange after, FindLookIn lookIn, LookAt lookAt, SearchOrder searchOrder, SearchDirection searchDirection, bool caseSensitive);
+		string GetAddress(bool rowAbsolute, bool colAbsolute, ReferenceStyle referenceStyle, bool external, IRange relativeTo);
+		IRange GetArea(int index);
+		ICharacters GetCharacters(int start, int length);
+		DataTable GetDataTable(Data.GetDataFlags flags);
+		void Group();
+		void Insert();
+		void Insert(InsertShiftDirection shiftDirection);
+		int Replace(string what, string replacement, LookAt lookAt, SearchOrder searchOrder, bool caseSensitive);
+		void Select();
+		void Sort(SortOrientation orientation, bool caseSensitive, params SortKey[] keys);
+		void Ungroup();
+	}
+}

@@ -1,0 +1,11 @@
+using System.Collections;
+
+namespace SpreadsheetGear
+{
+	public interface ISheets : IEnumerable
+	{
+		ISheet this[int index] { get; }
+		int Count { get; }
+		bool Contains(ISheet sheet);
+	}
+}

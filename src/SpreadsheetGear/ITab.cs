@@ -1,0 +1,10 @@
+namespace SpreadsheetGear
+{
+	public interface ITab
+	{
+		Color Color { get; set; }
+		int ColorIndex { get; set; }
+		Themes.ColorSchemeIndex ThemeColor { get; set; }
+		double TintAndShade { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace SpreadsheetGear
+{
+	public interface IVPageBreak
+	{
+		IRange Location { get; }
+		void Delete();
+	}
+}

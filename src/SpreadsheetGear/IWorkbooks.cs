@@ -1,0 +1,14 @@
+namespace SpreadsheetGear
+{
+	public interface IWorkbooks
+	{
+		IWorkbook this[int index] { get; }
+		IWorkbook this[string name] { get; }
+		int Count { get; }
+		IWorkbook Add();
+		bool Contains(IWorkbook workbook);
+		IWorkbook Open(string filename);
+		IWorkbook Open(string filename, string password);
+		IWorkbook OpenFromMemory(byte[] buffer);
+	}
+}

@@ -1,0 +1,52 @@
+namespace SpreadsheetGear
+{
+    /// <summary>
+    /// Paper size; 1 to 41 are the paper codes of the binary SETUP record and the paperSize attribute.
+    /// </summary>
+    public enum PaperSize
+    {
+        Default = 0,
+        Letter = 1,
+        LetterSmall = 2,
+        Tabloid = 3,
+        Ledger = 4,
+        Legal = 5,
+        Statement = 6,
+        Executive = 7,
+        A3 = 8,
+        A4 = 9,
+        A4Small = 10,
+        A5 = 11,
+        B4 = 12,
+        B5 = 13,
+        Folio = 14,
+        Quarto = 15,
+        TenByFourteen = 16,
+        ElevenBySeventeen = 17,
+        Note = 18,
+        Envelope9 = 19,
+        Envelope10 = 20,
+        Envelope11 = 21,
+        Envelope12 = 22,
+        Envelope14 = 23,
+        Csheet = 24,
+        Dsheet = 25,
+        Esheet = 26,
+        EnvelopeDL = 27,
+        EnvelopeC5 = 28,
+        EnvelopeC3 = 29,
+        EnvelopeC4 = 30,
+        EnvelopeC6 = 31,
+        EnvelopeC65 = 32,
+        EnvelopeB4 = 33,
+        EnvelopeB5 = 34,
+        EnvelopeB6 = 35,
+        EnvelopeItaly = 36,
+        EnvelopeMonarch = 37,
+        EnvelopePersonal = 38,
+        FanfoldUS = 39,
+        FanfoldStdGerman = 40,
+        FanfoldLegalGerman = 41,
+        User = 256,
+    }
+}

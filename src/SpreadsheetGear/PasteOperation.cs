@@ -1,0 +1,13 @@
+namespace SpreadsheetGear
+{
+    /// <summary>
+    /// Arithmetic applied when pasting.
+    /// </summary>
+    public enum PasteOperation
+    {
+        None,
+        Add,
+        Subtract,
+        Multiply,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SpreadsheetGear
+{
+    public enum SearchDirection
+    {
+        Next,
+        Previous,
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpreadsheetGear.Shapes
+{
+	public enum FillType
+	{
+		Solid,
+		Patterned,
+		Textured,
+		Picture,
+		Gradient
+	}
+}

@@ -1,0 +1,15 @@
+namespace SpreadsheetGear.Shapes
+{
+	public enum FormControlType
+	{
+		ButtonControl,
+		CheckBox,
+		DropDown,
+		GroupBox,
+		Label,
+		ListBox,
+		OptionButton,
+		ScrollBar,
+		Spinner
+	}
+}

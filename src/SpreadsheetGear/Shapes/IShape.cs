@@ -1,0 +1,60 @@
+namespace SpreadsheetGear.Shapes
+{
+	/// <summary>
+	/// One shape on a worksheet.
+	/// </summary>
+	public interface IShape
+	{
+		AutoShapeType AutoShapeType { get; }
+
+		IRange BottomRightCell { get; }
+
+		SpreadsheetGear.Charts.IChart Chart { get; }
+
+		IControlFormat ControlFormat { get; }
+
+		IFillFormat Fill { get; }
+
+		FormControlType FormControlType { get; }
+
+		bool HasChart { get; }
+
+		double Height { get; set; }
+
+		bool HorizontalFlip { get; set; }
+
+		int ID { get; }
+
+		double Left { get; set; }
+
+		ILineFormat Line { get; }
+
+		bool LockAspectRatio { get; set; }
+
+		bool Locked { get; }
+
+		string Name { set; }
+
+		IPictureFormat PictureFormat { get; }
+
+		bool PrintObject { get; }
+
+		ISheet Sheet { get; }
+
+		ITextFrame TextFrame { get; }
+
+		double Top { get; set; }
+
+		IRange TopLeftCell { get; }
+
+		ShapeType Type { get; }
+
+		bool VerticalFlip { get; set; }
+
+		bool Visible { get; set; }
+
+		double Width { get; set; }
+
+		void Select(bool replace);
+	}
+}

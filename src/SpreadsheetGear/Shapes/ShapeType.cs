@@ -1,0 +1,19 @@
+namespace SpreadsheetGear.Shapes
+{
+	public enum ShapeType
+	{
+		Picture,
+		Comment,
+		TextBox,
+		AutoShape,
+		Line,
+		Canvas,
+		Chart,
+		Diagram,
+		EmbeddedOLEObject,
+		FormControl,
+		FreeForm,
+		Group,
+		Callout
+	}
+}

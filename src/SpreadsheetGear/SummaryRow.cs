@@ -1,0 +1,11 @@
+namespace SpreadsheetGear
+{
+    /// <summary>
+    /// Where outline summary rows are.
+    /// </summary>
+    public enum SummaryRow
+    {
+        Below,
+        Above,
+    }
+}

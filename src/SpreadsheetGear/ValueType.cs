@@ -1,0 +1,11 @@
+namespace SpreadsheetGear
+{
+    public enum ValueType
+    {
+        Empty,
+        Number,
+        Text,
+        Error,
+        Logical,
+    }
+}

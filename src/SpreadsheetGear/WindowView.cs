@@ -1,0 +1,8 @@
+namespace SpreadsheetGear
+{
+    public enum WindowView
+    {
+        PageBreakPreview,
+        Normal,
+    }
+}

@@ -1,0 +1,4 @@
+internal class XmlReaderWrapper : System.IDisposable
+{
+	public virtual void Dispose() { }
+}
