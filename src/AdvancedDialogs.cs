@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 internal class AlignmentOptionsPanel : OptionsPanelBase 
 {
 	#region Constructor
@@ -614,7 +616,7 @@ internal class BorderOptionsPanel : OptionsPanelBase
 		this.labelColor = new System.Windows.Forms.Label ();
 		this.labelStyle = new System.Windows.Forms.Label ();
 		this.borderPickerStyle = new BorderStylePicker ();
-		this.themeColorPickerColor = new ThemeColorPicker ();
+		this.themeColorPickerColor = new ColorSwatchControl ();
 		this.tableLayoutPanelMain.SuspendLayout();
 		this.SuspendLayout();
 		// 
@@ -697,6 +699,6 @@ internal class BorderOptionsPanel : OptionsPanelBase
     private System.Windows.Forms.Label labelStyle;
     private System.Windows.Forms.Label labelColor;
     private BorderStylePicker borderPickerStyle;
-    private ThemeColorPicker themeColorPickerColor;
+    private ColorSwatchControl themeColorPickerColor;
 	#endregion
 }

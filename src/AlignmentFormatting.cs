@@ -169,7 +169,7 @@ internal abstract class AlignmentFormatting
 			{
 				// Both checks must hold: chart-sheet editing must be allowed and the element must
 				// carry an orientation.
-				return GetActiveValidator().CanEditChartSheet() && IsFormatted();
+				return GetActiveValidator().CanEditChartSheet && IsFormatted();
 			}
 
 			/// <summary>
@@ -214,12 +214,12 @@ internal abstract class AlignmentFormatting
 			/// <returns>The active chart.</returns>
 			private IChart GetChart()
 			{
-				return GetActiveValidator().ActiveChart();
+				return GetActiveValidator().ActiveChart;
 			}
 
 			private bool HasChart()
 			{
-				return GetActiveValidator().HasActiveChart();
+				return GetActiveValidator().HasActiveChart;
 			}
 
 			private bool HasOrientation()
@@ -268,12 +268,12 @@ internal abstract class AlignmentFormatting
 			/// </summary>
 			internal override bool IsFormatted()
 			{
-				return GetActiveValidator().HasSelectionRange();
+				return GetActiveValidator().HasSelectionRange;
 			}
 
 			internal override bool IsEnabled()
 			{
-				return GetActiveValidator().CanEditSelectionContents();
+				return GetActiveValidator().CanEditSelectionContents;
 			}
 
 			internal override HAlign GetHorizontalAlignment()
@@ -354,7 +354,7 @@ internal abstract class AlignmentFormatting
 			{
 				RangeCommands.RangeAlignmentCommand alignmentCommand = new RangeCommands.RangeAlignmentCommand(GetRange());
 				command = alignmentCommand;
-				state = alignmentCommand.GetAlignmentState();
+				state = alignmentCommand.GetAlignmentOptions();
 			}
 
 			/// <summary>
@@ -363,7 +363,7 @@ internal abstract class AlignmentFormatting
 			/// <returns>The range for the current selection.</returns>
 			private IRange GetRange()
 			{
-				return GetActiveValidator().SelectionRange();
+				return GetActiveValidator().SelectionRange;
 			}
 		}
 
@@ -388,12 +388,12 @@ internal abstract class AlignmentFormatting
 			/// </summary>
 			internal override bool IsFormatted()
 			{
-				return GetActiveValidator().HasShapeSelection() && (GetActiveValidator().GetSelectionKind() & ShapeFlags2.Alignment) != 0;
+				return GetActiveValidator().HasShapeSelection && (GetActiveValidator().GetSelectionKind & ShapeFlags2.Alignment) != 0;
 			}
 
 			internal override bool IsEnabled()
 			{
-				return GetActiveValidator().CanEditShapesCharts();
+				return GetActiveValidator().CanEditShapesCharts;
 			}
 
 			internal override HAlign GetHorizontalAlignment()
@@ -443,7 +443,7 @@ internal abstract class AlignmentFormatting
 			/// <returns>The selected shapes.</returns>
 			private IShapeRange GetShapes()
 			{
-				return GetActiveValidator().ShapeSelection();
+				return GetActiveValidator().ShapeSelection;
 			}
 		}
 	}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Drop-down that hosts an AnglePicker and forwards its options and selection.
 /// </summary>
-internal class AngleDropDown : PickerDropDown<AngleSwatch>
+internal class AngleDropDown : DropDownPickerControl<AngleSwatch>
 {
     private AnglePicker picker;
 

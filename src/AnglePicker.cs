@@ -16,7 +16,7 @@ internal class AnglePicker : PickerControl<AngleSwatch>
     /// Reuses one source, because DefaultSize calls this too and a second source would lose the
     /// applied stops and style.
     /// </summary>
-    internal override PickerGrid<AngleSwatch> CreatePicker()
+    internal override PickerGrid<AngleSwatch> CreateProvider()
     {
         if (gradientSource == null) 
         {
@@ -32,7 +32,7 @@ internal class AnglePicker : PickerControl<AngleSwatch>
         if (GetModel().UpdateStops(style, mode, stops)) 
         {
             Size = DefaultSize;
-            RefreshLayout();
+            RefreshAll();
         }
     }
 
@@ -62,7 +62,7 @@ internal class AnglePicker : PickerControl<AngleSwatch>
 
     internal void SetAngle(double angle)
     {
-        SelectWhere(m => m.GetAngle() == angle);
+        ApplySelection(m => m.GetAngle() == angle);
     }
 
     internal FillFormat2.PresetPosition GetDirection()
@@ -77,12 +77,12 @@ internal class AnglePicker : PickerControl<AngleSwatch>
 
     internal void SetDirection(FillFormat2.PresetPosition direction)
     {
-        SelectWhere(m => m.GetDirection() == direction);
+        ApplySelection(m => m.GetDirection() == direction);
     }
 
     internal AngleSwatch GetSelectedItem()
     {
-        return GetCurrentItem();
+        return base.GetSelectedItem();
     }
 
     protected override Size DefaultSize
@@ -91,7 +91,7 @@ internal class AnglePicker : PickerControl<AngleSwatch>
         {
             // Makes sure the source exists, because DefaultSize can be asked before the picker is
             // built.
-            CreatePicker();
+            CreateProvider();
             return GetModel().GetItemSize();
         }
     }

@@ -372,7 +372,7 @@ internal class ArrayUtil
 	/// the given delegate to determine equivalence from list item to list
 	/// item.
 	/// </summary>
-	internal static bool ListsEqualBy<T>(IList<T> first, IList<T> second, EqualityDelegate<T, T, bool> equals)
+	internal static bool ListsEqualBy<T>(IList<T> first, IList<T> second, Func<T, T, bool> equals)
 	{
 		// Nulls are handled as in ListsEqual, and equals is called only for items at the same
 		// position.

@@ -1329,14 +1329,14 @@ internal class AutoFilterMenu
                 defaultSelected = (this.FilterOperator() == AutoFilterOperator.NoFill);
                 break;
         }
-        if (!choices.method_5())
+        if (!choices.HasChoices())
         {
             return;
         }
         bool found = false;
-        bool hasDefault = choices.method_3();
+        bool hasDefault = choices.HasDefault();
         IControlItem moreItem = this.CreateMenuItem(Choice.Yes, Scope.NoneScope, "filterColorMoreMenuItem", "&More Colors");
-        int count = choices.method_1();
+        int count = choices.Count();
         int maxItems;
         INamedNode picker;
         this.MenuBuilder().GetColorPicker(moreItem, count, out maxItems, out picker);
@@ -1347,13 +1347,13 @@ internal class AutoFilterMenu
         items.Add(labelItem);
         for (int i = 0; i < shown; i++)
         {
-            ColorChoice choice = choices.method_0(i);
+            ColorChoice choice = choices.GetChoice(i);
             IControlItem colorItem = this.CreateMenuItem(Choice.No, Scope.Workbook, itemName, "");
             colorItem.Tag = choice;
             items.Add(colorItem);
             // Colors are compared by ARGB value. Only the first matching swatch is flagged, so
             // duplicate choices never flag two items.
-            if (isCurrent && !found && choice.method_1().Color.ToArgb() == color.ToArgb())
+            if (isCurrent && !found && choice.GetFill().Color.ToArgb() == color.ToArgb())
             {
                 colorItem.imethod_3(true);
                 found = true;
@@ -1365,7 +1365,7 @@ internal class AutoFilterMenu
             List<PatternFill> fills = new List<PatternFill>(count);
             for (int j = 0; j < count; j++)
             {
-                PatternFill fill = choices.method_0(j).method_1();
+                PatternFill fill = choices.GetChoice(j).method_1();
                 fills.Add(fill);
             }
             picker.Name = pickerName;
@@ -1750,7 +1750,7 @@ internal class AutoFilterMenu
             this.ClearFilter();
             return;
         }
-        this.ApplyColor(choice.method_1(), colorOperator);
+        this.ApplyColor(choice.GetFill(), colorOperator);
     }
 
     private void ApplyColor(PatternFill fill, AutoFilterOperator colorOperator)
@@ -2081,8 +2081,8 @@ internal class AutoFilterMenu
             this.fontColorChoices = new ColorChoice.ColorChoiceList();
         }
         this.valueScanner.Clear();
-        this.cellColorChoices.method_6();
-        this.fontColorChoices.method_6();
+        this.cellColorChoices.Clear();
+        this.fontColorChoices.Clear();
         for (int i = num; i <= num2; i++)
         {
             // Only cells that pass the model's method_28 test for this row and column are
@@ -2092,8 +2092,8 @@ internal class AutoFilterMenu
                 IRange cell = sheet.Cells[i, column];
                 IValue value = values[i, column];
                 this.valueScanner.Add(cell, value);
-                this.cellColorChoices.method_8(sheet, cell);
-                this.fontColorChoices.method_7(sheet, cell);
+                this.cellColorChoices.AddCellColor(sheet, cell);
+                this.fontColorChoices.AddFontColor(sheet, cell);
                 // The scan stops at 10000 collected values, so any later rows do not appear in the
                 // tree or the color lists.
                 if (this.valueScanner.Count() == 10000)
@@ -2104,8 +2104,8 @@ internal class AutoFilterMenu
         }
         // The sort is required by GetOrAddDateNode, which merges only adjacent equal date parts.
         this.valueScanner.Sort();
-        this.cellColorChoices.method_9();
-        this.fontColorChoices.method_9();
+        this.cellColorChoices.Complete();
+        this.fontColorChoices.Complete();
         this.valueKind = this.valueScanner.DominantKind();
         this.hasBlanks = this.valueScanner.HasBlanks();
         sheet.method_117();

@@ -199,7 +199,7 @@ internal class AutoShapePicker : PickerGrid<AutoShapePickerItem>
     /// </summary>
     internal override int NavigateIndex(int A_0, bool A_1, bool A_2)
     {
-        return ControlHelper.smethod_132(A_0, 3, 4, A_1, A_2);
+        return ControlHelper.NavigateGrid(A_0, 3, 4, A_1, A_2);
     }
 
     // Properties

@@ -48,15 +48,15 @@ internal class BiffRecordWriter : BinaryBuffer {
     }
     internal void BeginContinuation() {
         int start = ReadPos;
-        positions = new Positions(start, Data, ReadPos, WritePos - ReadPos, Sync.class1680_0, Sync.method_79());
+        positions = new Positions(start, Data, ReadPos, WritePos - ReadPos, Sync.openPassword, Sync.GetLocale());
         if ((object)Book != null) {
-            Book.method_23(Sync.class1680_0, positions.Kind == Positions.ContinuationKind.Rc4);
+            Book.RestoreLinkState(Sync.openPassword, positions.Kind == Positions.ContinuationKind.Rc4);
         }
     }
     internal void BeginContinuationFrom(RecordSource source) {
         WriteRecordHeader(BiffRecordWriter.RecordType2.Deferred);
         int start = ReadPos;
-        positions = new Positions(Book.bool_9 ? Positions.ContinuationKind.Rc4 : Positions.ContinuationKind.Rc4CryptoApi, start, source);
+        positions = new Positions(Book.HasPendingLinkState() ? Positions.ContinuationKind.Rc4 : Positions.ContinuationKind.Rc4CryptoApi, start, source);
         positions.WriteFilePass(this);
         FinishRecord();
     }
@@ -97,12 +97,12 @@ internal class BiffRecordWriter : BinaryBuffer {
     internal CellFormat GetSheetReference() {
         int index = ReadUInt16();
         if (index >= 4) {
-            if (index == 4 || index > Tracker.class1246_6.Count) {
+            if (index == 4 || index > Tracker.Items737.Count) {
                 index = 1;
             }
             index--;
         }
-        return Tracker.class1246_6.method_0(index);
+        return Tracker.Items737.GetAt(index);
     }
     /// <summary>
     /// Reads the four-byte header (type, then length) and limits the readable window to that
@@ -133,11 +133,11 @@ internal class BiffRecordWriter : BinaryBuffer {
         Length = BinaryBuffer.ReadIntFromArray(Data, offset);
         Mark = Data[offset + 2];
         int formatIndex = BinaryBuffer.ReadIntFromArray(Data, offset + 4);
-        Sink = Tracker.class1246_8.method_0(formatIndex);
-        if (Sink.method_33()) {
-            Sink = Book.method_167();
+        Sink = Tracker.Items739A.GetAt(formatIndex);
+        if (Sink.IsStyleXf()) {
+            Sink = Book.GetChartsSubstream();
         }
-        Context.method_411(Length, Mark, Sink);
+        Context.SetCellStyle(Length, Mark, Sink);
     }
     /// <summary>
     /// Reads a 16-bit character count, then the option byte and the characters. Returns the bytes
@@ -273,7 +273,7 @@ internal class BiffRecordWriter : BinaryBuffer {
             }
             if (used != count) {
                 CharBuffer.TextRun[] trimmed = new CharBuffer.TextRun[used];
-                ArrayUtil.smethod_8(runs, trimmed, used);
+                ArrayUtil.CopyElements(runs, trimmed, used);
                 runs = trimmed;
                 count = used;
             }
@@ -283,9 +283,9 @@ internal class BiffRecordWriter : BinaryBuffer {
     internal void ReadNameReference(int offset) {
         offset += ReadPos;
         int formatIndex = Data[offset] | Data[offset + 1] << 8;
-        Sink = Tracker.class1246_8.method_0(formatIndex);
-        if (Sink.method_33()) {
-            Sink = Book.method_167();
+        Sink = Tracker.Items739A.GetAt(formatIndex);
+        if (Sink.IsStyleXf()) {
+            Sink = Book.GetChartsSubstream();
         }
     }
     internal ColorValue2 ReadColor2() {
@@ -335,10 +335,10 @@ internal class BiffRecordWriter : BinaryBuffer {
         WritePos = ReadPos;
     }
     internal override void OnEndOfData() {
-        GetSync().method_28();
+        GetSync().ThrowCorruptStream();
     }
     internal override void OnError(string message) {
-        GetSync().method_29(message);
+        GetSync().ThrowIOError(message);
     }
     [System.Diagnostics.Conditional("DEBUG")]
     internal void TraceLog(string message) {
@@ -370,7 +370,7 @@ internal class BiffRecordWriter : BinaryBuffer {
         }
         // Here position is at or past the stream position, so the offset into Data is zero or
         // positive.
-        ArrayUtil.smethod_12(buffer, offset, Data, (int)((long)position - streamPos), count);
+        ArrayUtil.CopyBytesAt(buffer, offset, Data, (int)((long)position - streamPos), count);
     }
     internal void WriteBof(BinaryBuffer.SheetKind kind) {
         WriteRecordHeader(BiffRecordWriter.RecordType2.Bof);
@@ -386,7 +386,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     /// 4 never comes from here.
     /// </summary>
     internal void WriteSheetReference(CellFormat format) {
-        int index = format.method_8();
+        int index = format.Index();
         WriteShort(index >= 4 ? index + 1 : index);
     }
     /// <summary>
@@ -415,7 +415,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     internal void WriteRange(int row, int column, CellFormat2 format) {
         WriteShort(row);
         WriteByte(column);
-        WriteShort(format.method_8());
+        WriteShort(format.Index());
     }
     /// <summary>
     /// Writes the count, then a width byte of 0 for one-byte characters and 1 for two. The return
@@ -519,7 +519,7 @@ internal class BiffRecordWriter : BinaryBuffer {
         PatchBytes(Scratch, 0, 4, position);
     }
     internal void WriteNameReference(CellFormat2 format) {
-        WriteShort(format.method_8());
+        WriteShort(format.Index());
     }
     internal void WriteWindow2() {
         WriteRecordHeader(BiffRecordWriter.RecordType2.Begin);

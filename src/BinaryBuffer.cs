@@ -280,7 +280,7 @@ internal abstract class BinaryBuffer
         while (true)
         {
             int len = Math.Min(count, this.WritePos - this.ReadPos);
-            ArrayUtil.smethod_12(this.Data, this.ReadPos, buffer, offset, len);
+            ArrayUtil.CopyBytesAt(this.Data, this.ReadPos, buffer, offset, len);
             this.ReadPos += len;
             offset += len;
             count -= len;
@@ -586,7 +586,7 @@ internal abstract class BinaryBuffer
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal static int ReadIntFromArray(byte[] buffer, int offset)
     {
-        return ArrayUtil.smethod_30(buffer, offset);
+        return ArrayUtil.ReadUInt16(buffer, offset);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -687,7 +687,7 @@ internal abstract class BinaryBuffer
             // OnFlushRequired does nothing, so the buffer must never fill up when no subclass
             // overrides it.
             int len = Math.Min(count, this.Capacity - (this.WritePos - this.ReadPos));
-            ArrayUtil.smethod_12(buffer, offset, this.Data, this.WritePos, len);
+            ArrayUtil.CopyBytesAt(buffer, offset, this.Data, this.WritePos, len);
             this.WritePos += len;
             offset += len;
             count -= len;
@@ -1203,7 +1203,7 @@ internal abstract class BinaryBuffer
                             // slot begins, the bytes taken from the next slot are copied from the
                             // front of the buffer to just after the current data; the copy starts
                             // at offset 0, which is where the slot after the last one begins.
-                            ArrayUtil.smethod_12(this.buffer, 0, this.buffer, end, count);
+                            ArrayUtil.CopyBytesAt(this.buffer, 0, this.buffer, end, count);
                         }
                         end += count;
                     }

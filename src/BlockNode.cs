@@ -1186,7 +1186,7 @@ internal class BlockNode
                 {
                     if ((previous & FormulaNodes.FunctionFlags.flag_13) == 0)
                     {
-                        formula = engine.Intern(new FormulaNodes.ParenNode(formula));
+                        formula = engine.Intern(new FormulaNodes.ParenthesisNode(formula));
                     }
                     else
                     {

@@ -41,7 +41,7 @@ internal abstract class BorderFormatting
 
 		internal IColors GetColors()
 		{
-			return GetActiveValidator().WorkbookColors();
+			return GetActiveValidator().WorkbookColors;
 		}
 
 		internal CommandManager GetCommandManager()
@@ -96,7 +96,7 @@ internal abstract class BorderFormatting
 
 			internal override bool IsEnabled()
 			{
-				return GetActiveValidator().CanEditSelectionContents();
+				return GetActiveValidator().CanEditSelectionContents;
 			}
 
 			/// <summary>
@@ -107,7 +107,7 @@ internal abstract class BorderFormatting
 			{
 				RangeCommands.RangeBorderCommand borderCommand = new RangeCommands.RangeBorderCommand(GetRange(), formatCondition);
 				command = borderCommand;
-				state = borderCommand.GetBorderState();
+				state = borderCommand.GetBorderOptions();
 			}
 
 			/// <summary>
@@ -116,7 +116,7 @@ internal abstract class BorderFormatting
 			/// <returns>The range for the current selection.</returns>
 			private IRange GetRange()
 			{
-				return GetActiveValidator().SelectionRange();
+				return GetActiveValidator().SelectionRange;
 			}
 		}
 
@@ -142,7 +142,7 @@ internal abstract class BorderFormatting
 
 			internal override bool IsEnabled()
 			{
-				return GetActiveValidator().CanEditSelectionContents();
+				return GetActiveValidator().CanEditSelectionContents;
 			}
 
 			/// <summary>
@@ -166,12 +166,12 @@ internal abstract class BorderFormatting
 			{
 				RangeCommands.RangeInsideBordersCommand borderCommand = new RangeCommands.RangeInsideBordersCommand(GetRange());
 				command = borderCommand;
-				state = borderCommand.GetBorderState();
+				state = borderCommand.GetBorderOptions();
 			}
 
 			private bool HasRange()
 			{
-				return GetActiveValidator().HasSelectionRange();
+				return GetActiveValidator().HasSelectionRange;
 			}
 
 			/// <summary>
@@ -180,7 +180,7 @@ internal abstract class BorderFormatting
 			/// <returns>The range for the current selection.</returns>
 			private IRange GetRange()
 			{
-				return GetActiveValidator().SelectionRange();
+				return GetActiveValidator().SelectionRange;
 			}
 		}
 	}

@@ -33,49 +33,49 @@ internal class BorderStyleGrid : PickerGrid<BorderStyleItem>
             switch (i)
             {
                 case 0:
-                    enum2 = BorderStyle3.const_0;
+                    enum2 = BorderStyle3.None;
                     break;
                 case 1:
-                    enum2 = BorderStyle3.const_2;
+                    enum2 = BorderStyle3.Medium;
                     break;
                 case 2:
-                    enum2 = BorderStyle3.const_7;
+                    enum2 = BorderStyle3.Hair;
                     break;
                 case 3:
-                    enum2 = BorderStyle3.const_5;
+                    enum2 = BorderStyle3.Thick;
                     break;
                 case 4:
-                    enum2 = BorderStyle3.const_1;
+                    enum2 = BorderStyle3.Thin;
                     break;
                 case 5:
-                    enum2 = BorderStyle3.const_6;
+                    enum2 = BorderStyle3.Double;
                     break;
                 case 6:
-                    enum2 = BorderStyle3.const_9;
+                    enum2 = BorderStyle3.DashDot;
                     break;
                 case 7:
-                    enum2 = BorderStyle3.const_11;
+                    enum2 = BorderStyle3.DashDotDot;
                     break;
                 case 8:
-                    enum2 = BorderStyle3.const_3;
+                    enum2 = BorderStyle3.Dashed;
                     break;
                 case 9:
-                    enum2 = BorderStyle3.const_4;
+                    enum2 = BorderStyle3.Dotted;
                     break;
                 case 10:
-                    enum2 = BorderStyle3.const_10;
+                    enum2 = BorderStyle3.MediumDashDot;
                     break;
                 case 11:
-                    enum2 = BorderStyle3.const_12;
+                    enum2 = BorderStyle3.MediumDashDotDot;
                     break;
                 case 12:
-                    enum2 = BorderStyle3.const_8;
+                    enum2 = BorderStyle3.MediumDashed;
                     break;
                 case 13:
-                    enum2 = BorderStyle3.const_13;
+                    enum2 = BorderStyle3.SlantDashDot;
                     break;
                 default:
-                    enum2 = BorderStyle3.const_0;
+                    enum2 = BorderStyle3.None;
                     break;
             }
             BorderStyleItem item = new BorderStyleItem(this, i, enum2);
@@ -106,7 +106,7 @@ internal class BorderStyleGrid : PickerGrid<BorderStyleItem>
         {
             return 0;
         }
-        return ControlHelper.smethod_132(A_0, 3, 2, A_1, A_2);
+        return ControlHelper.NavigateGrid(A_0, 3, 2, A_1, A_2);
     }
 
     // Properties

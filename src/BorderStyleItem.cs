@@ -27,18 +27,18 @@ internal class BorderStyleItem : PickerItem
         int y = A_1.Y + (A_1.Height / 2);
         switch (this.GetBorderStyle())
         {
-            case BorderStyle3.const_0:
-                ControlHelper.smethod_66(A_0, FontStyle.Regular, A_1, "None", A_3);
+            case BorderStyle3.None:
+                ControlHelper.DrawCenteredText(A_0, FontStyle.Regular, A_1, "None", A_3);
                 break;
 
-            case BorderStyle3.const_1:
+            case BorderStyle3.Thin:
                 using (Pen pen = new Pen(windowText, 1f))
                 {
                     A_0.DrawLine(pen, x, y, num2, y);
                 }
                 break;
 
-            case BorderStyle3.const_2:
+            case BorderStyle3.Medium:
                 using (Pen pen2 = new Pen(windowText, 2f))
                 {
                     // Thicker pens extend one pixel further right so the line end reaches the same
@@ -47,14 +47,14 @@ internal class BorderStyleItem : PickerItem
                 }
                 break;
 
-            case BorderStyle3.const_5:
+            case BorderStyle3.Thick:
                 using (Pen pen3 = new Pen(windowText, 3f))
                 {
                     A_0.DrawLine(pen3, x, y, num2 + 1, y);
                 }
                 break;
 
-            case BorderStyle3.const_6:
+            case BorderStyle3.Double:
                 using (Pen pen4 = new Pen(windowText, 1f))
                 {
                     // Double border: two 1px lines two pixels apart around the centre line.
@@ -63,7 +63,7 @@ internal class BorderStyleItem : PickerItem
                 }
                 break;
 
-            case BorderStyle3.const_7:
+            case BorderStyle3.Hair:
                 using (Pen pen5 = new Pen(windowText, 1f))
                 {
                     pen5.DashPattern = dashPattern;
@@ -77,22 +77,22 @@ internal class BorderStyleItem : PickerItem
     {
         switch (this.GetBorderStyle())
         {
-            case BorderStyle3.const_0:
+            case BorderStyle3.None:
                 return "None";
 
-            case BorderStyle3.const_1:
+            case BorderStyle3.Thin:
                 return "Thin";
 
-            case BorderStyle3.const_2:
+            case BorderStyle3.Medium:
                 return "Medium";
 
-            case BorderStyle3.const_5:
+            case BorderStyle3.Thick:
                 return "Thick";
 
-            case BorderStyle3.const_6:
+            case BorderStyle3.Double:
                 return "Double";
 
-            case BorderStyle3.const_7:
+            case BorderStyle3.Hair:
                 return "Hairline";
         }
         // Styles without a named case in this switch get the generic label.

@@ -780,7 +780,7 @@ internal sealed partial class CalcEngine : CalcBase
         }
         if (node.IsInline() && mode != CalcMode2.Array)
         {
-            node = this.Intern(new FormulaNodes.ParenNode(node));
+            node = this.Intern(new FormulaNodes.ParenthesisNode(node));
         }
         return node;
     }

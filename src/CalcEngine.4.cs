@@ -777,9 +777,9 @@ internal sealed partial class CalcEngine : CalcBase
 		// vmethod_53 runs.
 		if (node.IsUnevaluated())
 		{
-			this.Context.struct84_0.struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
-			this.Context.struct84_0.struct52_1.method_3(1);
-			this.Context.struct84_0.struct52_1.method_13(2);
+			this.Context.struct84_0.struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
+			this.Context.struct84_0.struct52_1.WriteByte(1);
+			this.Context.struct84_0.struct52_1.WriteZeros(2);
 		}
 		node.vmethod_53(ref this.Context.struct84_0);
 		primary = this.Context.struct84_0.struct52_1;

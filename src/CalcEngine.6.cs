@@ -887,7 +887,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						this.compareMode |= CalculationSettings.CompareMode.flag_0;
 					}
-					CalculationSettings.smethod_14(ref A_1.struct98_0, ref this.compareMode);
+					CalculationSettings.AnalyzePattern(ref A_1.struct98_0, ref this.compareMode);
 					if (this.MatchesBlank && A_1.struct98_0.method_15() == 0)
 					{
 						this.HasMatch = true;
@@ -931,12 +931,12 @@ internal sealed partial class CalcEngine : CalcBase
 							return false;
 						}
 					}
-					return A_1.GetWorkbookCalculator().method_55(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
+					return A_1.GetWorkbookCalculator().Matches(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
 				}
 				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
 					A_2.method_25(A_0, ref A_1.struct98_0);
-					int order = A_1.GetWorkbookCalculator().method_17(ref A_1.struct98_0, ref this.Criterion.struct98_0);
+					int order = A_1.GetWorkbookCalculator().Compare(ref A_1.struct98_0, ref this.Criterion.struct98_0);
 					if (!this.AcceptsCompare(order))
 					{
 						return false;
@@ -956,7 +956,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return this.MatchesBlank;
 					}
-					return !A_1.GetWorkbookCalculator().method_55(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
+					return !A_1.GetWorkbookCalculator().Matches(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
 				}
 			}
 			else
@@ -1048,11 +1048,11 @@ internal sealed partial class CalcEngine : CalcBase
 							return false;
 						}
 					}
-					return A_0.GetWorkbookCalculator().method_54(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
+					return A_0.GetWorkbookCalculator().Matches(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
 				}
 				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
-					int order = A_0.GetWorkbookCalculator().method_17(ref A_1, ref this.Criterion.struct98_0);
+					int order = A_0.GetWorkbookCalculator().Compare(ref A_1, ref this.Criterion.struct98_0);
 					if (!this.AcceptsCompare(order))
 					{
 						return false;
@@ -1068,7 +1068,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return this.MatchesBlank;
 					}
-					return !A_0.GetWorkbookCalculator().method_54(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
+					return !A_0.GetWorkbookCalculator().Matches(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
 				}
 			}
 			else

@@ -121,13 +121,13 @@ internal sealed partial class CalcEngine : CalcBase
                     return true;
             }
             CalculationSettings symbols = this.struct103_0.GetSymbols();
-            if (current == symbols.method_3())
+            if (current == symbols.ListSeparator())
             {
                 this.struct103_0.Advance();
                 this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
                 return true;
             }
-            if (current != symbols.method_9())
+            if (current != symbols.ArrayRowSeparator())
                 return false;
             this.struct103_0.Advance();
             this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.RowSeparator;

@@ -978,7 +978,7 @@ internal sealed partial class CalcEngine : CalcBase
                 return this.cachedFormula;
             }
             this.cachedFormula = new NumberFormat2();
-            this.GetWorkbookCalculator().method_38(ref this.Text, 7);
+            this.GetWorkbookCalculator().GetBuiltInFormat(ref this.Text, 7);
             Int32 num = this.Text.IndexOf('_', 0);
             // An underscore directly followed by ')' is removed as a two-character pair before the
             // text is parsed.

@@ -82,7 +82,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.lastFormula = new NumberFormat2();
 			CalculationSettings settings = this.GetWorkbookCalculator();
 			int num = 4;
-			settings.method_38(ref this.struct98_0, (Enum197)num);
+			settings.GetBuiltInFormat(ref this.struct98_0, num);
 			FormulaCursor cursor = new FormulaCursor(this.GetWorkbookCalculator(), this.struct98_0);
 			// Parsing runs one level deeper so it cannot disturb the current node's state.
 			this.PushLevel();
@@ -919,17 +919,17 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void WriteBool(bool value)
 		{
-			this.struct49_0.class742_0.PutBoolean(ref this, value);
+			this.Iteration.Owner.PutBoolean(ref this, value);
 		}
 
 		internal void WriteNumber(double value)
 		{
-			this.struct49_0.class742_0.PutNumber(ref this, value);
+			this.Iteration.Owner.PutNumber(ref this, value);
 		}
 
 		internal void WriteValues(Worksheet2.ResultSlot[] values, int start, int count)
 		{
-			this.struct49_0.class742_0.PutValues(ref this, values, start, count);
+			this.Iteration.Owner.PutValues(ref this, values, start, count);
 		}
 
 		internal void ClearArray(double[] values, int start, int count)
@@ -958,17 +958,17 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void WriteArray(double[] values, int count)
 		{
-			this.struct49_0.class742_0.PutNumbers(ref this, values, 0, count);
+			this.Iteration.Owner.PutNumbers(ref this, values, 0, count);
 		}
 
 		internal void WriteArrayRange(double[] values, int start, int count)
 		{
-			this.struct49_0.class742_0.PutNumbers(ref this, values, start, count);
+			this.Iteration.Owner.PutNumbers(ref this, values, start, count);
 		}
 
 		internal void WriteResult(ref CharBuffer text)
 		{
-			if (this.struct49_0.method_2())
+			if (this.Iteration.CollectsLogicals())
 			{
 				this.WriteBool(this.TryGetBool(ref text));
 				return;
@@ -979,7 +979,7 @@ internal sealed partial class CalcEngine : CalcBase
 				this.WriteNumber(num);
 				return;
 			}
-			if (this.struct49_0.method_0())
+			if (this.Iteration.CountsAllValues())
 			{
 				this.WriteEmpty();
 			}
@@ -992,12 +992,12 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (magnitude >= 2.2250738585072014E-308)
 				{
-					this.struct49_0.class742_0.PutNumber(ref this, value);
+					this.Iteration.Owner.PutNumber(ref this, value);
 					return;
 				}
 				// Values below the normal range are written as an empty result rather than as a
 				// number.
-				this.struct49_0.class742_0.Begin(ref this);
+				this.Iteration.Owner.Begin(ref this);
 				return;
 			}
 			this.set_Error(ValueError.Num);
@@ -1005,12 +1005,12 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void WriteEmpty()
 		{
-			this.struct49_0.class742_0.Begin(ref this);
+			this.Iteration.Owner.Begin(ref this);
 		}
 
 		internal void WriteEnd()
 		{
-			this.struct49_0.class742_0.BeginAll(ref this);
+			this.Iteration.Owner.BeginAll(ref this);
 		}
 
 		internal bool TryEvaluateCell(RunStore store, int rowOffset, FormulaNodes.ResultWriter writer)

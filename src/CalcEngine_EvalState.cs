@@ -412,7 +412,7 @@ internal sealed partial class CalcEngine : CalcBase
 			CalculationSettings.CompareMode mode = default(CalculationSettings.CompareMode);
 			if (lookupValue.method_9())
 			{
-				CalculationSettings.smethod_14(ref lookupValue.struct98_0, ref mode);
+				CalculationSettings.AnalyzePattern(ref lookupValue.struct98_0, ref mode);
 			}
 			FormulaNodes.ResultWriter probe = CurrentNode2();
 			if (byRows)
@@ -422,7 +422,7 @@ internal sealed partial class CalcEngine : CalcBase
 					range.VisitAt(ref this, i, 0, probe);
 					if (probe.method_9() && lookupValue.method_9())
 					{
-						if (GetWorkbookCalculator().method_54(ref lookupValue.struct98_0, ref probe.struct98_0, mode))
+						if (GetWorkbookCalculator().Matches(ref lookupValue.struct98_0, ref probe.struct98_0, mode))
 						{
 							error = ValueError.None;
 							PopLevel();
@@ -455,7 +455,7 @@ internal sealed partial class CalcEngine : CalcBase
 				range.VisitAt(ref this, 0, i, probe);
 				if (probe.method_9() && lookupValue.method_9())
 				{
-					if (GetWorkbookCalculator().method_54(ref lookupValue.struct98_0, ref probe.struct98_0, mode))
+					if (GetWorkbookCalculator().Matches(ref lookupValue.struct98_0, ref probe.struct98_0, mode))
 					{
 						error = ValueError.None;
 						PopLevel();
@@ -993,11 +993,11 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal bool TryGetBool(ref CharBuffer text)
 		{
-			if (GetWorkbookCalculator().method_28(ref text))
+			if (GetWorkbookCalculator().IsTrueText(ref text))
 			{
 				return true;
 			}
-			if (GetWorkbookCalculator().method_29(ref text))
+			if (GetWorkbookCalculator().IsFalseText(ref text))
 			{
 				return false;
 			}
@@ -1008,7 +1008,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal bool TryGetBoolValue(ref InlineString text)
 		{
 			bool value;
-			if (GetWorkbookCalculator().method_27(ref text, out value))
+			if (GetWorkbookCalculator().TryParseBoolean(ref text, out value))
 			{
 				return value;
 			}
@@ -1342,15 +1342,15 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void EmitPrologue()
 		{
-			struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError);
-			struct52_1.method_13(4);
+			struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError);
+			struct52_1.WriteZeros(4);
 		}
 
 		internal void EmitConstant(FormulaNodes.ArrayFormulaBlock block)
 		{
-			struct52_1.method_11(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D);
+			struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D);
 			struct52_1.method_4(block);
-			struct52_1.method_13(4);
+			struct52_1.WriteZeros(4);
 		}
 
 		internal bool FitsSmallRange()

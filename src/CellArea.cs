@@ -262,12 +262,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
 
                 /// <summary>
-                /// Sends CalcRequest.const_2, the same request Commit uses when only Option1 is
+                /// Sends CalcRequest.Formats, the same request Commit uses when only Option1 is
                 /// restored.
                 /// </summary>
                 internal void NotifyChanged()
                 {
-                    target.range.NotifyChange(CalcRequest.const_2);
+                    target.range.NotifyChange(CalcRequest.Formats);
                 }
 
                 /// <summary>
@@ -686,11 +686,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // example Option1 | Option4, gives const_9.
                 if (options == UpdateOptions.Option1)
                 {
-                    request = CalcRequest.const_2;
+                    request = CalcRequest.Formats;
                 }
                 else if (options == UpdateOptions.Option2 || options == (UpdateOptions.Option1 | UpdateOptions.Option2))
                 {
-                    request = CalcRequest.const_1;
+                    request = CalcRequest.Values;
                 }
                 else
                 {

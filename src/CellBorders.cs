@@ -489,9 +489,9 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
         // Resetting first clears earlier edges and options, so only what this element holds
         // survives.
         Reset6();
-        reader.ForEachAttribute(delegate
+        reader.ReadAttributes(delegate
         {
-            switch (reader.AttributeName())
+            switch (reader.GetLocalName())
             {
                 case "diagonalUp":
                     if (reader.ReadBool())
@@ -522,10 +522,10 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
         // One BorderEdge value is reused for every child element; storing it copies the value,
         // because it is written into the array by value.
         var border = default(BorderEdge);
-        reader.ForEachElement(delegate
+        reader.ReadChildren(delegate
         {
             var borderIndex = -1;
-            switch (reader.ElementName())
+            switch (reader.GetLocalName())
             {
                 case "left":
                     options |= BorderFlags.Left;
@@ -835,21 +835,21 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
         internal void LoadFrom(ElementReader reader)
         {
             int count;
-            if (reader.TryGetInt("count", out count))
+            if (reader.TryGetIntAttribute("count", out count))
                 CheckGrowSize(count);
             // One scratch array is shared by every border element in the list, and Load resets the
             // slots it uses.
             var newBorders = new BorderEdge[7];
-            reader.ForEachElement(delegate
+            reader.ReadChildren(delegate
             {
-                if (reader.ElementName() == "border")
+                if (reader.GetLocalName() == "border")
                 {
                     var borders2 = Take();
                     borders2.Load(reader, newBorders);
                     borders2 = Swap(borders2);
                     // Each border is added in file order, so its position in the style list
                     // matches its position in the file.
-                    reader.GetContext().Styles.Borders.Add(borders2);
+                    reader.Context.Styles.Borders.Add(borders2);
                     return;
                 }
                 reader.SkipElement();

@@ -514,13 +514,13 @@ internal class CellEditController
 
     internal void OnHostEvent(object sender, HostEventArgs e)
     {
-        EventKind kind = e.method_0();
+        EventKind kind = e.GetKind();
         switch (kind)
         {
         // For this event kind only operation 0 triggers the pending commit.
         case EventKind.WorkbookChanged:
         {
-            EditOperation operation = e.method_29();
+            EditOperation operation = e.GetEditOperation();
             if (operation != 0)
             {
                 return;

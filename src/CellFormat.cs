@@ -336,7 +336,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			&& ColorValue2.smethod_0(other.color, color)
 			&& other.Underline == Underline
 			&& other.FontScheme == FontScheme
-			&& Registry().GetLocale().method_31(other.name, name);
+			&& Registry().GetLocale().TextEquals(other.name, name);
 	}
 
 	bool IKeyedSet<CellFormat>.IsEquivalentTo(CellFormat other)
@@ -421,7 +421,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	{
 		WorkbookContext workbookSet = Registry();
 		Initialize(workbookSet.GetDefaultFontSize(), FontFlags.None, ColorValue2.smethod_6(64), UnderlineStyle.None, workbookSet.GetDefaultFontTheme(), 0, 0, workbookSet.DefaultFontName);
-		reader.method_14(new ReaderCallback(() => HandleElement(reader, run, workbookSet)));
+		reader.ReadChildren(new ReaderCallback(() => HandleElement(reader, run, workbookSet)));
 		// With a theme font set, the theme's name replaces any name read from the element, if a
 		// theme is available.
 		if (FontScheme != ThemeFont.None)
@@ -434,7 +434,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 
 	void HandleElement(ElementReader reader, bool run, WorkbookContext workbookSet)
 	{
-		switch (reader.method_2())
+		switch (reader.GetLocalName())
 		{
 			case "b":
 				if (reader.ReadToggleValue())
@@ -519,7 +519,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				}
 				break;
 			case "scheme":
-				FontScheme = ColorContext.smethod_2(reader.method_4().GetAttribute("val"));
+				FontScheme = ColorContext.smethod_2(reader.GetReader().GetAttribute("val"));
 				flags |= FontFlags.SchemeOverride;
 				return;
 			case "family":
@@ -531,7 +531,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				flags |= FontFlags.CharsetOverride;
 				return;
 			case "vertAlign":
-				switch (reader.method_4().GetAttribute("val"))
+				switch (reader.GetReader().GetAttribute("val"))
 				{
 					case "subscript":
 						flags |= FontFlags.Subscript;
@@ -552,7 +552,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			default:
 				break;
 		}
-		reader.method_38();
+		reader.SkipElement();
 	}
 
 	/// <summary>
@@ -566,7 +566,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		{
 			FontDefaults defaults;
 			// Table keys are upper case, so the name is converted before the lookup.
-			if (fonts.TryGetValue(Clock().method_62().ToUpper(name), out defaults))
+			if (fonts.TryGetValue(Clock().TextInfo().ToUpper(name), out defaults))
 			{
 				family = defaults.familyValue;
 				charset = defaults.charsetValue;
@@ -1076,7 +1076,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				name = biff.method_11().DefaultFontName;
 			font.Initialize(size, dwFlag, ColorValue2.smethod_6(colorIndex), underline, ThemeFont.None, family, charset, name);
 			font = Swap(font);
-			biff.class1247_0.class1246_6.method_2(font);
+			biff.Tracker.class1246_6.method_2(font);
 			return font;
 		}
 
@@ -1084,16 +1084,16 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		{
 			int count;
 			// The count attribute only pre-sizes the pool. Without it, nothing is reserved.
-			if (reader.method_44("count", out count))
+			if (reader.TryGetIntAttribute("count", out count))
 				CheckGrowSize(count);
-			reader.method_15(new ReaderCallback(() =>
+			reader.ReadChildren(new ReaderCallback(() =>
 			{
-				if (reader.method_2() == "font")
+				if (reader.GetLocalName() == "font")
 				{
 					ReadFontElement(reader);
 					return;
 				}
-				reader.method_38();
+				reader.SkipElement();
 			}));
 		}
 
@@ -1104,16 +1104,16 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			// position 0.
 			buffer.SetLength(0);
 			CharBuffer.TextRun[] result = null;
-			reader.method_14(new ReaderCallback(() =>
+			reader.ReadChildren(new ReaderCallback(() =>
 			{
-				string element = reader.method_2();
+				string element = reader.GetLocalName();
 				if (element == "t")
 				{
-					if (!reader.method_4().IsEmptyElement)
+					if (!reader.GetReader().IsEmptyElement)
 					{
 						bool preserve = false;
-						reader.method_39(ref preserve);
-						if (reader.method_27())
+						reader.ReadSpacePreserve(ref preserve);
+						if (reader.MoveToText())
 							reader.ReadRunText(ref buffer, preserve);
 					}
 				}
@@ -1124,11 +1124,11 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				else if (element == "rPh" || element == "phoneticPr")
 				{
 					// Phonetic elements go through method_12 rather than the unknown-element path.
-					reader.method_12();
+					reader.SkipElement();
 				}
 				else
 				{
-					reader.method_38();
+					reader.SkipElement();
 				}
 			}));
 			text = buffer;
@@ -1172,15 +1172,15 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			CharBuffer buffer = text;
 			CharBuffer.TextRun[] result = runs;
 			CellFormat font = null;
-			reader.method_15(new ReaderCallback(() =>
+			reader.ReadChildren(new ReaderCallback(() =>
 			{
-				string element = reader.method_2();
+				string element = reader.GetLocalName();
 				if (element == "t")
 				{
 					int start = buffer.Length();
 					bool preserve = false;
-					reader.method_39(ref preserve);
-					if (!reader.method_4().IsEmptyElement && reader.method_27())
+					reader.ReadSpacePreserve(ref preserve);
+					if (!reader.GetReader().IsEmptyElement && reader.MoveToText())
 						reader.ReadRunText(ref buffer, preserve);
 					// The pending font attaches to where this text starts, and only the first t
 					// after an rPr gets it. An rPr with no later t is dropped.
@@ -1198,7 +1198,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				}
 				else
 				{
-					reader.method_38();
+					reader.SkipElement();
 				}
 			}));
 			text = buffer;
@@ -1221,7 +1221,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			font.Initialize(GetRegistry().GetDefaultFontSize(), FontFlags.None, CellFormat.black, UnderlineStyle.None, ThemeFont.None, 0, 0, GetRegistry().DefaultFontName);
 			font.ReadFont(reader, false);
 			font = Swap(font);
-			reader.Context().class1247_0.class1246_6.method_2(font);
+			reader.Context.exportContext.class1246_6.method_2(font);
 		}
 
 		internal void WriteFontTable(BiffRecordWriter biff)

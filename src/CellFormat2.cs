@@ -1130,7 +1130,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		CellFormat2.AlignmentReader alignmentReader = new CellFormat2.AlignmentReader();
 		alignmentReader.cell = this;
 		alignmentReader.reader = reader;
-		alignmentReader.reader.method_10(new ReaderCallback(alignmentReader.ReadAlignmentAttribute));
+		alignmentReader.reader.ReadAttributes(new ReaderCallback(alignmentReader.ReadAlignmentAttribute));
 	}
 
 	/// <summary>
@@ -1187,7 +1187,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		CellFormat2.ProtectionReader protectionReader = new CellFormat2.ProtectionReader();
 		protectionReader.cell = this;
 		protectionReader.reader = reader;
-		protectionReader.reader.method_10(new ReaderCallback(protectionReader.ReadProtectionAttribute));
+		protectionReader.reader.ReadAttributes(new ReaderCallback(protectionReader.ReadProtectionAttribute));
 	}
 
 	internal void WriteProtection(ElementWriter2 writer)
@@ -1228,9 +1228,9 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		// For a cell XF, an apply attribute of true sets the flag. For a style XF the sense is
 		// inverted, so false sets it, and WriteCellFormat writes the matching value.
 		formatReader.expectedValue = !this.IsStyleXf();
-		formatReader.reader.method_10(new ReaderCallback(formatReader.ReadXfAttribute));
+		formatReader.reader.ReadAttributes(new ReaderCallback(formatReader.ReadXfAttribute));
 		this.numberFormat = this.Manager().GetFontCollectionState().method_1(formatReader.numFmtId);
-		TrackedListRegistry registry = formatReader.reader.Context().class1247_0;
+		TrackedListRegistry registry = formatReader.reader.Context.exportContext;
 		this.font = registry.Items737.method_0(formatReader.fontId);
 		this.fill = registry.Items736.method_0(formatReader.fillId);
 		this.border = registry.Items734.method_0(formatReader.borderId);
@@ -1245,7 +1245,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			this.Manager().ReadPartsLayout(registry);
 			this.parent = this.Manager().GetActiveSubstream().method_34();
 		}
-		formatReader.reader.method_15(new ReaderCallback(formatReader.ReadXfChild));
+		formatReader.reader.ReadChildren(new ReaderCallback(formatReader.ReadXfChild));
 		this.MarkDirty();
 	}
 
@@ -1324,7 +1324,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		this.font.AppendColorRun(this, ref state, recordIndex);
 		this.fill.ApplyToCells(this, ref state, recordIndex);
 		this.border.ApplyStyleWithState(this, ref state, recordIndex);
-		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_180);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Xf);
 		writer.WriteSheetReference(this.font);
 		writer.method_66(this.numberFormat.GetIndex());
 		int protection = 0;
@@ -1561,7 +1561,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			ushort protection = reader.method_41();
 			CellFormat2 style = (CellFormat2) null;
 			CellFormat2.ItemThetaRecord owner = this;
-			int count = reader.class1247_0.Items739A.Count;
+			int count = reader.Tracker.Items739A.Count;
 			CellFormat2 result;
 			if (((int) protection & 4) == 0)
 			{
@@ -1569,11 +1569,11 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				// back to 0, and so does one that names a cell XF, so a cell XF's parent is always
 				// a style XF.
 				int index = (int) protection >> 4;
-				if (index >= reader.class1247_0.Items739A.Count)
+				if (index >= reader.Tracker.Items739A.Count)
 					index = 0;
-				style = reader.class1247_0.Items739A.method_0(index);
+				style = reader.Tracker.Items739A.method_0(index);
 				if (!style.IsStyleXf())
-					style = reader.class1247_0.Items739A.method_0(0);
+					style = reader.Tracker.Items739A.method_0(0);
 				result = this.Take();
 			}
 			else
@@ -1591,7 +1591,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			ushort fillColors = reader.method_41();
 			result.InitializeFromRecord(style, cellFont, format, protection, alignment, indentFlags, borderStyles, borderColors, borderAndPattern, fillColors);
 			result = owner.Swap(result);
-			reader.class1247_0.Items739A.AddAndInit(result);
+			reader.Tracker.Items739A.AddAndInit(result);
 			// The record at position 15 is handed to SetChartsSubstream, and WriteStyles puts that
 			// same format back at slot 15.
 			if (count == CellFormat2.IndentMask)
@@ -1605,9 +1605,9 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			closure.collection = this;
 			closure.reader = reader;
 			int count;
-			if (closure.reader.method_44("count", out count))
+			if (closure.reader.TryGetIntAttribute("count", out count))
 				this.CheckGrowSize(count);
-			closure.reader.method_15(new ReaderCallback(closure.ReadCellFormatEntry));
+			closure.reader.ReadChildren(new ReaderCallback(closure.ReadCellFormatEntry));
 		}
 
 		internal void WriteFormats(ElementWriter2 writer, List<CellFormat2> formats)
@@ -1622,7 +1622,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 		internal void AddFormat(ElementReader reader)
 		{
-			TrackedList<CellFormat2, CellFormat2.ItemThetaRecord> list = this.IsCellStyles() ? reader.Context().class1247_0.Items739B : reader.Context().class1247_0.Items739A;
+			TrackedList<CellFormat2, CellFormat2.ItemThetaRecord> list = this.IsCellStyles() ? reader.Context.exportContext.Items739B : reader.Context.exportContext.Items739A;
 			CellFormat2 format = this.Take();
 			format.ReadCellFormat(reader);
 			CellFormat2 result = this.Swap(format);
@@ -1697,10 +1697,10 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 			public void ReadCellFormatEntry()
 			{
-				if (this.reader.method_2() == "xf")
+				if (this.reader.GetLocalName() == "xf")
 					this.collection.AddFormat(this.reader);
 				else
-					this.reader.method_38();
+					this.reader.SkipElement();
 			}
 		}
 
@@ -1917,7 +1917,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 			internal void WriteGroup(BiffRecordWriter writer)
 			{
-				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_182);
+				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.XfExt);
 				writer.method_66(2173);
 				writer.method_69(12);
 				writer.method_66(this.index);
@@ -1996,7 +1996,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		{
 			if (this.groups == null)
 				return;
-			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_181);
+			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.XfCrc);
 			writer.method_66(2172);
 			writer.method_69(12);
 			writer.method_66(recordCount);
@@ -2083,45 +2083,45 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 		internal void ReadAlignmentAttribute()
 		{
-			switch (this.reader.method_1())
+			switch (this.reader.GetLocalName())
 			{
 				case "indent":
 				case "relativeIndent":
 					// Both indent and relativeIndent set the indent, and values are cast to byte.
-					this.cell.indent = (byte) this.reader.method_46();
+					this.cell.indent = (byte) this.reader.ReadInt();
 					break;
 				case "readingOrder":
-					this.cell.readingOrder = (byte) this.reader.method_46();
+					this.cell.readingOrder = (byte) this.reader.ReadInt();
 					break;
 				case "textRotation":
-					this.cell.rotation = (byte) this.reader.method_46();
+					this.cell.rotation = (byte) this.reader.ReadInt();
 					break;
 				case "justifyLastLine":
-					if (this.reader.method_41())
+					if (this.reader.ReadBool())
 						this.cell.flags |= CellFormat2.CellFlags.JustifyLastLineFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.JustifyLastLineFlag;
 					break;
 				case "horizontal":
-					this.cell.horizontal = (byte) CellFormat2.ParseHorizontal(this.reader.method_51());
+					this.cell.horizontal = (byte) CellFormat2.ParseHorizontal(this.reader.ReadString());
 					break;
 				case "vertical":
-					this.cell.vertical = (byte) CellFormat2.ParseVertical(this.reader.method_51());
+					this.cell.vertical = (byte) CellFormat2.ParseVertical(this.reader.ReadString());
 					break;
 				case "wrapText":
-					if (this.reader.method_41())
+					if (this.reader.ReadBool())
 						this.cell.flags |= CellFormat2.CellFlags.WrapTextFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.WrapTextFlag;
 					break;
 				case "shrinkToFit":
-					if (this.reader.method_41())
+					if (this.reader.ReadBool())
 						this.cell.flags |= CellFormat2.CellFlags.ShrinkToFitFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ShrinkToFitFlag;
 					break;
 				default:
-					this.reader.method_31();
+					this.reader.SkipAttribute();
 					break;
 			}
 		}
@@ -2138,15 +2138,15 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 		internal void ReadProtectionAttribute()
 		{
-			string name = this.reader.method_1();
+			string name = this.reader.GetLocalName();
 			if (!(name == "locked"))
 			{
 				if (!(name == "hidden"))
 				{
-					this.reader.method_31();
+					this.reader.SkipAttribute();
 					return;
 				}
-				if (this.reader.method_41())
+				if (this.reader.ReadBool())
 				{
 					this.cell.flags |= CellFormat2.CellFlags.Hidden;
 					return;
@@ -2155,7 +2155,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			}
 			else
 			{
-				if (this.reader.method_41())
+				if (this.reader.ReadBool())
 				{
 					this.cell.flags |= CellFormat2.CellFlags.Locked;
 					return;
@@ -2182,90 +2182,90 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 		internal void ReadXfAttribute()
 		{
-			switch (this.reader.method_1())
+			switch (this.reader.GetLocalName())
 			{
 				case "fontId":
-					this.fontId = this.reader.method_46();
+					this.fontId = this.reader.ReadInt();
 					break;
 				case "numFmtId":
-					this.numFmtId = this.reader.method_46();
+					this.numFmtId = this.reader.ReadInt();
 					break;
 				case "borderId":
-					this.borderId = this.reader.method_46();
+					this.borderId = this.reader.ReadInt();
 					break;
 				case "fillId":
-					this.fillId = this.reader.method_46();
+					this.fillId = this.reader.ReadInt();
 					break;
 				case "xfId":
-					this.xfId = this.reader.method_46();
+					this.xfId = this.reader.ReadInt();
 					break;
 				case "applyFill":
-					if (this.reader.method_41() == this.expectedValue)
+					if (this.reader.ReadBool() == this.expectedValue)
 						this.cell.flags |= CellFormat2.CellFlags.ApplyFillFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ApplyFillFlag;
 					break;
 				case "applyAlignment":
-					if (this.reader.method_41() == this.expectedValue)
+					if (this.reader.ReadBool() == this.expectedValue)
 						this.cell.flags |= CellFormat2.CellFlags.ApplyAlignmentFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ApplyAlignmentFlag;
 					break;
 				case "applyBorder":
-					if (this.reader.method_41() == this.expectedValue)
+					if (this.reader.ReadBool() == this.expectedValue)
 						this.cell.flags |= CellFormat2.CellFlags.ApplyBorderFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ApplyBorderFlag;
 					break;
 				case "applyProtection":
-					if (this.reader.method_41() == this.expectedValue)
+					if (this.reader.ReadBool() == this.expectedValue)
 						this.cell.flags |= CellFormat2.CellFlags.ApplyProtectionFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ApplyProtectionFlag;
 					break;
 				case "applyFont":
-					if (this.reader.method_41() == this.expectedValue)
+					if (this.reader.ReadBool() == this.expectedValue)
 						this.cell.flags |= CellFormat2.CellFlags.ApplyFontFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ApplyFontFlag;
 					break;
 				case "applyNumberFormat":
-					if (this.reader.method_41() == this.expectedValue)
+					if (this.reader.ReadBool() == this.expectedValue)
 						this.cell.flags |= CellFormat2.CellFlags.ApplyNumberFormatFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.ApplyNumberFormatFlag;
 					break;
 				case "quotePrefix":
-					if (this.reader.method_41())
+					if (this.reader.ReadBool())
 						this.cell.flags |= CellFormat2.CellFlags.QuotePrefixFlagBit;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.QuotePrefixFlagBit;
 					break;
 				case "pivotButton":
-					if (this.reader.method_41())
+					if (this.reader.ReadBool())
 						this.cell.flags |= CellFormat2.CellFlags.PivotButtonFlag;
 					else
 						this.cell.flags &= ~CellFormat2.CellFlags.PivotButtonFlag;
 					break;
 				default:
-					this.reader.method_31();
+					this.reader.SkipAttribute();
 					break;
 			}
 		}
 
 		internal void ReadXfChild()
 		{
-			string name = this.reader.method_2();
+			string name = this.reader.GetLocalName();
 			if (!(name == "alignment"))
 			{
 				if (!(name == "protection"))
 				{
 					if (!(name == "extLst"))
 					{
-						this.reader.method_38();
+						this.reader.SkipElement();
 						return;
 					}
-					this.reader.method_12();
+					this.reader.SkipElement();
 					return;
 				}
 				this.cell.ReadProtection(this.reader);

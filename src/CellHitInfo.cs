@@ -129,7 +129,7 @@ internal abstract class CellHitInfo :
       return GetView().method_74();
     }
 
-    internal Class1579 GetSurfaceInfo()
+    internal CellCalcState GetSurfaceInfo()
     {
       return GetPaneState().GetOptions();
     }

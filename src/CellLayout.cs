@@ -127,12 +127,12 @@ internal class CellLayout
 	}
 
 	/// <summary>
-	/// Body is 12 + 4 = 16 bytes after the header: two shorts and four ints. FinishRecord closes
+	/// Body is 2 + 2 + 4 * 4 = 20 bytes after the header: two shorts and four ints. FinishRecord closes
 	/// the record opened by the header.
 	/// </summary>
 	internal void WriteTo(BiffRecordWriter writer)
 	{
-		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CellLayout);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
 		writer.WriteShort(width);
 		writer.WriteShort(height);
 		writer.WriteInt32(row);

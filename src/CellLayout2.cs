@@ -945,7 +945,7 @@ internal class CellLayout2 : ShapeElement
         {
             RenderContext loc_1 = A_0.GetItem();
             SheetRenderer loc_2 = A_0.GetHost();
-            GridRenderer loc_3 = loc_2.GetGridRenderer();
+            PivotItemList loc_3 = loc_2.GetGridRenderer();
             BorderRenderer loc_4 = loc_2.GetCommentRenderer();
             RangeIndex loc_5 = A_0.GetDirtyList();
             bool loc_6 = A_0.IsBlocked();
@@ -985,10 +985,10 @@ internal class CellLayout2 : ShapeElement
                     }
                     // An overflowing cell is added to the grid renderer once, and only when
                     // auto-sized and either changed or in a dirty row.
-                    if (loc_3.Find(loc_12) == null) {
+                    if (loc_3.FindMatch(loc_12) == null) {
                         if (loc_12.get_IsAutoSized()) {
                             if (loc_8 || loc_6 && loc_5.ContainsRow(loc_12.RowStart())) {
-                                loc_3.Add(loc_12);
+                                loc_3.Add2(loc_12);
                             }
                         }
                         loc_4.ApplyBorderRange(A_0, loc_12.GetBounds());

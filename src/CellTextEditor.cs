@@ -442,33 +442,33 @@ internal class CellTextEditor : CellEditor
 
 			protected override void OnKeyDown(KeyEventArgs e)
 			{
-				OptionsState keyData = ControlHelper.smethod_71(e);
+				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyDown,
 				// and then after that we'll let the base do its thing.
 				EditManager.method_5().AddKeyHandler(this, keyData);
-				ControlHelper.smethod_72(e, keyData);
+				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyDown(e);
 			}
 
 			protected override void OnKeyPress(KeyPressEventArgs e)
 			{
-				TextState keyPressEvent = ControlHelper.smethod_73(e);
+				TextState keyPressEvent = ControlHelper.ToTextState(e);
 				// Let the edit controller go first in case it wants to process this KeyPress,
 				// and then after that we'll let the base do its thing.
 				EditManager.method_5().AddMouseHandler(this, keyPressEvent);
-				ControlHelper.smethod_74(e, keyPressEvent);
+				ControlHelper.ApplyTextState(e, keyPressEvent);
 				if (!e.Handled)
 					base.OnKeyPress(e);
 			}
 
 			protected override void OnKeyUp(KeyEventArgs e)
 			{
-				OptionsState keyData = ControlHelper.smethod_71(e);
+				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyUp,
 				// and then after that we'll let the base do its thing.
 				EditManager.method_5().AddKeyUpHandler(this, keyData);
-				ControlHelper.smethod_72(e, keyData);
+				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyUp(e);
 			}
@@ -476,7 +476,7 @@ internal class CellTextEditor : CellEditor
 			protected override void OnMouseDown(MouseEventArgs e)
 			{
 				base.OnMouseDown(e);
-				EditManager.OnLeave(this, ControlHelper.smethod_75(e));
+				EditManager.OnLeave(this, ControlHelper.ToMouseState(e));
 			}
 
 			protected override void OnMouseWheel(MouseEventArgs e)

@@ -57,7 +57,7 @@ internal class CharactersView : ITextFrame
 			{
 				DrawingTypes.ShapeImpl shapeImpl = @interface[i];
 				shapeImpl.Properties.method_6(value);
-				shapeImpl.imethod_0(MarkerStyle2.Text);
+				shapeImpl.NotifyFormatChanged(MarkerStyle2.Text);
 			}
 		}
 	}

@@ -1326,7 +1326,7 @@ internal class ChartAdapter : IPrintable, IChart
         WorkbookContext context = GetCalcContext();
         context.struct98_1.method_58(text);
         if (context.struct98_1.method_15() == 0)
-            context.GetLocale().method_14(ref context.struct98_1);
+            context.GetLocale().SetGeneralFormat(ref context.struct98_1);
         return GetWorkbookSettings().GetFontCollectionState().method_10(context.struct98_1, create);
     }
 
@@ -1366,7 +1366,7 @@ internal class ChartAdapter : IPrintable, IChart
     internal void NotifyChartChanged()
     {
         if (GetShape() != null)
-            GetShape().imethod_1();
+            GetShape().NotifyModified();
     }
 
     /// <summary>
@@ -1404,8 +1404,8 @@ internal class ChartAdapter : IPrintable, IChart
         // Execute defaults are applied before parsing, so elements missing from the XML keep their
         // defaults.
         ApplyChartType(AccessFlags.Execute);
-        loader.reader.RootPackage().method_12();
-        loader.reader.method_19("chartSpace", NameScope.ChartNamespace, new ReaderCallback(loader.HandleElement));
+        loader.reader.RootPackage.method_12();
+        loader.reader.ReadRootElement("chartSpace", NameScope.ChartNamespace, new ReaderCallback(loader.HandleElement));
         // Series left null by the parse are removed before theming.
         seriesCollection.RemoveNullSeries();
 
@@ -1459,7 +1459,7 @@ internal class ChartAdapter : IPrintable, IChart
         ChartLoader loader = new ChartLoader();
         loader.chart = this;
         loader.reader = reader;
-        loader.reader.method_14(new ReaderCallback(loader.HandleElement));
+        loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
     }
 
     private void WriteChart(ElementWriter2 writer)
@@ -1508,8 +1508,8 @@ internal class ChartAdapter : IPrintable, IChart
         PlotAreaLoader loader = new PlotAreaLoader();
         loader.chart = this;
         loader.reader = reader;
-        loader.reader.method_14(new ReaderCallback(loader.HandleElement));
-        loader.reader.RootPackage().method_9(loader.reader);
+        loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
+        loader.reader.RootPackage.method_9(loader.reader);
     }
 
     private void WritePlotArea(ElementWriter2 writer)
@@ -1534,7 +1534,7 @@ internal class ChartAdapter : IPrintable, IChart
         PageSetupLoader loader = new PageSetupLoader();
         loader.chart = this;
         loader.reader = reader;
-        loader.reader.method_14(new ReaderCallback(loader.HandleElement));
+        loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
     }
 
     private void WritePrintSettings(ElementWriter2 writer)
@@ -1560,7 +1560,7 @@ internal class ChartAdapter : IPrintable, IChart
         PageMarginsLoader loader = new PageMarginsLoader();
         loader.chart = this;
         loader.reader = reader;
-        loader.reader.method_10(new ReaderCallback(loader.HandleElement));
+        loader.reader.ReadAttributes(new ReaderCallback(loader.HandleElement));
     }
 
     private void WritePageMargins(ElementWriter2 writer)
@@ -1584,7 +1584,7 @@ internal class ChartAdapter : IPrintable, IChart
         // For chart sheets the element's presence alone sets protection; its children are skipped.
         if (IsChartSheet())
             worksheet.IsProtected = true;
-        loader.reader.method_14(new ReaderCallback(loader.HandleElement));
+        loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
     }
 
     private void WriteProtection(ElementWriter2 writer)
@@ -1661,7 +1661,7 @@ internal class ChartAdapter : IPrintable, IChart
 
             // At depth 0, const_42 ends this chart's own stream and leaves the loop. Inside an
             // embedded substream it only closes that substream.
-            if (type == BiffRecordWriter.RecordType2.const_42)
+            if (type == BiffRecordWriter.RecordType2.Eof)
             {
                 if (bofDepth == 0)
                     break;
@@ -1680,7 +1680,7 @@ internal class ChartAdapter : IPrintable, IChart
             switch ((int)type & 0xFF)
             {
                 case 0:
-                    if (type == BiffRecordWriter.RecordType2.const_36)
+                    if (type == BiffRecordWriter.RecordType2.Dimensions)
                     {
                         reader.ReadInt32();
                         reader.ReadInt32();
@@ -1690,11 +1690,11 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 1:
-                    if (type == BiffRecordWriter.RecordType2.const_248)
+                    if (type == BiffRecordWriter.RecordType2.Units)
                     {
                         chartUnits = reader.ReadUInt16();
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_9)
+                    else if (type == BiffRecordWriter.RecordType2.BlankCell)
                     {
                         int row = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
@@ -1707,7 +1707,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 2:
-                    if (type == BiffRecordWriter.RecordType2.const_202)
+                    if (type == BiffRecordWriter.RecordType2.Chart)
                     {
                         chartDepth = depth;
                         chartArea.ReadBounds(reader);
@@ -1715,7 +1715,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 3:
-                    if (type == BiffRecordWriter.RecordType2.const_237)
+                    if (type == BiffRecordWriter.RecordType2.Series)
                     {
                         record = new ChartRecords.ChartRecord(this);
                         record.method_30(false);
@@ -1723,7 +1723,7 @@ internal class ChartAdapter : IPrintable, IChart
                         recordDepth = depth;
                         record.method_32(reader);
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_87)
+                    else if (type == BiffRecordWriter.RecordType2.Number)
                     {
                         int col = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
@@ -1733,7 +1733,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 4:
-                    if (type == BiffRecordWriter.RecordType2.const_72)
+                    if (type == BiffRecordWriter.RecordType2.Label)
                     {
                         int col = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
@@ -1743,7 +1743,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 5:
-                    if (type == BiffRecordWriter.RecordType2.const_12)
+                    if (type == BiffRecordWriter.RecordType2.BoolErr)
                     {
                         int col = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
@@ -1753,7 +1753,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 6:
-                    if (type == BiffRecordWriter.RecordType2.const_207)
+                    if (type == BiffRecordWriter.RecordType2.DataFormat)
                     {
                         ushort styleKind = reader.ReadUInt16();
                         reader.ReadUInt16();
@@ -1785,22 +1785,22 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 7:
-                    if (type == BiffRecordWriter.RecordType2.const_220 && currentFormat != null)
+                    if (type == BiffRecordWriter.RecordType2.LineFormat && currentFormat != null)
                         currentFormat.ReadLineRecord(reader);
                     break;
 
                 case 9:
-                    if (type == BiffRecordWriter.RecordType2.const_221 && seriesStyle != null)
+                    if (type == BiffRecordWriter.RecordType2.MarkerFormat && seriesStyle != null)
                         seriesStyle.GetMarker().method_21(reader);
                     break;
 
                 case 10:
-                    if (type == BiffRecordWriter.RecordType2.const_189 && currentFormat != null)
+                    if (type == BiffRecordWriter.RecordType2.AreaFormat && currentFormat != null)
                         currentFormat.ReadFillRecord(reader);
                     break;
 
                 case 11:
-                    if (type == BiffRecordWriter.RecordType2.const_226 && seriesStyle != null)
+                    if (type == BiffRecordWriter.RecordType2.PieFormat && seriesStyle != null)
                     {
                         seriesStyle.GetExplosion().method_8(reader);
                         if (record != null && ReferenceEquals(seriesStyle, record.method_5()))
@@ -1809,12 +1809,12 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 12:
-                    if (type == BiffRecordWriter.RecordType2.const_190 && seriesStyle != null)
+                    if (type == BiffRecordWriter.RecordType2.AttachedLabel && seriesStyle != null)
                         seriesStyle.ReadState(reader);
                     break;
 
                 case 13:
-                    if (type == BiffRecordWriter.RecordType2.const_239 && reference != null)
+                    if (type == BiffRecordWriter.RecordType2.SeriesText && reference != null)
                     {
                         reader.ReadUInt16();
                         // ReadSeriesText yields an empty string both for a zero length and for a
@@ -1825,17 +1825,17 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 18:
-                    if (type == BiffRecordWriter.RecordType2.const_102 && isChartSheet)
+                    if (type == BiffRecordWriter.RecordType2.Protect && isChartSheet)
                         worksheet.IsProtected = reader.ReadBool16();
                     break;
 
                 case 19:
-                    if (type == BiffRecordWriter.RecordType2.const_96 && isChartSheet)
+                    if (type == BiffRecordWriter.RecordType2.Password && isChartSheet)
                         worksheet.ProtectionPasswordHash = reader.ReadUInt16();
                     break;
 
                 case 20:
-                    if (type == BiffRecordWriter.RecordType2.const_203)
+                    if (type == BiffRecordWriter.RecordType2.ChartFormat)
                     {
                         reader.SkipBytes(16);
                         ushort varyFlags = reader.ReadUInt16();
@@ -1847,14 +1847,14 @@ internal class ChartAdapter : IPrintable, IChart
                         groupDepth = depth;
                         group.LoadVaryColors(varyFlags, axisParent.method_1());
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_62)
+                    else if (type == BiffRecordWriter.RecordType2.Header)
                     {
                         pageSetup.ReadFooter(reader);
                     }
                     break;
 
                 case 21:
-                    if (type == BiffRecordWriter.RecordType2.const_217)
+                    if (type == BiffRecordWriter.RecordType2.Legend)
                     {
                         // A preceding const_206 leaves activeLegend pointing at the data table's
                         // legend. In that case this record configures that legend, and no chart
@@ -1866,44 +1866,44 @@ internal class ChartAdapter : IPrintable, IChart
                         activeLegend.ReadBinary(reader);
                         pendingLayout = activeLegend.Layout();
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_54)
+                    else if (type == BiffRecordWriter.RecordType2.Footer)
                     {
                         pageSetup.ReadHeader(reader);
                     }
                     break;
 
                 case 22:
-                    if (type == BiffRecordWriter.RecordType2.const_238 && group != null)
+                    if (type == BiffRecordWriter.RecordType2.SeriesList && group != null)
                         group.SkipSettings(reader);
                     break;
 
                 case 23:
-                    if (type == BiffRecordWriter.RecordType2.const_196)
+                    if (type == BiffRecordWriter.RecordType2.Bar)
                         group.LoadColumnSettings(reader);
                     break;
 
                 case 24:
-                    if (type == BiffRecordWriter.RecordType2.const_219)
+                    if (type == BiffRecordWriter.RecordType2.Line)
                         group.LoadLineSettings(reader);
                     break;
 
                 case 25:
-                    if (type == BiffRecordWriter.RecordType2.const_225)
+                    if (type == BiffRecordWriter.RecordType2.Pie)
                         group.LoadDoughnutSettings(reader);
                     break;
 
                 case 26:
-                    if (type == BiffRecordWriter.RecordType2.const_188)
+                    if (type == BiffRecordWriter.RecordType2.Area)
                         group.LoadBarSettings(reader);
                     break;
 
                 case 27:
-                    if (type == BiffRecordWriter.RecordType2.const_233)
+                    if (type == BiffRecordWriter.RecordType2.Scatter)
                         group.LoadBubbleSettings(reader);
                     break;
 
                 case 28:
-                    if (type == BiffRecordWriter.RecordType2.const_205)
+                    if (type == BiffRecordWriter.RecordType2.ChartLine)
                     {
                         switch ((Tristate)reader.ReadUInt16())
                         {
@@ -1924,7 +1924,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 29:
-                    if (type == BiffRecordWriter.RecordType2.const_193)
+                    if (type == BiffRecordWriter.RecordType2.Axis)
                     {
                         AxisType axisType = (AxisType)reader.ReadUInt16();
                         // The axis type comes first, then 16 bytes that are skipped. The axis is
@@ -1936,22 +1936,22 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 30:
-                    if (type == BiffRecordWriter.RecordType2.const_247)
+                    if (type == BiffRecordWriter.RecordType2.Tick)
                         axis.method_9().method_22(reader);
                     break;
 
                 case 31:
-                    if (type == BiffRecordWriter.RecordType2.const_249)
+                    if (type == BiffRecordWriter.RecordType2.ValueRange)
                         axis.vmethod_2(false).vmethod_49(reader);
                     break;
 
                 case 32:
-                    if (type == BiffRecordWriter.RecordType2.const_201)
+                    if (type == BiffRecordWriter.RecordType2.CatSerRange)
                         axis.vmethod_0().vmethod_47(reader);
                     break;
 
                 case 33:
-                    if (type == BiffRecordWriter.RecordType2.const_194)
+                    if (type == BiffRecordWriter.RecordType2.AxisLineFormat)
                     {
                         Quarter lineKind = (Quarter)reader.ReadUInt16();
                         switch (lineKind)
@@ -1980,7 +1980,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 36:
-                    if (type == BiffRecordWriter.RecordType2.const_208)
+                    if (type == BiffRecordWriter.RecordType2.DefaultText)
                     {
                         Step step = (Step)reader.ReadUInt16();
                         switch (step)
@@ -1998,7 +1998,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 37:
-                    if (type == BiffRecordWriter.RecordType2.const_245)
+                    if (type == BiffRecordWriter.RecordType2.Text)
                     {
                         resetLabelText = true;
                         // With no label context open, the text record goes to the active legend's
@@ -2025,21 +2025,21 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 38:
-                    if (type == BiffRecordWriter.RecordType2.const_213)
+                    if (type == BiffRecordWriter.RecordType2.FontX)
                     {
                         if (label != null)
                             label.WriteRichTextBody(reader, false);
                         else if (axis != null)
                             axis.method_9().method_13().WriteRichTextBody(reader, true);
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_74)
+                    else if (type == BiffRecordWriter.RecordType2.LeftMargin)
                     {
                         reader.ReadDoubleIfValid(ref pageSetup.LeftMargin2);
                     }
                     break;
 
                 case 39:
-                    if (type == BiffRecordWriter.RecordType2.const_222)
+                    if (type == BiffRecordWriter.RecordType2.ObjectLink)
                     {
                         // const_222 is only processed while resetLabelText is false. After a
                         // const_245 record that holds only for the throwaway label created there.
@@ -2081,24 +2081,24 @@ internal class ChartAdapter : IPrintable, IChart
                                 break;
                         }
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_110)
+                    else if (type == BiffRecordWriter.RecordType2.RightMargin)
                     {
                         reader.ReadDoubleIfValid(ref pageSetup.RightMargin2);
                     }
                     break;
 
                 case 40:
-                    if (type == BiffRecordWriter.RecordType2.const_163)
+                    if (type == BiffRecordWriter.RecordType2.TopMargin)
                         reader.ReadDoubleIfValid(ref pageSetup.PrintAreaMargin);
                     break;
 
                 case 41:
-                    if (type == BiffRecordWriter.RecordType2.const_13)
+                    if (type == BiffRecordWriter.RecordType2.BottomMargin)
                         reader.ReadDoubleIfValid(ref pageSetup.HeaderMargin2);
                     break;
 
                 case 50:
-                    if (type == BiffRecordWriter.RecordType2.const_214)
+                    if (type == BiffRecordWriter.RecordType2.Frame)
                     {
                         // frame is resolved once per frame block, trying the open label's frame,
                         // then the legend, then the chart area. A preceding const_227 presets
@@ -2120,9 +2120,9 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 51:
-                    if (type == BiffRecordWriter.RecordType2.const_198)
+                    if (type == BiffRecordWriter.RecordType2.Begin)
                         depth++;
-                    else if (type == BiffRecordWriter.RecordType2.const_223)
+                    else if (type == BiffRecordWriter.RecordType2.PrintSize)
                         pageSetup.ReadImageQuality(reader);
                     break;
 
@@ -2131,7 +2131,7 @@ internal class ChartAdapter : IPrintable, IChart
                     // dropped on every end-block, whatever depth set them. A const_229, const_239
                     // or format record therefore only reaches a target set up inside the same
                     // block.
-                    if (type == BiffRecordWriter.RecordType2.const_210)
+                    if (type == BiffRecordWriter.RecordType2.End)
                     {
                         depth--;
                         pendingLayout = null;
@@ -2212,29 +2212,29 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 53:
-                    if (type == BiffRecordWriter.RecordType2.const_227)
+                    if (type == BiffRecordWriter.RecordType2.PlotArea)
                         frame = plotArea.GetState();
                     break;
 
                 case 58:
-                    if (type == BiffRecordWriter.RecordType2.const_246)
+                    if (type == BiffRecordWriter.RecordType2.Chart3D)
                         view3D.ReadBinary(reader, group);
                     break;
 
                 case 60:
                     if (type == BiffRecordWriter.RecordType2.Continue)
                     {
-                        if (previousType == BiffRecordWriter.RecordType2.const_98)
+                        if (previousType == BiffRecordWriter.RecordType2.Pls)
                             pageSetup.AppendPrinterData(reader);
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_224 && currentFormat != null)
+                    else if (type == BiffRecordWriter.RecordType2.PicF && currentFormat != null)
                     {
                         currentFormat.ReadNothing(reader);
                     }
                     break;
 
                 case 61:
-                    if (type == BiffRecordWriter.RecordType2.const_209)
+                    if (type == BiffRecordWriter.RecordType2.DropBar)
                     {
                         // hasUpDownBars is sampled before GetOrCreateUpDownBars. The first such
                         // record in a group therefore formats the down bar, and any later one
@@ -2250,11 +2250,11 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 62:
-                    if (type == BiffRecordWriter.RecordType2.const_230)
+                    if (type == BiffRecordWriter.RecordType2.Radar)
                     {
                         group.LoadRadarSettings(reader);
                     }
-                    else if (type == BiffRecordWriter.RecordType2.const_174 && isChartSheet)
+                    else if (type == BiffRecordWriter.RecordType2.Window2 && isChartSheet)
                     {
                         Worksheet2.ColumnOutline windowInfo = GetChartObjectState();
                         windowInfo.enum139_0 = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
@@ -2266,17 +2266,17 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 63:
-                    if (type == BiffRecordWriter.RecordType2.const_244)
+                    if (type == BiffRecordWriter.RecordType2.Surface)
                         group.LoadSurfaceSettings(reader);
                     break;
 
                 case 64:
-                    if (type == BiffRecordWriter.RecordType2.const_231)
+                    if (type == BiffRecordWriter.RecordType2.RadarArea)
                         group.LoadFilledRadarSettings(reader);
                     break;
 
                 case 65:
-                    if (type == BiffRecordWriter.RecordType2.const_195)
+                    if (type == BiffRecordWriter.RecordType2.AxisParent)
                     {
                         // Index 0 is the primary axis group. It carries the inner plot-area
                         // defaults, which also become the target of the next const_229. For index
@@ -2298,7 +2298,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 67:
-                    if (type == BiffRecordWriter.RecordType2.const_218)
+                    if (type == BiffRecordWriter.RecordType2.LegendException)
                     {
                         ushort entryIndex = reader.ReadUInt16();
                         ChartLegend.LegendEntry entry;
@@ -2314,7 +2314,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 68:
-                    if (type == BiffRecordWriter.RecordType2.const_242)
+                    if (type == BiffRecordWriter.RecordType2.ShtProps)
                     {
                         // These bit meanings must match the flags built in WriteChartBody. Totals
                         // is plotVisibleOnly, Banded is notSizeWithWindow, and a set LastColumn
@@ -2333,7 +2333,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 69:
-                    if (type == BiffRecordWriter.RecordType2.const_241)
+                    if (type == BiffRecordWriter.RecordType2.SerToCrt)
                     {
                         ushort seriesIndex = reader.ReadUInt16();
                         // Attaches the current record to the series slot given by the stored
@@ -2343,17 +2343,17 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 70:
-                    if (type == BiffRecordWriter.RecordType2.const_192)
+                    if (type == BiffRecordWriter.RecordType2.AxesUsed)
                         axes.method_13(reader.ReadUInt16());
                     break;
 
                 case 72:
-                    if (type == BiffRecordWriter.RecordType2.const_232)
+                    if (type == BiffRecordWriter.RecordType2.SBaseRef)
                         NotifyChartChanged();
                     break;
 
                 case 74:
-                    if (type == BiffRecordWriter.RecordType2.const_240)
+                    if (type == BiffRecordWriter.RecordType2.SerParent)
                     {
                         // The stored series number is one-based. 0, or a number past the records
                         // read so far, leaves series unset, so the following trendline and
@@ -2365,22 +2365,22 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 75:
-                    if (type == BiffRecordWriter.RecordType2.const_235 && series != null)
+                    if (type == BiffRecordWriter.RecordType2.SerAuxTrend && series != null)
                         series.method_24().method_11(record, TrendlineType.Linear, false).method_22(reader);
                     break;
 
                 case 77:
-                    if (type == BiffRecordWriter.RecordType2.const_98)
+                    if (type == BiffRecordWriter.RecordType2.Pls)
                         pageSetup.ReadPrinterData(reader);
                     break;
 
                 case 78:
-                    if (type == BiffRecordWriter.RecordType2.const_216 && axis != null)
+                    if (type == BiffRecordWriter.RecordType2.IFmt && axis != null)
                         axis.method_9().method_5().method_66(reader);
                     break;
 
                 case 79:
-                    if (type == BiffRecordWriter.RecordType2.const_229 && pendingLayout != null)
+                    if (type == BiffRecordWriter.RecordType2.Pos && pendingLayout != null)
                     {
                         pendingLayout.ReadPrimaryData(reader);
                         pendingLayout = null;
@@ -2388,12 +2388,12 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 80:
-                    if (type == BiffRecordWriter.RecordType2.const_187 && label != null)
+                    if (type == BiffRecordWriter.RecordType2.AlRuns && label != null)
                         label.GetOrCreateRichText().method_37(reader);
                     break;
 
                 case 81:
-                    if (type == BiffRecordWriter.RecordType2.const_186)
+                    if (type == BiffRecordWriter.RecordType2.Ai)
                     {
                         // The link target is the open label's formatting if there is one,
                         // otherwise the current record's reference for linkSource. With neither,
@@ -2414,7 +2414,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 91:
-                    if (type == BiffRecordWriter.RecordType2.const_234)
+                    if (type == BiffRecordWriter.RecordType2.SerAuxErrBar)
                     {
                         Position3 position = (Position3)reader.ReadByte();
                         if (series != null)
@@ -2423,29 +2423,29 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 93:
-                    if (type == BiffRecordWriter.RecordType2.const_236 && seriesStyle != null)
+                    if (type == BiffRecordWriter.RecordType2.SerFmt && seriesStyle != null)
                         seriesStyle.GetFlags3().method_11(reader);
                     break;
 
                 case 95:
-                    if (type == BiffRecordWriter.RecordType2.const_197 && seriesStyle != null)
+                    if (type == BiffRecordWriter.RecordType2.Chart3DBarShape && seriesStyle != null)
                         seriesStyle.GetBarShape().method_7(reader);
                     break;
 
                 case 97:
-                    if (type == BiffRecordWriter.RecordType2.const_199)
+                    if (type == BiffRecordWriter.RecordType2.BopPop)
                         group.LoadPieSettings(reader);
                     break;
 
                 case 98:
-                    if (type == BiffRecordWriter.RecordType2.const_191)
+                    if (type == BiffRecordWriter.RecordType2.AxcExt)
                         axis.vmethod_0().vmethod_48(reader);
-                    else if (type == BiffRecordWriter.RecordType2.const_121 && isChartSheet)
+                    else if (type == BiffRecordWriter.RecordType2.SheetExt && isChartSheet)
                         worksheet.ReadTabColor(reader);
                     break;
 
                 case 99:
-                    if (type == BiffRecordWriter.RecordType2.const_206)
+                    if (type == BiffRecordWriter.RecordType2.Dat)
                     {
                         DataTable2 table = GetOrCreateDataTable(true);
                         table.ReadBinary(reader);
@@ -2454,7 +2454,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 100:
-                    if (type == BiffRecordWriter.RecordType2.const_228)
+                    if (type == BiffRecordWriter.RecordType2.PlotGrowth)
                     {
                         // Scale factors are 16.16 fixed point. Multiplying by 1.52587890625E-05
                         // divides by 65536, the factor WriteChartBody multiplies by. A stored
@@ -2465,32 +2465,32 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 101:
-                    if (type == BiffRecordWriter.RecordType2.const_243)
+                    if (type == BiffRecordWriter.RecordType2.SiIndex)
                         source = (Source)reader.ReadUInt16();
                     break;
 
                 case 102:
-                    if (type == BiffRecordWriter.RecordType2.const_215 && currentFormat != null)
+                    if (type == BiffRecordWriter.RecordType2.GelFrame && currentFormat != null)
                         currentFormat.ReadFillEffects(reader);
                     break;
 
                 case 103:
-                    if (type == BiffRecordWriter.RecordType2.const_200)
+                    if (type == BiffRecordWriter.RecordType2.BopPopCustom)
                         group.LoadSecondPieSettings(reader);
                     break;
 
                 case 131:
-                    if (type == BiffRecordWriter.RecordType2.const_61)
+                    if (type == BiffRecordWriter.RecordType2.HCenter)
                         pageSetup.CenterHorizontally2 = reader.ReadBool16();
                     break;
 
                 case 132:
-                    if (type == BiffRecordWriter.RecordType2.const_171)
+                    if (type == BiffRecordWriter.RecordType2.VCenter)
                         pageSetup.CenterVertically2 = reader.ReadBool16();
                     break;
 
                 case 160:
-                    if (type == BiffRecordWriter.RecordType2.const_118 && isChartSheet)
+                    if (type == BiffRecordWriter.RecordType2.Scl && isChartSheet)
                     {
                         int numerator = reader.ReadUInt16();
                         int denominator = reader.ReadUInt16();
@@ -2502,12 +2502,12 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case 161:
-                    if (type == BiffRecordWriter.RecordType2.const_120)
+                    if (type == BiffRecordWriter.RecordType2.Setup)
                         pageSetup.ReadPageSetup(reader);
                     break;
 
                 case 170:
-                    if (type == BiffRecordWriter.RecordType2.const_168)
+                    if (type == BiffRecordWriter.RecordType2.UserSViewBegin)
                     {
                         // Every record up to and including the next const_169 is consumed without
                         // being interpreted.
@@ -2515,13 +2515,13 @@ internal class ChartAdapter : IPrintable, IChart
                         {
                             reader.ReadRecordHeader();
                         }
-                        while (reader.RecordType() != BiffRecordWriter.RecordType2.const_169);
+                        while (reader.RecordType() != BiffRecordWriter.RecordType2.UserSViewEnd);
                     }
                     break;
 
                 case 186:
                     // Read only when the calc context has ReadVBA set.
-                    if (type == BiffRecordWriter.RecordType2.const_185 && GetCalcContext().ReadVBA)
+                    if (type == BiffRecordWriter.RecordType2.CodeName && GetCalcContext().ReadVBA)
                         reader.ReadRangeOperand(ref worksheet.struct98_1);
                     break;
             }
@@ -2546,49 +2546,49 @@ internal class ChartAdapter : IPrintable, IChart
 
         // The header record is always written; its text follows only when non-empty.
         pageSetup.WriteHeader(ref writer.struct98_0);
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_62);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Header);
         if (writer.struct98_0.method_15() != 0)
             writer.WriteCellRange(ref writer.struct98_0);
         writer.FinishRecord();
 
         pageSetup.WriteFooter(ref writer.struct98_0);
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_54);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Footer);
         if (writer.struct98_0.method_15() != 0)
             writer.WriteCellRange(ref writer.struct98_0);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_61);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.HCenter);
         writer.WriteBool16(pageSetup.CenterHorizontally2);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_171);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.VCenter);
         writer.WriteBool16(pageSetup.CenterVertically2);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_74);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.LeftMargin);
         writer.WriteDouble(pageSetup.LeftMargin2);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_110);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.RightMargin);
         writer.WriteDouble(pageSetup.RightMargin2);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_163);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.TopMargin);
         writer.WriteDouble(pageSetup.PrintAreaMargin);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_13);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BottomMargin);
         writer.WriteDouble(pageSetup.HeaderMargin2);
         writer.FinishRecord();
 
         if (pageSetup.PrinterData != null)
         {
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_98);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pls);
             writer.WriteByteArray(pageSetup.PrinterData);
             writer.FinishRecord();
         }
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_120);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Setup);
         writer.WriteShort((ushort)pageSetup.PaperKind);
         writer.WriteShort(pageSetup.Scale);
         // Clamped to 65535 so it fits the 16-bit field.
@@ -2603,7 +2603,7 @@ internal class ChartAdapter : IPrintable, IChart
         writer.WriteShort(pageSetup.Copies);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_223);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PrintSize);
         writer.WriteShort(pageSetup.ImageQuality);
         writer.FinishRecord();
 
@@ -2611,19 +2611,19 @@ internal class ChartAdapter : IPrintable, IChart
         // reads only for chart sheets.
         if (isChartSheet && worksheet.IsProtected)
         {
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_102);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Protect);
             writer.WriteBool16(worksheet.IsProtected);
             writer.FinishRecord();
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_89);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ObjProtect);
             writer.WriteBool16(worksheet.IsProtected);
             writer.FinishRecord();
         }
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_248);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Units);
         writer.WriteShort(chartUnits);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_202);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Chart);
         chartArea.WriteBounds(writer);
         writer.FinishRecord();
 
@@ -2632,7 +2632,7 @@ internal class ChartAdapter : IPrintable, IChart
         // whose zoom is neither 0 nor 100.
         WriteZoom(writer);
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_228);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PlotGrowth);
         // Inverse of the read in ReadChartBody, so 1.5 is written as 98304.
         writer.WriteUInt32((uint)(scaleX * 65536.0));
         writer.WriteUInt32((uint)(scaleY * 65536.0));
@@ -2641,7 +2641,7 @@ internal class ChartAdapter : IPrintable, IChart
         chartArea.GetState().WriteTo(writer);
         seriesCollection.WriteSeriesValues(writer);
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_242);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ShtProps);
         // Header and FirstColumn are always set. The other bits mirror case 68 of ReadChartBody.
         TableFlags flags = TableFlags.Header | TableFlags.FirstColumn;
         if (plotVisibleOnly)
@@ -2654,17 +2654,17 @@ internal class ChartAdapter : IPrintable, IChart
         writer.WriteShort((int)displayBlanksAs);
         writer.FinishRecord();
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_208);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DefaultText);
         writer.WriteShort(2);
         writer.FinishRecord();
         chartArea.GetLabel().WriteTo(writer);
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_208);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DefaultText);
         writer.WriteShort(3);
         writer.FinishRecord();
         chartArea.GetLabel().WriteTo(writer);
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_192);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.AxesUsed);
         List<global::Axes> axisGroups = axes.method_4();
         writer.WriteShort(axisGroups.Count);
         writer.FinishRecord();
@@ -2674,7 +2674,7 @@ internal class ChartAdapter : IPrintable, IChart
         for (int index = 0; index < axisGroups.Count; ++index)
         {
             global::Axes axisGroup = axisGroups[index];
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_195);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.AxisParent);
             bool isPrimary = index == 0;
             writer.WriteShort(index);
             plotArea.WriteInnerData(writer);
@@ -2684,7 +2684,7 @@ internal class ChartAdapter : IPrintable, IChart
             axisGroup.method_19(writer);
             if (isPrimary && plotArea.GetState().NeedsWrite())
             {
-                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_227);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PlotArea);
                 writer.FinishRecord();
                 plotArea.GetState().WriteTo(writer);
             }
@@ -2704,7 +2704,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         if (isChartSheet && worksheet.struct98_1.method_15() != 0)
         {
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_185);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CodeName);
             writer.WriteCellRange(ref worksheet.struct98_1);
             writer.FinishRecord();
         }
@@ -2712,7 +2712,7 @@ internal class ChartAdapter : IPrintable, IChart
         // Bof and const_42 bracket the stream only when the caller asked for a Bof.
         if (writeBof)
         {
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_42);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Eof);
             writer.FinishRecord();
         }
     }
@@ -2732,7 +2732,7 @@ internal class ChartAdapter : IPrintable, IChart
         if (!IsChartSheet())
             return;
 
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_174);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
         Workbook2 workbook = GetWorkbookSettings();
         Worksheet2 sheet = GetWorksheet();
         Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().enum139_0;
@@ -2755,7 +2755,7 @@ internal class ChartAdapter : IPrintable, IChart
         // 0 and 100 both produce no record. 75 is written as 75 over 100.
         if (windowInfo.ZoomScale == 0 || windowInfo.ZoomScale == 100)
             return;
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_118);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Scl);
         writer.WriteShort(windowInfo.ZoomScale);
         writer.WriteShort(100);
         writer.FinishRecord();
@@ -3087,7 +3087,7 @@ internal class ChartAdapter : IPrintable, IChart
                     h = height;
                 }
 
-                GetChart().GetShape().method_0(x, y, w, h);
+                GetChart().GetShape().SetBounds(x, y, w, h);
             }
 
             SetBounds(x, y, readWidth, readHeight);
@@ -3557,7 +3557,7 @@ internal class ChartAdapter : IPrintable, IChart
             loader.reader = reader;
             // Cleared before reading so elements absent from the XML read as off.
             options = SearchFlags.NoneSearch;
-            loader.reader.method_14(new ReaderCallback(loader.HandleElement));
+            loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
         }
 
         internal void WriteXml(ElementWriter2 writer)
@@ -3581,7 +3581,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void WriteBinary(BiffRecordWriter writer)
         {
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_206);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Dat);
             writer.WriteShort((int)options);
             writer.FinishRecord();
 
@@ -3630,10 +3630,10 @@ internal class ChartAdapter : IPrintable, IChart
 
             internal void HandleElement()
             {
-                switch (reader.method_2())
+                switch (reader.GetLocalName())
                 {
                     case "extLst":
-                        reader.method_12();
+                        reader.SkipElement();
                         break;
 
                     case "showKeys":
@@ -3661,7 +3661,7 @@ internal class ChartAdapter : IPrintable, IChart
                         break;
 
                     default:
-                        reader.method_38();
+                        reader.SkipElement();
                         break;
                 }
             }
@@ -3978,7 +3978,7 @@ internal class ChartAdapter : IPrintable, IChart
             WallLoader loader = new WallLoader();
             loader.wall = this;
             loader.reader = reader;
-            loader.reader.method_14(new ReaderCallback(loader.HandleElement));
+            loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
         }
 
         internal void WriteXml(ElementWriter2 writer, string elementName)
@@ -4012,7 +4012,7 @@ internal class ChartAdapter : IPrintable, IChart
 
             internal void HandleElement()
             {
-                switch (reader.method_2())
+                switch (reader.GetLocalName())
                 {
                     case "thickness":
                         int value = reader.ReadIntVal();
@@ -4031,11 +4031,11 @@ internal class ChartAdapter : IPrintable, IChart
                         break;
 
                     case "extLst":
-                        reader.method_12();
+                        reader.SkipElement();
                         break;
 
                     default:
-                        reader.method_38();
+                        reader.SkipElement();
                         break;
                 }
             }
@@ -4209,7 +4209,7 @@ internal class ChartAdapter : IPrintable, IChart
             loader.view3D = this;
             loader.reader = reader;
             present = true;
-            loader.reader.method_14(new ReaderCallback(loader.HandleElement));
+            loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
         }
 
         internal void WriteXml(ElementWriter2 writer)
@@ -4351,7 +4351,7 @@ internal class ChartAdapter : IPrintable, IChart
             else
                 outFlags &= ~TextFlags.Strike;
 
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_246);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Chart3D);
             writer.WriteUInt16(rotY);
             writer.WriteUInt16(rotX);
             writer.WriteUInt16(perspectiveValue);
@@ -4390,22 +4390,22 @@ internal class ChartAdapter : IPrintable, IChart
 
             internal void HandleElement()
             {
-                switch (reader.method_2())
+                switch (reader.GetLocalName())
                 {
                     case "hPercent":
                         view3D.SetAutoScaling(false);
                         // The bounds passed to method_58 match the ranges the ChartAdapter setters
                         // check.
-                        view3D.heightPercent = (short)reader.method_58(5, 500, 100);
+                        view3D.heightPercent = (short)reader.ReadBoundedIntVal(5, 500, 100);
                         break;
 
                     case "rotY":
-                        view3D.rotation = (short)reader.method_58(0, 360, 0);
-                        reader.RootPackage().method_8(view3D.rotation);
+                        view3D.rotation = (short)reader.ReadBoundedIntVal(0, 360, 0);
+                        reader.RootPackage.method_8(view3D.rotation);
                         break;
 
                     case "rotX":
-                        view3D.elevation = (short)reader.method_58(-90, 90, 0);
+                        view3D.elevation = (short)reader.ReadBoundedIntVal(-90, 90, 0);
                         break;
 
                     case "rAngAx":
@@ -4416,20 +4416,20 @@ internal class ChartAdapter : IPrintable, IChart
                         break;
 
                     case "depthPercent":
-                        view3D.depthPercent = (short)reader.method_58(1, 2000, 100);
+                        view3D.depthPercent = (short)reader.ReadBoundedIntVal(1, 2000, 100);
                         break;
 
                     case "perspective":
-                        view3D.perspective = (short)reader.method_58(0, 200, 30);
+                        view3D.perspective = (short)reader.ReadBoundedIntVal(0, 200, 30);
                         view3D.SetPerspectiveFlag(true);
                         break;
 
                     case "extLst":
-                        reader.method_12();
+                        reader.SkipElement();
                         break;
 
                     default:
-                        reader.method_38();
+                        reader.SkipElement();
                         break;
                 }
             }
@@ -4631,7 +4631,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void HandleElement()
         {
-            switch (reader.method_2())
+            switch (reader.GetLocalName())
             {
                 case "chart":
                     chart.ReadChart(reader);
@@ -4645,10 +4645,10 @@ internal class ChartAdapter : IPrintable, IChart
                 case "roundedCorners":
                 case "style":
                 case "clrMapOvr":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
                 case "pivotSource":
-                    reader.method_12();
+                    reader.SkipElement();
                     chart.WriteShapeReference(reader);
                     break;
                 case "protection":
@@ -4665,10 +4665,10 @@ internal class ChartAdapter : IPrintable, IChart
                     chart.ReadPrintSettings(reader);
                     break;
                 case "extLst":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
                 default:
-                    reader.method_38();
+                    reader.SkipElement();
                     break;
             }
         }
@@ -4681,7 +4681,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void HandleElement()
         {
-            switch (reader.method_2())
+            switch (reader.GetLocalName())
             {
                 case "backWall":
                     chart.backWall.ReadXml(reader);
@@ -4694,10 +4694,10 @@ internal class ChartAdapter : IPrintable, IChart
                     chart.GetOrCreateLegend(true).SubscribeReader(reader);
                     break;
                 case "extLst":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
                 case "dispBlanksAs":
-                    switch (reader.method_57("zero"))
+                    switch (reader.ReadStringVal("zero"))
                     {
                         case "gap":
                             chart.displayBlanksAs = SpreadsheetGear.Charts.DisplayBlanksAs.NotPlotted;
@@ -4714,13 +4714,13 @@ internal class ChartAdapter : IPrintable, IChart
                     }
                     break;
                 case "showDLblsOverMax":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
                 case "plotVisOnly":
                     chart.plotVisibleOnly = reader.ReadToggleElement();
                     break;
                 case "pivotFmts":
-                    reader.method_12();
+                    reader.SkipElement();
                     chart.WriteShapeReference(reader);
                     break;
                 case "title":
@@ -4744,7 +4744,7 @@ internal class ChartAdapter : IPrintable, IChart
                     chart.floor.ReadXml(reader);
                     break;
                 default:
-                    reader.method_38();
+                    reader.SkipElement();
                     break;
             }
         }
@@ -4757,7 +4757,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void HandleElement()
         {
-            switch (reader.method_2())
+            switch (reader.GetLocalName())
             {
                 case "areaChart":
                 case "area3DChart":
@@ -4800,11 +4800,11 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 case "extLst":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
 
                 default:
-                    reader.method_38();
+                    reader.SkipElement();
                     break;
             }
         }
@@ -4817,10 +4817,10 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void HandleElement()
         {
-            switch (reader.method_2())
+            switch (reader.GetLocalName())
             {
                 case "legacyDrawingHF":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
 
                 case "headerFooter":
@@ -4836,7 +4836,7 @@ internal class ChartAdapter : IPrintable, IChart
                     break;
 
                 default:
-                    reader.method_38();
+                    reader.SkipElement();
                     break;
             }
         }
@@ -4849,34 +4849,34 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void HandleElement()
         {
-            switch (reader.method_1())
+            switch (reader.GetLocalName())
             {
                 case "l":
-                    chart.pageSetup.LeftMargin2 = reader.method_43();
+                    chart.pageSetup.LeftMargin2 = reader.ReadDouble();
                     break;
 
                 case "r":
-                    chart.pageSetup.RightMargin2 = reader.method_43();
+                    chart.pageSetup.RightMargin2 = reader.ReadDouble();
                     break;
 
                 case "t":
-                    chart.pageSetup.PrintAreaMargin = reader.method_43();
+                    chart.pageSetup.PrintAreaMargin = reader.ReadDouble();
                     break;
 
                 case "b":
-                    chart.pageSetup.HeaderMargin2 = reader.method_43();
+                    chart.pageSetup.HeaderMargin2 = reader.ReadDouble();
                     break;
 
                 case "header":
-                    chart.pageSetup.TopMargin2 = reader.method_43();
+                    chart.pageSetup.TopMargin2 = reader.ReadDouble();
                     break;
 
                 case "footer":
-                    chart.pageSetup.BottomMargin2 = reader.method_43();
+                    chart.pageSetup.BottomMargin2 = reader.ReadDouble();
                     break;
 
                 default:
-                    reader.method_31();
+                    reader.SkipAttribute();
                     break;
             }
         }
@@ -4888,18 +4888,18 @@ internal class ChartAdapter : IPrintable, IChart
 
         internal void HandleElement()
         {
-            switch (reader.method_2())
+            switch (reader.GetLocalName())
             {
                 case "chartObject":
                 case "data":
                 case "formatting":
                 case "selection":
                 case "userInterface":
-                    reader.method_12();
+                    reader.SkipElement();
                     break;
 
                 default:
-                    reader.method_38();
+                    reader.SkipElement();
                     break;
             }
         }

@@ -26,10 +26,10 @@ abstract class ChartBinderBase : ValidatedControlBinder {
 		internal ChartTypeBinder(WorkbookSetContext settings, System.Windows.Forms.Control control, System.Windows.Forms.ListBox listBox, ChartTypePicker chartTypePicker) : base(settings, control) {
 			categoryList = listBox;
 			this.chartTypePicker = chartTypePicker;
-			ControlHelper.FillList(listBox, ControlHelper.GetCategoryNames(ControlHelper.ChartTypeCategoryList));
+			ControlHelper.SetItems(listBox, ControlHelper.GetCategoryNames(ControlHelper.ChartTypeCategoryList));
 
 			categoryList.SelectedIndexChanged += new System.EventHandler(OnCategoryListSelectedIndexChanged);
-			this.chartTypePicker.AddValueChangedHandler(new System.EventHandler(OnPickerValueChanged));
+			this.chartTypePicker.AddSelectionChanged(new System.EventHandler(OnPickerValueChanged));
 		}
 
 		internal void SetCommandSource(ChartTypeFormatting.ChartTypeSource source) {
@@ -46,7 +46,7 @@ abstract class ChartBinderBase : ValidatedControlBinder {
 		}
 
 		internal override void ApplySenderCore(object sender) {
-			if (chartTypePicker.HasValue()) {
+			if (chartTypePicker.HasSelectedItem()) {
 				SpreadsheetGear.Charts.ChartType chartType = chartTypePicker.GetChartType();
 				SpreadsheetGear.Commands.Command command = chartTypeSource.CreateCommand(chartType);
 				// If the command fails, the list and picker are reset to the chart's actual type
@@ -67,7 +67,7 @@ abstract class ChartBinderBase : ValidatedControlBinder {
 			if (ControlHelper.GetChartCategoryName(category).Length == 0) {
 				categoryList.SelectedIndex = -1;
 				chartTypePicker.SetCategory(ChartCategory.Column);
-				chartTypePicker.ClearValue();
+				chartTypePicker.ResetSelection();
 				return;
 			}
 

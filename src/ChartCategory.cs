@@ -11,5 +11,9 @@ internal enum ChartCategory
 	Area,
 	Radar,
 	Bubble,
-	Stock
+	Stock,
+	/// <summary>
+	/// The chart types that no picker page shows.
+	/// </summary>
+	Other
 }

@@ -1335,7 +1335,7 @@ internal abstract class ChartCommand : Command
 			if (this._title != null && this._title.Length > 0)
 			{
 				this.GetChart().HasTitle = true;
-				((ChartAdapter.ChartTitleAdapter)this.GetChart().ChartTitle).method_42(this._title);
+				((ChartAdapter.ChartTitleAdapter)this.GetChart().ChartTitle).SetTitleText(this._title);
 			}
 			else
 				this.GetChart().HasTitle = false;
@@ -1434,7 +1434,7 @@ internal abstract class ChartCommand : Command
 			// A series that has been set limits the change to that series. Without one, ChartType
 			// is set for the whole chart.
 			if (this.HasSeries())
-				this._Series.method_47(this._chartType, false);
+				this._Series.ChangeChartType(this._chartType, false);
 			else
 				this.GetChart().ChartType = this._chartType;
 
@@ -1751,12 +1751,12 @@ internal abstract class ChartCommand : Command
 			// For automatic fill, the concrete type of the format decides which reset runs.
 			// ChartFormat.ChartFillSettings is tested before ChartFormat. A format of neither type
 			// is left unchanged.
-			if (this.GetFillOptions().IsAutomatic())
+			if (this.GetFillOptions().IsAutomatic)
 			{
 				if (this._ichartFormat is ChartFormat.ChartFillSettings)
-					((ChartFormat.ChartFillSettings)this._ichartFormat).method_4(true);
+					((ChartFormat.ChartFillSettings)this._ichartFormat).SetAllFillNone(true);
 				else if (this._ichartFormat is ChartFormat)
-					((ChartFormat)this._ichartFormat).method_68(true);
+					((ChartFormat)this._ichartFormat).set_FillNone(true);
 			}
 			else
 				this.GetFillOptions().Apply(this._ichartFormat.Fill);
@@ -1854,9 +1854,9 @@ internal abstract class ChartCommand : Command
 			if (this.GetLineOptions().IsUnchanged())
 			{
 				if (this._ichartFormat is ChartFormat.ChartFillSettings)
-					((ChartFormat.ChartFillSettings)this._ichartFormat).method_7(true);
+					((ChartFormat.ChartFillSettings)this._ichartFormat).SetAllLineNone(true);
 				else if (this._ichartFormat is ChartFormat)
-					((ChartFormat)this._ichartFormat).method_72(true);
+					((ChartFormat)this._ichartFormat).set_LineNone(true);
 			}
 			else
 				this.GetLineOptions().ApplyTo(this._ichartFormat.Line);
@@ -2046,16 +2046,16 @@ internal abstract class ChartCommand : Command
 			// The parts are written in this order: name, categories, values, bubble sizes. A null
 			// string set through a Set method is still passed on.
 			if (this._Name)
-				this._Series.method_18(this._name);
+				this._Series.SetCategoryText(this._name);
 			
             if (this._Categories)
-				this._Series.method_20(this._categories);
+				this._Series.SetValuesRange(this._categories);
 			
             if (this._Values)
-				this._Series.method_22(this._values);
+				this._Series.SetXValuesText(this._values);
 
 			if (this._BubbleSizes)
-				this._Series.method_16(this._bubbleSizes);
+				this._Series.SetValuesText(this._bubbleSizes);
 
 			return true;
 		}
@@ -2255,7 +2255,7 @@ internal abstract class ChartCommand : Command
 			// The type is changed first, so the order, period and other values that follow apply
 			// to the new type.
 			if (this._Type)
-				this.GetTrendlineInternal().method_19(this._type, false);
+				this.GetTrendlineInternal().SetTrendlineType(this._type, false);
 
 			if (this._Order)
 				this.GetTrendline().Order = this._order;

@@ -1931,7 +1931,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         SeriesChartGroup seriesKind = GetAxisKind(element);
         ChartFamily chartFamily = GetChartFamily(element);
         SetChartFamily(chartFamily);
-        ChartBuilder2 builder = A_0.RootPackage();
+        ChartBuilder2 builder = A_0.RootPackage;
         ChartBuilder2.BarGroupBuilder groupBuilder = builder.AddBarGroup(this);
         switch (element)
         {
@@ -2179,7 +2179,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     }
                     break;
                 case "hiLowLines":
-                    if ((flags & SeriesFlags.HiLowLines) != 0)
+                    if ((flags & SeriesFlags.HiLoLines) != 0)
                     {
                         GetOrCreateHiLoLines(true).AttachToElement(A_0);
                     }
@@ -2341,7 +2341,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 case "bandFmts":
                     if ((flags & SeriesFlags.BandFormats) != 0)
                     {
-                        A_0.CheckAttributes();
+                        A_0.SkipAttributes();
                         A_0.SkipElement();
                     }
                     else
@@ -2402,7 +2402,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     }
                     break;
                 default:
-                    A_0.SkipUnknown();
+                    A_0.SkipElement();
                     break;
             }
         });
@@ -3734,7 +3734,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// </summary>
         internal void ReadCustomSplit(ElementReader A_0)
         {
-            A_0.CheckAttributes();
+            A_0.SkipAttributes();
             if (splitType != ChartSplitType.Custom)
             {
                 A_0.ReportError();
@@ -4933,7 +4933,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     format.ReadShapeDefaults(A_0);
                     return;
                 }
-                A_0.SkipUnknown();
+                A_0.SkipElement();
             });
         }
 
@@ -5032,7 +5032,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                             A_0.SkipElement();
                             break;
                         default:
-                            A_0.SkipUnknown();
+                            A_0.SkipElement();
                             break;
                     }
                 });

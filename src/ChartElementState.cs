@@ -271,7 +271,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 		{
 			// Record layout: header, mode, flags, then the format inside a nested block. ReadFrom
 			// expects the same order.
-			a_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_214);
+			a_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Frame);
 			a_0.WriteShort((int)this.mode);
 			a_0.WriteShort((int)this.flags);
 			a_0.FinishRecord();

@@ -348,7 +348,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 		/// </summary>
 		internal void SyncAxes()
 		{
-			System.Collections.Generic.List<SpreadsheetGear.Charts.IAxis> list = ControlHelper.smethod_78(GetChart());
+			System.Collections.Generic.List<SpreadsheetGear.Charts.IAxis> list = ControlHelper.GetAxes(GetChart());
 			if(list.Count != Nodes.Count)
 				RebuildAxisNodes(list);
 			else
@@ -374,7 +374,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 		private void InitializeNodes()
 		{
 			Text = "Axes";
-			System.Collections.Generic.List<SpreadsheetGear.Charts.IAxis> list = ControlHelper.smethod_78(GetChart());
+			System.Collections.Generic.List<SpreadsheetGear.Charts.IAxis> list = ControlHelper.GetAxes(GetChart());
 			RebuildAxisNodes(list);
 		}
 
@@ -421,7 +421,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 		internal void SetAxis(IAxis iaxis)
 		{
 			axis = iaxis;
-			Text = ControlHelper.smethod_80(axis);
+			Text = ControlHelper.GetAxisName(axis);
 		}
 
 		internal AxisAdapter GetAxisInfo()
@@ -488,7 +488,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 
 		private void BuildChildNodes()
 		{
-			Text = ControlHelper.smethod_80(axis);
+			Text = ControlHelper.GetAxisName(axis);
 
 			Nodes.Clear();
 			Nodes.Add(new NumberFormatNode(GetMainForm(), new NumberFormatting.NumberFormatSource.ChartNumberFormatSource(GetMainForm().GetContext(), ChartElementSelector.ForAxis(ChartElementKind.Axis, axis))));
@@ -1349,7 +1349,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 		/// </summary>
 		private static void GetSeriesFeatures(ISeries iseries, out SeriesFlags flags, out ErrorBarFlags errorFlags, out bool showX, out bool showY)
 		{
-			ControlHelper.smethod_82(iseries, out flags, out errorFlags);
+			ControlHelper.GetSeriesFlags(iseries, out flags, out errorFlags);
 			ChartContext context = ((ChartRecords) iseries).method_4();
 			if(!context.HasDropLines)
 				flags &= ~SeriesFlags.DropLines;
@@ -1715,7 +1715,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 
 			if(trendlineIndex == index)
 			{
-				string text = ControlHelper.smethod_83(itrendline);
+				string text = ControlHelper.GetTrendlineName(itrendline);
 				if(!string.Equals(Text, text))
 					Text = text;
 				trendline = itrendline;
@@ -1750,7 +1750,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 		{
 			trendline = itrendline;
 			trendlineIndex = trendline.Index;
-			Text = ControlHelper.smethod_83(trendline);
+			Text = ControlHelper.GetTrendlineName(trendline);
 
 			Nodes.Clear();
 			Nodes.Add(new LineNode(GetMainForm(), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForTrendline(ChartElementKind.Trendline, trendline))));

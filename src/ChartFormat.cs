@@ -457,7 +457,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		int backgroundArgb = SpreadsheetGear.SystemColors.WindowText.ToArgb();
 		int backgroundIndex = 77;
 		Flag pattern = noPattern ? Flag.Clear : Flag.Set;
-		record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_189);
+		record.WriteRecordHeader(BiffRecordWriter.RecordType2.AreaFormat);
 		record.method_65(foregroundArgb);
 		record.method_65(backgroundArgb);
 		record.method_66((int)pattern);
@@ -475,7 +475,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 
 	internal void WriteFillExtension(BiffRecordWriter record)
 	{
-		record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_215);
+		record.WriteRecordHeader(BiffRecordWriter.RecordType2.GelFrame);
 		ChunkStream.ChunkCursor cursor = record.SecondaryBuffer();
 		method_48(true);
 		PropertyBag.GradientStopOps.FormatHelper.smethod_1(this, cursor);
@@ -488,7 +488,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	}
 
 	/// <summary>
-	/// Defaults are WindowText with index 77, style Automatic2 and weight Less, unless method_59
+	/// Defaults are WindowText with index 77, style Solid and weight Less, unless method_59
 	/// replaces them. Only bit 2 of the flags is written.
 	/// </summary>
 	internal void WriteLineProperties(BiffRecordWriter record)
@@ -500,7 +500,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		Compare2 weight = Compare2.Less;
 		method_59(ref color, ref colorIndex, ref style, ref weight);
 		int argb = color.ToArgb();
-		record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_220);
+		record.WriteRecordHeader(BiffRecordWriter.RecordType2.LineFormat);
 		record.method_65(argb);
 		record.method_66((int)style);
 		record.method_59((int)weight);
@@ -541,7 +541,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		{
 			skipper.Reader.ReportError();
 		}
-		skipper.Reader.method_14(new ReaderCallback(skipper.ProcessElement));
+		skipper.Reader.ReadChildren(new ReaderCallback(skipper.ProcessElement));
 	}
 
 	internal void WriteNoOp(ElementWriter2 writer)
@@ -562,8 +562,8 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		propertyReader.LineWidth = lineWidth;
 		propertyReader.ApplyFill = HasFillSupport();
 		propertyReader.ApplyLine = HasLineSupport();
-		propertyReader.Reader.method_10(new ReaderCallback(propertyReader.ReadBlackWhite));
-		propertyReader.Reader.method_13(NameScope.DrawingNamespace, new ReaderCallback(propertyReader.ReadShapeElement));
+		propertyReader.Reader.ReadAttributes(new ReaderCallback(propertyReader.ReadBlackWhite));
+		propertyReader.Reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(propertyReader.ReadShapeElement));
 	}
 
 	internal void ReadShapeDefaults(ElementReader reader)
@@ -820,7 +820,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 
 	/// <summary>
 	/// Line state mirrors the fill: Plus takes the source's color state and turns lineAuto off.
-	/// Zero applies a solid line of the source's width and color only when its style is Automatic2;
+	/// Zero applies a solid line of the source's width and color only when its style is Solid;
 	/// any other style gives a no-fill line.
 	/// </summary>
 	private void RezalvoTece()
@@ -1118,13 +1118,13 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 
 		internal void ProcessElement()
 		{
-			string name = Reader.method_2();
+			string name = Reader.GetLocalName();
 			if (name != "applyToFront" && name != "applyToSides" && name != "applyToEnd" && name != "pictureFormat" && name != "pictureStackUnit")
 			{
-				Reader.method_38();
+				Reader.SkipElement();
 				return;
 			}
-			Reader.method_12();
+			Reader.SkipElement();
 		}
 	}
 
@@ -1145,13 +1145,13 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		/// </summary>
 		internal void ReadBlackWhite()
 		{
-			string name = Reader.method_1();
+			string name = Reader.GetLocalName();
 			if (name == "bwMode")
 			{
 				Reader.ReportError();
 				return;
 			}
-			Reader.method_31();
+			Reader.SkipAttribute();
 		}
 
 		/// <summary>
@@ -1160,7 +1160,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		/// </summary>
 		internal void ReadShapeElement()
 		{
-			string name = Reader.method_2();
+			string name = Reader.GetLocalName();
 			switch (name)
 			{
 			case "blipFill":
@@ -1177,14 +1177,14 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 					Format.method_54(Reader);
 					return;
 				}
-				Reader.method_12();
+				Reader.SkipElement();
 				return;
 			case "effectLst":
 			case "effectDag":
 			case "sp3d":
 			case "scene3d":
 			case "extLst":
-				Reader.method_12();
+				Reader.SkipElement();
 				return;
 			case "ln":
 				if (!ApplyLine)
@@ -1209,7 +1209,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				Reader.ReportError();
 				return;
 			default:
-				Reader.method_38();
+				Reader.SkipElement();
 				return;
 			}
 		}

@@ -246,18 +246,18 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	/// </summary>
 	internal void BindTitleHandler(ElementReader reader)
 	{
-		reader.method_14(delegate()
+		reader.ReadChildren(delegate()
 		{
-			string str = reader.method_2();
+			string str = reader.GetLocalName();
 			switch (str)
 			{
 				case "tx": this.BindRichTextHandler(reader); break;
 				case "layout": this.GetTextOptions().BindReader(reader); break;
-				case "overlay": this.GetTextOptions().SetOverlayFlag(!reader.method_82()); break;
+				case "overlay": this.GetTextOptions().SetOverlayFlag(!reader.ReadToggleElement()); break;
 				case "spPr": this.GetChartGroup().method_100(reader); break;
 				case "txPr": this.WriteRichText(reader); break;
-				case "extLst": reader.method_12(); break;
-				default: reader.method_38(); break;
+				case "extLst": reader.SkipElement(); break;
+				default: reader.SkipElement(); break;
 			}
 		});
 	}
@@ -279,9 +279,9 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 
 	internal void BindTrendlineHandler(ElementReader reader)
 	{
-		reader.method_14(delegate()
+		reader.ReadChildren(delegate()
 		{
-			string str = reader.method_2();
+			string str = reader.GetLocalName();
 			switch (str)
 			{
 				case "layout": this.GetTextOptions().BindReader(reader); break;
@@ -289,8 +289,8 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 				case "numFmt": this.GetTextModel().ReadRangeFormula(reader); break;
 				case "spPr": this.GetChartGroup().method_100(reader); break;
 				case "txPr": this.WriteRichText(reader); break;
-				case "extLst": reader.method_12(); break;
-				default: reader.method_38(); break;
+				case "extLst": reader.SkipElement(); break;
+				default: reader.SkipElement(); break;
 			}
 		});
 	}
@@ -314,14 +314,14 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 		// Any tx element clears the IsDeleted flag before its children are read, matching
 		// ApplyText.
 		SetDeleted2(false);
-		reader.method_14(delegate()
+		reader.ReadChildren(delegate()
 		{
-			string str = reader.method_2();
+			string str = reader.GetLocalName();
 			switch (str)
 			{
 				case "rich": this.WriteRichText(reader); break;
 				case "strRef": this.GetTextModel().ReadStringReference(reader); break;
-				default: reader.method_38(); break;
+				default: reader.SkipElement(); break;
 			}
 		});
 	}
@@ -370,7 +370,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 		}
 	}
 
-	internal void WriteLabelFormat(ElementReader reader, Class554.Class557.Class558.Class559.ReadState state)
+	internal void WriteLabelFormat(ElementReader reader, ChartBuilder2.BarGroupBuilder.SeriesBuilder.PointBuilder.ReadState state)
 	{
 		dataLabel.ReadLabelElement(reader, state);
 	}

@@ -160,7 +160,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 		internal void WriteTo(BiffRecordWriter a_0, int a_1)
 		{
-			a_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_218);
+			a_0.WriteRecordHeader(BiffRecordWriter.RecordType2.LegendException);
 			a_0.WriteShort(a_1);
 			// These bits must match ReadFrom: 1 = deleted, 2 = formatting block follows.
 			ushort num = 0;
@@ -224,17 +224,17 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 		internal void ReadElement()
 		{
-			string name = this.reader.method_2();
+			string name = this.reader.GetLocalName();
 			switch (name)
 			{
 			case "legendEntry":
 				// Entries in XML are skipped; per-entry overrides are not read here.
-				this.reader.method_32();
-				this.reader.method_12();
+				this.reader.SkipAttributes();
+				this.reader.SkipElement();
 				break;
 			case "overlay":
 				// The stored flag is the inverse of the XML overlay value.
-				this.legend.Layout().SetOverlayFlag(!this.reader.method_82());
+				this.legend.Layout().SetOverlayFlag(!this.reader.ReadToggleElement());
 				break;
 			case "spPr":
 				this.legend.FormatData().method_100(this.reader);
@@ -243,7 +243,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 			{
 				// An unknown legendPos value is reported to the reader and falls back to Right.
 				SpreadsheetGear.Charts.LegendPosition legendPosition = SpreadsheetGear.Charts.LegendPosition.Right;
-				string value = this.reader.method_57("r");
+				string value = this.reader.ReadStringVal("r");
 				switch (value)
 				{
 				case "b":
@@ -262,14 +262,14 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 					legendPosition = SpreadsheetGear.Charts.LegendPosition.Top;
 					break;
 				default:
-					this.reader.vmethod_0();
+					this.reader.ReportError();
 					break;
 				}
 				this.legend.ApplyPosition(legendPosition);
 				break;
 			}
 			case "extLst":
-				this.reader.method_12();
+				this.reader.SkipElement();
 				break;
 			case "layout":
 				this.legend.Layout().BindReader(this.reader);
@@ -278,7 +278,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 				this.legend.label.ReadTextProperties(this.reader);
 				break;
 			default:
-				this.reader.method_38();
+				this.reader.SkipElement();
 				break;
 			}
 		}
@@ -566,7 +566,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 		ChartLegend.LegendXmlReader handler = new ChartLegend.LegendXmlReader();
 		handler.legend = this;
 		handler.reader = a_0;
-		handler.reader.method_14(new ReaderCallback(handler.ReadElement));
+		handler.reader.ReadChildren(new ReaderCallback(handler.ReadElement));
 	}
 
 	internal void WriteXml(ElementWriter2 a_0)
@@ -620,7 +620,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 	internal void WriteBinary(BiffRecordWriter a_0)
 	{
-		a_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_217);
+		a_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Legend);
 		this.Layout().WriteSecondaryData(a_0, this.isOverlay);
 		a_0.WriteByte((int)this.position);
 		a_0.WriteByte(1);

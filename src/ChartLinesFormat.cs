@@ -135,7 +135,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
       if (str == "spPr")
         this.Owner.chartFormat.ReadShapeProperties(this.Element);
       else
-        this.Element.Skip();
+        this.Element.SkipElement();
     }
   }
 }

@@ -895,7 +895,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                         reader.ReportError();
                     break;
                 default:
-                    reader.SkipUnknownElement();
+                    reader.SkipElement();
                     break;
             }
         }));
@@ -2495,7 +2495,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                                 reader.ReportError();
                             break;
                         default:
-                            reader.SkipUnknownElement();
+                            reader.SkipElement();
                             break;
                     }
                 }));
@@ -3919,7 +3919,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                                 reader.ReportError();
                             return;
                         }
-                        reader.SkipUnknownElement();
+                        reader.SkipElement();
                     }));
                 }
 
@@ -5295,7 +5295,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     switch (reader.GetLocalName())
                     {
                         case "errBarType":
-                            switch (reader.ReadValueOrDefault("both"))
+                            switch (reader.ReadStringVal("both"))
                             {
                                 case "both":
                                     include = ErrorBarInclude.Both;
@@ -5333,7 +5333,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                             }
                             break;
                         case "errValType":
-                            switch (reader.ReadValueOrDefault("fixedVal"))
+                            switch (reader.ReadStringVal("fixedVal"))
                             {
                                 case "cust":
                                     type = ErrorBarType.Custom;
@@ -5458,7 +5458,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                             }
                             break;
                         default:
-                            reader.SkipUnknownElement();
+                            reader.SkipElement();
                             break;
                     }
                 }));
@@ -6305,7 +6305,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     case "trendlineType":
                         {
                             TrendlineType readType = TrendlineType.Linear;
-                            switch (reader.ReadValueOrDefault("linear"))
+                            switch (reader.ReadStringVal("linear"))
                             {
                                 case "exp":
                                     readType = TrendlineType.Exponential;
@@ -6341,14 +6341,14 @@ internal class ChartRecords : ISeries, IResourceLookup
                     case "order":
                         // An out-of-range order or period falls back to 2. Both ranges fit the
                         // byte field.
-                        orderOrPeriod = (byte)reader.ReadIntValueInRange(2, 6, 2);
+                        orderOrPeriod = (byte)reader.ReadBoundedIntVal(2, 6, 2);
                         break;
                     case "backward":
                         // Negative forward and backward values are clamped to zero.
                         backward = Math.Max(0d, reader.ReadDoubleVal());
                         break;
                     case "name":
-                        NameRef().SetLiteralText(reader.ReadStringValue());
+                        NameRef().SetLiteralText(reader.ReadElementText());
                         break;
                     case "trendlineLbl":
                         GetPoints().GetOrCreateDataLabelFormat().BindTrendlineHandler(reader);
@@ -6357,7 +6357,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                         forward = Math.Max(0d, reader.ReadDoubleVal());
                         break;
                     case "period":
-                        orderOrPeriod = (byte)reader.ReadIntValueInRange(2, 255, 2);
+                        orderOrPeriod = (byte)reader.ReadBoundedIntVal(2, 255, 2);
                         break;
                     // A false display flag detaches the trendline label. A flag read after
                     // trendlineLbl would therefore discard the label that element bound.
@@ -6372,7 +6372,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                         intercept = reader.ReadDoubleVal();
                         break;
                     default:
-                        reader.SkipUnknownElement();
+                        reader.SkipElement();
                         break;
                 }
             }));

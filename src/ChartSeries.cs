@@ -242,7 +242,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
 
         private readonly ChartSeries.LabelItem.LeaderLine leader;
 
-        private Class1761.Class1766.Class1767 series;
+        private ChartLayout.LegendEntries.LegendEntry series;
 
         private Month2 kind;
 
@@ -255,7 +255,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
             this.leader = new ChartSeries.LabelItem.LeaderLine(this);
         }
 
-        internal Class1761.Class1766.Class1767 GetSeries()
+        internal ChartLayout.LegendEntries.LegendEntry GetSeries()
         {
             return this.series;
         }
@@ -290,7 +290,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
             return this.bounds.GetY();
         }
 
-        internal void SetSeries(Class1761.Class1766.Class1767 series)
+        internal void SetSeries(ChartLayout.LegendEntries.LegendEntry series)
         {
             this.series = series;
             this.kind = this.series.method_0().method_2();
@@ -344,7 +344,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 this.item = item;
             }
 
-            internal Class1761.Class1766.Class1767 GetSeries()
+            internal ChartLayout.LegendEntries.LegendEntry GetSeries()
             {
                 return this.item.GetSeries();
             }
@@ -363,7 +363,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                     return;
                 }
                 RenderContext renderContext = context.method_10();
-                Class1754 seriesFormat = this.GetSeries().method_0();
+                SeriesStyle seriesFormat = this.GetSeries().method_0();
                 IChartFormat chartFormat = seriesFormat.method_4();
                 Month2 kind = this.item.GetKind();
                 // The April and June kinds draw a horizontal line through the middle of the symbol
@@ -378,7 +378,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                     renderContext.StrokeLine(line, left, middleY, right, middleY);
                     if (kind == Month2.April)
                     {
-                        Class1754.Class1756 markerFormat = seriesFormat.method_5();
+                        SeriesStyle.MarkerSettings markerFormat = seriesFormat.method_5();
                         MarkerStyle markerStyle = markerFormat.method_12();
                         if (markerStyle != default(MarkerStyle))
                         {
@@ -475,14 +475,14 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 return this.needsOffset;
             }
 
-            internal void LoadItems(Class1761.Class1766.Class1767.Class1768 source)
+            internal void LoadItems(ChartLayout.LegendEntries.LegendEntry.LegendEntryCollection source)
             {
                 this.items.Clear();
-                List<Class1761.Class1766.Class1767> list = source.method_2();
+                List<ChartLayout.LegendEntries.LegendEntry> list = source.method_2();
                 int count = list.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    Class1761.Class1766.Class1767 series = list[i];
+                    ChartLayout.LegendEntries.LegendEntry series = list[i];
                     // Series for which method_1 is true get no legend entry. The item order
                     // follows the source list.
                     if (!series.method_1())
@@ -512,7 +512,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 for (int i = 0; i < count; i++)
                 {
                     ChartSeries.LabelItem item = this.items[i];
-                    Class1761.Class1766.Class1767 series = item.GetSeries();
+                    ChartLayout.LegendEntries.LegendEntry series = item.GetSeries();
                     IFont font = series.method_5().method_19();
                     string name = series.method_4();
                     ChartSeries.LabelItem.DataLabel label = item.label;
@@ -1081,8 +1081,8 @@ internal struct Marker
             bool isActive = context.method_41() == Weekday2.Wednesday;
             RenderContext renderContext = context.method_10();
             int count = this.GetCount();
-            ChartRecords.ChartRecord.Class1802.Class1803 record = this.renderer.ChartFormat().method_12();
-            Class1754 seriesFormat = record.method_50();
+            ChartRecords.ChartRecord.DataPoint.DataPointCollection record = this.renderer.ChartFormat().method_12();
+            SeriesStyle seriesFormat = record.method_50();
             IChartFormat chartFormat = record.method_49();
             ILineFormat line = chartFormat.Line;
             LineStyle2 defaultLine = context.method_71(line, 1584f, LineCap2.Round, LineJoin2.Round);
@@ -1176,7 +1176,7 @@ internal struct Marker
                     {
                         IFillFormat pointFill;
                         ILineFormat pointLine;
-                        Class1754 pointSeriesFormat = record.method_45(marker.GetDataIndex(), false, true, true);
+                        SeriesStyle pointSeriesFormat = record.method_45(marker.GetDataIndex(), false, true, true);
                         if (pointSeriesFormat != null)
                         {
                             ChartFormat pointChartFormat = pointSeriesFormat.method_5().method_4();

@@ -384,7 +384,7 @@ internal class ChartSeriesReference
         state.reader = reader;
         state.formatCode = "";
         state.sourceLinked = true;
-        state.reader.method_10(new ReaderCallback(state.ReadFormatProperty));
+        state.reader.ReadAttributes(new ReaderCallback(state.ReadFormatProperty));
         if (state.sourceLinked)
         {
             numberFormat = null;
@@ -394,7 +394,7 @@ internal class ChartSeriesReference
         format = WorkbookContext().method_56(state.formatCode, true);
         if (format == null)
         {
-            state.reader.vmethod_0();
+            state.reader.ReportError();
         }
 
         numberFormat = format;
@@ -434,7 +434,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader    = reader;
         state.allowed   = this.GetAllowedElements(sourceType);
-        state.reader.method_14(new ReaderCallback(state.DispatchNumericChild));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchNumericChild));
     }
 
     internal void WriteData(ElementWriter2 writer, Lock sourceType, string elementName)
@@ -499,7 +499,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader = reader;
         this.dataMode = Anchor.Page;
-        state.reader.method_14(new ReaderCallback(state.DispatchNumericReference));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchNumericReference));
     }
 
     private void WriteNumericReference(ElementWriter2 writer)
@@ -516,7 +516,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader    = reader;
         this.dataMode = Anchor.Page;
-        state.reader.method_14(new ReaderCallback(state.DispatchNumericCache));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchNumericCache));
     }
 
 
@@ -532,36 +532,36 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader = reader;
         state.index    = this.ReadPointIndex(state.reader);
-        state.reader.method_15(new ReaderCallback(state.DispatchNumericPoint));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchNumericPoint));
     }
 
     private int ReadPointIndex(ElementReader reader)
     {
         int index = -1;
-        if (reader.method_4().MoveToFirstAttribute())
+        if (reader.GetReader().MoveToFirstAttribute())
         {
             do
             {
                 string name;
-                name = reader.method_1();
+                name = reader.GetLocalName();
                 if (name == "idx")
                 {
-                    index = reader.method_50();
+                    index = reader.ReadUShort();
                 }
                 else if (name != "formatCode")
                 {
-                    reader.method_31();
+                    reader.SkipAttribute();
                 }
             }
-            while (reader.method_4().MoveToNextAttribute());
-            reader.method_4().MoveToElement();
+            while (reader.GetReader().MoveToNextAttribute());
+            reader.GetReader().MoveToElement();
         }
 
         int count;
         count = HasSeriesData() ? this.seriesData.Index() : 0;
         if ((index < 0) || (index >= count))
         {
-            reader.vmethod_0();
+            reader.ReportError();
         }
 
         return index;
@@ -574,7 +574,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader    = reader;
         this.dataMode = Anchor.Window;
-        state.reader.method_14(new ReaderCallback(state.DispatchStringReference));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchStringReference));
     }
 
     internal void WriteStringReference(ElementWriter2 writer)
@@ -592,7 +592,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader    = reader;
         this.dataMode = Anchor.Window;
-        state.reader.method_14(new ReaderCallback(state.DispatchStringCache));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchStringCache));
     }
 
     private void WriteStringCache(ElementWriter2 writer, string elementName)
@@ -608,7 +608,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader    = reader;
         state.index       = this.ReadPointIndex(state.reader);
-        state.reader.method_15(new ReaderCallback(state.DispatchStringPoint));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchStringPoint));
     }
 
     private void ReadMultiLevelReference(ElementReader reader)
@@ -617,7 +617,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader = reader;
         this.dataMode = Anchor.Window;
-        state.reader.method_14(new ReaderCallback(state.DispatchMultiLevelReference));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchMultiLevelReference));
     }
 
     private void WriteMultiLevelReference(ElementWriter2 writer)
@@ -635,7 +635,7 @@ internal class ChartSeriesReference
         state.owner = this;
         state.reader = reader;
         this.dataMode = Anchor.Window;
-        state.reader.method_14(new ReaderCallback(state.DispatchMultiLevelCache));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchMultiLevelCache));
     }
 
     private void WriteMultiLevelCache(ElementWriter2 writer, string elementName)
@@ -649,14 +649,14 @@ internal class ChartSeriesReference
         ChartSeriesReference.MultiLevelPointReader state = new ChartSeriesReference.MultiLevelPointReader();
         state.owner = this;
         state.reader = reader;
-        state.reader.method_14(new ReaderCallback(state.DispatchMultiLevelPoint));
+        state.reader.ReadChildren(new ReaderCallback(state.DispatchMultiLevelPoint));
     }
 
     private void ReadFormula(ElementReader reader)
     {
-        reader.method_32();
+        reader.SkipAttributes();
         string formulaText;
-        formulaText = reader.method_54();
+        formulaText = reader.ReadElementText();
         bool accepted;
         accepted = false;
         FormulaNodes.FormulaNode node;
@@ -674,7 +674,7 @@ internal class ChartSeriesReference
             {
                 style = SpreadsheetGear.ReferenceStyle.A1;
             }
-            node = ParseFormula(engine, reader.method_61(), formulaText, style);
+            node = ParseFormula(engine, reader.XmlNamespaces, formulaText, style);
             if (node != null)
             {
                 node.AddRef();
@@ -706,7 +706,7 @@ internal class ChartSeriesReference
         }
         if (!accepted)
         {
-            reader.vmethod_0();
+            reader.ReportError();
         }
     }
 
@@ -774,7 +774,7 @@ internal class ChartSeriesReference
 
     internal void WriteBinary(BiffRecordWriter record)
     {
-        record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_186);
+        record.WriteRecordHeader(BiffRecordWriter.RecordType2.Ai);
         record.WriteByte((int)source);
         record.WriteByte((int)valueKind);
         ushort options = 0;
@@ -792,12 +792,12 @@ internal class ChartSeriesReference
             FormulaNodes.ArgumentTypes.FormulaSerializer extra;
             extra = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
             record.GetSync().class724_0.EvaluateRelative(formula, false, false, out tokens, out extra);
-            record.WriteShort(tokens.method_1());
+            record.WriteShort(tokens.GetLength());
             
-            record.WriteBytes(tokens.method_0(), 0, tokens.method_1());
-            if (extra.method_1() != 0)
+            record.WriteBytes(tokens.GetBuffer(), 0, tokens.GetLength());
+            if (extra.GetLength() != 0)
             {
-                record.WriteBytes(extra.method_0(), 0, extra.method_1());
+                record.WriteBytes(extra.GetBuffer(), 0, extra.GetLength());
             }
         }
         else
@@ -819,7 +819,7 @@ internal class ChartSeriesReference
             }
             if (!string.IsNullOrEmpty(text))
             {
-                record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_239);
+                record.WriteRecordHeader(BiffRecordWriter.RecordType2.SeriesText);
                 record.WriteShort(0);
                 record.struct98_0.method_56(text);
                 WorkbookContext().method_78(record, ref record.struct98_0);
@@ -891,7 +891,7 @@ internal class ChartSeriesReference
     {
         if (numberFormat != null)
         {
-            record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_216);
+            record.WriteRecordHeader(BiffRecordWriter.RecordType2.IFmt);
             record.WriteShort(numberFormat.GetIndex());
             record.FinishRecord();
         }            
@@ -1510,18 +1510,18 @@ internal class ChartSeriesReference
         internal void ReadFormatProperty()
         {
             string name;
-            name = reader.method_1();
+            name = reader.GetLocalName();
             if (name == "formatCode")
             {
-                formatCode = reader.method_103();
+                formatCode = reader.ReadValue();
             }
             else if (name == "sourceLinked")
             {
-                sourceLinked = reader.method_41();
+                sourceLinked = reader.ReadBool();
             }
             else
             {
-                reader.method_31();
+                reader.SkipAttribute();
             }
         }
         #endregion
@@ -1541,7 +1541,7 @@ internal class ChartSeriesReference
         internal void DispatchNumericChild()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "numRef")
             {
                 if ((allowed & ViewOptions.Names) != 0)
@@ -1550,7 +1550,7 @@ internal class ChartSeriesReference
                 }
                 else
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
             }
             else if (name == "numLit")
@@ -1561,7 +1561,7 @@ internal class ChartSeriesReference
                 }
                 else
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
             }
             else if (name == "strRef")
@@ -1572,7 +1572,7 @@ internal class ChartSeriesReference
                 }
                 else
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
             }
             else if (name == "strLit")
@@ -1583,7 +1583,7 @@ internal class ChartSeriesReference
                 }
                 else
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
             }
             else if (name == "multiLvlStrRef")
@@ -1594,7 +1594,7 @@ internal class ChartSeriesReference
                 }
                 else
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
             }
             else if (name == "v")
@@ -1602,17 +1602,17 @@ internal class ChartSeriesReference
                 if ((allowed & ViewOptions.Frozen) != 0)
                 {
                     string text;
-                    text = reader.method_87();
+                    text = reader.ReadText();
                     owner.SetCachedText(text);
                 }
                 else
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1627,7 +1627,7 @@ internal class ChartSeriesReference
         internal void DispatchNumericReference()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "f")
             {
                 owner.ReadFormula(reader);
@@ -1638,11 +1638,11 @@ internal class ChartSeriesReference
             }
             else if (name == "extLst")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1657,18 +1657,18 @@ internal class ChartSeriesReference
         internal void DispatchNumericCache()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "formatCode")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else if (name == "ptCount")
             {
                 int count;
-                count = reader.method_84();
+                count = reader.ReadIntVal();
                 if (count < 0)
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
                 owner.SetDataMode(owner.dataMode, count);
             }
@@ -1678,11 +1678,11 @@ internal class ChartSeriesReference
             }
             else if (name == "extLst")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1702,14 +1702,14 @@ internal class ChartSeriesReference
         internal void DispatchNumericPoint()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "v")
             {
                 owner.seriesData.GetCellByOffset(index).method_36(reader);
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1724,7 +1724,7 @@ internal class ChartSeriesReference
         internal void DispatchStringReference()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "f")
             {
                 owner.ReadFormula(reader);
@@ -1735,11 +1735,11 @@ internal class ChartSeriesReference
             }
             else if (name == "extLst")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1754,14 +1754,14 @@ internal class ChartSeriesReference
         internal void DispatchStringCache()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "ptCount")
             {
                 int count;
-                count = reader.method_84();
+                count = reader.ReadIntVal();
                 if (count < 0)
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
                 owner.SetDataMode(owner.dataMode, count);
             }
@@ -1771,11 +1771,11 @@ internal class ChartSeriesReference
             }
             else if (name == "extLst")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1795,16 +1795,16 @@ internal class ChartSeriesReference
         internal void DispatchStringPoint()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "v")
             {
                 string text;
-                text = reader.method_87();
+                text = reader.ReadText();
                 owner.seriesData.GetCellByOffset(index).method_48(text);
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1819,7 +1819,7 @@ internal class ChartSeriesReference
         internal void DispatchMultiLevelReference()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "f")
             {
                 owner.ReadFormula(reader);
@@ -1830,11 +1830,11 @@ internal class ChartSeriesReference
             }
             else if (name == "extLst")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1849,14 +1849,14 @@ internal class ChartSeriesReference
         internal void DispatchMultiLevelCache()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "ptCount")
             {
                 int count;
-                count = reader.method_84();
+                count = reader.ReadIntVal();
                 if (count < 0)
                 {
-                    reader.vmethod_0();
+                    reader.ReportError();
                 }
                 owner.SetDataMode(owner.dataMode, count);
             }
@@ -1866,11 +1866,11 @@ internal class ChartSeriesReference
             }
             else if (name == "extLst")
             {
-                reader.method_12();
+                reader.SkipElement();
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion
@@ -1885,14 +1885,14 @@ internal class ChartSeriesReference
         internal void DispatchMultiLevelPoint()
         {
             string name;
-            name = reader.method_2();
+            name = reader.GetLocalName();
             if (name == "pt")
             {
                 owner.ReadStringPoint(reader);
             }
             else
             {
-                reader.method_38();
+                reader.SkipElement();
             }
         }
         #endregion

@@ -13,7 +13,7 @@ internal abstract class ChartShapeBase : HeaderResizeBase
 		// The line cannot pass the divided part's far edge. With anchor 300, size 20 and a 50 px
 		// drag up, Max(250, 280) gives 280, which is height 0.
 		int num = this.AnchorOffset() + this.GetCellCount();
-		num = Math.Max(num, this.AnchorOffset() - this.hitPart.Size());
+		num = Math.Max(num, this.AnchorOffset() - this.hitPart.GetSize());
 		num = this.GetSheetContext().ClampToClientY(num);
 		this.lineStart = new GridPoint(this.GetSheetContext().ClientLeft(), num);
 		this.lineEnd = new GridPoint(this.GetSheetContext().ClientRight(), num);
@@ -42,7 +42,7 @@ internal abstract class ChartShapeBase : HeaderResizeBase
 			{
 				// The new size is the old size plus the drag, e.g. 20 + 15 = 35 px, converted
 				// through the workbook metrics.
-				int index	= this.hitPart.Size() + num;
+				int index	= this.hitPart.GetSize() + num;
 				double height	= metrics.GetRowPoints(index);
 				RangeCommands.RowHeightCommand undo2 = new RangeCommands.RowHeightCommand(this.TargetRange(), height, false)
 				{
@@ -81,9 +81,9 @@ internal abstract class ChartShapeBase : HeaderResizeBase
 	{
 		// When the hit row is part of an entire-row selection, every selected row is resized;
 		// otherwise only the hit row.
-		if (this.GetRange().IsEntireRows && this.GetWorksheetTools().IsRowSelected(this.hitPart.Index()))
+		if (this.GetRange().IsEntireRows && this.GetWorksheetTools().IsRowSelected(this.hitPart.GetIndex()))
 			return this.GetRange();
 
-		return this.GetWorksheet().Cells[this.hitPart.Index(), 0];
+		return this.GetWorksheet().Cells[this.hitPart.GetIndex(), 0];
 	}
 };

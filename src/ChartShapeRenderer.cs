@@ -14,7 +14,7 @@ class ChartShapeRenderer: ChartShapeBase
     /// </summary>
     protected override void ApplyLayout(GridPoint clientBounds, GridPoint hotSpotClientBounds)
     {
-        ControlHelper.ApplyLayout(this.OwnerView, clientBounds, hotSpotClientBounds);
+        ControlHelper.DrawTrackLine(this.OwnerView, clientBounds, hotSpotClientBounds);
     }
     private SpreadsheetGear.Windows.Forms.WorkbookView OwnerView
     {

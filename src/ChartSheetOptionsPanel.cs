@@ -31,7 +31,7 @@ internal class ChartSheetOptionsPanel : OptionsPanelBase
 
 	private Label labelTabColor;
 
-	private ColorPickerDropDown colorPickerDropDownTabs;
+	private ColorDropDownControl colorPickerDropDownTabs;
 
 	public ChartSheetOptionsPanel() : 
 		this(null)
@@ -88,7 +88,7 @@ internal class ChartSheetOptionsPanel : OptionsPanelBase
 		else
 		{
 			// Events with no selection are ignored, so no command runs with an empty style.
-			if (sender == this.colorPickerDropDownTabs && this.colorPickerDropDownTabs.HasSelection())
+			if (sender == this.colorPickerDropDownTabs && this.colorPickerDropDownTabs.HasSelectedItem())
 			{
 				SheetCommand.SetTabColorCommand command = new SheetCommand.SetTabColorCommand(this.sheet, this.colorPickerDropDownTabs.GetStyle());
 				this.ExecuteCommand(command);
@@ -138,7 +138,7 @@ internal class ChartSheetOptionsPanel : OptionsPanelBase
 		this.lineLabelTabOptions = new LineLabel();
 		this.tableLayoutPanelTabColor = new TableLayoutPanel();
 		this.labelTabColor = new Label();
-		this.colorPickerDropDownTabs = new ColorPickerDropDown();
+		this.colorPickerDropDownTabs = new ColorDropDownControl();
 		this.tableLayoutPanelMain.SuspendLayout();
 		this.tableLayoutPanelProtection.SuspendLayout();
 		this.tableLayoutPanelTabColor.SuspendLayout();

@@ -79,12 +79,12 @@ internal abstract class ChartTypeFormatting
 
 			private IChart GetChart()
 			{
-				return GetActiveValidator().ActiveChart();
+				return GetActiveValidator().ActiveChart;
 			}
 
 			private bool HasChart()
 			{
-				return GetActiveValidator().HasActiveChart();
+				return GetActiveValidator().HasActiveChart;
 			}
 		}
 
@@ -137,7 +137,7 @@ internal abstract class ChartTypeFormatting
 
 			private ChartContext GetChartContext()
 			{
-				return GetRecords().GetChartGroup();
+				return GetRecords().GetSeriesGroup();
 			}
 
 			/// <summary>

@@ -33,7 +33,7 @@ internal class CheckedMenuRenderer : ToolStripProfessionalRenderer {
     protected override void OnRenderItemCheck(ToolStripItemImageRenderEventArgs e) {
       // On a black window colour the check area is drawn by ControlHelper before the base check.
       if (ShapeGeometry.IsBlackWindowColor()) {
-        ControlHelper.smethod_68(e.Graphics, checkBounds);
+        ControlHelper.DrawButtonFace(e.Graphics, checkBounds);
       }
       base.OnRenderItemCheck(e);
     }

@@ -340,7 +340,7 @@ internal class ChunkStream
                 ScopeState[] states = new ScopeState[Math.Max(4, depth * 2)];
                 if (depth != 0)
                 {
-                    ArrayUtil.Copy(scopeStack, states, depth);
+                    ArrayUtil.CopyElements(scopeStack, states, depth);
                 }
                 scopeStack = states;
             }
@@ -380,7 +380,7 @@ internal class ChunkStream
                 OffsetScopeState[] states = new OffsetScopeState[Math.Max(4, depth * 2)];
                 if (depth != 0)
                 {
-                    ArrayUtil.Copy(offsetScopeStack, states, depth);
+                    ArrayUtil.CopyElements(offsetScopeStack, states, depth);
                 }
                 offsetScopeStack = states;
             }

@@ -39,7 +39,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     filterReader.reader = A_0;
                     // CellColor is the default when the cellColor attribute is absent.
                     autoFilterOperator = AutoFilterOperator.CellColor;
-                    filterReader.reader.method_10(filterReader.HandleAttribute);
+                    filterReader.reader.ReadAttributes(filterReader.HandleAttribute);
                     // A colour filter cannot work without a dxfId, since the colour and fill come
                     // from that format.
                     if (cellFormat == null)
@@ -65,7 +65,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             autoFilterOperator = AutoFilterOperator.NoFill;
                         }
                     }
-                    filterReader.reader.method_40();
+                    filterReader.reader.SkipElement();
                 }
 
                 [SpecialName]
@@ -123,7 +123,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 private bool MatchesCell(int A_0, int A_1)
                 {
-                    Worksheet2 worksheet = class627_0.class626_0.worksheet;
+                    Worksheet2 worksheet = owner.class626_0.worksheet;
                     CellFormat2 cell = worksheet.GetCellAt(A_0, A_1);
                     bool fontMode = IsFontColorMode();
                     // In font mode the cell's font colour is tested, otherwise its fill
@@ -189,22 +189,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                     internal void HandleAttribute()
                     {
-                        string name = reader.method_1();
+                        string name = reader.GetLocalName();
                         if (name == "dxfId")
                         {
                             // dxfId is resolved against the reader context's collection of
                             // differential formats.
-                            owner.cellFormat = reader.Context().class1247_0.class1246_10.method_0(reader.method_46());
+                            owner.cellFormat = reader.Context.exportContext.class1246_10.method_0(reader.ReadInt());
                         }
                         else if (name == "cellColor")
                         {
                             // A true value selects CellColor, a false one FontColor. ReadFilter
                             // may refine either later.
-                            owner.autoFilterOperator = reader.method_41() ? AutoFilterOperator.CellColor : AutoFilterOperator.FontColor;
+                            owner.autoFilterOperator = reader.ReadBool() ? AutoFilterOperator.CellColor : AutoFilterOperator.FontColor;
                         }
                         else
                         {
-                            reader.method_31();
+                            reader.SkipAttribute();
                         }
                     }
                 }
@@ -266,8 +266,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     DynamicFilterLoader loader = new DynamicFilterLoader();
                     loader.Filter = this;
                     loader.Reader = A_0;
-                    loader.Reader.method_10(loader.ReadAttributes);
-                    loader.Reader.method_40();
+                    loader.Reader.ReadAttributes(loader.ReadAttributes);
+                    loader.Reader.SkipElement();
                 }
 
                 [SpecialName]
@@ -343,13 +343,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     for (int i = 0; i < count; i++)
                     {
                         A_0.FinishRecord();
-                        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_7);
+                        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Record087F);
                         A_0.method_66(2175);
                         A_0.method_66(1);
-                        A_0.method_66(class627_0.class626_0.struct96_0.method_15());
-                        A_0.method_66(class627_0.class626_0.struct96_0.method_17());
-                        A_0.method_66(class627_0.class626_0.struct96_0.method_4());
-                        A_0.method_66(class627_0.class626_0.struct96_0.method_6());
+                        A_0.method_66(owner.class626_0.struct96_0.method_15());
+                        A_0.method_66(owner.class626_0.struct96_0.method_17());
+                        A_0.method_66(owner.class626_0.struct96_0.method_4());
+                        A_0.method_66(owner.class626_0.struct96_0.method_6());
                         double value;
                         Top10Kind kind;
                         if (i == 0)
@@ -404,7 +404,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter3:
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter4:
                             {
-                                bool date = class627_0.class626_0.worksheet.class720_0.Date1904;
+                                bool date = owner.class626_0.worksheet.class720_0.Date1904;
                                 if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
@@ -431,7 +431,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodNovember:
                         case DynamicFilterCriteria.AllDatesInPeriodDecember:
                             {
-                                bool date = class627_0.class626_0.worksheet.class720_0.Date1904;
+                                bool date = owner.class626_0.worksheet.class720_0.Date1904;
                                 if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
@@ -455,14 +455,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // default and average cases return earlier and skip this check.
                     if (matches)
                     {
-                        return class627_0.class626_0.worksheet.GetCellStyle(A_0, A_1).method_6();
+                        return owner.class626_0.worksheet.GetCellStyle(A_0, A_1).method_6();
                     }
                     return false;
                 }
 
                 private double ToSerial(DateTime A_0)
                 {
-                    bool date = class627_0.class626_0.worksheet.class720_0.Date1904;
+                    bool date = owner.class626_0.worksheet.class720_0.Date1904;
                     // Flooring drops the time of day, so every bound falls on a day boundary. The
                     // workbook's Date1904 flag is passed along with the ticks.
                     return Math.Floor(DateHelper.SerialFromTicks(A_0.Ticks, date));
@@ -556,7 +556,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 internal override void ComputeRange()
                 {
-                    ArrayFormulaLoader loader = class627_0.class626_0;
+                    ArrayFormulaLoader loader = owner.class626_0;
                     Worksheet2 worksheet = loader.worksheet;
                     switch (criteria)
                     {
@@ -619,7 +619,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.BelowAverage:
                             // Only minValue holds the average. maxValue is not used by the average
                             // comparisons.
-                            minValue = worksheet.CalculateDynamicAverage(loader.struct96_0.method_4() + class627_0.int_0, loader.struct96_0.method_15() + 1, loader.struct96_0.method_17());
+                            minValue = worksheet.CalculateDynamicAverage(loader.struct96_0.method_4() + owner.int_0, loader.struct96_0.method_15() + 1, loader.struct96_0.method_17());
                             break;
                     }
                 }

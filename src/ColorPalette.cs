@@ -497,7 +497,7 @@ internal class ColorPalette {
     }
 
     /// <summary>
-    /// Only UnderlineStyle.Single sets Underline2; other underline styles add no underline flag.
+    /// Only UnderlineStyle.Single sets Underline; other underline styles add no underline flag.
     /// </summary>
     internal static FontStyle2 GetFontStyle(IFont font)
     {

@@ -102,7 +102,7 @@ internal class ColorPalette2 : PickerGrid<ColorSwatch>
 
   internal override int NavigateIndex(int index, bool forward, bool wrap)
   {
-    index = ControlHelper.MoveGridIndex(index, this.GetRowCount(), this.GetColumnCount(), forward, wrap);
+    index = ControlHelper.NavigateGrid(index, this.GetRowCount(), this.GetColumnCount(), forward, wrap);
     int last = this.GetSwatchCount() - 1;
     // MoveGridIndex works on the full rows-by-columns grid, so it can land on an empty cell in the
     // last row. That index wraps to 0 or clamps to the last swatch.

@@ -14,11 +14,11 @@ class ColorPatternPanel : OptionsPanelBase
 
 	private System.Windows.Forms.Label labelPattern;
 
-	private Control12 patternPickerPattern;
+	private PatternPicker patternPickerPattern;
 
-	private Control13 colorPickerColor;
+	private ColorSwatchControl colorPickerColor;
 
-	private Control13 colorPickerPatternColor;
+	private ColorSwatchControl colorPickerPatternColor;
 
 	public ColorPatternPanel()
 		: this(null)
@@ -60,9 +60,9 @@ class ColorPatternPanel : OptionsPanelBase
 		this.labelColor = new System.Windows.Forms.Label();
 		this.labelPatternColor = new System.Windows.Forms.Label();
 		this.labelPattern = new System.Windows.Forms.Label();
-		this.patternPickerPattern = new Control12();
-		this.colorPickerColor = new Control13();
-		this.colorPickerPatternColor = new Control13();
+		this.patternPickerPattern = new PatternPicker();
+		this.colorPickerColor = new ColorSwatchControl();
+		this.colorPickerPatternColor = new ColorSwatchControl();
 		this.tableLayoutPanelMain.SuspendLayout();
 		base.SuspendLayout();
 		this.tableLayoutPanelMain.AutoSize = true;

@@ -15,7 +15,7 @@ internal class ColorPickerControl : PickerControl<ColorSwatch>, INamedNode
   {
   }
 
-  internal override PickerGrid<ColorSwatch> CreateLayout()
+  internal override PickerGrid<ColorSwatch> CreateProvider()
   {
     if (this.palette == null)
       this.palette = new ColorPalette2();
@@ -53,14 +53,14 @@ internal class ColorPickerControl : PickerControl<ColorSwatch>, INamedNode
     // The first swatch whose fill IsSameAs the given colour is selected.
     ColorPickerControl.ColorMatcher matcher = new ColorPickerControl.ColorMatcher();
     matcher.color = color;
-    this.SelectWhere(new Predicate<ColorSwatch>(matcher.Matches));
+    this.ApplySelection(new Predicate<ColorSwatch>(matcher.Matches));
   }
 
   protected override Size DefaultSize
   {
     get
     {
-      this.CreateLayout();
+      this.CreateProvider();
       return this.palette.GetSwatchSize();
     }
   }

@@ -324,11 +324,11 @@ internal sealed class ColorValue
 
 			internal void OnColorElement()
 			{
-				string name = reader.method_2();
+				string name = reader.GetLocalName();
 				switch (name)
 				{
 					case "srgbClr":
-						builder.SetRgb(ParseHex(reader.method_4().GetAttribute("val"), reader));
+						builder.SetRgb(ParseHex(reader.GetReader().GetAttribute("val"), reader));
 						break;
 					case "sysClr":
 						builder.SetRgb(ReadSystemColor());
@@ -346,29 +346,29 @@ internal sealed class ColorValue
 						builder.SetRgb(ReadScRgbColor());
 						break;
 					default:
-						reader.method_38();
+						reader.SkipElement();
 						return;
 				}
 				found = true;
-				if (!reader.method_4().IsEmptyElement)
+				if (!reader.GetReader().IsEmptyElement)
 				{
-					reader.method_14(new ReaderCallback(OnTransform));
+					reader.ReadChildren(new ReaderCallback(OnTransform));
 				}
 			}
 
 			private void OnTransform()
 			{
-				int index = Array.IndexOf(TransformNames, reader.method_2());
+				int index = Array.IndexOf(TransformNames, reader.GetLocalName());
 				if (index < 0)
 				{
-					reader.method_38();
+					reader.SkipElement();
 					return;
 				}
 				ColorTransform.ColorTransformKind kind = (ColorTransform.ColorTransformKind)index;
 				float value = 0f;
 				if (ColorTransform.HasValue(kind))
 				{
-					string text = reader.method_4().GetAttribute("val");
+					string text = reader.GetReader().GetAttribute("val");
 					int raw;
 					if (text == null || !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out raw))
 					{
@@ -380,15 +380,15 @@ internal sealed class ColorValue
 					}
 				}
 				builder.AddTransform(new ColorTransform(kind, value));
-				if (!reader.method_4().IsEmptyElement)
+				if (!reader.GetReader().IsEmptyElement)
 				{
-					reader.method_38();
+					reader.SkipElement();
 				}
 			}
 
 			private SpreadsheetGear.Color ReadSystemColor()
 			{
-				string value = reader.method_4().GetAttribute("val");
+				string value = reader.GetReader().GetAttribute("val");
 				if (value == "windowText")
 				{
 					return SpreadsheetGear.SystemColors.WindowText;
@@ -398,7 +398,7 @@ internal sealed class ColorValue
 					return SpreadsheetGear.SystemColors.Window;
 				}
 				// Other system colours keep the last value the writing application saw.
-				string last = reader.method_4().GetAttribute("lastClr");
+				string last = reader.GetReader().GetAttribute("lastClr");
 				if (last != null)
 				{
 					return ParseHex(last, reader);
@@ -408,7 +408,7 @@ internal sealed class ColorValue
 
 			private void ReadSchemeColor()
 			{
-				string value = reader.method_4().GetAttribute("val");
+				string value = reader.GetReader().GetAttribute("val");
 				if (value == "phClr")
 				{
 					builder.SetPlaceholder();
@@ -429,7 +429,7 @@ internal sealed class ColorValue
 
 			private SpreadsheetGear.Color ReadPresetColor()
 			{
-				string value = reader.method_4().GetAttribute("val") ?? "";
+				string value = reader.GetReader().GetAttribute("val") ?? "";
 				// The preset names are the CSS colour names, written with dk, lt and med for Dark,
 				// Light and Medium.
 				string name = value;
@@ -475,7 +475,7 @@ internal sealed class ColorValue
 
 			private int ReadInt(string name)
 			{
-				string text = reader.method_4().GetAttribute(name);
+				string text = reader.GetReader().GetAttribute(name);
 				int value;
 				if (text == null || !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
 				{
@@ -495,7 +495,7 @@ internal sealed class ColorValue
 			ColorElementReader state = new ColorElementReader();
 			state.reader = reader;
 			state.foreground = foreground;
-			reader.method_14(new ReaderCallback(state.OnColorElement));
+			reader.ReadChildren(new ReaderCallback(state.OnColorElement));
 			if (!state.found)
 			{
 				reader.ReportError();

@@ -21,7 +21,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.CheckWorksheetState();
 			if (this.GetShowZeros() != value) {
 				this.SetShowZeros(value);
-				this.NotifyChanged(ActivateKind.const_4);
+				this.NotifyChanged(ActivateKind.Layout);
 			}
 		}
 	}
@@ -41,8 +41,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		ViewEventBinder binder = new ViewEventBinder();
 		binder.Window = this;
 		binder.Reader = reader;
-		binder.Reader.method_10(binder.ReadViewAttribute);
-		binder.Reader.method_15(binder.ReadViewChild);
+		binder.Reader.ReadAttributes(binder.ReadViewAttribute);
+		binder.Reader.ReadChildren(binder.ReadViewChild);
 	}
 	internal void WriteSheetView(ElementWriter2 writer, Worksheet2 sheet) {
 		Boolean isChartSheet = sheet.SheetKind == SheetType.Chart;
@@ -79,7 +79,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		initializer.Window = this;
 		initializer.Reader = reader;
 		initializer.Pane = ColumnKind.TopLeft;
-		initializer.Reader.method_10(initializer.ReadPaneAttribute);
+		initializer.Reader.ReadAttributes(initializer.ReadPaneAttribute);
 		// With no activePane attribute the active pane stays TopLeft.
 		this.SetActivePane(initializer.Pane);
 	}
@@ -136,7 +136,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		resolver.ActiveCellRange = null;
 		resolver.SqrefRange = null;
 		resolver.ActiveCellIndex = 0;
-		resolver.Reader.method_10(resolver.ReadSelectionAttribute);
+		resolver.Reader.ReadAttributes(resolver.ReadSelectionAttribute);
 		// Missing attributes default to each other. No sqref uses the active cell, neither gives
 		// A1, and a multi-cell sqref with no active cell uses its top-left cell. WriteSelections
 		// relies on this when it leaves out defaults.
@@ -301,7 +301,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (j != 0) this.ScrollRowsBy(j);
 			}
 			this.UpdatePaneState();
-			this.NotifyChanged(ActivateKind.const_2);
+			this.NotifyChanged(ActivateKind.Panes);
 		}
 	}
 	public SpreadsheetGear.Color GridlineColor {
@@ -317,7 +317,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.IsAutomaticGridline() || i != this.GridlineColorId) {
 				this.SetAutomaticGridline(false);
 				this.GridlineColorId = i;
-				this.NotifyChanged(ActivateKind.const_5);
+				this.NotifyChanged(ActivateKind.Gridlines);
 			}
 		}
 	}
@@ -333,14 +333,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (value == -1) {
 				if (!this.IsAutomaticGridline()) {
 					this.SetAutomaticGridline(true);
-					this.NotifyChanged(ActivateKind.const_5);
+					this.NotifyChanged(ActivateKind.Gridlines);
 				}
 			} else {
 				Int32 i = CodeMapper.ToBiasedDefaultCode(value);
 				if (this.IsAutomaticGridline() || i != this.GridlineColorId) {
 					this.SetAutomaticGridline(false);
 					this.GridlineColorId = i;
-					this.NotifyChanged(ActivateKind.const_5);
+					this.NotifyChanged(ActivateKind.Gridlines);
 				}
 			}
 		}
@@ -363,7 +363,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// range takes its top-left cell as the active cell.
 			if (l.Row != j || l.Column != k || !this.GetSelectionRange().IsSameRange(i) || this.Selection != null) {
 				this.ActivePane2.SetRange(i.IsSingleCell() ? i : new CellArea(this.Owner, j, k), 0, i, true);
-				this.NotifyChanged(ActivateKind.const_0);
+				this.NotifyChanged(ActivateKind.Selection);
 			}
 		}
 	}
@@ -390,11 +390,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (value < i) value = i;
 				if (value != this.struct43_0.GetScrollColumn()) {
 					this.struct43_0.SetScrollColumn(value);
-					this.NotifyChanged(ActivateKind.const_3);
+					this.NotifyChanged(ActivateKind.Scroll);
 				}
 			} else if (this.GetScrollColumnOrigin() != value) {
 				this.SetScrollColumnOrigin(value);
-				this.NotifyChanged(ActivateKind.const_3);
+				this.NotifyChanged(ActivateKind.Scroll);
 			}
 		}
 	}
@@ -409,7 +409,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void SetVisibleScrollColumn(Int32 column) {
 		if (column != -1 && this.GetScrollColumnOrigin() != column) {
 			this.SetScrollColumnOrigin(column);
-			this.NotifyChanged(ActivateKind.const_3);
+			this.NotifyChanged(ActivateKind.Scroll);
 		}
 	}
 	[System.Runtime.CompilerServices.SpecialName]
@@ -439,12 +439,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (value < i) value = i;
 				if (value != this.struct43_0.GetScrollRow()) {
 					this.struct43_0.SetScrollRow(value);
-					this.NotifyChanged(ActivateKind.const_3);
+					this.NotifyChanged(ActivateKind.Scroll);
 				}
 			} else if (this.GetScrollRowOrigin() != value) {
 				if (!SpreadsheetLimits.IsValidRowPosition(value)) throw new System.ArgumentOutOfRangeException();
 				this.SetScrollRowOrigin(value);
-				this.NotifyChanged(ActivateKind.const_3);
+				this.NotifyChanged(ActivateKind.Scroll);
 			}
 		}
 	}
@@ -457,7 +457,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void SetVisibleScrollRow(Int32 row) {
 		if (row != -1 && this.GetScrollRowOrigin() != row) {
 			this.SetScrollRowOrigin(row);
-			this.NotifyChanged(ActivateKind.const_3);
+			this.NotifyChanged(ActivateKind.Scroll);
 		}
 	}
 	[System.Runtime.CompilerServices.SpecialName]
@@ -500,7 +500,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.ScrollColumnsBy(value)) {
 				this.UpdatePaneState();
 				this.RefreshLeftPanes();
-				this.NotifyChanged(ActivateKind.const_2);
+				this.NotifyChanged(ActivateKind.Panes);
 			}
 		}
 	}
@@ -538,7 +538,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				throw new System.ArgumentOutOfRangeException();
 			this.UpdatePaneState();
 			this.RefreshLeftPanes();
-			this.NotifyChanged(ActivateKind.const_2);
+			this.NotifyChanged(ActivateKind.Panes);
 		}
 	}
 	public Int32 SplitRows {
@@ -556,7 +556,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.ScrollRowsBy(value)) {
 				this.UpdatePaneState();
 				this.RefreshTopPanes();
-				this.NotifyChanged(ActivateKind.const_2);
+				this.NotifyChanged(ActivateKind.Panes);
 			}
 		}
 	}
@@ -589,7 +589,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				throw new System.ArgumentOutOfRangeException();
 			this.UpdatePaneState();
 			this.RefreshTopPanes();
-			this.NotifyChanged(ActivateKind.const_2);
+			this.NotifyChanged(ActivateKind.Panes);
 		}
 	}
 	public SpreadsheetGear.WindowView View {
@@ -600,7 +600,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.CheckWorksheetState();
 			if (this.GetWindowView() != value) {
 				this.SetWindowView(value);
-				this.NotifyChanged(ActivateKind.const_6);
+				this.NotifyChanged(ActivateKind.View);
 			}
 		}
 	}
@@ -622,7 +622,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.Zoom != value) {
 				if (value >= 10 && value <= 400) {
 					this.ZoomScale = (UInt16)value;
-					this.NotifyChanged(ActivateKind.const_7);
+					this.NotifyChanged(ActivateKind.Zoom);
 				} else
 					throw new System.ArgumentOutOfRangeException("Zoom must be between 10 and 400.");
 			}
@@ -689,7 +689,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		} else
 			throw new System.ArgumentOutOfRangeException("Invalid activeCellAreaIndex.");
 		this.ActivePane2.SetRange(i, areaIndex, j, notify);
-		this.NotifyChanged(ActivateKind.const_0);
+		this.NotifyChanged(ActivateKind.Selection);
 	}
 	public void SetSelection(SpreadsheetGear.Shapes.IShapeRange selection, Boolean replace) {
 		this.CheckWorksheetState();
@@ -698,7 +698,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		if (!replace && this.Selection != null) selection = new ShapeRange((SpreadsheetGear.Shapes.IShapeRange)this.Selection, selection);
 		if ((Object)selection != (Object)this.Selection) {
 			this.Selection = (ShapeRange)selection;
-			this.NotifyChanged(ActivateKind.const_0);
+			this.NotifyChanged(ActivateKind.Selection);
 		}
 	}
 	internal void SetShapeSelection(List<DrawingTypes.ShapeImpl> shapes) {

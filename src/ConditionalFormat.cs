@@ -13,7 +13,7 @@ internal partial class Worksheet2
 				// AddRule passes 1 and 2 as formulaIndex for the first and second formula.
 				Worksheet2 worksheetInternal = this.ownerRange.Sheet();
 				CalcEngine engine = worksheetInternal.method_70();
-				slot.method_0(engine, worksheetInternal.ConditionalFormats.CreateFormula(this.conditionType, this.conditionOperator, text, formulaIndex, row, column, true, reader.XmlNamespaces()));
+				slot.method_0(engine, worksheetInternal.ConditionalFormats.CreateFormula(this.conditionType, this.conditionOperator, text, formulaIndex, row, column, true, reader.XmlNamespaces));
 				// vmethod_49 runs on the node after it is stored, as AddRule does for each node it
 				// creates.
 				slot.method_1().vmethod_49(engine);
@@ -264,7 +264,7 @@ internal partial class Worksheet2
 			private void WriteRecord(BiffRecordWriter record)
 			{
 				Workbook2 sf = this.ownerRange.Sheet().parentWorkbook;
-				record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_17);
+				record.WriteRecordHeader(BiffRecordWriter.RecordType2.Cf);
 				record.method_54((int)this.conditionType);
 				record.method_54((int)this.conditionOperator);
 				FormulaNodes.ArgumentTypes.FormulaSerializer tokens;
@@ -272,15 +272,15 @@ internal partial class Worksheet2
 				// The token bytes are copied into an array of exactly the reported length. Their
 				// lengths are written before the flags, but the bytes themselves go at the end of
 				// the record.
-				byte[] array = new byte[tokens.method_1()];
+				byte[] array = new byte[tokens.GetLength()];
 				if (array.Length > 0)
 				{
-					ArrayUtil.CopyBytes(tokens.method_0(), array, tokens.method_1());
+					ArrayUtil.CopyBytes(tokens.GetBuffer(), array, tokens.GetLength());
 				}
 				FormulaNodes.ArgumentTypes.FormulaSerializer tokens2;
 				this.GetFormulaTokens(out tokens2, this.secondFormula);
 				record.method_66(array.Length);
-				record.method_66(tokens2.method_1());
+				record.method_66(tokens2.GetLength());
 				// The start value has every "part not set" bit on and the font, border and fill
 				// block bits off. Each block that is present turns its own bit on and clears the
 				// bits of the parts it carries. ReadRecord treats a cleared part bit as "apply
@@ -445,9 +445,9 @@ internal partial class Worksheet2
 					record.method_66(num5 | num6 << 7);
 				}
 				record.method_53(array);
-				if (tokens2.method_1() != 0)
+				if (tokens2.GetLength() != 0)
 				{
-					record.method_52(tokens2.method_0(), 0, tokens2.method_1());
+					record.method_52(tokens2.GetBuffer(), 0, tokens2.GetLength());
 				}
 				record.FinishRecord();
 			}
@@ -495,19 +495,19 @@ internal partial class Worksheet2
 			}
 			/// <summary>
 			/// Setting a color keeps the side's existing style. A side not yet flagged, or flagged
-			/// with style 0, gets BorderStyle3.const_1. The side flag is then set.
+			/// with style 0, gets BorderStyle3.Thin. The side flag is then set.
 			/// </summary>
 			private void WriteBorderValue(CellBorders.BorderFlags flag, int index, int colorIndex)
 			{
 				CellBorders border = this.GetOrCreateBorder();
-				BorderStyle3 style = BorderStyle3.const_1;
+				BorderStyle3 style = BorderStyle3.Thin;
 				CellBorders.BorderFlags enum2 = border.GetFlags();
 				if ((enum2 & flag) != 0)
 				{
 					style = border.GetEdge(index).GetStyle();
 					if ((int)style == 0)
 					{
-						style = BorderStyle3.const_1;
+						style = BorderStyle3.Thin;
 					}
 				}
 				border.SetEdge(index, new BorderEdge(style, ColorValue2.smethod_6(colorIndex)));
@@ -520,7 +520,7 @@ internal partial class Worksheet2
 				{
 					return border.GetEdge(index).GetStyle();
 				}
-				return BorderStyle3.const_0;
+				return BorderStyle3.None;
 			}
 			/// <summary>
 			/// Setting a style keeps the side's existing color. A side not yet flagged gets color

@@ -470,7 +470,7 @@ internal partial class BorderCache {
                 /// anchor used when the rules are read.
                 /// </summary>
                 internal void ReadSqrefOrPivot() {
-                    string name = this.reader.AttributeName();
+                    string name = this.reader.GetLocalName();
                     if (name != "pivot") 
                     {
                         if (name != "sqref") 
@@ -478,19 +478,19 @@ internal partial class BorderCache {
                             this.reader.SkipAttribute();
                             return;
                         }
-                        this.owner.ranges.Parse(this.owner.Sheet().GetParseContext(), this.reader.ReferenceContext(), this.reader.ReadString(), ref this.anchorRow, ref this.anchorColumn, this.parseOption);
+                        this.owner.ranges.Parse(this.owner.Sheet().GetParseContext(), this.reader.XmlNamespaces, this.reader.ReadString(), ref this.anchorRow, ref this.anchorColumn, this.parseOption);
                         return;
                     }
                     this.supported = false;
                 }
 
                 internal void ReadRuleElement() {
-                    string name = this.reader.ElementName();
+                    string name = this.reader.GetLocalName();
                     if (name != "cfRule") 
                     {
                         if (name != "extLst") 
                         {
-                            this.reader.SkipUnknownElement();
+                            this.reader.SkipElement();
                             return;
                         }
                         this.reader.SkipElement();
@@ -533,7 +533,7 @@ internal partial class BorderCache {
             }
 
             internal void ReadRuleAttribute() {
-                string name = this.reader.AttributeName();
+                string name = this.reader.GetLocalName();
                 switch (name)
                 {
                     case "type":
@@ -565,7 +565,7 @@ internal partial class BorderCache {
                                 this.rule.conditionType = SpreadsheetGear.FormatConditionType.CellValue;
                                 return;
                             default:
-                                this.reader.ReportInvalid();
+                                this.reader.ReportError();
                                 return;
                         }
                     case "bottom":
@@ -581,11 +581,11 @@ internal partial class BorderCache {
                     case "dxfId":
                         // The differential format gains a reference so it stays alive while this
                         // rule uses it.
-                        this.rule.differentialFormat = this.reader.ReaderState().Tracker.DifferentialFormats.Get(this.reader.ReadInt());
+                        this.rule.differentialFormat = this.reader.Context.Tracker.DifferentialFormats.Get(this.reader.ReadInt());
                         this.rule.differentialFormat.AddReference();
                         return;
                     case "priority":
-                        this.reader.SkipValue();
+                        this.reader.SkipAttribute();
                         return;
                     case "stopIfTrue":
                         // Only a true stopIfTrue is kept; false marks the rule unsupported.
@@ -630,7 +630,7 @@ internal partial class BorderCache {
                                 this.supported = false;
                                 return;
                             default:
-                                this.reader.ReportInvalid();
+                                this.reader.ReportError();
                                 return;
                         }
                     default:
@@ -643,7 +643,7 @@ internal partial class BorderCache {
             {
                 if (this.supported)
                 {
-                    string left = this.reader.ElementName();
+                    string left = this.reader.GetLocalName();
                     if (left == "formula")
                     {
                         // The first formula goes to formula1 and the second to formula2; a third
@@ -661,7 +661,7 @@ internal partial class BorderCache {
                                 this.reader.SkipElement();
                                 return;
                             default:
-                                this.reader.ReportInvalid();
+                                this.reader.ReportError();
                                 return;
                         }
                     }
@@ -678,7 +678,7 @@ internal partial class BorderCache {
                         }
                         else
                         {
-                            this.reader.SkipUnknownElement();
+                            this.reader.SkipElement();
                         }
                     }
                 }

@@ -232,7 +232,7 @@ internal class AutoFilterButton : DropDownButtonBase, AutoFilterMenu.IMenuBuilde
 				string text = item.Text;
 				Rectangle labelRect = new Rectangle(x, y - 1, width, height + 1);
 				ControlHelper.DrawButtonFace(graphics, labelRect);
-				ControlHelper.DrawText(graphics, FontStyle.Bold, contentRect, text, true);
+				ControlHelper.DrawCenteredText(graphics, FontStyle.Bold, contentRect, text, true);
 			}
 			else if(name == "filterCellColorMenuItem" || name == "filterFontColorMenuItem")
 			{

@@ -23,10 +23,10 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 	{
 	}
 
-	internal override PickerGrid<ColorSwatchItem> CreateGrid()
+	internal override PickerGrid<ColorSwatchItem> CreateProvider()
 	{
 		// Keeps the created grid so the accessors can reach the palette. Those accessors need
-		// CreateGrid to have run first.
+		// CreateProvider to have run first.
 		return palette = new ThemeColorPalette();
 	}
 

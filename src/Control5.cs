@@ -4,13 +4,13 @@ using System.Drawing;
 /// <summary>
 /// Border style picker control; keeps the grid it creates so colour and style calls can reach it.
 /// </summary>
-internal class Control5 : Control3<BorderStyleItem>
+internal class BorderStylePicker : PickerControl<BorderStyleItem>
 {
     // Fields
     private BorderStyleGrid grid;
 
     // Methods
-    internal override PickerGrid<BorderStyleItem> CreateItems()
+    internal override PickerGrid<BorderStyleItem> CreateProvider()
     {
         return (this.grid = new BorderStyleGrid());
     }
@@ -42,20 +42,20 @@ internal class Control5 : Control3<BorderStyleItem>
         BorderStyleItem class2 = this.GetSelectedItem();
         if (class2 == null)
         {
-            return BorderStyle3.const_0;
+            return BorderStyle3.None;
         }
         return class2.GetBorderStyle();
     }
 
     /// <summary>
-    /// Selection is by matching style; which item is picked when several or none match depends on
-    /// method_29.
+    /// Selection is by matching style: ApplySelection checks every matching item, and none when no
+    /// item matches.
     /// </summary>
     internal void SetBorderStyle(BorderStyle3 A_0)
     {
-        Control5.BorderStyleFilter class2 = new Control5.BorderStyleFilter();
+        BorderStylePicker.BorderStyleFilter class2 = new BorderStylePicker.BorderStyleFilter();
         class2.borderStyle = A_0;
-        this.method_29(new Predicate<BorderStyleItem>(class2.Matches));
+        this.ApplySelection(new Predicate<BorderStyleItem>(class2.Matches));
     }
 
     protected override Size DefaultSize
@@ -68,7 +68,7 @@ internal class Control5 : Control3<BorderStyleItem>
 
     private BorderStyleItem GetSelectedItem()
     {
-        return this.method_6();
+        return base.GetSelectedItem();
     }
 
     // Nested Types

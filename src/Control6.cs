@@ -4,13 +4,13 @@ using System;
 /// <summary>
 /// Chart type picker whose layout, and so its size, changes with the chart category.
 /// </summary>
-internal class Control6 : Control3<ChartTypeItem>
+internal class ChartTypePicker : PickerControl<ChartTypeItem>
 {
     // Fields
     private ChartTypePickerLayout layout;
 
     // Methods
-    internal override PickerGrid<ChartTypeItem> CreateItems()
+    internal override PickerGrid<ChartTypeItem> CreateProvider()
     {
         // Creates the layout once and reuses it, since DefaultSize may call this before the base
         // class has.
@@ -52,9 +52,9 @@ internal class Control6 : Control3<ChartTypeItem>
 
     internal void SetChartType(SpreadsheetGear.Charts.ChartType A_0)
     {
-        Control6.ChartTypeFilter class2 = new Control6.ChartTypeFilter();
+        ChartTypePicker.ChartTypeFilter class2 = new ChartTypePicker.ChartTypeFilter();
         class2.chartType = A_0;
-        this.method_29(new Predicate<ChartTypeItem>(class2.Matches));
+        this.ApplySelection(new Predicate<ChartTypeItem>(class2.Matches));
     }
 
     protected override System.Drawing.Size DefaultSize
@@ -62,15 +62,15 @@ internal class Control6 : Control3<ChartTypeItem>
         get
         {
             // Ensures the layout exists, because DefaultSize can be read during base construction
-            // before CreateItems runs.
-            this.CreateItems();
+            // before CreateProvider runs.
+            this.CreateProvider();
             return this.layout.PickerSize();
         }
     }
 
     private ChartTypeItem GetSelectedItem()
     {
-        return this.method_6();
+        return base.GetSelectedItem();
     }
 
     // Nested Types

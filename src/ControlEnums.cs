@@ -415,7 +415,7 @@ internal class ControlEnums {
 						range.Value = obj;
 					} catch {
 						this.RefreshFromCell(false, true);
-						this.shape.imethod_3(ObjectChangeKind.const_7);
+						this.shape.NotifyChanged(ObjectChangeKind.const_7);
 						throw;
 					}
 				}
@@ -732,7 +732,7 @@ internal class ControlEnums {
 				this.records.Add(new ControlEnums.ControlRecord.CellLinkRecord(recordType, num, A_0));
 				continue;
 			case ControlEnums.RecordType.Reserved9:
-				A_1.imethod_1();
+				A_1.NotifyModified();
 				// Skipped rather than kept, so it is not written back on save.
 				A_0.method_50(num);
 				continue;
@@ -920,7 +920,7 @@ internal class ControlEnums {
 	}
 	internal void SaveTo(BiffRecordWriter A_0) {
 		this.EnsureCalcState(true, true);
-		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_88);
+		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Obj);
 		// Flags sub-record: type 21 with length 18, made of three 16-bit words and 12 zero bytes.
 		// The reading constructor reads the three words and skips length - 6.
 		A_0.method_66(21);
@@ -1103,7 +1103,7 @@ internal class ControlEnums {
 				if (!this.serialized.HasValue) {
 					return 0;
 				}
-				return (ushort)this.serialized.Value.method_1();
+				return (ushort)this.serialized.Value.GetLength();
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			internal int GetTotalLength() {
@@ -1123,7 +1123,7 @@ internal class ControlEnums {
 				A_0.method_66((int)(this.GetSize() & 32767));
 				A_0.method_69(4);
 				if (this.serialized.HasValue) {
-					A_0.method_52(this.serialized.Value.method_0(), 0, this.serialized.Value.method_1());
+					A_0.method_52(this.serialized.Value.GetBuffer(), 0, this.serialized.Value.GetLength());
 				}
 			}
 		}
@@ -1273,10 +1273,10 @@ internal class ControlEnums {
 					// The declared size covers the 2-byte length, 4 reserved bytes, the formula
 					// and one trailing byte, so a 5-byte formula declares 12. The reading
 					// constructor skips the same 4 and 1 bytes.
-					A_0.method_66((int)(primary.method_1() + 7));
-					A_0.method_66(primary.method_1());
+					A_0.method_66((int)(primary.GetLength() + 7));
+					A_0.method_66(primary.GetLength());
 					A_0.method_69(4);
-					A_0.method_52(primary.method_0(), 0, primary.method_1());
+					A_0.method_52(primary.GetBuffer(), 0, primary.GetLength());
 					A_0.method_69(1);
 				}
 				return false;
@@ -1340,18 +1340,18 @@ internal class ControlEnums {
 					switch (this.action) {
 					case ControlEnums.DropDownStyleKind.Spin:
 						if (!this.worksheet.ContainsShape(shape)) {
-							shape.imethod_1();
+							shape.NotifyModified();
 						}
 						break;
 					case ControlEnums.DropDownStyleKind.Multiple:
 						if (!this.worksheet.IsShapeInAutoFilter(shape)) {
-							shape.imethod_1();
+							shape.NotifyModified();
 						}
 						break;
 					case ControlEnums.DropDownStyleKind.None:
 						break;
 					default:
-						shape.imethod_1();
+						shape.NotifyModified();
 						break;
 					}
 				} catch {
@@ -1569,7 +1569,7 @@ internal class ControlEnums {
 					} else {
 						sink.method_32(ref engine.Context.struct84_0, ref context.struct98_2);
 						if (sink.method_4()) {
-							text = context.GetLocale().method_51(sink.method_0());
+							text = context.GetLocale().ErrorText(sink.method_0());
 						} else {
 							text = context.struct98_2.ToString();
 						}
@@ -1657,7 +1657,7 @@ internal class ControlEnums {
 					int num3;
 					switch (this.action) {
 					case ControlEnums.DropDownStyleKind.Multiple: {
-						int column = A_1.shape.method_35().method_10();
+						int column = A_1.shape.GetAnchor().FirstColumn();
 						Worksheet2.ArrayFormulaLoader.FilterColumn filterColumn = this.worksheet.GetAutoFilterColumn(column);
 						num = 4;
 						num2 = 2;

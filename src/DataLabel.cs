@@ -824,18 +824,18 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	/// the string comparison confirms the match. Unknown or colliding names are skipped, as are
 	/// separator and series-name elements.
 	/// </summary>
-	internal void ReadLabelElement(ElementReader reader, Class554.Class557.Class558.Class559.ReadState state)
+	internal void ReadLabelElement(ElementReader reader, ChartBuilder2.BarGroupBuilder.SeriesBuilder.PointBuilder.ReadState state)
 	{
-		string name = reader.method_2();
+		string name = reader.GetLocalName();
 		switch (StringHasher.ComputeHash(name))
 		{
 		case 1787359420u:
 			if (name == "separator")
 			{
-				reader.method_12();
+				reader.SkipElement();
 				break;
 			}
-			reader.vmethod_0();
+			reader.ReportError();
 			break;
 		case 187049056u:
 			if (name == "spPr")
@@ -845,14 +845,14 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 156153651u:
 			if (name == "dLblPos")
 			{
 				DataLabelPosition labelPosition = DataLabelPosition.Automatic;
-				string gvmlString = reader.method_56();
+				string gvmlString = reader.ReadStringVal();
 				switch (StringHasher.ComputeHash(gvmlString))
 				{
 				case 1791888364u:
@@ -862,7 +862,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 2232383715u:
@@ -872,7 +872,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 4094158427u:
@@ -882,7 +882,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 3876335077u:
@@ -892,7 +892,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 3909890315u:
@@ -902,7 +902,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 4065585376u:
@@ -912,7 +912,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 727414158u:
@@ -922,7 +922,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 4144776981u:
@@ -932,7 +932,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				case 4044111267u:
@@ -942,11 +942,11 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 					}
 					else
 					{
-						reader.vmethod_0();
+						reader.ReportError();
 					}
 					break;
 				default:
-					reader.vmethod_0();
+					reader.ReportError();
 					break;
 				}
 				// Unrecognised position values still set Automatic and still mark the state.
@@ -955,18 +955,18 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 1817100243u:
 			if (name == "showVal")
 			{
-				SetValueShown(reader.method_82());
+				SetValueShown(reader.ReadToggleElement());
 				state.method_5(true);
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 1904240470u:
@@ -977,7 +977,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 2552311843u:
@@ -987,65 +987,65 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 2896250363u:
 			if (name == "showBubbleSize")
 			{
-				SetBubbleSizeShown(reader.method_82());
+				SetBubbleSizeShown(reader.ReadToggleElement());
 				state.method_5(true);
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 3493545317u:
 			if (name == "showPercent")
 			{
-				SetPercentShown(reader.method_82());
+				SetPercentShown(reader.ReadToggleElement());
 				state.method_5(true);
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 3511514515u:
 			if (name == "showCatName")
 			{
-				SetCategoryNameShown(reader.method_82());
+				SetCategoryNameShown(reader.ReadToggleElement());
 				state.method_5(true);
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 514203028u:
 			if (name == "showLegendKey")
 			{
-				SetLegendKeyShown(reader.method_82());
+				SetLegendKeyShown(reader.ReadToggleElement());
 				state.method_5(true);
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		case 774321037u:
 			if (name == "showSerName")
 			{
-				reader.method_12();
+				reader.SkipElement();
 			}
 			else
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 			break;
 		default:
-			reader.vmethod_0();
+			reader.ReportError();
 			break;
 		}
 	}
@@ -1119,7 +1119,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	/// </summary>
 	internal void WriteWithOptions(BiffRecordWriter writer, Grade grade, int first, int second)
 	{
-		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_245);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Text);
 		int val;
 		switch (GetHorizontalAlign())
 		{
@@ -1183,7 +1183,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		if (grade != 0)
 		{
 			elementState.WriteTo(writer);
-			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_222);
+			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ObjectLink);
 			writer.WriteShort((int)grade);
 			writer.WriteShort(first);
 			writer.WriteShort(second);

@@ -4,7 +4,7 @@ internal partial class Worksheet2 {
 internal partial class DataValidationSet {
     private const int ChunkSize = 512;
     private const int NoObject = -1;
-    private ValidationFlags flags;
+    private ValidationBlockType flags;
     private int anchorRow;
     private int anchorCol;
     private int objectId;
@@ -17,7 +17,7 @@ internal partial class DataValidationSet {
     /// </summary>
     internal DataValidationSet(Worksheet2 owner) {
         sheet = owner;
-        flags = ValidationFlags.Cached;
+        flags = ValidationBlockType.Bit4;
         objectId = -1;
     }
     internal void ResetAll() {
@@ -209,7 +209,7 @@ internal partial class DataValidationSet {
     }
     internal void ReadHeader(BiffRecordWriter record) {
         if (record.GetSync().ShouldLoadValidations()) {
-            flags = (ValidationFlags)record.ReadUInt16();
+            flags = (ValidationBlockType)record.ReadUInt16();
             anchorRow = record.ReadInt32();
             anchorCol = record.ReadInt32();
             objectId = record.ReadInt32();
@@ -220,20 +220,20 @@ internal partial class DataValidationSet {
         }
     }
     internal void ReadDrawingItems(ElementReader reader, bool option) {
-        DataValidationReader handler = new DataValidationReader();
-        handler.owner = this;
-        handler.reader = reader;
-        handler.option = option;
+        DataValidationSetReader handler = new DataValidationSetReader();
+        handler.Owner = this;
+        handler.Reader = reader;
+        handler.IsStrictMode = option;
         if (sheet.bookContext.ShouldLoadValidations()) {
-            handler.reader.ReadAttributes(new ReaderCallback(handler.ReadAttribute));
-            handler.reader.ReadChildren(new ReaderCallback(handler.ReadChild));
+            handler.Reader.ReadAttributes(new ReaderCallback(handler.ReadSetAttribute));
+            handler.Reader.ReadChildren(new ReaderCallback(handler.ReadChild));
             // A drawing validation element with no items is reported as invalid.
             if (count < 1) {
-                handler.reader.ReportInvalid();
+                handler.Reader.ReportInvalid();
                 return;
             }
         } else {
-            handler.reader.SkipElement();
+            handler.Reader.SkipElement();
         }
     }
 }

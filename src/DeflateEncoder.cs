@@ -114,7 +114,7 @@ internal class DeflateEncoder
 			/// </summary>
 			private void AssignCodes(byte[] lengths, int[] codes, int[] counts, int[] next)
 			{
-				ArrayUtil.smethod_22(counts);
+				ArrayUtil.ZeroFill(counts);
 				for (int symbol = 0; symbol < lengths.Length; symbol++)
 				{
 					int length = lengths[symbol];
@@ -147,7 +147,7 @@ internal class DeflateEncoder
 			/// </summary>
 			private void ComputeLengths(int[] frequencies, byte[] lengths)
 			{
-				ArrayUtil.smethod_22(parents);
+				ArrayUtil.ZeroFill(parents);
 				heap.Clear();
 				for (int symbol = 0; symbol < frequencies.Length; symbol++)
 				{
@@ -165,7 +165,7 @@ internal class DeflateEncoder
 					heap.Push(nextNode, first.weight + second.weight);
 					nextNode++;
 				}
-				ArrayUtil.smethod_22(depths);
+				ArrayUtil.ZeroFill(depths);
 				int node = nextNode - 1;
 				// The walk goes downward because a parent always has a higher number than its
 				// children, so the parent's depth is already set. The root has no parent entry and
@@ -279,7 +279,7 @@ internal class DeflateEncoder
 
 			internal int ComputeCost(DeflateEncoder.HuffmanBuilder builder, int literalCount, int distanceCount, int[] frequencies)
 			{
-				ArrayUtil.smethod_22(frequencies);
+				ArrayUtil.ZeroFill(frequencies);
 				ResetPrevious();
 				return CountSymbols(builder.LiteralTree.Lengths(), literalCount, frequencies) + CountSymbols(builder.DistanceTree.Lengths(), distanceCount, frequencies);
 			}
@@ -794,9 +794,9 @@ internal class DeflateEncoder
 			WriteSymbols(chosen);
 			WriteBits((uint)chosen.LiteralTree.Codes()[256], chosen.LiteralTree.Lengths()[256]);
 			matchCount = (symbolCount = 0);
-			ArrayUtil.smethod_22(literalFrequencies);
-			ArrayUtil.smethod_22(distanceFrequencies);
-			ArrayUtil.smethod_22(codeLengthFrequencies);
+			ArrayUtil.ZeroFill(literalFrequencies);
+			ArrayUtil.ZeroFill(distanceFrequencies);
+			ArrayUtil.ZeroFill(codeLengthFrequencies);
 		}
 
 		private static void AddCosts(int[] frequencies, byte[] dynamicLengths, byte[] fixedLengths, ref int dynamicCost, ref int fixedCost)

@@ -548,7 +548,7 @@ internal class ElementLayout
     /// </summary>
     private void WriteLayoutRecord(BiffRecordWriter A_0, Step2 A_1, Step2 A_2, Unit A_3, Unit A_4, bool A_5, bool A_6)
     {
-      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_229);
+      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
       A_0.method_66((int) A_1);
       A_0.method_66((int) A_2);
       this.WriteValues(A_0, A_3, A_4, A_5, A_6, true);
@@ -557,7 +557,7 @@ internal class ElementLayout
 
     private static void WriteEmptyLayoutRecord(BiffRecordWriter A_0, Step2 A_1, Step2 A_2)
     {
-      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_229);
+      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
       A_0.method_66((int) A_1);
       A_0.method_66((int) A_2);
       A_0.method_69(16);
@@ -631,7 +631,7 @@ internal class ElementLayout
       ElementLayout.ManualLayoutHandler handler = new ElementLayout.ManualLayoutHandler();
       handler.layout = this;
       handler.reader = A_0;
-      handler.reader.method_14(new ReaderCallback(handler.HandleElement));
+      handler.reader.ReadChildren(new ReaderCallback(handler.HandleElement));
     }
 
     /// <summary>
@@ -666,7 +666,7 @@ internal class ElementLayout
       parser.yValue = 0.0;
       parser.widthValue = 0.0;
       parser.heightValue = 0.0;
-      parser.reader.method_14(new ReaderCallback(parser.ParseAttribute));
+      parser.reader.ReadChildren(new ReaderCallback(parser.ParseAttribute));
       // These assignments go to inner layout when layoutTarget was inner, but the auto flags were
       // cleared on the owner. Values are applied only after all children are read, so layoutTarget
       // may come after x, y, w or h.
@@ -708,11 +708,11 @@ internal class ElementLayout
     private Side ReadMode(ElementReader A_0)
     {
       Side side = Side.Back;
-      string str = A_0.method_57("factor");
+      string str = A_0.ReadStringVal("factor");
       if (!(str == "edge"))
       {
         if (!(str == "factor"))
-          A_0.vmethod_0();
+          A_0.ReportError();
         else
           side = Side.Back;
       }
@@ -735,11 +735,11 @@ internal class ElementLayout
     private Mark ReadTarget(ElementReader A_0)
     {
       Mark mark = Mark.Set;
-      string str = A_0.method_57("outer");
+      string str = A_0.ReadStringVal("outer");
       if (!(str == "inner"))
       {
         if (!(str == "outer"))
-          A_0.vmethod_0();
+          A_0.ReportError();
         else
           mark = Mark.Set;
       }
@@ -904,7 +904,7 @@ internal class ElementLayout
 
       internal void WriteTo(BiffRecordWriter A_0)
       {
-        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_229);
+        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
         A_0.method_66((int) this.xMode);
         A_0.method_66((int) this.yMode);
         A_0.method_60(this.x);
@@ -954,13 +954,13 @@ internal class ElementLayout
 
       internal void HandleElement()
       {
-        string str = this.reader.method_2();
+        string str = this.reader.GetLocalName();
         if (!(str == "manualLayout"))
         {
           if (!(str == "extLst"))
-            this.reader.method_38();
+            this.reader.SkipElement();
           else
-            this.reader.method_12();
+            this.reader.SkipElement();
         }
         else
           this.layout.ReadManualLayout(this.reader);
@@ -985,23 +985,23 @@ internal class ElementLayout
       /// </summary>
       internal void ParseAttribute()
       {
-        string str = this.reader.method_2();
+        string str = this.reader.GetLocalName();
         switch (str)
         {
           case "x":
-            this.xValue = this.reader.method_83();
+            this.xValue = this.reader.ReadDoubleVal();
             this.owner.autoPosition = false;
             break;
           case "y":
-            this.yValue = this.reader.method_83();
+            this.yValue = this.reader.ReadDoubleVal();
             this.owner.autoPosition = false;
             break;
           case "w":
-            this.widthValue = this.reader.method_83();
+            this.widthValue = this.reader.ReadDoubleVal();
             this.owner.autoSize = false;
             break;
           case "h":
-            this.heightValue = this.reader.method_83();
+            this.heightValue = this.reader.ReadDoubleVal();
             this.owner.autoSize = false;
             break;
           case "xMode":
@@ -1022,10 +1022,10 @@ internal class ElementLayout
           // hMode and wMode are passed to method_12 and not stored.
           case "hMode":
           case "wMode":
-            this.reader.method_12();
+            this.reader.SkipElement();
             break;
           default:
-            this.reader.method_38();
+            this.reader.SkipElement();
             break;
         }
       }

@@ -31,7 +31,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		/// </summary>
 		internal void ApplyColorAttribute()
 		{
-			string text = Reader.method_1();
+			string text = Reader.GetLocalName();
 			if (!(text == "auto"))
 			{
 				if (!(text == "indexed"))
@@ -42,11 +42,11 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 						{
 							if (!(text == "tint"))
 							{
-								Reader.method_31();
+								Reader.SkipAttribute();
 							}
 							else
 							{
-								double num = Reader.method_43();
+								double num = Reader.ReadDouble();
 								if (num != 0.0)
 								{
 									if (num > 0.0)
@@ -67,7 +67,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 						else
 						{
 							Kind = ColorValue2.ColorKind.const_3;
-							ColorSchemeIndex colorSchemeIndex = (ColorSchemeIndex)Reader.method_46();
+							ColorSchemeIndex colorSchemeIndex = (ColorSchemeIndex)Reader.ReadInt();
 							ColorContext.smethod_4(ref colorSchemeIndex);
 							ColorIndex = (int)colorSchemeIndex;
 						}
@@ -75,13 +75,13 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 					else
 					{
 						Kind = ColorValue2.ColorKind.const_2;
-						Text = Reader.method_51();
+						Text = Reader.ReadString();
 					}
 				}
 				else
 				{
 					Kind = ColorValue2.ColorKind.const_1;
-					ColorIndex = Reader.method_46();
+					ColorIndex = Reader.ReadInt();
 					// Index 0 becomes 82. With UseLegacyIndex, 64 and 65 swap. Anything else
 					// outside 8..63 falls back to 64, or to 65 when AutoFallback is set.
 					switch (ColorIndex)
@@ -118,12 +118,12 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 		internal void ApplySchemeColor()
 		{
-			string text = Reader.method_2();
+			string text = Reader.GetLocalName();
 			if (!(text == "sysClr"))
 			{
 				if (!(text == "srgbClr"))
 				{
-					Reader.method_38();
+					Reader.SkipElement();
 				}
 				else
 				{
@@ -149,16 +149,16 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 		internal void ApplyOffsetAttribute()
 		{
-			string text = Reader.method_1();
+			string text = Reader.GetLocalName();
 			if (!(text == "x"))
 			{
 				if (!(text == "y"))
 				{
-					Reader.method_31();
+					Reader.SkipAttribute();
 				}
 				else if (IsStrict)
 				{
-					Y = Reader.method_4().ReadContentAsInt();
+					Y = Reader.GetReader().ReadContentAsInt();
 				}
 				else
 				{
@@ -167,7 +167,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 			}
 			else if (IsStrict)
 			{
-				X = Reader.method_4().ReadContentAsInt();
+				X = Reader.GetReader().ReadContentAsInt();
 			}
 			else
 			{
@@ -188,16 +188,16 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 		internal void ApplyExtentAttribute()
 		{
-			string text = Reader.method_1();
+			string text = Reader.GetLocalName();
 			if (!(text == "cx"))
 			{
 				if (!(text == "cy"))
 				{
-					Reader.method_31();
+					Reader.SkipAttribute();
 				}
 				else if (IsStrict)
 				{
-					Cy = Reader.method_4().ReadContentAsInt();
+					Cy = Reader.GetReader().ReadContentAsInt();
 				}
 				else
 				{
@@ -206,7 +206,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 			}
 			else if (IsStrict)
 			{
-				Cx = Reader.method_4().ReadContentAsInt();
+				Cx = Reader.GetReader().ReadContentAsInt();
 			}
 			else
 			{
@@ -223,7 +223,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 		internal void ApplyMarginAttribute()
 		{
-			string text = Reader.method_1();
+			string text = Reader.GetLocalName();
 			if (!(text == "l"))
 			{
 				if (!(text == "t"))
@@ -232,7 +232,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 					{
 						if (!(text == "b"))
 						{
-							Reader.method_31();
+							Reader.SkipAttribute();
 						}
 						else
 						{
@@ -264,14 +264,14 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 		internal void ApplyValAttribute()
 		{
-			string text = Reader.method_1();
+			string text = Reader.GetLocalName();
 			if (text == "val")
 			{
 				Result = Reader.ReadBoolValue();
 			}
 			else
 			{
-				Reader.method_31();
+				Reader.SkipAttribute();
 			}
 		}
 	}
@@ -292,7 +292,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	{
 		get
 		{
-			return CalculationSettings.class1293_2;
+			return CalculationSettings.Invariant;
 		}
 	}
 
@@ -332,7 +332,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	internal ElementReader OpenRelatedPart(string relationshipId)
 	{
 		ElementReader result = context.OpenRelationshipPart(packagePart, relationshipId, out var _);
-		result.method_5();
+		result.MoveToRootElement();
 		return result;
 	}
 
@@ -376,7 +376,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		reader.ColorIndex = 0;
 		reader.Text = null;
 		reader.TintValue = 0;
-		method_10(reader.ApplyColorAttribute);
+		ReadAttributes(reader.ApplyColorAttribute);
 		switch (reader.Kind)
 		{
 		case ColorValue2.ColorKind.const_1:
@@ -401,7 +401,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		reader.Reader = this;
 		reader.SchemeIndex = schemeIndex;
 		reader.Color = null;
-		method_14(reader.ApplySchemeColor);
+		ReadChildren(reader.ApplySchemeColor);
 		return reader.Color;
 	}
 
@@ -410,12 +410,12 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	/// </summary>
 	internal double ReadPointsValue()
 	{
-		return (double)method_4().ReadContentAsInt() * 7.874015748031496E-05;
+		return (double)GetReader().ReadContentAsInt() * 7.874015748031496E-05;
 	}
 
 	internal double ReadNonNegativePoints()
 	{
-		double num = (double)method_4().ReadContentAsInt() * 7.874015748031496E-05;
+		double num = (double)GetReader().ReadContentAsInt() * 7.874015748031496E-05;
 		if (num < 0.0)
 		{
 			ReportError();
@@ -434,7 +434,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		reader.IsStrict = isStrict;
 		reader.X = double.PositiveInfinity;
 		reader.Y = double.PositiveInfinity;
-		method_10(reader.ApplyOffsetAttribute);
+		ReadAttributes(reader.ApplyOffsetAttribute);
 		if (reader.X == double.PositiveInfinity || reader.Y == double.PositiveInfinity)
 		{
 			ReportError();
@@ -453,7 +453,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		reader.IsStrict = isStrict;
 		reader.Cx = double.PositiveInfinity;
 		reader.Cy = double.PositiveInfinity;
-		method_10(reader.ApplyExtentAttribute);
+		ReadAttributes(reader.ApplyExtentAttribute);
 		if (reader.Cx == double.PositiveInfinity || reader.Cy == double.PositiveInfinity)
 		{
 			ReportError();
@@ -467,7 +467,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	/// </summary>
 	internal ColorContext.ColorValue ReadSystemColor(ColorSchemeIndex schemeIndex)
 	{
-		string attribute = method_4().GetAttribute("val");
+		string attribute = GetReader().GetAttribute("val");
 		if (!(attribute == "window"))
 		{
 			if (!(attribute == "windowText"))
@@ -487,23 +487,23 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		MarginAttributeReader reader = new MarginAttributeReader();
 		reader.Reader = this;
 		reader.Margins = default(Insets);
-		method_10(reader.ApplyMarginAttribute);
+		ReadAttributes(reader.ApplyMarginAttribute);
 		return reader.Margins;
 	}
 
 	internal ColorContext.ColorValue ReadSrgbColor(ColorSchemeIndex schemeIndex)
 	{
-		return new ColorContext.ColorValue(method_4().GetAttribute("val"), schemeIndex);
+		return new ColorContext.ColorValue(GetReader().GetAttribute("val"), schemeIndex);
 	}
 
 	internal string ReadEscapedValue()
 	{
-		return UnescapeText(method_4().GetAttribute("val"));
+		return UnescapeText(GetReader().GetAttribute("val"));
 	}
 
 	internal double ReadDoubleAttribute()
 	{
-		if (!context.TryParseDouble(method_4().GetAttribute("val"), out var value))
+		if (!context.TryParseDouble(GetReader().GetAttribute("val"), out var value))
 		{
 			ReportError();
 		}
@@ -515,7 +515,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	/// </summary>
 	private bool ReadBoolValue()
 	{
-		string value = method_4().Value;
+		string value = GetReader().Value;
 		switch (value)
 		{
 		case "true":
@@ -540,7 +540,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		ValAttributeReader reader = new ValAttributeReader();
 		reader.Reader = this;
 		reader.Result = true;
-		method_10(reader.ApplyValAttribute);
+		ReadAttributes(reader.ApplyValAttribute);
 		return reader.Result;
 	}
 
@@ -550,14 +550,14 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	/// </summary>
 	internal bool ReadToggleValue()
 	{
-		switch (method_4().AttributeCount)
+		switch (GetReader().AttributeCount)
 		{
 		case 1:
 		{
-			method_4().MoveToFirstAttribute();
+			GetReader().MoveToFirstAttribute();
 			bool result = ReadBoolValue();
 			// Moves back from the attribute to the element so the caller's position is unchanged.
-			method_4().MoveToElement();
+			GetReader().MoveToElement();
 			return result;
 		}
 		case 0:
@@ -569,13 +569,13 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal bool ReadToggleElement()
 	{
-		switch (method_4().AttributeCount)
+		switch (GetReader().AttributeCount)
 		{
 		case 1:
 		{
-			method_4().MoveToFirstAttribute();
+			GetReader().MoveToFirstAttribute();
 			bool result = ReadBoolValue();
-			method_4().MoveToElement();
+			GetReader().MoveToElement();
 			return result;
 		}
 		case 0:
@@ -591,28 +591,28 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	internal double ReadDoubleVal()
 	{
 		double value = 0.0;
-		if (method_4().AttributeCount != 1 || !method_4().MoveToFirstAttribute() || method_4().LocalName != "val" || !context.TryParseDouble(method_4().Value, out value))
+		if (GetReader().AttributeCount != 1 || !GetReader().MoveToFirstAttribute() || GetReader().LocalName != "val" || !context.TryParseDouble(GetReader().Value, out value))
 		{
 			ReportError();
 		}
-		method_4().MoveToElement();
+		GetReader().MoveToElement();
 		return value;
 	}
 
 	internal int ReadIntVal()
 	{
 		int value = 0;
-		if (method_4().AttributeCount != 1 || !method_4().MoveToFirstAttribute() || method_4().LocalName != "val" || !XmlReaderWrapper.smethod_1(method_4().Value, out value))
+		if (GetReader().AttributeCount != 1 || !GetReader().MoveToFirstAttribute() || GetReader().LocalName != "val" || !XmlReaderWrapper.TryParseInt(GetReader().Value, out value))
 		{
 			ReportError();
 		}
-		method_4().MoveToElement();
+		GetReader().MoveToElement();
 		return value;
 	}
 
 	internal UnderlineStyle ReadUnderlineStyle()
 	{
-		return ParseUnderlineStyle(method_4().GetAttribute("val"));
+		return ParseUnderlineStyle(GetReader().GetAttribute("val"));
 	}
 
 	/// <summary>
@@ -654,28 +654,28 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	internal string ReadText()
 	{
 		string result = "";
-		XmlReader xmlReader = method_4();
-		if (!xmlReader.IsEmptyElement && method_27())
+		XmlReader xmlReader = GetReader();
+		if (!xmlReader.IsEmptyElement && MoveToText())
 		{
 			result = UnescapeText(xmlReader.Value);
-			method_24();
+			MoveToEndElement();
 		}
 		return result;
 	}
 
 	internal void ApplyBoolFlag(bool preserve)
 	{
-		struct103_0.ReadXmlValue(method_4(), preserve);
+		valueCursor.ReadXmlValue(GetReader(), preserve);
 	}
 
 	internal void ReadInto(ref FormulaCursor cursor)
 	{
-		cursor.ReadXmlValue(method_4(), true);
+		cursor.ReadXmlValue(GetReader(), true);
 	}
 
 	internal void ReadRichText(ref CharBuffer buffer)
 	{
-		if (!method_4().IsEmptyElement && method_27())
+		if (!GetReader().IsEmptyElement && MoveToText())
 		{
 			ReadPlainText(ref buffer);
 		}
@@ -690,7 +690,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	{
 		double value;
 		// Values outside this fixed range are reported along with unparsable or empty content.
-		if (!method_4().IsEmptyElement && method_25() && context.TryParseDouble(method_4().Value, out value) && value >= -2.72730423296E+13 && value <= 2.72730423169E+13)
+		if (!GetReader().IsEmptyElement && MoveToText() && context.TryParseDouble(GetReader().Value, out value) && value >= -2.72730423296E+13 && value <= 2.72730423169E+13)
 		{
 			return value;
 		}
@@ -701,7 +701,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	internal void ReadPlainText(ref CharBuffer buffer)
 	{
 		buffer.SetLength(0);
-		buffer.AppendUnescaped(method_4().Value);
+		buffer.AppendUnescaped(GetReader().Value);
 	}
 
 	/// <summary>
@@ -710,11 +710,11 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	/// </summary>
 	internal void TrimWhitespace(string text, ref int start, ref int length)
 	{
-		while (length != 0 && XmlReaderWrapper.smethod_0(text[length - 1]))
+		while (length != 0 && XmlReaderWrapper.IsWhitespace(text[length - 1]))
 		{
 			length--;
 		}
-		while (length != 0 && XmlReaderWrapper.smethod_0(text[start]))
+		while (length != 0 && XmlReaderWrapper.IsWhitespace(text[start]))
 		{
 			start++;
 			length--;
@@ -723,7 +723,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal void ReadRunText(ref CharBuffer buffer, bool preserveSpace)
 	{
-		string value = method_4().Value;
+		string value = GetReader().Value;
 		int start = 0;
 		int length = value.Length;
 		if (!preserveSpace)
@@ -750,7 +750,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal double ReadAngle()
 	{
-		if (!context.TryParseDouble(method_4().Value, out var value))
+		if (!context.TryParseDouble(GetReader().Value, out var value))
 		{
 			ReportError();
 		}
@@ -760,7 +760,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal double ReadAngleAttribute(string name)
 	{
-		string text = method_4()[name];
+		string text = GetReader()[name];
 		if (text == null)
 		{
 			ReportError();
@@ -797,7 +797,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal float ReadFloatValue()
 	{
-		if (!XmlReaderWrapper.smethod_1(method_4().Value, out var value))
+		if (!XmlReaderWrapper.TryParseInt(GetReader().Value, out var value))
 		{
 			ReportError();
 		}
@@ -807,12 +807,12 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal float ReadFloatAttribute(string name)
 	{
-		string text = method_4()[name];
+		string text = GetReader()[name];
 		if (text == null)
 		{
 			ReportError();
 		}
-		if (!XmlReaderWrapper.smethod_1(text, out var value))
+		if (!XmlReaderWrapper.TryParseInt(text, out var value))
 		{
 			ReportError();
 		}
@@ -821,12 +821,12 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal string ReadValue()
 	{
-		return UnescapeText(method_4().Value);
+		return UnescapeText(GetReader().Value);
 	}
 
 	internal string ReadAttributeText(string name)
 	{
-		return UnescapeText(method_4().GetAttribute(name));
+		return UnescapeText(GetReader().GetAttribute(name));
 	}
 
 	internal int ReadRowIndex()
@@ -834,7 +834,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		// Converts a 1-based row to 0-based. The unsigned cast turns 0 or a negative value into a
 		// huge number, so one check rejects it along with rows above 1048576. For example, "1"
 		// gives 0 and "0" is reported.
-		uint num = (uint)(method_46() - 1);
+		uint num = (uint)(ReadInt() - 1);
 		if (num <= 1048575)
 		{
 			return (int)num;
@@ -848,7 +848,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		// Loads the current node's value into the shared formula cursor before the A1 cell is
 		// parsed from it.
 		ApplyBoolFlag(false);
-		if (!struct103_0.TryParseA1Cell(ref row, ref column))
+		if (!valueCursor.TryParseA1Cell(ref row, ref column))
 		{
 			ReportError();
 		}
@@ -856,8 +856,8 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal void ReadCellRef(out CellRange range)
 	{
-		struct103_0.SetText(method_4().Value);
-		if (!struct103_0.TryParseReference(0, 0, out range, ReferenceStyle.A1, false, false))
+		valueCursor.SetText(GetReader().Value);
+		if (!valueCursor.TryParseReference(0, 0, out range, ReferenceStyle.A1, false, false))
 		{
 			ReportError();
 		}
@@ -865,8 +865,8 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	internal void ReadRangeRef(out CellPosition position)
 	{
-		struct103_0.SetText(method_4().Value);
-		if (!struct103_0.TryParseCell(0, 0, out position, ReferenceStyle.A1))
+		valueCursor.SetText(GetReader().Value);
+		if (!valueCursor.TryParseCell(0, 0, out position, ReferenceStyle.A1))
 		{
 			ReportError();
 		}
@@ -880,6 +880,6 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		base.Dispose();
 		context = null;
 		packagePart = null;
-		struct103_0 = default(FormulaCursor);
+		valueCursor = default(FormulaCursor);
 	}
 }

@@ -37,7 +37,7 @@ internal class ElementWriter2 : IDisposable
 
 	internal CalculationSettings DefaultNamespaces()
 	{
-		return CalculationSettings.class1293_2;
+		return CalculationSettings.Invariant;
 	}
 
 	internal NameScope PackageContext()
@@ -204,23 +204,23 @@ internal class ElementWriter2 : IDisposable
 	}
 
 	/// <summary>
-	/// This method and WriteRangeAttribute reuse the context's shared buffer struct98_2. The buffer
+	/// This method and WriteRangeAttribute reuse the context's shared buffer addressBuffer. The buffer
 	/// is reset first, and its A1 text must be written out before anything else appends to it.
 	/// </summary>
 	internal void WriteReferenceAttribute(string name, ref CellRange range)
 	{
-		WorkbookContext context = this.PackageContext().get_Options();
-		context.struct98_2.method_16(0);
-		context.AppendRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.struct98_2);
-		this.WriteFullBufferAttribute(name, ref context.struct98_2);
+		WorkbookContext context = this.PackageContext().Options;
+		context.addressBuffer.SetLength(0);
+		context.AppendRange(range.Top, range.FirstColumn, range.Bottom, range.LastColumn, 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.addressBuffer);
+		this.WriteFullBufferAttribute(name, ref context.addressBuffer);
 	}
 
 	internal void WriteRangeAttribute(string name, CellPosition position)
 	{
-		WorkbookContext context = this.PackageContext().get_Options();
-		context.struct98_2.method_16(0);
-		context.AppendReference(position, 0, 0, false, false, false, false, ReferenceStyle.A1, ref context.struct98_2);
-		this.WriteFullBufferAttribute(name, ref context.struct98_2);
+		WorkbookContext context = this.PackageContext().Options;
+		context.addressBuffer.SetLength(0);
+		context.AppendReference(position, 0, 0, false, false, false, false, ReferenceStyle.A1, ref context.addressBuffer);
+		this.WriteFullBufferAttribute(name, ref context.addressBuffer);
 	}
 
 	internal void WriteBufferAttribute(string name, ref CharBuffer buffer)
@@ -515,7 +515,7 @@ internal class ElementWriter2 : IDisposable
 			if (checkSpace)
 			{
 				// Only the first and last characters are tested against smethod_0.
-				if (XmlReaderWrapper.smethod_0(buffer.CharAt(start)) || XmlReaderWrapper.smethod_0(buffer.CharAt(start + count - 1)))
+				if (XmlReaderWrapper.IsWhitespace(buffer.CharAt(start)) || XmlReaderWrapper.IsWhitespace(buffer.CharAt(start + count - 1)))
 					xmlWriter.WriteAttributeString("xml", "space", null, "preserve");
 			}
 			buffer.WriteTo(xmlWriter, start, count);

@@ -44,7 +44,7 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 			}
 			ReaderCallback callback = delegate
 			{
-				string text = reader.GetElementName();
+				string text = reader.GetLocalName();
 				if (text == "fill")
 				{
 					Fill2 fill = this.Take();
@@ -52,13 +52,13 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 					fill = this.Swap(fill);
 					// Fills are added in file order so each list position matches the index cell
 					// formats use to refer to them.
-					reader.GetContext().StyleData.FillList.Add(fill);
+					reader.Context.StyleData.FillList.Add(fill);
 					return;
 				}
 				// Elements other than fill are skipped.
 				reader.SkipElement();
 			};
-			reader.ForEachChild(callback);
+			reader.ReadChildren(callback);
 		}
 		internal void WriteFills(ElementWriter2 writer, List<Fill2> fills)
 		{
@@ -324,20 +324,20 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 	{
 		// Reset7 clears pattern and colours but leaves flags, so bits from earlier use stay set.
 		this.Reset7();
-		reader.ReadSingleChild(delegate
+		reader.ReadChildren(delegate
 		{
-			string text = reader.GetElementName();
+			string text = reader.GetLocalName();
 			if (text == "patternFill")
 			{
 				this.kind = Fill2.FillKind.Patterned;
 				this.SetPatternCore(SpreadsheetGear.Pattern.None);
-				reader.ForEachAttribute(delegate
+				reader.ReadAttributes(delegate
 				{
-					string name = reader.GetAttributeName();
+					string name = reader.GetLocalName();
 					if (name == "patternType")
 					{
 						this.flags |= Fill2.FillFlags.PatternTypeSet;
-						this.SetPatternCore(Fill2.ParsePattern(reader.GetAttributeValue()));
+						this.SetPatternCore(Fill2.ParsePattern(reader.ReadString()));
 						return;
 					}
 					reader.SkipAttribute();
@@ -359,9 +359,9 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 				}
 				bool hasForeground = false;
 				bool hasBackground = false;
-				reader.ForEachChild(delegate
+				reader.ReadChildren(delegate
 				{
-					string text2 = reader.GetElementName();
+					string text2 = reader.GetLocalName();
 					if (text2 == "fgColor")
 					{
 						readForeground = reader.ReadColor(false, true);
@@ -416,7 +416,7 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 			{
 				// Gradient fills are not kept; they collapse to an empty patterned fill with no
 				// pattern.
-				reader.SkipChildren();
+				reader.SkipElement();
 				this.kind = Fill2.FillKind.Patterned;
 				this.SetPatternCore(SpreadsheetGear.Pattern.None);
 				this.foreground = (this.background = ColorValue2.Empty);

@@ -459,19 +459,19 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             {
                 default:
                     return SpreadsheetGear.Shapes.FillType.Solid;
-                case DrawingTypes.XlsGradientType.const_0:
+                case DrawingTypes.XlsGradientType.Solid:
                     return SpreadsheetGear.Shapes.FillType.Solid;
-                case DrawingTypes.XlsGradientType.const_1:
+                case DrawingTypes.XlsGradientType.Pattern:
                     return SpreadsheetGear.Shapes.FillType.Patterned;
-                case DrawingTypes.XlsGradientType.const_2:
+                case DrawingTypes.XlsGradientType.Texture:
                     return SpreadsheetGear.Shapes.FillType.Textured;
-                case DrawingTypes.XlsGradientType.const_3:
+                case DrawingTypes.XlsGradientType.Picture:
                     return SpreadsheetGear.Shapes.FillType.Picture;
-                case DrawingTypes.XlsGradientType.const_4:
-                case DrawingTypes.XlsGradientType.const_5:
-                case DrawingTypes.XlsGradientType.const_6:
-                case DrawingTypes.XlsGradientType.const_7:
-                case DrawingTypes.XlsGradientType.const_8:
+                case DrawingTypes.XlsGradientType.Shade:
+                case DrawingTypes.XlsGradientType.ShadeCenter:
+                case DrawingTypes.XlsGradientType.ShadeShape:
+                case DrawingTypes.XlsGradientType.ShadeScale:
+                case DrawingTypes.XlsGradientType.ShadeTitle:
                     return SpreadsheetGear.Shapes.FillType.Gradient;
             }
         }
@@ -563,8 +563,8 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             val =>
             {
                 var val2 = ColorValue.ColorBuilder.From(val.FirstColor());
-                val2.method_8(degree * 2 - 1);
-                return val2.method_0();
+                val2.SetTintAndShade(degree * 2 - 1);
+                return val2.Build();
             });
     }
 

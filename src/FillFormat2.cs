@@ -282,7 +282,7 @@ internal class FillFormat2
 
 	internal void ReadFill(ElementReader reader)
 	{
-		switch (reader.method_2())
+		switch (reader.GetLocalName())
 		{
 			case "noFill":
 				ReadNoFillFromXml(reader);
@@ -297,7 +297,7 @@ internal class FillFormat2
 				// Picture fills are not kept. They are replaced with a solid Background1 fill and
 				// the element is skipped.
 				state = new SolidFill(this, new ColorValue(SpreadsheetGear.Themes.ColorSchemeIndex.Background1));
-				reader.method_12();
+				reader.SkipElement();
 				break;
 			case "pattFill":
 				ReadPatternFill(reader);
@@ -306,7 +306,7 @@ internal class FillFormat2
 				ReadGroupFill(reader);
 				break;
 			default:
-				reader.method_38();
+				reader.SkipElement();
 				break;
 		}
 	}
@@ -349,11 +349,11 @@ internal class FillFormat2
 		DrawingTypes.XlsGradientType type = (DrawingTypes.XlsGradientType)props.method_1(PropertyBag.LinePropertyId.const_84).method_19();
 		switch (type)
 		{
-			case DrawingTypes.XlsGradientType.const_4:
-			case DrawingTypes.XlsGradientType.const_5:
-			case DrawingTypes.XlsGradientType.const_6:
-			case DrawingTypes.XlsGradientType.const_7:
-			case DrawingTypes.XlsGradientType.const_8:
+			case DrawingTypes.XlsGradientType.Shade:
+			case DrawingTypes.XlsGradientType.ShadeCenter:
+			case DrawingTypes.XlsGradientType.ShadeShape:
+			case DrawingTypes.XlsGradientType.ShadeScale:
+			case DrawingTypes.XlsGradientType.ShadeTitle:
 				// The five gradient-like legacy types are tried as a gradient first. If the type
 				// is not accepted, this falls through and the properties are read as a solid
 				// color.
@@ -687,30 +687,30 @@ internal class FillFormat2
 
 		internal void SkipFill(ElementReader reader)
 		{
-			reader.vmethod_0();
-			reader.method_10(() =>
+			reader.ReportError();
+			reader.ReadAttributes(() =>
 			{
-				reader.method_1();
-				reader.method_31();
+				reader.GetLocalName();
+				reader.SkipAttribute();
 			});
-			reader.method_15(() =>
+			reader.ReadChildren(() =>
 			{
-				reader.method_2();
-				reader.method_38();
+				reader.GetLocalName();
+				reader.SkipElement();
 			});
 		}
 
 		internal void ReadBlip(ElementReader reader)
 		{
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				string name = reader.method_1();
+				string name = reader.GetLocalName();
 				if (name != "cstate" && name != "embed" && name != "link")
 				{
-					reader.method_31();
+					reader.SkipAttribute();
 				}
 			});
-			reader.method_12();
+			reader.SkipElement();
 		}
 	}
 
@@ -1090,24 +1090,24 @@ internal class FillFormat2
 
 		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
 		{
-			DrawingTypes.XlsGradientType xlsType = DrawingTypes.XlsGradientType.const_0;
+			DrawingTypes.XlsGradientType xlsType = DrawingTypes.XlsGradientType.Solid;
 			switch (this.pathType)
 			{
 				case PathKind.Linear:
-					xlsType = (this.scaled ? DrawingTypes.XlsGradientType.const_7 : DrawingTypes.XlsGradientType.const_4);
+					xlsType = (this.scaled ? DrawingTypes.XlsGradientType.ShadeScale : DrawingTypes.XlsGradientType.Shade);
 					// The angle goes out as (450 - angle) mod 360, the inverse of the mapping used
 					// on read, so 90 is written as 0 and 0 as 90.
 					props.method_24(PropertyBag.LinePropertyId.const_95, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2((450f - this.angle) % 360f)));
 					break;
 				case PathKind.Circle:
 					AssertHelper.WriteMessage("Circle gradient will not be converted to xls format");
-					xlsType = DrawingTypes.XlsGradientType.const_6;
+					xlsType = DrawingTypes.XlsGradientType.ShadeShape;
 					break;
 				case PathKind.Shape:
-					xlsType = DrawingTypes.XlsGradientType.const_6;
+					xlsType = DrawingTypes.XlsGradientType.ShadeShape;
 					break;
 				case PathKind.Rect:
-					xlsType = DrawingTypes.XlsGradientType.const_5;
+					xlsType = DrawingTypes.XlsGradientType.ShadeCenter;
 					break;
 			}
 			props.method_24(PropertyBag.LinePropertyId.const_84, (uint)xlsType);
@@ -1150,16 +1150,16 @@ internal class FillFormat2
 			scaled = false;
 			switch (type)
 			{
-				case DrawingTypes.XlsGradientType.const_4:
+				case DrawingTypes.XlsGradientType.Shade:
 					pathType = PathKind.Linear;
 					break;
-				case DrawingTypes.XlsGradientType.const_5:
+				case DrawingTypes.XlsGradientType.ShadeCenter:
 					pathType = PathKind.Rect;
 					break;
-				case DrawingTypes.XlsGradientType.const_6:
+				case DrawingTypes.XlsGradientType.ShadeShape:
 					pathType = PathKind.Shape;
 					break;
-				case DrawingTypes.XlsGradientType.const_7:
+				case DrawingTypes.XlsGradientType.ShadeScale:
 					scaled = true;
 					pathType = PathKind.Linear;
 					break;
@@ -1257,11 +1257,11 @@ internal class FillFormat2
 				}
 			}
 
-			scaled = (type == DrawingTypes.XlsGradientType.const_7);
+			scaled = (type == DrawingTypes.XlsGradientType.ShadeScale);
 			rotateWithShape = props.method_25(PropertyBag.XlsFlagId.flag_5);
 			// The scaled linear type never carries a focus rectangle, so fillToRect is cleared for
 			// it.
-			if (type == DrawingTypes.XlsGradientType.const_7)
+			if (type == DrawingTypes.XlsGradientType.ShadeScale)
 			{
 				fillToRect = default(Insets);
 			}
@@ -1308,25 +1308,25 @@ internal class FillFormat2
 
 		internal void ReadGradient(ElementReader reader)
 		{
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				switch (reader.method_1())
+				switch (reader.GetLocalName())
 				{
 					case "flip":
-						flip = FillFormat2.ParseFlip(reader.method_4().Value);
+						flip = FillFormat2.ParseFlip(reader.GetReader().Value);
 						break;
 					case "rotWithShape":
-						rotateWithShape = reader.method_41();
+						rotateWithShape = reader.ReadBool();
 						break;
 					default:
-						reader.method_31();
+						reader.SkipAttribute();
 						break;
 				}
 			});
 
-			reader.method_15(() =>
+			reader.ReadChildren(() =>
 			{
-				switch (reader.method_2())
+				switch (reader.GetLocalName())
 				{
 					case "gsLst":
 						ReadGradientStops(reader);
@@ -1338,10 +1338,10 @@ internal class FillFormat2
 						this.ReadPath(reader);
 						break;
 					case "tileRect":
-						tileRect = reader.method_75();
+						tileRect = reader.ReadMargins();
 						break;
 					default:
-						reader.method_38();
+						reader.SkipElement();
 						break;
 				}
 			});
@@ -1349,15 +1349,15 @@ internal class FillFormat2
 
 		internal void ReadGradientStops(ElementReader reader)
 		{
-			reader.method_14(() =>
+			reader.ReadChildren(() =>
 			{
-				switch (reader.method_2())
+				switch (reader.GetLocalName())
 				{
 					case "gs":
 						this.stops.Add(new GradientStop(reader));
 						break;
 					default:
-						reader.method_38();
+						reader.SkipElement();
 						break;
 				}
 			});
@@ -1366,25 +1366,25 @@ internal class FillFormat2
 		internal void ReadLinear(ElementReader reader)
 		{
 			// A non-empty lin element has its content skipped, and only its attributes are read.
-			if (!reader.method_4().IsEmptyElement)
+			if (!reader.GetReader().IsEmptyElement)
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 
 			this.pathType = PathKind.Linear;
 
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				switch (reader.method_1())
+				switch (reader.GetLocalName())
 				{
 					case "ang":
-						angle = (float)reader.method_99();
+						angle = (float)reader.ReadValidAngle();
 						break;
 					case "scaled":
-						scaled = reader.method_41();
+						scaled = reader.ReadBool();
 						break;
 					default:
-						reader.method_31();
+						reader.SkipAttribute();
 						break;
 				}
 			});
@@ -1398,30 +1398,30 @@ internal class FillFormat2
 
 		internal void ReadPath(ElementReader reader)
 		{
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				switch (reader.method_1())
+				switch (reader.GetLocalName())
 				{
 					case "path":
 						// Unrecognized path strings are read as Circle, while unknown kinds are
 						// written as "shape".
-						pathType = GradientFill.ParsePath(reader.method_4().Value);
+						pathType = GradientFill.ParsePath(reader.GetReader().Value);
 						break;
 					default:
-						reader.method_31();
+						reader.SkipAttribute();
 						break;
 				}
 			});
 
-			reader.method_15(() =>
+			reader.ReadChildren(() =>
 			{
-				switch (reader.method_2())
+				switch (reader.GetLocalName())
 				{
 					case "fillToRect":
-						fillToRect = reader.method_75();
+						fillToRect = reader.ReadMargins();
 						break;
 					default:
-						reader.method_38();
+						reader.SkipElement();
 						break;
 				}
 			});
@@ -1534,14 +1534,14 @@ internal class FillFormat2
 		internal GradientStop(ElementReader reader)
 		{
 			float readPosition = 0f;
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				if (reader.method_1() == "pos")
+				if (reader.GetLocalName() == "pos")
 				{
-					readPosition = reader.method_101();
+					readPosition = reader.ReadFloatValue();
 					return;
 				}
-				reader.method_31();
+				reader.SkipAttribute();
 			});
 			this.position = readPosition;
 			this.color = ColorValue.ColorIo.Read(reader, false);
@@ -1616,9 +1616,9 @@ internal class FillFormat2
 			: base(owner)
 		{
 			// grpFill carries no data, so any attributes or content are skipped whole.
-			if (reader.method_4().AttributeCount != 0 || !reader.method_4().IsEmptyElement)
+			if (reader.GetReader().AttributeCount != 0 || !reader.GetReader().IsEmptyElement)
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 		}
 
@@ -1674,13 +1674,13 @@ internal class FillFormat2
 			: base(owner)
 		{
 			// Attributes on noFill are ignored, and any child content is skipped.
-			if (reader.method_4().AttributeCount != 0)
+			if (reader.GetReader().AttributeCount != 0)
 			{
-				reader.method_32();
+				reader.SkipAttributes();
 			}
-			if (!reader.method_4().IsEmptyElement)
+			if (!reader.GetReader().IsEmptyElement)
 			{
-				reader.vmethod_0();
+				reader.ReportError();
 			}
 		}
 
@@ -1747,37 +1747,37 @@ internal class FillFormat2
 			// default otherwise.
 			this.PrimaryColor = FillState.WhiteColor;
 
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				switch (reader.method_1())
+				switch (reader.GetLocalName())
 				{
 					case "prst":
-						this.pattern = PatternFill.ParsePattern(reader, reader.method_4().Value);
+						this.pattern = PatternFill.ParsePattern(reader, reader.GetReader().Value);
 						break;
 					default:
-						reader.method_31();
+						reader.SkipAttribute();
 						break;
 				}
 			});
 
-			reader.method_15(() =>
+			reader.ReadChildren(() =>
 			{
-				switch (reader.method_2())
+				switch (reader.GetLocalName())
 				{
 					case "fgClr":
-						if (!reader.method_4().IsEmptyElement)
+						if (!reader.GetReader().IsEmptyElement)
 						{
-							this.PrimaryColor = ColorValue.ColorIo.smethod_0(reader, true);
+							this.PrimaryColor = ColorValue.ColorIo.Read(reader, true);
 						}
 						break;
 					case "bgClr":
-						if (!reader.method_4().IsEmptyElement)
+						if (!reader.GetReader().IsEmptyElement)
 						{
-							this.SecondaryColor = ColorValue.ColorIo.smethod_0(reader, false);
+							this.SecondaryColor = ColorValue.ColorIo.Read(reader, false);
 						}
 						break;
 					default:
-						reader.method_38();
+						reader.SkipElement();
 						break;
 				}
 			});
@@ -1959,7 +1959,7 @@ internal class FillFormat2
 					return global::FillKind.ZigZag;
 			}
 			// An unknown preset pattern is skipped in the reader and falls back to const_11.
-			reader.vmethod_0();
+			reader.ReportError();
 			return global::FillKind.Percent90;
 		}
 
@@ -2109,13 +2109,13 @@ internal class FillFormat2
 		internal SolidFill(FillFormat2 owner, ElementReader reader)
 			: base(owner)
 		{
-			if (reader.method_4().AttributeCount != 0)
+			if (reader.GetReader().AttributeCount != 0)
 			{
-				reader.method_32();
+				reader.SkipAttributes();
 			}
 			// An empty solidFill element leaves the color at the base default.
 			this.PrimaryColor = FillState.WhiteColor;
-			if (!reader.method_4().IsEmptyElement)
+			if (!reader.GetReader().IsEmptyElement)
 			{
 				this.PrimaryColor = ColorValue.ColorIo.Read(reader, false);
 			}

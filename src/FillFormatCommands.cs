@@ -134,12 +134,12 @@ internal abstract class FillFormatCommands
 				ChartFormat.ChartFillSettings fillSettings = (object)chartFormat as ChartFormat.ChartFillSettings;
 				if (fillSettings != null)
 				{
-					isAuto = fillSettings.IsAutomatic;
-					isEditableFormat = fillSettings.IsEditable;
+					isAuto = fillSettings.GetFirstFillNone();
+					isEditableFormat = fillSettings.AllFillNoneEqual();
 				}
 				else
 				{
-					isAuto = ((ChartFormat)(object)chartFormat).IsAutomaticFill;
+					isAuto = ((ChartFormat)(object)chartFormat).get_FillNone();
 					isEditableFormat = true;
 				}
 				// The fill counts as editable only when its type and visibility are both defined.
@@ -181,14 +181,14 @@ internal abstract class FillFormatCommands
 			/// <summary>
 			/// The selection must include shapes, and its kind must carry the CanFill flag.
 			/// </summary>
-			internal override bool HasFillFormat { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind() & ShapeFlags2.Fill) != 0; } }
+			internal override bool HasFillFormat { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind & ShapeFlags2.Fill) != 0; } }
 			internal override bool IsEditable { get { return GetValidator().CanEditShapesCharts; } }
 
 			internal override void CreateCommand(out Command command, out FillFormatState fillState)
 			{
 				ShapeRangeCommand.FormatFillCommand formatFillCommand = new ShapeRangeCommand.FormatFillCommand(ShapeRange);
 				command = formatFillCommand;
-				fillState = formatFillCommand.FillOptions;
+				fillState = formatFillCommand.FillOptions();
 			}
 
 			internal override void ReadFill(out IFillFormat fillFormat, out bool isAuto, out bool isEditable)

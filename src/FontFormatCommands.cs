@@ -65,7 +65,7 @@ internal abstract class FontFormatCommands
 		/// True while the context has pending notifications. Targets that share cell or shape text
 		/// then work on the edit font instead of the selection.
 		/// </summary>
-		internal bool HasSelection { get { return GetContext().HasPendingNotifications; } }
+		internal bool HasSelection { get { return GetContext().HasPendingNotifications(); } }
 
 		internal WorkbookSetContext GetContext()
 		{
@@ -194,7 +194,7 @@ internal abstract class FontFormatCommands
 			{
 				RangeCommands.ConditionalFontCommand conditionalFontCommand = new RangeCommands.ConditionalFontCommand(ActiveRange, _formatCondition);
 				command = conditionalFontCommand;
-				fontState = conditionalFontCommand.FontOptions;
+				fontState = conditionalFontCommand.GetFontOptions();
 			}
 
 			#endregion
@@ -244,7 +244,7 @@ internal abstract class FontFormatCommands
 			{
 				if (!HasSelection)
 					return ActiveRange.Font;
-				return GetOwnerState().EditFont;
+				return GetOwnerState().EditFont();
 			}
 
 			/// <summary>
@@ -261,14 +261,14 @@ internal abstract class FontFormatCommands
 				// return keeps the range command from being built as well.
 				if (HasSelection)
 				{
-					WorkbookSetCommand.FontCommand fontCommand = new WorkbookSetCommand.FontCommand(GetOwnerState().EditFont);
+					WorkbookSetCommand.FontCommand fontCommand = new WorkbookSetCommand.FontCommand(GetOwnerState().EditFont());
 					command = fontCommand;
-					fontState = fontCommand.Settings;
+					fontState = fontCommand.Settings();
 					return;
 				}
 				RangeCommands.CellFontCommand cellFontCommand = new RangeCommands.CellFontCommand(ActiveRange);
 				command = cellFontCommand;
-				fontState = cellFontCommand.FontOptions;
+				fontState = cellFontCommand.GetFontOptions();
 			}
 
 			#endregion
@@ -321,21 +321,21 @@ internal abstract class FontFormatCommands
 			{
 				if (!HasSelection)
 					return ShapeRange.TextFrame.Characters.Font;
-				return GetOwnerState().EditFont;
+				return GetOwnerState().EditFont();
 			}
 
 			internal override void CreateFontCommand(out Command command, out FontFormatState fontState)
 			{
 				if (HasSelection)
 				{
-					WorkbookSetCommand.FontCommand fontCommand = new WorkbookSetCommand.FontCommand(GetOwnerState().EditFont);
+					WorkbookSetCommand.FontCommand fontCommand = new WorkbookSetCommand.FontCommand(GetOwnerState().EditFont());
 					command = fontCommand;
-					fontState = fontCommand.Settings;
+					fontState = fontCommand.Settings();
 					return;
 				}
 				ShapeRangeCommand.FormatFontCommand formatFontCommand = new ShapeRangeCommand.FormatFontCommand(ShapeRange);
 				command = formatFontCommand;
-				fontState = formatFontCommand.FontOptions;
+				fontState = formatFontCommand.FontOptions();
 			}
 
 			#endregion
@@ -344,7 +344,7 @@ internal abstract class FontFormatCommands
 
 			private bool CanEditShapes { get { return GetValidator().CanEditShapesCharts; } }
 			private bool CanRunShapeTask { get { return GetValidator().CanRunShapeTask; } }
-			private bool HasTextShape { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind() & ShapeFlags2.Font) != 0; } }
+			private bool HasTextShape { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind & ShapeFlags2.Font) != 0; } }
 			private IShapeRange ShapeRange { get { return GetValidator().ShapeSelection; } }
 
 			#endregion

@@ -338,7 +338,7 @@ internal abstract class FormControlShape : FormControlBase
 
 	internal class DropDownPanelShape : FormControlShape
 	{
-		private FilterDropDownControl dropDownPanel;
+		private AutoFilterButton dropDownPanel;
 		private int cellSize;
 
 		internal DropDownPanelShape(ShapeEditorBase editor, ShapeBase.ShapeContainer container, int zOrder)
@@ -346,7 +346,7 @@ internal abstract class FormControlShape : FormControlBase
 		{
 		}
 
-		internal FilterDropDownControl GetDropDownPanel()
+		internal AutoFilterButton GetDropDownPanel()
 		{
 			return dropDownPanel;
 		}
@@ -378,7 +378,7 @@ internal abstract class FormControlShape : FormControlBase
 
 		internal override void Bind(IShape shape)
 		{
-			dropDownPanel = new FilterDropDownControl(shape);
+			dropDownPanel = new AutoFilterButton(shape);
 			dropDownPanel.GetDropDown().Closed += new ToolStripDropDownClosedEventHandler(DropDown_Closed);
 			base.Bind(shape);
 		}
@@ -568,7 +568,7 @@ internal abstract class FormControlShape : FormControlBase
 					break;
 			}
 
-			ControlHelper.SetCheckState(checkBox, isChecked, isDeterminate, true);
+			ControlHelper.SetCheckBox(checkBox, isChecked, isDeterminate, true);
 		}
 
 		private void checkBox_CheckStateChanged(object sender, EventArgs e)
@@ -666,7 +666,7 @@ internal abstract class FormControlShape : FormControlBase
 			return cellSize;
 		}
 
-		internal DropDownControlBase.DropDownHost.DropDownListBox GetListControl()
+		internal DropDownButtonBase.DropDownHost.DropDownListBox GetListControl()
 		{
 			return dropDownList.GetListBox();
 		}
@@ -703,7 +703,7 @@ internal abstract class FormControlShape : FormControlBase
 			isIndexSyncNeeded = false;
 			try
 			{
-				DropDownControlBase.DropDownHost.DropDownListBox listBox = GetListControl();
+				DropDownButtonBase.DropDownHost.DropDownListBox listBox = GetListControl();
 				listBox.SetItems(GetControlFormat().List);
 
 				int dropDownLines = GetControlFormat().DropDownLines;
@@ -870,7 +870,7 @@ internal abstract class FormControlShape : FormControlBase
 			// every opening.
 			if (itemsChanged)
 			{
-				ControlHelper.SetDropDownWidth(sender as System.Windows.Forms.ComboBox, null, 320);
+				ControlHelper.AdjustDropDownWidth(sender as System.Windows.Forms.ComboBox, null, 320);
 				itemsChanged = false;
 			}
 		}

@@ -45,8 +45,8 @@ internal class FormatCellsPanel : OptionsPanelBase {
     private LineLabel lineLabelFont;
     private LineLabel lineLabelInterior;
     private LineLabel lineLabelNumberFormat;
-    private ThemeColorPicker colorPickerInteriorColor;
-    private ThemeColorPicker colorPickerInteriorPatternColor;
+    private ColorDropDownControl colorPickerInteriorColor;
+    private ColorDropDownControl colorPickerInteriorPatternColor;
 
     // Methods
     public FormatCellsPanel() : this(null, RangeExplorerCategoryFlags.All)
@@ -74,7 +74,7 @@ internal class FormatCellsPanel : OptionsPanelBase {
             this.alignmentBinder = new ValidatedControlBinder.AlignmentBinder(base.GetContext(), this, base.GetErrorProvider(), this.comboBoxHorizontal, this.comboBoxVertical, new System.Windows.Forms.RadioButton(), new System.Windows.Forms.RadioButton(), new System.Windows.Forms.RadioButton(), new System.Windows.Forms.RadioButton(), new System.Windows.Forms.NumericUpDown(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox());
             // The extra combo box, color picker and check boxes are likewise not placed on the
             // panel. Only the name, style and size controls are visible.
-            this.fontBinder = new ValidatedControlBinder.FontBinder(base.GetContext(), this, this.labelFontName, this.labelFontSize, this.comboBoxFontName, this.comboBoxFontStyle, this.comboBoxFontSize, new System.Windows.Forms.ComboBox(), new ThemeColorPicker(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox());
+            this.fontBinder = new ValidatedControlBinder.FontBinder(base.GetContext(), this, this.labelFontName, this.labelFontSize, this.comboBoxFontName, this.comboBoxFontStyle, this.comboBoxFontSize, new System.Windows.Forms.ComboBox(), new ColorDropDownControl(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox());
             // The fill binder receives the inner swatch controls of the theme pickers, not the
             // pickers themselves.
             this.fillBinder = new ValidatedControlBinder.FillBinder(base.GetContext(), this, this.colorPickerInteriorColor.GetSwatchControl(), this.colorPickerInteriorPatternColor.GetSwatchControl(), this.patternPickerInterior.Picker);
@@ -165,8 +165,8 @@ internal class FormatCellsPanel : OptionsPanelBase {
         this.labelFormatCategory = new Label();
         this.labelFormat = new Label();
         this.comboBoxNumberFormatCategory = new ComboBox();
-        this.colorPickerInteriorColor = new ThemeColorPicker();
-        this.colorPickerInteriorPatternColor = new ThemeColorPicker();
+        this.colorPickerInteriorColor = new ColorDropDownControl();
+        this.colorPickerInteriorPatternColor = new ColorDropDownControl();
         this.tableLayoutPanelMain.SuspendLayout();
         this.tableLayoutPanelAlignment.SuspendLayout();
         this.tableLayoutPanelFont.SuspendLayout();

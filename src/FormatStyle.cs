@@ -217,7 +217,7 @@ internal class FormatStyle : UIElement.ElementBase
                 candidate = this.Layout().method_13().method_6(num);
                 CellLayout2 header = this.columnHeaders[num];
                 position = header.method_25();
-                part = this.HitTestColumnResize(worksheet, x, position, candidate.method_0(), out isResize);
+                part = this.HitTestColumnResize(worksheet, x, position, candidate.GetIndex(), out isResize);
                 if (part != null)
                 {
                     return part;
@@ -271,7 +271,7 @@ internal class FormatStyle : UIElement.ElementBase
                 tuple2 = this.Layout().method_14().method_6(num);
                 CellLayout2 lineShape = this.rowHeaders[num];
                 position = lineShape.method_27();
-                tuple = this.HitTestRowResize(worksheet, y, position, tuple2.method_0(), out isResize);
+                tuple = this.HitTestRowResize(worksheet, y, position, tuple2.GetIndex(), out isResize);
                 if (tuple != null)
                 {
                     return tuple;
@@ -399,7 +399,7 @@ internal class FormatStyle : UIElement.ElementBase
             // Headings are placed left to right, each one advancing x by its width. Starting at 40
             // with widths 64 and 80 gives x 40 and 104, and the next x is 184.
             int num = this.Layout().method_1();
-            int num2 = track.method_7();
+            int num2 = track.GetCount();
             this.columnHeaders.Reset(num2);
             string text;
             float num3;
@@ -407,9 +407,9 @@ internal class FormatStyle : UIElement.ElementBase
             this.GetHeaderFont(context, out text, out num3, out color);
             for (int i = 0; i < num2; i++)
             {
-                GridParts tuple = track.method_6(i);
-                int num4 = tuple.method_0();
-                int num5 = tuple.method_1();
+                GridParts tuple = track.GetPart(i);
+                int num4 = tuple.GetIndex();
+                int num5 = tuple.GetSize();
                 CellLayout2 lineShape = this.columnHeaders.Add();
                 lineShape.SetKind(ElementKind.const_3);
                 lineShape.vmethod_11(num, this.columnHeaderTop, num5, this.columnHeaderHeight);
@@ -436,7 +436,7 @@ internal class FormatStyle : UIElement.ElementBase
         {
             GridParts.Track track = this.RowTrack();
             int num = this.Layout().method_3();
-            int num2 = track.method_7();
+            int num2 = track.GetCount();
             this.rowHeaders.Reset(num2);
             string text;
             float num3;
@@ -444,9 +444,9 @@ internal class FormatStyle : UIElement.ElementBase
             this.GetHeaderFont(context, out text, out num3, out color);
             for (int i = 0; i < num2; i++)
             {
-                GridParts tuple = track.method_6(i);
-                int num4 = tuple.method_0();
-                int num5 = tuple.method_1();
+                GridParts tuple = track.GetPart(i);
+                int num4 = tuple.GetIndex();
+                int num5 = tuple.GetSize();
                 CellLayout2 lineShape = this.rowHeaders.Add();
                 lineShape.SetKind(ElementKind.const_13);
                 lineShape.vmethod_11(this.rowHeaderLeft, num, this.rowHeaderWidth, num5);

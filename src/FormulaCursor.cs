@@ -246,7 +246,7 @@ internal struct FormulaCursor
     /// </summary>
     internal bool Accept(char c)
     {
-        if (settings.method_49(Current()) != c)
+        if (settings.ToUpper(Current()) != c)
         {
             return false;
         }
@@ -276,7 +276,7 @@ internal struct FormulaCursor
             SkipWhitespace();
             // A lone cell without the range separator becomes a one-cell range. The position goes
             // back to just after the cell, so whitespace before a following token is not consumed.
-            if (!Accept(settings.char_2))
+            if (!Accept(settings.RangeSeparator))
             {
                 SetPosition(afterFirst);
                 range.struct95_1 = range.struct95_0;
@@ -301,7 +301,7 @@ internal struct FormulaCursor
                     int lastColumn;
                     bool columnRelative;
                     bool columnHasNumber;
-                    if (style == SpreadsheetGear.ReferenceStyle.A1 && TryReadRowOrColumnPart(settings.char_1, out lastColumn, out columnRelative, out columnHasNumber, baseColumn))
+                    if (style == SpreadsheetGear.ReferenceStyle.A1 && TryReadRowOrColumnPart(settings.ColumnLetter, out lastColumn, out columnRelative, out columnHasNumber, baseColumn))
                     {
                         range.LastColumn(lastColumn);
                         range.struct95_1.Pinned(columnRelative);
@@ -331,7 +331,7 @@ internal struct FormulaCursor
             {
                 if ((first = ReadRowNumber()) >= 0)
                 {
-                    if (Accept(settings.char_2))
+                    if (Accept(settings.RangeSeparator))
                     {
                         bool secondAbsolute = AcceptAbsoluteMarker();
                         int second = ReadRowNumber();
@@ -344,7 +344,7 @@ internal struct FormulaCursor
                         }
                         // A name character or '!' right after the span means the text is part of a
                         // longer name or a sheet prefix, so it is not taken as a reference.
-                        if (SpreadsheetLimits.IsValidRowSpan(first, second) && !CalculationSettings.smethod_6(Current()) && !IsExclamation())
+                        if (SpreadsheetLimits.IsValidRowSpan(first, second) && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
                         {
                             range = new CellRange(first, 0, second, 16383);
                             // Marked is set from row relativity, so a '$' in front of the number
@@ -364,7 +364,7 @@ internal struct FormulaCursor
             }
             if (!limitWholeRanges || baseRow == 0)
             {
-                if ((first = ReadColumnLetters()) >= 0 && Accept(settings.char_2))
+                if ((first = ReadColumnLetters()) >= 0 && Accept(settings.RangeSeparator))
                 {
                     bool lastAbsolute = AcceptAbsoluteMarker();
                     int last = ReadColumnLetters();
@@ -373,7 +373,7 @@ internal struct FormulaCursor
                         TextAndByteHelpers.SwapInts(ref first, ref last);
                         TextAndByteHelpers.SwapBools(ref firstAbsolute, ref lastAbsolute);
                     }
-                    if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.smethod_6(Current()) && !IsExclamation())
+                    if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
                     {
                         range = new CellRange(0, first, 1048575, last);
                         // For whole columns, Pinned holds column relativity and both Marked flags
@@ -394,17 +394,17 @@ internal struct FormulaCursor
             bool firstHasNumber;
             // In R1C1 style, a row part is tried first, then a column part. A bare "R" or "C" is a
             // relative reference to the base row or column.
-            if (TryReadRowOrColumnPart(settings.char_3, out first, out firstRelative, out firstHasNumber, baseRow))
+            if (TryReadRowOrColumnPart(settings.RowLetter, out first, out firstRelative, out firstHasNumber, baseRow))
             {
                 int afterRow = GetPosition();
                 int spaces = SkipWhitespace();
-                if (Accept(settings.char_2))
+                if (Accept(settings.RangeSeparator))
                 {
                     SkipWhitespace();
                     bool secondRelative;
                     int second;
                     bool secondHasNumber;
-                    if (!TryReadRowOrColumnPart(settings.char_3, out second, out secondRelative, out secondHasNumber, baseRow))
+                    if (!TryReadRowOrColumnPart(settings.RowLetter, out second, out secondRelative, out secondHasNumber, baseRow))
                     {
                         // A bare marker followed by the separator and nothing readable is rejected
                         // as a whole. A numbered first part falls back to a single row.
@@ -427,7 +427,7 @@ internal struct FormulaCursor
                         // If a name character follows the row span, it may be a column part,
                         // giving a block such as "R1:R3C2", which is read as rows 1 to 3 of that
                         // column.
-                        if (!CalculationSettings.smethod_6(Current()))
+                        if (!CalculationSettings.IsNameChar(Current()))
                         {
                             range = new CellRange(first, 0, second, 16383);
                             range.struct95_0.Marked(firstRelative);
@@ -439,7 +439,7 @@ internal struct FormulaCursor
                         int column;
                         bool columnRelative;
                         bool columnHasNumber;
-                        if (TryReadRowOrColumnPart(settings.char_1, out column, out columnRelative, out columnHasNumber, baseColumn) && !CalculationSettings.smethod_6(Current()))
+                        if (TryReadRowOrColumnPart(settings.ColumnLetter, out column, out columnRelative, out columnHasNumber, baseColumn) && !CalculationSettings.IsNameChar(Current()))
                         {
                             range = new CellRange(first, column, second, column);
                             range.struct95_0.Marked(firstRelative);
@@ -458,7 +458,7 @@ internal struct FormulaCursor
                     {
                         SetPosition(position - spaces);
                     }
-                    if (!CalculationSettings.smethod_6(Current()))
+                    if (!CalculationSettings.IsNameChar(Current()))
                     {
                         range = new CellRange(first, 0, first, 16383);
                         range.struct95_0.Marked(firstRelative);
@@ -473,17 +473,17 @@ internal struct FormulaCursor
                     SetPosition(afterRow);
                 }
             }
-            else if (TryReadRowOrColumnPart(settings.char_1, out first, out firstRelative, out firstHasNumber, baseColumn))
+            else if (TryReadRowOrColumnPart(settings.ColumnLetter, out first, out firstRelative, out firstHasNumber, baseColumn))
             {
                 int afterColumn = GetPosition();
                 int spaces = SkipWhitespace();
-                if (Accept(settings.char_2))
+                if (Accept(settings.RangeSeparator))
                 {
                     SkipWhitespace();
                     bool lastRelative;
                     int last;
                     bool lastHasNumber;
-                    if (!TryReadRowOrColumnPart(settings.char_1, out last, out lastRelative, out lastHasNumber, baseColumn))
+                    if (!TryReadRowOrColumnPart(settings.ColumnLetter, out last, out lastRelative, out lastHasNumber, baseColumn))
                     {
                         if (!firstHasNumber)
                         {
@@ -499,7 +499,7 @@ internal struct FormulaCursor
                         TextAndByteHelpers.SwapInts(ref first, ref last);
                         TextAndByteHelpers.SwapBools(ref firstRelative, ref lastRelative);
                     }
-                    if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.smethod_6(Current()))
+                    if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.IsNameChar(Current()))
                     {
                         range = new CellRange(0, first, 1048575, last);
                         range.struct95_0.Pinned(firstRelative);
@@ -515,7 +515,7 @@ internal struct FormulaCursor
                     {
                         SetPosition(position - spaces);
                     }
-                    if (!CalculationSettings.smethod_6(Current()))
+                    if (!CalculationSettings.IsNameChar(Current()))
                     {
                         range = new CellRange(0, first, 1048575, first);
                         range.struct95_0.Pinned(firstRelative);
@@ -545,7 +545,7 @@ internal struct FormulaCursor
         CalculationSettings symbols = GetSymbols();
         for (int i = 0; i < length; i++)
         {
-            if (symbols.method_49(text.CharAt(i)) != symbols.method_49(PeekAt(i)))
+            if (symbols.ToUpper(text.CharAt(i)) != symbols.ToUpper(PeekAt(i)))
             {
                 return false;
             }
@@ -575,7 +575,7 @@ internal struct FormulaCursor
         CalculationSettings symbols = GetSymbols();
         for (int i = 0; i < length; i++)
         {
-            if (symbols.method_49(text[i]) != symbols.method_49(PeekAt(i)))
+            if (symbols.ToUpper(text[i]) != symbols.ToUpper(PeekAt(i)))
             {
                 return false;
             }
@@ -606,12 +606,12 @@ internal struct FormulaCursor
 
     internal bool AcceptAbsoluteMarker()
     {
-        return Accept(settings.char_0);
+        return Accept(settings.AbsoluteMarker);
     }
 
     internal bool AcceptSeparator()
     {
-        return Accept(settings.method_3());
+        return Accept(settings.ListSeparator());
     }
 
     /// <summary>
@@ -677,7 +677,7 @@ internal struct FormulaCursor
             SkipSpaces();
             // A separator must be followed directly by a digit, after spaces, to continue the
             // list.
-            if (!CalculationSettings.smethod_2(Current()))
+            if (!CalculationSettings.IsDigit(Current()))
             {
                 stopped = true;
                 break;
@@ -697,7 +697,7 @@ internal struct FormulaCursor
             // year.
             if (first < 1900 || first > 9999 || (serial = ToDateSerial(first, second, third, firstLength, secondLength, thirdLength, date1904)) < 0)
             {
-                settings.method_34(ref first, ref second, ref third, ref firstLength, ref secondLength, ref thirdLength);
+                settings.ToMonthDayYear(ref first, ref second, ref third, ref firstLength, ref secondLength, ref thirdLength);
                 serial = ToDateSerial(third, first, second, thirdLength, firstLength, secondLength, date1904);
             }
             if (serial >= 0)
@@ -742,12 +742,12 @@ internal struct FormulaCursor
         // Fallback for a middle part that TryParseSignedInt reads. If the text starts with a
         // digit, that number and a separator must come first. first and second stay -1 until they
         // are read, which marks them as absent.
-        if (!CalculationSettings.smethod_2(Current()) || (TryParseInteger(out first, ref firstLength) && SkipSeparatorSpaces()))
+        if (!CalculationSettings.IsDigit(Current()) || (TryParseInteger(out first, ref firstLength) && SkipSeparatorSpaces()))
         {
             if (TryParseSignedInt(out month))
             {
                 bool valid = true;
-                if (SkipSeparatorSpaces() && CalculationSettings.smethod_2(Current()))
+                if (SkipSeparatorSpaces() && CalculationSettings.IsDigit(Current()))
                 {
                     if (first == -1)
                     {
@@ -761,16 +761,16 @@ internal struct FormulaCursor
                             if (AcceptDateSeparator())
                             {
                                 SkipSpaces();
-                                valid = CalculationSettings.smethod_2(Current()) && TryParseInteger(out second, ref secondLength);
+                                valid = CalculationSettings.IsDigit(Current()) && TryParseInteger(out second, ref secondLength);
                             }
-                            else if (Accept(settings.method_3()))
+                            else if (Accept(settings.ListSeparator()))
                             {
                                 // After the list separator, a smethod_4 character must follow
                                 // before the year, otherwise the date is rejected.
-                                if (CalculationSettings.smethod_4(Current()))
+                                if (CalculationSettings.IsSpace(Current()))
                                 {
                                     SkipSpaces();
-                                    valid = CalculationSettings.smethod_2(Current()) && TryParseInteger(out second, ref secondLength);
+                                    valid = CalculationSettings.IsDigit(Current()) && TryParseInteger(out second, ref secondLength);
                                 }
                                 else
                                 {
@@ -831,7 +831,7 @@ internal struct FormulaCursor
 
     internal bool AcceptDateSeparator()
     {
-        return Accept('/') || Accept('-') || Accept(settings.method_6());
+        return Accept('/') || Accept('-') || Accept(settings.DateSeparator());
     }
 
     /// <summary>
@@ -895,7 +895,7 @@ internal struct FormulaCursor
         {
             while (true)
             {
-                if (TryAcceptText(settings.method_51(candidate)))
+                if (TryAcceptText(settings.ErrorText(candidate)))
                 {
                     error = candidate;
                     return true;
@@ -954,13 +954,13 @@ internal struct FormulaCursor
 
     internal bool TryParseBoolean(out bool value)
     {
-        if (TryAcceptWord(settings.string_1))
+        if (TryAcceptWord(settings.TrueText))
         {
             value = true;
             return true;
         }
         value = false;
-        return TryAcceptWord(settings.string_2);
+        return TryAcceptWord(settings.FalseText);
     }
 
     internal bool TryParseComparison(ref FormulaNodes.ArgumentTypes.FunctionKind kind)
@@ -1004,7 +1004,7 @@ internal struct FormulaCursor
 
     internal bool TryParseInteger(out int value, ref int length)
     {
-        if (CalculationSettings.smethod_2(Current()))
+        if (CalculationSettings.IsDigit(Current()))
         {
             int start = position;
             if (TryParseDigits(out value))
@@ -1153,7 +1153,7 @@ internal struct FormulaCursor
     internal bool TryParseHex(out int value)
     {
         CalculationSettings symbols = settings;
-        char c = symbols.method_49(Current());
+        char c = symbols.ToUpper(Current());
         int number;
         if (c >= '0' && c <= '9')
         {
@@ -1172,7 +1172,7 @@ internal struct FormulaCursor
         while (++count <= 8)
         {
             Advance();
-            c = symbols.method_49(Current());
+            c = symbols.ToUpper(Current());
             if (c >= '0' && c <= '9')
             {
                 number = (number * 0x10) + (c - '0');
@@ -1193,7 +1193,7 @@ internal struct FormulaCursor
     internal bool TryParseSignedInt(out int value)
     {
         bool flag;
-        return settings.method_41(ref this, out value, out flag);
+        return settings.TryParseInteger(ref this, out value, out flag);
     }
 
     /// <summary>
@@ -1266,7 +1266,7 @@ internal struct FormulaCursor
                 sign = NumberParseFlags.Negative;
                 Advance();
             }
-            else if (c == symbols.method_7())
+            else if (c == symbols.DecimalSeparator())
             {
                 decimalFirst = true;
                 break;
@@ -1293,13 +1293,13 @@ internal struct FormulaCursor
                 exponent = -2;
                 Advance();
             }
-            else if (TryAcceptText(symbols.method_5()) && format == 0)
+            else if (TryAcceptText(symbols.CurrencySymbol()) && format == 0)
             {
                 format = NumberParseFlags.Currency;
             }
             else
             {
-                if (!CalculationSettings.smethod_4(c))
+                if (!CalculationSettings.IsSpace(c))
                 {
                     SetPosition(start);
                     return NumberParseFlags.Invalid;
@@ -1354,7 +1354,7 @@ internal struct FormulaCursor
                         digitCount++;
                     }
                 }
-                else if (symbols.method_10(c) && digitCount != 0 && CalculationSettings.smethod_2(PeekAt(-1)) && Remaining() >= 4 && CalculationSettings.smethod_2(PeekAt(1)) && CalculationSettings.smethod_2(PeekAt(2)) && CalculationSettings.smethod_2(PeekAt(3)))
+                else if (symbols.IsThousandsSeparator(c) && digitCount != 0 && CalculationSettings.IsDigit(PeekAt(-1)) && Remaining() >= 4 && CalculationSettings.IsDigit(PeekAt(1)) && CalculationSettings.IsDigit(PeekAt(2)) && CalculationSettings.IsDigit(PeekAt(3)))
                 {
                     sign |= NumberParseFlags.DateLike;
                 }
@@ -1364,7 +1364,7 @@ internal struct FormulaCursor
                 }
             }
         }
-        if (c == symbols.method_7())
+        if (c == symbols.DecimalSeparator())
         {
             sign |= NumberParseFlags.HasDecimal;
             Advance();
@@ -1411,7 +1411,7 @@ internal struct FormulaCursor
             SetPosition(start);
             return NumberParseFlags.Invalid;
         }
-        if (symbols.method_49(c) == 'E')
+        if (symbols.ToUpper(c) == 'E')
         {
             format |= NumberParseFlags.Exponent;
             Advance();
@@ -1429,7 +1429,7 @@ internal struct FormulaCursor
                 c = Current();
             }
             int exponentValue = 0;
-            if (!CalculationSettings.smethod_2(c))
+            if (!CalculationSettings.IsDigit(c))
             {
                 SetPosition(start);
                 return NumberParseFlags.Invalid;
@@ -1446,7 +1446,7 @@ internal struct FormulaCursor
                 Advance();
                 c = Current();
             }
-            while (CalculationSettings.smethod_2(c));
+            while (CalculationSettings.IsDigit(c));
             exponent += negativeExponent ? -exponentValue : exponentValue;
         }
         // Suffix loop. It accepts a ')' closing a leading '(', a single percent if there is no
@@ -1464,9 +1464,9 @@ internal struct FormulaCursor
                 exponent -= 2;
                 Advance();
             }
-            else if (!TryAcceptText(symbols.method_5()) && !Accept('$') && !Accept('€'))
+            else if (!TryAcceptText(symbols.CurrencySymbol()) && !Accept('$') && !Accept('€'))
             {
-                if (CalculationSettings.smethod_4(c))
+                if (CalculationSettings.IsSpace(c))
                 {
                     Advance();
                 }
@@ -1481,7 +1481,7 @@ internal struct FormulaCursor
                     int fractionStart = position;
                     double numerator = 0.0;
                     bool hasSlash = false;
-                    if (CalculationSettings.smethod_2(c))
+                    if (CalculationSettings.IsDigit(c))
                     {
                         // Mixed form "1 1/2": the whole part stays in the mantissa and 1/2 is
                         // added, giving 1.5.
@@ -1598,8 +1598,8 @@ internal struct FormulaCursor
             return false;
         }
         bool negative = false;
-        char decimalSeparator = settings.method_7();
-        while (!CalculationSettings.smethod_2(c) && c != decimalSeparator)
+        char decimalSeparator = settings.DecimalSeparator();
+        while (!CalculationSettings.IsDigit(c) && c != decimalSeparator)
         {
             if (c == '-')
             {
@@ -1610,7 +1610,7 @@ internal struct FormulaCursor
                 }
                 negative = true;
             }
-            else if (!CalculationSettings.smethod_4(c))
+            else if (!CalculationSettings.IsSpace(c))
             {
                 SetPosition(start);
                 return false;
@@ -1713,7 +1713,7 @@ internal struct FormulaCursor
                 }
             }
         }
-        if (settings.method_49(c) == 'E')
+        if (settings.ToUpper(c) == 'E')
         {
             Advance();
             c = Current();
@@ -1729,7 +1729,7 @@ internal struct FormulaCursor
                 Advance();
                 c = Current();
             }
-            if (!CalculationSettings.smethod_2(c))
+            if (!CalculationSettings.IsDigit(c))
             {
                 SetPosition(start);
                 return false;
@@ -1745,7 +1745,7 @@ internal struct FormulaCursor
                 Advance();
                 c = Current();
             }
-            while (CalculationSettings.smethod_2(c));
+            while (CalculationSettings.IsDigit(c));
             exponent += negativeExponent ? -exponentValue : exponentValue;
         }
         if (exponent != 0)
@@ -1792,7 +1792,7 @@ internal struct FormulaCursor
         int count = 0;
         CalculationSettings symbols = GetSymbols();
         char c = Current();
-        while (symbols.method_44(c))
+        while (symbols.IsFormulaSpace(c))
         {
             if (c == ' ')
             {
@@ -1889,7 +1889,7 @@ internal struct FormulaCursor
                         if (TryParseInteger(out seconds, ref secondsLength))
                         {
                             timeFormat = 21;
-                            if (Current() == settings.method_7())
+                            if (Current() == settings.DecimalSeparator())
                             {
                                 int fractionFormat = 0;
                                 // The fractional seconds must be a plain number with no currency,
@@ -2021,7 +2021,7 @@ internal struct FormulaCursor
 
     internal bool AcceptTimeSeparator()
     {
-        return Accept(':') || Accept(settings.method_12());
+        return Accept(':') || Accept(settings.TimeSeparator());
     }
 
     /// <summary>
@@ -2038,12 +2038,12 @@ internal struct FormulaCursor
         CalculationSettings symbols = settings;
         for (int i = 0; i < length; i++)
         {
-            if (word[i] != symbols.method_49(PeekAt(i)))
+            if (word[i] != symbols.ToUpper(PeekAt(i)))
             {
                 return false;
             }
         }
-        if ((length < (end - position)) && CalculationSettings.smethod_6(PeekAt(length)))
+        if ((length < (end - position)) && CalculationSettings.IsNameChar(PeekAt(length)))
         {
             return false;
         }
@@ -2055,7 +2055,7 @@ internal struct FormulaCursor
     {
         char c = Current();
         name = new FormulaCursor(settings, buffer, position, position);
-        if (!CalculationSettings.smethod_5(c))
+        if (!CalculationSettings.IsNameStartChar(c))
         {
             return false;
         }
@@ -2064,7 +2064,7 @@ internal struct FormulaCursor
             Advance();
             c = Current();
         }
-        while (CalculationSettings.smethod_6(c));
+        while (CalculationSettings.IsNameChar(c));
         name.SetEnd(position);
         return true;
     }
@@ -2073,7 +2073,7 @@ internal struct FormulaCursor
     {
         char c = Current();
         word = new FormulaCursor(settings, buffer, position, position);
-        if (!CalculationSettings.smethod_6(c))
+        if (!CalculationSettings.IsNameChar(c))
         {
             return false;
         }
@@ -2082,7 +2082,7 @@ internal struct FormulaCursor
             Advance();
             c = Current();
         }
-        while (CalculationSettings.smethod_6(c));
+        while (CalculationSettings.IsNameChar(c));
         word.SetEnd(position);
         return true;
     }
@@ -2142,7 +2142,7 @@ internal struct FormulaCursor
             }
             return true;
         }
-        if (!CalculationSettings.smethod_5(c))
+        if (!CalculationSettings.IsNameStartChar(c))
         {
             return false;
         }
@@ -2151,14 +2151,14 @@ internal struct FormulaCursor
             Advance();
             c = Current();
         }
-        while (CalculationSettings.smethod_6(c));
+        while (CalculationSettings.IsNameChar(c));
         name.SetEnd(position);
         return true;
     }
 
     internal bool AcceptSymbol(char c)
     {
-        if (settings.method_49(Current()) != c)
+        if (settings.ToUpper(Current()) != c)
         {
             return false;
         }
@@ -2169,7 +2169,7 @@ internal struct FormulaCursor
     internal int SkipWhitespace()
     {
         int start = position;
-        while (settings.method_44(Current()))
+        while (settings.IsFormulaSpace(Current()))
         {
             Advance();
         }
@@ -2187,7 +2187,7 @@ internal struct FormulaCursor
         value = 0.0;
         char c = Current();
         int digits = 0;
-        if (CalculationSettings.smethod_2(c))
+        if (CalculationSettings.IsDigit(c))
         {
             value = c - '0';
             while (true)
@@ -2195,7 +2195,7 @@ internal struct FormulaCursor
                 digits++;
                 Advance();
                 c = Current();
-                if (!CalculationSettings.smethod_2(c))
+                if (!CalculationSettings.IsDigit(c))
                 {
                     return true;
                 }
@@ -2222,7 +2222,7 @@ internal struct FormulaCursor
     /// </summary>
     internal static int ParseReference(ref CharBuffer text, ref FormulaCursor cursor, CalculationSettings settings)
     {
-        return settings.method_18(text.GetStorage(), 1, text.Length(), cursor.buffer.GetStorage(), cursor.GetPosition() + 1,
+        return settings.Compare(text.GetStorage(), 1, text.Length(), cursor.buffer.GetStorage(), cursor.GetPosition() + 1,
             cursor.GetEnd() - cursor.GetPosition());
     }
 
@@ -2298,10 +2298,10 @@ internal struct FormulaCursor
         int start = position;
         bool isName = false;
         CellRange range;
-        if (CalculationSettings.smethod_5(Current()) && !TryParseReference(0, 0, out range, context.method_6(), false, false))
+        if (CalculationSettings.IsNameStartChar(Current()) && !TryParseReference(0, 0, out range, context.method_6(), false, false))
         {
             int index = position + 1;
-            while (index < end && CalculationSettings.smethod_6(buffer.CharAt(index)))
+            while (index < end && CalculationSettings.IsNameChar(buffer.CharAt(index)))
             {
                 index++;
             }
@@ -2374,14 +2374,14 @@ internal struct FormulaCursor
         else
         {
             bool hasNumber;
-            if (!TryReadRowOrColumnPart(settings.char_3, out row, out rowRelative, out hasNumber, baseRow) ||
-                !TryReadRowOrColumnPart(settings.char_1, out column, out columnRelative, out hasNumber, baseColumn))
+            if (!TryReadRowOrColumnPart(settings.RowLetter, out row, out rowRelative, out hasNumber, baseRow) ||
+                !TryReadRowOrColumnPart(settings.ColumnLetter, out column, out columnRelative, out hasNumber, baseColumn))
             {
                 position = start;
                 return false;
             }
         }
-        if (row >= 0 && row <= 1048575 && column >= 0 && column <= 16383 && !CalculationSettings.smethod_6(Current()) && !IsExclamation())
+        if (row >= 0 && row <= 1048575 && column >= 0 && column <= 16383 && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
         {
             cell.Pinned(columnRelative);
             cell.Marked(rowRelative);
@@ -2423,7 +2423,7 @@ internal struct FormulaCursor
         ushort start = position;
         int parsedColumn = ReadColumnLetters();
         int parsedRow = ReadRowNumber();
-        if (parsedRow >= 0 && parsedRow <= 1048575 && parsedColumn >= 0 && parsedColumn <= 16383 && !CalculationSettings.smethod_6(Current()))
+        if (parsedRow >= 0 && parsedRow <= 1048575 && parsedColumn >= 0 && parsedColumn <= 16383 && !CalculationSettings.IsNameChar(Current()))
         {
             row = parsedRow;
             column = parsedColumn;
@@ -2449,7 +2449,7 @@ internal struct FormulaCursor
             // length. ReadXmlValue writes it there, and ParseReference passes offset 1 for the
             // same reason.
             char c = chars[((int)index) + 1];
-            int column = CalculationSettings.smethod_9(c);
+            int column = CalculationSettings.ColumnLetterIndex(c);
             if (column >= 0)
             {
                 column++;
@@ -2457,7 +2457,7 @@ internal struct FormulaCursor
                 if (++index < end)
                 {
                     c = chars[((int)index) + 1];
-                    int letter = CalculationSettings.smethod_9(c);
+                    int letter = CalculationSettings.ColumnLetterIndex(c);
                     if (letter >= 0)
                     {
                         column = ((column * 26) + letter) + 1;
@@ -2465,7 +2465,7 @@ internal struct FormulaCursor
                         if (++index < end)
                         {
                             c = chars[((int)index) + 1];
-                            letter = CalculationSettings.smethod_9(c);
+                            letter = CalculationSettings.ColumnLetterIndex(c);
                             if (letter >= 0)
                             {
                                 column = ((column * 26) + letter) + 1;
@@ -2507,7 +2507,7 @@ internal struct FormulaCursor
         {
             return false;
         }
-        if (Current() == '[' || CalculationSettings.smethod_2(Current()))
+        if (Current() == '[' || CalculationSettings.IsDigit(Current()))
         {
             relative = Accept('[');
             if (!TryParseDigits(out value))

@@ -99,11 +99,11 @@ internal partial class FormulaNodes
 					break;
 
 				case ArgumentKind.Boolean:
-					result.Append(settings.method_15(method_12()));
+					result.Append(settings.BooleanText(method_12()));
 					break;
 
 				case ArgumentKind.ErrorValue:
-					result.Append(settings.method_51(method_0()));
+					result.Append(settings.ErrorText(method_0()));
 					break;
 			}
 		}
@@ -116,27 +116,27 @@ internal partial class FormulaNodes
 					// Each value starts with a tag: 1 for a number, 2 for text, 4 for a boolean
 					// and 16 for an error. Booleans and errors also add padding through
 					// method_13(7).
-					writer.method_3(1);
-					writer.method_6(ref NumericValue);
+					writer.WriteByte(1);
+					writer.WriteDouble(ref NumericValue);
 					break;
 
 				case ArgumentKind.Name2:
-					writer.method_3(2);
-					writer.method_10(ref struct98_0, false);
+					writer.WriteByte(2);
+					writer.WriteString(ref struct98_0, false);
 					break;
 
 				case ArgumentKind.Boolean:
-					writer.method_3(4);
-					writer.method_3(method_12() ? 1 : 0);
-					writer.method_13(7);
+					writer.WriteByte(4);
+					writer.WriteByte(method_12() ? 1 : 0);
+					writer.WriteZeros(7);
 					break;
 
 				// Every kind not named above is written as an error, including kinds that never
 				// held one.
 				default:
-					writer.method_3(16);
-					writer.method_3((int) Worksheet2.ToErrorCode(method_0()));
-					writer.method_13(7);
+					writer.WriteByte(16);
+					writer.WriteByte((int) Worksheet2.ToErrorCode(method_0()));
+					writer.WriteZeros(7);
 					break;
 			}
 		}

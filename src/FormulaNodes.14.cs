@@ -504,14 +504,14 @@ internal partial class FormulaNodes
 		internal override void WriteFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
 		{
 			FormulaNode.WritePrefix(parent, ref buffer);
-			buffer.Append(state.GetActiveCalculator().GetErrorText(this.error));
+			buffer.Append(state.GetActiveCalculator().ErrorText(this.error));
 			FormulaNode.WriteSuffix(parent, ref buffer);
 		}
 
 		internal override void WriteHeader(ref CalcEngine.EvalState state)
 		{
 			state.Serializer.WriteKind(this.GetNodeType());
-			state.Serializer.WriteInt32((int)Worksheet2.ToErrorCode(this.error));
+			state.Serializer.WriteByte((int)Worksheet2.ToErrorCode(this.error));
 		}
 
 		private readonly SpreadsheetGear.ValueError error;

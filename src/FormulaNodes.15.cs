@@ -82,7 +82,7 @@ internal partial class FormulaNodes
             for (int i = 0; i < num; i++)
             {
                 if (i > 0)
-                    A_2.Append(A_0.GetActiveCalculator().method_3());
+                    A_2.Append(A_0.GetActiveCalculator().ListSeparator());
                 GetChild(i).AppendFormula(ref A_0, null, ref A_2);
             }
             A_2.Append(')');
@@ -105,8 +105,8 @@ internal partial class FormulaNodes
                 for (int i = 0; i < num; i++)
                     GetChild(i).Prepare(ref A_0);
                 if (A_1 != null)
-                    A_1.method_65(ref A_0);
-                A_0.struct52_1.method_11(this.GetNodeType());
+                    A_1.WriteAttribute(ref A_0);
+                A_0.struct52_1.WriteKind(this.GetNodeType());
                 // The FunctionKind of the call decides the encoding. One kind writes the argument
                 // count and then the id, another writes only the id, and all other kinds write
                 // fixed operands.
@@ -114,27 +114,27 @@ internal partial class FormulaNodes
                 {
                     case ArgumentTypes.FunctionKind.FunctionVar:
                     {
-                        A_0.struct52_1.method_3(this.ArgumentCount());
-                        A_0.struct52_1.method_7(this.FunctionId());
+                        A_0.struct52_1.WriteByte(this.ArgumentCount());
+                        A_0.struct52_1.WriteUInt16(this.FunctionId());
                         break;
                     }
                     case ArgumentTypes.FunctionKind.Function:
                     {
-                        A_0.struct52_1.method_7(this.FunctionId());
+                        A_0.struct52_1.WriteUInt16(this.FunctionId());
                         break;
                     }
                     default:
                     {
-                        A_0.struct52_1.method_3(16);
-                        A_0.struct52_1.method_13(2);
+                        A_0.struct52_1.WriteByte(16);
+                        A_0.struct52_1.WriteZeros(2);
                         break;
                     }
                 }
             }
             else
             {
-                A_0.struct52_1.method_11(ArgumentTypes.FunctionKind.ErrorConstant);
-                A_0.struct52_1.method_3((int)Worksheet2.ToErrorCode(ValueError.Value));
+                A_0.struct52_1.WriteKind(ArgumentTypes.FunctionKind.ErrorConstant);
+                A_0.struct52_1.WriteByte((int)Worksheet2.ToErrorCode(ValueError.Value));
             }
         }
 
@@ -614,14 +614,14 @@ internal partial class FormulaNodes
 				if (IsValidNameSpan(A_0.GetWorkbookCalculator(), ref A_5, num4, num5, true) || IsValidNameSpan(A_0.GetWorkbookCalculator(), ref A_5, i, num3 - i, false))
 				    A_5.Quote('\'');
 
-				A_5.Append(A_0.GetWorkbookCalculator().char_4);
+				A_5.Append(A_0.GetWorkbookCalculator().SheetSeparator);
 			}
 			A_0.Book.method_58(str, num, num2, A_3 <= 2, (A_3 & 1) != 0, false, false, A_4 ? ReferenceStyle.A1 : ReferenceStyle.R1C1, ref A_5);
         }
 	}
 	
 	/// <summary>
-	/// AND node. struct49_0.int_6 marks that at least one value has been seen, and bool_0 holds the
+	/// AND node. Iteration.int_6 marks that at least one value has been seen, and bool_0 holds the
 	/// running conjunction.
 	/// </summary>
 	internal sealed class LogicalAndNode : ArrayFunction
@@ -647,12 +647,12 @@ internal partial class FormulaNodes
 		
 		internal override void PutBoolean(ref CalcEngine.EvalState A_0, bool A_1)
 		{
-		    if (A_0.struct49_0.int_6 != 0)
-		        A_0.struct49_0.bool_0 &= A_1;
+		    if (A_0.Iteration.Count != 0)
+		        A_0.Iteration.Flag &= A_1;
 			else
 			{
-				A_0.struct49_0.int_6 = 1;
-				A_0.struct49_0.bool_0 = A_1;
+				A_0.Iteration.Count = 1;
+				A_0.Iteration.Flag = A_1;
 			}
 		}
 
@@ -662,11 +662,11 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void PutNumbers(ref CalcEngine.EvalState A_0, double[] A_1, int A_2, int A_3)
 		{
-			bool bool_ = A_0.struct49_0.bool_0;
+			bool bool_ = A_0.Iteration.Flag;
 			int num = 0;
-			if (A_0.struct49_0.int_6 == 0)
+			if (A_0.Iteration.Count == 0)
 			{
-				A_0.struct49_0.int_6 = 1;
+				A_0.Iteration.Count = 1;
 				bool_ = (A_1[A_2 + num++] != 0.0);
 			}
 			while (bool_ && num < A_3)
@@ -674,16 +674,16 @@ internal partial class FormulaNodes
 				bool_ = (A_1[A_2 + num] != 0.0);
 				num++;
 			}
-			A_0.struct49_0.bool_0 = bool_;
+			A_0.Iteration.Flag = bool_;
 		}
 
 		internal override void PutValues(ref CalcEngine.EvalState A_0, Worksheet2.ResultSlot[] A_1, int A_2, int A_3)
 		{
-			bool bool_ = A_0.struct49_0.bool_0;
+			bool bool_ = A_0.Iteration.Flag;
 			int num = 0;
-			if (A_0.struct49_0.int_6 == 0)
+			if (A_0.Iteration.Count == 0)
 			{
-				A_0.struct49_0.int_6 = 1;
+				A_0.Iteration.Count = 1;
 				bool_ = A_1[A_2 + num++].method_40();
 			}
 			while (bool_ && num < A_3)
@@ -691,20 +691,20 @@ internal partial class FormulaNodes
 				bool_ = A_1[A_2 + num].method_40();
 				num++;
 			}
-			A_0.struct49_0.bool_0 = bool_;
+			A_0.Iteration.Flag = bool_;
 		}
 
 		internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
 		{
-			if (A_0.struct49_0.int_6 != 0)
+			if (A_0.Iteration.Count != 0)
 			{
-			    if (A_0.struct49_0.bool_0 && A_1 == 0.0)
-			        A_0.struct49_0.bool_0 = false;
+			    if (A_0.Iteration.Flag && A_1 == 0.0)
+			        A_0.Iteration.Flag = false;
 			}
 			else
 			{
-				A_0.struct49_0.int_6 = 1;
-				A_0.struct49_0.bool_0 = (A_1 != 0.0);
+				A_0.Iteration.Count = 1;
+				A_0.Iteration.Flag = (A_1 != 0.0);
 			}
 		}
 
@@ -714,10 +714,10 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState A_0)
 		{
-			if (A_0.struct49_0.int_6 != 0)
-				A_0.struct49_0.bool_0 = false;
+			if (A_0.Iteration.Count != 0)
+				A_0.Iteration.Flag = false;
 			else
-			    A_0.struct49_0.int_6 = 1;
+			    A_0.Iteration.Count = 1;
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -754,24 +754,24 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void EvaluateShortCircuit(ref CalcEngine.EvalState A_0)
 		{
-			FormulaNode class742_2 = A_0.struct49_0.class742_0;
-			IterationState.AccumulatorMode enum148_ = A_0.struct49_0.enum148_0;
-			int int_ = A_0.struct49_0.int_6;
-			bool bool_ = A_0.struct49_0.bool_0;
+			FormulaNode class742_2 = A_0.Iteration.Owner;
+			IterationState.AccumulatorMode enum148_ = A_0.Iteration.Mode;
+			int int_ = A_0.Iteration.Count;
+			bool bool_ = A_0.Iteration.Flag;
 			if (this.method_59(ref A_0, true))
 			{
-				A_0.struct49_0.int_6 = 0;
-				A_0.struct49_0.bool_0 = false;
-				A_0.struct49_0.enum148_0 = IterationState.AccumulatorMode.const_2;
-				A_0.struct49_0.class742_0 = this;
+				A_0.Iteration.Count = 0;
+				A_0.Iteration.Flag = false;
+				A_0.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
+				A_0.Iteration.Owner = this;
 				this.EvaluateRepeated(ref A_0, 1);
-				A_0.CurrentNode2().method_13(A_0.struct49_0.bool_0);
-				if (A_0.struct49_0.int_6 == 0)
+				A_0.CurrentNode2().method_13(A_0.Iteration.Flag);
+				if (A_0.Iteration.Count == 0)
 				    A_0.CurrentNode2().method_42(ref A_0, ValueError.Value);
-				A_0.struct49_0.int_6 = int_;
-				A_0.struct49_0.bool_0 = bool_;
-				A_0.struct49_0.enum148_0 = enum148_;
-				A_0.struct49_0.class742_0 = class742_2;
+				A_0.Iteration.Count = int_;
+				A_0.Iteration.Flag = bool_;
+				A_0.Iteration.Mode = enum148_;
+				A_0.Iteration.Owner = class742_2;
 			}
 		}
 
@@ -815,14 +815,14 @@ internal partial class FormulaNodes
 		/// </summary>
 		private bool EvaluateAllSlow(ref CalcEngine.EvalState A_0, bool A_1)
 		{
-			FormulaNode class742_2 = A_0.struct49_0.class742_0;
-			IterationState.AccumulatorMode enum148_ = A_0.struct49_0.enum148_0;
-			int int_ = A_0.struct49_0.int_6;
-			bool bool_ = A_0.struct49_0.bool_0;
-			A_0.struct49_0.int_6 = 0;
-			A_0.struct49_0.bool_0 = false;
-			A_0.struct49_0.enum148_0 = IterationState.AccumulatorMode.const_2;
-			A_0.struct49_0.class742_0 = this;
+			FormulaNode class742_2 = A_0.Iteration.Owner;
+			IterationState.AccumulatorMode enum148_ = A_0.Iteration.Mode;
+			int int_ = A_0.Iteration.Count;
+			bool bool_ = A_0.Iteration.Flag;
+			A_0.Iteration.Count = 0;
+			A_0.Iteration.Flag = false;
+			A_0.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
+			A_0.Iteration.Owner = this;
 			if (!A_1)
 			{
 				for (int i = 0; i < this.ArgumentCount() ; i++)
@@ -830,13 +830,13 @@ internal partial class FormulaNodes
 			}
 			else
 				this.EvaluatePass(ref A_0, true, 1, false);
-			bool result = A_0.struct49_0.bool_0;
-			if (A_0.struct49_0.int_6 == 0)
+			bool result = A_0.Iteration.Flag;
+			if (A_0.Iteration.Count == 0)
 				A_0.set_Error(ValueError.Value);
-			A_0.struct49_0.int_6 = int_;
-			A_0.struct49_0.bool_0 = bool_;
-			A_0.struct49_0.enum148_0 = enum148_;
-			A_0.struct49_0.class742_0 = class742_2;
+			A_0.Iteration.Count = int_;
+			A_0.Iteration.Flag = bool_;
+			A_0.Iteration.Mode = enum148_;
+			A_0.Iteration.Owner = class742_2;
 			return result;
 		}
 	}

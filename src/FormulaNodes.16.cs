@@ -435,22 +435,22 @@ internal partial class FormulaNodes
 			if (state.Iteration.Pass == 0)
 			{
 				// values[pos] is added before the loop, so callers must pass count >= 1.
-				double sum = state.Iteration.Sum + values[pos];
+				double sum = state.Iteration.Total + values[pos];
 
 				state.Iteration.Count += count;
 
 				for (int i=1; i<count; i++)
 					sum += values[pos + i];
 
-				state.Iteration.Sum = sum;
+				state.Iteration.Total = sum;
 				return;
 			}
 
 			// During pass 1, Sum already holds the mean set by FinishPass, not the total.
-			double deviation = state.Iteration.SecondarySum + Math.Abs(values[pos] - state.Iteration.Sum);
+			double deviation = state.Iteration.SecondarySum + Math.Abs(values[pos] - state.Iteration.Total);
 
 			for (int i=1; i<count; i++)
-				deviation += Math.Abs(values[pos + i] - state.Iteration.Sum);
+				deviation += Math.Abs(values[pos + i] - state.Iteration.Total);
 
 			state.Iteration.SecondarySum = deviation;
 		}
@@ -459,21 +459,21 @@ internal partial class FormulaNodes
 		{
 			if (state.Iteration.Pass == 0)
 			{
-				double sum = state.Iteration.Sum + values[pos].ToDouble();
+				double sum = state.Iteration.Total + values[pos].ToDouble();
 
 				state.Iteration.Count += count;
 
 				for (int i=1; i<count; i++)
 					sum += values[pos + i].ToDouble();
 
-				state.Iteration.Sum = sum;
+				state.Iteration.Total = sum;
 				return;
 			}
 
-			double deviation = state.Iteration.SecondarySum + Math.Abs(values[pos].ToDouble() - state.Iteration.Sum);
+			double deviation = state.Iteration.SecondarySum + Math.Abs(values[pos].ToDouble() - state.Iteration.Total);
 
 			for (int i=1; i<count; i++)
-				deviation += Math.Abs(values[pos + i].ToDouble() - state.Iteration.Sum);
+				deviation += Math.Abs(values[pos + i].ToDouble() - state.Iteration.Total);
 
 			state.Iteration.SecondarySum = deviation;
 		}
@@ -482,11 +482,11 @@ internal partial class FormulaNodes
 		{
 			if (state.Iteration.Pass == 0)
 			{
-				state.Iteration.Sum += value;
+				state.Iteration.Total += value;
 				state.Iteration.Count++;
 				return;
 			}
-			state.Iteration.SecondarySum += Math.Abs(value - state.Iteration.Sum);
+			state.Iteration.SecondarySum += Math.Abs(value - state.Iteration.Total);
 		}
 
 		/// <summary>
@@ -500,7 +500,7 @@ internal partial class FormulaNodes
 				state.Iteration.Count++;
 				return;
 			}
-			state.Iteration.SecondarySum += Math.Abs(state.Iteration.Sum);
+			state.Iteration.SecondarySum += Math.Abs(state.Iteration.Total);
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -534,29 +534,29 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void UpdateCell(ref CalcEngine.EvalState state)
 		{
-			FormulaNode saveNode = state.Iteration.Node;
+			FormulaNode saveNode = state.Iteration.Owner;
 			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveSum = state.Iteration.Sum;
+			double saveSum = state.Iteration.Total;
 			double saveSecondarySum = state.Iteration.SecondarySum;
 			int saveCount = state.Iteration.Count;
 
 			if (PrepareArguments(ref state, true))
 			{
 				state.Iteration.SecondarySum = 0d;
-				state.Iteration.Sum = 0d;
+				state.Iteration.Total = 0d;
 				state.Iteration.Count = 0;
 				state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-				state.Iteration.Node = this;
+				state.Iteration.Owner = this;
 
 				EvaluateRepeated(ref state, 2);
 
 				state.CurrentNode2().SetResult(ref state, state.Iteration.SecondarySum / state.Iteration.Count);
 
-				state.Iteration.Sum = saveSum;
+				state.Iteration.Total = saveSum;
 				state.Iteration.SecondarySum = saveSecondarySum;
 				state.Iteration.Count = saveCount;
 				state.Iteration.Mode = saveMode;
-				state.Iteration.Node = saveNode;
+				state.Iteration.Owner = saveNode;
 			}
 		}
 
@@ -567,7 +567,7 @@ internal partial class FormulaNodes
 		protected override void FinishPass(ref CalcEngine.EvalState state)
 		{
 			if (state.Iteration.Pass == 1)
-				state.Iteration.Sum /= state.Iteration.Count;
+				state.Iteration.Total /= state.Iteration.Count;
 		}
 
 		/// <summary>
@@ -576,27 +576,27 @@ internal partial class FormulaNodes
 		private void EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
 		{
 			// Two passes through the arguments: the first for the mean, the second for the absolute deviations.
-			FormulaNode saveNode = state.Iteration.Node;
+			FormulaNode saveNode = state.Iteration.Owner;
 			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveSum = state.Iteration.Sum;
+			double saveSum = state.Iteration.Total;
 			double saveSecondarySum = state.Iteration.SecondarySum;
 			int saveCount = state.Iteration.Count;
 
 			state.Iteration.SecondarySum = 0d;
-			state.Iteration.Sum = 0d;
+			state.Iteration.Total = 0d;
 			state.Iteration.Count = 0;
 			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Node = this;
+			state.Iteration.Owner = this;
 
 			EvaluatePass(ref state, asArray, 2, false);
 
 			state.DateSerial = state.Iteration.SecondarySum / state.Iteration.Count;
 
-			state.Iteration.Sum = saveSum;
+			state.Iteration.Total = saveSum;
 			state.Iteration.SecondarySum = saveSecondarySum;
 			state.Iteration.Count = saveCount;
 			state.Iteration.Mode = saveMode;
-			state.Iteration.Node = saveNode;
+			state.Iteration.Owner = saveNode;
 
 			state.ValidateDateSerial();
 		}
@@ -615,31 +615,31 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int pos, int count)
 		{
-			double sum = state.Iteration.Sum + values[pos];
+			double sum = state.Iteration.Total + values[pos];
 
 			state.Iteration.Count += count;
 
 			for (int i=1; i<count; i++)
 				sum += values[pos + i];
 
-			state.Iteration.Sum = sum;
+			state.Iteration.Total = sum;
 		}
 
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int pos, int count)
 		{
-			double sum = state.Iteration.Sum + values[pos].ToDouble();
+			double sum = state.Iteration.Total + values[pos].ToDouble();
 
 			state.Iteration.Count += count;
 
 			for (int i=1; i<count; i++)
 				sum += values[pos + i].ToDouble();
 
-			state.Iteration.Sum = sum;
+			state.Iteration.Total = sum;
 		}
 
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
 		{
-			state.Iteration.Sum += value;
+			state.Iteration.Total += value;
 			state.Iteration.Count++;
 		}
 
@@ -678,46 +678,46 @@ internal partial class FormulaNodes
 
 		internal override void UpdateCell(ref CalcEngine.EvalState state)
 		{
-			FormulaNode saveNode = state.Iteration.Node;
+			FormulaNode saveNode = state.Iteration.Owner;
 			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveSum = state.Iteration.Sum;
+			double saveSum = state.Iteration.Total;
 			int saveCount = state.Iteration.Count;
 
 			if (PrepareArguments(ref state, true))
 			{
-				state.Iteration.Sum = 0d;
+				state.Iteration.Total = 0d;
 				state.Iteration.Count = 0;
 				// An argumentCount of 361 selects AllValues accumulation. Any other value counts
 				// numbers only.
 				state.Iteration.Mode = argumentCount == 361 ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
-				state.Iteration.Node = this;
+				state.Iteration.Owner = this;
 
 				EvaluateRepeated(ref state, 1);
 
 				// With nothing counted, the cell gets #DIV/0! instead of a 0/0 result.
 				if (state.Iteration.Count != 0)
-					state.CurrentNode2().SetResult(ref state, state.Iteration.Sum / state.Iteration.Count);
+					state.CurrentNode2().SetResult(ref state, state.Iteration.Total / state.Iteration.Count);
 				else
 					state.CurrentNode2().SetError(ref state, SpreadsheetGear.ValueError.Div0);
 
-				state.Iteration.Sum = saveSum;
+				state.Iteration.Total = saveSum;
 				state.Iteration.Count = saveCount;
 				state.Iteration.Mode = saveMode;
-				state.Iteration.Node = saveNode;
+				state.Iteration.Owner = saveNode;
 			}
 		}
 
 		private void EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
 		{
-			FormulaNode saveNode = state.Iteration.Node;
+			FormulaNode saveNode = state.Iteration.Owner;
 			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveSum = state.Iteration.Sum;
+			double saveSum = state.Iteration.Total;
 			int saveCount = state.Iteration.Count;
 
-			state.Iteration.Sum = 0d;
+			state.Iteration.Total = 0d;
 			state.Iteration.Count = 0;
 			state.Iteration.Mode = argumentCount == 361 ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Node = this;
+			state.Iteration.Owner = this;
 
 			// The array form replays its arguments through EvaluatePass. Otherwise each argument
 			// writes its values straight into the accumulator through WriteBack.
@@ -733,7 +733,7 @@ internal partial class FormulaNodes
 
 			if (state.Iteration.Count != 0)
 			{
-				state.DateSerial = state.Iteration.Sum / state.Iteration.Count;
+				state.DateSerial = state.Iteration.Total / state.Iteration.Count;
 			}
 			else
 			{
@@ -742,10 +742,10 @@ internal partial class FormulaNodes
 				state.DateSerial = 0d;
 			}
 
-			state.Iteration.Sum = saveSum;
+			state.Iteration.Total = saveSum;
 			state.Iteration.Count = saveCount;
 			state.Iteration.Mode = saveMode;
-			state.Iteration.Node = saveNode;
+			state.Iteration.Owner = saveNode;
 		}
 	}
 

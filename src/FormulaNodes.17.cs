@@ -808,7 +808,7 @@ internal partial class FormulaNodes
                 return;
             }
             state.set_Error(ValueError.Value);
-            if (state.Iteration.IsActive())
+            if (state.Iteration.CountsAllValues())
             {
                 state.WriteEmpty();
             }
@@ -865,50 +865,50 @@ internal partial class FormulaNodes
             int scratchStart = state.Scratch.Length();
             state.Scratch.SetLength(scratchStart + count);
             base.arguments[0].WriteBytecode(ref state);
-            state.Writer.WriteToken(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
+            state.Writer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
             state.Writer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.AttributeChoose);
-            state.Writer.WriteInt16(count - 1);
+            state.Writer.WriteUInt16(count - 1);
             // The jump table holds count 16-bit entries: one per choice, each an offset from
             // tableStart to that choice's code, plus a final entry pointing past the last choice.
             // Space is reserved now and filled as each choice is written.
-            int tableStart = state.Writer.Position();
-            state.Writer.Skip(count * 2);
+            int tableStart = state.Writer.GetPosition();
+            state.Writer.WriteZeros(count * 2);
             for (int i = 1; i < count; i++)
             {
                 // Entry i-1 records where choice i starts, relative to the table start. For
                 // example, with three choices the table is 8 bytes, so the first choice starts at
                 // offset 8.
-                state.Writer.WriteAt(state.Writer.Position() - tableStart, tableStart + (i - 1) * 2);
+                state.Writer.WriteUInt16At(state.Writer.GetPosition() - tableStart, tableStart + (i - 1) * 2);
                 base.arguments[i].WriteBytecode(ref state);
                 // Pending output from the sink is emitted only after the last choice, before its
                 // skip, so every branch reaches it through the shared end point.
                 if (i + 1 == count && sink != null)
                 {
-                    sink.EmitPending(ref state);
+                    sink.WriteAttribute(ref state);
                 }
-                state.Writer.WriteToken(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
+                state.Writer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
                 state.Writer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.Skip);
                 // Scratch keeps the byte position of each skip operand so it can be patched once
                 // the end of the whole function is known. The position is stored as a char, so it
                 // must fit in 16 bits.
-                state.Scratch.SetCharAt(scratchStart + i - 1, (char)state.Writer.Position());
-                state.Writer.Skip(2);
+                state.Scratch.SetCharAt(scratchStart + i - 1, (char)state.Writer.GetPosition());
+                state.Writer.WriteZeros(2);
             }
             // The last table entry points past the final skip, to where the function token begins.
-            state.Writer.WriteAt(state.Writer.Position() - tableStart, tableStart + (count - 1) * 2);
+            state.Writer.WriteUInt16At(state.Writer.GetPosition() - tableStart, tableStart + (count - 1) * 2);
             // Function token follows the argument count byte and the 16-bit function id; skip
             // offsets below are measured from the position after it.
-            state.Writer.WriteToken(this.GetNodeType());
+            state.Writer.WriteKind(this.GetNodeType());
             state.Writer.WriteByte(count);
-            state.Writer.WriteInt16(this.FunctionId());
-            int end = state.Writer.Position();
+            state.Writer.WriteUInt16(this.FunctionId());
+            int end = state.Writer.GetPosition();
             // Each skip operand jumps from just after itself to the end of the function token. The
             // 3 is subtracted so the jump lands after the skip's own operand bytes, as the reader
             // measures it.
             for (int j = 1; j < count; j++)
             {
                 int skipPosition = (int)state.Scratch.CharAt(scratchStart + j - 1);
-                state.Writer.WriteAt(end - skipPosition - 3, skipPosition);
+                state.Writer.WriteUInt16At(end - skipPosition - 3, skipPosition);
             }
             // Scratch is restored to its earlier length so that nested compiles sharing the buffer
             // see their own regions unchanged.

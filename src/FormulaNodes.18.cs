@@ -832,7 +832,7 @@ internal partial class FormulaNodes
 			// are saved here and restored after counting, so a nested count does not corrupt the
 			// outer one.
 			FormulaNode savedOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode savedMode = state.Iteration.Accumulator;
+			IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
 			int savedCount = state.Iteration.Count;
 			// If arguments fail or an error is pending, the saved iteration state is never
 			// changed, so nothing needs restoring.
@@ -841,7 +841,7 @@ internal partial class FormulaNodes
 				state.Iteration.Count = 0;
 				// This compares argumentCount against 169, not the function id. The resulting mode
 				// decides how the shared accumulator treats values.
-				state.Iteration.Accumulator = (IterationState.AccumulatorMode)(argumentCount == 169 ? 1 : 0);
+				state.Iteration.Mode = (IterationState.AccumulatorMode)(argumentCount == 169 ? 1 : 0);
 				state.Iteration.Owner = this;
 				EvaluateRepeated(ref state, 1);
 				state.CurrentNode2().SetNumber(state.Iteration.Count);
@@ -849,7 +849,7 @@ internal partial class FormulaNodes
 				// always the result.
 				state.ClearError();
 				state.Iteration.Count = savedCount;
-				state.Iteration.Accumulator = savedMode;
+				state.Iteration.Mode = savedMode;
 				state.Iteration.Owner = savedOwner;
 			}
 		}
@@ -857,14 +857,14 @@ internal partial class FormulaNodes
 		private int CountValues(ref CalcEngine.EvalState state, bool emit)
 		{
 			FormulaNode savedOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode savedMode = state.Iteration.Accumulator;
+			IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
 			int savedCount = state.Iteration.Count;
 			int count = 0;
 			// When an error is already pending, nothing is evaluated and the count is 0.
 			if (state.IsErrorFree())
 			{
 				state.Iteration.Count = 0;
-				state.Iteration.Accumulator = (IterationState.AccumulatorMode)(argumentCount == 169 ? 1 : 0);
+				state.Iteration.Mode = (IterationState.AccumulatorMode)(argumentCount == 169 ? 1 : 0);
 				state.Iteration.Owner = this;
 				if (!emit)
 				{
@@ -882,7 +882,7 @@ internal partial class FormulaNodes
 				}
 				count = state.Iteration.Count;
 				state.Iteration.Count = savedCount;
-				state.Iteration.Accumulator = savedMode;
+				state.Iteration.Mode = savedMode;
 				state.Iteration.Owner = savedOwner;
 			}
 			return count;

@@ -333,7 +333,7 @@ internal partial class FormulaNodes
 				case ArgumentTypes.FunctionKind.Expression:
 					return GetChild(0);
 			}
-			if (this is ParenNode)
+			if (this is ParenthesisNode)
 				return GetChild(0);
 			return this;
 		}

@@ -742,21 +742,21 @@ internal partial class FormulaNodes
 			char c = text.CharAt(start);
 			if (!CalculationSettings.IsNameStartChar(c))
 			{
-				if (!allowLeadingDigit || !CalculationSettings.IsDigitChar(c))
+				if (!allowLeadingDigit || !CalculationSettings.IsDigit(c))
 				{
 					// A leading digit is accepted only when allowLeadingDigit is set. Any other
 					// character that cannot start a name makes the span unusable as a name.
 					return true;
 				}
 			}
-			char upper = settings.ToUpperChar(c);
+			char upper = settings.ToUpper(c);
 			if (upper == 'C' || upper == 'R')
 			{
 				if (length == 1)
 				{
 					return true;
 				}
-				if (CalculationSettings.IsDigitChar(text.CharAt(start + 1)))
+				if (CalculationSettings.IsDigit(text.CharAt(start + 1)))
 				{
 					FormulaCursor digitCursor = new FormulaCursor(settings, text, start + 1, start + length);
 					int number;

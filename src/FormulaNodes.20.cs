@@ -126,7 +126,7 @@ internal partial class FormulaNodes
                 state.WriteEmpty();
                 return;
             }
-            else if (state.Iteration.IsActive())
+            else if (state.Iteration.CountsAllValues())
             {
                 state.WriteEmpty();
             }
@@ -283,14 +283,14 @@ internal partial class FormulaNodes
             this.firstArgument.WriteBytecode(ref state);
             state.Serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
             state.Serializer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.JumpIfFalse);
-            state.Serializer.WriteSize(2);
+            state.Serializer.WriteZeros(2);
             int jumpPosition = state.Serializer.GetPosition();
             this.secondArgument.WriteBytecode(ref state);
             if (this.thirdArgument != null)
             {
                 state.Serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
                 state.Serializer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.Skip);
-                state.Serializer.WriteSize(2);
+                state.Serializer.WriteZeros(2);
             }
             int elsePosition = state.Serializer.GetPosition();
             if (this.thirdArgument != null)
@@ -299,22 +299,22 @@ internal partial class FormulaNodes
             }
             if (sink != null)
             {
-                sink.Flush(ref state);
+                sink.WriteAttribute(ref state);
             }
             state.Serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
             state.Serializer.WriteFlags(FormulaNodes.ArgumentTypes.InstructionFlags.Skip);
-            state.Serializer.WriteSize(2);
+            state.Serializer.WriteZeros(2);
             int skipPosition = state.Serializer.GetPosition();
             state.Serializer.WriteKind(this.GetNodeType());
             state.Serializer.WriteArgumentCount(this.ArgumentCount());
             state.Serializer.WriteFunctionId(this.FunctionId());
             int endPosition = state.Serializer.GetPosition();
-            state.Serializer.PatchOffset(((this.thirdArgument != null) ? elsePosition : skipPosition) - jumpPosition, jumpPosition - 2);
+            state.Serializer.WriteUInt16At(((this.thirdArgument != null) ? elsePosition : skipPosition) - jumpPosition, jumpPosition - 2);
             if (this.thirdArgument != null)
             {
-                state.Serializer.PatchOffset(endPosition - elsePosition - 1, elsePosition - 2);
+                state.Serializer.WriteUInt16At(endPosition - elsePosition - 1, elsePosition - 2);
             }
-            state.Serializer.PatchOffset(endPosition - skipPosition - 1, skipPosition - 2);
+            state.Serializer.WriteUInt16At(endPosition - skipPosition - 1, skipPosition - 2);
         }
     }
 
@@ -1001,7 +1001,7 @@ internal partial class FormulaNodes
 
         internal override void Begin(ref CalcEngine.EvalState state)
         {
-            state.Iteration.Reset();
+            state.Iteration.AddZero();
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target)

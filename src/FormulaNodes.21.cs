@@ -21,7 +21,7 @@ internal partial class FormulaNodes
             A_0.Iteration.Begin();
             FormulaNode savedOwner = A_0.Iteration.Owner;
             IterationState.AccumulatorMode savedMode = A_0.Iteration.Mode;
-            A_0.Iteration.Mode = IterationState.AccumulatorMode.Collect;
+            A_0.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
             A_0.Iteration.Owner = this;
             int iterations = 0;
             // From here on the solver works with one plus the rate, not the rate itself. A guess
@@ -29,7 +29,7 @@ internal partial class FormulaNodes
             double rate = A_2 + 1.0;
             // Values already in the collector belong to outer callers. Only the entries from index
             // start onward are this call's cash flows.
-            int start = A_0.Iteration.Count();
+            int start = A_0.Iteration.ValueCount();
             int rows = 1;
             int columns = 1;
             A_1.GetMaxDimensions(ref rows, ref columns);
@@ -47,7 +47,7 @@ internal partial class FormulaNodes
                         A_1.VisitAt(ref A_0, i, j, writer);
                         if (writer.IsNumber())
                         {
-                            A_0.Iteration.Add(writer.NumericValue);
+                            A_0.Iteration.AddNumber(writer.NumericValue);
                         }
                     }
                 }
@@ -62,9 +62,9 @@ internal partial class FormulaNodes
             bool hasSignChange = false;
             // A return needs at least one positive and one negative cash flow. Zeros count as
             // neither, so the scan stops at the first opposite sign it meets.
-            for (int k = start; k != A_0.Iteration.Count(); k++)
+            for (int k = start; k != A_0.Iteration.ValueCount(); k++)
             {
-                double value = A_0.Iteration.Values()[k];
+                double value = A_0.Iteration.GetValues()[k];
                 if (value > 0.0)
                 {
                     if (hasNegative)
@@ -113,9 +113,9 @@ internal partial class FormulaNodes
                     double sum = 0.0;
                     double derivative = 0.0;
                     int period = 0;
-                    for (int l = start; l < A_0.Iteration.Count(); l++)
+                    for (int l = start; l < A_0.Iteration.ValueCount(); l++)
                     {
-                        double value = A_0.Iteration.Values()[l];
+                        double value = A_0.Iteration.GetValues()[l];
                         sum += value / divisor;
                         derivative -= (double)period * value / (divisor *= factor);
                         period++;
@@ -213,9 +213,9 @@ internal partial class FormulaNodes
             double factor = A_1;
             double divisor = A_1;
             double sum = 0.0;
-            for (int i = A_2; i < A_0.Iteration.Count(); i++)
+            for (int i = A_2; i < A_0.Iteration.ValueCount(); i++)
             {
-                double value = A_0.Iteration.Values()[i];
+                double value = A_0.Iteration.GetValues()[i];
                 sum += value / divisor;
                 divisor *= factor;
             }
@@ -251,9 +251,9 @@ internal partial class FormulaNodes
                 this.Upper.Point = (this.Lower.Point = A_1);
                 this.Upper.Value = (this.Lower.Value = sum);
                 double total = 0.0;
-                for (int i = A_2; i < A_0.Iteration.Count(); i++)
+                for (int i = A_2; i < A_0.Iteration.ValueCount(); i++)
                 {
-                    total += A_0.Iteration.Values()[i];
+                    total += A_0.Iteration.GetValues()[i];
                 }
                 if (!global::MathHelper.IsFinite(ref total))
                 {
@@ -279,9 +279,9 @@ internal partial class FormulaNodes
                 // If the first nonzero cash flow has the opposite sign to the total and the guess
                 // is at or above a zero rate, the floor is raised to 1.0. The downward probe then
                 // never goes below a zero rate.
-                for (int j = A_2; j < A_0.Iteration.Count(); j++)
+                for (int j = A_2; j < A_0.Iteration.ValueCount(); j++)
                 {
-                    double sign = (double)Math.Sign(A_0.Iteration.Values()[j]);
+                    double sign = (double)Math.Sign(A_0.Iteration.GetValues()[j]);
                     if (sign != 0.0)
                     {
                         if (sign != totalSign && this.CurrentStep >= 0.0)

@@ -799,22 +799,22 @@ internal partial class FormulaNodes
 
         internal override void PutValues(ref CalcEngine.EvalState A_0, Worksheet2.ResultSlot[] A_1, int A_2, int A_3)
         {
-            A_0.struct49_0.method_7(A_1, A_2, A_3);
+            A_0.Iteration.AddValues(A_1, A_2, A_3);
         }
 
         internal override void PutNumbers(ref CalcEngine.EvalState A_0, double[] A_1, int A_2, int A_3)
         {
-            A_0.struct49_0.method_6(A_1, A_2, A_3);
+            A_0.Iteration.AddNumbers(A_1, A_2, A_3);
         }
 
         internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
         {
-            A_0.struct49_0.method_8(A_1);
+            A_0.Iteration.AddNumber(A_1);
         }
 
         internal override void Begin(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct49_0.method_9();
+            A_0.Iteration.AddZero();
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -863,19 +863,19 @@ internal partial class FormulaNodes
                 A_3.method_1(A_0.get_Error());
                 return;
             }
-            FormulaNode savedNode = A_0.struct49_0.class742_0;
-            IterationState.AccumulatorMode savedMode = A_0.struct49_0.enum148_0;
-            int num = A_0.struct49_0.method_28();
-            A_0.struct49_0.enum148_0 = IterationState.AccumulatorMode.const_0;
-            A_0.struct49_0.class742_0 = this;
+            FormulaNode savedNode = A_0.Iteration.Owner;
+            IterationState.AccumulatorMode savedMode = A_0.Iteration.Mode;
+            int num = A_0.Iteration.ValueCount();
+            A_0.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
+            A_0.Iteration.Owner = this;
             A_1.EvaluateToState(ref A_0);
             // num2 is the number of values this call added. An empty block, or an error raised
             // during collection, gives #NUM!.
-            int num2 = A_0.struct49_0.method_28() - num;
+            int num2 = A_0.Iteration.ValueCount() - num;
             double num3 = A_2.EvaluateDouble(ref A_0);
             if (num2 != 0 && A_0.IsErrorFree())
             {
-                double[] array = A_0.struct49_0.method_27();
+                double[] array = A_0.Iteration.GetValues();
                 switch (this.argumentCount)
                 {
                     case 331:
@@ -968,10 +968,10 @@ internal partial class FormulaNodes
             {
                 A_0.set_Error(ValueError.Num);
             }
-            A_0.struct49_0.method_29(num);
-            A_0.struct49_0.enum148_0 = savedMode;
-            A_0.struct49_0.class742_0 = savedNode;
-            A_0.struct49_0.method_13();
+            A_0.Iteration.Truncate(num);
+            A_0.Iteration.Mode = savedMode;
+            A_0.Iteration.Owner = savedNode;
+            A_0.Iteration.End();
         }
     }
 

@@ -89,13 +89,13 @@ internal partial class FormulaNodes
 				state.Iteration.Count += count;
 				return;
 			}
-			double squares = state.Iteration.SumOfSquares;
+			double squares = state.Iteration.SecondarySum;
 			for(int i = 0; i < count; i++)
 			{
 				double difference = values[start + i] - total;
 				squares += difference * difference;
 			}
-			state.Iteration.SumOfSquares = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
 		{
@@ -108,13 +108,13 @@ internal partial class FormulaNodes
 				state.Iteration.Count += count;
 				return;
 			}
-			double squares = state.Iteration.SumOfSquares;
+			double squares = state.Iteration.SecondarySum;
 			for(int i = 0; i < count; i++)
 			{
 				double difference = values[start + i].GetNumber() - total;
 				squares += difference * difference;
 			}
-			state.Iteration.SumOfSquares = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
 		{
@@ -125,7 +125,7 @@ internal partial class FormulaNodes
 				return;
 			}
 			double difference = value - state.Iteration.Total;
-			state.Iteration.SumOfSquares += difference * difference;
+			state.Iteration.SecondarySum += difference * difference;
 		}
 		/// <summary>
 		/// Begin counts one value in pass 0. In pass 1 it adds the mean squared, which is the
@@ -139,7 +139,7 @@ internal partial class FormulaNodes
 				state.Iteration.Count++;
 				return;
 			}
-			state.Iteration.SumOfSquares += state.Iteration.Total * state.Iteration.Total;
+			state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -167,26 +167,26 @@ internal partial class FormulaNodes
 			// here and restored after the nested evaluation, so an outer computation continues
 			// with its own totals.
 			FormulaNode owner = state.Iteration.Owner;
-			IterationState.AccumulatorMode accumulator = state.Iteration.Accumulator;
+			IterationState.AccumulatorMode accumulator = state.Iteration.Mode;
 			double total = state.Iteration.Total;
-			double squares = state.Iteration.SumOfSquares;
+			double squares = state.Iteration.SecondarySum;
 			int count = state.Iteration.Count;
 			// When isolated evaluation is not possible, the state is left untouched and nothing is
 			// written.
 			if(CanEvaluateIsolated(ref state, true))
 			{
-				state.Iteration.SumOfSquares = 0d;
+				state.Iteration.SecondarySum = 0d;
 				state.Iteration.Total = 0d;
 				state.Iteration.Count = 0;
-				state.Iteration.Accumulator = isSample ? IterationState.AccumulatorMode.Sample : IterationState.AccumulatorMode.Population;
+				state.Iteration.Mode = isSample ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
 				state.Iteration.Owner = this;
 				EvaluateRepeated(ref state, 2);
 				ComputeStatistic(ref state);
 				state.CurrentNode2().SetNumber(state.DateSerial);
 				state.Iteration.Total = total;
-				state.Iteration.SumOfSquares = squares;
+				state.Iteration.SecondarySum = squares;
 				state.Iteration.Count = count;
-				state.Iteration.Accumulator = accumulator;
+				state.Iteration.Mode = accumulator;
 				state.Iteration.Owner = owner;
 			}
 		}
@@ -197,21 +197,21 @@ internal partial class FormulaNodes
 		private void EvaluateSnapshot(ref CalcEngine.EvalState state, bool asArray)
 		{
 			FormulaNode owner = state.Iteration.Owner;
-			IterationState.AccumulatorMode accumulator = state.Iteration.Accumulator;
+			IterationState.AccumulatorMode accumulator = state.Iteration.Mode;
 			double total = state.Iteration.Total;
-			double squares = state.Iteration.SumOfSquares;
+			double squares = state.Iteration.SecondarySum;
 			int count = state.Iteration.Count;
-			state.Iteration.SumOfSquares = 0d;
+			state.Iteration.SecondarySum = 0d;
 			state.Iteration.Total = 0d;
 			state.Iteration.Count = 0;
-			state.Iteration.Accumulator = isSample ? IterationState.AccumulatorMode.Sample : IterationState.AccumulatorMode.Population;
+			state.Iteration.Mode = isSample ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
 			state.Iteration.Owner = this;
 			EvaluatePass(ref state, asArray, 2, false);
 			ComputeStatistic(ref state);
 			state.Iteration.Total = total;
-			state.Iteration.SumOfSquares = squares;
+			state.Iteration.SecondarySum = squares;
 			state.Iteration.Count = count;
-			state.Iteration.Accumulator = accumulator;
+			state.Iteration.Mode = accumulator;
 			state.Iteration.Owner = owner;
 		}
 		/// <summary>
@@ -233,7 +233,7 @@ internal partial class FormulaNodes
 			case 364:
 				if(state.Iteration.Count != 0)
 				{
-					state.DateSerial = Math.Sqrt(state.Iteration.SumOfSquares / state.Iteration.Count);
+					state.DateSerial = Math.Sqrt(state.Iteration.SecondarySum / state.Iteration.Count);
 					state.ValidateDateSerial();
 					return;
 				}
@@ -245,7 +245,7 @@ internal partial class FormulaNodes
 			case 366:
 				if(state.Iteration.Count >= 2)
 				{
-					state.DateSerial = Math.Sqrt(state.Iteration.SumOfSquares / (state.Iteration.Count - 1));
+					state.DateSerial = Math.Sqrt(state.Iteration.SecondarySum / (state.Iteration.Count - 1));
 					state.ValidateDateSerial();
 					return;
 				}
@@ -257,7 +257,7 @@ internal partial class FormulaNodes
 			case 367:
 				if(state.Iteration.Count >= 2)
 				{
-					state.DateSerial = state.Iteration.SumOfSquares / (state.Iteration.Count - 1);
+					state.DateSerial = state.Iteration.SecondarySum / (state.Iteration.Count - 1);
 					state.ValidateDateSerial();
 					return;
 				}
@@ -268,7 +268,7 @@ internal partial class FormulaNodes
 			case 318:
 				if(state.Iteration.Count != 0)
 				{
-					state.DateSerial = state.Iteration.SumOfSquares;
+					state.DateSerial = state.Iteration.SecondarySum;
 					state.ValidateDateSerial();
 					return;
 				}
@@ -280,7 +280,7 @@ internal partial class FormulaNodes
 			case 365:
 				if(state.Iteration.Count != 0)
 				{
-					state.DateSerial = state.Iteration.SumOfSquares / state.Iteration.Count;
+					state.DateSerial = state.Iteration.SecondarySum / state.Iteration.Count;
 					state.ValidateDateSerial();
 					return;
 				}
@@ -496,7 +496,7 @@ internal partial class FormulaNodes
 						return;
 					}
 					double difference = value - state.Iteration.Total;
-					state.Iteration.SumOfSquares += difference * difference;
+					state.Iteration.SecondarySum += difference * difference;
 					return;
 				}
 			}
@@ -552,7 +552,7 @@ internal partial class FormulaNodes
 					return;
 				}
 				// In pass 1, a zero adds the squared distance of 0 from the mean.
-				state.Iteration.SumOfSquares += state.Iteration.Total * state.Iteration.Total;
+				state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 				return;
 			}
 		}
@@ -606,7 +606,7 @@ internal partial class FormulaNodes
 			// The accumulators are saved so this aggregate can run inside another one. They are
 			// restored at the end on the success path.
 			double total = state.Iteration.Total;
-			double squares = state.Iteration.SumOfSquares;
+			double squares = state.Iteration.SecondarySum;
 			int count = state.Iteration.Count;
 			int pass = state.Iteration.Pass;
 			// Codes 101 to 111 select the same kinds as 1 to 11 but skip hidden rows. For example,
@@ -645,7 +645,7 @@ internal partial class FormulaNodes
 				sink.SetError(state.Error);
 				return;
 			}
-			state.Iteration.SumOfSquares = 0d;
+			state.Iteration.SecondarySum = 0d;
 			state.Iteration.Total = 0d;
 			state.Iteration.Count = 0;
 			state.Iteration.Pass = 0;
@@ -678,26 +678,26 @@ internal partial class FormulaNodes
 			{
 			case AggregateKind.VarianceP:
 				if(state.Iteration.Count != 0)
-					sink.StoreNumber(ref state, state.Iteration.SumOfSquares / state.Iteration.Count);
+					sink.StoreNumber(ref state, state.Iteration.SecondarySum / state.Iteration.Count);
 				else
 					sink.StoreErrorValue(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.StandardDeviation:
 				// The sample kinds need at least two values because they divide by Count - 1.
 				if(state.Iteration.Count >= 2)
-					sink.StoreNumber(ref state, Math.Sqrt(state.Iteration.SumOfSquares / (state.Iteration.Count - 1)));
+					sink.StoreNumber(ref state, Math.Sqrt(state.Iteration.SecondarySum / (state.Iteration.Count - 1)));
 				else
 					sink.StoreErrorValue(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.StandardDeviationP:
 				if(state.Iteration.Count != 0)
-					sink.StoreNumber(ref state, Math.Sqrt(state.Iteration.SumOfSquares / state.Iteration.Count));
+					sink.StoreNumber(ref state, Math.Sqrt(state.Iteration.SecondarySum / state.Iteration.Count));
 				else
 					sink.StoreErrorValue(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.Variance:
 				if(state.Iteration.Count >= 2)
-					sink.StoreNumber(ref state, state.Iteration.SumOfSquares / (state.Iteration.Count - 1));
+					sink.StoreNumber(ref state, state.Iteration.SecondarySum / (state.Iteration.Count - 1));
 				else
 					sink.StoreErrorValue(ref state, ValueError.Div0);
 				break;
@@ -721,7 +721,7 @@ internal partial class FormulaNodes
 				break;
 			}
 			state.Iteration.Total = total;
-			state.Iteration.SumOfSquares = squares;
+			state.Iteration.SecondarySum = squares;
 			state.Iteration.Count = count;
 			state.Iteration.Pass = pass;
 		}

@@ -333,57 +333,57 @@ internal partial class FormulaNodes
         /// </summary>
         internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count)
         {
-            double mean = state.struct49_0.double_0;
-            if (state.struct49_0.int_5 == 0)
+            double mean = state.Iteration.Total;
+            if (state.Iteration.Pass == 0)
             {
-                state.struct49_0.int_6 += count;
+                state.Iteration.Count += count;
                 for (int i = 0; i < count; i++)
                     mean += values[offset + i];
-                state.struct49_0.double_0 = mean;
+                state.Iteration.Total = mean;
             }
             else
             {
-                double squares = state.struct49_0.double_1;
+                double squares = state.Iteration.SecondarySum;
                 for (int j = 0; j < count; j++)
                 {
                     double deviation = values[offset + j] - mean;
                     squares += deviation * deviation;
                 }
-                state.struct49_0.double_1 = squares;
+                state.Iteration.SecondarySum = squares;
             }
         }
         internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] slots, int offset, int count)
         {
-            double mean = state.struct49_0.double_0;
-            if (state.struct49_0.int_5 == 0)
+            double mean = state.Iteration.Total;
+            if (state.Iteration.Pass == 0)
             {
-                state.struct49_0.int_6 += count;
+                state.Iteration.Count += count;
                 for (int i = 0; i < count; i++)
                     mean += slots[offset + i].method_50();
-                state.struct49_0.double_0 = mean;
+                state.Iteration.Total = mean;
             }
             else
             {
-                double squares = state.struct49_0.double_1;
+                double squares = state.Iteration.SecondarySum;
                 for (int j = 0; j < count; j++)
                 {
                     double deviation = slots[offset + j].method_50() - mean;
                     squares += deviation * deviation;
                 }
-                state.struct49_0.double_1 = squares;
+                state.Iteration.SecondarySum = squares;
             }
         }
         internal override void PutNumber(ref CalcEngine.EvalState state, double value)
         {
-            if (state.struct49_0.int_5 == 0)
+            if (state.Iteration.Pass == 0)
             {
-                state.struct49_0.int_6++;
-                state.struct49_0.double_0 += value;
+                state.Iteration.Count++;
+                state.Iteration.Total += value;
             }
             else
             {
-                double deviation = value - state.struct49_0.double_0;
-                state.struct49_0.double_1 += deviation * deviation;
+                double deviation = value - state.Iteration.Total;
+                state.Iteration.SecondarySum += deviation * deviation;
             }
         }
         /// <summary>
@@ -392,10 +392,10 @@ internal partial class FormulaNodes
         /// </summary>
         internal override void Begin(ref CalcEngine.EvalState state)
         {
-            if (state.struct49_0.int_5 == 0)
-                state.struct49_0.int_6++;
+            if (state.Iteration.Pass == 0)
+                state.Iteration.Count++;
             else
-                state.struct49_0.double_1 += state.struct49_0.double_0 * state.struct49_0.double_0;
+                state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
@@ -499,47 +499,47 @@ internal partial class FormulaNodes
         }
         private void ComputePooledTTest(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter first, FormulaNodes.ResultWriter second, int tails, int type, FormulaNodes.ResultSink sink)
         {
-            // The accumulator in struct49_0 is shared state, so every field is saved here and
+            // The accumulator in Iteration is shared state, so every field is saved here and
             // restored at the end. An enclosing aggregation keeps its own totals that way.
-            FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-            FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-            double savedSum = state.struct49_0.double_0;
-            double savedSquares = state.struct49_0.double_1;
-            int savedCount = state.struct49_0.int_6;
-            int savedPass = state.struct49_0.int_5;
-            state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-            state.struct49_0.class742_0 = this;
-            state.struct49_0.double_1 = 0;
-            state.struct49_0.double_0 = 0;
-            state.struct49_0.int_6 = 0;
-            state.struct49_0.int_5 = 0;
+            FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+            FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+            double savedSum = state.Iteration.Total;
+            double savedSquares = state.Iteration.SecondarySum;
+            int savedCount = state.Iteration.Count;
+            int savedPass = state.Iteration.Pass;
+            state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+            state.Iteration.Owner = this;
+            state.Iteration.SecondarySum = 0;
+            state.Iteration.Total = 0;
+            state.Iteration.Count = 0;
+            state.Iteration.Pass = 0;
             first.PushToState(ref state);
             bool handled = false;
-            int firstCount = state.struct49_0.int_6;
+            int firstCount = state.Iteration.Count;
             // Each sample needs at least 2 values. Otherwise handled stays false and #DIV/0! is
             // set.
             if (firstCount >= 2)
             {
                 // The sum becomes the mean before pass 1, because pass 1 reads double_0 as the
                 // mean.
-                state.struct49_0.double_0 /= firstCount;
-                double firstMean = state.struct49_0.double_0;
-                state.struct49_0.int_5 = 1;
+                state.Iteration.Total /= firstCount;
+                double firstMean = state.Iteration.Total;
+                state.Iteration.Pass = 1;
                 first.PushToState(ref state);
-                double firstSquares = state.struct49_0.double_1;
-                state.struct49_0.double_1 = 0;
-                state.struct49_0.double_0 = 0;
-                state.struct49_0.int_6 = 0;
-                state.struct49_0.int_5 = 0;
+                double firstSquares = state.Iteration.SecondarySum;
+                state.Iteration.SecondarySum = 0;
+                state.Iteration.Total = 0;
+                state.Iteration.Count = 0;
+                state.Iteration.Pass = 0;
                 second.PushToState(ref state);
-                int secondCount = state.struct49_0.int_6;
+                int secondCount = state.Iteration.Count;
                 if (secondCount >= 2)
                 {
-                    state.struct49_0.double_0 /= secondCount;
-                    double secondMean = state.struct49_0.double_0;
-                    state.struct49_0.int_5 = 1;
+                    state.Iteration.Total /= secondCount;
+                    double secondMean = state.Iteration.Total;
+                    state.Iteration.Pass = 1;
                     second.PushToState(ref state);
-                    double secondSquares = state.struct49_0.double_1;
+                    double secondSquares = state.Iteration.SecondarySum;
                     // If both samples have zero spread, #DIV/0! is set.
                     if (firstSquares > 0.0 || secondSquares > 0.0)
                     {
@@ -582,12 +582,12 @@ internal partial class FormulaNodes
                 state.set_Error(ValueError.Div0);
             // The restore runs on every path, including the error paths, so the caller's
             // accumulator is left unchanged.
-            state.struct49_0.double_0 = savedSum;
-            state.struct49_0.double_1 = savedSquares;
-            state.struct49_0.int_6 = savedCount;
-            state.struct49_0.int_5 = savedPass;
-            state.struct49_0.enum148_0 = savedMode;
-            state.struct49_0.class742_0 = savedNode;
+            state.Iteration.Total = savedSum;
+            state.Iteration.SecondarySum = savedSquares;
+            state.Iteration.Count = savedCount;
+            state.Iteration.Pass = savedPass;
+            state.Iteration.Mode = savedMode;
+            state.Iteration.Owner = savedNode;
         }
 
     }

@@ -89,7 +89,7 @@ internal partial class FormulaNodes
             // In phase 1, Total already holds the mean, because ComputeTStatistic divides it by
             // Count between the passes.
             double num = A_0.Iteration.Total;
-            if (A_0.Iteration.Phase == 0)
+            if (A_0.Iteration.Pass == 0)
             {
                 A_0.Iteration.Count += A_3;
                 for (int num2 = 0; num2 < A_3; num2++)
@@ -99,7 +99,7 @@ internal partial class FormulaNodes
                 A_0.Iteration.Total = num;
                 return;
             }
-            double num3 = A_0.Iteration.SquareSum;
+            double num3 = A_0.Iteration.SecondarySum;
             int num5;
             for (int num4 = 0; num4 < A_3; num4 = num5)
             {
@@ -109,19 +109,19 @@ internal partial class FormulaNodes
                 num3 += num6 * num6;
                 num5 = num4 + 1;
             }
-            A_0.Iteration.SquareSum = num3;
+            A_0.Iteration.SecondarySum = num3;
         }
 
         internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
         {
-            if (A_0.Iteration.Phase == 0)
+            if (A_0.Iteration.Pass == 0)
             {
                 A_0.Iteration.Count++;
                 A_0.Iteration.Total += A_1;
                 return;
             }
             double num = A_1 - A_0.Iteration.Total;
-            A_0.Iteration.SquareSum += num * num;
+            A_0.Iteration.SecondarySum += num * num;
         }
 
         /// <summary>
@@ -130,12 +130,12 @@ internal partial class FormulaNodes
         /// </summary>
         internal override void Begin(ref CalcEngine.EvalState A_0)
         {
-            if (A_0.Iteration.Phase == 0)
+            if (A_0.Iteration.Pass == 0)
             {
                 A_0.Iteration.Count++;
                 return;
             }
-            A_0.Iteration.SquareSum += A_0.Iteration.Total * A_0.Iteration.Total;
+            A_0.Iteration.SecondarySum += A_0.Iteration.Total * A_0.Iteration.Total;
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -178,16 +178,16 @@ internal partial class FormulaNodes
             FormulaNode class_ = A_0.Iteration.Owner;
             IterationState.AccumulatorMode enum_ = A_0.Iteration.Mode;
             double num = A_0.Iteration.Total;
-            double num2 = A_0.Iteration.SquareSum;
+            double num2 = A_0.Iteration.SecondarySum;
             int int_ = A_0.Iteration.Count;
-            int int_2 = A_0.Iteration.Phase;
+            int int_2 = A_0.Iteration.Pass;
             // Counters are reset so that only this node's data is accumulated.
-            A_0.Iteration.Mode = IterationState.AccumulatorMode.Default;
+            A_0.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
             A_0.Iteration.Owner = this;
-            double num3 = (A_0.Iteration.SquareSum = 0d);
+            double num3 = (A_0.Iteration.SecondarySum = 0d);
             A_0.Iteration.Total = num3;
             A_0.Iteration.Count = 0;
-            A_0.Iteration.Phase = 0;
+            A_0.Iteration.Pass = 0;
             A_1.PushToState(ref A_0);
             int int_3 = A_0.Iteration.Count;
             // Fewer than two values leaves no sample deviation. No values gives #N/A and exactly
@@ -199,16 +199,16 @@ internal partial class FormulaNodes
                 double num4 = A_2.EvaluateDouble(ref A_0);
                 if (A_3 == null)
                 {
-                    A_0.Iteration.Phase = 1;
+                    A_0.Iteration.Pass = 1;
                     A_1.PushToState(ref A_0);
                     // A zero sum of squares means zero spread, which gives #DIV/0!. A denormal,
                     // infinite or NaN sum is treated the same way.
-                    if (A_0.Iteration.SquareSum >= 2.2250738585072014E-308 && A_0.Iteration.SquareSum <= double.MaxValue)
+                    if (A_0.Iteration.SecondarySum >= 2.2250738585072014E-308 && A_0.Iteration.SecondarySum <= double.MaxValue)
                     {
                         // z = sqrt(n) * (x - mean) / s, with s² = SS / (n - 1). Example: data 1,
                         // 2, 3 and x = 4 give mean 2, SS 2, s 1 and z = sqrt(3) * 2 ≈ 3.46, which
                         // is then passed to the normal CDF.
-                        double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(int_3) * (num4 - A_0.Iteration.Total) / Math.Sqrt(A_0.Iteration.SquareSum / (int_3 - 1)));
+                        double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(int_3) * (num4 - A_0.Iteration.Total) / Math.Sqrt(A_0.Iteration.SecondarySum / (int_3 - 1)));
                         A_4.SetNumber(ref A_0, num5);
                     }
                     else
@@ -230,9 +230,9 @@ internal partial class FormulaNodes
             }
             // The restore happens on every path, including the error paths.
             A_0.Iteration.Total = num;
-            A_0.Iteration.SquareSum = num2;
+            A_0.Iteration.SecondarySum = num2;
             A_0.Iteration.Count = int_;
-            A_0.Iteration.Phase = int_2;
+            A_0.Iteration.Pass = int_2;
             A_0.Iteration.Mode = enum_;
             A_0.Iteration.Owner = class_;
         }
@@ -541,15 +541,15 @@ internal partial class FormulaNodes
             if (!flag)
             {
                 A_0.Serializer.WriteKind(FormulaNode.CombineKind(ArgumentTypes.FunctionKind.MemoryFunction, FormulaNode.KindVariant(GetNodeType())));
-                num = A_0.Serializer.Position();
+                num = A_0.Serializer.GetPosition();
                 // Two bytes are reserved for the length that is written back below.
-                A_0.Serializer.Skip(2);
+                A_0.Serializer.WriteZeros(2);
             }
             First.WriteToken(ref A_0);
             Second.WriteToken(ref A_0);
             if (A_1 != null)
             {
-                A_1.Write(ref A_0);
+                A_1.WriteAttribute(ref A_0);
             }
             // The operator kind comes after both operands and any extra sink output, so operands
             // are written in postfix order.
@@ -558,7 +558,7 @@ internal partial class FormulaNodes
             {
                 // The length counts only the bytes after the placeholder. Example: placeholder at
                 // 10 and end at 30 gives 30 - 10 - 2 = 18.
-                int num2 = A_0.Serializer.Position() - num - 2;
+                int num2 = A_0.Serializer.GetPosition() - num - 2;
                 A_0.Serializer.WriteUInt16At(num2, num);
             }
         }

@@ -703,7 +703,7 @@ internal partial class FormulaNodes {
 
 		internal override void WriteBytecodeTo(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
 			this.operand.WriteBytecode(ref state);
-			sink.WriteMarker(ref state);
+			sink.WriteAttribute(ref state);
 			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis);
 		}
 	}
@@ -797,7 +797,7 @@ internal partial class FormulaNodes {
 
 		internal override void WriteBytecodeTo(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
 			this.operand.WriteBytecode(ref state);
-			sink.WriteMarker(ref state);
+			sink.WriteAttribute(ref state);
 			state.serializer.WriteKind(this.GetNodeType());
 		}
 	}

@@ -472,8 +472,8 @@ internal partial class FormulaNodes
                 {
                     kind += 8;
                 }
-                state.struct52_1.method_11(kind);
-                state.struct52_1.method_7(rowValue);
+                state.struct52_1.WriteKind(kind);
+                state.struct52_1.WriteUInt16(rowValue);
                 // The column word also carries the relative flags: bit 15 marks a relative row and
                 // bit 14 a relative column. For column 3 with both relative, 3 | 32768 | 16384
                 // gives 49155. The column must stay below 16384 or it collides with the flags.
@@ -487,7 +487,7 @@ internal partial class FormulaNodes
                 }
                 // The column word is written after the row value, so the order is kind, row, then
                 // column word.
-                state.struct52_1.method_7(columnValue);
+                state.struct52_1.WriteUInt16(columnValue);
                 return;
             }
             state.EmitPrologue();
@@ -1176,11 +1176,11 @@ internal partial class FormulaNodes
             // never gets its kind shifted by 8.
             if (smethod_3(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && smethod_3(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), false))
             {
-                state.struct52_1.method_11(this.GetNodeType());
+                state.struct52_1.WriteKind(this.GetNodeType());
                 // The name target is written between the kind and the row, so readers expect kind,
                 // name, row, then column word.
                 state.struct52_1.method_4(this.nameTarget);
-                state.struct52_1.method_7(rowValue);
+                state.struct52_1.WriteUInt16(rowValue);
                 if (this.isRowRelative)
                 {
                     columnValue |= 32768;
@@ -1189,7 +1189,7 @@ internal partial class FormulaNodes
                 {
                     columnValue |= 16384;
                 }
-                state.struct52_1.method_7(columnValue);
+                state.struct52_1.WriteUInt16(columnValue);
                 return;
             }
             // When a coordinate fails the limit check, the name target alone is emitted as a

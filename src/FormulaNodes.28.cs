@@ -101,17 +101,17 @@ using System.Threading;
 			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
 				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
-				A_2.Append(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
+				A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
 				base.method_60(ref A_0, ref A_2);
 				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
 			}
 
 			internal override void Encode(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct52_1.method_11(this.GetNodeType());
+				A_0.struct52_1.WriteKind(this.GetNodeType());
 				// The 4 is written after the kind in the same way in SheetErrorNode.Encode, so the
 				// two encodings stay in one shape.
-				A_0.struct52_1.method_13(4);
+				A_0.struct52_1.WriteZeros(4);
 			}
 		}
 
@@ -224,7 +224,7 @@ using System.Threading;
 				// sheet part.
 				if (this.sheet.method_42(ref A_0, ref A_2))
 				{
-					A_2.Append(A_0.GetActiveCalculator().method_51(SpreadsheetGear.ValueError.Ref));
+					A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
 				}
 				base.method_60(ref A_0, ref A_2);
 				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
@@ -232,9 +232,9 @@ using System.Threading;
 
 			internal override void Encode(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct52_1.method_11(this.GetNodeType());
+				A_0.struct52_1.WriteKind(this.GetNodeType());
 				A_0.struct52_1.method_4(this.sheet);
-				A_0.struct52_1.method_13(4);
+				A_0.struct52_1.WriteZeros(4);
 			}
 		}
 
@@ -313,7 +313,7 @@ using System.Threading;
 
 			internal override int ReadValueInto(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
-				return A_0.GetWorkbookCalculator().method_17(ref this.value, ref A_1);
+				return A_0.GetWorkbookCalculator().Compare(ref this.value, ref A_1);
 			}
 
 			/// <summary>
@@ -401,8 +401,8 @@ using System.Threading;
 
 			internal override void Encode(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct52_1.method_11(this.GetNodeType());
-				A_0.struct52_1.method_10(ref this.value, true);
+				A_0.struct52_1.WriteKind(this.GetNodeType());
+				A_0.struct52_1.WriteString(ref this.value, true);
 			}
 
 			/// <summary>
@@ -959,7 +959,7 @@ using System.Threading;
 			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
 				CalculationSettings settings = A_0.GetActiveCalculator();
-				A_2.Append(settings.string_0);
+				A_2.Append(settings.TableFunctionName);
 				A_2.Append('(');
 				bool isR1C1 = A_0.ReferenceMode == SpreadsheetGear.ReferenceStyle.R1C1;
 				bool wholeSheet;
@@ -971,19 +971,19 @@ using System.Threading;
 				{
 					if (this.startInvalid)
 					{
-						A_2.Append(settings.method_51(SpreadsheetGear.ValueError.Ref));
+						A_2.Append(settings.ErrorText(SpreadsheetGear.ValueError.Ref));
 					}
 					else
 					{
 						A_0.Book.method_58(this.start, 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
 					}
 				}
-				A_2.Append(settings.method_3());
+				A_2.Append(settings.ListSeparator());
 				if (wholeSheet || !this.IsWholeRow())
 				{
 					if (wholeSheet ? this.endInvalid : this.startInvalid)
 					{
-						A_2.Append(settings.method_51(SpreadsheetGear.ValueError.Ref));
+						A_2.Append(settings.ErrorText(SpreadsheetGear.ValueError.Ref));
 					}
 					else
 					{

@@ -182,14 +182,14 @@ internal partial class FormulaNodes
 		internal override void AppendTo(ref CalcEngine.EvalState state)
 		{
 			this.operand.AppendTo(ref state);
-			state.serializer.WriteToken(GetNodeType());
+			state.serializer.WriteKind(GetNodeType());
 		}
 
 		internal override void AppendWithContext(ref CalcEngine.EvalState state, CodeSink sink)
 		{
 			this.operand.AppendTo(ref state);
-			sink.Write(ref state);
-			state.serializer.WriteToken(GetNodeType());
+			sink.WriteAttribute(ref state);
+			state.serializer.WriteKind(GetNodeType());
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -991,7 +991,7 @@ internal partial class FormulaNodes
 				case ArgumentKind.Number2:
 					return -1;
 				case ArgumentKind.Name2:
-					return state.GetWorkbookCalculator().CompareText(ref this.TextValue, ref text);
+					return state.GetWorkbookCalculator().Compare(ref this.TextValue, ref text);
 				case ArgumentKind.Boolean:
 					return 1;
 				case ArgumentKind.ErrorValue:

@@ -338,11 +338,11 @@ internal partial class FormulaNodes
 			}
 			if (codeSink != null)
 			{
-				codeSink.method_65(ref state);
+				codeSink.WriteAttribute(ref state);
 			}
-			state.struct52_1.method_11(this.GetNodeType());
-			state.struct52_1.method_3(this.ArgumentCount() + 1);
-			state.struct52_1.method_7(this.FunctionId());
+			state.struct52_1.WriteKind(this.GetNodeType());
+			state.struct52_1.WriteByte(this.ArgumentCount() + 1);
+			state.struct52_1.WriteUInt16(this.FunctionId());
 		}
 
 		/// <summary>

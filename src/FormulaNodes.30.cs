@@ -315,7 +315,7 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.Boolean:
-                    A_1.SetText(A_0.GetWorkbookCalculator().method_15(this.method_12()));
+                    A_1.SetText(A_0.GetWorkbookCalculator().BooleanText(this.method_12()));
                     return;
 
                 case FormulaNodes.ArgumentKind.ErrorValue:
@@ -1057,7 +1057,7 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.Name2:
                         return;
                     case FormulaNodes.ArgumentKind.Boolean:
-                        this.struct98_0.method_56(A_0.GetWorkbookCalculator().method_15(this.method_12()));
+                        this.struct98_0.method_56(A_0.GetWorkbookCalculator().BooleanText(this.method_12()));
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     case FormulaNodes.ArgumentKind.ErrorValue:

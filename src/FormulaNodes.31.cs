@@ -921,7 +921,7 @@ internal partial class FormulaNodes
 					}
 					case FormulaNodes.ArgumentKind.ErrorValue:
 					{
-						return this.Clock().method_51(value.GetError());
+						return this.Clock().ErrorText(value.GetError());
 					}
 					case FormulaNodes.ArgumentKind.SheetCell:
 					{
@@ -949,7 +949,7 @@ internal partial class FormulaNodes
 					}
 				}
 			}
-			return this.Clock().method_51(SpreadsheetGear.ValueError.Name);
+			return this.Clock().ErrorText(SpreadsheetGear.ValueError.Name);
 		}
 
 		string SpreadsheetGear.IName.Name
@@ -1000,7 +1000,7 @@ internal partial class FormulaNodes
 						int i;
 						for (i = 0; i != num; i++)
 						{
-							bool flag4 = i == sheetName.Length() || this.Clock().method_49(sheetName.CharAt(i)) != this.Clock().method_49(value[i]);
+							bool flag4 = i == sheetName.Length() || this.Clock().ToUpper(sheetName.CharAt(i)) != this.Clock().ToUpper(value[i]);
 							if (flag4)
 							{
 								break;

@@ -288,7 +288,7 @@ internal partial class FormulaNodes
 			{
 				CalcEngine.RangeVisitor visitor;
 				visitor = default(CalcEngine.RangeVisitor);
-				visitor.struct82_0.method_0(ref state, criteria, false, CalculationSettings.CompareMode.flag_1);
+				visitor.struct82_0.method_0(ref state, criteria, false, CalculationSettings.CompareMode.Wildcards);
 				visitor.Init(range, averageRange, false, true);
 				int cellCount = range.CountRectangleCells();
 				if (cellCount != 0 && !visitor.struct82_0.bool_3)

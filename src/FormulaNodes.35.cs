@@ -469,8 +469,8 @@ internal partial class FormulaNodes {
 		/// deviation pass. The caller's int_5 is restored at the end, which lets these calls nest.
 		/// </summary>
 		protected void EvaluateArguments(ref CalcEngine.EvalState state, bool lazy, int passes, bool clearErrors) {
-			int savedPass = state.struct49_0.int_5;
-			state.struct49_0.int_5 = 0;
+			int savedPass = state.Iteration.Pass;
+			state.Iteration.Pass = 0;
 			int firstSlot = state.get_SlotIndex() + 1;
 			if (!lazy) {
 				for (int i = 0; i < this.ArgumentCount(); i++) {
@@ -510,19 +510,19 @@ internal partial class FormulaNodes {
 						state.ClearError();
 					}
 				}
-				state.struct49_0.int_5++;
-			} while (state.struct49_0.int_5 < passes);
+				state.Iteration.Pass++;
+			} while (state.Iteration.Pass < passes);
 			// Drops exactly the levels pushed by the argument loop above, one for each argument.
 			state.PopLevels(this.ArgumentCount());
-			state.struct49_0.int_5 = savedPass;
+			state.Iteration.Pass = savedPass;
 		}
 		/// <summary>
 		/// Pushes slots starting at the current slot index rather than the one after it, unlike
 		/// EvaluateArguments; the caller has to be positioned on the first argument's slot.
 		/// </summary>
 		protected void PushArguments(ref CalcEngine.EvalState state, int passes) {
-			int savedPass = state.struct49_0.int_5;
-			state.struct49_0.int_5 = 0;
+			int savedPass = state.Iteration.Pass;
+			state.Iteration.Pass = 0;
 			do {
 				if (passes > 1) {
 					this.FinishAggregate(ref state);
@@ -530,9 +530,9 @@ internal partial class FormulaNodes {
 				for (int i = 0; i < this.ArgumentCount(); i++) {
 					state.get_Slots()[state.get_SlotIndex() + i].PushToState(ref state);
 				}
-				state.struct49_0.int_5++;
-			} while (state.struct49_0.int_5 < passes);
-			state.struct49_0.int_5 = savedPass;
+				state.Iteration.Pass++;
+			} while (state.Iteration.Pass < passes);
+			state.Iteration.Pass = savedPass;
 		}
 	}
 
@@ -549,47 +549,47 @@ internal partial class FormulaNodes {
 			// and counts them in int_6; FinishAggregate then turns double_0 into the mean, and
 			// pass 1 adds squared deviations from that mean into double_1. Example: values 2, 4, 6
 			// give sum 12, count 3, mean 4, squares 4 + 0 + 4 = 8.
-			double sum = state.struct49_0.double_0;
-			if (state.struct49_0.int_5 == 0) {
+			double sum = state.Iteration.Total;
+			if (state.Iteration.Pass == 0) {
 				for (int i = 0; i < count; i++) {
 					sum += values[offset + i];
 				}
-				state.struct49_0.double_0 = sum;
-				state.struct49_0.int_6 += count;
+				state.Iteration.Total = sum;
+				state.Iteration.Count += count;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++) {
 				double deviation = values[offset + j] - sum;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int offset, int count) {
-			double sum = state.struct49_0.double_0;
-			if (state.struct49_0.int_5 == 0) {
+			double sum = state.Iteration.Total;
+			if (state.Iteration.Pass == 0) {
 				for (int i = 0; i < count; i++) {
 					sum += values[offset + i].method_50();
 				}
-				state.struct49_0.double_0 = sum;
-				state.struct49_0.int_6 += count;
+				state.Iteration.Total = sum;
+				state.Iteration.Count += count;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++) {
 				double deviation = values[offset + j].method_50() - sum;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value) {
-			if (state.struct49_0.int_5 == 0) {
-				state.struct49_0.double_0 += value;
-				state.struct49_0.int_6++;
+			if (state.Iteration.Pass == 0) {
+				state.Iteration.Total += value;
+				state.Iteration.Count++;
 				return;
 			}
-			double deviation = value - state.struct49_0.double_0;
-			state.struct49_0.double_1 += deviation * deviation;
+			double deviation = value - state.Iteration.Total;
+			state.Iteration.SecondarySum += deviation * deviation;
 		}
 		/// <summary>
 		/// An item reached through Begin counts as a value in pass 0 without adding to the sum, so
@@ -597,11 +597,11 @@ internal partial class FormulaNodes {
 		/// double_0 squared.
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState state) {
-			if (state.struct49_0.int_5 == 0) {
-				state.struct49_0.int_6++;
+			if (state.Iteration.Pass == 0) {
+				state.Iteration.Count++;
 				return;
 			}
-			state.struct49_0.double_1 += state.struct49_0.double_0 * state.struct49_0.double_0;
+			state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
 			// The argument count must be from 1 to 254; outside that range the stored error is
@@ -642,25 +642,25 @@ internal partial class FormulaNodes {
 		/// </summary>
 		internal override void EvaluateSubAggregate(ref CalcEngine.EvalState state) {
 			if (this.method_59(ref state, true) && this.CheckCountRange(ref state, 1, 254)) {
-				FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-				FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-				double savedSum = state.struct49_0.double_0;
-				double savedSquares = state.struct49_0.double_1;
-				int savedCount = state.struct49_0.int_6;
+				FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+				FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+				double savedSum = state.Iteration.Total;
+				double savedSquares = state.Iteration.SecondarySum;
+				int savedCount = state.Iteration.Count;
 				// Both sums and the count must start at zero, because the Put methods add to
 				// whatever is already there.
-				state.struct49_0.double_1 = (state.struct49_0.double_0 = 0.0);
-				state.struct49_0.int_6 = 0;
-				state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-				state.struct49_0.class742_0 = this;
+				state.Iteration.SecondarySum = (state.Iteration.Total = 0.0);
+				state.Iteration.Count = 0;
+				state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+				state.Iteration.Owner = this;
 				this.PushArguments(ref state, 2);
 				this.FinalizeDeviation(ref state);
 				state.CurrentNode2().method_15(state.DateSerial);
-				state.struct49_0.double_0 = savedSum;
-				state.struct49_0.double_1 = savedSquares;
-				state.struct49_0.int_6 = savedCount;
-				state.struct49_0.enum148_0 = savedMode;
-				state.struct49_0.class742_0 = savedNode;
+				state.Iteration.Total = savedSum;
+				state.Iteration.SecondarySum = savedSquares;
+				state.Iteration.Count = savedCount;
+				state.Iteration.Mode = savedMode;
+				state.Iteration.Owner = savedNode;
 			}
 		}
 		/// <summary>
@@ -669,22 +669,22 @@ internal partial class FormulaNodes {
 		/// one's sums or count. The result is left in state.DateSerial for the caller.
 		/// </summary>
 		private void EvaluateIsolated(ref CalcEngine.EvalState state, bool lazy) {
-			FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-			FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-			double savedSum = state.struct49_0.double_0;
-			double savedSquares = state.struct49_0.double_1;
-			int savedCount = state.struct49_0.int_6;
-			state.struct49_0.double_1 = (state.struct49_0.double_0 = 0.0);
-			state.struct49_0.int_6 = 0;
-			state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-			state.struct49_0.class742_0 = this;
+			FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+			FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+			double savedSum = state.Iteration.Total;
+			double savedSquares = state.Iteration.SecondarySum;
+			int savedCount = state.Iteration.Count;
+			state.Iteration.SecondarySum = (state.Iteration.Total = 0.0);
+			state.Iteration.Count = 0;
+			state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+			state.Iteration.Owner = this;
 			this.EvaluateArguments(ref state, lazy, 2, false);
 			this.FinalizeDeviation(ref state);
-			state.struct49_0.double_0 = savedSum;
-			state.struct49_0.double_1 = savedSquares;
-			state.struct49_0.int_6 = savedCount;
-			state.struct49_0.enum148_0 = savedMode;
-			state.struct49_0.class742_0 = savedNode;
+			state.Iteration.Total = savedSum;
+			state.Iteration.SecondarySum = savedSquares;
+			state.Iteration.Count = savedCount;
+			state.Iteration.Mode = savedMode;
+			state.Iteration.Owner = savedNode;
 		}
 		/// <summary>
 		/// Runs at the start of each pass when more than one pass is requested; only the start of
@@ -693,8 +693,8 @@ internal partial class FormulaNodes {
 		/// afterwards.
 		/// </summary>
 		protected override void FinishAggregate(ref CalcEngine.EvalState state) {
-			if (state.struct49_0.int_5 == 1) {
-				state.struct49_0.double_0 = state.struct49_0.double_0 / (double)state.struct49_0.int_6;
+			if (state.Iteration.Pass == 1) {
+				state.Iteration.Total = state.Iteration.Total / (double)state.Iteration.Count;
 			}
 		}
 		/// <summary>
@@ -707,21 +707,21 @@ internal partial class FormulaNodes {
 			if (mode <= 145) {
 				switch (mode) {
 				case 144:
-					if (state.struct49_0.int_6 == 0) {
+					if (state.Iteration.Count == 0) {
 						state.set_Error(SpreadsheetGear.ValueError.Div0);
 						return;
 					}
-					state.DateSerial = System.Math.Sqrt(state.struct49_0.double_1 / (double)state.struct49_0.int_6);
+					state.DateSerial = System.Math.Sqrt(state.Iteration.SecondarySum / (double)state.Iteration.Count);
 					state.ValidateDateSerial();
 					return;
 				case 145:
 					// A sample form needs at least two values, since n - 1 would be zero or
 					// negative otherwise.
-					if (state.struct49_0.int_6 < 2) {
+					if (state.Iteration.Count < 2) {
 						state.set_Error(SpreadsheetGear.ValueError.Div0);
 						return;
 					}
-					state.DateSerial = System.Math.Sqrt(state.struct49_0.double_1 / (double)(state.struct49_0.int_6 - 1));
+					state.DateSerial = System.Math.Sqrt(state.Iteration.SecondarySum / (double)(state.Iteration.Count - 1));
 					state.ValidateDateSerial();
 					return;
 				}
@@ -729,19 +729,19 @@ internal partial class FormulaNodes {
 			}
 			switch (mode) {
 			case 156:
-				if (state.struct49_0.int_6 == 0) {
+				if (state.Iteration.Count == 0) {
 					state.set_Error(SpreadsheetGear.ValueError.Div0);
 					return;
 				}
-				state.DateSerial = state.struct49_0.double_1 / (double)state.struct49_0.int_6;
+				state.DateSerial = state.Iteration.SecondarySum / (double)state.Iteration.Count;
 				state.ValidateDateSerial();
 				return;
 			case 157:
-				if (state.struct49_0.int_6 < 2) {
+				if (state.Iteration.Count < 2) {
 					state.set_Error(SpreadsheetGear.ValueError.Div0);
 					return;
 				}
-				state.DateSerial = state.struct49_0.double_1 / (double)(state.struct49_0.int_6 - 1);
+				state.DateSerial = state.Iteration.SecondarySum / (double)(state.Iteration.Count - 1);
 				state.ValidateDateSerial();
 				return;
 			}
@@ -760,58 +760,58 @@ internal partial class FormulaNodes {
 		/// double_0. The first element is added before the loop, so count must be at least 1 here.
 		/// </summary>
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count) {
-			if (state.struct49_0.int_5 == 0) {
-				state.struct49_0.int_6 += count;
-				double sum = state.struct49_0.double_0 + values[offset];
+			if (state.Iteration.Pass == 0) {
+				state.Iteration.Count += count;
+				double sum = state.Iteration.Total + values[offset];
 				for (int i = 1; i < count; i++) {
 					sum += values[offset + i];
 				}
-				state.struct49_0.double_0 = sum;
+				state.Iteration.Total = sum;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++) {
-				double deviation = values[offset + j] - state.struct49_0.double_0;
+				double deviation = values[offset + j] - state.Iteration.Total;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int offset, int count) {
-			if (state.struct49_0.int_5 == 0) {
-				state.struct49_0.int_6 += count;
-				double sum = state.struct49_0.double_0 + values[offset].method_50();
+			if (state.Iteration.Pass == 0) {
+				state.Iteration.Count += count;
+				double sum = state.Iteration.Total + values[offset].method_50();
 				for (int i = 1; i < count; i++) {
 					sum += values[offset + i].method_50();
 				}
-				state.struct49_0.double_0 = sum;
+				state.Iteration.Total = sum;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++) {
-				double deviation = values[offset + j].method_50() - state.struct49_0.double_0;
+				double deviation = values[offset + j].method_50() - state.Iteration.Total;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value) {
-			if (state.struct49_0.int_5 == 0) {
-				state.struct49_0.int_6++;
-				state.struct49_0.double_0 += value;
+			if (state.Iteration.Pass == 0) {
+				state.Iteration.Count++;
+				state.Iteration.Total += value;
 				return;
 			}
-			double deviation = value - state.struct49_0.double_0;
-			state.struct49_0.double_1 += deviation * deviation;
+			double deviation = value - state.Iteration.Total;
+			state.Iteration.SecondarySum += deviation * deviation;
 		}
 		/// <summary>
 		/// A Begin item counts as a value without adding to the sum in pass 0, and in pass 1
 		/// contributes the square of the current double_0.
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState state) {
-			if (state.struct49_0.int_5 == 0) {
-				state.struct49_0.int_6++;
+			if (state.Iteration.Pass == 0) {
+				state.Iteration.Count++;
 				return;
 			}
-			state.struct49_0.double_1 += state.struct49_0.double_0 * state.struct49_0.double_0;
+			state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 		}
 	}
 }

@@ -51,21 +51,21 @@ internal partial class FormulaNodes
 		/// </summary>
 		private void ComputeFStatistic(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter first, FormulaNodes.ResultWriter second)
 		{
-			FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-			FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-			double savedSum = state.struct49_0.double_0;
-			double savedSquares = state.struct49_0.double_1;
-			int savedCount = state.struct49_0.int_6;
-			int savedPass = state.struct49_0.int_5;
+			FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+			FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+			double savedSum = state.Iteration.Total;
+			double savedSquares = state.Iteration.SecondarySum;
+			int savedCount = state.Iteration.Count;
+			int savedPass = state.Iteration.Pass;
 			// This node becomes the accumulator target, so PushToState routes the values back into
 			// this node's PutNumber and PutNumbers overrides.
-			state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-			state.struct49_0.class742_0 = this;
-			state.struct49_0.double_0 = (state.struct49_0.double_1 = 0.0);
-			state.struct49_0.int_6 = 0;
-			state.struct49_0.int_5 = 0;
+			state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+			state.Iteration.Owner = this;
+			state.Iteration.Total = (state.Iteration.SecondarySum = 0.0);
+			state.Iteration.Count = 0;
+			state.Iteration.Pass = 0;
 			first.PushToState(ref state);
-			int firstCount = state.struct49_0.int_6;
+			int firstCount = state.Iteration.Count;
 			bool computed = false;
 			// With fewer than two values the n - 1 divisor is zero, so the result falls through to
 			// #DIV/0!.
@@ -73,21 +73,21 @@ internal partial class FormulaNodes
 			{
 				// The sum becomes the mean before the second pass, because that pass reads
 				// double_0 as the centre for each deviation.
-				state.struct49_0.double_0 /= (double) firstCount;
-				state.struct49_0.int_5 = 1;
+				state.Iteration.Total /= (double) firstCount;
+				state.Iteration.Pass = 1;
 				first.PushToState(ref state);
-				double firstVariance = state.struct49_0.double_1 / (double) (firstCount - 1);
-				state.struct49_0.double_0 = (state.struct49_0.double_1 = 0.0);
-				state.struct49_0.int_6 = 0;
-				state.struct49_0.int_5 = 0;
+				double firstVariance = state.Iteration.SecondarySum / (double) (firstCount - 1);
+				state.Iteration.Total = (state.Iteration.SecondarySum = 0.0);
+				state.Iteration.Count = 0;
+				state.Iteration.Pass = 0;
 				second.PushToState(ref state);
-				int secondCount = state.struct49_0.int_6;
+				int secondCount = state.Iteration.Count;
 				if (secondCount >= 2)
 				{
-					state.struct49_0.double_0 /= (double) secondCount;
-					state.struct49_0.int_5 = 1;
+					state.Iteration.Total /= (double) secondCount;
+					state.Iteration.Pass = 1;
 					second.PushToState(ref state);
-					double secondVariance = state.struct49_0.double_1 / (double) (secondCount - 1);
+					double secondVariance = state.Iteration.SecondarySum / (double) (secondCount - 1);
 					// A zero variance on either side would give a zero or infinite ratio, so that
 					// case also yields #DIV/0!.
 					if (firstVariance > 0.0 && secondVariance > 0.0)
@@ -114,12 +114,12 @@ internal partial class FormulaNodes
 			}
 			// Restore runs on every path, error or not, so the enclosing evaluation sees its own
 			// running totals unchanged.
-			state.struct49_0.double_0 = savedSum;
-			state.struct49_0.double_1 = savedSquares;
-			state.struct49_0.int_6 = savedCount;
-			state.struct49_0.int_5 = savedPass;
-			state.struct49_0.enum148_0 = savedMode;
-			state.struct49_0.class742_0 = savedNode;
+			state.Iteration.Total = savedSum;
+			state.Iteration.SecondarySum = savedSquares;
+			state.Iteration.Count = savedCount;
+			state.Iteration.Pass = savedPass;
+			state.Iteration.Mode = savedMode;
+			state.Iteration.Owner = savedNode;
 		}
 	}
 
@@ -141,60 +141,60 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count)
 		{
-			double accumulator = state.struct49_0.double_0;
+			double accumulator = state.Iteration.Total;
 			int i;
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6 += count;
+				state.Iteration.Count += count;
 				for (i = 0; i < count; i++)
 				{
 					accumulator += values[offset + i];
 				}
-				state.struct49_0.double_0 = accumulator;
+				state.Iteration.Total = accumulator;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++)
 			{
 				double deviation = values[offset + j] - accumulator;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int offset, int count)
 		{
-			double accumulator = state.struct49_0.double_0;
+			double accumulator = state.Iteration.Total;
 			int i;
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6 += count;
+				state.Iteration.Count += count;
 				for (i = 0; i < count; i++)
 				{
 					accumulator += values[offset + i].method_50();
 				}
-				state.struct49_0.double_0 = accumulator;
+				state.Iteration.Total = accumulator;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++)
 			{
 				double deviation = values[offset + j].method_50() - accumulator;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
 		{
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6++;
-				state.struct49_0.double_0 += value;
+				state.Iteration.Count++;
+				state.Iteration.Total += value;
 				return;
 			}
-			double deviation = value - state.struct49_0.double_0;
-			state.struct49_0.double_1 += deviation * deviation;
+			double deviation = value - state.Iteration.Total;
+			state.Iteration.SecondarySum += deviation * deviation;
 		}
 
 		/// <summary>
@@ -203,12 +203,12 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState state)
 		{
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6++;
+				state.Iteration.Count++;
 				return;
 			}
-			state.struct49_0.double_1 += state.struct49_0.double_0 * state.struct49_0.double_0;
+			state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
@@ -403,39 +403,39 @@ internal partial class FormulaNodes
 		/// </summary>
 		private void ComputeTTestByType(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter first, FormulaNodes.ResultWriter second, int tails, int testType, FormulaNodes.ResultSink sink)
 		{
-			FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-			FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-			double savedSum = state.struct49_0.double_0;
-			double savedSquares = state.struct49_0.double_1;
-			int savedCount = state.struct49_0.int_6;
-			int savedPass = state.struct49_0.int_5;
-			state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-			state.struct49_0.class742_0 = this;
-			state.struct49_0.double_0 = (state.struct49_0.double_1 = 0.0);
-			state.struct49_0.int_6 = 0;
-			state.struct49_0.int_5 = 0;
+			FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+			FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+			double savedSum = state.Iteration.Total;
+			double savedSquares = state.Iteration.SecondarySum;
+			int savedCount = state.Iteration.Count;
+			int savedPass = state.Iteration.Pass;
+			state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+			state.Iteration.Owner = this;
+			state.Iteration.Total = (state.Iteration.SecondarySum = 0.0);
+			state.Iteration.Count = 0;
+			state.Iteration.Pass = 0;
 			first.PushToState(ref state);
-			int firstCount = state.struct49_0.int_6;
+			int firstCount = state.Iteration.Count;
 			bool computed = false;
 			if (firstCount >= 2)
 			{
-				state.struct49_0.double_0 /= (double) firstCount;
-				double firstMean = state.struct49_0.double_0;
-				state.struct49_0.int_5 = 1;
+				state.Iteration.Total /= (double) firstCount;
+				double firstMean = state.Iteration.Total;
+				state.Iteration.Pass = 1;
 				first.PushToState(ref state);
-				double firstSquares = state.struct49_0.double_1;
-				state.struct49_0.double_0 = (state.struct49_0.double_1 = 0.0);
-				state.struct49_0.int_6 = 0;
-				state.struct49_0.int_5 = 0;
+				double firstSquares = state.Iteration.SecondarySum;
+				state.Iteration.Total = (state.Iteration.SecondarySum = 0.0);
+				state.Iteration.Count = 0;
+				state.Iteration.Pass = 0;
 				second.PushToState(ref state);
-				int secondCount = state.struct49_0.int_6;
+				int secondCount = state.Iteration.Count;
 				if (secondCount >= 2)
 				{
-					state.struct49_0.double_0 /= (double) secondCount;
-					double secondMean = state.struct49_0.double_0;
-					state.struct49_0.int_5 = 1;
+					state.Iteration.Total /= (double) secondCount;
+					double secondMean = state.Iteration.Total;
+					state.Iteration.Pass = 1;
 					second.PushToState(ref state);
-					double secondSquares = state.struct49_0.double_1;
+					double secondSquares = state.Iteration.SecondarySum;
 					// The result is #DIV/0! only if both samples have zero spread. One constant
 					// sample is still allowed.
 					if (firstSquares > 0.0 || secondSquares > 0.0)
@@ -486,12 +486,12 @@ internal partial class FormulaNodes
 			{
 				state.set_Error(ValueError.Div0);
 			}
-			state.struct49_0.double_0 = savedSum;
-			state.struct49_0.double_1 = savedSquares;
-			state.struct49_0.int_6 = savedCount;
-			state.struct49_0.int_5 = savedPass;
-			state.struct49_0.enum148_0 = savedMode;
-			state.struct49_0.class742_0 = savedNode;
+			state.Iteration.Total = savedSum;
+			state.Iteration.SecondarySum = savedSquares;
+			state.Iteration.Count = savedCount;
+			state.Iteration.Pass = savedPass;
+			state.Iteration.Mode = savedMode;
+			state.Iteration.Owner = savedNode;
 		}
 	}
 
@@ -508,47 +508,47 @@ internal partial class FormulaNodes
 
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count)
 		{
-			double accumulator = state.struct49_0.double_0;
+			double accumulator = state.Iteration.Total;
 			int i;
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6 += count;
+				state.Iteration.Count += count;
 				for (i = 0; i < count; i++)
 				{
 					accumulator += values[offset + i];
 				}
-				state.struct49_0.double_0 = accumulator;
+				state.Iteration.Total = accumulator;
 				return;
 			}
-			double squares = state.struct49_0.double_1;
+			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++)
 			{
 				double deviation = values[offset + j] - accumulator;
 				squares += deviation * deviation;
 			}
-			state.struct49_0.double_1 = squares;
+			state.Iteration.SecondarySum = squares;
 		}
 
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
 		{
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6++;
-				state.struct49_0.double_0 += value;
+				state.Iteration.Count++;
+				state.Iteration.Total += value;
 				return;
 			}
-			double deviation = value - state.struct49_0.double_0;
-			state.struct49_0.double_1 += deviation * deviation;
+			double deviation = value - state.Iteration.Total;
+			state.Iteration.SecondarySum += deviation * deviation;
 		}
 
 		internal override void Begin(ref CalcEngine.EvalState state)
 		{
-			if (state.struct49_0.int_5 == 0)
+			if (state.Iteration.Pass == 0)
 			{
-				state.struct49_0.int_6++;
+				state.Iteration.Count++;
 				return;
 			}
-			state.struct49_0.double_1 += state.struct49_0.double_0 * state.struct49_0.double_0;
+			state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 		}
 
 		/// <summary>
@@ -672,43 +672,43 @@ internal partial class FormulaNodes
 
 		private void ComputeZTest(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter sample, FormulaNodes.ResultWriter testValue, FormulaNodes.ResultWriter sigma, FormulaNodes.ResultSink sink)
 		{
-			FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-			FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-			double savedSum = state.struct49_0.double_0;
-			double savedSquares = state.struct49_0.double_1;
-			int savedCount = state.struct49_0.int_6;
-			int savedPass = state.struct49_0.int_5;
-			state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-			state.struct49_0.class742_0 = this;
-			state.struct49_0.double_0 = (state.struct49_0.double_1 = 0.0);
-			state.struct49_0.int_6 = 0;
-			state.struct49_0.int_5 = 0;
+			FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+			FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+			double savedSum = state.Iteration.Total;
+			double savedSquares = state.Iteration.SecondarySum;
+			int savedCount = state.Iteration.Count;
+			int savedPass = state.Iteration.Pass;
+			state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+			state.Iteration.Owner = this;
+			state.Iteration.Total = (state.Iteration.SecondarySum = 0.0);
+			state.Iteration.Count = 0;
+			state.Iteration.Pass = 0;
 			sample.PushToState(ref state);
-			int count = state.struct49_0.int_6;
+			int count = state.Iteration.Count;
 			bool computed = false;
 			if (count >= 2)
 			{
 				// The mean is formed before the test value is read. The second pass is needed only
 				// when sigma is absent and must be estimated from the sample.
-				state.struct49_0.double_0 /= (double) count;
+				state.Iteration.Total /= (double) count;
 				double value = testValue.EvaluateDouble(ref state);
 				if (sigma == null)
 				{
-					state.struct49_0.int_5 = 1;
+					state.Iteration.Pass = 1;
 					sample.PushToState(ref state);
 					// The sum of squares must be a positive, normal, finite double. A constant
 					// sample, or one that overflowed, gives #DIV/0!.
-					if (state.struct49_0.double_1 >= 2.2250738585072014E-308 && state.struct49_0.double_1 <= 1.7976931348623157E+308)
+					if (state.Iteration.SecondarySum >= 2.2250738585072014E-308 && state.Iteration.SecondarySum <= 1.7976931348623157E+308)
 					{
 						// The node returns the lower-tail normal probability of sqrt(n)*(x -
 						// mean)/s. For n=4, mean 10, x=12 and s=2 the argument is 2.
-						sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt((double) count) * (value - state.struct49_0.double_0) / System.Math.Sqrt(state.struct49_0.double_1 / (double) (count - 1))));
+						sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt((double) count) * (value - state.Iteration.Total) / System.Math.Sqrt(state.Iteration.SecondarySum / (double) (count - 1))));
 						computed = true;
 					}
 				}
 				else
 				{
-					sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt((double) count) * (value - state.struct49_0.double_0) / sigma.EvaluateDouble(ref state)));
+					sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt((double) count) * (value - state.Iteration.Total) / sigma.EvaluateDouble(ref state)));
 					computed = true;
 				}
 			}
@@ -718,12 +718,12 @@ internal partial class FormulaNodes
 				// gives #DIV/0!.
 				state.set_Error((count == 0) ? ValueError.NA : ValueError.Div0);
 			}
-			state.struct49_0.double_0 = savedSum;
-			state.struct49_0.double_1 = savedSquares;
-			state.struct49_0.int_6 = savedCount;
-			state.struct49_0.int_5 = savedPass;
-			state.struct49_0.enum148_0 = savedMode;
-			state.struct49_0.class742_0 = savedNode;
+			state.Iteration.Total = savedSum;
+			state.Iteration.SecondarySum = savedSquares;
+			state.Iteration.Count = savedCount;
+			state.Iteration.Pass = savedPass;
+			state.Iteration.Mode = savedMode;
+			state.Iteration.Owner = savedNode;
 		}
 	}
 
@@ -746,21 +746,21 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
 		{
-			double[] values = state.struct49_0.method_27();
-			int end = state.struct49_0.method_28();
-			int index = end - state.struct49_0.int_6;
+			double[] values = state.Iteration.GetValues();
+			int end = state.Iteration.ValueCount();
+			int index = end - state.Iteration.Count;
 			while (index < end && value != values[index])
 			{
 				index++;
 			}
 			if (index >= end)
 			{
-				state.struct49_0.method_8(value);
-				state.struct49_0.method_5(1);
-				state.struct49_0.int_6++;
+				state.Iteration.AddNumber(value);
+				state.Iteration.AddCount(1);
+				state.Iteration.Count++;
 				return;
 			}
-			state.struct49_0.method_23()[state.struct49_0.method_24() - (end - index)]++;
+			state.Iteration.GetCounts()[state.Iteration.CountsLength() - (end - index)]++;
 		}
 
 		internal override void Begin(ref CalcEngine.EvalState state)
@@ -820,24 +820,24 @@ internal partial class FormulaNodes
 				{
 					// method_10 and method_13 bracket this call. The stack tops saved here are
 					// restored after the result is written, which drops this call's entries.
-					state.struct49_0.method_10();
-					FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-					FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-					int savedFrequencyEnd = state.struct49_0.method_24();
-					int savedValueEnd = state.struct49_0.method_28();
-					int savedDistinct = state.struct49_0.int_6;
-					state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-					state.struct49_0.class742_0 = this;
-					state.struct49_0.int_6 = 0;
+					state.Iteration.Begin();
+					FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+					FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+					int savedFrequencyEnd = state.Iteration.CountsLength();
+					int savedValueEnd = state.Iteration.ValueCount();
+					int savedDistinct = state.Iteration.Count;
+					state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+					state.Iteration.Owner = this;
+					state.Iteration.Count = 0;
 					PushArguments(ref state, 1);
 					state.CurrentNode2().method_15(FindMostFrequent(ref state, savedValueEnd));
-					state.struct49_0.int_6 = savedDistinct;
-					state.struct49_0.method_25(savedFrequencyEnd);
-					state.struct49_0.method_29(savedValueEnd);
-					state.struct49_0.enum148_0 = savedMode;
-					state.struct49_0.class742_0 = savedNode;
+					state.Iteration.Count = savedDistinct;
+					state.Iteration.TruncateCounts(savedFrequencyEnd);
+					state.Iteration.Truncate(savedValueEnd);
+					state.Iteration.Mode = savedMode;
+					state.Iteration.Owner = savedNode;
 				}
-				state.struct49_0.method_13();
+				state.Iteration.End();
 			}
 		}
 
@@ -847,15 +847,15 @@ internal partial class FormulaNodes
 		/// </summary>
 		private void ComputeMode(ref CalcEngine.EvalState state, bool emit)
 		{
-			state.struct49_0.method_10();
-			FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-			FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-			int savedFrequencyEnd = state.struct49_0.method_24();
-			int savedValueEnd = state.struct49_0.method_28();
-			int savedDistinct = state.struct49_0.int_6;
-			state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-			state.struct49_0.class742_0 = this;
-			state.struct49_0.int_6 = 0;
+			state.Iteration.Begin();
+			FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+			FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+			int savedFrequencyEnd = state.Iteration.CountsLength();
+			int savedValueEnd = state.Iteration.ValueCount();
+			int savedDistinct = state.Iteration.Count;
+			state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+			state.Iteration.Owner = this;
+			state.Iteration.Count = 0;
 			if (emit)
 			{
 				EvaluateArguments(ref state, true, 1, false);
@@ -868,12 +868,12 @@ internal partial class FormulaNodes
 				}
 			}
 			state.DateSerial = FindMostFrequent(ref state, savedValueEnd);
-			state.struct49_0.int_6 = savedDistinct;
-			state.struct49_0.method_25(savedFrequencyEnd);
-			state.struct49_0.method_29(savedValueEnd);
-			state.struct49_0.enum148_0 = savedMode;
-			state.struct49_0.class742_0 = savedNode;
-			state.struct49_0.method_13();
+			state.Iteration.Count = savedDistinct;
+			state.Iteration.TruncateCounts(savedFrequencyEnd);
+			state.Iteration.Truncate(savedValueEnd);
+			state.Iteration.Mode = savedMode;
+			state.Iteration.Owner = savedNode;
+			state.Iteration.End();
 		}
 
 		/// <summary>
@@ -883,11 +883,11 @@ internal partial class FormulaNodes
 		/// </summary>
 		private double FindMostFrequent(ref CalcEngine.EvalState state, int valueEnd)
 		{
-			int distinctCount = state.struct49_0.int_6;
+			int distinctCount = state.Iteration.Count;
 			int bestIndex = -1;
 			int bestFrequency = 1;
-			int[] frequencies = state.struct49_0.method_23();
-			int start = state.struct49_0.method_24() - distinctCount;
+			int[] frequencies = state.Iteration.GetCounts();
+			int start = state.Iteration.CountsLength() - distinctCount;
 			for (int i = 0; i < distinctCount; i++)
 			{
 				int frequency = frequencies[start + i];
@@ -901,7 +901,7 @@ internal partial class FormulaNodes
 			{
 				// The winning value is at the same offset from the top of the value stack as its
 				// count is on the frequency stack.
-				return state.struct49_0.method_27()[state.struct49_0.method_28() - distinctCount + bestIndex];
+				return state.Iteration.GetValues()[state.Iteration.ValueCount() - distinctCount + bestIndex];
 			}
 			state.set_Error(ValueError.NA);
 			return 0.0;
@@ -921,21 +921,21 @@ internal partial class FormulaNodes
 
 		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
 		{
-			double[] values = state.struct49_0.method_27();
-			int end = state.struct49_0.method_28();
-			int index = end - state.struct49_0.int_6;
+			double[] values = state.Iteration.GetValues();
+			int end = state.Iteration.ValueCount();
+			int index = end - state.Iteration.Count;
 			while (index < end && value != values[index])
 			{
 				index++;
 			}
 			if (index >= end)
 			{
-				state.struct49_0.method_8(value);
-				state.struct49_0.method_5(1);
-				state.struct49_0.int_6++;
+				state.Iteration.AddNumber(value);
+				state.Iteration.AddCount(1);
+				state.Iteration.Count++;
 				return;
 			}
-			state.struct49_0.method_23()[state.struct49_0.method_24() - (end - index)]++;
+			state.Iteration.GetCounts()[state.Iteration.CountsLength() - (end - index)]++;
 		}
 
 		internal override void Begin(ref CalcEngine.EvalState state)
@@ -969,25 +969,25 @@ internal partial class FormulaNodes
 			{
 				if (CheckCountRange(ref state, 1, 254))
 				{
-					state.struct49_0.method_10();
-					FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-					FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-					int savedFrequencyEnd = state.struct49_0.method_24();
-					int savedValueEnd = state.struct49_0.method_28();
-					int savedDistinct = state.struct49_0.int_6;
-					state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-					state.struct49_0.class742_0 = this;
-					state.struct49_0.int_6 = 0;
+					state.Iteration.Begin();
+					FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+					FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+					int savedFrequencyEnd = state.Iteration.CountsLength();
+					int savedValueEnd = state.Iteration.ValueCount();
+					int savedDistinct = state.Iteration.Count;
+					state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+					state.Iteration.Owner = this;
+					state.Iteration.Count = 0;
 					PushArguments(ref state, 1);
 					FormulaNodes.ResultWriter target = state.CurrentNode2();
 					ComputeMode(ref state, savedValueEnd, target);
-					state.struct49_0.int_6 = savedDistinct;
-					state.struct49_0.method_25(savedFrequencyEnd);
-					state.struct49_0.method_29(savedValueEnd);
-					state.struct49_0.enum148_0 = savedMode;
-					state.struct49_0.class742_0 = savedNode;
+					state.Iteration.Count = savedDistinct;
+					state.Iteration.TruncateCounts(savedFrequencyEnd);
+					state.Iteration.Truncate(savedValueEnd);
+					state.Iteration.Mode = savedMode;
+					state.Iteration.Owner = savedNode;
 				}
-				state.struct49_0.method_13();
+				state.Iteration.End();
 			}
 		}
 
@@ -998,15 +998,15 @@ internal partial class FormulaNodes
 		/// </summary>
 		private void ComputeModeMult(ref CalcEngine.EvalState state, bool emit, FormulaNodes.ResultWriter result)
 		{
-			state.struct49_0.method_10();
-			FormulaNodes.FormulaNode savedNode = state.struct49_0.class742_0;
-			FormulaNodes.IterationState.AccumulatorMode savedMode = state.struct49_0.enum148_0;
-			int savedFrequencyEnd = state.struct49_0.method_24();
-			int savedValueEnd = state.struct49_0.method_28();
-			int savedDistinct = state.struct49_0.int_6;
-			state.struct49_0.enum148_0 = FormulaNodes.IterationState.AccumulatorMode.const_0;
-			state.struct49_0.class742_0 = this;
-			state.struct49_0.int_6 = 0;
+			state.Iteration.Begin();
+			FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
+			FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+			int savedFrequencyEnd = state.Iteration.CountsLength();
+			int savedValueEnd = state.Iteration.ValueCount();
+			int savedDistinct = state.Iteration.Count;
+			state.Iteration.Mode = FormulaNodes.IterationState.AccumulatorMode.Numbers;
+			state.Iteration.Owner = this;
+			state.Iteration.Count = 0;
 			if (emit)
 			{
 				EvaluateArguments(ref state, true, 1, false);
@@ -1019,12 +1019,12 @@ internal partial class FormulaNodes
 				}
 			}
 			ComputeMode(ref state, savedValueEnd, result);
-			state.struct49_0.int_6 = savedDistinct;
-			state.struct49_0.method_25(savedFrequencyEnd);
-			state.struct49_0.method_29(savedValueEnd);
-			state.struct49_0.enum148_0 = savedMode;
-			state.struct49_0.class742_0 = savedNode;
-			state.struct49_0.method_13();
+			state.Iteration.Count = savedDistinct;
+			state.Iteration.TruncateCounts(savedFrequencyEnd);
+			state.Iteration.Truncate(savedValueEnd);
+			state.Iteration.Mode = savedMode;
+			state.Iteration.Owner = savedNode;
+			state.Iteration.End();
 		}
 	}
 }

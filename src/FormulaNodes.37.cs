@@ -12,7 +12,7 @@ internal partial class FormulaNodes
         /// </summary>
         private void ComputeMode(ref CalcEngine.EvalState state, int argumentIndex, ResultWriter result)
         {
-            int distinctCount = state.Iteration.Low;
+            int distinctCount = state.Iteration.Count;
             int modeIndex = -1;
             int maxFrequency = 1;
             int modeCount = 0;
@@ -91,7 +91,7 @@ internal partial class FormulaNodes
 
         internal override void Begin(ref CalcEngine.EvalState state)
         {
-            state.Iteration.AddBlank();
+            state.Iteration.AddZero();
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
@@ -208,11 +208,11 @@ internal partial class FormulaNodes
             // The Iteration buffer is shared with any enclosing aggregate, so its owner and mode
             // are saved here and restored at the end.
             FormulaNode savedOwner = state.Iteration.Owner;
-            IterationState.AccumulatorMode savedMode = state.Iteration.Accumulator;
+            IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
             // Marks where this call's values begin, so the count covers only the values added here
             // and the buffer can be truncated back to this point.
             int start = state.Iteration.ValueCount();
-            state.Iteration.Accumulator = IterationState.AccumulatorMode.Collect;
+            state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
             state.Iteration.Owner = this;
             values.EvaluateToState(ref state);
             int count = state.Iteration.ValueCount() - start;
@@ -286,9 +286,9 @@ internal partial class FormulaNodes
             // Truncate runs before the mode and owner are restored, so the values collected here
             // never reach the enclosing aggregate.
             state.Iteration.Truncate(start);
-            state.Iteration.Accumulator = savedMode;
+            state.Iteration.Mode = savedMode;
             state.Iteration.Owner = savedOwner;
-            state.Iteration.Finish();
+            state.Iteration.End();
         }
     }
 
@@ -324,7 +324,7 @@ internal partial class FormulaNodes
 
         internal override void Begin(ref CalcEngine.EvalState state)
         {
-            state.Iteration.AddBlank();
+            state.Iteration.AddZero();
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
@@ -467,9 +467,9 @@ internal partial class FormulaNodes
                 return;
             }
             FormulaNode savedOwner = state.Iteration.Owner;
-            IterationState.AccumulatorMode savedMode = state.Iteration.Accumulator;
+            IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
             int start = state.Iteration.ValueCount();
-            state.Iteration.Accumulator = IterationState.AccumulatorMode.Collect;
+            state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
             state.Iteration.Owner = this;
             values.EvaluateToState(ref state);
             int count = state.Iteration.ValueCount() - start;
@@ -565,9 +565,9 @@ internal partial class FormulaNodes
                 state.set_Error(ValueError.NA);
             }
             state.Iteration.Truncate(start);
-            state.Iteration.Accumulator = savedMode;
+            state.Iteration.Mode = savedMode;
             state.Iteration.Owner = savedOwner;
-            state.Iteration.Finish();
+            state.Iteration.End();
         }
     }
 
@@ -603,7 +603,7 @@ internal partial class FormulaNodes
 
         internal override void Begin(ref CalcEngine.EvalState state)
         {
-            state.Iteration.AddBlank();
+            state.Iteration.AddZero();
         }
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
@@ -747,12 +747,12 @@ internal partial class FormulaNodes
                 return;
             }
             FormulaNode savedOwner = state.Iteration.Owner;
-            IterationState.AccumulatorMode savedMode = state.Iteration.Accumulator;
+            IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
             int start = state.Iteration.ValueCount();
             // Read before the accumulator switches to Collect, so the number itself is not added
             // to the data being ranked.
             double value = number.EvaluateDouble(ref state);
-            state.Iteration.Accumulator = IterationState.AccumulatorMode.Collect;
+            state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
             state.Iteration.Owner = this;
             values.EvaluateToState(ref state);
             int count = state.Iteration.ValueCount() - start;
@@ -841,9 +841,9 @@ internal partial class FormulaNodes
                 }
             }
             state.Iteration.Truncate(start);
-            state.Iteration.Accumulator = savedMode;
+            state.Iteration.Mode = savedMode;
             state.Iteration.Owner = savedOwner;
-            state.Iteration.Finish();
+            state.Iteration.End();
         }
     }
 
@@ -867,7 +867,7 @@ internal partial class FormulaNodes
             {
                 if (serial >= 0 && serial <= 2958465)
                 {
-                    if (!state.Iteration.HasRange || (serial >= state.Iteration.Low && serial <= state.Iteration.High))
+                    if (!state.Iteration.Flag || (serial >= state.Iteration.Count && serial <= state.Iteration.High))
                     {
                         DateHelper date = default(DateHelper);
                         date.SetSerial(serial, UseDate1904());

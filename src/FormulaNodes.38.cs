@@ -23,32 +23,32 @@ internal partial class FormulaNodes
 				// method_10 here is paired with method_13 below, and every field saved in this
 				// block is put back before returning, so that a caller using the same accumulator
 				// finds its state as it left it.
-				A_0.struct49_0.method_10();
-				FormulaNode		savedNode						= A_0.struct49_0.class742_0;
-				IterationState.AccumulatorMode	savedMode		= A_0.struct49_0.enum148_0;
-				int				holidayStart					= A_0.struct49_0.method_28();
-				CharBuffer		savedPattern					= A_0.struct49_0.struct98_0;
-				bool			savedFlag						= A_0.struct49_0.bool_0;
+				A_0.Iteration.Begin();
+				FormulaNode		savedNode						= A_0.Iteration.Owner;
+				IterationState.AccumulatorMode	savedMode		= A_0.Iteration.Mode;
+				int				holidayStart					= A_0.Iteration.ValueCount();
+				CharBuffer		savedPattern					= A_0.Iteration.Pattern;
+				bool			savedFlag						= A_0.Iteration.Flag;
 				if (A_5 != null && !A_5.method_3())
 				{
 					// The weekend pattern, mode and owning node are installed before PushArgument
 					// so the holiday values it collects are taken with this function's settings.
-					A_0.struct49_0.struct98_0			= A_3;
-					A_0.struct49_0.enum148_0			= IterationState.AccumulatorMode.const_0;
-					A_0.struct49_0.class742_0			= this;
-					A_0.struct49_0.bool_0				= false;
+					A_0.Iteration.Pattern			= A_3;
+					A_0.Iteration.Mode			= IterationState.AccumulatorMode.Numbers;
+					A_0.Iteration.Owner			= this;
+					A_0.Iteration.Flag				= false;
 					PushArgument(ref A_0, A_5);
-					if (!A_0.HasError() && A_0.struct49_0.method_28() > holidayStart)
+					if (!A_0.HasError() && A_0.Iteration.ValueCount() > holidayStart)
 					{
 						// Only the holiday segment appended by this call, from holidayStart to the
 						// current end, is sorted; entries below holidayStart belong to outer
 						// callers.
-						IntrospectiveSort.SortDoubleSegment(A_0.struct49_0.method_27(), holidayStart, A_0.struct49_0.method_28() - holidayStart);
-						ptr								= A_0.struct49_0.method_28();
+						IntrospectiveSort.SortDoubleSegment(A_0.Iteration.GetValues(), holidayStart, A_0.Iteration.ValueCount() - holidayStart);
+						ptr								= A_0.Iteration.ValueCount();
 						int				index			= holidayStart;
 						// This skips holidays that fall before the start day. In the backward
 						// direction count moves with index, starting at -1.
-						while (index < ptr && (int)A_0.struct49_0.method_27()[index] < day_strt)
+						while (index < ptr && (int)A_0.Iteration.GetValues()[index] < day_strt)
 						{
 							if (val_count < 0) 
 								count++;
@@ -64,7 +64,7 @@ internal partial class FormulaNodes
 							else
 							{
 								count			= index;
-								if ((int)A_0.struct49_0.method_27()[index] == day_strt)
+								if ((int)A_0.Iteration.GetValues()[index] == day_strt)
 									count++;
 							}
 						}
@@ -99,7 +99,7 @@ internal partial class FormulaNodes
 					intPtr						= day_strt + weeks * 7;
 					while (count < ptr)
 					{
-						if ((int)A_0.struct49_0.method_27()[count] > intPtr)
+						if ((int)A_0.Iteration.GetValues()[count] > intPtr)
 							break;
 						count++;
 						remaining++;
@@ -115,7 +115,7 @@ internal partial class FormulaNodes
 							// remainder.
 							if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
 							{
-								if ((count < ptr) && ((int)A_0.struct49_0.method_27()[count] <= intPtr))
+								if ((count < ptr) && ((int)A_0.Iteration.GetValues()[count] <= intPtr))
 									count++;
 								else if (--remaining <= 0)
 									break;
@@ -146,7 +146,7 @@ internal partial class FormulaNodes
 					{
 						while (count >= holidayStart)
 						{
-							if ((int)A_0.struct49_0.method_27()[count] <= intPtr)
+							if ((int)A_0.Iteration.GetValues()[count] <= intPtr)
 								break;
 							count--;
 							remaining++;
@@ -160,7 +160,7 @@ internal partial class FormulaNodes
 						{
 							if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
 							{
-								if ((count >= 0) && ((int)A_0.struct49_0.method_27()[count] >= intPtr))
+								if ((count >= 0) && ((int)A_0.Iteration.GetValues()[count] >= intPtr))
 									count--;
 								else if (--remaining <= 0)
 									break;
@@ -173,12 +173,12 @@ internal partial class FormulaNodes
 				}
 				// The saved state is restored in the reverse order it was installed. method_29
 				// trims the holiday values back to holidayStart.
-				A_0.struct49_0.bool_0			= savedFlag;
-				A_0.struct49_0.struct98_0		= savedPattern;
-				A_0.struct49_0.method_29(holidayStart);
-				A_0.struct49_0.enum148_0		= savedMode;
-				A_0.struct49_0.class742_0		= savedNode;
-				A_0.struct49_0.method_13();
+				A_0.Iteration.Flag			= savedFlag;
+				A_0.Iteration.Pattern		= savedPattern;
+				A_0.Iteration.Truncate(holidayStart);
+				A_0.Iteration.Mode		= savedMode;
+				A_0.Iteration.Owner		= savedNode;
+				A_0.Iteration.End();
 
 				// A result outside the valid date range becomes #NUM with 0.
 				if (DateHelper.IsValidSerial(intPtr, fValue2))
@@ -416,46 +416,46 @@ internal partial class FormulaNodes
 				}
 				if (A_5 != null && !A_5.method_3())
 				{
-					A_0.struct49_0.method_10();
-					FormulaNode		savedNode						= A_0.struct49_0.class742_0;
-					IterationState.AccumulatorMode	savedMode		= A_0.struct49_0.enum148_0;
-					int				holidayStart					= A_0.struct49_0.method_28();
-					int				savedStart						= A_0.struct49_0.int_6;
-					int				savedEnd						= A_0.struct49_0.int_7;
-					CharBuffer		savedPattern					= A_0.struct49_0.struct98_0;
-					bool			savedFlag						= A_0.struct49_0.bool_0;
+					A_0.Iteration.Begin();
+					FormulaNode		savedNode						= A_0.Iteration.Owner;
+					IterationState.AccumulatorMode	savedMode		= A_0.Iteration.Mode;
+					int				holidayStart					= A_0.Iteration.ValueCount();
+					int				savedStart						= A_0.Iteration.Count;
+					int				savedEnd						= A_0.Iteration.High;
+					CharBuffer		savedPattern					= A_0.Iteration.Pattern;
+					bool			savedFlag						= A_0.Iteration.Flag;
 					// The date bounds and bool_0 = true are set before PushArgument so that the
 					// holiday values gathered can be limited to this range and pattern.
-					A_0.struct49_0.int_6						= startDay;
-					A_0.struct49_0.int_7						= endDay;
-					A_0.struct49_0.bool_0						= true;
-					A_0.struct49_0.struct98_0					= A_3;
-					A_0.struct49_0.enum148_0					= IterationState.AccumulatorMode.const_0;
-					A_0.struct49_0.class742_0					= this;
+					A_0.Iteration.Count						= startDay;
+					A_0.Iteration.High						= endDay;
+					A_0.Iteration.Flag						= true;
+					A_0.Iteration.Pattern					= A_3;
+					A_0.Iteration.Mode					= IterationState.AccumulatorMode.Numbers;
+					A_0.Iteration.Owner					= this;
 					PushArgument(ref A_0, A_5);
 					
-					if (!A_0.HasError() && A_0.struct49_0.method_28() > holidayStart)
+					if (!A_0.HasError() && A_0.Iteration.ValueCount() > holidayStart)
 					{
-						IntrospectiveSort.SortDoubleSegment(A_0.struct49_0.method_27(), holidayStart, A_0.struct49_0.method_28() - holidayStart);
-						int				holidayEnd					= A_0.struct49_0.method_28();
+						IntrospectiveSort.SortDoubleSegment(A_0.Iteration.GetValues(), holidayStart, A_0.Iteration.ValueCount() - holidayStart);
+						int				holidayEnd					= A_0.Iteration.ValueCount();
 						int				distinct					= 0;
 						// Equal values are adjacent after sorting, so each distinct holiday is
 						// subtracted only once.
 						for (int index = holidayStart; index < holidayEnd; index++)
 						{
-							if (index == holidayStart || A_0.struct49_0.method_27()[index] != A_0.struct49_0.method_27()[index - 1])
+							if (index == holidayStart || A_0.Iteration.GetValues()[index] != A_0.Iteration.GetValues()[index - 1])
 								distinct++;
 						}
 						val_count							-= distinct;
 					}
-					A_0.struct49_0.int_6						= savedStart;
-					A_0.struct49_0.int_7						= savedEnd;
-					A_0.struct49_0.bool_0						= savedFlag;
-					A_0.struct49_0.struct98_0					= savedPattern;
-					A_0.struct49_0.method_29(holidayStart);
-					A_0.struct49_0.enum148_0					= savedMode;
-					A_0.struct49_0.class742_0					= savedNode;
-					A_0.struct49_0.method_13();
+					A_0.Iteration.Count						= savedStart;
+					A_0.Iteration.High						= savedEnd;
+					A_0.Iteration.Flag						= savedFlag;
+					A_0.Iteration.Pattern					= savedPattern;
+					A_0.Iteration.Truncate(holidayStart);
+					A_0.Iteration.Mode					= savedMode;
+					A_0.Iteration.Owner					= savedNode;
+					A_0.Iteration.End();
 				}
 				if (flag)
 					val_count							= -val_count;

@@ -245,7 +245,7 @@ internal partial class FormulaNodes
 				reader.class1182_0 = this;
 				reader.class2_0 = A_0;
 				reader.class2_0.method_32();
-				reader.class2_0.method_19("externalLink", NameScope.string_8, new ReaderCallback(reader.method_0));
+				reader.class2_0.method_19("externalLink", NameScope.SpreadsheetMlNamespace, new ReaderCallback(reader.method_0));
 			}
 
 			internal void LoadOleLinks(ElementReader A_0)
@@ -279,7 +279,7 @@ internal partial class FormulaNodes
 			{
 				Class1234 reader = new Class1234();
 				reader.class2_0 = A_0;
-				string attribute = reader.class2_0.method_4().GetAttribute("id", NameScope.string_9);
+				string attribute = reader.class2_0.method_4().GetAttribute("id", NameScope.RelationshipsNamespace);
 				SpreadsheetGear.IO.Packaging.IPackageRelationship packageRelationship = reader.class2_0.method_67(attribute);
 				string text = packageRelationship.GetExternalTarget();
 				string relationshipType;
@@ -296,7 +296,7 @@ internal partial class FormulaNodes
 							string fullName = this.GetManager().FullName;
 							if (fullName != null && fullName.Length > 2 && fullName[1] == ':')
 							{
-								char c = this.GetClock().method_49(fullName[0]);
+								char c = this.GetClock().ToUpper(fullName[0]);
 								if (c >= 'A' && c <= 'Z')
 								{
 									text = fullName.Substring(0, 2) + text;
@@ -776,7 +776,7 @@ internal partial class FormulaNodes
 
 		internal void WriteExternalLink(ElementWriter2 A_0)
 		{
-			A_0.method_3().WriteStartElement("externalLink", NameScope.string_8);
+			A_0.method_3().WriteStartElement("externalLink", NameScope.SpreadsheetMlNamespace);
 			if (this.IsDdeLink())
 			{
 				this.WriteDdeLink(A_0);
@@ -833,7 +833,7 @@ internal partial class FormulaNodes
 			{
 				A_0.method_12(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing", text);
 			}
-			A_0.method_3().WriteAttributeString("xmlns", "r", null, NameScope.string_9);
+			A_0.method_3().WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
 			A_0.method_3().WriteAttributeString("r", "id", null, text);
 			if (this.SheetCount() != 0)
 			{

@@ -595,7 +595,7 @@ internal partial class FormulaNodes
 				// The error is always recorded. An empty value is pushed in its place only when
 				// the iteration skips errors.
 				state.Error = value.GetError();
-				if (state.Iteration.SkipsErrors())
+				if (state.Iteration.CountsAllValues())
 					state.WriteEmpty();
 				break;
 			case ArgumentKind.SheetCell:

@@ -42,9 +42,9 @@ internal class GdiRenderer : ViewMetrics
   {
     switch (mode)
     {
-      case DrawingTypes.ViewMode.const_2:
-      case DrawingTypes.ViewMode.const_5:
-      case DrawingTypes.ViewMode.const_6:
+      case DrawingTypes.ViewMode.Emf:
+      case DrawingTypes.ViewMode.Jpeg:
+      case DrawingTypes.ViewMode.Png:
         break;
       default:
         throw new InvalidOperationException("Unsupported image type: " + mode.ToString());

@@ -97,7 +97,7 @@ class GoalSeeker
 	{
 		if (!this.worksheet.method_158())
 		{
-			this.Target.method_53(CalcRequest.const_1);
+			this.Target.method_53(CalcRequest.Values);
 		}
 	}
 

@@ -598,6 +598,15 @@ internal class GraphicsContext : RenderContext
 			OutlineRectangle(fill, line, box.GetBounds());
 			return;
 		}
+		CommentConnector connector = element as CommentConnector;
+		if (connector != null)
+		{
+			if (line != null)
+			{
+				ShapeGeometry.CastToLineFormat(line).DrawArrow(this, connector.GetLine(), connector.GetArrowSize());
+			}
+			return;
+		}
 		BoundedElement segment = element as BoundedElement;
 		if (segment != null)
 		{

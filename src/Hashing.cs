@@ -121,10 +121,10 @@ class Hashing
 		int num2 = offset + count;
 		// Each char goes through the settings' method_49 before mixing, so chars it maps to the
 		// same value hash alike.
-		CalculationSettings settings = CalculationSettings.class1293_2;
+		CalculationSettings settings = CalculationSettings.Invariant;
 		while (offset < num2)
 		{
-			num = Hashing.Mix(num + settings.method_49(data[offset++]));
+			num = Hashing.Mix(num + settings.ToUpper(data[offset++]));
 		}
 		return num;
 	}
@@ -132,10 +132,10 @@ class Hashing
 	internal static int HashString(string text)
 	{
 		int num = text.Length;
-		CalculationSettings settings = CalculationSettings.class1293_2;
+		CalculationSettings settings = CalculationSettings.Invariant;
 		for (int i = 0; i < text.Length; i++)
 		{
-			num = Hashing.Mix(num + settings.method_49(text[i]));
+			num = Hashing.Mix(num + settings.ToUpper(text[i]));
 		}
 		return num;
 	}

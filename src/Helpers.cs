@@ -506,20 +506,20 @@ class SelectionState
 				IApplicationWindow workbookSelection = Context.ActiveWorkbookState();
 				if (workbookSelection != null)
 				{
-					_workbook = workbookSelection.GetWorkbook();
-					_sheet = workbookSelection.GetActiveSheet();
-					_worksheet = workbookSelection.GetWorksheet();
+					_workbook = workbookSelection.GetCurrentWorkbook();
+					_sheet = workbookSelection.GetCurrentSheet();
+					_worksheet = workbookSelection.GetCurrentWorksheet();
 					_chartSheet = workbookSelection.GetChartSheet();
-					_worksheetWindowInfo = workbookSelection.GetWindowInfo();
-					_shapeRange = workbookSelection.GetShapeRange();
+					_worksheetWindowInfo = workbookSelection.GetCurrentWorksheetWindowInfo();
+					_shapeRange = workbookSelection.GetCurrentShapeSelection();
 					
 					// Cells and shapes are never both active. While shapes are selected, the cell
 					// selection and active cell are null, so every cell-based command reports
 					// false.
 					if (_shapeRange == null)
 					{
-						_rightClickRange = workbookSelection.GetSelectionRange();
-						_selection = workbookSelection.GetActiveCell();
+						_rightClickRange = workbookSelection.GetCurrentSelection();
+						_selection = workbookSelection.GetCurrentCell();
 					}
 					else
 					{
@@ -547,8 +547,8 @@ class SelectionState
 					_row = _selection.Row;
 					_column = _selection.Column;
 					_comment = _selection.Comment;
-					_hasRangeLink = (RangeHelper.GetRangeLink(_selection) != null);
-					_hasCellLink = (RangeHelper.GetCellLink(_selection) != null);
+					_hasRangeLink = (RangeHelper.FindHorizontalPageBreak(_selection) != null);
+					_hasCellLink = (RangeHelper.FindVerticalPageBreak(_selection) != null);
 				}
 				else
 				{
@@ -669,7 +669,7 @@ class SelectionState
 					if (_shapeCount == 1 && _shapeRange[0].HasChart)
 					{
 						ChartAdapter chartAdapter = (ChartAdapter)_shapeRange[0].Chart;
-						if (chartAdapter.GetChartProperties().IsChartValid())
+						if (chartAdapter.GetSelection().HasElement())
 						{
 							_chart = chartAdapter;
 							return;
@@ -846,12 +846,12 @@ abstract class WorkbookCommand : Command
 		{
 			string refersTo;
 			if (_range != null)
-				refersTo = "=" + RangeHelper.FormatRangeAddressLocal(_range);
+				refersTo = "=" + RangeHelper.GetA1AddressAbsolute(_range);
 			else
 				refersTo = "=\"name\"";
 			// A name collection other than the workbook's own is treated as local, meaning
 			// sheet-scoped, when picking a unique name.
-			string name = RangeHelper.GetName(_names, _names == Workbook.Names ? false : true);
+			string name = RangeHelper.CreateUniqueName(_names, _names == Workbook.Names ? false : true);
 			_definedName = _names.Add(name, refersTo);
 			return true;
 		}
@@ -1059,7 +1059,7 @@ abstract class WorkbookCommand : Command
 		{
 			if (ValidFilenameHasBeenGiven)
 			{
-				IWorkbook openWorkbook = RangeHelper.GetWorkbook(WorkbookSet.Workbooks, _filename);
+				IWorkbook openWorkbook = RangeHelper.GetWorkbookByName(WorkbookSet.Workbooks, _filename);
 				// Saving under the workbook's own filename is allowed. Only a different open
 				// workbook with that name blocks the save.
 				if (openWorkbook != null && !object.ReferenceEquals(openWorkbook, Workbook))

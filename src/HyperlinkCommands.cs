@@ -131,8 +131,8 @@ internal abstract class HyperlinkCommands
 				}
 				else if (n == 1)
 				{
-					CellRange cellRange = RangeHelper.GetCellRange(range);
-					hasHyperlink = RangeHelper.GetCellRange(hyperlink.Range).IsSameRange(cellRange);
+					CellRange cellRange = RangeHelper.ToCellRect(range);
+					hasHyperlink = RangeHelper.ToCellRect(hyperlink.Range).IsSameRange(cellRange);
 				}
 
 				if (hasHyperlink)
@@ -175,7 +175,7 @@ internal abstract class HyperlinkCommands
 		internal void ApplyTo(IRange range)
 		{
 			IHyperlinks hyperlinks = range.Hyperlinks;
-			CellRange cellRange = RangeHelper.GetCellRange(range);
+			CellRange cellRange = RangeHelper.ToCellRect(range);
 			IRange reusableFormats = null;
 
 			int i = hyperlinks.Count;
@@ -184,7 +184,7 @@ internal abstract class HyperlinkCommands
 			while (i-- > 0)
 			{
 				IHyperlink hyperlink = hyperlinks[i];
-				CellRange hyperlinkRange = RangeHelper.GetCellRange(hyperlink.Range);
+				CellRange hyperlinkRange = RangeHelper.ToCellRect(hyperlink.Range);
 				if (cellRange.ContainsRange(hyperlinkRange))
 				{
 					// Before the first delete, the cell formats are copied once to a scratch
@@ -193,7 +193,7 @@ internal abstract class HyperlinkCommands
 					if (reusableFormats == null)
 					{
 						IWorkbook workbook = Factory.GetWorkbook(range.WorkbookSet.Culture);
-						reusableFormats = RangeHelper.GetRange(workbook.Worksheets[0], cellRange);
+						reusableFormats = RangeHelper.GetRectRange(workbook.Worksheets[0], cellRange);
 						range.Copy(reusableFormats, PasteType.Formats, PasteOperation.None, false, false);
 					}
 					hyperlink.Delete();

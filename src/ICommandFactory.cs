@@ -6,8 +6,8 @@ using System.Collections.Generic;
 internal interface ICommandFactory
 {
     bool IsPrintingAvailable();
-    SpreadsheetGear.Commands.Command CreatePrintCommand(SpreadsheetGear.ISheet sheet, SpreadsheetGear.Printing.PrintWhat printWhat, bool showDialog, bool preview);
-    SpreadsheetGear.Commands.Command CreatePrintCommand(ICollection<SpreadsheetGear.IPrintable> printables, bool showDialog, bool preview);
+    SpreadsheetGear.Commands.Command CreatePrintCommand(SpreadsheetGear.ISheet sheet, SpreadsheetGear.Printing.PrintWhat printWhat, bool preview, bool showDialog);
+    SpreadsheetGear.Commands.Command CreatePrintCommand(ICollection<SpreadsheetGear.IPrintable> printables, bool preview, bool showDialog);
     object GetPrinterSettings(string printerName);
     /// <summary>
     /// Returns false when no default printer is found.

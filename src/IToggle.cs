@@ -4,5 +4,5 @@
 internal interface IToggle
 {
     bool Enabled { get; set; }
-    void Visit(System.Action<ToggleState> action);
+    void Visit(System.Action<CellSortKey> action);
 }

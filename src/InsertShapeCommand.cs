@@ -324,7 +324,7 @@ protected override bool Execute()
         if (this.UseImageSize())
         {
             float pixelWidth, pixelHeight, dpiX, dpiY;
-            (this.insertedShape as DrawingTypes.ShapeImpl).Worksheet.method_118().vmethod_12(this.insertedShape.PictureFormat, out pixelWidth, out pixelHeight, out dpiX, out dpiY);
+            (this.insertedShape as DrawingTypes.ShapeImpl).Worksheet.GetViewport().GetPictureCrop(this.insertedShape.PictureFormat, out pixelWidth, out pixelHeight, out dpiX, out dpiY);
             // The size converts pixels to points at 72 points per inch, so a 300-pixel image at 96
             // dpi gives 300 * 72 / 96 = 225 points. The 0.5 floor keeps a tiny or degenerate image
             // from collapsing to zero size.

@@ -112,7 +112,7 @@ internal abstract class InteriorFormatCommands
 				RangeCommands.ConditionalInteriorCommand conditionalInteriorCommand = 
 					new RangeCommands.ConditionalInteriorCommand(GetRange(), _formatCondition);
 				command = conditionalInteriorCommand;
-				interiorState = conditionalInteriorCommand.InteriorOptions;
+				interiorState = conditionalInteriorCommand.GetInteriorOptions();
 			}
 
 			#endregion
@@ -150,7 +150,7 @@ internal abstract class InteriorFormatCommands
 			{
 				RangeCommands.CellInteriorCommand cellInteriorCommand = new RangeCommands.CellInteriorCommand(GetRange());
 				command = cellInteriorCommand;
-				interiorState = cellInteriorCommand.InteriorOptions;
+				interiorState = cellInteriorCommand.GetInteriorOptions();
 			}
 
 			#endregion
@@ -206,9 +206,9 @@ internal abstract class InteriorFormatCommands
 		internal void Apply(IInterior interior)
 		{
 			if (HasColorInfo)
-				((IInteriorStyle)interior).ColorSpec = _colorInfo;
+				((IInteriorStyle)interior).ColorSpec(_colorInfo);
 			if (HasPatternInfo)
-				((IInteriorStyle)interior).PatternColorSpec = _patternInfo;
+				((IInteriorStyle)interior).PatternColorSpec(_patternInfo);
 			if (HasPattern)
 				interior.Pattern = _pattern;
 		}

@@ -48,16 +48,16 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 
 	private void ReadDxfElement(ElementReader reader)
 	{
-		reader.method_14(delegate
+		reader.ReadChildren(delegate
 		{
-			string elementName = reader.method_2();
+			string elementName = reader.GetLocalName();
 			if (elementName == "font")
 			{
 				this.GetOrCreateFontObject().method_58(reader, false);
 			}
 			else if (elementName == "numFmt")
 			{
-				reader.method_12();
+				reader.SkipElement();
 			}
 			else if (elementName == "fill")
 			{
@@ -69,19 +69,19 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			}
 			else if (elementName == "alignment")
 			{
-				reader.method_12();
+				reader.SkipElement();
 			}
 			else if (elementName == "protection")
 			{
-				reader.method_12();
+				reader.SkipElement();
 			}
 			else if (elementName == "extLst")
 			{
-				reader.method_12();
+				reader.SkipElement();
 			}
 			else
 			{
-				reader.method_38();
+				reader.SkipElement();
 			}
 		});
 		// The item is marked dirty after reading so that its cached state is recomputed.
@@ -749,21 +749,21 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 
 		internal void ReadElements(ElementReader reader)
 		{
-			reader.method_10(delegate
+			reader.ReadAttributes(delegate
 			{
-				string attributeName = reader.method_1();
+				string attributeName = reader.GetLocalName();
 				if (attributeName == "count")
 				{
-					this.CheckGrowSize(reader.method_46());
+					this.CheckGrowSize(reader.ReadInt());
 				}
 				else
 				{
-					reader.method_31();
+					reader.SkipAttribute();
 				}
 			});
-			reader.method_15(delegate
+			reader.ReadChildren(delegate
 			{
-				string elementName = reader.method_2();
+				string elementName = reader.GetLocalName();
 				if (elementName == "dxf")
 				{
 					// Each dxf is read into a pooled item, then swapped for an equal shared one.
@@ -771,11 +771,11 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 					ItemIota item = this.Take();
 					item.ReadDxfElement(reader);
 					item = this.Swap(item);
-					reader.method_62().class1247_0.class1246_10.method_2(item);
+					reader.Context.exportContext.class1246_10.method_2(item);
 				}
 				else
 				{
-					reader.method_38();
+					reader.SkipElement();
 				}
 			});
 		}

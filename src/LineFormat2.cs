@@ -558,7 +558,7 @@ internal class LineFormat2
 
 		internal void ReadAttribute()
 		{
-			string text = this.reader.GetAttributeName();
+			string text = this.reader.GetLocalName();
 			if (!(text == "w"))
 			{
 				if (!(text == "cap"))
@@ -567,30 +567,30 @@ internal class LineFormat2
 					{
 						if (!(text == "algn"))
 						{
-							this.reader.SkipUnknownAttribute();
+							this.reader.SkipAttribute();
 							return;
 						}
-						this.owner.alignment = LineFormat2.ParseAlignment(this.reader.GetAttributes().Value);
+						this.owner.alignment = LineFormat2.ParseAlignment(this.reader.GetReader().Value);
 					}
 					else
 					{
-						this.owner.compoundType = LineFormat2.ParseCompoundType(this.reader.GetAttributes().Value);
+						this.owner.compoundType = LineFormat2.ParseCompoundType(this.reader.GetReader().Value);
 					}
 				}
 				else
 				{
-					this.owner.lineCap = LineFormat2.ParseLineCap(this.reader.GetAttributes().Value);
+					this.owner.lineCap = LineFormat2.ParseLineCap(this.reader.GetReader().Value);
 				}
 			}
 			else
 			{
-				this.owner.width = this.reader.ReadIntValue();
+				this.owner.width = this.reader.ReadInt();
 			}
 		}
 
 		internal void ReadChild()
 		{
-			string text = this.reader.GetElementName();
+			string text = this.reader.GetLocalName();
 			switch (text)
 			{
 			// Joins, line ends, custom dashes and extensions are skipped, so they are not
@@ -623,10 +623,10 @@ internal class LineFormat2
 				this.owner.fill.ReadPatternFill(this.reader);
 				return;
 			case "prstDash":
-				this.owner.dashStyle = LineFormat2.ParseDashStyle(this.reader.GetAttributes()["val"]);
+				this.owner.dashStyle = LineFormat2.ParseDashStyle(this.reader.GetReader()["val"]);
 				return;
 			default:
-				this.reader.SkipUnknownElement();
+				this.reader.SkipElement();
 				return;
 			}
 		}

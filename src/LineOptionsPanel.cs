@@ -29,9 +29,9 @@ class LineOptionsPanel : OptionsPanelBase
 
 	private System.Windows.Forms.Label labelSolidColor;
 
-	private Control24 lineLabelSolidOptions;
+	private LineLabel lineLabelSolidOptions;
 
-	private Control20 colorPickerSolid;
+	private ColorDropDownControl colorPickerSolid;
 
 	private System.Windows.Forms.Label labelSolidWeight;
 
@@ -113,9 +113,9 @@ class LineOptionsPanel : OptionsPanelBase
 		bool enabled = type != Progress.Failed;
 		// The None, Solid and Automatic radios are checked to match the state read above; a Failed
 		// state leaves all three unchecked and disabled.
-		ControlHelper.smethod_122(this.radioButtonLineNoLine, type == Progress.Running, enabled);
-		ControlHelper.smethod_122(this.radioButtonLineSolid, type == Progress.Done, enabled);
-		ControlHelper.smethod_122(this.radioButtonLineAuto, type == Progress.NotStarted, enabled);
+		ControlHelper.SetRadioState(this.radioButtonLineNoLine, type == Progress.Running, enabled);
+		ControlHelper.SetRadioState(this.radioButtonLineSolid, type == Progress.Done, enabled);
+		ControlHelper.SetRadioState(this.radioButtonLineAuto, type == Progress.NotStarted, enabled);
 		this.UpdateSolidVisibility();
 		this.UpdateDashStyleColor();
 	}
@@ -150,11 +150,11 @@ class LineOptionsPanel : OptionsPanelBase
 				value = 0.0;
 				weight = this.defaultWeight;
 				features |= Features.Group | Features.Print;
-				if (this.colorPickerSolid.method_4())
+				if (this.colorPickerSolid.HasSelectedItem())
 				{
 					features |= Features.Sort;
 				}
-				if (this.dashStylePicker.method_4())
+				if (this.dashStylePicker.HasSelectedItem())
 				{
 					features |= Features.Filter;
 				}
@@ -220,9 +220,9 @@ class LineOptionsPanel : OptionsPanelBase
 		this.tableLayoutPanelMain.ResumeLayout();
 	}
 
-	private void SetColorPicker(Control20 picker, ColorValue color, bool defined)
+	private void SetColorPicker(ColorDropDownControl picker, ColorValue color, bool defined)
 	{
-		Control13 control = picker.GetSwatchControl();
+		ColorSwatchControl control = picker.GetSwatchControl();
 		control.SetSelection((Workbook2)base.GetActiveValidator().method_87(), true);
 		if (defined)
 		{
@@ -230,7 +230,7 @@ class LineOptionsPanel : OptionsPanelBase
 		}
 		else
 		{
-			control.method_3();
+			control.ResetSelection();
 		}
 	}
 
@@ -242,7 +242,7 @@ class LineOptionsPanel : OptionsPanelBase
 		}
 		else
 		{
-			picker.method_3();
+			picker.ResetSelection();
 		}
 	}
 
@@ -328,8 +328,8 @@ class LineOptionsPanel : OptionsPanelBase
 		this.trackBarSolidTransparency = new System.Windows.Forms.TrackBar();
 		this.labelSolidTransparency = new System.Windows.Forms.Label();
 		this.labelSolidColor = new System.Windows.Forms.Label();
-		this.lineLabelSolidOptions = new Control24();
-		this.colorPickerSolid = new Control20();
+		this.lineLabelSolidOptions = new LineLabel();
+		this.colorPickerSolid = new ColorDropDownControl();
 		this.labelSolidWeight = new System.Windows.Forms.Label();
 		this.numericUpDownSolidWeight = new System.Windows.Forms.NumericUpDown();
 		this.dashStylePicker = new Control16();
@@ -462,7 +462,7 @@ class LineOptionsPanel : OptionsPanelBase
 		this.colorPickerSolid.Size = new System.Drawing.Size(160, 21);
 		this.colorPickerSolid.TabIndex = 2;
 		this.colorPickerSolid.Text = "colorPickerSolid";
-		this.colorPickerSolid.method_0(OnPickerChanged);
+		this.colorPickerSolid.AddSelectionChanged(OnPickerChanged);
 		this.labelSolidWeight.Anchor = System.Windows.Forms.AnchorStyles.Left;
 		this.labelSolidWeight.AutoSize = true;
 		this.labelSolidWeight.Location = new System.Drawing.Point(3, 147);
@@ -482,7 +482,7 @@ class LineOptionsPanel : OptionsPanelBase
 		this.dashStylePicker.Size = new System.Drawing.Size(135, 21);
 		this.dashStylePicker.TabIndex = 6;
 		this.dashStylePicker.Text = "dashStylePicker";
-		this.dashStylePicker.method_0(OnPickerChanged);
+		this.dashStylePicker.AddSelectionChanged(OnPickerChanged);
 		this.labelDashStyle.Anchor = System.Windows.Forms.AnchorStyles.Left;
 		this.labelDashStyle.AutoSize = true;
 		this.labelDashStyle.Location = new System.Drawing.Point(3, 116);

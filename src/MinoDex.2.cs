@@ -193,7 +193,7 @@ internal class BufferedPipeStream : System.IO.Stream {
                 if (count < chunk) {
                     chunk = count;
                 }
-                ArrayUtil.Copy(this.ringBuffer, start, buffer, offset, chunk);
+                ArrayUtil.CopyBytesAt(this.ringBuffer, start, buffer, offset, chunk);
                 this.readIndex += chunk;
                 this.pending -= chunk;
                 if (this.readIndex == BufferSize) {
@@ -320,7 +320,7 @@ internal class BufferedPipeStream : System.IO.Stream {
                 if (count < chunk) {
                     chunk = count;
                 }
-                ArrayUtil.Copy(buffer, offset, this.ringBuffer, start, chunk);
+                ArrayUtil.CopyBytesAt(buffer, offset, this.ringBuffer, start, chunk);
                 if (this.state == BufferedPipeStream.PipeState.Waiting) {
                     System.Threading.Monitor.Pulse(this);
                 }
@@ -742,7 +742,7 @@ internal class CsvSource : System.IO.TextReader {
             // zero-byte read nothing more is read until ResetPosition.
             if (this.bufferPos < this.bufferLength) {
                 int remaining = this.bufferLength - this.bufferPos;
-                ArrayUtil.Copy(this.buffer, this.bufferPos, this.buffer, 0, remaining);
+                ArrayUtil.CopyBytesAt(this.buffer, this.bufferPos, this.buffer, 0, remaining);
                 this.bufferLength = remaining;
             } else {
                 this.bufferLength = 0;

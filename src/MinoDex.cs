@@ -52,21 +52,21 @@ internal class ColorCell : PickerItem
 		{
 			if (asListItem)
 			{
-				ControlHelper.DrawItemText (graphics, FontStyle.Regular, bounds, "Automatic", highlighted);
+				ControlHelper.DrawCenteredText (graphics, FontStyle.Regular, bounds, "Automatic", highlighted);
 			}
 			else
 			{
 				// When drawn as a swatch rather than a list row, the window background is painted
 				// first so the letter or slash sits on a plain fill.
 				graphics.FillRectangle (SystemBrushes.Window, bounds);
-				ControlHelper.DrawItemText (graphics, FontStyle.Bold, bounds, "A", highlighted);
+				ControlHelper.DrawCenteredText (graphics, FontStyle.Bold, bounds, "A", highlighted);
 			}
 		}
 		else if (CellFormatter.IsNone (this))
 		{
 			if (asListItem)
 			{
-				ControlHelper.DrawItemText (graphics, FontStyle.Regular, bounds, "None", highlighted);
+				ControlHelper.DrawCenteredText (graphics, FontStyle.Regular, bounds, "None", highlighted);
 			}
 			else
 			{
@@ -108,9 +108,9 @@ internal class ColorCell : PickerItem
 	}
 }
 
-internal class Control15 : PickerControl<ColorCell>
+internal class Control15 : DropDownPickerControl<ColorCell>
 {
-	private ColorPalette palette;
+	private ColorPaletteControl palette;
 
 	[SpecialName]
 	internal Color GetBackColor ()
@@ -125,7 +125,7 @@ internal class Control15 : PickerControl<ColorCell>
 	}
 
 	[SpecialName]
-	internal ColorPalette GetPalette ()
+	internal ColorPaletteControl GetPalette ()
 	{
 		return palette;
 	}
@@ -167,10 +167,10 @@ internal class Control15 : PickerControl<ColorCell>
 	}
 
 	[SpecialName]
-	internal override PickerEditor<ColorCell> CreateEditor ()
+	internal override PickerControl<ColorCell> CreatePicker ()
 	{
-		// Every accessor below reads palette, so they all require CreateEditor to have run first.
-		return palette = new ColorPalette ();
+		// Every accessor below reads palette, so they all require CreatePicker to have run first.
+		return palette = new ColorPaletteControl ();
 	}
 
 	[SpecialName]

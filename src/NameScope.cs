@@ -115,7 +115,7 @@ internal class NameScope : IDisposable
 
     internal static NameScope OpenEncryptedPackage(CompoundFileReader compoundFile, CompoundStorage encryptionInfo, WorkbookContext context)
     {
-        ICryptoTransform cryptoTransform = ReadEncryptionInfo(encryptionInfo, context.encryptionKey, context).CreateDecryptor();
+        ICryptoTransform cryptoTransform = ReadEncryptionInfo(encryptionInfo, context.openPassword, context).CreateDecryptor();
         CompoundStorage stream = compoundFile.OpenStream("EncryptedPackage", 0);
         byte[] sizeBytes = new byte[8];
         stream.Read(sizeBytes, 0, 8);
@@ -644,7 +644,7 @@ internal class NameScope : IDisposable
     {
         // The package is published to the calculation environment for the duration of the save.
         // The finally block clears it and the drawing context even when writing fails.
-        workbookSet.calcEngine.environment.state.SetPackage(this);
+        workbookSet.calcEngine.Context.State.set_Parent(this);
         try
         {
             parentWorkbook.AttachChartWriter(this);
@@ -668,8 +668,8 @@ internal class NameScope : IDisposable
         finally
         {
             parentWorkbook.DetachChartWriter();
-            workbookSet.calcEngine.environment.state.SetPackage(null);
-            workbookSet.calcEngine.environment.state.SetDrawingContext(null);
+            workbookSet.calcEngine.Context.State.set_Parent(null);
+            workbookSet.calcEngine.Context.State.set_Context(null);
         }
     }
 
@@ -885,7 +885,7 @@ internal class NameScope : IDisposable
         state.owner = this;
         state.stringCount = 0;
         state.uniqueCount = 0u;
-        sharedStringMap = Workbook.GetVbaReaderState().BuildSharedStrings(ref state.stringCount, ref state.uniqueCount);
+        sharedStringMap = Workbook.GetVbaReaderState().CollectUsedIndices(ref state.stringCount, ref state.uniqueCount);
         // The shared strings part is written only when at least one string exists.
         if (state.stringCount != 0)
         {

@@ -336,7 +336,7 @@ internal class NumberFormat2 : IRunnable
 
     internal void WriteCellText(BiffRecordWriter writer)
     {
-        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_55);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Format);
         writer.struct98_0.method_16(0);
         AppendSections(ref writer.struct98_0, true);
         writer.WriteShort(GetIndex());
@@ -346,7 +346,7 @@ internal class NumberFormat2 : IRunnable
 
     internal bool IsSameFormat(NumberFormat2 other)
     {
-        if (!CalculationSettings.smethod_1(formatText, other.formatText) || numericSectionCount != other.numericSectionCount || sectionCount != other.sectionCount)
+        if (!CalculationSettings.StringsEqual(formatText, other.formatText) || numericSectionCount != other.numericSectionCount || sectionCount != other.sectionCount)
         {
             return false;
         }
@@ -416,13 +416,13 @@ internal class NumberFormat2 : IRunnable
 
             internal void OnElement()
             {
-                string name = reader.method_2();
+                string name = reader.GetLocalName();
                 if (name == "numFmt")
                 {
                     cache.ReadCustomFormat(reader);
                     return;
                 }
-                reader.method_38();
+                reader.SkipElement();
             }
         }
 
@@ -440,20 +440,20 @@ internal class NumberFormat2 : IRunnable
 
             internal void OnAttribute()
             {
-                string name = reader.method_1();
+                string name = reader.GetLocalName();
                 if (!(name == "formatCode"))
                 {
                     if (!(name == "numFmtId"))
                     {
-                        reader.method_31();
+                        reader.SkipAttribute();
                         return;
                     }
-                    formatId = reader.method_46();
+                    formatId = reader.ReadInt();
                     return;
                 }
                 else
                 {
-                    formatCode = reader.method_103();
+                    formatCode = reader.ReadValue();
                 }
             }
         }
@@ -748,15 +748,15 @@ internal class NumberFormat2 : IRunnable
             countReader.cache = this;
             countReader.reader = reader;
             int entryCount;
-            if (countReader.reader.method_44("count", out entryCount))
+            if (countReader.reader.TryGetIntAttribute("count", out entryCount))
             {
                 EnsureCapacity(164 + entryCount);
             }
             if (entryCount < 0 || 164 + entryCount > 4096)
             {
-                countReader.reader.vmethod_0();
+                countReader.reader.ReportError();
             }
-            countReader.reader.method_15(countReader.OnElement);
+            countReader.reader.ReadChildren(countReader.OnElement);
         }
         private void LoadBuiltins()
         {
@@ -811,15 +811,15 @@ internal class NumberFormat2 : IRunnable
             codeReader.reader = reader;
             codeReader.formatCode = "";
             codeReader.formatId = -1;
-            codeReader.reader.method_10(codeReader.OnAttribute);
+            codeReader.reader.ReadAttributes(codeReader.OnAttribute);
             if (codeReader.formatId < 0 || codeReader.formatId >= 4096)
             {
-                codeReader.reader.vmethod_0();
+                codeReader.reader.ReportError();
             }
             EnsureCapacity(codeReader.formatId + 1);
             if (entries[codeReader.formatId] != null)
             {
-                codeReader.reader.vmethod_0();
+                codeReader.reader.ReportError();
             }
             NumberFormat2 format = new NumberFormat2(this, codeReader.formatId);
             book.struct98_1.method_56(codeReader.formatCode);
@@ -2021,7 +2021,7 @@ internal class NumberFormat2 : IRunnable
         internal bool ParseToken(CalculationSettings settings, ref FormulaCursor cursor, out FormatToken token, bool invariant)
         {
             char original = cursor.Current();
-            char upper = settings.method_49(original);
+            char upper = settings.ToUpper(original);
             int count;
             switch (upper)
             {
@@ -2102,7 +2102,7 @@ internal class NumberFormat2 : IRunnable
                 case 'D':
                     cursor.Advance();
                     count = 1;
-                    while (upper == settings.method_49(cursor.Current()))
+                    while (upper == settings.ToUpper(cursor.Current()))
                     {
                         cursor.Advance();
                         count++;
@@ -2126,7 +2126,7 @@ internal class NumberFormat2 : IRunnable
                 case 'H':
                     cursor.Advance();
                     token = FormatToken.HourDigit;
-                    while (upper == settings.method_49(cursor.Current()))
+                    while (upper == settings.ToUpper(cursor.Current()))
                     {
                         cursor.Advance();
                         token = FormatToken.HourTwoDigit;
@@ -2135,7 +2135,7 @@ internal class NumberFormat2 : IRunnable
                 case 'M':
                     cursor.Advance();
                     count = 1;
-                    while (upper == settings.method_49(cursor.Current()))
+                    while (upper == settings.ToUpper(cursor.Current()))
                     {
                         cursor.Advance();
                         count++;
@@ -2162,14 +2162,14 @@ internal class NumberFormat2 : IRunnable
                 case 'S':
                     cursor.Advance();
                     token = FormatToken.SecondDigit;
-                    while (upper == settings.method_49(cursor.Current()))
+                    while (upper == settings.ToUpper(cursor.Current()))
                     {
                         cursor.Advance();
                         token = FormatToken.SecondTwoDigit;
                     }
                     return true;
                 default:
-                    char decimalSeparator = invariant ? '.' : settings.method_7();
+                    char decimalSeparator = invariant ? '.' : settings.DecimalSeparator();
                     if (original != decimalSeparator)
                     {
                         token = FormatToken.None;
@@ -2187,7 +2187,7 @@ internal class NumberFormat2 : IRunnable
             {
                 return c == ',';
             }
-            return settings.method_10(c);
+            return settings.IsThousandsSeparator(c);
         }
         internal char NormalizeSpace(char c)
         {
@@ -2518,7 +2518,7 @@ internal class NumberFormat2 : IRunnable
                             {
                                 if (wroteDigit && char.IsDigit(output.CharAt(output.Length() - 1)) && available % 3 == 0)
                                 {
-                                    output.Append(NormalizeSpace(settings.method_11()));
+                                    output.Append(NormalizeSpace(settings.ThousandsSeparator()));
                                 }
                                 output.Append(state.digits.CharAt(digitIndex++));
                                 wroteDigit = true;
@@ -2535,7 +2535,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             if (groupThousands && wroteDigit && char.IsDigit(output.CharAt(output.Length() - 1)) && available % 3 == 0)
                             {
-                                output.Append(NormalizeSpace(settings.method_11()));
+                                output.Append(NormalizeSpace(settings.ThousandsSeparator()));
                             }
                             output.Append(state.digits.CharAt(digitIndex++));
                             wroteDigit = true;
@@ -2545,7 +2545,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             if (groupThousands && wroteDigit && char.IsDigit(output.CharAt(output.Length() - 1)) && placesLeft % 3 == 0)
                             {
-                                output.Append(NormalizeSpace(settings.method_11()));
+                                output.Append(NormalizeSpace(settings.ThousandsSeparator()));
                             }
                             output.Append('0');
                             wroteDigit = true;
@@ -2560,7 +2560,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.DecimalPoint:
                         if (HasDecimalOrTimeFlag())
                         {
-                            output.Append(settings.method_7());
+                            output.Append(settings.DecimalSeparator());
                             available = (int)tokens[i++];
                             if (available == 0)
                             {
@@ -2609,7 +2609,7 @@ internal class NumberFormat2 : IRunnable
                             inFraction = true;
                         }
                         groupThousands = false;
-                        output.Append(settings.method_7());
+                        output.Append(settings.DecimalSeparator());
                         break;
                     case FormatToken.FractionSlash:
                         output.Append('/');
@@ -2652,13 +2652,13 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.CurrencyLocale:
                         break;
                     case FormatToken.MonthInitial:
-                        output.Append(settings.method_40(date.Month())[0]);
+                        output.Append(settings.MonthName(date.Month())[0]);
                         break;
                     case FormatToken.MonthFullName:
-                        output.Append(settings.method_40(date.Month()));
+                        output.Append(settings.MonthName(date.Month()));
                         break;
                     case FormatToken.MonthShortName:
-                        output.Append(settings.method_43(date.Month()));
+                        output.Append(settings.AbbreviatedMonthName(date.Month()));
                         break;
                     case FormatToken.MonthTwoDigit:
                     case FormatToken.MonthDigit:
@@ -2673,11 +2673,11 @@ internal class NumberFormat2 : IRunnable
                         }
                     case FormatToken.DayFullName:
                     case FormatToken.WeekdayFull:
-                        output.Append(settings.method_39(date.Weekday()));
+                        output.Append(settings.DayName(date.Weekday()));
                         break;
                     case FormatToken.DayShortName:
                     case FormatToken.WeekdayShort:
-                        output.Append(settings.method_42(date.Weekday()));
+                        output.Append(settings.AbbreviatedDayName(date.Weekday()));
                         break;
                     case FormatToken.DayTwoDigit:
                         if (date.Day() < 10)
@@ -3281,7 +3281,7 @@ internal class NumberFormat2 : IRunnable
                                         }
                                         output.Append((char)elapsed);
                                         int repeat = 1;
-                                        current = settings.method_49(current);
+                                        current = settings.ToUpper(current);
                                         while (cursor.Accept(current))
                                         {
                                             repeat++;
@@ -3558,7 +3558,7 @@ internal class NumberFormat2 : IRunnable
                                 return false;
                             }
                             int repeat = 1;
-                            current = settings.method_49(current);
+                            current = settings.ToUpper(current);
                             while (cursor.Accept(current))
                             {
                                 repeat++;
@@ -3574,7 +3574,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             return false;
                         }
-                        current = settings.method_49(current);
+                        current = settings.ToUpper(current);
                         while (cursor.Accept(current))
                         {
                         }
@@ -3588,7 +3588,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             return false;
                         }
-                        current = settings.method_49(current);
+                        current = settings.ToUpper(current);
                         while (cursor.Accept(current))
                         {
                         }
@@ -3677,7 +3677,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             return false;
                         }
-                        current = settings.method_49(current);
+                        current = settings.ToUpper(current);
                         while (cursor.Accept(current))
                         {
                         }
@@ -3862,7 +3862,7 @@ internal class NumberFormat2 : IRunnable
                 output.Append(name[0]);
                 for (int c = 1; c < name.Length; c++)
                 {
-                    output.Append(settings.method_50(name[c]));
+                    output.Append(settings.ToLower(name[c]));
                 }
                 if (color > ColorIndex.Yellow)
                 {
@@ -4040,7 +4040,7 @@ internal class NumberFormat2 : IRunnable
                             }
                             if (!escape)
                             {
-                                switch (settings.method_49(literal))
+                                switch (settings.ToUpper(literal))
                                 {
                                     case ':':
                                         escape = !(HasTimeFlag() && i < tokens.Length && IsTimeTokenAt(tokens, i));

@@ -124,7 +124,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
     {
         // Layout runs only when the options ask for it, and the flag is cleared afterwards.
         // Repeated draws then reuse the last layout.
-        if (this.sheetRenderer.GetOptions().NeedsOutlineLayout())
+        if (this.sheetRenderer.GetOptions().HasPrimaryFlagFour())
         {
             this.SetPainting(true);
             this.BeginPaint(context, false);
@@ -139,7 +139,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             else
                 this.columnAxis.Reset5(context);
             this.EndPaint(context, false);
-            this.sheetRenderer.GetOptions().ClearFlag(BorderFlags.Right);
+            this.sheetRenderer.GetOptions().ClearPrimaryFlags(BorderFlags.Right);
         }
     }
 
@@ -1036,12 +1036,12 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             else
                 position = this.isRow ? layout.LastRowBottom() : layout.LastColumnRight();
             int previousPosition = position;
-            int partCount = track.Count();
+            int partCount = track.GetCount();
             for (int i = 0; i < partCount; ++i)
             {
                 int partIndex = summaryBefore ? i : partCount - i - 1;
                 GridParts part = track.GetPart(partIndex);
-                int itemIndex = part.Index();
+                int itemIndex = part.GetIndex();
                 int level = OutlineAxis.GetOutlineLevel(sheet, itemIndex, this.isRow);
                 int current = itemIndex;
                 // Only the first visible item can begin inside a group whose start has scrolled
@@ -1101,9 +1101,9 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 previousLevel = level;
                 previousPosition = position;
                 if (summaryBefore)
-                    position += part.Size();
+                    position += part.GetSize();
                 else
-                    position -= part.Size();
+                    position -= part.GetSize();
                 // Lines are added after the position has moved on. The tick sits at the midpoint
                 // of the part that was just passed.
                 this.UpdateLevelLines(level, position, previousPosition, this.isRow);

@@ -317,9 +317,9 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				{
 					PackageFactory.ZipPackage.ThrowInvalidPackage();
 				}
-				relationshipsReader.reader = new XmlReaderWrapper(entry.OpenRead(), NameScope.smethod_15(), this.package.settings);
-				relationshipsReader.reader.method_5();
-				relationshipsReader.reader.method_19("Relationships", NameScope.string_11, new ReaderCallback(relationshipsReader.ReadRelationshipElement));
+				relationshipsReader.reader = new XmlReaderWrapper(entry.OpenRead(), NameScope.CreateXmlReaderSettings(), this.package.settings);
+				relationshipsReader.reader.MoveToRootElement();
+				relationshipsReader.reader.ReadRootElement("Relationships", NameScope.PackageRelationshipsNamespace, new ReaderCallback(relationshipsReader.ReadRelationshipElement));
 			}
 
 			internal void SaveRelationships()
@@ -331,7 +331,7 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				System.IO.Stream stream = part.CreateStream();
 				XmlWriter xmlWriter = XmlWriter.Create(stream);
 				xmlWriter.WriteStartDocument();
-				xmlWriter.WriteStartElement("Relationships", NameScope.string_11);
+				xmlWriter.WriteStartElement("Relationships", NameScope.PackageRelationshipsNamespace);
 				foreach (PackageFactory.ZipPackage.PackageRelationship relationship in this.Values)
 				{
 					relationship.WriteTo(xmlWriter);
@@ -391,12 +391,12 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				/// </summary>
 				internal void ReadRelationshipElement()
 				{
-					if (this.reader.method_2() == "Relationship")
+					if (this.reader.GetLocalName() == "Relationship")
 					{
 						PackageFactory.ZipPackage.RelationshipCollection.RelationshipAttributeReader attributeReader = new PackageFactory.ZipPackage.RelationshipCollection.RelationshipAttributeReader();
 						attributeReader.parent = this;
 						attributeReader.relationship = new PackageFactory.ZipPackage.PackageRelationship(this.relationships);
-						this.reader.method_10(new ReaderCallback(attributeReader.ReadAttribute));
+						this.reader.ReadAttributes(new ReaderCallback(attributeReader.ReadAttribute));
 						if (attributeReader.relationship.Resolve())
 						{
 							this.relationships.Add(attributeReader.relationship.id, attributeReader.relationship);
@@ -425,7 +425,7 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 
 				internal void ReadAttribute()
 				{
-					string text = this.parent.reader.method_1();
+					string text = this.parent.reader.GetLocalName();
 					if (!(text == "Id"))
 					{
 						if (!(text == "Type"))
@@ -434,11 +434,11 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 							{
 								if (!(text == "TargetMode"))
 								{
-									this.parent.reader.method_31();
+									this.parent.reader.SkipAttribute();
 								}
 								else
 								{
-									text = this.parent.reader.method_51();
+									text = this.parent.reader.ReadString();
 									// Internal is the default mode, so reading it needs no
 									// assignment; any other value is invalid.
 									if (!(text == "Internal"))
@@ -456,17 +456,17 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 							}
 							else
 							{
-								this.relationship.target = this.parent.reader.method_51();
+								this.relationship.target = this.parent.reader.ReadString();
 							}
 						}
 						else
 						{
-							this.relationship.relationshipType = this.parent.reader.method_51();
+							this.relationship.relationshipType = this.parent.reader.ReadString();
 						}
 					}
 					else
 					{
-						this.relationship.id = this.parent.reader.method_51();
+						this.relationship.id = this.parent.reader.ReadString();
 					}
 				}
 			}
@@ -615,9 +615,9 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				{
 					PackageFactory.ZipPackage.ThrowInvalidPackage();
 				}
-				contentTypesReader.reader = new XmlReaderWrapper(entry.OpenRead(), NameScope.smethod_15(), this.package.settings);
-				contentTypesReader.reader.method_5();
-				contentTypesReader.reader.method_19("Types", NameScope.string_10, new ReaderCallback(contentTypesReader.ReadTypesElement));
+				contentTypesReader.reader = new XmlReaderWrapper(entry.OpenRead(), NameScope.CreateXmlReaderSettings(), this.package.settings);
+				contentTypesReader.reader.MoveToRootElement();
+				contentTypesReader.reader.ReadRootElement("Types", NameScope.ContentTypesNamespace, new ReaderCallback(contentTypesReader.ReadTypesElement));
 			}
 
 			internal void SaveContentTypes()
@@ -627,7 +627,7 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 				System.IO.Stream stream = part.CreateStream();
 				XmlWriter xmlWriter = XmlWriter.Create(stream);
 				xmlWriter.WriteStartDocument();
-				xmlWriter.WriteStartElement("Types", NameScope.string_10);
+				xmlWriter.WriteStartElement("Types", NameScope.ContentTypesNamespace);
 				string localName = "Default";
 				string keyAttributeName = "Extension";
 				List<PackageFactory.ZipPackage.ContentTypeEntry> list = this.defaults;
@@ -705,7 +705,7 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 					attributeReader.key = null;
 					attributeReader.contentType = null;
 					bool isDefault = false;
-					string elementName = this.reader.method_2();
+					string elementName = this.reader.GetLocalName();
 					if (!(elementName == "Override"))
 					{
 						if (!(elementName == "Default"))
@@ -715,16 +715,16 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 						else
 						{
 							isDefault = true;
-							this.reader.method_10(new ReaderCallback(attributeReader.ReadDefaultAttribute));
+							this.reader.ReadAttributes(new ReaderCallback(attributeReader.ReadDefaultAttribute));
 						}
 					}
 					else
 					{
-						this.reader.method_10(new ReaderCallback(attributeReader.ReadOverrideAttribute));
+						this.reader.ReadAttributes(new ReaderCallback(attributeReader.ReadOverrideAttribute));
 					}
 					// Both key and content type are required for Default and Override; a missing
 					// one rejects the package.
-					this.reader.method_40();
+					this.reader.SkipElement();
 					if (attributeReader.key == null || attributeReader.contentType == null)
 					{
 						PackageFactory.ZipPackage.ThrowInvalidPackage();
@@ -747,41 +747,41 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 
 				internal void ReadOverrideAttribute()
 				{
-					string attributeName = this.parent.reader.method_1();
+					string attributeName = this.parent.reader.GetLocalName();
 					if (!(attributeName == "PartName"))
 					{
 						if (!(attributeName == "ContentType"))
 						{
-							this.parent.reader.method_31();
+							this.parent.reader.SkipAttribute();
 						}
 						else
 						{
-							this.contentType = this.parent.reader.method_51();
+							this.contentType = this.parent.reader.ReadString();
 						}
 					}
 					else
 					{
-						this.key = this.parent.reader.method_51();
+						this.key = this.parent.reader.ReadString();
 					}
 				}
 
 				internal void ReadDefaultAttribute()
 				{
-					string attributeName = this.parent.reader.method_1();
+					string attributeName = this.parent.reader.GetLocalName();
 					if (!(attributeName == "Extension"))
 					{
 						if (!(attributeName == "ContentType"))
 						{
-							this.parent.reader.method_31();
+							this.parent.reader.SkipAttribute();
 						}
 						else
 						{
-							this.contentType = this.parent.reader.method_51();
+							this.contentType = this.parent.reader.ReadString();
 						}
 					}
 					else
 					{
-						this.key = this.parent.reader.method_51();
+						this.key = this.parent.reader.ReadString();
 					}
 				}
 			}

@@ -20,7 +20,7 @@ internal class PageSetupChartPanel : OptionsPanelBase
 
     private IContainer components;
     private TableLayoutPanel tableLayoutPanelMain;
-    private Control24 lineLabelPrintOptions;
+    private LineLabel lineLabelPrintOptions;
     private TableLayoutPanel tableLayoutPanelPrintOptions;
     private TableLayoutPanel tableLayoutPanelPrint;
     private Button buttonPrint;
@@ -91,7 +91,7 @@ internal class PageSetupChartPanel : OptionsPanelBase
 
     private IPageSetup GetPageSetup()
     {
-        return ControlHelper.smethod_84(printable);
+        return ControlHelper.GetPageSetup(printable);
     }
 
     private void buttonPrint_Click(object sender, EventArgs e)
@@ -127,7 +127,7 @@ internal class PageSetupChartPanel : OptionsPanelBase
     private void InitializeComponent()
     {
         this.tableLayoutPanelMain = new TableLayoutPanel();
-        this.lineLabelPrintOptions = new Control24();
+        this.lineLabelPrintOptions = new LineLabel();
         this.tableLayoutPanelPrintOptions = new TableLayoutPanel();
         this.tableLayoutPanelPrint = new TableLayoutPanel();
         this.buttonPrint = new Button();

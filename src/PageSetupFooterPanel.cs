@@ -118,7 +118,7 @@ internal class PageSetupFooterPanel : OptionsPanelBase
     private IPageSetup GetPageSetup()
     {
         // Fetched fresh on each access, so the three reads in Apply each make a separate call.
-        return ControlHelper.smethod_84(printable);
+        return ControlHelper.GetPageSetup(printable);
     }
 
     private void buttonPrint_Click(object sender, EventArgs e)

@@ -7,7 +7,7 @@ internal class PanelChartLegend : OptionsPanelBase
 {
     private System.ComponentModel.IContainer icontainer_0;
     private TableLayoutPanel tableLayoutPanelMain;
-    private Control24 lineLabelPosition;
+    private LineLabel lineLabelPosition;
     private TableLayoutPanel tableLayoutPanelPosition;
     private RadioButton radioButtonRight;
     private RadioButton radioButtonLeft;
@@ -203,7 +203,7 @@ internal class PanelChartLegend : OptionsPanelBase
         this.radioButtonTop = new RadioButton();
         this.radioButtonBottom = new RadioButton();
         this.radioButtonTopRight = new RadioButton();
-        this.lineLabelPosition = new Control24();
+        this.lineLabelPosition = new LineLabel();
         tableLayoutPanelMain.SuspendLayout();
         tableLayoutPanelOptions.SuspendLayout();
         tableLayoutPanelPosition.SuspendLayout();

@@ -81,8 +81,8 @@ class PanelConditionalFormat : OptionsPanelBase
 		this.lastOperator = @operator;
 		this.lastFormula1 = formula;
 		this.lastFormula2 = formula2;
-		ControlHelper.SelectItem(this.comboBoxType, ControlHelper.GetFormatConditionTypeName(type), true);
-		ControlHelper.SelectItem(this.comboBoxOperator, ControlHelper.GetFormatConditionOperatorName(@operator), true);
+		ControlHelper.SetListValue(this.comboBoxType, ControlHelper.GetFormatConditionTypeName(type), true);
+		ControlHelper.SetListValue(this.comboBoxOperator, ControlHelper.GetFormatConditionOperatorName(@operator), true);
 		this.textBoxFormula1.Text = formula;
 		this.textBoxFormula2.Text = formula2;
 		// Resets the validators after the text is set, so the loaded formulas start from a clean

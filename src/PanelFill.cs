@@ -18,7 +18,7 @@ internal class PanelFill : OptionsPanelBase
         : base(context)
     {
         InitializeComponent();
-        ControlHelper.smethod_100(comboBoxGradientType, ControlHelper.smethod_48(ControlHelper.GradientTypeList));
+        ControlHelper.SetItems(comboBoxGradientType, ControlHelper.GetGradientTypeNames(ControlHelper.GradientTypeList));
         colorPickerSolid.SetUseTint(false);
         colorPickerSolid.SetUseShade(false);
         colorPickerGradientStop.SetUseTint(false);
@@ -178,7 +178,7 @@ internal class PanelFill : OptionsPanelBase
                                     stopList.Add(FillFormat2.GradientStop.Create(position, color, stopTransparency));
                                     list.Add("Stop " + (i + 1));
                                 }
-                                ControlHelper.smethod_102(comboBoxGradientStops, list);
+                                ControlHelper.SetItems(comboBoxGradientStops, list);
                                 // Clamps the wanted index to the rebuilt list. After deleting the
                                 // first stop the saved index is -1, which becomes 0; after a
                                 // refresh that leaves 3 stops with index 5 selected, it becomes 2.
@@ -237,14 +237,14 @@ internal class PanelFill : OptionsPanelBase
                             }
                             else
                             {
-                                gradientPresetPicker.method_3();
+                                gradientPresetPicker.ResetSelection();
                             }
                             var label2 = labelGradientType;
                             flag27 = (comboBoxGradientType.Enabled = flag8);
                             label2.Enabled = flag27;
                             if (flag7)
                             {
-                                comboBoxGradientType.Text = ControlHelper.smethod_47(enum2);
+                                comboBoxGradientType.Text = ControlHelper.GetGradientTypeName(enum2);
                             }
                             else
                             {
@@ -273,7 +273,7 @@ internal class PanelFill : OptionsPanelBase
                             }
                             else
                             {
-                                gradientDirectionPicker.method_3();
+                                gradientDirectionPicker.ResetSelection();
                             }
                             var label4 = labelGradientAngle;
                             flag27 = (numericUpDownGradientAngle.Enabled = flag15);
@@ -339,10 +339,10 @@ internal class PanelFill : OptionsPanelBase
         // When the fill can't be read (Custom), each radio button is set from this result together
         // with flag25.
         bool flag25 = (enum0 != Theme.Custom);
-        ControlHelper.smethod_122(radioButtonFillNoFill, (enum0 == Theme.Dark), flag25);
-        ControlHelper.smethod_122(radioButtonFillSolid, (enum0 == Theme.Modern), flag25);
-        ControlHelper.smethod_122(radioButtonFillGradient, (enum0 == Theme.Classic), flag25);
-        ControlHelper.smethod_122(radioButtonFillAuto, (enum0 == Theme.Light), flag25);
+        ControlHelper.SetRadioState(radioButtonFillNoFill, (enum0 == Theme.Dark), flag25);
+        ControlHelper.SetRadioState(radioButtonFillSolid, (enum0 == Theme.Modern), flag25);
+        ControlHelper.SetRadioState(radioButtonFillGradient, (enum0 == Theme.Classic), flag25);
+        ControlHelper.SetRadioState(radioButtonFillAuto, (enum0 == Theme.Light), flag25);
         UpdatePanelVisibility();
     }
 
@@ -487,7 +487,7 @@ internal class PanelFill : OptionsPanelBase
                         // picker reports one.
                         if (sender == radioButtonFillSolid)
                         {
-                            if (colorPickerSolid.method_4())
+                            if (colorPickerSolid.HasSelectedItem())
                             {
                                 enum3 |= PageFlags.Portrait;
                             }
@@ -582,7 +582,7 @@ internal class PanelFill : OptionsPanelBase
 
     private FillFormat2.PathKind GetGradientType()
     {
-        return ControlHelper.smethod_49(this.comboBoxGradientType.Text);
+        return ControlHelper.ParseGradientType(this.comboBoxGradientType.Text);
     }
 
     private PresetGradientType GetPresetType()
@@ -614,16 +614,16 @@ internal class PanelFill : OptionsPanelBase
     /// When the color is undefined, for example mixed across the selection, the swatch selection is
     /// cleared instead of being set to a color.
     /// </summary>
-    private void SetColorPicker(Control20 picker, ColorValue color, bool defined)
+    private void SetColorPicker(ColorDropDownControl picker, ColorValue color, bool defined)
     {
-        Control13 control = picker.GetSwatchControl();
+        ColorSwatchControl control = picker.GetSwatchControl();
         control.SetSelection(this.GetActiveValidator().method_87(), true);
         if (defined)
         {
             control.SetSelectedColor(color);
             return;
         }
-        control.method_3();
+        control.ResetSelection();
     }
 
     private void SetTransparency(TrackBar trackBar, double value, bool defined)
@@ -734,27 +734,27 @@ internal class PanelFill : OptionsPanelBase
         this.labelGradientAngle = new System.Windows.Forms.Label();
         this.numericUpDownGradientAngle = new System.Windows.Forms.NumericUpDown();
         this.labelGradientPreset = new System.Windows.Forms.Label();
-        this.gradientPresetPicker = new Control18();
-        this.gradientDirectionPicker = new Control17();
+        this.gradientPresetPicker = new PresetDropDown();
+        this.gradientDirectionPicker = new AngleDropDown();
         this.tableLayoutPanelGradientStops = new System.Windows.Forms.TableLayoutPanel();
         this.trackBarGradientStopTransparency = new System.Windows.Forms.TrackBar();
         this.labelGradientStopTransparency = new System.Windows.Forms.Label();
         this.labelGradientStopColor = new System.Windows.Forms.Label();
-        this.colorPickerGradientStop = new Control20();
+        this.colorPickerGradientStop = new ColorDropDownControl();
         this.labelGradientStopPosition = new System.Windows.Forms.Label();
         this.numericUpDownGradientStopPosition = new System.Windows.Forms.NumericUpDown();
-        this.lineLabelGradientStops = new Control24();
+        this.lineLabelGradientStops = new LineLabel();
         this.tableLayoutPanelGradientStopButtons = new System.Windows.Forms.TableLayoutPanel();
         this.comboBoxGradientStops = new System.Windows.Forms.ComboBox();
         this.buttonGradientStopAdd = new System.Windows.Forms.Button();
         this.buttonGradientStopDelete = new System.Windows.Forms.Button();
-        this.lineLabelGradientOptions = new Control24();
+        this.lineLabelGradientOptions = new LineLabel();
         this.tableLayoutPanelSolid = new System.Windows.Forms.TableLayoutPanel();
         this.trackBarSolidTransparency = new System.Windows.Forms.TrackBar();
         this.labelSolidTransparency = new System.Windows.Forms.Label();
         this.labelSolidColor = new System.Windows.Forms.Label();
-        this.lineLabelSolidOptions = new Control24();
-        this.colorPickerSolid = new Control20();
+        this.lineLabelSolidOptions = new LineLabel();
+        this.colorPickerSolid = new ColorDropDownControl();
         this.tableLayoutPanelMain.SuspendLayout();
         this.tableLayoutPanelFillType.SuspendLayout();
         this.tableLayoutPanelGradient.SuspendLayout();
@@ -984,7 +984,7 @@ internal class PanelFill : OptionsPanelBase
         this.gradientPresetPicker.Size = new System.Drawing.Size(86, 21);
         this.gradientPresetPicker.TabIndex = 1;
         this.gradientPresetPicker.Text = "gradientPresetPickerDropDown1";
-        this.gradientPresetPicker.method_0(this.OnPickerValueChanged);
+        this.gradientPresetPicker.AddSelectionChanged(this.OnPickerValueChanged);
         // 
         // gradientDirectionPicker
         // 
@@ -993,7 +993,7 @@ internal class PanelFill : OptionsPanelBase
         this.gradientDirectionPicker.Size = new System.Drawing.Size(86, 21);
         this.gradientDirectionPicker.TabIndex = 5;
         this.gradientDirectionPicker.Text = "gradientDirectionPickerDropDown1";
-        this.gradientDirectionPicker.method_0(this.OnPickerValueChanged);
+        this.gradientDirectionPicker.AddSelectionChanged(this.OnPickerValueChanged);
         // 
         // tableLayoutPanelGradientStops
         // 
@@ -1060,7 +1060,7 @@ internal class PanelFill : OptionsPanelBase
         this.colorPickerGradientStop.Size = new System.Drawing.Size(160, 21);
         this.colorPickerGradientStop.TabIndex = 3;
         this.colorPickerGradientStop.Text = "colorPickerDropDown1";
-        this.colorPickerGradientStop.method_0(this.OnPickerValueChanged);
+        this.colorPickerGradientStop.AddSelectionChanged(this.OnPickerValueChanged);
         // 
         // labelGradientStopPosition
         // 
@@ -1220,7 +1220,7 @@ internal class PanelFill : OptionsPanelBase
         this.colorPickerSolid.Size = new System.Drawing.Size(160, 21);
         this.colorPickerSolid.TabIndex = 2;
         this.colorPickerSolid.Text = "colorPickerSolid";
-        this.colorPickerSolid.method_0(this.OnPickerValueChanged);
+        this.colorPickerSolid.AddSelectionChanged(this.OnPickerValueChanged);
         // 
         // PanelFill
         // 
@@ -1271,19 +1271,19 @@ internal class PanelFill : OptionsPanelBase
     private System.Windows.Forms.Button buttonGradientStopAdd;
     private System.Windows.Forms.Button buttonGradientStopDelete;
     private System.Windows.Forms.Label labelGradientStopColor;
-    private Control20 colorPickerGradientStop;
+    private ColorDropDownControl colorPickerGradientStop;
     private System.Windows.Forms.Label labelGradientStopPosition;
     private System.Windows.Forms.NumericUpDown numericUpDownGradientStopPosition;
-    private Control24 lineLabelGradientStops;
-    private Control24 lineLabelGradientOptions;
+    private LineLabel lineLabelGradientStops;
+    private LineLabel lineLabelGradientOptions;
     private System.Windows.Forms.TableLayoutPanel tableLayoutPanelSolid;
     private System.Windows.Forms.TrackBar trackBarSolidTransparency;
     private System.Windows.Forms.Label labelSolidTransparency;
     private System.Windows.Forms.Label labelSolidColor;
-    private Control24 lineLabelSolidOptions;
-    private Control20 colorPickerSolid;
+    private LineLabel lineLabelSolidOptions;
+    private ColorDropDownControl colorPickerSolid;
     private System.Windows.Forms.Label labelGradientPreset;
-    private Control18 gradientPresetPicker;
-    private Control17 gradientDirectionPicker;
+    private PresetDropDown gradientPresetPicker;
+    private AngleDropDown gradientDirectionPicker;
     #endregion
 }

@@ -170,7 +170,7 @@ class PanelPageSetupPage : OptionsPanelBase
 	{
 		// The page setup is fetched again on every call, so it always follows the current
 		// printable.
-		return ControlHelper.smethod_84(this.printable);
+		return ControlHelper.GetPageSetup(this.printable);
 	}
 
 	/// <summary>
@@ -202,11 +202,11 @@ class PanelPageSetupPage : OptionsPanelBase
 	private void InitializeComponent()
 	{
 		this.tableLayoutPanelMain = new System.Windows.Forms.TableLayoutPanel();
-		this.lineLabelOrientation = new Control24();
+		this.lineLabelOrientation = new LineLabel();
 		this.tableLayoutPanelOrientation = new System.Windows.Forms.TableLayoutPanel();
 		this.radioButtonPortrait = new System.Windows.Forms.RadioButton();
 		this.radioButtonLandscape = new System.Windows.Forms.RadioButton();
-		this.lineLabelScaling = new Control24();
+		this.lineLabelScaling = new LineLabel();
 		this.tableLayoutPanelScaling = new System.Windows.Forms.TableLayoutPanel();
 		this.radioButtonZoom = new System.Windows.Forms.RadioButton();
 		this.radioButtonFitToPages = new System.Windows.Forms.RadioButton();
@@ -215,7 +215,7 @@ class PanelPageSetupPage : OptionsPanelBase
 		this.numericUpDownZoom = new System.Windows.Forms.NumericUpDown();
 		this.numericUpDownFitToPagesTall = new System.Windows.Forms.NumericUpDown();
 		this.labelTall = new System.Windows.Forms.Label();
-		this.lineLabelOptions = new Control24();
+		this.lineLabelOptions = new LineLabel();
 		this.tableLayoutPanelOptions = new System.Windows.Forms.TableLayoutPanel();
 		this.labelFirstPageNumber = new System.Windows.Forms.Label();
 		this.textBoxFirstPageNumber = new System.Windows.Forms.TextBox();
@@ -590,17 +590,17 @@ class PanelPageSetupPage : OptionsPanelBase
 	private NumericInput textBoxFirstPageNumber_;
 	private System.ComponentModel.IContainer components;
 	private System.Windows.Forms.TableLayoutPanel tableLayoutPanelMain;
-	private Control24 lineLabelOrientation;
+	private LineLabel lineLabelOrientation;
 	private System.Windows.Forms.TableLayoutPanel tableLayoutPanelOrientation;
 	private System.Windows.Forms.RadioButton radioButtonPortrait;
 	private System.Windows.Forms.RadioButton radioButtonLandscape;
-	private Control24 lineLabelScaling;
+	private LineLabel lineLabelScaling;
 	private System.Windows.Forms.TableLayoutPanel tableLayoutPanelScaling;
 	private System.Windows.Forms.RadioButton radioButtonZoom;
 	private System.Windows.Forms.RadioButton radioButtonFitToPages;
 	private System.Windows.Forms.Label labelWide;
 	private System.Windows.Forms.Label labelTall;
-	private Control24 lineLabelOptions;
+	private LineLabel lineLabelOptions;
 	private System.Windows.Forms.TableLayoutPanel tableLayoutPanelOptions;
 	private System.Windows.Forms.Label labelFirstPageNumber;
 	private System.Windows.Forms.TextBox textBoxFirstPageNumber;

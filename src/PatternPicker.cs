@@ -5,7 +5,7 @@ using SpreadsheetGear;
 /// <summary>
 /// Picker grid of fill patterns drawn in the current back and fore colors.
 /// </summary>
-internal class PatternPicker : Control3<PatternSwatch>
+internal class PatternPicker : PickerControl<PatternSwatch>
 {
     private PatternPickerModel model;
 
@@ -13,9 +13,9 @@ internal class PatternPicker : Control3<PatternSwatch>
     {
     }
 
-    internal override PickerGrid<PatternSwatch> CreateItemSource()
+    internal override PickerGrid<PatternSwatch> CreateProvider()
     {
-        // The model is created here, so the colour accessors depend on CreateItemSource having
+        // The model is created here, so the colour accessors depend on CreateProvider having
         // run.
         return this.model = new PatternPickerModel();
     }
@@ -65,7 +65,7 @@ internal class PatternPicker : Control3<PatternSwatch>
         PatternPicker.PatternMatcher matcher = new PatternPicker.PatternMatcher();
         matcher.Pattern = value;
         // Selects the swatch whose pattern equals the value.
-        this.method_29(matcher.Matches);
+        this.ApplySelection(matcher.Matches);
     }
 
     protected override Size DefaultSize
@@ -78,7 +78,7 @@ internal class PatternPicker : Control3<PatternSwatch>
 
     private PatternSwatch GetSelectedSwatch()
     {
-        return this.method_6();
+        return base.GetSelectedItem();
     }
 
     private sealed class PatternMatcher

@@ -5,7 +5,7 @@ using SpreadsheetGear;
 /// <summary>
 /// Drop-down button that hosts a PatternPicker and forwards colour and selection to it.
 /// </summary>
-internal class PatternPickerButton : Control14<PatternSwatch>
+internal class PatternPickerButton : DropDownPickerControl<PatternSwatch>
 {
     private PatternPicker picker;
 
@@ -15,7 +15,7 @@ internal class PatternPickerButton : Control14<PatternSwatch>
     {
     }
 
-    internal override Control3<PatternSwatch> CreatePicker()
+    internal override PickerControl<PatternSwatch> CreatePicker()
     {
         // Keeps the picker so later calls can reach it; they fail before it is created.
         return this.picker = new PatternPicker();

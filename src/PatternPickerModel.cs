@@ -58,7 +58,7 @@ internal class PatternPickerModel : PickerGrid<PatternSwatch>
     internal override int NavigateIndex(int index, bool forward, bool vertical)
     {
         // Arrow-key movement follows the same 3 by 6 grid.
-        return ControlHelper.smethod_132(index, 3, 6, forward, vertical);
+        return ControlHelper.NavigateGrid(index, 3, 6, forward, vertical);
     }
 
     private const int RowCount = 3;

@@ -3,7 +3,7 @@
 /// the grid; this control sets it and repaints only the items whose state changed.
 /// </summary>
 internal abstract class PickerControl<T> : System.Windows.Forms.Control where T : PickerItem {
-    private Control14<T> overlay;
+    private DropDownPickerControl<T> overlay;
     private PickerGrid<T> grid;
     private System.ComponentModel.IContainer components;
     private System.Windows.Forms.ToolTip toolTip;
@@ -65,10 +65,10 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
     internal bool HasOverlay() {
         return GetOverlay() != null;
     }
-    internal Control14<T> GetOverlay() {
+    internal DropDownPickerControl<T> GetOverlay() {
         return overlay;
     }
-    internal void SetOverlay(Control14<T> value) {
+    internal void SetOverlay(DropDownPickerControl<T> value) {
         overlay = value;
     }
     internal bool ShouldDrawBorder() {

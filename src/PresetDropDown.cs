@@ -3,7 +3,7 @@ using SpreadsheetGear.Shapes;
 /// <summary>
 /// Drop-down that hosts a PresetPicker.
 /// </summary>
-internal class PresetDropDown : PickerDropDown<PresetSwatch>
+internal class PresetDropDown : DropDownPickerControl<PresetSwatch>
 {
     private PresetPicker picker;
 

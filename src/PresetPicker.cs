@@ -12,7 +12,7 @@ internal class PresetPicker : PickerControl<PresetSwatch>
     {
     }
 
-    internal override PickerGrid<PresetSwatch> CreatePicker()
+    internal override PickerGrid<PresetSwatch> CreateProvider()
     {
         return gradientSource = new PresetGradientSource();
     }
@@ -24,7 +24,7 @@ internal class PresetPicker : PickerControl<PresetSwatch>
 
     internal PresetSwatch GetSelectedItem()
     {
-        return GetCurrentItem();
+        return base.GetSelectedItem();
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ internal class PresetPicker : PickerControl<PresetSwatch>
 
     internal void SetPreset(PresetGradientType preset)
     {
-        SelectWhere(m => m.GetPreset() == preset);
+        ApplySelection(m => m.GetPreset() == preset);
     }
 
     protected override Size DefaultSize

@@ -454,7 +454,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                 char_ = text_[++i];
                                 // Codes are matched after mapping through settings.method_49, so a
                                 // code's case or form may differ from the labels below.
-                                switch (settings.method_49 (char_))
+                                switch (settings.ToUpper (char_))
                                 {
                                 case 'A':
                                     stringBuilder_.Append (GetOwner ().get_Sheet ().Name);
@@ -1451,7 +1451,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         {
             activePane = pane;
             GetActiveRenderer ().UpdateBounds (bounds, headingWidth, headingHeight, 0, 0);
-            GetActiveRenderer ().GetOptions ().method_42 (
+            GetActiveRenderer ().GetOptions ().ApplyFlags (
                 BorderFlags.All,
                 ViewFlags.Full,
                 BorderFlag.All

@@ -43,7 +43,7 @@ internal class PrintPreviewWindow : PrintPreviewDialog
             printPreviewControl.Zoom = zoom;
         }
         // A window size of 720 by 540 is passed to the helper.
-        ControlHelper.smethod_114(this, SpreadsheetGear.Windows.Forms.Properties.Settings.Default.PrintPreviewLocation, SpreadsheetGear.Windows.Forms.Properties.Settings.Default.PrintPreviewSize, new Size(720, 540), SpreadsheetGear.Windows.Forms.Properties.Settings.Default.PrintPreviewWindowState);
+        ControlHelper.RestoreWindowPlacement(this, SpreadsheetGear.Windows.Forms.Properties.Settings.Default.PrintPreviewLocation, SpreadsheetGear.Windows.Forms.Properties.Settings.Default.PrintPreviewSize, new Size(720, 540), SpreadsheetGear.Windows.Forms.Properties.Settings.Default.PrintPreviewWindowState);
     }
 
     private void SaveSettings()

@@ -712,7 +712,7 @@ internal abstract class RangeCommands : CommandRange
 		}
 
 		/// <summary>
-		/// Nothing is captured when the array-formula lookup on targetRange returns null.
+		/// Nothing is captured when the validation lookup on targetRange returns null.
 		/// capturedState then stays null, and ValidateEntry accepts the entry without checking
 		/// validation.
 		/// </summary>
@@ -720,13 +720,13 @@ internal abstract class RangeCommands : CommandRange
 		{
 			Worksheet2.CellArea area = (Worksheet2.CellArea)range;
 			Boolean isArray;
-			if (area.GetWorksheet2().GetCalcState().FindArrayFormula((Worksheet2.CellArea)targetRange, out isArray) == null)
+			if (area.GetWorksheet2().GetCalcState().FindItem((Worksheet2.CellArea)targetRange, out isArray) == null)
 			{
 				return;
 			}
 			// The base snapshot is reused when it covers the same area, instead of taking a second
 			// one.
-			if (_rangeState != null && area.IsSameRange(_rangeState.GetArea()))
+			if (_rangeState != null && area.IsSameRange(_rangeState.GetRange()))
 			{
 				capturedState = _rangeState;
 			}
@@ -765,7 +765,7 @@ internal abstract class RangeCommands : CommandRange
 						if (validation.ShowError)
 						{
 							validationException = new DataValidationException.ValidationRuleException(validation);
-							UIManager.ShowValidationError(validationException);
+							UIManager.ShowValidationException(validationException);
 							// Only the Button and Textbox results accept the entry. Group and any
 							// other result roll it back.
 							switch (validationException.GetConfirmResult())
@@ -804,9 +804,9 @@ internal abstract class RangeCommands : CommandRange
 					{
 						// The rollback needs a snapshot with an area. Without one the snapshot is
 						// just dropped and the entry stands.
-						if (capturedState.GetArea() != null)
+						if (capturedState.GetRange() != null)
 						{
-							capturedState.Restore();
+							capturedState.Commit();
 							// When the restored snapshot was the base's own, the base reference is
 							// cleared so it is not used again after restoring.
 							if ((object)capturedState == (object)_rangeState)
@@ -839,13 +839,13 @@ internal abstract class RangeCommands : CommandRange
 			}
 			// Runs are applied only when there is more than one. A single run or no runs leaves
 			// the text as written.
-			if (GetRichTextRuns() != null && GetRichTextRuns().HasMultipleRuns())
+			if (GetRichTextRuns() != null && GetRichTextRuns().HasMultipleRuns)
 			{
 				Int32 offset = 0;
-				for (Int32 index = GetRichTextRuns().Count(), index1 = 0; index1 < index; index1++)
+				for (Int32 index = GetRichTextRuns().Count, index1 = 0; index1 < index; index1++)
 				{
-					CellStyle run = GetRichTextRuns().GetRun(index1);
-					String text = run.DisplayText();
+					CellStyle run = GetRichTextRuns()[index1];
+					String text = run.DisplayText;
 					Int32 num = (text != null ? text.Length : 0);
 					// Runs with null or empty text are skipped without moving the offset.
 					if (num > 0)
@@ -853,13 +853,13 @@ internal abstract class RangeCommands : CommandRange
 						ICharacters characters = targetRange.GetCharacters(offset, num);
 						IFont font = characters.Font;
 						characters.Text = text;
-						font.Bold = run.Bold();
-						font.Italic = run.Italic();
-						font.Name = run.FontName();
-						font.Size = run.FontSize();
-						font.Strikethrough = run.Strikethrough();
-						font.Underline = run.UnderlineStyle();
-						font.Color = run.FontColor();
+						font.Bold = run.Bold;
+						font.Italic = run.Italic;
+						font.Name = run.FontName;
+						font.Size = run.FontSize;
+						font.Strikethrough = run.Strikethrough;
+						font.Underline = run.UnderlineStyle;
+						font.Color = run.FontColor;
 						// Each run's characters start where the previous run ended. For example,
 						// runs "ab" and "cde" are written to characters 0–1 and 2–4.
 						offset += num;

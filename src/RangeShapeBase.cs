@@ -13,7 +13,7 @@ internal abstract class RangeShapeBase : HeaderResizeBase
 		// The line cannot pass the divided part's far edge. With anchor 200, size 64 and a 100 px
 		// drag left, Max(100, 136) gives 136, which is width 0.
 		int num = this.AnchorOffset() + this.GetFirstColumn();
-		num = Math.Max(num, this.AnchorOffset() - this.hitPart.Size());
+		num = Math.Max(num, this.AnchorOffset() - this.hitPart.GetSize());
 		num = this.GetSheetContext().ClampToClientX(num);
 		this.lineStart = new GridPoint(num, this.GetSheetContext().ClientTop());
 		this.lineEnd = new GridPoint(num, this.GetSheetContext().ClientBottom());
@@ -42,7 +42,7 @@ internal abstract class RangeShapeBase : HeaderResizeBase
 			{
 				// The new size is the old size plus the drag, e.g. 64 + 20 = 84 px, converted
 				// through the workbook metrics.
-				int index	= this.hitPart.Size() + num;
+				int index	= this.hitPart.GetSize() + num;
 				double width	= metrics.GetOverflowPixels(index);
 				RangeCommands.ColumnWidthCommand undo2 = new RangeCommands.ColumnWidthCommand(this.TargetRange(), width, false)
 				{
@@ -82,8 +82,8 @@ internal abstract class RangeShapeBase : HeaderResizeBase
 	{
 		// When the hit column is part of an entire-column selection, every selected column is
 		// resized; otherwise only the hit column.
-		if (this.GetRange().IsEntireColumns && this.GetWorksheetTools().IsColumnSelected(this.hitPart.Index()))
+		if (this.GetRange().IsEntireColumns && this.GetWorksheetTools().IsColumnSelected(this.hitPart.GetIndex()))
 			return this.GetRange();
-		return this.GetWorksheet().Cells[0, this.hitPart.Index()];
+		return this.GetWorksheet().Cells[0, this.hitPart.GetIndex()];
 	}
 };

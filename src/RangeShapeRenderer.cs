@@ -13,7 +13,7 @@ class RangeShapeRenderer: RangeShapeBase
     /// </summary>
     protected override void ApplyLayout(GridPoint clientBounds, GridPoint hotSpotClientBounds)
     {
-        ControlHelper.ApplyLayout(this.OwnerView, clientBounds, hotSpotClientBounds);
+        ControlHelper.DrawTrackLine(this.OwnerView, clientBounds, hotSpotClientBounds);
     }
     private SpreadsheetGear.Windows.Forms.WorkbookView OwnerView
     {

@@ -23,7 +23,7 @@ internal class RawDataState
 		// Growing the array by the remaining record bytes joins a continued record, e.g. 10 stored
 		// plus 6 available gives 16.
 		byte[] array = new byte[data.Length + record.AvailableBytes()];
-		ArrayUtil.smethod_11(data, array, data.Length);
+		ArrayUtil.CopyBytes(data, array, data.Length);
 		record.ReadBytes(array, data.Length, record.AvailableBytes());
 		data = array;
 	}

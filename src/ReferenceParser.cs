@@ -153,8 +153,8 @@ internal struct ReferenceParser
                 if (isNumber)
                 {
                     bookIndex--;
-                    if (bookIndex >= 0 && bookIndex < scope.class1247_0.class1246_5.Count &&
-                        scope.class1247_0.class1246_5.method_0(bookIndex).method_32() &&
+                    if (bookIndex >= 0 && bookIndex < scope.exportContext.class1246_5.Count &&
+                        scope.exportContext.class1246_5.method_0(bookIndex).method_32() &&
                         this.TryParseBangSuffix(ref cursor)) return true;
                 }
             }

@@ -9,7 +9,7 @@ using SpreadsheetGear;
 /// </summary>
 internal class RenderState {
   private readonly SheetRenderer host;
-  private readonly RenderSettings options;
+  private readonly CellCalcState options;
   private readonly CellLayout2 drawCache;
   private ViewMetrics metrics;
   private RenderContext item;
@@ -42,10 +42,10 @@ internal class RenderState {
   internal RenderState(SheetRenderer owner) {
     this.host = owner;
     this.drawCache = new CellLayout2();
-    this.options = new RenderSettings();
+    this.options = new CellCalcState();
     // Start with every border and view flag set, so the first pass treats the whole view as
     // needing work.
-    this.options.Initialize(BorderFlags.All, ViewFlags.Full, BorderFlag.All);
+    this.options.ApplyFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.All);
   }
 
   internal IRange GetRange()
@@ -116,7 +116,7 @@ internal class RenderState {
     return this.GetSheetModel().GetPrimaryRects();
   }
 
-  internal RenderSettings GetOptions()
+  internal CellCalcState GetOptions()
   {
     return this.options;
   }

@@ -164,7 +164,7 @@ internal partial class FormulaNodes
 		{
 			// The mark is taken before anything is pushed. On success, method_22(mark) can then
 			// refer back to exactly what this argument added.
-			int mark = state.struct49_0.method_28();
+			int mark = state.Iteration.ValueCount();
 			ArgumentKind kind = GetKind();
 			if (kind == ArgumentKind.SheetArea)
 			{
@@ -172,7 +172,7 @@ internal partial class FormulaNodes
 				CellRange area = new CellRange(state.ReferenceDepth, state.ArgumentCount, state.RowEnd, state.ColumnEnd);
 				// If method_14 returns true the area has been handled by the iteration state, and
 				// the direct sheet read below is skipped.
-				if (state.struct49_0.method_14(ref state, IterationState.IterationMode.Array, sheet, ref area))
+				if (state.Iteration.TryReuseArea(ref state, IterationState.IterationMode.Array, sheet, ref area))
 					return; 
 
 				sheet.method_52(ref state);
@@ -180,16 +180,16 @@ internal partial class FormulaNodes
 				// iteration state as it was.
 				if (state.IsErrorFree())
 				{
-					state.struct49_0.method_22(mark);
-					state.struct49_0.method_1(ref state, IterationState.IterationMode.Array, sheet, ref area, mark);
+					state.Iteration.SortFrom(mark);
+					state.Iteration.RememberArea(ref state, IterationState.IterationMode.Array, sheet, ref area, mark);
 				}
 				return;
 			}
 
-			state.struct49_0.method_10();
+			state.Iteration.Begin();
 			PushToState(ref state);
 			if (state.IsErrorFree())
-				state.struct49_0.method_22(mark);
+				state.Iteration.SortFrom(mark);
 		}
 
 		internal void PushToState(ref CalcEngine.EvalState state)
@@ -219,7 +219,7 @@ internal partial class FormulaNodes
 				state.set_Error(method_0());
 				// The error is always recorded on the state. An empty placeholder is also written
 				// only when method_0() on the iteration state returns true.
-				if (state.struct49_0.method_0())
+				if (state.Iteration.CountsAllValues())
 					state.WriteEmpty();
 				return;
 			case ArgumentKind.SheetCell:

@@ -458,7 +458,7 @@ internal partial class RunStore : IArraySearch
                     A_1.SetLength(0);
                     return;
                 }
-                A_1.Append(A_0.GetWorkbookCalculator().FormatBool(RunStore.IsNonZero(code)));
+                A_1.Append(A_0.GetWorkbookCalculator().BooleanText(RunStore.IsNonZero(code)));
                 return;
             }
             default:

@@ -255,7 +255,7 @@ internal partial class RunStore : IArraySearch
     /// is set. method_123 is called only when the flag actually changes, which avoids redundant row
     /// writes.
     /// </summary>
-    internal void ApplyUpdates(int firstRow, int lastRow, bool includeHidden, Worksheet2.ArrayFormulaLoader.FilterColumn.Class628 filter)
+    internal void ApplyUpdates(int firstRow, int lastRow, bool includeHidden, Worksheet2.ArrayFormulaLoader.FilterColumn.AutoFilterCriteria filter)
     {
         RunStore.RunCursor cursor;
         Worksheet2 sheet = this.calculator;
@@ -274,10 +274,10 @@ internal partial class RunStore : IArraySearch
                     switch (kind)
                     {
                         default:
-                            visible = filter.vmethod_3(cursor.int_0, currentVersion);
+                            visible = filter.IsMatch(cursor.int_0, currentVersion);
                             break;
                         case RunStore.RunKind.const_0:
-                            visible = filter.vmethod_5(cursor.int_0, currentVersion, this.numbers.gparam_1[cursor.int_1]);
+                            visible = filter.IsMatch(cursor.int_0, currentVersion, this.numbers.gparam_1[cursor.int_1]);
                             break;
                         case RunStore.RunKind.const_1:
                             visible = this.formulaSlots.gparam_1[cursor.int_1].method_75(this.Tables(), cursor.int_0, filter);
@@ -287,18 +287,18 @@ internal partial class RunStore : IArraySearch
                             // sheet's context, which the filter then reads. The buffer is
                             // overwritten for every text cell.
                             this.Rows()[this.indexValues.gparam_1[cursor.int_1]].method_25(this.Sheet(), ref sheet.class1348_0.struct98_2);
-                            visible = filter.vmethod_4(cursor.int_0, currentVersion, sheet.class1348_0.struct98_2);
+                            visible = filter.IsMatch(cursor.int_0, currentVersion, sheet.class1348_0.struct98_2);
                             break;
                         case RunStore.RunKind.const_3:
                             {
                                 int code = this.indexValues.gparam_1[cursor.int_1];
                                 if (RunStore.smethod_9(code))
                                 {
-                                    visible = filter.vmethod_6(cursor.int_0, currentVersion, RunStore.smethod_5(code));
+                                    visible = filter.IsMatch(cursor.int_0, currentVersion, RunStore.smethod_5(code));
                                 }
                                 else
                                 {
-                                    visible = filter.vmethod_7(cursor.int_0, currentVersion, RunStore.smethod_6(code));
+                                    visible = filter.IsMatch(cursor.int_0, currentVersion, RunStore.smethod_6(code));
                                 }
                                 break;
                             }
@@ -373,7 +373,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Writes the single cell under the cursor into state. Text is written only when
-    /// struct49_0.method_0() holds, and const_4 writes nothing.
+    /// Iteration.method_0() holds, and const_4 writes nothing.
     /// </summary>
     internal void ApplyDirect(ref CalcEngine.EvalState state)
     {
@@ -391,7 +391,7 @@ internal partial class RunStore : IArraySearch
                 }
             case RunStore.RunKind.const_2:
                 {
-                    if (state.struct49_0.method_0())
+                    if (state.Iteration.CountsAllValues())
                     {
                         this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_13(ref state);
                         return;
@@ -412,7 +412,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Decodes a packed logical/error code. A logical becomes 1.0 or empty when
-    /// struct49_0.method_0() holds, and otherwise a boolean. An error sets the error, and
+    /// Iteration.method_0() holds, and otherwise a boolean. An error sets the error, and
     /// additionally writes empty in that same mode.
     /// </summary>
     internal static void ApplyNumber(ref CalcEngine.EvalState state, int code)
@@ -420,7 +420,7 @@ internal partial class RunStore : IArraySearch
         if (RunStore.smethod_9(code))
         {
             bool value = RunStore.smethod_5(code);
-            if (state.struct49_0.method_0())
+            if (state.Iteration.CountsAllValues())
             {
                 if (value)
                 {
@@ -437,7 +437,7 @@ internal partial class RunStore : IArraySearch
             return;
         }
         state.set_Error(RunStore.smethod_6(code));
-        if (state.struct49_0.method_0())
+        if (state.Iteration.CountsAllValues())
         {
             state.WriteEmpty();
         }
@@ -620,7 +620,7 @@ internal partial class RunStore : IArraySearch
                     }
                 case RunStore.RunKind.const_2:
                     {
-                        if (state.struct49_0.method_0())
+                        if (state.Iteration.CountsAllValues())
                         {
                             for (int l = 0; l < count; l++)
                             {
@@ -1215,7 +1215,7 @@ internal partial class RunStore : IArraySearch
     internal int FindFirstMatch(ref CalcEngine.EvalState state, ref CharBuffer text)
     {
         CalculationSettings.CompareMode compareMode = (CalculationSettings.CompareMode)0;
-        CalculationSettings.smethod_14(ref text, ref compareMode);
+        CalculationSettings.AnalyzePattern(ref text, ref compareMode);
         for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
         {
             switch (state.struct67_0.enum170_0)
@@ -1223,7 +1223,7 @@ internal partial class RunStore : IArraySearch
                 case RunStore.RunKind.const_2:
                     {
                         SharedStringTable table = this.Sheet();
-                        if (CalculationSettings.smethod_15(compareMode))
+                        if (CalculationSettings.IsPlainPattern(compareMode))
                         {
                             for (int i = 0; i < count; i++)
                             {

@@ -14,11 +14,11 @@ internal class SelectionCommands
 	}
 	internal IRange GetRange()
 	{
-		return this.GetValidator().ActiveCellRange();
+		return this.GetValidator().ActiveCellRange;
 	}
 	internal IComment GetComment()
 	{
-		return this.GetValidator().ActiveCellComment();
+		return this.GetValidator().ActiveCellComment;
 	}
 	internal SelectionState GetValidator()
 	{
@@ -26,11 +26,11 @@ internal class SelectionCommands
 	}
 	internal IChart GetChart()
 	{
-		return this.GetValidator().ActiveChart();
+		return this.GetValidator().ActiveChart;
 	}
 	internal IChartSheet GetChartSheet()
 	{
-		return this.GetValidator().ActiveChartSheet();
+		return this.GetValidator().ActiveChartSheet;
 	}
 	internal bool CanClearSelection()
 	{
@@ -63,17 +63,17 @@ internal class SelectionCommands
 	{
 		if (this.IsCellsSelection())
 		{
-			return this.GetValidator().CanEditNonEntireSheet();
+			return this.GetValidator().CanEditNonEntireSheet;
 		}
 		if (this.IsColumnSelection())
 		{
-			return this.GetValidator().CanEditRowsOnly();
+			return this.GetValidator().CanEditRowsOnly;
 		}
-		return this.GetValidator().CanEditColumnsOnly();
+		return this.GetValidator().CanEditColumnsOnly;
 	}
 	internal bool IsWritable()
 	{
-		return this.GetValidator().AreDrawingObjectsVisible();
+		return this.GetValidator().AreDrawingObjectsVisible;
 	}
 	internal bool CanDeleteCells()
 	{
@@ -120,51 +120,51 @@ internal class SelectionCommands
 	}
 	internal bool IsCellSelection()
 	{
-		return this.GetValidator().CanEditSelectionContents();
+		return this.GetValidator().CanEditSelectionContents;
 	}
 	internal bool IsShapeSelection()
 	{
-		return this.GetValidator().CanRunSelectionTask();
+		return this.GetValidator().CanRunSelectionTask;
 	}
 	internal bool IsChartSelection()
 	{
-		return this.GetValidator().CanEditShapesCharts();
+		return this.GetValidator().CanEditShapesCharts;
 	}
 	internal bool IsImageSelected()
 	{
-		return this.GetValidator().CanRunShapeTask();
+		return this.GetValidator().CanRunShapeTask;
 	}
 	internal bool CanGroup()
 	{
-		return this.GetValidator().HasActiveCellRange();
+		return this.GetValidator().HasActiveCellRange;
 	}
 	internal bool CanUngroup()
 	{
-		return this.GetValidator().HasActiveComment();
+		return this.GetValidator().HasActiveComment;
 	}
 	internal bool CanAlign()
 	{
-		return this.GetValidator().HasActiveChart();
+		return this.GetValidator().HasActiveChart;
 	}
 	internal bool CanRotate()
 	{
-		return this.GetValidator().HasActiveChartSheet();
+		return this.GetValidator().HasActiveChartSheet;
 	}
 	internal bool CanFlip()
 	{
-		return this.GetValidator().HasMergedCells();
+		return this.GetValidator().HasMergedCells;
 	}
 	internal bool CanPasteShapes()
 	{
-		return this.GetValidator().HasPartialMerge();
+		return this.GetValidator().HasPartialMerge;
 	}
 	internal bool CanDistribute()
 	{
-		return this.GetValidator().HasFullMerge();
+		return this.GetValidator().HasFullMerge;
 	}
 	internal bool IsSheetProtected()
 	{
-		return this.GetValidator().HasSelectionRange();
+		return this.GetValidator().HasSelectionRange;
 	}
 	internal bool CanEditObjects()
 	{
@@ -172,11 +172,11 @@ internal class SelectionCommands
 	}
 	internal bool IsChartOrShapeSelected()
 	{
-		return this.GetValidator().HasShapeSelection();
+		return this.GetValidator().HasShapeSelection;
 	}
 	internal bool HasCells()
 	{
-		return this.GetValidator().HasActiveWorksheet();
+		return this.GetValidator().HasActiveWorksheet;
 	}
 	internal bool CanInsertAtSelection()
 	{
@@ -198,13 +198,13 @@ internal class SelectionCommands
 	{
 		if (this.IsCellsInsert())
 		{
-			return this.GetValidator().CanEditPartialSheet();
+			return this.GetValidator().CanEditPartialSheet;
 		}
 		if (this.IsColumnInsert())
 		{
-			return this.GetValidator().CanEditRowsAnyFilter();
+			return this.GetValidator().CanEditRowsAnyFilter;
 		}
-		return this.GetValidator().CanEditColumnsAnyFilter();
+		return this.GetValidator().CanEditColumnsAnyFilter;
 	}
 	internal bool CanInsertShift()
 	{
@@ -212,7 +212,7 @@ internal class SelectionCommands
 	}
 	internal bool CanEditHyperlink()
 	{
-		return !this.IsReadOnly() && this.CanEditObjects() && !this.GetValidator().IsSheetProtected() && this.IsWritable();
+		return !this.IsReadOnly() && this.CanEditObjects() && !this.GetValidator().IsSheetProtected && this.IsWritable();
 	}
 	/// <summary>
 	/// True when whole rows and whole columns are either both selected or both not selected, with
@@ -220,15 +220,15 @@ internal class SelectionCommands
 	/// </summary>
 	internal bool IsCellsSelection()
 	{
-		return this.GetValidator().IsEntireColumnsSelected() == this.GetValidator().IsEntireRowsSelected() && !this.GetValidator().HasFilterApplied();
+		return this.GetValidator().IsEntireColumnsSelected == this.GetValidator().IsEntireRowsSelected && !this.GetValidator().HasFilterApplied;
 	}
 	internal bool IsColumnSelection()
 	{
-		return this.GetValidator().IsEntireColumnsSelected() && !this.GetValidator().IsEntireRowsSelected();
+		return this.GetValidator().IsEntireColumnsSelected && !this.GetValidator().IsEntireRowsSelected;
 	}
 	internal bool IsRowSelection()
 	{
-		return (this.GetValidator().IsEntireRowsSelected() || this.GetValidator().HasFilterApplied()) && !this.GetValidator().IsEntireColumnsSelected();
+		return (this.GetValidator().IsEntireRowsSelected || this.GetValidator().HasFilterApplied) && !this.GetValidator().IsEntireColumnsSelected;
 	}
 	internal bool IsReadOnly()
 	{
@@ -236,19 +236,19 @@ internal class SelectionCommands
 	}
 	internal bool IsCellsInsert()
 	{
-		return this.GetValidator().IsEntireColumnsSelected() == this.GetValidator().IsEntireRowsSelected() && !this.GetValidator().HasFilterApplied();
+		return this.GetValidator().IsEntireColumnsSelected == this.GetValidator().IsEntireRowsSelected && !this.GetValidator().HasFilterApplied;
 	}
 	internal bool IsColumnInsert()
 	{
-		return this.GetValidator().IsEntireColumnsSelected() && !this.GetValidator().IsEntireRowsSelected();
+		return this.GetValidator().IsEntireColumnsSelected && !this.GetValidator().IsEntireRowsSelected;
 	}
 	internal bool IsRowInsert()
 	{
-		return (this.GetValidator().IsEntireRowsSelected() || this.GetValidator().HasFilterApplied()) && !this.GetValidator().IsEntireColumnsSelected();
+		return (this.GetValidator().IsEntireRowsSelected || this.GetValidator().HasFilterApplied) && !this.GetValidator().IsEntireColumnsSelected;
 	}
 	internal bool CanShowFormat()
 	{
-		return !this.IsReadOnly() && this.IsChartOrShapeSelected() && this.GetValidator().HasSingleShape() && !this.CanAlign();
+		return !this.IsReadOnly() && this.IsChartOrShapeSelected() && this.GetValidator().HasSingleShape && !this.CanAlign();
 	}
 	internal bool CanEditText()
 	{
@@ -256,15 +256,15 @@ internal class SelectionCommands
 	}
 	internal IRange GetSelectedRange()
 	{
-		return this.GetValidator().SelectionRange();
+		return this.GetValidator().SelectionRange;
 	}
 	internal ShapeFlags2 GetSelectionType()
 	{
-		return this.GetValidator().GetSelectionKind();
+		return this.GetValidator().GetSelectionKind;
 	}
 	internal IShapeRange GetSelectedShapes()
 	{
-		return this.GetValidator().ShapeSelection();
+		return this.GetValidator().ShapeSelection;
 	}
 	/// <summary>
 	/// Throws if no shape is selected.
@@ -293,11 +293,11 @@ internal class SelectionCommands
 	}
 	internal IWorksheet GetWorksheet()
 	{
-		return this.GetValidator().Worksheet();
+		return this.GetValidator().Worksheet;
 	}
 	internal IWorksheetWindowInfo GetWindowInfo()
 	{
-		return this.GetValidator().WindowInfo();
+		return this.GetValidator().WindowInfo;
 	}
 	/// <summary>
 	/// Returns null when neither shapes nor a range are selected.
@@ -370,7 +370,7 @@ internal class SelectionCommands
 		try
 		{
 			IComment comment = this.GetComment();
-			ShapeHelpers2.SetCommentPoppedUpState(comment, DrawingTypes.ShapeImpl.PopState.const_2);
+			ShapeHelpers2.SetCommentPoppedUpState(comment, DrawingTypes.ShapeImpl.PopState.Shown);
 			comment.Shape.Select(true);
 			this.GetCommandHost().BeginEdit(DataType.Error);
 		}
@@ -503,7 +503,7 @@ internal class SelectionCommands
 			this.GetInsertPosition(out left, out top, 3);
 			double width;
 			double height;
-			this.GetEditor().GetDialogService().imethod_0(controlType, out width, out height);
+			this.GetEditor().GetDialogService().GetControlSize(controlType, out width, out height);
 			InsertShapeCommand.InsertFormControlCommand command = new InsertShapeCommand.InsertFormControlCommand(this.GetWorksheet().Shapes, controlType, left, top, width, height);
 			this.ExecuteCommand(command);
 			command.InsertedShape().Select(true);

@@ -19,7 +19,7 @@ internal abstract class SeriesRenderer
 
   private SeriesRenderer.TrendLine.TrendLineCollection trendLines;
 
-  private Class1761.Class1769 series;
+  private ChartLayout.SeriesItemLayout series;
 
   internal abstract void DrawPoints(ChartUpdateContext context);
 
@@ -54,7 +54,7 @@ internal abstract class SeriesRenderer
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  internal Class1761.Class1764 Layout()
+  internal ChartLayout.SeriesLayout Layout()
 
   {
     return group.Layout();
@@ -110,7 +110,7 @@ internal abstract class SeriesRenderer
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  internal ChartRecords.ChartRecord.Class1802.Class1803 SeriesFormatInfo()
+  internal ChartRecords.ChartRecord.DataPoint.DataPointCollection SeriesFormatInfo()
 
   {
     return ChartFormat().method_12();
@@ -131,7 +131,7 @@ internal abstract class SeriesRenderer
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  internal Class1761.Class1769 Series()
+  internal ChartLayout.SeriesItemLayout Series()
 
   {
     return series;
@@ -168,7 +168,7 @@ internal abstract class SeriesRenderer
   /// Error bar and trend line collections exist only when the series has them. Their accessors
   /// return null otherwise, so HasErrorBars or HasTrendLines must be checked first.
   /// </summary>
-  private void Initialize(Class1761.Class1769 series)
+  private void Initialize(ChartLayout.SeriesItemLayout series)
 
   {
     this.series = series;
@@ -253,14 +253,14 @@ internal abstract class SeriesRenderer
   private void RefreshLabelLayouts()
 
   {
-    List<ChartRecords.ChartRecord.Class1802> list = this.SeriesFormatInfo().method_19();
+    List<ChartRecords.ChartRecord.DataPoint> list = this.SeriesFormatInfo().method_19();
     int count = list.Count;
     int i = 0;
     while (i < count)
     {
       if (list[i] != null)
       {
-        ChartRecords.Class1711 labelInfo = list[i].method_5();
+        ChartRecords.DataLabelBase labelInfo = list[i].method_5();
         if (labelInfo != null)
         {
           if (labelInfo.method_43())
@@ -303,8 +303,8 @@ internal abstract class SeriesRenderer
 
       {
         ChartContext chartGroup = ChartGroup();
-        Class1600 categoryAxis = context.method_60(AxisType.Category);
-        Class1600 valueAxis = context.method_60(AxisType.Value);
+        AxisLayout categoryAxis = context.method_60(AxisType.Category);
+        AxisLayout valueAxis = context.method_60(AxisType.Value);
         Position2.PositionList points = Points();
         bool blanksZero = IsBlanksZero();
         bool baseOption = chartGroup.method_32();
@@ -401,7 +401,7 @@ internal abstract class SeriesRenderer
     internal class BarRenderer : SeriesRenderer.CartesianRenderer
 
     {
-      private readonly Struct144.Class1619 bars;
+      private readonly ValueStyle.ValueStyleCollection bars;
 
       private int seriesCount;
 
@@ -420,11 +420,11 @@ internal abstract class SeriesRenderer
       internal BarRenderer(SeriesRenderer.RendererGroup group) : base(group)
 
       {
-        bars = new Struct144.Class1619(this);
+        bars = new ValueStyle.ValueStyleCollection(this);
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      internal Struct144.Class1619 Drawer()
+      internal ValueStyle.ValueStyleCollection Drawer()
 
       {
         return bars;
@@ -451,8 +451,8 @@ internal abstract class SeriesRenderer
 
       {
         ChartContext chartGroup = this.ChartGroup();
-        Class1600 categoryAxis = context.method_60(AxisType.Category);
-        Class1600 valueAxis = context.method_60(AxisType.Value);
+        AxisLayout categoryAxis = context.method_60(AxisType.Category);
+        AxisLayout valueAxis = context.method_60(AxisType.Value);
         Position2.PositionList points = this.Points();
         bool blanksZero = this.IsBlanksZero();
         bool baseOption = chartGroup.method_32();
@@ -729,12 +729,12 @@ internal abstract class SeriesRenderer
       {
         ChartContext chartGroup = ChartGroup();
         ViewMetrics metrics = context.method_9();
-        Class1761.Class1764 layout = Layout();
-        Class1600 xAxis = context.method_60(AxisType.Category);
-        Class1600 yAxis = context.method_60(AxisType.Value);
+        ChartLayout.SeriesLayout layout = Layout();
+        AxisLayout xAxis = context.method_60(AxisType.Category);
+        AxisLayout yAxis = context.method_60(AxisType.Value);
         ChartRecords data = SeriesData();
         Position2.PositionList points = Points();
-        ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = SeriesFormatInfo();
+        ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = SeriesFormatInfo();
         bool blanksZero = IsBlanksZero();
         bool allPoints = chartGroup.method_29();
         bool isBubble = chartGroup.method_23();
@@ -755,8 +755,8 @@ internal abstract class SeriesRenderer
         int lastX = int.MinValue;
         int lastY = int.MinValue;
         int spacing = context.method_19();
-        Class1754 lastFormat = null;
-        Class1754.Class1756 defaultMarker = formatInfo.method_50().method_5();
+        SeriesStyle lastFormat = null;
+        SeriesStyle.MarkerSettings defaultMarker = formatInfo.method_50().method_5();
         LinkFlags firstFlags;
         LinkFlags gapFlags;
         LinkFlags nextFlags;
@@ -845,14 +845,14 @@ internal abstract class SeriesRenderer
             }
             else
             {
-              Class1754 format = formatInfo.method_45(i, false, true, true);
+              SeriesStyle format = formatInfo.method_45(i, false, true, true);
               // Consecutive points with the same pixel and the same format object would draw
               // identical markers, so they are skipped. lastX/lastY start at int.MinValue so the
               // first point is always added.
               if (lastX != x || lastY != y || !ReferenceEquals(lastFormat, format))
               {
                 add = true;
-                Class1754.Class1756 markerFormat;
+                SeriesStyle.MarkerSettings markerFormat;
                 if (format != null)
                 {
                   markerFormat = format.method_5();
@@ -975,7 +975,7 @@ internal abstract class SeriesRenderer
         ChartContext chartGroup = this.ChartGroup();
         ChartRecords data = this.SeriesData();
         Position2.PositionList points = this.Points();
-        ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = this.SeriesFormatInfo();
+        ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = this.SeriesFormatInfo();
         bool blanksZero = this.IsBlanksZero();
         IntRectangle bounds = this.Options().method_8();
         int centerX = (bounds.GetX() + bounds.GetRight()) / 2;
@@ -1133,7 +1133,7 @@ internal abstract class SeriesRenderer
         {
           this.ChartGroup();
           RenderContext renderContext = context.method_10();
-          Class1600.Class1603 axis = context.method_61();
+          AxisLayout.RadarAxisLayout axis = context.method_61();
           Position2.PositionList points = this.Points();
           bool blanksZero = this.IsBlanksZero();
           int count = points.GetCount();
@@ -1198,10 +1198,10 @@ internal abstract class SeriesRenderer
           this.ChartGroup();
           RenderContext renderContext = context.method_10();
           ViewMetrics metrics = context.method_9();
-          Class1600.Class1603 axis = context.method_61();
+          AxisLayout.RadarAxisLayout axis = context.method_61();
           ChartRecords data = this.SeriesData();
           Position2.PositionList points = this.Points();
-          ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = this.SeriesFormatInfo();
+          ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = this.SeriesFormatInfo();
           bool blanksZero = this.IsBlanksZero();
           bool smooth = data.Smooth;
           int count = points.GetCount();
@@ -1212,7 +1212,7 @@ internal abstract class SeriesRenderer
           {
             count++;
           }
-          Class1754.Class1756 defaultMarker = formatInfo.method_50().method_5();
+          SeriesStyle.MarkerSettings defaultMarker = formatInfo.method_50().method_5();
           LinkFlags firstFlags = LinkFlags.Internal;
           LinkFlags gapFlags = this.IsBlanksNotPlotted() ? LinkFlags.NoneLink : LinkFlags.Internal;
           LinkFlags nextFlags = LinkFlags.Internal;
@@ -1255,8 +1255,8 @@ internal abstract class SeriesRenderer
               }
               else
               {
-                Class1754 format = formatInfo.method_45(index, false, true, true);
-                Class1754.Class1756 markerFormat;
+                SeriesStyle format = formatInfo.method_45(index, false, true, true);
+                SeriesStyle.MarkerSettings markerFormat;
                 if (format != null)
                 {
                   markerFormat = format.method_5();
@@ -1480,7 +1480,7 @@ internal abstract class SeriesRenderer
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal Class1761.Class1764 Layout()
+    internal ChartLayout.SeriesLayout Layout()
 
     {
       return Plot().method_3();
@@ -1546,11 +1546,11 @@ internal abstract class SeriesRenderer
       {
         firstOnly = true;
       }
-      Class1761.Class1769.Class1770 seriesList = Layout().method_13();
+      ChartLayout.SeriesItemLayout.SeriesItemCollection seriesList = Layout().method_13();
       int count = seriesList.method_4();
       for (int i = 0; i < count; i++)
       {
-        Class1761.Class1769 series = seriesList.method_0(i);
+        ChartLayout.SeriesItemLayout series = seriesList.method_0(i);
         SeriesRenderer renderer = Plot().vmethod_1();
         renderer.Initialize(series);
         if (renderer.HasErrorBars())
@@ -1661,8 +1661,8 @@ internal abstract class SeriesRenderer
         // The label's point index is taken from the point's ask value, truncated to an int.
         int index = (int)point.GetAsk();
         SeriesRenderer.DataLabel label = null;
-        ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = GetOwner().SeriesFormatInfo();
-        ChartRecords.Class1711 labelInfo = formatInfo.method_53(index);
+        ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = GetOwner().SeriesFormatInfo();
+        ChartRecords.DataLabelBase labelInfo = formatInfo.method_53(index);
         if (labelInfo != null)
         {
           if (labelInfo.method_43())
@@ -1723,7 +1723,7 @@ internal abstract class SeriesRenderer
         int count = this.Count();
         if (count > 0)
         {
-          ChartRecords.ChartRecord.Class1802.Class1803 formatInfo = this.owner.SeriesFormatInfo();
+          ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = this.owner.SeriesFormatInfo();
           IChartFormat defaultChartFormat = formatInfo.method_51();
           IFillFormat defaultFill = (defaultChartFormat != null) ? defaultChartFormat.Fill : null;
           ILineFormat defaultLine = (defaultChartFormat != null) ? defaultChartFormat.Line : null;
@@ -1768,7 +1768,7 @@ internal abstract class SeriesRenderer
 
     private readonly SeriesRenderer.DataLabel.DataLabelCollection collection;
 
-    private ChartRecords.Class1711 info;
+    private ChartRecords.DataLabelBase info;
 
     private int index;
 
@@ -1828,7 +1828,7 @@ internal abstract class SeriesRenderer
       controller.ApplyLayout(this);
     }
 
-    internal void Bind(ChartRecords.Class1711 info, int index)
+    internal void Bind(ChartRecords.DataLabelBase info, int index)
 
     {
       this.info = info;
@@ -1850,7 +1850,7 @@ internal abstract class SeriesRenderer
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    private ChartRecords.Class1711 Info()
+    private ChartRecords.DataLabelBase Info()
 
     {
       return this.info;
@@ -1901,7 +1901,7 @@ internal abstract class SeriesRenderer
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      internal Class1761.Class1769 Info()
+      internal ChartLayout.SeriesItemLayout Info()
 
       {
         return this.owner.Series();
@@ -1937,12 +1937,12 @@ internal abstract class SeriesRenderer
       {
         this.hasMinus = false;
         this.hasPlus = false;
-        Class1761.Class1769.Class1771.Class1772 infos = this.Info().method_10();
+        ChartLayout.SeriesItemLayout.ErrorBarLayout.ErrorBarLayoutCollection infos = this.Info().method_10();
         int count = infos.method_1();
         int i = 0;
         while (i < count)
         {
-          Class1761.Class1769.Class1771 info = infos.method_0(i);
+          ChartLayout.SeriesItemLayout.ErrorBarLayout info = infos.method_0(i);
           SeriesRenderer.ErrorBar errorBar = new SeriesRenderer.ErrorBar(this);
           errorBar.Bind(info);
           switch (errorBar.Direction())
@@ -2000,7 +2000,7 @@ internal abstract class SeriesRenderer
 
     private readonly Span.SpanList segments;
 
-    private Class1761.Class1769.Class1771 info;
+    private ChartLayout.SeriesItemLayout.ErrorBarLayout info;
 
     private Weekday2 direction;
 
@@ -2051,7 +2051,7 @@ internal abstract class SeriesRenderer
       return this.collection.Owner();
     }
 
-    private void Bind(Class1761.Class1769.Class1771 info)
+    private void Bind(ChartLayout.SeriesItemLayout.ErrorBarLayout info)
 
     {
       this.info = info;
@@ -2191,7 +2191,7 @@ internal abstract class SeriesRenderer
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      internal Class1761.Class1769 Info()
+      internal ChartLayout.SeriesItemLayout Info()
 
       {
         return this.owner.Series();
@@ -2207,12 +2207,12 @@ internal abstract class SeriesRenderer
       internal void Build()
 
       {
-        Class1761.Class1769.Class1773.Class1774 infos = this.Info().method_19();
+        ChartLayout.SeriesItemLayout.TrendlineLayout.TrendlineLayoutCollection infos = this.Info().method_19();
         int count = infos.method_1();
         int i = 0;
         while (i < count)
         {
-          Class1761.Class1769.Class1773 info = infos.method_0(i);
+          ChartLayout.SeriesItemLayout.TrendlineLayout info = infos.method_0(i);
           // Only trend lines that pass this check get a renderer.
           if (info.method_8())
           {
@@ -2266,7 +2266,7 @@ internal abstract class SeriesRenderer
     {
       private readonly SeriesRenderer.TrendLine owner;
 
-      private ChartRecords.Class1711 info;
+      private ChartRecords.DataLabelBase info;
 
       internal TrendLabel(SeriesRenderer.TrendLine owner)
 
@@ -2281,7 +2281,7 @@ internal abstract class SeriesRenderer
         return ElementKind.const_22;
       }
 
-      internal void SetInfo(ChartRecords.Class1711 info)
+      internal void SetInfo(ChartRecords.DataLabelBase info)
 
       {
         this.info = info;
@@ -2297,13 +2297,13 @@ internal abstract class SeriesRenderer
 
     private readonly SeriesRenderer.TrendLine.TrendLineCollection collection;
 
-    private Class1761.Class1769.Class1773 info;
+    private ChartLayout.SeriesItemLayout.TrendlineLayout info;
 
     private SeriesRenderer.TrendLine.TrendLabel label;
 
-    private Class1600 xAxis;
+    private AxisLayout xAxis;
 
-    private Class1600 yAxis;
+    private AxisLayout yAxis;
 
     private Matrix2 curve;
 
@@ -2357,7 +2357,7 @@ internal abstract class SeriesRenderer
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    private Class1761.Class1769.Class1773 Info()
+    private ChartLayout.SeriesItemLayout.TrendlineLayout Info()
 
     {
       return info;
@@ -2396,7 +2396,7 @@ internal abstract class SeriesRenderer
       return false;
     }
 
-    private void Bind(Class1761.Class1769.Class1773 info)
+    private void Bind(ChartLayout.SeriesItemLayout.TrendlineLayout info)
 
     {
       this.info = info;
@@ -2483,7 +2483,7 @@ internal abstract class SeriesRenderer
           bool hasText = false;
           if (Info().method_9())
           {
-            ChartRecords.Class1711 labelInfo = limits.method_7();
+            ChartRecords.DataLabelBase labelInfo = limits.method_7();
             if (labelInfo != null && labelInfo.method_43())
             {
               labelInfo.method_10().LoadLayout();

@@ -573,7 +573,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 		internal SpreadsheetGear.Charts.BarShape ReadShape(ElementReader reader)
 		{
 			SpreadsheetGear.Charts.BarShape shape = SpreadsheetGear.Charts.BarShape.Box;
-			switch (reader.method_57("box"))
+			switch (reader.ReadStringVal("box"))
 			{
 			case "box":
 				shape = SpreadsheetGear.Charts.BarShape.Box;
@@ -885,14 +885,14 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 
 		internal void BindReader(ElementReader reader)
 		{
-			reader.method_14(delegate
+			reader.ReadChildren(delegate
 			{
-				switch (reader.method_2())
+				switch (reader.GetLocalName())
 				{
 				case "symbol":
 					{
 						MarkerStyle parsed = MarkerStyle.Diamond;
-						switch (reader.method_56())
+						switch (reader.ReadStringVal())
 						{
 						case "diamond":
 							parsed = MarkerStyle.Diamond;
@@ -938,16 +938,16 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 						break;
 					}
 				case "size":
-					SetSizeCore(reader.method_58(2, 72, 5), fromUser: false);
+					SetSizeCore(reader.ReadBoundedIntVal(2, 72, 5), fromUser: false);
 					break;
 				case "spPr":
 					format.ReadShapeDefaults(reader);
 					break;
 				case "extLst":
-					reader.method_12();
+					reader.SkipElement();
 					break;
 				default:
-					reader.method_38();
+					reader.SkipElement();
 					break;
 				}
 			});

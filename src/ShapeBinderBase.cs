@@ -27,7 +27,7 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 
 		internal AutoShapeTypeBinder(WorkbookSetContext settings, System.Windows.Forms.Control control, ShapeTypePicker shapeTypePicker) : base(settings, control) {
 			this.shapeTypePicker = shapeTypePicker;
-			this.shapeTypePicker.AddValueChangedHandler(new System.EventHandler(OnPickerValueChanged));
+			this.shapeTypePicker.AddSelectionChanged(new System.EventHandler(OnPickerValueChanged));
 		}
 
 		/// <summary>
@@ -46,7 +46,7 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 			if (defined) {
 				shapeTypePicker.SelectShapeType(shapeType);
 			} else {
-				shapeTypePicker.ClearValue();
+				shapeTypePicker.ResetSelection();
 			}
 		}
 

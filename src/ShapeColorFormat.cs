@@ -14,7 +14,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
     {
         var value2 = ColorValue.ColorBuilder.From(colorBinding.GetColor());
         edit(ref value2);
-        colorBinding.SetColor(value2.method_0());
+        colorBinding.SetColor(value2.Build());
     }
 
     // MARK: Internal Methods

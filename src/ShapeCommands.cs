@@ -51,8 +51,8 @@ internal abstract class ShapeCommands : Command
         public override CommandUndoSupport UndoSupport { get { return SpreadsheetGear.Commands.CommandUndoSupport.Ignore; } }
         protected override bool Execute()
         {
-            CellStyle.CharacterRuns runs = Element.Formatting;
-            string text = Element.Title;
+            CellStyle.CharacterRuns runs = Element.get_Formatting();
+            string text = Element.get_Title();
             // A null Title counts as empty. Empty text deletes all characters instead of assigning
             // an empty string.
             int characterCount = text != null ? text.Length : 0;
@@ -70,7 +70,7 @@ internal abstract class ShapeCommands : Command
             int start = 0;
             for (int i = 0; i < runs.Count; i++)
             {
-                CellStyle run = runs.GetRun(i);
+                CellStyle run = runs[i];
                 string runText = run.DisplayText;
                 int runLength = runText != null ? runText.Length : 0;
                 if (runLength > 0)

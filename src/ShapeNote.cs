@@ -175,7 +175,7 @@ internal class ShapeNote : TextBody, IComment
 	/// </summary>
 	internal void WriteBinary(BiffRecordWriter writer, int objectId)
 	{
-		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_86);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Note);
 		writer.method_66(this.position.Row());
 		writer.method_66(this.position.Column());
 		writer.method_66((ushort)this.flags);

@@ -24,7 +24,7 @@ internal class ShapeRange : IWorksheetItems, IWorksheetShapes, IItemCollection, 
 		List<DrawingTypes.ShapeImpl> list = this.shapes;
 		int index = shapeIndex;
 		DrawingTypes.ShapeImpl shapeImpl = list[index];
-		TextBody textBody = shapeImpl.method_19();
+		TextBody textBody = shapeImpl.GetTextBody();
 		return textBody;
 	}
 
@@ -546,7 +546,7 @@ internal class ShapeRange : IWorksheetItems, IWorksheetShapes, IItemCollection, 
 	private DrawingTypes.ShapeImpl[] GetShapesInZOrder()
 	{
 		Worksheet2 sheet = this.worksheet;
-		DrawingTypes.ShapeImpl[] array = sheet.ShapeLayer().method_0(this);
+		DrawingTypes.ShapeImpl[] array = sheet.ShapeLayer().GetInZOrder(this);
 		return array;
 	}
 

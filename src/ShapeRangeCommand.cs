@@ -23,7 +23,7 @@ internal abstract class ShapeRangeCommand : Command
 [System.Runtime.CompilerServices.SpecialName]
 protected ShapeFlags2 GetActiveValidationState()
 {
-    return CommandManager.ActiveValidator.method_80();
+    return CommandManager.ActiveValidator.GetSelectionKind;
 }
 
 

@@ -75,7 +75,7 @@ internal class ShapeStyle
 			context.reader = reader;
 			context.isThemeFont = isThemeFont;
 			context.index = -1;
-			context.reader.method_10(new ReaderCallback(context.OnAttribute));
+			context.reader.ReadAttributes(new ReaderCallback(context.OnAttribute));
 			if (allowBackgroundRange)
 			{
 				if (context.index < 0 || (context.index < 1000 && context.index > maxIndex) || (context.index > 1000 && context.index - 1000 > maxBackgroundIndex))
@@ -90,7 +90,7 @@ internal class ShapeStyle
 			this.index = context.index;
 			ColorValue value = null;
 			// An empty element carries no color child, so color stays null, meaning no override.
-			if (!context.reader.method_4().IsEmptyElement)
+			if (!context.reader.GetReader().IsEmptyElement)
 			{
 				value = ColorValue.ColorIo.Read(context.reader, colorOption);
 			}
@@ -127,18 +127,18 @@ internal class ShapeStyle
 
 			internal void OnAttribute()
 			{
-				string attributeName = this.reader.method_1();
+				string attributeName = this.reader.GetLocalName();
 				if (attributeName == "idx")
 				{
 					if (!this.isThemeFont)
 					{
-						this.index = this.reader.method_46();
+						this.index = this.reader.ReadInt();
 						return;
 					}
-					this.index = (int)ColorContext.smethod_2(this.reader.method_51());
+					this.index = (int)ColorContext.smethod_2(this.reader.ReadString());
 					return;
 				}
-				this.reader.method_31();
+				this.reader.SkipAttribute();
 			}
 		}
 	}
@@ -204,9 +204,9 @@ internal class ShapeStyle
 		ShapeStyle.StyleReadContext context = new ShapeStyle.StyleReadContext();
 		context.style = this;
 		context.reader = reader;
-		context.reader.method_32();
-		context.colors = context.reader.Context().method_1().method_31();
-		context.reader.method_13(NameScope.DrawingNamespace, new ReaderCallback(context.OnElement));
+		context.reader.SkipAttributes();
+		context.colors = context.reader.Context.method_1().method_31();
+		context.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(context.OnElement));
 	}
 
 	internal void WriteStyle(ElementWriter2 writer)
@@ -312,7 +312,7 @@ internal class ShapeStyle
 
 		internal void OnElement()
 		{
-			string elementName = this.reader.method_2();
+			string elementName = this.reader.GetLocalName();
 			if (!(elementName == "lnRef"))
 			{
 				if (!(elementName == "fillRef"))
@@ -321,7 +321,7 @@ internal class ShapeStyle
 					{
 						if (!(elementName == "fontRef"))
 						{
-							this.reader.method_38();
+							this.reader.SkipElement();
 							return;
 						}
 						// Effect and font indices are not bounded above. Only negatives are

@@ -203,22 +203,22 @@ internal class ShapeTextEditor : ShapeEditor
 
 			protected override void OnKeyDown(KeyEventArgs e)
 			{
-				OptionsState keyData = ControlHelper.smethod_71(e);
+				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyDown,
 				// and then after that we'll let the base do its thing.
 				parentControl.Editor.method_5().AddKeyHandler(this, keyData);
-				ControlHelper.smethod_72(e, keyData);
+				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyDown(e);
 			}
 
 			protected override void OnKeyUp(KeyEventArgs e)
 			{
-				OptionsState keyData = ControlHelper.smethod_71(e);
+				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyUp,
 				// and then after that we'll let the base do its thing.
 				parentControl.Editor.method_5().AddKeyUpHandler(this, keyData);
-				ControlHelper.smethod_72(e, keyData);
+				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyUp(e);
 			}

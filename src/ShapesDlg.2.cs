@@ -22,7 +22,7 @@ internal abstract class FormControlBase : LockableControlShape
     internal int GetListIndex() { return (this.GetControlFormat().ListIndex); }
     [System.Runtime.CompilerServices.SpecialName]
     internal void SetListIndex(int A_0)
-    { if (!this.IsDisposed()) { this.AcquireLock(); try { DrawingTypes.ShapeImpl.ControlShape control = this.GetShapeControl(); if (control.ListIndex != A_0) { IRange listFillRange = control.method_1(); if (listFillRange != null) { RangeCommands.SetControlListIndexCommand command = new RangeCommands.SetControlListIndexCommand(listFillRange, control, A_0); this.ExecuteCommand(command); } else control.ListIndex = A_0; } } catch (Exception E_0) { this.HandleError(E_0); } finally { this.ReleaseLock3(); } } }
+    { if (!this.IsDisposed()) { this.AcquireLock(); try { DrawingTypes.ShapeImpl.ControlShape control = this.GetShapeControl(); if (control.ListIndex != A_0) { IRange listFillRange = control.GetLinkedRange(); if (listFillRange != null) { RangeCommands.SetControlListIndexCommand command = new RangeCommands.SetControlListIndexCommand(listFillRange, control, A_0); this.ExecuteCommand(command); } else control.ListIndex = A_0; } } catch (Exception E_0) { this.HandleError(E_0); } finally { this.ReleaseLock3(); } } }
     [System.Runtime.CompilerServices.SpecialName]
     internal double GetMax() { return (this.GetControlFormat().Max); }
     [System.Runtime.CompilerServices.SpecialName]
@@ -33,7 +33,7 @@ internal abstract class FormControlBase : LockableControlShape
     internal virtual double GetValue() { return (this.GetControlFormat().Value); }
     [System.Runtime.CompilerServices.SpecialName]
     internal virtual void SetValue(double A_0)
-    { if (!this.IsDisposed()) { this.AcquireLock(); try { DrawingTypes.ShapeImpl.ControlShape control = this.GetShapeControl(); if (control.Value != A_0) { IRange linkedCellRange = control.method_1(); if (linkedCellRange != null) { RangeCommands.SetControlValueCommand command = new RangeCommands.SetControlValueCommand(linkedCellRange, control, A_0); this.ExecuteCommand(command); } else control.Value = A_0; } } catch (Exception E_0) { this.HandleError(E_0); } finally { this.ReleaseLock3(); } } }
+    { if (!this.IsDisposed()) { this.AcquireLock(); try { DrawingTypes.ShapeImpl.ControlShape control = this.GetShapeControl(); if (control.Value != A_0) { IRange linkedCellRange = control.GetLinkedRange(); if (linkedCellRange != null) { RangeCommands.SetControlValueCommand command = new RangeCommands.SetControlValueCommand(linkedCellRange, control, A_0); this.ExecuteCommand(command); } else control.Value = A_0; } } catch (Exception E_0) { this.HandleError(E_0); } finally { this.ReleaseLock3(); } } }
     [System.Diagnostics.Conditional("DEBUG")]
     internal void CheckControl() { HasControlLink(); }
     [System.Runtime.CompilerServices.SpecialName]

@@ -55,25 +55,25 @@ internal abstract class LineFormatting
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsApplicable() { return HasChartFormat(); }
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool IsActive() { return ((GetActiveValidator().CanEditChartSheet() && IsApplicable())); }
+            internal override bool IsActive() { return ((GetActiveValidator().CanEditChartSheet && IsApplicable())); }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsChartSource() { return true; }
             internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out LineFormatting.LineFormatSettings A_1) { ChartCommand.SeriesLineCommand command = new ChartCommand.SeriesLineCommand(GetChart(), GetChartFormat()); A_0 = command; A_1 = command.GetLineOptions(); }
             [System.Runtime.CompilerServices.SpecialName]
             private SpreadsheetGear.Charts.IChartFormat GetChartFormat() { if (!IsChartActive()) return null; return (elementSelector.GetFormat(GetChart())); }
             [System.Runtime.CompilerServices.SpecialName]
-            private SpreadsheetGear.Charts.IChart GetChart() { return GetActiveValidator().ActiveChart(); }
+            private SpreadsheetGear.Charts.IChart GetChart() { return GetActiveValidator().ActiveChart; }
             [System.Runtime.CompilerServices.SpecialName]
             private bool HasChartFormat() { return (GetChartFormat() != null); }
             [System.Runtime.CompilerServices.SpecialName]
-            private bool IsChartActive() { return (GetActiveValidator().HasActiveChart()); }
+            private bool IsChartActive() { return (GetActiveValidator().HasActiveChart); }
             /// <summary>
             /// Assumes IsApplicable was checked first, since a null chart format throws here. The
             /// format is either fill settings or a ChartFormat. Any other type makes the cast fail.
             /// In the fill-settings branch, visibility counts as defined only when that format's
             /// own flag and the line's VisibleDefined are both set.
             /// </summary>
-            internal override void ReadLineFormat(out SpreadsheetGear.Shapes.ILineFormat A_0, out double A_1, out bool A_2, out bool A_3) { SpreadsheetGear.Charts.IChartFormat chartFormat = GetChartFormat(); A_0 = chartFormat.Line; if (chartFormat is ChartFormat.ChartFillSettings) { ChartFormat.ChartFillSettings fillSettings = (ChartFormat.ChartFillSettings)chartFormat; A_1 = fillSettings.method_9(); A_2 = fillSettings.method_6(); A_3 = ((fillSettings.method_8() && A_0.VisibleDefined)); } else { ChartFormat format = (ChartFormat)chartFormat; A_1 = format.method_83(); A_2 = format.method_71(); A_3 = A_0.VisibleDefined; } }
+            internal override void ReadLineFormat(out SpreadsheetGear.Shapes.ILineFormat A_0, out double A_1, out bool A_2, out bool A_3) { SpreadsheetGear.Charts.IChartFormat chartFormat = GetChartFormat(); A_0 = chartFormat.Line; if (chartFormat is ChartFormat.ChartFillSettings) { ChartFormat.ChartFillSettings fillSettings = (ChartFormat.ChartFillSettings)chartFormat; A_1 = fillSettings.GetFirstLineWeight(); A_2 = fillSettings.GetFirstLineNone(); A_3 = ((fillSettings.AllLineNoneEqual() && A_0.VisibleDefined)); } else { ChartFormat format = (ChartFormat)chartFormat; A_1 = format.GetPendingLineWeight(); A_2 = format.get_LineNone(); A_3 = A_0.VisibleDefined; } }
         }
         internal class ShapeLineSource : LineFormatting.LineFormatSource
         {
@@ -83,11 +83,11 @@ internal abstract class LineFormatting
             /// flag.
             /// </summary>
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool IsApplicable() { return (GetActiveValidator().HasShapeSelection() && ((GetActiveValidator().GetSelectionKind() & ShapeFlags2.Line) != 0)); }
+            internal override bool IsApplicable() { return (GetActiveValidator().HasShapeSelection && ((GetActiveValidator().GetSelectionKind & ShapeFlags2.Line) != 0)); }
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool IsActive() { return (GetActiveValidator().CanEditShapesCharts()); }
+            internal override bool IsActive() { return (GetActiveValidator().CanEditShapesCharts); }
             [System.Runtime.CompilerServices.SpecialName]
-            private IShapeRange GetShapeRange() { return (GetActiveValidator().ShapeSelection()); }
+            private IShapeRange GetShapeRange() { return (GetActiveValidator().ShapeSelection); }
             internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out LineFormatting.LineFormatSettings A_1) { ShapeRangeCommand.FormatLineCommand command = new ShapeRangeCommand.FormatLineCommand(GetShapeRange()); A_0 = command; A_1 = command.LineOptions(); }
             /// <summary>
             /// Shapes have no counterpart for the chart-only values, so fixed values stand in for
@@ -205,13 +205,13 @@ internal abstract class NumberFormatting
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool HasNumberFormat() { return HasChartNumberFormat(); }
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool IsApplicable() { return ((GetActiveValidator().CanEditChartSheet() && HasNumberFormat())); }
+            internal override bool IsApplicable() { return ((GetActiveValidator().CanEditChartSheet && HasNumberFormat())); }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsChartSource() { return true; }
             [System.Runtime.CompilerServices.SpecialName]
-            private SpreadsheetGear.Charts.IChart GetChart() { return GetActiveValidator().ActiveChart(); }
+            private SpreadsheetGear.Charts.IChart GetChart() { return GetActiveValidator().ActiveChart; }
             [System.Runtime.CompilerServices.SpecialName]
-            private bool IsChartActive() { return (GetActiveValidator().HasActiveChart()); }
+            private bool IsChartActive() { return (GetActiveValidator().HasActiveChart); }
             internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out NumberFormatting.NumberFormatSettings A_1) { ChartCommand.DataLabelsCommand command = new ChartCommand.DataLabelsCommand(GetChart(), elementSelector); A_0 = command; A_1 = command.GetLabelOptions(); }
             /// <summary>
             /// Without an active chart, null text is reported. HasChartNumberFormat treats that as
@@ -225,12 +225,12 @@ internal abstract class NumberFormatting
         {
             internal RangeNumberFormatSource(WorkbookSetContext A_0) : base(A_0) { }
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool HasNumberFormat() { return (GetActiveValidator().HasSelectionRange()); }
+            internal override bool HasNumberFormat() { return (GetActiveValidator().HasSelectionRange); }
             [System.Runtime.CompilerServices.SpecialName]
-            internal override bool IsApplicable() { return (GetActiveValidator().CanEditSelectionContents()); }
+            internal override bool IsApplicable() { return (GetActiveValidator().CanEditSelectionContents); }
             [System.Runtime.CompilerServices.SpecialName]
-            private IRange GetRange() { return (GetActiveValidator().SelectionRange()); }
-            internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out NumberFormatting.NumberFormatSettings A_1) { RangeCommands.SetRangeNumberFormatCommand command = new RangeCommands.SetRangeNumberFormatCommand(GetRange()); A_0 = command; A_1 = command.method_4(); }
+            private IRange GetRange() { return (GetActiveValidator().SelectionRange); }
+            internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out NumberFormatting.NumberFormatSettings A_1) { RangeCommands.SetRangeNumberFormatCommand command = new RangeCommands.SetRangeNumberFormatCommand(GetRange()); A_0 = command; A_1 = command.GetNumberFormatOptions(); }
             /// <summary>
             /// Reads the selection twice. Both reads assume HasNumberFormat holds.
             /// </summary>
@@ -366,9 +366,9 @@ internal abstract class ValidationFormatting
             string currentErrorTitle;
             string currentErrorMessage;
             // Reads from the active cell only, not from the whole selection.
-            if (validator.HasSelectionRange() && validator.ActiveCellRange().HasValidation)
+            if (validator.HasSelectionRange && validator.ActiveCellRange.HasValidation)
             {
-                IValidation validation = validator.ActiveCellRange().Validation;
+                IValidation validation = validator.ActiveCellRange.Validation;
                 currentType = validation.Type;
                 currentOperator = validation.Operator;
                 currentAlertStyle = validation.AlertStyle;

@@ -21,15 +21,15 @@ internal class SharedStringTable
 
 		internal void OnElement()
 		{
-			string text = this.State.Reader.method_2();
+			string text = this.State.Reader.GetLocalName();
 			if (!(text == "si"))
 			{
 				if (text == "extLst")
 				{
-					this.State.Reader.method_12();
+					this.State.Reader.SkipElement();
 					return;
 				}
-				this.State.Reader.method_38();
+				this.State.Reader.SkipElement();
 				return;
 			}
 			else
@@ -353,12 +353,12 @@ internal class SharedStringTable
 		@class.Table = this;
 		@class.Reader = A_0;
 		@class.Indices = null;
-		if (@class.Reader.method_4().ReadToFollowing("sst", NameScope.string_12))
+		if (@class.Reader.GetReader().ReadToFollowing("sst", NameScope.SpreadsheetMlNamespaceTwo))
 		{
 			SharedStringTable.ElementParser class2 = new SharedStringTable.ElementParser();
 			class2.State = @class;
 			int num = 7;
-			string attribute = class2.State.Reader.method_4().GetAttribute("uniqueCount");
+			string attribute = class2.State.Reader.GetReader().GetAttribute("uniqueCount");
 			if (attribute != null)
 			{
 				num = int.Parse(attribute);
@@ -368,8 +368,8 @@ internal class SharedStringTable
 			class2.State.Indices = new int[capacity];
 			class2.Count = 0;
 			class2.buffer = CharBuffer.Empty;
-			class2.Context = class2.State.Reader.method_62().method_1();
-			class2.State.Reader.method_13(NameScope.string_12, new ReaderCallback(class2.OnElement));
+			class2.Context = class2.State.Reader.Context.method_1();
+			class2.State.Reader.ReadChildren(NameScope.SpreadsheetMlNamespaceTwo, new ReaderCallback(class2.OnElement));
 			// When the array has room left, -1 marks the end of the read indices, and ApplyIndices
 			// stops at the first negative entry.
 			if (class2.Count < class2.State.Indices.Length)
@@ -387,7 +387,7 @@ internal class SharedStringTable
 	internal void WriteSharedStrings(ElementWriter2 A_0, int A_1, uint A_2)
 	{
 		System.Xml.XmlWriter xmlWriter_ = A_0.method_3();
-		xmlWriter_.WriteStartElement("sst", NameScope.string_12);
+		xmlWriter_.WriteStartElement("sst", NameScope.SpreadsheetMlNamespaceTwo);
 		xmlWriter_.WriteAttributeString("count", A_2.ToString());
 		xmlWriter_.WriteAttributeString("uniqueCount", A_1.ToString());
 		Workbook2 class_ = A_0.method_2().method_1();

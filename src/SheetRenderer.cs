@@ -14,10 +14,10 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
   private FormatStyle formatStyle;
   private OutlineRenderer outlineRenderer;
   private BorderRenderer borderRenderer;
-  private FillLayer.FillBatch fillBatch;
+  private SurfaceSegment.SegmentAppender fillBatch;
   private RowRenderer.RowCollection rows;
   private ShapeBase.ShapeContainer shapeContainer;
-  private GridLineRenderer gridRenderer;
+  private PivotItemList gridRenderer;
   private ShapeLayer shapeLayer;
   private GridLayout gridLayout;
   private IntRectangle clientBounds;
@@ -30,15 +30,15 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     this.formatStyle = new FormatStyle(this);
     this.outlineRenderer = new OutlineRenderer(this);
     this.borderRenderer = new BorderRenderer(this);
-    this.fillBatch = new FillLayer.FillBatch();
+    this.fillBatch = new SurfaceSegment.SegmentAppender();
     this.rows = new RowRenderer.RowCollection(this);
     this.shapeContainer = new ShapeBase.ShapeContainer(this);
-    this.gridRenderer = new GridLineRenderer(this);
+    this.gridRenderer = new PivotItemList(this);
     this.shapeLayer = new ShapeLayer(this);
     this.gridLayout = new GridLayout(this);
   }
 
-  internal FillLayer.FillBatch GetFillRenderer()
+  internal SurfaceSegment.SegmentAppender GetFillRenderer()
   {
     return this.fillBatch;
   }
@@ -53,12 +53,12 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     return this.formatStyle;
   }
 
-  internal RenderSettings GetOptions()
+  internal CellCalcState GetOptions()
   {
     return this.renderState.GetOptions();
   }
 
-  internal GridLineRenderer GetGridRenderer()
+  internal PivotItemList GetGridRenderer()
   {
     return this.gridRenderer;
   }
@@ -271,7 +271,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     this.gridLayout.Update(context.Metrics());
     this.GetSheetModel().SyncFromRender(state);
     this.GetSheetModel().RebuildChangedRanges(state);
-    if (this.GetOptions().HasPendingCells()) {
+    if (this.GetOptions().HasPrimaryFlagOne()) {
       Calculation calculation = this.BeginCalculationSuspend();
       this.RenderCellFills(state);
       this.borderRenderer.BuildBorderGrid(state);
@@ -280,7 +280,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       this.RestoreCalculation(calculation);
       // Clears the Top flag after the pass, so a later prepare skips the fill work unless the flag
       // is set again.
-      this.GetOptions().ClearBorderFlags(BorderFlags.Top);
+      this.GetOptions().ClearPrimaryFlags(BorderFlags.Top);
     }
     this.outlineRenderer.RenderOutline(context);
     this.formatStyle.Layout(context);
@@ -351,7 +351,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
           cellRect.SetHeight(num14);
           if (pattern == Pattern.Solid) {
             if (!cellColor.IsEmptyOrTransparent) {
-              this.fillBatch.Draw(cellColor, ref cellRect);
+              this.fillBatch.AppendSolid(cellColor, ref cellRect);
             }
           }
           else {
@@ -366,7 +366,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
             // With a transparent foreground, the pattern is still drawn when printing if the
             // background has a colour.
             if (!cellColor.IsEmptyOrTransparent || ((state.GetCellState() == DrawStatus.Printing) && !secondaryColor.IsEmptyOrTransparent)) {
-              this.fillBatch.DrawPattern(pattern2, secondaryColor, cellColor, ref cellRect);
+              this.fillBatch.AppendFill(pattern2, secondaryColor, cellColor, ref cellRect);
             }
           }
         }
@@ -393,7 +393,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       context.AddRect(this.gridLayout.GetClientBounds());
       this.fillBatch.Paint(context);
       this.rows.Paint(state);
-      this.gridRenderer.Paint(state);
+      this.gridRenderer.ReleaseItems(state);
       context.ClearRects();
       this.formatStyle.Paint(context);
       this.borderRenderer.Paint(context);
@@ -416,7 +416,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
         this.fillBatch.Paint(context);
         this.shapeLayer.Paint2(context);
         this.rows.Paint(state);
-        this.gridRenderer.Paint(state);
+        this.gridRenderer.ReleaseItems(state);
         this.borderRenderer.Paint(context);
         context.ClearRects();
       }
@@ -473,12 +473,12 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
 
   void IShapeSelector.AddBorderFlag(BorderFlag flag)
   {
-    this.GetOptions().MergeBorderFlag(flag);
+    this.GetOptions().AddStateFlags(flag);
   }
 
   void IShapeSelector.AddViewFlags(ViewFlags flags)
   {
-    this.GetOptions().MergeViewFlags(flags);
+    this.GetOptions().AddSecondaryFlags(flags);
   }
 
   LockableControlShape IShapeSelector.GetShapeLayout(ShapeBase.ShapeContainer container, IShape shape)
@@ -513,7 +513,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
 
   BorderFlag IShapeSelector.GetBorderFlag()
   {
-    return this.GetOptions().GetBorderFlag();
+    return this.GetOptions().GetStateFlags();
   }
 
   ViewFlags IShapeSelector.GetViewFlags(bool resetBackground)
@@ -521,7 +521,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     if (resetBackground) {
       this.GetSheetAsInfo().SetBackgroundDirty(false);
     }
-    return this.GetOptions().GetViewFlags();
+    return this.GetOptions().GetSecondaryFlags();
   }
 
   void IShapeSelector.GetLockState(IShape shape, out bool isLocked, out bool isHidden)

@@ -447,7 +447,7 @@ internal class Sha1Hasher : IDisposable
         uint dataOffset = 0;
         if ((bufferOffset + length) > 0x3f)
         {
-            ArrayUtil.smethod_12(data, 0, this.buffer, (int)bufferOffset, (int)(dataOffset = (uint)(0x40 - bufferOffset)));
+            ArrayUtil.CopyBytesAt(data, 0, this.buffer, (int)bufferOffset, (int)(dataOffset = (uint)(0x40 - bufferOffset)));
             this.ProcessBlock(this.buffer, 0);
             while ((dataOffset + 0x3f) < length)
             {
@@ -456,7 +456,7 @@ internal class Sha1Hasher : IDisposable
             }
             bufferOffset = 0;
         }
-        ArrayUtil.smethod_12(data, (int)dataOffset, this.buffer, (int)bufferOffset, (int)(length - dataOffset));
+        ArrayUtil.CopyBytesAt(data, (int)dataOffset, this.buffer, (int)bufferOffset, (int)(length - dataOffset));
     }
 
     static Sha1Hasher()

@@ -23,7 +23,7 @@ internal class TextBody : IFileStream {
       A_0.chunkRecord.WriteTo(A_1);
       BiffRecordWriter xlbiff8Record_0 = A_1.Source;
       xlbiff8Record_0.FinishRecord();
-      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_164);
+      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Txo);
       xlbiff8Record_0.WriteShort((ushort) A_0.flags);
       xlbiff8Record_0.WriteShort((ushort) A_0.orientationKind);
       xlbiff8Record_0.WritePadding(6); // reserved
@@ -68,7 +68,7 @@ internal class TextBody : IFileStream {
         }
         xlbiff8Record_0.FinishRecord();
       }
-      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_80);
+      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.MsoDrawing);
     }
   }
 
@@ -146,11 +146,11 @@ internal class TextBody : IFileStream {
     /// and paragraphs.
     /// </summary>
     internal void HandleRootElement() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(!(text == "bodyPr")) {
         if(!(text == "lstStyle")) {
           if(!(text == "p")) {
-            reader.method_38();
+            reader.SkipElement();
             return;
           }
           // From the second paragraph on, a newline is appended to join paragraphs into a single
@@ -170,7 +170,7 @@ internal class TextBody : IFileStream {
           paragraphState.method_8(true);
           return;
         }
-        reader.method_12();
+        reader.SkipElement();
         return;
       }
       owner.ReadBodyProperties(reader);
@@ -193,19 +193,19 @@ internal class TextBody : IFileStream {
     /// away.
     /// </summary>
     internal void HandleBodyProperty() {
-      string text = reader.method_1();
+      string text = reader.GetLocalName();
       switch(text) {
         case "bIns":
           owner.ReadInset(reader, PropertyBag.LinePropertyId.const_12);
           return;
         case "rot":
           if(paragraphState.method_3()) {
-            rotation = reader.method_97();
+            rotation = reader.ReadAngle();
             hasRotation = true;
           }
           return;
         case "anchor":
-          switch(reader.method_51()) {
+          switch(reader.ReadString()) {
             case "t":
               // Top is already set by ReadBodyProperties before the attributes are read, so "t"
               // needs no work.
@@ -223,7 +223,7 @@ internal class TextBody : IFileStream {
               owner.VerticalAlignment = VAlign.Distributed;
               return;
             default:
-              reader.vmethod_0(); // Unsupported
+              reader.ReportError(); // Unsupported
               return;
           }
         case "rIns":
@@ -236,7 +236,7 @@ internal class TextBody : IFileStream {
           owner.ReadInset(reader, PropertyBag.LinePropertyId.const_10);
           return;
         case "vert": {
-          string value = reader.method_51();
+          string value = reader.ReadString();
           if(paragraphState.method_3()) {
             switch(value) {
               case "wordArtVert":
@@ -250,7 +250,7 @@ internal class TextBody : IFileStream {
               case "mongolianVert":
                 break;
               default:
-                reader.vmethod_0(); // Unsupported
+                reader.ReportError(); // Unsupported
                 break;
             }
             // In the legacy layout any "vert" value, even "horz", marks rotation as present so the
@@ -272,7 +272,7 @@ internal class TextBody : IFileStream {
               owner.Orientation = TextOrientation.Horizontal;
               return;
             case "wordArtVertRtl":
-              reader.method_11();
+              reader.SkipAttribute();
               return;
             case "vert":
               owner.Orientation = TextOrientation.Downward;
@@ -281,28 +281,28 @@ internal class TextBody : IFileStream {
               owner.Orientation = TextOrientation.Vertical;
               return;
             default:
-              reader.vmethod_0(); // Unsupported
+              reader.ReportError(); // Unsupported
               return;
           }
         }
         default:
-          reader.method_11();
+          reader.SkipAttribute();
           return;
       }
     }
 
     internal void HandleAutoFit() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(!(text == "spAutoFit")) {
         if(!(text == "extLst")) {
-          reader.method_12();
+          reader.SkipElement();
           return;
         }
-        reader.method_12();
+        reader.SkipElement();
         return;
       }
       // Only spAutoFit is taken; its value is stored on the host's shape properties.
-      owner.host.Properties.method_6(reader.method_81());
+      owner.host.Properties.method_6(reader.ReadToggleValue());
     }
   }
 
@@ -318,13 +318,13 @@ internal class TextBody : IFileStream {
     /// and the end-of-paragraph run properties.
     /// </summary>
     internal void HandleParagraphElement() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(!(text == "pPr")) {
         if(!(text == "br")) {
           if(!(text == "fld")) {
             if(!(text == "r")) {
               if(!(text == "endParaRPr")) {
-                reader.method_38();
+                reader.SkipElement();
                 return;
               }
               // In the legacy layout endParaRPr only updates the last read format without adding a
@@ -341,17 +341,17 @@ internal class TextBody : IFileStream {
             }
             else {
               paragraphState.method_1();
-              reader.method_15(new ReaderCallback(HandleTextElement));
+              reader.ReadChildren(new ReaderCallback(HandleTextElement));
               return;
             }
           }
           else {
-            reader.method_12();
+            reader.SkipElement();
             return;
           }
         }
         else {
-          reader.method_15(new ReaderCallback(HandleRunProperties));
+          reader.ReadChildren(new ReaderCallback(HandleRunProperties));
           // A line break becomes a newline inside the buffer; any rPr on it is applied before the
           // newline is appended, so the newline carries that format.
           owner.content.Append("\n");
@@ -366,26 +366,26 @@ internal class TextBody : IFileStream {
           paragraphState.method_16(paragraphState.method_19());
           return;
         }
-        reader.method_12();
+        reader.SkipElement();
         return;
       }
     }
 
     internal void HandleRunProperties() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(text == "rPr") {
         owner.FlushPendingFormat(paragraphState);
         owner.ReadRunProperties(reader, true);
         return;
       }
-      reader.method_38();
+      reader.SkipElement();
     }
 
     internal void HandleTextElement() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(!(text == "rPr")) {
         if(!(text == "t")) {
-          reader.method_38();
+          reader.SkipElement();
           return;
         }
         // A run that had no rPr still needs a run entry; it is created once per r element before
@@ -398,9 +398,9 @@ internal class TextBody : IFileStream {
         string value;
         // Which text read is used depends on two workbook format flags.
         if((owner.Worksheet2.method_107().method_161() & (Workbook2.FormatFlags2.flag_2 | Workbook2.FormatFlags2.flag_3)) != 0)
-          value = reader.method_87();
+          value = reader.ReadText();
         else
-          value = reader.method_55();
+          value = reader.ReadElementText();
         owner.content.Append(value);
         return;
       }
@@ -417,7 +417,7 @@ internal class TextBody : IFileStream {
     public ParagraphPropertiesHandler() {  }
 
     internal void HandleParagraphProperty() {
-      string text = reader.method_1();
+      string text = reader.GetLocalName();
       switch(text) {
         case "hangingPunct":
         case "eaLnBrk":
@@ -429,26 +429,26 @@ internal class TextBody : IFileStream {
         case "indent":
         case "marL":
         case "marR":
-          reader.method_11();
+          reader.SkipAttribute();
           return;
         case "algn":
           // Only the horizontal bits are replaced; vertical alignment and AutoFit are kept.
-          owner.flags = (owner.flags & ~ParagraphFlags.HorizontalMask) | TextBody.ParseAlignment(reader.method_51());
+          owner.flags = (owner.flags & ~ParagraphFlags.HorizontalMask) | TextBody.ParseAlignment(reader.ReadString());
           return;
         default:
-          reader.method_31();
+          reader.SkipAttribute();
           return;
       }
     }
 
     internal void HandleDefaultRunProperties() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(!(text == "defRPr")) {
         if(!(text == "extLst")) {
-          reader.method_12();
+          reader.SkipElement();
           return;
         }
-        reader.method_12();
+        reader.SkipElement();
         return;
       }
       owner.ReadRunProperties(reader, true);
@@ -463,7 +463,7 @@ internal class TextBody : IFileStream {
     public RunPropertiesHandler() {  }
 
     internal void HandleRunProperty() {
-      string text = reader.method_1();
+      string text = reader.GetLocalName();
       switch(text) {
         case "smtClean":
         case "cap":
@@ -478,19 +478,19 @@ internal class TextBody : IFileStream {
         case "kumimoji":
         case "spc":
         case "kern":
-          reader.method_11();
+          reader.SkipAttribute();
           return;
         case "strike":
-          runFormat.method_44(reader.method_51() == "sngStrike");
+          runFormat.method_44(reader.ReadString() == "sngStrike");
           runFormat.method_100(true);
           return;
         case "sz":
           // The size is stored in hundredths of a point and kept in twentieths: 1100 * 0.2 = 220.
-          runFormat.method_31((int) Math.Round(reader.method_46() * 0.2));
+          runFormat.method_31((int) Math.Round(reader.ReadInt() * 0.2));
           runFormat.method_96(true);
           return;
         case "baseline": {
-          int num2 = reader.method_46();
+          int num2 = reader.ReadInt();
           // Offsets of -25000 or less count as subscript and 30000 or more as superscript; values
           // in between are dropped. WriteRunProperties writes back exactly these two values.
           if(num2 <= -25000) {
@@ -504,11 +504,11 @@ internal class TextBody : IFileStream {
           return;
         }
         case "b":
-          runFormat.method_26(reader.method_41());
+          runFormat.method_26(reader.ReadBool());
           runFormat.method_89(true);
           return;
         case "u":
-          switch(reader.method_51()) {
+          switch(reader.ReadString()) {
             case "sng":
             case "words":
               runFormat.method_52(UnderlineStyle.Single);
@@ -524,27 +524,27 @@ internal class TextBody : IFileStream {
               return;
           }
         case "i":
-          runFormat.method_33(reader.method_41());
+          runFormat.method_33(reader.ReadBool());
           runFormat.method_92(true);
           return;
         default:
-          reader.method_31();
+          reader.SkipAttribute();
           return;
       }
     }
 
     internal void HandleRunFontOrFill() {
-      string text = reader.method_2();
+      string text = reader.GetLocalName();
       if(!(text == "solidFill")) {
         if(!(text == "latin")) {
           if(!(text == "extLst")) {
-            reader.method_12();
+            reader.SkipElement();
             return;
           }
-          reader.method_12();
+          reader.SkipElement();
           return;
         }
-        string text2 = reader.method_4().GetAttribute("typeface");
+        string text2 = reader.GetReader().GetAttribute("typeface");
 
         // Typefaces that fail the font name check fall back to the workbook's default font.
         if(!SpreadsheetLimits.IsValidFontName(text2))
@@ -554,7 +554,7 @@ internal class TextBody : IFileStream {
         return;
       }
       // An empty solidFill element yields a default color value instead of being parsed.
-      ColorValue color = (reader.method_4().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.Read(reader, true));
+      ColorValue color = (reader.GetReader().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.Read(reader, true));
       runFormat.method_39(color.ToStyle(owner.Worksheet2.class720_0.method_31()));
       runFormat.method_94(true);
     }
@@ -850,9 +850,9 @@ internal class TextBody : IFileStream {
     RootElementHandler handler = new RootElementHandler();
     handler.owner = this;
     handler.reader = A_0;
-    handler.paragraphState = handler.reader.method_63();
+    handler.paragraphState = handler.reader.StyleTable;
     handler.paragraphState.method_2(UseLegacyLayout);
-    handler.reader.method_13(NameScope.string_5, new ReaderCallback(handler.HandleRootElement));
+    handler.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(handler.HandleRootElement));
   }
 
   /// <summary>
@@ -891,35 +891,35 @@ internal class TextBody : IFileStream {
     BodyPropertiesHandler handler = new BodyPropertiesHandler();
     handler.owner = this;
     handler.reader = A_0;
-    handler.paragraphState = handler.reader.method_63();
+    handler.paragraphState = handler.reader.StyleTable;
     handler.hasRotation = false;
     handler.isWordArtVertical = false;
     handler.rotation = 0;
     // Top is the default whenever bodyPr is read, so a missing anchor attribute leaves the text
     // top-aligned.
     VerticalAlignment = VAlign.Top;
-    handler.reader.method_10(new ReaderCallback(handler.HandleBodyProperty));
+    handler.reader.ReadAttributes(new ReaderCallback(handler.HandleBodyProperty));
     if(handler.hasRotation) {
       host.SetRotation(handler.rotation, handler.isWordArtVertical);
-      handler.reader.method_60().method_10();
+      handler.reader.RootPackage.method_10();
     }
     // Without shape properties there is nowhere to store auto-fit, so the children are skipped.
     if(host.Properties != null)
-      handler.reader.method_15(new ReaderCallback(handler.HandleAutoFit));
+      handler.reader.ReadChildren(new ReaderCallback(handler.HandleAutoFit));
     else
-      handler.reader.method_12();
+      handler.reader.SkipElement();
   }
 
   private void ReadInset(ElementReader A_0, PropertyBag.LinePropertyId A_1) {
     PropertyBag.GradientStopOps properties = host.Properties;
     if(properties != null) {
-      int num = A_0.method_46();
+      int num = A_0.ReadInt();
       // Insets are stored as unsigned values; a negative attribute is carried over through the
       // cast.
       properties.method_24(A_1, (uint) num);
       return;
     }
-    A_0.method_11();
+    A_0.SkipAttribute();
   }
 
   private void WriteInset(ElementWriter2 A_0, string A_1, PropertyBag.GradientStopOps A_2, PropertyBag.LinePropertyId A_3) {
@@ -995,9 +995,9 @@ internal class TextBody : IFileStream {
     ParagraphElementHandler handler = new ParagraphElementHandler();
     handler.owner = this;
     handler.reader = A_0;
-    handler.paragraphState = handler.reader.method_63();
+    handler.paragraphState = handler.reader.StyleTable;
     handler.paragraphState.method_0(GetDefaultRunFormat(true));
-    handler.reader.method_13(NameScope.string_5, new ReaderCallback(handler.HandleParagraphElement));
+    handler.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(handler.HandleParagraphElement));
   }
 
   /// <summary>
@@ -1115,9 +1115,9 @@ internal class TextBody : IFileStream {
     handler.reader = A_0;
     // Clears the state's last run format before reading, so the first run of the paragraph is
     // always added.
-    handler.reader.method_63().method_20(null);
-    handler.reader.method_10(new ReaderCallback(handler.HandleParagraphProperty));
-    handler.reader.method_15(new ReaderCallback(handler.HandleDefaultRunProperties));
+    handler.reader.StyleTable.method_20(null);
+    handler.reader.ReadAttributes(new ReaderCallback(handler.HandleParagraphProperty));
+    handler.reader.ReadChildren(new ReaderCallback(handler.HandleDefaultRunProperties));
   }
 
   private void WriteParagraphProperties(ElementWriter2 A_0, CellFormat A_1, bool A_2) {
@@ -1143,10 +1143,10 @@ internal class TextBody : IFileStream {
     RunPropertiesHandler handler = new RunPropertiesHandler();
     handler.owner = this;
     handler.reader = A_0;
-    Class569 paragraphState = handler.reader.method_63();
+    Class569 paragraphState = handler.reader.StyleTable;
     handler.runFormat = CreateRunFormat(paragraphState);
-    handler.reader.method_10(new ReaderCallback(handler.HandleRunProperty));
-    handler.reader.method_15(new ReaderCallback(handler.HandleRunFontOrFill));
+    handler.reader.ReadAttributes(new ReaderCallback(handler.HandleRunProperty));
+    handler.reader.ReadChildren(new ReaderCallback(handler.HandleRunFontOrFill));
     paragraphState.method_18(handler.runFormat);
     if(A_1)
       AddRun(paragraphState, handler.runFormat);
@@ -1228,7 +1228,7 @@ internal class TextBody : IFileStream {
       // Written only when the first run's format differs from the default or the host forces
       // custom formats.
       if(host.HasCustomRunFormat(true) || format != GetDefaultRunFormat(false)) {
-        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_213);
+        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.FontX);
         A_0.WriteSheetReference(format);
         A_0.FinishRecord();
       }
@@ -1250,7 +1250,7 @@ internal class TextBody : IFileStream {
   internal void WriteRuns(BiffRecordWriter A_0) {
     // A single run is already the default run, so the record is written only for two or more.
     if(HasMultipleRuns) {
-      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.const_187);
+      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.AlRuns);
       int num = runs.Length;
       A_0.WriteShort(num);
       for(int i = 0; i < num; i++) {

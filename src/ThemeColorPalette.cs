@@ -211,7 +211,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
             index = firstSpecial + i;
           }
         }
-        index = ControlHelper.smethod_132(index, 8, 10, vertical, forward);
+        index = ControlHelper.NavigateGrid(index, 8, 10, vertical, forward);
         // A result still in the header row resolves to a special item, or is steered off the empty
         // header cells.
         if (index < 10) {
@@ -237,7 +237,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
           return index - 10;
         }
       }
-      return ControlHelper.smethod_132(index, 7, 10, vertical, forward);
+      return ControlHelper.NavigateGrid(index, 7, 10, vertical, forward);
     }
 
     internal override void DrawItems(s::Graphics graphics, bool enabled) {
@@ -261,7 +261,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
       // The text is inset 4 px (ShadeRowCount - 1). A rule is drawn up to the text and another
       // from just after it to right.
       int x1 = bounds.X + ShadeRowCount - 1;
-      s::Size textSize = ControlHelper.smethod_67(graphics, s::FontStyle.Regular, bounds, text, enabled, x1);
+      s::Size textSize = ControlHelper.DrawLabelText(graphics, s::FontStyle.Regular, bounds, text, enabled, x1);
       int x2 = x1;
       x1 = bounds.X - 1;
       int y = bounds.Y + bounds.Height / 2;

@@ -380,8 +380,8 @@ internal abstract class ValidatedControlBinder
 				lastOrientationDefined = orientationDefined;
 				ControlHelper.SetListValue(horizontalList, ControlHelper.GetHAlignName(horizontal), horizontalDefined);
 				ControlHelper.SetListValue(verticalList, ControlHelper.GetVAlignName(vertical), verticalDefined);
-				ControlHelper.SetCheckState(firstOptionCheckBox, wrapText, wrapTextDefined, true);
-				ControlHelper.SetCheckState(secondOptionCheckBox, mergeCells, mergeCellsDefined, true);
+				ControlHelper.SetCheckBox(firstOptionCheckBox, wrapText, wrapTextDefined, true);
+				ControlHelper.SetCheckBox(secondOptionCheckBox, mergeCells, mergeCellsDefined, true);
 				ControlHelper.SetRadioState(horizontalTextRadio, orientation == 0, orientationDefined);
 				ControlHelper.SetRadioState(rotateUpRadio, orientation == 90, orientationDefined);
 				ControlHelper.SetRadioState(rotateDownRadio, orientation == -90, orientationDefined);
@@ -462,21 +462,21 @@ internal abstract class ValidatedControlBinder
 	{
 		private BorderFormatting.BorderSource source;
 		private BorderState state;
-		private LineStylePicker lineStylePicker;
-		private ColorSwatchPicker colorPicker;
+		private BorderStylePicker lineStylePicker;
+		private ColorSwatchControl colorPicker;
 		private BorderEdges edges;
 
-		internal BorderBinder(WorkbookSetContext owner, Control boundControl, LineStylePicker lineStylePicker, ColorSwatchPicker colorPicker)
+		internal BorderBinder(WorkbookSetContext owner, Control boundControl, BorderStylePicker lineStylePicker, ColorSwatchControl colorPicker)
 			: base(owner, boundControl)
 		{
 			state = new BorderState();
 			this.lineStylePicker = lineStylePicker;
-			this.lineStylePicker.AddValueChangedHandler(new EventHandler(OnPickerChanged));
+			this.lineStylePicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
 			this.colorPicker = colorPicker;
 			this.colorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultBorderColor));
 			this.colorPicker.SetUseShade(false);
 			this.colorPicker.SetUseOutline(true);
-			this.colorPicker.AddValueChangedHandler(new EventHandler(OnPickerChanged));
+			this.colorPicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
 			edges = BorderEdges.All;
 		}
 
@@ -516,13 +516,13 @@ internal abstract class ValidatedControlBinder
 			}
 			else
 			{
-				colorPicker.ClearValue();
+				colorPicker.ResetSelection();
 			}
 
 			if (state.lineStyleUniform)
 				lineStylePicker.SetBorderStyle(state.style);
 			else
-				lineStylePicker.ClearValue();
+				lineStylePicker.ResetSelection();
 
 			RefreshPickers();
 		}
@@ -704,7 +704,7 @@ internal abstract class ValidatedControlBinder
 		private ListControl fontStyleList;
 		private ListControl fontSizeList;
 		private ListControl underlineList;
-		private FontColorPicker colorPicker;
+		private ColorDropDownControl colorPicker;
 		private CheckBox strikethroughCheckBox;
 		private CheckBox secondEffectCheckBox;
 		private CheckBox thirdEffectCheckBox;
@@ -723,7 +723,7 @@ internal abstract class ValidatedControlBinder
 		private bool lastStrikethrough;
 		private bool lastStrikethroughDefined;
 
-		internal FontBinder(WorkbookSetContext owner, Control boundControl, Label fontNameLabel, Label fontSizeLabel, ListControl fontNameList, ListControl fontStyleList, ListControl fontSizeList, ListControl underlineList, FontColorPicker colorPicker, CheckBox strikethroughCheckBox, CheckBox secondEffectCheckBox, CheckBox thirdEffectCheckBox)
+		internal FontBinder(WorkbookSetContext owner, Control boundControl, Label fontNameLabel, Label fontSizeLabel, ListControl fontNameList, ListControl fontStyleList, ListControl fontSizeList, ListControl underlineList, ColorDropDownControl colorPicker, CheckBox strikethroughCheckBox, CheckBox secondEffectCheckBox, CheckBox thirdEffectCheckBox)
 			: base(owner, boundControl)
 		{
 			this.fontNameLabel = fontNameLabel;
@@ -749,7 +749,7 @@ internal abstract class ValidatedControlBinder
 			this.fontStyleList.SelectedValueChanged += new EventHandler(OnSelectedValueChanged);
 			this.fontSizeList.SelectedValueChanged += new EventHandler(OnSelectedValueChanged);
 			this.underlineList.SelectedValueChanged += new EventHandler(OnSelectedValueChanged);
-			this.colorPicker.AddValueChangedHandler(new EventHandler(OnColorChanged));
+			this.colorPicker.AddSelectionChanged(new EventHandler(OnColorChanged));
 			this.strikethroughCheckBox.CheckStateChanged += new EventHandler(OnCheckStateChanged);
 			this.secondEffectCheckBox.CheckStateChanged += new EventHandler(OnCheckStateChanged);
 			this.thirdEffectCheckBox.CheckStateChanged += new EventHandler(OnCheckStateChanged);
@@ -871,8 +871,8 @@ internal abstract class ValidatedControlBinder
 				if (colorDefined)
 					colorPicker.SetStyle(color);
 				else
-					colorPicker.ClearValue();
-				ControlHelper.SetCheckState(strikethroughCheckBox, strikethrough, strikethroughDefined, true);
+					colorPicker.ResetSelection();
+				ControlHelper.SetCheckBox(strikethroughCheckBox, strikethrough, strikethroughDefined, true);
 			}
 		}
 
@@ -954,14 +954,14 @@ internal abstract class ValidatedControlBinder
 	internal class FillBinder : ValidatedControlBinder
 	{
 		private InteriorFormatCommands.InteriorFormatTarget source;
-		private ColorSwatchPicker foreColorPicker;
-		private ColorSwatchPicker patternColorPicker;
+		private ColorSwatchControl foreColorPicker;
+		private ColorSwatchControl patternColorPicker;
 		private PatternPicker patternPicker;
 		private bool colorDefined;
 		private bool patternColorDefined;
 		private bool patternDefined;
 
-		internal FillBinder(WorkbookSetContext owner, Control boundControl, ColorSwatchPicker foreColorPicker, ColorSwatchPicker patternColorPicker, PatternPicker patternPicker)
+		internal FillBinder(WorkbookSetContext owner, Control boundControl, ColorSwatchControl foreColorPicker, ColorSwatchControl patternColorPicker, PatternPicker patternPicker)
 			: base(owner, boundControl)
 		{
 			this.foreColorPicker = foreColorPicker;
@@ -970,9 +970,9 @@ internal abstract class ValidatedControlBinder
 			this.foreColorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultFillColor));
 			this.patternColorPicker.SetUseShade(false);
 			this.patternColorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultPatternColor));
-			this.foreColorPicker.AddValueChangedHandler(new EventHandler(OnPickerChanged));
-			this.patternColorPicker.AddValueChangedHandler(new EventHandler(OnPickerChanged));
-			this.patternPicker.AddValueChangedHandler(new EventHandler(OnPickerChanged));
+			this.foreColorPicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
+			this.patternColorPicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
+			this.patternPicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
 		}
 
 		internal override void OnRefresh()
@@ -1019,7 +1019,7 @@ internal abstract class ValidatedControlBinder
 			if (colorDefined)
 				foreColorPicker.SetSelectedStyle(foreColor);
 			else
-				foreColorPicker.ClearValue();
+				foreColorPicker.ResetSelection();
 
 			if (patternColorDefined)
 			{
@@ -1029,13 +1029,13 @@ internal abstract class ValidatedControlBinder
 			}
 			else
 			{
-				patternColorPicker.ClearValue();
+				patternColorPicker.ResetSelection();
 			}
 
 			if (patternDefined)
 				patternPicker.SelectedPattern = pattern;
 			else
-				patternPicker.ClearValue();
+				patternPicker.ResetSelection();
 
 			RefreshPatternColors();
 		}
@@ -1109,7 +1109,7 @@ internal abstract class ValidatedControlBinder
 			// closed picker.
 			if (patternPicker.IsDroppedDown())
 			{
-				PatternDropDown dropDown = (PatternDropDown)patternPicker.GetDropDownControl();
+				PatternPickerButton dropDown = (PatternPickerButton)patternPicker.GetDropDownControl();
 				dropDown.PatternBackColor = foreColor;
 				dropDown.PatternForeColor = patternColor;
 				dropDown.IsHighlighted = patternDefined;
@@ -1201,7 +1201,7 @@ internal abstract class ValidatedControlBinder
 					FormatText = null;
 					ClearSelection();
 				}
-				ControlHelper.SetCheckState(linkedCheckBox, linked, defined, true);
+				ControlHelper.SetCheckBox(linkedCheckBox, linked, defined, true);
 			}
 		}
 

@@ -62,11 +62,11 @@ internal class ValidationPanel : OptionsPanelBase
         this.settings = new ValidationFormatting.ValidationSettings();
         // Each combo is filled from a fixed list. Its drop-down height is then capped at that
         // list's length, so every entry shows without scrolling.
-        ControlHelper.smethod_100(comboBoxType, ControlHelper.smethod_39(ControlHelper.ValidationTypeList));
+        ControlHelper.SetItems(comboBoxType, ControlHelper.GetValidationTypeNames(ControlHelper.ValidationTypeList));
         LimitDropDownItems(comboBoxType, ControlHelper.ValidationTypeList.Length);
-        ControlHelper.smethod_100(comboBoxOperator, ControlHelper.smethod_42(ControlHelper.ValidationOperatorList));
+        ControlHelper.SetItems(comboBoxOperator, ControlHelper.GetValidationOperatorNames(ControlHelper.ValidationOperatorList));
         LimitDropDownItems(comboBoxOperator, ControlHelper.ValidationOperatorList.Length);
-        ControlHelper.smethod_100(comboBoxAlertStyle, ControlHelper.smethod_36(ControlHelper.ValidationAlertStyleList));
+        ControlHelper.SetItems(comboBoxAlertStyle, ControlHelper.GetAlertStyleNames(ControlHelper.ValidationAlertStyleList));
         LimitDropDownItems(comboBoxAlertStyle, ControlHelper.ValidationAlertStyleList.Length);
     }
 
@@ -88,13 +88,13 @@ internal class ValidationPanel : OptionsPanelBase
         // the user has typed stays in place.
         if (this.settings.UpdateFromValidator(this.GetContext()))
         {
-            this.comboBoxType.Text = ControlHelper.smethod_38(this.settings.GetValidationType());
-            this.comboBoxOperator.Text = ControlHelper.smethod_41(this.settings.GetValidationOperator());
-            this.comboBoxAlertStyle.Text = ControlHelper.smethod_35(this.settings.GetAlertStyle());
-            ControlHelper.smethod_121(this.checkBoxIgnoreBlank, this.settings.GetIgnoreBlank(), true, true);
-            ControlHelper.smethod_121(this.checkBoxInCellDropdown, this.settings.GetInCellDropdown(), true, true);
-            ControlHelper.smethod_121(this.checkBoxShowInputMessage, this.settings.GetShowInputMessage(), true, true);
-            ControlHelper.smethod_121(this.checkBoxShowError, this.settings.GetShowError(), true, true);
+            this.comboBoxType.Text = ControlHelper.GetValidationTypeName(this.settings.GetValidationType());
+            this.comboBoxOperator.Text = ControlHelper.GetValidationOperatorName(this.settings.GetValidationOperator());
+            this.comboBoxAlertStyle.Text = ControlHelper.GetAlertStyleName(this.settings.GetAlertStyle());
+            ControlHelper.SetCheckBox(this.checkBoxIgnoreBlank, this.settings.GetIgnoreBlank(), true, true);
+            ControlHelper.SetCheckBox(this.checkBoxInCellDropdown, this.settings.GetInCellDropdown(), true, true);
+            ControlHelper.SetCheckBox(this.checkBoxShowInputMessage, this.settings.GetShowInputMessage(), true, true);
+            ControlHelper.SetCheckBox(this.checkBoxShowError, this.settings.GetShowError(), true, true);
             this.textBoxFormula1.Text = this.settings.GetFormula1();
             this.textBoxFormula2.Text = this.settings.GetFormula2();
             this.textBoxInputTitle.Text = this.settings.GetInputTitle();
@@ -122,9 +122,9 @@ internal class ValidationPanel : OptionsPanelBase
             }
             else
             {
-                SpreadsheetGear.ValidationType type3 = ControlHelper.smethod_40(this.comboBoxType.Text);
-                SpreadsheetGear.ValidationAlertStyle style2 = ControlHelper.smethod_37(this.comboBoxAlertStyle.Text);
-                SpreadsheetGear.ValidationOperator operator2 = ControlHelper.smethod_43(this.comboBoxOperator.Text);
+                SpreadsheetGear.ValidationType type3 = ControlHelper.ParseValidationType(this.comboBoxType.Text);
+                SpreadsheetGear.ValidationAlertStyle style2 = ControlHelper.ParseAlertStyle(this.comboBoxAlertStyle.Text);
+                SpreadsheetGear.ValidationOperator operator2 = ControlHelper.ParseValidationOperator(this.comboBoxOperator.Text);
                 bool enableFormula1 = default(bool),
                     enableFormula2 = default(bool),
                     multipleFormulas = default(bool),
@@ -314,8 +314,8 @@ internal class ValidationPanel : OptionsPanelBase
     private void GetFormulaLayout(out bool enableFormula1, out bool enableFormula2, out bool multipleFormulas, out bool showFormula1, out bool showFormula2, out string formula1Text, out string formula2Text)
 
     {
-        var type = ControlHelper.smethod_40(this.comboBoxType.Text);
-        var operator2 = ControlHelper.smethod_43(this.comboBoxOperator.Text);
+        var type = ControlHelper.ParseValidationType(this.comboBoxType.Text);
+        var operator2 = ControlHelper.ParseValidationOperator(this.comboBoxOperator.Text);
         enableFormula1 = true;
         enableFormula2 = true;
         // These are the defaults for InputOnly, which shows no formula box but keeps the operator

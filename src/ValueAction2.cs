@@ -1,1 +1,4 @@
-internal delegate void ValueAction2();
+/// <summary>
+/// An action on the run that a cursor points at.
+/// </summary>
+internal delegate void ValueAction2(ref RunStore.RangeCursor cursor);

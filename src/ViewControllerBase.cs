@@ -309,30 +309,30 @@ internal abstract class ViewControllerBase
     /// </summary>
     internal void HandleHostEvent(object sender, HostEventArgs e)
     {
-        switch (e.method_0())
+        switch (e.GetKind())
         {
             case EventKind.ShapeSelectionCanceled:
                 // Selection events count only when they come from this controller's own host
                 // window.
-                if (GetHost() == e.method_39())
+                if (GetHost() == e.GetWindow())
                 {
                     InvalidateSelection(true);
                 }
                 return;
             case EventKind.const_25:
-                if (GetHost() == e.method_39())
+                if (GetHost() == e.GetWindow())
                 {
                     MarkFullRefresh();
                 }
                 return;
             case EventKind.const_26:
-                if (GetHost() == e.method_39())
+                if (GetHost() == e.GetWindow())
                 {
                     InvalidateSelection(false);
                 }
                 return;
             case EventKind.RangeSelectionCanceled:
-                if (GetHost() == e.method_39())
+                if (GetHost() == e.GetWindow())
                 {
                     InvalidateSelection(true);
                 }
@@ -342,74 +342,74 @@ internal abstract class ViewControllerBase
                 refreshAllPending = true;
                 return;
             case EventKind.ChartChanged:
-                switch (e.method_6())
+                switch (e.GetChartChange())
                 {
                     case CellEventKind.ChartColors:
                     case CellEventKind.ChartLines:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_1 | BorderFlag.flag_2 | BorderFlag.flag_8);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_1 | BorderFlag.flag_2 | BorderFlag.flag_8);
                         return;
                     case CellEventKind.const_4:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_5);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_5);
                         return;
                     case CellEventKind.const_8:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_11);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_11);
                         return;
                     case CellEventKind.const_9:
                     case CellEventKind.const_10:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_3);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_3);
                         return;
                     case CellEventKind.const_11:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_6);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_6);
                         return;
                     case CellEventKind.const_12:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_12);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_12);
                         return;
                     case CellEventKind.const_13:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_13);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_13);
                         return;
                     case CellEventKind.Format:
                     case CellEventKind.Marker:
                     case CellEventKind.ErrorBars:
                     case CellEventKind.const_14:
                     case CellEventKind.Trendline:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_8);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_8);
                         return;
                     case CellEventKind.ChartGroup:
                     case CellEventKind.SeriesData:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_8 | BorderFlag.flag_10);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_8 | BorderFlag.flag_10);
                         return;
                     case CellEventKind.Series:
-                        InvalidateChart(e.method_4(), BorderFlag.flag_6 | BorderFlag.flag_8 | BorderFlag.flag_10);
+                        InvalidateChart(e.GetChart(), BorderFlag.flag_6 | BorderFlag.flag_8 | BorderFlag.flag_10);
                         return;
                 }
                 return;
             case EventKind.RangeChanged:
-                switch (e.method_12())
+                switch (e.GetCalcRequest())
                 {
-                    case CalcRequest.const_1:
-                        InvalidateRange(e.method_10(), true, true, true, true, true);
+                    case CalcRequest.Values:
+                        InvalidateRange(e.GetRange(), true, true, true, true, true);
                         return;
-                    case CalcRequest.const_2:
-                        InvalidateRange(e.method_10(), false, true, true, true, true);
+                    case CalcRequest.Formats:
+                        InvalidateRange(e.GetRange(), false, true, true, true, true);
                         return;
-                    case CalcRequest.const_3:
-                        InvalidateRange(e.method_10(), false, false, false, true, false);
+                    case CalcRequest.Borders:
+                        InvalidateRange(e.GetRange(), false, false, false, true, false);
                         return;
-                    case CalcRequest.const_4:
-                    case CalcRequest.const_5:
-                        InvalidateSheet(e.method_10().Worksheet, true, true, true, true, false, true, false);
+                    case CalcRequest.Insert:
+                    case CalcRequest.Delete:
+                        InvalidateSheet(e.GetRange().Worksheet, true, true, true, true, false, true, false);
                         return;
-                    case CalcRequest.const_6:
-                        InvalidateSheet(e.method_10().Worksheet, true, true, true, false, false, true, false);
+                    case CalcRequest.Size:
+                        InvalidateSheet(e.GetRange().Worksheet, true, true, true, false, false, true, false);
                         return;
-                    case CalcRequest.const_8:
-                        InvalidateSheet(e.method_10().Worksheet, true, true, true, false, false, false, false);
+                    case CalcRequest.Merge:
+                        InvalidateSheet(e.GetRange().Worksheet, true, true, true, false, false, false, false);
                         return;
                     case CalcRequest.const_9:
-                        InvalidateSheet(e.method_10().Worksheet, true, true, true, true, false, true, false);
+                        InvalidateSheet(e.GetRange().Worksheet, true, true, true, true, false, true, false);
                         return;
-                    case CalcRequest.const_10:
-                        InvalidateSheet(e.method_10().Worksheet, true, true, true, false, false, true, true);
+                    case CalcRequest.Visibility:
+                        InvalidateSheet(e.GetRange().Worksheet, true, true, true, false, false, true, true);
                         return;
                 }
                 return;
@@ -419,20 +419,20 @@ internal abstract class ViewControllerBase
             case EventKind.RowsChanged:
                 {
                     // Row changes are merged into one pending span rather than redrawn per event.
-                    CellRange rows = e.method_8();
-                    AddPendingRows(e.method_22(), rows.Top(), rows.Bottom());
+                    CellRange rows = e.GetCells();
+                    AddPendingRows(e.GetWorksheet(), rows.Top(), rows.Bottom());
                     return;
                 }
             case EventKind.ShapesChanged:
-                switch (e.method_16())
+                switch (e.GetObjectChangeKind())
                 {
                     case ObjectChangeKind.const_2:
-                        InvalidateShapes(e.method_14(), false, false, true, false);
+                        InvalidateShapes(e.GetShapes(), false, false, true, false);
                         return;
                     case ObjectChangeKind.const_1:
                     case ObjectChangeKind.const_3:
                         {
-                            IWorksheetShapes shapes = e.method_14();
+                            IWorksheetShapes shapes = e.GetShapes();
                             InvalidateShapes(shapes, false, true, false, false);
                             // Comment shapes also redraw the single cell they are anchored to,
                             // given by the note's row and column.
@@ -450,73 +450,73 @@ internal abstract class ViewControllerBase
                             return;
                         }
                     case ObjectChangeKind.const_5:
-                        InvalidateShapes(e.method_14(), true, false, false, false);
+                        InvalidateShapes(e.GetShapes(), true, false, false, false);
                         return;
                     case ObjectChangeKind.const_7:
-                        InvalidateShapes(e.method_14(), false, false, false, true);
+                        InvalidateShapes(e.GetShapes(), false, false, false, true);
                         return;
                     case ObjectChangeKind.const_8:
-                        InvalidateSheetLayout(e.method_14().Worksheet);
+                        InvalidateSheetLayout(e.GetShapes().Worksheet);
                         return;
                     case ObjectChangeKind.const_0:
                     case ObjectChangeKind.const_9:
-                        InvalidateShapes(e.method_14(), false, true, false, false);
+                        InvalidateShapes(e.GetShapes(), false, true, false, false);
                         return;
                 }
                 return;
             case EventKind.SheetChanged:
-                switch (e.method_20())
+                switch (e.GetSheetChangeKind())
                 {
-                    case SheetChangeKind.const_6:
-                        InvalidateSheetParts(e.method_18(), false, true, false, false);
+                    case SheetChangeKind.TabColor:
+                        InvalidateSheetParts(e.GetSheet(), false, true, false, false);
                         return;
-                    case SheetChangeKind.const_3:
-                        InvalidateSheet(e.method_18(), true, true, true, false, false, false, false);
+                    case SheetChangeKind.Outline:
+                        InvalidateSheet(e.GetSheet(), true, true, true, false, false, false, false);
                         return;
-                    case SheetChangeKind.const_0:
-                        InvalidateSheetLayout(e.method_18());
+                    case SheetChangeKind.ViewSettings:
+                        InvalidateSheetLayout(e.GetSheet());
                         return;
                 }
                 return;
             case EventKind.CellsChanged:
                 {
-                    CellRange range = e.method_8();
-                    InvalidateCells(e.method_22(), range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true, true, true);
+                    CellRange range = e.GetCells();
+                    InvalidateCells(e.GetWorksheet(), range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true, true, true);
                     return;
                 }
             case EventKind.WorkbookChanged:
-                switch (e.method_29())
+                switch (e.GetEditOperation())
                 {
                     case EditOperation.DefinedNames:
-                        InvalidateWorkbookLayout(e.method_27());
+                        InvalidateWorkbookLayout(e.GetWorkbook());
                         return;
                     case EditOperation.Options:
                     case EditOperation.Palette:
-                        InvalidateWorkbook(e.method_27());
+                        InvalidateWorkbook(e.GetWorkbook());
                         return;
                     case EditOperation.DrawingObjects:
-                        InvalidateWorkbookParts(e.method_27(), true, false, false, false);
+                        InvalidateWorkbookParts(e.GetWorkbook(), true, false, false, false);
                         return;
                 }
                 return;
             case EventKind.WorkbookWindowChanged:
                 {
-                    WorkbookEventKind workbookEvent = e.method_33();
-                    if (workbookEvent == WorkbookEventKind.const_1 || workbookEvent == WorkbookEventKind.const_2)
+                    WorkbookEventKind workbookEvent = e.GetWorkbookEventKind();
+                    if (workbookEvent == WorkbookEventKind.ScrollBars || workbookEvent == WorkbookEventKind.Tabs)
                     {
-                        InvalidateWorkbookContent(e.method_31().Workbook);
+                        InvalidateWorkbookContent(e.GetWorkbookWindowInfo().Workbook);
                     }
                     return;
                 }
             case EventKind.WorksheetWindowChanged:
-                switch (e.method_25())
+                switch (e.GetActivateKind())
                 {
-                    case ActivateKind.const_7:
-                        InvalidateSheet(e.method_23().Worksheet, true, true, true, false, false, false, true);
+                    case ActivateKind.Zoom:
+                        InvalidateSheet(e.GetWorksheetWindowInfo().Worksheet, true, true, true, false, false, false, true);
                         return;
-                    case ActivateKind.const_0:
+                    case ActivateKind.Selection:
                         {
-                            IWorksheetWindowInfo windowInfo = e.method_23();
+                            IWorksheetWindowInfo windowInfo = e.GetWorksheetWindowInfo();
                             IWorksheet worksheet = windowInfo.Worksheet;
                             // Activations for sheets other than the one shown are ignored;
                             // otherwise the selection counts as set only when no shape is
@@ -529,23 +529,23 @@ internal abstract class ViewControllerBase
                             InvalidateSheetSelection(worksheet, true);
                             return;
                         }
-                    case ActivateKind.const_1:
-                        InvalidateSheetSelection(e.method_23().Worksheet, false);
+                    case ActivateKind.Activate:
+                        InvalidateSheetSelection(e.GetWorksheetWindowInfo().Worksheet, false);
                         return;
-                    case ActivateKind.const_2:
-                        InvalidateSheet(e.method_23().Worksheet, true, true, true, false, true, false, false);
+                    case ActivateKind.Panes:
+                        InvalidateSheet(e.GetWorksheetWindowInfo().Worksheet, true, true, true, false, true, false, false);
                         return;
-                    case ActivateKind.const_3:
+                    case ActivateKind.Scroll:
                         // The recorded selection is cleared before the redraw so it is not reused
                         // afterwards.
                         ClearSelectionSet();
-                        InvalidateSheet(e.method_23().Worksheet, false, true, true, false, true, false, false);
+                        InvalidateSheet(e.GetWorksheetWindowInfo().Worksheet, false, true, true, false, true, false, false);
                         return;
-                    case ActivateKind.const_4:
-                        InvalidateSheet(e.method_23().Worksheet, true, true, true, true, false, false, false);
+                    case ActivateKind.Layout:
+                        InvalidateSheet(e.GetWorksheetWindowInfo().Worksheet, true, true, true, true, false, false, false);
                         return;
-                    case ActivateKind.const_5:
-                        InvalidateSheet(e.method_23().Worksheet, false, false, false, false, false, false, false);
+                    case ActivateKind.Gridlines:
+                        InvalidateSheet(e.GetWorksheetWindowInfo().Worksheet, false, false, false, false, false, false, false);
                         return;
                 }
                 return;

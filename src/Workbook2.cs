@@ -944,7 +944,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void ThrowIfStructureProtected()
 	{
 		if (ProtectStructure)
-			throw new InvalidOperationException(owningSet.GetLocale().string_5);
+			throw new InvalidOperationException(owningSet.GetLocale().StructureProtectedMessage);
 	}
 
 	internal void SelectNextSheet()
@@ -1106,20 +1106,20 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (pathIndex == 0)
 			{
 				if (!exact)
-					return CalculationSettings.smethod_3(name[nameIndex - 1]);
+					return CalculationSettings.IsPathSeparator(name[nameIndex - 1]);
 				return false;
 			}
 			char charLeft = name[--nameIndex];
 			char charRight = path[--pathIndex];
-			if (!exact && CalculationSettings.smethod_3(charLeft))
-				return CalculationSettings.smethod_3(charRight);
-			if (settings.method_49(charLeft) != settings.method_49(charRight))
+			if (!exact && CalculationSettings.IsPathSeparator(charLeft))
+				return CalculationSettings.IsPathSeparator(charRight);
+			if (settings.ToUpper(charLeft) != settings.ToUpper(charRight))
 				return false;
 		}
 		if (pathIndex == 0)
 			return name.Length != 0;
 		if (!exact)
-			return CalculationSettings.smethod_3(path[pathIndex - 1]);
+			return CalculationSettings.IsPathSeparator(path[pathIndex - 1]);
 		return false;
 	}
 
@@ -1133,20 +1133,20 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (pathIndex == 0)
 			{
 				if (!exact)
-					return CalculationSettings.smethod_3(cursor.PeekAt(cursorIndex - 1));
+					return CalculationSettings.IsPathSeparator(cursor.PeekAt(cursorIndex - 1));
 				return false;
 			}
 			char charLeft = cursor.PeekAt(--cursorIndex);
 			char charRight = path[--pathIndex];
-			if (!exact && CalculationSettings.smethod_3(charLeft))
-				return CalculationSettings.smethod_3(charRight);
-			if (settings.method_49(charLeft) != settings.method_49(charRight))
+			if (!exact && CalculationSettings.IsPathSeparator(charLeft))
+				return CalculationSettings.IsPathSeparator(charRight);
+			if (settings.ToUpper(charLeft) != settings.ToUpper(charRight))
 				return false;
 		}
 		if (pathIndex == 0)
 			return path.Length != 0;
 		if (!exact)
-			return CalculationSettings.smethod_3(path[pathIndex - 1]);
+			return CalculationSettings.IsPathSeparator(path[pathIndex - 1]);
 		return false;
 	}
 
@@ -1165,16 +1165,16 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			if (pathIndex == 0)
 			{
 				if (!exact)
-					return CalculationSettings.smethod_3(cursor.PeekAt(cursorIndex - 1));
+					return CalculationSettings.IsPathSeparator(cursor.PeekAt(cursorIndex - 1));
 				return false;
 			}
-			if (settings.method_49(cursor.PeekAt(--cursorIndex)) != settings.method_49(path.CharAt(--pathIndex)))
+			if (settings.ToUpper(cursor.PeekAt(--cursorIndex)) != settings.ToUpper(path.CharAt(--pathIndex)))
 				return false;
 		}
 		if (pathIndex == 0)
 			return path.Length() != 0;
 		if (!exact)
-			return CalculationSettings.smethod_3(path.CharAt(pathIndex - 1));
+			return CalculationSettings.IsPathSeparator(path.CharAt(pathIndex - 1));
 		return false;
 	}
 
@@ -1306,7 +1306,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal static int ComputePasswordHash(string password)
 	{
 		using (RecordSource key = RecordSource.FromPassword(ref password))
-			return RecordSource.NotEquals(key, null) ? Class1677.smethod_0(key, false) : 0;
+			return RecordSource.NotEquals(key, null) ? Class1677.ComputeVerifier(key, false) : 0;
 	}
 
 	internal void InvalidateWorksheetCache()
@@ -1448,7 +1448,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void NotifyWindowChanged(IWorkbookWindowInfo info, WorkbookEventKind kind)
 	{
-		if ((object)info.Workbook.WindowInfo == (object)info && kind != WorkbookEventKind.const_0 && kind != WorkbookEventKind.const_3)
+		if ((object)info.Workbook.WindowInfo == (object)info && kind != WorkbookEventKind.Activate && kind != WorkbookEventKind.FirstTab)
 			MarkDirty();
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
@@ -1458,7 +1458,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void NotifyWindowSheetChanged(IWorksheetWindowInfo info, ActivateKind kind)
 	{
-		if ((object)info.Worksheet.WindowInfo == (object)info && (kind == ActivateKind.const_4 || kind == ActivateKind.const_5))
+		if ((object)info.Worksheet.WindowInfo == (object)info && (kind == ActivateKind.Layout || kind == ActivateKind.Gridlines))
 			MarkDirty();
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
@@ -1853,7 +1853,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					{
 						reader.ReadRecordHeader();
 						RecordType2 innerType = reader.RecordType();
-						if (innerType == RecordType2.const_42)
+						if (innerType == RecordType2.Eof)
 						{
 							if (depth == 0)
 								break;
@@ -1869,7 +1869,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					return;
 				}
 				case 10:
-					if (type != RecordType2.const_42)
+					if (type != RecordType2.Eof)
 						return;
 					if (currentKind == SheetKind.Dialog)
 					{
@@ -1879,39 +1879,39 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					reader.OnEndOfData();
 					return;
 				case 14:
-					if (type == RecordType2.const_99)
+					if (type == RecordType2.Precision)
 						precisionAsDisplayed = !reader.ReadBool16();
 					break;
 				case 18:
-					if (type == RecordType2.const_102 && reader.AvailableBytes() >= 2)
+					if (type == RecordType2.Protect && reader.AvailableBytes() >= 2)
 						structureProtected = reader.ReadBool16();
 					break;
 				case 19:
-					if (type == RecordType2.const_96)
+					if (type == RecordType2.Password)
 						passwordHash = reader.ReadUInt16();
 					break;
 				case 23:
-					if (type == RecordType2.const_45)
+					if (type == RecordType2.ExternSheet)
 						namesHelperA.method_27(reader, externalLinks);
 					break;
 				case 24:
-					if (type == RecordType2.const_85)
+					if (type == RecordType2.Name)
 						names.method_41(reader);
 					break;
 				case 25:
-					if (type == RecordType2.const_175)
+					if (type == RecordType2.WindowProtect)
 						windowsProtected = reader.ReadBool16();
 					break;
 				case 30:
-					if (type == RecordType2.const_55)
+					if (type == RecordType2.Format)
 						GetFontCollectionState().ReadFormatRecord(reader);
 					break;
 				case 34:
-					if (type == RecordType2.const_0)
+					if (type == RecordType2.DateMode)
 						date1904 = reader.ReadBool16();
 					break;
 				case 35:
-					if (type == RecordType2.const_44)
+					if (type == RecordType2.ExternName)
 						externalLinks.method_39(reader);
 					break;
 				case 47:
@@ -1922,15 +1922,15 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 49:
-					if (type == RecordType2.const_53)
+					if (type == RecordType2.Font)
 						GetStyleCollection().ReadFont(reader);
 					break;
 				case 61:
-					if (type == RecordType2.const_173)
+					if (type == RecordType2.Window1)
 						windowInfo.ReadWindow1(reader);
 					break;
 				case 89:
-					if (type == RecordType2.const_179)
+					if (type == RecordType2.Xct)
 					{
 						pendingCount = reader.ReadUInt16() & 32767;
 						linkSheetIndex = reader.ReadUInt16();
@@ -1939,11 +1939,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 90:
-					if (type == RecordType2.const_26 && pendingCount > 0)
+					if (type == RecordType2.Crn && pendingCount > 0)
 						currentLink.method_24(linkSheetIndex).method_18(reader);
 					break;
 				case 91:
-					if (type == RecordType2.const_48)
+					if (type == RecordType2.FileSharing)
 					{
 						readOnlyRecommended = reader.ReadBool16();
 						writeReservation = reader.ReadUInt16();
@@ -1956,11 +1956,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 96:
-					if (type == RecordType2.const_170)
+					if (type == RecordType2.UsesElfs)
 					{
 						structureLocked = reader.ReadBool16();
 					}
-					else if (type == RecordType2.const_162)
+					else if (type == RecordType2.Template)
 					{
 						string name = location.Path();
 						int length = name.Length;
@@ -1974,7 +1974,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 124:
-					if (type == RecordType2.const_181 && hasXfExtensions && reader.ReadUInt16() == 2172)
+					if (type == RecordType2.XfCrc && hasXfExtensions && reader.ReadUInt16() == 2172)
 					{
 						ushort reserved = reader.ReadUInt16();
 						reader.SkipBytes(8);
@@ -1987,7 +1987,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 125:
-					if (type == RecordType2.const_182 && xfChecksumMatched && reader.ReadUInt16() == 2173)
+					if (type == RecordType2.XfExt && xfChecksumMatched && reader.ReadUInt16() == 2173)
 					{
 						reader.ReadUInt16();
 						reader.SkipBytes(8);
@@ -2010,7 +2010,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 133:
-					if (type == RecordType2.const_14)
+					if (type == RecordType2.BoundSheet)
 					{
 						reader.SkipBytes(4);
 						ushort sheetFlags = reader.ReadUInt16();
@@ -2026,15 +2026,15 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 141:
-					if (type == RecordType2.const_63)
+					if (type == RecordType2.HideObj)
 						displayDrawingObjects = (DisplayDrawingObjects)reader.ReadUInt16();
 					break;
 				case 146:
-					if (type == RecordType2.const_129)
+					if (type == RecordType2.StyleExt)
 					{
 						styles.method_34(reader);
 					}
-					else if (type == RecordType2.const_93)
+					else if (type == RecordType2.Palette)
 					{
 						int colorCount = reader.ReadUInt16();
 						if (colorCount > 56)
@@ -2047,27 +2047,27 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 147:
-					if (type == RecordType2.const_128)
+					if (type == RecordType2.Style)
 						styles.method_33(reader);
 					break;
 				case 174:
-					if (type == RecordType2.const_131)
+					if (type == RecordType2.SupBook)
 						currentLink = externalLinks.method_38(reader);
 					break;
 				case 183:
-					if (type == RecordType2.const_109)
+					if (type == RecordType2.RefreshAll)
 						refreshAll = reader.ReadBool16();
 					break;
 				case 186:
-					if (type == RecordType2.const_185 && owningSet.ReadVBA)
+					if (type == RecordType2.CodeName && owningSet.ReadVBA)
 						reader.ReadRangeOperand(ref workbookCodeName);
 					break;
 				case 189:
-					if (type == RecordType2.const_91)
+					if (type == RecordType2.Record01BD)
 						vbaSigned = true;
 					break;
 				case 218:
-					if (type == RecordType2.const_11)
+					if (type == RecordType2.BookBool)
 					{
 						int bookFlags = reader.ReadUInt16();
 						saveLinkValues = !((bookFlags & 1) == 1);
@@ -2075,7 +2075,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 224:
-					if (type == RecordType2.const_180)
+					if (type == RecordType2.Xf)
 					{
 						if (hasXfExtensions)
 						{
@@ -2086,7 +2086,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 235:
-					if (type == RecordType2.const_81 && owningSet.ReadObjects)
+					if (type == RecordType2.MsoDrawingGroup && owningSet.ReadObjects)
 					{
 						do
 						{
@@ -2098,7 +2098,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case 252:
-					if (type == RecordType2.const_125)
+					if (type == RecordType2.Sst)
 						reader.SetVisitor(sharedStrings);
 					break;
 			}
@@ -2111,9 +2111,9 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		List<PendingSheetPart> pendingParts = null;
 		try
 		{
-			reader.method_19("workbook", NameScope.SpreadsheetMlNamespaceFour, () =>
+			reader.ReadRootElement("workbook", NameScope.SpreadsheetMlNamespaceFour, () =>
 			{
-				switch (reader.method_2())
+				switch (reader.GetLocalName())
 				{
 					case "workbookPr":
 						this.ReadWorkbookProperties(reader);
@@ -2128,7 +2128,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					case "smartTagPr":
 					case "smartTagTypes":
 					case "functionGroups":
-						reader.method_12();
+						reader.SkipElement();
 						break;
 					case "definedNames":
 						this.names.method_39(reader);
@@ -2152,12 +2152,12 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 						pendingParts = this.ReadSheets(reader);
 						break;
 					case "fileVersion":
-						reader.method_10(() =>
+						reader.ReadAttributes(() =>
 						{
-							switch (reader.method_1())
+							switch (reader.GetLocalName())
 							{
 								case "appName":
-									string appName = reader.method_51();
+									string appName = reader.ReadString();
 									this.applicationName = appName;
 									if (appName.StartsWith("SpreadsheetGear"))
 									{
@@ -2175,18 +2175,18 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 								case "lastEdited":
 								case "lowestEdited":
 								case "rupBuild":
-									reader.method_11();
+									reader.SkipAttribute();
 									break;
 								case "codeName":
 									if (this.owningSet.ReadVBA)
-										this.fileCodeName = reader.method_51();
+										this.fileCodeName = reader.ReadString();
 									break;
 								default:
-									reader.method_31();
+									reader.SkipAttribute();
 									break;
 							}
 						});
-						reader.method_40();
+						reader.SkipElement();
 						break;
 					default:
 						reader.ReportError();
@@ -2199,7 +2199,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			}
 
 			ValidateWindowTabs();
-			ReadPartsLayout(reader.Context().exportContext);
+			ReadPartsLayout(reader.Context.exportContext);
 			numberFormats.Compact();
 			for (int i = 0; i < pendingParts.Count; i++)
 			{
@@ -2210,7 +2210,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					ElementReader partReader = pendingPart.TakeReader();
 					using (partReader)
 					{
-						partReader.method_5();
+						partReader.MoveToRootElement();
 						IPackagePart packagePart = pendingPart.Part();
 						Worksheet2 sheet = sheetArray[i];
 						string contentType = packagePart.ContentType;
@@ -2249,15 +2249,15 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void ReadWorkbookProperties(ElementReader reader)
 	{
-		reader.method_10(() =>
+		reader.ReadAttributes(() =>
 		{
-			switch (reader.method_1())
+			switch (reader.GetLocalName())
 			{
 				case "date1904":
-					this.date1904 = reader.method_41();
+					this.date1904 = reader.ReadBool();
 					break;
 				case "showObjects":
-					switch (reader.method_51())
+					switch (reader.ReadString())
 					{
 						case "all":
 							this.displayDrawingObjects = DisplayDrawingObjects.DisplayShapes;
@@ -2274,10 +2274,10 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case "saveExternalLinkValues":
-					this.saveLinkValues = reader.method_41();
+					this.saveLinkValues = reader.ReadBool();
 					break;
 				case "updateLinks":
-					switch (reader.method_51())
+					switch (reader.ReadString())
 					{
 						case "always":
 							this.updateLinks = UpdateLinks.Always;
@@ -2294,15 +2294,15 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					break;
 				case "defaultThemeVersion":
-					this.defaultThemeVersion = reader.method_46();
+					this.defaultThemeVersion = reader.ReadInt();
 					break;
 				case "codeName":
 					if (this.owningSet.ReadVBA)
-						this.workbookCodeName.method_56(reader.method_51());
+						this.workbookCodeName.method_56(reader.ReadString());
 					break;
 			}
 		});
-		reader.method_40();
+		reader.SkipElement();
 	}
 
 	internal void WriteWorkbookProperties(ElementWriter2 writer)
@@ -2326,18 +2326,18 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void ReadFileSharing(ElementReader reader)
 	{
-		reader.method_10(() =>
+		reader.ReadAttributes(() =>
 		{
-			if (reader.method_1() == "readOnlyRecommended")
+			if (reader.GetLocalName() == "readOnlyRecommended")
 			{
-				this.readOnlyRecommended = reader.method_41();
+				this.readOnlyRecommended = reader.ReadBool();
 			}
 			else
 			{
-				reader.method_11();
+				reader.SkipAttribute();
 			}
 		});
-		reader.method_12();
+		reader.SkipElement();
 	}
 
 	internal void WriteFileSharing(ElementWriter2 writer)
@@ -2352,21 +2352,21 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void ReadWorkbookProtection(ElementReader reader)
 	{
-		reader.method_10(() =>
+		reader.ReadAttributes(() =>
 		{
-			switch (reader.method_1())
+			switch (reader.GetLocalName())
 			{
 				case "lockStructure":
-					this.structureProtected = reader.method_41();
+					this.structureProtected = reader.ReadBool();
 					break;
 				case "lockWindows":
-					this.windowsProtected = reader.method_41();
+					this.windowsProtected = reader.ReadBool();
 					break;
 				case "workbookPassword":
-					this.passwordHash = ElementReader.ParseHexUshort(reader.method_51());
+					this.passwordHash = ElementReader.ParseHexUshort(reader.ReadString());
 					break;
 				case "lockRevision":
-					reader.method_41();
+					reader.ReadBool();
 					break;
 				case "workbookSpinCount":
 				case "revisionsSpinCount":
@@ -2377,14 +2377,14 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				case "revisionsAlgorithmName":
 				case "revisionsSaltValue":
 				case "revisionsPassword":
-					reader.method_11();
+					reader.SkipAttribute();
 					break;
 				default:
-					reader.method_31();
+					reader.SkipAttribute();
 					break;
 			}
 		});
-		reader.method_40();
+		reader.SkipElement();
 	}
 
 	internal void WriteWorkbookProtection(ElementWriter2 writer)
@@ -2405,9 +2405,9 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void ReadBookViews(ElementReader reader)
 	{
 		int viewIndex = 0;
-		reader.method_14(() =>
+		reader.ReadChildren(() =>
 		{
-			if (reader.method_2() == "workbookView")
+			if (reader.GetLocalName() == "workbookView")
 			{
 				if (viewIndex == 0)
 				{
@@ -2417,7 +2417,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			}
 			else
 			{
-				reader.method_38();
+				reader.SkipElement();
 			}
 		});
 	}
@@ -2437,42 +2437,42 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			owningSet.SetCalcSettings(settings = new WorkbookContext.LoadSettings2());
 		else if (owningSet.GetWorkbookCount() == 0)
 			settings = owningSet.GetCalcSettings();
-		reader.method_10(() =>
+		reader.ReadAttributes(() =>
 		{
-			switch (reader.method_1())
+			switch (reader.GetLocalName())
 			{
 				case "refMode":
 					if (settings != null)
-						settings.ReferenceStyle = Workbook2.ParseReferenceStyle(reader, reader.method_51());
+						settings.ReferenceStyle = Workbook2.ParseReferenceStyle(reader, reader.ReadString());
 					break;
 				case "calcId":
 					break;
 				case "calcMode":
 					if (settings != null)
 					{
-						settings.Mode = Workbook2.ParseCalculation(reader, reader.method_4().Value);
+						settings.Mode = Workbook2.ParseCalculation(reader, reader.GetReader().Value);
 						this.owningSet.UpdateBackgroundFlag();
 					}
 					break;
 				case "iterate":
 					if (settings != null)
-						settings.IterationEnabled = reader.method_41();
+						settings.IterationEnabled = reader.ReadBool();
 					break;
 				case "calculateOnSave":
 				case "calcOnSave":
 					if (settings != null)
-						settings.Enabled = reader.method_41();
+						settings.Enabled = reader.ReadBool();
 					break;
 				case "fullPrecision":
-					this.precisionAsDisplayed = !reader.method_41();
+					this.precisionAsDisplayed = !reader.ReadBool();
 					break;
 				case "iterateDelta":
 					if (settings != null)
-						settings.MaxChange2 = reader.method_43();
+						settings.MaxChange2 = reader.ReadDouble();
 					break;
 				case "iterateCount":
 					if (settings != null)
-						settings.SetIterationCount(reader.method_46());
+						settings.SetIterationCount(reader.ReadInt());
 					break;
 			}
 		});
@@ -2550,32 +2550,32 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	private List<PendingSheetPart> ReadSheets(ElementReader reader)
 	{
 		List<PendingSheetPart> parts = new List<PendingSheetPart>();
-		reader.method_14(() =>
+		reader.ReadChildren(() =>
 		{
-			if (reader.method_2() == "sheet")
+			if (reader.GetLocalName() == "sheet")
 			{
 				string name = null;
 				string sheetId = null;
 				string relationshipId = null;
 				SheetVisibility visibility = SheetVisibility.Visible;
-				reader.method_10(() =>
+				reader.ReadAttributes(() =>
 				{
-					string attribute = reader.method_1();
+					string attribute = reader.GetLocalName();
 					if (attribute == "name")
 					{
-						name = reader.method_51();
+						name = reader.ReadString();
 					}
 					else if (attribute == "sheetId")
 					{
-						sheetId = reader.method_51();
+						sheetId = reader.ReadString();
 					}
 					else if (attribute == "id")
 					{
-						relationshipId = reader.method_51();
+						relationshipId = reader.ReadString();
 					}
 					else if (attribute == "state")
 					{
-						string state = reader.method_51();
+						string state = reader.ReadString();
 						if (state == "visible")
 						{
 							visibility = SheetVisibility.Visible;
@@ -2595,7 +2595,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					else
 					{
-						reader.method_31();
+						reader.SkipAttribute();
 					}
 				});
 				if (name == null || sheetId == null || relationshipId == null)
@@ -2605,11 +2605,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				Worksheet2 sheet = this.GetOrAddSheet(this.sheetCount);
 				sheet.SetNameAndVisibility(name, visibility);
 				this.AppendSheet(sheet);
-				parts.Add(new PendingSheetPart(relationshipId, reader.Context()));
+				parts.Add(new PendingSheetPart(relationshipId, reader.Context));
 			}
 			else
 			{
-				reader.method_38();
+				reader.SkipElement();
 			}
 		});
 		return parts;
@@ -2622,16 +2622,16 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void ReadStyleSheet(ElementReader reader)
 	{
-		reader.method_19("styleSheet", NameScope.SpreadsheetMlNamespaceThree, () =>
+		reader.ReadRootElement("styleSheet", NameScope.SpreadsheetMlNamespaceThree, () =>
 		{
-			switch (reader.method_2())
+			switch (reader.GetLocalName())
 			{
 				case "fills":
 					this.fills.ReadFills(reader);
 					break;
 				case "extLst":
 				case "tableStyles":
-					reader.method_12();
+					reader.SkipElement();
 					break;
 				case "cellStyles":
 					this.styles.method_37(reader);
@@ -2803,19 +2803,19 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	private void ReadColors(ElementReader reader)
 	{
-		reader.method_14(() =>
+		reader.ReadChildren(() =>
 		{
-			string name = reader.method_2();
+			string name = reader.GetLocalName();
 			if (name == "indexedColors")
 			{
 				int index = 0;
-				reader.method_14(() =>
+				reader.ReadChildren(() =>
 				{
-					if (reader.method_2() == "rgbColor")
+					if (reader.GetLocalName() == "rgbColor")
 					{
-						if (index >= 8 && index < 64 && reader.method_4().GetAttribute("rgb") != null)
+						if (index >= 8 && index < 64 && reader.GetReader().GetAttribute("rgb") != null)
 						{
-							Color color = ColorValue2.smethod_9(reader.method_4().GetAttribute("rgb"));
+							Color color = ColorValue2.smethod_9(reader.GetReader().GetAttribute("rgb"));
 							if (this.palette[index] != color)
 							{
 								this.SetPaletteColor(index, color);
@@ -2825,17 +2825,17 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					else
 					{
-						reader.method_38();
+						reader.SkipElement();
 					}
 				});
 			}
 			else if (name == "mruColors")
 			{
-				reader.method_12();
+				reader.SkipElement();
 			}
 			else
 			{
-				reader.method_38();
+				reader.SkipElement();
 			}
 		});
 	}
@@ -2854,14 +2854,14 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			writer.BeginContinuationFrom(encryptionKey);
 		else if (structureProtected && GetPasswordHash() != 0)
 			writer.BeginContinuationFrom(Positions.DefaultKey);
-		writer.WriteRecordHeader(RecordType2.const_176);
+		writer.WriteRecordHeader(RecordType2.WriteAccess);
 		writer.WriteCellRange(ref WorkbookContext.struct98_0);
 		while (writer.PendingBytes() < 112)
 			writer.WriteByte(32);
 		writer.FinishRecord();
 		if (readOnlyRecommended || writeReservation != 0 || writeReservedBy.Length() != 0)
 		{
-			writer.WriteRecordHeader(RecordType2.const_48);
+			writer.WriteRecordHeader(RecordType2.FileSharing);
 			writer.WriteBool16(readOnlyRecommended);
 			writer.WriteShort((int) writeReservation);
 			if (writeReservedBy.Length() != 0)
@@ -2870,61 +2870,61 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				writer.WriteShort(0);
 			writer.FinishRecord();
 		}
-		writer.WriteRecordHeader(RecordType2.const_20);
+		writer.WriteRecordHeader(RecordType2.CodePage);
 		writer.WriteShort(1200);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_38);
+		writer.WriteRecordHeader(RecordType2.Dsf);
 		writer.WriteShort(0);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_183);
+		writer.WriteRecordHeader(RecordType2.Excel9File);
 		writer.FinishRecord();
 		if (vbaProject != null)
 		{
-			writer.WriteRecordHeader(RecordType2.const_90);
+			writer.WriteRecordHeader(RecordType2.ObProj);
 			writer.FinishRecord();
 			if (vbaSigned)
 			{
-				writer.WriteRecordHeader(RecordType2.const_91);
+				writer.WriteRecordHeader(RecordType2.Record01BD);
 				writer.FinishRecord();
 			}
 		}
 		if (this.workbookCodeName.Length() != 0)
 		{
-			writer.WriteRecordHeader(RecordType2.const_185);
+			writer.WriteRecordHeader(RecordType2.CodeName);
 			writer.WriteCellRange(ref workbookCodeName);
 			writer.FinishRecord();
 		}
-		writer.WriteRecordHeader(RecordType2.const_175);
+		writer.WriteRecordHeader(RecordType2.WindowProtect);
 		writer.WriteBool16(windowsProtected);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_102);
+		writer.WriteRecordHeader(RecordType2.Protect);
 		writer.WriteBool16(structureProtected);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_96);
+		writer.WriteRecordHeader(RecordType2.Password);
 		writer.WriteShort((int)passwordHash);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_103);
+		writer.WriteRecordHeader(RecordType2.Prot4Rev);
 		writer.WriteShort(0);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_173);
+		writer.WriteRecordHeader(RecordType2.Window1);
 		windowInfo.WriteWindow1(writer);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_8);
+		writer.WriteRecordHeader(RecordType2.Backup);
 		writer.WriteShort(0);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_63);
+		writer.WriteRecordHeader(RecordType2.HideObj);
 		writer.WriteShort((int) this.displayDrawingObjects);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_0);
+		writer.WriteRecordHeader(RecordType2.DateMode);
 		writer.WriteBool16(this.date1904);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_99);
+		writer.WriteRecordHeader(RecordType2.Precision);
 		writer.WriteBool16(!this.precisionAsDisplayed);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_109);
+		writer.WriteRecordHeader(RecordType2.RefreshAll);
 		writer.WriteBool16(this.refreshAll);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(RecordType2.const_11);
+		writer.WriteRecordHeader(RecordType2.BookBool);
 		writer.WriteShort((this.saveLinkValues ? 0 : 1) | (int) this.updateLinks << 5);
 		writer.FinishRecord();
 		this.fontRecords.WriteFontTable(writer);
@@ -2933,7 +2933,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.styles.method_36(writer);
 		if (this.palette != Workbook2.DefaultPalette)
 		{
-			writer.WriteRecordHeader(RecordType2.const_93);
+			writer.WriteRecordHeader(RecordType2.Palette);
 			writer.WriteShort(56);
 			for (int index = 8; index < 64; ++index)
 			{
@@ -2942,13 +2942,13 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			}
 			writer.FinishRecord();
 		}
-		writer.WriteRecordHeader(RecordType2.const_170);
+		writer.WriteRecordHeader(RecordType2.UsesElfs);
 		writer.WriteBool16(structureLocked);
 		writer.FinishRecord();
 		uint[] sheetPositions = new uint[sheetCount];
 		for (int index = 0; index < this.sheetCount; ++index)
 		{
-			writer.WriteRecordHeader(RecordType2.const_14);
+			writer.WriteRecordHeader(RecordType2.BoundSheet);
 			sheetPositions[index] = writer.GetStreamPosition();
 			writer.WriteInt32(0);
 			Worksheet2 sheet = this.sheetArray[index];
@@ -2963,7 +2963,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			writer.WriteCellValues(ref this.owningSet.struct98_2, this.owningSet.struct98_2.method_15(), options);
 			writer.FinishRecord();
 		}
-		writer.WriteRecordHeader(RecordType2.const_25);
+		writer.WriteRecordHeader(RecordType2.Country);
 		writer.WriteInt32(65537);
 		writer.FinishRecord();
 		this.names.method_23();
@@ -2974,7 +2974,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		{
 			if (this.drawings.method_0() != 0)
 			{
-				writer.WriteRecordHeader(RecordType2.const_81);
+				writer.WriteRecordHeader(RecordType2.MsoDrawingGroup);
 				DrawingTypes.Class1363.smethod_1(this.drawings, writer.PrimaryBuffer());
 				writer.FinishRecord();
 			}
@@ -2986,7 +2986,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			}
 		}
 		this.sharedStrings.WriteSlotBlocks(writer);
-		writer.WriteRecordHeader(RecordType2.const_42);
+		writer.WriteRecordHeader(RecordType2.Eof);
 		writer.FinishRecord();
 		for (int index = 0; index < this.sheetCount; ++index)
 		{
@@ -2995,7 +2995,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			writer.WriteBof(BinaryBuffer.FromSheetType(sheet.Type));
 			writer.SetContext(sheet);
 			sheet.WriteSheetRecords(writer);
-			writer.WriteRecordHeader(RecordType2.const_42);
+			writer.WriteRecordHeader(RecordType2.Eof);
 			writer.FinishRecord();
 		}
 		writer.FlushToStream();

@@ -139,7 +139,7 @@ internal partial class Workbook2
 				if (this.HasHorizontalScroll() != value)
 				{
 					this.SetHorizontalScroll(value);
-					this.Notify(WorkbookEventKind.const_1);
+					this.Notify(WorkbookEventKind.ScrollBars);
 				}
 			}
 		}
@@ -156,7 +156,7 @@ internal partial class Workbook2
 				if (this.HasVerticalScroll() != value)
 				{
 					this.SetVerticalScroll(value);
-					this.Notify(WorkbookEventKind.const_1);
+					this.Notify(WorkbookEventKind.ScrollBars);
 				}
 			}
 		}
@@ -173,7 +173,7 @@ internal partial class Workbook2
 				if (this.HasSheetTabs() != value)
 				{
 					this.SetSheetTabs(value);
-					this.Notify(WorkbookEventKind.const_2);
+					this.Notify(WorkbookEventKind.Tabs);
 				}
 			}
 		}
@@ -196,7 +196,7 @@ internal partial class Workbook2
 				throw new ArgumentOutOfRangeException(argumentText);
 			}
 			this.firstTab = (ushort)index;
-			this.Notify(WorkbookEventKind.const_3);
+			this.Notify(WorkbookEventKind.FirstTab);
 		}
 
 		public double TabRatio
@@ -214,7 +214,7 @@ internal partial class Workbook2
 					if (num != this.tabRatio)
 					{
 						this.tabRatio = num;
-						this.Notify(WorkbookEventKind.const_2);
+						this.Notify(WorkbookEventKind.Tabs);
 						return;
 					}
 				}
@@ -373,7 +373,7 @@ internal partial class Workbook2
 				this.firstTab = source.firstTab;
 				this.selectedTabCount = source.selectedTabCount;
 				this.tabRatio = source.tabRatio;
-				this.Notify(WorkbookEventKind.const_5);
+				this.Notify(WorkbookEventKind.All);
 			}
 		}
 
@@ -403,76 +403,76 @@ internal partial class Workbook2
 
 		internal void ReadBookView(ElementReader reader)
 		{
-			reader.method_10(() =>
+			reader.ReadAttributes(() =>
 			{
-				switch (reader.method_1())
+				switch (reader.GetLocalName())
 				{
 					case "windowWidth":
-						this.windowWidth = reader.method_50();
+						this.windowWidth = reader.ReadUShort();
 						break;
 					case "windowHeight":
-						this.windowHeight = reader.method_50();
+						this.windowHeight = reader.ReadUShort();
 						break;
 					case "activeTab":
-						this.activeTab = reader.method_50();
+						this.activeTab = reader.ReadUShort();
 						break;
 					case "autoFilterDateGrouping":
-						if (!reader.method_41())
+						if (!reader.ReadBool())
 							this.flags |= Workbook2.WorkbookView2.WindowFlags.AutoFilterDateGrouping;
 						break;
 					case "showVerticalScroll":
-						if (!reader.method_41())
+						if (!reader.ReadBool())
 							this.SetVerticalScroll(false);
 						break;
 					case "minimized":
-						if (reader.method_41())
+						if (reader.ReadBool())
 							this.flags |= Workbook2.WorkbookView2.WindowFlags.Minimized;
 						break;
 					case "xWindow":
 					{
-						int value = reader.method_46();
+						int value = reader.ReadInt();
 						if ((ushort)value == value)
 							this.xWindow = (ushort)value;
 						break;
 					}
 					case "showSheetTabs":
-						if (!reader.method_41())
+						if (!reader.ReadBool())
 							this.SetSheetTabs(false);
 						break;
 					case "visibility":
-						if (reader.method_51() == "hidden")
+						if (reader.ReadString() == "hidden")
 							this.flags |= Workbook2.WorkbookView2.WindowFlags.Hidden;
 						break;
 					case "yWindow":
 					{
-						int value = reader.method_46();
+						int value = reader.ReadInt();
 						if ((ushort)value == value)
 							this.yWindow = (ushort)value;
 						break;
 					}
 					case "showHorizontalScroll":
-						if (!reader.method_41())
+						if (!reader.ReadBool())
 							this.SetHorizontalScroll(false);
 						break;
 					case "tabRatio":
-						this.tabRatio = reader.method_50();
+						this.tabRatio = reader.ReadUShort();
 						break;
 					case "firstSheet":
-						this.firstTab = reader.method_50();
+						this.firstTab = reader.ReadUShort();
 						break;
 					default:
-						reader.method_31();
+						reader.SkipAttribute();
 						break;
 				}
 			});
-			reader.method_15(() =>
+			reader.ReadChildren(() =>
 			{
-				if (reader.method_2() == "extLst")
+				if (reader.GetLocalName() == "extLst")
 				{
-					reader.method_12();
+					reader.SkipElement();
 					return;
 				}
-				reader.method_38();
+				reader.SkipElement();
 			});
 		}
 
@@ -542,7 +542,7 @@ internal partial class Workbook2
 			{
 				this.firstTab = this.activeTab;
 			}
-			this.Notify(WorkbookEventKind.const_0);
+			this.Notify(WorkbookEventKind.Activate);
 		}
 
 		internal void WriteWindow1(BiffRecordWriter writer)
@@ -781,7 +781,7 @@ internal partial class Workbook2
 		{
 			this.EnsureNotClosed();
 			this.parentWorkbook.ThrowIfStructureProtected();
-			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
+			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.SheetAdded);
 			this.parentWorkbook.AddSheetAt(this.parentWorkbook.GetSheetCount());
 			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 		}
@@ -882,7 +882,7 @@ internal partial class Workbook2
 		{
 			this.EnsureNotClosed();
 			this.parentWorkbook.ThrowIfStructureProtected();
-			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
+			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.SheetAdded);
 			Worksheet2 sheet = this.parentWorkbook.AddSheetAt(this.parentWorkbook.GetSheetCount());
 			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 			return sheet;
@@ -892,7 +892,7 @@ internal partial class Workbook2
 		{
 			this.EnsureNotClosed();
 			this.parentWorkbook.ThrowIfStructureProtected();
-			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
+			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.SheetAdded);
 			Worksheet2 newSheet = this.parentWorkbook.AddSheetAt(sheet.Index + 1);
 			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 			return newSheet;
@@ -902,7 +902,7 @@ internal partial class Workbook2
 		{
 			this.EnsureNotClosed();
 			this.parentWorkbook.ThrowIfStructureProtected();
-			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.const_0);
+			this.parentWorkbook.NotifyBeforeChange(WorkbookEmptyKind.SheetAdded);
 			Worksheet2 newSheet = this.parentWorkbook.AddSheetAt(sheet.Index);
 			this.parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 			return newSheet;

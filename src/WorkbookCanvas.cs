@@ -138,7 +138,7 @@ internal class WorkbookCanvas : ViewControllerBase
 
 	protected override ChartElementBase CreateShapeView()
 	{
-		return new ShapeViewFactory(this);
+		return new ObjectFactory(this);
 	}
 
 	protected override void OnViewChanged()

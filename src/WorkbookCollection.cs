@@ -159,7 +159,7 @@ internal partial class WorkbookContext
                 // a consistent form.
                 if (filename.Length > 2 && ( char.IsLower (filename [0]) && filename [1] == ':'))
                 {
-                    workbookSet.addressBuffer.SetChar(workbookSet.GetLocale().method_49(filename [0]));
+                    workbookSet.addressBuffer.SetChar(workbookSet.GetLocale().ToUpper(filename [0]));
                     workbookSet.addressBuffer.Append(filename, 1, filename.Length - 1);
                     filename = workbookSet.addressBuffer.ToString();
                 }

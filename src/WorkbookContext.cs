@@ -177,7 +177,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                         EnsureOwnCalcSettings();
                         GetCalcSettings().Mode = value;
                         UpdateBackgroundFlag();
-                        NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                        NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     default:
                         throw new ArgumentException();
@@ -199,7 +199,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             {
                 EnsureOwnCalcSettings();
                 GetCalcSettings().Enabled = value;
-                NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                NotifyCommandManager(WorkbookSetChangeKind.Calculation);
             }
         }
     }
@@ -215,7 +215,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 calculationOnDemand = value;
                 if (value)
                     calcEngine.method_17();
-                NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                NotifyCommandManager(WorkbookSetChangeKind.Calculation);
             }
         }
     }
@@ -225,7 +225,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         get
         {
             EnsureLock();
-            return GetLocale().method_4();
+            return GetLocale().Culture();
         }
     }
 
@@ -239,7 +239,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (customListEntries == null)
         {
             customListEntries = new List<List<string>>(4);
-            GetLocale().method_0(this);
+            GetLocale().AddBuiltInLists(this);
             AddListEntries(customLists);
         }
         return customListEntries;
@@ -263,7 +263,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 List<string> list = lists[listIndex];
                 for (int entryIndex = 0; entryIndex < list.Count; entryIndex++)
                 {
-                    if (GetLocale().method_30(ref text, list[entryIndex]))
+                    if (GetLocale().TextEquals(ref text, list[entryIndex]))
                     {
                         entries = list;
                         index = entryIndex;
@@ -390,7 +390,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             {
                 EnsureOwnCalcSettings();
                 GetCalcSettings().IterationEnabled = value;
-                NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                NotifyCommandManager(WorkbookSetChangeKind.Calculation);
             }
         }
     }
@@ -427,7 +427,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                         EnsureOwnCalcSettings();
                         GetCalcSettings().MaxChange2 = value;
                         calcEngine.Context.struct84_0.method_40(value);
-                        NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                        NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     }
                     if (value >= 0d)
@@ -435,7 +435,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                         EnsureOwnCalcSettings();
                         GetCalcSettings().MaxChange2 = 0d;
                         calcEngine.Context.struct84_0.method_40(value);
-                        NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                        NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     }
                 }
@@ -465,7 +465,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 {
                     EnsureOwnCalcSettings();
                     GetCalcSettings().SetIterationCount((ushort)value);
-                    NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                    NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                     return;
                 }
                 throw new ArgumentException("MaxIterations must be between 1 and 32767.");
@@ -506,7 +506,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             if (NeverRecalc != value)
             {
                 neverRecalc = value;
-                NotifyCommandManager(WorkbookSetChangeKind.const_0);
+                NotifyCommandManager(WorkbookSetChangeKind.Calculation);
             }
         }
     }
@@ -548,7 +548,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                     throw new ArgumentException("Invalid ReferenceStyle");
                 EnsureOwnCalcSettings();
                 GetCalcSettings().ReferenceStyle = value;
-                NotifyCommandManager(WorkbookSetChangeKind.const_1);
+                NotifyCommandManager(WorkbookSetChangeKind.ReferenceStyle);
             }
         }
     }
@@ -754,7 +754,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         // Set first so ReleaseLock skips calculation and notification while the workbooks close.
         isClosing = true;
         workbookCollection.Close();
-        NotifyCommandManager(WorkbookSetChangeKind.const_2);
+        NotifyCommandManager(WorkbookSetChangeKind.Disposed);
         if (viewMetrics != null)
         {
             viewMetrics.Reset();
@@ -848,7 +848,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (FormulaNodes.IsValidNameSpan(GetLocale(), ref buffer, bookStart, bookLength, true) || FormulaNodes.IsValidNameSpan(GetLocale(), ref buffer, sheetStart, sheetLength, false))
             buffer.Quote(start, buffer.Length() - start, '\'');
         // The locale's sheet separator goes after any closing quote.
-        buffer.Append(GetLocale().char_4);
+        buffer.Append(GetLocale().SheetSeparator);
     }
 
     public void GetLock()
@@ -981,11 +981,11 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         return 0;
     }
 
-    internal WorkbookContext() : this(CalculationSettings.class1293_0)
+    internal WorkbookContext() : this(CalculationSettings.Default)
     {
     }
 
-    internal WorkbookContext(CultureInfo culture) : this(CalculationSettings.smethod_0(culture))
+    internal WorkbookContext(CultureInfo culture) : this(CalculationSettings.FromCulture(culture))
     {
     }
 
@@ -993,7 +993,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     {
         styleStore = new RunStore.RunBounds.StyleStore(this);
         locale = settings;
-        localeId = settings.method_8();
+        localeId = settings.Lcid();
         fallbackFontName = "Tahoma";
         // 160 twips is 8 points.
         fallbackFontSize = 160;
@@ -1013,7 +1013,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 defaultFontTheme = SpreadsheetGear.Themes.ThemeFont.None;
                 break;
             case 1041:
-                defaultFontName = fallbackFontName = Class1345.string_0;
+                defaultFontName = fallbackFontName = Class1345.JapaneseDefaultFont;
                 defaultFontSizeTwips = 220;
                 defaultFontTheme = SpreadsheetGear.Themes.ThemeFont.None;
                 try
@@ -1270,7 +1270,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         // Such a position is written as the locale's #REF! error text instead of an address.
         if (position.Highlighted())
         {
-            buffer.Append(GetLocale().method_51(SpreadsheetGear.ValueError.Ref));
+            buffer.Append(GetLocale().ErrorText(SpreadsheetGear.ValueError.Ref));
             return;
         }
         AppendCellRange(position.Row(), position.Column(), baseRow, baseColumn, rowAbsolute, columnAbsolute, omitRow, omitColumn, referenceStyle, ref buffer);
@@ -1283,13 +1283,13 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             if (!omitColumn)
             {
                 if (columnAbsolute)
-                    buffer.Append(GetLocale().char_0);
+                    buffer.Append(GetLocale().AbsoluteMarker);
                 AppendColumnLetters(column, ref buffer);
             }
             if (!omitRow)
             {
                 if (rowAbsolute)
-                    buffer.Append(GetLocale().char_0);
+                    buffer.Append(GetLocale().AbsoluteMarker);
                 // Rows are stored zero-based. Row 0 is written as 1.
                 buffer.AppendInt(row + 1);
             }
@@ -1301,7 +1301,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 // In R1C1, an absolute index is written one-based. A relative offset is written in
                 // brackets, for example row 5 from base 3 gives [2]. With no offset, only the
                 // marker is written.
-                buffer.Append(GetLocale().char_3);
+                buffer.Append(GetLocale().RowLetter);
                 if (rowAbsolute)
                 {
                     buffer.AppendInt(row + 1);
@@ -1315,7 +1315,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             }
             if (!omitColumn)
             {
-                buffer.Append(GetLocale().char_1);
+                buffer.Append(GetLocale().ColumnLetter);
                 if (columnAbsolute)
                 {
                     buffer.AppendInt(column + 1);
@@ -1343,7 +1343,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))
             || range.IsDirty() && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? range.RowCount() : range.ColumnCount()) > 1))
         {
-            buffer.Append(GetLocale().char_2);
+            buffer.Append(GetLocale().RangeSeparator);
             AppendReference(range.struct95_1, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }
@@ -1362,7 +1362,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))
             || (firstRow != lastRow || firstColumn != lastColumn) && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? lastRow - firstRow : lastColumn - firstColumn) != 0))
         {
-            buffer.Append(GetLocale().char_2);
+            buffer.Append(GetLocale().RangeSeparator);
             AppendCellRange(lastRow, lastColumn, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }

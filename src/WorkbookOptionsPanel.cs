@@ -160,7 +160,7 @@ internal class WorkbookOptionsPanel : OptionsPanelBase
 			{
 				inputDialog.SetPrompt("&Password to open workbook:");
 			}
-			ControlHelper.ShowDialog(GetContext(), null, inputDialog);
+			ControlHelper.ShowModal(GetContext(), null, inputDialog);
 			if (inputDialog.DialogResult == DialogResult.OK)
 			{
 				RecordSource pwd = null;

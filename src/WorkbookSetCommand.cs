@@ -49,14 +49,14 @@ internal abstract class WorkbookSetCommand : Command
             {
                 // Looks for an already open workbook with this file name; opening the same file
                 // twice is refused by throwing.
-                this.workbook = RangeHelper.smethod_41(workbooks, this.fileName);
+                this.workbook = RangeHelper.GetWorkbookByName(workbooks, this.fileName);
                 if (this.workbook != null)
                 {
                     throw new Exception("A workbook with the same filename is already opened.");
                 }
                 // The opened workbook is kept so that HasWorkbook can report whether the command
                 // produced one.
-                this.workbook = UIManager.method_98(this.fileName);
+                this.workbook = UIManager.OpenWorkbook(this.fileName);
             }
             else
             {
@@ -152,7 +152,7 @@ internal abstract class WorkbookSetCommand : Command
         private SearchOrder searchOrder;
         private bool matchCase;
         private int replacedCount;
-        internal Worksheet2.CellArea.Class680 undoScope;
+        internal Worksheet2.CellArea.CellRangeSegment undoScope;
 
         internal ReplaceCommand(System.Collections.Generic.List<IRange> ranges, IRange selection, IRange activeCell, string findText, string replaceText, LookAt lookAt, SearchOrder searchOrder, bool matchCase) : 
             base(selection.WorkbookSet)
@@ -206,7 +206,7 @@ internal abstract class WorkbookSetCommand : Command
             WorkbookContext context = (WorkbookContext) this.WorkbookSet;
             // Registers the undo scope with the workbook set for the duration of the replacements.
             // The finally block always clears it, even if a Replace call throws.
-            context.method_45(this.undoScope);
+            context.SetChangeHandler(this.undoScope);
             try
             {
                 // Reset so that a redo counts afresh instead of adding to the previous run.
@@ -218,7 +218,7 @@ internal abstract class WorkbookSetCommand : Command
             }
             finally
             {
-                context.method_45(null);
+                context.SetChangeHandler(null);
             }
             // Returning false when nothing was replaced tells the command framework that no change
             // took place.
@@ -229,7 +229,7 @@ internal abstract class WorkbookSetCommand : Command
         {
             // Consumes the scope captured before execution and drops it; a second Undo without a
             // new BeforeExecute would find it null.
-            this.undoScope.method_2();
+            this.undoScope.Commit();
             this.undoScope = null;
             return true;
         }
@@ -269,7 +269,7 @@ internal abstract class WorkbookSetCommand : Command
         {
             if (CommandManager.UndoSupported)
             {
-                this.undoScope = new Worksheet2.CellArea.Class680(this.selection, Worksheet2.CellArea.Class680.Enum137.flag_0);
+                this.undoScope = new Worksheet2.CellArea.CellRangeSegment(this.selection, Worksheet2.CellArea.CellRangeSegment.UpdateOptions.None);
             }
         }
 

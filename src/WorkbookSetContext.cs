@@ -139,7 +139,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	void IWorkbookNotifier.imethod_2(CalculationState A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.Calculate);
-		eventArgs.method_3(A_0);
+		eventArgs.SetCalculationState(A_0);
 		PostEvent(eventArgs);
 	}
 
@@ -152,24 +152,24 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	void IWorkbookNotifier.imethod_5(IRange A_0, CalcRequest A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.RangeChanged);
-		eventArgs.method_11(A_0);
-		eventArgs.method_13(A_1);
+		eventArgs.SetRange(A_0);
+		eventArgs.SetCalcRequest(A_1);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_6(IWorksheetShapes A_0, ObjectChangeKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.ShapesChanged);
-		eventArgs.method_15(A_0);
-		eventArgs.method_17(A_1);
+		eventArgs.SetShapes(A_0);
+		eventArgs.SetObjectChangeKind(A_1);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_3(IChart A_0, CellEventKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.ChartChanged);
-		eventArgs.method_5(A_0);
-		eventArgs.method_7(A_1);
+		eventArgs.SetChart(A_0);
+		eventArgs.SetChartChange(A_1);
 		PostEvent(eventArgs);
 	}
 
@@ -192,16 +192,16 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	void IWorkbookNotifier.imethod_8(IWorksheet A_0, int A_1, int A_2)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.RowsChanged);
-		eventArgs.method_19(A_0);
-		eventArgs.method_9(new CellRange(A_1, 0, A_2, 0));
+		eventArgs.SetSheet(A_0);
+		eventArgs.SetCells(new CellRange(A_1, 0, A_2, 0));
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_9(ISheet A_0, SheetChangeKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.SheetChanged);
-		eventArgs.method_19(A_0);
-		eventArgs.method_21(A_1);
+		eventArgs.SetSheet(A_0);
+		eventArgs.SetSheetChangeKind(A_1);
 		PostEvent(eventArgs);
 	}
 
@@ -261,14 +261,14 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			// cleared on the next line.
 			IRange value = pendingWorksheet.Cells[pendingRange.Top(), pendingRange.FirstColumn(), pendingRange.Bottom(), pendingRange.LastColumn()];
 			pendingWorksheet = null;
-			((IWorkbookNotifier)this).imethod_5(value, CalcRequest.const_1);
+			((IWorkbookNotifier)this).imethod_5(value, CalcRequest.Values);
 			pendingIsRangeChange = false;
 		}
 		else
 		{
 			HostEventArgs eventArgs = CreateEventArgs(EventKind.CellsChanged);
-			eventArgs.method_19(pendingWorksheet);
-			eventArgs.method_9(pendingRange);
+			eventArgs.SetSheet(pendingWorksheet);
+			eventArgs.SetCells(pendingRange);
 			pendingWorksheet = null;
 			PostEvent(eventArgs);
 		}
@@ -277,15 +277,15 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	void IWorkbookNotifier.imethod_14(IWorkbook A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_9);
-		eventArgs.method_28(A_0);
+		eventArgs.SetWorkbook(A_0);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_13(IWorkbook A_0, EditOperation A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookChanged);
-		eventArgs.method_28(A_0);
-		eventArgs.method_30(A_1);
+		eventArgs.SetWorkbook(A_0);
+		eventArgs.SetEditOperation(A_1);
 		PostEvent(eventArgs);
 	}
 
@@ -300,38 +300,38 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	void IWorkbookNotifier.imethod_16(IWorkbook A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_11);
-		eventArgs.method_28(A_0);
+		eventArgs.SetWorkbook(A_0);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_17(IWorkbook A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_12);
-		eventArgs.method_28(A_0);
+		eventArgs.SetWorkbook(A_0);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_18(WorkbookSetChangeKind A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookSetChanged);
-		eventArgs.method_36(GetWorkbookSet());
-		eventArgs.method_38(A_0);
+		eventArgs.SetWorkbookSet(GetWorkbookSet());
+		eventArgs.SetWorkbookSetChangeKind(A_0);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_19(IWorkbookWindowInfo A_0, WorkbookEventKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookWindowChanged);
-		eventArgs.method_32(A_0);
-		eventArgs.method_34(A_1);
+		eventArgs.SetWorkbookWindowInfo(A_0);
+		eventArgs.SetWorkbookEventKind(A_1);
 		PostEvent(eventArgs);
 	}
 
 	void IWorkbookNotifier.imethod_20(IWorksheetWindowInfo A_0, ActivateKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorksheetWindowChanged);
-		eventArgs.method_24(A_0);
-		eventArgs.method_26(A_1);
+		eventArgs.SetWorksheetWindowInfo(A_0);
+		eventArgs.SetActivateKind(A_1);
 		PostEvent(eventArgs);
 	}
 
@@ -380,7 +380,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	private HostEventArgs CreateEventArgs(EventKind A_0)
 	{
 		HostEventArgs eventArgs = new HostEventArgs();
-		eventArgs.method_1(A_0);
+		eventArgs.SetKind(A_0);
 		return eventArgs;
 	}
 
@@ -395,7 +395,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		try
 		{
 			GetCommandManager().UIStateChange(this, A_0);
-			switch (A_0.method_0())
+			switch (A_0.GetKind())
 			{
 			case EventKind.const_19:
 				// The chart window is not refreshed while a cell edit session is active.
@@ -408,16 +408,16 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				GetWorkbookState().method_5(null);
 				break;
 			case EventKind.WindowInfoChanging:
-				GetWorkbookState().method_5(A_0.method_39());
+				GetWorkbookState().method_5(A_0.GetWindow());
 				break;
 			case EventKind.SheetChanged:
-				if (A_0.method_20() == SheetChangeKind.const_4)
+				if (A_0.GetSheetChangeKind() == SheetChangeKind.Renamed)
 				{
 					MarkRangesStale();
 				}
 				break;
 			case EventKind.WorkbookChanged:
-				if (A_0.method_29() == EditOperation.SheetsChanged)
+				if (A_0.GetEditOperation() == EditOperation.SheetsChanged)
 				{
 					MarkRangesStale();
 				}
@@ -488,7 +488,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	internal void RaiseStateEvent(IApplicationWindow A_0, EventKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(A_1);
-		eventArgs.method_40(A_0);
+		eventArgs.SetWindow(A_0);
 		ProcessEvent(eventArgs);
 		if (A_1 == EventKind.const_19)
 		{
@@ -1388,7 +1388,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 		catch (System.Exception ex)
 		{
-			if (string.Equals(ex.Message, GetCalculationSettings().string_6))
+			if (string.Equals(ex.Message, GetCalculationSettings().InvalidPasswordMessage))
 			{
 				// The path is stored because the password callback receives only the password and
 				// must know which file to open again.

@@ -230,7 +230,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
             Command command;
             do
             {
-                fileName = ControlHelper.smethod_92();
+                fileName = ControlHelper.ShowOpenFileDialog();
                 if (fileName == null)
                 {
                     break;

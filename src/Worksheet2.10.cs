@@ -257,7 +257,7 @@ internal partial class Worksheet2
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PrintHeaders);
 		writer.WriteBool16(pageSetup.PrintHeadings2);
 		writer.FinishRecord();
-		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PrintGridlines);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PrintGridLines);
 		writer.WriteBool16(pageSetup.PrintGridLines);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.GridSet);

@@ -175,7 +175,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // Skips a whole stretch of empty rows at once by jumping to the nearest point
                 // where data, row style, flags or height can change. The -1 is there because the
                 // loop will increment.
-                row = ArrayUtil.smethod_3(nextDataRow, struct10_2.NextBoundary(row), struct8_2.NextBoundary(row), struct8_3.NextBoundary(row)) - 1;
+                row = ArrayUtil.Min(nextDataRow, struct10_2.NextBoundary(row), struct8_2.NextBoundary(row), struct8_3.NextBoundary(row)) - 1;
                 continue;
             }
             writer.WriteStartElement("row");
@@ -755,7 +755,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             // isLoading stays true only for the duration of the shapes call.
             isLoading = true;
             bool showDrawings = class720_0.DisplayDrawingObjects != DisplayDrawingObjects.Hide;
-            shapes.method_15(A_0, A_1, showDrawings, ref A_2, ref bounds);
+            shapes.LayOutShapes(A_0, A_1, showDrawings, ref A_2, ref bounds);
             isLoading = false;
         }
     }
@@ -1071,7 +1071,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
         internal bool IsShapeFiltered(DrawingTypes.ShapeImpl A_0)
         {
-            FilterColumn column = method_10(A_0.method_35().method_10());
+            FilterColumn column = method_10(A_0.GetAnchor().FirstColumn());
             return column != null && column.method_0(A_0);
         }
 

@@ -844,7 +844,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 case FilterKind.Thin:
                     return -1;
                 case FilterKind.Medium:
-                    return A_0.GetWorkbookCalculator().method_17(ref GetStringTable(A_0.Book)[get_IntegerValue()], ref A_1);
+                    return A_0.GetWorkbookCalculator().Compare(ref GetStringTable(A_0.Book)[get_IntegerValue()], ref A_1);
                 case FilterKind.Thick:
                     return 1;
                 case FilterKind.Double:
@@ -1012,7 +1012,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         }
 
         /// <summary>
-        /// When struct49_0.method_0() holds, a logical becomes 1.0 for true and empty for false,
+        /// When Iteration.method_0() holds, a logical becomes 1.0 for true and empty for false,
         /// and text or error become empty. Errors are recorded in the state in either mode.
         /// </summary>
         internal void WriteTo(ref CalcEngine.EvalState A_0) {
@@ -1025,7 +1025,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.WriteNumber(Number);
                     break;
                 case FilterKind.Thick:
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         if (LogicalValue()) {
                             A_0.WriteNumber(1.0);
                         } else {
@@ -1037,13 +1037,13 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     break;
                 case FilterKind.Double:
                     A_0.set_Error(ErrorValue());
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         A_0.WriteEmpty();
                     }
                     break;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         A_0.WriteEmpty();
                     }
                     break;
@@ -1067,7 +1067,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     break;
                 case FilterKind.Double:
                     A_0.set_Error(A_1.method_0());
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         A_0.WriteEmpty();
                     }
                     break;
@@ -1091,7 +1091,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     A_0.WriteNumber(Number);
                     break;
                 case FilterKind.Thick:
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         if (LogicalValue()) {
                             A_0.WriteNumber(1.0);
                         } else {
@@ -1103,13 +1103,13 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                     break;
                 case FilterKind.Double:
                     A_0.set_Error(ErrorValue());
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         A_0.WriteEmpty();
                     }
                     break;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
-                    if (A_0.struct49_0.method_0()) {
+                    if (A_0.Iteration.CountsAllValues()) {
                         A_0.WriteEmpty();
                     }
                     break;
@@ -1121,9 +1121,9 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// </summary>
         internal void WriteNumberOrZero(ref CalcEngine.EvalState A_0) {
             if (Kind() == FilterKind.Thin) {
-                A_0.struct49_0.method_8(Number);
+                A_0.Iteration.AddNumber(Number);
             } else if (Kind() == FilterKind.NoBorder) {
-                A_0.struct49_0.method_9();
+                A_0.Iteration.AddZero();
             }
         }
     }

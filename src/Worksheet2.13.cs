@@ -128,7 +128,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     buffer.Assign(ref GetStringTable(state.Book)[get_IntegerValue()]);
                     return;
                 case Worksheet2.FilterKind.Thick:
-                    buffer.SetText(state.GetWorkbookCalculator().method_15(LogicalValue()));
+                    buffer.SetText(state.GetWorkbookCalculator().BooleanText(LogicalValue()));
                     return;
                 case Worksheet2.FilterKind.Double:
                     buffer.SetLength(0);
@@ -386,9 +386,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             if (Kind() == Worksheet2.FilterKind.Medium)
             {
-                return state.GetWorkbookCalculator().method_54(ref criteria, ref GetStringTable(state.Book)[get_IntegerValue()], mode);
+                return state.GetWorkbookCalculator().Matches(ref criteria, ref GetStringTable(state.Book)[get_IntegerValue()], mode);
             }
-            return Kind() == Worksheet2.FilterKind.Dotted && state.GetWorkbookCalculator().method_54(ref criteria, ref CharBuffer.Empty, mode);
+            return Kind() == Worksheet2.FilterKind.Dotted && state.GetWorkbookCalculator().Matches(ref criteria, ref CharBuffer.Empty, mode);
         }
 
         /// <summary>

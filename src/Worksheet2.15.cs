@@ -124,9 +124,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// The control is linked to an absolute single-cell address of the active
 						// cell.
 						control.LinkToFormula(((SpreadsheetGear.IWorkbookSet)context).GetAddress(row, column, row, column, 0, 0, true, true, true, true, false, context.GetReferenceStyle()), false);
-						matchedShape.imethod_3(ObjectChangeKind.const_7);
+						matchedShape.NotifyChanged(ObjectChangeKind.const_7);
 					}
-					matchedShape.PoppedUp = DrawingTypes.ShapeImpl.PopState.const_1;
+					matchedShape.PoppedUp = DrawingTypes.ShapeImpl.PopState.PoppedUp;
 					return;
 				}
 			}
@@ -135,7 +135,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				if (matchedShape == null)
 				{
-					matchedShape = sheet.GetShapes().method_30(objectId);
+					matchedShape = sheet.GetShapes().FindByObjectId(objectId);
 				}
 				if (matchedShape != null)
 				{
@@ -147,7 +147,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					else
 					{
 						matchedShape.Visible = false;
-						matchedShape.PoppedUp = DrawingTypes.ShapeImpl.PopState.const_0;
+						matchedShape.PoppedUp = DrawingTypes.ShapeImpl.PopState.Hidden;
 					}
 				}
 				// Once no shape is left, the id and anchors go back to -1 and 0 so that no stale
@@ -173,7 +173,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// the id and anchors are reset.
 			if (objectId != -1)
 			{
-				matchedShape = sheet.GetShapes().method_30(objectId);
+				matchedShape = sheet.GetShapes().FindByObjectId(objectId);
 				if (matchedShape != null)
 				{
 					return matchedShape;
@@ -201,7 +201,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return matchedShape;
 			}
 			// The new shape's id is recorded so later lookups by id find it.
-			matchedShape = sheet.GetShapes().method_4();
+			matchedShape = sheet.GetShapes().AddValidationDropDown();
 			objectId = matchedShape.ObjID;
 			return matchedShape;
 		}
@@ -258,7 +258,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				// The header fields are written in record layout order. Each rule's records then
 				// follow.
-				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_40);
+				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DVal);
 				writer.method_66((ushort)enum134_0);
 				writer.method_60(anchorRow);
 				writer.method_60(anchorCol);
@@ -868,7 +868,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 											case '\0':
 												break;
 										}
-										context.struct98_1.method_1(i, forXml ? ',' : settings.method_3());
+										context.struct98_1.method_1(i, forXml ? ',' : settings.ListSeparator());
 									}
 									if (forXml)
 									{
@@ -1057,10 +1057,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				handler.IsExtended = isExtended;
 				handler.FirstRow = 0;
 				handler.FirstColumn = 0;
-				handler.Reader.method_10(new ReaderCallback(handler.ReadAttribute));
+				handler.Reader.ReadAttributes(new ReaderCallback(handler.ReadAttribute));
 				handler.CurrentFormula = null;
 				handler.FormulaIndex = 0;
-				handler.Reader.method_15(new ReaderCallback(handler.ReadFormula));
+				handler.Reader.ReadChildren(new ReaderCallback(handler.ReadFormula));
 				UpdateListFlag();
 			}
 

@@ -53,63 +53,63 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 				internal void ReadAttribute()
 				{
-					string text = Reader.method_1();
+					string text = Reader.GetLocalName();
 					switch (text)
 					{
 					case "type":
-						Validation.SetTypeBits(ParseType(Reader, Reader.method_51()));
+						Validation.SetTypeBits(ParseType(Reader, Reader.ReadString()));
 						return;
 					case "showErrorMessage":
-						Validation.SetShowErrorMessage(Reader.method_41());
+						Validation.SetShowErrorMessage(Reader.ReadBool());
 						return;
 					case "error":
 						Validation.ErrorMessage2 = Reader.ReadValue();
 						return;
 					case "showDropDown":
 						// The showDropDown attribute is stored negated.
-						Validation.SetShowDropDown(!Reader.method_41());
+						Validation.SetShowDropDown(!Reader.ReadBool());
 						return;
 					case "promptTitle":
 						Validation.PromptTitle = Reader.ReadValue();
 						return;
 					case "errorStyle":
-						Validation.SetErrorStyle(ParseErrorStyle(Reader, Reader.method_51()));
+						Validation.SetErrorStyle(ParseErrorStyle(Reader, Reader.ReadString()));
 						return;
 					case "imeMode":
-						Reader.method_11();
+						Reader.SkipAttribute();
 						return;
 					case "errorTitle":
 						Validation.ErrorTitle2 = Reader.ReadValue();
 						return;
 					case "allowBlank":
-						Validation.SetAllowBlank(Reader.method_41());
+						Validation.SetAllowBlank(Reader.ReadBool());
 						return;
 					case "prompt":
 						Validation.Prompt = Reader.ReadValue();
 						return;
 					case "showInputMessage":
-						Validation.SetShowInputMessage(Reader.method_41());
+						Validation.SetShowInputMessage(Reader.ReadBool());
 						return;
 					case "operator":
-						Validation.SetOperator(ParseOperator(Reader, Reader.method_51()));
+						Validation.SetOperator(ParseOperator(Reader, Reader.ReadString()));
 						return;
 					case "sqref":
 						// Sets FirstRow and FirstColumn, which ReadFormula uses to anchor formula1
 						// and formula2. The ranges must therefore be read before the formulas.
-						Validation.Ranges.method_4(Validation.Owner.GetWorkbookSet(), Reader.XmlNamespaces(), Reader.ReadValue(), ref FirstRow, ref FirstColumn, IsExtended);
+						Validation.Ranges.method_4(Validation.Owner.GetWorkbookSet(), Reader.XmlNamespaces, Reader.ReadValue(), ref FirstRow, ref FirstColumn, IsExtended);
 						return;
 					}
-					Reader.method_31();
+					Reader.SkipAttribute();
 				}
 
 				internal void ReadFormula()
 				{
-					string text = Reader.method_2();
+					string text = Reader.GetLocalName();
 					if (!(text == "formula1"))
 					{
 						if (!(text == "formula2"))
 						{
-							Reader.method_38();
+							Reader.SkipElement();
 						}
 						else
 						{
@@ -126,7 +126,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// Empty formula text leaves the slot as it was.
 					if (text2.Length != 0)
 					{
-						FormulaNodes.FormulaNode node = CellArea.RangeValidation.CreateFormulaExpression(Validation.Owner, FirstRow, FirstColumn, Validation.GetValidationType(), Validation.GetOperator(), text2, FormulaIndex, true, Reader.XmlNamespaces());
+						FormulaNodes.FormulaNode node = CellArea.RangeValidation.CreateFormulaExpression(Validation.Owner, FirstRow, FirstColumn, Validation.GetValidationType(), Validation.GetOperator(), text2, FormulaIndex, true, Reader.XmlNamespaces);
 						CalcEngine engine = Validation.Owner.method_70();
 						CurrentFormula.method_0(engine, node);
 						node.vmethod_49(engine);
@@ -612,7 +612,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				case FormulaNodes.ArgumentKind.Boolean:
 					// A boolean is turned into its locale text and then compared as text with the
 					// choices.
-					ComparisonValue.struct98_0.method_56(engine.Context2.GetLocale().method_15(ComparisonValue.method_12()));
+					ComparisonValue.struct98_0.method_56(engine.Context2.GetLocale().BooleanText(ComparisonValue.method_12()));
 					goto case FormulaNodes.ArgumentKind.Name2;
 				case FormulaNodes.ArgumentKind.Name2:
 					for (int i = 0; i < array.Length; i++)
@@ -627,7 +627,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								return true;
 							}
 						}
-						else if (Owner.GetFormatter().method_30(ref ComparisonValue.struct98_0, text))
+						else if (Owner.GetFormatter().TextEquals(ref ComparisonValue.struct98_0, text))
 						{
 							return true;
 						}
@@ -726,7 +726,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				while (remaining != 0)
 				{
 					MoveNextRange(ref enumerator, ref range);
-					writer.WriteRecordHeader(BiffRecordWriter.RecordType2.const_39);
+					writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Dv);
 					writer.method_67(Flags);
 					WriteOptionalString(writer, PromptTitle);
 					WriteOptionalString(writer, ErrorTitle2);
@@ -741,9 +741,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						if (formula != null)
 						{
 							writer.method_11().calcEngine.EvaluateWithOffsets(range.Top(), range.FirstColumn(), formula, false, true, out FormulaNodes.ArgumentTypes.FormulaSerializer serializer, out FormulaNodes.ArgumentTypes.FormulaSerializer _);
-							writer.method_66(serializer.method_1());
+							writer.method_66(serializer.GetLength());
 							writer.method_66(0);
-							writer.method_52(serializer.method_0(), 0, serializer.method_1());
+							writer.method_52(serializer.GetBuffer(), 0, serializer.GetLength());
 						}
 						else
 						{
@@ -781,7 +781,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal void ReadSetAttribute()
 			{
-				string text = Reader.method_1();
+				string text = Reader.GetLocalName();
 				if (!(text == "disablePrompts"))
 				{
 					if (!(text == "xWindow"))
@@ -790,7 +790,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							if (!(text == "count"))
 							{
-								Reader.method_31();
+								Reader.SkipAttribute();
 							}
 							else
 							{
@@ -799,23 +799,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						else
 						{
-							Owner.anchorCol = Reader.method_46();
+							Owner.anchorCol = Reader.ReadInt();
 						}
 					}
 					else
 					{
-						Owner.anchorRow = Reader.method_46();
+						Owner.anchorRow = Reader.ReadInt();
 					}
 				}
 				else
 				{
-					Reader.method_11();
+					Reader.SkipAttribute();
 				}
 			}
 
 			internal void ReadChild()
 			{
-				if (Reader.method_2() == "dataValidation")
+				if (Reader.GetLocalName() == "dataValidation")
 				{
 					DataValidation validation = new DataValidation(Owner.sheet);
 					Owner.Add(validation);
@@ -823,7 +823,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				else
 				{
-					Reader.method_38();
+					Reader.SkipElement();
 				}
 			}
 		}
@@ -919,7 +919,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (SummaryRight != (value != SpreadsheetGear.SummaryColumn.Left))
 				{
 					SummaryRight = !SummaryRight;
-					Worksheet.ApplyChange(SheetChangeKind.const_3);
+					Worksheet.ApplyChange(SheetChangeKind.Outline);
 				}
 			}
 		}
@@ -942,7 +942,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (SummaryBelow != (value != SpreadsheetGear.SummaryRow.Above))
 				{
 					SummaryBelow = !SummaryBelow;
-					Worksheet.ApplyChange(SheetChangeKind.const_3);
+					Worksheet.ApplyChange(SheetChangeKind.Outline);
 				}
 			}
 		}
@@ -956,7 +956,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (Worksheet.UpdateOutlineLevels(ref Worksheet.struct8_2, rowLevels, Worksheet.OutlinePrefs.SummaryBelow) | Worksheet.UpdateOutlineLevels(ref Worksheet.struct8_0, columnLevels, Worksheet.OutlinePrefs.SummaryRight))
 			{
 				Worksheet.RefreshVisibility();
-				Worksheet.ApplyChange(SheetChangeKind.const_3);
+				Worksheet.ApplyChange(SheetChangeKind.Outline);
 			}
 		}
 

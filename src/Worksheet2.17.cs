@@ -1722,12 +1722,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			int positionLimit = ((!A_1) ? 1048575 : 16383);
 			A_0.ReadAttributes(delegate
 			{
-				string attributeName = A_0.GetAttributeName();
+				string attributeName = A_0.GetLocalName();
 				if (attributeName == "manualBreakCount")
 				{
 					// manualBreakCount only sizes the starting array and is clamped to 0 through
 					// positionLimit. AddBreak grows the array if more breaks follow.
-					int capacity = A_0.ReadAttributeInt32();
+					int capacity = A_0.ReadInt();
 					if (capacity < 0)
 					{
 						capacity = 0;
@@ -1745,7 +1745,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			});
 			A_0.ReadChildren(delegate
 			{
-				string elementName = A_0.GetElementName();
+				string elementName = A_0.GetLocalName();
 				if (elementName == "brk")
 				{
 					int position = 0;
@@ -1755,26 +1755,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					bool isPointBreak = false;
 					A_0.ReadAttributes(delegate
 					{
-						string text = A_0.GetAttributeName();
+						string text = A_0.GetLocalName();
 						if (text == "id")
 						{
-							position = A_0.ReadAttributeInt32();
+							position = A_0.ReadInt();
 						}
 						else if (text == "min")
 						{
-							minExtent = A_0.ReadAttributeInt32();
+							minExtent = A_0.ReadInt();
 						}
 						else if (text == "max")
 						{
-							maxExtent = A_0.ReadAttributeInt32();
+							maxExtent = A_0.ReadInt();
 						}
 						else if (text == "man")
 						{
-							isManual = A_0.ReadAttributeBoolean();
+							isManual = A_0.ReadBool();
 						}
 						else if (text == "pt")
 						{
-							isPointBreak = A_0.ReadAttributeBoolean();
+							isPointBreak = A_0.ReadBool();
 						}
 						else
 						{

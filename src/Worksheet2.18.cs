@@ -138,8 +138,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             Worksheet2.PageSetup2.PageSetupOptionReader reader = new Worksheet2.PageSetup2.PageSetupOptionReader();
             reader.PageSetup = this;
             reader.Reader = A_0;
-            reader.Reader.method_10(new ReaderCallback(reader.ReadOption));
-            reader.Reader.method_40();
+            reader.Reader.ReadAttributes(new ReaderCallback(reader.ReadOption));
+            reader.Reader.SkipElement();
         }
 
         internal void WriteOptions(ElementWriter2 A_0)
@@ -168,8 +168,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // flag is cleared and then set again only by usePrinterDefaults.
             this.ApplyDefaults();
             this.SetFlag4(false);
-            reader.Reader.method_10(new ReaderCallback(reader.ReadSetting));
-            reader.Reader.method_40();
+            reader.Reader.ReadAttributes(new ReaderCallback(reader.ReadSetting));
+            reader.Reader.SkipElement();
         }
 
         internal void WritePageSetup(ElementWriter2 A_0, string A_1, bool A_2)
@@ -279,8 +279,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             Worksheet2.PageSetup2.HeaderFooterReader reader = new Worksheet2.PageSetup2.HeaderFooterReader();
             reader.PageSetup = this;
             reader.Reader = A_0;
-            reader.Reader.method_10(new ReaderCallback(reader.ReadHeaderFooterOption));
-            reader.Reader.method_15(new ReaderCallback(reader.ReadHeaderFooterSection));
+            reader.Reader.ReadAttributes(new ReaderCallback(reader.ReadHeaderFooterOption));
+            reader.Reader.ReadChildren(new ReaderCallback(reader.ReadHeaderFooterSection));
         }
 
         internal void WriteHeaderFooter(ElementWriter2 A_0, string A_1)
@@ -372,7 +372,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 if ((cursor.PeekAt(0) == '&') && (cursor.Remaining() > 1))
                 {
                     int nextSection;
-                    switch (settings.method_49(cursor.PeekAt(1)))
+                    switch (settings.ToUpper(cursor.PeekAt(1)))
                     {
                         case 'L':
                             nextSection = 0;
@@ -487,7 +487,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         private void NotifyChanged()
         {
-            this.Owner.ApplyChange(SheetChangeKind.const_5);
+            this.Owner.ApplyChange(SheetChangeKind.PageSetup);
         }
 
         private void SetStringIfChanged(ref string A_0, string A_1)
@@ -516,7 +516,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // Methods
             internal void ReadOption()
             {
-                string str = this.Reader.method_1();
+                string str = this.Reader.GetLocalName();
                 if (!(str == "horizontalCentered"))
                 {
                     if (!(str == "verticalCentered"))
@@ -527,31 +527,31 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             {
                                 if (!(str == "gridLinesSet"))
                                 {
-                                    this.Reader.method_31();
+                                    this.Reader.SkipAttribute();
                                 }
                                 else
                                 {
-                                    this.PageSetup.GridLinesSet = this.Reader.method_41();
+                                    this.PageSetup.GridLinesSet = this.Reader.ReadBool();
                                 }
                             }
                             else
                             {
-                                this.PageSetup.PrintGridLines = this.Reader.method_41();
+                                this.PageSetup.PrintGridLines = this.Reader.ReadBool();
                             }
                         }
                         else
                         {
-                            this.PageSetup.PrintHeadings2 = this.Reader.method_41();
+                            this.PageSetup.PrintHeadings2 = this.Reader.ReadBool();
                         }
                     }
                     else
                     {
-                        this.PageSetup.CenterVertically2 = this.Reader.method_41();
+                        this.PageSetup.CenterVertically2 = this.Reader.ReadBool();
                     }
                 }
                 else
                 {
-                    this.PageSetup.CenterHorizontally2 = this.Reader.method_41();
+                    this.PageSetup.CenterHorizontally2 = this.Reader.ReadBool();
                 }
             }
         }
@@ -565,14 +565,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // Methods
             internal void ReadSetting()
             {
-                string str = this.Reader.method_1();
+                string str = this.Reader.GetLocalName();
                 switch (str)
                 {
                     case "verticalDpi":
                     {
                         ushort verticalDpi;
                         // When method_49 cannot read the value, the DPI already in place is kept.
-                        if (!this.Reader.method_49(out verticalDpi))
+                        if (!this.Reader.TryReadUShort(out verticalDpi))
                         {
                             return;
                         }
@@ -580,26 +580,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         return;
                     }
                     case "paperSize":
-                        this.PageSetup.PaperKind = (SpreadsheetGear.PaperSize)this.Reader.method_46();
+                        this.PageSetup.PaperKind = (SpreadsheetGear.PaperSize)this.Reader.ReadInt();
                         return;
 
                     case "usePrinterDefaults":
                         // usePrinterDefaults is stored inverted. Flag4 is true when the printer
                         // defaults are not in use, and it decides whether paper, scale,
                         // orientation, dpi and copies get written.
-                        this.PageSetup.SetFlag4(!this.Reader.method_41());
+                        this.PageSetup.SetFlag4(!this.Reader.ReadBool());
                         return;
 
                     case "fitToWidth":
-                        this.PageSetup.FitToWidth = (ushort)this.Reader.method_46();
+                        this.PageSetup.FitToWidth = (ushort)this.Reader.ReadInt();
                         return;
 
                     case "scale":
-                        this.PageSetup.Scale = this.Reader.method_46();
+                        this.PageSetup.Scale = this.Reader.ReadInt();
                         return;
 
                     case "copies":
-                        this.PageSetup.Copies = (ushort)this.Reader.method_46();
+                        this.PageSetup.Copies = (ushort)this.Reader.ReadInt();
                         return;
 
                     case "id":
@@ -608,7 +608,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     case "horizontalDpi":
                     {
                         ushort horizontalDpi;
-                        if (!this.Reader.method_49(out horizontalDpi))
+                        if (!this.Reader.TryReadUShort(out horizontalDpi))
                         {
                             return;
                         }
@@ -617,7 +617,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     case "firstPageNumber":
                     {
-                        long firstPageNumber = this.Reader.method_47();
+                        long firstPageNumber = this.Reader.ReadLong();
                         // A first page number outside 1..2147483647 is ignored and the previous
                         // value kept, which prevents the int cast from overflowing.
                         if ((firstPageNumber < 1L) || (firstPageNumber > 0x7fffffffL))
@@ -628,15 +628,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         return;
                     }
                     case "fitToHeight":
-                        this.PageSetup.FitToHeight = (ushort)this.Reader.method_46();
+                        this.PageSetup.FitToHeight = (ushort)this.Reader.ReadInt();
                         return;
 
                     case "useFirstPageNumber":
-                        this.PageSetup.SetFirstPageNumberFlag(this.Reader.method_41());
+                        this.PageSetup.SetFirstPageNumberFlag(this.Reader.ReadBool());
                         return;
 
                     case "orientation":
-                        str = this.Reader.method_51();
+                        str = this.Reader.ReadString();
                         // "default" keeps the orientation that ApplyDefaults set, which is
                         // portrait.
                         if (!(str == "default"))
@@ -645,7 +645,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             {
                                 if (str != "portrait")
                                 {
-                                    this.Reader.vmethod_0();
+                                    this.Reader.ReportError();
                                 }
                                 else
                                 {
@@ -660,11 +660,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         return;
 
                     case "draft":
-                        this.PageSetup.SetDraft(this.Reader.method_41());
+                        this.PageSetup.SetDraft(this.Reader.ReadBool());
                         return;
 
                     case "errors":
-                        str = this.Reader.method_51();
+                        str = this.Reader.ReadString();
                         // "displayed", "downThenOver" and "none" are the default values, so they
                         // return without setting anything.
                         if (str == "displayed")
@@ -677,7 +677,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             {
                                 if (str != "NA")
                                 {
-                                    this.Reader.vmethod_0();
+                                    this.Reader.ReportError();
                                     return;
                                 }
                                 this.PageSetup.SetPrintErrors(SpreadsheetGear.PrintErrors.AsNA);
@@ -690,12 +690,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         return;
 
                     case "pageOrder":
-                        str = this.Reader.method_51();
+                        str = this.Reader.ReadString();
                         if (!(str == "downThenOver"))
                         {
                             if (str != "overThenDown")
                             {
-                                this.Reader.vmethod_0();
+                                this.Reader.ReportError();
                                 return;
                             }
                             this.PageSetup.SetOrder(SpreadsheetGear.Order.OverThenDown);
@@ -703,7 +703,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         return;
 
                     case "cellComments":
-                        str = this.Reader.method_51();
+                        str = this.Reader.ReadString();
                         if (!(str == "asDisplayed"))
                         {
                             if (!(str == "atEnd"))
@@ -712,7 +712,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                                 {
                                     return;
                                 }
-                                this.Reader.vmethod_0();
+                                this.Reader.ReportError();
                                 return;
                             }
                             this.PageSetup.SetPrintComments(SpreadsheetGear.PrintLocation.SheetEnd);
@@ -722,11 +722,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         return;
 
                     case "blackAndWhite":
-                        this.PageSetup.SetBlackAndWhite(this.Reader.method_41());
+                        this.PageSetup.SetBlackAndWhite(this.Reader.ReadBool());
                         return;
 
                     default:
-                        this.Reader.method_31();
+                        this.Reader.SkipAttribute();
                         return;
                 }
             }
@@ -741,47 +741,47 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // Methods
             internal void ReadHeaderFooterOption()
             {
-                string str = this.Reader.method_1();
+                string str = this.Reader.GetLocalName();
                 if (((str != "differentOddEven") && (str != "differentFirst")) && ((str != "scaleWithDoc") && (str != "alignWithMargins")))
                 {
-                    this.Reader.method_31();
+                    this.Reader.SkipAttribute();
                 }
                 else
                 {
                     // These header and footer options are read and dropped; only odd header and
                     // odd footer text is kept.
-                    this.Reader.method_11();
+                    this.Reader.SkipAttribute();
                 }
             }
 
             internal void ReadHeaderFooterSection()
             {
-                string str = this.Reader.method_2();
+                string str = this.Reader.GetLocalName();
                 if (str == "oddHeader")
                 {
                     // The oddHeader element is routed through ParseFooter, which fills
                     // HeaderTexts; together with the crossed Parse methods this lands the text
                     // where WriteHeaderFooter reads it back for "oddHeader".
-                    this.Reader.method_90(ref this.PageSetup.Owner.class1348_0.struct98_2);
+                    this.Reader.ReadRichText(ref this.PageSetup.Owner.class1348_0.struct98_2);
                     this.PageSetup.ParseFooter(ref this.PageSetup.Owner.class1348_0.struct98_2);
                 }
                 else
                 {
                     if (str == "oddFooter")
                     {
-                        this.Reader.method_90(ref this.PageSetup.Owner.class1348_0.struct98_2);
+                        this.Reader.ReadRichText(ref this.PageSetup.Owner.class1348_0.struct98_2);
                         this.PageSetup.ParseHeader(ref this.PageSetup.Owner.class1348_0.struct98_2);
                         return;
                     }
                     if (((str != "evenHeader") && (str != "evenFooter")) && ((str != "firstHeader") && (str != "firstFooter")))
                     {
-                        this.Reader.method_38();
+                        this.Reader.SkipElement();
                     }
                     else
                     {
                         // Even and first-page headers and footers are consumed and dropped, so
                         // only the odd ones survive a load.
-                        this.Reader.method_12();
+                        this.Reader.SkipElement();
                     }
                 }
             }
@@ -1057,7 +1057,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
                 if (changed)
                 {
-                    this.method_53(CalcRequest.const_2);
+                    this.method_53(CalcRequest.Formats);
                 }
             }
         }
@@ -1199,7 +1199,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 DrawingTypes.ShapeImpl.ShapeCollection shapes = this.worksheet.shapes;
                 if (shapes != null)
                 {
-                    return shapes.method_14(this.Row, this.Column);
+                    return shapes.FindCommentAt(this.Row, this.Column);
                 }
                 return null;
             }

@@ -28,7 +28,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public IFormatConditions FormatConditions {get {return new RangeFormatConditions(this);}}
+		public IFormatConditions FormatConditions {get {return new FormatConditions2(this);}}
 
 		///<summary>
 		///For internal use.
@@ -449,7 +449,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// The public level runs from 1 to 8 and is stored as 0 to 7; the getter adds the 1
 				// back. Out-of-range values throw before the protection check.
-				EnsureValid(); if(value < 1 || value > 8) throw new ArgumentException("OutlineLevel must be between 1 and 8."); EnsureOutlineRange(); worksheet.ThrowIfProtected(); SetOutlineLevel(value - 1); CommitChange(CalcRequest.Outline);
+				EnsureValid(); if(value < 1 || value > 8) throw new ArgumentException("OutlineLevel must be between 1 and 8."); EnsureOutlineRange(); worksheet.ThrowIfProtected(); SetOutlineLevel(value - 1); CommitChange(CalcRequest.Visibility);
 			}
 		}
 
@@ -807,7 +807,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// with index 0.
 				CellArea selection = windowInfo.GetSelection(); int index = windowInfo.GetActiveIndex(); if(!selection.TryFindCell(row, column, ref index)) {selection = active; index = 0;} windowInfo.selectionHandler.SetSelection(active, index, selection, true);
 			}
-			worksheet.NotifyWindowInfoChanged(windowInfo, ActivateKind.Default);
+			worksheet.NotifyWindowInfoChanged(windowInfo, ActivateKind.Selection);
 		}
 
 		///<summary>

@@ -20,7 +20,7 @@ internal partial class Worksheet2 {
             // range itself stays unchanged.
             CellRange fillArea = target.struct96_0;
             bool isValid = false;
-            Worksheet2.Struct44.Enum143 direction = Worksheet2.Struct44.Enum143.const_0;
+            Worksheet2.SeriesFiller.FillDirection direction = Worksheet2.SeriesFiller.FillDirection.FillDown;
             // The destination must share the source's top-left corner, to fill down or right, or
             // its bottom-right corner, to fill up or left. Afterwards fillArea holds only the
             // cells outside the source.
@@ -35,7 +35,7 @@ internal partial class Worksheet2 {
                 else if (fillArea.Bottom() == this.struct96_0.Bottom() && fillArea.LastColumn() > this.struct96_0.LastColumn()) {
                     fillArea.FirstColumn(this.struct96_0.LastColumn() + 1);
                     isValid = true;
-                    direction = Worksheet2.Struct44.Enum143.const_1;
+                    direction = Worksheet2.SeriesFiller.FillDirection.FillRight;
                 }
             }
             else if (this.struct96_0.Bottom() == fillArea.Bottom() && this.struct96_0.LastColumn() == fillArea.LastColumn()) {
@@ -45,12 +45,12 @@ internal partial class Worksheet2 {
                     fillArea.Bottom(this.struct96_0.Top() - 1);
                     if (fillArea.FirstColumn() == this.struct96_0.FirstColumn())
                         isValid = true;
-                    direction = Worksheet2.Struct44.Enum143.const_2;
+                    direction = Worksheet2.SeriesFiller.FillDirection.FillUp;
                 }
                 else if (fillArea.Top() == this.struct96_0.Top() && fillArea.FirstColumn() < this.struct96_0.FirstColumn()) {
                     fillArea.LastColumn(this.struct96_0.FirstColumn() - 1);
                     isValid = true;
-                    direction = Worksheet2.Struct44.Enum143.const_3;
+                    direction = Worksheet2.SeriesFiller.FillDirection.FillLeft;
                 }
             }
             if (!isValid)
@@ -73,13 +73,13 @@ internal partial class Worksheet2 {
             switch (autoFillType) {
                 case SpreadsheetGear.AutoFillType.FillCopy:
                 {
-                    CalcRequest request = CalcRequest.const_0;
+                    CalcRequest request = CalcRequest.None;
                     switch (direction) {
-                        case Worksheet2.Struct44.Enum143.const_0:
-                        case Worksheet2.Struct44.Enum143.const_1:
+                        case Worksheet2.SeriesFiller.FillDirection.FillDown:
+                        case Worksheet2.SeriesFiller.FillDirection.FillRight:
                             this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
                             break;
-                        case Worksheet2.Struct44.Enum143.const_2:
+                        case Worksheet2.SeriesFiller.FillDirection.FillUp:
                         {
                             // An upward copy fill is aligned so the row touching the source keeps
                             // the source's own sequence going backwards. With a 3-row source and 7
@@ -154,35 +154,35 @@ internal partial class Worksheet2 {
                     break;
             }
             if (!handled) {
-                Worksheet2.Struct44 series = new Worksheet2.Struct44();
+                Worksheet2.SeriesFiller series = new Worksheet2.SeriesFiller();
                 // The fill area is trimmed again by direction so that series generation never
                 // writes over the source cells.
                 if (this.struct96_0.OverlapsRange(fillArea)) {
                     switch (direction) {
-                        case Worksheet2.Struct44.Enum143.const_0:
+                        case Worksheet2.SeriesFiller.FillDirection.FillDown:
                             if (fillArea.Bottom() > this.struct96_0.Bottom())
                                 fillArea.Top(this.struct96_0.Bottom() + 1);
                             break;
-                        case Worksheet2.Struct44.Enum143.const_1:
+                        case Worksheet2.SeriesFiller.FillDirection.FillRight:
                             if (fillArea.LastColumn() > this.struct96_0.LastColumn())
                                 fillArea.FirstColumn(this.struct96_0.LastColumn() + 1);
                             break;
-                        case Worksheet2.Struct44.Enum143.const_2:
+                        case Worksheet2.SeriesFiller.FillDirection.FillUp:
                             if (fillArea.Top() < this.struct96_0.Top())
                                 fillArea.Bottom(this.struct96_0.Top() - 1);
                             break;
-                        case Worksheet2.Struct44.Enum143.const_3:
+                        case Worksheet2.SeriesFiller.FillDirection.FillLeft:
                             if (fillArea.FirstColumn() < this.struct96_0.FirstColumn())
                                 fillArea.LastColumn(this.struct96_0.FirstColumn() - 1);
                             break;
                     }
                 }
-                series.method_0(this.worksheet, this.struct96_0, fillArea, direction, seriesType, seriesDate, trend);
+                series.Initialize(this.worksheet, this.struct96_0, fillArea, direction, seriesType, seriesDate, trend);
             }
             // The source and the destination both end up marked for the calc request.
             // Recalculation is requested over the whole destination, source included.
             this.worksheet.SetRowsFlag(target.struct96_0.FirstColumn(), target.struct96_0.LastColumn(), false);
-            target.method_53(CalcRequest.const_1);
+            target.method_53(CalcRequest.Values);
         }
 
         private void ThrowIfAutoFilterActive() {
@@ -206,9 +206,9 @@ internal partial class Worksheet2 {
             this.method_57(true, false, false, true);
             this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
             // True fills along rows, which is the down direction; false fills along columns.
-            new Worksheet2.Struct44().method_1(this.worksheet, this.struct96_0, fillDown ? Worksheet2.Struct44.Enum143.const_0 : Worksheet2.Struct44.Enum143.const_1, type, date, step, stop, trend);
+            new Worksheet2.SeriesFiller().InitializeWithStep(this.worksheet, this.struct96_0, fillDown ? Worksheet2.SeriesFiller.FillDirection.FillDown : Worksheet2.SeriesFiller.FillDirection.FillRight, type, date, step, stop, trend);
             this.worksheet.SetRowsFlag(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), false);
-            this.method_53(CalcRequest.const_1);
+            this.method_53(CalcRequest.Values);
         }
 
         public void FillDown() {
@@ -414,7 +414,7 @@ internal partial class Worksheet2 {
             // This closes the measurement context opened before the loop. An exception thrown in
             // between skips it.
             engine.Context.struct84_0.method_143();
-            this.method_53(CalcRequest.const_6);
+            this.method_53(CalcRequest.Size);
         }
 
         internal void RefreshRanges() {
@@ -442,7 +442,7 @@ internal partial class Worksheet2 {
                 this.worksheet.method_167(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
             }
-            this.method_53(CalcRequest.const_1);
+            this.method_53(CalcRequest.Values);
             // An existing autofilter is told about the cleared range after the calc request.
             this.NotifyAutoFilter();
         }
@@ -491,7 +491,7 @@ internal partial class Worksheet2 {
                 this.worksheet.method_110(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.bool_2);
                 this.worksheet.OutlinePrefs.method_4();
             }
-            this.worksheet.ApplyChange(SheetChangeKind.const_3);
+            this.worksheet.ApplyChange(SheetChangeKind.Outline);
         }
 
         internal void GetShapeFlags(out bool firstFlag, out bool secondFlag) {
@@ -524,7 +524,7 @@ internal partial class Worksheet2 {
             int index = 0;
             do {
                 CellRange range = this.method_50(index);
-                shapes.method_12(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
+                shapes.SetLockedInArea(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
             }
             while (++index < this.GetAreaCount());
         }
@@ -532,7 +532,7 @@ internal partial class Worksheet2 {
         public void ClearContents() {
             this.method_58();
             this.ClearValues();
-            this.method_53(CalcRequest.const_1);
+            this.method_53(CalcRequest.Values);
             this.NotifyAutoFilter();
         }
 
@@ -553,7 +553,7 @@ internal partial class Worksheet2 {
                 this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.method_34() || range.IsFullRow(), this.method_32() || range.IsFullColumn(), true, false, true);
             }
-            this.method_53(CalcRequest.const_2);
+            this.method_53(CalcRequest.Formats);
             this.NotifyAutoFilter();
         }
 
@@ -561,20 +561,20 @@ internal partial class Worksheet2 {
             this.method_58();
             this.method_64();
             Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
-            Worksheet2.Enum123 prepared = target.method_57(true, false, true, true);
+            Worksheet2.ChangeFlags prepared = target.method_57(true, false, true, true);
             // A sheet that is still loading is recalculated over the source before copying.
             if (this.worksheet.IsLoading)
                 this.UpdateCalculation(true);
-            CalcRequest request = CalcRequest.const_1;
+            CalcRequest request = CalcRequest.Values;
             this.worksheet.class720_0.method_128();
             try {
                 int count = target.GetAreaCount();
                 for (int index = 0; index < count; ++index) {
                     CellRange targetRange = target.method_50(index);
-                    // When preparation reports const_0 and method_35 holds, the source is pasted
+                    // When preparation reports Standard and method_35 holds, the source is pasted
                     // in two steps. The first step anchors at the top-left cell, and the second
                     // copies formats over the whole area.
-                    if ((prepared & Worksheet2.Enum123.const_0) != 0 && this.method_35()) {
+                    if ((prepared & Worksheet2.ChangeFlags.Standard) != 0 && this.method_35()) {
                         target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Top(), targetRange.FirstColumn(), false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, true, false, false);
                         target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, false, true, false);
                     }
@@ -642,7 +642,7 @@ internal partial class Worksheet2 {
                         this.UpdateCalculation(false);
                     break;
             }
-            CalcRequest request = CalcRequest.const_1;
+            CalcRequest request = CalcRequest.Values;
             // Every method_128 call is paired with a method_129 call in finally, even when pasting
             // throws.
             this.worksheet.class720_0.method_128();
@@ -672,7 +672,7 @@ internal partial class Worksheet2 {
                                 break;
                             case SpreadsheetGear.PasteType.ColumnWidths:
                                 target.worksheet.method_195(this.worksheet, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), targetRange.FirstColumn(), targetRange.LastColumn());
-                                request = CalcRequest.const_6;
+                                request = CalcRequest.Size;
                                 break;
                             case SpreadsheetGear.PasteType.Comments:
                                 target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, true, false, false);
@@ -720,7 +720,7 @@ internal partial class Worksheet2 {
             // all flags set.
             this.worksheet.method_153(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
             this.worksheet.method_153(true, true, true, true, targetTop, targetLeft, targetBottom, targetRight);
-            CalcRequest request = CalcRequest.const_1;
+            CalcRequest request = CalcRequest.Values;
             this.worksheet.class720_0.method_128();
             try {
                 // While IsRecalcPending is set, the fill is written one row run at a time, as

@@ -856,7 +856,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 
 		public System.Collections.IEnumerator GetEnumerator()
 		{
-			return new AreaEnumerator(this);
+			return new CellRangeEnumerator2(this);
 		}
 
 		public bool GoalSeek(double goal, SpreadsheetGear.IRange changingCell)
@@ -1071,7 +1071,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				UpdateCalculation(false);
 				bool shapesMoved = false;
-				bool flag = new Worksheet2.SortSupport.RangeSorter(worksheet, struct96_0, orientation, caseSensitive, keys).Sort(ref shapesMoved);
+				bool flag = new Worksheet2.SortRow.RowSorter(worksheet, struct96_0, orientation, caseSensitive, keys).SortRows(ref shapesMoved);
 				worksheet.SetRowsFlag(struct96_0.FirstColumn(), struct96_0.LastColumn(), flag);
 				RequestCalculation(CalcRequest.Recalc);
 				if (shapesMoved)

@@ -1154,10 +1154,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
 					if (state != null)
 					{
-						state.class670_0.method_53(CalcRequest.const_2);
+						state.class670_0.method_53(CalcRequest.Formats);
 						return;
 					}
-					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().method_53(CalcRequest.const_2);
+					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().method_53(CalcRequest.Formats);
 				}
 
 				private void MarkDirtyFull()
@@ -1165,7 +1165,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
 					Worksheet2.CellArea area = (state != null) ? state.class670_0 : ((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange();
 					area.method_40();
-					area.method_53(CalcRequest.const_2);
+					area.method_53(CalcRequest.Formats);
 				}
 
 				internal FontFormat(Workbook2 workbook, object owner)

@@ -375,7 +375,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             {
                                 context.scratchBuffer.SetValue(constant.GetValue());
                                 node.ReleaseFrom(engine);
-                                context.scratchBuffer.Replace(settings.GetListSeparator(), '\0');
+                                context.scratchBuffer.Replace(settings.ListSeparator(), '\0');
                                 node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookContext.scratchBuffer, worksheet.workbook));
                                 node.AddRef();
                             }
@@ -431,7 +431,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     // Items are stored '\0'-delimited. Example: "Yes,No" with a ',' separator
                     // becomes "Yes\0No".
-                    context.scratchBuffer.Replace(settings.GetListSeparator(), '\0');
+                    context.scratchBuffer.Replace(settings.ListSeparator(), '\0');
                 }
                 if (node == null)
                 {
@@ -718,7 +718,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     }
                                     CharBuffer leftText = firstRuns.segments.items[firstCursor.SegmentIndex].GetText(firstRuns, firstCursor.Position, ref buffers.firstText, false);
                                     CharBuffer rightText = secondRuns.segments.items[secondCursor.SegmentIndex].GetText(secondRuns, secondCursor.Position, ref buffers.secondText, false);
-                                    int textResult = this.caseSensitive ? sheet.GetFormatter().CompareCaseSensitive(ref leftText, ref rightText) : sheet.GetFormatter().CompareIgnoreCase(ref leftText, ref rightText);
+                                    int textResult = this.caseSensitive ? sheet.GetFormatter().CompareCaseSensitive(ref leftText, ref rightText) : sheet.GetFormatter().Compare(ref leftText, ref rightText);
                                     if (textResult == 0) continue;
                                     return textResult * sortKey.KeySign;
                                 }

@@ -135,7 +135,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							Owner.struct43_0.SetScrollColumn(value);
 						}
-						Owner.NotifyChanged(ActivateKind.const_3);
+						Owner.NotifyChanged(ActivateKind.Scroll);
 					}
 				}
 			}
@@ -168,7 +168,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							Owner.struct43_0.SetScrollRow(value);
 						}
-						Owner.NotifyChanged(ActivateKind.const_3);
+						Owner.NotifyChanged(ActivateKind.Scroll);
 					}
 				}
 			}
@@ -181,7 +181,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					Owner.ActivePane2 = this;
 					Owner.Owner.ResetStateFlags();
-					Owner.NotifyChanged(ActivateKind.const_1);
+					Owner.NotifyChanged(ActivateKind.Activate);
 				}
 			}
 
@@ -320,35 +320,35 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 			internal void ReadViewAttribute()
 			{
-				string text = Reader.method_1();
+				string text = Reader.GetLocalName();
 				switch (text)
 				{
 				case "rightToLeft":
-					Window.SetRightToLeft(Reader.method_41());
+					Window.SetRightToLeft(Reader.ReadBool());
 					break;
 				case "showGridLines":
-					Window.SetShowGridLines(Reader.method_41());
+					Window.SetShowGridLines(Reader.ReadBool());
 					break;
 				case "showFormulas":
-					Window.SetShowFormulas(Reader.method_41());
+					Window.SetShowFormulas(Reader.ReadBool());
 					break;
 				case "showOutlineSymbols":
-					Window.SetShowOutlineSymbols(Reader.method_41());
+					Window.SetShowOutlineSymbols(Reader.ReadBool());
 					break;
 				case "showZeros":
-					Window.SetShowZeros(Reader.method_41());
+					Window.SetShowZeros(Reader.ReadBool());
 					break;
 				case "showRowColHeaders":
-					Window.SetShowRowColHeaders(Reader.method_41());
+					Window.SetShowRowColHeaders(Reader.ReadBool());
 					break;
 				case "defaultGridColor":
-					Window.SetAutomaticGridline(Reader.method_41());
+					Window.SetAutomaticGridline(Reader.ReadBool());
 					break;
 				case "colorId":
-					Window.SetGridlineColorIndex(Reader.method_46());
+					Window.SetGridlineColorIndex(Reader.ReadInt());
 					break;
 				case "zoomScale":
-					Window.ZoomScale = Reader.method_50();
+					Window.ZoomScale = Reader.ReadUShort();
 					break;
 				case "topLeftCell":
 				{
@@ -360,7 +360,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 				}
 				case "view":
-					text = Reader.method_51();
+					text = Reader.ReadString();
 					// Only pageBreakPreview sets a flag here, and this reader never clears it.
 					if (text == "pageBreakPreview")
 					{
@@ -376,28 +376,28 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				case "zoomScaleSheetLayoutView":
 				case "zoomToFit":
 				case "showRuler":
-					Reader.method_11();
+					Reader.SkipAttribute();
 					break;
 				default:
-					Reader.method_31();
+					Reader.SkipAttribute();
 					break;
 				}
 			}
 
 			internal void ReadViewChild()
 			{
-				string text = Reader.method_2();
+				string text = Reader.GetLocalName();
 				if (!(text == "pane"))
 				{
 					if (!(text == "selection"))
 					{
 						if (text == "pivotSelection" || text == "extLst")
 						{
-							Reader.method_12();
+							Reader.SkipElement();
 						}
 						else
 						{
-							Reader.method_38();
+							Reader.SkipElement();
 						}
 					}
 					else
@@ -426,7 +426,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 			internal void ReadPaneAttribute()
 			{
-				string text = Reader.method_1();
+				string text = Reader.GetLocalName();
 				if (!(text == "xSplit"))
 				{
 					if (!(text == "ySplit"))
@@ -437,11 +437,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								if (text != "state")
 								{
-									Reader.method_31();
+									Reader.SkipAttribute();
 								}
 								else
 								{
-									text = Reader.method_4().Value;
+									text = Reader.GetReader().Value;
 									if (!(text == "frozen"))
 									{
 										if (text == "frozenSplit")
@@ -457,7 +457,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							}
 							else
 							{
-								ActivePane = ColumnOutline.ParsePaneName(Reader.method_51(), Reader);
+								ActivePane = ColumnOutline.ParsePaneName(Reader.ReadString(), Reader);
 							}
 						}
 						else
@@ -473,12 +473,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					else
 					{
-						Window.struct43_0.SplitRow = (int)Reader.method_43();
+						Window.struct43_0.SplitRow = (int)Reader.ReadDouble();
 					}
 				}
 				else
 				{
-					Window.struct43_0.SplitColumn = (int)Reader.method_43();
+					Window.struct43_0.SplitColumn = (int)Reader.ReadDouble();
 				}
 			}
 		}
@@ -503,7 +503,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 			internal void ReadSelectionAttribute()
 			{
-				string text = Reader.method_1();
+				string text = Reader.GetLocalName();
 				if (!(text == "pane"))
 				{
 					if (!(text == "activeCell"))
@@ -513,26 +513,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							if (text != "sqref")
 							{
-								Reader.method_31();
+								Reader.SkipAttribute();
 							}
 							else
 							{
-								SqrefRange = CellArea.Parse(Sheet, Reader.XmlNamespaces(), Reader.method_51());
+								SqrefRange = CellArea.Parse(Sheet, Reader.XmlNamespaces, Reader.ReadString());
 							}
 						}
 						else
 						{
-							ActiveCellIndex = Reader.method_46();
+							ActiveCellIndex = Reader.ReadInt();
 						}
 					}
 					else
 					{
-						ActiveCellRange = (CellArea)Sheet.Cells[Reader.method_51()];
+						ActiveCellRange = (CellArea)Sheet.Cells[Reader.ReadString()];
 					}
 				}
 				else
 				{
-					Pane = ColumnOutline.ParsePaneName(Reader.method_51(), Reader);
+					Pane = ColumnOutline.ParsePaneName(Reader.ReadString(), Reader);
 				}
 			}
 		}
@@ -561,7 +561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 				}
 				SetShapeSelection(list);
-				NotifyChanged(ActivateKind.const_0);
+				NotifyChanged(ActivateKind.Selection);
 			}
 		}
 
@@ -592,7 +592,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			if (changed)
 			{
-				NotifyChanged(ActivateKind.const_8);
+				NotifyChanged(ActivateKind.All);
 			}
 		}
 
@@ -636,7 +636,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					Selection = null;
 				}
-				NotifyChanged(ActivateKind.const_8);
+				NotifyChanged(ActivateKind.All);
 			}
 		}
 
@@ -662,7 +662,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						Selection = null;
 						if (notify)
 						{
-							NotifyChanged(ActivateKind.const_0);
+							NotifyChanged(ActivateKind.Selection);
 						}
 						break;
 					}
@@ -975,9 +975,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 		private static bool IsAscending(FillDirection fillDirection)
 		{
-			// Relies on enum order: every direction up to FillRight2 counts as ascending and steps
+			// Relies on enum order: every direction up to FillRight counts as ascending and steps
 			// by +1, the rest by -1.
-			return fillDirection <= FillDirection.FillRight2;
+			return fillDirection <= FillDirection.FillRight;
 		}
 
 		internal void Initialize(Worksheet2 sheet, CellRange source, CellRange target, FillDirection fillDirection, DataSeriesType type, DataSeriesDate date, bool trend)
@@ -1023,7 +1023,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			switch (fillDirection)
 			{
-			case FillDirection.FillDown2:
+			case FillDirection.FillDown:
 				for (int column = range.FirstColumn(); column <= range.LastColumn(); column++)
 				{
 					RunStore runs = sheet.method_26(column);
@@ -1058,7 +1058,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					Run();
 				}
 				break;
-			case FillDirection.FillRight2:
+			case FillDirection.FillRight:
 			{
 				for (int row = range.Top(); row <= range.Bottom(); row++)
 				{
@@ -1095,7 +1095,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				break;
 			}
-			case FillDirection.FillUp2:
+			case FillDirection.FillUp:
 				for (int column = range.FirstColumn(); column <= range.LastColumn(); column++)
 				{
 					RunStore runs = sheet.method_26(column);
@@ -1130,7 +1130,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					Run();
 				}
 				break;
-			case FillDirection.FillLeft2:
+			case FillDirection.FillLeft:
 			{
 				for (int row = range.Top(); row <= range.Bottom(); row++)
 				{

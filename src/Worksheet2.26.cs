@@ -24,7 +24,7 @@ internal partial class Worksheet2
                 default:
                     break;
 
-                case FillDirection.Automatic:
+                case FillDirection.FillDown:
                     for (int s = struct96_0.FirstColumn(); s <= struct96_0.LastColumn(); s++)
                     {
                         SeriesSteps.Clear();
@@ -61,7 +61,7 @@ internal partial class Worksheet2
                     }
                     break;
 
-                case FillDirection.Extend:
+                case FillDirection.FillUp:
                     for (int s = struct96_0.FirstColumn(); s <= struct96_0.LastColumn(); s++)
                     {
                         SeriesSteps.Clear();
@@ -92,7 +92,7 @@ internal partial class Worksheet2
                     }
                     break;
 
-                case FillDirection.Reset10:
+                case FillDirection.FillLeft:
                     for (int r = struct96_0.Top(); r <= struct96_0.Bottom(); r++)
                     {
                         SeriesSteps.Clear();
@@ -121,7 +121,7 @@ internal partial class Worksheet2
                     }
                     break;
 
-                case FillDirection.Manual:
+                case FillDirection.FillRight:
                     for (int r = struct96_0.Top(); r <= struct96_0.Bottom(); r++)
                     {
                         SeriesSteps.Clear();

@@ -166,10 +166,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Nested Types
         internal enum FillDirection
         {
-            Automatic,
-            Manual,
-            Extend,
-            Reset10,
+            FillDown,
+            FillRight,
+            FillUp,
+            FillLeft,
         }
     }
     private sealed class CallbackInvoker
@@ -223,7 +223,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void Process()
         {
-            string name = Reader.method_2();
+            string name = Reader.GetLocalName();
             // Children handed to method_12 are passed over whole. Any name not listed here goes to
             // ReportError, so a child that should be tolerated needs its own case.
             switch (name)
@@ -237,7 +237,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "customSheetViews":
                 case "webPublishItems":
                 case "legacyDrawing":
-                    Reader.method_12();
+                    Reader.SkipElement();
                     return;
                 case "sheetPr":
                     Worksheet.ReadSheetPrChildren(Reader);
@@ -273,7 +273,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void Process()
         {
-            string name = Reader.method_2();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "autoFilter":
@@ -284,7 +284,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         Worksheet.ReadProtectionSection(Reader);
                         return;
                     }
-                    Reader.method_12();
+                    Reader.SkipElement();
                     return;
                 case "tableParts":
                 case "extLst":
@@ -305,7 +305,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "sheetCalcPr":
                 case "controls":
                 case "phoneticPr":
-                    Reader.method_12();
+                    Reader.SkipElement();
                     return;
                 case "sheetProtection":
                     Worksheet.ReadSheetProtection(Reader);
@@ -313,7 +313,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "sheetData":
                     // An empty sheetData returns before ReadSheetData, so method_25 runs only
                     // after rows were read.
-                    if (Reader.method_4().IsEmptyElement)
+                    if (Reader.GetReader().IsEmptyElement)
                     {
                         return;
                     }
@@ -383,7 +383,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadPublishInfo()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "published":
@@ -392,24 +392,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // codeName is stored only when ReadVBA is set.
                     if (Worksheet.class1348_0.ReadVBA)
                     {
-                        Worksheet.struct98_1.method_56(Reader.method_51());
+                        Worksheet.struct98_1.method_56(Reader.ReadString());
                     }
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
 
         internal void ReadTabColor()
         {
-            string name = Reader.method_2();
+            string name = Reader.GetLocalName();
             if (name == "tabColor")
             {
                 Worksheet.struct76_0 = Reader.ReadColor(false, false);
                 return;
             }
-            Reader.method_38();
+            Reader.SkipElement();
         }
     }
     private sealed class SheetProtectionHandler
@@ -421,7 +421,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadProtection()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 // Both password and content set IsProtected, so whichever is read last decides. A
@@ -430,15 +430,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "password":
                     Worksheet.IsProtected = true;
                     // The attribute is parsed as hexadecimal into a ushort.
-                    Worksheet.ProtectionPasswordHash = ElementReader.ParseHexUshort(Reader.method_51());
+                    Worksheet.ProtectionPasswordHash = ElementReader.ParseHexUshort(Reader.ReadString());
                     break;
                 case "content":
-                    Worksheet.IsProtected = Reader.method_41();
+                    Worksheet.IsProtected = Reader.ReadBool();
                     break;
                 case "objects":
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
@@ -452,7 +452,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadSheetPrChild()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "syncRef":
@@ -463,26 +463,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "enableFormatConditionsCalculation":
                     break;
                 case "transitionEntry":
-                    Worksheet.TransitionEntry = Reader.method_41();
+                    Worksheet.TransitionEntry = Reader.ReadBool();
                     break;
                 case "transitionEvaluation":
-                    Worksheet.TransitionEvaluation = Reader.method_41();
+                    Worksheet.TransitionEvaluation = Reader.ReadBool();
                     break;
                 case "codeName":
                     if (Worksheet.class1348_0.ReadVBA)
                     {
-                        Worksheet.struct98_1.method_56(Reader.method_51());
+                        Worksheet.struct98_1.method_56(Reader.ReadString());
                     }
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
 
         internal void ReadSheetPrElement()
         {
-            string name = Reader.method_2();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "tabColor":
@@ -495,7 +495,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     Worksheet.ReadPageSetUpPrSection(Reader);
                     break;
                 default:
-                    Reader.method_38();
+                    Reader.SkipElement();
                     break;
             }
         }
@@ -509,17 +509,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadPageSetupProperties()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "autoPageBreaks":
-                    Worksheet.AutoPageBreaks = Reader.method_41();
+                    Worksheet.AutoPageBreaks = Reader.ReadBool();
                     break;
                 case "fitToPage":
-                    Worksheet.GetOrCreateCommentStore().Draft2 = Reader.method_41();
+                    Worksheet.GetOrCreateCommentStore().Draft2 = Reader.ReadBool();
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
@@ -533,23 +533,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadOutlineProperties()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "applyStyles":
-                    Worksheet.OutlinePrefs.IsAutoStyle = Reader.method_41();
+                    Worksheet.OutlinePrefs.IsAutoStyle = Reader.ReadBool();
                     break;
                 case "summaryBelow":
-                    Worksheet.OutlinePrefs.SummaryBelow = Reader.method_41();
+                    Worksheet.OutlinePrefs.SummaryBelow = Reader.ReadBool();
                     break;
                 case "summaryRight":
-                    Worksheet.OutlinePrefs.SummaryRight = Reader.method_41();
+                    Worksheet.OutlinePrefs.SummaryRight = Reader.ReadBool();
                     break;
                 case "showOutlineSymbols":
-                    Worksheet.OutlineSettings.SetShowOutlineSymbols(Reader.method_41());
+                    Worksheet.OutlineSettings.SetShowOutlineSymbols(Reader.ReadBool());
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
@@ -563,16 +563,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadProtectionFlags()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 // sheet and password both set IsProtected, so whichever is read last decides.
                 case "sheet":
-                    Worksheet.IsProtected = Reader.method_41();
+                    Worksheet.IsProtected = Reader.ReadBool();
                     break;
                 case "password":
                     Worksheet.IsProtected = true;
-                    Worksheet.ProtectionPasswordHash = ElementReader.ParseHexUshort(Reader.method_51());
+                    Worksheet.ProtectionPasswordHash = ElementReader.ParseHexUshort(Reader.ReadString());
                     break;
                 case "selectLockedCells":
                 case "formatCells":
@@ -595,10 +595,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "insertRows":
                     // These attributes are consumed with method_11 and nothing from them is
                     // stored.
-                    Reader.method_11();
+                    Reader.SkipAttribute();
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
@@ -612,7 +612,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadAutoFilterRef()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             if (name == "ref")
             {
                 CellRange range;
@@ -622,12 +622,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 Worksheet.ProtectedRanges = new ArrayFormulaLoader(Worksheet, range);
                 return;
             }
-            Reader.method_31();
+            Reader.SkipAttribute();
         }
 
         internal void ReadAutoFilterChild()
         {
-            string name = Reader.method_2();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "filterColumn":
@@ -635,10 +635,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     break;
                 case "sortState":
                 case "extLst":
-                    Reader.method_12();
+                    Reader.SkipElement();
                     break;
                 default:
-                    Reader.method_38();
+                    Reader.SkipElement();
                     break;
             }
         }
@@ -652,29 +652,29 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadPageMarginValue()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "left":
-                    Worksheet.GetOrCreateCommentStore().LeftMargin2 = Reader.method_43();
+                    Worksheet.GetOrCreateCommentStore().LeftMargin2 = Reader.ReadDouble();
                     break;
                 case "right":
-                    Worksheet.GetOrCreateCommentStore().RightMargin2 = Reader.method_43();
+                    Worksheet.GetOrCreateCommentStore().RightMargin2 = Reader.ReadDouble();
                     break;
                 case "top":
-                    Worksheet.GetOrCreateCommentStore().PrintAreaMargin = Reader.method_43();
+                    Worksheet.GetOrCreateCommentStore().PrintAreaMargin = Reader.ReadDouble();
                     break;
                 case "bottom":
-                    Worksheet.GetOrCreateCommentStore().HeaderMargin2 = Reader.method_43();
+                    Worksheet.GetOrCreateCommentStore().HeaderMargin2 = Reader.ReadDouble();
                     break;
                 case "header":
-                    Worksheet.GetOrCreateCommentStore().TopMargin2 = Reader.method_43();
+                    Worksheet.GetOrCreateCommentStore().TopMargin2 = Reader.ReadDouble();
                     break;
                 case "footer":
-                    Worksheet.GetOrCreateCommentStore().BottomMargin2 = Reader.method_43();
+                    Worksheet.GetOrCreateCommentStore().BottomMargin2 = Reader.ReadDouble();
                     break;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     break;
             }
         }
@@ -688,9 +688,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadControl()
         {
-            if (Reader.method_1() == "id")
+            if (Reader.GetLocalName() == "id")
             {
-                string id = Reader.method_51();
+                string id = Reader.ReadString();
                 // Shapes from a control's related part are loaded only when ReadObjects is set.
                 if (Worksheet.class1348_0.ReadObjects)
                 {
@@ -703,7 +703,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
             else
             {
-                Reader.method_31();
+                Reader.SkipAttribute();
             }
         }
     }
@@ -717,7 +717,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadSheetViewsChild()
         {
-            string name = Reader.method_2();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "sheetView":
@@ -729,13 +729,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         viewCount++;
                         return;
                     }
-                    Reader.method_12();
+                    Reader.SkipElement();
                     return;
                 case "extLst":
-                    Reader.method_12();
+                    Reader.SkipElement();
                     return;
                 default:
-                    Reader.method_38();
+                    Reader.SkipElement();
                     return;
             }
         }
@@ -752,7 +752,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadFormatAttribute()
         {
-            string name = Reader.method_1();
+            string name = Reader.GetLocalName();
             switch (name)
             {
                 case "zeroHeight":
@@ -761,7 +761,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "outlineLevelCol":
                     // The level is read within 0 to 7, and only the column outline is marked
                     // dirty.
-                    Reader.method_52(0, 7);
+                    Reader.ReadInt(0, 7);
                     Worksheet.OutlinePrefs.MarkColumnsDirty();
                     return;
                 case "baseColWidth":
@@ -774,18 +774,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     // Widths are kept scaled by 256 after adding 1.42578125, so baseColWidth 8
                     // gives round(9.42578125 * 256) = 2413.
-                    Worksheet.struct8_1.method_7((int)Math.Round((Reader.method_43() + 1.42578125) * 256.0));
+                    Worksheet.struct8_1.method_7((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
                     Worksheet.HasDefaultColWidth = true;
                     return;
                 case "outlineLevelRow":
-                    Reader.method_52(0, 7);
+                    Reader.ReadInt(0, 7);
                     Worksheet.OutlinePrefs.MarkRowsDirty();
                     return;
                 case "defaultRowHeight":
                     // Heights are kept scaled by 20, so 15 gives 300. Math.Round sends halves to
                     // the even integer. A height that rounds to 0 sets HiddenStyle and leaves the
                     // default height unchanged.
-                    int height = (int)Math.Round(Reader.method_43() * 20.0);
+                    int height = (int)Math.Round(Reader.ReadDouble() * 20.0);
                     if (height != 0)
                     {
                         Worksheet.struct8_3.method_7(height);
@@ -799,7 +799,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "defaultColWidth":
                     // 8.43 gives round(2158.08) = 2158. A width that rounds to 0 sets the Hidden
                     // column flag instead and leaves hasDefaultColWidth false.
-                    int width = (int)Math.Round(Reader.method_43() * 256.0);
+                    int width = (int)Math.Round(Reader.ReadDouble() * 256.0);
                     if (width != 0)
                     {
                         Worksheet.struct8_1.method_7(width);
@@ -816,7 +816,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     rowFlags |= RowFlags.CustomWidthStyle;
                     return;
                 default:
-                    Reader.method_31();
+                    Reader.SkipAttribute();
                     return;
             }
         }
@@ -831,7 +831,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Methods
         internal void ReadColumns()
         {
-            if (Reader.method_2() == "col")
+            if (Reader.GetLocalName() == "col")
             {
                 ColumnAttributeParser parser = new ColumnAttributeParser();
                 parser.Context = this;
@@ -841,7 +841,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 parser.Width = -1;
                 parser.Flags = 0;
                 parser.Style = 0;
-                Reader.method_10(new ReaderCallback(parser.ReadAttribute));
+                Reader.ReadAttributes(new ReaderCallback(parser.ReadAttribute));
                 // The range is checked before any column data is written.
                 SpreadsheetLimits.ValidateColumnRange(parser.MinColumn, parser.MaxColumn);
                 // A width of 0 means hidden. The Hidden flag is set and Width goes back to -1, so
@@ -851,7 +851,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     parser.Flags = parser.Flags | ColumnFlags.Hidden;
                     parser.Width = -1;
                 }
-                CellFormat2 format = Reader.Context().class1247_0.class1246_8.method_0(parser.Style);
+                CellFormat2 format = Reader.Context.exportContext.Items739A.GetAt(parser.Style);
                 // Columns skipped between the previous col element and this one get the default
                 // format from method_6. Only gaps ahead of nextColumn are filled, so an element
                 // starting at or before nextColumn fills nothing.
@@ -883,7 +883,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 nextColumn = parser.MaxColumn + 1;
                 return;
             }
-            Reader.method_38();
+            Reader.SkipElement();
         }
     }
     private sealed partial class ColumnAttributeParser

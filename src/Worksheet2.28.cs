@@ -6,17 +6,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		internal void ReadAttribute()
 		{
-			string text = this.Context.Reader.method_1();
+			string text = this.Context.Reader.GetLocalName();
 			switch (text)
 			{
 				case "outlineLevel":
 					// The level is ORed into the low three bits covered by OutlineLevelMask. A
 					// value above 7 would spill into Hidden and the higher flags.
-					this.ColumnFlags = (Worksheet2.ColumnFlags)((ushort)this.ColumnFlags | (ushort)this.Context.Reader.method_52(0, 7));
+					this.ColumnFlags = (Worksheet2.ColumnFlags)((ushort)this.ColumnFlags | (ushort)this.Context.Reader.ReadInt(0, 7));
 					this.Context.Worksheet.OutlinePrefs.MarkColumnsDirty();
 					return;
 				case "bestFit":
-					if (!this.Context.Reader.method_41())
+					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
@@ -25,10 +25,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					this.ColumnFlags |= Worksheet2.ColumnFlags.BestFit;
 					return;
 				case "style":
-					this.Style = this.Context.Reader.method_46();
+					this.Style = this.Context.Reader.ReadInt();
 					return;
 				case "customWidth":
-					if (!this.Context.Reader.method_41())
+					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
@@ -37,39 +37,39 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				case "width":
 					// Width is stored in 1/256ths of a character, so width="8.43" gives 2158.08,
 					// which rounds to 2158.
-					this.Width = (int)Math.Round(this.Context.Reader.method_43() * 256.0);
+					this.Width = (int)Math.Round(this.Context.Reader.ReadDouble() * 256.0);
 					return;
 				case "collapsed":
-					if (!this.Context.Reader.method_41())
+					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
 					this.ColumnFlags |= Worksheet2.ColumnFlags.Collapsed;
 					return;
 				case "phonetic":
-					if (!this.Context.Reader.method_41())
+					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
 					this.ColumnFlags |= Worksheet2.ColumnFlags.Phonetic;
 					return;
 				case "hidden":
-					if (!this.Context.Reader.method_41())
+					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
 					this.ColumnFlags |= Worksheet2.ColumnFlags.Hidden;
 					return;
 				case "max":
-					this.MaxColumn = this.Context.Reader.method_46() - 1;
+					this.MaxColumn = this.Context.Reader.ReadInt() - 1;
 					return;
 				case "min":
 					// The XML column numbers are 1-based and are stored zero-based, so min="1"
 					// becomes 0.
-					this.MinColumn = this.Context.Reader.method_46() - 1;
+					this.MinColumn = this.Context.Reader.ReadInt() - 1;
 					return;
 				default:
-					this.Context.Reader.method_31();
+					this.Context.Reader.SkipAttribute();
 					return;
 			}
 		}
@@ -87,24 +87,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 		internal void ReadMergeCell()
 		{
-			if (this.Reader.method_2() == "mergeCell")
+			if (this.Reader.GetLocalName() == "mergeCell")
 			{
 				// Grow the array before writing so that index mergedAreaCount is in range.
 				if (this.Owner.mergedAreaCount == this.Owner.struct96_0.Length)
 				{
 					this.Owner.GrowMergeArray();
 				}
-				this.Reader.method_4().MoveToAttribute("ref");
+				this.Reader.GetReader().MoveToAttribute("ref");
 				this.Reader.ReadCellRef(out this.Owner.struct96_0[this.Owner.mergedAreaCount]);
 				// Return to the element so that reading continues from the mergeCell node rather
 				// than from its ref attribute.
-				this.Reader.method_4().MoveToElement();
+				this.Reader.GetReader().MoveToElement();
 				// The count only goes up after the ref has been read into its slot.
 				this.Owner.mergedAreaCount++;
-				this.Reader.method_40();
+				this.Reader.SkipElement();
 				return;
 			}
-			this.Reader.method_38();
+			this.Reader.SkipElement();
 		}
 	}
 

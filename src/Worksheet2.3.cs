@@ -802,7 +802,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// When the source has no shape collection, nothing is copied.
 		if (sourceShapes != null)
 		{
-			this.GetShapes().method_27(sourceShapes, sourceFirstRow, sourceFirstColumn, sourceLastRow, sourceLastColumn, targetFirstRow, targetFirstColumn, targetLastRow, targetLastColumn, transpose);
+			this.GetShapes().CopyShapes(sourceShapes, sourceFirstRow, sourceFirstColumn, sourceLastRow, sourceLastColumn, targetFirstRow, targetFirstColumn, targetLastRow, targetLastColumn, transpose);
 		}
 	}
 

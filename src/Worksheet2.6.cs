@@ -162,7 +162,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     int shapeLeft = 16384;
     int shapeBottom = -1;
     int shapeRight = -1;
-    shapes.method_17(ref shapeTop, ref shapeLeft, ref shapeBottom, ref shapeRight);
+    shapes.GetUsedBounds(ref shapeTop, ref shapeLeft, ref shapeBottom, ref shapeRight);
     if (shapeTop < top)
     {
      top = shapeTop;
@@ -612,7 +612,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // IsWritingSheet is raised only while the shapes update, so that updates reentering the sheet
    // can tell it apart.
    IsWritingSheet = true;
-   shapes.method_35(firstRow, firstColumn, lastRow, lastColumn, shiftRows, shiftColumns, insert);
+   shapes.ShiftAnchors(firstRow, firstColumn, lastRow, lastColumn, shiftRows, shiftColumns, insert);
    IsWritingSheet = false;
   }
   if (!isLoading)
@@ -1203,7 +1203,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  internal void ResetAndNotify(IRange range)
  {
   SetFlag0();
-  NotifyRangeChanged(range, CalcRequest.const_7);
+  NotifyRangeChanged(range, CalcRequest.Recalc);
  }
 
  internal void ApplyChange(SheetChangeKind kind)

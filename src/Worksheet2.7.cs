@@ -44,7 +44,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			switch (((int) A_0.RecordType()) & 0xff)
 			{
 				case 0:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_65)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.HLinkTooltip)
 					{
 						if (hyperlinksPending)
 						{
@@ -52,7 +52,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						break;
 					}
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_36)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Dimensions)
 					{
 						break;
 					}
@@ -64,7 +64,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 1:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_9)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.BlankCell)
 					{
 						break;
 					}
@@ -73,7 +73,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 3:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_87)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Number)
 					{
 						break;
 					}
@@ -90,7 +90,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 4:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_72)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Label)
 					{
 						break;
 					}
@@ -106,7 +106,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 5:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_12)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.BoolErr)
 					{
 						break;
 					}
@@ -124,7 +124,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 6:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_56) && (A_0.RecordType() != BiffRecordWriter.RecordType2.const_57))
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Formula) && (A_0.RecordType() != BiffRecordWriter.RecordType2.Formula4))
 					{
 						break;
 					}
@@ -167,9 +167,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						if ((hostRow == A_0.GetLength()) && (hostColumn == A_0.GetMark()))
 						{
 							A_0.ReadRecordHeader();
-							bool isShared = A_0.RecordType() == BiffRecordWriter.RecordType2.const_3;
-							bool isTable = A_0.RecordType() == BiffRecordWriter.RecordType2.const_161;
-							if (!isShared && !isTable && (A_0.RecordType() != BiffRecordWriter.RecordType2.const_122))
+							bool isShared = A_0.RecordType() == BiffRecordWriter.RecordType2.Array;
+							bool isTable = A_0.RecordType() == BiffRecordWriter.RecordType2.Table;
+							if (!isShared && !isTable && (A_0.RecordType() != BiffRecordWriter.RecordType2.ShrFmla))
 							{
 								A_0.OnEndOfData();
 							}
@@ -272,7 +272,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 7:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_127)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.String)
 					{
 						break;
 					}
@@ -282,7 +282,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 8:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_112)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Row)
 					{
 						break;
 					}
@@ -353,7 +353,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							A_0.ReadRecordHeader();
 							BiffRecordWriter.RecordType2 innerType = A_0.RecordType();
-							if (innerType == BiffRecordWriter.RecordType2.const_42)
+							if (innerType == BiffRecordWriter.RecordType2.Eof)
 							{
 								break;
 							}
@@ -367,7 +367,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 10:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_42)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Eof)
 					{
 						break;
 					}
@@ -377,7 +377,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 12:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_15)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.CalcCount)
 					{
 						break;
 					}
@@ -389,7 +389,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 13:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_16)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.CalcMode)
 					{
 						break;
 					}
@@ -406,7 +406,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 15:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_108)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.RefMode)
 					{
 						break;
 					}
@@ -422,14 +422,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x10:
-					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.const_35) && (settings != null) && A_0.TryReadFiniteDouble())
+					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.Delta) && (settings != null) && A_0.TryReadFiniteDouble())
 					{
 						this.class1348_0.MaxChange = A_0.LastDouble;
 					}
 					break;
 
 				case 0x11:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_71)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Iteration)
 					{
 						break;
 					}
@@ -441,7 +441,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x12:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_102)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Protect)
 					{
 						break;
 					}
@@ -449,7 +449,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x13:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_96)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Password)
 					{
 						break;
 					}
@@ -457,7 +457,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 20:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_62)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Header)
 					{
 						break;
 					}
@@ -465,7 +465,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x15:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_54)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Footer)
 					{
 						break;
 					}
@@ -473,7 +473,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x1a:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_172)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.VerticalPageBreaks)
 					{
 						break;
 					}
@@ -481,7 +481,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x1b:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_66)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.HorizontalPageBreaks)
 					{
 						break;
 					}
@@ -489,7 +489,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x1c:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_86) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Note) || !this.class1348_0.ReadObjects)
 					{
 						break;
 					}
@@ -497,7 +497,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x1d:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_119)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Selection)
 					{
 						break;
 					}
@@ -562,14 +562,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x21:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_3)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.Array)
 					{
 						A_0.OnEndOfData();
 					}
 					break;
 
 				case 0x25:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_32)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.DefaultRowHeight)
 					{
 						break;
 					}
@@ -602,42 +602,42 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x26:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_74)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.LeftMargin)
 					{
 						A_0.ReadDoubleIfValid(ref this.method_138().LeftMargin2);
 					}
 					break;
 
 				case 0x27:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_110)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.RightMargin)
 					{
 						A_0.ReadDoubleIfValid(ref this.method_138().RightMargin2);
 					}
 					break;
 
 				case 40:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_163)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.TopMargin)
 					{
 						A_0.ReadDoubleIfValid(ref this.method_138().PrintAreaMargin);
 					}
 					break;
 
 				case 0x29:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_13)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.BottomMargin)
 					{
 						A_0.ReadDoubleIfValid(ref this.method_138().HeaderMargin2);
 					}
 					break;
 
 				case 0x2a:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_101)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.PrintHeaders)
 					{
 						this.method_138().PrintHeadings2 = A_0.ReadBool16();
 					}
 					break;
 
 				case 0x2b:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_100)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.PrintGridLines)
 					{
 						this.method_138().PrintGridLines = A_0.ReadBool16();
 					}
@@ -648,21 +648,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					if ((previousType == BiffRecordWriter.RecordType2.const_80) || (previousType == BiffRecordWriter.RecordType2.const_88) || (previousType == BiffRecordWriter.RecordType2.const_164) || (previousType == BiffRecordWriter.RecordType2.const_42))
+					if ((previousType == BiffRecordWriter.RecordType2.MsoDrawing) || (previousType == BiffRecordWriter.RecordType2.Obj) || (previousType == BiffRecordWriter.RecordType2.Txo) || (previousType == BiffRecordWriter.RecordType2.Eof))
 					{
 						if (this.class1348_0.ReadObjects)
 						{
 							DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.smethod_0(this.GetShapes(), A_0.PrimaryBuffer());
 						}
 					}
-					else if (previousType == BiffRecordWriter.RecordType2.const_98)
+					else if (previousType == BiffRecordWriter.RecordType2.Pls)
 					{
 						this.method_138().AppendPrinterData(A_0);
 					}
 					break;
 
 				case 0x3e:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_174)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Window2)
 					{
 						break;
 					}
@@ -678,7 +678,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x41:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_94)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Pane)
 					{
 						break;
 					}
@@ -696,7 +696,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x4d:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_98)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Pls)
 					{
 						break;
 					}
@@ -704,7 +704,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x55:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_33)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.DefColWidth)
 					{
 						break;
 					}
@@ -714,7 +714,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x5d:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_88)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Obj)
 					{
 						break;
 					}
@@ -729,7 +729,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x5f:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_114)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.SaveRecalc)
 					{
 						break;
 					}
@@ -741,7 +741,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x62:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_121)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.SheetExt)
 					{
 						break;
 					}
@@ -749,7 +749,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x7d:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_22)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.ColInfo)
 					{
 						break;
 					}
@@ -811,7 +811,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x7e:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_111)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.Rk)
 					{
 						A_0.EnsureAvailable(10);
 						A_0.ReadCellReference(0);
@@ -824,14 +824,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							this.method_49(A_0.GetLength(), A_0.GetMark(), SG.ValueError.Num);
 						}
 					}
-					else if ((A_0.RecordType() == BiffRecordWriter.RecordType2.const_6) && (this.ProtectedRanges != null))
+					else if ((A_0.RecordType() == BiffRecordWriter.RecordType2.Record087E) && (this.ProtectedRanges != null))
 					{
 						this.ProtectedRanges.method_32(A_0);
 					}
 					break;
 
 				case 0x80:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_60)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Guts)
 					{
 						break;
 					}
@@ -839,7 +839,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x81:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_178)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.WsBool)
 					{
 						break;
 					}
@@ -855,7 +855,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 130:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_59)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.GridSet)
 					{
 						break;
 					}
@@ -863,7 +863,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x83:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_61)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.HCenter)
 					{
 						break;
 					}
@@ -871,7 +871,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x84:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_171)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.VCenter)
 					{
 						break;
 					}
@@ -879,7 +879,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x99:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_126)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.StandardWidth)
 					{
 						break;
 					}
@@ -896,7 +896,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x9b:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_50)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.FilterMode)
 					{
 						break;
 					}
@@ -904,7 +904,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x9d:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_5)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.AutoFilterInfo)
 					{
 						break;
 					}
@@ -926,14 +926,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x9e:
-					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.const_4) && (this.ProtectedRanges != null))
+					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.AutoFilter) && (this.ProtectedRanges != null))
 					{
 						this.ProtectedRanges.method_31(A_0);
 					}
 					break;
 
 				case 160:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_118)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Scl)
 					{
 						break;
 					}
@@ -946,7 +946,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xa1:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_120)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.Setup)
 					{
 						break;
 					}
@@ -954,7 +954,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 170:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_168)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.UserSViewBegin)
 					{
 						break;
 					}
@@ -962,11 +962,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						A_0.ReadRecordHeader();
 					}
-					while (A_0.RecordType() != BiffRecordWriter.RecordType2.const_169);
+					while (A_0.RecordType() != BiffRecordWriter.RecordType2.UserSViewEnd);
 					break;
 
 				case 0xb0:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_19)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.CondFmt)
 					{
 						break;
 					}
@@ -974,7 +974,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xb2:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_40)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.DVal)
 					{
 						break;
 					}
@@ -982,7 +982,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xb6:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_164) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Txo) || !this.class1348_0.ReadObjects)
 					{
 						break;
 					}
@@ -990,7 +990,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xb8:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_64)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.HLink)
 					{
 						break;
 					}
@@ -998,7 +998,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xba:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_185) || !this.class1348_0.ReadVBA)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.CodeName) || !this.class1348_0.ReadVBA)
 					{
 						break;
 					}
@@ -1006,7 +1006,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xbd:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_84)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.MulRk)
 					{
 						break;
 					}
@@ -1037,7 +1037,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 190:
-					if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_83)
+					if (A_0.RecordType() == BiffRecordWriter.RecordType2.MulBlank)
 					{
 						A_0.EnsureAvailable(4);
 						int blankRow = A_0.PeekIntFromBuffer(0);
@@ -1052,14 +1052,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							blankOffset += 2;
 						}
 					}
-					else if (A_0.RecordType() == BiffRecordWriter.RecordType2.const_39)
+					else if (A_0.RecordType() == BiffRecordWriter.RecordType2.Dv)
 					{
 						this.DataValidations.method_21(A_0);
 					}
 					break;
 
 				case 0xd6:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_113)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.RString)
 					{
 						break;
 					}
@@ -1075,7 +1075,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xe5:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_78)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.MergeCells)
 					{
 						break;
 					}
@@ -1107,7 +1107,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xec:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_80) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.MsoDrawing) || !this.class1348_0.ReadObjects)
 					{
 						break;
 					}
@@ -1115,7 +1115,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xed:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.const_82) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.MsoDrawingSelection) || !this.class1348_0.ReadObjects)
 					{
 						break;
 					}
@@ -1126,7 +1126,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					for (int shapeIndex = 0; shapeIndex < shapeCount; shapeIndex++)
 					{
 						int shapeId = A_0.ReadInt32();
-						DrawingTypes.ShapeImpl shape = shapeCollection.method_31(shapeId);
+						DrawingTypes.ShapeImpl shape = shapeCollection.FindById(shapeId);
 						if (shape != null)
 						{
 							if (shapes == null)
@@ -1139,7 +1139,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xfd:
-					if (A_0.RecordType() != BiffRecordWriter.RecordType2.const_73)
+					if (A_0.RecordType() != BiffRecordWriter.RecordType2.LabelSst)
 					{
 						break;
 					}

@@ -28,18 +28,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     internal void ReadChartsheet(ElementReader reader)
     {
-        Class702 state = new Class702();
-        state.class723_0 = this;
-        state.class2_0 = reader;
+        SheetElementDispatcher state = new SheetElementDispatcher();
+        state.Worksheet = this;
+        state.Reader = reader;
         SheetKind = SpreadsheetGear.SheetType.Chart;
-        state.class2_0.method_19("chartsheet", NameScope.string_16, new ReaderCallback(state.method_0));
+        state.Reader.ReadRootElement("chartsheet", NameScope.SpreadsheetMlNamespaceFive, new ReaderCallback(state.Process));
     }
 
     internal void WriteChartsheet(ElementWriter2 writer)
     {
         System.Xml.XmlWriter xmlWriter = writer.method_3();
-        xmlWriter.WriteStartElement("chartsheet", NameScope.string_4);
-        xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.string_9);
+        xmlWriter.WriteStartElement("chartsheet", NameScope.SpreadsheetNamespace);
+        xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.RelationshipsNamespace);
         WriteSheetPr(writer);
         WriteSheetViewsSection(writer);
         WriteSheetProtectionSection(writer);
@@ -52,16 +52,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     internal void ReadWorksheet(ElementReader reader, bool isDefault, Workbook2.FormatFlags2 formatFlags)
     {
-        Class703 state = new Class703();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.enum116_0 = formatFlags;
+        WorksheetElementDispatcher state = new WorksheetElementDispatcher();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.FormatFlags = formatFlags;
         method_15(true);
         IsDefaultSheet = isDefault;
         // IsWritingSheet stays true for the whole parse of the worksheet element. It is not reset
         // if parsing throws.
         IsWritingSheet = true;
-        state.class2_0.method_19("worksheet", NameScope.string_16, new ReaderCallback(state.method_0));
+        state.Reader.ReadRootElement("worksheet", NameScope.SpreadsheetMlNamespaceFive, new ReaderCallback(state.Process));
         IsWritingSheet = false;
     }
 
@@ -72,8 +72,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         System.Xml.XmlWriter xmlWriter = writer.method_3();
         // Child elements are written in the order the worksheet schema fixes. Reordering them
         // yields a file that other readers may reject.
-        xmlWriter.WriteStartElement("worksheet", NameScope.string_16);
-        xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.string_9);
+        xmlWriter.WriteStartElement("worksheet", NameScope.SpreadsheetMlNamespaceFive);
+        xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.RelationshipsNamespace);
         RecalculateUsedRange();
         WriteSheetProperties(writer);
         WriteDimension(writer);
@@ -99,11 +99,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadSheetPrChildren(ElementReader reader)
     {
-        Class704 state = new Class704();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
-        state.class2_0.method_15(new ReaderCallback(state.method_1));
+        PublishPropertiesHandler state = new PublishPropertiesHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadPublishInfo));
+        state.Reader.ReadChildren(new ReaderCallback(state.ReadTabColor));
     }
 
     private void WriteSheetPr(ElementWriter2 writer)
@@ -127,10 +127,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadPageSetUpSection(ElementReader reader)
     {
-        Class705 state = new Class705();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
+        SheetProtectionHandler state = new SheetProtectionHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadProtection));
     }
 
     private void WriteSheetProtectionSection(ElementWriter2 writer)
@@ -140,11 +140,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadPageSetUpPr(ElementReader reader)
     {
-        Class706 state = new Class706();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
-        state.class2_0.method_15(new ReaderCallback(state.method_1));
+        SheetPropertiesHandler state = new SheetPropertiesHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadSheetPrChild));
+        state.Reader.ReadChildren(new ReaderCallback(state.ReadSheetPrElement));
     }
 
     private void WriteSheetProperties(ElementWriter2 writer)
@@ -177,11 +177,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadPageSetUpPrSection(ElementReader reader)
     {
-        Class707 state = new Class707();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
-        state.class2_0.method_40();
+        PageSetupPropertiesHandler state = new PageSetupPropertiesHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadPageSetupProperties));
+        state.Reader.SkipElement();
     }
 
     private void WritePageSetUpPr(ElementWriter2 writer)
@@ -194,10 +194,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadOutlineSection(ElementReader reader)
     {
-        Class708 state = new Class708();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
+        OutlinePropertiesHandler state = new OutlinePropertiesHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadOutlineProperties));
     }
 
     private void WriteOutlinePr(ElementWriter2 writer)
@@ -212,10 +212,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadSheetProtection(ElementReader reader)
     {
-        Class709 state = new Class709();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
+        ProtectionFlagsHandler state = new ProtectionFlagsHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadProtectionFlags));
     }
 
     private void WriteSheetProtection(ElementWriter2 writer)
@@ -238,11 +238,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadProtectionSection(ElementReader reader)
     {
-        Class710 state = new Class710();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
-        state.class2_0.method_15(new ReaderCallback(state.method_1));
+        AutoFilterHandler state = new AutoFilterHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadAutoFilterRef));
+        state.Reader.ReadChildren(new ReaderCallback(state.ReadAutoFilterChild));
         method_78();
     }
 
@@ -257,10 +257,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         // When the ref attribute is missing, the reader's vmethod_0 is called before the range is
         // read.
-        if (!reader.method_4().MoveToAttribute("ref"))
-            reader.vmethod_0();
+        if (!reader.GetReader().MoveToAttribute("ref"))
+            reader.ReportError();
         CellRange dimension;
-        reader.method_107(out dimension);
+        reader.ReadCellRef(out dimension);
         int_0 = dimension.Bottom();
         int_1 = dimension.LastColumn();
     }
@@ -274,10 +274,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadPageMargins(ElementReader reader)
     {
-        Class711 state = new Class711();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
+        PageMarginsHandler state = new PageMarginsHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadPageMarginValue));
     }
 
     private void WritePageMargins(ElementWriter2 writer)
@@ -294,11 +294,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadPrintSetup(ElementReader reader)
     {
-        Class712 state = new Class712();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
-        state.class2_0.method_40();
+        ControlsHandler state = new ControlsHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadControl));
+        state.Reader.SkipElement();
     }
 
     private void WriteDrawing(ElementWriter2 writer)
@@ -315,11 +315,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadSheetViews(ElementReader reader)
     {
-        Class713 state = new Class713();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.int_0 = 0;
-        state.class2_0.method_14(new ReaderCallback(state.method_0));
+        SheetViewsHandler state = new SheetViewsHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.viewCount = 0;
+        state.Reader.ReadChildren(new ReaderCallback(state.ReadSheetViewsChild));
     }
 
     private void WriteSheetViews(ElementWriter2 writer)
@@ -331,17 +331,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadRowColumnFlags(ElementReader reader)
     {
-        Class714 state = new Class714();
-        state.class723_0 = this;
-        state.class2_0 = reader;
+        SheetFormatHandler state = new SheetFormatHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
         // Defaults are passed into the callback state and written back afterwards, so attributes
         // absent from sheetFormatPr keep the current defaults.
-        state.enum142_0 = (Worksheet2.RowFlags)(ushort)struct8_2.GetDefaultValue();
-        state.enum141_0 = (Worksheet2.ColumnFlags)(ushort)struct8_0.GetDefaultValue();
-        state.bool_0 = false;
-        state.class2_0.method_10(new ReaderCallback(state.method_0));
-        struct8_2.SetDefaultValue((ushort)state.enum142_0);
-        struct8_0.SetDefaultValue((ushort)state.enum141_0);
+        state.rowFlags = (Worksheet2.RowFlags)(ushort)struct8_2.GetDefaultValue();
+        state.columnFlags = (Worksheet2.ColumnFlags)(ushort)struct8_0.GetDefaultValue();
+        state.hasDefaultColWidth = false;
+        state.Reader.ReadAttributes(new ReaderCallback(state.ReadFormatAttribute));
+        struct8_2.SetDefaultValue((ushort)state.rowFlags);
+        struct8_0.SetDefaultValue((ushort)state.columnFlags);
     }
 
     private void WriteSheetFormatPr(ElementWriter2 writer)
@@ -373,11 +373,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadCols(ElementReader reader)
     {
-        Class715 state = new Class715();
-        state.class723_0 = this;
-        state.class2_0 = reader;
-        state.int_0 = 0;
-        state.class2_0.method_14(new ReaderCallback(state.method_0));
+        ColumnsHandler state = new ColumnsHandler();
+        state.Worksheet = this;
+        state.Reader = reader;
+        state.nextColumn = 0;
+        state.Reader.ReadChildren(new ReaderCallback(state.ReadColumns));
     }
 
     private void WriteCols(ElementWriter2 writer, BiffRecordWriter record)
@@ -467,7 +467,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WriteColumnBinary(BiffRecordWriter record, int firstColumn, int lastColumn, int flags, int width, int style)
     {
-        record.WriteRecordHeader(BiffRecordWriter.RecordType2.const_22);
+        record.WriteRecordHeader(BiffRecordWriter.RecordType2.ColInfo);
         // A binary run reaching column 255 is written with a last column of 256.
         if (lastColumn >= (int)byte.MaxValue)
             lastColumn = (int)byte.MaxValue + 1;
@@ -496,17 +496,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadMergeCells(ElementReader reader)
     {
-        Class717 state = new Class717();
-        state.class723_0 = this;
-        state.class2_0 = reader;
+        MergeCellReader state = new MergeCellReader();
+        state.Owner = this;
+        state.Reader = reader;
         int count;
         // The declared count presizes the merged-range array only when it lies between 1 and
         // 1048576. A missing, zero or larger count falls back to 7 entries.
-        if (state.class2_0.method_44("count", out count) && count > 0 && count <= 1048576)
+        if (state.Reader.TryGetIntAttribute("count", out count) && count > 0 && count <= 1048576)
             struct96_0 = new CellRange[count];
         else
             struct96_0 = new CellRange[7];
-        state.class2_0.method_15(new ReaderCallback(state.method_0));
+        state.Reader.ReadChildren(new ReaderCallback(state.ReadMergeCell));
     }
 
     private void WriteMergeCells(ElementWriter2 writer)
@@ -526,42 +526,42 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private static Worksheet2.CellValueKind ReadCellType(ElementReader reader, FormulaNodes.ResultSink sink)
     {
-        reader.method_88(false);
+        reader.ApplyBoolFlag(false);
         // The first character of the t attribute selects the kind: a one-letter "b", "e", "n" or
         // "s", or the full "inlineStr" or "str". Anything else is reported through vmethod_0 and
         // treated as const_0.
-        switch ((int)reader.struct103_0.method_8())
+        switch ((int)reader.valueCursor.method_8())
         {
             case 98:
-                if (reader.struct103_0.method_13() == 1)
+                if (reader.valueCursor.method_13() == 1)
                     return Worksheet2.CellValueKind.const_2;
                 break;
             case 101:
-                if (reader.struct103_0.method_13() == 1)
+                if (reader.valueCursor.method_13() == 1)
                     return Worksheet2.CellValueKind.const_3;
                 break;
             case 105:
-                if (reader.struct103_0.method_22("inlineStr"))
+                if (reader.valueCursor.method_22("inlineStr"))
                 {
                     sink.method_40();
                     return Worksheet2.CellValueKind.const_4;
                 }
                 break;
             case 110:
-                if (reader.struct103_0.method_13() == 1)
+                if (reader.valueCursor.method_13() == 1)
                     return Worksheet2.CellValueKind.const_0;
                 break;
             case 115:
-                if (reader.struct103_0.method_13() == 1)
+                if (reader.valueCursor.method_13() == 1)
                     return Worksheet2.CellValueKind.const_5;
-                if (reader.struct103_0.method_22("str"))
+                if (reader.valueCursor.method_22("str"))
                 {
                     sink.method_40();
                     return Worksheet2.CellValueKind.const_6;
                 }
                 break;
         }
-        reader.vmethod_0();
+        reader.ReportError();
         return Worksheet2.CellValueKind.const_0;
     }
 }

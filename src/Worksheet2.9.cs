@@ -9,7 +9,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 {
 	private void ReadSheetData(ElementReader reader, bool expandSharedFormulas)
 	{
-		XmlReader xmlReader = reader.method_4();
+		XmlReader xmlReader = reader.GetReader();
 		int sharedStringIndex = 0;
 		int row = -1;
 		CellRange formulaRange = default(CellRange);
@@ -17,13 +17,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		CellPosition firstInput = default(CellPosition);
 		CellPosition secondInput = default(CellPosition);
 		FormulaNodes.ResultSink result = new FormulaNodes.ResultSink(false);
-		FormulaCursor formulaText = new FormulaCursor(reader.method_61(), 31);
+		FormulaCursor formulaText = new FormulaCursor(reader.XmlNamespaces, 31);
 		List<FormulaNodes.FormulaNode> sharedFormulas = null;
 		int sharedIndex = 0;
 		while (!xmlReader.EOF)
 		{
-			reader.method_23();
-			if (reader.method_3() == "row")
+			reader.MoveToNextNode();
+			if (reader.GetStartElementName() == "row")
 			{
 				bool isEmpty = xmlReader.IsEmptyElement;
 				row++;
@@ -38,32 +38,32 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int styleIndex = 0;
 					do
 					{
-						switch (reader.method_1())
+						switch (reader.GetLocalName())
 						{
 						case "customHeight":
 							hasHeight = true;
-							if (reader.method_41())
+							if (reader.ReadBool())
 							{
 								rowFlags |= Worksheet2.RowFlags.flag_3;
 							}
 							break;
 						case "collapsed":
-							if (reader.method_41())
+							if (reader.ReadBool())
 							{
 								rowFlags |= Worksheet2.RowFlags.flag_2;
 							}
 							break;
 						case "s":
-							styleIndex = reader.method_52(0, 65534);
+							styleIndex = reader.ReadInt(0, 65534);
 							break;
 						case "hidden":
-							if (reader.method_41())
+							if (reader.ReadBool())
 							{
 								rowFlags |= Worksheet2.RowFlags.flag_1;
 							}
 							break;
 						case "r":
-							row = reader.method_105();
+							row = reader.ReadRowIndex();
 							break;
 						case "ht":
 							hasHeight = true;
@@ -71,27 +71,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							// rounded. For example, ht="15" gives 300 and ht="0.3" gives 6. Any
 							// height that rounds to 0 also marks the row with flag_1, the same
 							// flag the "hidden" attribute sets.
-							height = (int)Math.Round(reader.method_43() * 20.0);
+							height = (int)Math.Round(reader.ReadDouble() * 20.0);
 							if (height == 0)
 							{
 								rowFlags |= Worksheet2.RowFlags.flag_1;
 							}
 							break;
 						case "outlineLevel":
-							rowFlags |= (Worksheet2.RowFlags)reader.method_52(0, 7);
+							rowFlags |= (Worksheet2.RowFlags)reader.ReadInt(0, 7);
 							this.OutlinePrefs.method_5();
 							break;
 						case "thickTop":
-							if (reader.method_41())
+							if (reader.ReadBool())
 							{
 								rowFlags |= Worksheet2.RowFlags.flag_4;
 							}
 							break;
 						case "customFormat":
-							customFormat = reader.method_41();
+							customFormat = reader.ReadBool();
 							break;
 						case "thickBot":
-							if (reader.method_41())
+							if (reader.ReadBool())
 							{
 								rowFlags |= Worksheet2.RowFlags.flag_5;
 							}
@@ -109,7 +109,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// read but ignored.
 					if (customFormat)
 					{
-						rowFormat = reader.method_62().class1247_0.class1246_8.method_0(styleIndex);
+						rowFormat = reader.Context.exportContext.Items739A.GetAt(styleIndex);
 						this.struct10_2.SetDefault(row, rowFormat);
 					}
 				}
@@ -125,8 +125,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					while (!xmlReader.EOF)
 					{
-						reader.method_23();
-						if (reader.method_3() == "c")
+						reader.MoveToNextNode();
+						if (reader.GetStartElementName() == "c")
 						{
 							column++;
 							isEmpty = xmlReader.IsEmptyElement;
@@ -139,16 +139,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								do
 								{
-									switch (reader.method_1())
+									switch (reader.GetLocalName())
 									{
 									case "r":
-										reader.method_106(ref row, ref column);
+										reader.ReadCellRange(ref row, ref column);
 										break;
 									case "t":
 										valueKind = Worksheet2.ReadCellType(reader, result);
 										break;
 									case "s":
-										cellStyleIndex = reader.method_52(0, 65534);
+										cellStyleIndex = reader.ReadInt(0, 65534);
 										break;
 									}
 								}
@@ -163,7 +163,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								cellState = this.struct10_1.method_1(column);
 							}
-							CellFormat2 cellFormat = reader.method_62().class1247_0.class1246_8.method_0(cellStyleIndex);
+							CellFormat2 cellFormat = reader.Context.exportContext.Items739A.GetAt(cellStyleIndex);
 							if (cellFormat != cellState)
 							{
 								this.SetCellStyle(row, column, cellFormat);
@@ -174,8 +174,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								continue;
 							}
-							reader.method_23();
-							if (reader.method_3() == "f")
+							reader.MoveToNextNode();
+							if (reader.GetStartElementName() == "f")
 							{
 								isEmpty = xmlReader.IsEmptyElement;
 								cellFlags = Worksheet2.CellFlags.flag_1;
@@ -185,19 +185,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								{
 									do
 									{
-										switch (reader.method_1())
+										switch (reader.GetLocalName())
 										{
 										case "ca":
-											if (reader.method_41())
+											if (reader.ReadBool())
 											{
 												cellFlags |= Worksheet2.CellFlags.flag_7;
 											}
 											break;
 										case "bx":
-											reader.method_96();
+											reader.Finish();
 											break;
 										case "dtr":
-											if (reader.method_41())
+											if (reader.ReadBool())
 											{
 												cellFlags |= Worksheet2.CellFlags.flag_4;
 											}
@@ -218,44 +218,44 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 												formulaKind = Worksheet2.CellFormulaKind.const_0;
 												break;
 											default:
-												reader.vmethod_0();
+												reader.ReportError();
 												break;
 											}
 											break;
 										case "del1":
-											if (reader.method_41())
+											if (reader.ReadBool())
 											{
 												cellFlags |= Worksheet2.CellFlags.flag_5;
 											}
 											break;
 										case "del2":
-											if (reader.method_41())
+											if (reader.ReadBool())
 											{
 												cellFlags |= Worksheet2.CellFlags.flag_6;
 											}
 											break;
 										case "dt2D":
-											if (reader.method_41())
+											if (reader.ReadBool())
 											{
 												cellFlags |= Worksheet2.CellFlags.flag_3;
 											}
 											break;
 										case "r2":
-											reader.method_108(out secondInput);
+											reader.ReadRangeRef(out secondInput);
 											break;
 										case "r1":
-											reader.method_108(out firstInput);
+											reader.ReadRangeRef(out firstInput);
 											break;
 										case "ref":
 											hasRange = true;
-											reader.method_107(out formulaRange);
+											reader.ReadCellRef(out formulaRange);
 											break;
 										case "si":
-											sharedIndex = reader.method_46();
+											sharedIndex = reader.ReadInt();
 											cellFlags |= Worksheet2.CellFlags.flag_9;
 											break;
 										case "aca":
-											if (reader.method_41())
+											if (reader.ReadBool())
 											{
 												cellFlags |= Worksheet2.CellFlags.flag_2;
 											}
@@ -264,22 +264,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									}
 									while (xmlReader.MoveToNextAttribute());
 								}
-								if (!isEmpty && reader.method_27())
+								if (!isEmpty && reader.MoveToText())
 								{
-									reader.method_89(ref formulaText);
-									reader.method_24();
+									reader.ReadInto(ref formulaText);
+									reader.MoveToEndElement();
 								}
-								reader.method_23();
+								reader.MoveToNextNode();
 							}
-							if (reader.method_3() == "v" && !xmlReader.IsEmptyElement)
+							if (reader.GetStartElementName() == "v" && !xmlReader.IsEmptyElement)
 							{
-								if (reader.method_27())
+								if (reader.MoveToText())
 								{
 									switch (valueKind)
 									{
 									case Worksheet2.CellValueKind.const_0:
 									{
-										double number = reader.method_42();
+										double number = reader.ReadDouble();
 										double magnitude = Math.Abs(number);
 										// NaN and infinities fail this test and become a #NUM!
 										// error.
@@ -311,39 +311,39 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										break;
 									case Worksheet2.CellValueKind.const_3:
 									{
-										reader.method_88(false);
+										reader.ApplyBoolFlag(false);
 										ValueError valueError;
 										// An unrecognised error text falls back to #N/A.
-										if (!reader.struct103_0.TryParseError(out valueError))
+										if (!reader.valueCursor.TryParseError(out valueError))
 										{
 											valueError = ValueError.NA;
 										}
 										result.method_1(valueError);
-										reader.method_24();
+										reader.MoveToEndElement();
 										break;
 									}
 									case Worksheet2.CellValueKind.const_5:
 										sharedStringIndex = xmlReader.ReadContentAsInt();
 										break;
 									case Worksheet2.CellValueKind.const_6:
-										reader.method_92(ref result.struct98_0);
+										reader.ReadPlainText(ref result.struct98_0);
 										result.method_45();
-										reader.method_24();
+										reader.MoveToEndElement();
 										break;
 									default:
-										reader.vmethod_0();
+										reader.ReportError();
 										return;
 									}
 								}
-								reader.method_23();
+								reader.MoveToNextNode();
 							}
-							if (reader.method_3() == "is" && !xmlReader.IsEmptyElement)
+							if (reader.GetStartElementName() == "is" && !xmlReader.IsEmptyElement)
 							{
 								// Inline strings are accepted only when the cell type is const_4
 								// and there is no formula element.
 								if (cellFlags != 0 || valueKind != Worksheet2.CellValueKind.const_4)
 								{
-									reader.vmethod_0();
+									reader.ReportError();
 								}
 								CharBuffer.TextRun[] runs;
 								this.class720_0.method_54().method_26(reader, ref result.struct98_0, out runs);
@@ -351,9 +351,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								this.method_48(row, column, textIndex);
 								continue;
 							}
-							if (reader.method_3() == "extLst")
+							if (reader.GetStartElementName() == "extLst")
 							{
-								reader.method_12();
+								reader.SkipElement();
 							}
 							if (cellFlags != 0)
 							{
@@ -366,7 +366,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										formula = this.method_70().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
 										if (formula == null)
 										{
-											reader.vmethod_0();
+											reader.ReportError();
 										}
 										this.method_95(row, column, formula);
 										this.method_70().method_87();
@@ -374,14 +374,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									case Worksheet2.CellFormulaKind.const_1:
 										if ((cellFlags & Worksheet2.CellFlags.flag_9) == 0)
 										{
-											reader.vmethod_0();
+											reader.ReportError();
 										}
 										if (hasRange)
 										{
 											formula = this.method_70().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
 											if (formula == null)
 											{
-												reader.vmethod_0();
+												reader.ReportError();
 											}
 											// When expanding, the master formula is spread over
 											// its whole "ref" range at once. Follower cells then
@@ -434,14 +434,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											formula = this.method_70().method_54(ref formulaText, this, formulaRange, ReferenceStyle.A1);
 											if (formula == null)
 											{
-												reader.vmethod_0();
+												reader.ReportError();
 											}
 											this.SetFormulaRange(formula, formulaRange.Top(), formulaRange.FirstColumn(), formulaRange.Top(), formulaRange.FirstColumn(), formulaRange.Bottom(), formulaRange.LastColumn(), true);
 											this.method_70().method_87();
 										}
 										break;
 									default:
-										reader.vmethod_0();
+										reader.ReportError();
 										break;
 									}
 								}
@@ -451,7 +451,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									// range. Anything else is rejected.
 									if (!hasRange || row != formulaRange.Top() || column != formulaRange.FirstColumn())
 									{
-										reader.vmethod_0();
+										reader.ReportError();
 									}
 									// The first boolean is true for dt2D or dtr. The second is
 									// true for dt2D or when dtr is absent. del1 and del2 are
@@ -500,7 +500,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								store.method_108(row, result.method_0(), true);
 								break;
 							case Worksheet2.CellValueKind.const_5:
-								this.method_48(row, column, reader.method_95(sharedStringIndex));
+								this.method_48(row, column, reader.ResolveIndex(sharedStringIndex));
 								break;
 							case Worksheet2.CellValueKind.const_6:
 							{
@@ -509,13 +509,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								break;
 							}
 							default:
-								reader.vmethod_0();
+								reader.ReportError();
 								return;
 							}
 						}
-						else if (reader.method_3() == "extLst")
+						else if (reader.GetStartElementName() == "extLst")
 						{
-							reader.method_12();
+							reader.SkipElement();
 						}
 						else if (xmlReader.NodeType == XmlNodeType.EndElement && xmlReader.LocalName == "row")
 						{
@@ -916,7 +916,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				this.class720_0.method_128();
 				try
 				{
-					CalcRequest calcRequest = CalcRequest.const_1;
+					CalcRequest calcRequest = CalcRequest.Values;
 					this.method_191(this, firstRow, firstColumn, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, false, formatChanged, false, true, true, false, false, PasteOperation.None, false, ref calcRequest, false, false, false, false, false);
 					this.SetRowsFlag(firstColumn, lastColumn, false);
 				}

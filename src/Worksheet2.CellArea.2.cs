@@ -1392,7 +1392,7 @@ internal partial class Worksheet2
                             }
                         }
                         StoreRuns(ref context.struct98_2, array, num5);
-                        range.NotifyChange(CalcRequest.const_1);
+                        range.NotifyChange(CalcRequest.Values);
                     }
                 }
 

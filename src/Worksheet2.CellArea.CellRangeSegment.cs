@@ -211,7 +211,7 @@ internal partial class Worksheet2
           if (formatsOld != null)
             sheet.ConditionalFormats.UpdateForRanges(this.range);
           sheet.ConditionalFormats.SetRanges(formatsNew, this.range);
-          this.range.NotifyChange(CalcRequest.const_2);
+          this.range.NotifyChange(CalcRequest.Formats);
           return this[index];
         }
         catch
@@ -230,7 +230,7 @@ internal partial class Worksheet2
         // notification as Add.
         this.range.GetChangeFlags(false, false, true, true);
         this.range.worksheet.SetColumnStyle(this.range);
-        this.range.NotifyChange(CalcRequest.const_2);
+        this.range.NotifyChange(CalcRequest.Formats);
       }
 
       internal FormatConditions2(Worksheet2.CellArea range)
@@ -350,7 +350,7 @@ internal partial class Worksheet2
         // The rule is removed from the shared collection in place, so indexes held by other
         // FormatCondition objects for this range shift down by one.
         this.GetRecord().get_Range().RemoveRuleAt(this.index);
-        this.GetRange().NotifyChange(CalcRequest.const_2);
+        this.GetRange().NotifyChange(CalcRequest.Formats);
       }
 
       internal FormatCondition(Worksheet2.CellArea.FormatConditions2 conditions, int index)
@@ -1000,7 +1000,7 @@ internal partial class Worksheet2
 
         internal void Commit()
         {
-          this.CommitWith(CalcRequest.const_2);
+          this.CommitWith(CalcRequest.Formats);
         }
 
         internal void CommitWith(CalcRequest request)
@@ -1150,9 +1150,9 @@ internal partial class Worksheet2
             editor.GetWorking().SetBottomColorIndex(colorIndex);
           if (this.IncludesRight() && (!editor.GetOriginal().HasLeftFlag() || editor.GetOriginal().GetTopColorIndex() != colorIndex))
             editor.GetWorking().SetTopColorIndex(colorIndex);
-          // Border edits commit with const_3, while font and fill edits use const_2 through
+          // Border edits commit with Borders, while font and fill edits use Formats through
           // Commit.
-          editor.CommitWith(CalcRequest.const_3);
+          editor.CommitWith(CalcRequest.Borders);
         }
 
         int IBorders.Count
@@ -1218,7 +1218,7 @@ internal partial class Worksheet2
               if (!editor.GetOriginal().HasLeftFlag() || editor.GetOriginal().GetTopStyle() != borderStyle)
                 editor.GetWorking().SetTopStyle(borderStyle);
             }
-            editor.CommitWith(CalcRequest.const_3);
+            editor.CommitWith(CalcRequest.Borders);
           }
         }
 
@@ -1290,7 +1290,7 @@ internal partial class Worksheet2
               if (!editor.GetOriginal().HasLeftFlag() || editor.GetOriginal().GetTopStyle() != borderWeight)
                 editor.GetWorking().SetTopStyle(borderWeight);
             }
-            editor.CommitWith(CalcRequest.const_3);
+            editor.CommitWith(CalcRequest.Borders);
           }
         }
 

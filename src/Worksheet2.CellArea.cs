@@ -571,7 +571,7 @@ internal partial class Worksheet2
 				throw new InvalidOperationException("Outline level cannot be set " + (A_0 > 0 ? "higher." : "lower."));
 			}
 
-			this.NotifyChange(CalcRequest.Outline);
+			this.NotifyChange(CalcRequest.Visibility);
 		}
 
 

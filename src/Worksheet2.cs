@@ -265,7 +265,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			name.Delete();
 		}
 		this.SetFlag1();
-		range.NotifyChange(CalcRequest.AutoFilter);
+		range.NotifyChange(CalcRequest.Visibility);
 	}
 
 	private bool TryGetAutoFilterRange(out FormulaNodes.CellReference3 reference, out CellRange range)
@@ -1452,7 +1452,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		this.BeginAccess();
 		Workbook2 workbook = (Workbook2)sheet.Workbook;
 		workbook.ThrowIfStructureProtected();
-		workbook.NotifyBeforeChange(WorkbookEmptyKind.None);
+		workbook.NotifyBeforeChange(WorkbookEmptyKind.SheetAdded);
 		Worksheet2 copy = workbook.CreateSheet(sheet.Index + 1, this.Type);
 		copy.CopyFrom(this);
 		workbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
@@ -1464,7 +1464,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		this.BeginAccess();
 		Workbook2 workbook = (Workbook2)sheet.Workbook;
 		workbook.ThrowIfStructureProtected();
-		workbook.NotifyBeforeChange(WorkbookEmptyKind.None);
+		workbook.NotifyBeforeChange(WorkbookEmptyKind.SheetAdded);
 		Worksheet2 copy = workbook.CreateSheet(sheet.Index, this.Type);
 		copy.CopyFrom(this);
 		workbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);

@@ -103,25 +103,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
                     internal void ReadAttributes()
                     {
-                        string name = this.Reader.method_1();
+                        string name = this.Reader.GetLocalName();
                         // Handles one attribute per call, matching names case-sensitively. "type"
                         // goes through ParseCriteria, "val" and "maxVal" set minValue and
                         // maxValue, and any other name goes to method_31.
                         if (name == "type")
                         {
-                            this.Filter.criteria = DynamicFilter.ParseCriteria(this.Reader, this.Reader.method_51());
+                            this.Filter.criteria = DynamicFilter.ParseCriteria(this.Reader, this.Reader.ReadString());
                         }
                         else if (name == "val")
                         {
-                            this.Filter.minValue = this.Reader.method_43();
+                            this.Filter.minValue = this.Reader.ReadDouble();
                         }
                         else if (name == "maxVal")
                         {
-                            this.Filter.maxValue = this.Reader.method_43();
+                            this.Filter.maxValue = this.Reader.ReadDouble();
                         }
                         else
                         {
-                            this.Reader.method_31();
+                            this.Reader.SkipAttribute();
                         }
                     }
                 }
@@ -182,14 +182,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
                 internal void ReadChild()
                 {
-                    string name = this.Reader.method_2();
+                    string name = this.Reader.GetLocalName();
                     switch (name)
                     {
                         // Extension lists and icon filters both go to method_12 without being
                         // read. Unknown elements go to method_38 instead.
                         case "extLst":
                         case "iconFilter":
-                            this.Reader.method_12();
+                            this.Reader.SkipElement();
                             return;
                         case "top10":
                             this.Column2.method_19(this.Reader);
@@ -207,7 +207,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             this.Column2.method_20(this.Reader);
                             return;
                         default:
-                            this.Reader.method_38();
+                            this.Reader.SkipElement();
                             return;
                     }
                 }
@@ -264,22 +264,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 // Same one-attribute-per-call pattern as the dynamic filter loader; unrecognized
                 // names go to method_31.
-                string name = this.Reader.method_1();
+                string name = this.Reader.GetLocalName();
                 if (name == "colId")
                 {
-                    this.ColumnId = (int)this.Reader.method_48();
+                    this.ColumnId = (int)this.Reader.ReadUInt();
                 }
                 else if (name == "hiddenButton")
                 {
-                    this.HiddenButton = this.Reader.method_41();
+                    this.HiddenButton = this.Reader.ReadBool();
                 }
                 else if (name == "showButton")
                 {
-                    this.ShowButton = this.Reader.method_41();
+                    this.ShowButton = this.Reader.ReadBool();
                 }
                 else
                 {
-                    this.Reader.method_31();
+                    this.Reader.SkipAttribute();
                 }
             }
         }
@@ -995,7 +995,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             this.LoadInto(table, ref state.struct98_0);
             // The comparer receives the other value first, so its sign is flipped to give the
             // result from this string's side.
-            return -state.GetWorkbookCalculator().method_17(ref other, ref state.struct98_0);
+            return -state.GetWorkbookCalculator().Compare(ref other, ref state.struct98_0);
         }
 
         internal int CompareWithCalc(SharedStringTable table, ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node)
@@ -1039,7 +1039,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void RemoveFlag(ref CalcEngine.EvalState state)
         {
-            if (state.struct49_0.method_0())
+            if (state.Iteration.CountsAllValues())
             {
                 state.WriteEmpty();
             }
@@ -1047,14 +1047,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal bool MatchesRange(SharedStringTable table, ref CalcEngine.EvalState state, ref CharBuffer pattern, CalculationSettings.CompareMode mode)
         {
-            return state.GetWorkbookCalculator().method_60(pattern.GetStorage(), 1, pattern.Length() + 1, table.GetByteTable(), this.DataOffset, 0, this.GetLength(), mode, this.IsCompact);
+            return state.GetWorkbookCalculator().Matches(pattern.GetStorage(), 1, pattern.Length() + 1, table.GetByteTable(), this.DataOffset, 0, this.GetLength(), mode, this.IsCompact);
         }
 
         internal bool MatchesKey(ref CalcEngine.EvalState state, ref CharBuffer key, SharedStringTable table)
         {
             // Lengths are compared first, so the character comparison runs only on strings of
             // equal length.
-            return key.Length() == (int)this.Length && (this.IsCompact ? state.GetWorkbookCalculator().method_58(ref key, table.GetByteTable(), this.DataOffset) : state.GetWorkbookCalculator().method_59(ref key, table.GetByteTable(), this.DataOffset));
+            return key.Length() == (int)this.Length && (this.IsCompact ? state.GetWorkbookCalculator().EqualsCompact(ref key, table.GetByteTable(), this.DataOffset) : state.GetWorkbookCalculator().EqualsWide(ref key, table.GetByteTable(), this.DataOffset));
         }
 
         internal bool IsTrue(SharedStringTable table, ref CalcEngine.EvalState state)

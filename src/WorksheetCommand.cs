@@ -27,7 +27,7 @@ internal abstract class WorksheetCommand : Command
 
     protected internal IPageSetup PageSetup()
     {
-        return RangeHelper.smethod_47(this.Worksheet());
+        return RangeHelper.GetPageSetup(this.Worksheet());
     }
 
     internal class SetStandardColumnWidthCommand : WorksheetCommand
@@ -116,12 +116,12 @@ internal abstract class WorksheetCommand : Command
             }
             else
             {
-                IHPageBreak horizontalBreak = RangeHelper.smethod_39(this.range);
+                IHPageBreak horizontalBreak = RangeHelper.FindHorizontalPageBreak(this.range);
                 if (horizontalBreak != null)
                 {
                     horizontalBreak.Delete();
                 }
-                IVPageBreak verticalBreak = RangeHelper.smethod_40(this.range);
+                IVPageBreak verticalBreak = RangeHelper.FindVerticalPageBreak(this.range);
                 if (verticalBreak != null)
                 {
                     verticalBreak.Delete();
@@ -278,7 +278,7 @@ internal abstract class WorksheetCommand : Command
                 if (this.protect)
                 {
                     string password;
-                    if (UIManager.method_85(null, "&Password to unprotect sheet (optional):", true, out password) != ShapeKind.Button)
+                    if (UIManager.PromptPassword(null, "&Password to unprotect sheet (optional):", true, out password) != ShapeKind.Button)
                     {
                         return false;
                     }
@@ -303,7 +303,7 @@ internal abstract class WorksheetCommand : Command
                     }
                     catch (Exception)
                     {
-                        if (UIManager.method_85(new PasswordRequestHandler(this.OnPasswordEntered), "&Password to unprotect sheet:", false, out password) != ShapeKind.Button)
+                        if (UIManager.PromptPassword(new PasswordRequestHandler(this.OnPasswordEntered), "&Password to unprotect sheet:", false, out password) != ShapeKind.Button)
                         {
                             return false;
                         }

@@ -17,9 +17,9 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     private TableLayoutPanel tableLayoutPanelProtection;
     private CheckBox checkBoxProtectContents;
     private CheckBox checkBoxHidden;
-    private Control24 lineLabelWindowOptions;
-    private Control24 lineLabelProtection;
-    private Control24 lineLabelTabOptions;
+    private LineLabel lineLabelWindowOptions;
+    private LineLabel lineLabelProtection;
+    private LineLabel lineLabelTabOptions;
     private TableLayoutPanel tableLayoutPanelTabOptions;
     private Label labelTabColor;
     private Label labelZoom;
@@ -32,7 +32,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     private RadioButton radioButtonZoom75;
     private RadioButton radioButtonZoom50;
     private RadioButton radioButtonZoomCustom;
-    private Control20 colorPickerDropDownTabs;
+    private ColorDropDownControl colorPickerDropDownTabs;
 
     public WorksheetOptionsPanel() : this((WorkbookSetContext)null) {
     }
@@ -149,7 +149,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
             if ((worksheetWindowInfo6 != null)) {
                 worksheetWindowInfo6.DisplayGridlines = this.GetWindowInfo().DisplayGridlines;
             }
-        } else if (((source == this.colorPickerDropDownGridlines) && this.colorPickerDropDownGridlines.method_4())) {
+        } else if (((source == this.colorPickerDropDownGridlines) && this.colorPickerDropDownGridlines.HasSelectedItem())) {
             this.GetWindowInfo().GridlineColorIndex = this.colorPickerDropDownGridlines.GetBorderWidth();
             SpreadsheetGear.IWorksheetWindowInfo worksheetWindowInfo7 = this.GetActiveWindowInfo();
             if ((worksheetWindowInfo7 != null)) {
@@ -166,7 +166,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
             if (!this.ExecuteCommand(visibilityCommand)) {
                 this.checkBoxHidden.Checked = (this.worksheet.Visible == SpreadsheetGear.SheetVisibility.Hidden);
             }
-        } else if (((source == this.colorPickerDropDownTabs) && this.colorPickerDropDownTabs.method_4())) {
+        } else if (((source == this.colorPickerDropDownTabs) && this.colorPickerDropDownTabs.HasSelectedItem())) {
             SheetCommand.SetTabColorCommand tabColorCommand = new SheetCommand.SetTabColorCommand(this.worksheet, this.colorPickerDropDownTabs.GetStyle());
             this.ExecuteCommand(tabColorCommand);
         }
@@ -262,15 +262,15 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
         this.tableLayoutPanelProtection = new TableLayoutPanel();
         this.checkBoxHidden = new CheckBox();
         this.checkBoxProtectContents = new CheckBox();
-        this.lineLabelProtection = new Control24();
-        this.lineLabelTabOptions = new Control24();
+        this.lineLabelProtection = new LineLabel();
+        this.lineLabelTabOptions = new LineLabel();
         this.tableLayoutPanelTabOptions = new TableLayoutPanel();
         this.labelTabColor = new Label();
         this.tableLayoutPanelGridlineColor = new TableLayoutPanel();
         this.colorPickerDropDownGridlines = new Control15();
         this.labelGridlineColor = new Label();
-        this.lineLabelWindowOptions = new Control24();
-        this.colorPickerDropDownTabs = new Control20();
+        this.lineLabelWindowOptions = new LineLabel();
+        this.colorPickerDropDownTabs = new ColorDropDownControl();
         this.tableLayoutPanelMain.SuspendLayout();
         this.tableLayoutPanelWindowOptions.SuspendLayout();
         this.numericUpDownZoom.BeginInit();
@@ -517,7 +517,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
         this.colorPickerDropDownGridlines.Name = "colorPickerDropDownGridlines";
         this.colorPickerDropDownGridlines.Size = new System.Drawing.Size(0x8e, 0x15);
         this.colorPickerDropDownGridlines.TabIndex = 1;
-        this.colorPickerDropDownGridlines.method_0(new EventHandler(this.colorPicker_ValueChanged));
+        this.colorPickerDropDownGridlines.AddSelectionChanged(new EventHandler(this.colorPicker_ValueChanged));
         this.labelGridlineColor.Anchor = AnchorStyles.Left;
         this.labelGridlineColor.AutoSize = true;
         this.labelGridlineColor.Location = new System.Drawing.Point(3, 7);
@@ -537,7 +537,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
         this.colorPickerDropDownTabs.Size = new System.Drawing.Size(0xa1, 0x15);
         this.colorPickerDropDownTabs.TabIndex = 2;
         this.colorPickerDropDownTabs.Text = "themeColorPickerDropDown1";
-        this.colorPickerDropDownTabs.method_0(new EventHandler(this.colorPicker_ValueChanged));
+        this.colorPickerDropDownTabs.AddSelectionChanged(new EventHandler(this.colorPicker_ValueChanged));
         base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
         base.AutoScaleMode = AutoScaleMode.Font;
         base.Controls.Add(this.tableLayoutPanelMain);

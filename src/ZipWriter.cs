@@ -57,20 +57,20 @@ internal class ZipWriter : ZipContainer
 	private void WriteZip64EndOfCentralDirectory(long start, long end)
 	{
 		byte[] buffer = new byte[76];
-		ArrayUtil.smethod_29(buffer, 0, 101075792L);
+		ArrayUtil.WriteInt64(buffer, 0, 101075792L);
 		// Record size excludes the 12 leading bytes for signature and this field: 56 - 12 = 44.
-		ArrayUtil.smethod_29(buffer, 4, 44L);
-		ArrayUtil.smethod_25(buffer, 12, 45);
-		ArrayUtil.smethod_25(buffer, 14, 45);
-		ArrayUtil.smethod_29(buffer, 24, (long)this.entries.Count);
-		ArrayUtil.smethod_29(buffer, 32, (long)this.entries.Count);
-		ArrayUtil.smethod_29(buffer, 40, end - start);
-		ArrayUtil.smethod_29(buffer, 48, start);
-		ArrayUtil.smethod_29(buffer, 56, 117853008L);
-		ArrayUtil.smethod_27(buffer, 60, 0);
-		ArrayUtil.smethod_29(buffer, 64, end);
+		ArrayUtil.WriteInt64(buffer, 4, 44L);
+		ArrayUtil.WriteInt16(buffer, 12, 45);
+		ArrayUtil.WriteInt16(buffer, 14, 45);
+		ArrayUtil.WriteInt64(buffer, 24, (long)this.entries.Count);
+		ArrayUtil.WriteInt64(buffer, 32, (long)this.entries.Count);
+		ArrayUtil.WriteInt64(buffer, 40, end - start);
+		ArrayUtil.WriteInt64(buffer, 48, start);
+		ArrayUtil.WriteInt64(buffer, 56, 117853008L);
+		ArrayUtil.WriteInt32(buffer, 60, 0);
+		ArrayUtil.WriteInt64(buffer, 64, end);
 		// Total number of disks, which is one.
-		ArrayUtil.smethod_27(buffer, 72, 1);
+		ArrayUtil.WriteInt32(buffer, 72, 1);
 		this.stream.Write(buffer, 0, buffer.Length);
 	}
 

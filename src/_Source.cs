@@ -730,7 +730,7 @@ internal class ChartTypePickerLayout : PickerGrid<ChartTypeItem> {
     /// and 3 per row, index 5 becomes 0 when wrapping and 4 otherwise.
     /// </summary>
     internal override int NavigateIndex( int index, bool vertical, bool wrap ) {
-        index = ControlHelper.NavigateGridIndex( index, RowCount, ItemsPerRow, vertical, wrap );
+        index = ControlHelper.NavigateGrid( index, RowCount, ItemsPerRow, vertical, wrap );
         int lastIndex = ItemCount - 1;
         if ( index > lastIndex ) {
             index = wrap ? 0 : lastIndex;
@@ -757,7 +757,7 @@ internal class ColorPaletteControl : PickerControl<ColorCell> {
     /// The created grid is kept in formatter, and every property below delegates to it. The
     /// properties only work after the base class has called this.
     /// </summary>
-    internal override PickerGrid<ColorCell> CreateSettings() {
+    internal override PickerGrid<ColorCell> CreateProvider() {
         return formatter = new CellFormatter();
     }
 
@@ -809,7 +809,7 @@ internal class ColorPaletteControl : PickerControl<ColorCell> {
     internal void SelectByIndex( int index ) {
         ColorPaletteControl.ChartTypeFilter filter = new ColorPaletteControl.ChartTypeFilter();
         filter.TargetIndex = index;
-        SelectWhere( new Predicate<ColorCell>( filter.Matches ) );
+        ApplySelection( new Predicate<ColorCell>( filter.Matches ) );
     }
 
     internal bool ShowHints {

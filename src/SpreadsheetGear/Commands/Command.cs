@@ -223,7 +223,7 @@ namespace SpreadsheetGear.Commands
 			{
 				_activeWorkbookView = this.UIManager.ActiveWorkbookState();
 				if (_activeWorkbookView != null)
-					_activeTab = _activeWorkbookView.GetActiveTab();
+					_activeTab = _activeWorkbookView.GetActiveSheetInfo();
 			}
 		}
 

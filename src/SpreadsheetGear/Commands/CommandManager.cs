@@ -329,7 +329,7 @@ namespace SpreadsheetGear.Commands
 		{
 			// With no sheet view, the print commands return null and do not throw.
 			if (HasCommandManagerDelegate)
-				return CommandManagerDelegate.imethod_1(sheet, printWhat, printPreview, showPrintDialog);
+				return CommandManagerDelegate.CreatePrintCommand(sheet, printWhat, printPreview, showPrintDialog);
 			return null;
 		}
 
@@ -343,7 +343,7 @@ namespace SpreadsheetGear.Commands
 		public virtual Command CreateCommandPrint(ICollection<IPrintable> printables, bool printPreview, bool showPrintDialog)
 		{
 			if (HasCommandManagerDelegate)
-				return CommandManagerDelegate.imethod_2(printables, printPreview, showPrintDialog);
+				return CommandManagerDelegate.CreatePrintCommand(printables, printPreview, showPrintDialog);
 			return null;
 		}
 		/// <summary>
@@ -553,7 +553,7 @@ namespace SpreadsheetGear.Commands
 			// Most events clear both stacks, through ClearCommandsCoreEvents, or mark the
 			// selection state dirty. Events that run during a command do not clear the stacks,
 			// because the IsExecuting guard blocks it.
-			switch (e.method_0())
+			switch (e.GetKind())
 			{
 				case EventKind.ChartChanged:
 					ClearCommandsCoreEvents();
@@ -575,7 +575,7 @@ namespace SpreadsheetGear.Commands
 
 				case EventKind.ShapesChanged:
 					bool choiceB = false;
-					ObjectChangeKind changeKind = e.method_16();
+					ObjectChangeKind changeKind = e.GetObjectChangeKind();
 
 					switch (changeKind)
 					{
@@ -601,7 +601,7 @@ namespace SpreadsheetGear.Commands
 					// locked by ShapeHelpers2.
 					if (choiceB)
 					{
-						IWorksheetShapes workbooks = e.method_14();
+						IWorksheetShapes workbooks = e.GetShapes();
 						for (int i = 0, c = workbooks.Count; i < c; i++)
 						{
 							if (!ShapeHelpers2.IsLockedByObj(workbooks[i]))
@@ -614,11 +614,11 @@ namespace SpreadsheetGear.Commands
 					break;
 
 				case EventKind.SheetChanged:
-					switch (e.method_20())
+					switch (e.GetSheetChangeKind())
 					{
-						case SheetChangeKind.const_1:
-						case SheetChangeKind.const_2:
-						case SheetChangeKind.const_5:
+						case SheetChangeKind.Protection:
+						case SheetChangeKind.Visibility:
+						case SheetChangeKind.PageSetup:
 							ClearCommandsCoreEvents();
 							break;
 					}
@@ -633,7 +633,7 @@ namespace SpreadsheetGear.Commands
 					break;
 
 				case EventKind.WorkbookChanged:
-					switch (e.method_29())
+					switch (e.GetEditOperation())
 					{
 						case EditOperation.Protection:
 						case EditOperation.Palette:

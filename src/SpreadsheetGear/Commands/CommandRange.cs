@@ -44,7 +44,7 @@ namespace SpreadsheetGear.Commands
         /// </summary>
         protected override bool Undo()
         {
-            _rangeState.Restore();
+            _rangeState.Commit();
             _rangeState = null;
             return true;
         }
@@ -261,9 +261,9 @@ namespace SpreadsheetGear.Commands
             }
             protected override bool Undo()
             {
-                // Formulas must be put back before base.Undo, because base.Undo restores the cells
-                // and then sets _rangeState to null.
-                _rangeState.RestoreFormulas(_useShift, _shiftDirection);
+                // The deleted cells must be inserted again before base.Undo, because base.Undo
+                // restores the cells and then sets _rangeState to null.
+                _rangeState.ShiftCells(_useShift, _shiftDirection);
                 return base.Undo();
             }
             private DeleteShiftDirection _shiftDirection;
@@ -502,7 +502,7 @@ namespace SpreadsheetGear.Commands
             CommonHelpers.ThrowIfMultipleAreas(this.Range);
         }
 
-        internal override bool HasValidUndoState { get { return _rangeState != null && _rangeState.Data != null; } }
+        internal override bool HasValidUndoState { get { return _rangeState != null && _rangeState.GetRange() != null; } }
         internal virtual IRange ModifiedRange { get { return Range; } }
         internal bool ReselectOnUndoRedo { get { return _reselectOnUndoRedo; } set { _reselectOnUndoRedo = value; } }
         internal IRange ReselectRange { get { return _reselectRange; } set { _reselectRange = value; } }

@@ -416,7 +416,7 @@ namespace SpreadsheetGear.Windows.Forms
 				// prints directly from here.
 				if (IsPrintPreview)
 				{
-					WorkbookPrintPreviewDialog previewDialog = new WorkbookPrintPreviewDialog();
+					PrintPreviewWindow previewDialog = new PrintPreviewWindow();
 					previewDialog.Document = printDocument;
 					previewDialog.ShowDialog();
 				}

@@ -574,7 +574,7 @@ namespace SpreadsheetGear.Drawing
 				RangePainter.GetLayoutRenderer().DisableInitialPass(false);
 				RangePainter.UpdateBounds(destRect, 0, 0, 0, 0);
 				RangeLayoutArea.SetModeB();
-				RangePainter.GetOptions().SetFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.All);
+				RangePainter.GetOptions().ApplyFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.All);
 				RangePainter.PaintItem(GraphicsUI);
 				// The refresh pass runs only for on-screen rendering.
 				if (!IsPrinting)

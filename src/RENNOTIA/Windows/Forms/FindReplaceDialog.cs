@@ -596,8 +596,8 @@ namespace RENNOTIA.Windows.Forms
 					{
 						case CalcRequest.Font:
 						case CalcRequest.Formats:
-						case CalcRequest.RowColumnChanged:
-						case CalcRequest.TextChanged:
+						case CalcRequest.Size:
+						case CalcRequest.Values:
 							InvalidateFlagRangeListText();
 							return true;
 					}
@@ -610,7 +610,7 @@ namespace RENNOTIA.Windows.Forms
 							InvalidateFlagRangeListClear();
 							return true;
 
-						case SheetChangeKind.Modify:
+						case SheetChangeKind.Values:
 							InvalidateFlagRangeListText();
 							return true;
 					}

@@ -1,0 +1,4 @@
+internal class ActiveSheetInfo
+{
+	internal ActiveSheetInfo(object owner) { }
+}

@@ -1,0 +1,4 @@
+internal class AutoShapePickerItem : PickerItem
+{
+	internal AutoShapePickerItem(object a, int i) : base(i) { }
+}

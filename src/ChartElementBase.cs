@@ -1,0 +1,4 @@
+internal abstract class ChartElementBase
+{
+	internal ChartElementBase(ViewControllerBase controller) { }
+}

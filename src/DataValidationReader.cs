@@ -1,5 +1,0 @@
-using System;
-
-internal sealed class DataValidationReader
-{
-}

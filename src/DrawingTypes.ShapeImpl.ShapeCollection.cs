@@ -1,0 +1,614 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SpreadsheetGear;
+using SpreadsheetGear.Shapes;
+
+internal partial class DrawingTypes
+{
+	internal partial class ShapeImpl
+	{
+		/// <summary>
+		/// The shapes of one worksheet in z-order, back to front.
+		/// </summary>
+		internal partial class ShapeCollection : IShapes
+		{
+			private readonly Worksheet2 worksheet;
+
+			private readonly List<ShapeImpl> shapes = new List<ShapeImpl>();
+
+			private int lastShapeId;
+
+			internal ShapeCollection(Worksheet2 worksheet)
+			{
+				this.worksheet = worksheet;
+			}
+
+			internal Worksheet2 Worksheet
+			{
+				get { return worksheet; }
+			}
+
+			internal Workbook2 Workbook
+			{
+				get { return (Workbook2)((ISheet)worksheet).Workbook; }
+			}
+
+			public ISheet Sheet
+			{
+				get { return worksheet; }
+			}
+
+			public int Count
+			{
+				get { return shapes.Count; }
+			}
+
+			public IShape this[int index]
+			{
+				get { return shapes[index]; }
+			}
+
+			internal ShapeImpl GetAt(int index)
+			{
+				return shapes[index];
+			}
+
+			internal int IndexOf(ShapeImpl shape)
+			{
+				return shapes.IndexOf(shape);
+			}
+
+			/// <summary>
+			/// The next free drawing-layer shape id of the sheet.
+			/// </summary>
+			internal int NextShapeId()
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (shape.MsoID > lastShapeId)
+					{
+						lastShapeId = shape.MsoID;
+					}
+				}
+				return ++lastShapeId;
+			}
+
+			private ShapeAnchor AnchorAt(double left, double top, double width, double height)
+			{
+				if (width < 0.0 || height < 0.0)
+				{
+					throw new ArgumentOutOfRangeException("width", "The size must be 0 or more.");
+				}
+				Worksheet2.ColumnOutline info = worksheet.GetWindowInfo();
+				left = Math.Max(0.0, left);
+				top = Math.Max(0.0, top);
+				return new ShapeAnchor(info.PointsToColumn(left), info.PointsToRow(top), info.PointsToColumn(left + width), info.PointsToRow(top + height));
+			}
+
+			/// <summary>
+			/// Puts a new shape in front of the others and tells the sheet.
+			/// </summary>
+			private ShapeImpl AddNew(ShapeType type, ControlEnums.ObjType objType, ShapeAnchor anchor)
+			{
+				ShapeImpl shape = new ShapeImpl(this, NextShapeId(), type, objType, worksheet.NextObjectId(), anchor);
+				Insert(shape, shapes.Count);
+				return shape;
+			}
+
+			internal void Insert(ShapeImpl shape, int index)
+			{
+				shapes.Insert(index, shape);
+				Relink();
+				shape.NotifyChanged(ObjectChangeKind.const_3);
+			}
+
+			private void Relink()
+			{
+				for (int i = 0; i < shapes.Count; i++)
+				{
+					shapes[i].Prev = (i > 0) ? shapes[i - 1] : null;
+					shapes[i].Next = (i + 1 < shapes.Count) ? shapes[i + 1] : null;
+				}
+			}
+
+			public IShape AddShape(AutoShapeType type, double left, double top, double width, double height)
+			{
+				if (type == AutoShapeType.Mixed)
+				{
+					throw new ArgumentException("Mixed is not an auto shape type.", "type");
+				}
+				worksheet.BeginAccess();
+				ControlEnums.ObjType objType;
+				switch (type)
+				{
+					case AutoShapeType.Oval:
+						objType = ControlEnums.ObjType.Oval;
+						break;
+					case AutoShapeType.Arc:
+						objType = ControlEnums.ObjType.Arc;
+						break;
+					case AutoShapeType.Rectangle:
+						objType = ControlEnums.ObjType.Rectangle;
+						break;
+					default:
+						objType = ControlEnums.ObjType.MSODrawing;
+						break;
+				}
+				ShapeImpl shape = AddNew(ShapeType.AutoShape, objType, AnchorAt(left, top, width, height));
+				shape.autoShapeType = type;
+				ShapeStyle style = new ShapeStyle();
+				style.SetDefaults();
+				shape.Style = style;
+				return shape;
+			}
+
+			public IShape AddTextBox(double left, double top, double width, double height)
+			{
+				worksheet.BeginAccess();
+				ShapeImpl shape = AddNew(ShapeType.TextBox, ControlEnums.ObjType.Text, AnchorAt(left, top, width, height));
+				shape.SetTextBody(new TextBody(shape, null, TextBody.ParagraphFlags.HorizontalLeft | TextBody.ParagraphFlags.VerticalTop));
+				return shape;
+			}
+
+			/// <summary>
+			/// A line from the begin point to the end point; a line drawn up or to the left is
+			/// flipped.
+			/// </summary>
+			public IShape AddLine(double beginX, double beginY, double endX, double endY)
+			{
+				worksheet.BeginAccess();
+				double left = Math.Min(beginX, endX);
+				double top = Math.Min(beginY, endY);
+				ShapeImpl shape = AddNew(ShapeType.Line, ControlEnums.ObjType.Line, AnchorAt(left, top, Math.Abs(endX - beginX), Math.Abs(endY - beginY)));
+				shape.horizontalFlip = endX < beginX;
+				shape.verticalFlip = endY < beginY;
+				return shape;
+			}
+
+			public IShape AddChart(double left, double top, double width, double height)
+			{
+				worksheet.BeginAccess();
+				ShapeImpl shape = AddNew(ShapeType.Chart, ControlEnums.ObjType.Chart, AnchorAt(left, top, width, height));
+				shape.SetChart(new ChartAdapter(worksheet, shape));
+				return shape;
+			}
+
+			public IShape AddFormControl(FormControlType type, double left, double top, double width, double height)
+			{
+				worksheet.BeginAccess();
+				ShapeImpl shape = AddNew(ShapeType.FormControl, ShapeImpl.ToObjType(type), AnchorAt(left, top, width, height));
+				shape.SetTextBody(new TextBody(shape, null));
+				return shape;
+			}
+
+			/// <summary>
+			/// A picture from the file; its image data joins the workbook's picture store.
+			/// </summary>
+			public IShape AddPicture(string fileName, double left, double top, double width, double height)
+			{
+				if (fileName == null)
+				{
+					throw new ArgumentNullException("fileName");
+				}
+				worksheet.BeginAccess();
+				byte[] data = File.ReadAllBytes(fileName);
+				CatalogEntry entry = Workbook.GetOrCreateChartState(true).AddPicture(data);
+				ShapeImpl shape = AddNew(ShapeType.Picture, ControlEnums.ObjType.Picture, AnchorAt(left, top, width, height));
+				shape.SetPicture(new PictureShapeImpl(shape, entry));
+				shape.LockAspectRatio = true;
+				return shape;
+			}
+
+			public IShapeRange GetShapeRange(IShape[] shapeArray)
+			{
+				if (shapeArray == null)
+				{
+					throw new ArgumentNullException("shapeArray");
+				}
+				return new ShapeRange(worksheet, shapeArray);
+			}
+
+			/// <summary>
+			/// A comment on the cell, in a box at the point bounds.
+			/// </summary>
+			internal IComment AddComment(string text, int row, int column, double left, double top, double width, double height)
+			{
+				ShapeImpl shape = AddNew(ShapeType.Comment, ControlEnums.ObjType.Comment, AnchorAt(left, top, width, height));
+				shape.Visible = false;
+				ShapeNote note = new ShapeNote(shape, text, row, column, TextBody.ParagraphFlags.HorizontalLeft | TextBody.ParagraphFlags.VerticalTop);
+				shape.SetTextBody(note);
+				return note;
+			}
+
+			/// <summary>
+			/// The internal drop-down a list validation shows beside its cell.
+			/// </summary>
+			internal ShapeImpl AddValidationDropDown()
+			{
+				ShapeImpl shape = AddNew(ShapeType.FormControl, ControlEnums.ObjType.ComboBox, AnchorAt(0.0, 0.0, 15.0, 19.0));
+				shape.Obj.MakeInternal(ControlEnums.DropDownStyleKind.Spin);
+				shape.Visible = false;
+				return shape;
+			}
+
+			/// <summary>
+			/// The shapes of the range ordered back to front.
+			/// </summary>
+			internal ShapeImpl[] GetInZOrder(ShapeRange range)
+			{
+				List<ShapeImpl> result = new List<ShapeImpl>();
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (range.Contains(shape))
+					{
+						result.Add(shape);
+					}
+				}
+				return result.ToArray();
+			}
+
+			/// <summary>
+			/// Moves the shape to the z-order position, kept within the collection.
+			/// </summary>
+			internal void MoveInZOrder(ShapeImpl shape, int index)
+			{
+				int current = shapes.IndexOf(shape);
+				if (current < 0)
+				{
+					return;
+				}
+				index = Math.Max(0, Math.Min(shapes.Count - 1, index));
+				if (index == current)
+				{
+					return;
+				}
+				shapes.RemoveAt(current);
+				shapes.Insert(index, shape);
+				Relink();
+				shape.NotifyChanged(ObjectChangeKind.const_2);
+			}
+
+			internal void Remove(ShapeImpl shape)
+			{
+				int index = shapes.IndexOf(shape);
+				if (index < 0)
+				{
+					return;
+				}
+				shape.NotifyChanged(ObjectChangeKind.const_4);
+				shapes.RemoveAt(index);
+				Relink();
+				shape.Prev = null;
+				shape.Next = null;
+				shape.Release();
+			}
+
+			internal ShapeImpl FindByObjectId(int objectId)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (shape.ObjID == objectId)
+					{
+						return shape;
+					}
+				}
+				return null;
+			}
+
+			internal ShapeImpl FindById(int shapeId)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (shape.MsoID == shapeId)
+					{
+						return shape;
+					}
+				}
+				return null;
+			}
+
+			/// <summary>
+			/// The comment shape of the cell, or null.
+			/// </summary>
+			internal ShapeImpl FindAt(int row, int column)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					ShapeNote note = shape.Note;
+					if (note != null && shape.Type == ShapeType.Comment && note.GetColumn() == row && note.GetRow() == column)
+					{
+						return shape;
+					}
+				}
+				return null;
+			}
+
+			/// <summary>
+			/// The comment of the cell, or null.
+			/// </summary>
+			internal IComment FindCommentAt(int row, int column)
+			{
+				ShapeImpl shape = FindAt(row, column);
+				if (shape == null)
+				{
+					return null;
+				}
+				return shape.Note;
+			}
+
+			/// <summary>
+			/// Whether a shape is anchored in the cells.
+			/// </summary>
+			internal bool HasShapeInArea(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					ShapeAnchor anchor = shape.GetAnchor();
+					if (anchor.FirstRow() <= lastRow && anchor.LastRow() >= firstRow && anchor.FirstColumn() <= lastColumn && anchor.LastColumn() >= firstColumn)
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+
+			/// <summary>
+			/// Locks or unlocks the shapes anchored in the cells.
+			/// </summary>
+			internal void SetLockedInArea(int firstRow, int firstColumn, int lastRow, int lastColumn, bool locked)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					ShapeAnchor anchor = shape.GetAnchor();
+					if (anchor.FirstRow() >= firstRow && anchor.LastRow() <= lastRow && anchor.FirstColumn() >= firstColumn && anchor.LastColumn() <= lastColumn)
+					{
+						shape.Locked = locked;
+					}
+				}
+			}
+
+			/// <summary>
+			/// Grows the bounds to the cells the visible shapes cover.
+			/// </summary>
+			internal void GetUsedBounds(ref int top, ref int left, ref int bottom, ref int right)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (!shape.Visible)
+					{
+						continue;
+					}
+					ShapeAnchor anchor = shape.GetAnchor();
+					top = Math.Min(top, anchor.FirstRow());
+					left = Math.Min(left, anchor.FirstColumn());
+					bottom = Math.Max(bottom, anchor.LastRow());
+					right = Math.Max(right, anchor.LastColumn());
+				}
+			}
+
+			/// <summary>
+			/// Moves the anchors of the shapes after the cells inserted or deleted in the area: a
+			/// row insert pushes the shapes at or below the first row down by the row count of the
+			/// area, a delete pulls them up, and the same for columns.
+			/// </summary>
+			internal void ShiftAnchors(int firstRow, int firstColumn, int lastRow, int lastColumn, bool shiftRows, bool shiftColumns, bool insert)
+			{
+				int rowCount = lastRow - firstRow + 1;
+				int columnCount = lastColumn - firstColumn + 1;
+				for (int i = shapes.Count - 1; i >= 0; i--)
+				{
+					ShapeImpl shape = shapes[i];
+					ShapeAnchor anchor = shape.GetAnchor();
+					if (shiftRows && anchor.FirstColumn() >= firstColumn && anchor.LastColumn() <= lastColumn)
+					{
+						ShiftAxis(ref anchor.Row1, ref anchor.Row2, firstRow, rowCount, insert, shape.Placement);
+					}
+					if (shiftColumns && anchor.FirstRow() >= firstRow && anchor.LastRow() <= lastRow)
+					{
+						ShiftAxis(ref anchor.Column1, ref anchor.Column2, firstColumn, columnCount, insert, shape.Placement);
+					}
+				}
+			}
+
+			private static void ShiftAxis(ref double start, ref double end, int first, int count, bool insert, Placement placement)
+			{
+				if (placement == Placement.FreeFloating)
+				{
+					return;
+				}
+				if (insert)
+				{
+					if (start >= first)
+					{
+						start += count;
+						end += count;
+					}
+					else if (end >= first && placement == Placement.MoveAndSize)
+					{
+						end += count;
+					}
+					return;
+				}
+				int last = first + count;
+				if (start >= last)
+				{
+					start -= count;
+					end -= count;
+				}
+				else if (start >= first)
+				{
+					double size = end - start;
+					start = first;
+					end = (placement == Placement.MoveAndSize) ? Math.Max(first, end - count) : first + size;
+				}
+				else if (end >= first && placement == Placement.MoveAndSize)
+				{
+					end = (end >= last) ? end - count : first;
+				}
+			}
+
+			/// <summary>
+			/// Collects the comments in the range, keyed by their cell, for a sort to move them
+			/// with their rows or columns.
+			/// </summary>
+			internal void CollectNotes(ref CellRange range, ref Dictionary<CellPosition, ShapeNote> notes, bool byRows)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					ShapeNote note = shape.Note;
+					if (note == null || shape.Type != ShapeType.Comment)
+					{
+						continue;
+					}
+					int row = note.GetColumn();
+					int column = note.GetRow();
+					if (!range.ContainsCell(row, column))
+					{
+						continue;
+					}
+					if (notes == null)
+					{
+						notes = new Dictionary<CellPosition, ShapeNote>();
+					}
+					notes[new CellPosition(row, column)] = note;
+				}
+			}
+
+			/// <summary>
+			/// Replaces the shapes with copies of the source's shapes.
+			/// </summary>
+			internal void CopyFrom(ShapeCollection source)
+			{
+				Release(false);
+				foreach (ShapeImpl shape in source.shapes)
+				{
+					shapes.Add(shape.CloneInto(this, shape.GetAnchor().Clone()));
+				}
+				Relink();
+			}
+
+			/// <summary>
+			/// Copies the shapes anchored in the source cells to the target cells.
+			/// </summary>
+			internal void CopyShapes(ShapeCollection source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool transpose)
+			{
+				List<ShapeImpl> copies = new List<ShapeImpl>();
+				foreach (ShapeImpl shape in source.shapes)
+				{
+					ShapeAnchor anchor = shape.GetAnchor();
+					if (shape.Obj.IsInternalShape() || anchor.FirstRow() < sourceFirstRow || anchor.LastRow() > sourceLastRow || anchor.FirstColumn() < sourceFirstColumn || anchor.LastColumn() > sourceLastColumn)
+					{
+						continue;
+					}
+					ShapeAnchor target;
+					if (transpose)
+					{
+						target = new ShapeAnchor(targetFirstColumn + anchor.Row1 - sourceFirstRow, targetFirstRow + anchor.Column1 - sourceFirstColumn, targetFirstColumn + anchor.Row2 - sourceFirstRow, targetFirstRow + anchor.Column2 - sourceFirstColumn);
+					}
+					else
+					{
+						target = new ShapeAnchor(targetFirstColumn + anchor.Column1 - sourceFirstColumn, targetFirstRow + anchor.Row1 - sourceFirstRow, targetFirstColumn + anchor.Column2 - sourceFirstColumn, targetFirstRow + anchor.Row2 - sourceFirstRow);
+					}
+					copies.Add(shape.CloneInto(this, target));
+				}
+				foreach (ShapeImpl copy in copies)
+				{
+					Insert(copy, shapes.Count);
+				}
+			}
+
+			/// <summary>
+			/// Removes every shape; notify says whether the sheet is told.
+			/// </summary>
+			internal void Release(bool notify)
+			{
+				for (int i = shapes.Count - 1; i >= 0; i--)
+				{
+					ShapeImpl shape = shapes[i];
+					if (notify)
+					{
+						shape.NotifyChanged(ObjectChangeKind.const_4);
+					}
+					shape.Prev = null;
+					shape.Next = null;
+					shape.Release();
+				}
+				shapes.Clear();
+			}
+
+			/// <summary>
+			/// Drops the formula references the controls of the shapes hold.
+			/// </summary>
+			internal void ReleaseAll()
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					shape.Obj.ReleaseRecords();
+				}
+			}
+
+			/// <summary>
+			/// Lets the visitor update the formulas of the controls and charts, after the sheet's
+			/// cells moved or a sheet or name changed.
+			/// </summary>
+			internal void UpdateFormulas(FormulaNodes.NodeVisitor visitor)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					shape.Obj.RefreshRecords(visitor);
+					ChartAdapter chart = shape.GetChart();
+					if (chart != null)
+					{
+						chart.Visit(visitor);
+					}
+				}
+			}
+
+			/// <summary>
+			/// Places the shapes that touch the area on the layout, in z-order: each with the
+			/// cells it covers, then with its pixel bounds and the bounds of its anchor.
+			/// </summary>
+			internal void LayOutShapes(IShapeLayout layout, ViewMetrics metrics, bool showDrawings, ref CellRange range, ref CellRange bounds)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					bool comment = shape.Type == ShapeType.Comment;
+					if (!(shape.Visible || (comment && shape.PoppedUp != PopState.Hidden)))
+					{
+						continue;
+					}
+					if (!showDrawings && !comment)
+					{
+						continue;
+					}
+					ShapeAnchor anchor = shape.GetAnchor();
+					CellRange cells = new CellRange(anchor.FirstRow(), anchor.FirstColumn(), anchor.LastRow(), anchor.LastColumn());
+					if (!cells.OverlapsRange(bounds))
+					{
+						continue;
+					}
+					layout.SetAnchoredCells(shape, cells);
+					int x1 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Column1));
+					int y1 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Row1));
+					int x2 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Column2));
+					int y2 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Row2));
+					IntRectangle shapeBounds = new IntRectangle(x1, y1, x2 - x1, y2 - y1);
+					IntRectangle anchorBounds = shapeBounds;
+					ShapeNote note = shape.Note;
+					if (comment && note != null)
+					{
+						int row = note.GetColumn();
+						int column = note.GetRow();
+						int cellX = (int)Math.Round(metrics.GetColumnPosition(worksheet, column));
+						int cellY = (int)Math.Round(metrics.GetRowPosition(worksheet, row));
+						int cellRight = (int)Math.Round(metrics.GetColumnPosition(worksheet, column + 1));
+						int cellBottom = (int)Math.Round(metrics.GetRowPosition(worksheet, row + 1));
+						anchorBounds = new IntRectangle(cellX, cellY, cellRight - cellX, cellBottom - cellY);
+					}
+					layout.Resize(metrics, shape, shapeBounds, anchorBounds);
+				}
+			}
+		}
+	}
+}

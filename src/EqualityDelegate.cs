@@ -1,1 +1,0 @@
-internal delegate TResult EqualityDelegate<T1, T2, TResult>(T1 first, T2 second);

@@ -1,6 +1,0 @@
-internal class FillLayer
-{
-	internal class FillBatch
-	{
-	}
-}

@@ -1,0 +1,4 @@
+internal class GridLayout
+{
+	internal GridLayout(object owner) { }
+}

@@ -1,0 +1,6 @@
+internal class LineElement
+{
+	internal class LineRenderer
+	{
+	}
+}

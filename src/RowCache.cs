@@ -1,0 +1,4 @@
+internal class RowCache
+{
+	internal RowCache(object owner) { }
+}

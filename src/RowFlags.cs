@@ -1,0 +1,6 @@
+internal class RowFlags
+{
+	internal class RowShift
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal partial class RunStore
+{
+	internal struct RunBounds
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+internal partial class RunStore
+{
+    internal struct RunFilter
+    {
+    }
+}

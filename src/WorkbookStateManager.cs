@@ -1,0 +1,4 @@
+internal class WorkbookStateManager
+{
+	internal WorkbookStateManager(object owner) { }
+}
