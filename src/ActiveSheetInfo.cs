@@ -1,4 +1,1 @@
-internal class ActiveSheetInfo
-{
-	internal ActiveSheetInfo(object owner) { }
-}
+internal class ActiveSheetInfo { }

@@ -1365,7 +1365,7 @@ internal class AutoFilterMenu
             List<PatternFill> fills = new List<PatternFill>(count);
             for (int j = 0; j < count; j++)
             {
-                PatternFill fill = choices.GetChoice(j).method_1();
+                PatternFill fill = choices.GetChoice(j).GetFill();
                 fills.Add(fill);
             }
             picker.Name = pickerName;

@@ -33,8 +33,8 @@ internal class BiffRecordWriter : BinaryBuffer {
         if (primaryCursor != null) {
             // A cached shape context that belongs to another context is cleared before the cursor
             // is used again.
-            if (primaryCursor.ShapeContext() != null && (object)primaryCursor.ShapeContext().method_6() != (object)GetContext()) {
-                primaryCursor.ShapeContext(null);
+            if (primaryCursor.ShapeContext != null && (object)primaryCursor.ShapeContext.method_6() != (object)GetContext()) {
+                primaryCursor.ShapeContext = null;
             }
             return primaryCursor;
         }
@@ -290,7 +290,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     }
     internal ColorValue2 ReadColor2() {
         int rgb = ReadInt32();
-        return ColorValue2.smethod_11(rgb >> 16 & 255, rgb >> 8 & 255, rgb & 255);
+        return ColorValue2.FromRgb(rgb >> 16 & 255, rgb >> 8 & 255, rgb & 255);
     }
     /// <summary>
     /// The fixed layout is kind, tint, a 32-bit value, then 8 bytes that are skipped. Every kind
@@ -302,23 +302,23 @@ internal class BiffRecordWriter : BinaryBuffer {
         int value = ReadInt32();
         SkipBytes(8);
         switch (kind) {
-        case ColorValue2.ColorKind.const_0:
+        case ColorValue2.ColorKind.Automatic:
             break;
-        case ColorValue2.ColorKind.const_1:
-            return ColorValue2.smethod_6(value);
-        case ColorValue2.ColorKind.const_2:
+        case ColorValue2.ColorKind.Indexed:
+            return ColorValue2.FromIndex(value);
+        case ColorValue2.ColorKind.Rgb:
             // This kind stores the first channel in the low byte, the reverse of ReadColor2.
-            return ColorValue2.smethod_11(value & 255, value >> 8 & 255, value >> 16 & 255);
-        case ColorValue2.ColorKind.const_3:
+            return ColorValue2.FromRgb(value & 255, value >> 8 & 255, value >> 16 & 255);
+        case ColorValue2.ColorKind.Theme:
             SpreadsheetGear.Themes.ColorSchemeIndex schemeIndex = (SpreadsheetGear.Themes.ColorSchemeIndex)value;
-            ColorContext.smethod_4(ref schemeIndex);
-            return ColorValue2.smethod_13(schemeIndex, tint);
+            ColorContext.SwapDarkLight(ref schemeIndex);
+            return ColorValue2.FromTheme(schemeIndex, tint);
         default:
             OnEndOfData();
             break;
         }
         // Kind const_0 and unknown kinds both end up returning this default value.
-        return ColorValue2.struct76_0;
+        return ColorValue2.Automatic;
     }
     /// <summary>
     /// Starts a record by writing the type and leaving the length empty until FinishRecord. It

@@ -182,7 +182,7 @@ internal abstract class BinaryBuffer
             return 0;
         }
         int id = this.PendingIds[(int) index];
-        store.workbook.class1306_0.ApplyFormat(id, store, format);
+        store.workbook.SharedStrings.ApplyFormat(id, store, format);
         return id;
     }
 
@@ -223,7 +223,7 @@ internal abstract class BinaryBuffer
         this.PendingIds = null;
         if (ids != null)
         {
-            SharedStringTable table = this.Book.method_65();
+            SharedStringTable table = this.Book.GetVbaReaderState();
             int index = 0;
             while (true)
             {
@@ -232,7 +232,7 @@ internal abstract class BinaryBuffer
                     break;
                 }
                 int id = ids[index];
-                table.GetSlots()[id].method_30(table, id);
+                table.GetSlots()[id].Release(table, id);
                 index++;
             }
         }
@@ -477,7 +477,7 @@ internal abstract class BinaryBuffer
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal Color ReadColor()
     {
-        return this.Book.method_117(this.ReadUInt16());
+        return this.Book.GetPaletteColor(this.ReadUInt16());
     }
 
     /// <summary>
@@ -1116,7 +1116,7 @@ internal abstract class BinaryBuffer
             {
                 if (slotCount > 1)
                 {
-                    WorkbookContext.smethod_2(this);
+                    WorkbookContext.QueueBackgroundWork(this);
                     this.isThreaded = true;
                 }
                 // The cache is marked closed while construction is still under way and only

@@ -270,15 +270,15 @@ internal class BlockNode
         {
             if (step % 3 == 0)
             {
-                node = (step == 0) ? node.owner.class1299_0 : node.owner.class719_0.class1299_0;
+                node = (step == 0) ? node.owner.chain1 : node.owner.parent.chain1;
             }
             else if (step % 3 == 1)
             {
-                node = node.owner.class1299_1;
+                node = node.owner.chain2;
             }
             else
             {
-                node = node.owner.class1299_2;
+                node = node.owner.chain3;
             }
             node.Normalize(lockNode);
             if (node == target)
@@ -385,19 +385,19 @@ internal class BlockNode
         switch (Kind())
         {
         case CalcLevel.const_1:
-            return owner.class1299_0;
+            return owner.chain1;
         case CalcLevel.const_2:
-            return owner.class719_0.class1299_0;
+            return owner.parent.chain1;
         case CalcLevel.const_3:
-            return owner.class719_0.class1299_1;
+            return owner.parent.chain2;
         case CalcLevel.const_4:
-            return owner.class719_0.class1299_2;
+            return owner.parent.chain3;
         case CalcLevel.const_5:
-            return owner.class719_0.class1299_0;
+            return owner.parent.chain1;
         case CalcLevel.const_6:
-            return owner.class719_0.class1299_1;
+            return owner.parent.chain2;
         case CalcLevel.const_7:
-            return owner.class719_0.class1299_2;
+            return owner.parent.chain3;
         default:
             return null;
         }
@@ -556,7 +556,7 @@ internal class BlockNode
         RunStore.RangeCursor cursor = Head();
         while (!cursor.method_45())
         {
-            visitor.vmethod_0(ref cursor);
+            visitor.VisitCell(ref cursor);
         }
     } // BlockNode.Visit
 
@@ -569,10 +569,10 @@ internal class BlockNode
         case CalcLevel.const_6:
         case CalcLevel.const_8:
         case CalcLevel.const_9:
-            return owner.class1299_2;
+            return owner.chain3;
         case CalcLevel.const_1:
         case CalcLevel.const_3:
-            return owner.class1299_2;
+            return owner.chain3;
         default:
             return this;
         }
@@ -587,7 +587,7 @@ internal class BlockNode
             {
                 // With the same owner, equal levels share the owner's class1299_0 node; otherwise
                 // the higher level wins.
-                return (node.Kind() == other.Kind()) ? node.owner.class1299_0 : Higher(node, other);
+                return (node.Kind() == other.Kind()) ? node.owner.chain1 : Higher(node, other);
             }
             if ((int)node.Kind() < (int)other.Kind())
             {
@@ -635,7 +635,7 @@ internal class BlockNode
                 return (int)Kind() < (int)other.Kind();
             }
             // Climbs this node's owner chain looking for the other node's owner.
-            mine = mine.class719_0;
+            mine = mine.parent;
         }
         return false;
     } // BlockNode.IsDescendantOf
@@ -1072,9 +1072,9 @@ internal class BlockNode
     internal void MarkDirty()
     { // BlockNode.MarkDirty
         SetFlags(CurrentFlags() | NodeFlags.flag_5);
-        if (owner != null && !owner.method_2())
+        if (owner != null && !owner.IsDirty())
         {
-            owner.method_13();
+            owner.MarkDirty();
         }
     } // BlockNode.MarkDirty
 

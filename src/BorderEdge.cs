@@ -99,7 +99,7 @@ internal struct BorderEdge
 
 	internal int GetColorIndex(Workbook2 workbook)
 	{
-		return this.color.ToColorIndex(workbook, true);
+		return this.color.ToIndex(workbook, true);
 	}
 
 	[SpecialName]
@@ -439,10 +439,10 @@ internal struct BorderEdge
 		// is set.
 		if ((byte)this.GetStyle() != 0 || writeAlways)
 		{
-			writer.WriteAttribute("style", BorderEdge.FormatStyle(this.GetStyle()));
-			writer.WriteColor("color", this.color, true, false);
+			writer.WriteStringAttribute("style", BorderEdge.FormatStyle(this.GetStyle()));
+			writer.WriteColorElement("color", this.color, true, false);
 		}
-		writer.WriteEndElement();
+		writer.CloseElement();
 	}
 
 	/// <summary>

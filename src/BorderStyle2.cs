@@ -3,11 +3,14 @@ using System.Collections.Generic;
 
 internal abstract class BorderStyle2
 {
-	internal abstract Color Tint();
+	internal abstract Color GetColor();
 
-	internal abstract void Draw();
+	internal abstract void Initialize();
 
-	internal abstract void Refresh();
+	/// <summary>
+	/// Frees the brush the fill holds.
+	/// </summary>
+	internal abstract void Dispose();
 
 	/// <summary>
 	/// Indexer and First throw ArgumentOutOfRangeException when the list is empty.

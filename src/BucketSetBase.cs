@@ -485,7 +485,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
             if (num == this.growSize)
             {
                 // Requests roughly double plus one, and NextSize then passes it through
-                // MathHelper.smethod_50.
+                // MathHelper.NextPrime.
                 this.Grow((this.size * 2) + 1);
             }
         }

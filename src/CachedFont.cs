@@ -13,10 +13,10 @@ internal sealed class CachedFont : FontHolderBase
 
   internal CachedFont(GdiRenderer renderer, CellFormat format)
   {
-    this.method_1(renderer.ScaleFactor());
+    this.SetValue(renderer.ScaleFactor());
     // Masking with 11 keeps Bold, Italic and Strikeout and drops Underline (value 4).
     FontStyle fontStyle = (FontStyle) ((int) format.method_105() & 11);
-    float size = (float) (format.method_30() * this.method_0());
+    float size = (float) (format.method_30() * this.GetValue());
     this.font = CreateFont(format.method_34(), size, fontStyle, format.method_27());
     // Height in twips, since GetHeight(1440) uses 1440 dpi; scaled by the view percentage and
     // rounded up.

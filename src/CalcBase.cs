@@ -1,5 +1,112 @@
 using System;
 
+/// <summary>
+/// A level of the calculation tree: the engine, a workbook, a worksheet or a table of cell
+/// blocks. Each level owns three chain nodes, one for each chain of its tier (the tier is the
+/// level passed to the constructor, the chains are the tier plus 1, 2 and 3), and below it
+/// either child levels or leaf block nodes. A level is marked dirty while something under it
+/// waits to be calculated, so that clean subtrees are skipped.
+/// </summary>
 internal abstract class CalcBase
 {
+    internal CalcBase parent;
+
+    internal BlockNode chain1;
+
+    internal BlockNode chain2;
+
+    internal BlockNode chain3;
+
+    private CalcBase[] children;
+
+    private BlockNode[] nodes;
+
+    private int count;
+
+    private bool dirty;
+
+    protected CalcBase()
+    {
+    }
+
+    internal CalcBase(WorkbookContext context, CalcBase parent, CalcLevel level)
+    {
+        this.parent = parent;
+        chain1 = new BlockNode(context, this, level + 1, NodeFlags.None, 0);
+        chain2 = new BlockNode(context, this, level + 2, NodeFlags.None, 0);
+        chain3 = new BlockNode(context, this, level + 3, NodeFlags.None, 0);
+    }
+
+    /// <summary>
+    /// The number of children, or of leaf nodes when the level has no children.
+    /// </summary>
+    internal int Count()
+    {
+        return count;
+    }
+
+    /// <summary>
+    /// The child levels, or null for a level that holds leaf nodes.
+    /// </summary>
+    internal CalcBase[] Children()
+    {
+        return children;
+    }
+
+    internal BlockNode[] Nodes()
+    {
+        return nodes;
+    }
+
+    internal void SetNodes(BlockNode[] nodes, int count)
+    {
+        this.nodes = nodes;
+        this.count = count;
+    }
+
+    internal bool IsDirty()
+    {
+        return dirty;
+    }
+
+    /// <summary>
+    /// Marks this level, and every level above it that is not marked yet, as having work.
+    /// </summary>
+    internal void MarkDirty()
+    {
+        dirty = true;
+        if (parent != null && !parent.IsDirty())
+        {
+            parent.MarkDirty();
+        }
+    }
+
+    internal void ClearDirty()
+    {
+        dirty = false;
+    }
+
+    /// <summary>
+    /// Told by a node of this level that it was refreshed at the given level; the level is
+    /// marked so the next calculation visits it.
+    /// </summary>
+    internal void method_12(CalcLevel level, bool normalize)
+    {
+        MarkDirty();
+    }
+
+    /// <summary>
+    /// Clears the work marks of this level and of every level below it.
+    /// </summary>
+    internal virtual void OnReset()
+    {
+        dirty = false;
+        if (children != null)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                children[i].OnReset();
+            }
+        }
+    }
 }

@@ -341,7 +341,7 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 // Only FilterKind.const_1 carries a previous numeric value. Other kinds compare
                 // against 0.
-                double before = cursor.method_18() == Worksheet2.FilterKind.const_1 ? cursor.method_17() : 0d;
+                double before = cursor.method_18() == Worksheet2.FilterKind.Thin ? cursor.method_17() : 0d;
                 LoadCursor(cursor);
                 cursor.method_64();
                 cursor.method_84().ReadCoordinate(ref this, ref cursor.method_50()[cursor.method_53()]);
@@ -350,7 +350,7 @@ internal sealed partial class CalcEngine : CalcBase
                 Worksheet2.FilterKind kind = cursor.method_18();
                 if (kind != 0)
                 {
-                    if (kind == Worksheet2.FilterKind.const_1 && Math.Abs(cursor.method_17() - before) >= get_Tolerance())
+                    if (kind == Worksheet2.FilterKind.Thin && Math.Abs(cursor.method_17() - before) >= get_Tolerance())
                     {
                         cursor.method_73().SetLocked();
                     }

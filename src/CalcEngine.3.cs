@@ -62,7 +62,7 @@ internal sealed partial class CalcEngine : CalcBase
 					adArg[nArgIndex + 1],
 					adArg[nArgIndex + 2]
 				};
-				return new FormulaNodes.ModifiedInternalRateFunction(eA, adArg2);
+				return new FormulaNodes.ModifiedIrrFunction(eA, adArg2);
 			}
 				
 			// The array holds exactly the first two arguments; any further arguments are not

@@ -200,7 +200,7 @@ internal sealed partial class CalcEngine : CalcBase
 				result = new FormulaNodes.InterpolatedFunction(kind, args, functionId);
 				break;
 			case 310:
-				result = new FormulaNodes.CorrelationFunction(kind, args);
+				result = new FormulaNodes.FTestFunction(kind, args);
 				break;
 			case 316:
 				result = new FormulaNodes.TTestFunction(kind, args);
@@ -539,7 +539,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.RecalculateChildren();
 		}
 		this.DisableSharing = true;
-		this.Context.struct84_0.SetCurrentWorkbook(sheet.class720_0);
+		this.Context.struct84_0.SetCurrentWorkbook(sheet.parentWorkbook);
 		FormulaNodes.FormulaNode result;
 		try
 		{
@@ -629,9 +629,9 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		this.DirtyCells.RemoveOwnedBy(workbook);
 		this.CurrentCell.RemoveOwnedBy(workbook);
-		this.class1299_0.RemoveOwnedBy(workbook);
-		this.class1299_1.RemoveOwnedBy(workbook);
-		this.class1299_2.RemoveOwnedBy(workbook);
+		this.chain1.RemoveOwnedBy(workbook);
+		this.chain2.RemoveOwnedBy(workbook);
+		this.chain3.RemoveOwnedBy(workbook);
 	}
 
 	/// <summary>
@@ -685,7 +685,7 @@ internal sealed partial class CalcEngine : CalcBase
 	internal override void OnReset()
 	{
 		base.OnReset();
-		this.class1299_2.SetNeedsRefresh();
+		this.chain3.SetNeedsRefresh();
 		this.IncrementCalcId();
 	}
 

@@ -111,7 +111,7 @@ internal sealed partial class CalcEngine : CalcBase
 				for (i = 0; i < CalcEngine.enum199_0.Length; i++)
 				{
 					level = CalcEngine.enum199_0[i];
-					if (level > A_0.class1299_2.Kind())
+					if (level > A_0.chain3.Kind())
 					{
 						break;
 					}
@@ -171,7 +171,7 @@ internal sealed partial class CalcEngine : CalcBase
 								}
 								if (node.Owner() != null)
 								{
-									node.Owner().method_10();
+									node.Owner().ClearDirty();
 								}
 							}
 						}
@@ -213,12 +213,12 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		if (!this.IsStopRequested())
 		{
-			if (A_2 < A_0.class1299_0.Kind())
+			if (A_2 < A_0.chain1.Kind())
 			{
-				int num = A_0.method_1();
+				int num = A_0.Count();
 				if (num != 0)
 				{
-					CalcBase[] array = A_0.method_4();
+					CalcBase[] array = A_0.Children();
 					if (array != null)
 					{
 						for (int i = 0; i < num; i++)
@@ -226,7 +226,7 @@ internal sealed partial class CalcEngine : CalcBase
 							CalcBase child = array[i];
 							// Only children for which method_2 returns true are searched, so clean
 							// subtrees are skipped.
-							if (child.method_2())
+							if (child.IsDirty())
 							{
 								this.CollectDirtyCells(child, ref A_1, A_2);
 							}
@@ -234,7 +234,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					else
 					{
-						BlockNode[] array2 = A_0.method_3();
+						BlockNode[] array2 = A_0.Nodes();
 						for (int j = 0; j < num; j++)
 						{
 							BlockNode class2 = array2[j];
@@ -256,32 +256,32 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			else
 			{
-				if (A_2 == A_0.class1299_0.Kind())
+				if (A_2 == A_0.chain1.Kind())
 				{
-					if (A_0.class1299_0.NeedsRefresh())
+					if (A_0.chain1.NeedsRefresh())
 					{
-						if (!A_0.class1299_0.IsEmpty())
+						if (!A_0.chain1.IsEmpty())
 						{
-							this.QueueCell(A_0.class1299_0);
+							this.QueueCell(A_0.chain1);
 						}
 						else
 						{
-							A_0.class1299_0.ClearLocked();
+							A_0.chain1.ClearLocked();
 						}
 					}
 					return;
 				}
-				if (A_2 == A_0.class1299_1.Kind())
+				if (A_2 == A_0.chain2.Kind())
 				{
-					if (A_0.class1299_1.NeedsRefresh())
+					if (A_0.chain2.NeedsRefresh())
 					{
-						if (!A_0.class1299_1.IsEmpty())
+						if (!A_0.chain2.IsEmpty())
 						{
-							this.QueueCell(A_0.class1299_1);
+							this.QueueCell(A_0.chain2);
 						}
 						else
 						{
-							A_0.class1299_1.ClearLocked();
+							A_0.chain2.ClearLocked();
 						}
 					}
 					return;
@@ -289,14 +289,14 @@ internal sealed partial class CalcEngine : CalcBase
 				// Reached only when A_2 is at or above the kind of class1299_0 and matches neither
 				// class1299_0 nor class1299_1. This node is queued or cleared without a refresh
 				// check.
-				if (!A_0.class1299_2.IsEmpty())
+				if (!A_0.chain3.IsEmpty())
 				{
-					this.QueueCell(A_0.class1299_2);
+					this.QueueCell(A_0.chain3);
 				}
 				else
 				{
-					A_0.class1299_2.ClearLocked();
-					A_0.method_10();
+					A_0.chain3.ClearLocked();
+					A_0.ClearDirty();
 				}
 			}
 		}
@@ -327,7 +327,7 @@ internal sealed partial class CalcEngine : CalcBase
 	/// </summary>
 	private bool TryCalculateChain(bool A_0)
 	{
-		if (this.method_2())
+		if (this.IsDirty())
 		{
 			if (!A_0)
 			{
@@ -551,7 +551,7 @@ internal sealed partial class CalcEngine : CalcBase
 				int rowEnd = A_0.RowEnd;
 				A_0.ReferenceDepth = this.EndCell.FirstRow + A_1;
 				A_0.RowEnd = A_0.ReferenceDepth + A_2 - 1;
-				this.EndCell.GetOwner().method_26(this.EndCell.ColStart + this.Depth).method_62(ref A_0);
+				this.EndCell.GetOwner().GetColumnRuns(this.EndCell.ColStart + this.Depth).method_62(ref A_0);
 				A_0.ReferenceDepth = referenceDepth;
 				A_0.RowEnd = rowEnd;
 			}
@@ -602,24 +602,24 @@ internal sealed partial class CalcEngine : CalcBase
 				if (this.rowSets != null)
 				{
 					this.current = this.rowSets[A_0];
-					if (this.current.method_3() > 0)
+					if (this.current.Count() > 0)
 					{
-						int num = this.current.method_44(0);
-						if (this.current.method_23()[num].method_1() == 0)
+						int num = this.current.SpanIndex(0);
+						if (this.current.Spans()[num].Start() == 0)
 						{
-							A_1 = this.current.method_23()[num].method_3() + 1;
+							A_1 = this.current.Spans()[num].End() + 1;
 						}
-						num = this.current.method_44(this.current.method_3() - 1);
-						if (this.current.method_23()[num].method_3() == A_2)
+						num = this.current.SpanIndex(this.current.Count() - 1);
+						if (this.current.Spans()[num].End() == A_2)
 						{
-							A_2 = this.current.method_23()[num].method_1() - 1;
+							A_2 = this.current.Spans()[num].Start() - 1;
 							return;
 						}
 					}
 				}
 				else
 				{
-					if (this.current.method_1(A_0))
+					if (this.current.IsMarked(A_0))
 					{
 						A_1 = 1;
 						A_2 = -1;
@@ -639,7 +639,7 @@ internal sealed partial class CalcEngine : CalcBase
 					int start;
 					int end;
 					bool isSet;
-					this.current.method_18(A_0, out start, out end, out isSet);
+					this.current.GetRun(A_0, out start, out end, out isSet);
 					int num = Math.Min(end - A_0 + 1, A_2 - A_1);
 					if (isSet)
 					{
@@ -649,12 +649,12 @@ internal sealed partial class CalcEngine : CalcBase
 							return 0;
 						}
 						A_0 += num;
-						this.current.method_18(A_0, out start, out end, out isSet);
+						this.current.GetRun(A_0, out start, out end, out isSet);
 						num = Math.Min(end - A_0 + 1, A_2 - A_1);
 					}
 					return A_1 + num;
 				}
-				if (this.current.method_1(this.currentIndex))
+				if (this.current.IsMarked(this.currentIndex))
 				{
 					A_1 = 1;
 					return 0;
@@ -675,13 +675,13 @@ internal sealed partial class CalcEngine : CalcBase
 						CellIndex[] array = new CellIndex[A_1];
 						for (int i = 0; i < array.Length; i++)
 						{
-							array[i].method_24(false, 2147483646);
+							array[i].Reset(false, 2147483646);
 						}
 						this.rowSets = array;
 					}
 					else
 					{
-						this.current.method_24(false, 2147483646);
+						this.current.Reset(false, 2147483646);
 					}
 					this.startIndex = A_0;
 					this.spanCount = A_1;
@@ -702,14 +702,14 @@ internal sealed partial class CalcEngine : CalcBase
 							}
 							while (this.spanCount < A_1)
 							{
-								this.rowSets[this.spanCount++].method_24(false, 2147483646);
+								this.rowSets[this.spanCount++].Reset(false, 2147483646);
 							}
 						}
 						else
 						{
 							if (this.spanCount < A_1)
 							{
-								this.current.method_33(this.spanCount, A_1 - 1, false);
+								this.current.Set(this.spanCount, A_1 - 1, false);
 							}
 							this.spanCount = A_1;
 						}
@@ -725,10 +725,10 @@ internal sealed partial class CalcEngine : CalcBase
 			private static int CountCells(ref CellIndex A_0)
 			{
 				int num = 0;
-				for (int i = 0; i < A_0.method_3(); i++)
+				for (int i = 0; i < A_0.Count(); i++)
 				{
-					CellIndex.Span span = A_0.method_23()[A_0.method_44(i)];
-					num += span.method_3() - span.method_1() + 1;
+					CellIndex.Span span = A_0.Spans()[A_0.SpanIndex(i)];
+					num += span.End() - span.Start() + 1;
 				}
 				return num;
 			}
@@ -739,19 +739,19 @@ internal sealed partial class CalcEngine : CalcBase
 			internal int CountCellsBefore(ref CellIndex A_0)
 			{
 				int num = 0;
-				for (int i = 0; i < A_0.method_3(); i++)
+				for (int i = 0; i < A_0.Count(); i++)
 				{
-					CellIndex.Span span = A_0.method_23()[A_0.method_44(i)];
-					if (span.method_1() > this.spanCount)
+					CellIndex.Span span = A_0.Spans()[A_0.SpanIndex(i)];
+					if (span.Start() > this.spanCount)
 					{
 						break;
 					}
-					if (span.method_3() >= this.spanCount)
+					if (span.End() >= this.spanCount)
 					{
-						num += this.spanCount - span.method_1();
+						num += this.spanCount - span.Start();
 						break;
 					}
-					num += span.method_3() - span.method_1() + 1;
+					num += span.End() - span.Start() + 1;
 				}
 				return num;
 			}
@@ -772,10 +772,10 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (this.rowSets != null)
 				{
-					this.rowSets[A_1].method_33(A_0, A_0 + A_2 - 1, true);
+					this.rowSets[A_1].Set(A_0, A_0 + A_2 - 1, true);
 					return;
 				}
-				this.current.method_2(A_1, true);
+				this.current.Set(A_1, true);
 			}
 			internal void SelectIndex(int A_0)
 			{
@@ -797,14 +797,14 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						if (this.pendingEnd >= 0)
 						{
-							this.current.method_33(this.pendingStart, this.pendingEnd, true);
+							this.current.Set(this.pendingStart, this.pendingEnd, true);
 						}
 						this.pendingStart = A_0;
 					}
 					this.pendingEnd = A_0;
 					return;
 				}
-				this.current.method_2(this.currentIndex, true);
+				this.current.Set(this.currentIndex, true);
 			}
 			/// <summary>
 			/// Like AddCell, but extends the pending span by A_1 cells. Example: A_0 4 with A_1 3
@@ -818,14 +818,14 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						if (this.pendingEnd >= 0)
 						{
-							this.current.method_33(this.pendingStart, this.pendingEnd, true);
+							this.current.Set(this.pendingStart, this.pendingEnd, true);
 						}
 						this.pendingStart = A_0;
 					}
 					this.pendingEnd = A_0 + A_1 - 1;
 					return;
 				}
-				this.current.method_2(this.currentIndex, true);
+				this.current.Set(this.currentIndex, true);
 			}
 			/// <summary>
 			/// Writes any pending span, then stores current back into its row. Without this call
@@ -837,7 +837,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					if (this.pendingEnd >= 0)
 					{
-						this.current.method_33(this.pendingStart, this.pendingEnd, true);
+						this.current.Set(this.pendingStart, this.pendingEnd, true);
 						this.pendingEnd = -2;
 					}
 					this.rowSets[A_0] = this.current;

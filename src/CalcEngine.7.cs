@@ -396,7 +396,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.compiler = engine;
             this.struct103_0 = cursor;
             this.contextCell = sheet;
-            this.document = sheet.class720_0;
+            this.document = sheet.parentWorkbook;
             this.columnBase = columnBase;
             this.columnOffset = columnOffset;
             this.enum181_0 = mode;
@@ -536,9 +536,9 @@ internal sealed partial class CalcEngine : CalcBase
             if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Name)
             {
                 Worksheet2 sheet = this.contextCell;
-                if (this.struct97_0.IsResolved() && (sheet = this.struct97_0.ResolveSheetOnly(sheet.class720_0)) == null)
+                if (this.struct97_0.IsResolved() && (sheet = this.struct97_0.ResolveSheetOnly(sheet.parentWorkbook)) == null)
                     return false;
-                FormulaNodes.CellReference3.CellRecordInfo names = sheet.class720_0.method_51();
+                FormulaNodes.CellReference3.CellRecordInfo names = sheet.parentWorkbook.method_51();
                 definedName = names.method_28(ref this.struct97_0.struct103_1, sheet, true);
                 if (definedName == null)
                 {
@@ -579,7 +579,7 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 else if (this.allowImplicit && !ownerWorkbookSet)
                 {
-                    block = sheet.class720_0.method_52().method_23(sheet);
+                    block = sheet.parentWorkbook.method_52().method_23(sheet);
                     this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
                 }
             }
@@ -599,7 +599,7 @@ internal sealed partial class CalcEngine : CalcBase
                     if (sheet == null && !ownerWorkbookSet)
                     {
                         sheet = this.fallbackContext;
-                        if (sheet != null && sheet.class720_0 != linkedBook)
+                        if (sheet != null && sheet.parentWorkbook != linkedBook)
                             sheet = null;
                     }
                     FormulaNodes.CellReference3.CellRecordInfo names = linkedBook.method_51();

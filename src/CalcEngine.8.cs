@@ -1079,7 +1079,7 @@ internal sealed partial class CalcEngine : CalcBase
             // sheet is active, so a workbook must be set in that case.
             if (this.activeSheet != null)
             {
-                return this.activeSheet.class720_0.Date1904;
+                return this.activeSheet.parentWorkbook.Date1904;
             }
             return this.CurrentWorkbook().Date1904;
         }
@@ -1099,7 +1099,7 @@ internal sealed partial class CalcEngine : CalcBase
         [System.Runtime.CompilerServices.SpecialName]
         internal Workbook2 ParentWorkbook()
         {
-            return this.get_Formula().class720_0;
+            return this.get_Formula().parentWorkbook;
         }
     }
 }

@@ -115,7 +115,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.parent != null)
 			{
-				return this.parent.method_0();
+				return this.parent.Kind;
 			}
 			return this.Book.method_79();
 		}
@@ -364,8 +364,8 @@ internal sealed partial class CalcEngine : CalcBase
 		/// </summary>
 		internal void AttachHandlerRecursive(CalcBase owner, IndexAction action)
 		{
-			int num = owner.method_1();
-			CalcBase[] array = owner.method_4();
+			int num = owner.Count();
+			CalcBase[] array = owner.Children();
 			if (array != null)
 			{
 				for (int i = 0; i < num; i++)
@@ -376,15 +376,15 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			else
 			{
-				BlockNode[] array2 = owner.method_3();
+				BlockNode[] array2 = owner.Nodes();
 				for (int j = 0; j < num; j++)
 				{
 					array2[j].ForEachNode(action);
 				}
 			}
-			owner.class1299_0.ForEachNode(action);
-			owner.class1299_1.ForEachNode(action);
-			owner.class1299_2.ForEachNode(action);
+			owner.chain1.ForEachNode(action);
+			owner.chain2.ForEachNode(action);
+			owner.chain3.ForEachNode(action);
 		}
 
 		internal void RecalculateChain(RunStore.RangeCursor cursor)
@@ -1226,15 +1226,15 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void EvaluateInstruction(ref Worksheet2.ResultSlot slot)
 		{
-			double num = (slot.method_33() == Worksheet2.FilterKind.const_1) ? slot.method_50() : 0;
+			double num = (slot.method_33() == Worksheet2.FilterKind.Thin) ? slot.method_50() : 0;
 			slot.method_27(this.Book).ReadCoordinate(ref this, ref slot);
 			Worksheet2.FilterKind kind = slot.method_33();
-			if (kind != Worksheet2.FilterKind.const_0)
+			if (kind != Worksheet2.FilterKind.NoBorder)
 			{
 				// Each case compares the value from before the reread with the current one, within
 				// Tolerance. For const_1 that is the slot's old and new number; for const_0 it is
 				// the old number alone. Reaching Tolerance marks the owner through method_62.
-				if (kind == Worksheet2.FilterKind.const_1 && Math.Abs(slot.method_50() - num) >= this.get_Tolerance())
+				if (kind == Worksheet2.FilterKind.Thin && Math.Abs(slot.method_50() - num) >= this.get_Tolerance())
 				{
 					slot.method_53(this.Book).method_62();
 					return;

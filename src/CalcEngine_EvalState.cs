@@ -516,7 +516,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						WorksheetBase sheet;
 						range.TryGetSheet(ref this, out sheet);
-						RunStore store = sheet.method_26(ArgumentCount);
+						RunStore store = sheet.GetColumnRuns(ArgumentCount);
 						// RowEnd is clamped to the last stored row, so the searches never read
 						// past the data. If the clamped end falls before the start, the range is
 						// empty and the result is NA.

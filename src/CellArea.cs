@@ -29,7 +29,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             target.range.GetChangeFlags(false, false, false, true);
                             bool changed = false;
-                            ColorValue2 color = ColorValue2.smethod_8(value);
+                            ColorValue2 color = ColorValue2.FromBackgroundColorIndex(value);
                             CellEnumerator cells = new CellEnumerator(target.range, false);
                             // The loop moves on only through cells.Apply(), so Apply must run for
                             // every cell, including ones left unchanged.
@@ -38,7 +38,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 // A cell is rewritten when the smethod_1 test on its background
                                 // passes or when its fill is not applied yet; either way ApplyFill
                                 // ends true.
-                                if (ColorValue2.smethod_1(cells.GetCurrent().Fill().GetBackground(), color) || !cells.GetCurrent().ApplyFill())
+                                if (ColorValue2.AreDifferent(cells.GetCurrent().Fill().GetBackground(), color) || !cells.GetCurrent().ApplyFill())
                                 {
                                     CellFormat2 format = cells.GetOrLoadCell();
                                     // The format's fill goes through method_13 and the edited
@@ -85,10 +85,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             Fill2 fill = cells.GetCurrent().Fill();
                             // The colour combines the new index with method_1 of the cell's own
                             // background, so cells in one range can end up with different colours.
-                            ColorValue2 color = ColorValue2.smethod_13(value, fill.GetBackground().method_1());
+                            ColorValue2 color = ColorValue2.FromTheme(value, fill.GetBackground().GetTint());
                             // Cells whose pattern is 0 are always rewritten, whatever the colour
                             // test and ApplyFill say.
-                            if (ColorValue2.smethod_1(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                            if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
                             {
                                 CellFormat2 format = cells.GetOrLoadCell();
                                 // From here fill refers to the method_13 result; the Fill2 read
@@ -126,12 +126,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             Fill2 fill = cells.GetCurrent().Fill();
                             // Only cells whose background is ColorKind.const_3 are touched; the
                             // others are still advanced by Apply.
-                            if (fill.GetBackground().method_8() == ColorValue2.ColorKind.const_3)
+                            if (fill.GetBackground().GetKind() == ColorValue2.ColorKind.Theme)
                             {
                                 // Built per cell from the background's method_10(true) and
                                 // smethod_3(value).
-                                ColorValue2 color = ColorValue2.smethod_13(fill.GetBackground().method_10(true), ColorValue2.smethod_3(value));
-                                if (ColorValue2.smethod_1(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                                ColorValue2 color = ColorValue2.FromTheme(fill.GetBackground().GetThemeColor(true), ColorValue2.ToTintValue(value));
+                                if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
                                 {
                                     CellFormat2 format = cells.GetOrLoadCell();
                                     fill = workbook.GetFillsState().method_13(fill);
@@ -174,8 +174,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             Fill2 fill = cells.GetCurrent().Fill();
                             // Same per-cell scheme as PatternThemeColor, applied to the foreground
                             // instead of the background.
-                            ColorValue2 color = ColorValue2.smethod_13(value, fill.GetForeground().method_1());
-                            if (ColorValue2.smethod_1(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                            ColorValue2 color = ColorValue2.FromTheme(value, fill.GetForeground().GetTint());
+                            if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
                             {
                                 CellFormat2 format = cells.GetOrLoadCell();
                                 fill = workbook.GetFillsState().method_13(fill);
@@ -211,10 +211,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             Fill2 fill = cells.GetCurrent().Fill();
                             // Only cells whose foreground is ColorKind.const_3 get a new value;
                             // others keep theirs.
-                            if (fill.GetForeground().method_8() == ColorValue2.ColorKind.const_3)
+                            if (fill.GetForeground().GetKind() == ColorValue2.ColorKind.Theme)
                             {
-                                ColorValue2 color = ColorValue2.smethod_13(fill.GetForeground().method_10(true), ColorValue2.smethod_3(value));
-                                if (ColorValue2.smethod_1(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                                ColorValue2 color = ColorValue2.FromTheme(fill.GetForeground().GetThemeColor(true), ColorValue2.ToTintValue(value));
+                                if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
                                 {
                                     CellFormat2 format = cells.GetOrLoadCell();
                                     fill = workbook.GetFillsState().method_13(fill);
@@ -247,7 +247,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 internal void ReconcileWith(CellFormat2 A_0)
                 {
                     Fill2 fill = A_0.Fill();
-                    if (ColorValue2.smethod_1(struct76_0, fill.GetForeground()))
+                    if (ColorValue2.AreDifferent(struct76_0, fill.GetForeground()))
                     {
                         colorDefined = false;
                     }
@@ -255,7 +255,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         patternDefined = false;
                     }
-                    if (ColorValue2.smethod_1(struct76_1, fill.GetBackground()))
+                    if (ColorValue2.AreDifferent(struct76_1, fill.GetBackground()))
                     {
                         patternColorDefined = false;
                     }
@@ -295,8 +295,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     target.EnsureLoaded();
                     if (pattern == 0)
                     {
-                        struct76_0 = ColorValue2.struct76_1;
-                        struct76_1 = ColorValue2.struct76_1;
+                        struct76_0 = ColorValue2.Empty;
+                        struct76_1 = ColorValue2.Empty;
                     }
                 }
 
@@ -889,7 +889,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 if ((options & UpdateOptions.Option11) != 0)
                 {
-                    A_0.GetRangeIndex().method_34(range);
+                    A_0.GetRangeIndex().Subtract(range);
                     if (!A_0.IsEmpty())
                     {
                         A_0.ResetRules();
@@ -911,7 +911,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 if ((options & UpdateOptions.Option9) != 0)
                 {
-                    A_0.GetRanges().method_34(range);
+                    A_0.GetRanges().Subtract(range);
                     if (!A_0.HasRanges())
                     {
                         A_0.RebindFormulas();
@@ -1007,7 +1007,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 internal PendingFormula(Worksheet2 A_0, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode A_4)
                 {
                     worksheet = A_0;
-                    calcEngine = worksheet.method_70();
+                    calcEngine = worksheet.GetCalcEngine();
                     position = new CellPosition(A_1, A_2);
                     rowCount = A_3;
                     formula = A_4;
@@ -1101,7 +1101,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     worksheet = A_0;
                     position = new CellPosition(A_1, A_2);
-                    RunStore store = A_0.method_26(A_2);
+                    RunStore store = A_0.GetColumnRuns(A_2);
                     kind = A_3.enum170_0;
                     switch (kind)
                     {
@@ -1125,7 +1125,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 internal void Release()
                 {
-                    RunStore store = worksheet.method_26(position.Column());
+                    RunStore store = worksheet.GetColumnRuns(position.Column());
                     switch (kind)
                     {
                         case RunStore.RunKind.Formula:

@@ -299,7 +299,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
     internal void ApplyStyleWithState(CellFormat2 format, ref CellFormat2.ApplyState state, int index)
     {
         for (int count = Math.Min(borders.Length, edgeKinds.Length), i = 0; i < count; i++)
-            borders[i].GetColorSource().ApplyWithState(format, ref state, index, edgeKinds[i]);
+            borders[i].GetColorSource().ApplyToCells(format, ref state, index, edgeKinds[i]);
     }
 
     internal override void Reset()
@@ -601,20 +601,20 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
     /// </summary>
     internal void Save(ElementWriter2 writer)
     {
-        writer.BeginElement("border");
+        writer.WriteStartElement("border");
         if (HasDiagonalDown())
-            writer.WriteAttribute("diagonalDown", true);
+            writer.WriteBoolAttribute("diagonalDown", true);
         if (HasDiagonalUp())
-            writer.WriteAttribute("diagonalUp", true);
+            writer.WriteBoolAttribute("diagonalUp", true);
         if ((options & BorderFlags.Outline) != 0)
-            writer.WriteAttribute("outline", true);
+            writer.WriteBoolAttribute("outline", true);
         // The stored edges are written first, then empty elements pad the output through diagonal;
         // vertical and horizontal are written only when stored.
         for (var index = 0; index < borders.Length; index++)
             borders[index].WriteXml(borderNames[index], writer, false);
         for (var index = borders.Length; index <= 4; index++)
             BorderEdge.Empty.WriteXml(borderNames[index], writer, false);
-        writer.EndElement();
+        writer.CloseElement();
     }
 
     /// <summary>
@@ -622,13 +622,13 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
     /// </summary>
     internal void SaveCompact(ElementWriter2 writer)
     {
-        writer.BeginElement("border");
+        writer.WriteStartElement("border");
         // Only the four outer edges are considered, and each is written only when its marker flag
         // is set, even if the edge itself is empty.
         for (var index = 0; index < 4; index++)
             if ((optionMasks[index] & options) != 0)
                 GetEdge(index).WriteXml(borderNames[index], writer, true);
-        writer.EndElement();
+        writer.CloseElement();
     }
 
     internal CellBorders(BorderFactory pool) : base(pool)
@@ -849,7 +849,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
                     borders2 = Swap(borders2);
                     // Each border is added in file order, so its position in the style list
                     // matches its position in the file.
-                    reader.Context.Styles.Borders.Add(borders2);
+                    reader.Context.exportContext.Items734.AddAndInit(borders2);
                     return;
                 }
                 reader.SkipElement();
@@ -858,14 +858,14 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
 
         internal void SaveAll(ElementWriter2 writer, List<CellBorders> items)
         {
-            writer.BeginElement("borders");
+            writer.WriteStartElement("borders");
             var count = items.Count;
             // The count attribute written here is what LoadFrom reads to grow the pool before
             // loading.
-            writer.WriteAttribute("count", count);
+            writer.WriteIntAttribute("count", count);
             for (var i = 0; i < count; i++)
                 items[i].Save(writer);
-            writer.EndElement();
+            writer.CloseElement();
         }
     }
 

@@ -14,7 +14,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	/// <summary>
 	/// Black color.
 	/// </summary>
-	static internal ColorValue2 black = ColorValue2.smethod_13(ColorSchemeIndex.Text1, 0);
+	static internal ColorValue2 black = ColorValue2.FromTheme(ColorSchemeIndex.Text1, 0);
 
 	/// <summary>
 	/// Bits 0–13 hold style, 14 Inherited, 15 Resolved, 16–30 the overrides and 31 DefaultFlag.
@@ -204,7 +204,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	{
 		get
 		{
-			return color.method_20(Manager(), true);
+			return color.ToIndex(Manager(), true);
 		}
 	}
 
@@ -268,7 +268,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			// Only Major and Minor take their name from the theme. Other values leave the name
 			// unchanged.
 			if (value == ThemeFont.Major || value == ThemeFont.Minor)
-				name = Manager().GetThemeState().method_0(value);
+				name = Manager().GetThemeState().GetFontName(value);
 		}
 	}
 
@@ -285,7 +285,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	internal void AddColorRecord(CellFormat2.BorderSet.ApplyContext context)
 	{
 		if (HasColorOverride())
-			color.method_11(context, CellFormat2.BorderEdge.SetFontSize);
+			color.ApplyTo(context, CellFormat2.BorderEdge.SetFontSize);
 		// The theme font is recorded only when the name itself is overridden.
 		if (HasNameOverride() && FontScheme != ThemeFont.None)
 			context.AppendOperation(new CellFormat2.BorderSet(CellFormat2.BorderEdge.SetFontScheme, FontScheme));
@@ -293,7 +293,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 
 	internal void AppendColorRun(CellFormat2 format, ref CellFormat2.ApplyState state, int index)
 	{
-		color.method_12(format, ref state, index, CellFormat2.BorderEdge.SetFontSize);
+		color.ApplyToCells(format, ref state, index, CellFormat2.BorderEdge.SetFontSize);
 		if (FontScheme != ThemeFont.None)
 			state.AddGroupOperation(format, index, new CellFormat2.BorderSet(CellFormat2.BorderEdge.SetFontScheme, FontScheme));
 	}
@@ -318,7 +318,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	{
 		size = other.size;
 		flags = other.flags;
-		color = ColorValue2.smethod_5(other.color, Manager(), other.Manager());
+		color = ColorValue2.Translate(other.color, Manager(), other.Manager());
 		Underline = other.Underline;
 		FontScheme = other.FontScheme;
 		family = other.family;
@@ -333,7 +333,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		// equality.
 		return other.size == size
 			&& other.Flag == Flag
-			&& ColorValue2.smethod_0(other.color, color)
+			&& ColorValue2.AreEqual(other.color, color)
 			&& other.Underline == Underline
 			&& other.FontScheme == FontScheme
 			&& Registry().GetLocale().TextEquals(other.name, name);
@@ -420,7 +420,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	internal void ReadFont(ElementReader reader, bool run)
 	{
 		WorkbookContext workbookSet = Registry();
-		Initialize(workbookSet.GetDefaultFontSize(), FontFlags.None, ColorValue2.smethod_6(64), UnderlineStyle.None, workbookSet.GetDefaultFontTheme(), 0, 0, workbookSet.DefaultFontName);
+		Initialize(workbookSet.GetDefaultFontSize(), FontFlags.None, ColorValue2.FromIndex(64), UnderlineStyle.None, workbookSet.GetDefaultFontTheme(), 0, 0, workbookSet.DefaultFontName);
 		reader.ReadChildren(new ReaderCallback(() => HandleElement(reader, run, workbookSet)));
 		// With a theme font set, the theme's name replaces any name read from the element, if a
 		// theme is available.
@@ -428,7 +428,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		{
 			ColorContext theme = Manager().GetThemeState();
 			if (theme != null)
-				name = theme.method_0(FontScheme);
+				name = theme.GetFontName(FontScheme);
 		}
 	}
 
@@ -487,7 +487,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				return;
 			case "color":
 				color = reader.ReadColor(true, false);
-				color.method_5();
+				color.NormalizeAsForeground();
 				flags |= FontFlags.ColorOverride;
 				return;
 			case "name":
@@ -519,7 +519,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				}
 				break;
 			case "scheme":
-				FontScheme = ColorContext.smethod_2(reader.GetReader().GetAttribute("val"));
+				FontScheme = ColorContext.ParseThemeFont(reader.GetReader().GetAttribute("val"));
 				flags |= FontFlags.SchemeOverride;
 				return;
 			case "family":
@@ -614,7 +614,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			xml.WriteFontSizeElement(size / 20d);
 
 		if (full || (overrides & FontFlags.ColorOverride) != 0)
-			if (!full || !color.method_3())
+			if (!full || !color.IsDefaultForeground())
 				xml.WriteColorElement("color", color, true, false);
 
 		if (full || (overrides & FontFlags.NameOverride) != 0)
@@ -657,7 +657,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 	internal void WriteBinary(BiffRecordWriter biff)
 	{
 		biff.WriteRecordHeader(BiffRecordWriter.RecordType2.Font);
-		biff.method_66(GetSize());
+		biff.WriteShort(GetSize());
 		int value = 0;
 		if (IsItalic())
 			value |= 2;
@@ -667,39 +667,39 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			value |= 16;
 		if (IsShadow())
 			value |= 32;
-		biff.method_66(value);
+		biff.WriteShort(value);
 		value = ColorIndex;
 		// Palette index 64 is written as 32767.
 		if (value == 64)
 			value = 32767;
-		biff.method_66(value);
+		biff.WriteShort(value);
 		// Weight 700 is bold and 400 is normal. ReadFont treats any weight of 700 or more as bold.
-		biff.method_66(IsBold() ? 700 : 400);
+		biff.WriteShort(IsBold() ? 700 : 400);
 		value = 0;
 		if (IsSubscript())
 			value |= 2;
 		if (IsSuperscript())
 			value |= 1;
-		biff.method_66(value);
+		biff.WriteShort(value);
 		value = (int)GetUnderlineStyle();
 		// Styles 3 and up are stored as the base style plus bit 32. For example, 3 is written as
 		// 1|32 = 33 and 4 as 34.
 		if (value >= 3)
 			value = value - 2 | 32;
-		biff.method_54(value);
-		biff.method_54(family);
-		biff.method_54(charset);
-		biff.method_54(0); // Reserved - Must be 0, must be ignored.
+		biff.WriteByte(value);
+		biff.WriteByte(family);
+		biff.WriteByte(charset);
+		biff.WriteByte(0); // Reserved - Must be 0, must be ignored.
 
 		// Store the length and type of the font name string.
 		int nChars = name.Length;
-		biff.struct98_0.method_56(name);
-		biff.method_54(nChars);
-		int compressed = biff.struct98_0.method_12() ? 0 : 1;
-		biff.method_54(compressed);
+		biff.textBuffer.method_56(name);
+		biff.WriteByte(nChars);
+		int compressed = biff.textBuffer.method_12() ? 0 : 1;
+		biff.WriteByte(compressed);
 
 		// Store the font name.
-		biff.WriteCellValues(ref biff.struct98_0, nChars, compressed);
+		biff.WriteCellValues(ref biff.textBuffer, nChars, compressed);
 		biff.FinishRecord();
 	}
 
@@ -1036,8 +1036,8 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		/// </summary>
 		internal CellFormat ReadFont(BiffRecordWriter biff)
 		{
-			ushort size = biff.method_41();
-			ushort wAttrib = biff.method_41();
+			ushort size = biff.ReadUInt16();
+			ushort wAttrib = biff.ReadUInt16();
 			FontFlags dwFlag = FontFlags.None;
 			if ((wAttrib & 2) != 0)
 				dwFlag |= FontFlags.Italic;
@@ -1047,34 +1047,34 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				dwFlag |= FontFlags.Outline;
 			if ((wAttrib & 32) != 0)
 				dwFlag |= FontFlags.Shadow;
-			ushort colorIndex = (ushort)CodeMapper.ClampToDefaultCode(biff.method_41());
-			if (biff.method_41() >= 700)
+			ushort colorIndex = (ushort)CodeMapper.ClampToDefaultCode(biff.ReadUInt16());
+			if (biff.ReadUInt16() >= 700)
 				dwFlag |= FontFlags.Bold;
-			wAttrib = biff.method_41();
+			wAttrib = biff.ReadUInt16();
 			if ((wAttrib & 2) != 0)
 				dwFlag |= FontFlags.Subscript;
 			if ((wAttrib & 1) != 0)
 				dwFlag |= FontFlags.Superscript;
-			wAttrib = biff.method_23();
+			wAttrib = biff.ReadByte();
 			// Reverses WriteBinary: the low two bits give the style, and bit 32 adds 2. For
 			// example, 33 gives 3.
 			UnderlineStyle underline = (UnderlineStyle)(wAttrib & 3);
 			if (underline != UnderlineStyle.None && (wAttrib & 32) != 0)
 				underline = (UnderlineStyle)((int)underline + 2);
-			byte family = biff.method_23();
-			byte charset = biff.method_23();
-			biff.method_50(1);
-			int nChars = biff.method_23();
-			int options = biff.method_23();
-			biff.ReadContinuedValues(nChars, options, ref biff.method_11().struct98_2);
+			byte family = biff.ReadByte();
+			byte charset = biff.ReadByte();
+			biff.SkipBytes(1);
+			int nChars = biff.ReadByte();
+			int options = biff.ReadByte();
+			biff.ReadContinuedValues(nChars, options, ref biff.GetSync().struct98_2);
 			CellFormat font = Take();
 			// Same one-point floor as the XML reader.
 			if (size < 20)
 				size = 20;
-			string name = biff.method_11().struct98_2.ToString();
+			string name = biff.GetSync().struct98_2.ToString();
 			if (!SpreadsheetLimits.IsValidFontName(name))
-				name = biff.method_11().DefaultFontName;
-			font.Initialize(size, dwFlag, ColorValue2.smethod_6(colorIndex), underline, ThemeFont.None, family, charset, name);
+				name = biff.GetSync().DefaultFontName;
+			font.Initialize(size, dwFlag, ColorValue2.FromIndex(colorIndex), underline, ThemeFont.None, family, charset, name);
 			font = Swap(font);
 			biff.Tracker.class1246_6.method_2(font);
 			return font;

@@ -814,8 +814,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		CellBorders newBorder = (CellBorders) null;
 		for (int index = 0; index < count; ++index)
 		{
-			CellFormat2.BorderEdge operation = (CellFormat2.BorderEdge) reader.method_41();
-			int length = reader.method_41();
+			CellFormat2.BorderEdge operation = (CellFormat2.BorderEdge) reader.ReadUInt16();
+			int length = reader.ReadUInt16();
 			switch (operation)
 			{
 				case CellFormat2.BorderEdge.SetFillForeground:
@@ -875,14 +875,14 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 					this.EnsureFont(ref newFont).SetColor(this.ReadColor(reader));
 					continue;
 				case CellFormat2.BorderEdge.SetFontScheme:
-					this.EnsureFont(ref newFont).SetScheme((ThemeFont) reader.method_23());
+					this.EnsureFont(ref newFont).SetScheme((ThemeFont) reader.ReadByte());
 					continue;
 				case CellFormat2.BorderEdge.EndRecord:
 					// Carries the full indent when it is too wide for the record's four-bit field.
-					this.indent = (byte) reader.method_41();
+					this.indent = (byte) reader.ReadUInt16();
 					continue;
 				default:
-					reader.method_50(length - 4);
+					reader.SkipBytes(length - 4);
 					continue;
 			}
 		}
@@ -990,8 +990,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			if (background < 8 || background >= 64)
 				background = 65;
 		}
-		ColorValue2 foregroundColor = ColorValue2.smethod_6(foreground);
-		ColorValue2 backgroundColor = ColorValue2.smethod_6(background);
+		ColorValue2 foregroundColor = ColorValue2.FromIndex(foreground);
+		ColorValue2 backgroundColor = ColorValue2.FromIndex(background);
 		this.fill = this.Manager().GetFillsState().method_21(pattern, foregroundColor, backgroundColor);
 		this.MarkDirty();
 	}
@@ -1326,7 +1326,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		this.border.ApplyStyleWithState(this, ref state, recordIndex);
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Xf);
 		writer.WriteSheetReference(this.font);
-		writer.method_66(this.numberFormat.GetIndex());
+		writer.WriteShort(this.numberFormat.GetIndex());
 		int protection = 0;
 		int alignment = 0;
 		int indentFlags = 0;
@@ -1380,8 +1380,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		CellBorders borders = this.border;
 		borders.EncodeToBits(ref borderStyles, ref borderColors, ref borderAndPattern);
 		Pattern pattern = this.fill.GetPattern();
-		int foreground = this.fill.GetForeground().method_20(this.Manager(), pattern != Pattern.Solid);
-		int background = this.fill.GetBackground().method_20(this.Manager(), false);
+		int foreground = this.fill.GetForeground().ToIndex(this.Manager(), pattern != Pattern.Solid);
+		int background = this.fill.GetBackground().ToIndex(this.Manager(), false);
 		// This mirrors the read path: for patterns other than solid, the record stores the two
 		// colours the other way round.
 		if (Fill2.HasNonSolidPattern(pattern))
@@ -1398,14 +1398,14 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		if (state.GroupCount() != groupCount && !this.IsStyleXf())
 			borderAndPattern |= 33554432U;
 		fillColors = fillColors | foreground | background << 7;
-		writer.method_66(protection);
-		writer.method_66(alignment);
-		writer.method_66(indentFlags);
-		writer.method_66(borderStyles);
-		writer.method_66(borderColors);
-		writer.method_67(borderAndPattern);
-		writer.method_66(fillColors);
-		position = writer.method_2(position);
+		writer.WriteShort(protection);
+		writer.WriteShort(alignment);
+		writer.WriteShort(indentFlags);
+		writer.WriteShort(borderStyles);
+		writer.WriteShort(borderColors);
+		writer.WriteUInt32(borderAndPattern);
+		writer.WriteShort(fillColors);
+		position = writer.ComputeChecksum(position);
 		writer.FinishRecord();
 		return position;
 	}
@@ -1557,8 +1557,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		internal CellFormat2 ReadCell(BiffRecordWriter reader)
 		{
 			CellFormat cellFont = reader.GetSheetReference();
-			NumberFormat2 format = reader.method_10().GetFontCollectionState().method_5(reader);
-			ushort protection = reader.method_41();
+			NumberFormat2 format = reader.GetBook().GetFontCollectionState().method_5(reader);
+			ushort protection = reader.ReadUInt16();
 			CellFormat2 style = (CellFormat2) null;
 			CellFormat2.ItemThetaRecord owner = this;
 			int count = reader.Tracker.Items739A.Count;
@@ -1582,13 +1582,13 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				owner = this.GetManager().GetDrawingsState();
 				result = owner.Take();
 			}
-			ushort alignment = reader.method_41();
+			ushort alignment = reader.ReadUInt16();
 			// Bit 5 of the indent word is cleared before decoding.
-			ushort indentFlags = (ushort) ((uint) reader.method_41() & 4294967263U);
-			ushort borderStyles = reader.method_41();
-			ushort borderColors = reader.method_41();
-			uint borderAndPattern = reader.method_43();
-			ushort fillColors = reader.method_41();
+			ushort indentFlags = (ushort) ((uint) reader.ReadUInt16() & 4294967263U);
+			ushort borderStyles = reader.ReadUInt16();
+			ushort borderColors = reader.ReadUInt16();
+			uint borderAndPattern = reader.ReadUInt32();
+			ushort fillColors = reader.ReadUInt16();
 			result.InitializeFromRecord(style, cellFont, format, protection, alignment, indentFlags, borderStyles, borderColors, borderAndPattern, fillColors);
 			result = owner.Swap(result);
 			reader.Tracker.Items739A.AddAndInit(result);
@@ -1819,40 +1819,40 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			switch (this.operation)
 			{
 				case CellFormat2.BorderEdge.EndRecord:
-					writer.method_66((int) this.operation);
-					writer.method_66(6);
-					writer.method_66((int) this.value);
+					writer.WriteShort((int) this.operation);
+					writer.WriteShort(6);
+					writer.WriteShort((int) this.value);
 					return;
 				case CellFormat2.BorderEdge.SetFontScheme:
-					writer.method_66((int) this.operation);
-					writer.method_66(5);
-					writer.method_54((int) this.GetThemeFont());
+					writer.WriteShort((int) this.operation);
+					writer.WriteShort(5);
+					writer.WriteByte((int) this.GetThemeFont());
 					return;
 			}
-			writer.method_66((int) this.operation);
-			writer.method_66(20);
-			writer.method_66((int) this.color.method_8());
-			ColorValue2.ColorKind kind = this.color.method_8();
+			writer.WriteShort((int) this.operation);
+			writer.WriteShort(20);
+			writer.WriteShort((int) this.color.GetKind());
+			ColorValue2.ColorKind kind = this.color.GetKind();
 			switch (kind)
 			{
-				case ColorValue2.ColorKind.const_2:
-					writer.method_69(2);
-					Color rgb = this.color.method_14();
+				case ColorValue2.ColorKind.Rgb:
+					writer.WritePadding(2);
+					Color rgb = this.color.GetRgb();
 					// Red goes in the low byte: R 0x10, G 0x20, B 0x30 gives 0x302010.
 					int packed = (int) rgb.R | (int) rgb.G << 8 | (int) rgb.B << 16;
-					writer.method_60(packed);
+					writer.WriteInt32(packed);
 					break;
-				case ColorValue2.ColorKind.const_0:
-					writer.method_69(6);
+				case ColorValue2.ColorKind.Automatic:
+					writer.WritePadding(6);
 					break;
 				default:
-					writer.method_59(ColorValue2.smethod_3(this.color.method_0()));
-					ColorSchemeIndex colorSchemeIndex = this.color.method_9();
-					ColorContext.smethod_4(ref colorSchemeIndex);
-					writer.method_60((int) colorSchemeIndex);
+					writer.WriteUInt16(ColorValue2.ToTintValue(this.color.GetTintAndShade()));
+					ColorSchemeIndex colorSchemeIndex = this.color.GetThemeIndex();
+					ColorContext.SwapDarkLight(ref colorSchemeIndex);
+					writer.WriteInt32((int) colorSchemeIndex);
 					break;
 			}
-			writer.method_69(8);
+			writer.WritePadding(8);
 		}
 
 		#endregion
@@ -1918,11 +1918,11 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			internal void WriteGroup(BiffRecordWriter writer)
 			{
 				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.XfExt);
-				writer.method_66(2173);
-				writer.method_69(12);
-				writer.method_66(this.index);
-				writer.method_69(2);
-				writer.method_66(this.operations.Count);
+				writer.WriteShort(2173);
+				writer.WritePadding(12);
+				writer.WriteShort(this.index);
+				writer.WritePadding(2);
+				writer.WriteShort(this.operations.Count);
 				for (int position = 0; position < this.operations.Count; ++position)
 					this.operations[position].WriteOperation(writer);
 				writer.FinishRecord();
@@ -1933,10 +1933,10 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				int count = this.operations.Count;
 				if (count == 0)
 					return;
-				writer.method_66(0);
-				writer.method_66(ushort.MaxValue);
-				writer.method_66(0);
-				writer.method_66(count);
+				writer.WriteShort(0);
+				writer.WriteShort(ushort.MaxValue);
+				writer.WriteShort(0);
+				writer.WriteShort(count);
 				for (int position = 0; position < count; ++position)
 					this.operations[position].WriteOperation(writer);
 			}
@@ -1997,10 +1997,10 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			if (this.groups == null)
 				return;
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.XfCrc);
-			writer.method_66(2172);
-			writer.method_69(12);
-			writer.method_66(recordCount);
-			writer.method_67(position);
+			writer.WriteShort(2172);
+			writer.WritePadding(12);
+			writer.WriteShort(recordCount);
+			writer.WriteUInt32(position);
 			writer.FinishRecord();
 			for (int index = 0; index < this.groups.Count; ++index)
 				this.groups[index].WriteGroup(writer);

@@ -457,7 +457,7 @@ internal abstract class CellHitInfo :
       GetPaneState().RegisterItem(context);
       GetElementHost().method_15(context);
       GetHitTestContext().method_15(context);
-      GetHitTestContext().GetLister().method_15(context);
+      GetHitTestContext().GetLister().Attach(context);
       method_16(context, false);
     }
 
@@ -637,7 +637,7 @@ internal abstract class CellHitInfo :
         case Track.Ready:
           if (IsReady())
           {
-            GetHitTestContext().GetLister().vmethod_6(context);
+            GetHitTestContext().GetLister().Render(context);
           }
           break;
       }
@@ -693,62 +693,62 @@ internal abstract class CellHitInfo :
       return GetHitTestContext();
     }
 
-    bool IGridView.imethod_0()
+    bool IGridView.ShowFormulas()
     {
       return GetWindowInfo().DisplayFormulas;
     }
 
-    bool IGridView.imethod_1()
+    bool IGridView.ShowZeros()
     {
       return GetWindowInfo().DisplayZeros;
     }
 
-    int IGridView.imethod_10()
+    int IGridView.GetFirstRow()
     {
       return GetVerticalScrollMin();
     }
 
-    bool IGridView.imethod_11()
+    bool IGridView.ShowsComments()
     {
       return true;
     }
 
-    SheetModel IGridView.imethod_12()
+    SheetModel IGridView.GetSheetModel()
     {
       return GetView().method_83();
     }
 
-    ShapeLayout IGridView.imethod_13()
+    ShapeLayout IGridView.GetLayout()
     {
       return GetView().method_52();
     }
 
-    ShapeLayoutInfo IGridView.imethod_14()
+    ShapeLayoutInfo IGridView.GetShapeLayoutInfo()
     {
       return GetView().method_102();
     }
 
-    IWorksheet IGridView.imethod_15()
+    IWorksheet IGridView.GetWorksheet()
     {
       return GetView().method_93();
     }
 
-    IWorksheetWindowInfo IGridView.imethod_16()
+    IWorksheetWindowInfo IGridView.GetWindowInfo()
     {
       return GetView().method_95();
     }
 
-    int IGridView.imethod_17()
+    int IGridView.GetZoom()
     {
       return GetWindowInfo().Zoom;
     }
 
-    LockableControlShape IGridView.imethod_18(ShapeBase.ShapeContainer container, IShape shape)
+    LockableControlShape IGridView.CreateCustomShape(ShapeBase.ShapeContainer container, IShape shape)
     {
       return this.BuildFillResult(container, shape);
     }
 
-    LockableControlShape IGridView.imethod_19(ShapeBase.ShapeContainer container, IShape shape)
+    LockableControlShape IGridView.CreateFormControl(ShapeBase.ShapeContainer container, IShape shape)
     {
       return this.BuildStrokeResult(container, shape);
     }
@@ -757,7 +757,7 @@ internal abstract class CellHitInfo :
     /// Falls back to the first scrollable column when the pane's stored scroll column is outside
     /// the sheet's scroll bounds.
     /// </summary>
-    int IGridView.imethod_2()
+    int IGridView.GetScrollColumn()
     {
       int scrollColumn = GetActivePane().ScrollColumn;
       if ((scrollColumn < GetScrollBounds().method_10()) || (scrollColumn > GetScrollBounds().method_8()))
@@ -771,7 +771,7 @@ internal abstract class CellHitInfo :
     /// Among hidden-kind shapes, const_4 shows only for the focused or split pane and const_2
     /// always shows. Every other shape returns false.
     /// </summary>
-    bool IGridView.imethod_20(IShape shape)
+    bool IGridView.IsShapeAllowed(IShape shape)
     {
       if (ShapeHelpers2.IsHiddenKind(shape))
       {
@@ -787,12 +787,12 @@ internal abstract class CellHitInfo :
       return false;
     }
 
-    ViewMetrics IGridView.imethod_21()
+    ViewMetrics IGridView.BeginGraphics()
     {
       return this.BeginRangeSession();
     }
 
-    void IGridView.imethod_22(out Color gridlineColor, out int gridlineColorIndex, out bool showGridlines)
+    void IGridView.GetGridlineColor(out Color gridlineColor, out int gridlineColorIndex, out bool showGridlines)
     {
       IWorksheetWindowInfo info = GetWindowInfo();
       gridlineColor = info.GridlineColor;
@@ -801,7 +801,7 @@ internal abstract class CellHitInfo :
       showGridlines = info.DisplayGridlines && (info.Zoom >= 40);
     }
 
-    void IGridView.imethod_23()
+    void IGridView.EndGraphics()
     {
       this.EndRangeSession();
     }
@@ -812,7 +812,7 @@ internal abstract class CellHitInfo :
     /// change is wrapped in the WindowInfoChanging, then WindowInfoChanged and
     /// ScrollPositionChanged events, and an unchanged column raises none.
     /// </summary>
-    void IGridView.imethod_3(int column)
+    void IGridView.SetScrollColumn(int column)
     {
       if (!GetWindowLock().imethod_37())
       {
@@ -836,7 +836,7 @@ internal abstract class CellHitInfo :
       }
     }
 
-    int IGridView.imethod_4()
+    int IGridView.GetScrollRow()
     {
       int scrollRow = GetActivePane().ScrollRow;
       if ((scrollRow < GetScrollBounds().method_11()) || (scrollRow > GetScrollBounds().method_9()))
@@ -850,7 +850,7 @@ internal abstract class CellHitInfo :
     /// Row counterpart of imethod_3. In the window-wide branch the guard checks CanSplitRows, not
     /// the selection flag.
     /// </summary>
-    void IGridView.imethod_5(int row)
+    void IGridView.SetScrollRow(int row)
     {
       if (!GetWindowLock().imethod_37())
       {
@@ -874,22 +874,22 @@ internal abstract class CellHitInfo :
       }
     }
 
-    bool IGridView.imethod_6()
+    bool IGridView.IsRowUnfrozen()
     {
       return IsRowUnfrozen();
     }
 
-    int IGridView.imethod_7()
+    int IGridView.GetLastColumn()
     {
       return GetVisibleColumnEnd();
     }
 
-    int IGridView.imethod_8()
+    int IGridView.GetLastRow()
     {
       return GetVisibleRowEnd();
     }
 
-    int IGridView.imethod_9()
+    int IGridView.GetFirstColumn()
     {
       return GetHorizontalScrollMin();
     }

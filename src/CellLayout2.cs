@@ -768,7 +768,7 @@ internal class CellLayout2 : ShapeElement
         return;
     }
 
-    internal override void Render(RenderContext A_0, SortOrder2 A_1)
+    internal override void Remove(RenderContext A_0, SortOrder2 A_1)
     {
         // Cell elements ignore visibility. Custom order draws only pending cells, Ascending only
         // the others, and any other order uses visibility.
@@ -786,7 +786,7 @@ internal class CellLayout2 : ShapeElement
             }
         }
         if (loc_1) {
-            base.Render(A_0, A_1);
+            base.Remove(A_0, A_1);
         }
         return;
     }
@@ -981,7 +981,7 @@ internal class CellLayout2 : ShapeElement
                 }
                 if (loc_12.IsOverflowing2()) {
                     if (loc_10) {
-                        loc_12.Render(loc_1, SortOrder2.Ascending);
+                        loc_12.Remove(loc_1, SortOrder2.Ascending);
                     }
                     // An overflowing cell is added to the grid renderer once, and only when
                     // auto-sized and either changed or in a dirty row.

@@ -567,7 +567,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 			while (cursor.Current() != null)
 			{
-				if (ColorValue2.smethod_1(cursor.Current().method_38(), color))
+				if (ColorValue2.AreDifferent(cursor.Current().method_38(), color))
 				{
 					cursor.SplitRun().method_39(color);
 					cursor.ApplyChange();
@@ -580,12 +580,12 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		{
 			get
 			{
-				return ColorValue().method_16(workbook, true);
+				return ColorValue().ToColor(workbook, true);
 			}
 			set
 			{
 				Touch();
-				SetColorValue(ColorValue2.smethod_12(value, true));
+				SetColorValue(ColorValue2.FromCellColor(value, true));
 			}
 		}
 
@@ -603,16 +603,16 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			get
 			{
 				Refresh();
-				return fontColor.method_17(workbook, true);
+				return fontColor.ToColorIndex(workbook, true);
 			}
 			set
 			{
 				Touch();
-				ColorValue2 color = ColorValue2.smethod_7(value);
+				ColorValue2 color = ColorValue2.FromColorIndex(value);
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (ColorValue2.smethod_1(cursor.Current().method_38(), color))
+					if (ColorValue2.AreDifferent(cursor.Current().method_38(), color))
 					{
 						cursor.SplitRun().method_39(color);
 						cursor.ApplyChange();
@@ -891,7 +891,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			get
 			{
 				Refresh();
-				return fontColor.method_10(true);
+				return fontColor.GetThemeColor(true);
 			}
 			set
 			{
@@ -901,8 +901,8 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					// The current color's second component is kept so only the theme color
 					// changes.
-					ColorValue2 color = ColorValue2.smethod_13(value, cursor.Current().method_38().method_1());
-					if (ColorValue2.smethod_1(cursor.Current().method_38(), color))
+					ColorValue2 color = ColorValue2.FromTheme(value, cursor.Current().method_38().method_1());
+					if (ColorValue2.AreDifferent(cursor.Current().method_38(), color))
 					{
 						cursor.SplitRun().method_39(color);
 						cursor.ApplyChange();
@@ -917,7 +917,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			get
 			{
 				Refresh();
-				return fontColor.method_0();
+				return fontColor.GetTintAndShade();
 			}
 			set
 			{
@@ -925,10 +925,10 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					ColorValue2 color = ColorValue2.smethod_13(cursor.Current().method_38().method_10(true), ColorValue2.smethod_3(value));
+					ColorValue2 color = ColorValue2.FromTheme(cursor.Current().method_38().method_10(true), ColorValue2.ToTintValue(value));
 					// Tint and shade are applied only to runs whose color comes out as the theme
 					// kind; other colors are left alone.
-					if (color.method_8() == ColorValue2.ColorKind.const_3 && ColorValue2.smethod_1(cursor.Current().method_38(), color))
+					if (color.GetKind() == ColorValue2.ColorKind.Theme && ColorValue2.AreDifferent(cursor.Current().method_38(), color))
 					{
 						cursor.SplitRun().method_39(color);
 						cursor.ApplyChange();
@@ -986,7 +986,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			{
 				boldDefined = false;
 			}
-			if (ColorValue2.smethod_1(fontColor, format.method_38()))
+			if (ColorValue2.AreDifferent(fontColor, format.method_38()))
 			{
 				colorDefined = false;
 			}

@@ -17,14 +17,14 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			return this.GetShapes()[0].Properties.method_29(PropertyBag.LinePropertyId.const_22, 8u, 16u);
+			return this.GetShapes()[0].Properties.GetBoolean(PropertyBag.LinePropertyId.Id00BF, 8u, 16u);
 		}
 		set
 		{
 			this.EnsureValid();
 			this.Validate();
 			// Bit 8 of const_22 is set on every shape. Each shape is then notified with Text.
-			ShapeHelpers.ApplyFillSetting(this.GetShapes(), PropertyBag.LinePropertyId.const_22, 8u, value, MarkerStyle2.Text);
+			ShapeHelpers.ApplyFillSetting(this.GetShapes(), PropertyBag.LinePropertyId.Id00BF, 8u, value, MarkerStyle2.Text);
 		}
 	}
 
@@ -34,7 +34,7 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			return ShapeHelpers.AllSameFlag(this.GetShapes(), PropertyBag.LinePropertyId.const_22, 8u, 16u);
+			return ShapeHelpers.AllSameFlag(this.GetShapes(), PropertyBag.LinePropertyId.Id00BF, 8u, 16u);
 		}
 	}
 
@@ -44,7 +44,7 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			return this.GetShapes()[0].Properties.method_5();
+			return this.GetShapes()[0].Properties.GetAutoSize();
 		}
 		set
 		{
@@ -56,7 +56,7 @@ internal class CharactersView : ITextFrame
 			for (int i = 0; i < @interface.Count; i++)
 			{
 				DrawingTypes.ShapeImpl shapeImpl = @interface[i];
-				shapeImpl.Properties.method_6(value);
+				shapeImpl.Properties.SetAutoSize(value);
 				shapeImpl.NotifyFormatChanged(MarkerStyle2.Text);
 			}
 		}
@@ -68,7 +68,7 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			return ShapeHelpers.AllSameFlag(this.GetShapes(), PropertyBag.LinePropertyId.const_22, 2u, 16u);
+			return ShapeHelpers.AllSameFlag(this.GetShapes(), PropertyBag.LinePropertyId.Id00BF, 2u, 16u);
 		}
 	}
 
@@ -85,14 +85,14 @@ internal class CharactersView : ITextFrame
 		this.Validate();
 		// Reads the first shape only. smethod_7 and smethod_8 convert between the stored value and
 		// the double seen here, so getter and setter must use the matching pair.
-		double result = PropertyBag.smethod_7(this.GetShapes()[0].Properties.method_1(id).method_17());
+		double result = PropertyBag.EmuToPoints(this.GetShapes()[0].Properties.Get(id).GetUInt());
 		return result;
 	}
 
 	private void SetMargin(PropertyBag.LinePropertyId id, double value)
 	{
 		this.Validate();
-		ShapeHelpers.ApplyRemoval(this.GetShapes(), id, PropertyBag.smethod_8(value), MarkerStyle2.Text);
+		ShapeHelpers.ApplyRemoval(this.GetShapes(), id, PropertyBag.PointsToEmu(value), MarkerStyle2.Text);
 	}
 
 	private bool IsMarginDefined(PropertyBag.LinePropertyId id)
@@ -107,13 +107,13 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			double result = this.GetMargin(PropertyBag.LinePropertyId.const_10);
+			double result = this.GetMargin(PropertyBag.LinePropertyId.Id0082);
 			return result;
 		}
 		set
 		{
 			this.EnsureValid();
-			this.SetMargin(PropertyBag.LinePropertyId.const_10, value);
+			this.SetMargin(PropertyBag.LinePropertyId.Id0082, value);
 		}
 	}
 
@@ -122,7 +122,7 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.const_10);
+			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.Id0082);
 			return result;
 		}
 	}
@@ -132,13 +132,13 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			double result = this.GetMargin(PropertyBag.LinePropertyId.const_9);
+			double result = this.GetMargin(PropertyBag.LinePropertyId.Id0081);
 			return result;
 		}
 		set
 		{
 			this.EnsureValid();
-			this.SetMargin(PropertyBag.LinePropertyId.const_9, value);
+			this.SetMargin(PropertyBag.LinePropertyId.Id0081, value);
 		}
 	}
 
@@ -147,7 +147,7 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.const_9);
+			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.Id0081);
 			return result;
 		}
 	}
@@ -157,13 +157,13 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			double result = this.GetMargin(PropertyBag.LinePropertyId.const_12);
+			double result = this.GetMargin(PropertyBag.LinePropertyId.Id0084);
 			return result;
 		}
 		set
 		{
 			this.EnsureValid();
-			this.SetMargin(PropertyBag.LinePropertyId.const_12, value);
+			this.SetMargin(PropertyBag.LinePropertyId.Id0084, value);
 		}
 	}
 
@@ -172,7 +172,7 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.const_12);
+			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.Id0084);
 			return result;
 		}
 	}
@@ -182,13 +182,13 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			double result = this.GetMargin(PropertyBag.LinePropertyId.const_11);
+			double result = this.GetMargin(PropertyBag.LinePropertyId.Id0083);
 			return result;
 		}
 		set
 		{
 			this.EnsureValid();
-			this.SetMargin(PropertyBag.LinePropertyId.const_11, value);
+			this.SetMargin(PropertyBag.LinePropertyId.Id0083, value);
 		}
 	}
 
@@ -197,7 +197,7 @@ internal class CharactersView : ITextFrame
 		get
 		{
 			this.EnsureValid();
-			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.const_11);
+			bool result = this.IsMarginDefined(PropertyBag.LinePropertyId.Id0083);
 			return result;
 		}
 	}
@@ -329,7 +329,7 @@ internal class CharactersView : ITextFrame
 			this.Validate();
 			// Compares the shapes' const_16 property, not the text bodies that the Orientation
 			// getter reads.
-			bool result = ShapeHelpers.AllSameStyle(this.GetShapes(), PropertyBag.LinePropertyId.const_16);
+			bool result = ShapeHelpers.AllSameStyle(this.GetShapes(), PropertyBag.LinePropertyId.Id0088);
 			return result;
 		}
 	}

@@ -868,12 +868,12 @@ internal class ChartAdapter : IPrintable, IChart
 
     internal Workbook2 GetWorkbookSettings()
     {
-        return worksheet.class720_0;
+        return worksheet.parentWorkbook;
     }
 
     internal WorkbookContext GetCalcContext()
     {
-        return worksheet.class1348_0;
+        return worksheet.workbookSet;
     }
 
     internal Worksheet2 GetWorksheet()
@@ -1061,7 +1061,7 @@ internal class ChartAdapter : IPrintable, IChart
 
     internal void Visit(FormulaNodes.NodeVisitor visitor)
     {
-        visitor.method_11();
+        visitor.BeginChart();
 
         axes.method_9(visitor);
         seriesCollection.method_7(visitor);
@@ -1075,7 +1075,7 @@ internal class ChartAdapter : IPrintable, IChart
         if (dataTable != null)
             dataTable.Visit(visitor);
 
-        visitor.method_12();
+        visitor.EndChart();
     }
 
     internal void ResetStyles()
@@ -2545,16 +2545,16 @@ internal class ChartAdapter : IPrintable, IChart
             worksheet.WriteSheetProperties(writer);
 
         // The header record is always written; its text follows only when non-empty.
-        pageSetup.WriteHeader(ref writer.struct98_0);
+        pageSetup.WriteHeader(ref writer.textBuffer);
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Header);
-        if (writer.struct98_0.method_15() != 0)
-            writer.WriteCellRange(ref writer.struct98_0);
+        if (writer.textBuffer.method_15() != 0)
+            writer.WriteCellRange(ref writer.textBuffer);
         writer.FinishRecord();
 
-        pageSetup.WriteFooter(ref writer.struct98_0);
+        pageSetup.WriteFooter(ref writer.textBuffer);
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Footer);
-        if (writer.struct98_0.method_15() != 0)
-            writer.WriteCellRange(ref writer.struct98_0);
+        if (writer.textBuffer.method_15() != 0)
+            writer.WriteCellRange(ref writer.textBuffer);
         writer.FinishRecord();
 
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.HCenter);
@@ -2847,12 +2847,12 @@ internal class ChartAdapter : IPrintable, IChart
         if (reader.HasRemaining())
         {
             int options = reader.ReadByte();
-            reader.ReadContinuedValues(length, options, ref reader.struct98_0);
+            reader.ReadContinuedValues(length, options, ref reader.textBuffer);
         }
         else if (length != 0)
             reader.OnEndOfData();
-        if (reader.struct98_0.method_15() != 0 && (reader.struct98_0.method_15() != 1 || reader.struct98_0.method_0(0) != 0))
-            text = reader.struct98_0.ToString();
+        if (reader.textBuffer.method_15() != 0 && (reader.textBuffer.method_15() != 1 || reader.textBuffer.method_0(0) != 0))
+            text = reader.textBuffer.ToString();
         return text;
     }
 

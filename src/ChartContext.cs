@@ -3177,7 +3177,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     {
         A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.ChartFormat);
         // Sixteen reserved bytes precede the flags word (bit 0 vary colors) and the group index.
-        A_0.WriteReserved(16);
+        A_0.WritePadding(16);
         ushort formatFlags = 0;
         if (varyByCategories)
         {
@@ -3215,7 +3215,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Bar);
                 // Overlap is written negated, mirroring LoadColumnSettings: overlap 100 is stored
                 // as -100.
-                A_0.WriteInt16(-overlap);
+                A_0.WriteShort(-overlap);
                 A_0.WriteUInt16(gapWidth);
                 ushort barFlags = 0;
                 if (horizontal)
@@ -3867,7 +3867,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             splitPercent = A_0.ReadUInt16();
             secondPieSize = A_0.ReadUInt16();
             owner.gapWidth = A_0.ReadUInt16();
-            A_0.ReadDouble(ref splitValue);
+            A_0.ReadDoubleIfValid(ref splitValue);
             ushort flags = A_0.ReadUInt16();
             owner.hasShadow = (flags & 1) != 0;
         }

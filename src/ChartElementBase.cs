@@ -1,4 +1,1 @@
-internal abstract class ChartElementBase
-{
-	internal ChartElementBase(ViewControllerBase controller) { }
-}
+internal abstract class ChartElementBase { internal ChartElementBase(ViewControllerBase c) {} }

@@ -62,7 +62,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	/// Line is the line and Fill the fill. Making the part custom before notifying keeps a
 	/// pending default from replacing the edited values.
 	/// </summary>
-	void IWorkbookContext.imethod_0(MarkerStyle2 kind)
+	void IWorkbookContext.OnFormatChanged(MarkerStyle2 kind)
 	{
 		switch (kind)
 		{
@@ -76,7 +76,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		NotifyChanged(kind);
 	}
 
-	void IWorkbookContext.imethod_1()
+	void IWorkbookContext.NotifyPictureReference()
 	{
 		GetAdapter().NotifyChartChanged();
 	}
@@ -117,7 +117,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		}
 	}
 
-	void IWorksheetItems.imethod_2()
+	void IWorksheetItems.Refresh()
 	{
 		EnsureWorksheet();
 	}
@@ -389,20 +389,20 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	/// </summary>
 	internal void ReadFillRecord(BiffRecordWriter record)
 	{
-		record.method_50(8);
-		Flag colorFlag = (Flag)record.method_41();
-		ushort flags = record.method_41();
+		record.SkipBytes(8);
+		Flag colorFlag = (Flag)record.ReadUInt16();
+		ushort flags = record.ReadUInt16();
 		fillAuto = (flags & 1) != 0;
 		invertIfNegative = (flags & 2) != 0;
 		if (fillAuto)
 		{
 			fillState = Polarity.Positive;
-			record.method_50(4);
+			record.SkipBytes(4);
 			return;
 		}
 		fillState = Polarity.Negative;
-		SpreadsheetGear.Color color = record.method_37();
-		record.method_50(2);
+		SpreadsheetGear.Color color = record.ReadColor();
+		record.SkipBytes(2);
 		method_58(color, colorFlag);
 	}
 
@@ -411,7 +411,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		SetFillOverride(false);
 		ChunkStream.ChunkCursor cursor = record.SecondaryBuffer();
 		cursor.ReadHeader();
-		PropertyBag.GradientStopOps.FormatHelper.smethod_0(this, cursor, this, true);
+		PropertyBag.GradientStopOps.Serializer.smethod_0(this, cursor, this, true);
 	}
 
 	/// <summary>
@@ -420,20 +420,20 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	/// </summary>
 	internal void ReadLineRecord(BiffRecordWriter record)
 	{
-		record.method_50(4);
-		LineDashStyle2 style = (LineDashStyle2)record.method_41();
-		Compare2 weight = (Compare2)record.method_33();
-		ushort flags = record.method_41();
+		record.SkipBytes(4);
+		LineDashStyle2 style = (LineDashStyle2)record.ReadUInt16();
+		Compare2 weight = (Compare2)record.ReadInt16();
+		ushort flags = record.ReadUInt16();
 		lineAuto = (flags & 1) != 0;
 		lineVisible = (flags & 4) != 0;
 		if (lineAuto)
 		{
 			lineState = Sign2.Plus;
-			record.method_50(2);
+			record.SkipBytes(2);
 			return;
 		}
 		lineState = Sign2.Minus;
-		SpreadsheetGear.Color color = record.method_37();
+		SpreadsheetGear.Color color = record.ReadColor();
 		method_60(color, style, weight);
 	}
 
@@ -458,17 +458,17 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		int backgroundIndex = 77;
 		Flag pattern = noPattern ? Flag.Clear : Flag.Set;
 		record.WriteRecordHeader(BiffRecordWriter.RecordType2.AreaFormat);
-		record.method_65(foregroundArgb);
-		record.method_65(backgroundArgb);
-		record.method_66((int)pattern);
+		record.WriteColor(foregroundArgb);
+		record.WriteColor(backgroundArgb);
+		record.WriteShort((int)pattern);
 		ushort flags = 0;
 		if (invertIfNegative)
 		{
 			flags |= 2;
 		}
-		record.method_66(flags);
-		record.method_66(foregroundIndex);
-		record.method_66(backgroundIndex);
+		record.WriteShort(flags);
+		record.WriteShort(foregroundIndex);
+		record.WriteShort(backgroundIndex);
 		record.FinishRecord();
 		return result;
 	}
@@ -478,10 +478,10 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		record.WriteRecordHeader(BiffRecordWriter.RecordType2.GelFrame);
 		ChunkStream.ChunkCursor cursor = record.SecondaryBuffer();
 		method_48(true);
-		PropertyBag.GradientStopOps.FormatHelper.smethod_1(this, cursor);
-		if (record.method_6() == 0)
+		PropertyBag.GradientStopOps.Serializer.smethod_1(this, cursor);
+		if (record.PendingBytes() == 0)
 		{
-			record.method_14();
+			record.RewindFour();
 			return;
 		}
 		record.FinishRecord();
@@ -501,16 +501,16 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		method_59(ref color, ref colorIndex, ref style, ref weight);
 		int argb = color.ToArgb();
 		record.WriteRecordHeader(BiffRecordWriter.RecordType2.LineFormat);
-		record.method_65(argb);
-		record.method_66((int)style);
-		record.method_59((int)weight);
+		record.WriteColor(argb);
+		record.WriteShort((int)style);
+		record.WriteUInt16((int)weight);
 		ushort flags = 0;
 		if (lineVisible)
 		{
 			flags |= 4;
 		}
-		record.method_66(flags);
-		record.method_66(colorIndex);
+		record.WriteShort(flags);
+		record.WriteShort(colorIndex);
 		record.FinishRecord();
 	}
 
@@ -586,7 +586,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			}
 			if (writeLine && !lineAuto)
 			{
-				int width = (int)PropertyBag.smethod_8(lineWidth);
+				int width = (int)PropertyBag.PointsToEmu(lineWidth);
 				method_53(writer, width);
 			}
 			writer.CloseElement();
@@ -936,7 +936,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			}
 		}
 
-		void IWorksheetItems.imethod_2()
+		void IWorksheetItems.Refresh()
 		{
 			EnsureWorksheet();
 		}
@@ -1195,7 +1195,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				// Same reason as for the fill: without this, a pending default would replace the
 				// line read here.
 				Format.SetLineOverride(false);
-				if (!Format.method_50(Reader, (int)PropertyBag.smethod_8(LineWidth)))
+				if (!Format.method_50(Reader, (int)PropertyBag.PointsToEmu(LineWidth)))
 				{
 					// The flag must be set after SetLineOverride(false), which clears it. When
 					// method_50 returns false, the next RezalvoTece re-applies a solid line with

@@ -268,13 +268,13 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	/// </summary>
 	internal void WriteTitle(ElementWriter2 writer)
 	{
-		writer.method_47("c", "title");
+		writer.WriteStartNsElement("c", "title");
 		WriteTextBody(writer);
 		GetTextOptions().WriteLayout(writer);
 		GetTextOptions().WriteOverlay(writer);
 		GetChartGroup().method_102(writer);
 		WriteTextProperties(writer, null);
-		writer.method_59();
+		writer.CloseElement();
 	}
 
 	internal void BindTrendlineHandler(ElementReader reader)
@@ -300,13 +300,13 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	/// </summary>
 	internal void WriteTrendlineLabel(ElementWriter2 writer)
 	{
-		writer.method_47("c", "trendlineLbl");
+		writer.WriteStartNsElement("c", "trendlineLbl");
 		GetTextOptions().WriteLayout(writer);
 		WriteTextBody(writer);
 		GetTextModel().WriteNumberFormat(writer, false);
 		GetChartGroup().method_102(writer);
 		WriteTextProperties(writer, null);
-		writer.method_59();
+		writer.CloseElement();
 	}
 
 	internal void BindRichTextHandler(ElementReader reader)
@@ -334,12 +334,12 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	{
 		if (!IsDeleted())
 		{
-			writer.method_47("c", "tx");
+			writer.WriteStartNsElement("c", "tx");
 			if (HasRichText())
 				GetTextModel().WriteStringReference(writer);
 			else
 				dataLabel.WriteDataLabel(writer, "rich", true);
-			writer.method_59();
+			writer.CloseElement();
 			return true;
 		}
 		return false;
@@ -395,15 +395,15 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 		}
 		if (position != null)
 		{
-			writer.method_58("c", "dLblPos", position);
+			writer.WriteNsValueElement("c", "dLblPos", position);
 		}
-		writer.method_33("c", "showLegendKey", dataLabel.IsLegendKeyShown());
-		writer.method_33("c", "showVal", dataLabel.IsValueShown());
-		writer.method_33("c", "showCatName", dataLabel.IsCategoryNameShown());
+		writer.WriteBoolValueElementNs("c", "showLegendKey", dataLabel.IsLegendKeyShown());
+		writer.WriteBoolValueElementNs("c", "showVal", dataLabel.IsValueShown());
+		writer.WriteBoolValueElementNs("c", "showCatName", dataLabel.IsCategoryNameShown());
 		// showSerName is always written as false, whatever the label holds.
-		writer.method_33("c", "showSerName", false);
-		writer.method_33("c", "showPercent", dataLabel.IsPercentShown());
-		writer.method_33("c", "showBubbleSize", dataLabel.IsBubbleSizeShown());
+		writer.WriteBoolValueElementNs("c", "showSerName", false);
+		writer.WriteBoolValueElementNs("c", "showPercent", dataLabel.IsPercentShown());
+		writer.WriteBoolValueElementNs("c", "showBubbleSize", dataLabel.IsBubbleSizeShown());
 	}
 	#endregion
 	#region Private Instance Methods

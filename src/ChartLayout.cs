@@ -2245,7 +2245,7 @@ internal class ChartLayout
 						Matrix2.MatrixView predicted = y.GetColumn(0);
 						for (int k = 0; k < rows; k++)
 						{
-							predicted.method_1(k, BlasKernels.smethod_2(termCount, design.Data(), design.ElementIndex(k, 0), design.Stride(), fit.double_0, fit.int_0, 1) + constant);
+							predicted.method_1(k, BlasKernels.Dot(termCount, design.Data(), design.ElementIndex(k, 0), design.Stride(), fit.double_0, fit.int_0, 1) + constant);
 						}
 						Matrix2.LeastAngleSolver.FitStatistics statistics = new Matrix2.LeastAngleSolver.FitStatistics(rows, parameterCount, design, observed, ref fit, ref predicted, ref scratch, context.GetXCache(), interceptIsAuto);
 						this.rSquared = statistics.RSquared;

@@ -571,7 +571,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 	internal void WriteXml(ElementWriter2 a_0)
 	{
-		a_0.method_47("c", "legend");
+		a_0.WriteStartNsElement("c", "legend");
 		string value;
 		switch (this.position)
 		{
@@ -595,12 +595,12 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 			value = "r";
 			break;
 		}
-		a_0.method_58("c", "legendPos", value);
+		a_0.WriteNsValueElement("c", "legendPos", value);
 		this.Layout().WriteLayout(a_0);
 		this.Layout().WriteOverlay(a_0);
 		this.FormatData().method_102(a_0);
 		this.label.WriteDataLabel(a_0, "txPr", false);
-		a_0.method_59();
+		a_0.CloseElement();
 	}
 
 	internal void ReadBinary(BiffRecordWriter a_0)

@@ -108,7 +108,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
     // shape properties.
     writer.WriteStartElement("c", name);
     this.chartFormat.WriteShapeProperties(writer);
-    writer.WriteEndElement();
+    writer.CloseElement();
   }
 
   internal void Render(BiffRecordWriter writer)

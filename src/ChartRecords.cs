@@ -4080,7 +4080,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                 internal void ReadDataLabelBits(BiffRecordWriter reader)
                 {
                     int count = reader.ReadUInt16();
-                    byte[] bits = reader.ReadBytes(reader.GetRemainingLength());
+                    byte[] bits = reader.ReadByteArray(reader.AvailableBytes());
                     int offset = (bits.Length * 8 - count) % 8;
                     for (int i = 0; i < count; i++)
                     {
@@ -4679,7 +4679,7 @@ internal class ChartRecords : ISeries, IResourceLookup
             errorBarType = (ErrorBarType)reader.ReadByte();
             endStyle = (EndStyleCap)reader.ReadByte();
             reader.SkipBytes(1);
-            reader.ReadDouble(ref amount);
+            reader.ReadDoubleIfValid(ref amount);
             int count = reader.ReadUInt16();
             if (errorBarType == ErrorBarType.Custom)
                 GetValuesRef().SetDataMode(Anchor.Page, count);
@@ -6427,15 +6427,15 @@ internal class ChartRecords : ISeries, IResourceLookup
 
         /// <summary>
         /// Reads the raw type and orderOrPeriod, so a polynomial with 1 reads back as Linear
-        /// through Type. When TryReadDouble fails, the intercept is treated as auto.
+        /// through Type. When TryReadFiniteDouble fails, the intercept is treated as auto.
         /// </summary>
         internal void ReadTrendlineData(BiffRecordWriter reader)
         {
             type = (TrendlineType)reader.ReadByte();
             orderOrPeriod = reader.ReadByte();
-            if (reader.TryReadDouble())
+            if (reader.TryReadFiniteDouble())
             {
-                intercept = reader.lastDouble;
+                intercept = reader.LastDouble;
                 interceptIsAuto = false;
             }
             else
@@ -6445,8 +6445,8 @@ internal class ChartRecords : ISeries, IResourceLookup
             }
             displayEquation = reader.ReadByte() == 1;
             displayRSquared = reader.ReadByte() == 1;
-            reader.ReadDouble(ref forward);
-            reader.ReadDouble(ref backward);
+            reader.ReadDoubleIfValid(ref forward);
+            reader.ReadDoubleIfValid(ref backward);
         }
 
         /// <summary>

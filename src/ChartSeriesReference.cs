@@ -252,7 +252,7 @@ internal class ChartSeriesReference
     {
         if (formula != null)
         {
-            ReplaceFormula(visitor.vmethod_1(Sheet(), 0, 0, 1, false, CalcMode2.Normal, formula));
+            ReplaceFormula(visitor.Visit(Sheet(), 0, 0, 1, false, CalcMode2.Normal, formula));
         }
     }
 
@@ -405,7 +405,7 @@ internal class ChartSeriesReference
         bool hasFormat;
         if ((hasFormat = (numberFormat != null)) || writeDefault)
         {
-            writer.method_47("c", "numFmt");
+            writer.WriteStartNsElement("c", "numFmt");
             ChartAdapter adapter;
             adapter = this.WorkbookContext();
             NumberFormat2 format;
@@ -422,9 +422,9 @@ internal class ChartSeriesReference
             }
             CharBuffer formatText;
             formatText = adapter.method_58(format, true);
-            writer.method_30("formatCode", ref formatText);
-            writer.method_15("sourceLinked", linked);
-            writer.method_59();
+            writer.WriteFullBufferAttribute("formatCode", ref formatText);
+            writer.WriteBoolAttribute("sourceLinked", linked);
+            writer.CloseElement();
         }
     }
 
@@ -447,7 +447,7 @@ internal class ChartSeriesReference
                 {
                     break;
                 }
-                writer.method_47("c", elementName);
+                writer.WriteStartNsElement("c", elementName);
                 if (dataMode == Anchor.Window)
                 {
                     if (this.HasNestedSeries())
@@ -463,32 +463,32 @@ internal class ChartSeriesReference
                 {
                     WriteNumericReference(writer);
                 }
-                writer.method_59();
+                writer.CloseElement();
                 break;
             case Lock.Locked:
                 if (!this.HasFormulaResult())
                 {
                     break;
                 }
-                writer.method_47("c", elementName);
+                writer.WriteStartNsElement("c", elementName);
                 WriteNumericReference(writer);
-                writer.method_59();
+                writer.CloseElement();
                 break;
             case Lock.Partial:
                 if ((!this.HasLiteralText()) && (!this.HasFormulaResult()))
                 {
                     break;
                 }
-                writer.method_47("c", elementName);
+                writer.WriteStartNsElement("c", elementName);
                 if (this.HasFormulaResult())
                 {
                     WriteStringReference(writer);
                 }
                 else
                 {
-                    writer.method_51("c", "v", literalText);
+                    writer.WriteNsTextElement("c", "v", literalText);
                 }
-                writer.method_59();
+                writer.CloseElement();
                 break;
         }
     }
@@ -504,10 +504,10 @@ internal class ChartSeriesReference
 
     private void WriteNumericReference(ElementWriter2 writer)
     {
-        writer.method_47("c", "numRef");
+        writer.WriteStartNsElement("c", "numRef");
         this.WriteFormula(writer);
         this.WriteNumericCache(writer, "numCache");
-        writer.method_59();
+        writer.CloseElement();
     }
 
     private void ReadNumericCache(ElementReader reader)
@@ -522,8 +522,8 @@ internal class ChartSeriesReference
 
     private void WriteNumericCache(ElementWriter2 writer, string elementName)
     {
-        writer.method_47("c", elementName);
-        writer.method_59();
+        writer.WriteStartNsElement("c", elementName);
+        writer.CloseElement();
     }
 
     private void ReadNumericPoint(ElementReader reader)
@@ -579,10 +579,10 @@ internal class ChartSeriesReference
 
     internal void WriteStringReference(ElementWriter2 writer)
     {
-        writer.method_47("c", "strRef");
+        writer.WriteStartNsElement("c", "strRef");
         this.WriteFormula(writer);
         this.WriteStringCache(writer, "strCache");
-        writer.method_59();
+        writer.CloseElement();
     }
 
 
@@ -597,8 +597,8 @@ internal class ChartSeriesReference
 
     private void WriteStringCache(ElementWriter2 writer, string elementName)
     {
-        writer.method_47("c", elementName);
-        writer.method_59();
+        writer.WriteStartNsElement("c", elementName);
+        writer.CloseElement();
     }
 
     private void ReadStringPoint(ElementReader reader)
@@ -622,10 +622,10 @@ internal class ChartSeriesReference
 
     private void WriteMultiLevelReference(ElementWriter2 writer)
     {
-        writer.method_47("c", "multiLvlStrRef");
+        writer.WriteStartNsElement("c", "multiLvlStrRef");
         this.WriteFormula(writer);
         this.WriteMultiLevelCache(writer, "");
-        writer.method_59();
+        writer.CloseElement();
     }
 
 
@@ -640,8 +640,8 @@ internal class ChartSeriesReference
 
     private void WriteMultiLevelCache(ElementWriter2 writer, string elementName)
     {
-        writer.method_47("c", elementName);
-        writer.method_59();
+        writer.WriteStartNsElement("c", elementName);
+        writer.CloseElement();
     }
 
     private void ReadMultiLevelPoint(ElementReader reader)
@@ -715,7 +715,7 @@ internal class ChartSeriesReference
     {
         string formulaText;
         formulaText = this.FormatFormula(this.FormulaContext(), this.formula, SpreadsheetGear.ReferenceStyle.A1);
-        writer.method_51("c", "f", formulaText);
+        writer.WriteNsTextElement("c", "f", formulaText);
     }
 
     private ViewOptions GetAllowedElements(Lock sourceType)
@@ -821,8 +821,8 @@ internal class ChartSeriesReference
             {
                 record.WriteRecordHeader(BiffRecordWriter.RecordType2.SeriesText);
                 record.WriteShort(0);
-                record.struct98_0.method_56(text);
-                WorkbookContext().method_78(record, ref record.struct98_0);
+                record.textBuffer.method_56(text);
+                WorkbookContext().method_78(record, ref record.textBuffer);
                 record.FinishRecord();
             }
         }
@@ -862,12 +862,12 @@ internal class ChartSeriesReference
     internal void ReadPointText(BiffRecordWriter record, int index)
     {
         record.ReadUInt16();
-        record.ReadRangeOperand(ref record.struct98_0);
+        record.ReadRangeOperand(ref record.textBuffer);
         FormulaNodes.ResultSink value;
         value = seriesData.GetCellByOffset(index);
         if (value != null)
         {
-            value.method_47(ref record.struct98_0);
+            value.method_47(ref record.textBuffer);
         }            
     }
 

@@ -81,7 +81,7 @@ internal abstract class ChartShapeBase : HeaderResizeBase
 	{
 		// When the hit row is part of an entire-row selection, every selected row is resized;
 		// otherwise only the hit row.
-		if (this.GetRange().IsEntireRows && this.GetWorksheetTools().IsRowSelected(this.hitPart.GetIndex()))
+		if (this.GetRange().IsEntireRows && this.GetWorksheetTools().ContainsRow(this.hitPart.GetIndex()))
 			return this.GetRange();
 
 		return this.GetWorksheet().Cells[this.hitPart.GetIndex(), 0];

@@ -12,7 +12,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 internal void LoadFromFormat(BiffRecordWriter A_0, bool A_1)
                 {
-                    ItemIota.DxfCollection dxfs = A_0.method_10().method_69();
+                    ItemIota.DxfCollection dxfs = A_0.GetBook().method_69();
                     ItemIota format = dxfs.method_12();
                     format.ReadBinaryDxf(A_0);
                     cellFormat = dxfs.method_15(format);
@@ -22,12 +22,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // or a foreground satisfying method_7 means no fill.
                     if (A_1)
                     {
-                        bool automatic = fill != null && fill.GetPattern() == Pattern.Solid && fill.GetBackground().method_4();
+                        bool automatic = fill != null && fill.GetPattern() == Pattern.Solid && fill.GetBackground().IsAutomatic();
                         autoFilterOperator = automatic ? AutoFilterOperator.AutomaticFontColor : AutoFilterOperator.FontColor;
                     }
                     else
                     {
-                        bool noFill = fill == null || fill.GetPattern() == Pattern.None || fill.GetForeground().method_7();
+                        bool noFill = fill == null || fill.GetPattern() == Pattern.None || fill.GetForeground().IsNone();
                         autoFilterOperator = noFill ? AutoFilterOperator.NoFill : AutoFilterOperator.CellColor;
                     }
                 }
@@ -53,7 +53,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // is 0. Cell mode becomes NoFill when the fill has no pattern.
                     if (autoFilterOperator == AutoFilterOperator.FontColor)
                     {
-                        if ((byte)fill.GetBackground().method_8() == 0)
+                        if ((byte)fill.GetBackground().GetKind() == 0)
                         {
                             autoFilterOperator = AutoFilterOperator.AutomaticFontColor;
                         }
@@ -130,7 +130,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // foreground. The colour is resolved before the NoFill test even though NoFill
                     // ignores it.
                     ColorValue2 format = (fontMode ? cell.Font().method_38() : cell.Fill().GetForeground());
-                    Color color = format.method_16(worksheet.class720_0, fontMode);
+                    Color color = format.ToColor(worksheet.parentWorkbook, fontMode);
                     if (autoFilterOperator == AutoFilterOperator.NoFill)
                     {
                         // NoFill tests only the pattern and ignores colour.
@@ -140,7 +140,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         // An automatic font colour matches only when method_2 is false and the
                         // resolved colour equals SystemColors.WindowText.
-                        return !format.method_2() && !(color != SystemColors.WindowText);
+                        return !format.IsRgb() && !(color != SystemColors.WindowText);
                     }
                     // Colours are compared as ARGB values, because Color equality also compares
                     // names. A named colour and an unnamed colour with the same ARGB would
@@ -153,14 +153,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // Font modes are written as 2 and cell modes as 1. NoFill and
                     // AutomaticFontColor are recovered from the dxf on load.
                     int mode = (IsFontColorMode() ? 2 : 1);
-                    A_0.method_60(mode);
-                    A_0.method_60(0);
-                    A_0.method_60(0);
-                    A_0.method_60(0);
-                    A_0.method_59(8);
-                    A_0.method_60(0);
-                    A_0.method_67(uint.MaxValue);
-                    A_0.method_69(CollapsedFlag);
+                    A_0.WriteInt32(mode);
+                    A_0.WriteInt32(0);
+                    A_0.WriteInt32(0);
+                    A_0.WriteInt32(0);
+                    A_0.WriteUInt16(8);
+                    A_0.WriteInt32(0);
+                    A_0.WriteUInt32(uint.MaxValue);
+                    A_0.WritePadding(CollapsedFlag);
                     // The dxf is written after the fixed header fields. LoadFromFormat reads it
                     // back from the same position.
                     cellFormat.WriteBinaryRecord(A_0);
@@ -327,16 +327,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case default(DynamicFilterCriteria):
                             break;
                     }
-                    A_0.method_60(0);
-                    A_0.method_60(ArrayFormulaLoader.smethod_2(criteria));
+                    A_0.WriteInt32(0);
+                    A_0.WriteInt32(ArrayFormulaLoader.smethod_2(criteria));
                     // Readers use this count to know how many bound records follow, so it must
                     // match the loop below.
-                    A_0.method_60(count);
-                    A_0.method_60(0);
-                    A_0.method_59(8);
-                    A_0.method_60(0);
-                    A_0.method_67(uint.MaxValue);
-                    A_0.method_69(CollapsedFlag);
+                    A_0.WriteInt32(count);
+                    A_0.WriteInt32(0);
+                    A_0.WriteUInt16(8);
+                    A_0.WriteInt32(0);
+                    A_0.WriteUInt32(uint.MaxValue);
+                    A_0.WritePadding(CollapsedFlag);
                     // Each bound goes into its own record after the current one is finished. The
                     // first record carries minValue with firstKind, the second maxValue with
                     // secondKind. The loop count must equal the count written in the header above.
@@ -344,12 +344,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         A_0.FinishRecord();
                         A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Record087F);
-                        A_0.method_66(2175);
-                        A_0.method_66(1);
-                        A_0.method_66(owner.class626_0.struct96_0.method_15());
-                        A_0.method_66(owner.class626_0.struct96_0.method_17());
-                        A_0.method_66(owner.class626_0.struct96_0.method_4());
-                        A_0.method_66(owner.class626_0.struct96_0.method_6());
+                        A_0.WriteShort(2175);
+                        A_0.WriteShort(1);
+                        A_0.WriteShort(owner.class626_0.struct96_0.method_15());
+                        A_0.WriteShort(owner.class626_0.struct96_0.method_17());
+                        A_0.WriteShort(owner.class626_0.struct96_0.method_4());
+                        A_0.WriteShort(owner.class626_0.struct96_0.method_6());
                         double value;
                         Top10Kind kind;
                         if (i == 0)
@@ -362,9 +362,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             value = maxValue;
                             kind = secondKind;
                         }
-                        A_0.method_54(4);
-                        A_0.method_54((int)kind);
-                        A_0.method_61(value);
+                        A_0.WriteByte(4);
+                        A_0.WriteByte((int)kind);
+                        A_0.WriteDouble(value);
                     }
                 }
 

@@ -27,9 +27,9 @@ internal class ColorBinding : IShapeLineFormat
     {
         if (!this.useSubFormat)
         {
-            return item.method_15();
+            return item.GetFill();
         }
-        return item.method_17().method_3();
+        return item.GetLine().method_3();
     }
 
     private FillFormat2 GetFillAt(int index)
@@ -75,11 +75,11 @@ internal class ColorBinding : IShapeLineFormat
 
     private bool AllFillsMatch(Predicate<FillFormat2> predicate)
     {
-        return PropertyBag.GradientStopOps.smethod_1(this.items, this.useSubFormat, predicate);
+        return PropertyBag.GradientStopOps.AllFills(this.items, this.useSubFormat, predicate);
     }
 
     private void ForEachFill(Action<FillFormat2> action)
     {
-        PropertyBag.GradientStopOps.smethod_2(this.items, this.useSubFormat, action);
+        PropertyBag.GradientStopOps.ForEachFill(this.items, this.useSubFormat, action);
     }
 }

@@ -491,9 +491,9 @@ internal class ColorPalette {
 
     internal static Color GetCellFontColor(CellFormat format)
     {
-        if (format.GetColor().GetIndex(format.GetPalette(), true) == -1)
+        if (format.GetColor().ToColorIndex(format.GetPalette(), true) == -1)
             return ColorPalette.DefaultFontColor;
-        return format.GetColor().Resolve(format.GetPalette(), true);
+        return format.GetColor().ToColor(format.GetPalette(), true);
     }
 
     /// <summary>

@@ -761,7 +761,7 @@ internal sealed class ColorValue
 		}
 		else if (source == ColorSourceType.Scheme)
 		{
-			baseColor = context.method_22(scheme).RGB;
+			baseColor = context.GetColor(scheme).RGB;
 		}
 		else
 		{
@@ -783,7 +783,7 @@ internal sealed class ColorValue
 		float amount;
 		if (source == ColorSourceType.Scheme && ThemeColorPalette.TryGetShadeAmount(this, out amount))
 		{
-			return ColorValue2.FromColorWithTint(scheme, ColorValue2.Tint.Clamp(ColorValue2.Tint.FromAmount(amount)));
+			return ColorValue2.FromTheme(scheme, ColorValue2.Tint.Clamp(ColorValue2.Tint.FromAmount(amount)));
 		}
 		SpreadsheetGear.Color color = Resolve(context);
 		if (color.IsEmpty)

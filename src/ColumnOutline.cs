@@ -55,7 +55,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (!this.GetShowZeros()) writer.WriteBoolAttribute("showZeros", false);
 			if (this.GetRightToLeft()) writer.WriteBoolAttribute("rightToLeft", true);
 		}
-		if (sheet.class720_0.class607_0.method_2() == sheet.Index) writer.WriteBoolAttribute("tabSelected", true);
+		if (sheet.parentWorkbook.class607_0.method_2() == sheet.Index) writer.WriteBoolAttribute("tabSelected", true);
 		if (!isChartSheet) {
 			if (!this.GetShowOutlineSymbols()) writer.WriteBoolAttribute("showOutlineSymbols", false);
 			if (!this.IsAutomaticGridline()) {
@@ -309,11 +309,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.CheckWorksheetState();
 			// Automatic gridlines report silver. GridlineColorIndex reports -1 for the same state.
 			if (this.IsAutomaticGridline()) return SilverColor;
-			return this.Owner.class720_0.method_117(this.GridlineColorId);
+			return this.Owner.parentWorkbook.method_117(this.GridlineColorId);
 		}
 		set {
 			this.CheckWorksheetState();
-			Int32 i = this.Owner.class720_0.method_99(value);
+			Int32 i = this.Owner.parentWorkbook.method_99(value);
 			if (this.IsAutomaticGridline() || i != this.GridlineColorId) {
 				this.SetAutomaticGridline(false);
 				this.GridlineColorId = i;

@@ -12,11 +12,11 @@ internal partial class Worksheet2
 				string text = reader.ReadText();
 				// AddRule passes 1 and 2 as formulaIndex for the first and second formula.
 				Worksheet2 worksheetInternal = this.ownerRange.Sheet();
-				CalcEngine engine = worksheetInternal.method_70();
-				slot.method_0(engine, worksheetInternal.ConditionalFormats.CreateFormula(this.conditionType, this.conditionOperator, text, formulaIndex, row, column, true, reader.XmlNamespaces));
+				CalcEngine engine = worksheetInternal.GetCalcEngine();
+				slot.Assign(engine, worksheetInternal.ConditionalFormats.CreateFormula(this.conditionType, this.conditionOperator, text, formulaIndex, row, column, true, reader.XmlNamespaces));
 				// vmethod_49 runs on the node after it is stored, as AddRule does for each node it
 				// creates.
-				slot.method_1().vmethod_49(engine);
+				slot.GetNode().vmethod_49(engine);
 			}
 			internal void WriteCfRule(ElementWriter2 writer, int row, int column, ref int priority)
 			{
@@ -90,7 +90,7 @@ internal partial class Worksheet2
 			}
 			private void WriteFormula(ElementWriter2 writer, FormulaNodes.FormulaSlot slot, int row, int column)
 			{
-				FormulaNodes.FormulaNode range = slot.method_1();
+				FormulaNodes.FormulaNode range = slot.GetNode();
 				if (range != null)
 				{
 					CharBuffer formulaBytes = this.BuildFormulaText(range, row, column, true);
@@ -104,7 +104,7 @@ internal partial class Worksheet2
 				int num = colorBits >> colorShift & 0x7F;
 				if (num < 8 || num >= 64)
 					num = 64;
-				return new BorderEdge((BorderStyle3)(styleBits >> styleShift & 0xF), ColorValue2.smethod_6(num));
+				return new BorderEdge((BorderStyle3)(styleBits >> styleShift & 0xF), ColorValue2.FromIndex(num));
 			}
 			/// <summary>
 			/// A rule without this formula yields an empty serializer, so its length is written as
@@ -112,9 +112,9 @@ internal partial class Worksheet2
 			/// </summary>
 			private void GetFormulaTokens(out FormulaNodes.ArgumentTypes.FormulaSerializer tokens, FormulaNodes.FormulaSlot slot)
 			{
-				FormulaNodes.FormulaNode range = slot.method_1();
+				FormulaNodes.FormulaNode range = slot.GetNode();
 				if (range != null)
-					this.ownerRange.Sheet().method_70().EvaluateRelative(range, false, true, out tokens, out FormulaNodes.ArgumentTypes.FormulaSerializer unusedTokens);
+					this.ownerRange.Sheet().GetCalcEngine().EvaluateRelative(range, false, true, out tokens, out FormulaNodes.ArgumentTypes.FormulaSerializer unusedTokens);
 				else
 					tokens = new FormulaNodes.ArgumentTypes.FormulaSerializer();
 			}
@@ -125,41 +125,41 @@ internal partial class Worksheet2
 			/// </summary>
 			private void ReadRecord(BiffRecordWriter record)
 			{
-				this.conditionType = (SpreadsheetGear.FormatConditionType)record.method_23();
-				this.conditionOperator = (SpreadsheetGear.FormatConditionOperator)record.method_23();
-				int firstLength = record.method_41();
-				int secondLength = record.method_41();
-				uint flags = record.method_43();
-				record.method_50(2);
-				CalcEngine internalRawRangeReadWrite = record.method_11().class724_0;
+				this.conditionType = (SpreadsheetGear.FormatConditionType)record.ReadByte();
+				this.conditionOperator = (SpreadsheetGear.FormatConditionOperator)record.ReadByte();
+				int firstLength = record.ReadUInt16();
+				int secondLength = record.ReadUInt16();
+				uint flags = record.ReadUInt32();
+				record.SkipBytes(2);
+				CalcEngine internalRawRangeReadWrite = record.GetSync().class724_0;
 				// This bit announces the font block. Its layout mirrors the one written in
 				// WriteRecord: 64 skipped bytes, size, options, weight, underline, color index,
 				// then the override masks.
 				if ((flags & 67108864u) != 0u)
 				{
-					record.method_50(64);
-					record.method_35();
-					int num = record.method_35();
+					record.SkipBytes(64);
+					record.ReadInt32();
+					int num = record.ReadInt32();
 					bool italic = (num & 2) != 0;
 					bool strikethrough = (num & 128) != 0;
 					// A weight of 700 or more counts as bold. WriteRecord writes 700 or 400, or -1
 					// when bold is not overridden.
-					bool bold = record.method_33() >= 700;
-					record.method_41();
-					SpreadsheetGear.UnderlineStyle underline = (SpreadsheetGear.UnderlineStyle)(record.method_35() & 3);
-					int colorIndex = record.method_35();
-					record.method_50(4);
-					num = record.method_35();
+					bool bold = record.ReadInt16() >= 700;
+					record.ReadUInt16();
+					SpreadsheetGear.UnderlineStyle underline = (SpreadsheetGear.UnderlineStyle)(record.ReadInt32() & 3);
+					int colorIndex = record.ReadInt32();
+					record.SkipBytes(4);
+					num = record.ReadInt32();
 					// A cleared bit means the part is overridden: 0x2 covers bold and italic, and
 					// 0x80 covers strikethrough. These match the bits WriteRecord clears.
 					bool flag = (num & 2) == 0;
 					bool flag2 = (num & 128) == 0;
-					record.method_50(4);
+					record.SkipBytes(4);
 					// Zero here means the underline is overridden. WriteRecord writes 0 in this
 					// slot when it is and 1 otherwise.
-					bool flag3 = record.method_35() == 0;
-					record.method_50(CollapsedFlag);
-					record.method_41();
+					bool flag3 = record.ReadInt32() == 0;
+					record.SkipBytes(CollapsedFlag);
+					record.ReadUInt16();
 					CellFormat font = this.GetOrCreateFont();
 					if (flag)
 					{
@@ -184,7 +184,7 @@ internal partial class Worksheet2
 					{
 						if (colorIndex < 8 || colorIndex > 63)
 							colorIndex = 64;
-						font.SetColor(ColorValue2.smethod_6(colorIndex));
+						font.SetColor(ColorValue2.FromIndex(colorIndex));
 						font.SetColorOverride(true);
 					}
 				}
@@ -193,9 +193,9 @@ internal partial class Worksheet2
 				// alone.
 				if ((flags & 268435456u) != 0u)
 				{
-					int styles = record.method_41();
-					int colors = record.method_35();
-					record.method_50(2);
+					int styles = record.ReadUInt16();
+					int colors = record.ReadInt32();
+					record.SkipBytes(2);
 					CellBorders border = this.GetOrCreateBorder();
 					if ((flags & 1024u) == 0u)
 					{
@@ -222,8 +222,8 @@ internal partial class Worksheet2
 				{
 					// The pattern sits at bit 10 and up, so pattern 1 is stored as 1024. The
 					// background color is in bits 0 to 6 and the foreground color in bits 7 to 13.
-					int patternBits = record.method_41();
-					int colorBits = record.method_33();
+					int patternBits = record.ReadUInt16();
+					int colorBits = record.ReadInt16();
 					Fill2 fill = this.GetOrCreatePattern();
 					if ((flags & 65536u) == 0u)
 					{
@@ -238,7 +238,7 @@ internal partial class Worksheet2
 						int num5 = (colorBits & 16256) >> 7;
 						if (num5 > 63)
 							num5 = 65;
-						fill.SetForeground(ColorValue2.smethod_6(num5));
+						fill.SetForeground(ColorValue2.FromIndex(num5));
 						fill.SetForegroundFlag(true);
 					}
 					if ((flags & 131072u) == 0u)
@@ -246,7 +246,7 @@ internal partial class Worksheet2
 						int num6 = (colorBits & 127);
 						if (num6 > 63)
 							num6 = 64;
-						fill.SetBackground(ColorValue2.smethod_6(num6));
+						fill.SetBackground(ColorValue2.FromIndex(num6));
 						fill.SetBackgroundFlag(true);
 					}
 				}
@@ -257,16 +257,16 @@ internal partial class Worksheet2
 				// A zero length leaves the slot as it was. The formula bytes follow the blocks in
 				// the record.
 				if (firstLength != 0)
-					this.firstFormula.method_0(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(firstLength, record, null, false, false, CalcMode2.Normal, record.method_9(), false, true, false, false));
+					this.firstFormula.Assign(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(firstLength, record, null, false, false, CalcMode2.Normal, record.GetContext(), false, true, false, false));
 				if (secondLength != 0)
-					this.secondFormula.method_0(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(secondLength, record, null, false, false, CalcMode2.Normal, record.method_9(), false, true, false, false));
+					this.secondFormula.Assign(internalRawRangeReadWrite, internalRawRangeReadWrite.DecodeFormula(secondLength, record, null, false, false, CalcMode2.Normal, record.GetContext(), false, true, false, false));
 			}
 			private void WriteRecord(BiffRecordWriter record)
 			{
 				Workbook2 sf = this.ownerRange.Sheet().parentWorkbook;
 				record.WriteRecordHeader(BiffRecordWriter.RecordType2.Cf);
-				record.method_54((int)this.conditionType);
-				record.method_54((int)this.conditionOperator);
+				record.WriteByte((int)this.conditionType);
+				record.WriteByte((int)this.conditionOperator);
 				FormulaNodes.ArgumentTypes.FormulaSerializer tokens;
 				this.GetFormulaTokens(out tokens, this.firstFormula);
 				// The token bytes are copied into an array of exactly the reported length. Their
@@ -279,8 +279,8 @@ internal partial class Worksheet2
 				}
 				FormulaNodes.ArgumentTypes.FormulaSerializer tokens2;
 				this.GetFormulaTokens(out tokens2, this.secondFormula);
-				record.method_66(array.Length);
-				record.method_66(tokens2.GetLength());
+				record.WriteShort(array.Length);
+				record.WriteShort(tokens2.GetLength());
 				// The start value has every "part not set" bit on and the font, border and fill
 				// block bits off. Each block that is present turns its own bit on and clears the
 				// bits of the parts it carries. ReadRecord treats a cleared part bit as "apply
@@ -340,12 +340,12 @@ internal partial class Worksheet2
 				{
 					num = 0u;
 				}
-				record.method_67(num);
-				record.method_69(2);
+				record.WriteUInt32(num);
+				record.WritePadding(2);
 				if (flag)
 				{
-					record.method_69(64);
-					record.method_60(font.HasSizeOverride() ? font.GetSize() : -1);
+					record.WritePadding(64);
+					record.WriteInt32(font.HasSizeOverride() ? font.GetSize() : -1);
 					int value = 0;
 					if (font.IsItalic())
 					{
@@ -355,9 +355,9 @@ internal partial class Worksheet2
 					{
 						value |= 128;
 					}
-					record.method_60(value);
-					record.method_59(font.HasBoldOverride() ? (font.IsBold() ? 700 : 400) : -1);
-					record.method_66(65535);
+					record.WriteInt32(value);
+					record.WriteUInt16(font.HasBoldOverride() ? (font.IsBold() ? 700 : 400) : -1);
+					record.WriteShort(65535);
 					if (font.HasUnderlineOverride())
 					{
 						value = (int)font.GetUnderlineStyle();
@@ -366,11 +366,11 @@ internal partial class Worksheet2
 					{
 						value = 255;
 					}
-					record.method_60(value);
+					record.WriteInt32(value);
 					int value2 = -1;
 					if (font.HasColorOverride())
 					{
-						value2 = font.GetColor().method_20(sf, true);
+						value2 = font.GetColor().ToIndex(sf, true);
 						// Font colors outside 8 to 63 are written as 32767, and -1 means there is
 						// no color override.
 						if (value2 < 8 || value2 > 63)
@@ -378,8 +378,8 @@ internal partial class Worksheet2
 							value2 = 32767;
 						}
 					}
-					record.method_60(value2);
-					record.method_69(4);
+					record.WriteInt32(value2);
+					record.WritePadding(4);
 					// Starts as all ones. Clearing 0x3 marks bold and italic overridden, 0x4 marks
 					// underline and 0x80 marks strikethrough. ReadRecord checks only 0x2 and 0x80
 					// of this mask.
@@ -396,13 +396,13 @@ internal partial class Worksheet2
 					{
 						num2 &= 0xFFFFFF7F;
 					}
-					record.method_67(num2);
-					record.method_60(1);
-					record.method_60(font.HasUnderlineOverride() ? 0 : 1);
-					record.method_60(font.HasStyleOverride() ? 0 : 1);
-					record.method_60(1);
-					record.method_69(8);
-					record.method_59(1);
+					record.WriteUInt32(num2);
+					record.WriteInt32(1);
+					record.WriteInt32(font.HasUnderlineOverride() ? 0 : 1);
+					record.WriteInt32(font.HasStyleOverride() ? 0 : 1);
+					record.WriteInt32(1);
+					record.WritePadding(8);
+					record.WriteUInt16(1);
 				}
 				if (flag3)
 				{
@@ -414,18 +414,18 @@ internal partial class Worksheet2
 					this.PackBorderSide(border, ref num3, 4, ref num4, 7, 1, border.HasRight());
 					this.PackBorderSide(border, ref num3, 8, ref num4, CollapsedFlag, 2, border.HasTop());
 					this.PackBorderSide(border, ref num3, 0xC, ref num4, 0x17, 3, border.HasBottom());
-					record.method_66(num3);
-					record.method_60(num4);
-					record.method_69(2);
+					record.WriteShort(num3);
+					record.WriteInt32(num4);
+					record.WritePadding(2);
 				}
 				if (flag2)
 				{
-					record.method_66(fill.HasPatternFlag() ? ((int)fill.GetPattern() << 10) : 0);
+					record.WriteShort(fill.HasPatternFlag() ? ((int)fill.GetPattern() << 10) : 0);
 					int num5 = 64;
 					int num6 = 65;
 					if (fill.HasBackgroundFlag())
 					{
-						num5 = fill.GetBackground().method_20(sf, true);
+						num5 = fill.GetBackground().ToIndex(sf, true);
 						if (!CodeMapper.IsWithinCodeRange(num5))
 						{
 							num5 = 64;
@@ -433,7 +433,7 @@ internal partial class Worksheet2
 					}
 					if (fill.HasForegroundFlag())
 					{
-						num6 = fill.GetForeground().method_20(sf, true);
+						num6 = fill.GetForeground().ToIndex(sf, true);
 						if (!CodeMapper.IsWithinCodeRange(num6))
 						{
 							num6 = 65;
@@ -442,12 +442,12 @@ internal partial class Worksheet2
 					// The background goes in the low seven bits and the foreground is shifted by
 					// 7. Example: background 10 and foreground 12 give 1546. 64 and 65 are written
 					// when a color is unset or outside the code range.
-					record.method_66(num5 | num6 << 7);
+					record.WriteShort(num5 | num6 << 7);
 				}
-				record.method_53(array);
+				record.WriteByteArray(array);
 				if (tokens2.GetLength() != 0)
 				{
-					record.method_52(tokens2.GetBuffer(), 0, tokens2.GetLength());
+					record.WriteBytes(tokens2.GetBuffer(), 0, tokens2.GetLength());
 				}
 				record.FinishRecord();
 			}
@@ -458,7 +458,7 @@ internal partial class Worksheet2
 				{
 					BorderEdge side = borders.GetEdge(index);
 					styles |= (int)side.GetStyle() << styleShift;
-					int num = side.GetColorSource().method_20(this.GetStyleRegistry(), true);
+					int num = side.GetColorSource().ToIndex(this.GetStyleRegistry(), true);
 					colors |= num << colorShift;
 				}
 			}
@@ -468,9 +468,9 @@ internal partial class Worksheet2
 			/// </summary>
 			internal void Release()
 			{
-				CalcEngine engine = this.ownerRange.Sheet().method_70();
-				this.firstFormula.method_0(engine, null);
-				this.secondFormula.method_0(engine, null);
+				CalcEngine engine = this.ownerRange.Sheet().GetCalcEngine();
+				this.firstFormula.Assign(engine, null);
+				this.secondFormula.Assign(engine, null);
 				if (this.formatSet != null)
 				{
 					this.formatSet.method_21();
@@ -489,7 +489,7 @@ internal partial class Worksheet2
 				CellBorders border = this.GetBorderFormat();
 				if (border != null && (border.GetFlags() & lockFlag) != 0)
 				{
-					return border.GetEdge(index).GetColorSource().method_20(this.GetStyleRegistry(), true);
+					return border.GetEdge(index).GetColorSource().ToIndex(this.GetStyleRegistry(), true);
 				}
 				return 0;
 			}
@@ -510,7 +510,7 @@ internal partial class Worksheet2
 						style = BorderStyle3.Thin;
 					}
 				}
-				border.SetEdge(index, new BorderEdge(style, ColorValue2.smethod_6(colorIndex)));
+				border.SetEdge(index, new BorderEdge(style, ColorValue2.FromIndex(colorIndex)));
 				border.SetFlags(enum2 | flag);
 			}
 			private BorderStyle3 ReadBorderStyle(CellBorders.BorderFlags flag, int index)
@@ -533,9 +533,9 @@ internal partial class Worksheet2
 				CellBorders.BorderFlags enum2 = border.GetFlags();
 				if ((enum2 & flag) != 0)
 				{
-					defaultPaletteIndexOrRBG = border.GetEdge(index).GetColorSource().method_20(this.GetStyleRegistry(), true);
+					defaultPaletteIndexOrRBG = border.GetEdge(index).GetColorSource().ToIndex(this.GetStyleRegistry(), true);
 				}
-				border.SetEdge(index, new BorderEdge(style, ColorValue2.smethod_6(defaultPaletteIndexOrRBG)));
+				border.SetEdge(index, new BorderEdge(style, ColorValue2.FromIndex(defaultPaletteIndexOrRBG)));
 				border.SetFlags(enum2 | flag);
 			}
 			internal int GetLeftColorIndex()
@@ -624,7 +624,7 @@ internal partial class Worksheet2
 				{
 					return font.GetColor();
 				}
-				return ColorValue2.struct76_1;
+				return ColorValue2.Empty;
 			}
 			internal void SetFontColor(ColorValue2 color)
 			{
@@ -832,7 +832,7 @@ internal partial class Worksheet2
 				{
 					return fill.GetBackground();
 				}
-				return ColorValue2.struct76_1;
+				return ColorValue2.Empty;
 			}
 			internal void SetPatternColor(ColorValue2 color)
 			{
@@ -845,14 +845,14 @@ internal partial class Worksheet2
 				Fill2 fill = this.GetPatternFormat();
 				if (fill != null && fill.HasBackgroundFlag())
 				{
-					return fill.GetBackground().method_20(this.GetStyleRegistry(), true);
+					return fill.GetBackground().ToIndex(this.GetStyleRegistry(), true);
 				}
 				return 0;
 			}
 			internal void SetPatternColorIndex(int colorIndex)
 			{
 				Fill2 fill = this.GetOrCreatePattern();
-				fill.SetBackground(ColorValue2.smethod_6(colorIndex));
+				fill.SetBackground(ColorValue2.FromIndex(colorIndex));
 				fill.SetBackgroundFlag(true);
 			}
 			internal bool HasPatternColor()
@@ -867,7 +867,7 @@ internal partial class Worksheet2
 				{
 					return fill.GetForeground();
 				}
-				return ColorValue2.struct76_1;
+				return ColorValue2.Empty;
 			}
 			internal void SetPatternBackground(ColorValue2 color)
 			{
@@ -880,14 +880,14 @@ internal partial class Worksheet2
 				Fill2 fill = this.GetPatternFormat();
 				if (fill != null && fill.HasForegroundFlag())
 				{
-					return fill.GetForeground().method_20(this.GetStyleRegistry(), true);
+					return fill.GetForeground().ToIndex(this.GetStyleRegistry(), true);
 				}
 				return 0;
 			}
 			internal void SetPatternBackgroundIndex(int colorIndex)
 			{
 				Fill2 fill = this.GetOrCreatePattern();
-				fill.SetForeground(ColorValue2.smethod_6(colorIndex));
+				fill.SetForeground(ColorValue2.FromIndex(colorIndex));
 				fill.SetForegroundFlag(true);
 			}
 			internal bool HasPatternBackground()
@@ -954,7 +954,7 @@ internal partial class Worksheet2
 				/// </summary>
 				internal bool IsEmpty()
 				{
-					return !this.ranges.method_0();
+					return !this.ranges.IsEmpty();
 				}
 
 				/// <summary>
@@ -980,30 +980,30 @@ internal partial class Worksheet2
 					{
 						if (range != null)
 						{
-							range.vmethod_49(worksheet.method_70());
+							range.vmethod_49(worksheet.GetCalcEngine());
 						}
 						if (range2 != null)
 						{
-							range2.vmethod_49(worksheet.method_70());
+							range2.vmethod_49(worksheet.GetCalcEngine());
 						}
 					}
 				}
 
 				internal void AddRange(int row, int column, int lastRow, int lastColumn)
 				{
-					this.ranges.method_2(column, row, lastColumn, lastRow);
+					this.ranges.Add(column, row, lastColumn, lastRow);
 					this.NotifyRangeChanged();
 				}
 
 				internal void AddRegion(Worksheet2.CellArea area)
 				{
-					this.ranges.method_7(area);
+					this.ranges.Add(area);
 					this.NotifyRangeChanged();
 				}
 
 				internal void AddCollection(Worksheet2.BorderCache.ConditionalFormat.ConditionalFormatCollection other)
 				{
-					this.ranges.method_6(other.ranges);
+					this.ranges.Add(other.ranges);
 					this.NotifyRangeChanged();
 				}
 
@@ -1038,27 +1038,27 @@ internal partial class Worksheet2
 
 				internal void ShiftRanges(int row, int column, int lastRow, int lastColumn)
 				{
-					this.ranges.method_31(column, row, lastColumn, lastRow);
+					this.ranges.Subtract(column, row, lastColumn, lastRow);
 				}
 
 				internal void SetRangeIndex(RangeSet rangeSet)
 				{
-					this.ranges.method_33(rangeSet);
+					this.ranges.Subtract(rangeSet);
 				}
 
 				internal bool ContainsRegion(Worksheet2.CellArea area)
 				{
-					return this.ranges.method_12(area);
+					return this.ranges.Contains(area);
 				}
 
 				internal bool ContainsKey(CellRange cellRange)
 				{
-					return this.ranges.method_11(cellRange);
+					return this.ranges.Contains(cellRange);
 				}
 
 				internal bool ContainsCell(int row, int column)
 				{
-					return this.ranges.method_9(column, row);
+					return this.ranges.Contains(column, row);
 				}
 
 				/// <summary>
@@ -1077,7 +1077,7 @@ internal partial class Worksheet2
 					}
 					if (copyRanges)
 					{
-						this.ranges.method_13(source.ranges);
+						this.ranges.CopyFrom(source.ranges);
 					}
 				}
 
@@ -1104,7 +1104,7 @@ internal partial class Worksheet2
 				/// </summary>
 				internal void InsertRange(Worksheet2.BorderCache.ConditionalFormat.ConditionalFormatCollection source, int firstRow, int firstColumn, int lastRow, int lastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 				{
-					this.ranges.method_14(source.ranges, firstColumn, firstRow, lastColumn, lastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
+					this.ranges.CopyArea(source.ranges, firstColumn, firstRow, lastColumn, lastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
 					this.NotifyRangeChanged();
 				}
 
@@ -1146,7 +1146,7 @@ internal partial class Worksheet2
 				/// </summary>
 				internal void ResizeRange(int firstRow, int firstColumn, int lastRow, int lastColumn, int rowOffset, int columnOffset)
 				{
-					this.ranges = this.ranges.method_17(firstRow, firstColumn, lastRow, lastColumn, rowOffset, columnOffset);
+					this.ranges = this.ranges.Offset(firstRow, firstColumn, lastRow, lastColumn, rowOffset, columnOffset);
 					this.NotifyRangeChanged();
 				}
 

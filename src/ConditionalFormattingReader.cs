@@ -58,7 +58,7 @@ internal partial class BorderCache {
                 if (affected == null)
                 {
                     affected = new RangeSet(16383, 1048575);
-                    affected.AddArea(0, 0, 16383, 1048575);
+                    affected.Add(0, 0, 16383, 1048575);
                 }
                 else
                 {
@@ -163,7 +163,7 @@ internal partial class BorderCache {
             }
 
             internal void ShiftRanges(int A_0, int A_1, int A_2, int A_3, int A_4, int A_5) {
-                ranges = ranges.ShiftCells(A_0, A_1, A_2, A_3, A_4, A_5);
+                ranges = ranges.Move(A_0, A_1, A_2, A_3, A_4, A_5);
                 OnRangesChanged();
             }
 
@@ -210,7 +210,7 @@ internal partial class BorderCache {
                     lastRow = record.ReadUInt16();
                     firstColumn = record.ReadUInt16();
                     lastColumn = record.ReadUInt16();
-                    ranges.AddArea(firstColumn, firstRow, lastColumn, lastRow);
+                    ranges.Add(firstColumn, firstRow, lastColumn, lastRow);
                     // The first area's top-left cell is the anchor the following rule records use
                     // for relative references.
                     if (index == 0)
@@ -284,7 +284,7 @@ internal partial class BorderCache {
                         rule.WriteXml(writer, anchorRow, anchorColumn, ref priority);
                     }
                 }
-                writer.WriteEndElement();
+                writer.CloseElement();
             }
 
             /// <summary>
@@ -581,7 +581,7 @@ internal partial class BorderCache {
                     case "dxfId":
                         // The differential format gains a reference so it stays alive while this
                         // rule uses it.
-                        this.rule.differentialFormat = this.reader.Context.Tracker.DifferentialFormats.Get(this.reader.ReadInt());
+                        this.rule.differentialFormat = this.reader.Context.exportContext.Items735.GetAt(this.reader.ReadInt());
                         this.rule.differentialFormat.AddReference();
                         return;
                     case "priority":

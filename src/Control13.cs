@@ -81,8 +81,9 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 
 	/// <summary>
 	/// Checks the first visible swatch whose color equals the value. The more-colors item takes on
-	/// the value first, so it matches when no visible swatch earlier in the order does, and only
-	/// then is SelectionChanged raised.
+	/// the value first, so it matches when no visible swatch earlier in the order does.
+	/// SelectionChanged is raised when the checked swatch changes, or when the more-colors swatch
+	/// stays checked with a new colour.
 	/// </summary>
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetSelectedColor(ColorValue value)
@@ -91,10 +92,11 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 		state.targetColor = value;
 		state.matchFound = false;
 		state.changed = false;
-		UpdateChecked(new Predicate<ColorSwatchItem>(state.Matches));
-		if (state.changed)
+		// ApplySelection raises SelectionChanged when another swatch gets checked; a new colour on
+		// the more-colors swatch that stays checked is raised here.
+		if (!ApplySelection(new Predicate<ColorSwatchItem>(state.Matches)) && state.changed)
 		{
-			RaiseSelectionChanged();
+			OnSelectionChanged(EventArgs.Empty);
 		}
 	}
 
@@ -120,10 +122,11 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 		state.targetValue = value;
 		state.matchFound = false;
 		state.changed = false;
-		UpdateChecked(new Predicate<ColorSwatchItem>(state.Matches));
-		if (state.changed)
+		// ApplySelection raises SelectionChanged when another swatch gets checked; a new colour on
+		// the more-colors swatch that stays checked is raised here.
+		if (!ApplySelection(new Predicate<ColorSwatchItem>(state.Matches)) && state.changed)
 		{
-			RaiseSelectionChanged();
+			OnSelectionChanged(EventArgs.Empty);
 		}
 	}
 
@@ -166,7 +169,7 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 	[System.Runtime.CompilerServices.SpecialName]
 	private ColorSwatchItem GetCheckedSwatch()
 	{
-		return GetCheckedItem();
+		return GetSelectedItem();
 	}
 
 	private sealed class ColorMatchState
@@ -335,7 +338,7 @@ internal class ColorSwatchItem : PickerItem
 			{
 				// A color that carries a shade amount becomes base color plus a clamped tint,
 				// instead of being converted through the theme.
-				return ColorValue2.FromColorWithTint(color.GetSchemeIndex(), ColorValue2.Tint.Clamp(ColorValue2.Tint.FromAmount(amount)));
+				return ColorValue2.FromTheme(color.GetSchemeIndex(), ColorValue2.Tint.Clamp(ColorValue2.Tint.FromAmount(amount)));
 			}
 			if (GetWorkbook() != null)
 			{
@@ -343,7 +346,7 @@ internal class ColorSwatchItem : PickerItem
 			}
 			// With no workbook an explicit color cannot be turned into a style, so the default
 			// style is returned.
-			return ColorValue2.Default;
+			return ColorValue2.Automatic;
 		}
 		return ColorValue2.FromThemeIndex(themeIndex);
 	}

@@ -24,14 +24,14 @@ internal class ChartTypePicker : PickerControl<ChartTypeItem>
     // Properties
     internal ChartCategory GetCategory()
     {
-        return this.layout.ChartGroup();
+        return this.layout.ChartGroup;
     }
 
     internal void SetCategory(ChartCategory A_0)
     {
-        if (this.layout.ChartGroup() != A_0)
+        if (this.layout.ChartGroup != A_0)
         {
-            this.layout.ChartGroup(A_0);
+            this.layout.ChartGroup = A_0;
             // A new category can change the item count, so the control is resized to the layout's
             // size.
             base.Size = this.DefaultSize;
@@ -47,7 +47,7 @@ internal class ChartTypePicker : PickerControl<ChartTypeItem>
             // Combination is returned when no item is selected.
             return SpreadsheetGear.Charts.ChartType.Combination;
         }
-        return class2.ChartType();
+        return class2.ChartType;
     }
 
     internal void SetChartType(SpreadsheetGear.Charts.ChartType A_0)
@@ -64,7 +64,7 @@ internal class ChartTypePicker : PickerControl<ChartTypeItem>
             // Ensures the layout exists, because DefaultSize can be read during base construction
             // before CreateProvider runs.
             this.CreateProvider();
-            return this.layout.PickerSize();
+            return this.layout.PickerSize;
         }
     }
 
@@ -82,7 +82,7 @@ internal class ChartTypePicker : PickerControl<ChartTypeItem>
         // Methods
         internal bool Matches(ChartTypeItem A_0)
         {
-            return (A_0.ChartType() == this.chartType);
+            return (A_0.ChartType == this.chartType);
         }
     }
 }

@@ -343,7 +343,7 @@ internal class ControlEnums {
 		}
 	}
 	internal void EnsureCalcState(bool A_0, bool A_1) {
-		CalcEngine engine = this.worksheet.method_70();
+		CalcEngine engine = this.worksheet.GetCalcEngine();
 		// A refresh runs when the engine's calc id no longer matches the stored stamp. While
 		// automatic calculation still has pending work, a stamp of -1 means a refresh already ran
 		// for this pass, so the next one waits until the engine is idle or in manual mode.
@@ -459,7 +459,7 @@ internal class ControlEnums {
 		if (A_1) {
 			FormulaNodes.ResultWriter link = this.GetLinkFormula();
 			if (link != null) {
-				CalcEngine engine = this.worksheet.method_70();
+				CalcEngine engine = this.worksheet.GetCalcEngine();
 				link.ApplyValueNested(ref engine.Context.struct84_0);
 				// Sentinel for no value read; ApplyValue is skipped if it survives. Internal
 				// shapes start at -1 instead, so an unmatched combo entry clears the selection.
@@ -653,7 +653,7 @@ internal class ControlEnums {
 			formula.AddRef();
 			ControlEnums.ControlRecord.CellLinkRecord link = new ControlEnums.ControlRecord.CellLinkRecord(recordType, formula, this.worksheet);
 			this.AddOrReplaceRecord(link, recordType);
-			this.worksheet.class1348_0.calcEngine.ReleaseCallStack();
+			this.worksheet.workbookSet.calcEngine.ReleaseCallStack();
 			// A_1 true pushes the control's value into the new cell; false pulls the cell's value
 			// into the control.
 			if (A_1) {
@@ -691,7 +691,7 @@ internal class ControlEnums {
 		ControlEnums.ControlRecord.ItemListRecord listRecord = this.GetListRecord();
 		FormulaNodes.FormulaNode formula = this.ParseFormula(A_0);
 		listRecord.SetFormula(formula);
-		this.worksheet.class1348_0.calcEngine.ReleaseCallStack();
+		this.worksheet.workbookSet.calcEngine.ReleaseCallStack();
 	}
 	/// <summary>
 	/// Replaces a record of the same type in place and releases the old one's formula reference.
@@ -720,9 +720,9 @@ internal class ControlEnums {
 		this.records.Insert(i, A_0);
 	}
 	internal ControlEnums(BiffRecordWriter A_0, DrawingTypes.ShapeImpl A_1) : this(A_1) {
-		while (A_0.method_3() > 0) {
-			ControlEnums.RecordType recordType = (ControlEnums.RecordType)A_0.method_41();
-			int num = A_0.method_41();
+		while (A_0.AvailableBytes() > 0) {
+			ControlEnums.RecordType recordType = (ControlEnums.RecordType)A_0.ReadUInt16();
+			int num = A_0.ReadUInt16();
 			switch (recordType) {
 			case ControlEnums.RecordType.End:
 				return;
@@ -734,7 +734,7 @@ internal class ControlEnums {
 			case ControlEnums.RecordType.Reserved9:
 				A_1.NotifyModified();
 				// Skipped rather than kept, so it is not written back on save.
-				A_0.method_50(num);
+				A_0.SkipBytes(num);
 				continue;
 			case ControlEnums.RecordType.ItemList:
 				this.records.Add(new ControlEnums.ControlRecord.ItemListRecord(num, A_0, this));
@@ -742,16 +742,16 @@ internal class ControlEnums {
 				// writing it.
 				return;
 			case ControlEnums.RecordType.Flags:
-				this.objType = (ControlEnums.ObjType)A_0.method_41();
-				this.objectId = A_0.method_41();
-				A_0.method_9().ReserveObjectId(this.objectId);
-				this.flags = (ControlEnums.ShapeFlags)A_0.method_41();
-				A_0.method_50(num - 6);
+				this.objType = (ControlEnums.ObjType)A_0.ReadUInt16();
+				this.objectId = A_0.ReadUInt16();
+				A_0.GetContext().ReserveObjectId(this.objectId);
+				this.flags = (ControlEnums.ShapeFlags)A_0.ReadUInt16();
+				A_0.SkipBytes(num - 6);
 				continue;
 			}
 			// Unrecognised types keep their raw bytes, and the base Write emits them unchanged, so
 			// they survive a round trip.
-			byte[] array = A_0.method_21(num);
+			byte[] array = A_0.ReadByteArray(num);
 			this.records.Add(new ControlEnums.ControlRecord(recordType, array));
 		}
 	}
@@ -890,7 +890,7 @@ internal class ControlEnums {
 	}
 	internal FormulaNodes.FormulaNode ParseFormula(string A_0) {
 		if (A_0 != null && A_0.Length != 0) {
-			WorkbookContext context = this.worksheet.class1348_0;
+			WorkbookContext context = this.worksheet.workbookSet;
 			context.struct98_1.method_56(A_0);
 			FormulaCursor cursor = new FormulaCursor(context.GetLocale(), context.struct98_1);
 			cursor.Accept('=');
@@ -905,7 +905,7 @@ internal class ControlEnums {
 		}
 	}
 	internal string GetFormulaText(ControlEnums.ControlRecord A_0) {
-		WorkbookContext context = this.worksheet.class1348_0;
+		WorkbookContext context = this.worksheet.workbookSet;
 		context.struct98_2.method_16(0);
 		if (A_0 != null) {
 			FormulaNodes.FormulaNode formula = A_0.GetFormula();
@@ -923,12 +923,12 @@ internal class ControlEnums {
 		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Obj);
 		// Flags sub-record: type 21 with length 18, made of three 16-bit words and 12 zero bytes.
 		// The reading constructor reads the three words and skips length - 6.
-		A_0.method_66(21);
-		A_0.method_66(18);
-		A_0.method_66((int)this.objType);
-		A_0.method_66(this.objectId);
-		A_0.method_66((int)this.flags);
-		A_0.method_69(12);
+		A_0.WriteShort(21);
+		A_0.WriteShort(18);
+		A_0.WriteShort((int)this.objType);
+		A_0.WriteShort(this.objectId);
+		A_0.WriteShort((int)this.flags);
+		A_0.WritePadding(12);
 		bool flag = true;
 		for (int i = 0; i < this.records.Count; i++) {
 			// A record that returns true has closed the sub-record stream itself, as ItemList
@@ -941,12 +941,12 @@ internal class ControlEnums {
 		// Stored trailing data takes the place of the End marker.
 		if (this.trailingData == null) {
 			if (flag) {
-				A_0.method_66(0);
-				A_0.method_69(2);
+				A_0.WriteShort(0);
+				A_0.WritePadding(2);
 			}
 		} else {
-			A_0.method_66((int)this.trailingType);
-			A_0.method_53(this.trailingData);
+			A_0.WriteShort((int)this.trailingType);
+			A_0.WriteByteArray(this.trailingData);
 		}
 		A_0.FinishRecord();
 	}
@@ -1078,18 +1078,18 @@ internal class ControlEnums {
 		internal virtual void Rebind(FormulaNodes.NodeVisitor A_0) {
 		}
 		internal virtual bool Write(BiffRecordWriter A_0, ControlEnums A_1) {
-			A_0.method_66((int)this.recordType);
-			A_0.method_66(this.data.Length);
-			A_0.method_53(this.data);
+			A_0.WriteShort((int)this.recordType);
+			A_0.WriteShort(this.data.Length);
+			A_0.WriteByteArray(this.data);
 			return false;
 		}
 		internal static int ReadFormula(BiffRecordWriter A_0, out FormulaNodes.FormulaNode A_1) {
 			// The top bit of the length word is masked off. The return counts the 2-byte length,
 			// the 4 skipped bytes and the formula, so a 9-byte formula gives 15.
-			int length = A_0.method_41() & 32767;
-			A_0.method_50(4);
+			int length = A_0.ReadUInt16() & 32767;
+			A_0.SkipBytes(4);
 			if (length != 0) {
-				A_1 = A_0.method_11().calcEngine.DecodeFormula(length, A_0, null, false, false, CalcMode2.Normal, A_0.method_9(), true, false, false, false);
+				A_1 = A_0.GetSync().calcEngine.DecodeFormula(length, A_0, null, false, false, CalcMode2.Normal, A_0.GetContext(), true, false, false, false);
 				A_1.AddRef();
 			} else {
 				A_1 = null;
@@ -1113,17 +1113,17 @@ internal class ControlEnums {
 				if (A_1 != null) {
 					FormulaNodes.ArgumentTypes.FormulaSerializer primary;
 					FormulaNodes.ArgumentTypes.FormulaSerializer secondary;
-					A_0.method_11().calcEngine.EvaluateRelative(A_1, false, false, out primary, out secondary);
+					A_0.GetSync().calcEngine.EvaluateRelative(A_1, false, false, out primary, out secondary);
 					this.serialized = new Nullable<FormulaNodes.ArgumentTypes.FormulaSerializer>(primary);
 					return;
 				}
 				this.serialized = null;
 			}
 			internal void WriteTo(BiffRecordWriter A_0) {
-				A_0.method_66((int)(this.GetSize() & 32767));
-				A_0.method_69(4);
+				A_0.WriteShort((int)(this.GetSize() & 32767));
+				A_0.WritePadding(4);
 				if (this.serialized.HasValue) {
-					A_0.method_52(this.serialized.Value.GetBuffer(), 0, this.serialized.Value.GetLength());
+					A_0.WriteBytes(this.serialized.Value.GetBuffer(), 0, this.serialized.Value.GetLength());
 				}
 			}
 		}
@@ -1133,7 +1133,7 @@ internal class ControlEnums {
 				this.formula = A_0;
 			}
 			internal ControlFormula(BiffRecordWriter A_0) {
-				int num = A_0.method_41();
+				int num = A_0.ReadUInt16();
 				int num2 = 0;
 				if (num != 0) {
 					num2 += ControlEnums.ControlRecord.ReadFormula(A_0, out this.formula);
@@ -1142,7 +1142,7 @@ internal class ControlEnums {
 				}
 				// Skips whatever the declared field size leaves after the formula, such as the pad
 				// byte FormulaField.WriteTo adds.
-				A_0.method_50((int)num - (int)num2);
+				A_0.SkipBytes((int)num - (int)num2);
 			}
 			internal void Release(CalcEngine A_0) {
 				if (this.formula != null) {
@@ -1161,7 +1161,7 @@ internal class ControlEnums {
 			}
 			internal void Rebind(FormulaNodes.NodeVisitor A_0, Worksheet2 A_1) {
 				if (this.formula != null) {
-					this.SetFormula(A_0.vmethod_1(A_1, 0, 0, 1, false, CalcMode2.Normal, this.formula), A_1.method_70());
+					this.SetFormula(A_0.Visit(A_1, 0, 0, 1, false, CalcMode2.Normal, this.formula), A_1.GetCalcEngine());
 				}
 			}
 			internal void SetFormula(FormulaNodes.FormulaNode A_0, CalcEngine A_1) {
@@ -1194,11 +1194,11 @@ internal class ControlEnums {
 					this.slot = new ControlEnums.ControlRecord.FormulaSlot(A_0, A_1.formula);
 				}
 				internal void WriteTo(BiffRecordWriter A_0) {
-					A_0.method_66((int)this.GetPaddedSize());
+					A_0.WriteShort((int)this.GetPaddedSize());
 					if (this.GetPaddedSize() != 0) {
 						this.slot.WriteTo(A_0);
 						if ((this.slot.GetTotalLength() & 1) != 0) {
-							A_0.method_69(1);
+							A_0.WritePadding(1);
 						}
 					}
 				}
@@ -1207,13 +1207,13 @@ internal class ControlEnums {
 		internal class CellLinkRecord : ControlEnums.ControlRecord {
 			private FormulaNodes.FormulaNode formula;
 			private Worksheet2 worksheet;
-			internal CellLinkRecord(ControlEnums.RecordType A_0, int A_1, BiffRecordWriter A_2) : this(A_2.method_9(), A_0) {
+			internal CellLinkRecord(ControlEnums.RecordType A_0, int A_1, BiffRecordWriter A_2) : this(A_2.GetContext(), A_0) {
 				if (A_1 != 0) {
-					int length = A_2.method_41();
-					A_2.method_50(4);
-					this.formula = A_2.method_11().calcEngine.DecodeFormula(length, A_2, null, false, false, CalcMode2.Normal, A_2.method_9(), true, false, false, false);
+					int length = A_2.ReadUInt16();
+					A_2.SkipBytes(4);
+					this.formula = A_2.GetSync().calcEngine.DecodeFormula(length, A_2, null, false, false, CalcMode2.Normal, A_2.GetContext(), true, false, false, false);
 					this.formula.AddRef();
-					A_2.method_50(1);
+					A_2.SkipBytes(1);
 				}
 			}
 			internal CellLinkRecord(ControlEnums.RecordType A_0, FormulaNodes.FormulaNode A_1, Worksheet2 A_2) : this(A_2, A_0) {
@@ -1225,7 +1225,7 @@ internal class ControlEnums {
 			}
 			internal override void Release() {
 				if (this.formula != null) {
-					this.formula.vmethod_49(this.worksheet.method_70());
+					this.formula.vmethod_49(this.worksheet.GetCalcEngine());
 					this.formula = null;
 				}
 			}
@@ -1240,12 +1240,12 @@ internal class ControlEnums {
 			}
 			internal override void Rebind(FormulaNodes.NodeVisitor A_0) {
 				if (this.formula != null) {
-					this.SetFormula(A_0.vmethod_1(this.worksheet, 0, 0, 1, false, CalcMode2.Normal, this.formula));
+					this.SetFormula(A_0.Visit(this.worksheet, 0, 0, 1, false, CalcMode2.Normal, this.formula));
 				}
 			}
 			internal FormulaNodes.ResultWriter ResolveCellRef() {
 				if (this.formula != null) {
-					return this.worksheet.method_70().Evaluate(this.worksheet, this.formula, 0, 0, false);
+					return this.worksheet.GetCalcEngine().Evaluate(this.worksheet, this.formula, 0, 0, false);
 				}
 				return null;
 			}
@@ -1255,7 +1255,7 @@ internal class ControlEnums {
 						A_0.AddRef();
 					}
 					if (this.formula != null) {
-						this.formula.vmethod_49(this.worksheet.method_70());
+						this.formula.vmethod_49(this.worksheet.GetCalcEngine());
 					}
 					this.formula = A_0;
 				}
@@ -1264,20 +1264,20 @@ internal class ControlEnums {
 				// Internal shapes never write their cell link, and without a formula nothing is
 				// written. Returning false lets SaveTo go on to the next record.
 				if (this.formula != null && !A_1.IsInternalShape()) {
-					A_0.method_66((int)this.GetRecordType());
+					A_0.WriteShort((int)this.GetRecordType());
 					FormulaNodes.ArgumentTypes.FormulaSerializer primary;
 					primary = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
 					FormulaNodes.ArgumentTypes.FormulaSerializer secondary;
 					secondary = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
-					A_0.method_11().calcEngine.EvaluateRelative(this.formula, false, false, out primary, out secondary);
+					A_0.GetSync().calcEngine.EvaluateRelative(this.formula, false, false, out primary, out secondary);
 					// The declared size covers the 2-byte length, 4 reserved bytes, the formula
 					// and one trailing byte, so a 5-byte formula declares 12. The reading
 					// constructor skips the same 4 and 1 bytes.
-					A_0.method_66((int)(primary.GetLength() + 7));
-					A_0.method_66(primary.GetLength());
-					A_0.method_69(4);
-					A_0.method_52(primary.GetBuffer(), 0, primary.GetLength());
-					A_0.method_69(1);
+					A_0.WriteShort((int)(primary.GetLength() + 7));
+					A_0.WriteShort(primary.GetLength());
+					A_0.WritePadding(4);
+					A_0.WriteBytes(primary.GetBuffer(), 0, primary.GetLength());
+					A_0.WritePadding(1);
 				}
 				return false;
 			}
@@ -1297,15 +1297,15 @@ internal class ControlEnums {
 			private ControlEnums.ControlRecord.ItemListRecord.ListStyle style;
 			private byte[] selectionFlags;
 			private bool flatStyle;
-			internal ItemListRecord(int A_0, BiffRecordWriter A_1, ControlEnums A_2) : this(A_1.method_9()) {
+			internal ItemListRecord(int A_0, BiffRecordWriter A_1, ControlEnums A_2) : this(A_1.GetContext()) {
 				this.linkFormula = new ControlEnums.ControlRecord.ControlFormula(A_1);
 				try {
 					// items is sized to itemCount but filled through AddItem, so count grows from
 					// 0 as each string is placed in the spare slots.
-					int itemCount = A_1.method_41();
+					int itemCount = A_1.ReadUInt16();
 					this.items = new string[itemCount];
-					this.selection = A_1.method_41();
-					BitBuffer bits = BitBuffer.FromUInt16(A_1.method_41());
+					this.selection = A_1.ReadUInt16();
+					BitBuffer bits = BitBuffer.FromUInt16(A_1.ReadUInt16());
 					bits.ReadFlag();
 					bool hasItems = bits.ReadFlag();
 					bits.ReadFlag();
@@ -1313,27 +1313,27 @@ internal class ControlEnums {
 					this.style = (ControlEnums.ControlRecord.ItemListRecord.ListStyle)bits.ReadUInt(2);
 					bits.SkipBits(2);
 					this.action = (ControlEnums.DropDownStyleKind)bits.ReadByte(8);
-					A_1.method_41();
+					A_1.ReadUInt16();
 					if (A_2.GetObjType() == ControlEnums.ObjType.ComboBox) {
-						A_1.method_50(2);
-						this.lineCount = A_1.method_41();
-						A_1.method_50(2);
+						A_1.SkipBytes(2);
+						this.lineCount = A_1.ReadUInt16();
+						A_1.SkipBytes(2);
 						// An odd-length range is followed by a pad byte, as the writer emits it.
-						if ((A_1.ReadRangeOperand(ref A_1.struct98_0) & 1) != 0) {
-							A_1.method_50(1);
+						if ((A_1.ReadRangeOperand(ref A_1.textBuffer) & 1) != 0) {
+							A_1.SkipBytes(1);
 						}
 					}
 					if (hasItems) {
 						for (int i = 0; i < itemCount; i++) {
-							A_1.ReadRangeOperand(ref A_1.struct98_0);
-							this.AddItem(A_1.struct98_0.ToString());
+							A_1.ReadRangeOperand(ref A_1.textBuffer);
+							this.AddItem(A_1.textBuffer.ToString());
 						}
 					}
 					// Non-plain styles store one flag byte per item after the strings.
 					if (this.style != ControlEnums.ControlRecord.ItemListRecord.ListStyle.Plain) {
 						this.selectionFlags = new byte[itemCount];
 						for (int j = 0; j < itemCount; j++) {
-							this.selectionFlags[j] = A_1.method_23();
+							this.selectionFlags[j] = A_1.ReadByte();
 						}
 					}
 					DrawingTypes.ShapeImpl shape = A_2.shape;
@@ -1355,7 +1355,7 @@ internal class ControlEnums {
 						break;
 					}
 				} catch {
-					this.linkFormula.Release(this.worksheet.method_70());
+					this.linkFormula.Release(this.worksheet.GetCalcEngine());
 					throw;
 				}
 			}
@@ -1523,7 +1523,7 @@ internal class ControlEnums {
 				}
 			}
 			internal override void Release() {
-				this.linkFormula.Release(this.worksheet.method_70());
+				this.linkFormula.Release(this.worksheet.GetCalcEngine());
 			}
 			internal override ControlEnums.ControlRecord Clone(FormulaNodes.ChartEventArgs A_0, Worksheet2 A_1) {
 				return new ControlEnums.ControlRecord.ItemListRecord(A_1, this.linkFormula.Clone(A_0, A_1), (int)this.lineCount, this.count, (int)this.selection, this.items, this.style, this.selectionFlags, this.action);
@@ -1533,7 +1533,7 @@ internal class ControlEnums {
 			}
 			internal FormulaNodes.ResultWriter GetLinkedCellRef() {
 				if (this.linkFormula.formula != null) {
-					return this.worksheet.method_70().Evaluate(this.worksheet, this.linkFormula.formula, 0, 0, false);
+					return this.worksheet.GetCalcEngine().Evaluate(this.worksheet, this.linkFormula.formula, 0, 0, false);
 				}
 				return null;
 			}
@@ -1550,7 +1550,7 @@ internal class ControlEnums {
 				int columns = 0;
 				FormulaNodes.ResultWriter source = null;
 				FormulaNodes.ResultSink sink = null;
-				WorkbookContext context = this.worksheet.class1348_0;
+				WorkbookContext context = this.worksheet.workbookSet;
 				CalcEngine engine = context.calcEngine;
 				if (this.linkFormula.formula != null) {
 					source = engine.Evaluate(this.worksheet, this.linkFormula.formula, 0, 0, false);
@@ -1595,19 +1595,19 @@ internal class ControlEnums {
 				return this.items;
 			}
 			internal void SetFormula(FormulaNodes.FormulaNode A_0) {
-				this.linkFormula.SetFormula(A_0, this.worksheet.method_70());
+				this.linkFormula.SetFormula(A_0, this.worksheet.GetCalcEngine());
 			}
 			internal override bool Write(BiffRecordWriter A_0, ControlEnums A_1) {
-				A_0.method_66((int)this.GetRecordType());
-				A_0.method_66(8224 - A_0.method_6() - 2);
+				A_0.WriteShort((int)this.GetRecordType());
+				A_0.WriteShort(8224 - A_0.PendingBytes() - 2);
 				// Internal shapes write a fixed layout that depends only on the action. Neither
 				// items nor link formula are stored.
 				if (!A_1.IsInternalShape()) {
 					new ControlEnums.ControlRecord.ControlFormula.FormulaField(A_0, this.linkFormula).WriteTo(A_0);
-					A_0.method_66(this.count);
+					A_0.WriteShort(this.count);
 					// Non-plain styles write 0 here and carry the selection in the per-item flags
 					// below.
-					A_0.method_66((this.style == ControlEnums.ControlRecord.ItemListRecord.ListStyle.Plain) ? Math.Min((int)this.selection, this.count) : 0);
+					A_0.WriteShort((this.style == ControlEnums.ControlRecord.ItemListRecord.ListStyle.Plain) ? Math.Min((int)this.selection, this.count) : 0);
 					// Items are written only when they are not drawn from a linked range. Linked
 					// lists are refilled by LoadItemsFromCell.
 					bool writeItems = this.linkFormula.formula == null && this.count != 0;
@@ -1620,22 +1620,22 @@ internal class ControlEnums {
 					bits.WriteUInt((uint)this.style, 2);
 					bits.SkipWriteBits(2);
 					bits.WriteInt(0, 8);
-					A_0.method_66(BitBuffer.ToUInt16(bits));
-					A_0.method_66(0);
+					A_0.WriteShort(BitBuffer.ToUInt16(bits));
+					A_0.WriteShort(0);
 					if (A_1.GetObjType() == ControlEnums.ObjType.ComboBox) {
-						A_0.method_69(2);
-						A_0.method_66((int)this.lineCount);
-						A_0.method_66(0);
-						A_0.struct98_0.method_17();
+						A_0.WritePadding(2);
+						A_0.WriteShort((int)this.lineCount);
+						A_0.WriteShort(0);
+						A_0.textBuffer.method_17();
 						// An odd-length range is followed by a pad byte, which the reader skips.
-						if ((A_0.WriteCellRange(ref A_0.struct98_0) & 1) != 0) {
-							A_0.method_69(1);
+						if ((A_0.WriteCellRange(ref A_0.textBuffer) & 1) != 0) {
+							A_0.WritePadding(1);
 						}
 					}
 					if (writeItems) {
 						for (int i = 0; i < this.count; i++) {
-							A_0.struct98_0.method_56(this.items[i]);
-							A_0.WriteCellRange(ref A_0.struct98_0);
+							A_0.textBuffer.method_56(this.items[i]);
+							A_0.WriteCellRange(ref A_0.textBuffer);
 						}
 					}
 					if (this.style != ControlEnums.ControlRecord.ItemListRecord.ListStyle.Plain) {
@@ -1643,11 +1643,11 @@ internal class ControlEnums {
 						// selection: selection 2 marks item index 1.
 						if (this.selectionFlags == null || this.selectionFlags.Length != this.count) {
 							for (int j = 0; j < this.count; j++) {
-								A_0.method_54((j == (int)this.selection - 1) ? (byte)1 : (byte)0);
+								A_0.WriteByte((j == (int)this.selection - 1) ? (byte)1 : (byte)0);
 							}
 						} else {
 							for (int j = 0; j < this.count; j++) {
-								A_0.method_54(this.selectionFlags[j]);
+								A_0.WriteByte(this.selectionFlags[j]);
 							}
 						}
 					}
@@ -1673,18 +1673,18 @@ internal class ControlEnums {
 						num3 = 80;
 						break;
 					}
-					A_0.method_66(0);
-					A_0.method_66(0);
-					A_0.method_66(num);
-					A_0.method_54(1);
-					A_0.method_54((byte)this.action);
-					A_0.method_66(0);
-					A_0.method_66(num2);
-					A_0.method_66(8);
-					A_0.method_66(num3);
-					A_0.struct98_0.method_17();
-					if ((A_0.WriteCellRange(ref A_0.struct98_0) & 1) != 0) {
-						A_0.method_69(1);
+					A_0.WriteShort(0);
+					A_0.WriteShort(0);
+					A_0.WriteShort(num);
+					A_0.WriteByte(1);
+					A_0.WriteByte((byte)this.action);
+					A_0.WriteShort(0);
+					A_0.WriteShort(num2);
+					A_0.WriteShort(8);
+					A_0.WriteShort(num3);
+					A_0.textBuffer.method_17();
+					if ((A_0.WriteCellRange(ref A_0.textBuffer) & 1) != 0) {
+						A_0.WritePadding(1);
 					}
 				}
 				// Always true, because ItemList closes the sub-record stream in SaveTo.

@@ -229,7 +229,7 @@ internal partial class DataValidationSet {
             handler.Reader.ReadChildren(new ReaderCallback(handler.ReadChild));
             // A drawing validation element with no items is reported as invalid.
             if (count < 1) {
-                handler.Reader.ReportInvalid();
+                handler.Reader.ReportError();
                 return;
             }
         } else {

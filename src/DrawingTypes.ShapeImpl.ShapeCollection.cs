@@ -574,7 +574,9 @@ internal partial class DrawingTypes
 				foreach (ShapeImpl shape in shapes)
 				{
 					bool comment = shape.Type == ShapeType.Comment;
-					if (!(shape.Visible || (comment && shape.PoppedUp != PopState.Hidden)))
+					// A hidden comment is still laid out, for the marker of its cell, but not placed.
+					bool shown = shape.Visible || (comment && shape.PoppedUp != PopState.Hidden);
+					if (!shown && !comment)
 					{
 						continue;
 					}
@@ -584,11 +586,22 @@ internal partial class DrawingTypes
 					}
 					ShapeAnchor anchor = shape.GetAnchor();
 					CellRange cells = new CellRange(anchor.FirstRow(), anchor.FirstColumn(), anchor.LastRow(), anchor.LastColumn());
-					if (!cells.OverlapsRange(bounds))
+					ShapeNote cellNote = shape.Note;
+					bool inArea = cells.OverlapsRange(bounds);
+					if (comment && cellNote != null)
+					{
+						CellRange noteCell = new CellRange(cellNote.GetColumn(), cellNote.GetRow(), cellNote.GetColumn(), cellNote.GetRow());
+						inArea |= noteCell.OverlapsRange(bounds);
+					}
+					if (!inArea)
 					{
 						continue;
 					}
-					layout.SetAnchoredCells(shape, cells);
+					layout.AddPendingShape(shape, cells);
+					if (!shown)
+					{
+						continue;
+					}
 					int x1 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Column1));
 					int y1 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Row1));
 					int x2 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Column2));
@@ -606,7 +619,7 @@ internal partial class DrawingTypes
 						int cellBottom = (int)Math.Round(metrics.GetRowPosition(worksheet, row + 1));
 						anchorBounds = new IntRectangle(cellX, cellY, cellRight - cellX, cellBottom - cellY);
 					}
-					layout.Resize(metrics, shape, shapeBounds, anchorBounds);
+					layout.PlaceShape(metrics, shape, shapeBounds, anchorBounds);
 				}
 			}
 		}

@@ -768,14 +768,14 @@ internal partial class DrawingTypes
 			get { return owner.Workbook; }
 		}
 
-		void IWorkbookContext.Apply(MarkerStyle2 option)
+		void IWorkbookContext.OnFormatChanged(MarkerStyle2 kind)
 		{
-			NotifyFormatChanged(option);
+			NotifyFormatChanged(kind);
 		}
 
-		void IWorkbookContext.Reset()
+		void IWorkbookContext.NotifyPictureReference()
 		{
-			NotifyModified();
+			NotifyPictureReference();
 		}
 
 		#endregion

@@ -483,7 +483,7 @@ internal class ElementLayout
       if (this.HasSecondaryData())
         this.secondaryData.WriteValues(A_0);
       else if (A_1)
-        A_0.method_69(16);
+        A_0.WritePadding(16);
       else
         this.WriteDefaultValues(A_0);
     }
@@ -526,9 +526,9 @@ internal class ElementLayout
         this.WriteDefaultValues(A_0);
       else
       {
-        A_0.method_60(-55);
-        A_0.method_60(-79);
-        A_0.method_69(8);
+        A_0.WriteInt32(-55);
+        A_0.WriteInt32(-79);
+        A_0.WritePadding(8);
       }
     }
 
@@ -549,8 +549,8 @@ internal class ElementLayout
     private void WriteLayoutRecord(BiffRecordWriter A_0, Step2 A_1, Step2 A_2, Unit A_3, Unit A_4, bool A_5, bool A_6)
     {
       A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-      A_0.method_66((int) A_1);
-      A_0.method_66((int) A_2);
+      A_0.WriteShort((int) A_1);
+      A_0.WriteShort((int) A_2);
       this.WriteValues(A_0, A_3, A_4, A_5, A_6, true);
       A_0.FinishRecord();
     }
@@ -558,9 +558,9 @@ internal class ElementLayout
     private static void WriteEmptyLayoutRecord(BiffRecordWriter A_0, Step2 A_1, Step2 A_2)
     {
       A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-      A_0.method_66((int) A_1);
-      A_0.method_66((int) A_2);
-      A_0.method_69(16);
+      A_0.WriteShort((int) A_1);
+      A_0.WriteShort((int) A_2);
+      A_0.WritePadding(16);
       A_0.FinishRecord();
     }
 
@@ -620,10 +620,10 @@ internal class ElementLayout
           }
         }
       }
-      A_0.method_60(x);
-      A_0.method_60(y);
-      A_0.method_60(w);
-      A_0.method_60(h);
+      A_0.WriteInt32(x);
+      A_0.WriteInt32(y);
+      A_0.WriteInt32(w);
+      A_0.WriteInt32(h);
     }
 
     internal void BindReader(ElementReader A_0)
@@ -643,15 +643,15 @@ internal class ElementLayout
       this.LoadLayout();
       if (this.IsAutomatic())
         return;
-      A_0.method_47("c", "layout");
+      A_0.WriteStartNsElement("c", "layout");
       this.WriteManualLayout(A_0);
-      A_0.method_59();
+      A_0.CloseElement();
     }
 
     internal void WriteOverlay(ElementWriter2 A_0)
     {
       // The stored flag is written inverted.
-      A_0.method_33("c", "overlay", !this.OverlayFlag());
+      A_0.WriteBoolValueElementNs("c", "overlay", !this.OverlayFlag());
     }
 
     private void ReadManualLayout(ElementReader A_0)
@@ -684,21 +684,21 @@ internal class ElementLayout
       // With an inner target, the values written come from the inner layout, while the auto flags
       // still come from this one.
       ElementLayout source = this.target == Mark.Clear ? this.innerLayout : this;
-      A_0.method_47("c", "manualLayout");
+      A_0.WriteStartNsElement("c", "manualLayout");
       this.WriteTarget(A_0, this.target);
       if (!this.autoPosition)
       {
         this.WriteMode(A_0, source.xMode, "xMode");
         this.WriteMode(A_0, source.yMode, "yMode");
-        A_0.method_38("c", "x", source.left);
-        A_0.method_38("c", "y", source.top);
+        A_0.WriteNsDoubleValue("c", "x", source.left);
+        A_0.WriteNsDoubleValue("c", "y", source.top);
       }
       if (!this.autoSize)
       {
-        A_0.method_38("c", "w", source.width);
-        A_0.method_38("c", "h", source.height);
+        A_0.WriteNsDoubleValue("c", "w", source.width);
+        A_0.WriteNsDoubleValue("c", "h", source.height);
       }
-      A_0.method_59();
+      A_0.CloseElement();
     }
 
     /// <summary>
@@ -729,7 +729,7 @@ internal class ElementLayout
     {
       if (A_1 == Side.Back)
         return;
-      A_0.method_58("c", A_2, "edge");
+      A_0.WriteNsValueElement("c", A_2, "edge");
     }
 
     private Mark ReadTarget(ElementReader A_0)
@@ -756,7 +756,7 @@ internal class ElementLayout
     {
       if (A_1 == Mark.Set)
         return;
-      A_0.method_58("c", "layoutTarget", "inner");
+      A_0.WriteNsValueElement("c", "layoutTarget", "inner");
     }
 
     private ChartAdapter.ChartArea2 GetPlotArea()
@@ -894,23 +894,23 @@ internal class ElementLayout
 
       internal void ReadFrom(BiffRecordWriter A_0)
       {
-        this.xMode = (Step2) A_0.method_41();
-        this.yMode = (Step2) A_0.method_41();
-        this.x = A_0.method_35();
-        this.y = A_0.method_35();
-        this.width = A_0.method_35();
-        this.height = A_0.method_35();
+        this.xMode = (Step2) A_0.ReadUInt16();
+        this.yMode = (Step2) A_0.ReadUInt16();
+        this.x = A_0.ReadInt32();
+        this.y = A_0.ReadInt32();
+        this.width = A_0.ReadInt32();
+        this.height = A_0.ReadInt32();
       }
 
       internal void WriteTo(BiffRecordWriter A_0)
       {
         A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-        A_0.method_66((int) this.xMode);
-        A_0.method_66((int) this.yMode);
-        A_0.method_60(this.x);
-        A_0.method_60(this.y);
-        A_0.method_60(this.width);
-        A_0.method_60(this.height);
+        A_0.WriteShort((int) this.xMode);
+        A_0.WriteShort((int) this.yMode);
+        A_0.WriteInt32(this.x);
+        A_0.WriteInt32(this.y);
+        A_0.WriteInt32(this.width);
+        A_0.WriteInt32(this.height);
         A_0.FinishRecord();
       }
 
@@ -921,10 +921,10 @@ internal class ElementLayout
       {
         this.xMode = Step2.Third;
         this.yMode = Step2.Third;
-        this.x = A_0.method_35();
-        this.y = A_0.method_35();
-        this.width = A_0.method_35();
-        this.height = A_0.method_35();
+        this.x = A_0.ReadInt32();
+        this.y = A_0.ReadInt32();
+        this.width = A_0.ReadInt32();
+        this.height = A_0.ReadInt32();
       }
 
       /// <summary>
@@ -932,10 +932,10 @@ internal class ElementLayout
       /// </summary>
       internal void WriteValues(BiffRecordWriter A_0)
       {
-        A_0.method_60(this.x);
-        A_0.method_60(this.y);
-        A_0.method_60(this.width);
-        A_0.method_60(this.height);
+        A_0.WriteInt32(this.x);
+        A_0.WriteInt32(this.y);
+        A_0.WriteInt32(this.width);
+        A_0.WriteInt32(this.height);
       }
 
       internal ManualLayoutData(ElementLayout A_0)

@@ -66,21 +66,21 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 						}
 						else
 						{
-							Kind = ColorValue2.ColorKind.const_3;
+							Kind = ColorValue2.ColorKind.Theme;
 							ColorSchemeIndex colorSchemeIndex = (ColorSchemeIndex)Reader.ReadInt();
-							ColorContext.smethod_4(ref colorSchemeIndex);
+							ColorContext.SwapDarkLight(ref colorSchemeIndex);
 							ColorIndex = (int)colorSchemeIndex;
 						}
 					}
 					else
 					{
-						Kind = ColorValue2.ColorKind.const_2;
+						Kind = ColorValue2.ColorKind.Rgb;
 						Text = Reader.ReadString();
 					}
 				}
 				else
 				{
-					Kind = ColorValue2.ColorKind.const_1;
+					Kind = ColorValue2.ColorKind.Indexed;
 					ColorIndex = Reader.ReadInt();
 					// Index 0 becomes 82. With UseLegacyIndex, 64 and 65 swap. Anything else
 					// outside 8..63 falls back to 64, or to 65 when AutoFallback is set.
@@ -372,21 +372,21 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		reader.Reader = this;
 		reader.UseLegacyIndex = useLegacyIndex;
 		reader.AutoFallback = autoFallback;
-		reader.Kind = ColorValue2.ColorKind.const_0;
+		reader.Kind = ColorValue2.ColorKind.Automatic;
 		reader.ColorIndex = 0;
 		reader.Text = null;
 		reader.TintValue = 0;
 		ReadAttributes(reader.ApplyColorAttribute);
 		switch (reader.Kind)
 		{
-		case ColorValue2.ColorKind.const_1:
-			return ColorValue2.smethod_6(reader.ColorIndex);
-		case ColorValue2.ColorKind.const_2:
-			return ColorValue2.smethod_10(reader.Text);
+		case ColorValue2.ColorKind.Indexed:
+			return ColorValue2.FromIndex(reader.ColorIndex);
+		case ColorValue2.ColorKind.Rgb:
+			return ColorValue2.FromRgbText(reader.Text);
 		default:
-			return ColorValue2.smethod_13((ColorSchemeIndex)reader.ColorIndex, reader.TintValue);
-		case ColorValue2.ColorKind.const_0:
-			return ColorValue2.struct76_0;
+			return ColorValue2.FromTheme((ColorSchemeIndex)reader.ColorIndex, reader.TintValue);
+		case ColorValue2.ColorKind.Automatic:
+			return ColorValue2.Automatic;
 		}
 	}
 

@@ -288,7 +288,7 @@ internal class ElementWriter2 : IDisposable
 	internal void WriteThemeFontScheme(ThemeFont font)
 	{
 		xmlWriter.WriteStartElement("scheme");
-		xmlWriter.WriteAttributeString("val", ColorContext.smethod_3(font));
+		xmlWriter.WriteAttributeString("val", ColorContext.ThemeFontText(font));
 		xmlWriter.WriteEndElement();
 	}
 
@@ -299,13 +299,13 @@ internal class ElementWriter2 : IDisposable
 	internal void WriteColorElement(string name, ColorValue2 color, bool useTheme, bool swapSystemColors)
 	{
 		xmlWriter.WriteStartElement(name);
-		switch (color.method_8())
+		switch (color.GetKind())
 		{
-			case ColorValue2.ColorKind.const_0:
+			case ColorValue2.ColorKind.Automatic:
 				this.WriteBoolAttribute("auto", true);
 				break;
-			case ColorValue2.ColorKind.const_1:
-				int indexed = color.method_18();
+			case ColorValue2.ColorKind.Indexed:
+				int indexed = color.GetIndex();
 				switch (indexed)
 				{
 					case 0x52:
@@ -320,14 +320,14 @@ internal class ElementWriter2 : IDisposable
 				}
 				this.WriteIntAttribute("indexed", indexed);
 				break;
-			case ColorValue2.ColorKind.const_2:
-				this.WriteStringAttribute("rgb", color.method_21());
+			case ColorValue2.ColorKind.Rgb:
+				this.WriteStringAttribute("rgb", color.GetRgbText());
 				break;
-			case ColorValue2.ColorKind.const_3:
-				ColorSchemeIndex themeColorIndex = color.method_10(useTheme);
-				ColorContext.smethod_4(ref themeColorIndex);
+			case ColorValue2.ColorKind.Theme:
+				ColorSchemeIndex themeColorIndex = color.GetThemeColor(useTheme);
+				ColorContext.SwapDarkLight(ref themeColorIndex);
 				this.WriteIntAttribute("theme", (int)themeColorIndex);
-				double tint = color.method_0();
+				double tint = color.GetTintAndShade();
 				if (tint != 0.0)
 					this.WriteDoubleAttribute("tint", tint);
 				break;

@@ -113,7 +113,7 @@ internal class EventRegistry
 	{
 		List<string> types = new List<string>();
 		for (int i = 0; i < ItemCount(); i++)
-			types.Add(_items[i].imethod_2());
+			types.Add(_items[i].GetSettingsName());
 		return types;
 	}
 
@@ -157,7 +157,7 @@ internal class EventRegistry
 	}
 
 	/// <summary>
-	/// A new instance gets imethod_6 with the owner, while an existing one gets imethod_4. Neither
+	/// A new instance is shown with Navigate(owner), while an existing one gets Restore. Neither
 	/// is added to the list here.
 	/// </summary>
 	internal IWindowBounds CreateOfTypeWith(object owner, Type type, DialogArgs cip)
@@ -167,15 +167,15 @@ internal class EventRegistry
 		{
 			ctrl = CreateInstance(type);
 			if (cip != null)
-				ctrl.imethod_1(cip);
-			ctrl.imethod_6(owner);
+				ctrl.SetPendingArgs(cip);
+			ctrl.Navigate(owner);
 			return ctrl;
 		}
 		else
 		{
 			if (cip != null)
-				ctrl.imethod_1(cip);
-			ctrl.imethod_4();
+				ctrl.SetPendingArgs(cip);
+			ctrl.Restore();
 			return ctrl;
 		}
 	}
@@ -183,13 +183,13 @@ internal class EventRegistry
 	internal void DispatchEvent1(object sender, StatusEventArgs e)
 	{
 		for (int i = 0; i < ItemCount(); i++)
-			_items[i].imethod_7(sender, e);
+			_items[i].OnStatusChanged(sender, e);
 	}
 
 	internal void DispatchEvent2(object sender, HostEventArgs e)
 	{
 		for (int i = 0; i < ItemCount(); i++)
-			_items[i].imethod_8(sender, e);
+			_items[i].OnHostStateChanged(sender, e);
 	}
 
 	#endregion

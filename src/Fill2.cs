@@ -52,7 +52,7 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 					fill = this.Swap(fill);
 					// Fills are added in file order so each list position matches the index cell
 					// formats use to refer to them.
-					reader.Context.StyleData.FillList.Add(fill);
+					reader.Context.exportContext.Items736.AddAndInit(fill);
 					return;
 				}
 				// Elements other than fill are skipped.
@@ -62,16 +62,16 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 		}
 		internal void WriteFills(ElementWriter2 writer, List<Fill2> fills)
 		{
-			writer.StartElement("fills");
+			writer.WriteStartElement("fills");
 			int count = fills.Count;
-			writer.WriteAttribute("count", count);
+			writer.WriteIntAttribute("count", count);
 			for (int i = 0; i < count; i++)
 			{
 				// All three "set" bits are in the mask, so each attribute is written whenever its
 				// value conditions allow it.
 				fills[i].WriteFill(writer, Fill2.FillFlags.AllFlags, false);
 			}
-			writer.EndElement();
+			writer.CloseElement();
 		}
 	}
 	internal enum FillKind : byte
@@ -440,14 +440,14 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 	}
 	internal void WriteFill(ElementWriter2 writer, Fill2.FillFlags mask, bool writeAll)
 	{
-		writer.StartElement("fill");
+		writer.WriteStartElement("fill");
 		switch (this.kind)
 		{
 		case Fill2.FillKind.Patterned:
-			writer.StartElement("patternFill");
+			writer.WriteStartElement("patternFill");
 			if ((mask & Fill2.FillFlags.PatternTypeSet) != Fill2.FillFlags.None)
 			{
-				writer.WriteAttribute("patternType", Fill2.FormatPattern(this.GetPattern()));
+				writer.WriteStringAttribute("patternType", Fill2.FormatPattern(this.GetPattern()));
 			}
 			if (this.GetPatternCore() != SpreadsheetGear.Pattern.None || writeAll)
 			{
@@ -457,11 +457,11 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 				{
 					if ((mask & Fill2.FillFlags.FirstColorSet) != Fill2.FillFlags.None)
 					{
-						writer.WriteColor("fgColor", this.foreground, true, false);
+						writer.WriteColorElement("fgColor", this.foreground, true, false);
 					}
 					if ((writeAll || this.background.GetKind() != ColorValue2.ColorKind.Unset) && (mask & Fill2.FillFlags.SecondColorSet) != Fill2.FillFlags.None)
 					{
-						writer.WriteColor("bgColor", this.background, false, true);
+						writer.WriteColorElement("bgColor", this.background, false, true);
 					}
 				}
 				else
@@ -472,18 +472,18 @@ internal class Fill2 : PooledItem<Fill2, Fill2.FillFactory>, IKeyedSet<Fill2>
 					// left out unless writeAll is set.
 					if ((writeAll || (this.background.GetKind() != ColorValue2.ColorKind.Unset && (this.background.GetKind() != ColorValue2.ColorKind.Indexed || this.background.GetIndex() != 65))) && (mask & Fill2.FillFlags.SecondColorSet) != Fill2.FillFlags.None)
 					{
-						writer.WriteColor("fgColor", this.background, true, true);
+						writer.WriteColorElement("fgColor", this.background, true, true);
 					}
 					if ((writeAll || (this.foreground.GetKind() != ColorValue2.ColorKind.Unset && (this.foreground.GetKind() != ColorValue2.ColorKind.Indexed || this.foreground.GetIndex() != 64))) && (mask & Fill2.FillFlags.FirstColorSet) != Fill2.FillFlags.None)
 					{
-						writer.WriteColor("bgColor", this.foreground, false, true);
+						writer.WriteColorElement("bgColor", this.foreground, false, true);
 					}
 				}
 			}
-			writer.EndElement();
+			writer.CloseElement();
 			break;
 		}
-		writer.EndElement();
+		writer.CloseElement();
 	}
 	internal void Reset7()
 	{

@@ -157,22 +157,22 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     /// </summary>
     private FillFormat2 FirstFill()
     {
-        return items[0].method_16(alternateFill);
+        return items[0].GetFill(alternateFill);
     }
 
     private bool AllItemsMatch(Predicate<PropertyBag.GradientStopOps> match)
     {
-        return PropertyBag.GradientStopOps.smethod_0(items, match);
+        return PropertyBag.GradientStopOps.All(items, match);
     }
 
     private bool AllFillsMatch(Predicate<FillFormat2> match)
     {
-        return PropertyBag.GradientStopOps.smethod_1(items, alternateFill, match);
+        return PropertyBag.GradientStopOps.AllFills(items, alternateFill, match);
     }
 
     private void ForEachFill(Action<FillFormat2> action)
     {
-        PropertyBag.GradientStopOps.smethod_2(items, alternateFill, action);
+        PropertyBag.GradientStopOps.ForEachFill(items, alternateFill, action);
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     /// </summary>
     internal void Validate()
     {
-        items.imethod_2();
+        items.Refresh();
     }
 
     internal FillFormat(IWorksheetItems items, bool alternateFill)
@@ -451,11 +451,11 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         // Items for which method_14 is true take their type from property const_84. Other items
         // use their fill kind. Unlisted values in both switches fall back to Solid, as does
         // NoFill.
-        if (item.method_14())
+        if (item.IsFillFromFile())
         {
-            switch ((DrawingTypes.XlsGradientType)item.method_1(
-                PropertyBag.LinePropertyId.const_84)
-                            .method_15())
+            switch ((DrawingTypes.XlsGradientType)item.Get(
+                PropertyBag.LinePropertyId.Id0180)
+                            .GetInt())
             {
                 default:
                     return SpreadsheetGear.Shapes.FillType.Solid;
@@ -476,7 +476,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             }
         }
 
-        switch (item.method_16(alternateFill).FillType())
+        switch (item.GetFill(alternateFill).FillType())
         {
             case FillFormat2.FillKind.NoFill:
                 return SpreadsheetGear.Shapes.FillType.Solid;

@@ -327,8 +327,8 @@ internal class FillFormat2
 	internal void ApplyFill(PropertyBag.GradientStopOps props, ColorValue color)
 	{
 		// The property group must be selected before the fill flag and colors are written into it.
-		props.method_46(PropertyBag.PropertyGroup.const_6);
-		props.method_33(PropertyBag.XlsFlagId.flag_4, this.FillType != FillKind.NoFill, props.method_4());
+		props.ClearGroup(PropertyBag.PropertyGroup.Group06);
+		props.SetFillFlag(PropertyBag.XlsFlagId.Bit4, this.FillType != FillKind.NoFill, props.IsNotPicture());
 		if (this.FillType != FillKind.NoFill)
 		{
 			// The no-fill state writes nothing beyond the flag, so only filled states go on to
@@ -341,12 +341,12 @@ internal class FillFormat2
 	{
 		// If the legacy fill flag is off, the result is no fill, and no gradient or color
 		// properties are read.
-		if (!props.method_26(PropertyBag.XlsFlagId.flag_4, props.method_4()))
+		if (!props.GetFillFlag(PropertyBag.XlsFlagId.Bit4, props.IsNotPicture()))
 		{
 			state = new NoFill2(this);
 			return;
 		}
-		DrawingTypes.XlsGradientType type = (DrawingTypes.XlsGradientType)props.method_1(PropertyBag.LinePropertyId.const_84).method_19();
+		DrawingTypes.XlsGradientType type = (DrawingTypes.XlsGradientType)props.Get(PropertyBag.LinePropertyId.Id0180).GetRawValue();
 		switch (type)
 		{
 			case DrawingTypes.XlsGradientType.Shade:
@@ -1097,7 +1097,7 @@ internal class FillFormat2
 					xlsType = (this.scaled ? DrawingTypes.XlsGradientType.ShadeScale : DrawingTypes.XlsGradientType.Shade);
 					// The angle goes out as (450 - angle) mod 360, the inverse of the mapping used
 					// on read, so 90 is written as 0 and 0 as 90.
-					props.method_24(PropertyBag.LinePropertyId.const_95, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2((450f - this.angle) % 360f)));
+					props.SetValue(PropertyBag.LinePropertyId.Id018B, PropertyBag.GradientPosition.ToRaw(PropertyBag.GradientPosition.FromFloat((450f - this.angle) % 360f)));
 					break;
 				case PathKind.Circle:
 					AssertHelper.WriteMessage("Circle gradient will not be converted to xls format");
@@ -1110,35 +1110,35 @@ internal class FillFormat2
 					xlsType = DrawingTypes.XlsGradientType.ShadeCenter;
 					break;
 			}
-			props.method_24(PropertyBag.LinePropertyId.const_84, (uint)xlsType);
+			props.SetValue(PropertyBag.LinePropertyId.Id0180, (uint)xlsType);
 			if (stops.Count > 0)
 			{
 				// The first and last stops always go out as the two legacy colors. A separate stop
 				// record is only added when there are more than two stops.
-				props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_0, stops[0].Color, color);
-				props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_1, stops[stops.Count - 1].Color, color);
+				props.SetColor(props.GetWorkbook(), PropertyBag.XlsColorRole.Fill, stops[0].Color, color);
+				props.SetColor(props.GetWorkbook(), PropertyBag.XlsColorRole.FillBack, stops[stops.Count - 1].Color, color);
 				if (stops.Count > 2)
 				{
 					PropertyBag.XlsRecordBuilder builder = new PropertyBag.XlsRecordBuilder(stops.Count);
 					PropertyBag.XlsRecordItem item = new PropertyBag.XlsRecordItem();
 					foreach (GradientStop stop in stops)
 					{
-						builder.method_0(item.method_4(new PropertyBag.XlsColorStop(props.method_61().method_31(), stop.Color, color), stop.Position));
+						builder.Add(item.Init(new PropertyBag.XlsColorStop(props.GetWorkbook().method_31(), stop.Color, color), stop.Position));
 					}
-					props.method_22(new PropertyBag((PropertyBag.LinePropertyId)407, builder.method_1()));
+					props.Merge(new PropertyBag((PropertyBag.LinePropertyId)407, builder.ToArray()));
 				}
 			}
 			// Focus is always written as 100, whatever focus was read.
-			props.method_24(PropertyBag.LinePropertyId.const_96, 100u);
-			props.method_32(PropertyBag.XlsFlagId.flag_5, rotateWithShape);
+			props.SetValue(PropertyBag.LinePropertyId.Id018C, 100u);
+			props.SetFillFlag(PropertyBag.XlsFlagId.Bit5, rotateWithShape);
 			if (!fillToRect.IsEmpty())
 			{
-				props.method_24(PropertyBag.LinePropertyId.const_97, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(fillToRect.leftInset)));
-				props.method_24(PropertyBag.LinePropertyId.const_98, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(fillToRect.topInset)));
+				props.SetValue(PropertyBag.LinePropertyId.Id018D, PropertyBag.GradientPosition.ToRaw(PropertyBag.GradientPosition.FromFloat(fillToRect.leftInset)));
+				props.SetValue(PropertyBag.LinePropertyId.Id018E, PropertyBag.GradientPosition.ToRaw(PropertyBag.GradientPosition.FromFloat(fillToRect.topInset)));
 				// Right and bottom insets are stored as distances from the far edge, so they are
 				// written as 1 minus the inset.
-				props.method_24(PropertyBag.LinePropertyId.const_99, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(1f - fillToRect.rightInset)));
-				props.method_24(PropertyBag.LinePropertyId.const_100, PropertyBag.GradientPosition.smethod_1(PropertyBag.GradientPosition.smethod_2(1f - fillToRect.bottomInset)));
+				props.SetValue(PropertyBag.LinePropertyId.Id018F, PropertyBag.GradientPosition.ToRaw(PropertyBag.GradientPosition.FromFloat(1f - fillToRect.rightInset)));
+				props.SetValue(PropertyBag.LinePropertyId.Id0190, PropertyBag.GradientPosition.ToRaw(PropertyBag.GradientPosition.FromFloat(1f - fillToRect.bottomInset)));
 			}
 		}
 
@@ -1170,7 +1170,7 @@ internal class FillFormat2
 			// Converts the legacy angle to the XML convention. Negative values map as (-a + 270)
 			// mod 360; others as (450 - a mod 360) mod 360, so a legacy 0 reads back as 90 and a
 			// legacy 90 as 0.
-			float xlsAngle = PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_95).method_19()));
+			float xlsAngle = PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id018B).GetRawValue()));
 			if (xlsAngle < 0)
 			{
 				angle = ((-xlsAngle + 270f) % 360f);
@@ -1180,7 +1180,7 @@ internal class FillFormat2
 				angle = ((450f - xlsAngle % 360f) % 360f);
 			}
 
-			int focus = props.method_1(PropertyBag.LinePropertyId.const_96).method_15();
+			int focus = props.Get(PropertyBag.LinePropertyId.Id018C).GetInt();
 			// Focus values outside -100..100 are treated as 0.
 			if (focus < -100 || focus > 100)
 			{
@@ -1188,22 +1188,22 @@ internal class FillFormat2
 			}
 
 			stops.Clear();
-			PropertyBag stopRecord = props.method_7(PropertyBag.LinePropertyId.const_107);
-			if (stopRecord != null && stopRecord.method_10())
+			PropertyBag stopRecord = props.Find(PropertyBag.LinePropertyId.Id0197);
+			if (stopRecord != null && stopRecord.IsComplex())
 			{
-				PropertyBag.XlsRecordReader recordReader = stopRecord.method_9();
+				PropertyBag.XlsRecordReader recordReader = stopRecord.GetRecordReader();
 				PropertyBag.XlsRecordItem item = new PropertyBag.XlsRecordItem();
-				while (recordReader.method_1(item))
+				while (recordReader.ReadNext(item))
 				{
-					stops.Add(new GradientStop(item.method_2(), item.method_0().method_1(props, props.method_61())));
+					stops.Add(new GradientStop(item.GetPosition(), item.GetColor().method_1(props, props.GetWorkbook())));
 				}
 			}
 
 			int count = stops.Count;
 			if (count > 0)
 			{
-				float startValue = PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_88).method_19()));
-				float valueRange = PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_86).method_19())) - startValue;
+				float startValue = PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id0184).GetRawValue()));
+				float valueRange = PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id0182).GetRawValue())) - startValue;
 				float firstPosition = stops[0].Position;
 				float positionRange = stops[count - 1].Position - firstPosition;
 
@@ -1228,8 +1228,8 @@ internal class FillFormat2
 			}
 			else
 			{
-				ColorValue firstColor = props.method_11(props.method_61(), PropertyBag.XlsColorRole.struct111_0);
-				ColorValue secondColor = props.method_11(props.method_61(), PropertyBag.XlsColorRole.struct111_1);
+				ColorValue firstColor = props.GetColorValue(props.GetWorkbook(), PropertyBag.XlsColorRole.Fill);
+				ColorValue secondColor = props.GetColorValue(props.GetWorkbook(), PropertyBag.XlsColorRole.FillBack);
 				// This branch only runs when no stop record exists. The two stored colors are then
 				// swapped based on focus, with a different test when the angle is exactly 90.
 				if ((angle == 90f ? focus < 0 : focus > 0 && focus < 100))
@@ -1258,7 +1258,7 @@ internal class FillFormat2
 			}
 
 			scaled = (type == DrawingTypes.XlsGradientType.ShadeScale);
-			rotateWithShape = props.method_25(PropertyBag.XlsFlagId.flag_5);
+			rotateWithShape = props.GetFillFlag(PropertyBag.XlsFlagId.Bit5);
 			// The scaled linear type never carries a focus rectangle, so fillToRect is cleared for
 			// it.
 			if (type == DrawingTypes.XlsGradientType.ShadeScale)
@@ -1268,10 +1268,10 @@ internal class FillFormat2
 			else
 			{
 				fillToRect = new Insets(
-					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_97).method_19())),
-					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_98).method_19())),
-					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_99).method_19())),
-					PropertyBag.GradientPosition.smethod_3(PropertyBag.GradientPosition.smethod_0(props.method_1(PropertyBag.LinePropertyId.const_100).method_19())));
+					PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id018D).GetRawValue())),
+					PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id018E).GetRawValue())),
+					PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id018F).GetRawValue())),
+					PropertyBag.GradientPosition.ToFloat(PropertyBag.GradientPosition.FromRaw(props.Get(PropertyBag.LinePropertyId.Id0190).GetRawValue())));
 				// Only fill rectangles that match a preset get a paired tile rectangle. Any other
 				// rectangle leaves tileRect as it was.
 				if (fillToRect == fullFillRect)
@@ -1392,8 +1392,8 @@ internal class FillFormat2
 
 		internal void WriteLinear(ElementWriter2 writer)
 		{
-			writer.method_18("ang", angle);
-			writer.method_15("scaled", scaled);
+			writer.WriteAngleAttribute("ang", angle);
+			writer.WriteBoolAttribute("scaled", scaled);
 		}
 
 		internal void ReadPath(ElementReader reader)
@@ -1429,52 +1429,52 @@ internal class FillFormat2
 
 		internal override void Write(ElementWriter2 writer)
 		{
-			writer.method_47("a", "gradFill");
+			writer.WriteStartNsElement("a", "gradFill");
 			this.WriteGradient(writer);
-			writer.method_59();
+			writer.CloseElement();
 		}
 
 		internal void WriteGradient(ElementWriter2 writer)
 		{
-			writer.method_15("rotWithShape", rotateWithShape);
+			writer.WriteBoolAttribute("rotWithShape", rotateWithShape);
 			if (flip != FlipMode.None)
-				writer.method_27("flip", FillFormat2.FormatFlip(flip));
-			writer.method_47("a", "gsLst");
+				writer.WriteStringAttribute("flip", FillFormat2.FormatFlip(flip));
+			writer.WriteStartNsElement("a", "gsLst");
 			for (int i = 0; i < this.stops.Count; i++)
 			{
 				GradientStop stop = this.stops[i];
 				stop.Write(writer);
 			}
-			writer.method_59();
+			writer.CloseElement();
 			switch (pathType)
 			{
 				case PathKind.Linear:
-					writer.method_47("a", "lin");
+					writer.WriteStartNsElement("a", "lin");
 					this.WriteLinear(writer);
 					break;
 				default:
-					writer.method_47("a", "path");
+					writer.WriteStartNsElement("a", "path");
 					this.WritePath(writer);
 					break;
 			}
 			// This closes whichever of lin or path was opened above.
-			writer.method_59();
+			writer.CloseElement();
 			if (!tileRect.IsEmpty())
 			{
-				writer.method_47("a", "tileRect");
-				writer.method_60(tileRect);
-				writer.method_59();
+				writer.WriteStartNsElement("a", "tileRect");
+				writer.WriteMargins(tileRect);
+				writer.CloseElement();
 			}
 		}
 
 		internal void WritePath(ElementWriter2 writer)
 		{
-			writer.method_27("path", GradientFill.FormatPath(pathType));
+			writer.WriteStringAttribute("path", GradientFill.FormatPath(pathType));
 			if (!fillToRect.IsEmpty())
 			{
-				writer.method_47("a", "fillToRect");
-				writer.method_60(fillToRect);
-				writer.method_59();
+				writer.WriteStartNsElement("a", "fillToRect");
+				writer.WriteMargins(fillToRect);
+				writer.CloseElement();
 			}
 		}
 
@@ -1590,10 +1590,10 @@ internal class FillFormat2
 
 		internal void Write(ElementWriter2 writer)
 		{
-			writer.method_47("a", "gs");
-			writer.method_19("pos", position);
+			writer.WriteStartNsElement("a", "gs");
+			writer.WritePercentAttribute("pos", position);
 			ColorValue.ColorIo.Write(color, writer);
-			writer.method_59();
+			writer.CloseElement();
 		}
 	}
 
@@ -1634,8 +1634,8 @@ internal class FillFormat2
 
 		internal override void Write(ElementWriter2 writer)
 		{
-			writer.method_47("a", "grpFill");
-			writer.method_59();
+			writer.WriteStartNsElement("a", "grpFill");
+			writer.CloseElement();
 		}
 
 		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
@@ -1696,13 +1696,13 @@ internal class FillFormat2
 
 		internal override void Write(ElementWriter2 writer)
 		{
-			writer.method_47("a", "noFill");
-			writer.method_59();
+			writer.WriteStartNsElement("a", "noFill");
+			writer.CloseElement();
 		}
 
 		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
 		{
-			props.method_32(PropertyBag.XlsFlagId.flag_4, false);
+			props.SetFillFlag(PropertyBag.XlsFlagId.Bit4, false);
 		}
 
 		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
@@ -1815,18 +1815,18 @@ internal class FillFormat2
 
 		internal override void Write(ElementWriter2 writer)
 		{
-			writer.method_47("a", "pattFill");
-			writer.method_27("prst", PatternFill.FormatPattern(this.pattern));
-			writer.method_47("a", "fgClr");
+			writer.WriteStartNsElement("a", "pattFill");
+			writer.WriteStringAttribute("prst", PatternFill.FormatPattern(this.pattern));
+			writer.WriteStartNsElement("a", "fgClr");
 			ColorValue.ColorIo.Write(this.PrimaryColor, writer);
-			writer.method_59();
+			writer.CloseElement();
 			if (this.SecondaryColor != null)
 			{
-				writer.method_47("a", "bgClr");
+				writer.WriteStartNsElement("a", "bgClr");
 				ColorValue.ColorIo.Write(this.SecondaryColor, writer);
-				writer.method_59();
+				writer.CloseElement();
 			}
-			writer.method_59();
+			writer.CloseElement();
 		}
 
 		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
@@ -2133,28 +2133,28 @@ internal class FillFormat2
 
 		internal override void Write(ElementWriter2 writer)
 		{
-			writer.method_47("a", "solidFill");
+			writer.WriteStartNsElement("a", "solidFill");
 			ColorValue.ColorIo.Write(this.PrimaryColor, writer);
-			writer.method_59();
+			writer.CloseElement();
 		}
 
 		internal override void ApplyToXls(PropertyBag.GradientStopOps props, ColorValue color)
 		{
-			props.method_24(PropertyBag.LinePropertyId.const_84, 0u);
-			props.method_10(props.method_61(), PropertyBag.XlsColorRole.struct111_0, this.PrimaryColor, color);
+			props.SetValue(PropertyBag.LinePropertyId.Id0180, 0u);
+			props.SetColor(props.GetWorkbook(), PropertyBag.XlsColorRole.Fill, this.PrimaryColor, color);
 			// A non-zero alpha is stored in the legacy form as 1 minus alpha.
 			double alpha = this.PrimaryColor.GetTransparency();
 			if (alpha != 0)
 			{
-				props.method_24(PropertyBag.LinePropertyId.const_86, PropertyBag.smethod_4(1 - alpha));
+				props.SetValue(PropertyBag.LinePropertyId.Id0182, PropertyBag.DoubleToFixed(1 - alpha));
 			}
 		}
 
 		internal override bool TryApplyFromXls(DrawingTypes.XlsGradientType type, PropertyBag.GradientStopOps props)
 		{
-			ColorValue.ColorBuilder builder = props.method_12(props.method_61(), PropertyBag.XlsColorRole.struct111_0);
+			ColorValue.ColorBuilder builder = props.GetColorBuilder(props.GetWorkbook(), PropertyBag.XlsColorRole.Fill);
 			// The legacy value is read back as 1 minus the stored value, mirroring the write step.
-			double alpha = 1 - props.method_1(PropertyBag.LinePropertyId.const_86).method_5();
+			double alpha = 1 - props.Get(PropertyBag.LinePropertyId.Id0182).GetDouble();
 			if (alpha != 0)
 			{
 				builder.SetTransparency(alpha);

@@ -1,5 +1,5 @@
 /// <summary>
-/// Holds a single double value; subclasses define what Apply does.
+/// Holds a single double value (the scale a font was built at); subclasses free what they hold in Dispose.
 /// </summary>
 internal abstract class FontHolderBase
 {
@@ -15,5 +15,5 @@ internal abstract class FontHolderBase
         this.value = newValue;
     }
 
-    internal abstract void Apply();
+    internal abstract void Dispose();
 }

@@ -244,7 +244,7 @@ internal abstract class FormControlShape : FormControlBase
 		{
 			CellFormat format = ((CharacterRange)characters).FirstFormat();
 			IShapeSelector host = GetContainer().GetHost();
-			GdiRenderer renderer = (GdiRenderer)host.AcquireRenderer();
+			GdiRenderer renderer = (GdiRenderer)host.BeginGraphics();
 			try
 			{
 				// The control gets its own cloned Font instead of the renderer's instance. The
@@ -254,7 +254,7 @@ internal abstract class FormControlShape : FormControlBase
 			}
 			finally
 			{
-				host.ReleaseRenderer();
+				host.EndGraphics();
 			}
 		}
 

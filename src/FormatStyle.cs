@@ -134,7 +134,7 @@ internal class FormatStyle : UIElement.ElementBase
             }
             else
             {
-                this.cornerHeader.Render(context, SortOrder2.Custom);
+                this.cornerHeader.Remove(context, SortOrder2.Custom);
             }
             this.UpdateRowHeaders(context);
             this.UpdateColumnHeaders(context);
@@ -296,7 +296,7 @@ internal class FormatStyle : UIElement.ElementBase
         return false;
     }
 
-    internal override void RenderHeaders(RenderContext context)
+    internal override void Render(RenderContext context)
     {
         BorderStyle2 columnFill = context.GetFillForKind(BorderKind.const_3);
         BorderStyle2 rowFill = context.GetFillForKind(BorderKind.const_11);
@@ -308,7 +308,7 @@ internal class FormatStyle : UIElement.ElementBase
 
     internal void RenderRows(RenderContext context)
     {
-        ShapeLayoutInfo info = this.HostView().imethod_14();
+        ShapeLayoutInfo info = this.HostView().GetShapeLayoutInfo();
         BorderStyle2 columnFill = context.GetFillForKind(BorderKind.const_4);
         BorderStyle2 rowFill = context.GetFillForKind(BorderKind.const_12);
         LineStyle2 line = context.GetLineForKind(FillMode2.const_2);
@@ -340,7 +340,7 @@ internal class FormatStyle : UIElement.ElementBase
             while (num-- > 0)
             {
                 CellLayout2 header = this.rowHeaders[num];
-                this.RenderLine(context, rowFill, line, header, selection != null && selection.method_10(header.ColumnStart()), selectionPass);
+                this.RenderLine(context, rowFill, line, header, selection != null && selection.ContainsColumn(header.ColumnStart()), selectionPass);
             }
         }
         if (this.HasSpan())
@@ -349,7 +349,7 @@ internal class FormatStyle : UIElement.ElementBase
             while (num-- > 0)
             {
                 CellLayout2 header = this.columnHeaders[num];
-                this.RenderLine(context, columnFill, line, header, selection != null && selection.method_9(header.RowStart()), selectionPass);
+                this.RenderLine(context, columnFill, line, header, selection != null && selection.ContainsRow(header.RowStart()), selectionPass);
             }
         }
         if (this.IsActive())
@@ -486,13 +486,13 @@ internal class FormatStyle : UIElement.ElementBase
         if (x >= position + 3 && x <= position + 6)
         {
             worksheet.WorkbookSet.GetLock();
-            ViewMetrics metrics = this.HostView().imethod_21();
+            ViewMetrics metrics = this.HostView().BeginGraphics();
             try
             {
                 if (index == -1)
                 {
                     // An index of -1 means the end edge, so the column after imethod_7 is used.
-                    index = this.HostView().imethod_7() + 1;
+                    index = this.HostView().GetLastColumn() + 1;
                 }
                 GridParts part = this.Layout().method_55(metrics, index);
                 if (part != null)
@@ -505,7 +505,7 @@ internal class FormatStyle : UIElement.ElementBase
             {
                 // Runs even when method_55 throws, so imethod_23 and the lock release always
                 // follow a successful entry into the try.
-                this.HostView().imethod_23();
+                this.HostView().EndGraphics();
                 worksheet.WorkbookSet.ReleaseLock();
             }
         }
@@ -519,12 +519,12 @@ internal class FormatStyle : UIElement.ElementBase
         if (y >= position + 2 && y <= position + 4)
         {
             worksheet.WorkbookSet.GetLock();
-            ViewMetrics metrics = this.HostView().imethod_21();
+            ViewMetrics metrics = this.HostView().BeginGraphics();
             try
             {
                 if (index == -1)
                 {
-                    index = this.HostView().imethod_8() + 1;
+                    index = this.HostView().GetLastRow() + 1;
                 }
                 GridParts part = this.Layout().method_56(metrics, index);
                 if (part != null)
@@ -535,7 +535,7 @@ internal class FormatStyle : UIElement.ElementBase
             }
             finally
             {
-                this.HostView().imethod_23();
+                this.HostView().EndGraphics();
                 worksheet.WorkbookSet.ReleaseLock();
             }
         }

@@ -836,7 +836,7 @@ internal struct FormulaCursor
 
     /// <summary>
     /// Accepts a date, a time, or both in either order. A combined value must pass
-    /// DateHelper.smethod_7 and then gets format 22. A lone date or time keeps the format its
+    /// DateHelper.IsValidSerial and then gets format 22. A lone date or time keeps the format its
     /// parser set. On failure the position is restored.
     /// </summary>
     internal bool TryParseDateTime(ref double value, ref int format, bool date1904, int defaultYear = -1)

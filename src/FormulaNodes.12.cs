@@ -19,7 +19,7 @@ internal partial class FormulaNodes
             if (!data.HasError())
             {
                 bool use1904 = Is1904System();
-                // Each date must pass DateHelper.smethod_7 for the active date system. The dates
+                // Each date must pass DateHelper.IsValidSerial for the active date system. The dates
                 // must run strictly issue < settlement < maturity. Rate may be zero but redemption
                 // must be positive. Frequency may only be 1, 2 or 4 (3 is rejected explicitly),
                 // and basis must be 0 to 4.

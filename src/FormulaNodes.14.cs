@@ -73,7 +73,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Share(new FormulaNodes.ConcatenateNode(first, second));
+			return visitor.Intern(new FormulaNodes.ConcatenateNode(first, second));
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -153,7 +153,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Share(new FormulaNodes.NumberNode2(rebuilt, this.value));
+			return visitor.Intern(new FormulaNodes.NumberNode2(rebuilt, this.value));
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -286,7 +286,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Share(new FormulaNodes.DivideNode(first, second));
+			return visitor.Intern(new FormulaNodes.DivideNode(first, second));
 		}
 
 		protected override string Operator(ref CalcEngine.EvalState state)
@@ -374,7 +374,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Share(new FormulaNodes.ReverseDivideNode(first, second, this.dividend));
+			return visitor.Intern(new FormulaNodes.ReverseDivideNode(first, second, this.dividend));
 		}
 
 		private readonly double dividend;
@@ -429,7 +429,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Share(new FormulaNodes.DivideByConstantNode(first, second, this.divisor));
+			return visitor.Intern(new FormulaNodes.DivideByConstantNode(first, second, this.divisor));
 		}
 
 		private readonly double divisor;
@@ -489,11 +489,11 @@ internal partial class FormulaNodes
 		{
 			// Error nodes are rebuilt only when the visitor asks for it. The replacement is the
 			// engine's shared node for the same error.
-			if (!visitor.RebuildsConstants())
+			if (!visitor.AlwaysCopy())
 			{
 				return this;
 			}
-			return visitor.Share(visitor.Engine().GetError(this.error));
+			return visitor.Intern(visitor.Engine().GetError(this.error));
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -1033,7 +1033,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Share(new FormulaNodes.CachedNode(rebuilt));
+			return visitor.Intern(new FormulaNodes.CachedNode(rebuilt));
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, FormulaNodes.EvalMode mode)

@@ -356,7 +356,7 @@ internal partial class FormulaNodes
 			if ((object)first == (object)First && (object)second == (object)Second)
 				return this;
 
-			return visitor.Register(visitor.Engine().CallFunctionTwoArgs(GetNodeType(), FunctionId, first, second, visitor.Workbook()));
+			return visitor.Intern(visitor.Engine().CallFunctionTwoArgs(GetNodeType(), FunctionId, first, second, visitor.Workbook()));
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int slot, EvalMode mode)
@@ -836,7 +836,7 @@ internal partial class FormulaNodes
 			if ((object)clone == (object)operand)
 				return this;
 
-			return visitor.Register(new ReferenceNode(clone));
+			return visitor.Intern(new ReferenceNode(clone));
 		}
 
 		/// <summary>

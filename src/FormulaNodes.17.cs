@@ -109,7 +109,7 @@ internal partial class FormulaNodes
             {
                 return this;
             }
-            return visitor.Register(visitor.Engine().CallFunctionFourArgs(this.GetNodeType(), this.FunctionId(), first, second, third, fourth, visitor.Workbook()));
+            return visitor.Intern(visitor.Engine().CallFunctionFourArgs(this.GetNodeType(), this.FunctionId(), first, second, third, fourth, visitor.Workbook()));
         }
         internal override FormulaNodes.FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int depth, FormulaNodes.EvalMode mode)
         {
@@ -325,7 +325,7 @@ internal partial class FormulaNodes
             {
                 if (reference != null && reference.GetOwner() != null)
                 {
-                    Worksheet2 worksheet = reference.GetOwner().sheet;
+                    Worksheet2 worksheet = reference.GetOwner().worksheet;
                     if (worksheet != null)
                     {
                         // Multi-area unions and unresolved references give #REF!. Scalar checks
@@ -352,7 +352,7 @@ internal partial class FormulaNodes
                                     case 0:
                                         {
                                             sink.SetText("");
-                                            Worksheet2 ownerSheet = reference.GetOwner().sheet;
+                                            Worksheet2 ownerSheet = reference.GetOwner().worksheet;
                                             // A sheet prefix is written only when the reference
                                             // points at a different sheet than the formula's own.
                                             // Same-sheet addresses come out bare.

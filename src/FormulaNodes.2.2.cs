@@ -158,7 +158,7 @@ internal partial class FormulaNodes
 					return cellReference.IsNotOrigin();
 				RefNode refNode = this as RefNode;
 				if (refNode != null)
-					return refNode.method_68();
+					return refNode.IsNotOrigin();
 				for (int i = 0; i < ArgumentCount(); i++)
 				{
 					if (GetChild(i).IsDirty())

@@ -513,7 +513,7 @@ internal partial class FormulaNodes
         {
             WorkbookContext context = state.Book;
             Worksheet2 currentSheet = state.get_Formula();
-            Workbook2 currentBook = currentSheet.workbook;
+            Workbook2 currentBook = currentSheet.parentWorkbook;
             CalculationSettings settings = context.GetSettings();
             FormulaCursor empty = new FormulaCursor(settings, CharBuffer.Empty);
             FormulaCursor text = new FormulaCursor(settings, target.Text);
@@ -625,7 +625,7 @@ internal partial class FormulaNodes
             {
                 sheet = currentSheet;
             }
-            book = sheet.workbook;
+            book = sheet.parentWorkbook;
             text.SkipWhitespace();
             if (text.TryParseReference(state.RowBase(), state.CurrentRow(), out range, a1Style ? SpreadsheetGear.ReferenceStyle.A1 : SpreadsheetGear.ReferenceStyle.R1C1, false, false))
             {

@@ -84,9 +84,9 @@ internal partial class FormulaNodes
                     // estimate.
                     if (double.IsNaN(num2))
                     {
-                        num2 = CashFlowEvaluator.smethod_10(ref A_0, A_6, A_1, A_3, A_4, A_5);
+                        num2 = CashFlowEvaluator.Payment(ref A_0, A_6, A_1, A_3, A_4, A_5);
                     }
-                    double num6 = CashFlowEvaluator.smethod_10(ref A_0, num4, A_1, A_3, A_4, A_5);
+                    double num6 = CashFlowEvaluator.Payment(ref A_0, num4, A_1, A_3, A_4, A_5);
                     // Any error raised while probing a candidate is cleared here, so it cannot
                     // leak into the caller's state. Such a candidate is treated as a failed step.
                     bool hasError = A_0.HasError();

@@ -371,7 +371,7 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            if (!A_0.IsRewriting())
+            if (!A_0.AlwaysCopy())
             {
                 return this;
             }
@@ -962,7 +962,7 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)
         {
-            if (!A_0.IsRewriting())
+            if (!A_0.AlwaysCopy())
             {
                 return this;
             }

@@ -125,13 +125,13 @@ internal partial class FormulaNodes {
 					if (scoped) {
 						bool noFormula = this.reference.Formula() == null;
 						if (noFormula) {
-							replacement = this.sheet.workbook.NameTable().Lookup(this.reference.NameText(), null);
+							replacement = this.sheet.parentWorkbook.NameTable().Lookup(this.reference.NameText(), null);
 						}
 					}
 					else {
 						// An unscoped name is looked up relative to this node's sheet, so a
 						// sheet-level name defined later can take over from the one bound now.
-						replacement = this.sheet.workbook.NameTable().Find(this.reference.NameText(), this.sheet, true);
+						replacement = this.sheet.parentWorkbook.NameTable().Find(this.reference.NameText(), this.sheet, true);
 					}
 				}
 				// Retain the replacement before dropping the old reference so a shared entry never
@@ -625,7 +625,7 @@ internal partial class FormulaNodes {
 		internal override FormulaNodes.FormulaNode CloneWith(FormulaNodes.NodeVisitor visitor) {
 			// A visitor that does not copy constants shares this node; one that does gets an
 			// interned copy, with zero mapped to the engine's shared zero node.
-			bool keep = !visitor.CopiesConstants();
+			bool keep = !visitor.AlwaysCopy();
 			FormulaNodes.FormulaNode result;
 			if (keep) {
 				result = this;

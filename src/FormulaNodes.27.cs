@@ -28,13 +28,13 @@ internal partial class FormulaNodes
         {
             FormulaNode left = this.class742_0;
             FormulaNode right = this.class742_1;
-            if (!visitor.method_5(ref left, ref right))
+            if (!visitor.VisitOperands(ref left, ref right))
             {
                 return this;
             }
             // A new node is built only when the visitor reports that an operand changed. Otherwise
             // the same instance is returned.
-            return visitor.method_8(new SqrtRangeNode(left, right));
+            return visitor.Intern(new SqrtRangeNode(left, right));
         }
     }
 
@@ -89,13 +89,13 @@ internal partial class FormulaNodes
         {
             FormulaNode left = this.class742_0;
             FormulaNode right = this.class742_1;
-            if (!visitor.method_5(ref left, ref right))
+            if (!visitor.VisitOperands(ref left, ref right))
             {
                 return this;
             }
             // As in SqrtRangeNode, the node is rebuilt, keeping its node type, only when the
             // visitor changed an operand.
-            return visitor.method_8(new RangeNode(this.GetNodeType(), left, right));
+            return visitor.Intern(new RangeNode(this.GetNodeType(), left, right));
         }
 
         internal override EvalResult Resolve(ref CalcEngine.EvalState state, int count, EvalMode mode)
@@ -341,7 +341,7 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor visitor)
         {
-            return visitor.vmethod_7(this);
+            return visitor.VisitCellReference2(this);
         }
 
         internal override EvalResult Resolve(ref CalcEngine.EvalState state, int count, EvalMode mode)
@@ -360,7 +360,7 @@ internal partial class FormulaNodes
                 // Without errors, the expected argument count and paren depth are both reset to 1
                 // before merging into the column's run store.
                 state.ExpectedArgs = (state.ParenDepth = 1);
-                RunStore store = sheet.method_26(columnIndex);
+                RunStore store = sheet.GetColumnRuns(columnIndex);
                 if (store.TryMergeSegment(ref state, this, mode, sheet.method_177(ref state, store)))
                 {
                     return EvalResult.None;
@@ -562,7 +562,7 @@ internal partial class FormulaNodes
 
         protected RunStore GetCellSource(ref CalcEngine.EvalState state)
         {
-            return state.struct67_0.method_1(state.get_Formula().method_26(this.GetColumnIndex(ref state)), this.GetRowIndex(ref state));
+            return state.struct67_0.method_1(state.get_Formula().GetColumnRuns(this.GetColumnIndex(ref state)), this.GetRowIndex(ref state));
         }
 
         protected WorksheetBase GetCurrentSheet(ref CalcEngine.EvalState state)
@@ -751,7 +751,7 @@ internal partial class FormulaNodes
 
         protected RunStore GetSheetCellSource(ref CalcEngine.EvalState state)
         {
-            return state.struct67_0.method_1(this.sheet.method_26(this.GetSheetColumnIndex(ref state)), this.GetSheetRowIndex(ref state));
+            return state.struct67_0.method_1(this.sheet.GetColumnRuns(this.GetSheetColumnIndex(ref state)), this.GetSheetRowIndex(ref state));
         }
 
         protected WorksheetBase GetSheetHandle(ref CalcEngine.EvalState state)
@@ -847,7 +847,7 @@ internal partial class FormulaNodes
 
         protected RunStore GetOffsetCellSource(ref CalcEngine.EvalState state)
         {
-            return state.struct67_0.method_1(this.GetSheetHandle(ref state).method_26(this.GetOffsetColumnIndex(ref state)), this.GetOffsetRowIndex(ref state));
+            return state.struct67_0.method_1(this.GetSheetHandle(ref state).GetColumnRuns(this.GetOffsetColumnIndex(ref state)), this.GetOffsetRowIndex(ref state));
         }
 
         protected int GetOffsetColumnIndex(ref CalcEngine.EvalState state)
@@ -1064,7 +1064,7 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor visitor)
         {
-            return visitor.vmethod_8(this);
+            return visitor.VisitNamedReference(this);
         }
 
         internal override EvalResult Resolve(ref CalcEngine.EvalState state, int count, EvalMode mode)
@@ -1209,7 +1209,7 @@ internal partial class FormulaNodes
             {
                 // An unresolved name yields an error source carrying ValueError.Ref instead of
                 // null, so every read reports #REF.
-                result = WorksheetBase.smethod_7(ref state, ValueError.Ref);
+                result = WorksheetBase.SetError(ref state, ValueError.Ref);
             }
             return result;
         }

@@ -86,11 +86,11 @@ using System.Threading;
 			{
 				// A node with no sheet has nothing to remap, so it is copied only when the visitor
 				// asks for copies.
-				if (!A_0.method_2())
+				if (!A_0.AlwaysCopy())
 				{
 					return this;
 				}
-				return A_0.method_8(new ErrorValueNode(this.GetNodeType()));
+				return A_0.Intern(new ErrorValueNode(this.GetNodeType()));
 			}
 
 			internal override void Accept(CalcEngine A_0)
@@ -187,14 +187,14 @@ using System.Threading;
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				ArrayFormulaBlock target = A_0.vmethod_11(this.sheet);
+				ArrayFormulaBlock target = A_0.MapSheet(this.sheet);
 				// Even without a forced copy, a new node is built when the visitor maps the sheet
 				// to a different one.
-				if (!A_0.method_2() && target == this.sheet)
+				if (!A_0.AlwaysCopy() && target == this.sheet)
 				{
 					return this;
 				}
-				return A_0.method_8(new SheetErrorNode(this.GetNodeType(), target));
+				return A_0.Intern(new SheetErrorNode(this.GetNodeType(), target));
 			}
 
 			internal override FormulaNodes.ArrayFormulaBlock GetSheet()
@@ -368,17 +368,17 @@ using System.Threading;
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				Workbook2 workbook = A_0.method_1();
-				CalcEngine engine = A_0.method_0();
+				Workbook2 workbook = A_0.Workbook();
+				CalcEngine engine = A_0.Engine();
 				// The node is reused when no change is requested and either its date system
 				// already matches the workbook or the text is empty. An empty text is reused even
 				// across date systems. Otherwise a new node is built for the target workbook and
 				// interned.
-				if (!A_0.method_2() && (this.IsDate1904() == workbook.Date1904 || this.value.Length() == 0))
+				if (!A_0.AlwaysCopy() && (this.IsDate1904() == workbook.Date1904 || this.value.Length() == 0))
 				{
 					return this;
 				}
-				return engine.Intern(engine.CreateStructRef(ref this.value, A_0.method_1()));
+				return engine.Intern(engine.CreateStructRef(ref this.value, A_0.Workbook()));
 			}
 
 			internal override void Accept(CalcEngine A_0)
@@ -549,11 +549,11 @@ using System.Threading;
 			{
 				FormulaNode first = this.class742_0;
 				FormulaNode second = this.class742_1;
-				if (!A_0.method_5(ref first, ref second))
+				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
 				}
-				return A_0.method_8(new SubtractNode(first, second));
+				return A_0.Intern(new SubtractNode(first, second));
 			}
 
 			protected override string GetOperatorSymbol(ref CalcEngine.EvalState A_0)
@@ -623,11 +623,11 @@ using System.Threading;
 			{
 				FormulaNode first = this.class742_0;
 				FormulaNode second = this.class742_1;
-				if (!A_0.method_5(ref first, ref second))
+				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
 				}
-				return A_0.method_8(new RoundedSubtractNode(first, second));
+				return A_0.Intern(new RoundedSubtractNode(first, second));
 			}
 
 			protected override string GetOperatorSymbol(ref CalcEngine.EvalState A_0)
@@ -718,13 +718,13 @@ using System.Threading;
 			{
 				FormulaNode first = this.class742_0;
 				FormulaNode second = this.class742_1;
-				if (!A_0.method_5(ref first, ref second))
+				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
 				}
 				// The constant is carried into the clone unchanged, so a clone computes the same
 				// value.
-				return A_0.method_8(new ConstantMinusNode(first, second, this.constant));
+				return A_0.Intern(new ConstantMinusNode(first, second, this.constant));
 			}
 		}
 
@@ -784,11 +784,11 @@ using System.Threading;
 			{
 				FormulaNode first = this.class742_0;
 				FormulaNode second = this.class742_1;
-				if (!A_0.method_5(ref first, ref second))
+				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
 				}
-				return A_0.method_8(new MinusConstantNode(first, second, this.constant));
+				return A_0.Intern(new MinusConstantNode(first, second, this.constant));
 			}
 		}
 
@@ -915,7 +915,7 @@ using System.Threading;
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				return A_0.vmethod_9(this);
+				return A_0.VisitCellRange(this);
 			}
 
 			internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.EvalMode A_2)
@@ -1106,7 +1106,7 @@ using System.Threading;
 						return true;
 					}
 				}
-				A_0.struct67_0.method_1(A_1.method_26(A_2.Column()), A_2.Row()).method_92(ref A_0, ref A_3.method_50()[A_3.method_53()]);
+				A_0.struct67_0.method_1(A_1.GetColumnRuns(A_2.Column()), A_2.Row()).method_92(ref A_0, ref A_3.method_50()[A_3.method_53()]);
 				// Clears the flag for the cursor's column after its value is written.
 				A_1.SetRowFlag(A_3.method_58(), false);
 				return false;

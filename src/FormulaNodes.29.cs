@@ -322,7 +322,7 @@ internal partial class FormulaNodes
 		{
 			FormulaNode newLeft = left;
 			FormulaNode newRight = right;
-			if (!visitor.VisitPair(ref newLeft, ref newRight))
+			if (!visitor.VisitOperands(ref newLeft, ref newRight))
 				return this;
 			return visitor.Intern(new BinaryOperatorNode(GetNodeType(), newLeft, newRight));
 		}

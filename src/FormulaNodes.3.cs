@@ -221,11 +221,11 @@ internal partial class FormulaNodes
 			// The node is rebuilt only when the target or an argument actually changed. Otherwise
 			// the same instance is returned so shared nodes stay shared.
 			FormulaNodes.FormulaNode target = this.targetNode.CloneWith(visitor);
-			FormulaNodes.FormulaNode[] args = visitor.method_7(this.arguments);
+			FormulaNodes.FormulaNode[] args = visitor.VisitArguments(this.arguments);
 			if (target != this.targetNode || args != this.arguments)
 			{
-				FormulaNodes.FormulaNode node = FormulaNodes.CreateFunction(visitor.method_1(), this.GetNodeType(), args, target);
-				return visitor.method_8(node);
+				FormulaNodes.FormulaNode node = FormulaNodes.CreateFunction(visitor.Workbook(), this.GetNodeType(), args, target);
+				return visitor.Intern(node);
 			}
 			return this;
 		}
@@ -274,11 +274,11 @@ internal partial class FormulaNodes
 		internal override FormulaNodes.FormulaNode CloneWith(FormulaNodes.NodeVisitor visitor)
 		{
 			FormulaNodes.FormulaNode target = this.targetNode.CloneWith(visitor);
-			FormulaNodes.FormulaNode[] args = visitor.method_7(this.arguments);
+			FormulaNodes.FormulaNode[] args = visitor.VisitArguments(this.arguments);
 			if (target != this.targetNode || args != this.arguments)
 			{
-				FormulaNodes.ArrayNode node = new FormulaNodes.ArrayNode(visitor.method_0(), this.GetNodeType(), args, target);
-				return visitor.method_8(node);
+				FormulaNodes.ArrayNode node = new FormulaNodes.ArrayNode(visitor.Engine(), this.GetNodeType(), args, target);
+				return visitor.Intern(node);
 			}
 			return this;
 		}

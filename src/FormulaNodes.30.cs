@@ -836,7 +836,7 @@ internal partial class FormulaNodes
                         return this.IsDirty = this.ResolveErrorReference(ref A_0).method_134(ref A_0);
 
                     case FormulaNodes.ArgumentKind.SheetArea:
-                        return this.IsDirty = this.sheet.method_63(ref A_0, this);
+                        return this.IsDirty = this.sheet.AdvanceArea(ref A_0, this);
 
                     case FormulaNodes.ArgumentKind.Reference:
                         return this.IsDirty = this.ReferenceSource.method_38(ref A_0, this);
@@ -846,7 +846,7 @@ internal partial class FormulaNodes
                         // Moves through the areas of a multi-area reference. Each time the current
                         // area finishes, the bounds load from the next one. Reaching AreaCount
                         // marks the holder done.
-                        while (this.sheet.method_63(ref A_0, this))
+                        while (this.sheet.AdvanceArea(ref A_0, this))
                         {
                             this.areaIndex = this.areaIndex + 1;
                             if (this.areaIndex == this.AreaCount)
@@ -1113,7 +1113,7 @@ internal partial class FormulaNodes
         {
             // Only a single cell or a single area reports a location. For an area, the current Row
             // and Column are returned, not its top-left corner.
-            A_0 = this.sheet.class723_0;
+            A_0 = this.sheet.worksheet;
             if (A_0 != null)
             {
                 switch (this.GetKind())
@@ -1139,7 +1139,7 @@ internal partial class FormulaNodes
         {
             if (this.sheet != null)
             {
-                Worksheet2 @class = this.sheet.class723_0;
+                Worksheet2 @class = this.sheet.worksheet;
                 if (@class != null)
                 {
                     FormulaNodes.ArgumentKind @enum = this.GetKind();

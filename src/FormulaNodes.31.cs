@@ -296,7 +296,7 @@ internal partial class FormulaNodes
 			case FormulaNodes.ArgumentKind.SheetArea:
 			{
 				this.LoadBounds(ref A_0);
-				this.sheet.method_65(ref A_0);
+				this.sheet.WriteResult(ref A_0);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Array2:
@@ -308,7 +308,7 @@ internal partial class FormulaNodes
 					A_0.ArgumentCount = this.struct96_0[i].FirstColumn();
 					A_0.RowEnd = this.struct96_0[i].Bottom();
 					A_0.ColumnEnd = this.struct96_0[i].LastColumn();
-					this.sheet.method_65(ref A_0);
+					this.sheet.WriteResult(ref A_0);
 				}
 				return;
 			}

@@ -302,7 +302,7 @@ internal partial class FormulaNodes
 						{
 							usedColumns = columnCount;
 						}
-						usedColumns -= averageRange.GetOwner().method_37(averageRange.FirstRow, firstColumn, averageRange.EndRow, firstColumn + usedColumns - 1);
+						usedColumns -= averageRange.GetOwner().CountCells(averageRange.FirstRow, firstColumn, averageRange.EndRow, firstColumn + usedColumns - 1);
 						if (usedColumns < columnCount)
 						{
 							columnCount = usedColumns;
@@ -318,7 +318,7 @@ internal partial class FormulaNodes
 				// range.ColStart.
 				while (visitor.Depth < columnCount)
 				{
-					range.GetOwner().method_26(range.ColStart + visitor.Depth).method_65(ref state, ref visitor);
+					range.GetOwner().GetColumnRuns(range.ColStart + visitor.Depth).method_65(ref state, ref visitor);
 					visitor.Depth += 1;
 				}
 				// When no cell matched, the average is #DIV/0! rather than 0, and the error is

@@ -786,7 +786,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				result.method_15(ConditionalCombiner.smethod_9(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
+				result.method_15(ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
 			}
 			else
 			{
@@ -861,7 +861,7 @@ internal partial class FormulaNodes
 			if (CheckExactCount(ref state, 3))
 			{
 				// The third value is passed as a presence test on its slot, not as a number.
-				sink.method_15(ConditionalCombiner.smethod_9(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), HasContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.method_15(ConditionalCombiner.Compute(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), HasContextValue(ref state, state.get_Slots()[index + 2])));
 			}
 			else
 			{
@@ -873,7 +873,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, ConditionalCombiner.smethod_9(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
+				slot.method_114(ref state, ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
 			}
 			else
 			{
@@ -887,7 +887,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
-			return ConditionalCombiner.smethod_9(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2]));
+			return ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2]));
 		}
 	}
 

@@ -3,7 +3,7 @@ internal partial class FormulaNodes
 {
 	internal partial class NetworkDaysFunction : WeekendFunctionBase
 	{
-		private double AddWorkdays(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
+		internal double AddWorkdays(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
 		{
 			bool			fValue2							= UseDate1904();
 			int				day_strt						= (int)A_1;
@@ -379,7 +379,7 @@ internal partial class FormulaNodes
 		{
 			A_6.method_15(CountWorkdaysBetween(ref A_0, A_1, A_2, A_3, A_4, A_5));
 		}
-		private double CountWorkdaysBetween(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
+		internal double CountWorkdaysBetween(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
 		{
 			bool			fValue2							= UseDate1904();
 			int				startDay						= (int)A_1;

@@ -776,7 +776,7 @@ internal partial class FormulaNodes
 
 		internal void WriteExternalLink(ElementWriter2 A_0)
 		{
-			A_0.method_3().WriteStartElement("externalLink", NameScope.SpreadsheetMlNamespace);
+			A_0.Writer().WriteStartElement("externalLink", NameScope.SpreadsheetMlNamespace);
 			if (this.IsDdeLink())
 			{
 				this.WriteDdeLink(A_0);
@@ -789,29 +789,29 @@ internal partial class FormulaNodes
 			{
 				this.WriteExternalBook(A_0);
 			}
-			A_0.method_59();
+			A_0.CloseElement();
 		}
 
 		internal void WriteDdeLink(ElementWriter2 A_0)
 		{
-			A_0.method_46("ddeLink");
+			A_0.WriteStartElement("ddeLink");
 			this.linkSource.method_9(A_0);
 			this.linkCache.method_27(A_0);
-			A_0.method_59();
+			A_0.CloseElement();
 		}
 
 		internal void WriteOleLink(ElementWriter2 A_0)
 		{
-			A_0.method_46("oleLink");
+			A_0.WriteStartElement("oleLink");
 			this.linkSource.method_10(A_0);
 			this.linkCache.method_29(A_0);
-			A_0.method_59();
+			A_0.CloseElement();
 		}
 
 		internal void WriteExternalBook(ElementWriter2 A_0)
 		{
-			A_0.method_3().WriteStartElement("externalBook");
-			string text = A_0.method_9();
+			A_0.Writer().WriteStartElement("externalBook");
+			string text = A_0.NextRelationshipId();
 			string text2 = this.GetBookReference().Path();
 			if (this.HasOpenBook())
 			{
@@ -821,30 +821,30 @@ internal partial class FormulaNodes
 				if (startupPath.Length > 0 && text2.StartsWith(startupPath))
 				{
 					text2 = text2.Substring(startupPath.Length);
-					A_0.method_12(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlStartup", text);
+					A_0.AddExternalRelationship(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlStartup", text);
 				}
 				else
 				{
-					text2 = ElementWriter2.smethod_1(text2, this.Manager().FullName);
-					A_0.method_12(text2, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath", text);
+					text2 = ElementWriter2.ResolveUri(text2, this.Manager().FullName);
+					A_0.AddExternalRelationship(text2, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath", text);
 				}
 			}
 			else
 			{
-				A_0.method_12(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing", text);
+				A_0.AddExternalRelationship(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing", text);
 			}
-			A_0.method_3().WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
-			A_0.method_3().WriteAttributeString("r", "id", null, text);
+			A_0.Writer().WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
+			A_0.Writer().WriteAttributeString("r", "id", null, text);
 			if (this.SheetCount() != 0)
 			{
-				A_0.method_46("sheetNames");
+				A_0.WriteStartElement("sheetNames");
 				for (int i = 0; i < this.SheetCount(); i++)
 				{
-					A_0.method_46("sheetName");
-					A_0.method_29("val", this.GetSheetLinkAt(i).method_7());
-					A_0.method_59();
+					A_0.WriteStartElement("sheetName");
+					A_0.WriteBufferAttributeCopy("val", this.GetSheetLinkAt(i).method_7());
+					A_0.CloseElement();
 				}
-				A_0.method_59();
+				A_0.CloseElement();
 			}
 			if (this.linkCache != null)
 			{
@@ -862,21 +862,21 @@ internal partial class FormulaNodes
 					{
 						if (!flag)
 						{
-							A_0.method_46("sheetDataSet");
+							A_0.WriteStartElement("sheetDataSet");
 							flag = true;
 						}
-						A_0.method_46("sheetData");
-						A_0.method_20("sheetId", j);
-						sheet.method_68(A_0);
-						A_0.method_59();
+						A_0.WriteStartElement("sheetData");
+						A_0.WriteIntAttribute("sheetId", j);
+						sheet.WriteExternalSheetData(A_0);
+						A_0.CloseElement();
 					}
 				}
 				if (flag)
 				{
-					A_0.method_59();
+					A_0.CloseElement();
 				}
 			}
-			A_0.method_59();
+			A_0.CloseElement();
 		}
 
 		internal override void OnReleased()

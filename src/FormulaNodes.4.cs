@@ -554,7 +554,7 @@ internal partial class FormulaNodes {
                 // Period count, start, end and type are truncated to integers before checking. The
                 // type must end up as 0 or 1.
                 if (!(rate <= 0.0) && periodCount > 0 && !(balance <= 0.0) && startPeriod >= 1 && endPeriod >= startPeriod && !(typeValue < 0.0) && paymentType <= 1) {
-                    double payment = FormulaNodes.CashFlowEvaluator.ComputePayment(ref state, rate, periodCount, balance, 0.0, paymentType);
+                    double payment = FormulaNodes.CashFlowEvaluator.Payment(ref state, rate, periodCount, balance, 0.0, paymentType);
                     if (!state.HasError()) {
                         double total = 0.0;
                         // Periods after periodCount are not limited here. An endPeriod past the

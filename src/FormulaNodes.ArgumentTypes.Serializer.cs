@@ -144,6 +144,15 @@ internal partial class FormulaNodes
 			/// <summary>
 			/// Writes count zero bytes, as padding or as room for a value patched in later.
 			/// </summary>
+			/// <summary>
+			/// Writes the external sheet index of block: its index in the list of sheet references
+			/// being saved.
+			/// </summary>
+			internal void method_4(FormulaNodes.ArrayFormulaBlock block)
+			{
+				this.WriteUInt16(block.Index());
+			}
+
 			internal void WriteZeros(int count)
 			{
 				this.Reserve(count);
@@ -187,6 +196,15 @@ internal partial class FormulaNodes
 			internal int method_0()
 			{
 				return this.end - this.position;
+			}
+
+			/// <summary>
+			/// Reads a two-byte external sheet index and returns that entry of the reader's sheet
+			/// reference list.
+			/// </summary>
+			internal FormulaNodes.ArrayFormulaBlock method_1(BiffRecordWriter reader)
+			{
+				return reader.Tracker.Items731.GetAt(this.method_8());
 			}
 
 			internal byte method_2()

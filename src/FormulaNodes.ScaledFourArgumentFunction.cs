@@ -130,7 +130,7 @@ internal partial class FormulaNodes
 			{
 				if (!cumulative)
 				{
-					return FormulaNodes.BinomialDistribution.smethod_9(ref state, failures, successes, probability);
+					return FormulaNodes.BinomialDistribution.Compute(ref state, failures, successes, probability);
 				}
 				// The cumulative form is the regularized beta at probability with parameters
 				// (successes, failures + 1); for example, 2 failures and 3 successes use Beta(p;

@@ -23,7 +23,7 @@ internal partial class FormulaNodes
 			{
 				// All three arguments go through EvaluateNumber, so non-numeric input is converted
 				// or turned into an error before the series computation runs.
-				target.method_15(FormulaNodes.ThreeArgumentSeries.smethod_9(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
+				target.method_15(FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
 				return;
 			}
 			target.method_1(state.get_Error());
@@ -96,7 +96,7 @@ internal partial class FormulaNodes
 			{
 				// The three consecutive slots starting at index hold this element's arguments in
 				// argument order.
-				sink.method_15(FormulaNodes.ThreeArgumentSeries.smethod_9(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.method_15(FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
 				return;
 			}
 			sink.method_1(state.get_Error());
@@ -106,7 +106,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, FormulaNodes.ThreeArgumentSeries.smethod_9(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
+				slot.method_114(ref state, FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -116,7 +116,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 3))
 			{
-				return FormulaNodes.ThreeArgumentSeries.smethod_9(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]));
+				return FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]));
 			}
 			return 0.0;
 		}

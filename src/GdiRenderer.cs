@@ -233,7 +233,7 @@ internal class GdiRenderer : ViewMetrics
 
   internal void InitializeFor(Worksheet2 worksheet, System.Drawing.Graphics graphics, bool flag, int value)
   {
-    this.SetGraphics(worksheet.class720_0, graphics, flag, value);
+    this.SetGraphics(worksheet.parentWorkbook, graphics, flag, value);
     worksheet.method_120((ViewMetrics) this);
   }
 

@@ -8,11 +8,11 @@ using SpreadsheetGear.Shapes;
 /// </summary>
 internal abstract class GradientFill : IStateHolder
 {
-	internal abstract bool IsEnabled { get; }
+	internal abstract bool IsGradient();
 
-	internal abstract BorderStyle2 Target();
+	internal abstract BorderStyle2 CreateBrush();
 
-	internal abstract void Target(BorderStyle2 target);
+	internal abstract void CopySettings(BorderStyle2 target);
 
 	private readonly ShapeReference.ReferenceState referenceState;
 
@@ -166,18 +166,18 @@ internal abstract class GradientFill : IStateHolder
 		return hashCode;
 	}
 
-	bool IStateHolder.imethod_0()
+	bool IStateHolder.IsGradient()
 	{
-		return IsEnabled;
+		return IsGradient();
 	}
 
-	BorderStyle2 IStateHolder.imethod_1()
+	BorderStyle2 IStateHolder.CreateBrush()
 	{
-		return Target();
+		return CreateBrush();
 	}
 
-	void IStateHolder.imethod_2(BorderStyle2 target)
+	void IStateHolder.CopySettings(BorderStyle2 target)
 	{
-		Target(target);
+		CopySettings(target);
 	}
 }

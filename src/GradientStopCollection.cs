@@ -16,18 +16,18 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 	{
 		get
 		{
-			return m_shape[0].method_16(m_inEffectRange);
+			return m_shape[0].GetFill(m_inEffectRange);
 		}
 	}
 
 	private void _Execute(Action<FillFormat2> action)
 	{
-		PropertyBag.GradientStopOps.smethod_2(m_shape, m_inEffectRange, action);
+		PropertyBag.GradientStopOps.ForEachFill(m_shape, m_inEffectRange, action);
 	}	
 	
 	private void CheckDisposed()
 	{
-		m_shape.imethod_2();
+		m_shape.Refresh();
 	}
 
 	public IEnumerator<IGradientStop> GetEnumerator()
@@ -58,10 +58,10 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 
 	internal static bool IsModifiable(IWorksheetItems shape, bool inEffectRange)
 	{
-		FillFormat2 firstFill = shape[0].method_15();
+		FillFormat2 firstFill = shape[0].GetFill();
 		// This needs every item to be a gradient with the same stop list as the first item.
 		// Checking the first fill up front short-circuits the per-item scan.
-		return firstFill.FillType() == FillFormat2.FillKind.Gradient && PropertyBag.GradientStopOps.smethod_1(shape, inEffectRange, (e) => 
+		return firstFill.FillType() == FillFormat2.FillKind.Gradient && PropertyBag.GradientStopOps.AllFills(shape, inEffectRange, (e) => 
 			e.FillType() == FillFormat2.FillKind.Gradient &&
 			ArrayUtil.smethod_20<FillFormat2.GradientStop>(firstFill.GradientStops(), e.GradientStops()));
 	}

@@ -27,11 +27,11 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 	private bool _Execute(Predicate<FillFormat2> test)
 	{
 		// Returns the combined result of test across the items for this range.
-		return PropertyBag.GradientStopOps.smethod_1(m_shape, m_inEffectRange, test);
+		return PropertyBag.GradientStopOps.AllFills(m_shape, m_inEffectRange, test);
 	}
 	private void _Execute(Action<FillFormat2> action)
 	{
-		PropertyBag.GradientStopOps.smethod_2(m_shape, m_inEffectRange, action);
+		PropertyBag.GradientStopOps.ForEachFill(m_shape, m_inEffectRange, action);
 	}
 	
 	private bool IsModifiable()
@@ -46,7 +46,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 
 	private void CheckDisposed()
 	{
-		m_shape.imethod_2();
+		m_shape.Refresh();
 	}
 
 	private FillFormat2.GradientStop stop
@@ -56,7 +56,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 			// Reads go only to the first item. Writes go through _Execute, which applies to every
 			// item, so both rely on IsModifiable having confirmed that all items hold identical
 			// stops.
-			return m_shape[0].method_16(m_inEffectRange).GradientStops()[m_stopIndex];
+			return m_shape[0].GetFill(m_inEffectRange).GradientStops()[m_stopIndex];
 		}
 		set
 		{

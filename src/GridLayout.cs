@@ -1,4 +1,1 @@
-internal class GridLayout
-{
-	internal GridLayout(object owner) { }
-}
+internal class GridLayout { }

@@ -2,41 +2,44 @@ using SpreadsheetGear;
 using SpreadsheetGear.Shapes;
 
 /// <summary>
-/// A grid view over a worksheet: scroll position, visible bounds, freeze, zoom and shape layout.
+/// A grid view over a worksheet: scroll position, visible bounds, zoom and shape layout.
 /// </summary>
 internal interface IGridView
 {
-    bool ShowGridlines();
-    bool ShowHeadings();
-    int GetScrollRow();
-    void SetScrollRow(int value);
+    bool ShowFormulas();
+    bool ShowZeros();
     int GetScrollColumn();
     void SetScrollColumn(int value);
-
-    bool IsFrozen();
+    int GetScrollRow();
+    void SetScrollRow(int value);
+    bool IsRowUnfrozen();
     /// <summary>
-    /// First and last visible row and column bound the area currently on screen.
+    /// First and last row and column bound the area the view shows.
     /// </summary>
-    int GetFirstVisibleRow();
-    int GetFirstVisibleColumn();
-    int GetLastVisibleRow();
-    int GetLastVisibleColumn();
-
-    bool IsRightToLeft();
-
+    int GetLastColumn();
+    int GetLastRow();
+    int GetFirstColumn();
+    int GetFirstRow();
+    /// <summary>
+    /// Whether popped-up comments show over the grid (a screen view, not a printed page).
+    /// </summary>
+    bool ShowsComments();
     SheetModel GetSheetModel();
-    ShapeLayout GetShapeLayout();
+    ShapeLayout GetLayout();
     ShapeLayoutInfo GetShapeLayoutInfo();
     IWorksheet GetWorksheet();
     IWorksheetWindowInfo GetWindowInfo();
     int GetZoom();
-    LockableControlShape CreateShape(ShapeBase.ShapeContainer dragType, IShape shape);
-    LockableControlShape CopyShape(ShapeBase.ShapeContainer dragType, IShape shape);
-    bool IsShapeSelectable(IShape shape);
-    ViewMetrics GetViewMetrics();
+    LockableControlShape CreateCustomShape(ShapeBase.ShapeContainer container, IShape shape);
+    LockableControlShape CreateFormControl(ShapeBase.ShapeContainer container, IShape shape);
     /// <summary>
-    /// Returns the gridline colour, its index and whether the automatic colour is in use.
+    /// Whether a shape of the hidden kinds (drop-downs of filters and validation) shows here.
+    /// </summary>
+    bool IsShapeAllowed(IShape shape);
+    ViewMetrics BeginGraphics();
+    /// <summary>
+    /// Returns the gridline colour, its index and whether gridlines show.
     /// </summary>
     void GetGridlineColor(out SpreadsheetGear.Color color, out int colorIndex, out bool automatic);
-    void Invalidate();
+    void EndGraphics();
 }

@@ -1,7 +1,7 @@
 /// <summary>
-/// Supplies a grid point.
+/// Supplies the point in a view that a comment leader line points to.
 /// </summary>
 internal interface IProvider
 {
-    GridPoint GetPoint();
+    GridPoint GetAnchorPoint();
 }

@@ -1,10 +1,11 @@
 using SpreadsheetGear.Shapes;
 
 /// <summary>
-/// Resizes a shape between two corners and sets the cells it is anchored to.
+/// Takes the shapes a sheet lays out over a view: the cells each covers, then its pixel bounds
+/// and the bounds of its anchor.
 /// </summary>
 internal interface IShapeLayout
 {
-    void Resize(ViewMetrics dragInfo, IShape shape, IntRectangle startCorner, IntRectangle endCorner);
-    void SetAnchoredCells(IShape shape, CellRange anchoredCells);
+    void AddPendingShape(IShape shape, CellRange area);
+    void PlaceShape(ViewMetrics metrics, IShape shape, IntRectangle shapeBounds, IntRectangle anchorBounds);
 }

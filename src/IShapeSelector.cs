@@ -1,24 +1,25 @@
 using SpreadsheetGear.Shapes;
 
 /// <summary>
-/// Creates, copies and selects shapes within a view, governed by border and view flags.
+/// The host a shape container draws for: its flags, the renderers it supplies for shapes, and
+/// the enumeration of the sheet's shapes.
 /// </summary>
 internal interface IShapeSelector 
 {
-    void SetBorderFlag(BorderFlag type);
-    void SetViewFlags(ViewFlags value);
-    LockableControlShape CreateShape(ShapeBase.ShapeContainer dragType, IShape copyShape);
-    LockableControlShape CopyShape(ShapeBase.ShapeContainer dragType, IShape copyShape);
-    ViewMetrics GetViewMetrics();
-    bool IsShapeSelectable(IShape pickShape);
+    void ClearChartFlags(BorderFlag flags);
+    void ClearViewFlags(ViewFlags flags);
+    LockableControlShape CreateCustomShape(ShapeBase.ShapeContainer container, IShape shape);
+    LockableControlShape CreateFormControl(ShapeBase.ShapeContainer container, IShape shape);
+    ViewMetrics BeginGraphics();
+    void EndGraphics();
+    bool IsShapeAllowed(IShape shape);
     ShapeLayout GetShapeLayout();
-    BorderFlag GetBorderFlag();
+    BorderFlag GetChartFlags();
     /// <summary>
-    /// With enabledAloneOnly, only flags enabled on their own are returned.
+    /// With resetBackground, the sheet's background is marked as drawn.
     /// </summary>
-    ViewFlags GetViewFlags(bool enabledAloneOnly);
-    void GetSelectionState(IShape shape, out bool uiCurrentlySelected, out bool uiRequiresSelection);
-    void ClearSelection();
-    bool CanCopy(IShape copyShape);
-    void Invalidate();
+    ViewFlags GetViewFlags(bool resetBackground);
+    void GetLockState(IShape shape, out bool isLocked, out bool isHidden);
+    void EnumerateShapes();
+    bool ShouldPrint(IShape shape);
 }

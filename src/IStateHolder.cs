@@ -1,9 +1,10 @@
 /// <summary>
-/// Holds anchoring state for a shape.
+/// The source of a brush: a gradient source is cached with its brush and copies its current
+/// settings into it.
 /// </summary>
 internal interface IStateHolder
 {
-    bool AreAnchoredCellsInvalid();
-    BorderStyle2 GetAnchorHelper();
-    void SetAnchorHelper(BorderStyle2 AnchorHelper);
+    bool IsGradient();
+    BorderStyle2 CreateBrush();
+    void CopySettings(BorderStyle2 target);
 }

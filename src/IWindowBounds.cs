@@ -1,10 +1,11 @@
 /// <summary>
-/// Dialog bounds, with settings saved and loaded under a settings name.
+/// A dialog or explorer window of a workbook set: its pending navigation, its bounds, and the
+/// settings saved and loaded under a settings name.
 /// </summary>
 internal interface IWindowBounds
 {
-    DialogArgs GetArgs();
-    void SetArgs(DialogArgs args);
+    DialogArgs GetPendingArgs();
+    void SetPendingArgs(DialogArgs value);
     int Bottom { get; }
     int Height { get; set; }
     int Left { get; set; }
@@ -15,16 +16,22 @@ internal interface IWindowBounds
     string GetSettingsName();
     void Close();
     /// <summary>
-    /// locked reports whether the bounds are fixed.
+    /// width and height are the saved size; defaultWidth and defaultHeight the size used when
+    /// none is saved.
     /// </summary>
-    void GetBounds(out int x, out int y, out int width, out int height, out int right, out int bottom, out bool locked);
+    void GetBounds(out int left, out int top, out int width, out int height, out int defaultWidth, out int defaultHeight, out bool hasBounds);
     void LoadSettings();
-    void UpdateLayout();
-    void Refresh();
+    /// <summary>
+    /// Brings an open window back to the front.
+    /// </summary>
+    void Restore();
     void SaveSettings();
-    void SetBounds(int x, int y, int width, int height);
+    void SetBounds(int left, int top, int width, int height);
     void Show();
-    void SetTag(object value);
+    /// <summary>
+    /// Shows the window for the first time, owned by target.
+    /// </summary>
+    void Navigate(object target);
     void OnStatusChanged(object sender, StatusEventArgs e);
-    void OnHostChanged(object sender, HostEventArgs e);
+    void OnHostStateChanged(object sender, HostEventArgs e);
 }

@@ -6,16 +6,14 @@ using SpreadsheetGear.Shapes;
 /// </summary>
 internal interface IWorkbookView
 {
-    IRange GetActiveCell();
-    ISheet GetActiveSheet();
-    IWorkbook GetActiveWorkbook();
-    IWorksheet GetActiveWorksheet();
-    IRange GetRangeSelection();
-    IShapeRange GetShapeSelection();
-    string Text { get; set; }
-    bool IsActive();
-    IApplicationWindow GetWindow();
+    IRange ExposeActiveRange();
+    ISheet ExposeActiveSheet();
+    IWorkbook ExposeActiveWorkbook();
+    IWorksheet ExposeActiveWorksheet();
+    IRange ExposeRangeSelection();
+    IShapeRange ExposeShapeSelection();
+    bool IsClosed();
+    IApplicationWindow ExposeView();
     void Activate();
     void Close();
-    void Dispose();
 }

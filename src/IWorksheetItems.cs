@@ -7,6 +7,9 @@ internal interface IWorksheetItems
     int Count { get; }
     ShapeStyle Style { get; }
     Workbook2 Workbook { get; }
-    void Invalidate();
+    /// <summary>
+    /// Brings the items up to date before they are read.
+    /// </summary>
+    void Refresh();
 
 }

@@ -39,7 +39,7 @@ internal abstract class IntegrationFactory
 
 	internal abstract ShapeKind ShowInputDialog(PasswordRequestHandler handler, string prompt, bool confirm, out string value);
 
-	internal abstract IWorkbookForm ShowWorkbookDesigner(IApplicationWindow window, object ownerWindow, object target);
+	internal abstract IWorkbookForm ShowWorkbookDesigner(IApplicationWindow window, object ownerWindow, object target, bool modal = false, bool showInTaskbar = true, bool reserved = false);
 
 	internal void CreateEmptyDesigner(Pattern2 controlType, bool flag, out IApplicationWindow window, out object control)
 	{

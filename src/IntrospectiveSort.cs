@@ -96,7 +96,7 @@ internal class IntrospectiveSort
 				start = low;
 				count = high - low;
 			}
-			// The recursion budget is twice what MathHelper.smethod_5 returns for the narrowed
+			// The recursion budget is twice what MathHelper.Log2Floor returns for the narrowed
 			// count. IntroSort switches to heap sort when the budget runs out.
 			int depthLimit = MathHelper.Log2Floor(count) * 2;
 			SortState state = null;

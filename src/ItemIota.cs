@@ -90,7 +90,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 
 	private void WriteDxf(ElementWriter2 writer)
 	{
-		writer.method_46("dxf");
+		writer.WriteStartElement("dxf");
 		if (this.font != null && this.font.method_87() != 0)
 		{
 			this.font.method_60(writer, false, this.font.method_105());
@@ -103,7 +103,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 		{
 			this.borders.SaveCompact(writer);
 		}
-		writer.method_59();
+		writer.CloseElement();
 	}
 
 	internal void ReadBinary(BiffRecordWriter reader)
@@ -155,14 +155,14 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			}
 			if (colorIndex != -1)
 			{
-				// Indexes outside 8..63 are mapped to 64, which is passed to ColorValue2.smethod_6
+				// Indexes outside 8..63 are mapped to 64, which is passed to ColorValue2.FromIndex
 				// in place of the stored value.
 				if (colorIndex < 8 || colorIndex > 63)
 				{
 					colorIndex = 64;
 				}
 
-				fontFormat.method_39(ColorValue2.smethod_6(colorIndex));
+				fontFormat.method_39(ColorValue2.FromIndex(colorIndex));
 				fontFormat.method_94(true);
 			}
 		}
@@ -217,7 +217,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 					foregroundIndex = ((fillFormat.GetPattern() == SpreadsheetGear.Pattern.Solid) ? 64 : 65);
 				}
 
-				fillFormat.SetForeground(ColorValue2.smethod_6(foregroundIndex));
+				fillFormat.SetForeground(ColorValue2.FromIndex(foregroundIndex));
 				fillFormat.SetForegroundFlag(true);
 			}
 			if ((flags & 131072) == 0)
@@ -228,7 +228,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 					backgroundIndex = ((fillFormat.GetPattern() == SpreadsheetGear.Pattern.Solid) ? 64 : 65);
 				}
 
-				fillFormat.SetBackground(ColorValue2.smethod_6(backgroundIndex));
+				fillFormat.SetBackground(ColorValue2.FromIndex(backgroundIndex));
 				fillFormat.SetBackgroundFlag(true);
 			}
 		}
@@ -245,7 +245,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			colorIndex = 64;
 		}
 
-		return new BorderEdge((BorderStyle3)(styles >> styleShift & 15), ColorValue2.smethod_6(colorIndex));
+		return new BorderEdge((BorderStyle3)(styles >> styleShift & 15), ColorValue2.FromIndex(colorIndex));
 	}
 
 	internal void WriteBinary(BiffRecordWriter writer, ref CellFormat2.BorderSet.ApplyContext context)
@@ -414,7 +414,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			int foregroundIndex = 65;
 			if (fillFormat.HasBackgroundFlag())
 			{
-				backgroundIndex = fillFormat.GetBackground().method_20(workbook, true);
+				backgroundIndex = fillFormat.GetBackground().ToIndex(workbook, true);
 				if (!CodeMapper.IsWithinCodeRange(backgroundIndex))
 				{
 					backgroundIndex = 64;
@@ -423,7 +423,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 
 			if (fillFormat.HasForegroundFlag())
 			{
-				foregroundIndex = fillFormat.GetForeground().method_20(workbook, true);
+				foregroundIndex = fillFormat.GetForeground().ToIndex(workbook, true);
 				if (!CodeMapper.IsWithinCodeRange(foregroundIndex))
 				{
 					foregroundIndex = 65;
@@ -444,7 +444,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 		{
 			BorderEdge edge = borderFormat.GetEdge(edgeIndex);
 			styles |= (int)edge.GetStyle() << styleShift;
-			int colorIndex = edge.GetColorSource().method_20(borderFormat.Manager(), true);
+			int colorIndex = edge.GetColorSource().ToIndex(borderFormat.Manager(), true);
 			colors |= colorIndex << colorShift;
 		}
 	}
@@ -786,13 +786,13 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			// An empty list writes no dxfs element at all.
 			if (count != 0)
 			{
-				writer.method_46("dxfs");
-				writer.method_20("count", count);
+				writer.WriteStartElement("dxfs");
+				writer.WriteIntAttribute("count", count);
 				for (int i = 0; i < count; i++)
 				{
 					items[i].WriteDxf(writer);
 				}
-				writer.method_59();
+				writer.CloseElement();
 			}
 		}
 

@@ -91,7 +91,7 @@ class LineFormat : ILineFormat
 		get 
 		{
 			Refresh();
-			return ShapeHelpers.AllSameStyle(m_shape, PropertyBag.LinePropertyId.transparency);
+			return ShapeHelpers.AllSameStyle(m_shape, PropertyBag.LinePropertyId.Id01C1);
 		}
 	}
 
@@ -123,7 +123,7 @@ class LineFormat : ILineFormat
 		get
 		{
 			Refresh();
-			return ShapeHelpers.AllSameStyle(m_shape, PropertyBag.LinePropertyId.weight);
+			return ShapeHelpers.AllSameStyle(m_shape, PropertyBag.LinePropertyId.Id01CB);
 		}
 	}
 
@@ -153,7 +153,7 @@ class LineFormat : ILineFormat
 		{
 			Refresh();
 			// Bits 8 and 46 are used as given to decide whether all items agree on the line flags.
-			return ShapeHelpers.AllSameFlag(m_shape, PropertyBag.LinePropertyId.lineFlags, 8u, 46u);
+			return ShapeHelpers.AllSameFlag(m_shape, PropertyBag.LinePropertyId.Id01FF, 8u, 46u);
 		}
 	}
 
@@ -167,7 +167,7 @@ class LineFormat : ILineFormat
 
 	internal void Refresh()
 	{
-		m_shape.imethod_2();
+		m_shape.Refresh();
 	}
 
 
@@ -175,12 +175,12 @@ class LineFormat : ILineFormat
 	{
 		// Getters read only the first item. The matching Defined properties report whether all
 		// items agree.
-		get { return this.m_shape[0].method_17(); }
+		get { return this.m_shape[0].GetLine(); }
 	}
 
 	private void Update(System.Action<LineFormat2> action)
 	{
 		// Line changes go through one update applied across all items.
-		PropertyBag.GradientStopOps.smethod_3(this.m_shape, action);
+		PropertyBag.GradientStopOps.ForEachLine(this.m_shape, action);
 	}
 }

@@ -161,28 +161,28 @@ internal class LineFormat2
 		writer.WriteStartElement("a", "ln");
 		if (writeAll || this.width != defaultWidth)
 		{
-			writer.WriteAttribute("w", this.width);
+			writer.WriteIntAttribute("w", this.width);
 		}
 		if (writeAll || this.lineCap != LineCap2.Flat)
 		{
-			writer.WriteAttribute("cap", LineFormat2.FormatLineCap(this.lineCap));
+			writer.WriteStringAttribute("cap", LineFormat2.FormatLineCap(this.lineCap));
 		}
 		if (writeAll || this.compoundType != LineFormat2.CompoundType.Single)
 		{
-			writer.WriteAttribute("cmpd", LineFormat2.FormatCompoundType(this.compoundType));
+			writer.WriteStringAttribute("cmpd", LineFormat2.FormatCompoundType(this.compoundType));
 		}
 		if (writeAll || this.alignment != LineFormat2.LineAlignment2.Center)
 		{
-			writer.WriteAttribute("algn", LineFormat2.FormatAlignment(this.alignment));
+			writer.WriteStringAttribute("algn", LineFormat2.FormatAlignment(this.alignment));
 		}
 		this.fill.WriteFill(writer);
 		if (writeAll || this.dashStyle != SpreadsheetGear.Shapes.LineDashStyle.Solid)
 		{
 			writer.WriteStartElement("a", "prstDash");
-			writer.WriteAttribute("val", LineFormat2.FormatDashStyle(this.dashStyle));
-			writer.WriteEndElement();
+			writer.WriteStringAttribute("val", LineFormat2.FormatDashStyle(this.dashStyle));
+			writer.CloseElement();
 		}
-		writer.WriteEndElement();
+		writer.CloseElement();
 	}
 
 	internal SpreadsheetGear.Color GetColor(ColorContext context)
@@ -192,38 +192,38 @@ internal class LineFormat2
 
 	internal void WriteProperties(PropertyBag.GradientStopOps properties)
 	{
-		this.WritePropertiesCore(properties, this.GetColor(properties.GetOwner().GetColorContext()));
+		this.WritePropertiesCore(properties, this.GetColor(properties.GetWorkbook().GetColorContext()));
 	}
 
 	internal void WritePropertiesCore(PropertyBag.GradientStopOps properties, SpreadsheetGear.Color color)
 	{
-		properties.BeginGroup(PropertyBag.PropertyGroup.Line);
+		properties.ClearGroup(PropertyBag.PropertyGroup.Group07);
 		// The Line flag follows whether a fill exists. Without a fill, no other line property is
 		// written.
-		properties.SetFlag(PropertyBag.PropertyFlag.Line, this.fill.HasFill(), properties.HasDefaults());
+		properties.SetLineFlag(PropertyBag.PropertyFlag.Bit3, this.fill.HasFill(), properties.IsNotPicture());
 		if (this.fill.HasFill())
 		{
 			// Dashing and end cap are written only when they differ from the value already in the
 			// bag. This avoids adding an entry that only repeats the current value.
-			DrawingTypes.DashCode storedCode = (DrawingTypes.DashCode)(int)properties.GetProperty(PropertyBag.LinePropertyId.LineDashing).GetValue();
+			DrawingTypes.DashCode storedCode = (DrawingTypes.DashCode)(int)properties.Get(PropertyBag.LinePropertyId.Id01CE).GetRawValue();
 			DrawingTypes.DashCode dashCode = LineFormat2.ToDashCode(this.dashStyle);
 			if (dashCode != storedCode)
 			{
-				properties.SetProperty(PropertyBag.LinePropertyId.LineDashing, (uint)dashCode);
+				properties.SetValue(PropertyBag.LinePropertyId.Id01CE, (uint)dashCode);
 			}
-			LineCap2 storedCap = (LineCap2)(int)properties.GetProperty(PropertyBag.LinePropertyId.LineEndCapStyle).GetValue();
+			LineCap2 storedCap = (LineCap2)(int)properties.Get(PropertyBag.LinePropertyId.Id01D7).GetRawValue();
 			if (this.lineCap != storedCap)
 			{
-				properties.SetProperty(PropertyBag.LinePropertyId.LineEndCapStyle, (uint)this.lineCap);
+				properties.SetValue(PropertyBag.LinePropertyId.Id01D7, (uint)this.lineCap);
 			}
-			properties.SetProperty(PropertyBag.LinePropertyId.LineWidth, (uint)this.width);
-			properties.SetProperty(PropertyBag.LinePropertyId.LineColor, PropertyBag.ToColorRef(color));
+			properties.SetValue(PropertyBag.LinePropertyId.Id01CB, (uint)this.width);
+			properties.SetValue(PropertyBag.LinePropertyId.Id01C0, PropertyBag.ToColorRef(color));
 			double transparency = this.fill.PrimaryAlpha();
 			// Opacity is stored as the complement of transparency. For example, a transparency of
 			// 0.25 is written as 0.75, and zero transparency writes nothing.
 			if (transparency != 0.0)
 			{
-				properties.SetProperty(PropertyBag.LinePropertyId.LineOpacity, PropertyBag.ToFixed(1.0 - transparency));
+				properties.SetValue(PropertyBag.LinePropertyId.Id01C1, PropertyBag.DoubleToFixed(1.0 - transparency));
 			}
 		}
 	}
@@ -232,23 +232,23 @@ internal class LineFormat2
 	{
 		// When the Line flag is off, only the fill is turned off. Dash, cap and width keep their
 		// previous values.
-		if (!properties.GetFlag(PropertyBag.PropertyFlag.Line, properties.HasDefaults()))
+		if (!properties.GetLineFlag(PropertyBag.PropertyFlag.Bit3, properties.IsNotPicture()))
 		{
 			this.fill.HasFill(false);
 			return;
 		}
-		DrawingTypes.DashCode dashCode = (DrawingTypes.DashCode)(int)properties.GetProperty(PropertyBag.LinePropertyId.LineDashing).GetValue();
+		DrawingTypes.DashCode dashCode = (DrawingTypes.DashCode)(int)properties.Get(PropertyBag.LinePropertyId.Id01CE).GetRawValue();
 		this.dashStyle = LineFormat2.ToLineDashStyle(dashCode);
 		// The stored cap value is cast straight to LineCap2 with no range check.
-		this.lineCap = (LineCap2)(int)properties.GetProperty(PropertyBag.LinePropertyId.LineEndCapStyle).GetValue();
-		this.width = (int)properties.GetProperty(PropertyBag.LinePropertyId.LineWidth).GetUInt32();
+		this.lineCap = (LineCap2)(int)properties.Get(PropertyBag.LinePropertyId.Id01D7).GetRawValue();
+		this.width = (int)properties.Get(PropertyBag.LinePropertyId.Id01CB).GetUInt();
 		this.fill.SetSolidFill();
-		this.fill.SetPrimary(new ColorValue(properties.ReadColor(properties.GetOwner(), PropertyBag.LinePropertyId.LineColor)));
-		PropertyBag opacity = properties.FindProperty(PropertyBag.LinePropertyId.LineOpacity);
+		this.fill.SetPrimary(new ColorValue(properties.GetColor(properties.GetWorkbook(), PropertyBag.LinePropertyId.Id01C0)));
+		PropertyBag opacity = properties.Find(PropertyBag.LinePropertyId.Id01C1);
 		// With no opacity entry, the alpha set by SetPrimary is kept.
 		if (opacity != null)
 		{
-			this.fill.PrimaryAlpha(1.0 - opacity.GetFixedValue());
+			this.fill.PrimaryAlpha(1.0 - opacity.GetDouble());
 		}
 	}
 

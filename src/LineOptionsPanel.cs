@@ -139,7 +139,7 @@ class LineOptionsPanel : OptionsPanelBase
 		{
 			Features features = Features.NoneFeature;
 			ColorValue color = this.colorPickerSolid.GetColor();
-			LineDashStyle lineDashStyle = this.dashStylePicker.method_17();
+			LineDashStyle lineDashStyle = this.dashStylePicker.GetDashStyle();
 			// The trackbar runs 0 to 100, so a value of 35 becomes a transparency of 0.35.
 			double value = (double)this.trackBarSolidTransparency.Value / 100.0;
 			double weight = this.weightInput.method_29();
@@ -238,7 +238,7 @@ class LineOptionsPanel : OptionsPanelBase
 	{
 		if (defined)
 		{
-			picker.method_18(style);
+			picker.SetDashStyle(style);
 		}
 		else
 		{
@@ -276,7 +276,7 @@ class LineOptionsPanel : OptionsPanelBase
 	private void UpdateDashStyleColor()
 	{
 		Workbook2 theme = (Workbook2)base.GetActiveValidator().method_87();
-		SpreadsheetGear.Drawing.Color color = (SpreadsheetGear.Drawing.Color)((theme != null) ? this.colorPickerSolid.GetStyle().method_16(theme, true) : SpreadsheetGear.Colors.Empty);
+		SpreadsheetGear.Drawing.Color color = (SpreadsheetGear.Drawing.Color)((theme != null) ? this.colorPickerSolid.GetStyle().ToColor(theme, true) : SpreadsheetGear.Colors.Empty);
 		// With no theme or no colour from the picker, the dash samples fall back to the window
 		// text colour.
 		if (color.IsEmpty)
@@ -285,7 +285,7 @@ class LineOptionsPanel : OptionsPanelBase
 		}
 		// Alpha is forced to 255 so the dash samples are always drawn opaque.
 		color = (SpreadsheetGear.Drawing.Color)System.Drawing.Color.FromArgb(255, (System.Drawing.Color)color);
-		this.dashStylePicker.method_16((System.Drawing.Color)color);
+		this.dashStylePicker.SetLineColor((System.Drawing.Color)color);
 	}
 
 	private void radioButtonLineAuto_CheckedChanged(object sender, EventArgs e)

@@ -21,7 +21,7 @@ internal class LinearGradientFill : MatrixFillBase
 			{
 				InterpolationColors = colorBlend,
 				WrapMode = wrapMode
-			}, this.GetState());
+			}, this.Settings);
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ internal class LinearGradientFill : MatrixFillBase
 			{
 				Blend = blend,
 				WrapMode = wrapMode
-			}, this.GetState());
+			}, this.Settings);
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ internal class LinearGradientFill : MatrixFillBase
 		this.brush.ResetTransform();
 	}
 
-	internal override void Release()
+	internal override void Dispose()
 	{
 		this.brush.Dispose();
 	}
@@ -139,6 +139,20 @@ internal class LinearGradientFill : MatrixFillBase
 		fill.graphics = graphics;
 		fill.points = points;
 		this.Apply(ShapeGeometry.GetPointFsBounds(fill.points), new ReaderCallback(fill.Draw));
+	}
+
+	/// <summary>
+	/// Text is painted with the gradient laid over its layout box.
+	/// </summary>
+	internal override void DrawTextInRect(string text, Font font, GraphicsContext graphics, RectangleF layoutRect, StringFormat format)
+	{
+		this.Apply(layoutRect, delegate { graphics.GetGraphics().DrawString(text, font, this.brush, layoutRect, format); });
+	}
+
+	internal override void DrawTextAt(string text, Font font, GraphicsContext graphics, float x, float y, StringFormat format)
+	{
+		SizeF size = graphics.GetGraphics().MeasureString(text, font, new PointF(x, y), format);
+		this.Apply(new RectangleF(x, y, size.Width, size.Height), delegate { graphics.GetGraphics().DrawString(text, font, this.brush, x, y, format); });
 	}
 
 	internal override void FillRectangle2(GraphicsContext graphics, Rectangle rectangle)

@@ -54,13 +54,13 @@ partial class Matrix2 {
 		internal readonly int stride;
 		#endregion
 		internal static void AddScaled(double factor, ref MatrixView source, ref MatrixView target) {
-			BlasKernels.smethod_0(factor, source.data, source.offset, source.stride, target.data, target.offset, target.stride, target.count);
+			BlasKernels.AddScaled(factor, source.data, source.offset, source.stride, target.data, target.offset, target.stride, target.count);
 		}
 		internal void CopyFrom(ref MatrixView source) {
-			BlasKernels.smethod_1(count, source.data, source.offset, source.stride, data, offset, stride);
+			BlasKernels.Copy(count, source.data, source.offset, source.stride, data, offset, stride);
 		}
 		internal static double DotProduct(ref MatrixView left, ref MatrixView right) {
-			return BlasKernels.smethod_2(left.count, left.data, left.offset, left.stride, right.data, right.offset, right.stride);
+			return BlasKernels.Dot(left.count, left.data, left.offset, left.stride, right.data, right.offset, right.stride);
 		}
 		internal void ExpInPlace( ) {
 			double[ ] values = data;
@@ -91,7 +91,7 @@ partial class Matrix2 {
 			return max;
 		}
 		internal double Norm( ) {
-			return BlasKernels.smethod_7(count, data, offset, stride);
+			return BlasKernels.Norm2(count, data, offset, stride);
 		}
 		internal void Scale(double factor) {
 			double[ ] values = data;

@@ -287,8 +287,8 @@ partial class Matrix2 {
 	/// </summary>
 	internal void SolveLuColumn(Permutation pivots, ref MatrixView column) {
 		pivots.ApplyTo(ref column);
-		ApplyTriangularSolve(BlasKernels.Side.const_0, BlasKernels.Transposition.const_1, BlasKernels.Triangle2.const_1, this, ref column);
-		ApplyTriangularSolve(BlasKernels.Side.const_1, BlasKernels.Transposition.const_1, BlasKernels.Triangle2.const_0, this, ref column);
+		ApplyTriangularSolve(BlasKernels.Side.Upper, BlasKernels.Transposition.Transpose, BlasKernels.Triangle2.Unit, this, ref column);
+		ApplyTriangularSolve(BlasKernels.Side.Lower, BlasKernels.Transposition.Transpose, BlasKernels.Triangle2.NonUnit, this, ref column);
 	}
 	/// <summary>
 	/// Starts from 0, so for a matrix of all-negative values the result is 0 rather than the true
@@ -549,15 +549,15 @@ partial class Matrix2 {
 		return sum;
 	}
 	internal void SwapColumns(int first, int second) {
-		BlasKernels.smethod_9(Rows, Data, ColumnStartIndex(first), UnitStride, Data, ColumnStartIndex(second), UnitStride);
+		BlasKernels.Swap(Rows, Data, ColumnStartIndex(first), UnitStride, Data, ColumnStartIndex(second), UnitStride);
 	}
 	internal void SwapRows(int first, int second) {
-		BlasKernels.smethod_9(Columns, Data, OffsetOf(first), Stride, Data, OffsetOf(second), Stride);
+		BlasKernels.Swap(Columns, Data, OffsetOf(first), Stride, Data, OffsetOf(second), Stride);
 	}
 	internal void AssignTransposeOf(Matrix2 source) {
 		int columnCount = source.Columns;
 		for (int rowCount = source.Rows, i = 0; i < rowCount; i++)
-			BlasKernels.smethod_1(columnCount, source.Data, source.OffsetOf(i), source.Stride, Data, ColumnStartIndex(i), UnitStride);
+			BlasKernels.Copy(columnCount, source.Data, source.OffsetOf(i), source.Stride, Data, ColumnStartIndex(i), UnitStride);
 	}
 	/// <summary>
 	/// A single row becomes a single column by packing its values into the first Rows slots. A
@@ -603,7 +603,7 @@ partial class Matrix2 {
 		}
 	}
 	internal static void ApplyTriangularSolve(BlasKernels.Side side, BlasKernels.Transposition transposition, BlasKernels.Triangle2 triangle, Matrix2 matrix, ref MatrixView vector) {
-		BlasKernels.smethod_13(side, transposition, triangle, matrix.Rows, matrix.Data, matrix.Offset, matrix.Stride, vector.data, vector.offset, vector.stride);
+		BlasKernels.TriangularSolve(side, transposition, triangle, matrix.Rows, matrix.Data, matrix.Offset, matrix.Stride, vector.data, vector.offset, vector.stride);
 	}
 	internal class Permutation {
 		private static readonly int[ ] EmptyIndices = new int[0];
@@ -802,13 +802,13 @@ partial class Matrix2 {
 				workspace.AllocateDoubles(workSize, out work, out workOffset);
 				removedColumns = null;
 				Permutation pivots = workspace.AllocatePermutation(columnCount);
-				double rhsNorm = LapackRoutines.smethod_5('M', rowCount, 1, b, bOffset, bStride, work, workOffset);
+				double rhsNorm = LapackRoutines.MatrixNorm('M', rowCount, 1, b, bOffset, bStride, work, workOffset);
 				int rhsScaling = 0;
 				if (rhsNorm > 0.0 && rhsNorm < SmallNumber) {
-					LapackRoutines.smethod_11('G', 0, 0, rhsNorm, SmallNumber, rowCount, 1, b, bOffset, bStride);
+					LapackRoutines.Scale('G', 0, 0, rhsNorm, SmallNumber, rowCount, 1, b, bOffset, bStride);
 					rhsScaling = 1;
 				} else if (rhsNorm > LargeNumber) {
-					LapackRoutines.smethod_11('G', 0, 0, rhsNorm, LargeNumber, rowCount, 1, b, bOffset, bStride);
+					LapackRoutines.Scale('G', 0, 0, rhsNorm, LargeNumber, rowCount, 1, b, bOffset, bStride);
 					rhsScaling = 2;
 				}
 				int[ ] pivotIndices;
@@ -828,15 +828,15 @@ partial class Matrix2 {
 					if (keepLastColumn)
 						pivotIndices[pivotStart + columnCount - 1] = columnCount;
 					matrixScaling = 0;
-					matrixNorm = LapackRoutines.smethod_5('M', rowCount, columnCount, a, aOffset, aStride, work, workOffset);
+					matrixNorm = LapackRoutines.MatrixNorm('M', rowCount, columnCount, a, aOffset, aStride, work, workOffset);
 					if (matrixNorm > 0.0 && matrixNorm < SmallNumber) {
-						LapackRoutines.smethod_11('G', 0, 0, matrixNorm, SmallNumber, rowCount, columnCount, a, aOffset, aStride);
+						LapackRoutines.Scale('G', 0, 0, matrixNorm, SmallNumber, rowCount, columnCount, a, aOffset, aStride);
 						matrixScaling = 1;
 					} else if (matrixNorm > LargeNumber) {
-						LapackRoutines.smethod_11('G', 0, 0, matrixNorm, LargeNumber, rowCount, columnCount, a, aOffset, aStride);
+						LapackRoutines.Scale('G', 0, 0, matrixNorm, LargeNumber, rowCount, columnCount, a, aOffset, aStride);
 						matrixScaling = 2;
 					}
-					LapackRoutines.smethod_1(rowCount, columnCount, a, aOffset, aStride, pivotIndices, pivotStart, work, workOffset, work, workOffset + minDimension);
+					LapackRoutines.QrFactorPivoted(rowCount, columnCount, a, aOffset, aStride, pivotIndices, pivotStart, work, workOffset, work, workOffset + minDimension);
 					int minEstimateOffset = workOffset + minDimension;
 					int maxEstimateOffset = minEstimateOffset + minDimension;
 					work[maxEstimateOffset] = 1.0;
@@ -854,8 +854,8 @@ partial class Matrix2 {
 					for (; rank < minDimension; rank++) {
 						double newSmallest, newLargest, sineSmall, sineLarge, cosineSmall, cosineLarge;
 						double diagonal = a[aOffset + rank + rank * aStride];
-						LapackRoutines.smethod_4(2, rank, work, minEstimateOffset, smallest, a, aOffset + rank * aStride, diagonal, out newSmallest, out sineSmall, out cosineSmall);
-						LapackRoutines.smethod_4(1, rank, work, maxEstimateOffset, largest, a, aOffset + rank * aStride, diagonal, out newLargest, out sineLarge, out cosineLarge);
+						LapackRoutines.IncrementalCondition(2, rank, work, minEstimateOffset, smallest, a, aOffset + rank * aStride, diagonal, out newSmallest, out sineSmall, out cosineSmall);
+						LapackRoutines.IncrementalCondition(1, rank, work, maxEstimateOffset, largest, a, aOffset + rank * aStride, diagonal, out newLargest, out sineLarge, out cosineLarge);
 						// The negated test also sends a NaN estimate into the removal branch.
 						if (!(newLargest * tolerance <= newSmallest)) {
 							if (removedColumns == null)
@@ -894,14 +894,14 @@ partial class Matrix2 {
 				// Rank-deficient case: the trailing columns are first reduced into the leading
 				// triangle so a minimum-norm solution can be formed.
 				if (rank < columnCount)
-					LapackRoutines.smethod_19(rank, columnCount, a, aOffset, aStride, work, workOffset + minDimension, work, workOffset + minDimension * 2);
-				LapackRoutines.smethod_15(BlasKernels.JobMode.const_0, BlasKernels.Transposition.const_1, rowCount, 1, minDimension, a, aOffset, aStride, work, workOffset, b, bOffset, bStride, work, workOffset + minDimension * 2);
-				BlasKernels.smethod_10(BlasKernels.JobMode.const_0, BlasKernels.Side.const_0, BlasKernels.Transposition.const_0, BlasKernels.Triangle2.const_0, rank, 1, 1.0, a, aOffset, aStride, b, bOffset, bStride);
+					LapackRoutines.ReduceTrapezoid(rank, columnCount, a, aOffset, aStride, work, workOffset + minDimension, work, workOffset + minDimension * 2);
+				LapackRoutines.ApplyQ(BlasKernels.JobMode.Left, BlasKernels.Transposition.Transpose, rowCount, 1, minDimension, a, aOffset, aStride, work, workOffset, b, bOffset, bStride, work, workOffset + minDimension * 2);
+				BlasKernels.TriangularSolveMatrix(BlasKernels.JobMode.Left, BlasKernels.Side.Upper, BlasKernels.Transposition.NoTranspose, BlasKernels.Triangle2.NonUnit, rank, 1, 1.0, a, aOffset, aStride, b, bOffset, bStride);
 				// Components past the rank are zeroed before the transformation is applied back.
 				if (rank < columnCount) {
 					for (int i = rank; i < columnCount; i++)
 						b[bOffset + i] = 0.0;
-					LapackRoutines.smethod_17(BlasKernels.JobMode.const_0, BlasKernels.Transposition.const_1, columnCount, 1, rank, columnCount - rank, a, aOffset, aStride, work, workOffset + minDimension, b, bOffset, bStride, work, workOffset + minDimension * 2);
+					LapackRoutines.ApplyZ(BlasKernels.JobMode.Left, BlasKernels.Transposition.Transpose, columnCount, 1, rank, columnCount - rank, a, aOffset, aStride, work, workOffset + minDimension, b, bOffset, bStride, work, workOffset + minDimension * 2);
 				}
 				// Undoes the column pivoting by writing each value to its original column
 				// position.
@@ -910,16 +910,16 @@ partial class Matrix2 {
 				// Undoes the matrix scaling on the solution and restores the scaled upper triangle
 				// of a.
 				if (matrixScaling == 1) {
-					LapackRoutines.smethod_11('G', 0, 0, matrixNorm, SmallNumber, columnCount, 1, solution.data, solution.offset, solution.stride);
-					LapackRoutines.smethod_11('U', 0, 0, SmallNumber, matrixNorm, rank, rank, a, aOffset, aStride);
+					LapackRoutines.Scale('G', 0, 0, matrixNorm, SmallNumber, columnCount, 1, solution.data, solution.offset, solution.stride);
+					LapackRoutines.Scale('U', 0, 0, SmallNumber, matrixNorm, rank, rank, a, aOffset, aStride);
 				} else if (matrixScaling == 2) {
-					LapackRoutines.smethod_11('G', 0, 0, matrixNorm, LargeNumber, columnCount, 1, solution.data, solution.offset, solution.stride);
-					LapackRoutines.smethod_11('U', 0, 0, LargeNumber, matrixNorm, rank, rank, a, aOffset, aStride);
+					LapackRoutines.Scale('G', 0, 0, matrixNorm, LargeNumber, columnCount, 1, solution.data, solution.offset, solution.stride);
+					LapackRoutines.Scale('U', 0, 0, LargeNumber, matrixNorm, rank, rank, a, aOffset, aStride);
 				}
 				if (rhsScaling == 1) {
-					LapackRoutines.smethod_11('G', 0, 0, SmallNumber, rhsNorm, columnCount, 1, solution.data, solution.offset, solution.stride);
+					LapackRoutines.Scale('G', 0, 0, SmallNumber, rhsNorm, columnCount, 1, solution.data, solution.offset, solution.stride);
 				} else if (rhsScaling == 2) {
-					LapackRoutines.smethod_11('G', 0, 0, LargeNumber, rhsNorm, columnCount, 1, solution.data, solution.offset, solution.stride);
+					LapackRoutines.Scale('G', 0, 0, LargeNumber, rhsNorm, columnCount, 1, solution.data, solution.offset, solution.stride);
 				}
 				return true;
 			} finally {
@@ -1005,10 +1005,10 @@ partial class Matrix2 {
 					try {
 						Matrix2 crossProducts = workspace.AllocateMatrix(coefficientCount, coefficientCount);
 						for (int i = 0; i < coefficientCount; i++) {
-							crossProducts[i, i] = BlasKernels.smethod_2(count, design.Data, design.ColumnStartIndex(i), design.UnitStride, design.Data, design.ColumnStartIndex(i), design.UnitStride);
+							crossProducts[i, i] = BlasKernels.Dot(count, design.Data, design.ColumnStartIndex(i), design.UnitStride, design.Data, design.ColumnStartIndex(i), design.UnitStride);
 							int j = i;
 							while (++j < coefficientCount) {
-								double product = BlasKernels.smethod_2(count, design.Data, design.ColumnStartIndex(i), design.UnitStride, design.Data, design.ColumnStartIndex(j), design.UnitStride);
+								double product = BlasKernels.Dot(count, design.Data, design.ColumnStartIndex(i), design.UnitStride, design.Data, design.ColumnStartIndex(j), design.UnitStride);
 								crossProducts[i, j] = product;
 								crossProducts[j, i] = product;
 							}

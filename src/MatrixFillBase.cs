@@ -40,15 +40,15 @@ internal abstract class MatrixFillBase : ShapeRendererBase
     try
     {
       // A zero width or height is skipped because scaling by zero would make the matrix singular.
-      if (this.renderState.method_2() && (double) bounds.GetWidth() != 0.0 && (double) bounds.GetHeight() != 0.0)
+      if (this.renderState.IsEnabled && (double) bounds.GetWidth() != 0.0 && (double) bounds.GetHeight() != 0.0)
       {
-        float angle = this.renderState.method_0();
-        Insets insets = this.renderState.method_10();
+        float angle = this.renderState.Angle;
+        Insets insets = this.renderState.Geometry;
         // With Append order, each step applies after the previous one: optional flip, half-unit
         // shift, scale to the bounds, move to their corner, then rotate about the center.
         MatrixOrder order = MatrixOrder.Append;
         this.matrix.Reset();
-        if (this.renderState.method_4())
+        if (this.renderState.IsRadial)
           this.matrix.Scale(-1f, 1f, order);
         FloatRectangle insetBounds = ColorPalette.smethod_13(bounds, insets);
         FloatRectangle adjustedBounds = this.AdjustBounds(insetBounds);
@@ -87,18 +87,18 @@ internal abstract class MatrixFillBase : ShapeRendererBase
 
     internal override BorderStyle2 CreateBrush()
     {
-      GradientStop[] stops = this.method_1();
+      GradientStop[] stops = this.SortedGradientStops;
       int length = stops.Length;
       // GDI+ needs a ColorBlend to start at 0 and end at 1, so missing ends get a copy of the
       // nearest stop's color.
-      bool needsStart = (double) stops[0].method_2() != 0.0;
-      bool needsEnd = (double) stops[length - 1].method_2() != 1.0;
+      bool needsStart = (double) stops[0].Position != 0.0;
+      bool needsEnd = (double) stops[length - 1].Position != 1.0;
       if (needsStart)
         ++length;
       if (needsEnd)
         ++length;
       WrapMode wrapMode;
-      switch (this.method_5())
+      switch (this.Kind)
       {
         case FillFormat2.FlipMode.FlipX:
           wrapMode = WrapMode.TileFlipX;
@@ -115,10 +115,10 @@ internal abstract class MatrixFillBase : ShapeRendererBase
       }
       // Two stops, or three whose outer colors match, use the two-color Blend path; all others use
       // the ColorBlend.
-      if (length == stops.Length && (length == 2 || length == 3 && stops[0].method_0() == stops[2].method_0()))
+      if (length == stops.Length && (length == 2 || length == 3 && stops[0].Color == stops[2].Color))
       {
         Blend blend;
-        float midpoint = stops[1].method_2();
+        float midpoint = stops[1].Position;
         // The middle position is compared with 100, 50 and 0, but positions elsewhere are treated
         // as 0..1, so for most three-stop inputs the custom branch runs.
         if ((double) midpoint == 100.0)
@@ -145,25 +145,25 @@ internal abstract class MatrixFillBase : ShapeRendererBase
             Positions = blendPositions
           };
         }
-        return this.CreateBlendFill(SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[0].method_0()), SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[1].method_0()), blend, wrapMode);
+        return this.CreateBlendFill(SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[0].Color), SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[1].Color), blend, wrapMode);
       }
       System.Drawing.Color[] colors = new System.Drawing.Color[length];
       float[] positions = new float[length];
       int offset = 0;
       if (needsStart)
       {
-        colors[0] = SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[0].method_0());
+        colors[0] = SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[0].Color);
         positions[0] = 0.0f;
         ++offset;
       }
       for (int index = 0; index < stops.Length; ++index)
       {
-        colors[offset + index] = SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[index].method_0());
-        positions[offset + index] = stops[index].method_2();
+        colors[offset + index] = SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[index].Color);
+        positions[offset + index] = stops[index].Position;
       }
       if (needsEnd)
       {
-        colors[length - 1] = SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[stops.Length - 1].method_0());
+        colors[length - 1] = SpreadsheetGear.Drawing.Color.GetDrawingColor(stops[stops.Length - 1].Color);
         positions[length - 1] = 1f;
       }
       // Stop order is kept as given; GDI+ requires positions in ascending order.
@@ -177,7 +177,7 @@ internal abstract class MatrixFillBase : ShapeRendererBase
 
     internal override void CopySettings(BorderStyle2 target)
     {
-      ((MatrixFillBase) target).renderState = this.method_4();
+      ((MatrixFillBase) target).renderState = this.Settings;
     }
 
     protected abstract ShapeRendererBase CreateColorBlendFill(ColorBlend blend, WrapMode wrapMode);

@@ -18,14 +18,14 @@ internal class CellTable : CalcBase
 
   internal BlockNode GetCell(WorkbookContext context, int index)
   {
-    BlockNode[] nodes = this.method_3();
+    BlockNode[] nodes = this.Nodes();
     // Indexes beyond the table grow it. TryGetCell returns null instead.
     return index < nodes.Length ? nodes[index] : this.Grow(context, index);
   }
 
   internal BlockNode TryGetCell(int index)
   {
-    BlockNode[] nodes = this.method_3();
+    BlockNode[] nodes = this.Nodes();
     return index >= nodes.Length ? null : nodes[index];
   }
 
@@ -42,8 +42,8 @@ internal class CellTable : CalcBase
   private BlockNode Grow(WorkbookContext context, int index)
   {
     BlockNode[] grown = new BlockNode[index + 1];
-    int count = this.method_3().Length;
-    ArrayUtil.CopyElements(this.method_3(), grown, count);
+    int count = this.Nodes().Length;
+    ArrayUtil.CopyElements(this.Nodes(), grown, count);
     while (true)
     {
       grown[count] = new BlockNode(context, this, this.NodeLevel(), NodeFlags.flag_2, count);
@@ -53,7 +53,7 @@ internal class CellTable : CalcBase
     }
     // The grown array must be installed before returning, or the next lookup would grow again and
     // create duplicate nodes.
-    this.method_18(grown, grown.Length);
+    this.SetNodes(grown, grown.Length);
     return grown[index];
   }
 }

@@ -337,10 +337,10 @@ internal class NumberFormat2 : IRunnable
     internal void WriteCellText(BiffRecordWriter writer)
     {
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Format);
-        writer.struct98_0.method_16(0);
-        AppendSections(ref writer.struct98_0, true);
+        writer.textBuffer.method_16(0);
+        AppendSections(ref writer.textBuffer, true);
         writer.WriteShort(GetIndex());
-        writer.WriteCellRange(ref writer.struct98_0);
+        writer.WriteCellRange(ref writer.textBuffer);
         writer.FinishRecord();
     }
 
@@ -772,7 +772,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal void SaveEntries(ElementWriter2 writer)
         {
-            writer.method_46("");
+            writer.WriteStartElement("");
             int next = 164;
             int saved = 0;
             LoadBuiltins();
@@ -783,7 +783,7 @@ internal class NumberFormat2 : IRunnable
                     saved++;
                 }
             }
-            writer.method_20("count", saved);
+            writer.WriteIntAttribute("count", saved);
             for (int i = 164; i < count; i++)
             {
                 NumberFormat2 entry = entries[i];
@@ -803,7 +803,7 @@ internal class NumberFormat2 : IRunnable
                 count--;
                 entries[count] = null;
             }
-            writer.method_59();
+            writer.CloseElement();
         }
         internal void ReadCustomFormat(ElementReader reader)
         {
@@ -836,26 +836,26 @@ internal class NumberFormat2 : IRunnable
         }
         internal void WriteFormatEntry(ElementWriter2 writer, NumberFormat2 format)
         {
-            writer.method_46("numFmt");
+            writer.WriteStartElement("numFmt");
             book.struct98_1.method_16(0);
             format.AppendSections(ref book.struct98_1, true);
-            writer.method_20("numFmtId", format.GetIndex());
-            writer.method_30("formatCode", ref book.struct98_1);
-            writer.method_59();
+            writer.WriteIntAttribute("numFmtId", format.GetIndex());
+            writer.WriteFullBufferAttribute("formatCode", ref book.struct98_1);
+            writer.CloseElement();
         }
         internal NumberFormat2 ReadFormatRecord(BiffRecordWriter reader)
         {
             int id = reader.ReadUInt16();
             int length = reader.ReadUInt16();
             int flags = reader.ReadByte();
-            reader.ReadContinuedValues(length, flags, ref reader.struct98_0);
+            reader.ReadContinuedValues(length, flags, ref reader.textBuffer);
             EnsureCapacity(id + 1);
             if (entries[id] != null)
             {
                 reader.OnEndOfData();
             }
             NumberFormat2 format = new NumberFormat2(this, id);
-            FormulaCursor cursor = new FormulaCursor(book.method_79(), reader.struct98_0);
+            FormulaCursor cursor = new FormulaCursor(book.method_79(), reader.textBuffer);
             if (!format.ParseSections(book, ref cursor, ref book.struct98_2, true))
             {
                 return null;
@@ -1131,7 +1131,7 @@ internal class NumberFormat2 : IRunnable
             {
                 result |= RenderOptions.NegativeSection;
             }
-            if (sheet.class720_0.Date1904)
+            if (sheet.parentWorkbook.Date1904)
             {
                 result |= RenderOptions.Use1904;
             }
@@ -1145,14 +1145,14 @@ internal class NumberFormat2 : IRunnable
             hasColor = false;
             scaled = false;
             text.SetLength(0);
-            CalcEngine engine = sheet.method_70();
+            CalcEngine engine = sheet.GetCalcEngine();
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
             bool result = true;
             if (sheet.method_30(row, column, value, true))
             {
                 RenderOptions options = GetRenderOptions(sheet, forDisplay);
-                result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.class720_0, value, ref this, options, 10, showZero);
+                result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.parentWorkbook, value, ref this, options, 10, showZero);
                 if (spacerCount != 0)
                 {
                     if (spacerCount > 1)
@@ -1195,7 +1195,7 @@ internal class NumberFormat2 : IRunnable
                 return false;
             }
             double number = 0.0;
-            if (!sheet.method_26(column).method_87(row, ref number, true))
+            if (!sheet.GetColumnRuns(column).method_87(row, ref number, true))
             {
                 return false;
             }
@@ -1203,11 +1203,11 @@ internal class NumberFormat2 : IRunnable
             repeatCount = 0;
             hasColor = false;
             text.SetLength(0);
-            CalcEngine engine = sheet.method_70();
+            CalcEngine engine = sheet.GetCalcEngine();
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
             value.method_15(number);
-            bool result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.class720_0, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
+            bool result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.parentWorkbook, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
             engine.Context.struct84_0.method_143();
             return result;
         }

@@ -127,7 +127,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
         if (this.sheetRenderer.GetOptions().HasPrimaryFlagFour())
         {
             this.SetPainting(true);
-            this.BeginPaint(context, false);
+            this.CompleteFrom(context, false);
             // An axis with no room is reset, which drops its levels and bounds. Hit tests and
             // drawing then find nothing on it.
             if (this.HasWidth())
@@ -138,7 +138,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 this.columnAxis.LayoutOutline(context);
             else
                 this.columnAxis.Reset5(context);
-            this.EndPaint(context, false);
+            this.DetachFrom(context, false);
             this.sheetRenderer.GetOptions().ClearPrimaryFlags(BorderFlags.Right);
         }
     }
@@ -225,13 +225,13 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
         this.height = newHeight;
     }
 
-    internal override void Draw(RenderContext context)
+    internal override void Render(RenderContext context)
     {
         this.RenderOutline(context);
         // Painting only happens after a layout pass in the same draw.
         if (!this.IsPainting())
             return;
-        this.BeginPaint(context, true);
+        this.CompleteFrom(context, true);
         context.Begin();
         if (this.HasWidth() || this.HasHeight())
         {
@@ -250,7 +250,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             this.SetConnectorLine(null);
             this.SetSymbolLine(null);
         }
-        this.EndPaint(context, true);
+        this.DetachFrom(context, true);
         this.SetPainting(false);
     }
 
@@ -724,7 +724,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 return true;
             }
 
-            internal override void ResetBounds()
+            internal void ResetBounds()
             {
                 this.bounds = IntRectangle.Empty;
             }
@@ -783,7 +783,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 this.symbolLines.DrawAll(context, symbol);
             }
 
-            internal override void Reset4()
+            internal override void Reset()
             {
                 this.bracketLines.ClearAndSetCapacity(0);
                 this.symbolLines.ClearAndSetCapacity(0);
@@ -847,7 +847,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 internal override void Reset(int capacity)
                 {
                     for (int index = 0; index < this.Count; ++index)
-                        this[index].Reset4();
+                        this[index].Reset();
                     base.Reset(capacity);
                 }
             }

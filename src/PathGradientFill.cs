@@ -38,7 +38,7 @@ internal abstract class PathGradientFill : MatrixFillBase
   /// Disposes the shared brush. After this, none of the draw methods may run, because every Execute
   /// uses owner.brush.
   /// </summary>
-  override internal void ReleaseBrush()
+  override internal void Dispose()
   {
     this.brush.Dispose();
   }
@@ -99,6 +99,20 @@ internal abstract class PathGradientFill : MatrixFillBase
     fill.target = context;
     fill.pointFs = points;
     this.Apply(ShapeGeometry.GetPointFsBounds(fill.pointFs), new ReaderCallback(fill.Execute));
+  }
+
+  /// <summary>
+  /// Text is painted with the gradient laid over its layout box.
+  /// </summary>
+  override internal void DrawTextInRect(string text, global::System.Drawing.Font font, GraphicsContext context, global::System.Drawing.RectangleF layoutRect, global::System.Drawing.StringFormat format)
+  {
+    this.Apply(layoutRect, delegate { context.GetGraphics().DrawString(text, font, this.brush, layoutRect, format); });
+  }
+
+  override internal void DrawTextAt(string text, global::System.Drawing.Font font, GraphicsContext context, float x, float y, global::System.Drawing.StringFormat format)
+  {
+    global::System.Drawing.SizeF size = context.GetGraphics().MeasureString(text, font, new global::System.Drawing.PointF(x, y), format);
+    this.Apply(new global::System.Drawing.RectangleF(x, y, size.Width, size.Height), delegate { context.GetGraphics().DrawString(text, font, this.brush, x, y, format); });
   }
 
   override internal void FillRectangle2(GraphicsContext context, global::System.Drawing.Rectangle rect)

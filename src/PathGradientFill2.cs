@@ -30,7 +30,7 @@ internal class PathGradientFill2 : PathGradientFill
 
 		protected override ShapeRendererBase CreateWrappedBrush(PathGradientBrush brush)
 		{
-			return new PathGradientFill2(brush, GetRenderState());
+			return new PathGradientFill2(brush, Settings);
 		}
 	}
 

@@ -11,7 +11,7 @@ internal class PathGradientFill3 : PathGradientFill
 	{
 		protected override ShapeRendererBase CreateWrappedBrush(PathGradientBrush brush)
 		{
-			return new PathGradientFill3(brush, this.GetState());
+			return new PathGradientFill3(brush, this.Settings);
 		}
 
 		protected override GraphicsPath CreateBasePath()

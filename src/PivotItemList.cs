@@ -71,7 +71,7 @@ internal class PivotItemList : UIElement.ElementBase.ChartElementBase
                 // Only items that are both selected and pending are rendered.
                 if (item.IsSelected() && item.IsPending())
                 {
-                    item.Render(context, SortOrder2.Custom);
+                    item.Remove(context, SortOrder2.Custom);
                 }
             }
             this.DetachFrom(context, false);

@@ -12,7 +12,7 @@ internal static class PresetGradients
     /// Stops are built by passing the position through GradientPosition helpers, so table positions
     /// are stored in that type's form rather than as raw floats.
     /// </summary>
-    private static FillFormat2.GradientStop CreateStop(PropertyBag.GradientPosition position, int rgb) => new FillFormat2.GradientStop(PropertyBag.GradientPosition.smethod_3(position), new ColorValue(rgb));
+    private static FillFormat2.GradientStop CreateStop(PropertyBag.GradientPosition position, int rgb) => new FillFormat2.GradientStop(PropertyBag.GradientPosition.ToFloat(position), new ColorValue(rgb));
 
     /// <summary>
     /// Each table lists stops in ascending position from 0 to 1; the mirror logic in
@@ -20,219 +20,219 @@ internal static class PresetGradients
     /// </summary>
     private static readonly FillFormat2.GradientStop[] presetStops0 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 8541696),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.13f), 16754688),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.28f), 8541696),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.43f), 16754688),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.58f), 8541696),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.72f), 16754688),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.87f), 8541696),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16754688)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 8541696),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.13f), 16754688),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.28f), 8541696),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.43f), 16754688),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.58f), 8541696),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.72f), 16754688),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.87f), 8541696),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16754688)
       };
     private static readonly FillFormat2.GradientStop[] presetStops1 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 13421823),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.18f), 10079487),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.36f), 10053375),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.61f), 13408767),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.82f), 10079487),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 13421823)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 13421823),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.18f), 10079487),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.36f), 10053375),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.61f), 13408767),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.82f), 10079487),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 13421823)
       };
     private static readonly FillFormat2.GradientStop[] presetStops2 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16777215),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.16f), 2039583),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.18f), 16777215),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.42f), 6513507),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.53f), 13619151),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.66f), 13619151),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.76f), 2039583),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.79f), 16777215),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 8355711)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16777215),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.16f), 2039583),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.18f), 16777215),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.42f), 6513507),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.53f), 13619151),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.66f), 13619151),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.76f), 2039583),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.79f), 16777215),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 8355711)
       };
     private static readonly FillFormat2.GradientStop[] presetStops3 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 13355979),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.13f), 6250335),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.21f), 6250335),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.63f), 16777215),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.67f), 11711154),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.69f), 2697513),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.82f), 7829367),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 15395562)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 13355979),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.13f), 6250335),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.21f), 6250335),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.63f), 16777215),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.67f), 11711154),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.69f), 2697513),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.82f), 7829367),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 15395562)
       };
     private static readonly FillFormat2.GradientStop[] presetStops4 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 6201087),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.4f), 8766207),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.7f), 12900075),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16772090)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 6201087),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.4f), 8766207),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.7f), 12900075),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16772090)
       };
     private static readonly FillFormat2.GradientStop[] presetStops5 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16555979),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.13f), 16298057),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.21f), 16298057),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.63f), 16705522),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.67f), 16339616),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.69f), 12912713),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.82f), 11812485),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16298057)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16555979),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.13f), 16298057),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.21f), 16298057),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.63f), 16705522),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.67f), 16339616),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.69f), 12912713),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.82f), 11812485),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16298057)
       };
     private static readonly FillFormat2.GradientStop[] presetStops6 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 130),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.3f), 6684815),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.65f), 12189798),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.9f), 16711680),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16744960)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 130),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.3f), 6684815),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.65f), 12189798),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.9f), 16711680),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16744960)
       };
     private static readonly FillFormat2.GradientStop[] presetStops7 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16773632),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.45f), 16742912),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.7f), 16712448),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 5048328)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16773632),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.45f), 16742912),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.7f), 16712448),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 5048328)
       };
     private static readonly FillFormat2.GradientStop[] presetStops8 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 8685764),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.53f), 13950719),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.83f), 13950719),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 9874324)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 8685764),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.53f), 13950719),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.83f), 13950719),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 9874324)
       };
     private static readonly FillFormat2.GradientStop[] presetStops9 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 15129772),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.12f), 15128458),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.3f), 13085772),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.45f), 15128458),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.77f), 13085772),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 15129772)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 15129772),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.12f), 15128458),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.3f), 13085772),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.45f), 15128458),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.77f), 13085772),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 15129772)
       };
     private static readonly FillFormat2.GradientStop[] presetStops10 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16508078),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.13f), 12423722),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.21f), 12423722),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.63f), 16508078),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.67f), 12423722),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.69f), 8609303),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.82f), 10651977),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16442295)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16508078),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.13f), 12423722),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.21f), 12423722),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.63f), 16508078),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.67f), 12423722),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.69f), 8609303),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.82f), 10651977),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16442295)
       };
     private static readonly FillFormat2.GradientStop[] presetStops11 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 14478325),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.08f), 8628163),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.13f), 7770041),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.21f), 8628163),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.52f), 16777215),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.56f), 10249571),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.58f), 8400941),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.71f), 12603982),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.94f), 15456980),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 5580316)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 14478325),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.08f), 8628163),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.13f), 7770041),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.21f), 8628163),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.52f), 16777215),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.56f), 10249571),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.58f), 8400941),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.71f), 12603982),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.94f), 15456980),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 5580316)
       };
     private static readonly FillFormat2.GradientStop[] presetStops12 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 0),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.2f), 64),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.5f), 4194368),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.75f), 9371712),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.9f), 15889152),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16760576)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 0),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.2f), 64),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.5f), 4194368),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.75f), 9371712),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.9f), 15889152),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16760576)
       };
     private static readonly FillFormat2.GradientStop[] presetStops13 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 14070172),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.3f), 13934188),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.7f), 10900776),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 6696978)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 14070172),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.3f), 13934188),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.7f), 10900776),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 6696978)
       };
     private static readonly FillFormat2.GradientStop[] presetStops14 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 14543823),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.5f), 10270830),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 1403667)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 14543823),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.5f), 10270830),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 1403667)
       };
     private static readonly FillFormat2.GradientStop[] presetStops15 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 0),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.4f), 660108),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.7f), 1580231),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.88f), 7341524),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 9190801)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 0),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.4f), 660108),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.7f), 1580231),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.88f), 7341524),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 9190801)
       };
     private static readonly FillFormat2.GradientStop[] presetStops16 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 251048),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.25f), 2217696),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.75f), 34790),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 23743)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 251048),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.25f), 2217696),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.75f), 34790),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 23743)
       };
     private static readonly FillFormat2.GradientStop[] presetStops17 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16773073),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.65f), 15789013),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 13747103)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16773073),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.65f), 15789013),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 13747103)
       };
     private static readonly FillFormat2.GradientStop[] presetStops18 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 3381759),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.16f), 52428),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.47f), 10066431),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.6f), 3041170),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.71f), 3355596),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.81f), 1143039),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 26265)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 3381759),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.16f), 52428),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.47f), 10066431),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.6f), 3041170),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.71f), 3355596),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.81f), 1143039),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 26265)
       };
     private static readonly FillFormat2.GradientStop[] presetStops19 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 10879915),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.21f), 530939),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.35f), 1740104),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.52f), 16776960),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.73f), 15613719),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.88f), 15210342),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 10879915)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 10879915),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.21f), 530939),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.35f), 1740104),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.52f), 16776960),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.73f), 15613719),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.88f), 15210342),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 10879915)
       };
     private static readonly FillFormat2.GradientStop[] presetStops20 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16724889),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.25f), 16737843),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.5f), 16776960),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.75f), 108431),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 3368703)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16724889),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.25f), 16737843),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.5f), 16776960),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.75f), 108431),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 3368703)
       };
     private static readonly FillFormat2.GradientStop[] presetStops21 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 130),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.13f), 18431),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.28f), 130),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.43f), 18431),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.58f), 130),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.72f), 18431),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.87f), 130),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 18431)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 130),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.13f), 18431),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.28f), 130),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.43f), 18431),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.58f), 130),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.72f), 18431),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.87f), 130),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 18431)
       };
     private static readonly FillFormat2.GradientStop[] presetStops22 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16777215),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.07f), 15132390),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.32f), 8225942),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.47f), 15132390),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.85f), 8225942),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 15132390)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16777215),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.07f), 15132390),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.32f), 8225942),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.47f), 15132390),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.85f), 8225942),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 15132390)
       };
     private static readonly FillFormat2.GradientStop[] presetStops23 = new FillFormat2.GradientStop[]
       {
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.0f), 16509639),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.18f), 16705522),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.36f), 16435069),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.61f), 16492925),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(0.82f), 16503964),
-        CreateStop(PropertyBag.GradientPosition.smethod_2(1f), 16705522)
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.0f), 16509639),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.18f), 16705522),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.36f), 16435069),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.61f), 16492925),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(0.82f), 16503964),
+        CreateStop(PropertyBag.GradientPosition.FromFloat(1f), 16705522)
       };
     /// <summary>
     /// Order here defines the mapping to PresetGradientType: FindPresetType returns the array index
@@ -340,7 +340,7 @@ internal static class PresetGradients
             {
                 // Positions are compared through GradientPosition rather than as raw floats, so
                 // small float differences in stored stops can still match; colours must be equal.
-                if (PropertyBag.GradientPosition.smethod_6(PropertyBag.GradientPosition.smethod_2(first.Position()), PropertyBag.GradientPosition.smethod_2(second.Position())))
+                if (PropertyBag.GradientPosition.smethod_6(PropertyBag.GradientPosition.FromFloat(first.Position()), PropertyBag.GradientPosition.FromFloat(second.Position())))
                     return first.Color().Equals(second.Color());
                 return false;
             }))

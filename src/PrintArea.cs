@@ -177,7 +177,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             context.SetScale (- printerOffsetX, - printerOffsetY, false);
         }
 
-        header.RenderSection (context);
+        header.Render (context);
 
         BeginSection (context, true, PrintSection.Body);
 
@@ -185,7 +185,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         
         EndSection (context, true, PrintSection.Body);
 
-        footer.RenderSection (context);
+        footer.Render (context);
 
         if (offsetPage)
         {
@@ -387,7 +387,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         /// bounds and is placed by its alignment. Begin/EndSection run even when all three texts
         /// are empty.
         /// </summary>
-        internal override void RenderSection (
+        internal override void Render (
             RenderContext context
             )
         {
@@ -629,7 +629,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                             );
                         element.AssignBounds (GetBounds ());
                         element.PrepareForVisit (context);
-                        element.RenderSection (context);
+                        element.Render (context);
                     }
                 }
             }
@@ -799,7 +799,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 context.SetScale (get_CenterOffsetX (), get_CenterOffsetY (), false);
             }
 
-            Paint3 (context);
+            Render (context);
             layout.Render (context);
 
             if (HasCenterOffset ())
@@ -1338,7 +1338,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 context.SetScale (get_CenterOffsetX (), get_CenterOffsetY (), false);
             }
 
-            Paint3 (context);
+            Render (context);
 
             if (rowTitleCount != 0)
             {
@@ -1485,29 +1485,29 @@ internal abstract class PrintArea : UIElement.ElementBase
             GetActiveRenderer ().PaintItem (context);
         }
 
-        ViewMetrics IGridView.imethod_21 ()
+        ViewMetrics IGridView.BeginGraphics ()
         {
             return GetIteratorContext ().Metrics ();
         }
 
-        void IGridView.imethod_23 ()
+        void IGridView.EndGraphics ()
         {
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        bool IGridView.imethod_0 ()
+        bool IGridView.ShowFormulas ()
         {
             return false;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        bool IGridView.imethod_1 ()
+        bool IGridView.ShowZeros ()
         {
             return get_Sheet ().WindowInfo.DisplayZeros;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_2 ()
+        int IGridView.GetScrollColumn ()
         {
             switch (activePane)
             {
@@ -1524,14 +1524,14 @@ internal abstract class PrintArea : UIElement.ElementBase
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        void IGridView.imethod_3 (
+        void IGridView.SetScrollColumn (
             int value
             )
         {
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_4 ()
+        int IGridView.GetScrollRow ()
         {
             switch (activePane)
             {
@@ -1547,20 +1547,20 @@ internal abstract class PrintArea : UIElement.ElementBase
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        void IGridView.imethod_5 (
+        void IGridView.SetScrollRow (
             int value
             )
         {
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        bool IGridView.imethod_6 ()
+        bool IGridView.IsRowUnfrozen ()
         {
             return true;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_7 ()
+        int IGridView.GetLastColumn ()
         {
             switch (activePane)
             {
@@ -1579,7 +1579,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_8 ()
+        int IGridView.GetLastRow ()
         {
             switch (activePane)
             {
@@ -1599,7 +1599,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_9 ()
+        int IGridView.GetFirstColumn ()
         {
             switch (activePane)
             {
@@ -1613,7 +1613,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_10 ()
+        int IGridView.GetFirstRow ()
         {
             switch (activePane)
             {
@@ -1628,49 +1628,49 @@ internal abstract class PrintArea : UIElement.ElementBase
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        bool IGridView.imethod_11 ()
+        bool IGridView.ShowsComments ()
         {
             return false;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        SheetModel IGridView.imethod_12 ()
+        SheetModel IGridView.GetSheetModel ()
         {
             return sheetModel;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        ShapeLayout IGridView.imethod_13 ()
+        ShapeLayout IGridView.GetLayout ()
         {
             return null;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        ShapeLayoutInfo IGridView.imethod_14 ()
+        ShapeLayoutInfo IGridView.GetShapeLayoutInfo ()
         {
             return null;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        IWorksheet IGridView.imethod_15 ()
+        IWorksheet IGridView.GetWorksheet ()
         {
             return get_Sheet ();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        IWorksheetWindowInfo IGridView.imethod_16 ()
+        IWorksheetWindowInfo IGridView.GetWindowInfo ()
         {
             return GetWindowInfo ();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        int IGridView.imethod_17 ()
+        int IGridView.GetZoom ()
         {
             // The grid renders at the current zoom, which the fit search changes between tries.
             return zoom;
         }
 
-        LockableControlShape IGridView.imethod_18 (
+        LockableControlShape IGridView.CreateCustomShape (
             ShapeBase.ShapeContainer container, 
             IShape shape
             )
@@ -1678,7 +1678,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             return null;
         }
 
-        LockableControlShape IGridView.imethod_19 (
+        LockableControlShape IGridView.CreateFormControl (
             ShapeBase.ShapeContainer container, 
             IShape shape
             )
@@ -1686,14 +1686,14 @@ internal abstract class PrintArea : UIElement.ElementBase
             return null;
         }
 
-        bool IGridView.imethod_20 (
+        bool IGridView.IsShapeAllowed (
             IShape shape
             )
         {
             return false;
         }
 
-        void IGridView.imethod_22 (
+        void IGridView.GetGridlineColor (
             out Color color, 
             out int colorIndex, 
             out bool showGridlines

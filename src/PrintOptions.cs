@@ -12,5 +12,12 @@ internal enum PrintOptions
 	Footer = 2,
 	Gridlines = 4,
 	Titles = 8,
-	Comments = 16
+	Comments = 16,
+	// The state flags of a drawn element (UIElement).
+	None = 0,
+	Selected = 1,
+	Hidden = 2,
+	Enabled = 4,
+	Frozen = 8,
+	ReadOnly = 16
 }

@@ -3,7 +3,7 @@ using SpreadsheetGear;
 using SpreadsheetGear.Commands;
 using SpreadsheetGear.Shapes;
 
-internal abstract class RangeCommands : CommandRange
+internal abstract partial class RangeCommands : CommandRange
 {
 	internal RangeCommands(IRange range) : base(range)
 	{

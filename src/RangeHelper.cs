@@ -229,10 +229,10 @@ internal class RangeHelper : ColorPalette
     internal static void CopyAreas(SpreadsheetGear.IRange range, RangeIndex areas)
     {
         int areaCount = range.AreaCount;
-        areas.method_0(areaCount);
+        areas.Clear(areaCount);
         for (int i = 0; i < areaCount; i++)
         {
-            areas.method_1(ToCellRect(range.GetArea(i)));
+            areas.Add(ToCellRect(range.GetArea(i)));
         }
     }
 
@@ -256,13 +256,13 @@ internal class RangeHelper : ColorPalette
     internal static string BuildAddressList(SpreadsheetGear.IWorkbookSet workbookSet, SpreadsheetGear.IWorksheet worksheet, RangeIndex areas, bool external, bool rowAbsolute, bool columnAbsolute)
     {
         string text = "";
-        for (int i = 0; i < areas.method_15(); i++)
+        for (int i = 0; i < areas.Count(); i++)
         {
             if (i != 0)
             {
                 text += ((WorkbookContext)workbookSet).GetLocale().ListSeparator();
             }
-            text += BuildRectAddress(workbookSet, worksheet, areas.method_5(i), external, rowAbsolute, columnAbsolute);
+            text += BuildRectAddress(workbookSet, worksheet, areas.GetItem(i), external, rowAbsolute, columnAbsolute);
         }
         return text;
     }

@@ -73,7 +73,7 @@ internal struct RangeMap3
 			// With IsTracking set, storing the default value removes the index from any segment
 			// instead of recording it.
 			if ((IsTracking
-						&& CellIndex.smethod_0(defaultValue, value)))
+						&& CellIndex.AreEqual(defaultValue, value)))
 			{
 				ClearRange(index, index);
 				return;
@@ -85,7 +85,7 @@ internal struct RangeMap3
 				if ((Cursor == (count - 1)) && (index > current.End))
 				{
 					if ((index == (current.End + 1))
-								&& CellIndex.smethod_0(value, current.Value))
+								&& CellIndex.AreEqual(value, current.Value))
 					{
 						int end = (current.End + 1);
 						current.End = end;
@@ -119,7 +119,7 @@ internal struct RangeMap3
 					if ((count > 0))
 					{
 						if ((index == (current.End + 1))
-									&& CellIndex.smethod_0(current.Value, value))
+									&& CellIndex.AreEqual(current.Value, value))
 						{
 							int end = (current.End + 1);
 							current.End = end;
@@ -130,7 +130,7 @@ internal struct RangeMap3
 							}
 							int next = ToPhysicalIndex((Cursor + 1));
 							if (((current.End + 1) != segments[next].Start)
-										|| (CellIndex.smethod_0(value, segments[next].Value) == false))
+										|| (CellIndex.AreEqual(value, segments[next].Value) == false))
 							{
 								return;
 							}
@@ -138,7 +138,7 @@ internal struct RangeMap3
 							return;
 						}
 						if ((index == (current.Start - 1))
-									&& CellIndex.smethod_0(current.Value, value))
+									&& CellIndex.AreEqual(current.Value, value))
 						{
 							int start = (current.Start - 1);
 							current.Start = start;
@@ -149,7 +149,7 @@ internal struct RangeMap3
 							}
 							int previous = ToPhysicalIndex((Cursor - 1));
 							if ((current.Start != (segments[previous].End + 1))
-										|| (CellIndex.smethod_0(value, segments[previous].Value) == false))
+										|| (CellIndex.AreEqual(value, segments[previous].Value) == false))
 							{
 								return;
 							}
@@ -160,7 +160,7 @@ internal struct RangeMap3
 						{
 							int next = ToPhysicalIndex((Cursor + 1));
 							if (((index + 1) == segments[next].Start)
-										&& CellIndex.smethod_0(value, segments[next].Value))
+										&& CellIndex.AreEqual(value, segments[next].Value))
 							{
 								segments[next].Start = (segments[next].Start - 1);
 								return;
@@ -170,7 +170,7 @@ internal struct RangeMap3
 						{
 							int previous = ToPhysicalIndex((Cursor - 1));
 							if (((index - 1) == segments[previous].End)
-										&& CellIndex.smethod_0(value, segments[previous].Value))
+										&& CellIndex.AreEqual(value, segments[previous].Value))
 							{
 								segments[previous].End = (segments[previous].End + 1);
 								return;
@@ -199,7 +199,7 @@ internal struct RangeMap3
 					return;
 				}
 				// Writing the value a segment already holds changes nothing.
-				if (CellIndex.smethod_0(current.Value, value))
+				if (CellIndex.AreEqual(current.Value, value))
 				{
 					return;
 				}
@@ -227,7 +227,7 @@ internal struct RangeMap3
 					{
 						int previous = ToPhysicalIndex((Cursor - 1));
 						if (((segments[previous].End + 1) == index)
-									&& CellIndex.smethod_0(segments[previous].Value, value))
+									&& CellIndex.AreEqual(segments[previous].Value, value))
 						{
 							// The boundary moves one index left. Cursor and current follow the
 							// previous segment, which now covers index.
@@ -289,7 +289,7 @@ internal struct RangeMap3
 				{
 					int next = ToPhysicalIndex((Cursor + 1));
 					if (((segments[next].Start - 1) == index)
-								&& CellIndex.smethod_0(segments[next].Value, value))
+								&& CellIndex.AreEqual(segments[next].Value, value))
 					{
 						int position = Cursor;
 						Cursor = (position + 1);
@@ -337,7 +337,7 @@ internal struct RangeMap3
 	/// </summary>
 	internal void AssignAll(CellIndex value)
 	{
-		if (CellIndex.smethod_0(defaultValue, value))
+		if (CellIndex.AreEqual(defaultValue, value))
 		{
 			return;
 		}
@@ -383,7 +383,7 @@ internal struct RangeMap3
 	/// </summary>
 	internal void AddSegment(int start, int end, CellIndex value, CellIndex newDefault, int limit, ref int written, ref List<Segment> list)
 	{
-		if (CellIndex.smethod_0(value, newDefault))
+		if (CellIndex.AreEqual(value, newDefault))
 		{
 			return;
 		}
@@ -544,7 +544,7 @@ internal struct RangeMap3
 			if ((Cursor > 0))
 			{
 				int previous = ToPhysicalIndex((Cursor - 1));
-				if (CellIndex.smethod_0(segments[previous].Value, current.Value)
+				if (CellIndex.AreEqual(segments[previous].Value, current.Value)
 							&& (segments[previous].End == (current.Start - 1)))
 				{
 					segments[previous].End = current.End;
@@ -557,7 +557,7 @@ internal struct RangeMap3
 				break;
 			}
 			int next = ToPhysicalIndex((Cursor + 1));
-			if ((CellIndex.smethod_0(segments[next].Value, current.Value) == false)
+			if ((CellIndex.AreEqual(segments[next].Value, current.Value) == false)
 						|| (segments[next].Start != (current.End + 1)))
 			{
 				break;
@@ -642,7 +642,7 @@ internal struct RangeMap3
 				limit = (position + ((targetEnd - targetStart) + 1));
 			}
 			int length = (limit - position);
-			if (CellIndex.smethod_1(newItem, defaultValue))
+			if (CellIndex.AreEqual(newItem, defaultValue))
 			{
 				AssignRange(targetStart, ((targetStart + length) - 1), newItem);
 			}
@@ -721,7 +721,7 @@ internal struct RangeMap3
 				// is false for their values.
 				if (((Cursor != 0)
 							&& (((segments[ToPhysicalIndex((Cursor - 1))].End + 1) >= newStart)
-								&& (CellIndex.smethod_1(segments[ToPhysicalIndex((Cursor - 1))].Value, current.Value) == false))))
+								&& (CellIndex.AreEqual(segments[ToPhysicalIndex((Cursor - 1))].Value, current.Value) == false))))
 				{
 					segments[ToPhysicalIndex((Cursor - 1))].End = newEnd;
 					RemoveCurrent();
@@ -1137,7 +1137,7 @@ internal struct RangeMap3
 	internal void AssignRange(int start, int end, CellIndex value)
 	{
 		if ((IsTracking
-					&& CellIndex.smethod_0(defaultValue, value)))
+					&& CellIndex.AreEqual(defaultValue, value)))
 		{
 			ClearRange(start, end);
 			return;
@@ -1255,7 +1255,7 @@ internal struct RangeMap3
 	/// </summary>
 	internal void ReplaceValue(int index, CellIndex value)
 	{
-		if (CellIndex.smethod_1(value, defaultValue))
+		if (CellIndex.AreEqual(value, defaultValue))
 		{
 			this[index] = value;
 		}
@@ -1336,7 +1336,7 @@ internal struct RangeMap3
 
 	private void CloneValueAt(int position)
 	{
-		CellIndex item = segments[ToPhysicalIndex(position)].Value.method_13();
+		CellIndex item = segments[ToPhysicalIndex(position)].Value.Clone();
 		segments[ToPhysicalIndex(position)].Value = item;
 		if ((position == Cursor))
 		{
@@ -1665,7 +1665,7 @@ internal struct RangeMap3
 
 		internal bool SameAs(Segment other)
 		{
-			return (((Start == other.Start) && (End == other.End)) && CellIndex.smethod_0(Value, other.Value));
+			return (((Start == other.Start) && (End == other.End)) && CellIndex.AreEqual(Value, other.Value));
 		}
 
 		internal int Start
@@ -1715,9 +1715,9 @@ internal struct RangeMap3
 			start += offset;
 			end += offset;
 			int index = 0;
-			while ((index < item.method_3()))
+			while ((index < item.Count()))
 			{
-				item.method_23()[item.method_44(index)].method_7(valueOffset);
+				item.Spans()[item.SpanIndex(index)].Shift(valueOffset);
 				index++;
 			}
 		}
@@ -1726,7 +1726,7 @@ internal struct RangeMap3
 		{
 			start = other.start;
 			end = other.end;
-			item.method_14(ref other.item);
+			item.CopyFrom(ref other.item);
 		}
 	}
 	#endregion Struct 'Segment'

@@ -82,7 +82,7 @@ internal abstract class RangeShapeBase : HeaderResizeBase
 	{
 		// When the hit column is part of an entire-column selection, every selected column is
 		// resized; otherwise only the hit column.
-		if (this.GetRange().IsEntireColumns && this.GetWorksheetTools().IsColumnSelected(this.hitPart.GetIndex()))
+		if (this.GetRange().IsEntireColumns && this.GetWorksheetTools().ContainsColumn(this.hitPart.GetIndex()))
 			return this.GetRange();
 		return this.GetWorksheet().Cells[0, this.hitPart.GetIndex()];
 	}

@@ -346,8 +346,8 @@ internal class RenderState {
     this.sheet = this.GetHost().GetSheetAsInfo();
     this.range = this.sheet.Cells;
     this.values = this.sheet;
-    this.showGridLines = this.GetHost().GetHostView().ShowGridLines();
-    this.showHeadings = this.GetHost().GetHostView().ShowHeadings();
+    this.showGridLines = this.GetHost().GetHostView().ShowFormulas();
+    this.showHeadings = this.GetHost().GetHostView().ShowZeros();
     this.isEnabled = true;
   }
 

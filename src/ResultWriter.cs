@@ -153,7 +153,7 @@ internal partial class FormulaNodes
 
 			case ArgumentKind.SheetArea:
 				LoadBounds(ref state);
-				return sheet.method_51(ref state);
+				return sheet.EvaluateNumber(ref state);
 			}
 
 			state.set_Error(ValueError.Value);
@@ -175,7 +175,7 @@ internal partial class FormulaNodes
 				if (state.Iteration.TryReuseArea(ref state, IterationState.IterationMode.Array, sheet, ref area))
 					return; 
 
-				sheet.method_52(ref state);
+				sheet.EvaluateToState(ref state);
 				// The mark is only committed when no error was raised, so a failed read leaves the
 				// iteration state as it was.
 				if (state.IsErrorFree())
@@ -227,7 +227,7 @@ internal partial class FormulaNodes
 				return;
 			case ArgumentKind.SheetArea:
 				LoadBounds(ref state);
-				sheet.method_52(ref state);
+				sheet.EvaluateToState(ref state);
 				return;
 			case ArgumentKind.Union2:
 			case ArgumentKind.Reference:
@@ -244,7 +244,7 @@ internal partial class FormulaNodes
 					state.ArgumentCount = struct96_0[i].FirstColumn();
 					state.RowEnd = struct96_0[i].Bottom();
 					state.ColumnEnd = struct96_0[i].LastColumn();
-					sheet.method_52(ref state);
+					sheet.EvaluateToState(ref state);
 				}
 				return;
 			case ArgumentKind.CellRef:
@@ -290,12 +290,12 @@ internal partial class FormulaNodes
 
 		internal RunStore ResolveCell(ref CalcEngine.EvalState state)
 		{
-			return state.struct67_0.method_1(sheet.method_26(Column), Row);
+			return state.struct67_0.method_1(sheet.GetColumnRuns(Column), Row);
 		}
 
 		internal RunStore ResolveErrorReference(ref CalcEngine.EvalState state)
 		{
-			return WorksheetBase.smethod_7(ref state, ValueError.Ref);
+			return WorksheetBase.SetError(ref state, ValueError.Ref);
 		}
 
 		/// <summary>
@@ -316,25 +316,25 @@ internal partial class FormulaNodes
 				{
 					if (currentRow >= ColStart && currentRow <= ColEnd) 
 					{
-						return state.struct67_0.method_1(sheet.method_26(currentRow), rowBase);
+						return state.struct67_0.method_1(sheet.GetColumnRuns(currentRow), rowBase);
 					}
 					if (ColStart == ColEnd) 
 					{
-						return state.struct67_0.method_1(sheet.method_26(ColStart), rowBase);
+						return state.struct67_0.method_1(sheet.GetColumnRuns(ColStart), rowBase);
 					}
 				} 
 				else if (currentRow >= ColStart && currentRow <= ColEnd) 
 				{
 					if (FirstRow == EndRow) 
 					{
-						return state.struct67_0.method_1(sheet.method_26(currentRow), FirstRow);
+						return state.struct67_0.method_1(sheet.GetColumnRuns(currentRow), FirstRow);
 					}
 				} 
 				else if (FirstRow == EndRow && ColStart == ColEnd) 
 				{
-					return state.struct67_0.method_1(sheet.method_26(ColStart), FirstRow);
+					return state.struct67_0.method_1(sheet.GetColumnRuns(ColStart), FirstRow);
 				}
-				return WorksheetBase.smethod_7(ref state, ValueError.Value);
+				return WorksheetBase.SetError(ref state, ValueError.Value);
 			}
 			// During iteration a single row or column is held fixed, and the other axis is offset
 			// by the state's cursor. For example, FirstRow 3 with ParseDepth 2 gives row 5.
@@ -342,43 +342,43 @@ internal partial class FormulaNodes
 			int column = (ColStart == ColEnd) ? ColStart : (ColStart + state.ColumnCursor);
 			if (row <= EndRow && column <= ColEnd) 
 			{
-				return state.struct67_0.method_1(sheet.method_26(column), row);
+				return state.struct67_0.method_1(sheet.GetColumnRuns(column), row);
 			}
 			// Stepping past the range's end increments the iteration count and yields #N/A.
 			state.IncrementIterations();
-			return WorksheetBase.smethod_7(ref state, ValueError.NA);
+			return WorksheetBase.SetError(ref state, ValueError.NA);
 		}
 
 		internal int CountRectangleCells()
 		{
-			return sheet.method_37(FirstRow, ColStart, EndRow, ColEnd);
+			return sheet.CountCells(FirstRow, ColStart, EndRow, ColEnd);
 		}
 
 		internal int CountRowCells(int offset)
 		{
 			offset += FirstRow;
-			return sheet.method_37(offset, ColStart, offset, ColEnd);
+			return sheet.CountCells(offset, ColStart, offset, ColEnd);
 		}
 
 		internal RunStore GetOffsetCell(ref CalcEngine.EvalState state, int rowOffset, int columnOffset)
 		{
-			return state.struct67_0.method_1(sheet.method_26(ColStart + columnOffset), FirstRow + rowOffset);
+			return state.struct67_0.method_1(sheet.GetColumnRuns(ColStart + columnOffset), FirstRow + rowOffset);
 		}
 
 		internal int FindNextBlankRow(ref CalcEngine.EvalState state, int rowOffset, int columnOffset) 
 		{
 			// The search starts one row below the offset, and the result is converted back to an
 			// offset relative to FirstRow.
-			return sheet.method_41(FirstRow + rowOffset + 1, ColStart + columnOffset) - FirstRow - 1;
+			return sheet.NextBlankRow(FirstRow + rowOffset + 1, ColStart + columnOffset) - FirstRow - 1;
 		}
 
 		internal int FindNextChangedColumn(int offset)
 		{
 			// The scan is clamped to the sheet's last column as well as to ColEnd.
-			int last = Math.Min(sheet.method_38() - 1, (int)ColEnd);
+			int last = Math.Min(sheet.GetColumnCount() - 1, (int)ColEnd);
 			for (int index = ColStart + offset + 1; index <= last; index++)
 			{
-				if (FirstRow < sheet.method_26(index).method_129())
+				if (FirstRow < sheet.GetColumnRuns(index).method_129())
 					return index - ColStart;
 			}
 			// When no column is found, the result is 16384, not -1.
@@ -520,12 +520,12 @@ internal partial class FormulaNodes
 					case ArgumentKind.SheetCell:
 						state.ReferenceDepth = state.RowEnd = Row;
 						state.ArgumentCount = state.ColumnEnd = Column;
-						sheet.method_58(ref state, this, item, flag);
+						sheet.FillArrayCells(ref state, this, item, flag);
 						break;
 
 					case ArgumentKind.SheetArea:
 						LoadBounds(ref state);
-						sheet.method_58(ref state, this, item, flag);
+						sheet.FillArrayCells(ref state, this, item, flag);
 						break;
 
 					default:
@@ -539,7 +539,7 @@ internal partial class FormulaNodes
 						state.RowEnd = element.Bottom();
 						state.ArgumentCount = element.FirstColumn();
 						state.ColumnEnd = element.LastColumn();
-						sheet.method_58(ref state, this, item, flag);
+						sheet.FillArrayCells(ref state, this, item, flag);
 						break;
 
 					case ArgumentKind.CellRef:
@@ -658,7 +658,7 @@ internal partial class FormulaNodes
 
 				case ArgumentKind.SheetArea:
 					LoadBounds(ref state);
-					sheet.method_57(ref state, this);
+					sheet.PrepareValue(ref state, this);
 					return;
 
 				case ArgumentKind.Reference:
@@ -715,7 +715,7 @@ internal partial class FormulaNodes
 									// Each area is written at a running offset into the combined
 									// grid. For example, stacked 3x2 and 4x2 areas land at row
 									// offsets 0 and 3 of a 7x2 grid.
-									sheet.method_59(ref state, CellRange, rowOffset, columnOffset);
+									sheet.ReadArrayValues(ref state, CellRange, rowOffset, columnOffset);
 									if (stacked) 
 										rowOffset += rows;
 									else 
@@ -788,7 +788,7 @@ internal partial class FormulaNodes
 
 				case ArgumentKind.SheetArea:
 					LoadBounds(ref state);
-					sheet.method_56(ref state, EnsureNumberGrid(EndRow - FirstRow + 1, ColEnd - ColStart + 1));
+					sheet.FillNumberGrid(ref state, EnsureNumberGrid(EndRow - FirstRow + 1, ColEnd - ColStart + 1));
 					break;
 
 				case ArgumentKind.Reference:

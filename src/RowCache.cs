@@ -1,4 +1,1 @@
-internal class RowCache
-{
-	internal RowCache(object owner) { }
-}
+internal class RowCache { }

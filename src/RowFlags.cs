@@ -1,6 +1,1 @@
-internal class RowFlags
-{
-	internal class RowShift
-	{
-	}
-}
+internal class RowFlags { internal class RowShift {} }

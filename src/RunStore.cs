@@ -94,20 +94,20 @@ internal partial class RunStore : IArraySearch
         switch (cursor.enum170_0)
         {
             case RunStore.RunKind.const_0:
-                return Worksheet2.FilterKind.const_1;
+                return Worksheet2.FilterKind.Thin;
 
             default:
                 return this.formulaSlots.method_1(cursor.int_1).method_54();
 
             case RunStore.RunKind.const_2:
-                return Worksheet2.FilterKind.const_2;
+                return Worksheet2.FilterKind.Medium;
 
             case RunStore.RunKind.const_3:
                 if (!RunStore.smethod_9(this.indexValues.method_1(cursor.int_1)))
                 {
-                    return Worksheet2.FilterKind.const_4;
+                    return Worksheet2.FilterKind.Double;
                 }
-                return Worksheet2.FilterKind.const_3;
+                return Worksheet2.FilterKind.Thick;
         }
     }
 
@@ -174,37 +174,37 @@ internal partial class RunStore : IArraySearch
     [System.Runtime.CompilerServices.SpecialName]
     internal RunStore.RunBounds[] Lookups()
     {
-        return this.workbook.class1348_0.method_78();
+        return this.workbook.workbookSet.method_78();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal Worksheet2.RefBounds[] Rows()
     {
-        return this.workbook.class1306_0.GetSlots();
+        return this.workbook.SharedStrings.GetSlots();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal SharedStringTable Sheet()
     {
-        return this.workbook.class1306_0;
+        return this.workbook.SharedStrings;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal CalcEngine Context()
     {
-        return this.workbook.method_70();
+        return this.workbook.GetCalcEngine();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal Workbook2 Settings()
     {
-        return this.workbook.class720_0;
+        return this.workbook.parentWorkbook;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal WorkbookContext Tables()
     {
-        return this.workbook.class1348_0;
+        return this.workbook.workbookSet;
     }
 
     /// <summary>
@@ -267,7 +267,7 @@ internal partial class RunStore : IArraySearch
             while (i < count)
             {
                 Worksheet2.RowFlags flags = sheet.method_122(cursor.int_0);
-                if (includeHidden || (flags & Worksheet2.RowFlags.flag_1) == 0)
+                if (includeHidden || (flags & Worksheet2.RowFlags.Hidden) == 0)
                 {
                     bool visible;
                     RunStore.RunKind kind = cursor.enum170_0;
@@ -286,8 +286,8 @@ internal partial class RunStore : IArraySearch
                             // Loads the text into the shared scratch buffer struct98_2 on the
                             // sheet's context, which the filter then reads. The buffer is
                             // overwritten for every text cell.
-                            this.Rows()[this.indexValues.gparam_1[cursor.int_1]].method_25(this.Sheet(), ref sheet.class1348_0.struct98_2);
-                            visible = filter.IsMatch(cursor.int_0, currentVersion, sheet.class1348_0.struct98_2);
+                            this.Rows()[this.indexValues.gparam_1[cursor.int_1]].method_25(this.Sheet(), ref sheet.workbookSet.struct98_2);
+                            visible = filter.IsMatch(cursor.int_0, currentVersion, sheet.workbookSet.struct98_2);
                             break;
                         case RunStore.RunKind.const_3:
                             {
@@ -305,15 +305,15 @@ internal partial class RunStore : IArraySearch
                     }
                     if (visible)
                     {
-                        if ((flags & Worksheet2.RowFlags.flag_1) != 0)
+                        if ((flags & Worksheet2.RowFlags.Hidden) != 0)
                         {
-                            flags &= ~Worksheet2.RowFlags.flag_1;
+                            flags &= ~Worksheet2.RowFlags.Hidden;
                             sheet.method_123(cursor.int_0, flags);
                         }
                     }
-                    else if ((flags & Worksheet2.RowFlags.flag_1) == 0)
+                    else if ((flags & Worksheet2.RowFlags.Hidden) == 0)
                     {
-                        flags |= Worksheet2.RowFlags.flag_1;
+                        flags |= Worksheet2.RowFlags.Hidden;
                         sheet.method_123(cursor.int_0, flags);
                     }
                 }
@@ -894,7 +894,7 @@ internal partial class RunStore : IArraySearch
                                                 // neither a CellReference2 nor a RefNode throws
                                                 // rather than giving null.
                                                 FormulaNodes.RefNode reference = (FormulaNodes.RefNode)node;
-                                                if (reference != null && reference.method_79(firstRow, endRow))
+                                                if (reference != null && reference.ReadsRowsAbove(firstRow, endRow))
                                                 {
                                                     state.AllowSpill = true;
                                                     result = false;

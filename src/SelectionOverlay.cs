@@ -11,7 +11,7 @@ internal class SelectionOverlay : UIElement.ElementBase
 	private SheetContext sheetContext;
 
 	private TabBarElement.TabBarElementList fillElements;
-	private LineElement.LineRenderer lineRenderer;
+	private BoundedElement.LineRenderer lineRenderer;
 
 	private IntRectangle rowBand;
 	private IntRectangle columnBand;
@@ -29,7 +29,7 @@ internal class SelectionOverlay : UIElement.ElementBase
 	{
 		sheetContext = context;
 		fillElements = new TabBarElement.TabBarElementList();
-		lineRenderer = new LineElement.LineRenderer();
+		lineRenderer = new BoundedElement.LineRenderer();
 	}
 
 	#endregion
@@ -133,15 +133,15 @@ internal class SelectionOverlay : UIElement.ElementBase
 				{
 					int right = this.sheetContext.GetClientArea().GetRight();
 					LineStyle2 liveLine = context.GetLineForKind(FillMode2.Dashed);
-					this.lineRenderer.AddLine(context, liveLine, left, top, right, top);
+					this.lineRenderer.AddElement(context, liveLine, left, top, right, top);
 				}
 				else
 				{
 					int right = this.rowBand.GetRight();
 					int bottom = this.rowBand.GetBottom();
 					LineStyle2 edgeLine = context.GetLineForKind(FillMode2.Solid);
-					this.lineRenderer.AddLine(context, edgeLine, left, top, right, top);
-					this.lineRenderer.AddLine(context, edgeLine, left, bottom, right, bottom);
+					this.lineRenderer.AddElement(context, edgeLine, left, top, right, top);
+					this.lineRenderer.AddElement(context, edgeLine, left, bottom, right, bottom);
 				}
 			}
 			if (this.IsColumnBandEmpty())
@@ -152,15 +152,15 @@ internal class SelectionOverlay : UIElement.ElementBase
 				{
 					int bottom = this.sheetContext.GetClientArea().GetBottom();
 					LineStyle2 liveLine = context.GetLineForKind(FillMode2.Dashed);
-					this.lineRenderer.AddLine(context, liveLine, left, top, left, bottom);
+					this.lineRenderer.AddElement(context, liveLine, left, top, left, bottom);
 				}
 				else
 				{
 					int right = this.columnBand.GetRight();
 					int bottom = this.columnBand.GetBottom();
 					LineStyle2 edgeLine = context.GetLineForKind(FillMode2.Solid);
-					this.lineRenderer.AddLine(context, edgeLine, left, top, left, bottom);
-					this.lineRenderer.AddLine(context, edgeLine, right, top, right, bottom);
+					this.lineRenderer.AddElement(context, edgeLine, left, top, left, bottom);
+					this.lineRenderer.AddElement(context, edgeLine, right, top, right, bottom);
 				}
 			}
 			if (this.IsRowBandEmpty() && !singleLine)
@@ -179,7 +179,7 @@ internal class SelectionOverlay : UIElement.ElementBase
 			if (this.AreEndpointsEmpty())
 			{
 				LineStyle2 pointLine = context.GetLineForKind(FillMode2.Dotted);
-				this.lineRenderer.AddPointLine(context, pointLine, this.startPoint, this.endPoint);
+				this.lineRenderer.AddFromPoints(context, pointLine, this.startPoint, this.endPoint);
 			}
 			this.RemoveOverlay(context, SortOrder2.Ascending);
 			base.EndUpdate(context, true);

@@ -309,12 +309,12 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 
 	internal void ReadRevision(BiffRecordWriter record)
 	{
-		revision = record.method_41();
+		revision = record.ReadUInt16();
 	}
 
 	internal void ReadState(BiffRecordWriter record)
 	{
-		state = (SeriesState)record.method_41();
+		state = (SeriesState)record.ReadUInt16();
 	}
 
 	/// <summary>
@@ -324,10 +324,10 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 	internal void WriteRecord(BiffRecordWriter writer, int index, bool resetShape)
 	{
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DataFormat);
-		writer.method_66(pointIndex);
-		writer.method_66(index);
-		writer.method_66(seriesIndex);
-		writer.method_66(revision);
+		writer.WriteShort(pointIndex);
+		writer.WriteShort(index);
+		writer.WriteShort(seriesIndex);
+		writer.WriteShort(revision);
 		writer.FinishRecord();
 		writer.WriteWindow2();
 		// With resetShape the box shape is written, but the stored shape is left unchanged.
@@ -623,8 +623,8 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 		{
 			// The bytes are cast without any check; GetShape falls back for top values it does not
 			// know.
-			shapeBase = (Visibility)record.method_23();
-			shapeTop = (Priority)record.method_23();
+			shapeBase = (Visibility)record.ReadByte();
+			shapeTop = (Priority)record.ReadByte();
 		}
 
 		internal void WriteRecord(BiffRecordWriter writer, bool resetShape)
@@ -642,8 +642,8 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 				topValue = shapeTop;
 			}
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BarShape3D);
-			writer.method_54((byte)baseValue);
-			writer.method_54((byte)topValue);
+			writer.WriteByte((byte)baseValue);
+			writer.WriteByte((byte)topValue);
 			writer.FinishRecord();
 		}
 	}
@@ -999,9 +999,9 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 
 		internal void ReadRecord(BiffRecordWriter record)
 		{
-			record.method_50(8);
-			style = (MarkerStyle)record.method_41();
-			ushort flags = record.method_41();
+			record.SkipBytes(8);
+			style = (MarkerStyle)record.ReadUInt16();
+			ushort flags = record.ReadUInt16();
 			// Bit 0 marks an automatic marker, 0x10 a hidden interior and 0x20 a hidden border.
 			automatic = (flags & 1) != 0;
 			bool interiorHidden = (flags & 0x10) != 0;
@@ -1012,21 +1012,21 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 				// and then turn the marker manual.
 				pending = Kind.Link;
 				format.MarkAllOverridden();
-				record.method_50(4);
+				record.SkipBytes(4);
 			}
 			else
 			{
 				pending = Kind.Plain;
 				format.SetFillOverride(false);
 				format.SetLineOverride(false);
-				SpreadsheetGear.Color foreColor = record.method_37();
-				SpreadsheetGear.Color backColor = record.method_37();
+				SpreadsheetGear.Color foreColor = record.ReadColor();
+				SpreadsheetGear.Color backColor = record.ReadColor();
 				LineDashStyle2 dashStyle = borderHidden ? LineDashStyle2.None : LineDashStyle2.Solid;
 				Flag fill = interiorHidden ? Flag.Clear : Flag.Set;
 				format.method_60(foreColor, dashStyle, Compare2.Less);
 				format.method_58(backColor, fill);
 			}
-			size = (short)record.method_43();
+			size = (short)record.ReadUInt32();
 		}
 
 		internal void WriteRecord(BiffRecordWriter writer)
@@ -1044,9 +1044,9 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			int foreArgb = foreColor.ToArgb();
 			int backArgb = backColor.ToArgb();
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.MarkerFormat);
-			writer.method_60(foreArgb);
-			writer.method_60(backArgb);
-			writer.method_66((int)style);
+			writer.WriteInt32(foreArgb);
+			writer.WriteInt32(backArgb);
+			writer.WriteShort((int)style);
 			// Only the hidden-interior and hidden-border bits are set here.
 			ushort flags = 0;
 			if (interiorHidden)
@@ -1057,10 +1057,10 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			{
 				flags |= 0x20;
 			}
-			writer.method_66(flags);
-			writer.method_66(foreIndex);
-			writer.method_66(backIndex);
-			writer.method_60(size);
+			writer.WriteShort(flags);
+			writer.WriteShort(foreIndex);
+			writer.WriteShort(backIndex);
+			writer.WriteInt32(size);
 			writer.FinishRecord();
 		}
 
@@ -1343,13 +1343,13 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 
 		internal void ReadRecord(BiffRecordWriter record)
 		{
-			amount = record.method_41();
+			amount = record.ReadUInt16();
 		}
 
 		internal void WriteRecord(BiffRecordWriter writer)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PieFormat);
-			writer.method_66(amount);
+			writer.WriteShort(amount);
 			writer.FinishRecord();
 		}
 	}
@@ -1439,7 +1439,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 
 		internal void ReadRecord(BiffRecordWriter record)
 		{
-			flags = (DrawFlags2)record.method_41();
+			flags = (DrawFlags2)record.ReadUInt16();
 		}
 
 		internal void WriteRecord(BiffRecordWriter writer)
@@ -1448,7 +1448,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			if (flags != DrawFlags2.NoneDraw)
 			{
 				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.SeriesFormat);
-				writer.method_66((int)flags);
+				writer.WriteShort((int)flags);
 				writer.FinishRecord();
 			}
 		}

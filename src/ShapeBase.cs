@@ -266,8 +266,8 @@ internal abstract class ShapeBase : UIElement.ElementBase
 			// enumerating shapes and charts may change it.
 			SpreadsheetGear.Calculation calculation = workbookContext.GetCalculation();
 
-			this.PrepareRender(context);
-			this.EnterRender(context, false);
+			this.Attach(context);
+			this.CompleteFrom(context, false);
 
 			ViewFlags viewFlags = this.GetHost().GetViewFlags(true);
 			if (viewFlags != 0)
@@ -298,7 +298,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 							if (!item.IsKept())
 							{
 								item.Release();
-								item.Invalidate(context, SortOrder2.Custom);
+								item.Remove(context, SortOrder2.Custom);
 								this.shapes.Remove(item);
 							}
 						}
@@ -328,7 +328,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 				// Chart flags are cleared even when there are no charts, so they do not build up.
 				this.GetHost().ClearChartFlags(BorderFlag.All);
 			}
-			this.ExitRender(context, false);
+			this.DetachFrom(context, false);
 			workbookContext.SetCalculation(calculation);
 		}
 
@@ -338,12 +338,12 @@ internal abstract class ShapeBase : UIElement.ElementBase
 			{
 				if (render)
 				{
-					this.EnterRender(context, false);
+					this.CompleteFrom(context, false);
 				}
 				context.Begin();
 				if (render)
 				{
-					this.ExitRender(context, false);
+					this.DetachFrom(context, false);
 				}
 			}
 			int index = this.GetCount();
@@ -411,7 +411,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 		internal override void Render(RenderContext context)
 		{
 			this.Draw(context);
-			this.EnterRender(context, true);
+			this.CompleteFrom(context, true);
 			int count;
 			if ((count = this.GetCount()) > 0)
 			{
@@ -435,7 +435,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 							item.Render(context);
 						}
 					}
-					else if (this.GetHost().IsShapeDisplayed(itemShape))
+					else if (this.GetHost().ShouldPrint(itemShape))
 					{
 						item.Render(context);
 					}
@@ -450,7 +450,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 				}
 				context.ClearRects();
 			}
-			this.ExitRender(context, true);
+			this.DetachFrom(context, true);
 		}
 
 		internal void SetBounds(int x, int y, int width, int height)
@@ -718,7 +718,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 		// cached as a visibility flag.
 		bool leftHandDecoration;
 		bool rightHandDecoration;
-		this.GetContainer().GetHost().GetDecorations(this.GetShape(), out leftHandDecoration, out rightHandDecoration);
+		this.GetContainer().GetHost().GetLockState(this.GetShape(), out leftHandDecoration, out rightHandDecoration);
 		this.SetLayoutDirty(leftHandDecoration);
 		this.SetVisibleCached(rightHandDecoration);
 	}
@@ -827,8 +827,8 @@ internal abstract class ShapeBase : UIElement.ElementBase
 
 	internal override void Render(RenderContext context)
 	{
-		this.PrepareRender(context);
-		this.EnterRender(context, true);
+		this.Attach(context);
+		this.CompleteFrom(context, true);
 		this.PaintOverlay(context);
 		bool changeShapeClip;
 		// The clip is applied only when it differs from the bounds, meaning the shape is partly
@@ -846,7 +846,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 		{
 			context.ClearRects();
 		}
-		this.ExitRender(context, true);
+		this.DetachFrom(context, true);
 	}
 
 	protected virtual void PaintOverlay(RenderContext context)

@@ -105,37 +105,37 @@ internal class ShapeElement : TabBarElement
 
     internal string get_Title()
     {
-        return this.get_Formatting().method_4();
+        return this.get_Formatting().JoinedDisplayText;
     }
 
     internal Color get_FillColor()
     {
-        return this.get_Style().method_2();
+        return this.get_Style().FontColor;
     }
 
     internal void set_FillColor(Color value)
     {
-        this.get_Style().method_3(value);
+        this.get_Style().FontColor = value;
     }
 
     internal string get_FontName()
     {
-        return this.get_Style().method_9();
+        return this.get_Style().FontName;
     }
 
     internal void set_FontName(string value)
     {
-        this.get_Style().method_10(value);
+        this.get_Style().FontName = value;
     }
 
     internal int get_StyleIndex()
     {
-        return this.get_Formatting().method_3();
+        return this.get_Formatting().Count;
     }
 
     internal CellStyle get_Style()
     {
-        return this.get_Formatting().method_5();
+        return this.get_Formatting().First;
     }
 
     internal CellStyle.CharacterRuns get_Formatting()
@@ -145,22 +145,22 @@ internal class ShapeElement : TabBarElement
 
     internal float get_FontSize()
     {
-        return this.get_Style().method_11();
+        return this.get_Style().FontSize;
     }
 
     internal void set_FontSize(float value)
     {
-        this.get_Style().method_12(value);
+        this.get_Style().FontSize = value;
     }
 
     internal FontStyle2 get_FontStyle()
     {
-        return this.get_Style().method_15();
+        return this.get_Style().Style;
     }
 
     internal void set_FontStyle(FontStyle2 value)
     {
-        this.get_Style().method_16(value);
+        this.get_Style().Style = value;
     }
 
     internal HAlign get_HorizontalAlign()
@@ -197,7 +197,7 @@ internal class ShapeElement : TabBarElement
 
     internal bool get_IsAutoSized()
     {
-        return this.get_Style().method_5();
+        return this.get_Style().HasText;
     }
 
     /// <summary>
@@ -489,12 +489,12 @@ internal class ShapeElement : TabBarElement
 
     internal string get_Content()
     {
-        return this.get_Formatting().method_10();
+        return this.get_Formatting().JoinedText;
     }
 
     internal void set_Content(string value)
     {
-        this.get_Style().method_18(value);
+        this.get_Style().Text = value;
         this.ResetDefaults();
     }
 
@@ -598,7 +598,7 @@ internal class ShapeElement : TabBarElement
         ShapeElement other = element as ShapeElement;
         // Runs and render state are copied through their own methods so this element keeps its own
         // runs object; element must be a ShapeElement, or other is null and this line throws.
-        this.runs.method_14(other.runs);
+        this.runs.CopyFrom(other.runs);
         this.struct2_0.CopyFrom(ref other.struct2_0);
         this.flags = other.flags;
         this.leftPoint = other.leftPoint;
@@ -637,11 +637,11 @@ internal class ShapeElement : TabBarElement
     {
         // Set before the points are zeroed; this also clears flag_14, as set_IsFixed does.
         this.set_IsFixed(true);
-        this.leftPoint = DoublePoint.struct137_0;
-        this.widthPoint = DoublePoint.struct137_0;
-        this.rightPoint = DoublePoint.struct137_0;
-        this.heightPoint = DoublePoint.struct137_0;
-        this.effects = Vector4D.struct128_0;
+        this.leftPoint = DoublePoint.Empty;
+        this.widthPoint = DoublePoint.Empty;
+        this.rightPoint = DoublePoint.Empty;
+        this.heightPoint = DoublePoint.Empty;
+        this.effects = Vector4D.Empty;
     }
 
     internal void InitializeDefaults()
@@ -653,7 +653,7 @@ internal class ShapeElement : TabBarElement
         {
             this.runs = new CellStyle.CharacterRuns(this);
         }
-        this.runs.method_16(1);
+        this.runs.ResetRuns(1);
         this.struct2_0.Reset();
         this.horizontalAlign = HAlign.Center;
         this.verticalAlign = VAlign.Center;
@@ -676,22 +676,22 @@ internal class ShapeElement : TabBarElement
 
     internal void SetFont(string name, float size, FontStyle2 style, Color color)
     {
-        this.get_Style().method_26(name, size, style, color);
+        this.get_Style().SetAll(name, size, style, color);
     }
 
     internal void ApplyFont(IFont font)
     {
-        this.get_Style().method_27(font);
+        this.get_Style().FromFont(font);
     }
 
     internal void ApplyFontToSelection(IFont font)
     {
-        this.get_Style().method_29(font);
+        this.get_Style().FromFontKeepingColor(font);
     }
 
     internal void ApplyRichText(CellFormat format)
     {
-        this.get_Style().method_30(format);
+        this.get_Style().FromTextSource(format);
     }
 
     internal void LoadTextFrame(SpreadsheetGear.Shapes.ITextFrame textFrame)
@@ -721,16 +721,16 @@ internal class ShapeElement : TabBarElement
         }
         if (count > 1)
         {
-            this.get_Formatting().method_16(count);
+            this.get_Formatting().ResetRuns(count);
             int start = 0;
             for (int i = 0; i < count; i++)
             {
                 int next = i + 1;
                 int end = (next < count) ? textRuns[next].Position() : textLength;
                 int length = end - start;
-                CellStyle style = this.get_Formatting().method_0(i);
-                style.method_30(textRuns[i].Font());
-                style.method_18(buffer.ToString(start, length));
+                CellStyle style = this.get_Formatting()[i];
+                style.FromTextSource(textRuns[i].Font());
+                style.Text = buffer.ToString(start, length);
                 start = end;
             }
             this.ResetDefaults();

@@ -12,10 +12,10 @@ internal class ShapeHelpers
         int count = items.Count;
         if (count == 1)
             return true;
-        int num = items[0].method_1(propertyId).method_15();
+        int num = items[0].Get(propertyId).GetInt();
         for (int index = 1; index < count; ++index)
         {
-            if (items[index].method_1(propertyId).method_15() != num)
+            if (items[index].Get(propertyId).GetInt() != num)
                 return false;
         }
         return true;
@@ -30,10 +30,10 @@ internal class ShapeHelpers
         int count = items.Count;
         if (count == 1)
             return true;
-        bool flag = items[0].method_29(propertyId, mask, value);
+        bool flag = items[0].GetBoolean(propertyId, mask, value);
         for (int index = 1; index < count; ++index)
         {
-            if (items[index].method_29(propertyId, mask, value) != flag)
+            if (items[index].GetBoolean(propertyId, mask, value) != flag)
                 return false;
         }
         return true;
@@ -48,8 +48,8 @@ internal class ShapeHelpers
         for (int index = 0; index < count; ++index)
         {
             PropertyBag.GradientStopOps item = items[index];
-            item.method_36(propertyId, mask, value);
-            item.method_13(style);
+            item.SetBoolean(propertyId, mask, value);
+            item.Invalidate(style);
         }
     }
 
@@ -62,8 +62,8 @@ internal class ShapeHelpers
         for (int index = 0; index < count; ++index)
         {
             PropertyBag.GradientStopOps item = items[index];
-            item.method_24(propertyId, mask);
-            item.method_13(style);
+            item.SetValue(propertyId, mask);
+            item.Invalidate(style);
         }
     }
 }

@@ -163,7 +163,7 @@ internal class ShapeNote : TextBody, IComment
 	internal override void Render(FormulaNodes.NodeVisitor visitor, Worksheet2 sheet)
 	{
 		CellRange range = new CellRange(this.position.Row(), this.position.Column());
-		if (visitor.vmethod_10(sheet, ref range))
+		if (visitor.MoveRange(sheet, ref range))
 		{
 			this.position = new CellPosition(range.Top(), range.FirstColumn());
 		}
@@ -176,21 +176,21 @@ internal class ShapeNote : TextBody, IComment
 	internal void WriteBinary(BiffRecordWriter writer, int objectId)
 	{
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Note);
-		writer.method_66(this.position.Row());
-		writer.method_66(this.position.Column());
-		writer.method_66((ushort)this.flags);
-		writer.method_66(objectId);
+		writer.WriteShort(this.position.Row());
+		writer.WriteShort(this.position.Column());
+		writer.WriteShort((ushort)this.flags);
+		writer.WriteShort(objectId);
 		if (this.author != null && this.author.Length != 0)
 		{
-			writer.struct98_0.method_56(this.author);
-			writer.WriteCellRange(ref writer.struct98_0);
-			writer.method_69(1);
+			writer.textBuffer.method_56(this.author);
+			writer.WriteCellRange(ref writer.textBuffer);
+			writer.WritePadding(1);
 		}
 		else
 		{
-			writer.struct98_0.method_17();
-			writer.WriteCellRange(ref writer.struct98_0);
-			writer.method_69(1);
+			writer.textBuffer.method_17();
+			writer.WriteCellRange(ref writer.textBuffer);
+			writer.WritePadding(1);
 		}
 		writer.FinishRecord();
 	}

@@ -20,7 +20,7 @@ internal class ShapePathGradientFill : PathGradientFill
 		protected override ShapeRendererBase CreateWrappedBrush(PathGradientBrush brush)
 		{
 			// Uses the default render state instead of the factory's state.
-			return new ShapePathGradientFill(brush, RenderState2.Default);
+			return new ShapePathGradientFill(brush, RenderState2.Empty);
 		}
 
 		protected override GraphicsPath CreateBasePath()

@@ -523,7 +523,7 @@ internal class ShapeRange : IWorksheetItems, IWorksheetShapes, IItemCollection, 
 	{
 		get
 		{
-			return this.worksheet.class720_0;
+			return this.worksheet.parentWorkbook;
 		}
 	}
 
@@ -657,7 +657,7 @@ internal class ShapeRange : IWorksheetItems, IWorksheetShapes, IItemCollection, 
 		int num = this.Count;
 		for (int i = 0; i < num; i++)
 		{
-			this.shapes[i].Properties.method_24(id, value);
+			this.shapes[i].Properties.SetValue(id, value);
 		}
 		this.NotifyState(ObjectChangeKind.const_2);
 	}
@@ -670,7 +670,7 @@ internal class ShapeRange : IWorksheetItems, IWorksheetShapes, IItemCollection, 
 		int num = this.Count;
 		for (int i = 0; i < num; i++)
 		{
-			this.shapes[i].Properties.method_36(id, mask, value);
+			this.shapes[i].Properties.SetBoolean(id, mask, value);
 		}
 		this.NotifyState(ObjectChangeKind.const_2);
 	}

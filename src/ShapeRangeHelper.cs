@@ -1,3 +1,1 @@
-internal static class ShapeRangeHelper
-{
-}
+internal static class ShapeRangeHelper { }

@@ -108,7 +108,7 @@ internal class ShapeStyle
 			}
 			else
 			{
-				writer.WriteStringAttribute("idx", ColorContext.smethod_3((ThemeFont)this.index));
+				writer.WriteStringAttribute("idx", ColorContext.ThemeFontText((ThemeFont)this.index));
 			}
 			if (this.color != null)
 			{
@@ -135,7 +135,7 @@ internal class ShapeStyle
 						this.index = this.reader.ReadInt();
 						return;
 					}
-					this.index = (int)ColorContext.smethod_2(this.reader.ReadString());
+					this.index = (int)ColorContext.ParseThemeFont(this.reader.ReadString());
 					return;
 				}
 				this.reader.SkipAttribute();
@@ -174,12 +174,12 @@ internal class ShapeStyle
 	/// </summary>
 	internal bool TryGetColor(PropertyBag.XlsColorRole role, out ColorValue result, ColorContext colors)
 	{
-		PropertyBag.LinePropertyId id = role.enum237_0;
-		if (id == PropertyBag.LinePropertyId.const_85)
+		PropertyBag.LinePropertyId id = role.ColorId;
+		if (id == PropertyBag.LinePropertyId.Id0181)
 		{
 			return this.fillRef.TryGetColor(out result, colors);
 		}
-		if (id == PropertyBag.LinePropertyId.const_124)
+		if (id == PropertyBag.LinePropertyId.Id01C0)
 		{
 			return this.lineRef.TryGetColor(out result, colors);
 		}
@@ -205,7 +205,7 @@ internal class ShapeStyle
 		context.style = this;
 		context.reader = reader;
 		context.reader.SkipAttributes();
-		context.colors = context.reader.Context.method_1().method_31();
+		context.colors = context.reader.Context.Workbook.method_31();
 		context.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(context.OnElement));
 	}
 
@@ -236,13 +236,13 @@ internal class ShapeStyle
 		// The style's fill color wins. If it has none, the color already in the properties is
 		// written back and used.
 		ColorValue color;
-		if (!this.TryGetColor(PropertyBag.XlsColorRole.struct111_0, out color, properties.method_61().method_31()))
+		if (!this.TryGetColor(PropertyBag.XlsColorRole.Fill, out color, properties.GetWorkbook().method_31()))
 		{
-			ColorValue fallback = properties.method_11(properties.method_61(), PropertyBag.XlsColorRole.struct111_0);
+			ColorValue fallback = properties.GetColorValue(properties.GetWorkbook(), PropertyBag.XlsColorRole.Fill);
 			color = fallback;
 		}
-		properties.method_10(properties.method_61(), PropertyBag.XlsColorRole.struct111_0, color, null);
-		FillFormat2 fill = this.GetFillStyle(properties.method_61().method_31());
+		properties.SetColor(properties.GetWorkbook(), PropertyBag.XlsColorRole.Fill, color, null);
+		FillFormat2 fill = this.GetFillStyle(properties.GetWorkbook().method_31());
 		fill.ApplyFill(properties, color);
 	}
 
@@ -259,14 +259,14 @@ internal class ShapeStyle
 			if (num < 1000)
 			{
 				int index = num - 1;
-				FillFormat2 fill = colors.method_23()[index];
+				FillFormat2 fill = colors.GetFillStyles()[index];
 				result = fill;
 				return result;
 			}
 			if (num > 1000)
 			{
 				int index = num - 1001;
-				FillFormat2 fill = colors.method_24()[index];
+				FillFormat2 fill = colors.GetBackgroundFillStyles()[index];
 				result = fill;
 				return result;
 			}
@@ -287,7 +287,7 @@ internal class ShapeStyle
 		// [1].
 		if (this.lineRef.GetIndex() != 0)
 		{
-			LineFormat2 line = colors.method_25()[this.lineRef.GetIndex() - 1];
+			LineFormat2 line = colors.GetLineStyles()[this.lineRef.GetIndex() - 1];
 			result = line;
 		}
 		else
@@ -338,11 +338,11 @@ internal class ShapeStyle
 				{
 					// The fill bounds come from the theme's two fill lists, which allows
 					// background fills above 1000.
-					this.style.fillRef.ReadReference(this.reader, this.colors.method_23().Count, this.colors.method_24().Count, true, false, false);
+					this.style.fillRef.ReadReference(this.reader, this.colors.GetFillStyles().Count, this.colors.GetBackgroundFillStyles().Count, true, false, false);
 				}
 				return;
 			}
-			this.style.lineRef.ReadReference(this.reader, this.colors.method_25().Count, 2147483647, false, false, true);
+			this.style.lineRef.ReadReference(this.reader, this.colors.GetLineStyles().Count, 2147483647, false, false, true);
 		}
 	}
 

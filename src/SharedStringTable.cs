@@ -332,7 +332,7 @@ internal class SharedStringTable
 
 	internal void ApplyIndices(NameScope A_0)
 	{
-		int[] array = A_0.method_35();
+		int[] array = A_0.SheetIndexes;
 		if (array != null)
 		{
 			for (int i = 0; i < array.Length; i++)
@@ -368,7 +368,7 @@ internal class SharedStringTable
 			class2.State.Indices = new int[capacity];
 			class2.Count = 0;
 			class2.buffer = CharBuffer.Empty;
-			class2.Context = class2.State.Reader.Context.method_1();
+			class2.Context = class2.State.Reader.Context.Workbook;
 			class2.State.Reader.ReadChildren(NameScope.SpreadsheetMlNamespaceTwo, new ReaderCallback(class2.OnElement));
 			// When the array has room left, -1 marks the end of the read indices, and ApplyIndices
 			// stops at the first negative entry.
@@ -386,11 +386,11 @@ internal class SharedStringTable
 
 	internal void WriteSharedStrings(ElementWriter2 A_0, int A_1, uint A_2)
 	{
-		System.Xml.XmlWriter xmlWriter_ = A_0.method_3();
+		System.Xml.XmlWriter xmlWriter_ = A_0.Writer();
 		xmlWriter_.WriteStartElement("sst", NameScope.SpreadsheetMlNamespaceTwo);
 		xmlWriter_.WriteAttributeString("count", A_2.ToString());
 		xmlWriter_.WriteAttributeString("uniqueCount", A_1.ToString());
-		Workbook2 class_ = A_0.method_2().method_1();
+		Workbook2 class_ = A_0.PackageContext().Workbook;
 		WorkbookContext @class = class_.class1348_0;
 		for (int i = 0; i < this.slots.Length; i++)
 		{
@@ -506,8 +506,8 @@ internal class SharedStringTable
 					array2[num4++].Length = (short)(A_0.PendingBytes() + 4);
 				}
 				int num5 = this.slots[i].method_1();
-				this.slots[i].method_25(this, ref A_0.struct98_0);
-				CharBuffer buffer = A_0.struct98_0;
+				this.slots[i].method_25(this, ref A_0.textBuffer);
+				CharBuffer buffer = A_0.textBuffer;
 				CharBuffer.TextRun[] array3 = this.slots[i].method_34(this, i);
 				A_0.EnsureCapacity((array3 == null) ? 3 : 5);
 				A_0.WriteShort(buffer.Length());

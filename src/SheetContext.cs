@@ -364,7 +364,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             if (this.IsToggleSelection())
             {
-                CellRange range = this.SelectionRanges().method_14();
+                CellRange range = this.SelectionRanges().Last();
                 int rowCount = range.RowCount();
                 int columnCount = range.ColumnCount();
                 bool fullColumn = range.IsFullColumn();
@@ -1643,7 +1643,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             changed = this.ActiveSelection().method_21(anchor);
             break;
         case Speed.Fast:
-            anchor.GrowToInclude(this.SelectionRanges().method_14());
+            anchor.GrowToInclude(this.SelectionRanges().Last());
             anchor = this.NormalizeRange(anchor);
             changed = this.ActiveSelection().method_22(anchor);
             break;
@@ -1717,12 +1717,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     private void SelectAreas(RangeIndex areas, Speed speed)
     {
         bool firstIsCrawl = speed == Speed.Crawl;
-        int count = areas.method_15();
+        int count = areas.Count();
         if (count > 0)
         {
             for (int i = 0; i < count; i++)
             {
-                CellRange area = areas.method_5(i);
+                CellRange area = areas.GetItem(i);
                 bool isFirst = i == 0;
                 bool isLast = i == count - 1;
                 if (firstIsCrawl && !isFirst)
@@ -2031,11 +2031,11 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 this.SharedOwner().SetAnchored(inputChanged);
             }
             RangeIndex areas = this.PendingSelection().method_9();
-            RangeIndex reference = new RangeIndex(areas.method_15());
+            RangeIndex reference = new RangeIndex(areas.Count());
 
-            for (int i = 0; i < areas.method_15(); i++)
+            for (int i = 0; i < areas.Count(); i++)
             {
-                CellRange area = areas.method_5(i);
+                CellRange area = areas.GetItem(i);
 
                 if (!area.IsSingleCell())
                 {
@@ -2045,7 +2045,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                         area.SetBounds(area.Top(), area.FirstColumn(), area.Top(), area.FirstColumn());
                     }
                 }
-                reference.method_1(area);
+                reference.Add(area);
             }
             this.SharedOwner().ApplyFormulaReference(reference);
         }
@@ -2280,7 +2280,7 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 			for (int i = 0; i < shapes.Count; i++)
 			{
 				RecordedShape item = recorded[i];
-				double shapeTop = (double)(item.method_8() + offsetTop);
+				double shapeTop = (double)(item.GetTopPixel() + offsetTop);
 				if (shapeTop < (double)minTop)
 				{
 					double shortfall = (double)minTop - shapeTop;
@@ -2289,7 +2289,7 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 					// most constrained shape decides it for the whole group.
 					offsetTop = (offsetBottom = Math.Max(offsetTop, (int)((double)offsetTop + shortfall)));
 				}
-				double shapeLeft = (double)(item.method_6() + offsetLeft);
+				double shapeLeft = (double)(item.GetLeftPixel() + offsetLeft);
 				if (shapeLeft < (double)minLeft)
 				{
 					double shortfall = (double)minLeft - shapeLeft;
@@ -2305,9 +2305,9 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 			// A zero offset reuses the recorded point position instead of converting from pixels,
 			// so an edge that did not move keeps its exact position and is not shifted by pixel
 			// rounding.
-			double topRow = (double)((offsetTop != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.method_8() + offsetTop - container.GetBoundsTop())) : window.PointsToRow((double)item.method_4()));
-			double bottomRow = (double)((offsetBottom != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.method_9() + offsetBottom - container.GetBoundsTop())) : window.PointsToRow((double)item.method_0()));
-			bool verticalFlip = item.method_11();
+			double topRow = (double)((offsetTop != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.GetTopPixel() + offsetTop - container.GetBoundsTop())) : window.PointsToRow((double)item.GetTop()));
+			double bottomRow = (double)((offsetBottom != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.GetBottomPixel() + offsetBottom - container.GetBoundsTop())) : window.PointsToRow((double)item.GetBottom()));
+			bool verticalFlip = item.GetVerticalFlip();
 			// If an edge is dragged past the opposite edge, the edges are swapped so the height
 			// stays positive. The flip is toggled only for shapes that ShapeHelpers2.CanMove
 			// accepts.
@@ -2323,9 +2323,9 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 			}
 			double newTop = window.RowToPoints(topRow);
 			double newHeight = window.RowToPoints(bottomRow) - newTop;
-			double leftColumn = (double)((offsetLeft != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.method_6() + offsetLeft - container.GetBoundsLeft())) : window.PointsToColumn((double)item.method_2()));
-			double rightColumn = (double)((offsetRight != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.method_7() + offsetRight - container.GetBoundsLeft())) : window.PointsToColumn((double)item.method_3()));
-			bool horizontalFlip = item.method_10();
+			double leftColumn = (double)((offsetLeft != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.GetLeftPixel() + offsetLeft - container.GetBoundsLeft())) : window.PointsToColumn((double)item.GetLeft()));
+			double rightColumn = (double)((offsetRight != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.GetRightPixel() + offsetRight - container.GetBoundsLeft())) : window.PointsToColumn((double)item.GetRight()));
+			bool horizontalFlip = item.GetHorizontalFlip();
 			if (rightColumn < leftColumn)
 			{
 				if (canFlip)

@@ -5,9 +5,9 @@ using System.Windows.Forms;
 
 /// <summary>
 /// Evaluation notice. Continue is the CancelButton, so both Escape and Continue close it with
-/// DialogResult.Cancel.
+/// DialogResult.Cancel. Registered under its name TrialDialog.
 /// </summary>
-internal class SheetDialog : Form
+internal class TrialDialog : RENNOTIA.Windows.Forms.DialogFormBase
 {
 	private IContainer components;
 	private TableLayoutPanel tableLayoutPanelMain;
@@ -16,7 +16,7 @@ internal class SheetDialog : Form
 	private Button buttonContinue;
 	private Label labelEvalMessage;
 
-	internal SheetDialog()
+	internal TrialDialog(SpreadsheetGear.IWorkbookSet workbookSet) : base(workbookSet)
 	{
 		this.InitializeComponent();
 		// Replaces the designer's placeholder text once the controls exist.

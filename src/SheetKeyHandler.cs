@@ -380,7 +380,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           CellRange before = this.GetSelectionCell();
           int totalRangesRows = before.Top();
           int totalRangesCols = before.FirstColumn();
-          CellRange current = this.GetSelectionRanges().method_14();
+          CellRange current = this.GetSelectionRanges().Last();
           int startRow = current.Top();
           int startCol = current.FirstColumn();
           int endRow = current.Bottom();
@@ -716,7 +716,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       int totalRangesCols = before.FirstColumn();
       int newEndRow = before.Bottom();
       int newEndCol = before.LastColumn();
-      CellRange curRan = this.GetSelectionRanges().method_14();
+      CellRange curRan = this.GetSelectionRanges().Last();
       int startRow = curRan.Top();
       int startCol = curRan.FirstColumn();
       int endRow = curRan.Bottom();
@@ -874,7 +874,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       CellRange vBefore = this.GetSelectionCell();
 
       // if not really a range or N1...
-      bool hasXRanges = (sRange.method_15() == 1 && sRange.method_13().IsSameRange(vBefore));
+      bool hasXRanges = (sRange.Count() == 1 && sRange.First().IsSameRange(vBefore));
 
       int totalRangesRows = vBefore.Top();
       int totalRangesCols = vBefore.FirstColumn();
@@ -914,7 +914,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         int startIndex = this.GetRangeIndex();
 
         // and a candidate range...
-        CellRange candidateRange = sRange.method_5(startIndex);
+        CellRange candidateRange = sRange.GetItem(startIndex);
 
         // loop until our candidate is found...
         while (true)
@@ -935,8 +935,8 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 {
                   --startIndex;
                   if (startIndex < 0)
-                    startIndex = sRange.method_15() - 1;
-                  candidateRange = sRange.method_5(startIndex);
+                    startIndex = sRange.Count() - 1;
+                  candidateRange = sRange.GetItem(startIndex);
                   searchRow = candidateRange.Bottom();
                   searchCol = candidateRange.LastColumn();
                 }
@@ -952,9 +952,9 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 if (searchCol > candidateRange.LastColumn())
                 {
                   ++startIndex;
-                  if (startIndex >= sRange.method_15())
+                  if (startIndex >= sRange.Count())
                     startIndex = 0;
-                  candidateRange = sRange.method_5(startIndex);
+                  candidateRange = sRange.GetItem(startIndex);
                   searchRow = candidateRange.Top();
                   searchCol = candidateRange.FirstColumn();
                 }
@@ -974,8 +974,8 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 {
                   --startIndex;
                   if (startIndex < 0)
-                    startIndex = sRange.method_15() - 1;
-                  candidateRange = sRange.method_5(startIndex);
+                    startIndex = sRange.Count() - 1;
+                  candidateRange = sRange.GetItem(startIndex);
                   searchRow = candidateRange.Bottom();
                   searchCol = candidateRange.LastColumn();
                 }
@@ -991,9 +991,9 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 if (searchRow > candidateRange.Bottom())
                 {
                   ++startIndex;
-                  if (startIndex >= sRange.method_15())
+                  if (startIndex >= sRange.Count())
                     startIndex = 0;
-                  candidateRange = sRange.method_5(startIndex);
+                  candidateRange = sRange.GetItem(startIndex);
                   searchRow = candidateRange.Top();
                   searchCol = candidateRange.FirstColumn();
                 }
@@ -1180,7 +1180,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         case Key.Space:
           if (this.IsObjectSelected() || this.IsEditing())
           {
-            CellRange currentRange = this.GetSelectionRanges().method_14();
+            CellRange currentRange = this.GetSelectionRanges().Last();
             newRange = RangeHelper.smethod_66(this.GetWorksheet(), currentRange);
 
             if (this.IsObjectSelected())

@@ -233,12 +233,12 @@ internal class SheetModel {
   }
 
   /// <summary>
-  /// Same as MarkPrimaryCell, but uses Include on the set instead of Add.
+  /// Same as MarkPrimaryCell.
   /// </summary>
   internal void MarkCellRange(int top, int left, int bottom, int right)
   {
     if (!this.IsModeA()) {
-      this.primarySet.Include(left, top, right, bottom);
+      this.primarySet.Add(left, top, right, bottom);
       this.mode = FillKind2.Picture;
     }
   }

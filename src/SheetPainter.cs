@@ -102,7 +102,7 @@ internal class SheetPainter : UIElement.ElementBase
 		RangeIndex ranges = info.method_9();
 		for (int i = 0; i < info.method_10(); i++)
 		{
-			CellRange range = ranges.method_5(i);
+			CellRange range = ranges.GetItem(i);
 			IntRectangle bounds = this.GetCellArea(range, highlighted);
 			if (highlighted)
 			{
@@ -129,27 +129,27 @@ internal class SheetPainter : UIElement.ElementBase
 		RangeIndex ranges = selection.method_9();
 		CellRange activeRange = selection.method_0();
 		bool hasFocus = this.GetOwner().HasActivePaneFocus();
-		int count = ranges.method_15();
+		int count = ranges.Count();
 		// Ranges are merged into a set so overlapping selections fill once; with focus the active
 		// cell is cut out.
-		this.rangeSet.method_8();
+		this.rangeSet.Clear();
 		for (int i = 0; i < count; i++)
 		{
-			this.rangeSet.method_3(ranges.method_5(i));
+			this.rangeSet.Add(ranges.GetItem(i));
 		}
 		if (hasFocus)
 		{
-			this.rangeSet.method_32(activeRange);
+			this.rangeSet.Subtract(activeRange);
 		}
 		DrawingSurface surface = context.CreateSurface();
 		try
 		{
 			surface.Clear();
 			RangeSet.RangeEnumerator enumerator = new RangeSet.RangeEnumerator(this.rangeSet);
-			while (enumerator.method_0())
+			while (enumerator.MoveNext())
 			{
 				CellRange range;
-				enumerator.method_2(out range);
+				enumerator.GetCurrent(out range);
 				IntRectangle bounds = this.GetCellArea(range, false);
 				if (!bounds.IsEmpty())
 				{

@@ -424,7 +424,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       if (repaintHeadings) {
         this.formatStyle.Paint(context);
       }
-      this.outlineRenderer.Draw(context);
+      this.outlineRenderer.Render(context);
       context.ClearRects();
     }
   }
@@ -471,24 +471,24 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     return calculationState;
   }
 
-  void IShapeSelector.AddBorderFlag(BorderFlag flag)
+  void IShapeSelector.ClearChartFlags(BorderFlag flags)
   {
-    this.GetOptions().AddStateFlags(flag);
+    this.GetOptions().ClearStateFlags(flags);
   }
 
-  void IShapeSelector.AddViewFlags(ViewFlags flags)
+  void IShapeSelector.ClearViewFlags(ViewFlags flags)
   {
-    this.GetOptions().AddSecondaryFlags(flags);
+    this.GetOptions().ClearSecondaryFlags(flags);
   }
 
-  LockableControlShape IShapeSelector.GetShapeLayout(ShapeBase.ShapeContainer container, IShape shape)
+  LockableControlShape IShapeSelector.CreateCustomShape(ShapeBase.ShapeContainer container, IShape shape)
   {
-    return this.GetHostView().GetShapeLayout(container, shape);
+    return this.GetHostView().CreateCustomShape(container, shape);
   }
 
-  LockableControlShape IShapeSelector.GetStackedShapeLayout(ShapeBase.ShapeContainer container, IShape shape)
+  LockableControlShape IShapeSelector.CreateFormControl(ShapeBase.ShapeContainer container, IShape shape)
   {
-    return this.GetHostView().GetStackedShapeLayout(container, shape);
+    return this.GetHostView().CreateFormControl(container, shape);
   }
 
   ViewMetrics IShapeSelector.BeginGraphics()
@@ -501,17 +501,17 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     this.GetHostView().EndGraphics();
   }
 
-  bool IShapeSelector.IsClipped(IShape shape)
+  bool IShapeSelector.IsShapeAllowed(IShape shape)
   {
-    return this.GetHostView().IsClipped(shape);
+    return this.GetHostView().IsShapeAllowed(shape);
   }
 
-  ShapeLayout IShapeSelector.GetLayout()
+  ShapeLayout IShapeSelector.GetShapeLayout()
   {
     return this.GetHostView().GetLayout();
   }
 
-  BorderFlag IShapeSelector.GetBorderFlag()
+  BorderFlag IShapeSelector.GetChartFlags()
   {
     return this.GetOptions().GetStateFlags();
   }
@@ -529,7 +529,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     ShapeHelpers2.GetLockState(this.GetWorksheet(), shape, out isLocked, out isHidden);
   }
 
-  void IShapeSelector.DrawPendingShapes()
+  void IShapeSelector.EnumerateShapes()
   {
     this.shapeLayer.Reset();
     CellRange itemToRestoreForUpdate;

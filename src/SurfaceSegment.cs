@@ -109,7 +109,7 @@ internal class SurfaceSegment : TabBarElement
 		SetHeight(rect.GetHeight());
 	}
 
-	internal override void Paint(RenderContext context)
+	internal override void Render(RenderContext context)
 	{
 		// A solid fill uses only the primary color.
 		BorderStyle2 fill = ((!isSolid) ? context.CreateGradientFill(fillKind, primaryColor, secondaryColor) : context.CreateSolidFill(primaryColor));

@@ -43,6 +43,15 @@ internal partial class AssertHelper
         }
     }
 
+    internal static void Fail(string message)
+    {
+        if (message == null)
+        {
+            throw new AssertionException();
+        }
+        throw new AssertionException(message);
+    }
+
     // Nested Types
     public class AssertionException : System.Exception
     {

@@ -196,7 +196,7 @@ internal class TextBody : IFileStream {
       string text = reader.GetLocalName();
       switch(text) {
         case "bIns":
-          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_12);
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.Id0084);
           return;
         case "rot":
           if(paragraphState.method_3()) {
@@ -227,13 +227,13 @@ internal class TextBody : IFileStream {
               return;
           }
         case "rIns":
-          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_11);
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.Id0083);
           return;
         case "lIns":
-          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_9);
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.Id0081);
           return;
         case "tIns":
-          owner.ReadInset(reader, PropertyBag.LinePropertyId.const_10);
+          owner.ReadInset(reader, PropertyBag.LinePropertyId.Id0082);
           return;
         case "vert": {
           string value = reader.ReadString();
@@ -302,7 +302,7 @@ internal class TextBody : IFileStream {
         return;
       }
       // Only spAutoFit is taken; its value is stored on the host's shape properties.
-      owner.host.Properties.method_6(reader.ReadToggleValue());
+      owner.host.Properties.SetAutoSize(reader.ReadToggleValue());
     }
   }
 
@@ -548,14 +548,14 @@ internal class TextBody : IFileStream {
 
         // Typefaces that fail the font name check fall back to the workbook's default font.
         if(!SpreadsheetLimits.IsValidFontName(text2))
-          text2 = owner.Worksheet2.class1348_0.DefaultFontName;
+          text2 = owner.Worksheet2.workbookSet.DefaultFontName;
         runFormat.method_35(text2);
         runFormat.method_98(true);
         return;
       }
       // An empty solidFill element yields a default color value instead of being parsed.
       ColorValue color = (reader.GetReader().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.Read(reader, true));
-      runFormat.method_39(color.ToStyle(owner.Worksheet2.class720_0.method_31()));
+      runFormat.method_39(color.ToStyle(owner.Worksheet2.parentWorkbook.method_31()));
       runFormat.method_94(true);
     }
   }
@@ -808,7 +808,7 @@ internal class TextBody : IFileStream {
     // Runs are mapped from the source workbook into this host's workbook, since their formats
     // belong to a workbook.
     if(A_0.runs != null)
-      runs = host.Worksheet.class720_0.method_54().method_22(A_0.runs, A_0.Worksheet2.class720_0, true);
+      runs = host.Worksheet.parentWorkbook.method_54().method_22(A_0.runs, A_0.Worksheet2.parentWorkbook, true);
 
     chunkRecord = A_0.chunkRecord;
     content.Assign(ref A_0.content);
@@ -860,10 +860,10 @@ internal class TextBody : IFileStream {
   /// cursor is shared so each paragraph resumes from the last run used.
   /// </summary>
   internal void WriteLines(ElementWriter2 A_0, string A_1, string A_2) {
-    A_0.method_47(A_1, A_2);
+    A_0.WriteStartNsElement(A_1, A_2);
     WriteBodyProperties(A_0);
-    A_0.method_47("a", "lstStyle");
-    A_0.method_59();
+    A_0.WriteStartNsElement("a", "lstStyle");
+    A_0.CloseElement();
     char c = '\r';
     char c2 = '\n';
     int num = 0;
@@ -884,7 +884,7 @@ internal class TextBody : IFileStream {
     }
     // The text after the last newline, possibly empty, is always written as a final paragraph.
     WriteParagraph(A_0, num, content.Length(), ref num2);
-    A_0.method_59();
+    A_0.CloseElement();
   }
 
   private void ReadBodyProperties(ElementReader A_0) {
@@ -916,20 +916,20 @@ internal class TextBody : IFileStream {
       int num = A_0.ReadInt();
       // Insets are stored as unsigned values; a negative attribute is carried over through the
       // cast.
-      properties.method_24(A_1, (uint) num);
+      properties.SetValue(A_1, (uint) num);
       return;
     }
     A_0.SkipAttribute();
   }
 
   private void WriteInset(ElementWriter2 A_0, string A_1, PropertyBag.GradientStopOps A_2, PropertyBag.LinePropertyId A_3) {
-    PropertyBag value = A_2.method_7(A_3);
+    PropertyBag value = A_2.Find(A_3);
     if(value != null)
-      A_0.method_27(A_1, value.method_17().ToString());
+      A_0.WriteStringAttribute(A_1, value.GetUInt().ToString());
   }
 
   private void WriteBodyProperties(ElementWriter2 A_0) {
-    A_0.method_47("a", "bodyPr");
+    A_0.WriteStartNsElement("a", "bodyPr");
     if(UseLegacyLayout) {
       double num;
       bool flag;
@@ -937,9 +937,9 @@ internal class TextBody : IFileStream {
       host.GetRotation(out num, out flag, out flag2);
       // In the legacy layout rotation is written only when the host's third flag is false.
       if(!flag2) {
-        A_0.method_18("rot", num);
+        A_0.WriteAngleAttribute("rot", num);
         string text = flag ? "wordArtVert" : "horz";
-        A_0.method_27("vert", text);
+        A_0.WriteStringAttribute("vert", text);
       }
     }
     else {
@@ -963,15 +963,15 @@ internal class TextBody : IFileStream {
           break;
       }
       if(text != null)
-        A_0.method_27("vert", text);
+        A_0.WriteStringAttribute("vert", text);
       if(properties != null) {
-        WriteInset(A_0, "lIns", properties, PropertyBag.LinePropertyId.const_9);  // left
-        WriteInset(A_0, "tIns", properties, PropertyBag.LinePropertyId.const_10);  // top
-        WriteInset(A_0, "rIns", properties, PropertyBag.LinePropertyId.const_11);  // right
-        WriteInset(A_0, "bIns", properties, PropertyBag.LinePropertyId.const_12);  // bottom
+        WriteInset(A_0, "lIns", properties, PropertyBag.LinePropertyId.Id0081);  // left
+        WriteInset(A_0, "tIns", properties, PropertyBag.LinePropertyId.Id0082);  // top
+        WriteInset(A_0, "rIns", properties, PropertyBag.LinePropertyId.Id0083);  // right
+        WriteInset(A_0, "bIns", properties, PropertyBag.LinePropertyId.Id0084);  // bottom
       }
       // Always written as false; the reader ignores it.
-      A_0.method_15("rtlCol", false);
+      A_0.WriteBoolAttribute("rtlCol", false);
       text = null;
       switch(VerticalAlignment) {
         case VAlign.Bottom:
@@ -984,11 +984,11 @@ internal class TextBody : IFileStream {
           break;
       }
       if(text != null)
-        A_0.method_27("anchor", text);
-      if(properties != null && properties.method_5())
-        A_0.method_32("a", "spAutoFit", true);
+        A_0.WriteStringAttribute("anchor", text);
+      if(properties != null && properties.GetAutoSize())
+        A_0.WriteToggleElementNs("a", "spAutoFit", true);
     }
-    A_0.method_59();
+    A_0.CloseElement();
   }
 
   internal void BeginParagraphs(ElementReader A_0) {
@@ -1019,7 +1019,7 @@ internal class TextBody : IFileStream {
   /// advanced so the next paragraph does not rescan finished runs.
   /// </summary>
   private void WriteParagraph(ElementWriter2 A_0, int A_1, int A_2, ref int A_3) {
-    A_0.method_47("a", "p");
+    A_0.WriteStartNsElement("a", "p");
     bool flag = UseLegacyLayout;
     CellFormat defaultFormat = GetDefaultRunFormat(true);
     WriteParagraphProperties(A_0, defaultFormat, flag);
@@ -1046,7 +1046,7 @@ internal class TextBody : IFileStream {
             WriteRunProperties(A_0, "endParaRPr", runs[i].Font(), defaultFormat, flag);
           break;
         }
-        A_0.method_47("a", "r");
+        A_0.WriteStartNsElement("a", "r");
         CellFormat runFormat = runs[i].Font();
         WriteRunProperties(A_0, "rPr", runFormat, defaultFormat, flag);
         int num4 = i + 1;
@@ -1061,16 +1061,16 @@ internal class TextBody : IFileStream {
           num5 = A_2;
 
         if(num5 > A_1) {
-          A_0.method_47("a", "t");
-          A_0.method_5(ref content, A_1, num5 - A_1);
+          A_0.WriteStartNsElement("a", "t");
+          A_0.WriteBufferRange(ref content, A_1, num5 - A_1);
           A_1 = num5;
-          A_0.method_59();
+          A_0.CloseElement();
         }
 
-        A_0.method_59();
+        A_0.CloseElement();
       }
     }
-    A_0.method_59();
+    A_0.CloseElement();
   }
 
   private static string AlignmentToString(ParagraphFlags A_0) {
@@ -1115,28 +1115,28 @@ internal class TextBody : IFileStream {
     handler.reader = A_0;
     // Clears the state's last run format before reading, so the first run of the paragraph is
     // always added.
-    handler.reader.StyleTable.method_20(null);
+    handler.reader.StyleTable.SecondaryNode = null;
     handler.reader.ReadAttributes(new ReaderCallback(handler.HandleParagraphProperty));
     handler.reader.ReadChildren(new ReaderCallback(handler.HandleDefaultRunProperties));
   }
 
   private void WriteParagraphProperties(ElementWriter2 A_0, CellFormat A_1, bool A_2) {
-    A_0.method_47("a", "pPr");
+    A_0.WriteStartNsElement("a", "pPr");
     if(A_2) {
       // In the legacy layout centered text omits algn, and an empty body keeps the first run's
       // format in defRPr so it survives a round trip.
       if(HorizontalAlignment != HAlign.Center)
-        A_0.method_27("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
+        A_0.WriteStringAttribute("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
       if(HasRuns && !HasText)
         WriteRunProperties(A_0, "defRPr", FirstRun, A_1, A_2);
       else {
-        A_0.method_47("a", "defRPr");
-        A_0.method_59();
+        A_0.WriteStartNsElement("a", "defRPr");
+        A_0.CloseElement();
       }
     }
     else
-      A_0.method_27("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
-    A_0.method_59();
+      A_0.WriteStringAttribute("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
+    A_0.CloseElement();
   }
 
   private void ReadRunProperties(ElementReader A_0, bool A_1) {
@@ -1156,23 +1156,23 @@ internal class TextBody : IFileStream {
     bool flag;
     // With no custom host format and a run equal to the default, an empty element is written.
     if(!(flag = host.HasCustomRunFormat(false)) && A_3 == A_2) {
-      A_0.method_47("a", A_1);
-      A_0.method_59();
+      A_0.WriteStartNsElement("a", A_1);
+      A_0.CloseElement();
       return;
     }
 
-    A_0.method_47("a", A_1);
+    A_0.WriteStartNsElement("a", A_1);
 
     if(!A_4)
-      A_0.method_27("lang", "en-US");
+      A_0.WriteStringAttribute("lang", "en-US");
     if(flag || A_3.method_30() != A_2.method_30())
-      A_0.method_20("sz", A_2.method_30() * 5);
+      A_0.WriteIntAttribute("sz", A_2.method_30() * 5);
     if(flag || A_3.method_25() != A_2.method_25())
-      A_0.method_15("b", A_2.method_25());
+      A_0.WriteBoolAttribute("b", A_2.method_25());
     // Italic, underline, strike and baseline are written only when set, since a run without them
     // matches the default.
     if(A_2.method_32())
-      A_0.method_15("i", A_2.method_32());
+      A_0.WriteBoolAttribute("i", A_2.method_32());
     if(A_2.method_51() != UnderlineStyle.None) {
       string text = null;
       switch(A_2.method_51()) {
@@ -1184,29 +1184,29 @@ internal class TextBody : IFileStream {
           break;
       }
       if(text != null)
-        A_0.method_27("u", text);
+        A_0.WriteStringAttribute("u", text);
     }
     if(A_2.method_43())
-      A_0.method_27("strike", "sngStrike");
+      A_0.WriteStringAttribute("strike", "sngStrike");
     int num = 0;
     if(A_2.method_45())
       num = -25000;
     else if(A_2.method_47())
       num = 30000;
     if(num != 0)
-      A_0.method_20("baseline", num);
-    if(ColorValue2.smethod_1(A_3.method_38(), A_2.method_38())) {
-      A_0.method_47("a", "solidFill");
+      A_0.WriteIntAttribute("baseline", num);
+    if(ColorValue2.AreDifferent(A_3.method_38(), A_2.method_38())) {
+      A_0.WriteStartNsElement("a", "solidFill");
       ColorValue.ColorIo.Write(A_2.method_38().method_19(Worksheet2.method_107(), true), A_0);
-      A_0.method_59();
+      A_0.CloseElement();
     }
     if(A_3.method_34() != A_2.method_34()) {
-      A_0.method_47("a", "latin");
-      A_0.method_27("typeface", A_2.method_34());
-      A_0.method_59();
+      A_0.WriteStartNsElement("a", "latin");
+      A_0.WriteStringAttribute("typeface", A_2.method_34());
+      A_0.CloseElement();
     }
 
-    A_0.method_59();
+    A_0.CloseElement();
   }
 
   internal void ApplyColor(BiffRecordWriter A_0, int A_1, bool A_2) {
@@ -1215,7 +1215,7 @@ internal class TextBody : IFileStream {
     CellFormat updated = formats.method_13(format);
     // A_1 packs red, green and blue in bits 16-23, 8-15 and 0-7; for example 0x336699 gives 51,
     // 102, 153.
-    updated.method_39(ColorValue2.smethod_11((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
+    updated.method_39(ColorValue2.FromRgb((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
     format = formats.method_15(updated);
     if(A_2)
       format.method_17();
@@ -1299,7 +1299,7 @@ internal class TextBody : IFileStream {
       // When the host has shape properties, orientation is taken from them and orientationKind is
       // ignored.
       if(properties != null)
-        return (TextOrientation) properties.method_1(PropertyBag.LinePropertyId.const_16).method_15();
+        return (TextOrientation) properties.Get(PropertyBag.LinePropertyId.Id0088).GetInt();
 
       switch(orientationKind) {
         case TextOrientationKind.Horizontal:
@@ -1337,7 +1337,7 @@ internal class TextBody : IFileStream {
       }
       PropertyBag.GradientStopOps properties = host.Properties;
       if(properties != null)
-        properties.method_24(PropertyBag.LinePropertyId.const_16, (uint) value);
+        properties.SetValue(PropertyBag.LinePropertyId.Id0088, (uint) value);
     }
   }
 
@@ -1346,7 +1346,7 @@ internal class TextBody : IFileStream {
     if(A_0 || content.Length() != 0) {
       if(runs == null) {
         runs = new CharBuffer.TextRun[1];
-        Workbook2 workbook = host.Worksheet.class720_0;
+        Workbook2 workbook = host.Worksheet.parentWorkbook;
         CellFormat format = GetDefaultRunFormat(false);
         runs[0] = new CharBuffer.TextRun(0, format);
         format.method_17();
@@ -1396,7 +1396,7 @@ internal class TextBody : IFileStream {
 
   [SpecialName]
   Workbook2 IFileStream.imethod_0() {
-    return host.Worksheet.class720_0;
+    return host.Worksheet.parentWorkbook;
   }
 
   [SpecialName]

@@ -105,12 +105,12 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
       x = PaletteMargin + CellWidth * SpecialColumn;
       y = PaletteMargin;
       ColorSwatchItem automaticItem = new ColorSwatchItem(AutomaticIndex, this);
-      automaticItem.SetStyle(ColorValue2.struct76_0);
+      automaticItem.SetStyle(ColorValue2.Automatic);
       automaticItem.SetBounds(new Rectangle(x, y, SwatchWidth, SwatchHeight));
       items.Add(automaticItem);
       x += CellWidth;
       ColorSwatchItem noneItem = new ColorSwatchItem(NoneIndex, this);
-      noneItem.SetStyle(ColorValue2.struct76_1);
+      noneItem.SetStyle(ColorValue2.Empty);
       noneItem.SetBounds(new Rectangle(x, y, SwatchWidth, SwatchHeight));
       items.Add(noneItem);
       x += CellWidth;
@@ -424,7 +424,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
       }
       ColorValue color = item.GetColor();
       if (item.GetIndex() < 60) {
-        string name = SplitWords(GetNearestKnownColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(context.method_22(color.GetSchemeIndex()).RGB)).ToString());
+        string name = SplitWords(GetNearestKnownColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(context.GetColor(color.GetSchemeIndex()).RGB)).ToString());
         name = name + ", " + ControlHelper.ThemeColorNames[item.GetIndex() % 10];
         if (item.GetIndex() >= 10) {
           double offset = GetLuminanceOffset(color);

@@ -40,7 +40,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   internal TreeNavigationForm(IWorkbookSet workbookSet)
   {
     this.context = WorkbookSetContext.GetForWorkbookSet(workbookSet);
-    this.GetEventRegistry().Register((Form) this);
+    this.GetEventRegistry().Register(this);
     this.controlRegistry = new ControlRegistry(this.context);
   }
 

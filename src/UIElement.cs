@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Drawable element with a tag and state flags. UIList pools instances and reuses them after
-/// Initialize or Reset8.
+/// Initialize or Reset.
 /// </summary>
 internal abstract class UIElement
 {
@@ -142,7 +142,7 @@ internal abstract class UIElement
 	/// <summary>
 	/// Clears every flag, so a reset element is also not enabled.
 	/// </summary>
-	internal virtual void Reset8()
+	internal virtual void Reset()
 	{
 		tag = null;
 		flags = PrintOptions.None;
@@ -170,11 +170,11 @@ internal abstract class UIElement
 	{
 	}
 
-	internal virtual void Offset2(int x, int y)
+	internal virtual void Offset(int x, int y)
 	{
 	}
 
-	internal virtual void Paint3(RenderContext g)
+	internal virtual void Render(RenderContext g)
 	{
 		PaintWith(g, null, null);
 	}
@@ -350,13 +350,13 @@ internal abstract class UIElement
 		internal void Offset(int x, int y)
 		{
 			for (int i = 0; i < Count; i++)
-				_items[i].Offset2(x, y);
+				_items[i].Offset(x, y);
 		}
 
 		internal virtual void Paint(RenderContext g)
 		{
 			for (int i = 0; i < Count; i++)
-				_items[i].Paint3(g);
+				_items[i].Render(g);
 		}
 
 		internal virtual void Paint(RenderContext g, BorderStyle2 brush, LineStyle2 pen)

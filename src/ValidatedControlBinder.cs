@@ -1033,7 +1033,7 @@ internal abstract class ValidatedControlBinder
 			}
 
 			if (patternDefined)
-				patternPicker.SelectedPattern = pattern;
+				patternPicker.set_SelectedPattern(pattern);
 			else
 				patternPicker.ResetSelection();
 
@@ -1046,7 +1046,7 @@ internal abstract class ValidatedControlBinder
 			{
 				ColorValue2 foreColor = foreColorPicker.GetSelectedStyle();
 				ColorValue2 patternColor = patternColorPicker.GetSelectedStyle();
-				SpreadsheetGear.Pattern pattern = patternPicker.SelectedPattern;
+				SpreadsheetGear.Pattern pattern = patternPicker.get_SelectedPattern();
 				if (sender == foreColorPicker)
 				{
 					colorDefined = true;
@@ -1105,18 +1105,18 @@ internal abstract class ValidatedControlBinder
 			if (patternColor.IsEmpty)
 				patternColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultPatternColor);
 
-			// While the pattern drop-down is open, its swatches get the colours instead of the
-			// closed picker.
-			if (patternPicker.IsDroppedDown())
+			// When the picker sits in a drop-down button, the button takes the colours and passes
+			// them on, so that it repaints as well.
+			if (patternPicker.HasOverlay())
 			{
-				PatternPickerButton dropDown = (PatternPickerButton)patternPicker.GetDropDownControl();
-				dropDown.PatternBackColor = foreColor;
-				dropDown.PatternForeColor = patternColor;
-				dropDown.IsHighlighted = patternDefined;
+				PatternPickerButton dropDown = (PatternPickerButton)patternPicker.GetOverlay();
+				dropDown.set_PatternBackColor(foreColor);
+				dropDown.set_PatternForeColor(patternColor);
+				dropDown.set_IsHighlighted(patternDefined);
 				return;
 			}
-			patternPicker.PatternBackColor = foreColor;
-			patternPicker.PatternForeColor = patternColor;
+			patternPicker.set_PatternBackColor(foreColor);
+			patternPicker.set_PatternForeColor(patternColor);
 		}
 	}
 	#endregion

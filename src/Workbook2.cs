@@ -863,8 +863,8 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal Worksheet2 AddSheetAt(int index)
 	{
 		Worksheet2 sheet = CreateSheet(index, SheetType.Worksheet);
-		sheet.method_13();
-		GetCalcEngine().class1299_0.method_66(true);
+		sheet.MarkDirty();
+		GetCalcEngine().chain1.method_66(true);
 		return sheet;
 	}
 
@@ -2667,7 +2667,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	private void PrepareStyles(TrackedListRegistry registry, ref Workbook2.StyleTables tables)
 	{
 		(tables.defaultFill = this.fills.CreateDefault()).method_17();
-		(tables.grayFill = this.fills.Create(Pattern.Gray16, ColorValue2.struct76_0, ColorValue2.struct76_0)).method_17();
+		(tables.grayFill = this.fills.Create(Pattern.Gray16, ColorValue2.Automatic, ColorValue2.Automatic)).method_17();
 		(tables.defaultBorder = this.borders.CreateCleared()).method_17();
 		fontRecords.method_10();
 		this.fontRecords.ForEachUnordered(font => font.ClearOverridesKeepDefault());
@@ -2734,12 +2734,12 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void ReadTheme(ElementReader reader)
 	{
-		this.theme = ColorContext.smethod_5(reader);
+		this.theme = ColorContext.ReadTheme(reader);
 	}
 
 	internal void WriteTheme(ElementWriter2 writer)
 	{
-		this.theme.method_3(writer);
+		this.theme.WriteTheme(writer);
 	}
 
 	internal bool HasVbaProject()
@@ -2815,7 +2815,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					{
 						if (index >= 8 && index < 64 && reader.GetReader().GetAttribute("rgb") != null)
 						{
-							Color color = ColorValue2.smethod_9(reader.GetReader().GetAttribute("rgb"));
+							Color color = ColorValue2.ParseRgb(reader.GetReader().GetAttribute("rgb"));
 							if (this.palette[index] != color)
 							{
 								this.SetPaletteColor(index, color);

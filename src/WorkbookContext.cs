@@ -697,7 +697,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 Worksheet2 sheet = workbook.GetSheetByIndex(sheetIndex);
                 for (int storeIndex = 0; storeIndex < sheet.method_38(); storeIndex++)
                 {
-                    RunStore store = sheet.method_26(storeIndex);
+                    RunStore store = sheet.GetColumnRuns(storeIndex);
                     action(store);
                 }
             }

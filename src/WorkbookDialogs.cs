@@ -6,16 +6,18 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
 
+namespace SG.Windows.Forms.Integration;
+
 /// <summary>
-/// Windows Forms implementation of the dialog and designer services used by a workbook set context.
-/// SetOwner must be called before any member that reaches the owner, or those members fail on a
-/// null owner.
+/// Windows Forms implementation of the dialog and designer services used by a workbook set context,
+/// the type that IntegrationFactory.Create loads by name. Initialize must be called before any
+/// member that reaches the owner, or those members fail on a null owner.
 /// </summary>
-internal class WorkbookDialogs
+internal class FactoryImpl : IntegrationFactory
 {
 	private WorkbookSetContext owner;
 
-	internal void SetOwner(WorkbookSetContext context)
+	internal override void Initialize(WorkbookSetContext context)
 	{
 		owner = context;
 	}
@@ -24,32 +26,33 @@ internal class WorkbookDialogs
 	/// Registers every dialog and explorer type once per process, before the first instance of this
 	/// class is used.
 	/// </summary>
-	static WorkbookDialogs()
+	static FactoryImpl()
 	{
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.AboutDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.AutoFilterCustomDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.AutoFilterTop10Dialog));
-		EventRegistry.Register(typeof(AutoShapeDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.ColumnWidthDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.DataSeriesDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.DeleteCellsDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.FindReplaceDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.GoalSeekDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.GotoDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.GroupDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.InsertCellsDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.OptionsDialog));
-		EventRegistry.Register(typeof(InputDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.PasteSpecialDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.RowHeightDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.StandardWidthDialog));
-		EventRegistry.Register(typeof(SheetDialog));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.UngroupDialog));
-		EventRegistry.Register(typeof(RangeExplorer));
-		EventRegistry.Register(typeof(ChartExplorer));
-		EventRegistry.Register(typeof(ShapeExplorer));
-		EventRegistry.Register(typeof(RENNOTIA.Windows.Forms.SortExplorer));
-		EventRegistry.Register(typeof(WorkbookExplorer));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.AboutDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.AutoFilterCustomDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.AutoFilterDateDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.AutoFilterTop10Dialog));
+		EventRegistry.RegisterType(typeof(AutoShapeDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.ColumnWidthDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.DataSeriesDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.DeleteCellsDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.FindReplaceDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.GoalSeekDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.GotoDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.GroupDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.InsertCellsDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.OptionsDialog));
+		EventRegistry.RegisterType(typeof(PasswordDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.PasteSpecialDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.RowHeightDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.StandardWidthDialog));
+		EventRegistry.RegisterType(typeof(TrialDialog));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.UngroupDialog));
+		EventRegistry.RegisterType(typeof(RangeExplorer));
+		EventRegistry.RegisterType(typeof(ChartExplorer));
+		EventRegistry.RegisterType(typeof(ShapeExplorer));
+		EventRegistry.RegisterType(typeof(RENNOTIA.Windows.Forms.SortExplorer));
+		EventRegistry.RegisterType(typeof(WorkbookExplorer));
 	}
 
 	/// <summary>
@@ -57,7 +60,7 @@ internal class WorkbookDialogs
 	/// each parent in turn. Returns null once the chain passes the top-level control or when the
 	/// target is not a Control.
 	/// </summary>
-	internal IEditSession FindEmbeddedHost(object target)
+	internal override IEditSession FindHostControl(object target)
 	{
 		Control control = target as Control;
 		if (control != null)
@@ -71,12 +74,12 @@ internal class WorkbookDialogs
 					return (IEditSession)child;
 				}
 			}
-			return FindEmbeddedHost(control.Parent);
+			return FindHostControl(control.Parent);
 		}
 		return null;
 	}
 
-	internal IntRectangle GetPrimaryScreenBounds()
+	internal override IntRectangle GetPrimaryScreenBounds()
 	{
 		System.Drawing.Rectangle bounds = Screen.PrimaryScreen.Bounds;
 		return new IntRectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
@@ -87,7 +90,7 @@ internal class WorkbookDialogs
 	/// itself when it is not yet parented. Any other object that is not an IWin32Window is handed
 	/// to the data store holder. A null target gives null.
 	/// </summary>
-	internal IWin32Window GetOwnerWindow(object target)
+	internal override object GetOwnerWindow(object target)
 	{
 		IWin32Window result = null;
 		if (target != null)
@@ -114,10 +117,21 @@ internal class WorkbookDialogs
 	}
 
 	/// <summary>
+	/// Creates the view that a designer window hosts for a workbook: a WorkbookView, which is both
+	/// the window and the control.
+	/// </summary>
+	internal override void CreateDesigner(Pattern2 controlType, bool flag, IWorkbook workbook, out IApplicationWindow window, out object control)
+	{
+		WorkbookView view = new WorkbookView(workbook);
+		window = view;
+		control = view;
+	}
+
+	/// <summary>
 	/// The file dialog keeps the holder in its Tag, which lets OnSaveFileOk save the right
 	/// workbook.
 	/// </summary>
-	internal ShapeKind PromptSaveWorkbook(WorkbookHolder holder)
+	internal override ShapeKind PromptSaveWorkbook(WorkbookHolder holder)
 	{
 		IWorkbook workbook = holder.ReadWorkbook();
 		string name = workbook.Name;
@@ -145,7 +159,7 @@ internal class WorkbookDialogs
 		}
 	}
 
-	internal bool ShowAboutDialog(object ownerWindow)
+	internal override bool ShowAboutDialog(object ownerWindow)
 	{
 		RENNOTIA.Windows.Forms.AboutDialog dialog = new RENNOTIA.Windows.Forms.AboutDialog(GetWorkbookSet());
 		return ControlHelper.ShowModal(GetOwner(), ownerWindow, dialog) == DialogResult.OK;
@@ -155,9 +169,9 @@ internal class WorkbookDialogs
 	/// The returned value is null whenever the dialog holds no value. The dialog is released only
 	/// after its result and value have been read.
 	/// </summary>
-	internal ShapeKind ShowInputDialog(PasswordRequestHandler handler, string prompt, bool confirm, out string value)
+	internal override ShapeKind ShowInputDialog(PasswordRequestHandler handler, string prompt, bool confirm, out string value)
 	{
-		InputDialog dialog = new InputDialog();
+		PasswordDialog dialog = new PasswordDialog();
 		dialog.SetPrompt(prompt);
 		dialog.SetConfirmationRequired(confirm);
 		dialog.SetPasswordHandler(handler);
@@ -173,7 +187,7 @@ internal class WorkbookDialogs
 	/// a new modal designer the method returns once the dialog closes, so no sheet or workbook is
 	/// selected in that case.
 	/// </summary>
-	internal IWorkbookForm ShowWorkbookDesigner(IApplicationWindow window, object ownerWindow, object target, bool modal = false, bool showInTaskbar = true, bool reserved = false)
+	internal override IWorkbookForm ShowWorkbookDesigner(IApplicationWindow window, object ownerWindow, object target, bool modal = false, bool showInTaskbar = true, bool reserved = false)
 	{
 		WorkbookDesigner designer = (WorkbookDesigner)(object)GetOwner().GetHost();
 		if (designer == null)
@@ -224,9 +238,9 @@ internal class WorkbookDialogs
 				for (int num = 0; num < windows.Count; num++)
 				{
 					IWorkbookView candidate = windows[num];
-					if (candidate.GetWorkbook().Sheets.Contains(sheet))
+					if (candidate.ExposeActiveWorkbook().Sheets.Contains(sheet))
 					{
-						candidate.GetWorkbookView().GetTabStrip().SelectSheet(sheet, true);
+						candidate.ExposeView().GetTabStrip().SelectSheet(sheet, true);
 						view = candidate;
 						break;
 					}

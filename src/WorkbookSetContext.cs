@@ -185,7 +185,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 		else
 		{
-			GetWorkbookState().method_10();
+			GetWorkbookState().DeferRefresh();
 		}
 	}
 
@@ -405,10 +405,10 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				}
 				break;
 			case EventKind.WindowInfoChanged:
-				GetWorkbookState().method_5(null);
+				GetWorkbookState().SetChangingWindow(null);
 				break;
 			case EventKind.WindowInfoChanging:
-				GetWorkbookState().method_5(A_0.GetWindow());
+				GetWorkbookState().SetChangingWindow(A_0.GetWindow());
 				break;
 			case EventKind.SheetChanged:
 				if (A_0.GetSheetChangeKind() == SheetChangeKind.Renamed)
@@ -429,9 +429,9 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				ClearStaleRanges();
 				break;
 			}
-			GetWorkbookState().method_13(this, A_0);
+			GetWorkbookState().DispatchEvent(this, A_0);
 			GetNotifier().OnHostEvent(this, A_0);
-			GetExplorers().method_15(this, A_0);
+			GetExplorers().DispatchEvent2(this, A_0);
 			if (IsHosted())
 			{
 				GetHost().imethod_24(this, A_0);
@@ -473,7 +473,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		AcquireLock();
 		try
 		{
-			GetExplorers().method_14(sender, e);
+			GetExplorers().DispatchEvent1(sender, e);
 		}
 		finally
 		{
@@ -500,7 +500,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	[SpecialName]
 	internal IApplicationWindow ActiveWorkbookState()
 	{
-		return GetWorkbookState().method_0();
+		return GetWorkbookState().GetActiveWindow();
 	}
 
 	[SpecialName]
@@ -638,7 +638,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	[SpecialName]
 	internal bool HasWorkbookState()
 	{
-		return GetWorkbookState().method_1();
+		return GetWorkbookState().HasActiveWindow();
 	}
 
 	[SpecialName]
@@ -815,7 +815,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		{
 			GetHost().imethod_26();
 		}
-		IApplicationWindow @interface = GetWorkbookState().method_11(A_0);
+		IApplicationWindow @interface = GetWorkbookState().GetWindow(A_0);
 		if (@interface != null)
 		{
 			RegisterWorkbookState(@interface, A_1);
@@ -825,7 +825,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	internal void RegisterWorkbookState(IApplicationWindow A_0, bool A_1)
 	{
-		GetWorkbookState().method_6(A_0);
+		GetWorkbookState().Activate(A_0);
 		AttachChartWindowOf(A_0);
 		if (A_1 && IsHosted())
 		{
@@ -835,7 +835,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	internal void UnregisterWorkbookState(IApplicationWindow A_0)
 	{
-		GetWorkbookState().method_7(A_0);
+		GetWorkbookState().Deactivate(A_0);
 	}
 
 	internal void AttachChartWindow(IEditSession A_0)
@@ -851,7 +851,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	internal void RemoveWorkbookState(IApplicationWindow A_0)
 	{
-		GetWorkbookState().method_9(A_0);
+		GetWorkbookState().Remove(A_0);
 		ReleaseEmptyHost();
 		GetCommandManager().ClearCommands(A_0);
 	}
@@ -862,7 +862,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// </summary>
 	internal void ReleaseEmptyHost()
 	{
-		if (GetWorkbookState().method_3().Count == 0 && !IsHosted())
+		if (GetWorkbookState().GetWindows().Count == 0 && !IsHosted())
 		{
 			AcquireLock();
 			try
@@ -955,7 +955,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		windowInfo = A_0;
 		if (A_1 is Worksheet2.ColumnOutline)
 		{
-			return ((Worksheet2.ColumnOutline)A_1).method_59();
+			return ((Worksheet2.ColumnOutline)A_1).GetViewRange();
 		}
 		return null;
 	}
@@ -1224,22 +1224,22 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	internal IWindowBounds ShowExplorer(object A_0, string A_1)
 	{
-		return GetExplorers().method_10(A_0, A_1, true);
+		return GetExplorers().CreateNamed(A_0, A_1, true);
 	}
 
 	internal IWindowBounds ShowExplorerForType(object A_0, System.Type A_1)
 	{
-		return GetExplorers().method_11(A_0, A_1);
+		return GetExplorers().CreateOfType(A_0, A_1);
 	}
 
 	internal IWindowBounds ShowExplorerWithOptions(object A_0, string A_1, DialogArgs A_2)
 	{
-		return GetExplorers().method_12(A_0, A_1, A_2, true);
+		return GetExplorers().CreateNamedWith(A_0, A_1, A_2, true);
 	}
 
 	internal IWindowBounds ShowExplorerTypeWithOptions(object A_0, System.Type A_1, DialogArgs A_2)
 	{
-		return GetExplorers().method_13(A_0, A_1, A_2);
+		return GetExplorers().CreateOfTypeWith(A_0, A_1, A_2);
 	}
 
 	internal IWindowBounds ShowChartExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)

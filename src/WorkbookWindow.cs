@@ -174,7 +174,7 @@ internal class WorkbookWindow : Form, IWorkbookView
             // Only the Dot control type asks the data store for a custom view. Any failure
             // switches the designer to Stripe and falls back to a standard view.
             if (currentControlType == Pattern2.Dot)
-                this.UIManager.GetDataStoreHolder().GetControl(currentControlType, true, workbook, out this.iworkbookwindow, out temp);
+                this.UIManager.GetDataStoreHolder().CreateDesigner(currentControlType, true, workbook, out this.iworkbookwindow, out temp);
         }
         catch
         {

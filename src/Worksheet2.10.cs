@@ -28,7 +28,7 @@ internal partial class Worksheet2
 			// Text may be parsed as a number, date or formula in the workbook's reference style;
 			// parsed reports whether that happened. This path returns before the row flag update
 			// at the end.
-			this.TrySetTextValue(row, col, text, this.workbookContext.GetReferenceStyle(), out parsed, false);
+			this.TrySetTextValue(row, col, text, this.workbookSet.GetReferenceStyle(), out parsed, false);
 			return;
 		}
 		else if (value is System.Int32)
@@ -44,9 +44,9 @@ internal partial class Worksheet2
 			// DateTime ticks become a serial day number against the workbook's 1900 or 1904 date
 			// base, then go in as a plain number; a date format is added only when the cell lacks
 			// one.
-			double num = DateHelper.SerialFromTicks(((System.DateTime)value).Ticks, this.workbook.Date1904);
+			double num = DateHelper.SerialFromTicks(((System.DateTime)value).Ticks, this.parentWorkbook.Date1904);
 			this.SetNumberValue(row, col, num, true);
-			if (DateHelper.IsValidSerial(num, this.workbook.Date1904) && this.GetCellAt(row, col).GetNumberFormat().IsDateTime() == false)
+			if (DateHelper.IsValidSerial(num, this.parentWorkbook.Date1904) && this.GetCellAt(row, col).GetNumberFormat().IsDateTime() == false)
 			{
 				// Serials below 1 carry only a time of day, so they get built-in format 21. A
 				// whole serial such as 45000.0 gets 14 (date only), and a serial with a fraction
@@ -56,7 +56,7 @@ internal partial class Worksheet2
 				int formatID = hasDate
 					? (hasTime ? 22 : 14)
 					: 21;
-				this.SetStyleRange(row, row, col, this.workbook.GetNumberFormats().GetBuiltIn(formatID));
+				this.SetStyleRange(row, row, col, this.parentWorkbook.GetNumberFormats().GetBuiltIn(formatID));
 			}
 		}
 		else if (value == null || value == System.DBNull.Value)
@@ -232,7 +232,7 @@ internal partial class Worksheet2
 			this.GetOrCreateChart().WriteChart(writer, false);
 			return;
 		}
-		WorkbookContext.LoadSettings2 calcSettings = this.workbookContext.GetCalcSettings();
+		WorkbookContext.LoadSettings2 calcSettings = this.workbookSet.GetCalcSettings();
 		Worksheet2.ColumnOutline view = this.OutlineSettings;
 		Worksheet2.PageSetup2 pageSetup = this.GetPageSetup();
 		CalcEngine calcEngine = this.GetCalcEngine();
@@ -270,7 +270,7 @@ internal partial class Worksheet2
 		int options = 0;
 		// The sheet default row flags are mapped bit by bit onto the record's option bits 1, 2, 4
 		// and 8.
-		Worksheet2.RowFlags sheetRowFlags = (Worksheet2.RowFlags)(ushort)this.struct8_2.GetDefaultValue();
+		Worksheet2.RowFlags sheetRowFlags = (Worksheet2.RowFlags)(ushort)this.rowFlags.GetDefaultValue();
 		if ((sheetRowFlags & Worksheet2.RowFlags.CustomHeight) != 0)
 		{
 			options = 1;
@@ -288,7 +288,7 @@ internal partial class Worksheet2
 			options |= 8;
 		}
 		writer.WriteShort(options);
-		writer.WriteShort(this.struct8_3.GetDefaultValue());
+		writer.WriteShort(this.rowHeights.GetDefaultValue());
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.WsBool);
 		options = (this.TransitionEvaluation ? 16384 : 0);
@@ -324,18 +324,18 @@ internal partial class Worksheet2
 		writer.FinishRecord();
 		this.EvenOddHeaderFooter.WriteBreaks(writer);
 		this.FirstPageHeaderFooter.WriteBreaks(writer);
-		pageSetup.WriteHeader(ref writer.TextBuffer);
+		pageSetup.WriteHeader(ref writer.textBuffer);
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Header);
-		if (writer.TextBuffer.GetLength() != 0)
+		if (writer.textBuffer.GetLength() != 0)
 		{
-			writer.WriteCellRange(ref writer.TextBuffer);
+			writer.WriteCellRange(ref writer.textBuffer);
 		}
 		writer.FinishRecord();
-		pageSetup.WriteFooter(ref writer.TextBuffer);
+		pageSetup.WriteFooter(ref writer.textBuffer);
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Footer);
-		if (writer.TextBuffer.GetLength() != 0)
+		if (writer.textBuffer.GetLength() != 0)
 		{
-			writer.WriteCellRange(ref writer.TextBuffer);
+			writer.WriteCellRange(ref writer.textBuffer);
 		}
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.HCenter);
@@ -405,7 +405,7 @@ internal partial class Worksheet2
 		}
 		this.RecalculateUsedRange();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Dimensions);
-		CellRange dimensions = this.struct96_4;
+		CellRange dimensions = this.usedBounds;
 		// Ranges that fall outside the format's sheet limits collapse to an empty range instead of
 		// being written out of bounds.
 		if (!dimensions.ClipToSheetLimits())
@@ -414,11 +414,11 @@ internal partial class Worksheet2
 		}
 		// When clipping changed the dimensions, the writer is flagged so the header can be
 		// rewritten.
-		if (!dimensions.IsSameRangeRef(ref this.struct96_4))
+		if (!dimensions.IsSameRangeRef(ref this.usedBounds))
 		{
 			writer.NeedsRecordHeader = true;
 		}
-		CellRange usedRange = this.struct96_3;
+		CellRange usedRange = this.selectionBounds;
 		if (!usedRange.ClipToSheetLimits())
 		{
 			usedRange = default(CellRange);
@@ -434,7 +434,7 @@ internal partial class Worksheet2
 		BinaryBuffer.RkEncoder nextRk = default(BinaryBuffer.RkEncoder);
 		// Mask 65279 clears bit 256 of the row flags, so that bit never counts when a row is
 		// compared with the default.
-		Worksheet2.RowFlags defaultFlags = (Worksheet2.RowFlags)(ushort)((ushort)this.struct8_2.GetDefaultValue() & 65279);
+		Worksheet2.RowFlags defaultFlags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlags.GetDefaultValue() & 65279);
 		int firstUsedColumn = dimensions.FirstColumn();
 		int lastUsedColumn = dimensions.LastColumn();
 		RunStore.RunCursor cursor = default(RunStore.RunCursor);
@@ -459,19 +459,19 @@ internal partial class Worksheet2
 			}
 			int col = firstCell;
 			int lastCol = lastCell;
-			int height = this.struct8_3.GetValue(row);
-			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.struct8_2.GetValue(row) & 65279);
-			CellFormat2 rowFormat = this.struct10_2.GetValue(row);
-			if (col > lastCol && (object)rowFormat == (object)this.struct10_1.DefaultValue() && this.struct10_1.IsEmpty())
+			int height = this.rowHeights.GetValue(row);
+			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlags.GetValue(row) & 65279);
+			CellFormat2 rowFormat = this.rowFormats.GetValue(row);
+			if (col > lastCol && (object)rowFormat == (object)this.columnFormats.DefaultValue() && this.columnFormats.IsEmpty())
 			{
 				rowFormat = null;
 			}
 			// A row with no cells, default height and flags and no format writes nothing. The loop
 			// jumps to just before the next boundary of any row store, because rows up to there
 			// look the same.
-			if (col > lastCol && ((flags & Worksheet2.RowFlags.CustomHeight) == 0 || height == this.struct8_3.GetDefaultValue()) && flags == defaultFlags && rowFormat == null)
+			if (col > lastCol && ((flags & Worksheet2.RowFlags.CustomHeight) == 0 || height == this.rowHeights.GetDefaultValue()) && flags == defaultFlags && rowFormat == null)
 			{
-				row = ArrayUtil.Min(nextSortRow, this.struct10_2.NextBoundary(row), this.struct8_2.NextBoundary(row), this.struct8_3.NextBoundary(row)) - 1;
+				row = ArrayUtil.Min(nextSortRow, this.rowFormats.NextBoundary(row), this.rowFlags.NextBoundary(row), this.rowHeights.NextBoundary(row)) - 1;
 				continue;
 			}
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Row);
@@ -546,13 +546,13 @@ internal partial class Worksheet2
 							bool hasStringResult = false;
 							switch (formulaCursor.GetValueKind())
 							{
-							case Worksheet2.FilterKind.None:
+							case Worksheet2.FilterKind.NoBorder:
 								writer.WritePadding(8);
 								break;
-							case Worksheet2.FilterKind.Number:
+							case Worksheet2.FilterKind.Thin:
 								writer.WriteDouble(formulaCursor.GetNumber());
 								break;
-							case Worksheet2.FilterKind.Text:
+							case Worksheet2.FilterKind.Medium:
 								// For a text result the cached value area holds the 65535 marker,
 								// and the text itself follows in a String record after the formula
 								// record.
@@ -560,7 +560,7 @@ internal partial class Worksheet2
 								writer.WriteShort(65535);
 								hasStringResult = true;
 								break;
-							case Worksheet2.FilterKind.Logical:
+							case Worksheet2.FilterKind.Thick:
 								writer.WriteShort(1);
 								writer.WriteByte(formulaCursor.GetLogical() ? 1 : 0);
 								writer.WritePadding(3);
@@ -572,7 +572,7 @@ internal partial class Worksheet2
 								writer.WritePadding(3);
 								writer.WriteShort(65535);
 								break;
-							case Worksheet2.FilterKind.EmptyText:
+							case Worksheet2.FilterKind.Dotted:
 								writer.WriteByte(3);
 								writer.WritePadding(5);
 								writer.WriteShort(65535);
@@ -603,7 +603,7 @@ internal partial class Worksheet2
 									// Volatile formulas are shared only when the workbook allows
 									// it. The extent is capped at 255 columns, and the record
 									// stores the cell count in a single byte.
-									if (!formula.NeedsEvaluation(row, col) && !(this.workbook.AvoidSharedVolatile & result.IsVolatile()) && this.TryExtendSharedFormula(formulaCursor, row, col, 65535, out sharedEndRow, out sharedEndColumn, rowStates, row, 6, 255))
+									if (!formula.NeedsEvaluation(row, col) && !(this.parentWorkbook.AvoidSharedVolatile & result.IsVolatile()) && this.TryExtendSharedFormula(formulaCursor, row, col, 65535, out sharedEndRow, out sharedEndColumn, rowStates, row, 6, 255))
 									{
 										if (sharedEndColumn > 255)
 										{
@@ -960,7 +960,7 @@ internal partial class Worksheet2
 		}
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
 		Worksheet2.ColumnOutline.RowFlags viewOptions = view.Options;
-		if (this.workbook.BookWindow.GetActiveTabIndex() == this.Index)
+		if (this.parentWorkbook.BookWindow.GetActiveTabIndex() == this.Index)
 		{
 			// The active tab is also marked as selected and paged.
 			viewOptions |= (Worksheet2.ColumnOutline.RowFlags.TabSelected | Worksheet2.ColumnOutline.RowFlags.Paged);
@@ -1021,11 +1021,11 @@ internal partial class Worksheet2
 			}
 			writer.FinishRecord();
 		}
-		bool zeroStandardWidth = (this.GetColumnFlags() & Worksheet2.ColumnFlags.ZeroStandardWidth) != 0;
+		bool zeroStandardWidth = (this.ColumnFlags2() & Worksheet2.ColumnFlags.Hidden) != 0;
 		if (this.HasDefaultColWidth || zeroStandardWidth)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.StandardWidth);
-			writer.WriteShort(zeroStandardWidth ? 0 : this.struct8_1.GetDefaultValue());
+			writer.WriteShort(zeroStandardWidth ? 0 : this.columnWidths.GetDefaultValue());
 			writer.FinishRecord();
 		}
 		if (this.mergedAreaCount != 0)
@@ -1033,7 +1033,7 @@ internal partial class Worksheet2
 			int total = 0;
 			for (int j = 0; j < this.mergedAreaCount; j++)
 			{
-				if (this.struct96_0[j].FitsLegacySheet())
+				if (this.mergedAreas[j].FitsLegacySheet())
 				{
 					total++;
 				}
@@ -1049,7 +1049,7 @@ internal partial class Worksheet2
 				writer.WriteShort(batch);
 				do
 				{
-					CellRange merged = this.struct96_0[index++];
+					CellRange merged = this.mergedAreas[index++];
 					if (merged.FitsLegacySheet())
 					{
 						writer.WriteShort(merged.Top());
@@ -1067,10 +1067,10 @@ internal partial class Worksheet2
 		this.DataValidations.WriteRecords(writer);
 		this.ConditionalFormats.WriteRecords(writer);
 		this.Hyperlinks2.WriteRecords(writer);
-		if (this.struct98_1.GetLength() != 0)
+		if (this.codeName.GetLength() != 0)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CodeName);
-			writer.WriteCellRange(ref this.struct98_1);
+			writer.WriteCellRange(ref this.codeName);
 			writer.FinishRecord();
 		}
 		this.WriteSheetProperties(writer);
@@ -1079,13 +1079,13 @@ internal partial class Worksheet2
 	internal void WriteSheetProperties(BiffRecordWriter writer)
 	{
 		// A tab color is written only when it is neither automatic nor none.
-		if (!(this.struct76_0.IsAutomatic() || this.struct76_0.IsNone()))
+		if (!(this.tabColor.IsAutomatic() || this.tabColor.IsNone()))
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.SheetExt);
 			writer.WriteShort(2146);
 			writer.WritePadding(10);
 			writer.WriteUInt32(20u);
-			writer.WriteInt32(this.struct76_0.ToArgb(this.workbook, false));
+			writer.WriteInt32(this.tabColor.ToIndex(this.parentWorkbook, false));
 			writer.FinishRecord();
 		}
 	}

@@ -22,10 +22,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // Extension is tried only when the setting in class1348_0.bool_3 is off, and only if the
         // current run reaches past the anchor row or the formula node is used more than once. A
         // single-use, single-row node has nothing to share.
-        if (!class1348_0.bool_3 && (A_1 < boundEnd || formula.GetUseCount() > 1u))
+        if (!workbookSet.bool_3 && (A_1 < boundEnd || formula.GetUseCount() > 1u))
         {
             RunStore store = bounds[boundsIndex].class1256_0;
-            RunStore.RunSpec spec = store.struct18_0.gparam_0[A_6[A_2].int_2];
+            RunStore.RunSpec spec = store.struct18_0.gparam_0[A_6[A_2].Position];
             int limit = Math.Min(A_3, spec.method_9());
             // Caps the height so the block never exceeds A_9 cells. For example, with A_9 = 255
             // and A_1 = 10, the limit becomes 264 at most.
@@ -57,12 +57,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             // or past the anchor row).
             for (; lastColumn + 1 < A_6.Length; lastColumn++)
             {
-                if ((lastColumn - A_2 + 2) * (lastRow - A_1 + 1) >= A_9 || A_6[lastColumn + 1].int_1 >= A_1)
+                if ((lastColumn - A_2 + 2) * (lastRow - A_1 + 1) >= A_9 || A_6[lastColumn + 1].SharedLastRow >= A_1)
                 {
                     break;
                 }
-                store = class1256_0[lastColumn + 1];
-                cursor.method_6(store, ref A_6[lastColumn + 1].int_2, A_1);
+                store = rowBlocks[lastColumn + 1];
+                cursor.method_6(store, ref A_6[lastColumn + 1].Position, A_1);
                 // A neighbouring column can join only if it holds a formula run (const_1) at the
                 // anchor row, and that run reaches at least to lastRow.
                 if (cursor.enum170_0 != RunStore.RunKind.const_1)
@@ -106,9 +106,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // is the first column.
                 for (int i = A_2; i <= lastColumn; i++)
                 {
-                    A_6[i].int_1 = lastRow;
-                    A_6[i].int_0 = A_7;
-                    A_6[i].short_0 = (short)A_2;
+                    A_6[i].SharedLastRow = lastRow;
+                    A_6[i].SharedRow = A_7;
+                    A_6[i].SharedColumn = (short)A_2;
                 }
                 return true;
             }
@@ -120,34 +120,34 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal void WriteSheetData(ElementWriter2 A_0)
     {
-        RowState[] states = new RowState[class1256_0.Length];
+        RowState[] states = new RowState[rowBlocks.Length];
         // When class1348_0.bool_2 is set, the step is so large that lastWritten + step never
         // equals the current index, so every row and cell gets an explicit "r". Otherwise "r" is
         // written only when an index is skipped.
-        int addressStep = class1348_0.bool_2 ? 1073741823 : 1;
+        int addressStep = workbookSet.bool_2 ? 1073741823 : 1;
         for (int i = 0; i < states.Length; i++)
         {
             // -1 means that no shared block covers the column yet, so any row is past it.
-            states[i].int_1 = -1;
+            states[i].SharedLastRow = -1;
         }
         int sharedIndex = 0;
-        XmlWriter writer = A_0.method_3();
+        XmlWriter writer = A_0.Writer();
         writer.WriteStartElement("sheetData");
         FormulaNodes.ResultWriter result = new FormulaNodes.ResultWriter();
         // Bit 0x100 is masked out of row flags before comparison, both here and for each row, so
         // that bit alone never forces a row to be written.
-        RowFlags defaultRowFlags = (RowFlags)(ushort)(struct8_2.GetDefaultValue() & 0xFEFF);
+        RowFlags defaultRowFlags = (RowFlags)(ushort)(rowFlags.GetDefaultValue() & 0xFEFF);
         int lastRowWritten = -1;
-        int firstColumn = struct96_3.FirstColumn();
-        int lastColumn = struct96_3.LastColumn();
+        int firstColumn = selectionBounds.FirstColumn();
+        int lastColumn = selectionBounds.LastColumn();
         RunStore.RunCursor cursor = default(RunStore.RunCursor);
         RunStore.RangeCursor rangeCursor = RunStore.RangeCursor.smethod_0();
-        int nextDataRow = struct96_3.Top();
+        int nextDataRow = selectionBounds.Top();
         int nextSpanRow = nextDataRow;
         int dataFirstColumn = 1;
         int dataLastColumn = 0;
         CellIndex spans = default(CellIndex);
-        spans.method_24(false, 16383);
+        spans.Reset(false, 16383);
         // Rows run 0 to 1048575, one past the largest row index.
         for (int row = 0; row < 1048576; row++)
         {
@@ -161,59 +161,59 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             int column = dataFirstColumn;
             int endColumn = dataLastColumn;
-            int height = struct8_3.GetValue(row);
-            RowFlags rowFlags = (RowFlags)(ushort)(struct8_2.GetValue(row) & 0xFEFF);
-            CellFormat2 rowStyle = struct10_2.method_1(row);
+            int height = rowHeights.GetValue(row);
+            RowFlags rowFlags = (RowFlags)(ushort)(rowFlags.GetValue(row) & 0xFEFF);
+            CellFormat2 rowStyle = rowFormats[row];
             // A row style equal to the column default adds nothing, but only if no column carries
             // its own style.
-            if (column > endColumn && ReferenceEquals(rowStyle, struct10_1.DefaultValue()) && struct10_1.IsEmpty())
+            if (column > endColumn && ReferenceEquals(rowStyle, columnFormats.DefaultValue()) && columnFormats.IsEmpty())
             {
                 rowStyle = null;
             }
-            if (column > endColumn && ((rowFlags & RowFlags.flag_3) == 0 || height == struct8_3.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
+            if (column > endColumn && ((rowFlags & RowFlags.CustomHeight) == 0 || height == rowHeights.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
             {
                 // Skips a whole stretch of empty rows at once by jumping to the nearest point
                 // where data, row style, flags or height can change. The -1 is there because the
                 // loop will increment.
-                row = ArrayUtil.Min(nextDataRow, struct10_2.NextBoundary(row), struct8_2.NextBoundary(row), struct8_3.NextBoundary(row)) - 1;
+                row = ArrayUtil.Min(nextDataRow, rowFormats.NextBoundary(row), rowFlags.NextBoundary(row), rowHeights.NextBoundary(row)) - 1;
                 continue;
             }
             writer.WriteStartElement("row");
             if (lastRowWritten + addressStep != row)
             {
-                A_0.method_20("r", row + 1);
+                A_0.WriteIntAttribute("r", row + 1);
             }
             lastRowWritten = row;
             // Height is written when it differs from the default, or when either flag set carries
             // CustomWidthFlag.
-            if (height != struct8_3.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
+            if (height != rowHeights.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
             {
-                A_0.method_22("ht", height / 20d);
+                A_0.WriteDoubleAttribute("ht", height / 20d);
             }
-            if ((rowFlags & RowFlags.flag_1) != 0)
+            if ((rowFlags & RowFlags.Hidden) != 0)
             {
-                A_0.method_15("hidden", true);
+                A_0.WriteBoolAttribute("hidden", true);
             }
-            if ((rowFlags & RowFlags.flag_3) != 0)
+            if ((rowFlags & RowFlags.CustomHeight) != 0)
             {
-                A_0.method_15("customHeight", true);
+                A_0.WriteBoolAttribute("customHeight", true);
             }
-            if ((rowFlags & RowFlags.flag_0) != 0)
+            if ((rowFlags & RowFlags.OutlineLevelMask) != 0)
             {
                 // The low three bits of the flags hold the outline level, 0 to 7.
-                A_0.method_20("outlineLevel", (int)rowFlags & 7);
+                A_0.WriteIntAttribute("outlineLevel", (int)rowFlags & 7);
             }
-            if ((rowFlags & RowFlags.flag_2) != 0)
+            if ((rowFlags & RowFlags.Collapsed) != 0)
             {
-                A_0.method_15("collapsed", true);
+                A_0.WriteBoolAttribute("collapsed", true);
             }
-            if ((rowFlags & RowFlags.flag_4) != 0)
+            if ((rowFlags & RowFlags.ThickTop) != 0)
             {
-                A_0.method_15("thickTop", true);
+                A_0.WriteBoolAttribute("thickTop", true);
             }
-            if ((rowFlags & RowFlags.flag_5) != 0)
+            if ((rowFlags & RowFlags.ThickBottom) != 0)
             {
-                A_0.method_15("thickBot", true);
+                A_0.WriteBoolAttribute("thickBot", true);
             }
             if (rowStyle != null)
             {
@@ -221,9 +221,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // row style.
                 if (rowStyle.method_1() != 0)
                 {
-                    A_0.method_20("s", rowStyle.method_8());
+                    A_0.WriteIntAttribute("s", rowStyle.method_8());
                 }
-                A_0.method_15("customFormat", true);
+                A_0.WriteBoolAttribute("customFormat", true);
             }
             int lastColumnWritten = -1;
             CellFormat2 cellStyle = null;
@@ -234,8 +234,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // the style-only search below.
                 if (column < states.Length)
                 {
-                    RunStore store = class1256_0[column];
-                    cursor.method_6(store, ref states[column].int_2, row);
+                    RunStore store = rowBlocks[column];
+                    cursor.method_6(store, ref states[column].Position, row);
                     if (cursor.enum170_0 != RunStore.RunKind.const_4)
                     {
                         if (cursor.enum170_0 == RunStore.RunKind.const_1)
@@ -246,13 +246,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         writer.WriteStartElement("c");
                         if (lastColumnWritten + addressStep != column)
                         {
-                            writer.WriteAttributeString("r", class1348_0.GetAddress(row, column));
+                            writer.WriteAttributeString("r", workbookSet.GetAddress(row, column));
                         }
                         lastColumnWritten = column;
                         int styleIndex = cellStyle.method_8();
                         if (styleIndex != 0)
                         {
-                            A_0.method_20("s", styleIndex);
+                            A_0.WriteIntAttribute("s", styleIndex);
                         }
                         store.struct18_0.gparam_0[cursor.int_2].method_36(store, row, result, false);
                         switch (result.GetKind())
@@ -289,27 +289,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 // nothing.
                                 if (arrayBounds.Top() == row && arrayBounds.FirstColumn() == column)
                                 {
-                                    A_0.method_46("f");
-                                    A_0.method_27("t", "array");
+                                    A_0.WriteStartElement("f");
+                                    A_0.WriteStringAttribute("t", "array");
                                     if (alwaysCalculate)
                                     {
-                                        A_0.method_15("aca", true);
+                                        A_0.WriteBoolAttribute("aca", true);
                                     }
-                                    A_0.method_26("ref", class1348_0.method_23(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
+                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.method_23(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
                                     if (alwaysCalculate)
                                     {
-                                        A_0.method_15("ca", true);
+                                        A_0.WriteBoolAttribute("ca", true);
                                     }
-                                    class1348_0.struct98_1.method_16(0);
-                                    rangeCursor.method_69(ref class1348_0.class724_0.Context.struct84_0, ref class1348_0.struct98_1, ReferenceStyle.A1, false);
-                                    A_0.method_7(ref class1348_0.struct98_1, 1);
-                                    A_0.method_59();
+                                    workbookSet.struct98_1.method_16(0);
+                                    rangeCursor.method_69(ref workbookSet.class724_0.Context.struct84_0, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
+                                    A_0.CloseElement();
                                 }
                                 else if (alwaysCalculate)
                                 {
-                                    A_0.method_46("f");
-                                    A_0.method_15("ca", true);
-                                    A_0.method_59();
+                                    A_0.WriteStartElement("f");
+                                    A_0.WriteBoolAttribute("ca", true);
+                                    A_0.CloseElement();
                                 }
                             }
                             else if (formula.IsMultiCell())
@@ -320,51 +320,51 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 int tableColumn = tableBounds.FirstColumn();
                                 if (tableRow == row && tableColumn == column)
                                 {
-                                    A_0.method_46("f");
-                                    A_0.method_27("t", "dataTable");
+                                    A_0.WriteStartElement("f");
+                                    A_0.WriteStringAttribute("t", "dataTable");
                                     if (alwaysCalculate)
                                     {
-                                        A_0.method_15("aca", true);
+                                        A_0.WriteBoolAttribute("aca", true);
                                     }
-                                    A_0.method_26("ref", class1348_0.method_23(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
+                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.method_23(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
                                     // The table is treated as two-dimensional only when both
                                     // IsWholeRow and IsRightBounded hold, and only then is r2
                                     // written.
                                     bool twoDimensional = table.IsWholeRow() & table.IsRightBounded();
-                                    A_0.method_15("dt2D", twoDimensional);
-                                    A_0.method_15("dtr", table.IsWholeRow());
+                                    A_0.WriteBoolAttribute("dt2D", twoDimensional);
+                                    A_0.WriteBoolAttribute("dtr", table.IsWholeRow());
                                     if (table.startInvalid)
                                     {
-                                        A_0.method_15("del1", true);
+                                        A_0.WriteBoolAttribute("del1", true);
                                     }
                                     if (table.endInvalid)
                                     {
-                                        A_0.method_15("del2", true);
+                                        A_0.WriteBoolAttribute("del2", true);
                                     }
-                                    A_0.method_24("r1", table.GetTopLeft());
+                                    A_0.WriteRangeAttribute("r1", table.GetTopLeft());
                                     if (twoDimensional)
                                     {
-                                        A_0.method_24("r2", table.GetBottomRight());
+                                        A_0.WriteRangeAttribute("r2", table.GetBottomRight());
                                     }
                                     if (alwaysCalculate)
                                     {
-                                        A_0.method_15("ca", true);
+                                        A_0.WriteBoolAttribute("ca", true);
                                     }
-                                    A_0.method_59();
+                                    A_0.CloseElement();
                                 }
                             }
                             else
                             {
-                                A_0.method_46("f");
+                                A_0.WriteStartElement("f");
                                 if (alwaysCalculate)
                                 {
-                                    A_0.method_15("ca", true);
+                                    A_0.WriteBoolAttribute("ca", true);
                                 }
                                 // If the column is not covered by a shared block at this row, the
                                 // full formula text is written, possibly opening a new shared
                                 // block. Otherwise only the reference to the covering block is
                                 // written.
-                                if (states[column].int_1 < row)
+                                if (states[column].SharedLastRow < row)
                                 {
                                     int sharedLastRow;
                                     int sharedLastColumn;
@@ -372,29 +372,29 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // and 255 is the maximum, both measured in cells.
                                     if (!rangeCursor.method_84().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, 1048575, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
                                     {
-                                        A_0.method_27("t", "shared");
-                                        A_0.method_20("si", sharedIndex);
-                                        A_0.method_26("ref", class1348_0.method_23(row, column, sharedLastRow, sharedLastColumn));
+                                        A_0.WriteStringAttribute("t", "shared");
+                                        A_0.WriteIntAttribute("si", sharedIndex);
+                                        A_0.WriteBufferAttributeByValue("ref", workbookSet.method_23(row, column, sharedLastRow, sharedLastColumn));
                                         // The index is incremented only after the value has been
                                         // used, so shared indexes run 0, 1, 2 in document order.
                                         sharedIndex++;
                                     }
-                                    class1348_0.struct98_1.method_16(0);
-                                    rangeCursor.method_69(ref class1348_0.class724_0.Context.struct84_0, ref class1348_0.struct98_1, ReferenceStyle.A1, false);
-                                    A_0.method_7(ref class1348_0.struct98_1, 1);
+                                    workbookSet.struct98_1.method_16(0);
+                                    rangeCursor.method_69(ref workbookSet.class724_0.Context.struct84_0, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
                                 }
                                 else
                                 {
-                                    A_0.method_27("t", "shared");
-                                    A_0.method_20("si", states[column].int_0);
+                                    A_0.WriteStringAttribute("t", "shared");
+                                    A_0.WriteIntAttribute("si", states[column].SharedRow);
                                 }
-                                A_0.method_59();
+                                A_0.CloseElement();
                             }
                         }
                         switch (result.method_17())
                         {
                             case FormulaNodes.ArgumentKind.Number2:
-                                A_0.method_57("v", result.double_0);
+                                A_0.WriteRawDoubleElement("v", result.double_0);
                                 break;
 
                             case FormulaNodes.ArgumentKind.Name2:
@@ -403,12 +403,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     writer.WriteStartElement("v");
                                     // Constant strings are written as their shared-string table
                                     // index.
-                                    writer.WriteValue(A_0.method_2().method_30(store.struct16_2.gparam_1[cursor.int_1]));
+                                    writer.WriteValue(A_0.PackageContext().MapSheetId(store.struct16_2.gparam_1[cursor.int_1]));
                                     writer.WriteEndElement();
                                 }
                                 else
                                 {
-                                    A_0.method_52("v", ref result.struct98_0);
+                                    A_0.WriteBufferElement("v", ref result.struct98_0);
                                 }
                                 break;
 
@@ -435,13 +435,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         writer.WriteStartElement("c");
                         if (lastColumnWritten + addressStep != column)
                         {
-                            writer.WriteAttributeString("r", class1348_0.GetAddress(row, column));
+                            writer.WriteAttributeString("r", workbookSet.GetAddress(row, column));
                         }
                         lastColumnWritten = column;
                         int styleIndex = cellStyle.method_8();
                         if (styleIndex != 0)
                         {
-                            A_0.method_20("s", styleIndex);
+                            A_0.WriteIntAttribute("s", styleIndex);
                         }
                         writer.WriteEndElement();
                         if (column == searchEnd)
@@ -501,12 +501,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private void MarkRowSpans(int A_0, int A_1, ref int A_2, ref CellIndex A_3, int A_4)
     {
-        A_3.method_10();
+        A_3.Clear();
         A_2 = 1048576;
         int spanStart = int.MaxValue;
         // The scan stops at the last column that has any storage, or at A_1 + 1 if that comes
         // first.
-        int limit = Math.Max(struct10_0.Length, class1256_0.Length);
+        int limit = Math.Max(columnFormatMaps.Length, rowBlocks.Length);
         if (A_1 + 1 < limit)
         {
             limit = A_1 + 1;
@@ -515,22 +515,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         while (true)
         {
             bool hasContent = false;
-            if (column < struct10_0.Length)
+            if (column < columnFormatMaps.Length)
             {
                 int start;
                 int end;
                 CellFormat2 style;
-                struct10_0[column].TryGetRange(A_4, out start, out end, out style);
+                columnFormatMaps[column].TryGetRange(A_4, out start, out end, out style);
                 hasContent = style != null;
                 if (end + 1 < A_2)
                 {
                     A_2 = end + 1;
                 }
             }
-            if (column < class1256_0.Length)
+            if (column < rowBlocks.Length)
             {
                 int next;
-                hasContent |= class1256_0[column].method_43(A_4, out next);
+                hasContent |= rowBlocks[column].method_43(A_4, out next);
                 if (next < A_2)
                 {
                     A_2 = next;
@@ -549,7 +549,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             // empty columns, so the scan runs one past the data to close the final span.
             if (spanStart < column)
             {
-                A_3.method_33(spanStart, column - 1, true);
+                A_3.Set(spanStart, column - 1, true);
                 spanStart = int.MaxValue;
             }
             if (++column > limit)
@@ -561,7 +561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal void SetCellStyle(int A_0, int A_1, CellFormat2 A_2)
     {
-        if (A_1 >= struct10_0.Length)
+        if (A_1 >= columnFormatMaps.Length)
         {
             if (A_2 == null)
             {
@@ -569,12 +569,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             GrowColumns(A_1);
         }
-        struct10_0[A_1].method_2(A_0, A_2);
+        columnFormatMaps[A_1][A_0] = A_2;
     }
 
     internal void SetCellStyleRange(int A_0, int A_1, int A_2, CellFormat2 A_3)
     {
-        if (A_1 >= struct10_0.Length)
+        if (A_1 >= columnFormatMaps.Length)
         {
             if (A_3 == null)
             {
@@ -582,12 +582,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             GrowColumns(A_1);
         }
-        struct10_0[A_1].SetRange(A_0, A_2, A_3);
+        columnFormatMaps[A_1].SetRange(A_0, A_2, A_3);
     }
 
     internal void SetColumnStyleRange(int A_0, int A_1, int A_2, int A_3, CellFormat2 A_4)
     {
-        if (A_3 >= struct10_0.Length)
+        if (A_3 >= columnFormatMaps.Length)
         {
             if (A_4 != null)
             {
@@ -596,21 +596,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             else
             {
                 // Clearing past the allocated columns touches only the existing ones.
-                A_3 = struct10_0.Length - 1;
+                A_3 = columnFormatMaps.Length - 1;
             }
         }
         for (; A_1 <= A_3; A_1++)
         {
-            struct10_0[A_1].SetRange(A_0, A_2, A_4);
+            columnFormatMaps[A_1].SetRange(A_0, A_2, A_4);
         }
     }
 
     internal void SetEffectiveCellStyle(int A_0, int A_1, CellFormat2 A_2)
     {
-        CellFormat2 inherited = struct10_2.method_1(A_0);
+        CellFormat2 inherited = rowFormats[A_0];
         if (inherited == null)
         {
-            inherited = struct10_1.method_1(A_1);
+            inherited = columnFormats[A_1];
         }
         SetCellStyle(A_0, A_1, !ReferenceEquals(A_2, inherited) ? A_2 : null);
     }
@@ -641,7 +641,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private void EnsureColumn(int A_0)
     {
-        if (A_0 >= struct10_0.Length)
+        if (A_0 >= columnFormatMaps.Length)
         {
             GrowColumns(A_0);
         }
@@ -649,25 +649,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private CharBuffer.TextRun[] GetRowSpans(int A_0, int A_1)
     {
-        if (A_1 < class1256_0.Length)
+        if (A_1 < rowBlocks.Length)
         {
-            return class1256_0[A_1].method_128(A_0);
+            return rowBlocks[A_1].method_128(A_0);
         }
         return null;
     }
 
     private void GrowColumns(int A_0)
     {
-        // The new length is computed by WorksheetBase.smethod_3 from the requested column, the
-        // current length and int_1, capped at 16384. New columns start with the default style over
-        // rows 0 to 1048575.
-        RangeMap[] columns = new RangeMap[WorksheetBase.smethod_3(A_0, struct10_0.Length, int_1, 16384)];
-        ArrayUtil.smethod_8(struct10_0, columns, struct10_0.Length);
-        for (int i = struct10_0.Length; i < columns.Length; i++)
+        // The new length is computed by WorksheetBase.GrowLength from the requested column, the
+        // current length and dimensionLastColumn, capped at 16384. New columns start with the
+        // default style over rows 0 to 1048575.
+        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, columnFormatMaps.Length, dimensionLastColumn, 16384)];
+        ArrayUtil.smethod_8(columnFormatMaps, columns, columnFormatMaps.Length);
+        for (int i = columnFormatMaps.Length; i < columns.Length; i++)
         {
-            columns[i].Initialize(class720_0.method_70(), null, 1048575);
+            columns[i].Initialize(parentWorkbook.method_70(), null, 1048575);
         }
-        struct10_0 = columns;
+        columnFormatMaps = columns;
     }
 
     internal ChartAdapter GetOrCreateChart()
@@ -689,43 +689,43 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private bool IsFlag0Set()
     {
-        return (enum128_0 & SheetStateFlags.flag_0) != 0;
+        return (stateFlags & SheetStateFlags.ValidationShapePending) != 0;
     }
 
     private void SetFlag0()
     {
-        enum128_0 |= SheetStateFlags.flag_0;
+        stateFlags |= SheetStateFlags.ValidationShapePending;
     }
 
     private void ResetStateFlags()
     {
         // Resetting sets both flags, not clears them.
-        enum128_0 = SheetStateFlags.flag_0 | SheetStateFlags.flag_1;
+        stateFlags = SheetStateFlags.ValidationShapePending | SheetStateFlags.AutoFilterPending;
     }
 
     private void ClearFlag0()
     {
-        enum128_0 &= ~SheetStateFlags.flag_0;
+        stateFlags &= ~SheetStateFlags.ValidationShapePending;
     }
 
     private bool IsFlag1Set()
     {
-        return (enum128_0 & SheetStateFlags.flag_1) != 0;
+        return (stateFlags & SheetStateFlags.AutoFilterPending) != 0;
     }
 
     private void SetFlag1()
     {
-        enum128_0 |= SheetStateFlags.flag_1;
+        stateFlags |= SheetStateFlags.AutoFilterPending;
     }
 
     private void ClearFlag1()
     {
-        enum128_0 &= ~SheetStateFlags.flag_1;
+        stateFlags &= ~SheetStateFlags.AutoFilterPending;
     }
 
     internal CellRange GetUsedRange()
     {
-        return struct96_2;
+        return printBounds;
     }
 
     internal int ObjectCount()
@@ -747,14 +747,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             CellRange bounds = A_2;
             for (int i = 0; i < mergedAreaCount; i++)
             {
-                if (A_2.OverlapsRange(struct96_0[i]))
+                if (A_2.OverlapsRange(mergedAreas[i]))
                 {
-                    bounds.GrowToInclude(struct96_0[i]);
+                    bounds.GrowToInclude(mergedAreas[i]);
                 }
             }
             // isLoading stays true only for the duration of the shapes call.
             isLoading = true;
-            bool showDrawings = class720_0.DisplayDrawingObjects != DisplayDrawingObjects.Hide;
+            bool showDrawings = parentWorkbook.DisplayDrawingObjects != DisplayDrawingObjects.Hide;
             shapes.LayOutShapes(A_0, A_1, showDrawings, ref A_2, ref bounds);
             isLoading = false;
         }
@@ -783,7 +783,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             int row = 0;
             int column = 0;
-            CharBuffer text = A_0.class1348_0.struct98_1;
+            CharBuffer text = A_0.workbookSet.struct98_1;
             text.SetLength(0);
             bool atBeginning = false;
             bool atStart = false;
@@ -824,7 +824,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         row++;
                         column = 0;
-                        if (ch == 13 && A_1.method_1() == 10)
+                        if (ch == 13 && A_1.PeekNonZero() == 10)
                         {
                             A_1.Read();
                         }
@@ -837,7 +837,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         ch = A_1.Read();
                         if (ch == 34)
                         {
-                            if (A_1.method_1() != 34)
+                            if (A_1.PeekNonZero() != 34)
                             {
                                 break;
                             }
@@ -913,10 +913,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             if (A_1 == null)
             {
                 A_0.RecalculateUsedRange();
-                firstRow = A_0.struct96_2.struct95_0.method_13();
-                firstColumn = A_0.struct96_2.struct95_0.method_3();
-                lastRow = A_0.struct96_2.struct95_1.method_13();
-                lastColumn = A_0.struct96_2.struct95_1.method_3();
+                firstRow = A_0.printBounds.struct95_0.method_13();
+                firstColumn = A_0.printBounds.struct95_0.method_3();
+                lastRow = A_0.printBounds.struct95_1.method_13();
+                lastColumn = A_0.printBounds.struct95_1.method_3();
             }
             else
             {
@@ -951,7 +951,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         if (A_0.method_30(row, column, value, true))
                         {
                             A_0.GetCellAt(row, column).method_29().method_18(A_0.method_107(), value, ref A_0.method_108().struct2_0, 10, A_0.method_106().DisplayZeros);
-                            CharBuffer text = A_0.class1348_0.struct2_0.method_10();
+                            CharBuffer text = A_0.workbookSet.struct2_0.method_10();
                             char[] textChars = text.GetStorage();
                             int length = text.Length();
                             bool quoted = false;

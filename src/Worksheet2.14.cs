@@ -765,7 +765,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
                 copy.conditionOperator = this.conditionOperator;
                 copy.conditionType = this.conditionType;
-                CalcEngine engine = target.Sheet().GetEngine();
+                CalcEngine engine = target.Sheet().GetCalcEngine();
                 // With no copy context, the formula nodes are assigned as they are. With a
                 // context, each formula is re-expressed through it, and the call stack is released
                 // after each copy.
@@ -817,7 +817,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 this.conditionType = conditionType;
                 this.conditionOperator = conditionOperator;
-                CalcEngine engine = owner.Sheet().GetEngine();
+                CalcEngine engine = owner.Sheet().GetCalcEngine();
                 this.firstFormula.Assign(engine, formula1);
                 this.secondFormula.Assign(engine, formula2);
             }
@@ -901,7 +901,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             internal bool Evaluate(int row, int column)
             {
                 Worksheet2 sheet = this.ownerRange.Sheet();
-                CalcEngine engine = sheet.GetEngine();
+                CalcEngine engine = sheet.GetCalcEngine();
                 this.Matched = false;
                 if (this.ConditionType == SpreadsheetGear.FormatConditionType.Expression)
                 {
@@ -993,7 +993,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 FormulaNodes.ResultWriter result;
                 Worksheet2 sheet = this.ownerRange.Sheet();
-                CalcEngine engine = sheet.GetEngine();
+                CalcEngine engine = sheet.GetCalcEngine();
                 if (node != null)
                 {
                     result = engine.Evaluate(sheet, node, row, column, true);
@@ -1243,7 +1243,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 if ((object)this.firstFormula.GetNode() != (object)formula1 || (object)this.secondFormula.GetNode() != (object)formula2)
                 {
                     this.ownerRange.InvalidateCache();
-                    CalcEngine engine = this.ownerRange.Sheet().GetEngine();
+                    CalcEngine engine = this.ownerRange.Sheet().GetCalcEngine();
                     this.firstFormula.Assign(engine, formula1);
                     this.secondFormula.Assign(engine, formula2);
                 }

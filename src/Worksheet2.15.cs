@@ -30,7 +30,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 		internal  void ReadValidation(BiffRecordWriter reader)
 		{
-			if (reader.method_11().IsSupported())
+			if (reader.GetSync().IsSupported())
 			{
 				DataValidation validation;
 				validation = new DataValidation(sheet);
@@ -259,11 +259,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// The header fields are written in record layout order. Each rule's records then
 				// follow.
 				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DVal);
-				writer.method_66((ushort)enum134_0);
-				writer.method_60(anchorRow);
-				writer.method_60(anchorCol);
-				writer.method_60(objectId);
-				writer.method_60(blocks);
+				writer.WriteShort((ushort)enum134_0);
+				writer.WriteInt32(anchorRow);
+				writer.WriteInt32(anchorCol);
+				writer.WriteInt32(objectId);
+				writer.WriteInt32(blocks);
 				writer.FinishRecord();
 				for (int j = 0; j < count; j++)
 				{
@@ -318,9 +318,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				SetErrorStyle(alertStyle);
 				SetOperator(validationOperator);
 				CalcEngine engine;
-				engine = owner.method_70();
-				Formula12.method_0(engine, formula1);
-				Formula22.method_0(engine, formula2);
+				engine = owner.GetCalcEngine();
+				Formula12.Assign(engine, formula1);
+				Formula22.Assign(engine, formula2);
 				// This must run after the type and formula1 are set, because it reads both.
 				UpdateListFlag();
 			}
@@ -385,12 +385,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  string GetFormula1Text(int row, int column)
 			{
-				return BuildFormulaText(Owner.GetFormatter(), Formula12.method_1(), row, column, false);
+				return BuildFormulaText(Owner.GetFormatter(), Formula12.GetNode(), row, column, false);
 			}
 
 			internal  string GetFormula2Text(int row, int column)
 			{
-				return BuildFormulaText(Owner.GetFormatter(), Formula22.method_1(), row, column, false);
+				return BuildFormulaText(Owner.GetFormatter(), Formula22.GetNode(), row, column, false);
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
@@ -536,7 +536,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			[System.Runtime.CompilerServices.SpecialName]
 			internal  bool HasRanges()
 			{
-				return !Ranges.method_0();
+				return !Ranges.IsEmpty();
 			}
 
 			internal  void ResetExtraFlags()
@@ -547,19 +547,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  void SetRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
 			{
-				Ranges.method_2(firstColumn, firstRow, lastColumn, lastRow);
+				Ranges.Add(firstColumn, firstRow, lastColumn, lastRow);
 				RefreshPromptShape();
 			}
 
 			internal  void AddRanges(CellArea area)
 			{
-				Ranges.method_7(area);
+				Ranges.Add(area);
 				RefreshPromptShape();
 			}
 
 			internal  void CopyRangesFrom(DataValidation source)
 			{
-				Ranges.method_6(source.Ranges);
+				Ranges.Add(source.Ranges);
 				RefreshPromptShape();
 			}
 
@@ -567,7 +567,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				// The strict flag is set only for list rules whose first formula is a
 				// NumericConstantNode, and is cleared otherwise.
-				this.SetStrictFlag(GetValidationType() == SpreadsheetGear.ValidationType.List && Formula12.method_1() is FormulaNodes.NumericConstantNode);
+				this.SetStrictFlag(GetValidationType() == SpreadsheetGear.ValidationType.List && Formula12.GetNode() is FormulaNodes.NumericConstantNode);
 			}
 
 			internal  void RefreshPromptShape()
@@ -581,29 +581,29 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  void OffsetRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
 			{
-				Ranges.method_31(firstColumn, firstRow, lastColumn, lastRow);
+				Ranges.Subtract(firstColumn, firstRow, lastColumn, lastRow);
 				RefreshPromptShape();
 			}
 
 			internal  void SetRanges(RangeSet ranges)
 			{
-				Ranges.method_33(ranges);
+				Ranges.Subtract(ranges);
 				RefreshPromptShape();
 			}
 
 			internal  bool OverlapsRanges(CellArea area)
 			{
-				return Ranges.method_12(area);
+				return Ranges.Contains(area);
 			}
 
 			internal  bool ContainsCell(CellRange range)
 			{
-				return Ranges.method_11(range);
+				return Ranges.Contains(range);
 			}
 
 			internal  bool ContainsPoint(int row, int column)
 			{
-				return Ranges.method_9(column, row);
+				return Ranges.Contains(column, row);
 			}
 
 			internal  void CopyFrom(FormulaNodes.ChartEventArgs translator, DataValidation source, bool copyRanges)
@@ -614,38 +614,38 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				Prompt = source.Prompt;
 				ErrorMessage2 = source.ErrorMessage2;
 				CalcEngine engine;
-				engine = Owner.method_70();
+				engine = Owner.GetCalcEngine();
 				FormulaNodes.FormulaNode formula;
-				formula = source.Formula12.method_1();
+				formula = source.Formula12.GetNode();
 				// A null source formula leaves this slot as it was, without clearing it.
 				if (formula != null)
 				{
 					if (translator != null)
 					{
-						this.Formula12.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
+						this.Formula12.Assign(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
 						translator.method_0().method_87();
 					}
 					else
 					{
-						this.Formula12.method_0(engine, formula);
+						this.Formula12.Assign(engine, formula);
 					}
 				}
-				formula = source.Formula22.method_1();
+				formula = source.Formula22.GetNode();
 				if (formula != null)
 				{
 					if (translator != null)
 					{
-						this.Formula22.method_0(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
+						this.Formula22.Assign(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
 						translator.method_0().method_87();
 					}
 					else
 					{
-						this.Formula22.method_0(engine, formula);
+						this.Formula22.Assign(engine, formula);
 					}
 				}
 				if (copyRanges)
 				{
-					Ranges.method_13(source.Ranges);
+					Ranges.CopyFrom(source.Ranges);
 				}
 				RefreshPromptShape();
 			}
@@ -664,56 +664,56 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				copy.Prompt = Prompt;
 				copy.ErrorMessage2 = ErrorMessage2;
 				CalcEngine engine;
-				engine = Owner.method_70();
-				copy.Formula12.method_0(engine, Formula12.method_1());
-				copy.Formula22.method_0(engine, Formula22.method_1());
+				engine = Owner.GetCalcEngine();
+				copy.Formula12.Assign(engine, Formula12.GetNode());
+				copy.Formula22.Assign(engine, Formula22.GetNode());
 				copy.RefreshPromptShape();
 				return copy;
 			}
 
 			internal  void ShiftRanges(DataValidation source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 			{
-				Ranges.method_14(source.Ranges, sourceFirstColumn, sourceFirstRow, sourceLastColumn, sourceLastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
+				Ranges.CopyArea(source.Ranges, sourceFirstColumn, sourceFirstRow, sourceLastColumn, sourceLastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
 				RefreshPromptShape();
 			}
 
 			internal  void TransformRanges(int value0, int value1, int value2, int value3, int value4, int value5)
 			{
-				Ranges = Ranges.method_17(value0, value1, value2, value3, value4, value5);
+				Ranges = Ranges.Offset(value0, value1, value2, value3, value4, value5);
 				RefreshPromptShape();
 			}
 
 			internal  bool IsSameAs(DataValidation other)
 			{
 				// Formulas are compared by reference, and ranges are ignored.
-				return Flags == other.Flags && Formula12.method_1() == other.Formula12.method_1() && Formula22.method_1() == other.Formula22.method_1() && Prompt.Equals(other.Prompt) && PromptTitle.Equals(other.PromptTitle) && ErrorMessage2.Equals(other.ErrorMessage2) && ErrorTitle2.Equals(other.ErrorTitle2);
+				return Flags == other.Flags && Formula12.GetNode() == other.Formula12.GetNode() && Formula22.GetNode() == other.Formula22.GetNode() && Prompt.Equals(other.Prompt) && PromptTitle.Equals(other.PromptTitle) && ErrorMessage2.Equals(other.ErrorMessage2) && ErrorTitle2.Equals(other.ErrorTitle2);
 			}
 
 			internal  bool MatchesSettings(SpreadsheetGear.ValidationType type, SpreadsheetGear.ValidationAlertStyle alertStyle, SpreadsheetGear.ValidationOperator validationOperator, FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2)
 			{
 				// Allow-blank, the message flags and the message texts are not compared.
-				if (GetValidationType() != type || GetErrorStyle() != alertStyle || GetOperator() != validationOperator || Formula12.method_1() != formula1)
+				if (GetValidationType() != type || GetErrorStyle() != alertStyle || GetOperator() != validationOperator || Formula12.GetNode() != formula1)
 				{
 					return false;
 				}
-				return Formula22.method_1() == formula2;
+				return Formula22.GetNode() == formula2;
 			}
 
 			internal  void SplitByFormula(FormulaNodes.NodeVisitor visitor, ref RangeSet coveredRanges)
 			{
 				FormulaNodes.FormulaNode first;
 				FormulaNodes.FormulaNode second;
-				first = this.Formula12.method_1();
-				second = this.Formula22.method_1();
+				first = this.Formula12.GetNode();
+				second = this.Formula22.GetNode();
 				CalcEngine engine;
-				engine = this.Owner.method_70();
+				engine = this.Owner.GetCalcEngine();
 				// A lazy formula can resolve differently from cell to cell, so each column of each
 				// range is walked top-down in runs rather than resolved once for the whole rule.
 				if (((first != null && first.IsLazy()) || (second != null && second.IsLazy())))
 				{
 					RangeSet pending;
 					pending = new RangeSet(16383, 1048575);
-					pending.method_13(this.Ranges);
+					pending.CopyFrom(this.Ranges);
 					bool saved;
 					saved = false;
 					// On the first call the covered set starts as the whole sheet, with column
@@ -721,11 +721,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					if (coveredRanges == null)
 					{
 						coveredRanges = new RangeSet(16383, 1048575);
-						coveredRanges.method_2(0, 0, 16383, 1048575);
+						coveredRanges.Add(0, 0, 16383, 1048575);
 					}
 					else
 					{
-						pending.method_23(coveredRanges);
+						pending.Intersect(coveredRanges);
 					}
 
 					CellRange area;
@@ -734,9 +734,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					enumerator = new RangeSet.RangeEnumerator(pending);
 					DataValidationSet validations;
 					validations = this.Owner.DataValidations;
-					while (enumerator.method_0())
+					while (enumerator.MoveNext())
 					{
-						enumerator.method_2(out area);
+						enumerator.GetCurrent(out area);
 						for (int column = area.FirstColumn(); column <= area.LastColumn(); column++)
 						{
 							int row;
@@ -749,7 +749,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// this first call as its row count, so the two calls must stay in
 								// this order.
 								newFirst = this.ResolveFormulaRange(first, row, column, area.Bottom() - row + 1, visitor);
-								newSecond = this.ResolveFormulaRange(second, row, column, visitor.int_0, visitor);
+								newSecond = this.ResolveFormulaRange(second, row, column, visitor.RowCount, visitor);
 								if (newFirst != first || newSecond != second)
 								{
 									// Undo state is saved once, before the first run that changes,
@@ -762,20 +762,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 									DataValidation copy;
 									copy = this.Clone();
-									copy.Formula12.method_0(engine, newFirst);
-									copy.Formula22.method_0(engine, newSecond);
+									copy.Formula12.Assign(engine, newFirst);
+									copy.Formula22.Assign(engine, newSecond);
 									// The run is carved out of this rule and given to a clone that
 									// carries the run's own resolved formulas.
-									this.OffsetRange(row, column, row + visitor.int_0 - 1, column);
-									validations.SetItemSpan(copy, row, column, visitor.int_0);
+									this.OffsetRange(row, column, row + visitor.RowCount - 1, column);
+									validations.SetItemSpan(copy, row, column, visitor.RowCount);
 								}
 								// visitor.int_0 is the length of the run just resolved; it must be
 								// at least 1 or this loop never ends.
-								row += visitor.int_0;
+								row += visitor.RowCount;
 							}
 						}
 					}
-					coveredRanges.method_33(pending);
+					coveredRanges.Subtract(pending);
 					return;
 				}
 				FormulaNodes.FormulaNode resolvedFirst;
@@ -785,8 +785,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (first != resolvedFirst || second != resolvedSecond)
 				{
 					SaveUndoState();
-					Formula12.method_0(engine, resolvedFirst);
-					Formula22.method_0(engine, resolvedSecond);
+					Formula12.Assign(engine, resolvedFirst);
+					Formula22.Assign(engine, resolvedSecond);
 				}
 			}
 
@@ -794,7 +794,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				CellArea.CellRangeSegment handler;
 				// With no change handler, nothing is recorded.
-				handler = Owner.class1348_0.GetChangeHandler();
+				handler = Owner.workbookSet.GetChangeHandler();
 				if (handler != null)
 				{
 					DataValidation copy;
@@ -811,7 +811,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// A null formula passes through unchanged.
 				if (formula != null)
 				{
-					formula = visitor.vmethod_1(Owner, 0, 0, 1, false, CalcMode2.Normal, formula);
+					formula = visitor.Visit(Owner, 0, 0, 1, false, CalcMode2.Normal, formula);
 				}
 				return formula;
 			}
@@ -820,7 +820,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				if (formula != null)
 				{
-					formula = visitor.vmethod_1(Owner, row, column, rowCount, true, CalcMode2.Normal, formula);
+					formula = visitor.Visit(Owner, row, column, rowCount, true, CalcMode2.Normal, formula);
 				}
 				return formula;
 			}
@@ -828,7 +828,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			internal  string BuildFormulaText(CalculationSettings settings, FormulaNodes.FormulaNode formula, int row, int column, bool forXml)
 			{
 				WorkbookContext context;
-				context = Owner.class1348_0;
+				context = Owner.workbookSet;
 				// The workbook context shares one text buffer across calls. It is reset here, and
 				// the result must be turned into a string before BuildFormulaText runs again.
 				context.struct98_1.method_16(0);
@@ -894,13 +894,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 										case SpreadsheetGear.ValidationType.Time:
 											{
 												CharBuffer timeText;
-												Owner.FormatNumericCell(Owner.class720_0.method_55().method_0(19), number, out timeText);
+												Owner.FormatNumericCell(Owner.parentWorkbook.method_55().method_0(19), number, out timeText);
 												return timeText.ToString();
 											}
 										case SpreadsheetGear.ValidationType.Date:
 											{
 												CharBuffer dateText;
-												Owner.FormatNumericCell(Owner.class720_0.method_55().method_0(14), number, out dateText);
+												Owner.FormatNumericCell(Owner.parentWorkbook.method_55().method_0(14), number, out dateText);
 												return dateText.ToString();
 											}
 									}
@@ -944,7 +944,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  void ShiftRangesBy(int value0, int value1, int value2, int value3, int value4, int value5)
 			{
-				Ranges = Ranges.method_22(value0, value1, value2, value3, value4, value5);
+				Ranges = Ranges.Move(value0, value1, value2, value3, value4, value5);
 				RefreshPromptShape();
 			}
 
@@ -952,10 +952,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				RangeSet.RangeEnumerator enumerator;
 				enumerator = new RangeSet.RangeEnumerator(Ranges);
-				while (enumerator.method_0())
+				while (enumerator.MoveNext())
 				{
 					CellRange current;
-					enumerator.method_2(out current);
+					enumerator.GetCurrent(out current);
 					if (current.ExpandToInclude(range) && !Owner.method_66(current, this))
 					{
 						return false;
@@ -966,22 +966,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  bool HasRangeAt(int firstRow, int firstColumn, int lastRow, int lastColumn)
 			{
-				return Ranges.method_26(firstColumn, firstRow, lastColumn, lastRow);
+				return Ranges.Intersects(firstColumn, firstRow, lastColumn, lastRow);
 			}
 
 			internal  bool IntersectsAny(CellArea area)
 			{
-				return Ranges.method_28(area);
+				return Ranges.Intersects(area);
 			}
 
 			internal  bool ContainsRangeOf(CellRange range)
 			{
-				return Ranges.method_27(range);
+				return Ranges.Intersects(range);
 			}
 
 			internal  bool HasRangesIn(CellArea area)
 			{
-				return Ranges.method_19(area);
+				return Ranges.IsWithin(area);
 			}
 
 			internal  void Assign(SpreadsheetGear.ValidationType type, SpreadsheetGear.ValidationAlertStyle alertStyle, SpreadsheetGear.ValidationOperator validationOperator, FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2)
@@ -991,16 +991,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				SetErrorStyle(alertStyle);
 				SetOperator(validationOperator);
 				CalcEngine engine;
-				engine = Owner.method_70();
-				Formula12.method_0(engine, formula1);
-				Formula22.method_0(engine, formula2);
+				engine = Owner.GetCalcEngine();
+				Formula12.Assign(engine, formula1);
+				Formula22.Assign(engine, formula2);
 				UpdateListFlag();
 				RefreshPromptShape();
 			}
 
 			internal  void ReadBinary(BiffRecordWriter reader)
 			{
-				Flags = reader.method_43();
+				Flags = reader.ReadUInt32();
 				// The four strings are read in the record's fixed order: prompt title, error
 				// title, prompt, error message.
 				GetFormulaText(reader, ref PromptTitle);
@@ -1008,44 +1008,44 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				GetFormulaText(reader, ref Prompt);
 				GetFormulaText(reader, ref ErrorMessage2);
 				int formula1Length;
-				formula1Length = reader.method_42(0);
+				formula1Length = reader.PeekIntFromBuffer(0);
 				// Lengths are read ahead at offsets from the current position. Formula1's length
 				// sits at 0 and formula2's at 4 plus formula1's length, so with a 5-byte formula1
 				// it sits at 9.
-				int formula2Length = reader.method_42(2 + formula1Length + 2);
-				int rangeOffset = reader.method_42(4 + formula1Length + 4 + formula2Length + 2);
-				int rangeLength = reader.method_42(4 + formula1Length + 4 + formula2Length + 2 + 2 + 2);
-				reader.method_48(rangeOffset, rangeLength);
+				int formula2Length = reader.PeekIntFromBuffer(2 + formula1Length + 2);
+				int rangeOffset = reader.PeekIntFromBuffer(4 + formula1Length + 4 + formula2Length + 2);
+				int rangeLength = reader.PeekIntFromBuffer(4 + formula1Length + 4 + formula2Length + 2 + 2 + 2);
+				reader.SetMark(rangeOffset, rangeLength);
 				// Skips formula1's length and the two bytes after it.
-				reader.method_50(4);
+				reader.SkipBytes(4);
 				CalcEngine engine;
-				engine = reader.method_11().calcEngine;
+				engine = reader.GetSync().calcEngine;
 				// A zero length leaves the slot's formula null.
 				if (formula1Length != 0)
 				{
-					this.Formula12.method_0(engine, engine.DecodeFormula(formula1Length, reader, null, false, false, CalcMode2.Normal, reader.method_9(), false, true, false, false));
+					this.Formula12.Assign(engine, engine.DecodeFormula(formula1Length, reader, null, false, false, CalcMode2.Normal, reader.GetContext(), false, true, false, false));
 				}
-				reader.method_50(4);
+				reader.SkipBytes(4);
 				if (formula2Length != 0)
 				{
-					this.Formula22.method_0(engine, engine.DecodeFormula(formula2Length, reader, null, false, false, CalcMode2.Normal, reader.method_9(), false, true, false, false));
+					this.Formula22.Assign(engine, engine.DecodeFormula(formula2Length, reader, null, false, false, CalcMode2.Normal, reader.GetContext(), false, true, false, false));
 				}
 				int rangeCount;
-				rangeCount = reader.method_41();
+				rangeCount = reader.ReadUInt16();
 				int i = 0;
 				while (i < rangeCount)
 				{
 					// The file stores ranges row-first, but RangeSet takes columns first, hence
 					// the swapped arguments.
-					int firstRow = reader.method_41();
-					int lastRow = reader.method_41();
-					int firstColumn = reader.method_41();
-					int lastColumn = reader.method_41();
-					Ranges.method_2(firstColumn, firstRow, lastColumn, lastRow);
+					int firstRow = reader.ReadUInt16();
+					int lastRow = reader.ReadUInt16();
+					int firstColumn = reader.ReadUInt16();
+					int lastColumn = reader.ReadUInt16();
+					Ranges.Add(firstColumn, firstRow, lastColumn, lastRow);
 					i++;
 				}
 				RefreshPromptShape();
-				reader.method_47();
+				reader.ResetMark();
 			}
 
 			internal  void BindEvents(ElementReader reader, bool isExtended)
@@ -1126,7 +1126,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				writer.Writer().WriteStartAttribute("sqref");
 				int firstRow;
 				int firstColumn;
-				Ranges.method_5(writer, out firstRow, out firstColumn);
+				Ranges.WriteSqref(writer, out firstRow, out firstColumn);
 				writer.Writer().WriteEndAttribute();
 				this.WriteFormulaElement(writer, "formula1", Formula12, firstRow, firstColumn);
 				this.WriteFormulaElement(writer, "formula2", Formula22, firstRow, firstColumn);
@@ -1136,7 +1136,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			private  void WriteFormulaElement(ElementWriter2 writer, string elementName, FormulaNodes.FormulaSlot slot, int row, int column)
 			{
 				FormulaNodes.FormulaNode formula;
-				formula = slot.method_1();
+				formula = slot.GetNode();
 				if (formula != null)
 				{
 					writer.WriteStartElement(elementName);

@@ -96,7 +96,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					case "sqref":
 						// Sets FirstRow and FirstColumn, which ReadFormula uses to anchor formula1
 						// and formula2. The ranges must therefore be read before the formulas.
-						Validation.Ranges.method_4(Validation.Owner.GetWorkbookSet(), Reader.XmlNamespaces, Reader.ReadValue(), ref FirstRow, ref FirstColumn, IsExtended);
+						Validation.Ranges.Parse(Validation.Owner.GetWorkbookSet(), Reader.XmlNamespaces, Reader.ReadValue(), ref FirstRow, ref FirstColumn, IsExtended);
 						return;
 					}
 					Reader.SkipAttribute();
@@ -127,8 +127,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					if (text2.Length != 0)
 					{
 						FormulaNodes.FormulaNode node = CellArea.RangeValidation.CreateFormulaExpression(Validation.Owner, FirstRow, FirstColumn, Validation.GetValidationType(), Validation.GetOperator(), text2, FormulaIndex, true, Reader.XmlNamespaces);
-						CalcEngine engine = Validation.Owner.method_70();
-						CurrentFormula.method_0(engine, node);
+						CalcEngine engine = Validation.Owner.GetCalcEngine();
+						CurrentFormula.Assign(engine, node);
 						node.vmethod_49(engine);
 					}
 				}
@@ -183,11 +183,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			internal void GetFormulaText(BiffRecordWriter writer, ref string text)
 			{
 				text = "";
-				writer.ReadRangeOperand(ref writer.struct98_0);
+				writer.ReadRangeOperand(ref writer.textBuffer);
 				// A buffer of length zero, or a single '\0' character, comes back as "".
-				if (writer.struct98_0.method_15() != 0 && (writer.struct98_0.method_15() != 1 || writer.struct98_0.method_0(0) != 0))
+				if (writer.textBuffer.method_15() != 0 && (writer.textBuffer.method_15() != 1 || writer.textBuffer.method_0(0) != 0))
 				{
-					text = writer.struct98_0.ToString();
+					text = writer.textBuffer.ToString();
 				}
 				else
 				{
@@ -204,8 +204,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (IntersectsAny(area))
 				{
 					DataValidation copy = Clone();
-					copy.Ranges.method_7(area);
-					copy.Ranges.method_23(Ranges);
+					copy.Ranges.Add(area);
+					copy.Ranges.Intersect(Ranges);
 					if (list == null)
 					{
 						list = new List<DataValidation>();
@@ -235,7 +235,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					store.VisitCell(row, value, true);
 				}
-				CalcEngine engine = Owner.method_70();
+				CalcEngine engine = Owner.GetCalcEngine();
 				int column = store.version;
 				double number;
 				switch (GetValidationType())
@@ -272,26 +272,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						return false;
 					}
 					number = value.NumericValue;
-					if (!DateHelper.IsValidSerial(number, Owner.class720_0.Date1904))
+					if (!DateHelper.IsValidSerial(number, Owner.parentWorkbook.Date1904))
 					{
 						return false;
 					}
 					break;
 				case SpreadsheetGear.ValidationType.TextLength:
 					engine.Context.struct84_0.method_77();
-					value.method_32(ref engine.Context.struct84_0, ref Owner.class1348_0.struct98_2);
+					value.method_32(ref engine.Context.struct84_0, ref Owner.workbookSet.struct98_2);
 					if (engine.Context.struct84_0.method_35())
 					{
 						return false;
 					}
 					// For text length, the number compared is the character count, so "abc"
 					// compares as 3.
-					number = Owner.class1348_0.struct98_2.method_15();
+					number = Owner.workbookSet.struct98_2.method_15();
 					break;
 				case SpreadsheetGear.ValidationType.Custom:
-					if (Formula12.method_1() != null)
+					if (Formula12.GetNode() != null)
 					{
-						value = engine.Evaluate(Owner, Formula12.method_1(), row, column, true);
+						value = engine.Evaluate(Owner, Formula12.GetNode(), row, column, true);
 						bool result = value.method_29(ref engine.Context.struct84_0, false);
 						// A custom rule passes only if its formula gives a true value that is not
 						// an error. Without a formula, it fails.
@@ -302,7 +302,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				bool failed = false;
 				// A missing first limit becomes double.MaxValue and a missing second limit becomes
 				// double.MinValue. An error in either limit fails the value.
-				double first = EvaluateFormula(Formula12.method_1(), row, column, double.MaxValue, ref failed);
+				double first = EvaluateFormula(Formula12.GetNode(), row, column, double.MaxValue, ref failed);
 				if (failed)
 				{
 					return false;
@@ -315,7 +315,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				case SpreadsheetGear.ValidationOperator.Default:
 				case SpreadsheetGear.ValidationOperator.NotBetween:
 				{
-					double second = EvaluateFormula(Formula22.method_1(), row, column, double.MinValue, ref failed);
+					double second = EvaluateFormula(Formula22.GetNode(), row, column, double.MinValue, ref failed);
 					if (failed)
 					{
 						return false;
@@ -352,9 +352,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			/// </summary>
 			internal string[] GetListItems(int row, int column, out bool isLiteralList)
 			{
-				CalcEngine engine = Owner.method_70();
+				CalcEngine engine = Owner.GetCalcEngine();
 				isLiteralList = false;
-				FormulaNodes.FormulaNode formula = Formula12.method_1();
+				FormulaNodes.FormulaNode formula = Formula12.GetNode();
 				if (formula == null)
 				{
 					HasBlankListItem = false;
@@ -373,7 +373,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						return CachedFormulas;
 					}
-					WorkbookContext context = Owner.class1348_0;
+					WorkbookContext context = Owner.workbookSet;
 					CharBuffer text = constant.GetValue();
 					// Items in a literal list are separated by '\0', so the count is separators
 					// plus one. "a\0 b" gives two items.
@@ -458,17 +458,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (sheet != null)
 						{
-							worksheet = sheet.class723_0;
+							worksheet = sheet.worksheet;
 							if (rowCount > columnCount)
 							{
 								// Clips the span to the extent the sheet reports, keeping at least
 								// one cell, so a whole-column reference does not produce a million
 								// empty items.
-								rowCount = ((writer.ColStart < sheet.method_38()) ? Math.Max(1, Math.Min(rowCount, sheet.method_26(firstColumn).Length() - firstRow)) : 1);
+								rowCount = ((writer.ColStart < sheet.GetColumnCount()) ? Math.Max(1, Math.Min(rowCount, sheet.GetColumnRuns(firstColumn).Length() - firstRow)) : 1);
 							}
 							else
 							{
-								columnCount = Math.Max(1, Math.Min(columnCount, sheet.method_38() - firstColumn));
+								columnCount = Math.Max(1, Math.Min(columnCount, sheet.GetColumnCount() - firstColumn));
 							}
 						}
 						CachedFormulas = new string[Math.Max(rowCount, columnCount)];
@@ -484,7 +484,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// and marked as a blank item. For example, a, skipped, c gives
 								// "a", "", "c". A trailing gap is never filled and is cut off by
 								// the trim below.
-								if (sheet == null || sheet.method_42(i + firstRow, j + firstColumn))
+								if (sheet == null || sheet.HasCellValue(i + firstRow, j + firstColumn))
 								{
 									engine.Context.struct84_0.method_77();
 									writer.VisitAtAlternate(ref engine.Context.struct84_0, i, j, current);
@@ -561,7 +561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			/// </summary>
 			internal bool IsInList(int row, int column)
 			{
-				CalcEngine engine = Owner.method_70();
+				CalcEngine engine = Owner.GetCalcEngine();
 				string[] array = GetListItems(row, column, out var isLiteralList);
 				if (GetAllowBlank() && HasBlankListItem)
 				{
@@ -647,7 +647,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					return defaultValue;
 				}
-				CalcEngine engine = Owner.method_70();
+				CalcEngine engine = Owner.GetCalcEngine();
 				double result = engine.Evaluate(Owner, formula, row, column, true).EvaluateDouble(ref engine.Context.struct84_0);
 				if (engine.Context.struct84_0.method_35())
 				{
@@ -661,12 +661,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// An empty text is written with method_60(1) instead of as a string.
 				if (text.Length != 0)
 				{
-					writer.struct98_0.method_56(text);
-					writer.WriteCellRange(ref writer.struct98_0);
+					writer.textBuffer.method_56(text);
+					writer.WriteCellRange(ref writer.textBuffer);
 				}
 				else
 				{
-					writer.method_60(1);
+					writer.WriteInt32(1);
 				}
 			}
 
@@ -681,14 +681,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			internal void RebindFormulas()
 			{
 				RefreshPromptShape();
-				CalcEngine engine = Owner.method_70();
-				Formula12.method_0(engine, null);
-				Formula22.method_0(engine, null);
+				CalcEngine engine = Owner.GetCalcEngine();
+				Formula12.Assign(engine, null);
+				Formula22.Assign(engine, null);
 			}
 
 			internal int CountRanges()
 			{
-				return Ranges.method_1(true);
+				return Ranges.AreaCount(true);
 			}
 
 			/// <summary>
@@ -697,9 +697,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			/// </summary>
 			internal bool MoveNextRange(ref RangeSet.RangeEnumerator enumerator, ref CellRange range)
 			{
-				while (enumerator.method_0())
+				while (enumerator.MoveNext())
 				{
-					enumerator.method_2(out range);
+					enumerator.GetCurrent(out range);
 					if (range.ClipToSheetLimits())
 					{
 						return true;
@@ -722,44 +722,44 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					remaining++;
 				}
-				enumerator.method_1();
+				enumerator.Reset();
 				while (remaining != 0)
 				{
 					MoveNextRange(ref enumerator, ref range);
 					writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Dv);
-					writer.method_67(Flags);
+					writer.WriteUInt32(Flags);
 					WriteOptionalString(writer, PromptTitle);
 					WriteOptionalString(writer, ErrorTitle2);
 					WriteOptionalString(writer, Prompt);
 					WriteOptionalString(writer, ErrorMessage2);
 					// Formulas are written relative to the top-left of the first range in the
 					// current record, so every record is anchored on its own first range.
-					writer.method_48(range.Top(), range.FirstColumn());
+					writer.SetMark(range.Top(), range.FirstColumn());
 					for (int i = 0; i < 2; i++)
 					{
-						FormulaNodes.FormulaNode formula = ((i == 0) ? Formula12.method_1() : Formula22.method_1());
+						FormulaNodes.FormulaNode formula = ((i == 0) ? Formula12.GetNode() : Formula22.GetNode());
 						if (formula != null)
 						{
-							writer.method_11().calcEngine.EvaluateWithOffsets(range.Top(), range.FirstColumn(), formula, false, true, out FormulaNodes.ArgumentTypes.FormulaSerializer serializer, out FormulaNodes.ArgumentTypes.FormulaSerializer _);
-							writer.method_66(serializer.GetLength());
-							writer.method_66(0);
-							writer.method_52(serializer.GetBuffer(), 0, serializer.GetLength());
+							writer.GetSync().calcEngine.EvaluateWithOffsets(range.Top(), range.FirstColumn(), formula, false, true, out FormulaNodes.ArgumentTypes.FormulaSerializer serializer, out FormulaNodes.ArgumentTypes.FormulaSerializer _);
+							writer.WriteShort(serializer.GetLength());
+							writer.WriteShort(0);
+							writer.WriteBytes(serializer.GetBuffer(), 0, serializer.GetLength());
 						}
 						else
 						{
-							writer.method_69(4);
+							writer.WritePadding(4);
 						}
 					}
-					writer.method_47();
+					writer.ResetMark();
 					int count = Math.Min(RecordBlockSize, remaining);
-					writer.method_66(count);
+					writer.WriteShort(count);
 					remaining -= count;
 					while (true)
 					{
-						writer.method_66(range.Top());
-						writer.method_66(range.Bottom());
-						writer.method_66(range.FirstColumn());
-						writer.method_66(range.LastColumn());
+						writer.WriteShort(range.Top());
+						writer.WriteShort(range.Bottom());
+						writer.WriteShort(range.FirstColumn());
+						writer.WriteShort(range.LastColumn());
 						if (--count == 0)
 						{
 							break;
@@ -1017,10 +1017,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// </summary>
 		internal void Read(BiffRecordWriter reader)
 		{
-			RowExtent = reader.method_41();
-			ColumnExtent = reader.method_41();
-			RowLevelCount = reader.method_41();
-			ColumnLevelCount = reader.method_41();
+			RowExtent = reader.ReadUInt16();
+			ColumnExtent = reader.ReadUInt16();
+			RowLevelCount = reader.ReadUInt16();
+			ColumnLevelCount = reader.ReadUInt16();
 			ColumnsDirty = false;
 			RowsDirty = false;
 		}
@@ -1046,10 +1046,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		internal void Write(BiffRecordWriter writer)
 		{
 			UpdateLevels();
-			writer.method_66(RowExtent);
-			writer.method_66(ColumnExtent);
-			writer.method_66(RowLevelCount);
-			writer.method_66(ColumnLevelCount);
+			writer.WriteShort(RowExtent);
+			writer.WriteShort(ColumnExtent);
+			writer.WriteShort(RowLevelCount);
+			writer.WriteShort(ColumnLevelCount);
 		}
 
 		/// <summary>

@@ -740,7 +740,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						throw new ArgumentException("Invalid print title columns: '" + value + "'.");
 					}
 				}
-				WorkbookContext workbook = class723_0.workbookContext;
+				WorkbookContext workbook = class723_0.workbookSet;
 				StringBuilder stringBuilder = new StringBuilder();
 				stringBuilder.Append('=');
 				if (range != null)
@@ -826,7 +826,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						throw new ArgumentException("Invalid print title rows: '" + value + "'.");
 					}
 				}
-				WorkbookContext workbook = class723_0.workbookContext;
+				WorkbookContext workbook = class723_0.workbookSet;
 				StringBuilder stringBuilder = new StringBuilder();
 				stringBuilder.Append('=');
 				// The current title columns are kept and placed first in the shared name, ahead of
@@ -1811,9 +1811,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (int_0 != 0)
 			{
 				A_0.WriteStartElement(A_1 ? "rowBreaks" : "colBreaks");
-				A_0.WriteAttribute("count", int_0);
+				A_0.WriteIntAttribute("count", int_0);
 				// Every stored break is manual, so both counts equal int_0.
-				A_0.WriteAttribute("manualBreakCount", int_0);
+				A_0.WriteIntAttribute("manualBreakCount", int_0);
 				for (int i = 0; i < int_0; i++)
 				{
 					PageBreak2 pageBreak = class663_1[i];
@@ -1821,21 +1821,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					int num2 = pageBreak.GetMinExtent();
 					int num3 = pageBreak.GetMaxExtent();
 					A_0.WriteStartElement("brk");
-					A_0.WriteAttribute("id", num);
+					A_0.WriteIntAttribute("id", num);
 					// min and max are left out when zero, and ReadXml defaults a missing value to
 					// 0.
 					if (num2 != 0)
 					{
-						A_0.WriteAttribute("min", num2);
+						A_0.WriteIntAttribute("min", num2);
 					}
 					if (num3 != 0)
 					{
-						A_0.WriteAttribute("max", num3);
+						A_0.WriteIntAttribute("max", num3);
 					}
 					A_0.WriteBoolAttribute("man", true);
-					A_0.WriteEndElement();
+					A_0.CloseElement();
 				}
-				A_0.WriteEndElement();
+				A_0.CloseElement();
 			}
 		}
 

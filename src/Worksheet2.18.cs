@@ -83,8 +83,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // rather than cleared.
             if (A_0.AvailableBytes() != 0)
             {
-                A_0.ReadRangeOperand(ref A_0.struct98_0);
-                this.ParseHeader(ref A_0.struct98_0);
+                A_0.ReadRangeOperand(ref A_0.textBuffer);
+                this.ParseHeader(ref A_0.textBuffer);
             }
         }
 
@@ -92,8 +92,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             if (A_0.AvailableBytes() != 0)
             {
-                A_0.ReadRangeOperand(ref A_0.struct98_0);
-                this.ParseFooter(ref A_0.struct98_0);
+                A_0.ReadRangeOperand(ref A_0.textBuffer);
+                this.ParseFooter(ref A_0.textBuffer);
             }
         }
 
@@ -148,13 +148,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // defaults to true, so it is the one flag that triggers output when false.
             if (((this.CenterHorizontally2 || this.CenterVertically2) || (this.PrintHeadings2 || this.PrintGridLines)) || !this.GridLinesSet)
             {
-                A_0.method_46("printOptions");
-                A_0.method_17("horizontalCentered", this.CenterHorizontally2);
-                A_0.method_17("verticalCentered", this.CenterVertically2);
-                A_0.method_17("headings", this.PrintHeadings2);
-                A_0.method_17("gridLines", this.PrintGridLines);
-                A_0.method_16("gridLinesSet", this.GridLinesSet);
-                A_0.method_59();
+                A_0.WriteStartElement("printOptions");
+                A_0.WriteTrueAttribute("horizontalCentered", this.CenterHorizontally2);
+                A_0.WriteTrueAttribute("verticalCentered", this.CenterVertically2);
+                A_0.WriteTrueAttribute("headings", this.PrintHeadings2);
+                A_0.WriteTrueAttribute("gridLines", this.PrintGridLines);
+                A_0.WriteFalseAttribute("gridLinesSet", this.GridLinesSet);
+                A_0.CloseElement();
             }
         }
 
@@ -178,59 +178,59 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // fit, order, comment and error settings neither force the element nor get written.
             if ((!A_2 && ((this.FitToWidth != 1) || (this.FitToHeight != 1) || (this.GetOrder() != SpreadsheetGear.Order.DownThenOver) || (this.GetPrintComments() != SpreadsheetGear.PrintLocation.NoComments) || (this.GetPrintErrors() != SpreadsheetGear.PrintErrors.AsDisplayed))) || (!this.GetFlag4() || this.GetBlackAndWhite() || this.GetDraft() || this.HasFirstPageNumber() || (this.Copies > 1)))
             {
-                A_0.method_48(A_1, "pageSetup");
+                A_0.WriteStartElementOptionalNs(A_1, "pageSetup");
                 if (!this.GetFlag4())
                 {
                     // Letter and 100% scale are the defaults that ApplyDefaults restores on load,
                     // so leaving them out round-trips correctly.
                     if (this.PaperKind != SpreadsheetGear.PaperSize.Letter)
                     {
-                        A_0.method_20("paperSize", (int)this.PaperKind);
+                        A_0.WriteIntAttribute("paperSize", (int)this.PaperKind);
                     }
                     if ((this.Scale != 100) && !A_2)
                     {
-                        A_0.method_20("scale", this.Scale);
+                        A_0.WriteIntAttribute("scale", this.Scale);
                     }
                 }
                 // A first page number of 1 is left out even when its use is enabled, because 1 is
                 // the default.
                 if (this.HasFirstPageNumber() && (this.FirstPageNumber2 != 1))
                 {
-                    A_0.method_20("firstPageNumber", this.FirstPageNumber2);
+                    A_0.WriteIntAttribute("firstPageNumber", this.FirstPageNumber2);
                 }
                 if (!A_2)
                 {
                     if (this.FitToWidth != 1)
                     {
-                        A_0.method_20("fitToWidth", (int)this.FitToWidth);
+                        A_0.WriteIntAttribute("fitToWidth", (int)this.FitToWidth);
                     }
                     if (this.FitToHeight != 1)
                     {
-                        A_0.method_20("fitToHeight", (int)this.FitToHeight);
+                        A_0.WriteIntAttribute("fitToHeight", (int)this.FitToHeight);
                     }
                     if (this.GetOrder() != SpreadsheetGear.Order.DownThenOver)
                     {
-                        A_0.method_27("pageOrder", "overThenDown");
+                        A_0.WriteStringAttribute("pageOrder", "overThenDown");
                     }
                 }
                 if (this.GetFlag4())
                 {
                     if (!A_2)
                     {
-                        A_0.method_15("usePrinterDefaults", false);
+                        A_0.WriteBoolAttribute("usePrinterDefaults", false);
                     }
                 }
                 else
                 {
-                    A_0.method_27("orientation", (this.GetOrientation() == SpreadsheetGear.PageOrientation.Portrait) ? "portrait" : "landscape");
+                    A_0.WriteStringAttribute("orientation", (this.GetOrientation() == SpreadsheetGear.PageOrientation.Portrait) ? "portrait" : "landscape");
                 }
-                A_0.method_17("blackAndWhite", this.GetBlackAndWhite());
-                A_0.method_17("draft", this.GetDraft());
+                A_0.WriteTrueAttribute("blackAndWhite", this.GetBlackAndWhite());
+                A_0.WriteTrueAttribute("draft", this.GetDraft());
                 if ((this.GetPrintComments() != SpreadsheetGear.PrintLocation.NoComments) && !A_2)
                 {
-                    A_0.method_27("cellComments", (this.GetPrintComments() == SpreadsheetGear.PrintLocation.InPlace) ? "asDisplayed" : "atEnd");
+                    A_0.WriteStringAttribute("cellComments", (this.GetPrintComments() == SpreadsheetGear.PrintLocation.InPlace) ? "asDisplayed" : "atEnd");
                 }
-                A_0.method_17("useFirstPageNumber", this.HasFirstPageNumber());
+                A_0.WriteTrueAttribute("useFirstPageNumber", this.HasFirstPageNumber());
                 if (!A_2)
                 {
                     string valueName = null;
@@ -250,7 +250,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     if (valueName != null)
                     {
-                        A_0.method_27("errors", valueName);
+                        A_0.WriteStringAttribute("errors", valueName);
                     }
                 }
                 if (!this.GetFlag4())
@@ -259,18 +259,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // the DPI unset.
                     if ((this.HorizontalDpi != 0) && (this.HorizontalDpi != 600))
                     {
-                        A_0.method_20("horizontalDpi", (int)this.HorizontalDpi);
+                        A_0.WriteIntAttribute("horizontalDpi", (int)this.HorizontalDpi);
                     }
                     if ((this.VerticalDpi != 0) && (this.VerticalDpi != 600))
                     {
-                        A_0.method_20("verticalDpi", (int)this.VerticalDpi);
+                        A_0.WriteIntAttribute("verticalDpi", (int)this.VerticalDpi);
                     }
                     if (this.Copies > 1)
                     {
-                        A_0.method_20("copies", (int)this.Copies);
+                        A_0.WriteIntAttribute("copies", (int)this.Copies);
                     }
                 }
-                A_0.method_59();
+                A_0.CloseElement();
             }
         }
 
@@ -291,7 +291,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             bool flag2 = this.HasAnyText(this.FooterTexts);
             if (flag || flag2)
             {
-                A_0.method_48(A_1, "headerFooter");
+                A_0.WriteStartElementOptionalNs(A_1, "headerFooter");
                 if (flag)
                 {
                     this.WriteHeaderFooterSection(A_0, A_1, "oddHeader", this.HeaderTexts);
@@ -300,7 +300,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     this.WriteHeaderFooterSection(A_0, A_1, "oddFooter", this.FooterTexts);
                 }
-                A_0.method_59();
+                A_0.CloseElement();
             }
         }
 
@@ -320,7 +320,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         private void WriteHeaderFooterSection(ElementWriter2 A_0, string A_1, string A_2, string[] A_3)
         {
-            A_0.method_48(A_1, A_2);
+            A_0.WriteStartElementOptionalNs(A_1, A_2);
             int index = 0;
             while (index < A_3.Length)
             {
@@ -330,13 +330,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // Each non-empty section gets an "&L", "&C" or "&R" prefix taken from
                     // SectionCodes by index, so the text arrays must stay ordered left, centre,
                     // right.
-                    A_0.method_3().WriteString("&");
-                    A_0.method_3().WriteString(SectionCodes[index]);
-                    A_0.method_8(str);
+                    A_0.Writer().WriteString("&");
+                    A_0.Writer().WriteString(SectionCodes[index]);
+                    A_0.WriteEscapedText(str);
                 }
                 index = index + 1;
             }
-            A_0.method_59();
+            A_0.CloseElement();
         }
 
         internal void ParseHeader(ref CharBuffer A_0)
@@ -895,7 +895,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         public override string ToString()
         {
-            if (this.worksheet.class1348_0 != null)
+            if (this.worksheet.workbookSet != null)
             {
                 return (this.worksheet.ToString() + "!" + this.Address);
             }
@@ -908,7 +908,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 this.method_58();
                 CellRange area;
-                WorkbookContext context = this.worksheet.class1348_0;
+                WorkbookContext context = this.worksheet.workbookSet;
                 context.struct98_2.method_56(reference);
                 FormulaCursor cursor = new FormulaCursor(this.method_36(), context.struct98_2);
                 // A reference is resolved relative to this range's top-left cell; "A1" on a range
@@ -983,10 +983,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // Text that is not a complete list of references is looked up as a name, first
                 // from the cursor and then from the whole string. A name without a formula is
                 // rejected.
-                FormulaNodes.CellReference3 name = this.worksheet.class720_0.method_51().method_28(ref cursor, this.worksheet, true);
+                FormulaNodes.CellReference3 name = this.worksheet.parentWorkbook.method_51().method_28(ref cursor, this.worksheet, true);
                 if (name == null)
                 {
-                    name = this.worksheet.class720_0.method_51().method_20(context.struct98_2, null);
+                    name = this.worksheet.parentWorkbook.method_51().method_20(context.struct98_2, null);
                 }
                 if ((name == null) || (name.Formula() == null))
                 {
@@ -1007,7 +1007,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 col += this.range.FirstColumn();
                 if (!SpreadsheetLimits.IsValidCellAddress(row, col))
                 {
-                    throw new ArgumentException(this.worksheet.class720_0.method_60().string_10);
+                    throw new ArgumentException(this.worksheet.parentWorkbook.method_60().string_10);
                 }
                 return new Worksheet2.CellArea(this.worksheet, row, col);
             }
@@ -1023,7 +1023,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 column2 += this.range.FirstColumn();
                 if (!SpreadsheetLimits.IsValidRangeAddress(row1, column1, row2, column2))
                 {
-                    throw new ArgumentException(this.worksheet.class720_0.method_60().string_10);
+                    throw new ArgumentException(this.worksheet.parentWorkbook.method_60().string_10);
                 }
                 return new Worksheet2.CellArea(this.worksheet, new CellRange(row1, column1, row2, column2));
             }

@@ -325,7 +325,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Only a single-area range can match a name. The first name referring to exactly
 				// this range is returned, or null if none does.
-				EnsureValid(); if(GetAreaCount() == 1) {foreach(FormulaNodes.CellReference3 name in worksheet.workbook.GetNameTable().GetNames()) if(name.RefersToRange(worksheet, ref struct96_0)) return name;} return null;
+				EnsureValid(); if(GetAreaCount() == 1) {foreach(FormulaNodes.CellReference3 name in worksheet.parentWorkbook.GetNameTable().GetNames()) if(name.RefersToRange(worksheet, ref struct96_0)) return name;} return null;
 			}
 		}
 
@@ -355,7 +355,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				context.scratchText.Assign(value); if(context.scratchText.Length() == 0) context.GetFormatDefaults().AppendGeneral(ref context.scratchText);
 				// GetOrAdd returning null means the text could not be parsed as a number format.
 				// The exception comes before any cell is changed.
-				NumberFormat2 numberFormat = worksheet.workbook.GetNumberFormats().GetOrAdd(context.scratchText, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
+				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetNumberFormats().GetOrAdd(context.scratchText, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
 					// The format is compared by object identity, not by text.
@@ -637,7 +637,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					// Each area's pastes sit inside one workbook batch. EndBatch always runs in
 					// the finally block, so a failing paste still closes the batch.
-					worksheet.workbook.BeginBatch();
+					worksheet.parentWorkbook.BeginBatch();
 					try
 					{
 						if(worksheet.IsRecalcPending)
@@ -666,7 +666,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						else
 							worksheet.PasteRange(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
 					}
-					finally {worksheet.workbook.EndBatch();}
+					finally {worksheet.parentWorkbook.EndBatch();}
 				}
 			}
 			while((areaIndex += 1) < GetAreaCount());

@@ -182,7 +182,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		FirstPageHeaderFooter = new ConditionalFormatList(this, true);
 		OutlineSettings = new ColumnOutline(this);
 		tabColor = ColorValue2.Automatic;
-		InitializeNode(BlockNode.EmptyNodes, 0);
+		SetNodes(BlockNode.EmptyNodes, 0);
 		Hyperlinks2 = new ConditionalRule.ConditionalRuleList(this);
 		usedRangeDirty = true;
 	}
@@ -392,7 +392,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// Built once and cached. Chart, module and special sheets get a wrapper, and other sheets
 		// are their own view.
 		sheetView = this;
-		switch (base.Type)
+		switch (Type)
 		{
 		case SpreadsheetGear.SheetType.Chart:
 			sheetView = new ChartSheetView(this, GetOrCreateChart());
@@ -550,7 +550,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		validator.LastColumn = lastColumn;
 		ChangeFlags flags = 0;
 		// Under content protection, the edit is rejected if any cell in the range is locked.
-		if (checkProtection && base.ProtectContents && IsRangeEmpty2(validator.FirstRow, validator.FirstColumn, validator.LastRow, validator.LastColumn))
+		if (checkProtection && ProtectContents && IsRangeEmpty2(validator.FirstRow, validator.FirstColumn, validator.LastRow, validator.LastColumn))
 		{
 			throw new InvalidOperationException(GetFormatter().LockedCellsMessage);
 		}
@@ -759,13 +759,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			rowFlagMap.GetRangeAt(firstRow, out int start, out int end, out int rawFlags);
 			RowFlags flags = (RowFlags)(ushort)rawFlags;
-			if ((flags & RowFlags.ThickStyle) != 0)
+			if ((flags & RowFlags.AutoFitted) != 0)
 			{
 				if (end > lastRow)
 				{
 					end = lastRow;
 				}
-				// Clears bit 0x100 in every run that has ThickStyle, trimming the last run to
+				// Clears bit 0x100 in every run that has AutoFitted, trimming the last run to
 				// lastRow.
 				rowFlagMap.SetRangeValue(firstRow, end, (ushort)flags & 0xFEFF);
 				if (num > firstRow)

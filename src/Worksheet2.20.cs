@@ -302,7 +302,7 @@ internal partial class Worksheet2 {
             this.worksheet.ThrowIfProtected();
             this.method_65();
             this.method_74(this.method_34(), this.method_32(), false);
-            CalcEngine engine = this.worksheet.class1348_0.class724_0;
+            CalcEngine engine = this.worksheet.workbookSet.class724_0;
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink sink = engine.Context.struct84_0.method_15();
             ViewMetrics metrics = this.method_49();
@@ -321,7 +321,7 @@ internal partial class Worksheet2 {
                     const int widthFlagsSet = 96;
                     for (int column = area.FirstColumn(); column <= area.LastColumn(); ++column) {
                         double maxWidth = 0.0;
-                        RunStore cells = this.worksheet.method_26(column);
+                        RunStore cells = this.worksheet.GetColumnRuns(column);
                         // The scan stops at the last row the column store holds. Rows past it have
                         // no cells to measure, which also bounds the work for full-column ranges.
                         int lastRow = Math.Min(area.Bottom(), cells.method_129() - 1);
@@ -336,7 +336,7 @@ internal partial class Worksheet2 {
                                         // Rotated numeric results are measured with their
                                         // rotation. Only vertical text, at plus or minus 90, gets
                                         // the row-based indent.
-                                        if (format.method_84() && cursor.enum170_0 != RunStore.RunKind.const_4 && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.const_2) {
+                                        if (format.method_84() && cursor.enum170_0 != RunStore.RunKind.const_4 && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.Medium) {
                                             int rotation = format.method_47();
                                             bool vertical = Math.Abs(rotation) == 90;
                                             int indent = vertical ? metrics.ToTwips(this.worksheet.struct8_3.method_1(row)) : 0;
@@ -484,11 +484,11 @@ internal partial class Worksheet2 {
             // Rows are cleared when the range spans rows, and also when it spans neither rows nor
             // columns.
             if (rows || !columns) {
-                this.worksheet.method_110(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.bool_1);
+                this.worksheet.method_110(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.SummaryBelow);
                 this.worksheet.OutlinePrefs.method_5();
             }
             if (columns || !rows) {
-                this.worksheet.method_110(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.bool_2);
+                this.worksheet.method_110(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.SummaryRight);
                 this.worksheet.OutlinePrefs.method_4();
             }
             this.worksheet.ApplyChange(SheetChangeKind.Outline);
@@ -513,7 +513,7 @@ internal partial class Worksheet2 {
         internal RangeSet CreateRangeSet() {
             // The set is sized to the sheet's maximum column and row indexes.
             RangeSet rangeSet = new RangeSet(16383, 1048575);
-            rangeSet.method_7(this);
+            rangeSet.Add(this);
             return rangeSet;
         }
 
@@ -566,7 +566,7 @@ internal partial class Worksheet2 {
             if (this.worksheet.IsLoading)
                 this.UpdateCalculation(true);
             CalcRequest request = CalcRequest.Values;
-            this.worksheet.class720_0.method_128();
+            this.worksheet.parentWorkbook.method_128();
             try {
                 int count = target.GetAreaCount();
                 for (int index = 0; index < count; ++index) {
@@ -590,7 +590,7 @@ internal partial class Worksheet2 {
                 }
             }
             finally {
-                this.worksheet.class720_0.method_129();
+                this.worksheet.parentWorkbook.method_129();
             }
             target.method_53(request);
         }
@@ -645,7 +645,7 @@ internal partial class Worksheet2 {
             CalcRequest request = CalcRequest.Values;
             // Every method_128 call is paired with a method_129 call in finally, even when pasting
             // throws.
-            this.worksheet.class720_0.method_128();
+            this.worksheet.parentWorkbook.method_128();
             try {
                 // Two passes are made over the target areas. The first only prepares every area,
                 // and cells are written only in the second pass, so all preparation is done before
@@ -705,7 +705,7 @@ internal partial class Worksheet2 {
                 }
             }
             finally {
-                this.worksheet.class720_0.method_129();
+                this.worksheet.parentWorkbook.method_129();
             }
             // Column-only state from colOnly is applied only when both ranges belong to the same
             // workbook.
@@ -721,7 +721,7 @@ internal partial class Worksheet2 {
             this.worksheet.method_153(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
             this.worksheet.method_153(true, true, true, true, targetTop, targetLeft, targetBottom, targetRight);
             CalcRequest request = CalcRequest.Values;
-            this.worksheet.class720_0.method_128();
+            this.worksheet.parentWorkbook.method_128();
             try {
                 // While IsRecalcPending is set, the fill is written one row run at a time, as
                 // found by TryFindNextRowRunForward, instead of in a single block. The flag is
@@ -754,7 +754,7 @@ internal partial class Worksheet2 {
                 }
             }
             finally {
-                this.worksheet.class720_0.method_129();
+                this.worksheet.parentWorkbook.method_129();
             }
             this.method_53(request);
         }

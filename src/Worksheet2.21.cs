@@ -133,7 +133,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 						{
 							// The copy runs inside a batch, and EndBatch is in finally so the
 							// batch always closes even if the copy throws.
-							sheet.workbook.BeginBatch();
+							sheet.parentWorkbook.BeginBatch();
 							try
 							{
 								CalcRequest request = CalcRequest.None;
@@ -141,7 +141,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							}
 							finally
 							{
-								sheet.workbook.EndBatch();
+								sheet.parentWorkbook.EndBatch();
 							}
 						}
 						break;
@@ -178,19 +178,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				{
 					break;
 				}
-				sheet = (Worksheet2)sheet.workbook.Worksheets.AddAfter(sheet);
+				sheet = (Worksheet2)sheet.parentWorkbook.Worksheets.AddAfter(sheet);
 				CharBuffer sheetName;
 				// The number keeps rising until the name is not already used in the workbook, so
 				// existing sheets are never reused.
 				do
 				{
-					sheetName = sheet.workbook.context.scratch;
+					sheetName = sheet.parentWorkbook.context.scratch;
 					sheetName.Assign(ref worksheet.nameText);
 					sheetName.Append(" (");
 					sheetName.AppendInt(sheetNumber++);
 					sheetName.Append(')');
 				}
-				while (sheet.workbook.FindSheet(sheetName) != null);
+				while (sheet.parentWorkbook.FindSheet(sheetName) != null);
 				sheet.Name = sheetName.ToString();
 				// Overflow sheets use the WrapNoColumnHeaders flag, not NoColumnHeaders, to decide
 				// whether they repeat the header row.
@@ -983,7 +983,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					first.Add(this);
 					RangeSet second = new RangeSet(16383, 1048575);
 					second.Add(other);
-					first.IntersectWith(second);
+					first.Intersect(second);
 					if (first.AreaCount() != 0)
 					{
 						return FromRangeSet(worksheet, first);
@@ -1032,17 +1032,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 
 		public void SaveAs(string filename, SpreadsheetGear.FileFormat fileFormat)
 		{
-			worksheet.workbook.SaveRange(worksheet, this, filename, fileFormat);
+			worksheet.parentWorkbook.SaveRange(worksheet, this, filename, fileFormat);
 		}
 
 		public byte[] SaveToMemory(SpreadsheetGear.FileFormat fileFormat)
 		{
-			return worksheet.workbook.SaveRangeToMemory(worksheet, this, fileFormat);
+			return worksheet.parentWorkbook.SaveRangeToMemory(worksheet, this, fileFormat);
 		}
 
 		public void SaveToStream(System.IO.Stream stream, SpreadsheetGear.FileFormat fileFormat)
 		{
-			worksheet.workbook.SaveRangeToStream(worksheet, this, stream, fileFormat);
+			worksheet.parentWorkbook.SaveRangeToStream(worksheet, this, stream, fileFormat);
 		}
 
 		public void Select()

@@ -136,19 +136,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         // A new theme colour is combined with method_1 of the edge's present
                         // colour source, so that part of the old colour carries over.
-                        this.color = ColorValue2.smethod_13(this.themeColor, this.edge.GetColorSource().method_1());
+                        this.color = ColorValue2.FromTheme(this.themeColor, this.edge.GetColorSource().GetTint());
                     }
                     else if (this.tintAndShadeSet)
                     {
                         // A tint on its own keeps the edge's present theme colour (method_10) and
                         // only replaces the tint.
-                        this.color = ColorValue2.smethod_13(this.edge.GetColorSource().method_10(true), this.tintAndShade);
+                        this.color = ColorValue2.FromTheme(this.edge.GetColorSource().GetThemeColor(true), this.tintAndShade);
                     }
                     this.edge.SetColorSource(this.color);
                     // When method_7 holds for the new colour, the edge is switched off. Otherwise
                     // a colour given to an edge with no line also gets a thin line, so the colour
                     // can show.
-                    if (this.color.method_7())
+                    if (this.color.IsNone())
                     {
                         this.edge.SetStyle(BorderStyle3.None);
                     }
@@ -174,7 +174,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // This keeps colour and style consistent.
                     if (this.edge.GetStyle() != BorderStyle3.None)
                     {
-                        if (this.edge.GetColorSource().method_7())
+                        if (this.edge.GetColorSource().IsNone())
                         {
                             this.edge.ResetToDefaultColor();
                         }
@@ -378,7 +378,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.MarkChanged();
                     BorderUpdate update = default(BorderUpdate);
                     update.MarkAllEdges();
-                    update.SetFormat(ColorValue2.smethod_12(value, true));
+                    update.SetFormat(ColorValue2.FromCellColor(value, true));
                     update.Apply(this.range);
                 }
             }
@@ -404,7 +404,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.MarkChanged();
                     BorderUpdate update = default(BorderUpdate);
                     update.MarkAllEdges();
-                    update.SetFormat(ColorValue2.smethod_7(value));
+                    update.SetFormat(ColorValue2.FromColorIndex(value));
                     update.Apply(this.range);
                 }
             }
@@ -471,7 +471,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     update.MarkAllEdges();
                     // TintAndShade is stored as a short, so smethod_3 converts the double before
                     // it reaches the update.
-                    update.SetTintAndShade(ColorValue2.smethod_3(value));
+                    update.SetTintAndShade(ColorValue2.ToTintValue(value));
                     update.Apply(this.range);
                 }
             }
@@ -526,7 +526,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 if (this.Loaded)
                 {
-                    if (ColorValue2.smethod_1(this.struct76_0, edge.GetColorSource()))
+                    if (ColorValue2.AreDifferent(this.struct76_0, edge.GetColorSource()))
                     {
                         this.colorDefined = false;
                     }
@@ -740,14 +740,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         this.EnsureLoaded();
-                        return this.color.method_16(this.owner.range.worksheet.parentWorkbook, true);
+                        return this.color.ToColor(this.owner.range.worksheet.parentWorkbook, true);
                     }
                     set
                     {
                         this.MarkChanged();
                         BorderUpdate update = default(BorderUpdate);
                         update.MarkIndex(this.index);
-                        update.SetFormat(ColorValue2.smethod_12(value, true));
+                        update.SetFormat(ColorValue2.FromCellColor(value, true));
                         update.Apply(this.owner.range);
                     }
                 }
@@ -766,14 +766,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         this.EnsureLoaded();
-                        return this.color.method_17(this.owner.range.worksheet.parentWorkbook, true);
+                        return this.color.ToColorIndex(this.owner.range.worksheet.parentWorkbook, true);
                     }
                     set
                     {
                         this.MarkChanged();
                         BorderUpdate update = default(BorderUpdate);
                         update.MarkIndex(this.index);
-                        update.SetFormat(ColorValue2.smethod_7(value));
+                        update.SetFormat(ColorValue2.FromColorIndex(value));
                         update.Apply(this.owner.range);
                     }
                 }
@@ -809,7 +809,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         this.EnsureLoaded();
-                        return this.color.method_10(true);
+                        return this.color.GetThemeColor(true);
                     }
                     set
                     {
@@ -826,14 +826,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         this.EnsureLoaded();
-                        return this.color.method_0();
+                        return this.color.GetTintAndShade();
                     }
                     set
                     {
                         this.MarkChanged();
                         BorderUpdate update = default(BorderUpdate);
                         update.MarkIndex(this.index);
-                        update.SetTintAndShade(ColorValue2.smethod_3(value));
+                        update.SetTintAndShade(ColorValue2.ToTintValue(value));
                         update.Apply(this.owner.range);
                     }
                 }
@@ -878,7 +878,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     if (this.loaded)
                     {
-                        if (ColorValue2.smethod_1(this.color, edge.GetColorSource()))
+                        if (ColorValue2.AreDifferent(this.color, edge.GetColorSource()))
                         {
                             this.colorDefined = false;
                         }
@@ -1127,7 +1127,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     return false;
                 }
-                if (sheet.class1306_0.method_24()[cellFormat.GetEntryIndex()].method_34(sheet.class1306_0, cellFormat.GetEntryIndex()) == null)
+                if (sheet.SharedStrings.method_24()[cellFormat.GetEntryIndex()].method_34(sheet.SharedStrings, cellFormat.GetEntryIndex()) == null)
                 {
                     return false;
                 }

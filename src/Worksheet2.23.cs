@@ -13,7 +13,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// Returns -1 when the cell's row falls outside a const_2 entry. For example,
 					// with int_0 = 10 and int_1 = 5, row 12 maps to slot int_2 + 2, while row 15
 					// gives an offset of 5, which is not below 5, and so returns -1.
-					RunStore store = this.range.worksheet.method_26(this.range.Column);
+					RunStore store = this.range.worksheet.GetColumnRuns(this.range.Column);
 					int specIndex = store.method_116(this.range.Row);
 					RunStore.RunSpec spec = store.struct18_0.gparam_0[specIndex];
 					if (spec.enum170_0 == RunStore.RunKind.const_2)
@@ -237,7 +237,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// The pending format is replaced by the instance returned from the
 							// workbook's format table. Reference comparisons against existing runs
 							// below depend on this.
-							this.pendingRun = this.range.worksheet.class720_0.method_54().method_15(this.pendingRun);
+							this.pendingRun = this.range.worksheet.parentWorkbook.method_54().method_15(this.pendingRun);
 							if (this.cursor < this.runCount)
 							{
 								// The cursor run starts before the span. The span either joins the
@@ -359,7 +359,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 							this.runs = this.ownedRuns;
 						}
-						return this.pendingRun = this.range.worksheet.class720_0.method_54().method_13(this.currentRun);
+						return this.pendingRun = this.range.worksheet.parentWorkbook.method_54().method_13(this.currentRun);
 					}
 
 					/// <summary>
@@ -408,7 +408,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						this.runIndex = span.FontIndex();
 						if (this.runIndex >= 0)
 						{
-							SharedStringTable table = this.range.worksheet.class1306_0;
+							SharedStringTable table = this.range.worksheet.SharedStrings;
 							table.GetSlots()[this.runIndex].method_25(table, ref this.text);
 							this.runs = table.GetSlots()[this.runIndex].method_34(table, this.runIndex);
 							if (this.runs != null)
@@ -561,7 +561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					bool flag = false;
 					while (walker.method_0() != null)
 					{
-						if (ColorValue2.smethod_1(walker.method_0().method_38(), value) || !walker.method_1())
+						if (ColorValue2.AreDifferent(walker.method_0().method_38(), value) || !walker.method_1())
 						{
 							walker.method_2().method_39(value);
 							walker.method_3();
@@ -579,12 +579,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						return this.ColorValue().method_16(this.workbook, true);
+						return this.ColorValue().ToColor(this.workbook, true);
 					}
 					set
 					{
 						this.BeginEdit();
-						this.SetColorValue(ColorValue2.smethod_12(value, true));
+						this.SetColorValue(ColorValue2.FromCellColor(value, true));
 					}
 				}
 
@@ -602,17 +602,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					get
 					{
 						this.EnsureLoaded();
-						return this.color.method_17(this.workbook, true);
+						return this.color.ToColorIndex(this.workbook, true);
 					}
 					set
 					{
 						this.BeginEdit();
-						ColorValue2 newColor = ColorValue2.smethod_7(value);
+						ColorValue2 newColor = ColorValue2.FromColorIndex(value);
 						Worksheet2.CellArea.FontWalker walker = new Worksheet2.CellArea.FontWalker(this);
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (ColorValue2.smethod_1(walker.method_0().method_38(), newColor) || !walker.method_1())
+							if (ColorValue2.AreDifferent(walker.method_0().method_38(), newColor) || !walker.method_1())
 							{
 								walker.method_2().method_39(newColor);
 								walker.method_3();
@@ -946,7 +946,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					get
 					{
 						this.EnsureLoaded();
-						return this.color.method_10(true);
+						return this.color.GetThemeColor(true);
 					}
 					set
 					{
@@ -957,8 +957,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// The new color keeps the second component (method_1) of each cell's
 							// existing color, so only the theme slot changes.
-							ColorValue2 newColor = ColorValue2.smethod_13(value, walker.method_0().method_38().method_1());
-							if (ColorValue2.smethod_1(walker.method_0().method_38(), newColor) || !walker.method_1())
+							ColorValue2 newColor = ColorValue2.FromTheme(value, walker.method_0().method_38().method_1());
+							if (ColorValue2.AreDifferent(walker.method_0().method_38(), newColor) || !walker.method_1())
 							{
 								walker.method_2().method_39(newColor);
 								walker.method_3();
@@ -978,7 +978,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					get
 					{
 						this.EnsureLoaded();
-						return this.color.method_0();
+						return this.color.GetTintAndShade();
 					}
 					set
 					{
@@ -989,10 +989,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Only colors of kind const_3 are changed. Other colors are left as
 							// they are, and if none qualifies the sheet is not marked dirty.
-							if (walker.method_0().method_38().method_8() == ColorValue2.ColorKind.const_3)
+							if (walker.method_0().method_38().method_8() == ColorValue2.ColorKind.Theme)
 							{
-								ColorValue2 newColor = ColorValue2.smethod_13(walker.method_0().method_38().method_10(true), ColorValue2.smethod_3(value));
-								if (ColorValue2.smethod_1(walker.method_0().method_38(), newColor) || !walker.method_1())
+								ColorValue2 newColor = ColorValue2.FromTheme(walker.method_0().method_38().method_10(true), ColorValue2.ToTintValue(value));
+								if (ColorValue2.AreDifferent(walker.method_0().method_38(), newColor) || !walker.method_1())
 								{
 									walker.method_2().method_39(newColor);
 									walker.method_3();
@@ -1060,7 +1060,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						this.boldDefined = false;
 					}
-					if (ColorValue2.smethod_1(this.color, format.method_38()))
+					if (ColorValue2.AreDifferent(this.color, format.method_38()))
 					{
 						this.colorDefined = false;
 					}
@@ -1204,7 +1204,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						this.method_4();
 						// The second argument depends on whether the pattern is Solid, so the same
 						// stored color can read differently for patterned fills.
-						return this.color.method_16(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
+						return this.color.ToColor(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
 					}
 					set
 					{
@@ -1217,8 +1217,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
 							// The new color is built for each cell, because its form depends on
 							// whether that cell's pattern is non-solid.
-							ColorValue2 newColor = ColorValue2.smethod_12(value, Fill2.HasNonSolidPattern(cellPattern));
-							if (ColorValue2.smethod_1(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63())
+							ColorValue2 newColor = ColorValue2.FromCellColor(value, Fill2.HasNonSolidPattern(cellPattern));
+							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63())
 							{
 								CellFormat2 format = cells.method_12();
 								// The fill is copied, edited, and then passed back through
@@ -1252,7 +1252,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					this.method_5();
 					// A value for which method_7 is true is not stored as a color. It clears the
 					// pattern to None instead.
-					if (!value.method_7())
+					if (!value.IsNone())
 					{
 						this.target.class670_0.method_57(false, false, false, true);
 						bool flag = false;
@@ -1262,7 +1262,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
 							// Cells with pattern None are always rewritten, even when their color
 							// already matches.
-							if (ColorValue2.smethod_1(cells.method_9().method_45().GetForeground(), value) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetForeground(), value) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
 							{
 								CellFormat2 format = cells.method_12();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
@@ -1299,7 +1299,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					get
 					{
 						this.method_4();
-						return this.color.method_17(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
+						return this.color.ToColorIndex(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
 					}
 					set
 					{
@@ -1313,8 +1313,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							while (cells.method_9() != null)
 							{
 								SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
-								ColorValue2 newColor = Fill2.HasNonSolidPattern(cellPattern) ? ColorValue2.smethod_7(value) : ColorValue2.smethod_8(value);
-								if (ColorValue2.smethod_1(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+								ColorValue2 newColor = Fill2.HasNonSolidPattern(cellPattern) ? ColorValue2.FromColorIndex(value) : ColorValue2.FromBackgroundColorIndex(value);
+								if (ColorValue2.AreDifferent(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
 								{
 									CellFormat2 format = cells.method_12();
 									Fill2 fill = this.workbook.method_72().method_13(format.method_45());
@@ -1392,7 +1392,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					get
 					{
 						this.method_4();
-						return this.patternColor.method_16(this.workbook, false);
+						return this.patternColor.ToColor(this.workbook, false);
 					}
 					set
 					{
@@ -1400,13 +1400,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						this.target.class670_0.method_57(false, false, false, true);
 						this.workbook.method_99(value);
 						bool flag = false;
-						ColorValue2 newColor = ColorValue2.smethod_12(value, false);
+						ColorValue2 newColor = ColorValue2.FromCellColor(value, false);
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
 						while (cells.method_9() != null)
 						{
 							// Cells with pattern None are always rewritten so that the background
 							// color is set.
-							if (ColorValue2.smethod_1(cells.method_9().method_45().GetBackground(), newColor) || cells.method_9().method_45().GetPattern() == SpreadsheetGear.Pattern.None || !cells.method_9().method_63())
+							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetBackground(), newColor) || cells.method_9().method_45().GetPattern() == SpreadsheetGear.Pattern.None || !cells.method_9().method_63())
 							{
 								CellFormat2 format = cells.method_12();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
@@ -1435,14 +1435,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				public void PatternColorSpec(ColorValue2 value)
 				{
 					this.method_5();
-					if (!value.method_7())
+					if (!value.IsNone())
 					{
 						this.target.class670_0.method_57(false, false, false, true);
 						bool flag = false;
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
 						while (cells.method_9() != null)
 						{
-							if (ColorValue2.smethod_1(cells.method_9().method_45().GetBackground(), value) || !cells.method_9().method_63())
+							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetBackground(), value) || !cells.method_9().method_63())
 							{
 								CellFormat2 format = cells.method_12();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());

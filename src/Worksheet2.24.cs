@@ -341,7 +341,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         throw new ArgumentException("Data validation requires only one formula.");
                     }
                 }
-                WorkbookContext context = worksheet.workbookContext;
+                WorkbookContext context = worksheet.workbookSet;
                 CalcEngine engine = context.calcEngine;
                 FormulaNodes.FormulaNode node = null;
                 // A leading '=' marks formula text. Anything else is stored as a literal unless
@@ -351,7 +351,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     ReferenceStyle referenceStyle;
                     // Internal formulas on non-legacy workbooks are always read in A1 style,
                     // whatever the context's reference style is.
-                    if (isInternal && !worksheet.workbook.IsLegacyVersion())
+                    if (isInternal && !worksheet.parentWorkbook.IsLegacyVersion())
                     {
                         referenceStyle = ReferenceStyle.A1;
                     }
@@ -376,7 +376,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 context.scratchBuffer.SetValue(constant.GetValue());
                                 node.ReleaseFrom(engine);
                                 context.scratchBuffer.Replace(settings.ListSeparator(), '\0');
-                                node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookContext.scratchBuffer, worksheet.workbook));
+                                node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.scratchBuffer, worksheet.parentWorkbook));
                                 node.AddRef();
                             }
                         }
@@ -406,7 +406,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         int dateFlags = 0;
                         bool logical;
-                        if (cursor.TryParseDateTime(ref number, ref dateFlags, worksheet.workbook.Date1904, -1))
+                        if (cursor.TryParseDateTime(ref number, ref dateFlags, worksheet.parentWorkbook.Date1904, -1))
                         {
                             // A date followed by trailing text leaves node null, so the text is
                             // stored and no boolean parse is tried.
@@ -435,7 +435,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
                 if (node == null)
                 {
-                    node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookContext.scratchBuffer, worksheet.workbook));
+                    node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.scratchBuffer, worksheet.parentWorkbook));
                 }
                 // Every non-null result carries one added reference that the caller must release.
                 node.AddRef();
@@ -737,11 +737,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         if (buffers.firstValue.IsText())
                         {
-                            buffers.firstValue.CoerceFromText(sheet.GetFormatter(), sheet.workbook.Date1904, FormulaNodes.ResultSink.ValueFlags.Text, -1);
+                            buffers.firstValue.CoerceFromText(sheet.GetFormatter(), sheet.parentWorkbook.Date1904, FormulaNodes.ResultSink.ValueFlags.Text, -1);
                         }
                         if (buffers.secondValue.IsText())
                         {
-                            buffers.secondValue.CoerceFromText(sheet.GetFormatter(), sheet.workbook.Date1904, FormulaNodes.ResultSink.ValueFlags.Text, -1);
+                            buffers.secondValue.CoerceFromText(sheet.GetFormatter(), sheet.parentWorkbook.Date1904, FormulaNodes.ResultSink.ValueFlags.Text, -1);
                         }
                     }
                     // The case-sensitive comparison is used only if both values are still text
@@ -898,7 +898,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     else
                                     {
                                         RangeMap map = default(RangeMap);
-                                        map.Initialize(sheet.workbook.GetNamesCollection(), sheet.columnFormats[column].DefaultValue(), 1048575);
+                                        map.Initialize(sheet.parentWorkbook.GetNamesCollection(), sheet.columnFormats[column].DefaultValue(), 1048575);
                                         for (int k = top + i; k <= this.range.Bottom(); ++k)
                                         {
                                             CellFormat2 source = sheet.GetCellAt(top + order[k - top].GetIndex(), column);

@@ -1026,7 +1026,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			case FillDirection.FillDown:
 				for (int column = range.FirstColumn(); column <= range.LastColumn(); column++)
 				{
-					RunStore runs = sheet.method_26(column);
+					RunStore runs = sheet.GetColumnRuns(column);
 					int row = range.Top();
 					// For AutoFill or trend, the source ends at the column's last stored row
 					// within the range. Columns with nothing there are skipped, as are columns
@@ -1098,7 +1098,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			case FillDirection.FillUp:
 				for (int column = range.FirstColumn(); column <= range.LastColumn(); column++)
 				{
-					RunStore runs = sheet.method_26(column);
+					RunStore runs = sheet.GetColumnRuns(column);
 					int row = range.Bottom();
 					if (type == DataSeriesType.AutoFill || trend)
 					{

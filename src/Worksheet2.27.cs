@@ -17,14 +17,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 // Returns the next value of the series and advances stepCount, or stepValue for
                 // growth, so each call moves the series on. NaN means no value could be made.
-                Workbook2 workbook = Owner().parentWorkbook;
+                Workbook2 workbook = Owner.parentWorkbook;
                 bool date1904 = workbook.Date1904;
                 double value;
                 // Every path leaves on its first pass by break or return. The loop only gives the
                 // breaks a shared exit to the final return.
                 while (true)
                 {
-                    if (enum144_0 == SeriesKind.Weekdays)
+                    if (_kind == SeriesKind.Weekdays)
                     {
                         value = ((double)++stepCount) * stepValue;
                         if (value >= 0.0)
@@ -68,7 +68,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     else
                     {
-                        if (struct44_0.SeriesType != DataSeriesType.Growth)
+                        if (_autoFill.SeriesType != DataSeriesType.Growth)
                         {
                             int step = ++stepCount;
                             // Each value comes from the count, not from adding stepValue to the
@@ -92,12 +92,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     {
                         return double.NaN;
                     }
-                    if (enum144_0 == SeriesKind.Monthly)
+                    if (_kind == SeriesKind.Monthly)
                     {
                         if (DateHelper.IsValidSerial(value, date1904))
                         {
                             // The day is at least 1 whatever method_1 returns.
-                            int day = Math.Max(struct78_0.method_1(), 1);
+                            int day = Math.Max(_dateTime.method_1(), 1);
                             // In this branch value counts months, not days. A count of 24301
                             // splits into month index 1 and year 2025, and month + 1 below makes
                             // the month one-based.
@@ -390,9 +390,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     break;
                 case "codeName":
                     // codeName is stored only when ReadVBA is set.
-                    if (Worksheet.class1348_0.ReadVBA)
+                    if (Worksheet.workbookSet.ReadVBA)
                     {
-                        Worksheet.struct98_1.method_56(Reader.ReadString());
+                        Worksheet.codeName.method_56(Reader.ReadString());
                     }
                     break;
                 default:
@@ -406,7 +406,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             string name = Reader.GetLocalName();
             if (name == "tabColor")
             {
-                Worksheet.struct76_0 = Reader.ReadColor(false, false);
+                Worksheet.tabColor = Reader.ReadColor(false, false);
                 return;
             }
             Reader.SkipElement();
@@ -469,9 +469,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     Worksheet.TransitionEvaluation = Reader.ReadBool();
                     break;
                 case "codeName":
-                    if (Worksheet.class1348_0.ReadVBA)
+                    if (Worksheet.workbookSet.ReadVBA)
                     {
-                        Worksheet.struct98_1.method_56(Reader.ReadString());
+                        Worksheet.codeName.method_56(Reader.ReadString());
                     }
                     break;
                 default:
@@ -486,7 +486,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             switch (name)
             {
                 case "tabColor":
-                    Worksheet.struct76_0 = Reader.ReadColor(false, false);
+                    Worksheet.tabColor = Reader.ReadColor(false, false);
                     break;
                 case "outlinePr":
                     Worksheet.ReadOutlineSection(Reader);
@@ -692,7 +692,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 string id = Reader.ReadString();
                 // Shapes from a control's related part are loaded only when ReadObjects is set.
-                if (Worksheet.class1348_0.ReadObjects)
+                if (Worksheet.workbookSet.ReadObjects)
                 {
                     // The related part is disposed as soon as the shapes have been loaded from it.
                     using (ElementReader related = Reader.OpenRelatedPart(id))
@@ -756,7 +756,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             switch (name)
             {
                 case "zeroHeight":
-                    rowFlags |= RowFlags.HiddenStyle;
+                    rowFlags |= RowFlags.Hidden;
                     return;
                 case "outlineLevelCol":
                     // The level is read within 0 to 7, and only the column outline is marked
@@ -774,7 +774,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     // Widths are kept scaled by 256 after adding 1.42578125, so baseColWidth 8
                     // gives round(9.42578125 * 256) = 2413.
-                    Worksheet.struct8_1.method_7((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
+                    Worksheet.columnWidths.SetDefaultValue((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
                     Worksheet.HasDefaultColWidth = true;
                     return;
                 case "outlineLevelRow":
@@ -783,18 +783,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     return;
                 case "defaultRowHeight":
                     // Heights are kept scaled by 20, so 15 gives 300. Math.Round sends halves to
-                    // the even integer. A height that rounds to 0 sets HiddenStyle and leaves the
+                    // the even integer. A height that rounds to 0 sets Hidden and leaves the
                     // default height unchanged.
                     int height = (int)Math.Round(Reader.ReadDouble() * 20.0);
                     if (height != 0)
                     {
-                        Worksheet.struct8_3.method_7(height);
+                        Worksheet.rowHeights.SetDefaultValue(height);
                         return;
                     }
-                    rowFlags |= RowFlags.HiddenStyle;
+                    rowFlags |= RowFlags.Hidden;
                     return;
                 case "thickTop":
-                    rowFlags |= RowFlags.BestFitStyle;
+                    rowFlags |= RowFlags.ThickTop;
                     return;
                 case "defaultColWidth":
                     // 8.43 gives round(2158.08) = 2158. A width that rounds to 0 sets the Hidden
@@ -802,7 +802,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     int width = (int)Math.Round(Reader.ReadDouble() * 256.0);
                     if (width != 0)
                     {
-                        Worksheet.struct8_1.method_7(width);
+                        Worksheet.columnWidths.SetDefaultValue(width);
                         Worksheet.HasDefaultColWidth = true;
                         hasDefaultColWidth = true;
                         return;
@@ -810,10 +810,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     columnFlags |= ColumnFlags.Hidden;
                     return;
                 case "thickBottom":
-                    rowFlags |= RowFlags.PhoneticStyle;
+                    rowFlags |= RowFlags.ThickBottom;
                     return;
                 case "customHeight":
-                    rowFlags |= RowFlags.CustomWidthStyle;
+                    rowFlags |= RowFlags.CustomHeight;
                     return;
                 default:
                     Reader.SkipAttribute();
@@ -857,27 +857,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // starting at or before nextColumn fills nothing.
                 if (parser.MinColumn > nextColumn)
                 {
-                    Worksheet.struct10_1.method_36(nextColumn, parser.MinColumn - 1, Worksheet.struct10_1.method_6());
+                    Worksheet.columnFormats.SetRange(nextColumn, parser.MinColumn - 1, Worksheet.columnFormats.DefaultValue());
                 }
                 // A range ending at column 16383 sets the format through method_7 instead of a
                 // ranged method_36 call.
                 if (parser.MaxColumn == 16383)
                 {
-                    Worksheet.struct10_1.method_7(format);
+                    Worksheet.columnFormats.SetDefaultValue(format);
                 }
                 else
                 {
-                    Worksheet.struct10_1.method_36(parser.MinColumn, parser.MaxColumn, format);
+                    Worksheet.columnFormats.SetRange(parser.MinColumn, parser.MaxColumn, format);
                 }
                 // A width equal to the default from method_6 is not stored per column.
-                if (parser.Width > 0 && parser.Width != Worksheet.struct8_1.method_6())
+                if (parser.Width > 0 && parser.Width != Worksheet.columnWidths.GetDefaultValue())
                 {
-                    Worksheet.struct8_1.method_37(parser.MinColumn, parser.MaxColumn, parser.Width);
+                    Worksheet.columnWidths.SetRangeValue(parser.MinColumn, parser.MaxColumn, parser.Width);
                 }
                 // Flags equal to ColumnFlags2() are not stored per column.
                 if (parser.Flags != Worksheet.ColumnFlags2())
                 {
-                    Worksheet.struct8_0.method_37(parser.MinColumn, parser.MaxColumn, (ushort)parser.Flags);
+                    Worksheet.columnFlagMap.SetRangeValue(parser.MinColumn, parser.MaxColumn, (ushort)parser.Flags);
                 }
                 // The next gap is measured from just past this range.
                 nextColumn = parser.MaxColumn + 1;

@@ -12,7 +12,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				case "outlineLevel":
 					// The level is ORed into the low three bits covered by OutlineLevelMask. A
 					// value above 7 would spill into Hidden and the higher flags.
-					this.ColumnFlags = (Worksheet2.ColumnFlags)((ushort)this.ColumnFlags | (ushort)this.Context.Reader.ReadInt(0, 7));
+					this.Flags = (Worksheet2.ColumnFlags)((ushort)this.Flags | (ushort)this.Context.Reader.ReadInt(0, 7));
 					this.Context.Worksheet.OutlinePrefs.MarkColumnsDirty();
 					return;
 				case "bestFit":
@@ -22,7 +22,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					// Flags are only ever set here, so a false value leaves any earlier bit
 					// unchanged.
-					this.ColumnFlags |= Worksheet2.ColumnFlags.BestFit;
+					this.Flags |= Worksheet2.ColumnFlags.BestFit;
 					return;
 				case "style":
 					this.Style = this.Context.Reader.ReadInt();
@@ -32,7 +32,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						return;
 					}
-					this.ColumnFlags |= Worksheet2.ColumnFlags.CustomWidth;
+					this.Flags |= Worksheet2.ColumnFlags.CustomWidth;
 					return;
 				case "width":
 					// Width is stored in 1/256ths of a character, so width="8.43" gives 2158.08,
@@ -44,21 +44,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						return;
 					}
-					this.ColumnFlags |= Worksheet2.ColumnFlags.Collapsed;
+					this.Flags |= Worksheet2.ColumnFlags.Collapsed;
 					return;
 				case "phonetic":
 					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
-					this.ColumnFlags |= Worksheet2.ColumnFlags.Phonetic;
+					this.Flags |= Worksheet2.ColumnFlags.Phonetic;
 					return;
 				case "hidden":
 					if (!this.Context.Reader.ReadBool())
 					{
 						return;
 					}
-					this.ColumnFlags |= Worksheet2.ColumnFlags.Hidden;
+					this.Flags |= Worksheet2.ColumnFlags.Hidden;
 					return;
 				case "max":
 					this.MaxColumn = this.Context.Reader.ReadInt() - 1;
@@ -90,12 +90,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.Reader.GetLocalName() == "mergeCell")
 			{
 				// Grow the array before writing so that index mergedAreaCount is in range.
-				if (this.Owner.mergedAreaCount == this.Owner.struct96_0.Length)
+				if (this.Owner.mergedAreaCount == this.Owner.mergedAreas.Length)
 				{
 					this.Owner.GrowMergeArray();
 				}
 				this.Reader.GetReader().MoveToAttribute("ref");
-				this.Reader.ReadCellRef(out this.Owner.struct96_0[this.Owner.mergedAreaCount]);
+				this.Reader.ReadCellRef(out this.Owner.mergedAreas[this.Owner.mergedAreaCount]);
 				// Return to the element so that reading continues from the mergeCell node rather
 				// than from its ref attribute.
 				this.Reader.GetReader().MoveToElement();
@@ -132,45 +132,57 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		Feature12 = 4096
 	}
 
+	/// <summary>
+	/// The t attribute of an OOXML f element.
+	/// </summary>
 	private enum CellFormulaKind
 	{
-		None,
-		TopLeft,
-		TopRight,
-		BottomLeft
+		Normal,
+		Shared,
+		Array,
+		DataTable
 	}
 
+	/// <summary>
+	/// The attributes of an OOXML f element.
+	/// </summary>
 	[Flags]
 	private enum CellFlags
 	{
-		RowNone = 0,
-		RowHidden = 1,
-		RowCollapsed = 2,
-		RowCustomHeight = 4,
-		RowBestFit = 8,
-		RowPhonetic = 16,
-		RowThickTop = 32,
-		RowThickBottom = 64,
-		RowShowPhonetic = 128,
-		RowOutlineSet = 256
+		None = 0,
+		Formula = 1,
+		AlwaysCalculateArray = 2,
+		TwoDimensional = 4,
+		DataTableRow = 8,
+		DeleteFirstInput = 16,
+		DeleteSecondInput = 32,
+		CalculateCell = 64,
+		SharedIndex = 128
 	}
 
+	/// <summary>
+	/// The t attribute of an OOXML c element. Zero stands for an n cell whose value is zero or
+	/// below the smallest normal double.
+	/// </summary>
 	private enum CellValueKind
 	{
-		Blank,
 		Number,
-		Text2,
+		Zero,
 		Boolean,
 		Error,
-		Formula,
-		Shared
+		InlineString,
+		SharedString,
+		FormulaString
 	}
 
+	/// <summary>
+	/// Work left for FlushPendingChanges: the validation drop-down shape and the AutoFilter state.
+	/// </summary>
 	[Flags]
 	private enum SheetStateFlags
 	{
-		ShowGrid = 1,
-		ShowHeaders = 2
+		ValidationShapePending = 1,
+		AutoFilterPending = 2
 	}
 
 	internal enum FilterKind
@@ -183,15 +195,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		Dotted
 	}
 
+	/// <summary>
+	/// Per-column state while cells are written. SharedRow holds the anchor row of the open shared
+	/// formula for BIFF and its si index for OOXML.
+	/// </summary>
 	private struct RowState
 	{
-		internal int FirstColumn;
+		internal int SharedRow;
 
-		internal int LastColumn;
+		internal int SharedLastRow;
 
-		internal int SpanWidth;
+		internal int Position;
 
-		internal short SpanStyle;
+		internal short SharedColumn;
 	}
 
 	[Flags]
@@ -212,13 +228,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	[Flags]
 	internal enum RowFlags : ushort
 	{
-		OutlineLevelMaskStyle = 7,
-		HiddenStyle = 8,
-		CollapsedStyle = 16,
-		CustomWidthStyle = 32,
-		BestFitStyle = 64,
-		PhoneticStyle = 128,
-		ThickStyle = 256,
-		AllStyleFlags = 511
+		/// <summary>
+		/// Bits 0 to 2 hold the outline level (0 to 7), and the flags start at bit 3.
+		/// </summary>
+		OutlineLevelMask = 7,
+		Hidden = 8,
+		Collapsed = 16,
+		CustomHeight = 32,
+		ThickTop = 64,
+		ThickBottom = 128,
+		/// <summary>
+		/// Set on rows whose height was fitted to their content.
+		/// </summary>
+		AutoFitted = 256
 	}
 }

@@ -150,7 +150,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		int sourceColumn = sourceFirstColumn;
 		for (int targetColumn = targetFirstColumn; targetColumn <= targetLastColumn; targetColumn++)
 		{
-			RunStore sourceStore = source.method_26(sourceColumn);
+			RunStore sourceStore = source.GetColumnRuns(sourceColumn);
 			if (sourceStore.HasContiguousRun(sourceFirstRow, sourceLastRow))
 			{
 				RunStore targetStore = this.method_72(targetColumn)[targetColumn];
@@ -451,7 +451,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						sourceColumn = sourceFirstColumn + j % sourceColumnCount;
 					}
-					RunStore sourceStore = source.method_26(sourceColumn);
+					RunStore sourceStore = source.GetColumnRuns(sourceColumn);
 					// With skip-blanks set, a source cell that has no stored run leaves the target
 					// cell's contents and format alone.
 					if (!(sourceHasRun = sourceStore.TryGetRun(sourceRow, ref sourceCursor, ref sourceFilter)) && (flags & PasteFlags.Feature5) != 0)
@@ -548,7 +548,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						else if (operationOnly)
 						{
-							RunStore targetStore = this.method_26(targetColumn);
+							RunStore targetStore = this.GetColumnRuns(targetColumn);
 							bool targetHasRun = targetStore.TryGetRun(targetRow, ref targetCursor, ref targetFilter);
 							bool resultSet = false;
 							FormulaNodes.FormulaNode sourceFormula = null;
@@ -680,9 +680,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								else
 								{
-									sourceFormula = this.method_70().class1154_0;
+									sourceFormula = this.GetCalcEngine().class1154_0;
 								}
-								sourceFormula = this.method_70().method_60(sourceFormula);
+								sourceFormula = this.GetCalcEngine().method_60(sourceFormula);
 								if (targetFormula != null)
 								{
 									targetFormula = new FormulaNodes.ParenthesisNode(targetFormula);
@@ -693,33 +693,33 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								else
 								{
-									targetFormula = this.method_70().class1154_0;
+									targetFormula = this.GetCalcEngine().class1154_0;
 								}
-								targetFormula = this.method_70().method_60(targetFormula);
+								targetFormula = this.GetCalcEngine().method_60(targetFormula);
 								// The workbook's shared operand array holds both sides only while
 								// the combined node is built. Both slots are cleared again
 								// afterwards, so the array holds no nodes between pastes.
-								operands = this.method_70().class742_0;
+								operands = this.GetCalcEngine().class742_0;
 								operands[0] = targetFormula;
 								operands[1] = sourceFormula;
 								switch (operation)
 								{
 								default:
-									targetFormula = this.method_70().method_66(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().method_66(targetFormula, sourceFormula, 0);
 									break;
 								case SpreadsheetGear.PasteOperation.Add:
-									targetFormula = this.method_70().method_63(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().method_63(targetFormula, sourceFormula, 0);
 									break;
 								case SpreadsheetGear.PasteOperation.Subtract:
-									targetFormula = this.method_70().method_81(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().method_81(targetFormula, sourceFormula, 0);
 									break;
 								case SpreadsheetGear.PasteOperation.Multiply:
-									targetFormula = this.method_70().method_75(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().method_75(targetFormula, sourceFormula, 0);
 									break;
 								}
-								targetFormula = this.method_70().method_60(targetFormula);
+								targetFormula = this.GetCalcEngine().method_60(targetFormula);
 								operands[0] = (operands[1] = null);
-								targetFormula = this.method_70().method_58(targetFormula, CalcMode2.Cell, true);
+								targetFormula = this.GetCalcEngine().method_58(targetFormula, CalcMode2.Cell, true);
 								this.SetCellFormula(targetRow, targetColumn, targetFormula);
 								changed = true;
 							}
@@ -750,7 +750,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if ((flags & PasteFlags.Feature4) != 0 | operationOnly | skipCell)
 						{
-							int runSpan = Math.Min(this.method_26(targetColumn).NextRunStart(targetRow) - targetRow, source.method_26(sourceColumn).NextRunStart(sourceRow) - sourceRow);
+							int runSpan = Math.Min(this.GetColumnRuns(targetColumn).NextRunStart(targetRow) - targetRow, source.GetColumnRuns(sourceColumn).NextRunStart(sourceRow) - sourceRow);
 							if (runSpan < span)
 							{
 								span = runSpan;

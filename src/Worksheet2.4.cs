@@ -80,7 +80,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				for (; i < this.struct10_0.Length; i++)
 				{
 					this.struct10_0[i] = default(RangeMap);
-					this.struct10_0[i].Initialize(this.workbook.GetCellFormats(), null, 1048575);
+					this.struct10_0[i].Initialize(this.parentWorkbook.GetCellFormats(), null, 1048575);
 				}
 			}
 			else
@@ -335,7 +335,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		else
 		{
 			RangeSet @class = new RangeSet(16383, 1048575);
-			@class.AddArea(A_1, A_0, A_3, A_2);
+			@class.Add(A_1, A_0, A_3, A_2);
 			Array array = this.struct96_0;
 			for (int i = 0; i < this.mergedAreaCount; i++)
 			{
@@ -344,7 +344,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				// inside it cannot move its edge.
 				if (struct96_.Overlaps(A_0, A_1, A_2, A_3) && !struct96_.IsWithinBounds(A_0, A_1, A_2, A_3))
 				{
-					@class.AddRange(struct96_);
+					@class.Add(struct96_);
 				}
 			}
 			RangeSet.RangeEnumerator struct2 = new RangeSet.RangeEnumerator(@class);
@@ -481,7 +481,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			this.ConditionalFormats.ApplyBottomBorder(A_2, A_1, ref struct6, ref flag5, ref pattern2, ref A_11);
 			// The neighbor's bottom border competes with this cell's top border for the shared
 			// edge. It wins only if CompareBorders ranks it higher.
-			if (struct6.CompareBorders(flag5, struct3, flag3, this.workbook) > 0)
+			if (struct6.CompareBorders(flag5, struct3, flag3, this.parentWorkbook) > 0)
 			{
 				struct3 = struct6;
 			}
@@ -497,7 +497,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			struct5 = @class.GetBorders().GetEdge(BordersIndex.EdgeRight);
 			bool flag5 = false;
 			this.ConditionalFormats.ApplyRightBorder(A_0, A_3, ref struct5, ref flag5, ref pattern3, ref A_11);
-			if (struct5.CompareBorders(flag5, struct4, flag4, this.workbook) > 0)
+			if (struct5.CompareBorders(flag5, struct4, flag4, this.parentWorkbook) > 0)
 			{
 				struct4 = struct5;
 			}
@@ -513,7 +513,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 		else
 		{
-			A_8 = struct3.GetColor(this.workbook);
+			A_8 = struct3.GetColor(this.parentWorkbook);
 		}
 		if (struct4.HasColor())
 		{
@@ -521,7 +521,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 		else
 		{
-			A_10 = struct4.GetColor(this.workbook);
+			A_10 = struct4.GetColor(this.parentWorkbook);
 		}
 		A_7 = struct3.GetStyle();
 		// With no explicit border and gridlines on, the edge falls back to a gridline. It is drawn
@@ -688,20 +688,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		this.sharedState.textBuffer.SetLength(0);
 		// Date-like values with a date-first format are shown with built-in format 22 when the
 		// format has a time part, otherwise 14.
-		if (A_0.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.workbook.Date1904))
+		if (A_0.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.parentWorkbook.Date1904))
 		{
 			if (A_0.FirstHasTime())
 			{
-				A_0 = this.workbook.GetNumberFormats().GetBuiltIn(22);
+				A_0 = this.parentWorkbook.GetNumberFormats().GetBuiltIn(22);
 			}
 			else
 			{
-				A_0 = this.workbook.GetNumberFormats().GetBuiltIn(14);
+				A_0 = this.parentWorkbook.GetNumberFormats().GetBuiltIn(14);
 			}
 		}
-		else if (A_0.FirstHasTime() && DateHelper.IsTimeValue(A_1, this.workbook.Date1904))
+		else if (A_0.FirstHasTime() && DateHelper.IsTimeValue(A_1, this.parentWorkbook.Date1904))
 		{
-			A_0 = this.workbook.GetNumberFormats().GetBuiltIn(19);
+			A_0 = this.parentWorkbook.GetNumberFormats().GetBuiltIn(19);
 		}
 		else
 		{
@@ -727,7 +727,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		class2.Context.State.PushLevel();
 		FormulaNodes.ResultSink @class = class2.Context.State.CurrentNode2();
 		@class.SetNumber(A_1);
-		A_0.FormatValue(this.workbook, @class, ref this.sharedState.formatBuffer, 10, true);
+		A_0.FormatValue(this.parentWorkbook, @class, ref this.sharedState.formatBuffer, 10, true);
 		class2.Context.State.PopLevel();
 		A_2 = this.sharedState.formatBuffer.ToCharBuffer();
 	}

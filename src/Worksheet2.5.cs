@@ -278,7 +278,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						RunStore store = class1256_0[column];
 						if (store.method_41(ref cursor, row))
 						{
-							if (format.method_84() && store.GetResultType(ref cursor) == FilterKind.const_2)
+							if (format.method_84() && store.GetResultType(ref cursor) == FilterKind.Medium)
 							{
 								int width;
 								if (format.method_83())

@@ -237,7 +237,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   int first;
   int last;
   bool found;
-  index.method_18(column, out first, out last, out found);
+  index.GetRun(column, out first, out last, out found);
   if (found)
   {
    CellFormat2 result = null;
@@ -721,7 +721,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     struct8_0.MaskRange(firstColumn, lastColumn, 8, false);
     OutlinePrefs.method_4();
     struct10_1.InsertSpan(firstColumn, columnCount, class720_0.method_70(), struct10_1.method_1(firstColumn));
-    OutlineSettings.method_8(firstColumn, columnCount);
+    OutlineSettings.InsertColumns(firstColumn, columnCount);
     FirstPageHeaderFooter.method_3(firstColumn, columnCount);
     // Stores are moved from the right end down to firstColumn, so that no store is overwritten
     // before it has moved. Each store's version is updated to its new column, and an empty store
@@ -911,7 +911,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     OutlinePrefs.method_5();
     CellFormat2 rowFormat = struct10_2.method_1(firstRow) ?? method_113();
     struct10_2.InsertSpan(firstRow, rowCount, class720_0.method_70(), rowFormat);
-    OutlineSettings.method_6(firstRow, rowCount);
+    OutlineSettings.InsertRows(firstRow, rowCount);
     EvenOddHeaderFooter.method_2(firstRow, rowCount);
    }
    int lastRowFormat = struct10_2.LastEnd();
@@ -1190,7 +1190,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal void SetObjectVisible(IWorksheetShapes shape, bool visible)
  {
-  OutlineSettings.method_61(shape, visible);
+  OutlineSettings.ClearSelectionOverlapping(shape, visible);
  }
 
  internal void NotifyRangeChanged(IRange range, CalcRequest request)

@@ -3,26 +3,25 @@ using SpreadsheetGear;
 using Formatting=System.Xml.Formatting;
 using RD=SpreadsheetGear.Drawing;
 using SpreadsheetGear.Advanced.Cells;
-using SG=SpreadsheetGear;
 
 internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrintable, IWorksheet, ISheet, IValues, ITabStyle, ITab
 {
 	internal void LoadRecords(BiffRecordWriter A_0)
 	{
 		IsWritingSheet = true;
-		struct10_1.method_27(class720_0.method_70(), class720_0.method_167(), 0x3fff);
+		columnFormats.Initialize(parentWorkbook.method_70(), parentWorkbook.method_167(), 0x3fff);
 		method_138().SetDefaultMargins();
 		WorkbookContext.LoadSettings2 settings = null;
-		if (class1348_0.method_43())
+		if (workbookSet.method_43())
 		{
-			class1348_0.method_77(settings = new WorkbookContext.LoadSettings2());
+			workbookSet.method_77(settings = new WorkbookContext.LoadSettings2());
 		}
-		else if (class1348_0.method_51() == 0)
+		else if (workbookSet.method_51() == 0)
 		{
-			settings = class1348_0.method_76();
+			settings = workbookSet.method_76();
 		}
 		bool hyperlinksPending = false;
-		class720_0.method_70();
+		parentWorkbook.method_70();
 		CalcEngine calcEngine = method_70();
 		if (A_0.IsFinished)
 		{
@@ -85,7 +84,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					else
 					{
-						this.method_49(A_0.GetLength(), A_0.GetMark(), SG.ValueError.Num);
+						this.method_49(A_0.GetLength(), A_0.GetMark(), SpreadsheetGear.ValueError.Num);
 					}
 					break;
 
@@ -97,8 +96,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					A_0.EnsureAvailable(8);
 					A_0.ReadCellReference(0);
 					A_0.SkipBytes(6);
-					A_0.ReadRangeOperand(ref A_0.struct98_0);
-					this.method_48(A_0.GetLength(), A_0.GetMark(), class720_0.method_65().method_6(ref A_0.struct98_0));
+					A_0.ReadRangeOperand(ref A_0.textBuffer);
+					this.method_48(A_0.GetLength(), A_0.GetMark(), parentWorkbook.method_65().method_6(ref A_0.textBuffer));
 					if (A_0.AvailableBytes() == 2)
 					{
 						A_0.ReadUInt16();
@@ -299,35 +298,35 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					RowFlags rowFlags = (RowFlags) ((ushort) (rowOptions & 7));
 					if ((rowOptions & CollapsedFlag) != 0)
 					{
-						rowFlags |= RowFlags.flag_2;
+						rowFlags |= RowFlags.Collapsed;
 					}
 					if ((rowOptions & CustomWidthFlag) != 0)
 					{
-						rowFlags |= RowFlags.flag_1;
+						rowFlags |= RowFlags.Hidden;
 					}
 					if ((rowOptions & 0x40) != 0)
 					{
-						rowFlags |= RowFlags.flag_3;
+						rowFlags |= RowFlags.CustomHeight;
 					}
 					if ((rowExtra & 0x1000) != 0)
 					{
-						rowFlags |= RowFlags.flag_4;
+						rowFlags |= RowFlags.ThickTop;
 					}
 					if ((rowExtra & 0x2000) != 0)
 					{
-						rowFlags |= RowFlags.flag_5;
+						rowFlags |= RowFlags.ThickBottom;
 					}
 					if (rowHeight == 0)
 					{
-						rowHeight = this.struct8_3.GetDefaultValue();
-						rowFlags |= RowFlags.flag_1;
+						rowHeight = this.rowHeights.GetDefaultValue();
+						rowFlags |= RowFlags.Hidden;
 					}
-					this.struct8_2.SetIfDifferent(row, (ushort) rowFlags);
-					this.struct8_3.SetIfDifferent(row, rowHeight);
+					this.rowFlags.SetIfDifferent(row, (ushort) rowFlags);
+					this.rowHeights.SetIfDifferent(row, rowHeight);
 					if ((rowOptions & 0x80) != 0)
 					{
 						int styleIndex = rowExtra & 0xfff;
-						this.struct10_2.method_39(row, A_0.Tracker.class1246_8.method_0(styleIndex));
+						this.rowFormats.SetDefault(row, A_0.Tracker.class1246_8.method_0(styleIndex));
 					}
 					break;
 
@@ -347,7 +346,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						reading = false;
 						break;
 					}
-					if (!class1348_0.ReadObjects || !this.GetShapes().method_40(A_0))
+					if (!workbookSet.ReadObjects || !this.GetShapes().method_40(A_0))
 					{
 						while (true)
 						{
@@ -371,7 +370,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.OutlineSettings.method_23(shapes);
+					this.OutlineSettings.SetShapeSelection(shapes);
 					this.method_25();
 					reading = false;
 					break;
@@ -393,7 +392,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					SG.Calculation calculation = (SG.Calculation) ((short) A_0.ReadUInt16());
+					SpreadsheetGear.Calculation calculation = (SpreadsheetGear.Calculation) ((short) A_0.ReadUInt16());
 					if (!SpreadsheetLimits.IsValidCalculation(calculation))
 					{
 						A_0.OnEndOfData();
@@ -401,7 +400,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					if (settings != null)
 					{
 						settings.calculation_0 = calculation;
-						this.class1348_0.method_15();
+						this.workbookSet.method_15();
 					}
 					break;
 
@@ -410,7 +409,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					SG.ReferenceStyle referenceStyle = (SG.ReferenceStyle) A_0.ReadInt16();
+					SpreadsheetGear.ReferenceStyle referenceStyle = (SpreadsheetGear.ReferenceStyle) A_0.ReadInt16();
 					if (!SpreadsheetLimits.IsValidReferenceStyle(referenceStyle))
 					{
 						A_0.OnEndOfData();
@@ -424,7 +423,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				case 0x10:
 					if ((A_0.RecordType() == BiffRecordWriter.RecordType2.Delta) && (settings != null) && A_0.TryReadFiniteDouble())
 					{
-						this.class1348_0.MaxChange = A_0.LastDouble;
+						this.workbookSet.MaxChange = A_0.LastDouble;
 					}
 					break;
 
@@ -489,7 +488,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0x1c:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Note) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Note) || !this.workbookSet.ReadObjects)
 					{
 						break;
 					}
@@ -558,7 +557,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						activeCell = new CellArea(this, activeRow, activeColumn);
 					}
-					selectionOutline.method_24(paneKind).method_8(activeCell, activeIndex, selection, false);
+					selectionOutline.GetPane(paneKind).method_8(activeCell, activeIndex, selection, false);
 					break;
 
 				case 0x21:
@@ -578,27 +577,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					RowFlags defaultRowFlags = (RowFlags) 0;
 					if ((defaultRowOptions & 1) != 0)
 					{
-						defaultRowFlags = RowFlags.flag_3;
+						defaultRowFlags = RowFlags.CustomHeight;
 					}
 					if ((defaultRowOptions & 2) != 0)
 					{
-						defaultRowFlags |= RowFlags.flag_1;
+						defaultRowFlags |= RowFlags.Hidden;
 					}
 					if ((defaultRowOptions & 4) != 0)
 					{
-						defaultRowFlags |= RowFlags.flag_4;
+						defaultRowFlags |= RowFlags.ThickTop;
 					}
 					if ((defaultRowOptions & 8) != 0)
 					{
-						defaultRowFlags |= RowFlags.flag_5;
+						defaultRowFlags |= RowFlags.ThickBottom;
 					}
 					if (defaultRowHeight == 0)
 					{
 						defaultRowHeight = 0xff;
-						defaultRowFlags |= RowFlags.flag_1;
+						defaultRowFlags |= RowFlags.Hidden;
 					}
-					this.struct8_2.SetDefaultValue((ushort) defaultRowFlags);
-					this.struct8_3.SetDefaultValue(defaultRowHeight);
+					this.rowFlags.SetDefaultValue((ushort) defaultRowFlags);
+					this.rowHeights.SetDefaultValue(defaultRowHeight);
 					break;
 
 				case 0x26:
@@ -650,7 +649,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					if ((previousType == BiffRecordWriter.RecordType2.MsoDrawing) || (previousType == BiffRecordWriter.RecordType2.Obj) || (previousType == BiffRecordWriter.RecordType2.Txo) || (previousType == BiffRecordWriter.RecordType2.Eof))
 					{
-						if (this.class1348_0.ReadObjects)
+						if (this.workbookSet.ReadObjects)
 						{
 							DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.smethod_0(this.GetShapes(), A_0.PrimaryBuffer());
 						}
@@ -669,9 +668,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					ColumnOutline windowOutline = this.OutlineSettings;
 					ColumnOutline.RowFlags windowFlags = (ColumnOutline.RowFlags) A_0.ReadUInt16();
 					windowOutline.enum139_0 = windowFlags & ((ColumnOutline.RowFlags) 0xf9ff);
-					windowOutline.method_51(A_0.ReadUInt16());
-					windowOutline.method_49(A_0.ReadUInt16());
-					windowOutline.method_52(A_0.ReadInt16());
+					windowOutline.SetScrollRowOrigin(A_0.ReadUInt16());
+					windowOutline.SetScrollColumnOrigin(A_0.ReadUInt16());
+					windowOutline.SetGridlineColorIndex(A_0.ReadInt16());
 					A_0.SkipBytes(2);
 					windowOutline.ushort_0 = A_0.ReadUInt16();
 					windowOutline.ushort_1 = A_0.ReadUInt16();
@@ -692,7 +691,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						A_0.OnEndOfData();
 					}
-					this.OutlineSettings.method_66(activePane);
+					this.OutlineSettings.SetActivePane(activePane);
 					break;
 
 				case 0x4d:
@@ -709,7 +708,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						break;
 					}
 					int defaultWidth = A_0.ReadUInt16();
-					this.struct8_1.SetDefaultValue((defaultWidth * 0x100) + 0x16d);
+					this.columnWidths.SetDefaultValue((defaultWidth * 0x100) + 0x16d);
 					this.HasDefaultColWidth = true;
 					break;
 
@@ -722,7 +721,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						this.bool_7 = true;
 					}
-					if (this.class1348_0.ReadObjects)
+					if (this.workbookSet.ReadObjects)
 					{
 						this.GetShapes().method_42(A_0);
 					}
@@ -761,11 +760,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int columnOptions = A_0.PeekIntFromBuffer(8);
 					if (columnFirst > nextColumn)
 					{
-						this.struct10_1.method_36(nextColumn, columnFirst - 1, this.struct10_1.method_6());
+						this.columnFormats.SetRange(nextColumn, columnFirst - 1, this.columnFormats.DefaultValue());
 					}
 					if (columnLast == 0x100)
 					{
-						this.struct10_1.method_7(A_0.GetSink());
+						this.columnFormats.SetDefaultValue(A_0.GetSink());
 						columnLast = 0x3fff;
 					}
 					if (!SpreadsheetLimits.IsValidColumnSpan(columnFirst, columnLast))
@@ -775,38 +774,38 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					ColumnFlags columnFlags = (ColumnFlags) ((ushort) ((columnOptions >> 8) & 7));
 					if ((columnOptions & 1) != 0)
 					{
-						columnFlags |= ColumnFlags.flag_1;
+						columnFlags |= ColumnFlags.Hidden;
 					}
 					if ((columnOptions & 2) != 0)
 					{
-						columnFlags |= ColumnFlags.flag_3;
+						columnFlags |= ColumnFlags.CustomWidth;
 					}
 					if ((columnOptions & 4) != 0)
 					{
-						columnFlags |= ColumnFlags.flag_4;
+						columnFlags |= ColumnFlags.BestFit;
 					}
 					if ((columnOptions & 8) != 0)
 					{
-						columnFlags |= ColumnFlags.flag_5;
+						columnFlags |= ColumnFlags.Phonetic;
 					}
 					if ((columnOptions & 0x1000) != 0)
 					{
-						columnFlags |= ColumnFlags.flag_2;
+						columnFlags |= ColumnFlags.Collapsed;
 					}
 					if (columnLast == 0xff)
 					{
 						columnLast = 0x3fff;
 					}
-					this.struct10_1.method_36(columnFirst, columnLast, A_0.GetSink());
+					this.columnFormats.SetRange(columnFirst, columnLast, A_0.GetSink());
 					if (columnWidth != 0)
 					{
-						this.struct8_1.SetRangeValue(columnFirst, columnLast, columnWidth);
+						this.columnWidths.SetRangeValue(columnFirst, columnLast, columnWidth);
 					}
 					else
 					{
-						columnFlags |= ColumnFlags.flag_1;
+						columnFlags |= ColumnFlags.Hidden;
 					}
-					this.struct8_0.SetRangeValue(columnFirst, columnLast, (ushort) columnFlags);
+					this.columnFlagMap.SetRangeValue(columnFirst, columnLast, (ushort) columnFlags);
 					nextColumn = columnLast + 1;
 					break;
 
@@ -821,7 +820,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						else
 						{
-							this.method_49(A_0.GetLength(), A_0.GetMark(), SG.ValueError.Num);
+							this.method_49(A_0.GetLength(), A_0.GetMark(), SpreadsheetGear.ValueError.Num);
 						}
 					}
 					else if ((A_0.RecordType() == BiffRecordWriter.RecordType2.Record087E) && (this.ProtectedRanges != null))
@@ -847,11 +846,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					this.AutoPageBreaks = (sheetOptions & 1) != 0;
 					this.TransitionEvaluation = (sheetOptions & 0x4000) != 0;
 					this.TransitionEntry = (sheetOptions & 0x8000) != 0;
-					this.OutlinePrefs.bool_0 = (sheetOptions & CustomWidthFlag) != 0;
-					this.OutlinePrefs.bool_1 = (sheetOptions & 0x40) != 0;
-					this.OutlinePrefs.bool_2 = (sheetOptions & 0x80) != 0;
+					this.OutlinePrefs.IsAutoStyle = (sheetOptions & CustomWidthFlag) != 0;
+					this.OutlinePrefs.SummaryBelow = (sheetOptions & 0x40) != 0;
+					this.OutlinePrefs.SummaryRight = (sheetOptions & 0x80) != 0;
 					this.method_138().Draft2 = (sheetOptions & 0x100) != 0;
-					this.OutlineSettings.method_36((sheetOptions & 0x600) == 0x400);
+					this.OutlineSettings.SetShowOutlineSymbols((sheetOptions & 0x600) == 0x400);
 					break;
 
 				case 130:
@@ -886,12 +885,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					ushort standardWidth = A_0.ReadUInt16();
 					if (standardWidth != 0)
 					{
-						this.struct8_1.SetDefaultValue(standardWidth);
+						this.columnWidths.SetDefaultValue(standardWidth);
 						this.HasDefaultColWidth = true;
 					}
 					else
 					{
-						this.struct8_0.SetDefaultValue(this.struct8_0.GetDefaultValue() | 8);
+						this.columnFlagMap.SetDefaultValue(this.columnFlagMap.GetDefaultValue() | 8);
 					}
 					break;
 
@@ -982,7 +981,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xb6:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Txo) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.Txo) || !this.workbookSet.ReadObjects)
 					{
 						break;
 					}
@@ -998,11 +997,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xba:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.CodeName) || !this.class1348_0.ReadVBA)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.CodeName) || !this.workbookSet.ReadVBA)
 					{
 						break;
 					}
-					A_0.ReadRangeOperand(ref this.struct98_1);
+					A_0.ReadRangeOperand(ref this.codeName);
 					break;
 
 				case 0xbd:
@@ -1029,7 +1028,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						else
 						{
-							this.method_49(rkRow, rkColumn, SG.ValueError.Num);
+							this.method_49(rkRow, rkColumn, SpreadsheetGear.ValueError.Num);
 						}
 						rkColumn++;
 						rkOffset += 6;
@@ -1066,11 +1065,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					A_0.EnsureAvailable(8);
 					A_0.ReadCellReference(0);
 					A_0.SkipBytes(6);
-					A_0.ReadRangeOperand(ref A_0.struct98_0);
-					CharBuffer text = new CharBuffer(ref A_0.struct98_0);
+					A_0.ReadRangeOperand(ref A_0.textBuffer);
+					CharBuffer text = new CharBuffer(ref A_0.textBuffer);
 					int runCount = A_0.ReadUInt16();
 					CharBuffer.TextRun[] runs = A_0.ReadCellRanges(ref runCount, text.Length());
-					int stringIndex = class720_0.method_65().method_12(ref text, runs);
+					int stringIndex = parentWorkbook.method_65().method_12(ref text, runs);
 					this.method_48(A_0.GetLength(), A_0.GetMark(), stringIndex);
 					break;
 
@@ -1082,13 +1081,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int mergedTotal = this.mergedAreaCount + A_0.ReadUInt16();
 					if (this.mergedAreaCount == 0)
 					{
-						this.struct96_0 = new CellRange[mergedTotal];
+						this.mergedAreas = new CellRange[mergedTotal];
 					}
 					else
 					{
 						CellRange[] destinationArray = new CellRange[mergedTotal];
-						ArrayUtil.smethod_8(this.struct96_0, destinationArray, this.mergedAreaCount);
-						this.struct96_0 = destinationArray;
+						ArrayUtil.smethod_8(this.mergedAreas, destinationArray, this.mergedAreaCount);
+						this.mergedAreas = destinationArray;
 					}
 					while (this.mergedAreaCount < mergedTotal)
 					{
@@ -1100,14 +1099,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							A_0.OnEndOfData();
 						}
-						this.struct96_0[this.mergedAreaCount].SetBounds(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn);
+						this.mergedAreas[this.mergedAreaCount].SetBounds(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn);
 						this.mergedAreaCount++;
 					}
 					this.method_147();
 					break;
 
 				case 0xec:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.MsoDrawing) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.MsoDrawing) || !this.workbookSet.ReadObjects)
 					{
 						break;
 					}
@@ -1115,7 +1114,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					break;
 
 				case 0xed:
-					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.MsoDrawingSelection) || !this.class1348_0.ReadObjects)
+					if ((A_0.RecordType() != BiffRecordWriter.RecordType2.MsoDrawingSelection) || !this.workbookSet.ReadObjects)
 					{
 						break;
 					}
@@ -1157,7 +1156,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		this.method_78();
 		if (settings != null)
 		{
-			this.class1348_0.method_77(settings);
+			this.workbookSet.method_77(settings);
 		}
 		if ((this.class666_0 != null) && (this.class666_0.PrinterData != null) && (this.class666_0.PrinterData.Length == 0x2020))
 		{
@@ -1167,12 +1166,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			this.OutlineSettings.enum139_0 &= (ColumnOutline.RowFlags) 0xfff7;
 		}
-		for (int i = 0; i < this.struct8_1.SegmentCount(); i++)
+		for (int i = 0; i < this.columnWidths.SegmentCount(); i++)
 		{
-			RangeMap2.Segment segment = this.struct8_1.GetSegments()[i];
-			if (segment.GetValue() != this.struct8_1.GetDefaultValue())
+			RangeMap2.Segment segment = this.columnWidths.GetSegments()[i];
+			if (segment.GetValue() != this.columnWidths.GetDefaultValue())
 			{
-				this.struct8_0.ApplyMask(segment.GetStart(), segment.GetEnd(), 0xffdf, CustomWidthFlag);
+				this.columnFlagMap.ApplyMask(segment.GetStart(), segment.GetEnd(), 0xffdf, CustomWidthFlag);
 			}
 		}
 		IsWritingSheet = false;

@@ -7,13 +7,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // The flags of the last row (1048575) are compared to the default with bit 8 masked off
         // (65279 = 0xFEFF). Only a difference in the other bits rebases the default onto the last
         // row.
-        if ((struct8_2.GetValue(1048575) & 65279) != (struct8_2.GetDefaultValue() & 65279))
-            struct8_2.RebaseDefault(struct8_2.GetValue(1048575));
+        if ((rowFlags.GetValue(1048575) & 65279) != (rowFlags.GetDefaultValue() & 65279))
+            rowFlags.RebaseDefault(rowFlags.GetValue(1048575));
         // Row heights rebase onto the last row's value whenever it differs. This keeps
         // defaultRowHeight in step with the bulk of rows before writing.
-        if (struct8_3.GetValue(1048575) == struct8_3.GetDefaultValue())
+        if (rowHeights.GetValue(1048575) == rowHeights.GetDefaultValue())
             return;
-        struct8_3.RebaseDefault(struct8_3.GetValue(1048575));
+        rowHeights.RebaseDefault(rowHeights.GetValue(1048575));
     }
 
     internal void ReadTabColor(BiffRecordWriter record)
@@ -23,7 +23,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         int num = record.PeekInt32(CollapsedFlag) & (int)sbyte.MaxValue;
         if (num < 8 || num > 63)
             return;
-        struct76_0 = ColorValue2.smethod_6(num);
+        tabColor = ColorValue2.FromIndex(num);
     }
 
     internal void ReadChartsheet(ElementReader reader)
@@ -37,15 +37,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     internal void WriteChartsheet(ElementWriter2 writer)
     {
-        System.Xml.XmlWriter xmlWriter = writer.method_3();
+        System.Xml.XmlWriter xmlWriter = writer.Writer();
         xmlWriter.WriteStartElement("chartsheet", NameScope.SpreadsheetNamespace);
         xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.RelationshipsNamespace);
         WriteSheetPr(writer);
         WriteSheetViewsSection(writer);
         WriteSheetProtectionSection(writer);
         WritePageMargins(writer);
-        method_138().WritePageSetup(writer, null, true);
-        method_138().WriteHeaderFooter(writer, null);
+        GetPageSetup().WritePageSetup(writer, null, true);
+        GetPageSetup().WriteHeaderFooter(writer, null);
         WriteDrawing(writer);
         xmlWriter.WriteEndElement();
     }
@@ -69,7 +69,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         // This must run before WriteSheetFormatPr, which writes the rebased defaults.
         SynchronizeRowState();
-        System.Xml.XmlWriter xmlWriter = writer.method_3();
+        System.Xml.XmlWriter xmlWriter = writer.Writer();
         // Child elements are written in the order the worksheet schema fixes. Reordering them
         // yields a file that other readers may reject.
         xmlWriter.WriteStartElement("worksheet", NameScope.SpreadsheetMlNamespaceFive);
@@ -84,13 +84,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         WriteSheetProtection(writer);
         WriteProtectedRanges(writer);
         WriteMergeCells(writer);
-        ConditionalFormats.method_32(writer);
-        DataValidations.method_20(writer);
+        ConditionalFormats.Write(writer);
+        DataValidations.WriteXml(writer);
         Hyperlinks2.method_16(writer);
-        method_138().WriteOptions(writer);
+        GetPageSetup().WriteOptions(writer);
         WritePageMargins(writer);
-        method_138().WritePageSetup(writer, null, false);
-        method_138().WriteHeaderFooter(writer, null);
+        GetPageSetup().WritePageSetup(writer, null, false);
+        GetPageSetup().WriteHeaderFooter(writer, null);
         EvenOddHeaderFooter.WriteXml(writer, true);
         FirstPageHeaderFooter.WriteXml(writer, false);
         WriteDrawing(writer);
@@ -108,11 +108,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WriteSheetPr(ElementWriter2 writer)
     {
-        bool flag = !struct76_0.method_7() && !struct76_0.method_4();
-        writer.method_46("sheetPr");
+        bool flag = !tabColor.IsNone() && !tabColor.IsAutomatic();
+        writer.WriteStartElement("sheetPr");
         if (flag)
-            writer.method_35("tabColor", struct76_0, false, false);
-        writer.method_59();
+            writer.WriteColorElement("tabColor", tabColor, false, false);
+        writer.CloseElement();
     }
 
     private void ReadSheetViewSection(ElementReader reader)
@@ -149,30 +149,30 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WriteSheetProperties(ElementWriter2 writer)
     {
-        bool flag1 = !struct76_0.method_7() && !struct76_0.method_4();
+        bool flag1 = !tabColor.IsNone() && !tabColor.IsAutomatic();
         // outlinePr is needed unless applyStyles is off and summaryBelow, summaryRight and
         // showOutlineSymbols are all at their default of true.
-        bool flag2 = OutlinePrefs.bool_0 || !(OutlinePrefs.bool_1 & OutlinePrefs.bool_2 & OutlineSettings.method_35());
+        bool flag2 = OutlinePrefs.IsAutoStyle || !(OutlinePrefs.SummaryBelow & OutlinePrefs.SummaryRight & OutlineSettings.GetShowOutlineSymbols());
         // pageSetUpPr is needed only when autoPageBreaks is off or fitToPage is on.
-        bool flag3 = !AutoPageBreaks || method_138().Draft2;
+        bool flag3 = !AutoPageBreaks || GetPageSetup().Draft2;
         // sheetPr is written only if at least one child or attribute would appear in it. codeName
         // is written only when set and the workbook enables it.
-        if (!(TransitionEvaluation | TransitionEntry | flag1 | flag2 | flag3 | (!struct98_1.method_13() && writer.method_2().method_29())))
+        if (!(TransitionEvaluation | TransitionEntry | flag1 | flag2 | flag3 | (!codeName.method_13() && writer.PackageContext().IsMacroEnabled())))
             return;
-        writer.method_46("sheetPr");
+        writer.WriteStartElement("sheetPr");
         if (TransitionEvaluation)
-            writer.method_15("transitionEvaluation", true);
+            writer.WriteBoolAttribute("transitionEvaluation", true);
         if (TransitionEntry)
-            writer.method_15("transitionEntry", true);
-        if (!struct98_1.method_13() && writer.method_2().method_29())
-            writer.method_25("codeName", ref struct98_1);
+            writer.WriteBoolAttribute("transitionEntry", true);
+        if (!codeName.method_13() && writer.PackageContext().IsMacroEnabled())
+            writer.WriteBufferAttribute("codeName", ref codeName);
         if (flag1)
-            writer.method_35("tabColor", struct76_0, false, false);
+            writer.WriteColorElement("tabColor", tabColor, false, false);
         if (flag2)
             WriteOutlinePr(writer);
         if (flag3)
             WritePageSetUpPr(writer);
-        writer.method_59();
+        writer.CloseElement();
     }
 
     private void ReadPageSetUpPrSection(ElementReader reader)
@@ -186,10 +186,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WritePageSetUpPr(ElementWriter2 writer)
     {
-        writer.method_46("pageSetUpPr");
-        writer.method_16("autoPageBreaks", AutoPageBreaks);
-        writer.method_17("fitToPage", method_138().Draft2);
-        writer.method_59();
+        writer.WriteStartElement("pageSetUpPr");
+        writer.WriteFalseAttribute("autoPageBreaks", AutoPageBreaks);
+        writer.WriteTrueAttribute("fitToPage", GetPageSetup().Draft2);
+        writer.CloseElement();
     }
 
     private void ReadOutlineSection(ElementReader reader)
@@ -202,12 +202,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WriteOutlinePr(ElementWriter2 writer)
     {
-        writer.method_46("outlinePr");
-        writer.method_17("applyStyles", OutlinePrefs.bool_0);
-        writer.method_16("summaryBelow", OutlinePrefs.bool_1);
-        writer.method_16("summaryRight", OutlinePrefs.bool_2);
-        writer.method_16("showOutlineSymbols", OutlineSettings.method_35());
-        writer.method_59();
+        writer.WriteStartElement("outlinePr");
+        writer.WriteTrueAttribute("applyStyles", OutlinePrefs.IsAutoStyle);
+        writer.WriteFalseAttribute("summaryBelow", OutlinePrefs.SummaryBelow);
+        writer.WriteFalseAttribute("summaryRight", OutlinePrefs.SummaryRight);
+        writer.WriteFalseAttribute("showOutlineSymbols", OutlineSettings.GetShowOutlineSymbols());
+        writer.CloseElement();
     }
 
     private void ReadSheetProtection(ElementReader reader)
@@ -222,18 +222,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         if (!IsProtected)
             return;
-        writer.method_46("sheetProtection");
+        writer.WriteStartElement("sheetProtection");
         // The password attribute is written only for a non-zero hash.
         if ((int)ProtectionPasswordHash != 0)
-            writer.method_27("password", ElementWriter2.smethod_0(ProtectionPasswordHash));
+            writer.WriteStringAttribute("password", ElementWriter2.ToHex(ProtectionPasswordHash));
         // Chart sheets protect "content" and omit "scenarios"; worksheets protect "sheet" and
         // "scenarios".
         bool flag = SheetKind == SpreadsheetGear.SheetType.Chart;
-        writer.method_15(flag ? "content" : "sheet", true);
-        writer.method_15("objects", true);
+        writer.WriteBoolAttribute(flag ? "content" : "sheet", true);
+        writer.WriteBoolAttribute("objects", true);
         if (!flag)
-            writer.method_15("scenarios", true);
-        writer.method_59();
+            writer.WriteBoolAttribute("scenarios", true);
+        writer.CloseElement();
     }
 
     private void ReadProtectionSection(ElementReader reader)
@@ -243,7 +243,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         state.Reader = reader;
         state.Reader.ReadAttributes(new ReaderCallback(state.ReadAutoFilterRef));
         state.Reader.ReadChildren(new ReaderCallback(state.ReadAutoFilterChild));
-        method_78();
+        RefreshAutoFilterState();
     }
 
     private void WriteProtectedRanges(ElementWriter2 writer)
@@ -253,6 +253,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         ProtectedRanges.method_33(writer);
     }
 
+    /// <summary>
+    /// The last row and column of the dimension element read from the worksheet part; the column
+    /// is the size hint for growing the per-column arrays.
+    /// </summary>
+    private int dimensionLastRow;
+
+    private int dimensionLastColumn;
+
     private void ReadDimension(ElementReader reader)
     {
         // When the ref attribute is missing, the reader's vmethod_0 is called before the range is
@@ -261,15 +269,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             reader.ReportError();
         CellRange dimension;
         reader.ReadCellRef(out dimension);
-        int_0 = dimension.Bottom();
-        int_1 = dimension.LastColumn();
+        dimensionLastRow = dimension.Bottom;
+        dimensionLastColumn = dimension.LastColumn;
     }
 
     private void WriteDimension(ElementWriter2 writer)
     {
-        writer.method_46("dimension");
-        writer.method_23("ref", ref struct96_4);
-        writer.method_59();
+        writer.WriteStartElement("dimension");
+        writer.WriteReferenceAttribute("ref", ref usedBounds);
+        writer.CloseElement();
     }
 
     private void ReadPageMargins(ElementReader reader)
@@ -282,14 +290,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WritePageMargins(ElementWriter2 writer)
     {
-        writer.method_46("pageMargins");
-        writer.method_22("left", method_138().LeftMargin2);
-        writer.method_22("right", method_138().RightMargin2);
-        writer.method_22("top", method_138().PrintAreaMargin);
-        writer.method_22("bottom", method_138().HeaderMargin2);
-        writer.method_22("header", method_138().TopMargin2);
-        writer.method_22("footer", method_138().BottomMargin2);
-        writer.method_59();
+        writer.WriteStartElement("pageMargins");
+        writer.WriteDoubleAttribute("left", GetPageSetup().LeftMargin2);
+        writer.WriteDoubleAttribute("right", GetPageSetup().RightMargin2);
+        writer.WriteDoubleAttribute("top", GetPageSetup().PrintAreaMargin);
+        writer.WriteDoubleAttribute("bottom", GetPageSetup().HeaderMargin2);
+        writer.WriteDoubleAttribute("header", GetPageSetup().TopMargin2);
+        writer.WriteDoubleAttribute("footer", GetPageSetup().BottomMargin2);
+        writer.CloseElement();
     }
 
     private void ReadPrintSetup(ElementReader reader)
@@ -306,11 +314,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // With no shapes, no drawing element and no drawing relationship are written.
         if (shapes == null || shapes.Count == 0)
             return;
-        writer.method_46("drawing");
-        string str = writer.method_9();
-        writer.method_3().WriteAttributeString("r", "id", (string)null, str);
-        writer.method_10(writer.method_2().method_33(), "http://schemas.openxmlformats.org/officeDocument/2006/relationships/drawing", "application/vnd.openxmlformats-officedocument.drawing+xml", str, new System.Action<ElementWriter2>(RenderDrawingObjects));
-        writer.method_59();
+        writer.WriteStartElement("drawing");
+        string str = writer.NextRelationshipId();
+        writer.Writer().WriteAttributeString("r", "id", (string)null, str);
+        writer.AddPart(writer.PackageContext().NextDrawingPartName(), "http://schemas.openxmlformats.org/officeDocument/2006/relationships/drawing", "application/vnd.openxmlformats-officedocument.drawing+xml", str, new System.Action<ElementWriter2>(RenderDrawingObjects));
+        writer.CloseElement();
     }
 
     private void ReadSheetViews(ElementReader reader)
@@ -324,9 +332,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void WriteSheetViews(ElementWriter2 writer)
     {
-        writer.method_46("sheetViews");
-        OutlineSettings.method_1(writer, this);
-        writer.method_59();
+        writer.WriteStartElement("sheetViews");
+        OutlineSettings.WriteSheetView(writer, this);
+        writer.CloseElement();
     }
 
     private void ReadRowColumnFlags(ElementReader reader)
@@ -336,39 +344,39 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         state.Reader = reader;
         // Defaults are passed into the callback state and written back afterwards, so attributes
         // absent from sheetFormatPr keep the current defaults.
-        state.rowFlags = (Worksheet2.RowFlags)(ushort)struct8_2.GetDefaultValue();
-        state.columnFlags = (Worksheet2.ColumnFlags)(ushort)struct8_0.GetDefaultValue();
+        state.rowFlags = (Worksheet2.RowFlags)(ushort)rowFlags.GetDefaultValue();
+        state.columnFlags = (Worksheet2.ColumnFlags)(ushort)columnFlagMap.GetDefaultValue();
         state.hasDefaultColWidth = false;
         state.Reader.ReadAttributes(new ReaderCallback(state.ReadFormatAttribute));
-        struct8_2.SetDefaultValue((ushort)state.rowFlags);
-        struct8_0.SetDefaultValue((ushort)state.columnFlags);
+        rowFlags.SetDefaultValue((ushort)state.rowFlags);
+        columnFlagMap.SetDefaultValue((ushort)state.columnFlags);
     }
 
     private void WriteSheetFormatPr(ElementWriter2 writer)
     {
-        writer.method_46("sheetFormatPr");
-        if ((method_124() & Worksheet2.ColumnFlags.flag_1) != 0)
-            writer.method_20("defaultColWidth", 0);
+        writer.WriteStartElement("sheetFormatPr");
+        if ((ColumnFlags2() & Worksheet2.ColumnFlags.Hidden) != 0)
+            writer.WriteIntAttribute("defaultColWidth", 0);
         else if (HasDefaultColWidth)
-            writer.method_22("defaultColWidth", struct8_1.GetDefaultValue() * 3.90625E-03);
+            writer.WriteDoubleAttribute("defaultColWidth", columnWidths.GetDefaultValue() * 3.90625E-03);
         // Default row height is held in twentieths of a point, so a stored 300 is written as 15
         // points.
-        double num = struct8_3.GetDefaultValue() / 20.0;
-        writer.method_22("defaultRowHeight", num);
-        Worksheet2.RowFlags flag = (Worksheet2.RowFlags)(ushort)struct8_2.GetDefaultValue();
-        writer.method_17("customHeight", (flag & Worksheet2.RowFlags.flag_3) != 0);
-        writer.method_17("zeroHeight", (flag & Worksheet2.RowFlags.flag_1) != 0);
-        writer.method_17("thickTop", (flag & Worksheet2.RowFlags.flag_4) != 0);
-        writer.method_17("thickBottom", (flag & Worksheet2.RowFlags.flag_5) != 0);
-        int num2 = OutlinePrefs.method_1();
+        double num = rowHeights.GetDefaultValue() / 20.0;
+        writer.WriteDoubleAttribute("defaultRowHeight", num);
+        Worksheet2.RowFlags flag = (Worksheet2.RowFlags)(ushort)rowFlags.GetDefaultValue();
+        writer.WriteTrueAttribute("customHeight", (flag & Worksheet2.RowFlags.CustomHeight) != 0);
+        writer.WriteTrueAttribute("zeroHeight", (flag & Worksheet2.RowFlags.Hidden) != 0);
+        writer.WriteTrueAttribute("thickTop", (flag & Worksheet2.RowFlags.ThickTop) != 0);
+        writer.WriteTrueAttribute("thickBottom", (flag & Worksheet2.RowFlags.ThickBottom) != 0);
+        int num2 = OutlinePrefs.GetRowLevelCount();
         // The outline level values are stored one higher than the written attribute. Zero means
         // none, so nothing is written; a stored 3 is written as 2.
         if (num2 != 0)
-            writer.method_20("outlineLevelRow", num2 - 1);
-        int num4 = OutlinePrefs.method_0();
+            writer.WriteIntAttribute("outlineLevelRow", num2 - 1);
+        int num4 = OutlinePrefs.GetColumnLevelCount();
         if (num4 != 0)
-            writer.method_20("outlineLevelCol", num4 - 1);
-        writer.method_59();
+            writer.WriteIntAttribute("outlineLevelCol", num4 - 1);
+        writer.CloseElement();
     }
 
     private void ReadCols(ElementReader reader)
@@ -384,9 +392,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         int column = 0;
         bool flag1 = false;
-        Worksheet2.ColumnFlags flag2 = method_124();
-        int width = struct8_1.GetDefaultValue();
-        if ((flag2 & Worksheet2.ColumnFlags.flag_1) != 0)
+        Worksheet2.ColumnFlags flag2 = ColumnFlags2();
+        int width = columnWidths.GetDefaultValue();
+        if ((flag2 & Worksheet2.ColumnFlags.Hidden) != 0)
             width = 0;
         // The XML form compares run styles against 0, the binary form against 15, so runs carrying
         // only that base style are skipped.
@@ -396,15 +404,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             int flagsStart;
             int flagsEnd;
             int flags;
-            struct8_0.GetRangeAt(column, out flagsStart, out flagsEnd, out flags);
+            columnFlagMap.GetRangeAt(column, out flagsStart, out flagsEnd, out flags);
             int formatStart;
             int formatEnd;
             CellFormat2 format;
-            struct10_1.TryGetRange(column, out formatStart, out formatEnd, out format);
+            columnFormats.TryGetRange(column, out formatStart, out formatEnd, out format);
             int widthStart;
             int widthEnd;
             int columnWidth;
-            struct8_1.GetRangeAt(column, out widthStart, out widthEnd, out columnWidth);
+            columnWidths.GetRangeAt(column, out widthStart, out widthEnd, out columnWidth);
             // The emitted run ends at the nearest boundary among the flags, format and width runs,
             // so each col element covers one uniform span of all three.
             int lastColumn = flagsEnd;
@@ -415,43 +423,43 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // A run is emitted only where it differs from the sheet defaults (flags, width or
             // style). In the binary form, a run reaching column 255 is also emitted when its
             // format differs from class720_0.method_167(), even if nothing else differs.
-            if (flags != (int)flag2 || columnWidth != width || format.method_8() != style || record != null && lastColumn >= 255 && (object)format != (object)class720_0.method_167())
+            if (flags != (int)flag2 || columnWidth != width || format.Index() != style || record != null && lastColumn >= 255 && (object)format != (object)parentWorkbook.GetChartsSubstream())
             {
                 if (writer != null)
                 {
                     if (!flag1)
                     {
-                        writer.method_46("cols");
+                        writer.WriteStartElement("cols");
                         flag1 = true;
                     }
-                    writer.method_46("col");
-                    writer.method_20("min", column + 1);
-                    writer.method_20("max", lastColumn + 1);
+                    writer.WriteStartElement("col");
+                    writer.WriteIntAttribute("min", column + 1);
+                    writer.WriteIntAttribute("max", lastColumn + 1);
                     // Stored widths are in 1/256ths of a character, so multiplying by 3.90625E-03
                     // (1/256) gives character units; a stored 2560 writes as width 10.
-                    writer.method_22("width", columnWidth * 3.90625E-03);
-                    if (format.method_8() != 0)
-                        writer.method_20("style", format.method_8());
+                    writer.WriteDoubleAttribute("width", columnWidth * 3.90625E-03);
+                    if (format.Index() != 0)
+                        writer.WriteIntAttribute("style", format.Index());
                     if ((flags & 8) != 0)
-                        writer.method_15("hidden", true);
+                        writer.WriteBoolAttribute("hidden", true);
                     if ((flags & 64) != 0)
-                        writer.method_15("bestFit", true);
+                        writer.WriteBoolAttribute("bestFit", true);
                     if ((flags & CustomWidthFlag) != 0)
-                        writer.method_15("customWidth", true);
+                        writer.WriteBoolAttribute("customWidth", true);
                     if ((flags & 128) != 0)
-                        writer.method_15("phonetic", true);
+                        writer.WriteBoolAttribute("phonetic", true);
                     if ((flags & 7) != 0)
-                        writer.method_20("outlineLevel", flags & 7);
+                        writer.WriteIntAttribute("outlineLevel", flags & 7);
                     if ((flags & CollapsedFlag) != 0)
-                        writer.method_15("collapsed", true);
-                    writer.method_59();
+                        writer.WriteBoolAttribute("collapsed", true);
+                    writer.CloseElement();
                 }
                 else
                 {
                     // The binary record format holds only columns 0 to 255. Runs starting above
                     // that are not written, and the loop stops once a run reaches column 255.
                     if (column <= (int)byte.MaxValue)
-                        WriteColumnBinary(record, column, lastColumn, flags, columnWidth, format.method_8());
+                        WriteColumnBinary(record, column, lastColumn, flags, columnWidth, format.Index());
                     if (lastColumn >= (int)byte.MaxValue)
                         break;
                 }
@@ -462,7 +470,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         }
         if (!flag1)
             return;
-        writer.method_59();
+        writer.CloseElement();
     }
 
     private void WriteColumnBinary(BiffRecordWriter record, int firstColumn, int lastColumn, int flags, int width, int style)
@@ -503,9 +511,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // The declared count presizes the merged-range array only when it lies between 1 and
         // 1048576. A missing, zero or larger count falls back to 7 entries.
         if (state.Reader.TryGetIntAttribute("count", out count) && count > 0 && count <= 1048576)
-            struct96_0 = new CellRange[count];
+            mergedAreas = new CellRange[count];
         else
-            struct96_0 = new CellRange[7];
+            mergedAreas = new CellRange[7];
         state.Reader.ReadChildren(new ReaderCallback(state.ReadMergeCell));
     }
 
@@ -513,15 +521,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         if (mergedAreaCount == 0)
             return;
-        writer.method_46("mergeCells");
-        writer.method_20("count", mergedAreaCount);
+        writer.WriteStartElement("mergeCells");
+        writer.WriteIntAttribute("count", mergedAreaCount);
         for (int index = 0; index < mergedAreaCount; ++index)
         {
-            writer.method_46("mergeCell");
-            writer.method_23("ref", ref struct96_0[index]);
-            writer.method_59();
+            writer.WriteStartElement("mergeCell");
+            writer.WriteReferenceAttribute("ref", ref mergedAreas[index]);
+            writer.CloseElement();
         }
-        writer.method_59();
+        writer.CloseElement();
     }
 
     private static Worksheet2.CellValueKind ReadCellType(ElementReader reader, FormulaNodes.ResultSink sink)
@@ -530,38 +538,38 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // The first character of the t attribute selects the kind: a one-letter "b", "e", "n" or
         // "s", or the full "inlineStr" or "str". Anything else is reported through vmethod_0 and
         // treated as const_0.
-        switch ((int)reader.valueCursor.method_8())
+        switch ((int)reader.valueCursor.Current())
         {
             case 98:
-                if (reader.valueCursor.method_13() == 1)
-                    return Worksheet2.CellValueKind.const_2;
+                if (reader.valueCursor.Remaining() == 1)
+                    return Worksheet2.CellValueKind.Boolean;
                 break;
             case 101:
-                if (reader.valueCursor.method_13() == 1)
-                    return Worksheet2.CellValueKind.const_3;
+                if (reader.valueCursor.Remaining() == 1)
+                    return Worksheet2.CellValueKind.Error;
                 break;
             case 105:
-                if (reader.valueCursor.method_22("inlineStr"))
+                if (reader.valueCursor.EqualsRemaining("inlineStr"))
                 {
                     sink.method_40();
-                    return Worksheet2.CellValueKind.const_4;
+                    return Worksheet2.CellValueKind.InlineString;
                 }
                 break;
             case 110:
-                if (reader.valueCursor.method_13() == 1)
-                    return Worksheet2.CellValueKind.const_0;
+                if (reader.valueCursor.Remaining() == 1)
+                    return Worksheet2.CellValueKind.Number;
                 break;
             case 115:
-                if (reader.valueCursor.method_13() == 1)
-                    return Worksheet2.CellValueKind.const_5;
-                if (reader.valueCursor.method_22("str"))
+                if (reader.valueCursor.Remaining() == 1)
+                    return Worksheet2.CellValueKind.SharedString;
+                if (reader.valueCursor.EqualsRemaining("str"))
                 {
                     sink.method_40();
-                    return Worksheet2.CellValueKind.const_6;
+                    return Worksheet2.CellValueKind.FormulaString;
                 }
                 break;
         }
         reader.ReportError();
-        return Worksheet2.CellValueKind.const_0;
+        return Worksheet2.CellValueKind.Number;
     }
 }

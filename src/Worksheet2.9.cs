@@ -13,7 +13,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		int sharedStringIndex = 0;
 		int row = -1;
 		CellRange formulaRange = default(CellRange);
-		Worksheet2.CellFormulaKind formulaKind = Worksheet2.CellFormulaKind.const_0;
+		Worksheet2.CellFormulaKind formulaKind = Worksheet2.CellFormulaKind.Normal;
 		CellPosition firstInput = default(CellPosition);
 		CellPosition secondInput = default(CellPosition);
 		FormulaNodes.ResultSink result = new FormulaNodes.ResultSink(false);
@@ -44,13 +44,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							hasHeight = true;
 							if (reader.ReadBool())
 							{
-								rowFlags |= Worksheet2.RowFlags.flag_3;
+								rowFlags |= Worksheet2.RowFlags.CustomHeight;
 							}
 							break;
 						case "collapsed":
 							if (reader.ReadBool())
 							{
-								rowFlags |= Worksheet2.RowFlags.flag_2;
+								rowFlags |= Worksheet2.RowFlags.Collapsed;
 							}
 							break;
 						case "s":
@@ -59,7 +59,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						case "hidden":
 							if (reader.ReadBool())
 							{
-								rowFlags |= Worksheet2.RowFlags.flag_1;
+								rowFlags |= Worksheet2.RowFlags.Hidden;
 							}
 							break;
 						case "r":
@@ -74,7 +74,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							height = (int)Math.Round(reader.ReadDouble() * 20.0);
 							if (height == 0)
 							{
-								rowFlags |= Worksheet2.RowFlags.flag_1;
+								rowFlags |= Worksheet2.RowFlags.Hidden;
 							}
 							break;
 						case "outlineLevel":
@@ -84,7 +84,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						case "thickTop":
 							if (reader.ReadBool())
 							{
-								rowFlags |= Worksheet2.RowFlags.flag_4;
+								rowFlags |= Worksheet2.RowFlags.ThickTop;
 							}
 							break;
 						case "customFormat":
@@ -93,7 +93,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						case "thickBot":
 							if (reader.ReadBool())
 							{
-								rowFlags |= Worksheet2.RowFlags.flag_5;
+								rowFlags |= Worksheet2.RowFlags.ThickBottom;
 							}
 							break;
 						}
@@ -103,14 +103,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// above.
 					if (height != 0)
 					{
-						this.struct8_3.SetIfDifferent(row, height);
+						this.rowHeights.SetIfDifferent(row, height);
 					}
 					// The row style is applied only when customFormat is true. Otherwise "s" is
 					// read but ignored.
 					if (customFormat)
 					{
 						rowFormat = reader.Context.exportContext.Items739A.GetAt(styleIndex);
-						this.struct10_2.SetDefault(row, rowFormat);
+						this.rowFormats.SetDefault(row, rowFormat);
 					}
 				}
 				// A row with no "ht" and no "customHeight" takes only the CustomWidthFlag bit from
@@ -118,9 +118,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// state.
 				if (!hasHeight)
 				{
-					rowFlags |= (Worksheet2.RowFlags)(this.struct8_2.GetDefaultValue() & CustomWidthFlag);
+					rowFlags |= (Worksheet2.RowFlags)(this.rowFlags.GetDefaultValue() & CustomWidthFlag);
 				}
-				this.struct8_2.SetIfDifferent(row, (ushort)rowFlags);
+				this.rowFlags.SetIfDifferent(row, (ushort)rowFlags);
 				if (!isEmpty)
 				{
 					while (!xmlReader.EOF)
@@ -131,8 +131,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							column++;
 							isEmpty = xmlReader.IsEmptyElement;
 							int cellStyleIndex = 0;
-							Worksheet2.CellValueKind valueKind = Worksheet2.CellValueKind.const_0;
-							Worksheet2.CellFlags cellFlags = Worksheet2.CellFlags.flag_0;
+							Worksheet2.CellValueKind valueKind = Worksheet2.CellValueKind.Number;
+							Worksheet2.CellFlags cellFlags = Worksheet2.CellFlags.None;
 							bool hasRange = false;
 							result.method_39();
 							if (xmlReader.MoveToFirstAttribute())
@@ -161,7 +161,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							CellFormat2 cellState = rowFormat;
 							if (cellState == null)
 							{
-								cellState = this.struct10_1.method_1(column);
+								cellState = this.columnFormats[column];
 							}
 							CellFormat2 cellFormat = reader.Context.exportContext.Items739A.GetAt(cellStyleIndex);
 							if (cellFormat != cellState)
@@ -178,8 +178,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							if (reader.GetStartElementName() == "f")
 							{
 								isEmpty = xmlReader.IsEmptyElement;
-								cellFlags = Worksheet2.CellFlags.flag_1;
-								formulaKind = Worksheet2.CellFormulaKind.const_0;
+								cellFlags = Worksheet2.CellFlags.Formula;
+								formulaKind = Worksheet2.CellFormulaKind.Normal;
 								formulaText.Clear();
 								if (xmlReader.MoveToFirstAttribute())
 								{
@@ -190,7 +190,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										case "ca":
 											if (reader.ReadBool())
 											{
-												cellFlags |= Worksheet2.CellFlags.flag_7;
+												cellFlags |= Worksheet2.CellFlags.CalculateCell;
 											}
 											break;
 										case "bx":
@@ -199,23 +199,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										case "dtr":
 											if (reader.ReadBool())
 											{
-												cellFlags |= Worksheet2.CellFlags.flag_4;
+												cellFlags |= Worksheet2.CellFlags.DataTableRow;
 											}
 											break;
 										case "t":
 											switch (xmlReader.Value)
 											{
 											case "shared":
-												formulaKind = Worksheet2.CellFormulaKind.const_1;
+												formulaKind = Worksheet2.CellFormulaKind.Shared;
 												break;
 											case "array":
-												formulaKind = Worksheet2.CellFormulaKind.const_2;
+												formulaKind = Worksheet2.CellFormulaKind.Array;
 												break;
 											case "dataTable":
-												formulaKind = Worksheet2.CellFormulaKind.const_3;
+												formulaKind = Worksheet2.CellFormulaKind.DataTable;
 												break;
 											case "normal":
-												formulaKind = Worksheet2.CellFormulaKind.const_0;
+												formulaKind = Worksheet2.CellFormulaKind.Normal;
 												break;
 											default:
 												reader.ReportError();
@@ -225,19 +225,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										case "del1":
 											if (reader.ReadBool())
 											{
-												cellFlags |= Worksheet2.CellFlags.flag_5;
+												cellFlags |= Worksheet2.CellFlags.DeleteFirstInput;
 											}
 											break;
 										case "del2":
 											if (reader.ReadBool())
 											{
-												cellFlags |= Worksheet2.CellFlags.flag_6;
+												cellFlags |= Worksheet2.CellFlags.DeleteSecondInput;
 											}
 											break;
 										case "dt2D":
 											if (reader.ReadBool())
 											{
-												cellFlags |= Worksheet2.CellFlags.flag_3;
+												cellFlags |= Worksheet2.CellFlags.TwoDimensional;
 											}
 											break;
 										case "r2":
@@ -252,12 +252,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											break;
 										case "si":
 											sharedIndex = reader.ReadInt();
-											cellFlags |= Worksheet2.CellFlags.flag_9;
+											cellFlags |= Worksheet2.CellFlags.SharedIndex;
 											break;
 										case "aca":
 											if (reader.ReadBool())
 											{
-												cellFlags |= Worksheet2.CellFlags.flag_2;
+												cellFlags |= Worksheet2.CellFlags.AlwaysCalculateArray;
 											}
 											break;
 										}
@@ -277,7 +277,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								{
 									switch (valueKind)
 									{
-									case Worksheet2.CellValueKind.const_0:
+									case Worksheet2.CellValueKind.Number:
 									{
 										double number = reader.ReadDouble();
 										double magnitude = Math.Abs(number);
@@ -296,20 +296,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											else
 											{
 												result.method_56();
-												valueKind = Worksheet2.CellValueKind.const_1;
+												valueKind = Worksheet2.CellValueKind.Zero;
 											}
 										}
 										else
 										{
 											result.method_1(ValueError.Num);
-											valueKind = Worksheet2.CellValueKind.const_3;
+											valueKind = Worksheet2.CellValueKind.Error;
 										}
 										break;
 									}
-									case Worksheet2.CellValueKind.const_2:
+									case Worksheet2.CellValueKind.Boolean:
 										result.method_13(xmlReader.ReadContentAsBoolean());
 										break;
-									case Worksheet2.CellValueKind.const_3:
+									case Worksheet2.CellValueKind.Error:
 									{
 										reader.ApplyBoolFlag(false);
 										ValueError valueError;
@@ -322,10 +322,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										reader.MoveToEndElement();
 										break;
 									}
-									case Worksheet2.CellValueKind.const_5:
+									case Worksheet2.CellValueKind.SharedString:
 										sharedStringIndex = xmlReader.ReadContentAsInt();
 										break;
-									case Worksheet2.CellValueKind.const_6:
+									case Worksheet2.CellValueKind.FormulaString:
 										reader.ReadPlainText(ref result.struct98_0);
 										result.method_45();
 										reader.MoveToEndElement();
@@ -341,13 +341,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								// Inline strings are accepted only when the cell type is const_4
 								// and there is no formula element.
-								if (cellFlags != 0 || valueKind != Worksheet2.CellValueKind.const_4)
+								if (cellFlags != 0 || valueKind != Worksheet2.CellValueKind.InlineString)
 								{
 									reader.ReportError();
 								}
 								CharBuffer.TextRun[] runs;
-								this.class720_0.method_54().method_26(reader, ref result.struct98_0, out runs);
-								int textIndex = this.class720_0.method_65().method_12(ref result.struct98_0, runs);
+								this.parentWorkbook.method_54().method_26(reader, ref result.struct98_0, out runs);
+								int textIndex = this.parentWorkbook.method_65().method_12(ref result.struct98_0, runs);
 								this.method_48(row, column, textIndex);
 								continue;
 							}
@@ -362,23 +362,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								{
 									switch (formulaKind)
 									{
-									case Worksheet2.CellFormulaKind.const_0:
-										formula = this.method_70().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
+									case Worksheet2.CellFormulaKind.Normal:
+										formula = this.GetCalcEngine().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
 										if (formula == null)
 										{
 											reader.ReportError();
 										}
 										this.method_95(row, column, formula);
-										this.method_70().method_87();
+										this.GetCalcEngine().method_87();
 										break;
-									case Worksheet2.CellFormulaKind.const_1:
-										if ((cellFlags & Worksheet2.CellFlags.flag_9) == 0)
+									case Worksheet2.CellFormulaKind.Shared:
+										if ((cellFlags & Worksheet2.CellFlags.SharedIndex) == 0)
 										{
 											reader.ReportError();
 										}
 										if (hasRange)
 										{
-											formula = this.method_70().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
+											formula = this.GetCalcEngine().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
 											if (formula == null)
 											{
 												reader.ReportError();
@@ -416,9 +416,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 													sharedFormulas[sharedIndex] = formula;
 												}
 											}
-											this.method_70().method_87();
+											this.GetCalcEngine().method_87();
 										}
-										else if (!expandSharedFormulas && (cellFlags & Worksheet2.CellFlags.flag_9) != 0)
+										else if (!expandSharedFormulas && (cellFlags & Worksheet2.CellFlags.SharedIndex) != 0)
 										{
 											// A follower cell reuses the master formula stored
 											// under its "si". The master must therefore come
@@ -428,16 +428,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											this.method_95(row, column, formula);
 										}
 										break;
-									case Worksheet2.CellFormulaKind.const_2:
+									case Worksheet2.CellFormulaKind.Array:
 										if (hasRange)
 										{
-											formula = this.method_70().method_54(ref formulaText, this, formulaRange, ReferenceStyle.A1);
+											formula = this.GetCalcEngine().method_54(ref formulaText, this, formulaRange, ReferenceStyle.A1);
 											if (formula == null)
 											{
 												reader.ReportError();
 											}
 											this.SetFormulaRange(formula, formulaRange.Top(), formulaRange.FirstColumn(), formulaRange.Top(), formulaRange.FirstColumn(), formulaRange.Bottom(), formulaRange.LastColumn(), true);
-											this.method_70().method_87();
+											this.GetCalcEngine().method_87();
 										}
 										break;
 									default:
@@ -445,7 +445,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										break;
 									}
 								}
-								else if (formulaKind == Worksheet2.CellFormulaKind.const_3)
+								else if (formulaKind == Worksheet2.CellFormulaKind.DataTable)
 								{
 									// A data table must be read at the top-left cell of its "ref"
 									// range. Anything else is rejected.
@@ -456,10 +456,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									// The first boolean is true for dt2D or dtr. The second is
 									// true for dt2D or when dtr is absent. del1 and del2 are
 									// passed as they are.
-									formula = this.method_70().method_50(this, row, column, row, column, formulaRange.Bottom(), formulaRange.LastColumn(), firstInput, secondInput, (cellFlags & Worksheet2.CellFlags.flag_3) != 0 || (cellFlags & Worksheet2.CellFlags.flag_4) != 0, (cellFlags & Worksheet2.CellFlags.flag_3) != 0 || (cellFlags & Worksheet2.CellFlags.flag_4) == 0, (cellFlags & Worksheet2.CellFlags.flag_5) != 0, (cellFlags & Worksheet2.CellFlags.flag_6) != 0);
+									formula = this.GetCalcEngine().method_50(this, row, column, row, column, formulaRange.Bottom(), formulaRange.LastColumn(), firstInput, secondInput, (cellFlags & Worksheet2.CellFlags.TwoDimensional) != 0 || (cellFlags & Worksheet2.CellFlags.DataTableRow) != 0, (cellFlags & Worksheet2.CellFlags.TwoDimensional) != 0 || (cellFlags & Worksheet2.CellFlags.DataTableRow) == 0, (cellFlags & Worksheet2.CellFlags.DeleteFirstInput) != 0, (cellFlags & Worksheet2.CellFlags.DeleteSecondInput) != 0);
 									this.SetFormulaRange(formula, row, column, row, column, formulaRange.Bottom(), formulaRange.LastColumn(), true);
 								}
-								else if (!expandSharedFormulas && (cellFlags & Worksheet2.CellFlags.flag_9) != 0)
+								else if (!expandSharedFormulas && (cellFlags & Worksheet2.CellFlags.SharedIndex) != 0)
 								{
 									formula = sharedFormulas[sharedIndex];
 									this.method_95(row, column, formula);
@@ -484,27 +484,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							}
 							switch (valueKind)
 							{
-							case Worksheet2.CellValueKind.const_0:
+							case Worksheet2.CellValueKind.Number:
 								if (result.method_5())
 								{
 									store.method_101(row, result.NumericValue, true);
 								}
 								break;
-							case Worksheet2.CellValueKind.const_1:
+							case Worksheet2.CellValueKind.Zero:
 								store.method_101(row, 0.0, true);
 								break;
-							case Worksheet2.CellValueKind.const_2:
+							case Worksheet2.CellValueKind.Boolean:
 								store.method_107(row, result.method_12(), true);
 								break;
-							case Worksheet2.CellValueKind.const_3:
+							case Worksheet2.CellValueKind.Error:
 								store.method_108(row, result.method_0(), true);
 								break;
-							case Worksheet2.CellValueKind.const_5:
+							case Worksheet2.CellValueKind.SharedString:
 								this.method_48(row, column, reader.ResolveIndex(sharedStringIndex));
 								break;
-							case Worksheet2.CellValueKind.const_6:
+							case Worksheet2.CellValueKind.FormulaString:
 							{
-								int textIndex = this.class720_0.method_65().method_6(ref result.struct98_0);
+								int textIndex = this.parentWorkbook.method_65().method_6(ref result.struct98_0);
 								this.method_48(row, column, textIndex);
 								break;
 							}
@@ -538,10 +538,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void SetFormulaRange(FormulaNodes.FormulaNode formula, int row, int column, int firstRow, int firstColumn, int lastRow, int lastColumn, bool isArray)
 	{
 		this.method_72(lastColumn);
-		this.class1256_0[column].method_104(row, formula, true);
+		this.rowBlocks[column].method_104(row, formula, true);
 		for (int i = firstColumn; i <= lastColumn; i++)
 		{
-			this.class1256_0[i].method_51(formula, row, column, isArray, firstRow, lastRow);
+			this.rowBlocks[i].method_51(formula, row, column, isArray, firstRow, lastRow);
 		}
 	}
 
@@ -553,17 +553,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	public void SaveAs(string path, FileFormat fileFormat)
 	{
-		this.class720_0.method_33(this, null, path, fileFormat);
+		this.parentWorkbook.method_33(this, null, path, fileFormat);
 	}
 
 	public byte[] SaveToMemory(FileFormat fileFormat)
 	{
-		return this.class720_0.method_34(this, null, fileFormat);
+		return this.parentWorkbook.method_34(this, null, fileFormat);
 	}
 
 	public void SaveToStream(Stream stream, FileFormat fileFormat)
 	{
-		this.class720_0.method_121(this, null, stream, fileFormat);
+		this.parentWorkbook.method_121(this, null, stream, fileFormat);
 	}
 
 	internal void SetArrayValues(int row, int column, ref CharBuffer text, CharBuffer.TextRun[] runs, int runCount)
@@ -578,19 +578,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			ArrayUtil.smethod_8(runs, array, runCount);
 			runs = array;
 		}
-		int valueMetadataIndex = this.class720_0.method_65().method_12(ref text, runs);
+		int valueMetadataIndex = this.parentWorkbook.method_65().method_12(ref text, runs);
 		this.method_48(row, column, valueMetadataIndex);
 	}
 
 	internal void SetColumnHidden(int firstColumn, int lastColumn, bool hidden)
 	{
-		int start = this.ExpandRange(ref this.struct8_0, firstColumn, lastColumn, hidden, this.OutlineSettings.method_11());
-		int end = this.ExpandRange(ref this.struct8_0, firstColumn, lastColumn, hidden, this.OutlineSettings.method_13());
+		int start = this.ExpandRange(ref this.columnFlagMap, firstColumn, lastColumn, hidden, this.OutlineSettings.GetVisibleScrollColumn());
+		int end = this.ExpandRange(ref this.columnFlagMap, firstColumn, lastColumn, hidden, this.OutlineSettings.GetSecondPaneColumn());
 		// The end position is never allowed below method_17, unless ExpandRange returned a
 		// negative value.
-		if (end >= 0 && end < this.OutlineSettings.method_17())
+		if (end >= 0 && end < this.OutlineSettings.GetFrozenColumnEnd())
 		{
-			end = this.OutlineSettings.method_17();
+			end = this.OutlineSettings.GetFrozenColumnEnd();
 		}
 		// The mask clears bits 8 and 32 (8 | 32 = 40). Hiding sets both bits. Unhiding sets only
 		// CustomWidthFlag.
@@ -600,20 +600,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		// columns beyond the stored runs follow the change.
 		if (firstColumn == 0 && lastColumn == 16383)
 		{
-			Worksheet2.ColumnFlags flags = (Worksheet2.ColumnFlags)(ushort)this.struct8_0.GetDefaultValue();
+			Worksheet2.ColumnFlags flags = (Worksheet2.ColumnFlags)(ushort)this.columnFlagMap.GetDefaultValue();
 			if (hidden)
 			{
-				flags |= Worksheet2.ColumnFlags.flag_1;
+				flags |= Worksheet2.ColumnFlags.Hidden;
 			}
 			else
 			{
-				flags &= ~Worksheet2.ColumnFlags.flag_1;
+				flags &= ~Worksheet2.ColumnFlags.Hidden;
 			}
-			this.struct8_0.SetDefaultValue((ushort)flags | CustomWidthFlag);
+			this.columnFlagMap.SetDefaultValue((ushort)flags | CustomWidthFlag);
 		}
-		this.struct8_0.ApplyMask(firstColumn, lastColumn, mask, value);
-		this.OutlineSettings.method_12(start);
-		this.OutlineSettings.method_14(end);
+		this.columnFlagMap.ApplyMask(firstColumn, lastColumn, mask, value);
+		this.OutlineSettings.SetVisibleScrollColumn(start);
+		this.OutlineSettings.SetSecondPaneColumn(end);
 	}
 
 	internal static bool NeedsTextQuote(char value)
@@ -628,10 +628,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		if (Worksheet2.NeedsTextQuote(value))
 		{
-			this.class1348_0.struct98_1.method_48('\'');
-			this.class1348_0.struct98_1.method_18(value);
+			this.workbookSet.struct98_1.method_48('\'');
+			this.workbookSet.struct98_1.method_18(value);
 			bool formatChanged;
-			this.TrySetEntry(row, column, this.class1348_0.struct98_1, ReferenceStyle.A1, false, false, out formatChanged, false);
+			this.TrySetEntry(row, column, this.workbookSet.struct98_1, ReferenceStyle.A1, false, false, out formatChanged, false);
 			return;
 		}
 		// A NUL character clears the cell instead of storing text.
@@ -640,8 +640,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			this.method_54(row, column, 1, true);
 			return;
 		}
-		this.class1348_0.struct98_1.method_48(value);
-		this.method_99(row, column, ref this.class1348_0.struct98_1);
+		this.workbookSet.struct98_1.method_48(value);
+		this.method_99(row, column, ref this.workbookSet.struct98_1);
 	}
 
 	internal bool TrySetTextValue(int row, int column, string text, ReferenceStyle referenceStyle, out bool formatChanged, bool skipEdge)
@@ -649,8 +649,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		SpreadsheetLimits.ValidateFormulaLength(text.Length);
 		bool setTextFlag = false;
 		bool parseNumbers = false;
-		this.class1348_0.struct98_1.method_57(text, ref setTextFlag, ref parseNumbers);
-		return this.TrySetEntry(row, column, this.class1348_0.struct98_1, referenceStyle, setTextFlag, parseNumbers, out formatChanged, skipEdge);
+		this.workbookSet.struct98_1.method_57(text, ref setTextFlag, ref parseNumbers);
+		return this.TrySetEntry(row, column, this.workbookSet.struct98_1, referenceStyle, setTextFlag, parseNumbers, out formatChanged, skipEdge);
 	}
 
 	internal void SetStyleRange(int firstRow, int lastRow, int column, NumberFormat2 numberFormat)
@@ -665,9 +665,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				CellFormat2 newFormat = null;
 				if (baseFormat.method_29() != numberFormat)
 				{
-					CellFormat2 edited = this.class720_0.method_70().method_13(current);
+					CellFormat2 edited = this.parentWorkbook.method_70().method_13(current);
 					edited.method_30(numberFormat);
-					newFormat = this.class720_0.method_70().method_15(edited);
+					newFormat = this.parentWorkbook.method_70().method_15(edited);
 					if (newFormat == baseFormat)
 					{
 						newFormat = null;
@@ -683,9 +683,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		if (format.method_29() != numberFormat)
 		{
-			CellFormat2 edited = this.class720_0.method_70().method_13(format);
+			CellFormat2 edited = this.parentWorkbook.method_70().method_13(format);
 			edited.method_30(numberFormat);
-			format = this.class720_0.method_70().method_15(edited);
+			format = this.parentWorkbook.method_70().method_15(edited);
 		}
 		// Null means the cell uses the format it would inherit anyway, so no separate style is
 		// stored.
@@ -701,9 +701,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		CellFormat2 format = this.GetCellAt(row, column);
 		if (format.method_49() != value)
 		{
-			CellFormat2 edited = this.class720_0.method_70().method_13(format);
+			CellFormat2 edited = this.parentWorkbook.method_70().method_13(format);
 			edited.method_50(value);
-			this.SetCellStyle(row, column, this.class720_0.method_70().method_15(edited));
+			this.SetCellStyle(row, column, this.parentWorkbook.method_70().method_15(edited));
 		}
 	}
 
@@ -734,12 +734,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// only as the format flag handled below.
 					text.RemoveAt(0);
 				}
-				this.method_48(row, column, this.class720_0.method_65().method_6(ref text));
+				this.method_48(row, column, this.parentWorkbook.method_65().method_6(ref text));
 				markText = setTextFlag;
 			}
 			else if (cursor.GetEnd() > 1 && cursor.Accept('='))
 			{
-				FormulaNodes.FormulaNode formula = this.method_70().method_53(ref cursor, this, row, column, referenceStyle, this, true, false);
+				FormulaNodes.FormulaNode formula = this.GetCalcEngine().method_53(ref cursor, this, row, column, referenceStyle, this, true, false);
 				if (formula == null)
 				{
 					return false;
@@ -764,7 +764,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						this.method_44(row, column, number, true);
 						stored = true;
 					}
-					else if (cursor.TryParseDateTime(ref number, ref formatIndex, this.class720_0.Date1904, -1))
+					else if (cursor.TryParseDateTime(ref number, ref formatIndex, this.parentWorkbook.Date1904, -1))
 					{
 						cursor.SkipSpaces();
 						if (cursor.IsEnd())
@@ -808,7 +808,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				if (!stored)
 				{
-					this.method_48(row, column, this.class720_0.method_65().method_6(ref text));
+					this.method_48(row, column, this.parentWorkbook.method_65().method_6(ref text));
 					markText = setTextFlag;
 				}
 			}
@@ -817,7 +817,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// format is made only when that flag or the text mark must change.
 			if (quoted != format.method_49() || (markText && !format.method_84()))
 			{
-				edited = this.class720_0.method_70().method_13(format);
+				edited = this.parentWorkbook.method_70().method_13(format);
 				edited.method_50(quoted);
 				if (markText)
 				{
@@ -826,7 +826,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			if (formatIndex != numberFormat.GetIndex())
 			{
-				NumberFormat2 parsedFormat = this.class720_0.method_55().method_0(formatIndex);
+				NumberFormat2 parsedFormat = this.parentWorkbook.method_55().method_0(formatIndex);
 				NumberFormat2.SectionKind parsedKind = parsedFormat.FirstKind();
 				switch (parsedKind)
 				{
@@ -852,14 +852,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					if (edited == null)
 					{
-						edited = this.class720_0.method_70().method_13(format);
+						edited = this.parentWorkbook.method_70().method_13(format);
 					}
 					edited.method_30(parsedFormat);
 				}
 			}
 			if (edited != null)
 			{
-				this.SetCellStyle(row, column, this.class720_0.method_70().method_15(edited));
+				this.SetCellStyle(row, column, this.parentWorkbook.method_70().method_15(edited));
 				formatChanged = true;
 			}
 			this.SetRowFlag(column, isFormula);
@@ -868,7 +868,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			// The parser state is reset by method_87 on every exit, including the early false
 			// return and any exception.
-			this.method_70().method_87();
+			this.GetCalcEngine().method_87();
 		}
 		return true;
 	}
@@ -885,7 +885,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			cursor.Accept('=');
 			try
 			{
-				FormulaNodes.FormulaNode formula = this.method_70().method_54(ref cursor, this, new CellRange(firstRow, firstColumn, lastRow, lastColumn), this.class1348_0.method_6());
+				FormulaNodes.FormulaNode formula = this.GetCalcEngine().method_54(ref cursor, this, new CellRange(firstRow, firstColumn, lastRow, lastColumn), this.workbookSet.method_6());
 				if (formula == null)
 				{
 					return false;
@@ -899,13 +899,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			finally
 			{
-				this.method_70().method_87();
+				this.GetCalcEngine().method_87();
 			}
 		}
 		else
 		{
 			bool formatChanged;
-			if (!this.TrySetTextValue(firstRow, firstColumn, input, this.class1348_0.method_6(), out formatChanged, true))
+			if (!this.TrySetTextValue(firstRow, firstColumn, input, this.workbookSet.method_6(), out formatChanged, true))
 			{
 				return false;
 			}
@@ -913,7 +913,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// of the range. Only a multi-cell range pays for the method_128/method_129 bracket.
 			if (firstRow != lastRow || firstColumn != lastColumn)
 			{
-				this.class720_0.method_128();
+				this.parentWorkbook.method_128();
 				try
 				{
 					CalcRequest calcRequest = CalcRequest.Values;
@@ -922,7 +922,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				finally
 				{
-					this.class720_0.method_129();
+					this.parentWorkbook.method_129();
 				}
 			}
 		}
@@ -942,7 +942,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void ApplyRowStyle(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
 		this.method_139();
-		RunStore[] array = this.class1256_0;
+		RunStore[] array = this.rowBlocks;
 		// Columns beyond the allocated stores have nothing to clear, so the range is clamped to
 		// the existing array.
 		if (lastColumn > array.Length - 1)
@@ -994,29 +994,29 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetColumnHiddenRange(int firstRow, int lastRow, bool hidden)
 	{
-		int start = this.ExpandRange(ref this.struct8_2, firstRow, lastRow, hidden, this.OutlineSettings.method_15());
-		int end = this.ExpandRange(ref this.struct8_2, firstRow, lastRow, hidden, this.OutlineSettings.method_19());
-		if (end >= 0 && end < this.OutlineSettings.method_18())
+		int start = this.ExpandRange(ref this.rowFlags, firstRow, lastRow, hidden, this.OutlineSettings.GetVisibleScrollRow());
+		int end = this.ExpandRange(ref this.rowFlags, firstRow, lastRow, hidden, this.OutlineSettings.GetLastPaneRow());
+		if (end >= 0 && end < this.OutlineSettings.GetFrozenRowEnd())
 		{
-			end = this.OutlineSettings.method_18();
+			end = this.OutlineSettings.GetFrozenRowEnd();
 		}
 		// Only a span covering all rows, 0 to 1048575, updates the default row flags.
 		if (firstRow == 0 && lastRow == 1048575)
 		{
-			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)this.struct8_2.GetDefaultValue();
+			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)this.rowFlags.GetDefaultValue();
 			if (hidden)
 			{
-				flags |= Worksheet2.RowFlags.flag_1;
+				flags |= Worksheet2.RowFlags.Hidden;
 			}
 			else
 			{
-				flags &= ~Worksheet2.RowFlags.flag_1;
+				flags &= ~Worksheet2.RowFlags.Hidden;
 			}
-			this.struct8_2.SetDefaultValue((ushort)flags);
+			this.rowFlags.SetDefaultValue((ushort)flags);
 		}
-		this.struct8_2.MaskRange(firstRow, lastRow, 8, hidden);
-		this.OutlineSettings.method_16(start);
-		this.OutlineSettings.method_20(end);
+		this.rowFlags.MaskRange(firstRow, lastRow, 8, hidden);
+		this.OutlineSettings.SetVisibleScrollRow(start);
+		this.OutlineSettings.SetLastPaneRow(end);
 	}
 
 	/// <summary>
@@ -1074,8 +1074,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetTextValue(int row, int column, string text)
 	{
-		this.class1348_0.struct98_1.method_56(text);
-		this.method_48(row, column, this.class720_0.method_65().method_6(ref this.class1348_0.struct98_1));
+		this.workbookSet.struct98_1.method_56(text);
+		this.method_48(row, column, this.parentWorkbook.method_65().method_6(ref this.workbookSet.struct98_1));
 		this.SetRowFlag(column, false);
 	}
 }

@@ -19,7 +19,7 @@ internal partial class Worksheet2
                 // cell is stored, so it is applied once and not carried to the next position.
                 if (format != null)
                 {
-                    GetOrLoadCell().SetFont(worksheet.class720_0.GetStyleCollection().method_15(format));
+                    GetOrLoadCell().SetFont(worksheet.parentWorkbook.GetStyleCollection().method_15(format));
                     cell.SetApplyFont(true);
                     format = null;
                 }
@@ -118,7 +118,7 @@ internal partial class Worksheet2
                         // starts empty.
                         if (!worksheet.IsEntirelyOwnedBy(cell))
                         {
-                            owner.worksheet.class720_0.struct10_0.method_36(column, num, cell);
+                            owner.worksheet.parentWorkbook.struct10_0.method_36(column, num, cell);
                         }
                         cell = null;
                     }
@@ -161,7 +161,7 @@ internal partial class Worksheet2
                     }
                     if (atEnd)
                     {
-                        owner.worksheet.class720_0.struct10_0.method_18(column, out first, out last, out inheritedCell);
+                        owner.worksheet.parentWorkbook.struct10_0.method_18(column, out first, out last, out inheritedCell);
                         if (last < num)
                         {
                             num = last;
@@ -257,8 +257,8 @@ internal partial class Worksheet2
                     // method_10 run on it.
                     if (atEnd)
                     {
-                        worksheet.struct10_2.method_15(ref worksheet.class720_0.struct10_0, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
-                        worksheet.class720_0.struct10_0.method_10();
+                        worksheet.struct10_2.method_15(ref worksheet.parentWorkbook.struct10_0, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
+                        worksheet.parentWorkbook.struct10_0.method_10();
                     }
                     Begin();
                     break;
@@ -698,7 +698,7 @@ internal partial class Worksheet2
                 // the next Load.
                 if (font == null)
                 {
-                    font = new FontFormat(range.worksheet.class720_0, this);
+                    font = new FontFormat(range.worksheet.parentWorkbook, this);
                 }
                 return font;
             }
@@ -778,7 +778,7 @@ internal partial class Worksheet2
             {
                 if (interior == null)
                 {
-                    interior = new InteriorFormat(range.worksheet.class720_0, this);
+                    interior = new InteriorFormat(range.worksheet.parentWorkbook, this);
                 }
                 return interior;
             }
@@ -816,7 +816,7 @@ internal partial class Worksheet2
                 // class1348_0 buffer and kept as a string.
                 if (displayText == null)
                 {
-                    WorkbookContext context = range.worksheet.class1348_0;
+                    WorkbookContext context = range.worksheet.workbookSet;
                     context.struct98_2.method_16(0);
                     numberFormat.AppendSections(ref context.struct98_2, false);
                     displayText = context.struct98_2.ToString();
@@ -947,7 +947,7 @@ internal partial class Worksheet2
                     return;
                 }
                 cell.SetTag(stamp);
-                Workbook2 workbook = range.worksheet.class720_0;
+                Workbook2 workbook = range.worksheet.parentWorkbook;
                 char c = '\0';
                 // The quote prefix counts only for text cells; every other cell contributes '\0',
                 // so a range mixing flagged text cells with other cells has no shared prefix.
@@ -1058,7 +1058,7 @@ internal partial class Worksheet2
                 // A fresh stamp here invalidates the tags ApplyCell left on cells in earlier
                 // loads.
                 stamp = new object();
-                worksheet.class720_0.GetNamesCollection();
+                worksheet.parentWorkbook.GetNamesCollection();
                 isInitialized = false;
                 // isStyled and isShrunk start true and are cleared as cells disagree. isMerged
                 // holds whether the first cell has a formula and isHidden whether that formula's
@@ -1131,7 +1131,7 @@ internal partial class Worksheet2
                                     }
                                     case RunStore.RunKind.Text:
                                     {
-                                        SharedStringTable strings = worksheet.class1306_0;
+                                        SharedStringTable strings = worksheet.SharedStrings;
                                         int num6 = store.struct16_2.method_1(cursor.Index);
                                         runs = strings.GetSlots()[num6].GetRuns(strings, num6);
                                         break;
@@ -1253,7 +1253,7 @@ internal partial class Worksheet2
                             int num = FontIndex();
                             if (num >= 0)
                             {
-                                int num2 = range.worksheet.class1306_0.GetSlots()[num].GetLength();
+                                int num2 = range.worksheet.SharedStrings.GetSlots()[num].GetLength();
                                 if (start < num2)
                                 {
                                     return System.Math.Min(length, num2 - start);
@@ -1286,7 +1286,7 @@ internal partial class Worksheet2
                             }
                             // The text lands in the workbook's shared struct98_2 buffer, so the
                             // substring is taken before anything else reuses it.
-                            range.worksheet.class1306_0.GetSlots()[num].LoadInto(range.worksheet.class1306_0, ref range.GetWorkbookData().struct98_2);
+                            range.worksheet.SharedStrings.GetSlots()[num].LoadInto(range.worksheet.SharedStrings, ref range.GetWorkbookData().struct98_2);
                             int num2 = range.GetWorkbookData().struct98_2.method_15();
                             if (start < num2)
                             {
@@ -1310,7 +1310,7 @@ internal partial class Worksheet2
                             throw new System.InvalidOperationException();
                         }
                         CharBuffer text = CharBuffer.Empty;
-                        SharedStringTable strings = range.worksheet.class1306_0;
+                        SharedStringTable strings = range.worksheet.SharedStrings;
                         strings.GetSlots()[num].LoadInto(strings, ref text);
                         CharBuffer.TextRun[] array = strings.GetSlots()[num].GetRuns(strings, num);
                         // The span is clipped to the current text. Example: 10 characters, start
@@ -1321,7 +1321,7 @@ internal partial class Worksheet2
                         // The new length is checked before anything is built. Example: 10
                         // characters with 3 replaced by 5 gives 12.
                         SpreadsheetLimits.ValidateCellTextLength(text.Length() - num3 + num4);
-                        WorkbookContext context = range.worksheet.class1348_0;
+                        WorkbookContext context = range.worksheet.workbookSet;
                         // The new text is the prefix up to num2, then value, then the rest from
                         // num2 + num3.
                         context.struct98_2.method_54(ref text, 0, num2);
@@ -1419,7 +1419,7 @@ internal partial class Worksheet2
                     this.range = range;
                     this.start = start;
                     this.length = length;
-                    fontFormat = new FontFormat(range.worksheet.class720_0, this);
+                    fontFormat = new FontFormat(range.worksheet.parentWorkbook, this);
                 }
             }
         }

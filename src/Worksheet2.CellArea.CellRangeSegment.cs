@@ -59,7 +59,7 @@ internal partial class Worksheet2
               // is passed both to the cell and to class1306_0 together with this column's
               // method_26 value.
               worksheet.method_46(row, column, this.GetFillCount());
-              worksheet.class1306_0.method_3(this.GetFillCount(), worksheet.method_26(column), row);
+              worksheet.SharedStrings.method_3(this.GetFillCount(), worksheet.GetColumnRuns(column), row);
               break;
             case RunStore.RunKind.Boolean:
               worksheet.method_47(row, column, this.GetFillOffset());
@@ -128,7 +128,7 @@ internal partial class Worksheet2
           // The dependent is registered on the slot before method_24 is given the cursor position,
           // and only for rows that passed the check above.
           slots[slotIndex].AddDependent(this.Owner, this.Scope.Context.Owner.int_1);
-          this.Scope.Context.Worksheet.method_70().method_24(cursor.method_13());
+          this.Scope.Context.Worksheet.GetCalcEngine().method_24(cursor.method_13());
         }
       }
 
@@ -339,9 +339,9 @@ internal partial class Worksheet2
           // vmethod_49 runs on both formula nodes in finally, on success and on failure alike, and
           // only for nodes that were actually created.
           if (formula1_0 != null)
-            formula1_0.vmethod_49(sheet.method_70());
+            formula1_0.vmethod_49(sheet.GetCalcEngine());
           if (formula2_0 != null)
-            formula2_0.vmethod_49(sheet.method_70());
+            formula2_0.vmethod_49(sheet.GetCalcEngine());
         }
       }
 
@@ -398,7 +398,7 @@ internal partial class Worksheet2
       [SpecialName]
       private Workbook2 GetPalette()
       {
-        return this.GetRange().worksheet.class720_0;
+        return this.GetRange().worksheet.parentWorkbook;
       }
 
       public IBorders Borders
@@ -440,7 +440,7 @@ internal partial class Worksheet2
           ConditionEditor editor = new ConditionEditor(this);
           // The colour is reduced to the nearest palette index, so the getter returns that palette
           // colour, which can differ from the value that was set.
-          int ifromColor = this.GetRange().worksheet.class720_0.FindClosestColorIndex(value);
+          int ifromColor = this.GetRange().worksheet.parentWorkbook.FindClosestColorIndex(value);
           if (!editor.GetOriginal().HasPatternBackground() || editor.GetOriginal().GetPatternBackgroundIndex() != ifromColor)
             editor.GetWorking().SetPatternBackgroundIndex(ifromColor);
           editor.Commit();
@@ -507,7 +507,7 @@ internal partial class Worksheet2
         {
           this.BeginUpdate();
           ConditionEditor editor = new ConditionEditor(this);
-          int ifromColor = this.GetRange().worksheet.class720_0.FindClosestColorIndex(value);
+          int ifromColor = this.GetRange().worksheet.parentWorkbook.FindClosestColorIndex(value);
           if (!editor.GetOriginal().HasPatternColor() || editor.GetOriginal().GetPatternColorIndex() != ifromColor)
             editor.GetWorking().SetPatternColorIndex(ifromColor);
           editor.Commit();
@@ -579,11 +579,11 @@ internal partial class Worksheet2
       {
         get
         {
-          return this.GetRecord().GetFontColor().method_16(this.GetPalette(), true);
+          return this.GetRecord().GetFontColor().ToColor(this.GetPalette(), true);
         }
         set
         {
-          this.SetFontColor(ColorValue2.smethod_12(value, true));
+          this.SetFontColor(ColorValue2.FromCellColor(value, true));
         }
       }
 
@@ -593,7 +593,7 @@ internal partial class Worksheet2
         // one compare-then-commit path.
         this.BeginUpdate();
         ConditionEditor editor = new ConditionEditor(this);
-        if (!editor.GetOriginal().HasFontColor() || ColorValue2.smethod_1(editor.GetOriginal().GetFontColor(), value))
+        if (!editor.GetOriginal().HasFontColor() || ColorValue2.AreDifferent(editor.GetOriginal().GetFontColor(), value))
           editor.GetWorking().SetFontColor(value);
         editor.Commit();
       }
@@ -610,11 +610,11 @@ internal partial class Worksheet2
       {
         get
         {
-          return this.GetRecord().GetFontColor().method_17(this.GetPalette(), true);
+          return this.GetRecord().GetFontColor().ToColorIndex(this.GetPalette(), true);
         }
         set
         {
-          this.SetFontColor(ColorValue2.smethod_7(value));
+          this.SetFontColor(ColorValue2.FromColorIndex(value));
         }
       }
 
@@ -936,7 +936,7 @@ internal partial class Worksheet2
       {
         this.BeginUpdate();
         ConditionEditor editor = new ConditionEditor(this);
-        if (!editor.GetOriginal().HasPatternBackground() || ColorValue2.smethod_1(editor.GetOriginal().GetPatternBackground(), value))
+        if (!editor.GetOriginal().HasPatternBackground() || ColorValue2.AreDifferent(editor.GetOriginal().GetPatternBackground(), value))
           editor.GetWorking().SetPatternBackground(value);
         editor.Commit();
       }
@@ -952,7 +952,7 @@ internal partial class Worksheet2
       {
         this.BeginUpdate();
         ConditionEditor editor = new ConditionEditor(this);
-        if (!editor.GetOriginal().HasPatternColor() || ColorValue2.smethod_1(editor.GetOriginal().GetPatternColor(), value))
+        if (!editor.GetOriginal().HasPatternColor() || ColorValue2.AreDifferent(editor.GetOriginal().GetPatternColor(), value))
           editor.GetWorking().SetPatternColor(value);
         editor.Commit();
       }
@@ -1070,7 +1070,7 @@ internal partial class Worksheet2
           set
           {
             this.BeginUpdate();
-            this.ApplySideColorIndex(this.condition.GetRange().worksheet.class720_0.FindClosestColorIndex(value));
+            this.ApplySideColorIndex(this.condition.GetRange().worksheet.parentWorkbook.FindClosestColorIndex(value));
           }
         }
 
@@ -1340,7 +1340,7 @@ internal partial class Worksheet2
         [SpecialName]
         public ColorValue2 GetColorValue()
         {
-          return ColorValue2.smethod_6(this.GetSideColorIndex());
+          return ColorValue2.FromIndex(this.GetSideColorIndex());
         }
 
         [SpecialName]
@@ -1349,7 +1349,7 @@ internal partial class Worksheet2
           this.BeginUpdate();
           // The colour value is resolved to a palette index first, so borders store only indexes
           // and GetColorValue rebuilds a value from that index.
-          this.ApplySideColorIndex(value.method_20(this.condition.GetPalette(), true));
+          this.ApplySideColorIndex(value.ToIndex(this.condition.GetPalette(), true));
         }
 
         [Flags]

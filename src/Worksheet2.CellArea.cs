@@ -106,7 +106,7 @@ internal partial class Worksheet2
 		internal static CellArea FromCellSet(Worksheet2 A_0, RangeSet A_1)
 		{
 			RangeSet.RangeEnumerator @struct = new RangeSet.RangeEnumerator(A_1);
-			int len = A_1.GetCount();
+			int len = A_1.AreaCount();
 
 			@struct.MoveNext();
 			CellRange a1;
@@ -145,7 +145,7 @@ internal partial class Worksheet2
 			int i = 0;
 			int num = 0;
 			
-			WorkbookContext currentReusableParser = A_0.workbookContext;
+			WorkbookContext currentReusableParser = A_0.workbookSet;
 
 			while (i < A_2.Length)
 			{
@@ -371,10 +371,10 @@ internal partial class Worksheet2
 
 		internal void MoveTo(CellArea A_0)
 		{
-			WorkbookContext settings = worksheet.workbookContext;
+			WorkbookContext settings = worksheet.workbookSet;
 			// Runs only when A_0 shares this workbook set, its workbook is in the context and
 			// changes are tracked on its sheet. Otherwise nothing happens.
-			if((object)A_0.GetWorkbookData() == (object)settings && settings.ContainsWorkbook(A_0.worksheet.workbook) && A_0.worksheet.workbook.TracksChanges(A_0.worksheet))
+			if((object)A_0.GetWorkbookData() == (object)settings && settings.ContainsWorkbook(A_0.worksheet.parentWorkbook) && A_0.worksheet.parentWorkbook.TracksChanges(A_0.worksheet))
 			{
 				new FormulaNodes.MoveOperation(
 					A_0.worksheet, 

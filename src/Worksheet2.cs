@@ -28,7 +28,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private RangeMap[] columnFormatMaps;
 
-	private RangeMap2 rowMap;
+	private RangeMap2 columnFlagMap;
 
 	internal RangeMap2 columnWidths;
 
@@ -645,7 +645,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	void ITabStyle.IsEquivalentTo(ColorValue2 color)
 	{
 		this.BeginAccess();
-		if (ColorValue2.Differs(this.tabColor, color))
+		if (ColorValue2.AreDifferent(this.tabColor, color))
 		{
 			this.tabColor = color;
 			this.ApplyChange(SheetChangeKind.TabColor);
@@ -663,7 +663,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			this.BeginAccess();
 			ColorValue2 color = ColorValue2.FromColor(value, false);
-			if (ColorValue2.Differs(this.tabColor, color))
+			if (ColorValue2.AreDifferent(this.tabColor, color))
 			{
 				this.tabColor = color;
 				this.ApplyChange(SheetChangeKind.TabColor);
@@ -682,7 +682,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			this.BeginAccess();
 			ColorValue2 color = ColorValue2.FromIndex(value);
-			if (ColorValue2.Differs(this.tabColor, color))
+			if (ColorValue2.AreDifferent(this.tabColor, color))
 			{
 				this.tabColor = color;
 				this.ApplyChange(SheetChangeKind.TabColor);
@@ -702,7 +702,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.BeginAccess();
 			// The current tint is kept when the theme color changes.
 			ColorValue2 color = ColorValue2.FromTheme(value, this.tabColor.GetTint());
-			if (ColorValue2.Differs(color, this.tabColor))
+			if (ColorValue2.AreDifferent(color, this.tabColor))
 			{
 				this.tabColor = color;
 				this.ApplyChange(SheetChangeKind.TabColor);
@@ -724,7 +724,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.tabColor.GetKind() == ColorValue2.ColorKind.Theme)
 			{
 				ColorValue2 color = ColorValue2.FromTheme(this.tabColor.GetThemeColor(true), ColorValue2.ToTintValue(value));
-				if (ColorValue2.Differs(this.tabColor, color))
+				if (ColorValue2.AreDifferent(this.tabColor, color))
 				{
 					this.tabColor = color;
 					this.ApplyChange(SheetChangeKind.TabColor);

@@ -935,7 +935,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void AcquireFor(RunStore store, int row, int slot)
         {
-            SharedStringTable table = store.workbook.class1306_0;
+            SharedStringTable table = store.workbook.SharedStrings;
             // Without a shared-string table nothing is counted and no flag is cleared; the
             // reference count stays as it was.
             if (table != null)
@@ -1275,7 +1275,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         internal void ReleaseAndNotify(RunStore store, int row, int slot)
         {
             WorksheetBase workbook = store.workbook;
-            SharedStringTable table = workbook.class1306_0;
+            SharedStringTable table = workbook.SharedStrings;
             if (table != null)
             {
                 // Same release sequence as Release, but the table comes from the store's workbook

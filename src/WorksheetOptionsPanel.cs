@@ -227,7 +227,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     /// info object. Callers then skip the second write, which would only repeat the first.
     /// </summary>
     private SpreadsheetGear.IWorksheetWindowInfo GetActiveWindowInfo() {
-        ActiveSheetInfo sheetInfo = this.GetContext().GetWorkbookState().method_12(this.worksheet);
+        ActiveSheetInfo sheetInfo = this.GetContext().GetWorkbookState().GetSheetInfo(this.worksheet);
         if ((sheetInfo != null)) {
             SpreadsheetGear.IWorksheetWindowInfo info = sheetInfo.method_21();
             if ((info != this.GetWindowInfo())) {

@@ -813,13 +813,13 @@ internal class ColorPaletteControl : PickerControl<ColorCell> {
     }
 
     internal bool ShowHints {
-        get { return formatter.GetShowHints(); }
-        set { formatter.SetShowHints( value ); }
+        get { return formatter.GetShowAutomatic(); }
+        set { formatter.SetShowAutomatic( value ); }
     }
 
     internal bool AllowMultiple {
-        get { return formatter.GetAllowMultiple(); }
-        set { formatter.SetAllowMultiple( value ); }
+        get { return formatter.GetShowNone(); }
+        set { formatter.SetShowNone( value ); }
     }
 
     protected override Size DefaultSize {

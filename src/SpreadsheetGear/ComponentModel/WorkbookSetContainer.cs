@@ -85,7 +85,7 @@ namespace SpreadsheetGear.ComponentModel
 						// so 10 chars are read. An odd count never reaches zero.
 						for (; count != 0; count -= 2)
 							sb.Append(ReadChar(stream));
-						((Workbook2)workbook).method_30().method_3(sb.ToString());
+						((Workbook2)workbook).GetWorkbookSetState().Path = sb.ToString();
 						break;
 
 					case Token.End:
@@ -120,23 +120,23 @@ namespace SpreadsheetGear.ComponentModel
 				ChunkStream2 wbDataStream = new ChunkStream2( );
 				// The workbook's own state is saved here because the swap below and the save can
 				// change it. The finally block always puts both values back.
-				RecordSource oldCalcEngine = workbook.class1680_0;
-				bool truncateChecksLastSetValue = workbook.method_159();
+				RecordSource oldCalcEngine = workbook.encryptionKey;
+				bool truncateChecksLastSetValue = workbook.HasPendingLinkState();
 				if( RecordSource.NotEquals( oldCalcEngine, null ) )
-					workbook.class1680_0 = Positions.DefaultKey;
+					workbook.encryptionKey = Positions.DefaultKey;
 				try
 				{
-					workbook.SaveToStream( wbDataStream, workbook.fileFormat_0 );
+					workbook.SaveToStream( wbDataStream, workbook.fileFormat );
 				}
 				finally
 				{
 					// No matter what, we must restore the workbook's original state.
-					workbook.method_23(oldCalcEngine, truncateChecksLastSetValue);
+					workbook.RestoreLinkState(oldCalcEngine, truncateChecksLastSetValue);
 				}
 				WriteInt32( stream, (int)Token.Workbook );
 				// The length is taken as an int, so one workbook's saved bytes must fit in 2 GB.
 				WriteInt32( stream, (int)wbDataStream.Length );
-				wbDataStream.method_0( stream, true );
+				wbDataStream.WriteContentsTo( stream, true );
 				WriteInt32( stream, (int)Token.WorkbookName );
 				string fullName = workbook.FullName;
 				// Each char is written as two bytes, low byte first, to match ReadChar.

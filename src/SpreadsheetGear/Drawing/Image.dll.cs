@@ -31,7 +31,7 @@ namespace SpreadsheetGear.Drawing
 			set;
 		}
 
-		ViewMetrics IGridView.GetViewMetrics()
+		ViewMetrics IGridView.BeginGraphics()
 		{
 			return GraphicsCore;
 		}
@@ -44,37 +44,26 @@ namespace SpreadsheetGear.Drawing
 			display = workbookView.DisplayGridlines;
 		}
 
-		void IGridView.Invalidate()
+		void IGridView.EndGraphics()
 		{
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IGridView.ShowGridlines()
+		bool IGridView.ShowFormulas()
 		{
 			return WindowInfo.DisplayFormulas;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IGridView.ShowHeadings()
+		bool IGridView.ShowZeros()
 		{
 			return WindowInfo.DisplayZeros;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IGridView.GetScrollRow()
-		{
-			return Range.Column;
-		}
-
-		[System.Runtime.CompilerServices.SpecialName]
-		void IGridView.SetScrollRow(int value)
-		{
-		}
-
-		[System.Runtime.CompilerServices.SpecialName]
 		int IGridView.GetScrollColumn()
 		{
-			return Range.Row;
+			return Range.Column;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -83,7 +72,18 @@ namespace SpreadsheetGear.Drawing
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IGridView.IsFrozen()
+		int IGridView.GetScrollRow()
+		{
+			return Range.Row;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		void IGridView.SetScrollRow(int value)
+		{
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		bool IGridView.IsRowUnfrozen()
 		{
 			// The range is always reported as a single visible item; the bounds come from the
 			// Get*Row/Column members.
@@ -91,31 +91,31 @@ namespace SpreadsheetGear.Drawing
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IGridView.GetFirstVisibleRow()
+		int IGridView.GetLastColumn()
 		{
 			return Range.Column + Range.ColumnCount - 1;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IGridView.GetFirstVisibleColumn()
+		int IGridView.GetLastRow()
 		{
 			return Range.Row + Range.RowCount - 1;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IGridView.GetLastVisibleRow()
+		int IGridView.GetFirstColumn()
 		{
 			return Range.Column;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		int IGridView.GetLastVisibleColumn()
+		int IGridView.GetFirstRow()
 		{
 			return Range.Row;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		bool IGridView.IsRightToLeft()
+		bool IGridView.ShowsComments()
 		{
 			return true;
 		}
@@ -127,7 +127,7 @@ namespace SpreadsheetGear.Drawing
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		ShapeLayout IGridView.GetShapeLayout()
+		ShapeLayout IGridView.GetLayout()
 		{
 			return null;
 		}
@@ -156,17 +156,17 @@ namespace SpreadsheetGear.Drawing
 			return WindowInfo.Zoom;
 		}
 
-		LockableControlShape IGridView.CreateShape(ShapeBase.ShapeContainer shapesPainter, IShape shape)
+		LockableControlShape IGridView.CreateCustomShape(ShapeBase.ShapeContainer shapesPainter, IShape shape)
 		{
 			return null;
 		}
 
-		LockableControlShape IGridView.CopyShape(ShapeBase.ShapeContainer shapesPainter, IShape shape)
+		LockableControlShape IGridView.CreateFormControl(ShapeBase.ShapeContainer shapesPainter, IShape shape)
 		{
 			return null;
 		}
 
-		bool IGridView.IsShapeSelectable(IShape shape)
+		bool IGridView.IsShapeAllowed(IShape shape)
 		{
 			return false;
 		}

@@ -1,6 +1,0 @@
-internal class LineElement
-{
-	internal class LineRenderer
-	{
-	}
-}
