@@ -2061,7 +2061,7 @@ internal class AutoFilterMenu
         this.columnCaption = headerCell.Text;
         if (string.IsNullOrEmpty(this.columnCaption))
         {
-            this.columnCaption = "Column " + ColorPalette.smethod_14(workbookSet, column);
+            this.columnCaption = "Column " + ColorPalette.ColumnNumberToName(workbookSet, column);
         }
         // Long captions are cut to 20 characters in total: the first 17 characters plus "...".
         if (this.columnCaption.Length > 20)
@@ -2148,7 +2148,7 @@ internal class AutoFilterMenu
 
     private IWindowBounds ShowDialog(string name, object owner)
     {
-        DialogArgs args = DialogArgs.smethod_0(owner, null, false, false, false, true);
+        DialogArgs args = DialogArgs.Create(owner, null, false, false, false, true);
         return this.Application().ShowExplorerWithOptions(this.MenuBuilder(), name, args);
     }
 

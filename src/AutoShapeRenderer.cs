@@ -130,7 +130,7 @@ internal class AutoShapeRenderer : ShapeBase
 					{
 						if (this.commentShape != null)
 						{
-							this.commentShape.DrawContent(context, this.CreateFillOutput(context), this.CreateLineOutput(context));
+							this.commentShape.PaintWith(context, this.CreateFillOutput(context), this.CreateLineOutput(context));
 							return;
 						}
 						return;
@@ -140,7 +140,7 @@ internal class AutoShapeRenderer : ShapeBase
 				{
 					// Assumes Bind created the picture. The path is empty only for the types
 					// listed in CreateShapeReference, and Picture is one of them.
-					this.picture.DrawContent(context, this.CreateFillOutput(context), this.CreateLineOutput(context));
+					this.picture.PaintWith(context, this.CreateFillOutput(context), this.CreateLineOutput(context));
 					return;
 				}
 			}
@@ -195,18 +195,18 @@ internal class AutoShapeRenderer : ShapeBase
 		if (textFrame != null)
 		{
 			this.commentShape.LoadTextFrame(textFrame);
-			this.commentShape.HorizontalAlign = textFrame.HorizontalAlignment;
-			this.commentShape.VerticalAlign = textFrame.VerticalAlignment;
-			this.commentShape.Rotation = ShapeHelpers2.ToRotationAngle(textFrame.Orientation);
+			this.commentShape.set_HorizontalAlign(textFrame.HorizontalAlignment);
+			this.commentShape.set_VerticalAlign(textFrame.VerticalAlignment);
+			this.commentShape.set_Rotation(ShapeHelpers2.ToRotationAngle(textFrame.Orientation));
 		}
 		// Only text boxes are enabled. Comments are display-only.
-		this.commentShape.IsEnabled = this.commentShape.GetElementKind() == ElementKind.TextBox;
-		this.commentShape.IsShadowed = true;
+		this.commentShape.set_IsEnabled(this.commentShape.GetElementKind() == ElementKind.TextBox);
+		this.commentShape.set_IsShadowed(true);
 		// Any rotated text turns on grouping and outlining. LayoutCommentShape then sets the width
 		// limit.
-		bool grouped = !this.commentShape.IsUnrotated;
-		this.commentShape.IsGrouped = grouped;
-		this.commentShape.IsOutlined = grouped;
+		bool grouped = !this.commentShape.get_IsUnrotated();
+		this.commentShape.set_IsGrouped(grouped);
+		this.commentShape.set_IsOutlined(grouped);
 		this.LayoutCommentShape();
 	}
 
@@ -216,15 +216,15 @@ internal class AutoShapeRenderer : ShapeBase
 		{
 			this.commentShape.ResetBounds();
 			this.commentShape.AssignBounds(this.GetLocalBounds());
-			if (this.commentShape.IsOutlined)
+			if (this.commentShape.get_IsOutlined())
 			{
 				float widthLimit;
 				float width;
 				// For a quarter turn, height and width swap roles. For example, a 100x40 box wraps
 				// at 40 and is 100 long.
-				if (this.commentShape.IsRotated)
+				if (this.commentShape.get_IsRotated())
 				{
-					if (this.commentShape.IsQuarterTurn)
+					if (this.commentShape.get_IsQuarterTurn())
 					{
 						widthLimit = this.GetHeight();
 						width = this.GetWidth();
@@ -242,8 +242,8 @@ internal class AutoShapeRenderer : ShapeBase
 					widthLimit = this.GetWidth();
 					width = this.GetHeight();
 				}
-				this.commentShape.WidthLimit = widthLimit;
-				this.commentShape.Width = width;
+				this.commentShape.set_WidthLimit(widthLimit);
+				this.commentShape.set_Width(width);
 			}
 		}
 	}

@@ -60,7 +60,7 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 	/// </summary>
 	internal override void Apply()
 	{
-		this.checkBoxHasAxis.Checked              = this.xAxis.GetVisible();
+		this.checkBoxHasAxis.Checked              = this.xAxis.IsVisible();
 		this.checkBoxHasMajorGridlines.Checked    = this.Axis.HasMajorGridlines;
 		this.checkBoxHasMinorGridlines.Checked    = this.Axis.HasMinorGridlines;
 		this.checkBoxReversed.Checked             = this.Axis.ReversePlotOrder;
@@ -99,9 +99,9 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 			this.checkBoxCrossBetween.Checked = this.Axis.AxisBetweenCategories;
 
 		// Refreshes each validator's display after SetText has replaced its text.
-		this.ctrlTickFrequency.UpdateDisplay();
-		this.ctrlTickLabelFrequency.UpdateDisplay();
-		this.ctrlCrossesAt.UpdateDisplay();
+		this.ctrlTickFrequency.ValidateInput();
+		this.ctrlTickLabelFrequency.ValidateInput();
+		this.ctrlCrossesAt.ValidateInput();
 	}
 
 	/// <summary>
@@ -149,15 +149,15 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 			if (tickFreq)
 			{
 				// Commit comes before GetInteger so the value read is the validated one.
-				this.ctrlTickFrequency.Commit();
-				cmd.SetTickMarkSpacing(this.ctrlTickFrequency.GetInteger());
+				this.ctrlTickFrequency.ValidateInput();
+				cmd.SetTickMarkSpacing(this.ctrlTickFrequency.GetParsedInteger());
 			}
 			if (labelFreq)
 			{
-				this.ctrlTickLabelFrequency.Commit();
+				this.ctrlTickLabelFrequency.ValidateInput();
 				// The auto flag is sent alongside the spacing. When Auto is on, the number typed
 				// earlier is still passed along.
-				cmd.SetTickLabelSpacing(this.ctrlTickLabelFrequency.GetInteger(), this.radioButtonTickLabelSpacingAuto.Checked);
+				cmd.SetTickLabelSpacing(this.ctrlTickLabelFrequency.GetParsedInteger(), this.radioButtonTickLabelSpacingAuto.Checked);
 			}
 			this.ExecuteCommand(cmd);
 			// Re-enables or disables the manual spacing box to match the radio that is now
@@ -168,7 +168,7 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 		{
 			// The crossing value is always committed and sent, even when a non-Custom radio
 			// triggered the change.
-			this.ctrlCrossesAt.Commit();
+			this.ctrlCrossesAt.ValidateInput();
 
 			AxisCrosses crosses;
 			// Custom is the fallback when none of the other three radios is checked.
@@ -177,7 +177,7 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 			else if (this.radioButtonCrossesMin.Checked) crosses = AxisCrosses.Minimum;
 			else crosses = AxisCrosses.Custom;
 
-			double crossesAtValue = this.ctrlCrossesAt.GetDouble();
+			double crossesAtValue = this.ctrlCrossesAt.GetParsedValue();
 
 			ChartCommand.AxisCrossesCommand cmd = new ChartCommand.AxisCrossesCommand(this.Chart, this.Axis, crosses, crossesAtValue);
 			// Between-categories is only set when its own checkbox fired, so a radio change
@@ -203,12 +203,13 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 	private AxisAdapter xAxis { get { return (AxisAdapter)this.axis; } }
 	private IChart Chart { get { return this.ChartController; } }
 	private ChartAdapter ChartController { get { return this.xAxis.GetChart(); } }
-	private bool CanSetOptions { get { return this.GetActiveValidator().IsHosted(); } }
+	private bool CanSetOptions { get { return this.GetActiveValidator().CanEditChartSheet; } }
 	/// <summary>
-	/// True only for an axis in a category group whose opposite axis has display items. It controls
-	/// both loading and showing the between-categories checkbox.
+	/// True only when the axis group's chart groups support crossing between categories and the
+	/// categories are not multi-level. It controls both loading and showing the between-categories
+	/// checkbox.
 	/// </summary>
-	private bool XAxisHasCrossBetween { get { return this.xAxis.GetAxisGroup().IsCategoryGroup() && this.xAxis.GetOppositeAxis(false).HasDisplayItems(); } }
+	private bool XAxisHasCrossBetween { get { return this.xAxis.GetGroupInfo().SupportsBetweenCategories() && this.xAxis.GetAxisGroup(false).HasNoCategoryBinding(); } }
 	private void UpdateState()
 	{
 		bool canSetOptions = this.CanSetOptions;

@@ -170,8 +170,8 @@ internal abstract class AxisLayout
         SpreadsheetGear.Charts.AxisType axisType = axis.Type;
         AxisAdapter.AxisScale source = axis.GetScale();
         Option scaleOption = axis.GetScaleOption();
-        bool isBarGroup = groupInfo.IsBarGroup();
-        isRadarGroup = groupInfo.IsRadarGroup();
+        bool isBarGroup = groupInfo.IsHorizontal();
+        isRadarGroup = groupInfo.IsRadar();
         isReversed = source.IsReversed();
         isVisible = axis.IsVisible();
         majorTickMark = axis.MajorTickMark;
@@ -293,7 +293,7 @@ internal abstract class AxisLayout
     }
 
     /// <summary>
-    /// A hidden axis borrows the scale of the axis Holder reports for the same type when
+    /// A hidden axis borrows the scale of the same axis type in the previous axis group when
     /// orientation, radar membership and scale kind match. It then maps values through that scale,
     /// and the other layout records this scale as linked so NumericScale.LoadScale folds its data
     /// range in. This must run after ApplyAxisState on both layouts, which resets these fields.
@@ -302,7 +302,7 @@ internal abstract class AxisLayout
     {
         if (!IsChartVisible())
         {
-            AxisLayout other = Holder().GetAxisLayout(AxisKind());
+            AxisLayout other = Holder().GetPreviousAxisLayout(AxisKind());
             if (other != null && other.IsVertical() == IsVertical() && other.IsRadarGroup() == IsRadarGroup())
             {
                 AxisScale otherScale = other.Scale();
@@ -1872,7 +1872,7 @@ internal abstract class AxisLayout
                 Anchor mode = binding.DataMode();
                 if (mode == Anchor.Page)
                 {
-                    useSourceFormat = !tickLabels.GetNumberFormatSource().IsCustom();
+                    useSourceFormat = tickLabels.NumberFormatLinked;
                 }
                 Stage kind = binding.ValueKind();
                 if (kind == Stage.Draft)
@@ -4733,7 +4733,7 @@ internal abstract class AxisLayout
         internal void LayoutTitleText(ChartUpdateContext context)
         {
             AxisAdapter.AxisTitleWrapper title = TitleWrapper();
-            title.GetLayout().LoadLayout();
+            title.GetTextOptions().LoadLayout();
             if (title.IncludeInLayout)
             {
                 int gap = LabelGap(context);
@@ -4773,7 +4773,7 @@ internal abstract class AxisLayout
                         bool vertical = IsVerticalTitle();
                         int halfInset = context.GetHalfInset(vertical);
                         int inset = context.GetBoundsInset(vertical);
-                        ITextFrame frame = title.GetTextFrame();
+                        ITextFrame frame = title.GetBodyProperties();
                         ApplyTextFrameLayout(renderer, frame, orientation, halfInset, inset, TitleFlags.WordWrap);
                         return;
                     }
@@ -4789,7 +4789,7 @@ internal abstract class AxisLayout
                         IntRectangle endRect = context.GetEndRect();
                         IntRectangle startRect = context.GetStartRect();
                         AxisAdapter.AxisTitleWrapper title = TitleWrapper();
-                        ElementLayout layout = title.GetLayout();
+                        ElementLayout layout = title.GetTextOptions();
                         layout.LoadLayout();
                         float width = GetPixelWidth();
                         float height = GetPixelHeight();

@@ -16,7 +16,7 @@ internal class BorderStyleGrid : PickerGrid<BorderStyleItem>
     /// Two buttons across and three down, plus a margin on each side.
     /// </summary>
     internal static readonly Size PickerSize = new Size(((ControlHelper.BorderPickerButtonWidth * 2) + (ControlHelper.DefaultPickerMargin * 2)), ((ControlHelper.BorderPickerButtonHeight * 3) + (ControlHelper.DefaultPickerMargin * 2)));
-    private System.Drawing.Color lineColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.color_0);
+    private System.Drawing.Color lineColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultForeColor);
 
     // Methods
     internal override List<BorderStyleItem> CreateItems()

@@ -23,7 +23,7 @@ internal sealed partial class CalcEngine : CalcBase
 				result = new FormulaNodes.ArrayCountFunction(kind, args, functionId);
 				break;
 			case 4:
-				result = new FormulaNodes.SumFunction(kind, args);
+				result = new FormulaNodes.NumberSumFunction(kind, args);
 				break;
 			case 5:
 			case 361:
@@ -163,13 +163,13 @@ internal sealed partial class CalcEngine : CalcBase
 				result = new FormulaNodes.InterestFunction(kind, args, functionId);
 				break;
 			case 183:
-				result = new FormulaNodes.ProductFunction(kind, args);
+				result = new FormulaNodes.NumberProductFunction(kind, args);
 				break;
 			case 197:
 				result = new FormulaNodes.BinaryArgumentNode(kind, args);
 				break;
 			case 216:
-				result = new FormulaNodes.RankFunction(kind, args);
+				result = new FormulaNodes.NumberRankFunction(kind, args);
 				break;
 			case 219:
 				result = new FormulaNodes.AddressNode(kind, args);
@@ -232,10 +232,10 @@ internal sealed partial class CalcEngine : CalcBase
 				result = new FormulaNodes.RankedStatisticFunction(kind, args, functionId);
 				break;
 			case 329:
-				result = new FormulaNodes.PercentRankFunction(kind, args);
+				result = new FormulaNodes.NumberPercentRankFunction(kind, args);
 				break;
 			case 330:
-				result = new FormulaNodes.ModeFunction(kind, args);
+				result = new FormulaNodes.NumberModeFunction(kind, args);
 				break;
 			case 336:
 				result = new FormulaNodes.RangeSumFunction(kind, args);

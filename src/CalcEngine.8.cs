@@ -650,9 +650,9 @@ internal sealed partial class CalcEngine : CalcBase
 
     internal partial struct EvalState
     {
-        internal RunStore.RangeCursor Cursor;
+        internal RunStore.RangeCursor struct69_0;
 
-        internal RunStore.RunCursor RunPosition;
+        internal RunStore.RunCursor Cursor;
 
         private Int32 lastRowIndex;
 
@@ -720,7 +720,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal readonly WorkbookContext Book;
 
-        internal RunStore.RangeCursor StartCursor;
+        internal RunStore.RangeCursor struct69_1;
 
         internal DateHelper Dates;
 
@@ -750,7 +750,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Int32 BufferCapacity;
 
-        internal RunStore.RangeCursor SpareCursor;
+        internal RunStore.RangeCursor struct69_2;
 
         internal FormulaNodes.EvaluatorBase LastNode;
 
@@ -840,7 +840,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal void ResetFrame()
         {
-            this.GetStyleTable()[this.Cursor.method_13()].method_8();
+            this.GetStyleTable()[this.struct69_0.method_13()].method_8();
         }
 
         internal EvalState(CalcEngine engine, CalcEngine.EvalContext host)
@@ -857,9 +857,9 @@ internal sealed partial class CalcEngine : CalcBase
             this.PendingCount = 0;
             this.CurrentNode = null;
             this.ParentIndex = 0;
-            this.Cursor = default(RunStore.RangeCursor);
-            this.RunPosition = default(RunStore.RunCursor);
-            this.StartCursor = RunStore.RangeCursor.smethod_0();
+            this.struct69_0 = default(RunStore.RangeCursor);
+            this.Cursor = default(RunStore.RunCursor);
+            this.struct69_1 = RunStore.RangeCursor.smethod_0();
             this.ColumnEnd = 0;
             this.ArgumentCount = 0;
             this.cachedFormula = null;
@@ -901,7 +901,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.Tolerance = 0.0;
             // The buffer capacity starts at 1024.
             this.BufferCapacity = 1024;
-            this.SpareCursor = RunStore.RangeCursor.smethod_0();
+            this.struct69_2 = RunStore.RangeCursor.smethod_0();
             this.FirstNumber = 0.0;
             this.PreviousNumber = 0.0;
             this.DateSerial = 0.0;
@@ -1014,9 +1014,9 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal void InitializeFrom(RunStore store, Int32 row)
         {
-            this.Cursor.method_8(store, row);
+            this.struct69_0.method_8(store, row);
             this.activeSheet = store.calculator;
-            this.currentReference = this.Cursor.method_73();
+            this.currentReference = this.struct69_0.method_73();
             // The row base and the row seed both start at the given row.
             this.RowSeed = (this.lastRowIndex = row);
             // The store version seeds both the current row and the column seed.
@@ -1025,14 +1025,14 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal void ResetCursor()
         {
-            this.Cursor.method_80();
-            this.RowSeed = (this.lastRowIndex = this.Cursor.method_55());
-            this.currentReference = this.Cursor.method_73();
+            this.struct69_0.method_80();
+            this.RowSeed = (this.lastRowIndex = this.struct69_0.method_55());
+            this.currentReference = this.struct69_0.method_73();
         }
 
         internal void LoadCursor(RunStore.RangeCursor cursor)
         {
-            this.Cursor = cursor;
+            this.struct69_0 = cursor;
             this.activeSheet = cursor.method_76();
             this.currentReference = cursor.method_73();
             this.RowSeed = (this.lastRowIndex = cursor.method_55());

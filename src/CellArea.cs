@@ -287,7 +287,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 /// <summary>
                 /// Getters call this before reading the cache. With pattern 0 both cached colours
-                /// are replaced by ColorValue2.struct76_1, so the colours stored in an empty fill
+                /// are replaced by ColorValue2.Empty, so the colours stored in an empty fill
                 /// are not reported.
                 /// </summary>
                 private void EnsureLoaded()
@@ -490,10 +490,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     if ((A_1 & UpdateOptions.Option3) != 0)
                     {
                         ConditionalRule.ConditionalRuleList links = sheet.Hyperlinks2;
-                        for (int i = 0; i < links.method_0(); i++)
+                        for (int i = 0; i < links.GetCount(); i++)
                         {
-                            ConditionalRule link = links.method_7(i);
-                            if (link.method_9(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn()))
+                            ConditionalRule link = links.GetAt(i);
+                            if (link.Overlaps(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn()))
                             {
                                 if (hyperlinks == null)
                                 {
@@ -506,7 +506,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     bool found = false;
                                     for (int j = 0; j < hyperlinks.Count; j++)
                                     {
-                                        if (hyperlinks[j].method_10(link.method_2()))
+                                        if (hyperlinks[j].IsSameRange(link.GetRange()))
                                         {
                                             found = true;
                                             break;
@@ -519,7 +519,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                                 // A new ConditionalRule built from the live entry is stored, not
                                 // the live entry itself.
-                                hyperlinks.Add(new ConditionalRule(links, link.method_2(), link));
+                                hyperlinks.Add(new ConditionalRule(links, link.GetRange(), link));
                             }
                         }
                     }
@@ -767,7 +767,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if ((options & UpdateOptions.Option3) != 0)
                     {
-                        context.Worksheet.Hyperlinks2.method_11(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
+                        context.Worksheet.Hyperlinks2.RemoveInRange(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
                     }
                     if ((options & UpdateOptions.Option10) != 0)
                     {
@@ -795,7 +795,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     for (int i = 0; i < hyperlinks.Count; i++)
                     {
-                        context.Worksheet.Hyperlinks2.method_3(hyperlinks[i]);
+                        context.Worksheet.Hyperlinks2.Add(hyperlinks[i]);
                     }
                     hyperlinks = null;
                 }
@@ -1102,23 +1102,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     worksheet = A_0;
                     position = new CellPosition(A_1, A_2);
                     RunStore store = A_0.GetColumnRuns(A_2);
-                    kind = A_3.enum170_0;
+                    kind = A_3.Kind;
                     switch (kind)
                     {
                         case RunStore.RunKind.Number:
-                            fillValue = A_3.double_0;
+                            fillValue = A_3.Number;
                             break;
                         case RunStore.RunKind.Formula:
                             fillSource = A_3.method_7(A_0.method_69());
                             fillSource.AddRef();
                             break;
                         case RunStore.RunKind.Text:
-                            SetFillCount(A_3.int_0);
+                            SetFillCount(A_3.Index);
                             // Release passes this same count to method_31.
                             store.Sheet().method_3(GetFillCount(), store, A_1);
                             break;
                         case RunStore.RunKind.Boolean:
-                            SetFillOffset(A_3.method_0());
+                            SetFillOffset(A_3.GetCode());
                             break;
                     }
                 }

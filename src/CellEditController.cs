@@ -244,12 +244,12 @@ internal class CellEditController
             {
                 if (HasSelection())
                 {
-                    if ((options & EditOptions.const_3) != 0 && CurrentCell().imethod_50().method_0())
+                    if ((options & EditOptions.const_3) != 0 && CurrentCell().GetDefaultInputHandler().method_0())
                     {
                         return false;
                     }
                     SheetContext sheetContext;
-                    if ((sheetContext = CurrentCell().imethod_18()) != null)
+                    if ((sheetContext = CurrentCell().GetSheetContext()) != null)
                     {
                         // A shape selection is editable only when exactly one shape is selected
                         // and that shape can show the popup editor; otherwise no session starts
@@ -262,7 +262,7 @@ internal class CellEditController
                                 ShapeEditor shapeEditor = this.SelectionSource().Header();
                                 if (shapeEditor != null)
                                 {
-                                    ShapeEditor.ShapeEditContext editContext = new ShapeEditor.ShapeEditContext(shapeEditor, sheetContext.method_38(), shapeSelection, dataType, mode, initialText);
+                                    ShapeEditor.ShapeEditContext editContext = new ShapeEditor.ShapeEditContext(shapeEditor, sheetContext.GetSheetInfo(), shapeSelection, dataType, mode, initialText);
                                     if (shapeEditor.TryApply(editContext))
                                     {
                                         // The session is stored only after the editor accepts the

@@ -693,9 +693,9 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 
 		// Store the length and type of the font name string.
 		int nChars = name.Length;
-		biff.textBuffer.method_56(name);
+		biff.textBuffer.SetText(name);
 		biff.WriteByte(nChars);
-		int compressed = biff.textBuffer.method_12() ? 0 : 1;
+		int compressed = biff.textBuffer.IsCompressible() ? 0 : 1;
 		biff.WriteByte(compressed);
 
 		// Store the font name.

@@ -318,12 +318,12 @@ internal abstract class CellHitInfo :
 
     internal IApplicationWindow GetWindowLock()
     {
-      return GetView().method_37();
+      return GetView().GetHost();
     }
 
     internal ActiveSheetInfo GetScrollBounds()
     {
-      return GetView().method_38();
+      return GetView().GetSheetInfo();
     }
 
     internal SheetContext GetView()
@@ -446,19 +446,19 @@ internal abstract class CellHitInfo :
     }
 
     /// <summary>
-    /// The two method_17 and method_16 calls bracket the preparation of the renderer, painter,
+    /// The CompleteFrom and DetachFrom calls bracket the preparation of the renderer, painter,
     /// hit-test container and its lister; the order in which each is registered follows the order
     /// of the calls.
     /// </summary>
     internal void PrepareRange(RenderContext context)
     {
-      method_15(context);
-      method_17(context, false);
+      Attach(context);
+      CompleteFrom(context, false);
       GetPaneState().RegisterItem(context);
-      GetElementHost().method_15(context);
-      GetHitTestContext().method_15(context);
+      GetElementHost().Attach(context);
+      GetHitTestContext().Attach(context);
       GetHitTestContext().GetLister().Attach(context);
-      method_16(context, false);
+      DetachFrom(context, false);
     }
 
     internal void EndUpdate()
@@ -473,12 +473,12 @@ internal abstract class CellHitInfo :
 
     internal ViewMetrics BeginRangeSession()
     {
-      return GetView().method_41();
+      return GetView().BeginMetrics();
     }
 
     internal void EndRangeSession()
     {
-      GetView().method_42();
+      GetView().EndMetrics();
     }
 
     /// <summary>
@@ -592,12 +592,12 @@ internal abstract class CellHitInfo :
     /// Clears the pane's items inside the same bracket PrepareRange uses, then lets the base class
     /// detach.
     /// </summary>
-    internal override void Detach(RenderContext context, SortOrder2 order)
+    internal override void Remove(RenderContext context, SortOrder2 order)
     {
-      method_17(context, false);
+      CompleteFrom(context, false);
       ResetRange(context);
-      method_16(context, false);
-      base.Detach(context, order);
+      DetachFrom(context, false);
+      base.Remove(context, order);
     }
 
     /// <summary>
@@ -608,7 +608,7 @@ internal abstract class CellHitInfo :
     {
       RenderContext context = state.PendingTarget();
       PrepareRange(context);
-      method_17(context, true);
+      CompleteFrom(context, true);
       switch (state.PendingKind())
       {
         case Track.Open:
@@ -625,7 +625,7 @@ internal abstract class CellHitInfo :
         case Track.Closed:
           if (IsReady())
           {
-            GetElementHost().PaintSheet(context);
+            GetElementHost().Render(context);
           }
           break;
         case Track.Pending:
@@ -641,7 +641,7 @@ internal abstract class CellHitInfo :
           }
           break;
       }
-      method_16(context, true);
+      DetachFrom(context, true);
     }
 
     /// <summary>
@@ -686,10 +686,10 @@ internal abstract class CellHitInfo :
     private ShapeBase.ShapeContainer PrepareShapeContainer(RenderContext context)
     {
       PrepareRange(context);
-      method_17(context, false);
+      CompleteFrom(context, false);
       FlushRangeNoLock();
       GetHitTestContext().Draw(context);
-      method_16(context, false);
+      DetachFrom(context, false);
       return GetHitTestContext();
     }
 
@@ -768,8 +768,8 @@ internal abstract class CellHitInfo :
     }
 
     /// <summary>
-    /// Among hidden-kind shapes, const_4 shows only for the focused or split pane and const_2
-    /// always shows. Every other shape returns false.
+    /// Among hidden-kind shapes, the validation drop-down shows only for the focused or split pane
+    /// and the AutoFilter one always shows. Every other shape returns false.
     /// </summary>
     bool IGridView.IsShapeAllowed(IShape shape)
     {
@@ -777,10 +777,10 @@ internal abstract class CellHitInfo :
       {
         switch (ShapeHelpers2.GetShapeKind(shape))
         {
-          case ControlEnums.DropDownStyleKind.const_4:
+          case ControlEnums.DropDownStyleKind.ValidationList:
             return HasActivePaneFocus();
 
-          case ControlEnums.DropDownStyleKind.const_2:
+          case ControlEnums.DropDownStyleKind.AutoFilter:
             return true;
         }
       }
@@ -814,24 +814,24 @@ internal abstract class CellHitInfo :
     /// </summary>
     void IGridView.SetScrollColumn(int column)
     {
-      if (!GetWindowLock().imethod_37())
+      if (!GetWindowLock().IsScrollLocked())
       {
         if (IsSplitView() && (!IsColumnSplitActive()))
         {
           if ((!IsSelectionActive() && (GetWindowInfo().ScrollColumn != column)))
           {
-            GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
+            GetWindowLock().RaiseEvent(EventKind.WindowInfoChanging);
             GetWindowInfo().ScrollColumn = column;
-            GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
-            GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
+            GetWindowLock().RaiseEvent(EventKind.WindowInfoChanged);
+            GetWindowLock().RaiseEvent(EventKind.ScrollPositionChanged);
           }
         }
         else if ((column >= GetHorizontalScrollMin()) && (GetActivePane().ScrollColumn != column))
         {
-          GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
+          GetWindowLock().RaiseEvent(EventKind.WindowInfoChanging);
           GetActivePane().ScrollColumn = column;
-          GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
-          GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
+          GetWindowLock().RaiseEvent(EventKind.WindowInfoChanged);
+          GetWindowLock().RaiseEvent(EventKind.ScrollPositionChanged);
         }
       }
     }
@@ -852,24 +852,24 @@ internal abstract class CellHitInfo :
     /// </summary>
     void IGridView.SetScrollRow(int row)
     {
-      if (!GetWindowLock().imethod_37())
+      if (!GetWindowLock().IsScrollLocked())
       {
         if (IsSplitView() && (!IsRowSplitActive()))
         {
           if ((!CanSplitRows() && (GetWindowInfo().ScrollRow != row)))
           {
-            GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
+            GetWindowLock().RaiseEvent(EventKind.WindowInfoChanging);
             GetWindowInfo().ScrollRow = row;
-            GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
-            GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
+            GetWindowLock().RaiseEvent(EventKind.WindowInfoChanged);
+            GetWindowLock().RaiseEvent(EventKind.ScrollPositionChanged);
           }
         }
         else if ((row >= GetVerticalScrollMin()) && (GetActivePane().ScrollRow != row))
         {
-          GetWindowLock().imethod_68(EventKind.WindowInfoChanging);
+          GetWindowLock().RaiseEvent(EventKind.WindowInfoChanging);
           GetActivePane().ScrollRow = row;
-          GetWindowLock().imethod_68(EventKind.WindowInfoChanged);
-          GetWindowLock().imethod_68(EventKind.ScrollPositionChanged);
+          GetWindowLock().RaiseEvent(EventKind.WindowInfoChanged);
+          GetWindowLock().RaiseEvent(EventKind.ScrollPositionChanged);
         }
       }
     }
@@ -918,7 +918,7 @@ internal abstract class CellHitInfo :
           using (RenderContext context = this.GetViewController().GetDocument())
           {
             context.BeginDraw(this.Surface);
-            context.SetTag(this.Surface.method_12());
+            context.SetTag(this.Surface.GetTag());
             // FindPaneFor can return null, and the next line would then throw.
             CellHitInfo activePane = this.FindPaneFor(ScrollAlignment.const_2);
             ShapeBase element = activePane.FindShapeElement(context, shape);
@@ -1143,7 +1143,7 @@ internal abstract class CellHitInfo :
 
         private ViewControllerBase GetViewController()
         {
-            return this.sheetContext.method_34();
+            return this.sheetContext.GetController();
         }
     }
 

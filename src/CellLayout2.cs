@@ -311,12 +311,12 @@ internal class CellLayout2 : ShapeElement
                 loc_4.LayoutText(A_0, loc_3);
                 // Plain content on both sides is compared as strings; anything else is compared
                 // through the full text format.
-                if (this.textFormat.GetChars().IsPlain()) {
-                    if (loc_4.textFormat.GetChars().IsPlain()) {
+                if (this.textFormat.GetText().IsPlain()) {
+                    if (loc_4.textFormat.GetText().IsPlain()) {
                         return !string.Equals(this.get_Content(), loc_4.get_Content());
                     }
                 }
-                return !this.textFormat.Matches(ref loc_4.textFormat);
+                return !this.textFormat.SameAs(ref loc_4.textFormat);
             }
         }
         return false;
@@ -518,13 +518,13 @@ internal class CellLayout2 : ShapeElement
             loc_3 = true;
         }
         bool loc_4 = this.IsText();
-        bool loc_5 = this.textFormat.Format(loc_2, this.row, this.column, A_0.HasRowLinks(), loc_13);
+        bool loc_5 = this.textFormat.RenderCell(loc_2, this.row, this.column, A_0.HasRowLinks(), loc_13);
         if (loc_5) {
             if (this.HasOverlays()) {
                 CharBuffer.TextRun[] loc_6 = null;
-                ColorPalette.GetTextRuns(loc_2, this.Row(), this.Column(), out loc_6);
+                ColorPalette.GetRunsForRange(loc_2, this.Row(), this.Column(), out loc_6);
                 if (loc_6 != null && loc_6.Length != 0) {
-                    this.ApplyRuns(ref this.textFormat.chars, loc_6);
+                    this.ApplyRuns(ref this.textFormat.text, loc_6);
                     // When text runs are applied and more than one style results, layout stops
                     // here. The run styling is kept and no fill or fit checks are done.
                     if (this.get_StyleIndex() > 1) {
@@ -559,32 +559,32 @@ internal class CellLayout2 : ShapeElement
             }
             this.set_FontStyle(loc_8);
             this.set_FillColor(loc_7);
-            string loc_12 = this.textFormat.GetChars().ToString();
+            string loc_12 = this.textFormat.GetText().ToString();
             bool loc_14 = this.get_IsOutlined();
             // Line breaks are stripped only from non-text values that are not outlined, so wrapped
             // text keeps them.
             bool loc_15 = !loc_4 && !loc_14 && loc_12.Contains("\n");
             this.SetText(loc_12, loc_15);
             // Fill characters always lay out on a single line.
-            if (this.textFormat.FillCount() > 0) {
+            if (this.textFormat.GetCharCount() > 0) {
                 this.set_IsMultiline(false);
             }
             this.UpdateBounds(A_0);
             int loc_16 = 0;
             bool loc_17 = this.get_HorizontalAlign() == SpreadsheetGear.HAlign.Fill;
-            if (this.textFormat.FillCount() > 0) {
+            if (this.textFormat.GetCharCount() > 0) {
                 // If the text is already too wide before any fill, it is replaced by a single "#"
                 // that is itself a fill point, so the fill loops repeat "#" across the cell.
                 if (this.get_WidthLimit() > this.Width()) {
                     this.set_WidthLimit(0);
-                    this.textFormat.Clear();
+                    this.textFormat.Reset();
                     loc_12 = "#";
-                    this.textFormat.SetChars(new CharBuffer(loc_12));
-                    this.textFormat.SetFill(1, this.textFormat.GetChars().CharAt(0));
+                    this.textFormat.SetText(new CharBuffer(loc_12));
+                    this.textFormat.AddChar(1, this.textFormat.GetText().CharAt(0));
                     this.SetText(loc_12, loc_15);
                     this.UpdateBounds(A_0);
                 }
-                int loc_18 = this.textFormat.FillCount();
+                int loc_18 = this.textFormat.GetCharCount();
                 int loc_19 = 0;
                 int loc_20 = this.Width();
                 // A locked cell with Fill alignment measures against the width returned by
@@ -600,12 +600,12 @@ internal class CellLayout2 : ShapeElement
                 // until WidthLimit passes the available width. The second loop then backs off one
                 // step at a time until it fits again.
                 while (loc_3 ? this.get_Width() <= this.Height() : this.get_WidthLimit() <= loc_20) {
-                    this.textFormat.ExpandFill(ref loc_19, 1);
+                    this.textFormat.ExpandFillAt(ref loc_19, 1);
                     if (loc_16 == 0 && !loc_3) {
                         loc_23 = new double[loc_18];
                     }
                     loc_16++;
-                    loc_12 = this.textFormat.GetChars().ToString();
+                    loc_12 = this.textFormat.GetText().ToString();
                     this.SetText(loc_12, loc_15);
                     this.UpdateBounds(A_0);
                     // A step that did not move the left edge means the text stopped growing, so
@@ -648,14 +648,14 @@ internal class CellLayout2 : ShapeElement
                                     loc_30--;
                                     loc_32 = (loc_29 + 1);
                                 }
-                                this.textFormat.ExpandFill(ref loc_19, loc_32);
+                                this.textFormat.ExpandFillAt(ref loc_19, loc_32);
                                 loc_27 += loc_32;
                             }
                             loc_23 = null;
                             // Text is re-measured only when at least one expansion happened;
                             // otherwise the current layout still matches.
                             if (loc_27 != loc_16) {
-                                loc_12 = this.textFormat.GetChars().ToString();
+                                loc_12 = this.textFormat.GetText().ToString();
                                 this.SetText(loc_12, loc_15);
                                 this.UpdateBounds(A_0);
                             }
@@ -667,9 +667,9 @@ internal class CellLayout2 : ShapeElement
                 // loc_16 counts the fill steps taken, so shrinking never removes more than was
                 // added.
                 while (loc_16 != 0 && (loc_3 ? this.get_Width() >= this.Height() : this.get_WidthLimit() > loc_20)) {
-                    this.textFormat.ShrinkFill(ref loc_19);
+                    this.textFormat.ShrinkFillAt(ref loc_19);
                     loc_16--;
-                    loc_12 = this.textFormat.GetChars().ToString();
+                    loc_12 = this.textFormat.GetText().ToString();
                     this.SetText(loc_12, loc_15);
                     this.UpdateBounds(A_0);
                 }
@@ -678,10 +678,10 @@ internal class CellLayout2 : ShapeElement
             // false, which later leads to the "#" display for non-text values.
             if (loc_16 == 0) {
                 while (loc_3 ? this.get_Width() > this.Height() : this.get_WidthLimit() > this.Width()) {
-                    if (!(loc_5 = this.textFormat.TryShorten(loc_2, this.Row(), this.Column(), loc_13))) {
+                    if (!(loc_5 = this.textFormat.RenderScaled(loc_2, this.Row(), this.Column(), loc_13))) {
                         break;
                     }
-                    loc_12 = this.textFormat.GetChars().ToString();
+                    loc_12 = this.textFormat.GetText().ToString();
                     this.SetText(loc_12, loc_15);
                     this.UpdateBounds(A_0);
                 }
@@ -689,8 +689,8 @@ internal class CellLayout2 : ShapeElement
             if (loc_5 && this.get_IsAutoSized()) {
                 if (loc_17) {
                     if (this.get_RunCount() != 0) {
-                        this.textFormat.ClearRuns();
-                        loc_12 = this.textFormat.GetChars().ToString();
+                        this.textFormat.FlushFill();
+                        loc_12 = this.textFormat.GetText().ToString();
                         this.SetText(loc_12, loc_15);
                     }
                     this.RepeatText(A_0, this.get_Content(), loc_3, loc_13);
@@ -763,7 +763,7 @@ internal class CellLayout2 : ShapeElement
 
     internal void ClearPending(RenderState A_0)
     {
-        base.Invalidate(A_0.GetItem());
+        base.Remove(A_0.GetItem(), SortOrder2.Unsorted);
         this.IsPending(false);
         return;
     }
@@ -772,7 +772,7 @@ internal class CellLayout2 : ShapeElement
     {
         // Cell elements ignore visibility. Custom order draws only pending cells, Ascending only
         // the others, and any other order uses visibility.
-        bool loc_1 = this.IsVisible();
+        bool loc_1 = !this.IsHidden();
         if (this.GetElementKind() == ElementKind.Cell) {
             switch (A_1) {
                 case SortOrder2.Custom: {
@@ -815,18 +815,18 @@ internal class CellLayout2 : ShapeElement
 
     private void RepeatText(RenderState A_0, string A_1, bool A_2, bool A_3)
     {
-        this.textFormat.Clear();
+        this.textFormat.Reset();
         double loc_1 = (double)0;
         double loc_2 = (double)0;
-        while (this.textFormat.chars.Length() + A_1.Length <= 65535) {
-            this.textFormat.chars.Append(A_1);
-            this.SetText(this.textFormat.chars.ToString(), false);
+        while (this.textFormat.text.Length() + A_1.Length <= 65535) {
+            this.textFormat.text.Append(A_1);
+            this.SetText(this.textFormat.text.ToString(), false);
             this.UpdateBounds(A_0);
             // The piece that made the text overflow is removed again, so the result always fits;
             // the 65535 cap bounds the content length.
             if (A_2 ? this.get_Width() > this.Height() : this.get_WidthLimit() > this.Width()) {
-                this.textFormat.chars.SetLength((this.textFormat.chars.Length() - A_1.Length));
-                this.SetText(this.textFormat.chars.ToString(), false);
+                this.textFormat.text.SetLength((this.textFormat.text.Length() - A_1.Length));
+                this.SetText(this.textFormat.text.ToString(), false);
                 return;
             }
             // The loop stops once the left edge no longer moves, because further pieces would not

@@ -7,15 +7,15 @@ abstract class CellProtectionBinderBase : ValidatedControlBinder {
 	internal CellProtectionBinderBase(WorkbookSetContext settings, System.Windows.Forms.Control control, System.Windows.Forms.ErrorProvider errorProvider) : base(settings, control, errorProvider) {}
 
 	internal bool HasRange() {
-		return Validator().GetWorkbookState();
+		return Validator.HasSelectionRange;
 	}
 
 	internal SpreadsheetGear.IRange CurrentRange() {
-		return Validator().RestoreEditFlags();
+		return Validator.SelectionRange;
 	}
 
 	internal override void OnRefresh() {
-		if (BoundControl() != null) BoundControl().Enabled = Validator().GetDataStoreHolder();
+		if (BoundControl != null) BoundControl.Enabled = Validator.CanEditSelectionContents;
 	}
 
 	internal class CellProtectionBinder : CellProtectionBinderBase {

@@ -60,30 +60,26 @@ internal struct CellRange
         this.end.Row = bottom;
     }
 
-    internal int FirstColumn
-    {
-        get => this.start.Column;
-        set => this.start.Column = value;
-    }
+    internal int FirstColumn() => this.start.Column;
 
-    internal int LastColumn
-    {
-        get => this.end.Column;
-        set => this.end.Column = value;
-    }
+    internal void FirstColumn(int value) => this.start.Column = value;
 
-    internal int ColumnCount => this.end.Column - this.start.Column + 1;
+    internal int LastColumn() => this.end.Column;
+
+    internal void LastColumn(int value) => this.end.Column = value;
+
+    internal int ColumnCount() => this.end.Column - this.start.Column + 1;
 
     /// <summary>
     /// Widened to long because a full sheet holds 1048576 * 16384 cells, which overflows int.
     /// </summary>
-    internal long CellCount => this.RowCount * (long)this.ColumnCount;
+    internal long CellCount() => this.RowCount() * (long)this.ColumnCount();
 
     /// <summary>
     /// True for any multi-cell range, and also for a single cell whose start still carries the
     /// Selected flag.
     /// </summary>
-    internal bool IsDirty => this.Top != this.Bottom || this.FirstColumn != this.LastColumn ||
+    internal bool IsDirty() => this.Top() != this.Bottom() || this.FirstColumn() != this.LastColumn() ||
                              this.start.Selected;
 
     internal bool Selected
@@ -94,35 +90,31 @@ internal struct CellRange
     /// <summary>
     /// Uses the non-short-circuit &amp; operator; the result equals the &amp;&amp; form.
     /// </summary>
-    internal bool IsSingleCell => this.start.Row == this.end.Row &
+    internal bool IsSingleCell() => this.start.Row == this.end.Row &
                                   this.start.Column == this.end.Column;
 
-    internal bool IsFullColumn => this.end.Row == 1048575 && this.start.Row == 0;
+    internal bool IsFullColumn() => this.end.Row == 1048575 && this.start.Row == 0;
 
-    internal bool IsFullRow => this.end.Column == 16383 && this.start.Column == 0;
+    internal bool IsFullRow() => this.end.Column == 16383 && this.start.Column == 0;
 
-    internal int Top
-    {
-        get => this.start.Row;
-        set => this.start.Row = value;
-    }
+    internal int Top() => this.start.Row;
 
-    internal int Bottom
-    {
-        get => this.end.Row;
-        set => this.end.Row = value;
-    }
+    internal void Top(int value) => this.start.Row = value;
 
-    internal int RowCount => this.end.Row - this.start.Row + 1;
+    internal int Bottom() => this.end.Row;
+
+    internal void Bottom(int value) => this.end.Row = value;
+
+    internal int RowCount() => this.end.Row - this.start.Row + 1;
 
     internal void Shift(int rows, int columns)
     {
         // A full column keeps its rows and a full row keeps its columns, so whole-row and
         // whole-column references never move off the sheet edge.
-        if (this.IsFullColumn)
+        if (this.IsFullColumn())
             rows = 0;
 
-        if (this.IsFullRow)
+        if (this.IsFullRow())
             columns = 0;
 
         this.start.Offset(rows, columns);
@@ -131,44 +123,44 @@ internal struct CellRange
 
     internal void ClearSelectedIfSingleCell()
     {
-        if (this.Top == this.Bottom && this.FirstColumn == this.LastColumn) this.Selected = false;
+        if (this.Top() == this.Bottom() && this.FirstColumn() == this.LastColumn()) this.Selected = false;
     }
 
     internal void ClampPoint(ref int row, ref int column)
     {
-        if (row < this.Top)
-            row = this.Top;
-        else if (row > this.Bottom) row = this.Bottom;
+        if (row < this.Top())
+            row = this.Top();
+        else if (row > this.Bottom()) row = this.Bottom();
 
-        if (column < this.FirstColumn)
-            column = this.FirstColumn;
-        else if (column > this.LastColumn) column = this.LastColumn;
+        if (column < this.FirstColumn())
+            column = this.FirstColumn();
+        else if (column > this.LastColumn()) column = this.LastColumn();
     }
 
-    internal bool IsWithinBounds(int top, int firstColumn, int bottom, int lastColumn) => this.Top >= top && this.Bottom <= bottom &&
-                                                                  this.FirstColumn >= firstColumn && this.LastColumn <= lastColumn;
+    internal bool IsWithinBounds(int top, int firstColumn, int bottom, int lastColumn) => this.Top() >= top && this.Bottom() <= bottom &&
+                                                                  this.FirstColumn() >= firstColumn && this.LastColumn() <= lastColumn;
 
     /// <summary>
     /// Each difference is negative only when the point is outside on that side; OR-ing them gives a
     /// negative value if any one is, so a single sign test covers all four edges.
     /// </summary>
-    internal bool ContainsCell(int row, int column) => (row - this.Top | this.Bottom - row |
-                                                column - this.FirstColumn | this.LastColumn - column) >= 0;
+    internal bool ContainsCell(int row, int column) => (row - this.Top() | this.Bottom() - row |
+                                                column - this.FirstColumn() | this.LastColumn() - column) >= 0;
 
-    internal bool IsInside(int top, int firstColumn, int bottom, int lastColumn) => top >= this.Top && bottom <= this.Bottom &&
-                                                                  firstColumn >= this.FirstColumn && lastColumn <= this.LastColumn;
+    internal bool IsInside(int top, int firstColumn, int bottom, int lastColumn) => top >= this.Top() && bottom <= this.Bottom() &&
+                                                                  firstColumn >= this.FirstColumn() && lastColumn <= this.LastColumn();
 
-    internal bool ContainsRange(CellRange other) => other.Top >= this.Top &&
-                                             other.Bottom <= this.Bottom && other.FirstColumn >= this.FirstColumn &&
-                                             other.LastColumn <= this.LastColumn;
+    internal bool ContainsRange(CellRange other) => other.Top() >= this.Top() &&
+                                             other.Bottom() <= this.Bottom() && other.FirstColumn() >= this.FirstColumn() &&
+                                             other.LastColumn() <= this.LastColumn();
 
-    internal bool ContainsColumn(int column) => this.FirstColumn <= column && column <= this.LastColumn;
+    internal bool ContainsColumn(int column) => this.FirstColumn() <= column && column <= this.LastColumn();
 
-    internal bool ContainsColumnSpan(int firstColumn, int lastColumn) => this.FirstColumn <= firstColumn && lastColumn <= this.LastColumn;
+    internal bool ContainsColumnSpan(int firstColumn, int lastColumn) => this.FirstColumn() <= firstColumn && lastColumn <= this.LastColumn();
 
-    internal bool ContainsRow(int row) => this.Top <= row && row <= this.Bottom;
+    internal bool ContainsRow(int row) => this.Top() <= row && row <= this.Bottom();
 
-    internal bool ContainsRowSpan(int top, int bottom) => this.Top <= top && bottom <= this.Bottom;
+    internal bool ContainsRowSpan(int top, int bottom) => this.Top() <= top && bottom <= this.Bottom();
 
     /// <summary>
     /// Removes a block that spans the whole height or width of this range, cutting off one edge.
@@ -177,28 +169,28 @@ internal struct CellRange
     /// </summary>
     internal bool RemoveArea(int top, int firstColumn, int bottom, int lastColumn)
     {
-        if (top <= this.Top && this.Bottom <= bottom)
+        if (top <= this.Top() && this.Bottom() <= bottom)
         {
-            if (firstColumn <= this.FirstColumn && this.FirstColumn <= lastColumn)
+            if (firstColumn <= this.FirstColumn() && this.FirstColumn() <= lastColumn)
             {
-                if (this.LastColumn <= lastColumn) return false;
+                if (this.LastColumn() <= lastColumn) return false;
 
-                this.FirstColumn = lastColumn + 1;
+                this.start.Column = lastColumn + 1;
             }
-            else if (firstColumn <= this.LastColumn && this.LastColumn <= lastColumn)
+            else if (firstColumn <= this.LastColumn() && this.LastColumn() <= lastColumn)
             {
-                this.LastColumn = firstColumn - 1;
+                this.end.Column = firstColumn - 1;
             }
         }
-        else if (firstColumn <= this.FirstColumn && lastColumn >= this.LastColumn)
+        else if (firstColumn <= this.FirstColumn() && lastColumn >= this.LastColumn())
         {
-            if (top <= this.Top && this.Top <= bottom)
+            if (top <= this.Top() && this.Top() <= bottom)
             {
-                this.Top = bottom + 1;
+                this.start.Row = bottom + 1;
             }
-            else if (top <= this.Bottom && this.Bottom <= bottom)
+            else if (top <= this.Bottom() && this.Bottom() <= bottom)
             {
-                this.Bottom = top - 1;
+                this.end.Row = top - 1;
             }
         }
 
@@ -212,10 +204,10 @@ internal struct CellRange
     /// </summary>
     internal bool AdjustForCellShift(int top, int firstColumn, int bottom, int lastColumn, int rowShift, int columnShift)
     {
-        int newTop = this.Top;
-        int newFirstColumn = this.FirstColumn;
-        int newBottom = this.Bottom;
-        int newLastColumn = this.LastColumn;
+        int newTop = this.Top();
+        int newFirstColumn = this.FirstColumn();
+        int newBottom = this.Bottom();
+        int newLastColumn = this.LastColumn();
         if (rowShift != 0)
         {
             int rowLimit = top - rowShift - 1;
@@ -266,7 +258,7 @@ internal struct CellRange
     }
 
     internal bool MatchesBounds(int top, int firstColumn, int bottom, int lastColumn) =>
-        this.Top == top && this.Bottom == bottom && this.FirstColumn == firstColumn && this.LastColumn == lastColumn;
+        this.Top() == top && this.Bottom() == bottom && this.FirstColumn() == firstColumn && this.LastColumn() == lastColumn;
 
     internal bool IsSameRange(CellRange other) => this.start.IsSameAs(ref other.start) &&
                                              this.end.IsSameAs(ref other.end);
@@ -276,24 +268,24 @@ internal struct CellRange
 
     internal void ExpandByOne()
     {
-        if (this.Top > 0)
+        if (this.Top() > 0)
         {
-            this.Top--;
+            this.start.Row--;
         }
 
-        if (this.Bottom < 1048575)
+        if (this.Bottom() < 1048575)
         {
-            this.Bottom++;
+            this.end.Row++;
         }
 
-        if (this.FirstColumn > 0)
+        if (this.FirstColumn() > 0)
         {
-            this.FirstColumn--;
+            this.start.Column--;
         }
 
-        if (this.LastColumn < 16383)
+        if (this.LastColumn() < 16383)
         {
-            this.LastColumn++;
+            this.end.Column++;
         }
     }
 
@@ -301,10 +293,10 @@ internal struct CellRange
 
     internal void SetBounds(int top, int firstColumn, int bottom, int lastColumn)
     {
-        this.Top = top;
-        this.FirstColumn = firstColumn;
-        this.Bottom = bottom;
-        this.LastColumn = lastColumn;
+        this.start.Row = top;
+        this.start.Column = firstColumn;
+        this.end.Row = bottom;
+        this.end.Column = lastColumn;
     }
 
     /// <summary>
@@ -313,39 +305,39 @@ internal struct CellRange
     /// </summary>
     internal bool ExpandToInclude(CellRange other)
     {
-        if (other.Top > this.Top)
-            this.Top = other.Top;
+        if (other.Top() > this.Top())
+            this.start.Row = other.Top();
 
-        if (other.Bottom < this.Bottom)
-            this.Bottom = other.Bottom;
+        if (other.Bottom() < this.Bottom())
+            this.end.Row = other.Bottom();
 
-        if (other.FirstColumn > this.FirstColumn)
-            this.FirstColumn = other.FirstColumn;
+        if (other.FirstColumn() > this.FirstColumn())
+            this.start.Column = other.FirstColumn();
 
-        if (other.LastColumn < this.LastColumn)
-            this.LastColumn = other.LastColumn;
+        if (other.LastColumn() < this.LastColumn())
+            this.end.Column = other.LastColumn();
 
         return this.IsValid();
     }
 
     internal bool TrimRows(int top, int bottom)
     {
-        if (top > this.Top)
-            this.Top = top;
+        if (top > this.Top())
+            this.start.Row = top;
 
-        if (bottom < this.Bottom)
-            this.Bottom = bottom;
+        if (bottom < this.Bottom())
+            this.end.Row = bottom;
 
         return this.IsValid();
     }
 
     internal bool TrimColumns(int firstColumn, int lastColumn)
     {
-        if (firstColumn > this.FirstColumn)
-            this.FirstColumn = firstColumn;
+        if (firstColumn > this.FirstColumn())
+            this.start.Column = firstColumn;
 
-        if (lastColumn < this.LastColumn)
-            this.LastColumn = lastColumn;
+        if (lastColumn < this.LastColumn())
+            this.end.Column = lastColumn;
 
         return this.IsValid();
     }
@@ -356,32 +348,32 @@ internal struct CellRange
     /// </summary>
     internal bool ClipToSheetLimits()
     {
-        if (this.Bottom > 65535)
-            this.Bottom = 0xFFFF;
+        if (this.Bottom() > 65535)
+            this.end.Row = 0xFFFF;
 
-        if (this.LastColumn > 255)
-            this.LastColumn = 255;
+        if (this.LastColumn() > 255)
+            this.end.Column = 255;
 
         return this.IsValid();
     }
 
-    internal bool Overlaps(int top, int firstColumn, int bottom, int lastColumn) => this.Top <= bottom && this.Bottom >= top &&
-                                                                  this.FirstColumn <= lastColumn && this.LastColumn >= firstColumn;
+    internal bool Overlaps(int top, int firstColumn, int bottom, int lastColumn) => this.Top() <= bottom && this.Bottom() >= top &&
+                                                                  this.FirstColumn() <= lastColumn && this.LastColumn() >= firstColumn;
 
-    internal bool OverlapsRows(int top, int bottom) => this.Top <= bottom && this.Bottom >= top;
+    internal bool OverlapsRows(int top, int bottom) => this.Top() <= bottom && this.Bottom() >= top;
 
-    internal bool OverlapsRange(CellRange other) => this.Top <= other.Bottom && this.Bottom >= other.Top &&
-                                             this.FirstColumn <= other.LastColumn && this.LastColumn >= other.FirstColumn;
+    internal bool OverlapsRange(CellRange other) => this.Top() <= other.Bottom() && this.Bottom() >= other.Top() &&
+                                             this.FirstColumn() <= other.LastColumn() && this.LastColumn() >= other.FirstColumn();
 
-    internal bool OverlapsRangeRef(ref CellRange other) => this.Top <= other.Bottom &&
-                                                 this.Bottom >= other.Top &&
-                                                 this.FirstColumn <= other.LastColumn && this.LastColumn >= other.FirstColumn;
+    internal bool OverlapsRangeRef(ref CellRange other) => this.Top() <= other.Bottom() &&
+                                                 this.Bottom() >= other.Top() &&
+                                                 this.FirstColumn() <= other.LastColumn() && this.LastColumn() >= other.FirstColumn();
 
-    internal bool IsValid() => this.Top <= this.Bottom && this.FirstColumn <= this.LastColumn;
+    internal bool IsValid() => this.Top() <= this.Bottom() && this.FirstColumn() <= this.LastColumn();
 
-    internal bool FitsLegacySheet() => this.Bottom <= 65535 && this.LastColumn <= 255;
+    internal bool FitsLegacySheet() => this.Bottom() <= 65535 && this.LastColumn() <= 255;
 
-    internal bool StartsWithinLegacySheet() => this.Top <= 65535 && this.FirstColumn <= 255;
+    internal bool StartsWithinLegacySheet() => this.Top() <= 65535 && this.FirstColumn() <= 255;
 
     /// <summary>
     /// Swapping the rows also swaps the Marked flags, and swapping the columns swaps the Pinned
@@ -389,21 +381,21 @@ internal struct CellRange
     /// </summary>
     internal void NormalizeCorners()
     {
-        if (this.Top > this.Bottom)
+        if (this.Top() > this.Bottom())
         {
-            var top = this.Top;
-            this.Top = this.Bottom;
-            this.Bottom = top;
+            var top = this.Top();
+            this.start.Row = this.Bottom();
+            this.end.Row = top;
             var marked = this.start.Marked;
             this.start.Marked = this.end.Marked;
             this.end.Marked = marked;
         }
 
-        if (this.FirstColumn > this.LastColumn)
+        if (this.FirstColumn() > this.LastColumn())
         {
-            var firstColumn = this.FirstColumn;
-            this.FirstColumn = this.LastColumn;
-            this.LastColumn = firstColumn;
+            var firstColumn = this.FirstColumn();
+            this.start.Column = this.LastColumn();
+            this.end.Column = firstColumn;
             var pinned = this.start.Pinned;
             this.start.Pinned = this.end.Pinned;
             this.end.Pinned = pinned;
@@ -429,10 +421,10 @@ internal struct CellRange
     /// </summary>
     internal bool TryShiftCells(int top, int firstColumn, int bottom, int lastColumn, int rowShift, int columnShift)
     {
-        int newTop = this.Top;
-        int newFirstColumn = this.FirstColumn;
-        int newBottom = this.Bottom;
-        int newLastColumn = this.LastColumn;
+        int newTop = this.Top();
+        int newFirstColumn = this.FirstColumn();
+        int newBottom = this.Bottom();
+        int newLastColumn = this.LastColumn();
         if (rowShift != 0)
         {
             if (firstColumn <= newFirstColumn && lastColumn >= newLastColumn)
@@ -473,47 +465,47 @@ internal struct CellRange
 
     internal void GrowToInclude(CellRange other)
     {
-        if (other.Top < this.Top)
-            this.Top = other.Top;
+        if (other.Top() < this.Top())
+            this.start.Row = other.Top();
 
-        if (other.Bottom > this.Bottom)
-            this.Bottom = other.Bottom;
+        if (other.Bottom() > this.Bottom())
+            this.end.Row = other.Bottom();
 
-        if (other.FirstColumn < this.FirstColumn)
-            this.FirstColumn = other.FirstColumn;
+        if (other.FirstColumn() < this.FirstColumn())
+            this.start.Column = other.FirstColumn();
 
-        if (other.LastColumn > this.LastColumn)
-            this.LastColumn = other.LastColumn;
+        if (other.LastColumn() > this.LastColumn())
+            this.end.Column = other.LastColumn();
     }
 
     internal void GrowToIncludeCell(int row, int column)
     {
-        if (row < this.Top)
-            this.Top = row;
+        if (row < this.Top())
+            this.start.Row = row;
 
-        if (row > this.Bottom)
-            this.Bottom = row;
+        if (row > this.Bottom())
+            this.end.Row = row;
 
-        if (column < this.FirstColumn)
-            this.FirstColumn = column;
+        if (column < this.FirstColumn())
+            this.start.Column = column;
 
-        if (column > this.LastColumn)
-            this.LastColumn = column;
+        if (column > this.LastColumn())
+            this.end.Column = column;
     }
 
     internal void GrowToIncludeArea(int top, int firstColumn, int bottom, int lastColumn)
     {
-        if (top < this.Top)
-            this.Top = top;
+        if (top < this.Top())
+            this.start.Row = top;
 
-        if (bottom > this.Bottom)
-            this.Bottom = bottom;
+        if (bottom > this.Bottom())
+            this.end.Row = bottom;
 
-        if (firstColumn < this.FirstColumn)
-            this.FirstColumn = firstColumn;
+        if (firstColumn < this.FirstColumn())
+            this.start.Column = firstColumn;
 
-        if (lastColumn > this.LastColumn)
-            this.LastColumn = lastColumn;
+        if (lastColumn > this.LastColumn())
+            this.end.Column = lastColumn;
     }
 
     /// <summary>
@@ -521,16 +513,16 @@ internal struct CellRange
     /// </summary>
     internal void ExpandBounds(ref int top, ref int firstColumn, ref int bottom, ref int lastColumn)
     {
-        if (this.Top < top)
-            top = this.Top;
+        if (this.Top() < top)
+            top = this.Top();
 
-        if (this.Bottom > bottom)
-            bottom = this.Bottom;
+        if (this.Bottom() > bottom)
+            bottom = this.Bottom();
 
-        if (this.FirstColumn < firstColumn)
-            firstColumn = this.FirstColumn;
+        if (this.FirstColumn() < firstColumn)
+            firstColumn = this.FirstColumn();
 
-        if (this.LastColumn > lastColumn)
-            lastColumn = this.LastColumn;
+        if (this.LastColumn() > lastColumn)
+            lastColumn = this.LastColumn();
     }
 }

@@ -111,7 +111,7 @@ internal class CellTextRenderer
 				{
 					if (rotated && !element.get_IsSticky())
 					{
-						ColorPalette.RotateExtent(rotation, ref availableWidth, ref availableHeight);
+						ColorPalette.GetRotatedSize(rotation, ref availableWidth, ref availableHeight);
 					}
 					// The height is kept at least one and a half lines so that measurement can
 					// always place one line of text.

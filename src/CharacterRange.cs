@@ -9,7 +9,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 	{
 		get
 		{
-			return source.imethod_0().class1348_0;
+			return source.GetWorkbook().class1348_0;
 		}
 	}
 
@@ -20,7 +20,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			Touch();
 			CharBuffer buffer;
 			CharBuffer.TextRun[] runs;
-			source.imethod_2(out buffer, out runs);
+			source.Read(out buffer, out runs);
 			// Count is clamped to the text still left after start, so a range reaching past the
 			// end reports only the existing characters.
 			return System.Math.Min(buffer.Length() - start, length);
@@ -40,7 +40,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 	{
 		CharBuffer buffer;
 		CharBuffer.TextRun[] runs;
-		source.imethod_2(out buffer, out runs);
+		source.Read(out buffer, out runs);
 		// The format in effect at start is the last run whose start is at or before it; runs[0] is
 		// used when none is.
 		CellFormat format = runs[0].Font();
@@ -62,7 +62,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			Touch();
 			CharBuffer buffer;
 			CharBuffer.TextRun[] runs;
-			source.imethod_2(out buffer, out runs);
+			source.Read(out buffer, out runs);
 			if (start < buffer.Length())
 			{
 				return buffer.ToString(start, System.Math.Min(length, buffer.Length() - start));
@@ -74,7 +74,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			Touch();
 			CharBuffer buffer;
 			CharBuffer.TextRun[] runs;
-			source.imethod_2(out buffer, out runs);
+			source.Read(out buffer, out runs);
 			bool wasEmpty = buffer.Length() == 0;
 			if (value == null)
 			{
@@ -89,7 +89,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			// The resulting length is checked before anything is built, so an over-long result
 			// changes neither text nor runs.
 			SpreadsheetLimits.ValidateCellTextLength(buffer.Length() - removedLength + insertedLength);
-			WorkbookContext context = source.imethod_0().class1348_0;
+			WorkbookContext context = source.GetWorkbook().class1348_0;
 			// The new text is assembled as prefix, replacement, then suffix in the shared builder
 			// on the workbook context.
 			context.struct98_2.method_54(ref buffer, 0, startIndex);
@@ -139,7 +139,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					runs = newRuns;
 				}
 			}
-			source.imethod_3(ref context.struct98_2, runs);
+			source.Write(ref context.struct98_2, runs);
 		}
 	}
 
@@ -158,21 +158,21 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		this.source = source;
 		this.start = start;
 		this.length = length;
-		font = new CharacterRange.RangeFont(source.imethod_0(), this);
+		font = new CharacterRange.RangeFont(source.GetWorkbook(), this);
 	}
 
 	internal void RefreshFormats()
 	{
 		// Cached font values are reloaded only when the source's version differs from the one seen
 		// last, so repeated getters on an unchanged cell cost nothing.
-		if (version == source.imethod_1())
+		if (version == source.Checksum())
 		{
 			return;
 		}
 		Touch();
 		CharBuffer buffer;
 		CharBuffer.TextRun[] runs;
-		source.imethod_2(out buffer, out runs);
+		source.Read(out buffer, out runs);
 		bool loaded = false;
 		if (runs != null)
 		{
@@ -206,12 +206,12 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				}
 			}
 		}
-		version = source.imethod_1();
+		version = source.Checksum();
 	}
 
 	internal void Touch()
 	{
-		source.imethod_0().method_38();
+		source.GetWorkbook().method_38();
 	}
 
 	private readonly IFileStream source;
@@ -241,7 +241,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			pendingFormat = null;
 			runs = null;
 			changedRuns = null;
-			owner.source.imethod_2(out buffer, out runs);
+			owner.source.Read(out buffer, out runs);
 			if (runs != null)
 			{
 				runCount = runs.Length;
@@ -308,7 +308,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					ArrayUtil.smethod_8(changedRuns, trimmed, count);
 					changedRuns = trimmed;
 				}
-				owner.source.imethod_3(ref buffer, changedRuns);
+				owner.source.Write(ref buffer, changedRuns);
 				changedRuns = null;
 			}
 		}
@@ -356,7 +356,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				}
 				// The edited copy is exchanged for a shared equivalent, so later reference
 				// comparisons can detect equal neighbours.
-				pendingFormat = owner.source.imethod_0().method_54().method_15(pendingFormat);
+				pendingFormat = owner.source.GetWorkbook().method_54().method_15(pendingFormat);
 				if (runIndex < runCount)
 				{
 					// The cursor run began before position, so a new run must begin at position,
@@ -462,7 +462,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		internal CellFormat SplitRun()
 		{
 			changedRuns = runs;
-			return pendingFormat = owner.source.imethod_0().method_54().method_13(currentFormat);
+			return pendingFormat = owner.source.GetWorkbook().method_54().method_13(currentFormat);
 		}
 
 		internal void MoveNext()

@@ -209,7 +209,7 @@ internal class CharactersView : ITextFrame
 			this.EnsureValid();
 			this.Validate();
 			TextBody textBody = this.GetEntry(0);
-			HAlign result = textBody.HorizontalAlignment();
+			HAlign result = textBody.HorizontalAlignment;
 			return result;
 		}
 		set
@@ -219,7 +219,7 @@ internal class CharactersView : ITextFrame
 			for (int i = 0; i < this.items.Count; i++)
 			{
 				TextBody textBody = this.GetEntry(i);
-				textBody.HorizontalAlignment(value);
+				textBody.HorizontalAlignment = value;
 			}
 			// One notice is sent after all text bodies are updated.
 			this.items.NotifyState(ObjectChangeKind.const_2);
@@ -239,11 +239,11 @@ internal class CharactersView : ITextFrame
 			this.EnsureValid();
 			this.Validate();
 			TextBody textBody = this.GetEntry(0);
-			HAlign hAlign = textBody.HorizontalAlignment();
+			HAlign hAlign = textBody.HorizontalAlignment;
 			for (int i = 1; i < this.items.Count; i++)
 			{
 				TextBody textBody2 = this.GetEntry(i);
-				HAlign hAlign2 = textBody2.HorizontalAlignment();
+				HAlign hAlign2 = textBody2.HorizontalAlignment;
 				if (hAlign != hAlign2)
 				{
 					return false;
@@ -260,7 +260,7 @@ internal class CharactersView : ITextFrame
 			this.EnsureValid();
 			this.Validate();
 			TextBody textBody = this.GetEntry(0);
-			bool result = textBody.IsAutoFit();
+			bool result = textBody.IsAutoFit;
 			return result;
 		}
 		set
@@ -270,7 +270,7 @@ internal class CharactersView : ITextFrame
 			for (int i = 0; i < this.items.Count; i++)
 			{
 				TextBody textBody = this.GetEntry(i);
-				textBody.IsAutoFit(value);
+				textBody.IsAutoFit = value;
 			}
 			// This setter notifies with const_4, unlike const_2 used by the alignment and
 			// orientation setters.
@@ -285,11 +285,11 @@ internal class CharactersView : ITextFrame
 			this.EnsureValid();
 			this.Validate();
 			TextBody textBody = this.GetEntry(0);
-			bool @bool = textBody.IsAutoFit();
+			bool @bool = textBody.IsAutoFit;
 			for (int i = 1; i < this.items.Count; i++)
 			{
 				TextBody textBody2 = this.GetEntry(i);
-				bool bool2 = textBody2.IsAutoFit();
+				bool bool2 = textBody2.IsAutoFit;
 				if (@bool != bool2)
 				{
 					return false;
@@ -305,7 +305,7 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			TextOrientation result = this.GetEntry(0).Orientation();
+			TextOrientation result = this.GetEntry(0).Orientation;
 			return result;
 		}
 		set
@@ -315,7 +315,7 @@ internal class CharactersView : ITextFrame
 			int num = this.items.Count;
 			for (int i = 0; i < num; i++)
 			{
-				this.GetEntry(i).Orientation(value);
+				this.GetEntry(i).Orientation = value;
 			}
 			this.items.NotifyState(ObjectChangeKind.const_2);
 		}
@@ -341,7 +341,7 @@ internal class CharactersView : ITextFrame
 			this.EnsureValid();
 			this.Validate();
 			TextBody textBody = this.GetEntry(0);
-			VAlign result = textBody.VerticalAlignment();
+			VAlign result = textBody.VerticalAlignment;
 			return result;
 		}
 		set
@@ -351,7 +351,7 @@ internal class CharactersView : ITextFrame
 			for (int i = 0; i < this.items.Count; i++)
 			{
 				TextBody textBody = this.GetEntry(i);
-				textBody.VerticalAlignment(value);
+				textBody.VerticalAlignment = value;
 			}
 			this.items.NotifyState(ObjectChangeKind.const_2);
 		}
@@ -364,11 +364,11 @@ internal class CharactersView : ITextFrame
 			this.EnsureValid();
 			this.Validate();
 			TextBody textBody = this.GetEntry(0);
-			VAlign vAlign = textBody.VerticalAlignment();
+			VAlign vAlign = textBody.VerticalAlignment;
 			for (int i = 1; i < this.items.Count; i++)
 			{
 				TextBody textBody2 = this.GetEntry(i);
-				VAlign vAlign2 = textBody2.VerticalAlignment();
+				VAlign vAlign2 = textBody2.VerticalAlignment;
 				if (vAlign != vAlign2)
 				{
 					return false;

@@ -120,7 +120,7 @@ internal class ChartAdapter : IPrintable, IChart
                     : SpreadsheetGear.Charts.ChartType.StockHLC;
 
                 // make two axis groups ...
-                axes.method_13(2);
+                axes.SetGroupCount(2);
                 // The group count is set before the group list is read, because entries 0 and 1
                 // are indexed next.
                 chartGroups.SetGroupCount(2);
@@ -143,7 +143,7 @@ internal class ChartAdapter : IPrintable, IChart
             else
             {
                 // make only one axis group ...
-                axes.method_13(1);
+                axes.SetGroupCount(1);
                 chartGroups.SetGroupCount(1);
 
                 ChartContext chartGroup = chartGroups.GetChartGroupList()[0];
@@ -651,7 +651,7 @@ internal class ChartAdapter : IPrintable, IChart
                 if (isBubble && ++i < dataColCount)
                     sizes = dataRange[0, i, dataRowCount - 1, i];
 
-                seriesCollection.method_15(seriesCount++).SetRangesFromRanges(name, categoryRange, vals, sizes);
+                seriesCollection.GetOrAddSeries(seriesCount++).SetRangesFromRanges(name, categoryRange, vals, sizes);
             }
             // Sets the collection to exactly the number of series filled by the loop.
             seriesCollection.ResizeSeries(seriesCount);
@@ -698,7 +698,7 @@ internal class ChartAdapter : IPrintable, IChart
                 if (isBubble && ++i < dataRowCount)
                     sizes = dataRange[i, 0, i, dataColCount - 1];
 
-                seriesCollection.method_15(seriesCount++).SetRangesFromRanges(name, categoryRange, vals, sizes);
+                seriesCollection.GetOrAddSeries(seriesCount++).SetRangesFromRanges(name, categoryRange, vals, sizes);
             }
             seriesCollection.ResizeSeries(seriesCount);
         }
@@ -984,8 +984,8 @@ internal class ChartAdapter : IPrintable, IChart
 
     internal void ApplyTheme(CellFormat format)
     {
-        axes.method_5(format);
-        seriesCollection.method_2(format);
+        axes.ApplyTheme(format);
+        seriesCollection.ApplyFormat(format);
         if (dataTable != null)
             dataTable.ApplyTheme(format);
         if (legend != null)
@@ -996,7 +996,7 @@ internal class ChartAdapter : IPrintable, IChart
 
     internal void ClearFormatting()
     {
-        axes.method_7();
+        axes.ClearFormatting();
         seriesCollection.LoadLayouts();
         if (dataTable != null)
             dataTable.ClearFormatting();
@@ -1034,7 +1034,7 @@ internal class ChartAdapter : IPrintable, IChart
         RemoveLegend();
         RemoveDataTable();
 
-        axes.method_8(worksheet);
+        axes.Close(worksheet);
         seriesCollection.ClearSeries(worksheet);
         chartGroups.ReleaseGroups(worksheet);
         chartArea.Close(worksheet);
@@ -1063,8 +1063,8 @@ internal class ChartAdapter : IPrintable, IChart
     {
         visitor.BeginChart();
 
-        axes.method_9(visitor);
-        seriesCollection.method_7(visitor);
+        axes.Visit(visitor);
+        seriesCollection.ApplyStyleSheet(visitor);
         chartGroups.ApplyStyleSheet(visitor);
 
         chartArea.Visit(visitor);
@@ -1083,8 +1083,8 @@ internal class ChartAdapter : IPrintable, IChart
         // Zeroed so the next refresh sees a changed calc id.
         lastCalcId = 0;
 
-        axes.method_10();
-        seriesCollection.method_8();
+        axes.ResetStyles();
+        seriesCollection.ReleaseEventHandlers();
         chartGroups.ResetStyles();
 
         chartArea.ResetStyle();
@@ -1111,10 +1111,10 @@ internal class ChartAdapter : IPrintable, IChart
 
         ChartAdapter chart = new ChartAdapter(targetSheet, targetShape);
 
-        chart.seriesCollection.method_10(seriesCollection, conversionContext);
+        chart.seriesCollection.CopyFrom(seriesCollection, conversionContext);
         chart.chartGroups.CopyGroups(chartGroups, conversionContext);
 
-        chart.axes.method_12(axes, conversionContext);
+        chart.axes.CopyFrom(axes, conversionContext);
         chart.backWall.CopyFrom(backWall);
 
         chart.chartArea.CopyFrom(chartArea, conversionContext);
@@ -1173,16 +1173,16 @@ internal class ChartAdapter : IPrintable, IChart
             chartGroups.GetOrCreateChartGroup();
 
         seriesCollection.Reset();
-        axes.method_14();
+        axes.Reset();
 
         if (isRead)
         {
             // category and value axes default to tick marks facing out ...
-            AxisAdapter categoryAxis = axes.method_11(AxisType.Category, 0);
-            AxisAdapter valueAxis = axes.method_11(AxisType.Value, 0);
-            categoryAxis.method_9().method_8(TickMark.Outside);
-            valueAxis.method_9().method_8(TickMark.Outside);
-            valueAxis.method_19(Quarter.Second, true);
+            AxisAdapter categoryAxis = axes.GetAxis(AxisType.Category, 0);
+            AxisAdapter valueAxis = axes.GetAxis(AxisType.Value, 0);
+            categoryAxis.GetTickLabels().SetMajorTickMark(TickMark.Outside);
+            valueAxis.GetTickLabels().SetMajorTickMark(TickMark.Outside);
+            valueAxis.GetLines(Quarter.Second, true);
         }
 
         view3D.Reset();
@@ -1247,7 +1247,7 @@ internal class ChartAdapter : IPrintable, IChart
 
     /// <summary>
     /// Output goes into context.struct2_0, which every formatting helper in this class overwrites.
-    /// A null value, or one for which method_3 is true, returns CharBuffer.struct98_0.
+    /// A null value, or one for which method_3 is true, returns CharBuffer.Empty.
     /// </summary>
     internal CharBuffer GetRangeFormula(FormulaNodes.ResultSink value, NumberFormat2 format)
     {
@@ -1308,17 +1308,17 @@ internal class ChartAdapter : IPrintable, IChart
 
     internal NumberFormat2 GetAxisFormula()
     {
-        return GetWorkbookSettings().GetFontCollectionState().method_0(0);
+        return GetWorkbookSettings().GetFontCollectionState().GetEntry(0);
     }
 
     internal NumberFormat2 GetCategoryFormula()
     {
-        return GetWorkbookSettings().GetFontCollectionState().method_0(9);
+        return GetWorkbookSettings().GetFontCollectionState().GetEntry(9);
     }
 
     internal NumberFormat2 GetFormulaForAxis(NumberFormat2 format)
     {
-        return GetWorkbookSettings().GetFontCollectionState().method_11(format);
+        return GetWorkbookSettings().GetFontCollectionState().Intern(format);
     }
 
     internal NumberFormat2 ParseFormula(string text, bool create)
@@ -1327,7 +1327,7 @@ internal class ChartAdapter : IPrintable, IChart
         context.struct98_1.method_58(text);
         if (context.struct98_1.method_15() == 0)
             context.GetLocale().SetGeneralFormat(ref context.struct98_1);
-        return GetWorkbookSettings().GetFontCollectionState().method_10(context.struct98_1, create);
+        return GetWorkbookSettings().GetFontCollectionState().AddEntry(context.struct98_1, create);
     }
 
     /// <summary>
@@ -1404,7 +1404,7 @@ internal class ChartAdapter : IPrintable, IChart
         // Execute defaults are applied before parsing, so elements missing from the XML keep their
         // defaults.
         ApplyChartType(AccessFlags.Execute);
-        loader.reader.RootPackage.method_12();
+        loader.reader.RootPackage.Reset();
         loader.reader.ReadRootElement("chartSpace", NameScope.ChartNamespace, new ReaderCallback(loader.HandleElement));
         // Series left null by the parse are removed before theming.
         seriesCollection.RemoveNullSeries();
@@ -1426,7 +1426,7 @@ internal class ChartAdapter : IPrintable, IChart
         if (chartTitle != null)
             chartTitle.EnsureTextFormat();
 
-        axes.method_6();
+        axes.EnsureTextFormat();
     }
 
     internal void WriteChartSpace(ElementWriter2 writer)
@@ -1509,7 +1509,7 @@ internal class ChartAdapter : IPrintable, IChart
         loader.chart = this;
         loader.reader = reader;
         loader.reader.ReadChildren(new ReaderCallback(loader.HandleElement));
-        loader.reader.RootPackage.method_9(loader.reader);
+        loader.reader.RootPackage.Apply(loader.reader);
     }
 
     private void WritePlotArea(ElementWriter2 writer)
@@ -1519,7 +1519,7 @@ internal class ChartAdapter : IPrintable, IChart
 
         plotArea.GetLayout().WriteLayout(writer);
         chartGroups.WriteGroups(writer);
-        axes.method_19(writer);
+        axes.WriteXml(writer);
 
         if (dataTable != null)
             dataTable.WriteXml(writer);
@@ -1702,7 +1702,7 @@ internal class ChartAdapter : IPrintable, IChart
                         // dropped. source, last set by const_243, selects which reference of the
                         // record they feed.
                         if (index < records.Count)
-                            records[index].method_26(source).ResetPoint(reader, row);
+                            records[index].GetReference(source).ResetPoint(reader, row);
                     }
                     break;
 
@@ -1718,17 +1718,17 @@ internal class ChartAdapter : IPrintable, IChart
                     if (type == BiffRecordWriter.RecordType2.Series)
                     {
                         record = new ChartRecords.ChartRecord(this);
-                        record.method_30(false);
+                        record.ResetReferences(false);
                         records.Add(record);
                         recordDepth = depth;
-                        record.method_32(reader);
+                        record.ReadReferenceModes(reader);
                     }
                     else if (type == BiffRecordWriter.RecordType2.Number)
                     {
                         int col = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
                         if (index < records.Count)
-                            records[index].method_26(source).ReadPointData(reader, col);
+                            records[index].GetReference(source).ReadPointData(reader, col);
                     }
                     break;
 
@@ -1738,7 +1738,7 @@ internal class ChartAdapter : IPrintable, IChart
                         int col = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
                         if (index < records.Count)
-                            records[index].method_26(source).ReadPointText(reader, col);
+                            records[index].GetReference(source).ReadPointText(reader, col);
                     }
                     break;
 
@@ -1748,7 +1748,7 @@ internal class ChartAdapter : IPrintable, IChart
                         int col = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
                         if (index < records.Count)
-                            records[index].method_26(source).ReadPointFormat(reader, col);
+                            records[index].GetReference(source).ReadPointFormat(reader, col);
                     }
                     break;
 
@@ -1772,7 +1772,7 @@ internal class ChartAdapter : IPrintable, IChart
                         }
                         else if (record != null)
                         {
-                            seriesStyle = record.method_25(pointIndex, styleKind, true);
+                            seriesStyle = record.GetOrCreatePointStyle(pointIndex, styleKind, true);
                         }
                         if (seriesStyle != null)
                         {
@@ -1791,7 +1791,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 9:
                     if (type == BiffRecordWriter.RecordType2.MarkerFormat && seriesStyle != null)
-                        seriesStyle.GetMarker().method_21(reader);
+                        seriesStyle.GetMarker().ReadRecord(reader);
                     break;
 
                 case 10:
@@ -1802,9 +1802,9 @@ internal class ChartAdapter : IPrintable, IChart
                 case 11:
                     if (type == BiffRecordWriter.RecordType2.PieFormat && seriesStyle != null)
                     {
-                        seriesStyle.GetExplosion().method_8(reader);
-                        if (record != null && ReferenceEquals(seriesStyle, record.method_5()))
-                            record.method_14(false);
+                        seriesStyle.GetExplosion().ReadRecord(reader);
+                        if (record != null && ReferenceEquals(seriesStyle, record.GetStyle()))
+                            record.SetStyleNew(false);
                     }
                     break;
 
@@ -1845,7 +1845,7 @@ internal class ChartAdapter : IPrintable, IChart
                         // axisParent, so an axis-group block must already be open.
                         group = chartGroups.GetOrCreateGroupAt(groupIndex);
                         groupDepth = depth;
-                        group.LoadVaryColors(varyFlags, axisParent.method_1());
+                        group.LoadVaryColors(varyFlags, axisParent.GetIndex());
                     }
                     else if (type == BiffRecordWriter.RecordType2.Header)
                     {
@@ -1908,16 +1908,16 @@ internal class ChartAdapter : IPrintable, IChart
                         switch ((Tristate)reader.ReadUInt16())
                         {
                             case Tristate.Unset:
-                                currentFormat = group.GetOrCreateDropLines(false).method_0();
+                                currentFormat = group.GetOrCreateDropLines(false).GetChartFormat();
                                 break;
                             case Tristate.True:
-                                currentFormat = group.GetOrCreateHiLoLines(false).method_0();
+                                currentFormat = group.GetOrCreateHiLoLines(false).GetChartFormat();
                                 break;
                             case Tristate.False:
-                                currentFormat = group.GetOrCreateSeriesLines(false).method_0();
+                                currentFormat = group.GetOrCreateSeriesLines(false).GetChartFormat();
                                 break;
                             case Tristate.Mixed:
-                                currentFormat = group.GetOrCreateLeaderLines(false).method_0();
+                                currentFormat = group.GetOrCreateLeaderLines(false).GetChartFormat();
                                 break;
                         }
                     }
@@ -1929,7 +1929,7 @@ internal class ChartAdapter : IPrintable, IChart
                         AxisType axisType = (AxisType)reader.ReadUInt16();
                         // The axis type comes first, then 16 bytes that are skipped. The axis is
                         // taken from the currently open axisParent.
-                        axis = axisParent.method_0(axisType);
+                        axis = axisParent.GetAxis(axisType);
                         axisDepth = depth;
                         reader.SkipBytes(16);
                     }
@@ -1937,17 +1937,17 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 30:
                     if (type == BiffRecordWriter.RecordType2.Tick)
-                        axis.method_9().method_22(reader);
+                        axis.GetTickLabels().ReadTick(reader);
                     break;
 
                 case 31:
                     if (type == BiffRecordWriter.RecordType2.ValueRange)
-                        axis.vmethod_2(false).vmethod_49(reader);
+                        axis.ReadValueRange(reader);
                     break;
 
                 case 32:
                     if (type == BiffRecordWriter.RecordType2.CatSerRange)
-                        axis.vmethod_0().vmethod_47(reader);
+                        axis.ReadCategoryRange(reader);
                     break;
 
                 case 33:
@@ -1959,7 +1959,7 @@ internal class ChartAdapter : IPrintable, IChart
                             case Quarter.First:
                             case Quarter.Second:
                             case Quarter.Third:
-                                currentFormat = axis.method_19(lineKind, false).method_0();
+                                currentFormat = axis.GetLines(lineKind, false).GetChartFormat();
                                 break;
                             case Quarter.Fourth:
                                 // For the fourth line kind, a value axis targets the floor. Any
@@ -2030,7 +2030,7 @@ internal class ChartAdapter : IPrintable, IChart
                         if (label != null)
                             label.WriteRichTextBody(reader, false);
                         else if (axis != null)
-                            axis.method_9().method_13().WriteRichTextBody(reader, true);
+                            axis.GetTickLabels().GetLabel().WriteRichTextBody(reader, true);
                     }
                     else if (type == BiffRecordWriter.RecordType2.LeftMargin)
                     {
@@ -2060,24 +2060,24 @@ internal class ChartAdapter : IPrintable, IChart
                                 resetLabelText = !chartTitle.EnsureTextFormat();
                                 break;
                             case Grade.C:
-                                resetLabelText = !axisParent.method_0(AxisType.Value).method_21(label).method_47();
+                                resetLabelText = !axisParent.GetAxis(AxisType.Value).CreateTitle(label).EnsureTextFormat();
                                 break;
                             case Grade.D:
-                                resetLabelText = !axisParent.method_0(AxisType.Category).method_21(label).method_47();
+                                resetLabelText = !axisParent.GetAxis(AxisType.Category).CreateTitle(label).EnsureTextFormat();
                                 break;
                             case Grade.E:
                                 if (seriesIndex < records.Count)
                                 {
                                     ChartRecords.ChartRecord target = records[seriesIndex];
                                     if (pointIndex == 65535)
-                                        target.method_12().method_57(label);
+                                        target.GetPoints().GetNumberFormatCache(label);
                                     else
-                                        target.method_12().method_55(pointIndex).method_19(label);
+                                        target.GetPoints().GetOrCreatePoint(pointIndex).GetOrCreateLabel(label);
                                     resetLabelText = true;
                                 }
                                 break;
                             case Grade.Pass:
-                                resetLabelText = !axisParent.method_0(AxisType.Series).method_21(label).method_47();
+                                resetLabelText = !axisParent.GetAxis(AxisType.Series).CreateTitle(label).EnsureTextFormat();
                                 break;
                         }
                     }
@@ -2143,14 +2143,14 @@ internal class ChartAdapter : IPrintable, IChart
                         if (depth == chartDepth)
                         {
                             chartGroups.NormalizeGroups();
-                            axes.method_16();
+                            axes.SyncWithChartGroups();
                             chartDepth = 0;
                         }
                         if (depth == axisParentDepth)
                         {
                             if (axisParent != null)
                             {
-                                axisParent.method_17();
+                                axisParent.EnsureTextFormat();
                                 axisParent = null;
                             }
                             axisParentDepth = 0;
@@ -2243,9 +2243,9 @@ internal class ChartAdapter : IPrintable, IChart
                         ChartContext.UpDownBar.UpDownBarPair bars = group.GetOrCreateUpDownBars(false);
                         bars.LoadUpDownBars(reader);
                         if (hasUpDownBars)
-                            currentFormat = bars.GetUpBar().method_0();
+                            currentFormat = bars.GetUpBar().GetFormatOwner();
                         else
-                            currentFormat = bars.GetDownBar().method_0();
+                            currentFormat = bars.GetDownBar().GetFormatOwner();
                     }
                     break;
 
@@ -2282,7 +2282,7 @@ internal class ChartAdapter : IPrintable, IChart
                         // defaults, which also become the target of the next const_229. For index
                         // 1, 16 bytes are skipped.
                         int axisIndex = reader.ReadUInt16();
-                        axisParent = axes.method_0(axisIndex);
+                        axisParent = axes.GetGroup(axisIndex);
                         axisParentDepth = depth;
                         switch (axisIndex)
                         {
@@ -2306,9 +2306,9 @@ internal class ChartAdapter : IPrintable, IChart
                         // indexes a point entry. The returned label becomes the label context for
                         // the records that follow.
                         if (entryIndex == 65535)
-                            entry = record.method_12().method_60(true);
+                            entry = record.GetPoints().GetOrCreateTextProperties(true);
                         else
-                            entry = record.method_12().method_55(entryIndex).method_20(true);
+                            entry = record.GetPoints().GetOrCreatePoint(entryIndex).GetOrCreateLegendEntry(true);
                         label = entry.ReadFrom(reader);
                     }
                     break;
@@ -2344,7 +2344,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 70:
                     if (type == BiffRecordWriter.RecordType2.AxesUsed)
-                        axes.method_13(reader.ReadUInt16());
+                        axes.SetGroupCount(reader.ReadUInt16());
                     break;
 
                 case 72:
@@ -2360,13 +2360,13 @@ internal class ChartAdapter : IPrintable, IChart
                         // error-bar records are ignored.
                         int index = reader.ReadUInt16() - 1;
                         if (index >= 0 && index < records.Count)
-                            series = (ChartRecords)records[index].method_10();
+                            series = (ChartRecords)records[index].GetOwner();
                     }
                     break;
 
                 case 75:
                     if (type == BiffRecordWriter.RecordType2.SerAuxTrend && series != null)
-                        series.method_24().method_11(record, TrendlineType.Linear, false).method_22(reader);
+                        series.GetTrendlines().AddTrendlineInternal(record, TrendlineType.Linear, false).ReadTrendlineData(reader);
                     break;
 
                 case 77:
@@ -2376,7 +2376,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 78:
                     if (type == BiffRecordWriter.RecordType2.IFmt && axis != null)
-                        axis.method_9().method_5().method_66(reader);
+                        axis.GetTickLabels().GetFormatting().ReadBinaryRange(reader);
                     break;
 
                 case 79:
@@ -2389,7 +2389,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 80:
                     if (type == BiffRecordWriter.RecordType2.AlRuns && label != null)
-                        label.GetOrCreateRichText().method_37(reader);
+                        label.GetOrCreateRichText().ReadRuns(reader);
                     break;
 
                 case 81:
@@ -2402,7 +2402,7 @@ internal class ChartAdapter : IPrintable, IChart
                         if (label != null)
                             reference = label.GetFormatting();
                         else if (record != null)
-                            reference = record.method_26(linkSource);
+                            reference = record.GetReference(linkSource);
                         if (reference != null)
                             reference.ReadBinary(reader, linkSource);
                     }
@@ -2418,18 +2418,18 @@ internal class ChartAdapter : IPrintable, IChart
                     {
                         Position3 position = (Position3)reader.ReadByte();
                         if (series != null)
-                            series.GetErrorBarEntry(position, record).method_15(reader);
+                            series.GetErrorBarEntry(position, record).ReadErrorBarData(reader);
                     }
                     break;
 
                 case 93:
                     if (type == BiffRecordWriter.RecordType2.SerFmt && seriesStyle != null)
-                        seriesStyle.GetFlags3().method_11(reader);
+                        seriesStyle.GetFlags3().ReadRecord(reader);
                     break;
 
                 case 95:
                     if (type == BiffRecordWriter.RecordType2.Chart3DBarShape && seriesStyle != null)
-                        seriesStyle.GetBarShape().method_7(reader);
+                        seriesStyle.GetBarShape().ReadRecord(reader);
                     break;
 
                 case 97:
@@ -2439,7 +2439,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 98:
                     if (type == BiffRecordWriter.RecordType2.AxcExt)
-                        axis.vmethod_0().vmethod_48(reader);
+                        axis.ReadDateRange(reader);
                     else if (type == BiffRecordWriter.RecordType2.SheetExt && isChartSheet)
                         worksheet.ReadTabColor(reader);
                     break;
@@ -2547,13 +2547,13 @@ internal class ChartAdapter : IPrintable, IChart
         // The header record is always written; its text follows only when non-empty.
         pageSetup.WriteHeader(ref writer.textBuffer);
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Header);
-        if (writer.textBuffer.method_15() != 0)
+        if (writer.textBuffer.Length() != 0)
             writer.WriteCellRange(ref writer.textBuffer);
         writer.FinishRecord();
 
         pageSetup.WriteFooter(ref writer.textBuffer);
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Footer);
-        if (writer.textBuffer.method_15() != 0)
+        if (writer.textBuffer.Length() != 0)
             writer.WriteCellRange(ref writer.textBuffer);
         writer.FinishRecord();
 
@@ -2665,7 +2665,7 @@ internal class ChartAdapter : IPrintable, IChart
         chartArea.GetLabel().WriteTo(writer);
 
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.AxesUsed);
-        List<global::Axes> axisGroups = axes.method_4();
+        List<global::Axes> axisGroups = axes.GetGroups();
         writer.WriteShort(axisGroups.Count);
         writer.FinishRecord();
 
@@ -2681,7 +2681,7 @@ internal class ChartAdapter : IPrintable, IChart
             writer.FinishRecord();
             writer.WriteWindow2();
             plotArea.WriteLayoutRecord(writer, isPrimary);
-            axisGroup.method_19(writer);
+            axisGroup.WriteBinary(writer);
             if (isPrimary && plotArea.GetState().NeedsWrite())
             {
                 writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PlotArea);
@@ -2851,7 +2851,7 @@ internal class ChartAdapter : IPrintable, IChart
         }
         else if (length != 0)
             reader.OnEndOfData();
-        if (reader.textBuffer.method_15() != 0 && (reader.textBuffer.method_15() != 1 || reader.textBuffer.method_0(0) != 0))
+        if (reader.textBuffer.Length() != 0 && (reader.textBuffer.Length() != 1 || reader.textBuffer.CharAt(0) != 0))
             text = reader.textBuffer.ToString();
         return text;
     }
@@ -3013,7 +3013,7 @@ internal class ChartAdapter : IPrintable, IChart
             CellFormat textFormat = CreateDefaultTextFormat();
             // The format is retained before it is handed to the rich text.
             textFormat.Retain();
-            label.GetOrCreateRichText().method_15(textFormat);
+            label.GetOrCreateRichText().SetSingleRun(textFormat);
         }
 
         internal void Close(Worksheet2 sheet)
@@ -3273,8 +3273,8 @@ internal class ChartAdapter : IPrintable, IChart
             private bool hasValueAxis;
             private bool hasSeriesAxis;
             private bool hasRadarAxis;
-            private bool supportsDropLines;
-            private bool supportsGridlines;
+            private bool supportsBetweenCategories;
+            private bool supportsTimeScale;
             private bool supportsTickMarks;
             private bool supportsAxisTitles;
             private bool isRadar;
@@ -3301,14 +3301,14 @@ internal class ChartAdapter : IPrintable, IChart
                 return hasCategoryAxis || hasSeriesAxis || hasValueAxis;
             }
 
-            internal bool SupportsGridlines()
+            internal bool SupportsTimeScale()
             {
-                return supportsGridlines;
+                return supportsTimeScale;
             }
 
-            internal bool SupportsDropLines()
+            internal bool SupportsBetweenCategories()
             {
-                return supportsDropLines;
+                return supportsBetweenCategories;
             }
 
             internal bool HasRadarAxis()
@@ -3371,7 +3371,7 @@ internal class ChartAdapter : IPrintable, IChart
                     case ChartKind.Bar3D:
                     case ChartKind.Column3D:
                         hasCategoryAxis = true;
-                        supportsGridlines = true;
+                        supportsTimeScale = true;
                         supportsTickMarks = true;
                         hasValueAxis = true;
                         if (group.ShowsBlanksAsGaps())
@@ -3384,8 +3384,8 @@ internal class ChartAdapter : IPrintable, IChart
                     case ChartKind.Column:
                     case ChartKind.Line:
                         hasCategoryAxis = true;
-                        supportsDropLines = true;
-                        supportsGridlines = true;
+                        supportsBetweenCategories = true;
+                        supportsTimeScale = true;
                         supportsTickMarks = true;
                         hasValueAxis = true;
                         supportsAxisTitles = true;
@@ -3394,8 +3394,8 @@ internal class ChartAdapter : IPrintable, IChart
                     case ChartKind.Area3D:
                     case ChartKind.Line3D:
                         hasCategoryAxis = true;
-                        supportsDropLines = true;
-                        supportsGridlines = true;
+                        supportsBetweenCategories = true;
+                        supportsTimeScale = true;
                         supportsTickMarks = true;
                         hasValueAxis = true;
                         if (group.ShowsBlanksAsGaps())
@@ -3419,7 +3419,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                     case ChartKind.Surface:
                         hasCategoryAxis = true;
-                        supportsDropLines = true;
+                        supportsBetweenCategories = true;
                         supportsTickMarks = true;
                         hasValueAxis = true;
                         hasSeriesAxis = true;
@@ -4401,7 +4401,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                     case "rotY":
                         view3D.rotation = (short)reader.ReadBoundedIntVal(0, 360, 0);
-                        reader.RootPackage.method_8(view3D.rotation);
+                        reader.RootPackage.SetAxisGroup(view3D.rotation);
                         break;
 
                     case "rotX":
@@ -4571,7 +4571,7 @@ internal class ChartAdapter : IPrintable, IChart
 
             CellFormat textFormat = CreateTextFormat();
             textFormat.Retain();
-            GetContext().GetOrCreateRichText().method_15(textFormat);
+            GetContext().GetOrCreateRichText().SetSingleRun(textFormat);
             return true;
         }
 
@@ -4784,7 +4784,7 @@ internal class ChartAdapter : IPrintable, IChart
                 case "dateAx":
                 case "serAx":
                 case "valAx":
-                    chart.axes.method_18(reader);
+                    chart.axes.ReadXml(reader);
                     break;
 
                 case "dTable":

@@ -85,13 +85,13 @@ class ChartAxisValuePanel : OptionsPanelBase
 
 	internal override void HandleChange(object sender, ChangeEventArgs e)
 	{
-		Tone type = e.GetTone();
-		double value = e.GetValue();
-		double lowerBound = e.GetLowerBound();
+		Tone type = e.GetRangeKind();
+		double value = e.GetMinimum();
+		double maximum = e.GetMaximum();
 		bool logAxis = this.checkBoxLogarithmic.Checked;
 
 		// Min, max and crosses are re-validated by scale type. On a logarithmic axis they get the
-		// Tone.Three rule, on a linear axis Tone.Zero; value and lower bound are passed through as
+		// Tone.Three rule, on a linear axis Tone.Zero; the minimum and maximum are passed through as
 		// received.
 		if (sender == this.textBoxMin || sender == this.textBoxMax)
 		{
@@ -110,12 +110,12 @@ class ChartAxisValuePanel : OptionsPanelBase
 		else if (sender == this.textBoxMajor || sender == this.textBoxMinor)
 		{
 			// On a logarithmic axis the major and minor units are validated against the current
-			// log base text, so a unit of 10 is checked with base 10 as the value. On a linear
+			// log base text, so a unit of 10 is checked with base 10 as the minimum. On a linear
 			// axis the check uses Tone.Three with a value of 0.
 			if (logAxis)
 			{
 				type = Tone.Two;
-				value = this.textBoxValueLogBase.GetValue();
+				value = this.textBoxValueLogBase.GetParsedValue();
 			}
 			else
 			{
@@ -124,11 +124,11 @@ class ChartAxisValuePanel : OptionsPanelBase
 			}
 		}
 
-		// The tone, value and lower bound are always written back to the event args, even for
+		// The tone, minimum and maximum are always written back to the event args, even for
 		// senders not matched above.
-		e.SetTone(type);
-		e.SetValue(value);
-		e.SetLowerBound(lowerBound);
+		e.SetRangeKind(type);
+		e.SetMinimum(value);
+		e.SetMaximum(maximum);
 	}
 
 	internal override void UpdateEnabled()
@@ -147,7 +147,7 @@ class ChartAxisValuePanel : OptionsPanelBase
 	{
 		// HasAxis is read through the AxisAdapter cast, while every other setting is read from the
 		// IAxis interface.
-		this.checkBoxHasAxis.Checked = this.AxisAn.HasAxis();
+		this.checkBoxHasAxis.Checked = this.AxisAn.IsVisible();
 		this.checkBoxHasMajorGridlines.Checked = this.AnyIAxis.HasMajorGridlines;
 		this.checkBoxHasMinorGridlines.Checked = this.AnyIAxis.HasMinorGridlines;
 		this.checkBoxReversed.Checked = this.AnyIAxis.ReversePlotOrder;
@@ -197,15 +197,14 @@ class ChartAxisValuePanel : OptionsPanelBase
 				break;
 		}
 
-		// The validators are told the text came from the axis only after every box has been
-		// filled. This ordering means a check that reads another box, such as log base, sees
+		// The validators run only after every box has been filled. This ordering means a check that reads another box, such as log base, sees
 		// current values.
-		this.textBoxValueMin.OnRemoteValueChanged();
-		this.textBoxValueMax.OnRemoteValueChanged();
-		this.textBoxValueMajor.OnRemoteValueChanged();
-		this.textBoxValueMinor.OnRemoteValueChanged();
-		this.textBoxValueLogBase.OnRemoteValueChanged();
-		this.textBoxValueCrosses.OnRemoteValueChanged();
+		this.textBoxValueMin.ValidateInput();
+		this.textBoxValueMax.ValidateInput();
+		this.textBoxValueMajor.ValidateInput();
+		this.textBoxValueMinor.ValidateInput();
+		this.textBoxValueLogBase.ValidateInput();
+		this.textBoxValueCrosses.ValidateInput();
 	}
 
 	/// <summary>
@@ -262,30 +261,30 @@ class ChartAxisValuePanel : OptionsPanelBase
 			// Auto flag. In auto mode the typed value still goes along.
 			if (min)
 			{
-				this.textBoxValueMin.MarkLocal();
-				action.SetMinimumScale(this.textBoxValueMin.GetValue(), this.radioButtonMinAuto.Checked);
+				this.textBoxValueMin.ValidateInput();
+				action.SetMinimumScale(this.textBoxValueMin.GetParsedValue(), this.radioButtonMinAuto.Checked);
 			}
 			if (max)
 			{
-				this.textBoxValueMax.MarkLocal();
-				action.SetMaximumScale(this.textBoxValueMax.GetValue(), this.radioButtonMaxAuto.Checked);
+				this.textBoxValueMax.ValidateInput();
+				action.SetMaximumScale(this.textBoxValueMax.GetParsedValue(), this.radioButtonMaxAuto.Checked);
 			}
 			if (major)
 			{
-				this.textBoxValueMajor.MarkLocal();
-				action.SetMajorUnit(this.textBoxValueMajor.GetValue(), this.radioButtonMajorAuto.Checked);
+				this.textBoxValueMajor.ValidateInput();
+				action.SetMajorUnit(this.textBoxValueMajor.GetParsedValue(), this.radioButtonMajorAuto.Checked);
 			}
 			if (minor)
 			{
-				this.textBoxValueMinor.MarkLocal();
-				action.SetMinorUnit(this.textBoxValueMinor.GetValue(), this.radioButtonMinorAuto.Checked);
+				this.textBoxValueMinor.ValidateInput();
+				action.SetMinorUnit(this.textBoxValueMinor.GetParsedValue(), this.radioButtonMinorAuto.Checked);
 			}
 			// Toggling logarithmic and editing the base both send the scale type and the base
 			// together.
 			if (log)
 			{
-				this.textBoxValueLogBase.MarkLocal();
-				action.SetScaleType(this.checkBoxLogarithmic.Checked ? SpreadsheetGear.Charts.ScaleType.Logarithmic : SpreadsheetGear.Charts.ScaleType.Linear, this.textBoxValueLogBase.GetValue());
+				this.textBoxValueLogBase.ValidateInput();
+				action.SetScaleType(this.checkBoxLogarithmic.Checked ? SpreadsheetGear.Charts.ScaleType.Logarithmic : SpreadsheetGear.Charts.ScaleType.Linear, this.textBoxValueLogBase.GetParsedValue());
 			}
 
 			this.ExecuteCommand(action);
@@ -295,7 +294,7 @@ class ChartAxisValuePanel : OptionsPanelBase
 		}
 		else if (crosses)
 		{
-			this.textBoxValueCrosses.MarkLocal();
+			this.textBoxValueCrosses.ValidateInput();
 			SpreadsheetGear.Charts.AxisCrosses crossesAxisCrosses;
 			// If no other crosses button is checked, the choice falls back to Custom.
 			if (this.radioButtonCrossesAuto.Checked)
@@ -307,7 +306,7 @@ class ChartAxisValuePanel : OptionsPanelBase
 			else
 				crossesAxisCrosses = SpreadsheetGear.Charts.AxisCrosses.Custom;
 			// The crosses value is sent with every crosses change, not only when Custom is chosen.
-			double crossesAxisCrossesAt = textBoxValueCrosses.GetValue();
+			double crossesAxisCrossesAt = textBoxValueCrosses.GetParsedValue();
 			ChartCommand.AxisCrossesCommand action = new ChartCommand.AxisCrossesCommand(this.Chart, this.AnyIAxis, crossesAxisCrosses, crossesAxisCrossesAt);
 			this.ExecuteCommand(action);
 			this.UpdateTextBoxesEnabled();
@@ -323,12 +322,11 @@ class ChartAxisValuePanel : OptionsPanelBase
 	AxisAdapter AxisAn { get { return (AxisAdapter)(object)this.axis; } }
 	SpreadsheetGear.Charts.IChart Chart { get { return this.ChartImpl; } }
 	ChartAdapter ChartImpl { get { return this.AxisAn.GetChart(); } }
-	bool IsConfigured { get { return this.GetActiveValidator().IsHosted(); } }
+	bool IsConfigured { get { return this.GetActiveValidator().CanEditChartSheet; } }
 	/// <summary>
-	/// The Axis crosses section is only shown when the axis's display characteristic reports
-	/// IsAxisX.
+	/// The Axis crosses section is only shown when the axis group has a category axis to cross.
 	/// </summary>
-	bool HasCrossingAxis { get { return this.AxisAn.GetDisplayCharacteristic().IsAxisX(); } }
+	bool HasCrossingAxis { get { return this.AxisAn.GetGroupInfo().HasAxis(SpreadsheetGear.Charts.AxisType.Category); } }
     
 	/// <summary>
 	/// A text box is editable only when its Manual or Custom option is selected and the panel is

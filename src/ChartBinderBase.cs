@@ -7,15 +7,15 @@ abstract class ChartBinderBase : ValidatedControlBinder {
 	internal ChartBinderBase(WorkbookSetContext settings, System.Windows.Forms.Control control, System.Windows.Forms.ErrorProvider errorProvider) : base(settings, control, errorProvider) {}
 
 	internal bool HasChart() {
-		return Validator().GetHost();
+		return Validator.HasActiveChart;
 	}
 
 	internal SpreadsheetGear.Charts.IChart CurrentChart() {
-		return Validator().GetActiveChart();
+		return Validator.ActiveChart;
 	}
 
 	internal override void OnRefresh() {
-		if (BoundControl() != null) BoundControl().Enabled = Validator().IsHosted();
+		if (BoundControl != null) BoundControl.Enabled = Validator.CanEditChartSheet;
 	}
 
 	internal class ChartTypeBinder : ChartBinderBase {

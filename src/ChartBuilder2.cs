@@ -190,7 +190,7 @@ internal class ChartBuilder2
         private AxisFlags flags;
         private AxisCrosses crosses;
         private double crossesAt;
-        private bool reverseOrder;
+        private bool betweenCategories;
         private bool isMarked;
 
         internal AxisBuilder(ChartBuilder2 owner, AxisAdapter axis)
@@ -207,7 +207,7 @@ internal class ChartBuilder2
 
         internal int AxisNumber()
         {
-            return this.axis.method_0();
+            return this.axis.GetAxisGroupIndex();
         }
 
         internal int Id()
@@ -222,12 +222,12 @@ internal class ChartBuilder2
 
         /// <summary>
         /// Each setter records a flag so that Apply writes only the values that were explicitly
-        /// read. Unset values such as reverseOrder = false are never pushed.
+        /// read. Unset values such as betweenCategories = false are never pushed.
         /// </summary>
-        internal void ReverseOrder(bool reverseOrder)
+        internal void BetweenCategories(bool betweenCategories)
         {
-            this.reverseOrder = reverseOrder;
-            this.flags |= AxisFlags.ReverseOrder;
+            this.betweenCategories = betweenCategories;
+            this.flags |= AxisFlags.BetweenCategories;
         }
 
         internal void Crosses(AxisCrosses crosses)
@@ -266,26 +266,27 @@ internal class ChartBuilder2
         }
 
         /// <summary>
-        /// Scale settings apply only to Category and Value axes, in the order reverse, crosses-at,
-        /// then crosses. The label is applied for any axis type.
+        /// Scale settings describe the perpendicular axis and go to its scale, only for Category and
+        /// Value axes, in the order between, crosses-at, then crosses. The label is applied for
+        /// any axis type.
         /// </summary>
         internal void Apply()
         {
             AxisType type = this.Type();
             if ((type == AxisType.Category) || (type == AxisType.Value))
             {
-                AxisAdapter.AxisScale scale = this.axis.method_7().vmethod_0();
-                if ((this.flags & AxisFlags.ReverseOrder) != AxisFlags.None)
+                AxisAdapter.AxisScale scale = this.axis.GetCrossAxis().GetScale();
+                if ((this.flags & AxisFlags.BetweenCategories) != AxisFlags.None && !scale.IsValueScale())
                 {
-                    scale.vmethod_58(this.reverseOrder);
+                    scale.SetBetweenCategories(this.betweenCategories);
                 }
                 if ((this.flags & AxisFlags.CrossesAt) != AxisFlags.None)
                 {
-                    scale.vmethod_52(this.crossesAt, false);
+                    scale.SetCrossesAt(this.crossesAt, false);
                 }
                 if ((this.flags & AxisFlags.Crosses) != AxisFlags.None)
                 {
-                    scale.vmethod_9(this.crosses);
+                    scale.SetCrosses(this.crosses);
                 }
             }
             if (this.labelBuilder != null)
@@ -313,7 +314,7 @@ internal class ChartBuilder2
             None = 0,
             Crosses = 1,
             CrossesAt = 2,
-            ReverseOrder = 4
+            BetweenCategories = 4
         }
 
         internal class AxisLabelBuilder
@@ -339,7 +340,7 @@ internal class ChartBuilder2
             {
                 if ((this.flags & AxisLabelFlags.Committed) == AxisLabelFlags.None)
                 {
-                    this.title.method_49(this.axisBuilder.IsMarked());
+                    this.title.ApplyDefaultRotation(this.axisBuilder.IsMarked());
                 }
             }
 
@@ -522,7 +523,7 @@ internal class ChartBuilder2
                 BarGroupFlags groupFlags = this.barGroup.flags;
                 if (((groupFlags != BarGroupFlags.None) && (0 >= (this.flags & BarGroupFlags.Shape))) && (0 != (groupFlags & BarGroupFlags.Shape)))
                 {
-                    this.series.GetSeriesData().method_3().method_1(this.barGroup.shape);
+                    this.series.GetSeriesData().GetBarShape().SetShape(this.barGroup.shape);
                 }
                 if (this.pointFormatter != null)
                 {
@@ -533,7 +534,7 @@ internal class ChartBuilder2
                     PointBuilder.ReadState state = this.barGroup.formatState;
                     if ((state != null) && state.HasFillFormat())
                     {
-                        this.series.method_23().method_56(Step.Read);
+                        this.series.GetPoints().GetOrCreateDataLabels(Step.Read);
                     }
                 }
             }
@@ -565,8 +566,8 @@ internal class ChartBuilder2
                 {
                     if (!this.formatState.HasLineFormat())
                     {
-                        DataLabel sourceLabel = source.method_13();
-                        DataLabel targetLabel = this.point.method_6().method_13();
+                        DataLabel sourceLabel = source.GetContext();
+                        DataLabel targetLabel = this.point.GetLabel().GetContext();
                         // A fill format on the series copies the position and every shown flag
                         // together.
                         if (!this.formatState.HasFillFormat() && seriesState.HasFillFormat())
@@ -580,11 +581,11 @@ internal class ChartBuilder2
                         }
                         if (!this.formatState.HasTextFormat() && seriesState.HasTextFormat())
                         {
-                            targetLabel.GetFormatting().method_14(sourceLabel.GetFormatting().method_13());
+                            targetLabel.GetFormatting().SetNumberFormat(sourceLabel.GetFormatting().GetNumberFormat());
                         }
                         if (!this.formatState.HasMarkerFormat() && seriesState.HasMarkerFormat())
                         {
-                            targetLabel.GetShapeFormat().method_79(sourceLabel.GetShapeFormat());
+                            targetLabel.GetShapeFormat().CopyFrom(sourceLabel.GetShapeFormat());
                         }
                     }
                 }
@@ -627,7 +628,7 @@ internal class ChartBuilder2
                     {
                         if (this.formatState.HasAnyFlag() && !this.formatState.HasLineFormat())
                         {
-                            ChartRecords.DataLabelBase source = this.seriesBuilder.series.method_23().method_11();
+                            ChartRecords.DataLabelBase source = this.seriesBuilder.series.GetPoints().GetSeriesDataLabel();
                             if (source != null)
                             {
                                 int count = this.points.Count;

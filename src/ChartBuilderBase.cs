@@ -68,12 +68,12 @@ internal abstract class ChartBuilderBase {
     }
 
     internal KeyHandlerBase Palette() {
-        return this.ContextEvents().imethod_48();
+        return this.ContextEvents().GetDefaultKeyHandler();
     }
 
     internal SheetInputHandler Styles()
     {
-        return this.ContextEvents().imethod_50();
+        return this.ContextEvents().GetDefaultInputHandler();
     }
 
     internal ChartUpdateDescriptor ModelMetrics() {

@@ -812,7 +812,7 @@ internal abstract class ChartCommand : Command
 			if (this._title != null && this._title.Length > 0)
 			{
 				this._axis.HasTitle = true;
-				((AxisAdapter.AxisTitleWrapper)this._axis.AxisTitle).method_46(this._title);
+				((AxisAdapter.AxisTitleWrapper)this._axis.AxisTitle).SetText(this._title);
 			}
 			else
 				this._axis.HasTitle = false;

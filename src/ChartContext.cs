@@ -681,7 +681,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
 
     internal Axes.AxesImpl GetChartFormat()
     {
-        return GetChartModel().GetAxes();
+        return GetChartModel().GetAxesImpl();
     }
 
     internal int GetAxisGroupIndex()
@@ -818,7 +818,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
 
     internal bool IsCategoryAxisDate()
     {
-        return GetCategoryAxis().GetScale().IsDateAxis();
+        return GetCategoryAxis().GetScale().IsValueScale();
     }
 
     internal bool DisplaysBlanksAsZero()
@@ -1095,17 +1095,17 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         ChartRecords firstSeries = GetSeriesCollection().HasSeries() ? GetSeriesCollection().GetFirstSeries() : null;
         SeriesStyle firstStyle = firstSeries != null ? firstSeries.GetSeriesData() : null;
         BarShape barShape = seriesStyle.GetBarShape().GetShape();
-        bool smooth = seriesStyle.GetFlags3().IsSmooth();
-        bool exploded = seriesStyle.GetExplosion().IsExploded();
+        bool smooth = seriesStyle.GetFlags3().GetSmooth();
+        bool exploded = seriesStyle.GetExplosion().HasExplosion();
         bool lines = true;
         bool markers = true;
         bool bubble3D = false;
         if (firstStyle != null)
         {
-            lines = firstStyle.GetShapeFormat().LineHidden;
-            markers = firstStyle.GetMarker().IsVisible();
-            exploded = firstStyle.GetExplosion().IsExploded();
-            bubble3D = firstStyle.GetFlags3().IsBubble3D();
+            lines = firstStyle.GetShapeFormat().get_LineHidden();
+            markers = firstStyle.GetMarker().GetStyle() != MarkerStyle.None;
+            exploded = firstStyle.GetExplosion().HasExplosion();
+            bubble3D = firstStyle.GetFlags3().GetBubble3D();
         }
         return ResolveChartTypeFromFlags(A_0, barShape, lines, markers, exploded, bubble3D, smooth);
     }
@@ -1119,11 +1119,11 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     {
         SeriesStyle style = A_0.GetSeriesData();
         BarShape barShape = style.GetBarShape().GetShape();
-        bool smooth = style.GetFlags3().IsSmooth();
-        bool exploded = GetSeriesCollection().GetFirstSeries().GetSeriesData().GetExplosion().IsExploded();
-        bool lines = style.GetShapeFormat().LineHidden;
-        bool markers = style.GetMarker().IsVisible();
-        bool bubble3D = style.GetFlags3().IsBubble3D();
+        bool smooth = style.GetFlags3().GetSmooth();
+        bool exploded = GetSeriesCollection().GetFirstSeries().GetSeriesData().GetExplosion().HasExplosion();
+        bool lines = style.GetShapeFormat().get_LineHidden();
+        bool markers = style.GetMarker().GetStyle() != MarkerStyle.None;
+        bool bubble3D = style.GetFlags3().GetBubble3D();
         return ResolveChartTypeFromFlags(GetChartTypeKind(), barShape, lines, markers, exploded, bubble3D, smooth);
     }
 
@@ -1386,7 +1386,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 }
                 return ChartType.XYScatterLinesNoMarkers;
             case ChartKind.Surface:
-                bool topView = GetChartModel().GetView3DImpl().IsTopView();
+                bool topView = GetChartModel().GetView3DImpl().IsTopDown();
                 if (IsFilled())
                 {
                     if (topView)
@@ -1450,7 +1450,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 A_1 = A_1 | Permissions.View;
             }
             AxisAdapter.AxisScale scale = GetCategoryAxis().GetScale();
-            if (scale.IsDateAxis() && scale.GetScaleType() == ScaleType.Logarithmic)
+            if (scale.IsValueScale() && scale.GetScaleType() == ScaleType.Logarithmic)
             {
                 A_1 = A_1 | Permissions.Edit;
             }
@@ -1718,9 +1718,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 break;
         }
         ChartAdapter.View3D view = GetChartModel().GetView3DImpl();
-        view.SetIs3D(is3D);
+        view.SetPresent(is3D);
         view.SetClustered(clustered);
-        view.SetTopView(topView);
+        view.SetTopDownView(topView);
         // Justification.Left stands for "not an of-pie type". Of-pie types get pie settings with
         // defaults and their kind; every other type loses its pie settings.
         if (ofPieKind != Justification.Left)
@@ -2214,7 +2214,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 case "shape":
                     if ((flags & SeriesFlags.Shape) != 0)
                     {
-                        BarShape barShape = seriesStyle.GetBarShape().Read(A_0);
+                        BarShape barShape = seriesStyle.GetBarShape().ReadShape(A_0);
                         groupBuilder.Shape(barShape);
                     }
                     else
@@ -2334,7 +2334,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     // Each ser adds a series to the chart's main collection, tagged with this
                     // group's Index. The group's own list is refiltered from that collection on
                     // demand.
-                    ChartRecords series = chart.GetSeriesCollection().AddSeries(Index);
+                    ChartRecords series = chart.GetSeriesCollection().AddSeriesInternal(null, Index);
                     ChartBuilder2.BarGroupBuilder.SeriesBuilder seriesBuilder = groupBuilder.AddSeries(series);
                     series.CopyErrorBars(A_0, seriesBuilder, this, seriesKind);
                     break;
@@ -2573,9 +2573,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         }
         if ((flags & SeriesFlags.Shape) != 0)
         {
-            seriesStyle.GetBarShape().Write(A_0);
+            seriesStyle.GetBarShape().WriteShape(A_0);
         }
-        if ((flags & SeriesFlags.Marker) != 0 && seriesStyle.GetMarker().IsVisible())
+        if ((flags & SeriesFlags.Marker) != 0 && seriesStyle.GetMarker().GetStyle() != MarkerStyle.None)
         {
             A_0.WriteBoolValueElementNs("c", "marker", true);
         }
@@ -2854,7 +2854,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 }
                 break;
             case ChartFamily.Surface:
-                if (chart.GetView3DImpl().IsTopView())
+                if (chart.GetView3DImpl().IsTopDown())
                 {
                     element = ChartElementType.SurfaceChart;
                 }
@@ -3259,7 +3259,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 }
                 A_0.WriteUInt16(lineFlags);
                 A_0.FinishRecord();
-                writeSmooth = !is3D && seriesStyle.GetFlags3().IsSmooth();
+                writeSmooth = !is3D && seriesStyle.GetFlags3().GetSmooth();
                 break;
             case ChartFamily.Pie:
                 A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pie);
@@ -3277,7 +3277,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 A_0.WriteUInt16(pieFlags);
                 A_0.FinishRecord();
                 // Explosion is taken from the group-level style here, not from a series.
-                writeExplosion = seriesStyle.GetExplosion().IsExploded();
+                writeExplosion = seriesStyle.GetExplosion().HasExplosion();
                 break;
             case ChartFamily.Radar:
                 // Filled and unfilled radar use different record types with the same body. Loading
@@ -3315,7 +3315,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 }
                 A_0.WriteUInt16(scatterFlags);
                 A_0.FinishRecord();
-                writeSmooth = !is3D && seriesStyle.GetFlags3().IsSmooth();
+                writeSmooth = !is3D && seriesStyle.GetFlags3().GetSmooth();
                 break;
             case ChartFamily.Surface:
                 A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Surface);
@@ -3332,11 +3332,11 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 A_0.FinishRecord();
                 break;
         }
-        GetChartModel().GetView3DImpl().Save(A_0, this);
+        GetChartModel().GetView3DImpl().WriteBinary(A_0, this);
         // Only the group at index 0 carries the legend records.
         if (index == 0 && GetChartModel().HasLegend)
         {
-            GetChartModel().GetLegend().Save(A_0);
+            GetChartModel().GetLegend().WriteBinary(A_0);
         }
         if (upDownBars != null)
         {
@@ -4132,7 +4132,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     }
                     break;
                 case ChartFamily.Surface:
-                    owner.GetChartModel().GetView3DImpl().IsTopView();
+                    owner.GetChartModel().GetView3DImpl().IsTopDown();
                     chartKind = ChartKind.Surface;
                     dropLinesFlag = true;
                     if (!owner.IsFilled())
@@ -4464,7 +4464,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             }
             if (!hasSecondary)
             {
-                chartModel.GetAxes().RemoveAxisGroup(1);
+                chartModel.GetAxesImpl().SetGroupCount(1);
             }
         }
 
@@ -4749,7 +4749,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 ChartAdapter chart = GetChartModel();
                 int groupIndex = owner.Index;
                 list = new List<ChartRecords>();
-                List<ChartRecords> allSeries = chart.GetSeriesCollection().GetSeriesList();
+                List<ChartRecords> allSeries = chart.GetSeriesCollection().SeriesList();
                 for (int count = allSeries.Count, i = 0; i < count; i++)
                 {
                     ChartRecords series = allSeries[i];
@@ -4769,7 +4769,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetSplitData().ReadCustomSplit(A_0);
+                GetFirstSeries().GetPoints().LoadPointsCustomizer(A_0);
             }
         }
 
@@ -4777,7 +4777,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetSplitData().WriteCustomSplit(A_0);
+                GetFirstSeries().GetPoints().WriteCustomSplitPoints(A_0);
             }
         }
 
@@ -4794,7 +4794,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetSplitData().LoadCustomSplit(A_0);
+                GetFirstSeries().GetPoints().ReadDataLabelBits(A_0);
             }
         }
 
@@ -4802,7 +4802,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetSplitData().SaveCustomSplit(A_0);
+                GetFirstSeries().GetPoints().WriteDataLabelBits(A_0);
             }
         }
 

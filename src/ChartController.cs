@@ -57,7 +57,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal IChartSheet ChartSheet()
     {
-        return this.method_38().method_0();
+        return this.GetSheetInfo().method_0();
     }
 
     internal ChartSheetView ChartSheetModel()
@@ -65,22 +65,22 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
         return (ChartSheetView)this.ChartSheet();
     }
 
-    internal override IWorksheetWindowInfo WindowInfo()
+    internal override IWorksheetWindowInfo GetWindowInfo()
     {
         return this.ChartSheetModel().method_0().method_106();
     }
 
-    internal override bool IsLocked()
+    internal override bool HasPendingWork()
     {
         return this.ChartOptions().HasAnyFlag();
     }
 
-    internal override string DisplayName()
+    internal override string GetSelectionDescription()
     {
         return "";
     }
 
-    internal override string FormatCode()
+    internal override string GetNameBoxText()
     {
         return ChartPositionHelper.GetElementName(this.builder.IsUpdating() ? this.builder.ModelMetrics().method_3() : this.Selection().method_1());
     }
@@ -93,15 +93,15 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     /// Bounds are always marked dirty, but the viewport is only computed while empty; ResetViewport
     /// clears it so the next call measures again.
     /// </summary>
-    internal override void UpdateViewport(PendingState state)
+    internal override void PrepareLayout(PendingState state)
     {
         this.MarkBoundsDirty();
         if (!this.viewport.IsEmpty())
             return;
-        int num1 = this.method_20();
-        int num2 = this.method_21();
-        int num3 = this.method_25();
-        int num4 = this.method_24();
+        int num1 = this.GetLeft();
+        int num2 = this.GetTop();
+        int num3 = this.GetRight();
+        int num4 = this.GetBottom();
         this.viewport = IntRectangle.FromLTRB(num1, num2, num3, num4);
         this.layout.SetSize(this.viewport.GetWidth(), this.viewport.GetHeight());
     }
@@ -111,7 +111,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
         this.layout.OnChanged();
     }
 
-    internal override WorkbookCommandHandler GetRenderer()
+    internal override WorkbookCommandHandler GetCommandHandler()
     {
         return this.builder.AttachModel(this.Model());
     }
@@ -120,7 +120,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     /// The builder receives the negated viewport origin so the slot moves into chart-local
     /// coordinates; the controller's own tool is tried only when the builder declines.
     /// </summary>
-    internal override InteractionTool HitTestAt(
+    internal override InteractionTool GetTool(
       SlotLayout slot)
     {
         InteractionTool tool = this.builder.HitTest(this.Model(), slot, -this.Viewport().GetX(), -this.Viewport().GetY());
@@ -133,15 +133,15 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal override void Invalidate(DirtyFlags flags)
     {
-        this.method_29().method_34(flags);
+        this.GetRefreshState().method_34(flags);
         this.MarkBoundsDirty();
     }
 
-    internal override void AttachView(
+    internal override void AttachSheet(
       ActiveSheetInfo sheetInfo,
       IntRectangle bounds)
     {
-        base.AttachView(sheetInfo, bounds);
+        base.AttachSheet(sheetInfo, bounds);
         // Attaching asks for a full flag set, which repaints when any flag is set, and then forces
         // the viewport to be measured again.
         this.ApplyFlags(BorderFlags.NoneBorder, ViewFlags.NoneView, BorderFlag.All);
@@ -159,24 +159,24 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
         this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
     }
 
-    internal override void RefreshLayout()
+    internal override void ResetState()
     {
         this.ResetViewport();
         this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
     }
 
-    internal override void MarkDirty()
+    internal override void RefreshDependents()
     {
         this.ChartOptions().SetFlags(BorderFlag.Rebuild);
         this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
     }
 
-    internal override void Flush()
+    internal override void UpdateEditState()
     {
-        this.method_26().method_37();
+        this.GetEditController().method_37();
     }
 
-    internal override void Detach()
+    internal override void Deactivate()
     {
     }
 
@@ -194,7 +194,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
         {
             case Track.Open:
                 BorderStyle2 plotArea = context.GetFillForKind(BorderKind.ChartBackground);
-                this.tabBar.Place(this.method_20(), this.method_21(), this.method_22(), this.method_23());
+                this.tabBar.Place(this.GetLeft(), this.GetTop(), this.GetWidth(), this.GetHeight());
                 // The tab bar is drawn before the shift, in unshifted coordinates.
                 this.tabBar.vmethod_7(context, plotArea, null);
                 context.SetScale(num1, num2, false);
@@ -211,7 +211,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     private void MarkBoundsDirty()
     {
-        this.method_29().method_30(DirtyFlags.Bounds | DirtyFlags.Position | DirtyFlags.Size);
+        this.GetRefreshState().method_30(DirtyFlags.Bounds | DirtyFlags.Position | DirtyFlags.Size);
     }
 
     private void ResetViewport()
@@ -254,8 +254,8 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     /// </summary>
     void ICellView.imethod_4(Targets targets)
     {
-        this.method_35().RefreshChartWindow();
-        this.method_45(targets, DirtyFlags.Paint);
+        this.GetWorkbookSetContext().RefreshChartWindow();
+        this.NotifyHost(targets, DirtyFlags.Paint);
     }
 
 }

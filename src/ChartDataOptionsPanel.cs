@@ -33,12 +33,12 @@ internal class ChartDataOptionsPanel : OptionsPanelBase {
 	{
 		this.InitializeComponent();
 		this.textBoxBinding = this.CreateValidator(this.textBoxFormula, true);
-		this.textBoxBinding.SetRangeInput(true);
+		this.textBoxBinding.SetCancelOnInvalid(true);
 	}
 
 	internal override void UpdateEnabled()
 	{
-		base.Enabled = this.GetActiveValidator().IsHosted();
+		base.Enabled = this.GetActiveValidator().CanEditChartSheet;
 	}
 
 	/// <summary>
@@ -79,7 +79,7 @@ internal class ChartDataOptionsPanel : OptionsPanelBase {
 		// and Reset then resyncs the binding.
 		if (flag)
 			this.textBoxFormula.Text = "";
-		this.textBoxBinding.Reset();
+		this.textBoxBinding.ClearError();
 	}
 
 	internal override void OnAction(object sender)
@@ -89,7 +89,7 @@ internal class ChartDataOptionsPanel : OptionsPanelBase {
 			// The textbox commits its own binding before raising the action; a plot-by click must
 			// commit the typed range first so IsValid and the command see current text.
 			if (sender != this.textBoxFormula)
-				this.textBoxBinding.Commit();
+				this.textBoxBinding.ValidateInput();
 			if (this.textBoxBinding.IsValid())
 			{
 				string formula = this.textBoxFormula.Text;
@@ -152,12 +152,12 @@ internal class ChartDataOptionsPanel : OptionsPanelBase {
 
 	private bool HasChart()
 	{
-		return this.GetActiveValidator().GetHost();
+		return this.GetActiveValidator().HasActiveChart;
 	}
 
 	private IChart GetChart()
 	{
-		return this.GetActiveValidator().GetActiveChart();
+		return this.GetActiveValidator().ActiveChart;
 	}
 
 	private SpreadsheetGear.IRange EvaluateRange(string formula)

@@ -162,7 +162,7 @@ internal class ChartElementSelector
 			ChartRecords.SeriesFormatting.FormatCache formatCache = GetFormatCache(chart);
 			if (formatCache != null)
 			{
-				result = formatCache.GetFormat((elementKind == ChartElementKind.XErrorBars) ? Scale.Small : Scale.Normal);
+				result = formatCache.GetErrorBarFormat((elementKind == ChartElementKind.XErrorBars) ? Scale.Small : Scale.Normal);
 			}
 			break;
 		}
@@ -397,8 +397,8 @@ internal class ChartElementSelector
 	{
 		SetElement(kind);
 		ChartRecords records = (ChartRecords)series;
-		seriesIndex = records.GetSeriesIndex();
-		chartGroupIndex = records.GetChartGroupIndex();
+		seriesIndex = records.GetPositionIndex();
+		chartGroupIndex = records.GetIndex();
 	}
 
 	/// <summary>
@@ -409,7 +409,7 @@ internal class ChartElementSelector
 	{
 		SetElement(kind);
 		ChartRecords.ITrendlineLimits limits = (ChartRecords.ITrendlineLimits)trendline;
-		seriesIndex = limits.GetSeries().GetSeriesIndex();
+		seriesIndex = limits.GetSeries().GetPositionIndex();
 		trendlineIndex = trendline.Index;
 	}
 
@@ -510,7 +510,7 @@ internal class ChartElementSelector
 
 	private SpreadsheetGear.Charts.IAxis FindAxis(SpreadsheetGear.Charts.IChart chart)
 	{
-		return ((ChartAdapter)chart).GetAxisCollection().FindAxis(axisType, axisGroup);
+		return ((ChartAdapter)chart).GetAxesImpl().FindAxis(axisType, axisGroup);
 	}
 
 	private SpreadsheetGear.Charts.IAxisTitle GetAxisTitle(SpreadsheetGear.Charts.IChart chart)
@@ -575,7 +575,7 @@ internal class ChartElementSelector
 		ChartRecords series = (ChartRecords)GetSeries(chart);
 		if (series != null)
 		{
-			return series.GetFormatCache();
+			return series.GetErrorBars();
 		}
 		return null;
 	}

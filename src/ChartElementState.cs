@@ -15,19 +15,19 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 	private ChangeFlags flags;
 
 	[System.Runtime.CompilerServices.SpecialName]
-	ChartAdapter ChartFormat.IChartLinesSource.imethod_0()
+	ChartAdapter ChartFormat.IChartLinesSource.GetOwner()
 	{
 		return this.Owner();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	RenderFlags ChartFormat.IChartLinesSource.imethod_1()
+	RenderFlags ChartFormat.IChartLinesSource.GetFlags()
 	{
 		// Reports shadow and glow as the only render aspects this element's format handles.
 		return RenderFlags.Shadow | RenderFlags.Glow;
 	}
 
-	void ChartFormat.IChartLinesSource.imethod_2(RenderFlags a_0)
+	void ChartFormat.IChartLinesSource.RequestFlags(RenderFlags a_0)
 	{
 		// Shadow changes notify the owner only for Start-kind elements.
 		bool flag = (a_0 & RenderFlags.Shadow) != 0;
@@ -37,25 +37,25 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 			bool flag2 = @enum == Phase.Start;
 			if (flag2)
 			{
-				this.Owner().method_7();
+				this.Owner().EnsureLayout();
 			}
 		}
 	}
 
-	void ChartFormat.IChartLinesSource.imethod_3(out SpreadsheetGear.Color a_0, out Flag a_1)
+	void ChartFormat.IChartLinesSource.GetFillColorState(out SpreadsheetGear.Color a_0, out Flag a_1)
 	{
 		a_0 = SpreadsheetGear.SystemColors.Window;
 		a_1 = Flag.Set;
 	}
 
-	void ChartFormat.IChartLinesSource.imethod_4(out SpreadsheetGear.Color a_0, out LineDashStyle2 a_1, out Compare2 a_2)
+	void ChartFormat.IChartLinesSource.GetLineColorState(out SpreadsheetGear.Color a_0, out LineDashStyle2 a_1, out Compare2 a_2)
 	{
 		a_0 = SpreadsheetGear.SystemColors.WindowText;
 		a_1 = LineDashStyle2.Solid;
 		a_2 = Compare2.Less;
 	}
 
-	void ChartFormat.IChartLinesSource.imethod_5(out ColorValue a_0, out Flag a_1)
+	void ChartFormat.IChartLinesSource.GetLinePendingState(out ColorValue a_0, out Flag a_1)
 	{
 		a_0 = new ColorValue(ColorValue.LineFormatType.Window);
 		Phase @enum = this.Kind();
@@ -68,7 +68,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 		{
 			// For Start-kind elements the owner decides this flag; Run, Pause and Stop are always
 			// Clear and other kinds are Set.
-			bool flag = this.Owner().method_6().method_4();
+			bool flag = this.Owner().GetLayout().Has2DAxes();
 			if (flag)
 			{
 				a_1 = Flag.Set;
@@ -90,7 +90,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 		}
 	}
 
-	void ChartFormat.IChartLinesSource.imethod_6(out ColorValue a_0, out LineDashStyle2 a_1, out float a_2)
+	void ChartFormat.IChartLinesSource.GetLineWeightState(out ColorValue a_0, out LineDashStyle2 a_1, out float a_2)
 	{
 		a_0 = new ColorValue(ColorValue.LineFormatType.WindowText);
 		Phase @enum = this.Kind();
@@ -111,7 +111,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 		a_2 = 0.75f;
 	}
 
-	void ChartFormat.IChartLinesSource.imethod_7(MarkerStyle2 a_0)
+	void ChartFormat.IChartLinesSource.SetChangeKind(MarkerStyle2 a_0)
 	{
 	}
 
@@ -177,12 +177,12 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 
 	internal void Refresh()
 	{
-		this.owner.method_40();
+		this.owner.RequireWorksheet();
 	}
 
 	internal void CopyFrom(ChartElementState a_0)
 	{
-		this.format.method_79(a_0.format);
+		this.format.CopyFrom(a_0.format);
 		this.mode = a_0.mode;
 		this.flags = a_0.flags;
 	}
@@ -195,12 +195,12 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 
 	internal bool IsSameAs(ChartElementState a_0)
 	{
-		return this.flags == a_0.flags && this.mode == a_0.mode && this.format.method_80(a_0.format);
+		return this.flags == a_0.flags && this.mode == a_0.mode && this.format.IsSameAs(a_0.format);
 	}
 
 	internal void Reset()
 	{
-		this.format.method_85();
+		this.format.ClearOverrides();
 		this.mode = Pair.Off;
 		// Defaults are both flags set and mode Off. NeedsWrite treats this as the state that can
 		// be omitted.
@@ -215,12 +215,12 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 		case Phase.Idle:
 		case Phase.Start:
 		case Phase.Stop:
-			this.format.method_108();
-			this.format.method_111();
+			this.format.ResetFill();
+			this.format.ResetLine();
 			break;
 		case Phase.Run:
 		case Phase.Pause:
-			this.format.method_107();
+			this.format.MarkAllOverridden();
 			break;
 		}
 	}
@@ -250,7 +250,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 			case Phase.Idle:
 			case Phase.Start:
 			case Phase.Stop:
-				result = (!this.format.method_73() || !this.format.method_69());
+				result = (!this.format.get_LineIsDefault() || !this.format.get_FillIsDefault());
 				break;
 			case Phase.Run:
 			case Phase.Pause:
@@ -276,7 +276,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 			a_0.WriteShort((int)this.flags);
 			a_0.FinishRecord();
 			a_0.WriteWindow2();
-			this.format.method_93(a_0);
+			this.format.WriteLine(a_0);
 			a_0.WriteEndOfBlock();
 		}
 	}

@@ -44,17 +44,17 @@ internal abstract class ChartExplorerNode : ExplorerNode
 
 	internal SpreadsheetGear.Charts.IChart GetChart()
 	{
-		return GetValidator().method_7();
+		return GetValidator().ActiveChart;
 	}
 
 	internal bool HasChart()
 	{
-		return GetValidator().method_35();
+		return GetValidator().CanEditChartSheet;
 	}
 
 	internal bool HasPageSetup()
 	{
-		return GetValidator().method_48();
+		return GetValidator().HasActiveChart;
 	}
 
 	internal SpreadsheetGear.IPageSetup GetPageSetup()
@@ -498,13 +498,13 @@ internal abstract class ChartExplorerNode : ExplorerNode
 			Nodes.Add(new LineNode.GridlinesNodeBase.MajorGridlinesNode(GetMainForm(), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForAxis(ChartElementKind.MajorGridlines, axis))));
 			Nodes.Add(new LineNode.GridlinesNodeBase.MinorGridlinesNode(GetMainForm(), new LineFormatting.LineFormatSource.ChartLineSource(GetMainForm().GetContext(), ChartElementSelector.ForAxis(ChartElementKind.MinorGridlines, axis))));
 			// The axis title node is added only when the axis info reports a title.
-			if(GetAxisInfo().method_4().method_8())
+			if(GetAxisInfo().GetGroupInfo().SupportsAxisTitles())
 				Nodes.Add(new AxisTitleNode(GetMainForm(), axis));
 		}
 
 		private Option GetAxisKind()
 		{
-			return GetAxisInfo().method_8();
+			return GetAxisInfo().GetScaleOption();
 		}
 	}
 

@@ -37,7 +37,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			{
 				ChartPositionHelper.ThrowNoChartObject();
 			}
-			RezalvoTece();
+			ResolveLine();
 			return new LineFormat(this);
 		}
 	}
@@ -129,7 +129,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	internal SpreadsheetGear.Color get_FillColor()
 	{
 		ResolveFill();
-		SpreadsheetGear.Color color = method_15().GetPrimaryColorAt(GetWorkbook().GetThemeState());
+		SpreadsheetGear.Color color = GetFill().GetPrimaryColorAt(GetWorkbook().GetThemeState());
 		return SpreadsheetGear.Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
 	}
 
@@ -137,14 +137,14 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	internal void set_FillColor(SpreadsheetGear.Color value)
 	{
 		SetFillOverride(false);
-		method_15().SetSolidColor(value);
+		GetFill().SetSolidColor(value);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal SpreadsheetGear.Color get_LineColor()
 	{
-		RezalvoTece();
-		SpreadsheetGear.Color color = method_17().GetFill().GetPrimaryColorAt(GetWorkbook().GetThemeState());
+		ResolveLine();
+		SpreadsheetGear.Color color = GetLine().GetFill().GetPrimaryColorAt(GetWorkbook().GetThemeState());
 		return SpreadsheetGear.Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
 	}
 
@@ -152,7 +152,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	internal void set_LineColor(SpreadsheetGear.Color value)
 	{
 		SetLineOverride(false);
-		method_17().GetFill().SetSolidColor(value);
+		GetLine().GetFill().SetSolidColor(value);
 	}
 
 	/// <summary>
@@ -198,7 +198,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool get_LineNone()
 	{
-		RezalvoTece();
+		ResolveLine();
 		return lineAuto;
 	}
 
@@ -213,7 +213,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool get_LineIsDefault()
 	{
-		RezalvoTece();
+		ResolveLine();
 		return IsLineNoFill();
 	}
 
@@ -297,7 +297,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		}
 		if (copyBase)
 		{
-			method_41(other);
+			base.CopyFrom(other);
 		}
 	}
 
@@ -326,7 +326,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		{
 			if (!IsFillNoFill() || !other.IsFillNoFill())
 			{
-				result = method_44(other);
+				result = IsSameFill(other);
 			}
 		}
 		return result;
@@ -334,14 +334,14 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 
 	internal bool IsLineEqual(ChartFormat other)
 	{
-		RezalvoTece();
-		other.RezalvoTece();
+		ResolveLine();
+		other.ResolveLine();
 		bool result;
 		if ((result = lineAuto == other.lineAuto) && !lineAuto)
 		{
 			if (!IsLineNoFill() || !other.IsLineNoFill())
 			{
-				result = method_45(other);
+				result = IsSameLine(other);
 			}
 		}
 		return result;
@@ -362,7 +362,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 
 	internal double GetLineThickness()
 	{
-		return method_17().GetWidth();
+		return GetLine().GetWidth();
 	}
 
 	/// <summary>
@@ -403,7 +403,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		fillState = Polarity.Negative;
 		SpreadsheetGear.Color color = record.ReadColor();
 		record.SkipBytes(2);
-		method_58(color, colorFlag);
+		SetFillColor(color, colorFlag);
 	}
 
 	internal void ReadFillEffects(BiffRecordWriter record)
@@ -411,7 +411,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		SetFillOverride(false);
 		ChunkStream.ChunkCursor cursor = record.SecondaryBuffer();
 		cursor.ReadHeader();
-		PropertyBag.GradientStopOps.Serializer.smethod_0(this, cursor, this, true);
+		PropertyBag.GradientStopOps.Serializer.Read(this, cursor, this, true);
 	}
 
 	/// <summary>
@@ -434,7 +434,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		}
 		lineState = Sign2.Minus;
 		SpreadsheetGear.Color color = record.ReadColor();
-		method_60(color, style, weight);
+		SetLineFormat(color, style, weight);
 	}
 
 	internal void ReadNothing(BiffRecordWriter record)
@@ -442,7 +442,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	}
 
 	/// <summary>
-	/// Starts from the Window color with index 78 and WindowText with index 77; method_57 may
+	/// Starts from the Window color with index 78 and WindowText with index 77; GetFillColor may
 	/// replace the foreground. The return value decides whether WriteLine also emits the extension
 	/// record.
 	/// </summary>
@@ -452,7 +452,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		SpreadsheetGear.Color foreground = SpreadsheetGear.SystemColors.Window;
 		int foregroundIndex = 78;
 		bool noPattern;
-		bool result = method_57(ref foreground, ref foregroundIndex, out noPattern);
+		bool result = GetFillColor(ref foreground, ref foregroundIndex, out noPattern);
 		int foregroundArgb = foreground.ToArgb();
 		int backgroundArgb = SpreadsheetGear.SystemColors.WindowText.ToArgb();
 		int backgroundIndex = 77;
@@ -477,8 +477,8 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	{
 		record.WriteRecordHeader(BiffRecordWriter.RecordType2.GelFrame);
 		ChunkStream.ChunkCursor cursor = record.SecondaryBuffer();
-		method_48(true);
-		PropertyBag.GradientStopOps.Serializer.smethod_1(this, cursor);
+		Flush(true);
+		PropertyBag.GradientStopOps.Serializer.Write(this, cursor);
 		if (record.PendingBytes() == 0)
 		{
 			record.RewindFour();
@@ -488,17 +488,17 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	}
 
 	/// <summary>
-	/// Defaults are WindowText with index 77, style Solid and weight Less, unless method_59
+	/// Defaults are WindowText with index 77, style Solid and weight Less, unless GetLineFormat
 	/// replaces them. Only bit 2 of the flags is written.
 	/// </summary>
 	internal void WriteLineProperties(BiffRecordWriter record)
 	{
-		RezalvoTece();
+		ResolveLine();
 		SpreadsheetGear.Color color = SpreadsheetGear.SystemColors.WindowText;
 		int colorIndex = 77;
 		LineDashStyle2 style = LineDashStyle2.Solid;
 		Compare2 weight = Compare2.Less;
-		method_59(ref color, ref colorIndex, ref style, ref weight);
+		GetLineFormat(ref color, ref colorIndex, ref style, ref weight);
 		int argb = color.ToArgb();
 		record.WriteRecordHeader(BiffRecordWriter.RecordType2.LineFormat);
 		record.WriteColor(argb);
@@ -582,12 +582,12 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			writer.WriteStartNsElement("c", "spPr");
 			if (writeFill && !fillAuto)
 			{
-				method_56(writer);
+				WriteFill(writer);
 			}
 			if (writeLine && !lineAuto)
 			{
 				int width = (int)PropertyBag.PointsToEmu(lineWidth);
-				method_53(writer, width);
+				WriteLine(writer, width);
 			}
 			writer.CloseElement();
 		}
@@ -620,7 +620,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		{
 			if (resolve)
 			{
-				RezalvoTece();
+				ResolveLine();
 			}
 			if (!lineAuto)
 			{
@@ -698,18 +698,18 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	internal void ResetLine()
 	{
 		SetLineOverride(false);
-		method_17().GetFill().SetNoFill();
+		GetLine().GetFill().SetNoFill();
 	}
 
 	internal void SetLineWeight(double weight)
 	{
-		method_17().SetWidth(weight);
+		GetLine().SetWidth(weight);
 	}
 
 	internal void ResolveAll()
 	{
 		ResolveFill();
-		RezalvoTece();
+		ResolveLine();
 	}
 
 	/// <summary>
@@ -743,7 +743,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	[System.Runtime.CompilerServices.SpecialName]
 	private bool IsFillNoFill()
 	{
-		return method_15().FillType() == FillFormat2.FillKind.NoFill;
+		return GetFill().FillType == FillFormat2.FillKind.NoFill;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -755,7 +755,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	[System.Runtime.CompilerServices.SpecialName]
 	private bool IsLineNoFill()
 	{
-		return method_17().GetFill().FillType() == FillFormat2.FillKind.NoFill;
+		return GetLine().GetFill().FillType == FillFormat2.FillKind.NoFill;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -798,12 +798,12 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			{
 			case Polarity.Positive:
 				source.GetFillColorState(out color, out flag);
-				method_58(color, flag);
+				SetFillColor(color, flag);
 				fillAuto = false;
 				break;
 			case Polarity.Neutral:
 				source.GetLinePendingState(out colorValue, out flag);
-				fill = method_15();
+				fill = GetFill();
 				if (flag == Flag.Set)
 				{
 					fill.SetSolidColor(colorValue);
@@ -823,7 +823,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	/// Zero applies a solid line of the source's width and color only when its style is Solid;
 	/// any other style gives a no-fill line.
 	/// </summary>
-	private void RezalvoTece()
+	private void ResolveLine()
 	{
 		source.RequestFlags(RenderFlags.Glow);
 		if (lineState != Sign2.Minus)
@@ -835,7 +835,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				LineDashStyle2 colorStyle;
 				Compare2 weight;
 				source.GetLineColorState(out color, out colorStyle, out weight);
-				method_60(color, colorStyle, weight);
+				SetLineFormat(color, colorStyle, weight);
 				lineAuto = false;
 			}
 			else if (state == Sign2.Zero)
@@ -844,10 +844,10 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				LineDashStyle2 style;
 				float width;
 				source.GetLineWeightState(out colorValue, out style, out width);
-				LineFormat2 line = method_17();
+				LineFormat2 line = GetLine();
 				if (style == LineDashStyle2.Solid)
 				{
-					line.method_18(SpreadsheetGear.Shapes.LineDashStyle.Solid, width, colorValue);
+					line.Initialize(SpreadsheetGear.Shapes.LineDashStyle.Solid, width, colorValue);
 				}
 				else
 				{
@@ -865,8 +865,8 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			LineDashStyle2 pendingStyle;
 			float pendingWidth;
 			source.GetLineWeightState(out pendingColor, out pendingStyle, out pendingWidth);
-			LineFormat2 pendingLine = method_17();
-			pendingLine.method_18(SpreadsheetGear.Shapes.LineDashStyle.Solid, pendingLine.GetWidth(), pendingColor);
+			LineFormat2 pendingLine = GetLine();
+			pendingLine.Initialize(SpreadsheetGear.Shapes.LineDashStyle.Solid, pendingLine.GetWidth(), pendingColor);
 			lineWidthPending = false;
 		}
 	}
@@ -899,7 +899,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		{
 			get
 			{
-				RezalvoTeces();
+				ResolveLines();
 				return new LineFormat(this);
 			}
 		}
@@ -1085,11 +1085,11 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 			}
 		}
 
-		private void RezalvoTeces()
+		private void ResolveLines()
 		{
 			for (int count = GetCount(), index = 0; index < count; index++)
 			{
-				GetItem(index).RezalvoTece();
+				GetItem(index).ResolveLine();
 			}
 		}
 
@@ -1172,9 +1172,9 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				if (ApplyFill)
 				{
 					// Marking the fill custom and resolved first keeps a pending default from
-					// overwriting the fill that method_54 reads on the next ResolveFill.
+					// overwriting the fill that ReadFill reads on the next ResolveFill.
 					Format.SetFillOverride(false);
-					Format.method_54(Reader);
+					Format.ReadFill(Reader);
 					return;
 				}
 				Reader.SkipElement();
@@ -1195,10 +1195,10 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 				// Same reason as for the fill: without this, a pending default would replace the
 				// line read here.
 				Format.SetLineOverride(false);
-				if (!Format.method_50(Reader, (int)PropertyBag.PointsToEmu(LineWidth)))
+				if (!Format.ReadLine(Reader, (int)PropertyBag.PointsToEmu(LineWidth)))
 				{
 					// The flag must be set after SetLineOverride(false), which clears it. When
-					// method_50 returns false, the next RezalvoTece re-applies a solid line with
+					// ReadLine returns false, the next ResolveLine re-applies a solid line with
 					// the source's color and keeps the width already on the line.
 					Format.lineWidthPending = true;
 				}

@@ -137,7 +137,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 
 	internal void BeginEdit()
 	{
-		GetChart().method_40();
+		GetChart().RequireWorksheet();
 	}
 
 	internal void SetFormat(CellFormat format)
@@ -237,7 +237,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 
 	internal void SetPosition(CellEventKind kind, EffectFlags flags)
 	{
-		GetChart().method_59(kind, flags);
+		GetChart().MarkDirty(kind, flags);
 	}
 
 	/// <summary>
@@ -254,7 +254,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 				case "tx": this.BindRichTextHandler(reader); break;
 				case "layout": this.GetTextOptions().BindReader(reader); break;
 				case "overlay": this.GetTextOptions().SetOverlayFlag(!reader.ReadToggleElement()); break;
-				case "spPr": this.GetChartGroup().method_100(reader); break;
+				case "spPr": this.GetChartGroup().ReadShapeDefaults(reader); break;
 				case "txPr": this.WriteRichText(reader); break;
 				case "extLst": reader.SkipElement(); break;
 				default: reader.SkipElement(); break;
@@ -272,7 +272,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 		WriteTextBody(writer);
 		GetTextOptions().WriteLayout(writer);
 		GetTextOptions().WriteOverlay(writer);
-		GetChartGroup().method_102(writer);
+		GetChartGroup().WriteShapeDefaults(writer);
 		WriteTextProperties(writer, null);
 		writer.CloseElement();
 	}
@@ -287,7 +287,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 				case "layout": this.GetTextOptions().BindReader(reader); break;
 				case "tx": this.BindRichTextHandler(reader); break;
 				case "numFmt": this.GetTextModel().ReadRangeFormula(reader); break;
-				case "spPr": this.GetChartGroup().method_100(reader); break;
+				case "spPr": this.GetChartGroup().ReadShapeDefaults(reader); break;
 				case "txPr": this.WriteRichText(reader); break;
 				case "extLst": reader.SkipElement(); break;
 				default: reader.SkipElement(); break;
@@ -304,7 +304,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 		GetTextOptions().WriteLayout(writer);
 		WriteTextBody(writer);
 		GetTextModel().WriteNumberFormat(writer, false);
-		GetChartGroup().method_102(writer);
+		GetChartGroup().WriteShapeDefaults(writer);
 		WriteTextProperties(writer, null);
 		writer.CloseElement();
 	}
@@ -378,7 +378,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	internal void WriteDataLabel(ElementWriter2 writer, DataLabel other, bool includeSource)
 	{
 		GetTextModel().WriteNumberFormat(writer, includeSource);
-		GetChartGroup().method_102(writer);
+		GetChartGroup().WriteShapeDefaults(writer);
 		WriteTextProperties(writer, other);
 		// Positions outside this switch leave position null, so no dLblPos element is written.
 		string position = null;

@@ -276,10 +276,10 @@ internal class ChartLayout
 						{
 							this.categorySource = categories;
 							categoryAxis = element.GetCategoryAxis();
-							AxisAdapter.AxisScale scale = categoryAxis.vmethod_0();
-							if (!scale.vmethod_11() && scale.method_4().method_4() && scale.vmethod_4() != SpreadsheetGear.Charts.CategoryType.CategoryScale && categories.ValueKind() == Stage.Approved && categories.DataMode() == Anchor.Page && (categories.StyleFlags() & Bits.First) != 0 && !categories.HasNestedSeries())
+							AxisAdapter.AxisScale scale = categoryAxis.GetScale();
+							if (!scale.IsValueScale() && scale.GetGroupInfo().SupportsTimeScale() && scale.GetCategoryType() != SpreadsheetGear.Charts.CategoryType.CategoryScale && categories.ValueKind() == Stage.Approved && categories.DataMode() == Anchor.Page && (categories.StyleFlags() & Bits.First) != 0 && !categories.HasNestedSeries())
 							{
-								switch (scale.vmethod_4())
+								switch (scale.GetCategoryType())
 								{
 								case SpreadsheetGear.Charts.CategoryType.TimeScale:
 									useDateScale = true;
@@ -602,7 +602,7 @@ internal class ChartLayout
 
 		internal bool ScaleValue(int index, ref double value)
 		{
-			double total = this.stackTotals.method_1(index, 0);
+			double total = this.stackTotals[index, 0];
 			if (total > 0.0)
 			{
 				value /= total;
@@ -615,7 +615,7 @@ internal class ChartLayout
 		{
 			if (point != null && point.IsClosed())
 			{
-				double total = this.stackTotals.method_1(index, 0);
+				double total = this.stackTotals[index, 0];
 				if (total > 0.0)
 				{
 					point.SetMargin(point.GetMargin() / total);
@@ -745,14 +745,14 @@ internal class ChartLayout
 										{
 											if (isPercent)
 											{
-												this.stackTotals.method_2(p, 0, System.Math.Abs(value));
+												this.stackTotals[p, 0] = System.Math.Abs(value);
 											}
 										}
 										else
 										{
 											if (isPercent)
 											{
-												this.stackTotals.method_2(p, 0, this.stackTotals.method_1(p, 0) + System.Math.Abs(value));
+												this.stackTotals[p, 0] = this.stackTotals[p, 0] + System.Math.Abs(value);
 											}
 											for (int k = s; k-- > 0; )
 											{
@@ -1091,7 +1091,7 @@ internal class ChartLayout
 								case ChartFamily.Line:
 									if (element.IsHorizontalBar())
 									{
-										reverse = (!element.IsStackedAny() && !element.GetCategoryAxis().vmethod_0().vmethod_31());
+										reverse = (!element.IsStackedAny() && !element.GetCategoryAxis().GetScale().IsReversed());
 									}
 									else
 									{
@@ -1455,7 +1455,7 @@ internal class ChartLayout
 
 			internal void GetErrorRange(int index, out double start, out double end, out Alignment2 state)
 			{
-				start = this.ranges.method_1(index, 0);
+				start = this.ranges[index, 0];
 				if (double.IsNaN(start))
 				{
 					end = 0.0;
@@ -1463,7 +1463,7 @@ internal class ChartLayout
 					state = Alignment2.Center;
 					return;
 				}
-				end = this.ranges.method_1(index, 1);
+				end = this.ranges[index, 1];
 				state = Alignment2.Start;
 			}
 
@@ -1612,8 +1612,8 @@ internal class ChartLayout
 							}
 						}
 					}
-					this.ranges.method_2(i, 0, start);
-					this.ranges.method_2(i, 1, end);
+					this.ranges[i, 0] = start;
+					this.ranges[i, 1] = end;
 				}
 			}
 		}
@@ -1841,7 +1841,7 @@ internal class ChartLayout
 				ChartAdapter chart = this.GetChart();
 				CharBuffer buffer = chart.GetCalcContext().struct98_2;
 				buffer.SetLength(0);
-				NumberFormat2 format = label.GetFormatting().Range();
+				NumberFormat2 format = label.GetFormatting().GetNumberFormat();
 				if (format == null)
 				{
 					format = chart.GetAxisFormula();
@@ -1885,11 +1885,11 @@ internal class ChartLayout
 					case SpreadsheetGear.Charts.TrendlineType.Polynomial:
 					{
 						bool hasTerm = false;
-						int power = this.coefficients.int_1;
+						int power = this.coefficients.count;
 						while (power-- > 0)
 						{
 							double exponent = (double)(power + 1);
-							double coefficient = this.coefficients.Item(power);
+							double coefficient = this.coefficients[power];
 							if (coefficient != 0.0)
 							{
 								if (coefficient != 1.0)
@@ -2078,8 +2078,8 @@ internal class ChartLayout
 								averageX = double.NaN;
 								averageY = double.NaN;
 							}
-							this.movingAverage.method_2(row, 0, averageX);
-							this.movingAverage.method_2(row, 1, averageY);
+							this.movingAverage[row, 0] = averageX;
+							this.movingAverage[row, 1] = averageY;
 							item.GetValuePoint(row, out x, out y, out state);
 							if (!double.IsNaN(y))
 							{
@@ -2162,8 +2162,8 @@ internal class ChartLayout
 					{
 						return;
 					}
-					int rows = x.Rows();
-					int columns = x.Columns();
+					int rows = x.Rows;
+					int columns = x.Columns;
 					int coefficientCount = addConstant ? (columns - 1) : columns;
 					Matrix2 design = null;
 					Matrix2 observed = null;
@@ -2185,8 +2185,8 @@ internal class ChartLayout
 						{
 							Matrix2.FitLine(x, y, out this.slope, out this.intercept);
 							fit = context.GetXCache().AllocateVector(2);
-							fit.method_1(0, this.slope);
-							fit.method_1(1, this.intercept);
+							fit[0] = this.slope;
+							fit[1] = this.intercept;
 							constant = this.intercept;
 							if (exponentiate)
 							{
@@ -2197,7 +2197,7 @@ internal class ChartLayout
 						{
 							Matrix2.FitThroughOrigin(x, y, out this.slope);
 							fit = context.GetXCache().AllocateVector(1);
-							fit.method_1(0, this.slope);
+							fit[0] = this.slope;
 							this.intercept = fixedIntercept;
 						}
 					}
@@ -2209,7 +2209,7 @@ internal class ChartLayout
 						int degree = coefficientCount;
 						if (interceptIsAuto)
 						{
-							this.intercept = fit.Item(degree);
+							this.intercept = fit[degree];
 							constant = this.intercept;
 						}
 						else
@@ -2219,12 +2219,12 @@ internal class ChartLayout
 						this.coefficients = new Matrix2.MatrixView(degree);
 						for (int j = 0; j < degree; j++)
 						{
-							double coefficient = fit.Item(j);
+							double coefficient = fit[j];
 							if (!MathHelper.IsFinite(ref coefficient))
 							{
 								coefficient = 0.0;
 							}
-							this.coefficients.method_1(j, coefficient);
+							this.coefficients[j] = coefficient;
 						}
 					}
 					if (!MathHelper.IsFinite(ref this.slope))
@@ -2245,7 +2245,7 @@ internal class ChartLayout
 						Matrix2.MatrixView predicted = y.GetColumn(0);
 						for (int k = 0; k < rows; k++)
 						{
-							predicted.method_1(k, BlasKernels.Dot(termCount, design.Data(), design.ElementIndex(k, 0), design.Stride(), fit.double_0, fit.int_0, 1) + constant);
+							predicted[k] = BlasKernels.Dot(termCount, design.Data, design.ElementIndex(k, 0), design.Stride, fit.data, fit.offset, 1) + constant;
 						}
 						Matrix2.LeastAngleSolver.FitStatistics statistics = new Matrix2.LeastAngleSolver.FitStatistics(rows, parameterCount, design, observed, ref fit, ref predicted, ref scratch, context.GetXCache(), interceptIsAuto);
 						this.rSquared = statistics.RSquared;
@@ -2269,14 +2269,14 @@ internal class ChartLayout
 					SpreadsheetGear.Charts.TrendlineType type = this.GetTrendlineType();
 					if (type == SpreadsheetGear.Charts.TrendlineType.MovingAvg)
 					{
-						int rows = this.movingAverage.Rows();
+						int rows = this.movingAverage.Rows;
 						for (int i = 0; i < rows; i++)
 						{
-							double x = this.movingAverage.method_1(i, 0);
-							double y = this.movingAverage.method_1(i, 1);
+							double x = this.movingAverage[i, 0];
+							double y = this.movingAverage[i, 1];
 							if (!double.IsNaN(x) && !double.IsNaN(y))
 							{
-								this.movingAverage.method_2(i, 0, scaler.ToIndex(x));
+								this.movingAverage[i, 0] = scaler.ToIndex(x);
 							}
 						}
 					}
@@ -2320,11 +2320,11 @@ internal class ChartLayout
 					case SpreadsheetGear.Charts.TrendlineType.Polynomial:
 					{
 						y = this.intercept;
-						int degree = this.coefficients.int_1;
+						int degree = this.coefficients.count;
 						for (int j = 0; j < degree; j++)
 						{
 							double exponent = (double)(j + 1);
-							double coefficient = this.coefficients.Item(j);
+							double coefficient = this.coefficients[j];
 							y += coefficient * MathHelper.Power(x, exponent);
 						}
 						break;
@@ -2352,8 +2352,8 @@ internal class ChartLayout
 								x -= 1.0;
 							}
 						}
-						target.method_2(i, 0, x);
-						target.method_2(i, 1, y);
+						target[i, 0] = x;
+						target[i, 1] = y;
 					}
 					else
 					{
@@ -2589,8 +2589,8 @@ internal class ChartLayout
 
 		internal void GetValuePoint(int index, out double x, out double y, out Alignment2 state)
 		{
-			x = this.GetXMatrix().method_1(index, 0);
-			y = this.GetYMatrix().method_1(index, 0);
+			x = this.GetXMatrix()[index, 0];
+			y = this.GetYMatrix()[index, 0];
 			if (!double.IsNaN(x) && !double.IsNaN(y))
 			{
 				state = Alignment2.Start;
@@ -2602,7 +2602,7 @@ internal class ChartLayout
 		internal void GetFullValuePoint(int index, out double x, out double y, out double value, out Alignment2 state)
 		{
 			this.GetValuePoint(index, out x, out y, out state);
-			value = this.GetExtraMatrix().method_1(index, 0);
+			value = this.GetExtraMatrix()[index, 0];
 		}
 
 		internal bool FillMatrices(ChartLayout.LayoutContext context, out Matrix2 xValues, out Matrix2 yValues, double intercept, bool interceptIsAuto, bool addConstant, bool logX, bool logY, int order)
@@ -2682,9 +2682,9 @@ internal class ChartLayout
 								{
 									y -= intercept;
 								}
-								yValues.method_2(row, term, y);
+								yValues[row, term] = y;
 							}
-							xValues.method_2(row, term, x);
+							xValues[row, term] = x;
 							row++;
 						}
 					}
@@ -2884,11 +2884,11 @@ internal class ChartLayout
 									storedValue = double.NaN;
 								}
 							}
-							this.xMatrix.method_2(i, 0, storedX);
-							this.yMatrix.method_2(i, 0, storedY);
+							this.xMatrix[i, 0] = storedX;
+							this.yMatrix[i, 0] = storedY;
 							if (this.isStackedAny)
 							{
-								this.extraMatrix.method_2(i, 0, storedValue);
+								this.extraMatrix[i, 0] = storedValue;
 							}
 						}
 						if (isSmooth)
@@ -3272,8 +3272,8 @@ internal class ChartLayout
 		{
 			this.seriesLayout = layout;
 			this.axisGroup = layout.GetAxisGroup();
-			AxisAdapter.AxisScale categoryScale = this.GetSeriesElement().GetCategoryAxis().vmethod_0();
-			AxisAdapter.AxisScale valueScale = this.GetSeriesElement().GetValueAxis().vmethod_0();
+			AxisAdapter.AxisScale categoryScale = this.GetSeriesElement().GetCategoryAxis().GetScale();
+			AxisAdapter.AxisScale valueScale = this.GetSeriesElement().GetValueAxis().GetScale();
 			this.categoryLogBase = this.GetLogBase(categoryScale);
 			this.valueLogBase = this.GetLogBase(valueScale);
 			this.ResetYRange();
@@ -3356,9 +3356,9 @@ internal class ChartLayout
 
 		private double GetLogBase(AxisAdapter.AxisScale scale)
 		{
-			if (scale.vmethod_11() && scale.vmethod_33() == SpreadsheetGear.Charts.ScaleType.Logarithmic)
+			if (scale.IsValueScale() && scale.GetScaleType() == SpreadsheetGear.Charts.ScaleType.Logarithmic)
 			{
-				return scale.vmethod_13();
+				return scale.GetLogBase();
 			}
 			return 0.0;
 		}

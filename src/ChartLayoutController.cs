@@ -369,7 +369,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 		// layout.
 		if (flags.NeedsRebuild())
 		{
-			if (chartView.HasAxes())
+			if (chartView.GetLayout().HasAxes())
 			{
 				this.builder = new ChartBuilder.AxesChartBuilder(this);
 			}

@@ -31,7 +31,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 		CellFormat DataLabel.IDataLabelSource.GetTextBody(bool a_0)
 		{
-			return this.owner.method_23().label.GetTextBody();
+			return this.owner.GetLegend().label.GetTextBody();
 		}
 
 		string DataLabel.IDataLabelSource.GetText()
@@ -132,7 +132,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 			{
 				// The source has no label, so this entry's label is released to match, rather than
 				// kept.
-				this.ReleaseLabel(this.owner.method_31());
+				this.ReleaseLabel(this.owner.GetWorksheet());
 			}
 			this.isDeleted = a_0.isDeleted;
 		}
@@ -237,7 +237,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 				this.legend.Layout().SetOverlayFlag(!this.reader.ReadToggleElement());
 				break;
 			case "spPr":
-				this.legend.FormatData().method_100(this.reader);
+				this.legend.FormatData().ReadShapeDefaults(this.reader);
 				break;
 			case "legendPos":
 			{
@@ -409,7 +409,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 	CellFormat DataLabel.IDataLabelSource.GetTextBody(bool a_0)
 	{
-		return this.Owner().method_12();
+		return this.Owner().GetDefaultTextFormat();
 	}
 
 	string DataLabel.IDataLabelSource.GetText()
@@ -436,7 +436,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 	void DataLabel.IDataLabelSource.ClearText()
 	{
-		this.Owner().method_39();
+		this.Owner().ClearSeriesStyles();
 		this.NotifyChanged(CellEventKind.const_11, EffectFlags.Blur | EffectFlags.Emboss);
 	}
 
@@ -598,7 +598,7 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 		a_0.WriteNsValueElement("c", "legendPos", value);
 		this.Layout().WriteLayout(a_0);
 		this.Layout().WriteOverlay(a_0);
-		this.FormatData().method_102(a_0);
+		this.FormatData().WriteShapeDefaults(a_0);
 		this.label.WriteDataLabel(a_0, "txPr", false);
 		a_0.CloseElement();
 	}
@@ -656,12 +656,12 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 
 	private void BeginChange()
 	{
-		this.Owner().method_40();
+		this.Owner().RequireWorksheet();
 	}
 
 	private void NotifyChanged(CellEventKind a_0, EffectFlags a_1)
 	{
-		this.Owner().method_59(a_0, a_1);
+		this.Owner().MarkDirty(a_0, a_1);
 	}
 
 	private void ApplyPosition(SpreadsheetGear.Charts.LegendPosition a_0)

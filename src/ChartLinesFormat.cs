@@ -19,44 +19,44 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  ChartAdapter ChartFormat.IChartLinesSource.GetChartModel()
+  ChartAdapter ChartFormat.IChartLinesSource.GetOwner()
   {
     return this.chartAdapter;
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  RenderFlags ChartFormat.IChartLinesSource.GetRenderFlags()
+  RenderFlags ChartFormat.IChartLinesSource.GetFlags()
   {
-    // Always reports the glow flag, and SetRenderFlags discards what it is given, so the flags
+    // Always reports the glow flag, and RequestFlags discards what it is given, so the flags
     // cannot be changed through this source.
     return RenderFlags.Glow;
   }
 
-  void ChartFormat.IChartLinesSource.SetRenderFlags(RenderFlags flags)
+  void ChartFormat.IChartLinesSource.RequestFlags(RenderFlags flags)
   {
   }
 
-  void ChartFormat.IChartLinesSource.GetDefaultFill(out SpreadsheetGear.Color color, out Flag visible)
+  void ChartFormat.IChartLinesSource.GetFillColorState(out SpreadsheetGear.Color color, out Flag visible)
   {
     color = SpreadsheetGear.SystemColors.Window;
     visible = Flag.Set;
   }
 
-  void ChartFormat.IChartLinesSource.GetDefaultLine(out SpreadsheetGear.Color color, out LineDashStyle2 dashStyle, out Compare2 compare)
+  void ChartFormat.IChartLinesSource.GetLineColorState(out SpreadsheetGear.Color color, out LineDashStyle2 dashStyle, out Compare2 compare)
   {
     color = SpreadsheetGear.SystemColors.WindowText;
     dashStyle = LineDashStyle2.Solid;
     compare = Compare2.Less;
   }
 
-  void ChartFormat.IChartLinesSource.GetDefaultFillColor(out ColorValue color, out Flag visible)
+  void ChartFormat.IChartLinesSource.GetLinePendingState(out ColorValue color, out Flag visible)
   {
     // No fill colour, with visibility cleared: lines carry only a stroke in the open-XML model.
     color = null;
     visible = Flag.Clear;
   }
 
-  void ChartFormat.IChartLinesSource.GetDefaultLineColor(out ColorValue color, out LineDashStyle2 dashStyle, out float weight)
+  void ChartFormat.IChartLinesSource.GetLineWeightState(out ColorValue color, out LineDashStyle2 dashStyle, out float weight)
   {
     color = new ColorValue(ColorValue.LineFormatType.Automatic);
     dashStyle = LineDashStyle2.Solid;
@@ -64,7 +64,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
     weight = 0.75f;
   }
 
-  void ChartFormat.IChartLinesSource.SetMarkerStyle(MarkerStyle2 style)
+  void ChartFormat.IChartLinesSource.SetChangeKind(MarkerStyle2 style)
   {
   }
 
@@ -89,7 +89,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
 
   internal void ApplyFormat()
   {
-    this.chartFormat.Apply();
+    this.chartFormat.ClearOverrides();
   }
 
   internal void AttachToElement(ElementReader reader)
@@ -106,14 +106,14 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
   {
     // The element is always written in the "c" prefix under the caller's name, wrapping only the
     // shape properties.
-    writer.WriteStartElement("c", name);
-    this.chartFormat.WriteShapeProperties(writer);
+    writer.WriteStartNsElement("c", name);
+    this.chartFormat.WriteShapeDefaults(writer);
     writer.CloseElement();
   }
 
   internal void Render(BiffRecordWriter writer)
   {
-    this.chartFormat.Render(writer);
+    this.chartFormat.WriteLineProperties(writer);
   }
 
   internal ChartLinesFormat(ChartAdapter chartAdapter)
@@ -133,7 +133,7 @@ internal class ChartLinesFormat : ChartFormat.IChartLinesSource, IDropLines, IGr
     {
       string str = this.Element.GetLocalName();
       if (str == "spPr")
-        this.Owner.chartFormat.ReadShapeProperties(this.Element);
+        this.Owner.chartFormat.ReadShapeDefaults(this.Element);
       else
         this.Element.SkipElement();
     }

@@ -715,8 +715,8 @@ internal class ChartPositionHelper
 	internal static bool AreEquivalentAxes(CellFormat first, CellFormat second)
 	{
 		// Two references to the same object, including two nulls, count as equal. If exactly one
-		// of them is null, the result is false. Otherwise the comparison is passed to method_55.
-		return (object)first == (object)second || (first != null && second != null && first.method_55(second));
+		// of them is null, the result is false. Otherwise the comparison is passed to EqualsFont.
+		return (object)first == (object)second || (first != null && second != null && first.EqualsFont(second));
 	}
 
 	internal static bool AreEquivalentLayouts(TextBody first, TextBody second)
@@ -753,8 +753,8 @@ internal class ChartPositionHelper
 
 	internal static bool HasLabelFlags(Workbook2 workbook)
 	{
-		// Returns true when either flag_2 or flag_3 is set.
-		return (workbook.method_161() & (Workbook2.FormatFlags2.flag_2 | Workbook2.FormatFlags2.flag_3)) != 0;
+		// Returns true when either Version4 or Version5 is set.
+		return (workbook.GetVersionFlags() & (Workbook2.FormatFlags2.Version4 | Workbook2.FormatFlags2.Version5)) != 0;
 	}
 
 	internal static double RoundToStep(double value, double step)
@@ -999,7 +999,7 @@ internal class ChartPositionHelper
 		ChartContext context = chartGroup as ChartContext;
 		if (context != null)
 		{
-			return context.method_12();
+			return context.GetChartTypeKind();
 		}
 		if (chartGroup.SeriesCollection.Count > 0)
 		{
@@ -1015,7 +1015,7 @@ internal class ChartPositionHelper
 		ChartRecords records = series as ChartRecords;
 		if (records != null)
 		{
-			return records.method_8();
+			return records.GetAxisType();
 		}
 		return ChartPositionHelper.GetChartTypeKind(series.ChartType);
 	}
@@ -1026,7 +1026,7 @@ internal class ChartPositionHelper
 		ChartContext context = chartGroup as ChartContext;
 		if (context != null)
 		{
-			return context.method_10();
+			return context.GetSeriesKind();
 		}
 		if (chartGroup.SeriesCollection.Count > 0)
 		{
@@ -1040,7 +1040,7 @@ internal class ChartPositionHelper
 		ChartRecords records = series as ChartRecords;
 		if (records != null)
 		{
-			return records.method_4().method_10();
+			return records.GetSeriesGroup().GetSeriesKind();
 		}
 		return ChartPositionHelper.GetChartTypeFamily(series.ChartType);
 	}

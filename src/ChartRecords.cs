@@ -128,14 +128,14 @@ internal class ChartRecords : ISeries, IResourceLookup
     {
         get
         {
-            return GetSeriesData().GetExplosion().GetValue();
+            return GetSeriesData().GetExplosion().GetAmount();
         }
         set
         {
             CheckWorksheet();
             ChartPositionHelper.ValidateMinimumDoubleValue(value, 0d, "Explosion");
             int explosion = (int)Math.Round(value);
-            GetSeriesData().GetExplosion().SetValue(explosion);
+            GetSeriesData().GetExplosion().SetAmount(explosion);
             GetPoints().SetExplosion(explosion);
             GetSeriesGroup().NotifyChanged(CellEventKind.Format, EffectFlags.Reflect, ShadowFlags.Inner);
         }
@@ -153,12 +153,12 @@ internal class ChartRecords : ISeries, IResourceLookup
     {
         get
         {
-            return GetSeriesData().GetFlags3().Get3DEffect();
+            return GetSeriesData().GetFlags3().GetBubble3D();
         }
         set
         {
             CheckWorksheet();
-            GetSeriesData().GetFlags3().Set3DEffect(value);
+            GetSeriesData().GetFlags3().SetBubble3D(value);
             GetPoints().Set3DEffect(value);
             GetSeriesGroup().NotifyChanged(CellEventKind.Format, EffectFlags.Reflect, ShadowFlags.Inner);
         }
@@ -496,7 +496,7 @@ internal class ChartRecords : ISeries, IResourceLookup
 
     internal ChartLayout.SeriesItemLayout GetChartFormat(bool refresh)
     {
-        return GetChartTypeFlag(refresh).GetItems().GetItem(this);
+        return GetChartTypeFlag(refresh).GetItems().FindItem(this);
     }
 
     internal SeriesStyle GetSeriesData()
@@ -768,7 +768,7 @@ internal class ChartRecords : ISeries, IResourceLookup
             {
                 case "explosion":
                     if ((flags & ErrorBarFlags.Explosion) != 0)
-                        GetSeriesData().GetExplosion().Read(reader);
+                        GetSeriesData().GetExplosion().ReadXml(reader);
                     else
                         reader.ReportError();
                     break;
@@ -927,7 +927,7 @@ internal class ChartRecords : ISeries, IResourceLookup
         if ((flags & ErrorBarFlags.Marker) != 0)
             style.GetMarker().WriteMarker(writer, false);
         if ((flags & ErrorBarFlags.Explosion) != 0)
-            style.GetExplosion().Write(writer, false);
+            style.GetExplosion().WriteXml(writer, false);
         if ((flags & ErrorBarFlags.DataPoints) != 0)
             GetPoints().WriteDataPointsXml(writer, flags, defaultScale, scale);
         if ((flags & ErrorBarFlags.DataLabels) != 0)
@@ -966,7 +966,7 @@ internal class ChartRecords : ISeries, IResourceLookup
     internal ErrorBarFlags GetSeriesFlags(ChartContext group, SeriesChartGroup chartGroupType)
     {
         ErrorBarFlags flags = ErrorBarFlags.Bubble3D;
-        bool threeDimensional = GetChartData().IsThreeDimensional();
+        bool threeDimensional = GetChartData().Is3D();
         bool stacked = group.IsStackedAny();
         switch (chartGroupType)
         {
@@ -1032,7 +1032,7 @@ internal class ChartRecords : ISeries, IResourceLookup
         switch (chartGroupType)
         {
             case SeriesChartGroup.Line:
-                if (!GetChartData().IsThreeDimensional())
+                if (!GetChartData().Is3D())
                     scale = 2.25f;
                 break;
             case SeriesChartGroup.Radar:
@@ -1550,26 +1550,26 @@ internal class ChartRecords : ISeries, IResourceLookup
             return null;
         }
 
-        void ChartSeriesReference.ISeriesHost.SetName(string name)
+        void ChartSeriesReference.ISeriesHost.SetLinkedText(string name)
         {
         }
 
-        ChartSeriesReference ChartSeriesReference.ISeriesHost.GetReference(Source source)
+        ChartSeriesReference ChartSeriesReference.ISeriesHost.GetSeries(Source source)
         {
             return GetReference(source);
         }
 
-        void ChartSeriesReference.ISeriesHost.GetAxisOptions(Source source, out Permissions permissions, out Density density)
+        void ChartSeriesReference.ISeriesHost.GetPlotOptions(Source source, out Permissions permissions, out Density density)
         {
             owner.GetAxisOptions(source, out permissions, out density);
         }
 
-        bool ChartSeriesReference.ISeriesHost.IsSourceAllowed(Source source)
+        bool ChartSeriesReference.ISeriesHost.UsesDefaultValues(Source source)
         {
             return owner.IsSourceAllowed(source);
         }
 
-        bool ChartSeriesReference.ISeriesHost.IsSourceRequired(Source source)
+        bool ChartSeriesReference.ISeriesHost.HasLinkedText(Source source)
         {
             return false;
         }
@@ -1906,7 +1906,7 @@ internal class ChartRecords : ISeries, IResourceLookup
             {
                 get
                 {
-                    return GetStyle().GetExplosion().GetValue();
+                    return GetStyle().GetExplosion().GetAmount();
                 }
                 set
                 {
@@ -1918,7 +1918,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     // follow the same rule.
                     if (Explosion != explosion)
                     {
-                        EnsureStyle().GetExplosion().SetValue(explosion);
+                        EnsureStyle().GetExplosion().SetAmount(explosion);
                         MarkDirty(CellEventKind.Format, EffectFlags.NoneEffect);
                     }
                 }
@@ -2116,15 +2116,15 @@ internal class ChartRecords : ISeries, IResourceLookup
                 get
                 {
                     CheckWorksheet();
-                    return !GetLabel().GetTextModel().HasNumberFormat();
+                    return GetLabel().GetTextModel().GetNumberFormat() == null;
                 }
                 set
                 {
                     CheckWorksheet();
-                    // Linked means no own number format, so a change is due when HasNumberFormat
+                    // Linked means no own number format, so a change is due when having an own number format
                     // equals the new value. Linking clears the format; unlinking copies the format
                     // of the point's value cell.
-                    if (GetLabel().GetTextModel().HasNumberFormat() == value)
+                    if ((GetLabel().GetTextModel().GetNumberFormat() != null) == value)
                     {
                         DataLabelBase label = EnsureLabel();
                         if (value)
@@ -2451,7 +2451,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                             break;
                         case "explosion":
                             if ((flags & ErrorBarFlags.Explosion) != 0)
-                                style.GetExplosion().Read(reader);
+                                style.GetExplosion().ReadXml(reader);
                             else
                                 reader.ReportError();
                             break;
@@ -2522,7 +2522,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     if ((flags & ErrorBarFlags.Marker) != 0)
                         writeMarker = !style.GetMarker().IsEqualTo(seriesStyle.GetMarker());
                     if ((flags & ErrorBarFlags.Explosion) != 0)
-                        writeExplosion = !(style.GetExplosion().GetValue() == seriesStyle.GetExplosion().GetValue());
+                        writeExplosion = !(style.GetExplosion().GetAmount() == seriesStyle.GetExplosion().GetAmount());
                     writeShape = !format.IsLineEqual(seriesFormat);
                     if (defaultScale && !writeShape)
                         writeShape = !format.IsFillEqual(seriesFormat);
@@ -2537,7 +2537,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                         if (writeMarker)
                             style.GetMarker().WriteMarker(writer, true);
                         if (writeExplosion)
-                            style.GetExplosion().Write(writer, true);
+                            style.GetExplosion().WriteXml(writer, true);
                         if (writeShape)
                             format.WriteShapeProperties(writer, defaultScale, true, scale);
                         if (writeExtension)
@@ -2557,7 +2557,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                         state.SetLineFormat(true);
                         break;
                     case "layout":
-                        dataLabel.GetTextOptions().ReadLayout(reader);
+                        dataLabel.GetTextOptions().BindReader(reader);
                         break;
                     case "tx":
                         dataLabel.BindRichTextHandler(reader);
@@ -2860,7 +2860,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     get
                     {
                         CheckWorksheet();
-                        return !GetSeriesDataLabel().GetTextModel().HasNumberFormat();
+                        return GetSeriesDataLabel().GetTextModel().GetNumberFormat() == null;
                     }
                     set
                     {
@@ -3145,7 +3145,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     {
                         DataPoint point = pointList[i];
                         if (point != null && point.style != null)
-                            point.style.GetExplosion().SetValue(explosion);
+                            point.style.GetExplosion().SetAmount(explosion);
                     }
                     UpdateLabelsFlag();
                 }
@@ -3156,7 +3156,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     {
                         DataPoint point = pointList[i];
                         if (point != null && point.style != null)
-                            point.style.GetFlags3().Set3DEffect(value);
+                            point.style.GetFlags3().SetBubble3D(value);
                     }
                     UpdateLabelsFlag();
                 }
@@ -4122,7 +4122,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                             bits[byteIndex] |= (byte)(128 >> shift);
                         }
                     }
-                    writer.WriteBytes(bits);
+                    writer.WriteByteArray(bits);
                     writer.FinishRecord();
                 }
 
@@ -4483,7 +4483,7 @@ internal class ChartRecords : ISeries, IResourceLookup
         internal DataLabelPosition GetEffectivePosition(bool allowCustom)
         {
             DataLabelPosition position = GetContext().GetPosition();
-            if (allowCustom && !GetContext().GetTextProperties().IsDefaultLayout())
+            if (allowCustom && !GetContext().GetTextProperties().IsAutoPosition())
                 position = DataLabelPosition.Custom;
             else if (position == DataLabelPosition.Automatic)
                 position = GetOwnerGroup().GetDataLabelPosition();
@@ -4531,7 +4531,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                     ChartPositionHelper.ThrowInvalidChartType();
             }
             GetContext().SetPosition(position);
-            GetContext().GetTextProperties().SetDefaultLayout(true);
+            GetContext().GetTextProperties().SetAutoPosition(true);
         }
 
         /// <summary>
@@ -5687,7 +5687,7 @@ internal class ChartRecords : ISeries, IResourceLookup
             set
             {
                 CheckWorksheet();
-                ChartPositionHelper.ValidateDoubleRange(value, 0d, GetDefaultForward(), "Backward");
+                ChartPositionHelper.ValidateDoubleRange(value, 0d, GetMaxBackward(), "Backward");
                 backward = value;
                 MarkDirty(CellEventKind.Trendline, EffectFlags.Blur | EffectFlags.Bevel);
             }
@@ -6009,12 +6009,12 @@ internal class ChartRecords : ISeries, IResourceLookup
             get
             {
                 CheckWorksheet();
-                return !GetLabel().GetTextModel().HasNumberFormat();
+                return GetLabel().GetTextModel().GetNumberFormat() == null;
             }
             set
             {
                 CheckWorksheet();
-                if (GetLabel().GetTextModel().HasNumberFormat() == value)
+                if ((GetLabel().GetTextModel().GetNumberFormat() != null) == value)
                 {
                     if (value)
                         GetLabel().GetTextModel().SetNumberFormat(null);
@@ -6188,7 +6188,7 @@ internal class ChartRecords : ISeries, IResourceLookup
         {
             ChartLayout.SeriesItemLayout item = GetSeries().GetChartFormat(refresh);
             if (item != null)
-                return item.GetTrendlines().GetLayout(this);
+                return item.GetTrendlines().FindItem(this);
             return null;
         }
 
@@ -6242,9 +6242,9 @@ internal class ChartRecords : ISeries, IResourceLookup
             GetPoints().MarkPointsChanged();
         }
 
-        internal double GetDefaultForward()
+        internal double GetMaxBackward()
         {
-            return GetSeries().GetAxis(AxisType.Category).GetScale().GetCategoryCount();
+            return GetSeries().GetAxis(AxisType.Category).GetScale().GetMaxBackward();
         }
 
         /// <summary>

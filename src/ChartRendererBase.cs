@@ -33,12 +33,12 @@ internal abstract class ChartRendererBase : IChartHost
 		ChartAdapter.ChartArea2 chart = GetAdapter().GetChartArea();
 		ChartLayoutController controller = new ChartLayoutController(this);
 		// Rendering flag is set before layout and refresh run.
-		controller.GetUpdateState().SetFlag(BorderFlag.Rendering);
+		controller.GetUpdateState().SetFlags(BorderFlag.Rendering);
 		// The context is disposed once the refresh completes.
 		using (RenderContext context = CreateContext(metrics))
 		{
-			int hAlign = metrics.GetIndentFromPosition(chart.Width());
-			int vAlign = metrics.GetRowOverflow(chart.Height());
+			int hAlign = metrics.GetIndentFromPosition(chart.GetWidth());
+			int vAlign = metrics.GetRowOverflow(chart.GetHeight());
 			controller.SetSize(hAlign, vAlign);
 			controller.Refresh(context);
 		}

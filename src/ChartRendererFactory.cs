@@ -10,7 +10,7 @@ internal class ChartRendererFactory : ChartRendererBase
 	/// <summary>
 	/// The metrics object is cast with as and used without a check, so it must be a GdiRenderer.
 	/// </summary>
-	internal override RenderContext CreateRenderContext(ViewMetrics metrics)
+	internal override RenderContext CreateContext(ViewMetrics metrics)
 	{
 		GraphicsContext context = new GraphicsContext();
 		GdiRenderer renderer = metrics as GdiRenderer;

@@ -57,18 +57,18 @@ internal class ChartSeriesDataPanel : OptionsPanelBase
 		this.xValuesBinding = CreateValidatorPair(this.textBoxSeriesXValues, this.labelSeriesXValues, true);
 		this.yValuesBinding = CreateValidatorPair(this.textBoxSeriesYValues, this.labelSeriesYValues, true);
 		this.bubbleSizesBinding = CreateValidatorPair(this.textBoxSeriesBubbleSizes, this.labelSeriesBubbleSizes, true);
-		this.nameBinding.SetAllowReferences(true);
-		this.xValuesBinding.SetAllowReferences(true);
-		this.yValuesBinding.SetAllowReferences(true);
-		this.bubbleSizesBinding.SetAllowReferences(true);
-		// All four fields accept cell references as well as literal text.
+		this.nameBinding.SetCancelOnInvalid(true);
+		this.xValuesBinding.SetCancelOnInvalid(true);
+		this.yValuesBinding.SetCancelOnInvalid(true);
+		this.bubbleSizesBinding.SetCancelOnInvalid(true);
+		// A field whose text fails validation keeps the focus.
 		this.currentOrdering = Ordering.First;
 	}
 
 	internal override void UpdateEnabled()
 	{
 		// The panel is enabled only while the active validator is hosted.
-		this.Enabled = GetActiveValidator().IsHosted();
+		this.Enabled = GetActiveValidator().CanEditChartSheet;
 	}
 
 	internal void SetSeries(SpreadsheetGear.Charts.ISeries newSeries)
@@ -85,10 +85,10 @@ internal class ChartSeriesDataPanel : OptionsPanelBase
 		this.textBoxSeriesXValues.Text = GetSeriesRecords().GetCategoriesFormula();
 		this.textBoxSeriesYValues.Text = GetSeriesRecords().GetValuesFormula();
 		this.textBoxSeriesBubbleSizes.Text = GetSeriesRecords().GetBubbleSizesFormula();
-		this.nameBinding.ClearModified();
-		this.xValuesBinding.ClearModified();
-		this.yValuesBinding.ClearModified();
-		this.bubbleSizesBinding.ClearModified();
+		this.nameBinding.ClearError();
+		this.xValuesBinding.ClearError();
+		this.yValuesBinding.ClearError();
+		this.bubbleSizesBinding.ClearError();
 		UpdateLayout();
 	}
 

@@ -123,13 +123,13 @@ internal class ChartSeriesReference
     }
 
     [SpecialName]
-    internal NumberFormat2 Range()
+    internal NumberFormat2 GetNumberFormat()
     {
         return numberFormat;
     }
 
     [SpecialName]
-    internal void Range(NumberFormat2 format)
+    internal void SetNumberFormat(NumberFormat2 format)
     {
         numberFormat = format;
     }
@@ -821,7 +821,7 @@ internal class ChartSeriesReference
             {
                 record.WriteRecordHeader(BiffRecordWriter.RecordType2.SeriesText);
                 record.WriteShort(0);
-                record.textBuffer.method_56(text);
+                record.textBuffer.SetText(text);
                 WorkbookContext().method_78(record, ref record.textBuffer);
                 record.FinishRecord();
             }

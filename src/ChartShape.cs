@@ -58,11 +58,11 @@ internal class ChartShape : ShapeBase, IChartHost
 	internal override void RegisterLayout(SelectionHandles handles)
 	{
 		ChartUpdateDescriptor descriptor = this.GetChartHandler().GetUpdateDescriptor();
-		if (descriptor.IsSelected())
+		if (descriptor.HasActiveTarget())
 		{
 			handles.Reset(this.HasCommentBox());
 			// A selected chart part that is not the whole chart gets no handles after the reset.
-			if (descriptor.IsWholeChart())
+			if (descriptor.GetTargetKind() == ChartElementKind.ChartArea)
 			{
 				IntRectangle bounds = this.layoutController.GetBoundsInset();
 				bounds.Offset(this.GetLeft(), this.GetTop());

@@ -69,7 +69,7 @@ internal class ChartSheetOptionsPanel : OptionsPanelBase
 		this.checkBoxHidden.Checked = (this.sheet.Visible == SheetVisibility.Hidden);
 		this.colorPickerDropDownTabs.SetSelection((Workbook2)this.GetWorkbook(), false);
 		this.colorPickerDropDownTabs.SetUseTint(false);
-		this.colorPickerDropDownTabs.SetStyle(((ITabStyle)this.sheet.Tab).GetStyle());
+		this.colorPickerDropDownTabs.SetStyle(((ITabStyle)this.sheet.Tab).GetColor());
 	}
 
 	internal override void OnAction(object sender)

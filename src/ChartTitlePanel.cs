@@ -92,7 +92,7 @@ internal class ChartTitlePanel : OptionsPanelBase
 	[System.Runtime.CompilerServices.SpecialName]
 	private IChart GetChart()
 	{
-		return this.GetActiveValidator().GetActiveChart();
+		return this.GetActiveValidator().ActiveChart;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -110,13 +110,13 @@ internal class ChartTitlePanel : OptionsPanelBase
 	[System.Runtime.CompilerServices.SpecialName]
 	private bool IsHosted()
 	{
-		return this.GetActiveValidator().IsHosted();
+		return this.GetActiveValidator().CanEditChartSheet;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	private bool HasHost()
 	{
-		return this.GetActiveValidator().GetHost();
+		return this.GetActiveValidator().HasActiveChart;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

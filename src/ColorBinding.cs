@@ -29,7 +29,7 @@ internal class ColorBinding : IShapeLineFormat
         {
             return item.GetFill();
         }
-        return item.GetLine().method_3();
+        return item.GetLine().GetFill();
     }
 
     private FillFormat2 GetFillAt(int index)

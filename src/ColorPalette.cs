@@ -52,8 +52,8 @@ internal class ColorPalette {
                     FloatPoint corner = new FloatPoint(-bounds.GetWidth() / 2f, -bounds.GetHeight() / 2f);
                     AngleMath.PolarVector polar = new AngleMath.PolarVector(corner);
                     // Subtracting the angle turns the offset by -angle in polar form.
-                    polar.Angle = polar.Angle - angle;
-                    corner = polar.Vector;
+                    polar.Angle(polar.Angle() - angle);
+                    corner = polar.Vector();
                     float extent = Math.Max(Math.Abs(corner.GetX()), Math.Abs(corner.GetY()));
                     return new FloatRectangle(center.GetX() - extent, center.GetY() - extent, extent * 2f, extent * 2f);
                 }
@@ -61,8 +61,8 @@ internal class ColorPalette {
                 {
                     FloatPoint corner = new FloatPoint(bounds.GetWidth() / 2f, -bounds.GetHeight() / 2f);
                     AngleMath.PolarVector polar = new AngleMath.PolarVector(corner);
-                    polar.Angle = polar.Angle - angle;
-                    corner = polar.Vector;
+                    polar.Angle(polar.Angle() - angle);
+                    corner = polar.Vector();
                     float extent = Math.Max(Math.Abs(corner.GetX()), Math.Abs(corner.GetY()));
                     return new FloatRectangle(center.GetX() - extent, center.GetY() - extent, extent * 2f, extent * 2f);
                 }
@@ -415,12 +415,12 @@ internal class ColorPalette {
     /// These casts need the concrete types; any other IWorkbookSet or IWorkbook implementation
     /// throws InvalidCastException.
     /// </summary>
-    internal static string GetWorkbookSetName(IWorkbookSet workbookSet, int index)
+    internal static string ColumnNumberToName(IWorkbookSet workbookSet, int index)
     {
         return ((WorkbookContext)workbookSet).GetColumnLetters(index);
     }
 
-    internal static string GetWorkbookName(IWorkbook workbook)
+    internal static string GetWorkbookFontName(IWorkbook workbook)
     {
         return ((Workbook2)workbook).GetCellStyleHelper().GetName();
     }
@@ -428,12 +428,12 @@ internal class ColorPalette {
     /// <summary>
     /// The size is divided by 20, e.g. 220 gives 11.
     /// </summary>
-    internal static float GetDefaultRowHeight(IWorkbook workbook)
+    internal static float GetWorkbookFontSize(IWorkbook workbook)
     {
         return (float)(((Workbook2)workbook).GetCellStyleHelper().GetSize() / 20.0);
     }
 
-    internal static string GetWorkbookSetFilePath(IWorkbookSet workbookSet)
+    internal static string GetDefaultFontName(IWorkbookSet workbookSet)
     {
         return ((WorkbookContext)workbookSet).GetDefaultFontName();
     }
@@ -698,7 +698,7 @@ internal class ColorPalette {
         return interior.PatternColor;
     }
 
-    internal static int GetDefaultIterations(ViewMetrics metrics)
+    internal static int GetLevelSize(ViewMetrics metrics)
     {
         return metrics.GetIndentFromPosition(10.0);
     }
@@ -706,7 +706,7 @@ internal class ColorPalette {
     /// <summary>
     /// Never returns less than 2.
     /// </summary>
-    internal static int GetMinimumIterations(ViewMetrics metrics)
+    internal static int GetOutlineMargin(ViewMetrics metrics)
     {
         int iterations = metrics.GetIndentFromPosition(1.0);
         iterations = Math.Max(2, iterations);
@@ -718,7 +718,7 @@ internal class ColorPalette {
     /// </summary>
     internal static void GetTextRuns(ITextFrame textFrame, out CharBuffer text, out CharBuffer.TextRun[] runs)
     {
-        (textFrame as CharactersView).GetEntry(0).ReadRuns(out text, out runs);
+        (textFrame as CharactersView).GetEntry(0).GetContents(out text, out runs);
     }
 
     /// <summary>

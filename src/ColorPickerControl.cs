@@ -72,13 +72,13 @@ internal class ColorPickerControl : PickerControl<ColorSwatch>, INamedNode
   }
 
   [SpecialName]
-  List<PatternFill> INamedNode.GetColors()
+  List<PatternFill> INamedNode.GetItems()
   {
     return this.GetColors();
   }
 
   [SpecialName]
-  void INamedNode.SetColors(List<PatternFill> colors)
+  void INamedNode.SetItems(List<PatternFill> colors)
   {
     this.SetColors(colors);
   }
@@ -96,13 +96,13 @@ internal class ColorPickerControl : PickerControl<ColorSwatch>, INamedNode
   }
 
   [SpecialName]
-  PatternFill INamedNode.GetSelectedColor()
+  PatternFill INamedNode.GetCurrent()
   {
     return this.GetSelectedColor();
   }
 
   [SpecialName]
-  void INamedNode.SelectColor(PatternFill color)
+  void INamedNode.SetCurrent(PatternFill color)
   {
     this.SelectColor(color);
   }

@@ -435,7 +435,7 @@ internal abstract class ContextMenuBase
 
 	private object GetDialogOwner()
 	{
-		return GetApplicationWindow().GetDialogOwner();
+		return GetApplicationWindow().GetOwner();
 	}
 
 	private SpreadsheetGear.IRange GetSelectionRange()
@@ -526,7 +526,7 @@ internal abstract class ContextMenuBase
 
 	private bool ExecuteCommand(Command command)
 	{
-		return this.GetApplicationWindow().ExecuteCommand(command);
+		return this.GetApplicationWindow().Execute(command);
 	}
 
 	private void AcquireLock()

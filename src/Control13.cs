@@ -253,7 +253,7 @@ internal class ColorSwatchItem : PickerItem
 
 	private ColorValue color = new ColorValue(SpreadsheetGear.Colors.Empty);
 
-	private int themeIndex;
+	private SpreadsheetGear.Themes.ColorSchemeIndex themeIndex;
 
 	internal ColorSwatchItem(int index, ThemeColorPalette palette)
 		: base(index)
@@ -293,7 +293,7 @@ internal class ColorSwatchItem : PickerItem
 			{
 				// Resolving the current color needs a workbook, because GetWorkbook is
 				// dereferenced here without a null check.
-				dialog.Color = SpreadsheetGear.Drawing.Color.GetDrawingColor(current.GetColor().Resolve(GetWorkbook().GetTheme()));
+				dialog.Color = SpreadsheetGear.Drawing.Color.GetDrawingColor(current.GetColor().Resolve(GetWorkbook().GetThemeState()));
 			}
 			dialog.FullOpen = true;
 			if (dialog.ShowDialog() != DialogResult.OK)
@@ -318,7 +318,7 @@ internal class ColorSwatchItem : PickerItem
 		{
 			return color;
 		}
-		return new ColorValue(GetWorkbook().GetThemeColor(themeIndex));
+		return new ColorValue(GetWorkbook().GetThemeState().GetColor(themeIndex).RGB);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -342,7 +342,7 @@ internal class ColorSwatchItem : PickerItem
 			}
 			if (GetWorkbook() != null)
 			{
-				return color.ToStyle(GetWorkbook().GetTheme());
+				return color.ToStyle(GetWorkbook().GetThemeState());
 			}
 			// With no workbook an explicit color cannot be turned into a style, so the default
 			// style is returned.
@@ -362,18 +362,18 @@ internal class ColorSwatchItem : PickerItem
 		else
 		{
 			source = ColorSource.Explicit;
-			color = value.ToColor(GetWorkbook(), IsDocumentTheme());
+			color = new ColorValue(value.ToColor(GetWorkbook(), IsDocumentTheme()));
 		}
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal int GetThemeIndex()
+	internal SpreadsheetGear.Themes.ColorSchemeIndex GetThemeIndex()
 	{
 		return themeIndex;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal void SetThemeIndex(int value)
+	internal void SetThemeIndex(SpreadsheetGear.Themes.ColorSchemeIndex value)
 	{
 		source = ColorSource.ThemeIndex;
 		themeIndex = value;
@@ -382,7 +382,7 @@ internal class ColorSwatchItem : PickerItem
 	[System.Runtime.CompilerServices.SpecialName]
 	internal override string GetDisplayName()
 	{
-		return ThemeColorPalette.GetItemName(this, GetWorkbook().GetTheme());
+		return ThemeColorPalette.GetItemName(this, GetWorkbook().GetThemeState());
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -431,7 +431,7 @@ internal class ColorSwatchItem : PickerItem
 				ColorValue swatchColor = GetColor();
 				if (swatchColor != null)
 				{
-					SolidBrush brush = new SolidBrush(SpreadsheetGear.Drawing.Color.GetDrawingColor(swatchColor.Resolve(GetWorkbook().GetTheme())));
+					SolidBrush brush = new SolidBrush(SpreadsheetGear.Drawing.Color.GetDrawingColor(swatchColor.Resolve(GetWorkbook().GetThemeState())));
 					try
 					{
 						graphics.FillRectangle(brush, bounds);

@@ -1338,12 +1338,12 @@ internal class ControlEnums {
 					}
 					DrawingTypes.ShapeImpl shape = A_2.shape;
 					switch (this.action) {
-					case ControlEnums.DropDownStyleKind.Spin:
+					case ControlEnums.DropDownStyleKind.ValidationList:
 						if (!this.worksheet.ContainsShape(shape)) {
 							shape.NotifyModified();
 						}
 						break;
-					case ControlEnums.DropDownStyleKind.Multiple:
+					case ControlEnums.DropDownStyleKind.AutoFilter:
 						if (!this.worksheet.IsShapeInAutoFilter(shape)) {
 							shape.NotifyModified();
 						}
@@ -1626,7 +1626,7 @@ internal class ControlEnums {
 						A_0.WritePadding(2);
 						A_0.WriteShort((int)this.lineCount);
 						A_0.WriteShort(0);
-						A_0.textBuffer.method_17();
+						A_0.textBuffer.Clear();
 						// An odd-length range is followed by a pad byte, which the reader skips.
 						if ((A_0.WriteCellRange(ref A_0.textBuffer) & 1) != 0) {
 							A_0.WritePadding(1);
@@ -1634,7 +1634,7 @@ internal class ControlEnums {
 					}
 					if (writeItems) {
 						for (int i = 0; i < this.count; i++) {
-							A_0.textBuffer.method_56(this.items[i]);
+							A_0.textBuffer.SetText(this.items[i]);
 							A_0.WriteCellRange(ref A_0.textBuffer);
 						}
 					}
@@ -1656,7 +1656,7 @@ internal class ControlEnums {
 					int num2;
 					int num3;
 					switch (this.action) {
-					case ControlEnums.DropDownStyleKind.Multiple: {
+					case ControlEnums.DropDownStyleKind.AutoFilter: {
 						int column = A_1.shape.GetAnchor().FirstColumn();
 						Worksheet2.ArrayFormulaLoader.FilterColumn filterColumn = this.worksheet.GetAutoFilterColumn(column);
 						num = 4;
@@ -1682,7 +1682,7 @@ internal class ControlEnums {
 					A_0.WriteShort(num2);
 					A_0.WriteShort(8);
 					A_0.WriteShort(num3);
-					A_0.textBuffer.method_17();
+					A_0.textBuffer.Clear();
 					if ((A_0.WriteCellRange(ref A_0.textBuffer) & 1) != 0) {
 						A_0.WritePadding(1);
 					}
@@ -1721,9 +1721,9 @@ internal class ControlEnums {
 	internal enum DropDownStyleKind {
 		None = 0,
 		Single = 1,
-		Multiple = 3,
+		AutoFilter = 3,
 		Extended = 5,
-		Spin = 6,
+		ValidationList = 6,
 		Scroll = 7,
 		Chart3 = 9,
 	}

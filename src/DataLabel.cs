@@ -66,28 +66,28 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	}
 
 	[SpecialName]
-	void ChartSeriesReference.ISeriesHost.imethod_9(string text)
+	void ChartSeriesReference.ISeriesHost.SetLinkedText(string text)
 	{
 		GetOrCreateRichText().SetText(text);
 	}
 
-	ChartSeriesReference ChartSeriesReference.ISeriesHost.imethod_10(Source source)
+	ChartSeriesReference ChartSeriesReference.ISeriesHost.GetSeries(Source source)
 	{
 		return null;
 	}
 
-	void ChartSeriesReference.ISeriesHost.imethod_11(Source source, out Permissions permissions, out Density density)
+	void ChartSeriesReference.ISeriesHost.GetPlotOptions(Source source, out Permissions permissions, out Density density)
 	{
 		permissions = Permissions.NonePerm;
 		density = Density.Sparse;
 	}
 
-	bool ChartSeriesReference.ISeriesHost.imethod_12(Source source)
+	bool ChartSeriesReference.ISeriesHost.UsesDefaultValues(Source source)
 	{
 		return source == Source.User;
 	}
 
-	bool ChartSeriesReference.ISeriesHost.imethod_13(Source source)
+	bool ChartSeriesReference.ISeriesHost.HasLinkedText(Source source)
 	{
 		return true;
 	}
@@ -214,7 +214,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		RefreshChart();
 	}
 
-	TextBody IItemCollection.imethod_0(int index)
+	TextBody IItemCollection.GetShape(int index)
 	{
 		return GetOrCreateRichText();
 	}
@@ -717,7 +717,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 
 	internal bool AreFormattingsEqual(DataLabel other)
 	{
-		return ChartPositionHelper.AreEquivalentSeriesFormats(seriesReference.Range(), other.seriesReference.Range());
+		return ChartPositionHelper.AreEquivalentSeriesFormats(seriesReference.GetNumberFormat(), other.seriesReference.GetNumberFormat());
 	}
 
 	internal void ApplyTextBody(CellFormat format)

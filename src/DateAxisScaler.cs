@@ -40,9 +40,9 @@ internal class DateAxisScaler
 	private double stepSize;
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal AxisAdapter.Class1700 Options()
+	internal AxisAdapter.AxisScale Options()
 	{
-		return this.axis.vmethod_0();
+		return this.axis.GetScale();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -268,7 +268,7 @@ internal class DateAxisScaler
 		this.axis = a_0;
 		this.data = a_1.SeriesData();
 		this.pointLimit = a_2;
-		this.date1904 = (this.axis.method_1().method_29().Date1904);
+		this.date1904 = (this.axis.GetChart().GetWorkbookSettings().Date1904);
 		double num = this.DataSource().MinValue();
 		double num2 = this.DataSource().MaxValue();
 		// With a point limit below the point count, bounds are rebuilt from only the first
@@ -309,7 +309,7 @@ internal class DateAxisScaler
 		}
 		// Automatic base unit comes from the smallest gap between data values: under 28 days uses
 		// days, under 365 uses months, otherwise years.
-		bool flag6 = this.Options().vmethod_2();
+		bool flag6 = this.Options().IsBaseUnitAuto();
 		if (flag6)
 		{
 			double num4 = this.data.MinStep();
@@ -333,7 +333,7 @@ internal class DateAxisScaler
 		}
 		else
 		{
-			this.baseUnit = this.Options().vmethod_0();
+			this.baseUnit = this.Options().GetBaseUnit();
 		}
 		// Fails on out-of-range dates or more than 32760 buckets.
 		return this.TrySetBounds(num, num2) && this.BucketCount() <= 32760;
@@ -341,13 +341,13 @@ internal class DateAxisScaler
 
 	internal void SetRange(double a_0, double a_1)
 	{
-		AxisAdapter.Class1700 pClass = this.axis.vmethod_0();
-		bool flag = pClass.vmethod_24();
-		bool flag2 = pClass.vmethod_21();
+		AxisAdapter.AxisScale pClass = this.axis.GetScale();
+		bool flag = pClass.IsMinimumAuto();
+		bool flag2 = pClass.IsMaximumAuto();
 		// Only values flagged as automatic take the computed bound. Fixed user bounds win, and a
 		// single automatic bound gives way if it would cross the fixed one.
-		double num = flag ? a_0 : pClass.vmethod_23();
-		double num2 = flag2 ? a_1 : pClass.vmethod_20();
+		double num = flag ? a_0 : pClass.GetMinimum();
+		double num2 = flag2 ? a_1 : pClass.GetMaximum();
 		bool flag3 = flag && !flag2 && num > num2;
 		if (flag3)
 		{

@@ -41,7 +41,7 @@ internal class DefinedNamePanel : OptionsPanelBase
     internal override void Apply()
     {
         this.textBoxRefersTo.Text = this.name.RefersTo;
-        this.refersToBinding.ResetState();
+        this.refersToBinding.ClearError();
     }
 
     internal override void OnAction(object sender)

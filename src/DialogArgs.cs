@@ -1,38 +1,43 @@
 /// <summary>
-/// Plain holder of dialog options, passed to components through EventRegistry.
+/// Plain holder of dialog options, passed to components through EventRegistry: the node or object
+/// to navigate to, the control to focus, and the saved tree state to restore.
 /// </summary>
 internal class DialogArgs
 {
 	#region Public Properties
 
-	internal bool IsRelative()
+	/// <summary>
+	/// An explicit navigation comes from the user or the caller; restored tree state does not
+	/// override its target.
+	/// </summary>
+	internal bool IsExplicit()
 	{
-		return relative;
+		return isExplicit;
 	}
 
-	internal void SetRelative(bool value)
+	internal void SetExplicit(bool value)
 	{
-		relative = value;
+		isExplicit = value;
 	}
 
-	internal bool IsNested()
+	internal bool ShouldBeginEdit()
 	{
-		return nested;
+		return beginEdit;
 	}
 
-	internal void SetNested(bool value)
+	internal void SetBeginEdit(bool value)
 	{
-		nested = value;
+		beginEdit = value;
 	}
 
-	internal bool IsOptional()
+	internal bool ShouldExpand()
 	{
-		return optional;
+		return expand;
 	}
 
-	internal void SetOptional(bool value)
+	internal void SetExpand(bool value)
 	{
-		optional = value;
+		expand = value;
 	}
 
 	internal bool IsVisible()
@@ -45,14 +50,14 @@ internal class DialogArgs
 		visible = value;
 	}
 
-	internal string GetName()
+	internal string GetFocusControlName()
 	{
-		return name;
+		return focusControlName;
 	}
 
-	internal void SetName(string value)
+	internal void SetFocusControlName(string value)
 	{
-		name = value;
+		focusControlName = value;
 	}
 
 	internal object GetTarget()
@@ -65,42 +70,44 @@ internal class DialogArgs
 		target = value;
 	}
 
-	internal object GetSource()
+	internal TreeViewState GetTreeViewState()
 	{
-		return source;
+		return treeViewState;
 	}
 
-	internal void SetSource(object value)
+	internal void SetTreeViewState(TreeViewState value)
 	{
-		source = value;
+		treeViewState = value;
 	}
 
 	#endregion
 
 	#region Private Variables
 
-	private bool relative, nested, optional, visible;
-	private string name;
-	private object target, source;
+	private bool isExplicit, beginEdit, expand, visible;
+	private string focusControlName;
+	private object target;
+	private TreeViewState treeViewState;
 
 	#endregion
 
 	#region Public Methods
 
 	/// <summary>
-	/// Sets every field except the source, which stays null until SetSource is called.
+	/// Sets every field except the tree view state, which stays null until SetTreeViewState is
+	/// called.
 	/// </summary>
 	internal static DialogArgs Create(
-		object target, string name,
-		bool optional, bool nested, bool relative,
+		object target, string focusControlName,
+		bool expand, bool beginEdit, bool isExplicit,
 		bool visible)
 	{
 		DialogArgs args = new DialogArgs();
 		args.SetTarget(target);
-		args.SetName(name);
-		args.SetOptional(optional);
-		args.SetNested(nested);
-		args.SetRelative(relative);
+		args.SetFocusControlName(focusControlName);
+		args.SetExpand(expand);
+		args.SetBeginEdit(beginEdit);
+		args.SetExplicit(isExplicit);
 		args.SetVisible(visible);
 		return args;
 	}

@@ -227,7 +227,7 @@ internal partial class DrawingTypes
 			internal ShapeImpl AddValidationDropDown()
 			{
 				ShapeImpl shape = AddNew(ShapeType.FormControl, ControlEnums.ObjType.ComboBox, AnchorAt(0.0, 0.0, 15.0, 19.0));
-				shape.Obj.MakeInternal(ControlEnums.DropDownStyleKind.Spin);
+				shape.Obj.MakeInternal(ControlEnums.DropDownStyleKind.ValidationList);
 				shape.Visible = false;
 				return shape;
 			}

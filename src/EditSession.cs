@@ -124,7 +124,7 @@ internal abstract class EditSession
 		[System.Runtime.CompilerServices.SpecialName]
 		internal ViewControllerBase GetSelection()
 		{
-			return GetHost().imethod_53();
+			return GetHost().GetViewController();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -137,7 +137,7 @@ internal abstract class EditSession
 		[System.Runtime.CompilerServices.SpecialName]
 		internal WorkbookSetContext GetBookSettings()
 		{
-			return GetHost().imethod_57();
+			return GetHost().GetWorkbookSetContext();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -168,7 +168,7 @@ internal abstract class EditSession
 		{
 			if (!IsDetached() && !GetBook().method_4())
 			{
-				GetHost().imethod_58(true);
+				GetHost().Invalidate(true);
 				if (apply)
 				{
 					GetBook().method_28(false);
@@ -235,7 +235,7 @@ internal abstract class EditSession
 
 		internal void ReportChange()
 		{
-			GetHost().imethod_68(EventKind.const_23);
+			GetHost().RaiseEvent(EventKind.const_23);
 		}
 
 		#region InheritorGet
@@ -433,7 +433,7 @@ internal abstract class EditSession
 	internal bool IsSameSheet()
 	{
 		// Needs a session. Without one, GetHostView returns null and this call throws.
-		return GetHostView().imethod_5() == GetSessionTarget();
+		return GetHostView().GetActiveSheetInfo() == GetSessionTarget();
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal CalculationSettings GetSettings()
@@ -528,7 +528,7 @@ internal abstract class EditSession
 	internal virtual void End()
 	{
 		if (GetOwner().IsEnabled())
-			GetHostView().imethod_4();
+			GetHostView().Focus();
 		_editorHostContext.Detach();
 		_editorHostContext = null;
 	}

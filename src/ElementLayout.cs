@@ -80,7 +80,7 @@ internal class ElementLayout
     internal double GetScaledLeft()
     {
       this.EnsureLayoutUpdated();
-      return this.left * this.GetAreaWidth() - this.GetPlotArea().method_6();
+      return this.left * this.GetAreaWidth() - this.GetPlotArea().GetInsetX();
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ internal class ElementLayout
       // Refreshes the chart first so area size and offset are current before converting.
       this.EnsureLayoutUpdated();
       double num = this.GetSafeAreaWidth();
-      double x = this.GetPlotArea().method_6();
+      double x = this.GetPlotArea().GetInsetX();
       this.left = A_0 / num;
       this.left += x / num;
       // A manual value turns off auto positioning and drops any inner layout, so the outer layout
@@ -107,14 +107,14 @@ internal class ElementLayout
     internal double GetScaledTop()
     {
       this.EnsureLayoutUpdated();
-      return this.top * this.GetAreaHeight() - this.GetPlotArea().method_7();
+      return this.top * this.GetAreaHeight() - this.GetPlotArea().GetInsetY();
     }
 
     internal void SetScaledTop(double A_0)
     {
       this.EnsureLayoutUpdated();
       double num = this.GetSafeAreaHeight();
-      double y = this.GetPlotArea().method_7();
+      double y = this.GetPlotArea().GetInsetY();
       this.top = A_0 / num;
       this.top += y / num;
       this.autoPosition = false;
@@ -306,7 +306,7 @@ internal class ElementLayout
     {
       if (!(this.host is ChartAdapter.ChartDebugView))
         return;
-      ((ChartAdapter.ChartDebugView) this.host).method_3();
+      ((ChartAdapter.ChartDebugView) this.host).GetInnerLayout();
     }
 
     /// <summary>
@@ -761,12 +761,12 @@ internal class ElementLayout
 
     private ChartAdapter.ChartArea2 GetPlotArea()
     {
-      return this.GetChart().method_2();
+      return this.GetChart().GetChartArea();
     }
 
     private double GetAreaHeight()
     {
-      return this.GetPlotArea().method_4();
+      return this.GetPlotArea().GetHeight();
     }
 
     /// <summary>
@@ -779,7 +779,7 @@ internal class ElementLayout
 
     private double GetAreaWidth()
     {
-      return this.GetPlotArea().method_5();
+      return this.GetPlotArea().GetWidth();
     }
 
     private double GetSafeAreaWidth()
@@ -795,12 +795,12 @@ internal class ElementLayout
     private void EnsureLayoutUpdated()
     {
       this.EnsureChartUpdated();
-      this.GetChart().method_35(Rank.Mid);
+      this.GetChart().OnRecalculate(Rank.Mid);
     }
 
     private void EnsureChartUpdated()
     {
-      this.GetChart().method_40();
+      this.GetChart().RequireWorksheet();
     }
 
     /// <summary>
@@ -831,7 +831,7 @@ internal class ElementLayout
 
     private void NotifyChanged(CellEventKind A_0, EffectFlags A_1)
     {
-      this.GetChart().method_59(A_0, A_1);
+      this.GetChart().MarkDirty(A_0, A_1);
     }
 
     internal ElementLayout(ElementLayout.IChartHost A_0)

@@ -211,7 +211,7 @@ internal class ElementWriter2 : IDisposable
 	{
 		WorkbookContext context = this.PackageContext().Options;
 		context.addressBuffer.SetLength(0);
-		context.AppendRange(range.Top, range.FirstColumn, range.Bottom, range.LastColumn, 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.addressBuffer);
+		context.AppendRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.addressBuffer);
 		this.WriteFullBufferAttribute(name, ref context.addressBuffer);
 	}
 

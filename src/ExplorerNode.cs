@@ -207,12 +207,12 @@ internal abstract class ExplorerNode : TreeNode
 
 	internal IRange GetActiveRange()
 	{
-		return this.GetValidator().ActiveCellRange();
+		return this.GetValidator().ActiveCellRange;
 	}
 
 	internal bool IsSelectionEditable()
 	{
-		return this.GetValidator().CanEditSelectionContents();
+		return this.GetValidator().CanEditSelectionContents;
 	}
 
 	/// <summary>
@@ -220,12 +220,12 @@ internal abstract class ExplorerNode : TreeNode
 	/// </summary>
 	internal bool IsSheetProtected()
 	{
-		return this.GetValidator().HasSelectionRange();
+		return this.GetValidator().HasSelectionRange;
 	}
 
 	internal IRange GetVisibleRange()
 	{
-		return this.GetValidator().SelectionRange();
+		return this.GetValidator().SelectionRange;
 	}
 
 	internal bool ExecuteCommand(Command A_0)

@@ -194,7 +194,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     public double GetDegree()
     {
         Validate();
-        return FirstFill().Angle();
+        return FirstFill().Angle;
     }
 
     // IShapeFillFormat
@@ -205,7 +205,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         ForEachFill(
             (FillFormat2 fill) =>
             {
-                fill.Angle((float)degree);
+                fill.Angle = (float)degree;
             });
     }
 
@@ -220,14 +220,14 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     internal bool IsRotateWithShape()
     {
         Validate();
-        return FirstFill().Scaled();
+        return FirstFill().Scaled;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal Insets GetRotationData()
     {
         Validate();
-        return FirstFill().TileRect();
+        return FirstFill().TileRect;
     }
 
     private void EnsureGradientStops()
@@ -243,10 +243,10 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             var first = FirstFill();
             // Mixed on the first fill short-circuits, so the all-match scan runs only for a
             // concrete type.
-            if (first.ColorType() != SpreadsheetGear.Shapes.GradientColorType.Mixed
+            if (first.ColorType != SpreadsheetGear.Shapes.GradientColorType.Mixed
                 && AllFillsMatch(val => first.Equals(val)))
             {
-                return first.ColorType();
+                return first.ColorType;
             }
 
             return SpreadsheetGear.Shapes.GradientColorType.Mixed;
@@ -260,7 +260,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             Validate();
             var first = FirstFill();
             // Valid only for one-color gradients.
-            if (first.ColorType() != SpreadsheetGear.Shapes.GradientColorType.OneColor)
+            if (first.ColorType != SpreadsheetGear.Shapes.GradientColorType.OneColor)
             {
                 throw new InvalidOperationException();
             }
@@ -321,7 +321,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     internal FillFormat2.FlipMode GetColorModel()
     {
         Validate();
-        return FirstFill().Flip();
+        return FirstFill().Flip;
     }
 
     // IShapeFillFormat
@@ -353,14 +353,14 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         // True only if stops are modifiable and every fill is a gradient with the same path,
         // position and angle as the first. Stop colors are not compared.
         return HasGradientStops()
-            && src.FillType() == FillFormat2.FillKind.Gradient
+            && src.FillType == FillFormat2.FillKind.Gradient
             && AllFillsMatch(val =>
             {
-                return val.FillType()
+                return val.FillType
                     == FillFormat2.FillKind.Gradient
                     && val.PathType() == src.PathType()
-                    && val.Position() == src.Position()
-                    && val.Angle() == src.Angle();
+                    && val.Position == src.Position
+                    && val.Angle == src.Angle;
             });
     }
 
@@ -369,7 +369,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     public FillFormat2.PresetPosition GetShadeType()
     {
         Validate();
-        return FirstFill().Position();
+        return FirstFill().Position;
     }
 
     // IShapeFillFormat
@@ -380,7 +380,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         ForEachFill(
             (FillFormat2 fill) =>
             {
-                fill.Position(position);
+                fill.Position = position;
             });
     }
 
@@ -414,7 +414,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         get
         {
             Validate();
-            return FirstFill().PrimaryAlpha();
+            return FirstFill().PrimaryAlpha;
         }
         set
         {
@@ -430,7 +430,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             ForEachFill(
                 (FillFormat2 fill) =>
                 {
-                    fill.PrimaryAlpha(value);
+                    fill.PrimaryAlpha = value;
                 });
         }
     }
@@ -440,8 +440,8 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         get
         {
             Validate();
-            var transparency = FirstFill().PrimaryAlpha();
-            return AllFillsMatch(val => val.PrimaryAlpha() == transparency);
+            var transparency = FirstFill().PrimaryAlpha;
+            return AllFillsMatch(val => val.PrimaryAlpha == transparency);
         }
     }
 
@@ -476,7 +476,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             }
         }
 
-        switch (item.GetFill(alternateFill).FillType())
+        switch (item.GetFill(alternateFill).FillType)
         {
             case FillFormat2.FillKind.NoFill:
                 return SpreadsheetGear.Shapes.FillType.Solid;
@@ -525,7 +525,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         get
         {
             Validate();
-            return FirstFill().HasFill();
+            return FirstFill().HasFill;
         }
         set
         {
@@ -533,7 +533,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             ForEachFill(
                 (FillFormat2 fill) =>
                 {
-                    fill.HasFill(value);
+                    fill.HasFill = value;
                 });
         }
     }
@@ -543,8 +543,8 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         get
         {
             Validate();
-            var visible = FirstFill().HasFill();
-            return AllFillsMatch(val => val.HasFill() == visible);
+            var visible = FirstFill().HasFill;
+            return AllFillsMatch(val => val.HasFill == visible);
         }
     }
 
@@ -598,10 +598,10 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
         get
         {
             Validate();
-            var val = FirstFill().PresetType();
+            var val = FirstFill().PresetType;
             // A Mixed first value or any disagreement among fills reports Mixed.
             if (val == SpreadsheetGear.Shapes.PresetGradientType.Mixed
-                || !AllFillsMatch(val2 => val2.PresetType() == val))
+                || !AllFillsMatch(val2 => val2.PresetType == val))
             {
                 return SpreadsheetGear.Shapes.PresetGradientType.Mixed;
             }

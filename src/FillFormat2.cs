@@ -638,7 +638,7 @@ internal class FillFormat2
 
 		internal virtual List<GradientStop> GradientStops
 		{
-			get { throw GradientStopsHelper.smethod_0(); }
+			get { throw GradientStopsHelper.ThrowGradientFillRequired(); }
 		}
 
 		internal virtual GradientColorType ColorType
@@ -1195,7 +1195,7 @@ internal class FillFormat2
 				PropertyBag.XlsRecordItem item = new PropertyBag.XlsRecordItem();
 				while (recordReader.ReadNext(item))
 				{
-					stops.Add(new GradientStop(item.GetPosition(), item.GetColor().method_1(props, props.GetWorkbook())));
+					stops.Add(new GradientStop(item.GetPosition(), item.GetColor().GetColor(props, props.GetWorkbook())));
 				}
 			}
 

@@ -77,7 +77,7 @@ internal class FormatCellsPanel : OptionsPanelBase {
             this.fontBinder = new ValidatedControlBinder.FontBinder(base.GetContext(), this, this.labelFontName, this.labelFontSize, this.comboBoxFontName, this.comboBoxFontStyle, this.comboBoxFontSize, new System.Windows.Forms.ComboBox(), new ColorDropDownControl(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox(), new System.Windows.Forms.CheckBox());
             // The fill binder receives the inner swatch controls of the theme pickers, not the
             // pickers themselves.
-            this.fillBinder = new ValidatedControlBinder.FillBinder(base.GetContext(), this, this.colorPickerInteriorColor.GetSwatchControl(), this.colorPickerInteriorPatternColor.GetSwatchControl(), this.patternPickerInterior.Picker);
+            this.fillBinder = new ValidatedControlBinder.FillBinder(base.GetContext(), this, this.colorPickerInteriorColor.GetSwatchControl(), this.colorPickerInteriorPatternColor.GetSwatchControl(), this.patternPickerInterior);
             // The text box and check box passed here are also left off the panel.
             this.numberFormatBinder = new ValidatedControlBinder.NumberFormatBinder(base.GetContext(), this, base.GetErrorProvider(), this.comboBoxNumberFormatCategory, this.listBoxFormat, new System.Windows.Forms.TextBox(), new System.Windows.Forms.CheckBox());
         }

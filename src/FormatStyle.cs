@@ -46,7 +46,7 @@ internal class FormatStyle : UIElement.ElementBase
     /// </summary>
     internal IntRectangle GetBounds()
     {
-        IntRectangle result = IntRectangle.struct132_0;
+        IntRectangle result = IntRectangle.Empty;
         result.SetX(this.Layout().method_1());
         result.SetY(this.Start());
         result.SetWidth(this.Layout().method_5());
@@ -76,7 +76,7 @@ internal class FormatStyle : UIElement.ElementBase
 
     internal IntRectangle GetAltBounds()
     {
-        IntRectangle result = IntRectangle.struct132_0;
+        IntRectangle result = IntRectangle.Empty;
         result.SetX(this.AltStart());
         result.SetY(this.Layout().method_3());
         result.SetWidth(this.AltSpan());
@@ -130,7 +130,7 @@ internal class FormatStyle : UIElement.ElementBase
             // SortOrder2.Custom instead.
             if (this.IsActive())
             {
-                this.cornerHeader.method_30(this.GetFullBounds());
+                this.cornerHeader.AssignBounds(this.GetFullBounds());
             }
             else
             {
@@ -156,10 +156,10 @@ internal class FormatStyle : UIElement.ElementBase
             header = this.columnHeaders[num];
             if (header.RowStart() == index)
             {
-                return header.method_20();
+                return header.GetBounds();
             }
         }
-        return IntRectangle.struct132_0;
+        return IntRectangle.Empty;
     }
 
     internal IntRectangle FindRowHeaderBounds(int index)
@@ -171,10 +171,10 @@ internal class FormatStyle : UIElement.ElementBase
             header = this.rowHeaders[num];
             if (header.ColumnStart() == index)
             {
-                return header.method_20();
+                return header.GetBounds();
             }
         }
-        return IntRectangle.struct132_0;
+        return IntRectangle.Empty;
     }
 
     internal bool HitTestColumns(int x, int y, bool includeMargin)
@@ -216,13 +216,13 @@ internal class FormatStyle : UIElement.ElementBase
             {
                 candidate = this.Layout().method_13().method_6(num);
                 CellLayout2 header = this.columnHeaders[num];
-                position = header.method_25();
+                position = header.Left();
                 part = this.HitTestColumnResize(worksheet, x, position, candidate.GetIndex(), out isResize);
                 if (part != null)
                 {
                     return part;
                 }
-                position = header.method_21();
+                position = header.Right();
                 // The band is inclusive. With an edge at 100 it covers x 94..106, which is 13
                 // pixels.
                 if (x >= position - 6 && x <= position + 6)
@@ -270,13 +270,13 @@ internal class FormatStyle : UIElement.ElementBase
             {
                 tuple2 = this.Layout().method_14().method_6(num);
                 CellLayout2 lineShape = this.rowHeaders[num];
-                position = lineShape.method_27();
+                position = lineShape.Top();
                 tuple = this.HitTestRowResize(worksheet, y, position, tuple2.GetIndex(), out isResize);
                 if (tuple != null)
                 {
                     return tuple;
                 }
-                position = lineShape.method_15();
+                position = lineShape.Bottom();
                 // With an edge at 100 this covers y 96..104.
                 if (y >= position - 4 && y <= position + 4)
                 {
@@ -412,14 +412,14 @@ internal class FormatStyle : UIElement.ElementBase
                 int num5 = tuple.GetSize();
                 CellLayout2 lineShape = this.columnHeaders.Add();
                 lineShape.SetKind(ElementKind.const_3);
-                lineShape.vmethod_11(num, this.columnHeaderTop, num5, this.columnHeaderHeight);
+                lineShape.Place(num, this.columnHeaderTop, num5, this.columnHeaderHeight);
                 lineShape.SetStart(-1, num4);
-                lineShape.method_104(ColorPalette.GetWorkbookSetName(system, num4));
-                lineShape.method_48(text);
-                lineShape.method_53(num3);
-                lineShape.method_46(color);
-                lineShape.method_69(false);
-                lineShape.method_91(false);
+                lineShape.set_Content(ColorPalette.ColumnNumberToName(system, num4));
+                lineShape.set_FontName(text);
+                lineShape.set_FontSize(num3);
+                lineShape.set_FillColor(color);
+                lineShape.set_IsGrouped(false);
+                lineShape.set_IsOutlined(false);
                 num += num5;
             }
             // Headings left over from an earlier, longer track are removed here. With no span, all
@@ -449,16 +449,16 @@ internal class FormatStyle : UIElement.ElementBase
                 int num5 = tuple.GetSize();
                 CellLayout2 lineShape = this.rowHeaders.Add();
                 lineShape.SetKind(ElementKind.const_13);
-                lineShape.vmethod_11(this.rowHeaderLeft, num, this.rowHeaderWidth, num5);
+                lineShape.Place(this.rowHeaderLeft, num, this.rowHeaderWidth, num5);
                 lineShape.SetStart(num4, -1);
-                lineShape.method_104(this.FormatRowNumber(num4));
-                lineShape.method_48(text);
-                lineShape.method_53(num3);
-                lineShape.method_46(color);
-                lineShape.method_69(false);
-                lineShape.method_91(false);
+                lineShape.set_Content(this.FormatRowNumber(num4));
+                lineShape.set_FontName(text);
+                lineShape.set_FontSize(num3);
+                lineShape.set_FillColor(color);
+                lineShape.set_IsGrouped(false);
+                lineShape.set_IsOutlined(false);
                 // Row numbers are aligned to the bottom of the heading.
-                lineShape.method_116(SpreadsheetGear.VAlign.Bottom);
+                lineShape.set_VerticalAlign(SpreadsheetGear.VAlign.Bottom);
                 num += num5;
             }
             this.rowHeaders.RemoveUIElements(context, SortOrder2.Ascending);
@@ -473,8 +473,8 @@ internal class FormatStyle : UIElement.ElementBase
     private void GetHeaderFont(RenderContext context, out string fontName, out float fontSize, out SpreadsheetGear.Color fontColor)
     {
         SpreadsheetGear.IWorkbook workbook = this.renderer.GetWorksheet().Workbook;
-        fontName = ColorPalette.GetWorkbookName(workbook);
-        fontSize = ColorPalette.GetDefaultRowHeight(workbook);
+        fontName = ColorPalette.GetWorkbookFontName(workbook);
+        fontSize = ColorPalette.GetWorkbookFontSize(workbook);
         fontColor = ColorPalette.DefaultFontColor;
     }
 

@@ -48,7 +48,7 @@ internal partial class FormulaNodes
 
 			internal bool IsShared()
 			{
-				return this.filter.kind == RunStore.RunKind.Shared;
+				return this.filter.Kind == RunStore.RunKind.Shared;
 			}
 
 			internal void Acquire()
@@ -62,9 +62,9 @@ internal partial class FormulaNodes
 					// same filter back to RestoreRun, so it must not be cleared or overwritten
 					// between Acquire and Restore.
 					store.IsFlagged(ref this.filter, this.target.Row());
-					if (this.filter.kind == RunStore.RunKind.Shared)
+					if (this.filter.Kind == RunStore.RunKind.Shared)
 					{
-						int index = this.filter.slot.SlotIndex();
+						int index = this.filter.Slot.SlotIndex();
 						RunStore.RunBounds[] bounds = this.sheet.RunBoundsTable();
 						this.block = bounds[index].Block();
 						// A pending bounds entry is normalized before an item is removed, so that
@@ -88,7 +88,7 @@ internal partial class FormulaNodes
 					// The run is restored first, so the cursor read below points at the restored
 					// cell when it is appended back into the block.
 					store.RestoreRun(this.target.Row(), ref this.filter, true, false, false);
-					if (this.filter.kind == RunStore.RunKind.Shared)
+					if (this.filter.Kind == RunStore.RunKind.Shared)
 					{
 						this.sheet.SetRowHidden(this.target.Column());
 						RunStore.RangeCursor cursor = store.GetCursor(this.target.Row());

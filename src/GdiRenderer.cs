@@ -79,14 +79,14 @@ internal class GdiRenderer : ViewMetrics
   {
     // The cached holder is reused only if it matches the current scale and is a CachedFont;
     // otherwise it is disposed and replaced.
-    if (format.method_28() is FontHolderBase holder)
+    if (format.GetExtension() is FontHolderBase holder)
     {
-      if (holder.method_0() == this.ScaleFactor() && holder.GetType() == typeof (CachedFont))
+      if (holder.GetValue() == this.ScaleFactor() && holder.GetType() == typeof (CachedFont))
         return holder as CachedFont;
       holder.Dispose();
     }
     CachedFont font = new CachedFont(this, format);
-    format.method_29((FontHolderBase) font);
+    format.SetExtension((FontHolderBase) font);
     return font;
   }
 
@@ -239,7 +239,7 @@ internal class GdiRenderer : ViewMetrics
 
   internal override void RenderChart(IChart chart)
   {
-    new ChartRendererFactory(chart).method_0((ViewMetrics) this);
+    new ChartRendererFactory(chart).Render((ViewMetrics) this);
   }
 
   internal override void MeasureText(ElementKind kind, string text, CellFormat format, out double width, out double height)
@@ -269,7 +269,7 @@ internal class GdiRenderer : ViewMetrics
     CellFormat2 format,
     double maxWidth)
   {
-    DoublePoint size = DoublePoint.struct137_0;
+    DoublePoint size = DoublePoint.Empty;
     CellFormat cellFormat = format.method_27();
     int rotation = (int) format.method_47();
     int runIndex = 0;

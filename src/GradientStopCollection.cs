@@ -61,15 +61,15 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 		FillFormat2 firstFill = shape[0].GetFill();
 		// This needs every item to be a gradient with the same stop list as the first item.
 		// Checking the first fill up front short-circuits the per-item scan.
-		return firstFill.FillType() == FillFormat2.FillKind.Gradient && PropertyBag.GradientStopOps.AllFills(shape, inEffectRange, (e) => 
-			e.FillType() == FillFormat2.FillKind.Gradient &&
-			ArrayUtil.smethod_20<FillFormat2.GradientStop>(firstFill.GradientStops(), e.GradientStops()));
+		return firstFill.FillType == FillFormat2.FillKind.Gradient && PropertyBag.GradientStopOps.AllFills(shape, inEffectRange, (e) => 
+			e.FillType == FillFormat2.FillKind.Gradient &&
+			ArrayUtil.smethod_20<FillFormat2.GradientStop>(firstFill.GradientStops, e.GradientStops));
 	}
 
 	internal static void ThrowIfNotModifiable(IWorksheetItems shape, bool inEffectRange)
 	{
 		if (!GradientStopCollection.IsModifiable(shape, inEffectRange))
-			throw GradientStopsHelper.smethod_0();
+			throw GradientStopsHelper.ThrowGradientFillRequired();
 	}
 
 	private void CheckPreconditions()
@@ -88,7 +88,7 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 		{
 			CheckDisposed();
 			CheckPreconditions();
-			List<FillFormat2.GradientStop> stops = this.shadedGradient.GradientStops();
+			List<FillFormat2.GradientStop> stops = this.shadedGradient.GradientStops;
 			// The bounds are checked against the first item only, and IsModifiable has made all
 			// items agree with it.
 			if (index < 0 || index >= stops.Count)
@@ -106,7 +106,7 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 		{
 			this.CheckDisposed();
 			this.CheckPreconditions();
-			return this.shadedGradient.GradientStops().Count;				
+			return this.shadedGradient.GradientStops.Count;				
 		}
 	}
 
@@ -120,13 +120,13 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 		CheckPreconditions();
 		// A gradient always keeps at least two stops. Deleting from a gradient with two or fewer
 		// throws, even when the index is valid.
-		if (this.shadedGradient.GradientStops().Count <= 2)
+		if (this.shadedGradient.GradientStops.Count <= 2)
 			throw new IndexOutOfRangeException();
 		this._Execute(delegate(FillFormat2 e)
 		{
 			// The index is not bounds-checked here. Because the stops match across all items, one
 			// index removes the same stop from each.
-			e.GradientStops().RemoveAt(index);
+			e.GradientStops.RemoveAt(index);
 		});
 	}
 
@@ -182,14 +182,14 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 		CheckPreconditions();
 		// A negative index means append. With 4 stops, the new stop goes at index 4.
 		if (index < 0)
-			index = this.shadedGradient.GradientStops().Count;
+			index = this.shadedGradient.GradientStops.Count;
 		// Indexes of 10 or more are silently ignored, with no exception and no insert.
 		if (index < 10)
 		{
 			FillFormat2.GradientStop newStop = new FillFormat2.GradientStop((float)position, color);
 			this._Execute(delegate(FillFormat2 e)
 			{
-				e.GradientStops().Insert(index, newStop);
+				e.GradientStops.Insert(index, newStop);
 			});
 		}
 	}
@@ -215,7 +215,7 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 			m_owner.CheckPreconditions();
 			// The count is read again on every step, so stops added or removed during enumeration
 			// change where it ends. With 3 stops, the indexes run 0, 1, 2, then it stops.
-			if (m_index >= m_owner.shadedGradient.GradientStops().Count - 1)
+			if (m_index >= m_owner.shadedGradient.GradientStops.Count - 1)
 				return false;
 			m_index++;
 			return true;

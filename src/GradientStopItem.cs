@@ -56,13 +56,13 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 			// Reads go only to the first item. Writes go through _Execute, which applies to every
 			// item, so both rely on IsModifiable having confirmed that all items hold identical
 			// stops.
-			return m_shape[0].GetFill(m_inEffectRange).GradientStops()[m_stopIndex];
+			return m_shape[0].GetFill(m_inEffectRange).GradientStops[m_stopIndex];
 		}
 		set
 		{
 			_Execute(delegate(FillFormat2 e)
 			{
-				e.GradientStops()[m_stopIndex] = value;
+				e.GradientStops[m_stopIndex] = value;
 			});
 		}
 	}
@@ -90,7 +90,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 		{
 			CheckDisposed();
 			ThrowIfNotModifiable();
-			return stop.Position();
+			return stop.Position;
 		}
 		set
 		{
@@ -98,7 +98,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 			ThrowIfNotModifiable();
 			// A stop is replaced as a whole, so this keeps the colour and changes only the
 			// position.
-			stop = new FillFormat2.GradientStop(value, stop.Color());
+			stop = new FillFormat2.GradientStop(value, stop.Color);
 		}
 	}
 	/// <summary>
@@ -110,7 +110,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 		{
 			CheckDisposed();
 			ThrowIfNotModifiable();
-			return (float)stop.Color().method_7();
+			return (float)stop.Color.method_7();
 		}
 		set
 		{
@@ -119,14 +119,14 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 			// The stop is read once and its colour is taken from that copy. The position is taken
 			// again from the current stop when the new stop is built.
 			var currentStop = stop;
-			stop = new FillFormat2.GradientStop(stop.Position(), currentStop.Color().method_4(value));
+			stop = new FillFormat2.GradientStop(stop.Position, currentStop.Color.method_4(value));
 		}
 	}
 
 	ColorValue IShapeLineFormat.GetColor()
 	{
 		ThrowIfNotModifiable();
-		return stop.Color().method_2();
+		return stop.Color.method_2();
 	}
 
 	void IShapeLineFormat.SetColor(ColorValue color)
@@ -135,7 +135,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 		// The current stop is read once here, and its colour is the only part of it that is used,
 		// so the new colour is built on it.
 		var currentStop = stop;
-		stop = new FillFormat2.GradientStop(stop.Position(), currentStop.Color().method_3(color));
+		stop = new FillFormat2.GradientStop(stop.Position, currentStop.Color.method_3(color));
 	}
 
 	bool IShapeLineFormat.AllShareColor()
@@ -145,10 +145,10 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 		if (!IsModifiable())
 			return false; 
 		// The first item's colour is compared against the same stop index on every item.
-		ColorValue color = stop.Color();
+		ColorValue color = stop.Color;
 		return _Execute(delegate(FillFormat2 e)
 			{
-				return color.Equals(e.GradientStops()[m_stopIndex].Color());
+				return color.Equals(e.GradientStops[m_stopIndex].Color);
 			});
 	}
 	#endregion

@@ -44,26 +44,26 @@ internal class HyperlinkPanel : OptionsPanelBase
             // Each link type has a required field (the true argument) whose validator also governs
             // the shared display text and screen tip boxes and that type's own extra box.
             webAddressBinding = CreateValidatorPair(textBoxWebAddress, labelWebAddress, true);
-            webAddressBinding.AddDependentControl(textBoxWebAddressBookmark);
-            webAddressBinding.AddDependentControl(textBoxTextToDisplay);
-            webAddressBinding.AddDependentControl(textBoxScreenTip);
+            webAddressBinding.WireEvents(textBoxWebAddressBookmark);
+            webAddressBinding.WireEvents(textBoxTextToDisplay);
+            webAddressBinding.WireEvents(textBoxScreenTip);
             emailAddressBinding = CreateValidatorPair(textBoxEmailAddress, labelEmailAddress, true);
-            emailAddressBinding.AddDependentControl(textBoxEmailSubject);
-            emailAddressBinding.AddDependentControl(textBoxTextToDisplay);
-            emailAddressBinding.AddDependentControl(textBoxScreenTip);
+            emailAddressBinding.WireEvents(textBoxEmailSubject);
+            emailAddressBinding.WireEvents(textBoxTextToDisplay);
+            emailAddressBinding.WireEvents(textBoxScreenTip);
             filenameBinding = CreateValidatorPair(textBoxFilename, labelFilename, true);
-            filenameBinding.AddDependentControl(textBoxFilenameBookmark);
-            filenameBinding.AddDependentControl(textBoxTextToDisplay);
-            filenameBinding.AddDependentControl(textBoxScreenTip);
+            filenameBinding.WireEvents(textBoxFilenameBookmark);
+            filenameBinding.WireEvents(textBoxTextToDisplay);
+            filenameBinding.WireEvents(textBoxScreenTip);
             cellReferenceBinding = CreateValidatorPair(textBoxCellReference, labelCellReference, true);
-            cellReferenceBinding.AddDependentControl(textBoxTextToDisplay);
-            cellReferenceBinding.AddDependentControl(textBoxScreenTip);
+            cellReferenceBinding.WireEvents(textBoxTextToDisplay);
+            cellReferenceBinding.WireEvents(textBoxScreenTip);
         }
         internal override void UpdateEnabled()
         {
             // The whole panel is disabled when the view forbids editing, so no link can be applied
             // or removed.
-            this.Enabled = GetViewState().IsEditingAllowed();
+            this.Enabled = GetViewState().CanEditHyperlink();
         }
         internal override void Apply()
         {
@@ -80,7 +80,7 @@ internal class HyperlinkPanel : OptionsPanelBase
                 string cELLREFERENCE = null;
                 string tEXTTODISPLAY = null;
                 string sCREENTIP = null;
-                if (hyperlinkState.HasLink())
+                if (hyperlinkState.HasLink)
                 {
                     linkType = hyperlinkState.GetLinkType();
                     // A link whose type resolves to Trace leaves every field null, so the boxes
@@ -118,7 +118,7 @@ internal class HyperlinkPanel : OptionsPanelBase
                 // The combo box is set only after every text field is read from the link, and the
                 // text boxes are filled after that, so any panel switch or action raised by the
                 // index change runs before the fields are loaded and cannot clobber them.
-                if (hyperlinkState.HasLink())
+                if (hyperlinkState.HasLink)
                 {
                     SelectLinkType(linkType);
                 }
@@ -183,7 +183,7 @@ internal class HyperlinkPanel : OptionsPanelBase
                 if (linkType != Level.Trace)
                 {
                     RangeCommands.HyperlinkEditor editor = new RangeCommands.HyperlinkEditor(GetSelectedRange());
-                    HyperlinkCommands.HyperlinkState state = editor.GetHyperlinkState();
+                    HyperlinkCommands.HyperlinkState state = editor.GetHyperlinkOptions();
                     state.SetAddress(wEBADDRESS);
                     state.SetSubAddress(bOOKMARK);
                     state.SetScreenTip(sCREENTIP);
@@ -222,7 +222,7 @@ internal class HyperlinkPanel : OptionsPanelBase
                     // without one any non-empty text passes.
                     if ((flag = (textBoxCellReference.TextLength > 0)) && IsWorkbookAvailable())
                     {
-                        flag = (RangeHelper.FindRange(GetSelectedRange(), textBoxCellReference.Text) != null);
+                        flag = (RangeHelper.EvaluateRangeText(GetSelectedRange(), textBoxCellReference.Text) != null);
                     }
                     break;
             }
@@ -252,7 +252,7 @@ internal class HyperlinkPanel : OptionsPanelBase
         [System.Runtime.CompilerServices.SpecialName]
         private bool IsWorkbookAvailable()
         {
-            return GetActiveValidator().GetWorkbookState();
+            return GetActiveValidator().HasSelectionRange;
         }
         [System.Runtime.CompilerServices.SpecialName]
         private SpreadsheetGear.IHyperlink GetFirstHyperlink()
@@ -277,7 +277,7 @@ internal class HyperlinkPanel : OptionsPanelBase
         [System.Runtime.CompilerServices.SpecialName]
         private SpreadsheetGear.IRange GetSelectedRange()
         {
-            return GetActiveValidator().RestoreEditFlags();
+            return GetActiveValidator().SelectionRange;
         }
         [System.Runtime.CompilerServices.SpecialName]
         private Level GetSelectedLinkType()
@@ -365,10 +365,10 @@ internal class HyperlinkPanel : OptionsPanelBase
         }
         private void UpdateBindings()
         {
-            this.webAddressBinding.UpdateState();
-            this.emailAddressBinding.UpdateState();
-            this.filenameBinding.UpdateState();
-            this.cellReferenceBinding.UpdateState();
+            this.webAddressBinding.ValidateInput();
+            this.emailAddressBinding.ValidateInput();
+            this.filenameBinding.ValidateInput();
+            this.cellReferenceBinding.ValidateInput();
         }
         protected override void Dispose(bool disposing)
         {

@@ -27,7 +27,7 @@ internal abstract class HyperlinkTool : InteractionTool
 	[System.Runtime.CompilerServices.SpecialName]
 	internal SheetTabBar GetSheetView()
 	{
-		return this.GetLockManager().GetSheetTabBar();
+		return this.GetLockManager().GetTabBar();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

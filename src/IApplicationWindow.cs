@@ -64,14 +64,29 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     int GetUpdateDepth();
     bool IsUpdating();
     bool HasFocus();
-    bool CanCopy();
-    bool CanCut();
+    /// <summary>
+    /// Whether the view is the active view of its workbook set.
+    /// </summary>
+    bool IsActive();
+    /// <summary>
+    /// While true the view keeps its scroll position.
+    /// </summary>
+    bool IsScrollLocked();
     bool CanPaste();
-    bool GetAllowDragDrop();
-    void SetAllowDragDrop(bool value);
-    bool GetShowTabs();
-    void SetShowTabs(bool value);
-    bool CanUndo();
+    /// <summary>
+    /// Whether the selection is drawn as a border only, without the shading.
+    /// </summary>
+    bool GetOutlineSelection();
+    void SetOutlineSelection(bool value);
+    /// <summary>
+    /// Whether the selection borders are drawn thick.
+    /// </summary>
+    bool GetThickSelection();
+    void SetThickSelection(bool value);
+    /// <summary>
+    /// Whether the view takes mouse and key input.
+    /// </summary>
+    bool AcceptsInput();
     bool CanRedo();
     bool CanDelete();
     bool GetAutoScroll();
@@ -119,16 +134,22 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     /// </summary>
     bool CanMove(IRange source, IRange destination, ref string message);
     bool CanFill(IRange source, IRange destination, ref string message);
-    bool CanEdit(IRange range);
-    bool CanEditShapes(IShapeRange shapeRange);
+    /// <summary>
+    /// Whether the selection may change to the range, or to the shapes; a refusal cancels the
+    /// change.
+    /// </summary>
+    bool CanChangeSelection(IRange range);
+    bool CanChangeSelection(IShapeRange shapeRange);
     void RaiseEvent(EventKind kind);
     void GetLock();
-    void ScrollIntoView(IntRectangle location, Lane lane, Targets targets);
     /// <summary>
-    /// commit keeps the edited value, otherwise it is discarded; force ends the edit even when it
-    /// would otherwise stay open.
+    /// Marks the bounds of the view for a repaint of the targets.
     /// </summary>
-    bool EndCellEdit(bool commit, bool force);
+    void InvalidateRegion(IntRectangle bounds, Lane lane, Targets targets);
+    /// <summary>
+    /// Whether the primary or the second scroll bar of that direction is shown and enabled.
+    /// </summary>
+    bool IsScrollBarEnabled(bool primary, bool vertical);
     IRange GetCell(int row, int column);
     /// <summary>
     /// Converts client coordinates to fractional row and column positions; RangeToLocation is the
@@ -164,11 +185,14 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     void ScrollTo(IRange range, Speed speed, bool select);
     void SelectShapes(IShapeRange shapeRange, Count2 count);
     /// <summary>
-    /// Moves or extends the selection by the given row and column shifts.
+    /// Shows the primary or the second scroll bar of a direction at the bounds, or hides it.
     /// </summary>
-    void MoveSelection(bool selectRows, bool selectColumns, bool extendRange, int rowShift, int columnShift, int extendedRowEdge, int extendedColumnEdge);
-    void SelectBlock(bool selectRows, bool selectColumns, int rowOffset, int columnOffset, int rowCount, int columnCount, int shift);
-    void ExtendSelection(bool selectRows, int offset, int rowOrColumnCount, int rowOrColumnShift, int extendedRowOrColumnEdge);
+    void PlaceScrollBar(bool primary, bool vertical, bool visible, int x, int y, int width, int height);
+    void SetScrollBarRange(bool primary, bool vertical, int minimum, int maximum, int smallChange, int largeChange, int value);
+    /// <summary>
+    /// Shows the sheet tab strip at the bounds, or hides it.
+    /// </summary>
+    void PlaceTabStrip(bool visible, int x, int y, int width, int height);
     void SetCurrentSheet(ISheet value);
     void OnHostChanged(object sender, HostEventArgs e);
     /// <summary>

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface ICountable
 {
-    int GetCount();
+    int GetLimit();
 }

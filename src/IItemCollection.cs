@@ -4,7 +4,7 @@
 internal interface IItemCollection 
 {
     void Refresh();
-    TextBody GetItem(int index);
+    TextBody GetShape(int index);
     void NotifyState(ObjectChangeKind kind);
     int Count { get; }
 }

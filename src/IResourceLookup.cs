@@ -1,16 +1,17 @@
 /// <summary>
-/// Looks up names and resolves a source before the result is written as a BIFF record.
+/// The owner of a series record: a series, an error bar set or a trendline. It names the record,
+/// gives its chart group and axis options, and writes the link record that ties it to the owner.
 /// </summary>
 internal interface IResourceLookup
 {
-    Month2 GetMonth();
-    ChartContext GetChartContext();
+    Month2 GetLayoutKind();
+    ChartContext GetChartGroup();
     string GetName(int nameIndex);
-    void Resolve(Source source, out Permissions permissions, out Density density);
-    bool IsResolved();
+    void GetAxisOptions(Source source, out Permissions permissions, out Density density);
+    bool IsSeries();
     /// <summary>
-    /// Check CanResolve before Resolve; IsResolved reports whether resolution has run.
+    /// Check IsSourceAllowed before reading a reference of that source.
     /// </summary>
-    bool CanResolve(Source source);
-    void Write(BiffRecordWriter writer);
+    bool IsSourceAllowed(Source source);
+    void WriteLink(BiffRecordWriter writer);
 }

@@ -6,5 +6,5 @@ internal interface IWorksheetShapes : IWorksheetItems
     new DrawingTypes.ShapeImpl this[int index] { get; }
     bool IsInternalControl { get; }
     Worksheet2 Worksheet { get; }
-    void NotifyChanged(ObjectChangeKind kind);
+    void NotifyState(ObjectChangeKind kind);
 }

@@ -139,7 +139,7 @@ internal abstract class InputValidator
 	/// <summary>
 	/// Returns the result of the last ValidateInput: true means the input passed.
 	/// </summary>
-	internal bool GetIsInvalid()
+	internal bool IsValid()
 	{
 		return this.isValid;
 	}
@@ -227,8 +227,8 @@ internal abstract class InputValidator
 		}
 		if (this.HasErrorProvider())
 		{
-			// GetIsInvalid returns isValid, so this branch clears the icon when the input passed.
-			if (this.GetIsInvalid())
+			// IsValid returns the result just computed, so this branch clears the icon when the input passed.
+			if (this.IsValid())
 			{
 				this.ClearError();
 			}

@@ -34,13 +34,13 @@ internal abstract class KeyHandlerBase
   [System.Runtime.CompilerServices.SpecialName]
   internal SheetInputHandler GetInputHandler ()
   {
-    return this.GetWindow().imethod_50();
+    return this.GetWindow().GetDefaultInputHandler();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
   internal SheetViewHost GetViewHost ()
   {
-    return this.GetWindow().imethod_52();
+    return this.GetWindow().GetViewHost();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -52,7 +52,7 @@ internal abstract class KeyHandlerBase
   [System.Runtime.CompilerServices.SpecialName]
   internal ViewControllerBase GetViewController ()
   {
-    return this.GetWindow().imethod_53();
+    return this.GetWindow().GetViewController();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -95,7 +95,7 @@ internal abstract class KeyHandlerBase
   /// </summary>
   private WorkbookCommandHandler GetCommandHandler ()
   {
-    return this.GetActiveElement().vmethod_17();
+    return this.GetActiveElement().GetCommandHandler();
   }
 
   #endregion

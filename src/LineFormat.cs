@@ -71,7 +71,7 @@ class LineFormat : ILineFormat
 		get 
 		{
 			Refresh();
-			return this.stub.GetFill().PrimaryAlpha();
+			return this.stub.GetFill().PrimaryAlpha;
 		}
 		set
 		{
@@ -79,7 +79,7 @@ class LineFormat : ILineFormat
 			// The negated test also rejects NaN, because every comparison with NaN is false.
 			if (!(value >= 0) || value > 1)
 				throw new ArgumentOutOfRangeException("Transparency must be from 0.0 to 1.0.");
-			this.Update(x => x.GetFill().PrimaryAlpha(value));
+			this.Update(x => x.GetFill().PrimaryAlpha = value);
 		}
 	}
 
@@ -135,12 +135,12 @@ class LineFormat : ILineFormat
 		get
 		{
 			Refresh();
-			return stub.GetFill().HasFill();
+			return stub.GetFill().HasFill;
 		}
 		set
 		{
 			Refresh();
-			this.Update(x => x.GetFill().HasFill(value));
+			this.Update(x => x.GetFill().HasFill = value);
 		}
 	}
 

@@ -158,7 +158,7 @@ internal class LineFormat2
 	/// </summary>
 	internal void WriteCore(ElementWriter2 writer, bool writeAll, int defaultWidth)
 	{
-		writer.WriteStartElement("a", "ln");
+		writer.WriteStartNsElement("a", "ln");
 		if (writeAll || this.width != defaultWidth)
 		{
 			writer.WriteIntAttribute("w", this.width);
@@ -178,7 +178,7 @@ internal class LineFormat2
 		this.fill.WriteFill(writer);
 		if (writeAll || this.dashStyle != SpreadsheetGear.Shapes.LineDashStyle.Solid)
 		{
-			writer.WriteStartElement("a", "prstDash");
+			writer.WriteStartNsElement("a", "prstDash");
 			writer.WriteStringAttribute("val", LineFormat2.FormatDashStyle(this.dashStyle));
 			writer.CloseElement();
 		}
@@ -187,7 +187,7 @@ internal class LineFormat2
 
 	internal SpreadsheetGear.Color GetColor(ColorContext context)
 	{
-		return this.fill.PrimaryColor().ToColor(context);
+		return this.fill.PrimaryColor.ToColor(context);
 	}
 
 	internal void WriteProperties(PropertyBag.GradientStopOps properties)
@@ -200,8 +200,8 @@ internal class LineFormat2
 		properties.ClearGroup(PropertyBag.PropertyGroup.Group07);
 		// The Line flag follows whether a fill exists. Without a fill, no other line property is
 		// written.
-		properties.SetLineFlag(PropertyBag.PropertyFlag.Bit3, this.fill.HasFill(), properties.IsNotPicture());
-		if (this.fill.HasFill())
+		properties.SetLineFlag(PropertyBag.PropertyFlag.Bit3, this.fill.HasFill, properties.IsNotPicture());
+		if (this.fill.HasFill)
 		{
 			// Dashing and end cap are written only when they differ from the value already in the
 			// bag. This avoids adding an entry that only repeats the current value.
@@ -218,7 +218,7 @@ internal class LineFormat2
 			}
 			properties.SetValue(PropertyBag.LinePropertyId.Id01CB, (uint)this.width);
 			properties.SetValue(PropertyBag.LinePropertyId.Id01C0, PropertyBag.ToColorRef(color));
-			double transparency = this.fill.PrimaryAlpha();
+			double transparency = this.fill.PrimaryAlpha;
 			// Opacity is stored as the complement of transparency. For example, a transparency of
 			// 0.25 is written as 0.75, and zero transparency writes nothing.
 			if (transparency != 0.0)
@@ -234,7 +234,7 @@ internal class LineFormat2
 		// previous values.
 		if (!properties.GetLineFlag(PropertyBag.PropertyFlag.Bit3, properties.IsNotPicture()))
 		{
-			this.fill.HasFill(false);
+			this.fill.HasFill = false;
 			return;
 		}
 		DrawingTypes.DashCode dashCode = (DrawingTypes.DashCode)(int)properties.Get(PropertyBag.LinePropertyId.Id01CE).GetRawValue();
@@ -248,7 +248,7 @@ internal class LineFormat2
 		// With no opacity entry, the alpha set by SetPrimary is kept.
 		if (opacity != null)
 		{
-			this.fill.PrimaryAlpha(1.0 - opacity.GetDouble());
+			this.fill.PrimaryAlpha = 1.0 - opacity.GetDouble();
 		}
 	}
 

@@ -102,7 +102,7 @@ class LineOptionsPanel : OptionsPanelBase
 					this.SetDashStyle(this.dashStylePicker, dashStyle, true);
 					this.SetTransparency(this.trackBarSolidTransparency, transparency, transparencyDefined);
 					this.SetWeight(this.weightInput, weight, weightDefined);
-					this.weightInput.method_24();
+					this.weightInput.ClearError();
 				}
 				else
 				{
@@ -142,7 +142,7 @@ class LineOptionsPanel : OptionsPanelBase
 			LineDashStyle lineDashStyle = this.dashStylePicker.GetDashStyle();
 			// The trackbar runs 0 to 100, so a value of 35 becomes a transparency of 0.35.
 			double value = (double)this.trackBarSolidTransparency.Value / 100.0;
-			double weight = this.weightInput.method_29();
+			double weight = this.weightInput.GetParsedValue();
 			// Choosing Solid resets transparency to 0 and weight to the default read in Apply, and
 			// marks both as changed, plus colour and dash style when their pickers report it.
 			if (sender == this.radioButtonLineSolid)
@@ -223,7 +223,7 @@ class LineOptionsPanel : OptionsPanelBase
 	private void SetColorPicker(ColorDropDownControl picker, ColorValue color, bool defined)
 	{
 		ColorSwatchControl control = picker.GetSwatchControl();
-		control.SetSelection((Workbook2)base.GetActiveValidator().method_87(), true);
+		control.SetSelection((Workbook2)base.GetActiveValidator().Workbook, true);
 		if (defined)
 		{
 			control.SetSelectedColor(color);
@@ -264,18 +264,18 @@ class LineOptionsPanel : OptionsPanelBase
 	{
 		if (defined)
 		{
-			input.method_21(weight.ToString());
+			input.SetText(weight.ToString());
 		}
 		else
 		{
 			// An empty string leaves the weight box blank when no single weight is defined.
-			input.method_21("");
+			input.SetText("");
 		}
 	}
 
 	private void UpdateDashStyleColor()
 	{
-		Workbook2 theme = (Workbook2)base.GetActiveValidator().method_87();
+		Workbook2 theme = (Workbook2)base.GetActiveValidator().Workbook;
 		SpreadsheetGear.Drawing.Color color = (SpreadsheetGear.Drawing.Color)((theme != null) ? this.colorPickerSolid.GetStyle().ToColor(theme, true) : SpreadsheetGear.Colors.Empty);
 		// With no theme or no colour from the picker, the dash samples fall back to the window
 		// text colour.

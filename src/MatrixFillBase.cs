@@ -50,9 +50,9 @@ internal abstract class MatrixFillBase : ShapeRendererBase
         this.matrix.Reset();
         if (this.renderState.IsRadial)
           this.matrix.Scale(-1f, 1f, order);
-        FloatRectangle insetBounds = ColorPalette.smethod_13(bounds, insets);
+        FloatRectangle insetBounds = ColorPalette.ApplyInsets(bounds, insets);
         FloatRectangle adjustedBounds = this.AdjustBounds(insetBounds);
-        FloatRectangle rotatedBounds = ColorPalette.smethod_0(adjustedBounds, angle, out FloatPoint center);
+        FloatRectangle rotatedBounds = ColorPalette.GetRotatedBounds(adjustedBounds, angle, out FloatPoint center);
         PointF rotationCenter = ShapeGeometry.ToPointF(center);
         // The half-unit shift moves the flipped unit space back in range before scaling;
         // reordering these steps changes where the gradient lands.

@@ -58,7 +58,7 @@ internal partial class RunStore : IArraySearch
       // scan. For example, start before the run while stepping backward.
       if ((last - first) * step < 0)
         return false;
-      switch (this.enum170_0)
+      switch (this.Kind)
       {
         // Every cell of a number run has the same kind, so no scan is needed.
         case RunStore.RunKind.Number:
@@ -135,7 +135,7 @@ internal partial class RunStore : IArraySearch
         sink.method_39();
         return false;
       }
-      switch (this.enum170_0)
+      switch (this.Kind)
       {
         case RunStore.RunKind.Number:
           sink.method_15(store.struct16_0.items[this.dataOffset + offset]);
@@ -160,7 +160,7 @@ internal partial class RunStore : IArraySearch
     internal void NotifyCell(RunStore store, int position, FormulaNodes.ResultSink sink)
     {
       int offset = position - this.startIndex;
-      if (offset >= this.length || this.enum170_0 != RunStore.RunKind.Formula)
+      if (offset >= this.length || this.Kind != RunStore.RunKind.Formula)
         return;
       store.struct16_1.items[this.dataOffset + offset].ApplyUpdate(store.Tables(), sink, position);
     }
@@ -172,7 +172,7 @@ internal partial class RunStore : IArraySearch
     internal bool IsCellResolved(RunStore store, int position)
     {
       int offset = position - this.startIndex;
-      if (offset >= this.length || this.enum170_0 != RunStore.RunKind.Formula)
+      if (offset >= this.length || this.Kind != RunStore.RunKind.Formula)
         return false;
       Worksheet2.FilterKind filterKind = store.struct16_1.items[this.dataOffset + offset].GetKindNow();
       return filterKind == Worksheet2.FilterKind.Thin || filterKind == Worksheet2.FilterKind.NoBorder;
@@ -187,7 +187,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       if (offset < this.length)
       {
-        switch (this.enum170_0)
+        switch (this.Kind)
         {
           case RunStore.RunKind.Number:
             value = store.struct16_0.items[this.dataOffset + offset];
@@ -206,7 +206,7 @@ internal partial class RunStore : IArraySearch
     internal double GetNumber(RunStore store, int position)
     {
       int offset = position - this.startIndex;
-      switch (this.enum170_0)
+      switch (this.Kind)
       {
         case RunStore.RunKind.Number:
           return store.struct16_0.items[this.dataOffset + offset];
@@ -220,7 +220,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       // Non-boolean runs are read as formula slots, so callers may use this only on boolean or
       // formula cells.
-      return this.enum170_0 != RunStore.RunKind.Boolean ? store.struct16_1.items[this.dataOffset + offset].LogicalValue() : RunStore.IsNonZero(store.struct16_2.items[this.dataOffset + offset]);
+      return this.Kind != RunStore.RunKind.Boolean ? store.struct16_1.items[this.dataOffset + offset].LogicalValue() : RunStore.IsNonZero(store.struct16_2.items[this.dataOffset + offset]);
     }
 
     internal CharBuffer GetValueRef(
@@ -232,7 +232,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       if (offset < this.length)
       {
-        switch (this.enum170_0)
+        switch (this.Kind)
         {
           case RunStore.RunKind.Formula:
             // With recalc set, the formula is calculated first, so the reference reflects current
@@ -259,7 +259,7 @@ internal partial class RunStore : IArraySearch
       if (offset >= this.length)
         return null;
       int index = offset + this.dataOffset;
-      switch (this.enum170_0)
+      switch (this.Kind)
       {
         case RunStore.RunKind.Number:
           return store.struct16_0.items[index];
@@ -298,7 +298,7 @@ internal partial class RunStore : IArraySearch
 
     internal void Reset(RunStore store)
     {
-      switch (this.enum170_0)
+      switch (this.Kind)
       {
         case RunStore.RunKind.Number:
         case RunStore.RunKind.Formula:
@@ -312,7 +312,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       if (offset >= this.length)
         return SpreadsheetGear.ValueType.Empty;
-      switch (this.enum170_0)
+      switch (this.Kind)
       {
         case RunStore.RunKind.Number:
           return SpreadsheetGear.ValueType.Number;

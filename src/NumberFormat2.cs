@@ -337,7 +337,7 @@ internal class NumberFormat2 : IRunnable
     internal void WriteCellText(BiffRecordWriter writer)
     {
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Format);
-        writer.textBuffer.method_16(0);
+        writer.textBuffer.SetLength(0);
         AppendSections(ref writer.textBuffer, true);
         writer.WriteShort(GetIndex());
         writer.WriteCellRange(ref writer.textBuffer);

@@ -52,6 +52,6 @@ internal class NumericInput : NumericValidator
 	internal override void OnLostFocus(object sender, System.EventArgs e)
 	{
 		base.OnLostFocus(sender, e);
-		this.GetUIManager().HandleExplorerEvent(this.GetInputControl(), StatusEventArgs.None);
+		this.GetUIManager().HandleExplorerEvent(this.GetInputControl(), StatusEventArgs.Default);
 	}
 }

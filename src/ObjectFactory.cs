@@ -9,7 +9,7 @@ internal class ObjectFactory: SheetContext
 
     internal override WorkbookCommandHandler CreatePrimaryHandler()
     {
-        return new ContextItemBinder(this.GetCommandOwner(), this);
+        return new ContextItemBinder(this.GetKeyHandler(), this);
     }
 
     internal override InteractionTool CreateHandlerOfKind(Rating kind)
@@ -19,15 +19,15 @@ internal class ObjectFactory: SheetContext
         switch (kind)
         {
         case Rating.Zero:
-            return new ShapeLayer2(this.GetShapeOwner(), this);
+            return new ShapeLayer2(this.GetInputHandler(), this);
         case Rating.One:
-            return new ShapeGroup(this.GetShapeOwner(), this);
+            return new ShapeGroup(this.GetInputHandler(), this);
         case Rating.Two:
-            return new RangeShapeRenderer(this.GetShapeOwner(), this);
+            return new RangeShapeRenderer(this.GetInputHandler(), this);
         case Rating.Three:
-            return new ChartShapeRenderer(this.GetShapeOwner(), this);
+            return new ChartShapeRenderer(this.GetInputHandler(), this);
         case Rating.Four:
-            return new ShapeFrame(this.GetShapeOwner(), this);
+            return new ShapeFrame(this.GetInputHandler(), this);
         default:
             return null;
         }
@@ -38,13 +38,13 @@ internal class ObjectFactory: SheetContext
         return new ShapeRenderNode(this);
     }
 
-    internal override ScrollControllerBase CreateRangeBuilder()
+    internal override ScrollControllerBase CreateScrollController()
     {
-        return new SnapshotRenderer(this.GetScrollOwner());
+        return new SnapshotRenderer(this.GetViewHost());
     }
 
     internal override ShapeEditorBase CreateFormatter()
     {
-        return new ElementFactory(this.GetEditorOwner(), this);
+        return new ElementFactory(this.GetController(), this);
     }
 }

@@ -33,7 +33,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
     [SpecialName]
     internal IntRectangle FullBounds()
     {
-        return new IntRectangle(this.Right(), this.Top(), this.GetFormatStyle().RowHeaderWidth(), this.Height());
+        return new IntRectangle(this.Right(), this.Top(), this.GetFormatStyle().AltSpan(), this.Height());
     }
 
     [SpecialName]
@@ -51,7 +51,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
     [SpecialName]
     internal IntRectangle ClientBounds()
     {
-        return new IntRectangle(this.GetFormatStyle().ClientLeft(), this.Top(), this.GetFormatStyle().ClientRight() - this.GetFormatStyle().ClientLeft(), this.Height());
+        return new IntRectangle(this.GetFormatStyle().GetBounds().GetX(), this.Top(), this.GetFormatStyle().GetSize() - this.GetFormatStyle().GetBounds().GetX(), this.Height());
     }
 
     [SpecialName]
@@ -69,7 +69,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
     [SpecialName]
     internal IntRectangle RowHeaderBounds()
     {
-        return new IntRectangle(this.Left(), this.Bottom(), this.Width(), this.GetFormatStyle().ColumnHeaderHeight());
+        return new IntRectangle(this.Left(), this.Bottom(), this.Width(), this.GetFormatStyle().Span());
     }
 
     [SpecialName]
@@ -81,7 +81,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
     [SpecialName]
     internal IntRectangle ColumnHeaderBounds()
     {
-        return new IntRectangle(this.Left(), this.GetFormatStyle().ClientTop(), this.Width(), this.GetFormatStyle().ClientBottom() - this.GetFormatStyle().ClientTop());
+        return new IntRectangle(this.Left(), this.GetFormatStyle().GetAltBounds().GetY(), this.Width(), this.GetFormatStyle().GetOffset() - this.GetFormatStyle().GetAltBounds().GetY());
     }
 
     [SpecialName]
@@ -342,9 +342,9 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             this.axis = owner;
             this.index = levelIndex;
             this.label = new ShapeElement();
-            this.label.FontSize = 7.25f;
+            this.label.set_FontSize(7.25f);
             // The label shows the 1-based level number.
-            this.label.Content = levelIndex.ToString();
+            this.label.set_Content(levelIndex.ToString());
         }
 
         [SpecialName]
@@ -524,7 +524,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
         {
             this.Label().SetSelected(false);
             this.Label().PrepareForVisit(context);
-            this.Label().Render(context, border, frame);
+            this.Label().PaintWith(context, border, frame);
         }
 
         internal void Reset3()
@@ -997,7 +997,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                         // The number label is centred in the summary strip along the cross axis.
                         int labelY = this.summaryBounds.GetY() + (this.summaryBounds.GetHeight() - levelSize) / 2;
                         label.Place(levelX, labelY, levelSize, levelSize);
-                        label.FillColor = ColorPalette.LevelTextColor;
+                        label.set_FillColor(ColorPalette.DefaultFontColor);
                     }
                 }
             }
@@ -1020,7 +1020,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                         ShapeElement label = level.Label();
                         int labelX = this.summaryBounds.GetX() + (this.summaryBounds.GetWidth() - levelSize) / 2;
                         label.Place(labelX, levelY, levelSize, levelSize);
-                        label.FillColor = ColorPalette.LevelTextColor;
+                        label.set_FillColor(ColorPalette.DefaultFontColor);
                     }
                 }
             }

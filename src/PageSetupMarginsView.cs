@@ -77,12 +77,12 @@ class PageSetupMarginsView : OptionsPanelBase
 
         // Stored margins are converted to display units here, and OnAction converts them back with
         // FromDisplayUnits, so the two conversions must stay inverse.
-        this.topMarginInput.SetValue(ControlHelper.ToDisplayUnits(topMargin));
-        this.leftMarginInput.SetValue(ControlHelper.ToDisplayUnits(leftMargin));
-        this.headerMarginInput.SetValue(ControlHelper.ToDisplayUnits(headerMargin));
-        this.bottomMarginInput.SetValue(ControlHelper.ToDisplayUnits(bottomMargin));
-        this.rightMarginInput.SetValue(ControlHelper.ToDisplayUnits(rightMargin));
-        this.footerMarginInput.SetValue(ControlHelper.ToDisplayUnits(footerMargin));
+        this.topMarginInput.SetText(ControlHelper.ToDisplayUnits(topMargin).ToString());
+        this.leftMarginInput.SetText(ControlHelper.ToDisplayUnits(leftMargin).ToString());
+        this.headerMarginInput.SetText(ControlHelper.ToDisplayUnits(headerMargin).ToString());
+        this.bottomMarginInput.SetText(ControlHelper.ToDisplayUnits(bottomMargin).ToString());
+        this.rightMarginInput.SetText(ControlHelper.ToDisplayUnits(rightMargin).ToString());
+        this.footerMarginInput.SetText(ControlHelper.ToDisplayUnits(footerMargin).ToString());
         this.checkBoxCenterHorizontal.Checked = centerHorz;
         this.checkBoxCenterVertical.Checked = centerVert;
     }
@@ -97,17 +97,17 @@ class PageSetupMarginsView : OptionsPanelBase
         if (this.HasPrintable())
         {
             if (A_0 == this.numericUpDownTopMargin)
-                this.GetPageSetup().TopMargin = ControlHelper.FromDisplayUnits(this.topMarginInput.GetValue());
+                this.GetPageSetup().TopMargin = ControlHelper.FromDisplayUnits(this.topMarginInput.GetParsedValue());
             else if (A_0 == this.numericUpDownLeftMargin)
-                this.GetPageSetup().LeftMargin = ControlHelper.FromDisplayUnits(this.leftMarginInput.GetValue());
+                this.GetPageSetup().LeftMargin = ControlHelper.FromDisplayUnits(this.leftMarginInput.GetParsedValue());
             else if (A_0 == this.numericUpDownHeaderMargin)
-                this.GetPageSetup().HeaderMargin = ControlHelper.FromDisplayUnits(this.headerMarginInput.GetValue());
+                this.GetPageSetup().HeaderMargin = ControlHelper.FromDisplayUnits(this.headerMarginInput.GetParsedValue());
             else if (A_0 == this.numericUpDownBottomMargin)
-                this.GetPageSetup().BottomMargin = ControlHelper.FromDisplayUnits(this.bottomMarginInput.GetValue());
+                this.GetPageSetup().BottomMargin = ControlHelper.FromDisplayUnits(this.bottomMarginInput.GetParsedValue());
             else if (A_0 == this.numericUpDownRightMargin)
-                this.GetPageSetup().RightMargin = ControlHelper.FromDisplayUnits(this.rightMarginInput.GetValue());
+                this.GetPageSetup().RightMargin = ControlHelper.FromDisplayUnits(this.rightMarginInput.GetParsedValue());
             else if (A_0 == this.numericUpDownFooterMargin)
-                this.GetPageSetup().FooterMargin = ControlHelper.FromDisplayUnits(this.footerMarginInput.GetValue());
+                this.GetPageSetup().FooterMargin = ControlHelper.FromDisplayUnits(this.footerMarginInput.GetParsedValue());
             else if (A_0 == this.checkBoxCenterHorizontal)
                 this.GetPageSetup().CenterHorizontally = this.checkBoxCenterHorizontal.Checked;
             else if (A_0 == this.checkBoxCenterVertical)

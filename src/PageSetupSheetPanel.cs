@@ -99,11 +99,10 @@ internal class PageSetupSheetPanel : OptionsPanelBase
                 radioButtonDownThenOver.Checked = true;
                 break;
         }
-        // The bindings are reset only after the text boxes hold the page-setup values, so those
-        // values become their starting point.
-        printAreaBinding.Reset();
-        printTitleRowsBinding.Reset();
-        printTitleColumnsBinding.Reset();
+        // The error icons are cleared only after the text boxes hold the page-setup values.
+        printAreaBinding.ClearError();
+        printTitleRowsBinding.ClearError();
+        printTitleColumnsBinding.ClearError();
     }
 
     internal override void OnAction(object sender)

@@ -71,13 +71,13 @@ internal partial class PanelChartAxes : OptionsPanelBase
     internal override string GetTitle() => "Select axes options";
     
     [global::System.Runtime.CompilerServices.SpecialName]
-    private IChart GetChart() => GetActiveValidator().GetActiveChart();
+    private IChart GetChart() => GetActiveValidator().ActiveChart;
 
     [global::System.Runtime.CompilerServices.SpecialName]
-    private bool IsChartEnabled() => GetActiveValidator().IsHosted();
+    private bool IsChartEnabled() => GetActiveValidator().CanEditChartSheet;
 
     [global::System.Runtime.CompilerServices.SpecialName]
-    private bool HasHost() => GetActiveValidator().GetHost();
+    private bool HasHost() => GetActiveValidator().HasActiveChart;
 
     /// <summary>
     /// A missing axis clears all three boxes and blanks nothing but the state. With hideWhenMissing
@@ -144,7 +144,7 @@ internal partial class PanelChartAxes : OptionsPanelBase
     /// Both the axes collection and the plot group must allow a category type before the choice is
     /// offered.
     /// </summary>
-    private bool SupportsCategoryType(AxisAdapter axis) => axis.GetAxes().IsCategoryAxisSupported() && axis.GetPlotGroup(false).CanSetCategoryType();
+    private bool SupportsCategoryType(AxisAdapter axis) => axis.GetGroupInfo().SupportsTimeScale() && axis.GetAxisGroup(false).HasNoCategoryBinding();
 
     private void checkBoxPrimaryXMinorGridlines_CheckedChanged(object sender, EventArgs e) => HandleAction(sender);
 

@@ -23,12 +23,12 @@ class PanelChartAxisDate : OptionsPanelBase
 	internal PanelChartAxisDate(WorkbookSetContext context) : base(context)
 	{
 		InitializeComponent();
-		// Major and minor unit counts are limited to 1 through 999999999; the unit combo attached
-		// to each is handled together with its text box.
+		// Major and minor unit counts are limited to 1 through 999999999; each shows its error
+		// icon on its unit combo.
 		this.textBoxMajorController = this.CreateRangeValidator(this.textBoxMajor, Tone.One, 1d, 999999999d);
-		this.textBoxMajorController.AttachUnitControl(this.comboBoxMajor);
+		this.textBoxMajorController.SetErrorControl(this.comboBoxMajor);
 		this.textBoxMinorController = this.CreateRangeValidator(this.textBoxMinor, Tone.One, 1d, 999999999d);
-		this.textBoxMinorController.AttachUnitControl(this.comboBoxMinor);
+		this.textBoxMinorController.SetErrorControl(this.comboBoxMinor);
 	}
 
 	#region InitializeComponent
@@ -948,7 +948,7 @@ class PanelChartAxisDate : OptionsPanelBase
 	{
 		// Apply sets control values from the model; the setters raise change events, so it is
 		// expected to run under RunGuarded so those events do not send commands back.
-		this.checkBoxHasAxis.Checked = this.IAxis2.HasAxis();
+		this.checkBoxHasAxis.Checked = this.IAxis2.IsVisible();
 		this.checkBoxHasMajorGridlines.Checked = this.IAxis.HasMajorGridlines;
 		this.checkBoxHasMinorGridlines.Checked = this.IAxis.HasMinorGridlines;
 		this.checkBoxReversed.Checked = this.IAxis.ReversePlotOrder;
@@ -985,9 +985,9 @@ class PanelChartAxisDate : OptionsPanelBase
 			this.checkBoxCrossBetween.Checked = this.IAxis.AxisBetweenCategories;
 		}
 
-		// Controllers refresh their text boxes last, after their unit combos have been set.
-		this.textBoxMajorController.UpdateFromModel();
-		this.textBoxMinorController.UpdateFromModel();
+		// The controllers validate their text last, after their unit combos have been set.
+		this.textBoxMajorController.ValidateInput();
+		this.textBoxMinorController.ValidateInput();
 	}
 
 	#region Action Methods
@@ -1047,15 +1047,15 @@ class PanelChartAxisDate : OptionsPanelBase
 
 			if (tickMajorChanged)
 			{
-				// Pending text is committed first so GetValue reads what was just typed, not the
-				// value from the last commit.
-				this.textBoxMajorController.CommitPendingChanges();
-				catransaction.SetMajorUnit((TimeUnit)this.comboBoxMajor.SelectedIndex, this.textBoxMajorController.GetValue(), this.radioButtonMajorAuto.Checked);
+				// The text is validated first so GetParsedValue reads what was just typed, not the
+				// value from the last validation.
+				this.textBoxMajorController.ValidateInput();
+				catransaction.SetMajorUnit((TimeUnit)this.comboBoxMajor.SelectedIndex, this.textBoxMajorController.GetParsedValue(), this.radioButtonMajorAuto.Checked);
 			}
 			if (tickMinorChanged)
 			{
-				this.textBoxMinorController.CommitPendingChanges();
-				catransaction.SetMinorUnit((TimeUnit)this.comboBoxMinor.SelectedIndex, this.textBoxMinorController.GetValue(), this.radioButtonMinorAuto.Checked);
+				this.textBoxMinorController.ValidateInput();
+				catransaction.SetMinorUnit((TimeUnit)this.comboBoxMinor.SelectedIndex, this.textBoxMinorController.GetParsedValue(), this.radioButtonMinorAuto.Checked);
 			}
 			if (baseChanged)
 				catransaction.SetBaseUnit((TimeUnit)this.comboBoxBase.SelectedIndex, this.radioButtonBaseAuto.Checked);
@@ -1228,15 +1228,14 @@ class PanelChartAxisDate : OptionsPanelBase
 	bool IsWorkbookEditable()
 	{
 		// Editing is allowed only while the active validator is hosted.
-		return this.GetActiveValidator().IsHosted();
+		return this.GetActiveValidator().CanEditChartSheet;
 	}
 
 	bool CrossBetweenCategoriesEnabled
 	{
 		get
 		{
-			// GetParentAxis is called only after HasParentAxis returns true.
-			return (this.IAxis2.GetAxisGroup().HasParentAxis()) && (this.IAxis2.GetParentAxis(false).IsCategoryAxis());
+			return (this.IAxis2.GetGroupInfo().SupportsBetweenCategories()) && (this.IAxis2.GetAxisGroup(false).HasNoCategoryBinding());
 		}
 	}
 
@@ -1244,7 +1243,7 @@ class PanelChartAxisDate : OptionsPanelBase
 	{
 		get
 		{
-			return this.IChart2.GetWorkbook();
+			return this.IChart2.GetWorkbookSettings();
 		}
 	}
 

@@ -31,7 +31,7 @@ internal class PanelChartLegend : OptionsPanelBase
 
     internal override void UpdateEnabled()
     {
-        this.Enabled = this.GetActiveValidator().IsHosted();
+        this.Enabled = this.GetActiveValidator().CanEditChartSheet;
         // The show-legend checkbox stays enabled so a hidden legend can be turned back on. Only
         // the position and layout controls follow HasLegend.
         if (this.Enabled)
@@ -134,13 +134,13 @@ internal class PanelChartLegend : OptionsPanelBase
     [SpecialName]
     private bool HasChart()
     {
-        return this.GetActiveValidator().GetHost();
+        return this.GetActiveValidator().HasActiveChart;
     }
 
     [SpecialName]
     private IChart GetChart()
     {
-        return this.GetActiveValidator().method_7();
+        return this.GetActiveValidator().ActiveChart;
     }
 
     [SpecialName]

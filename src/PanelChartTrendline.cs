@@ -29,7 +29,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 
 		// A blank name is accepted.
 		this.nameInput = CreateValidator(this.textBoxName, true);
-		this.nameInput.AllowNone = true;
+		this.nameInput.SetAllowEmpty(true);
 
 		this.interceptInput = CreateRangeValidator(this.textBoxIntercept,
 			Tone.Zero, 0, 0);
@@ -47,11 +47,11 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// They are supplied here at validation time instead of being set once in the constructor.
 		if (sender == this.numericUpDownPeriod)
 		{
-			e.MaxValue = this.Limits.CategoryCount;
+			e.SetMaximum(this.Limits.CategoryCount);
 		}
 		else if (sender == this.textBoxBackward)
 		{
-			e.MaxValue = this.Limits.MaxBackward;
+			e.SetMaximum(this.Limits.MaxBackward);
 		}
 	}
 	#endregion
@@ -115,22 +115,20 @@ internal class PanelChartTrendline : OptionsPanelBase
 
 		this.checkBoxDisplayEquation.Checked = this.trendline.DisplayEquation;
 		this.checkBoxDisplayRSquared.Checked = this.trendline.DisplayRSquared;
-		// Text and committed text are set together so that loading a trendline is not treated as a
-		// user edit. The initial values are recorded only after every field holds the trendline's
-		// values.
-		this.orderInput.SetTextAndCommittedText(this.trendline.Order.ToString());
-		this.periodInput.SetTextAndCommittedText(this.trendline.Period.ToString());
-		this.forwardInput.SetTextAndCommittedText(this.trendline.Forward.ToString());
-		this.backwardInput.SetTextAndCommittedText(this.trendline.Backward.ToString());
-		this.interceptInput.SetTextAndCommittedText(this.trendline.Intercept.ToString());
-		this.nameInput.SetTextAndCommittedText(this.trendline.Name);
-		this.orderInput.SetInitialValue();
-		this.periodInput.SetInitialValue();
-		this.forwardInput.SetInitialValue();
-		this.backwardInput.SetInitialValue();
-		// The intercept records its initial value as a number, unlike the other inputs.
-		this.interceptInput.SetInitialNumericValue();
-		this.nameInput.SetInitialValue();
+		// The inputs are validated only after every field holds the trendline's values, so each
+		// parsed value matches the loaded text.
+		this.orderInput.SetText(this.trendline.Order.ToString());
+		this.periodInput.SetText(this.trendline.Period.ToString());
+		this.forwardInput.SetText(this.trendline.Forward.ToString());
+		this.backwardInput.SetText(this.trendline.Backward.ToString());
+		this.interceptInput.SetText(this.trendline.Intercept.ToString());
+		this.nameInput.SetText(this.trendline.Name);
+		this.orderInput.ValidateInput();
+		this.periodInput.ValidateInput();
+		this.forwardInput.ValidateInput();
+		this.backwardInput.ValidateInput();
+		this.interceptInput.ValidateInput();
+		this.nameInput.ValidateInput();
 	}
 
 	internal override void OnAction(object sender)
@@ -165,19 +163,19 @@ internal class PanelChartTrendline : OptionsPanelBase
 		}
 		else if (sender == this.numericUpDownOrder)
 		{
-			change.SetOrder(this.orderInput.CommittedIntValue);
+			change.SetOrder(this.orderInput.GetParsedInteger());
 		}
 		else if (sender == this.numericUpDownPeriod)
 		{
-			change.SetPeriod(this.periodInput.CommittedIntValue);
+			change.SetPeriod(this.periodInput.GetParsedInteger());
 		}
 		else if (sender == this.textBoxForward)
 		{
-			change.SetForward(this.forwardInput.CommittedValue);
+			change.SetForward(this.forwardInput.GetParsedValue());
 		}
 		else if (sender == this.textBoxBackward)
 		{
-			change.SetBackward(this.backwardInput.CommittedValue);
+			change.SetBackward(this.backwardInput.GetParsedValue());
 		}
 		else if (sender == this.radioButtonNameAuto ||
 			sender == this.radioButtonNameManual ||
@@ -186,7 +184,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 			bool isAuto = this.radioButtonNameAuto.Checked;
 			// An automatic name is sent as an empty string together with the auto flag, and the
 			// last manual text is not kept.
-			string name = isAuto ? "" : this.nameInput.CommittedText;
+			string name = isAuto ? "" : this.nameInput.GetText();
 			change.SetName(name, isAuto);
 		}
 		else if (sender == this.radioButtonInterceptAuto ||
@@ -195,7 +193,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		{
 			bool isAuto = this.radioButtonInterceptAuto.Checked;
 			// An automatic intercept is sent as 0 together with the auto flag.
-			double value = isAuto ? 0 : this.interceptInput.CommittedValue;
+			double value = isAuto ? 0 : this.interceptInput.GetParsedValue();
 			change.SetIntercept(value, isAuto);
 		}
 		else if (sender == this.checkBoxDisplayEquation)
@@ -233,8 +231,8 @@ internal class PanelChartTrendline : OptionsPanelBase
 	//################################################################
 	#region Private Methods
 
-	private IChart Chart { get { return this.GetActiveValidator().GetChart(); } }
-	private bool HasChart { get { return this.GetActiveValidator().IsHosted(); } }
+	private IChart Chart { get { return this.GetActiveValidator().ActiveChart; } }
+	private bool HasChart { get { return this.GetActiveValidator().CanEditChartSheet; } }
 	/// <summary>
 	/// The trendline is cast to the limits interface, so every trendline passed to SetTrendline
 	/// must also implement ChartRecords.ITrendlineLimits.

@@ -51,7 +51,7 @@ class PanelConditionalFormat : OptionsPanelBase
 	{
 		// The panel is usable only while a range is being inspected; the layout is refreshed only
 		// in that case.
-		base.Enabled = base.GetActiveValidator().IsInspectingRange();
+		base.Enabled = base.GetActiveValidator().CanAccessSelection;
 		if (base.Enabled)
 		{
 			this.UpdateControls();
@@ -87,8 +87,8 @@ class PanelConditionalFormat : OptionsPanelBase
 		this.textBoxFormula2.Text = formula2;
 		// Resets the validators after the text is set, so the loaded formulas start from a clean
 		// validation state.
-		this.formula1Binding.Reset();
-		this.formula2Binding.Reset();
+		this.formula1Binding.ClearError();
+		this.formula2Binding.ClearError();
 	}
 
 	internal override void OnAction(object args)
@@ -105,7 +105,7 @@ class PanelConditionalFormat : OptionsPanelBase
 		// no Formula2, and Equal sends no Maximum.
 		string formula = showFormula1 ? this.textBoxFormula1.Text : null;
 		string formula2 = showFormula2 ? this.textBoxFormula2.Text : null;
-		RangeCommands.FormatConditionCommand command = new RangeCommands.FormatConditionCommand(base.GetActiveValidator().GetWorksheet(), this.formatCondition, formatConditionType, formatConditionOperator, formula, formula2);
+		RangeCommands.FormatConditionCommand command = new RangeCommands.FormatConditionCommand(base.GetActiveValidator().SelectionRange, this.formatCondition, formatConditionType, formatConditionOperator, formula, formula2);
 		// When the command fails, RunGuarded refreshes the panel from the condition.
 		if (!base.ExecuteCommand(command))
 		{
@@ -128,7 +128,7 @@ class PanelConditionalFormat : OptionsPanelBase
 				{
 					formulaOrConstant = formulaOrConstant.Remove(0, 1);
 				}
-				return base.GetActiveValidator().GetApplication().EvaluateValue(formulaOrConstant) != null;
+				return base.GetActiveValidator().Worksheet.EvaluateValue(formulaOrConstant) != null;
 			}
 		}
 		return true;

@@ -36,7 +36,7 @@ internal class PanelFill : OptionsPanelBase
     /// </summary>
     internal override void UpdateEnabled()
     {
-        Enabled = fillTarget.IsEditable();
+        Enabled = fillTarget.IsEditable;
     }
 
     #region Public Methods
@@ -45,7 +45,7 @@ internal class PanelFill : OptionsPanelBase
     {
         fillTarget = target;
         // The Automatic option is shown only for chart targets.
-        radioButtonFillAuto.Visible = target.IsChart();
+        radioButtonFillAuto.Visible = target.IsChart;
         // Reloads every control from the new target.
         base.RunGuarded();
     }
@@ -59,7 +59,7 @@ internal class PanelFill : OptionsPanelBase
     internal override void Apply()
     {
         Theme enum0 = Theme.Custom;
-        if (fillTarget.HasFillFormat())
+        if (fillTarget.HasFillFormat)
         {
             IFillFormat fillFormat; bool flag; bool flag2;
             fillTarget.ReadFill(out fillFormat, out flag, out flag2);
@@ -280,11 +280,11 @@ internal class PanelFill : OptionsPanelBase
                             label4.Enabled = flag27;
                             if (flag14)
                             {
-                                angleInput.method_21(num.ToString());
+                                angleInput.SetText(num.ToString());
                             }
                             else
                             {
-                                angleInput.method_21("");
+                                angleInput.SetText("");
                             }
                             comboBoxGradientStops.Enabled = flag17;
                             if (flag16)
@@ -304,11 +304,11 @@ internal class PanelFill : OptionsPanelBase
                             {
                                 // Stop positions are fractions from 0 to 1 but are edited as
                                 // percentages, so 0.35 is shown as 35.
-                                stopPositionInput.method_21((m * 100.0).ToString());
+                                stopPositionInput.SetText((m * 100.0).ToString());
                             }
                             else
                             {
-                                stopPositionInput.method_21("");
+                                stopPositionInput.SetText("");
                             }
                             var label6 = labelGradientStopColor;
                             flag27 = (colorPickerGradientStop.Enabled = flag24);
@@ -320,8 +320,8 @@ internal class PanelFill : OptionsPanelBase
                             SetTransparency(trackBarGradientStopTransparency, d, flag22);
                             // Runs only after both inputs have been given their new text for this
                             // refresh.
-                            angleInput.method_24();
-                            stopPositionInput.method_24();
+                            angleInput.ClearError();
+                            stopPositionInput.ClearError();
                             // Clears the saved stop index only after the stops combo box has been
                             // refilled and reselected, so the index is used for exactly one
                             // refresh.
@@ -352,7 +352,7 @@ internal class PanelFill : OptionsPanelBase
     /// </summary>
     internal override void OnAction(object sender)
     {
-        if (fillTarget.HasFillFormat())
+        if (fillTarget.HasFillFormat)
         {
             Command command; FillFormatCommands.FillFormatState @class;
             fillTarget.CreateCommand(out command, out @class);
@@ -438,7 +438,7 @@ internal class PanelFill : OptionsPanelBase
                             int index = comboBoxGradientStops.SelectedIndex;
                             ColorValue stopColor = colorPickerGradientStop.GetColor();
                             // Turns the 0 to 100 percentage back into a fraction: 35 becomes 0.35.
-                            double stopPosition = stopPositionInput.method_29() / 100.0;
+                            double stopPosition = stopPositionInput.GetParsedValue() / 100.0;
                             // The track bars run from 0 to 100, so a value of 40 becomes a
                             // transparency of 0.40.
                             double transparency = trackBarGradientStopTransparency.Value / 100.0;
@@ -551,7 +551,7 @@ internal class PanelFill : OptionsPanelBase
 
     private double GetGradientAngle()
     {
-        return this.angleInput.method_29();
+        return this.angleInput.GetParsedValue();
     }
 
     /// <summary>
@@ -617,7 +617,7 @@ internal class PanelFill : OptionsPanelBase
     private void SetColorPicker(ColorDropDownControl picker, ColorValue color, bool defined)
     {
         ColorSwatchControl control = picker.GetSwatchControl();
-        control.SetSelection(this.GetActiveValidator().method_87(), true);
+        control.SetSelection((Workbook2)this.GetActiveValidator().Workbook, true);
         if (defined)
         {
             control.SetSelectedColor(color);

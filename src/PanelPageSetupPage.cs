@@ -83,15 +83,15 @@ class PanelPageSetupPage : OptionsPanelBase
 			this.radioButtonFitToPages.Checked = true;
 		else
 			this.radioButtonZoom.Checked = true;
-		this.numericUpDownZoom_.method_21(zoom.ToString());
-		this.numericUpDownFitToPagesWide_.method_21(fitToPagesWide.ToString());
-		this.numericUpDownFitToPagesTall_.method_21(fitToPagesTall.ToString());
-		this.textBoxFirstPageNumber_.method_21(firstPageNumber.ToString());
+		this.numericUpDownZoom_.SetText(zoom.ToString());
+		this.numericUpDownFitToPagesWide_.SetText(fitToPagesWide.ToString());
+		this.numericUpDownFitToPagesTall_.SetText(fitToPagesTall.ToString());
+		this.textBoxFirstPageNumber_.SetText(firstPageNumber.ToString());
 
-		this.numericUpDownZoom_.method_26();
-		this.numericUpDownFitToPagesWide_.method_26();
-		this.numericUpDownFitToPagesTall_.method_26();
-		this.textBoxFirstPageNumber_.method_26();
+		this.numericUpDownZoom_.ValidateInput();
+		this.numericUpDownFitToPagesWide_.ValidateInput();
+		this.numericUpDownFitToPagesTall_.ValidateInput();
+		this.textBoxFirstPageNumber_.ValidateInput();
 	}
 
 	/// <summary>
@@ -104,25 +104,25 @@ class PanelPageSetupPage : OptionsPanelBase
 		{
 			if (sender == this.numericUpDownZoom)
 			{
-				this.GetPageSetup().Zoom = numericUpDownZoom_.method_30();
+				this.GetPageSetup().Zoom = numericUpDownZoom_.GetParsedInteger();
 				return;
 			}
 
 			if (sender == this.numericUpDownFitToPagesWide)
 			{
-				this.GetPageSetup().FitToPagesWide = numericUpDownFitToPagesWide_.method_30();
+				this.GetPageSetup().FitToPagesWide = numericUpDownFitToPagesWide_.GetParsedInteger();
 				return;
 			}
 
 			if (sender == this.numericUpDownFitToPagesTall)
 			{
-				this.GetPageSetup().FitToPagesTall = numericUpDownFitToPagesTall_.method_30();
+				this.GetPageSetup().FitToPagesTall = numericUpDownFitToPagesTall_.GetParsedInteger();
 				return;
 			}
 
 			if (sender == this.textBoxFirstPageNumber)
 			{
-				this.GetPageSetup().FirstPageNumber = textBoxFirstPageNumber_.method_30();
+				this.GetPageSetup().FirstPageNumber = textBoxFirstPageNumber_.GetParsedInteger();
 				return;
 			}
 

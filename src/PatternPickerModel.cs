@@ -67,9 +67,9 @@ internal class PatternPickerModel : PickerGrid<PatternSwatch>
 
     private const int PatternCount = 18;
 
-    private Color backColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.color_3);
+    private Color backColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultInteriorColor);
 
-    private Color foreColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.color_4);
+    private Color foreColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultPatternColor);
 
     /// <summary>
     /// Grid size plus the margin on both sides, e.g. 6 buttons across plus two margins.

@@ -28,7 +28,7 @@ internal class PolylineRun
 		/// </summary>
 		internal void AddSegment(LineStyle2 style, float lineWidth)
 		{
-			if (this.currentRun == null || !ColorPalette.AreSameStyle(this.currentRun.GetStyle(), style) || this.currentRun.GetLineWidth() != lineWidth)
+			if (this.currentRun == null || !ColorPalette.AreEquivalentValues(this.currentRun.GetStyle(), style) || this.currentRun.GetLineWidth() != lineWidth)
 			{
 				PolylineRun run = new PolylineRun();
 				this.runs.Add(run);

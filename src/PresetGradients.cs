@@ -287,7 +287,7 @@ internal static class PresetGradients
                 int distinctCount = 1;
                 for (int index = 1; index < stops.Length; ++index)
                 {
-                    if (stops[index].Position() != stops[index - 1].Position())
+                    if (stops[index].Position != stops[index - 1].Position)
                         ++distinctCount;
                 }
                 // The first half holds each distinct stop once and the second half reflects all
@@ -302,11 +302,11 @@ internal static class PresetGradients
                     FillFormat2.GradientStop stop = stops[source];
                     // Keeps only the first stop at each position; later stops sharing it are
                     // dropped.
-                    if (gradientStop == null || stop.Position() != gradientStop.Position())
+                    if (gradientStop == null || stop.Position != gradientStop.Position)
                     {
                         // Squeezes positions into 0 to 0.5, after optionally flipping them with
                         // reverse. A stop at 0.4 becomes 0.2, or 0.3 when reversed.
-                        gradientStopArray[target++] = new FillFormat2.GradientStop((reverse ? 1f - stop.Position() : stop.Position()) / 2f, stop.Color());
+                        gradientStopArray[target++] = new FillFormat2.GradientStop((reverse ? 1f - stop.Position : stop.Position) / 2f, stop.Color);
                         gradientStop = stop;
                     }
                 }
@@ -316,7 +316,7 @@ internal static class PresetGradients
                 for (int index = distinctCount; index < length; ++index)
                 {
                     FillFormat2.GradientStop stop = gradientStopArray[index - distinctCount];
-                    gradientStopArray[index] = new FillFormat2.GradientStop(1f - stop.Position(), stop.Color());
+                    gradientStopArray[index] = new FillFormat2.GradientStop(1f - stop.Position, stop.Color);
                 }
                 return gradientStopArray;
             }

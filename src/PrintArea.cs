@@ -984,8 +984,8 @@ internal abstract class PrintArea : UIElement.ElementBase
             // LayoutPages then widens the column span from there.
             if (fromOrigin)
             {
-                printRange.Top (0);
-                printRange.FirstColumn (0);
+                printRange.start.Row = 0;
+                printRange.start.Column = 0;
             }
 
             // Print_Titles may name one whole-column area and one whole-row area, in either order.
@@ -1179,16 +1179,16 @@ internal abstract class PrintArea : UIElement.ElementBase
                     // one column at a time while IsItemVisible returns true for the body pane.
                     // pagesTall restarts at 1 on each push. Growth stops at column index 16383, or
                     // once growColumns is cleared.
-                    if (growColumns && printRange.LastColumn () < 16383)
+                    if (growColumns && printRange.LastColumn() < 16383)
                     {
-                        currentColumn = printRange.LastColumn ();
+                        currentColumn = printRange.LastColumn();
 
                         SelectPane (PrintPane.Body, paneBounds, headingWidth, headingHeight);
 
                         if (GetActiveRenderer ().IsItemVisible (context))
                         {
-                            currentRow = printRange.Top ();
-                            printRange.LastColumn (currentColumn + 1);
+                            currentRow = printRange.Top();
+                            printRange.end.Column = currentColumn + 1;
                             pagesTall = 1;
                             continue;
                         }
@@ -1199,25 +1199,25 @@ internal abstract class PrintArea : UIElement.ElementBase
                     }
 
                     // currentRow advances to method_20 of the pane just laid out. Once that passes
-                    // printRange.Bottom, the row strip is finished.
+                    // printRange.Bottom(), the row strip is finished.
                     currentRow = GetActiveLayout ().method_20 ();
 
-                    if (currentRow > printRange.Bottom () || columnsStarted)
+                    if (currentRow > printRange.Bottom() || columnsStarted)
                     {
                         growColumns = false;
                         bool wasStarted = columnsStarted;
                         if (!columnsStarted)
                         {
-                            currentColumn = printRange.FirstColumn ();
+                            currentColumn = printRange.FirstColumn();
                             columnsStarted = true;
                         }
                         else
                         {
                             currentColumn = GetActiveLayout ().method_25 ();
                         }
-                        currentRow = printRange.Top ();
+                        currentRow = printRange.Top();
                         // Done if we've passed the last column.
-                        if (currentColumn > printRange.LastColumn ())
+                        if (currentColumn > printRange.LastColumn())
                         {
                             break;
                         }
@@ -1389,11 +1389,11 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // column strip at the bottom. The other order moves across and wraps to the next
                 // row band at the right edge.
                 currentRow = GetActiveLayout ().method_20 ();
-                if (currentRow > printRange.Bottom ()) 
+                if (currentRow > printRange.Bottom()) 
                 {
-                    currentRow = printRange.Top ();
+                    currentRow = printRange.Top();
                     currentColumn = GetActiveLayout ().method_25 ();
-                    if (currentColumn > printRange.LastColumn ())
+                    if (currentColumn > printRange.LastColumn())
                     {
                         morePages = false;
                     }
@@ -1402,11 +1402,11 @@ internal abstract class PrintArea : UIElement.ElementBase
             else
             {
                 currentColumn = GetActiveLayout ().method_25 ();
-                if (currentColumn > printRange.LastColumn ())
+                if (currentColumn > printRange.LastColumn())
                 {
-                    currentColumn = printRange.FirstColumn ();
+                    currentColumn = printRange.FirstColumn();
                     currentRow = GetActiveLayout ().method_20 ();
-                    if (currentRow > printRange.Bottom ())
+                    if (currentRow > printRange.Bottom())
                     {
                         morePages = false;
                     }
@@ -1418,8 +1418,8 @@ internal abstract class PrintArea : UIElement.ElementBase
 
         protected override void StartPagination ()
         {
-            currentRow = printRange.Top ();
-            currentColumn = printRange.FirstColumn ();
+            currentRow = printRange.Top();
+            currentColumn = printRange.FirstColumn();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -1433,7 +1433,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         {
             // The row heading width is sized for the larger of the range bottom and the last title
             // row, since title rows can lie below the range.
-            return Math.Max (printRange.Bottom (), titleRowStart + titleRowCount - 1);
+            return Math.Max (printRange.Bottom(), titleRowStart + titleRowCount - 1);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -1573,8 +1573,8 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // ends one before the column method_11 returns from GetVPageBreaks for
                 // currentColumn, and never past the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesWide != 0 ? 
-                    printRange.LastColumn () : 
-                    Math.Min (GetSheetInternal ().GetVPageBreaks ().method_11 (currentColumn, 16384) - 1, printRange.LastColumn ());
+                    printRange.LastColumn() : 
+                    Math.Min (GetSheetInternal ().GetVPageBreaks ().method_11 (currentColumn, 16384) - 1, printRange.LastColumn());
             }
         }
 
@@ -1593,8 +1593,8 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // ends one before the row method_11 returns from GetHPageBreaks, and never past
                 // the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesTall != 0 ? 
-                    printRange.Bottom () : 
-                    Math.Min (GetSheetInternal ().GetHPageBreaks ().method_11 (currentRow, 1048576) - 1, printRange.Bottom ());
+                    printRange.Bottom() : 
+                    Math.Min (GetSheetInternal ().GetHPageBreaks ().method_11 (currentRow, 1048576) - 1, printRange.Bottom());
             }
         }
 
@@ -1608,7 +1608,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 return titleColumnStart;
             case PrintPane.TitleRows:
             default:
-                return printRange.FirstColumn ();
+                return printRange.FirstColumn();
             }
         }
 
@@ -1623,7 +1623,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             case PrintPane.TitleColumns:
             case PrintPane.Body:
             default:
-                return printRange.Top ();
+                return printRange.Top();
             }
         }
 

@@ -439,7 +439,7 @@ internal class PropertyBag
     {
       if ((object) target != (object) source)
       {
-        entry = target.GetDrawingGroup(true).GetBlipStore().Import(entry);
+        entry = target.GetOrCreateChartState(true).GetBlipStore().Import(entry);
         value = entry;
       }
       entry.AddRef();
@@ -513,7 +513,7 @@ internal class PropertyBag
 
     private static int ClampLength(long length, ChunkStream.ChunkCursor cursor)
     {
-      return (int) Math.Max(0L, Math.Min(length, (long) Math.Max(0, cursor.Available())));
+      return (int) Math.Max(0L, Math.Min(length, (long) Math.Max(0, cursor.Available)));
     }
   }
 
@@ -1196,7 +1196,7 @@ internal class PropertyBag
           break;
       }
 
-      if (line.GetFill().HasFill())
+      if (line.GetFill().HasFill)
       {
         Workbook2 workbook = this.GetWorkbook();
         color = line.GetColor(workbook.GetColorContext());
@@ -1276,7 +1276,7 @@ internal class PropertyBag
             break;
         }
 
-        line.SetLine(dashStyle, width, new ColorValue(color));
+        line.Initialize(dashStyle, width, new ColorValue(color));
       }
 
       this.lineState = FormatState.Explicit;
@@ -1297,7 +1297,7 @@ internal class PropertyBag
         if (!keepLine)
           list.line = null;
         list.loadedFromFile = true;
-        int count = cursor.Subtype();
+        int count = cursor.Subtype;
         list.Capacity = list.Count + count;
         PropertyBag[] read = new PropertyBag[count];
         int complexLength = 0;
@@ -1310,8 +1310,8 @@ internal class PropertyBag
             complexLength += (int) value;
           else if (header.IsBlipReference() && value != 0)
           {
-            cursor.Source().GetWorkbook().GetDrawingGroup(false);
-            DrawingTypes.CatalogEntry entry = cursor.Source().drawingGroup.blipStore.GetEntry((int) value - 1);
+            DrawingTypes drawingGroup = cursor.Source.GetBook().GetOrCreateChartState(false);
+            DrawingTypes.CatalogEntry entry = drawingGroup.blipStore.GetEntry((int) value - 1);
             entry.AddRef();
             data = entry;
             if (entry.IsExternal())
@@ -1341,7 +1341,7 @@ internal class PropertyBag
         }
         if (complexLength != 0)
         {
-          int remaining = cursor.Available() - complexLength;
+          int remaining = cursor.Available - complexLength;
           for (int j = 0; j < count; j++)
           {
             PropertyBag complex = read[j];
@@ -1349,8 +1349,8 @@ internal class PropertyBag
               ComplexDataReader.ReadComplexData(complex, cursor, ref remaining);
           }
         }
-        if (cursor.Available() != 0)
-          cursor.SkipBytes(cursor.Available());
+        if (cursor.Available != 0)
+          cursor.SkipBytes(cursor.Available);
       }
 
       internal static void Write(GradientStopOps list, ChunkStream.ChunkCursor cursor)

@@ -116,7 +116,7 @@ internal sealed class RangeSet
 
     internal void Add(CellRange range)
     {
-        Add(range.FirstColumn, range.Top, range.LastColumn, range.Bottom);
+        Add(range.FirstColumn(), range.Top(), range.LastColumn(), range.Bottom());
     }
 
     internal void Add(Worksheet2.CellArea area)
@@ -206,7 +206,7 @@ internal sealed class RangeSet
 
     internal void Subtract(CellRange range)
     {
-        Subtract(range.FirstColumn, range.Top, range.LastColumn, range.Bottom);
+        Subtract(range.FirstColumn(), range.Top(), range.LastColumn(), range.Bottom());
     }
 
     internal void Subtract(Worksheet2.CellArea area)
@@ -289,7 +289,7 @@ internal sealed class RangeSet
 
     internal bool Contains(CellRange range)
     {
-        return Contains(range.FirstColumn, range.Top, range.LastColumn, range.Bottom);
+        return Contains(range.FirstColumn(), range.Top(), range.LastColumn(), range.Bottom());
     }
 
     internal bool Contains(Worksheet2.CellArea area)
@@ -339,7 +339,7 @@ internal sealed class RangeSet
 
     internal bool Intersects(CellRange range)
     {
-        return Intersects(range.FirstColumn, range.Top, range.LastColumn, range.Bottom);
+        return Intersects(range.FirstColumn(), range.Top(), range.LastColumn(), range.Bottom());
     }
 
     internal bool Intersects(Worksheet2.CellArea area)

@@ -242,7 +242,7 @@ internal struct ReferenceParser
             // range.
             if (context.bool_12) this.Range.ClearAllPinnedAndMarked();
 
-            if (this.Range.IsDirty) return this.Resolved ? FunctionKind.Area3D : FunctionKind.Area;
+            if (this.Range.IsDirty()) return this.Resolved ? FunctionKind.Area3D : FunctionKind.Area;
 
             return this.Resolved ? FunctionKind.Reference3D : FunctionKind.Reference;
         }

@@ -258,7 +258,7 @@ internal abstract class RenderContext : IDisposable
                 case BorderKind.const_17:
                     return CreateSolidFill(SystemColors.Window);
                 case BorderKind.const_6:
-                    return CreateSolidFill(ColorPalette.color_2);
+                    return CreateSolidFill(ColorPalette.SilverColor);
             }
             return null;
         }

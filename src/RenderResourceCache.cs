@@ -176,7 +176,7 @@ internal class RenderResourceCache : IDisposable
 			// alone.
 			if ((flag = (pen.DashStyle == dashStyle)) && dashStyle == DashStyle.Custom)
 			{
-				flag = ColorPalette.AreEqual(pen.DashPattern, pattern);
+				flag = ColorPalette.AreFloatArraysEqual(pen.DashPattern, pattern);
 			}
 		}
 		return flag;

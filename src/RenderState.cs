@@ -277,7 +277,7 @@ internal class RenderState {
   internal CellLayout2 GetDrawCache()
   {
     this.drawCache.Reset();
-    this.drawCache.Clear();
+    this.drawCache.ResetBounds();
     return this.drawCache;
   }
 
@@ -403,7 +403,7 @@ internal class RenderState {
     this.isBlocked = this.GetSheetModel().IsDeferred() || this.GetDirtyList().ContainsRow(this.currentRow.GetRowIndex());
     this.isHighlighted = this.isBlocked || this.cellState == DrawStatus.Highlighted;
     if (this.isHighlighted) {
-      this.currentRow.BeginHighlight(this.GetItem(), true);
+      this.currentRow.CompleteFrom(this.GetItem(), true);
     }
   }
 
@@ -411,7 +411,7 @@ internal class RenderState {
   {
     // Only ends the highlight that BeginCell started, keeping the Begin and End calls paired.
     if (this.isHighlighted) {
-      this.currentRow.EndHighlight(this.GetItem(), true);
+      this.currentRow.DetachFrom(this.GetItem(), true);
     }
     this.currentRow = null;
     this.cellState = DrawStatus.None;

@@ -227,7 +227,7 @@ internal partial class RunStore : IArraySearch
 	{
 		int segment = FindSegmentIndex(position);
 		RunSpec[] items = struct18_0.Items;
-		if (items[segment].kind == RunKind.Formula)
+		if (items[segment].Kind == RunKind.Formula)
 		{
 			return position <= items[segment].EndIndex();
 		}

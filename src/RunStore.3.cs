@@ -725,7 +725,7 @@ internal partial class RunStore : IArraySearch
             // this snapshot. Otherwise it could point into a newer array.
             if (segments == this.struct18_0.Items)
             {
-                if (segments[segment].Kind != RunStore.RunKind.Formula || A_0 > segments[segment].LastIndex())
+                if (segments[segment].Kind != RunStore.RunKind.Formula || A_0 > segments[segment].EndIndex())
                 {
                     return null;
                 }

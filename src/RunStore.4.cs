@@ -324,7 +324,7 @@ internal partial class RunStore : IArraySearch
 			{
 				return segment.dataOffset + offset;
 			}
-			this.SplitAt(segment.EndPosition() + 1, extra, preserve);
+			this.SplitAt(segment.EndIndex() + 1, extra, preserve);
 			// The index is looked up again because SplitAt can insert or remove entries in the run
 			// list. `segment` is a copy taken before the split, so its length is still the old
 			// one.
@@ -339,7 +339,7 @@ internal partial class RunStore : IArraySearch
 				// Taken only when the range ends inside the next run (or right before it) and that
 				// run has the same kind. The next run then grows backward by nextStart - start
 				// cells.
-				if (next < this.struct18_0.Items.Length && start + count >= this.struct18_0.Items[next].startIndex && start + count - 1 <= this.struct18_0.Items[next].EndPosition() && this.struct18_0.Items[next].Kind == kind)
+				if (next < this.struct18_0.Items.Length && start + count >= this.struct18_0.Items[next].startIndex && start + count - 1 <= this.struct18_0.Items[next].EndIndex() && this.struct18_0.Items[next].Kind == kind)
 				{
 					if (release)
 					{
@@ -372,7 +372,7 @@ internal partial class RunStore : IArraySearch
 	{
 		cursor.Position = position;
 		RunStore.RunKind kind = this.GetKind(ref cursor);
-		int last = this.struct18_0.Items[cursor.SegmentIndex].EndPosition();
+		int last = this.struct18_0.Items[cursor.SegmentIndex].EndIndex();
 		if (kind == RunStore.RunKind.Text && position <= last)
 		{
 			SharedStringTable table = this.Sheet();
@@ -406,7 +406,7 @@ internal partial class RunStore : IArraySearch
 	[System.Runtime.CompilerServices.SpecialName]
 	internal int Length()
 	{
-		return this.struct18_0.Items[this.struct18_0.LastIndex()].EndPosition() + 1;
+		return this.struct18_0.Items[this.struct18_0.LastIndex].EndIndex() + 1;
 	}
 	/// <summary>
 	/// For a position in a gap, returns the cell before the next run starts. After the last run it
@@ -415,7 +415,7 @@ internal partial class RunStore : IArraySearch
 	internal int FindRunEnd(int position)
 	{
 		int index = this.FindSegmentIndex(position);
-		int last = this.struct18_0.Items[index].EndPosition();
+		int last = this.struct18_0.Items[index].EndIndex();
 		if (position <= last)
 		{
 			return last;
@@ -430,7 +430,7 @@ internal partial class RunStore : IArraySearch
 	{
 		position++;
 		int index = this.FindSegmentIndex(position);
-		if (position <= this.struct18_0.Items[index].EndPosition())
+		if (position <= this.struct18_0.Items[index].EndIndex())
 		{
 			return position;
 		}
@@ -444,7 +444,7 @@ internal partial class RunStore : IArraySearch
 	internal int FindRunStart(int position)
 	{
 		int index = this.FindSegmentIndex(position);
-		int last = this.struct18_0.Items[index].EndPosition();
+		int last = this.struct18_0.Items[index].EndIndex();
 		if (position <= last)
 		{
 			return this.struct18_0.Items[index].startIndex;
@@ -524,7 +524,7 @@ internal partial class RunStore : IArraySearch
 		while (count > 0)
 		{
 			int i = this.FindSegmentIndex(targetStart);
-			int occupied = this.struct18_0.Items[i].EndPosition() - targetStart + 1;
+			int occupied = this.struct18_0.Items[i].EndIndex() - targetStart + 1;
 			if (occupied > 0)
 			{
 				targetStart += occupied;
@@ -550,7 +550,7 @@ internal partial class RunStore : IArraySearch
 	{
 		int i = this.FindSegmentIndex(from);
 		RunStore.RunSpec @struct = this.struct18_0.Items[i];
-		if (from <= @struct.EndPosition())
+		if (from <= @struct.EndIndex())
 		{
 			if (@struct.Contains(to))
 			{
@@ -635,7 +635,7 @@ internal partial class RunStore : IArraySearch
 			if (segmentIndex < source.struct18_0.Items.Length)
 			{
 				@struct = source.struct18_0.Items[segmentIndex];
-				if (position <= @struct.EndPosition())
+				if (position <= @struct.EndIndex())
 				{
 					dataStart = Math.Max(@struct.startIndex, position);
 				}
@@ -671,11 +671,11 @@ internal partial class RunStore : IArraySearch
 				count -= gap;
 				// On the same store, SplitAt on the target can change the source's runs, so the
 				// next pass searches again.
-				locate = (sameStore || position > @struct.EndPosition());
+				locate = (sameStore || position > @struct.EndIndex());
 			}
 			else
 			{
-				int last = @struct.EndPosition();
+				int last = @struct.EndIndex();
 				if (last >= position + remaining)
 				{
 					last = position + remaining - 1;
@@ -833,7 +833,7 @@ internal partial class RunStore : IArraySearch
 		while (i < this.struct18_0.Items.Length)
 		{
 			int segmentStart = this.struct18_0.Items[i].startIndex;
-			int segmentEnd = this.struct18_0.Items[i].EndPosition();
+			int segmentEnd = this.struct18_0.Items[i].EndIndex();
 			RunStore.RunKind kind = this.struct18_0.Items[i].Kind;
 			if (position < segmentStart)
 			{

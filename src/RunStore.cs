@@ -6,22 +6,22 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     private static RunStore.RunSpec[] defaultSegments;
 
-    internal SegmentList<RunStore.RunSpec> segments;
+    internal SegmentList<RunStore.RunSpec> struct18_0;
 
-    internal SharedStringStore<double, RunStore.RunItem> numbers;
+    internal SharedStringStore<double, RunStore.RunItem> struct16_0;
 
     /// <summary>
     /// Result slots for formula cells. Runs of kind const_1 index into this store through their
     /// cursor position.
     /// </summary>
-    internal SharedStringStore<Worksheet2.ResultSlot, RunStore.RunItem> formulaSlots;
+    internal SharedStringStore<Worksheet2.ResultSlot, RunStore.RunItem> struct16_1;
 
     /// <summary>
     /// Shared store of integers. Text runs (const_2) keep indices into the sheet's shared string
     /// slots here, and logical/error runs (const_3) keep packed codes that smethod_9, smethod_5 and
     /// smethod_6 decode.
     /// </summary>
-    internal SharedStringStore<int, RunStore.RunItem> indexValues;
+    internal SharedStringStore<int, RunStore.RunItem> struct16_2;
 
     internal readonly WorksheetBase workbook;
 
@@ -39,7 +39,7 @@ internal partial class RunStore : IArraySearch
     /// Written to state.LastOperatorIndex in TryMergeSegment so that no later priority byte, which
     /// is at most 255, can exceed it.
     /// </summary>
-    private const int MaxPriority = 255;
+    internal const int MaxValue = 255;
 
     private static readonly RunStore.RunSpec[] emptySegments;
 
@@ -58,7 +58,7 @@ internal partial class RunStore : IArraySearch
     [System.Runtime.CompilerServices.SpecialName]
     internal int SegmentCount()
     {
-        return this.segments.method_9();
+        return this.struct18_0.Count;
     }
 
     /// <summary>
@@ -67,11 +67,11 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal RunStore.RunKind GetRunKind(int row, int segment)
     {
-        if (row <= this.segments.gparam_0[segment].method_9())
+        if (row <= this.struct18_0.Items[segment].EndIndex())
         {
-            return this.segments.gparam_0[segment].enum170_0;
+            return this.struct18_0.Items[segment].Kind;
         }
-        return RunStore.RunKind.const_4;
+        return RunStore.RunKind.Error;
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal string GetText(int row, int segment)
     {
-        return this.Rows()[this.indexValues.gparam_1[this.segments.gparam_0[segment].int_2 + row - this.segments.gparam_0[segment].int_0]].method_23(this.Sheet());
+        return this.Rows()[this.struct16_2.items[this.struct18_0.Items[segment].dataOffset + row - this.struct18_0.Items[segment].startIndex]].method_23(this.Sheet());
     }
 
     /// <summary>
@@ -91,19 +91,19 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal Worksheet2.FilterKind GetResultType(ref RunStore.RunCursor cursor)
     {
-        switch (cursor.enum170_0)
+        switch (cursor.Kind)
         {
-            case RunStore.RunKind.const_0:
+            case RunStore.RunKind.Number:
                 return Worksheet2.FilterKind.Thin;
 
             default:
-                return this.formulaSlots.method_1(cursor.int_1).method_54();
+                return this.struct16_1[cursor.Index].method_54();
 
-            case RunStore.RunKind.const_2:
+            case RunStore.RunKind.Text:
                 return Worksheet2.FilterKind.Medium;
 
-            case RunStore.RunKind.const_3:
-                if (!RunStore.smethod_9(this.indexValues.method_1(cursor.int_1)))
+            case RunStore.RunKind.Boolean:
+                if (!RunStore.IsTrueOrFalse(this.struct16_2[cursor.Index]))
                 {
                     return Worksheet2.FilterKind.Double;
                 }
@@ -113,7 +113,7 @@ internal partial class RunStore : IArraySearch
 
     internal SpreadsheetGear.ValueType GetValue(int row)
     {
-        return this.segments.gparam_0[this.method_116(row)].method_47(this, row);
+        return this.struct18_0.Items[this.FindSegmentIndex(row)].method_47(this, row);
     }
 
     /// <summary>
@@ -123,10 +123,10 @@ internal partial class RunStore : IArraySearch
     private void Reset(int newVersion)
     {
         this.version = newVersion;
-        this.numbers.method_4();
-        this.formulaSlots.method_4();
-        this.indexValues.method_4();
-        this.segments.method_16(RunStore.defaultSegments);
+        this.struct16_0.Reset();
+        this.struct16_1.Reset();
+        this.struct16_2.Reset();
+        this.struct18_0.SetBuffer(RunStore.defaultSegments);
     }
 
     /// <summary>
@@ -137,15 +137,15 @@ internal partial class RunStore : IArraySearch
     {
         RunStore.defaultSegments = new RunStore.RunSpec[]
         {
-            new RunStore.RunSpec(RunStore.RunKind.const_4, 0)
+            new RunStore.RunSpec(RunStore.RunKind.Error, 0)
         };
         RunStore.emptySegments = new RunStore.RunSpec[]
         {
-            new RunStore.RunSpec(RunStore.RunKind.const_4, 0)
+            new RunStore.RunSpec(RunStore.RunKind.Error, 0)
         };
-        SharedStringStore<double, RunStore.RunItem>.smethod_3(8);
-        SharedStringStore<byte, RunStore.RunItem>.smethod_3(1);
-        SharedStringStore<int, RunStore.RunItem>.smethod_3(4);
+        SharedStringStore<double, RunStore.RunItem>.SetGrowthMode(8);
+        SharedStringStore<byte, RunStore.RunItem>.SetGrowthMode(1);
+        SharedStringStore<int, RunStore.RunItem>.SetGrowthMode(4);
     }
 
     /// <summary>
@@ -154,15 +154,15 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal int GetIndex(int row)
     {
-        int segment = this.method_116(row);
-        return this.segments.gparam_0[segment].int_2 + (row - this.segments.gparam_0[segment].int_0);
+        int segment = this.FindSegmentIndex(row);
+        return this.struct18_0.Items[segment].dataOffset + (row - this.struct18_0.Items[segment].startIndex);
     }
 
     internal int GetIndexWithSheet(int row, out int segmentIndex)
     {
-        int segment = this.method_116(row);
+        int segment = this.FindSegmentIndex(row);
         segmentIndex = segment;
-        return this.segments.gparam_0[segment].int_2 + row - this.segments.gparam_0[segment].int_0;
+        return this.struct18_0.Items[segment].dataOffset + row - this.struct18_0.Items[segment].startIndex;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -214,25 +214,25 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     private void InsertSegment(int position, RunStore.RunSpec spec)
     {
-        if (position < this.segments.method_9())
+        if (position < this.struct18_0.Count)
         {
-            this.segments.method_22(position, 1);
+            this.struct18_0.ReserveGap(position, 1);
         }
         else
         {
-            this.segments.method_24(position + 1);
+            this.struct18_0.ExtendTo(position + 1);
         }
-        this.segments.method_6(position, spec);
+        this.struct18_0[position] = spec;
     }
 
     /// <summary>
     /// Inserts the segment first and then lets the stored spec allocate count items in the given
     /// store. The position is re-resolved through method_0 because inserting may move the entry.
     /// </summary>
-    private int InsertRun<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int count) where U : struct, ICountable
+    private int InsertSegmentValue<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int count) where U : struct, ICountable
     {
         this.InsertSegment(position, new RunStore.RunSpec(kind, start));
-        return this.segments.gparam_0[this.segments.method_0(position)].method_44<T, U>(this, ref store, count);
+        return this.struct18_0.Items[this.struct18_0.PhysicalIndex(position)].method_44<T, U>(this, ref store, count);
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ internal partial class RunStore : IArraySearch
 
     internal bool IsFlagged(ref RunStore.RunFilter filter, int row)
     {
-        return this.segments.gparam_0[this.method_116(row)].method_30(this, row, ref filter);
+        return this.struct18_0.Items[this.FindSegmentIndex(row)].method_30(this, row, ref filter);
     }
 
     /// <summary>
@@ -260,45 +260,45 @@ internal partial class RunStore : IArraySearch
         RunStore.RunCursor cursor;
         Worksheet2 sheet = this.calculator;
         int currentVersion = this.version;
-        int count = this.method_60(out cursor, firstRow, lastRow);
+        int count = this.BeginBoundedRun(out cursor, firstRow, lastRow);
         while (count != 0)
         {
             int i = 0;
             while (i < count)
             {
-                Worksheet2.RowFlags flags = sheet.method_122(cursor.int_0);
+                Worksheet2.RowFlags flags = sheet.method_122(cursor.Position);
                 if (includeHidden || (flags & Worksheet2.RowFlags.Hidden) == 0)
                 {
                     bool visible;
-                    RunStore.RunKind kind = cursor.enum170_0;
+                    RunStore.RunKind kind = cursor.Kind;
                     switch (kind)
                     {
                         default:
-                            visible = filter.IsMatch(cursor.int_0, currentVersion);
+                            visible = filter.IsMatch(cursor.Position, currentVersion);
                             break;
-                        case RunStore.RunKind.const_0:
-                            visible = filter.IsMatch(cursor.int_0, currentVersion, this.numbers.gparam_1[cursor.int_1]);
+                        case RunStore.RunKind.Number:
+                            visible = filter.IsMatch(cursor.Position, currentVersion, this.struct16_0.items[cursor.Index]);
                             break;
-                        case RunStore.RunKind.const_1:
-                            visible = this.formulaSlots.gparam_1[cursor.int_1].method_75(this.Tables(), cursor.int_0, filter);
+                        case RunStore.RunKind.Formula:
+                            visible = this.struct16_1.items[cursor.Index].method_75(this.Tables(), cursor.Position, filter);
                             break;
-                        case RunStore.RunKind.const_2:
+                        case RunStore.RunKind.Text:
                             // Loads the text into the shared scratch buffer struct98_2 on the
                             // sheet's context, which the filter then reads. The buffer is
                             // overwritten for every text cell.
-                            this.Rows()[this.indexValues.gparam_1[cursor.int_1]].method_25(this.Sheet(), ref sheet.workbookSet.struct98_2);
-                            visible = filter.IsMatch(cursor.int_0, currentVersion, sheet.workbookSet.struct98_2);
+                            this.Rows()[this.struct16_2.items[cursor.Index]].method_25(this.Sheet(), ref sheet.workbookSet.struct98_2);
+                            visible = filter.IsMatch(cursor.Position, currentVersion, sheet.workbookSet.struct98_2);
                             break;
-                        case RunStore.RunKind.const_3:
+                        case RunStore.RunKind.Boolean:
                             {
-                                int code = this.indexValues.gparam_1[cursor.int_1];
-                                if (RunStore.smethod_9(code))
+                                int code = this.struct16_2.items[cursor.Index];
+                                if (RunStore.IsTrueOrFalse(code))
                                 {
-                                    visible = filter.IsMatch(cursor.int_0, currentVersion, RunStore.smethod_5(code));
+                                    visible = filter.IsMatch(cursor.Position, currentVersion, RunStore.IsNonZero(code));
                                 }
                                 else
                                 {
-                                    visible = filter.IsMatch(cursor.int_0, currentVersion, RunStore.smethod_6(code));
+                                    visible = filter.IsMatch(cursor.Position, currentVersion, RunStore.ToValueError(code));
                                 }
                                 break;
                             }
@@ -308,25 +308,25 @@ internal partial class RunStore : IArraySearch
                         if ((flags & Worksheet2.RowFlags.Hidden) != 0)
                         {
                             flags &= ~Worksheet2.RowFlags.Hidden;
-                            sheet.method_123(cursor.int_0, flags);
+                            sheet.method_123(cursor.Position, flags);
                         }
                     }
                     else if ((flags & Worksheet2.RowFlags.Hidden) == 0)
                     {
                         flags |= Worksheet2.RowFlags.Hidden;
-                        sheet.method_123(cursor.int_0, flags);
+                        sheet.method_123(cursor.Position, flags);
                     }
                 }
                 i++;
-                cursor.method_4();
+                cursor.Next();
             }
             // Stops once the cursor has passed lastRow, so a run that reaches beyond the range is
             // not followed into the next one.
-            if (cursor.int_0 > lastRow)
+            if (cursor.Position > lastRow)
             {
                 break;
             }
-            count = this.method_61(ref cursor, lastRow);
+            count = this.AdvanceBoundedRun(ref cursor, lastRow);
         }
     }
 
@@ -338,32 +338,32 @@ internal partial class RunStore : IArraySearch
     internal int CountRuns(ref CalcEngine.EvalState state)
     {
         int total = 0;
-        for (int count = this.method_58(ref state); count != 0; count = this.method_59(ref state))
+        for (int count = this.GetRunLength2(ref state); count != 0; count = this.CountRemaining(ref state))
         {
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     // ScanRuns is called with evaluate=true, so pending formulas are brought up to
                     // date and only cells from the first pending index onward are counted here.
                     for (int i = this.ScanRuns(ref state, count, true); i < count; i++)
                     {
-                        total += this.formulaSlots.gparam_1[state.struct67_0.int_1 + i].method_68();
+                        total += this.struct16_1.items[state.Cursor.Index + i].method_68();
                     }
                     break;
-                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.Text:
                     for (int j = 0; j < count; j++)
                     {
-                        total += this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1 + j]].method_2();
+                        total += this.Rows()[this.struct16_2.items[state.Cursor.Index + j]].method_2();
                     }
                     break;
-                case RunStore.RunKind.const_4:
+                case RunStore.RunKind.Error:
                     total += count;
                     break;
             }
             // The cursor is advanced by the full run length before the range check, so a run that
             // ends past RowEnd still ends the loop.
-            state.struct67_0.int_0 += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            state.Cursor.Position += count;
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }
@@ -377,30 +377,30 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal void ApplyDirect(ref CalcEngine.EvalState state)
     {
-        switch (this.method_117(ref state.struct67_0))
+        switch (this.GetKind(ref state.Cursor))
         {
-            case RunStore.RunKind.const_0:
+            case RunStore.RunKind.Number:
                 {
-                    state.WriteNumber(this.numbers.gparam_1[state.struct67_0.int_1]);
+                    state.WriteNumber(this.struct16_0.items[state.Cursor.Index]);
                     return;
                 }
-            case RunStore.RunKind.const_1:
+            case RunStore.RunKind.Formula:
                 {
-                    this.formulaSlots.gparam_1[state.struct67_0.int_1].method_69(ref state);
+                    this.struct16_1.items[state.Cursor.Index].method_69(ref state);
                     return;
                 }
-            case RunStore.RunKind.const_2:
+            case RunStore.RunKind.Text:
                 {
                     if (state.Iteration.CountsAllValues())
                     {
-                        this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_13(ref state);
+                        this.Rows()[this.struct16_2.items[state.Cursor.Index]].method_13(ref state);
                         return;
                     }
                     return;
                 }
-            case RunStore.RunKind.const_3:
+            case RunStore.RunKind.Boolean:
                 {
-                    RunStore.ApplyNumber(ref state, this.indexValues.gparam_1[state.struct67_0.int_1]);
+                    RunStore.ApplyNumber(ref state, this.struct16_2.items[state.Cursor.Index]);
                     return;
                 }
             default:
@@ -417,9 +417,9 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal static void ApplyNumber(ref CalcEngine.EvalState state, int code)
     {
-        if (RunStore.smethod_9(code))
+        if (RunStore.IsTrueOrFalse(code))
         {
-            bool value = RunStore.smethod_5(code);
+            bool value = RunStore.IsNonZero(code);
             if (state.Iteration.CountsAllValues())
             {
                 if (value)
@@ -436,7 +436,7 @@ internal partial class RunStore : IArraySearch
             }
             return;
         }
-        state.set_Error(RunStore.smethod_6(code));
+        state.set_Error(RunStore.ToValueError(code));
         if (state.Iteration.CountsAllValues())
         {
             state.WriteEmpty();
@@ -451,17 +451,17 @@ internal partial class RunStore : IArraySearch
     internal bool FindNextSegment(ref CalcEngine.EvalState state, ref int position, int lowerBound, ref int upperBound, FormulaNodes.ArgumentKind kind)
     {
         int row = position + 1;
-        int segment = this.method_116(row);
+        int segment = this.FindSegmentIndex(row);
         int startSegment = segment;
         if (row <= upperBound)
         {
-            while (this.segments.gparam_0[segment].int_0 <= upperBound)
+            while (this.struct18_0.Items[segment].startIndex <= upperBound)
             {
-                if (this.segments.gparam_0[segment].method_35(ref state, this, row, upperBound, kind, ref position, 1))
+                if (this.struct18_0.Items[segment].method_35(ref state, this, row, upperBound, kind, ref position, 1))
                 {
                     return true;
                 }
-                if ((segment = this.segments.method_1(segment)) >= this.segments.gparam_0.Length)
+                if ((segment = this.struct18_0.NextIndex(segment)) >= this.struct18_0.Items.Length)
                 {
                     break;
                 }
@@ -470,18 +470,18 @@ internal partial class RunStore : IArraySearch
         row = position - 1;
         if (row >= lowerBound)
         {
-            for (segment = startSegment; segment > 0; segment = this.segments.method_3(segment))
+            for (segment = startSegment; segment > 0; segment = this.struct18_0.PreviousIndex(segment))
             {
-                if (this.segments.gparam_0[segment].int_0 <= row)
+                if (this.struct18_0.Items[segment].startIndex <= row)
                 {
-                    while (this.segments.gparam_0[segment].method_9() >= lowerBound)
+                    while (this.struct18_0.Items[segment].EndIndex() >= lowerBound)
                     {
-                        if (this.segments.gparam_0[segment].method_35(ref state, this, row, lowerBound, kind, ref position, -1))
+                        if (this.struct18_0.Items[segment].method_35(ref state, this, row, lowerBound, kind, ref position, -1))
                         {
                             upperBound = position;
                             return true;
                         }
-                        if ((segment = this.segments.method_3(segment)) <= 0)
+                        if ((segment = this.struct18_0.PreviousIndex(segment)) <= 0)
                         {
                             break;
                         }
@@ -499,15 +499,15 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal int GetRunLength(ref CalcEngine.EvalState state)
     {
-        switch (this.method_117(ref state.struct67_0))
+        switch (this.GetKind(ref state.Cursor))
         {
-            case RunStore.RunKind.const_1:
-                return this.formulaSlots.gparam_1[state.struct67_0.int_1].method_67(ref state);
-            case RunStore.RunKind.const_2:
-                return this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_2();
+            case RunStore.RunKind.Formula:
+                return this.struct16_1.items[state.Cursor.Index].method_67(ref state);
+            case RunStore.RunKind.Text:
+                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].method_2();
             default:
                 return 0;
-            case RunStore.RunKind.const_4:
+            case RunStore.RunKind.Error:
                 return 1;
         }
     }
@@ -524,7 +524,7 @@ internal partial class RunStore : IArraySearch
         int scanned = 0;
         while (true)
         {
-            int index = this.formulaSlots.gparam_1[state.struct67_0.int_1].method_21();
+            int index = this.struct16_1.items[state.Cursor.Index].method_21();
             RunStore.RunBounds[] bounds = this.Lookups();
             int step;
             if (!state.IsLocked())
@@ -541,12 +541,12 @@ internal partial class RunStore : IArraySearch
                         }
                         break;
                     }
-                    this.formulaSlots.gparam_1[state.struct67_0.int_1].method_141(ref state);
-                    if (this.formulaSlots.gparam_1[state.struct67_0.int_1].method_23() && scanned < firstPending)
+                    this.struct16_1.items[state.Cursor.Index].method_141(ref state);
+                    if (this.struct16_1.items[state.Cursor.Index].method_23() && scanned < firstPending)
                     {
                         firstPending = scanned;
                     }
-                    state.struct67_0.method_4();
+                    state.Cursor.Next();
                     scanned++;
                     if (scanned >= count)
                     {
@@ -560,7 +560,7 @@ internal partial class RunStore : IArraySearch
                 }
                 // Skips to the block's int_9 row. For example, with the cursor at row 5 and int_9
                 // at 9 the step is 5 rows, and scanned can then overshoot count.
-                step = bounds[index].int_9 - state.struct67_0.int_0 + 1;
+                step = bounds[index].int_9 - state.Cursor.Position + 1;
             }
             else
             {
@@ -569,16 +569,16 @@ internal partial class RunStore : IArraySearch
                     firstPending = scanned;
                 }
                 // While the state is locked, blocks are skipped up to int_8 instead of int_9.
-                step = bounds[index].int_8 - state.struct67_0.int_0 + 1;
+                step = bounds[index].int_8 - state.Cursor.Position + 1;
             }
-            state.struct67_0.method_2(step);
+            state.Cursor.Advance(step);
             scanned += step;
             if (scanned >= count)
             {
                 break;
             }
         }
-        state.struct67_0.method_3(scanned);
+        state.Cursor.Retreat(scanned);
         return firstPending;
     }
 
@@ -588,50 +588,50 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal void ApplyValues(ref CalcEngine.EvalState state)
     {
-        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        for (int count = this.StartScan(ref state); count != 0; count = this.AdvanceScan(ref state))
         {
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
                 default:
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            RunStore.ApplyNumber(ref state, this.indexValues.gparam_1[state.struct67_0.int_1 + j]);
+                            RunStore.ApplyNumber(ref state, this.struct16_2.items[state.Cursor.Index + j]);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_0:
+                case RunStore.RunKind.Number:
                     {
-                        state.WriteArrayRange(this.numbers.gparam_1, state.struct67_0.int_1, count);
+                        state.WriteArrayRange(this.struct16_0.items, state.Cursor.Index, count);
                         break;
                     }
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     {
                         int pending = this.ScanRuns(ref state, count, true);
                         if (pending != 0)
                         {
-                            state.WriteValues(this.formulaSlots.gparam_1, state.struct67_0.int_1, pending);
+                            state.WriteValues(this.struct16_1.items, state.Cursor.Index, pending);
                         }
                         for (int k = pending; k < count; k++)
                         {
-                            this.formulaSlots.gparam_1[state.struct67_0.int_1 + k].method_71(ref state);
+                            this.struct16_1.items[state.Cursor.Index + k].method_71(ref state);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.Text:
                     {
                         if (state.Iteration.CountsAllValues())
                         {
                             for (int l = 0; l < count; l++)
                             {
-                                this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1 + l]].method_13(ref state);
+                                this.Rows()[this.struct16_2.items[state.Cursor.Index + l]].method_13(ref state);
                             }
                         }
                         break;
                     }
             }
-            state.struct67_0.int_0 += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            state.Cursor.Position += count;
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }
@@ -640,66 +640,66 @@ internal partial class RunStore : IArraySearch
 
     internal void GetStyle(int row, bool flag, out CharBuffer text)
     {
-        RunStore.RunSpec[] array = this.segments.gparam_0;
-        int segment = this.method_116(row);
+        RunStore.RunSpec[] array = this.struct18_0.Items;
+        int segment = this.FindSegmentIndex(row);
         array[segment].method_7(this, row, flag, out text);
     }
 
     internal void FormatReference(ref CalcEngine.EvalState state, int row, ref CharBuffer text, SpreadsheetGear.ReferenceStyle style, bool flag)
     {
-        RunStore.RunSpec[] array = this.segments.gparam_0;
-        int segment = this.method_116(row);
+        RunStore.RunSpec[] array = this.struct18_0.Items;
+        int segment = this.FindSegmentIndex(row);
         array[segment].method_8(ref state, this, row, ref text, style, flag);
     }
 
     internal void CopyTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, FormulaNodes.ArgumentCheckedFunctionBase function)
     {
-        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        for (int count = this.StartScan(ref state); count != 0; count = this.AdvanceScan(ref state))
         {
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
                 default:
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            writer.method_10(this.indexValues.gparam_1[state.struct67_0.int_1 + j]);
+                            writer.method_10(this.struct16_2.items[state.Cursor.Index + j]);
                             function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
                         }
                         break;
                     }
-                case RunStore.RunKind.const_0:
+                case RunStore.RunKind.Number:
                     {
                         for (int k = 0; k < count; k++)
                         {
-                            function.PutNumber(ref state, this.numbers.gparam_1[state.struct67_0.int_1 + k]);
+                            function.PutNumber(ref state, this.struct16_0.items[state.Cursor.Index + k]);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     {
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int l = 0; l < pending; l++)
                         {
-                            function.PutNumber(ref state, this.formulaSlots.gparam_1[state.struct67_0.int_1 + l].method_50());
+                            function.PutNumber(ref state, this.struct16_1.items[state.Cursor.Index + l].method_50());
                         }
                         for (int m = pending; m < count; m++)
                         {
-                            this.formulaSlots.gparam_1[state.struct67_0.int_1 + m].method_70(ref state, writer, function);
+                            this.struct16_1.items[state.Cursor.Index + m].method_70(ref state, writer, function);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.Text:
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            this.Sheet().GetSlots()[this.indexValues.gparam_1[state.struct67_0.int_1 + n]].method_28(this.Sheet(), writer);
+                            this.Sheet().GetSlots()[this.struct16_2.items[state.Cursor.Index + n]].method_28(this.Sheet(), writer);
                             function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
                         }
                         break;
                     }
             }
-            state.struct67_0.int_0 += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            state.Cursor.Position += count;
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }
@@ -708,54 +708,54 @@ internal partial class RunStore : IArraySearch
 
     internal void CopyValues(ref CalcEngine.EvalState state, FormulaNodes.AggregateFunction aggregate, FormulaNodes.AggregateFunction.AggregateKind kind)
     {
-        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        for (int count = this.StartScan(ref state); count != 0; count = this.AdvanceScan(ref state))
         {
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
                 default:
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            int code = this.indexValues.gparam_1[state.struct67_0.int_1 + j];
-                            if (RunStore.smethod_9(code))
+                            int code = this.struct16_2.items[state.Cursor.Index + j];
+                            if (RunStore.IsTrueOrFalse(code))
                             {
                                 aggregate.IncrementCount(ref state, kind);
                             }
                             else
                             {
-                                aggregate.RecordError(ref state, kind, RunStore.smethod_6(code));
+                                aggregate.RecordError(ref state, kind, RunStore.ToValueError(code));
                             }
                         }
                         break;
                     }
-                case RunStore.RunKind.const_0:
+                case RunStore.RunKind.Number:
                     {
                         for (int k = 0; k < count; k++)
                         {
-                            aggregate.AccumulateAggregateValue(ref state, kind, ref this.numbers.gparam_1[state.struct67_0.int_1 + k]);
+                            aggregate.AccumulateAggregateValue(ref state, kind, ref this.struct16_0.items[state.Cursor.Index + k]);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     {
                         // Each formula cell steps the cursor itself, so count is zeroed afterwards
                         // and the shared advance after the switch does not move it a second time.
                         for (int l = 0; l < count; l++)
                         {
-                            this.formulaSlots.gparam_1[state.struct67_0.int_1].method_128(ref state, aggregate, kind);
-                            state.struct67_0.method_4();
+                            this.struct16_1.items[state.Cursor.Index].method_128(ref state, aggregate, kind);
+                            state.Cursor.Next();
                         }
                         count = 0;
                         break;
                     }
-                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.Text:
                     {
                         aggregate.AddCount(ref state, kind, count);
                         break;
                     }
             }
-            state.struct67_0.int_0 += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            state.Cursor.Position += count;
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }
@@ -776,20 +776,20 @@ internal partial class RunStore : IArraySearch
             return true;
         }
         RunStore.RunBounds[] bounds = this.Lookups();
-        for (int count = this.method_54(ref state); count != 0; count = this.method_55(ref state))
+        for (int count = this.StartSpanScan(ref state); count != 0; count = this.AdvanceScan(ref state))
         {
-            int end = state.struct67_0.int_0 + count;
-            if (state.struct67_0.enum170_0 == RunStore.RunKind.const_1)
+            int end = state.Cursor.Position + count;
+            if (state.Cursor.Kind == RunStore.RunKind.Formula)
             {
                 while (true)
                 {
-                    int index = this.formulaSlots.gparam_1[state.struct67_0.int_1].method_21();
+                    int index = this.struct16_1.items[state.Cursor.Index].method_21();
                     block = bounds[index].method_35();
                     int lastRow = bounds[index].int_8;
-                    int startRow = state.struct67_0.int_0;
+                    int startRow = state.Cursor.Position;
                     // Jumps to the last row of the block, clamped to RowEnd. The method_4 call at
                     // the bottom of the loop then moves one row past it.
-                    state.struct67_0.method_2(System.Math.Min(lastRow, state.RowEnd) - startRow);
+                    state.Cursor.Advance(System.Math.Min(lastRow, state.RowEnd) - startRow);
                     if (block != null)
                     {
                         if (block.Kind() < state.FormulaSource().Kind())
@@ -913,7 +913,7 @@ internal partial class RunStore : IArraySearch
                                     {
                                         return true;
                                     }
-                                    state.LastOperatorIndex = RunStore.MaxPriority;
+                                    state.LastOperatorIndex = RunStore.MaxValue;
                                     state.PendingCount = 0;
                                 }
                             }
@@ -928,8 +928,8 @@ internal partial class RunStore : IArraySearch
                             result = true;
                         }
                     }
-                    state.struct67_0.method_4();
-                    if (state.struct67_0.int_0 >= end)
+                    state.Cursor.Next();
+                    if (state.Cursor.Position >= end)
                     {
                         break;
                     }
@@ -939,7 +939,7 @@ internal partial class RunStore : IArraySearch
             {
                 break;
             }
-            state.struct67_0.method_2(end - state.struct67_0.int_0);
+            state.Cursor.Advance(end - state.Cursor.Position);
         }
         return result;
     }
@@ -952,10 +952,10 @@ internal partial class RunStore : IArraySearch
     internal bool HasRunOfKind(bool checkCells, int firstRow, int lastRow, bool skipFlagged)
     {
         RunStore.RunCursor cursor;
-        int count = this.method_56(out cursor, firstRow, lastRow);
+        int count = this.BeginRun(out cursor, firstRow, lastRow);
         while (count != 0)
         {
-            if (cursor.enum170_0 == RunStore.RunKind.const_1)
+            if (cursor.Kind == RunStore.RunKind.Formula)
             {
                 RunStore.RunBounds[] bounds = this.Lookups();
                 if (!checkCells)
@@ -963,11 +963,11 @@ internal partial class RunStore : IArraySearch
                     int i = 0;
                     while (i < count)
                     {
-                        int index = this.formulaSlots.gparam_1[cursor.int_1 + i].method_21();
+                        int index = this.struct16_1.items[cursor.Index + i].method_21();
                         int end = System.Math.Min(lastRow, bounds[index].int_8);
                         if (end > bounds[index].int_9)
                         {
-                            if (skipFlagged && (this.formulaSlots.gparam_1[cursor.int_1 + i].method_20() & (Worksheet2.ResultSlot.Enum122.flag_1 | Worksheet2.ResultSlot.Enum122.flag_3)) != 0)
+                            if (skipFlagged && (this.struct16_1.items[cursor.Index + i].method_20() & (Worksheet2.ResultSlot.Enum122.flag_1 | Worksheet2.ResultSlot.Enum122.flag_3)) != 0)
                             {
                                 i++;
                                 continue;
@@ -978,7 +978,7 @@ internal partial class RunStore : IArraySearch
                         {
                             // Jumps past the rest of this block. For example, at cursor row 10
                             // with i = 0 and end = 14, i advances by 5.
-                            i += end - (cursor.int_0 + i) + 1;
+                            i += end - (cursor.Position + i) + 1;
                         }
                     }
                 }
@@ -987,7 +987,7 @@ internal partial class RunStore : IArraySearch
                     int j = 0;
                     while (j < count)
                     {
-                        int index = this.formulaSlots.gparam_1[cursor.int_1 + j].method_21();
+                        int index = this.struct16_1.items[cursor.Index + j].method_21();
                         int end = System.Math.Min(lastRow, bounds[index].int_8);
                         if (bounds[index].method_37().vmethod_9())
                         {
@@ -997,12 +997,12 @@ internal partial class RunStore : IArraySearch
                             }
                             while (true)
                             {
-                                if (this.formulaSlots.gparam_1[cursor.int_1 + j].method_147())
+                                if (this.struct16_1.items[cursor.Index + j].method_147())
                                 {
                                     return true;
                                 }
                                 j++;
-                                if (cursor.int_0 + j > end)
+                                if (cursor.Position + j > end)
                                 {
                                     break;
                                 }
@@ -1010,17 +1010,17 @@ internal partial class RunStore : IArraySearch
                         }
                         else
                         {
-                            j += end - (cursor.int_0 + j) + 1;
+                            j += end - (cursor.Position + j) + 1;
                         }
                     }
                 }
             }
-            cursor.int_0 += count;
-            if (cursor.int_0 > lastRow)
+            cursor.Position += count;
+            if (cursor.Position > lastRow)
             {
                 return false;
             }
-            count = this.method_57(ref cursor, lastRow);
+            count = this.AdvanceRun(ref cursor, lastRow);
         }
         return false;
     }
@@ -1031,25 +1031,25 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal void FillDoubles(ref CalcEngine.EvalState state, double[] target, int offset)
     {
-        for (int count = this.method_58(ref state); count != 0; count = this.method_59(ref state))
+        for (int count = this.GetRunLength2(ref state); count != 0; count = this.CountRemaining(ref state))
         {
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
-                case RunStore.RunKind.const_0:
+                case RunStore.RunKind.Number:
                     {
-                        ArrayUtil.smethod_18(this.numbers.gparam_1, state.struct67_0.int_1, target, offset, count);
+                        ArrayUtil.smethod_18(this.struct16_0.items, state.Cursor.Index, target, offset, count);
                         break;
                     }
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     {
                         int pending = this.ScanRuns(ref state, count, true);
                         if (pending != 0)
                         {
-                            Worksheet2.ResultSlot.smethod_1(this.formulaSlots.gparam_1, state.struct67_0.int_1, target, offset, pending);
+                            Worksheet2.ResultSlot.smethod_1(this.struct16_1.items, state.Cursor.Index, target, offset, pending);
                         }
                         for (int j = pending; j < count; j++)
                         {
-                            target[offset + j] = this.formulaSlots.gparam_1[state.struct67_0.int_1 + j].method_85(ref state);
+                            target[offset + j] = this.struct16_1.items[state.Cursor.Index + j].method_85(ref state);
                         }
                         break;
                     }
@@ -1057,20 +1057,20 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int k = 0; k < count; k++)
                         {
-                            RunStore.ReadCodeAsDouble(ref state, this.indexValues.gparam_1[state.struct67_0.int_1 + k], ref target[offset + k]);
+                            RunStore.ReadCodeAsDouble(ref state, this.struct16_2.items[state.Cursor.Index + k], ref target[offset + k]);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_2:
-                case RunStore.RunKind.const_4:
+                case RunStore.RunKind.Text:
+                case RunStore.RunKind.Error:
                     {
                         state.ClearArray(target, offset, count);
                         break;
                     }
             }
-            state.struct67_0.int_0 += count;
+            state.Cursor.Position += count;
             offset += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }
@@ -1084,7 +1084,7 @@ internal partial class RunStore : IArraySearch
     private static void ReadCodeAsDouble(ref CalcEngine.EvalState state, int code, ref double value)
     {
         value = 0.0;
-        if (RunStore.smethod_9(code))
+        if (RunStore.IsTrueOrFalse(code))
         {
             if (state.HasErrorState)
             {
@@ -1093,31 +1093,31 @@ internal partial class RunStore : IArraySearch
         }
         else
         {
-            state.set_Error(RunStore.smethod_6(code));
+            state.set_Error(RunStore.ToValueError(code));
         }
     }
 
     internal void FillSingleDouble(ref CalcEngine.EvalState state, double[] target, int offset)
     {
-        switch (this.method_117(ref state.struct67_0))
+        switch (this.GetKind(ref state.Cursor))
         {
-            case RunStore.RunKind.const_0:
+            case RunStore.RunKind.Number:
                 {
-                    target[offset] = this.numbers.gparam_1[state.struct67_0.int_1];
+                    target[offset] = this.struct16_0.items[state.Cursor.Index];
                     return;
                 }
-            case RunStore.RunKind.const_1:
+            case RunStore.RunKind.Formula:
                 {
-                    target[offset] = this.formulaSlots.gparam_1[state.struct67_0.int_1].method_84(ref state);
+                    target[offset] = this.struct16_1.items[state.Cursor.Index].method_84(ref state);
                     return;
                 }
             default:
                 {
-                    RunStore.ReadCodeAsDouble(ref state, this.indexValues.gparam_1[state.struct67_0.int_1], ref target[offset]);
+                    RunStore.ReadCodeAsDouble(ref state, this.struct16_2.items[state.Cursor.Index], ref target[offset]);
                     return;
                 }
-            case RunStore.RunKind.const_2:
-            case RunStore.RunKind.const_4:
+            case RunStore.RunKind.Text:
+            case RunStore.RunKind.Error:
                 {
                     state.ClearArray(target, offset, 1);
                     return;
@@ -1127,57 +1127,57 @@ internal partial class RunStore : IArraySearch
 
     internal void WriteValues(ref CalcEngine.EvalState state, FormulaNodes.ArrayResult values, int row, int column)
     {
-        for (int count = this.method_58(ref state); count != 0; count = this.method_59(ref state))
+        for (int count = this.GetRunLength2(ref state); count != 0; count = this.CountRemaining(ref state))
         {
             int start = values.GetIndex(row, column);
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
                 default:
                     {
                         state.FillSlots(values, row, column, count);
                         break;
                     }
-                case RunStore.RunKind.const_0:
+                case RunStore.RunKind.Number:
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            values.method_2(start + j).method_15(this.numbers.gparam_1[state.struct67_0.int_1 + j]);
+                            values.method_2(start + j).method_15(this.struct16_0.items[state.Cursor.Index + j]);
                         }
                         break;
                     }
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     {
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int k = 0; k < pending; k++)
                         {
-                            values.method_2(start + k).method_15(this.formulaSlots.gparam_1[state.struct67_0.int_1 + k].method_50());
+                            values.method_2(start + k).method_15(this.struct16_1.items[state.Cursor.Index + k].method_50());
                         }
                         for (int l = pending; l < count; l++)
                         {
-                            this.formulaSlots.gparam_1[state.struct67_0.int_1 + l].method_80(ref state, values.method_2(start + l));
+                            this.struct16_1.items[state.Cursor.Index + l].method_80(ref state, values.method_2(start + l));
                         }
                         break;
                     }
-                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.Text:
                     {
                         for (int m = 0; m < count; m++)
                         {
-                            this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1 + m]].method_20(this.Sheet(), values.method_2(start + m));
+                            this.Rows()[this.struct16_2.items[state.Cursor.Index + m]].method_20(this.Sheet(), values.method_2(start + m));
                         }
                         break;
                     }
-                case RunStore.RunKind.const_3:
+                case RunStore.RunKind.Boolean:
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            values.method_2(start + n).method_11(ref state, this.indexValues.gparam_1[state.struct67_0.int_1 + n]);
+                            values.method_2(start + n).method_11(ref state, this.struct16_2.items[state.Cursor.Index + n]);
                         }
                         break;
                     }
             }
-            state.struct67_0.int_0 += count;
+            state.Cursor.Position += count;
             row += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }
@@ -1191,19 +1191,19 @@ internal partial class RunStore : IArraySearch
     internal int ComputeDelta(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, out bool found)
     {
         found = true;
-        switch (this.method_117(ref state.struct67_0))
+        switch (this.GetKind(ref state.Cursor))
         {
             default:
                 found = false;
                 return -writer.GetSignOfValue(ref state);
-            case RunStore.RunKind.const_0:
-                return -writer.CompareDoubleRounded(ref state, ref this.numbers.gparam_1[state.struct67_0.int_1]);
-            case RunStore.RunKind.const_1:
-                return this.formulaSlots.gparam_1[state.struct67_0.int_1].method_63(ref state, writer);
-            case RunStore.RunKind.const_2:
-                return this.Rows()[this.indexValues.gparam_1[state.struct67_0.int_1]].method_12(this.Sheet(), ref state, writer);
-            case RunStore.RunKind.const_3:
-                return -writer.CompareErrorCode(ref state, this.indexValues.gparam_1[state.struct67_0.int_1]);
+            case RunStore.RunKind.Number:
+                return -writer.CompareDoubleRounded(ref state, ref this.struct16_0.items[state.Cursor.Index]);
+            case RunStore.RunKind.Formula:
+                return this.struct16_1.items[state.Cursor.Index].method_63(ref state, writer);
+            case RunStore.RunKind.Text:
+                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].method_12(this.Sheet(), ref state, writer);
+            case RunStore.RunKind.Boolean:
+                return -writer.CompareErrorCode(ref state, this.struct16_2.items[state.Cursor.Index]);
         }
     }
 
@@ -1216,47 +1216,47 @@ internal partial class RunStore : IArraySearch
     {
         CalculationSettings.CompareMode compareMode = (CalculationSettings.CompareMode)0;
         CalculationSettings.AnalyzePattern(ref text, ref compareMode);
-        for (int count = this.method_53(ref state); count != 0; count = this.method_55(ref state))
+        for (int count = this.StartScan(ref state); count != 0; count = this.AdvanceScan(ref state))
         {
-            switch (state.struct67_0.enum170_0)
+            switch (state.Cursor.Kind)
             {
-                case RunStore.RunKind.const_2:
+                case RunStore.RunKind.Text:
                     {
                         SharedStringTable table = this.Sheet();
                         if (CalculationSettings.IsPlainPattern(compareMode))
                         {
                             for (int i = 0; i < count; i++)
                             {
-                                if (table.GetSlots()[this.indexValues.gparam_1[state.struct67_0.int_1 + i]].method_15(ref state, ref text, table))
+                                if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + i]].method_15(ref state, ref text, table))
                                 {
-                                    return state.struct67_0.int_0 + i;
+                                    return state.Cursor.Position + i;
                                 }
                             }
                             break;
                         }
                         for (int j = 0; j < count; j++)
                         {
-                            if (table.GetSlots()[this.indexValues.gparam_1[state.struct67_0.int_1 + j]].method_14(table, ref state, ref text, compareMode))
+                            if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + j]].method_14(table, ref state, ref text, compareMode))
                             {
-                                return state.struct67_0.int_0 + j;
+                                return state.Cursor.Position + j;
                             }
                         }
                         break;
                     }
-                case RunStore.RunKind.const_1:
+                case RunStore.RunKind.Formula:
                     {
                         for (int k = this.ScanRuns(ref state, count, false); k < count; k++)
                         {
-                            if (this.formulaSlots.gparam_1[state.struct67_0.int_1 + k].method_88(ref state, ref text, compareMode))
+                            if (this.struct16_1.items[state.Cursor.Index + k].method_88(ref state, ref text, compareMode))
                             {
-                                return state.struct67_0.int_0 + k;
+                                return state.Cursor.Position + k;
                             }
                         }
                         break;
                     }
             }
-            state.struct67_0.int_0 += count;
-            if (state.struct67_0.int_0 > state.RowEnd)
+            state.Cursor.Position += count;
+            if (state.Cursor.Position > state.RowEnd)
             {
                 break;
             }

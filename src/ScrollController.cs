@@ -21,19 +21,19 @@ internal abstract class ScrollController : ScrollControllerBase
         int scrollRow = this.GetScrollModel().GetScrollRow();
         int lastRow = this.GetScrollModel().GetLastRow();
         int lastColumn = this.GetScrollModel().GetLastColumn();
-        this.GetViewHost().imethod_80(false, true, false, 0, 0, 0, 0);
-        this.GetViewHost().imethod_80(false, false, false, 0, 0, 0, 0);
+        this.GetViewHost().PlaceScrollBar(false, true, false, 0, 0, 0, 0);
+        this.GetViewHost().PlaceScrollBar(false, false, false, 0, 0, 0, 0);
         if (hasHeader)
         {
             int headerLeft = scrollColumn;
             int headerTop = firstColumn;
             int headerWidth = headerSize;
             int headerHeight = lastColumn;
-            this.GetViewHost().imethod_80(true, true, true, headerLeft, headerTop, headerWidth, headerHeight);
+            this.GetViewHost().PlaceScrollBar(true, true, true, headerLeft, headerTop, headerWidth, headerHeight);
         }
         else
         {
-            this.GetViewHost().imethod_80(true, true, false, 0, 0, 0, 0);
+            this.GetViewHost().PlaceScrollBar(true, true, false, 0, 0, 0, 0);
         }
         int splitRight = scrollColumn;
         if (hasHeader)
@@ -55,11 +55,11 @@ internal abstract class ScrollController : ScrollControllerBase
             int frozenTop = scrollRow;
             int frozenWidth = scrollColumn - frozenLeft;
             int frozenHeight = height;
-            this.GetViewHost().imethod_80(true, false, true, frozenLeft, frozenTop, frozenWidth, frozenHeight);
+            this.GetViewHost().PlaceScrollBar(true, false, true, frozenLeft, frozenTop, frozenWidth, frozenHeight);
         }
         else
         {
-            this.GetViewHost().imethod_80(true, false, false, 0, 0, 0, 0);
+            this.GetViewHost().PlaceScrollBar(true, false, false, 0, 0, 0, 0);
         }
         if (hasSplit)
         {
@@ -67,20 +67,20 @@ internal abstract class ScrollController : ScrollControllerBase
             int splitTop = scrollRow;
             int splitWidth = splitRight - splitLeft;
             int splitHeight = height;
-            this.GetViewHost().imethod_82(true, splitLeft, splitTop, splitWidth, splitHeight);
+            this.GetViewHost().PlaceTabStrip(true, splitLeft, splitTop, splitWidth, splitHeight);
         }
         else
         {
-            this.GetViewHost().imethod_82(false, 0, 0, 0, 0);
+            this.GetViewHost().PlaceTabStrip(false, 0, 0, 0, 0);
         }
     }
 
     internal override void UpdateScrollEdge(bool horizontal, bool primary)
     {
-        if (this.GetViewHost().imethod_70(horizontal, primary))
+        if (this.GetViewHost().IsScrollBarEnabled(horizontal, primary))
         {
             // Resets an enabled bar to fixed values instead of tracking the sheet.
-            this.GetViewHost().imethod_81(horizontal, primary, 0, 9, 1, 10, 0);
+            this.GetViewHost().SetScrollBarRange(horizontal, primary, 0, 9, 1, 10, 0);
         }
     }
 

@@ -53,7 +53,7 @@ internal abstract class ScrollControllerBase
 
     internal ViewControllerBase GetScrollModel()
     {
-        return GetViewHost().imethod_53();
+        return GetViewHost().GetViewController();
     }
 
     internal bool IsEnabled()
@@ -68,7 +68,7 @@ internal abstract class ScrollControllerBase
 
     internal WorkbookSetContext GetScrollHost()
     {
-        return this.GetViewHost().imethod_57();
+        return this.GetViewHost().GetWorkbookSetContext();
     }
 
     internal IApplicationWindow GetViewHost()

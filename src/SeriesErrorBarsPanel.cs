@@ -46,9 +46,9 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
         percentInput = CreateRangeValidator(textBoxPercent, Tone.Four, 0d, 0d);
         stDevInput = CreateRangeValidator(textBoxStDev, Tone.Four, 0d, 0d);
         customPlusBinding = CreateValidator(textBoxCustomPlus, true);
-        customPlusBinding.SetFormulaMode(true);
+        customPlusBinding.SetCancelOnInvalid(true);
         customMinusBinding = CreateValidator(textBoxCustomMinus, true);
-        customMinusBinding.SetFormulaMode(true);
+        customMinusBinding.SetCancelOnInvalid(true);
     }
     internal override void UpdateEnabled() {
         this.Enabled = CanEdit();
@@ -123,13 +123,12 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
         // an earlier series are not left behind.
         customPlusBinding.SetText(plusText);
         customMinusBinding.SetText(minusText);
-        // Clearing the modified flags after loading means text set from the chart is not taken as
-        // a user edit.
-        fixedValueInput.ResetModified();
-        percentInput.ResetModified();
-        stDevInput.ResetModified();
-        customPlusBinding.ResetModified();
-        customMinusBinding.ResetModified();
+        // The error icons are cleared after loading, so text set from the chart shows no error.
+        fixedValueInput.ClearError();
+        percentInput.ClearError();
+        stDevInput.ClearError();
+        customPlusBinding.ClearError();
+        customMinusBinding.ClearError();
     }
     internal override void OnAction(object sender) {
         SpreadsheetGear.Charts.ErrorBarType type = GetErrorBarType();
@@ -147,11 +146,11 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
                 ApplyErrorBars(false);
                 break;
             case SpreadsheetGear.Charts.ErrorBarInclude.MinusValues:
-                customMinusBinding.Activate();
+                customMinusBinding.GetInputControl().Focus();
                 break;
             case SpreadsheetGear.Charts.ErrorBarInclude.PlusValues:
             case SpreadsheetGear.Charts.ErrorBarInclude.Both:
-                customPlusBinding.Activate();
+                customPlusBinding.GetInputControl().Focus();
                 break;
             }
         } else {
@@ -176,7 +175,7 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
         return "Select or enter series error bar options";
     }
     private bool CanEdit() {
-        return GetActiveValidator().IsHosted();
+        return GetActiveValidator().CanEditChartSheet;
     }
     private SpreadsheetGear.Charts.IChart GetChart() {
         return GetChartContext().Chart;
@@ -270,14 +269,14 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
         if (include != default(SpreadsheetGear.Charts.ErrorBarInclude)) {
             switch (type) {
             case SpreadsheetGear.Charts.ErrorBarType.Percent:
-                percentInput.Activate();
+                percentInput.ValidateInput();
                 // Blank inputs fall back to fixed defaults: 5 for percent, 1 for standard
                 // deviations, 1 for fixed value.
-                amount = percentInput.HasValue() ? percentInput.GetValue() : 5d;
+                amount = percentInput.IsValid() ? percentInput.GetParsedValue() : 5d;
                 break;
             case SpreadsheetGear.Charts.ErrorBarType.StDev:
-                stDevInput.Activate();
-                amount = stDevInput.HasValue() ? stDevInput.GetValue() : 1d;
+                stDevInput.ValidateInput();
+                amount = stDevInput.IsValid() ? stDevInput.GetParsedValue() : 1d;
                 break;
             case SpreadsheetGear.Charts.ErrorBarType.Custom:
                 if (IncludesPlus()) {
@@ -301,8 +300,8 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
             // type that matches the amount read.
             default:
                 type = SpreadsheetGear.Charts.ErrorBarType.FixedValue;
-                fixedValueInput.Activate();
-                amount = fixedValueInput.HasValue() ? fixedValueInput.GetValue() : 1d;
+                fixedValueInput.ValidateInput();
+                amount = fixedValueInput.IsValid() ? fixedValueInput.GetParsedValue() : 1d;
                 break;
             }
         }

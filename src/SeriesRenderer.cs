@@ -40,7 +40,7 @@ internal abstract class SeriesRenderer
   }
 
   [System.Runtime.CompilerServices.SpecialName]
-  internal Class1631 Plot()
+  internal SeriesRenderer2 Plot()
 
   {
     return group.Plot();
@@ -284,16 +284,16 @@ internal abstract class SeriesRenderer
     internal class AreaRenderer : SeriesRenderer.CartesianRenderer
 
     {
-      private readonly Class1596.Class1597 drawer;
+      private readonly AreaPolygon.PolygonBatch drawer;
 
       internal AreaRenderer(SeriesRenderer.RendererGroup group) : base(group)
 
       {
-        drawer = new Class1596.Class1597(this);
+        drawer = new AreaPolygon.PolygonBatch(this);
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      internal Class1596.Class1597 Drawer()
+      internal AreaPolygon.PolygonBatch Drawer()
 
       {
         return drawer;
@@ -315,7 +315,7 @@ internal abstract class SeriesRenderer
         count = categoryAxis.method_12(count);
         List<GridPoint> upper = context.method_72(0, count);
         List<GridPoint> lower = context.method_72(1, count);
-        drawer.method_3(1);
+        drawer.ResetCapacity(1);
         labels.Reserve(count);
         if (hasErrorBars)
         {
@@ -375,11 +375,11 @@ internal abstract class SeriesRenderer
               continue;
             }
           }
-          drawer.method_7(upper, lower);
+          drawer.AddArea(upper, lower);
           upper.Clear();
           lower.Clear();
         }
-        drawer.method_7(upper, lower);
+        drawer.AddArea(upper, lower);
       }
 
       internal override void ProcessEvent(ChartUpdateContext context)
@@ -394,7 +394,7 @@ internal abstract class SeriesRenderer
         {
           return;
         }
-        drawer.method_4(context);
+        drawer.Render(context);
       }
     }
 
@@ -950,16 +950,16 @@ internal abstract class SeriesRenderer
     internal class PieRenderer : SeriesRenderer.CartesianRenderer
 
     {
-      private readonly Struct146.Class1626 slices;
+      private readonly ShapeDrawItem.ShapeBatch slices;
 
       internal PieRenderer(SeriesRenderer.RendererGroup group) : base(group)
 
       {
-        slices = new Struct146.Class1626(this);
+        slices = new ShapeDrawItem.ShapeBatch(this);
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      internal Struct146.Class1626 Drawer()
+      internal ShapeDrawItem.ShapeBatch Drawer()
 
       {
         return slices;
@@ -1002,7 +1002,7 @@ internal abstract class SeriesRenderer
         }
         // The first slice angle is shifted back a quarter turn.
         float angle = (float)((double)chartGroup.FirstSliceAngle - 90.0);
-        this.slices.method_3(count);
+        this.slices.ResetCapacity(count);
         this.labels.Reserve(count);
         for (int i = 0; i < count; i++)
         {
@@ -1031,7 +1031,7 @@ internal abstract class SeriesRenderer
             int top = sliceY - pieRadius;
             if (diameter > 0)
             {
-              this.slices.method_5(left, top, diameter, diameter, angle, sweep, i);
+              this.slices.AddShape(left, top, diameter, diameter, angle, sweep, i);
             }
             SeriesRenderer.DataLabel label = this.labels.Create(context, point);
             if (label != null)
@@ -1066,7 +1066,7 @@ internal abstract class SeriesRenderer
         {
           return;
         }
-        slices.method_4(context);
+        slices.RenderShapes(context);
       }
 
       /// <summary>
@@ -1113,16 +1113,16 @@ internal abstract class SeriesRenderer
       internal class LineRenderer : SeriesRenderer.CartesianRenderer.LabelPlacingRenderer
 
       {
-        private readonly Class1596.Class1597 drawer;
+        private readonly AreaPolygon.PolygonBatch drawer;
 
         internal LineRenderer(SeriesRenderer.RendererGroup group) : base(group)
 
         {
-          drawer = new Class1596.Class1597(this);
+          drawer = new AreaPolygon.PolygonBatch(this);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        internal Class1596.Class1597 LineDrawer()
+        internal AreaPolygon.PolygonBatch LineDrawer()
 
         {
           return drawer;
@@ -1138,7 +1138,7 @@ internal abstract class SeriesRenderer
           bool blanksZero = this.IsBlanksZero();
           int count = points.GetCount();
           List<GridPoint> line = context.method_72(0, count);
-          this.drawer.method_3(1);
+          this.drawer.ResetCapacity(1);
           this.labels.Reserve(count);
           for (int i = 0; i < count; i++)
           {
@@ -1155,7 +1155,7 @@ internal abstract class SeriesRenderer
               this.PlaceLabel(context, point, labelX, labelY);
             }
           }
-          this.drawer.method_6(line);
+          this.drawer.AddOutline(line);
         }
 
         internal override void ProcessEvent(ChartUpdateContext context)
@@ -1170,7 +1170,7 @@ internal abstract class SeriesRenderer
           {
             return;
           }
-          drawer.method_4(context);
+          drawer.Render(context);
         }
       }
 
@@ -1434,7 +1434,7 @@ internal abstract class SeriesRenderer
   internal class RendererGroup
 
   {
-    private readonly Class1631 plot;
+    private readonly SeriesRenderer2 plot;
 
     private readonly List<SeriesRenderer> renderers;
 
@@ -1444,7 +1444,7 @@ internal abstract class SeriesRenderer
 
     private bool hasTrendLines;
 
-    internal RendererGroup(Class1631 plot)
+    internal RendererGroup(SeriesRenderer2 plot)
 
     {
       this.plot = plot;
@@ -1462,11 +1462,11 @@ internal abstract class SeriesRenderer
     internal ChartContext ChartGroup()
 
     {
-      return Plot().method_0();
+      return Plot().GetSeries();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal Class1631 Plot()
+    internal SeriesRenderer2 Plot()
 
     {
       return this.plot;
@@ -1476,14 +1476,14 @@ internal abstract class SeriesRenderer
     internal ChartKind GetChartKind()
 
     {
-      return Plot().method_2();
+      return Plot().GetChartKind();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal ChartLayout.SeriesLayout Layout()
 
     {
-      return Plot().method_3();
+      return Plot().GetSeriesInfo();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -1504,7 +1504,7 @@ internal abstract class SeriesRenderer
     internal ChartBuilder Options()
 
     {
-      return Plot().method_7();
+      return Plot().GetChart();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -1551,7 +1551,7 @@ internal abstract class SeriesRenderer
       for (int i = 0; i < count; i++)
       {
         ChartLayout.SeriesItemLayout series = seriesList.method_0(i);
-        SeriesRenderer renderer = Plot().vmethod_1();
+        SeriesRenderer renderer = Plot().CreatePainter();
         renderer.Initialize(series);
         if (renderer.HasErrorBars())
         {

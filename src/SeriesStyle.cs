@@ -371,7 +371,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 		else
 		{
 			index = seriesIndex;
-			count = GetChart().method_25().method_14();
+			count = GetChart().GetSeriesCollection().NextSeriesIndex();
 		}
 		// Six scheme colours starting at slot 4 repeat, and each further round of six gets a
 		// different tint. For example, index 7 of 10 gives slot 5, group 7/6+1 = 2, groupCount
@@ -401,7 +401,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 
 	private void EnsureResolved()
 	{
-		GetChart().method_7();
+		GetChart().EnsureLayout();
 	}
 
 	private SpreadsheetGear.Color GetAutoColor(bool forFill)
@@ -641,7 +641,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 				baseValue = shapeBase;
 				topValue = shapeTop;
 			}
-			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BarShape3D);
+			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Chart3DBarShape);
 			writer.WriteByte((byte)baseValue);
 			writer.WriteByte((byte)topValue);
 			writer.FinishRecord();
@@ -1023,8 +1023,8 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 				SpreadsheetGear.Color backColor = record.ReadColor();
 				LineDashStyle2 dashStyle = borderHidden ? LineDashStyle2.None : LineDashStyle2.Solid;
 				Flag fill = interiorHidden ? Flag.Clear : Flag.Set;
-				format.method_60(foreColor, dashStyle, Compare2.Less);
-				format.method_58(backColor, fill);
+				format.SetLineFormat(foreColor, dashStyle, Compare2.Less);
+				format.SetFillColor(backColor, fill);
 			}
 			size = (short)record.ReadUInt32();
 		}
@@ -1038,8 +1038,8 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			int backIndex = 77;
 			LineDashStyle2 dashStyle = LineDashStyle2.Solid;
 			Compare2 compare = Compare2.Less;
-			format.method_59(ref foreColor, ref foreIndex, ref dashStyle, ref compare);
-			format.method_57(ref backColor, ref backIndex, out bool interiorHidden);
+			format.GetLineFormat(ref foreColor, ref foreIndex, ref dashStyle, ref compare);
+			format.GetFillColor(ref backColor, ref backIndex, out bool interiorHidden);
 			bool borderHidden = dashStyle == LineDashStyle2.None;
 			int foreArgb = foreColor.ToArgb();
 			int backArgb = backColor.ToArgb();
@@ -1447,7 +1447,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			// No record is written when neither bit is set.
 			if (flags != DrawFlags2.NoneDraw)
 			{
-				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.SeriesFormat);
+				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.SerFmt);
 				writer.WriteShort((int)flags);
 				writer.FinishRecord();
 			}

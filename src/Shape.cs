@@ -44,9 +44,9 @@ internal class ControlOptionsPanel : OptionsPanelBase
 	{
 		// Visibility is only changed when the active validator has a control; otherwise the fields
 		// keep their previous layout and only the binder is applied.
-		if (this.GetActiveValidator().HasControl())
+		if (this.GetActiveValidator().HasShapeSelection)
 		{
-			ShapeFlags2 supportedProperties = this.GetActiveValidator().GetSupportedProperties();
+			ShapeFlags2 supportedProperties = this.GetActiveValidator().GetSelectionKind;
 
 			bool supportsText = (supportedProperties & ShapeFlags2.Text) != 0;
 			bool supportsLinkedCell = (supportedProperties & ShapeFlags2.LinkedCell) != 0;

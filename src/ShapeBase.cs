@@ -352,7 +352,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 			{
 				ShapeBase item = this.shapes[index];
 				item.Release();
-				item.SetActive(false);
+				item.SetEnabled(false);
 			}
 			this.shapes.Clear();
 		}
@@ -725,7 +725,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 
 	internal void UpdateVisibility()
 	{
-		this.SetVisible(!this.IsLayoutDirty() && this.container.GetSheetModel().IsShapeVisible(this.GetShape()));
+		this.SetHidden(this.IsLayoutDirty() || !this.container.GetSheetModel().IsShapeVisible(this.GetShape()));
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

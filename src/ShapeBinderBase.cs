@@ -7,19 +7,19 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 	internal ShapeBinderBase(WorkbookSetContext settings, System.Windows.Forms.Control control, System.Windows.Forms.ErrorProvider errorProvider) : base(settings, control, errorProvider) {}
 	
 	internal bool HasShapes() {
-		return Validator().HasShapeSelection();
+		return Validator.HasShapeSelection;
 	}
 
 	internal ShapeFlags2 CurrentFlags() {
-		return Validator().GetShapeFlags();
+		return Validator.GetSelectionKind;
 	}
 
 	internal SpreadsheetGear.Shapes.IShapeRange CurrentShapes() {
-		return Validator().GetSelectedShapes();
+		return Validator.ShapeSelection;
 	}
 
 	internal override void OnRefresh() {
-		if (BoundControl() != null) BoundControl().Enabled = Validator().IsTrial();
+		if (BoundControl != null) BoundControl.Enabled = Validator.CanEditShapesCharts;
 	}
 
 	internal class AutoShapeTypeBinder : ShapeBinderBase {
@@ -188,16 +188,15 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 					styleButtons[i].Checked = false;
 				}
 			}
-			// Reset runs after all texts are set, so these programmatic changes are not treated as
-			// user edits.
-			textBinding.Reset();
-			linkedCellBinding.Reset();
-			fillRangeBinding.Reset();
-			dropDownLinesInput.Reset();
-			minInput.Reset();
-			maxInput.Reset();
-			smallChangeInput.Reset();
-			largeChangeInput.Reset();
+			// The error icons are cleared after all texts are set, so loaded values show no error.
+			textBinding.ClearError();
+			linkedCellBinding.ClearError();
+			fillRangeBinding.ClearError();
+			dropDownLinesInput.ClearError();
+			minInput.ClearError();
+			maxInput.ClearError();
+			smallChangeInput.ClearError();
+			largeChangeInput.ClearError();
 		}
 
 		internal override void ApplySenderCore(object sender) {
@@ -214,15 +213,15 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 					} else if (sender == fillRangeTextBox) {
 						command.SetListFillRange(fillRangeBinding.GetText());
 					} else if (sender == dropDownLinesTextBox) {
-						command.SetDropDownLines(dropDownLinesInput.GetInt());
+						command.SetDropDownLines(dropDownLinesInput.GetParsedInteger());
 					} else if (sender == minUpDown) {
-						command.SetMin(minInput.GetDouble());
+						command.SetMin(minInput.GetParsedValue());
 					} else if (sender == maxUpDown) {
-						command.SetMax(maxInput.GetDouble());
+						command.SetMax(maxInput.GetParsedValue());
 					} else if (sender == smallChangeUpDown) {
-						command.SetSmallChange(smallChangeInput.GetDouble());
+						command.SetSmallChange(smallChangeInput.GetParsedValue());
 					} else if (sender == largeChangeUpDown) {
-						command.SetLargeChange(largeChangeInput.GetDouble());
+						command.SetLargeChange(largeChangeInput.GetParsedValue());
 					} else if (sender == styleButtons[0]) {
 						command.SetValue(0.0);
 					} else if (sender == styleButtons[1]) {
@@ -461,8 +460,8 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 			} else {
 				heightInput.SetText("");
 			}
-			widthInput.Reset();
-			heightInput.Reset();
+			widthInput.ClearError();
+			heightInput.ClearError();
 		}
 
 		internal override void ApplySenderCore(object sender) {
@@ -471,10 +470,10 @@ abstract class ShapeBinderBase : ValidatedControlBinder {
 				if(sender == widthUpDown) {
 					// The entered length is converted to points before it goes into the command,
 					// as ApplyCore formats points back to the display unit.
-					command.SetWidth(ControlHelper.LengthToPoints(widthInput.GetDouble()));
+					command.SetWidth(ControlHelper.LengthToPoints(widthInput.GetParsedValue()));
 				}
 				else if(sender == heightUpDown) {
-					command.SetHeight(ControlHelper.LengthToPoints(heightInput.GetDouble()));
+					command.SetHeight(ControlHelper.LengthToPoints(heightInput.GetParsedValue()));
 				}
 				ExecuteCommand(command);
 			}

@@ -21,7 +21,7 @@ internal abstract class ShapeCategoryNode : ExplorerNode
     }
     internal bool HasItems()
     {
-        return this.GetValidator().HasShapeSelection();
+        return this.GetValidator().HasShapeSelection;
     }
     internal ShapeExplorer GetExplorer()
     {
@@ -29,11 +29,11 @@ internal abstract class ShapeCategoryNode : ExplorerNode
     }
     internal ShapeFlags2 GetShapeFlags()
     {
-        return this.GetValidator().GetShapeFlags();
+        return this.GetValidator().GetSelectionKind;
     }
     internal IShapeRange GetShapeRange()
     {
-        return this.GetValidator().GetShapeRange();
+        return this.GetValidator().ShapeSelection;
     }
     /// <summary>
     /// The default refresh only runs the panel's guarded update. Nodes with a source or target

@@ -24,17 +24,17 @@ internal abstract class ShapeEditor : EditSession
 
         internal override Color GetFillColor()
         {
-            return ColorPalette.smethod_18(this.GetShape().Fill);
+            return ColorPalette.GetFillColor(this.GetShape().Fill);
         }
 
         internal override Color GetLineColor()
         {
-            return ColorPalette.smethod_19(this.GetShape().Line);
+            return ColorPalette.GetLineColor(this.GetShape().Line);
         }
 
         internal override Color GetFontColor()
         {
-            return ColorPalette.smethod_20(this.GetTextFrame().Characters.Font);
+            return ColorPalette.GetFontColor(this.GetTextFrame().Characters.Font);
         }
 
         internal override CellFormat GetRichText()
@@ -205,7 +205,7 @@ internal abstract class ShapeEditor : EditSession
         internal override void GetRuns(out CharBuffer.TextRun[] textRuns)
         {
             CharBuffer buffer;
-            ColorPalette.smethod_31(this.GetTextFrame(), out buffer, out textRuns);
+            ColorPalette.GetTextRuns(this.GetTextFrame(), out buffer, out textRuns);
         }
     }
 

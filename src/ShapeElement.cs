@@ -41,7 +41,7 @@ internal class ShapeElement : TabBarElement
 
     private CellStyle.CharacterRuns runs;
 
-    internal NumberFormat2.RenderState struct2_0;
+    internal NumberFormat2.RenderState textFormat;
 
     internal int get_SortKey()
     {
@@ -171,6 +171,14 @@ internal class ShapeElement : TabBarElement
     internal void set_HorizontalAlign(HAlign value)
     {
         this.horizontalAlign = value;
+    }
+
+    /// <summary>
+    /// Whether the text keeps the default colour, the window text colour.
+    /// </summary>
+    internal bool UsesDefaultFill()
+    {
+        return this.get_FillColor() == SystemColors.WindowText;
     }
 
     internal bool get_IsFormatted()
@@ -484,7 +492,7 @@ internal class ShapeElement : TabBarElement
 
     internal int get_RunCount()
     {
-        return this.struct2_0.GetFillCount();
+        return this.textFormat.GetFillCount();
     }
 
     internal string get_Content()
@@ -599,7 +607,7 @@ internal class ShapeElement : TabBarElement
         // Runs and render state are copied through their own methods so this element keeps its own
         // runs object; element must be a ShapeElement, or other is null and this line throws.
         this.runs.CopyFrom(other.runs);
-        this.struct2_0.CopyFrom(ref other.struct2_0);
+        this.textFormat.CopyFrom(ref other.textFormat);
         this.flags = other.flags;
         this.leftPoint = other.leftPoint;
         this.widthPoint = other.widthPoint;
@@ -616,7 +624,7 @@ internal class ShapeElement : TabBarElement
 
     internal int GetCharacterIndex(int index)
     {
-        return this.struct2_0.GetFillPosition(index);
+        return this.textFormat.GetFillPosition(index);
     }
 
     internal override void Reset()
@@ -654,7 +662,7 @@ internal class ShapeElement : TabBarElement
             this.runs = new CellStyle.CharacterRuns(this);
         }
         this.runs.ResetRuns(1);
-        this.struct2_0.Reset();
+        this.textFormat.Reset();
         this.horizontalAlign = HAlign.Center;
         this.verticalAlign = VAlign.Center;
         this.rotation = 0;
@@ -698,13 +706,13 @@ internal class ShapeElement : TabBarElement
     {
         CharBuffer buffer;
         CharBuffer.TextRun[] textRuns;
-        ColorPalette.smethod_31(textFrame, out buffer, out textRuns);
+        ColorPalette.GetTextRuns(textFrame, out buffer, out textRuns);
         this.ApplyRuns(ref buffer, textRuns);
     }
 
     internal void LoadRuns(ref CharBuffer buffer, CharBuffer.TextRun[] textRuns, CellFormat format)
     {
-        ColorPalette.smethod_33(ref textRuns, format);
+        ColorPalette.PrependRunSegment(ref textRuns, format);
         this.ApplyRuns(ref buffer, textRuns);
     }
 

@@ -11,16 +11,16 @@ internal class ShapeFactory : ChartController
 
     internal override ChartBuilderBase CreateBuilder()
     {
-        return new ChartModelImpl(base.method_34(), this);
+        return new ChartModelImpl(base.GetController(), this);
     }
 
     internal override InteractionTool CreateHitTesterForController()
     {
-        return new RangeSelectTool(base.method_30());
+        return new RangeSelectTool(base.GetInputHandler());
     }
 
-    internal override ScrollControllerBase CreateEditor()
+    internal override ScrollControllerBase CreateScrollController()
     {
-        return new ReadOnlyBehavior(base.method_32());
+        return new ReadOnlyBehavior(base.GetViewHost());
     }
 }

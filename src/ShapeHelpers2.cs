@@ -73,9 +73,9 @@ internal class ShapeHelpers2 : ColorPalette
 		ControlEnums obj = ((DrawingTypes.ShapeImpl)shape).Obj;
 		if (obj == null)
 		{
-			return ControlEnums.DropDownStyleKind.const_0;
+			return ControlEnums.DropDownStyleKind.None;
 		}
-		return obj.method_45();
+		return obj.GetInternalAction();
 	}
 
 	/// <summary>
@@ -682,21 +682,21 @@ internal class ShapeHelpers2 : ColorPalette
 		ControlEnums obj = ((DrawingTypes.ShapeImpl)shape).Obj;
 		if (obj != null)
 		{
-			return obj.method_44();
+			return obj.IsInternalShape();
 		}
 		return false;
 	}
 
 	/// <summary>
-	/// True only for kinds const_2 and const_4. A shape with no Obj gets const_0, so it is never in
+	/// True only for the AutoFilter and validation drop-downs. A shape with no Obj gets None, so it is never in
 	/// this group.
 	/// </summary>
 	internal static bool IsHiddenKind(IShape shape)
 	{
 		ControlEnums.DropDownStyleKind kind = GetShapeKind(shape);
-		if (kind != ControlEnums.DropDownStyleKind.const_2)
+		if (kind != ControlEnums.DropDownStyleKind.AutoFilter)
 		{
-			return kind == ControlEnums.DropDownStyleKind.const_4;
+			return kind == ControlEnums.DropDownStyleKind.ValidationList;
 		}
 		return true;
 	}

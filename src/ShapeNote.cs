@@ -182,13 +182,13 @@ internal class ShapeNote : TextBody, IComment
 		writer.WriteShort(objectId);
 		if (this.author != null && this.author.Length != 0)
 		{
-			writer.textBuffer.method_56(this.author);
+			writer.textBuffer.SetText(this.author);
 			writer.WriteCellRange(ref writer.textBuffer);
 			writer.WritePadding(1);
 		}
 		else
 		{
-			writer.textBuffer.method_17();
+			writer.textBuffer.Clear();
 			writer.WriteCellRange(ref writer.textBuffer);
 			writer.WritePadding(1);
 		}

@@ -100,10 +100,10 @@ internal class ShapeReference : IDisposable
 					// Target points take precedence over the source points when both exist.
 					if (this.targetPoints != null)
 					{
-						result = ColorPalette.GetPointsBounds(this.targetPoints);
+						result = ColorPalette.GetBoundingRectangle(this.targetPoints);
 						return result;
 					}
-					result = ColorPalette.GetPointsBounds(this.points);
+					result = ColorPalette.GetBoundingRectangle(this.points);
 					return result;
 				}
 				case ReferenceKind.Rectangle:

@@ -8,8 +8,6 @@ internal abstract class ShapeRenderer
 
 	internal abstract void EndShape();
 
-	internal abstract void SetLineWidth(double width);
-
 	internal abstract void DrawCircle(double radius, double centerX, double centerY);
 
 	internal abstract void MoveTo(double x, double y);

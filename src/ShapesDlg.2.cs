@@ -63,7 +63,7 @@ internal abstract class FormControlBase : LockableControlShape
             try
             {
                 bool returnValue = this.GetWorkbookSettings().CanEnterEdit();
-                if (!returnValue) this.GetControlSource().imethod_4();
+                if (!returnValue) this.GetControlSource().Focus();
                 return returnValue;
             }
             finally

@@ -29,7 +29,7 @@ internal struct SharedStringStore<T, U> where U: struct, ICountable
 		#endregion
 
 		#region Public Methods
-		int IArraySearch.imethod_0<V>(V[] target, int offset, int position, ref int newPosition, int count) 
+		int IArraySearch.CopyInto<V>(V[] target, int offset, int position, ref int newPosition, int count) 
 		{
 			return handler((T[])(object)target, offset, position, ref newPosition, count);
 		}
@@ -116,7 +116,7 @@ internal struct SharedStringStore<T, U> where U: struct, ICountable
 
 	internal static int GetMaxGrowth()
 	{
-		return sizeLimit.imethod_0();
+		return sizeLimit.GetLimit();
 	}
 
 	internal static void SetGrowthMode(int mode)
@@ -411,7 +411,7 @@ internal struct SharedStringStore<T, U> where U: struct, ICountable
 		if (search != null)
 		{
 			T[] newItems = new T[(int)newLength];
-			int newTop = search.imethod_0<T>(newItems, 0, position, ref position, count);
+			int newTop = search.CopyInto<T>(newItems, 0, position, ref position, count);
 			this.freeRangeCount = 0;
 			this.freeRanges = null;
 			this.items = newItems;

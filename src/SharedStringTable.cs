@@ -486,7 +486,7 @@ internal class SharedStringTable
 		}
 		A_0.SetIndexMap(array);
 		int num3 = (array != null) ? array.Length : num;
-		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.SST);
+		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Sst);
 		A_0.WriteUInt32((uint)num2);
 		A_0.WriteInt32(num);
 		// One block header per eight written strings, plus one spare; for example 20 strings need
@@ -539,7 +539,7 @@ internal class SharedStringTable
 			}
 		}
 		A_0.FinishRecord();
-		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.SST_FINALIZE);
+		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.ExtSst);
 		A_0.WriteShort(8);
 		for (int k = 0; k < num4; k++)
 		{

@@ -127,7 +127,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         return this.selectionOverlay;
     }
 
-    internal override IWorksheetWindowInfo WindowInfo()
+    internal override IWorksheetWindowInfo GetWindowInfo()
     {
         return this.ActiveWindowInfo();
     }
@@ -147,7 +147,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         return this.HasRowSplit() && this.IsFrozen();
     }
 
-    internal override bool HasActiveUpdates()
+    internal override bool HasPendingWork()
     {
         int index = 0;
         while (index < this.Panes().Count)
@@ -172,13 +172,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal bool IsTargetCompatible()
     {
         bool compatible = true;
-        if (this.method_26().method_16())
+        if (this.GetEditController().method_16())
         {
-            if (this.method_26().method_12() == this.method_37())
+            if (this.GetEditController().method_12() == this.GetHost())
             {
-                compatible = (this.method_26().method_13() == this.method_38());
+                compatible = (this.GetEditController().method_13() == this.GetSheetInfo());
             }
-            else if (this.method_37().imethod_36() && this.method_26().method_26())
+            else if (this.GetHost().IsActive() && this.GetEditController().method_26())
             {
                 compatible = false;
             }
@@ -313,7 +313,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal SheetModel DrawState()
     {
-        return this.method_29().GetHost();
+        return this.GetRefreshState().GetHost();
     }
 
     internal IRange SelectionRange()
@@ -326,7 +326,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         return this.formulaEditor;
     }
 
-    internal override string SelectionDescription()
+    internal override string GetSelectionDescription()
     {
         if (!this.IsDefaultSelection() && !this.HasShapeSelection())
         {
@@ -354,7 +354,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// full columns show "3C", and anything else shows "5R x 3C". Otherwise it shows the anchor
     /// address.
     /// </summary>
-    internal override string NameBoxText()
+    internal override string GetNameBoxText()
     {
         if (this.IsDefaultSelection())
         {
@@ -448,7 +448,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal IWorksheet ActiveWorksheet()
     {
-        return this.method_38().method_19();
+        return this.GetSheetInfo().method_19();
     }
 
     internal Worksheet2 WorksheetHost()
@@ -458,7 +458,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal IWorksheetWindowInfo ActiveWindowInfo()
     {
-        return this.method_38().method_21();
+        return this.GetSheetInfo().method_21();
     }
 
     /// <summary>
@@ -467,7 +467,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal void SetHoverCell(int x, int y)
     {
-        this.method_43();
+        this.Lock();
         try
         {
             if (this.IsFrozen())
@@ -486,7 +486,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_46();
+            this.Unlock();
         }
     }
 
@@ -498,8 +498,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal void ScrollPaneIntoView(int x, int y, bool horizontal, bool vertical)
     {
         bool scrolled = false;
-        bool enabled = this.method_31().IsEnabled();
-        this.method_31().SetEnabled(false);
+        bool enabled = this.GetScrollController().IsEnabled();
+        this.GetScrollController().SetEnabled(false);
         try
         {
             if (horizontal && this.FindRowPane() != null)
@@ -507,11 +507,11 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 IntRectangle bounds = this.FindRowPane().GetPaneState().GetBounds();
                 if (x < bounds.GetX())
                 {
-                    scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.None, false, 1);
+                    scrolled |= this.GetScrollController().TryStepScroll(false, ScrollControllerBase.ScrollMode.None, false, 1);
                 }
                 else if (x > bounds.GetRight())
                 {
-                    scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, 1);
+                    scrolled |= this.GetScrollController().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, 1);
                 }
             }
             if (vertical && this.FindColumnPane() != null)
@@ -519,21 +519,21 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 IntRectangle bounds = this.FindColumnPane().GetPaneState().GetBounds();
                 if (y < bounds.GetY())
                 {
-                    scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.None, false, 1);
+                    scrolled |= this.GetScrollController().TryStepScroll(true, ScrollControllerBase.ScrollMode.None, false, 1);
                 }
                 else if (y > bounds.GetBottom())
                 {
-                    scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, 1);
+                    scrolled |= this.GetScrollController().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, 1);
                 }
             }
         }
         finally
         {
-            this.method_31().SetEnabled(enabled);
+            this.GetScrollController().SetEnabled(enabled);
         }
         if (scrolled)
         {
-            this.method_44(Targets.Cells);
+            this.NotifyHost(Targets.Cells);
         }
     }
 
@@ -542,7 +542,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         this.hoverPane = null;
     }
 
-    internal override void RefreshLayout(PendingState state)
+    internal override void PrepareLayout(PendingState state)
     {
         this.LayoutPanes();
         this.EnsureCellSelection();
@@ -551,9 +551,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal CellHitInfo.PaneElementList LayoutPanes()
     {
-        if (this.method_29().HasOptionTwo())
+        if (this.GetRefreshState().HasOptionTwo())
         {
-            ViewMetrics metrics = this.method_41();
+            ViewMetrics metrics = this.BeginMetrics();
             try
             {
                 Worksheet2 sheet = this.WorksheetHost();
@@ -563,12 +563,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 this.isFrozen = windowInfo.FreezePanes;
                 bool displayHeadings = windowInfo.DisplayHeadings;
                 bool displayOutline = windowInfo.DisplayOutline;
-                int left = this.method_20();
-                int top = this.method_21();
-                int width = this.method_22();
-                int height = this.method_23();
-                int right = this.method_25();
-                int bottom = this.method_24();
+                int left = this.GetLeft();
+                int top = this.GetTop();
+                int width = this.GetWidth();
+                int height = this.GetHeight();
+                int right = this.GetRight();
+                int bottom = this.GetBottom();
                 int splitX = 0;
                 int splitY = 0;
                 int secondPaneX = 0;
@@ -587,7 +587,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     // ScrollColumn 3 and SplitColumns 2 cover indices 3..4.
                     if (this.hasColumnSplit = (splitColumns > 0))
                     {
-                        int firstFrozenColumn = this.method_38().method_10();
+                        int firstFrozenColumn = this.GetSheetInfo().method_10();
                         int scrollColumn = firstPane.ScrollColumn;
                         int startColumn = Math.Max(firstFrozenColumn, scrollColumn);
                         int endColumn = scrollColumn + splitColumns - 1;
@@ -595,7 +595,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     }
                     if (this.hasRowSplit = (splitRows > 0))
                     {
-                        int firstFrozenRow = this.method_38().method_11();
+                        int firstFrozenRow = this.GetSheetInfo().method_11();
                         int scrollRow = firstPane.ScrollRow;
                         int startRow = Math.Max(firstFrozenRow, scrollRow);
                         int endRow = scrollRow + splitRows - 1;
@@ -619,8 +619,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 }
                 this.rowHeaderWidth = (displayHeadings ? metrics.GetDigitWidth(this.rowHeaderDigits) : 0);
                 int columnHeaderHeight = displayHeadings ? metrics.PixelWidth() : 0;
-                int levelSize = ColorPalette.GetDefaultIterations(metrics);
-                int levelMargin = ColorPalette.GetMinimumIterations(metrics);
+                int levelSize = ColorPalette.GetLevelSize(metrics);
+                int levelMargin = ColorPalette.GetOutlineMargin(metrics);
                 int rowOutlineWidth = 0;
                 if (displayOutline)
                 {
@@ -729,8 +729,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                         paneHeight = this.hasRowSplit ? splitY - paneTop : height;
                         break;
                     }
-                    paneLeft = this.method_39(paneLeft);
-                    paneTop = this.method_40(paneTop);
+                    paneLeft = this.ClampX(paneLeft);
+                    paneTop = this.ClampY(paneTop);
                     // Sizes are clamped to 0..full width or height, so a split beyond the visible
                     // area yields an empty pane rather than a negative one.
                     paneWidth = CommonHelpers.ClampToRange(0, paneWidth, width);
@@ -754,7 +754,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 // calls back into LayoutPanes when the header width changes. rowHeaderDigits is
                 // already updated by then, so the recursion ends once the digit count stops
                 // changing.
-                this.method_29().RemoveOptions(DirtyFlags.flag_2);
+                this.GetRefreshState().RemoveOptions(DirtyFlags.flag_2);
                 if (maxDigits != this.rowHeaderDigits)
                 {
                     this.UpdateHeaderDigits(maxDigits);
@@ -762,7 +762,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             finally
             {
-                this.method_42();
+                this.EndMetrics();
             }
         }
         else
@@ -775,16 +775,16 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal CellHitInfo.PaneElementList EnsurePanesLaid()
     {
-        if (this.method_29().HasOptionTwo())
+        if (this.GetRefreshState().HasOptionTwo())
         {
-            this.method_43();
+            this.Lock();
             try
             {
                 this.LayoutPanes();
             }
             finally
             {
-                this.method_46();
+                this.Unlock();
             }
         }
         return this.paneList;
@@ -811,15 +811,15 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal ShapeLayoutInfo EnsureCellSelection()
     {
         bool reloaded = false;
-        if (this.method_29().HasOptionFive())
+        if (this.GetRefreshState().HasOptionFive())
         {
             if (!this.IsRangeSelection())
             {
                 reloaded = true;
-                this.cellSelectionInfo.method_11(this.method_38().method_7());
+                this.cellSelectionInfo.method_11(this.GetSheetInfo().method_7());
                 this.cellSelectionInfo.method_19(this.ActiveWindowInfo());
             }
-            this.method_29().RemoveOptions(DirtyFlags.flag_5);
+            this.GetRefreshState().RemoveOptions(DirtyFlags.flag_5);
         }
         if (reloaded)
         {
@@ -836,12 +836,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal void UpdateInputMessage(bool show)
     {
-        if (this.method_26().method_16())
+        if (this.GetEditController().method_16())
         {
             return;
         }
         bool shown = false;
-        if (show && this.RequiresRefresh() && this.method_37().imethod_36() && this.method_37().imethod_0())
+        if (show && this.RequiresRefresh() && this.GetHost().IsActive() && this.GetHost().IsHandleCreated())
         {
             CellRange anchor = this.SelectionAnchor();
             IRange cell = this.ActiveWorksheet().Cells[anchor.Top(), anchor.FirstColumn()];
@@ -859,7 +859,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                             string inputTitle = validation.InputTitle;
                             int tipX = (cellBounds.GetX() + cellBounds.GetRight()) / 2;
                             int tipY = cellBounds.GetBottom() + 5;
-                            this.method_37().imethod_56().imethod_4(Rotation.Full, Precision.Whole, inputTitle, inputMessage, tipX, tipY, 1000000, false);
+                            this.GetHost().GetQueryTable().imethod_4(Rotation.Full, Precision.Whole, inputTitle, inputMessage, tipX, tipY, 1000000, false);
                             shown = true;
                         }
                     }
@@ -868,7 +868,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         if (!shown)
         {
-            this.method_37().imethod_56().imethod_1(Rotation.Full);
+            this.GetHost().GetQueryTable().imethod_1(Rotation.Full);
         }
     }
 
@@ -878,7 +878,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         this.selectionSpeed = Speed.Stopped;
     }
 
-    internal override void ResetPanes()
+    internal override void ResetLayout()
     {
         this.paneList.ResetAllRanges();
     }
@@ -910,13 +910,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal int FindPreviousColumn(int index)
     {
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         int result;
         try
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index + 1;
-            int limit = this.method_38().method_8();
+            int limit = this.GetSheetInfo().method_8();
             int found;
             int other;
             if (ColorPalette.FindNextNonEmptyForward(metrics, sheet, start, limit, out found, out other))
@@ -927,20 +927,20 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
         return result;
     }
 
     internal int FindPreviousRow(int index)
     {
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         int result;
         try
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index + 1;
-            int limit = this.method_38().method_9();
+            int limit = this.GetSheetInfo().method_9();
             int found;
             int other;
             if (ColorPalette.FindNextMatchForward(metrics, sheet, start, limit, out found, out other))
@@ -951,7 +951,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
         return result;
     }
@@ -961,13 +961,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal int FindNextColumn(int index)
     {
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         int result;
         try
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index - 1;
-            int limit = this.method_38().method_10();
+            int limit = this.GetSheetInfo().method_10();
             int found;
             int other;
             if (ColorPalette.FindPrevNonEmptyBackward(metrics, sheet, start, limit, out found, out other))
@@ -978,20 +978,20 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
         return result;
     }
 
     internal int FindNextRow(int index)
     {
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         int result;
         try
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index - 1;
-            int limit = this.method_38().method_11();
+            int limit = this.GetSheetInfo().method_11();
             int found;
             int other;
             if (ColorPalette.FindPrevMatchBackward(metrics, sheet, start, limit, out found, out other))
@@ -1002,7 +1002,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
         return result;
     }
@@ -1021,9 +1021,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 this.ApplySelectionToWindow(this.ActiveSelection(), true);
             }
             this.ResetSelectionState();
-            if (!hasOwner && !this.method_28().vmethod_3())
+            if (!hasOwner && !this.GetKeyHandler().vmethod_3())
             {
-                this.method_35().method_64();
+                this.GetWorkbookSetContext().method_64();
             }
         }
     }
@@ -1047,12 +1047,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         if (paneChanged)
         {
             // Every window mutation is bracketed by WindowInfoChanging and WindowInfoChanged.
-            this.method_37().imethod_68(EventKind.WindowInfoChanging);
+            this.GetHost().RaiseEvent(EventKind.WindowInfoChanging);
             this.ActiveWindowInfo().Panes[newPaneIndex].Activate();
-            this.method_37().imethod_68(EventKind.WindowInfoChanged);
+            this.GetHost().RaiseEvent(EventKind.WindowInfoChanged);
             if (raiseEvents)
             {
-                this.method_37().imethod_68(EventKind.PaneActivated);
+                this.GetHost().RaiseEvent(EventKind.PaneActivated);
             }
             else
             {
@@ -1064,30 +1064,30 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             // If imethod_66 rejects the new range, RangeSelectionCanceled is raised and the window is left
             // unchanged.
-            if (raiseEvents && selectionChanged && !this.method_37().imethod_66(newRange))
+            if (raiseEvents && selectionChanged && !this.GetHost().CanChangeSelection(newRange))
             {
-                this.method_37().imethod_68(EventKind.RangeSelectionCanceled);
+                this.GetHost().RaiseEvent(EventKind.RangeSelectionCanceled);
                 return;
             }
-            this.method_37().imethod_68(EventKind.WindowInfoChanging);
+            this.GetHost().RaiseEvent(EventKind.WindowInfoChanging);
             ((Worksheet2.ColumnOutline)this.ActiveWindowInfo()).SetSelectionInternal(newRange, newCell, newAreaIndex, false);
-            this.method_37().imethod_68(EventKind.WindowInfoChanged);
+            this.GetHost().RaiseEvent(EventKind.WindowInfoChanged);
             if (raiseEvents && selectionChanged)
             {
-                this.method_37().imethod_68(EventKind.RangeSelectionChanged);
+                this.GetHost().RaiseEvent(EventKind.RangeSelectionChanged);
                 return;
             }
         }
         else if (raiseEvents && this.HasShapeSelection())
         {
-            this.method_37().imethod_68(EventKind.WindowInfoChanging);
+            this.GetHost().RaiseEvent(EventKind.WindowInfoChanging);
             this.ActiveWindowInfo().SetSelection(null, true);
-            this.method_37().imethod_68(EventKind.WindowInfoChanged);
-            this.method_37().imethod_68(EventKind.ShapeSelectionChanged);
+            this.GetHost().RaiseEvent(EventKind.WindowInfoChanged);
+            this.GetHost().RaiseEvent(EventKind.ShapeSelectionChanged);
         }
     }
 
-    internal override WorkbookCommandHandler ActiveStyle()
+    internal override WorkbookCommandHandler GetCommandHandler()
     {
         WorkbookCommandHandler result = this.SheetView().GetChartElement();
         if (result != null)
@@ -1101,7 +1101,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// The hit pane is recorded even when null. Shape handles take precedence, then the tools in
     /// this fixed order; the first whose CanHandle accepts wins, so reordering changes precedence.
     /// </summary>
-    internal override InteractionTool ResolveCellStyle(SlotLayout args)
+    internal override InteractionTool GetTool(SlotLayout args)
     {
         this.hitPane = this.EnsurePanesLaid().FindPaneAt(args.ReadOffsetX(), args.ReadOffsetY(), false, false);
         if (this.hitPane != null)
@@ -1140,8 +1140,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal CellRange NormalizeRange(CellRange range)
     {
-        bool columnsSpecial = this.method_38().method_36(range);
-        bool rowsSpecial = this.method_38().method_37(range);
+        bool columnsSpecial = this.GetSheetInfo().method_36(range);
+        bool rowsSpecial = this.GetSheetInfo().method_37(range);
         if (!columnsSpecial && !rowsSpecial)
         {
             range = RangeHelper.GetMergedRect(this.ActiveWorksheet(), range);
@@ -1204,15 +1204,15 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// layout and selection reload run in full, and the formula reference is then pushed with its
     /// anchor reset.
     /// </summary>
-    internal override void Initialize(ActiveSheetInfo sheetInfo, IntRectangle bounds)
+    internal override void AttachSheet(ActiveSheetInfo sheetInfo, IntRectangle bounds)
     {
-        base.Initialize(sheetInfo, bounds);
-        this.method_29().AddBehaviorFlags(ViewSyncMode.flag_1);
-        this.AddStateFlags(DirtyFlags.flag_2 | DirtyFlags.flag_5 | DirtyFlags.flag_6);
-        this.UpdateFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
+        base.AttachSheet(sheetInfo, bounds);
+        this.GetRefreshState().AddBehaviorFlags(ViewSyncMode.flag_1);
+        this.Invalidate(DirtyFlags.flag_2 | DirtyFlags.flag_5 | DirtyFlags.flag_6);
+        this.ApplyFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
         this.DrawState().ResetAll();
         this.DrawState().SetModeA();
-        this.method_26().method_35(false);
+        this.GetEditController().method_35(false);
         this.UpdateSharedOwner(true);
         this.Panes().EndAllRanges();
         this.HeaderStyleView().method_44();
@@ -1222,9 +1222,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// Each base flag pulls in its companion whether it was just added or already set. flag_2 adds
     /// flag_12, flag_5 adds flag_8, and flag_6 adds flag_10.
     /// </summary>
-    internal override void AddStateFlags(DirtyFlags flags)
+    internal override void Invalidate(DirtyFlags flags)
     {
-        WorksheetState state = this.method_29();
+        WorksheetState state = this.GetRefreshState();
         state.AddOptions(flags);
         if (state.HasOptionTwo())
         {
@@ -1240,7 +1240,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
     }
 
-    internal override void UpdateFlags(BorderFlags borderFlags, ViewFlags viewFlags, BorderFlag stateFlags)
+    internal override void ApplyFlags(BorderFlags borderFlags, ViewFlags viewFlags, BorderFlag stateFlags)
     {
         for (int i = 0; i < this.paneList.Count; i++)
         {
@@ -1249,27 +1249,27 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             calcState.ApplyFlags(borderFlags, viewFlags, stateFlags);
             if (calcState.HasPrimaryFlags())
             {
-                this.AddStateFlags(DirtyFlags.flag_7);
+                this.Invalidate(DirtyFlags.flag_7);
             }
             if (calcState.HasSecondaryFlags())
             {
-                this.AddStateFlags(DirtyFlags.flag_9 | DirtyFlags.flag_10);
+                this.Invalidate(DirtyFlags.flag_9 | DirtyFlags.flag_10);
             }
             if (calcState.HasExtendedFlags() && pane.GetElementHost().HasChart())
             {
-                this.AddStateFlags(DirtyFlags.flag_9);
+                this.Invalidate(DirtyFlags.flag_9);
             }
         }
     }
 
     internal override void ResetState()
     {
-        this.method_29().ResetHost();
-        this.AddStateFlags(DirtyFlags.flag_2 | DirtyFlags.flag_3);
-        this.UpdateFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
+        this.GetRefreshState().ResetHost();
+        this.Invalidate(DirtyFlags.flag_2 | DirtyFlags.flag_3);
+        this.ApplyFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
     }
 
-    internal override void RefreshStyleFlags()
+    internal override void RefreshDependents()
     {
         for (int i = 0; i < this.paneList.Count; i++)
         {
@@ -1278,24 +1278,24 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             if (container.HasFormControl())
             {
                 pane.GetSurfaceInfo().AddSecondaryFlags(ViewFlags.Grid);
-                this.AddStateFlags(DirtyFlags.flag_9);
+                this.Invalidate(DirtyFlags.flag_9);
             }
             if (container.HasChart())
             {
                 pane.GetSurfaceInfo().AddStateFlags(BorderFlag.flag_12);
-                this.AddStateFlags(DirtyFlags.flag_9);
+                this.Invalidate(DirtyFlags.flag_9);
             }
         }
     }
 
-    internal override void RefreshHeaders()
+    internal override void FlushChanges()
     {
         this.WorksheetHost().FlushPendingChanges(false);
     }
 
-    internal override void ValidateFormulas()
+    internal override void RenderPending()
     {
-        if (this.method_29().IsHostReady())
+        if (this.GetRefreshState().IsHostReady())
         {
             return;
         }
@@ -1304,7 +1304,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         // the loop.
         if (count > 0 && !this.ActiveWindowInfo().DisplayFormulas)
         {
-            using (RenderContext context = this.method_34().vmethod_0())
+            using (RenderContext context = this.GetController().vmethod_0())
             {
                 for (int i = 0; i < count; i++)
                 {
@@ -1312,16 +1312,16 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     if (renderer.TryRenderItem(context))
                     {
                         renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
-                        this.AddStateFlags(DirtyFlags.flag_7);
+                        this.Invalidate(DirtyFlags.flag_7);
                     }
                 }
             }
         }
     }
 
-    internal override void RecalcFormulas()
+    internal override void RenderSelection()
     {
-        if (this.method_29().IsHostReady())
+        if (this.GetRefreshState().IsHostReady())
         {
             return;
         }
@@ -1334,15 +1334,15 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             if (renderer.RenderSelection())
             {
                 renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
-                this.AddStateFlags(DirtyFlags.flag_7);
+                this.Invalidate(DirtyFlags.flag_7);
             }
         }
         model.ResetSecondary();
     }
 
-    internal override void ApplyEdits(int firstRow, int firstColumn, int lastRow, int lastColumn, bool force, bool updateRows)
+    internal override void InvalidateCells(int firstRow, int firstColumn, int lastRow, int lastColumn, bool force, bool updateRows)
     {
-        if (this.method_29().IsHostReady())
+        if (this.GetRefreshState().IsHostReady())
         {
             return;
         }
@@ -1357,7 +1357,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             if (layout.method_43(model, range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), force))
             {
                 renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
-                this.AddStateFlags(DirtyFlags.flag_7);
+                this.Invalidate(DirtyFlags.flag_7);
             }
             else if (updateRows)
             {
@@ -1367,13 +1367,14 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     }
 
     /// <summary>
-    /// Stops at the first pane that contains the point and passes method_45, skipping panes whose
-    /// options have the secondary axis. On a hit, every pane's heading state is reset.
+    /// Stops at the first pane that shows a row of the span and whose row heights changed, skipping
+    /// panes whose rows are laid out anew anyway. On a hit, every pane's heading state is reset, and
+    /// rowsChanged tells whether frozen rows make the pane layout change too.
     /// </summary>
-    internal override bool TryHitTest(int x, int y, out bool frozenRows)
+    internal override bool InvalidateRows(int firstRow, int lastRow, out bool rowsChanged)
     {
         bool hit = false;
-        frozenRows = false;
+        rowsChanged = false;
         int i = 0;
         while (i < this.paneList.Count)
         {
@@ -1381,21 +1382,21 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             if (!renderer.GetOptions().HasSecondaryAxis())
             {
                 GridLayout layout = renderer.GetCellModel();
-                if (layout.method_41(x, y))
+                if (layout.method_41(firstRow, lastRow))
                 {
-                    ViewMetrics metrics = this.method_41();
+                    ViewMetrics metrics = this.BeginMetrics();
                     try
                     {
                         if (layout.method_45(metrics))
                         {
                             hit = true;
-                            frozenRows = this.IsFrozenRows();
+                            rowsChanged = this.IsFrozenRows();
                             break;
                         }
                     }
                     finally
                     {
-                        this.method_42();
+                        this.EndMetrics();
                     }
                 }
             }
@@ -1407,26 +1408,26 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             {
                 this.paneList[j].GetPaneState().GetOptions().ApplyFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
             }
-            this.AddStateFlags(DirtyFlags.flag_12);
+            this.Invalidate(DirtyFlags.flag_12);
         }
         return hit;
     }
 
-    internal override void UpdateValidation()
+    internal override void UpdateEditState()
     {
-        if (!this.method_26().method_38())
+        if (!this.GetEditController().method_38())
         {
             return;
         }
         this.UpdateInputMessage(true);
     }
 
-    internal override void ClearValidation()
+    internal override void Deactivate()
     {
         this.UpdateInputMessage(false);
     }
 
-    internal override void AddElement(PendingState state)
+    internal override void Draw(PendingState state)
     {
         Track kind = state.PendingKind();
         if (kind == Track.Open)
@@ -1436,7 +1437,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             // A newly opened target is registered with the panes and the overlay before the change
             // is applied.
             this.Panes().AddUIElement(context);
-            this.ScrollState().method_15(context);
+            this.ScrollState().Attach(context);
         }
         this.Panes().ApplyChange(state);
         this.ScrollState().Render(state);
@@ -1466,7 +1467,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         bool checkHeaders;
         bool checkOutline;
         this.ResolvePane(options, out pane, out checkHeaders, out checkOutline);
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         try
         {
             int pointX = (int)x;
@@ -1523,7 +1524,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
     }
 
@@ -1549,7 +1550,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             SpreadsheetLimits.ValidateColumn((int)column);
         }
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         try
         {
             Worksheet2 sheet = this.WorksheetHost();
@@ -1603,7 +1604,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
     }
 
@@ -1621,8 +1622,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         anchor.NormalizeCorners();
         active.NormalizeCorners();
 
-        anchor = this.method_38().method_31(anchor);
-        active = this.method_38().method_31(active);
+        anchor = this.GetSheetInfo().method_31(anchor);
+        active = this.GetSheetInfo().method_31(active);
         bool changed;
         switch (speed)
         {
@@ -1673,8 +1674,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             // report it and method_6/method_5 do not.
             if (speed == Speed.Normal || speed == Speed.Fast)
             {
-                bool keepRow = !this.method_38().method_6() && this.method_38().method_36(anchor);
-                bool keepColumn = !this.method_38().method_5() && this.method_38().method_37(anchor);
+                bool keepRow = !this.GetSheetInfo().method_6() && this.GetSheetInfo().method_36(anchor);
+                bool keepColumn = !this.GetSheetInfo().method_5() && this.GetSheetInfo().method_37(anchor);
                 if (keepRow)
                 {
                     row = this.ActiveSelection().method_0().Top();
@@ -1703,7 +1704,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         // Layout and cell selection are refreshed first, so the areas are applied to the current
         // window state.
-        this.RefreshLayout(null);
+        this.PrepareLayout(null);
         RangeIndex areas = new RangeIndex(1);
         RangeHelper.CopyAreas(range, areas);
         this.SelectAreas(areas, speed);
@@ -1760,13 +1761,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         // The active cell starts at the range's top-left. method_29 may then adjust both the range
         // and the active cell.
         CellRange activeCell = new CellRange(range.Top(), range.FirstColumn());
-        this.method_38().method_29(ref range, ref activeCell);
+        this.GetSheetInfo().method_29(ref range, ref activeCell);
         return this.ApplySelectionChange(range, activeCell, speed, modifiers, targets);
     }
 
     internal bool SelectCellLocked(CellRange range, Speed speed, Modifiers modifiers, Targets targets)
     {
-        this.method_43();
+        this.Lock();
         bool result;
         try
         {
@@ -1774,7 +1775,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_46();
+            this.Unlock();
         }
         return result;
     }
@@ -1796,13 +1797,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal void EnsureCellVisible(int row, int column, Targets targets)
     {
-        if (this.method_37().imethod_37())
+        if (this.GetHost().IsScrollLocked())
         {
             return;
         }
         bool scrolled = false;
-        bool enabled = this.method_31().IsEnabled();
-        this.method_31().SetEnabled(false);
+        bool enabled = this.GetScrollController().IsEnabled();
+        this.GetScrollController().SetEnabled(false);
         try
         {
             CellHitInfo pane = this.LayoutPanes().SelectPane(row, column, ScrollAlignment.const_1, true);
@@ -1812,7 +1813,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             // layout is re-read before comparing.
             if (firstRow == -1)
             {
-                scrolled = this.method_32().method_11(true, ScrollControllerBase.ScrollMode.None, true, 1);
+                scrolled = this.GetViewHost().method_11(true, ScrollControllerBase.ScrollMode.None, true, 1);
                 layout = pane.GetRangeView();
                 firstRow = layout.method_15();
             }
@@ -1820,14 +1821,14 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             {
                 // Example: first visible row 10 and target row 4 scroll back 6 rows.
                 int rowsUp = firstRow - row;
-                scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.None, false, rowsUp);
+                scrolled |= this.GetScrollController().TryStepScroll(true, ScrollControllerBase.ScrollMode.None, false, rowsUp);
             }
             else
             {
                 int lastRow = layout.method_22();
                 if (row > lastRow)
                 {
-                    ViewMetrics metrics = this.method_41();
+                    ViewMetrics metrics = this.BeginMetrics();
                     try
                     {
                         // Forward scroll distance is method_61's result minus the current first
@@ -1835,55 +1836,55 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                         int rowsDown = layout.method_61(metrics, row) - firstRow;
                         if (rowsDown > 0)
                         {
-                            scrolled |= this.method_31().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, rowsDown);
+                            scrolled |= this.GetScrollController().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, rowsDown);
                         }
                     }
                     finally
                     {
-                        this.method_42();
+                        this.EndMetrics();
                     }
                 }
             }
             int firstColumn = layout.method_17();
             if (firstColumn == -1)
             {
-                scrolled = this.method_32().method_11(false, ScrollControllerBase.ScrollMode.None, true, 1);
+                scrolled = this.GetViewHost().method_11(false, ScrollControllerBase.ScrollMode.None, true, 1);
                 layout = pane.GetRangeView();
                 firstColumn = layout.method_17();
             }
             if (column < firstColumn)
             {
                 int columnsLeft = firstColumn - column;
-                scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.None, false, columnsLeft);
+                scrolled |= this.GetScrollController().TryStepScroll(false, ScrollControllerBase.ScrollMode.None, false, columnsLeft);
             }
             else
             {
                 int lastColumn = layout.method_27();
                 if (column > lastColumn)
                 {
-                    ViewMetrics metrics = this.method_41();
+                    ViewMetrics metrics = this.BeginMetrics();
                     try
                     {
                         int columnsRight = layout.method_59(metrics, column) - firstColumn;
                         if (columnsRight > 0)
                         {
-                            scrolled |= this.method_31().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, columnsRight);
+                            scrolled |= this.GetScrollController().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, columnsRight);
                         }
                     }
                     finally
                     {
-                        this.method_42();
+                        this.EndMetrics();
                     }
                 }
             }
         }
         finally
         {
-            this.method_31().SetEnabled(enabled);
+            this.GetScrollController().SetEnabled(enabled);
         }
         if (scrolled)
         {
-            this.method_44(targets);
+            this.NotifyHost(targets);
         }
     }
 
@@ -1899,8 +1900,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal void FinishSelection(Targets targets)
     {
         this.UpdateSharedOwner(this.selectionSpeed == Speed.Crawl);
-        this.method_35().method_64();
-        this.method_45(targets, DirtyFlags.flag_8 | DirtyFlags.flag_10);
+        this.GetWorkbookSetContext().method_64();
+        this.NotifyHost(targets, DirtyFlags.flag_8 | DirtyFlags.flag_10);
         this.UpdateInputMessage(true);
     }
 
@@ -1928,7 +1929,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     {
                         if (!locked)
                         {
-                            this.method_43();
+                            this.Lock();
                             locked = true;
                         }
                         pane.FlushRange();
@@ -1944,7 +1945,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             {
                 if (!locked)
                 {
-                    this.method_43();
+                    this.Lock();
                     locked = true;
                 }
                 this.UpdateHeaderDigits(maxDigits);
@@ -1954,7 +1955,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             if (locked)
             {
-                this.method_46();
+                this.Unlock();
             }
         }
     }
@@ -1967,13 +1968,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         this.rowHeaderDigits = digits;
         ((Worksheet2.ColumnOutline)this.ActiveWindowInfo()).SetTopRow(digits);
-        ViewMetrics metrics = this.method_41();
+        ViewMetrics metrics = this.BeginMetrics();
         try
         {
             if (this.rowHeaderWidth != metrics.GetDigitWidth(digits))
             {
-                this.method_29().AddOptions(DirtyFlags.flag_2);
-                this.method_29().ResetHost();
+                this.GetRefreshState().AddOptions(DirtyFlags.flag_2);
+                this.GetRefreshState().ResetHost();
                 for (int i = 0; i < this.paneList.Count; i++)
                 {
                     CellHitInfo pane = this.paneList[i];
@@ -1985,7 +1986,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         finally
         {
-            this.method_42();
+            this.EndMetrics();
         }
     }
 
@@ -2015,8 +2016,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         if (this.HasSharedOwner())
         {
-            bool sameTarget = this.method_33() == this.method_26().method_9();
-            bool inputChanged = this.method_36() != this.method_26().method_11();
+            bool sameTarget = this.GetSheet() == this.GetEditController().method_9();
+            bool inputChanged = this.GetWorkbook() != this.GetEditController().method_11();
 
             this.SharedOwner().SetInputChanged(inputChanged);
             
@@ -2062,7 +2063,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             this.formulaEditor = null;
             this.PendingSelection().method_14();
-            this.method_45(Targets.Cells, DirtyFlags.flag_8);
+            this.NotifyHost(Targets.Cells, DirtyFlags.flag_8);
         }
     }
 
@@ -2074,7 +2075,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             this.formulaEditor = editor;
             this.PendingSelection().method_14();
-            this.method_45(Targets.Cells, DirtyFlags.flag_8);
+            this.NotifyHost(Targets.Cells, DirtyFlags.flag_8);
         }
     }
 
@@ -2111,12 +2112,12 @@ void IShapeEditor.ClearPending()
 
 ViewMetrics IShapeEditor.GetCalcContext()
 {
-	return this.method_41();
+	return this.BeginMetrics();
 }
 
 void IShapeEditor.ReleaseCalc()
 {
-	this.method_42();
+	this.EndMetrics();
 }
 
 /// <summary>
@@ -2126,7 +2127,7 @@ void IShapeEditor.ReleaseCalc()
 /// </summary>
 IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int textLength)
 {
-	ViewMetrics metrics = this.method_41();
+	ViewMetrics metrics = this.BeginMetrics();
 	IntRectangle result;
 	try
 	{
@@ -2144,12 +2145,12 @@ IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int te
 		IRange range;
 		switch (ShapeHelpers2.GetShapeKind(shape))
 		{
-		case ControlEnums.DropDownStyleKind.Multiple:
+		case ControlEnums.DropDownStyleKind.AutoFilter:
 		default:
 			range = shape.TopLeftCell;
 			textLength = sheet.MeasureTextLength(metrics, range.Row, range.Column, false);
 			break;
-		case ControlEnums.DropDownStyleKind.Spin:
+		case ControlEnums.DropDownStyleKind.ValidationList:
 		{
 			IRange activeCell = this.ActiveCell();
 			range = activeCell.MergeArea;
@@ -2171,7 +2172,7 @@ IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int te
 	}
 	finally
 	{
-		this.method_42();
+		this.EndMetrics();
 	}
 	return result;
 }
@@ -2185,7 +2186,7 @@ List<RecordedShape> IShapeEditor.GetShapeBoundsList(IShapeRange shapes)
 	List<RecordedShape> list = new List<RecordedShape>(shapes.Count);
 
 
-	ViewMetrics metrics = this.method_41();
+	ViewMetrics metrics = this.BeginMetrics();
 	try
 	{
 		Worksheet2 sheet = this.WorksheetHost();
@@ -2223,7 +2224,7 @@ List<RecordedShape> IShapeEditor.GetShapeBoundsList(IShapeRange shapes)
 	}
 	finally
 	{
-		this.method_42();
+		this.EndMetrics();
 	}
 }
 
@@ -2245,7 +2246,7 @@ IShapes IShapeEditor.GetShapes()
 bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded, int offsetLeft, int offsetTop, int offsetRight, int offsetBottom, LayoutRegion region)
 {
 	bool changed = false;
-	ViewMetrics metrics = this.method_41();
+	ViewMetrics metrics = this.BeginMetrics();
 	try
 	{
 		Worksheet2 sheet = this.WorksheetHost();
@@ -2266,14 +2267,14 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 			int minTop = container.GetBoundsTop();
 			if (firstRow > 0)
 			{
-				int startRow = this.method_38().method_11();
+				int startRow = this.GetSheetInfo().method_11();
 				int hiddenHeight = sheet.SumColumnWidthPixels(metrics, startRow, firstRow - 1);
 				minTop -= hiddenHeight;
 			}
 			int minLeft = container.GetBoundsLeft();
 			if (firstColumn > 0)
 			{
-				int startColumn = this.method_38().method_10();
+				int startColumn = this.GetSheetInfo().method_10();
 				int hiddenWidth = sheet.SumRowHeightsInRange(metrics, startColumn, firstColumn - 1);
 				minLeft -= hiddenWidth;
 			}
@@ -2366,7 +2367,7 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 	}
 	finally
 	{
-		this.method_42();
+		this.EndMetrics();
 	}
 	return changed;
 }

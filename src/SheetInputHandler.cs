@@ -19,7 +19,7 @@ internal abstract class SheetInputHandler
 
 	internal bool HostAllowsInput()
 	{
-		return this.Host().imethod_43();
+		return this.Host().AcceptsInput();
 	}
 
 	internal bool RequiresRefresh()
@@ -88,7 +88,7 @@ internal abstract class SheetInputHandler
 
 	internal KeyHandlerBase CurrentView()
 	{
-		return this.Host().imethod_48();
+		return this.Host().GetDefaultKeyHandler();
 	}
 
 	internal bool IsDragging()
@@ -118,7 +118,7 @@ internal abstract class SheetInputHandler
 
 	internal SheetViewHost Selection()
 	{
-		return this.Host().imethod_52();
+		return this.Host().GetViewHost();
 	}
 
 	internal ChartElementBase Grid()
@@ -128,7 +128,7 @@ internal abstract class SheetInputHandler
 
 	internal ViewControllerBase Layout()
 	{
-		return this.Host().imethod_53();
+		return this.Host().GetViewController();
 	}
 
 	internal bool CanScroll()
@@ -138,7 +138,7 @@ internal abstract class SheetInputHandler
 
 	internal WorkbookSetContext Viewport()
 	{
-		return this.Host().imethod_57();
+		return this.Host().GetWorkbookSetContext();
 	}
 
 	internal IApplicationWindow Host()
@@ -278,7 +278,7 @@ internal abstract class SheetInputHandler
 		this.HandlePreview(args);
 		// Positions update only while the host allows it; HandlePreview still drops the button
 		// first when no button is pressed.
-		if (this.Host().imethod_36())
+		if (this.Host().IsActive())
 		{
 			this.UpdateTarget(args);
 			if (this.HasCurrent())
@@ -346,13 +346,13 @@ internal abstract class SheetInputHandler
 		this.LockHost();
 		try
 		{
-			if (this.Host().imethod_36() && !this.IsTracking())
+			if (this.Host().IsActive() && !this.IsTracking())
 			{
 				if (this.IsInteractive())
 				{
 					if (!this.ActiveContext().HasActiveSession())
 					{
-						SpreadsheetGear.IWorksheetWindowInfo iworksheetWindowInfo = this.Host().imethod_7();
+						SpreadsheetGear.IWorksheetWindowInfo iworksheetWindowInfo = this.Host().GetSheetWindowInfo();
 						if (iworksheetWindowInfo != null)
 						{
 							int threshold = 120;
@@ -456,10 +456,10 @@ internal abstract class SheetInputHandler
 	{
 		if (!this.HasCurrent() || !this.IsTracking())
 		{
-			InteractionTool tool = this.Host().imethod_54().method_33(args);
+			InteractionTool tool = this.Host().GetTabBar().method_33(args);
 			if (tool == null)
 			{
-				tool = this.Grid().vmethod_18(args);
+				tool = this.Grid().GetTool(args);
 			}
 			if (this.currentTarget != tool)
 			{

@@ -80,7 +80,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                   .AppendFormat("\n.NET Framework: {0}", System.Environment.Version)
                   .Append(IntPtr.Size == 8 ? " 64 Bit" : "")
                   .AppendFormat("\nMemory Used: {0}", System.GC.GetTotalMemory(true));
-                this.GetWorkbook().imethod_56().imethod_4(Rotation.Quarter,
+                this.GetWorkbook().GetQueryTable().imethod_4(Rotation.Quarter,
                   Precision.Tenth, "Performance Spreadsheet Components",
                   sb.ToString(), 64, 32, 15000, true);
                 return true;

@@ -58,7 +58,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			}
 			else
 			{
-				secondVerticalY = this.GetSheet().method_21();
+				secondVerticalY = this.GetSheet().GetTop();
 			}
 			int secondVerticalWidth = scrollBarWidth;
 			// Negative heights are clamped to zero by SetScrollBar.
@@ -109,12 +109,12 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			}
 			else if (showTabs)
 			{
-				secondHorizontalX = (int)(tabRatio * (double)this.GetSheet().method_22());
+				secondHorizontalX = (int)(tabRatio * (double)this.GetSheet().GetWidth());
 				tabsRight = secondHorizontalX;
 			}
 			else
 			{
-				secondHorizontalX = this.GetSheet().method_20();
+				secondHorizontalX = this.GetSheet().GetLeft();
 			}
 			int secondHorizontalY = horizontalBarY;
 			int secondHorizontalWidth = secondHorizontalPane.GetViewportLastRow() - secondHorizontalX;
@@ -139,7 +139,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 	}
 	internal override void UpdateScrollEdge(bool first, bool vertical)
 	{
-		if (this.GetViewHost().imethod_70(first, vertical))
+		if (this.GetViewHost().IsScrollBarEnabled(first, vertical))
 		{
 			CellHitInfo pane = this.GetViewState().FindFirstPane(first, vertical);
 			GridLayout layout = pane.GetRangeView();
@@ -186,7 +186,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 				// so that the thumb at maximum shows the last cell.
 				if (last < scrollMax)
 				{
-					ViewMetrics metrics = this.GetSheet().method_41();
+					ViewMetrics metrics = this.GetSheet().BeginMetrics();
 					try
 					{
 						int lastIndex = scrollMax;
@@ -207,7 +207,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 					}
 					finally
 					{
-						this.GetSheet().method_42();
+						this.GetSheet().EndMetrics();
 					}
 				}
 				else
@@ -225,7 +225,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 					scrollMax = 1;
 					scrollMin = 1;
 				}
-				this.GetViewHost().imethod_81(first, vertical, scrollMin, scrollMax, smallChange, largeChange, value);
+				this.GetViewHost().SetScrollBarRange(first, vertical, scrollMin, scrollMax, smallChange, largeChange, value);
 			}
 		}
 	}
@@ -280,13 +280,13 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 	{
 		width = Math.Max(0, width);
 		height = Math.Max(0, height);
-		this.GetViewHost().imethod_80(first, vertical, visible, x, y, width, height);
+		this.GetViewHost().PlaceScrollBar(first, vertical, visible, x, y, width, height);
 	}
 	private void SetTabStrip(bool visible, int x, int y, int width, int height)
 	{
 		width = Math.Max(0, width);
 		height = Math.Max(0, height);
-		this.GetViewHost().imethod_82(visible, x, y, width, height);
+		this.GetViewHost().PlaceTabStrip(visible, x, y, width, height);
 	}
 	internal SheetLayoutBase(SheetViewHost host) : base(host)
 	{

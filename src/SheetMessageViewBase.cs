@@ -30,22 +30,22 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal override bool CanSelect()
+	internal override bool HasPendingWork()
 	{
 		return false;
 	}
 
-	internal override void OnSelectionChanged(PendingState state)
+	internal override void PrepareLayout(PendingState state)
 	{
 		this.Invalidate();
 	}
 
-	internal override WorkbookCommandHandler GetElement()
+	internal override WorkbookCommandHandler GetCommandHandler()
 	{
 		return fallbackElement;
 	}
 
-	internal override InteractionTool ResolveHandle(SlotLayout slot)
+	internal override InteractionTool GetTool(SlotLayout slot)
 	{
 		if (fallbackHandle.CanHandle(slot))
 		{
@@ -54,27 +54,27 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 		return null;
 	}
 
-	internal override void ApplyUpdate(DirtyFlags flags)
+	internal override void Invalidate(DirtyFlags flags)
 	{
-		this.RefreshState().Apply(flags);
+		this.GetRefreshState().Apply(flags);
 		this.Invalidate();
 	}
 
-	internal override void RequestRefresh()
+	internal override void ResetState()
 	{
-		this.ApplyUpdate(DirtyFlags.Full);
+		this.Invalidate(DirtyFlags.Full);
 	}
 
-	internal override void CommitEdit()
+	internal override void UpdateEditState()
 	{
-		this.EditController().CanEnterEdit();
+		this.GetEditController().CanEnterEdit();
 	}
 
-	internal override void ClearState()
+	internal override void Deactivate()
 	{
 	}
 
-	internal override void ShowMessage(PendingState state)
+	internal override void Draw(PendingState state)
 	{
 		Track track = state.PendingKind();
 		if (track == Track.Open)
@@ -82,7 +82,7 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 			RenderContext context = state.PendingTarget();
 			// With no sheet the message uses the background fill; an unsupported sheet uses the
 			// alert fill.
-			BorderStyle2 border = (this.Sheet() == null) ? context.GetFillForKind(BorderKind.Background) : context.GetFillForKind(BorderKind.Alert);
+			BorderStyle2 border = (this.GetSheet() == null) ? context.GetFillForKind(BorderKind.Background) : context.GetFillForKind(BorderKind.Alert);
 			this.messageElement.set_Content(this.MessageText());
 			this.messageElement.Place(this.GetLeft(), this.GetTop(), this.GetWidth(), this.GetHeight());
 			this.messageElement.PrepareForVisit(context);
@@ -95,9 +95,9 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 	{
 		// Sheet types without a message here, and a null sheet, fall through to the
 		// invalid-reference text.
-		if (this.Sheet() != null)
+		if (this.GetSheet() != null)
 		{
-			switch (this.Sheet().Type)
+			switch (this.GetSheet().Type)
 			{
 				case SheetType.Worksheet:
 					return "Dialog Sheet Not Supported";
@@ -116,6 +116,6 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 	/// </summary>
 	private void Invalidate()
 	{
-		this.RefreshState().Reset(DirtyFlags.Bounds | DirtyFlags.Paint | DirtyFlags.ShapeSelection);
+		this.GetRefreshState().Reset(DirtyFlags.Bounds | DirtyFlags.Paint | DirtyFlags.ShapeSelection);
 	}
 }

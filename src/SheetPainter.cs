@@ -50,7 +50,7 @@ internal class SheetPainter : UIElement.ElementBase
 	[System.Runtime.CompilerServices.SpecialName]
 	internal IApplicationWindow GetRenderer()
 	{
-		return this.GetHostView().method_37();
+		return this.GetHostView().GetHost();
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal SheetContext GetHostView()
@@ -64,15 +64,15 @@ internal class SheetPainter : UIElement.ElementBase
 	internal IntRectangle GetCellArea(CellRange range, bool highlighted)
 	{
 		IntRectangle result = this.GetSheetData().method_36(range, false);
-		if (highlighted && this.GetRenderer().imethod_41())
+		if (highlighted && this.GetRenderer().GetThickSelection())
 		{
 			result.Inflate(5, 5);
 		}
 		return result;
 	}
-	internal override void PaintSheet(RenderContext context)
+	internal override void Render(RenderContext context)
 	{
-		this.method_17(context, true);
+		this.CompleteFrom(context, true);
 		context.Begin();
 		this.GetCellWriter().method_6();
 		ShapeLayoutInfo selection = this.GetHostView().method_102();
@@ -95,7 +95,7 @@ internal class SheetPainter : UIElement.ElementBase
 		context.AddRect(this.GetCurrentCell());
 		this.GetFormatting().method_40(context);
 		context.ClearRects();
-		this.method_16(context, true);
+		this.DetachFrom(context, true);
 	}
 	private void DrawRangeBorders(RenderContext context, ShapeLayoutInfo info, bool highlighted)
 	{
@@ -121,7 +121,7 @@ internal class SheetPainter : UIElement.ElementBase
 	}
 	private void DrawSelection(RenderContext context, ShapeLayoutInfo selection)
 	{
-		if (this.GetRenderer().imethod_39())
+		if (this.GetRenderer().GetOutlineSelection())
 		{
 			this.DrawRangeBorders(context, selection, true);
 			return;

@@ -283,7 +283,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       this.GetOptions().ClearPrimaryFlags(BorderFlags.Top);
     }
     this.outlineRenderer.RenderOutline(context);
-    this.formatStyle.Layout(context);
+    this.formatStyle.UpdateLayout(context);
     this.shapeContainer.Draw(context);
   }
 
@@ -336,8 +336,8 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
         }
         IInterior interior = cell.Interior;
         Pattern pattern = interior.Pattern;
-        Color cellColor = ColorPalette.GetForeColor(interior);
-        Color secondaryColor = ColorPalette.GetBackColor(interior);
+        Color cellColor = ColorPalette.GetInteriorColor(interior);
+        Color secondaryColor = ColorPalette.GetPatternColor(interior);
         bool bkgrdColorIsActive = false;
         sheet.ApplyConditionalFill(cell.Row, cell.Column, ref pattern, ref cellColor, ref secondaryColor, ref bkgrdColorIsActive);
         if (bkgrdColorIsActive) {
@@ -355,7 +355,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
             }
           }
           else {
-            FillKind pattern2 = ColorPalette.ToFillKind(pattern);
+            FillKind pattern2 = ColorPalette.ToPatternCode(pattern);
             // Gray75 is drawn with the two colours swapped.
             if (pattern == Pattern.Gray75) {
               Color color = cellColor;
@@ -395,7 +395,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       this.rows.Paint(state);
       this.gridRenderer.ReleaseItems(state);
       context.ClearRects();
-      this.formatStyle.Paint(context);
+      this.formatStyle.Render(context);
       this.borderRenderer.Paint(context);
       this.RefreshItem(context);
     }
@@ -422,7 +422,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       }
       context.AddRect(this.clientBounds);
       if (repaintHeadings) {
-        this.formatStyle.Paint(context);
+        this.formatStyle.Render(context);
       }
       this.outlineRenderer.Render(context);
       context.ClearRects();
@@ -438,16 +438,16 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     int num4 = Math.Min(this.GetBoundsBottom(), this.GetCellModel().GetMaxY()) + 1;
     this.frame.Place(num, num2, num3, num4);
     // Starts one pixel inside the heading edge so the frame does not draw over it.
-    if (this.formatStyle.HasLeftEdge()) {
+    if (this.formatStyle.HasAltSpan()) {
       this.frame.SetLeft(this.frame.Left() + 1);
       this.frame.SetWidth(this.frame.Width() - 1);
     }
-    if (this.formatStyle.HasTopEdge()) {
+    if (this.formatStyle.HasSpan()) {
       this.frame.SetTop(this.frame.Top() + 1);
       this.frame.SetHeight(this.frame.Height() - 1);
     }
     BorderStyle2 gridStyle = context.GetFillForKind(BorderKind.GridLine);
-    this.frame.Draw(context, gridStyle, null);
+    this.frame.PaintWith(context, gridStyle, null);
   }
 
   private void RestoreCalculation(Calculation calculation)

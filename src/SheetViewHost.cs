@@ -24,7 +24,7 @@ internal class SheetViewHost
 	}
 	internal ScrollControllerBase GetSheetView()
 	{
-		return this.GetWorkbookState().method_31();
+		return this.GetWorkbookState().GetScrollController();
 	}
 	internal ChartElementBase GetWorkbookState()
 	{
@@ -32,7 +32,7 @@ internal class SheetViewHost
 	}
 	internal ViewControllerBase GetSession()
 	{
-		return this.GetProvider().imethod_53();
+		return this.GetProvider().GetViewController();
 	}
 	internal IApplicationWindow GetProvider()
 	{

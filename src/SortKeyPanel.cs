@@ -34,7 +34,7 @@ partial class SortKeyPanel : OptionsPanelBase
 
 	internal override void UpdateEnabled()
 	{
-		Enabled = GetActiveValidator().GetSheetView();
+		Enabled = GetActiveValidator().CanGroupSingleArea;
 	}
 
 	internal override void Apply()
@@ -122,7 +122,7 @@ partial class SortKeyPanel : OptionsPanelBase
 	{
 		// With no sheet view, range is null and the list shows bare column or row names without
 		// headers.
-		SpreadsheetGear.IRange range = GetActiveValidator().GetSheetView() ? GetActiveValidator().GetViewData().Cells : null;
+		SpreadsheetGear.IRange range = GetActiveValidator().CanGroupSingleArea ? GetActiveValidator().Worksheet.Cells : null;
 		CellRange theRange = sortData.GetRange();
 
 		int rangeTop = theRange.Top();

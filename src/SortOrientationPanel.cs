@@ -31,7 +31,7 @@ partial class SortOrientationPanel : OptionsPanelBase
 	/// </summary>
 	internal override void UpdateEnabled()
 	{
-		Enabled = GetActiveValidator().GetSheetView();
+		Enabled = GetActiveValidator().CanGroupSingleArea;
 	}
 
 	internal override void Apply()

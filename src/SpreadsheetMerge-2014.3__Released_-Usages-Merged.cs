@@ -22,7 +22,7 @@ internal abstract class SortNodeBase : ExplorerNode
 
     internal bool IsSelectionSortable()
     {
-        return GetValidator().method_17();
+        return GetValidator().CanGroupSingleArea;
     }
 
     internal virtual bool IsLocked()
@@ -42,7 +42,7 @@ internal abstract class SortNodeBase : ExplorerNode
 
     internal SortHistory GetSortCache()
     {
-        return GetController().method_45();
+        return GetController().GetContext();
     }
 
     internal virtual void Apply()

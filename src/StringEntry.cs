@@ -5,7 +5,7 @@ internal struct StringEntry : ICountable
 	/// <summary>
 	/// Size cap for SharedStringStore growth, 0x400 below int.MaxValue.
 	/// </summary>
-	int ICountable.imethod_0()
+	int ICountable.GetLimit()
 	{
 		return int.MaxValue - 0x400;
 	}

@@ -18,7 +18,7 @@ internal class TabBarElement : UIElement
 		{
 			TabBarElement element = this.Add();
 			element.Place(x, y, width, height);
-			element.DrawBackground(context, fill, null);
+			element.PaintWith(context, fill, null);
 		}
 	}
 	private IntRectangle bounds;

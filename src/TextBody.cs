@@ -136,7 +136,7 @@ internal class TextBody : IFileStream {
 
   private sealed class RootElementHandler {
     public ElementReader reader;
-    public Class569 paragraphState;
+    public LayoutState paragraphState;
     public TextBody owner;
 
     public RootElementHandler() {  }
@@ -156,10 +156,10 @@ internal class TextBody : IFileStream {
           // From the second paragraph on, a newline is appended to join paragraphs into a single
           // buffer; in the legacy layout a pending run format is flushed first so the newline
           // takes it.
-          if(paragraphState.method_7()) {
-            if(paragraphState.method_3() && paragraphState.method_5()) {
+          if(paragraphState.IsDirty) {
+            if(paragraphState.Active && paragraphState.NeedsLayout) {
               owner.FlushPendingFormat(paragraphState);
-              owner.AddRun(paragraphState, paragraphState.method_17());
+              owner.AddRun(paragraphState, paragraphState.PrimaryNode);
             }
             owner.content.Append("\n");
           }
@@ -167,7 +167,7 @@ internal class TextBody : IFileStream {
             owner.HorizontalAlignment = HAlign.Left;
           }
           owner.BeginParagraphs(reader);
-          paragraphState.method_8(true);
+          paragraphState.IsDirty = true;
           return;
         }
         reader.SkipElement();
@@ -179,7 +179,7 @@ internal class TextBody : IFileStream {
 
   private sealed class BodyPropertiesHandler {
     public ElementReader reader;
-    public Class569 paragraphState;
+    public LayoutState paragraphState;
     public double rotation;
     public bool hasRotation;
     public bool isWordArtVertical;
@@ -199,7 +199,7 @@ internal class TextBody : IFileStream {
           owner.ReadInset(reader, PropertyBag.LinePropertyId.Id0084);
           return;
         case "rot":
-          if(paragraphState.method_3()) {
+          if(paragraphState.Active) {
             rotation = reader.ReadAngle();
             hasRotation = true;
           }
@@ -237,7 +237,7 @@ internal class TextBody : IFileStream {
           return;
         case "vert": {
           string value = reader.ReadString();
-          if(paragraphState.method_3()) {
+          if(paragraphState.Active) {
             switch(value) {
               case "wordArtVert":
                 isWordArtVertical = true;
@@ -308,7 +308,7 @@ internal class TextBody : IFileStream {
 
   private sealed class ParagraphElementHandler {
     public ElementReader reader;
-    public Class569 paragraphState;
+    public LayoutState paragraphState;
     public TextBody owner;
 
     public ParagraphElementHandler() {  }
@@ -329,18 +329,18 @@ internal class TextBody : IFileStream {
               }
               // In the legacy layout endParaRPr only updates the last read format without adding a
               // run; otherwise the pending format is flushed and a run is added.
-              if(paragraphState.method_3()) {
+              if(paragraphState.Active) {
                 owner.ReadRunProperties(reader, false);
               }
               else {
                 owner.FlushPendingFormat(paragraphState);
                 owner.ReadRunProperties(reader, true);
               }
-              paragraphState.method_6(true);
+              paragraphState.NeedsLayout = true;
               return;
             }
             else {
-              paragraphState.method_1();
+              paragraphState.Unlock();
               reader.ReadChildren(new ReaderCallback(HandleTextElement));
               return;
             }
@@ -361,9 +361,9 @@ internal class TextBody : IFileStream {
       else {
         // Paragraph properties are taken only from the first paragraph; later ones are skipped,
         // since alignment is kept once for the whole body.
-        if(!paragraphState.method_7()) {
+        if(!paragraphState.IsDirty) {
           owner.ReadParagraphProperties(reader);
-          paragraphState.method_16(paragraphState.method_19());
+          paragraphState.CachedNode = paragraphState.SecondaryNode;
           return;
         }
         reader.SkipElement();
@@ -390,10 +390,10 @@ internal class TextBody : IFileStream {
         }
         // A run that had no rPr still needs a run entry; it is created once per r element before
         // its text is appended.
-        if(!paragraphState.method_9()) {
+        if(!paragraphState.IsLocked) {
           owner.FlushPendingFormat(paragraphState);
           owner.BeginRun(paragraphState);
-          paragraphState.method_10(true);
+          paragraphState.IsLocked = true;
         }
         string value;
         // Which text read is used depends on two workbook format flags.
@@ -406,7 +406,7 @@ internal class TextBody : IFileStream {
       }
       owner.FlushPendingFormat(paragraphState);
       owner.ReadRunProperties(reader, true);
-      paragraphState.method_10(true);
+      paragraphState.IsLocked = true;
     }
   }
 
@@ -851,7 +851,7 @@ internal class TextBody : IFileStream {
     handler.owner = this;
     handler.reader = A_0;
     handler.paragraphState = handler.reader.StyleTable;
-    handler.paragraphState.method_2(UseLegacyLayout);
+    handler.paragraphState.Initialize(UseLegacyLayout);
     handler.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(handler.HandleRootElement));
   }
 
@@ -996,7 +996,7 @@ internal class TextBody : IFileStream {
     handler.owner = this;
     handler.reader = A_0;
     handler.paragraphState = handler.reader.StyleTable;
-    handler.paragraphState.method_0(GetDefaultRunFormat(true));
+    handler.paragraphState.ResetState(GetDefaultRunFormat(true));
     handler.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(handler.HandleParagraphElement));
   }
 
@@ -1004,13 +1004,13 @@ internal class TextBody : IFileStream {
   /// Only acts when a format is pending; in the legacy layout the pending format is first copied
   /// and kept in the state, then runs past the first are dropped and both pending entries cleared.
   /// </summary>
-  private void FlushPendingFormat(Class569 A_0) {
-    if(A_0.method_15() != null) {
-      if(A_0.method_3())
-        A_0.method_14(Worksheet2.method_107().method_54().method_13(A_0.method_15()));
+  private void FlushPendingFormat(LayoutState A_0) {
+    if(A_0.CachedNode != null) {
+      if(A_0.Active)
+        A_0.PendingNode = Worksheet2.method_107().method_54().method_13(A_0.CachedNode);
       TrimRuns(false);
-      A_0.method_16(null);
-      A_0.method_20(null);
+      A_0.CachedNode = null;
+      A_0.SecondaryNode = null;
     }
   }
 
@@ -1143,11 +1143,11 @@ internal class TextBody : IFileStream {
     RunPropertiesHandler handler = new RunPropertiesHandler();
     handler.owner = this;
     handler.reader = A_0;
-    Class569 paragraphState = handler.reader.StyleTable;
+    LayoutState paragraphState = handler.reader.StyleTable;
     handler.runFormat = CreateRunFormat(paragraphState);
     handler.reader.ReadAttributes(new ReaderCallback(handler.HandleRunProperty));
     handler.reader.ReadChildren(new ReaderCallback(handler.HandleRunFontOrFill));
-    paragraphState.method_18(handler.runFormat);
+    paragraphState.PrimaryNode = handler.runFormat;
     if(A_1)
       AddRun(paragraphState, handler.runFormat);
   }
@@ -1354,23 +1354,23 @@ internal class TextBody : IFileStream {
     }
   }
 
-  private void BeginRun(Class569 A_0) {
+  private void BeginRun(LayoutState A_0) {
     CellFormat format = CreateRunFormat(A_0);
     AddRun(A_0, format);
   }
 
-  private void AddRun(Class569 A_0, CellFormat A_1) {
+  private void AddRun(LayoutState A_0, CellFormat A_1) {
     // The paragraph's pending format is merged in, the host adjusts it, and the result is passed
     // through the workbook's format table before comparing.
-    if(A_0.method_13() != null)
-      A_1.method_57(A_0.method_13());
+    if(A_0.PendingNode != null)
+      A_1.method_57(A_0.PendingNode);
     host.ApplyRunFormat(A_1);
     A_1 = Worksheet2.method_107().method_54().method_15(A_1);
     // A run is added only when the format differs from the last one, so repeated identical formats
     // do not split runs; the run starts at the current text end.
-    if(A_1 != A_0.method_19()) {
+    if(A_1 != A_0.SecondaryNode) {
       runs = CharBuffer.TextRun.DependentHasher.Append(runs, content.Length(), A_1);
-      A_0.method_20(A_1);
+      A_0.SecondaryNode = A_1;
     }
   }
 
@@ -1378,11 +1378,11 @@ internal class TextBody : IFileStream {
     return host.GetDefaultRunFormat(A_0);
   }
 
-  private CellFormat CreateRunFormat(Class569 A_0) {
-    CellFormat format = Worksheet2.method_107().method_54().method_13(A_0.method_11());
+  private CellFormat CreateRunFormat(LayoutState A_0) {
+    CellFormat format = Worksheet2.method_107().method_54().method_13(A_0.CurrentNode);
     // In the legacy layout the copied format has two properties reset before the run's own
     // attributes are applied.
-    if(A_0.method_3()) {
+    if(A_0.Active) {
       format.method_111();
       format.method_109();
     }
@@ -1395,21 +1395,21 @@ internal class TextBody : IFileStream {
   }
 
   [SpecialName]
-  Workbook2 IFileStream.imethod_0() {
+  Workbook2 IFileStream.GetWorkbook() {
     return host.Worksheet.parentWorkbook;
   }
 
   [SpecialName]
-  long IFileStream.imethod_1() {
+  long IFileStream.Checksum() {
     return host.Worksheet.method_137();
   }
 
-  void IFileStream.imethod_2(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {
+  void IFileStream.Read(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {
     GetContents(out A_0, out A_1);
   }
 
-  void IFileStream.imethod_3(ref CharBuffer A_0, CharBuffer.TextRun[] A_1) {
-    // The incoming text replaces the current text only when method_72 reports a difference.
+  void IFileStream.Write(ref CharBuffer A_0, CharBuffer.TextRun[] A_1) {
+    // The incoming text replaces the current text only when it differs.
     if(!content.Equals(ref A_0))
       content.Assign(ref A_0);
     runs = A_1;

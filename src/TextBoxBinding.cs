@@ -85,7 +85,7 @@ internal class TextBoxBinding : InputValidator
 		base.OnLostFocus(sender, e);
 		if (this.IsApplyOnEnter())
 		{
-			this.GetUIManager().HandleExplorerEvent(this.GetInputControl(), StatusEventArgs.None);
+			this.GetUIManager().HandleExplorerEvent(this.GetInputControl(), StatusEventArgs.Default);
 		}
 	}
 }

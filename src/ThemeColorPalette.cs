@@ -128,7 +128,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
       if (theme != null) {
         for (int column = 0; column < 10; column++) {
           float[] shades;
-          System.Drawing.Color baseColor = SpreadsheetGear.Drawing.Color.GetDrawingColor((theme.method_31()).method_22(ThemeColorIndices[column]).RGB);
+          System.Drawing.Color baseColor = SpreadsheetGear.Drawing.Color.GetDrawingColor((theme.GetThemeState()).GetColor(ThemeColorIndices[column]).RGB);
           float brightness = baseColor.GetBrightness();
           // The brightness band picks a shade table: near-black and dark bases get only lighter
           // shades, light and white bases only darker ones, and medium bases get three lighter and
@@ -272,7 +272,7 @@ internal class ThemeColorPalette : PickerGrid<ColorSwatchItem> {
     }
 
     internal s::Color GetSelectedColor() {
-      return SpreadsheetGear.Drawing.Color.GetDrawingColor(GetAutomaticItem().GetColor().Resolve((GetThemeSource()).method_31()));
+      return SpreadsheetGear.Drawing.Color.GetDrawingColor(GetAutomaticItem().GetColor().Resolve((GetThemeSource()).GetThemeState()));
     }
 
     /// <summary>

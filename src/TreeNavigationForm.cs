@@ -289,7 +289,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       }
       if (flag && !window.IsActive())
         window.Activate();
-      this.GetContext().HandleExplorerEvent((object) control, new StatusEventArgs((object) null, Orientation22.Horizontal));
+      this.GetContext().HandleExplorerEvent((object) control, new StatusEventArgs((string) null, Orientation22.Horizontal));
     }
     finally
     {
@@ -551,7 +551,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     this.SplitContainer.SplitterDistance = this.SettingSplitterDistance;
     this.treeViewState = TreeViewState.FromXml(this.SettingTreeViewState);
     if (this.treeViewState != null && this.GetPendingNavigation() == null)
-      this.SetPendingNavigation(DialogArgs.Create((object) null, (object) null, false, false, false, false));
+      this.SetPendingNavigation(DialogArgs.Create((object) null, (string) null, false, false, false, false));
     this.GetPendingNavigation().SetTreeViewState(this.treeViewState);
   }
 
@@ -708,7 +708,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       if (this.GetPendingNavigation() == null && this.treeViewState != null)
       {
         this.treeViewState = this.BeforeLoadTreeViewState(this.treeViewState);
-        this.SetPendingNavigation(DialogArgs.Create((object) null, (object) null, false, false, false, false));
+        this.SetPendingNavigation(DialogArgs.Create((object) null, (string) null, false, false, false, false));
         this.GetPendingNavigation().SetTreeViewState(this.treeViewState);
         this.ApplyPendingNavigation(true);
       }
@@ -804,7 +804,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     try
     {
       if ((e.Node as ExplorerNode).TryRename(e.Label))
-        this.GetContext().HandleExplorerEvent((object) this.GetContentControl(), new StatusEventArgs((object) null, Orientation22.Horizontal));
+        this.GetContext().HandleExplorerEvent((object) this.GetContentControl(), new StatusEventArgs((string) null, Orientation22.Horizontal));
       // The edit is always cancelled, so the tree never applies the typed label itself. TryRename
       // is responsible for any visible name change.
       e.CancelEdit = true;

@@ -397,7 +397,7 @@ internal abstract class ValidatedControlBinder
 					orientationText = orientation.ToString();
 				}
 				orientationInput.SetText(orientationText);
-				orientationInput.Revalidate();
+				orientationInput.ValidateInput();
 			}
 		}
 
@@ -429,7 +429,7 @@ internal abstract class ValidatedControlBinder
 				else if (sender == stackedTextRadio)
 					state.SetOrientation(255);
 				else if (sender == orientationUpDown)
-					state.SetOrientation(orientationInput.GetValue());
+					state.SetOrientation(orientationInput.GetParsedInteger());
 				// When the command is rejected, Apply runs again; because CommandFailed is set,
 				// the controls are refreshed from the selection.
 				if (!ExecuteCommand(command))
@@ -473,7 +473,7 @@ internal abstract class ValidatedControlBinder
 			this.lineStylePicker = lineStylePicker;
 			this.lineStylePicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
 			this.colorPicker = colorPicker;
-			this.colorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultBorderColor));
+			this.colorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultForeColor));
 			this.colorPicker.SetUseShade(false);
 			this.colorPicker.SetUseOutline(true);
 			this.colorPicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
@@ -573,7 +573,7 @@ internal abstract class ValidatedControlBinder
 		{
 			SpreadsheetGear.Color lineColor = Workbook != null ? colorPicker.GetSelectedStyle().ToColor(ActiveSheet, true) : SpreadsheetGear.Colors.Transparent;
 			if (lineColor.IsEmptyOrTransparent)
-				lineColor = ColorPalette.DefaultBorderColor;
+				lineColor = ColorPalette.DefaultForeColor;
 			lineStylePicker.SetLineColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(lineColor));
 
 			bool enabled = source.IsEnabled();
@@ -665,7 +665,7 @@ internal abstract class ValidatedControlBinder
 			{
 				if (colorUniform)
 				{
-					ColorValue2 borderColor = border.ColorValue();
+					ColorValue2 borderColor = border.GetColor();
 					colorUniform = border.ColorDefined;
 					if (!isFirst && colorUniform)
 						colorUniform = ColorValue2.AreEqual(color, borderColor);
@@ -759,13 +759,13 @@ internal abstract class ValidatedControlBinder
 		{
 			if (BoundControl != null)
 			{
-				BoundControl.Enabled = source.CanSetFont();
+				BoundControl.Enabled = source.CanSetFont;
 				if (BoundControl.Enabled)
 				{
-					fontNameLabel.Enabled = source.SupportsFontStyle();
-					fontNameList.Enabled = source.SupportsFontStyle();
-					fontSizeLabel.Enabled = source.SupportsFontEffects();
-					fontSizeList.Enabled = source.SupportsFontEffects();
+					fontNameLabel.Enabled = source.SupportsFontStyle;
+					fontNameList.Enabled = source.SupportsFontStyle;
+					fontSizeLabel.Enabled = source.SupportsFontEffects;
+					fontSizeList.Enabled = source.SupportsFontEffects;
 				}
 			}
 		}
@@ -790,11 +790,11 @@ internal abstract class ValidatedControlBinder
 			bool underlineDefined;
 			ColorValue2 color;
 			bool colorDefined, strikethrough, strikethroughDefined;
-			if (source.HasFont())
+			if (source.HasFont)
 			{
 				SpreadsheetGear.IFont font = source.GetFont();
 				IFontWithStyle styledFont = font as IFontWithStyle;
-				if (source.SupportsFontStyle())
+				if (source.SupportsFontStyle)
 				{
 					name = font.Name;
 					nameDefined = font.NameDefined;
@@ -804,7 +804,7 @@ internal abstract class ValidatedControlBinder
 					name = null;
 					nameDefined = false;
 				}
-				if (source.SupportsFontEffects())
+				if (source.SupportsFontEffects)
 				{
 					size = font.Size;
 					sizeDefined = font.SizeDefined;
@@ -878,7 +878,7 @@ internal abstract class ValidatedControlBinder
 
 		internal override void ApplySenderCore(object sender)
 		{
-			if (source.HasFont())
+			if (source.HasFont)
 			{
 				SpreadsheetGear.Commands.Command command;
 				FontFormatCommands.FontFormatState state;
@@ -967,7 +967,7 @@ internal abstract class ValidatedControlBinder
 			this.foreColorPicker = foreColorPicker;
 			this.patternColorPicker = patternColorPicker;
 			this.patternPicker = patternPicker;
-			this.foreColorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultFillColor));
+			this.foreColorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultInteriorColor));
 			this.patternColorPicker.SetUseShade(false);
 			this.patternColorPicker.SetColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultPatternColor));
 			this.foreColorPicker.AddSelectionChanged(new EventHandler(OnPickerChanged));
@@ -978,7 +978,7 @@ internal abstract class ValidatedControlBinder
 		internal override void OnRefresh()
 		{
 			if (BoundControl != null)
-				BoundControl.Enabled = source.CanSetInterior();
+				BoundControl.Enabled = source.CanSetInterior;
 		}
 
 		internal void SetSource(InteriorFormatCommands.InteriorFormatTarget source)
@@ -993,7 +993,7 @@ internal abstract class ValidatedControlBinder
 		{
 			ColorValue2 foreColor, patternColor;
 			SpreadsheetGear.Pattern pattern;
-			if (source.HasInterior())
+			if (source.HasInterior)
 			{
 				SpreadsheetGear.IInterior interior = source.GetInterior();
 				colorDefined = interior.ColorDefined;
@@ -1042,7 +1042,7 @@ internal abstract class ValidatedControlBinder
 
 		internal override void ApplySenderCore(object sender)
 		{
-			if (source.HasInterior())
+			if (source.HasInterior)
 			{
 				ColorValue2 foreColor = foreColorPicker.GetSelectedStyle();
 				ColorValue2 patternColor = patternColorPicker.GetSelectedStyle();
@@ -1100,7 +1100,7 @@ internal abstract class ValidatedControlBinder
 		{
 			System.Drawing.Color foreColor = Workbook == null ? System.Drawing.Color.Empty : SpreadsheetGear.Drawing.Color.GetDrawingColor(foreColorPicker.GetSelectedStyle().ToColor(ActiveSheet, false));
 			if (foreColor.IsEmpty)
-				foreColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultFillColor);
+				foreColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultInteriorColor);
 			System.Drawing.Color patternColor = Workbook == null ? System.Drawing.Color.Empty : SpreadsheetGear.Drawing.Color.GetDrawingColor(patternColorPicker.GetSelectedStyle().ToColor(ActiveSheet, true));
 			if (patternColor.IsEmpty)
 				patternColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.DefaultPatternColor);
@@ -1152,8 +1152,8 @@ internal abstract class ValidatedControlBinder
 			this.linkedCheckBox = linkedCheckBox;
 			this.linkedCheckBox.CheckStateChanged += new EventHandler(OnCheckStateChanged);
 			formatTextBinding = CreateTextBinder(this.formatTextBox, true);
-			formatTextBinding.SetAutoValidate(true);
-			formatTextBinding.SetIconAlignment(ErrorIconAlignment.MiddleLeft);
+			formatTextBinding.SetCancelOnInvalid(true);
+			formatTextBinding.SetErrorIconAlignment(ErrorIconAlignment.MiddleLeft);
 		}
 
 		internal override void OnRefresh()
@@ -1260,7 +1260,7 @@ internal abstract class ValidatedControlBinder
 			// to 163. With no workbook the count is 0 and every category is left empty. The list
 			// is rebuilt only when this count changes, so a reload with an unchanged count keeps
 			// the old lists.
-			int count = cache == null ? 0 : Math.Max(164, cache.EntryCount);
+			int count = cache == null ? 0 : Math.Max(164, cache.EntryCount());
 			if (count != loadedCount)
 			{
 				loadedCount = count;
@@ -1271,7 +1271,7 @@ internal abstract class ValidatedControlBinder
 					NumberFormat2 format = cache.GetEntryIfBuiltin(index);
 					if (format != null)
 					{
-						NumberFormat2.SectionKind kind = format.FirstKind;
+						NumberFormat2.SectionKind kind = format.FirstKind();
 						string text = format.FormatToString(false);
 						if (text != null && text.Length > 0)
 						{
@@ -1289,7 +1289,7 @@ internal abstract class ValidatedControlBinder
 			{
 				Workbook2 workbook = ActiveSheet;
 				if (workbook != null)
-					return workbook.GetNumberFormatCache();
+					return workbook.GetFontCollectionState();
 				return null;
 			}
 		}
@@ -1376,7 +1376,7 @@ internal abstract class ValidatedControlBinder
 			set
 			{
 				formatTextBox.Text = value;
-				formatTextBinding.Revalidate();
+				formatTextBinding.ValidateInput();
 			}
 		}
 

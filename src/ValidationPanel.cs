@@ -74,7 +74,7 @@ internal class ValidationPanel : OptionsPanelBase
     {
         // Controls are refreshed only while the panel is enabled. Passing false means Apply stays
         // off unless the target range has no validation defined yet.
-        Enabled = GetActiveValidator().method_22();
+        Enabled = GetActiveValidator().CanAccessSelection;
         if (Enabled)
         {
             UpdateControls(false);
@@ -145,7 +145,7 @@ internal class ValidationPanel : OptionsPanelBase
                 RangeCommands.ApplyValidationCommand class3 = new RangeCommands.ApplyValidationCommand(this.GetTargetRange());
                 // The command's own settings object is filled in, so the values travel with the
                 // command that runs.
-                ValidationFormatting.ValidationSettings criteria = class3.method_4();
+                ValidationFormatting.ValidationSettings criteria = class3.GetValidationOptions();
                 criteria.SetValidationType(type3);
                 criteria.SetAlertStyle(style2);
                 criteria.SetValidationOperator(operator2);
@@ -242,17 +242,17 @@ internal class ValidationPanel : OptionsPanelBase
 
     private IRange GetActiveRange()
     {
-        return this.GetActiveValidator().method_0();
+        return this.GetActiveValidator().ActiveCellRange;
     }
 
     private bool CanModify()
     {
-        return this.GetActiveValidator().method_53();
+        return this.GetActiveValidator().HasSelectionRange;
     }
 
     private IRange GetTargetRange()
     {
-        return this.GetActiveValidator().method_72();
+        return this.GetActiveValidator().SelectionRange;
     }
 
     /// <summary>

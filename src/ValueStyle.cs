@@ -47,7 +47,7 @@ internal struct ValueStyle
             if (num > 0)
             {
                 RenderContext gpCanvas = updateContext.GetRenderer();
-                ChartRecords.ChartRecord.DataPoint.DataPointCollection points = this.renderer.ChartFormat().GetSeriesDataRef();
+                ChartRecords.ChartRecord.DataPoint.DataPointCollection points = this.renderer.ChartFormat().GetPoints();
                 // The series' shared fill and line are fetched once, outside the loop, and used
                 // for every point that has no format of its own.
                 ChartFormat pieValues = points.GetPointLabelSet();

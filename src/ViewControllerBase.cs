@@ -52,51 +52,51 @@ internal abstract class ViewControllerBase
 
     internal IntRectangle GetBounds()
     {
-        return GetCurrentView().method_18();
+        return GetCurrentView().GetBounds();
     }
 
     internal int GetFirstRow()
     {
-        return GetCurrentView().method_20();
+        return GetCurrentView().GetLeft();
     }
 
     internal int GetFirstColumn()
     {
-        return GetCurrentView().method_21();
+        return GetCurrentView().GetTop();
     }
 
     internal int GetLastRow()
     {
-        return GetCurrentView().method_22();
+        return GetCurrentView().GetWidth();
     }
 
     internal int GetLastColumn()
     {
-        return GetCurrentView().method_23();
+        return GetCurrentView().GetHeight();
     }
 
     internal int GetScrollRow()
     {
-        return GetCurrentView().method_24();
+        return GetCurrentView().GetBottom();
     }
 
     internal int GetScrollColumn()
     {
-        return GetCurrentView().method_25();
+        return GetCurrentView().GetRight();
     }
 
     internal ViewMetrics GetRenderResult()
     {
         // Whatever method_41 begins, method_42 in the finally block always closes, even when the
         // fallback below throws.
-        ViewMetrics metrics = GetCurrentView().method_41();
+        ViewMetrics metrics = GetCurrentView().BeginMetrics();
         try
         {
             // When the view yields no metrics, they are built from the host workbook; with no
             // workbook, null is returned.
             if (metrics == null)
             {
-                IWorkbook workbook = GetHost().imethod_6();
+                IWorkbook workbook = GetHost().GetDisplayedWorkbook();
                 if (workbook != null)
                 {
                     Workbook2 workbookImpl = (Workbook2)workbook;
@@ -107,7 +107,7 @@ internal abstract class ViewControllerBase
         }
         finally
         {
-            GetCurrentView().method_42();
+            GetCurrentView().EndMetrics();
         }
     }
 
@@ -115,7 +115,7 @@ internal abstract class ViewControllerBase
     {
         // True if the refresh state carries any option or host flag, or if the view itself reports
         // pending work.
-        return GetRefreshState().HasAnyOptionOrHostFlag() || GetCurrentView().vmethod_11();
+        return GetRefreshState().HasAnyOptionOrHostFlag() || GetCurrentView().HasPendingWork();
     }
 
     internal bool IsSelectionSet()
@@ -143,7 +143,7 @@ internal abstract class ViewControllerBase
 
     internal WorkbookSetContext GetSortService()
     {
-        return GetHost().imethod_57();
+        return GetHost().GetWorkbookSetContext();
     }
 
     internal IApplicationWindow GetHost()
@@ -215,9 +215,9 @@ internal abstract class ViewControllerBase
 
     internal virtual void ReleaseViews()
     {
-        chartView.vmethod_16();
-        sheetView.vmethod_16();
-        shapeView.vmethod_16();
+        chartView.Deactivate();
+        sheetView.Deactivate();
+        shapeView.Deactivate();
     }
 
     /// <summary>
@@ -226,7 +226,7 @@ internal abstract class ViewControllerBase
     /// </summary>
     internal bool ExecuteCommand(Command command, bool refresh)
     {
-        bool executed = GetHost().imethod_60(command);
+        bool executed = GetHost().Execute(command);
         if (executed && refresh)
         {
             RefreshAll(Targets.Cells | Targets.Shapes);
@@ -241,7 +241,7 @@ internal abstract class ViewControllerBase
 
     internal void NotifyHost(Targets targets)
     {
-        GetHost().imethod_69(GetBounds(), Lane.Middle, targets);
+        GetHost().InvalidateRegion(GetBounds(), Lane.Middle, targets);
     }
 
     internal void NotifyWithFlags(Targets targets, DirtyFlags flags)
@@ -258,8 +258,8 @@ internal abstract class ViewControllerBase
     {
         PrepareViews(context);
         pendingState.Set(context, track);
-        GetCurrentView().vmethod_14(pendingState);
-        GetCurrentView().vmethod_36(pendingState);
+        GetCurrentView().PrepareLayout(pendingState);
+        GetCurrentView().Draw(pendingState);
         pendingState.Clear();
         FinishViews(context);
     }
@@ -271,9 +271,9 @@ internal abstract class ViewControllerBase
     internal void SetBounds(IntRectangle bounds)
     {
         ChartElementBase view = GetCurrentView();
-        if (view.method_22() != bounds.GetWidth() || view.method_23() != bounds.GetHeight())
+        if (view.GetWidth() != bounds.GetWidth() || view.GetHeight() != bounds.GetHeight())
         {
-            view.method_19(bounds);
+            view.SetBounds(bounds);
             OnViewChanged();
         }
     }
@@ -296,7 +296,7 @@ internal abstract class ViewControllerBase
 
     protected virtual void OnViewChanged()
     {
-        GetCurrentView().vmethod_24();
+        GetCurrentView().ResetState();
     }
 
     protected void MarkFullRefresh()
@@ -521,7 +521,7 @@ internal abstract class ViewControllerBase
                             // Activations for sheets other than the one shown are ignored;
                             // otherwise the selection counts as set only when no shape is
                             // selected.
-                            if (GetCurrentView().method_33() != worksheet)
+                            if (GetCurrentView().GetSheet() != worksheet)
                             {
                                 return;
                             }
@@ -561,7 +561,7 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_33() == range.Worksheet)
+            if (view.GetSheet() == range.Worksheet)
             {
                 DirtyFlags flags;
                 if (!GetRefreshState().IsHostReady())
@@ -571,7 +571,7 @@ internal abstract class ViewControllerBase
                         IRange area = range.GetArea(i);
                         // Converts each area to inclusive corners, e.g. Row 2 with RowCount 3
                         // gives rows 2 to 4.
-                        view.vmethod_28(area.Row, area.Column, area.Row + area.RowCount - 1, area.Column + area.ColumnCount - 1, includeFormats, includeShapes);
+                        view.InvalidateCells(area.Row, area.Column, area.Row + area.RowCount - 1, area.Column + area.ColumnCount - 1, includeFormats, includeShapes);
                     }
                 }
                 flags = DirtyFlags.flag_3;
@@ -583,12 +583,12 @@ internal abstract class ViewControllerBase
                 {
                     flags |= DirtyFlags.flag_5;
                 }
-                view.vmethod_22(flags);
+                view.Invalidate(flags);
             }
             // The full repaint runs even when the range is on another sheet.
             if (refreshAll)
             {
-                view.vmethod_30();
+                view.UpdateEditState();
             }
         }
     }
@@ -598,22 +598,22 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_33() == worksheet)
+            if (view.GetSheet() == worksheet)
             {
                 if (!GetRefreshState().IsHostReady())
                 {
-                    view.vmethod_28(top, left, bottom, right, false, includeShapes);
+                    view.InvalidateCells(top, left, bottom, right, false, includeShapes);
                 }
                 DirtyFlags flags = DirtyFlags.flag_3;
                 if (markSelection)
                 {
                     flags |= DirtyFlags.flag_4;
                 }
-                view.vmethod_22(flags);
+                view.Invalidate(flags);
             }
             if (refreshAll)
             {
-                view.vmethod_30();
+                view.UpdateEditState();
             }
         }
     }
@@ -626,7 +626,7 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_33() == sheet)
+            if (view.GetSheet() == sheet)
             {
                 DirtyFlags flags = DirtyFlags.flag_0;
                 // Top is always included, so even with every bool false the view is still called.
@@ -660,12 +660,12 @@ internal abstract class ViewControllerBase
                     viewFlags |= ViewFlags.Ruler;
                 }
                 GetRefreshState().ResetHost();
-                view.vmethod_22(flags);
-                view.vmethod_23(borders, viewFlags, chartFlags);
+                view.Invalidate(flags);
+                view.ApplyFlags(borders, viewFlags, chartFlags);
             }
             if (refreshAll)
             {
-                view.vmethod_30();
+                view.UpdateEditState();
             }
         }
     }
@@ -675,11 +675,11 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_36() == workbook)
+            if (view.GetWorkbook() == workbook)
             {
                 GetRefreshState().ResetHost();
-                view.vmethod_22(DirtyFlags.flag_3);
-                view.vmethod_23(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
+                view.Invalidate(DirtyFlags.flag_3);
+                view.ApplyFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
             }
         }
     }
@@ -690,7 +690,7 @@ internal abstract class ViewControllerBase
     /// </summary>
     private void AddPendingRows(IWorksheet worksheet, int top, int bottom)
     {
-        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == worksheet)
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().GetSheet() == worksheet)
         {
             if (hasPendingRows)
             {
@@ -704,7 +704,7 @@ internal abstract class ViewControllerBase
 
     private void InvalidateSheetSelection(ISheet sheet, bool markSelection)
     {
-        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == sheet)
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().GetSheet() == sheet)
         {
             InvalidateSelection(markSelection);
         }
@@ -720,12 +720,12 @@ internal abstract class ViewControllerBase
         {
             flags |= DirtyFlags.flag_4;
         }
-        GetCurrentView().vmethod_22(flags);
+        GetCurrentView().Invalidate(flags);
     }
 
     private void InvalidateShapes(IWorksheetShapes shapes, bool zoom, bool headings, bool ruler, bool grid)
     {
-        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == shapes.Worksheet)
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().GetSheet() == shapes.Worksheet)
         {
             InvalidateParts(zoom, headings, ruler, grid);
         }
@@ -733,7 +733,7 @@ internal abstract class ViewControllerBase
 
     private void InvalidateSheetParts(ISheet sheet, bool zoom, bool headings, bool ruler, bool grid)
     {
-        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == sheet)
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().GetSheet() == sheet)
         {
             InvalidateParts(zoom, headings, ruler, grid);
         }
@@ -741,7 +741,7 @@ internal abstract class ViewControllerBase
 
     private void InvalidateWorkbookParts(IWorkbook workbook, bool zoom, bool headings, bool ruler, bool grid)
     {
-        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_36() == workbook)
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().GetWorkbook() == workbook)
         {
             InvalidateParts(zoom, headings, ruler, grid);
         }
@@ -766,12 +766,12 @@ internal abstract class ViewControllerBase
         {
             viewFlags |= ViewFlags.Grid;
         }
-        GetCurrentView().vmethod_23(BorderFlags.NoneBorder, viewFlags, BorderFlag.flag_0);
+        GetCurrentView().ApplyFlags(BorderFlags.NoneBorder, viewFlags, BorderFlag.flag_0);
     }
 
     private void InvalidateChart(IChart chart, BorderFlag chartFlags)
     {
-        if (!GetRefreshState().HasOptionOne() && GetCurrentView().method_33() == chart.Sheet)
+        if (!GetRefreshState().HasOptionOne() && GetCurrentView().GetSheet() == chart.Sheet)
         {
             InvalidateChartParts(chartFlags);
         }
@@ -779,7 +779,7 @@ internal abstract class ViewControllerBase
 
     private void InvalidateChartParts(BorderFlag chartFlags)
     {
-        GetCurrentView().vmethod_23(BorderFlags.NoneBorder, ViewFlags.NoneView, chartFlags);
+        GetCurrentView().ApplyFlags(BorderFlags.NoneBorder, ViewFlags.NoneView, chartFlags);
     }
 
     private void InvalidateWorkbookContent(IWorkbook workbook)
@@ -787,9 +787,9 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_36() == workbook)
+            if (view.GetWorkbook() == workbook)
             {
-                view.vmethod_22(DirtyFlags.flag_3);
+                view.Invalidate(DirtyFlags.flag_3);
             }
         }
     }
@@ -799,9 +799,9 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_33() == sheet)
+            if (view.GetSheet() == sheet)
             {
-                view.vmethod_22(DirtyFlags.flag_4);
+                view.Invalidate(DirtyFlags.flag_4);
             }
         }
     }
@@ -811,9 +811,9 @@ internal abstract class ViewControllerBase
         if (!GetRefreshState().HasOptionOne())
         {
             ChartElementBase view = GetCurrentView();
-            if (view.method_36() == workbook)
+            if (view.GetWorkbook() == workbook)
             {
-                view.vmethod_22(DirtyFlags.flag_4);
+                view.Invalidate(DirtyFlags.flag_4);
             }
         }
     }
@@ -822,7 +822,7 @@ internal abstract class ViewControllerBase
     {
         if (!GetRefreshState().HasOptionOne())
         {
-            GetCurrentView().vmethod_25();
+            GetCurrentView().RefreshDependents();
         }
     }
 
@@ -848,9 +848,9 @@ internal abstract class ViewControllerBase
             {
                 if (!GetRefreshState().IsHostReady())
                 {
-                    GetCurrentView().vmethod_26();
+                    GetCurrentView().FlushChanges();
                 }
-                GetCurrentView().vmethod_30();
+                GetCurrentView().UpdateEditState();
             }
             refreshAllPending = false;
         }
@@ -860,7 +860,7 @@ internal abstract class ViewControllerBase
     {
         if (!GetRefreshState().HasOptionOne() && !GetRefreshState().IsHostReady() && GetRefreshState().GetHost().method_6())
         {
-            GetCurrentView().vmethod_27();
+            GetCurrentView().RenderPending();
         }
     }
 
@@ -878,14 +878,14 @@ internal abstract class ViewControllerBase
                 ChartElementBase view = GetCurrentView();
                 // vmethod_29 reports whether any row in the span mattered; content flag two is
                 // added only when the rows themselves changed.
-                if (view.vmethod_29(pendingRows.Top(), pendingRows.Bottom(), out rowsChanged))
+                if (view.InvalidateRows(pendingRows.Top(), pendingRows.Bottom(), out rowsChanged))
                 {
                     DirtyFlags flags = DirtyFlags.flag_3;
                     if (rowsChanged)
                     {
                         flags |= DirtyFlags.flag_2;
                     }
-                    view.vmethod_22(flags);
+                    view.Invalidate(flags);
                     GetRefreshState().ResetHost();
                 }
             }
@@ -906,7 +906,7 @@ internal abstract class ViewControllerBase
             // Bounds are read from the old view first, so the new view takes over the same area.
             IntRectangle bounds = GetBounds();
             activeView = sheetView;
-            ActiveSheetInfo sheetInfo = GetHost().imethod_5();
+            ActiveSheetInfo sheetInfo = GetHost().GetActiveSheetInfo();
             if (sheetInfo != null)
             {
                 switch (sheetInfo.method_16().Type)
@@ -922,11 +922,11 @@ internal abstract class ViewControllerBase
                         break;
                 }
             }
-            activeView.vmethod_21(sheetInfo, bounds);
+            activeView.AttachSheet(sheetInfo, bounds);
             // The view being left is released only when it differs from the new one.
             if (previous != activeView)
             {
-                previous.vmethod_16();
+                previous.Deactivate();
             }
             GetRefreshState().RemoveOptions(DirtyFlags.flag_1);
         }
@@ -941,7 +941,7 @@ internal abstract class ViewControllerBase
 
     private void FinishViews(RenderContext context)
     {
-        GetCurrentView().method_16(context, true);
+        GetCurrentView().DetachFrom(context, true);
     }
 
     /// <summary>
@@ -952,7 +952,7 @@ internal abstract class ViewControllerBase
     {
         if (previousView != null)
         {
-            previousView.vmethod_8(context, SortOrder2.Custom);
+            previousView.Remove(context, SortOrder2.Custom);
             previousView = null;
         }
         else
@@ -961,15 +961,15 @@ internal abstract class ViewControllerBase
             ResetInactiveView(context, chartView);
             ResetInactiveView(context, sheetView);
         }
-        GetCurrentView().method_15(context);
-        GetCurrentView().method_17(context, true);
+        GetCurrentView().Attach(context);
+        GetCurrentView().CompleteFrom(context, true);
     }
 
     private void ResetInactiveView(RenderContext context, ChartElementBase view)
     {
         if (GetCurrentView() != view)
         {
-            view.vmethod_8(context, SortOrder2.Unsorted);
+            view.Remove(context, SortOrder2.Unsorted);
         }
     }
 }

@@ -9,18 +9,18 @@ internal class ViewFactory : SheetMessageViewBase
 	{
 	}
 
-	internal override ScrollControllerBase CreateSheetViewState()
+	internal override ScrollControllerBase CreateScrollController()
 	{
-		return new ModeBehavior(GetScrollOwner());
+		return new ModeBehavior(GetViewHost());
 	}
 
 	internal override WorkbookCommandHandler CreateFallbackElement()
 	{
-		return new KeyStateAdapter(GetCommandOwner());
+		return new KeyStateAdapter(GetKeyHandler());
 	}
 
 	internal override InteractionTool CreateFallbackHandle()
 	{
-		return new RangeSelectTool(GetToolOwner());
+		return new RangeSelectTool(GetInputHandler());
 	}
 }

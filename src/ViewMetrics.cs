@@ -280,7 +280,7 @@ internal abstract class ViewMetrics
         internal virtual void RenderCellCore(RunStore store, ref RunStore.RunCursor cursor, CellFormat2 format, FormulaNodes.ResultSink result, int maxWidth, out double width, out double height, bool flag)
         {
             var cellFormat = format.method_27();
-            var size = DoublePoint.struct137_0;
+            var size = DoublePoint.Empty;
             var worksheet = store.calculator;
             var workbook = worksheet.method_107();
             var workbookContext = workbook.class1348_0;

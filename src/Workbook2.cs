@@ -2298,7 +2298,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					break;
 				case "codeName":
 					if (this.owningSet.ReadVBA)
-						this.workbookCodeName.method_56(reader.ReadString());
+						this.workbookCodeName.SetText(reader.ReadString());
 					break;
 			}
 		});

@@ -89,7 +89,7 @@ internal abstract class WorkbookCommandHandler
 	[SpecialName]
 	internal ViewControllerBase GetCommandTarget()
 	{
-		return GetWorkbook().ViewController();
+		return GetWorkbook().GetViewController();
 	}
 
 	[SpecialName]
@@ -321,6 +321,6 @@ internal abstract class WorkbookCommandHandler
 
 	internal IWindowBounds FindPane(string name)
 	{
-		return GetWorkbookHost().ShowExplorer(GetWorkbook().Owner(), name);
+		return GetWorkbookHost().ShowExplorer(GetWorkbook().GetOwner(), name);
 	}
 }

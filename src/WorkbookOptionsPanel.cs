@@ -73,7 +73,7 @@ internal class WorkbookOptionsPanel : OptionsPanelBase
 		checkBoxProtectStructure.Checked = workbook.ProtectStructure;
 		// The File password box is checked only when the workbook holds a password; no password
 		// text is ever shown here.
-		checkBoxFilePassword.Checked = RecordSource.NotEquals(GetWorkbook2().password, null);
+		checkBoxFilePassword.Checked = RecordSource.NotEquals(GetWorkbook2().encryptionKey, null);
 		switch (workbook.DisplayDrawingObjects)
 		{
 		case SpreadsheetGear.DisplayDrawingObjects.DisplayShapes:
@@ -146,12 +146,12 @@ internal class WorkbookOptionsPanel : OptionsPanelBase
 		{
 			// Read before the dialog opens: an existing password means this click removes it, none
 			// means this click sets one.
-			bool hasPassword = RecordSource.NotEquals(GetWorkbook2().password, null);
-			InputDialog inputDialog = new InputDialog();
+			bool hasPassword = RecordSource.NotEquals(GetWorkbook2().encryptionKey, null);
+			PasswordDialog inputDialog = new PasswordDialog();
 			if (hasPassword)
 			{
 				inputDialog.SetPrompt("&Password to unprotect workbook:");
-				inputDialog.SetRequireConfirmation(false);
+				inputDialog.SetConfirmationRequired(false);
 				// Removing a password requires typing the current one; the handler rejects a
 				// mismatch.
 				inputDialog.SetPasswordHandler(OnPasswordRequest);
@@ -170,13 +170,13 @@ internal class WorkbookOptionsPanel : OptionsPanelBase
 				{
 					pwd = new RecordSource(inputDialog.GetValue());
 				}
-				GetWorkbook2().SetPassword(pwd);
+				GetWorkbook2().SetLinkState(pwd);
 			}
 			// The box already toggled on click, so it is reset from the workbook's real state;
 			// SetUpdating brackets the change so CheckedChanged does not reopen the dialog.
 			inputDialog.Release();
 			SetUpdating(true);
-			checkBoxFilePassword.Checked = RecordSource.NotEquals(GetWorkbook2().password, null);
+			checkBoxFilePassword.Checked = RecordSource.NotEquals(GetWorkbook2().encryptionKey, null);
 			SetUpdating(false);
 		}
 		else if (sender == radioButtonDisplayShapes || sender == radioButtonHideShapes || sender == radioButtonDisplayPlaceholders)
@@ -199,7 +199,7 @@ internal class WorkbookOptionsPanel : OptionsPanelBase
 	private void OnPasswordRequest(object sender, PasswordEventArgs e)
 	{
 		// Cancel is set when the typed password differs from the stored one, which blocks removal.
-		e.Cancel = !object.Equals(new RecordSource(e.ReadPassword()), GetWorkbook2().password);
+		e.Cancel = !object.Equals(new RecordSource(e.ReadPassword()), GetWorkbook2().encryptionKey);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

@@ -551,7 +551,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		{
 			return null;
 		}
-		return ActiveWorkbookState().imethod_22();
+		return ActiveWorkbookState().GetCommandFactory();
 	}
 
 	/// <summary>
@@ -574,7 +574,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		if (HasWorkbookState())
 		{
-			return ActiveWorkbookState().imethod_25();
+			return ActiveWorkbookState().GetShapeHost();
 		}
 		if (IsHosted())
 		{
@@ -596,7 +596,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		{
 			return null;
 		}
-		return ActiveWorkbookState().imethod_31();
+		return ActiveWorkbookState().GetPageSource();
 	}
 
 	[SpecialName]
@@ -620,7 +620,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		{
 			return null;
 		}
-		return ActiveWorkbookState().imethod_32();
+		return ActiveWorkbookState().GetWindowInfo();
 	}
 
 	[SpecialName]
@@ -906,7 +906,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		if (A_0 != null)
 		{
-			IEditSession @interface = A_0.imethod_61();
+			IEditSession @interface = A_0.GetEditSession();
 			if (@interface != null)
 			{
 				AttachChartWindow(@interface);
@@ -946,7 +946,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		if (HasUiContext())
 		{
-			GetUiContext().imethod_4();
+			GetUiContext().Focus();
 		}
 	}
 
@@ -980,10 +980,10 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		IApplicationWindow @interface = ActiveWorkbookState();
 		if (@interface != null)
 		{
-			savedFirstEditFlag = @interface.imethod_39();
-			savedSecondEditFlag = @interface.imethod_41();
-			@interface.imethod_40(true);
-			@interface.imethod_42(true);
+			savedFirstEditFlag = @interface.GetOutlineSelection();
+			savedSecondEditFlag = @interface.GetThickSelection();
+			@interface.SetOutlineSelection(true);
+			@interface.SetThickSelection(true);
 		}
 	}
 
@@ -992,8 +992,8 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		IApplicationWindow @interface = ActiveWorkbookState();
 		if (@interface != null)
 		{
-			@interface.imethod_40(savedFirstEditFlag);
-			@interface.imethod_42(savedSecondEditFlag);
+			@interface.SetOutlineSelection(savedFirstEditFlag);
+			@interface.SetThickSelection(savedSecondEditFlag);
 		}
 	}
 
@@ -1151,8 +1151,8 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			IApplicationWindow @interface = ActivateWorkbook(range.Worksheet.Workbook, true);
 			if (@interface != null)
 			{
-				@interface.imethod_78(range, A_2, true);
-				@interface.imethod_68(EventKind.const_27);
+				@interface.ScrollTo(range, A_2, true);
+				@interface.RaiseEvent(EventKind.const_27);
 			}
 		}
 		finally
@@ -1244,25 +1244,25 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	internal IWindowBounds ShowChartExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
 	{
-		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		DialogArgs args = DialogArgs.Create(A_1, A_2, A_3, A_4, true, false);
 		return ShowExplorerWithOptions(A_0, "ChartExplorer", args);
 	}
 
 	internal IWindowBounds ShowRangeExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
 	{
-		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		DialogArgs args = DialogArgs.Create(A_1, A_2, A_3, A_4, true, false);
 		return ShowExplorerWithOptions(A_0, "RangeExplorer", args);
 	}
 
 	internal IWindowBounds ShowShapeExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
 	{
-		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		DialogArgs args = DialogArgs.Create(A_1, A_2, A_3, A_4, true, false);
 		return ShowExplorerWithOptions(A_0, "ShapeExplorer", args);
 	}
 
 	internal IWindowBounds ShowWorkbookExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
 	{
-		DialogArgs args = DialogArgs.smethod_0(A_1, A_2, A_3, A_4, true, false);
+		DialogArgs args = DialogArgs.Create(A_1, A_2, A_3, A_4, true, false);
 		return ShowExplorerWithOptions(A_0, "WorkbookExplorer", args);
 	}
 

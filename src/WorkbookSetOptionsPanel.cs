@@ -67,8 +67,8 @@ class WorkbookSetOptionsPanel : OptionsPanelBase
 		
 		// Refresh the validators after their text was replaced above, so their state matches the
 		// workbook set's values.
-		maxIterationsInput.UpdateState();
-        maxChangeInput.UpdateState();
+		maxIterationsInput.ValidateInput();
+        maxChangeInput.ValidateInput();
     }
 
 	internal override void OnAction(object sender) 
@@ -78,9 +78,9 @@ class WorkbookSetOptionsPanel : OptionsPanelBase
 		else if (sender == checkBoxIteration)
 			this.iworkbookSet.Iteration = this.checkBoxIteration.Checked;
         else if (sender == textBoxMaxIterations)
-            this.iworkbookSet.MaxIterations = this.maxIterationsInput.GetInt32Value();
+            this.iworkbookSet.MaxIterations = this.maxIterationsInput.GetParsedInteger();
         else if (sender == textBoxMaxChange)
-            this.iworkbookSet.MaxChange = this.maxChangeInput.GetDoubleValue();
+            this.iworkbookSet.MaxChange = this.maxChangeInput.GetParsedValue();
 		else if (sender==radioButtonCalcAutomatic || sender==radioButtonCalcSemiAutomatic || sender==radioButtonCalcManual) 
         {
 			// Read the group's final state rather than the sender: moving the selection raises

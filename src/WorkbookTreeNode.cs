@@ -141,7 +141,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
     {
         // Editing needs both the controller check and an unprotected workbook structure. Every
         // sheet-level Can* test that calls this goes false when either check fails.
-        return !GetController().method_38() && !workbook.ProtectStructure;
+        return !GetController().HasPendingNotifications() && !workbook.ProtectStructure;
     }
 
     #region Nested type: WorkbookSetNode
@@ -179,7 +179,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal override bool CanAddWorkbook()
         {
-            return !GetController().method_38();
+            return !GetController().HasPendingNotifications();
         }
 
 
@@ -197,7 +197,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         {
             Tag = "AddWorkbook";
             bool added;
-            WorkbookSetCommand.AddWorkbookCommand command = GetController().method_97(fileName, out added);
+            WorkbookSetCommand.AddWorkbookCommand command = GetController().SaveWorkbookAs(fileName, out added);
             if (!added)
             {
                 Tag = null;
@@ -214,7 +214,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal override bool CanRefreshWorkbooks()
         {
-            return !GetController().method_38();
+            return !GetController().HasPendingNotifications();
         }
 
 
@@ -434,13 +434,13 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal override bool CanClose()
         {
-            return !GetController().method_38();
+            return !GetController().HasPendingNotifications();
         }
 
 
         internal override void OnStateChanged(bool first, bool second)
         {
-            GetController().method_101(GetWorkbook(), first, second);
+            GetController().SaveWorkbookLocked(GetWorkbook(), first, second);
         }
 
         [SpecialName]
@@ -452,13 +452,13 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal override bool CanCopy()
         {
-            return !GetController().method_38();
+            return !GetController().HasPendingNotifications();
         }
 
 
         internal override void OnActivate()
         {
-            GetController().method_96(GetWorkbook());
+            GetController().CloseWorkbook(GetWorkbook());
         }
 
         [SpecialName]
@@ -470,7 +470,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal override bool CanDragNode()
         {
-            return !GetController().method_38();
+            return !GetController().HasPendingNotifications();
         }
 
 
@@ -859,7 +859,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal override bool CanDragNode()
         {
-            return !GetController().method_38();
+            return !GetController().HasPendingNotifications();
         }
 
 
@@ -1102,7 +1102,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
             {
                 // With no range from the validator, the new name falls back to cell A1 of this
                 // node's worksheet. For workbook scope it falls back to A1 of the first worksheet.
-                IRange range = GetValidator().method_72();
+                IRange range = GetValidator().SelectionRange;
                 if (range == null)
                 {
                     if (IsWorksheetScoped())
@@ -1181,7 +1181,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
         [SpecialName]
         internal bool CanAddName()
         {
-            if (GetController().method_38())
+            if (GetController().HasPendingNotifications())
             {
                 return false;
             }
@@ -1571,7 +1571,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
 
         internal override void ApplyValue(OptionsPanelBase panel)
         {
-            ((PageSetupMarginsView) panel).method_19(worksheet);
+            ((PageSetupMarginsView) panel).SetPrintable(worksheet);
         }
 
         internal void LoadMargins(IWorksheet value)
@@ -1724,7 +1724,7 @@ internal abstract class WorkbookTreeNode : ExplorerNode
 
         internal override void ApplyValue(OptionsPanelBase panel)
         {
-            ((PageSetupSheetPanel) panel).method_19(worksheet);
+            ((PageSetupSheetPanel) panel).SetPrintable(worksheet);
         }
 
         internal void LoadSheetOptions(IWorksheet value)

@@ -13,16 +13,16 @@ internal partial class Worksheet2
 			return;
 		if (value is System.Double)
 		{
-			this.SetDoubleValue(row, col, (double)value, true);
+			this.SetCellNumber(row, col, (double)value, true);
 		}
 		else if (value is System.String)
 		{
 			string text = (string)value;
 			// An empty string clears the cell unless its number format is Text. With a Text format
 			// the empty string is kept as a value.
-			if (text.Length == 0 && !(this.GetCellAt(row, col).GetNumberFormat().IsText()))
+			if (text.Length == 0 && !(this.GetCellAt(row, col).NumberFormat().FirstIsText()))
 			{
-				this.ClearCell(row, col);
+				this.ClearCells(row, col, 1, true);
 				return;
 			}
 			// Text may be parsed as a number, date or formula in the workbook's reference style;
@@ -33,11 +33,11 @@ internal partial class Worksheet2
 		}
 		else if (value is System.Int32)
 		{
-			this.SetNumberValue(row, col, (int)value, true);
+			this.SetCellNumber(row, col, (int)value, true);
 		}
 		else if (value is System.Boolean)
 		{
-			this.SetBoolValue(row, col, (bool)value);
+			this.SetCellLogical(row, col, (bool)value);
 		}
 		else if (value is System.DateTime)
 		{
@@ -45,8 +45,8 @@ internal partial class Worksheet2
 			// base, then go in as a plain number; a date format is added only when the cell lacks
 			// one.
 			double num = DateHelper.SerialFromTicks(((System.DateTime)value).Ticks, this.parentWorkbook.Date1904);
-			this.SetNumberValue(row, col, num, true);
-			if (DateHelper.IsValidSerial(num, this.parentWorkbook.Date1904) && this.GetCellAt(row, col).GetNumberFormat().IsDateTime() == false)
+			this.SetCellNumber(row, col, num, true);
+			if (DateHelper.IsValidSerial(num, this.parentWorkbook.Date1904) && this.GetCellAt(row, col).NumberFormat().FirstHasTime() == false)
 			{
 				// Serials below 1 carry only a time of day, so they get built-in format 21. A
 				// whole serial such as 45000.0 gets 14 (date only), and a serial with a fraction
@@ -56,16 +56,16 @@ internal partial class Worksheet2
 				int formatID = hasDate
 					? (hasTime ? 22 : 14)
 					: 21;
-				this.SetStyleRange(row, row, col, this.parentWorkbook.GetNumberFormats().GetBuiltIn(formatID));
+				this.SetStyleRange(row, row, col, this.parentWorkbook.GetFontCollectionState().GetEntry(formatID));
 			}
 		}
 		else if (value == null || value == System.DBNull.Value)
 		{
 			// Null and DBNull clear only a cell that holds a value. cellRef is refreshed because
 			// clearing changes the ranges it covers. An empty cell is left alone.
-			if (this.HasValueAt(row, col))
+			if (this.HasContent(row, col))
 			{
-				this.ClearValues(row, col, 1, true);
+				this.ClearCells(row, col, 1, true);
 				cellRef.RefreshRanges();
 				this.SetRowFlag(col, false);
 			}
@@ -73,23 +73,23 @@ internal partial class Worksheet2
 		}
 		else if (value is ValueError)
 		{
-			this.SetErrorValue(row, col, (ValueError)value);
+			this.SetCellError(row, col, (ValueError)value);
 		}
 		else if (value is System.Decimal)
 		{
-			this.SetDoubleValue(row, col, (double)(decimal)value, true);
+			this.SetCellNumber(row, col, (double)(decimal)value, true);
 		}
 		else if (value is System.Int64)
 		{
-			this.SetNumberValue(row, col, (long)value, true);
+			this.SetCellNumber(row, col, (long)value, true);
 		}
 		else if (value is System.Int16)
 		{
-			this.SetNumberValue(row, col, (short)value, true);
+			this.SetCellNumber(row, col, (short)value, true);
 		}
 		else if (value is System.Single)
 		{
-			this.SetDoubleValue(row, col, (float)value, true);
+			this.SetCellNumber(row, col, (float)value, true);
 		}
 		else if (value is System.Char)
 		{
@@ -97,7 +97,7 @@ internal partial class Worksheet2
 		}
 		else if (value is System.Byte)
 		{
-			this.SetNumberValue(row, col, (byte)value, true);
+			this.SetCellNumber(row, col, (byte)value, true);
 		}
 		else if (value is FormulaNodes.ResultSink)
 		{
@@ -106,16 +106,16 @@ internal partial class Worksheet2
 			{
 			// Every result kind other than number, text or logical is stored as its error value.
 			default:
-				this.SetErrorValue(row, col, result.GetErrorValue());
+				this.SetCellError(row, col, result.GetErrorValue());
 				break;
 			case FormulaNodes.ArgumentKind.Number2:
-				this.SetNumberValue(row, col, result.NumericValue, true);
+				this.SetCellNumber(row, col, result.NumericValue, true);
 				break;
 			case FormulaNodes.ArgumentKind.Name2:
-				this.SetTextFromBuffer(row, col, ref result.TextValue);
+				this.SetTextInternal(row, col, ref result.TextValue);
 				break;
 			case FormulaNodes.ArgumentKind.Boolean:
-				this.SetBoolValue(row, col, result.GetLogical());
+				this.SetCellLogical(row, col, result.GetLogical());
 				break;
 			}
 		}
@@ -130,7 +130,7 @@ internal partial class Worksheet2
 		else
 		{
 			// Any type not listed above is rejected instead of being converted through ToString.
-			throw new System.ArgumentException(this.GetMessages().InvalidValueType);
+			throw new System.ArgumentException(this.GetFormatter().InvalidValueType);
 		}
 		this.SetRowFlag(col, false);
 	}
@@ -221,7 +221,7 @@ internal partial class Worksheet2
 		this.SynchronizeRowState();
 		// One state slot per column, capped at 256 because the format has at most 256 columns.
 		// SharedLastRow -1 means no shared formula is open in that column.
-		Worksheet2.RowState[] rowStates = new Worksheet2.RowState[System.Math.Min(this.columnRuns.Length, 256)];
+		Worksheet2.RowState[] rowStates = new Worksheet2.RowState[System.Math.Min(this.rowBlocks.Length, 256)];
 		for (int i = 0; i < rowStates.Length; i++)
 		{
 			rowStates[i].SharedLastRow = -1;
@@ -229,7 +229,7 @@ internal partial class Worksheet2
 		// Chart sheets write only their chart stream and none of the cell records below.
 		if (this.Type == SpreadsheetGear.SheetType.Chart)
 		{
-			this.GetOrCreateChart().WriteChart(writer, false);
+			this.GetOrCreateChart().WriteChartBody(writer, false);
 			return;
 		}
 		WorkbookContext.LoadSettings2 calcSettings = this.workbookSet.GetCalcSettings();
@@ -237,7 +237,7 @@ internal partial class Worksheet2
 		Worksheet2.PageSetup2 pageSetup = this.GetPageSetup();
 		CalcEngine calcEngine = this.GetCalcEngine();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CalcMode);
-		writer.WriteShort((short)calcSettings.Calculation);
+		writer.WriteShort((short)calcSettings.Mode);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CalcCount);
 		writer.WriteShort(calcSettings.GetIterationCount());
@@ -246,13 +246,13 @@ internal partial class Worksheet2
 		writer.WriteShort((short)calcSettings.ReferenceStyle);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Iteration);
-		writer.WriteBool16(calcSettings.Iterative);
+		writer.WriteBool16(calcSettings.IterationEnabled);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Delta);
-		writer.WriteDoubleValue(calcSettings.MaxChange);
+		writer.WriteDoubleValue(calcSettings.MaxChange2);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.SaveRecalc);
-		writer.WriteBool16(calcSettings.SaveRecalc);
+		writer.WriteBool16(calcSettings.Enabled);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.PrintHeaders);
 		writer.WriteBool16(pageSetup.PrintHeadings2);
@@ -264,7 +264,7 @@ internal partial class Worksheet2
 		writer.WriteBool16(pageSetup.GridLinesSet);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Guts);
-		this.OutlinePrefs.WriteGuts(writer);
+		this.OutlinePrefs.Write(writer);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DefaultRowHeight);
 		int options = 0;
@@ -300,15 +300,15 @@ internal partial class Worksheet2
 		{
 			options |= 1;
 		}
-		if (this.OutlinePrefs.ApplyStyles)
+		if (this.OutlinePrefs.IsAutoStyle)
 		{
 			options |= CustomWidthFlag;
 		}
-		if (this.OutlinePrefs.SummaryRowsBelow)
+		if (this.OutlinePrefs.SummaryBelow)
 		{
 			options |= 64;
 		}
-		if (this.OutlinePrefs.SummaryColumnsRight)
+		if (this.OutlinePrefs.SummaryRight)
 		{
 			options |= 128;
 		}
@@ -316,7 +316,7 @@ internal partial class Worksheet2
 		{
 			options |= 256;
 		}
-		if (view.DisplayOutline())
+		if (view.DisplayOutline)
 		{
 			options |= 1024;
 		}
@@ -326,14 +326,14 @@ internal partial class Worksheet2
 		this.FirstPageHeaderFooter.WriteBreaks(writer);
 		pageSetup.WriteHeader(ref writer.textBuffer);
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Header);
-		if (writer.textBuffer.GetLength() != 0)
+		if (writer.textBuffer.Length() != 0)
 		{
 			writer.WriteCellRange(ref writer.textBuffer);
 		}
 		writer.FinishRecord();
 		pageSetup.WriteFooter(ref writer.textBuffer);
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Footer);
-		if (writer.textBuffer.GetLength() != 0)
+		if (writer.textBuffer.Length() != 0)
 		{
 			writer.WriteCellRange(ref writer.textBuffer);
 		}
@@ -461,7 +461,7 @@ internal partial class Worksheet2
 			int lastCol = lastCell;
 			int height = this.rowHeights.GetValue(row);
 			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlags.GetValue(row) & 65279);
-			CellFormat2 rowFormat = this.rowFormats.GetValue(row);
+			CellFormat2 rowFormat = this.rowFormats[row];
 			if (col > lastCol && (object)rowFormat == (object)this.columnFormats.DefaultValue() && this.columnFormats.IsEmpty())
 			{
 				rowFormat = null;
@@ -509,7 +509,7 @@ internal partial class Worksheet2
 			}
 			writer.WriteShort(options);
 			// Rows without their own format point at XF index 15.
-			options = ((rowFormat != null) ? rowFormat.GetXfIndex() : 15);
+			options = ((rowFormat != null) ? rowFormat.Index() : 15);
 			if ((flags & Worksheet2.RowFlags.ThickTop) != 0)
 			{
 				options |= 4096;
@@ -527,15 +527,15 @@ internal partial class Worksheet2
 				int blankEnd;
 				if (col < rowStates.Length)
 				{
-					RunStore store = this.columnRuns[col];
+					RunStore store = this.rowBlocks[col];
 					// Each column keeps its own cursor position so seeks move forward only as the
 					// rows advance.
-					cursor.Seek(store, ref rowStates[col].Position, row);
+					cursor.SetAndLocate(store, ref rowStates[col].Position, row);
 					if (cursor.Kind != RunStore.RunKind.Blank)
 					{
 						format = this.GetCellAt(row, col);
 						FormulaNodes.ResultWriter result = writer.Compressor;
-						store.Runs.Items[cursor.RunIndex].LoadValue(store, row, result, false);
+						store.struct18_0.Items[cursor.SegmentIndex].LoadValue(store, row, result, false);
 						if (cursor.Kind == RunStore.RunKind.Formula)
 						{
 							formulaCursor.Load(store, ref cursor);
@@ -670,9 +670,9 @@ internal partial class Worksheet2
 										// Multi-cell anchors are shifted by one row and one column
 										// before being written as the reference.
 										int edge = bounds.Top();
-										bounds.Top(edge + 1);
+										bounds.start.Row = edge + 1;
 										edge = bounds.FirstColumn();
-										bounds.FirstColumn(edge + 1);
+										bounds.start.Column = edge + 1;
 									}
 									writer.WriteShort(5);
 									writer.WriteByte(isRange ? 1 : 2);
@@ -680,7 +680,7 @@ internal partial class Worksheet2
 									writer.WriteShort(bounds.FirstColumn());
 									// Only the top-left cell of an array or table writes the Array
 									// or Table record; the other cells hold just the reference.
-									if (formulaCursor.GetRow() == bounds.Top() && formulaCursor.GetColumn() == bounds.FirstColumn())
+									if (formulaCursor.GetRow() == bounds.Top && formulaCursor.GetColumn() == bounds.FirstColumn)
 									{
 										writer.FinishRecord();
 										if (isRange)
@@ -748,8 +748,8 @@ internal partial class Worksheet2
 											writer.WriteShort(options);
 											if (!rangeNode.startInvalid)
 											{
-												writer.WriteShort(corner.Row());
-												writer.WriteShort(corner.Column());
+												writer.WriteShort(corner.Row);
+												writer.WriteShort(corner.Column);
 											}
 											else
 											{
@@ -760,8 +760,8 @@ internal partial class Worksheet2
 											corner = rangeNode.GetBottomRight();
 											if (!rangeNode.endInvalid)
 											{
-												writer.WriteShort(corner.Row());
-												writer.WriteShort(corner.Column());
+												writer.WriteShort(corner.Row);
+												writer.WriteShort(corner.Column);
 											}
 											else
 											{
@@ -798,7 +798,7 @@ internal partial class Worksheet2
 								writer.WriteShort(row);
 								writer.WriteShort(col);
 								writer.WriteNameReference(format);
-								writer.WriteInt32(writer.MapIndex(store.StringIds.Values[cursor.ValueIndex]));
+								writer.WriteInt32(writer.MapIndex(store.struct16_2.items[cursor.Index]));
 								break;
 							case FormulaNodes.ArgumentKind.Number2:
 								// Numbers that fit the RK encoding are packed with their RK
@@ -810,9 +810,9 @@ internal partial class Worksheet2
 									bool wroteMulRk = false;
 									if (col < lastCol && col + 1 < rowStates.Length)
 									{
-										store = this.columnRuns[col + 1];
-										cursor.Seek(store, ref rowStates[col + 1].Position, row);
-										if (cursor.Kind == RunStore.RunKind.Value && nextRk.EncodeRk(store.Numbers.Values[cursor.ValueIndex]))
+										store = this.rowBlocks[col + 1];
+										cursor.SetAndLocate(store, ref rowStates[col + 1].Position, row);
+										if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.struct16_0.items[cursor.Index]))
 										{
 											writer.WriteRecordHeader(BiffRecordWriter.RecordType2.MulRk);
 											writer.WriteShort(row);
@@ -832,9 +832,9 @@ internal partial class Worksheet2
 												done = true;
 												if (col < lastCol && col + 1 < rowStates.Length)
 												{
-													store = this.columnRuns[col + 1];
-													cursor.Seek(store, ref rowStates[col + 1].Position, row);
-													if (cursor.Kind == RunStore.RunKind.Value && nextRk.EncodeRk(store.Numbers.Values[cursor.ValueIndex]))
+													store = this.rowBlocks[col + 1];
+													cursor.SetAndLocate(store, ref rowStates[col + 1].Position, row);
+													if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.struct16_0.items[cursor.Index]))
 													{
 														col++;
 														done = false;
@@ -939,12 +939,12 @@ internal partial class Worksheet2
 		if (this.shapes != null && this.shapes.Count != 0)
 		{
 			DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.WriteShapes(this.shapes, writer.PrimaryBuffer());
-			if (view.SelectedShapes != null)
+			if (view.Selection != null)
 			{
-				int count = view.SelectedShapes.Count;
+				int count = view.Selection.Count;
 				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.MsoDrawingSelection);
 				// The shape written first in the selection record is the last one selected.
-				DrawingTypes.ShapeImpl shape = (DrawingTypes.ShapeImpl)view.SelectedShapes[count - 1];
+				DrawingTypes.ShapeImpl shape = (DrawingTypes.ShapeImpl)view.Selection[count - 1];
 				writer.WriteUInt32(4044947456u);
 				writer.WriteInt32(12 + count * 4);
 				writer.WriteInt32(count);
@@ -952,25 +952,25 @@ internal partial class Worksheet2
 				writer.WriteInt32(shape.MsoID);
 				for (int j = 0; j < count; j++)
 				{
-					shape = (DrawingTypes.ShapeImpl)view.SelectedShapes[j];
+					shape = (DrawingTypes.ShapeImpl)view.Selection[j];
 					writer.WriteInt32(shape.MsoID);
 				}
 				writer.FinishRecord();
 			}
 		}
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
-		Worksheet2.ColumnOutline.RowFlags viewOptions = view.Options;
-		if (this.parentWorkbook.BookWindow.GetActiveTabIndex() == this.Index)
+		Worksheet2.ColumnOutline.RowFlags viewOptions = view.viewFlags;
+		if (this.parentWorkbook.windowInfo.ActiveTabIndex() == this.Index)
 		{
 			// The active tab is also marked as selected and paged.
-			viewOptions |= (Worksheet2.ColumnOutline.RowFlags.TabSelected | Worksheet2.ColumnOutline.RowFlags.Paged);
+			viewOptions |= (Worksheet2.ColumnOutline.RowFlags)0x600;
 		}
 		writer.WriteShort((ushort)viewOptions);
-		writer.WriteShort(System.Math.Min(view.GetTopRow(), 65535));
-		writer.WriteShort(System.Math.Min(view.GetLeftColumn(), 255));
-		writer.WriteShort(view.HasAutomaticGridColor() ? 64 : view.GridColorIndex);
+		writer.WriteShort(System.Math.Min(view.GetScrollRowOrigin(), 65535));
+		writer.WriteShort(System.Math.Min(view.GetScrollColumnOrigin(), 255));
+		writer.WriteShort(view.IsAutomaticGridline() ? 64 : view.GridlineColorId);
 		writer.WritePadding(2);
-		writer.WriteShort(view.PageBreakZoom);
+		writer.WriteShort(view.WorkbookViewId);
 		writer.WriteShort(view.Zoom);
 		writer.WritePadding(4);
 		writer.FinishRecord();
@@ -985,24 +985,24 @@ internal partial class Worksheet2
 		if (paneCount != 1)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pane);
-			writer.WriteShort(view.PaneSplit.HorizontalSplit);
-			writer.WriteShort(view.PaneSplit.VerticalSplit);
-			writer.WriteShort(System.Math.Min(view.PaneSplit.GetTopRow(), 65535));
-			writer.WriteShort(System.Math.Min(view.PaneSplit.GetLeftColumn(), 255));
-			writer.WriteShort((int)view.ActivePane.GetKind());
+			writer.WriteShort(view.splitState.SplitColumn);
+			writer.WriteShort(view.splitState.SplitRow);
+			writer.WriteShort(System.Math.Min(view.splitState.GetScrollRow(), 65535));
+			writer.WriteShort(System.Math.Min(view.splitState.GetScrollColumn(), 255));
+			writer.WriteShort((int)view.ActivePane2.GetPosition());
 			writer.FinishRecord();
 		}
 		for (int i = 0; i < paneCount; i++)
 		{
-			Worksheet2.ColumnOutline.ColumnKind paneKind = view.GetPaneKind(i);
+			Worksheet2.ColumnOutline.ColumnKind paneKind = view.GetPaneForIndex(i);
 			Worksheet2.ColumnOutline.ColumnRule pane = view.GetPane(paneKind);
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Selection);
 			writer.WriteByte((int)paneKind);
-			Worksheet2.CellArea selection = pane.GetActiveCell();
+			Worksheet2.CellArea selection = pane.GetActiveRange();
 			writer.WriteShort(System.Math.Min(selection.Row, 65535));
 			writer.WriteShort(System.Math.Min(selection.Column, 255));
-			writer.WriteShort(pane.GetActiveAreaIndex());
-			selection = pane.GetSelection();
+			writer.WriteShort(pane.GetActiveCellIndex());
+			selection = pane.GetSelectedRange();
 			writer.WriteShort(selection.GetAreaCount());
 			for (int j = 0; j < selection.GetAreaCount(); j++)
 			{
@@ -1064,10 +1064,10 @@ internal partial class Worksheet2
 				writer.FinishRecord();
 			}
 		}
-		this.DataValidations.WriteRecords(writer);
-		this.ConditionalFormats.WriteRecords(writer);
+		this.DataValidations.WriteBinary(writer);
+		this.ConditionalFormats.ApplyOperation(writer);
 		this.Hyperlinks2.WriteRecords(writer);
-		if (this.codeName.GetLength() != 0)
+		if (this.codeName.Length() != 0)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CodeName);
 			writer.WriteCellRange(ref this.codeName);

@@ -7,7 +7,7 @@ using SpreadsheetGear.Advanced.Cells;
 
 internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrintable, IWorksheet, ISheet, IValues, ITabStyle, ITab
 {
-    private static IndexAction indexAction = new IndexAction(smethod_15);
+    private static IndexAction indexAction = new IndexAction(ThrowIfArrayFormula);
     private static RangeMap[] emptyColumnMaps = new RangeMap[0];
 
     private bool TryExtendSharedFormula(RunStore.RangeCursor A_0, int A_1, int A_2, int A_3, out int A_4, out int A_5, RowState[] A_6, int A_7, int A_8, int A_9)
@@ -16,16 +16,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // right, as long as the adjacent cells hold the same formula node instance. Returns true
         // only when the block covers at least A_8 cells; on false both outputs equal the anchor.
         int boundsIndex = A_0.method_13();
-        RunStore.RunBounds[] bounds = method_108().method_78();
+        RunStore.RunBounds[] bounds = GetWorkbookSet().GetStyleTables();
         FormulaNodes.FormulaNode formula = bounds[boundsIndex].method_37();
         int boundEnd = bounds[boundsIndex].int_8;
-        // Extension is tried only when the setting in class1348_0.bool_3 is off, and only if the
+        // Extension is tried only when the setting in workbookSet.noSharedFormulas is off, and only if the
         // current run reaches past the anchor row or the formula node is used more than once. A
         // single-use, single-row node has nothing to share.
-        if (!workbookSet.bool_3 && (A_1 < boundEnd || formula.GetUseCount() > 1u))
+        if (!workbookSet.noSharedFormulas && (A_1 < boundEnd || formula.GetUseCount() > 1u))
         {
             RunStore store = bounds[boundsIndex].class1256_0;
-            RunStore.RunSpec spec = store.struct18_0.gparam_0[A_6[A_2].Position];
+            RunStore.RunSpec spec = store.struct18_0.Items[A_6[A_2].Position];
             int limit = Math.Min(A_3, spec.method_9());
             // Caps the height so the block never exceeds A_9 cells. For example, with A_9 = 255
             // and A_1 = 10, the limit becomes 264 at most.
@@ -43,7 +43,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     break;
                 }
-                boundsIndex = store.struct16_1.gparam_1[spec.int_2 + (lastRow + 1 - spec.int_0)].method_21();
+                boundsIndex = store.struct16_1.items[spec.int_2 + (lastRow + 1 - spec.int_0)].method_21();
                 if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
                 {
                     break;
@@ -53,8 +53,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             int lastColumn = A_2;
             RunStore.RunCursor cursor = default(RunStore.RunCursor);
             // Widens one column at a time. The loop stops before the area would reach A_9 cells,
-            // or when the next column is still covered by an earlier shared block (its int_1 is at
-            // or past the anchor row).
+            // or when the next column is still covered by an earlier shared block (its SharedLastRow
+            // is at or past the anchor row).
             for (; lastColumn + 1 < A_6.Length; lastColumn++)
             {
                 if ((lastColumn - A_2 + 2) * (lastRow - A_1 + 1) >= A_9 || A_6[lastColumn + 1].SharedLastRow >= A_1)
@@ -62,14 +62,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     break;
                 }
                 store = rowBlocks[lastColumn + 1];
-                cursor.method_6(store, ref A_6[lastColumn + 1].Position, A_1);
+                cursor.SetAndLocate(store, ref A_6[lastColumn + 1].Position, A_1);
                 // A neighbouring column can join only if it holds a formula run (const_1) at the
                 // anchor row, and that run reaches at least to lastRow.
-                if (cursor.enum170_0 != RunStore.RunKind.const_1)
+                if (cursor.Kind != RunStore.RunKind.Formula)
                 {
                     break;
                 }
-                spec = store.struct18_0.gparam_0[cursor.int_2];
+                spec = store.struct18_0.Items[cursor.SegmentIndex];
                 if (spec.method_9() < lastRow)
                 {
                     break;
@@ -79,7 +79,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // node. scanRow stops short of lastRow + 1 when a different node appears.
                 while (true)
                 {
-                    boundsIndex = store.struct16_1.gparam_1[spec.int_2 + (scanRow - spec.int_0)].method_21();
+                    boundsIndex = store.struct16_1.items[spec.int_2 + (scanRow - spec.int_0)].method_21();
                     if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
                     {
                         break;
@@ -102,8 +102,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 A_4 = lastRow;
                 A_5 = lastColumn;
                 // Records the block on each covered column so later rows emit only the "t"/"si"
-                // reference: int_1 is the last covered row, int_0 is the shared index, and short_0
-                // is the first column.
+                // reference: SharedLastRow is the last covered row, SharedRow is the shared index,
+                // and SharedColumn is the first column.
                 for (int i = A_2; i <= lastColumn; i++)
                 {
                     A_6[i].SharedLastRow = lastRow;
@@ -121,10 +121,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     internal void WriteSheetData(ElementWriter2 A_0)
     {
         RowState[] states = new RowState[rowBlocks.Length];
-        // When class1348_0.bool_2 is set, the step is so large that lastWritten + step never
+        // When workbookSet.isEnabled is set, the step is so large that lastWritten + step never
         // equals the current index, so every row and cell gets an explicit "r". Otherwise "r" is
         // written only when an index is skipped.
-        int addressStep = workbookSet.bool_2 ? 1073741823 : 1;
+        int addressStep = workbookSet.isEnabled ? 1073741823 : 1;
         for (int i = 0; i < states.Length; i++)
         {
             // -1 means that no shared block covers the column yet, so any row is past it.
@@ -136,7 +136,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         FormulaNodes.ResultWriter result = new FormulaNodes.ResultWriter();
         // Bit 0x100 is masked out of row flags before comparison, both here and for each row, so
         // that bit alone never forces a row to be written.
-        RowFlags defaultRowFlags = (RowFlags)(ushort)(rowFlags.GetDefaultValue() & 0xFEFF);
+        RowFlags defaultRowFlags = (RowFlags)(ushort)(this.rowFlags.GetDefaultValue() & 0xFEFF);
         int lastRowWritten = -1;
         int firstColumn = selectionBounds.FirstColumn();
         int lastColumn = selectionBounds.LastColumn();
@@ -162,7 +162,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             int column = dataFirstColumn;
             int endColumn = dataLastColumn;
             int height = rowHeights.GetValue(row);
-            RowFlags rowFlags = (RowFlags)(ushort)(rowFlags.GetValue(row) & 0xFEFF);
+            RowFlags rowFlags = (RowFlags)(ushort)(this.rowFlags.GetValue(row) & 0xFEFF);
             CellFormat2 rowStyle = rowFormats[row];
             // A row style equal to the column default adds nothing, but only if no column carries
             // its own style.
@@ -175,7 +175,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // Skips a whole stretch of empty rows at once by jumping to the nearest point
                 // where data, row style, flags or height can change. The -1 is there because the
                 // loop will increment.
-                row = ArrayUtil.Min(nextDataRow, rowFormats.NextBoundary(row), rowFlags.NextBoundary(row), rowHeights.NextBoundary(row)) - 1;
+                row = ArrayUtil.Min(nextDataRow, rowFormats.NextBoundary(row), this.rowFlags.NextBoundary(row), rowHeights.NextBoundary(row)) - 1;
                 continue;
             }
             writer.WriteStartElement("row");
@@ -219,9 +219,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 // "s" is written only for a non-zero style index, but customFormat is set for any
                 // row style.
-                if (rowStyle.method_1() != 0)
+                if (rowStyle.GetIndex2() != 0)
                 {
-                    A_0.WriteIntAttribute("s", rowStyle.method_8());
+                    A_0.WriteIntAttribute("s", rowStyle.Index());
                 }
                 A_0.WriteBoolAttribute("customFormat", true);
             }
@@ -235,10 +235,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 if (column < states.Length)
                 {
                     RunStore store = rowBlocks[column];
-                    cursor.method_6(store, ref states[column].Position, row);
-                    if (cursor.enum170_0 != RunStore.RunKind.const_4)
+                    cursor.SetAndLocate(store, ref states[column].Position, row);
+                    if (cursor.Kind != RunStore.RunKind.const_4)
                     {
-                        if (cursor.enum170_0 == RunStore.RunKind.const_1)
+                        if (cursor.Kind == RunStore.RunKind.Formula)
                         {
                             rangeCursor.method_7(store, ref cursor);
                         }
@@ -249,12 +249,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             writer.WriteAttributeString("r", workbookSet.GetAddress(row, column));
                         }
                         lastColumnWritten = column;
-                        int styleIndex = cellStyle.method_8();
+                        int styleIndex = cellStyle.Index();
                         if (styleIndex != 0)
                         {
                             A_0.WriteIntAttribute("s", styleIndex);
                         }
-                        store.struct18_0.gparam_0[cursor.int_2].method_36(store, row, result, false);
+                        store.struct18_0.Items[cursor.SegmentIndex].method_36(store, row, result, false);
                         switch (result.GetKind())
                         {
                             case FormulaNodes.ArgumentKind.Number2:
@@ -264,7 +264,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 // A string result is a shared-string reference ("s") for a
                                 // constant, but an inline formula string ("str") for a formula
                                 // cell.
-                                writer.WriteAttributeString("t", cursor.enum170_0 != RunStore.RunKind.const_1 ? "s" : "str");
+                                writer.WriteAttributeString("t", cursor.Kind != RunStore.RunKind.Formula ? "s" : "str");
                                 break;
 
                             case FormulaNodes.ArgumentKind.Boolean:
@@ -275,7 +275,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 writer.WriteAttributeString("t", "e");
                                 break;
                         }
-                        if (cursor.enum170_0 == RunStore.RunKind.const_1)
+                        if (cursor.Kind == RunStore.RunKind.Formula)
                         {
                             FormulaNodes.FormulaNode formula = rangeCursor.method_84();
                             // Marks the formula for always-calculate if it is unevaluated, or if
@@ -295,14 +295,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         A_0.WriteBoolAttribute("aca", true);
                                     }
-                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.method_23(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
+                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
                                     if (alwaysCalculate)
                                     {
                                         A_0.WriteBoolAttribute("ca", true);
                                     }
-                                    workbookSet.struct98_1.method_16(0);
-                                    rangeCursor.method_69(ref workbookSet.class724_0.Context.struct84_0, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
+                                    workbookSet.nameBuffer.SetLength(0);
+                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.nameBuffer, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.nameBuffer, 1);
                                     A_0.CloseElement();
                                 }
                                 else if (alwaysCalculate)
@@ -326,7 +326,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         A_0.WriteBoolAttribute("aca", true);
                                     }
-                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.method_23(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
+                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
                                     // The table is treated as two-dimensional only when both
                                     // IsWholeRow and IsRightBounded hold, and only then is r2
                                     // written.
@@ -374,14 +374,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         A_0.WriteStringAttribute("t", "shared");
                                         A_0.WriteIntAttribute("si", sharedIndex);
-                                        A_0.WriteBufferAttributeByValue("ref", workbookSet.method_23(row, column, sharedLastRow, sharedLastColumn));
+                                        A_0.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(row, column, sharedLastRow, sharedLastColumn));
                                         // The index is incremented only after the value has been
                                         // used, so shared indexes run 0, 1, 2 in document order.
                                         sharedIndex++;
                                     }
-                                    workbookSet.struct98_1.method_16(0);
-                                    rangeCursor.method_69(ref workbookSet.class724_0.Context.struct84_0, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
+                                    workbookSet.nameBuffer.SetLength(0);
+                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.nameBuffer, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.nameBuffer, 1);
                                 }
                                 else
                                 {
@@ -398,12 +398,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 break;
 
                             case FormulaNodes.ArgumentKind.Name2:
-                                if (cursor.enum170_0 != RunStore.RunKind.const_1)
+                                if (cursor.Kind != RunStore.RunKind.Formula)
                                 {
                                     writer.WriteStartElement("v");
                                     // Constant strings are written as their shared-string table
                                     // index.
-                                    writer.WriteValue(A_0.PackageContext().MapSheetId(store.struct16_2.gparam_1[cursor.int_1]));
+                                    writer.WriteValue(A_0.PackageContext().MapSheetId(store.struct16_2.items[cursor.Index]));
                                     writer.WriteEndElement();
                                 }
                                 else
@@ -417,7 +417,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 break;
 
                             case FormulaNodes.ArgumentKind.ErrorValue:
-                                writer.WriteElementString("v", method_136().method_51(result.method_0()));
+                                writer.WriteElementString("v", GetFormatter().ErrorText(result.method_0()));
                                 break;
                         }
                         writer.WriteEndElement();
@@ -438,7 +438,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             writer.WriteAttributeString("r", workbookSet.GetAddress(row, column));
                         }
                         lastColumnWritten = column;
-                        int styleIndex = cellStyle.method_8();
+                        int styleIndex = cellStyle.Index();
                         if (styleIndex != 0)
                         {
                             A_0.WriteIntAttribute("s", styleIndex);
@@ -530,7 +530,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             if (column < rowBlocks.Length)
             {
                 int next;
-                hasContent |= rowBlocks[column].method_43(A_4, out next);
+                hasContent |= rowBlocks[column].TryGetNextBoundary(A_4, out next);
                 if (next < A_2)
                 {
                     A_2 = next;
@@ -651,7 +651,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
         if (A_1 < rowBlocks.Length)
         {
-            return rowBlocks[A_1].method_128(A_0);
+            return rowBlocks[A_1].GetRunInfos(A_0);
         }
         return null;
     }
@@ -662,10 +662,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // current length and dimensionLastColumn, capped at 16384. New columns start with the
         // default style over rows 0 to 1048575.
         RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, columnFormatMaps.Length, dimensionLastColumn, 16384)];
-        ArrayUtil.smethod_8(columnFormatMaps, columns, columnFormatMaps.Length);
+        ArrayUtil.CopyElements(columnFormatMaps, columns, columnFormatMaps.Length);
         for (int i = columnFormatMaps.Length; i < columns.Length; i++)
         {
-            columns[i].Initialize(parentWorkbook.method_70(), null, 1048575);
+            columns[i].Initialize(parentWorkbook.GetNamesCollection(), null, 1048575);
         }
         columnFormatMaps = columns;
     }
@@ -730,7 +730,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal int ObjectCount()
     {
-        return ConditionalFormats.method_36();
+        return ConditionalFormats.Count;
     }
 
     internal bool ContainsShape(DrawingTypes.ShapeImpl A_0)
@@ -767,7 +767,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     bool IKeyedSet<Worksheet2>.IsEquivalentTo(Worksheet2 A_0)
     {
-        return method_100(A_0);
+        return IsSameSheet(A_0);
     }
 
     private void RenderDrawingObjects(ElementWriter2 A_0)
@@ -783,7 +783,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             int row = 0;
             int column = 0;
-            CharBuffer text = A_0.workbookSet.struct98_1;
+            CharBuffer text = A_0.workbookSet.nameBuffer;
             text.SetLength(0);
             bool atBeginning = false;
             bool atStart = false;
@@ -805,7 +805,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         // parsing.
                         if (text.CharAt(0) == '\'')
                         {
-                            A_0.method_99(row, column, ref text);
+                            A_0.SetTextInternal(row, column, ref text);
                         }
                         else
                         {
@@ -913,10 +913,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             if (A_1 == null)
             {
                 A_0.RecalculateUsedRange();
-                firstRow = A_0.printBounds.struct95_0.method_13();
-                firstColumn = A_0.printBounds.struct95_0.method_3();
-                lastRow = A_0.printBounds.struct95_1.method_13();
-                lastColumn = A_0.printBounds.struct95_1.method_3();
+                firstRow = A_0.printBounds.Top();
+                firstColumn = A_0.printBounds.FirstColumn();
+                lastRow = A_0.printBounds.Bottom();
+                lastColumn = A_0.printBounds.LastColumn();
             }
             else
             {
@@ -925,7 +925,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 lastRow = firstRow + A_1.RowCount - 1;
                 lastColumn = firstColumn + A_1.ColumnCount - 1;
             }
-            CalcEngine engine = A_0.method_107().method_56();
+            CalcEngine engine = A_0.GetParentWorkbook().GetCalcEngine();
             char[] chars = new char[1];
             byte[] buffer = new byte[4];
             Encoder encoder = (A_3 != null) ? A_3.GetEncoder() : null;
@@ -938,20 +938,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             // method_150 is paired with method_143 in the finally block, so it is undone even if
             // writing fails.
-            engine.Context.struct84_0.method_150();
+            engine.Context.State.method_150();
             try
             {
-                FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
+                FormulaNodes.ResultSink value = engine.Context.State.method_15();
                 int row = firstRow;
                 while (true)
                 {
                     int column = firstColumn;
                     while (true)
                     {
-                        if (A_0.method_30(row, column, value, true))
+                        if (A_0.TryGetCellValue(row, column, value, true))
                         {
-                            A_0.GetCellAt(row, column).method_29().method_18(A_0.method_107(), value, ref A_0.method_108().struct2_0, 10, A_0.method_106().DisplayZeros);
-                            CharBuffer text = A_0.workbookSet.struct2_0.method_10();
+                            A_0.GetCellAt(row, column).NumberFormat().FormatValue(A_0.GetParentWorkbook(), value, ref A_0.GetWorkbookSet().renderState, 10, A_0.GetWindowInfo().DisplayZeros);
+                            CharBuffer text = A_0.workbookSet.renderState.GetText();
                             char[] textChars = text.GetStorage();
                             int length = text.Length();
                             bool quoted = false;
@@ -1027,7 +1027,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             finally
             {
-                engine.Context.struct84_0.method_143();
+                engine.Context.State.method_143();
             }
         }
     }
@@ -1147,7 +1147,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if (this.worksheet.IsRecalcPending)
                     {
-                        this.worksheet.method_78();
+                        this.worksheet.RefreshAutoFilterState();
                         // All data is shown when the recalculation clears the pending state.
                         if (!this.worksheet.IsRecalcPending)
                         {

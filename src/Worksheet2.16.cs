@@ -185,7 +185,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				text = "";
 				writer.ReadRangeOperand(ref writer.textBuffer);
 				// A buffer of length zero, or a single '\0' character, comes back as "".
-				if (writer.textBuffer.method_15() != 0 && (writer.textBuffer.method_15() != 1 || writer.textBuffer.method_0(0) != 0))
+				if (writer.textBuffer.Length() != 0 && (writer.textBuffer.Length() != 1 || writer.textBuffer.CharAt(0) != 0))
 				{
 					text = writer.textBuffer.ToString();
 				}
@@ -661,7 +661,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// An empty text is written with method_60(1) instead of as a string.
 				if (text.Length != 0)
 				{
-					writer.textBuffer.method_56(text);
+					writer.textBuffer.SetText(text);
 					writer.WriteCellRange(ref writer.textBuffer);
 				}
 				else

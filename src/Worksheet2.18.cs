@@ -818,14 +818,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 this.method_58();
                 ConditionalRule.ConditionalRuleList hyperlinks = this.worksheet.Hyperlinks2;
-                int count = hyperlinks.method_0();
+                int count = hyperlinks.GetCount();
                 int index = 0;
                 // The index counts only hyperlinks that overlap this range, in sheet-list order.
                 // An index past the last match throws IndexOutOfRangeException.
                 while (index < count)
                 {
-                    ConditionalRule hyperlink = hyperlinks.method_7(index);
-                    if (hyperlink.method_2().OverlapsRange(this.range))
+                    ConditionalRule hyperlink = hyperlinks.GetAt(index);
+                    if (hyperlink.GetRange().OverlapsRange(this.range))
                     {
                         if (A_0 == 0)
                         {
@@ -844,8 +844,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.method_58();
-                int count = this.worksheet.Hyperlinks2.method_0();
-                return this.worksheet.Hyperlinks2.method_10(ref this.range, 0, count);
+                int count = this.worksheet.Hyperlinks2.GetCount();
+                return this.worksheet.Hyperlinks2.CountOverlapping(ref this.range, 0, count);
             }
         }
 
@@ -853,13 +853,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             this.method_58();
             ConditionalRule.ConditionalRuleList hyperlinks = this.worksheet.Hyperlinks2;
-            int index = hyperlinks.method_0();
+            int index = hyperlinks.GetCount();
             // The loop walks backward so that deleting an entry does not shift the entries still
             // to be visited.
             while (index != 0)
             {
-                ConditionalRule hyperlink = hyperlinks.method_7(--index);
-                if (hyperlink.method_2().OverlapsRange(this.range))
+                ConditionalRule hyperlink = hyperlinks.GetAt(--index);
+                if (hyperlink.GetRange().OverlapsRange(this.range))
                 {
                     hyperlink.Delete();
                 }

@@ -830,7 +830,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 ConditionalRule[] rules = null;
                 for (int i = 0; i < this.worksheet.Hyperlinks2.GetCount(); ++i)
                 {
-                    ConditionalRule rule = this.worksheet.Hyperlinks2.GetItem(i);
+                    ConditionalRule rule = this.worksheet.Hyperlinks2.GetAt(i);
                     CellRange ruleRange = rule.GetRange();
                     if (!this.range.ContainsRange(ruleRange)) continue;
                     if (this.orientation == SortOrientation.Rows)
@@ -1003,9 +1003,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             // A saved formula cell is released against the final target row before
                             // it is written there.
-                            if (saved[j].kind == RunStore.RunKind.Formula)
+                            if (saved[j].Kind == RunStore.RunKind.Formula)
                             {
-                                saved[j].slot.ReleaseCell(sheet.GetColumnRuns(left + j), targetRow);
+                                saved[j].Slot.ReleaseCell(sheet.GetColumnRuns(left + j), targetRow);
                             }
                             sheet.GetColumnRuns(left + j).SetCell(targetRow, ref saved[j], false, false, true);
                         }

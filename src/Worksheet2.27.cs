@@ -97,7 +97,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         if (DateHelper.IsValidSerial(value, date1904))
                         {
                             // The day is at least 1 whatever method_1 returns.
-                            int day = Math.Max(_dateTime.method_1(), 1);
+                            int day = Math.Max(_dateTime.Day(), 1);
                             // In this branch value counts months, not days. A count of 24301
                             // splits into month index 1 and year 2025, and month + 1 below makes
                             // the month one-based.
@@ -354,7 +354,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     Worksheet.ReadPageMargins(Reader);
                     return;
                 case "hyperlinks":
-                    Worksheet.Hyperlinks2.method_15(Reader);
+                    Worksheet.Hyperlinks2.ReadXml(Reader);
                     return;
                 case "cols":
                     Worksheet.ReadCols(Reader);
@@ -392,7 +392,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // codeName is stored only when ReadVBA is set.
                     if (Worksheet.workbookSet.ReadVBA)
                     {
-                        Worksheet.codeName.method_56(Reader.ReadString());
+                        Worksheet.codeName.SetText(Reader.ReadString());
                     }
                     break;
                 default:
@@ -471,7 +471,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "codeName":
                     if (Worksheet.workbookSet.ReadVBA)
                     {
-                        Worksheet.codeName.method_56(Reader.ReadString());
+                        Worksheet.codeName.SetText(Reader.ReadString());
                     }
                     break;
                 default:

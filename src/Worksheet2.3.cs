@@ -558,11 +558,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// when it calls context.method_15.
 							if ((flags & PasteFlags.Feature3) != 0)
 							{
-								if (sourceHasRun && sourceFilter.method_2())
+								if (sourceHasRun && sourceFilter.IsFormula())
 								{
 									sourceFormula = sourceFilter.method_7(source.method_69()).method_25();
 								}
-								if (targetHasRun && targetFilter.method_2())
+								if (targetHasRun && targetFilter.IsFormula())
 								{
 									targetFormula = targetFilter.method_7(this.method_69()).method_25();
 								}
@@ -573,10 +573,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								bool sourceUsable;
 								if (sourceHasRun)
 								{
-									FilterKind sourceKind = sourceFilter.method_9();
+									FilterKind sourceKind = sourceFilter.GetKind();
 									if (sourceKind == FilterKind.Thin)
 									{
-										sourceValue = sourceFilter.method_12();
+										sourceValue = sourceFilter.GetNumber();
 									}
 									// Only a number (Thin) or a NoBorder kind takes part in the
 									// arithmetic, and NoBorder counts as 0. Any other source kind
@@ -595,10 +595,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									bool targetUsable = true;
 									if (targetHasRun)
 									{
-										FilterKind targetKind = targetFilter.method_9();
+										FilterKind targetKind = targetFilter.GetKind();
 										if (targetKind == FilterKind.Thin)
 										{
-											targetValue = targetFilter.method_12();
+											targetValue = targetFilter.GetNumber();
 										}
 										else if (targetKind != FilterKind.NoBorder)
 										{
@@ -619,7 +619,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 											}
 											else
 											{
-												resultFilter.method_14(SpreadsheetGear.ValueError.Div0);
+												resultFilter.SetError(SpreadsheetGear.ValueError.Div0);
 												resultSet = true;
 											}
 											break;
@@ -646,16 +646,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 											{
 												if (magnitude >= 2.2250738585072014E-308)
 												{
-													resultFilter.method_13(targetValue);
+													resultFilter.SetNumber(targetValue);
 												}
 												else
 												{
-													resultFilter.method_13(0.0);
+													resultFilter.SetNumber(0.0);
 												}
 											}
 											else
 											{
-												resultFilter.method_14(SpreadsheetGear.ValueError.Num);
+												resultFilter.SetError(SpreadsheetGear.ValueError.Num);
 											}
 										}
 										resultFilter.method_6(sourceStore, -1, this.method_72(targetColumn)[targetColumn], targetRow, true, context, true, pasteFormats);
@@ -851,18 +851,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void PasteChartRange(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 	{
-		for (int i = 0; i < source.Hyperlinks2.method_0(); i++)
+		for (int i = 0; i < source.Hyperlinks2.GetCount(); i++)
 		{
-			ConditionalRule rule = source.Hyperlinks2.method_7(i);
+			ConditionalRule rule = source.Hyperlinks2.GetAt(i);
 			// Any overlap is enough here. The area is clipped to the source bounds before it is
 			// shifted into each tile.
-			if (rule.method_2().Overlaps(sourceFirstRow, sourceFirstColumn, sourceLastRow, sourceLastColumn))
+			if (rule.GetRange().Overlaps(sourceFirstRow, sourceFirstColumn, sourceLastRow, sourceLastColumn))
 			{
 				for (int row = targetFirstRow; row <= targetLastRow; row += sourceLastRow - sourceFirstRow + 1)
 				{
 					for (int column = targetFirstColumn; column <= targetLastColumn; column += sourceLastColumn - sourceFirstColumn + 1)
 					{
-						CellRange area = rule.method_2();
+						CellRange area = rule.GetRange();
 						if (area.Top() < sourceFirstRow)
 						{
 							area.Top(sourceFirstRow);
@@ -880,7 +880,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							area.LastColumn(sourceLastColumn);
 						}
 						area.Shift(row - sourceFirstRow, column - sourceFirstColumn);
-						this.Hyperlinks2.method_12(rule, area);
+						this.Hyperlinks2.AddCopy(rule, area);
 					}
 				}
 			}

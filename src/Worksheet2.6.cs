@@ -996,7 +996,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     method_147();
    }
   }
-  Hyperlinks2.method_14(firstRow, firstColumn, lastRow, lastColumn, rowOffset, columnOffset);
+  Hyperlinks2.Shift(firstRow, firstColumn, lastRow, lastColumn, rowOffset, columnOffset);
   if (ProtectedRanges != null)
   {
    ProtectedRanges.method_7(firstRow, firstColumn, firstRow + rowCount - 1, firstColumn + columnCount - 1, rowOffset, columnOffset);

@@ -9,20 +9,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void LoadRecords(BiffRecordWriter A_0)
 	{
 		IsWritingSheet = true;
-		columnFormats.Initialize(parentWorkbook.method_70(), parentWorkbook.method_167(), 0x3fff);
-		method_138().SetDefaultMargins();
+		columnFormats.Initialize(parentWorkbook.GetNamesCollection(), parentWorkbook.GetChartsSubstream(), 0x3fff);
+		GetPageSetup().SetDefaultMargins();
 		WorkbookContext.LoadSettings2 settings = null;
-		if (workbookSet.method_43())
+		if (workbookSet.IsDefaultCalcSettings())
 		{
-			workbookSet.method_77(settings = new WorkbookContext.LoadSettings2());
+			workbookSet.SetCalcSettings(settings = new WorkbookContext.LoadSettings2());
 		}
-		else if (workbookSet.method_51() == 0)
+		else if (workbookSet.GetWorkbookCount() == 0)
 		{
-			settings = workbookSet.method_76();
+			settings = workbookSet.GetCalcSettings();
 		}
 		bool hyperlinksPending = false;
-		parentWorkbook.method_70();
-		CalcEngine calcEngine = method_70();
+		parentWorkbook.GetNamesCollection();
+		CalcEngine calcEngine = GetCalcEngine();
 		if (A_0.IsFinished)
 		{
 			calcEngine.RefreshDependents(A_0);
@@ -47,7 +47,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						if (hyperlinksPending)
 						{
-							Hyperlinks2.method_18(A_0);
+							Hyperlinks2.ReadTooltip(A_0);
 						}
 						break;
 					}
@@ -58,8 +58,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int firstUsedRow = A_0.PeekInt32(4);
 					A_0.PeekInt16(8);
 					int firstUsedColumn = A_0.PeekInt16(10);
-					this.int_0 = firstUsedRow;
-					this.int_1 = firstUsedColumn;
+					this.dimensionLastRow = firstUsedRow;
+					this.dimensionLastColumn = firstUsedColumn;
 					break;
 
 				case 1:
@@ -80,11 +80,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					A_0.ReadCellReference(0);
 					if (A_0.TryPeekDouble(6))
 					{
-						this.method_44(A_0.GetLength(), A_0.GetMark(), A_0.LastDouble, false);
+						this.SetCellNumber(A_0.GetLength(), A_0.GetMark(), A_0.LastDouble, false);
 					}
 					else
 					{
-						this.method_49(A_0.GetLength(), A_0.GetMark(), SpreadsheetGear.ValueError.Num);
+						this.SetCellError(A_0.GetLength(), A_0.GetMark(), SpreadsheetGear.ValueError.Num);
 					}
 					break;
 
@@ -97,7 +97,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					A_0.ReadCellReference(0);
 					A_0.SkipBytes(6);
 					A_0.ReadRangeOperand(ref A_0.textBuffer);
-					this.method_48(A_0.GetLength(), A_0.GetMark(), parentWorkbook.method_65().method_6(ref A_0.textBuffer));
+					this.SetCellText(A_0.GetLength(), A_0.GetMark(), parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref A_0.textBuffer));
 					if (A_0.AvailableBytes() == 2)
 					{
 						A_0.ReadUInt16();
@@ -114,11 +114,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					byte boolOrError = A_0.PeekByteOffset(6);
 					if (A_0.PeekByteOffset(7) == 0)
 					{
-						this.method_50(A_0.GetLength(), A_0.GetMark(), boolOrError != 0);
+						this.SetCellLogical(A_0.GetLength(), A_0.GetMark(), boolOrError != 0);
 					}
 					else
 					{
-						this.method_49(A_0.GetLength(), A_0.GetMark(), ToValueError((ErrorCode) boolOrError));
+						this.SetCellError(A_0.GetLength(), A_0.GetMark(), ToValueError((ErrorCode) boolOrError));
 					}
 					break;
 
@@ -176,10 +176,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							if (!isTable)
 							{
 								A_0.EnsureAvailable(6);
-								range.Top(A_0.PeekIntFromBuffer(0));
-								range.Bottom(A_0.PeekIntFromBuffer(2));
-								range.FirstColumn(A_0.PeekByteOffset(4));
-								range.LastColumn(A_0.PeekByteOffset(5));
+								range.start.Row = A_0.PeekIntFromBuffer(0);
+								range.end.Row = A_0.PeekIntFromBuffer(2);
+								range.start.Column = A_0.PeekByteOffset(4);
+								range.end.Column = A_0.PeekByteOffset(5);
 								A_0.Advance(6);
 							}
 							if (!range.IsValid())
@@ -204,7 +204,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								int tableFirstColumn = A_0.PeekByteOffset(4);
 								int tableLastColumn = A_0.PeekByteOffset(5);
 								range.SetBounds(tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn);
-								range.struct95_0.Offset(-1, -1);
+								range.start.Offset(-1, -1);
 								if (!SpreadsheetLimits.IsValidRangeAddress(tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn))
 								{
 									A_0.OnEndOfData();
@@ -238,7 +238,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									secondInput = new CellPosition();
 									noSecondInput = true;
 								}
-								this.method_95(A_0.GetLength(), A_0.GetMark(), calcEngine.CreateArray(this, A_0.GetLength(), A_0.GetMark(), tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn, firstInput, secondInput, alwaysCalc, notRowInput, noFirstInput, noSecondInput));
+								this.SetCellFormula(A_0.GetLength(), A_0.GetMark(), calcEngine.CreateArray(this, A_0.GetLength(), A_0.GetMark(), tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn, firstInput, secondInput, alwaysCalc, notRowInput, noFirstInput, noSecondInput));
 							}
 							else
 							{
@@ -255,19 +255,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								{
 									formula = calcEngine.CreateCellRef(formulaLength, A_0, false, A_0.GetContext(), true, false);
 								}
-								this.method_95(A_0.GetLength(), A_0.GetMark(), formula);
+								this.SetCellFormula(A_0.GetLength(), A_0.GetMark(), formula);
 							}
 						}
 						else
 						{
-							this.method_95(A_0.GetLength(), A_0.GetMark(), this.method_29(hostRow, hostColumn));
+							this.SetCellFormula(A_0.GetLength(), A_0.GetMark(), this.GetCellFormula(hostRow, hostColumn));
 						}
 					}
 					else
 					{
-						this.method_95(A_0.GetLength(), A_0.GetMark(), calcEngine.CreateCellRef(formulaLength, A_0, false, A_0.GetContext(), true, false));
+						this.SetCellFormula(A_0.GetLength(), A_0.GetMark(), calcEngine.CreateCellRef(formulaLength, A_0, false, A_0.GetContext(), true, false));
 					}
-					this.method_31(A_0.GetLength(), A_0.GetMark(), result);
+					this.SetCellResult(A_0.GetLength(), A_0.GetMark(), result);
 					break;
 
 				case 7:
@@ -277,7 +277,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					A_0.ReadRangeOperand(ref result.struct98_0);
 					result.method_45();
-					this.method_31(A_0.GetLength(), A_0.GetMark(), result);
+					this.SetCellResult(A_0.GetLength(), A_0.GetMark(), result);
 					break;
 
 				case 8:
@@ -326,7 +326,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					if ((rowOptions & 0x80) != 0)
 					{
 						int styleIndex = rowExtra & 0xfff;
-						this.rowFormats.SetDefault(row, A_0.Tracker.class1246_8.method_0(styleIndex));
+						this.rowFormats.SetDefault(row, A_0.Tracker.Items739A.GetAt(styleIndex));
 					}
 					break;
 
@@ -383,7 +383,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					ushort iterationCount = A_0.ReadUInt16();
 					if (settings != null)
 					{
-						settings.method_2(iterationCount);
+						settings.SetIterationCount(iterationCount);
 					}
 					break;
 
@@ -399,8 +399,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					if (settings != null)
 					{
-						settings.calculation_0 = calculation;
-						this.workbookSet.method_15();
+						settings.Mode = calculation;
+						this.workbookSet.UpdateBackgroundFlag();
 					}
 					break;
 
@@ -416,7 +416,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					if (settings != null)
 					{
-						settings.referenceStyle_0 = referenceStyle;
+						settings.ReferenceStyle = referenceStyle;
 					}
 					break;
 
@@ -435,7 +435,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					bool iterate = A_0.ReadBool16();
 					if (settings != null)
 					{
-						settings.bool_1 = iterate;
+						settings.IterationEnabled = iterate;
 					}
 					break;
 
@@ -460,7 +460,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					method_138().ReadFooter(A_0);
+					GetPageSetup().ReadFooter(A_0);
 					break;
 
 				case 0x15:
@@ -468,7 +468,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					method_138().ReadHeader(A_0);
+					GetPageSetup().ReadHeader(A_0);
 					break;
 
 				case 0x1a:
@@ -506,7 +506,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int activeColumn = A_0.ReadUInt16();
 					ushort activeIndex = A_0.ReadUInt16();
 					ushort areaCount = A_0.ReadUInt16();
-					if (!ColumnOutline.smethod_2(paneKind) || !SpreadsheetLimits.IsValidCellAddress(activeRow, activeColumn) || (activeIndex >= areaCount))
+					if (!ColumnOutline.IsValidPane(paneKind) || !SpreadsheetLimits.IsValidCellAddress(activeRow, activeColumn) || (activeIndex >= areaCount))
 					{
 						A_0.OnEndOfData();
 					}
@@ -550,14 +550,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							lastColumn = A_0.ReadByte();
 						}
 						selection = (areaCount == 1) ? new CellArea(this, selectionAreas[0]) : new CellArea.CellAreaList(this, selectionAreas);
-						if (!selection.method_41(activeRow, activeColumn))
+						if (!selection.ContainsCell(activeRow, activeColumn))
 						{
 							activeRow = selection.Areas[0].Row;
 							activeColumn = selection.Areas[0].Column;
 						}
 						activeCell = new CellArea(this, activeRow, activeColumn);
 					}
-					selectionOutline.GetPane(paneKind).method_8(activeCell, activeIndex, selection, false);
+					selectionOutline.GetPane(paneKind).SetRange(activeCell, activeIndex, selection, false);
 					break;
 
 				case 0x21:
@@ -603,42 +603,42 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				case 0x26:
 					if (A_0.RecordType() == BiffRecordWriter.RecordType2.LeftMargin)
 					{
-						A_0.ReadDoubleIfValid(ref this.method_138().LeftMargin2);
+						A_0.ReadDoubleIfValid(ref this.GetPageSetup().LeftMargin2);
 					}
 					break;
 
 				case 0x27:
 					if (A_0.RecordType() == BiffRecordWriter.RecordType2.RightMargin)
 					{
-						A_0.ReadDoubleIfValid(ref this.method_138().RightMargin2);
+						A_0.ReadDoubleIfValid(ref this.GetPageSetup().RightMargin2);
 					}
 					break;
 
 				case 40:
 					if (A_0.RecordType() == BiffRecordWriter.RecordType2.TopMargin)
 					{
-						A_0.ReadDoubleIfValid(ref this.method_138().PrintAreaMargin);
+						A_0.ReadDoubleIfValid(ref this.GetPageSetup().PrintAreaMargin);
 					}
 					break;
 
 				case 0x29:
 					if (A_0.RecordType() == BiffRecordWriter.RecordType2.BottomMargin)
 					{
-						A_0.ReadDoubleIfValid(ref this.method_138().HeaderMargin2);
+						A_0.ReadDoubleIfValid(ref this.GetPageSetup().HeaderMargin2);
 					}
 					break;
 
 				case 0x2a:
 					if (A_0.RecordType() == BiffRecordWriter.RecordType2.PrintHeaders)
 					{
-						this.method_138().PrintHeadings2 = A_0.ReadBool16();
+						this.GetPageSetup().PrintHeadings2 = A_0.ReadBool16();
 					}
 					break;
 
 				case 0x2b:
 					if (A_0.RecordType() == BiffRecordWriter.RecordType2.PrintGridLines)
 					{
-						this.method_138().PrintGridLines = A_0.ReadBool16();
+						this.GetPageSetup().PrintGridLines = A_0.ReadBool16();
 					}
 					break;
 
@@ -656,7 +656,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					else if (previousType == BiffRecordWriter.RecordType2.Pls)
 					{
-						this.method_138().AppendPrinterData(A_0);
+						this.GetPageSetup().AppendPrinterData(A_0);
 					}
 					break;
 
@@ -667,13 +667,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					ColumnOutline windowOutline = this.OutlineSettings;
 					ColumnOutline.RowFlags windowFlags = (ColumnOutline.RowFlags) A_0.ReadUInt16();
-					windowOutline.enum139_0 = windowFlags & ((ColumnOutline.RowFlags) 0xf9ff);
+					windowOutline.viewFlags = windowFlags & ((ColumnOutline.RowFlags) 0xf9ff);
 					windowOutline.SetScrollRowOrigin(A_0.ReadUInt16());
 					windowOutline.SetScrollColumnOrigin(A_0.ReadUInt16());
 					windowOutline.SetGridlineColorIndex(A_0.ReadInt16());
 					A_0.SkipBytes(2);
-					windowOutline.ushort_0 = A_0.ReadUInt16();
-					windowOutline.ushort_1 = A_0.ReadUInt16();
+					windowOutline.WorkbookViewId = A_0.ReadUInt16();
+					windowOutline.ZoomScale = A_0.ReadUInt16();
 					break;
 
 				case 0x41:
@@ -681,13 +681,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.OutlineSettings.struct43_0.int_1 = A_0.ReadUInt16();
-					this.OutlineSettings.struct43_0.int_2 = A_0.ReadUInt16();
-					this.OutlineSettings.struct43_0.method_4(A_0.ReadUInt16());
-					this.OutlineSettings.struct43_0.method_2(A_0.ReadByte());
+					this.OutlineSettings.splitState.SplitColumn = A_0.ReadUInt16();
+					this.OutlineSettings.splitState.SplitRow = A_0.ReadUInt16();
+					this.OutlineSettings.splitState.SetScrollRow(A_0.ReadUInt16());
+					this.OutlineSettings.splitState.SetScrollColumn(A_0.ReadByte());
 					A_0.SkipBytes(1);
 					ColumnOutline.ColumnKind activePane = (ColumnOutline.ColumnKind) A_0.ReadUInt16();
-					if (!ColumnOutline.smethod_2(activePane))
+					if (!ColumnOutline.IsValidPane(activePane))
 					{
 						A_0.OnEndOfData();
 					}
@@ -699,7 +699,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.method_138().ReadPrinterData(A_0);
+					this.GetPageSetup().ReadPrinterData(A_0);
 					break;
 
 				case 0x55:
@@ -719,7 +719,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					if ((A_0.AvailableBytes() > 6) && (A_0.PeekIntFromBuffer(0) == 0x15) && (A_0.PeekIntFromBuffer(2) == 0x12) && (A_0.PeekIntFromBuffer(4) == 15))
 					{
-						this.bool_7 = true;
+						this.isSpecialSheet = true;
 					}
 					if (this.workbookSet.ReadObjects)
 					{
@@ -735,7 +735,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					bool saveRecalc = A_0.ReadBool16();
 					if (settings != null)
 					{
-						settings.bool_0 = saveRecalc;
+						settings.Enabled = saveRecalc;
 					}
 					break;
 
@@ -816,11 +816,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						A_0.ReadCellReference(0);
 						if (((int) A_0.ReadRkValue(6)) == 0)
 						{
-							this.method_44(A_0.GetLength(), A_0.GetMark(), A_0.LastDouble, false);
+							this.SetCellNumber(A_0.GetLength(), A_0.GetMark(), A_0.LastDouble, false);
 						}
 						else
 						{
-							this.method_49(A_0.GetLength(), A_0.GetMark(), SpreadsheetGear.ValueError.Num);
+							this.SetCellError(A_0.GetLength(), A_0.GetMark(), SpreadsheetGear.ValueError.Num);
 						}
 					}
 					else if ((A_0.RecordType() == BiffRecordWriter.RecordType2.Record087E) && (this.ProtectedRanges != null))
@@ -834,7 +834,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.OutlinePrefs.method_6(A_0);
+					this.OutlinePrefs.Read(A_0);
 					break;
 
 				case 0x81:
@@ -849,7 +849,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					this.OutlinePrefs.IsAutoStyle = (sheetOptions & CustomWidthFlag) != 0;
 					this.OutlinePrefs.SummaryBelow = (sheetOptions & 0x40) != 0;
 					this.OutlinePrefs.SummaryRight = (sheetOptions & 0x80) != 0;
-					this.method_138().Draft2 = (sheetOptions & 0x100) != 0;
+					this.GetPageSetup().Draft2 = (sheetOptions & 0x100) != 0;
 					this.OutlineSettings.SetShowOutlineSymbols((sheetOptions & 0x600) == 0x400);
 					break;
 
@@ -858,7 +858,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.method_138().GridLinesSet = A_0.ReadBool16();
+					this.GetPageSetup().GridLinesSet = A_0.ReadBool16();
 					break;
 
 				case 0x83:
@@ -866,7 +866,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.method_138().CenterHorizontally2 = A_0.ReadBool16();
+					this.GetPageSetup().CenterHorizontally2 = A_0.ReadBool16();
 					break;
 
 				case 0x84:
@@ -874,7 +874,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.method_138().CenterVertically2 = A_0.ReadBool16();
+					this.GetPageSetup().CenterVertically2 = A_0.ReadBool16();
 					break;
 
 				case 0x99:
@@ -910,7 +910,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int filterColumnCount = A_0.ReadUInt16();
 					CellRange filterRange;
 					FormulaNodes.CellReference3 filterName;
-					if (this.method_88(out filterName, out filterRange) && (filterRange.ColumnCount() == filterColumnCount))
+					if (this.TryGetAutoFilterRange(out filterName, out filterRange) && (filterRange.ColumnCount() == filterColumnCount))
 					{
 						this.ProtectedRanges = new ArrayFormulaLoader(this, filterRange);
 					}
@@ -940,7 +940,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int zoomDenominator = A_0.ReadUInt16();
 					if (zoomDenominator != 0)
 					{
-						this.OutlineSettings.ushort_1 = (ushort) ((zoomNumerator * 100) / zoomDenominator);
+						this.OutlineSettings.ZoomScale = (ushort) ((zoomNumerator * 100) / zoomDenominator);
 					}
 					break;
 
@@ -949,7 +949,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.method_138().ReadPageSetup(A_0);
+					this.GetPageSetup().ReadPageSetup(A_0);
 					break;
 
 				case 170:
@@ -969,7 +969,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.ConditionalFormats.method_29(A_0);
+					this.ConditionalFormats.AddEntry(A_0);
 					break;
 
 				case 0xb2:
@@ -993,7 +993,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					hyperlinksPending = this.Hyperlinks2.method_17(A_0);
+					hyperlinksPending = this.Hyperlinks2.ReadRecord(A_0);
 					break;
 
 				case 0xba:
@@ -1024,11 +1024,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						this.SetCellStyle(rkRow, rkColumn, A_0.GetSink());
 						if (((int) A_0.ReadRkValue(rkOffset + 2)) == 0)
 						{
-							this.method_44(rkRow, rkColumn, A_0.LastDouble, false);
+							this.SetCellNumber(rkRow, rkColumn, A_0.LastDouble, false);
 						}
 						else
 						{
-							this.method_49(rkRow, rkColumn, SpreadsheetGear.ValueError.Num);
+							this.SetCellError(rkRow, rkColumn, SpreadsheetGear.ValueError.Num);
 						}
 						rkColumn++;
 						rkOffset += 6;
@@ -1053,7 +1053,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					else if (A_0.RecordType() == BiffRecordWriter.RecordType2.Dv)
 					{
-						this.DataValidations.method_21(A_0);
+						this.DataValidations.ReadValidation(A_0);
 					}
 					break;
 
@@ -1069,8 +1069,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					CharBuffer text = new CharBuffer(ref A_0.textBuffer);
 					int runCount = A_0.ReadUInt16();
 					CharBuffer.TextRun[] runs = A_0.ReadCellRanges(ref runCount, text.Length());
-					int stringIndex = parentWorkbook.method_65().method_12(ref text, runs);
-					this.method_48(A_0.GetLength(), A_0.GetMark(), stringIndex);
+					int stringIndex = parentWorkbook.GetVbaReaderState().GetOrAddIndex(ref text, runs);
+					this.SetCellText(A_0.GetLength(), A_0.GetMark(), stringIndex);
 					break;
 
 				case 0xe5:
@@ -1086,7 +1086,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					else
 					{
 						CellRange[] destinationArray = new CellRange[mergedTotal];
-						ArrayUtil.smethod_8(this.mergedAreas, destinationArray, this.mergedAreaCount);
+						ArrayUtil.CopyElements(this.mergedAreas, destinationArray, this.mergedAreaCount);
 						this.mergedAreas = destinationArray;
 					}
 					while (this.mergedAreaCount < mergedTotal)
@@ -1102,7 +1102,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						this.mergedAreas[this.mergedAreaCount].SetBounds(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn);
 						this.mergedAreaCount++;
 					}
-					this.method_147();
+					this.MarkMergeChanged();
 					break;
 
 				case 0xec:
@@ -1145,26 +1145,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					A_0.EnsureAvailable(10);
 					A_0.ReadCellReference(0);
 					uint sharedStringIndex = A_0.PeekUInt32(6);
-					RunStore runStore = this.method_72(A_0.GetMark())[A_0.GetMark()];
-					runStore.method_106(A_0.GetLength(), A_0.DispatchPending(runStore, sharedStringIndex, A_0.GetLength()), true);
+					RunStore runStore = this.EnsureRowBlocks(A_0.GetMark())[A_0.GetMark()];
+					runStore.SetInt(A_0.GetLength(), A_0.DispatchPending(runStore, sharedStringIndex, A_0.GetLength()), true);
 					break;
 
 				default:
 					break;
 			}
 		}
-		this.method_78();
+		this.RefreshAutoFilterState();
 		if (settings != null)
 		{
-			this.workbookSet.method_77(settings);
+			this.workbookSet.SetCalcSettings(settings);
 		}
-		if ((this.class666_0 != null) && (this.class666_0.PrinterData != null) && (this.class666_0.PrinterData.Length == 0x2020))
+		if ((this.pageSetupState != null) && (this.pageSetupState.PrinterData != null) && (this.pageSetupState.PrinterData.Length == 0x2020))
 		{
-			this.class666_0.PrinterData = null;
+			this.pageSetupState.PrinterData = null;
 		}
-		if ((this.OutlineSettings.struct43_0.int_1 | this.OutlineSettings.struct43_0.int_2) == 0)
+		if ((this.OutlineSettings.splitState.SplitColumn | this.OutlineSettings.splitState.SplitRow) == 0)
 		{
-			this.OutlineSettings.enum139_0 &= (ColumnOutline.RowFlags) 0xfff7;
+			this.OutlineSettings.viewFlags &= (ColumnOutline.RowFlags) 0xfff7;
 		}
 		for (int i = 0; i < this.columnWidths.SegmentCount(); i++)
 		{

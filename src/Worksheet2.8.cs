@@ -86,7 +86,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         WriteMergeCells(writer);
         ConditionalFormats.Write(writer);
         DataValidations.WriteXml(writer);
-        Hyperlinks2.method_16(writer);
+        Hyperlinks2.WriteXml(writer);
         GetPageSetup().WriteOptions(writer);
         WritePageMargins(writer);
         GetPageSetup().WritePageSetup(writer, null, false);
@@ -157,14 +157,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         bool flag3 = !AutoPageBreaks || GetPageSetup().Draft2;
         // sheetPr is written only if at least one child or attribute would appear in it. codeName
         // is written only when set and the workbook enables it.
-        if (!(TransitionEvaluation | TransitionEntry | flag1 | flag2 | flag3 | (!codeName.method_13() && writer.PackageContext().IsMacroEnabled())))
+        if (!(TransitionEvaluation | TransitionEntry | flag1 | flag2 | flag3 | (!codeName.IsEmpty() && writer.PackageContext().IsMacroEnabled())))
             return;
         writer.WriteStartElement("sheetPr");
         if (TransitionEvaluation)
             writer.WriteBoolAttribute("transitionEvaluation", true);
         if (TransitionEntry)
             writer.WriteBoolAttribute("transitionEntry", true);
-        if (!codeName.method_13() && writer.PackageContext().IsMacroEnabled())
+        if (!codeName.IsEmpty() && writer.PackageContext().IsMacroEnabled())
             writer.WriteBufferAttribute("codeName", ref codeName);
         if (flag1)
             writer.WriteColorElement("tabColor", tabColor, false, false);
@@ -269,8 +269,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             reader.ReportError();
         CellRange dimension;
         reader.ReadCellRef(out dimension);
-        dimensionLastRow = dimension.Bottom;
-        dimensionLastColumn = dimension.LastColumn;
+        dimensionLastRow = dimension.Bottom();
+        dimensionLastColumn = dimension.LastColumn();
     }
 
     private void WriteDimension(ElementWriter2 writer)

@@ -79,7 +79,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							break;
 						case "outlineLevel":
 							rowFlags |= (Worksheet2.RowFlags)reader.ReadInt(0, 7);
-							this.OutlinePrefs.method_5();
+							this.OutlinePrefs.MarkRowsDirty();
 							break;
 						case "thickTop":
 							if (reader.ReadBool())
@@ -346,9 +346,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									reader.ReportError();
 								}
 								CharBuffer.TextRun[] runs;
-								this.parentWorkbook.method_54().method_26(reader, ref result.struct98_0, out runs);
-								int textIndex = this.parentWorkbook.method_65().method_12(ref result.struct98_0, runs);
-								this.method_48(row, column, textIndex);
+								this.parentWorkbook.GetStyleCollection().ReadRichText(reader, ref result.struct98_0, out runs);
+								int textIndex = this.parentWorkbook.GetVbaReaderState().GetOrAddIndex(ref result.struct98_0, runs);
+								this.SetCellText(row, column, textIndex);
 								continue;
 							}
 							if (reader.GetStartElementName() == "extLst")
@@ -363,13 +363,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									switch (formulaKind)
 									{
 									case Worksheet2.CellFormulaKind.Normal:
-										formula = this.GetCalcEngine().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
+										formula = this.GetCalcEngine().CreateRef(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
 										if (formula == null)
 										{
 											reader.ReportError();
 										}
-										this.method_95(row, column, formula);
-										this.GetCalcEngine().method_87();
+										this.SetCellFormula(row, column, formula);
+										this.GetCalcEngine().ReleaseCallStack();
 										break;
 									case Worksheet2.CellFormulaKind.Shared:
 										if ((cellFlags & Worksheet2.CellFlags.SharedIndex) == 0)
@@ -378,7 +378,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										}
 										if (hasRange)
 										{
-											formula = this.GetCalcEngine().method_53(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
+											formula = this.GetCalcEngine().CreateRef(ref formulaText, this, row, column, ReferenceStyle.A1, this, true, false);
 											if (formula == null)
 											{
 												reader.ReportError();
@@ -392,7 +392,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											}
 											else
 											{
-												this.method_95(row, column, formula);
+												this.SetCellFormula(row, column, formula);
 												if (sharedFormulas == null)
 												{
 													sharedFormulas = new List<FormulaNodes.FormulaNode>();
@@ -416,7 +416,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 													sharedFormulas[sharedIndex] = formula;
 												}
 											}
-											this.GetCalcEngine().method_87();
+											this.GetCalcEngine().ReleaseCallStack();
 										}
 										else if (!expandSharedFormulas && (cellFlags & Worksheet2.CellFlags.SharedIndex) != 0)
 										{
@@ -425,19 +425,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											// earlier in the sheet, or the entry is null or out of
 											// range.
 											formula = sharedFormulas[sharedIndex];
-											this.method_95(row, column, formula);
+											this.SetCellFormula(row, column, formula);
 										}
 										break;
 									case Worksheet2.CellFormulaKind.Array:
 										if (hasRange)
 										{
-											formula = this.GetCalcEngine().method_54(ref formulaText, this, formulaRange, ReferenceStyle.A1);
+											formula = this.GetCalcEngine().CreateReferenceFromArea(ref formulaText, this, formulaRange, ReferenceStyle.A1);
 											if (formula == null)
 											{
 												reader.ReportError();
 											}
 											this.SetFormulaRange(formula, formulaRange.Top(), formulaRange.FirstColumn(), formulaRange.Top(), formulaRange.FirstColumn(), formulaRange.Bottom(), formulaRange.LastColumn(), true);
-											this.GetCalcEngine().method_87();
+											this.GetCalcEngine().ReleaseCallStack();
 										}
 										break;
 									default:
@@ -456,30 +456,30 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									// The first boolean is true for dt2D or dtr. The second is
 									// true for dt2D or when dtr is absent. del1 and del2 are
 									// passed as they are.
-									formula = this.GetCalcEngine().method_50(this, row, column, row, column, formulaRange.Bottom(), formulaRange.LastColumn(), firstInput, secondInput, (cellFlags & Worksheet2.CellFlags.TwoDimensional) != 0 || (cellFlags & Worksheet2.CellFlags.DataTableRow) != 0, (cellFlags & Worksheet2.CellFlags.TwoDimensional) != 0 || (cellFlags & Worksheet2.CellFlags.DataTableRow) == 0, (cellFlags & Worksheet2.CellFlags.DeleteFirstInput) != 0, (cellFlags & Worksheet2.CellFlags.DeleteSecondInput) != 0);
+									formula = this.GetCalcEngine().CreateArray(this, row, column, row, column, formulaRange.Bottom(), formulaRange.LastColumn(), firstInput, secondInput, (cellFlags & Worksheet2.CellFlags.TwoDimensional) != 0 || (cellFlags & Worksheet2.CellFlags.DataTableRow) != 0, (cellFlags & Worksheet2.CellFlags.TwoDimensional) != 0 || (cellFlags & Worksheet2.CellFlags.DataTableRow) == 0, (cellFlags & Worksheet2.CellFlags.DeleteFirstInput) != 0, (cellFlags & Worksheet2.CellFlags.DeleteSecondInput) != 0);
 									this.SetFormulaRange(formula, row, column, row, column, formulaRange.Bottom(), formulaRange.LastColumn(), true);
 								}
 								else if (!expandSharedFormulas && (cellFlags & Worksheet2.CellFlags.SharedIndex) != 0)
 								{
 									formula = sharedFormulas[sharedIndex];
-									this.method_95(row, column, formula);
+									this.SetCellFormula(row, column, formula);
 								}
 								// The cached result is stored only when a value was actually read
 								// for this formula cell.
 								if (!result.method_3())
 								{
-									this.method_31(row, column, result);
+									this.SetCellResult(row, column, result);
 								}
 								continue;
 							}
 							// A cell already covered by a reference formula from an earlier array
 							// or data table keeps that formula. The read value is stored as its
 							// cached result.
-							RunStore store = this.method_72(column)[column];
-							FormulaNodes.FormulaNode existing = store.method_96(row);
+							RunStore store = this.EnsureRowBlocks(column)[column];
+							FormulaNodes.FormulaNode existing = store.GetReference(row);
 							if (existing != null && existing.IsReference())
 							{
-								store.method_85(row, result);
+								store.AcceptCell(row, result);
 								continue;
 							}
 							switch (valueKind)
@@ -487,25 +487,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							case Worksheet2.CellValueKind.Number:
 								if (result.method_5())
 								{
-									store.method_101(row, result.NumericValue, true);
+									store.SetDouble(row, result.NumericValue, true);
 								}
 								break;
 							case Worksheet2.CellValueKind.Zero:
-								store.method_101(row, 0.0, true);
+								store.SetDouble(row, 0.0, true);
 								break;
 							case Worksheet2.CellValueKind.Boolean:
-								store.method_107(row, result.method_12(), true);
+								store.SetBool(row, result.method_12(), true);
 								break;
 							case Worksheet2.CellValueKind.Error:
-								store.method_108(row, result.method_0(), true);
+								store.SetErrorKind(row, result.method_0(), true);
 								break;
 							case Worksheet2.CellValueKind.SharedString:
-								this.method_48(row, column, reader.ResolveIndex(sharedStringIndex));
+								this.SetCellText(row, column, reader.ResolveIndex(sharedStringIndex));
 								break;
 							case Worksheet2.CellValueKind.FormulaString:
 							{
-								int textIndex = this.parentWorkbook.method_65().method_6(ref result.struct98_0);
-								this.method_48(row, column, textIndex);
+								int textIndex = this.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref result.struct98_0);
+								this.SetCellText(row, column, textIndex);
 								break;
 							}
 							default:
@@ -537,11 +537,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal void SetFormulaRange(FormulaNodes.FormulaNode formula, int row, int column, int firstRow, int firstColumn, int lastRow, int lastColumn, bool isArray)
 	{
-		this.method_72(lastColumn);
-		this.rowBlocks[column].method_104(row, formula, true);
+		this.EnsureRowBlocks(lastColumn);
+		this.rowBlocks[column].SetFormula(row, formula, true);
 		for (int i = firstColumn; i <= lastColumn; i++)
 		{
-			this.rowBlocks[i].method_51(formula, row, column, isArray, firstRow, lastRow);
+			this.rowBlocks[i].RebuildSegments(formula, row, column, isArray, firstRow, lastRow);
 		}
 	}
 
@@ -553,17 +553,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	public void SaveAs(string path, FileFormat fileFormat)
 	{
-		this.parentWorkbook.method_33(this, null, path, fileFormat);
+		this.parentWorkbook.SaveToPath(this, null, path, fileFormat);
 	}
 
 	public byte[] SaveToMemory(FileFormat fileFormat)
 	{
-		return this.parentWorkbook.method_34(this, null, fileFormat);
+		return this.parentWorkbook.SaveToByteArray(this, null, fileFormat);
 	}
 
 	public void SaveToStream(Stream stream, FileFormat fileFormat)
 	{
-		this.parentWorkbook.method_121(this, null, stream, fileFormat);
+		this.parentWorkbook.WriteToStream(this, null, stream, fileFormat);
 	}
 
 	internal void SetArrayValues(int row, int column, ref CharBuffer text, CharBuffer.TextRun[] runs, int runCount)
@@ -575,11 +575,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		else if (runCount != runs.Length)
 		{
 			CharBuffer.TextRun[] array = new CharBuffer.TextRun[runCount];
-			ArrayUtil.smethod_8(runs, array, runCount);
+			ArrayUtil.CopyElements(runs, array, runCount);
 			runs = array;
 		}
-		int valueMetadataIndex = this.parentWorkbook.method_65().method_12(ref text, runs);
-		this.method_48(row, column, valueMetadataIndex);
+		int valueMetadataIndex = this.parentWorkbook.GetVbaReaderState().GetOrAddIndex(ref text, runs);
+		this.SetCellText(row, column, valueMetadataIndex);
 	}
 
 	internal void SetColumnHidden(int firstColumn, int lastColumn, bool hidden)
@@ -628,20 +628,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		if (Worksheet2.NeedsTextQuote(value))
 		{
-			this.workbookSet.struct98_1.method_48('\'');
-			this.workbookSet.struct98_1.method_18(value);
+			this.workbookSet.nameBuffer.SetChar('\'');
+			this.workbookSet.nameBuffer.method_18(value);
 			bool formatChanged;
-			this.TrySetEntry(row, column, this.workbookSet.struct98_1, ReferenceStyle.A1, false, false, out formatChanged, false);
+			this.TrySetEntry(row, column, this.workbookSet.nameBuffer, ReferenceStyle.A1, false, false, out formatChanged, false);
 			return;
 		}
 		// A NUL character clears the cell instead of storing text.
 		if (value == '\0')
 		{
-			this.method_54(row, column, 1, true);
+			this.ClearCells(row, column, 1, true);
 			return;
 		}
-		this.workbookSet.struct98_1.method_48(value);
-		this.method_99(row, column, ref this.workbookSet.struct98_1);
+		this.workbookSet.nameBuffer.SetChar(value);
+		this.SetTextInternal(row, column, ref this.workbookSet.nameBuffer);
 	}
 
 	internal bool TrySetTextValue(int row, int column, string text, ReferenceStyle referenceStyle, out bool formatChanged, bool skipEdge)
@@ -649,8 +649,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		SpreadsheetLimits.ValidateFormulaLength(text.Length);
 		bool setTextFlag = false;
 		bool parseNumbers = false;
-		this.workbookSet.struct98_1.method_57(text, ref setTextFlag, ref parseNumbers);
-		return this.TrySetEntry(row, column, this.workbookSet.struct98_1, referenceStyle, setTextFlag, parseNumbers, out formatChanged, skipEdge);
+		this.workbookSet.nameBuffer.SetEntryText(text, ref setTextFlag, ref parseNumbers);
+		return this.TrySetEntry(row, column, this.workbookSet.nameBuffer, referenceStyle, setTextFlag, parseNumbers, out formatChanged, skipEdge);
 	}
 
 	internal void SetStyleRange(int firstRow, int lastRow, int column, NumberFormat2 numberFormat)
@@ -659,15 +659,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			int spanEnd;
 			CellFormat2 current = this.GetCellAndSpan(firstRow, lastRow, column, out spanEnd);
-			if (current.method_29() != numberFormat)
+			if (current.NumberFormat() != numberFormat)
 			{
 				CellFormat2 baseFormat = this.GetCell(firstRow, column);
 				CellFormat2 newFormat = null;
-				if (baseFormat.method_29() != numberFormat)
+				if (baseFormat.NumberFormat() != numberFormat)
 				{
-					CellFormat2 edited = this.parentWorkbook.method_70().method_13(current);
-					edited.method_30(numberFormat);
-					newFormat = this.parentWorkbook.method_70().method_15(edited);
+					CellFormat2 edited = this.parentWorkbook.GetNamesCollection().TakeFor(current);
+					edited.SetNumberFormat(numberFormat);
+					newFormat = this.parentWorkbook.GetNamesCollection().Swap(edited);
 					if (newFormat == baseFormat)
 					{
 						newFormat = null;
@@ -681,11 +681,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetStyleAt(int row, int column, CellFormat2 format, NumberFormat2 numberFormat)
 	{
-		if (format.method_29() != numberFormat)
+		if (format.NumberFormat() != numberFormat)
 		{
-			CellFormat2 edited = this.parentWorkbook.method_70().method_13(format);
-			edited.method_30(numberFormat);
-			format = this.parentWorkbook.method_70().method_15(edited);
+			CellFormat2 edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+			edited.SetNumberFormat(numberFormat);
+			format = this.parentWorkbook.GetNamesCollection().Swap(edited);
 		}
 		// Null means the cell uses the format it would inherit anyway, so no separate style is
 		// stored.
@@ -699,11 +699,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void SetLocked(int row, int column, bool value)
 	{
 		CellFormat2 format = this.GetCellAt(row, column);
-		if (format.method_49() != value)
+		if (format.QuotePrefixFlag() != value)
 		{
-			CellFormat2 edited = this.parentWorkbook.method_70().method_13(format);
-			edited.method_50(value);
-			this.SetCellStyle(row, column, this.parentWorkbook.method_70().method_15(edited));
+			CellFormat2 edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+			edited.SetQuotePrefixFlag(value);
+			this.SetCellStyle(row, column, this.parentWorkbook.GetNamesCollection().Swap(edited));
 		}
 	}
 
@@ -711,10 +711,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		formatChanged = false;
 		CellFormat2 format = this.GetCellAt(row, column);
-		int formatIndex = format.method_29().GetIndex();
+		int formatIndex = format.NumberFormat().GetIndex();
 		bool markText = false;
 		bool isFormula = false;
-		FormulaCursor cursor = new FormulaCursor(this.method_136(), text);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), text);
 		// With skipEdge set, a cell at the edge of a range is left untouched and still reports
 		// success.
 		if (skipEdge && this.IsAtRangeEdge(row, column))
@@ -724,7 +724,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		try
 		{
 			bool quoted = cursor.Accept('\'');
-			NumberFormat2 numberFormat = format.method_29();
+			NumberFormat2 numberFormat = format.NumberFormat();
 			NumberFormat2.SectionKind kind = numberFormat.FirstKind();
 			if (quoted || kind == NumberFormat2.SectionKind.Text)
 			{
@@ -734,22 +734,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// only as the format flag handled below.
 					text.RemoveAt(0);
 				}
-				this.method_48(row, column, this.parentWorkbook.method_65().method_6(ref text));
+				this.SetCellText(row, column, this.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref text));
 				markText = setTextFlag;
 			}
 			else if (cursor.GetEnd() > 1 && cursor.Accept('='))
 			{
-				FormulaNodes.FormulaNode formula = this.GetCalcEngine().method_53(ref cursor, this, row, column, referenceStyle, this, true, false);
+				FormulaNodes.FormulaNode formula = this.GetCalcEngine().CreateRef(ref cursor, this, row, column, referenceStyle, this, true, false);
 				if (formula == null)
 				{
 					return false;
 				}
-				this.method_95(row, column, formula);
+				this.SetCellFormula(row, column, formula);
 				isFormula = true;
 			}
 			else if (cursor.IsEnd())
 			{
-				this.method_54(row, column, 1, true);
+				this.ClearCells(row, column, 1, true);
 			}
 			else
 			{
@@ -761,7 +761,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// as a percentage or a currency style.
 					if (cursor.TryParseNumber(ref number, ref formatIndex, !numberFormat.StartsWithNumberOrLiteral() && kind != NumberFormat2.SectionKind.Literal, false))
 					{
-						this.method_44(row, column, number, true);
+						this.SetCellNumber(row, column, number, true);
 						stored = true;
 					}
 					else if (cursor.TryParseDateTime(ref number, ref formatIndex, this.parentWorkbook.Date1904, -1))
@@ -769,7 +769,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						cursor.SkipSpaces();
 						if (cursor.IsEnd())
 						{
-							this.method_44(row, column, number, true);
+							this.SetCellNumber(row, column, number, true);
 							stored = true;
 						}
 						else
@@ -788,7 +788,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						cursor.SkipSpaces();
 						if (cursor.IsEnd())
 						{
-							this.method_50(row, column, boolean);
+							this.SetCellLogical(row, column, boolean);
 							stored = true;
 						}
 					}
@@ -801,32 +801,32 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						cursor.SkipSpaces();
 						if (cursor.IsEnd())
 						{
-							this.method_49(row, column, valueError);
+							this.SetCellError(row, column, valueError);
 							stored = true;
 						}
 					}
 				}
 				if (!stored)
 				{
-					this.method_48(row, column, this.parentWorkbook.method_65().method_6(ref text));
+					this.SetCellText(row, column, this.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref text));
 					markText = setTextFlag;
 				}
 			}
 			CellFormat2 edited = null;
 			// The flag read by method_49 is set to whether the entry was quoted. A copy of the
 			// format is made only when that flag or the text mark must change.
-			if (quoted != format.method_49() || (markText && !format.method_84()))
+			if (quoted != format.QuotePrefixFlag() || (markText && !format.WrapText()))
 			{
-				edited = this.parentWorkbook.method_70().method_13(format);
-				edited.method_50(quoted);
+				edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+				edited.SetQuotePrefixFlag(quoted);
 				if (markText)
 				{
-					edited.method_85(true);
+					edited.SetWrapText(true);
 				}
 			}
 			if (formatIndex != numberFormat.GetIndex())
 			{
-				NumberFormat2 parsedFormat = this.parentWorkbook.method_55().method_0(formatIndex);
+				NumberFormat2 parsedFormat = this.parentWorkbook.GetFontCollectionState().GetEntry(formatIndex);
 				NumberFormat2.SectionKind parsedKind = parsedFormat.FirstKind();
 				switch (parsedKind)
 				{
@@ -852,14 +852,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					if (edited == null)
 					{
-						edited = this.parentWorkbook.method_70().method_13(format);
+						edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
 					}
-					edited.method_30(parsedFormat);
+					edited.SetNumberFormat(parsedFormat);
 				}
 			}
 			if (edited != null)
 			{
-				this.SetCellStyle(row, column, this.parentWorkbook.method_70().method_15(edited));
+				this.SetCellStyle(row, column, this.parentWorkbook.GetNamesCollection().Swap(edited));
 				formatChanged = true;
 			}
 			this.SetRowFlag(column, isFormula);
@@ -868,7 +868,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			// The parser state is reset by method_87 on every exit, including the early false
 			// return and any exception.
-			this.GetCalcEngine().method_87();
+			this.GetCalcEngine().ReleaseCallStack();
 		}
 		return true;
 	}
@@ -881,31 +881,31 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			this.GetCellAt(firstRow, firstColumn);
 			CharBuffer buffer = new CharBuffer(input);
-			FormulaCursor cursor = new FormulaCursor(this.method_136(), buffer);
+			FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), buffer);
 			cursor.Accept('=');
 			try
 			{
-				FormulaNodes.FormulaNode formula = this.GetCalcEngine().method_54(ref cursor, this, new CellRange(firstRow, firstColumn, lastRow, lastColumn), this.workbookSet.method_6());
+				FormulaNodes.FormulaNode formula = this.GetCalcEngine().CreateReferenceFromArea(ref cursor, this, new CellRange(firstRow, firstColumn, lastRow, lastColumn), this.workbookSet.GetReferenceStyle());
 				if (formula == null)
 				{
 					return false;
 				}
-				this.method_72(firstColumn)[firstColumn].method_104(firstRow, formula, true);
+				this.EnsureRowBlocks(firstColumn)[firstColumn].SetFormula(firstRow, formula, true);
 				for (int i = firstColumn; i <= lastColumn; i++)
 				{
-					this.method_72(i)[i].method_51(formula, firstRow, firstColumn, true, firstRow, lastRow);
+					this.EnsureRowBlocks(i)[i].RebuildSegments(formula, firstRow, firstColumn, true, firstRow, lastRow);
 				}
 				this.SetRowsFlag(firstColumn, lastColumn, true);
 			}
 			finally
 			{
-				this.GetCalcEngine().method_87();
+				this.GetCalcEngine().ReleaseCallStack();
 			}
 		}
 		else
 		{
 			bool formatChanged;
-			if (!this.TrySetTextValue(firstRow, firstColumn, input, this.workbookSet.method_6(), out formatChanged, true))
+			if (!this.TrySetTextValue(firstRow, firstColumn, input, this.workbookSet.GetReferenceStyle(), out formatChanged, true))
 			{
 				return false;
 			}
@@ -913,16 +913,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// of the range. Only a multi-cell range pays for the method_128/method_129 bracket.
 			if (firstRow != lastRow || firstColumn != lastColumn)
 			{
-				this.parentWorkbook.method_128();
+				this.parentWorkbook.BeginEdit();
 				try
 				{
 					CalcRequest calcRequest = CalcRequest.Values;
-					this.method_191(this, firstRow, firstColumn, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, false, formatChanged, false, true, true, false, false, PasteOperation.None, false, ref calcRequest, false, false, false, false, false);
+					this.PasteWithOptions(this, firstRow, firstColumn, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, false, formatChanged, false, true, true, false, false, PasteOperation.None, false, ref calcRequest, false, false, false, false, false);
 					this.SetRowsFlag(firstColumn, lastColumn, false);
 				}
 				finally
 				{
-					this.parentWorkbook.method_129();
+					this.parentWorkbook.EndEdit();
 				}
 			}
 		}
@@ -941,7 +941,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void ApplyRowStyle(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
-		this.method_139();
+		this.ShowFlagA();
 		RunStore[] array = this.rowBlocks;
 		// Columns beyond the allocated stores have nothing to clear, so the range is clamped to
 		// the existing array.
@@ -951,14 +951,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		for (int i = firstColumn; i <= lastColumn; i++)
 		{
-			array[i].method_50(firstRow, lastRow);
+			array[i].RefreshCellValues(firstRow, lastRow);
 		}
 		this.SetRowsFlag(firstColumn, lastColumn, false);
 	}
 
 	internal void SetRowHidden(int index)
 	{
-		BlockNode[] array = this.method_3();
+		BlockNode[] array = this.Nodes();
 		if (index < array.Length)
 		{
 			array[index].Normalize(false);
@@ -968,7 +968,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetRowFlag(int index, bool value)
 	{
-		BlockNode[] array = this.method_3();
+		BlockNode[] array = this.Nodes();
 		if (index < array.Length)
 		{
 			array[index].PropagatePins(value);
@@ -978,7 +978,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetRowsFlag(int first, int last, bool value)
 	{
-		BlockNode[] array = this.method_3();
+		BlockNode[] array = this.Nodes();
 		// The range is clamped to the existing blocks. The method_15 call still runs for the full
 		// request.
 		if (last >= array.Length)
@@ -1074,8 +1074,116 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetTextValue(int row, int column, string text)
 	{
-		this.workbookSet.struct98_1.method_56(text);
-		this.method_48(row, column, this.parentWorkbook.method_65().method_6(ref this.workbookSet.struct98_1));
+		this.workbookSet.nameBuffer.SetText(text);
+		this.SetCellText(row, column, this.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref this.workbookSet.nameBuffer));
 		this.SetRowFlag(column, false);
+	}
+
+	/// <summary>
+	/// The value store of each column; every slot holds a store, and columns past the end have
+	/// none yet.
+	/// </summary>
+	private RunStore[] rowBlocks = EmptyRowBlocks;
+
+	private static readonly RunStore[] EmptyRowBlocks = new RunStore[0];
+
+	/// <summary>
+	/// Set for a dialog sheet, found from its dialog-box object when the sheet is read.
+	/// </summary>
+	private bool isSpecialSheet;
+
+	/// <summary>
+	/// The column stores, grown first so that column has one.
+	/// </summary>
+	internal RunStore[] EnsureRowBlocks(int column)
+	{
+		if (column >= this.rowBlocks.Length)
+		{
+			this.GrowRowBlocks(column);
+		}
+		return this.rowBlocks;
+	}
+
+	/// <summary>
+	/// Grows the column stores like GrowColumns grows the column formats; each new column gets an
+	/// empty store.
+	/// </summary>
+	private void GrowRowBlocks(int column)
+	{
+		RunStore[] stores = new RunStore[WorksheetBase.GrowLength(column, this.rowBlocks.Length, this.dimensionLastColumn, 16384)];
+		ArrayUtil.CopyElements(this.rowBlocks, stores, this.rowBlocks.Length);
+		for (int i = this.rowBlocks.Length; i < stores.Length; i++)
+		{
+			stores[i] = new RunStore(this, i);
+		}
+		this.rowBlocks = stores;
+	}
+
+	/// <summary>
+	/// record is passed to the store, which marks the cell changed only when it is set.
+	/// </summary>
+	internal void SetCellNumber(int row, int column, double value, bool record)
+	{
+		this.EnsureRowBlocks(column)[column].SetDouble(row, value, record);
+	}
+
+	/// <summary>
+	/// index is a slot of the shared string table; the cell takes a reference on it.
+	/// </summary>
+	internal void SetCellText(int row, int column, int index)
+	{
+		RunStore store = this.EnsureRowBlocks(column)[column];
+		this.SharedStrings.ApplyFormat(index, store, row);
+		store.SetInt(row, index, true);
+	}
+
+	internal void SetCellError(int row, int column, SpreadsheetGear.ValueError error)
+	{
+		this.EnsureRowBlocks(column)[column].SetErrorKind(row, error, true);
+	}
+
+	internal void SetCellLogical(int row, int column, bool value)
+	{
+		this.EnsureRowBlocks(column)[column].SetBool(row, value, true);
+	}
+
+	/// <summary>
+	/// Clears count cells of the column from row down; a column without a store holds nothing.
+	/// </summary>
+	internal void ClearCells(int row, int column, int count, bool record)
+	{
+		if (column < this.rowBlocks.Length)
+		{
+			this.rowBlocks[column].SplitAt(row, count, record);
+		}
+	}
+
+	/// <summary>
+	/// The formula node of a cell, or null when the cell holds no formula.
+	/// </summary>
+	internal FormulaNodes.FormulaNode GetCellFormula(int row, int column)
+	{
+		if (column >= this.rowBlocks.Length)
+		{
+			return null;
+		}
+		return this.rowBlocks[column].GetReference(row);
+	}
+
+	/// <summary>
+	/// Stores a value read from a file as the cached result of the formula in the cell.
+	/// </summary>
+	internal void SetCellResult(int row, int column, FormulaNodes.ResultSink result)
+	{
+		this.EnsureRowBlocks(column)[column].AcceptCell(row, result);
+	}
+
+	/// <summary>
+	/// Reads the value of a cell into sink; false when the cell holds nothing. recalc is passed to
+	/// the store, which then brings a formula result up to date first.
+	/// </summary>
+	internal bool TryGetCellValue(int row, int column, FormulaNodes.ResultSink sink, bool recalc)
+	{
+		return column < this.rowBlocks.Length && this.rowBlocks[column].VisitCell(row, sink, recalc);
 	}
 }

@@ -75,13 +75,13 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
         this.checkBoxZeros.Checked = this.GetWindowInfo().DisplayZeros;
         this.checkBoxProtectContents.Checked = this.worksheet.ProtectContents;
         this.checkBoxHidden.Checked = (this.worksheet.Visible == SpreadsheetGear.SheetVisibility.Hidden);
-        this.colorPickerDropDownGridlines.SetBackColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.color_2));
+        this.colorPickerDropDownGridlines.SetBackColor(SpreadsheetGear.Drawing.Color.GetDrawingColor(ColorPalette.SilverColor));
         this.colorPickerDropDownGridlines.SetColors(this.GetWorkbookColors());
         this.colorPickerDropDownGridlines.SetAutoFit(false);
         this.colorPickerDropDownGridlines.SetBorderWidth(this.GetWindowInfo().GridlineColorIndex);
         this.colorPickerDropDownTabs.SetSelection((Workbook2)this.GetWorkbook(), false);
         this.colorPickerDropDownTabs.SetUseTint(false);
-        this.colorPickerDropDownTabs.SetStyle(((ITabStyle)this.worksheet.Tab).imethod_0());
+        this.colorPickerDropDownTabs.SetStyle(((ITabStyle)this.worksheet.Tab).GetColor());
         // The four preset zooms select their radio button. Any other value, such as 130, selects
         // Custom and writes that number into the zoom input.
         int zoom = this.GetWindowInfo().Zoom;
@@ -100,12 +100,12 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
             break;
         default:
             this.radioButtonZoomCustom.Checked = true;
-            this.zoomInput.method_21(this.GetWindowInfo().Zoom.ToString());
+            this.zoomInput.SetText(this.GetWindowInfo().Zoom.ToString());
             break;
         }
         // Runs after every branch, including the presets, which do not write the number
         // themselves.
-        this.zoomInput.method_26();
+        this.zoomInput.ValidateInput();
     }
 
     /// <summary>
@@ -114,7 +114,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     /// </summary>
     internal override void OnAction(object source) {
         if ((source == this.numericUpDownZoom)) {
-            this.GetWindowInfo().Zoom = this.zoomInput.method_30();
+            this.GetWindowInfo().Zoom = this.zoomInput.GetParsedInteger();
             SpreadsheetGear.IWorksheetWindowInfo worksheetWindowInfo = this.GetActiveWindowInfo();
             if ((worksheetWindowInfo != null)) {
                 worksheetWindowInfo.Zoom = this.GetWindowInfo().Zoom;

@@ -2,6 +2,7 @@ namespace SpreadsheetGear
 {
 	public interface IBorder
 	{
+		Color Color { get; set; }
 		bool ColorDefined { get; }
 		LineStyle LineStyle { get; set; }
 		bool LineStyleDefined { get; }

@@ -33,7 +33,7 @@ namespace SpreadsheetGear.Shapes
 
 		bool Locked { get; }
 
-		string Name { set; }
+		string Name { get; set; }
 
 		IPictureFormat PictureFormat { get; }
 

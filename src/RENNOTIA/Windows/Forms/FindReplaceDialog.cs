@@ -662,7 +662,7 @@ namespace RENNOTIA.Windows.Forms
 		{
 			EnableCommandsFromValidator();
 
-			bool listViewRangesEnabled = Validator.AllowEdit;
+			bool listViewRangesEnabled = Validator.CanActOnWorksheet;
 			bool listViewRangesStateChange = listViewRanges.Enabled != listViewRangesEnabled;
 			
 			bool listViewRangesTextChange;
@@ -811,7 +811,7 @@ namespace RENNOTIA.Windows.Forms
 
 		private void EnableCommandsFromValidator()
 		{
-			bool enable = Validator.AllowEdit;
+			bool enable = Validator.CanActOnWorksheet;
 			EnableCommands(enable, enable, enable, enable, true);
 		}
 
@@ -1104,8 +1104,8 @@ namespace RENNOTIA.Windows.Forms
 						{
 							if (Options.UseWorkbookTabs)
 							{
-								IApplicationWindow window = Host.ActiveWindow;
-								ActiveSheetInfo activeTab = window.GetActiveTab();
+								IApplicationWindow window = Host.ActiveWorkbookState();
+								ActiveSheetInfo activeTab = window.GetActiveSheetInfo();
 								IWorkbook workbook = SelectedWithin == Within.Workbook ? activeTab.GetWorkbook() : null;
 								ActiveSheetInfo newActiveTab = null;
 								range = FindNext(activeTab, workbook, true, out newActiveTab);
@@ -1118,7 +1118,7 @@ namespace RENNOTIA.Windows.Forms
 								// tab. A match on the current tab just moves the selection.
 								if (range != null && newActiveTab != null && newActiveTab != activeTab)
 								{
-									Host.ActivateWindow(newActiveTab.GetWindow(), true);
+									Host.RegisterWorkbookState(newActiveTab.GetWindow(), true);
 									newActiveTab.Activate(false);
 								}
 							}
@@ -1158,10 +1158,10 @@ namespace RENNOTIA.Windows.Forms
 		/// </summary>
 		private IRange FindNext(IRange searchRange, IRange afterRange)
 		{
-			if (afterRange != null && searchRange.AreaCount == 1 && !RangeHelper.Contains(searchRange, afterRange))
+			if (afterRange != null && searchRange.AreaCount == 1 && !RangeHelper.RangesIntersect(searchRange, afterRange))
 				afterRange = null;
 			if (afterRange == null)
-				afterRange = RangeHelper.GetStartRange(searchRange);
+				afterRange = RangeHelper.GetBottomRightCell(searchRange);
 			return searchRange.Find(FindText, afterRange, SelectedLookIn, SelectedLookAt, SelectedSearchOrder, SearchDirection.Next, SelectedCaseSensitive);
 		}
 
@@ -1202,7 +1202,7 @@ namespace RENNOTIA.Windows.Forms
 			IRange range = null;
 			IWorkbooks workbooks = workbookSet.Workbooks;
 			IWorkbook startBook = afterBook;
-			int index = RangeHelper.IndexOf(workbooks, afterBook);
+			int index = RangeHelper.IndexOfWorkbook(workbooks, afterBook);
 
 			while (true)
 			{
@@ -1276,9 +1276,9 @@ namespace RENNOTIA.Windows.Forms
 
 		private IRange GetEntireSheetRange()
 		{
-			IApplicationWindow window = Host.ActiveWindow;
+			IApplicationWindow window = Host.ActiveWorkbookState();
 			if (window != null)
-				return window.GetActiveTab().GetCells();
+				return window.GetActiveSheetInfo().GetCells();
 			return ActiveWorksheet.Cells;
 		}
 
@@ -1391,7 +1391,7 @@ namespace RENNOTIA.Windows.Forms
 			GetLock();
 			try
 			{
-				IApplicationWindow window = Host.ShowWorkbook(range.Worksheet.Workbook, true);
+				IApplicationWindow window = Host.ActivateWorkbook(range.Worksheet.Workbook, true);
 				range.Worksheet.Select();
 				if (activate)
 					range.Activate();
@@ -1402,7 +1402,7 @@ namespace RENNOTIA.Windows.Forms
 				{
 					int row = range.Row;
 					int column = range.Column;
-					SheetContext context = window.GetContext();
+					SheetContext context = window.GetSheetContext();
 					CellHitInfo hitInfo = context.GetScroller().ScrollIntoView(row, column, ScrollAlignment.Center, true);
 					SheetRenderer renderer = hitInfo.GetPaneState();
 					IGridView view = renderer.GetHostView();
@@ -1413,7 +1413,7 @@ namespace RENNOTIA.Windows.Forms
 					{
 						// Keep the match out from under the dialog when the two overlap.
 						IntRectangle visible = renderer.GetBounds();
-						IntRectangle screenVisible = window.ToScreen(visible);
+						IntRectangle screenVisible = window.ClientToScreen(visible);
 						IntRectangle dialog = ShapeGeometry.FromRectangle(Bounds);
 						int firstRow = view.GetFirstRow();
 						int lastRow = view.GetLastRow();
@@ -1512,7 +1512,7 @@ namespace RENNOTIA.Windows.Forms
 							// A side with zero width or height is useless, so the full pane is
 							// kept instead.
 							if (screenVisible.GetWidth() > 0 && screenVisible.GetHeight() > 0)
-								visible = window.FromScreen(screenVisible);
+								visible = window.ScreenToClient(screenVisible);
 						}
 
 						IntRectangle cellBounds = layout.GetRangeBounds(range, false);
@@ -1780,7 +1780,7 @@ namespace RENNOTIA.Windows.Forms
 					for (int i = 0; i < _searchRanges.Count; i++)
 					{
 						IRange searchRange = _searchRanges[i];
-						IRange afterRange = RangeHelper.GetStartRange(searchRange);
+						IRange afterRange = RangeHelper.GetBottomRightCell(searchRange);
 						IRange range = Find(searchRange, afterRange);
 						if (range != null && _firstRange == null)
 							_firstRange = range; 

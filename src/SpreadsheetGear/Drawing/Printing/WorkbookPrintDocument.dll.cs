@@ -43,12 +43,12 @@ namespace SpreadsheetGear.Drawing.Printing
 
 		int IRangeIterator.GetPageCount()
 		{
-			return PrintJob.GetPageCount();
+			return PrintJob.PrintedCount();
 		}
 
 		int IRangeIterator.GetCurrentPage()
 		{
-			return PrintJob.GetCurrentPage();
+			return PrintJob.PageNumber();
 		}
 
 		void IRangeIterator.GetPageBounds(out IntRectangle bounds, out int hardMarginX, out int hardMarginY)
@@ -73,7 +73,7 @@ namespace SpreadsheetGear.Drawing.Printing
 			GdiRenderer graphicsCore = new GdiRenderer();
 			// The renderer is rebuilt on the same system Graphics, with formulas off and at the
 			// print area's zoom.
-			graphicsCore.InitializeFor(printArea.GetWorksheet(), systemGraphics, false, printArea.GetZoom());
+			graphicsCore.InitializeFor(printArea.GetSheetInternal(), systemGraphics, false, printArea.get_Zoom());
 			_graphics.Initialize(systemGraphics, graphicsCore, true, pageSetup.BlackAndWhite, false);
 		}
 
@@ -100,11 +100,11 @@ namespace SpreadsheetGear.Drawing.Printing
 				try
 				{
 					_printEventArgs = e;
-					PrintJob.BeginPrint();
+					PrintJob.ResetPrintedCount();
 					PageSettings pageSettings = DefaultPageSettings;
-					for (int copyIdx = 0; copyIdx < PrintJob.GetAreaCount(); copyIdx++)
+					for (int copyIdx = 0; copyIdx < PrintJob.ItemCount(); copyIdx++)
 					{
-						PrintJob.SelectArea(copyIdx);
+						PrintJob.SelectItem(copyIdx);
 						if (copyIdx != 0)
 						{
 							if (copyIdx == 1)
@@ -127,7 +127,7 @@ namespace SpreadsheetGear.Drawing.Printing
 							try
 							{
 								_pageSettings = pageSettings;
-								PrintJob.MeasurePages(Graphics);
+								PrintJob.AddPage(Graphics);
 							}
 							finally
 							{
@@ -138,7 +138,7 @@ namespace SpreadsheetGear.Drawing.Printing
 							}
 						}
 					}
-					PrintJob.CompleteBeginPrint();
+					PrintJob.Begin();
 					// This is cleared only on success. If an exception is thrown, the field keeps
 					// the args until the next event.
 					_printEventArgs = null;
@@ -159,7 +159,7 @@ namespace SpreadsheetGear.Drawing.Printing
 				try
 				{
 					_printEventArgs = e;
-					PrintJob.EndPrint();
+					PrintJob.Finish();
 					_printEventArgs = null;
 				}
 				finally
@@ -185,7 +185,7 @@ namespace SpreadsheetGear.Drawing.Printing
 					try
 					{
 						_pageSettings = e.PageSettings;
-						e.HasMorePages = PrintJob.PrintPage(Graphics);
+						e.HasMorePages = PrintJob.AdvancePage(Graphics);
 					}
 					finally
 					{
@@ -252,7 +252,7 @@ namespace SpreadsheetGear.Drawing.Printing
 		{
 			get
 			{
-				return PrintJob.GetPageSetup();
+				return PrintJob.PageSetup();
 			}
 		}
 
@@ -260,7 +260,7 @@ namespace SpreadsheetGear.Drawing.Printing
 		{
 			get
 			{
-				return PrintJob.GetPrintArea();
+				return PrintJob.Current();
 			}
 		}
 
@@ -591,7 +591,7 @@ namespace SpreadsheetGear.Drawing.Printing
 			GdiRenderer coreGraphics = new GdiRenderer();
 			// Each call creates a new renderer for the current print area's sheet and zoom.
 			// Callers dispose the returned context.
-			coreGraphics.InitializeFor(printArea.GetWorksheet(), systemGraphics, false, printArea.GetZoom());
+			coreGraphics.InitializeFor(printArea.GetSheetInternal(), systemGraphics, false, printArea.get_Zoom());
 			v.Initialize(systemGraphics, coreGraphics, true, pageSetup.BlackAndWhite, false);
 			return v;
 		}
@@ -600,12 +600,12 @@ namespace SpreadsheetGear.Drawing.Printing
 		{
 			// Locking goes through the current print area, so the same area must still be selected
 			// when ReleaseLock runs.
-			PrintArea.GetWorkbookSet().GetLock();
+			PrintArea.get_WorkbookSet().GetLock();
 		}
 
 		private void ReleaseLock()
 		{
-			PrintArea.GetWorkbookSet().ReleaseLock();
+			PrintArea.get_WorkbookSet().ReleaseLock();
 		}
 
 		private void Init()
@@ -617,7 +617,7 @@ namespace SpreadsheetGear.Drawing.Printing
 		{
 			// Document defaults come from the first area's page setup, before any printer dialog
 			// runs.
-			IPageSetup pageSetup = PrintJob.GetFirstArea().GetPageSetup();
+			IPageSetup pageSetup = PrintJob.First().get_PageSetup();
 			CopyPageSetupToPageSettings(pageSetup, DefaultPageSettings);
 		}
 	}

@@ -1,0 +1,14 @@
+using System;
+using SpreadsheetGear;
+
+internal partial class Worksheet2
+{
+    internal partial class CellArea
+    {
+        /// <summary>
+        /// The area's bounds: most parts name the range field struct96_0, so this gives that name
+        /// the same storage.
+        /// </summary>
+        private ref CellRange struct96_0 => ref this.range;
+    }
+}
