@@ -298,10 +298,10 @@ internal class ActiveSheetInfo
 	internal CellRange Clip(CellRange range)
 	{
 		CellRange bounds = this.GetBounds();
-		range.start.Row = CommonHelpers.ClampToRange(bounds.Top(), range.Top(), bounds.Bottom());
-		range.end.Row = CommonHelpers.ClampToRange(bounds.Top(), range.Bottom(), bounds.Bottom());
-		range.start.Column = CommonHelpers.ClampToRange(bounds.FirstColumn(), range.FirstColumn(), bounds.LastColumn());
-		range.end.Column = CommonHelpers.ClampToRange(bounds.FirstColumn(), range.LastColumn(), bounds.LastColumn());
+		range.Top(CommonHelpers.ClampToRange(bounds.Top(), range.Top(), bounds.Bottom()));
+		range.Bottom(CommonHelpers.ClampToRange(bounds.Top(), range.Bottom(), bounds.Bottom()));
+		range.FirstColumn(CommonHelpers.ClampToRange(bounds.FirstColumn(), range.FirstColumn(), bounds.LastColumn()));
+		range.LastColumn(CommonHelpers.ClampToRange(bounds.FirstColumn(), range.LastColumn(), bounds.LastColumn()));
 		return range;
 	}
 
@@ -323,7 +323,7 @@ internal class ActiveSheetInfo
 	/// </summary>
 	internal bool IsEntireColumns(CellRange range)
 	{
-		return range.Top <= this.GetFirstRow() && range.Bottom >= this.GetLastRow();
+		return range.Top() <= this.GetFirstRow() && range.Bottom() >= this.GetLastRow();
 	}
 
 	/// <summary>
@@ -331,7 +331,7 @@ internal class ActiveSheetInfo
 	/// </summary>
 	internal bool IsEntireRows(CellRange range)
 	{
-		return range.FirstColumn <= this.GetFirstColumn() && range.LastColumn >= this.GetLastColumn();
+		return range.FirstColumn() <= this.GetFirstColumn() && range.LastColumn() >= this.GetLastColumn();
 	}
 
 	internal bool IsEntireSheet(CellRange range)

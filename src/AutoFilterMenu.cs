@@ -1438,7 +1438,7 @@ internal class AutoFilterMenu
         this.valueNodes = new List<ITreeNode>(num2);
         for (int i = 0; i < num2; i++)
         {
-            CellValue2 value = this.ValueScanner().method_0(i);
+            CellValue2 value = this.ValueScanner().DominantKind(i);
             // Date values become a Year, Month and Day chain. Hour, Minute and Second levels are
             // added only when the set holds date-times, so every date in one tree has the same
             // depth.
@@ -1830,7 +1830,7 @@ internal class AutoFilterMenu
         // Sorts rows by one key, this column's offset within the range. The false argument is
         // passed to SortSpec.Create as given.
         SortSpec spec = SortSpec.Create(range, SortOrientation.Rows, false, item);
-        this.Application().GetContext().method_0(spec);
+        this.Application().GetContext().Remember(spec);
         this.ExecuteCommand(new RangeCommands.SortCommand(range, spec));
     }
 

@@ -1343,16 +1343,16 @@ internal abstract class AxisLayout
                                 radarLabelPlacement.ResolveLabel(0, spoke, out value, out format);
                                 // Each label is formatted, measured and colored from its own
                                 // format before the maximums are taken.
-                                format.FormatValue(workbook, value, ref label.formattedText, 10, true);
-                                CharBuffer buffer = label.formattedText.ToCharBuffer();
+                                format.FormatValue(workbook, value, ref label.textFormat, 10, true);
+                                CharBuffer buffer = label.textFormat.GetText();
                                 string text = buffer.ToString();
                                 label.ApplyFontLayout(labelRenderer, font, text, rotation, width, height, flags);
-                                if (label.formattedText.HasColor())
+                                if (label.textFormat.HasColor())
                                 {
-                                    label.set_FillColor(label.formattedText.GetColor());
+                                    label.set_FillColor(label.textFormat.GetColor());
                                 }
-                                int labelWidth = label.GetPixelWidth();
-                                int labelHeight = label.GetPixelHeight();
+                                int labelWidth = label.Width();
+                                int labelHeight = label.Height();
                                 maxWidth = Math.Max(labelWidth, maxWidth);
                                 maxHeight = Math.Max(labelHeight, maxHeight);
                             }
@@ -1589,8 +1589,8 @@ internal abstract class AxisLayout
                 endX = EndX();
                 endY = EndY();
                 RadarLabel label = radarLabels.At(index);
-                int labelWidth = label.GetPixelWidth();
-                int labelHeight = label.GetPixelHeight();
+                int labelWidth = label.Width();
+                int labelHeight = label.Height();
                 int left = startX - labelWidth / 2;
                 int top = startY - labelHeight / 2;
                 // The label sits on the side the spoke points to: to the right of the tip when the
@@ -1613,8 +1613,8 @@ internal abstract class AxisLayout
                 {
                     top = startY - labelHeight;
                 }
-                label.SetPixelLeft(left);
-                label.SetPixelTop(top);
+                label.SetLeft(left);
+                label.SetTop(top);
             }
         }
 
@@ -1670,7 +1670,7 @@ internal abstract class AxisLayout
                 current.ClearAndSetCapacity(count - 1);
                 for (int i = first; i <= last; i++)
                 {
-                    Span span = source.GetAt(i);
+                    Span span = source[i];
                     SetPointX(span.GetX1());
                     SetPointY(span.GetY1());
                     // DrawPolygon on the spoke renderer is given the unrotated point, and the
@@ -1686,7 +1686,7 @@ internal abstract class AxisLayout
                     }
                     if (firstSpoke != null)
                     {
-                        span = firstSpoke.GetAt(segment);
+                        span = firstSpoke[segment];
                         current.SetEnd(segment, span.GetX1(), span.GetY1());
                     }
                     segment++;
@@ -1712,7 +1712,7 @@ internal abstract class AxisLayout
                 target.ClearAndSetCapacity(count - 1);
                 for (int i = first; i <= last; i++)
                 {
-                    Span span = source.GetAt(i);
+                    Span span = source[i];
                     SetStartX(span.GetX1());
                     SetStartY(span.GetY1());
                     SetEndX(span.GetX2());
@@ -1746,7 +1746,7 @@ internal abstract class AxisLayout
                 if (stage == FormatKind.Currency)
                 {
                     RenderContext renderer = context.GetRenderer();
-                    base.Reset(renderer);
+                    base.Render(renderer);
                 }
             }
 
@@ -1845,7 +1845,7 @@ internal abstract class AxisLayout
         internal LabelPlacement()
         {
             emptyValue = new FormulaNodes.ResultSink(false);
-            emptyValue.SetEmpty();
+            emptyValue.method_39();
         }
 
         internal bool IsLabelBackground()
@@ -1910,7 +1910,7 @@ internal abstract class AxisLayout
                 {
                     cell = values.GetCellByOffset(index);
                 }
-                if (cell != null && !cell.IsEmpty())
+                if (cell != null && !cell.method_3())
                 {
                     value = cell;
                     if (useSourceFormat)
@@ -1945,7 +1945,7 @@ internal abstract class AxisLayout
             if (stage == FormatKind.Currency)
             {
                 RenderContext renderer = context.GetRenderer();
-                base.Reset(renderer);
+                base.Render(renderer);
             }
         }
 
@@ -2006,7 +2006,7 @@ internal abstract class AxisLayout
                 {
                     return 0;
                 }
-                return cell.GetPixelHeight();
+                return cell.Height();
             }
 
             internal int FirstWidth()
@@ -2016,7 +2016,7 @@ internal abstract class AxisLayout
                 {
                     return 0;
                 }
-                return cell.GetPixelWidth();
+                return cell.Width();
             }
 
             internal LabelCell Last()
@@ -2035,7 +2035,7 @@ internal abstract class AxisLayout
                 {
                     return 0;
                 }
-                return cell.GetPixelHeight();
+                return cell.Height();
             }
 
             internal int LastWidth()
@@ -2045,7 +2045,7 @@ internal abstract class AxisLayout
                 {
                     return 0;
                 }
-                return cell.GetPixelWidth();
+                return cell.Width();
             }
 
             internal int MaxHeight()
@@ -2533,8 +2533,8 @@ internal abstract class AxisLayout
                                         AxisLayoutOwner().GetLabelAnchor(position, out anchorX, out anchorY);
                                         LabelCell cell = row.CellAt(labelIndex);
                                         int left, top;
-                                        int cellWidth = cell.GetPixelWidth();
-                                        int cellHeight = cell.GetPixelHeight();
+                                        int cellWidth = cell.Width();
+                                        int cellHeight = cell.Height();
                                         int before, after;
                                         // A vertical-axis label sits beside its anchor, to the
                                         // right (far side) or left, pushed out by the row offset.
@@ -2567,8 +2567,8 @@ internal abstract class AxisLayout
                                             LabelStyle().SplitLabelSpan(cellWidth, out before, out after);
                                             left = anchorX - before;
                                         }
-                                        cell.SetPixelLeft(left);
-                                        cell.SetPixelTop(top);
+                                        cell.SetLeft(left);
+                                        cell.SetTop(top);
                                         labelIndex++;
                                     }
                                 }
@@ -2639,16 +2639,16 @@ internal abstract class AxisLayout
                                 FormulaNodes.ResultSink value;
                                 NumberFormat2 format;
                                 GetLabelValue(rowIndex, valueIndex, out value, out format);
-                                format.FormatValue(workbook, value, ref cell.formattedText, 10, true);
-                                CharBuffer buffer = cell.formattedText.ToCharBuffer();
+                                format.FormatValue(workbook, value, ref cell.textFormat, 10, true);
+                                CharBuffer buffer = cell.textFormat.GetText();
                                 string text = buffer.ToString();
                                 cell.ApplyFontLayout(renderer, font, text, rotation, width, height, flags);
-                                if (cell.formattedText.HasColor())
+                                if (cell.textFormat.HasColor())
                                 {
-                                    cell.set_FillColor(cell.formattedText.GetColor());
+                                    cell.set_FillColor(cell.textFormat.GetColor());
                                 }
-                                int cellWidth = cell.GetPixelWidth();
-                                int cellHeight = cell.GetPixelHeight();
+                                int cellWidth = cell.Width();
+                                int cellHeight = cell.Height();
                                 maxWidth = Math.Max(cellWidth, maxWidth);
                                 maxHeight = Math.Max(cellHeight, maxHeight);
                             }
@@ -3523,7 +3523,7 @@ internal abstract class AxisLayout
                 /// </summary>
                 internal override double MajorValueAt(int index)
                 {
-                    double value = tickValues[index].GetNumber();
+                    double value = tickValues[index].method_14();
                     return ToIndex(value);
                 }
 
@@ -3772,7 +3772,7 @@ internal abstract class AxisLayout
 
             internal override double MajorValueAt(int index)
             {
-                return majorValues[index].GetNumber();
+                return majorValues[index].method_14();
             }
 
             internal override void ClampRange(ref double low, ref double high)
@@ -4386,7 +4386,7 @@ internal abstract class AxisLayout
                 protected override void GetLabelValue(int level, int index, out FormulaNodes.ResultSink value, out NumberFormat2 format)
                 {
                     base.GetLabelValue(level, index, out value, out format);
-                    scratchValue.SetNumber(FromScale(value.GetNumber()));
+                    scratchValue.SetNumber(FromScale(value.method_14()));
                     value = scratchValue;
                 }
 
@@ -4500,7 +4500,7 @@ internal abstract class AxisLayout
                         double ratio = MathHelper.RoundSignificant(minorStep / majorStep);
                         for (int i = 0; i < last; i++)
                         {
-                            double major = majorValues[i].GetNumber();
+                            double major = majorValues[i].method_14();
                             double start;
                             int count = minorValues.Count;
                             if (count > 0)
@@ -4739,7 +4739,7 @@ internal abstract class AxisLayout
                 int gap = LabelGap(context);
                 if (IsVerticalTitle())
                 {
-                    int width = gap + GetPixelWidth();
+                    int width = gap + Width();
                     if (IsCrossedAtMax())
                     {
                         context.EnsureMinRightPadding(width);
@@ -4750,7 +4750,7 @@ internal abstract class AxisLayout
                 }
                 else
                 {
-                    int height = gap + GetPixelHeight();
+                    int height = gap + Height();
                     if (IsCrossedAtMax())
                     {
                         context.EnsureMinBottomPadding(height);
@@ -4791,14 +4791,14 @@ internal abstract class AxisLayout
                         AxisAdapter.AxisTitleWrapper title = TitleWrapper();
                         ElementLayout layout = title.GetTextOptions();
                         layout.LoadLayout();
-                        float width = GetPixelWidth();
-                        float height = GetPixelHeight();
+                        float width = Width();
+                        float height = Height();
                         FloatRectangle bounds;
                         if (layout.IsAutomatic())
                         {
                             bool outward;
                             float gap;
-                            if (outward = title.IncludeInLayout || !builder.GetLayoutData().GetPlotAreaLayout().IsAutomatic())
+                            if (outward = title.IncludeInLayout || !builder.GetLayoutData().GetLayout().IsAutomatic())
                             {
                                 gap = LabelGap(context);
                             }
@@ -4868,7 +4868,7 @@ internal abstract class AxisLayout
                         }
                         // Clamps the result to the plot bounds whichever branch produced it.
                         controller.ClampPlotBounds(ref bounds);
-                        SetBounds(bounds);
+                        AssignBoundsFrom(bounds);
                         return;
                     }
             }

@@ -33,7 +33,7 @@ internal class BiffRecordWriter : BinaryBuffer {
         if (primaryCursor != null) {
             // A cached shape context that belongs to another context is cleared before the cursor
             // is used again.
-            if (primaryCursor.ShapeContext != null && (object)primaryCursor.ShapeContext.method_6() != (object)GetContext()) {
+            if (primaryCursor.ShapeContext != null && (object)primaryCursor.ShapeContext.GetWorksheet() != (object)GetContext()) {
                 primaryCursor.ShapeContext = null;
             }
             return primaryCursor;

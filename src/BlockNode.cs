@@ -153,7 +153,7 @@ internal class BlockNode
 
     internal RunStore.RunBounds[] Nodes()
     { // BlockNode.Nodes
-        return context.method_78();
+        return context.GetStyleTables();
     } // BlockNode.Nodes
 
     /// <summary>
@@ -299,7 +299,7 @@ internal class BlockNode
         }
         if (index != 0)
         {
-            return context.method_78()[index].method_4();
+            return context.GetStyleTables()[index].method_4();
         }
         return RunStore.RangeCursor.smethod_0();
     } // BlockNode.Head
@@ -841,7 +841,7 @@ internal class BlockNode
         while (index != 0)
         {
             int next = nodes[index].method_26();
-            if (nodes[index].method_50() == workbook)
+            if (nodes[index].GetWorkbook() == workbook)
             {
                 Unlink(index);
             }

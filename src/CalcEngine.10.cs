@@ -88,7 +88,7 @@ internal sealed partial class CalcEngine : CalcBase
                 int first = runs[index].int_7;
                 int count = runs[index].int_8 - first + 1;
                 ParentIndex = runs[index].method_28();
-                InitializeFrom(runs[index].class1256_0, first);
+                InitializeFrom(runs[index].rowBlocks, first);
                 FormulaNodes.FormulaNode node = runs[index].method_37();
                 // An unevaluated node first checks the node level of the formula's sheet. The
                 // non-short-circuit & makes Resolve run whatever that check returns.
@@ -201,7 +201,7 @@ internal sealed partial class CalcEngine : CalcBase
                 int first = runs[index].method_71();
                 if (first <= runs[index].int_8)
                 {
-                    InitializeFrom(runs[index].class1256_0, first);
+                    InitializeFrom(runs[index].rowBlocks, first);
                     struct69_2 = struct69_0;
                     struct69_2.method_21(index);
                     return RunCursorLoop();
@@ -263,7 +263,7 @@ internal sealed partial class CalcEngine : CalcBase
                 int count = runs[index].int_8 - first + 1;
                 if (count > 1)
                 {
-                    InitializeFrom(runs[index].class1256_0, first);
+                    InitializeFrom(runs[index].rowBlocks, first);
                     if (runs[index].method_37().AdvanceBy(ref this, count))
                     {
                         return true;
@@ -271,7 +271,7 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 else if (count == 1)
                 {
-                    InitializeFrom(runs[index].class1256_0, first);
+                    InitializeFrom(runs[index].rowBlocks, first);
                     runs[index].method_37().ReadCoordinate(ref this, ref struct69_0.method_50()[struct69_0.method_53()]);
                 }
                 runs[index].method_11();
@@ -887,7 +887,7 @@ internal sealed partial class CalcEngine : CalcBase
                 sum = 0d;
             }
 
-            internal void Add(double value)
+            internal void method_2(double value)
             {
                 sum += value;
                 last = value;

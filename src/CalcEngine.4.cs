@@ -659,7 +659,7 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		if (!this.IsVolatile)
 		{
-			RunStore.RunBounds[] array = this.Context2.method_78();
+			RunStore.RunBounds[] array = this.Context2.GetStyleTables();
 			for (int i = this.DirtyCells.HeadIndex(); i != 0; i = array[i].method_26())
 			{
 				array[i].method_22();

@@ -14,7 +14,7 @@ internal sealed partial class CalcEngine : CalcBase
 	}
 	internal RunStore.RunBounds[] GetEntries()
 	{
-		return this.Context2.method_78();
+		return this.Context2.GetStyleTables();
 	}
 	/// <summary>
 	/// Runs one recalculation pass, then resets the chain state. The result reports whether a stop
@@ -370,11 +370,11 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			this.notifyQueue.RemoveFirst();
 			RunStore.RangeCursor value = first.Value;
-			if (value.method_82())
+			if (value.method_57())
 			{
-				if (value.method_59())
+				if (value.IsAttached())
 				{
-					value.method_61();
+					value.MarkDetached();
 					value.method_76().SetRowFlag(value.method_58(), false);
 				}
 			}
@@ -406,7 +406,7 @@ internal sealed partial class CalcEngine : CalcBase
 					return true;
 				}
 				this.notifyQueue.RemoveFirst();
-				value.method_61();
+				value.MarkDetached();
 				first = this.notifyQueue.First;
 			}
 			while (first != null);
@@ -872,7 +872,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.isText = A_2;
 			this.compareMode = A_3;
 			this.compareKind = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
-			this.IsFormula = A_1.IsOptional();
+			this.IsFormula = A_1.method_9();
 			this.MatchesBlank = false;
 			this.HasMatch = false;
 			this.ResultRef = null;
@@ -881,7 +881,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// TryReadFormulaToken's result is stored in MatchesBlank.
 				this.MatchesBlank = FormulaNodes.TryReadFormulaToken(A_0.GetWorkbookCalculator(), ref A_1.struct98_0, ref this.compareKind);
 				A_1.method_58(ref A_0, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
-				if (A_1.IsOptional())
+				if (A_1.method_9())
 				{
 					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal && (this.Criterion.struct98_0.method_15() == 0 || !this.MatchesBlank))
 					{
@@ -897,13 +897,13 @@ internal sealed partial class CalcEngine : CalcBase
 			else
 			{
 				A_1.struct98_0.method_17();
-				if (A_1.IsInline())
+				if (A_1.method_3())
 				{
 					A_1.method_56();
 				}
 			}
-			this.isPrepared = A_1.IsOptional();
-			this.isNumericCrit = A_1.IsPrimitive();
+			this.isPrepared = A_1.method_9();
+			this.isNumericCrit = A_1.method_5();
 			this.Compile();
 		}
 		internal void Compile()
@@ -1119,7 +1119,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			if (this.Criterion != null)
 			{
-				if (!this.IsFormula && this.Criterion.IsDeferred())
+				if (!this.IsFormula && this.Criterion.method_4())
 				{
 					return false;
 				}
@@ -1141,7 +1141,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			if (this.Criterion != null)
 			{
-				if (!this.IsFormula && this.Criterion.IsDeferred())
+				if (!this.IsFormula && this.Criterion.method_4())
 				{
 					return false;
 				}
@@ -1156,7 +1156,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.Criterion != null)
 			{
-				if (this.Criterion.ContainsArray())
+				if (this.Criterion.method_6())
 				{
 					ValueError valueError = A_0.get_Error();
 					// The comparison runs criterion against value, so it is negated to get the
@@ -1170,7 +1170,7 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				else
 				{
-					if (!this.IsFormula && this.Criterion.IsDeferred())
+					if (!this.IsFormula && this.Criterion.method_4())
 					{
 						return false;
 					}
@@ -1186,7 +1186,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.Criterion != null)
 			{
-				if (this.Criterion.IsDeferred())
+				if (this.Criterion.method_4())
 				{
 					ValueError valueError = A_0.get_Error();
 					// Negated for the same reason as in MatchesNegation. The error state is

@@ -473,7 +473,7 @@ internal sealed partial class CalcEngine : CalcBase
                         break;
                     case FormulaNodes.ArgumentTypes.FunctionKind.Integer:
                     case FormulaNodes.ArgumentTypes.FunctionKind.Number:
-                        cell.method_15(this.numberValue);
+                        cell.SetNumber(this.numberValue);
                         break;
                     case FormulaNodes.ArgumentTypes.FunctionKind.UnaryMinus:
                         if (!this.struct103_0.TryParseDecimal(ref cell.NumericValue))

@@ -666,7 +666,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Int32 ColumnSeed;
 
-        internal RunningTotal Sum;
+        internal RunningTotal struct85_0;
 
         private Worksheet2 activeSheet;
 
@@ -905,7 +905,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.FirstNumber = 0.0;
             this.PreviousNumber = 0.0;
             this.DateSerial = 0.0;
-            this.Sum = default(RunningTotal);
+            this.struct85_0 = default(RunningTotal);
             this.LastNode = null;
             this.RefState = default(ReferenceState);
             this.identityTable = new MathHelper.RandomGenerator();
@@ -1009,7 +1009,7 @@ internal sealed partial class CalcEngine : CalcBase
         [System.Runtime.CompilerServices.SpecialName]
         internal RunStore.RunBounds[] GetStyleTable()
         {
-            return this.Book.method_78();
+            return this.Book.GetStyleTables();
         }
 
         internal void InitializeFrom(RunStore store, Int32 row)

@@ -1079,8 +1079,8 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				return PassKind.Idle;
 			}
-			BlockNode node = book.method_78()[slot.method_21()].method_35();
-			if (node.Kind() < this.FormulaSource().Kind() && book.method_78()[slot.method_21()].method_65() && slot.method_47(book, this.struct69_1.method_55()))
+			BlockNode node = book.GetStyleTables()[slot.method_21()].method_35();
+			if (node.Kind() < this.FormulaSource().Kind() && book.GetStyleTables()[slot.method_21()].method_65() && slot.method_47(book, this.struct69_1.method_55()))
 			{
 				node.Normalize(false);
 			}
@@ -1120,15 +1120,15 @@ internal sealed partial class CalcEngine : CalcBase
 			if (this.FormulaSource().Kind() <= node.Kind())
 			{
 				node = this.ResolveNodeChain(node);
-				if (node == this.FormulaSource() && book.method_78()[slot.method_21()].method_35().Kind() < node.Kind())
+				if (node == this.FormulaSource() && book.GetStyleTables()[slot.method_21()].method_35().Kind() < node.Kind())
 				{
 					this.struct69_2.method_20(ref this.struct69_1);
 					return this.ContinueDependency(node);
 				}
 				this.LinkNode(node);
-				node = book.method_78()[slot.method_21()].method_35();
+				node = book.GetStyleTables()[slot.method_21()].method_35();
 			}
-			else if (this.FormulaSource().GroupKind() < book.method_78()[slot.method_21()].method_35().GroupKind())
+			else if (this.FormulaSource().GroupKind() < book.GetStyleTables()[slot.method_21()].method_35().GroupKind())
 			{
 				this.BuildDependencyChain(node.GroupKind());
 			}

@@ -232,7 +232,7 @@ internal sealed partial class CalcEngine : CalcBase
 				FormulaNodes.ResultWriter Expression = this.Evaluate(sheet, node, baseIndex, currentIndex, true);
 				Expression.WriteToBuffer(ref this.Context.State);
 				if (this.Context.State.IsErrorFree())
-					return Expression.Buffer.ToString();
+					return Expression.struct98_0.ToString();
 
 				// Null means the evaluation produced an error rather than text.
 				return null;
@@ -272,7 +272,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// An error raised while binding is written into the result instead of being
 				// thrown.
 				if (this.Context.State.HasError())
-					writer.SetErrorValue(this.Context.State.get_Error());
+					writer.method_1(this.Context.State.get_Error());
 				if (applyValue)
 					writer.ApplyValueTo(ref this.Context.State);
 
@@ -309,7 +309,7 @@ internal sealed partial class CalcEngine : CalcBase
 				this.Context.State.ClearError();
 				node.BindTo(ref this.Context.State, writer);
 				if (this.Context.State.HasError())
-					writer.SetErrorValue(this.Context.State.get_Error());
+					writer.method_1(this.Context.State.get_Error());
 				writer.FillArrayCells(ref this.Context.State, areas, flag, count);
 
 				this.Context.State.set_Formula(null);

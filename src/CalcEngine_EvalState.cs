@@ -30,7 +30,7 @@ internal sealed partial class CalcEngine : CalcBase
 			activeFormula = previousFormula;
 			if (result.method_4())
 			{
-				set_Error(result.GetError());
+				set_Error(result.method_0());
 			}
 		}
 
@@ -288,7 +288,7 @@ internal sealed partial class CalcEngine : CalcBase
 				int row = (byRows ? i : 0);
 				int column = ((!byRows) ? i : 0);
 				range.VisitAt(ref this, row, column, probe);
-				if (probe.method_19() == kind)
+				if (probe.GetKind() == kind)
 				{
 					index = i;
 					return true;
@@ -299,7 +299,7 @@ internal sealed partial class CalcEngine : CalcBase
 				int row = (byRows ? j : 0);
 				int column = ((!byRows) ? j : 0);
 				range.VisitAt(ref this, row, column, probe);
-				if (probe.method_19() == kind)
+				if (probe.GetKind() == kind)
 				{
 					upperBound = j;
 					index = j;
@@ -442,7 +442,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			// On a sheet area, the width is cut by the extra cells counted in row 0. This keeps
 			// the column scan inside the populated part of the row.
-			if (range.method_17() == FormulaNodes.ArgumentKind.SheetArea)
+			if (range.GetKind() == FormulaNodes.ArgumentKind.SheetArea)
 			{
 				int excess = range.CountRowCells(0) - 1;
 				if (excess > 0)
@@ -1387,7 +1387,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					int next = bounds[index].method_26();
 					index = next;
-					if (next != 0 && bounds[index].int_7 == struct69_2.method_55() && bounds[index].class1256_0 == struct69_2.method_54())
+					if (next != 0 && bounds[index].int_7 == struct69_2.method_55() && bounds[index].rowBlocks == struct69_2.method_54())
 					{
 						struct69_0 = struct69_2;
 						currentRow = (ColumnSeed = struct69_0.method_58());

@@ -268,10 +268,10 @@ internal class CellCalcState
         if (isColumn)
         {
             this.columnKind = kind;
-            this.columnIndex = layout.method_64(index);
+            this.columnIndex = layout.ClampScrollRow(index);
             return;
         }
         this.rowKind = kind;
-        this.rowIndex = layout.method_63(index);
+        this.rowIndex = layout.ClampScrollColumn(index);
     }
 }

@@ -42,13 +42,13 @@ internal class CellEditController
     [SpecialName]
     internal bool IsCellEditable()
     {
-        return HasActiveSession() && this.Session().method_2();
+        return HasActiveSession() && this.Session().IsStyleSet();
     }
 
     [SpecialName]
     internal IFont EditFont()
     {
-        return this.Session().method_3();
+        return this.Session().GetStyleFont();
     }
 
     [SpecialName]
@@ -68,7 +68,7 @@ internal class CellEditController
         {
             return null;
         }
-        return session.method_4();
+        return session.GetSession();
     }
 
     [SpecialName]
@@ -84,7 +84,7 @@ internal class CellEditController
         {
             return null;
         }
-        return session.method_8();
+        return session.GetSheet();
     }
 
     [SpecialName]
@@ -94,7 +94,7 @@ internal class CellEditController
         {
             return LineStyle3.None;
         }
-        return session.vmethod_1();
+        return session.GetMode();
     }
 
     [SpecialName]
@@ -104,7 +104,7 @@ internal class CellEditController
         {
             return null;
         }
-        return session.method_9();
+        return session.GetWorkbook();
     }
 
     [SpecialName]
@@ -114,7 +114,7 @@ internal class CellEditController
         {
             return null;
         }
-        return session.method_10();
+        return session.GetHostView();
     }
 
     [SpecialName]
@@ -124,7 +124,7 @@ internal class CellEditController
         {
             return null;
         }
-        return session.method_11();
+        return session.GetSessionTarget();
     }
 
     [SpecialName]
@@ -144,7 +144,7 @@ internal class CellEditController
     {
         // A session object counts as active only while it also reports itself live; a stale
         // reference left in the field reads as no session everywhere else.
-        return session != null && session.method_15();
+        return session != null && session.HasState();
     }
 
     [SpecialName]
@@ -164,7 +164,7 @@ internal class CellEditController
     [SpecialName]
     internal bool IsSessionCommitting()
     {
-        return HasActiveSession() && session.method_19();
+        return HasActiveSession() && session.IsCommitting();
     }
 
     [SpecialName]
@@ -212,7 +212,7 @@ internal class CellEditController
     [SpecialName]
     internal bool CanCommit()
     {
-        return HasActiveSession() && session.vmethod_3();
+        return HasActiveSession() && session.IsReadOnly();
     }
 
     [SpecialName]
@@ -244,7 +244,7 @@ internal class CellEditController
             {
                 if (HasSelection())
                 {
-                    if ((options & EditOptions.const_3) != 0 && CurrentCell().GetDefaultInputHandler().method_0())
+                    if ((options & EditOptions.const_3) != 0 && CurrentCell().GetDefaultInputHandler().IsTracking())
                     {
                         return false;
                     }
@@ -254,9 +254,9 @@ internal class CellEditController
                         // A shape selection is editable only when exactly one shape is selected
                         // and that shape can show the popup editor; otherwise no session starts
                         // and no message is shown.
-                        if (sheetContext.method_71())
+                        if (sheetContext.HasShapeSelection())
                         {
-                            ShapeEditorBase shapeSelection = sheetContext.method_89();
+                            ShapeEditorBase shapeSelection = sheetContext.SheetView();
                             if (shapeSelection.ShapeRange().Count == 1 && ShapeHelpers2.CanShowPopup(shapeSelection.ShapeRange()[0]))
                             {
                                 ShapeEditor shapeEditor = this.SelectionSource().Header();
@@ -331,7 +331,7 @@ internal class CellEditController
             isEnabled = true;
             try
             {
-                if (session.vmethod_5(options))
+                if (session.Begin(options))
                 {
                     EndSession();
                 }
@@ -349,7 +349,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.method_24();
+            session.Confirm();
         }
     }
 
@@ -357,7 +357,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.vmethod_6(value);
+            session.HandleKey(value);
         }
     }
 
@@ -414,7 +414,7 @@ internal class CellEditController
         // running the query. Any answer but Right ends the session.
         if (HasActiveSession() && !querying)
         {
-            if ((options & EditOptions.const_1) != 0 && session.vmethod_7())
+            if ((options & EditOptions.const_1) != 0 && session.SetDirty())
             {
                 return Direction.Center;
             }
@@ -422,7 +422,7 @@ internal class CellEditController
             Direction result;
             try
             {
-                Direction direction = session.vmethod_11(axis, options);
+                Direction direction = session.ProcessInput(axis, options);
                 if (direction != Direction.Right)
                 {
                     EndSession();
@@ -449,17 +449,17 @@ internal class CellEditController
     /// </summary>
     internal void StepSessionForward()
     {
-        session.method_25();
+        session.CutSelection();
     }
 
     internal void StepSessionBackward()
     {
-        session.method_26();
+        session.CopySelection();
     }
 
     internal void StepSessionUp()
     {
-        this.session.method_27();
+        this.session.PasteSelection();
     }
 
     internal void RefreshHost()
@@ -471,7 +471,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.vmethod_14(sender, state);
+            session.HandleEvent1(sender, state);
         }
     }
 
@@ -479,7 +479,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.vmethod_15(sender, state);
+            session.HandleEvent2(sender, state);
         }
     }
 
@@ -487,7 +487,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.vmethod_16(sender, state);
+            session.HandleEvent3(sender, state);
         }
     }
 
@@ -495,7 +495,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.vmethod_17(sender, layout);
+            session.HandleEvent4(sender, layout);
         }
     }
 
@@ -503,7 +503,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.vmethod_18(sender, snapshot);
+            session.ApplyChange(sender, snapshot);
         }
     }
 
@@ -539,7 +539,7 @@ internal class CellEditController
         if (session != null)
         {
             // The session is notified before the reference is dropped.
-            session.vmethod_10();
+            session.OnActivate();
             session = null;
         }
     }

@@ -254,7 +254,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                     CellRange cells = RangeHelper.ToCellRange(range);
                     if (grid.IsVisible(cells.Top(), cells.FirstColumn(), cells.Top(), cells.FirstColumn()))
                     {
-                        IntRectangle bounds = grid.GetBounds(cells, true);
+                        IntRectangle bounds = grid.GetRangeBounds(cells, true);
                         int left = bounds.GetX();
                         int top = bounds.GetY();
                         int right = bounds.GetRight();
@@ -265,10 +265,10 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                         this.GetAlignment(out hAlign, out vAlign, out wrap);
                         // Wrapped text stays inside the cell's own left edge. Unwrapped text may
                         // extend left as far as the client area allows.
-                        int minLeft = wrap ? left : grid.GetClientLeft();
-                        int minTop = grid.GetClientTop();
-                        int maxRight = Math.Min(wrap ? right : grid.GetClientRight(), hitInfo.GetViewportLastRow());
-                        int maxBottom = Math.Min(grid.GetClientBottom(), hitInfo.GetViewportLastColumn());
+                        int minLeft = wrap ? left : grid.GetLeft();
+                        int minTop = grid.GetTop();
+                        int maxRight = Math.Min(wrap ? right : grid.GetRight(), hitInfo.GetViewportLastRow());
+                        int maxBottom = Math.Min(grid.GetBottom(), hitInfo.GetViewportLastColumn());
                         left = Math.Max(left, minLeft);
                         top = Math.Max(top, minTop);
                         right = Math.Min(right, maxRight);
@@ -361,9 +361,9 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                             // by the added height so the text stays where it is on screen.
                             if (top > textTop)
                             {
-                                CellPosition cell = grid.HitTest(left, textTop);
+                                CellPosition cell = grid.GetCellAt(left, textTop);
                                 cells.Top(cell.Row());
-                                IntRectangle expanded = grid.GetBounds(cells, true);
+                                IntRectangle expanded = grid.GetRangeBounds(cells, true);
                                 offsetY += top - expanded.GetY();
                                 top = expanded.GetY();
                                 bottom = expanded.GetBottom();
@@ -374,9 +374,9 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                         // reaches.
                         if (bottom < textBottom)
                         {
-                            CellPosition cell = grid.HitTest(left, textBottom);
+                            CellPosition cell = grid.GetCellAt(left, textBottom);
                             cells.Bottom(cell.Row());
-                            IntRectangle expanded = grid.GetBounds(cells, true);
+                            IntRectangle expanded = grid.GetRangeBounds(cells, true);
                             top = expanded.GetY();
                             bottom = expanded.GetBottom();
                         }
@@ -394,11 +394,11 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                                         int spanRight = center + half;
                                         if (left > spanLeft || right < spanRight)
                                         {
-                                            CellPosition first = grid.HitTest(spanLeft, top);
-                                            CellPosition last = grid.HitTest(spanRight, top);
+                                            CellPosition first = grid.GetCellAt(spanLeft, top);
+                                            CellPosition last = grid.GetCellAt(spanRight, top);
                                             cells.FirstColumn(first.Column());
                                             cells.LastColumn(last.Column());
-                                            IntRectangle expanded = grid.GetBounds(cells, true);
+                                            IntRectangle expanded = grid.GetRangeBounds(cells, true);
                                             int expandedLeft = Math.Max(expanded.GetX(), minLeft);
                                             int expandedRight = Math.Min(expanded.GetRight(), maxRight);
                                             // The smaller half is used so the widened box stays
@@ -416,8 +416,8 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                                         int textLeft = right - textExtent;
                                         if (left > textLeft)
                                         {
-                                            cells.FirstColumn(grid.HitTest(textLeft, top).Column());
-                                            IntRectangle expanded = grid.GetBounds(cells, true);
+                                            cells.FirstColumn(grid.GetCellAt(textLeft, top).Column());
+                                            IntRectangle expanded = grid.GetRangeBounds(cells, true);
                                             left = expanded.GetX();
                                             right = expanded.GetRight();
                                             textX = minLeft - left;
@@ -429,9 +429,9 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                                         int textRight = left + textExtent;
                                         if (right < textRight)
                                         {
-                                            CellPosition cell = grid.HitTest(textRight, top);
+                                            CellPosition cell = grid.GetCellAt(textRight, top);
                                             cells.LastColumn(cell.Column());
-                                            IntRectangle expanded = grid.GetBounds(cells, true);
+                                            IntRectangle expanded = grid.GetRangeBounds(cells, true);
                                             left = expanded.GetX();
                                             right = expanded.GetRight();
                                         }

@@ -96,17 +96,17 @@ internal abstract class CellHitInfo :
 
     internal bool IsSplitView()
     {
-      return GetView().method_61();
+      return GetView().IsFrozen();
     }
 
     internal bool HasColumnSplit()
     {
-      return GetView().method_60();
+      return GetView().IsFrozenColumns();
     }
 
     internal bool HasRowSplit()
     {
-      return GetView().method_62();
+      return GetView().IsFrozenRows();
     }
 
     internal FormatStyle GetLayout()
@@ -121,12 +121,12 @@ internal abstract class CellHitInfo :
 
     internal int GetColumnSplitPosition()
     {
-      return GetView().method_73();
+      return GetView().LastVisibleColumn();
     }
 
     internal int GetRowSplitPosition()
     {
-      return GetView().method_74();
+      return GetView().LastVisibleRow();
     }
 
     internal CellCalcState GetSurfaceInfo()
@@ -150,7 +150,7 @@ internal abstract class CellHitInfo :
     /// </summary>
     internal int GetVisibleColumnEnd()
     {
-      int columnEnd = GetScrollBounds().method_8();
+      int columnEnd = GetScrollBounds().GetLastColumn();
       if ((HasColumnSplit() && IsColumnUnfrozen()) )
       {
         columnEnd = Math.Min(columnEnd, GetColumnSplitPosition());
@@ -160,12 +160,12 @@ internal abstract class CellHitInfo :
 
     internal int GetColumnOffset()
     {
-      return GetView().method_107(GetVisibleColumnEnd());
+      return GetView().NextColumn(GetVisibleColumnEnd());
     }
 
     internal int GetVisibleRowEnd()
     {
-      int rowEnd = GetScrollBounds().method_9();
+      int rowEnd = GetScrollBounds().GetLastRow();
       if ((HasRowSplit() && IsRowUnfrozen()) )
       {
         rowEnd = Math.Min(rowEnd, GetRowSplitPosition());
@@ -175,7 +175,7 @@ internal abstract class CellHitInfo :
 
     internal int GetRowOffset()
     {
-      return GetView().method_108(GetVisibleRowEnd());
+      return GetView().NextRow(GetVisibleRowEnd());
     }
 
     /// <summary>
@@ -185,7 +185,7 @@ internal abstract class CellHitInfo :
     /// </summary>
     internal int GetHorizontalScrollMin()
     {
-      int columnStart = GetScrollBounds().method_10();
+      int columnStart = GetScrollBounds().GetFirstColumn();
       if (HasColumnSplit())
       {
         if (IsColumnSplitActive())
@@ -202,7 +202,7 @@ internal abstract class CellHitInfo :
 
     internal int GetColumnPixelOffset()
     {
-      return GetView().method_105(GetHorizontalScrollMin());
+      return GetView().PreviousColumn(GetHorizontalScrollMin());
     }
 
     /// <summary>
@@ -211,7 +211,7 @@ internal abstract class CellHitInfo :
     /// </summary>
     internal int GetVerticalScrollMin()
     {
-      int rowStart = GetScrollBounds().method_11();
+      int rowStart = GetScrollBounds().GetFirstRow();
       if (HasRowSplit())
       {
         if (IsRowSplitActive())
@@ -228,7 +228,7 @@ internal abstract class CellHitInfo :
 
     internal int GetRowPixelOffset()
     {
-      return GetView().method_106(GetVerticalScrollMin());
+      return GetView().PreviousRow(GetVerticalScrollMin());
     }
 
     internal OutlineRenderer GetPaintSurface()
@@ -282,7 +282,7 @@ internal abstract class CellHitInfo :
 
     internal bool IsSelectionActive()
     {
-      return GetView().method_91();
+      return GetView().HasColumnSplit();
     }
 
     /// <summary>
@@ -296,7 +296,7 @@ internal abstract class CellHitInfo :
 
     internal bool CanSplitRows()
     {
-      return GetView().method_92();
+      return GetView().HasRowSplit();
     }
 
     /// <summary>
@@ -333,7 +333,7 @@ internal abstract class CellHitInfo :
 
     internal IWorksheetWindowInfo GetWindowInfo()
     {
-      return GetView().method_95();
+      return GetView().ActiveWindowInfo();
     }
 
     /// <summary>
@@ -353,13 +353,13 @@ internal abstract class CellHitInfo :
         out cornerHit);
       if (cornerHit | rowsHit)
       {
-        range.Top(this.GetScrollBounds().method_11());
-        range.Bottom(this.GetScrollBounds().method_9());
+        range.Top(this.GetScrollBounds().GetFirstRow());
+        range.Bottom(this.GetScrollBounds().GetLastRow());
       }
       if (cornerHit | columnsHit)
       {
-        range.FirstColumn(this.GetScrollBounds().method_10());
-        range.LastColumn(this.GetScrollBounds().method_8());
+        range.FirstColumn(this.GetScrollBounds().GetFirstColumn());
+        range.LastColumn(this.GetScrollBounds().GetLastColumn());
       }
     }
 
@@ -369,12 +369,12 @@ internal abstract class CellHitInfo :
     /// </summary>
     internal GridLayout FlushRange()
     {
-      if (GetSurfaceInfo().method_20())
+      if (GetSurfaceInfo().HasSecondaryAxis())
       {
         ViewMetrics metrics = BeginRangeSession();
         try
         {
-          GetRangeView().method_51(metrics);
+          GetRangeView().UpdateRows(metrics);
         }
         finally
         {
@@ -386,12 +386,12 @@ internal abstract class CellHitInfo :
 
     internal GridLayout FlushRangeNoLock()
     {
-      if (GetSurfaceInfo().method_18())
+      if (GetSurfaceInfo().HasAxisKind())
       {
         ViewMetrics metrics = BeginRangeSession();
         try
         {
-          GetRangeView().method_50(metrics);
+          GetRangeView().Update(metrics);
         }
         finally
         {
@@ -407,7 +407,7 @@ internal abstract class CellHitInfo :
     /// </summary>
     internal GridLayout FlushRangeLocked()
     {
-      if (GetSurfaceInfo().method_18())
+      if (GetSurfaceInfo().HasAxisKind())
       {
         GetWindowLock().GetLock();
         try
@@ -490,16 +490,16 @@ internal abstract class CellHitInfo :
       bool visible = viewport.Contains(x, y);
       if (visible && checkRange)
       {
-        visible = ((x <= GetRangeView().method_10()) && (y <= GetRangeView().method_9()));
+        visible = ((x <= GetRangeView().GetRight()) && (y <= GetRangeView().GetBottom()));
       }
       return visible;
     }
 
     internal void GetVisibilityFlags(int x, int y, out bool columnsHit, out bool rowsHit, out bool cornerHit)
     {
-      columnsHit = GetLayout().method_37(x, y, false);
-      rowsHit = GetLayout().method_35(x, y, false);
-      cornerHit = GetLayout().method_39(x, y);
+      columnsHit = GetLayout().HitTestRows(x, y, false);
+      rowsHit = GetLayout().HitTestColumns(x, y, false);
+      cornerHit = GetLayout().HitTestBody(x, y);
     }
 
     internal void GetPaneFlags(int x, int y, out bool columnButton, out bool rowButton, out bool columnHeader, out bool rowHeader, out bool inBounds)
@@ -530,17 +530,17 @@ internal abstract class CellHitInfo :
     /// </summary>
     internal bool IsPaneActive(ScrollAlignment alignment)
     {
-      if (GetView().method_99().Count == 1)
+      if (GetView().LayoutPanes().Count == 1)
       {
         return true;
       }
       switch (alignment)
       {
         case ScrollAlignment.const_1:
-          return (GetView().method_51().method_3() == GetPaneIndex());
+          return (GetView().ActiveSelection().method_3() == GetPaneIndex());
 
         case ScrollAlignment.const_2:
-          return (GetView().method_102().method_3() == GetPaneIndex());
+          return (GetView().EnsureCellSelection().method_3() == GetPaneIndex());
       }
       return (GetWindowInfo().ActivePane == GetActivePane());
     }
@@ -654,8 +654,8 @@ internal abstract class CellHitInfo :
       fillerElements.Reset(0);
       if (IsScrollEnabled())
       {
-        int fillLeft  = GetRangeView().method_10() + 1;
-        int fillTop   = GetRangeView().method_9() + 1;
+        int fillLeft  = GetRangeView().GetRight() + 1;
+        int fillTop   = GetRangeView().GetBottom() + 1;
         int fillWidth  = this.GetViewportLastRow() - fillLeft;
         int fillHeight = this.GetViewportLastColumn() - fillTop;
         if ((fillWidth > 0 || fillHeight > 0))
@@ -715,27 +715,27 @@ internal abstract class CellHitInfo :
 
     SheetModel IGridView.GetSheetModel()
     {
-      return GetView().method_83();
+      return GetView().DrawState();
     }
 
     ShapeLayout IGridView.GetLayout()
     {
-      return GetView().method_52();
+      return GetView().ViewSettingsState();
     }
 
     ShapeLayoutInfo IGridView.GetShapeLayoutInfo()
     {
-      return GetView().method_102();
+      return GetView().EnsureCellSelection();
     }
 
     IWorksheet IGridView.GetWorksheet()
     {
-      return GetView().method_93();
+      return GetView().ActiveWorksheet();
     }
 
     IWorksheetWindowInfo IGridView.GetWindowInfo()
     {
-      return GetView().method_95();
+      return GetView().ActiveWindowInfo();
     }
 
     int IGridView.GetZoom()
@@ -760,7 +760,7 @@ internal abstract class CellHitInfo :
     int IGridView.GetScrollColumn()
     {
       int scrollColumn = GetActivePane().ScrollColumn;
-      if ((scrollColumn < GetScrollBounds().method_10()) || (scrollColumn > GetScrollBounds().method_8()))
+      if ((scrollColumn < GetScrollBounds().GetFirstColumn()) || (scrollColumn > GetScrollBounds().GetLastColumn()))
       {
         scrollColumn = GetHorizontalScrollMin();
       }
@@ -839,7 +839,7 @@ internal abstract class CellHitInfo :
     int IGridView.GetScrollRow()
     {
       int scrollRow = GetActivePane().ScrollRow;
-      if ((scrollRow < GetScrollBounds().method_11()) || (scrollRow > GetScrollBounds().method_9()))
+      if ((scrollRow < GetScrollBounds().GetFirstRow()) || (scrollRow > GetScrollBounds().GetLastRow()))
       {
         scrollRow = GetVerticalScrollMin();
       }
@@ -944,7 +944,7 @@ internal abstract class CellHitInfo :
 
         internal override UIElement CreateUIElement()
         {
-            return this.sheetContext.vmethod_39();
+            return this.sheetContext.CreateEditor();
         }
 
         internal void EndAllRanges()
@@ -1040,7 +1040,7 @@ internal abstract class CellHitInfo :
             for (int index = 0; index < this.Count; index++)
             {
                 CellHitInfo pane = this[index];
-                int edge = Math.Min(pane.GetRangeView().method_10(), pane.GetViewportLastRow());
+                int edge = Math.Min(pane.GetRangeView().GetRight(), pane.GetViewportLastRow());
                 maxEdge = Math.Max(maxEdge, edge);
             }
             return maxEdge;
@@ -1052,7 +1052,7 @@ internal abstract class CellHitInfo :
             for (int index = 0; index < this.Count; index++)
             {
                 CellHitInfo pane = this[index];
-                int edge = Math.Min(pane.GetRangeView().method_9(), pane.GetViewportLastColumn());
+                int edge = Math.Min(pane.GetRangeView().GetBottom(), pane.GetViewportLastColumn());
                 maxEdge = Math.Max(maxEdge, edge);
             }
             return maxEdge;
@@ -1090,7 +1090,7 @@ internal abstract class CellHitInfo :
             bool unfrozen = true;
             if (base.Count > 1)
             {
-                bool splitView = this.sheetContext.method_61() ;
+                bool splitView = this.sheetContext.IsFrozen() ;
                 ScrollAlignment alignment = splitView ? ScrollAlignment.const_0 : ScrollAlignment.const_2;
                 CellHitInfo pane = this.FindPaneFor(alignment);
                 unfrozen = rows ? pane.IsRowUnfrozen() : pane.IsColumnUnfrozen();

@@ -879,8 +879,8 @@ internal class CellLayout2 : ShapeElement
             if (!A_0.HasShift()) {
                 return;
             }
-            int loc_1 = A_0.FirstRow();
-            int loc_2 = A_0.LastRow();
+            int loc_1 = A_0.First();
+            int loc_2 = A_0.Last();
             int loc_3 = A_0.Delta();
             if (loc_3 < 0) {
                 // With a negative delta the survivors are compacted toward the front: loc_4 is the

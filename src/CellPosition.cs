@@ -36,81 +36,69 @@ internal struct CellPosition
 
     internal bool Matches(int row, int column) => this.row == row && this.column == column;
 
-    internal int Column
-    {
-        get => this.column;
-        set => this.column = (short)value;
-    }
+    internal int Column() => this.column;
 
-    internal bool Pinned
+    internal void Column(int value) => this.column = (short)value;
+
+    internal bool Pinned() => (this.Flags & CellFlags.Pinned) != 0;
+
+    internal void Pinned(bool value)
     {
-        get => (this.Flags & CellFlags.Pinned) != 0;
-        set
+        if (value)
         {
-            if (value)
-            {
-                this.Flags |= CellFlags.Pinned;
-            }
-            else
-            {
-                this.Flags &= ~CellFlags.Pinned;
-            }
+            this.Flags |= CellFlags.Pinned;
+        }
+        else
+        {
+            this.Flags &= ~CellFlags.Pinned;
         }
     }
 
-    internal bool Selected
+    internal bool Selected() => (this.Flags & CellFlags.Selected) != 0;
+
+    internal void Selected(bool value)
     {
-        get => (this.Flags & CellFlags.Selected) != 0;
-        set
+        if (value)
         {
-            if (value)
-            {
-                this.Flags |= CellFlags.Selected;
-            }
-            else
-            {
-                this.Flags &= ~CellFlags.Selected;
-            }
+            this.Flags |= CellFlags.Selected;
+        }
+        else
+        {
+            this.Flags &= ~CellFlags.Selected;
         }
     }
 
-    internal bool Highlighted
+    internal bool Highlighted() => (this.Flags & CellFlags.Highlighted) != 0;
+
+    internal void Highlighted(bool value)
     {
-        get => (this.Flags & CellFlags.Highlighted) != 0;
-        set
+        if (value)
         {
-            if (value)
-            {
-                this.Flags |= CellFlags.Highlighted;
-            }
-            else
-            {
-                this.Flags &= ~CellFlags.Highlighted;
-            }
+            this.Flags |= CellFlags.Highlighted;
+        }
+        else
+        {
+            this.Flags &= ~CellFlags.Highlighted;
         }
     }
 
-    internal bool Marked
+    internal bool Marked() => (this.Flags & CellFlags.Marked) != 0;
+
+    internal void Marked(bool value)
     {
-        get => (this.Flags & CellFlags.Marked) != 0;
-        set
+        if (value)
         {
-            if (value)
-            {
-                this.Flags |= CellFlags.Marked;
-            }
-            else
-            {
-                this.Flags &= ~CellFlags.Marked;
-            }
+            this.Flags |= CellFlags.Marked;
+        }
+        else
+        {
+            this.Flags &= ~CellFlags.Marked;
         }
     }
 
-    internal int Row
-    {
-        get => this.row;
-        set => this.row = value;
-    }
+    internal int Row() => this.row;
+
+    internal void Row(int value) => this.row = value;
 
     /// <summary>
     /// The column sum is narrowed to short after adding, so a result outside the short range wraps

@@ -4,9 +4,11 @@
 /// </summary>
 internal struct CellRange
 {
-    internal CellPosition start;
+    /// <summary>Top-left corner (start).</summary>
+    internal CellPosition struct95_0;
 
-    internal CellPosition end;
+    /// <summary>Bottom-right corner (end).</summary>
+    internal CellPosition struct95_1;
 
     /// <summary>
     /// Sorts each pair first, so FromBounds(5, 3, 2, 1) gives rows 2..5 and columns 1..3.
@@ -22,53 +24,53 @@ internal struct CellRange
 
     internal CellRange(int row, int column)
     {
-        this.start = (this.end = new CellPosition(row, column));
+        this.struct95_0 = (this.struct95_1 = new CellPosition(row, column));
     }
 
     internal CellRange(int top, int firstColumn, int bottom, int lastColumn)
     {
-        this.start = new CellPosition(top, firstColumn);
-        this.end = new CellPosition(bottom, lastColumn);
+        this.struct95_0 = new CellPosition(top, firstColumn);
+        this.struct95_1 = new CellPosition(bottom, lastColumn);
         // A range covering more than one cell is flagged Selected on both corners, which IsDirty
         // reads later.
-        if (bottom != top || lastColumn != firstColumn) this.Selected = true;
+        if (bottom != top || lastColumn != firstColumn) this.Selected(true);
     }
 
     internal void ResetColumns()
     {
-        this.start.Column = 0;
+        this.struct95_0.Column(0);
         // 16383 and 1048575 are the last column and last row index of the sheet; ResetColumns and
         // ResetRows make the range span the whole sheet in that direction.
-        this.end.Column = 16383;
+        this.struct95_1.Column(16383);
     }
 
     internal void ResetRows()
     {
-        this.start.Row = 0;
-        this.end.Row = 1048575;
+        this.struct95_0.Row(0);
+        this.struct95_1.Row(1048575);
     }
 
     internal void SetColumns(int firstColumn, int lastColumn)
     {
-        this.start.Column = firstColumn;
-        this.end.Column = lastColumn;
+        this.struct95_0.Column(firstColumn);
+        this.struct95_1.Column(lastColumn);
     }
 
     internal void SetRows(int top, int bottom)
     {
-        this.start.Row = top;
-        this.end.Row = bottom;
+        this.struct95_0.Row(top);
+        this.struct95_1.Row(bottom);
     }
 
-    internal int FirstColumn() => this.start.Column;
+    internal int FirstColumn() => this.struct95_0.Column();
 
-    internal void FirstColumn(int value) => this.start.Column = value;
+    internal void FirstColumn(int value) => this.struct95_0.Column(value);
 
-    internal int LastColumn() => this.end.Column;
+    internal int LastColumn() => this.struct95_1.Column();
 
-    internal void LastColumn(int value) => this.end.Column = value;
+    internal void LastColumn(int value) => this.struct95_1.Column(value);
 
-    internal int ColumnCount() => this.end.Column - this.start.Column + 1;
+    internal int ColumnCount() => this.struct95_1.Column() - this.struct95_0.Column() + 1;
 
     /// <summary>
     /// Widened to long because a full sheet holds 1048576 * 16384 cells, which overflows int.
@@ -80,32 +82,33 @@ internal struct CellRange
     /// Selected flag.
     /// </summary>
     internal bool IsDirty() => this.Top() != this.Bottom() || this.FirstColumn() != this.LastColumn() ||
-                             this.start.Selected;
+                             this.struct95_0.Selected();
 
-    internal bool Selected
+    internal void Selected(bool value)
     {
-        set => this.start.Selected = (this.end.Selected = value);
+        this.struct95_0.Selected(value);
+        this.struct95_1.Selected(value);
     }
 
     /// <summary>
     /// Uses the non-short-circuit &amp; operator; the result equals the &amp;&amp; form.
     /// </summary>
-    internal bool IsSingleCell() => this.start.Row == this.end.Row &
-                                  this.start.Column == this.end.Column;
+    internal bool IsSingleCell() => this.struct95_0.Row() == this.struct95_1.Row() &
+                                  this.struct95_0.Column() == this.struct95_1.Column();
 
-    internal bool IsFullColumn() => this.end.Row == 1048575 && this.start.Row == 0;
+    internal bool IsFullColumn() => this.struct95_1.Row() == 1048575 && this.struct95_0.Row() == 0;
 
-    internal bool IsFullRow() => this.end.Column == 16383 && this.start.Column == 0;
+    internal bool IsFullRow() => this.struct95_1.Column() == 16383 && this.struct95_0.Column() == 0;
 
-    internal int Top() => this.start.Row;
+    internal int Top() => this.struct95_0.Row();
 
-    internal void Top(int value) => this.start.Row = value;
+    internal void Top(int value) => this.struct95_0.Row(value);
 
-    internal int Bottom() => this.end.Row;
+    internal int Bottom() => this.struct95_1.Row();
 
-    internal void Bottom(int value) => this.end.Row = value;
+    internal void Bottom(int value) => this.struct95_1.Row(value);
 
-    internal int RowCount() => this.end.Row - this.start.Row + 1;
+    internal int RowCount() => this.struct95_1.Row() - this.struct95_0.Row() + 1;
 
     internal void Shift(int rows, int columns)
     {
@@ -117,13 +120,13 @@ internal struct CellRange
         if (this.IsFullRow())
             columns = 0;
 
-        this.start.Offset(rows, columns);
-        this.end.Offset(rows, columns);
+        this.struct95_0.Offset(rows, columns);
+        this.struct95_1.Offset(rows, columns);
     }
 
     internal void ClearSelectedIfSingleCell()
     {
-        if (this.Top() == this.Bottom() && this.FirstColumn() == this.LastColumn()) this.Selected = false;
+        if (this.Top() == this.Bottom() && this.FirstColumn() == this.LastColumn()) this.Selected(false);
     }
 
     internal void ClampPoint(ref int row, ref int column)
@@ -175,22 +178,22 @@ internal struct CellRange
             {
                 if (this.LastColumn() <= lastColumn) return false;
 
-                this.start.Column = lastColumn + 1;
+                this.FirstColumn(lastColumn + 1);
             }
             else if (firstColumn <= this.LastColumn() && this.LastColumn() <= lastColumn)
             {
-                this.end.Column = firstColumn - 1;
+                this.LastColumn(firstColumn - 1);
             }
         }
         else if (firstColumn <= this.FirstColumn() && lastColumn >= this.LastColumn())
         {
             if (top <= this.Top() && this.Top() <= bottom)
             {
-                this.start.Row = bottom + 1;
+                this.Top(bottom + 1);
             }
             else if (top <= this.Bottom() && this.Bottom() <= bottom)
             {
-                this.end.Row = top - 1;
+                this.Bottom(top - 1);
             }
         }
 
@@ -260,43 +263,43 @@ internal struct CellRange
     internal bool MatchesBounds(int top, int firstColumn, int bottom, int lastColumn) =>
         this.Top() == top && this.Bottom() == bottom && this.FirstColumn() == firstColumn && this.LastColumn() == lastColumn;
 
-    internal bool IsSameRange(CellRange other) => this.start.IsSameAs(ref other.start) &&
-                                             this.end.IsSameAs(ref other.end);
+    internal bool IsSameRange(CellRange other) => this.struct95_0.IsSameAs(ref other.struct95_0) &&
+                                             this.struct95_1.IsSameAs(ref other.struct95_1);
 
-    internal bool IsSameRangeRef(ref CellRange other) => this.start.IsSameAs(ref other.start) &&
-                                                 this.end.IsSameAs(ref other.end);
+    internal bool IsSameRangeRef(ref CellRange other) => this.struct95_0.IsSameAs(ref other.struct95_0) &&
+                                                 this.struct95_1.IsSameAs(ref other.struct95_1);
 
     internal void ExpandByOne()
     {
         if (this.Top() > 0)
         {
-            this.start.Row--;
+            this.Top(this.Top() - 1);
         }
 
         if (this.Bottom() < 1048575)
         {
-            this.end.Row++;
+            this.Bottom(this.Bottom() + 1);
         }
 
         if (this.FirstColumn() > 0)
         {
-            this.start.Column--;
+            this.FirstColumn(this.FirstColumn() - 1);
         }
 
         if (this.LastColumn() < 16383)
         {
-            this.end.Column++;
+            this.LastColumn(this.LastColumn() + 1);
         }
     }
 
-    internal int ComputeHash() => this.start.ComputeHash() * 31 + this.end.ComputeHash();
+    internal int ComputeHash() => this.struct95_0.ComputeHash() * 31 + this.struct95_1.ComputeHash();
 
     internal void SetBounds(int top, int firstColumn, int bottom, int lastColumn)
     {
-        this.start.Row = top;
-        this.start.Column = firstColumn;
-        this.end.Row = bottom;
-        this.end.Column = lastColumn;
+        this.Top(top);
+        this.FirstColumn(firstColumn);
+        this.Bottom(bottom);
+        this.LastColumn(lastColumn);
     }
 
     /// <summary>
@@ -306,16 +309,16 @@ internal struct CellRange
     internal bool ExpandToInclude(CellRange other)
     {
         if (other.Top() > this.Top())
-            this.start.Row = other.Top();
+            this.Top(other.Top());
 
         if (other.Bottom() < this.Bottom())
-            this.end.Row = other.Bottom();
+            this.Bottom(other.Bottom());
 
         if (other.FirstColumn() > this.FirstColumn())
-            this.start.Column = other.FirstColumn();
+            this.FirstColumn(other.FirstColumn());
 
         if (other.LastColumn() < this.LastColumn())
-            this.end.Column = other.LastColumn();
+            this.LastColumn(other.LastColumn());
 
         return this.IsValid();
     }
@@ -323,10 +326,10 @@ internal struct CellRange
     internal bool TrimRows(int top, int bottom)
     {
         if (top > this.Top())
-            this.start.Row = top;
+            this.Top(top);
 
         if (bottom < this.Bottom())
-            this.end.Row = bottom;
+            this.Bottom(bottom);
 
         return this.IsValid();
     }
@@ -334,10 +337,10 @@ internal struct CellRange
     internal bool TrimColumns(int firstColumn, int lastColumn)
     {
         if (firstColumn > this.FirstColumn())
-            this.start.Column = firstColumn;
+            this.FirstColumn(firstColumn);
 
         if (lastColumn < this.LastColumn())
-            this.end.Column = lastColumn;
+            this.LastColumn(lastColumn);
 
         return this.IsValid();
     }
@@ -349,10 +352,10 @@ internal struct CellRange
     internal bool ClipToSheetLimits()
     {
         if (this.Bottom() > 65535)
-            this.end.Row = 0xFFFF;
+            this.Bottom(0xFFFF);
 
         if (this.LastColumn() > 255)
-            this.end.Column = 255;
+            this.LastColumn(255);
 
         return this.IsValid();
     }
@@ -384,21 +387,21 @@ internal struct CellRange
         if (this.Top() > this.Bottom())
         {
             var top = this.Top();
-            this.start.Row = this.Bottom();
-            this.end.Row = top;
-            var marked = this.start.Marked;
-            this.start.Marked = this.end.Marked;
-            this.end.Marked = marked;
+            this.Top(this.Bottom());
+            this.Bottom(top);
+            var marked = this.struct95_0.Marked();
+            this.struct95_0.Marked(this.struct95_1.Marked());
+            this.struct95_1.Marked(marked);
         }
 
         if (this.FirstColumn() > this.LastColumn())
         {
             var firstColumn = this.FirstColumn();
-            this.start.Column = this.LastColumn();
-            this.end.Column = firstColumn;
-            var pinned = this.start.Pinned;
-            this.start.Pinned = this.end.Pinned;
-            this.end.Pinned = pinned;
+            this.FirstColumn(this.LastColumn());
+            this.LastColumn(firstColumn);
+            var pinned = this.struct95_0.Pinned();
+            this.struct95_0.Pinned(this.struct95_1.Pinned());
+            this.struct95_1.Pinned(pinned);
         }
     }
 
@@ -459,53 +462,53 @@ internal struct CellRange
 
     internal void ClearAllPinnedAndMarked()
     {
-        this.start.ClearPinnedAndMarked();
-        this.end.ClearPinnedAndMarked();
+        this.struct95_0.ClearPinnedAndMarked();
+        this.struct95_1.ClearPinnedAndMarked();
     }
 
     internal void GrowToInclude(CellRange other)
     {
         if (other.Top() < this.Top())
-            this.start.Row = other.Top();
+            this.Top(other.Top());
 
         if (other.Bottom() > this.Bottom())
-            this.end.Row = other.Bottom();
+            this.Bottom(other.Bottom());
 
         if (other.FirstColumn() < this.FirstColumn())
-            this.start.Column = other.FirstColumn();
+            this.FirstColumn(other.FirstColumn());
 
         if (other.LastColumn() > this.LastColumn())
-            this.end.Column = other.LastColumn();
+            this.LastColumn(other.LastColumn());
     }
 
     internal void GrowToIncludeCell(int row, int column)
     {
         if (row < this.Top())
-            this.start.Row = row;
+            this.Top(row);
 
         if (row > this.Bottom())
-            this.end.Row = row;
+            this.Bottom(row);
 
         if (column < this.FirstColumn())
-            this.start.Column = column;
+            this.FirstColumn(column);
 
         if (column > this.LastColumn())
-            this.end.Column = column;
+            this.LastColumn(column);
     }
 
     internal void GrowToIncludeArea(int top, int firstColumn, int bottom, int lastColumn)
     {
         if (top < this.Top())
-            this.start.Row = top;
+            this.Top(top);
 
         if (bottom > this.Bottom())
-            this.end.Row = bottom;
+            this.Bottom(bottom);
 
         if (firstColumn < this.FirstColumn())
-            this.start.Column = firstColumn;
+            this.FirstColumn(firstColumn);
 
         if (lastColumn > this.LastColumn())
-            this.end.Column = lastColumn;
+            this.LastColumn(lastColumn);
     }
 
     /// <summary>

@@ -93,7 +93,7 @@ internal class CellTextEditor : CellEditor
 		{
 			// Returns at once when method_15 is false, which also stops text-change notifications
 			// from re-entering layout.
-			if (!EditManager.method_15())
+			if (!EditManager.HasState())
 				return;
 			if (!Visible)
 			{
@@ -103,25 +103,25 @@ internal class CellTextEditor : CellEditor
 
 			// method_28 and method_30 bracket the layout work, and the finally block ensures the
 			// closing call runs even on early returns.
-			EditManager.method_28();
+			EditManager.RefreshView();
 			try
 			{
 				CellEditor.RangeEditor target = EditFontBase;
 				SheetContext sheet = target.GetCellOwner();
 				SG.IRange mergeArea = target.GetTargetCell().MergeArea;
-				CellHitInfo hitInfo = sheet.method_99().method_5(mergeArea.Row, mergeArea.Column, ScrollAlignment.const_2, true);
+				CellHitInfo hitInfo = sheet.LayoutPanes().Insert(mergeArea.Row, mergeArea.Column, ScrollAlignment.const_2, true);
 				GridLayout layout = hitInfo.GetRangeView();
 				CellRange address = RangeHelper.smethod_58(mergeArea);
 
 				// A top-left cell that is not in the visible layout leaves nothing to place over,
 				// so the control is hidden.
-				if (!layout.method_40(address.Top(), address.FirstColumn(), address.Top(), address.FirstColumn()))
+				if (!layout.IsVisible(address.Top(), address.FirstColumn(), address.Top(), address.FirstColumn()))
 				{
 					HideX();
 					return;
 				}
 
-				IntRectangle areaLayoutRegion = layout.method_36(address, true);
+				IntRectangle areaLayoutRegion = layout.GetRangeBounds(address, true);
 				int intendedX = areaLayoutRegion.GetX();
 				int intendedY = areaLayoutRegion.GetY();
 				int intendedRight = areaLayoutRegion.GetRight();
@@ -149,16 +149,16 @@ internal class CellTextEditor : CellEditor
 
 				// While method_5 reports suspended, the text is laid out left aligned whatever the
 				// cell format says.
-				if (EditManager.method_5().IsSuspended())
+				if (EditManager.GetOwner().IsSuspended())
 					halign = SG.HAlign.Left;
 
 				// Wrapped text stays inside the cell's own columns; unwrapped text may spread to
 				// the edge of the visible layout.
-				int clippedIntendedX = wrapText ? intendedX : layout.method_1();
-				int clippedIntendedY = layout.method_3();
+				int clippedIntendedX = wrapText ? intendedX : layout.GetLeft();
+				int clippedIntendedY = layout.GetTop();
 
-				int clippedIntendedRight = System.Math.Min(wrapText ? intendedRight : layout.method_10(), hitInfo.GetViewportLastRow());
-				int clippedIntendedBottom = System.Math.Min(layout.method_9(), hitInfo.GetViewportLastColumn());
+				int clippedIntendedRight = System.Math.Min(wrapText ? intendedRight : layout.GetRight(), hitInfo.GetViewportLastRow());
+				int clippedIntendedBottom = System.Math.Min(layout.GetBottom(), hitInfo.GetViewportLastColumn());
 
 				// Bringing the cell area inside the clip limits keeps the control from extending
 				// past the visible pane.
@@ -240,10 +240,10 @@ internal class CellTextEditor : CellEditor
 					int intendedYWithTextBoxY = intendedY + textBoxY;
 					if (intendedY > intendedYWithTextBoxY)
 					{
-						CellPosition intendedYWithTextBoxYPoint = layout.method_46(intendedX, intendedYWithTextBoxY);
+						CellPosition intendedYWithTextBoxYPoint = layout.GetCellAt(intendedX, intendedYWithTextBoxY);
 						address.Top(intendedYWithTextBoxYPoint.Row());
 
-						IntRectangle clippedAreaLayoutRegion = layout.method_36(address, true);
+						IntRectangle clippedAreaLayoutRegion = layout.GetRangeBounds(address, true);
 						int moreThanNeeded = intendedY - clippedAreaLayoutRegion.GetY();
 						textBoxY += moreThanNeeded;
 						intendedY = clippedAreaLayoutRegion.GetY();
@@ -256,10 +256,10 @@ internal class CellTextEditor : CellEditor
 				int textBoxY2Pixels = intendedY + textBoxY + textHeight;
 				if (intendedBottom < textBoxY2Pixels)
 				{
-					CellPosition intendedBottomPoint = layout.method_46(intendedX, textBoxY2Pixels);
+					CellPosition intendedBottomPoint = layout.GetCellAt(intendedX, textBoxY2Pixels);
 					address.Bottom(intendedBottomPoint.Row());
 
-					IntRectangle clippedAreaLayoutRegion = layout.method_36(address, true);
+					IntRectangle clippedAreaLayoutRegion = layout.GetRangeBounds(address, true);
 					intendedY = clippedAreaLayoutRegion.GetY();
 					intendedBottom = clippedAreaLayoutRegion.GetBottom();
 				}
@@ -277,11 +277,11 @@ internal class CellTextEditor : CellEditor
 							// trimmed evenly about the middle so the text stays centered.
 							if (intendedX > leftPixel || intendedRight < rightPixel2)
 							{
-								CellPosition minPoint = layout.method_46(leftPixel, intendedY);
-								CellPosition maxPoint = layout.method_46(rightPixel2, intendedY);
+								CellPosition minPoint = layout.GetCellAt(leftPixel, intendedY);
+								CellPosition maxPoint = layout.GetCellAt(rightPixel2, intendedY);
 								address.FirstColumn(minPoint.Column());
 								address.LastColumn(maxPoint.Column());
-								IntRectangle areaLayoutRegion2 = layout.method_36(address, true);
+								IntRectangle areaLayoutRegion2 = layout.GetRangeBounds(address, true);
 								int translationX1 = System.Math.Max(areaLayoutRegion2.GetX(), clippedIntendedX);
 								int translationX2 = System.Math.Min(areaLayoutRegion2.GetRight(), clippedIntendedRight);
 								int leftWidth2 = middleX - translationX1;
@@ -296,8 +296,8 @@ internal class CellTextEditor : CellEditor
 							int leftPixel2 = intendedRight - textPreferredWidth;
 							if (intendedX > leftPixel2)
 							{
-								address.FirstColumn(layout.method_46(leftPixel2, intendedY).Column());
-								IntRectangle areaLayoutRegionX = layout.method_36(address, true);
+								address.FirstColumn(layout.GetCellAt(leftPixel2, intendedY).Column());
+								IntRectangle areaLayoutRegionX = layout.GetRangeBounds(address, true);
 								intendedX = areaLayoutRegionX.GetX();
 								intendedRight = areaLayoutRegionX.GetRight();
 								textBoxX = clippedIntendedX - intendedX;
@@ -307,9 +307,9 @@ internal class CellTextEditor : CellEditor
 							int rightPixel = intendedX + textPreferredWidth;
 							if (intendedRight < rightPixel)
 							{
-								CellPosition maxPoint = layout.method_46(rightPixel, intendedY);
+								CellPosition maxPoint = layout.GetCellAt(rightPixel, intendedY);
 								address.LastColumn(maxPoint.Column());
-								IntRectangle areaLayoutRegion1 = layout.method_36(address, true);
+								IntRectangle areaLayoutRegion1 = layout.GetRangeBounds(address, true);
 								intendedX = areaLayoutRegion1.GetX();
 								intendedRight = areaLayoutRegion1.GetRight();
 							}
@@ -331,7 +331,7 @@ internal class CellTextEditor : CellEditor
 			}
 			finally
 			{
-				EditManager.method_30();
+				EditManager.CommitChanges();
 			}
 		}
 
@@ -445,7 +445,7 @@ internal class CellTextEditor : CellEditor
 				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyDown,
 				// and then after that we'll let the base do its thing.
-				EditManager.method_5().AddKeyHandler(this, keyData);
+				EditManager.GetOwner().AddKeyHandler(this, keyData);
 				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyDown(e);
@@ -456,7 +456,7 @@ internal class CellTextEditor : CellEditor
 				TextState keyPressEvent = ControlHelper.ToTextState(e);
 				// Let the edit controller go first in case it wants to process this KeyPress,
 				// and then after that we'll let the base do its thing.
-				EditManager.method_5().AddMouseHandler(this, keyPressEvent);
+				EditManager.GetOwner().AddMouseHandler(this, keyPressEvent);
 				ControlHelper.ApplyTextState(e, keyPressEvent);
 				if (!e.Handled)
 					base.OnKeyPress(e);
@@ -467,7 +467,7 @@ internal class CellTextEditor : CellEditor
 				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyUp,
 				// and then after that we'll let the base do its thing.
-				EditManager.method_5().AddKeyUpHandler(this, keyData);
+				EditManager.GetOwner().AddKeyUpHandler(this, keyData);
 				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyUp(e);
@@ -491,10 +491,10 @@ internal class CellTextEditor : CellEditor
 			protected override void OnTextChanged(EventArgs e)
 			{
 				base.OnTextChanged (e);
-				if (EditManager.method_15())
+				if (EditManager.HasState())
 				{
 					ParentControl.LayoutText(true);
-					EditManager.method_5().AddSnapshotHandler(this, CreateSnapshot());
+					EditManager.GetOwner().AddSnapshotHandler(this, CreateSnapshot());
 				}
 			}
 
@@ -526,7 +526,7 @@ internal class CellTextEditor : CellEditor
 				// The preferred height is read after the font is set, because it depends on that
 				// font.
 				preferredHeight = this.PreferredHeight;
-				SetContent(target.method_6());
+				SetContent(target.GetChange());
 			}
 
 			/// <summary>
@@ -534,7 +534,7 @@ internal class CellTextEditor : CellEditor
 			/// </summary>
 			EditSnapshot CreateSnapshot()
 			{
-				return ParentControl.EditFontBase.method_6().CreateNamed(this.Text, false);
+				return ParentControl.EditFontBase.GetChange().CreateNamed(this.Text, false);
 			}
 
 			void ClearBounds()
@@ -575,12 +575,12 @@ internal class CellTextEditor : CellEditor
 
 			#region ISynchronizedInvoke Members
 
-			bool ISynchronizedInvoke.imethod_0()
+			bool ISynchronizedInvoke.ContainsFocus()
 			{
 				return this.ContainsFocus;
 			}
 
-			bool ISynchronizedInvoke.imethod_1()
+			bool ISynchronizedInvoke.IsFocused()
 			{
 				return this.Focused;
 			}
@@ -590,12 +590,12 @@ internal class CellTextEditor : CellEditor
 				get { return false; }
 			}
 
-			FloatPoint2 ISynchronizedInvoke.imethod_2()
+			FloatPoint2 ISynchronizedInvoke.GetLocation()
 			{
-				return FloatPoint2.struct138_0;
+				return FloatPoint2.Empty;
 			}
 
-			void ISynchronizedInvoke.imethod_3(FloatPoint2 point)
+			void ISynchronizedInvoke.SetLocation(FloatPoint2 point)
 			{
 			}
 
@@ -603,7 +603,7 @@ internal class CellTextEditor : CellEditor
 			{
 			}
 
-			void ISynchronizedInvoke.imethod_4()
+			void ISynchronizedInvoke.Focus()
 			{
 				this.Focus();
 			}
@@ -612,12 +612,12 @@ internal class CellTextEditor : CellEditor
 
 			#region ITextEditor Members
 
-			bool ITextEditor.imethod_5()
+			bool ITextEditor.IsFontSet()
 			{
 				return false;
 			}
 
-			SpreadsheetGear.IFont ITextEditor.imethod_6()
+			SpreadsheetGear.IFont ITextEditor.GetFont()
 			{
 				return null;
 			}
@@ -632,7 +632,7 @@ internal class CellTextEditor : CellEditor
 				get { return this.SelectionStart; }
 			}
 
-			void ITextEditor.imethod_7()
+			void ITextEditor.InsertLineBreak()
 			{
 				// Inserts a line break at the caret, replacing any selection.
 				this.SelectedText = "\r\n";
@@ -653,7 +653,7 @@ internal class CellTextEditor : CellEditor
 				base.Paste();
 			}
 
-			void ITextEditor.imethod_8()
+			void ITextEditor.MoveCaretToEnd()
 			{
 				this.Select(this.Text.Length, 0);
 			}
@@ -663,7 +663,7 @@ internal class CellTextEditor : CellEditor
 				this.Select(start, length);
 			}
 
-			void ITextEditor.imethod_9(EditSnapshot snapshot)
+			void ITextEditor.ApplySnapshot(EditSnapshot snapshot)
 			{
 				SetContent(snapshot);
 			}
@@ -704,7 +704,7 @@ internal class CellTextEditor : CellEditor
 
 	internal WorkbookView GetWorkbookView()
 	{
-		return (WorkbookView)this.method_0();
+		return (WorkbookView)this.GetHost();
 	}
 
 	#endregion
@@ -722,7 +722,7 @@ internal class CellTextEditor : CellEditor
 
 	internal WorkbookView GetWorkbookControl()
 	{
-		return (WorkbookView)this.method_10();
+		return (WorkbookView)this.GetHostView();
 	}
 
 	#endregion

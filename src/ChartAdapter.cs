@@ -1297,7 +1297,7 @@ internal class ChartAdapter : IPrintable, IChart
         // FormatValue must stay between those two calls.
         engine.Context.struct84_0.method_150();
         FormulaNodes.ResultSink valueExpr = engine.Context.struct84_0.method_15();
-        valueExpr.method_15(value);
+        valueExpr.SetNumber(value);
 
         format.FormatValue(GetWorkbookSettings(), valueExpr, ref context.struct2_0, maxLength, true);
 

@@ -136,14 +136,14 @@ internal abstract class ChartBuilderBase {
         // targets.
         if (kind != ActionKind.Keyboard)
         {
-            flag = this.host.imethod_3();
+            flag = this.host.SelectChartShape();
             if (this.Model().Select(RecalcMode.Manual, ChartElementKind.None, x, y))
                 flag = true;
         }
         else
-            flag = this.host.Chart() | this.ModelMetrics().method_6();
+            flag = this.host.Chart() | this.ModelMetrics().CommitTarget();
         if (flag)
-            this.Host().imethod_4(targets);
+            this.Host().Invalidate(targets);
         return flag;
     }
 
@@ -157,11 +157,11 @@ internal abstract class ChartBuilderBase {
         {
             this.host.ChartInfo();
             this.SetAction(ActionKind.None, ActionFlags.None);
-            ChartAdapter.SelectionState selectionState = this.ModelSettings().method_24();
-            ChartElementKind current = selectionState.method_1();
-            ChartElementKind target = this.ModelMetrics().method_3();
+            ChartAdapter.SelectionState selectionState = this.ModelSettings().GetSelection();
+            ChartElementKind current = selectionState.GetElementKind();
+            ChartElementKind target = this.ModelMetrics().GetTargetKind();
             if (current != target)
-                selectionState.method_6(target);
+                selectionState.Select(target);
             return true;
         }
         return false;

@@ -57,7 +57,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal IChartSheet ChartSheet()
     {
-        return this.GetSheetInfo().method_0();
+        return this.GetSheetInfo().GetChartSheet();
     }
 
     internal ChartSheetView ChartSheetModel()
@@ -67,7 +67,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal override IWorksheetWindowInfo GetWindowInfo()
     {
-        return this.ChartSheetModel().method_0().method_106();
+        return this.ChartSheetModel().GetSheet().method_106();
     }
 
     internal override bool HasPendingWork()
@@ -82,11 +82,11 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal override string GetNameBoxText()
     {
-        return ChartPositionHelper.GetElementName(this.builder.IsUpdating() ? this.builder.ModelMetrics().method_3() : this.Selection().method_1());
+        return ChartPositionHelper.GetElementName(this.builder.IsUpdating() ? this.builder.ModelMetrics().GetTargetKind() : this.Selection().GetElementKind());
     }
 
     internal ChartAdapter.SelectionState Selection() {
-        return this.Settings().method_24();
+        return this.Settings().GetSelection();
     }
 
     /// <summary>
@@ -133,7 +133,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal override void Invalidate(DirtyFlags flags)
     {
-        this.GetRefreshState().method_34(flags);
+        this.GetRefreshState().AddOptions(flags);
         this.MarkBoundsDirty();
     }
 
@@ -173,7 +173,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal override void UpdateEditState()
     {
-        this.GetEditController().method_37();
+        this.GetEditController().CanEnterEdit();
     }
 
     internal override void Deactivate()
@@ -196,7 +196,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
                 BorderStyle2 plotArea = context.GetFillForKind(BorderKind.ChartBackground);
                 this.tabBar.Place(this.GetLeft(), this.GetTop(), this.GetWidth(), this.GetHeight());
                 // The tab bar is drawn before the shift, in unshifted coordinates.
-                this.tabBar.vmethod_7(context, plotArea, null);
+                this.tabBar.PaintWith(context, plotArea, null);
                 context.SetScale(num1, num2, false);
                 this.layout.Render(context);
                 context.SetScale(-num1, -num2, false);
@@ -211,7 +211,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     private void MarkBoundsDirty()
     {
-        this.GetRefreshState().method_30(DirtyFlags.Bounds | DirtyFlags.Position | DirtyFlags.Size);
+        this.GetRefreshState().RemoveOptions(DirtyFlags.Bounds | DirtyFlags.Position | DirtyFlags.Size);
     }
 
     private void ResetViewport()
@@ -238,13 +238,13 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     {
     }
 
-    bool ICellView.imethod_2(out InteractionTool result, InteractionTool current, bool force)
+    bool ICellView.TryResolveTool(out InteractionTool result, InteractionTool current, bool force)
     {
         result = null;
         return false;
     }
 
-    bool ICellView.imethod_3()
+    bool ICellView.SelectChartShape()
     {
         return false;
     }
@@ -252,7 +252,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     /// <summary>
     /// Redraws the chart window first, then queues a paint for the given targets.
     /// </summary>
-    void ICellView.imethod_4(Targets targets)
+    void ICellView.Invalidate(Targets targets)
     {
         this.GetWorkbookSetContext().RefreshChartWindow();
         this.NotifyHost(targets, DirtyFlags.Paint);

@@ -1363,9 +1363,9 @@ internal abstract class ChartExplorerNode : ExplorerNode
 			showX = false;
 			if((errorFlags & ErrorBarFlags.ErrorBars) != 0)
 			{
-				if(context.method_13().method_6(SpreadsheetGear.Charts.ErrorBarDirection.X))
+				if(context.GetChartTypeInfo().SupportsErrorBarDirection(SpreadsheetGear.Charts.ErrorBarDirection.X))
 					showX = true;
-				if(context.method_13().method_6(SpreadsheetGear.Charts.ErrorBarDirection.Y))
+				if(context.GetChartTypeInfo().SupportsErrorBarDirection(SpreadsheetGear.Charts.ErrorBarDirection.Y))
 					showY = true;
 			}
 		}

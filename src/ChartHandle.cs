@@ -42,7 +42,7 @@ internal abstract class ChartHandle : ThresholdDragTool
     [System.Runtime.CompilerServices.SpecialName]
     internal bool IsShapeSelected()
     {
-        return this.currentShape.method_10();
+        return this.currentShape.IsReadOnly();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -70,14 +70,14 @@ internal abstract class ChartHandle : ThresholdDragTool
         // method_38 is checked before method_37. A hit there switches to the const_5 cursor and
         // rules out text editing.
         this.onAdjustHandle = false;
-        this.currentShape = this.GetShapeItem().method_38(slot.ReadOffsetX(), slot.ReadOffsetY());
+        this.currentShape = this.GetShapeItem().GetShapeAt(slot.ReadOffsetX(), slot.ReadOffsetY());
         if (this.currentShape != null)
         {
             this.onAdjustHandle = true;
         }
         else
         {
-            this.currentShape = this.GetShapeItem().method_37(slot.ReadOffsetX(), slot.ReadOffsetY());
+            this.currentShape = this.GetShapeItem().HitTest(slot.ReadOffsetX(), slot.ReadOffsetY());
         }
         return this.currentShape != null;
     }
@@ -100,20 +100,20 @@ internal abstract class ChartHandle : ThresholdDragTool
             // method_37 stops it before anything is selected.
             if ((!this.onAdjustHandle && !this.IsSheetReadOnly()) && (!this.IsRangeLocked() && this.IsSelectionActive()) && this.IsEditableText())
             {
-                if (!this.GetRangeInfo().method_37())
+                if (!this.GetRangeInfo().CanEnterEdit())
                 {
                     return;
                 }
                 this.GetShapeContainer().imethod_0();
                 this.GetLayer().ApplySelectionStep(this.GetShape(), Count2.One, Permission.NonePermission, Targets.Cells | Targets.Shapes);
                 this.GetLayer().CommitSelection();
-                this.GetRangeInfo().method_28(DataType.Boolean);
+                this.GetRangeInfo().BeginEdit(DataType.Boolean);
                 return;
             }
             // While the wrapper's layout is dirty, only the visibility updates run.
             if (!this.GetCurrentWrapper().IsLayoutDirty())
             {
-                if (!this.GetRangeInfo().method_37())
+                if (!this.GetRangeInfo().CanEnterEdit())
                 {
                     return;
                 }

@@ -259,8 +259,8 @@ internal class ChartLayout
 					for (int j = 0; j < itemCount; j++)
 					{
 						ChartRecords.ChartRecord record = items.GetItem(j).GetSeries().GetSeriesDataRef();
-						ChartSeriesReference values = record.method_8();
-						ChartSeriesReference categories = record.method_4();
+						ChartSeriesReference values = record.ValuesRef();
+						ChartSeriesReference categories = record.CategoriesRef();
 						if (this.valuesSource == null)
 						{
 							this.valuesSource = values;
@@ -458,7 +458,7 @@ internal class ChartLayout
 
 			internal void BuildLayouts()
 			{
-				ChartContext.ChartGroupCollection groups = this.GetChart().method_3();
+				ChartContext.ChartGroupCollection groups = this.GetChart().GetChartGroups();
 				int count = groups.Count;
 				for (int i = 0; i < count; i++)
 				{
@@ -893,7 +893,7 @@ internal class ChartLayout
 				DateAxisScaler scaler = context.GetTrendlineFit();
 				for (int i = 0; i < this.highLowValues.GetCount(); i++)
 				{
-					Position2 item = this.highLowValues.method_0(i);
+					Position2 item = this.highLowValues.GetAt(i);
 					scaler.ApplyTo(item);
 				}
 			}
@@ -902,7 +902,7 @@ internal class ChartLayout
 				DateAxisScaler scaler = context.GetTrendlineFit();
 				for (int j = 0; j < this.upDownValues.GetCount(); j++)
 				{
-					Position2 item = this.upDownValues.method_0(j);
+					Position2 item = this.upDownValues.GetAt(j);
 					scaler.ApplyTo(item);
 				}
 			}
@@ -912,7 +912,7 @@ internal class ChartLayout
 		{
 			for (int i = 0; i < points.GetCount(); i++)
 			{
-				Position2 point = points.method_0(i);
+				Position2 point = points.GetAt(i);
 				this.ScalePoint(i, point);
 			}
 		}
@@ -998,7 +998,7 @@ internal class ChartLayout
 
 				internal ChartLegend GetLegendOptions()
 				{
-					return this.GetChart().method_23();
+					return this.GetChart().GetLegend();
 				}
 
 				internal LegendEntryCollection(ChartLayout layout)
@@ -1047,7 +1047,7 @@ internal class ChartLayout
 										}
 										else
 										{
-											byPoints = !item.GetSeries().method_23().AreAllPointsEmpty();
+											byPoints = !item.GetSeries().GetPoints().AreAllPointsEmpty();
 										}
 									}
 								}
@@ -1065,7 +1065,7 @@ internal class ChartLayout
 							ChartLayout.SeriesItemLayout item = first.GetItems().GetFirst();
 							if (item != null)
 							{
-								ChartRecords.ChartRecord.DataPoint.DataPointCollection points = item.GetSeries().GetSeriesDataRef().method_12();
+								ChartRecords.ChartRecord.DataPoint.DataPointCollection points = item.GetSeries().GetSeriesDataRef().GetPoints();
 								int pointCount = item.GetPointCount();
 								for (int j = 0; j < pointCount; j++)
 								{
@@ -1137,7 +1137,7 @@ internal class ChartLayout
 										for (int t = 0; t < trendlineCount; t++)
 										{
 											ChartRecords.ITrendlineLimits trendline = trendlines.GetItem(t).GetTrendlineSpec();
-											this.AddEntry(trendline.method_14().method_9());
+											this.AddEntry(trendline.GetPoints().GetSeriesOwner());
 										}
 									}
 								}
@@ -1236,14 +1236,14 @@ internal class ChartLayout
 
 			internal void BuildItems()
 			{
-				List<ChartRecords> seriesList = this.GetSeries().GetSeriesCollection().method_1();
+				List<ChartRecords> seriesList = this.GetSeries().GetSeriesCollection().GetSeriesList();
 				bool plotVisibleOnly = this.GetChart().PlotVisibleOnly;
 				int maxPoints = 0;
 				int count = seriesList.Count;
 				for (int i = 0; i < count; i++)
 				{
 					ChartRecords series = seriesList[i];
-					if (!plotVisibleOnly || series.GetSeriesDataRef().method_8().IsPopulated())
+					if (!plotVisibleOnly || series.GetSeriesDataRef().ValuesRef().IsPopulated())
 					{
 						ChartLayout.SeriesItemLayout item = new ChartLayout.SeriesItemLayout(this, series, this.GetCount());
 						item.LoadSettings();
@@ -1365,7 +1365,7 @@ internal class ChartLayout
 					ChartRecords series = this.GetSeries();
 					if (series.HasErrorBars && this.GetSeriesItem().HasVisiblePoints())
 					{
-						List<ChartRecords.SeriesFormatting> specs = series.GetErrorBars().method_3();
+						List<ChartRecords.SeriesFormatting> specs = series.GetErrorBars().GetErrorBarList();
 						int count = specs.Count;
 						for (int i = 0; i < count; i++)
 						{
@@ -1375,7 +1375,7 @@ internal class ChartLayout
 								ChartLayout.SeriesItemLayout.ErrorBarLayout item = new ChartLayout.SeriesItemLayout.ErrorBarLayout(this);
 								item.SetErrorBarSpec(spec);
 								this.items.Add(item);
-								switch (spec.method_9())
+								switch (spec.GetErrorBarType())
 								{
 								case SpreadsheetGear.Charts.ErrorBarType.StDev:
 									this.hasStdDev = true;
@@ -1477,7 +1477,7 @@ internal class ChartLayout
 				ChartLayout.SeriesItemLayout item = this.GetSeriesItem();
 				ChartContext element = context.GetSeriesElement();
 				ChartLayout.SeriesLayout layout = context.GetSeriesLayout();
-				RangeArea.AreaCollection customData = this.spec.method_2().SeriesData();
+				RangeArea.AreaCollection customData = this.spec.GetValuesRef().SeriesData();
 				int count = item.GetPointCount();
 				bool hasStatistics = item.HasMultiplePoints();
 				double averageX = item.GetAverageX();
@@ -1488,9 +1488,9 @@ internal class ChartLayout
 				double stdErrorY = this.owner.GetStdErrorY();
 				this.ranges = new Matrix2(count, 2);
 				bool isPercentStacked = element.IsStacked100();
-				Position3 include = this.spec.method_8();
-				SpreadsheetGear.Charts.ErrorBarType type = this.spec.method_9();
-				double amount = this.spec.method_11();
+				Position3 include = this.spec.GetPosition();
+				SpreadsheetGear.Charts.ErrorBarType type = this.spec.GetErrorBarType();
+				double amount = this.spec.GetAmount();
 				bool alongY = true;
 				bool positive = true;
 				switch (include)
@@ -1675,7 +1675,7 @@ internal class ChartLayout
 				{
 					if (context.GetSeriesElement().GetChartTypeInfo().HasLeaderLinesFlag())
 					{
-						List<ChartRecords.ITrendlineLimits> specs = this.GetSeries().method_24().method_2();
+						List<ChartRecords.ITrendlineLimits> specs = this.GetSeries().GetTrendlines().GetList();
 						int count = specs.Count;
 						if (count > 0)
 						{
@@ -1736,7 +1736,7 @@ internal class ChartLayout
 
 			internal ChartAdapter GetChart()
 			{
-				return this.GetTrendlineSpec().method_4();
+				return this.GetTrendlineSpec().GetChart();
 			}
 
 			internal double GetStartX()
@@ -1761,17 +1761,17 @@ internal class ChartLayout
 
 			internal bool ShowRSquared()
 			{
-				return this.GetTrendlineSpec().DisplayRSquared && this.GetTrendlineSpec().method_10();
+				return this.GetTrendlineSpec().DisplayRSquared && this.GetTrendlineSpec().HasLabel();
 			}
 
 			internal bool ShowEquation()
 			{
-				return this.GetTrendlineSpec().DisplayEquation && this.GetTrendlineSpec().method_10();
+				return this.GetTrendlineSpec().DisplayEquation && this.GetTrendlineSpec().HasLabel();
 			}
 
 			internal bool ShowRSquaredLabel()
 			{
-				return this.ShowRSquared() && this.GetTrendlineSpec().method_7().method_13().method_4();
+				return this.ShowRSquared() && this.GetTrendlineSpec().GetLabel().GetContext().HasLeaderLines();
 			}
 
 			internal bool HasLabel()
@@ -2701,9 +2701,9 @@ internal class ChartLayout
 		{
 			ChartContext element = this.GetSeriesLayout().GetElement();
 			ChartRecords.ChartRecord record = this.series.GetSeriesDataRef();
-			this.valueData = record.method_8().SeriesData();
-			this.categoryData = record.method_4().SeriesData();
-			this.bubbleData = record.method_3().SeriesData();
+			this.valueData = record.ValuesRef().SeriesData();
+			this.categoryData = record.CategoriesRef().SeriesData();
+			this.bubbleData = record.BubbleSizesRef().SeriesData();
 			this.isDateAxis = element.IsCategoryAxisDate();
 			this.usesCategoryIndex = !element.IsBubbleSeries();
 			this.isStackedAny = element.IsStackedAny();
@@ -2788,7 +2788,7 @@ internal class ChartLayout
 				DateAxisScaler scaler = context.GetTrendlineFit();
 				for (int i = 0; i < this.pointCount; i++)
 				{
-					Position2 point = this.points.method_0(i);
+					Position2 point = this.points.GetAt(i);
 					scaler.ApplyTo(point);
 				}
 				this.trendlines.ScaleFits(context);
@@ -2836,7 +2836,7 @@ internal class ChartLayout
 					int run = 0;
 					for (int i = 0; i < count; i++)
 					{
-						Position2 point = this.GetValues().method_0(i);
+						Position2 point = this.GetValues().GetAt(i);
 						double x = point.GetBid();
 						double y = point.GetReserve();
 						double value = point.GetMargin();

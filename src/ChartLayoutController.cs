@@ -100,7 +100,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 
 	internal ChartUpdateFlags GetUpdateState()
 	{
-		return context.UpdateFlags();
+		return context.GetFormatState();
 	}
 
 	internal int LeftLimit()
@@ -155,7 +155,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 
 	internal ChartUpdateDescriptor GetUpdateDescriptor()
 	{
-		return context.Descriptor();
+		return context.GetHitTracker();
 	}
 
 	/// <summary>
@@ -277,9 +277,9 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 	/// </summary>
 	internal void Refresh(RenderContext renderContext)
 	{
-		this.context.Begin(renderContext);
+		this.context.AttachRenderer(renderContext);
 		this.UpdateLayout(this.context);
-		this.context.End();
+		this.context.ResetEditState();
 	}
 
 	internal void OnChanged()
@@ -293,9 +293,9 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 
 	internal override void Render(RenderContext renderContext)
 	{
-		this.context.Begin(renderContext);
+		this.context.AttachRenderer(renderContext);
 		this.DrawChart(this.context);
-		this.context.End();
+		this.context.ResetEditState();
 	}
 
 	/// <summary>
@@ -310,14 +310,14 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			ChartAdapter.SelectionState selection = this.GetHost().ChartInfo();
 			if (selection != null)
 			{
-				if (selection.SelectedKind() != descriptor.SelectedKind())
+				if (selection.GetElementKind() != descriptor.GetTargetKind())
 				{
-					this.Select(RecalcMode.Semi, selection.SelectedKind(), 0, 0);
+					this.Select(RecalcMode.Semi, selection.GetElementKind(), 0, 0);
 				}
 			}
 			else
 			{
-				descriptor.ClearSelection();
+				descriptor.SavePrevious();
 			}
 		}
 	}
@@ -328,9 +328,9 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 	/// </summary>
 	internal bool Select(RecalcMode mode, ChartElementKind kind, int x, int y)
 	{
-		this.context.BeginSelect(mode, kind, x, y);
+		this.context.BeginInteraction(mode, kind, x, y);
 		this.DrawChart(this.context);
-		return this.context.IsSelectionChanged();
+		return this.context.ClearEditFlags();
 	}
 
 	/// <summary>
@@ -359,12 +359,12 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 	/// </summary>
 	private void UpdateLayout(ChartUpdateContext updateContext)
 	{
-		RenderContext renderContext = updateContext.Renderer();
-		ViewMetrics metrics = updateContext.Metrics();
-		Calculation calculation = metrics.Context().SuspendCalculation();
-		ChartUpdateFlags flags = updateContext.UpdateFlags();
+		RenderContext renderContext = updateContext.GetRenderer();
+		ViewMetrics metrics = updateContext.GetRenderOptions();
+		Calculation calculation = metrics.Context().SuspendBackgroundMode();
+		ChartUpdateFlags flags = updateContext.GetFormatState();
 		ChartAdapter chartView = this.GetChartView();
-		chartView.BeginUpdate();
+		chartView.ResetForLoad();
 		// The builder type depends on whether the chart has axes. A new builder always forces a
 		// layout.
 		if (flags.NeedsRebuild())
@@ -377,23 +377,23 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			{
 				this.builder = new ChartBuilder.GroupChartBuilder(this);
 			}
-			this.builder.Build();
+			this.builder.RequestRefresh();
 			flags.SetFlags(BorderFlag.Layout);
 			flags.ClearFlags(BorderFlag.Rebuild);
 		}
 		if (flags.NeedsAxes())
 		{
-			this.builder.AxesBuilder().SetAxes(chartView.Axes);
+			this.builder.GetRedrawer().SetAxes(chartView.Axes);
 			flags.ClearFlags(BorderFlag.Axes);
 		}
 		if (flags.NeedsGroups())
 		{
-			this.builder.GroupsBuilder().SetGroups(chartView.ChartGroups);
+			this.builder.GetElementFormat().LoadFromGroups(chartView.ChartGroups);
 			flags.ClearFlags(BorderFlag.Groups);
 		}
 		if (flags.NeedsPlotFormat())
 		{
-			this.builder.GroupsBuilder().UpdateFormat();
+			this.builder.GetElementFormat().ResetRenderState();
 			flags.ClearFlags(BorderFlag.PlotFormat);
 		}
 		if (flags.NeedsLegendMove())
@@ -415,7 +415,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			flags.SetFlags(BorderFlag.Layout);
 			flags.ClearFlags(BorderFlag.Legend);
 		}
-		this.BeginRender(renderContext, false);
+		this.CompleteFrom(renderContext, false);
 		if (flags.NeedsTitle())
 		{
 			this.SyncTitle();
@@ -428,7 +428,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 		}
 		if (flags.NeedsData())
 		{
-			this.builder.AxesBuilder().UpdateData(updateContext, ChartType2.Other);
+			this.builder.GetRedrawer().LayoutElements(updateContext, ChartType2.Other);
 			flags.SetFlags(BorderFlag.Layout);
 			flags.ClearFlags(BorderFlag.Data);
 		}
@@ -438,12 +438,12 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			// when their OverlayFlag value is true.
 			int width = this.PlotWidth();
 			int height = this.BottomLimit();
-			this.GetChartAreaView().SetSizeInPoints(metrics.GetColumnPoints(width), metrics.GetRowPoints(height));
+			this.GetChartAreaView().SetSize(metrics.GetColumnPoints(width), metrics.GetRowPoints(height));
 			bool titleTakesSpace = false;
 			bool legendTakesSpace = false;
-			int gap = updateContext.Spacing();
-			int margin = updateContext.Margin();
-			int titleTop = updateContext.Margin();
+			int gap = updateContext.GetLayoutSlot();
+			int margin = updateContext.GetBorderWidth();
+			int titleTop = updateContext.GetBorderWidth();
 			int plotTop = gap;
 			int plotLeft = gap;
 			int plotRight = width - gap;
@@ -451,7 +451,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			int titleBottom = 0;
 			if (this.HasTitleLayout())
 			{
-				ElementLayout titleData = this.GetChartTitleView().GetLayout();
+				ElementLayout titleData = this.GetChartTitleView().GetTextOptions();
 				titleData.LoadLayout();
 				titleTakesSpace = titleData.OverlayFlag();
 				int titleWidth = this.GetTitleLayout().Width();
@@ -584,7 +584,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 				this.GetLegendLayout().ApplyLayoutMode(updateContext, Orientation2.Landscape);
 			}
 			FloatRectangle plotRect = FloatRectangle.FromLTRB((float)plotLeft, (float)plotTop, (float)plotRight, (float)plotBottom);
-			updateContext.SetPlotBounds(plotRect);
+			updateContext.SetChartBounds(plotRect);
 			ElementLayout plotData = this.GetPlotAreaView().GetLayout();
 			plotData.LoadLayout();
 			bool automatic = plotData.IsAutomatic();
@@ -593,9 +593,9 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			// labels fit inside it.
 			if (automatic)
 			{
-				updateContext.PrepareAutoLayout();
-				this.builder.AxesBuilder().MeasureAxes(updateContext, ZoomLevel.Large);
-				updateContext.AdjustPlotBounds(ref plotRect, true);
+				updateContext.ResetChartPadding();
+				this.builder.GetRedrawer().LayoutAxes(updateContext, ZoomLevel.Large);
+				updateContext.ApplyChartPadding(ref plotRect, true);
 			}
 			FloatRectangle finalRect;
 			// An inner-target layout uses the computed rectangle rather than the saved fractions.
@@ -609,14 +609,14 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 			}
 			this.SaveLayout(plotData, finalRect);
 			this.ClampPlotBounds(ref finalRect);
-			this.builder.SetPlotBounds(finalRect);
+			this.builder.SetBounds(finalRect);
 			flags.ClearFlags(BorderFlag.Layout);
 		}
-		this.builder.Update(updateContext);
+		this.builder.ApplyLayout(updateContext);
 		flags.ClearFlags(BorderFlag.Content);
-		chartView.EndUpdate();
-		this.EndRender(renderContext, false);
-		metrics.Context().RestoreCalculation(calculation);
+		chartView.ClearLoadState();
+		this.DetachFrom(renderContext, false);
+		metrics.Context().SetBackgroundMode(calculation);
 	}
 
 	/// <summary>
@@ -667,7 +667,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 		{
 			if (this.HasLegendLayout())
 			{
-				this.GetLegendLayout().Release(updateContext.Renderer(), SortOrder2.Custom);
+				this.GetLegendLayout().Remove(updateContext.GetRenderer(), SortOrder2.Custom);
 			}
 			this.legendLayout = null;
 		}
@@ -699,38 +699,38 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 		RenderContext renderContext = null;
 		IChartFormat chartFormat = null;
 		bool fullRender;
-		if (fullRender = updateContext.IsFullRender())
+		if (fullRender = updateContext.HasActiveRenderer())
 		{
-			renderContext = updateContext.Renderer();
+			renderContext = updateContext.GetRenderer();
 			bool redraw = updateContext.ForceRedraw() || this.GetUpdateState().HasAnyFlag();
 			this.UpdateLayout(updateContext);
 			if (!redraw)
 			{
 				return;
 			}
-			this.PrepareRender(renderContext);
+			this.Attach(renderContext);
 			if (this.HasLegendLayout())
 			{
-				this.GetLegendLayout().PrepareRender(renderContext);
+				this.GetLegendLayout().Attach(renderContext);
 			}
-			this.BeginRender(renderContext, true);
+			this.CompleteFrom(renderContext, true);
 			renderContext.Begin();
 			chartFormat = this.GetChartArea().Format;
-			BorderStyle2 fill = updateContext.CreateFill(chartFormat, this.GetBounds());
+			BorderStyle2 fill = updateContext.CreateChartFillStyle(chartFormat, this.GetBounds());
 			renderContext.FillRectangle(fill, this.GetBounds());
-			updateContext.EndBackground();
+			updateContext.GrowMarkerRect();
 		}
 		else
 		{
-			updateContext.DrawPartial(this);
+			updateContext.TryHitTestTarget(this);
 		}
 		if (fullRender)
 		{
-			this.builder.Render(updateContext);
+			this.builder.UpdateVisuals(updateContext);
 		}
 		if (this.HasTitleLayout())
 		{
-			this.GetTitleLayout().Paint(updateContext);
+			this.GetTitleLayout().ApplyChartFormat(updateContext);
 		}
 		if (this.HasLegendLayout())
 		{
@@ -738,10 +738,10 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 		}
 		if (fullRender)
 		{
-			updateContext.BeginBorder();
-			LineStyle2 lineStyle = updateContext.CreateLine(chartFormat);
+			updateContext.ReportRectReset();
+			LineStyle2 lineStyle = updateContext.GetChartLineStyle(chartFormat);
 			renderContext.StrokeRectangle(lineStyle, this.GetBounds());
-			this.EndRender(renderContext, true);
+			this.DetachFrom(renderContext, true);
 		}
 	}
 
@@ -776,21 +776,21 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 
 		internal void ApplyTitleFormat(ChartUpdateContext updateContext)
 		{
-			RenderContext renderContext = updateContext.Renderer();
+			RenderContext renderContext = updateContext.GetRenderer();
 			ChartAdapter.ChartTitleAdapter title = this.GetTitleView();
 			int orientation = title.Orientation;
-			int bodyPr = updateContext.BodyProperties();
-			int lstStyle = updateContext.ListStyle();
-			ITextFrame textFrame = title.TextFrame();
-			this.ApplyText(renderContext, textFrame, orientation, bodyPr, lstStyle, TitleFlags.Title);
+			int widthLimit = updateContext.GetMajorHeightShare();
+			int heightLimit = updateContext.GetHalfChartWidth();
+			ITextFrame textFrame = title.GetBodyProperties();
+			this.ApplyTextFrameLayout(renderContext, textFrame, orientation, widthLimit, heightLimit, TitleFlags.Title);
 		}
 
-		protected override IChartFormat TitleFormat()
+		protected override IChartFormat GetChartFormat()
 		{
 			return this.GetTitle().Format;
 		}
 
-		protected override ChartElementKind TitleKind()
+		protected override ChartElementKind GetKind()
 		{
 			return ChartElementKind.ChartTitle;
 		}

@@ -81,19 +81,19 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
 
     internal void OnLegendChanged(ILegend legend)
     {
-        this.layout.LoadItems(this.GetPlotArea().method_10(true));
+        this.layout.LoadItems(this.GetPlotArea().GetLegendEntries(true));
     }
 
     internal void ApplyLayoutMode(ChartUpdateContext context, Orientation2 mode)
     {
-        RenderContext renderContext = context.method_10();
-        // The two calls bracket the layout work with the same RenderContext; method_16 at the end
+        RenderContext renderContext = context.GetRenderer();
+        // The two calls bracket the layout work with the same RenderContext; DetachFrom at the end
         // must pair with this call. Draw uses the same pair with true.
-        this.method_17(renderContext, false);
+        this.CompleteFrom(renderContext, false);
         switch (mode)
         {
             case Orientation2.Portrait:
-                this.GetPlotArea().method_10(true);
+                this.GetPlotArea().GetLegendEntries(true);
                 this.layout.LayoutLabels(context);
                 break;
             case Orientation2.Landscape:
@@ -109,13 +109,13 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
             case Orientation2.Auto:
                 // Start from an empty rectangle and the single-row placement. When the available
                 // space is zero or negative, the legend stays zero-sized and Draw skips it.
-                this.bounds = IntRectangle.struct132_0;
+                this.bounds = IntRectangle.Empty;
                 this.placement = PaperSize2.Letter;
                 int count = this.layout.GetCount();
                 int itemWidth = this.layout.GetMaxSpan();
                 int itemHeight = this.layout.GetStackSize();
-                int availableWidth = context.method_30();
-                int availableHeight = context.method_29();
+                int availableWidth = context.GetInnerPlotHeight();
+                int availableHeight = context.GetInnerPlotWidth();
                 if (availableWidth > 0 && availableHeight > 0)
                 {
                     if (this.GetSeriesGroup().IsVertical())
@@ -174,7 +174,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 }
                 break;
         }
-        this.method_16(renderContext, false);
+        this.DetachFrom(renderContext, false);
     }
 
     internal void Draw(ChartUpdateContext context)
@@ -183,30 +183,30 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
         {
             RenderContext renderContext = null;
             IChartFormat chartFormat = null;
-            bool drawFrame = context.method_15();
+            bool drawFrame = context.HasActiveRenderer();
             if (drawFrame)
             {
-                renderContext = context.method_10();
+                renderContext = context.GetRenderer();
                 chartFormat = this.GetLegend().Format;
-                BorderStyle2 fill = context.method_65(chartFormat, this.bounds);
+                BorderStyle2 fill = context.CreateChartFillStyle(chartFormat, this.bounds);
                 renderContext.FillRectangle(fill, this.bounds);
-                this.method_17(renderContext, true);
+                this.CompleteFrom(renderContext, true);
                 renderContext.Begin();
-                context.method_51();
+                context.PrepareSelectionRect();
             }
             // Entries are laid out relative to the legend's top-left corner. The origin is shifted
             // there for rendering and shifted back by exactly the same amount afterward, so the
             // calls must stay balanced.
-            context.method_79(this.GetX(), this.GetY());
+            context.MoveSelection(this.GetX(), this.GetY());
             this.layout.RenderItems(context);
-            context.method_79(-this.GetX(), -this.GetY());
+            context.MoveSelection(-this.GetX(), -this.GetY());
             // Restores the state saved before the entries were drawn, then strokes the border last
             // so it sits on top of the entry content.
             if (drawFrame)
             {
-                context.method_56();
-                this.method_16(renderContext, true);
-                LineStyle2 line = context.method_69(chartFormat);
+                context.ReportRectReset();
+                this.DetachFrom(renderContext, true);
+                LineStyle2 line = context.GetChartLineStyle(chartFormat);
                 renderContext.StrokeRectangle(line, this.bounds);
             }
         }
@@ -293,7 +293,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
         internal void SetSeries(ChartLayout.LegendEntries.LegendEntry series)
         {
             this.series = series;
-            this.kind = this.series.method_0().method_2();
+            this.kind = this.series.GetLegendItem().GetSeriesMode();
         }
 
         internal void Render(ChartUpdateContext context)
@@ -301,20 +301,20 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
             // Move the label and symbol rectangles from item-relative to legend-relative
             // coordinates for drawing, then undo the move. Both offsets must be reversed, or
             // repeated renders would drift.
-            this.label.vmethod_5(this.GetX(), this.GetY());
+            this.label.Offset(this.GetX(), this.GetY());
             this.leader.SetOffset(this.GetX(), this.GetY());
-            FormatKind formatKind = context.method_34();
+            FormatKind formatKind = context.GetEditStage();
             switch (formatKind)
             {
                 case FormatKind.Currency:
                     {
-                        RenderContext renderContext = context.method_10();
-                        this.label.vmethod_6(renderContext);
+                        RenderContext renderContext = context.GetRenderer();
+                        this.label.Render(renderContext);
                         this.leader.DrawLeader(context);
                         break;
                     }
             }
-            this.label.vmethod_5(-this.GetX(), -this.GetY());
+            this.label.Offset(-this.GetX(), -this.GetY());
             this.leader.SetOffset(-this.GetX(), -this.GetY());
         }
 
@@ -357,40 +357,40 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
 
             internal void DrawLeader(ChartUpdateContext context)
             {
-                FormatKind formatKind = context.method_34();
+                FormatKind formatKind = context.GetEditStage();
                 if (formatKind != FormatKind.Currency)
                 {
                     return;
                 }
-                RenderContext renderContext = context.method_10();
-                SeriesStyle seriesFormat = this.GetSeries().method_0();
-                IChartFormat chartFormat = seriesFormat.method_4();
+                RenderContext renderContext = context.GetRenderer();
+                SeriesStyle seriesFormat = this.GetSeries().GetLegendItem();
+                IChartFormat chartFormat = seriesFormat.GetShapeFormat();
                 Month2 kind = this.item.GetKind();
                 // The April and June kinds draw a horizontal line through the middle of the symbol
                 // area. April additionally draws a centered marker when one is set. All other
                 // kinds draw a filled, outlined swatch box.
                 if (kind == Month2.April || kind == Month2.June)
                 {
-                    LineStyle2 line = context.method_71(chartFormat.Line, 1.5f, LineCap2.Flat, LineJoin2.Bevel);
+                    LineStyle2 line = context.CreateLineStyleFull(chartFormat.Line, 1.5f, LineCap2.Flat, LineJoin2.Bevel);
                     int left = this.symbolBounds.GetX();
                     int right = this.symbolBounds.GetRight();
                     int middleY = (this.symbolBounds.GetY() + this.symbolBounds.GetBottom()) / 2;
                     renderContext.StrokeLine(line, left, middleY, right, middleY);
                     if (kind == Month2.April)
                     {
-                        SeriesStyle.MarkerSettings markerFormat = seriesFormat.method_5();
-                        MarkerStyle markerStyle = markerFormat.method_12();
+                        SeriesStyle.MarkerSettings markerFormat = seriesFormat.GetMarker();
+                        MarkerStyle markerStyle = markerFormat.GetStyle();
                         if (markerStyle != default(MarkerStyle))
                         {
                             int middleX = (this.symbolBounds.GetX() + this.symbolBounds.GetRight()) / 2;
                             // The marker is no taller than the symbol row and no larger than the
                             // context's limit.
-                            int size = Math.Min(this.symbolBounds.GetHeight(), context.method_21());
+                            int size = Math.Min(this.symbolBounds.GetHeight(), context.GetGripSize());
                             Marker marker = Marker.Empty;
                             marker.Initialize(middleX, middleY, size, markerStyle, 0, LinkFlags.NoneLink);
-                            IChartFormat markerChartFormat = markerFormat.method_4();
-                            BorderStyle2 fill = context.method_67(markerChartFormat.Fill, marker.GetBounds(), false, false, false);
-                            LineStyle2 outline = context.method_71(markerChartFormat.Line, 2f, LineCap2.Flat, LineJoin2.Bevel);
+                            IChartFormat markerChartFormat = markerFormat.GetFormat();
+                            BorderStyle2 fill = context.CreateFillStyleFull(markerChartFormat.Fill, marker.GetBounds(), false, false, false);
+                            LineStyle2 outline = context.CreateLineStyleFull(markerChartFormat.Line, 2f, LineCap2.Flat, LineJoin2.Bevel);
                             marker.Draw(renderContext, fill, outline);
                             return;
                         }
@@ -398,8 +398,8 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 }
                 else
                 {
-                    BorderStyle2 fill = context.method_65(chartFormat, this.symbolBounds);
-                    LineStyle2 outline = context.method_71(chartFormat.Line, 2f, LineCap2.Flat, LineJoin2.Bevel);
+                    BorderStyle2 fill = context.CreateChartFillStyle(chartFormat, this.symbolBounds);
+                    LineStyle2 outline = context.CreateLineStyleFull(chartFormat.Line, 2f, LineCap2.Flat, LineJoin2.Bevel);
                     renderContext.OutlineRectangle(fill, outline, this.symbolBounds);
                 }
             }
@@ -421,7 +421,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 return ElementKind.const_23;
             }
 
-            protected override ChartElementKind GetTextFlags()
+            protected override ChartElementKind GetKind()
             {
                 return ChartElementKind.LegendEntry;
             }
@@ -478,14 +478,14 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
             internal void LoadItems(ChartLayout.LegendEntries.LegendEntry.LegendEntryCollection source)
             {
                 this.items.Clear();
-                List<ChartLayout.LegendEntries.LegendEntry> list = source.method_2();
+                List<ChartLayout.LegendEntries.LegendEntry> list = source.GetEntries();
                 int count = list.Count;
                 for (int i = 0; i < count; i++)
                 {
                     ChartLayout.LegendEntries.LegendEntry series = list[i];
-                    // Series for which method_1 is true get no legend entry. The item order
+                    // Deleted legend entries get no item. The item order
                     // follows the source list.
-                    if (!series.method_1())
+                    if (!series.IsVisible())
                     {
                         ChartSeries.LabelItem item = new ChartSeries.LabelItem(this);
                         item.SetSeries(series);
@@ -499,13 +499,13 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 ChartLegend legend = this.owner.GetSeriesGroup();
                 ElementLayout legendLayout = legend.Layout();
                 ChartLayoutController controller = this.owner.GetOwner();
-                RenderContext renderContext = context.method_10();
-                ViewMetrics metrics = context.method_9();
+                RenderContext renderContext = context.GetRenderer();
+                ViewMetrics metrics = context.GetRenderOptions();
                 // Set when any line-style series (April or June) has a flag false. Line entries
                 // then get a fixed wide symbol and a thin horizontal box instead of a square
                 // swatch.
                 this.needsOffset = false;
-                int padding = context.method_18();
+                int padding = context.GetLineWidthThin();
                 int doublePadding = padding*2;
                 int maxTextWidth = 0;
                 int count = this.GetCount();
@@ -513,11 +513,11 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 {
                     ChartSeries.LabelItem item = this.items[i];
                     ChartLayout.LegendEntries.LegendEntry series = item.GetSeries();
-                    IFont font = series.method_5().method_19();
-                    string name = series.method_4();
+                    IFont font = series.GetFormat().GetFont();
+                    string name = series.GetName();
                     ChartSeries.LabelItem.DataLabel label = item.label;
-                    label.method_131(font, name, 0, TitleFlags.flag_2 | TitleFlags.flag_6);
-                    label.method_57(HAlign.Left);
+                    label.ApplyFont(font, name, 0, TitleFlags.flag_2 | TitleFlags.flag_6);
+                    label.set_HorizontalAlign(HAlign.Left);
                     int textWidth = (int) renderContext.MeasureObject(label);
                     maxTextWidth = Math.Max(maxTextWidth, textWidth);
                     Month2 kind = item.GetKind();
@@ -525,7 +525,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                     {
                         case Month2.April:
                         case Month2.June:
-                            this.needsOffset |= !series.method_0().method_4().method_73();
+                            this.needsOffset |= !series.GetLegendItem().GetShapeFormat().get_LineIsDefault();
                             break;
                     }
                 }
@@ -545,8 +545,8 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 int maxHeight;
                 if (legendLayout.IsAutoSize())
                 {
-                    int availableWidth = context.method_30();
-                    int availableHeight = context.method_29();
+                    int availableWidth = context.GetInnerPlotHeight();
+                    int availableHeight = context.GetInnerPlotWidth();
                     if (legend.IsVertical())
                     {
                         // In an auto-sized vertical legend, the text may use up to 36% of the
@@ -577,9 +577,9 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                 for (int j = 0; j < count; j++)
                 {
                     ChartSeries.LabelItem.DataLabel label = this.items[j].label;
-                    label.method_133(renderContext, maxWidth, maxHeight);
-                    int height = label.method_16();
-                    int lines = label.method_94();
+                    label.ApplyLayout(renderContext, maxWidth, maxHeight);
+                    int height = label.Height();
+                    int lines = label.get_Padding();
                     int heightPerLine;
                     if (lines > 0)
                     {
@@ -649,8 +649,8 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                     ChartSeries.LabelItem item = this.items[k];
                     ChartSeries.LabelItem.DataLabel label = item.label;
                     ChartSeries.LabelItem.LeaderLine leader = item.leader;
-                    int labelWidth = label.method_23();
-                    int labelHeight = label.method_16();
+                    int labelWidth = label.Width();
+                    int labelHeight = label.Height();
                     int span = symbolWidth + labelWidth + doublePadding;
                     int right = left + span;
                     IntRectangle itemBounds = IntRectangle.FromLTRB(left, top, right, bottom);
@@ -663,8 +663,8 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                     {
                         textTop = symbolTop + (rowHeight - labelHeight)/2;
                     }
-                    label.method_26(textLeft);
-                    label.method_28(textTop);
+                    label.SetLeft(textLeft);
+                    label.SetTop(textTop);
                     this.maxSpan = Math.Max(this.maxSpan, span);
                     this.sumSpan += span;
                 }
@@ -672,7 +672,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
 
             internal void RenderItems(ChartUpdateContext context)
             {
-                IntRectangle visible = IntRectangle.struct132_0;
+                IntRectangle visible = IntRectangle.Empty;
                 visible.SetWidth(this.owner.GetWidth());
                 visible.SetHeight(this.owner.GetHeight());
                 int count = this.GetCount();
@@ -1078,21 +1078,21 @@ internal struct Marker
 
         internal void DrawMarkers(ChartUpdateContext context)
         {
-            bool isActive = context.method_41() == Weekday2.Wednesday;
-            RenderContext renderContext = context.method_10();
+            bool isActive = context.GetDrawingTarget() == Weekday2.Wednesday;
+            RenderContext renderContext = context.GetRenderer();
             int count = this.GetCount();
-            ChartRecords.ChartRecord.DataPoint.DataPointCollection record = this.renderer.ChartFormat().method_12();
-            SeriesStyle seriesFormat = record.method_50();
-            IChartFormat chartFormat = record.method_49();
+            ChartRecords.ChartRecord.DataPoint.DataPointCollection record = this.renderer.ChartFormat().GetPoints();
+            SeriesStyle seriesFormat = record.GetPointLabelPosition();
+            IChartFormat chartFormat = record.GetPointLabelSet();
             ILineFormat line = chartFormat.Line;
-            LineStyle2 defaultLine = context.method_71(line, 1584f, LineCap2.Round, LineJoin2.Round);
+            LineStyle2 defaultLine = context.CreateLineStyleFull(line, 1584f, LineCap2.Round, LineJoin2.Round);
             // Connector polylines need an active context and at least two points. A flagged marker
             // extends the current run from the previous center, while an unflagged one flushes the
             // run and starts a new one at its own center.
             if (this.HasSelectedMarkers() && isActive && count > 1)
             {
-                List<GridPoint> points = context.method_72(0, count);
-                PolylineRun.PolylineRunBuilder builder = context.method_73();
+                List<GridPoint> points = context.GetPooledShapeList(0, count);
+                PolylineRun.PolylineRunBuilder builder = context.GetScratchBuffer();
                 float lineWidth = this.HasMarkerLines() ? 0.5f : 0f;
                 for (int i = 0; i < count; i++)
                 {
@@ -1100,11 +1100,11 @@ internal struct Marker
                     if (marker.IsFlagged())
                     {
                         LineStyle2 segmentLine = null;
-                        IChartFormat pointFormat = record.method_46(marker.GetDataIndex(), false, true, false);
+                        IChartFormat pointFormat = record.GetPointWidth(marker.GetDataIndex(), false, true, false);
                         if (pointFormat != null)
                         {
                             ILineFormat pointLine = pointFormat.Line;
-                            segmentLine = context.method_71(pointLine, 1584f, LineCap2.Round, LineJoin2.Round);
+                            segmentLine = context.CreateLineStyleFull(pointLine, 1584f, LineCap2.Round, LineJoin2.Round);
                         }
                         else
                         {
@@ -1138,7 +1138,7 @@ internal struct Marker
                         Marker marker = this.markers[j];
                         if (marker.IsDrawable())
                         {
-                            IChartFormat pointFormat = record.method_46(marker.GetDataIndex(), true, false, false);
+                            IChartFormat pointFormat = record.GetPointWidth(marker.GetDataIndex(), true, false, false);
                             IFillFormat pointFill;
                             ILineFormat pointLine;
                             if (pointFormat != null)
@@ -1151,22 +1151,22 @@ internal struct Marker
                                 pointFill = fill;
                                 pointLine = line;
                             }
-                            BorderStyle2 fillStyle = context.method_67(pointFill, marker.GetBounds(), false, false, marker.HasOutline());
-                            LineStyle2 lineStyle = context.method_70(pointLine);
+                            BorderStyle2 fillStyle = context.CreateFillStyleFull(pointFill, marker.GetBounds(), false, false, marker.HasOutline());
+                            LineStyle2 lineStyle = context.CreateLineStyle(pointLine);
                             marker.Draw(renderContext, fillStyle, lineStyle);
                         }
                     }
                     return;
                 }
                 // Without connectors, the series markers draw only when exactly one holds: the
-                // pass is active, or a default line exists. The draw is wrapped between method_53
-                // and method_52.
+                // pass is active, or a default line exists. The draw is wrapped between EndInlineEdit
+                // and BeginInlineEdit.
                 if (isActive ? defaultLine == null : defaultLine != null)
                 {
                     return;
                 }
-                context.method_53();
-                ChartFormat seriesChartFormat = seriesFormat.method_5().method_4();
+                context.EndInlineEdit();
+                ChartFormat seriesChartFormat = seriesFormat.GetMarker().GetFormat();
                 IFillFormat seriesFill = ((IChartFormat) seriesChartFormat).Fill;
                 ILineFormat seriesLine = ((IChartFormat) seriesChartFormat).Line;
                 for (int k = 0; k < count; k++)
@@ -1176,10 +1176,10 @@ internal struct Marker
                     {
                         IFillFormat pointFill;
                         ILineFormat pointLine;
-                        SeriesStyle pointSeriesFormat = record.method_45(marker.GetDataIndex(), false, true, true);
+                        SeriesStyle pointSeriesFormat = record.GetPointLine(marker.GetDataIndex(), false, true, true);
                         if (pointSeriesFormat != null)
                         {
-                            ChartFormat pointChartFormat = pointSeriesFormat.method_5().method_4();
+                            ChartFormat pointChartFormat = pointSeriesFormat.GetMarker().GetFormat();
                             pointFill = ((IChartFormat) pointChartFormat).Fill;
                             pointLine = ((IChartFormat) pointChartFormat).Line;
                         }
@@ -1188,12 +1188,12 @@ internal struct Marker
                             pointFill = seriesFill;
                             pointLine = seriesLine;
                         }
-                        BorderStyle2 fillStyle = context.method_67(pointFill, marker.GetBounds(), false, false, marker.HasOutline());
-                        LineStyle2 lineStyle = context.method_70(pointLine);
+                        BorderStyle2 fillStyle = context.CreateFillStyleFull(pointFill, marker.GetBounds(), false, false, marker.HasOutline());
+                        LineStyle2 lineStyle = context.CreateLineStyle(pointLine);
                         marker.Draw(renderContext, fillStyle, lineStyle);
                     }
                 }
-                context.method_52(0, 0);
+                context.BeginInlineEdit(0, 0);
             }
         }
 

@@ -66,7 +66,7 @@ internal class ChartSeriesReference
     [SpecialName]
     internal CalcEngine FormulaContext()
     {
-        return WorkbookContext().method_15();
+        return WorkbookContext().GetCalcEngine();
     }
 
     [SpecialName]
@@ -189,19 +189,19 @@ internal class ChartSeriesReference
     [SpecialName]
     internal Workbook2 WorksheetOf()
     {
-        return WorkbookContext().method_29();
+        return WorkbookContext().GetWorkbookSettings();
     }
 
     [SpecialName]
     internal WorkbookContext FormulaOptions()
     {
-        return WorkbookContext().method_30();
+        return WorkbookContext().GetCalcContext();
     }
 
     [SpecialName]
     internal Worksheet2 Sheet()
     {
-        return WorkbookContext().method_31();
+        return WorkbookContext().GetWorksheet();
     }
 
     [Conditional("DEBUG")]
@@ -215,11 +215,11 @@ internal class ChartSeriesReference
         WorkbookContext context;
         context = this.FormulaOptions();
         CalcEngine engine;
-        engine = context.class724_0;
+        engine = context.calcEngine;
         int calcId;
         calcId = engine.GetCalcId();
         long version;
-        version = context.method_26();
+        version = context.NextVersion();
         if (((calcId != this.lastCalcId) || (version != this.lastVersion)) && (!engine.HasPendingWork()) || (this.NeedsRefresh()))
         {
             this.UpdateData(this.formula);
@@ -228,7 +228,7 @@ internal class ChartSeriesReference
             {
                 this.lastCalcId = engine.ResetCalcIdFlag();
             }
-            this.lastVersion = context.method_26();
+            this.lastVersion = context.NextVersion();
             formulaChanged = false;
         }
     }
@@ -239,7 +239,7 @@ internal class ChartSeriesReference
         {
             return seriesData.GetCellAt(index);
         }
-        return WorkbookContext().method_53();
+        return WorkbookContext().GetAxisFormula();
     }
 
     internal void ClearRangeState(Worksheet2 sheet)
@@ -323,7 +323,7 @@ internal class ChartSeriesReference
             sourceBook = other.WorksheetOf();
             if (!ReferenceEquals(targetBook, sourceBook))
             {
-                numberFormat = targetBook.method_55().method_11(other.numberFormat);
+                numberFormat = targetBook.GetFontCollectionState().Intern(other.numberFormat);
             }
             else
             {
@@ -349,7 +349,7 @@ internal class ChartSeriesReference
     {
         if (!IsLiteralSource())
         {
-            WorkbookContext().method_47(
+            WorkbookContext().SetDirtyFlags(
                 EffectFlags.Blur
                 | EffectFlags.Bevel
                 | EffectFlags.Emboss
@@ -391,7 +391,7 @@ internal class ChartSeriesReference
             return;
         }
         NumberFormat2 format;
-        format = WorkbookContext().method_56(state.formatCode, true);
+        format = WorkbookContext().ParseFormula(state.formatCode, true);
         if (format == null)
         {
             state.reader.ReportError();
@@ -417,11 +417,11 @@ internal class ChartSeriesReference
             }
             else
             {
-                format = adapter.method_53();
+                format = adapter.GetAxisFormula();
                 linked = true;
             }
             CharBuffer formatText;
-            formatText = adapter.method_58(format, true);
+            formatText = adapter.GetFormulaValue(format, true);
             writer.WriteFullBufferAttribute("formatCode", ref formatText);
             writer.WriteBoolAttribute("sourceLinked", linked);
             writer.CloseElement();
@@ -668,7 +668,7 @@ internal class ChartSeriesReference
             SpreadsheetGear.ReferenceStyle style;
             if (WorksheetOf().method_163())
             {
-                style = engine.Context2.method_6();
+                style = engine.Context2.GetReferenceStyle();
             }
             else
             {
@@ -752,7 +752,7 @@ internal class ChartSeriesReference
         valueKind = (Stage)record.ReadByte();
         if ((record.ReadUInt16() & 1) != 0)
         {
-            numberFormat = record.GetBook().method_55().method_5(record);
+            numberFormat = record.GetBook().GetFontCollectionState().GetCellEntry(record);
         }
         else
         {
@@ -763,7 +763,7 @@ internal class ChartSeriesReference
         formulaLength = record.ReadUInt16();
         if (formulaLength != 0)
         {
-            formula = record.GetSync().class724_0.DecodeFormula(formulaLength, record, null, false, false, CalcMode2.Normal, record.GetContext(), true, false, false, false);
+            formula = record.GetSync().calcEngine.DecodeFormula(formulaLength, record, null, false, false, CalcMode2.Normal, record.GetContext(), true, false, false, false);
             formula.AddRef();
         }
         else
@@ -791,7 +791,7 @@ internal class ChartSeriesReference
             tokens = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
             FormulaNodes.ArgumentTypes.FormulaSerializer extra;
             extra = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
-            record.GetSync().class724_0.EvaluateRelative(formula, false, false, out tokens, out extra);
+            record.GetSync().calcEngine.EvaluateRelative(formula, false, false, out tokens, out extra);
             record.WriteShort(tokens.GetLength());
             
             record.WriteBytes(tokens.GetBuffer(), 0, tokens.GetLength());
@@ -822,7 +822,7 @@ internal class ChartSeriesReference
                 record.WriteRecordHeader(BiffRecordWriter.RecordType2.SeriesText);
                 record.WriteShort(0);
                 record.textBuffer.SetText(text);
-                WorkbookContext().method_78(record, ref record.textBuffer);
+                WorkbookContext().WriteFormulaBlock(record, ref record.textBuffer);
                 record.FinishRecord();
             }
         }
@@ -884,7 +884,7 @@ internal class ChartSeriesReference
 
     internal void ReadBinaryRange(BiffRecordWriter record)
     {
-        numberFormat = record.GetBook().method_55().method_5(record);
+        numberFormat = record.GetBook().GetFontCollectionState().GetCellEntry(record);
     }
 
     internal void WriteBinaryRange(BiffRecordWriter record)
@@ -906,7 +906,7 @@ internal class ChartSeriesReference
                 AllocateSeriesData(1, 1, 1);
             }
 
-            seriesData.GetCellByOffset(0).method_48(text);
+            seriesData.GetCellByOffset(0).SetText(text);
         }
         else if (host.HasLinkedText(source))
         {
@@ -937,7 +937,7 @@ internal class ChartSeriesReference
         CalcEngine engine;
         engine = this.FormulaContext();
         string text;
-        text = this.FormatFormula(engine, this.formula, engine.Context2.method_6());
+        text = this.FormatFormula(engine, this.formula, engine.Context2.GetReferenceStyle());
         if (text.Length > 0)
         {
             text = "=" + text;
@@ -952,7 +952,7 @@ internal class ChartSeriesReference
             ChartAdapter adapter;
             adapter = this.WorkbookContext();
             CharBuffer buffer;
-            buffer = adapter.method_30().struct98_2;
+            buffer = adapter.GetCalcContext().struct98_2;
             buffer.SetLength(0);
             int count;
             count = seriesData.Index();
@@ -963,7 +963,7 @@ internal class ChartSeriesReference
                 value = this.seriesData.GetCellByOffset(i);
                 NumberFormat2 format;
                 format = seriesData.GetCellAt(i);
-                adapter.method_50(value, format, ref buffer);
+                adapter.ReadRangeFormula(value, format, ref buffer);
                 if (i < count - 1)
                 {
                     buffer.Append(' ');
@@ -1032,7 +1032,7 @@ internal class ChartSeriesReference
             range = (IRange)value;
             bool external;
             external = !ReferenceEquals(range.Worksheet, Sheet());
-            SetFormula(range.GetAddress(true, true, FormulaOptions().method_6(), external, null), clearIfNull);
+            SetFormula(range.GetAddress(true, true, FormulaOptions().GetReferenceStyle(), external, null), clearIfNull);
             return;
         }
         if ((value is double))
@@ -1099,13 +1099,13 @@ internal class ChartSeriesReference
         {
             WorkbookContext context;
             context = engine.Context2;
-            node = this.ParseFormula(engine, context.method_79(), text, context.method_6());
+            node = this.ParseFormula(engine, context.method_79(), text, context.GetReferenceStyle());
             if (node != null)
             {
                 node.AddRef();
                 bool firstFlag;
                 bool secondFlag;
-                engine.Evaluate(Sheet(), node, 0, 0, false).method_125(ref engine.Context.struct84_0, out firstFlag, out secondFlag);
+                engine.Evaluate(Sheet(), node, 0, 0, false).GetDimensionFlags(ref engine.Context.struct84_0, out firstFlag, out secondFlag);
                 switch (source)
                 {
                     case Source.User:
@@ -1375,7 +1375,7 @@ internal class ChartSeriesReference
         context.struct98_2.method_16(0);
         if (node != null)
         {
-            engine.EvaluateRangeAt(ref context.class724_0.Context.struct84_0, Sheet(), 0, 0, node, style, ref context.struct98_2);
+            engine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, Sheet(), 0, 0, node, style, ref context.struct98_2);
         }
         if (context.struct98_2.method_15() == 0)
         {
@@ -1800,7 +1800,7 @@ internal class ChartSeriesReference
             {
                 string text;
                 text = reader.ReadText();
-                owner.seriesData.GetCellByOffset(index).method_48(text);
+                owner.seriesData.GetCellByOffset(index).SetText(text);
             }
             else
             {

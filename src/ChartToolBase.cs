@@ -19,7 +19,7 @@ internal abstract class ChartToolBase : ObjectTool
 
     internal override bool CanHandle(SlotLayout slot)
     {
-        return this.GetLayout().method_52(slot.ReadOffsetX(), slot.ReadOffsetY());
+        return this.GetLayout().Contains(slot.ReadOffsetX(), slot.ReadOffsetY());
     }
 
     internal override void TryGetChildTool(SlotLayout slot, out InteractionTool nextTool)

@@ -159,6 +159,14 @@ internal class ChartUpdateContext
 	}
 
 	/// <summary>
+	/// A whole repaint or a print draws the chart even when nothing is flagged as changed.
+	/// </summary>
+	internal bool ForceRedraw()
+	{
+		return this.GetChartMode() == DrawStatus.Repaint || this.GetChartMode() == DrawStatus.Printing;
+	}
+
+	/// <summary>
 	/// True only between AttachRenderer and ResetEditState or ClearEditFlags. The fill and line
 	/// factories below call the renderer directly, so they need this to hold.
 	/// </summary>

@@ -10,57 +10,49 @@ internal class CheckableMenuItem : ToolStripMenuItem, IControlItem
     {
     }
 
-    object IControlItem.Image
+    object IControlItem.GetValue()
     {
-        get
+        return null;
+    }
+
+    void IControlItem.SetValue(object value)
+    {
+    }
+
+    bool IControlItem.GetChecked()
+    {
+        return Checked;
+    }
+
+    void IControlItem.SetChecked(bool value)
+    {
+        if (Checked != value)
         {
-            return null;
-        }
-        set
-        {
+            Checked = value;
         }
     }
 
-    bool IControlItem.Checked
+    bool IControlItem.GetEnabled()
     {
-        get
+        return this.Enabled;
+    }
+
+    void IControlItem.SetEnabled(bool value)
+    {
+        if (this.Enabled != value)
         {
-            return Checked;
-        }
-        set
-        {
-            if (Checked != value)
-            {
-                Checked = value;
-            }
+            this.Enabled = value;
         }
     }
 
-    bool IControlItem.Enabled
+    bool IControlItem.GetVisible()
     {
-        get
-        {
-            return this.Enabled;
-        }
-        set
-        {
-            if (this.Enabled != value)
-            {
-                this.Enabled = value;
-            }
-        }
+        return this.Visible;
     }
 
-    bool IControlItem.Visible
+    void IControlItem.SetVisible(bool value)
     {
-        get
-        {
-            return this.Visible;
-        }
-        set
-        {
-            this.Visible = value;
-        }
+        this.Visible = value;
     }
 
     string IControlItem.Name
@@ -104,7 +96,7 @@ internal class CheckableMenuItem : ToolStripMenuItem, IControlItem
         }
     }
 
-    void IControlItem.SetDropDownItems(IControlItem[] items)
+    void IControlItem.SetItems(IControlItem[] items)
     {
         ToolStripItemCollection dropDownItems = this.DropDownItems;
         dropDownItems.Clear();

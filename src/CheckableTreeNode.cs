@@ -1,26 +1,26 @@
 using System.Windows.Forms;
 
 /// <summary>
-/// Adapts a Windows Forms TreeNode to ITreeNode. Children added through imethod_4 must be
+/// Adapts a Windows Forms TreeNode to ITreeNode. Children added through AddNode must be
 /// CheckableTreeNode; any other type casts to null.
 /// </summary>
 internal class CheckableTreeNode : TreeNode, ITreeNode {
-    bool ITreeNode.imethod_0() {
+    bool ITreeNode.GetChecked() {
       return Checked;
     }
 
-    void ITreeNode.imethod_1(bool A_0) {
+    void ITreeNode.SetChecked(bool A_0) {
       // Assigns only on change, so setting the current value raises no check events.
       if (Checked != A_0) {
         Checked = A_0;
       }
     }
 
-    int ITreeNode.imethod_2() {
+    int ITreeNode.GetNodeCount() {
       return Nodes.Count;
     }
 
-    ITreeNode ITreeNode.imethod_3() {
+    ITreeNode ITreeNode.GetParent() {
       return (Parent as ITreeNode);
     }
 
@@ -34,7 +34,7 @@ internal class CheckableTreeNode : TreeNode, ITreeNode {
       set { base.Text = value; }
     }
 
-    void ITreeNode.imethod_4(ITreeNode A_0) {
+    void ITreeNode.AddNode(ITreeNode A_0) {
       Nodes.Add(A_0 as CheckableTreeNode);
     }
 
@@ -42,7 +42,7 @@ internal class CheckableTreeNode : TreeNode, ITreeNode {
       base.Expand();
     }
 
-    ITreeNode ITreeNode.imethod_5(int A_0) {
+    ITreeNode ITreeNode.GetNode(int A_0) {
       return (Nodes[A_0] as ITreeNode);
     }
 }

@@ -685,7 +685,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		i.RequireSingleCell();
 		CellArea j = (CellArea)selection;
 		if (areaIndex >= 0 && areaIndex < j.GetAreaCount()) {
-			if (!j.GetArea(areaIndex).method_24(i.Row, i.Column)) throw new System.ArgumentOutOfRangeException("Active cell must be contained by active area of selection.");
+			if (!j.GetArea(areaIndex).ContainsCell(i.Row, i.Column)) throw new System.ArgumentOutOfRangeException("Active cell must be contained by active area of selection.");
 		} else
 			throw new System.ArgumentOutOfRangeException("Invalid activeCellAreaIndex.");
 		this.ActivePane2.SetRange(i, areaIndex, j, notify);

@@ -266,7 +266,7 @@ internal abstract class ContextMenuBase
 	{
 		if (parent != null)
 		{
-			parent.AddSubItems(subItems);
+			parent.SetItems(subItems);
 		}
 	}
 

@@ -110,10 +110,9 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		return false;
 	}
 
-	[SpecialName]
-	bool TextBody.ITextBodyHost.UseLegacyLayout()
+	bool TextBody.ITextBodyHost.UseLegacyLayout
 	{
-		return true;
+		get { return true; }
 	}
 
 	bool TextBody.ITextBodyHost.HasCustomRunFormat(bool value)
@@ -388,7 +387,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	{
 		if (HasCustomText())
 		{
-			return textBody.FirstRun();
+			return textBody.FirstRun;
 		}
 		return dataSource.GetTextBody(false);
 	}
@@ -408,13 +407,13 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool HasCustomText()
 	{
-		return textBody != null && textBody.HasRuns();
+		return textBody != null && textBody.HasRuns;
 	}
 
 	[SpecialName]
 	internal bool HasRichText()
 	{
-		return textBody != null && textBody.HasText();
+		return textBody != null && textBody.HasText;
 	}
 
 	[SpecialName]
@@ -422,7 +421,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	{
 		if (textBody != null)
 		{
-			return textBody.HorizontalAlignment();
+			return textBody.HorizontalAlignment;
 		}
 		return HAlign.Center;
 	}
@@ -432,7 +431,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	{
 		if (textBody != null || value != HAlign.Center)
 		{
-			GetOrCreateRichText().HorizontalAlignment(value);
+			GetOrCreateRichText().HorizontalAlignment = value;
 		}
 	}
 
@@ -608,13 +607,13 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal Workbook2 GetChartSettings()
 	{
-		return GetChartPart().method_29();
+		return GetChartPart().GetWorkbookSettings();
 	}
 
 	[SpecialName]
 	internal Worksheet2 GetWorksheet()
 	{
-		return GetChartPart().method_31();
+		return GetChartPart().GetWorksheet();
 	}
 
 	internal void ResetRichText()
@@ -780,7 +779,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 
 	internal void ReleaseRichTextIfEmpty()
 	{
-		if (textBody != null && !textBody.HasRuns() && !textBody.HasText())
+		if (textBody != null && !textBody.HasRuns && !textBody.HasText)
 		{
 			ReleaseRichText();
 		}
@@ -813,7 +812,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		}
 		// A single run is written only when the source reports custom text or when that run is not
 		// the same instance as the source's default run format.
-		if (textBody != null && (force || flag || textBody.HorizontalAlignment() != HAlign.Center || textBody.HasText() || textBody.HasMultipleRuns() || (textBody.HasRuns() && (dataSource.ValidateText(false) || (object)textBody.FirstRun() != (object)dataSource.GetTextBody(true)))))
+		if (textBody != null && (force || flag || textBody.HorizontalAlignment != HAlign.Center || textBody.HasText || textBody.HasMultipleRuns || (textBody.HasRuns && (dataSource.ValidateText(false) || (object)textBody.FirstRun != (object)dataSource.GetTextBody(true)))))
 		{
 			textBody.WriteLines(writer, "c", prefix);
 		}
@@ -840,8 +839,8 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		case 187049056u:
 			if (name == "spPr")
 			{
-				GetShapeFormat().method_100(reader);
-				state.method_9(true);
+				GetShapeFormat().ReadShapeDefaults(reader);
+				state.SetMarkerFormat(true);
 			}
 			else
 			{
@@ -951,7 +950,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 				}
 				// Unrecognised position values still set Automatic and still mark the state.
 				SetPosition(labelPosition);
-				state.method_5(true);
+				state.SetFillFormat(true);
 			}
 			else
 			{
@@ -962,7 +961,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			if (name == "showVal")
 			{
 				SetValueShown(reader.ReadToggleElement());
-				state.method_5(true);
+				state.SetFillFormat(true);
 			}
 			else
 			{
@@ -973,7 +972,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			if (name == "numFmt")
 			{
 				GetFormatting().ReadRangeFormula(reader);
-				state.method_7(true);
+				state.SetTextFormat(true);
 			}
 			else
 			{
@@ -994,7 +993,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			if (name == "showBubbleSize")
 			{
 				SetBubbleSizeShown(reader.ReadToggleElement());
-				state.method_5(true);
+				state.SetFillFormat(true);
 			}
 			else
 			{
@@ -1005,7 +1004,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			if (name == "showPercent")
 			{
 				SetPercentShown(reader.ReadToggleElement());
-				state.method_5(true);
+				state.SetFillFormat(true);
 			}
 			else
 			{
@@ -1016,7 +1015,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			if (name == "showCatName")
 			{
 				SetCategoryNameShown(reader.ReadToggleElement());
-				state.method_5(true);
+				state.SetFillFormat(true);
 			}
 			else
 			{
@@ -1027,7 +1026,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 			if (name == "showLegendKey")
 			{
 				SetLegendKeyShown(reader.ReadToggleElement());
-				state.method_5(true);
+				state.SetFillFormat(true);
 			}
 			else
 			{
@@ -1211,19 +1210,19 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		Color seriesColor;
 		if (HasCustomText())
 		{
-			seriesColor = GetTextBody().method_38().method_16(theme, true);
+			seriesColor = GetTextBody().GetColor().method_16(theme, true);
 		}
 		else
 		{
 			seriesColor = SystemColors.WindowText;
 		}
-		int index = (colorIndex = theme.method_99(seriesColor));
-		argb = theme.method_117(index).ToArgb();
+		int index = (colorIndex = theme.FindClosestColorIndex(seriesColor));
+		argb = theme.GetPaletteColor(index).ToArgb();
 	}
 
 	private void RefreshChart()
 	{
-		GetChartPart().method_40();
+		GetChartPart().RequireWorksheet();
 	}
 
 	internal DataLabel(ChartAdapter chart)

@@ -2,11 +2,11 @@ using System;
 using System.Runtime;
 
 /// <summary>
-/// Implicit numbering starts at Empty=0, so a default value reads as Empty.
+/// Implicit numbering starts at Normal=0, so a default value reads as Normal.
 /// </summary>
 internal enum DataType
 {
-	Empty,
+	Normal,
 	Number,
 	Text,
 	Boolean,

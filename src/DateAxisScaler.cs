@@ -146,7 +146,7 @@ internal class DateAxisScaler
 		for (double num = this.minimum; num <= this.maximum; num = num2)
 		{
 			FormulaNodes.ResultSink pClass = new FormulaNodes.ResultSink(false);
-			pClass.method_15(num);
+			pClass.SetNumber(num);
 			a_0.Add(pClass);
 			num2 = this.NextValue();
 			bool flag = num2 <= num;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using SpreadsheetGear;
 
 /// <summary>
 /// The drawing state a workbook shares across its sheets: the store of picture data that shapes
@@ -85,5 +87,119 @@ internal partial class DrawingTypes
 	internal CatalogEntry AddPicture(byte[] data)
 	{
 		return blipStore.Add(data, CatalogEntry.DetectKind(data));
+	}
+
+	/// <summary>
+	/// The number of drawings of the workbook: the worksheets that have shapes.
+	/// </summary>
+	internal int GetDrawingCount()
+	{
+		int count = 0;
+		IWorkbook book = workbook;
+		for (int i = 0; i < book.Sheets.Count; i++)
+		{
+			Worksheet2 sheet = book.Sheets[i] as Worksheet2;
+			if (sheet != null && sheet.ShapeLayer() != null && sheet.ShapeLayer().Count != 0)
+			{
+				count++;
+			}
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// The 1-based drawing id of a worksheet with shapes: its place among the worksheets that
+	/// have shapes.
+	/// </summary>
+	internal int GetDrawingId(Worksheet2 target)
+	{
+		int id = 0;
+		IWorkbook book = workbook;
+		for (int i = 0; i < book.Sheets.Count; i++)
+		{
+			Worksheet2 sheet = book.Sheets[i] as Worksheet2;
+			if (sheet != null && sheet.ShapeLayer() != null && sheet.ShapeLayer().Count != 0)
+			{
+				id++;
+				if (sheet == target)
+				{
+					return id;
+				}
+			}
+		}
+		return id + 1;
+	}
+
+	private NameScope imageScope;
+
+	private Dictionary<CatalogEntry, string> imageParts;
+
+	/// <summary>
+	/// Starts a save to a package: each picture the drawing parts show is written once, into a
+	/// media part of its own.
+	/// </summary>
+	internal void AttachImageWriter(NameScope scope)
+	{
+		imageScope = scope;
+		imageParts = new Dictionary<CatalogEntry, string>();
+	}
+
+	internal void DetachImageWriter()
+	{
+		imageScope = null;
+		imageParts = null;
+	}
+
+	/// <summary>
+	/// A new relationship of the part the writer writes to the media part of the picture; the
+	/// media part is made the first time the picture is asked for.
+	/// </summary>
+	internal string GetImageRelationship(ElementWriter2 writer, CatalogEntry entry)
+	{
+		string fileName;
+		if (!imageParts.TryGetValue(entry, out fileName))
+		{
+			string extension;
+			string contentType;
+			switch (entry.GetKind())
+			{
+				case ViewMode.Png:
+					extension = ".png";
+					contentType = NameScope.PngContentType;
+					break;
+				case ViewMode.Jpeg:
+				case ViewMode.CmykJpeg:
+					extension = ".jpeg";
+					contentType = NameScope.JpegContentType;
+					break;
+				case ViewMode.Emf:
+					extension = ".emf";
+					contentType = NameScope.EmfContentType;
+					break;
+				case ViewMode.Wmf:
+					extension = ".wmf";
+					contentType = NameScope.WmfContentType;
+					break;
+				case ViewMode.Tiff:
+					extension = ".tiff";
+					contentType = "image/tiff";
+					break;
+				default:
+					extension = ".bmp";
+					contentType = "image/bmp";
+					break;
+			}
+			fileName = "image" + (imageParts.Count + 1) + extension;
+			SpreadsheetGear.IO.Packaging.IPackagePart part = imageScope.CreatePackagePart(NameScope.WorkbookFolder + "media/" + fileName, contentType);
+			byte[] data = entry.GetData();
+			imageScope.QueueStreamPart(part, delegate(Stream stream)
+			{
+				stream.Write(data, 0, data.Length);
+			});
+			imageParts[entry] = fileName;
+		}
+		string relationshipId = writer.NextRelationshipId();
+		writer.AddRelationship(new Uri("../media/" + fileName, UriKind.Relative), NameScope.ImageRelationshipType, relationshipId);
+		return relationshipId;
 	}
 }

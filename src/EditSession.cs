@@ -84,7 +84,7 @@ internal abstract class EditSession
 		[System.Runtime.CompilerServices.SpecialName]
 		internal string GetChangeText()
 		{
-			return GetChange().method_103();
+			return GetChange().get_RunCount();
 		}
 
 		/// <summary>
@@ -118,7 +118,7 @@ internal abstract class EditSession
 		[System.Runtime.CompilerServices.SpecialName]
 		internal ISheet GetSheet()
 		{
-			return GetBook().method_16();
+			return GetBook().GetSheet();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -143,13 +143,13 @@ internal abstract class EditSession
 		[System.Runtime.CompilerServices.SpecialName]
 		internal IWorkbook GetWorkbook()
 		{
-			return GetBook().method_22();
+			return GetBook().GetWorkbook();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal IApplicationWindow GetHost()
 		{
-			return GetBook().method_24();
+			return GetBook().GetWindow();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -166,12 +166,12 @@ internal abstract class EditSession
 		/// </summary>
 		internal void ApplyPending(bool apply)
 		{
-			if (!IsDetached() && !GetBook().method_4())
+			if (!IsDetached() && !GetBook().IsDetached())
 			{
 				GetHost().Invalidate(true);
 				if (apply)
 				{
-					GetBook().method_28(false);
+					GetBook().Activate(false);
 
 					GetSelection().ApplyPendingView();
 				}
@@ -204,8 +204,8 @@ internal abstract class EditSession
 				structArray[0] = new CharBuffer.TextRun(0, GetFormat());
 			}
 			EditSnapshot inner = new EditSnapshot();
-			inner.vmethod_4();
-			inner.method_129(ref formulaOrString, structArray);
+			inner.Initialize();
+			inner.LoadRuns(ref formulaOrString, structArray);
 			inner.SetCaretOffset(-1);
 			SetChange(inner);
 		}
@@ -309,13 +309,13 @@ internal abstract class EditSession
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool IsStyleSet()
 	{
-		return GetStyle().imethod_5();
+		return GetStyle().IsFontSet();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal IFont GetStyleFont()
 	{
-		return GetStyle().imethod_6();
+		return GetStyle().GetFont();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -339,7 +339,7 @@ internal abstract class EditSession
 	[System.Runtime.CompilerServices.SpecialName]
 	internal string GetSessionValue()
 	{
-		return GetSession().GetChange().method_44();
+		return GetSession().GetChange().get_Title();
 	}
 	/// <summary>
 	/// The lookups from here on return null when there is no session.
@@ -454,7 +454,7 @@ internal abstract class EditSession
 	internal void Confirm()
 	{
 		if (GetStyle() != null)
-			GetStyle().imethod_4();
+			GetStyle().Focus();
 	}
 
 	internal void CutSelection()

@@ -28,7 +28,7 @@ internal class EditSnapshot : ShapeElement
     [SpecialName]
     internal LineStyle3 SessionState()
     {
-        return this.Session().vmethod_1();
+        return this.Session().GetMode();
     }
 
     [SpecialName]
@@ -133,8 +133,8 @@ internal class EditSnapshot : ShapeElement
         snapshot.Reset();
         CellStyle.CharacterRuns sourceRuns = this.get_Formatting();
         CellStyle.CharacterRuns targetRuns = snapshot.get_Formatting();
-        CellStyle sourceStyle = sourceRuns.method_5();
-        CellStyle targetStyle = targetRuns.method_5();
+        CellStyle sourceStyle = sourceRuns.ResizeRuns();
+        CellStyle targetStyle = targetRuns.ResizeRuns();
         targetStyle.method_23(sourceStyle);
         targetStyle.method_18(name);
         return snapshot;

@@ -210,17 +210,17 @@ internal class ElementWriter2 : IDisposable
 	internal void WriteReferenceAttribute(string name, ref CellRange range)
 	{
 		WorkbookContext context = this.PackageContext().Options;
-		context.addressBuffer.SetLength(0);
-		context.AppendRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.addressBuffer);
-		this.WriteFullBufferAttribute(name, ref context.addressBuffer);
+		context.struct98_2.SetLength(0);
+		context.AppendRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.struct98_2);
+		this.WriteFullBufferAttribute(name, ref context.struct98_2);
 	}
 
 	internal void WriteRangeAttribute(string name, CellPosition position)
 	{
 		WorkbookContext context = this.PackageContext().Options;
-		context.addressBuffer.SetLength(0);
-		context.AppendReference(position, 0, 0, false, false, false, false, ReferenceStyle.A1, ref context.addressBuffer);
-		this.WriteFullBufferAttribute(name, ref context.addressBuffer);
+		context.struct98_2.SetLength(0);
+		context.AppendReference(position, 0, 0, false, false, false, false, ReferenceStyle.A1, ref context.struct98_2);
+		this.WriteFullBufferAttribute(name, ref context.struct98_2);
 	}
 
 	internal void WriteBufferAttribute(string name, ref CharBuffer buffer)

@@ -47,16 +47,16 @@ internal class FormatStyle : UIElement.ElementBase
     internal IntRectangle GetBounds()
     {
         IntRectangle result = IntRectangle.Empty;
-        result.SetX(this.Layout().method_1());
+        result.SetX(this.Layout().GetLeft());
         result.SetY(this.Start());
-        result.SetWidth(this.Layout().method_5());
+        result.SetWidth(this.Layout().GetWidth());
         result.SetHeight(this.Span());
         return result;
     }
 
     internal int GetSize()
     {
-        return this.Layout().method_10();
+        return this.Layout().GetRight();
     }
 
     internal bool HasSpan()
@@ -71,16 +71,16 @@ internal class FormatStyle : UIElement.ElementBase
 
     internal int GetOffset()
     {
-        return this.Layout().method_9();
+        return this.Layout().GetBottom();
     }
 
     internal IntRectangle GetAltBounds()
     {
         IntRectangle result = IntRectangle.Empty;
         result.SetX(this.AltStart());
-        result.SetY(this.Layout().method_3());
+        result.SetY(this.Layout().GetTop());
         result.SetWidth(this.AltSpan());
-        result.SetHeight(this.Layout().method_7());
+        result.SetHeight(this.Layout().GetHeight());
         return result;
     }
 
@@ -214,7 +214,7 @@ internal class FormatStyle : UIElement.ElementBase
             GridParts candidate;
             while (num-- > 0)
             {
-                candidate = this.Layout().method_13().method_6(num);
+                candidate = this.Layout().GetColumnTrack().GetPart(num);
                 CellLayout2 header = this.columnHeaders[num];
                 position = header.Left();
                 part = this.HitTestColumnResize(worksheet, x, position, candidate.GetIndex(), out isResize);
@@ -268,7 +268,7 @@ internal class FormatStyle : UIElement.ElementBase
             GridParts tuple2;
             while (num-- > 0)
             {
-                tuple2 = this.Layout().method_14().method_6(num);
+                tuple2 = this.Layout().GetRowTrack().GetPart(num);
                 CellLayout2 lineShape = this.rowHeaders[num];
                 position = lineShape.Top();
                 tuple = this.HitTestRowResize(worksheet, y, position, tuple2.GetIndex(), out isResize);
@@ -314,9 +314,9 @@ internal class FormatStyle : UIElement.ElementBase
         LineStyle2 line = context.GetLineForKind(FillMode2.const_2);
         // The selection is used only when method_6 is true. The corner counts as selected only
         // when method_8 is also true.
-        bool flag = info.method_6();
-        RangeIndex selection = flag ? info.method_9() : null;
-        bool flag2 = flag && info.method_8();
+        bool flag = info.IsHighlighted();
+        RangeIndex selection = flag ? info.GetAreas() : null;
+        bool flag2 = flag && info.IncludesAllCells();
         this.RenderLines(context, columnFill, rowFill, line, selection, flag2, true);
     }
 
@@ -398,7 +398,7 @@ internal class FormatStyle : UIElement.ElementBase
             GridParts.Track track = this.ColumnTrack();
             // Headings are placed left to right, each one advancing x by its width. Starting at 40
             // with widths 64 and 80 gives x 40 and 104, and the next x is 184.
-            int num = this.Layout().method_1();
+            int num = this.Layout().GetLeft();
             int num2 = track.GetCount();
             this.columnHeaders.Reset(num2);
             string text;
@@ -435,7 +435,7 @@ internal class FormatStyle : UIElement.ElementBase
         if (this.HasAltSpan())
         {
             GridParts.Track track = this.RowTrack();
-            int num = this.Layout().method_3();
+            int num = this.Layout().GetTop();
             int num2 = track.GetCount();
             this.rowHeaders.Reset(num2);
             string text;
@@ -494,7 +494,7 @@ internal class FormatStyle : UIElement.ElementBase
                     // An index of -1 means the end edge, so the column after imethod_7 is used.
                     index = this.HostView().GetLastColumn() + 1;
                 }
-                GridParts part = this.Layout().method_55(metrics, index);
+                GridParts part = this.Layout().GetHiddenColumnBefore(metrics, index);
                 if (part != null)
                 {
                     isResize = true;
@@ -526,7 +526,7 @@ internal class FormatStyle : UIElement.ElementBase
                 {
                     index = this.HostView().GetLastRow() + 1;
                 }
-                GridParts part = this.Layout().method_56(metrics, index);
+                GridParts part = this.Layout().GetHiddenRowBefore(metrics, index);
                 if (part != null)
                 {
                     isResize = true;
@@ -544,7 +544,7 @@ internal class FormatStyle : UIElement.ElementBase
 
     private GridParts.Track ColumnTrack()
     {
-        return this.Layout().method_13();
+        return this.Layout().GetColumnTrack();
     }
 
     private IGridView HostView()
@@ -554,7 +554,7 @@ internal class FormatStyle : UIElement.ElementBase
 
     private GridParts.Track RowTrack()
     {
-        return this.Layout().method_14();
+        return this.Layout().GetRowTrack();
     }
 
     private GridLayout Layout()

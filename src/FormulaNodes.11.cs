@@ -182,13 +182,13 @@ internal partial class FormulaNodes {
         internal PeriodicPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             // Accepts 6 or 7 arguments, and basis defaults to 0 when the seventh is omitted. The
             // argument order must match EvaluatePrice's parameter list.
             if (CheckCountRange(ref state, 6, 7) && !state.HasError()) {
-                sink.method_15(EvaluatePrice(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), EvaluateNumber(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), CountCellsValue(ref state, state.get_Slots()[index + 5]), ArgumentCount() == 7 ? CountCellsValue(ref state, state.get_Slots()[index + 6]) : 0));
+                sink.SetNumber(EvaluatePrice(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), EvaluateNumber(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), CountCellsValue(ref state, state.get_Slots()[index + 5]), ArgumentCount() == 7 ? CountCellsValue(ref state, state.get_Slots()[index + 6]) : 0));
             }
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
@@ -260,11 +260,11 @@ internal partial class FormulaNodes {
         internal OddFirstPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             if (CheckCountRange(ref state, 6, 7) && !state.HasError()) {
-                sink.method_15(EvaluateOddFirstPrice(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), EvaluateNumber(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), CountCellsValue(ref state, state.get_Slots()[index + 5]), ArgumentCount() == 7 ? CountCellsValue(ref state, state.get_Slots()[index + 6]) : 0));
+                sink.SetNumber(EvaluateOddFirstPrice(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), EvaluateNumber(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), CountCellsValue(ref state, state.get_Slots()[index + 5]), ArgumentCount() == 7 ? CountCellsValue(ref state, state.get_Slots()[index + 6]) : 0));
             }
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
@@ -320,13 +320,13 @@ internal partial class FormulaNodes {
         internal OddLastPriceFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             // Accepts 8 or 9 arguments, with basis defaulting to 0. The dates come first, followed
             // by the numeric values and then frequency.
             if (CheckCountRange(ref state, 8, 9) && !state.HasError()) {
-                sink.method_15(EvaluateOddLastPrice(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), CountCellsValue(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), EvaluateNumber(ref state, state.get_Slots()[index + 6]), CountCellsValue(ref state, state.get_Slots()[index + 7]), ArgumentCount() == 9 ? CountCellsValue(ref state, state.get_Slots()[index + 8]) : 0));
+                sink.SetNumber(EvaluateOddLastPrice(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), CountCellsValue(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), EvaluateNumber(ref state, state.get_Slots()[index + 6]), CountCellsValue(ref state, state.get_Slots()[index + 7]), ArgumentCount() == 9 ? CountCellsValue(ref state, state.get_Slots()[index + 8]) : 0));
             }
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
@@ -398,11 +398,11 @@ internal partial class FormulaNodes {
         internal OddLastYieldFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             if (CheckCountRange(ref state, 8, 9) && !state.HasError()) {
-                sink.method_15(EvaluateOddLastYield(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), CountCellsValue(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), EvaluateNumber(ref state, state.get_Slots()[index + 6]), CountCellsValue(ref state, state.get_Slots()[index + 7]), ArgumentCount() == 9 ? CountCellsValue(ref state, state.get_Slots()[index + 8]) : 0));
+                sink.SetNumber(EvaluateOddLastYield(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), CountCellsValue(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), EvaluateNumber(ref state, state.get_Slots()[index + 6]), CountCellsValue(ref state, state.get_Slots()[index + 7]), ArgumentCount() == 9 ? CountCellsValue(ref state, state.get_Slots()[index + 8]) : 0));
             }
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
@@ -450,12 +450,12 @@ internal partial class FormulaNodes {
         internal SecurityFunctions(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             // Accepts 7 or 8 arguments, with basis defaulting to 0.
             if (CheckCountRange(ref state, 7, 8) && !state.HasError()) {
-                sink.method_15(EvaluateSingleYield(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), CountCellsValue(ref state, state.get_Slots()[index + 6]), ArgumentCount() == 8 ? CountCellsValue(ref state, state.get_Slots()[index + 7]) : 0));
+                sink.SetNumber(EvaluateSingleYield(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), CountCellsValue(ref state, state.get_Slots()[index + 6]), ArgumentCount() == 8 ? CountCellsValue(ref state, state.get_Slots()[index + 7]) : 0));
             }
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
@@ -518,11 +518,11 @@ internal partial class FormulaNodes {
         internal BondYieldFunction(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent, bool flag) : base(engine, kind, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, args, parent, flag) {
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             if (CheckCountRange(ref state, 7, 8) && !state.HasError()) {
-                sink.method_15(ComputeBondYield(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), CountCellsValue(ref state, state.get_Slots()[index + 6]), ArgumentCount() == 8 ? CountCellsValue(ref state, state.get_Slots()[index + 7]) : 0));
+                sink.SetNumber(ComputeBondYield(ref state, CountCellsValue(ref state, state.get_Slots()[index]), CountCellsValue(ref state, state.get_Slots()[index + 1]), CountCellsValue(ref state, state.get_Slots()[index + 2]), EvaluateNumber(ref state, state.get_Slots()[index + 3]), EvaluateNumber(ref state, state.get_Slots()[index + 4]), EvaluateNumber(ref state, state.get_Slots()[index + 5]), CountCellsValue(ref state, state.get_Slots()[index + 6]), ArgumentCount() == 8 ? CountCellsValue(ref state, state.get_Slots()[index + 7]) : 0));
             }
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {

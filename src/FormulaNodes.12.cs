@@ -82,7 +82,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
@@ -91,7 +91,7 @@ internal partial class FormulaNodes
             // arguments[] in ReadCoordinate and ReadDouble. When the sixth argument is omitted,
             // basis falls back to 0.
             if (CheckCountRange(ref data, 5, 6) && !data.HasError())
-                sink.method_15(ComputeDollarPrice(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), EvaluateNumber(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
+                sink.SetNumber(ComputeDollarPrice(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), EvaluateNumber(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -166,14 +166,14 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             // Slot order must match arguments[] below. An omitted basis becomes 0.
             if (CheckCountRange(ref data, 5, 6) && !data.HasError())
-                sink.method_15(ComputeBillYield(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), EvaluateNumber(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
+                sink.SetNumber(ComputeBillYield(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), EvaluateNumber(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -244,14 +244,14 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             // Only four or five arguments are accepted. The fifth, basis, falls back to 0.
             if (CheckCountRange(ref data, 4, 5) && !data.HasError())
-                sink.method_15(ComputeDiscountRate(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
+                sink.SetNumber(ComputeDiscountRate(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -321,13 +321,13 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             if (CheckCountRange(ref data, 4, 5) && !data.HasError())
-                sink.method_15(ComputeSimpleRate(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
+                sink.SetNumber(ComputeSimpleRate(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -395,13 +395,13 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             if (CheckCountRange(ref data, 4, 5) && !data.HasError())
-                sink.method_15(ComputeSimpleYield(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
+                sink.SetNumber(ComputeSimpleYield(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -468,13 +468,13 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             if (CheckCountRange(ref data, 4, 5) && !data.HasError())
-                sink.method_15(ComputeDiscountYield(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
+                sink.SetNumber(ComputeDiscountYield(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -541,13 +541,13 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             if (CheckCountRange(ref data, 4, 5) && !data.HasError())
-                sink.method_15(ComputeBillPrice(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
+                sink.SetNumber(ComputeBillPrice(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), ArgumentCount() == 5 ? CountCellsValue(ref data, data.Slots[argumentNumber + 4]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -614,7 +614,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
@@ -622,7 +622,7 @@ internal partial class FormulaNodes
             // The fifth slot is frequency and is read as a count. The optional sixth slot is
             // basis, which defaults to 0.
             if (CheckCountRange(ref data, 5, 6) && !data.HasError())
-                sink.method_15(ComputeCompoundRate(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
+                sink.SetNumber(ComputeCompoundRate(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -724,13 +724,13 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
         {
             if (CheckCountRange(ref data, 5, 6) && !data.HasError())
-                sink.method_15(ComputeCompoundValue(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
+                sink.SetNumber(ComputeCompoundValue(ref data, CountCellsValue(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), EvaluateNumber(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), ArgumentCount() == 6 ? CountCellsValue(ref data, data.Slots[argumentNumber + 5]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -790,7 +790,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState data, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref data));
+            writer.SetNumber(ReadDouble(ref data));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState data, int argumentNumber, ResultSink sink)
@@ -798,7 +798,7 @@ internal partial class FormulaNodes
             // Slots are read as number, count, count, number, count, number, then the optional
             // basis. This order must stay the same as arguments[] in ReadCoordinate.
             if (CheckCountRange(ref data, 6, 7) && !data.HasError())
-                sink.method_15(method_92(ref data, EvaluateNumber(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), EvaluateNumber(ref data, data.Slots[argumentNumber + 5]), ArgumentCount() == 7 ? CountCellsValue(ref data, data.Slots[argumentNumber + 6]) : 0));
+                sink.SetNumber(method_92(ref data, EvaluateNumber(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), EvaluateNumber(ref data, data.Slots[argumentNumber + 5]), ArgumentCount() == 7 ? CountCellsValue(ref data, data.Slots[argumentNumber + 6]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)

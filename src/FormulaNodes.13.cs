@@ -84,7 +84,7 @@ internal partial class FormulaNodes
 			bool makeDeepCopy)
 		{
 			// A kind not listed here writes nothing to the buffer.
-			switch (method_19())
+			switch (GetKind())
 			{
 				case ArgumentKind.Number2:
 					// Numbers are written with 15 as the digits argument.
@@ -110,7 +110,7 @@ internal partial class FormulaNodes
 
 		internal void Serialize(ref ArgumentTypes.FormulaSerializer writer)
 		{
-			switch (method_19())
+			switch (GetKind())
 			{
 				case ArgumentKind.Number2:
 					// Each value starts with a tag: 1 for a number, 2 for text, 4 for a boolean
@@ -141,7 +141,7 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal SpreadsheetGear.ValueError GetError()
+		internal SpreadsheetGear.ValueError method_0()
 		{
 			// The error is kept in one byte, so only ValueError values from 0 to 255 round-trip
 			// through SetError and GetError.

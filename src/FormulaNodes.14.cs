@@ -10,16 +10,16 @@ internal partial class FormulaNodes
 			// other's buffer. Both levels are popped together at the end.
 			state.PushLevel();
 			ResultWriter first = state.CurrentNode2();
-			left.EvaluateText(ref state, ref first.Buffer);
+			left.EvaluateText(ref state, ref first.struct98_0);
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
-			right.EvaluateText(ref state, ref second.Buffer);
+			right.EvaluateText(ref state, ref second.struct98_0);
 			// 32767 characters is the upper limit on the joined text. A longer result becomes a
 			// #VALUE! error.
-			if (first.Buffer.GetLength() + second.Buffer.GetLength() <= 32767)
+			if (first.struct98_0.GetLength() + second.struct98_0.GetLength() <= 32767)
 			{
-				first.Buffer.AppendBuffer(ref second.Buffer);
-				state.WriteCellResult(ref slot, ref first.Buffer);
+				first.struct98_0.AppendBuffer(ref second.struct98_0);
+				state.WriteCellResult(ref slot, ref first.struct98_0);
 			}
 			else
 			{
@@ -35,9 +35,9 @@ internal partial class FormulaNodes
 			ResultWriter text = state.CurrentNode2();
 			// The whole concatenation is built as text first, and then the text is converted to a
 			// number.
-			EvaluateText(ref state, ref text.Buffer);
+			EvaluateText(ref state, ref text.struct98_0);
 			state.PopLevel();
-			return state.GetNumericValue(ref text.Buffer);
+			return state.GetNumericValue(ref text.struct98_0);
 		}
 
 		internal override void Push(ref CalcEngine.EvalState state)
@@ -50,10 +50,10 @@ internal partial class FormulaNodes
 			left.EvaluateText(ref state, ref buffer);
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
-			right.EvaluateText(ref state, ref second.Buffer);
-			if (buffer.Length() + second.Buffer.GetLength() <= 32767)
+			right.EvaluateText(ref state, ref second.struct98_0);
+			if (buffer.Length() + second.struct98_0.GetLength() <= 32767)
 			{
-				buffer.Append(ref second.Buffer);
+				buffer.Append(ref second.struct98_0);
 			}
 			else
 			{
@@ -181,12 +181,12 @@ internal partial class FormulaNodes
 
 			internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 			{
-				result.SetEmpty();
+				result.method_39();
 			}
 
 			internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
 			{
-				result.SetEmpty();
+				result.method_39();
 			}
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -223,10 +223,10 @@ internal partial class FormulaNodes
 			// A zero divisor gives #DIV/0! instead of an IEEE infinity or NaN.
 			if (divisor != 0.0)
 			{
-				result.WriteNumber(ref state, dividend / divisor);
+				result.method_54(ref state, dividend / divisor);
 				return;
 			}
-			result.WriteError(ref state, SpreadsheetGear.ValueError.Div0);
+			result.method_42(ref state, SpreadsheetGear.ValueError.Div0);
 		}
 
 		internal override void ApplyPair(ref CalcEngine.EvalState state, ResultWriter first, ResultWriter second, ResultSink sink)
@@ -235,10 +235,10 @@ internal partial class FormulaNodes
 			double divisor = second.EvaluateDouble(ref state);
 			if (divisor != 0.0)
 			{
-				sink.WriteNumber(ref state, dividend / divisor);
+				sink.method_54(ref state, dividend / divisor);
 				return;
 			}
-			sink.WriteError(ref state, SpreadsheetGear.ValueError.Div0);
+			sink.method_42(ref state, SpreadsheetGear.ValueError.Div0);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -311,10 +311,10 @@ internal partial class FormulaNodes
 			double divisor = this.right.ReadDouble(ref state);
 			if (divisor != 0.0)
 			{
-				result.WriteNumber(ref state, this.dividend / divisor);
+				result.method_54(ref state, this.dividend / divisor);
 				return;
 			}
-			result.WriteError(ref state, SpreadsheetGear.ValueError.Div0);
+			result.method_42(ref state, SpreadsheetGear.ValueError.Div0);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
@@ -322,10 +322,10 @@ internal partial class FormulaNodes
 			double divisor = argument.EvaluateDouble(ref state);
 			if (divisor != 0.0)
 			{
-				sink.WriteNumber(ref state, this.dividend / divisor);
+				sink.method_54(ref state, this.dividend / divisor);
 				return;
 			}
-			sink.WriteError(ref state, SpreadsheetGear.ValueError.Div0);
+			sink.method_42(ref state, SpreadsheetGear.ValueError.Div0);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -393,12 +393,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.WriteNumber(ref state, this.left.ReadDouble(ref state) / this.divisor);
+			result.method_54(ref state, this.left.ReadDouble(ref state) / this.divisor);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
-			sink.WriteNumber(ref state, argument.EvaluateDouble(ref state) / this.divisor);
+			sink.method_54(ref state, argument.EvaluateDouble(ref state) / this.divisor);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -455,12 +455,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.WriteError(ref state, this.error);
+			result.method_42(ref state, this.error);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.WriteError(ref state, this.error);
+			result.method_42(ref state, this.error);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -573,7 +573,7 @@ internal partial class FormulaNodes
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
 		{
 			// Evaluating one of these markers as a value always gives #N/A.
-			result.WriteError(ref state, SpreadsheetGear.ValueError.NA);
+			result.method_42(ref state, SpreadsheetGear.ValueError.NA);
 		}
 
 		internal override FormulaNode CloneWith(NodeVisitor visitor)
@@ -700,11 +700,11 @@ internal partial class FormulaNodes
 						this.cacheCell = null;
 						if (state.HasError())
 						{
-							result.MergeError(state.Error);
+							result.method_1(state.Error);
 						}
-						if (result.IsNumber())
+						if (result.method_5())
 						{
-							this.cachedValue = result.GetNumber();
+							this.cachedValue = result.method_14();
 						}
 						else
 						{

@@ -853,7 +853,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(this.ReadDouble(ref A_0));
+			A_1.SetNumber(this.ReadDouble(ref A_0));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -886,12 +886,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(Math.Abs(this.operand.ReadDouble(ref A_0)));
+			A_1.SetNumber(Math.Abs(this.operand.ReadDouble(ref A_0)));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
 		{
-			A_2.method_15(Math.Abs(A_1.EvaluateDouble(ref A_0)));
+			A_2.SetNumber(Math.Abs(A_1.EvaluateDouble(ref A_0)));
 		}
 
 		internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
@@ -930,12 +930,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(A_0.InverseCosh(this.operand.ReadDouble(ref A_0)));
+			A_1.SetNumber(A_0.InverseCosh(this.operand.ReadDouble(ref A_0)));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
 		{
-			A_2.method_15(A_0.InverseCosh(A_1.EvaluateDouble(ref A_0)));
+			A_2.SetNumber(A_0.InverseCosh(A_1.EvaluateDouble(ref A_0)));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -1026,12 +1026,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(A_0.ArcCosine(this.operand.ReadDouble(ref A_0)));
+			A_1.SetNumber(A_0.ArcCosine(this.operand.ReadDouble(ref A_0)));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
 		{
-			A_2.method_15(A_0.ArcCosine(A_1.EvaluateDouble(ref A_0)));
+			A_2.SetNumber(A_0.ArcCosine(A_1.EvaluateDouble(ref A_0)));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)

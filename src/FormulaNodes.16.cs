@@ -38,7 +38,7 @@ internal partial class FormulaNodes
 				if (clearErrors)
 				{
 					if (state.HasError())
-						writer.CaptureError(ref state);
+						writer.method_41(ref state);
 					state.ClearError();
 				}
 			}
@@ -550,7 +550,7 @@ internal partial class FormulaNodes
 
 				EvaluateRepeated(ref state, 2);
 
-				state.CurrentNode2().SetResult(ref state, state.Iteration.SecondarySum / state.Iteration.Count);
+				state.CurrentNode2().method_54(ref state, state.Iteration.SecondarySum / state.Iteration.Count);
 
 				state.Iteration.Total = saveSum;
 				state.Iteration.SecondarySum = saveSecondarySum;
@@ -696,9 +696,9 @@ internal partial class FormulaNodes
 
 				// With nothing counted, the cell gets #DIV/0! instead of a 0/0 result.
 				if (state.Iteration.Count != 0)
-					state.CurrentNode2().SetResult(ref state, state.Iteration.Total / state.Iteration.Count);
+					state.CurrentNode2().method_54(ref state, state.Iteration.Total / state.Iteration.Count);
 				else
-					state.CurrentNode2().SetError(ref state, SpreadsheetGear.ValueError.Div0);
+					state.CurrentNode2().method_42(ref state, SpreadsheetGear.ValueError.Div0);
 
 				state.Iteration.Total = saveSum;
 				state.Iteration.Count = saveCount;
@@ -886,7 +886,7 @@ internal partial class FormulaNodes
 				// A present but missing upper-bound argument keeps the default of 1.
 				ResultWriter upperArgument = state.get_Slots()[slot + 4];
 				upperArgument.ApplyValueTo(ref state);
-				if (!upperArgument.IsMissing())
+				if (!upperArgument.method_3())
 					upper = upperArgument.EvaluateDouble(ref state);
 			}
 

@@ -11,7 +11,7 @@ internal partial class FormulaNodes
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
         {
-            sink.SetNumber(FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, state.get_Slots()[index].EvaluateInteger(ref state), state.get_Slots()[index + 1].EvaluateInteger(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state), state.get_Slots()[index + 3].EvaluateBoolean(ref state)));
+            sink.SetNumber(FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, state.get_Slots()[index].method_25(ref state), state.get_Slots()[index + 1].method_25(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state), state.get_Slots()[index + 3].EvaluateBoolean(ref state)));
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
@@ -218,10 +218,10 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter infoType = state.CurrentNode2();
-            infoType.MarkAsText();
+            infoType.method_45();
             state.PushLevel();
             FormulaNodes.ResultWriter reference = state.CurrentNode2();
-            base.arguments[0].EvaluateText(ref state, ref infoType.Text);
+            base.arguments[0].EvaluateText(ref state, ref infoType.struct98_0);
             if (this.ArgumentCount() == 2)
             {
                 if (base.arguments[1].ReturnsNumber())
@@ -236,7 +236,7 @@ internal partial class FormulaNodes
                 // when it is scalar.
                 if (!reference.IsScalarKind() || reference.IsSpanKind())
                 {
-                    result.ReportError(ref state, ValueError.Value);
+                    result.method_42(ref state, ValueError.Value);
                 }
             }
             else
@@ -253,8 +253,8 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter infoType = state.CurrentNode2();
-            infoType.MarkAsText();
-            state.get_Slots()[index].WriteText(ref state, ref infoType.Text);
+            infoType.method_45();
+            state.get_Slots()[index].WriteText(ref state, ref infoType.struct98_0);
             state.PushLevel();
             FormulaNodes.ResultWriter reference = null;
             if (this.ArgumentCount() == 2)
@@ -262,7 +262,7 @@ internal partial class FormulaNodes
                 reference = state.get_Slots()[index + 1];
                 if (!reference.IsScalarKind() || reference.IsSpanKind())
                 {
-                    sink.ReportError(ref state, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                 }
             }
             this.WriteReference(ref state, infoType.GetText(), reference, sink);
@@ -272,12 +272,12 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter infoType = state.CurrentNode2();
-            infoType.MarkAsText();
+            infoType.method_45();
             state.PushLevel();
             FormulaNodes.ResultWriter reference = state.CurrentNode2();
             state.PushLevel();
             FormulaNodes.ResultWriter output = state.CurrentNode2();
-            base.arguments[0].EvaluateText(ref state, ref infoType.Text);
+            base.arguments[0].EvaluateText(ref state, ref infoType.struct98_0);
             if (this.ArgumentCount() == 2)
             {
                 if (base.arguments[1].ReturnsNumber())
@@ -290,7 +290,7 @@ internal partial class FormulaNodes
                 }
                 if (!reference.IsScalarKind() || reference.IsSpanKind())
                 {
-                    output.ReportError(ref state, ValueError.Value);
+                    output.method_42(ref state, ValueError.Value);
                 }
             }
             else
@@ -302,13 +302,13 @@ internal partial class FormulaNodes
             // state's error is written instead.
             if (!state.HasError())
             {
-                if (output.IsNumber())
+                if (output.method_5())
                 {
-                    slot.SetNumber(ref state, output.GetNumber());
+                    slot.SetNumber(ref state, output.method_14());
                 }
                 else
                 {
-                    state.WriteCellResult(ref slot, ref output.Text);
+                    state.WriteCellResult(ref slot, ref output.struct98_0);
                 }
             }
             else
@@ -376,7 +376,7 @@ internal partial class FormulaNodes
                                                 prefix.Append('!');
                                                 sink.AppendText(ref prefix);
                                             }
-                                            state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.Text);
+                                            state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.struct98_0);
                                             return;
                                         }
                                     case 1:
@@ -401,7 +401,7 @@ internal partial class FormulaNodes
                                                     reference.Accept(ref state, sink);
                                                     if (infoIndex == 12)
                                                     {
-                                                        switch (sink.GetValueKind())
+                                                        switch (sink.GetKind())
                                                         {
                                                             case FormulaNodes.ArgumentKind.Name2:
                                                                 sink.SetText("l");
@@ -418,47 +418,47 @@ internal partial class FormulaNodes
                                                     break;
                                                 }
                                             default:
-                                                sink.ReportError(ref state, ValueError.Value);
+                                                sink.method_42(ref state, ValueError.Value);
                                                 return;
                                         }
                                         break;
                                     case 4:
                                         sink.SetText("$A:");
-                                        state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.Text);
+                                        state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.struct98_0);
                                         return;
                                     case 5:
                                         // An empty full name skips the bracket wrapping, so only
                                         // the sheet name is returned.
-                                        sink.Text.Assign(worksheet.Workbook().GetFullName());
+                                        sink.struct98_0.Assign(worksheet.Workbook().GetFullName());
                                         // When the full name does not already end in ']', the
                                         // file-name part after the last '/', ':' or '\' is wrapped
                                         // in brackets. For example, C:\dir\Book.xlsx becomes
                                         // C:\dir\[Book.xlsx] and then the sheet name is added. If
                                         // there is no separator, position ends at -1 and the
                                         // bracket is placed at index 0.
-                                        if (sink.Text.Length() > 0 && sink.Text.CharAt(sink.Text.Length() - 1) != ']')
+                                        if (sink.struct98_0.Length() > 0 && sink.struct98_0.CharAt(sink.struct98_0.Length() - 1) != ']')
                                         {
-                                            sink.Text.AppendChar(']');
-                                            int position = sink.Text.Length();
+                                            sink.struct98_0.AppendChar(']');
+                                            int position = sink.struct98_0.Length();
                                             while (--position >= 0)
                                             {
-                                                char c = sink.Text.CharAt(position);
+                                                char c = sink.struct98_0.CharAt(position);
                                                 if (c == '/' || c == ':' || c == '\\')
                                                 {
                                                     break;
                                                 }
                                             }
-                                            sink.Text.Insert(position + 1, '[');
+                                            sink.struct98_0.Insert(position + 1, '[');
                                         }
-                                        sink.Text.AppendString(worksheet.Name);
-                                        sink.MarkAsText();
+                                        sink.struct98_0.AppendString(worksheet.Name);
+                                        sink.method_45();
                                         return;
                                     case 6:
                                         {
                                             sink.SetText("");
-                                            if (!worksheet.FindCellAt(row, column).GetFormat().TryFormatCode(ref sink.Text, ref state.FormatContext, worksheet.Workbook()))
+                                            if (!worksheet.FindCellAt(row, column).GetFormat().TryFormatCode(ref sink.struct98_0, ref state.FormatContext, worksheet.Workbook()))
                                             {
-                                                sink.ReportError(ref state, ValueError.Value);
+                                                sink.method_42(ref state, ValueError.Value);
                                                 return;
                                             }
                                             break;
@@ -478,17 +478,17 @@ internal partial class FormulaNodes
                                                 // alignment: ' for left-like alignments, ^ for
                                                 // centred, " for right, \ for fill. Any other
                                                 // alignment leaves empty text.
-                                                sink.Text.AppendChar('\'');
+                                                sink.struct98_0.AppendChar('\'');
                                                 return;
                                             case HAlign.Center:
                                             case HAlign.CenterAcrossSelection:
-                                                sink.Text.AppendChar('^');
+                                                sink.struct98_0.AppendChar('^');
                                                 return;
                                             case HAlign.Right:
-                                                sink.Text.AppendChar('"');
+                                                sink.struct98_0.AppendChar('"');
                                                 return;
                                             case HAlign.Fill:
-                                                sink.Text.AppendChar('\\');
+                                                sink.struct98_0.AppendChar('\\');
                                                 return;
                                             default:
                                                 return;
@@ -513,21 +513,21 @@ internal partial class FormulaNodes
                                             return;
                                         }
                                     default:
-                                        sink.ReportError(ref state, ValueError.Value);
+                                        sink.method_42(ref state, ValueError.Value);
                                         return;
                                 }
                                 return;
                             }
-                            sink.ReportError(ref state, ValueError.Value);
+                            sink.method_42(ref state, ValueError.Value);
                             return;
                         }
-                        sink.ReportError(ref state, ValueError.Ref);
+                        sink.method_42(ref state, ValueError.Ref);
                         return;
                     }
                 }
                 // Reaching here means there was no reference argument, no owner, or no sheet. Each
                 // of these gives #N/A.
-                sink.ReportError(ref state, ValueError.NA);
+                sink.method_42(ref state, ValueError.NA);
             }
         }
     }
@@ -669,14 +669,14 @@ internal partial class FormulaNodes
                             expected.VisitAt(ref state, linearIndex / expectedColumns, linearIndex % expectedColumns, expectedCell);
                         }
                         // Pairs where either value is not a number are skipped and not counted.
-                        if (actualCell.IsNumber() && expectedCell.IsNumber())
+                        if (actualCell.method_5() && expectedCell.method_5())
                         {
-                            double expectedValue = expectedCell.GetNumber();
+                            double expectedValue = expectedCell.method_14();
                             // A zero expected value sets #DIV/0! but the loop keeps going. A later
                             // pair can still add to the sum.
                             if (expectedValue != 0.0)
                             {
-                                double difference = actualCell.GetNumber() - expectedValue;
+                                double difference = actualCell.method_14() - expectedValue;
                                 sum += difference * difference / expectedValue;
                                 count++;
                             }
@@ -696,10 +696,10 @@ internal partial class FormulaNodes
                     int degreesOfFreedom = System.Math.Max(actualRows - 1, 1) * System.Math.Max(actualColumns - 1, 1);
                     return state.Power(sum, degreesOfFreedom);
                 }
-                actual.ReportError(ref state, ValueError.Div0);
+                actual.method_42(ref state, ValueError.Div0);
                 return 0.0;
             }
-            actual.ReportError(ref state, ValueError.NA);
+            actual.method_42(ref state, ValueError.NA);
             return 0.0;
         }
     }
@@ -736,15 +736,15 @@ internal partial class FormulaNodes
                     state.get_Slots()[index + choice].Accept(ref state, sink);
                 }
                 // A chosen reference is resolved to its value before it is returned.
-                if (sink.IsReference())
+                if (sink.method_3())
                 {
-                    sink.Dereference();
+                    sink.method_56();
                     return;
                 }
             }
             else
             {
-                sink.AssignError(state.get_Error());
+                sink.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
@@ -777,7 +777,7 @@ internal partial class FormulaNodes
                         this.NormalizeArgument(ref state, argument, choice);
                         if (state.HasError())
                         {
-                            state.CurrentNode2().StoreCurrentError(ref state);
+                            state.CurrentNode2().method_41(ref state);
                             state.ClearError();
                         }
                     }

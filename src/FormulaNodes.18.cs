@@ -69,7 +69,7 @@ internal partial class FormulaNodes
 			ResultWriter writer = state.CurrentNode2();
 			BindTo(ref state, writer);
 			state.PopLevel();
-			return writer.GetNumber();
+			return writer.method_14();
 		}
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
@@ -95,7 +95,7 @@ internal partial class FormulaNodes
 			switch (kind)
 			{
 				case ArgumentKind.ErrorValue:
-					state.Error = argument.GetError();
+					state.Error = argument.method_0();
 					return 0d;
 				default:
 					return 1d;
@@ -136,7 +136,7 @@ internal partial class FormulaNodes
 
 		internal override void ApplyPair(ref CalcEngine.EvalState state, ResultWriter left, ResultWriter right, ResultSink sink)
 		{
-			sink.SetNumber(state.ComputeSeries(left.ReadInt(ref state), right.ReadInt(ref state)));
+			sink.SetNumber(state.ComputeSeries(left.method_25(ref state), right.method_25(ref state)));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -168,7 +168,7 @@ internal partial class FormulaNodes
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
 		{
-			sink.SetNumber(ComputeZScore(ref state, state.Slots[index].EvaluateDouble(ref state), state.Slots[index + 1].EvaluateDouble(ref state), state.Slots[index + 2].ReadInt(ref state)));
+			sink.SetNumber(ComputeZScore(ref state, state.Slots[index].EvaluateDouble(ref state), state.Slots[index + 1].EvaluateDouble(ref state), state.Slots[index + 2].method_25(ref state)));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -308,22 +308,22 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.Buffer.SetChar(state.GetCharByCode(operand.ReadIndex(ref state)));
-			writer.CommitText();
+			writer.struct98_0.SetChar(state.GetCharByCode(operand.ReadIndex(ref state)));
+			writer.method_45();
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
-			sink.Buffer.SetChar(state.GetCharByCode(argument.ReadInt(ref state)));
-			sink.CommitText();
+			sink.struct98_0.SetChar(state.GetCharByCode(argument.method_25(ref state)));
+			sink.method_45();
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			writer.Buffer.SetChar(state.GetCharByCode(operand.ReadIndex(ref state)));
-			state.WriteCellResult(ref slot, ref writer.Buffer);
+			writer.struct98_0.SetChar(state.GetCharByCode(operand.ReadIndex(ref state)));
+			state.WriteCellResult(ref slot, ref writer.struct98_0);
 			state.PopLevel();
 		}
 
@@ -346,27 +346,27 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			operand.EvaluateIntoReference(ref state, ref writer.Buffer);
-			writer.Buffer.Clean();
-			writer.CommitText();
+			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			writer.struct98_0.Clean();
+			writer.method_45();
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
 			argument.WriteToBuffer(ref state);
-			argument.Buffer.Clean();
+			argument.struct98_0.Clean();
 			// When the argument slot is the sink, the cleaned text is already in place.
 			if (argument != sink)
-				sink.SetText(ref argument.Buffer);
+				sink.SetText(ref argument.struct98_0);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			operand.EvaluateIntoReference(ref state, ref writer.Buffer);
-			writer.Buffer.Clean();
-			state.WriteCellResult(ref slot, ref writer.Buffer);
+			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			writer.struct98_0.Clean();
+			state.WriteCellResult(ref slot, ref writer.struct98_0);
 			state.PopLevel();
 		}
 
@@ -390,25 +390,25 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			operand.EvaluateIntoReference(ref state, ref writer.Buffer);
-			if (!writer.Buffer.IsEmpty())
+			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			if (!writer.struct98_0.IsEmpty())
 			{
 				// Only the first character's code is used. Empty text gives #VALUE!.
-				writer.SetNumber(state.GetCharCode(writer.Buffer.CharAt(0)));
+				writer.SetNumber(state.GetCharCode(writer.struct98_0.CharAt(0)));
 				return;
 			}
-			writer.ReportError(ref state, SpreadsheetGear.ValueError.Value);
+			writer.method_42(ref state, SpreadsheetGear.ValueError.Value);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
 			argument.WriteToBuffer(ref state);
-			if (!argument.Buffer.IsEmpty())
+			if (!argument.struct98_0.IsEmpty())
 			{
-				sink.SetNumber(state.GetCharCode(argument.Buffer.CharAt(0)));
+				sink.SetNumber(state.GetCharCode(argument.struct98_0.CharAt(0)));
 				return;
 			}
-			sink.ReportError(ref state, SpreadsheetGear.ValueError.Value);
+			sink.method_42(ref state, SpreadsheetGear.ValueError.Value);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -420,12 +420,12 @@ internal partial class FormulaNodes
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			operand.EvaluateIntoReference(ref state, ref writer.Buffer);
+			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
 			// The level is popped before the buffer is read. The buffer stays valid only until
 			// another push reuses that level.
 			state.PopLevel();
-			if (!writer.Buffer.IsEmpty())
-				return state.GetCharCode(writer.Buffer.CharAt(0));
+			if (!writer.struct98_0.IsEmpty())
+				return state.GetCharCode(writer.struct98_0.CharAt(0));
 			state.Error = SpreadsheetGear.ValueError.Value;
 			return 0d;
 		}
@@ -437,8 +437,8 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			EvaluateIntoReference(ref state, ref writer.Buffer);
-			writer.CommitText();
+			EvaluateIntoReference(ref state, ref writer.struct98_0);
+			writer.method_45();
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -451,7 +451,7 @@ internal partial class FormulaNodes
 				{
 					// The first argument that raises an error stops the loop, and that error, not
 					// #VALUE!, becomes the result.
-					sink.AssignError(state.Error);
+					sink.method_1(state.Error);
 					return;
 				}
 				// When the sink is the same slot as this argument, the argument text is already in
@@ -463,28 +463,28 @@ internal partial class FormulaNodes
 						// Text results are limited to 32767 characters. If joining the next piece
 						// would pass that length, the whole result becomes #VALUE! and no
 						// truncated text is kept.
-						if (sink.Buffer.Length() + slot.Buffer.Length() > 32767)
+						if (sink.struct98_0.Length() + slot.struct98_0.Length() > 32767)
 						{
-							sink.ReportError(ref state, SpreadsheetGear.ValueError.Value);
+							sink.method_42(ref state, SpreadsheetGear.ValueError.Value);
 							return;
 						}
-						sink.Buffer.Append(ref slot.Buffer);
+						sink.struct98_0.Append(ref slot.struct98_0);
 					}
 					else
 					{
-						sink.Buffer.Assign(ref slot.Buffer);
+						sink.struct98_0.Assign(ref slot.struct98_0);
 					}
 				}
 			}
-			sink.CommitText();
+			sink.method_45();
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			EvaluateIntoReference(ref state, ref writer.Buffer);
-			state.WriteCellResult(ref slot, ref writer.Buffer);
+			EvaluateIntoReference(ref state, ref writer.struct98_0);
+			state.WriteCellResult(ref slot, ref writer.struct98_0);
 			state.PopLevel();
 		}
 
@@ -499,16 +499,16 @@ internal partial class FormulaNodes
 			ResultWriter writer = state.CurrentNode2();
 			for (int i = 1; i < ArgumentCount(); i++)
 			{
-				arguments[i].EvaluateIntoReference(ref state, ref writer.Buffer);
+				arguments[i].EvaluateIntoReference(ref state, ref writer.struct98_0);
 				// Either an argument error or passing the 32767-character limit replaces the error
 				// with #VALUE! and empties the buffer. The caller then never sees partial text.
-				if (!state.IsErrorFree() || buffer.Length() + writer.Buffer.Length() > 32767)
+				if (!state.IsErrorFree() || buffer.Length() + writer.struct98_0.Length() > 32767)
 				{
 					state.Error = SpreadsheetGear.ValueError.Value;
 					buffer.SetLength(0);
 					break;
 				}
-				buffer.Append(ref writer.Buffer);
+				buffer.Append(ref writer.struct98_0);
 			}
 			state.PopLevel();
 		}
@@ -578,7 +578,7 @@ internal partial class FormulaNodes
 			// #N/A.
 			if (leftRows * leftColumns != rightRows * rightColumns)
 			{
-				left.ReportError(ref state, SpreadsheetGear.ValueError.NA);
+				left.method_42(ref state, SpreadsheetGear.ValueError.NA);
 				return 0d;
 			}
 
@@ -608,11 +608,11 @@ internal partial class FormulaNodes
 					// A pair counts only if both cells are numbers. Text, blanks, booleans and
 					// errors in either cell drop the whole pair, so count can be smaller than the
 					// cell count.
-					if (leftValue.IsNumber() && rightValue.IsNumber())
+					if (leftValue.method_5() && rightValue.method_5())
 					{
 						count++;
-						sumLeft += leftValue.GetNumber();
-						sumRight += rightValue.GetNumber();
+						sumLeft += leftValue.method_14();
+						sumRight += rightValue.method_14();
 					}
 				}
 			}
@@ -637,10 +637,10 @@ internal partial class FormulaNodes
 						int position = row * leftColumns + column;
 						right.VisitAt(ref state, position / rightColumns, position % rightColumns, rightValue);
 					}
-					if (leftValue.IsNumber() && rightValue.IsNumber())
+					if (leftValue.method_5() && rightValue.method_5())
 					{
-						double deltaLeft = leftValue.GetNumber() - meanLeft;
-						double deltaRight = rightValue.GetNumber() - meanRight;
+						double deltaLeft = leftValue.method_14() - meanLeft;
+						double deltaRight = rightValue.method_14() - meanRight;
 						products += deltaLeft * deltaRight;
 						squaresLeft += deltaLeft * deltaLeft;
 						squaresRight += deltaRight * deltaRight;
@@ -654,7 +654,7 @@ internal partial class FormulaNodes
 			// gives #DIV/0!.
 			if (count <= (variantCode == 308 ? 0 : variantCode == 314 ? 2 : 1))
 			{
-				left.ReportError(ref state, SpreadsheetGear.ValueError.Div0);
+				left.method_42(ref state, SpreadsheetGear.ValueError.Div0);
 				return 0d;
 			}
 
@@ -709,7 +709,7 @@ internal partial class FormulaNodes
 					return result;
 				return 0d;
 			}
-			left.ReportError(ref state, SpreadsheetGear.ValueError.Num);
+			left.method_42(ref state, SpreadsheetGear.ValueError.Num);
 			return 0d;
 		}
 	}

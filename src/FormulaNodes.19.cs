@@ -5,7 +5,7 @@ using SpreadsheetGear;
 internal partial class FormulaNodes {
 	internal sealed partial class MathHelpers : BaseNode {
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink) {
-			sink.SetNumber(ComputeChecked(ref state, state.get_Slots()[index].EvaluateInt(ref state), state.get_Slots()[index + 1].EvaluateDouble(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state)));
+			sink.SetNumber(ComputeChecked(ref state, state.get_Slots()[index].method_25(ref state), state.get_Slots()[index + 1].EvaluateDouble(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state)));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
@@ -152,7 +152,7 @@ internal partial class FormulaNodes {
 			bool use1904 = Flag();
 			// The unit must be text and the end must not precede the start. Otherwise the result
 			// is #NUM and 0 is passed to ValidateNumber.
-			if (DateHelper.IsValidSerial(startSerial, use1904) && DateHelper.IsValidSerial(endSerial, use1904) && endSerial >= startSerial && unitWriter.IsText())
+			if (DateHelper.IsValidSerial(startSerial, use1904) && DateHelper.IsValidSerial(endSerial, use1904) && endSerial >= startSerial && unitWriter.method_9())
 			{
 				DateHelper start = default(DateHelper);
 				start.SetSerial(startSerial, use1904);
@@ -391,14 +391,14 @@ internal partial class FormulaNodes {
 		}
 
 		private static void Assign(ref CalcEngine.EvalState state, ResultSink sink) {
-			if (!sink.IsResolved())
+			if (!sink.IsSimple())
 				((ResultWriter)sink).ApplyValueTo(ref state);
 			// Only error-free text that converts through TryGetFloor becomes a number. Everything
 			// else, including a value that is already numeric, fails with #VALUE.
-			if (!state.HasError() && sink.IsText() && state.TryGetFloor(ref sink.Text, ref sink.NumericValue))
-				sink.MarkNumber();
+			if (!state.HasError() && sink.method_9() && state.TryGetFloor(ref sink.struct98_0, ref sink.NumericValue))
+				sink.method_44();
 			else
-				sink.FailWith(ref state, ValueError.Value);
+				sink.method_42(ref state, ValueError.Value);
 		}
 	}
 
@@ -633,7 +633,7 @@ internal partial class FormulaNodes {
 
 		private static bool IsMatch(ref CalcEngine.EvalState state, ResultWriter value, ResultWriter criterion) {
 			// Blank cells never match.
-			if (value.IsBlank())
+			if (value.method_3())
 				return false;
 			ArgumentKind kind = value.GetKind();
 			// On a kind mismatch, errors never match. Other values are turned into text and
@@ -641,8 +641,8 @@ internal partial class FormulaNodes {
 			if (kind != ArgumentKind.Name2 && kind != criterion.GetKind()) {
 				if (kind == ArgumentKind.ErrorValue)
 					return false;
-				value.WriteText(ref state, ref value.Text);
-				value.MarkText();
+				value.WriteText(ref state, ref value.struct98_0);
+				value.method_45();
 				return value.CompareWith(ref state, criterion) == 0;
 			}
 			if (value.CompareWith(ref state, criterion) == 0)

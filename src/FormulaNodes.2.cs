@@ -893,7 +893,7 @@ internal partial class FormulaNodes
 
 	internal static int CountCells(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
 	{
-		return writer.EvaluateInteger(ref state);
+		return writer.method_25(ref state);
 	}
 
 	internal static double GetContextValue(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
@@ -1001,7 +1001,7 @@ internal partial class FormulaNodes
 			// An empty result, such as an omitted argument or a blank cell, yields defaultValue
 			// instead of being converted to a number.
 			double result;
-			if (writer.IsEmpty())
+			if (writer.method_3())
 			{
 				result = defaultValue;
 			}
@@ -1026,7 +1026,7 @@ internal partial class FormulaNodes
 				argument.BindTo(ref state, writer);
 			}
 			double result;
-			if (writer.IsEmpty())
+			if (writer.method_3())
 			{
 				result = defaultValue;
 			}

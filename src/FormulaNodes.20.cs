@@ -23,19 +23,19 @@ internal partial class FormulaNodes
                     {
                         branch.Accept(ref state, sink);
                     }
-                    if (sink.IsReference())
+                    if (sink.method_3())
                     {
-                        sink.ResolveReference();
+                        sink.method_56();
                         return;
                     }
                 }
                 else
                 {
-                    sink.SetBoolean(false);
+                    sink.method_13(false);
                 }
                 return;
             }
-            sink.AssignError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
 
         internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target)
@@ -60,7 +60,7 @@ internal partial class FormulaNodes
                             this.thirdArgument.Emit(ref state, target);
                             return;
                         }
-                        target.SetBoolean(false);
+                        target.method_13(false);
                     }
                     return;
                 }
@@ -419,7 +419,7 @@ internal partial class FormulaNodes
             target.SetRangeFromNumbers(ref state, first, second, third, this.ArgumentCount());
             if (state.HasError())
             {
-                target.DiscardResult(ref state);
+                target.method_41(ref state);
             }
         }
     }
@@ -476,7 +476,7 @@ internal partial class FormulaNodes
         {
             FormulaNodes.ResultWriter text = state.get_Slots()[index];
             text.WriteToBuffer(ref state);
-            bool a1Style = (this.ArgumentCount() > 1) ? state.get_Slots()[index + 1].ToBoolean(ref state, true) : true;
+            bool a1Style = (this.ArgumentCount() > 1) ? state.get_Slots()[index + 1].method_29(ref state, true) : true;
             if (state.IsErrorFree())
             {
                 if (object.ReferenceEquals(text, sink))
@@ -486,7 +486,7 @@ internal partial class FormulaNodes
                 }
                 state.PushLevel();
                 FormulaNodes.ResultWriter scratch = state.CurrentNode2();
-                scratch.SetText(ref text.Text);
+                scratch.SetText(ref text.struct98_0);
                 if (state.IsErrorFree())
                 {
                     ReferenceFunction.ResolveName(ref state, scratch, a1Style, true);
@@ -516,7 +516,7 @@ internal partial class FormulaNodes
             Workbook2 currentBook = currentSheet.parentWorkbook;
             CalculationSettings settings = context.GetSettings();
             FormulaCursor empty = new FormulaCursor(settings, CharBuffer.Empty);
-            FormulaCursor text = new FormulaCursor(settings, target.Text);
+            FormulaCursor text = new FormulaCursor(settings, target.struct98_0);
             FormulaCursor sheetName = empty;
             Workbook2 book;
             Worksheet2 sheet;
@@ -556,7 +556,7 @@ internal partial class FormulaNodes
                 }
                 if (!quoted)
                 {
-                    target.SetErrorValue(ref state, SpreadsheetGear.ValueError.Ref);
+                    target.method_42(ref state, SpreadsheetGear.ValueError.Ref);
                     return;
                 }
             }
@@ -617,7 +617,7 @@ internal partial class FormulaNodes
                 }
                 if (!found)
                 {
-                    target.SetErrorValue(ref state, SpreadsheetGear.ValueError.Ref);
+                    target.method_42(ref state, SpreadsheetGear.ValueError.Ref);
                     return;
                 }
             }
@@ -664,7 +664,7 @@ internal partial class FormulaNodes
                     }
                 }
             }
-            target.SetErrorValue(ref state, SpreadsheetGear.ValueError.Ref);
+            target.method_42(ref state, SpreadsheetGear.ValueError.Ref);
         }
     }
 
@@ -683,8 +683,8 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter key = state.CurrentNode2();
-            key.Clear();
-            this.operand.ReadText(ref state, ref key.Text);
+            key.method_40();
+            this.operand.ReadText(ref state, ref key.struct98_0);
             this.FillInfo(ref state, key.GetText(), target);
             state.PopLevel();
         }
@@ -693,8 +693,8 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter key = state.CurrentNode2();
-            key.Clear();
-            state.get_Slots()[index].WriteText(ref state, ref key.Text);
+            key.method_40();
+            state.get_Slots()[index].WriteText(ref state, ref key.struct98_0);
             this.FillInfo(ref state, state.get_Slots()[index].GetText(), sink);
             state.PopLevel();
         }
@@ -703,20 +703,20 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter key = state.CurrentNode2();
-            key.SetString("");
+            key.SetText("");
             state.PushLevel();
             FormulaNodes.ResultWriter value = state.CurrentNode2();
-            this.operand.ReadText(ref state, ref key.Text);
+            this.operand.ReadText(ref state, ref key.struct98_0);
             this.FillInfo(ref state, key.GetText(), value);
             if (!state.HasError())
             {
-                if (value.IsNumber())
+                if (value.method_5())
                 {
-                    slot.SetNumber(ref state, value.GetNumber());
+                    slot.SetNumber(ref state, value.method_14());
                 }
                 else
                 {
-                    state.WriteCellResult(ref slot, ref value.Text);
+                    state.WriteCellResult(ref slot, ref value.struct98_0);
                 }
             }
             else
@@ -740,7 +740,7 @@ internal partial class FormulaNodes
             {
                 case 0:
                     {
-                        sink.SetErrorValue(ref state, SpreadsheetGear.ValueError.NA);
+                        sink.method_42(ref state, SpreadsheetGear.ValueError.NA);
                         return;
                     }
                 case 1:
@@ -757,23 +757,23 @@ internal partial class FormulaNodes
                     }
                 case 2:
                     {
-                        sink.SetString("");
+                        sink.SetText("");
                         return;
                     }
                 case 3:
                     {
-                        sink.SetString(Environment.OSVersion.ToString());
+                        sink.SetText(Environment.OSVersion.ToString());
                         return;
                     }
                 case 4:
                     {
-                        sink.SetString(state.Book.GetCalculationSettings().CalculationMode == SpreadsheetGear.Calculation.Manual ? "Manual" : "Automatic");
+                        sink.SetText(state.Book.GetCalculationSettings().CalculationMode == SpreadsheetGear.Calculation.Manual ? "Manual" : "Automatic");
                         return;
                     }
                 case 5:
                     {
                         AssemblyName assemblyName = new AssemblyName(Assembly.GetExecutingAssembly().FullName);
-                        sink.SetString(assemblyName.Version.ToString());
+                        sink.SetText(assemblyName.Version.ToString());
                         return;
                     }
                 case 6:
@@ -785,27 +785,27 @@ internal partial class FormulaNodes
                             case PlatformID.Win32NT:
                             case PlatformID.WinCE:
                                 {
-                                    sink.SetString("pcdos");
+                                    sink.SetText("pcdos");
                                     return;
                                 }
                             case PlatformID.Unix:
                                 {
-                                    sink.SetString("unix");
+                                    sink.SetText("unix");
                                     return;
                                 }
                             case PlatformID.Xbox:
                                 {
-                                    sink.SetString("xbox");
+                                    sink.SetText("xbox");
                                     return;
                                 }
                             case PlatformID.MacOSX:
                                 {
-                                    sink.SetString("mac");
+                                    sink.SetText("mac");
                                     return;
                                 }
                             default:
                                 {
-                                    sink.SetString("pcdos");
+                                    sink.SetText("pcdos");
                                     return;
                                 }
                         }
@@ -814,7 +814,7 @@ internal partial class FormulaNodes
                 case 8:
                 case 9:
                     {
-                        sink.SetErrorValue(ref state, SpreadsheetGear.ValueError.NA);
+                        sink.method_42(ref state, SpreadsheetGear.ValueError.NA);
                         return;
                     }
                 case 10:
@@ -829,7 +829,7 @@ internal partial class FormulaNodes
                     }
                 default:
                     {
-                        sink.SetErrorValue(ref state, SpreadsheetGear.ValueError.Value);
+                        sink.method_42(ref state, SpreadsheetGear.ValueError.Value);
                         return;
                     }
             }

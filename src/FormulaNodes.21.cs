@@ -45,7 +45,7 @@ internal partial class FormulaNodes
                     for (int j = 0; j < columns; j++)
                     {
                         A_1.VisitAt(ref A_0, i, j, writer);
-                        if (writer.IsNumber())
+                        if (writer.method_5())
                         {
                             A_0.Iteration.AddNumber(writer.NumericValue);
                         }
@@ -88,7 +88,7 @@ internal partial class FormulaNodes
             {
                 // With no sign change the result is a number error, unless the argument is text
                 // that is not a number; then it is a value error.
-                A_0.set_Error((!A_1.IsText() || A_1.IsNumber()) ? ValueError.Num : ValueError.Value);
+                A_0.set_Error((!A_1.method_9() || A_1.method_5()) ? ValueError.Num : ValueError.Value);
             }
             if (!A_0.IsErrorFree())
             {
@@ -525,11 +525,11 @@ internal partial class FormulaNodes
             if (A_0.IsErrorFree())
             {
                 this.operand.BindTo(ref A_0, A_1);
-                A_1.SetLogical((A_1.IsScalarKind() && A_0.IsErrorFree()) ? true : false);
+                A_1.method_13((A_1.IsScalarKind() && A_0.IsErrorFree()) ? true : false);
                 A_0.ClearError();
                 return;
             }
-            A_1.SetErrorValue(A_0.get_Error());
+            A_1.method_1(A_0.get_Error());
         }
 
         internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -537,16 +537,16 @@ internal partial class FormulaNodes
             if (A_0.IsErrorFree())
             {
                 this.operand.Emit(ref A_0, A_1);
-                A_1.SetLogical((A_1.IsScalarKind() && A_0.IsErrorFree()) ? true : false);
+                A_1.method_13((A_1.IsScalarKind() && A_0.IsErrorFree()) ? true : false);
                 A_0.ClearError();
                 return;
             }
-            A_1.SetErrorValue(A_0.get_Error());
+            A_1.method_1(A_0.get_Error());
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
-            A_2.SetLogical((A_1.IsScalarKind() && A_0.IsErrorFree()) ? true : false);
+            A_2.method_13((A_1.IsScalarKind() && A_0.IsErrorFree()) ? true : false);
             A_0.ClearError();
         }
 
@@ -624,10 +624,10 @@ internal partial class FormulaNodes
             {
                 ValueError valueError;
                 ArgumentKind kind = this.operand.ResolveKind(ref A_0, out valueError, false);
-                A_1.SetLogical(this.MatchesError(kind, valueError));
+                A_1.method_13(this.MatchesError(kind, valueError));
                 return;
             }
-            A_1.SetErrorValue(A_0.get_Error());
+            A_1.method_1(A_0.get_Error());
         }
 
         internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -639,7 +639,7 @@ internal partial class FormulaNodes
                 // below sees it as an error value.
                 if (A_0.HasError())
                 {
-                    A_1.SetErrorValue(A_0.get_Error());
+                    A_1.method_1(A_0.get_Error());
                 }
                 if (this.NeedsArrayEvaluation(ref A_0, this.operand, A_1, 0))
                 {
@@ -649,7 +649,7 @@ internal partial class FormulaNodes
                 this.EvaluateWith(ref A_0, A_1, A_1);
                 return;
             }
-            A_1.SetErrorValue(A_0.get_Error());
+            A_1.method_1(A_0.get_Error());
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
@@ -659,7 +659,7 @@ internal partial class FormulaNodes
             // The error is cleared after its kind is read, because the test reports a logical
             // result, not the error.
             A_0.ClearError();
-            A_2.SetLogical(this.MatchesError(kind, valueError));
+            A_2.method_13(this.MatchesError(kind, valueError));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -744,8 +744,8 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.EvaluateRange(ref A_0, ref A_1.Text);
-            A_1.MarkText();
+            this.EvaluateRange(ref A_0, ref A_1.struct98_0);
+            A_1.method_45();
         }
 
         internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
@@ -754,19 +754,19 @@ internal partial class FormulaNodes
             writer.WriteToBuffer(ref A_0);
             if (writer != A_2)
             {
-                A_2.SetText(ref writer.Text);
+                A_2.SetText(ref writer.struct98_0);
             }
             // The optional second argument is read as a count in the range 0 to int.MaxValue.
-            int count = (this.ArgumentCount() == 2) ? A_0.get_Slots()[A_1 + 1].ReadIndexRange(ref A_0, 0, int.MaxValue) : 1;
-            this.ApplyDimension(ref A_2.Text, count);
+            int count = (this.ArgumentCount() == 2) ? A_0.get_Slots()[A_1 + 1].EvaluateIndexInRange(ref A_0, 0, int.MaxValue) : 1;
+            this.ApplyDimension(ref A_2.struct98_0, count);
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.EvaluateRange(ref A_0, ref writer.Text);
-            A_0.WriteCellResult(ref A_1, ref writer.Text);
+            this.EvaluateRange(ref A_0, ref writer.struct98_0);
+            A_0.WriteCellResult(ref A_1, ref writer.struct98_0);
             A_0.PopLevel();
         }
 
@@ -818,14 +818,14 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.operand.EvaluateRange(ref A_0, ref A_1.Text);
-            A_1.SetNumber(A_1.Text.Length());
+            this.operand.EvaluateRange(ref A_0, ref A_1.struct98_0);
+            A_1.SetNumber(A_1.struct98_0.Length());
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
             A_1.WriteToBuffer(ref A_0);
-            A_2.SetNumber(A_1.Text.Length());
+            A_2.SetNumber(A_1.struct98_0.Length());
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -839,9 +839,9 @@ internal partial class FormulaNodes
             // the caller's current result.
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.operand.EvaluateRange(ref A_0, ref writer.Text);
+            this.operand.EvaluateRange(ref A_0, ref writer.struct98_0);
             A_0.PopLevel();
-            return writer.Text.Length();
+            return writer.struct98_0.Length();
         }
     }
 

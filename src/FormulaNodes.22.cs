@@ -294,7 +294,7 @@ internal partial class FormulaNodes
 
         internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
         {
-            int num = A_0.get_Slots()[A_1].method_26(ref A_0, 0, 3999);
+            int num = A_0.get_Slots()[A_1].EvaluateIndexInRange(ref A_0, 0, 3999);
             int num2 = 0;
             if (this.ArgumentCount() == 2)
             {
@@ -344,7 +344,7 @@ internal partial class FormulaNodes
             A_1.ApplyValueTo(ref A_0);
             if (!A_1.method_6())
             {
-                return A_1.method_26(ref A_0, 0, 4);
+                return A_1.EvaluateIndexInRange(ref A_0, 0, 4);
             }
             if (!A_1.method_12())
             {
@@ -367,12 +367,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.method_15(A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
+            A_1.SetNumber(A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
         }
 
         internal override void ApplyPair(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultWriter A_2, ResultSink A_3)
         {
-            A_3.method_15(A_0.ScaleByPowerOfTen(A_1.EvaluateDouble(ref A_0), A_2.EvaluateDouble(ref A_0)));
+            A_3.SetNumber(A_0.ScaleByPowerOfTen(A_1.EvaluateDouble(ref A_0), A_2.EvaluateDouble(ref A_0)));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -421,12 +421,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.method_15(A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
+            A_1.SetNumber(A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
         }
 
         internal override void ApplyPair(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultWriter A_2, ResultSink A_3)
         {
-            A_3.method_15(A_0.RoundToDecimals(A_1.EvaluateDouble(ref A_0), A_2.EvaluateDouble(ref A_0), this.roundMode));
+            A_3.SetNumber(A_0.RoundToDecimals(A_1.EvaluateDouble(ref A_0), A_2.EvaluateDouble(ref A_0), this.roundMode));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -494,7 +494,7 @@ internal partial class FormulaNodes
                 return;
             }
             // RowBase is zero-based, and the result is the 1-based row number.
-            A_1.method_15((double)(A_0.RowBase() + 1));
+            A_1.SetNumber((double)(A_0.RowBase() + 1));
         }
 
         internal override void EvaluateStatement(ref CalcEngine.EvalState A_0)
@@ -505,7 +505,7 @@ internal partial class FormulaNodes
             if (this.ArgumentCount() == 0)
             {
                 A_0.PushLevel();
-                A_0.CurrentNode2().method_15((double)(A_0.RowBase() + 1));
+                A_0.CurrentNode2().SetNumber((double)(A_0.RowBase() + 1));
                 return;
             }
             A_0.CurrentNode2().FillSeries(ref A_0, true, this.ReturnsNumber());
@@ -546,13 +546,13 @@ internal partial class FormulaNodes
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
             this.operand.BindTo(ref A_0, A_1);
-            A_1.method_15(CountFunction2.CountCells(ref A_0, A_1));
+            A_1.SetNumber(CountFunction2.CountCells(ref A_0, A_1));
         }
 
         internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
             this.operand.Emit(ref A_0, A_1);
-            A_1.method_15(CountFunction2.CountCells(ref A_0, A_1));
+            A_1.SetNumber(CountFunction2.CountCells(ref A_0, A_1));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -573,7 +573,7 @@ internal partial class FormulaNodes
         {
             A_0.PopArgument();
             ResultWriter writer = A_0.CurrentNode2();
-            writer.method_15(CountFunction2.CountCells(ref A_0, writer));
+            writer.SetNumber(CountFunction2.CountCells(ref A_0, writer));
         }
 
         internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
@@ -634,12 +634,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.method_15(A_0.Sign(this.operand.ReadDouble(ref A_0)));
+            A_1.SetNumber(A_0.Sign(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
-            A_2.method_15(A_0.Sign(A_1.EvaluateDouble(ref A_0)));
+            A_2.SetNumber(A_0.Sign(A_1.EvaluateDouble(ref A_0)));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -671,12 +671,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.method_15(A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
+            A_1.SetNumber(A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
-            A_2.method_15(A_0.SafeSin(A_1.EvaluateDouble(ref A_0)));
+            A_2.SetNumber(A_0.SafeSin(A_1.EvaluateDouble(ref A_0)));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -708,12 +708,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.method_15(A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
+            A_1.SetNumber(A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
-            A_2.method_15(A_0.SafeSinh(A_1.EvaluateDouble(ref A_0)));
+            A_2.SetNumber(A_0.SafeSinh(A_1.EvaluateDouble(ref A_0)));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -745,12 +745,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.method_15(RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
+            A_1.SetNumber(RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
         {
-            A_2.method_15(RatioFunction.ComputeRatio(ref A_0, A_0.get_Slots()[A_1].EvaluateDouble(ref A_0), A_0.get_Slots()[A_1 + 1].EvaluateDouble(ref A_0), A_0.get_Slots()[A_1 + 2].EvaluateDouble(ref A_0)));
+            A_2.SetNumber(RatioFunction.ComputeRatio(ref A_0, A_0.get_Slots()[A_1].EvaluateDouble(ref A_0), A_0.get_Slots()[A_1 + 1].EvaluateDouble(ref A_0), A_0.get_Slots()[A_1 + 2].EvaluateDouble(ref A_0)));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -905,7 +905,7 @@ internal partial class FormulaNodes
                             int num9 = A_0.RoundToInt(num3);
                             if (num9 >= 1 && num3 <= (double)num2)
                             {
-                                A_3.method_15(array[num + num9 - 1]);
+                                A_3.SetNumber(array[num + num9 - 1]);
                             }
                             else
                             {
@@ -920,7 +920,7 @@ internal partial class FormulaNodes
                             {
                                 // The k-th entry counted from the end of the block, so k = 1 reads
                                 // the last entry.
-                                A_3.method_15(array[num + (num2 - num10)]);
+                                A_3.SetNumber(array[num + (num2 - num10)]);
                             }
                             else
                             {
@@ -950,7 +950,7 @@ internal partial class FormulaNodes
                             // is the last entry.
                             if (num7 <= num3 * 2.2204460492503131E-16)
                             {
-                                A_3.method_15(array[num + num6]);
+                                A_3.SetNumber(array[num + num6]);
                             }
                             else
                             {

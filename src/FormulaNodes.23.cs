@@ -300,8 +300,8 @@ internal partial class FormulaNodes
 		internal TripleRangeFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, arguments, 120) { }
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			EvaluateIntoRange(ref state, ref writer.Buffer);
-			writer.CommitText();
+			EvaluateIntoRange(ref state, ref writer.struct98_0);
+			writer.method_45();
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
 		{
@@ -313,19 +313,19 @@ internal partial class FormulaNodes
 			oldText.WriteToBuffer(ref state);
 			newText.WriteToBuffer(ref state);
 			if(ArgumentCount() == 4)
-				instance = state.Slots[index + 3].ReadInt32(ref state);
+				instance = state.Slots[index + 3].method_25(ref state);
 			// The result is built in the sink's buffer. Text is copied there first unless the sink
 			// is the text slot itself.
 			if(!ReferenceEquals(sink, text))
-				sink.CopyText(ref text.Buffer);
-			CombineRanges(ref state, ref sink.Buffer, ref oldText.Buffer, ref newText.Buffer, instance);
+				sink.method_47(ref text.struct98_0);
+			CombineRanges(ref state, ref sink.struct98_0, ref oldText.struct98_0, ref newText.struct98_0, instance);
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			state.PushLevel();
 			ResultWriter temp = state.CurrentNode2();
-			EvaluateIntoRange(ref state, ref temp.Buffer);
-			state.WriteCellResult(ref slot, ref temp.Buffer);
+			EvaluateIntoRange(ref state, ref temp.struct98_0);
+			state.WriteCellResult(ref slot, ref temp.struct98_0);
 			state.PopLevel();
 		}
 		internal override void EvaluateIntoRange(ref CalcEngine.EvalState state, ref CharBuffer buffer)
@@ -335,14 +335,14 @@ internal partial class FormulaNodes
 			// overwrite each other. PopTwoLevels undoes both pushes.
 			state.PushLevel();
 			ResultWriter oldText = state.CurrentNode2();
-			arguments[1].EvaluateIntoRange(ref state, ref oldText.Buffer);
+			arguments[1].EvaluateIntoRange(ref state, ref oldText.struct98_0);
 			state.PushLevel();
 			ResultWriter newText = state.CurrentNode2();
-			arguments[2].EvaluateIntoRange(ref state, ref newText.Buffer);
+			arguments[2].EvaluateIntoRange(ref state, ref newText.struct98_0);
 			int instance = 1;
 			if(ArgumentCount() == 4)
 				instance = arguments[3].ReadIndex(ref state);
-			CombineRanges(ref state, ref buffer, ref oldText.Buffer, ref newText.Buffer, instance);
+			CombineRanges(ref state, ref buffer, ref oldText.struct98_0, ref newText.struct98_0, instance);
 			state.PopTwoLevels();
 		}
 		internal override void Accept(CalcEngine engine)
@@ -611,7 +611,7 @@ internal partial class FormulaNodes
 			int pass = state.Iteration.Pass;
 			// Codes 101 to 111 select the same kinds as 1 to 11 but skip hidden rows. For example,
 			// 109 becomes Sum with ignoreHidden set.
-			int code = functionNumber.ReadIntInRange(ref state, 1, 111);
+			int code = functionNumber.EvaluateIndexInRange(ref state, 1, 111);
 			bool ignoreHidden = false;
 			if(code >= 101)
 			{
@@ -642,7 +642,7 @@ internal partial class FormulaNodes
 			// need restoring on this path.
 			if(state.HasError())
 			{
-				sink.SetError(state.Error);
+				sink.method_1(state.Error);
 				return;
 			}
 			state.Iteration.SecondarySum = 0d;
@@ -678,34 +678,34 @@ internal partial class FormulaNodes
 			{
 			case AggregateKind.VarianceP:
 				if(state.Iteration.Count != 0)
-					sink.StoreNumber(ref state, state.Iteration.SecondarySum / state.Iteration.Count);
+					sink.method_54(ref state, state.Iteration.SecondarySum / state.Iteration.Count);
 				else
-					sink.StoreErrorValue(ref state, ValueError.Div0);
+					sink.method_42(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.StandardDeviation:
 				// The sample kinds need at least two values because they divide by Count - 1.
 				if(state.Iteration.Count >= 2)
-					sink.StoreNumber(ref state, Math.Sqrt(state.Iteration.SecondarySum / (state.Iteration.Count - 1)));
+					sink.method_54(ref state, Math.Sqrt(state.Iteration.SecondarySum / (state.Iteration.Count - 1)));
 				else
-					sink.StoreErrorValue(ref state, ValueError.Div0);
+					sink.method_42(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.StandardDeviationP:
 				if(state.Iteration.Count != 0)
-					sink.StoreNumber(ref state, Math.Sqrt(state.Iteration.SecondarySum / state.Iteration.Count));
+					sink.method_54(ref state, Math.Sqrt(state.Iteration.SecondarySum / state.Iteration.Count));
 				else
-					sink.StoreErrorValue(ref state, ValueError.Div0);
+					sink.method_42(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.Variance:
 				if(state.Iteration.Count >= 2)
-					sink.StoreNumber(ref state, state.Iteration.SecondarySum / (state.Iteration.Count - 1));
+					sink.method_54(ref state, state.Iteration.SecondarySum / (state.Iteration.Count - 1));
 				else
-					sink.StoreErrorValue(ref state, ValueError.Div0);
+					sink.method_42(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.Average:
 				if(state.Iteration.Count != 0)
-					sink.StoreNumber(ref state, state.Iteration.Total / state.Iteration.Count);
+					sink.method_54(ref state, state.Iteration.Total / state.Iteration.Count);
 				else
-					sink.StoreErrorValue(ref state, ValueError.Div0);
+					sink.method_42(ref state, ValueError.Div0);
 				break;
 			case AggregateKind.Count:
 			case AggregateKind.CountA:
@@ -717,7 +717,7 @@ internal partial class FormulaNodes
 				break;
 			case AggregateKind.Product:
 			case AggregateKind.Sum:
-				sink.StoreNumberRef(ref state, ref state.Iteration.Total);
+				sink.method_54(ref state, state.Iteration.Total);
 				break;
 			}
 			state.Iteration.Total = total;
@@ -759,7 +759,7 @@ internal partial class FormulaNodes
 				whenTrue.ApplyValueTo(ref state);
 				if(state.HasError())
 				{
-					whenTrue.SetError(state.Error);
+					whenTrue.method_1(state.Error);
 					state.ClearError();
 				}
 				ResultWriter whenFalse = null;
@@ -800,7 +800,7 @@ internal partial class FormulaNodes
 					SelectBranch(ref state, condition, whenTrue, whenFalse, sink);
 					return;
 				}
-				sink.SetError(state.Error);
+				sink.method_1(state.Error);
 			}
 		}
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -830,7 +830,7 @@ internal partial class FormulaNodes
 				// errors from other arguments, are left on the state.
 				if(state.HasError() && !hadError && i == 1 && iterations == state.Iterations)
 				{
-					slot.SetError(state.Error);
+					slot.method_1(state.Error);
 					state.ClearError();
 				}
 				needsArray |= NeedsArrayEvaluation(ref state, node, slot, i);

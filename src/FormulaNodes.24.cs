@@ -18,11 +18,11 @@ internal partial class FormulaNodes
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
             // The digits argument defaults to 0 when only one argument is given.
-            writer.method_15(state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
+            writer.SetNumber(state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
         {
-            sink.method_15(state.RoundToDigits(state.get_Slots()[index].EvaluateDouble(ref state), this.ArgumentCount() == 2 ? state.get_Slots()[index + 1].EvaluateDouble(ref state) : 0));
+            sink.SetNumber(state.RoundToDigits(state.get_Slots()[index].EvaluateDouble(ref state), this.ArgumentCount() == 2 ? state.get_Slots()[index + 1].EvaluateDouble(ref state) : 0));
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
@@ -100,11 +100,11 @@ internal partial class FormulaNodes
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
-            writer.method_15(state.get_TimeSerial());
+            writer.SetNumber(state.get_TimeSerial());
         }
         internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
-            writer.method_15(state.get_TimeSerial());
+            writer.SetNumber(state.get_TimeSerial());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
@@ -118,7 +118,7 @@ internal partial class FormulaNodes
         {
             state.PopArgument();
             state.PushLevel();
-            state.CurrentNode2().method_15(state.get_TimeSerial());
+            state.CurrentNode2().SetNumber(state.get_TimeSerial());
         }
         internal override void StoreResult(ref CalcEngine.EvalState state)
         {
@@ -184,7 +184,7 @@ internal partial class FormulaNodes
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
-            writer.method_15(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
+            writer.SetNumber(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
         {
@@ -198,7 +198,7 @@ internal partial class FormulaNodes
                 if (factorWriter.method_3())
                     factorWriter = null;
             }
-            sink.method_15(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, state.get_Slots()[index].EvaluateDouble(ref state), state.get_Slots()[index + 1].EvaluateDouble(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state), state.get_Slots()[index + 3].EvaluateDouble(ref state), state.get_Slots()[index + 4].EvaluateDouble(ref state), factorWriter != null ? factorWriter.EvaluateDouble(ref state) : 2, this.ArgumentCount() > 6 ? state.get_Slots()[index + 6].EvaluateDouble(ref state) : 0.0));
+            sink.SetNumber(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, state.get_Slots()[index].EvaluateDouble(ref state), state.get_Slots()[index + 1].EvaluateDouble(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state), state.get_Slots()[index + 3].EvaluateDouble(ref state), state.get_Slots()[index + 4].EvaluateDouble(ref state), factorWriter != null ? factorWriter.EvaluateDouble(ref state) : 2, this.ArgumentCount() > 6 ? state.get_Slots()[index + 6].EvaluateDouble(ref state) : 0.0));
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
@@ -652,7 +652,7 @@ internal partial class FormulaNodes
                         break;
                 }
             }
-            sink.method_15(typeCode);
+            sink.SetNumber(typeCode);
             // The error is cleared on purpose, because an error argument produces the code 16 and
             // not an error result.
             state.ClearError();
@@ -742,7 +742,7 @@ internal partial class FormulaNodes
                 case FormulaNodes.ArgumentKind.Number2:
                     break;
                 case FormulaNodes.ArgumentKind.Name2:
-                    writer.method_15(state.GetNumericValue(ref writer.struct98_0));
+                    writer.SetNumber(state.GetNumericValue(ref writer.struct98_0));
                     break;
                 case FormulaNodes.ArgumentKind.Boolean:
                     writer.method_42(ref state, ValueError.Value);
@@ -761,10 +761,10 @@ internal partial class FormulaNodes
                         sink.method_56();
                         break;
                     case FormulaNodes.ArgumentKind.Number2:
-                        sink.method_15(writer.method_14());
+                        sink.SetNumber(writer.method_14());
                         break;
                     case FormulaNodes.ArgumentKind.Name2:
-                        sink.method_15(state.GetNumericValue(ref writer.struct98_0));
+                        sink.SetNumber(state.GetNumericValue(ref writer.struct98_0));
                         break;
                     case FormulaNodes.ArgumentKind.Boolean:
                         sink.method_42(ref state, ValueError.Value);
@@ -813,11 +813,11 @@ internal partial class FormulaNodes
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
-            writer.method_15(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, this.FirstArgument.ReadDouble(ref state), this.SecondArgument.ReadDouble(ref state), this.ThirdArgument.ReadDouble(ref state), this.FourthArgument.ReadBool(ref state)));
+            writer.SetNumber(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, this.FirstArgument.ReadDouble(ref state), this.SecondArgument.ReadDouble(ref state), this.ThirdArgument.ReadDouble(ref state), this.FourthArgument.ReadBool(ref state)));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
         {
-            sink.method_15(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, state.get_Slots()[index].EvaluateDouble(ref state), state.get_Slots()[index + 1].EvaluateDouble(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state), state.get_Slots()[index + 3].EvaluateBoolean(ref state)));
+            sink.SetNumber(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, state.get_Slots()[index].EvaluateDouble(ref state), state.get_Slots()[index + 1].EvaluateDouble(ref state), state.get_Slots()[index + 2].EvaluateDouble(ref state), state.get_Slots()[index + 3].EvaluateBoolean(ref state)));
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
@@ -854,11 +854,11 @@ internal partial class FormulaNodes
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
             // The optional return type is limited to 1 to 3 and defaults to 1 when it is left out.
-            writer.method_15(this.ComputeWeekday(ref state, this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 1 ? 1 : this.arguments[1].ReadIndexRange(ref state, 1, 3)));
+            writer.SetNumber(this.ComputeWeekday(ref state, this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 1 ? 1 : this.arguments[1].ReadIndexRange(ref state, 1, 3)));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
         {
-            sink.method_15(this.ComputeWeekday(ref state, state.get_Slots()[index].EvaluateDouble(ref state), this.ArgumentCount() == 1 ? 1 : state.get_Slots()[index + 1].method_26(ref state, 1, 3)));
+            sink.SetNumber(this.ComputeWeekday(ref state, state.get_Slots()[index].EvaluateDouble(ref state), this.ArgumentCount() == 1 ? 1 : state.get_Slots()[index + 1].EvaluateIndexInRange(ref state, 1, 3)));
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {

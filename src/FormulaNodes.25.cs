@@ -209,7 +209,7 @@ internal partial class FormulaNodes
                         // 2, 3 and x = 4 give mean 2, SS 2, s 1 and z = sqrt(3) * 2 ≈ 3.46, which
                         // is then passed to the normal CDF.
                         double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(int_3) * (num4 - A_0.Iteration.Total) / Math.Sqrt(A_0.Iteration.SecondarySum / (int_3 - 1)));
-                        A_4.SetNumber(ref A_0, num5);
+                        A_4.method_54(ref A_0, num5);
                     }
                     else
                     {
@@ -221,7 +221,7 @@ internal partial class FormulaNodes
                     // With a given sigma the second pass is skipped and sigma replaces the sample
                     // deviation. No check for a zero sigma is made here.
                     double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(int_3) * (num4 - A_0.Iteration.Total) / A_3.EvaluateDouble(ref A_0));
-                    A_4.SetNumber(ref A_0, num5);
+                    A_4.method_54(ref A_0, num5);
                 }
             }
             else
@@ -270,12 +270,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.SetNumberUnchecked(value);
+            A_1.SetNumber(value);
         }
 
         internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.SetNumberUnchecked(value);
+            A_1.SetNumber(value);
         }
 
         internal override int ReadCount(ref CalcEngine.EvalState A_0)
@@ -361,7 +361,7 @@ internal partial class FormulaNodes
         {
             A_0.PopArgument();
             A_0.PushLevel();
-            A_0.CurrentNode2().SetNumberUnchecked(value);
+            A_0.CurrentNode2().SetNumber(value);
         }
 
         internal override void PushValue(ref CalcEngine.EvalState A_0)
@@ -417,12 +417,12 @@ internal partial class FormulaNodes
 
             internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
             {
-                A_1.SetZero();
+                A_1.method_56();
             }
 
             internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
             {
-                A_1.SetZero();
+                A_1.method_56();
             }
 
             internal override int ReadCount(ref CalcEngine.EvalState A_0)
@@ -697,12 +697,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.SetBool(ReadBool(ref A_0));
+            A_1.method_13(ReadBool(ref A_0));
         }
 
         internal override void ApplyPair(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultWriter A_2, ResultSink A_3)
         {
-            A_3.SetBool(Satisfies(A_1.CompareWith(ref A_0, A_2)));
+            A_3.method_13(Satisfies(A_1.CompareWith(ref A_0, A_2)));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -984,12 +984,12 @@ internal partial class FormulaNodes
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
             double num = left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0);
-            A_1.SetNumber(ref A_0, num);
+            A_1.method_54(ref A_0, num);
         }
 
         internal override void ApplyPair(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultWriter A_2, ResultSink A_3)
         {
-            A_3.SetNumber(ref A_0, A_1.EvaluateDouble(ref A_0) * A_2.EvaluateDouble(ref A_0));
+            A_3.method_54(ref A_0, A_1.EvaluateDouble(ref A_0) * A_2.EvaluateDouble(ref A_0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
@@ -1041,12 +1041,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.SetNumber(ref A_0, RightOperand().ReadDouble(ref A_0) * factor);
+            A_1.method_54(ref A_0, RightOperand().ReadDouble(ref A_0) * factor);
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
-            A_2.SetNumber(ref A_0, A_1.EvaluateDouble(ref A_0) * factor);
+            A_2.method_54(ref A_0, A_1.EvaluateDouble(ref A_0) * factor);
         }
 
         internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -1102,12 +1102,12 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            A_1.SetNumber(ref A_0, LeftOperand().ReadDouble(ref A_0) * factor);
+            A_1.method_54(ref A_0, LeftOperand().ReadDouble(ref A_0) * factor);
         }
 
         internal override void EvaluateWith(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultSink A_2)
         {
-            A_2.SetNumber(ref A_0, A_1.EvaluateDouble(ref A_0) * factor);
+            A_2.method_54(ref A_0, A_1.EvaluateDouble(ref A_0) * factor);
         }
 
         internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)

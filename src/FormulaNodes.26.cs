@@ -740,11 +740,11 @@ internal partial class FormulaNodes {
 		/// in PushNumber, which pushes it unchecked.
 		/// </summary>
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-			writer.SetValidatedNumber(ref state, this.operand.ReadDouble(ref state) / 100.0);
+			writer.method_54(ref state, this.operand.ReadDouble(ref state) / 100.0);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter source, FormulaNodes.ResultSink sink) {
-			sink.SetValidatedNumber(ref state, source.EvaluateDouble(ref state) / 100.0);
+			sink.method_54(ref state, source.EvaluateDouble(ref state) / 100.0);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -851,12 +851,12 @@ internal partial class FormulaNodes {
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
 			double value = this.left.ReadDouble(ref state);
-			writer.SetValidatedNumber(ref state, value * value * value);
+			writer.method_54(ref state, value * value * value);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter source, FormulaNodes.ResultSink sink) {
 			double value = source.EvaluateDouble(ref state);
-			sink.SetValidatedNumber(ref state, value * value * value);
+			sink.method_54(ref state, value * value * value);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -937,12 +937,12 @@ internal partial class FormulaNodes {
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
 			double value = this.left.ReadDouble(ref state);
-			writer.SetValidatedNumber(ref state, value * value);
+			writer.method_54(ref state, value * value);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter source, FormulaNodes.ResultSink sink) {
 			double value = source.EvaluateDouble(ref state);
-			sink.SetValidatedNumber(ref state, value * value);
+			sink.method_54(ref state, value * value);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
@@ -977,11 +977,11 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
-			writer.SetValidatedNumber(ref state, Math.Sqrt(this.left.ReadDouble(ref state)));
+			writer.method_54(ref state, Math.Sqrt(this.left.ReadDouble(ref state)));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter source, FormulaNodes.ResultSink sink) {
-			sink.SetValidatedNumber(ref state, Math.Sqrt(source.EvaluateDouble(ref state)));
+			sink.method_54(ref state, Math.Sqrt(source.EvaluateDouble(ref state)));
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {

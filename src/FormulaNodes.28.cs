@@ -585,7 +585,7 @@ using System.Threading;
 				// result must therefore be read right after the call, before anything else reuses
 				// that field.
 				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
-				A_1.method_15(A_0.DateSerial);
+				A_1.SetNumber(A_0.DateSerial);
 			}
 
 			internal override void ApplyPair(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2, FormulaNodes.ResultSink A_3)
@@ -598,7 +598,7 @@ using System.Threading;
 					return;
 				}
 				SubtractRounded(ref A_0, A_1.EvaluateDouble(ref A_0), A_2.EvaluateDouble(ref A_0));
-				A_3.method_15(A_0.DateSerial);
+				A_3.SetNumber(A_0.DateSerial);
 			}
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)

@@ -48,7 +48,7 @@ internal partial class FormulaNodes
 
 			internal bool IsShared()
 			{
-				return this.filter.Kind == RunStore.RunKind.Shared;
+				return this.filter.Kind == RunStore.RunKind.Formula;
 			}
 
 			internal void Acquire()
@@ -62,21 +62,21 @@ internal partial class FormulaNodes
 					// same filter back to RestoreRun, so it must not be cleared or overwritten
 					// between Acquire and Restore.
 					store.IsFlagged(ref this.filter, this.target.Row());
-					if (this.filter.Kind == RunStore.RunKind.Shared)
+					if (this.filter.Kind == RunStore.RunKind.Formula)
 					{
 						int index = this.filter.Slot.SlotIndex();
 						RunStore.RunBounds[] bounds = this.sheet.RunBoundsTable();
-						this.block = bounds[index].Block();
+						this.block = bounds[index].method_35();
 						// A pending bounds entry is normalized before an item is removed, so that
 						// RemoveItem works on a settled block.
-						if (bounds[index].IsPending())
+						if (bounds[index].method_65())
 							this.block.Normalize(false);
 						// The target leaves its shared block before the copy overwrites it.
 						// Restore appends it again, so the block's membership is balanced only if
 						// Restore runs once per Acquire.
-						this.block.RemoveItem(store.GetCursor(this.target.Row()));
+						this.block.RemoveItem(store.GetCellInfo(this.target.Row()));
 					}
-					store.CopyCells(this.sheet.GetRunStore(this.source.Column()), this.source.Row(), this.target.Row(), 1, 1, true, false, null, false, false, true);
+					store.CopyRangeTo(this.sheet.GetRunStore(this.source.Column()), this.source.Row(), this.target.Row(), 1, 1, true, false, null, false, false, true);
 				}
 			}
 
@@ -87,12 +87,12 @@ internal partial class FormulaNodes
 					RunStore store = this.sheet.GetRunStore(this.target.Column());
 					// The run is restored first, so the cursor read below points at the restored
 					// cell when it is appended back into the block.
-					store.RestoreRun(this.target.Row(), ref this.filter, true, false, false);
-					if (this.filter.Kind == RunStore.RunKind.Shared)
+					store.SetCell(this.target.Row(), ref this.filter, true, false, false);
+					if (this.filter.Kind == RunStore.RunKind.Formula)
 					{
 						this.sheet.SetRowHidden(this.target.Column());
-						RunStore.RangeCursor cursor = store.GetCursor(this.target.Row());
-						this.block.Append(cursor.Index(), false);
+						RunStore.RangeCursor cursor = store.GetCellInfo(this.target.Row());
+						this.block.Append(cursor.method_40(), false);
 					}
 				}
 				// The filter is cleared on every path, including source equal to target, so a
@@ -219,7 +219,7 @@ internal partial class FormulaNodes
 			if (d != 0)
 				result.SetNumber(-d);
 			else
-				result.SetZero();
+				result.method_56();
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
@@ -228,7 +228,7 @@ internal partial class FormulaNodes
 			if (d != 0)
 				sink.SetNumber(-d);
 			else
-				sink.SetZero();
+				sink.method_56();
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -376,7 +376,7 @@ internal partial class FormulaNodes
 					argument.ApplyValueTo(ref state);
 			}
 			else
-				sink.SetEmpty();
+				sink.method_39();
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -443,7 +443,7 @@ internal partial class FormulaNodes
 		int areaIndex;
 		internal int AreaCount;
 
-		CellRange[] areas;
+		CellRange[] struct96_0;
 
 		ArrayFormulaBlock ReferenceSource;
 		WorksheetBase sheet;
@@ -495,7 +495,7 @@ internal partial class FormulaNodes
 		internal void SetFirstVector(ArrayResult value)
 		{
 			this.Cells = value;
-			this.SetValueKind(ArgumentKind.CellRangeRef);
+			this.method_18(ArgumentKind.CellRangeRef);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -508,7 +508,7 @@ internal partial class FormulaNodes
 		internal void SetFirstMatrix(Matrix2 value)
 		{
 			this.NameValue = value;
-			this.SetValueKind(ArgumentKind.NameRangeRef);
+			this.method_18(ArgumentKind.NameRangeRef);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -536,43 +536,43 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsVectorValued()
 		{
-			return GetValueKind() == ArgumentKind.CellRef || GetValueKind() == ArgumentKind.CellRangeRef;
+			return GetKind() == ArgumentKind.CellRef || GetKind() == ArgumentKind.CellRangeRef;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsArrayKind()
 		{
-			return IsErrorCodeAtLeast11(GetValueKind());
+			return IsErrorCodeAtLeast11(GetKind());
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsFirstVector()
 		{
-			return GetValueKind() == ArgumentKind.CellRangeRef;
+			return GetKind() == ArgumentKind.CellRangeRef;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsFirstMatrix()
 		{
-			return GetValueKind() == ArgumentKind.NameRangeRef;
+			return GetKind() == ArgumentKind.NameRangeRef;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsMatrixKind()
 		{
-			return GetValueKind() == ArgumentKind.NameRef || GetValueKind() == ArgumentKind.NameRangeRef;
+			return GetKind() == ArgumentKind.NameRef || GetKind() == ArgumentKind.NameRangeRef;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsSecondVector()
 		{
-			return GetValueKind() == ArgumentKind.CellRef;
+			return GetKind() == ArgumentKind.CellRef;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsSecondMatrix()
 		{
-			return GetValueKind() == ArgumentKind.NameRef;
+			return GetKind() == ArgumentKind.NameRef;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -613,7 +613,7 @@ internal partial class FormulaNodes
 		internal void SetSecondVector(ArrayResult value)
 		{
 			this.CellRange = value;
-			this.SetValueKind(ArgumentKind.CellRef);
+			this.method_18(ArgumentKind.CellRef);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -664,7 +664,7 @@ internal partial class FormulaNodes
 						CellRange = new ArrayResult(1, columns);
 					// Only the first row of Cells is copied. Cells itself keeps all of its rows.
 					CellRange.CopyBlock(Cells, 0, 0, 1, columns);
-					this.SetValueKind(ArgumentKind.CellRef);
+					this.method_18(ArgumentKind.CellRef);
 					break;
 				}
 				case ArgumentKind.NameRef:
@@ -682,7 +682,7 @@ internal partial class FormulaNodes
 					// The name value shares a window onto the first row of NameValue instead of
 					// copying it.
 					NameRangeValue.ShareWindowWith(NameValue, 0, 0, 1, columns);
-					this.SetValueKind(ArgumentKind.NameRef);
+					this.method_18(ArgumentKind.NameRef);
 					break;
 				}
 			}
@@ -693,18 +693,6 @@ internal partial class FormulaNodes
 		{
 			// Despite the name, this is the row span. For example, FirstRow 5 and EndRow 7 give 3.
 			return this.EndRow - this.FirstRow + 1;
-		}
-
-		[System.Runtime.CompilerServices.SpecialName]
-		internal ArgumentKind GetKind()
-		{
-			return GetValueKind();
-		}
-
-		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetKind(ArgumentKind kind)
-		{
-			this.SetValueKind(kind);
 		}
 
 		[Conditional("NEVER")]
@@ -756,8 +744,8 @@ internal partial class FormulaNodes
 				{
 					// Uses the area at index AreaCount, so AreaCount must be a valid index into
 					// areas here.
-					rows = this.areas[this.AreaCount].RowCount();
-					columns = this.areas[this.AreaCount].ColumnCount();
+					rows = this.struct96_0[this.AreaCount].RowCount();
+					columns = this.struct96_0[this.AreaCount].ColumnCount();
 					break;
 				}
 				default:
@@ -785,7 +773,7 @@ internal partial class FormulaNodes
 					// elements already flushed.
 					if (!(d <= 1.7976931348623157E+308))
 					{
-						ReportError(ref state, SpreadsheetGear.ValueError.Num);
+						method_42(ref state, SpreadsheetGear.ValueError.Num);
 						return;
 					}
 					// Values below the smallest normal double are flushed to zero, so subnormal
@@ -798,20 +786,20 @@ internal partial class FormulaNodes
 
 		internal int CompareToValue(ref CalcEngine.EvalState state)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return 0;
 				case ArgumentKind.Number2:
 					return DoubleToOrder(ref this.NumericValue);
 				case ArgumentKind.Name2:
-					return StringToOrder(ref this.TextValue);
+					return StringToOrder(ref this.struct98_0);
 				case ArgumentKind.Boolean:
 					return BoolToOrder(this.LogicalValue);
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
-					return ErrorToOrder(GetError());
+					state.set_Error(method_0());
+					return ErrorToOrder(method_0());
 				}
 			}
 			// Other kinds are first converted to a plain value, and then the method runs again.
@@ -823,7 +811,7 @@ internal partial class FormulaNodes
 
 		internal int GetSignOfValue(ref CalcEngine.EvalState state)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return 0;
@@ -833,8 +821,8 @@ internal partial class FormulaNodes
 					return 1;
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
-					return ErrorToOrder(GetError());
+					state.set_Error(method_0());
+					return ErrorToOrder(method_0());
 				}
 			}
 			ApplyValueTo(ref state);
@@ -877,7 +865,7 @@ internal partial class FormulaNodes
 
 		internal int CompareError(ref CalcEngine.EvalState state, SpreadsheetGear.ValueError error)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 				{
@@ -894,8 +882,8 @@ internal partial class FormulaNodes
 					return -1;
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
-					return (int)GetError() - (int)error;
+					state.set_Error(method_0());
+					return (int)method_0() - (int)error;
 				}
 			}
 			ApplyValueTo(ref state);
@@ -913,7 +901,7 @@ internal partial class FormulaNodes
 
 		internal int CompareDouble(ref CalcEngine.EvalState state, ref double value)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return DoubleToSign(ref value);
@@ -925,7 +913,7 @@ internal partial class FormulaNodes
 					return 2;
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
+					state.set_Error(method_0());
 					return 3;
 				}
 			}
@@ -935,7 +923,7 @@ internal partial class FormulaNodes
 
 		internal int CompareDoubleRounded(ref CalcEngine.EvalState state, ref double value)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return DoubleToSign(ref value);
@@ -947,7 +935,7 @@ internal partial class FormulaNodes
 					return 2;
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
+					state.set_Error(method_0());
 					return 3;
 				}
 			}
@@ -957,7 +945,7 @@ internal partial class FormulaNodes
 
 		internal int CompareBool(ref CalcEngine.EvalState state, bool value)
 		{
-			switch (GetValueKind())
+			switch (GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return BoolToSign(value);
@@ -969,7 +957,7 @@ internal partial class FormulaNodes
 					return (this.LogicalValue ? 1 : 0) - (value ? 1 : 0);
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
+					state.set_Error(method_0());
 					return 1;
 				}
 			}
@@ -984,19 +972,19 @@ internal partial class FormulaNodes
 
 		internal int CompareStringTo(ref CalcEngine.EvalState state, ref CharBuffer text)
 		{
-			switch (GetValueKind())
+			switch (GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return StringToSign(ref text);
 				case ArgumentKind.Number2:
 					return -1;
 				case ArgumentKind.Name2:
-					return state.GetWorkbookCalculator().Compare(ref this.TextValue, ref text);
+					return state.GetWorkbookCalculator().Compare(ref this.struct98_0, ref text);
 				case ArgumentKind.Boolean:
 					return 1;
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
+					state.set_Error(method_0());
 					return 2;
 				}
 			}
@@ -1034,19 +1022,19 @@ internal partial class FormulaNodes
 
 		internal int CompareNegated(ref CalcEngine.EvalState state, FormulaNode node)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return -node.ReadCount(ref state);
 				case ArgumentKind.Number2:
 					return -node.ReadNumberCount(ref state, ref this.NumericValue);
 				case ArgumentKind.Name2:
-					return -node.ReadValueInto(ref state, ref this.TextValue);
+					return -node.ReadValueInto(ref state, ref this.struct98_0);
 				case ArgumentKind.Boolean:
-					return -node.ReadCountFlagged(ref state, GetLogical());
+					return -node.ReadCountFlagged(ref state, method_12());
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
+					state.set_Error(method_0());
 					return -1;
 				}
 			}
@@ -1056,18 +1044,18 @@ internal partial class FormulaNodes
 
 		internal int CompareWith(ref CalcEngine.EvalState state, ResultWriter other)
 		{
-			switch(other.GetValueKind())
+			switch(other.GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return CompareToValue(ref state);
 				case ArgumentKind.Number2:
 					return CompareDouble(ref state, ref other.NumericValue);
 				case ArgumentKind.Name2:
-					return CompareStringTo(ref state, ref other.TextValue);
+					return CompareStringTo(ref state, ref other.struct98_0);
 				case ArgumentKind.Boolean:
-					return CompareBool(ref state, other.GetLogical());
+					return CompareBool(ref state, other.method_12());
 				case ArgumentKind.ErrorValue:
-					return CompareError(ref state, other.GetError());
+					return CompareError(ref state, other.method_0());
 			}
 			other.ApplyValueTo(ref state);
 			return CompareWith(ref state, other);
@@ -1075,18 +1063,18 @@ internal partial class FormulaNodes
 
 		internal int CompareWithTolerance(ref CalcEngine.EvalState state, ResultWriter other)
 		{
-			switch (other.GetValueKind())
+			switch (other.GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return CompareToValue(ref state);
 				case ArgumentKind.Number2:
 					return CompareDoubleRounded(ref state, ref other.NumericValue);
 				case ArgumentKind.Name2:
-					return CompareStringTo(ref state, ref other.TextValue);
+					return CompareStringTo(ref state, ref other.struct98_0);
 				case ArgumentKind.Boolean:
-					return CompareBool(ref state, other.GetLogical());
+					return CompareBool(ref state, other.method_12());
 				case ArgumentKind.ErrorValue:
-					return CompareError(ref state, other.GetError());
+					return CompareError(ref state, other.method_0());
 			}
 			other.ApplyValueTo(ref state);
 			return CompareWithTolerance(ref state, other);
@@ -1094,18 +1082,18 @@ internal partial class FormulaNodes
 
 		internal int CompareDispatch(ref CalcEngine.EvalState state, ResultSink other)
 		{
-			switch (other.GetValueKind())
+			switch (other.GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return CompareToValue(ref state);
 				case ArgumentKind.Number2:
 					return CompareDoubleRounded(ref state, ref other.NumericValue);
 				case ArgumentKind.Name2:
-					return CompareStringTo(ref state, ref other.TextValue);
+					return CompareStringTo(ref state, ref other.struct98_0);
 				case ArgumentKind.Boolean:
-					return CompareBool(ref state, other.GetLogical());
+					return CompareBool(ref state, other.method_12());
 				case ArgumentKind.ErrorValue:
-					return CompareError(ref state, other.GetError());
+					return CompareError(ref state, other.method_0());
 			}
 			// Kinds that are not plain values are only expected from a ResultWriter, and the cast
 			// throws for any other sink.
@@ -1114,7 +1102,7 @@ internal partial class FormulaNodes
 
 		internal int CompareNumber(ref CalcEngine.EvalState state)
 		{
-			switch(GetValueKind())
+			switch(GetKind())
 			{
 				case ArgumentKind.Empty2:
 					return 0;
@@ -1132,7 +1120,7 @@ internal partial class FormulaNodes
 					return 2;
 				case ArgumentKind.ErrorValue:
 				{
-					state.set_Error(GetError());
+					state.set_Error(method_0());
 					return 3;
 				}
 			}
@@ -1155,7 +1143,7 @@ internal partial class FormulaNodes
 				double d2 = Math.Abs(d);
 				if (!(d2 <= 1.7976931348623157E+308))
 				{
-					ReportError(ref state, SpreadsheetGear.ValueError.Num);
+					method_42(ref state, SpreadsheetGear.ValueError.Num);
 					return;
 				}
 				if (d2 >= 2.2250738585072014E-308)

@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 				return value.NumericValue;
 			case FormulaNodes.ArgumentKind.Name2:
 				value.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.AllKinds);
-				if (value.method_17() == FormulaNodes.ArgumentKind.Number2)
+				if (value.GetKind() == FormulaNodes.ArgumentKind.Number2)
 				{
 					return value.NumericValue;
 				}
@@ -50,13 +50,13 @@ internal partial class FormulaNodes
 				return value.NumericValue;
 			case FormulaNodes.ArgumentKind.Name2:
 				value.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.AllKinds);
-				if (value.method_17() == FormulaNodes.ArgumentKind.Number2)
+				if (value.GetKind() == FormulaNodes.ArgumentKind.Number2)
 				{
 					return value.NumericValue;
 				}
 				break;
 			case FormulaNodes.ArgumentKind.Boolean:
-				value.method_15((!value.method_12()) ? 0.0 : 1.0);
+				value.SetNumber((!value.method_12()) ? 0.0 : 1.0);
 				return value.method_14();
 			case FormulaNodes.ArgumentKind.ErrorValue:
 				value.method_42(ref state, value.method_0());
@@ -81,7 +81,7 @@ internal partial class FormulaNodes
 				return value.NumericValue;
 			case FormulaNodes.ArgumentKind.Name2:
 				value.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.AllKinds);
-				if (value.method_17() == FormulaNodes.ArgumentKind.Number2)
+				if (value.GetKind() == FormulaNodes.ArgumentKind.Number2)
 				{
 					return value.NumericValue;
 				}
@@ -108,13 +108,13 @@ internal partial class FormulaNodes
 				return value.NumericValue;
 			case FormulaNodes.ArgumentKind.Name2:
 				value.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.AllKinds);
-				if (value.method_17() == FormulaNodes.ArgumentKind.Number2)
+				if (value.GetKind() == FormulaNodes.ArgumentKind.Number2)
 				{
 					return value.NumericValue;
 				}
 				break;
 			case FormulaNodes.ArgumentKind.Boolean:
-				value.method_15((!value.method_12()) ? 0.0 : 1.0);
+				value.SetNumber((!value.method_12()) ? 0.0 : 1.0);
 				return value.method_14();
 			case FormulaNodes.ArgumentKind.ErrorValue:
 				value.method_42(ref state, value.method_0());
@@ -171,7 +171,7 @@ internal partial class FormulaNodes
 				state.set_Error(ValueError.Value);
 				return false;
 			}
-			state.set_Error(value.GetError());
+			state.set_Error(value.method_0());
 			return false;
 		}
 
@@ -193,7 +193,7 @@ internal partial class FormulaNodes
 				else
 				{
 					value.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.AllKinds);
-					if (value.method_17() == FormulaNodes.ArgumentKind.Number2)
+					if (value.GetKind() == FormulaNodes.ArgumentKind.Number2)
 					{
 						result = value.NumericValue;
 					}
@@ -417,7 +417,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -432,7 +432,7 @@ internal partial class FormulaNodes
 				double denominator = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.Quotient(ref state, numerator, denominator));
+					sink.SetNumber(this.Quotient(ref state, numerator, denominator));
 				}
 			}
 		}
@@ -506,7 +506,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
@@ -517,7 +517,7 @@ internal partial class FormulaNodes
 				double top = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.RandBetween(ref state, bottom, top));
+					sink.SetNumber(this.RandBetween(ref state, bottom, top));
 				}
 			}
 		}
@@ -590,7 +590,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
@@ -600,7 +600,7 @@ internal partial class FormulaNodes
 				double number = this.EvaluateNumber(ref state, state.get_Slots()[index]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.SqrtPi(ref state, number));
+					sink.SetNumber(this.SqrtPi(ref state, number));
 				}
 			}
 		}
@@ -661,7 +661,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
@@ -671,7 +671,7 @@ internal partial class FormulaNodes
 				double number = this.EvaluateNumber(ref state, state.get_Slots()[index]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.DoubleFactorial(ref state, number));
+					sink.SetNumber(this.DoubleFactorial(ref state, number));
 				}
 			}
 		}
@@ -740,7 +740,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
@@ -751,7 +751,7 @@ internal partial class FormulaNodes
 				double multiple = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.RoundedQuotient(ref state, number, multiple));
+					sink.SetNumber(this.RoundedQuotient(ref state, number, multiple));
 				}
 			}
 		}
@@ -945,7 +945,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
@@ -956,7 +956,7 @@ internal partial class FormulaNodes
 				double months = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.AddMonths(ref state, serial, months));
+					sink.SetNumber(this.AddMonths(ref state, serial, months));
 				}
 			}
 		}
@@ -1066,7 +1066,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink)
@@ -1077,7 +1077,7 @@ internal partial class FormulaNodes
 				double months = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 				if (!state.HasError())
 				{
-					sink.method_15(this.EndOfMonth(ref state, serial, months));
+					sink.SetNumber(this.EndOfMonth(ref state, serial, months));
 				}
 			}
 		}
@@ -1165,7 +1165,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter value)
 		{
-			value.method_15(this.ReadDouble(ref state));
+			value.SetNumber(this.ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -1179,7 +1179,7 @@ internal partial class FormulaNodes
 				int num = (this.ArgumentCount() == 2) ? this.CountCellsWith(ref state, state.get_Slots()[index + 1], 1.0) : 1;
 				if (!state.HasError())
 				{
-					sink.method_15(this.CountPeriodDays(ref state, serial, num));
+					sink.SetNumber(this.CountPeriodDays(ref state, serial, num));
 				}
 			}
 		}

@@ -14,7 +14,7 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_1.method_15(this.NumericValue);
+                    A_1.SetNumber(this.NumericValue);
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
@@ -67,11 +67,11 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_1.method_15(A_0.ReadArrayNumber(this.NameRangeValue));
+                    A_1.SetNumber(A_0.ReadArrayNumber(this.NameRangeValue));
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_1.method_15(A_0.ReadArrayNumber(this.NameValue));
+                    A_1.SetNumber(A_0.ReadArrayNumber(this.NameValue));
                     return;
             }
         }
@@ -116,7 +116,7 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_3.method_15(this.NumericValue);
+                    A_3.SetNumber(this.NumericValue);
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
@@ -171,11 +171,11 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_3.method_15(this.NameRangeValue.method_1(A_1, A_2));
+                    A_3.SetNumber(this.NameRangeValue.method_1(A_1, A_2));
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_3.method_15(this.NameValue.method_1(A_1, A_2));
+                    A_3.SetNumber(this.NameValue.method_1(A_1, A_2));
                     return;
             }
         }
@@ -189,7 +189,7 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_3.method_15(this.NumericValue);
+                    A_3.SetNumber(this.NumericValue);
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
@@ -241,11 +241,11 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_3.method_15(this.NameRangeValue.method_1(A_1, A_2));
+                    A_3.SetNumber(this.NameRangeValue.method_1(A_1, A_2));
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_3.method_15(this.NameValue.method_1(A_1, A_2));
+                    A_3.SetNumber(this.NameValue.method_1(A_1, A_2));
                     return;
             }
         }
@@ -281,11 +281,11 @@ internal partial class FormulaNodes
                     return true;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    this.method_15(A_0.ReadArrayNumber(this.NameRangeValue));
+                    this.SetNumber(A_0.ReadArrayNumber(this.NameRangeValue));
                     return true;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    this.method_15(A_0.ReadArrayNumber(this.NameValue));
+                    this.SetNumber(A_0.ReadArrayNumber(this.NameValue));
                     return true;
 
                 default:
@@ -412,7 +412,7 @@ internal partial class FormulaNodes
             while (true)
             {
                 // A kind with no case here yields null rather than an error value.
-                switch (this.method_17())
+                switch (this.GetKind())
                 {
                     case FormulaNodes.ArgumentKind.Number2:
                         return BoxCache.BoxDouble(this.NumericValue);
@@ -651,7 +651,7 @@ internal partial class FormulaNodes
             {
                 if (A_2 >= 0 && A_3 >= 0)
                 {
-                    this.method_15(A_1.method_1(A_2, A_3));
+                    this.SetNumber(A_1.method_1(A_2, A_3));
                     return;
                 }
                 if (A_2 == -1)
@@ -986,13 +986,13 @@ internal partial class FormulaNodes
                     // gives #N/A.
                     if (this.FirstRow == this.EndRow)
                     {
-                        this.method_15((double)(this.FirstRow + 1));
+                        this.SetNumber((double)(this.FirstRow + 1));
                         return;
                     }
                     int num = this.FirstRow + A_0.ParseDepth;
                     if (num <= this.EndRow)
                     {
-                        this.method_15((double)(num + 1));
+                        this.SetNumber((double)(num + 1));
                         return;
                     }
                     this.method_42(ref A_0, ValueError.NA);
@@ -1013,13 +1013,13 @@ internal partial class FormulaNodes
             {
                 if ((int)this.ColStart == (int)this.ColEnd)
                 {
-                    this.method_15((double)((int)this.ColStart + 1));
+                    this.SetNumber((double)((int)this.ColStart + 1));
                     return;
                 }
                 int num2 = (int)this.ColStart + A_0.ColumnCursor;
                 if (num2 <= (int)this.ColEnd)
                 {
-                    this.method_15((double)(num2 + 1));
+                    this.SetNumber((double)(num2 + 1));
                     return;
                 }
                 this.method_42(ref A_0, ValueError.NA);
@@ -1227,7 +1227,7 @@ internal partial class FormulaNodes
                         {
                             if (num2 >= 2.2250738585072014E-308)
                             {
-                                @class.method_15(num);
+                                @class.SetNumber(num);
                             }
                             else
                             {
@@ -1241,7 +1241,7 @@ internal partial class FormulaNodes
                     }
                     else if (value is string)
                     {
-                        @class.method_48((string)value);
+                        @class.SetText((string)value);
                     }
                     else if (value is bool)
                     {

@@ -921,7 +921,7 @@ internal partial class FormulaNodes
 					}
 					case FormulaNodes.ArgumentKind.ErrorValue:
 					{
-						return this.Clock().ErrorText(value.GetError());
+						return this.Clock().ErrorText(value.method_0());
 					}
 					case FormulaNodes.ArgumentKind.SheetCell:
 					{

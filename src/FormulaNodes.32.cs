@@ -249,7 +249,7 @@ internal partial class FormulaNodes
 		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			// Adds this average to the enclosing running total.
-			state.struct85_0.Add(ReadDouble(ref state));
+			state.struct85_0.method_2(ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -325,7 +325,7 @@ internal partial class FormulaNodes
 				// also left in the state.
 				if (visitor.Visits > 0.0)
 				{
-					sink.method_15(state.struct85_0.GetResult(ref state) / visitor.Visits);
+					sink.SetNumber(state.struct85_0.GetResult(ref state) / visitor.Visits);
 				}
 				else
 				{
@@ -352,7 +352,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, ResultSink sink)
@@ -360,7 +360,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 4, 6))
 			{
 				// Missing optional bounds default to lower 0 and upper 1.
-				sink.method_15(ComputeDistribution(ref state, GetContextValue(ref state, state.get_Slots()[slotIndex]), GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), HasContextValue(ref state, state.get_Slots()[slotIndex + 3]), (ArgumentCount() > 4) ? GetContextValue(ref state, state.get_Slots()[slotIndex + 4]) : 0.0, (ArgumentCount() > 5) ? GetContextValue(ref state, state.get_Slots()[slotIndex + 5]) : 1.0));
+				sink.SetNumber(ComputeDistribution(ref state, GetContextValue(ref state, state.get_Slots()[slotIndex]), GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), HasContextValue(ref state, state.get_Slots()[slotIndex + 3]), (ArgumentCount() > 4) ? GetContextValue(ref state, state.get_Slots()[slotIndex + 4]) : 0.0, (ArgumentCount() > 5) ? GetContextValue(ref state, state.get_Slots()[slotIndex + 5]) : 1.0));
 			}
 		}
 
@@ -497,7 +497,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -508,7 +508,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckCountRange(ref state, 3, 5))
 			{
-				sink.method_15(ComputeInverse(ref state, GetContextValue(ref state, state.get_Slots()[slotIndex]), GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), (ArgumentCount() > 3) ? GetContextValueFallback(ref state, state.get_Slots()[slotIndex + 3], 0.0) : 0.0, (ArgumentCount() > 4) ? GetContextValueFallback(ref state, state.get_Slots()[slotIndex + 4], 1.0) : 1.0));
+				sink.SetNumber(ComputeInverse(ref state, GetContextValue(ref state, state.get_Slots()[slotIndex]), GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), (ArgumentCount() > 3) ? GetContextValueFallback(ref state, state.get_Slots()[slotIndex + 3], 0.0) : 0.0, (ArgumentCount() > 4) ? GetContextValueFallback(ref state, state.get_Slots()[slotIndex + 4], 1.0) : 1.0));
 			}
 		}
 
@@ -630,7 +630,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, ResultSink sink)
@@ -639,7 +639,7 @@ internal partial class FormulaNodes
 			// as a flag.
 			if (CheckExactCount(ref state, 4))
 			{
-				sink.method_15(FourArgumentFunction.ComputeDistribution(ref state, CountCells(ref state, state.get_Slots()[slotIndex]), CountCells(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), HasContextValue(ref state, state.get_Slots()[slotIndex + 3])));
+				sink.SetNumber(FourArgumentFunction.ComputeDistribution(ref state, CountCells(ref state, state.get_Slots()[slotIndex]), CountCells(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), HasContextValue(ref state, state.get_Slots()[slotIndex + 3])));
 			}
 		}
 
@@ -731,7 +731,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, ResultSink sink)
@@ -740,7 +740,7 @@ internal partial class FormulaNodes
 			// numbers.
 			if (CheckExactCount(ref state, 3))
 			{
-				sink.method_15(MathHelpers.ComputeChecked(ref state, CountCells(ref state, state.get_Slots()[slotIndex]), GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2])));
+				sink.SetNumber(MathHelpers.ComputeChecked(ref state, CountCells(ref state, state.get_Slots()[slotIndex]), GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), GetContextValue(ref state, state.get_Slots()[slotIndex + 2])));
 			}
 		}
 
@@ -843,10 +843,10 @@ internal partial class FormulaNodes
 			{
 				if (EvaluateBoolean(ref state, arguments[2]))
 				{
-					result.method_15(state.PowerAlt(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+					result.SetNumber(state.PowerAlt(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 					return;
 				}
-				result.method_15(state.ChiSquareDensity(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				result.SetNumber(state.ChiSquareDensity(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 			}
 		}
 
@@ -916,10 +916,10 @@ internal partial class FormulaNodes
 				// BindTo.
 				if (HasContextValue(ref state, state.get_Slots()[slotIndex + 2]))
 				{
-					sink.method_15(state.PowerAlt(GetContextValue(ref state, state.get_Slots()[slotIndex]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[slotIndex + 1]))));
+					sink.SetNumber(state.PowerAlt(GetContextValue(ref state, state.get_Slots()[slotIndex]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[slotIndex + 1]))));
 					return;
 				}
-				sink.method_15(state.ChiSquareDensity(GetContextValue(ref state, state.get_Slots()[slotIndex]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[slotIndex + 1]))));
+				sink.SetNumber(state.ChiSquareDensity(GetContextValue(ref state, state.get_Slots()[slotIndex]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[slotIndex + 1]))));
 			}
 		}
 
@@ -971,7 +971,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				result.method_15(state.Power(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				result.SetNumber(state.Power(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 			}
 		}
 
@@ -1038,7 +1038,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				sink.method_15(state.Power(GetContextValue(ref state, state.get_Slots()[slotIndex]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[slotIndex + 1]))));
+				sink.SetNumber(state.Power(GetContextValue(ref state, state.get_Slots()[slotIndex]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[slotIndex + 1]))));
 			}
 		}
 

@@ -39,7 +39,7 @@ internal partial class FormulaNodes
 			{
 				// The degrees argument goes through the same checked whole-number conversion as
 				// the power exponent.
-				result.method_15(state.ChiSquareInverseLeft(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				result.SetNumber(state.ChiSquareInverseLeft(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 			}
 		}
 
@@ -124,7 +124,7 @@ internal partial class FormulaNodes
 			{
 				// The second operand comes from the slot right after index, so the caller must lay
 				// the two argument values out in adjacent slots.
-				sink.method_15(state.ChiSquareInverseLeft(GetContextValue(ref state, state.get_Slots()[index]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[index + 1]))));
+				sink.SetNumber(state.ChiSquareInverseLeft(GetContextValue(ref state, state.get_Slots()[index]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[index + 1]))));
 			}
 		}
 
@@ -167,7 +167,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				result.method_15(state.ChiSquareInverseRight(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				result.SetNumber(state.ChiSquareInverseRight(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 			}
 		}
 
@@ -237,7 +237,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				sink.method_15(state.ChiSquareInverseRight(GetContextValue(ref state, state.get_Slots()[index]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[index + 1]))));
+				sink.SetNumber(state.ChiSquareInverseRight(GetContextValue(ref state, state.get_Slots()[index]), state.ToLongChecked(GetContextValue(ref state, state.get_Slots()[index + 1]))));
 			}
 		}
 
@@ -288,7 +288,7 @@ internal partial class FormulaNodes
 				state.PushLevel();
 				ResultWriter second = state.CurrentNode2();
 				arguments[1].BindTo(ref state, second);
-				result.method_15(CellCombiner.ComputeChiSquare(ref state, result, second));
+				result.SetNumber(CellCombiner.ComputeChiSquare(ref state, result, second));
 				state.PopLevel();
 			}
 		}
@@ -301,7 +301,7 @@ internal partial class FormulaNodes
 				state.PushLevel();
 				ResultWriter second = state.CurrentNode2();
 				arguments[1].Emit(ref state, second);
-				result.method_15(CellCombiner.ComputeChiSquare(ref state, result, second));
+				result.SetNumber(CellCombiner.ComputeChiSquare(ref state, result, second));
 				state.PopLevel();
 			}
 		}
@@ -317,7 +317,7 @@ internal partial class FormulaNodes
 				if (CheckExactCount(ref state, 2))
 				{
 					ResultWriter first = state.get_Slots()[state.get_SlotIndex() - 1];
-					first.method_15(CellCombiner.ComputeChiSquare(ref state, first, state.get_Slots()[state.get_SlotIndex()]));
+					first.SetNumber(CellCombiner.ComputeChiSquare(ref state, first, state.get_Slots()[state.get_SlotIndex()]));
 				}
 				// The extra levels are popped even when the count check fails, so a bad call
 				// cannot leave slots behind.
@@ -344,7 +344,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -353,7 +353,7 @@ internal partial class FormulaNodes
 			{
 				// The third argument is counted as cells rather than read as a value, so a range
 				// contributes its size.
-				sink.method_15(TripleCombiner.ComputeZScore(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(TripleCombiner.ComputeZScore(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
 			}
 		}
 
@@ -455,14 +455,14 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				sink.method_15(ConfidenceInterval(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(ConfidenceInterval(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
 			}
 		}
 
@@ -608,7 +608,7 @@ internal partial class FormulaNodes
 				state.PushLevel();
 				ResultWriter second = state.CurrentNode2();
 				arguments[1].BindTo(ref state, second);
-				result.method_15(Covariance(ref state, result, second));
+				result.SetNumber(Covariance(ref state, result, second));
 				state.PopLevel();
 			}
 			else
@@ -625,7 +625,7 @@ internal partial class FormulaNodes
 				state.PushLevel();
 				ResultWriter second = state.CurrentNode2();
 				arguments[1].Emit(ref state, second);
-				result.method_15(Covariance(ref state, result, second));
+				result.SetNumber(Covariance(ref state, result, second));
 				state.PopLevel();
 			}
 			else
@@ -641,7 +641,7 @@ internal partial class FormulaNodes
 				if (CheckExactCount(ref state, 2))
 				{
 					ResultWriter first = state.get_Slots()[state.get_SlotIndex() - 1];
-					first.method_15(Covariance(ref state, first, state.get_Slots()[state.get_SlotIndex()]));
+					first.SetNumber(Covariance(ref state, first, state.get_Slots()[state.get_SlotIndex()]));
 				}
 				state.PopLevels(ArgumentCount() - 1);
 			}
@@ -786,7 +786,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				result.method_15(ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
+				result.SetNumber(ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
 			}
 			else
 			{
@@ -861,7 +861,7 @@ internal partial class FormulaNodes
 			if (CheckExactCount(ref state, 3))
 			{
 				// The third value is passed as a presence test on its slot, not as a number.
-				sink.method_15(ConditionalCombiner.Compute(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), HasContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(ConditionalCombiner.Compute(ref state, GetContextValue(ref state, state.get_Slots()[index]), GetContextValue(ref state, state.get_Slots()[index + 1]), HasContextValue(ref state, state.get_Slots()[index + 2])));
 			}
 			else
 			{
@@ -907,7 +907,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				result.method_15(ChiSquareValue(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
+				result.SetNumber(ChiSquareValue(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
 			}
 			else
 			{
@@ -981,7 +981,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				sink.method_15(ChiSquareValue(ref state, GetContextValue(ref state, state.get_Slots()[index]), CountCells(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(ChiSquareValue(ref state, GetContextValue(ref state, state.get_Slots()[index]), CountCells(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
 			}
 			else
 			{
@@ -1056,7 +1056,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				result.method_15(ComputeInverse(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
+				result.SetNumber(ComputeInverse(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
 			}
 			else
 			{
@@ -1132,7 +1132,7 @@ internal partial class FormulaNodes
 			{
 				// This follows the same slot layout as the other three-argument functions: the
 				// value at index, then counts at index + 1 and index + 2.
-				sink.method_15(ComputeInverse(ref state, GetContextValue(ref state, state.get_Slots()[index]), CountCells(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(ComputeInverse(ref state, GetContextValue(ref state, state.get_Slots()[index]), CountCells(ref state, state.get_Slots()[index + 1]), CountCells(ref state, state.get_Slots()[index + 2])));
 			}
 			else
 			{

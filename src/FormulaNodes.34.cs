@@ -76,7 +76,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         /// <summary>
@@ -136,7 +136,7 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     // This pops every level pushed above baseIndex, including any that
                     // EvaluateRangeArgs added. Skipping it would leak slots into the caller's
@@ -148,7 +148,7 @@ internal partial class FormulaNodes
                 {
                     // FillError rather than SetError is used on a wrong count in the array path,
                     // so that every cell of a spilled result shows the error.
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -171,7 +171,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(ComputeCumulative(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -258,7 +258,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -304,14 +304,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - baseIndex);
                     state.set_IsIterating(wasIterating);
                 }
                 else
                 {
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -330,7 +330,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(ComputeInverseSimple(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 2])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -402,7 +402,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -448,14 +448,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - baseIndex);
                     state.set_IsIterating(wasIterating);
                 }
                 else
                 {
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -474,7 +474,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(QuadrupleMath.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -516,7 +516,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -562,14 +562,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - baseIndex);
                     state.set_IsIterating(wasIterating);
                 }
                 else
                 {
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -588,7 +588,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(TripleMath.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -630,7 +630,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -676,14 +676,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - baseIndex);
                     state.set_IsIterating(wasIterating);
                 }
                 else
                 {
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -702,7 +702,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(state.LogGamma(FormulaNodes.GetContextValue(ref state, state.get_Slots()[index])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -744,7 +744,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -790,14 +790,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - baseIndex);
                     state.set_IsIterating(wasIterating);
                 }
                 else
                 {
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -816,7 +816,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(ComputeHypergeometric(ref state, FormulaNodes.CountCells(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 2]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 3]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 4])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -891,7 +891,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
         internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -937,14 +937,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - baseIndex);
                     state.set_IsIterating(wasIterating);
                 }
                 else
                 {
-                    result.FillError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
             else
@@ -963,7 +963,7 @@ internal partial class FormulaNodes
                 sink.SetNumber(ComputeLogNormal(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target)
         {
@@ -1030,7 +1030,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
     }

@@ -57,7 +57,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
 			if (this.CheckExactCount(ref state, 2)) {
-				sink.method_15(FormulaNodes.PowerFunction3.ComputePower(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
+				sink.SetNumber(FormulaNodes.PowerFunction3.ComputePower(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
 				return;
 			}
 			sink.method_1(state.get_Error());
@@ -104,7 +104,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
 			if (this.CheckExactCount(ref state, 2)) {
-				result.method_15(FormulaNodes.SignedPowerFunction.ComputeSignedPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				result.SetNumber(FormulaNodes.SignedPowerFunction.ComputeSignedPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -152,7 +152,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
 			if (this.CheckExactCount(ref state, 2)) {
-				sink.method_15(FormulaNodes.SignedPowerFunction.ComputeSignedPower(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
+				sink.SetNumber(FormulaNodes.SignedPowerFunction.ComputeSignedPower(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
 				return;
 			}
 			sink.method_1(state.get_Error());
@@ -202,7 +202,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
 			if (this.CheckExactCount(ref state, 2)) {
-				result.method_15(state.ComputeFDistributionInverse(FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				result.SetNumber(state.ComputeFDistributionInverse(FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -250,7 +250,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
 			if (this.CheckExactCount(ref state, 2)) {
-				sink.method_15(state.ComputeFDistributionInverse(FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
+				sink.SetNumber(state.ComputeFDistributionInverse(FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
 				return;
 			}
 			sink.method_1(state.get_Error());
@@ -278,7 +278,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
 			if (this.CheckExactCount(ref state, 2)) {
-				result.method_15(FormulaNodes.SymmetricPowerFunction.ComputeSymmetricPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				result.SetNumber(FormulaNodes.SymmetricPowerFunction.ComputeSymmetricPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -326,7 +326,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
 			if (this.CheckExactCount(ref state, 2)) {
-				sink.method_15(FormulaNodes.SymmetricPowerFunction.ComputeSymmetricPower(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
+				sink.SetNumber(FormulaNodes.SymmetricPowerFunction.ComputeSymmetricPower(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.CountCells(ref state, state.get_Slots()[slotIndex + 1])));
 				return;
 			}
 			sink.method_1(state.get_Error());
@@ -378,7 +378,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
 			if (this.CheckExactCount(ref state, 4)) {
-				result.method_15(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
+				result.SetNumber(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -426,7 +426,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
 			if (this.CheckExactCount(ref state, 4)) {
-				sink.method_15(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[slotIndex + 3])));
+				sink.SetNumber(FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[slotIndex + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[slotIndex + 3])));
 				return;
 			}
 			sink.method_1(state.get_Error());
@@ -450,7 +450,7 @@ internal partial class FormulaNodes {
 		internal ArrayFunctionBase(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FunctionFlags flags, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode owner) : base(engine, kind, flags, args, owner) {
 		}
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
-			result.method_15(this.ReadDouble(ref state));
+			result.SetNumber(this.ReadDouble(ref state));
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			slot.method_114(ref state, this.ReadDouble(ref state));
@@ -608,7 +608,7 @@ internal partial class FormulaNodes {
 			// written instead.
 			if (this.CheckCountRange(ref state, 1, 254)) {
 				this.EvaluateIsolated(ref state, false);
-				result.method_15(state.DateSerial);
+				result.SetNumber(state.DateSerial);
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -616,7 +616,7 @@ internal partial class FormulaNodes {
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result) {
 			if (this.CheckCountRange(ref state, 1, 254)) {
 				this.EvaluateIsolated(ref state, true);
-				result.method_15(state.DateSerial);
+				result.SetNumber(state.DateSerial);
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -655,7 +655,7 @@ internal partial class FormulaNodes {
 				state.Iteration.Owner = this;
 				this.PushArguments(ref state, 2);
 				this.FinalizeDeviation(ref state);
-				state.CurrentNode2().method_15(state.DateSerial);
+				state.CurrentNode2().SetNumber(state.DateSerial);
 				state.Iteration.Total = savedSum;
 				state.Iteration.SecondarySum = savedSquares;
 				state.Iteration.Count = savedCount;

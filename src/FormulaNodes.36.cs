@@ -774,7 +774,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 1, 254))
 			{
 				ComputeMode(ref state, false);
-				result.method_15(state.DateSerial);
+				result.SetNumber(state.DateSerial);
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -785,7 +785,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 1, 254))
 			{
 				ComputeMode(ref state, true);
-				result.method_15(state.DateSerial);
+				result.SetNumber(state.DateSerial);
 				return;
 			}
 			result.method_1(state.get_Error());
@@ -830,7 +830,7 @@ internal partial class FormulaNodes
 					state.Iteration.Owner = this;
 					state.Iteration.Count = 0;
 					PushArguments(ref state, 1);
-					state.CurrentNode2().method_15(FindMostFrequent(ref state, savedValueEnd));
+					state.CurrentNode2().SetNumber(FindMostFrequent(ref state, savedValueEnd));
 					state.Iteration.Count = savedDistinct;
 					state.Iteration.TruncateCounts(savedFrequencyEnd);
 					state.Iteration.Truncate(savedValueEnd);

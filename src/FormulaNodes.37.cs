@@ -107,7 +107,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
 
@@ -119,7 +119,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                sink.SetError(state.get_Error());
+                sink.method_1(state.get_Error());
             }
         }
 
@@ -140,7 +140,7 @@ internal partial class FormulaNodes
                 if (state.HasError())
                 {
                     state.PopLevel();
-                    result.SetError(state.get_Error());
+                    result.method_1(state.get_Error());
                     state.set_IsIterating(iterating);
                     return;
                 }
@@ -170,13 +170,13 @@ internal partial class FormulaNodes
                 }
                 else
                 {
-                    result.SetError(state.get_Error());
+                    result.method_1(state.get_Error());
                 }
                 state.PopLevels(state.get_SlotIndex() - slotIndex);
                 state.set_IsIterating(iterating);
                 return;
             }
-            result.SetError(state.get_Error());
+            result.method_1(state.get_Error());
         }
 
         internal override void EvaluateArray(ref CalcEngine.EvalState state)
@@ -202,7 +202,7 @@ internal partial class FormulaNodes
         {
             if (state.HasError())
             {
-                sink.SetError(state.get_Error());
+                sink.method_1(state.get_Error());
                 return;
             }
             // The Iteration buffer is shared with any enclosing aggregate, so its owner and mode
@@ -262,7 +262,7 @@ internal partial class FormulaNodes
                         }
                         else
                         {
-                            sink.SetNumberChecked(ref state, data[index] + (data[index + 1] - data[index]) * fraction);
+                            sink.method_54(ref state, data[index] + (data[index + 1] - data[index]) * fraction);
                         }
                     }
                     else if (index == count - 1 && global::MathHelper.Compare(ref position, ref floor) == 0)
@@ -335,7 +335,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
 
@@ -356,7 +356,7 @@ internal partial class FormulaNodes
                 if (state.HasError())
                 {
                     state.PopLevel();
-                    result.SetError(state.get_Error());
+                    result.method_1(state.get_Error());
                     state.set_IsIterating(iterating);
                     return;
                 }
@@ -405,13 +405,13 @@ internal partial class FormulaNodes
                 }
                 else
                 {
-                    result.SetError(state.get_Error());
+                    result.method_1(state.get_Error());
                 }
                 state.PopLevels(state.get_SlotIndex() - slotIndex);
                 state.set_IsIterating(iterating);
                 return;
             }
-            result.SetError(state.get_Error());
+            result.method_1(state.get_Error());
         }
 
         internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -421,7 +421,7 @@ internal partial class FormulaNodes
                 ComputePercentRank(ref state, sink, state.get_Slots()[index], state.get_Slots()[index + 1], (ArgumentCount() == 3) ? state.get_Slots()[index + 2] : null);
                 return;
             }
-            sink.SetError(state.get_Error());
+            sink.method_1(state.get_Error());
         }
 
         internal override void EvaluateArray(ref CalcEngine.EvalState state)
@@ -463,7 +463,7 @@ internal partial class FormulaNodes
         {
             if (state.HasError())
             {
-                values.SetError(state.get_Error());
+                values.method_1(state.get_Error());
                 return;
             }
             FormulaNode savedOwner = state.Iteration.Owner;
@@ -476,7 +476,7 @@ internal partial class FormulaNodes
             // Both the number and the digits are read after collection. An error in either is
             // caught by the IsErrorFree check.
             double value = number.EvaluateDouble(ref state);
-            int digits = (significance != null) ? significance.ToInt(ref state) : 3;
+            int digits = (significance != null) ? significance.method_25(ref state) : 3;
             if (state.IsErrorFree() && count != 0 && digits > 0)
             {
                 double[] data = state.Iteration.GetValues();
@@ -614,7 +614,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                result.SetError(state.get_Error());
+                result.method_1(state.get_Error());
             }
         }
 
@@ -643,7 +643,7 @@ internal partial class FormulaNodes
                 if (state.HasError())
                 {
                     state.PopLevel();
-                    result.SetError(state.get_Error());
+                    result.method_1(state.get_Error());
                     state.set_IsIterating(iterating);
                     return;
                 }
@@ -684,13 +684,13 @@ internal partial class FormulaNodes
                 }
                 else
                 {
-                    result.SetError(state.get_Error());
+                    result.method_1(state.get_Error());
                 }
                 state.PopLevels(state.get_SlotIndex() - slotIndex);
                 state.set_IsIterating(iterating);
                 return;
             }
-            result.SetError(state.get_Error());
+            result.method_1(state.get_Error());
         }
 
         internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -701,7 +701,7 @@ internal partial class FormulaNodes
             }
             else
             {
-                sink.SetError(state.get_Error());
+                sink.method_1(state.get_Error());
             }
         }
 
@@ -743,7 +743,7 @@ internal partial class FormulaNodes
         {
             if (state.HasError())
             {
-                sink.SetError(state.get_Error());
+                sink.method_1(state.get_Error());
                 return;
             }
             FormulaNode savedOwner = state.Iteration.Owner;
@@ -799,7 +799,7 @@ internal partial class FormulaNodes
                 }
                 if (match < 0)
                 {
-                    sink.ReportError(ref state, ValueError.NA);
+                    sink.method_42(ref state, ValueError.NA);
                 }
                 else if (ascending)
                 {
@@ -917,13 +917,13 @@ internal partial class FormulaNodes
                     {
                         // A non-integral code is truncated by ToIntChecked. Zero, negatives, 18
                         // and above, and the empty table slots all give #NUM!.
-                        int code = state.ToIntChecked(weekendCode.GetNumber());
+                        int code = state.ToIntChecked(weekendCode.method_14());
                         if (code > 0 && code < 18 && weekendPatterns[code].Length > 0)
                         {
                             weekendCode.SetText(weekendPatterns[code]);
                             return weekendDayCounts[code];
                         }
-                        weekendCode.ReportError(ref state, ValueError.Num);
+                        weekendCode.method_42(ref state, ValueError.Num);
                         break;
                     }
                 case ArgumentKind.Name2:
@@ -940,7 +940,7 @@ internal partial class FormulaNodes
                                 }
                                 else if (pattern.CharAt(i) != '1')
                                 {
-                                    weekendCode.ReportError(ref state, ValueError.Value);
+                                    weekendCode.method_42(ref state, ValueError.Value);
                                     return 0;
                                 }
                             }
@@ -948,19 +948,19 @@ internal partial class FormulaNodes
                             // gives 0 working days without an error.
                             return workdays;
                         }
-                        weekendCode.ReportError(ref state, ValueError.Value);
+                        weekendCode.method_42(ref state, ValueError.Value);
                         break;
                     }
                 case ArgumentKind.Boolean:
-                    if (weekendCode.GetBoolean())
+                    if (weekendCode.method_12())
                     {
                         weekendCode.SetText(weekendPatterns[1]);
                         return weekendDayCounts[1];
                     }
-                    weekendCode.ReportError(ref state, ValueError.Num);
+                    weekendCode.method_42(ref state, ValueError.Num);
                     break;
                 default:
-                    weekendCode.ReportError(ref state, ValueError.Num);
+                    weekendCode.method_42(ref state, ValueError.Num);
                     break;
             }
             return 0;
@@ -1083,14 +1083,14 @@ internal partial class FormulaNodes
                     }
                     else
                     {
-                        result.SetError(state.get_Error());
+                        result.method_1(state.get_Error());
                     }
                     state.PopLevels(state.get_SlotIndex() - slotIndex);
                     state.set_IsIterating(iterating);
                 }
                 else
                 {
-                    result.ReportError(ref state, state.get_Error());
+                    result.method_42(ref state, state.get_Error());
                 }
             }
         }

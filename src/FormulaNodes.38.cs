@@ -219,7 +219,7 @@ internal partial class FormulaNodes
 						arguments[2].BindTo(ref A_0, weekendArg);
 					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
 					if (A_0.IsErrorFree())
-						weekendPattern						= weekendArg.method_16();
+						weekendPattern						= weekendArg.GetText();
 					if (ArgumentCount() == 4)
 					{
 						if (arguments[3].ReturnsNumber())
@@ -300,7 +300,7 @@ internal partial class FormulaNodes
 					ResultWriter	weekendArg						= A_0.get_Slots()[A_1 + 2];
 					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
 					if (A_0.IsErrorFree())
-						weekendPattern						= weekendArg.method_16();
+						weekendPattern						= weekendArg.GetText();
 				}
 				StoreResult(ref A_0, EvaluateNumber(ref A_0, A_0.get_Slots()[A_1]), EvaluateNumber(ref A_0, A_0.get_Slots()[A_1 + 1]), weekendPattern, workdaysPerWeek, ArgumentCount() == 4 ? A_0.get_Slots()[A_1 + 3] : null, A_2);
 			}
@@ -322,7 +322,7 @@ internal partial class FormulaNodes
 						arguments[2].BindTo(ref A_0, weekendArg);
 					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
 					if (A_0.IsErrorFree())
-						weekendPattern						= weekendArg.method_16();
+						weekendPattern						= weekendArg.GetText();
 					if (ArgumentCount() == 4)
 					{
 						A_0.PushLevel();
@@ -358,7 +358,7 @@ internal partial class FormulaNodes
 						arguments[2].BindTo(ref A_0, weekendArg);
 					workdaysPerWeek							= ParseWeekendCode(ref A_0, weekendArg);
 					if (A_0.IsErrorFree())
-						weekendPattern						= weekendArg.method_16();
+						weekendPattern						= weekendArg.GetText();
 					if (ArgumentCount() == 4)
 					{
 						A_0.PushLevel();
@@ -377,7 +377,7 @@ internal partial class FormulaNodes
 		}
 		private void StoreResult(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5, ResultSink A_6)
 		{
-			A_6.method_15(CountWorkdaysBetween(ref A_0, A_1, A_2, A_3, A_4, A_5));
+			A_6.SetNumber(CountWorkdaysBetween(ref A_0, A_1, A_2, A_3, A_4, A_5));
 		}
 		internal double CountWorkdaysBetween(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
 		{
@@ -475,14 +475,14 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
 			// A divisor given in a slot falls back to 0, while an evaluated argument falls back to
 			// 1. A single argument uses 1.
 			if (CheckCountRange(ref A_0, 1, 2) && !A_0.HasError())
-				A_2.method_15(RoundDownToMultiple(ref A_0, FormulaNodes.GetContextValue(ref A_0, A_0.get_Slots()[A_1]), ArgumentCount() == 2 ? FormulaNodes.GetContextValueFallback(ref A_0, A_0.get_Slots()[A_1 + 1], 0d) : 1d));
+				A_2.SetNumber(RoundDownToMultiple(ref A_0, FormulaNodes.GetContextValue(ref A_0, A_0.get_Slots()[A_1]), ArgumentCount() == 2 ? FormulaNodes.GetContextValueFallback(ref A_0, A_0.get_Slots()[A_1 + 1], 0d) : 1d));
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
@@ -540,12 +540,12 @@ internal partial class FormulaNodes
 			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
 		{ }
 
-		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1) => A_1.method_15(ReadDouble(ref A_0));
+		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1) => A_1.SetNumber(ReadDouble(ref A_0));
 
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
 			if (CheckCountRange(ref A_0, 1, 2) && !A_0.HasError())
-				A_2.method_15(RoundUpToMultiple(ref A_0, FormulaNodes.GetContextValue(ref A_0, A_0.get_Slots()[A_1]), ArgumentCount() == 2 ? FormulaNodes.GetContextValueFallback(ref A_0, A_0.get_Slots()[A_1 + 1], 0d) : 1d));
+				A_2.SetNumber(RoundUpToMultiple(ref A_0, FormulaNodes.GetContextValue(ref A_0, A_0.get_Slots()[A_1]), ArgumentCount() == 2 ? FormulaNodes.GetContextValueFallback(ref A_0, A_0.get_Slots()[A_1 + 1], 0d) : 1d));
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
@@ -606,7 +606,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -654,7 +654,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -697,7 +697,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -740,7 +740,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -783,7 +783,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -823,7 +823,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -866,7 +866,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -906,7 +906,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -946,7 +946,7 @@ internal partial class FormulaNodes
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(ReadDouble(ref A_0));
+			A_1.SetNumber(ReadDouble(ref A_0));
 		}
 		/// <summary>
 		/// With 1 to 255 arguments the result is #NAME.

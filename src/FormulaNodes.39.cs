@@ -32,7 +32,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			A_1.method_15(this.ReadDouble(ref A_0));
+			A_1.SetNumber(this.ReadDouble(ref A_0));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)

@@ -327,7 +327,7 @@ internal partial class FormulaNodes {
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             if (this.CheckCountRange(ref state, 6, 8) && !state.HasError()) {
                 // Par defaults to 1000 when the argument is missing.
-                double par = state.Slots[index + 4].IsMissing() ? 1000.0 : this.EvaluateNumber(ref state, state.Slots[index + 4]);
+                double par = state.Slots[index + 4].method_3() ? 1000.0 : this.EvaluateNumber(ref state, state.Slots[index + 4]);
                 // Basis defaults to 0, and the last argument defaults to true.
                 sink.SetNumber(this.ComputeOddPrice(ref state, this.CountCellsValue(ref state, state.Slots[index]), this.CountCellsValue(ref state, state.Slots[index + 1]), this.CountCellsValue(ref state, state.Slots[index + 2]), this.EvaluateNumber(ref state, state.Slots[index + 3]), par, this.CountCellsValue(ref state, state.Slots[index + 5]), (this.ArgumentCount() > 6) ? this.CountCellsValue(ref state, state.Slots[index + 6]) : 0, (this.ArgumentCount() > 7) ? this.EvaluateLogical(ref state, state.Slots[index + 7]) : true));
             }
@@ -463,7 +463,7 @@ internal partial class FormulaNodes {
 
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             if (this.CheckCountRange(ref state, 3, 5) && !state.HasError()) {
-                double par = state.Slots[index + 3].IsMissing() ? 1000.0 : this.EvaluateNumber(ref state, state.Slots[index + 3]);
+                double par = state.Slots[index + 3].method_3() ? 1000.0 : this.EvaluateNumber(ref state, state.Slots[index + 3]);
                 sink.SetNumber(this.ComputeAccruedInterest(ref state, this.CountCellsValue(ref state, state.Slots[index]), this.CountCellsValue(ref state, state.Slots[index + 1]), this.EvaluateNumber(ref state, state.Slots[index + 2]), par, (this.ArgumentCount() == 5) ? this.CountCellsValue(ref state, state.Slots[index + 4]) : 0));
             }
         }

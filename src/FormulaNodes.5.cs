@@ -583,18 +583,18 @@ internal partial class FormulaNodes
 				state.WriteEmpty();
 				break;
 			case ArgumentKind.Number2:
-				state.WriteNumber(value.GetNumber());
+				state.WriteNumber(value.method_14());
 				break;
 			case ArgumentKind.Name2:
 				state.WriteNumber(EvaluateNumber(ref state, value));
 				break;
 			case ArgumentKind.Boolean:
-				PutBoolean(ref state, value.GetBoolean());
+				PutBoolean(ref state, value.method_12());
 				break;
 			case ArgumentKind.ErrorValue:
 				// The error is always recorded. An empty value is pushed in its place only when
 				// the iteration skips errors.
-				state.Error = value.GetError();
+				state.Error = value.method_0();
 				if (state.Iteration.CountsAllValues())
 					state.WriteEmpty();
 				break;
@@ -603,7 +603,7 @@ internal partial class FormulaNodes
 				value.ApplyValueTo(ref state);
 				// A cell or union that resolves to a plain value is pushed again under its new
 				// kind.
-				if (!value.IsReference())
+				if (!value.method_3())
 					PushArgument(ref state, value);
 				break;
 			case ArgumentKind.SheetArea:

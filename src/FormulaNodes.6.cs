@@ -573,9 +573,9 @@ internal partial class FormulaNodes
 				value.Load(ref state, this.arguments[0]);
 
 				// BeginText prepares the writer's text buffer before StoreResult appends to it.
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, value, ref writer.Text);
+				StoreResult(ref state, value, ref writer.struct98_0);
 			}
 		}
 
@@ -586,9 +586,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.LoadSlot(ref state, state.Slots[index]);
 
-				sink.BeginText();
+				sink.method_40();
 
-				StoreResult(ref state, value, ref sink.Text);
+				StoreResult(ref state, value, ref sink.struct98_0);
 			}
 		}
 
@@ -606,14 +606,14 @@ internal partial class FormulaNodes
 
 				FormulaNodes.ResultWriter writer = state.CurrentNode2();
 
-				writer.BeginText();
-				StoreResult(ref state, value, ref writer.Text);
+				writer.method_40();
+				StoreResult(ref state, value, ref writer.struct98_0);
 
 				// Text is copied into the cell slot only on success. Otherwise the slot gets the
 				// recorded error, and any partial text is discarded by PopLevel.
 				if (!state.HasError())
 				{
-					state.WriteCellResult(ref slot, ref writer.Text);
+					state.WriteCellResult(ref slot, ref writer.struct98_0);
 				}
 				else
 				{
@@ -665,9 +665,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.Load(ref state, this.arguments[0]);
 
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, value, ref writer.Text);
+				StoreResult(ref state, value, ref writer.struct98_0);
 			}
 		}
 
@@ -678,9 +678,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.LoadSlot(ref state, state.Slots[index]);
 
-				sink.BeginText();
+				sink.method_40();
 
-				StoreResult(ref state, value, ref sink.Text);
+				StoreResult(ref state, value, ref sink.struct98_0);
 			}
 		}
 
@@ -695,12 +695,12 @@ internal partial class FormulaNodes
 
 				FormulaNodes.ResultWriter writer = state.CurrentNode2();
 
-				writer.BeginText();
-				StoreResult(ref state, value, ref writer.Text);
+				writer.method_40();
+				StoreResult(ref state, value, ref writer.struct98_0);
 
 				if (!state.HasError())
 				{
-					state.WriteCellResult(ref slot, ref writer.Text);
+					state.WriteCellResult(ref slot, ref writer.struct98_0);
 				}
 				else
 				{
@@ -750,9 +750,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex divisor = default(FormulaNodes.Complex);
 				divisor.Load(ref state, this.arguments[1]);
 
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, dividend, divisor, ref writer.Text);
+				StoreResult(ref state, dividend, divisor, ref writer.struct98_0);
 			}
 		}
 
@@ -767,9 +767,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex divisor = default(FormulaNodes.Complex);
 				divisor.LoadSlot(ref state, state.Slots[index + 1]);
 
-				sink.BeginText();
+				sink.method_40();
 
-				StoreResult(ref state, dividend, divisor, ref sink.Text);
+				StoreResult(ref state, dividend, divisor, ref sink.struct98_0);
 			}
 		}
 
@@ -788,11 +788,11 @@ internal partial class FormulaNodes
 
 				// Unlike the one-argument text nodes, BeginText is not called on this writer
 				// before StoreResult.
-				StoreResult(ref state, dividend, divisor, ref writer.Text);
+				StoreResult(ref state, dividend, divisor, ref writer.struct98_0);
 
 				if (!state.HasError())
 				{
-					state.WriteCellResult(ref slot, ref writer.Text);
+					state.WriteCellResult(ref slot, ref writer.struct98_0);
 				}
 				else
 				{
@@ -843,9 +843,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.Load(ref state, this.arguments[0]);
 
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, value, ref writer.Text);
+				StoreResult(ref state, value, ref writer.struct98_0);
 			}
 		}
 
@@ -856,9 +856,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.LoadSlot(ref state, state.Slots[index]);
 
-				sink.BeginText();
+				sink.method_40();
 
-				StoreResult(ref state, value, ref sink.Text);
+				StoreResult(ref state, value, ref sink.struct98_0);
 			}
 		}
 
@@ -873,12 +873,12 @@ internal partial class FormulaNodes
 
 				FormulaNodes.ResultWriter writer = state.CurrentNode2();
 
-				writer.BeginText();
-				StoreResult(ref state, value, ref writer.Text);
+				writer.method_40();
+				StoreResult(ref state, value, ref writer.struct98_0);
 
 				if (!state.HasError())
 				{
-					state.WriteCellResult(ref slot, ref writer.Text);
+					state.WriteCellResult(ref slot, ref writer.struct98_0);
 				}
 				else
 				{
@@ -924,9 +924,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.Load(ref state, this.arguments[0]);
 
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, value, ref writer.Text);
+				StoreResult(ref state, value, ref writer.struct98_0);
 			}
 		}
 
@@ -937,9 +937,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.LoadSlot(ref state, state.Slots[index]);
 
-				sink.BeginText();
+				sink.method_40();
 
-				StoreResult(ref state, value, ref sink.Text);
+				StoreResult(ref state, value, ref sink.struct98_0);
 			}
 		}
 
@@ -954,12 +954,12 @@ internal partial class FormulaNodes
 
 				FormulaNodes.ResultWriter writer = state.CurrentNode2();
 
-				writer.BeginText();
-				StoreResult(ref state, value, ref writer.Text);
+				writer.method_40();
+				StoreResult(ref state, value, ref writer.struct98_0);
 
 				if (!state.HasError())
 				{
-					state.WriteCellResult(ref slot, ref writer.Text);
+					state.WriteCellResult(ref slot, ref writer.struct98_0);
 				}
 				else
 				{
@@ -1005,9 +1005,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.Load(ref state, this.arguments[0]);
 
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, value, ref writer.Text);
+				StoreResult(ref state, value, ref writer.struct98_0);
 			}
 		}
 
@@ -1018,9 +1018,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.LoadSlot(ref state, state.Slots[index]);
 
-				sink.BeginText();
+				sink.method_40();
 
-				StoreResult(ref state, value, ref sink.Text);
+				StoreResult(ref state, value, ref sink.struct98_0);
 			}
 		}
 
@@ -1035,12 +1035,12 @@ internal partial class FormulaNodes
 
 				FormulaNodes.ResultWriter writer = state.CurrentNode2();
 
-				writer.BeginText();
-				StoreResult(ref state, value, ref writer.Text);
+				writer.method_40();
+				StoreResult(ref state, value, ref writer.struct98_0);
 
 				if (!state.HasError())
 				{
-					state.WriteCellResult(ref slot, ref writer.Text);
+					state.WriteCellResult(ref slot, ref writer.struct98_0);
 				}
 				else
 				{
@@ -1086,9 +1086,9 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.Load(ref state, this.arguments[0]);
 
-				writer.BeginText();
+				writer.method_40();
 
-				StoreResult(ref state, value, ref writer.Text);
+				StoreResult(ref state, value, ref writer.struct98_0);
 			}
 		}
 	}

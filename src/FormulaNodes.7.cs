@@ -293,7 +293,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            writer.method_15((double) this.ReadDouble(ref state));
+            writer.SetNumber((double) this.ReadDouble(ref state));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -306,7 +306,7 @@ internal partial class FormulaNodes
                 // the sink is left as it is, with the error in state.
                 if (!state.HasError())
                 {
-                    sink.method_15(this.ReadValue(ref state, value));
+                    sink.SetNumber(this.ReadValue(ref state, value));
                 }
             }
         }
@@ -738,7 +738,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            writer.method_15((double) this.ReadDouble(ref state));
+            writer.SetNumber((double) this.ReadDouble(ref state));
         }
 
         internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -749,7 +749,7 @@ internal partial class FormulaNodes
                 argument.ApplyValueLite(ref state);
                 if (!state.HasError())
                 {
-                    sink.method_15(this.ComputeValue(ref state, argument));
+                    sink.SetNumber(this.ComputeValue(ref state, argument));
                 }
             }
         }
@@ -1068,7 +1068,7 @@ internal partial class FormulaNodes
                 case ArgumentKind.Name2:
                 {
                     double weight = 1.0;
-                    CharBuffer text = value.method_16();
+                    CharBuffer text = value.GetText();
                     int index = text.Length();
                     // Text longer than ten characters is #NUM!, matching the ten-digit cap on
                     // numeric input. Empty text skips the loop and yields 0.

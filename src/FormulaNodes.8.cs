@@ -398,7 +398,7 @@ internal partial class FormulaNodes
         #region Base Class Overrides
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
         {
@@ -408,7 +408,7 @@ internal partial class FormulaNodes
                 double order = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
                 if (!state.HasError())
                 {
-                    sink.method_15(ComputeDistribution(ref state, x, order));
+                    sink.SetNumber(ComputeDistribution(ref state, x, order));
                 }
             }
         }
@@ -966,7 +966,7 @@ internal partial class FormulaNodes
         #region Base Class Overrides
         internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            writer.method_15(ReadDouble(ref state));
+            writer.SetNumber(ReadDouble(ref state));
         }
         internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
         {
@@ -976,7 +976,7 @@ internal partial class FormulaNodes
                 double order = this.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
                 if (!state.HasError())
                 {
-                    sink.method_15(ComputeDistribution(ref state, x, order));
+                    sink.SetNumber(ComputeDistribution(ref state, x, order));
                 }
             }
         }

@@ -14,7 +14,7 @@ internal partial class FormulaNodes
 			double n = EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeBesselK(ref state, x, n));
+				result.SetNumber(this.ComputeBesselK(ref state, x, n));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result)
@@ -220,7 +220,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
@@ -231,7 +231,7 @@ internal partial class FormulaNodes
 			double n = EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeBesselY(ref state, x, n));
+				result.SetNumber(this.ComputeBesselY(ref state, x, n));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result)
@@ -406,7 +406,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
@@ -418,7 +418,7 @@ internal partial class FormulaNodes
 			double value = EvaluateNumber(ref state, state.get_Slots()[index + 2]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeYield(ref state, settlement, maturity, value));
+				result.SetNumber(this.ComputeYield(ref state, settlement, maturity, value));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result)
@@ -554,7 +554,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
@@ -568,7 +568,7 @@ internal partial class FormulaNodes
 				upper = EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeNormalDifference(ref state, lower, upper));
+				result.SetNumber(this.ComputeNormalDifference(ref state, lower, upper));
 		}
 
 		/// <summary>
@@ -615,7 +615,7 @@ internal partial class FormulaNodes
 				upper = upperWriter.EvaluateDouble(ref state);
 			}
 
-			result.method_15(this.ComputeNormalDifference(ref state, lower, upper));
+			result.SetNumber(this.ComputeNormalDifference(ref state, lower, upper));
 			state.PopLevels(state.get_SlotIndex() - level);
 			state.set_IsIterating(flag);
 		}
@@ -726,7 +726,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
@@ -736,7 +736,7 @@ internal partial class FormulaNodes
 			double x = EvaluateNumber(ref state, state.get_Slots()[index]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeErf(ref state, x));
+				result.SetNumber(this.ComputeErf(ref state, x));
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
@@ -762,7 +762,7 @@ internal partial class FormulaNodes
 			else
 				node.BindTo(ref state, writer);
 			double x = writer.EvaluateDouble(ref state);
-			result.method_15(this.ComputeErf(ref state, x));
+			result.SetNumber(this.ComputeErf(ref state, x));
 			state.PopLevel();
 			state.set_IsIterating(flag);
 		}
@@ -806,7 +806,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
@@ -817,7 +817,7 @@ internal partial class FormulaNodes
 			double npery = EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeEffectiveRate(ref state, nominal_rate, npery));
+				result.SetNumber(this.ComputeEffectiveRate(ref state, nominal_rate, npery));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result)
@@ -867,7 +867,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
@@ -878,7 +878,7 @@ internal partial class FormulaNodes
 			double npery = EvaluateNumber(ref state, state.get_Slots()[index + 1]);
 
 			if (!state.HasError())
-				result.method_15(this.ComputeNominalRate(ref state, effect_rate, npery));
+				result.SetNumber(this.ComputeNominalRate(ref state, effect_rate, npery));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result)
@@ -928,7 +928,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.method_15(ReadDouble(ref state));
+			result.SetNumber(ReadDouble(ref state));
 		}
 	}
 }

@@ -82,7 +82,7 @@ internal partial class FormulaNodes
 			{
 				// Slots index, index + 1 and index + 2 hold the three arguments in order; all
 				// three are read as numbers and passed to the lognormal computation.
-				sink.method_15(FormulaNodes.LogNormalFunction.ComputeLogNormal(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(FormulaNodes.LogNormalFunction.ComputeLogNormal(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
 				return;
 			}
 			sink.method_1(state.get_Error());

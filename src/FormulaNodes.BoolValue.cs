@@ -25,7 +25,7 @@ internal partial class FormulaNodes
 
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
 		{
-			result.SetBoolean(this.value);
+			result.method_13(this.value);
 		}
 
 		internal override bool ReadBool(ref CalcEngine.EvalState state)

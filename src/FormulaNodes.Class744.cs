@@ -11,12 +11,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.SetNumber(ref state, this.left.ReadDouble(ref state) + this.right.ReadDouble(ref state));
+			result.method_54(ref state, this.left.ReadDouble(ref state) + this.right.ReadDouble(ref state));
 		}
 
 		internal override void ApplyPair(ref CalcEngine.EvalState state, ResultWriter first, ResultWriter second, ResultSink sink)
 		{
-			sink.SetNumber(ref state, first.EvaluateDouble(ref state) + second.EvaluateDouble(ref state));
+			sink.method_54(ref state, first.EvaluateDouble(ref state) + second.EvaluateDouble(ref state));
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)

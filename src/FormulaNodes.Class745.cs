@@ -14,12 +14,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.SetNumber(ref state, this.constant + this.right.ReadDouble(ref state));
+			result.method_54(ref state, this.constant + this.right.ReadDouble(ref state));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter input, ResultSink sink)
 		{
-			sink.SetNumber(ref state, this.constant + input.EvaluateDouble(ref state));
+			sink.method_54(ref state, this.constant + input.EvaluateDouble(ref state));
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)

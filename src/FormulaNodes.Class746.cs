@@ -14,12 +14,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			result.SetNumber(ref state, this.left.ReadDouble(ref state) + this.constant);
+			result.method_54(ref state, this.left.ReadDouble(ref state) + this.constant);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter input, ResultSink sink)
 		{
-			sink.SetNumber(ref state, input.EvaluateDouble(ref state) + this.constant);
+			sink.method_54(ref state, input.EvaluateDouble(ref state) + this.constant);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)

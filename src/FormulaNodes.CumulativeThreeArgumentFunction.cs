@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 3))
 			{
-				target.method_15(FormulaNodes.CumulativeThreeArgumentFunction.ComputePowerDistribution(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[2])));
+				target.SetNumber(FormulaNodes.CumulativeThreeArgumentFunction.ComputePowerDistribution(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[2])));
 				return;
 			}
 			target.method_1(state.get_Error());
@@ -93,7 +93,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 3))
 			{
-				sink.method_15(FormulaNodes.CumulativeThreeArgumentFunction.ComputePowerDistribution(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(FormulaNodes.CumulativeThreeArgumentFunction.ComputePowerDistribution(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 2])));
 				return;
 			}
 			sink.method_1(state.get_Error());

@@ -20,12 +20,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetBoolean(!this.operand.ReadBool(ref state));
+			writer.method_13(!this.operand.ReadBool(ref state));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
-			sink.SetBoolean(!argument.EvaluateBoolean(ref state));
+			sink.method_13(!argument.EvaluateBoolean(ref state));
 		}
 
 		internal override bool ReadBool(ref CalcEngine.EvalState state)
@@ -79,7 +79,7 @@ internal partial class FormulaNodes
 					sink.SetNumber(argument.LogicalValue ? 1.0 : 0.0);
 					break;
 				case ArgumentKind.ErrorValue:
-					sink.ReportError(ref state, argument.GetError());
+					sink.method_42(ref state, argument.method_0());
 					break;
 				default:
 					sink.SetNumber(0.0);
@@ -117,10 +117,10 @@ internal partial class FormulaNodes
 			{
 				case ArgumentKind.Name2:
 					if (!object.ReferenceEquals(argument, sink))
-						sink.SetText(ref argument.Text);
+						sink.SetText(ref argument.struct98_0);
 					break;
 				case ArgumentKind.ErrorValue:
-					sink.ReportError(ref state, argument.GetError());
+					sink.method_42(ref state, argument.method_0());
 					break;
 				default:
 					sink.SetText("");
@@ -168,7 +168,7 @@ internal partial class FormulaNodes
 			if (kind == ArgumentKind.ErrorValue)
 				sink.SetNumber((double)(int)error);
 			else
-				sink.ReportError(ref state, ValueError.NA);
+				sink.method_42(ref state, ValueError.NA);
 		}
 	}
 }

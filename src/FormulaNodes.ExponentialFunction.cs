@@ -267,12 +267,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetValidatedNumber(ref state, FormulaNodes.StandardNormalCdf(this.operand.ReadDouble(ref state)));
+			writer.method_54(ref state, FormulaNodes.StandardNormalCdf(this.operand.ReadDouble(ref state)));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
-			sink.SetValidatedNumber(ref state, FormulaNodes.StandardNormalCdf(argument.EvaluateDouble(ref state)));
+			sink.method_54(ref state, FormulaNodes.StandardNormalCdf(argument.EvaluateDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -298,12 +298,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetValidatedNumber(ref state, FormulaNodes.StandardNormalQuantile(this.operand.ReadDouble(ref state)));
+			writer.method_54(ref state, FormulaNodes.StandardNormalQuantile(this.operand.ReadDouble(ref state)));
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
-			sink.SetValidatedNumber(ref state, FormulaNodes.StandardNormalQuantile(argument.EvaluateDouble(ref state)));
+			sink.method_54(ref state, FormulaNodes.StandardNormalQuantile(argument.EvaluateDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

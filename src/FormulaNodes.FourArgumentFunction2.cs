@@ -23,7 +23,7 @@ internal partial class FormulaNodes
 			{
 				// Arguments are evaluated left to right inside the call, so an error raised by an
 				// earlier argument is already in state when the later ones are read.
-				target.method_15(FormulaNodes.FourArgumentMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
+				target.SetNumber(FormulaNodes.FourArgumentMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
 				return;
 			}
 			target.method_1(state.get_Error());
@@ -96,7 +96,7 @@ internal partial class FormulaNodes
 			{
 				// Slots index through index + 2 are read as numbers and index + 3 as the boolean
 				// flag, in the same order as BindTo.
-				sink.method_15(FormulaNodes.FourArgumentMath.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
+				sink.SetNumber(FormulaNodes.FourArgumentMath.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
 				return;
 			}
 			sink.method_1(state.get_Error());

@@ -424,7 +424,7 @@ internal partial class FormulaNodes
 						else
 						{
 							if (kind == ArgumentKind.ErrorValue)
-								state.set_Error(cell.GetError());
+								state.set_Error(cell.method_0());
 							product = 0.0;
 						}
 					}

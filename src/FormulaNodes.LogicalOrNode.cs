@@ -63,12 +63,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetBoolean(this.EvaluateAll(ref state));
+			writer.method_13(this.EvaluateAll(ref state));
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetBoolean(this.EvaluateAllSlow(ref state, true));
+			writer.method_13(this.EvaluateAllSlow(ref state, true));
 		}
 
 		internal override bool ReadBool(ref CalcEngine.EvalState state)

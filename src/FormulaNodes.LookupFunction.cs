@@ -250,7 +250,7 @@ internal partial class FormulaNodes
 			int start = this.ArgumentCount() > 2 ? state.ToIntChecked(state.get_Slots()[index + 2].EvaluateDouble(ref state)) : 1;
 			findText.WriteToBuffer(ref state);
 			withinText.WriteToBuffer(ref state);
-			sink.SetNumber(Search(ref state, ref findText.Text, ref withinText.Text, start, this.IgnoresCase()));
+			sink.SetNumber(Search(ref state, ref findText.struct98_0, ref withinText.struct98_0, start, this.IgnoresCase()));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -263,7 +263,7 @@ internal partial class FormulaNodes
 			this.arguments[1].BindTo(ref state, withinText);
 			withinText.WriteToBuffer(ref state);
 			int start = this.ArgumentCount() > 2 ? this.arguments[2].ReadIndex(ref state) : 1;
-			double result = Search(ref state, ref findText.Text, ref withinText.Text, start, this.IgnoresCase());
+			double result = Search(ref state, ref findText.struct98_0, ref withinText.struct98_0, start, this.IgnoresCase());
 			state.PopTwoLevels();
 			return result;
 		}

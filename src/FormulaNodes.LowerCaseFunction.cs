@@ -21,15 +21,15 @@ internal partial class FormulaNodes
 		{
 			this.operand.BindTo(ref state, writer);
 			writer.WriteToBuffer(ref state);
-			ToLower(state.GetWorkbookCalculator(), ref writer.Text);
+			ToLower(state.GetWorkbookCalculator(), ref writer.struct98_0);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
 			argument.WriteToBuffer(ref state);
-			ToLower(state.GetWorkbookCalculator(), ref argument.Text);
+			ToLower(state.GetWorkbookCalculator(), ref argument.struct98_0);
 			if (!object.ReferenceEquals(argument, sink))
-				sink.SetText(ref argument.Text);
+				sink.SetText(ref argument.struct98_0);
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -65,15 +65,15 @@ internal partial class FormulaNodes
 		{
 			this.operand.BindTo(ref state, writer);
 			writer.WriteToBuffer(ref state);
-			ToProper(state.GetWorkbookCalculator(), ref writer.Text);
+			ToProper(state.GetWorkbookCalculator(), ref writer.struct98_0);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
 			argument.WriteToBuffer(ref state);
-			ToProper(state.GetWorkbookCalculator(), ref argument.Text);
+			ToProper(state.GetWorkbookCalculator(), ref argument.struct98_0);
 			if (!object.ReferenceEquals(argument, sink))
-				sink.SetText(ref argument.Text);
+				sink.SetText(ref argument.struct98_0);
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -119,15 +119,15 @@ internal partial class FormulaNodes
 		{
 			this.operand.BindTo(ref state, writer);
 			writer.WriteToBuffer(ref state);
-			TrimSpaces(ref writer.Text);
+			TrimSpaces(ref writer.struct98_0);
 		}
 
 		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter argument, ResultSink sink)
 		{
 			argument.WriteToBuffer(ref state);
-			TrimSpaces(ref argument.Text);
+			TrimSpaces(ref argument.struct98_0);
 			if (!object.ReferenceEquals(argument, sink))
-				sink.SetText(ref argument.Text);
+				sink.SetText(ref argument.struct98_0);
 		}
 
 		internal override void Accept(CalcEngine engine)

@@ -73,7 +73,7 @@ internal partial class FormulaNodes
 					ArgumentKind kind = cell.GetKind();
 					if (kind != ArgumentKind.Number2)
 					{
-						state.set_Error(kind == ArgumentKind.ErrorValue ? cell.GetError() : ValueError.Value);
+						state.set_Error(kind == ArgumentKind.ErrorValue ? cell.method_0() : ValueError.Value);
 						break;
 					}
 					matrix[row, column] = cell.NumericValue;

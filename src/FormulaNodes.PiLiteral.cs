@@ -19,12 +19,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.ReportError(ref state, SpreadsheetGear.ValueError.NA);
+			writer.method_42(ref state, SpreadsheetGear.ValueError.NA);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.ReportError(ref state, SpreadsheetGear.ValueError.NA);
+			writer.method_42(ref state, SpreadsheetGear.ValueError.NA);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -92,12 +92,12 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetBoolean(false);
+			writer.method_13(false);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetBoolean(false);
+			writer.method_13(false);
 		}
 
 		internal override bool ReadBool(ref CalcEngine.EvalState state)

@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 			if (this.CheckExactCount(ref state, 2))
 			{
 				// The second argument is read as an integer count before ComputePower sees it.
-				target.method_15(FormulaNodes.PowerFunction3.ComputePower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				target.SetNumber(FormulaNodes.PowerFunction3.ComputePower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			target.method_1(state.get_Error());

@@ -190,7 +190,7 @@ internal partial class FormulaNodes
 			for (int row = 0; row < cells.Rows(); row++)
 			{
 				for (int column = 0; column <= variables; column++)
-					cells.GetCell(row, column).ReportError(ref state, ValueError.NA);
+					cells.GetCell(row, column).method_42(ref state, ValueError.NA);
 			}
 			for (int column = 0; column <= variables; column++)
 			{
@@ -278,7 +278,7 @@ internal partial class FormulaNodes
 		private static void SetValue(ref CalcEngine.EvalState state, ResultSink cell, double value)
 		{
 			if (double.IsNaN(value) || double.IsInfinity(value))
-				cell.ReportError(ref state, ValueError.Num);
+				cell.method_42(ref state, ValueError.Num);
 			else
 				cell.SetNumber(value);
 		}

@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 4))
 			{
-				target.method_15(FormulaNodes.ScaledFourArgumentFunction.ComputeDistribution(ref state, FormulaNodes.EvaluateCount(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
+				target.SetNumber(FormulaNodes.ScaledFourArgumentFunction.ComputeDistribution(ref state, FormulaNodes.EvaluateCount(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
 				return;
 			}
 			target.method_1(state.get_Error());
@@ -95,7 +95,7 @@ internal partial class FormulaNodes
 			{
 				// The first two slots are counted as integers and the fourth is read as the
 				// cumulative flag, matching the argument order of ComputeDistribution.
-				sink.method_15(FormulaNodes.ScaledFourArgumentFunction.ComputeDistribution(ref state, FormulaNodes.CountCells(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
+				sink.SetNumber(FormulaNodes.ScaledFourArgumentFunction.ComputeDistribution(ref state, FormulaNodes.CountCells(ref state, state.get_Slots()[index]), FormulaNodes.CountCells(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 3])));
 				return;
 			}
 			sink.method_1(state.get_Error());

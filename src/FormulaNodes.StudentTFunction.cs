@@ -72,7 +72,7 @@ internal partial class FormulaNodes
 			writer.WriteToBuffer(ref state);
 			int start = this.secondArgument.ReadIndex(ref state);
 			int count = this.thirdArgument.ReadIndex(ref state);
-			Slice(ref state, ref writer.Text, start, count);
+			Slice(ref state, ref writer.struct98_0, start, count);
 		}
 
 		/// <summary>
@@ -86,8 +86,8 @@ internal partial class FormulaNodes
 			int start = state.ToIntChecked(state.get_Slots()[index + 1].EvaluateDouble(ref state));
 			int count = state.ToIntChecked(state.get_Slots()[index + 2].EvaluateDouble(ref state));
 			if (!object.ReferenceEquals(sink, source))
-				sink.SetText(ref source.Text);
-			Slice(ref state, ref sink.Text, start, count);
+				sink.SetText(ref source.struct98_0);
+			Slice(ref state, ref sink.struct98_0, start, count);
 		}
 
 		internal override void Accept(CalcEngine engine)

@@ -33,7 +33,7 @@ internal partial class FormulaNodes
 		{
 			first.WriteToBuffer(ref state);
 			second.WriteToBuffer(ref state);
-			sink.SetBoolean(first.Text.Equals(ref second.Text));
+			sink.method_13(first.struct98_0.Equals(ref second.struct98_0));
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -83,19 +83,19 @@ internal partial class FormulaNodes
 			switch (value.GetKind())
 			{
 				case ArgumentKind.ErrorValue:
-					sink.ReportError(ref state, value.GetError());
+					sink.method_42(ref state, value.method_0());
 					return;
 				case ArgumentKind.Name2:
 				{
 					double number = 0.0;
-					FormulaCursor cursor = new FormulaCursor(state.GetWorkbookCalculator(), value.Text);
+					FormulaCursor cursor = new FormulaCursor(state.GetWorkbookCalculator(), value.struct98_0);
 					cursor.SkipSpaces();
 					if (cursor.ParseNumberFlags(ref number, false, false) != FormulaCursor.NumberParseFlags.Invalid && cursor.IsAtEndAfterSpaces())
 						value.SetNumber(number);
 					break;
 				}
 			}
-			NumberFormat2 numberFormat = ParseFormat(ref state, ref format.Text);
+			NumberFormat2 numberFormat = ParseFormat(ref state, ref format.struct98_0);
 			if (numberFormat != null)
 				WriteFormatted(ref state, numberFormat, value, sink);
 		}
@@ -114,7 +114,7 @@ internal partial class FormulaNodes
 			NumberFormat2 format = state.GetBuffer();
 			FormulaCursor cursor = new FormulaCursor(state.GetWorkbookCalculator(), code);
 			state.PushLevel();
-			bool parsed = format.ParseSections(state.Book, ref cursor, ref state.CurrentNode2().Text, false);
+			bool parsed = format.ParseSections(state.Book, ref cursor, ref state.CurrentNode2().struct98_0, false);
 			state.PopLevel();
 			if (parsed)
 				return format;

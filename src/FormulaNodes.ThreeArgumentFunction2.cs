@@ -23,7 +23,7 @@ internal partial class FormulaNodes
 			{
 				// All three arguments go through EvaluateNumber, so non-numeric input is converted
 				// or turned into an error before the series computation runs.
-				target.method_15(FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
+				target.SetNumber(FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
 				return;
 			}
 			target.method_1(state.get_Error());
@@ -96,7 +96,7 @@ internal partial class FormulaNodes
 			{
 				// The three consecutive slots starting at index hold this element's arguments in
 				// argument order.
-				sink.method_15(FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.GetContextValue(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 2])));
 				return;
 			}
 			sink.method_1(state.get_Error());

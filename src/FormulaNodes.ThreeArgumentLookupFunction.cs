@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 			{
 				// The first argument is read as an integer count, so fractional input is converted
 				// by EvaluateCount before the computation sees it.
-				target.method_15(FormulaNodes.ThreeArgumentLookup.Compute(ref state, FormulaNodes.EvaluateCount(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[2])));
+				target.SetNumber(FormulaNodes.ThreeArgumentLookup.Compute(ref state, FormulaNodes.EvaluateCount(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[2])));
 				return;
 			}
 			target.method_1(state.get_Error());
@@ -95,7 +95,7 @@ internal partial class FormulaNodes
 			{
 				// CountCells, GetContextValue and HasContextValue read the count, the number and
 				// the flag from three consecutive slots.
-				sink.method_15(FormulaNodes.ThreeArgumentLookup.Compute(ref state, FormulaNodes.CountCells(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 2])));
+				sink.SetNumber(FormulaNodes.ThreeArgumentLookup.Compute(ref state, FormulaNodes.CountCells(ref state, state.get_Slots()[index]), FormulaNodes.GetContextValue(ref state, state.get_Slots()[index + 1]), FormulaNodes.HasContextValue(ref state, state.get_Slots()[index + 2])));
 				return;
 			}
 			sink.method_1(state.get_Error());

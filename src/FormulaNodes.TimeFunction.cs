@@ -80,11 +80,11 @@ internal partial class FormulaNodes
 			argument.ApplyValueTo(ref state);
 			double time = 0.0;
 			if (argument.GetKind() == ArgumentKind.ErrorValue)
-				sink.ReportError(ref state, argument.GetError());
-			else if (state.IsErrorFree() && argument.GetKind() == ArgumentKind.Name2 && state.TryGetFraction(ref argument.Text, ref time))
+				sink.method_42(ref state, argument.method_0());
+			else if (state.IsErrorFree() && argument.GetKind() == ArgumentKind.Name2 && state.TryGetFraction(ref argument.struct98_0, ref time))
 				sink.SetNumber(time);
 			else
-				sink.ReportError(ref state, ValueError.Value);
+				sink.method_42(ref state, ValueError.Value);
 		}
 	}
 }

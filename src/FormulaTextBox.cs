@@ -137,20 +137,14 @@ internal class FormulaTextBox : System.Windows.Forms.TextBox, ISynchronizedInvok
         }
     }
 
-    bool ISynchronizedInvoke.ContainsFocus
+    bool ISynchronizedInvoke.ContainsFocus()
     {
-        get
-        {
-            return this.ContainsFocus;
-        }
+        return this.ContainsFocus;
     }
 
-    bool ISynchronizedInvoke.Focused
+    bool ISynchronizedInvoke.IsFocused()
     {
-        get
-        {
-            return this.Focused;
-        }
+        return this.Focused;
     }
 
     /// <summary>
@@ -165,40 +159,32 @@ internal class FormulaTextBox : System.Windows.Forms.TextBox, ISynchronizedInvok
         }
     }
 
-    FloatPoint2 ISynchronizedInvoke.MouseState
+    FloatPoint2 ISynchronizedInvoke.GetLocation()
     {
-        get
-        {
-            return FloatPoint2.Empty;
-        }
-        set
-        {
-        }
+        return FloatPoint2.Empty;
+    }
+
+    void ISynchronizedInvoke.SetLocation(FloatPoint2 value)
+    {
     }
 
     void ISynchronizedInvoke.BeginInvoke(Delegate method, object[] args)
     {
     }
 
-    void ISynchronizedInvoke.SetFocus()
+    void ISynchronizedInvoke.Focus()
     {
         this.Focus();
     }
 
-    bool ITextEditor.PreMultiplyAlpha
+    bool ITextEditor.IsFontSet()
     {
-        get
-        {
-            return false;
-        }
+        return false;
     }
 
-    IFont ITextEditor.MiniTextFont
+    IFont ITextEditor.GetFont()
     {
-        get
-        {
-            return null;
-        }
+        return null;
     }
 
     int ITextEditor.SelectionLength
@@ -217,7 +203,7 @@ internal class FormulaTextBox : System.Windows.Forms.TextBox, ISynchronizedInvok
         }
     }
 
-    void ITextEditor.PrepareVisitColors()
+    void ITextEditor.InsertLineBreak()
     {
     }
 
@@ -239,7 +225,7 @@ internal class FormulaTextBox : System.Windows.Forms.TextBox, ISynchronizedInvok
     /// <summary>
     /// Places the caret after the last character with an empty selection; no text ends up selected.
     /// </summary>
-    void ITextEditor.SelectAll()
+    void ITextEditor.MoveCaretToEnd()
     {
         this.Select(this.Text.Length, 0);
     }
@@ -249,7 +235,7 @@ internal class FormulaTextBox : System.Windows.Forms.TextBox, ISynchronizedInvok
         this.Select(start, length);
     }
 
-    void ITextEditor.SetFromRefText(EditSnapshot snapshot)
+    void ITextEditor.ApplySnapshot(EditSnapshot snapshot)
     {
         LoadSnapshot(snapshot);
     }

@@ -546,17 +546,17 @@ internal class GridLayout
 	/// </summary>
 	internal IntRectangle GetRangeBounds(CellRange range, bool extend)
 	{
-		if (!extend && !this.IsVisible(range.Top, range.FirstColumn, range.Bottom, range.LastColumn))
+		if (!extend && !this.IsVisible(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn()))
 		{
 			return IntRectangle.Empty;
 		}
 		ViewMetrics metrics = null;
 		try
 		{
-			int left = this.columns.GetPosition(range.FirstColumn, extend, ref metrics);
-			int right = this.columns.GetPosition(range.LastColumn + 1, extend, ref metrics);
-			int top = this.rows.GetPosition(range.Top, extend, ref metrics);
-			int bottom = this.rows.GetPosition(range.Bottom + 1, extend, ref metrics);
+			int left = this.columns.GetPosition(range.FirstColumn(), extend, ref metrics);
+			int right = this.columns.GetPosition(range.LastColumn() + 1, extend, ref metrics);
+			int top = this.rows.GetPosition(range.Top(), extend, ref metrics);
+			int bottom = this.rows.GetPosition(range.Bottom() + 1, extend, ref metrics);
 			return IntRectangle.FromLTRB(left, top, right, bottom);
 		}
 		finally
@@ -976,9 +976,9 @@ internal class GridLayout
 		}
 		if (vertical)
 		{
-			return new CellRange(first, visible.FirstColumn, last, visible.LastColumn);
+			return new CellRange(first, visible.FirstColumn(), last, visible.LastColumn());
 		}
-		return new CellRange(visible.Top, first, visible.Bottom, last);
+		return new CellRange(visible.Top(), first, visible.Bottom(), last);
 	}
 
 	/// <summary>

@@ -78,7 +78,7 @@ internal abstract class HyperlinkTool : InteractionTool
 			{
 				// When the editor can commit and the tab is not the active sheet, nothing is
 				// selected here.
-				if (this.GetRangeInfo().CanCommit() && !tab.IsActiveSheet())
+				if (this.GetRangeInfo().CanCommit() && !tab.CanActivate())
 				{
 					CommonHelpers.DoNothing();
 				}
@@ -90,7 +90,7 @@ internal abstract class HyperlinkTool : InteractionTool
 						return;
 					}
 					bool wasSelected = tab.IsSelected();
-					tab.SetSelected(true);
+					tab.Activate(true);
 					// The explorer opens only when the tab was already selected before this press,
 					// the first index reads 2, a selection is still active and the host allows the
 					// workbook explorer.

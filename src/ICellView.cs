@@ -6,10 +6,13 @@ internal interface ICellView
     bool Chart();
     void ChartInfo();
     /// <summary>
-    /// Returns true when a tool is available; force asks for one even if the current tool would
-    /// otherwise stay.
+    /// Returns true when the resolution ends here, with or without a tool; selecting asks for the
+    /// selection tool of a chart element.
     /// </summary>
-    bool TryGetTool(out InteractionTool tool, InteractionTool current, bool force);
-    bool IsActive();
-    void SetTargets(Targets targets);
+    bool TryResolveTool(out InteractionTool tool, InteractionTool parentTool, bool selecting);
+    /// <summary>
+    /// Selects the shape of the chart being edited.
+    /// </summary>
+    bool SelectChartShape();
+    void Invalidate(Targets targets);
 }

@@ -40,6 +40,6 @@ internal interface IGridView
     /// <summary>
     /// Returns the gridline colour, its index and whether gridlines show.
     /// </summary>
-    void GetGridlineColor(out SpreadsheetGear.Color color, out int colorIndex, out bool automatic);
+    void GetGridlineColor(out SpreadsheetGear.Color color, out int colorIndex, out bool showGridlines);
     void EndGraphics();
 }

@@ -1,14 +1,20 @@
 /// <summary>
-/// Pending settings that are applied or cancelled as a unit.
+/// The tooltips a view shows over itself, one per Rotation key.
 /// </summary>
 internal interface IQueryTable
 {
-    void Refresh();
-    void SetRotation(Rotation rotation);
-    void Apply();
-    void Cancel();
     /// <summary>
-    /// Sets every field at once rather than one at a time.
+    /// Hides and disposes every tooltip; the tooltips are not usable afterwards.
     /// </summary>
-    void Update(Rotation rotation, Precision precision, string firstValue, string secondValue, int firstIndex, int secondIndex, int thirdIndex, bool enabled);
+    void Close();
+    void Hide(Rotation key);
+    void HideAll();
+    /// <summary>
+    /// Hides the tooltips once the focus has left the view.
+    /// </summary>
+    void HideIfFocusLost();
+    /// <summary>
+    /// Shows text with a title and icon at x, y in the view for duration milliseconds.
+    /// </summary>
+    void Show(Rotation key, Precision icon, string title, string text, int x, int y, int duration, bool fading);
 }

@@ -2,45 +2,49 @@ using System.Collections.Generic;
 using SpreadsheetGear.Shapes;
 
 /// <summary>
-/// Moves, resizes and selects shapes on a sheet through a begin, drag, end sequence.
+/// What the shape editor of a sheet view asks of the view: hover and scroll during a drag, the
+/// shapes and their selection, shape bounds, and moving shapes.
 /// </summary>
 internal interface IShapeEditor
 {
-    void Reset();
     /// <summary>
-    /// Starts a drag at client coordinates; Drag and EndDrag follow it.
+    /// Writes the view's cell selection to the window, made in the pane last hit.
     /// </summary>
-    void BeginDrag(int x, int y);
-    void Drag(int x, int y);
+    void RefreshSelection();
+    void SetHover(int x, int y);
+    /// <summary>
+    /// Scrolls one step toward a point outside the pane, as during a drag past its edge.
+    /// </summary>
+    void ScrollIntoView(int x, int y);
     ShapeBase FindShape(IShape shape);
-    void EndDrag();
-    ViewMetrics GetViewMetrics();
+    void ClearPending();
     /// <summary>
-    /// Returns the bounds of one handle of the shape; the matching shape handle comes back through
-    /// shapeHandle.
+    /// Takes the lock and returns the view's metrics; EndMetrics releases them.
     /// </summary>
-    IntRectangle GetHandleBounds(IShape shape, int handle, out int shapeHandle);
+    ViewMetrics BeginMetrics();
     /// <summary>
-    /// Captures the current position of each shape in the range so TryMoveShapes can compare
+    /// Returns the bounds of the cell a control shape is linked to in the pane (-1 for the current
+    /// pane), with the length of its text.
+    /// </summary>
+    IntRectangle GetShapeBounds(IShape shape, int paneIndex, out int textLength);
+    /// <summary>
+    /// Captures the current position of each shape in the range so MoveShapes can compare
     /// against it.
     /// </summary>
     List<RecordedShape> RecordShapes(IShapeRange shapeRange);
-    /// <summary>
-    /// Reports whether the shape is selected in the view and whether it must stay selected.
-    /// </summary>
-    void GetSelectionState(IShape shape, out bool uiSelected, out bool uiRequiredSelected);
+    void GetLockState(IShape shape, out bool lockedPosition, out bool lockedSize);
     IShapes GetShapes();
     IShapeRange GetSelectedShapes();
-    void ClearSelection();
+    void EndMetrics();
     /// <summary>
-    /// When addToSelection is false, the range replaces the current selection.
+    /// When replace is false, the range is added to the current selection.
     /// </summary>
-    void Select(IShapeRange shapeRange, bool addToSelection);
-    void SelectShape(IShape shape);
-    void SetTargets(Targets targets);
+    void Select(IShapeRange shapeRange, bool replace);
+    void EnsureVisible(IShape shape);
+    void FinishSelection(Targets targets);
     /// <summary>
-    /// Moves shapes against their recorded positions, limited by the given deviation and tolerance
-    /// maximums; returns whether the move was made.
+    /// Moves shapes against their recorded positions by the offsets of the edges; returns whether
+    /// the move was made.
     /// </summary>
-    bool TryMoveShapes(IShapeRange shapeRange, List<RecordedShape> shapeInfos, int xDeviationMax, int yDeviationMax, int shapeTolDeviationMax, int shapeHandleTolDeviationMax, LayoutRegion splitterInfo);
+    bool MoveShapes(IShapeRange shapeRange, List<RecordedShape> recorded, int offsetLeft, int offsetTop, int offsetRight, int offsetBottom, LayoutRegion region);
 }

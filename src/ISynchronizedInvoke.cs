@@ -5,8 +5,8 @@ using System;
 /// </summary>
 internal interface ISynchronizedInvoke
 {
-    bool IsHandleCreated();
-    bool IsVisible();
+    bool ContainsFocus();
+    bool IsFocused();
     bool InvokeRequired { get; }
     FloatPoint2 GetLocation();
     void SetLocation(FloatPoint2 value);

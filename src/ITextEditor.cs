@@ -3,15 +3,21 @@
 /// </summary>
 internal interface ITextEditor : ISynchronizedInvoke
 {
-    bool IsEditing();
+    /// <summary>
+    /// Whether the editor sets a font of its own on the selected text; GetFont returns it.
+    /// </summary>
+    bool IsFontSet();
     SpreadsheetGear.IFont GetFont();
     int SelectionLength { get; }
     int SelectionStart { get; }
-    void SelectAll();
+    void InsertLineBreak();
     void Cut();
     void Copy();
     void Paste();
-    void Delete();
+    /// <summary>
+    /// Puts the caret after the last character with nothing selected.
+    /// </summary>
+    void MoveCaretToEnd();
     /// <summary>
     /// Selects length characters starting at the zero-based start index.
     /// </summary>

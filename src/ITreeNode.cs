@@ -1,17 +1,11 @@
 /// <summary>
-/// A node in a display tree with a parent, a level and indexed children.
+/// A node in a display tree with a check mark, a parent and indexed children.
 /// </summary>
 internal interface ITreeNode
 {
-    /// <summary>
-    /// Returns true if this node is expanded.
-    /// </summary>
-    bool IsExpanded();
-    void SetExpanded(bool value);
-    /// <summary>
-    /// Depth of this node in the tree.
-    /// </summary>
-    int GetLevel();
+    bool GetChecked();
+    void SetChecked(bool value);
+    int GetNodeCount();
     ITreeNode GetParent();
     /// <summary>
     /// The tag object associated with this node.
@@ -21,7 +15,7 @@ internal interface ITreeNode
     /// The text to display in the tree.
     /// </summary>
     string Text { get; set; }
-    void AddNode(ITreeNode value);
+    void AddNode(ITreeNode node);
     /// <summary>
     /// Expands the children of this node.
     /// </summary>

@@ -109,8 +109,8 @@ internal abstract class LayoutElement : ShapeElement, IEnumSource
         if (!this.get_IsSelected())
         {
             // Widths are rounded up to whole pixels, so 12.1 becomes 13.
-            this.SetMaxWidthPixels((int)Math.Ceiling(this.get_WidthLimit()));
-            this.SetWidthPixels((int)Math.Ceiling(this.get_Width()));
+            this.SetWidth((int)Math.Ceiling(this.get_WidthLimit()));
+            this.SetHeight((int)Math.Ceiling(this.get_Width()));
         }
     }
 
@@ -144,19 +144,19 @@ internal abstract class LayoutElement : ShapeElement, IEnumSource
         RenderContext gpCanvas = updateContext.GetRenderer();
         BorderStyle2 fill = updateContext.CreateDefaultFill(fillFormat, this.GetBounds());
         LineStyle2 lineUnion = updateContext.CreateLineStyle(lineFormat);
-        this.Update(gpCanvas, fill, lineUnion);
+        this.PaintWith(gpCanvas, fill, lineUnion);
     }
 
-    internal override void Reset(RenderContext context)
+    internal override void Render(RenderContext context)
     {
         this.SetDirty(false);
-        base.Reset(context);
+        base.Render(context);
     }
 
-    internal override void Update(RenderContext context, BorderStyle2 fill, LineStyle2 line)
+    internal override void PaintWith(RenderContext context, BorderStyle2 fill, LineStyle2 line)
     {
         this.SetDirty(false);
-        base.Update(context, fill, line);
+        base.PaintWith(context, fill, line);
     }
 
     /// <summary>

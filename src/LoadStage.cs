@@ -1,12 +1,16 @@
+using System;
 using System.Runtime;
 
 /// <summary>
-/// Members are implicitly numbered 0, 1 and 2 in declaration order, so reordering changes stored
-/// values.
+/// What an in-cell or shape text editor takes: Inline for line breaks in the text, Formula for the
+/// text's formatted runs. Both editors take both (Middle).
 /// </summary>
+[Flags]
 internal enum LoadStage
 {
-	Start,
-	Middle,
-	End
+	Start = 0,
+	Inline = 1,
+	Formula = 2,
+	Middle = Inline | Formula,
+	End = 4
 }

@@ -74,7 +74,7 @@ internal partial class RunStore : IArraySearch
           {
             // GetResultKind reads through state, so state must point at the cell being tested
             // before the call.
-            state.struct67_0.SetPositionOn(store, this.startIndex + first);
+            state.Cursor.SetPositionOn(store, this.startIndex + first);
             if (slots[this.dataOffset + first].GetResultKind(ref state) == kind)
             {
               found = this.startIndex + first;
@@ -138,14 +138,14 @@ internal partial class RunStore : IArraySearch
       switch (this.Kind)
       {
         case RunStore.RunKind.Number:
-          sink.method_15(store.struct16_0.items[this.dataOffset + offset]);
+          sink.SetNumber(store.struct16_0.items[this.dataOffset + offset]);
           break;
         case RunStore.RunKind.Formula:
           store.struct16_1.items[this.dataOffset + offset].ApplyValueTo(store.Tables(), position, sink, recalc);
           break;
         case RunStore.RunKind.Text:
           // For text cells the int slot is an index into store.Rows(), not the text itself.
-          store.Rows()[store.struct16_2.items[this.dataOffset + offset]].method_28(store.Sheet(), sink);
+          store.Rows()[store.struct16_2.items[this.dataOffset + offset]].WriteTo(store.Sheet(), sink);
           break;
         default:
           sink.method_10(store.struct16_2.items[this.dataOffset + offset]);
@@ -245,7 +245,7 @@ internal partial class RunStore : IArraySearch
             return store.struct16_1.items[this.dataOffset + offset].GetReferenceOrBlank(store.Tables());
           case RunStore.RunKind.Text:
             // Text is written into the caller's buffer, and that same buffer is returned.
-            store.Rows()[store.struct16_2.items[this.dataOffset + offset]].method_25(store.Sheet(), ref buffer);
+            store.Rows()[store.struct16_2.items[this.dataOffset + offset]].LoadInto(store.Sheet(), ref buffer);
             return buffer;
         }
       }
@@ -266,7 +266,7 @@ internal partial class RunStore : IArraySearch
         case RunStore.RunKind.Formula:
           return store.struct16_1.items[index].GetObjectValue(store.Tables(), position);
         case RunStore.RunKind.Text:
-          return store.Rows()[store.struct16_2.items[index]].method_27(store.Sheet(), store.Tables());
+          return store.Rows()[store.struct16_2.items[index]].GetValueObject(store.Sheet(), store.Tables());
         default:
           int code = store.struct16_2.items[index];
           // Boolean codes map to the shared TrueValue/FalseValue. Every other code goes through

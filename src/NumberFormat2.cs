@@ -1206,7 +1206,7 @@ internal class NumberFormat2 : IRunnable
             CalcEngine engine = sheet.GetCalcEngine();
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
-            value.method_15(number);
+            value.SetNumber(number);
             bool result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.parentWorkbook, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
             engine.Context.struct84_0.method_143();
             return result;

@@ -428,9 +428,9 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
         {
             GridLayout layout = this.axis.Owner().GetSheetRenderer().GetCellModel();
             if (this.HasSecondaryBounds())
-                layout.RowTrack();
+                layout.GetRowTrack();
             else
-                layout.ColumnTrack();
+                layout.GetColumnTrack();
         }
 
         internal bool UpdateButton(
@@ -962,13 +962,13 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 // scan direction used below.
                 levelCount = sheet.GetColumnBreakCount();
                 summaryBefore = sheet.Outline.SummaryRow == SpreadsheetGear.SummaryRow.Above;
-                track = layout.RowTrack();
+                track = layout.GetRowTrack();
             }
             else
             {
                 levelCount = sheet.GetPageBreakCount();
                 summaryBefore = sheet.Outline.SummaryColumn == SpreadsheetGear.SummaryColumn.Left;
-                track = layout.ColumnTrack();
+                track = layout.GetColumnTrack();
             }
             // Levels are created or trimmed to match the count, and every level's buttons and
             // lines are cleared before layout.
@@ -1032,9 +1032,9 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             int previousLevel = 1;
             int position;
             if (summaryBefore)
-                position = this.isRow ? layout.FirstRowTop() : layout.FirstColumnLeft();
+                position = this.isRow ? layout.GetTop() : layout.GetLeft();
             else
-                position = this.isRow ? layout.LastRowBottom() : layout.LastColumnRight();
+                position = this.isRow ? layout.GetBottom() : layout.GetRight();
             int previousPosition = position;
             int partCount = track.GetCount();
             for (int i = 0; i < partCount; ++i)

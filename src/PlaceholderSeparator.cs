@@ -74,7 +74,7 @@ internal class PlaceholderSeparator : System.Windows.Forms.ToolStripSeparator, I
 		}
 	}
 
-	void IControlItem.SetChildItems(IControlItem[] A_0)
+	void IControlItem.SetItems(IControlItem[] A_0)
 	{
 	}
 }

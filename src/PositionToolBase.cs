@@ -24,7 +24,7 @@ internal abstract class PositionToolBase : ThresholdDragTool
 
     internal override bool CanHandle(SlotLayout slot)
     {
-        this.region = this.GetShapeItem().method_39(slot.ReadOffsetX(), slot.ReadOffsetY());
+        this.region = this.GetShapeItem().GetCellAt(slot.ReadOffsetX(), slot.ReadOffsetY());
         // An empty region means no handle lies under the pointer.
         return !this.region.IsEmpty();
     }
@@ -33,7 +33,7 @@ internal abstract class PositionToolBase : ThresholdDragTool
     {
         base.TryGetChildTool(slot, out nextTool);
         // The drag starts only when method_37 is true.
-        if (this.GetRangeInfo().method_37())
+        if (this.GetRangeInfo().CanEnterEdit())
         {
             this.BeginDrag();
         }

@@ -758,7 +758,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         {
             ViewMetrics metrics = context.Metrics ();
 
-            ChartAdapter.ChartArea2 chartArea = GetChartAdapter ().method_2 ();
+            ChartAdapter.ChartArea2 chartArea = GetChartAdapter ().GetChartArea ();
 
             ChartLayoutController layout = new ChartLayoutController (this);
             
@@ -984,8 +984,8 @@ internal abstract class PrintArea : UIElement.ElementBase
             // LayoutPages then widens the column span from there.
             if (fromOrigin)
             {
-                printRange.start.Row = 0;
-                printRange.start.Column = 0;
+                printRange.Top(0);
+                printRange.FirstColumn(0);
             }
 
             // Print_Titles may name one whole-column area and one whole-row area, in either order.
@@ -1080,8 +1080,8 @@ internal abstract class PrintArea : UIElement.ElementBase
                         // active layout's method_5 and method_7 plus the headings.
                         LayoutPane (context, PrintPane.TitleCorner, bodyBounds, rowHeadingWidth, columnHeadingHeight);
                         // Both title rows and title columns were found.
-                        int cornerWidth     = GetActiveLayout ().method_5 () + rowHeadingWidth;
-                        int cornerHeight    = GetActiveLayout ().method_7 () + columnHeadingHeight;
+                        int cornerWidth     = GetActiveLayout ().GetWidth () + rowHeadingWidth;
+                        int cornerHeight    = GetActiveLayout ().GetHeight () + columnHeadingHeight;
                         int remainingWidth  = bodyBounds.GetWidth () - cornerWidth;
                         int remainingHeight = bodyBounds.GetHeight () - cornerHeight;
                         
@@ -1111,7 +1111,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                     {
                         LayoutPane (context, PrintPane.TitleRows, bodyBounds, rowHeadingWidth, columnHeadingHeight);
                         // Only title rows found.
-                        titleRowsBounds.SetHeight (GetActiveLayout ().method_7 () + columnHeadingHeight);
+                        titleRowsBounds.SetHeight (GetActiveLayout ().GetHeight () + columnHeadingHeight);
 
                         bodyBounds.SetY (titleRowsBounds.GetBottom () + 1);
                         bodyBounds.SetHeight (bodyBounds.GetHeight () - titleRowsBounds.GetHeight ());
@@ -1126,7 +1126,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                     // Only title columns found.
                     LayoutPane (context, PrintPane.TitleColumns, bodyBounds, rowHeadingWidth, columnHeadingHeight);
 
-                    titleColumnsBounds.SetWidth (GetActiveLayout ().method_5 () + rowHeadingWidth);
+                    titleColumnsBounds.SetWidth (GetActiveLayout ().GetWidth () + rowHeadingWidth);
 
                     bodyBounds.SetX (titleColumnsBounds.GetRight () + 1);
                     bodyBounds.SetWidth (bodyBounds.GetWidth () - titleColumnsBounds.GetWidth ());
@@ -1188,7 +1188,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                         if (GetActiveRenderer ().IsItemVisible (context))
                         {
                             currentRow = printRange.Top();
-                            printRange.end.Column = currentColumn + 1;
+                            printRange.LastColumn(currentColumn + 1);
                             pagesTall = 1;
                             continue;
                         }
@@ -1200,7 +1200,7 @@ internal abstract class PrintArea : UIElement.ElementBase
 
                     // currentRow advances to method_20 of the pane just laid out. Once that passes
                     // printRange.Bottom(), the row strip is finished.
-                    currentRow = GetActiveLayout ().method_20 ();
+                    currentRow = GetActiveLayout ().GetNextRow ();
 
                     if (currentRow > printRange.Bottom() || columnsStarted)
                     {
@@ -1213,7 +1213,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                         }
                         else
                         {
-                            currentColumn = GetActiveLayout ().method_25 ();
+                            currentColumn = GetActiveLayout ().GetNextColumn ();
                         }
                         currentRow = printRange.Top();
                         // Done if we've passed the last column.
@@ -1323,11 +1323,11 @@ internal abstract class PrintArea : UIElement.ElementBase
                     // The offset is half the space left in bodyBounds beside the laid-out cells
                     // and headings, never negative. Example: width 900, method_5 700 and heading
                     // 40 give (900 − 740) / 2 = 80.
-                    set_CenterOffsetX (Math.Max ((bodyBounds.GetWidth () - (GetActiveLayout ().method_5 () + headingWidth)) / 2, 0));
+                    set_CenterOffsetX (Math.Max ((bodyBounds.GetWidth () - (GetActiveLayout ().GetWidth () + headingWidth)) / 2, 0));
                 }
                 if (setup.CenterVertically)
                 {
-                    set_CenterOffsetY (Math.Max((bodyBounds.GetHeight () - (GetActiveLayout ().method_7 () + headingHeight)) / 2, 0));
+                    set_CenterOffsetY (Math.Max((bodyBounds.GetHeight () - (GetActiveLayout ().GetHeight () + headingHeight)) / 2, 0));
                 }
             }
 
@@ -1371,8 +1371,8 @@ internal abstract class PrintArea : UIElement.ElementBase
                     line, 
                     (int) (titleCornerBounds.GetX () + 0.5f), 
                     (int) (titleCornerBounds.GetY () + 0.5f), 
-                    GetActiveLayout ().method_10 () - titleCornerBounds.GetX (), 
-                    GetActiveLayout ().method_9 () - titleCornerBounds.GetY ()
+                    GetActiveLayout ().GetRight () - titleCornerBounds.GetX (), 
+                    GetActiveLayout ().GetBottom () - titleCornerBounds.GetY ()
                     );
             }
 
@@ -1388,11 +1388,11 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // the body was painted last. This order moves down first and wraps to the next
                 // column strip at the bottom. The other order moves across and wraps to the next
                 // row band at the right edge.
-                currentRow = GetActiveLayout ().method_20 ();
+                currentRow = GetActiveLayout ().GetNextRow ();
                 if (currentRow > printRange.Bottom()) 
                 {
                     currentRow = printRange.Top();
-                    currentColumn = GetActiveLayout ().method_25 ();
+                    currentColumn = GetActiveLayout ().GetNextColumn ();
                     if (currentColumn > printRange.LastColumn())
                     {
                         morePages = false;
@@ -1401,11 +1401,11 @@ internal abstract class PrintArea : UIElement.ElementBase
             }
             else
             {
-                currentColumn = GetActiveLayout ().method_25 ();
+                currentColumn = GetActiveLayout ().GetNextColumn ();
                 if (currentColumn > printRange.LastColumn())
                 {
                     currentColumn = printRange.FirstColumn();
-                    currentRow = GetActiveLayout ().method_20 ();
+                    currentRow = GetActiveLayout ().GetNextRow ();
                     if (currentRow > printRange.Bottom())
                     {
                         morePages = false;
@@ -1469,7 +1469,7 @@ internal abstract class PrintArea : UIElement.ElementBase
         {
             SelectPane (pane, bounds, headingWidth, headingHeight);
             
-            GetActiveLayout ().method_50 (context.Metrics ());
+            GetActiveLayout ().Update (context.Metrics ());
         }
 
         private void PaintPane (

@@ -54,7 +54,7 @@ internal class RangeArea
 				while (j < num)
 				{
 					ResultSink cell = range.method_2(j);
-					switch (cell.method_19())
+					switch (cell.GetKind())
 					{
 					case FormulaNodes.ArgumentKind.ErrorValue:
 						if (cell.method_0() != ValueError.NA)
@@ -355,7 +355,7 @@ internal class RangeArea
 				}
 				return sheet.GetCellStyle(row, column);
 			}
-			return workbook.method_55().method_0(0);
+			return workbook.GetFontCollectionState().GetEntry(0);
 		}
 
 		internal ResultSink GetCellByOffset(int A_0)
@@ -427,7 +427,7 @@ internal class RangeArea
 			A_1 = Alignment2.Start;
 			if (cell != null)
 			{
-				switch (cell.method_19())
+				switch (cell.GetKind())
 				{
 				case FormulaNodes.ArgumentKind.Empty2:
 					A_1 = Alignment2.Center;

@@ -14,7 +14,7 @@ internal partial class FormulaNodes
 			ArgumentKind kind;
 			// The kind is copied first, so every case below can assume this writer already carries
 			// the source's kind.
-			method_18(kind = source.method_17());
+			method_18(kind = source.GetKind());
 			switch (kind)
 			{
 			case ArgumentKind.Number2:
@@ -78,7 +78,7 @@ internal partial class FormulaNodes
 				// ArrayArea keeps one extra CellRange after the AreaCount areas, so it needs one
 				// more slot than Array2. EvaluateIntoResult reads that extra slot at
 				// struct96_0[AreaCount].
-				int count = AreaCount + (method_17() == ArgumentKind.ArrayArea ? 1 : 0);
+				int count = AreaCount + (GetKind() == ArgumentKind.ArrayArea ? 1 : 0);
 				// The existing buffer is reused whenever it is large enough, so it can be longer
 				// than count. Only the first count entries are meaningful.
 				if (struct96_0 == null || count > struct96_0.Length)
@@ -498,7 +498,7 @@ internal partial class FormulaNodes
 
 		internal void FillArrayCells(ref CalcEngine.EvalState state, RangeArea.AreaCollection areas, bool flag, int limit) 
 		{
-			ArgumentKind kind = method_17();
+			ArgumentKind kind = GetKind();
 			// CellRange is temporarily pointed at each area's own grid while that area is filled,
 			// and it is restored at the end of every pass.
 			ArrayResult saved = CellRange;
@@ -594,7 +594,7 @@ internal partial class FormulaNodes
 				PrepareValue(ref state, flag);
 				// PrepareValue can turn the kind into CellRef. In that case the grid is saved as
 				// the shared Cells view, the same way as the direct CellRef path below.
-				if (method_17() == ArgumentKind.CellRef) 
+				if (GetKind() == ArgumentKind.CellRef) 
 				{
 					Cells = CellRange;
 					method_18(ArgumentKind.CellRangeRef);
@@ -897,7 +897,7 @@ internal partial class FormulaNodes
 		{
 			// Only SheetArea yields a sheet. For any other kind the result is null and #VALUE! is
 			// set.
-			if (method_17() == ArgumentKind.SheetArea) 
+			if (GetKind() == ArgumentKind.SheetArea) 
 			{
 				state.ReferenceDepth = FirstRow;
 				state.ArgumentCount = ColStart;
@@ -958,10 +958,10 @@ internal partial class FormulaNodes
 					state.AssignCell(Cells, this);
 					return;
 				case ArgumentKind.NameRef:
-					method_15(state.ReadArrayNumber(NameRangeValue));
+					SetNumber(state.ReadArrayNumber(NameRangeValue));
 					return;
 				case ArgumentKind.NameRangeRef:
-					method_15(state.ReadArrayNumber(NameValue));
+					SetNumber(state.ReadArrayNumber(NameValue));
 					return;
 			}
 		}
@@ -1026,10 +1026,10 @@ internal partial class FormulaNodes
 					state.AssignCell(Cells, this);
 					return;
 				case ArgumentKind.NameRef:
-					method_15(state.ReadArrayNumber(NameRangeValue));
+					SetNumber(state.ReadArrayNumber(NameRangeValue));
 					return;
 				case ArgumentKind.NameRangeRef:
-					method_15(state.ReadArrayNumber(NameValue));
+					SetNumber(state.ReadArrayNumber(NameValue));
 					return;
 			}
 		}
@@ -1045,7 +1045,7 @@ internal partial class FormulaNodes
 					target.method_56();
 					return;
 				case ArgumentKind.Number2:
-					target.method_15(NumericValue);
+					target.SetNumber(NumericValue);
 					return;
 				case ArgumentKind.Name2:
 					target.method_47(ref struct98_0);
@@ -1089,10 +1089,10 @@ internal partial class FormulaNodes
 					state.AssignCell(Cells, target);
 					return;
 				case ArgumentKind.NameRef:
-					target.method_15(state.ReadArrayNumber(NameRangeValue));
+					target.SetNumber(state.ReadArrayNumber(NameRangeValue));
 					return;
 				case ArgumentKind.NameRangeRef:
-					target.method_15(state.ReadArrayNumber(NameValue));
+					target.SetNumber(state.ReadArrayNumber(NameValue));
 					return;
 			}
 		}

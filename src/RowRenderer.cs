@@ -181,6 +181,8 @@ internal class RowRenderer : UIElement.ElementBase
 			cellHeight = sheet.SumRowHeightsInRange(metrics, row, row + area.RowCount - 1);
 		}
 		CellLayout2 layout = this.cells.Add();
+		// A pooled layout keeps the state of its last cell until it is reset.
+		layout.Reset();
 		layout.SetStart(row, first);
 		layout.Place(bounds.GetX(), bounds.GetY(), width, cellHeight);
 		layout.IsMerged(merged);

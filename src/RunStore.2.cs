@@ -51,7 +51,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (Rows()[struct16_2.items[state.Cursor.Index + i]].CompareToEmpty() == 0)
+						if (Rows()[struct16_2.items[state.Cursor.Index + i]].CompareToCell(Sheet(), ref state, writer) == 0)
 						{
 							return state.Cursor.Position + i;
 						}
@@ -303,16 +303,16 @@ internal partial class RunStore : IArraySearch
 		if (HasFormulas())
 		{
 			RangeCursor info = GetCellInfo(first);
-			if (!info.IsBlank())
+			if (!info.method_45())
 			{
-				info.MarkStart();
+				info.method_41();
 			}
 			if (first < last)
 			{
 				info = GetCellInfo(first);
-				if (!info.IsBlank())
+				if (!info.method_45())
 				{
-					info.MarkEnd();
+					info.method_43();
 				}
 			}
 		}
@@ -399,15 +399,15 @@ internal partial class RunStore : IArraySearch
 			int slot = ResolveRun(ref struct16_1, start, stop - start + 1, RunKind.Formula, true, true);
 			int nodeIndex = GetOrCreateIndex(start, node);
 			Worksheet2.ResultSlot[] slots = struct16_1.items;
-			RunBounds[] bounds = Tables().GetRunBounds();
+			RunBounds[] bounds = Tables().GetStyleTables();
 			while (true)
 			{
 				slots[slot].Initialize(calculator, nodeIndex);
-				bounds[nodeIndex].Position = start;
+				bounds[nodeIndex].int_8 = start;
 				// Nodes that have no owner yet are handed to Context().Track.
-				if (bounds[nodeIndex].GetOwner() == null)
+				if (bounds[nodeIndex].method_35() == null)
 				{
-					Context().Track(nodeIndex);
+					Context().MarkCellDirty(nodeIndex);
 				}
 				slot++;
 				start++;
@@ -651,7 +651,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
-						if (!Rows()[struct16_2.items[cursor.Index + i]].MatchesCriteria(Sheet(), ref state, ref tracker.Criteria))
+						if (!Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref tracker.Criteria))
 						{
 							tracker.Spans.Exclude(cursor.Position + i - state.ReferenceDepth);
 						}
@@ -871,7 +871,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (Rows()[struct16_2.items[cursor.Index + i]].MatchesCriteria(Sheet(), ref state, ref visitor.Criteria))
+						if (Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref visitor.Criteria))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -881,7 +881,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (Rows()[struct16_2.items[cursor.Index + i]].MatchesCriteria(Sheet(), ref state, ref visitor.Criteria))
+						if (Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref visitor.Criteria))
 						{
 							visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -1020,7 +1020,7 @@ internal partial class RunStore : IArraySearch
 		case RunKind.Formula:
 			return struct16_1.items[state.Cursor.Index].GetSortRank(ref state);
 		case RunKind.Text:
-			return Rows()[struct16_2.items[state.Cursor.Index]].GetSortRank(ref state);
+			return Rows()[struct16_2.items[state.Cursor.Index]].GetPriority(ref state);
 		case RunKind.Boolean:
 		{
 			int code = struct16_2.items[state.Cursor.Index];
@@ -1051,7 +1051,7 @@ internal partial class RunStore : IArraySearch
 		case RunKind.Formula:
 			return struct16_1.items[state.Cursor.Index].GetSearchRank(ref state, descending);
 		case RunKind.Text:
-			return Rows()[struct16_2.items[state.Cursor.Index]].GetSearchRank(ref state, descending);
+			return Rows()[struct16_2.items[state.Cursor.Index]].CompareLess(ref state, descending);
 		case RunKind.Boolean:
 		{
 			int code = struct16_2.items[state.Cursor.Index];

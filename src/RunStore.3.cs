@@ -24,7 +24,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToNumber(ref A_0, ref A_1);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareGreater(ref A_0, ref A_1);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -67,7 +67,7 @@ internal partial class RunStore : IArraySearch
         {
             if (kind == RunStore.RunKind.Text)
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToText(this.Sheet(), ref A_0, ref A_1);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Compare(this.Sheet(), ref A_0, ref A_1);
             }
             else if (kind == RunStore.RunKind.Boolean)
             {
@@ -103,7 +103,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToNode(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareWithCalc(this.Sheet(), ref A_0, A_1);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -137,7 +137,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToWriter(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -165,7 +165,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToWriter(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -209,7 +209,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].GetSign(ref A_0);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].GetNonEmpty(ref A_0);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -242,7 +242,7 @@ internal partial class RunStore : IArraySearch
         {
             if (kind == RunStore.RunKind.Text)
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].IsTruthy(this.Sheet(), ref A_0);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
             }
             else if (kind == RunStore.RunKind.Boolean)
             {
@@ -272,7 +272,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].ToNumber(this.Sheet(), ref A_0);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].GetNumber(this.Sheet(), ref A_0);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -371,7 +371,7 @@ internal partial class RunStore : IArraySearch
             {
                 A_0.PopArgument();
                 A_0.PushLevel();
-                A_0.CurrentNode2().SetCodeValue(this.struct16_2.items[A_0.Cursor.Index]);
+                A_0.CurrentNode2().method_10(this.struct16_2.items[A_0.Cursor.Index]);
                 return;
             }
             default:
@@ -445,7 +445,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].ReadInto(this.Sheet(), ref A_1);
+                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Load(this.Sheet(), ref A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
@@ -496,7 +496,7 @@ internal partial class RunStore : IArraySearch
             }
             default:
             {
-                A_1.SetEmpty();
+                A_1.method_39();
                 return;
             }
         }
@@ -532,7 +532,7 @@ internal partial class RunStore : IArraySearch
             }
             default:
             {
-                A_1.SetEmpty();
+                A_1.method_39();
                 return;
             }
         }
@@ -578,7 +578,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].MatchesCriteria(this.Sheet(), ref A_0, ref A_1);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Relate(this.Sheet(), ref A_0, ref A_1);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -624,7 +624,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].IsTruthy(this.Sheet(), ref A_0);
+                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
             }
             case RunStore.RunKind.Boolean:
             {
@@ -672,7 +672,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].ApplyTo(this.Sheet(), ref A_0, ref A_1);
+                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Store(this.Sheet(), ref A_0, ref A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
@@ -743,7 +743,7 @@ internal partial class RunStore : IArraySearch
         // other case yields null.
         if (nodeIndex < bounds.Length && bounds[nodeIndex].Contains(A_0))
         {
-            FormulaNodes.FormulaNode node = bounds[nodeIndex].GetNode();
+            FormulaNodes.FormulaNode node = bounds[nodeIndex].method_37();
             if (node != null)
             {
                 return node;
@@ -824,7 +824,7 @@ internal partial class RunStore : IArraySearch
         {
             if (A_3)
             {
-                this.Sheet().AddReference(A_1.Index, this, A_0);
+                this.Sheet().ApplyFormat(A_1.Index, this, A_0);
             }
             this.SetInt(A_0, A_1.Index, A_2);
             return;
@@ -862,8 +862,8 @@ internal partial class RunStore : IArraySearch
                 return index;
             }
         }
-        index = this.Tables().styleStore.Allocate();
-        this.Lookups()[index].Initialize(this, A_0, A_0, -1, A_1);
+        index = this.Tables().struct71_0.method_0();
+        this.Lookups()[index].method_0(this, A_0, A_0, -1, A_1);
         A_1.AddRef();
         return index;
     }
@@ -882,7 +882,7 @@ internal partial class RunStore : IArraySearch
         this.struct16_1.items[slot].Initialize(this.calculator, num);
         // Only a lookup entry with no owner marks the cell dirty. An entry that already has one is
         // not marked again here.
-        if (this.Lookups()[num].GetOwner() == null)
+        if (this.Lookups()[num].method_35() == null)
         {
             this.Context().MarkCellDirty(num);
         }
@@ -1236,8 +1236,8 @@ internal partial class RunStore : IArraySearch
         int[] sourceItems = A_6.items;
         for (int i = 0; i < A_2; i++)
         {
-            int entry = this.Sheet().CopyEntry(this.Settings(), A_5.Settings(), sourceItems[A_8 + patternIndex]);
-            this.Sheet().AddReference(entry, this, A_1 + i);
+            int entry = this.Sheet().ImportIndex(this.Settings(), A_5.Settings(), sourceItems[A_8 + patternIndex]);
+            this.Sheet().ApplyFormat(entry, this, A_1 + i);
             targetItems[target + i] = entry;
             if ((patternIndex = patternIndex + 1) != A_9)
             {

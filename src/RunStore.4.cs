@@ -186,12 +186,12 @@ internal partial class RunStore : IArraySearch
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsFlag()
 		{
-			return this.Entries()[this.EntryIndex()].Flag;
+			return this.method_15()[this.method_13()].bool_1;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal byte GetByte()
 		{
-			return this.Entries()[this.EntryIndex()].Code;
+			return this.method_15()[this.method_13()].byte_1;
 		}
 		public override string ToString()
 		{
@@ -200,17 +200,17 @@ internal partial class RunStore : IArraySearch
 				return "null";
 			}
 			string text = "???";
-			if (this.Worksheet() != null)
+			if (this.method_76() != null)
 			{
-				text = this.Worksheet().Name.ToString();
+				text = this.method_76().Name.ToString();
 			}
 			CharBuffer buffer = CharBuffer.Empty;
 			buffer.Append(text);
 			buffer.Append('!');
-			WorkbookContext.AppendColumnLetters(this.Column(), ref buffer);
+			WorkbookContext.AppendColumnLetters(this.method_58(), ref buffer);
 			// Rows are zero-based here, so row 0 prints as 1. A missing store prints "null", and a
 			// missing worksheet prints "???" before the '!'.
-			buffer.AppendInt(this.Row() + 1);
+			buffer.AppendInt(this.method_55() + 1);
 			return buffer.ToString();
 		}
 		internal RangeCursor(RunStore store, int index)
@@ -227,11 +227,11 @@ internal partial class RunStore : IArraySearch
 		}
 		internal void ApplyTo()
 		{
-			this.Cells()[this.CellIndex()].SetNodeValue(this.Context(), this.Row());
+			this.method_50()[this.method_53()].SetNodeValue(this.method_63(), this.method_55());
 		}
 		internal bool TryReadInto(ref Worksheet2.ResultSlot slot)
 		{
-			return this.Cells()[this.CellIndex()].IsSameState(ref slot);
+			return this.method_50()[this.method_53()].IsSameState(ref slot);
 		}
 	}
 	/// <summary>
@@ -481,7 +481,7 @@ internal partial class RunStore : IArraySearch
 					int node = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
 					// Cells up to the node's LastPosition are skipped in one step. A cell is only
 					// recomputed once the cursor is past that position.
-					int skip = bounds[node].LastPosition - state.Cursor.Position + 1;
+					int skip = bounds[node].int_8 - state.Cursor.Position + 1;
 					if (skip > 0)
 					{
 						state.Cursor.Advance(skip);
@@ -1034,7 +1034,7 @@ internal partial class RunStore : IArraySearch
 					if (@struct.Kind == RunStore.RunKind.Formula)
 					{
 						int node = this.struct16_1.items[tail.dataOffset].GetNodeIndex();
-						if (this.Lookups()[node].FirstPosition < tail.startIndex)
+						if (this.Lookups()[node].int_7 < tail.startIndex)
 						{
 							if (tail.length <= @struct.length)
 							{

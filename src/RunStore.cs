@@ -82,7 +82,7 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal string GetText(int row, int segment)
     {
-        return this.Rows()[this.struct16_2.items[this.struct18_0.Items[segment].dataOffset + row - this.struct18_0.Items[segment].startIndex]].method_23(this.Sheet());
+        return this.Rows()[this.struct16_2.items[this.struct18_0.Items[segment].dataOffset + row - this.struct18_0.Items[segment].startIndex]].GetString(this.Sheet());
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ internal partial class RunStore : IArraySearch
                 return Worksheet2.FilterKind.Thin;
 
             default:
-                return this.struct16_1[cursor.Index].method_54();
+                return this.struct16_1[cursor.Index].GetKindNow();
 
             case RunStore.RunKind.Text:
                 return Worksheet2.FilterKind.Medium;
@@ -113,7 +113,7 @@ internal partial class RunStore : IArraySearch
 
     internal SpreadsheetGear.ValueType GetValue(int row)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(row)].method_47(this, row);
+        return this.struct18_0.Items[this.FindSegmentIndex(row)].GetValueType(this, row);
     }
 
     /// <summary>
@@ -168,13 +168,13 @@ internal partial class RunStore : IArraySearch
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasCalcChain()
     {
-        return this.calculator.method_184();
+        return this.calculator.HasWorkbook();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal RunStore.RunBounds[] Lookups()
     {
-        return this.workbook.workbookSet.method_78();
+        return this.workbook.workbookSet.GetStyleTables();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -232,7 +232,7 @@ internal partial class RunStore : IArraySearch
     private int InsertSegmentValue<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int count) where U : struct, ICountable
     {
         this.InsertSegment(position, new RunStore.RunSpec(kind, start));
-        return this.struct18_0.Items[this.struct18_0.PhysicalIndex(position)].method_44<T, U>(this, ref store, count);
+        return this.struct18_0.Items[this.struct18_0.PhysicalIndex(position)].Allocate<T, U>(this, ref store, count);
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ internal partial class RunStore : IArraySearch
 
     internal bool IsFlagged(ref RunStore.RunFilter filter, int row)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(row)].method_30(this, row, ref filter);
+        return this.struct18_0.Items[this.FindSegmentIndex(row)].ReadCell(this, row, ref filter);
     }
 
     /// <summary>
@@ -266,7 +266,7 @@ internal partial class RunStore : IArraySearch
             int i = 0;
             while (i < count)
             {
-                Worksheet2.RowFlags flags = sheet.method_122(cursor.Position);
+                Worksheet2.RowFlags flags = sheet.GetRowFlags(cursor.Position);
                 if (includeHidden || (flags & Worksheet2.RowFlags.Hidden) == 0)
                 {
                     bool visible;
@@ -280,13 +280,13 @@ internal partial class RunStore : IArraySearch
                             visible = filter.IsMatch(cursor.Position, currentVersion, this.struct16_0.items[cursor.Index]);
                             break;
                         case RunStore.RunKind.Formula:
-                            visible = this.struct16_1.items[cursor.Index].method_75(this.Tables(), cursor.Position, filter);
+                            visible = this.struct16_1.items[cursor.Index].AssignToTarget(this.Tables(), cursor.Position, filter);
                             break;
                         case RunStore.RunKind.Text:
                             // Loads the text into the shared scratch buffer struct98_2 on the
                             // sheet's context, which the filter then reads. The buffer is
                             // overwritten for every text cell.
-                            this.Rows()[this.struct16_2.items[cursor.Index]].method_25(this.Sheet(), ref sheet.workbookSet.struct98_2);
+                            this.Rows()[this.struct16_2.items[cursor.Index]].LoadInto(this.Sheet(), ref sheet.workbookSet.struct98_2);
                             visible = filter.IsMatch(cursor.Position, currentVersion, sheet.workbookSet.struct98_2);
                             break;
                         case RunStore.RunKind.Boolean:
@@ -308,13 +308,13 @@ internal partial class RunStore : IArraySearch
                         if ((flags & Worksheet2.RowFlags.Hidden) != 0)
                         {
                             flags &= ~Worksheet2.RowFlags.Hidden;
-                            sheet.method_123(cursor.Position, flags);
+                            sheet.SetRowFlags(cursor.Position, flags);
                         }
                     }
                     else if ((flags & Worksheet2.RowFlags.Hidden) == 0)
                     {
                         flags |= Worksheet2.RowFlags.Hidden;
-                        sheet.method_123(cursor.Position, flags);
+                        sheet.SetRowFlags(cursor.Position, flags);
                     }
                 }
                 i++;
@@ -347,13 +347,13 @@ internal partial class RunStore : IArraySearch
                     // date and only cells from the first pending index onward are counted here.
                     for (int i = this.ScanRuns(ref state, count, true); i < count; i++)
                     {
-                        total += this.struct16_1.items[state.Cursor.Index + i].method_68();
+                        total += this.struct16_1.items[state.Cursor.Index + i].IsEmptyStringValue();
                     }
                     break;
                 case RunStore.RunKind.Text:
                     for (int j = 0; j < count; j++)
                     {
-                        total += this.Rows()[this.struct16_2.items[state.Cursor.Index + j]].method_2();
+                        total += this.Rows()[this.struct16_2.items[state.Cursor.Index + j]].GetEmptyCount();
                     }
                     break;
                 case RunStore.RunKind.Error:
@@ -386,14 +386,14 @@ internal partial class RunStore : IArraySearch
                 }
             case RunStore.RunKind.Formula:
                 {
-                    this.struct16_1.items[state.Cursor.Index].method_69(ref state);
+                    this.struct16_1.items[state.Cursor.Index].WriteTo(ref state);
                     return;
                 }
             case RunStore.RunKind.Text:
                 {
                     if (state.Iteration.CountsAllValues())
                     {
-                        this.Rows()[this.struct16_2.items[state.Cursor.Index]].method_13(ref state);
+                        this.Rows()[this.struct16_2.items[state.Cursor.Index]].RemoveFlag(ref state);
                         return;
                     }
                     return;
@@ -457,7 +457,7 @@ internal partial class RunStore : IArraySearch
         {
             while (this.struct18_0.Items[segment].startIndex <= upperBound)
             {
-                if (this.struct18_0.Items[segment].method_35(ref state, this, row, upperBound, kind, ref position, 1))
+                if (this.struct18_0.Items[segment].FindMatchingCell(ref state, this, row, upperBound, kind, ref position, 1))
                 {
                     return true;
                 }
@@ -476,7 +476,7 @@ internal partial class RunStore : IArraySearch
                 {
                     while (this.struct18_0.Items[segment].EndIndex() >= lowerBound)
                     {
-                        if (this.struct18_0.Items[segment].method_35(ref state, this, row, lowerBound, kind, ref position, -1))
+                        if (this.struct18_0.Items[segment].FindMatchingCell(ref state, this, row, lowerBound, kind, ref position, -1))
                         {
                             upperBound = position;
                             return true;
@@ -502,9 +502,9 @@ internal partial class RunStore : IArraySearch
         switch (this.GetKind(ref state.Cursor))
         {
             case RunStore.RunKind.Formula:
-                return this.struct16_1.items[state.Cursor.Index].method_67(ref state);
+                return this.struct16_1.items[state.Cursor.Index].IsEmptyStringFlag(ref state);
             case RunStore.RunKind.Text:
-                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].method_2();
+                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].GetEmptyCount();
             default:
                 return 0;
             case RunStore.RunKind.Error:
@@ -524,7 +524,7 @@ internal partial class RunStore : IArraySearch
         int scanned = 0;
         while (true)
         {
-            int index = this.struct16_1.items[state.Cursor.Index].method_21();
+            int index = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
             RunStore.RunBounds[] bounds = this.Lookups();
             int step;
             if (!state.IsLocked())
@@ -541,8 +541,8 @@ internal partial class RunStore : IArraySearch
                         }
                         break;
                     }
-                    this.struct16_1.items[state.Cursor.Index].method_141(ref state);
-                    if (this.struct16_1.items[state.Cursor.Index].method_23() && scanned < firstPending)
+                    this.struct16_1.items[state.Cursor.Index].RefreshState(ref state);
+                    if (this.struct16_1.items[state.Cursor.Index].IsStored() && scanned < firstPending)
                     {
                         firstPending = scanned;
                     }
@@ -614,7 +614,7 @@ internal partial class RunStore : IArraySearch
                         }
                         for (int k = pending; k < count; k++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + k].method_71(ref state);
+                            this.struct16_1.items[state.Cursor.Index + k].WriteDirect(ref state);
                         }
                         break;
                     }
@@ -624,7 +624,7 @@ internal partial class RunStore : IArraySearch
                         {
                             for (int l = 0; l < count; l++)
                             {
-                                this.Rows()[this.struct16_2.items[state.Cursor.Index + l]].method_13(ref state);
+                                this.Rows()[this.struct16_2.items[state.Cursor.Index + l]].RemoveFlag(ref state);
                             }
                         }
                         break;
@@ -680,11 +680,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int l = 0; l < pending; l++)
                         {
-                            function.PutNumber(ref state, this.struct16_1.items[state.Cursor.Index + l].method_50());
+                            function.PutNumber(ref state, this.struct16_1.items[state.Cursor.Index + l].NumberValue());
                         }
                         for (int m = pending; m < count; m++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + m].method_70(ref state, writer, function);
+                            this.struct16_1.items[state.Cursor.Index + m].Emit(ref state, writer, function);
                         }
                         break;
                     }
@@ -692,7 +692,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            this.Sheet().GetSlots()[this.struct16_2.items[state.Cursor.Index + n]].method_28(this.Sheet(), writer);
+                            this.Sheet().GetSlots()[this.struct16_2.items[state.Cursor.Index + n]].WriteTo(this.Sheet(), writer);
                             function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
                         }
                         break;
@@ -742,7 +742,7 @@ internal partial class RunStore : IArraySearch
                         // and the shared advance after the switch does not move it a second time.
                         for (int l = 0; l < count; l++)
                         {
-                            this.struct16_1.items[state.Cursor.Index].method_128(ref state, aggregate, kind);
+                            this.struct16_1.items[state.Cursor.Index].Visit(ref state, aggregate, kind);
                             state.Cursor.Next();
                         }
                         count = 0;
@@ -783,7 +783,7 @@ internal partial class RunStore : IArraySearch
             {
                 while (true)
                 {
-                    int index = this.struct16_1.items[state.Cursor.Index].method_21();
+                    int index = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
                     block = bounds[index].method_35();
                     int lastRow = bounds[index].int_8;
                     int startRow = state.Cursor.Position;
@@ -963,11 +963,11 @@ internal partial class RunStore : IArraySearch
                     int i = 0;
                     while (i < count)
                     {
-                        int index = this.struct16_1.items[cursor.Index + i].method_21();
+                        int index = this.struct16_1.items[cursor.Index + i].GetNodeIndex();
                         int end = System.Math.Min(lastRow, bounds[index].int_8);
                         if (end > bounds[index].int_9)
                         {
-                            if (skipFlagged && (this.struct16_1.items[cursor.Index + i].method_20() & (Worksheet2.ResultSlot.Enum122.flag_1 | Worksheet2.ResultSlot.Enum122.flag_3)) != 0)
+                            if (skipFlagged && (this.struct16_1.items[cursor.Index + i].GetFlags2() & (Worksheet2.ResultSlot.CellFlags.Primary | Worksheet2.ResultSlot.CellFlags.Tertiary)) != 0)
                             {
                                 i++;
                                 continue;
@@ -987,7 +987,7 @@ internal partial class RunStore : IArraySearch
                     int j = 0;
                     while (j < count)
                     {
-                        int index = this.struct16_1.items[cursor.Index + j].method_21();
+                        int index = this.struct16_1.items[cursor.Index + j].GetNodeIndex();
                         int end = System.Math.Min(lastRow, bounds[index].int_8);
                         if (bounds[index].method_37().vmethod_9())
                         {
@@ -997,7 +997,7 @@ internal partial class RunStore : IArraySearch
                             }
                             while (true)
                             {
-                                if (this.struct16_1.items[cursor.Index + j].method_147())
+                                if (this.struct16_1.items[cursor.Index + j].IsMarkedDirty())
                                 {
                                     return true;
                                 }
@@ -1037,7 +1037,7 @@ internal partial class RunStore : IArraySearch
             {
                 case RunStore.RunKind.Number:
                     {
-                        ArrayUtil.smethod_18(this.struct16_0.items, state.Cursor.Index, target, offset, count);
+                        ArrayUtil.CopyDoublesAt(this.struct16_0.items, state.Cursor.Index, target, offset, count);
                         break;
                     }
                 case RunStore.RunKind.Formula:
@@ -1045,11 +1045,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         if (pending != 0)
                         {
-                            Worksheet2.ResultSlot.smethod_1(this.struct16_1.items, state.Cursor.Index, target, offset, pending);
+                            Worksheet2.ResultSlot.CopyNumbers(this.struct16_1.items, state.Cursor.Index, target, offset, pending);
                         }
                         for (int j = pending; j < count; j++)
                         {
-                            target[offset + j] = this.struct16_1.items[state.Cursor.Index + j].method_85(ref state);
+                            target[offset + j] = this.struct16_1.items[state.Cursor.Index + j].GetNumericValue(ref state);
                         }
                         break;
                     }
@@ -1108,7 +1108,7 @@ internal partial class RunStore : IArraySearch
                 }
             case RunStore.RunKind.Formula:
                 {
-                    target[offset] = this.struct16_1.items[state.Cursor.Index].method_84(ref state);
+                    target[offset] = this.struct16_1.items[state.Cursor.Index].GetNumberOrZero(ref state);
                     return;
                 }
             default:
@@ -1150,11 +1150,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int k = 0; k < pending; k++)
                         {
-                            values.method_2(start + k).method_15(this.struct16_1.items[state.Cursor.Index + k].method_50());
+                            values.method_2(start + k).method_15(this.struct16_1.items[state.Cursor.Index + k].NumberValue());
                         }
                         for (int l = pending; l < count; l++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + l].method_80(ref state, values.method_2(start + l));
+                            this.struct16_1.items[state.Cursor.Index + l].WriteValueRaw(ref state, values.method_2(start + l));
                         }
                         break;
                     }
@@ -1162,7 +1162,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int m = 0; m < count; m++)
                         {
-                            this.Rows()[this.struct16_2.items[state.Cursor.Index + m]].method_20(this.Sheet(), values.method_2(start + m));
+                            this.Rows()[this.struct16_2.items[state.Cursor.Index + m]].ApplyTo(this.Sheet(), values.method_2(start + m));
                         }
                         break;
                     }
@@ -1199,9 +1199,9 @@ internal partial class RunStore : IArraySearch
             case RunStore.RunKind.Number:
                 return -writer.CompareDoubleRounded(ref state, ref this.struct16_0.items[state.Cursor.Index]);
             case RunStore.RunKind.Formula:
-                return this.struct16_1.items[state.Cursor.Index].method_63(ref state, writer);
+                return this.struct16_1.items[state.Cursor.Index].ApplyComparerNegated(ref state, writer);
             case RunStore.RunKind.Text:
-                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].method_12(this.Sheet(), ref state, writer);
+                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].CompareToCell(this.Sheet(), ref state, writer);
             case RunStore.RunKind.Boolean:
                 return -writer.CompareErrorCode(ref state, this.struct16_2.items[state.Cursor.Index]);
         }
@@ -1227,7 +1227,7 @@ internal partial class RunStore : IArraySearch
                         {
                             for (int i = 0; i < count; i++)
                             {
-                                if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + i]].method_15(ref state, ref text, table))
+                                if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + i]].MatchesKey(ref state, ref text, table))
                                 {
                                     return state.Cursor.Position + i;
                                 }
@@ -1236,7 +1236,7 @@ internal partial class RunStore : IArraySearch
                         }
                         for (int j = 0; j < count; j++)
                         {
-                            if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + j]].method_14(table, ref state, ref text, compareMode))
+                            if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + j]].MatchesRange(table, ref state, ref text, compareMode))
                             {
                                 return state.Cursor.Position + j;
                             }
@@ -1247,7 +1247,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int k = this.ScanRuns(ref state, count, false); k < count; k++)
                         {
-                            if (this.struct16_1.items[state.Cursor.Index + k].method_88(ref state, ref text, compareMode))
+                            if (this.struct16_1.items[state.Cursor.Index + k].MatchesCriteria(ref state, ref text, compareMode))
                             {
                                 return state.Cursor.Position + k;
                             }

@@ -50,7 +50,7 @@ internal abstract class SeriesRenderer
   internal ChartLayoutController Owner()
 
   {
-    return Options().method_4();
+    return Options().GetChartHost();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -64,7 +64,7 @@ internal abstract class SeriesRenderer
   internal ChartRecords.ChartRecord ChartFormat()
 
   {
-    return SeriesData().method_12();
+    return SeriesData().GetSeriesDataRef();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -78,14 +78,14 @@ internal abstract class SeriesRenderer
   internal bool IsBlanksNotPlotted()
 
   {
-    return ChartGroup().method_15() == DisplayBlanksAs.NotPlotted;
+    return ChartGroup().GetDisplayBlanksAs() == DisplayBlanksAs.NotPlotted;
   }
 
   [System.Runtime.CompilerServices.SpecialName]
   internal bool IsBlanksZero()
 
   {
-    return ChartGroup().method_15() == DisplayBlanksAs.Zero;
+    return ChartGroup().GetDisplayBlanksAs() == DisplayBlanksAs.Zero;
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -106,14 +106,14 @@ internal abstract class SeriesRenderer
   internal Position2.PositionList Points()
 
   {
-    return Series().method_16();
+    return Series().GetValues();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
   internal ChartRecords.ChartRecord.DataPoint.DataPointCollection SeriesFormatInfo()
 
   {
-    return ChartFormat().method_12();
+    return ChartFormat().GetPoints();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -127,7 +127,7 @@ internal abstract class SeriesRenderer
   internal ChartRecords SeriesData()
 
   {
-    return Series().method_17();
+    return Series().GetSeries();
   }
 
   [System.Runtime.CompilerServices.SpecialName]
@@ -172,12 +172,12 @@ internal abstract class SeriesRenderer
 
   {
     this.series = series;
-    if (series.method_20())
+    if (series.HasErrorBars())
     {
       this.errorBars = new SeriesRenderer.ErrorBar.ErrorBarCollection(this);
       this.errorBars.Build();
     }
-    if (series.method_21())
+    if (series.HasTrendlines())
     {
       this.trendLines = new SeriesRenderer.TrendLine.TrendLineCollection(this);
       this.trendLines.Build();
@@ -212,7 +212,7 @@ internal abstract class SeriesRenderer
   private void Process(ChartUpdateContext context)
 
   {
-    switch (context.method_41())
+    switch (context.GetDrawingTarget())
     {
       case Weekday2.Sunday:
       this.Labels().ApplyFormatting(context);
@@ -253,19 +253,19 @@ internal abstract class SeriesRenderer
   private void RefreshLabelLayouts()
 
   {
-    List<ChartRecords.ChartRecord.DataPoint> list = this.SeriesFormatInfo().method_19();
+    List<ChartRecords.ChartRecord.DataPoint> list = this.SeriesFormatInfo().GetPointList();
     int count = list.Count;
     int i = 0;
     while (i < count)
     {
       if (list[i] != null)
       {
-        ChartRecords.DataLabelBase labelInfo = list[i].method_5();
+        ChartRecords.DataLabelBase labelInfo = list[i].GetLabel();
         if (labelInfo != null)
         {
-          if (labelInfo.method_43())
+          if (labelInfo.IsShown())
           {
-            labelInfo.method_10().LoadLayout();
+            labelInfo.GetTextOptions().LoadLayout();
           }
         }
       }
@@ -303,18 +303,18 @@ internal abstract class SeriesRenderer
 
       {
         ChartContext chartGroup = ChartGroup();
-        AxisLayout categoryAxis = context.method_60(AxisType.Category);
-        AxisLayout valueAxis = context.method_60(AxisType.Value);
+        AxisLayout categoryAxis = context.GetAxisByType(AxisType.Category);
+        AxisLayout valueAxis = context.GetAxisByType(AxisType.Value);
         Position2.PositionList points = Points();
         bool blanksZero = IsBlanksZero();
-        bool baseOption = chartGroup.method_32();
+        bool baseOption = chartGroup.IsStackedAny();
         bool hasErrorBars = HasErrorBars();
-        bool filterKinds = categoryAxis.method_1();
-        double baseValue = valueAxis.method_11(baseOption);
+        bool filterKinds = categoryAxis.IsSeriesKind();
+        double baseValue = valueAxis.GetAxisOffset(baseOption);
         int count = points.GetCount();
-        count = categoryAxis.method_12(count);
-        List<GridPoint> upper = context.method_72(0, count);
-        List<GridPoint> lower = context.method_72(1, count);
+        count = categoryAxis.GetScaledValue(count);
+        List<GridPoint> upper = context.GetPooledShapeList(0, count);
+        List<GridPoint> lower = context.GetPooledShapeList(1, count);
         drawer.ResetCapacity(1);
         labels.Reserve(count);
         if (hasErrorBars)
@@ -328,19 +328,19 @@ internal abstract class SeriesRenderer
         int lastBaseY = int.MinValue;
         for (int i = 0; i < count; i++)
         {
-          Position2 point = points.method_0(i);
+          Position2 point = points.GetAt(i);
           // When a point is filtered out or not plotted, the loop falls through. The polygon built
           // so far is then flushed and cleared, which leaves a break in the area.
-          if (!filterKinds || point.GetKind() == Enum304.const_0)
+          if (!filterKinds || point.GetKind() == Alignment2.Start)
           {
             if (point.IsClosed() | blanksZero)
             {
               double category = point.GetPrice();
               double value = point.GetMargin();
               double baseLine = point.HasLimit() ? point.GetLimit() : baseValue;
-              int x = categoryAxis.method_14(category);
-              int y = valueAxis.method_14(value);
-              int baseY = valueAxis.method_14(baseLine);
+              int x = categoryAxis.ValueToPosition(category);
+              int y = valueAxis.ValueToPosition(value);
+              int baseY = valueAxis.ValueToPosition(baseLine);
               if (lastX == x && lastY == y && lastBaseY == baseY)
               {
                 continue;
@@ -365,8 +365,8 @@ internal abstract class SeriesRenderer
               {
                 continue;
               }
-              int labelWidth = label.method_23();
-              int labelHeight = label.method_16();
+              int labelWidth = label.Width();
+              int labelHeight = label.Height();
               // Area labels are centred between the value and its base line.
               int centerY = (y + baseY) / 2;
               int labelX = x - labelWidth / 2;
@@ -385,11 +385,11 @@ internal abstract class SeriesRenderer
       internal override void ProcessEvent(ChartUpdateContext context)
 
       {
-        if (context.method_41() == Weekday2.Thursday)
+        if (context.GetDrawingTarget() == Weekday2.Thursday)
         {
           return;
         }
-        FormatKind kind = context.method_34();
+        FormatKind kind = context.GetEditStage();
         if (kind != FormatKind.Currency)
         {
           return;
@@ -451,18 +451,18 @@ internal abstract class SeriesRenderer
 
       {
         ChartContext chartGroup = this.ChartGroup();
-        AxisLayout categoryAxis = context.method_60(AxisType.Category);
-        AxisLayout valueAxis = context.method_60(AxisType.Value);
+        AxisLayout categoryAxis = context.GetAxisByType(AxisType.Category);
+        AxisLayout valueAxis = context.GetAxisByType(AxisType.Value);
         Position2.PositionList points = this.Points();
         bool blanksZero = this.IsBlanksZero();
-        bool baseOption = chartGroup.method_32();
-        bool isHorizontal = chartGroup.method_35();
-        bool categoryReversed = categoryAxis.method_6();
-        bool valueReversed = valueAxis.method_6();
+        bool baseOption = chartGroup.IsStackedAny();
+        bool isHorizontal = chartGroup.IsHorizontalBar();
+        bool categoryReversed = categoryAxis.HasRadarLabels();
+        bool valueReversed = valueAxis.HasRadarLabels();
         bool hasErrorBars = this.HasErrorBars();
-        double baseValue = valueAxis.method_11(baseOption);
+        double baseValue = valueAxis.GetAxisOffset(baseOption);
         this.seriesCount = this.RendererCount();
-        this.seriesIndex = this.Series().method_18();
+        this.seriesIndex = this.Series().GetIndex();
         // GapWidth and Overlap are percentages, so 150 becomes 1.5. Overlap is negated, so a
         // positive overlap shrinks the total width below and a negative one widens it.
         this.gapWidth = chartGroup.GapWidth / 100.0;
@@ -479,17 +479,17 @@ internal abstract class SeriesRenderer
         this.gapOffset = this.gapWidth * this.barWidth / 2.0;
         this.overlapOffset = this.overlap * this.barWidth;
         int count = points.GetCount();
-        count = categoryAxis.method_12(count);
-        this.bars.method_3(count);
+        count = categoryAxis.GetScaledValue(count);
+        this.bars.ClearAndReserve(count);
         this.labels.Reserve(count);
         if (hasErrorBars)
         {
           this.errorBars.ResetAll(count);
         }
-        int spacing = context.method_19();
+        int spacing = context.GetLineWidthMedium();
         for (int i = 0; i < count; i++)
         {
-          Position2 point = points.method_0(i);
+          Position2 point = points.GetAt(i);
           if (point.IsClosed() || (point.IsBuy() && blanksZero))
           {
             double category = point.GetPrice();
@@ -498,10 +498,10 @@ internal abstract class SeriesRenderer
             double start;
             double end;
             this.GetBarRange(category, out start, out end);
-            int startX = categoryAxis.method_14(start);
-            int endX = categoryAxis.method_14(end);
-            int valueY = valueAxis.method_14(value);
-            int baseY = valueAxis.method_14(baseLine);
+            int startX = categoryAxis.ValueToPosition(start);
+            int endX = categoryAxis.ValueToPosition(end);
+            int valueY = valueAxis.ValueToPosition(value);
+            int baseY = valueAxis.ValueToPosition(baseLine);
             // A bar that rounds to zero pixels wide is widened to one pixel so that it still
             // draws.
             if (startX == endX)
@@ -528,9 +528,9 @@ internal abstract class SeriesRenderer
             }
             int left = Math.Min(x1, x2);
             int top = Math.Min(y1, y2);
-            int width = ArrayUtil.smethod_1(x2 - x1);
-            int height = ArrayUtil.smethod_1(y2 - y1);
-            this.bars.method_5(left, top, width, height, i);
+            int width = ArrayUtil.SafeAbs(x2 - x1);
+            int height = ArrayUtil.SafeAbs(y2 - y1);
+            this.bars.Add(left, top, width, height, i);
             if (hasErrorBars)
             {
               this.AddErrorBarPoint(context, i, (startX + endX) / 2, valueY);
@@ -539,8 +539,8 @@ internal abstract class SeriesRenderer
             if (label != null)
             {
               DataLabelPosition position = label.Position();
-              int labelWidth = label.method_23();
-              int labelHeight = label.method_16();
+              int labelWidth = label.Width();
+              int labelHeight = label.Height();
               int centerX = left + width / 2;
               int centerY = top + height / 2;
               int labelX = centerX - labelWidth / 2;
@@ -605,16 +605,16 @@ internal abstract class SeriesRenderer
       internal override void ProcessEvent(ChartUpdateContext context)
 
       {
-        if (context.method_41() == Weekday2.Thursday)
+        if (context.GetDrawingTarget() == Weekday2.Thursday)
         {
           return;
         }
-        FormatKind kind = context.method_34();
+        FormatKind kind = context.GetEditStage();
         if (kind != FormatKind.Currency)
         {
           return;
         }
-        bars.method_4(context);
+        bars.ApplyTo(context);
       }
 
       /// <summary>
@@ -728,35 +728,35 @@ internal abstract class SeriesRenderer
 
       {
         ChartContext chartGroup = ChartGroup();
-        ViewMetrics metrics = context.method_9();
+        ViewMetrics metrics = context.GetRenderOptions();
         ChartLayout.SeriesLayout layout = Layout();
-        AxisLayout xAxis = context.method_60(AxisType.Category);
-        AxisLayout yAxis = context.method_60(AxisType.Value);
+        AxisLayout xAxis = context.GetAxisByType(AxisType.Category);
+        AxisLayout yAxis = context.GetAxisByType(AxisType.Value);
         ChartRecords data = SeriesData();
         Position2.PositionList points = Points();
         ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = SeriesFormatInfo();
         bool blanksZero = IsBlanksZero();
-        bool allPoints = chartGroup.method_29();
-        bool isBubble = chartGroup.method_23();
+        bool allPoints = chartGroup.IsBubbleSeries();
+        bool isBubble = chartGroup.IsBubble();
         bool smooth = data.Smooth;
         bool hasErrorBars = HasErrorBars();
         int count = points.GetCount();
         if (!allPoints)
         {
-          count = xAxis.method_12(count);
+          count = xAxis.GetScaledValue(count);
         }
         bool sizeIsArea = chartGroup.SizeRepresents == SizeRepresents.Area;
         bool showNegativeBubbles = chartGroup.ShowNegativeBubbles;
         double bubbleScale = chartGroup.BubbleScale;
         // maxSize comes from different layout values depending on whether negative bubbles count.
         // When it is zero or less, no bubble is sized.
-        double maxSize = showNegativeBubbles ? layout.method_5() : layout.method_4();
-        double baseSize = context.method_26();
+        double maxSize = showNegativeBubbles ? layout.GetBubbleMax() : layout.GetBubbleMin();
+        double baseSize = context.GetQuarterMinSize();
         int lastX = int.MinValue;
         int lastY = int.MinValue;
-        int spacing = context.method_19();
+        int spacing = context.GetLineWidthMedium();
         SeriesStyle lastFormat = null;
-        SeriesStyle.MarkerSettings defaultMarker = formatInfo.method_50().method_5();
+        SeriesStyle.MarkerSettings defaultMarker = formatInfo.GetPointLabelPosition().GetMarker();
         LinkFlags firstFlags;
         LinkFlags gapFlags;
         LinkFlags nextFlags;
@@ -783,7 +783,7 @@ internal abstract class SeriesRenderer
         }
         for (int i = 0; i < count; i++)
         {
-          Position2 point = points.method_0(i);
+          Position2 point = points.GetAt(i);
           // These branches plot no marker and only set how the next plotted marker links back.
           // After a plotted point the flags reset to firstFlags.
           if (point.IsSell())
@@ -804,8 +804,8 @@ internal abstract class SeriesRenderer
             bool visible = false;
             double xValue = point.GetPrice();
             double yValue = point.GetMargin();
-            int x = xAxis.method_14(xValue);
-            int y = yAxis.method_14(yValue);
+            int x = xAxis.ValueToPosition(xValue);
+            int y = yAxis.ValueToPosition(yValue);
             int size = 0;
             MarkerStyle marker = MarkerStyle.None;
             if (isBubble)
@@ -845,7 +845,7 @@ internal abstract class SeriesRenderer
             }
             else
             {
-              SeriesStyle format = formatInfo.method_45(i, false, true, true);
+              SeriesStyle format = formatInfo.GetPointLine(i, false, true, true);
               // Consecutive points with the same pixel and the same format object would draw
               // identical markers, so they are skipped. lastX/lastY start at int.MinValue so the
               // first point is always added.
@@ -855,18 +855,18 @@ internal abstract class SeriesRenderer
                 SeriesStyle.MarkerSettings markerFormat;
                 if (format != null)
                 {
-                  markerFormat = format.method_5();
+                  markerFormat = format.GetMarker();
                 }
                 else
                 {
                   markerFormat = defaultMarker;
                 }
-                int markerSize = markerFormat.method_9();
+                int markerSize = markerFormat.GetSize();
                 size = metrics.ToIndent(markerSize);
-                marker = markerFormat.method_12();
+                marker = markerFormat.GetStyle();
                 // A point outside either axis range keeps its place in the line but gets no marker
                 // and no label.
-                visible = (xAxis.method_16(xValue, true, true) && yAxis.method_16(yValue, true, true));
+                visible = (xAxis.IsTickVisible(xValue, true, true) && yAxis.IsTickVisible(yValue, true, true));
                 lastX = x;
                 lastY = y;
                 lastFormat = format;
@@ -885,8 +885,8 @@ internal abstract class SeriesRenderer
                 if (label != null)
                 {
                   DataLabelPosition position = label.Position();
-                  int labelWidth = label.method_23();
-                  int labelHeight = label.method_16();
+                  int labelWidth = label.Width();
+                  int labelHeight = label.Height();
                   int labelX = x - labelWidth / 2;
                   int labelY = y - labelHeight / 2;
                   int distance = size / 2 + spacing;
@@ -921,7 +921,7 @@ internal abstract class SeriesRenderer
       internal override void ProcessEvent(ChartUpdateContext context)
 
       {
-        FormatKind kind = context.method_34();
+        FormatKind kind = context.GetEditStage();
         if (kind != FormatKind.Currency)
         {
           return;
@@ -977,10 +977,10 @@ internal abstract class SeriesRenderer
         Position2.PositionList points = this.Points();
         ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = this.SeriesFormatInfo();
         bool blanksZero = this.IsBlanksZero();
-        IntRectangle bounds = this.Options().method_8();
+        IntRectangle bounds = this.Options().GetSecondaryBounds();
         int centerX = (bounds.GetX() + bounds.GetRight()) / 2;
         int centerY = (bounds.GetY() + bounds.GetBottom()) / 2;
-        int radius = ArrayUtil.smethod_1(centerX - bounds.GetX());
+        int radius = ArrayUtil.SafeAbs(centerX - bounds.GetX());
         double explosion = data.Explosion;
         double whole = 1.0;
         double extra = explosion * 0.01;
@@ -994,7 +994,7 @@ internal abstract class SeriesRenderer
         // slices.
         if (count > 0)
         {
-          sum = this.Series().method_15().method_16();
+          sum = this.Series().GetCategorySource().AbsSum();
           if (sum <= 0.0)
           {
             count = 0;
@@ -1006,7 +1006,7 @@ internal abstract class SeriesRenderer
         this.labels.Reserve(count);
         for (int i = 0; i < count; i++)
         {
-          Position2 point = points.method_0(i);
+          Position2 point = points.GetAt(i);
           if (point.IsClosed() || (point.IsBuy() && blanksZero))
           {
             // Negative values take up the share of their absolute value. Each slice starts where
@@ -1014,7 +1014,7 @@ internal abstract class SeriesRenderer
             float sweep = (float)(Math.Abs(point.GetMargin()) / sum * 360.0);
             int sliceX;
             int sliceY;
-            int explodePercent = formatInfo.method_44(i).method_6().method_0();
+            int explodePercent = formatInfo.GetPointLineSet(i).GetExplosion().GetAmount();
             // An exploded slice's centre moves out along the slice's mid-angle by explodePercent%
             // of the radius, scaled like the pie.
             if (explodePercent > 0)
@@ -1037,8 +1037,8 @@ internal abstract class SeriesRenderer
             if (label != null)
             {
               label.Position();
-              int labelWidth = label.method_23();
-              int labelHeight = label.method_16();
+              int labelWidth = label.Width();
+              int labelHeight = label.Height();
               double labelDistance = 0.5 * scale;
               int labelCenterX;
               int labelCenterY;
@@ -1057,11 +1057,11 @@ internal abstract class SeriesRenderer
       internal override void ProcessEvent(ChartUpdateContext context)
 
       {
-        if (context.method_41() == Weekday2.Thursday)
+        if (context.GetDrawingTarget() == Weekday2.Thursday)
         {
           return;
         }
-        FormatKind kind = context.method_34();
+        FormatKind kind = context.GetEditStage();
         if (kind != FormatKind.Currency)
         {
           return;
@@ -1102,8 +1102,8 @@ internal abstract class SeriesRenderer
         if (label != null)
         {
           label.Position();
-          int labelWidth = label.method_23();
-          int labelHeight = label.method_16();
+          int labelWidth = label.Width();
+          int labelHeight = label.Height();
           int labelX = x - labelWidth / 2;
           int labelY = y - labelHeight / 2;
           label.MoveTo(labelX, labelY);
@@ -1132,17 +1132,17 @@ internal abstract class SeriesRenderer
 
         {
           this.ChartGroup();
-          RenderContext renderContext = context.method_10();
-          AxisLayout.RadarAxisLayout axis = context.method_61();
+          RenderContext renderContext = context.GetRenderer();
+          AxisLayout.RadarAxisLayout axis = context.GetValueAxisData();
           Position2.PositionList points = this.Points();
           bool blanksZero = this.IsBlanksZero();
           int count = points.GetCount();
-          List<GridPoint> line = context.method_72(0, count);
+          List<GridPoint> line = context.GetPooledShapeList(0, count);
           this.drawer.ResetCapacity(1);
           this.labels.Reserve(count);
           for (int i = 0; i < count; i++)
           {
-            Position2 point = points.method_0(i);
+            Position2 point = points.GetAt(i);
             if (point.IsClosed() | blanksZero)
             {
               double value = point.GetMargin();
@@ -1150,7 +1150,7 @@ internal abstract class SeriesRenderer
               int y;
               int labelX;
               int labelY;
-              axis.method_75(renderContext, i, value, out x, out y, out labelX, out labelY);
+              axis.LayoutRadarLabel(renderContext, i, value, out x, out y, out labelX, out labelY);
               line.Add(new GridPoint(x, y));
               this.PlaceLabel(context, point, labelX, labelY);
             }
@@ -1161,11 +1161,11 @@ internal abstract class SeriesRenderer
         internal override void ProcessEvent(ChartUpdateContext context)
 
         {
-          if (context.method_41() == Weekday2.Thursday)
+          if (context.GetDrawingTarget() == Weekday2.Thursday)
           {
             return;
           }
-          FormatKind kind = context.method_34();
+          FormatKind kind = context.GetEditStage();
           if (kind != FormatKind.Currency)
           {
             return;
@@ -1196,9 +1196,9 @@ internal abstract class SeriesRenderer
 
         {
           this.ChartGroup();
-          RenderContext renderContext = context.method_10();
-          ViewMetrics metrics = context.method_9();
-          AxisLayout.RadarAxisLayout axis = context.method_61();
+          RenderContext renderContext = context.GetRenderer();
+          ViewMetrics metrics = context.GetRenderOptions();
+          AxisLayout.RadarAxisLayout axis = context.GetValueAxisData();
           ChartRecords data = this.SeriesData();
           Position2.PositionList points = this.Points();
           ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = this.SeriesFormatInfo();
@@ -1208,11 +1208,11 @@ internal abstract class SeriesRenderer
           // When the point count equals the axis' count, one extra iteration revisits point 0 with
           // no marker, which closes the line back to its start.
           bool closeLoop;
-          if (closeLoop = (count == axis.method_72()))
+          if (closeLoop = (count == axis.RadarSeriesCount()))
           {
             count++;
           }
-          SeriesStyle.MarkerSettings defaultMarker = formatInfo.method_50().method_5();
+          SeriesStyle.MarkerSettings defaultMarker = formatInfo.GetPointLabelPosition().GetMarker();
           LinkFlags firstFlags = LinkFlags.Internal;
           LinkFlags gapFlags = this.IsBlanksNotPlotted() ? LinkFlags.NoneLink : LinkFlags.Internal;
           LinkFlags nextFlags = LinkFlags.Internal;
@@ -1225,7 +1225,7 @@ internal abstract class SeriesRenderer
             // index.
             bool isClosing = closeLoop && i == count - 1;
             int index = isClosing ? 0 : i;
-            Position2 point = points.method_0(index);
+            Position2 point = points.GetAt(index);
             if (point.IsSell())
             {
               flags = nextFlags;
@@ -1245,7 +1245,7 @@ internal abstract class SeriesRenderer
               int y;
               int labelX;
               int labelY;
-              axis.method_75(renderContext, index, value, out x, out y, out labelX, out labelY);
+              axis.LayoutRadarLabel(renderContext, index, value, out x, out y, out labelX, out labelY);
               int size;
               MarkerStyle marker;
               if (isClosing)
@@ -1255,21 +1255,21 @@ internal abstract class SeriesRenderer
               }
               else
               {
-                SeriesStyle format = formatInfo.method_45(index, false, true, true);
+                SeriesStyle format = formatInfo.GetPointLine(index, false, true, true);
                 SeriesStyle.MarkerSettings markerFormat;
                 if (format != null)
                 {
-                  markerFormat = format.method_5();
+                  markerFormat = format.GetMarker();
                 }
                 else
                 {
                   markerFormat = defaultMarker;
                 }
-                int markerSize = markerFormat.method_9();
+                int markerSize = markerFormat.GetSize();
                 size = metrics.ToIndent(markerSize);
-                marker = markerFormat.method_12();
+                marker = markerFormat.GetStyle();
                 // An out-of-range value keeps its line vertex but loses its marker and label.
-                if (axis.method_16(value, false, true))
+                if (axis.IsTickVisible(value, false, true))
                 {
                   this.PlaceLabel(context, point, labelX, labelY);
                 }
@@ -1287,11 +1287,11 @@ internal abstract class SeriesRenderer
         internal override void ProcessEvent(ChartUpdateContext context)
 
         {
-          if (context.method_41() == Weekday2.Thursday)
+          if (context.GetDrawingTarget() == Weekday2.Thursday)
           {
             return;
           }
-          FormatKind kind = context.method_34();
+          FormatKind kind = context.GetEditStage();
           if (kind != FormatKind.Currency)
           {
             return;
@@ -1546,11 +1546,11 @@ internal abstract class SeriesRenderer
       {
         firstOnly = true;
       }
-      ChartLayout.SeriesItemLayout.SeriesItemCollection seriesList = Layout().method_13();
-      int count = seriesList.method_4();
+      ChartLayout.SeriesItemLayout.SeriesItemCollection seriesList = Layout().GetItems();
+      int count = seriesList.GetCount();
       for (int i = 0; i < count; i++)
       {
-        ChartLayout.SeriesItemLayout series = seriesList.method_0(i);
+        ChartLayout.SeriesItemLayout series = seriesList.GetItem(i);
         SeriesRenderer renderer = Plot().CreatePainter();
         renderer.Initialize(series);
         if (renderer.HasErrorBars())
@@ -1593,7 +1593,7 @@ internal abstract class SeriesRenderer
     internal void ProcessAll(ChartUpdateContext context, Weekday2 phase)
 
     {
-      context.method_42(phase);
+      context.SetDrawingTarget(phase);
       int count = this.renderers.Count;
       for (int i = 0; i < count; i++)
       {
@@ -1662,29 +1662,29 @@ internal abstract class SeriesRenderer
         int index = (int)point.GetAsk();
         SeriesRenderer.DataLabel label = null;
         ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = GetOwner().SeriesFormatInfo();
-        ChartRecords.DataLabelBase labelInfo = formatInfo.method_53(index);
+        ChartRecords.DataLabelBase labelInfo = formatInfo.GetPointLabelAt(index);
         if (labelInfo != null)
         {
-          if (labelInfo.method_43())
+          if (labelInfo.IsShown())
           {
-            labelInfo.method_10().LoadLayout();
-            global::DataLabel labelFormat = labelInfo.method_13();
+            labelInfo.GetTextOptions().LoadLayout();
+            global::DataLabel labelFormat = labelInfo.GetContext();
             ITextFrame textFrame = null;
             string text = null;
             Color color = Colors.Empty;
-            if (labelInfo.method_5())
+            if (labelInfo.IsDeleted())
             {
-              text = formatInfo.method_54(labelFormat, index, out color);
+              text = formatInfo.BuildPointLabelText(labelFormat, index, out color);
             }
             else
             {
-              if (labelInfo.method_7())
+              if (labelInfo.IsAutoTitle())
               {
-                textFrame = labelInfo.method_23();
+                textFrame = labelInfo.GetBodyProperties();
               }
               else
               {
-                text = labelInfo.method_25(false);
+                text = labelInfo.ResolveText(false);
               }
             }
             // Labels with neither text nor a text frame are not created, and the caller receives
@@ -1693,21 +1693,21 @@ internal abstract class SeriesRenderer
             {
               label = new SeriesRenderer.DataLabel(this);
               label.Bind(labelInfo, index);
-              RenderContext renderContext = context.method_10();
-              int rotation = labelInfo.method_11();
-              int maxWidth = context.method_28();
-              int maxHeight = context.method_27();
+              RenderContext renderContext = context.GetRenderer();
+              int rotation = labelInfo.GetTextRotation();
+              int maxWidth = context.GetMinorHeightShare();
+              int maxHeight = context.GetHalfPlotWidth();
               if (textFrame != null)
               {
-                label.method_134(renderContext, textFrame, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
+                label.ApplyTextFrameLayout(renderContext, textFrame, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
               }
               else
               {
                 IFont font = labelFormat.GetFont();
-                label.method_135(renderContext, font, text, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
+                label.ApplyFontLayout(renderContext, font, text, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
                 if (!color.IsEmpty)
                 {
-                  label.method_46(color);
+                  label.set_FillColor(color);
                 }
               }
               this.items.Add(label);
@@ -1724,7 +1724,7 @@ internal abstract class SeriesRenderer
         if (count > 0)
         {
           ChartRecords.ChartRecord.DataPoint.DataPointCollection formatInfo = this.owner.SeriesFormatInfo();
-          IChartFormat defaultChartFormat = formatInfo.method_51();
+          IChartFormat defaultChartFormat = formatInfo.GetPointLabelFormat();
           IFillFormat defaultFill = (defaultChartFormat != null) ? defaultChartFormat.Fill : null;
           ILineFormat defaultLine = (defaultChartFormat != null) ? defaultChartFormat.Line : null;
           int i = 0;
@@ -1735,7 +1735,7 @@ internal abstract class SeriesRenderer
             ILineFormat lineFormat;
             // A point's own format takes precedence over the series default. Either fill or line
             // may be null when no default format exists.
-            IChartFormat chartFormat = formatInfo.method_52(label.Index());
+            IChartFormat chartFormat = formatInfo.GetPointLabelFormatAt(label.Index());
             if (chartFormat != null)
             {
               fillFormat = chartFormat.Fill;
@@ -1746,7 +1746,7 @@ internal abstract class SeriesRenderer
               fillFormat = defaultFill;
               lineFormat = defaultLine;
             }
-            label.method_136(context, fillFormat, lineFormat);
+            label.ApplyFillAndLine(context, fillFormat, lineFormat);
             i++;
           }
         }
@@ -1782,7 +1782,7 @@ internal abstract class SeriesRenderer
     internal DataLabelPosition Position()
 
     {
-      return Info().method_46(false);
+      return Info().GetEffectivePosition(false);
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -1807,7 +1807,7 @@ internal abstract class SeriesRenderer
 
     {
       ChartLayoutController controller = Controller();
-      ElementLayout layout = Info().method_10();
+      ElementLayout layout = Info().GetTextOptions();
       if (!layout.IsAutoPosition())
       {
         double left = layout.GetLeft();
@@ -1823,8 +1823,8 @@ internal abstract class SeriesRenderer
         x += (int)(left * controller.PlotWidth());
         y += (int)(top * controller.BottomLimit());
       }
-      this.method_26(x);
-      this.method_28(y);
+      this.SetLeft(x);
+      this.SetTop(y);
       controller.ApplyLayout(this);
     }
 
@@ -1836,7 +1836,7 @@ internal abstract class SeriesRenderer
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    protected override ChartElementKind vmethod_14()
+    protected override ChartElementKind GetKind()
 
     {
       return ChartElementKind.DataLabels;
@@ -1937,12 +1937,12 @@ internal abstract class SeriesRenderer
       {
         this.hasMinus = false;
         this.hasPlus = false;
-        ChartLayout.SeriesItemLayout.ErrorBarLayout.ErrorBarLayoutCollection infos = this.Info().method_10();
-        int count = infos.method_1();
+        ChartLayout.SeriesItemLayout.ErrorBarLayout.ErrorBarLayoutCollection infos = this.Info().GetErrorBars();
+        int count = infos.GetCount();
         int i = 0;
         while (i < count)
         {
-          ChartLayout.SeriesItemLayout.ErrorBarLayout info = infos.method_0(i);
+          ChartLayout.SeriesItemLayout.ErrorBarLayout info = infos.GetItem(i);
           SeriesRenderer.ErrorBar errorBar = new SeriesRenderer.ErrorBar(this);
           errorBar.Bind(info);
           switch (errorBar.Direction())
@@ -2041,7 +2041,7 @@ internal abstract class SeriesRenderer
     private ChartRecords.SeriesFormatting Formatting()
 
     {
-      return this.info.method_0();
+      return this.info.GetErrorBarSpec();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -2055,7 +2055,7 @@ internal abstract class SeriesRenderer
 
     {
       this.info = info;
-      switch (this.info.method_0().method_8())
+      switch (this.info.GetErrorBarSpec().GetPosition())
       {
         case Position3.Before:
         case Position3.At:
@@ -2068,7 +2068,7 @@ internal abstract class SeriesRenderer
       }
       // Bars along the value axis of a vertical chart are drawn in the Tuesday pass, and all
       // others in the Monday pass. DrawEndCaps draws only in the pass that matches.
-      this.swapAxes = Owner().ChartGroup().method_35();
+      this.swapAxes = Owner().ChartGroup().IsHorizontalBar();
       if (this.alongValue && !this.swapAxes)
       {
         this.direction = Weekday2.Tuesday;
@@ -2088,20 +2088,20 @@ internal abstract class SeriesRenderer
       double low;
       double high;
       Alignment2 alignment;
-      this.info.method_2(index, out low, out high, out alignment);
+      this.info.GetErrorRange(index, out low, out high, out alignment);
       if (alignment == Alignment2.Start)
       {
         int endX = x;
         int endY = y;
         if (this.alongValue)
         {
-          y = context.method_63(low);
-          endY = context.method_63(high);
+          y = context.GetValueIndexAt(low);
+          endY = context.GetValueIndexAt(high);
         }
         else
         {
-          x = context.method_62(low);
-          endX = context.method_62(high);
+          x = context.GetCategoryIndexAt(low);
+          endX = context.GetCategoryIndexAt(high);
         }
         if (this.swapAxes)
         {
@@ -2128,16 +2128,16 @@ internal abstract class SeriesRenderer
     internal void DrawEndCaps(ChartUpdateContext context)
 
     {
-      if (context.method_41() == this.Direction())
+      if (context.GetDrawingTarget() == this.Direction())
       {
-        RenderContext renderContext = context.method_10();
+        RenderContext renderContext = context.GetRenderer();
         ChartRecords.SeriesFormatting formatting = this.Formatting();
-        LineStyle2 line = context.method_69(formatting.method_0());
+        LineStyle2 line = context.GetChartLineStyle(formatting.GetFormat());
         // Capped bars are drawn with DrawShifted, which takes an extra argument from the context,
         // and uncapped bars with plain DrawAll.
-        if (formatting.method_6() == EndStyleCap.Cap)
+        if (formatting.GetEndStyle() == EndStyleCap.Cap)
         {
-          this.segments.DrawShifted(renderContext, line, context.method_18());
+          this.segments.DrawShifted(renderContext, line, context.GetLineWidthThin());
           return;
         }
         else
@@ -2207,14 +2207,14 @@ internal abstract class SeriesRenderer
       internal void Build()
 
       {
-        ChartLayout.SeriesItemLayout.TrendlineLayout.TrendlineLayoutCollection infos = this.Info().method_19();
-        int count = infos.method_1();
+        ChartLayout.SeriesItemLayout.TrendlineLayout.TrendlineLayoutCollection infos = this.Info().GetTrendlines();
+        int count = infos.GetCount();
         int i = 0;
         while (i < count)
         {
-          ChartLayout.SeriesItemLayout.TrendlineLayout info = infos.method_0(i);
+          ChartLayout.SeriesItemLayout.TrendlineLayout info = infos.GetItem(i);
           // Only trend lines that pass this check get a renderer.
-          if (info.method_8())
+          if (info.HasLabel())
           {
             SeriesRenderer.TrendLine trendLine = new SeriesRenderer.TrendLine(this);
             trendLine.Bind(info);
@@ -2288,7 +2288,7 @@ internal abstract class SeriesRenderer
       }
 
       [System.Runtime.CompilerServices.SpecialName]
-      protected override ChartElementKind vmethod_14()
+      protected override ChartElementKind GetKind()
 
       {
         return ChartElementKind.TrendlineLabel;
@@ -2353,7 +2353,7 @@ internal abstract class SeriesRenderer
     private ChartRecords.ITrendlineLimits Limits()
 
     {
-      return Info().method_12();
+      return Info().GetTrendlineSpec();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -2370,18 +2370,18 @@ internal abstract class SeriesRenderer
     private bool TryGetPoint(int row, out int pointX, out int pointY)
 
     {
-      double x = curve.method_1(row, 0);
-      double y = curve.method_1(row, 1);
+      double x = curve[row, 0];
+      double y = curve[row, 1];
       if (!double.IsNaN(x) && !double.IsNaN(y))
       {
         if (this.scaleX)
         {
           x = Owner().ScaleValue(x);
         }
-        if (xAxis.method_15(x) && yAxis.method_15(y))
+        if (xAxis.IsInRange(x) && yAxis.IsInRange(y))
         {
-          pointX = xAxis.method_14(lastX = x);
-          pointY = yAxis.method_14(y);
+          pointX = xAxis.ValueToPosition(lastX = x);
+          pointY = yAxis.ValueToPosition(y);
           if (this.swapAxes)
           {
             int temp = pointX;
@@ -2410,40 +2410,40 @@ internal abstract class SeriesRenderer
     private void BuildCurve(ChartUpdateContext context)
 
     {
-      context.method_33().method_8();
+      context.GetTextStyleCache().PushMark();
       try
       {
         ChartRecords.ITrendlineLimits limits = Limits();
         ChartLayoutController controller = Sheet();
         ChartBuilder builder = controller.GetBuilder();
         SeriesRenderer owner = Owner();
-        RenderContext renderContext = context.method_10();
-        ViewMetrics metrics = context.method_9();
-        this.xAxis = context.method_60(AxisType.Category);
-        this.yAxis = context.method_60(AxisType.Value);
-        this.scaleX = this.info.method_10();
-        this.swapAxes = Owner().ChartGroup().method_35();
+        RenderContext renderContext = context.GetRenderer();
+        ViewMetrics metrics = context.GetRenderOptions();
+        this.xAxis = context.GetAxisByType(AxisType.Category);
+        this.yAxis = context.GetAxisByType(AxisType.Value);
+        this.scaleX = this.info.IsMovingAverage();
+        this.swapAxes = Owner().ChartGroup().IsHorizontalBar();
         // Without a forecast range the curve is sampled at 2 points. With one, it gets about one
         // sample per pixel of its axis span, never fewer than 2.
         int steps = 2;
-        double start = Info().method_2();
-        double end = Info().method_1();
+        double start = Info().GetStartX();
+        double end = Info().GetEndX();
         double rangeStart = start;
         double rangeEnd = end;
-        if (Info().method_15())
+        if (Info().HasRange())
         {
-          double from = Info().method_4();
-          double to = Info().method_3();
+          double from = Info().GetPlotStart();
+          double to = Info().GetPlotEnd();
           // On this kind of x axis the range is recomputed by the axis and replaces both the
           // sampling and the from/to span.
-          if (xAxis.method_2())
+          if (xAxis.IsValueKind())
           {
-            xAxis.method_13(ref rangeStart, ref rangeEnd);
+            xAxis.ScaleRange(ref rangeStart, ref rangeEnd);
             from = rangeStart;
             to = rangeEnd;
           }
-          int fromX = xAxis.method_14(from);
-          int distance = Math.Abs(xAxis.method_14(to) - fromX);
+          int fromX = xAxis.ValueToPosition(from);
+          int distance = Math.Abs(xAxis.ValueToPosition(to) - fromX);
           int pixels = Math.Max(0, distance);
           if (renderContext.Width() <= 144f)
           {
@@ -2455,9 +2455,9 @@ internal abstract class SeriesRenderer
           }
           steps = Math.Max(steps, 2);
         }
-        this.curve = Info().method_16(context.method_33(), steps, rangeStart, rangeEnd);
-        int rows = this.curve.Rows();
-        List<GridPoint> list = context.method_72(0, rows);
+        this.curve = Info().BuildFitValues(context.GetTextStyleCache(), steps, rangeStart, rangeEnd);
+        int rows = this.curve.Rows;
+        List<GridPoint> list = context.GetPooledShapeList(0, rows);
         int prevX;
         int prevY;
         prevX = (prevY = int.MinValue);
@@ -2481,22 +2481,22 @@ internal abstract class SeriesRenderer
         {
           this.points = list.ToArray();
           bool hasText = false;
-          if (Info().method_9())
+          if (Info().HasFit())
           {
-            ChartRecords.DataLabelBase labelInfo = limits.method_7();
-            if (labelInfo != null && labelInfo.method_43())
+            ChartRecords.DataLabelBase labelInfo = limits.GetLabel();
+            if (labelInfo != null && labelInfo.IsShown())
             {
-              labelInfo.method_10().LoadLayout();
+              labelInfo.GetTextOptions().LoadLayout();
               Color color;
-              global::DataLabel labelFormat = labelInfo.method_13();
+              global::DataLabel labelFormat = labelInfo.GetContext();
               string text;
               if (labelFormat.HasLeaderLines())
               {
-                text = Info().method_17(labelFormat, out color);
+                text = Info().BuildLabelText(labelFormat, out color);
               }
               else
               {
-                text = labelInfo.method_25(false);
+                text = labelInfo.ResolveText(false);
                 color = Colors.Empty;
               }
               if (!string.IsNullOrEmpty(text))
@@ -2508,36 +2508,36 @@ internal abstract class SeriesRenderer
                 }
                 this.label.SetInfo(labelInfo);
                 IFont font = labelFormat.GetFont();
-                IntRectangle bounds = builder.method_8();
+                IntRectangle bounds = builder.GetSecondaryBounds();
                 int top = bounds.GetY();
                 int width = bounds.GetWidth();
                 int height = bounds.GetHeight();
                 int bottom = bounds.GetBottom();
-                int rotation = labelInfo.method_11();
+                int rotation = labelInfo.GetTextRotation();
                 int maxWidth = width;
                 int maxHeight = height;
-                this.label.method_135(renderContext, font, text, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
+                this.label.ApplyFontLayout(renderContext, font, text, rotation, maxWidth, maxHeight, TitleFlags.flag_6);
                 if (!color.IsEmpty)
                 {
-                  this.label.method_46(color);
+                  this.label.set_FillColor(color);
                 }
                 // The curve is re-evaluated at just its start and end, and the label is anchored
                 // left of the end point. If that end is off the axes, the last x that was in range
                 // is used instead.
                 double labelStart = start;
                 double labelEnd = owner.ScaleValue(end);
-                this.curve = Info().method_16(context.method_33(), 2, labelStart, labelEnd);
+                this.curve = Info().BuildFitValues(context.GetTextStyleCache(), 2, labelStart, labelEnd);
                 int anchorX;
                 int anchorY;
                 if (!this.TryGetPoint(1, out anchorX, out anchorY))
                 {
                   labelEnd = owner.ScaleValue(this.lastX);
-                  this.curve = Info().method_16(context.method_33(), 2, labelStart, labelEnd);
+                  this.curve = Info().BuildFitValues(context.GetTextStyleCache(), 2, labelStart, labelEnd);
                   this.TryGetPoint(1, out anchorX, out anchorY);
                 }
-                int spacing = context.method_20();
-                int labelWidth = this.label.method_23();
-                int labelHeight = this.label.method_16();
+                int spacing = context.GetBorderWidth();
+                int labelWidth = this.label.Width();
+                int labelHeight = this.label.Height();
                 int labelX = anchorX - spacing - labelWidth;
                 int labelY = anchorY - labelHeight / 2;
                 // The label is kept inside the plot bounds vertically, spacing below the top, and
@@ -2547,18 +2547,18 @@ internal abstract class SeriesRenderer
                 {
                   labelY = bottom - labelHeight;
                 }
-                this.label.method_26(labelX);
-                this.label.method_28(labelY);
+                this.label.SetLeft(labelX);
+                this.label.SetTop(labelY);
                 controller.ApplyLayout(this.label);
-                ElementLayout layout = labelInfo.method_10();
+                ElementLayout layout = labelInfo.GetTextOptions();
                 // A manual layout offset is applied after the automatic position, as a fraction of
                 // the plot size, and layout is then applied again.
                 if (!layout.IsAutoPosition())
                 {
                   double left = layout.GetLeft();
                   double offsetTop = layout.GetTop();
-                  this.label.method_26(this.label.method_25() + (int)(left * (double)controller.PlotWidth()));
-                  this.label.method_28(this.label.method_27() + (int)(offsetTop * (double)controller.BottomLimit()));
+                  this.label.SetLeft(this.label.Left() + (int)(left * (double)controller.PlotWidth()));
+                  this.label.SetTop(this.label.Top() + (int)(offsetTop * (double)controller.BottomLimit()));
                   controller.ApplyLayout(this.label);
                 }
               }
@@ -2581,7 +2581,7 @@ internal abstract class SeriesRenderer
         this.xAxis = null;
         this.yAxis = null;
         this.curve = null;
-        context.method_33().method_7();
+        context.GetTextStyleCache().ReleaseMark();
       }
     }
 
@@ -2590,8 +2590,8 @@ internal abstract class SeriesRenderer
     {
       if (HasPoints())
       {
-        RenderContext renderContext = context.method_10();
-        LineStyle2 line = context.method_71(this.Limits().Format.Line, 1584f, LineCap2.Round, LineJoin2.Round);
+        RenderContext renderContext = context.GetRenderer();
+        LineStyle2 line = context.CreateLineStyleFull(this.Limits().Format.Line, 1584f, LineCap2.Round, LineJoin2.Round);
         renderContext.StrokePolygon(line, this.points);
       }
     }
@@ -2601,8 +2601,8 @@ internal abstract class SeriesRenderer
     {
       if (HasLabel())
       {
-        IChartFormat defaultChartFormat = Limits().method_7().method_0();
-        this.label.method_136(context, defaultChartFormat.Fill, defaultChartFormat.Line);
+        IChartFormat defaultChartFormat = Limits().GetLabel().GetChartGroup();
+        this.label.ApplyFillAndLine(context, defaultChartFormat.Fill, defaultChartFormat.Line);
       }
     }
   }

@@ -77,7 +77,7 @@ internal abstract class ShapeContainerBase : SheetTool
 				IPane pane = class2.GetActivePane();
 				if (this.outlineButton.IsColumn())
 				{
-					int num2 = document.FirstVisibleRow();
+					int num2 = document.GetFirstRow();
 					// The scroll target lies above the first visible row, so it becomes the first
 					// visible row.
 					if (num < num2)
@@ -102,13 +102,13 @@ internal abstract class ShapeContainerBase : SheetTool
 						}
 						// The layout decides which scroll row makes the target visible when it
 						// lies past the last visible row.
-						int num4 = document.LastVisibleRow();
+						int num4 = document.GetLastFullRow();
 						if (num > num4)
 						{
 							ViewMetrics metrics = this.GetWorkbookHandle();
 							try
 							{
-								int index	= document.RowToScrollTo(metrics, num);
+								int index	= document.GetScrollRowFor(metrics, num);
 								pane.ScrollRow = index;
 							}
 							finally
@@ -120,7 +120,7 @@ internal abstract class ShapeContainerBase : SheetTool
 				}
 				else
 				{
-					int num5 = document.FirstVisibleColumn();
+					int num5 = document.GetFirstColumn();
 					// The same scrolling rules apply to columns.
 					if (num < num5)
 					{
@@ -140,13 +140,13 @@ internal abstract class ShapeContainerBase : SheetTool
 								pane = class4.GetActivePane();
 							}
 						}
-						int num7 = document.LastVisibleColumn();
+						int num7 = document.GetLastFullColumn();
 						if (num > num7)
 						{
 							ViewMetrics metrics2 = this.GetWorkbookHandle();
 							try
 							{
-								int index2	= document.ColumnToScrollTo(metrics2, num);
+								int index2	= document.GetScrollColumnFor(metrics2, num);
 								pane.ScrollColumn = index2;
 							}
 							finally

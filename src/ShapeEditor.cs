@@ -17,9 +17,9 @@ internal abstract class ShapeEditor : EditSession
                 // value.
                 text = this.GetShape().TextFrame.Characters.Text;
             }
-            this.method_3(dataType);
-            this.method_1(mode);
-            this.vmethod_7(text);
+            this.SetMode(dataType);
+            this.SetState(mode);
+            this.IsFormatted(text);
         }
 
         internal override Color GetFillColor()
@@ -113,7 +113,7 @@ internal abstract class ShapeEditor : EditSession
             IShape shape = this.GetShape();
             if (shape != null)
             {
-                return new ShapeCommands.ShapeCommand(shape, base.method_6(), axis);
+                return new ShapeCommands.ShapeCommand(shape, base.GetChange(), axis);
             }
             return null;
         }
@@ -128,10 +128,10 @@ internal abstract class ShapeEditor : EditSession
         {
             // Bounds are reset before the layout step so the returned snapshot is never left with
             // stale geometry, even when layout is false or no shape context is found.
-            base.method_6().ResetBounds();
+            base.GetChange().ResetBounds();
             if (layout)
             {
-                this.method_20();
+                this.Flush();
                 ViewMetrics metrics = this.BeginLayout();
                 try
                 {
@@ -159,9 +159,9 @@ internal abstract class ShapeEditor : EditSession
                         int bottom = bounds.GetBottom();
                         int width = right - left;
                         int height = bottom - top;
-                        base.method_6().ResetBounds();
-                        base.method_6().set_WidthLimit((double)width);
-                        metrics.DrawShape(base.method_6());
+                        base.GetChange().ResetBounds();
+                        base.GetChange().set_WidthLimit((double)width);
+                        metrics.DrawShape(base.GetChange());
                         // The placed rectangle is the shape clipped to its container. x and y are
                         // zero or negative, giving the shape's offset when it starts above or left
                         // of the clip; for example, left 5 with clipLeft 10 gives x -5.
@@ -175,10 +175,10 @@ internal abstract class ShapeEditor : EditSession
                         int y = Math.Min(0, top - clipTop);
                         int width_ = width;
                         int height_ = height;
-                        base.method_6().Place(visibleLeft, visibleTop, w, h);
-                        base.method_6().Stamp(new IntRectangle(x, y, width_, height_));
-                        base.method_6().set_HorizontalAlign(hAlign);
-                        base.method_6().set_VerticalAlign(vAlign);
+                        base.GetChange().Place(visibleLeft, visibleTop, w, h);
+                        base.GetChange().Stamp(new IntRectangle(x, y, width_, height_));
+                        base.GetChange().set_HorizontalAlign(hAlign);
+                        base.GetChange().set_VerticalAlign(vAlign);
                     }
                 }
                 finally
@@ -186,10 +186,10 @@ internal abstract class ShapeEditor : EditSession
                     // EndLayout and method_21 run even when layout throws, which keeps them paired
                     // with method_20 and BeginLayout.
                     this.EndLayout();
-                    this.method_21();
+                    this.Discard();
                 }
             }
-            return base.method_6();
+            return base.GetChange();
         }
 
         internal ViewMetrics BeginLayout()
@@ -215,7 +215,7 @@ internal abstract class ShapeEditor : EditSession
 
     internal ShapeEditor.ShapeEditContext GetShapeContext()
     {
-        return (ShapeEditor.ShapeEditContext)this.method_4();
+        return (ShapeEditor.ShapeEditContext)this.GetSession();
     }
 
     internal override LineStyle3 GetShapeKind()
@@ -235,14 +235,14 @@ internal abstract class ShapeEditor : EditSession
     {
         if (state.CanModify())
         {
-            this.vmethod_8(state);
+            this.SetSession(state);
             this.SetMode(EditMode.Edit);
-            this.vmethod_19();
+            this.OnReset();
             return true;
         }
         // A locked shape leaves the mode unchanged and returns false; the user sees this message
         // instead.
-        this.method_5().ShowEditError("Locked shapes cannot be modified when protection is enabled.");
+        this.GetOwner().ShowEditError("Locked shapes cannot be modified when protection is enabled.");
         return false;
     }
 
@@ -262,7 +262,7 @@ internal abstract class ShapeEditor : EditSession
         if (command != null)
         {
             command.DisplayException = !silent;
-            if (this.method_1().Execute(command))
+            if (this.GetCommandManager().Execute(command))
             {
                 result = Direction.Left;
             }
@@ -291,16 +291,16 @@ internal abstract class ShapeEditor : EditSession
         {
             // method_28 and method_30 bracket the forwarding of the key, and the finally block
             // ensures method_30 runs even if forwarding throws.
-            this.method_28();
+            this.RefreshView();
             try
             {
-                this.method_10().imethod_12().method_5(e);
+                this.GetHostView().imethod_12().method_5(e);
                 e.WriteAdvanced(true);
                 e.WriteTertiary(true);
             }
             finally
             {
-                this.method_30();
+                this.CommitChanges();
             }
         }
     }
@@ -323,20 +323,20 @@ internal abstract class ShapeEditor : EditSession
         {
             // The activity state is captured before the change, so method_22 fires only when the
             // switch actually changes it.
-            bool wasActive = base.method_15();
+            bool wasActive = base.HasState();
             switch (this.enum27_0 = mode)
             {
             case EditMode.Ready:
-                this.vmethod_12();
+                this.OnDeactivate();
                 break;
             }
-            if (wasActive != base.method_15())
+            if (wasActive != base.HasState())
             {
-                this.method_4().method_22();
+                this.GetSession().method_22();
             }
-            if (!base.method_15())
+            if (!base.HasState())
             {
-                this.vmethod_9();
+                this.End();
                 return;
             }
         }

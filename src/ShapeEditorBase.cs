@@ -156,7 +156,7 @@ internal abstract class ShapeEditorBase : ICellView
 	[System.Runtime.CompilerServices.SpecialName]
 	internal IShapeRange ShapeRange()
 	{
-		return this.ShapeHost().GetSelectedRange();
+		return this.ShapeHost().GetSelectedShapes();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -197,17 +197,17 @@ internal abstract class ShapeEditorBase : ICellView
 
 	internal ShapeBase FindShapeContext(IShape shape)
 	{
-		return this.ShapeHost().FindShapeContext(shape);
+		return this.ShapeHost().FindShape(shape);
 	}
 
 	internal ViewMetrics ShapeLayout()
 	{
-		return this.ShapeHost().GetMetrics();
+		return this.ShapeHost().BeginMetrics();
 	}
 
 	internal void RefreshHost()
 	{
-		this.ShapeHost().Refresh();
+		this.ShapeHost().EndMetrics();
 	}
 
 	/// <summary>
@@ -328,7 +328,7 @@ internal abstract class ShapeEditorBase : ICellView
 		}
 		if (flag && !this.IsSingleRefresh())
 		{
-			this.ShapeHost().Invalidate(targets);
+			this.ShapeHost().FinishSelection(targets);
 		}
 		return flag;
 	}
@@ -363,7 +363,7 @@ internal abstract class ShapeEditorBase : ICellView
 			}
 			if (flag)
 			{
-				this.ShapeHost().Invalidate(Targets.Cells | Targets.Shapes);
+				this.ShapeHost().FinishSelection(Targets.Cells | Targets.Shapes);
 			}
 			return true;
 		}
@@ -505,12 +505,12 @@ internal abstract class ShapeEditorBase : ICellView
 	bool ICellView.SelectChartShape()
 	{
 		ShapeBase shapeBase = this.ChartHandleShape();
-		this.ShapeHost().Activate();
+		this.ShapeHost().ClearPending();
 		return this.ApplySelectionStep(shapeBase.GetShape(), Count2.One, Permission.NonePermission, Targets.NoneTarget);
 	}
 
 	void ICellView.Invalidate(Targets targets)
 	{
-		this.ShapeHost().Invalidate(targets);
+		this.ShapeHost().FinishSelection(targets);
 	}
 }

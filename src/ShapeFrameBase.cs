@@ -148,8 +148,8 @@ internal abstract class ShapeFrameBase : SheetTool
 		{
 			this.isSelecting = (this.IsSelectionActive() && (num == this.GetLockManager().SelectionVersion()));
 			this.currentCell = this.GetColumnTracker().GetCellAt(this.GetFirstRow(), this.GetLastRow());
-			this.anchorRange.start = this.currentCell;
-			this.anchorRange.end = this.currentCell;
+			this.anchorRange.struct95_0 = this.currentCell;
+			this.anchorRange.struct95_1 = this.currentCell;
 			this.GetSecondaryLayout().ApplyScrollBounds(ref this.anchorRange, this.GetFirstRow(), this.GetLastRow());
 
 			Speed eMode; Modifiers fOption;
@@ -177,11 +177,11 @@ internal abstract class ShapeFrameBase : SheetTool
 			bool revert			= this.GetSheetContext().IsFrozen();
 			int activeCellAreaIndex = this.GetSecondaryLayout().GetPaneIndex();
 			// Without frozen panes, a press in another pane makes that pane's area the active one.
-			bool flag5 = (!revert && (selection.ActiveAreaIndex() != activeCellAreaIndex));
+			bool flag5 = (!revert && (selection.GetActiveAreaIndex() != activeCellAreaIndex));
 			if (flag5)
 				selection.SetActiveAreaIndex(activeCellAreaIndex);
 
-			bool flag6 = !selection.Areas().Contains(this.anchorRange);
+			bool flag6 = !selection.GetAreas().Contains(this.anchorRange);
 			if (this.IsSelectionActive() | flag6 | flag5)
 			{
 				Targets flags3 = Targets.Cells | Targets.Shapes;
@@ -204,7 +204,7 @@ internal abstract class ShapeFrameBase : SheetTool
 
 	private void AdjustSelection(ref CellRange anchor, ref CellRange active)
 	{
-		this.GetHyperlink().ExpandToMerges(ref anchor, ref active);
+		this.GetHyperlink().ClipSelection(ref anchor, ref active);
 	}
 
 	internal override void OnScroll(int ticks)
@@ -306,7 +306,7 @@ internal abstract class ShapeFrameBase : SheetTool
 			if ((screenTip != null) && (screenTip.Length > 0))
 			{
 				IntRectangle struct2;
-				this.GetColumnTracker().GetCellBoundsAt(this.GetVisibleRowCount(), this.GetVisibleColumnCount(), out struct2);
+				this.GetColumnTracker().GetCellAt(this.GetVisibleRowCount(), this.GetVisibleColumnCount(), out struct2);
 				int num = (struct2.GetX() + struct2.GetRight()) / 2;
 				// The tip sits centred under the cell, 5 px below its bottom edge.
 				int num2 = struct2.GetBottom() + 5;
@@ -360,8 +360,8 @@ internal abstract class ShapeFrameBase : SheetTool
 			{
 				this.CancelHyperlink();
 				this.currentCell = struct2;
-				this.extendRange.start = this.currentCell;
-				this.extendRange.end = this.currentCell;
+				this.extendRange.struct95_0 = this.currentCell;
+				this.extendRange.struct95_1 = this.currentCell;
 
 				// An entire-column anchor keeps the extension full height, and an entire-row
 				// anchor keeps it full width.

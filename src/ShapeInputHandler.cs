@@ -178,12 +178,12 @@ internal abstract class ShapeInputHandler : WorkbookCommandHandler
 	{
 		GetStatusBar().CanEnterEdit();
 		IShapeRange shapeRange = GetShapeRange();
-		bool closed;
-		bool changed;
-		// The editor is closed on the first shape of the range, so the range must be non-empty.
-		// The selection is cleared only if the editor actually closed.
-		GetShapeHost().CloseTextEditor(shapeRange[0], out closed, out changed);
-		if (closed)
+		bool lockedPosition;
+		bool lockedSize;
+		// The lock state is read from the first shape of the range, so the range must be
+		// non-empty. A shape whose position is locked does not stay selected.
+		GetShapeHost().GetLockState(shapeRange[0], out lockedPosition, out lockedSize);
+		if (lockedPosition)
 		{
 			ClearSelection();
 		}

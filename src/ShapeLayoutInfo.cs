@@ -159,9 +159,9 @@ internal class ShapeLayoutInfo
 		{
 			IRange area = selection.GetArea(i);
 			CellRange range = new CellRange(area.Row, area.Column, area.Row + area.RowCount - 1, area.Column + area.ColumnCount - 1);
-			if (range.Overlaps(this.bounds.Top, this.bounds.FirstColumn, this.bounds.Bottom, this.bounds.LastColumn))
+			if (range.Overlaps(this.bounds.Top(), this.bounds.FirstColumn(), this.bounds.Bottom(), this.bounds.LastColumn()))
 			{
-				range.SetBounds(System.Math.Max(range.Top, this.bounds.Top), System.Math.Max(range.FirstColumn, this.bounds.FirstColumn), System.Math.Min(range.Bottom, this.bounds.Bottom), System.Math.Min(range.LastColumn, this.bounds.LastColumn));
+				range.SetBounds(System.Math.Max(range.Top(), this.bounds.Top()), System.Math.Max(range.FirstColumn(), this.bounds.FirstColumn()), System.Math.Min(range.Bottom(), this.bounds.Bottom()), System.Math.Min(range.LastColumn(), this.bounds.LastColumn()));
 				this.areas.Add(range);
 			}
 		}

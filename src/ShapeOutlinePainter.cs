@@ -16,6 +16,10 @@ internal class ShapeOutlinePainter : IShapeSelector
 
 	private ViewFlags view = ViewFlags.Full;
 
+	private IntRectangle shapeRect;
+
+	private IntRectangle imageRect;
+
 	internal ShapeOutlinePainter(IShape shape)
 	{
 		this.shape = shape;
@@ -32,7 +36,10 @@ internal class ShapeOutlinePainter : IShapeSelector
 		try
 		{
 			container.SetBounds(shapeRect.GetX(), shapeRect.GetY(), shapeRect.GetWidth(), shapeRect.GetHeight());
-			container.AddShape(shape, imageRect, shapeRect);
+			this.shapeRect = shapeRect;
+			this.imageRect = imageRect;
+			// Drawing with the full view flags rebuilds the container, which lays the shape out
+			// through EnumerateShapes.
 			container.Draw(context);
 			container.Render(context);
 			container.ClearItems(context, false);
@@ -43,35 +50,42 @@ internal class ShapeOutlinePainter : IShapeSelector
 		}
 	}
 
-	void IShapeSelector.SetBorderFlag(BorderFlag type)
+	void IShapeSelector.ClearChartFlags(BorderFlag flags)
 	{
-		parts |= type;
+		parts &= ~flags;
 	}
 
-	void IShapeSelector.SetViewFlags(ViewFlags value)
+	void IShapeSelector.ClearViewFlags(ViewFlags flags)
 	{
-		view |= value;
+		view &= ~flags;
 	}
 
 	/// <summary>
 	/// The standard views of the container draw the shape; no window supplies its own.
 	/// </summary>
-	LockableControlShape IShapeSelector.CreateShape(ShapeBase.ShapeContainer dragType, IShape copyShape)
+	LockableControlShape IShapeSelector.CreateCustomShape(ShapeBase.ShapeContainer container, IShape shape)
 	{
 		return null;
 	}
 
-	LockableControlShape IShapeSelector.CopyShape(ShapeBase.ShapeContainer dragType, IShape copyShape)
+	LockableControlShape IShapeSelector.CreateFormControl(ShapeBase.ShapeContainer container, IShape shape)
 	{
 		return null;
 	}
 
-	ViewMetrics IShapeSelector.GetViewMetrics()
+	ViewMetrics IShapeSelector.BeginGraphics()
 	{
 		return context == null ? null : context.Metrics();
 	}
 
-	bool IShapeSelector.IsShapeSelectable(IShape pickShape)
+	/// <summary>
+	/// The metrics are the context's own, so there is nothing to give back.
+	/// </summary>
+	void IShapeSelector.EndGraphics()
+	{
+	}
+
+	bool IShapeSelector.IsShapeAllowed(IShape shape)
 	{
 		return true;
 	}
@@ -84,38 +98,35 @@ internal class ShapeOutlinePainter : IShapeSelector
 		return null;
 	}
 
-	BorderFlag IShapeSelector.GetBorderFlag()
+	BorderFlag IShapeSelector.GetChartFlags()
 	{
 		return parts;
 	}
 
-	ViewFlags IShapeSelector.GetViewFlags(bool enabledAloneOnly)
+	ViewFlags IShapeSelector.GetViewFlags(bool resetBackground)
 	{
 		return view;
 	}
 
-	void IShapeSelector.GetSelectionState(IShape shape, out bool uiCurrentlySelected, out bool uiRequiresSelection)
+	void IShapeSelector.GetLockState(IShape shape, out bool isLocked, out bool isHidden)
 	{
-		uiCurrentlySelected = false;
-		uiRequiresSelection = false;
+		isLocked = false;
+		isHidden = false;
 	}
 
 	/// <summary>
-	/// An image has no selection.
+	/// The lone shape is the only one laid out, over the image bounds.
 	/// </summary>
-	void IShapeSelector.ClearSelection()
+	void IShapeSelector.EnumerateShapes()
 	{
-	}
-
-	bool IShapeSelector.CanCopy(IShape copyShape)
-	{
-		return false;
+		container.AddShape(shape, imageRect, shapeRect);
 	}
 
 	/// <summary>
-	/// The image is drawn once, so there is no view to invalidate.
+	/// An image of the shape always shows it.
 	/// </summary>
-	void IShapeSelector.Invalidate()
+	bool IShapeSelector.ShouldPrint(IShape shape)
 	{
+		return true;
 	}
 }

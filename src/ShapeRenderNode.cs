@@ -11,11 +11,11 @@ internal class ShapeRenderNode : CellHitInfo
 
     internal override LockableControlShape BuildFillResult(ShapeBase.ShapeContainer container, IShape shape)
     {
-        return FormControlShape.smethod_0(this.GetView().method_89(), container, shape, this.GetPaneIndex());
+        return FormControlShape.CreateCustom(this.GetView().SheetView(), container, shape, this.GetPaneIndex());
     }
 
     internal override LockableControlShape BuildStrokeResult(ShapeBase.ShapeContainer container, IShape shape)
     {
-        return FormControlShape.smethod_1(this.GetView().method_89(), container, shape, this.GetPaneIndex());
+        return FormControlShape.Create(this.GetView().SheetView(), container, shape, this.GetPaneIndex());
     }
 }

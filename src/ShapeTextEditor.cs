@@ -81,7 +81,7 @@ internal class ShapeTextEditor : ShapeEditor
 
 		internal void LayoutText()
 		{
-			if (!Editor.method_15())
+			if (!Editor.HasState())
 				return;
 
 			// ApplyLayout is given the current visibility; the alignment is copied only while the
@@ -206,7 +206,7 @@ internal class ShapeTextEditor : ShapeEditor
 				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyDown,
 				// and then after that we'll let the base do its thing.
-				parentControl.Editor.method_5().AddKeyHandler(this, keyData);
+				parentControl.Editor.GetOwner().AddKeyHandler(this, keyData);
 				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyDown(e);
@@ -217,7 +217,7 @@ internal class ShapeTextEditor : ShapeEditor
 				OptionsState keyData = ControlHelper.ToOptionsState(e);
 				// Let the edit controller go first in case it wants to process this KeyUp,
 				// and then after that we'll let the base do its thing.
-				parentControl.Editor.method_5().AddKeyUpHandler(this, keyData);
+				parentControl.Editor.GetOwner().AddKeyUpHandler(this, keyData);
 				ControlHelper.ApplyOptionsState(e, keyData);
 				if (!e.Handled)
 					base.OnKeyUp(e);
@@ -234,20 +234,20 @@ internal class ShapeTextEditor : ShapeEditor
 				if (this.notifyTextChanged)
 				{
 					ShapeTextEditor editManager = parentControl.Editor;
-					if (editManager.method_15())
+					if (editManager.HasState())
 					{
 						// The snapshot and the TextChanged shape event are bracketed by method_28
 						// and method_30, and the closing call runs even if a handler throws.
-						editManager.method_28();
+						editManager.RefreshView();
 						try
 						{
-							editManager.method_5().AddSnapshotHandler(this, CreateSnapshot());
+							editManager.GetOwner().AddSnapshotHandler(this, CreateSnapshot());
 							ShapeEditor.ShapeEditContext context = parentControl.EditTarget;
 							editManager.GetWorkbookControl().FireShapeAction(context.GetShape(), ShapeActionType.TextChanged, this);
 						}
 						finally
 						{
-							editManager.method_30();
+							editManager.CommitChanges();
 						}
 					}
 				}
@@ -275,7 +275,7 @@ internal class ShapeTextEditor : ShapeEditor
 				{
 					context.EndLayout();
 				}
-				string str = context.method_7();
+				string str = context.GetChangeText();
 				// The text is set while notifyTextChanged is still false, so loading the shape's
 				// text is not reported as an edit; notification is enabled only afterwards.
 				this.Text = str;
@@ -288,7 +288,7 @@ internal class ShapeTextEditor : ShapeEditor
 			/// </summary>
 			EditSnapshot CreateSnapshot()
 			{
-				return parentControl.EditTarget.method_6().CreateNamed(this.Text, false);
+				return parentControl.EditTarget.GetChange().CreateNamed(this.Text, false);
 			}
 
 			void ClearBounds()
@@ -301,12 +301,12 @@ internal class ShapeTextEditor : ShapeEditor
 
 			#region ISynchronizedInvoke Members
 
-			bool ISynchronizedInvoke.imethod_0()
+			bool ISynchronizedInvoke.ContainsFocus()
 			{
 				return this.ContainsFocus;
 			}
 
-			bool ISynchronizedInvoke.imethod_1()
+			bool ISynchronizedInvoke.IsFocused()
 			{
 				return this.Focused;
 			}
@@ -316,12 +316,12 @@ internal class ShapeTextEditor : ShapeEditor
 				get { return false; }
 			}
 
-			FloatPoint2 ISynchronizedInvoke.imethod_2()
+			FloatPoint2 ISynchronizedInvoke.GetLocation()
 			{
-				return FloatPoint2.struct138_0;
+				return FloatPoint2.Empty;
 			}
 
-			void ISynchronizedInvoke.imethod_3(FloatPoint2 point)
+			void ISynchronizedInvoke.SetLocation(FloatPoint2 point)
 			{
 			}
 
@@ -329,7 +329,7 @@ internal class ShapeTextEditor : ShapeEditor
 			{
 			}
 
-			void ISynchronizedInvoke.imethod_4()
+			void ISynchronizedInvoke.Focus()
 			{
 				this.Focus();
 			}
@@ -338,12 +338,12 @@ internal class ShapeTextEditor : ShapeEditor
 
 			#region ITextEditor Members
 
-			bool ITextEditor.imethod_5()
+			bool ITextEditor.IsFontSet()
 			{
 				return false;
 			}
 
-			SpreadsheetGear.IFont ITextEditor.imethod_6()
+			SpreadsheetGear.IFont ITextEditor.GetFont()
 			{
 				return null;
 			}
@@ -361,7 +361,7 @@ internal class ShapeTextEditor : ShapeEditor
 			/// <summary>
 			/// Left empty, so a line-break request does nothing in shape text.
 			/// </summary>
-			void ITextEditor.imethod_7()
+			void ITextEditor.InsertLineBreak()
 			{
 			}
 
@@ -380,7 +380,7 @@ internal class ShapeTextEditor : ShapeEditor
 				base.Paste();
 			}
 
-			void ITextEditor.imethod_8()
+			void ITextEditor.MoveCaretToEnd()
 			{
 				this.Select(this.Text.Length, 0);
 			}
@@ -390,7 +390,7 @@ internal class ShapeTextEditor : ShapeEditor
 				this.Select(start, length);
 			}
 
-			void ITextEditor.imethod_9(EditSnapshot others)
+			void ITextEditor.ApplySnapshot(EditSnapshot others)
 			{
 				// Sets only the text, with no caret placement.
 				this.Text = others.Content;
@@ -428,7 +428,7 @@ internal class ShapeTextEditor : ShapeEditor
 
 	internal WorkbookView GetWorkbookView()
 	{
-		return (WorkbookView)this.method_0();
+		return (WorkbookView)this.GetHost();
 	}
 
 	#endregion
@@ -445,7 +445,7 @@ internal class ShapeTextEditor : ShapeEditor
 
 	internal WorkbookView GetWorkbookControl()
 	{
-		return (WorkbookView)this.method_10();
+		return (WorkbookView)this.GetHostView();
 	}
 	#endregion
 
@@ -457,8 +457,8 @@ internal class ShapeTextEditor : ShapeEditor
 
 	internal override void RefreshVisibility(bool relayout)
 	{
-		if (this.control.Visible != this.method_21())
-			this.control.Visible = this.method_21();
+		if (this.control.Visible != this.IsSameSheet())
+			this.control.Visible = this.IsSameSheet();
 		if (relayout)
 			this.control.LayoutText();
 	}
@@ -508,12 +508,12 @@ internal class ShapeTextEditor : ShapeEditor
 	{
 		// Changes that come from this editor's own text box are ignored, since the text box
 		// already holds that text.
-		if (this.method_29(sender))
+		if (this.IsSourceOf(sender))
 			return;
 
-		if (!GetShapeContext().method_6().CanMergeWith(text))
+		if (!GetShapeContext().GetChange().CanMergeWith(text))
 		{
-			this.GetShapeContext().vmethod_8(text);
+			this.GetShapeContext().GetRuns(text);
 		}
 	}
 

@@ -42,7 +42,7 @@ internal abstract class FormControlBase : LockableControlShape
     {
         if (this.IsModeEnabled())
         {
-            if (this.method_10()) this.ApplyMode(CursorKind.Move);
+            if (this.IsReadOnly()) this.ApplyMode(CursorKind.Move);
             else this.ApplyMode(CursorKind.const_3);
         }
     }

@@ -94,32 +94,32 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal CellRange SelectionAnchor()
     {
-        return this.ActiveSelection().method_0();
+        return this.ActiveSelection().GetActiveCell();
     }
 
     internal int SelectionCount()
     {
-        return this.ActiveSelection().method_1();
+        return this.ActiveSelection().GetActiveAreaIndex();
     }
 
     internal void SetSelectionIndex(int value)
     {
-        this.ActiveSelection().method_2(value);
+        this.ActiveSelection().SetActiveAreaIndex(value);
     }
 
     internal int SelectionIndex()
     {
-        return this.ActiveSelection().method_3();
+        return this.ActiveSelection().GetPaneIndex();
     }
 
     internal void SetSelectionCount(int value)
     {
-        this.ActiveSelection().method_4(value);
+        this.ActiveSelection().SetPaneIndex(value);
     }
 
     internal RangeIndex SelectionRanges()
     {
-        return this.ActiveSelection().method_9();
+        return this.ActiveSelection().GetAreas();
     }
 
     internal SelectionOverlay ScrollState()
@@ -172,13 +172,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal bool IsTargetCompatible()
     {
         bool compatible = true;
-        if (this.GetEditController().method_16())
+        if (this.GetEditController().HasActiveSession())
         {
-            if (this.GetEditController().method_12() == this.GetHost())
+            if (this.GetEditController().SessionCell() == this.GetHost())
             {
-                compatible = (this.GetEditController().method_13() == this.GetSheetInfo());
+                compatible = (this.GetEditController().SessionDocument() == this.GetSheetInfo());
             }
-            else if (this.GetHost().IsActive() && this.GetEditController().method_26())
+            else if (this.GetHost().IsActive() && this.GetEditController().CanCommit())
             {
                 compatible = false;
             }
@@ -448,7 +448,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal IWorksheet ActiveWorksheet()
     {
-        return this.GetSheetInfo().method_19();
+        return this.GetSheetInfo().GetWorksheet();
     }
 
     internal Worksheet2 WorksheetHost()
@@ -458,7 +458,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal IWorksheetWindowInfo ActiveWindowInfo()
     {
-        return this.GetSheetInfo().method_21();
+        return this.GetSheetInfo().GetWorksheetWindowInfo();
     }
 
     /// <summary>
@@ -587,7 +587,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     // ScrollColumn 3 and SplitColumns 2 cover indices 3..4.
                     if (this.hasColumnSplit = (splitColumns > 0))
                     {
-                        int firstFrozenColumn = this.GetSheetInfo().method_10();
+                        int firstFrozenColumn = this.GetSheetInfo().GetFirstColumn();
                         int scrollColumn = firstPane.ScrollColumn;
                         int startColumn = Math.Max(firstFrozenColumn, scrollColumn);
                         int endColumn = scrollColumn + splitColumns - 1;
@@ -595,7 +595,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     }
                     if (this.hasRowSplit = (splitRows > 0))
                     {
-                        int firstFrozenRow = this.GetSheetInfo().method_11();
+                        int firstFrozenRow = this.GetSheetInfo().GetFirstRow();
                         int scrollRow = firstPane.ScrollRow;
                         int startRow = Math.Max(firstFrozenRow, scrollRow);
                         int endRow = scrollRow + splitRows - 1;
@@ -743,7 +743,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     if (showRowHeader)
                     {
                         pane.FlushRange();
-                        int digits = pane.GetRangeView().method_19();
+                        int digits = pane.GetRangeView().GetLastRow();
                         if (digits > maxDigits)
                         {
                             maxDigits = digits;
@@ -794,11 +794,11 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         // When method_5() is false, both rectangles are seeded with the active cell so the
         // reference selection starts there.
-        if (!this.pendingSelectionInfo.method_5())
+        if (!this.pendingSelectionInfo.HasSelection())
         {
             CellRange activeRect = RangeHelper.ToCellRect(this.ActiveCell());
-            this.pendingSelectionInfo.method_15(activeRect);
-            this.pendingSelectionInfo.method_17(activeRect);
+            this.pendingSelectionInfo.SetActiveCell(activeRect);
+            this.pendingSelectionInfo.SetArea(activeRect);
         }
         return this.pendingSelectionInfo;
     }
@@ -816,8 +816,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             if (!this.IsRangeSelection())
             {
                 reloaded = true;
-                this.cellSelectionInfo.method_11(this.GetSheetInfo().method_7());
-                this.cellSelectionInfo.method_19(this.ActiveWindowInfo());
+                this.cellSelectionInfo.SetBounds(this.GetSheetInfo().GetBounds());
+                this.cellSelectionInfo.LoadFromWindow(this.ActiveWindowInfo());
             }
             this.GetRefreshState().RemoveOptions(DirtyFlags.flag_5);
         }
@@ -836,12 +836,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal void UpdateInputMessage(bool show)
     {
-        if (this.GetEditController().method_16())
+        if (this.GetEditController().HasActiveSession())
         {
             return;
         }
         bool shown = false;
-        if (show && this.RequiresRefresh() && this.GetHost().IsActive() && this.GetHost().IsHandleCreated())
+        if (show && this.RequiresRefresh() && this.GetHost().IsActive() && this.GetHost().ContainsFocus())
         {
             CellRange anchor = this.SelectionAnchor();
             IRange cell = this.ActiveWorksheet().Cells[anchor.Top(), anchor.FirstColumn()];
@@ -853,7 +853,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     string inputMessage = validation.InputMessage;
                     if (inputMessage.Length > 0)
                     {
-                        IntRectangle cellBounds = this.LayoutPanes().SelectPane(cell.Row, cell.Column, ScrollAlignment.const_1, true).GetRangeView().method_36(anchor, false);
+                        IntRectangle cellBounds = this.LayoutPanes().SelectPane(cell.Row, cell.Column, ScrollAlignment.const_1, true).GetRangeView().GetRangeBounds(anchor, false);
                         if (!cellBounds.IsEmpty())
                         {
                             string inputTitle = validation.InputTitle;
@@ -916,7 +916,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index + 1;
-            int limit = this.GetSheetInfo().method_8();
+            int limit = this.GetSheetInfo().GetLastColumn();
             int found;
             int other;
             if (ColorPalette.FindNextNonEmptyForward(metrics, sheet, start, limit, out found, out other))
@@ -940,7 +940,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index + 1;
-            int limit = this.GetSheetInfo().method_9();
+            int limit = this.GetSheetInfo().GetLastRow();
             int found;
             int other;
             if (ColorPalette.FindNextMatchForward(metrics, sheet, start, limit, out found, out other))
@@ -967,7 +967,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index - 1;
-            int limit = this.GetSheetInfo().method_10();
+            int limit = this.GetSheetInfo().GetFirstColumn();
             int found;
             int other;
             if (ColorPalette.FindPrevNonEmptyBackward(metrics, sheet, start, limit, out found, out other))
@@ -991,7 +991,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             Worksheet2 sheet = this.WorksheetHost();
             int start = index - 1;
-            int limit = this.GetSheetInfo().method_11();
+            int limit = this.GetSheetInfo().GetFirstRow();
             int found;
             int other;
             if (ColorPalette.FindPrevMatchBackward(metrics, sheet, start, limit, out found, out other))
@@ -1021,9 +1021,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 this.ApplySelectionToWindow(this.ActiveSelection(), true);
             }
             this.ResetSelectionState();
-            if (!hasOwner && !this.GetKeyHandler().vmethod_3())
+            if (!hasOwner && !this.GetKeyHandler().IsShiftDown())
             {
-                this.GetWorkbookSetContext().method_64();
+                this.GetWorkbookSetContext().RefreshChartWindow();
             }
         }
     }
@@ -1035,13 +1035,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     private void ApplySelectionToWindow(ShapeLayoutInfo selection, bool raiseEvents)
     {
         IRange currentRange = this.SelectionRange();
-        IRange newRange = RangeHelper.GetRangeFromAreas(this.ActiveWorksheet(), selection.method_9());
+        IRange newRange = RangeHelper.GetRangeFromAreas(this.ActiveWorksheet(), selection.GetAreas());
         IRange currentCell = this.ActiveCell();
-        IRange newCell = RangeHelper.GetCellAt(this.ActiveWorksheet(), selection.method_0().struct95_0);
+        IRange newCell = RangeHelper.GetCellAt(this.ActiveWorksheet(), selection.GetActiveCell().struct95_0);
         int currentAreaIndex = this.ActiveCellAreaIndex();
-        int newAreaIndex = selection.method_1();
+        int newAreaIndex = selection.GetActiveAreaIndex();
         int currentPaneIndex = this.ActivePaneIndex();
-        int newPaneIndex = selection.method_3();
+        int newPaneIndex = selection.GetPaneIndex();
         // The active pane is never switched while frozen.
         bool paneChanged = currentPaneIndex != newPaneIndex && !this.IsFrozen();
         if (paneChanged)
@@ -1056,7 +1056,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             else
             {
-                this.CellSelection().method_19(this.ActiveWindowInfo());
+                this.CellSelection().LoadFromWindow(this.ActiveWindowInfo());
             }
         }
         bool selectionChanged = !currentRange.Equals(newRange) || !currentCell.Equals(newCell) || currentAreaIndex != newAreaIndex;
@@ -1140,8 +1140,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     /// </summary>
     internal CellRange NormalizeRange(CellRange range)
     {
-        bool columnsSpecial = this.GetSheetInfo().method_36(range);
-        bool rowsSpecial = this.GetSheetInfo().method_37(range);
+        bool columnsSpecial = this.GetSheetInfo().IsEntireColumns(range);
+        bool rowsSpecial = this.GetSheetInfo().IsEntireRows(range);
         if (!columnsSpecial && !rowsSpecial)
         {
             range = RangeHelper.GetMergedRect(this.ActiveWorksheet(), range);
@@ -1158,7 +1158,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         GridLayout layout = this.CurrentPane().FlushRangeNoLock();
         IRange range = this.ActiveCell();
-        if (layout.method_39(range))
+        if (layout.ContainsCell(range))
         {
             IRange selection = this.SelectionRange();
             entireRows = selection.IsEntireRows;
@@ -1166,9 +1166,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         else
         {
-            int centerX = (layout.method_1() + layout.method_10()) / 2;
-            int centerY = (layout.method_3() + layout.method_9()) / 2;
-            CellPosition position = layout.method_46(centerX, centerY);
+            int centerX = (layout.GetLeft() + layout.GetRight()) / 2;
+            int centerY = (layout.GetTop() + layout.GetBottom()) / 2;
+            CellPosition position = layout.GetCellAt(centerX, centerY);
             position.Row(Math.Max(this.ActiveWindowInfo().ScrollRow, position.Row()));
             position.Column(Math.Max(this.ActiveWindowInfo().ScrollColumn, position.Column()));
             range = RangeHelper.GetCellAt(this.ActiveWorksheet(), position);
@@ -1182,7 +1182,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         GridLayout layout = this.CurrentPane().FlushRangeNoLock();
         CellRange range = default(CellRange);
-        layout.method_34(ref range);
+        layout.GetVisibleRange(ref range);
         return RangeHelper.GetRectRange(this.ActiveWorksheet(), range);
     }
 
@@ -1212,10 +1212,10 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         this.ApplyFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);
         this.DrawState().ResetAll();
         this.DrawState().SetModeA();
-        this.GetEditController().method_35(false);
+        this.GetEditController().SetSessionFlag(false);
         this.UpdateSharedOwner(true);
         this.Panes().EndAllRanges();
-        this.HeaderStyleView().method_44();
+        this.HeaderStyleView().ClearHover();
     }
 
     /// <summary>
@@ -1304,7 +1304,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         // the loop.
         if (count > 0 && !this.ActiveWindowInfo().DisplayFormulas)
         {
-            using (RenderContext context = this.GetController().vmethod_0())
+            using (RenderContext context = this.GetController().GetDocument())
             {
                 for (int i = 0; i < count; i++)
                 {
@@ -1352,16 +1352,16 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             // A fresh range is built for each pane because method_40 rewrites it by reference.
             CellRange range = new CellRange(firstRow, firstColumn, lastRow, lastColumn);
             SheetRenderer renderer = this.paneList[i].GetPaneState();
-            renderer.GetRenderState().method_40(ref range);
+            renderer.GetRenderState().FilterRects(ref range);
             GridLayout layout = renderer.GetCellModel();
-            if (layout.method_43(model, range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), force))
+            if (layout.InvalidateCells(model, range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), force))
             {
                 renderer.GetOptions().AddPrimaryFlags(BorderFlags.Top);
                 this.Invalidate(DirtyFlags.flag_7);
             }
             else if (updateRows)
             {
-                layout.method_44(model, range.Top(), range.Bottom());
+                layout.InvalidateRows(model, range.Top(), range.Bottom());
             }
         }
     }
@@ -1382,12 +1382,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             if (!renderer.GetOptions().HasSecondaryAxis())
             {
                 GridLayout layout = renderer.GetCellModel();
-                if (layout.method_41(firstRow, lastRow))
+                if (layout.ShowsRows(firstRow, lastRow))
                 {
                     ViewMetrics metrics = this.BeginMetrics();
                     try
                     {
-                        if (layout.method_45(metrics))
+                        if (layout.HaveRowHeightsChanged(metrics))
                         {
                             hit = true;
                             rowsChanged = this.IsFrozenRows();
@@ -1415,7 +1415,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal override void UpdateEditState()
     {
-        if (!this.GetEditController().method_38())
+        if (!this.GetEditController().CanNavigateAway())
         {
             return;
         }
@@ -1448,7 +1448,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         CellHitInfo pane = this.LayoutPanes().FindPaneAt(x, y, true, true);
         if (pane != null)
         {
-            CellPosition position = pane.GetRangeView().method_46(x, y);
+            CellPosition position = pane.GetRangeView().GetCellAt(x, y);
             CellRange range = new CellRange(position.Row(), position.Column());
             pane.ApplyScrollBounds(ref range, x, y);
             return RangeHelper.GetRectRange(this.ActiveWorksheet(), range);
@@ -1474,10 +1474,10 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             int pointY = (int)y;
             Worksheet2 sheet = this.WorksheetHost();
             GridLayout layout = pane.GetRangeView();
-            int firstRow = layout.method_16();
-            int firstColumn = layout.method_18();
-            row = metrics.GetRowY(sheet, firstRow, y - layout.method_3());
-            column = metrics.GetColumnX(sheet, firstColumn, x - layout.method_1());
+            int firstRow = layout.GetStartRow();
+            int firstColumn = layout.GetStartColumn();
+            row = metrics.GetRowY(sheet, firstRow, y - layout.GetTop());
+            column = metrics.GetColumnX(sheet, firstColumn, x - layout.GetLeft());
             if (checkHeaders)
             {
                 bool inRowHeader;
@@ -1577,8 +1577,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             else
             {
-                int firstRow = layout.method_16();
-                y = metrics.GetColumnOffset(sheet, firstRow, row) + layout.method_3();
+                int firstRow = layout.GetStartRow();
+                y = metrics.GetColumnOffset(sheet, firstRow, row) + layout.GetTop();
             }
             if (rowHeaderColumn)
             {
@@ -1598,8 +1598,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             else
             {
-                int firstColumn = layout.method_18();
-                x = metrics.GetRowOffset(sheet, firstColumn, column) + layout.method_1();
+                int firstColumn = layout.GetStartColumn();
+                x = metrics.GetRowOffset(sheet, firstColumn, column) + layout.GetLeft();
             }
         }
         finally
@@ -1622,8 +1622,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         anchor.NormalizeCorners();
         active.NormalizeCorners();
 
-        anchor = this.GetSheetInfo().method_31(anchor);
-        active = this.GetSheetInfo().method_31(active);
+        anchor = this.GetSheetInfo().Clip(anchor);
+        active = this.GetSheetInfo().Clip(active);
         bool changed;
         switch (speed)
         {
@@ -1631,9 +1631,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         case Speed.Slow:
             anchor = this.NormalizeRange(anchor);
             active = this.NormalizeRange(active);
-            this.ActiveSelection().method_12(anchor);
-            this.ActiveSelection().method_15(active);
-            this.ActiveSelection().method_2(this.ActiveSelection().method_10() - 1);
+            this.ActiveSelection().AddArea(anchor);
+            this.ActiveSelection().SetActiveCell(active);
+            this.ActiveSelection().SetActiveAreaIndex(this.ActiveSelection().GetAreaCount() - 1);
             changed = true;
             break;
         // Normal and Fast grow the new anchor to also cover the current anchor or the current last
@@ -1641,28 +1641,28 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         case Speed.Normal:
             anchor.GrowToInclude(this.SelectionAnchor());
             anchor = this.NormalizeRange(anchor);
-            changed = this.ActiveSelection().method_21(anchor);
+            changed = this.ActiveSelection().ReplaceActiveArea(anchor);
             break;
         case Speed.Fast:
             anchor.GrowToInclude(this.SelectionRanges().Last());
             anchor = this.NormalizeRange(anchor);
-            changed = this.ActiveSelection().method_22(anchor);
+            changed = this.ActiveSelection().ReplaceLastArea(anchor);
             break;
         case Speed.Max:
             active = this.NormalizeRange(active);
-            changed = this.ActiveSelection().method_15(active);
+            changed = this.ActiveSelection().SetActiveCell(active);
             break;
         // Any other speed replaces anchor and active and resets the index to 0.
         default:
             anchor = this.NormalizeRange(anchor);
             active = this.NormalizeRange(active);
-            changed = this.ActiveSelection().method_17(anchor) | this.ActiveSelection().method_15(active);
-            this.ActiveSelection().method_2(0);
+            changed = this.ActiveSelection().SetArea(anchor) | this.ActiveSelection().SetActiveCell(active);
+            this.ActiveSelection().SetActiveAreaIndex(0);
             break;
         }
         // The compound assignment always evaluates ViewSettingsState().method_15(true), even when
         // the selection itself did not change.
-        bool extend = (changed |= this.ViewSettingsState().method_15(true)) && this.IsExtendSelection();
+        bool extend = (changed |= this.ViewSettingsState().Clear(true)) && this.IsExtendSelection();
         bool add = this.IsAddSelection();
         bool remove = this.IsRemoveSelection();
         if (extend || add || remove)
@@ -1674,15 +1674,15 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             // report it and method_6/method_5 do not.
             if (speed == Speed.Normal || speed == Speed.Fast)
             {
-                bool keepRow = !this.GetSheetInfo().method_6() && this.GetSheetInfo().method_36(anchor);
-                bool keepColumn = !this.GetSheetInfo().method_5() && this.GetSheetInfo().method_37(anchor);
+                bool keepRow = !this.GetSheetInfo().HasSingleRow() && this.GetSheetInfo().IsEntireColumns(anchor);
+                bool keepColumn = !this.GetSheetInfo().HasSingleColumn() && this.GetSheetInfo().IsEntireRows(anchor);
                 if (keepRow)
                 {
-                    row = this.ActiveSelection().method_0().Top();
+                    row = this.ActiveSelection().GetActiveCell().Top();
                 }
                 if (keepColumn)
                 {
-                    column = this.ActiveSelection().method_0().FirstColumn();
+                    column = this.ActiveSelection().GetActiveCell().FirstColumn();
                 }
             }
             // Remove first scrolls to the anchor's bottom-right, then to the active cell, so the
@@ -1761,7 +1761,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         // The active cell starts at the range's top-left. method_29 may then adjust both the range
         // and the active cell.
         CellRange activeCell = new CellRange(range.Top(), range.FirstColumn());
-        this.GetSheetInfo().method_29(ref range, ref activeCell);
+        this.GetSheetInfo().ClipSelection(ref range, ref activeCell);
         return this.ApplySelectionChange(range, activeCell, speed, modifiers, targets);
     }
 
@@ -1808,14 +1808,14 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             CellHitInfo pane = this.LayoutPanes().SelectPane(row, column, ScrollAlignment.const_1, true);
             GridLayout layout = pane.GetRangeView();
-            int firstRow = layout.method_15();
+            int firstRow = layout.GetFirstRow();
             // A first index of -1 means no row is laid out yet. method_32 scrolls once and the
             // layout is re-read before comparing.
             if (firstRow == -1)
             {
-                scrolled = this.GetViewHost().method_11(true, ScrollControllerBase.ScrollMode.None, true, 1);
+                scrolled = this.GetViewHost().ProcessRows(true, ScrollControllerBase.ScrollMode.None, true, 1);
                 layout = pane.GetRangeView();
-                firstRow = layout.method_15();
+                firstRow = layout.GetFirstRow();
             }
             if (row < firstRow)
             {
@@ -1825,7 +1825,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             else
             {
-                int lastRow = layout.method_22();
+                int lastRow = layout.GetLastFullRow();
                 if (row > lastRow)
                 {
                     ViewMetrics metrics = this.BeginMetrics();
@@ -1833,7 +1833,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     {
                         // Forward scroll distance is method_61's result minus the current first
                         // row. A result of 0 or less means no scroll.
-                        int rowsDown = layout.method_61(metrics, row) - firstRow;
+                        int rowsDown = layout.GetScrollRowFor(metrics, row) - firstRow;
                         if (rowsDown > 0)
                         {
                             scrolled |= this.GetScrollController().TryStepScroll(true, ScrollControllerBase.ScrollMode.Step, false, rowsDown);
@@ -1845,12 +1845,12 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     }
                 }
             }
-            int firstColumn = layout.method_17();
+            int firstColumn = layout.GetFirstColumn();
             if (firstColumn == -1)
             {
-                scrolled = this.GetViewHost().method_11(false, ScrollControllerBase.ScrollMode.None, true, 1);
+                scrolled = this.GetViewHost().ProcessRows(false, ScrollControllerBase.ScrollMode.None, true, 1);
                 layout = pane.GetRangeView();
-                firstColumn = layout.method_17();
+                firstColumn = layout.GetFirstColumn();
             }
             if (column < firstColumn)
             {
@@ -1859,13 +1859,13 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             else
             {
-                int lastColumn = layout.method_27();
+                int lastColumn = layout.GetLastFullColumn();
                 if (column > lastColumn)
                 {
                     ViewMetrics metrics = this.BeginMetrics();
                     try
                     {
-                        int columnsRight = layout.method_59(metrics, column) - firstColumn;
+                        int columnsRight = layout.GetScrollColumnFor(metrics, column) - firstColumn;
                         if (columnsRight > 0)
                         {
                             scrolled |= this.GetScrollController().TryStepScroll(false, ScrollControllerBase.ScrollMode.Step, false, columnsRight);
@@ -1900,7 +1900,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal void FinishSelection(Targets targets)
     {
         this.UpdateSharedOwner(this.selectionSpeed == Speed.Crawl);
-        this.GetWorkbookSetContext().method_64();
+        this.GetWorkbookSetContext().RefreshChartWindow();
         this.NotifyHost(targets, DirtyFlags.flag_8 | DirtyFlags.flag_10);
         this.UpdateInputMessage(true);
     }
@@ -1934,7 +1934,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                         }
                         pane.FlushRange();
                     }
-                    int digits = pane.GetRangeView().method_19();
+                    int digits = pane.GetRangeView().GetLastRow();
                     if (digits > maxDigits)
                     {
                         maxDigits = digits;
@@ -1979,7 +1979,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 {
                     CellHitInfo pane = this.paneList[i];
                     pane.GetSurfaceInfo().ApplyFlags(BorderFlags.All, ViewFlags.Headings, BorderFlag.flag_0);
-                    pane.GetRangeView().method_30().method_1();
+                    pane.GetRangeView().GetChange().Reset();
                 }
                 this.LayoutPanes();
             }
@@ -2016,8 +2016,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         if (this.HasSharedOwner())
         {
-            bool sameTarget = this.GetSheet() == this.GetEditController().method_9();
-            bool inputChanged = this.GetWorkbook() != this.GetEditController().method_11();
+            bool sameTarget = this.GetSheet() == this.GetEditController().ActiveSheet();
+            bool inputChanged = this.GetWorkbook() != this.GetEditController().ActiveWorkbook();
 
             this.SharedOwner().SetInputChanged(inputChanged);
             
@@ -2031,7 +2031,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                 this.SharedOwner().SetAutoCompleting(inputChanged);
                 this.SharedOwner().SetAnchored(inputChanged);
             }
-            RangeIndex areas = this.PendingSelection().method_9();
+            RangeIndex areas = this.PendingSelection().GetAreas();
             RangeIndex reference = new RangeIndex(areas.Count());
 
             for (int i = 0; i < areas.Count(); i++)
@@ -2062,7 +2062,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         if (this.HasSharedOwner())
         {
             this.formulaEditor = null;
-            this.PendingSelection().method_14();
+            this.PendingSelection().Clear();
             this.NotifyHost(Targets.Cells, DirtyFlags.flag_8);
         }
     }
@@ -2074,7 +2074,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         if (this.formulaEditor != editor)
         {
             this.formulaEditor = editor;
-            this.PendingSelection().method_14();
+            this.PendingSelection().Clear();
             this.NotifyHost(Targets.Cells, DirtyFlags.flag_8);
         }
     }
@@ -2086,7 +2086,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 void IShapeEditor.RefreshSelection()
 {
 	ShapeLayoutInfo selection = this.ActiveSelection();
-	selection.method_4(this.HitPaneOrDefault().GetPaneIndex());
+	selection.SetPaneIndex(this.HitPaneOrDefault().GetPaneIndex());
 	this.ApplySelectionToWindow(selection, false);
 }
 
@@ -2100,7 +2100,7 @@ void IShapeEditor.ScrollIntoView(int x, int y)
 	this.ScrollPaneIntoView(x, y, true, true);
 }
 
-ShapeBase IShapeEditor.GetPaneForShape(IShape shape)
+ShapeBase IShapeEditor.FindShape(IShape shape)
 {
 	return this.LayoutPanes().FindElement(shape);
 }
@@ -2110,12 +2110,12 @@ void IShapeEditor.ClearPending()
 	this.ClearPendingPane();
 }
 
-ViewMetrics IShapeEditor.GetCalcContext()
+ViewMetrics IShapeEditor.BeginMetrics()
 {
 	return this.BeginMetrics();
 }
 
-void IShapeEditor.ReleaseCalc()
+void IShapeEditor.EndMetrics()
 {
 	this.EndMetrics();
 }
@@ -2161,11 +2161,11 @@ IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int te
 		int row = range.Row;
 		int column = range.Column;
 		int lastColumn = column + range.ColumnCount - 1;
-		int firstRow = layout.method_16();
-		int firstColumn = layout.method_18();
-		double left = metrics.GetRowOffset(sheet, firstColumn, column) + layout.method_1();
+		int firstRow = layout.GetStartRow();
+		int firstColumn = layout.GetStartColumn();
+		double left = metrics.GetRowOffset(sheet, firstColumn, column) + layout.GetLeft();
 		double right = left + sheet.SumRowHeightsInRange(metrics, column, lastColumn);
-		double top = metrics.GetColumnOffset(sheet, firstRow, row) + layout.method_3();
+		double top = metrics.GetColumnOffset(sheet, firstRow, row) + layout.GetTop();
 		double bottom = top + sheet.GetColumnWidthPixels(metrics, row);
 		IntRectangle bounds = new IntRectangle((int)left, (int)top, (int)(right - left), (int)(bottom - top));
 		result = bounds;
@@ -2181,7 +2181,7 @@ IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int te
 /// Converts each shape's point position to fractional rows and columns, then to pixels in the
 /// current pane offset by the container's top-left.
 /// </summary>
-List<RecordedShape> IShapeEditor.GetShapeBoundsList(IShapeRange shapes)
+List<RecordedShape> IShapeEditor.RecordShapes(IShapeRange shapes)
 {
 	List<RecordedShape> list = new List<RecordedShape>(shapes.Count);
 
@@ -2194,8 +2194,8 @@ List<RecordedShape> IShapeEditor.GetShapeBoundsList(IShapeRange shapes)
 		CellHitInfo pane = this.CurrentPane();
 		GridLayout layout = pane.GetRangeView();
 		ShapeBase.ShapeContainer container = pane.GetElementHost();
-		int firstRow = layout.method_16();
-		int firstColumn = layout.method_18();
+		int firstRow = layout.GetStartRow();
+		int firstColumn = layout.GetStartColumn();
 		for (int i = 0; i < shapes.Count; i++)
 		{
 			IShape shape = shapes[i];
@@ -2228,12 +2228,12 @@ List<RecordedShape> IShapeEditor.GetShapeBoundsList(IShapeRange shapes)
 	}
 }
 
-void IShapeEditor.GetShapeLocks(IShape shape, out bool lockedPosition, out bool lockedSize)
+void IShapeEditor.GetLockState(IShape shape, out bool lockedPosition, out bool lockedSize)
 {
 	ShapeHelpers2.GetLockState(this.ActiveWorksheet(), shape, out lockedPosition, out lockedSize);
 }
 
-IShapeRange IShapeEditor.GetShapeSelection()
+IShapeRange IShapeEditor.GetSelectedShapes()
 {
 	return this.ShapeSelection();
 }
@@ -2243,7 +2243,7 @@ IShapes IShapeEditor.GetShapes()
 	return this.ActiveWorksheet().Shapes;
 }
 
-bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded, int offsetLeft, int offsetTop, int offsetRight, int offsetBottom, LayoutRegion region)
+bool IShapeEditor.MoveShapes(IShapeRange shapes, List<RecordedShape> recorded, int offsetLeft, int offsetTop, int offsetRight, int offsetBottom, LayoutRegion region)
 {
 	bool changed = false;
 	ViewMetrics metrics = this.BeginMetrics();
@@ -2260,21 +2260,21 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 		// -280. A shape at -270 moved by offsetTop -30 would land at -300, so the 20 px shortfall
 		// raises offsetTop to -10.
 		bool clampToSheet = region.IsEmpty();
-		int firstRow = layout.method_16();
-		int firstColumn = layout.method_18();
+		int firstRow = layout.GetStartRow();
+		int firstColumn = layout.GetStartColumn();
 		if (clampToSheet)
 		{
 			int minTop = container.GetBoundsTop();
 			if (firstRow > 0)
 			{
-				int startRow = this.GetSheetInfo().method_11();
+				int startRow = this.GetSheetInfo().GetFirstRow();
 				int hiddenHeight = sheet.SumColumnWidthPixels(metrics, startRow, firstRow - 1);
 				minTop -= hiddenHeight;
 			}
 			int minLeft = container.GetBoundsLeft();
 			if (firstColumn > 0)
 			{
-				int startColumn = this.GetSheetInfo().method_10();
+				int startColumn = this.GetSheetInfo().GetFirstColumn();
 				int hiddenWidth = sheet.SumRowHeightsInRange(metrics, startColumn, firstColumn - 1);
 				minLeft -= hiddenWidth;
 			}
@@ -2372,17 +2372,17 @@ bool IShapeEditor.ArrangeShapes(IShapeRange shapes, List<RecordedShape> recorded
 	return changed;
 }
 
-void IShapeEditor.SetShapeSelection(IShapeRange shapes, bool replace)
+void IShapeEditor.Select(IShapeRange shapes, bool replace)
 {
 	this.ActiveWindowInfo().SetSelection(shapes, replace);
 }
 
-void IShapeEditor.EnsureShapeVisibleImpl(IShape shape)
+void IShapeEditor.EnsureVisible(IShape shape)
 {
 	this.EnsureShapeVisible(shape, Targets.NoneTarget);
 }
 
-void IShapeEditor.FinishSelectionImpl(Targets targets)
+void IShapeEditor.FinishSelection(Targets targets)
 {
 	this.FinishSelection(targets);
 }

@@ -397,7 +397,7 @@ internal abstract class SheetInputHandler
 						}
 					}
 				}
-				else if (this.Selection().ProcessRows(true, (args.ReadLastIndex() < 0) ? ScrollMode.Step : ScrollMode.None, false, ArrayUtil.smethod_1(args.ReadLastIndex() / 40)))
+				else if (this.Selection().ProcessRows(true, (args.ReadLastIndex() < 0) ? ScrollMode.Step : ScrollMode.None, false, ArrayUtil.SafeAbs(args.ReadLastIndex() / 40)))
 				{
 					args.WriteEnabled(true);
 				}
@@ -456,7 +456,7 @@ internal abstract class SheetInputHandler
 	{
 		if (!this.HasCurrent() || !this.IsTracking())
 		{
-			InteractionTool tool = this.Host().GetTabBar().method_33(args);
+			InteractionTool tool = this.Host().GetTabBar().FindTab(args);
 			if (tool == null)
 			{
 				tool = this.Grid().GetTool(args);

@@ -76,7 +76,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
               {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 sb.Append("\nContributors to SpreadsheetGear® 2012 have included:\n    Sam Rivers\n    Dana Brooks\n    Lee Carter\n    Pat Monroe\n    Robin Hale\n    Jordan Price\n    Casey Hale\n    Morgan Hale\n\nCopyright © 2003-2012 SpreadsheetGear LLC. All Rights Reserved.\n\nSpreadsheetGear® is a registered trademark of SpreadsheetGear LLC.\n\n")
-                  .Append(WorkbookContext.struct98_0.ToString())
+                  .Append(WorkbookContext.ProductInfo.ToString())
                   .AppendFormat("\n.NET Framework: {0}", System.Environment.Version)
                   .Append(IntPtr.Size == 8 ? " 64 Bit" : "")
                   .AppendFormat("\nMemory Used: {0}", System.GC.GetTotalMemory(true));
@@ -96,7 +96,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 // Toggles underline from the selected range's current state. Only Single switches
                 // to None; any other style, such as Double or None, becomes Single. The new value
                 // is then applied to the active range.
-                command.method_4().method_10(
+                command.HandleException().method_10(
                   this.GetSelectedRange().Font.Underline == SpreadsheetGear.UnderlineStyle.Single ?
                   SpreadsheetGear.UnderlineStyle.None :
                   SpreadsheetGear.UnderlineStyle.Single
@@ -115,7 +115,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
                 // Bold and italic are toggled the same way. The new value is the negation of the
                 // selected range's current flag and is written to the active range.
-                command.method_4().method_4(!this.GetSelectedRange().Font.Bold);
+                command.HandleException().method_4(!this.GetSelectedRange().Font.Bold);
                 this.RunCommand(command, true);
                 return true;
               }
@@ -168,7 +168,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
               if (this.GetValidator().method_37())
               {
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
-                command.method_4().method_5(!this.GetSelectedRange().Font.Italic);
+                command.HandleException().method_5(!this.GetSelectedRange().Font.Italic);
                 this.RunCommand(command, true);
                 return true;
               }
@@ -214,7 +214,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
             // is active.
             if (!this.IsLocked() && !this.IsObjectSelected() && !this.IsEditing())
             {
-              this.GetStatusBar().method_29(DataType.Text, EditMode.Edit, EditOptions.const_3, null);
+              this.GetStatusBar().BeginEditSession(DataType.Text, EditMode.Edit, EditOptions.const_3, null);
               return true;
             }
             break;
@@ -340,7 +340,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         case Key.ShiftKey:
         case Key.LeftShift:
         case Key.RightShift:
-          this.GetWorkbookHost().method_64();
+          this.GetWorkbookHost().RefreshChartWindow();
           break;
         default:
           state.WriteTertiary(false);
@@ -366,7 +366,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         bool isDown = state.ReadMode() == Key.PageDown;
         // If the status bar refuses the navigation, the key is still consumed so it does not reach
         // another handler.
-        if (!this.GetStatusBar().method_38())
+        if (!this.GetStatusBar().CanNavigateAway())
           return true;
 
         // The overlay's dirty flag is captured and cleared for the duration of the move. The
@@ -401,27 +401,27 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
             GridLayout viewable = info.GetRangeView();
             // Nothing left to page through, or already at the last page going down. The key is
             // consumed without moving.
-            if (info.GetPaneState().method_13() <= 0 || (isDown && viewable.method_20() >= viewable.method_31().imethod_8()))
+            if (info.GetPaneState().GetBoundsBottom() <= 0 || (isDown && viewable.GetNextRow() >= viewable.GetView().imethod_8()))
               return true; // done in the previous operation
 
-            int saveStartRow = viewable.method_15();
-            int totalLength = viewable.method_19();
+            int saveStartRow = viewable.GetFirstRow();
+            int totalLength = viewable.GetLastRow();
 
             // ProcessRows runs before the view values below are read again. Any scroll it
             // performed is therefore reflected in the later reads of viewable.
             bool wholeRowsAtATime = this.GetOverlay().ProcessRows(selectingVerically, isDown ? ScrollControllerBase.ScrollMode.Step : ScrollControllerBase.ScrollMode.None, true, 1);
-            if (this.GetSheetContext().method_117(observedRow))
+            if (this.GetSheetContext().CanShowRow(observedRow))
             {
               if (this.IsEditing() && isDown == false)
                 pRow = saveStartRow;
               else
-                pRow = this.GetPanes().FindFirstPane(false, selectingVerically).GetRangeView().method_15();
+                pRow = this.GetPanes().FindFirstPane(false, selectingVerically).GetRangeView().GetFirstRow();
             }
             else
             {
-              int hidEXt1 = viewable.method_15();
-              int hidEXt2 = viewable.method_19();
-              int hidEXt3 = viewable.method_22();
+              int hidEXt1 = viewable.GetFirstRow();
+              int hidEXt2 = viewable.GetLastRow();
+              int hidEXt3 = viewable.GetLastFullRow();
               // This is the offset of the watched row from the view's old first row. Adding it to
               // the new first row keeps the same relative position. Example: old top 10, watched
               // row 14, new top 40 gives 44.
@@ -431,7 +431,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
               // An in-view result is adjusted by method_106. A result outside the view is clamped
               // into [first, last] instead.
               if (pRow >= hidEXt1 && pRow <= hidEXt2)
-                pRow = this.GetSheetContext().method_106(pRow);
+                pRow = this.GetSheetContext().PreviousRow(pRow);
               else
                 pRow = CommonHelpers.ClampToRange(hidEXt1, pRow, hidEXt2);
 
@@ -469,31 +469,31 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
             CellHitInfo info = this.GetPanes().SelectPane(totalRangesRows, hidEXt7, ScrollAlignment.const_1, true);
             GridLayout viewable = info.GetRangeView();
-            if (info.GetPaneState().method_11() <= 0 || (isDown && viewable.method_25() >= viewable.method_31().imethod_7()))
+            if (info.GetPaneState().GetBoundsRight() <= 0 || (isDown && viewable.GetNextColumn() >= viewable.GetView().imethod_7()))
               return true; // done in the previous operation
 
-            int saveStartCol = viewable.method_17();
-            int totalLength = viewable.method_24();
+            int saveStartCol = viewable.GetFirstColumn();
+            int totalLength = viewable.GetLastColumn();
 
             bool wholeColsAtATime = this.GetOverlay().ProcessRows(selectingVerically, isDown ? ScrollControllerBase.ScrollMode.Step : ScrollControllerBase.ScrollMode.None, true, 1);
 
-            if (this.GetSheetContext().method_116(hidEXt7))
+            if (this.GetSheetContext().CanShowColumn(hidEXt7))
             {
               if (this.IsEditing() && !isDown)
                 pCol = saveStartCol;
               else
-                pCol = this.GetPanes().FindFirstPane(false, selectingVerically).GetRangeView().method_17();
+                pCol = this.GetPanes().FindFirstPane(false, selectingVerically).GetRangeView().GetFirstColumn();
             }
             else
             {
-              int hidEXt8 = viewable.method_17();
-              int hidEXt9 = viewable.method_24();
-              int hidEXt10 = viewable.method_27();
+              int hidEXt8 = viewable.GetFirstColumn();
+              int hidEXt9 = viewable.GetLastColumn();
+              int hidEXt10 = viewable.GetLastFullColumn();
               int hidEXt11 = hidEXt7 - saveStartCol;
 
               pCol = hidEXt8 + hidEXt11;
               if (pCol >= hidEXt8 && pCol <= hidEXt9)
-                pCol = this.GetSheetContext().method_105(pCol);
+                pCol = this.GetSheetContext().PreviousColumn(pCol);
               else
                 pCol = CommonHelpers.ClampToRange(hidEXt8, pCol, hidEXt9);
 
@@ -560,7 +560,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private IRange GetSelectedRange()
     {
-      return this.GetSheetContext().method_47();
+      return this.GetSheetContext().ActiveCell();
     }
 
     #endregion
@@ -571,7 +571,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private CellRange GetSelectionCell()
     {
-      return this.GetSheetContext().method_53();
+      return this.GetSheetContext().SelectionAnchor();
     }
 
     #endregion
@@ -582,7 +582,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private int GetRangeIndex()
     {
-      return this.GetSheetContext().method_54();
+      return this.GetSheetContext().SelectionCount();
     }
 
     /// <summary>
@@ -590,7 +590,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private void SetRangeIndex(int index)
     {
-      this.GetSheetContext().method_55(index);
+      this.GetSheetContext().SetSelectionIndex(index);
     }
 
     #endregion
@@ -601,7 +601,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private RangeIndex GetSelectionRanges()
     {
-      return this.GetSheetContext().method_58();
+      return this.GetSheetContext().SelectionRanges();
     }
 
     #endregion
@@ -612,7 +612,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private IRange GetActiveRange()
     {
-      return this.GetSheetContext().method_84();
+      return this.GetSheetContext().SelectionRange();
     }
 
     #endregion
@@ -623,7 +623,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     /// </summary>
     private IWorksheet GetWorksheet()
     {
-      return this.GetSheetContext().method_93();
+      return this.GetSheetContext().ActiveWorksheet();
     }
 
     #endregion
@@ -642,7 +642,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
     private CellHitInfo.PaneElementList GetPanes()
     {
-      return this.GetSheetContext().method_99();
+      return this.GetSheetContext().LayoutPanes();
     }
 
     #endregion
@@ -692,7 +692,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       {
         if(keyCode != Key.Up && keyCode != Key.Down)
           return false;
-        return this.GetSheetContext().method_50().GetHitTestContext().method_41();
+        return this.GetSheetContext().CurrentPane().GetHitTestContext().HasPendingChanges();
       }
 
       bool verticalSelection = (keyCode == Key.Up || keyCode == Key.Down);
@@ -708,7 +708,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         return true;
       }
 
-      if (!this.GetStatusBar().method_38())
+      if (!this.GetStatusBar().CanNavigateAway())
         return true;
 
       CellRange before = this.GetSelectionCell();
@@ -739,7 +739,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           if (this.IsObjectSelected())
             newEndRow = this.GetWorksheet().Cells[newEndRow, totalRangesCols].EndDown.Row;
           else
-            newEndRow = this.GetSheetContext().method_110(newEndRow);
+            newEndRow = this.GetSheetContext().FindPreviousRow(newEndRow);
         }
         else
         {
@@ -748,7 +748,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           if (this.IsObjectSelected())
             newEndRow = this.GetWorksheet().Cells[newEndRow, totalRangesCols].EndUp.Row;
           else
-            newEndRow = this.GetSheetContext().method_112(newEndRow);
+            newEndRow = this.GetSheetContext().FindNextRow(newEndRow);
         }
 
         // fix the col...
@@ -772,7 +772,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           if (this.IsObjectSelected())
             newEndCol = this.GetWorksheet().Cells[totalRangesRows, newEndCol].EndRight.Column;
           else
-            newEndCol = this.GetSheetContext().method_109(newEndCol);
+            newEndCol = this.GetSheetContext().FindPreviousColumn(newEndCol);
         }
         else
         {
@@ -781,7 +781,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           if (this.IsObjectSelected())
             newEndCol = this.GetWorksheet().Cells[totalRangesRows, newEndCol].EndLeft.Column;
           else
-            newEndCol = this.GetSheetContext().method_111(newEndCol);
+            newEndCol = this.GetSheetContext().FindNextColumn(newEndCol);
         }
 
         // fix the row...
@@ -824,12 +824,12 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
       if (!this.IsObjectSelected() && !this.IsEditing())
       {
-        this.GetStatusBar().method_29(DataType.Text, EditMode.Enter, EditOptions.const_3, "");
+        this.GetStatusBar().BeginEditSession(DataType.Text, EditMode.Enter, EditOptions.const_3, "");
       }
       else
       {
         // revert...
-        this.GetSheetContext().method_123((Targets.Cells | Targets.Shapes));
+        this.GetSheetContext().EnsureActiveVisible((Targets.Cells | Targets.Shapes));
       }
       return true;
     }
@@ -858,7 +858,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         {
           // With an object selected, Enter goes to the status bar instead of moving. The axis
           // depends on whether editing is active.
-          this.GetStatusBar().method_41(this.IsEditing() ? Axis.Y : Axis.Z, EditOptions.None);
+          this.GetStatusBar().RunSessionQuery(this.IsEditing() ? Axis.Y : Axis.Z, EditOptions.None);
           return true;
         }
       }
@@ -867,7 +867,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         return false;
       }
 
-      if (!this.GetStatusBar().method_37())
+      if (!this.GetStatusBar().CanEnterEdit())
         return true;
 
       RangeIndex sRange = this.GetSelectionRanges();
@@ -884,7 +884,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       int searchRow = totalRangesRows;
       int searchCol = totalRangesCols;
 
-      Worksheet2 autoFilter = this.GetSheetContext().method_94();
+      Worksheet2 autoFilter = this.GetSheetContext().WorksheetHost();
       // If the anchor cell is not editable, the key is consumed without moving.
       if (!autoFilter.IsRowEditable(searchRow, searchCol))
       {
@@ -897,11 +897,11 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         {
           // Enter moves down, or up when editing. Tab moves right, or left when editing. The
           // selection itself is then collapsed to the new cell.
-          searchRow = this.IsEditing() ? this.GetSheetContext().method_112(totalRangesRows) : this.GetSheetContext().method_110(newStartRow);
+          searchRow = this.IsEditing() ? this.GetSheetContext().FindNextRow(totalRangesRows) : this.GetSheetContext().FindPreviousRow(newStartRow);
         }
         else
         {
-          searchCol = this.IsEditing() ? this.GetSheetContext().method_111(totalRangesCols) : this.GetSheetContext().method_109(newStartCol);
+          searchCol = this.IsEditing() ? this.GetSheetContext().FindNextColumn(totalRangesCols) : this.GetSheetContext().FindPreviousColumn(newStartCol);
         }
       }
       else
@@ -1002,14 +1002,14 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           }
 
           // get a selection...
-          if (!this.GetSheetContext().method_94().IsRowEditable(searchRow, searchCol))
+          if (!this.GetSheetContext().WorksheetHost().IsRowEditable(searchRow, searchCol))
             continue;
 
           // is it GOOD ?
           CellRange newGoodRange = new CellRange(searchRow, searchCol);
           // method_115 returns the range enclosing the cell. When it equals the single cell, the
           // position is accepted.
-          CellRange goodRange = this.GetSheetContext().method_115(newGoodRange);
+          CellRange goodRange = this.GetSheetContext().NormalizeRange(newGoodRange);
           if (newGoodRange.IsSameRange(goodRange))
             break;
 
@@ -1065,8 +1065,8 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     private bool HandleEscape(OptionsState state)
     {
       // Escape is always consumed, even when there is nothing to cancel.
-      this.GetSheetContext().method_103(false);
-      this.GetStatusBar().method_30();
+      this.GetSheetContext().UpdateInputMessage(false);
+      this.GetStatusBar().Commit();
       return true;
     }
 
@@ -1077,11 +1077,11 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     {
       if (this.IsLocked())
         return false;
-      if (!this.GetStatusBar().method_38())
+      if (!this.GetStatusBar().CanNavigateAway())
         return true;
 
       bool wipeEnd = state.ReadMode() == Key.End;
-      CellHitInfo range = this.GetSheetContext().method_50();
+      CellHitInfo range = this.GetSheetContext().CurrentPane();
       CellRange viewable = this.GetSelectionCell();
       int startRow = viewable.Top();
 
@@ -1094,8 +1094,8 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       {
         if (wipeEnd)
         {
-          at1 = this.GetSheetContext().method_76();
-          at2 = this.GetSheetContext().method_75();
+          at1 = this.GetSheetContext().UsedLastRow();
+          at2 = this.GetSheetContext().UsedLastColumn();
         }
         else
         {
@@ -1108,13 +1108,13 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         GridLayout ranningsomething = range.GetRangeView();
         if (wipeEnd)
         {
-          at1 = ranningsomething.method_23();
-          at2 = ranningsomething.method_28();
+          at1 = ranningsomething.GetEndRow();
+          at2 = ranningsomething.GetEndColumn();
         }
         else
         {
-          at1 = ranningsomething.method_16();
-          at2 = ranningsomething.method_18();
+          at1 = ranningsomething.GetStartRow();
+          at2 = ranningsomething.GetStartColumn();
         }
       }
       else
@@ -1135,13 +1135,13 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       // column it accepts.
       if (wipeEnd)
       {
-        at1 = this.GetSheetContext().method_108(at1);
-        at2 = this.GetSheetContext().method_107(at2);
+        at1 = this.GetSheetContext().NextRow(at1);
+        at2 = this.GetSheetContext().NextColumn(at2);
       }
       else
       {
-        at1 = this.GetSheetContext().method_106(at1);
-        at2 = this.GetSheetContext().method_105(at2);
+        at1 = this.GetSheetContext().PreviousRow(at1);
+        at2 = this.GetSheetContext().PreviousColumn(at2);
       }
 
       // do the update...
@@ -1164,7 +1164,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
     {
       if (this.IsLocked())
         return false;
-      if (!this.GetStatusBar().method_38())
+      if (!this.GetStatusBar().CanNavigateAway())
         return true;
 
       IRange newRange = null;
@@ -1233,9 +1233,9 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
       if (this.IsEditing())
         modifiers |= Modifiers.Command;
 
-      bool retresu = this.GetSheetContext().method_121(area, speed, modifiers, (Targets.Cells | Targets.Shapes));
+      bool retresu = this.GetSheetContext().SelectCell(area, speed, modifiers, (Targets.Cells | Targets.Shapes));
       // method_113 runs after every selection attempt, even when method_121 reports failure.
-      this.GetSheetContext().method_113();
+      this.GetSheetContext().ApplySelection();
       return retresu;
     }
 

@@ -16,22 +16,22 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 	}
 	internal CellHitInfo.PaneElementList GetViewState()
 	{
-		return this.GetSheet().method_99();
+		return this.GetSheet().LayoutPanes();
 	}
 	internal override void UpdateScrollFrame(double tabRatio, int scrollBarWidth, int scrollBarHeight, bool showTabs, bool showHorizontal, bool showVertical)
 	{
 		// With frozen panes and a second bar shown, the first bar of that direction is hidden;
 		// otherwise both may show.
 		CellHitInfo.PaneElementList panes = this.GetViewState();
-		bool frozen = this.GetSheet().method_61();
-		bool showSecondHorizontal = showHorizontal && this.GetSheet().method_91();
-		bool showSecondVertical = showVertical && this.GetSheet().method_92();
+		bool frozen = this.GetSheet().IsFrozen();
+		bool showSecondHorizontal = showHorizontal && this.GetSheet().HasColumnSplit();
+		bool showSecondVertical = showVertical && this.GetSheet().HasRowSplit();
 		bool showFirstHorizontal = showHorizontal && (!showSecondHorizontal || !frozen);
 		bool showFirstVertical = showVertical && (!showSecondVertical || !frozen);
-		int left = this.GetScrollModel().method_1();
-		this.GetScrollModel().method_2();
-		int verticalBarX = this.GetScrollModel().method_6();
-		int horizontalBarY = this.GetScrollModel().method_5();
+		int left = this.GetScrollModel().GetFirstRow();
+		this.GetScrollModel().GetFirstColumn();
+		int verticalBarX = this.GetScrollModel().GetScrollColumn();
+		int horizontalBarY = this.GetScrollModel().GetScrollRow();
 		// Hidden bars are still reported, with zero bounds, so the host can hide them.
 		if (showFirstVertical)
 		{
@@ -144,10 +144,10 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			CellHitInfo pane = this.GetViewState().FindFirstPane(first, vertical);
 			GridLayout layout = pane.GetRangeView();
 			// Panes showing no rows or columns leave the bar untouched.
-			int visibleCount = (!vertical) ? layout.method_13().method_7() : layout.method_14().method_7();
+			int visibleCount = (!vertical) ? layout.GetColumnTrack().GetCount() : layout.GetRowTrack().GetCount();
 			if (visibleCount > 0)
 			{
-				IRange usedRange = this.GetSheet().method_94().method_104();
+				IRange usedRange = this.GetSheet().WorksheetHost().method_104();
 				int position;
 				int last;
 				int minimum;
@@ -156,8 +156,8 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 				int defaultLast;
 				if (vertical)
 				{
-					position = layout.method_15();
-					last = layout.method_19();
+					position = layout.GetFirstRow();
+					last = layout.GetLastRow();
 					minimum = pane.GetVerticalScrollMin();
 					limit = pane.GetRowOffset();
 					usedLast = usedRange.Row + usedRange.RowCount - 1;
@@ -165,8 +165,8 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 				}
 				else
 				{
-					position = layout.method_17();
-					last = layout.method_24();
+					position = layout.GetFirstColumn();
+					last = layout.GetLastColumn();
 					minimum = pane.GetHorizontalScrollMin();
 					limit = pane.GetColumnOffset();
 					usedLast = usedRange.Column + usedRange.ColumnCount - 1;
@@ -193,11 +193,11 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 						int pageSize;
 						if (vertical)
 						{
-							pageSize = layout.method_61(metrics, lastIndex);
+							pageSize = layout.GetScrollRowFor(metrics, lastIndex);
 						}
 						else
 						{
-							pageSize = layout.method_59(metrics, lastIndex);
+							pageSize = layout.GetScrollColumnFor(metrics, lastIndex);
 						}
 						pageSize -= position;
 						if (pageSize > 0)
@@ -250,13 +250,13 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 		this.PrepareUpdate();
 		for (int i = 0; i < count; i++)
 		{
-			items[i].FlushRangeNoLock().method_48(vertical, mode, force, amount);
+			items[i].FlushRangeNoLock().Scroll(vertical, mode, force, amount);
 		}
 		for (int j = 0; j < count; j++)
 		{
-			RowFlags flags = items[j].FlushRangeNoLock().method_30();
-			changed |= flags.method_3();
-			fullRefresh |= flags.method_8();
+			RowFlags flags = items[j].FlushRangeNoLock().GetChange();
+			changed |= flags.IsChanged();
+			fullRefresh |= flags.IsShifted();
 		}
 		if (changed)
 		{

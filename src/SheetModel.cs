@@ -170,7 +170,7 @@ internal class SheetModel {
       this.changedRanges.Clear();
       for (int num = this.primaryRects.Count(), i = 0; i < num; i++) {
         CellRange id = this.primaryRects.GetItem(i);
-        IntRectangle rect = layout.GetCellBounds(id, false);
+        IntRectangle rect = layout.GetRangeBounds(id, false);
         // Ranges outside the visible layout come back empty and are skipped.
         if (rect.IsEmpty() == false) {
           rect = layout.ToClient(rect);

@@ -20,7 +20,7 @@ internal class SheetPainter : UIElement.ElementBase
 	[System.Runtime.CompilerServices.SpecialName]
 	internal IntRectangle GetCellBounds()
 	{
-		IntRectangle result = this.GetSheetData().method_11(this.GetCurrentCell());
+		IntRectangle result = this.GetSheetData().ClipToCells(this.GetCurrentCell());
 		result.SetX(result.GetX() + 1);
 		result.SetY(result.GetY() + 1);
 		result.SetWidth(result.GetWidth() - 1);
@@ -63,7 +63,7 @@ internal class SheetPainter : UIElement.ElementBase
 	/// </summary>
 	internal IntRectangle GetCellArea(CellRange range, bool highlighted)
 	{
-		IntRectangle result = this.GetSheetData().method_36(range, false);
+		IntRectangle result = this.GetSheetData().GetRangeBounds(range, false);
 		if (highlighted && this.GetRenderer().GetThickSelection())
 		{
 			result.Inflate(5, 5);
@@ -74,10 +74,10 @@ internal class SheetPainter : UIElement.ElementBase
 	{
 		this.CompleteFrom(context, true);
 		context.Begin();
-		this.GetCellWriter().method_6();
-		ShapeLayoutInfo selection = this.GetHostView().method_102();
-		bool showSelection = this.GetHostView().method_63();
-		bool highlight = showSelection && this.GetHostView().method_64();
+		this.GetCellWriter().Update();
+		ShapeLayoutInfo selection = this.GetHostView().EnsureCellSelection();
+		bool showSelection = this.GetHostView().RequiresRefresh();
+		bool highlight = showSelection && this.GetHostView().IsTargetCompatible();
 		// The active cell area is excluded so highlight fills don't cover it.
 		if (showSelection)
 		{
@@ -85,22 +85,22 @@ internal class SheetPainter : UIElement.ElementBase
 			if (highlight)
 			{
 				this.DrawSelection(context, selection);
-				this.GetCellWriter().method_4(context);
+				this.GetCellWriter().Draw(context);
 			}
 			this.DrawMarkedRanges(context);
 			context.ClearRects();
 		}
 		// The highlight state is recorded even when the selection is not drawn.
-		selection.method_7(highlight);
+		selection.SetHighlighted(highlight);
 		context.AddRect(this.GetCurrentCell());
-		this.GetFormatting().method_40(context);
+		this.GetFormatting().RenderRows(context);
 		context.ClearRects();
 		this.DetachFrom(context, true);
 	}
 	private void DrawRangeBorders(RenderContext context, ShapeLayoutInfo info, bool highlighted)
 	{
-		RangeIndex ranges = info.method_9();
-		for (int i = 0; i < info.method_10(); i++)
+		RangeIndex ranges = info.GetAreas();
+		for (int i = 0; i < info.GetAreaCount(); i++)
 		{
 			CellRange range = ranges.GetItem(i);
 			IntRectangle bounds = this.GetCellArea(range, highlighted);
@@ -116,7 +116,7 @@ internal class SheetPainter : UIElement.ElementBase
 	}
 	private void DrawMarkedRanges(RenderContext context)
 	{
-		ShapeLayoutInfo info = this.GetHostView().method_87();
+		ShapeLayoutInfo info = this.GetHostView().PendingSelection();
 		this.DrawRangeBorders(context, info, false);
 	}
 	private void DrawSelection(RenderContext context, ShapeLayoutInfo selection)
@@ -126,8 +126,8 @@ internal class SheetPainter : UIElement.ElementBase
 			this.DrawRangeBorders(context, selection, true);
 			return;
 		}
-		RangeIndex ranges = selection.method_9();
-		CellRange activeRange = selection.method_0();
+		RangeIndex ranges = selection.GetAreas();
+		CellRange activeRange = selection.GetActiveCell();
 		bool hasFocus = this.GetOwner().HasActivePaneFocus();
 		int count = ranges.Count();
 		// Ranges are merged into a set so overlapping selections fill once; with focus the active

@@ -299,11 +299,11 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     IRange range = state.GetRange();
     GridParts.Track rowTrack = this.gridLayout.GetRowTrack();
     GridParts.Track columnTrack = this.gridLayout.GetColumnTrack();
-    RowFlags mergeHelper = this.gridLayout.GetRowFlags();
-    bool flag = mergeHelper.HasMerges();
+    RowFlags mergeHelper = this.gridLayout.GetChange();
+    bool flag = mergeHelper.IsChanged();
     CellRange mergeArea;
     mergeArea = new CellRange();
-    mergeHelper.GetMergeArea(ref mergeArea, true, false);
+    mergeHelper.GetChangedRange(ref mergeArea, true, false);
     RangeIndex curIsActiveCell = this.GetSheetModel().GetPrimaryRects();
     int num_rows = rowTrack.GetCount();
     int num_cols = columnTrack.GetCount();
@@ -379,7 +379,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     }
     // Releases the merge helper only after every row is done, so it stays valid for the whole
     // loop.
-    mergeHelper.Release();
+    mergeHelper.Reset();
     this.rows.End(state);
     this.fillBatch.Finish(context);
   }
@@ -434,8 +434,8 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     int num = this.GetBoundsLeft();
     int num2 = this.GetBoundsTop();
     // Clamped to the last laid-out cell, plus one pixel to include the closing edge.
-    int num3 = Math.Min(this.GetBoundsRight(), this.GetCellModel().GetMaxX()) + 1;
-    int num4 = Math.Min(this.GetBoundsBottom(), this.GetCellModel().GetMaxY()) + 1;
+    int num3 = Math.Min(this.GetBoundsRight(), this.GetCellModel().GetRight()) + 1;
+    int num4 = Math.Min(this.GetBoundsBottom(), this.GetCellModel().GetBottom()) + 1;
     this.frame.Place(num, num2, num3, num4);
     // Starts one pixel inside the heading edge so the frame does not draw over it.
     if (this.formatStyle.HasAltSpan()) {
@@ -536,7 +536,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
     itemToRestoreForUpdate = new CellRange();
     // Drawings are only rendered when a pending range exists; EndGraphics is paired in the finally
     // block.
-    if (this.GetCellModel().TryGetPendingRange(ref itemToRestoreForUpdate)) {
+    if (this.GetCellModel().GetVisibleRange(ref itemToRestoreForUpdate)) {
       ViewMetrics metrics = this.GetHostView().BeginGraphics();
       try {
         this.GetSheetAsInfo().RenderDrawings(this, metrics, ref itemToRestoreForUpdate);

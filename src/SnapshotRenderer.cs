@@ -37,15 +37,15 @@ internal class SnapshotRenderer : SheetLayoutBase
                 }
                 else
                 {
-                    RowFlags flags = item.GetRangeView().method_30();
-                    if (flags.method_8())
+                    RowFlags flags = item.GetRangeView().GetChange();
+                    if (flags.IsShifted())
                     {
-                        if (flags.method_4())
+                        if (flags.IsRowShift())
                         {
                             FormatStyle layout = item.GetLayout();
-                            if (layout.method_22())
+                            if (layout.HasSpan())
                             {
-                                Rectangle rect = Rectangle.FromLTRB(layout.method_29(), layout.method_23(), layout.method_21() + 1, layout.method_18() + 1);
+                                Rectangle rect = Rectangle.FromLTRB(layout.AltStart(), layout.Start(), layout.GetSize() + 1, layout.EndPosition() + 1);
                                 // Every rectangle is shifted by the scroll model's origin before
                                 // drawing, so source and destination use the same bitmap offset.
                                 rect.X -= this.GetScrollModel().GetFirstRow();
@@ -55,12 +55,12 @@ internal class SnapshotRenderer : SheetLayoutBase
                                 graphics.DrawImage(bitmap, rect, rect, GraphicsUnit.Pixel);
                             }
                         }
-                        else if (flags.method_5())
+                        else if (flags.IsColumnShift())
                         {
                             FormatStyle layout = item.GetLayout();
-                            if (layout.method_27())
+                            if (layout.HasAltSpan())
                             {
-                                Rectangle area = Rectangle.FromLTRB(layout.method_29(), layout.method_23(), layout.method_26() + 1, layout.method_24() + 1);
+                                Rectangle area = Rectangle.FromLTRB(layout.AltStart(), layout.Start(), layout.GetEnd() + 1, layout.GetOffset() + 1);
                                 area.X -= this.GetScrollModel().GetFirstRow();
                                 area.Y -= this.GetScrollModel().GetFirstColumn();
                                 graphics.DrawImage(bitmap, area, area, GraphicsUnit.Pixel);
@@ -82,26 +82,26 @@ internal class SnapshotRenderer : SheetLayoutBase
             for (int i = 0; i < changedPanes.Count; i++)
             {
                 CellHitInfo item = changedPanes[i];
-                RowFlags flags = item.GetRangeView().method_30();
-                if (flags.method_3())
+                RowFlags flags = item.GetRangeView().GetChange();
+                if (flags.IsChanged())
                 {
                     CellRange range = default(CellRange);
-                    flags.method_12(ref range, false, false);
-                    this.GetScrollSettings().method_23().method_11(range);
-                    item.GetSurfaceInfo().method_42(BorderFlags.Top | BorderFlags.Left | BorderFlags.Right, ViewFlags.Headings, BorderFlag.flag_0);
-                    if (flags.method_8())
+                    flags.GetChangedRange(ref range, false, false);
+                    this.GetScrollSettings().GetHost().method_11(range);
+                    item.GetSurfaceInfo().ApplyFlags(BorderFlags.Top | BorderFlags.Left | BorderFlags.Right, ViewFlags.Headings, BorderFlag.flag_0);
+                    if (flags.IsShifted())
                     {
                         CellRange extent = default(CellRange);
-                        if (flags.method_12(ref extent, true, true))
+                        if (flags.GetChangedRange(ref extent, true, true))
                         {
-                            if (flags.method_4())
+                            if (flags.IsRowShift())
                             {
                                 // Keeps the extent's rows but takes its columns from the first
                                 // range; the rows taken from that range depend on the sign of the
                                 // value.
                                 extent.FirstColumn(range.FirstColumn());
                                 extent.LastColumn(range.LastColumn());
-                                if (flags.method_6().method_4() > 0)
+                                if (flags.GetRowShift().Delta() > 0)
                                 {
                                     extent.Bottom(range.Bottom());
                                 }
@@ -115,7 +115,7 @@ internal class SnapshotRenderer : SheetLayoutBase
                                 // Same rule with rows and columns swapped.
                                 extent.Top(range.Top());
                                 extent.Bottom(range.Bottom());
-                                if (flags.method_7().method_4() > 0)
+                                if (flags.GetColumnShift().Delta() > 0)
                                 {
                                     extent.LastColumn(range.LastColumn());
                                 }
@@ -126,11 +126,11 @@ internal class SnapshotRenderer : SheetLayoutBase
                             }
                             if (extent.IsValid())
                             {
-                                this.GetScrollSettings().method_23().method_25(extent);
+                                this.GetScrollSettings().GetHost().method_25(extent);
                             }
                         }
-                        Rectangle dest = ShapeGeometry.ToRectangle(flags.method_11());
-                        Rectangle rect = ShapeGeometry.ToRectangle(flags.method_9());
+                        Rectangle dest = ShapeGeometry.ToRectangle(flags.GetDestination());
+                        Rectangle rect = ShapeGeometry.ToRectangle(flags.GetSource());
                         dest.X -= this.GetScrollModel().GetFirstRow();
                         dest.Y -= this.GetScrollModel().GetFirstColumn();
                         rect.X -= this.GetScrollModel().GetFirstRow();
@@ -160,7 +160,7 @@ internal class SnapshotRenderer : SheetLayoutBase
             panes.SetAllReady(true);
             this.ApplyScrollOption(Targets.Cells | Targets.Shapes);
         }
-        this.GetScrollOptions().method_35(true);
+        this.GetScrollOptions().SetSessionFlag(true);
     }
 
     internal override void PrepareUpdate()

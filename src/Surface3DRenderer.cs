@@ -92,9 +92,9 @@ internal abstract class SeriesRenderer2
 				ShapeElement element = new ShapeElement();
 				element.SetFont("Calibri", 10f, FontStyle2.Regular, SystemColors.WindowText);
 				element.set_Content(message);
-				element.SetBounds(bounds);
+				element.AssignBounds(bounds);
 				element.PrepareForVisit(renderer);
-				element.Paint(renderer);
+				element.Render(renderer);
 			}
 		}
 	}
@@ -130,7 +130,7 @@ internal abstract class SeriesRenderer2
 			// The axes for this series' axis group are loaded first, because the position mapping
 			// below uses them.
 			context.LoadAxesForSeries(this.GetSeries().GetAxisGroupIndex());
-			this.renderState.Update(context);
+			this.renderState.DrawAll(context);
 			ChartLayout.SeriesLayout layout = this.GetSeriesInfo();
 			bool hasDropLines = layout.HasDropLines();
 			bool hasHiLoLines = layout.HasHiLoLines();
@@ -299,13 +299,13 @@ internal abstract class SeriesRenderer2
 			if (editStage == FormatKind.Currency)
 			{
 				RenderContext renderer = context.GetRenderer();
-				bool hasItems = this.renderState.HasItems();
+				bool hasItems = this.renderState.HasRenderers();
 				switch (stage)
 				{
 				case ErrorCode2.Ok:
 					if (hasItems)
 					{
-						this.renderState.Draw(context, Weekday2.Sunday);
+						this.renderState.ProcessAll(context, Weekday2.Sunday);
 					}
 					break;
 				case ErrorCode2.Warning:
@@ -334,7 +334,7 @@ internal abstract class SeriesRenderer2
 						{
 							renderer.PushState();
 						}
-						this.renderState.Draw(context, Weekday2.Wednesday);
+						this.renderState.ProcessAll(context, Weekday2.Wednesday);
 						if (borders)
 						{
 							renderer.PopState();
@@ -365,7 +365,7 @@ internal abstract class SeriesRenderer2
 						{
 							renderer.PushState();
 						}
-						this.renderState.Draw(context, Weekday2.Thursday);
+						this.renderState.ProcessAll(context, Weekday2.Thursday);
 						if (borders)
 						{
 							renderer.PopState();
@@ -383,35 +383,35 @@ internal abstract class SeriesRenderer2
 					// Denied pairs with series drawn in the Failure stage, and Timeout with series
 					// drawn in the Warning stage.
 					bool drawOffset = hasItems && ((stage == ErrorCode2.Denied) ? (this.GetSeriesStage() == ErrorCode2.Failure) : (this.GetSeriesStage() == ErrorCode2.Warning));
-					bool drawFirst = drawOffset && this.renderState.HasFirstOffsetPass();
-					bool drawSecond = drawOffset && this.renderState.HasSecondOffsetPass();
+					bool drawFirst = drawOffset && this.renderState.HasPlusErrorBars();
+					bool drawSecond = drawOffset && this.renderState.HasMinusErrorBars();
 					if (drawFirst)
 					{
 						// The first pass is shifted by the grip size on the second axis, and the
 						// second pass by the grip size on the first axis.
 						context.BeginInlineEdit(0, context.GetGripSize());
-						this.renderState.Draw(context, Weekday2.Monday);
+						this.renderState.ProcessAll(context, Weekday2.Monday);
 						context.EndInlineEdit();
 					}
 					if (drawSecond)
 					{
 						context.BeginInlineEdit(context.GetGripSize(), 0);
-						this.renderState.Draw(context, Weekday2.Tuesday);
+						this.renderState.ProcessAll(context, Weekday2.Tuesday);
 						context.EndInlineEdit();
 					}
 					break;
 				}
 				case ErrorCode2.Unknown:
-					if (hasItems && this.renderState.HasOverlay())
+					if (hasItems && this.renderState.HasTrendLines())
 					{
 						// The Friday pass runs inside a pushed state and an inline edit. The
 						// Saturday pass then runs outside both.
 						renderer.PushState();
 						context.BeginInlineEdit(0, 0);
-						this.renderState.Draw(context, Weekday2.Friday);
+						this.renderState.ProcessAll(context, Weekday2.Friday);
 						context.EndInlineEdit();
 						renderer.PopState();
-						this.renderState.Draw(context, Weekday2.Saturday);
+						this.renderState.ProcessAll(context, Weekday2.Saturday);
 					}
 					break;
 				}
@@ -879,7 +879,7 @@ internal abstract class SeriesRenderer2
 			int count = this.renderers.Count;
 			for (int i = 0; i < count; i++)
 			{
-				this.renderers[i].GetRenderState().Reset();
+				this.renderers[i].GetRenderState().Build();
 			}
 		}
 

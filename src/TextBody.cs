@@ -562,6 +562,18 @@ internal class TextBody : IFileStream {
 
   private ParagraphFlags flags;
   private ChunkStream.ChunkRecord chunkRecord;
+
+  /// <summary>
+  /// Whether the text box record the text was read with is kept for writing back.
+  /// </summary>
+  internal bool HasChunkRecord() {
+    return chunkRecord != null;
+  }
+
+  internal void SetChunkRecord(ChunkStream.ChunkRecord A_0) {
+    chunkRecord = A_0;
+  }
+
   private TextOrientationKind orientationKind;
   private CharBuffer.TextRun[] runs;
   private CharBuffer content;

@@ -19,7 +19,7 @@ internal class TooltipManager : IQueryTable {
     /// Hides and disposes every tooltip, then drops the view. Both references become null, so the
     /// manager is not usable afterwards.
     /// </summary>
-    void IQueryTable.imethod_0() {
+    void IQueryTable.Close() {
       if (HasToolTips()) {
         foreach (Rotation key in toolTips.Keys) {
           sw::ToolTip toolTip = GetToolTip(key);
@@ -33,11 +33,11 @@ internal class TooltipManager : IQueryTable {
       workbookView = null;
     }
 
-    void IQueryTable.imethod_1(Rotation A_0) {
+    void IQueryTable.Hide(Rotation A_0) {
       HideToolTip(A_0);
     }
 
-    void IQueryTable.imethod_2() {
+    void IQueryTable.HideAll() {
       if (HasToolTips()) {
         foreach (Rotation key in toolTips.Keys) {
           // Exceptions from hiding are swallowed, so one failing tooltip does not stop the rest.
@@ -50,7 +50,7 @@ internal class TooltipManager : IQueryTable {
       }
     }
 
-    void IQueryTable.imethod_3() {
+    void IQueryTable.HideIfFocusLost() {
       // Hides tooltips only when focus has left the workbook view.
       if (HasToolTips() && !GetWorkbookView().ContainsFocus) {
         foreach (Rotation key in toolTips.Keys) {
@@ -59,7 +59,7 @@ internal class TooltipManager : IQueryTable {
       }
     }
 
-    void IQueryTable.imethod_4(Rotation A_0, Precision A_1, string A_2, string A_3, int A_4, int A_5, int A_6, bool A_7) {
+    void IQueryTable.Show(Rotation A_0, Precision A_1, string A_2, string A_3, int A_4, int A_5, int A_6, bool A_7) {
       ToolTip toolTip = GetToolTip(A_0);
       if (toolTip == null) {
         toolTip = new ToolTip();

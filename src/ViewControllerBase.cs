@@ -189,7 +189,7 @@ internal abstract class ViewControllerBase
         {
             if (GetActiveSheetView() != null)
             {
-                GetActiveSheetView().method_123(Targets.NoneTarget);
+                GetActiveSheetView().EnsureActiveVisible(Targets.NoneTarget);
             }
             ClearSelectionSet();
         }
@@ -858,7 +858,7 @@ internal abstract class ViewControllerBase
 
     private void UpdateHostView()
     {
-        if (!GetRefreshState().HasOptionOne() && !GetRefreshState().IsHostReady() && GetRefreshState().GetHost().method_6())
+        if (!GetRefreshState().HasOptionOne() && !GetRefreshState().IsHostReady() && GetRefreshState().GetHost().HasSecondaryPending())
         {
             GetCurrentView().RenderPending();
         }
@@ -909,13 +909,13 @@ internal abstract class ViewControllerBase
             ActiveSheetInfo sheetInfo = GetHost().GetActiveSheetInfo();
             if (sheetInfo != null)
             {
-                switch (sheetInfo.method_16().Type)
+                switch (sheetInfo.GetSheet().Type)
                 {
                     case SheetType.Chart:
                         activeView = chartView;
                         break;
                     case SheetType.Worksheet:
-                        if (sheetInfo.method_19() != null)
+                        if (sheetInfo.GetWorksheet() != null)
                         {
                             activeView = shapeView;
                         }

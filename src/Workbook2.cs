@@ -1182,7 +1182,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		if (!(node is FormulaNodes.BinaryOperatorNode) && !(node is FormulaNodes.CachedNode))
 		{
-			System.Data.DataTable dataTable = ((IRange)GetCalcEngine().Evaluate(worksheet, node, 0, 0, false).method_163()).GetDataTable(flags);
+			System.Data.DataTable dataTable = ((IRange)GetCalcEngine().Evaluate(worksheet, node, 0, 0, false).GetSheetArea()).GetDataTable(flags);
 			owningSet.struct98_2.method_16(0);
 			this.GetCalcEngine().EvaluateRangeAt(ref owningSet.calcEngine.Context.struct84_0, worksheet, 0, 0, node, owningSet.GetReferenceStyle(), ref owningSet.struct98_2);
 			string str = owningSet.struct98_2.ToString();
@@ -1679,20 +1679,20 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		if (this.drawings == null)
 			return;
-		this.drawings.method_10(scope);
+		this.drawings.AttachImageWriter(scope);
 	}
 
 	internal void DetachChartWriter()
 	{
 		if (this.drawings == null)
 			return;
-		this.drawings.method_11();
+		this.drawings.DetachImageWriter();
 	}
 
 	internal void WriteFileVersion(ElementWriter2 writer)
 	{
 		writer.WriteStartElement("fileVersion");
-		writer.WriteBufferAttributeByValue("appName", WorkbookContext.struct98_0);
+		writer.WriteBufferAttributeByValue("appName", WorkbookContext.ProductInfo);
 		if (this.fileCodeName != null && writer.PackageContext().IsMacroEnabled())
 			writer.WriteStringAttribute("codeName", this.fileCodeName);
 		writer.CloseElement();
@@ -2090,7 +2090,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					{
 						do
 						{
-							DrawingTypes.Class1363.smethod_0(GetOrCreateChartState(false), reader.PrimaryBuffer());
+							DrawingTypes.DrawingGroup.Read(GetOrCreateChartState(false), reader.PrimaryBuffer());
 							reader.ReadRecordHeader();
 						}
 						while (reader.RecordType() == RecordType2.Continue);
@@ -2168,7 +2168,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 											this.formatFlags |= FormatFlags2.Version5;
 										else if (appName.StartsWith("SpreadsheetGear 6."))
 											this.formatFlags |= FormatFlags2.Version6;
-										if (WorkbookContext.struct98_0.method_74(appName))
+										if (WorkbookContext.ProductInfo.method_74(appName))
 											this.formatFlags |= FormatFlags2.Recognized;
 									}
 									break;
@@ -2855,7 +2855,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		else if (structureProtected && GetPasswordHash() != 0)
 			writer.BeginContinuationFrom(Positions.DefaultKey);
 		writer.WriteRecordHeader(RecordType2.WriteAccess);
-		writer.WriteCellRange(ref WorkbookContext.struct98_0);
+		writer.WriteCellRange(ref WorkbookContext.ProductInfo);
 		while (writer.PendingBytes() < 112)
 			writer.WriteByte(32);
 		writer.FinishRecord();
@@ -2972,10 +2972,10 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.names.method_45(writer);
 		if (this.drawings != null)
 		{
-			if (this.drawings.method_0() != 0)
+			if (this.drawings.GetDrawingCount() != 0)
 			{
 				writer.WriteRecordHeader(RecordType2.MsoDrawingGroup);
-				DrawingTypes.Class1363.smethod_1(this.drawings, writer.PrimaryBuffer());
+				DrawingTypes.DrawingGroup.Write(this.drawings, writer.PrimaryBuffer());
 				writer.FinishRecord();
 			}
 			else

@@ -27,15 +27,15 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     internal static CharBuffer ProductInfo;
     internal NumberFormat2.RenderState renderState;
     internal readonly CalcEngine calcEngine;
-    internal RunStore.RunBounds.StyleStore styleStore;
+    internal RunStore.RunBounds.StyleStore struct71_0;
     /// <summary>
     /// Fixed at construction. Font defaults and address separators come from it.
     /// </summary>
     private readonly CalculationSettings locale;
     internal readonly int localeId;
-    internal CharBuffer nameBuffer;
+    internal CharBuffer struct98_1;
     internal CharBuffer.BufferMark bufferMark;
-    internal CharBuffer addressBuffer;
+    internal CharBuffer struct98_2;
     private LoadSettings2 calcSettings;
     private static int buildNumber;
     private static bool licenseChecked;
@@ -791,20 +791,20 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         EnsureLock();
         // addressBuffer is shared by every address helper. Each call resets it, so a string must
         // be taken before the next call.
-        addressBuffer.SetLength(0);
+        struct98_2.SetLength(0);
         SpreadsheetLimits.ValidateRowColumn(row, col);
-        AppendReference(new CellPosition(row, col), 0, 0, false, false, false, false, SpreadsheetGear.ReferenceStyle.A1, ref addressBuffer);
-        return addressBuffer.ToString();
+        AppendReference(new CellPosition(row, col), 0, 0, false, false, false, false, SpreadsheetGear.ReferenceStyle.A1, ref struct98_2);
+        return struct98_2.ToString();
     }
 
     string SpreadsheetGear.IWorkbookSet.GetAddress(int firstRow, int firstColumn, int lastRow, int lastColumn, int baseRow, int baseColumn, bool firstRowAbsolute, bool firstColumnAbsolute, bool lastRowAbsolute, bool lastColumnAbsolute, bool forceRange, SpreadsheetGear.ReferenceStyle referenceStyle)
     {
         EnsureLock();
-        addressBuffer.SetLength(0);
+        struct98_2.SetLength(0);
         SpreadsheetLimits.ValidateRowColumnRange(firstRow, firstColumn, lastRow, lastColumn);
         SpreadsheetLimits.ValidateRowColumn(baseRow, baseColumn);
-        AppendRange(firstRow, firstColumn, lastRow, lastColumn, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, lastRowAbsolute, lastColumnAbsolute, forceRange, false, referenceStyle, ref addressBuffer);
-        return addressBuffer.ToString();
+        AppendRange(firstRow, firstColumn, lastRow, lastColumn, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, lastRowAbsolute, lastColumnAbsolute, forceRange, false, referenceStyle, ref struct98_2);
+        return struct98_2.ToString();
     }
 
     /// <summary>
@@ -813,17 +813,17 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     /// </summary>
     internal CharBuffer GetAddressBuffer(int firstRow, int firstColumn, int lastRow, int lastColumn)
     {
-        addressBuffer.SetLength(0);
+        struct98_2.SetLength(0);
         // plainCells is true, so a full row or column is still written with both corners.
-        AppendRange(firstRow, firstColumn, lastRow, lastColumn, 0, 0, false, false, false, false, false, true, SpreadsheetGear.ReferenceStyle.A1, ref addressBuffer);
-        return addressBuffer;
+        AppendRange(firstRow, firstColumn, lastRow, lastColumn, 0, 0, false, false, false, false, false, true, SpreadsheetGear.ReferenceStyle.A1, ref struct98_2);
+        return struct98_2;
     }
 
     internal string GetSheetAddress(Worksheet2 sheet, bool includeWorkbook)
     {
-        addressBuffer.SetLength(0);
-        AppendSheetName(sheet, includeWorkbook, ref addressBuffer);
-        return addressBuffer.ToString();
+        struct98_2.SetLength(0);
+        AppendSheetName(sheet, includeWorkbook, ref struct98_2);
+        return struct98_2.ToString();
     }
 
     internal void AppendSheetName(Worksheet2 sheet, bool includeWorkbook, ref CharBuffer buffer)
@@ -991,7 +991,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal WorkbookContext(CalculationSettings settings)
     {
-        styleStore = new RunStore.RunBounds.StyleStore(this);
+        struct71_0 = new RunStore.RunBounds.StyleStore(this);
         locale = settings;
         localeId = settings.Lcid();
         fallbackFontName = "Tahoma";
@@ -1038,11 +1038,11 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         workbookCollection = new WorkbookCollection(this);
         altStartupPath = libraryPath = startupPath = "";
         calculationOnDemand = false;
-        nameBuffer = new CharBuffer(29);
+        struct98_1 = new CharBuffer(29);
         sheetsInNewWorkbook = 1;
         bufferMark = default(CharBuffer.BufferMark);
         bufferMark.EnsureCapacity(25);
-        addressBuffer = new CharBuffer(127);
+        struct98_2 = new CharBuffer(127);
         renderState = default(NumberFormat2.RenderState);
         renderState.Reset();
         backgroundCalculation = true;
@@ -1369,9 +1369,9 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal string GetColumnLetters(int column)
     {
-        addressBuffer.SetLength(0);
-        AppendColumnLetters(column, ref addressBuffer);
-        return addressBuffer.ToString();
+        struct98_2.SetLength(0);
+        AppendColumnLetters(column, ref struct98_2);
+        return struct98_2.ToString();
     }
 
     /// <summary>
@@ -1745,7 +1745,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal RunStore.RunBounds[] GetStyleTables()
     {
-        return styleStore.struct70_0;
+        return struct71_0.struct70_0;
     }
 
     internal CalculationSettings GetLocale()

@@ -122,7 +122,7 @@ internal class WorkbookTabs
       while (low <= high)
       {
         ActiveSheetInfo item = this.tabs[middle];
-        ISheet itemSheet = item.Sheet();
+        ISheet itemSheet = item.GetSheet();
         if (itemSheet == sheet)
           return item;
         int itemIndex = itemSheet.Index;
@@ -140,7 +140,7 @@ internal class WorkbookTabs
       for (int i = 0; i < this.TabCount(); i++)
       {
         ActiveSheetInfo item = this.tabs[i];
-        if (item.Sheet() == sheet)
+        if (item.GetSheet() == sheet)
           return item;
       }
     }
@@ -151,7 +151,7 @@ internal class WorkbookTabs
   {
     for (int i = 0; i < TabCount(); i++)
     {
-      if (this.tabs[i].Sheet().Index == sheet.Index)
+      if (this.tabs[i].GetSheet().Index == sheet.Index)
         return i;
     }
     return -1;
@@ -229,7 +229,7 @@ internal class WorkbookTabs
     while (i-- > 0)
     {
       ActiveSheetInfo item = this.tabs[i];
-      if (!ContainsRange(ranges, item.TrackedRange()))
+      if (!ContainsRange(ranges, item.GetRange()))
         this.RemoveTab(item);
     }
     // Each range in turn claims the next position: an existing tab there is kept, a matching tab
@@ -240,7 +240,7 @@ internal class WorkbookTabs
     {
       IRange newRange = ranges[i2];
       ActiveSheetInfo item = newIndex < this.TabCount() ? this.tabs[newIndex] : null;
-      if (item == null || !RangesMatch(newRange, item.Range()))
+      if (item == null || !RangesMatch(newRange, item.GetRange()))
       {
         item = this.FindTabForRange(newRange);
         if (item == null)
@@ -302,7 +302,7 @@ internal class WorkbookTabs
     while (i2-- > 0)
     {
       ActiveSheetInfo item = this.tabs[i2];
-      ISheet sheet = item.TrackedSheet();
+      ISheet sheet = item.GetSheet();
       if (!sheets.Contains(sheet) || sheet.Visible != SheetVisibility.Visible)
       {
         if (this.RestartSync(workbook, editor) == true) return;
@@ -323,7 +323,7 @@ internal class WorkbookTabs
       {
         int num2 = TabCount();
         ActiveSheetInfo item = newIndex < num2 ? this.tabs[newIndex] : null;
-        if (item == null || item.Sheet() != sheet)
+        if (item == null || item.GetSheet() != sheet)
         {
           if (this.RestartSync(workbook, editor) == true) return;
           item = null;
@@ -332,7 +332,7 @@ internal class WorkbookTabs
           for (int i3 = newIndex + 1; i3 < num2; i3++)
           {
             ActiveSheetInfo item2 = this.tabs[i3];
-            if (item2.Sheet() == sheet)
+            if (item2.GetSheet() == sheet)
             {
               item = item2;
               break;
@@ -412,7 +412,7 @@ internal class WorkbookTabs
     for (int i = 0; i < this.TabCount(); i++)
     {
       ActiveSheetInfo item = this.tabs[i];
-      if (RangesMatch(range, item.Range()))
+      if (RangesMatch(range, item.GetRange()))
         return item;
     }
     return null;
@@ -429,7 +429,7 @@ internal class WorkbookTabs
 
   private void AddToGroup(ActiveSheetInfo tab) // AddToGroup
   {
-    IWorkbook workbook = tab.Workbook();
+    IWorkbook workbook = tab.GetWorkbook();
     WorkbookGroup group = this.FindGroup(workbook);
     if (group == null)
     {

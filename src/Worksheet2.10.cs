@@ -106,16 +106,16 @@ internal partial class Worksheet2
 			{
 			// Every result kind other than number, text or logical is stored as its error value.
 			default:
-				this.SetCellError(row, col, result.GetErrorValue());
+				this.SetCellError(row, col, result.method_0());
 				break;
 			case FormulaNodes.ArgumentKind.Number2:
 				this.SetCellNumber(row, col, result.NumericValue, true);
 				break;
 			case FormulaNodes.ArgumentKind.Name2:
-				this.SetTextInternal(row, col, ref result.TextValue);
+				this.SetTextInternal(row, col, ref result.struct98_0);
 				break;
 			case FormulaNodes.ArgumentKind.Boolean:
-				this.SetCellLogical(row, col, result.GetLogical());
+				this.SetCellLogical(row, col, result.method_12());
 				break;
 			}
 		}
@@ -221,7 +221,7 @@ internal partial class Worksheet2
 		this.SynchronizeRowState();
 		// One state slot per column, capped at 256 because the format has at most 256 columns.
 		// SharedLastRow -1 means no shared formula is open in that column.
-		Worksheet2.RowState[] rowStates = new Worksheet2.RowState[System.Math.Min(this.rowBlocks.Length, 256)];
+		Worksheet2.RowState[] rowStates = new Worksheet2.RowState[System.Math.Min(this.class1256_0.Length, 256)];
 		for (int i = 0; i < rowStates.Length; i++)
 		{
 			rowStates[i].SharedLastRow = -1;
@@ -270,7 +270,7 @@ internal partial class Worksheet2
 		int options = 0;
 		// The sheet default row flags are mapped bit by bit onto the record's option bits 1, 2, 4
 		// and 8.
-		Worksheet2.RowFlags sheetRowFlags = (Worksheet2.RowFlags)(ushort)this.rowFlags.GetDefaultValue();
+		Worksheet2.RowFlags sheetRowFlags = (Worksheet2.RowFlags)(ushort)this.struct8_2.GetDefaultValue();
 		if ((sheetRowFlags & Worksheet2.RowFlags.CustomHeight) != 0)
 		{
 			options = 1;
@@ -288,7 +288,7 @@ internal partial class Worksheet2
 			options |= 8;
 		}
 		writer.WriteShort(options);
-		writer.WriteShort(this.rowHeights.GetDefaultValue());
+		writer.WriteShort(this.struct8_3.GetDefaultValue());
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.WsBool);
 		options = (this.TransitionEvaluation ? 16384 : 0);
@@ -405,7 +405,7 @@ internal partial class Worksheet2
 		}
 		this.RecalculateUsedRange();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Dimensions);
-		CellRange dimensions = this.usedBounds;
+		CellRange dimensions = this.struct96_4;
 		// Ranges that fall outside the format's sheet limits collapse to an empty range instead of
 		// being written out of bounds.
 		if (!dimensions.ClipToSheetLimits())
@@ -414,11 +414,11 @@ internal partial class Worksheet2
 		}
 		// When clipping changed the dimensions, the writer is flagged so the header can be
 		// rewritten.
-		if (!dimensions.IsSameRangeRef(ref this.usedBounds))
+		if (!dimensions.IsSameRangeRef(ref this.struct96_4))
 		{
 			writer.NeedsRecordHeader = true;
 		}
-		CellRange usedRange = this.selectionBounds;
+		CellRange usedRange = this.struct96_3;
 		if (!usedRange.ClipToSheetLimits())
 		{
 			usedRange = default(CellRange);
@@ -434,11 +434,11 @@ internal partial class Worksheet2
 		BinaryBuffer.RkEncoder nextRk = default(BinaryBuffer.RkEncoder);
 		// Mask 65279 clears bit 256 of the row flags, so that bit never counts when a row is
 		// compared with the default.
-		Worksheet2.RowFlags defaultFlags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlags.GetDefaultValue() & 65279);
+		Worksheet2.RowFlags defaultFlags = (Worksheet2.RowFlags)(ushort)((ushort)this.struct8_2.GetDefaultValue() & 65279);
 		int firstUsedColumn = dimensions.FirstColumn();
 		int lastUsedColumn = dimensions.LastColumn();
 		RunStore.RunCursor cursor = default(RunStore.RunCursor);
-		RunStore.RangeCursor formulaCursor = RunStore.RangeCursor.Create();
+		RunStore.RangeCursor formulaCursor = RunStore.RangeCursor.smethod_0();
 		int nextSortRow = usedRange.Top();
 		int nextSpanRow = nextSortRow;
 		int firstCell = 1;
@@ -459,19 +459,19 @@ internal partial class Worksheet2
 			}
 			int col = firstCell;
 			int lastCol = lastCell;
-			int height = this.rowHeights.GetValue(row);
-			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlags.GetValue(row) & 65279);
-			CellFormat2 rowFormat = this.rowFormats[row];
-			if (col > lastCol && (object)rowFormat == (object)this.columnFormats.DefaultValue() && this.columnFormats.IsEmpty())
+			int height = this.struct8_3.GetValue(row);
+			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.struct8_2.GetValue(row) & 65279);
+			CellFormat2 rowFormat = this.struct10_2[row];
+			if (col > lastCol && (object)rowFormat == (object)this.struct10_1.DefaultValue() && this.struct10_1.IsEmpty())
 			{
 				rowFormat = null;
 			}
 			// A row with no cells, default height and flags and no format writes nothing. The loop
 			// jumps to just before the next boundary of any row store, because rows up to there
 			// look the same.
-			if (col > lastCol && ((flags & Worksheet2.RowFlags.CustomHeight) == 0 || height == this.rowHeights.GetDefaultValue()) && flags == defaultFlags && rowFormat == null)
+			if (col > lastCol && ((flags & Worksheet2.RowFlags.CustomHeight) == 0 || height == this.struct8_3.GetDefaultValue()) && flags == defaultFlags && rowFormat == null)
 			{
-				row = ArrayUtil.Min(nextSortRow, this.rowFormats.NextBoundary(row), this.rowFlags.NextBoundary(row), this.rowHeights.NextBoundary(row)) - 1;
+				row = ArrayUtil.Min(nextSortRow, this.struct10_2.NextBoundary(row), this.struct8_2.NextBoundary(row), this.struct8_3.NextBoundary(row)) - 1;
 				continue;
 			}
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Row);
@@ -527,30 +527,30 @@ internal partial class Worksheet2
 				int blankEnd;
 				if (col < rowStates.Length)
 				{
-					RunStore store = this.rowBlocks[col];
+					RunStore store = this.class1256_0[col];
 					// Each column keeps its own cursor position so seeks move forward only as the
 					// rows advance.
 					cursor.SetAndLocate(store, ref rowStates[col].Position, row);
-					if (cursor.Kind != RunStore.RunKind.Blank)
+					if (cursor.Kind != RunStore.RunKind.Error)
 					{
 						format = this.GetCellAt(row, col);
 						FormulaNodes.ResultWriter result = writer.Compressor;
 						store.struct18_0.Items[cursor.SegmentIndex].LoadValue(store, row, result, false);
 						if (cursor.Kind == RunStore.RunKind.Formula)
 						{
-							formulaCursor.Load(store, ref cursor);
+							formulaCursor.method_7(store, ref cursor);
 							writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Formula);
 							writer.WriteShort(row);
 							writer.WriteShort(col);
 							writer.WriteNameReference(format);
 							bool hasStringResult = false;
-							switch (formulaCursor.GetValueKind())
+							switch (formulaCursor.method_18())
 							{
 							case Worksheet2.FilterKind.NoBorder:
 								writer.WritePadding(8);
 								break;
 							case Worksheet2.FilterKind.Thin:
-								writer.WriteDouble(formulaCursor.GetNumber());
+								writer.WriteDouble(formulaCursor.method_17());
 								break;
 							case Worksheet2.FilterKind.Medium:
 								// For a text result the cached value area holds the 65535 marker,
@@ -579,12 +579,12 @@ internal partial class Worksheet2
 								break;
 							}
 							options = 0;
-							FormulaNodes.FormulaNode formula = formulaCursor.GetFormula();
-							if (formulaCursor.GetFormula().IsUnevaluated() | formulaCursor.GetRoot().IsOutOfLine())
+							FormulaNodes.FormulaNode formula = formulaCursor.method_84();
+							if (formulaCursor.method_84().IsUnevaluated() | formulaCursor.method_73().IsOutOfLine())
 							{
 								options = 1;
 							}
-							if (formulaCursor.IsAlwaysCalc())
+							if (formulaCursor.method_71())
 							{
 								options |= 2;
 							}
@@ -670,9 +670,9 @@ internal partial class Worksheet2
 										// Multi-cell anchors are shifted by one row and one column
 										// before being written as the reference.
 										int edge = bounds.Top();
-										bounds.start.Row = edge + 1;
+										bounds.Top(edge + 1);
 										edge = bounds.FirstColumn();
-										bounds.start.Column = edge + 1;
+										bounds.FirstColumn(edge + 1);
 									}
 									writer.WriteShort(5);
 									writer.WriteByte(isRange ? 1 : 2);
@@ -680,7 +680,7 @@ internal partial class Worksheet2
 									writer.WriteShort(bounds.FirstColumn());
 									// Only the top-left cell of an array or table writes the Array
 									// or Table record; the other cells hold just the reference.
-									if (formulaCursor.GetRow() == bounds.Top && formulaCursor.GetColumn() == bounds.FirstColumn)
+									if (formulaCursor.method_55() == bounds.Top && formulaCursor.method_58() == bounds.FirstColumn)
 									{
 										writer.FinishRecord();
 										if (isRange)
@@ -695,7 +695,7 @@ internal partial class Worksheet2
 											{
 												options = 1;
 											}
-											if (formulaCursor.IsArrayAlwaysCalc())
+											if (formulaCursor.method_71())
 											{
 												options |= 2;
 											}
@@ -725,7 +725,7 @@ internal partial class Worksheet2
 											{
 												options = 1;
 											}
-											if (formulaCursor.IsAlwaysCalc())
+											if (formulaCursor.method_71())
 											{
 												options |= 2;
 											}
@@ -805,12 +805,12 @@ internal partial class Worksheet2
 								// neighbours into MulRk records; a run stops at the first blank,
 								// non-value or non-RK cell. Numbers that don't fit are written as
 								// full Number records.
-								if (rk.EncodeRk(result.GetNumber()))
+								if (rk.EncodeRk(result.method_14()))
 								{
 									bool wroteMulRk = false;
 									if (col < lastCol && col + 1 < rowStates.Length)
 									{
-										store = this.rowBlocks[col + 1];
+										store = this.class1256_0[col + 1];
 										cursor.SetAndLocate(store, ref rowStates[col + 1].Position, row);
 										if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.struct16_0.items[cursor.Index]))
 										{
@@ -832,7 +832,7 @@ internal partial class Worksheet2
 												done = true;
 												if (col < lastCol && col + 1 < rowStates.Length)
 												{
-													store = this.rowBlocks[col + 1];
+													store = this.class1256_0[col + 1];
 													cursor.SetAndLocate(store, ref rowStates[col + 1].Position, row);
 													if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.struct16_0.items[cursor.Index]))
 													{
@@ -871,14 +871,14 @@ internal partial class Worksheet2
 								writer.WriteShort(row);
 								writer.WriteShort(col);
 								writer.WriteNameReference(format);
-								if (writer.Compressor.IsLogical())
+								if (writer.Compressor.method_6())
 								{
-									writer.WriteByte(writer.Compressor.GetLogical() ? 1 : 0);
+									writer.WriteByte(writer.Compressor.method_12() ? 1 : 0);
 									writer.WriteByte(0);
 								}
 								else
 								{
-									writer.WriteByte((int)ToErrorCode(writer.Compressor.GetErrorValue()));
+									writer.WriteByte((int)ToErrorCode(writer.Compressor.method_0()));
 									writer.WriteByte(1);
 								}
 								break;
@@ -1025,7 +1025,7 @@ internal partial class Worksheet2
 		if (this.HasDefaultColWidth || zeroStandardWidth)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.StandardWidth);
-			writer.WriteShort(zeroStandardWidth ? 0 : this.columnWidths.GetDefaultValue());
+			writer.WriteShort(zeroStandardWidth ? 0 : this.struct8_1.GetDefaultValue());
 			writer.FinishRecord();
 		}
 		if (this.mergedAreaCount != 0)
@@ -1033,7 +1033,7 @@ internal partial class Worksheet2
 			int total = 0;
 			for (int j = 0; j < this.mergedAreaCount; j++)
 			{
-				if (this.mergedAreas[j].FitsLegacySheet())
+				if (this.struct96_0[j].FitsLegacySheet())
 				{
 					total++;
 				}
@@ -1049,7 +1049,7 @@ internal partial class Worksheet2
 				writer.WriteShort(batch);
 				do
 				{
-					CellRange merged = this.mergedAreas[index++];
+					CellRange merged = this.struct96_0[index++];
 					if (merged.FitsLegacySheet())
 					{
 						writer.WriteShort(merged.Top());

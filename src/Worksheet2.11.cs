@@ -24,7 +24,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // single-use, single-row node has nothing to share.
         if (!workbookSet.noSharedFormulas && (A_1 < boundEnd || formula.GetUseCount() > 1u))
         {
-            RunStore store = bounds[boundsIndex].class1256_0;
+            RunStore store = bounds[boundsIndex].rowBlocks;
             RunStore.RunSpec spec = store.struct18_0.Items[A_6[A_2].Position];
             int limit = Math.Min(A_3, spec.method_9());
             // Caps the height so the block never exceeds A_9 cells. For example, with A_9 = 255
@@ -61,7 +61,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     break;
                 }
-                store = rowBlocks[lastColumn + 1];
+                store = class1256_0[lastColumn + 1];
                 cursor.SetAndLocate(store, ref A_6[lastColumn + 1].Position, A_1);
                 // A neighbouring column can join only if it holds a formula run (const_1) at the
                 // anchor row, and that run reaches at least to lastRow.
@@ -120,7 +120,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal void WriteSheetData(ElementWriter2 A_0)
     {
-        RowState[] states = new RowState[rowBlocks.Length];
+        RowState[] states = new RowState[class1256_0.Length];
         // When workbookSet.isEnabled is set, the step is so large that lastWritten + step never
         // equals the current index, so every row and cell gets an explicit "r". Otherwise "r" is
         // written only when an index is skipped.
@@ -136,13 +136,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         FormulaNodes.ResultWriter result = new FormulaNodes.ResultWriter();
         // Bit 0x100 is masked out of row flags before comparison, both here and for each row, so
         // that bit alone never forces a row to be written.
-        RowFlags defaultRowFlags = (RowFlags)(ushort)(this.rowFlags.GetDefaultValue() & 0xFEFF);
+        RowFlags defaultRowFlags = (RowFlags)(ushort)(this.struct8_2.GetDefaultValue() & 0xFEFF);
         int lastRowWritten = -1;
-        int firstColumn = selectionBounds.FirstColumn();
-        int lastColumn = selectionBounds.LastColumn();
+        int firstColumn = struct96_3.FirstColumn();
+        int lastColumn = struct96_3.LastColumn();
         RunStore.RunCursor cursor = default(RunStore.RunCursor);
         RunStore.RangeCursor rangeCursor = RunStore.RangeCursor.smethod_0();
-        int nextDataRow = selectionBounds.Top();
+        int nextDataRow = struct96_3.Top();
         int nextSpanRow = nextDataRow;
         int dataFirstColumn = 1;
         int dataLastColumn = 0;
@@ -161,21 +161,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             int column = dataFirstColumn;
             int endColumn = dataLastColumn;
-            int height = rowHeights.GetValue(row);
-            RowFlags rowFlags = (RowFlags)(ushort)(this.rowFlags.GetValue(row) & 0xFEFF);
-            CellFormat2 rowStyle = rowFormats[row];
+            int height = struct8_3.GetValue(row);
+            RowFlags rowFlags = (RowFlags)(ushort)(this.struct8_2.GetValue(row) & 0xFEFF);
+            CellFormat2 rowStyle = struct10_2[row];
             // A row style equal to the column default adds nothing, but only if no column carries
             // its own style.
-            if (column > endColumn && ReferenceEquals(rowStyle, columnFormats.DefaultValue()) && columnFormats.IsEmpty())
+            if (column > endColumn && ReferenceEquals(rowStyle, struct10_1.DefaultValue()) && struct10_1.IsEmpty())
             {
                 rowStyle = null;
             }
-            if (column > endColumn && ((rowFlags & RowFlags.CustomHeight) == 0 || height == rowHeights.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
+            if (column > endColumn && ((rowFlags & RowFlags.CustomHeight) == 0 || height == struct8_3.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
             {
                 // Skips a whole stretch of empty rows at once by jumping to the nearest point
                 // where data, row style, flags or height can change. The -1 is there because the
                 // loop will increment.
-                row = ArrayUtil.Min(nextDataRow, rowFormats.NextBoundary(row), this.rowFlags.NextBoundary(row), rowHeights.NextBoundary(row)) - 1;
+                row = ArrayUtil.Min(nextDataRow, struct10_2.NextBoundary(row), this.struct8_2.NextBoundary(row), struct8_3.NextBoundary(row)) - 1;
                 continue;
             }
             writer.WriteStartElement("row");
@@ -186,7 +186,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             lastRowWritten = row;
             // Height is written when it differs from the default, or when either flag set carries
             // CustomWidthFlag.
-            if (height != rowHeights.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
+            if (height != struct8_3.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
             {
                 A_0.WriteDoubleAttribute("ht", height / 20d);
             }
@@ -234,7 +234,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // the style-only search below.
                 if (column < states.Length)
                 {
-                    RunStore store = rowBlocks[column];
+                    RunStore store = class1256_0[column];
                     cursor.SetAndLocate(store, ref states[column].Position, row);
                     if (cursor.Kind != RunStore.RunKind.const_4)
                     {
@@ -300,9 +300,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         A_0.WriteBoolAttribute("ca", true);
                                     }
-                                    workbookSet.nameBuffer.SetLength(0);
-                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.nameBuffer, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.nameBuffer, 1);
+                                    workbookSet.struct98_1.SetLength(0);
+                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
                                     A_0.CloseElement();
                                 }
                                 else if (alwaysCalculate)
@@ -379,9 +379,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                         // used, so shared indexes run 0, 1, 2 in document order.
                                         sharedIndex++;
                                     }
-                                    workbookSet.nameBuffer.SetLength(0);
-                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.nameBuffer, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.nameBuffer, 1);
+                                    workbookSet.struct98_1.SetLength(0);
+                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
                                 }
                                 else
                                 {
@@ -391,10 +391,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 A_0.CloseElement();
                             }
                         }
-                        switch (result.method_17())
+                        switch (result.GetKind())
                         {
                             case FormulaNodes.ArgumentKind.Number2:
-                                A_0.WriteRawDoubleElement("v", result.double_0);
+                                A_0.WriteRawDoubleElement("v", result.NumericValue);
                                 break;
 
                             case FormulaNodes.ArgumentKind.Name2:
@@ -506,7 +506,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         int spanStart = int.MaxValue;
         // The scan stops at the last column that has any storage, or at A_1 + 1 if that comes
         // first.
-        int limit = Math.Max(columnFormatMaps.Length, rowBlocks.Length);
+        int limit = Math.Max(struct10_0.Length, class1256_0.Length);
         if (A_1 + 1 < limit)
         {
             limit = A_1 + 1;
@@ -515,22 +515,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         while (true)
         {
             bool hasContent = false;
-            if (column < columnFormatMaps.Length)
+            if (column < struct10_0.Length)
             {
                 int start;
                 int end;
                 CellFormat2 style;
-                columnFormatMaps[column].TryGetRange(A_4, out start, out end, out style);
+                struct10_0[column].TryGetRange(A_4, out start, out end, out style);
                 hasContent = style != null;
                 if (end + 1 < A_2)
                 {
                     A_2 = end + 1;
                 }
             }
-            if (column < rowBlocks.Length)
+            if (column < class1256_0.Length)
             {
                 int next;
-                hasContent |= rowBlocks[column].TryGetNextBoundary(A_4, out next);
+                hasContent |= class1256_0[column].TryGetNextBoundary(A_4, out next);
                 if (next < A_2)
                 {
                     A_2 = next;
@@ -561,7 +561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal void SetCellStyle(int A_0, int A_1, CellFormat2 A_2)
     {
-        if (A_1 >= columnFormatMaps.Length)
+        if (A_1 >= struct10_0.Length)
         {
             if (A_2 == null)
             {
@@ -569,12 +569,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             GrowColumns(A_1);
         }
-        columnFormatMaps[A_1][A_0] = A_2;
+        struct10_0[A_1][A_0] = A_2;
     }
 
     internal void SetCellStyleRange(int A_0, int A_1, int A_2, CellFormat2 A_3)
     {
-        if (A_1 >= columnFormatMaps.Length)
+        if (A_1 >= struct10_0.Length)
         {
             if (A_3 == null)
             {
@@ -582,12 +582,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             GrowColumns(A_1);
         }
-        columnFormatMaps[A_1].SetRange(A_0, A_2, A_3);
+        struct10_0[A_1].SetRange(A_0, A_2, A_3);
     }
 
     internal void SetColumnStyleRange(int A_0, int A_1, int A_2, int A_3, CellFormat2 A_4)
     {
-        if (A_3 >= columnFormatMaps.Length)
+        if (A_3 >= struct10_0.Length)
         {
             if (A_4 != null)
             {
@@ -596,21 +596,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             else
             {
                 // Clearing past the allocated columns touches only the existing ones.
-                A_3 = columnFormatMaps.Length - 1;
+                A_3 = struct10_0.Length - 1;
             }
         }
         for (; A_1 <= A_3; A_1++)
         {
-            columnFormatMaps[A_1].SetRange(A_0, A_2, A_4);
+            struct10_0[A_1].SetRange(A_0, A_2, A_4);
         }
     }
 
     internal void SetEffectiveCellStyle(int A_0, int A_1, CellFormat2 A_2)
     {
-        CellFormat2 inherited = rowFormats[A_0];
+        CellFormat2 inherited = struct10_2[A_0];
         if (inherited == null)
         {
-            inherited = columnFormats[A_1];
+            inherited = struct10_1[A_1];
         }
         SetCellStyle(A_0, A_1, !ReferenceEquals(A_2, inherited) ? A_2 : null);
     }
@@ -641,7 +641,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private void EnsureColumn(int A_0)
     {
-        if (A_0 >= columnFormatMaps.Length)
+        if (A_0 >= struct10_0.Length)
         {
             GrowColumns(A_0);
         }
@@ -649,9 +649,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private CharBuffer.TextRun[] GetRowSpans(int A_0, int A_1)
     {
-        if (A_1 < rowBlocks.Length)
+        if (A_1 < class1256_0.Length)
         {
-            return rowBlocks[A_1].GetRunInfos(A_0);
+            return class1256_0[A_1].GetRunInfos(A_0);
         }
         return null;
     }
@@ -661,13 +661,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // The new length is computed by WorksheetBase.GrowLength from the requested column, the
         // current length and dimensionLastColumn, capped at 16384. New columns start with the
         // default style over rows 0 to 1048575.
-        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, columnFormatMaps.Length, dimensionLastColumn, 16384)];
-        ArrayUtil.CopyElements(columnFormatMaps, columns, columnFormatMaps.Length);
-        for (int i = columnFormatMaps.Length; i < columns.Length; i++)
+        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, struct10_0.Length, dimensionLastColumn, 16384)];
+        ArrayUtil.CopyElements(struct10_0, columns, struct10_0.Length);
+        for (int i = struct10_0.Length; i < columns.Length; i++)
         {
             columns[i].Initialize(parentWorkbook.GetNamesCollection(), null, 1048575);
         }
-        columnFormatMaps = columns;
+        struct10_0 = columns;
     }
 
     internal ChartAdapter GetOrCreateChart()
@@ -725,7 +725,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal CellRange GetUsedRange()
     {
-        return printBounds;
+        return struct96_2;
     }
 
     internal int ObjectCount()
@@ -747,9 +747,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             CellRange bounds = A_2;
             for (int i = 0; i < mergedAreaCount; i++)
             {
-                if (A_2.OverlapsRange(mergedAreas[i]))
+                if (A_2.OverlapsRange(struct96_0[i]))
                 {
-                    bounds.GrowToInclude(mergedAreas[i]);
+                    bounds.GrowToInclude(struct96_0[i]);
                 }
             }
             // isLoading stays true only for the duration of the shapes call.
@@ -772,7 +772,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private void RenderDrawingObjects(ElementWriter2 A_0)
     {
-        DrawingTypes.ShapeImpl.ShapeCollection.Class1371.smethod_1(shapes, A_0);
+        DrawingTypes.ShapeImpl.ShapeCollection.DrawingPart.Write(shapes, A_0);
     }
 
     internal class CsvFile
@@ -783,7 +783,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             int row = 0;
             int column = 0;
-            CharBuffer text = A_0.workbookSet.nameBuffer;
+            CharBuffer text = A_0.workbookSet.struct98_1;
             text.SetLength(0);
             bool atBeginning = false;
             bool atStart = false;
@@ -913,10 +913,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             if (A_1 == null)
             {
                 A_0.RecalculateUsedRange();
-                firstRow = A_0.printBounds.Top();
-                firstColumn = A_0.printBounds.FirstColumn();
-                lastRow = A_0.printBounds.Bottom();
-                lastColumn = A_0.printBounds.LastColumn();
+                firstRow = A_0.struct96_2.Top();
+                firstColumn = A_0.struct96_2.FirstColumn();
+                lastRow = A_0.struct96_2.Bottom();
+                lastColumn = A_0.struct96_2.LastColumn();
             }
             else
             {

@@ -151,7 +151,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     sink.method_56();
                     return;
                 case Worksheet2.FilterKind.Thin:
-                    sink.method_15(Number);
+                    sink.SetNumber(Number);
                     return;
                 case Worksheet2.FilterKind.Medium:
                     sink.method_47(ref GetStringTable(state.Book)[get_IntegerValue()]);
@@ -182,7 +182,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     sink.method_56();
                     return;
                 case Worksheet2.FilterKind.Thin:
-                    sink.method_15(Number);
+                    sink.SetNumber(Number);
                     return;
                 case Worksheet2.FilterKind.Medium:
                     sink.method_47(ref GetStringTable(state.Book)[get_IntegerValue()]);
@@ -213,7 +213,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     sink.method_56();
                     return;
                 case Worksheet2.FilterKind.Thin:
-                    sink.method_15(Number);
+                    sink.SetNumber(Number);
                     return;
                 case Worksheet2.FilterKind.Medium:
                     sink.method_47(ref GetStringTable(state.Book)[get_IntegerValue()]);
@@ -252,7 +252,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     sink.method_56();
                     return true;
                 case Worksheet2.FilterKind.Thin:
-                    sink.method_15(Number);
+                    sink.SetNumber(Number);
                     return true;
                 case Worksheet2.FilterKind.Medium:
                     sink.method_47(ref GetStringTable(state.Book)[get_IntegerValue()]);
@@ -664,10 +664,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             switch (Kind())
             {
                 case Worksheet2.FilterKind.NoBorder:
-                    sink.method_15(0);
+                    sink.SetNumber(0);
                     return;
                 case Worksheet2.FilterKind.Thin:
-                    sink.method_15(Number);
+                    sink.SetNumber(Number);
                     return;
                 case Worksheet2.FilterKind.Medium:
                     sink.struct98_0.method_53(ref GetStringTable(context)[get_IntegerValue()]);

@@ -14,7 +14,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         internal Worksheet2 GetSheet(WorkbookContext context)
         {
-            return context.GetStyleTables()[NodeIndex].GetWorksheet();
+            return context.GetStyleTables()[NodeIndex].method_53();
         }
 
         private Workbook2 GetSheetSettings(WorkbookContext context)
@@ -573,9 +573,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     engine.ReleaseCallStack();
                     return formula;
                 }
-                context.scratchText.Assign(text);
+                context.struct98_1.Assign(text);
                 FormulaNodes.FormulaNode constant = null;
-                FormulaCursor cursor = new FormulaCursor(settings, context.scratchText);
+                FormulaCursor cursor = new FormulaCursor(settings, context.struct98_1);
                 cursor.SkipSpaces();
                 cursor.GetPosition();
                 double number = 0.0;
@@ -603,11 +603,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     {
                         // The limit is on the whole text, leading spaces included. 255 characters
                         // is accepted and 256 throws.
-                        if (sheet.workbookSet.scratchText.GetLength() > 255)
+                        if (sheet.workbookSet.struct98_1.GetLength() > 255)
                         {
                             throw new InvalidOperationException(string.Format("Conditional format text limited to {0} characters.", 255));
                         }
-                        constant = engine.Intern(engine.CreateStructRef(ref sheet.workbookSet.scratchText, sheet.parentWorkbook));
+                        constant = engine.Intern(engine.CreateStructRef(ref sheet.workbookSet.struct98_1, sheet.parentWorkbook));
                     }
                 }
                 constant.AddRef();
@@ -908,8 +908,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     if (this.firstFormula.GetNode() != null)
                     {
                         FormulaNodes.ResultSink result = engine.Evaluate(sheet, this.firstFormula.GetNode(), row, column, true);
-                        bool value = result.GetLogical(ref engine.Context.State, false);
-                        this.Matched = !result.IsError() & value;
+                        bool value = result.method_29(ref engine.Context.State, false);
+                        this.Matched = !result.method_4() & value;
                     }
                 }
                 else
@@ -919,7 +919,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     engine.Context.State.PushLevel();
                     FormulaNodes.ResultWriter cellValue = engine.Context.State.CurrentNode2();
                     sheet.GetColumnStore(column).LoadValue(row, cellValue, false);
-                    if (!cellValue.IsError())
+                    if (!cellValue.method_4())
                     {
                         bool failed = false;
                         FormulaNodes.ResultWriter operand = this.EvaluateFormula(this.firstFormula.GetNode(), row, column, ref failed);
@@ -1031,7 +1031,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 Worksheet2 sheet = this.ownerRange.Sheet();
                 WorkbookContext context = sheet.workbookSet;
-                context.formulaText.SetLength(0);
+                context.struct98_1.SetLength(0);
                 if (node != null)
                 {
                     node.GetNodeType();
@@ -1039,7 +1039,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // requested.
                     if (!useA1)
                     {
-                        context.formulaText.Append('=');
+                        context.struct98_1.Append('=');
                     }
                     if (node != null)
                     {
@@ -1052,11 +1052,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         {
                             referenceStyle = context.GetReferenceStyle();
                         }
-                        context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.State, sheet, row, column, node, referenceStyle, ref context.formulaText);
+                        context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.State, sheet, row, column, node, referenceStyle, ref context.struct98_1);
                     }
-                    if (context.formulaText.GetLength() != 0)
+                    if (context.struct98_1.GetLength() != 0)
                     {
-                        return context.formulaText;
+                        return context.struct98_1;
                     }
                 }
                 return CharBuffer.Empty;

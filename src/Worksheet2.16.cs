@@ -567,7 +567,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					return true;
 				}
-				FormulaNodes.ArgumentKind kind = ComparisonValue.method_17();
+				FormulaNodes.ArgumentKind kind = ComparisonValue.GetKind();
 				switch (kind)
 				{
 				case FormulaNodes.ArgumentKind.Number2:
@@ -595,7 +595,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							engine.Context.struct84_0.method_77();
 							string formula = array[k];
-							writer.method_48(formula);
+							writer.SetText(formula);
 							double num = writer.EvaluateDouble(ref engine.Context.struct84_0);
 							if (!engine.Context.struct84_0.method_35() && MathHelper.CompareRounded(ref num, ref ComparisonValue.NumericValue) == 0)
 							{

@@ -1286,7 +1286,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 this.method_58();
                 // End navigation uses the active cell taken from struct95_0, not the top-left
                 // corner. The step of +1 or -1 sets the direction.
-                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.method_13(), this.range.struct95_0.method_3(), 1), this.range.struct95_0.method_3());
+                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), 1), this.range.struct95_0.Column());
             }
         }
 
@@ -1295,7 +1295,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.method_58();
-                return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.method_13(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.method_13(), this.range.struct95_0.method_3(), -1));
+                return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), -1));
             }
         }
 
@@ -1304,7 +1304,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.method_58();
-                return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.method_13(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.method_13(), this.range.struct95_0.method_3(), 1));
+                return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), 1));
             }
         }
 
@@ -1313,7 +1313,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.method_58();
-                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.method_13(), this.range.struct95_0.method_3(), -1), this.range.struct95_0.method_3());
+                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), -1), this.range.struct95_0.Column());
             }
         }
 

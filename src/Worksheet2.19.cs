@@ -249,7 +249,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public bool IsVolatileOrCircularFormula{get{EnsureValid(); if(struct96_0.IsSingleCell() && GetAreaArray() == null) {RunStore.RangeCursor cursor = worksheet.GetCellCursor(struct96_0.Top(), struct96_0.FirstColumn()); if(cursor.IsEmpty()) return false; cursor.Resolve(); return cursor.IsVolatileOrCircular();} throw new InvalidOperationException();}}
+		public bool IsVolatileOrCircularFormula{get{EnsureValid(); if(struct96_0.IsSingleCell() && GetAreaArray() == null) {RunStore.RangeCursor cursor = worksheet.GetCellCursor(struct96_0.Top(), struct96_0.FirstColumn()); if(cursor.method_45()) return false; cursor.method_42(); return cursor.method_71();} throw new InvalidOperationException();}}
 
 		///<summary>
 		///For internal use.
@@ -282,7 +282,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			get
 			{
-				EnsureValid(); EnsureSingleArea(); CellRange[] merged = worksheet.mergedAreas; int count = worksheet.mergedAreaCount;
+				EnsureValid(); EnsureSingleArea(); CellRange[] merged = worksheet.struct96_0; int count = worksheet.mergedAreaCount;
 				// This is a linear scan over mergedAreaCount entries. The first merge holding the
 				// top-left cell wins, and a cell outside every merge returns this range itself.
 				for(int index = 0 ; index < count ; index++) {CellRange area = merged[index]; if(area.ContainsRow(Row) && area.ContainsColumn(Column)) return new CellArea(worksheet, merged[index]);}
@@ -309,7 +309,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// The first merged area that overlaps the current area decides the result:
 					// true only if that merge fully contains the area. An area that overlaps no
 					// merge moves on to the next area, and if none overlap, the result is true.
-					int count = worksheet.mergedAreaCount; CellRange[] merged = worksheet.mergedAreas; for(int index = 0 ; index < count ; index++) if(merged[index].OverlapsRange(area)) return merged[index].ContainsRange(area);
+					int count = worksheet.mergedAreaCount; CellRange[] merged = worksheet.struct96_0; for(int index = 0 ; index < count ; index++) if(merged[index].OverlapsRange(area)) return merged[index].ContainsRange(area);
 					if((areaIndex += 1) >= GetAreaCount()) return true;
 					area = GetAreaArray()[areaIndex];
 				}
@@ -352,10 +352,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(false, false, false, true); WorkbookContext context = worksheet.workbookSet; if(value == null) throw new ArgumentNullException();
 				// An empty format string is replaced by the General format text before lookup, so
 				// "" behaves like General. Null is rejected above instead.
-				context.scratchText.Assign(value); if(context.scratchText.Length() == 0) context.GetFormatDefaults().AppendGeneral(ref context.scratchText);
+				context.struct98_1.Assign(value); if(context.struct98_1.Length() == 0) context.GetFormatDefaults().AppendGeneral(ref context.struct98_1);
 				// GetOrAdd returning null means the text could not be parsed as a number format.
 				// The exception comes before any cell is changed.
-				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetNumberFormats().GetOrAdd(context.scratchText, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
+				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetNumberFormats().GetOrAdd(context.struct98_1, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
 					// The format is compared by object identity, not by text.

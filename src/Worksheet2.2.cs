@@ -7,8 +7,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		workbookSet.formulaText.SetText(formula);
-		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.formulaText);
+		workbookSet.struct98_1.SetText(formula);
+		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.struct98_1);
 		List<object> values = new List<object>();
 		while (true)
 		{
@@ -156,13 +156,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		: base(workbook, workbook)
 	{
 		cachedRowCount = rowCount;
-		columnFormats = emptyColumnFormats;
-		columnFlagMap = default(RangeMap2);
-		columnFlagMap.Initialize(0, 16383);
-		columnWidthMap = default(RangeMap2);
-		columnWidthMap.Initialize(2340, 16383);
-		columnStyles = default(RangeMap);
-		columnStyles.Initialize(workbook.GetNamesCollection(), workbook.GetChartsSubstream(), 16383);
+		struct10_0 = emptyColumnMaps;
+		struct8_0 = default(RangeMap2);
+		struct8_0.Initialize(0, 16383);
+		struct8_1 = default(RangeMap2);
+		struct8_1.Initialize(2340, 16383);
+		struct10_1 = default(RangeMap);
+		struct10_1.Initialize(workbook.GetNamesCollection(), workbook.GetChartsSubstream(), 16383);
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		AutoPageBreaks = true;
@@ -170,15 +170,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		stringPool.Acquire(CharBuffer.Empty);
 		EvenOddHeaderFooter = new ConditionalFormatList(this, false);
 		OutlinePrefs = new OutlinePrefs2(this);
-		rowFlagMap = default(RangeMap2);
+		struct8_2 = default(RangeMap2);
 		WorkbookContext.Touch();
-		rowFlagMap.Initialize(0, 1048575);
-		rowFlagMap.fastPathEnabled = true;
-		rowHeightMap = default(RangeMap2);
-		rowHeightMap.Initialize(255, 1048575);
-		rowStyles = default(RangeMap);
-		rowStyles.Initialize(workbook.GetNamesCollection(), null, 1048575);
-		formulaBuffer = CharBuffer.Empty;
+		struct8_2.Initialize(0, 1048575);
+		struct8_2.fastPathEnabled = true;
+		struct8_3 = default(RangeMap2);
+		struct8_3.Initialize(255, 1048575);
+		struct10_2 = default(RangeMap);
+		struct10_2.Initialize(workbook.GetNamesCollection(), null, 1048575);
+		codeName = CharBuffer.Empty;
 		FirstPageHeaderFooter = new ConditionalFormatList(this, true);
 		OutlineSettings = new ColumnOutline(this);
 		tabColor = ColorValue2.Automatic;
@@ -189,12 +189,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal CellFormat2 ColumnRuns()
 	{
-		return columnStyles.DefaultValue();
+		return struct10_1.DefaultValue();
 	}
 
 	internal CharBuffer FormulaBuffer()
 	{
-		return formulaBuffer;
+		return codeName;
 	}
 
 	internal CellFormat GetCellFont(int row, int column, ref CellFormat.FontFlags flags, ref SpreadsheetGear.UnderlineStyle underline, ref SpreadsheetGear.Color color, ref bool found)
@@ -229,33 +229,33 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// Without an explicit default column width, the default follows the current view metrics.
 		if (!HasDefaultColWidth)
 		{
-			columnWidthMap.SetDefaultValue(metrics.RowHeightPx());
+			struct8_1.SetDefaultValue(metrics.RowHeightPx());
 		}
 	}
 
 	internal RowFlags RowFlags2()
 	{
-		return (RowFlags)(ushort)rowFlagMap.GetDefaultValue();
+		return (RowFlags)(ushort)struct8_2.GetDefaultValue();
 	}
 
 	internal RowFlags GetRowFlags(int row)
 	{
-		return (RowFlags)(ushort)rowFlagMap.GetValue(row);
+		return (RowFlags)(ushort)struct8_2.GetValue(row);
 	}
 
 	internal void SetRowFlags(int row, RowFlags flags)
 	{
-		rowFlagMap.SetValue(row, (ushort)flags);
+		struct8_2.SetValue(row, (ushort)flags);
 	}
 
 	internal ColumnFlags ColumnFlags2()
 	{
-		return (ColumnFlags)(ushort)columnFlagMap.GetDefaultValue();
+		return (ColumnFlags)(ushort)struct8_0.GetDefaultValue();
 	}
 
 	internal ColumnFlags GetColumnFlags(int column)
 	{
-		return (ColumnFlags)(ushort)columnFlagMap.GetValue(column);
+		return (ColumnFlags)(ushort)struct8_0.GetValue(column);
 	}
 
 	internal int FindNextUsedRow(int row, int limit)
@@ -414,20 +414,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		// Capacity grows to 2n+1 with a minimum of 5: 0→5, 5→11, 11→23.
 		CellRange[] array = new CellRange[Math.Max(mergedAreaCount * 2 + 1, 5)];
-		if (mergedAreas != null)
+		if (struct96_0 != null)
 		{
-			ArrayUtil.CopyElements(mergedAreas, array, mergedAreas.Length);
+			ArrayUtil.CopyElements(struct96_0, array, struct96_0.Length);
 		}
-		mergedAreas = array;
+		struct96_0 = array;
 	}
 
 	internal void AddMergedArea(CellRange area)
 	{
-		if (mergedAreas == null || mergedAreaCount == mergedAreas.Length)
+		if (struct96_0 == null || mergedAreaCount == struct96_0.Length)
 		{
 			GrowMergeArray();
 		}
-		mergedAreas[mergedAreaCount++] = area;
+		struct96_0[mergedAreaCount++] = area;
 		MarkMergeChanged();
 	}
 
@@ -440,12 +440,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		int i = 0;
 		while (i < mergedAreaCount)
 		{
-			if (!mergedAreas[i].ContainsCell(num, num2))
+			if (!struct96_0[i].ContainsCell(num, num2))
 			{
 				i++;
 				continue;
 			}
-			area = mergedAreas[i];
+			area = struct96_0[i];
 			return true;
 		}
 		return false;
@@ -469,7 +469,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		while (true)
 		{
-			rowFlagMap.GetRangeAt(firstRow, out int start, out int end, out int flags);
+			struct8_2.GetRangeAt(firstRow, out int start, out int end, out int flags);
 			// Runs whose flags share any bit with 296 are not auto-fitted. The loop steps one flag
 			// run at a time until lastRow is passed.
 			if (((ushort)flags & 296) == 0)
@@ -486,7 +486,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void ValidateMergeRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
-		CellRange[] array = mergedAreas;
+		CellRange[] array = struct96_0;
 		int num = mergedAreaCount;
 		int i = 0;
 		while (i < num)
@@ -504,13 +504,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal bool IsEntirelyOwnedBy(CellFormat2 format)
 	{
 		// The test is by reference: the default and every span must be this exact object.
-		if ((object)columnStyles.DefaultValue() != format)
+		if ((object)struct10_1.DefaultValue() != format)
 		{
 			return false;
 		}
-		for (int i = 0; i < columnStyles.Count(); i++)
+		for (int i = 0; i < struct10_1.Count(); i++)
 		{
-			if ((object)columnStyles.Spans()[columnStyles.ToPhysicalIndex(i)].GetValue() != format)
+			if ((object)struct10_1.Spans()[struct10_1.ToPhysicalIndex(i)].GetValue() != format)
 			{
 				return false;
 			}
@@ -556,7 +556,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		if (checkMerges)
 		{
-			CellRange[] array = mergedAreas;
+			CellRange[] array = struct96_0;
 			int num = mergedAreaCount;
 			for (int i = 0; i < num; i++)
 			{
@@ -578,7 +578,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// the merge and protection checks apply.
 		if ((validateArrays || rejectArrays) && (recalcPending | IsLoading))
 		{
-			int num2 = Math.Min(validator.LastColumn, rowBlocks.Length - 1);
+			int num2 = Math.Min(validator.LastColumn, class1256_0.Length - 1);
 			int j = validator.FirstColumn;
 			if (j <= num2)
 			{
@@ -588,7 +588,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					for (int k = j; k <= num2; k++)
 					{
-						ApplyDefaultAction(rowBlocks[k], validator.FirstRow, validator.LastRow);
+						ApplyDefaultAction(class1256_0[k], validator.FirstRow, validator.LastRow);
 					}
 				}
 				else
@@ -600,19 +600,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// extends to its left.
 					if (j != 0)
 					{
-						ApplyAction(rowBlocks[j], validator.FirstRow, validator.LastRow, value);
+						ApplyAction(class1256_0[j], validator.FirstRow, validator.LastRow, value);
 						j++;
 					}
 					// The last column is checked only if it was not clamped to the stored columns
 					// and is not column 16383, the right edge of the sheet.
 					if (j <= num2 && num2 == validator.LastColumn && num2 < 16383)
 					{
-						ApplyAction(rowBlocks[num2], validator.FirstRow, validator.LastRow, value);
+						ApplyAction(class1256_0[num2], validator.FirstRow, validator.LastRow, value);
 						num2--;
 					}
 					for (int l = j; l <= num2; l++)
 					{
-						RunStore runs = rowBlocks[l];
+						RunStore runs = class1256_0[l];
 						ApplyAction(runs, validator.FirstRow, validator.FirstRow, value);
 						if (validator.LastRow > validator.FirstRow)
 						{
@@ -653,9 +653,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void ClearOverflowCell(int row, int column)
 	{
-		if (column < rowBlocks.Length)
+		if (column < class1256_0.Length)
 		{
-			RunStore runs = rowBlocks[column];
+			RunStore runs = class1256_0[column];
 			// Only acts when the column is stored and the row falls inside a segment.
 			if (runs.IsWithinSegment(row))
 			{
@@ -700,21 +700,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		cachedRowCount = -1;
 		viewMetrics = null;
-		columnFormats = null;
-		columnFlagMap = default(RangeMap2);
-		columnWidthMap = default(RangeMap2);
-		columnStyles = default(RangeMap);
+		struct10_0 = null;
+		struct8_0 = default(RangeMap2);
+		struct8_1 = default(RangeMap2);
+		struct10_1 = default(RangeMap);
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		EvenOddHeaderFooter = null;
-		mergedAreas = null;
+		struct96_0 = null;
 		changeSequence = 0L;
 		sheetName = CharBuffer.Empty;
 		OutlinePrefs = null;
-		rowFlagMap = default(RangeMap2);
-		rowHeightMap = default(RangeMap2);
-		rowStyles = default(RangeMap);
-		formulaBuffer = CharBuffer.Empty;
+		struct8_2 = default(RangeMap2);
+		struct8_3 = default(RangeMap2);
+		struct10_2 = default(RangeMap);
+		codeName = CharBuffer.Empty;
 		FirstPageHeaderFooter = null;
 		OutlineSettings = null;
 		cellsRange = null;
@@ -729,7 +729,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void ClearUnusedFlag(int row, int column)
 	{
 		// Nothing to do while isEnabled is set or bit 0x100 of the row's flags is clear.
-		if (isEnabled || ((uint)rowFlagMap.GetValue(row) & 0x100u) == 0)
+		if (isEnabled || ((uint)struct8_2.GetValue(row) & 0x100u) == 0)
 		{
 			return;
 		}
@@ -741,13 +741,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// rotate text, and that row is repainted. Without one, it is cleared unconditionally.
 			if (format.WrapText() || format.HasTextRotation())
 			{
-				rowFlagMap.SetValue(row, (ushort)((uint)(ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
+				struct8_2.SetValue(row, (ushort)((uint)(ushort)struct8_2.GetValue(row) & 0xFEFFu));
 				notifier.InvalidateRows(this, row, row);
 			}
 		}
 		else
 		{
-			rowFlagMap.SetValue(row, (ushort)((uint)(ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
+			struct8_2.SetValue(row, (ushort)((uint)(ushort)struct8_2.GetValue(row) & 0xFEFFu));
 		}
 	}
 
@@ -757,7 +757,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		int value = -1;
 		while (true)
 		{
-			rowFlagMap.GetRangeAt(firstRow, out int start, out int end, out int rawFlags);
+			struct8_2.GetRangeAt(firstRow, out int start, out int end, out int rawFlags);
 			RowFlags flags = (RowFlags)(ushort)rawFlags;
 			if ((flags & RowFlags.AutoFitted) != 0)
 			{
@@ -767,7 +767,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				// Clears bit 0x100 in every run that has AutoFitted, trimming the last run to
 				// lastRow.
-				rowFlagMap.SetRangeValue(firstRow, end, (ushort)flags & 0xFEFF);
+				struct8_2.SetRangeValue(firstRow, end, (ushort)flags & 0xFEFF);
 				if (num > firstRow)
 				{
 					num = firstRow;
@@ -800,7 +800,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			Hyperlinks2.RemoveInRange(firstRow, firstColumn, lastRow, lastColumn);
 		}
 		SetRowsFlag(firstColumn, lastColumn, false);
-		RunStore[] array = rowBlocks;
+		RunStore[] array = class1256_0;
 		// Columns beyond the stored blocks hold no cells, so they are skipped.
 		if (lastColumn >= array.Length)
 		{
@@ -859,41 +859,41 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// spans.
 			if (firstColumn == 0 && lastColumn == 16383)
 			{
-				columnStyles.Clear();
-				columnStyles.SetDefaultValue(format);
+				struct10_1.Clear();
+				struct10_1.SetDefaultValue(format);
 			}
-			else if ((object)columnStyles.DefaultValue() == format)
+			else if ((object)struct10_1.DefaultValue() == format)
 			{
-				columnStyles.ApplyRange(firstColumn, lastColumn);
+				struct10_1.ApplyRange(firstColumn, lastColumn);
 			}
 			else
 			{
 				flag = true;
-				columnStyles.SetRange(firstColumn, lastColumn, format);
+				struct10_1.SetRange(firstColumn, lastColumn, format);
 			}
 		}
 		else
 		{
 			// flag records that column styles still carry something other than the default, so row
 			// or cell formats must be written out explicitly.
-			flag = !columnStyles.CanFit(firstColumn, lastColumn) || (columnStyles.DefaultValue() != null && (object)columnStyles.DefaultValue() != parentWorkbook.GetChartsSubstream());
+			flag = !struct10_1.CanFit(firstColumn, lastColumn) || (struct10_1.DefaultValue() != null && (object)struct10_1.DefaultValue() != parentWorkbook.GetChartsSubstream());
 		}
 		bool flag2 = false;
 		if (clearRowStyles)
 		{
 			if (!flag)
 			{
-				rowStyles.ApplyRange(firstRow, lastRow);
+				struct10_2.ApplyRange(firstRow, lastRow);
 			}
 			else
 			{
 				flag2 = true;
-				rowStyles.SetRange(firstRow, lastRow, format);
+				struct10_2.SetRange(firstRow, lastRow, format);
 			}
 		}
 		else
 		{
-			flag2 = !rowStyles.CanFit(firstRow, lastRow);
+			flag2 = !struct10_2.CanFit(firstRow, lastRow);
 		}
 		// When styles could not simply be dropped, each cell's format is overwritten with format
 		// only where it differs. Work moves one row-style span at a time.
@@ -901,9 +901,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			for (int i = firstColumn; i <= lastColumn; i++)
 			{
-				if (i < columnFormats.Length)
+				if (i < struct10_0.Length)
 				{
-					columnFormats[i].ApplyRange(firstRow, lastRow);
+					struct10_0[i].ApplyRange(firstRow, lastRow);
 				}
 				if (flag2)
 				{
@@ -911,31 +911,31 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					while (num <= lastRow)
 					{
 						CellFormat2 cellFormat = GetCellAt(num, i);
-						int num2 = Math.Min(rowStyles.NextBoundary(num), lastRow + 1);
+						int num2 = Math.Min(struct10_2.NextBoundary(num), lastRow + 1);
 						if ((object)cellFormat != format)
 						{
 							EnsureColumn(i);
-							columnFormats[i].SetRange(num, num2 - 1, format);
+							struct10_0[i].SetRange(num, num2 - 1, format);
 						}
 						num = num2;
 					}
 				}
-				else if (!clearRowStyles && (object)columnStyles.GetValue(i) != format)
+				else if (!clearRowStyles && (object)struct10_1.GetValue(i) != format)
 				{
 					EnsureColumn(i);
-					columnFormats[i].SetRange(firstRow, lastRow, format);
+					struct10_0[i].SetRange(firstRow, lastRow, format);
 				}
 			}
 			return;
 		}
 		// Otherwise only the stored column formats are cleared, clamped to the columns that exist.
-		if (lastColumn >= columnFormats.Length)
+		if (lastColumn >= struct10_0.Length)
 		{
-			lastColumn = columnFormats.Length - 1;
+			lastColumn = struct10_0.Length - 1;
 		}
 		for (int j = firstColumn; j <= lastColumn; j++)
 		{
-			columnFormats[j].ApplyRange(firstRow, lastRow);
+			struct10_0[j].ApplyRange(firstRow, lastRow);
 		}
 	}
 
@@ -950,14 +950,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			}
 			// Areas fully inside the range are removed by compacting in place. The remaining areas
 			// keep their order.
-			if (mergedAreas[num].IsWithinBounds(firstRow, firstColumn, lastRow, lastColumn))
+			if (struct96_0[num].IsWithinBounds(firstRow, firstColumn, lastRow, lastColumn))
 			{
 				int num2 = num;
 				while (++num < mergedAreaCount)
 				{
-					if (!mergedAreas[num].IsWithinBounds(firstRow, firstColumn, lastRow, lastColumn))
+					if (!struct96_0[num].IsWithinBounds(firstRow, firstColumn, lastRow, lastColumn))
 					{
-						mergedAreas[num2++] = mergedAreas[num];
+						struct96_0[num2++] = struct96_0[num];
 					}
 				}
 				mergedAreaCount = num2;
@@ -988,12 +988,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// Each block is reset before the empty array replaces it. ResetState runs last, after the
 		// collections are cleared.
 		isEnabled = true;
-		RunStore[] array = rowBlocks;
+		RunStore[] array = class1256_0;
 		foreach (RunStore runs in array)
 		{
 			runs.ResetSegments();
 		}
-		rowBlocks = EmptyRowBlocks;
+		class1256_0 = EmptyRowBlocks;
 		DisposeLinkedItems();
 		if (!(shapes is null))
 		{
@@ -1035,7 +1035,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		isDrawingDirty = true;
 		int firstRow = state.ReferenceDepth;
 		int lastRow = state.RowEnd;
-		RunStore[] array = rowBlocks;
+		RunStore[] array = class1256_0;
 		int num = Math.Min(state.ColumnEnd, array.Length - 1);
 		for (int num2 = state.ArgumentCount; num2 <= num; num2++)
 		{
@@ -1044,11 +1044,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			int num3 = Math.Min(lastRow, runs.Length() - 1);
 			if (skipHidden)
 			{
-				int segmentIndex = rowFlagMap.SegmentCount() / 2;
+				int segmentIndex = struct8_2.SegmentCount() / 2;
 				RangeMap2.Segment segment = default(RangeMap2.Segment);
 				for (int i = firstRow; i <= num3; i = segment.GetEnd() + 1)
 				{
-					rowFlagMap.GetNextRange(i, ref segmentIndex, ref segment);
+					struct8_2.GetNextRange(i, ref segmentIndex, ref segment);
 					// Only runs without bit 8 in the row flags are passed on. ReferenceDepth and
 					// RowEnd are overwritten with each run's bounds.
 					if (((uint)segment.GetValue() & 8u) == 0)
@@ -1079,15 +1079,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		else if (this == state.get_Formula())
 		{
-			node = calcNode;
+			node = chain1;
 		}
 		else if (GetParentWorkbook() == state.ParentWorkbook())
 		{
-			node = GetParentWorkbook().calcNode;
+			node = GetParentWorkbook().chain1;
 		}
 		else
 		{
-			node = state.Compiler.calcNode;
+			node = state.Compiler.chain1;
 		}
 		// CurrentNode is only ever widened to a common ancestor when the candidate node has a
 		// greater Kind. True means it changed, and PendingCount restarts at 0.
@@ -1119,13 +1119,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return true;
 			}
 		}
-		if (lastColumn >= rowBlocks.Length)
+		if (lastColumn >= class1256_0.Length)
 		{
-			lastColumn = rowBlocks.Length - 1;
+			lastColumn = class1256_0.Length - 1;
 		}
 		for (int i = state.ArgumentCount; i <= lastColumn; i++)
 		{
-			RunStore runs = rowBlocks[i];
+			RunStore runs = class1256_0[i];
 			bool cursorMoved = runs == state.position.GetRunStore() && UpdateCellCursor(ref state, runs);
 			if (runs.TryMergeSegment(ref state, node, mode, cursorMoved))
 			{
@@ -1137,13 +1137,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal bool AnyCellMatches(bool value, int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
-		if (lastColumn > rowBlocks.Length - 1)
+		if (lastColumn > class1256_0.Length - 1)
 		{
-			lastColumn = rowBlocks.Length - 1;
+			lastColumn = class1256_0.Length - 1;
 		}
 		for (int i = firstColumn; i <= lastColumn; i++)
 		{
-			if (rowBlocks[i].HasRunOfKind(value, firstRow, lastRow, false))
+			if (class1256_0[i].HasRunOfKind(value, firstRow, lastRow, false))
 			{
 				return true;
 			}
@@ -1168,7 +1168,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// The sheet is unregistered before its name is replaced and registered again after the
 			// new name is set. Keep the name change between BeginCopy and EndCopy.
 			BeginCopy();
-			CharBuffer name = workbookSet.nameBuffer;
+			CharBuffer name = workbookSet.struct98_1;
 			// Suffix counter for the copy's name. The first candidate is "Name (2)", and the
 			// counter goes up until no sheet in the workbook has that name.
 			int num = 2;
@@ -1255,7 +1255,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void FlushPendingChanges(bool updatePrompt)
 	{
 		// Pending work runs only once, then the state returns to 0.
-		if (pendingState != 0)
+		if (stateFlags != 0)
 		{
 			if (IsFlag0Set())
 			{
@@ -1265,7 +1265,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				CommitComments();
 			}
-			pendingState = 0;
+			stateFlags = 0;
 		}
 	}
 

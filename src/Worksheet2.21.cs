@@ -259,7 +259,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			CellArea usedArea = null;
 			for (int i = 0; i < GetAreaCount(); i++)
 			{
-				CellRange value = GetAreaAt(i);
+				CellRange value = GetArea(i);
 				if (value.IsFullColumn() || value.IsFullRow())
 				{
 					if (usedArea == null)
@@ -430,7 +430,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			else
 			{
-				target.end = target.start;
+				target.struct95_1 = target.struct95_0;
 			}
 		}
 
@@ -613,9 +613,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					int position = 0;
 					int countBefore = count;
 					RunStore store = worksheet.GetColumnStore(column);
-					int runIndex = store.FindRunIndex(row);
+					int runIndex = store.FindSegmentIndex(row);
 					RunStore.RunKind kind = worksheet.GetColumnStore(column).GetRunKind(row, runIndex);
-					if (kind != RunStore.RunKind.Empty)
+					if (kind != RunStore.RunKind.Error)
 					{
 						CharBuffer text = CharBuffer.Empty;
 						bool firstPass = true;
@@ -636,7 +636,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							int matchEnd;
 							// The search is repeated within one cell, so Replace changes every
 							// match in the text, not only the first.
-							int matchStart = worksheet.GetTextSearcher().IndexOf(ref text, position, out matchEnd, ref searchWriter.text, 0, caseSensitive);
+							int matchStart = worksheet.GetTextSearcher().IndexOf(ref text, position, out matchEnd, ref searchWriter.struct98_0, 0, caseSensitive);
 							bool matched = (lookAt == SpreadsheetGear.LookAt.Part) ? matchStart >= 0 : (matchStart == 0 && matchEnd == text.Length());
 							if (!matched)
 							{
@@ -653,7 +653,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							{
 								if (kind == RunStore.RunKind.Formula)
 								{
-									FormulaNodes.FormulaNode formula = store.runs.items[runIndex].GetFormula(store, row);
+									FormulaNodes.FormulaNode formula = store.struct18_0.Items[runIndex].GetReference(store, row);
 									isArrayFormula = formula.IsRange();
 									if (isArrayFormula)
 									{
@@ -679,9 +679,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							{
 								break;
 							}
-							replaceWriter.text.AssignRange(ref text, 0, matchStart);
-							replaceWriter.text.Append(replacement);
-							replaceWriter.text.AppendRange(ref text, matchEnd, text.Length() - matchEnd);
+							replaceWriter.struct98_0.AssignRange(ref text, 0, matchStart);
+							replaceWriter.struct98_0.Append(replacement);
+							replaceWriter.struct98_0.AppendRange(ref text, matchEnd, text.Length() - matchEnd);
 							count++;
 							if (matchEnd >= text.Length())
 							{
@@ -690,7 +690,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							// The next search begins after the new text, e.g. replacing "a" with
 							// "bb" in "aXa" leaves "bbXa", so the search goes on from 2.
 							position = matchEnd + (replacement.Length - (matchEnd - matchStart));
-							context.scratch.CopyFrom(ref replaceWriter.text);
+							context.scratch.CopyFrom(ref replaceWriter.struct98_0);
 							text = context.scratch;
 							firstPass = false;
 						}
@@ -702,7 +702,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							if (!isArrayFormula)
 							{
 								bool converted;
-								if (!worksheet.TrySetTextValue(row, column, replaceWriter.text.ToString(), context.GetReferenceStyle(), out converted, false))
+								if (!worksheet.TrySetTextValue(row, column, replaceWriter.struct98_0.ToString(), context.GetReferenceStyle(), out converted, false))
 								{
 									throw new System.ArgumentException("Invalid formula at " + GetWorkbookData().GetAddress(row, column) + ".");
 								}
@@ -710,7 +710,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							}
 							else
 							{
-								if (!worksheet.SetRangeInput(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn(), replaceWriter.text.ToString()))
+								if (!worksheet.SetRangeInput(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn(), replaceWriter.struct98_0.ToString()))
 								{
 									throw new System.ArgumentException("Invalid array formula at " + GetWorkbookData().GetAddress(row, column) + ".");
 								}
@@ -808,7 +808,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			return buffer.ToString();
 		}
 
-		public SpreadsheetGear.IRange GetArea(int index)
+		SpreadsheetGear.IRange SpreadsheetGear.IRange.GetArea(int index)
 		{
 			int count = GetAreaCount();
 			if (index < 0 || index >= count)
@@ -820,7 +820,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				return this;
 			}
-			return new CellArea(worksheet, GetAreaAt(index));
+			return new CellArea(worksheet, GetArea(index));
 		}
 
 		public SpreadsheetGear.ICharacters GetCharacters(int start, int length)

@@ -735,18 +735,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // workbook's 1904 date setting, before being compared.
                     if (sortKey.DataOption == SortDataOption.Normal)
                     {
-                        if (buffers.firstValue.IsText())
+                        if (buffers.firstValue.method_9())
                         {
                             buffers.firstValue.CoerceFromText(sheet.GetFormatter(), sheet.parentWorkbook.Date1904, FormulaNodes.ResultSink.ValueFlags.Text, -1);
                         }
-                        if (buffers.secondValue.IsText())
+                        if (buffers.secondValue.method_9())
                         {
                             buffers.secondValue.CoerceFromText(sheet.GetFormatter(), sheet.parentWorkbook.Date1904, FormulaNodes.ResultSink.ValueFlags.Text, -1);
                         }
                     }
                     // The case-sensitive comparison is used only if both values are still text
                     // after coercion.
-                    int result = this.caseSensitive && buffers.firstValue.IsText() && buffers.secondValue.IsText() ? sheet.GetFormatter().CompareCaseSensitive(ref buffers.firstValue.text, ref buffers.secondValue.text) : buffers.firstValue.CompareWith(ref engine.Context.state, buffers.secondValue);
+                    int result = this.caseSensitive && buffers.firstValue.method_9() && buffers.secondValue.method_9() ? sheet.GetFormatter().CompareCaseSensitive(ref buffers.firstValue.struct98_0, ref buffers.secondValue.struct98_0) : buffers.firstValue.CompareWith(ref engine.Context.state, buffers.secondValue);
                     if (result == 0) continue;
                     return result * sortKey.KeySign;
                 }
@@ -877,18 +877,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             {
                                 int column = left + j;
                                 bool beyondData = true;
-                                if (column < sheet.columnFormats.Length)
+                                if (column < sheet.struct10_1.Length)
                                 {
                                     beyondData = false;
                                     int spanStart;
                                     int spanEnd;
                                     CellFormat2 spanFormat;
-                                    sheet.columnFormats[column].TryGetRange(top + i, out spanStart, out spanEnd, out spanFormat);
+                                    sheet.struct10_1[column].TryGetRange(top + i, out spanStart, out spanEnd, out spanFormat);
                                     // If one column format span and one row format span both cover
                                     // the rest of the range, every cell there has the same format
                                     // and nothing moves. Only wrap-text forces the row flags to be
                                     // cleared.
-                                    if (spanEnd >= this.range.Bottom() && sheet.rowFormats.ContainsRange(top + i, this.range.Bottom()))
+                                    if (spanEnd >= this.range.Bottom() && sheet.struct10_2.ContainsRange(top + i, this.range.Bottom()))
                                     {
                                         if (spanFormat != null && spanFormat.WrapText())
                                         {
@@ -898,13 +898,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     else
                                     {
                                         RangeMap map = default(RangeMap);
-                                        map.Initialize(sheet.parentWorkbook.GetNamesCollection(), sheet.columnFormats[column].DefaultValue(), 1048575);
+                                        map.Initialize(sheet.parentWorkbook.GetNamesCollection(), sheet.struct10_1[column].DefaultValue(), 1048575);
                                         for (int k = top + i; k <= this.range.Bottom(); ++k)
                                         {
                                             CellFormat2 source = sheet.GetCellAt(top + order[k - top].GetIndex(), column);
                                             CellFormat2 target = sheet.GetCellAt(k, column);
                                             CellFormat2 merged = this.MergeCellChain(ref source, target);
-                                            CellFormat2 inherited = sheet.rowFormats.GetValue(k);
+                                            CellFormat2 inherited = sheet.struct10_2.GetValue(k);
                                             if (inherited == null)
                                             {
                                                 inherited = sheet.columnDefaults.GetValue(column);
@@ -919,7 +919,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                             if (merged == null) continue;
                                             merged.Release();
                                         }
-                                        sheet.columnFormats[column].CopyRangeFrom(ref map, top + i, this.range.Bottom(), top + i, this.range.Bottom());
+                                        sheet.struct10_1[column].CopyRangeFrom(ref map, top + i, this.range.Bottom(), top + i, this.range.Bottom());
                                         rowFlagsChanged = true;
                                         map.Clear();
                                     }

@@ -697,7 +697,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // The related part is disposed as soon as the shapes have been loaded from it.
                     using (ElementReader related = Reader.OpenRelatedPart(id))
                     {
-                        DrawingTypes.ShapeImpl.ShapeCollection.Class1371.smethod_0(Worksheet.GetShapes(), related);
+                        DrawingTypes.ShapeImpl.ShapeCollection.DrawingPart.Read(Worksheet.GetShapes(), related);
                     }
                 }
             }
@@ -774,7 +774,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     // Widths are kept scaled by 256 after adding 1.42578125, so baseColWidth 8
                     // gives round(9.42578125 * 256) = 2413.
-                    Worksheet.columnWidths.SetDefaultValue((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
+                    Worksheet.struct8_1.SetDefaultValue((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
                     Worksheet.HasDefaultColWidth = true;
                     return;
                 case "outlineLevelRow":
@@ -788,7 +788,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     int height = (int)Math.Round(Reader.ReadDouble() * 20.0);
                     if (height != 0)
                     {
-                        Worksheet.rowHeights.SetDefaultValue(height);
+                        Worksheet.struct8_3.SetDefaultValue(height);
                         return;
                     }
                     rowFlags |= RowFlags.Hidden;
@@ -802,7 +802,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     int width = (int)Math.Round(Reader.ReadDouble() * 256.0);
                     if (width != 0)
                     {
-                        Worksheet.columnWidths.SetDefaultValue(width);
+                        Worksheet.struct8_1.SetDefaultValue(width);
                         Worksheet.HasDefaultColWidth = true;
                         hasDefaultColWidth = true;
                         return;
@@ -857,27 +857,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // starting at or before nextColumn fills nothing.
                 if (parser.MinColumn > nextColumn)
                 {
-                    Worksheet.columnFormats.SetRange(nextColumn, parser.MinColumn - 1, Worksheet.columnFormats.DefaultValue());
+                    Worksheet.struct10_1.SetRange(nextColumn, parser.MinColumn - 1, Worksheet.struct10_1.DefaultValue());
                 }
                 // A range ending at column 16383 sets the format through method_7 instead of a
                 // ranged method_36 call.
                 if (parser.MaxColumn == 16383)
                 {
-                    Worksheet.columnFormats.SetDefaultValue(format);
+                    Worksheet.struct10_1.SetDefaultValue(format);
                 }
                 else
                 {
-                    Worksheet.columnFormats.SetRange(parser.MinColumn, parser.MaxColumn, format);
+                    Worksheet.struct10_1.SetRange(parser.MinColumn, parser.MaxColumn, format);
                 }
                 // A width equal to the default from method_6 is not stored per column.
-                if (parser.Width > 0 && parser.Width != Worksheet.columnWidths.GetDefaultValue())
+                if (parser.Width > 0 && parser.Width != Worksheet.struct8_1.GetDefaultValue())
                 {
-                    Worksheet.columnWidths.SetRangeValue(parser.MinColumn, parser.MaxColumn, parser.Width);
+                    Worksheet.struct8_1.SetRangeValue(parser.MinColumn, parser.MaxColumn, parser.Width);
                 }
                 // Flags equal to ColumnFlags2() are not stored per column.
                 if (parser.Flags != Worksheet.ColumnFlags2())
                 {
-                    Worksheet.columnFlagMap.SetRangeValue(parser.MinColumn, parser.MaxColumn, (ushort)parser.Flags);
+                    Worksheet.struct8_0.SetRangeValue(parser.MinColumn, parser.MaxColumn, (ushort)parser.Flags);
                 }
                 // The next gap is measured from just past this range.
                 nextColumn = parser.MaxColumn + 1;

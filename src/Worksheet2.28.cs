@@ -90,12 +90,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.Reader.GetLocalName() == "mergeCell")
 			{
 				// Grow the array before writing so that index mergedAreaCount is in range.
-				if (this.Owner.mergedAreaCount == this.Owner.mergedAreas.Length)
+				if (this.Owner.mergedAreaCount == this.Owner.struct96_0.Length)
 				{
 					this.Owner.GrowMergeArray();
 				}
 				this.Reader.GetReader().MoveToAttribute("ref");
-				this.Reader.ReadCellRef(out this.Owner.mergedAreas[this.Owner.mergedAreaCount]);
+				this.Reader.ReadCellRef(out this.Owner.struct96_0[this.Owner.mergedAreaCount]);
 				// Return to the element so that reading continues from the mergeCell node rather
 				// than from its ref attribute.
 				this.Reader.GetReader().MoveToElement();

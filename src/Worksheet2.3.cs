@@ -128,7 +128,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// allocated column stores of both sheets are dropped from the copy. For example,
 			// source 0-9 with 6 stores and target 20-29 with 25 stores gives excess min(4, 5) = 4,
 			// so columns 0-5 map to 20-25.
-			int excess = Math.Min(sourceLastColumn + 1 - source.rowBlocks.Length, targetLastColumn + 1 - this.rowBlocks.Length);
+			int excess = Math.Min(sourceLastColumn + 1 - source.class1256_0.Length, targetLastColumn + 1 - this.class1256_0.Length);
 			if (excess > 0)
 			{
 				sourceLastColumn -= excess;
@@ -137,7 +137,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			int lastNeeded = targetLastColumn;
 			// Target storage is grown once, up to the last column that pairs with an allocated
 			// source column, instead of column by column inside the loop.
-			excess = Math.Min(sourceLastColumn - sourceFirstColumn + 1, sourceLastColumn + 1 - source.rowBlocks.Length);
+			excess = Math.Min(sourceLastColumn - sourceFirstColumn + 1, sourceLastColumn + 1 - source.class1256_0.Length);
 			if (excess > 0)
 			{
 				lastNeeded -= excess;
@@ -156,9 +156,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				RunStore targetStore = this.method_72(targetColumn)[targetColumn];
 				result |= targetStore.CopyRangeTo(sourceStore, sourceFirstRow, targetFirstRow, targetLastRow - targetFirstRow + 1, sourceLastRow - sourceFirstRow + 1, true, adjustReferences, context, true, true, true);
 			}
-			else if (targetColumn < this.rowBlocks.Length)
+			else if (targetColumn < this.class1256_0.Length)
 			{
-				this.rowBlocks[targetColumn].SplitAt(targetFirstRow, targetLastRow - targetFirstRow + 1, true);
+				this.class1256_0[targetColumn].SplitAt(targetFirstRow, targetLastRow - targetFirstRow + 1, true);
 			}
 			// The source column wraps, so a narrower source is tiled across the target.
 			if (++sourceColumn > sourceLastColumn)
@@ -765,7 +765,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// past all stores, later columns sharing the same column default are
 						// skipped too. The skip is capped at the source columns left before the
 						// wrap.
-						if (span == targetRowCount && cellFormat == null && sourceColumn >= source.rowBlocks.Length && sourceColumn >= source.struct10_0.Length && targetColumn >= this.rowBlocks.Length && targetColumn >= this.struct10_0.Length)
+						if (span == targetRowCount && cellFormat == null && sourceColumn >= source.class1256_0.Length && sourceColumn >= source.struct10_0.Length && targetColumn >= this.class1256_0.Length && targetColumn >= this.struct10_0.Length)
 						{
 							int sourceNext = source.struct10_1.NextBoundary(sourceColumn);
 							int targetNext = this.struct10_1.NextBoundary(targetColumn);

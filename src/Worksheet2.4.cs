@@ -96,13 +96,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						RunStore class2 = this.columnStores[i + result];
 						// num4 caps the copy at the source's used length, so empty source tails
 						// are not copied.
-						int num4 = Math.Min(A_2, class2.GetUsedLength() - 1);
-						if (num4 >= A_0 && class2.HasCellsInRange(A_0, num4))
+						int num4 = Math.Min(A_2, class2.Length() - 1);
+						if (num4 >= A_0 && class2.HasContiguousRun(A_0, num4))
 						{
 							num3 = num4 - A_0 + 1;
 							RunStore class3 = this.columnStores[i];
-							class3.CopyCellsFrom(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
-							class3.RefreshRange(A_0, num4);
+							class3.CopyRangeTo(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
+							class3.ScanRange(A_0, num4);
 						}
 					}
 					// num3 is how many rows were filled from the source. The rest of the band,

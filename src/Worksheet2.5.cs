@@ -473,7 +473,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// AddRef keeps the node alive during evaluation. The finally block releases the
 				// call stack and the node on every path, including exceptions.
 				node.AddRef();
-				return engine.Evaluate(this, node, paneRow, paneColumn, false).method_163();
+				return engine.Evaluate(this, node, paneRow, paneColumn, false).GetSheetArea();
 			}
 			return null;
 		}
@@ -500,7 +500,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			if (node != null)
 			{
 				node.AddRef();
-				return engine.Evaluate(this, node, paneRow, paneColumn, false).method_147(ref engine.Context.struct84_0);
+				return engine.Evaluate(this, node, paneRow, paneColumn, false).GetValueObject(ref engine.Context.struct84_0);
 			}
 			return null;
 		}

@@ -9,7 +9,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void LoadRecords(BiffRecordWriter A_0)
 	{
 		IsWritingSheet = true;
-		columnFormats.Initialize(parentWorkbook.GetNamesCollection(), parentWorkbook.GetChartsSubstream(), 0x3fff);
+		struct10_1.Initialize(parentWorkbook.GetNamesCollection(), parentWorkbook.GetChartsSubstream(), 0x3fff);
 		GetPageSetup().SetDefaultMargins();
 		WorkbookContext.LoadSettings2 settings = null;
 		if (workbookSet.IsDefaultCalcSettings())
@@ -176,10 +176,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							if (!isTable)
 							{
 								A_0.EnsureAvailable(6);
-								range.start.Row = A_0.PeekIntFromBuffer(0);
-								range.end.Row = A_0.PeekIntFromBuffer(2);
-								range.start.Column = A_0.PeekByteOffset(4);
-								range.end.Column = A_0.PeekByteOffset(5);
+								range.Top(A_0.PeekIntFromBuffer(0));
+								range.Bottom(A_0.PeekIntFromBuffer(2));
+								range.FirstColumn(A_0.PeekByteOffset(4));
+								range.LastColumn(A_0.PeekByteOffset(5));
 								A_0.Advance(6);
 							}
 							if (!range.IsValid())
@@ -204,7 +204,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								int tableFirstColumn = A_0.PeekByteOffset(4);
 								int tableLastColumn = A_0.PeekByteOffset(5);
 								range.SetBounds(tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn);
-								range.start.Offset(-1, -1);
+								range.struct95_0.Offset(-1, -1);
 								if (!SpreadsheetLimits.IsValidRangeAddress(tableFirstRow, tableFirstColumn, tableLastRow, tableLastColumn))
 								{
 									A_0.OnEndOfData();
@@ -318,15 +318,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					if (rowHeight == 0)
 					{
-						rowHeight = this.rowHeights.GetDefaultValue();
+						rowHeight = this.struct8_3.GetDefaultValue();
 						rowFlags |= RowFlags.Hidden;
 					}
-					this.rowFlags.SetIfDifferent(row, (ushort) rowFlags);
-					this.rowHeights.SetIfDifferent(row, rowHeight);
+					this.struct8_2.SetIfDifferent(row, (ushort) rowFlags);
+					this.struct8_3.SetIfDifferent(row, rowHeight);
 					if ((rowOptions & 0x80) != 0)
 					{
 						int styleIndex = rowExtra & 0xfff;
-						this.rowFormats.SetDefault(row, A_0.Tracker.Items739A.GetAt(styleIndex));
+						this.struct10_2.SetDefault(row, A_0.Tracker.Items739A.GetAt(styleIndex));
 					}
 					break;
 
@@ -346,7 +346,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						reading = false;
 						break;
 					}
-					if (!workbookSet.ReadObjects || !this.GetShapes().method_40(A_0))
+					if (!workbookSet.ReadObjects || !this.GetShapes().ReadChart(A_0))
 					{
 						while (true)
 						{
@@ -492,7 +492,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.GetShapes().method_41(A_0);
+					this.GetShapes().ReadNote(A_0);
 					break;
 
 				case 0x1d:
@@ -596,8 +596,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						defaultRowHeight = 0xff;
 						defaultRowFlags |= RowFlags.Hidden;
 					}
-					this.rowFlags.SetDefaultValue((ushort) defaultRowFlags);
-					this.rowHeights.SetDefaultValue(defaultRowHeight);
+					this.struct8_2.SetDefaultValue((ushort) defaultRowFlags);
+					this.struct8_3.SetDefaultValue(defaultRowHeight);
 					break;
 
 				case 0x26:
@@ -651,7 +651,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						if (this.workbookSet.ReadObjects)
 						{
-							DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.smethod_0(this.GetShapes(), A_0.PrimaryBuffer());
+							DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.Read(this.GetShapes(), A_0.PrimaryBuffer());
 						}
 					}
 					else if (previousType == BiffRecordWriter.RecordType2.Pls)
@@ -708,7 +708,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						break;
 					}
 					int defaultWidth = A_0.ReadUInt16();
-					this.columnWidths.SetDefaultValue((defaultWidth * 0x100) + 0x16d);
+					this.struct8_1.SetDefaultValue((defaultWidth * 0x100) + 0x16d);
 					this.HasDefaultColWidth = true;
 					break;
 
@@ -723,7 +723,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					if (this.workbookSet.ReadObjects)
 					{
-						this.GetShapes().method_42(A_0);
+						this.GetShapes().ReadObject(A_0);
 					}
 					break;
 
@@ -760,11 +760,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int columnOptions = A_0.PeekIntFromBuffer(8);
 					if (columnFirst > nextColumn)
 					{
-						this.columnFormats.SetRange(nextColumn, columnFirst - 1, this.columnFormats.DefaultValue());
+						this.struct10_1.SetRange(nextColumn, columnFirst - 1, this.struct10_1.DefaultValue());
 					}
 					if (columnLast == 0x100)
 					{
-						this.columnFormats.SetDefaultValue(A_0.GetSink());
+						this.struct10_1.SetDefaultValue(A_0.GetSink());
 						columnLast = 0x3fff;
 					}
 					if (!SpreadsheetLimits.IsValidColumnSpan(columnFirst, columnLast))
@@ -796,16 +796,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						columnLast = 0x3fff;
 					}
-					this.columnFormats.SetRange(columnFirst, columnLast, A_0.GetSink());
+					this.struct10_1.SetRange(columnFirst, columnLast, A_0.GetSink());
 					if (columnWidth != 0)
 					{
-						this.columnWidths.SetRangeValue(columnFirst, columnLast, columnWidth);
+						this.struct8_1.SetRangeValue(columnFirst, columnLast, columnWidth);
 					}
 					else
 					{
 						columnFlags |= ColumnFlags.Hidden;
 					}
-					this.columnFlagMap.SetRangeValue(columnFirst, columnLast, (ushort) columnFlags);
+					this.struct8_0.SetRangeValue(columnFirst, columnLast, (ushort) columnFlags);
 					nextColumn = columnLast + 1;
 					break;
 
@@ -885,12 +885,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					ushort standardWidth = A_0.ReadUInt16();
 					if (standardWidth != 0)
 					{
-						this.columnWidths.SetDefaultValue(standardWidth);
+						this.struct8_1.SetDefaultValue(standardWidth);
 						this.HasDefaultColWidth = true;
 					}
 					else
 					{
-						this.columnFlagMap.SetDefaultValue(this.columnFlagMap.GetDefaultValue() | 8);
+						this.struct8_0.SetDefaultValue(this.struct8_0.GetDefaultValue() | 8);
 					}
 					break;
 
@@ -985,7 +985,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.GetShapes().method_43(A_0);
+					this.GetShapes().ReadText(A_0);
 					break;
 
 				case 0xb8:
@@ -1081,13 +1081,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int mergedTotal = this.mergedAreaCount + A_0.ReadUInt16();
 					if (this.mergedAreaCount == 0)
 					{
-						this.mergedAreas = new CellRange[mergedTotal];
+						this.struct96_0 = new CellRange[mergedTotal];
 					}
 					else
 					{
 						CellRange[] destinationArray = new CellRange[mergedTotal];
-						ArrayUtil.CopyElements(this.mergedAreas, destinationArray, this.mergedAreaCount);
-						this.mergedAreas = destinationArray;
+						ArrayUtil.CopyElements(this.struct96_0, destinationArray, this.mergedAreaCount);
+						this.struct96_0 = destinationArray;
 					}
 					while (this.mergedAreaCount < mergedTotal)
 					{
@@ -1099,7 +1099,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							A_0.OnEndOfData();
 						}
-						this.mergedAreas[this.mergedAreaCount].SetBounds(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn);
+						this.struct96_0[this.mergedAreaCount].SetBounds(mergeFirstRow, mergeFirstColumn, mergeLastRow, mergeLastColumn);
 						this.mergedAreaCount++;
 					}
 					this.MarkMergeChanged();
@@ -1110,7 +1110,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.smethod_0(this.GetShapes(), A_0.PrimaryBuffer());
+					DrawingTypes.ShapeImpl.ShapeCollection.ShapeDataReader.Read(this.GetShapes(), A_0.PrimaryBuffer());
 					break;
 
 				case 0xed:
@@ -1166,12 +1166,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			this.OutlineSettings.viewFlags &= (ColumnOutline.RowFlags) 0xfff7;
 		}
-		for (int i = 0; i < this.columnWidths.SegmentCount(); i++)
+		for (int i = 0; i < this.struct8_1.SegmentCount(); i++)
 		{
-			RangeMap2.Segment segment = this.columnWidths.GetSegments()[i];
-			if (segment.GetValue() != this.columnWidths.GetDefaultValue())
+			RangeMap2.Segment segment = this.struct8_1.GetSegments()[i];
+			if (segment.GetValue() != this.struct8_1.GetDefaultValue())
 			{
-				this.columnFlagMap.ApplyMask(segment.GetStart(), segment.GetEnd(), 0xffdf, CustomWidthFlag);
+				this.struct8_0.ApplyMask(segment.GetStart(), segment.GetEnd(), 0xffdf, CustomWidthFlag);
 			}
 		}
 		IsWritingSheet = false;

@@ -9,6 +9,6 @@ internal partial class Worksheet2
         /// The area's bounds: most parts name the range field struct96_0, so this gives that name
         /// the same storage.
         /// </summary>
-        private ref CellRange struct96_0 => ref this.range;
+        internal ref CellRange struct96_0 => ref this.range;
     }
 }

@@ -36,16 +36,16 @@ internal partial class Worksheet2
 		internal CellArea(Worksheet2 A_0, CellPosition A_1)
 		{
 			this.worksheet = A_0;
-			this.struct96_0.topLeft = A_1;
-			this.struct96_0.bottomRight = A_1;
+			this.struct96_0.struct95_0 = A_1;
+			this.struct96_0.struct95_1 = A_1;
 		}
 
 		internal CellArea(Worksheet2 A_0, int A_1, int A_2)
 		{
-			this.struct96_0.topLeft.Row(A_1);
-			this.struct96_0.bottomRight.Row(A_1);
-			this.struct96_0.topLeft.Column(A_2);
-			this.struct96_0.bottomRight.Column(A_2);
+			this.struct96_0.struct95_0.Row(A_1);
+			this.struct96_0.struct95_1.Row(A_1);
+			this.struct96_0.struct95_0.Column(A_2);
+			this.struct96_0.struct95_1.Column(A_2);
 
 			this.worksheet = A_0;
 		}
@@ -260,7 +260,7 @@ internal partial class Worksheet2
 
 			for (int i = 1; i < this.GetAreaCount(); i++)
 			{
-				CellRange c = this.GetAreaBounds(i);
+				CellRange c = this.GetArea(i);
 				this.worksheet.ClearRowFlags(c.Top(), c.Bottom());
 			}
 		}
@@ -301,7 +301,7 @@ internal partial class Worksheet2
 			int i = A_2;
 
 			int max = this.GetAreaCount();
-			while( false == GetAreaBounds(i).ContainsCell(A_0, A_1) )
+			while( false == GetArea(i).ContainsCell(A_0, A_1) )
 			{	
 				if (++i == max)
 				{
@@ -434,7 +434,7 @@ internal partial class Worksheet2
 		{
 			DataTable dataTable = new DataTable();
 
-			CellRange struct2 = this.GetAreaBounds(A_0);
+			CellRange struct2 = this.GetArea(A_0);
 			int method_ = struct2.Top();
 
 			// If we want column headers in the data
@@ -534,7 +534,7 @@ internal partial class Worksheet2
 		}
 
 
-		internal CellRange GetAreaBounds(int A_0)
+		internal CellRange GetArea(int A_0)
 		{
 			// Index 0 always comes from struct96_0, where the range flags live, not from the area
 			// array.
@@ -588,7 +588,7 @@ internal partial class Worksheet2
 
 			this.GetChangeFlags(true, true, true, true);
 
-			CellRange[] structs = this.worksheet.mergedAreas;
+			CellRange[] structs = this.worksheet.struct96_0;
 			int num = this.worksheet.mergedAreaCount;
 
 			bool flag = false;
@@ -596,7 +596,7 @@ internal partial class Worksheet2
 			int num4 = 0;
 			while (num4 < this.GetAreaCount())
 			{
-				CellRange @struct = this.GetAreaBounds(num4);
+				CellRange @struct = this.GetArea(num4);
 				int num2 = 0;
 				int num5 = 0;
 				while (num5 < num)
@@ -696,7 +696,7 @@ internal partial class Worksheet2
 				}
 				num4++;
 			}
-			this.worksheet.mergedAreas = structs;
+			this.worksheet.struct96_0 = structs;
 			this.worksheet.mergedAreaCount = num;
 			this.worksheet.MarkMergeChanged();
 
@@ -732,7 +732,7 @@ internal partial class Worksheet2
 			{
 				for (int i = 0; i < this.GetAreaCount(); i++)
 				{
-					CellRange c = this.GetAreaBounds(i);
+					CellRange c = this.GetArea(i);
 					this.worksheet.ApplyRowStyle(c.Top(), c.FirstColumn(), c.Bottom(), c.LastColumn());
 				}
 			}
@@ -744,7 +744,7 @@ internal partial class Worksheet2
 			ChangeFlags flags = this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
 			for (int i = 1; i < this.GetAreaCount(); i++)
 			{
-				CellRange @struct = this.GetAreaBounds(i);
+				CellRange @struct = this.GetArea(i);
 				flags |= this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, @struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn());
 				// Once a second area is folded in, Alternate is always cleared.
 				flags &= ~ChangeFlags.Alternate;
@@ -875,7 +875,7 @@ internal partial class Worksheet2
 			bool flag = true;
 			for (int i = 0; i < this.GetAreaCount(); i++)
 			{
-				CellRange @struct = this.GetAreaBounds(i);
+				CellRange @struct = this.GetArea(i);
 				if (flag)
 				{
 					flag = false;
@@ -907,7 +907,7 @@ internal partial class Worksheet2
 
 				// Same run walk as GetRowHeight, over columns. Bit 8 in the column attributes
 				// makes the width read as 0.
-				this.worksheet.columnWidths.GetRangeAt(i, out start, out end, out width);
+				this.worksheet.struct8_1.GetRangeAt(i, out start, out end, out width);
 				if (c > end + 1)
 					c = end + 1;
 
@@ -1094,7 +1094,7 @@ internal partial class Worksheet2
 						this.worksheet.AutoFitRows(left, Math.Min(right, outline), outline);
 					}
 
-					this.worksheet.rowHeights.GetRangeAt(left, out hidden, out outline, out height);
+					this.worksheet.struct8_3.GetRangeAt(left, out hidden, out outline, out height);
 
 					if (tmp96 > (outline + 1))
 					{
@@ -1160,7 +1160,7 @@ internal partial class Worksheet2
 				{
 					if (width != 0)
 					{
-						worksheet.columnWidths.SetRangeValue(row, column, width);
+						worksheet.struct8_1.SetRangeValue(row, column, width);
 					}
 				}
 				else
@@ -1171,8 +1171,8 @@ internal partial class Worksheet2
 					mask &= -33;
 					visibility &= -33;
 					worksheet.columnInfo.SetDefaultValue(worksheet.columnInfo.GetDefaultValue() & mask | visibility);
-					worksheet.columnWidths.Reset();
-					worksheet.columnWidths.SetDefaultValue(width);
+					worksheet.struct8_1.Reset();
+					worksheet.struct8_1.SetDefaultValue(width);
 					worksheet.HasDefaultColWidth = true;
 				}
 
@@ -1241,7 +1241,7 @@ internal partial class Worksheet2
 					break;
 				}
 				
-				CellRange @struct = this.GetAreaBounds(i);
+				CellRange @struct = this.GetArea(i);
 				left = @struct.Top();
 				column = @struct.FirstColumn();
 				right = @struct.Bottom();
@@ -1281,7 +1281,7 @@ internal partial class Worksheet2
 				{
 					if (rowHeight != 0)
 					{
-						worksheet.rowHeights.SetRangeValue(top, bottom, rowHeight);
+						worksheet.struct8_3.SetRangeValue(top, bottom, rowHeight);
 					}
 				}
 				else
@@ -1289,8 +1289,8 @@ internal partial class Worksheet2
 					worksheet.rowInfo.SetDefaultValue(worksheet.rowInfo.GetDefaultValue() & mask | visibility);
 					if (rowHeight != 0)
 					{
-						worksheet.rowHeights.Reset();
-						worksheet.rowHeights.SetDefaultValue(rowHeight);
+						worksheet.struct8_3.Reset();
+						worksheet.struct8_3.SetDefaultValue(rowHeight);
 					}
 				}
 
@@ -1316,13 +1316,13 @@ internal partial class Worksheet2
 			// The range kind is kept in the Tag byte of the first area's top-left cell. That is
 			// why every multi-area loop treats index 0 through struct96_0 and starts the array at
 			// 1.
-			return (RangeKind)this.struct96_0.topLeft.Tag;
+			return (RangeKind)this.struct96_0.struct95_0.Tag;
 		}
 
 
 		private void SetRangeFlags(RangeKind A_0)
 		{
-			struct96_0.topLeft.Tag = (byte)A_0;
+			struct96_0.struct95_0.Tag = (byte)A_0;
 		}
 
 
@@ -1364,7 +1364,7 @@ internal partial class Worksheet2
 
 			public IRange this[int index]
 			{
-				get { return range.GetArea(index); }
+				get { return ((IRange)range).GetArea(index); }
 			}
 
 			public IWorkbookSet WorkbookSet

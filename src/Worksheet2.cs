@@ -26,13 +26,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private Worksheet2.CellArea cellsRange;
 
-	private RangeMap[] columnFormatMaps;
+	private RangeMap[] struct10_0;
 
-	private RangeMap2 columnFlagMap;
+	private RangeMap2 struct8_0;
 
-	internal RangeMap2 columnWidths;
+	internal RangeMap2 struct8_1;
 
-	private RangeMap columnFormats;
+	private RangeMap struct10_1;
 
 	private Worksheet2.BorderCache ConditionalFormats;
 
@@ -48,11 +48,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private int cachedRowCount;
 
-	private bool isMarked;
+	private bool isEnabled;
 
 	private int mergedAreaCount;
 
-	private CellRange[] mergedAreas;
+	private CellRange[] struct96_0;
 
 	private int mergeVersion;
 
@@ -70,13 +70,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private bool recalcPending;
 
-	private SlotPool<CharBuffer> textSlots;
+	private SlotPool<CharBuffer> stringPool;
 
-	private RangeMap2 rowFlags;
+	private RangeMap2 struct8_2;
 
-	internal RangeMap2 rowHeights;
+	internal RangeMap2 struct8_3;
 
-	private RangeMap rowFormats;
+	private RangeMap struct10_2;
 
 	private DrawingTypes.ShapeImpl.ShapeCollection shapes;
 
@@ -84,7 +84,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal bool IsWritingSheet;
 
-	private SpreadsheetGear.ISheet linkedSheet;
+	private SpreadsheetGear.ISheet sheetView;
 
 	private bool TransitionEvaluation;
 
@@ -94,17 +94,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private Worksheet2.CellArea cachedMergePlan;
 
-	private CellRange visibleBounds;
+	private CellRange struct96_1;
 
-	private CellRange printBounds;
+	private CellRange struct96_2;
 
-	private CellRange selectionBounds;
+	private CellRange struct96_3;
 
 	private bool usedRangeDirty;
 
 	private bool usedRangeValid;
 
-	private CellRange usedBounds;
+	private CellRange struct96_4;
 
 	private SpreadsheetGear.SheetVisibility sheetVisibility;
 
@@ -122,7 +122,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal ColorValue2 tabColor;
 
-	private LinkedList<Worksheet2.CellArea.CellRangeSegment> pendingSegments;
+	private LinkedList<Worksheet2.CellArea.CellRangeSegment> linkedItems;
 
 	private bool isLoading;
 
@@ -181,17 +181,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		int position = state.stack.GetPosition();
 		state.stack.Reset();
-		if (column < this.rowBlocks.Length)
+		if (column < this.class1256_0.Length)
 		{
 			state.ReferenceDepth = top;
 			state.RowEnd = bottom;
 			// Pending calculation is run first when the rows include runs of that kind, so that
 			// current values are written.
-			if (this.rowBlocks[column].HasRunOfKind(false, top, bottom, false))
+			if (this.class1256_0[column].HasRunOfKind(false, top, bottom, false))
 			{
 				base.workbookSet.calcEngine.CalculateIfNeeded(false);
 			}
-			this.rowBlocks[column].WriteRuns(ref state);
+			this.class1256_0[column].WriteRuns(ref state);
 			state.stack.Restore(position);
 		}
 		return position;
@@ -222,13 +222,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	private void AccumulateNumericRange(int top, int firstColumn, int bottom, int lastColumn, ref double sum, ref int count)
 	{
-		if (lastColumn >= this.rowBlocks.Length)
+		if (lastColumn >= this.class1256_0.Length)
 		{
-			lastColumn = this.rowBlocks.Length - 1;
+			lastColumn = this.class1256_0.Length - 1;
 		}
 		while (firstColumn <= lastColumn)
 		{
-			this.rowBlocks[firstColumn].ApplyToRange(top, bottom, ref sum, ref count);
+			this.class1256_0[firstColumn].ApplyToRange(top, bottom, ref sum, ref count);
 			firstColumn++;
 		}
 	}
@@ -371,11 +371,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					while (current != 0)
 					{
 						int segmentIndex = block.FindSegmentIndex(current - 1);
-						if (current - 1 > block.segments.Items[segmentIndex].GetEnd())
+						if (current - 1 > block.struct18_0.Items[segmentIndex].EndIndex())
 						{
 							break;
 						}
-						current = block.segments.Items[segmentIndex].Start;
+						current = block.struct18_0.Items[segmentIndex].startIndex;
 					}
 				}
 				column++;
@@ -421,17 +421,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						// For formula runs the extent comes from the run bounds rather than the
 						// segment, so a formula spanning several rows is taken as a whole.
-						int boundsIndex = block.cellIndices.Get(block.segments.Items[segmentIndex].Offset + (current + 1 - block.segments.Items[segmentIndex].Start)).GetRunIndex();
+						int boundsIndex = block.struct16_1.items[block.struct18_0.Items[segmentIndex].dataOffset + (current + 1 - block.struct18_0.Items[segmentIndex].startIndex)].GetNodeIndex();
 						RunStore.RunBounds[] bounds = block.Lookups();
-						if (bounds[boundsIndex].GetFormula().IsEmpty())
+						if (bounds[boundsIndex].method_37().IsEmpty())
 						{
 							break;
 						}
-						current = bounds[boundsIndex].EndRow;
+						current = bounds[boundsIndex].int_8;
 					}
 					else
 					{
-						current = block.segments.Items[segmentIndex].GetEnd();
+						current = block.struct18_0.Items[segmentIndex].EndIndex();
 					}
 				}
 				column++;
@@ -479,7 +479,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		bool needDown = true;
 		bool needLeft = extendSides;
 		bool needRight = extendSides;
-		RunStore[] blocks = this.rowBlocks;
+		RunStore[] blocks = this.class1256_0;
 		int top = range.Top();
 		int bottom = range.Bottom();
 		int left = range.FirstColumn();
@@ -746,13 +746,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.ForEachNumber(int row1, int column1, int row2, int column2, Action<double> action)
 	{
-		if (column2 >= this.rowBlocks.Length)
+		if (column2 >= this.class1256_0.Length)
 		{
-			column2 = this.rowBlocks.Length - 1;
+			column2 = this.class1256_0.Length - 1;
 		}
 		while (column1 <= column2)
 		{
-			this.rowBlocks[column1++].ForEachNumber(row1, row2, action);
+			this.class1256_0[column1++].ForEachNumber(row1, row2, action);
 		}
 	}
 
@@ -762,9 +762,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.Clear(int row, int column)
 	{
-		if (column < this.rowBlocks.Length)
+		if (column < this.class1256_0.Length)
 		{
-			RunStore block = this.rowBlocks[column];
+			RunStore block = this.class1256_0[column];
 			if (block.IsWithinSegment(row))
 			{
 				block.SplitAt(row, 1, true);
@@ -808,7 +808,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private void SetFormulaInternal(int row, int column)
 	{
-		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.formulaBuffer);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
 		cursor.Accept('=');
 		if (!this.TrySetFormula(ref cursor, row, column, base.workbookSet.GetReferenceStyle()))
 		{
@@ -824,13 +824,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.SetFormula(int row, int column, string formula)
 	{
-		base.workbookSet.formulaBuffer.Assign(formula);
+		base.workbookSet.struct98_1.Assign(formula);
 		this.SetFormulaInternal(row, column);
 	}
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetFormula(int row, int column, StringBuilder formula)
 	{
-		base.workbookSet.formulaBuffer.Assign(formula);
+		base.workbookSet.struct98_1.Assign(formula);
 		this.SetFormulaInternal(row, column);
 	}
 
@@ -859,8 +859,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetText(int row, int column, string text)
 	{
-		base.workbookSet.formulaBuffer.Assign(text);
-		this.SetTextInternal(row, column, ref base.workbookSet.formulaBuffer);
+		base.workbookSet.struct98_1.Assign(text);
+		this.SetTextInternal(row, column, ref base.workbookSet.struct98_1);
 		this.SetRowFlag(column, false);
 		this.NotifyCellChange(row, column, false);
 	}
@@ -872,8 +872,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetText(int row, int column, StringBuilder text)
 	{
-		base.workbookSet.formulaBuffer.Assign(text);
-		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().AddText(ref base.workbookSet.formulaBuffer));
+		base.workbookSet.struct98_1.Assign(text);
+		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().AddText(ref base.workbookSet.struct98_1));
 		this.SetRowFlag(column, false);
 		this.NotifyCellChange(row, column, false);
 	}
@@ -1064,7 +1064,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	internal void FixSheetNameForOpenXml()
 	{
-		this.workbookSet.nameBuffer.SetLength(0);
+		this.workbookSet.struct98_1.SetLength(0);
 		int length = this.sheetName.Length();
 		bool changed = false;
 		for (int i = 0; i < length; i++)
@@ -1084,16 +1084,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				c = '(';
 				changed = true;
 			}
-			this.workbookSet.nameBuffer.Append(c);
+			this.workbookSet.struct98_1.Append(c);
 		}
 		if (changed)
 		{
-			if (this.parentWorkbook.GetSheetByName(this.workbookSet.nameBuffer) != null)
+			if (this.parentWorkbook.GetSheetByName(this.workbookSet.struct98_1) != null)
 			{
 				throw new InvalidOperationException("Cannot fix sheet name for Open XML.");
 			}
 			this.BeginCopy();
-			this.sheetName.Assign(ref this.workbookSet.nameBuffer);
+			this.sheetName.Assign(ref this.workbookSet.struct98_1);
 			this.EndCopy();
 			this.GetCalcEngine().referenceGraph.Invalidate(true);
 			this.ApplyChange(SheetChangeKind.Renamed);
@@ -1223,7 +1223,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			else
 			{
 				ViewMetrics metrics = this.GetViewport();
-				int value = this.columnWidths.GetDefaultValue();
+				int value = this.struct8_1.GetDefaultValue();
 				result = metrics.GetOverflow(value);
 			}
 			return result;
@@ -1238,7 +1238,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				SpreadsheetLimits.ValidateColumnWidth(value);
 				int value2 = this.GetViewport().ToPixelsClamped(value);
-				this.columnWidths.SetDefaultValue(value2);
+				this.struct8_1.SetDefaultValue(value2);
 				this.HasDefaultColWidth = true;
 				this.ApplyChange(SheetChangeKind.ViewSettings);
 			}
@@ -1278,7 +1278,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			}
 			else
 			{
-				result = (this.cachedMergePlan = new Worksheet2.CellArea(this, this.usedBounds));
+				result = (this.cachedMergePlan = new Worksheet2.CellArea(this, this.struct96_4));
 			}
 			return result;
 		}
@@ -1287,7 +1287,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal SpreadsheetGear.IRange GetVisibleRange()
 	{
 		this.RecalculateUsedRange();
-		return new Worksheet2.CellArea(this, this.visibleBounds);
+		return new Worksheet2.CellArea(this, this.struct96_1);
 	}
 
 	public SpreadsheetGear.SheetVisibility Visible
@@ -1486,8 +1486,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		this.BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		base.workbookSet.formulaBuffer.Assign(formula);
-		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.formulaBuffer);
+		base.workbookSet.struct98_1.Assign(formula);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
 		List<SpreadsheetGear.IRange> list = new List<SpreadsheetGear.IRange>();
 		for (;;)
 		{
@@ -1516,8 +1516,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		this.BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		base.workbookSet.formulaBuffer.Assign(formula);
-		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.formulaBuffer);
+		base.workbookSet.struct98_1.Assign(formula);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
 		object result = this.EvaluateCellValue(ref cursor, CalcEngine.CellLocation.ParseMode.Suspended);
 		if (result != null)
 		{

@@ -229,7 +229,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     private SpreadsheetGear.IWorksheetWindowInfo GetActiveWindowInfo() {
         ActiveSheetInfo sheetInfo = this.GetContext().GetWorkbookState().GetSheetInfo(this.worksheet);
         if ((sheetInfo != null)) {
-            SpreadsheetGear.IWorksheetWindowInfo info = sheetInfo.method_21();
+            SpreadsheetGear.IWorksheetWindowInfo info = sheetInfo.GetWorksheetWindowInfo();
             if ((info != this.GetWindowInfo())) {
                 return info;
             }

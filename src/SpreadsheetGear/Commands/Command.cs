@@ -202,7 +202,7 @@ namespace SpreadsheetGear.Commands
 				// The tab is selected only if its workbook still lists it, since the sheet may
 				// have been removed after the command ran.
 				if ((_activeTab != null) && _activeTab.GetWorkbook().GetTabs().Contains(_activeTab))
-					_activeTab.Select(false);
+					_activeTab.Activate(false);
 			}
 		}
 

@@ -1524,7 +1524,7 @@ namespace RENNOTIA.Windows.Forms
 							if (row >= firstRow && row <= lastRow)
 							{
 								int y = (visible.GetY() + visible.GetBottom()) / 2 + rowHeight;
-								int scrollRow = layout.GetScrollRow(metrics, row, y);
+								int scrollRow = layout.GetScrollRowAt(metrics, row, y);
 								if (context.IsSinglePane())
 									context.GetWindowInfo().ScrollRow = scrollRow;
 								else
@@ -1534,7 +1534,7 @@ namespace RENNOTIA.Windows.Forms
 							if (column >= firstColumn && column <= lastColumn)
 							{
 								int x = (visible.GetX() + visible.GetRight()) / 2 + columnWidth;
-								int scrollColumn = layout.GetScrollColumn(metrics, column, x);
+								int scrollColumn = layout.GetScrollColumnAt(metrics, column, x);
 								if (context.IsSinglePane())
 									context.GetWindowInfo().ScrollColumn = scrollColumn;
 								else
