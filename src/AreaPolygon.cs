@@ -74,7 +74,7 @@ internal struct AreaPolygon
 				return;
 			}
 			RenderContext renderContext = context.GetRenderer();
-			ChartFormat format = this.renderer.ChartFormat().GetSeriesDataRef().GetPointLabelSet();
+			ChartFormat format = this.renderer.ChartFormat().GetPoints().GetPointLabelSet();
 			SpreadsheetGear.Shapes.IFillFormat fillFormat = ((IChartFormat)format).Fill;
 			SpreadsheetGear.Shapes.ILineFormat lineFormat = ((IChartFormat)format).Line;
 			for (int i = 0; i < this.items.Count; i++)

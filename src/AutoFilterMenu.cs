@@ -218,7 +218,7 @@ internal class AutoFilterMenu
     {
         // A filter counts as active only when a value or date selection was loaded and neither the
         // Filters item nor the Filter by Color item reports imethod_2.
-        return (this.SelectedValues() != null || this.SelectedDateGroups() != null) && !this.filterItem.imethod_2() && !this.filterByColorItem.imethod_2();
+        return (this.SelectedValues() != null || this.SelectedDateGroups() != null) && !this.filterItem.GetChecked() && !this.filterByColorItem.GetChecked();
     }
 
     internal bool IsCustomAnd()
@@ -387,7 +387,7 @@ internal class AutoFilterMenu
         {
             // With (Select All) checked every value passes, so the column's filter is cleared
             // instead of sending a value list that names every entry.
-            if (this.selectAllNode.imethod_0())
+            if (this.selectAllNode.GetChecked())
             {
                 this.ClearFilter();
                 return;
@@ -397,7 +397,7 @@ internal class AutoFilterMenu
             List<string> list = this.GetCheckedValues();
             // Blanks are sent as the bare criterion "=". ParseCriteria reads it back as an equals
             // comparison with empty text, and LoadCriteria then marks blanks as selected.
-            if (this.ValuesTruncated() && this.blanksNode.imethod_0())
+            if (this.ValuesTruncated() && this.blanksNode.GetChecked())
             {
                 list.Add("=");
             }
@@ -676,10 +676,10 @@ internal class AutoFilterMenu
         switch (picker.Name)
         {
             case "fillPickerCellColor":
-                this.ApplyColor(picker.imethod_2(), AutoFilterOperator.CellColor);
+                this.ApplyColor(picker.GetCurrent(), AutoFilterOperator.CellColor);
                 return;
             case "fillPickerFontColor":
-                this.ApplyColor(picker.imethod_2(), AutoFilterOperator.FontColor);
+                this.ApplyColor(picker.GetCurrent(), AutoFilterOperator.FontColor);
                 return;
         }
         throw new Exception("Not Implemented FillPicker: " + picker.Name);
@@ -789,19 +789,19 @@ internal class AutoFilterMenu
                             switch (this.TopCount())
                             {
                                 case 1:
-                                    topPercent1.imethod_3(true);
+                                    topPercent1.SetChecked(true);
                                     break;
                                 case 5:
-                                    topPercent5.imethod_3(true);
+                                    topPercent5.SetChecked(true);
                                     break;
                                 case 10:
-                                    topPercent10.imethod_3(true);
+                                    topPercent10.SetChecked(true);
                                     break;
                                 case 50:
-                                    topPercent50.imethod_3(true);
+                                    topPercent50.SetChecked(true);
                                     break;
                                 default:
-                                    topPercentCustom.imethod_3(true);
+                                    topPercentCustom.SetChecked(true);
                                     break;
                             }
                             break;
@@ -809,19 +809,19 @@ internal class AutoFilterMenu
                             switch (this.TopCount())
                             {
                                 case 1:
-                                    topItems1.imethod_3(true);
+                                    topItems1.SetChecked(true);
                                     break;
                                 case 5:
-                                    topItems5.imethod_3(true);
+                                    topItems5.SetChecked(true);
                                     break;
                                 case 10:
-                                    topItems10.imethod_3(true);
+                                    topItems10.SetChecked(true);
                                     break;
                                 case 100:
-                                    topItems100.imethod_3(true);
+                                    topItems100.SetChecked(true);
                                     break;
                                 default:
-                                    topItemsCustom.imethod_3(true);
+                                    topItemsCustom.SetChecked(true);
                                     break;
                             }
                             break;
@@ -831,22 +831,22 @@ internal class AutoFilterMenu
                                 switch (this.Criteria1Operator())
                                 {
                                     case ComparisonKind.Equal:
-                                        equalItem.imethod_3(true);
+                                        equalItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.Greater:
-                                        greaterThanItem.imethod_3(true);
+                                        greaterThanItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.GreaterOrEqual:
-                                        greaterOrEqualItem.imethod_3(true);
+                                        greaterOrEqualItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.Less:
-                                        lessThanItem.imethod_3(true);
+                                        lessThanItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.LessOrEqual:
-                                        lessOrEqualItem.imethod_3(true);
+                                        lessOrEqualItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.NotEqual:
-                                        notEqualItem.imethod_3(true);
+                                        notEqualItem.SetChecked(true);
                                         break;
                                 }
                             }
@@ -854,26 +854,26 @@ internal class AutoFilterMenu
                         case AutoFilterOperator.And:
                             if (bothCriteria && this.Criteria1Operator() == ComparisonKind.GreaterOrEqual && this.Criteria2Operator() == ComparisonKind.LessOrEqual)
                             {
-                                betweenItem.imethod_3(true);
+                                betweenItem.SetChecked(true);
                             }
                             break;
                         case AutoFilterOperator.Bottom10Items:
                             switch (this.TopCount())
                             {
                                 case 1:
-                                    bottomItems1.imethod_3(true);
+                                    bottomItems1.SetChecked(true);
                                     break;
                                 case 5:
-                                    bottomItems5.imethod_3(true);
+                                    bottomItems5.SetChecked(true);
                                     break;
                                 case 10:
-                                    bottomItems10.imethod_3(true);
+                                    bottomItems10.SetChecked(true);
                                     break;
                                 case 100:
-                                    bottomItems100.imethod_3(true);
+                                    bottomItems100.SetChecked(true);
                                     break;
                                 default:
-                                    bottomItemsCustom.imethod_3(true);
+                                    bottomItemsCustom.SetChecked(true);
                                     break;
                             }
                             break;
@@ -881,19 +881,19 @@ internal class AutoFilterMenu
                             switch (this.TopCount())
                             {
                                 case 1:
-                                    bottomPercent1.imethod_3(true);
+                                    bottomPercent1.SetChecked(true);
                                     break;
                                 case 5:
-                                    bottomPercent5.imethod_3(true);
+                                    bottomPercent5.SetChecked(true);
                                     break;
                                 case 10:
-                                    bottomPercent10.imethod_3(true);
+                                    bottomPercent10.SetChecked(true);
                                     break;
                                 case 50:
-                                    bottomPercent50.imethod_3(true);
+                                    bottomPercent50.SetChecked(true);
                                     break;
                                 default:
-                                    bottomPercentCustom.imethod_3(true);
+                                    bottomPercentCustom.SetChecked(true);
                                     break;
                             }
                             break;
@@ -901,10 +901,10 @@ internal class AutoFilterMenu
                             switch (this.DynamicCriteria())
                             {
                                 case DynamicFilterCriteria.BelowAverage:
-                                    belowAverageItem.imethod_3(true);
+                                    belowAverageItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AboveAverage:
-                                    aboveAverageItem.imethod_3(true);
+                                    aboveAverageItem.SetChecked(true);
                                     break;
                             }
                             break;
@@ -1017,107 +1017,107 @@ internal class AutoFilterMenu
                             switch (this.DynamicCriteria())
                             {
                                 case DynamicFilterCriteria.Today:
-                                    todayItem.imethod_3(true);
+                                    todayItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.Yesterday:
-                                    yesterdayItem.imethod_3(true);
+                                    yesterdayItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.Tomorrow:
-                                    tomorrowItem.imethod_3(true);
+                                    tomorrowItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.ThisWeek:
-                                    thisWeekItem.imethod_3(true);
+                                    thisWeekItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.LastWeek:
-                                    lastWeekItem.imethod_3(true);
+                                    lastWeekItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.NextWeek:
-                                    nextWeekItem.imethod_3(true);
+                                    nextWeekItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.ThisMonth:
-                                    thisMonthItem.imethod_3(true);
+                                    thisMonthItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.LastMonth:
-                                    lastMonthItem.imethod_3(true);
+                                    lastMonthItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.NextMonth:
-                                    nextMonthItem.imethod_3(true);
+                                    nextMonthItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.ThisQuarter:
-                                    thisQuarterItem.imethod_3(true);
+                                    thisQuarterItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.LastQuarter:
-                                    lastQuarterItem.imethod_3(true);
+                                    lastQuarterItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.NextQuarter:
-                                    nextQuarterItem.imethod_3(true);
+                                    nextQuarterItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.ThisYear:
-                                    thisYearItem.imethod_3(true);
+                                    thisYearItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.LastYear:
-                                    lastYearItem.imethod_3(true);
+                                    lastYearItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.NextYear:
-                                    nextYearItem.imethod_3(true);
+                                    nextYearItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.YearToDate:
-                                    yearToDateItem.imethod_3(true);
+                                    yearToDateItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodQuarter1:
-                                    quarter1Item.imethod_3(true);
+                                    quarter1Item.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodQuarter2:
-                                    quarter2Item.imethod_3(true);
+                                    quarter2Item.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodQuarter3:
-                                    quarter3Item.imethod_3(true);
+                                    quarter3Item.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodQuarter4:
-                                    quarter4Item.imethod_3(true);
+                                    quarter4Item.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodJanuary:
-                                    januaryItem.imethod_3(true);
+                                    januaryItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodFebruary:
-                                    februaryItem.imethod_3(true);
+                                    februaryItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodMarch:
-                                    marchItem.imethod_3(true);
+                                    marchItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodApril:
-                                    aprilItem.imethod_3(true);
+                                    aprilItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodMay:
-                                    mayItem.imethod_3(true);
+                                    mayItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodJune:
-                                    juneItem.imethod_3(true);
+                                    juneItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodJuly:
-                                    julyItem.imethod_3(true);
+                                    julyItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodAugust:
-                                    augustItem.imethod_3(true);
+                                    augustItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodSeptember:
-                                    septemberItem.imethod_3(true);
+                                    septemberItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodOctober:
-                                    octoberItem.imethod_3(true);
+                                    octoberItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodNovember:
-                                    novemberItem.imethod_3(true);
+                                    novemberItem.SetChecked(true);
                                     break;
                                 case DynamicFilterCriteria.AllDatesInPeriodDecember:
-                                    decemberItem.imethod_3(true);
+                                    decemberItem.SetChecked(true);
                                     break;
                             }
                             break;
                         case AutoFilterOperator.And:
                             if (bothCriteria && this.Criteria1Operator() == ComparisonKind.GreaterOrEqual && this.Criteria2Operator() == ComparisonKind.LessOrEqual)
                             {
-                                betweenItem.imethod_3(true);
+                                betweenItem.SetChecked(true);
                             }
                             break;
                         case AutoFilterOperator.Custom:
@@ -1126,13 +1126,13 @@ internal class AutoFilterMenu
                                 switch (this.Criteria1Operator())
                                 {
                                     case ComparisonKind.Equal:
-                                        equalItem.imethod_3(true);
+                                        equalItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.Greater:
-                                        greaterThanItem.imethod_3(true);
+                                        greaterThanItem.SetChecked(true);
                                         break;
                                     case ComparisonKind.Less:
-                                        lessThanItem.imethod_3(true);
+                                        lessThanItem.SetChecked(true);
                                         break;
                                 }
                             }
@@ -1208,22 +1208,22 @@ internal class AutoFilterMenu
                         switch (this.Criteria1Operator())
                         {
                             case ComparisonKind.NotEqual:
-                                notEqualItem.imethod_3(true);
+                                notEqualItem.SetChecked(true);
                                 break;
                             case ComparisonKind.NotContains:
-                                notContainsItem.imethod_3(true);
+                                notContainsItem.SetChecked(true);
                                 break;
                             case ComparisonKind.BeginsWith:
-                                beginsWithItem.imethod_3(true);
+                                beginsWithItem.SetChecked(true);
                                 break;
                             case ComparisonKind.Contains:
-                                containsItem.imethod_3(true);
+                                containsItem.SetChecked(true);
                                 break;
                             case ComparisonKind.EndsWith:
-                                endsWithItem.imethod_3(true);
+                                endsWithItem.SetChecked(true);
                                 break;
                             case ComparisonKind.Equal:
-                                equalItem.imethod_3(true);
+                                equalItem.SetChecked(true);
                                 break;
                         }
                     }
@@ -1250,7 +1250,7 @@ internal class AutoFilterMenu
         // Custom Filter is flagged so the menu still shows that a filter is in effect.
         if (hasCriteria && !CommonHelpers.AnyItemFlagged(items))
         {
-            customItem.imethod_3(true);
+            customItem.SetChecked(true);
         }
         this.SetSubItems(this.filterItem, items);
         List<IControlItem> list = new List<IControlItem>(16);
@@ -1259,14 +1259,14 @@ internal class AutoFilterMenu
         bool hasColorItems = list.Count > 0;
         // Filter by Color is set from whether any color group was added, and it gets a submenu
         // only in that case.
-        this.filterByColorItem.imethod_5(hasColorItems);
+        this.filterByColorItem.SetEnabled(hasColorItems);
         if (hasColorItems)
         {
             IControlItem[] colorItems = list.ToArray();
             this.SetSubItems(this.filterByColorItem, colorItems);
         }
-        this.sortCustomItem.imethod_5(this.HasRows());
-        this.clearFilterItem.imethod_5(this.FilterOn());
+        this.sortCustomItem.SetEnabled(this.HasRows());
+        this.clearFilterItem.SetEnabled(this.FilterOn());
         string text2;
         string text3;
         // Dates and numbers use a numeric wording for sorting, and every other kind uses
@@ -1283,8 +1283,8 @@ internal class AutoFilterMenu
                 text3 = "Z to A";
                 break;
         }
-        this.sortAscendingItem.imethod_5(this.HasRows());
-        this.sortDescendingItem.imethod_5(this.HasRows());
+        this.sortAscendingItem.SetEnabled(this.HasRows());
+        this.sortDescendingItem.SetEnabled(this.HasRows());
         this.sortAscendingItem.Text = "&Sort " + text2;
         this.sortDescendingItem.Text = "S&ort " + text3;
     }
@@ -1355,7 +1355,7 @@ internal class AutoFilterMenu
             // duplicate choices never flag two items.
             if (isCurrent && !found && choice.GetFill().Color.ToArgb() == color.ToArgb())
             {
-                colorItem.imethod_3(true);
+                colorItem.SetChecked(true);
                 found = true;
             }
         }
@@ -1369,16 +1369,16 @@ internal class AutoFilterMenu
                 fills.Add(fill);
             }
             picker.Name = pickerName;
-            picker.imethod_1(fills);
+            picker.SetItems(fills);
             if (isCurrent)
             {
                 PatternFill current = new PatternFill(color);
-                picker.imethod_3(current);
+                picker.SetCurrent(current);
                 // The filter's color is not among the inline swatches, so More Colors is flagged
                 // so that the active filter remains visible.
                 if (!found)
                 {
-                    moreItem.imethod_3(true);
+                    moreItem.SetChecked(true);
                 }
             }
         }
@@ -1388,7 +1388,7 @@ internal class AutoFilterMenu
             items.Add(defaultItem);
             if (defaultSelected)
             {
-                defaultItem.imethod_3(true);
+                defaultItem.SetChecked(true);
             }
         }
     }
@@ -1397,7 +1397,7 @@ internal class AutoFilterMenu
     {
         if (parent != null)
         {
-            parent.imethod_8(children);
+            parent.SetItems(children);
         }
     }
 
@@ -1438,7 +1438,7 @@ internal class AutoFilterMenu
         this.valueNodes = new List<ITreeNode>(num2);
         for (int i = 0; i < num2; i++)
         {
-            CellValue2 value = this.ValueScanner().DominantKind(i);
+            CellValue2 value = this.ValueScanner()[i];
             // Date values become a Year, Month and Day chain. Hour, Minute and Second levels are
             // added only when the set holds date-times, so every date in one tree has the same
             // depth.
@@ -1470,7 +1470,7 @@ internal class AutoFilterMenu
                 // raw text that GetCheckedValues sends back.
                 bool flag3 = flag || this.IsValueSelected(text);
                 ITreeNode node = this.CreateValueNode(text, text, flag3);
-                this.selectAllNode.imethod_4(node);
+                this.selectAllNode.AddNode(node);
                 this.valueNodes.Add(node);
                 this.topLevelCount++;
             }
@@ -1480,7 +1480,7 @@ internal class AutoFilterMenu
             // (Blanks) is added last. It is checked when the filter is off or when the loaded
             // criteria selected blanks.
             this.blanksNode = this.CreateValueNode("Blanks", "(Blanks)", flag | this.blanksSelected);
-            this.selectAllNode.imethod_4(this.blanksNode);
+            this.selectAllNode.AddNode(this.blanksNode);
             this.topLevelCount++;
         }
         else
@@ -1558,13 +1558,13 @@ internal class AutoFilterMenu
     private ITreeNode GetOrAddDateNode(ITreeNode parent, string text, DateTime dateTime, AutoFilterDateTimeGrouping grouping, bool isChecked)
     {
         ITreeNode node = null;
-        int count = parent.imethod_2();
+        int count = parent.GetNodeCount();
         if (count > 0)
         {
             // Only the last child is compared. This relies on the value set being sorted in
             // ScanColumnValues, so that values sharing a year or month arrive next to each other.
             // With unsorted input, the same month would appear twice.
-            ITreeNode last = parent.imethod_5(count - 1);
+            ITreeNode last = parent.GetNode(count - 1);
             if (string.Equals(last.Text, text))
             {
                 node = last;
@@ -1577,10 +1577,10 @@ internal class AutoFilterMenu
             {
                 // A new date node takes its parent's check state, or is checked if its group item
                 // is in the loaded selection.
-                isChecked = (parent.imethod_0() || this.IsDateGroupSelected(autoFilterDateTimeGroupItem));
+                isChecked = (parent.GetChecked() || this.IsDateGroupSelected(autoFilterDateTimeGroupItem));
             }
             node = this.CreateValueNode(autoFilterDateTimeGroupItem, text, isChecked);
-            parent.imethod_4(node);
+            parent.AddNode(node);
             // These counters feed the expansion limits in BuildValueTree. Reusing an existing node
             // does not count it again.
             switch (grouping)
@@ -1610,12 +1610,12 @@ internal class AutoFilterMenu
 
     private void ExpandNodes(ITreeNode node, bool expandYears, bool expandMonths, bool expandDays, bool expandHours, bool expandMinutes, bool expandSeconds)
     {
-        int num = node.imethod_2();
+        int num = node.GetNodeCount();
         if (num > 0)
         {
             // The first child's grouping decides whether this whole level expands. Non-date
             // children fall back to the year flag, which is the top-level limit.
-            AutoFilterDateTimeGroupItem autoFilterDateTimeGroupItem = node.imethod_5(0).Tag as AutoFilterDateTimeGroupItem;
+            AutoFilterDateTimeGroupItem autoFilterDateTimeGroupItem = node.GetNode(0).Tag as AutoFilterDateTimeGroupItem;
             bool flag;
             if (autoFilterDateTimeGroupItem != null)
             {
@@ -1655,7 +1655,7 @@ internal class AutoFilterMenu
                 node.Expand();
                 for (int i = 0; i < num; i++)
                 {
-                    ITreeNode child = node.imethod_5(i);
+                    ITreeNode child = node.GetNode(i);
                     this.ExpandNodes(child, expandYears, expandMonths, expandDays, expandHours, expandMinutes, expandSeconds);
                 }
             }
@@ -1669,7 +1669,7 @@ internal class AutoFilterMenu
         for (int i = 0; i < count; i++)
         {
             ITreeNode node = this.valueNodes[i];
-            if (node.imethod_0())
+            if (node.GetChecked())
             {
                 // Tags of value nodes are always the text strings set in BuildValueTree.
                 string text = (string)node.Tag;
@@ -1706,10 +1706,10 @@ internal class AutoFilterMenu
     /// </summary>
     private void CollectCheckedDateGroups(ITreeNode node, List<AutoFilterDateTimeGroupItem> result)
     {
-        int num = node.imethod_2();
+        int num = node.GetNodeCount();
         for (int i = 0; i < num; i++)
         {
-            ITreeNode child = node.imethod_5(i);
+            ITreeNode child = node.GetNode(i);
             AutoFilterDateTimeGroupItem autoFilterDateTimeGroupItem = child.Tag as AutoFilterDateTimeGroupItem;
             if (autoFilterDateTimeGroupItem == null)
             {
@@ -1717,7 +1717,7 @@ internal class AutoFilterMenu
                 // siblings must come before the value and blank nodes.
                 break;
             }
-            if (child.imethod_0())
+            if (child.GetChecked())
             {
                 result.Add(autoFilterDateTimeGroupItem);
             }
@@ -1745,7 +1745,7 @@ internal class AutoFilterMenu
     {
         // Clicking the item that already reflects the current filter (imethod_2) clears the filter
         // instead of applying it again.
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;
@@ -1760,7 +1760,7 @@ internal class AutoFilterMenu
 
     private void ApplyOperatorItem(IControlItem item, AutoFilterOperator filterOperator)
     {
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;
@@ -1770,7 +1770,7 @@ internal class AutoFilterMenu
 
     private void ApplyDynamicFilter(IControlItem item, DynamicFilterCriteria criteria)
     {
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;
@@ -1780,7 +1780,7 @@ internal class AutoFilterMenu
 
     private void ApplyTopItems(IControlItem item, int count)
     {
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;
@@ -1790,7 +1790,7 @@ internal class AutoFilterMenu
 
     private void ApplyTopPercent(IControlItem item, int count)
     {
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;
@@ -1800,7 +1800,7 @@ internal class AutoFilterMenu
 
     private void ApplyBottomItems(IControlItem item, int count)
     {
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;
@@ -1810,7 +1810,7 @@ internal class AutoFilterMenu
 
     private void ApplyBottomPercent(IControlItem item, int count)
     {
-        if (item.imethod_2())
+        if (item.GetChecked())
         {
             this.ClearFilter();
             return;

@@ -34,6 +34,7 @@ internal class AxisAdapter : IAxis
 		}
 		tickLabels = new TickLabelFormat(this);
 		axisLine = new ChartLinesFormat(chart);
+		Reset();
 	}
 
 	#region IAxis

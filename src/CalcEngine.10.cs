@@ -486,7 +486,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             while (argCount > 0)
             {
-                Writers[argCount - 1].StoreValue(ref this);
+                Writers[argCount - 1].EvaluateInPlace(ref this);
             }
         }
 
@@ -494,7 +494,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             while (argCount > count)
             {
-                Writers[argCount - 1].StoreValue(ref this);
+                Writers[argCount - 1].EvaluateInPlace(ref this);
             }
         }
 
@@ -584,7 +584,7 @@ internal sealed partial class CalcEngine : CalcBase
             PrepareCursor();
             int rowCount = get_RowCount();
             PushArgument(FormulaNodes.BooleanNode.TrueValue);
-            struct69_1.method_84().vmethod_45(ref this);
+            struct69_1.method_84().Visit(ref this);
             if (struct69_1.method_73().IsQueued())
             {
                 struct69_1.method_73().SetLocked();
@@ -1046,7 +1046,7 @@ internal sealed partial class CalcEngine : CalcBase
             internal void SaveFrom(ref CalcEngine.EvalState state)
             {
                 cursor.method_4(ref state.struct69_0);
-                runCursor.method_0(ref state.struct67_0);
+                runCursor.CopyFrom(ref state.Cursor);
                 savedRow = state.lastRowIndex;
                 savedRowSpan = (short)state.currentRow;
                 savedCol = state.ParseDepth;
@@ -1070,7 +1070,7 @@ internal sealed partial class CalcEngine : CalcBase
             internal void RestoreTo(ref CalcEngine.EvalState state)
             {
                 state.struct69_0.method_4(ref cursor);
-                state.struct67_0.method_0(ref runCursor);
+                state.Cursor.CopyFrom(ref runCursor);
                 state.lastRowIndex = savedRow;
                 state.currentRow = savedRowSpan;
                 state.ParseDepth = savedCol;

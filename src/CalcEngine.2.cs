@@ -281,7 +281,7 @@ internal sealed partial class CalcEngine : CalcBase
                                     array.SetCellValue(row, column, reader);
                                 }
                             }
-                            array.method_8(true);
+                            array.SetLocked(true);
                             top = top + 1;
                             node = new FormulaNodes.ArrayToken(kind, array);
                             block.method_9(7);
@@ -726,7 +726,7 @@ internal sealed partial class CalcEngine : CalcBase
                         // A trailing attribute is attached only to an argument node for which
                         // method_61 is false, or to a parenthesis node. Otherwise it stays pending
                         // for a later node.
-                        if (inner is FormulaNodes.ArgumentNode && !inner.method_61() || inner is FormulaNodes.ParenthesisNode)
+                        if (inner is FormulaNodes.ArgumentNode && !inner.IsUnevaluated() || inner is FormulaNodes.ParenthesisNode)
                         {
                             node = this.Intern(new FormulaNodes.CodeSink(trailingAttribute, node));
                             trailingAttribute = 65535;

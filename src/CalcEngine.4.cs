@@ -549,7 +549,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.DisableSharing = false;
 			if (node != null)
 			{
-				result = this.WrapResult(node.vmethod_48(this), mode, wrapFlag);
+				result = this.WrapResult(node.RebindTarget(this), mode, wrapFlag);
 			}
 			else
 			{
@@ -711,7 +711,7 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		state.LoadCursor(cursor);
 		state.ReferenceMode = style;
-		node.vmethod_52(ref state, null, ref output);
+		node.WriteFormulaText(ref state, null, ref output);
 		state.ResetChainState();
 	}
 
@@ -729,7 +729,7 @@ internal sealed partial class CalcEngine : CalcBase
 		state.SetCurrentRow(value2 = column);
 		state.set_ColumnSeed(value2);
 		state.ReferenceMode = style;
-		node.vmethod_52(ref state, null, ref output);
+		node.WriteFormulaText(ref state, null, ref output);
 		state.set_Formula(null);
 	}
 
@@ -771,7 +771,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.Context.struct84_0.struct52_1.int_1 = 65535;
 			this.Context.struct84_0.struct52_1.short_0 = 255;
 		}
-		this.Context.struct84_0.struct52_0.method_2(false);
+		this.Context.struct84_0.SavedSerializer.method_2(false);
 		this.Context.struct84_0.struct98_0.method_16(0);
 		// An unevaluated node gets a preset kind and two counters in the primary serializer before
 		// vmethod_53 runs.
@@ -781,8 +781,8 @@ internal sealed partial class CalcEngine : CalcBase
 			this.Context.struct84_0.struct52_1.WriteByte(1);
 			this.Context.struct84_0.struct52_1.WriteZeros(2);
 		}
-		node.vmethod_53(ref this.Context.struct84_0);
+		node.WriteBytecode(ref this.Context.struct84_0);
 		primary = this.Context.struct84_0.struct52_1;
-		secondary = this.Context.struct84_0.struct52_0;
+		secondary = this.Context.struct84_0.SavedSerializer;
 	}
 }

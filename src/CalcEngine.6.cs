@@ -512,7 +512,7 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		internal FormulaNodes.ResultWriter StartCell;
 		internal FormulaNodes.ResultWriter EndCell;
-		internal CalcEngine.CriteriaMatch criteria;
+		internal CalcEngine.CriteriaMatch Criteria;
 		internal double Visits;
 		internal short Depth;
 		internal bool IncludeStart;
@@ -551,7 +551,7 @@ internal sealed partial class CalcEngine : CalcBase
 				int rowEnd = A_0.RowEnd;
 				A_0.ReferenceDepth = this.EndCell.FirstRow + A_1;
 				A_0.RowEnd = A_0.ReferenceDepth + A_2 - 1;
-				this.EndCell.GetOwner().GetColumnRuns(this.EndCell.ColStart + this.Depth).method_62(ref A_0);
+				this.EndCell.GetOwner().GetColumnRuns(this.EndCell.ColStart + this.Depth).CopyValuesTo(ref A_0);
 				A_0.ReferenceDepth = referenceDepth;
 				A_0.RowEnd = rowEnd;
 			}
@@ -564,7 +564,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.EndCell != null)
 			{
-				if (this.EndCell.GetOffsetCell(ref A_0, A_1, this.Depth).method_67(ref A_0))
+				if (this.EndCell.GetOffsetCell(ref A_0, A_1, this.Depth).TryPushNext(ref A_0))
 				{
 					this.Visits += 1.0;
 				}
@@ -844,8 +844,8 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 			}
 		}
-		internal CalcEngine.SpanTracker.SpanSet spans;
-		internal CalcEngine.CriteriaMatch criteria;
+		internal CalcEngine.SpanTracker.SpanSet Spans;
+		internal CalcEngine.CriteriaMatch Criteria;
 		internal double Total;
 		internal int Level;
 	}
@@ -1311,27 +1311,27 @@ internal sealed partial class CalcEngine : CalcBase
 		private CalcEngine compiler;
 		private int columnOffset;
 		private bool hasRangeOperand;
-		private ArgumentKind paramKind;
+		private ArgumentKind enum182_0;
 		private bool isVolatile;
 		private Worksheet2 fallbackContext;
-		private CalcEngine.CellLocation.ParseMode parseMode;
+		private CalcEngine.CellLocation.ParseMode enum173_0;
 		private bool hasResult;
 		private FormulaNodes.FormulaNode[] opStack;
 		private ValueError errorValue;
-		private FormulaCursor cursor;
-		private FormulaCursor tokenCursor;
+		private FormulaCursor struct103_0;
+		private FormulaCursor struct103_1;
 		private Workbook2 document;
 		private Worksheet2 contextCell;
 		private bool isArrayFormula;
-		private CalcMode2 resultKind;
+		private CalcMode2 enum181_0;
 		private bool isArray;
 		private bool boolValue;
 		private FormulaNodes.FunctionBase functionInfo;
 		private int argIndex;
-		private FormulaNodes.ArgumentTypes.FunctionKind compareOp;
+		private FormulaNodes.ArgumentTypes.FunctionKind enum151_0;
 		private bool allowImplicit;
 		private int currentPrecedence;
-		private ReferenceParser referenceParser;
+		private ReferenceParser struct97_0;
 		private ReferenceStyle refStyle;
 		private int columnBase;
 		private int opCount;
@@ -1350,7 +1350,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal ArgumentKind GetParamKind()
 		{
-			return this.paramKind;
+			return this.enum182_0;
 		}
 		internal bool IsComplete()
 		{
@@ -1358,7 +1358,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal CalcMode2 GetResultKind()
 		{
-			return this.resultKind;
+			return this.enum181_0;
 		}
 		internal CalcEngine GetEngine()
 		{
@@ -1370,7 +1370,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal FormulaNodes.ArgumentTypes.FunctionKind GetCompareOp()
 		{
-			return this.compareOp;
+			return this.enum151_0;
 		}
 		internal Worksheet2 GetCurrentRef()
 		{

@@ -220,7 +220,7 @@ internal sealed partial class CalcEngine : CalcBase
                     this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Power;
                     return true;
             }
-            if (current == this.struct103_0.GetSymbols().method_3())
+            if (current == this.struct103_0.GetSymbols().ListSeparator())
             {
                 switch (this.enum173_0)
                 {
@@ -448,7 +448,7 @@ internal sealed partial class CalcEngine : CalcBase
         internal bool ReadArrayConstant()
         {
             this.compiler.Context.struct84_0.PushLevel();
-            FormulaNodes.ArrayResult values = this.compiler.Context.struct84_0.CurrentNode2().method_154(1, 1);
+            FormulaNodes.ArrayResult values = this.compiler.Context.struct84_0.CurrentNode2().GetOrCreateRange(1, 1);
             this.compiler.Context.struct84_0.PopLevel();
             int savedCount = this.opCount;
             int columns = 1;
@@ -456,7 +456,7 @@ internal sealed partial class CalcEngine : CalcBase
             int column = 0;
             while (true)
             {
-                FormulaNodes.ResultSink cell = values.method_3(column, rows);
+                FormulaNodes.ResultSink cell = values.GetCell(column, rows);
                 if (!this.ReadNextToken())
                     return false;
                 switch (this.enum151_0)
@@ -492,7 +492,7 @@ internal sealed partial class CalcEngine : CalcBase
                 ++column;
                 this.struct103_0.SkipWhitespace();
                 char current = this.struct103_0.Current();
-                if (current == this.struct103_0.GetSymbols().method_1())
+                if (current == this.struct103_0.GetSymbols().ArrayColumnSeparator())
                 {
                     this.struct103_0.Advance();
                     if (rows == 0)
@@ -504,7 +504,7 @@ internal sealed partial class CalcEngine : CalcBase
                         continue;
                     return false;
                 }
-                if (current == this.struct103_0.GetSymbols().method_2())
+                if (current == this.struct103_0.GetSymbols().ArrayRowSeparator())
                 {
                     this.struct103_0.Advance();
                     if (column != columns)
@@ -518,7 +518,7 @@ internal sealed partial class CalcEngine : CalcBase
                     this.struct103_0.Advance();
                     FormulaNodes.ArrayResult array = new FormulaNodes.ArrayResult(rows + 1, columns);
                     array.Transpose(values);
-                    array.method_8(true);
+                    array.SetLocked(true);
                     this.opStack[++this.argIndex] = new FormulaNodes.ArrayToken(FormulaNodes.ArgumentTypes.FunctionKind.ArrayConstantArray, array);
                     this.FlushShift(savedCount);
                     return true;
@@ -695,9 +695,9 @@ internal sealed partial class CalcEngine : CalcBase
             int savedCount = this.opCount;
             this.isArray = true;
             this.enum173_0 = ParseMode.Locked;
-            if (function.enum182_0 == ArgumentKind.Value)
+            if (function.returnKind == ArgumentKind.Value)
                 kind += 32;
-            else if (function.enum182_0 == ArgumentKind.Array)
+            else if (function.returnKind == ArgumentKind.Array)
                 kind += 64;
             FormulaNodes.FormulaNode node;
             if (function.maxArgs == 0)
@@ -782,7 +782,7 @@ internal sealed partial class CalcEngine : CalcBase
                                 this.hasRangeOperand = true;
                             break;
                         default:
-                            if (this.enum182_0 == ArgumentKind.Reference || this.enum182_0 == ArgumentKind.Array || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8 || this.enum182_0 == ArgumentKind.const_10 || (function.enum182_0 == ArgumentKind.Value && this.enum182_0 != ArgumentKind.const_13) || function.enum182_0 == ArgumentKind.Array)
+                            if (this.enum182_0 == ArgumentKind.Reference || this.enum182_0 == ArgumentKind.Array || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8 || this.enum182_0 == ArgumentKind.const_10 || (function.returnKind == ArgumentKind.Value && this.enum182_0 != ArgumentKind.const_13) || function.returnKind == ArgumentKind.Array)
                                 this.hasResult = true;
                             break;
                     }

@@ -416,11 +416,11 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 // Inside a frame the link is looked up by the current text alone. Otherwise it is
                 // keyed by the book text together with the name text.
-                link = document.method_101(struct97_0.struct103_0, false);
+                link = document.method_101(struct97_0.BookName, false);
             }
             else
             {
-                FormulaNodes.Class1243 key = new FormulaNodes.Class1243(struct97_0.struct103_2, struct97_0.struct103_0);
+                FormulaNodes.Class1243 key = new FormulaNodes.Class1243(struct97_0.BookPath, struct97_0.BookName);
                 link = document.method_66().method_28(key);
             }
             FormulaNodes.ArrayFormulaBlock block = document.method_52().method_22(link, null, null, false);
@@ -640,6 +640,9 @@ internal sealed partial class CalcEngine : CalcBase
     {
         internal EvalState State;
 
+        /// <summary>The same state as State, under the name most callers use.</summary>
+        internal ref EvalState struct84_0 => ref this.State;
+
         internal EvalContext Owner;
 
         internal EvalContext(CalcEngine engine)
@@ -738,6 +741,17 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal FormulaNodes.ArgumentTypes.FormulaSerializer Serializer;
 
+        // The nodes write to the primary serializer under these names as well; each is Serializer
+        // itself, by reference.
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref FormulaNodes.ArgumentTypes.FormulaSerializer serializer => ref this.Serializer;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref FormulaNodes.ArgumentTypes.FormulaSerializer Writer => ref this.Serializer;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref FormulaNodes.ArgumentTypes.FormulaSerializer struct52_1 => ref this.Serializer;
+
         internal NumberFormat2.RenderState Render;
 
         internal Int32 FormulaLength;
@@ -816,9 +830,9 @@ internal sealed partial class CalcEngine : CalcBase
 
         private NumberFormat2 buffer;
 
-        private FormulaNodes.ResultWriter[] Slots;
+        internal FormulaNodes.ResultWriter[] Slots;
 
-        private Int32 SlotIndex;
+        internal Int32 SlotIndex;
 
         private Int32 depthLimit;
 

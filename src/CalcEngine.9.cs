@@ -1027,7 +1027,7 @@ internal sealed partial class CalcEngine : CalcBase
 			bool savedRecursive = this.get_IsRecursive();
 			bool savedIterating = this.get_IsIterating();
 			bool savedFinal = this.IsFinal;
-			this.struct69_1.method_7(store, ref this.struct67_0);
+			this.struct69_1.method_7(store, ref this.Cursor);
 			int num3 = this.struct69_1.method_13();
 			BlockNode node = this.GetStyleTable()[num3].method_35();
 			// If the cell's block differs from the current source, the dependency chain is

@@ -42,13 +42,13 @@ internal sealed partial class CalcEngine : CalcBase
 		private const bool DefaultEnabled = true;
 
 		internal static bool IsBusy;
-		internal static readonly ArgumentKind[] argumentKinds;
+		internal static readonly ArgumentKind[] noArguments;
 		internal readonly WorkbookContext Context2;
 		internal readonly CellLocation.LocationKey formulaContext;
 		internal BlockNode DirtyCells;
 		internal BlockNode CurrentCell;
 		internal static FormulaNodes.FunctionBase[] FunctionTable;
-		internal static FormulaNodes.FunctionBase.FunctionBaseTable functionBaseTable;
+		internal static FormulaNodes.FunctionBase.FunctionBaseTable functionBases;
 		internal static FormulaNodes.FunctionDefinition.ArgumentTable argumentTable;
 		internal Snapshot snapshot;
 		internal CellLocation cellLocation;

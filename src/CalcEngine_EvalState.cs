@@ -326,7 +326,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// that cannot be compared.
 				error = ValueError.None;
 				bool comparable;
-				int comparison = struct67_0.method_1(store, middle).ComputeDelta(ref this, lookupValue, out comparable) * order;
+				int comparison = Cursor.WithPosition(store, middle).ComputeDelta(ref this, lookupValue, out comparable) * order;
 				if (comparison == 0)
 				{
 					if (comparable)
@@ -336,7 +336,7 @@ internal sealed partial class CalcEngine : CalcBase
 					error = ValueError.NA;
 					return -1;
 				}
-				if (comparable && store.method_78(ref this) == lookupValue.GetKind())
+				if (comparable && store.GetValueType(ref this) == lookupValue.GetKind())
 				{
 					if (comparison < 0)
 					{
@@ -374,7 +374,7 @@ internal sealed partial class CalcEngine : CalcBase
 				int candidate = middle;
 				if (order == 1)
 				{
-					if (middle >= high || !store.FindNextSegment(ref this, ref candidate, middle, ref high, lookupValue.GetKind()) || struct67_0.method_1(store, candidate).method_74(ref this, lookupValue) != 0)
+					if (middle >= high || !store.FindNextSegment(ref this, ref candidate, middle, ref high, lookupValue.GetKind()) || Cursor.WithPosition(store, candidate).method_74(ref this, lookupValue) != 0)
 					{
 						break;
 					}
@@ -386,7 +386,7 @@ internal sealed partial class CalcEngine : CalcBase
 						break;
 					}
 					high = middle;
-					if (!store.FindNextSegment(ref this, ref candidate, low, ref high, lookupValue.GetKind()) || struct67_0.method_1(store, candidate).method_74(ref this, lookupValue) != 0)
+					if (!store.FindNextSegment(ref this, ref candidate, low, ref high, lookupValue.GetKind()) || Cursor.WithPosition(store, candidate).method_74(ref this, lookupValue) != 0)
 					{
 						break;
 					}
@@ -480,7 +480,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// </summary>
 		private int LookupExactMatch(FormulaNodes.ResultWriter lookupValue, RunStore store)
 		{
-			int index = ((!lookupValue.method_9()) ? ((!lookupValue.method_5()) ? store.method_37(ref this, lookupValue) : store.method_38(ref this, lookupValue.NumericValue)) : store.FindFirstMatch(ref this, ref lookupValue.struct98_0));
+			int index = ((!lookupValue.method_9()) ? ((!lookupValue.method_5()) ? store.FindFirstMismatch(ref this, lookupValue) : store.FindFirstEqualNumber(ref this, lookupValue.NumericValue)) : store.FindFirstMatch(ref this, ref lookupValue.struct98_0));
 			if (index >= 0)
 			{
 				error = ValueError.None;
@@ -520,9 +520,9 @@ internal sealed partial class CalcEngine : CalcBase
 						// RowEnd is clamped to the last stored row, so the searches never read
 						// past the data. If the clamped end falls before the start, the range is
 						// empty and the result is NA.
-						if (RowEnd >= store.method_129())
+						if (RowEnd >= store.Length())
 						{
-							RowEnd = store.method_129() - 1;
+							RowEnd = store.Length() - 1;
 							if (RowEnd < ReferenceDepth)
 							{
 								set_Error(ValueError.NA);

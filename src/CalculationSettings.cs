@@ -39,6 +39,8 @@ internal sealed class CalculationSettings
 
     internal readonly string InvalidAddressMessage = "The text is not a valid range address.";
 
+    internal readonly string RowOrColumnRequired = "Operation is valid only for rows or columns.";
+
     /// <summary>
     /// Marks an absolute row or column in an A1 reference.
     /// </summary>

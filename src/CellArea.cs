@@ -27,7 +27,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         // colour.
                         if (value != -2)
                         {
-                            target.range.GetChangeFlags(false, false, false, true);
+                            target.range.ValidateEdit(false, false, false, true);
                             bool changed = false;
                             ColorValue2 color = ColorValue2.FromBackgroundColorIndex(value);
                             CellEnumerator cells = new CellEnumerator(target.range, false);
@@ -77,7 +77,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     set
                     {
                         BeginEdit();
-                        target.range.GetChangeFlags(false, false, false, true);
+                        target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
                         while (cells.GetCurrent() != null)
@@ -118,7 +118,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     set
                     {
                         BeginEdit();
-                        target.range.GetChangeFlags(false, false, false, true);
+                        target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
                         while (cells.GetCurrent() != null)
@@ -166,7 +166,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     set
                     {
                         BeginEdit();
-                        target.range.GetChangeFlags(false, false, false, true);
+                        target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
                         while (cells.GetCurrent() != null)
@@ -203,7 +203,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     set
                     {
                         BeginEdit();
-                        target.range.GetChangeFlags(false, false, false, true);
+                        target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
                         while (cells.GetCurrent() != null)
@@ -267,7 +267,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 /// </summary>
                 internal void NotifyChanged()
                 {
-                    target.range.NotifyChange(CalcRequest.Formats);
+                    target.range.CommitChange(CalcRequest.Formats);
                 }
 
                 /// <summary>
@@ -540,7 +540,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             internal void InvalidateRange()
             {
-                range.InvalidateSheetCache();
+                range.EnsureValid();
             }
 
             public void Dispose()
@@ -738,7 +738,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             {
                                 RowCellUpdater updater = new RowCellUpdater();
                                 updater.Scope = row;
-                                updater.Owner = updater.Scope.Context.Worksheet.method_72(column)[column];
+                                updater.Owner = updater.Scope.Context.Worksheet.EnsureRowBlocks(column)[column];
                                 // Each block is written starting at firstRow for its own length,
                                 // independent of the current area.
                                 updater.Owner.CopyRangeTo(updater.Scope.Target, 0, firstRow, length, length, false, true, null, true, false, false);
@@ -869,7 +869,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // The view state captured in the constructor is restored last, after all content
                 // changes.
                 context.Worksheet.OutlineSettings.SetViewState(viewFlags, splitState);
-                range.NotifyChange(request);
+                range.CommitChange(request);
                 // Dispose releases the pending lists left in place above and unregisters the
                 // snapshot.
                 Dispose();

@@ -164,7 +164,7 @@ internal class CellEditController
     [SpecialName]
     internal bool IsSessionCommitting()
     {
-        return HasActiveSession() && session.IsCommitting();
+        return HasActiveSession() && session.IsPointMode();
     }
 
     [SpecialName]
@@ -212,7 +212,7 @@ internal class CellEditController
     [SpecialName]
     internal bool CanCommit()
     {
-        return HasActiveSession() && session.IsReadOnly();
+        return HasActiveSession() && session.IsPointing();
     }
 
     [SpecialName]
@@ -263,7 +263,7 @@ internal class CellEditController
                                 if (shapeEditor != null)
                                 {
                                     ShapeEditor.ShapeEditContext editContext = new ShapeEditor.ShapeEditContext(shapeEditor, sheetContext.GetSheetInfo(), shapeSelection, dataType, mode, initialText);
-                                    if (shapeEditor.TryApply(editContext))
+                                    if (shapeEditor.Begin(editContext))
                                     {
                                         // The session is stored only after the editor accepts the
                                         // context, so a refused start leaves no session.
@@ -278,7 +278,7 @@ internal class CellEditController
                             if (cellEditor != null)
                             {
                                 CellEditor.RangeEditor rangeEditor = new CellEditor.RangeEditor(cellEditor, sheetContext, dataType, mode, initialText);
-                                if (cellEditor.TryCommitValue(rangeEditor))
+                                if (cellEditor.Begin(rangeEditor))
                                 {
                                     session = cellEditor;
                                 }
@@ -331,7 +331,7 @@ internal class CellEditController
             isEnabled = true;
             try
             {
-                if (session.Begin(options))
+                if (session.Finish(options))
                 {
                     EndSession();
                 }
@@ -357,7 +357,7 @@ internal class CellEditController
     {
         if (HasActiveSession())
         {
-            session.HandleKey(value);
+            session.UpdateControl(value);
         }
     }
 
@@ -414,7 +414,7 @@ internal class CellEditController
         // running the query. Any answer but Right ends the session.
         if (HasActiveSession() && !querying)
         {
-            if ((options & EditOptions.const_1) != 0 && session.SetDirty())
+            if ((options & EditOptions.const_1) != 0 && session.TryPointing())
             {
                 return Direction.Center;
             }
@@ -539,7 +539,7 @@ internal class CellEditController
         if (session != null)
         {
             // The session is notified before the reference is dropped.
-            session.OnActivate();
+            session.Close();
             session = null;
         }
     }

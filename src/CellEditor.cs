@@ -32,7 +32,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         }
 
         [SpecialName]
-        internal override Color GetBackColor()
+        internal override Color GetFillColor()
         {
             Color result;
             // A palette color that is not fully opaque, meaning no interior fill, falls back to
@@ -45,7 +45,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         }
 
         [SpecialName]
-        internal override Color GetForeColor()
+        internal override Color GetLineColor()
         {
             return Colors.Empty;
         }
@@ -59,7 +59,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         [SpecialName]
         internal override CellFormat GetFormat()
         {
-            return RangeHelper.GetFormatInfo(this.GetTargetCell()).GetCellFormat();
+            return RangeHelper.GetCellInfo(this.GetTargetCell()).Font();
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 // cells and formulas go left.
                 if (horizontal == 0)
                 {
-                    SpreadsheetGear.Advanced.Cells.IValue value = RangeHelper.GetValue(this.GetTargetCell());
+                    SpreadsheetGear.Advanced.Cells.IValue value = RangeHelper.GetCellValue(this.GetTargetCell());
                     if (value == null || value.HasFormula)
                     {
                         horizontal = HAlign.Left;
@@ -138,7 +138,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
             }
         }
 
-        internal override void GetCellBounds(out CharBuffer.TextRun[] runs)
+        internal override void GetRuns(out CharBuffer.TextRun[] runs)
         {
             IRange range = this.GetTargetCell();
             ColorPalette.GetTextRuns(this.GetSheetView(), range.Row, range.Column, out runs);
@@ -187,7 +187,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         [SpecialName]
         internal IWorksheet GetWorksheet()
         {
-            return this.SheetWindow().Worksheet();
+            return this.GetBook().GetWorksheet();
         }
 
         [SpecialName]
@@ -205,7 +205,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         [SpecialName]
         internal IWorksheetWindowInfo GetWindowInfo()
         {
-            return this.SheetWindow().WindowInfo();
+            return this.GetBook().GetWorksheetWindowInfo();
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         internal RangeCommands.CommandRequest CreateEditRequest(Axis axis, string text)
         {
             RangeCommands.CommandRequest request = new RangeCommands.CommandRequest(this.GetTargetRange(), this.GetTargetCell(), text, axis);
-            request.SetFormatting(this.Snapshot().get_Formatting());
+            request.SetFormatting(this.GetChange().get_Formatting());
             return request;
         }
 
@@ -223,9 +223,9 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         /// Base cleanup runs first, then the sheet references are dropped so the released state
         /// keeps no worksheet objects alive.
         /// </summary>
-        internal override void Release()
+        internal override void Detach()
         {
-            base.Release();
+            base.Detach();
             this.cellOwner = null;
             this.targetRange = null;
             this.targetCell = null;
@@ -238,10 +238,10 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         /// </summary>
         internal EditSnapshot ComputeAlignedContent(bool layout)
         {
-            this.Snapshot().ResetBounds();
+            this.GetChange().ResetBounds();
             if (layout)
             {
-                this.BeginLayout();
+                this.Flush();
                 ViewMetrics metrics = this.BeginUpdate();
                 try
                 {
@@ -249,9 +249,9 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                     // The merge area is used so that a merged cell is laid out as one block
                     // starting at its top-left cell.
                     IRange range = this.GetTargetCell().MergeArea;
-                    CellHitInfo hitInfo = owner.Panes().EnsureVisible(range.Row, range.Column, ScrollAlignment.Nearest, true);
+                    CellHitInfo hitInfo = owner.Panes().SelectPane(range.Row, range.Column, ScrollAlignment.const_2, true);
                     GridLayout grid = hitInfo.GetRangeView();
-                    CellRange cells = RangeHelper.ToCellRange(range);
+                    CellRange cells = RangeHelper.ToCellRect(range);
                     if (grid.IsVisible(cells.Top(), cells.FirstColumn(), cells.Top(), cells.FirstColumn()))
                     {
                         IntRectangle bounds = grid.GetRangeBounds(cells, true);
@@ -308,20 +308,20 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                         // outline, and gives the natural single-line height and extent. The second
                         // pass is limited to textWidth and gives the wrapped height and the text
                         // extent.
-                        this.Snapshot().ResetBounds();
-                        this.Snapshot().set_IsOutlined(false);
-                        metrics.DrawShape(this.Snapshot());
-                        int plainHeight = (int)this.Snapshot().get_Left();
-                        double plainExtent = this.Snapshot().get_Right();
-                        this.Snapshot().ResetBounds();
-                        this.Snapshot().set_WidthLimit(textWidth);
-                        this.Snapshot().set_IsOutlined(true);
-                        metrics.DrawShape(this.Snapshot());
-                        int textExtent = (int)this.Snapshot().get_LeftLimit();
-                        int textHeight = (int)this.Snapshot().get_Left();
+                        this.GetChange().ResetBounds();
+                        this.GetChange().set_IsOutlined(false);
+                        metrics.DrawShape(this.GetChange());
+                        int plainHeight = (int)this.GetChange().get_Left();
+                        double plainExtent = this.GetChange().get_Right();
+                        this.GetChange().ResetBounds();
+                        this.GetChange().set_WidthLimit(textWidth);
+                        this.GetChange().set_IsOutlined(true);
+                        metrics.DrawShape(this.GetChange());
+                        int textExtent = (int)this.GetChange().get_LeftLimit();
+                        int textHeight = (int)this.GetChange().get_Left();
                         // The outline is kept only when the limited layout reaches further right
                         // than the natural layout did.
-                        this.Snapshot().set_IsOutlined((this.Snapshot().get_Right() > plainExtent));
+                        this.GetChange().set_IsOutlined((this.GetChange().get_Right() > plainExtent));
                         bool fits;
                         if (wrap)
                         {
@@ -464,32 +464,32 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                         height = Math.Max(0, height);
                         textWidth = Math.Max(0, textWidth);
                         textHeightAvailable = Math.Max(0, textHeightAvailable);
-                        this.Snapshot().Place(left, top, width, height);
-                        this.Snapshot().Stamp(new IntRectangle(textX, offsetY, textWidth, textHeightAvailable));
-                        this.Snapshot().set_HorizontalAlign(hAlign);
-                        this.Snapshot().set_VerticalAlign(vAlign);
+                        this.GetChange().Place(left, top, width, height);
+                        this.GetChange().Stamp(new IntRectangle(textX, offsetY, textWidth, textHeightAvailable));
+                        this.GetChange().set_HorizontalAlign(hAlign);
+                        this.GetChange().set_VerticalAlign(vAlign);
                     }
                 }
                 finally
                 {
                     this.EndUpdate();
-                    this.EndLayout();
+                    this.Discard();
                 }
             }
-            return this.Snapshot();
+            return this.GetChange();
         }
 
         internal ViewMetrics BeginUpdate()
         {
-            return this.Renderer().AcquireMetrics(this.Callbacks().WorkbookContext(), this.GetWindowInfo());
+            return this.GetBookSettings().AttachWindowInfo(this.GetHost().GetWindowInfo(), this.GetWindowInfo());
         }
 
         internal void EndUpdate()
         {
-            this.Renderer().ReleaseMetrics();
+            this.GetBookSettings().ClearWindowInfo();
         }
 
-        internal override void ApplyValue(EditSnapshot snapshot)
+        internal override void SetChange(EditSnapshot snapshot)
         {
             // A leading '+', '-' or '=' marks the text as a formula.
             string text = snapshot.get_Content();
@@ -505,7 +505,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 {
                     this.SetPercentFlag(false);
                 }
-                else if (!this.Controller().HasActiveSession() || this.Session().TextEditor().SelectionStart == length)
+                else if (!this.GetOwner().HasActiveSession() || this.GetEditor().GetStyle().SelectionStart == length)
                 {
                     double number;
                     if (double.TryParse(text, out number))
@@ -520,24 +520,24 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                     }
                 }
             }
-            base.ApplyValue(snapshot);
+            base.SetChange(snapshot);
         }
 
         private bool IsFormulaStart(char c)
         {
             return c == '+' || c == '-' || c == '=';
         }
-        internal RangeEditor(EditSession session, SheetContext owner, DataType dataType, EditMode mode, string value) : base(session, owner.SheetWindow())
+        internal RangeEditor(EditSession session, SheetContext owner, DataType dataType, EditMode mode, string value) : base(session, owner.GetSheetInfo())
         {
             this.cellOwner = owner;
-            this.targetRange = owner.GetSelection();
-            this.targetCell = owner.GetActiveCell();
+            this.targetRange = owner.SelectionRange();
+            this.targetCell = owner.ActiveCell();
             // With no starting text, the cell's current edit text is loaded. Enter mode becomes
             // Edit mode when that text is not empty, so arrow keys move the caret instead of
             // leaving the cell.
             if (value == null)
             {
-                value = RangeHelper.GetEditText(this.targetCell, false);
+                value = this.targetCell.Formula;
                 if (mode == EditMode.Enter && !string.IsNullOrEmpty(value))
                 {
                     mode = EditMode.Edit;
@@ -550,9 +550,9 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 this.SetPercentFlag(true);
                 this.SetKeepFormat(true);
             }
-            this.SetDataType(dataType);
-            this.SetMode(mode);
-            this.SetValue(value);
+            this.SetMode(dataType);
+            this.SetState(mode);
+            this.SetText(value);
         }
     }
     private FormulaEditor formulaEditor;
@@ -565,24 +565,24 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
     [SpecialName]
     internal CellEditor.RangeEditor GetRangeEditor()
     {
-        return (CellEditor.RangeEditor)this.State();
+        return (CellEditor.RangeEditor)this.GetSession();
     }
 
     [SpecialName]
-    internal override LineStyle3 GetEditorKind()
+    internal override LineStyle3 GetMode()
     {
         return LineStyle3.Dotted;
     }
 
     [SpecialName]
-    internal override bool CanDelete()
+    internal override bool IsPointing()
     {
         // Delete is handled here only while pointing at a reference, or when the caret sits
         // directly after a formula operator, where a reference can be inserted.
         return this.IsPointMode() || this.IsAfterOperator();
     }
 
-    internal override bool TryDelete()
+    internal override bool TryPointing()
     {
         // Switching to Point mode right after an operator means the formula bar becomes the
         // pending host for the reference that is picked next.
@@ -597,27 +597,27 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         return this.IsPointMode();
     }
 
-    internal override bool TryCommitValue(EditSession.EditSessionState state)
+    internal override bool Begin(EditSession.EditSessionState state)
     {
         bool result;
         // Locked cells on a protected sheet are refused with an error message, and the state is
         // not adopted.
         if (state.IsEditable())
         {
-            ((CellEditor.RangeEditor)state).GetCellOwner().Invalidate(Targets.Cells | Targets.Shapes);
-            string text = state.Value();
-            bool valid = state.Callbacks().ValidateEntry(state.GetDataType(), ref text);
+            ((CellEditor.RangeEditor)state).GetCellOwner().NotifyHost(Targets.Cells | Targets.Shapes);
+            string text = state.GetChangeText();
+            bool valid = state.GetHost().RaiseCellBeginEdit(state.GetMode(), ref text);
             // Validation may rewrite the text. The rewritten text is stored even when validation
             // fails, so the user sees the corrected entry.
-            if (!string.Equals(text, state.Value()))
+            if (!string.Equals(text, state.GetChangeText()))
             {
-                state.SetValue(text);
+                state.SetText(text);
             }
             if (valid)
             {
-                this.SetState(state);
-                this.ChangeMode(state.GetMode());
-                this.OnStateCommitted();
+                this.SetSession(state);
+                this.ChangeMode(state.GetState());
+                this.Show();
                 result = true;
             }
             else
@@ -627,40 +627,40 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         }
         else
         {
-            this.Controller().ShowEditError("Locked cells cannot be modified when protection is enabled.");
+            this.GetOwner().ShowEditError("Locked cells cannot be modified when protection is enabled.");
             result = false;
         }
         return result;
     }
 
-    internal override bool TryApplyEdit(EditOptions options)
+    internal override bool Finish(EditOptions options)
     {
         // Force accepts text that failed validation. In that case the state is marked not accepted
         // and the cells are not invalidated.
         bool force = (options & EditOptions.Force) != 0;
-        string text = this.Value();
-        bool valid = this.Callbacks().ValidateCommit(this.GetRangeEditor().GetTargetRange(), this.GetRangeEditor().GetTargetCell(), ref text);
+        string text = this.GetSessionText();
+        bool valid = this.GetHostView().RaiseCellCancelEdit(this.GetRangeEditor().GetTargetRange(), this.GetRangeEditor().GetTargetCell(), ref text);
         bool result;
         // Once editing has stopped, the edit counts as applied. Validation has still run
         // beforehand, so its callback fires either way.
-        if (!this.IsEditing())
+        if (!this.HasState())
         {
             result = true;
         }
         else
         {
-            if (!string.Equals(text, this.Value()))
+            if (!string.Equals(text, this.GetSessionText()))
             {
-                EditSnapshot snapshot = this.GetRangeEditor().Snapshot().CreateNamed(text, false);
-                this.OnSnapshotChanged(null, snapshot);
+                EditSnapshot snapshot = this.GetRangeEditor().GetChange().CreateNamed(text, false);
+                this.ApplyChange(null, snapshot);
                 this.SyncEditors();
             }
             if (valid || force)
             {
-                this.State().SetAccepted(!force);
+                this.GetSession().ApplyPending(!force);
                 if (!force)
                 {
-                    this.GetRangeEditor().GetCellOwner().Invalidate(Targets.Cells);
+                    this.GetRangeEditor().GetCellOwner().NotifyHost(Targets.Cells);
                 }
                 this.ChangeMode(EditMode.Ready);
                 result = true;
@@ -679,23 +679,23 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
     /// error was a checkbox-kind error. Right means the editor stays open in Edit mode with all
     /// text selected so the user can correct it.
     /// </summary>
-    internal override Direction ApplyEdit(Axis axis, EditOptions options)
+    internal override Direction ProcessInput(Axis axis, EditOptions options)
     {
         bool force = (options & EditOptions.Force) != 0;
-        ITextEditor editor = this.TextEditor();
-        string text = this.Value();
-        bool valid = this.Callbacks().ValidateMove(this.GetRangeEditor().GetTargetRange(), this.GetRangeEditor().GetTargetCell(), ref text);
+        ITextEditor editor = this.GetStyle();
+        string text = this.GetSessionText();
+        bool valid = this.GetHostView().RaiseCellEndEdit(this.GetRangeEditor().GetTargetRange(), this.GetRangeEditor().GetTargetCell(), ref text);
         Direction result;
-        if (!this.IsEditing())
+        if (!this.HasState())
         {
             result = Direction.Up;
         }
         else
         {
-            if (!string.Equals(text, this.Value()))
+            if (!string.Equals(text, this.GetSessionText()))
             {
-                EditSnapshot snapshot = this.GetRangeEditor().Snapshot().CreateNamed(text, false);
-                this.OnSnapshotChanged(null, snapshot);
+                EditSnapshot snapshot = this.GetRangeEditor().GetChange().CreateNamed(text, false);
+                this.ApplyChange(null, snapshot);
                 this.SyncEditors();
             }
             Direction direction = Direction.Right;
@@ -705,18 +705,18 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 // Forced commits suppress error display, so nothing is shown to the user.
                 request.DisplayException = !force;
                 request.SetShowErrors(!force);
-                if (this.Commands().Execute(request))
+                if (this.GetCommandManager().Execute(request))
                 {
                     direction = Direction.Left;
                 }
-                else if (force || !this.Controller().IsSession(this) || (request.HasError() && request.GetError().GetKind() == ShapeKind.Checkbox))
+                else if (force || !this.GetOwner().IsSession(this) || (request.HasError() && request.GetError().GetKind() == ShapeKind.Checkbox))
                 {
                     direction = Direction.Down;
                 }
             }
-            if (this.IsEditing())
+            if (this.HasState())
             {
-                this.State().SetAccepted(true);
+                this.GetSession().ApplyPending(true);
             }
             switch (direction)
             {
@@ -726,7 +726,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                     break;
                 case Direction.Right:
                     this.ChangeMode(EditMode.Edit);
-                    editor.SelectAll();
+                    editor.MoveCaretToEnd();
                     break;
             }
             result = direction;
@@ -734,15 +734,15 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         return result;
     }
 
-    internal override void Refresh()
+    internal override void ResetControl()
     {
-        if (this.HasFormulaBar())
+        if (this.IsEditing())
         {
-            this.FormulaBar().Refresh();
+            this.GetEditSource().EndEdit();
         }
     }
 
-    internal override void OnKeyDown2(object sender, OptionsState e)
+    internal override void HandleEvent1(object sender, OptionsState e)
     {
         switch (e.ReadMode())
         {
@@ -756,7 +756,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 // committing the entry.
                 if (e.ReadPrimary())
                 {
-                    this.TextEditor().InsertLineBreak();
+                    this.GetStyle().InsertLineBreak();
                     e.WriteTertiary(true);
                     e.WriteAdvanced(true);
                     return;
@@ -767,7 +767,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 // Space with a modifier is sent to the grid only when a reference could be
                 // inserted at this point, so it can select a row or column. Otherwise it stays a
                 // typed space.
-                if ((e.ReadSecondary() || e.ReadExtended()) && this.CanDelete())
+                if ((e.ReadSecondary() || e.ReadExtended()) && this.IsPointing())
                 {
                     this.ForwardKey(e);
                 }
@@ -794,21 +794,21 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         }
     }
 
-    internal override void OnKeyPress2(object sender, TextState e)
+    internal override void HandleEvent2(object sender, TextState e)
     {
         char c = e.FirstChar();
         if (c == '%')
         {
             this.GetRangeEditor();
-            int selectionStart = this.TextEditor().SelectionStart;
-            string text = this.EditorText();
+            int selectionStart = this.GetStyle().SelectionStart;
+            string text = this.GetSessionText();
             int length = text.Length;
             // When '%' is typed just before an existing trailing '%' in a percent-kept cell, the
             // keypress is consumed and the caret steps over that '%'. This avoids producing "%%".
             if (length > 0 && selectionStart == length - 1 && text[selectionStart] == '%' && this.GetRangeEditor().GetKeepFormat())
             {
                 e.WriteActive(true);
-                this.TextEditor().Select(selectionStart + 1, 0);
+                this.GetStyle().Select(selectionStart + 1, 0);
             }
         }
         // Typing any character ends pointing, so the next arrow key edits text instead of moving a
@@ -816,7 +816,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         this.LeavePointMode();
     }
 
-    internal override void OnKeyUp2(object sender, OptionsState e)
+    internal override void HandleEvent3(object sender, OptionsState e)
     {
         switch (e.ReadMode())
         {
@@ -843,11 +843,11 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         }
     }
 
-    internal override void OnLeave(object sender, SlotLayout e)
+    internal override void HandleEvent4(object sender, SlotLayout e)
     {
         // Losing focus while editing drops the editor back to Edit mode, which ends Point or Enter
         // navigation.
-        if (this.IsEditing())
+        if (this.HasState())
         {
             this.ChangeMode(EditMode.Edit);
         }
@@ -856,7 +856,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
     [SpecialName]
     private FormulaEditor.IFormulaHost PendingFormulaHost()
     {
-        return this.View().FormulaBarControl().GetFormulaHost();
+        return this.GetHost().GetSheetContext();
     }
 
     [SpecialName]
@@ -864,13 +864,13 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
     {
         // True only in Enter mode inside a formula, and only when the character just before the
         // caret is an operator. A closing ')' does not count here.
-        return this.IsEnterMode() && this.State().IsFormula() && this.TextEditor().SelectionStart > 0 && this.FindOperator(this.EditorText(), this.TextEditor().SelectionStart, true, false) == this.TextEditor().SelectionStart - 1;
+        return this.IsEnterMode() && this.GetSession().IsFormula() && this.GetStyle().SelectionStart > 0 && this.FindOperator(this.GetSessionText(), this.GetStyle().SelectionStart, true, false) == this.GetStyle().SelectionStart - 1;
     }
 
     [SpecialName]
     private FormulaEditor.IFormulaHost ReferenceHost()
     {
-        if (!this.CanReferenceCells())
+        if (!this.IsSameSheet())
         {
             return null;
         }
@@ -895,7 +895,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
     {
         // Events are suspended so the routed key does not echo back into this editor. ResumeEvents
         // runs even if routing throws.
-        this.SuspendEvents();
+        this.LockHost();
         try
         {
             switch (e.ReadMode())
@@ -911,18 +911,18 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 case Key.PageDown:
                     // Navigation keys go to the grid view. Tab, Enter and Escape go to the
                     // callbacks' router, which commits or cancels the entry.
-                    this.View().KeyRouter().RouteKey(e);
+                    this.GetHost().GetKeyHandler().Dispatch(e);
                     break;
                 case Key.Tab:
                 case Key.Enter:
                 case Key.Escape:
-                    this.Callbacks().KeyRouter().RouteKey(e);
+                    this.GetHostView().GetKeyHandler().Dispatch(e);
                     break;
             }
         }
         finally
         {
-            this.ResumeEvents();
+            this.UnlockHost();
         }
         e.WriteAdvanced(true);
         e.WriteTertiary(true);
@@ -992,7 +992,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         bool result;
         // The locale's list separator is checked first, so it counts as an operator even if it
         // matches one of the characters below.
-        if (c == this.Locale().ListSeparator())
+        if (c == this.GetSettings().ListSeparator())
         {
             result = true;
         }
@@ -1027,10 +1027,10 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
 
     private void SyncEditors()
     {
-        this.TextEditor().SyncSelection();
-        if (this.HasFormulaBar())
+        this.GetStyle().MoveCaretToEnd();
+        if (this.IsEditing())
         {
-            this.FormulaBar().SyncSelection();
+            this.GetEditSource().GetTextEditor().MoveCaretToEnd();
         }
     }
 
@@ -1040,13 +1040,13 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         {
             // The mode-change notification fires only when the mode crosses between editing and
             // not editing. OnEditEnded runs every time the new mode is not an editing mode.
-            bool wasEditing = this.IsEditing();
+            bool wasEditing = this.HasState();
             this.editMode = mode;
             switch (mode)
             {
                 case EditMode.Ready:
                     this.GetFormulaEditor().ResetEdit();
-                    this.Refresh();
+                    this.ResetControl();
                     break;
                 case EditMode.Edit:
                 case EditMode.Enter:
@@ -1054,23 +1054,23 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                     break;
                 case EditMode.Point:
                     // Point mode starts reference insertion from the current caret and selection.
-                    this.GetFormulaEditor().BeginEdit(this.ReferenceHost(), this.EditorText(), this.TextEditor().SelectionStart, this.TextEditor().SelectionLength, false, true);
+                    this.GetFormulaEditor().BeginEdit(this.ReferenceHost(), this.GetSessionText(), this.GetStyle().SelectionStart, this.GetStyle().SelectionLength, false, true);
                     break;
             }
-            if (wasEditing != this.IsEditing())
+            if (wasEditing != this.HasState())
             {
-                this.State().NotifyModeChanged();
+                this.GetSession().ReportChange();
             }
-            if (!this.IsEditing())
+            if (!this.HasState())
             {
-                this.OnEditEnded();
+                this.End();
             }
         }
     }
 
     private void ToggleReference()
     {
-        this.SuspendEvents();
+        this.LockHost();
         try
         {
             bool handled = false;
@@ -1078,16 +1078,16 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
             {
                 handled = this.GetFormulaEditor().TryInsertCellReference();
             }
-            else if (this.State().IsFormula())
+            else if (this.GetSession().IsFormula())
             {
-                int selectionStart = this.TextEditor().SelectionStart;
+                int selectionStart = this.GetStyle().SelectionStart;
                 // F4 outside Point mode works on the token around the selection, bounded by
                 // operators on both sides. When the caret is at position 0, or the token is empty,
                 // nothing changes.
                 if (selectionStart > 0)
                 {
-                    string text = this.EditorText();
-                    int selectionLength = this.TextEditor().SelectionLength;
+                    string text = this.GetSessionText();
+                    int selectionLength = this.GetStyle().SelectionLength;
                     int selectionEnd = selectionStart + selectionLength;
                     int length = text.Length;
                     int tokenStart = this.FindOperator(text, selectionStart, true, true) + 1;
@@ -1118,7 +1118,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         }
         finally
         {
-            this.ResumeEvents();
+            this.UnlockHost();
         }
     }
 
@@ -1138,8 +1138,8 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
     /// </summary>
     void FormulaEditor.IFormulaTextSink.UpdateText(string text, int selectionStart, int selectionLength)
     {
-        EditSnapshot snapshot = this.GetRangeEditor().Snapshot().CreateNamed(text, false);
-        this.OnSnapshotChanged(null, snapshot);
-        this.TextEditor().Select(selectionStart, selectionLength);
+        EditSnapshot snapshot = this.GetRangeEditor().GetChange().CreateNamed(text, false);
+        this.ApplyChange(null, snapshot);
+        this.GetStyle().Select(selectionStart, selectionLength);
     }
 }

@@ -537,10 +537,10 @@ internal abstract class CellHitInfo :
       switch (alignment)
       {
         case ScrollAlignment.const_1:
-          return (GetView().ActiveSelection().method_3() == GetPaneIndex());
+          return (GetView().ActiveSelection().GetPaneIndex() == GetPaneIndex());
 
         case ScrollAlignment.const_2:
-          return (GetView().EnsureCellSelection().method_3() == GetPaneIndex());
+          return (GetView().EnsureCellSelection().GetPaneIndex() == GetPaneIndex());
       }
       return (GetWindowInfo().ActivePane == GetActivePane());
     }

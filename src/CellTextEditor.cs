@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using SpreadsheetGear.Windows.Forms;
-using SG = SpreadsheetGear;
 
 /// <summary>
 /// Implement support for editing cell text in place.
@@ -103,15 +102,15 @@ internal class CellTextEditor : CellEditor
 
 			// method_28 and method_30 bracket the layout work, and the finally block ensures the
 			// closing call runs even on early returns.
-			EditManager.RefreshView();
+			EditManager.LockHost();
 			try
 			{
 				CellEditor.RangeEditor target = EditFontBase;
 				SheetContext sheet = target.GetCellOwner();
-				SG.IRange mergeArea = target.GetTargetCell().MergeArea;
+				SpreadsheetGear.IRange mergeArea = target.GetTargetCell().MergeArea;
 				CellHitInfo hitInfo = sheet.LayoutPanes().Insert(mergeArea.Row, mergeArea.Column, ScrollAlignment.const_2, true);
 				GridLayout layout = hitInfo.GetRangeView();
-				CellRange address = RangeHelper.smethod_58(mergeArea);
+				CellRange address = RangeHelper.ToCellRect(mergeArea);
 
 				// A top-left cell that is not in the visible layout leaves nothing to place over,
 				// so the control is hidden.
@@ -142,15 +141,15 @@ internal class CellTextEditor : CellEditor
 						intendedRight = System.Math.Max(intendedRight, Right);
 					}
 				}
-				SG.HAlign halign;
-				SG.VAlign valign;
+				SpreadsheetGear.HAlign halign;
+				SpreadsheetGear.VAlign valign;
 				bool wrapText;
 				target.GetAlignment(out halign, out valign, out wrapText);
 
 				// While method_5 reports suspended, the text is laid out left aligned whatever the
 				// cell format says.
 				if (EditManager.GetOwner().IsSuspended())
-					halign = SG.HAlign.Left;
+					halign = SpreadsheetGear.HAlign.Left;
 
 				// Wrapped text stays inside the cell's own columns; unwrapped text may spread to
 				// the edge of the visible layout.
@@ -173,7 +172,7 @@ internal class CellTextEditor : CellEditor
 
 				switch (halign)
 				{
-					case SG.HAlign.Center:
+					case SpreadsheetGear.HAlign.Center:
 						// Centered text may only spread as far as the narrower side allows, so it
 						// stays centered. For example, with 30 px free on the left and 50 px on
 						// the right, 30 px is added to each side.
@@ -186,7 +185,7 @@ internal class CellTextEditor : CellEditor
 						textBoxWidth = clippedIntendedRight - clippedIntendedX;
 						textBox.TextAlign = HorizontalAlignment.Center;
 						break;
-					case SG.HAlign.Right:
+					case SpreadsheetGear.HAlign.Right:
 						textBoxX = clippedIntendedX - intendedX;
 						textBoxWidth = intendedRight - clippedIntendedX;
 						textBox.TextAlign = HorizontalAlignment.Right;
@@ -201,11 +200,11 @@ internal class CellTextEditor : CellEditor
 				int textBoxPreferredHeight = textBox.GetPreferredHeight();
 				switch (valign)
 				{
-					case SG.VAlign.Center:
+					case SpreadsheetGear.VAlign.Center:
 						textBoxY = (intendedBottom - intendedY - textBoxPreferredHeight) / 2;
 						textBoxHeight = clippedIntendedBottom - intendedY - textBoxY;
 						break;
-					case SG.VAlign.Bottom:
+					case SpreadsheetGear.VAlign.Bottom:
 						// The extra pixel keeps bottom-aligned text off the bottom grid line.
 						textBoxY = intendedBottom - intendedY - textBoxPreferredHeight - 1;
 						textBoxHeight = clippedIntendedBottom - intendedY - textBoxY;
@@ -269,7 +268,7 @@ internal class CellTextEditor : CellEditor
 				{
 					switch (halign)
 					{
-						case SG.HAlign.Center:
+						case SpreadsheetGear.HAlign.Center:
 							int halfWidth = textPreferredWidth / 2;
 							int leftPixel = middleX - halfWidth;
 							int rightPixel2 = middleX + halfWidth;
@@ -292,7 +291,7 @@ internal class CellTextEditor : CellEditor
 								textBoxX = clippedIntendedX - intendedX;
 							}
 							break;
-						case SG.HAlign.Right:
+						case SpreadsheetGear.HAlign.Right:
 							int leftPixel2 = intendedRight - textPreferredWidth;
 							if (intendedX > leftPixel2)
 							{
@@ -331,7 +330,7 @@ internal class CellTextEditor : CellEditor
 			}
 			finally
 			{
-				EditManager.CommitChanges();
+				EditManager.UnlockHost();
 			}
 		}
 
@@ -476,7 +475,7 @@ internal class CellTextEditor : CellEditor
 			protected override void OnMouseDown(MouseEventArgs e)
 			{
 				base.OnMouseDown(e);
-				EditManager.OnLeave(this, ControlHelper.ToMouseState(e));
+				EditManager.HandleEvent4(this, ControlHelper.ToMouseState(e));
 			}
 
 			protected override void OnMouseWheel(MouseEventArgs e)
@@ -507,9 +506,9 @@ internal class CellTextEditor : CellEditor
 			{
 				ClearBounds();
 				CellEditor.RangeEditor target = ParentControl.EditFontBase;
-				this.BackColor = SG.Drawing.Color.GetDrawingColor(target.GetBackColor());
+				this.BackColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(target.GetFillColor());
 				ParentControl.BackColor = this.BackColor;
-				this.ForeColor = SG.Drawing.Color.GetDrawingColor(target.GetFontColor());
+				this.ForeColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(target.GetFontColor());
 				GdiRenderer renderer = target.BeginUpdate() as GdiRenderer;
 				try
 				{
@@ -545,7 +544,7 @@ internal class CellTextEditor : CellEditor
 
 			void SetContent(EditSnapshot snapshot)
 			{
-				string @string = snapshot.Content;
+				string @string = snapshot.get_Content();
 				this.Text = @string;
 				if (snapshot.IsRestored())
 				{
@@ -710,10 +709,10 @@ internal class CellTextEditor : CellEditor
 	#endregion
 
 	#region Protected Properties
-	internal override ITextEditor GetActiveTextTarget()
+	internal override ITextEditor GetStyle()
 	{
-		if (method_20())
-			return method_12().imethod_1();
+		if (IsRecalculating())
+			return GetEditSource().GetTextEditor();
 		return EditorTextBox;
 	}
 	#endregion
@@ -728,7 +727,7 @@ internal class CellTextEditor : CellEditor
 	#endregion
 
 	#region Internal Methods
-	internal override LoadStage GetEditorKind2()
+	internal override LoadStage GetCapabilities()
 	{
 		return LoadStage.Middle;
 	}
@@ -737,33 +736,33 @@ internal class CellTextEditor : CellEditor
 	/// Visible is only written when it differs, which avoids needless show and hide work on each
 	/// refresh.
 	/// </summary>
-	internal override void RefreshVisibility(bool relayout)
+	internal override void UpdateControl(bool relayout)
 	{
-		if (this.control.Visible != method_21())
-			this.control.Visible = method_21();
+		if (this.control.Visible != IsSameSheet())
+			this.control.Visible = IsSameSheet();
 		if (relayout)
 			this.control.LayoutText(false);
 	}
 
-	internal override void AttachToView(EditSession.EditSessionState state)
+	internal override void SetSession(EditSession.EditSessionState state)
 	{
-		base.AttachToView(state);
+		base.SetSession(state);
 		GetWorkbookControl().Controls.Add(control);
 	}
 
-	internal override void DetachFromView()
+	internal override void End()
 	{
 		GetWorkbookControl().Controls.Remove(control);
-		base.DetachFromView();
+		base.End();
 	}
 
-	internal override void DisposeEditor()
+	internal override void Close()
 	{
-		// The workbook context is looked up before base.DisposeEditor runs, because afterwards it
+		// The workbook context is looked up before base.Close runs, because afterwards it
 		// may no longer be reachable.
-		WorkbookSetContext workbookSetContext = method_23();
+		WorkbookSetContext workbookSetContext = GetBookView();
 		WorkbookContext workbookContext = (workbookSetContext != null) ? workbookSetContext.GetWorkbookSetExtension() : null;
-		base.DisposeEditor();
+		base.Close();
 		if (this.control != null)
 		{
 			if (workbookContext != null)
@@ -783,13 +782,13 @@ internal class CellTextEditor : CellEditor
 		}
 	}
 
-	internal override void Refresh()
+	internal override void ResetControl()
 	{
 		this.control.ResetLayout();
-		base.Refresh();
+		base.ResetControl();
 	}
 
-	internal override void OnKeyPress2(object sender, TextState e)
+	internal override void HandleEvent2(object sender, TextState e)
 	{
 		// Tab, LF and CR are marked as handled here so they never reach the text box as
 		// characters; the controller deals with them through the key-down path.
@@ -802,7 +801,7 @@ internal class CellTextEditor : CellEditor
 				return;
 		}
 
-		base.OnKeyPress2(sender, e);
+		base.HandleEvent2(sender, e);
 	}
 
 	/// <summary>
@@ -813,34 +812,34 @@ internal class CellTextEditor : CellEditor
 		GetWorkbookView().HandleMouseWheel(e);
 	}
 
-	internal override void SetEditorText(object sender, EditSnapshot text)
+	internal override void ApplyChange(object sender, EditSnapshot text)
 	{
 		// Nothing is written when the current snapshot can merge with the new one.
-		if (!method_4().method_6().CanMergeWith(text))
+		if (!GetSession().GetChange().CanMergeWith(text))
 		{
-			method_4().vmethod_8(text);
-			EditSnapshot current = method_4().method_6();
+			GetSession().SetChange(text);
+			EditSnapshot current = GetSession().GetChange();
 
 			// The source of the change is not refreshed with its own unchanged text, which would
 			// move its caret and retrigger change events.
 			if (sender != EditorTextBox || !ReferenceEquals(current, text))
-				EditorTextBox.imethod_9(current);
+				EditorTextBox.ApplySnapshot(current);
 
-			if (method_14())
+			if (IsEditing())
 			{
-				if (!method_29(sender) || !ReferenceEquals(current, text))
-					method_12().imethod_11(current);
+				if (!IsSourceOf(sender) || !ReferenceEquals(current, text))
+					GetEditSource().ApplySnapshot(current);
 			}
 		}
 	}
 
-	internal override void ShowEditor()
+	internal override void Show()
 	{
-		base.ShowEditor();
+		base.Show();
 		this.control.Show();
-		if (method_14())
+		if (IsEditing())
 		{
-			method_12().imethod_11(method_4().method_6());
+			GetEditSource().ApplySnapshot(GetSession().GetChange());
 		}
 	}
 	#endregion

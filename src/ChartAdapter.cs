@@ -951,7 +951,7 @@ internal class ChartAdapter : IPrintable, IChart
         {
             try
             {
-                GetWorksheet().GetViewport().vmethod_16(this);
+                GetWorksheet().GetViewport().RenderChart(this);
             }
             catch
             {
@@ -2257,7 +2257,7 @@ internal class ChartAdapter : IPrintable, IChart
                     else if (type == BiffRecordWriter.RecordType2.Window2 && isChartSheet)
                     {
                         Worksheet2.ColumnOutline windowInfo = GetChartObjectState();
-                        windowInfo.enum139_0 = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
+                        windowInfo.viewFlags = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
                         windowInfo.SetScrollRowOrigin(reader.ReadUInt16());
                         windowInfo.SetScrollColumnOrigin(reader.ReadUInt16());
                         windowInfo.SetGridlineColorIndex(reader.ReadInt16());
@@ -2522,7 +2522,7 @@ internal class ChartAdapter : IPrintable, IChart
                 case 186:
                     // Read only when the calc context has ReadVBA set.
                     if (type == BiffRecordWriter.RecordType2.CodeName && GetCalcContext().ReadVBA)
-                        reader.ReadRangeOperand(ref worksheet.struct98_1);
+                        reader.ReadRangeOperand(ref worksheet.codeName);
                     break;
             }
         }
@@ -2702,10 +2702,10 @@ internal class ChartAdapter : IPrintable, IChart
         WriteWindowOptions(writer);
         WriteZoom(writer);
 
-        if (isChartSheet && worksheet.struct98_1.method_15() != 0)
+        if (isChartSheet && worksheet.codeName.method_15() != 0)
         {
             writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CodeName);
-            writer.WriteCellRange(ref worksheet.struct98_1);
+            writer.WriteCellRange(ref worksheet.codeName);
             writer.FinishRecord();
         }
 
@@ -2735,11 +2735,11 @@ internal class ChartAdapter : IPrintable, IChart
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
         Workbook2 workbook = GetWorkbookSettings();
         Worksheet2 sheet = GetWorksheet();
-        Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().enum139_0;
+        Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().viewFlags;
 
-        // When this sheet's index matches workbook.windowInfo.method_2(), two extra flags are ORed
+        // When this sheet's index matches workbook.windowInfo.ActiveTabIndex(), two extra flags are ORed
         // in for the record only; the stored flags stay unchanged.
-        if (workbook.windowInfo.method_2() == sheet.Index)
+        if (workbook.windowInfo.ActiveTabIndex() == sheet.Index)
             flags |= Worksheet2.ColumnOutline.RowFlags.ShowOutlineSymbols | Worksheet2.ColumnOutline.RowFlags.RightToLeft;
 
         writer.WriteShort((ushort)flags);

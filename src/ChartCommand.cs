@@ -2046,16 +2046,16 @@ internal abstract class ChartCommand : Command
 			// The parts are written in this order: name, categories, values, bubble sizes. A null
 			// string set through a Set method is still passed on.
 			if (this._Name)
-				this._Series.SetCategoryText(this._name);
+				this._Series.SetNameFormula(this._name);
 			
             if (this._Categories)
-				this._Series.SetValuesRange(this._categories);
+				this._Series.SetCategoriesFormula(this._categories);
 			
             if (this._Values)
-				this._Series.SetXValuesText(this._values);
+				this._Series.SetValuesFormula(this._values);
 
 			if (this._BubbleSizes)
-				this._Series.SetValuesText(this._bubbleSizes);
+				this._Series.SetBubbleSizesFormula(this._bubbleSizes);
 
 			return true;
 		}

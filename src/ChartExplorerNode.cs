@@ -1333,12 +1333,12 @@ internal abstract class ChartExplorerNode : ExplorerNode
 
 		private Month2 GetChartGroupType(ISeries iseries)
 		{
-			return ((ChartRecords) iseries).method_4().method_3();
+			return ((ChartRecords) iseries).GetSeriesGroup().GetSubtype();
 		}
 
 		private int GetSeriesIndex(ISeries iseries)
 		{
-			return ((ChartRecords) iseries).method_14();
+			return ((ChartRecords) iseries).GetPositionIndex();
 		}
 
 		/// <summary>
@@ -1350,7 +1350,7 @@ internal abstract class ChartExplorerNode : ExplorerNode
 		private static void GetSeriesFeatures(ISeries iseries, out SeriesFlags flags, out ErrorBarFlags errorFlags, out bool showX, out bool showY)
 		{
 			ControlHelper.GetSeriesFlags(iseries, out flags, out errorFlags);
-			ChartContext context = ((ChartRecords) iseries).method_4();
+			ChartContext context = ((ChartRecords) iseries).GetSeriesGroup();
 			if(!context.HasDropLines)
 				flags &= ~SeriesFlags.DropLines;
 			if(!context.HasHiLoLines)

@@ -104,7 +104,7 @@ internal abstract class ChartHandle : ThresholdDragTool
                 {
                     return;
                 }
-                this.GetShapeContainer().imethod_0();
+                this.GetShapeContainer().RefreshSelection();
                 this.GetLayer().ApplySelectionStep(this.GetShape(), Count2.One, Permission.NonePermission, Targets.Cells | Targets.Shapes);
                 this.GetLayer().CommitSelection();
                 this.GetRangeInfo().BeginEdit(DataType.Boolean);
@@ -117,7 +117,7 @@ internal abstract class ChartHandle : ThresholdDragTool
                 {
                     return;
                 }
-                this.GetShapeContainer().imethod_0();
+                this.GetShapeContainer().RefreshSelection();
                 if (slot.ReadFirstIndex() == 2)
                 {
                     if (this.IsSelectionActive() && this.GetLockManager().AllowShapeExplorer)

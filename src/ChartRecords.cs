@@ -519,52 +519,52 @@ internal class ChartRecords : ISeries, IResourceLookup
         return collection.SeriesList().IndexOf(this);
     }
 
-    internal string GetNameText()
+    internal string GetBubbleSizesFormula()
     {
         CheckWorksheet();
         return record.BubbleSizesRef().GetFormulaText();
     }
 
-    internal void SetValuesText(string text)
+    internal void SetBubbleSizesFormula(string text)
     {
         CheckWorksheet();
         record.BubbleSizesRef().SetFormula(text, true);
         MarkDirty(CellEventKind.SeriesData, EffectFlags.Blur);
     }
 
-    internal string GetCategoryText()
+    internal string GetNameFormula()
     {
         CheckWorksheet();
         return record.NameRef().GetText();
     }
 
-    internal void SetCategoryText(string text)
+    internal void SetNameFormula(string text)
     {
         CheckWorksheet();
         record.NameRef().ParseInput(text, true);
         MarkDirty(CellEventKind.SeriesData, EffectFlags.Blur | EffectFlags.Emboss);
     }
 
-    internal string GetValuesRange()
+    internal string GetCategoriesFormula()
     {
         CheckWorksheet();
         return record.CategoriesRef().GetFormulaText();
     }
 
-    internal void SetValuesRange(string text)
+    internal void SetCategoriesFormula(string text)
     {
         CheckWorksheet();
         record.CategoriesRef().SetFormula(text, true);
         MarkDirty(CellEventKind.SeriesData, EffectFlags.Blur);
     }
 
-    internal string GetXValuesText()
+    internal string GetValuesFormula()
     {
         CheckWorksheet();
         return record.ValuesRef().GetFormulaText();
     }
 
-    internal void SetXValuesText(string text)
+    internal void SetValuesFormula(string text)
     {
         CheckWorksheet();
         record.ValuesRef().SetFormula(text, false);

@@ -32,8 +32,9 @@ internal abstract class ChartRendererBase : IChartHost
 	{
 		ChartAdapter.ChartArea2 chart = GetAdapter().GetChartArea();
 		ChartLayoutController controller = new ChartLayoutController(this);
-		// Rendering flag is set before layout and refresh run.
-		controller.GetUpdateState().SetFlags(BorderFlag.Rendering);
+		// A new controller has no builder yet, so every part is flagged for the first layout, as the
+		// print path does.
+		controller.GetUpdateState().SetFlags(BorderFlag.All);
 		// The context is disposed once the refresh completes.
 		using (RenderContext context = CreateContext(metrics))
 		{

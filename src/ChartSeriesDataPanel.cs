@@ -147,7 +147,7 @@ internal class ChartSeriesDataPanel : OptionsPanelBase
 
 	private ChartContext GetChartContext()
 	{
-		return GetSeriesRecords().GetChartContext();
+		return GetSeriesRecords().GetSeriesGroup();
 	}
 
 	private SpreadsheetGear.Charts.ISeries GetSeries()
@@ -170,9 +170,9 @@ internal class ChartSeriesDataPanel : OptionsPanelBase
 	{
 		ChartContext chartContext = GetChartContext();
 		Ordering ordering;
-		if (chartContext.HasXValues())
+		if (chartContext.IsBubbleSeries())
 		{
-			if (chartContext.IsBubbleChart())
+			if (chartContext.IsBubble())
 			{
 				ordering = Ordering.Last;
 			}

@@ -44,7 +44,7 @@ internal class ChartShape : ShapeBase, IChartHost
 		// result is null.
 		if (layout != null && layout.ContainsChart(this.GetChart()))
 		{
-			return layout.GetChartAdapter().GetSelectionState();
+			return layout.GetChartAdapter().GetSelection();
 		}
 		return null;
 	}

@@ -55,7 +55,7 @@ internal class ChartTitlePanel : OptionsPanelBase
 		{
 			// Text is read through the title adapter, so the cast in GetChartTitleAdapter must
 			// hold for every chart title reaching here.
-			text = this.GetChartTitleAdapter().GetText();
+			text = this.GetChartTitleAdapter().GetResolvedText();
 			includeInLayout = this.GetChartTitle().IncludeInLayout;
 		}
 		this.textBoxText.Text = text;

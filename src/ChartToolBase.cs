@@ -31,7 +31,7 @@ internal abstract class ChartToolBase : ObjectTool
             return;
         }
 
-        if (!this.GetView().imethod_2(out nextTool, null, false))
+        if (!this.GetView().TryResolveTool(out nextTool, null, false))
         {
             // A first index of 2 opens the chart explorer, and only while a selection is active
             // and the lock manager allows it.
@@ -51,7 +51,7 @@ internal abstract class ChartToolBase : ObjectTool
                 {
                     this.GetSource().Sync();
                 }
-                this.GetView().imethod_2(out nextTool, this, true);
+                this.GetView().TryResolveTool(out nextTool, this, true);
             }
         }
     }

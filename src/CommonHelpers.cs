@@ -455,12 +455,12 @@ internal class CommonHelpers
     /// </summary>
     internal static void SetDescendantsCheckState(ITreeNode node)
     {
-        bool flag = node.imethod_0();
-        int num = node.imethod_2();
+        bool flag = node.GetChecked();
+        int num = node.GetNodeCount();
         for (int index = 0; index < num; ++index)
         {
-            ITreeNode child = node.imethod_5(index);
-            child.imethod_1(flag);
+            ITreeNode child = node.GetNode(index);
+            child.SetChecked(flag);
             CommonHelpers.SetDescendantsCheckState(child);
         }
     }
@@ -473,11 +473,11 @@ internal class CommonHelpers
     internal static void RefreshParentCheckStates(ITreeNode node)
     {
         bool flag = false;
-        int num = node.imethod_2();
+        int num = node.GetNodeCount();
         for (int index = 0; index < num; ++index)
         {
-            ITreeNode child = node.imethod_5(index);
-            if (child.imethod_2() > 0)
+            ITreeNode child = node.GetNode(index);
+            if (child.GetNodeCount() > 0)
             {
                 flag = true;
                 CommonHelpers.RefreshParentCheckStates(child);
@@ -487,8 +487,8 @@ internal class CommonHelpers
             return;
         for (int index = 0; index < num; ++index)
         {
-            ITreeNode child = node.imethod_5(index);
-            if (child.imethod_2() > 0)
+            ITreeNode child = node.GetNode(index);
+            if (child.GetNodeCount() > 0)
                 CommonHelpers.UpdateCheckStateFromChildren(child);
         }
     }
@@ -500,16 +500,16 @@ internal class CommonHelpers
     internal static void UpdateCheckStateFromChildren(ITreeNode node)
     {
         bool allChecked = true;
-        int num = node.imethod_2();
+        int num = node.GetNodeCount();
         for (int index = 0; index < num; ++index)
         {
-            if (!node.imethod_5(index).imethod_0())
+            if (!node.GetNode(index).GetChecked())
             {
                 allChecked = false;
                 break;
             }
         }
-        node.imethod_1(allChecked);
+        node.SetChecked(allChecked);
     }
 
     /// <summary>
@@ -518,7 +518,7 @@ internal class CommonHelpers
     /// </summary>
     internal static void UpdateAncestorCheckStates(ITreeNode node)
     {
-        ITreeNode parent = node.imethod_3();
+        ITreeNode parent = node.GetParent();
         if (parent == null)
             return;
         CommonHelpers.UpdateCheckStateFromChildren(parent);
@@ -574,7 +574,7 @@ internal class CommonHelpers
         for (int index = 0; index < items.Length; ++index)
         {
             IControlItem item = items[index];
-            if (item != null && item.imethod_2())
+            if (item != null && item.GetChecked())
                 return true;
         }
         return false;

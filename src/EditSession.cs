@@ -98,13 +98,13 @@ internal abstract class EditSession
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal bool IsPending()
+		internal bool IsFormula()
 		{
 			return _focusEditControlAfterFilteredListBox;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal void SetPending(bool pending)
+		internal void SetFormula(bool pending)
 		{
 			_focusEditControlAfterFilteredListBox = pending;
 		}
@@ -244,16 +244,16 @@ internal abstract class EditSession
 		internal abstract SpreadsheetGear.Color GetFillColor();
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal abstract SpreadsheetGear.Color GetTextColor();
+		internal abstract SpreadsheetGear.Color GetLineColor();
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal abstract SpreadsheetGear.Color GetBorderColor();
+		internal abstract SpreadsheetGear.Color GetFontColor();
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal abstract CellFormat GetFormat();
 
 		[System.Runtime.CompilerServices.SpecialName]
-		internal abstract bool IsFormatted();
+		internal abstract bool IsEditable();
 
 		#endregion
 
@@ -399,13 +399,13 @@ internal abstract class EditSession
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal bool IsEntering()
+	internal bool IsEnterMode()
 	{
 		return editMode == EditMode.Enter;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal bool IsExiting()
+	internal bool IsEditMode()
 	{
 		return editMode == EditMode.Edit;
 	}
@@ -414,11 +414,11 @@ internal abstract class EditSession
 	internal bool IsTransitioning()
 	{
 		// Covers Entering and Editing, but not Committing or Idle.
-		return IsEntering() || IsExiting();
+		return IsEnterMode() || IsEditMode();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal bool IsCommitting()
+	internal bool IsPointMode()
 	{
 		return editMode == EditMode.Point;
 	}
@@ -472,7 +472,7 @@ internal abstract class EditSession
 		GetStyle().Paste();
 	}
 
-	internal void RefreshView()
+	internal void LockHost()
 	{
 		GetOwner().RefreshHost();
 	}
@@ -482,7 +482,7 @@ internal abstract class EditSession
 	/// </summary>
 	internal bool IsSourceOf(object source)
 	{
-		return IsEditing() && source == GetEditSource().imethod_2();
+		return IsEditing() && source == GetEditSource().GetValue();
 	}
 
 	#region InheritorGet
@@ -494,13 +494,13 @@ internal abstract class EditSession
 	internal abstract LoadStage GetCapabilities();
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal virtual bool IsReadOnly()
+	internal virtual bool IsPointing()
 	{
 		return false;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal virtual bool CanEdit()
+	internal virtual bool TryPointing()
 	{
 		return false;
 	}
@@ -511,9 +511,9 @@ internal abstract class EditSession
 
 	internal abstract bool Begin(EditSessionState state);
 
-	internal abstract bool HandleKey(EditOptions options);
+	internal abstract bool Finish(EditOptions options);
 
-	internal abstract void SetDirty(bool dirty);
+	internal abstract void UpdateControl(bool relayout);
 
 	internal virtual void SetSession(EditSessionState editorHostContext)
 	{
@@ -533,13 +533,13 @@ internal abstract class EditSession
 		_editorHostContext = null;
 	}
 
-	internal virtual void OnActivate()
+	internal virtual void Close()
 	{
 	}
 
 	internal abstract Direction ProcessInput(Axis axis, EditOptions options);
 
-	internal virtual void OnDeactivate()
+	internal virtual void ResetControl()
 	{
 	}
 
@@ -568,12 +568,12 @@ internal abstract class EditSession
 	internal abstract void ApplyChange(object sender, EditSnapshot snapshot);
 	#endregion
 
-	internal void CommitChanges()
+	internal void UnlockHost()
 	{
 		GetOwner().RefreshHostView();
 	}
 
-	internal virtual void OnReset()
+	internal virtual void Show()
 	{
 	}
 }

@@ -30,7 +30,7 @@ internal abstract class FillToolBase : ThresholdDragTool
         // Scroll steps below 5 leave the fill unchanged.
         if (step >= 5)
         {
-            this.GetShapeContainer().imethod_2(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
+            this.GetShapeContainer().ScrollIntoView(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
 
             this.UpdateFill();
         }
@@ -40,7 +40,7 @@ internal abstract class FillToolBase : ThresholdDragTool
     {
         base.OnPointerMove(slot);
 
-        this.GetShapeContainer().imethod_1(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
+        this.GetShapeContainer().SetHover(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
 
         // Pointer moves update the fill under the lock. The scroll path above calls UpdateFill
         // without it.

@@ -249,7 +249,7 @@ internal class FormulaEditor
     internal void ApplyFormulaReference(RangeIndex reference)
     {
         SpreadsheetGear.IWorksheet worksheet = HasPendingEdits() ? CurrentWorksheet() : null;
-        string referenceText = RangeHelper.smethod_62(this.GetWorkbookContext(), worksheet, reference, IsInputChanged(), IsAutoCompleting(), IsAnchored());
+        string referenceText = RangeHelper.BuildAddressList(this.GetWorkbookContext(), worksheet, reference, IsInputChanged(), IsAutoCompleting(), IsAnchored());
         ReplaceReferenceText(referenceText);
     }
 
@@ -282,7 +282,7 @@ internal class FormulaEditor
             SetAutoCompleting(isVertical);
             bool autoFill = !flag2;
             SetAnchored(autoFill);
-            string referenceText = RangeHelper.smethod_64(this.GetWorkbookContext(), null, range, false, IsAutoCompleting(), IsAnchored());
+            string referenceText = RangeHelper.BuildRectAddress(this.GetWorkbookContext(), null, range, false, IsAutoCompleting(), IsAnchored());
             if (sheetPrefix != null)
             {
                 referenceText = sheetPrefix + referenceText;

@@ -40,7 +40,7 @@ internal partial class FormulaNodes
 			return state.GetNumericValue(ref text.struct98_0);
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(ReadDouble(ref state));
 		}
@@ -81,7 +81,7 @@ internal partial class FormulaNodes
 			base.AcceptOperands(engine, FunctionFlags.Text | FunctionFlags.flag_15, left, right);
 		}
 
-		protected override string Operator(ref CalcEngine.EvalState state)
+		protected override string OperatorText(ref CalcEngine.EvalState state)
 		{
 			return "&";
 		}
@@ -134,12 +134,12 @@ internal partial class FormulaNodes
 			return this.value;
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(this.value);
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			state.PopArgument();
 			state.PushLevel();
@@ -159,7 +159,7 @@ internal partial class FormulaNodes
 		internal override void Accept(CalcEngine engine)
 		{
 			this.operand.Accept(engine);
-			base.AcceptFlags(engine, this.operand.GetFlags() & ~FunctionFlags.flag_15);
+			base.method_44(engine, this.operand.GetFlags() & ~FunctionFlags.flag_15);
 		}
 
 		internal override void Visit(ref CalcEngine.EvalState state)
@@ -204,7 +204,7 @@ internal partial class FormulaNodes
 				return 0.0;
 			}
 
-			internal override void Push(ref CalcEngine.EvalState state)
+			internal override void StoreNumber(ref CalcEngine.EvalState state)
 			{
 			}
 		}
@@ -265,7 +265,7 @@ internal partial class FormulaNodes
 			return 0.0;
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			// On a zero divisor Push only sets the error and pushes nothing onto the value stack.
 			double dividend = this.left.ReadDouble(ref state);
@@ -289,7 +289,7 @@ internal partial class FormulaNodes
 			return visitor.Intern(new FormulaNodes.DivideNode(first, second));
 		}
 
-		protected override string Operator(ref CalcEngine.EvalState state)
+		protected override string OperatorText(ref CalcEngine.EvalState state)
 		{
 			return "/";
 		}
@@ -355,7 +355,7 @@ internal partial class FormulaNodes
 			return 0.0;
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			double divisor = this.right.ReadDouble(ref state);
 			if (divisor != 0.0)
@@ -416,7 +416,7 @@ internal partial class FormulaNodes
 			return state.ValidateNumber(this.left.ReadDouble(ref state) / this.divisor);
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(this.left.ReadDouble(ref state) / this.divisor);
 		}
@@ -474,7 +474,7 @@ internal partial class FormulaNodes
 			return 0.0;
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Error = this.error;
 		}
@@ -498,17 +498,17 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			base.AcceptFlags(engine, FunctionFlags.Constant | FunctionFlags.Error);
+			base.method_44(engine, FunctionFlags.Constant | FunctionFlags.Error);
 		}
 
-		internal override void WriteFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
 		{
 			FormulaNode.WritePrefix(parent, ref buffer);
 			buffer.Append(state.GetActiveCalculator().ErrorText(this.error));
 			FormulaNode.WriteSuffix(parent, ref buffer);
 		}
 
-		internal override void WriteHeader(ref CalcEngine.EvalState state)
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
 			state.Serializer.WriteKind(this.GetNodeType());
 			state.Serializer.WriteByte((int)Worksheet2.ToErrorCode(this.error));
@@ -534,7 +534,7 @@ internal partial class FormulaNodes
 			return this == node;
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			if (state.Slots[state.SlotIndex].TryVisit(ref state))
 			{
@@ -583,6 +583,14 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
+		}
+
+		/// <summary>
+		/// A marker has no formula text; it is written as the value it gives, #N/A.
+		/// </summary>
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+		{
+			buffer.Append(state.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.NA));
 		}
 
 		private bool truthy;
@@ -969,7 +977,7 @@ internal partial class FormulaNodes
 			return base.ReadDouble(ref state);
 		}
 
-		internal override void Push(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			int key = this.ReadCacheKey(ref state, false);
 			if (key != 0)
@@ -990,7 +998,7 @@ internal partial class FormulaNodes
 					return;
 				}
 			}
-			base.Push(ref state);
+			base.StoreNumber(ref state);
 		}
 
 		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
@@ -1049,7 +1057,7 @@ internal partial class FormulaNodes
 			}
 			this.GetFlags();
 			this.innerNode.Accept(engine);
-			base.AcceptFlags(engine, this.innerNode.GetFlags() & ~FunctionFlags.flag_15);
+			base.method_44(engine, this.innerNode.GetFlags() & ~FunctionFlags.flag_15);
 			// Uncacheable content sets pendingSign to -1. This makes every later cache-key check
 			// miss.
 			this.pendingSign = 0;
@@ -1082,19 +1090,19 @@ internal partial class FormulaNodes
 			this.cacheStamp = 0;
 		}
 
-		internal override void WriteFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
 		{
-			this.innerNode.WriteFormula(ref state, parent, ref buffer);
+			this.innerNode.WriteFormulaText(ref state, parent, ref buffer);
 		}
 
-		internal override void WriteHeader(ref CalcEngine.EvalState state)
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
-			this.innerNode.WriteHeader(ref state);
+			this.innerNode.WriteBytecode(ref state);
 		}
 
-		internal override void WriteNode(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink)
+		internal override void Compile(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink)
 		{
-			this.innerNode.WriteNode(ref state, sink);
+			this.innerNode.Compile(ref state, sink);
 		}
 
 		private CalcLevel GetRowKind()

@@ -70,12 +70,12 @@ internal partial class FormulaNodes
         /// Writes the name, then "(", then the arguments joined by the active calculator's list
         /// separator, then ")". Children receive no parent node.
         /// </summary>
-        internal override void AppendFormula(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
         {
-            FormulaNode.smethod_8(A_1, ref A_2);
+            FormulaNode.WritePrefix(A_1, ref A_2);
             ApplyFunctionInfo(ref A_0, ref A_2);
             method_60(ref A_0, ref A_2);
-            FormulaNode.smethod_7(A_1, ref A_2);
+            FormulaNode.WriteSuffix(A_1, ref A_2);
 
             A_2.Append('(');
             int num = ArgumentCount();
@@ -83,12 +83,12 @@ internal partial class FormulaNodes
             {
                 if (i > 0)
                     A_2.Append(A_0.GetActiveCalculator().ListSeparator());
-                GetChild(i).AppendFormula(ref A_0, null, ref A_2);
+                GetChild(i).WriteFormulaText(ref A_0, null, ref A_2);
             }
             A_2.Append(')');
         }
 
-        internal override void Prepare(ref CalcEngine.EvalState A_0)
+        internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
         {
             Compile(ref A_0, null);
         }
@@ -103,7 +103,7 @@ internal partial class FormulaNodes
             if (num <= 30)
             {
                 for (int i = 0; i < num; i++)
-                    GetChild(i).Prepare(ref A_0);
+                    GetChild(i).WriteBytecode(ref A_0);
                 if (A_1 != null)
                     A_1.WriteAttribute(ref A_0);
                 A_0.struct52_1.WriteKind(this.GetNodeType());
@@ -474,7 +474,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
 		{
-			this.EvaluateReference(ref A_0, ref A_1.struct98_0);
+			this.EvaluateText(ref A_0, ref A_1.struct98_0);
 			A_1.method_45();
 		}
 
@@ -503,13 +503,13 @@ internal partial class FormulaNodes
 		{
 			A_0.PushLevel();
 			ResultWriter class1217 = A_0.CurrentNode2();
-			this.EvaluateReference(ref A_0, ref class1217.struct98_0);
+			this.EvaluateText(ref A_0, ref class1217.struct98_0);
 			A_0.WriteCellResult(ref A_1, ref class1217.struct98_0);
 			A_0.PopLevel();
 		}
 
 
-		internal override void EvaluateReference(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+		internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 		{
 			int rowIndex = arguments[0].ReadIndex(ref A_0);
 			int colIndex = arguments[1].ReadIndex(ref A_0);
@@ -523,7 +523,7 @@ internal partial class FormulaNodes
 				{
 					defaultAbsolute = arguments[3].ReadBoolFlagged(ref A_0, true);
 					if (this.ArgumentCount() >= 5)
-						arguments[4].EvaluateReference(ref A_0, ref A_1);
+						arguments[4].EvaluateText(ref A_0, ref A_1);
 				}
 			}
 			WriteReference(ref A_0, rowIndex, colIndex, arefStyle, defaultAbsolute, ref A_1);
@@ -752,7 +752,7 @@ internal partial class FormulaNodes
 		/// nested AND cannot disturb an outer aggregate. If no value is seen, the result becomes
 		/// #VALUE!.
 		/// </summary>
-		internal override void EvaluateShortCircuit(ref CalcEngine.EvalState A_0)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
 		{
 			FormulaNode class742_2 = A_0.Iteration.Owner;
 			IterationState.AccumulatorMode enum148_ = A_0.Iteration.Mode;
@@ -866,7 +866,7 @@ internal partial class FormulaNodes
 			A_0.struct85_0.method_2(this.ReadDouble(ref A_0));
 		}
 
-		internal override bool IsArgumentReference(int A_0)
+		internal override bool AcceptsArgumentIndex(int A_0)
 		{
 			return false;
 		}
@@ -999,7 +999,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            method_46(A_0, FunctionFlags.Number | FunctionFlags.flag_15, this.operand);
+            AcceptOperand(A_0, FunctionFlags.Number | FunctionFlags.flag_15, this.operand);
         }
 
         /// <summary>

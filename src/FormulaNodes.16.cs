@@ -100,7 +100,7 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 75;}}
+		internal override int FunctionId() { return 75; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -132,14 +132,14 @@ internal partial class FormulaNodes
 			return ToCount(ref state, writer);
 		}
 
-		internal override void UpdateCell(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			ResultWriter writer = state.CurrentNode2();
 			writer.SetNumber(ToCount(ref state, writer));
 			state.PopArgument();
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(ReadDouble(ref state));
 		}
@@ -172,7 +172,7 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 98;}}
+		internal override int FunctionId() { return 98; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -194,7 +194,7 @@ internal partial class FormulaNodes
 			return state.ArcSine(operand.ReadDouble(ref state));
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(state.ArcSine(operand.ReadDouble(ref state)));
 		}
@@ -207,7 +207,7 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 232;}}
+		internal override int FunctionId() { return 232; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -229,7 +229,7 @@ internal partial class FormulaNodes
 			return state.InverseSinh(operand.ReadDouble(ref state));
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(state.InverseSinh(operand.ReadDouble(ref state)));
 		}
@@ -242,7 +242,7 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 18;}}
+		internal override int FunctionId() { return 18; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -264,7 +264,7 @@ internal partial class FormulaNodes
 			return state.ArcTangent(operand.ReadDouble(ref state));
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(state.ArcTangent(operand.ReadDouble(ref state)));
 		}
@@ -277,7 +277,7 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 97;}}
+		internal override int FunctionId() { return 97; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -299,7 +299,7 @@ internal partial class FormulaNodes
 			return state.ArcTangent2(First.ReadDouble(ref state), Second.ReadDouble(ref state));
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(state.ArcTangent2(First.ReadDouble(ref state), Second.ReadDouble(ref state)));
 		}
@@ -356,7 +356,7 @@ internal partial class FormulaNodes
 			if ((object)first == (object)First && (object)second == (object)Second)
 				return this;
 
-			return visitor.Intern(visitor.Engine().CallFunctionTwoArgs(GetNodeType(), FunctionId, first, second, visitor.Workbook()));
+			return visitor.Intern(visitor.Engine().CallFunctionTwoArgs(GetNodeType(), FunctionId(), first, second, visitor.Workbook()));
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int slot, EvalMode mode)
@@ -368,7 +368,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptArguments(engine, FunctionFlags.flag_15 | FunctionFlags.Number, First, Second);
+			AcceptOperands(engine, FunctionFlags.flag_15 | FunctionFlags.Number, First, Second);
 		}
 
 		/// <summary>
@@ -390,7 +390,7 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 234;}}
+		internal override int FunctionId() { return 234; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -412,7 +412,7 @@ internal partial class FormulaNodes
 			return state.InverseTanh(operand.ReadDouble(ref state));
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(state.InverseTanh(operand.ReadDouble(ref state)));
 		}
@@ -532,7 +532,7 @@ internal partial class FormulaNodes
 		/// state.Iteration keeps its partial totals. The restore happens only when PrepareArguments
 		/// succeeds.
 		/// </summary>
-		internal override void UpdateCell(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			FormulaNode saveNode = state.Iteration.Owner;
 			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
@@ -540,7 +540,7 @@ internal partial class FormulaNodes
 			double saveSecondarySum = state.Iteration.SecondarySum;
 			int saveCount = state.Iteration.Count;
 
-			if (PrepareArguments(ref state, true))
+			if (method_59(ref state, true))
 			{
 				state.Iteration.SecondarySum = 0d;
 				state.Iteration.Total = 0d;
@@ -676,14 +676,14 @@ internal partial class FormulaNodes
 			return state.DateSerial;
 		}
 
-		internal override void UpdateCell(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			FormulaNode saveNode = state.Iteration.Owner;
 			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
 			double saveSum = state.Iteration.Total;
 			int saveCount = state.Iteration.Count;
 
-			if (PrepareArguments(ref state, true))
+			if (method_59(ref state, true))
 			{
 				state.Iteration.Total = 0d;
 				state.Iteration.Count = 0;
@@ -913,7 +913,7 @@ internal partial class FormulaNodes
 				ArgumentCount() > 4 ? arguments[4].ReadDoubleInto(ref state, ref UnitScale) : 1d);
 		}
 
-		internal override void StoreValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.ValueStack.Push(Interpolate(ref state,
 				arguments[0].ReadDouble(ref state),
@@ -976,6 +976,6 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override int FunctionId {get {return 273;}}
+		internal override int FunctionId() { return 273; }
 	}
 }

@@ -21,7 +21,7 @@ internal partial class FormulaNodes
         {
             return FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, base.FirstArgument.ReadIndex(ref state), base.SecondArgument.ReadIndex(ref state), base.ThirdArgument.ReadDouble(ref state), base.FourthArgument.ReadBool(ref state));
         }
-        internal override void PushResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.ValueStack.Push(FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, base.FirstArgument.ReadIndex(ref state), base.SecondArgument.ReadIndex(ref state), base.ThirdArgument.ReadDouble(ref state), base.FourthArgument.ReadBool(ref state)));
         }
@@ -117,7 +117,7 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, new FormulaNodes.FormulaNode[] {
+            this.method_50(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, new FormulaNodes.FormulaNode[] {
                 this.FirstArgument,
                 this.SecondArgument,
                 this.ThirdArgument,
@@ -163,7 +163,7 @@ internal partial class FormulaNodes
         {
             return state.Modulus(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state));
         }
-        internal override void PushResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.ValueStack.Push(state.Modulus(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
         }
@@ -557,7 +557,7 @@ internal partial class FormulaNodes
         {
             return state.Power(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state)));
         }
-        internal override void PushResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.ValueStack.Push(state.Power(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
         }
@@ -588,7 +588,7 @@ internal partial class FormulaNodes
         {
             return state.ChiSquareInverseRight(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state)));
         }
-        internal override void PushResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.ValueStack.Push(state.ChiSquareInverseRight(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
         }
@@ -621,9 +621,9 @@ internal partial class FormulaNodes
             result.SetNumber(FormulaNodes.CellCombiner.ComputeChiSquare(ref state, result, expected));
             state.PopLevel();
         }
-        internal override void EvaluateWithCheck(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (TryEvaluateArguments(ref state, false))
+            if (method_59(ref state, false))
             {
                 // The actual value is in the slot below the current one. The result overwrites it,
                 // and the expected slot is popped.
@@ -756,7 +756,7 @@ internal partial class FormulaNodes
                 // An array selector evaluates every choice so results can be picked per element.
                 // Errors in a choice are stored in its slot and cleared, so that one bad branch
                 // does not fail the whole array.
-                if (!this.IsArrayArgument(ref state, selector, result))
+                if (!this.method_58(ref state, selector, result))
                 {
                     int index = result.EvaluateIndexInRange(ref state, 1, this.ArgumentCount() - 1);
                     if (!state.HasError())
@@ -822,7 +822,7 @@ internal partial class FormulaNodes
             }
             return 0.0;
         }
-        internal override void ResolveReference(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
             FormulaNodes.ResultWriter selector = state.CurrentNode2();
             // If the selector can be reduced, its value picks one branch. Only that branch is then
@@ -838,12 +838,12 @@ internal partial class FormulaNodes
                 }
             }
         }
-        internal override void PushResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             int index = base.arguments[0].ReadIndexRange(ref state, 1, this.ArgumentCount() - 1);
             if (!state.HasError())
             {
-                base.arguments[index].PushResult(ref state);
+                base.arguments[index].StoreNumber(ref state);
             }
         }
         internal override void Accept(CalcEngine engine)

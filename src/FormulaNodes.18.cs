@@ -36,7 +36,7 @@ internal partial class FormulaNodes
 		{
 			// A call with no argument is always a single number, so the Numeric flag is only added
 			// in that case.
-			RegisterOperandArray(engine, (FunctionFlags)16 | (arguments.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | (FunctionFlags)16384, arguments);
+			method_50(engine, (FunctionFlags)16 | (arguments.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | (FunctionFlags)16384, arguments);
 		}
 	}
 
@@ -44,7 +44,7 @@ internal partial class FormulaNodes
 	{
 		internal DimensionFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
-		internal override int FunctionId { get { return 77; } }
+		internal override int FunctionId() { return 77; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -79,7 +79,7 @@ internal partial class FormulaNodes
 			writer.SetNumber(CountDimension(ref state, writer));
 		}
 
-		internal override void EvaluateToOutput(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(ReadDouble(ref state));
 		}
@@ -127,7 +127,7 @@ internal partial class FormulaNodes
 	{
 		internal BinaryOperatorFunction(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second) { }
 
-		internal override int FunctionId { get { return 276; } }
+		internal override int FunctionId() { return 276; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -149,7 +149,7 @@ internal partial class FormulaNodes
 			return state.ComputeSeries(First.ReadIndex(ref state), Second.ReadIndex(ref state));
 		}
 
-		internal override void EvaluateToOutput(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(state.ComputeSeries(First.ReadIndex(ref state), Second.ReadIndex(ref state)));
 		}
@@ -159,7 +159,7 @@ internal partial class FormulaNodes
 	{
 		internal TripleCombiner(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second, third) { }
 
-		internal override int FunctionId { get { return 277; } }
+		internal override int FunctionId() { return 277; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -181,7 +181,7 @@ internal partial class FormulaNodes
 			return ComputeZScore(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadIndex(ref state));
 		}
 
-		internal override void EvaluateToOutput(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(ComputeZScore(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadIndex(ref state)));
 		}
@@ -262,7 +262,7 @@ internal partial class FormulaNodes
 			// instead of being rebuilt.
 			if (first == firstArgument && second == secondArgument && third == thirdArgument)
 				return this;
-			return visitor.Intern(visitor.Engine().CallFunctionThreeArgs(GetNodeType(), FunctionId, first, second, third, visitor.Mode(), visitor.Workbook()));
+			return visitor.Intern(visitor.Engine().CallFunctionThreeArgs(GetNodeType(), FunctionId(), first, second, third, visitor.Mode(), visitor.Workbook()));
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, EvalMode mode)
@@ -284,19 +284,19 @@ internal partial class FormulaNodes
 		{
 			if (thirdArgument != null)
 			{
-				RegisterOperandTriple(engine, flags, firstArgument, secondArgument, thirdArgument);
+				RegisterArguments(engine, flags, firstArgument, secondArgument, thirdArgument);
 				return;
 			}
-			RegisterOperandPair(engine, flags, firstArgument, secondArgument);
+			AcceptOperands(engine, flags, firstArgument, secondArgument);
 		}
 
-		internal override void CollectReferences(ref CalcEngine.EvalState state)
+		internal override void Visit(ref CalcEngine.EvalState state)
 		{
 			// This node is pushed before its children, and the children are visited last to first.
 			state.PushArgument(this);
-			thirdArgument.CollectReferences(ref state);
-			secondArgument.CollectReferences(ref state);
-			firstArgument.CollectReferences(ref state);
+			thirdArgument.Visit(ref state);
+			secondArgument.Visit(ref state);
+			firstArgument.Visit(ref state);
 		}
 	}
 
@@ -304,7 +304,7 @@ internal partial class FormulaNodes
 	{
 		internal ValueAppendFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, operand) { }
 
-		internal override int FunctionId { get { return 111; } }
+		internal override int FunctionId() { return 111; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -327,14 +327,14 @@ internal partial class FormulaNodes
 			state.PopLevel();
 		}
 
-		internal override void EvaluateIntoReference(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			buffer.SetChar(state.GetCharByCode(operand.ReadIndex(ref state)));
 		}
 
 		internal override void Accept(CalcEngine engine)
 		{
-			RegisterOperand(engine, FunctionFlags.Text | FunctionFlags.flag_15, operand);
+			AcceptOperand(engine, FunctionFlags.Text | FunctionFlags.flag_15, operand);
 		}
 	}
 
@@ -342,11 +342,11 @@ internal partial class FormulaNodes
 	{
 		internal ReferenceFlattenFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, operand) { }
 
-		internal override int FunctionId { get { return 162; } }
+		internal override int FunctionId() { return 162; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			operand.EvaluateText(ref state, ref writer.struct98_0);
 			writer.struct98_0.Clean();
 			writer.method_45();
 		}
@@ -364,21 +364,21 @@ internal partial class FormulaNodes
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			operand.EvaluateText(ref state, ref writer.struct98_0);
 			writer.struct98_0.Clean();
 			state.WriteCellResult(ref slot, ref writer.struct98_0);
 			state.PopLevel();
 		}
 
-		internal override void EvaluateIntoReference(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
-			operand.EvaluateIntoReference(ref state, ref buffer);
+			operand.EvaluateText(ref state, ref buffer);
 			buffer.Clean();
 		}
 
 		internal override void Accept(CalcEngine engine)
 		{
-			RegisterOperand(engine, FunctionFlags.Text | FunctionFlags.flag_15, operand);
+			AcceptOperand(engine, FunctionFlags.Text | FunctionFlags.flag_15, operand);
 		}
 	}
 
@@ -386,11 +386,11 @@ internal partial class FormulaNodes
 	{
 		internal SingleValueFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
-		internal override int FunctionId { get { return 121; } }
+		internal override int FunctionId() { return 121; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			operand.EvaluateText(ref state, ref writer.struct98_0);
 			if (!writer.struct98_0.IsEmpty())
 			{
 				// Only the first character's code is used. Empty text gives #VALUE!.
@@ -420,7 +420,7 @@ internal partial class FormulaNodes
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			operand.EvaluateIntoReference(ref state, ref writer.struct98_0);
+			operand.EvaluateText(ref state, ref writer.struct98_0);
 			// The level is popped before the buffer is read. The buffer stays valid only until
 			// another push reuses that level.
 			state.PopLevel();
@@ -437,7 +437,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			EvaluateIntoReference(ref state, ref writer.struct98_0);
+			EvaluateText(ref state, ref writer.struct98_0);
 			writer.method_45();
 		}
 
@@ -483,7 +483,7 @@ internal partial class FormulaNodes
 		{
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
-			EvaluateIntoReference(ref state, ref writer.struct98_0);
+			EvaluateText(ref state, ref writer.struct98_0);
 			state.WriteCellResult(ref slot, ref writer.struct98_0);
 			state.PopLevel();
 		}
@@ -492,14 +492,14 @@ internal partial class FormulaNodes
 		/// The first argument writes straight into the caller's buffer. Each later argument is
 		/// built in a scratch level and then appended.
 		/// </summary>
-		internal override void EvaluateIntoReference(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
-			arguments[0].EvaluateIntoReference(ref state, ref buffer);
+			arguments[0].EvaluateText(ref state, ref buffer);
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
 			for (int i = 1; i < ArgumentCount(); i++)
 			{
-				arguments[i].EvaluateIntoReference(ref state, ref writer.struct98_0);
+				arguments[i].EvaluateText(ref state, ref writer.struct98_0);
 				// Either an argument error or passing the 32767-character limit replaces the error
 				// with #VALUE! and empties the buffer. The caller then never sees partial text.
 				if (!state.IsErrorFree() || buffer.Length() + writer.struct98_0.Length() > 32767)
@@ -515,7 +515,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			RegisterOperandArray(engine, FunctionFlags.Text | FunctionFlags.flag_15, arguments);
+			method_50(engine, FunctionFlags.Text | FunctionFlags.flag_15, arguments);
 		}
 	}
 
@@ -528,7 +528,7 @@ internal partial class FormulaNodes
 			variantCode = (short)code;
 		}
 
-		internal override int FunctionId { get { return variantCode; } }
+		internal override int FunctionId() { return variantCode; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -552,7 +552,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (EvaluateArgumentsOnStack(ref state, false))
+			if (method_59(ref state, false))
 			{
 				ResultWriter writer = state.Slots[state.SlotIndex - 1];
 				writer.SetNumber(ComputeStatistic(ref state, writer, state.Slots[state.SlotIndex]));
@@ -718,7 +718,7 @@ internal partial class FormulaNodes
 	{
 		internal UnaryMathFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
-		internal override int FunctionId { get { return 16; } }
+		internal override int FunctionId() { return 16; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -740,7 +740,7 @@ internal partial class FormulaNodes
 			return state.CosineChecked(operand.ReadDouble(ref state));
 		}
 
-		internal override void EvaluateToOutput(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(state.CosineChecked(operand.ReadDouble(ref state)));
 		}
@@ -750,7 +750,7 @@ internal partial class FormulaNodes
 	{
 		internal CoshFunction(ArgumentTypes.FunctionKind kind, FormulaNode operand) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, operand) { }
 
-		internal override int FunctionId { get { return 230; } }
+		internal override int FunctionId() { return 230; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
@@ -772,7 +772,7 @@ internal partial class FormulaNodes
 			return state.CoshChecked(operand.ReadDouble(ref state));
 		}
 
-		internal override void EvaluateToOutput(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(state.CoshChecked(operand.ReadDouble(ref state)));
 		}
@@ -836,7 +836,7 @@ internal partial class FormulaNodes
 			int savedCount = state.Iteration.Count;
 			// If arguments fail or an error is pending, the saved iteration state is never
 			// changed, so nothing needs restoring.
-			if (EvaluateArgumentsOnStack(ref state, true) && state.IsErrorFree())
+			if (method_59(ref state, true) && state.IsErrorFree())
 			{
 				state.Iteration.Count = 0;
 				// This compares argumentCount against 169, not the function id. The resulting mode
@@ -915,7 +915,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (EvaluateArgumentsOnStack(ref state, true) && state.IsErrorFree())
+			if (method_59(ref state, true) && state.IsErrorFree())
 			{
 				ResultWriter writer = state.CurrentNode2();
 				writer.SetNumber(writer.EvaluateNumber(ref state));
@@ -942,7 +942,7 @@ internal partial class FormulaNodes
 	{
 		internal MathHelpers(ArgumentTypes.FunctionKind kind, FormulaNode first, FormulaNode second, FormulaNode third) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, first, second, third) { }
 
-		internal override int FunctionId { get { return 278; } }
+		internal override int FunctionId() { return 278; }
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{

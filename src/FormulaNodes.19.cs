@@ -18,7 +18,7 @@ internal partial class FormulaNodes {
 			return ComputeChecked(ref state, firstArgument.ReadIndex(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state));
 		}
 
-		internal override void StoreResult(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.ValueStack.Push(ComputeChecked(ref state, firstArgument.ReadIndex(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 
@@ -338,12 +338,12 @@ internal partial class FormulaNodes {
 			return ComputeComponent(ref state, operand.ReadDouble(ref state));
 		}
 
-		internal override void StoreResult(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.ValueStack.Push(ComputeComponent(ref state, operand.ReadDouble(ref state)));
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArgument(engine, FunctionFlags.Number | FunctionFlags.flag_15, operand);
+			AcceptOperand(engine, FunctionFlags.Number | FunctionFlags.flag_15, operand);
 		}
 
 		private double ComputeComponent(ref CalcEngine.EvalState state, double serial) {
@@ -387,7 +387,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArgument(engine, FunctionFlags.Number | FunctionFlags.flag_15, operand);
+			AcceptOperand(engine, FunctionFlags.Number | FunctionFlags.flag_15, operand);
 		}
 
 		private static void Assign(ref CalcEngine.EvalState state, ResultSink sink) {
@@ -434,7 +434,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			RegisterArgumentList(engine, FunctionFlags.Number | FunctionFlags.flag_15, arguments);
+			method_50(engine, FunctionFlags.Number | FunctionFlags.flag_15, arguments);
 		}
 
 		internal static double ComputeDays360(ref CalcEngine.EvalState state, double startSerial, double endSerial, bool european, bool use1904) {
@@ -627,7 +627,7 @@ internal partial class FormulaNodes {
 			return FormulaNode.EvalResult.None;
 		}
 
-		internal override bool IsArgumentReference(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return false;
 		}
 

@@ -306,7 +306,7 @@ internal partial class FormulaNodes
 				switch (kind)
 				{
 					case ArgumentTypes.FunctionKind.Function:
-						return method_61();
+						return IsUnevaluated();
 					case ArgumentTypes.FunctionKind.ReferenceError:
 					case ArgumentTypes.FunctionKind.AreaError:
 					case ArgumentTypes.FunctionKind.ReferenceError3D:

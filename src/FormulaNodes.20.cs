@@ -45,7 +45,7 @@ internal partial class FormulaNodes
             {
                 int slotIndex;
                 FormulaNodes.ResultWriter branch;
-                if (!this.EvaluatesToArray(ref state, this.firstArgument, target))
+                if (!this.method_58(ref state, this.firstArgument, target))
                 {
                     bool isTrue = target.EvaluateBoolean(ref state);
                     if (state.IsErrorFree())
@@ -68,13 +68,13 @@ internal partial class FormulaNodes
                 state.PushLevel();
                 branch = state.CurrentNode2();
                 this.secondArgument.Emit(ref state, branch);
-                this.ExpandArgument(ref state, this.secondArgument, branch);
+                this.method_58(ref state, this.secondArgument, branch);
                 if (this.thirdArgument != null)
                 {
                     state.PushLevel();
                     branch = state.CurrentNode2();
                     this.thirdArgument.Emit(ref state, branch);
-                    this.ExpandArgument(ref state, this.thirdArgument, branch);
+                    this.method_58(ref state, this.thirdArgument, branch);
                 }
                 state.ClearError();
                 this.EvaluateRangeArgs(ref state, slotIndex);
@@ -145,10 +145,10 @@ internal partial class FormulaNodes
             return 0d;
         }
 
-        internal override void Collapse(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
             FormulaNodes.ResultWriter condition = state.CurrentNode2();
-            if (!this.EvaluatesToArray(ref state, this.firstArgument, condition))
+            if (!this.method_58(ref state, this.firstArgument, condition))
             {
                 if (this.TryEvaluateCondition(ref state, condition))
                 {
@@ -160,13 +160,13 @@ internal partial class FormulaNodes
                         if (isTrue)
                         {
                             state.PopLevel();
-                            this.secondArgument.CollectReferences(ref state);
+                            this.secondArgument.Visit(ref state);
                             return;
                         }
                         if (this.thirdArgument != null)
                         {
                             state.PopLevel();
-                            this.thirdArgument.CollectReferences(ref state);
+                            this.thirdArgument.Visit(ref state);
                             return;
                         }
                     }
@@ -179,9 +179,9 @@ internal partial class FormulaNodes
                     state.get_Writers()[state.get_RowCount() - 2] = state.Compiler.trueValue;
                     if (this.thirdArgument != null)
                     {
-                        this.thirdArgument.CollectReferences(ref state);
+                        this.thirdArgument.Visit(ref state);
                     }
-                    this.secondArgument.CollectReferences(ref state);
+                    this.secondArgument.Visit(ref state);
                     return;
                 }
                 int slotIndex = state.get_SlotIndex() - this.ArgumentCount() + 1;
@@ -190,7 +190,7 @@ internal partial class FormulaNodes
                 {
                     return;
                 }
-                this.ExpandArgument(ref state, this.secondArgument, trueBranch);
+                this.method_58(ref state, this.secondArgument, trueBranch);
                 FormulaNodes.ResultWriter falseBranch = null;
                 if (this.thirdArgument != null)
                 {
@@ -199,7 +199,7 @@ internal partial class FormulaNodes
                     {
                         return;
                     }
-                    this.ExpandArgument(ref state, this.thirdArgument, falseBranch);
+                    this.method_58(ref state, this.thirdArgument, falseBranch);
                 }
                 state.PopArgument();
                 state.PopArgument();
@@ -209,16 +209,16 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void Store(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             if (this.firstArgument.ReadBool(ref state))
             {
-                this.secondArgument.Store(ref state);
+                this.secondArgument.StoreNumber(ref state);
                 return;
             }
             if (this.thirdArgument != null)
             {
-                this.thirdArgument.Store(ref state);
+                this.thirdArgument.StoreNumber(ref state);
                 return;
             }
         }
@@ -250,17 +250,17 @@ internal partial class FormulaNodes
             FormulaNodes.FunctionFlags @enum = ConditionalNode.ComputeFlags(this.GetNodeType(), this.secondArgument, this.thirdArgument);
             if (this.thirdArgument != null)
             {
-                this.AcceptTriple(engine, @enum, this.firstArgument, this.secondArgument, this.thirdArgument);
+                this.RegisterArguments(engine, @enum, this.firstArgument, this.secondArgument, this.thirdArgument);
                 return;
             }
-            this.AcceptPair(engine, @enum, this.firstArgument, this.secondArgument);
+            this.AcceptOperands(engine, @enum, this.firstArgument, this.secondArgument);
         }
 
-        internal override void CollectReferences(ref CalcEngine.EvalState state)
+        internal override void Visit(ref CalcEngine.EvalState state)
         {
             state.PushArgument(state.Compiler.falseValue);
             state.PushArgument(this);
-            this.firstArgument.CollectReferences(ref state);
+            this.firstArgument.Visit(ref state);
         }
 
         private static bool IsVolatile(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode trueBranch, FormulaNodes.FormulaNode falseBranch)
@@ -268,9 +268,9 @@ internal partial class FormulaNodes
             return FormulaNodes.IsInRange64To95(kind) && (trueBranch.ReturnsText() || (falseBranch != null && falseBranch.ReturnsText()));
         }
 
-        protected override FormulaNodes.FormulaNode Prepare(ref CalcEngine.CellLocation location, FormulaNodes.ArgumentTypes.FunctionKind kind)
+        protected override FormulaNodes.FormulaNode CreateNode(ref CalcEngine.CellLocation location, FormulaNodes.ArgumentTypes.FunctionKind kind)
         {
-            base.Prepare(ref location, kind);
+            base.CreateNode(ref location, kind);
             if (ConditionalNode.IsVolatile(kind, this.secondArgument, this.thirdArgument))
             {
                 this.flags |= FormulaNodes.FunctionFlags.Volatile;
@@ -361,7 +361,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.flag_15, this.arguments);
+            this.method_50(engine, FormulaNodes.FunctionFlags.flag_15, this.arguments);
         }
 
         private void ComputeSeries(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target, bool emit)
@@ -445,7 +445,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override bool IsArgumentReference(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return this.IsLogicalResult();
         }
@@ -506,7 +506,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArguments(engine, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_19, this.arguments);
+            this.method_50(engine, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_19, this.arguments);
         }
 
         private static void ResolveName(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target, bool a1Style, bool emit)
@@ -684,7 +684,7 @@ internal partial class FormulaNodes
             state.PushLevel();
             FormulaNodes.ResultWriter key = state.CurrentNode2();
             key.method_40();
-            this.operand.ReadText(ref state, ref key.struct98_0);
+            this.operand.EvaluateText(ref state, ref key.struct98_0);
             this.FillInfo(ref state, key.GetText(), target);
             state.PopLevel();
         }
@@ -706,7 +706,7 @@ internal partial class FormulaNodes
             key.SetText("");
             state.PushLevel();
             FormulaNodes.ResultWriter value = state.CurrentNode2();
-            this.operand.ReadText(ref state, ref key.struct98_0);
+            this.operand.EvaluateText(ref state, ref key.struct98_0);
             this.FillInfo(ref state, key.GetText(), value);
             if (!state.HasError())
             {
@@ -899,7 +899,7 @@ internal partial class FormulaNodes
             return state.SafeCeiling(this.operand.ReadDouble(ref state));
         }
 
-        internal override void Store(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.Output.Push(state.SafeCeiling(this.operand.ReadDouble(ref state)));
         }
@@ -931,7 +931,7 @@ internal partial class FormulaNodes
             return this.ComputeInterest(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0d, (this.ArgumentCount() > 5) ? this.arguments[5].ReadDouble(ref state) : 0d);
         }
 
-        internal override void Store(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.Output.Push(this.ComputeInterest(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0d, (this.ArgumentCount() > 5) ? this.arguments[5].ReadDouble(ref state) : 0d));
         }
@@ -1030,7 +1030,7 @@ internal partial class FormulaNodes
             return state.DateSerial;
         }
 
-        internal override bool IsArgumentReference(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return index != 0;
         }

@@ -475,7 +475,7 @@ internal partial class FormulaNodes
             return ComputeRatioFunction.ComputeRatio(ref A_0, this.FirstArgument.ReadDouble(ref A_0), this.SecondArgument.ReadDouble(ref A_0), this.ThirdArgument.ReadDouble(ref A_0), this.FourthArgument.ReadDouble(ref A_0));
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Stack.Push(ComputeRatioFunction.ComputeRatio(ref A_0, this.FirstArgument.ReadDouble(ref A_0), this.SecondArgument.ReadDouble(ref A_0), this.ThirdArgument.ReadDouble(ref A_0), this.FourthArgument.ReadDouble(ref A_0)));
         }
@@ -582,7 +582,7 @@ internal partial class FormulaNodes
         /// <summary>
         /// Only true is pushed. False adds nothing to the accumulation.
         /// </summary>
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             if (this.ReadBool(ref A_0))
             {
@@ -592,10 +592,10 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            this.AcceptWithFlags(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, this.operand);
+            this.AcceptOperand(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, this.operand);
         }
 
-        internal override bool AcceptsRange(int A_0)
+        internal override bool AcceptsArgumentIndex(int A_0)
         {
             return false;
         }
@@ -641,7 +641,7 @@ internal partial class FormulaNodes
                 {
                     A_1.method_1(A_0.get_Error());
                 }
-                if (this.NeedsArrayEvaluation(ref A_0, this.operand, A_1, 0))
+                if (this.method_56(ref A_0, this.operand, A_1, 0))
                 {
                     this.EvaluateArray(ref A_0, A_1);
                     return;
@@ -687,7 +687,7 @@ internal partial class FormulaNodes
             return 1.0;
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             if (this.ReadBool(ref A_0))
             {
@@ -697,7 +697,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            this.AcceptWithFlags(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, this.operand);
+            this.AcceptOperand(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, this.operand);
         }
 
         /// <summary>
@@ -744,7 +744,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.EvaluateRange(ref A_0, ref A_1.struct98_0);
+            this.EvaluateText(ref A_0, ref A_1.struct98_0);
             A_1.method_45();
         }
 
@@ -765,21 +765,21 @@ internal partial class FormulaNodes
         {
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.EvaluateRange(ref A_0, ref writer.struct98_0);
+            this.EvaluateText(ref A_0, ref writer.struct98_0);
             A_0.WriteCellResult(ref A_1, ref writer.struct98_0);
             A_0.PopLevel();
         }
 
-        internal override void EvaluateRange(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
         {
-            this.arguments[0].EvaluateRange(ref A_0, ref A_1);
+            this.arguments[0].EvaluateText(ref A_0, ref A_1);
             int count = (this.ArgumentCount() == 2) ? this.arguments[1].ReadIndexRange(ref A_0, 0, int.MaxValue) : 1;
             this.ApplyDimension(ref A_1, count);
         }
 
         internal override void Accept(CalcEngine A_0)
         {
-            this.AcceptWithFlags(A_0, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
+            this.method_50(A_0, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
         }
 
         private void ApplyDimension(ref CharBuffer A_0, int A_1)
@@ -818,7 +818,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.operand.EvaluateRange(ref A_0, ref A_1.struct98_0);
+            this.operand.EvaluateText(ref A_0, ref A_1.struct98_0);
             A_1.SetNumber(A_1.struct98_0.Length());
         }
 
@@ -839,7 +839,7 @@ internal partial class FormulaNodes
             // the caller's current result.
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.operand.EvaluateRange(ref A_0, ref writer.struct98_0);
+            this.operand.EvaluateText(ref A_0, ref writer.struct98_0);
             A_0.PopLevel();
             return writer.struct98_0.Length();
         }
@@ -876,7 +876,7 @@ internal partial class FormulaNodes
             return A_0.SafeNaturalLog(this.operand.ReadDouble(ref A_0));
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Stack.Push(A_0.SafeNaturalLog(this.operand.ReadDouble(ref A_0)));
         }
@@ -926,7 +926,7 @@ internal partial class FormulaNodes
             return A_0.SafeLog10(this.arguments[0].ReadDouble(ref A_0));
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             if (this.ArgumentCount() == 1)
             {
@@ -968,7 +968,7 @@ internal partial class FormulaNodes
             return A_0.SafeLog10(this.operand.ReadDouble(ref A_0));
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Stack.Push(A_0.SafeLog10(this.operand.ReadDouble(ref A_0)));
         }
@@ -1005,7 +1005,7 @@ internal partial class FormulaNodes
             return LogNormalFunction.ComputeLogNormal(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0));
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Stack.Push(LogNormalFunction.ComputeLogNormal(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
@@ -1070,7 +1070,7 @@ internal partial class FormulaNodes
             return LogNormalInvFunction.ComputeLogNormalDistribution(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0));
         }
 
-        internal override void Accumulate(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Stack.Push(LogNormalInvFunction.ComputeLogNormalDistribution(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }

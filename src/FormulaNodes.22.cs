@@ -150,7 +150,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.EvaluateValues(ref A_0, ref A_1.struct98_0);
+            this.EvaluateText(ref A_0, ref A_1.struct98_0);
             A_1.method_45();
         }
 
@@ -178,19 +178,19 @@ internal partial class FormulaNodes
         {
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.EvaluateValues(ref A_0, ref writer.struct98_0);
+            this.EvaluateText(ref A_0, ref writer.struct98_0);
             A_0.WriteCellResult(ref A_1, ref writer.struct98_0);
             A_0.PopLevel();
         }
 
-        internal override void EvaluateValues(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
         {
-            this.FirstArgument.EvaluateValues(ref A_0, ref A_1);
+            this.FirstArgument.EvaluateText(ref A_0, ref A_1);
             int num = this.SecondArgument.ReadIndex(ref A_0);
             int num2 = this.ThirdArgument.ReadIndex(ref A_0);
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.FourthArgument.EvaluateValues(ref A_0, ref writer.struct98_0);
+            this.FourthArgument.EvaluateText(ref A_0, ref writer.struct98_0);
             this.SliceValues(ref A_0, ref A_1, num, num2, ref writer.struct98_0);
             A_0.PopLevel();
         }
@@ -244,7 +244,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.First.EvaluateValues(ref A_0, ref A_1.struct98_0);
+            this.First.EvaluateText(ref A_0, ref A_1.struct98_0);
             A_1.method_45();
             A_0.RepeatText(ref A_1.struct98_0, this.Second.ReadDouble(ref A_0));
         }
@@ -267,15 +267,15 @@ internal partial class FormulaNodes
         {
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.First.EvaluateValues(ref A_0, ref writer.struct98_0);
+            this.First.EvaluateText(ref A_0, ref writer.struct98_0);
             A_0.RepeatText(ref writer.struct98_0, this.Second.ReadDouble(ref A_0));
             A_0.WriteCellResult(ref A_1, ref writer.struct98_0);
             A_0.PopLevel();
         }
 
-        internal override void EvaluateValues(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
         {
-            this.First.EvaluateValues(ref A_0, ref A_1);
+            this.First.EvaluateText(ref A_0, ref A_1);
             A_0.RepeatText(ref A_1, this.Second.ReadDouble(ref A_0));
         }
     }
@@ -288,7 +288,7 @@ internal partial class FormulaNodes
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
-            this.EvaluateValues(ref A_0, ref A_1.struct98_0);
+            this.EvaluateText(ref A_0, ref A_1.struct98_0);
             A_1.method_45();
         }
 
@@ -308,12 +308,12 @@ internal partial class FormulaNodes
         {
             A_0.PushLevel();
             ResultWriter writer = A_0.CurrentNode2();
-            this.EvaluateValues(ref A_0, ref writer.struct98_0);
+            this.EvaluateText(ref A_0, ref writer.struct98_0);
             A_0.WriteCellResult(ref A_1, ref writer.struct98_0);
             A_0.PopLevel();
         }
 
-        internal override void EvaluateValues(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
         {
             // The number is clamped to 0..3999 and the form option to 0..4.
             int num = this.arguments[0].ReadIndexRange(ref A_0, 0, 3999);
@@ -385,7 +385,7 @@ internal partial class FormulaNodes
             return A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
         }
@@ -439,7 +439,7 @@ internal partial class FormulaNodes
             return A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode);
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
         }
@@ -497,7 +497,7 @@ internal partial class FormulaNodes
             A_1.SetNumber((double)(A_0.RowBase() + 1));
         }
 
-        internal override void EvaluateStatement(ref CalcEngine.EvalState A_0)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
         {
             // The argument is popped before the no-argument check. For no arguments, a fresh level
             // is pushed to hold the result.
@@ -569,14 +569,14 @@ internal partial class FormulaNodes
             return writer.method_14();
         }
 
-        internal override void EvaluateStatement(ref CalcEngine.EvalState A_0)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
         {
             A_0.PopArgument();
             ResultWriter writer = A_0.CurrentNode2();
             writer.SetNumber(CountFunction2.CountCells(ref A_0, writer));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(this.ReadDouble(ref A_0));
         }
@@ -652,7 +652,7 @@ internal partial class FormulaNodes
             return A_0.Sign(this.operand.ReadDouble(ref A_0));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(A_0.Sign(this.operand.ReadDouble(ref A_0)));
         }
@@ -689,7 +689,7 @@ internal partial class FormulaNodes
             return A_0.SafeSin(this.operand.ReadDouble(ref A_0));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
         }
@@ -726,7 +726,7 @@ internal partial class FormulaNodes
             return A_0.SafeSinh(this.operand.ReadDouble(ref A_0));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
         }
@@ -763,7 +763,7 @@ internal partial class FormulaNodes
             return RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
@@ -837,7 +837,7 @@ internal partial class FormulaNodes
             this.EvaluatePair(ref A_0, A_1, this.arguments[0], this.arguments[1]);
         }
 
-        internal override void EvaluateStatement(ref CalcEngine.EvalState A_0)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
         {
             if (this.method_59(ref A_0, true))
             {
@@ -846,7 +846,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override bool IsArgumentReference(int A_0)
+        internal override bool AcceptsArgumentIndex(int A_0)
         {
             return A_0 == 1;
         }
@@ -1008,7 +1008,7 @@ internal partial class FormulaNodes
             return A_0.ValidateNumber(Math.Sqrt(this.operand.ReadDouble(ref A_0)));
         }
 
-        internal override void EvaluateToStack(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.struct85_0.method_2(Math.Sqrt(this.operand.ReadDouble(ref A_0)));
         }

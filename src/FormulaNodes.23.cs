@@ -11,10 +11,7 @@ internal partial class FormulaNodes
 	internal sealed class RatioFunction2 : BaseNode
 	{
 		internal RatioFunction2(ArgumentTypes.FunctionKind kind, FormulaNode value, FormulaNode mean, FormulaNode deviation) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, value, mean, deviation) { }
-		internal override int FunctionId
-		{
-			get { return 297; }
-		}
+		internal override int FunctionId() { return 297; }
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
 			writer.SetNumber(ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
@@ -31,7 +28,7 @@ internal partial class FormulaNodes
 		{
 			return ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state));
 		}
-		internal override void StoreResult(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
@@ -161,7 +158,7 @@ internal partial class FormulaNodes
 			EvaluateSnapshot(ref state, false);
 			return state.DateSerial;
 		}
-		internal override void EvaluateIsolated(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			// The iteration accumulators are shared with any enclosing aggregate. They are saved
 			// here and restored after the nested evaluation, so an outer computation continues
@@ -300,7 +297,7 @@ internal partial class FormulaNodes
 		internal TripleRangeFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, arguments, 120) { }
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			EvaluateIntoRange(ref state, ref writer.struct98_0);
+			EvaluateText(ref state, ref writer.struct98_0);
 			writer.method_45();
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -324,21 +321,21 @@ internal partial class FormulaNodes
 		{
 			state.PushLevel();
 			ResultWriter temp = state.CurrentNode2();
-			EvaluateIntoRange(ref state, ref temp.struct98_0);
+			EvaluateText(ref state, ref temp.struct98_0);
 			state.WriteCellResult(ref slot, ref temp.struct98_0);
 			state.PopLevel();
 		}
-		internal override void EvaluateIntoRange(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
-			arguments[0].EvaluateIntoRange(ref state, ref buffer);
+			arguments[0].EvaluateText(ref state, ref buffer);
 			// Each further argument is written into its own pushed level so the buffers do not
 			// overwrite each other. PopTwoLevels undoes both pushes.
 			state.PushLevel();
 			ResultWriter oldText = state.CurrentNode2();
-			arguments[1].EvaluateIntoRange(ref state, ref oldText.struct98_0);
+			arguments[1].EvaluateText(ref state, ref oldText.struct98_0);
 			state.PushLevel();
 			ResultWriter newText = state.CurrentNode2();
-			arguments[2].EvaluateIntoRange(ref state, ref newText.struct98_0);
+			arguments[2].EvaluateText(ref state, ref newText.struct98_0);
 			int instance = 1;
 			if(ArgumentCount() == 4)
 				instance = arguments[3].ReadIndex(ref state);
@@ -347,7 +344,7 @@ internal partial class FormulaNodes
 		}
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptArguments(engine, FunctionFlags.Text | FunctionFlags.flag_15, arguments);
+			method_50(engine, FunctionFlags.Text | FunctionFlags.flag_15, arguments);
 		}
 		private void CombineRanges(ref CalcEngine.EvalState state, ref CharBuffer text, ref CharBuffer oldText, ref CharBuffer newText, int instance)
 		{
@@ -593,11 +590,11 @@ internal partial class FormulaNodes
 			state.PopLevel();
 			return temp.NumericValue;
 		}
-		internal override void StoreResult(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(ReadDouble(ref state));
 		}
-		internal override bool AcceptsAnyArgument(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return true;
 		}
@@ -816,7 +813,7 @@ internal partial class FormulaNodes
 			int baseIndex = state.SlotIndex;
 			FormulaNode node = arguments[0];
 			node.Emit(ref state, writer);
-			bool needsArray = NeedsArrayEvaluation(ref state, node, writer, 0);
+			bool needsArray = method_56(ref state, node, writer, 0);
 			for(int i = 1; i < ArgumentCount(); i++)
 			{
 				state.PushLevel();
@@ -833,7 +830,7 @@ internal partial class FormulaNodes
 					slot.method_1(state.Error);
 					state.ClearError();
 				}
-				needsArray |= NeedsArrayEvaluation(ref state, node, slot, i);
+				needsArray |= method_56(ref state, node, slot, i);
 			}
 			// If any argument needs array evaluation, every prepared slot goes through range
 			// evaluation. Otherwise StoreError selects the branch directly from the slots starting
@@ -857,7 +854,7 @@ internal partial class FormulaNodes
 			state.PopLevel();
 			return temp.NumericValue;
 		}
-		internal override void StoreResult(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Stack.Push(ReadDouble(ref state));
 		}
@@ -893,7 +890,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Only the true-branch argument is treated as lazy.
 		/// </summary>
-		internal override bool IsLazyArgument(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index == 1;
 		}

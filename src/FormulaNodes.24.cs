@@ -32,7 +32,7 @@ internal partial class FormulaNodes
         {
             return state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0);
         }
-        internal override void StoreResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.struct85_0.method_2(state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
         }
@@ -76,7 +76,7 @@ internal partial class FormulaNodes
             state.PushLevel();
             state.CurrentNode2().method_13(true);
         }
-        internal override void StoreResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.struct85_0.method_2(1);
         }
@@ -120,7 +120,7 @@ internal partial class FormulaNodes
             state.PushLevel();
             state.CurrentNode2().SetNumber(state.get_TimeSerial());
         }
-        internal override void StoreResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.struct85_0.method_2(state.get_TimeSerial());
         }
@@ -208,7 +208,7 @@ internal partial class FormulaNodes
         {
             return FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2.0, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0);
         }
-        internal override void StoreResult(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             state.struct85_0.method_2(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2.0, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
         }
@@ -412,7 +412,7 @@ internal partial class FormulaNodes
         {
             this.ComputeTTest(ref state, state.get_Slots()[index], state.get_Slots()[index + 1], state.get_Slots()[index + 2].method_25(ref state), state.get_Slots()[index + 3].method_25(ref state), sink);
         }
-        internal override bool IsArgumentReference(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             // Only the tails and type arguments (index 2 and up) are not treated as references.
             // The two data arguments are treated as references.
@@ -661,7 +661,7 @@ internal partial class FormulaNodes
         {
             slot.method_114(ref state, this.ReadDouble(ref state));
         }
-        internal override bool IsArgumentReference(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return false;
         }
@@ -683,7 +683,7 @@ internal partial class FormulaNodes
         {
             // The operand is evaluated as a reference, then resolved with method_110 against the
             // workbook calculator before the writer is marked by method_45.
-            this.operand.EvaluateRef(ref state, ref writer.struct98_0);
+            this.operand.EvaluateText(ref state, ref writer.struct98_0);
             writer.struct98_0.method_110(state.GetWorkbookCalculator());
             writer.method_45();
         }
@@ -700,19 +700,19 @@ internal partial class FormulaNodes
         {
             state.PushLevel();
             FormulaNodes.ResultWriter writer = state.CurrentNode2();
-            this.operand.EvaluateRef(ref state, ref writer.struct98_0);
+            this.operand.EvaluateText(ref state, ref writer.struct98_0);
             writer.struct98_0.method_110(state.GetWorkbookCalculator());
             state.WriteCellResult(ref slot, ref writer.struct98_0);
             state.PopLevel();
         }
-        internal override void EvaluateRef(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
         {
-            this.operand.EvaluateRef(ref state, ref buffer);
+            this.operand.EvaluateText(ref state, ref buffer);
             buffer.ToUpper(state.GetWorkbookCalculator());
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.method_46(engine, FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15, this.operand);
+            this.AcceptOperand(engine, FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15, this.operand);
         }
 
     }

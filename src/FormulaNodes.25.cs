@@ -12,7 +12,7 @@ internal partial class FormulaNodes
             return ComputeWeibull(ref A_0, FirstArgument.ReadDouble(ref A_0), SecondArgument.ReadDouble(ref A_0), ThirdArgument.ReadDouble(ref A_0), FourthArgument.ReadBool(ref A_0));
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Accumulator.Add(ComputeWeibull(ref A_0, FirstArgument.ReadDouble(ref A_0), SecondArgument.ReadDouble(ref A_0), ThirdArgument.ReadDouble(ref A_0), FourthArgument.ReadBool(ref A_0)));
         }
@@ -164,7 +164,7 @@ internal partial class FormulaNodes
             ComputeTStatistic(ref A_0, A_0.get_Slots()[A_1], A_0.get_Slots()[A_1 + 1], (ArgumentCount() == 3) ? A_0.get_Slots()[A_1 + 2] : null, A_2);
         }
 
-        internal override bool IsArgumentReference(int A_0)
+        internal override bool AcceptsArgumentIndex(int A_0)
         {
             // Every argument except the first reports as a reference argument.
             return A_0 != 0;
@@ -357,14 +357,14 @@ internal partial class FormulaNodes
             return value;
         }
 
-        internal override void EmitValue(ref CalcEngine.EvalState A_0)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
         {
             A_0.PopArgument();
             A_0.PushLevel();
             A_0.CurrentNode2().SetNumber(value);
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Accumulator.Add(value);
         }
@@ -380,14 +380,14 @@ internal partial class FormulaNodes
             return A_0.Intern(A_0.Engine().GetInt(code));
         }
 
-        internal override void AppendFormula(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
         {
             FormulaNode.WritePrefix(A_1, ref A_2);
             A_2.AppendInt(code);
             FormulaNode.WriteSuffix(A_1, ref A_2);
         }
 
-        internal override void WriteToken(ref CalcEngine.EvalState A_0)
+        internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
         {
             A_0.Serializer.WriteKind(GetNodeType());
             A_0.Serializer.WriteUInt16(code);
@@ -395,7 +395,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            AcceptWithFlags(A_0, FunctionFlags.Constant | FunctionFlags.Number);
+            method_44(A_0, FunctionFlags.Constant | FunctionFlags.Number);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -490,7 +490,7 @@ internal partial class FormulaNodes
                 return 0d;
             }
 
-            internal override void PushValue(ref CalcEngine.EvalState A_0)
+            internal override void StoreNumber(ref CalcEngine.EvalState A_0)
             {
                 A_0.Accumulator.AddZero();
             }
@@ -523,13 +523,13 @@ internal partial class FormulaNodes
             operatorKind = A_1;
         }
 
-        internal override void AppendFormula(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
         {
-            First.AppendFormula(ref A_0, null, ref A_2);
+            First.WriteFormulaText(ref A_0, null, ref A_2);
             FormulaNode.WritePrefix(A_1, ref A_2);
             A_2.Append(OperatorText(ref A_0));
             FormulaNode.WriteSuffix(A_1, ref A_2);
-            Second.AppendFormula(ref A_0, null, ref A_2);
+            Second.WriteFormulaText(ref A_0, null, ref A_2);
         }
 
         internal override void Compile(ref CalcEngine.EvalState A_0, CodeSink A_1)
@@ -545,8 +545,8 @@ internal partial class FormulaNodes
                 // Two bytes are reserved for the length that is written back below.
                 A_0.Serializer.WriteZeros(2);
             }
-            First.WriteToken(ref A_0);
-            Second.WriteToken(ref A_0);
+            First.WriteBytecode(ref A_0);
+            Second.WriteBytecode(ref A_0);
             if (A_1 != null)
             {
                 A_1.WriteAttribute(ref A_0);
@@ -593,7 +593,7 @@ internal partial class FormulaNodes
             A_0.PopLevel();
         }
 
-        internal override void EmitValue(ref CalcEngine.EvalState A_0)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
         {
             A_0.PopArgument();
             // The right operand's result sits in the slot above the current one after the level is
@@ -724,7 +724,7 @@ internal partial class FormulaNodes
             return 1d;
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             // False adds nothing, so a sum counts only the comparisons that are true.
             if (ReadBool(ref A_0))
@@ -890,6 +890,15 @@ internal partial class FormulaNodes
         {
         }
 
+        /// <summary>
+        /// A missing argument has no text of its own, only the white space around it.
+        /// </summary>
+        internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+        {
+            FormulaNode.WritePrefix(parent, ref buffer);
+            FormulaNode.WriteSuffix(parent, ref buffer);
+        }
+
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
         {
             A_1.Reset();
@@ -949,11 +958,11 @@ internal partial class FormulaNodes
             A_0.CurrentNode2().Reset();
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
         }
 
-        internal override void AppendEmpty(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
         {
             // A missing argument contributes no text, so any prefix already in the buffer is
             // cleared.
@@ -971,7 +980,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            AcceptWithFlags(A_0, FunctionFlags.Constant);
+            method_44(A_0, FunctionFlags.Constant);
         }
     }
 
@@ -1004,7 +1013,7 @@ internal partial class FormulaNodes
             return A_0.ValidateNumber(left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Accumulator.Add(left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
@@ -1064,7 +1073,7 @@ internal partial class FormulaNodes
             return A_0.ValidateNumber(RightOperand().ReadDouble(ref A_0) * factor);
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Accumulator.Add(RightOperand().ReadDouble(ref A_0) * factor);
         }
@@ -1125,7 +1134,7 @@ internal partial class FormulaNodes
             return A_0.ValidateNumber(LeftOperand().ReadDouble(ref A_0) * factor);
         }
 
-        internal override void PushValue(ref CalcEngine.EvalState A_0)
+        internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
             A_0.Accumulator.Add(LeftOperand().ReadDouble(ref A_0) * factor);
         }

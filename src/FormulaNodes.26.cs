@@ -91,7 +91,7 @@ internal partial class FormulaNodes {
 			return this.reference.ReadDouble(ref state);
 		}
 
-		internal override void PushValue(ref CalcEngine.EvalState state) {
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state) {
 			this.reference.PushValue(ref state);
 		}
 
@@ -111,7 +111,7 @@ internal partial class FormulaNodes {
 			return this.reference.FormatName(qualify);
 		}
 
-		internal override void PushReference(ref CalcEngine.EvalState state) {
+		internal override void Visit(ref CalcEngine.EvalState state) {
 			this.reference.PushReference(ref state);
 		}
 
@@ -168,8 +168,8 @@ internal partial class FormulaNodes {
 		/// The base detach runs first so the use count read afterwards already reflects this
 		/// release.
 		/// </summary>
-		internal override void Detach(CalcEngine engine) {
-			base.Detach(engine);
+		internal override void vmethod_49(CalcEngine engine) {
+			base.vmethod_49(engine);
 			bool unused = this.GetUseCount() == 0u;
 			if (unused) {
 				this.reference.Drop();
@@ -327,7 +327,7 @@ internal partial class FormulaNodes {
 			}
 		}
 
-		internal override void PushValue(ref CalcEngine.EvalState state) {
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state) {
 			bool hasCell = this.cellReference != null;
 			if (hasCell) {
 				this.cellReference.PushValue(ref state);
@@ -377,7 +377,7 @@ internal partial class FormulaNodes {
 			return result;
 		}
 
-		internal override void PushReference(ref CalcEngine.EvalState state) {
+		internal override void Visit(ref CalcEngine.EvalState state) {
 			bool hasCell = this.cellReference != null;
 			if (hasCell) {
 				this.cellReference.PushReference(ref state);
@@ -453,8 +453,8 @@ internal partial class FormulaNodes {
 			}
 		}
 
-		internal override void Detach(CalcEngine engine) {
-			base.Detach(engine);
+		internal override void vmethod_49(CalcEngine engine) {
+			base.vmethod_49(engine);
 			bool unused = this.GetUseCount() == 0u;
 			if (unused) {
 				this.sheetReference.Drop();
@@ -611,14 +611,14 @@ internal partial class FormulaNodes {
 			return this.number;
 		}
 
-		internal override void PushValue(ref CalcEngine.EvalState state) {
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state) {
 			// The pending argument slot is replaced by a new level holding this number.
 			state.PopArgument();
 			state.PushLevel();
 			state.CurrentNode2().SetNumber(this.number);
 		}
 
-		internal override void PushNumber(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.valueStack.Push(this.number);
 		}
 
@@ -639,7 +639,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			this.UpdateFlags(engine, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Number);
+			this.method_44(engine, FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Number);
 		}
 
 		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer) {
@@ -701,7 +701,7 @@ internal partial class FormulaNodes {
 			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis);
 		}
 
-		internal override void WriteBytecodeTo(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
+		internal override void Compile(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
 			this.operand.WriteBytecode(ref state);
 			sink.WriteAttribute(ref state);
 			state.serializer.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Parenthesis);
@@ -759,7 +759,7 @@ internal partial class FormulaNodes {
 			return state.ValidateNumber(this.operand.ReadDouble(ref state) / 100.0);
 		}
 
-		internal override void PushNumber(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.valueStack.Push(this.operand.ReadDouble(ref state) / 100.0);
 		}
 
@@ -773,12 +773,12 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void Accept(CalcEngine engine) {
-			this.UpdateFlagsFrom(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, this.operand);
+			this.AcceptOperand(engine, FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15, this.operand);
 		}
 
-		internal override void PushOperand(ref CalcEngine.EvalState state) {
+		internal override void Visit(ref CalcEngine.EvalState state) {
 			state.PushArgument(this);
-			this.operand.PushOperand(ref state);
+			this.operand.Visit(ref state);
 		}
 
 		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer) {
@@ -795,7 +795,7 @@ internal partial class FormulaNodes {
 			state.serializer.WriteKind(this.GetNodeType());
 		}
 
-		internal override void WriteBytecodeTo(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
+		internal override void Compile(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink) {
 			this.operand.WriteBytecode(ref state);
 			sink.WriteAttribute(ref state);
 			state.serializer.WriteKind(this.GetNodeType());
@@ -826,7 +826,7 @@ internal partial class FormulaNodes {
 			return state.SafePower(this.left.ReadDouble(ref state), this.right.ReadDouble(ref state));
 		}
 
-		internal override void PushNumber(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.valueStack.Push(state.SafePower(this.left.ReadDouble(ref state), this.right.ReadDouble(ref state)));
 		}
 
@@ -873,7 +873,7 @@ internal partial class FormulaNodes {
 			return state.ValidateNumber(value * value * value);
 		}
 
-		internal override void PushNumber(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			double value = this.left.ReadDouble(ref state);
 			// Unlike the other paths, the cube pushed here is not validated.
 			state.valueStack.Push(value * value * value);
@@ -917,7 +917,7 @@ internal partial class FormulaNodes {
 			return state.SafePower(this.left.ReadDouble(ref state), this.exponent);
 		}
 
-		internal override void PushNumber(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.valueStack.Push(state.SafePower(this.left.ReadDouble(ref state), this.exponent));
 		}
 
@@ -959,7 +959,7 @@ internal partial class FormulaNodes {
 			return state.ValidateNumber(value * value);
 		}
 
-		internal override void PushNumber(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			double value = this.left.ReadDouble(ref state);
 			// The square pushed here is not validated, unlike the other paths.
 			state.valueStack.Push(value * value);

@@ -6,28 +6,28 @@ internal partial class FormulaNodes
 {
     internal sealed partial class SqrtRangeNode : OperatorNodeBase
     {
-        internal override void WriteTo(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
+        internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
             // Math.Sqrt returns NaN for a negative input. This path writes that value to the slot
             // directly, while EvaluateValue passes it through ValidateNumber.
-            slot.method_116(ref state, Math.Sqrt(this.class742_0.ReadDouble(ref state)));
+            slot.method_116(ref state, Math.Sqrt(this.left.ReadDouble(ref state)));
         }
 
-        internal override double EvaluateValue(ref CalcEngine.EvalState state)
+        internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
             // The square root goes through ValidateNumber before it is returned.
-            return state.ValidateNumber(Math.Sqrt(this.class742_0.ReadDouble(ref state)));
+            return state.ValidateNumber(Math.Sqrt(this.left.ReadDouble(ref state)));
         }
 
-        internal override void PushNumber(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(Math.Sqrt(this.class742_0.ReadDouble(ref state)));
+            state.struct85_0.method_2(Math.Sqrt(this.left.ReadDouble(ref state)));
         }
 
-        internal override FormulaNode Accept(NodeVisitor visitor)
+        internal override FormulaNode CloneWith(NodeVisitor visitor)
         {
-            FormulaNode left = this.class742_0;
-            FormulaNode right = this.class742_1;
+            FormulaNode left = this.left;
+            FormulaNode right = this.right;
             if (!visitor.VisitOperands(ref left, ref right))
             {
                 return this;
@@ -54,10 +54,10 @@ internal partial class FormulaNodes
             // own writer on a pushed level, the two areas are unioned into the caller's writer,
             // and then the level is popped. Popping before the union would leave rightWriter
             // invalid.
-            this.class742_0.BindTo(ref state, writer);
+            this.First.BindTo(ref state, writer);
             state.PushLevel();
             ResultWriter rightWriter = state.CurrentNode2();
-            this.class742_1.BindTo(ref state, rightWriter);
+            this.Second.BindTo(ref state, rightWriter);
             writer.UnionAreas(ref state, writer, rightWriter);
             state.PopLevel();
         }
@@ -66,15 +66,15 @@ internal partial class FormulaNodes
         {
             // Emit follows the same order as BindTo: left into the caller's writer, right into a
             // pushed level, union, then pop.
-            this.class742_0.Emit(ref state, writer);
+            this.First.Emit(ref state, writer);
             state.PushLevel();
             ResultWriter rightWriter = state.CurrentNode2();
-            this.class742_1.Emit(ref state, rightWriter);
+            this.Second.Emit(ref state, rightWriter);
             writer.UnionAreas(ref state, writer, rightWriter);
             state.PopLevel();
         }
 
-        internal override void PushRangeReference(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
             // The right operand's argument and level are popped first. The union then combines the
             // now-current writer with the slot one above it, which still holds the right operand's
@@ -87,8 +87,8 @@ internal partial class FormulaNodes
 
         internal override FormulaNode CloneWith(NodeVisitor visitor)
         {
-            FormulaNode left = this.class742_0;
-            FormulaNode right = this.class742_1;
+            FormulaNode left = this.First;
+            FormulaNode right = this.Second;
             if (!visitor.VisitOperands(ref left, ref right))
             {
                 return this;
@@ -109,7 +109,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine engine)
         {
-            this.method_47(engine, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, this.class742_0, this.class742_1);
+            this.AcceptOperands(engine, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, this.First, this.Second);
         }
 
         protected override string OperatorText(ref CalcEngine.EvalState state)
@@ -117,11 +117,11 @@ internal partial class FormulaNodes
             return ":";
         }
 
-        internal override void AppendFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
         {
             int start = buffer.Length();
-            this.class742_0.vmethod_52(ref state, null, ref buffer);
-            smethod_8(parent, ref buffer);
+            this.First.WriteFormulaText(ref state, null, ref buffer);
+            WritePrefix(parent, ref buffer);
             buffer.Append(this.OperatorText(ref state));
             int operatorEnd = buffer.Length();
             // SpillColumn points at the operator end while the right operand is written. It is
@@ -129,12 +129,12 @@ internal partial class FormulaNodes
             // changed value.
             int savedSpillColumn = state.SpillColumn;
             state.SpillColumn = operatorEnd;
-            smethod_7(parent, ref buffer);
-            this.class742_1.vmethod_52(ref state, null, ref buffer);
+            WriteSuffix(parent, ref buffer);
+            this.Second.WriteFormulaText(ref state, null, ref buffer);
             // Only when an operand is deferred, the rendered text from start to end is parsed
             // again. If the whole text reads as one A1 reference, the right operand is wrapped in
             // parentheses.
-            if (this.class742_0.IsDeferred() || this.class742_1.IsDeferred())
+            if (this.First.IsDeferred() || this.Second.IsDeferred())
             {
                 FormulaCursor cursor = new FormulaCursor(state.GetActiveCalculator(), buffer, start, buffer.Length());
                 CellRange range;
@@ -313,7 +313,7 @@ internal partial class FormulaNodes
             return this.GetCellSource(ref state).method_77(ref state);
         }
 
-        internal override void PushCellValue(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
             // Kinds other than const_55 push a new level holding the cell location. Only const_55
             // reads the cell's value through the run store.
@@ -329,12 +329,12 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void CommitCell(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             this.GetCellSource(ref state).method_66(ref state);
         }
 
-        internal override void ApplyText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
         {
             this.GetCellSource(ref state).method_81(ref state, ref buffer);
         }
@@ -446,17 +446,17 @@ internal partial class FormulaNodes
             return sheet;
         }
 
-        internal override void FormatReference(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
         {
-            smethod_8(parent, ref buffer);
+            WritePrefix(parent, ref buffer);
             // The absolute flags are passed negated because the writer takes "is absolute" where
             // this node stores "is relative".
             state.Book.method_59(this.GetRowIndex(ref state), this.GetColumnIndex(ref state), state.RowBase(), state.CurrentRow(), !this.isRowRelative, !this.isColumnRelative, false, false, state.ReferenceMode, ref buffer);
             this.method_60(ref state, ref buffer);
-            smethod_7(parent, ref buffer);
+            WriteSuffix(parent, ref buffer);
         }
 
-        internal override void SaveReference(ref CalcEngine.EvalState state)
+        internal override void WriteBytecode(ref CalcEngine.EvalState state)
         {
             ArgumentTypes.FunctionKind kind = this.GetNodeType();
             int rowValue = this.row;
@@ -555,14 +555,14 @@ internal partial class FormulaNodes
             return result;
         }
 
-        protected override FormulaNode RebuildWithType(ref CalcEngine.CellLocation location, ArgumentTypes.FunctionKind kind)
+        protected override FormulaNode CreateNode(ref CalcEngine.CellLocation location, ArgumentTypes.FunctionKind kind)
         {
             return location.GetEngine().CreateReference(kind, location.GetCurrentRef(), this.row, this.isRowRelative, (int)this.column, this.isColumnRelative, location.IsComplete());
         }
 
         protected RunStore GetCellSource(ref CalcEngine.EvalState state)
         {
-            return state.struct67_0.method_1(state.get_Formula().GetColumnRuns(this.GetColumnIndex(ref state)), this.GetRowIndex(ref state));
+            return state.Cursor.WithPosition(state.get_Formula().GetColumnRuns(this.GetColumnIndex(ref state)), this.GetRowIndex(ref state));
         }
 
         protected WorksheetBase GetCurrentSheet(ref CalcEngine.EvalState state)
@@ -695,12 +695,12 @@ internal partial class FormulaNodes
             return this.GetSheetCellSource(ref state).method_77(ref state);
         }
 
-        internal override void CommitCell(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             this.GetSheetCellSource(ref state).method_66(ref state);
         }
 
-        internal override void ApplyText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
         {
             this.GetSheetCellSource(ref state).method_81(ref state, ref buffer);
         }
@@ -751,7 +751,7 @@ internal partial class FormulaNodes
 
         protected RunStore GetSheetCellSource(ref CalcEngine.EvalState state)
         {
-            return state.struct67_0.method_1(this.sheet.GetColumnRuns(this.GetSheetColumnIndex(ref state)), this.GetSheetRowIndex(ref state));
+            return state.Cursor.WithPosition(this.sheet.GetColumnRuns(this.GetSheetColumnIndex(ref state)), this.GetSheetRowIndex(ref state));
         }
 
         protected WorksheetBase GetSheetHandle(ref CalcEngine.EvalState state)
@@ -835,19 +835,19 @@ internal partial class FormulaNodes
             return this.GetOffsetCellSource(ref state).method_77(ref state);
         }
 
-        internal override void CommitCell(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             this.GetOffsetCellSource(ref state).method_66(ref state);
         }
 
-        internal override void ApplyText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
         {
             this.GetOffsetCellSource(ref state).method_81(ref state, ref buffer);
         }
 
         protected RunStore GetOffsetCellSource(ref CalcEngine.EvalState state)
         {
-            return state.struct67_0.method_1(this.GetSheetHandle(ref state).GetColumnRuns(this.GetOffsetColumnIndex(ref state)), this.GetOffsetRowIndex(ref state));
+            return state.Cursor.WithPosition(this.GetSheetHandle(ref state).GetColumnRuns(this.GetOffsetColumnIndex(ref state)), this.GetOffsetRowIndex(ref state));
         }
 
         protected int GetOffsetColumnIndex(ref CalcEngine.EvalState state)
@@ -1026,7 +1026,7 @@ internal partial class FormulaNodes
             return this.GetNameCellSource(ref state).method_77(ref state);
         }
 
-        internal override void PushCellValue(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
             // Here the value-reading kind is const_68. Other kinds push a level initialized from
             // the name target.
@@ -1042,7 +1042,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void CommitCell(ref CalcEngine.EvalState state)
+        internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
             // This follows the same split as WriteBack: without a resolved sheet, the bounds are
             // set and the name target commits.
@@ -1057,7 +1057,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void ApplyText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
         {
             this.GetNameCellSource(ref state).method_81(ref state, ref buffer);
         }
@@ -1097,7 +1097,7 @@ internal partial class FormulaNodes
             return result;
         }
 
-        internal override void ReleaseNameCell(ref CalcEngine.EvalState state)
+        internal override void Visit(ref CalcEngine.EvalState state)
         {
             this.nameTarget.method_32(ref state, this.GetRowIndex(ref state), this.GetColumnIndex(ref state));
         }
@@ -1145,9 +1145,9 @@ internal partial class FormulaNodes
             return item != null && item == this.nameTarget.method_28();
         }
 
-        internal override void RegisterNameCell(CalcEngine engine)
+        internal override void vmethod_49(CalcEngine engine)
         {
-            base.RegisterNameCell(engine);
+            base.vmethod_49(engine);
             // This check runs after the base call, so the name target is notified only when the
             // use count is zero at that point.
             if (this.GetUseCount() == 0u)
@@ -1156,19 +1156,19 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void FormatReference(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
         {
-            smethod_8(parent, ref buffer);
+            WritePrefix(parent, ref buffer);
             // The coordinate text is appended only when the name target reports that it should be,
             // and it is written without parent parentheses.
             if (this.nameTarget.method_42(ref state, ref buffer))
             {
-                base.FormatReference(ref state, null, ref buffer);
+                base.WriteFormulaText(ref state, null, ref buffer);
             }
-            smethod_7(parent, ref buffer);
+            WriteSuffix(parent, ref buffer);
         }
 
-        internal override void SaveReference(ref CalcEngine.EvalState state)
+        internal override void WriteBytecode(ref CalcEngine.EvalState state)
         {
             int rowValue = this.row;
             int columnValue = (int)this.column;

@@ -5,7 +5,7 @@ using System.Threading;
 	{
 		internal partial class NamedReference : CellReference2
 		{
-			protected override FormulaNode RebuildWithType(ref CalcEngine.CellLocation A_0, ArgumentTypes.FunctionKind A_1)
+			protected override FormulaNode CreateNode(ref CalcEngine.CellLocation A_0, ArgumentTypes.FunctionKind A_1)
 			{
 				return A_0.GetEngine().CreateCellRef(A_1, nameTarget, base.Row(), base.isRowRelative, base.Column(), base.isColumnRelative, A_0.IsComplete());
 			}
@@ -71,12 +71,12 @@ using System.Threading;
 				return 0.0;
 			}
 
-			internal override void ReturnError(ref CalcEngine.EvalState A_0)
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
 				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
 			}
 
-			internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
 				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
 				A_1.SetLength(0);
@@ -98,15 +98,15 @@ using System.Threading;
 				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error);
 			}
 
-			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
-				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+				FormulaNodes.FormulaNode.WritePrefix(A_1, ref A_2);
 				A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
 				base.method_60(ref A_0, ref A_2);
-				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+				FormulaNodes.FormulaNode.WriteSuffix(A_1, ref A_2);
 			}
 
-			internal override void Encode(ref CalcEngine.EvalState A_0)
+			internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 			{
 				A_0.struct52_1.WriteKind(this.GetNodeType());
 				// The 4 is written after the kind in the same way in SheetErrorNode.Encode, so the
@@ -174,12 +174,12 @@ using System.Threading;
 				return 0.0;
 			}
 
-			internal override void ReturnError(ref CalcEngine.EvalState A_0)
+			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
 				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
 			}
 
-			internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
 				A_0.set_Error(SpreadsheetGear.ValueError.Ref);
 				A_1.SetLength(0);
@@ -207,19 +207,19 @@ using System.Threading;
 				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error);
 			}
 
-			internal override void Unregister(CalcEngine A_0)
+			internal override void vmethod_49(CalcEngine A_0)
 			{
 				// The base runs first so that the use count is already lowered when it is tested.
-				base.Unregister(A_0);
+				base.vmethod_49(A_0);
 				if (this.GetUseCount() == 0u)
 				{
 					this.sheet.method_21();
 				}
 			}
 
-			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
-				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+				FormulaNodes.FormulaNode.WritePrefix(A_1, ref A_2);
 				// The #REF! text is written only when method_42 returns true after writing the
 				// sheet part.
 				if (this.sheet.method_42(ref A_0, ref A_2))
@@ -227,10 +227,10 @@ using System.Threading;
 					A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
 				}
 				base.method_60(ref A_0, ref A_2);
-				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+				FormulaNodes.FormulaNode.WriteSuffix(A_1, ref A_2);
 			}
 
-			internal override void Encode(ref CalcEngine.EvalState A_0)
+			internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 			{
 				A_0.struct52_1.WriteKind(this.GetNodeType());
 				A_0.struct52_1.method_4(this.sheet);
@@ -348,7 +348,7 @@ using System.Threading;
 				return A_0.GetNumericValue(ref this.value);
 			}
 
-			internal override void PushValue(ref CalcEngine.EvalState A_0)
+			internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
 			{
 				// Replaces the current argument with a new level that holds this text.
 				A_0.PopArgument();
@@ -361,7 +361,7 @@ using System.Threading;
 				A_0.struct85_0.method_2(A_0.GetNumericValue(ref this.value));
 			}
 
-			internal override void StoreToArray(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+			internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 			{
 				A_1.Assign(ref this.value);
 			}
@@ -392,14 +392,14 @@ using System.Threading;
 				return this.value;
 			}
 
-			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
-				FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+				FormulaNodes.FormulaNode.WritePrefix(A_1, ref A_2);
 				A_2.AppendQuoted(ref this.value);
-				FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+				FormulaNodes.FormulaNode.WriteSuffix(A_1, ref A_2);
 			}
 
-			internal override void Encode(ref CalcEngine.EvalState A_0)
+			internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 			{
 				A_0.struct52_1.WriteKind(this.GetNodeType());
 				A_0.struct52_1.WriteString(ref this.value, true);
@@ -445,7 +445,7 @@ using System.Threading;
 					A_1.method_109(A_0.Book);
 				}
 
-				internal override void StoreToArray(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+				internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 				{
 					A_1.SetLength(0);
 				}
@@ -494,7 +494,7 @@ using System.Threading;
 
 			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
 			{
-				A_1.method_54(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				A_1.method_54(ref A_0, this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override void ApplyPair(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2, FormulaNodes.ResultSink A_3)
@@ -504,7 +504,7 @@ using System.Threading;
 
 			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
 			{
-				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				double num = A_0.ValidateNumber(this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 				return global::MathHelper.CompareRounded(ref num, ref A_1);
 			}
 
@@ -514,7 +514,7 @@ using System.Threading;
 			/// </summary>
 			internal override int ReadLength(ref CalcEngine.EvalState A_0)
 			{
-				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				double num = A_0.ValidateNumber(this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 				if (num > 0.0)
 				{
 					return 1;
@@ -528,17 +528,17 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_116(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				A_1.method_116(ref A_0, this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
 			{
-				return A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				return A_0.ValidateNumber(this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(this.class742_0.ReadDouble(ref A_0) - this.class742_1.ReadDouble(ref A_0));
+				A_0.struct85_0.method_2(this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 			}
 
 			/// <summary>
@@ -547,8 +547,8 @@ using System.Threading;
 			/// </summary>
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				FormulaNode first = this.class742_0;
-				FormulaNode second = this.class742_1;
+				FormulaNode first = this.left;
+				FormulaNode second = this.right;
 				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
@@ -556,7 +556,7 @@ using System.Threading;
 				return A_0.Intern(new SubtractNode(first, second));
 			}
 
-			protected override string GetOperatorSymbol(ref CalcEngine.EvalState A_0)
+			protected override string OperatorText(ref CalcEngine.EvalState A_0)
 			{
 				return "-";
 			}
@@ -584,7 +584,7 @@ using System.Threading;
 				// SubtractRounded reports through A_0.DateSerial rather than a return value. The
 				// result must therefore be read right after the call, before anything else reuses
 				// that field.
-				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				SubtractRounded(ref A_0, this.left.ReadDouble(ref A_0), this.right.ReadDouble(ref A_0));
 				A_1.SetNumber(A_0.DateSerial);
 			}
 
@@ -603,26 +603,26 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				SubtractRounded(ref A_0, this.left.ReadDouble(ref A_0), this.right.ReadDouble(ref A_0));
 				A_1.method_113(ref A_0);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
 			{
-				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				SubtractRounded(ref A_0, this.left.ReadDouble(ref A_0), this.right.ReadDouble(ref A_0));
 				return A_0.DateSerial;
 			}
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				SubtractRounded(ref A_0, this.class742_0.ReadDouble(ref A_0), this.class742_1.ReadDouble(ref A_0));
+				SubtractRounded(ref A_0, this.left.ReadDouble(ref A_0), this.right.ReadDouble(ref A_0));
 				A_0.struct85_0.method_2(A_0.DateSerial);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				FormulaNode first = this.class742_0;
-				FormulaNode second = this.class742_1;
+				FormulaNode first = this.left;
+				FormulaNode second = this.right;
 				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
@@ -630,7 +630,7 @@ using System.Threading;
 				return A_0.Intern(new RoundedSubtractNode(first, second));
 			}
 
-			protected override string GetOperatorSymbol(ref CalcEngine.EvalState A_0)
+			protected override string OperatorText(ref CalcEngine.EvalState A_0)
 			{
 				return "-";
 			}
@@ -684,7 +684,7 @@ using System.Threading;
 
 			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
 			{
-				A_1.method_54(ref A_0, this.constant - this.class742_1.ReadDouble(ref A_0));
+				A_1.method_54(ref A_0, this.constant - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override void EvaluateWith(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultSink A_2)
@@ -696,28 +696,28 @@ using System.Threading;
 			{
 				// Only the right operand is varied, because the left side is fixed by the
 				// constant.
-				base.EvaluateSingle(ref A_0, A_1, this.class742_1);
+				base.EvaluateSingle(ref A_0, A_1, this.right);
 			}
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_116(ref A_0, this.constant - this.class742_1.ReadDouble(ref A_0));
+				A_1.method_116(ref A_0, this.constant - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
 			{
-				return A_0.ValidateNumber(this.constant - this.class742_1.ReadDouble(ref A_0));
+				return A_0.ValidateNumber(this.constant - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(this.constant - this.class742_1.ReadDouble(ref A_0));
+				A_0.struct85_0.method_2(this.constant - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				FormulaNode first = this.class742_0;
-				FormulaNode second = this.class742_1;
+				FormulaNode first = this.left;
+				FormulaNode second = this.right;
 				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
@@ -744,7 +744,7 @@ using System.Threading;
 
 			internal override void BindTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
 			{
-				A_1.method_54(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.constant);
+				A_1.method_54(ref A_0, this.left.ReadDouble(ref A_0) - this.constant);
 			}
 
 			internal override void EvaluateWith(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultSink A_2)
@@ -756,34 +756,34 @@ using System.Threading;
 			{
 				// Only the left operand is varied, because the right side is fixed by the
 				// constant.
-				base.EvaluateSingle(ref A_0, A_1, this.class742_0);
+				base.EvaluateSingle(ref A_0, A_1, this.left);
 			}
 
 			internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
 			{
-				double num = A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.constant);
+				double num = A_0.ValidateNumber(this.left.ReadDouble(ref A_0) - this.constant);
 				return global::MathHelper.CompareRounded(ref num, ref A_1);
 			}
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_116(ref A_0, this.class742_0.ReadDouble(ref A_0) - this.constant);
+				A_1.method_116(ref A_0, this.left.ReadDouble(ref A_0) - this.constant);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
 			{
-				return A_0.ValidateNumber(this.class742_0.ReadDouble(ref A_0) - this.constant);
+				return A_0.ValidateNumber(this.left.ReadDouble(ref A_0) - this.constant);
 			}
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(this.class742_0.ReadDouble(ref A_0) - this.constant);
+				A_0.struct85_0.method_2(this.left.ReadDouble(ref A_0) - this.constant);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
-				FormulaNode first = this.class742_0;
-				FormulaNode second = this.class742_1;
+				FormulaNode first = this.left;
+				FormulaNode second = this.right;
 				if (!A_0.VisitOperands(ref first, ref second))
 				{
 					return this;
@@ -904,7 +904,7 @@ using System.Threading;
 				this.WriteRangeToBuffer(ref A_0, ref A_1);
 			}
 
-			internal override void PushValue(ref CalcEngine.EvalState A_0)
+			internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
 			{
 				// The range result is written into the current argument slot before that argument
 				// is popped and the state is reset.
@@ -946,7 +946,7 @@ using System.Threading;
 				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_15);
 			}
 
-			internal override void Register(ref CalcEngine.EvalState A_0)
+			internal override void Visit(ref CalcEngine.EvalState A_0)
 			{
 				A_0.PopArgument();
 				A_0.PushArgument(this);
@@ -956,7 +956,7 @@ using System.Threading;
 			{
 			}
 
-			internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+			internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 			{
 				CalculationSettings settings = A_0.GetActiveCalculator();
 				A_2.Append(settings.TableFunctionName);
@@ -1106,7 +1106,7 @@ using System.Threading;
 						return true;
 					}
 				}
-				A_0.struct67_0.method_1(A_1.GetColumnRuns(A_2.Column()), A_2.Row()).method_92(ref A_0, ref A_3.method_50()[A_3.method_53()]);
+				A_0.Cursor.WithPosition(A_1.GetColumnRuns(A_2.Column()), A_2.Row()).method_92(ref A_0, ref A_3.method_50()[A_3.method_53()]);
 				// Clears the flag for the cursor's column after its value is written.
 				A_1.SetRowFlag(A_3.method_58(), false);
 				return false;
@@ -1171,7 +1171,7 @@ using System.Threading;
 						cursor.method_37(ref A_0);
 						return;
 					}
-					A_0.struct67_0.method_5(cursor.method_54(), cursor.method_55());
+					A_0.Cursor.SetPositionOn(cursor.method_54(), cursor.method_55());
 					if (!cursor.method_56(ref A_0))
 					{
 						A_0.UnwindOpsTo(count);

@@ -57,7 +57,7 @@ internal partial class FormulaNodes
 				// the run store is left untouched.
 				if (this.source.Row() != this.target.Row() || this.source.Column() != this.target.Column())
 				{
-					RunStore store = this.sheet.GetRunStore(this.target.Column());
+					RunStore store = this.sheet.GetColumnRuns(this.target.Column());
 					// Fills the filter with the target row's run state. Restore later hands this
 					// same filter back to RestoreRun, so it must not be cleared or overwritten
 					// between Acquire and Restore.
@@ -65,7 +65,7 @@ internal partial class FormulaNodes
 					if (this.filter.Kind == RunStore.RunKind.Formula)
 					{
 						int index = this.filter.Slot.SlotIndex();
-						RunStore.RunBounds[] bounds = this.sheet.RunBoundsTable();
+						RunStore.RunBounds[] bounds = this.sheet.method_69();
 						this.block = bounds[index].method_35();
 						// A pending bounds entry is normalized before an item is removed, so that
 						// RemoveItem works on a settled block.
@@ -76,7 +76,7 @@ internal partial class FormulaNodes
 						// Restore runs once per Acquire.
 						this.block.RemoveItem(store.GetCellInfo(this.target.Row()));
 					}
-					store.CopyRangeTo(this.sheet.GetRunStore(this.source.Column()), this.source.Row(), this.target.Row(), 1, 1, true, false, null, false, false, true);
+					store.CopyRangeTo(this.sheet.GetColumnRuns(this.source.Column()), this.source.Row(), this.target.Row(), 1, 1, true, false, null, false, false, true);
 				}
 			}
 
@@ -84,7 +84,7 @@ internal partial class FormulaNodes
 			{
 				if (this.source.Row() != this.target.Row() || this.source.Column() != this.target.Column())
 				{
-					RunStore store = this.sheet.GetRunStore(this.target.Column());
+					RunStore store = this.sheet.GetColumnRuns(this.target.Column());
 					// The run is restored first, so the cursor read below points at the restored
 					// cell when it is appended back into the block.
 					store.SetCell(this.target.Row(), ref this.filter, true, false, false);
@@ -169,25 +169,25 @@ internal partial class FormulaNodes
 			return this.operand.Resolve(ref state, index, mode);
 		}
 
-		internal override void AppendFormula(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
 		{
-			FormulaNode.WriteLeadingSpace(parent, ref buffer);
+			FormulaNode.WritePrefix(parent, ref buffer);
 			buffer.Append(GetSymbol(ref state));
-			FormulaNode.WriteTrailingSpace(parent, ref buffer);
+			FormulaNode.WriteSuffix(parent, ref buffer);
 			// The operand gets a null parent, so it writes no leading or trailing space of its own
 			// after the symbol.
-			this.operand.AppendFormula(ref state,  null, ref buffer);
+			this.operand.WriteFormulaText(ref state,  null, ref buffer);
 		}
 
-		internal override void AppendTo(ref CalcEngine.EvalState state)
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
-			this.operand.AppendTo(ref state);
+			this.operand.WriteBytecode(ref state);
 			state.serializer.WriteKind(GetNodeType());
 		}
 
-		internal override void AppendWithContext(ref CalcEngine.EvalState state, CodeSink sink)
+		internal override void Compile(ref CalcEngine.EvalState state, CodeSink sink)
 		{
-			this.operand.AppendTo(ref state);
+			this.operand.WriteBytecode(ref state);
 			sink.WriteAttribute(ref state);
 			state.serializer.WriteKind(GetNodeType());
 		}
@@ -197,10 +197,10 @@ internal partial class FormulaNodes
 			EvaluateSingle(ref state, result, this.operand);
 		}
 
-		internal override void Accept(ref CalcEngine.EvalState state)
+		internal override void Visit(ref CalcEngine.EvalState state)
 		{
 			state.PushArgument(this);
-			this.operand.Accept(ref state);
+			this.operand.Visit(ref state);
 		}
 	}
 
@@ -246,7 +246,7 @@ internal partial class FormulaNodes
 			return 0;
 		}
 
-		internal override void NegateInPlace(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			double d = this.operand.ReadDouble(ref state);
 			// Nothing is pushed for zero. The caller must treat a missing push as zero.
@@ -288,28 +288,28 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			left.BindTo(ref state, result);
+			First.BindTo(ref state, result);
 			// The right operand is bound on a fresh level so it does not overwrite the left result
 			// in place. PopLevel must come after MergeWith, because the second writer belongs to
 			// that level.
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
-			right.BindTo(ref state, second);
+			Second.BindTo(ref state, second);
 			result.MergeWith(ref state, second);
 			state.PopLevel();
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			left.Emit(ref state, result);
+			First.Emit(ref state, result);
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
-			right.Emit(ref state, second);
+			Second.Emit(ref state, second);
 			result.MergeWith(ref state, second);
 			state.PopLevel();
 		}
 
-		internal override void ReduceOperands(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			// This pops the level pushed for the right operand. The right result is then read from
 			// the slot one above the current index and merged into the current writer.
@@ -320,8 +320,8 @@ internal partial class FormulaNodes
 
 		internal override FormulaNode CloneWith(NodeVisitor visitor)
 		{
-			FormulaNode newLeft = left;
-			FormulaNode newRight = right;
+			FormulaNode newLeft = First;
+			FormulaNode newRight = Second;
 			if (!visitor.VisitOperands(ref newLeft, ref newRight))
 				return this;
 			return visitor.Intern(new BinaryOperatorNode(GetNodeType(), newLeft, newRight));
@@ -337,12 +337,12 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			AcceptOperands(engine, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, left, right);
+			AcceptOperands(engine, FunctionFlags.flag_4 | FunctionFlags.flag_12 | FunctionFlags.flag_15, First, Second);
 		}
 
 		protected override string OperatorText(ref CalcEngine.EvalState state)
 		{
-			return state.GetActiveCalculator().ListSeparator();
+			return state.GetActiveCalculator().ListSeparator().ToString();
 		}
 	}
 
@@ -389,9 +389,9 @@ internal partial class FormulaNodes
 			return this.operand.ReadDouble(ref state);
 		}
 
-		internal override void FillBuffer(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
-			this.operand.FillBuffer(ref state, ref buffer);
+			this.operand.EvaluateText(ref state, ref buffer);
 		}
 
 		internal override FormulaNode CloneWith(NodeVisitor visitor)
@@ -409,9 +409,9 @@ internal partial class FormulaNodes
 			this.flags = this.operand.GetFlags();
 		}
 
-		internal override void Accept(ref CalcEngine.EvalState state)
+		internal override void Visit(ref CalcEngine.EvalState state)
 		{
-			this.operand.Accept(ref state);
+			this.operand.Visit(ref state);
 		}
 
 		protected override string GetSymbol(ref CalcEngine.EvalState state)
@@ -892,9 +892,9 @@ internal partial class FormulaNodes
 
 		internal int CompareErrorCode(ref CalcEngine.EvalState state, int code)
 		{
-			if (RunStore.IsBooleanCode(code))
-				return CompareBool(ref state, RunStore.ToBoolean(code));
-			SpreadsheetGear.ValueError error = RunStore.ToError(code);
+			if (RunStore.IsTrueOrFalse(code))
+				return CompareBool(ref state, RunStore.IsNonZero(code));
+			SpreadsheetGear.ValueError error = RunStore.ToValueError(code);
 			state.set_Error(error);
 			return CompareError(ref state, error);
 		}

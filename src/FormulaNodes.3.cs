@@ -315,12 +315,12 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// The target is visited only while this node has no uses yet.
 		/// </summary>
-		internal override void MarkAccessed(CalcEngine engine)
+		internal override void vmethod_49(CalcEngine engine)
 		{
-			base.MarkAccessed(engine);
+			base.vmethod_49(engine);
 			if (this.GetUseCount() == 0u)
 			{
-				this.targetNode.MarkAccessed(engine);
+				this.targetNode.vmethod_49(engine);
 			}
 		}
 

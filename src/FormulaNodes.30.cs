@@ -423,11 +423,11 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.ErrorValue:
                         return BoxCache.BoxValueError(this.method_0());
                     case FormulaNodes.ArgumentKind.SheetCell:
-                        return this.ResolveCell(ref A_0).method_97(A_0.struct67_0.int_0);
+                        return this.ResolveCell(ref A_0).method_97(A_0.Cursor.Position);
                     case FormulaNodes.ArgumentKind.Union2:
-                        return this.ResolveErrorReference(ref A_0).method_97(A_0.struct67_0.int_0);
+                        return this.ResolveErrorReference(ref A_0).method_97(A_0.Cursor.Position);
                     case FormulaNodes.ArgumentKind.SheetArea:
-                        return this.ResolveRange(ref A_0).method_97(A_0.struct67_0.int_0);
+                        return this.ResolveRange(ref A_0).method_97(A_0.Cursor.Position);
                     case FormulaNodes.ArgumentKind.Reference:
                         return BoxCache.BoxValueError(ValueError.Ref);
                     case FormulaNodes.ArgumentKind.Array2:

@@ -925,7 +925,7 @@ internal partial class FormulaNodes
 					}
 					case FormulaNodes.ArgumentKind.SheetCell:
 					{
-						object obj = value.ResolveCell(ref engine.Context.struct84_0).method_97(engine.Context.struct84_0.struct67_0.int_0);
+						object obj = value.ResolveCell(ref engine.Context.struct84_0).method_97(engine.Context.struct84_0.Cursor.Position);
 						bool flag3 = obj != null;
 						if (flag3)
 						{
@@ -935,7 +935,7 @@ internal partial class FormulaNodes
 					}
 					case FormulaNodes.ArgumentKind.SheetArea:
 					{
-						object obj2 = value.ResolveRange(ref engine.Context.struct84_0).method_97(engine.Context.struct84_0.struct67_0.int_0);
+						object obj2 = value.ResolveRange(ref engine.Context.struct84_0).method_97(engine.Context.struct84_0.Cursor.Position);
 						bool flag4 = obj2 != null;
 						if (flag4)
 						{

@@ -318,7 +318,7 @@ internal partial class FormulaNodes
 				// range.ColStart.
 				while (visitor.Depth < columnCount)
 				{
-					range.GetOwner().GetColumnRuns(range.ColStart + visitor.Depth).method_65(ref state, ref visitor);
+					range.GetOwner().GetColumnRuns(range.ColStart + visitor.Depth).ApplyFilterResults(ref state, ref visitor);
 					visitor.Depth += 1;
 				}
 				// When no cell matched, the average is #DIV/0! rather than 0, and the error is

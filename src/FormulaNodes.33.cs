@@ -310,7 +310,7 @@ internal partial class FormulaNodes
 		/// Runs after the arguments were pushed as separate slots: the last two slots are combined
 		/// into the earlier one, then the extra levels are dropped.
 		/// </summary>
-		internal override void Finish(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			if (method_59(ref state, false))
 			{
@@ -634,7 +634,7 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal override void Finish(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			if (method_59(ref state, false))
 			{

@@ -111,7 +111,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -146,8 +146,7 @@ internal partial class FormulaNodes
                 }
                 else
                 {
-                    // FillError rather than SetError is used on a wrong count in the array path,
-                    // so that every cell of a spilled result shows the error.
+                    // On a wrong count the error goes into the result and stays recorded on the state.
                     result.method_42(ref state, state.get_Error());
                 }
             }
@@ -156,7 +155,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }
@@ -284,7 +283,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -319,7 +318,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }
@@ -428,7 +427,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -463,7 +462,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }
@@ -542,7 +541,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -577,7 +576,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }
@@ -656,7 +655,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -691,7 +690,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }
@@ -770,7 +769,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -805,7 +804,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }
@@ -917,7 +916,7 @@ internal partial class FormulaNodes
                         {
                             argument.BindTo(ref state, argumentResult);
                         }
-                        if (IsArgumentScalar(i) && ExpandsToArray(ref state, argument, argumentResult))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, argument, argumentResult))
                         {
                             hasArrayArgument = true;
                         }
@@ -952,7 +951,7 @@ internal partial class FormulaNodes
                 BindTo(ref state, result);
             }
         }
-        internal override bool IsArgumentScalar(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return true;
         }

@@ -29,7 +29,7 @@ internal partial class FormulaNodes {
 					} else {
 						argument.BindTo(ref state, target);
 					}
-					if (this.ShouldEvaluateArg(i) && this.method_58(ref state, argument, target)) {
+					if (this.AcceptsArgumentIndex(i) && this.method_58(ref state, argument, target)) {
 						hasArrayArgument = true;
 					}
 				}
@@ -52,7 +52,7 @@ internal partial class FormulaNodes {
 			}
 			result.method_42(ref state, state.get_Error());
 		}
-		internal override bool ShouldEvaluateArg(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return true;
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
@@ -127,7 +127,7 @@ internal partial class FormulaNodes {
 					} else {
 						argument.BindTo(ref state, target);
 					}
-					if (this.ShouldEvaluateArg(i) && this.method_58(ref state, argument, target)) {
+					if (this.AcceptsArgumentIndex(i) && this.method_58(ref state, argument, target)) {
 						hasArrayArgument = true;
 					}
 				}
@@ -147,7 +147,7 @@ internal partial class FormulaNodes {
 			}
 			result.method_42(ref state, state.get_Error());
 		}
-		internal override bool ShouldEvaluateArg(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return true;
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
@@ -225,7 +225,7 @@ internal partial class FormulaNodes {
 					} else {
 						argument.BindTo(ref state, target);
 					}
-					if (this.ShouldEvaluateArg(i) && this.method_58(ref state, argument, target)) {
+					if (this.AcceptsArgumentIndex(i) && this.method_58(ref state, argument, target)) {
 						hasArrayArgument = true;
 					}
 				}
@@ -245,7 +245,7 @@ internal partial class FormulaNodes {
 			}
 			result.method_42(ref state, state.get_Error());
 		}
-		internal override bool ShouldEvaluateArg(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return true;
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
@@ -301,7 +301,7 @@ internal partial class FormulaNodes {
 					} else {
 						argument.BindTo(ref state, target);
 					}
-					if (this.ShouldEvaluateArg(i) && this.method_58(ref state, argument, target)) {
+					if (this.AcceptsArgumentIndex(i) && this.method_58(ref state, argument, target)) {
 						hasArrayArgument = true;
 					}
 				}
@@ -321,7 +321,7 @@ internal partial class FormulaNodes {
 			}
 			result.method_42(ref state, state.get_Error());
 		}
-		internal override bool ShouldEvaluateArg(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return true;
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
@@ -401,7 +401,7 @@ internal partial class FormulaNodes {
 					} else {
 						argument.BindTo(ref state, target);
 					}
-					if (this.ShouldEvaluateArg(i) && this.method_58(ref state, argument, target)) {
+					if (this.AcceptsArgumentIndex(i) && this.method_58(ref state, argument, target)) {
 						hasArrayArgument = true;
 					}
 				}
@@ -421,7 +421,7 @@ internal partial class FormulaNodes {
 			}
 			result.method_42(ref state, state.get_Error());
 		}
-		internal override bool ShouldEvaluateArg(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return true;
 		}
 		internal override void StoreError(ref CalcEngine.EvalState state, int slotIndex, FormulaNodes.ResultSink sink) {
@@ -455,10 +455,10 @@ internal partial class FormulaNodes {
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			slot.method_114(ref state, this.ReadDouble(ref state));
 		}
-		internal override void StoreResult(ref CalcEngine.EvalState state) {
+		internal override void StoreNumber(ref CalcEngine.EvalState state) {
 			state.struct85_0.method_2(this.ReadDouble(ref state));
 		}
-		internal override bool ShouldEvaluateArg(int index) {
+		internal override bool AcceptsArgumentIndex(int index) {
 			return false;
 		}
 		protected virtual void FinishAggregate(ref CalcEngine.EvalState state) {
@@ -640,7 +640,7 @@ internal partial class FormulaNodes {
 		/// Same save, clear and restore as EvaluateIsolated, but the argument values are already in
 		/// slots, so it pushes them for two passes without evaluating them again.
 		/// </summary>
-		internal override void EvaluateSubAggregate(ref CalcEngine.EvalState state) {
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state) {
 			if (this.method_59(ref state, true) && this.CheckCountRange(ref state, 1, 254)) {
 				FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
 				FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;

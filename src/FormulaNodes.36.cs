@@ -34,7 +34,7 @@ internal partial class FormulaNodes
 			result.method_1(state.get_Error());
 		}
 
-		internal override void Finish(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			if (method_59(ref state, true) && CheckExactCount(ref state, 2))
 			{
@@ -271,7 +271,7 @@ internal partial class FormulaNodes
 					{
 						argument.BindTo(ref state, slot);
 					}
-					if (ShouldEvaluateArg(index) && method_58(ref state, argument, slot))
+					if (AcceptsArgumentIndex(index) && method_58(ref state, argument, slot))
 					{
 						hasArray = true;
 					}
@@ -305,7 +305,7 @@ internal partial class FormulaNodes
 		/// Only the tails and type arguments (index 2 and up) can be spread over arrays. The two
 		/// data ranges are always consumed as whole samples.
 		/// </summary>
-		internal override bool ShouldEvaluateArg(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index > 1;
 		}
@@ -663,7 +663,7 @@ internal partial class FormulaNodes
 			result.method_1(state.get_Error());
 		}
 
-		internal override bool ShouldEvaluateArg(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			// The sample range is always consumed whole. Only the test value and sigma can be
 			// spread element-wise.
@@ -812,7 +812,7 @@ internal partial class FormulaNodes
 			return 0.0;
 		}
 
-		internal override void Finish(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			if (method_59(ref state, true))
 			{
@@ -963,7 +963,7 @@ internal partial class FormulaNodes
 			result.method_1(state.get_Error());
 		}
 
-		internal override void Finish(ref CalcEngine.EvalState state)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
 			if (method_59(ref state, true))
 			{

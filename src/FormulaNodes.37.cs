@@ -155,7 +155,7 @@ internal partial class FormulaNodes
                 {
                     node.BindTo(ref state, percent);
                 }
-                bool isArray = IsArrayArgument(ref state, arguments[1], percent);
+                bool isArray = method_58(ref state, arguments[1], percent);
                 if (state.IsErrorFree())
                 {
                     if (isArray)
@@ -179,16 +179,16 @@ internal partial class FormulaNodes
             result.method_1(state.get_Error());
         }
 
-        internal override void EvaluateArray(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (PrepareArguments(ref state, true) && CheckExactCount(ref state, 2))
+            if (method_59(ref state, true) && CheckExactCount(ref state, 2))
             {
                 ResultWriter current = state.CurrentNode2();
                 ComputePercentile(ref state, current, state.get_Slots()[state.get_SlotIndex() + 1], current);
             }
         }
 
-        internal override bool ShouldEvaluateArg(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return index == 1;
         }
@@ -371,7 +371,7 @@ internal partial class FormulaNodes
                 {
                     node.BindTo(ref state, number);
                 }
-                bool isArray = IsArrayArgument(ref state, node, number);
+                bool isArray = method_58(ref state, node, number);
                 ResultWriter significance = null;
                 if (ArgumentCount() == 3)
                 {
@@ -386,7 +386,7 @@ internal partial class FormulaNodes
                     {
                         node.BindTo(ref state, significance);
                     }
-                    if (IsArrayArgument(ref state, node, significance))
+                    if (method_58(ref state, node, significance))
                     {
                         isArray = true;
                     }
@@ -424,15 +424,15 @@ internal partial class FormulaNodes
             sink.method_1(state.get_Error());
         }
 
-        internal override void EvaluateArray(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (PrepareArguments(ref state, true) && CheckCountRange(ref state, 2, 3))
+            if (method_59(ref state, true) && CheckCountRange(ref state, 2, 3))
             {
                 ComputePercentRank(ref state, state.CurrentNode2(), state.CurrentNode2(), state.get_Slots()[state.get_SlotIndex() + 1], (ArgumentCount() == 3) ? state.get_Slots()[state.get_SlotIndex() + 2] : null);
             }
         }
 
-        internal override bool ShouldEvaluateArg(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return index > 0;
         }
@@ -647,7 +647,7 @@ internal partial class FormulaNodes
                     state.set_IsIterating(iterating);
                     return;
                 }
-                bool isArray = IsArrayArgument(ref state, node, number);
+                bool isArray = method_58(ref state, node, number);
                 state.PushLevel();
                 ResultWriter values = state.CurrentNode2();
                 arguments[1].BindTo(ref state, values);
@@ -665,7 +665,7 @@ internal partial class FormulaNodes
                     {
                         node.BindTo(ref state, order);
                     }
-                    if (IsArrayArgument(ref state, node, order))
+                    if (method_58(ref state, node, order))
                     {
                         isArray = true;
                     }
@@ -705,15 +705,15 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateArray(ref CalcEngine.EvalState state)
+        internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (PrepareArguments(ref state, true))
+            if (method_59(ref state, true))
             {
                 ComputeLookupRank(ref state, state.CurrentNode2(), state.CurrentNode2(), state.get_Slots()[state.get_SlotIndex() + 1], (ArgumentCount() == 3) ? state.get_Slots()[state.get_SlotIndex() + 2] : null);
             }
         }
 
-        internal override bool ShouldEvaluateArg(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return index > 0;
         }
@@ -1064,7 +1064,7 @@ internal partial class FormulaNodes
                         }
                         // Only the weekend argument can make this call produce an array.
                         // Array-shaped dates or holidays still go through the scalar path.
-                        if (IsArgumentReference(i) && IsArrayArgument(ref state, node, current))
+                        if (AcceptsArgumentIndex(i) && method_58(ref state, node, current))
                         {
                             isArray = true;
                         }
@@ -1095,7 +1095,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override bool IsArgumentReference(int index)
+        internal override bool AcceptsArgumentIndex(int index)
         {
             return index == 2;
         }

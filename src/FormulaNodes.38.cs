@@ -256,7 +256,7 @@ internal partial class FormulaNodes
 							argument.Emit(ref A_0, result);
 						else
 							argument.BindTo(ref A_0, result);
-						if (IsArgumentReference(i) && method_58(ref A_0, argument, result))
+						if (AcceptsArgumentIndex(i) && method_58(ref A_0, argument, result))
 							hasReference					= true;
 					}
 					if (A_0.IsErrorFree())
@@ -282,7 +282,7 @@ internal partial class FormulaNodes
 			else
 				BindTo(ref A_0, A_1);
 		}
-		internal override bool IsArgumentReference(int A_0)
+		internal override bool AcceptsArgumentIndex(int A_0)
 		{
 			// Only the weekend argument at index 2 is treated as a possible reference.
 			return A_0 == 2;

@@ -533,12 +533,12 @@ internal partial class FormulaNodes
 			slot.SetNumber( ref state, ReadDouble( ref state ) );
 		}
 
-		internal override void StoreResult( ref CalcEngine.EvalState state )
+		internal override void StoreNumber( ref CalcEngine.EvalState state )
 		{
 			state.ResultStack.Push( ReadDouble( ref state ) );
 		}
 
-		internal override bool IsArgumentReference( int index )
+		internal override bool AcceptsArgumentIndex( int index )
 		{
 			return false;
 		}

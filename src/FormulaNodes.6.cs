@@ -630,7 +630,7 @@ internal partial class FormulaNodes
 		/// Appends the formatted result straight into the caller's buffer with no level push. The
 		/// caller owns that buffer.
 		/// </summary>
-		internal override void EvaluateComplex(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			if (base.CheckExactCount(ref state, 1))
 			{
@@ -713,7 +713,7 @@ internal partial class FormulaNodes
 			state.WriteResult(ref slot);
 		}
 
-		internal override void EvaluateComplex(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			if (base.CheckExactCount(ref state, 1))
 			{
@@ -805,7 +805,7 @@ internal partial class FormulaNodes
 			state.WriteResult(ref slot);
 		}
 
-		internal override void EvaluateComplex(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			if (base.CheckExactCount(ref state, 2))
 			{
@@ -891,7 +891,7 @@ internal partial class FormulaNodes
 			state.WriteResult(ref slot);
 		}
 
-		internal override void EvaluateComplex(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			if (base.CheckExactCount(ref state, 1))
 			{
@@ -972,7 +972,7 @@ internal partial class FormulaNodes
 			state.WriteResult(ref slot);
 		}
 
-		internal override void EvaluateComplex(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			if (base.CheckExactCount(ref state, 1))
 			{
@@ -1053,7 +1053,7 @@ internal partial class FormulaNodes
 			state.WriteResult(ref slot);
 		}
 
-		internal override void EvaluateComplex(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			if (base.CheckExactCount(ref state, 1))
 			{

@@ -45,7 +45,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckExactCount(ref state, 1))
             {
@@ -126,7 +126,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckExactCount(ref state, 2))
             {
@@ -236,7 +236,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckCountRange(ref state, 1, 255))
             {
@@ -412,7 +412,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckExactCount(ref state, 1))
             {
@@ -488,7 +488,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckExactCount(ref state, 1))
             {
@@ -573,7 +573,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckExactCount(ref state, 2))
             {
@@ -681,7 +681,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckCountRange(ref state, 1, 255))
             {
@@ -927,7 +927,7 @@ internal partial class FormulaNodes
             state.WriteResult(ref slot);
         }
 
-        internal override void EvaluateToText(ref CalcEngine.EvalState state, ref CharBuffer text)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             if (base.CheckCountRange(ref state, 1, 2))
             {

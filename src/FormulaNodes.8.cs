@@ -173,7 +173,7 @@ internal partial class FormulaNodes
             }
             state.WriteResult(ref slot);
         }
-        internal override void EvaluateToBuffer(ref CalcEngine.EvalState state, ref CharBuffer output)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer output)
         {
             if (this.CheckCountRange(ref state, 1, 2))
             {

@@ -36,7 +36,7 @@ internal partial class FormulaNodes
 					{
 						argument.BindTo(ref state, result);
 					}
-					if (this.ShouldEvaluateArgument(index))
+					if (this.AcceptsArgumentIndex(index))
 					{
 						// If any argument yields a range or array, the call is evaluated element
 						// by element over the pushed slots rather than as a single value.
@@ -71,7 +71,7 @@ internal partial class FormulaNodes
 			target.method_42(ref state, state.get_Error());
 		}
 
-		internal override bool ShouldEvaluateArgument(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return true;
 		}

@@ -48,7 +48,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.UpdateFlags(engine, FunctionFlags.Constant);
+			this.method_44(engine, FunctionFlags.Constant);
 		}
 
 		/// <summary>

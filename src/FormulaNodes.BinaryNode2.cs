@@ -39,28 +39,46 @@ internal partial class FormulaNodes
 			this.right = child;
 		}
 
-		/// <summary>
-		/// Recomputes the flags after Accept, the same way the constructor does: the operands'
-		/// inheritable flags are merged in, and array-class kinds keep flag_13.
-		/// </summary>
-		internal void AcceptOperands(CalcEngine engine, FormulaNodes.FunctionFlags flags, FormulaNodes.FormulaNode left, FormulaNodes.FormulaNode right)
+		internal override bool MatchesNode(FormulaNodes.FormulaNode other)
 		{
-			left.Accept(engine);
-			right.Accept(engine);
-			if (FormulaNodes.IsHighVariant(this.GetNodeType()))
-			{
-				flags |= FormulaNodes.FunctionFlags.flag_13;
-			}
-			FormulaNodes.FunctionFlags inherited = left.GetFlags() | right.GetFlags();
-			if ((flags & FormulaNodes.FunctionFlags.Constant) == 0)
-			{
-				flags |= inherited & FormulaNodes.FunctionFlags.flag_19;
-			}
-			else
-			{
-				flags |= inherited & FormulaNodes.FunctionFlags.flag_4;
-			}
-			this.flags = flags;
+			FormulaNodes.BinaryNode2 node = (FormulaNodes.BinaryNode2)other;
+			return this.GetNodeType() == node.GetNodeType() && object.ReferenceEquals(this.left, node.left) && object.ReferenceEquals(this.right, node.right);
+		}
+
+		/// <summary>
+		/// Equal nodes (see MatchesNode) hash alike: the kind and the operands' identities.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return Hashing.Mix3((int)this.GetNodeType(), this.left.GetBaseHashCode(), this.right.GetBaseHashCode());
+		}
+
+		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
+		{
+			this.EvaluatePair(ref state, result, this.left, this.right);
+		}
+
+		internal override void Accept(CalcEngine engine)
+		{
+			this.AcceptOperands(engine, this.GetFlags(), this.left, this.right);
+		}
+
+		/// <summary>
+		/// The operator as written between the operands, such as "-" or "&lt;=".
+		/// </summary>
+		protected abstract string OperatorText(ref CalcEngine.EvalState state);
+
+		/// <summary>
+		/// Left operand, operator, right operand; the white space kept by parent goes around the
+		/// operator.
+		/// </summary>
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer)
+		{
+			this.left.WriteFormulaText(ref state, null, ref buffer);
+			FormulaNodes.FormulaNode.WritePrefix(parent, ref buffer);
+			buffer.Append(this.OperatorText(ref state));
+			FormulaNodes.FormulaNode.WriteSuffix(parent, ref buffer);
+			this.right.WriteFormulaText(ref state, null, ref buffer);
 		}
 	}
 }

@@ -50,5 +50,21 @@ internal partial class FormulaNodes
 		{
 			this.flags = FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Boolean;
 		}
+
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer)
+		{
+			FormulaNodes.FormulaNode.WritePrefix(parent, ref buffer);
+			buffer.Append(state.GetActiveCalculator().BooleanText(this.value));
+			FormulaNodes.FormulaNode.WriteSuffix(parent, ref buffer);
+		}
+
+		/// <summary>
+		/// The Boolean token and its byte, 1 for TRUE.
+		/// </summary>
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
+		{
+			state.Serializer.WriteKind(this.GetNodeType());
+			state.Serializer.WriteByte(this.value ? 1 : 0);
+		}
 	}
 }

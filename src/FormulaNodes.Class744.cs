@@ -29,7 +29,7 @@ internal partial class FormulaNodes
 			return state.ValidateNumber(this.left.ReadDouble(ref state) + this.right.ReadDouble(ref state));
 		}
 
-		internal override void PushValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Accumulator.Add(this.left.ReadDouble(ref state) + this.right.ReadDouble(ref state));
 		}

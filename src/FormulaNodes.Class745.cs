@@ -37,7 +37,7 @@ internal partial class FormulaNodes
 			return state.ValidateNumber(this.constant + this.right.ReadDouble(ref state));
 		}
 
-		internal override void PushValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Accumulator.Add(this.constant + this.right.ReadDouble(ref state));
 		}

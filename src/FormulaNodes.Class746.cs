@@ -37,7 +37,7 @@ internal partial class FormulaNodes
 			return state.ValidateNumber(this.left.ReadDouble(ref state) + this.constant);
 		}
 
-		internal override void PushValue(ref CalcEngine.EvalState state)
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			state.Accumulator.Add(this.left.ReadDouble(ref state) + this.constant);
 		}

@@ -60,12 +60,12 @@ internal partial class FormulaNodes
 			return 0.0;
 		}
 
-		internal override void ReturnError(ref CalcEngine.EvalState A_0)
+		internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 		{
 			A_0.set_Error(SpreadsheetGear.ValueError.Ref);
 		}
 
-		internal override void FillError(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+		internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
 		{
 			A_0.set_Error(SpreadsheetGear.ValueError.Ref);
 			A_1.SetLength(0);
@@ -93,19 +93,19 @@ internal partial class FormulaNodes
 			this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error);
 		}
 
-		internal override void Unregister(CalcEngine A_0)
+		internal override void vmethod_49(CalcEngine A_0)
 		{
 			// The base runs first so that the use count is already lowered when it is tested.
-			base.Unregister(A_0);
+			base.vmethod_49(A_0);
 			if (this.GetUseCount() == 0u)
 			{
 				this.sheet.method_21();
 			}
 		}
 
-		internal override void WriteFormula(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
+		internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1, ref CharBuffer A_2)
 		{
-			FormulaNodes.FormulaNode.smethod_8(A_1, ref A_2);
+			FormulaNodes.FormulaNode.WritePrefix(A_1, ref A_2);
 			// The #REF! text is written only when method_42 returns true after writing the
 			// sheet part.
 			if (this.sheet.method_42(ref A_0, ref A_2))
@@ -113,10 +113,10 @@ internal partial class FormulaNodes
 				A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
 			}
 			base.method_60(ref A_0, ref A_2);
-			FormulaNodes.FormulaNode.smethod_7(A_1, ref A_2);
+			FormulaNodes.FormulaNode.WriteSuffix(A_1, ref A_2);
 		}
 
-		internal override void Encode(ref CalcEngine.EvalState A_0)
+		internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 		{
 			A_0.struct52_1.WriteKind(this.GetNodeType());
 			A_0.struct52_1.method_4(this.sheet);

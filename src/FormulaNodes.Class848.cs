@@ -11,7 +11,7 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>No argument is expanded element by element: the holidays are a list.</summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return false;
 		}

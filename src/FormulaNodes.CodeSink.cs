@@ -10,7 +10,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class CodeSink : FormulaNodes.UnaryNode
 	{
-		private readonly ushort attribute;
+		internal readonly ushort attribute;
 
 		internal CodeSink(ushort attribute, FormulaNodes.FormulaNode node) : base(node.GetNodeType(), node)
 		{
@@ -46,7 +46,7 @@ internal partial class FormulaNodes
 		internal override void Accept(CalcEngine engine)
 		{
 			this.operand.Accept(engine);
-			this.AcceptFlags(engine, this.operand.GetFlags());
+			this.method_44(engine, this.operand.GetFlags());
 		}
 
 		/// <summary>

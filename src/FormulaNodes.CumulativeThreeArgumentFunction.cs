@@ -53,7 +53,7 @@ internal partial class FormulaNodes
 					{
 						argument.BindTo(ref state, result);
 					}
-					if (this.ShouldEvaluateArgument(index))
+					if (this.AcceptsArgumentIndex(index))
 					{
 						if (this.method_58(ref state, argument, result))
 						{
@@ -84,7 +84,7 @@ internal partial class FormulaNodes
 			target.method_42(ref state, state.get_Error());
 		}
 
-		internal override bool ShouldEvaluateArgument(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return true;
 		}

@@ -285,7 +285,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// The limits are taken cell by cell from arrays; the two ranges are whole arguments.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index > 1;
 		}

@@ -86,7 +86,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void Accept(CalcEngine engine)
 		{
-			this.AcceptArguments(engine, FunctionFlags.Boolean | FunctionFlags.flag_15, this.arguments);
+			this.method_50(engine, FunctionFlags.Boolean | FunctionFlags.flag_15, this.arguments);
 			this.allArgumentsLogical = AllLogical(this.arguments, this.ArgumentCount());
 		}
 

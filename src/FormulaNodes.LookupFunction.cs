@@ -41,7 +41,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Every argument but the table is taken cell by cell from an array.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index != 1;
 		}
@@ -115,7 +115,7 @@ internal partial class FormulaNodes
 		/// The lookup array is one whole argument; the other arguments are taken cell by cell from
 		/// arrays.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index != 1;
 		}
@@ -175,7 +175,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Only the lookup value is taken cell by cell from an array.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index == 0;
 		}
@@ -361,7 +361,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.AcceptArguments(engine, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
+			this.method_50(engine, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
 		}
 	}
 
@@ -407,7 +407,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.AcceptArguments(engine, FunctionFlags.flag_12 | FunctionFlags.flag_3 | FunctionFlags.flag_16 | FunctionFlags.Volatile | FunctionFlags.flag_6 | FunctionFlags.flag_15 | FunctionFlags.flag_19, this.arguments);
+			this.method_50(engine, FunctionFlags.flag_12 | FunctionFlags.flag_3 | FunctionFlags.flag_16 | FunctionFlags.Volatile | FunctionFlags.flag_6 | FunctionFlags.flag_15 | FunctionFlags.flag_19, this.arguments);
 		}
 
 		private void ReadSizes(ref CalcEngine.EvalState state, ResultWriter reference)

@@ -116,6 +116,8 @@ internal partial class FormulaNodes
 
 		internal abstract FormulaNodes.FormulaNode VisitCellReference2(FormulaNodes.CellReference2 node);
 
+		internal abstract FormulaNodes.FormulaNode VisitRefNode(FormulaNodes.RefNode node);
+
 		internal abstract FormulaNodes.FormulaNode VisitNamedReference(FormulaNodes.NamedReference node);
 
 		internal abstract FormulaNodes.FormulaNode VisitCellRange(FormulaNodes.CellRangeNode node);

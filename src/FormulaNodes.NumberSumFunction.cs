@@ -175,7 +175,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// The number and the order are taken cell by cell from arrays; ref is one whole argument.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index != 1;
 		}
@@ -272,7 +272,7 @@ internal partial class FormulaNodes
 		/// x and the significance are taken cell by cell from arrays; the array is one whole
 		/// argument.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index != 0;
 		}

@@ -35,7 +35,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.UpdateFlags(engine, FunctionFlags.Constant | FunctionFlags.Error);
+			this.method_44(engine, FunctionFlags.Constant | FunctionFlags.Error);
 		}
 	}
 
@@ -71,7 +71,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.UpdateFlags(engine, FunctionFlags.Constant | FunctionFlags.Number);
+			this.method_44(engine, FunctionFlags.Constant | FunctionFlags.Number);
 		}
 	}
 
@@ -112,7 +112,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.UpdateFlags(engine, FunctionFlags.Constant | FunctionFlags.Boolean);
+			this.method_44(engine, FunctionFlags.Constant | FunctionFlags.Boolean);
 		}
 	}
 
@@ -148,7 +148,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.UpdateFlags(engine, FunctionFlags.flag_5 | FunctionFlags.Number | FunctionFlags.Volatile | FunctionFlags.flag_15);
+			this.method_44(engine, FunctionFlags.flag_5 | FunctionFlags.Number | FunctionFlags.Volatile | FunctionFlags.flag_15);
 		}
 	}
 
@@ -185,7 +185,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.UpdateFlags(engine, FunctionFlags.flag_6 | FunctionFlags.Number | FunctionFlags.Volatile | FunctionFlags.flag_15);
+			this.method_44(engine, FunctionFlags.flag_6 | FunctionFlags.Number | FunctionFlags.Volatile | FunctionFlags.flag_15);
 		}
 	}
 }

@@ -264,7 +264,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// The rates are taken cell by cell from arrays; the cash flows are one whole argument.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index > 0;
 		}

@@ -157,7 +157,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Only x is taken cell by cell from an array; the two ranges are whole arguments.
 		/// </summary>
-		internal override bool IsArgumentReference(int index)
+		internal override bool AcceptsArgumentIndex(int index)
 		{
 			return index == 0;
 		}

@@ -38,7 +38,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.AcceptArguments(engine, FunctionFlags.Boolean | FunctionFlags.flag_15, this.First, this.Second);
+			this.AcceptOperands(engine, FunctionFlags.Boolean | FunctionFlags.flag_15, this.First, this.Second);
 		}
 	}
 
@@ -102,7 +102,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.AcceptArguments(engine, FunctionFlags.Text | FunctionFlags.flag_15, this.First, this.Second);
+			this.AcceptOperands(engine, FunctionFlags.Text | FunctionFlags.flag_15, this.First, this.Second);
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.AcceptArguments(engine, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
+			this.method_50(engine, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
 		}
 
 		private bool IsFixed()

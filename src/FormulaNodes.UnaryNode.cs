@@ -30,17 +30,39 @@ internal partial class FormulaNodes
 			this.operand = child;
 		}
 
-		/// <summary>
-		/// Stores the flags recomputed by Accept. As in the constructor, array-class kinds keep
-		/// flag_13.
-		/// </summary>
-		internal void AcceptFlags(CalcEngine engine, FormulaNodes.FunctionFlags flags)
+		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
 		{
-			if (FormulaNodes.IsHighVariant(this.GetNodeType()))
-			{
-				flags |= FormulaNodes.FunctionFlags.flag_13;
-			}
-			this.flags = flags;
+			this.operand.Emit(ref state, result);
+		}
+
+		/// <summary>
+		/// The node takes its operand's flags again.
+		/// </summary>
+		internal override void Accept(CalcEngine engine)
+		{
+			this.operand.Accept(engine);
+			this.method_44(engine, this.operand.GetFlags());
+		}
+
+		/// <summary>
+		/// A wrapper writes its operand's text.
+		/// </summary>
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer)
+		{
+			this.operand.WriteFormulaText(ref state, parent, ref buffer);
+		}
+
+		/// <summary>
+		/// A wrapper adds no token of its own.
+		/// </summary>
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
+		{
+			this.operand.WriteBytecode(ref state);
+		}
+
+		internal override void Compile(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink)
+		{
+			this.operand.Compile(ref state, sink);
 		}
 	}
 }

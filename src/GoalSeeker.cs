@@ -87,17 +87,17 @@ class GoalSeeker
 		// Snapshot of the calculation version; TryStep stops stepping once the context reports a
 		// different one.
 		this.calcVersion = this.CalcContext().method_26();
-		this.Target.method_57(true, false, true, true);
-		this.Target.method_61();
-		this.Source.method_61();
-		this.Source.method_39(target);
+		this.Target.ValidateEdit(true, false, true, true);
+		this.Target.CheckSingleCell();
+		this.Source.CheckSingleCell();
+		this.Source.CheckSameSheet(target);
 	}
 
 	internal void RequestRecalc()
 	{
 		if (!this.worksheet.method_158())
 		{
-			this.Target.method_53(CalcRequest.Values);
+			this.Target.CommitChange(CalcRequest.Values);
 		}
 	}
 

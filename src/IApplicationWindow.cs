@@ -126,14 +126,12 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     IEditSession GetEditSession();
     bool SelectSheet(ISheet sheet, int index);
     /// <summary>
-    /// May rewrite text in place; returns whether it is valid for the data type.
+    /// Raises the view's cell edit events; each may rewrite the entry in place and returns false
+    /// when a handler cancels.
     /// </summary>
-    bool Validate(DataType dataType, ref string text);
-    /// <summary>
-    /// On refusal, message returns the reason for the user.
-    /// </summary>
-    bool CanMove(IRange source, IRange destination, ref string message);
-    bool CanFill(IRange source, IRange destination, ref string message);
+    bool RaiseCellBeginEdit(DataType reason, ref string entry);
+    bool RaiseCellCancelEdit(IRange rangeSelection, IRange activeCell, ref string entry);
+    bool RaiseCellEndEdit(IRange rangeSelection, IRange activeCell, ref string entry);
     /// <summary>
     /// Whether the selection may change to the range, or to the shapes; a refusal cancels the
     /// change.
@@ -199,4 +197,9 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     /// Releases all held locks and returns how many were held, so RewindLock can restore them.
     /// </summary>
     int UnwindLock();
+
+    /// <summary>
+    /// A count that changes whenever the view's selection changes.
+    /// </summary>
+    int SelectionVersion();
 }

@@ -1195,7 +1195,7 @@ internal class NumberFormat2 : IRunnable
                 return false;
             }
             double number = 0.0;
-            if (!sheet.GetColumnRuns(column).method_87(row, ref number, true))
+            if (!sheet.GetColumnRuns(column).TryGetNumber(row, ref number, true))
             {
                 return false;
             }

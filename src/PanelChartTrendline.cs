@@ -23,7 +23,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 			Tone.Four, 0, 0);
 
 		// Backward starts with an open upper bound, and HandleChange later caps it at the
-		// trendline's MaxBackward.
+		// trendline's GetMaxBackward.
 		this.backwardInput = CreateRangeValidator(this.textBoxBackward,
 			Tone.One, 0, Double.MaxValue);
 
@@ -47,11 +47,11 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// They are supplied here at validation time instead of being set once in the constructor.
 		if (sender == this.numericUpDownPeriod)
 		{
-			e.SetMaximum(this.Limits.CategoryCount);
+			e.SetMaximum(this.Limits.GetMaxPeriod());
 		}
 		else if (sender == this.textBoxBackward)
 		{
-			e.SetMaximum(this.Limits.MaxBackward);
+			e.SetMaximum(this.Limits.GetMaxBackward());
 		}
 	}
 	#endregion
@@ -276,7 +276,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// applies. This replaces the designer's 255, so the spinner never offers a period longer
 		// than the series.
 		if (canShowPeriod && enabled)
-			this.numericUpDownPeriod.Maximum = (decimal)this.Limits.CategoryCount;
+			this.numericUpDownPeriod.Maximum = (decimal)this.Limits.GetMaxPeriod();
 		this.labelForward.Enabled = this.textBoxForward.Enabled = canShowForward && enabled;
 		this.labelBackward.Enabled = this.textBoxBackward.Enabled = canShowForward && enabled;
 		this.labelName.Enabled = this.radioButtonNameAuto.Enabled = this.radioButtonNameManual.Enabled = canShowLookFeel && enabled;

@@ -45,7 +45,7 @@ internal abstract class PositionToolBase : ThresholdDragTool
         // Scroll steps below 5 leave the position unchanged.
         if (step >= 5)
         {
-            this.GetShapeContainer().imethod_2(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
+            this.GetShapeContainer().ScrollIntoView(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
 
             this.UpdatePosition();
         }
@@ -55,7 +55,7 @@ internal abstract class PositionToolBase : ThresholdDragTool
     {
         base.OnPointerMove(slot);
 
-        this.GetShapeContainer().imethod_1(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
+        this.GetShapeContainer().SetHover(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
 
         // Pointer moves update under the lock, and ReleaseLock4 runs even if the update throws.
         this.UpdatePositionLocked();

@@ -762,10 +762,10 @@ internal abstract class PrintArea : UIElement.ElementBase
 
             ChartLayoutController layout = new ChartLayoutController (this);
             
-            layout.GetUpdateState ().method_13 (BorderFlag.All);
+            layout.GetUpdateState ().SetFlags (BorderFlag.All);
 
-            double chartWidth  = chartArea.method_5 ();
-            double chartHeight = chartArea.method_4 ();
+            double chartWidth  = chartArea.GetWidth ();
+            double chartHeight = chartArea.GetHeight ();
             
             int widthPixels  = metrics.GetIndentFromPosition (chartWidth);
             int heightPixels = metrics.GetRowOverflow (chartHeight);

@@ -53,7 +53,7 @@ internal class RangeArea
 				int j = 0;
 				while (j < num)
 				{
-					ResultSink cell = range.method_2(j);
+					ResultSink cell = range.GetCell(j);
 					switch (cell.GetKind())
 					{
 					case FormulaNodes.ArgumentKind.ErrorValue:
@@ -367,7 +367,7 @@ internal class RangeArea
 				int num2 = range.Count();
 				if (A_0 < num + num2)
 				{
-					return range.method_2(A_0 - num);
+					return range.GetCell(A_0 - num);
 				}
 				num += num2;
 			}
@@ -394,7 +394,7 @@ internal class RangeArea
 						{
 							return null;
 						}
-						return range.method_3(A_1 - num, num3);
+						return range.GetCell(A_1 - num, num3);
 					}
 					num += num2;
 				}
@@ -408,7 +408,7 @@ internal class RangeArea
 						{
 							return null;
 						}
-						return range.method_3(num5, A_1 - num);
+						return range.GetCell(num5, A_1 - num);
 					}
 					num += num4;
 				}
@@ -478,7 +478,7 @@ internal class RangeArea
 				int num8 = range.Count();
 				for (int j = 0; j < num8; j++)
 				{
-					ResultSink cell = range.method_2(j);
+					ResultSink cell = range.GetCell(j);
 					if (A_2)
 					{
 						cell.method_34(ref A_0);
@@ -578,7 +578,7 @@ internal class RangeArea
 					{
 						num3 += num5;
 						num2 = num5;
-						range.method_2(j).method_15(num5);
+						range.GetCell(j).SetNumber(num5);
 						if (A_0)
 						{
 							num5 += 1.0;
@@ -601,7 +601,7 @@ internal class RangeArea
 				int num = range.Count();
 				for (int j = 0; j < num; j++)
 				{
-					range.method_2(j).method_35(ref A_0);
+					range.GetCell(j).method_35(ref A_0);
 				}
 			}
 		}

@@ -7,16 +7,16 @@ using FunctionKind = FormulaNodes.ArgumentTypes.FunctionKind;
 /// </summary>
 internal struct ReferenceParser
 {
-    internal FormulaCursor BookName; internal bool Resolved; internal bool HasRangeSuffix; internal FormulaCursor Suffix; internal FormulaCursor BookPath; internal CellRange Range; internal FormulaCursor FirstSheet; internal FormulaCursor LastSheet;
+    internal FormulaCursor BookName; internal bool Resolved; internal bool HasRangeSuffix; internal FormulaCursor struct103_1; internal FormulaCursor BookPath; internal CellRange struct96_0; internal FormulaCursor FirstSheet; internal FormulaCursor LastSheet;
 
-    internal bool IsResolved => this.Resolved;
+    internal bool IsResolved() => this.Resolved;
 
     /// <summary>
     /// The names are inverted: SuffixEmpty is true when a suffix exists.
     /// </summary>
-    internal bool SuffixEmpty => !this.Suffix.IsEnd;
+    internal bool SuffixEmpty() => !this.struct103_1.IsEnd();
 
-    internal bool SuffixPresent => this.Suffix.IsEnd;
+    internal bool SuffixPresent() => this.struct103_1.IsEnd();
 
     internal void BindSheet(Worksheet2 sheet)
     {
@@ -36,7 +36,7 @@ internal struct ReferenceParser
         this.BookName.Clear();
         this.FirstSheet.Clear();
         this.LastSheet.Clear();
-        if (cursor.Current == '\'')
+        if (cursor.Current() == '\'')
         {
             FormulaCursor quoted;
             if (!cursor.TryReadQuotedName(out quoted))
@@ -85,7 +85,7 @@ internal struct ReferenceParser
             {
                 // With no brackets, the last '/' or '\' splits the path from the name; everything
                 // after it becomes the book name, leaving no sheet.
-                var length = quoted.Remaining;
+                var length = quoted.Remaining();
                 while (length != 0)
                 {
                     switch (quoted.PeekAt(length - 1))
@@ -93,8 +93,8 @@ internal struct ReferenceParser
                     case '/':
                     case '\\':
                         quoted.Slice(out this.BookPath, 0, length);
-                        quoted.Slice(out this.BookName, length, quoted.Remaining - length);
-                        quoted.AdvanceBy(quoted.Remaining);
+                        quoted.Slice(out this.BookName, length, quoted.Remaining() - length);
+                        quoted.AdvanceBy(quoted.Remaining());
                         break;
                     default:
                         length--;
@@ -116,8 +116,8 @@ internal struct ReferenceParser
             if (colon > 0)
             {
                 quoted.Slice(out this.FirstSheet, 0, colon);
-                quoted.Slice(out this.LastSheet, colon + 1, quoted.Remaining - (colon + 1));
-                if (!this.LastSheet.IsEnd) return true;
+                quoted.Slice(out this.LastSheet, colon + 1, quoted.Remaining() - (colon + 1));
+                if (!this.LastSheet.IsEnd()) return true;
 
                 this.FirstSheet.Clear();
             }
@@ -148,7 +148,7 @@ internal struct ReferenceParser
                 int bookIndex;
                 // A bracket holding only digits is a 1-based book index, for example [2] selects
                 // entry 1.
-                var isNumber = this.BookName.TryParseDigits(out bookIndex) && this.BookName.IsEnd;
+                var isNumber = this.BookName.TryParseDigits(out bookIndex) && this.BookName.IsEnd();
                 this.BookName.SetPosition(position);
                 if (isNumber)
                 {
@@ -201,7 +201,7 @@ internal struct ReferenceParser
     internal bool TryParseUnion(ref FormulaCursor cursor)
     {
         var start = cursor.GetPosition();
-        if (cursor.Accept('|') && cursor.TryReadQuotedName(out this.BookName) && this.BookName.Remaining != 0 &&
+        if (cursor.Accept('|') && cursor.TryReadQuotedName(out this.BookName) && this.BookName.Remaining() != 0 &&
             this.TryParseBangSuffix(ref cursor)) return true;
 
         cursor.SetPosition(start);
@@ -211,7 +211,7 @@ internal struct ReferenceParser
     internal bool TryParseBangSuffix(ref FormulaCursor cursor)
     {
         var start = cursor.GetPosition();
-        if (cursor.Accept('!') && cursor.TryReadQuotedName(out this.Suffix) && this.Suffix.Remaining != 0)
+        if (cursor.Accept('!') && cursor.TryReadQuotedName(out this.struct103_1) && this.struct103_1.Remaining() != 0)
         {
             this.HasRangeSuffix = true;
             return true;
@@ -235,28 +235,28 @@ internal struct ReferenceParser
             this.Resolved = true;
         }
 
-        this.Suffix.Clear();
-        if (cursor.TryParseReference(row, column, out this.Range, style, false, extended))
+        this.struct103_1.Clear();
+        if (cursor.TryParseReference(row, column, out this.struct96_0, style, false, extended))
         {
             // When the context flag is set, absolute ($) markers are dropped from the parsed
             // range.
-            if (context.bool_12) this.Range.ClearAllPinnedAndMarked();
+            if (context.bool_12) this.struct96_0.ClearAllPinnedAndMarked();
 
-            if (this.Range.IsDirty()) return this.Resolved ? FunctionKind.Area3D : FunctionKind.Area;
+            if (this.struct96_0.IsDirty()) return this.Resolved ? FunctionKind.Area3D : FunctionKind.Area;
 
             return this.Resolved ? FunctionKind.Reference3D : FunctionKind.Reference;
         }
 
-        if (cursor.TryReadName(out this.Suffix))
+        if (cursor.TryReadName(out this.struct103_1))
         {
-            if (cursor.Current == '|')
+            if (cursor.Current() == '|')
             {
-                this.BookPath = this.Suffix;
+                this.BookPath = this.struct103_1;
                 return !this.TryParseUnion(ref cursor) ? FunctionKind.None : FunctionKind.NameReference;
             }
 
             // A name is not allowed after a sheet span.
-            if (!this.LastSheet.IsEnd) return FunctionKind.None;
+            if (!this.LastSheet.IsEnd()) return FunctionKind.None;
 
             return this.Resolved ? FunctionKind.NameX : FunctionKind.Name;
         }
@@ -268,11 +268,11 @@ internal struct ReferenceParser
         return FunctionKind.None;
     }
 
-    internal void AppendTo(ref CharBuffer buffer) => this.Suffix.CopyRangeTo(ref buffer);
+    internal void AppendTo(ref CharBuffer buffer) => this.struct103_1.CopyRangeTo(ref buffer);
 
     internal Worksheet2 ResolveSheetOnly(Workbook2 workbook)
     {
-        return this.BookName.IsEnd && !this.FirstSheet.IsEnd && this.LastSheet.IsEnd
+        return this.BookName.IsEnd() && !this.FirstSheet.IsEnd() && this.LastSheet.IsEnd()
             ? workbook.method_37(this.FirstSheet)
             : null;
     }
@@ -287,13 +287,13 @@ internal struct ReferenceParser
         first = null;
         last = null;
 
-        if (!this.BookName.IsEnd)
+        if (!this.BookName.IsEnd())
         {
-            if (!this.BookPath.IsEnd)
+            if (!this.BookPath.IsEnd())
             {
                 // The path and the name are joined into one cursor and the path is cleared, so a
                 // second call does not join them again.
-                CharBuffer buffer = new CharBuffer(this.BookPath.Remaining + this.BookName.Remaining);
+                CharBuffer buffer = new CharBuffer(this.BookPath.Remaining() + this.BookName.Remaining());
                 this.BookPath.CopyRangeTo(ref buffer);
                 this.BookPath.Clear();
                 this.BookName.CopyTokenTo(ref buffer);
@@ -304,11 +304,11 @@ internal struct ReferenceParser
             if (result == null) return null;
 
             workbook.class1348_0.class724_0.struct89_0.method_1(result);
-            if (!this.FirstSheet.IsEnd)
+            if (!this.FirstSheet.IsEnd())
             {
                 first = result.method_25(this.FirstSheet);
                 if (first == null) return null;
-                if (!this.LastSheet.IsEnd)
+                if (!this.LastSheet.IsEnd())
                 {
                     last = result.method_25(this.LastSheet);
                     if (last == null)

@@ -290,7 +290,7 @@ internal partial class FormulaNodes
 
 		internal RunStore ResolveCell(ref CalcEngine.EvalState state)
 		{
-			return state.struct67_0.method_1(sheet.GetColumnRuns(Column), Row);
+			return state.Cursor.WithPosition(sheet.GetColumnRuns(Column), Row);
 		}
 
 		internal RunStore ResolveErrorReference(ref CalcEngine.EvalState state)
@@ -316,23 +316,23 @@ internal partial class FormulaNodes
 				{
 					if (currentRow >= ColStart && currentRow <= ColEnd) 
 					{
-						return state.struct67_0.method_1(sheet.GetColumnRuns(currentRow), rowBase);
+						return state.Cursor.WithPosition(sheet.GetColumnRuns(currentRow), rowBase);
 					}
 					if (ColStart == ColEnd) 
 					{
-						return state.struct67_0.method_1(sheet.GetColumnRuns(ColStart), rowBase);
+						return state.Cursor.WithPosition(sheet.GetColumnRuns(ColStart), rowBase);
 					}
 				} 
 				else if (currentRow >= ColStart && currentRow <= ColEnd) 
 				{
 					if (FirstRow == EndRow) 
 					{
-						return state.struct67_0.method_1(sheet.GetColumnRuns(currentRow), FirstRow);
+						return state.Cursor.WithPosition(sheet.GetColumnRuns(currentRow), FirstRow);
 					}
 				} 
 				else if (FirstRow == EndRow && ColStart == ColEnd) 
 				{
-					return state.struct67_0.method_1(sheet.GetColumnRuns(ColStart), FirstRow);
+					return state.Cursor.WithPosition(sheet.GetColumnRuns(ColStart), FirstRow);
 				}
 				return WorksheetBase.SetError(ref state, ValueError.Value);
 			}
@@ -342,7 +342,7 @@ internal partial class FormulaNodes
 			int column = (ColStart == ColEnd) ? ColStart : (ColStart + state.ColumnCursor);
 			if (row <= EndRow && column <= ColEnd) 
 			{
-				return state.struct67_0.method_1(sheet.GetColumnRuns(column), row);
+				return state.Cursor.WithPosition(sheet.GetColumnRuns(column), row);
 			}
 			// Stepping past the range's end increments the iteration count and yields #N/A.
 			state.IncrementIterations();
@@ -362,7 +362,7 @@ internal partial class FormulaNodes
 
 		internal RunStore GetOffsetCell(ref CalcEngine.EvalState state, int rowOffset, int columnOffset)
 		{
-			return state.struct67_0.method_1(sheet.GetColumnRuns(ColStart + columnOffset), FirstRow + rowOffset);
+			return state.Cursor.WithPosition(sheet.GetColumnRuns(ColStart + columnOffset), FirstRow + rowOffset);
 		}
 
 		internal int FindNextBlankRow(ref CalcEngine.EvalState state, int rowOffset, int columnOffset) 
@@ -378,7 +378,7 @@ internal partial class FormulaNodes
 			int last = Math.Min(sheet.GetColumnCount() - 1, (int)ColEnd);
 			for (int index = ColStart + offset + 1; index <= last; index++)
 			{
-				if (FirstRow < sheet.GetColumnRuns(index).method_129())
+				if (FirstRow < sheet.GetColumnRuns(index).Length())
 					return index - ColStart;
 			}
 			// When no column is found, the result is 16384, not -1.

@@ -47,7 +47,7 @@ internal partial class RunStore : IArraySearch
 				break;
 			}
 			case RunKind.Text:
-				if (writer.AcceptsText())
+				if (writer.GetKind() == FormulaNodes.ArgumentKind.Name2)
 				{
 					for (int i = 0; i < count; i++)
 					{
@@ -148,7 +148,7 @@ internal partial class RunStore : IArraySearch
 			switch (kind)
 			{
 			case RunKind.Number:
-				state.Output.WriteNumbers(struct16_0.items, state.Cursor.Index, count);
+				state.WriteArrayRange(struct16_0.items, state.Cursor.Index, count);
 				break;
 			case RunKind.Formula:
 				for (int i = 0; i < count; i++)
@@ -188,7 +188,7 @@ internal partial class RunStore : IArraySearch
 	/// <summary>
 	/// True when a segment covers position, false when it falls in a gap.
 	/// </summary>
-	internal bool SeekPosition(ref RunCursor cursor, int position)
+	internal bool method_41(ref RunCursor cursor, int position)
 	{
 		cursor.Position = position;
 		return GetKind(ref cursor) != RunKind.Error;
@@ -344,7 +344,7 @@ internal partial class RunStore : IArraySearch
 				int i;
 				for (i = 0; i < count; i++)
 				{
-					sheet.GetCellStyle(cursor.Position + i, column).SetNumber(ref struct16_0.items[cursor.Index + i]);
+					sheet.GetCellStyle(cursor.Position + i, column).FormatDouble(ref struct16_0.items[cursor.Index + i]);
 				}
 				break;
 			}
@@ -543,7 +543,7 @@ internal partial class RunStore : IArraySearch
 			switch (kind)
 			{
 			case RunKind.Number:
-				state.Totals.AddRange(struct16_0.items, state.Cursor.Index, count);
+				state.struct85_0.AddValues(struct16_0.items, state.Cursor.Index, count);
 				break;
 			case RunKind.Formula:
 			{
@@ -551,7 +551,7 @@ internal partial class RunStore : IArraySearch
 				int evaluated = ScanRuns(ref state, count, true);
 				if (evaluated != 0)
 				{
-					state.Totals.AddSlots(struct16_1.items, state.Cursor.Index, evaluated);
+					state.struct85_0.AddTokens(struct16_1.items, state.Cursor.Index, evaluated);
 				}
 				for (int i = evaluated; i < count; i++)
 				{
@@ -590,7 +590,7 @@ internal partial class RunStore : IArraySearch
 	internal void FilterRange(ref CalcEngine.EvalState state, ref CalcEngine.SpanTracker tracker)
 	{
 		// Every exit from the loop reaches the Pop below, so this Push is always balanced.
-		tracker.Spans.Push(tracker.Level);
+		tracker.Spans.SelectIndex(tracker.Level);
 		bool bounded = true;
 		// Bounded advancing also reports the rows between segments as Error-kind runs, so empty
 		// rows can be judged. Once such a gap shows that the criteria match empty cells, later
@@ -607,11 +607,11 @@ internal partial class RunStore : IArraySearch
 					// NextSpan moves i to the next row still included at this level and returns
 					// the end of that span. Rows are passed relative to ReferenceDepth, the same
 					// offset Exclude takes. The outer while repeats until i reaches count.
-					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
+					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
-						if (!tracker.Criteria.Matches(ref state, struct16_0.items[cursor.Index + i]))
+						if (!tracker.Criteria.MatchesNumber(ref state, struct16_0.items[cursor.Index + i]))
 						{
-							tracker.Spans.Exclude(cursor.Position + i - state.ReferenceDepth);
+							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
 					}
 				}
@@ -623,22 +623,22 @@ internal partial class RunStore : IArraySearch
 				int evaluated = ScanRuns(ref state, count, true);
 				for (int i = 0; i < evaluated; i++)
 				{
-					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, evaluated); i < stop; i++)
+					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, evaluated); i < stop; i++)
 					{
-						if (!tracker.Criteria.Matches(ref state, struct16_1.items[cursor.Index + i].NumberValue()))
+						if (!tracker.Criteria.MatchesNumber(ref state, struct16_1.items[cursor.Index + i].NumberValue()))
 						{
-							tracker.Spans.Exclude(cursor.Position + i - state.ReferenceDepth);
+							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
 					}
 				}
 				int j = evaluated;
 				while (j < count)
 				{
-					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref j, count); j < stop; j++)
+					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref j, count); j < stop; j++)
 					{
 						if (!struct16_1.items[cursor.Index + j].DispatchOnSheet(ref state, calculator, ref tracker.Criteria))
 						{
-							tracker.Spans.Exclude(cursor.Position + j - state.ReferenceDepth);
+							tracker.Spans.AddCell(cursor.Position + j - state.ReferenceDepth);
 						}
 					}
 				}
@@ -649,11 +649,11 @@ internal partial class RunStore : IArraySearch
 				int i = 0;
 				while (i < count)
 				{
-					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
+					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
 						if (!Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref tracker.Criteria))
 						{
-							tracker.Spans.Exclude(cursor.Position + i - state.ReferenceDepth);
+							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
 					}
 				}
@@ -664,20 +664,20 @@ internal partial class RunStore : IArraySearch
 				int i = 0;
 				while (i < count)
 				{
-					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
+					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
 						if (!CheckCriteriaStatic(ref state, ref tracker.Criteria, struct16_2.items[cursor.Index + i]))
 						{
-							tracker.Spans.Exclude(cursor.Position + i - state.ReferenceDepth);
+							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
 					}
 				}
 				break;
 			}
 			case RunKind.Error:
-				if (!tracker.Criteria.MatchesEmpty)
+				if (!tracker.Criteria.MatchesBlank)
 				{
-					tracker.Spans.ExcludeRange(cursor.Position - state.ReferenceDepth, count);
+					tracker.Spans.AddCellRange(cursor.Position - state.ReferenceDepth, count);
 				}
 				else
 				{
@@ -691,7 +691,7 @@ internal partial class RunStore : IArraySearch
 				break;
 			}
 		}
-		tracker.Spans.Pop(tracker.Level);
+		tracker.Spans.Flush(tracker.Level);
 	}
 
 	internal void CountMatches(ref CalcEngine.EvalState state, ref CalcEngine.SpanTracker tracker)
@@ -701,7 +701,7 @@ internal partial class RunStore : IArraySearch
 		// GetRange narrows first and last to the rows still included at this level, relative to
 		// ReferenceDepth. With ReferenceDepth 10 and RowEnd 30 the range starts as 0..20. If first
 		// > last, no row remains.
-		tracker.Spans.GetRange(tracker.Level, ref first, ref last);
+		tracker.Spans.GetRunBounds(tracker.Level, ref first, ref last);
 		if (first > last)
 		{
 			return;
@@ -718,11 +718,11 @@ internal partial class RunStore : IArraySearch
 				int i = 0;
 				while (i < count)
 				{
-					int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count);
+					int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count);
 					if (i < stop)
 					{
 						tracker.Total += stop - i;
-						state.Totals.AddRange(struct16_0.items, cursor.Index + i, stop - i);
+						state.struct85_0.AddValues(struct16_0.items, cursor.Index + i, stop - i);
 						i = stop;
 					}
 				}
@@ -733,7 +733,7 @@ internal partial class RunStore : IArraySearch
 				int i = 0;
 				while (i < count)
 				{
-					int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count);
+					int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count);
 					if (i < stop)
 					{
 						// The cursor is moved to row i first so ScanRuns starts there. Leading
@@ -745,7 +745,7 @@ internal partial class RunStore : IArraySearch
 						if (evaluated != 0)
 						{
 							tracker.Total += evaluated;
-							state.Totals.AddSlots(struct16_1.items, state.Cursor.Index, evaluated);
+							state.struct85_0.AddTokens(struct16_1.items, state.Cursor.Index, evaluated);
 							i += evaluated;
 						}
 						while (i < stop)
@@ -762,7 +762,7 @@ internal partial class RunStore : IArraySearch
 				int i = 0;
 				while (i < count)
 				{
-					for (int stop = tracker.Spans.NextSpan(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
+					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
 						int code = struct16_2.items[cursor.Index + i];
 						// The first error code sets the state error and ends this run. Setting i =
@@ -803,7 +803,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (visitor.Criteria.Matches(ref state, struct16_0.items[cursor.Index + i]))
+						if (visitor.Criteria.MatchesNumber(ref state, struct16_0.items[cursor.Index + i]))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -813,9 +813,9 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (visitor.Criteria.Matches(ref state, struct16_0.items[cursor.Index + i]) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
+						if (visitor.Criteria.MatchesNumber(ref state, struct16_0.items[cursor.Index + i]) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
 						{
-							state.Totals.Add(struct16_0.items[cursor.Index + i]);
+							state.struct85_0.method_2(struct16_0.items[cursor.Index + i]);
 						}
 					}
 				}
@@ -828,7 +828,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < evaluated; i++)
 					{
-						if (visitor.Criteria.Matches(ref state, struct16_1.items[cursor.Index + i].NumberValue()))
+						if (visitor.Criteria.MatchesNumber(ref state, struct16_1.items[cursor.Index + i].NumberValue()))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -845,9 +845,9 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < evaluated; i++)
 					{
-						if (visitor.Criteria.Matches(ref state, struct16_1.items[cursor.Index + i].NumberValue()) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
+						if (visitor.Criteria.MatchesNumber(ref state, struct16_1.items[cursor.Index + i].NumberValue()) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
 						{
-							state.Totals.Add(struct16_1.items[cursor.Index + i].NumberValue());
+							state.struct85_0.method_2(struct16_1.items[cursor.Index + i].NumberValue());
 						}
 					}
 					for (int i = evaluated; i < count; i++)
@@ -931,7 +931,7 @@ internal partial class RunStore : IArraySearch
 				}
 				break;
 			case RunKind.Error:
-				if (!visitor.Criteria.MatchesEmpty)
+				if (!visitor.Criteria.MatchesBlank)
 				{
 					bounded = false;
 					break;
@@ -957,13 +957,13 @@ internal partial class RunStore : IArraySearch
 		}
 	}
 
-	internal void PushValue(ref CalcEngine.EvalState state)
+	internal void method_66(ref CalcEngine.EvalState state)
 	{
 		// Logical codes are skipped, and only error codes set the state error.
 		switch (GetKind(ref state.Cursor))
 		{
 		case RunKind.Number:
-			state.Totals.Add(struct16_0.items[state.Cursor.Index]);
+			state.struct85_0.method_2(struct16_0.items[state.Cursor.Index]);
 			break;
 		case RunKind.Formula:
 			struct16_1.items[state.Cursor.Index].PushNumber(ref state);
@@ -989,7 +989,7 @@ internal partial class RunStore : IArraySearch
 		switch (GetKind(ref state.Cursor))
 		{
 		case RunKind.Number:
-			state.Totals.Add(struct16_0.items[state.Cursor.Index]);
+			state.struct85_0.method_2(struct16_0.items[state.Cursor.Index]);
 			return true;
 		case RunKind.Formula:
 			return struct16_1.items[state.Cursor.Index].TryPushNumber(ref state);
@@ -1010,7 +1010,7 @@ internal partial class RunStore : IArraySearch
 	/// Returns an ordering key for the cell at the cursor, and gaps give 0. Error codes also set
 	/// the state error.
 	/// </summary>
-	internal int GetNumericValue(ref CalcEngine.EvalState state)
+	internal int method_68(ref CalcEngine.EvalState state)
 	{
 		RunKind kind = GetKind(ref state.Cursor);
 		switch (kind)
@@ -1041,7 +1041,7 @@ internal partial class RunStore : IArraySearch
 	/// descending, so a descending FALSE gives -1. Error codes set the state error and give 1. Gaps
 	/// give 0, or -1 when descending.
 	/// </summary>
-	internal int CompareAt(ref CalcEngine.EvalState state, bool descending)
+	internal int method_69(ref CalcEngine.EvalState state, bool descending)
 	{
 		RunKind kind = GetKind(ref state.Cursor);
 		switch (kind)

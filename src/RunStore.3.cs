@@ -9,7 +9,7 @@ internal partial class RunStore : IArraySearch
     /// the int array. A text item is an index into Rows(). A logical item is either true/false or
     /// an error code, which IsTrueOrFalse tells apart.
     /// </summary>
-    internal int CompareToNumber(ref CalcEngine.EvalState A_0, ref double A_1)
+    internal int method_70(ref CalcEngine.EvalState A_0, ref double A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -54,7 +54,7 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal int CompareToResult(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+    internal int method_71(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         // A number always compares as less than text here. A true or false value compares as
@@ -88,7 +88,7 @@ internal partial class RunStore : IArraySearch
     /// Results are negated because the node does the comparison from its own side. The error branch
     /// is the exception: its 1 is returned as is.
     /// </summary>
-    internal int CompareReversed(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1)
+    internal int method_72(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -122,7 +122,7 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal int NegatedEvaluate(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+    internal int method_73(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -150,7 +150,7 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal int NegatedEvaluateAlt(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+    internal int method_74(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -182,7 +182,7 @@ internal partial class RunStore : IArraySearch
     /// NaN returns 0 because both tests fail. Logical values return 2 and error codes return 3, as
     /// in CompareToNumber.
     /// </summary>
-    internal int SignOf(ref CalcEngine.EvalState A_0)
+    internal int method_75(ref CalcEngine.EvalState A_0)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -231,7 +231,7 @@ internal partial class RunStore : IArraySearch
     /// <summary>
     /// Error codes record the error and give false. Empty positions also give false.
     /// </summary>
-    internal bool IsTruthy(ref CalcEngine.EvalState A_0)
+    internal bool method_76(ref CalcEngine.EvalState A_0)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         if (kind == RunStore.RunKind.Number)
@@ -258,7 +258,7 @@ internal partial class RunStore : IArraySearch
         return this.struct16_1.items[A_0.Cursor.Index].TryGetBool(ref A_0);
     }
 
-    internal double ToDouble(ref CalcEngine.EvalState A_0)
+    internal double method_77(ref CalcEngine.EvalState A_0)
     {
         switch (this.GetKind(ref A_0.Cursor))
         {
@@ -337,7 +337,7 @@ internal partial class RunStore : IArraySearch
     /// Each branch pops the argument and pushes a level before writing into the new current node. A
     /// formula whose result has changed leaves the stack untouched.
     /// </summary>
-    internal void WriteTo(ref CalcEngine.EvalState A_0)
+    internal void method_79(ref CalcEngine.EvalState A_0)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -388,7 +388,7 @@ internal partial class RunStore : IArraySearch
     /// Returns false only for a formula whose result has changed. Then nothing is written, and the
     /// caller must evaluate it instead.
     /// </summary>
-    internal bool TryWriteTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+    internal bool method_80(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -425,7 +425,7 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal void ReadInto(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+    internal void method_81(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -469,7 +469,7 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal void WriteToSink(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+    internal void method_82(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -505,7 +505,7 @@ internal partial class RunStore : IArraySearch
     /// <summary>
     /// Same as WriteToSink except that formulas are written through WriteValueDirect.
     /// </summary>
-    internal void WriteValueTo(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+    internal void method_83(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -655,7 +655,7 @@ internal partial class RunStore : IArraySearch
     {
     }
 
-    internal void ApplyTo(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+    internal void method_92(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
     {
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         switch (kind)
@@ -757,7 +757,7 @@ internal partial class RunStore : IArraySearch
         return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetReference(this, A_0);
     }
 
-    internal object GetObject(int A_0)
+    internal object method_97(int A_0)
     {
         return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetObjectValue(this, A_0);
     }

@@ -452,14 +452,14 @@ internal partial class RunStore : IArraySearch
 		// In a gap, returns the first empty cell after the preceding run.
 		return last + 1;
 	}
-	internal int FirstStart()
+	internal int method_133()
 	{
 		return this.struct18_0.Items[this.struct18_0.PhysicalIndex(1)].startIndex;
 	}
 	/// <summary>
 	/// Also true for cells that are not formulas.
 	/// </summary>
-	internal bool HasPendingRecalc(ref CalcEngine.EvalState state)
+	internal bool method_134(ref CalcEngine.EvalState state)
 	{
 		return this.GetKind(ref state.Cursor) != RunStore.RunKind.Formula || this.struct16_1.items[state.Cursor.Index].IsUnchanged(ref state);
 	}
@@ -1092,6 +1092,6 @@ internal partial class RunStore : IArraySearch
 	{
 		cursor.Position = position;
 		this.GetKind(ref cursor);
-		return this.struct18_0.Items[cursor.SegmentIndex].Matches(this, position, ref filter);
+		return this.struct18_0.Items[cursor.SegmentIndex].ReadCell(this, position, ref filter);
 	}
 }

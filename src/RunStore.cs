@@ -1141,7 +1141,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            values.method_2(start + j).method_15(this.struct16_0.items[state.Cursor.Index + j]);
+                            values.GetCell(start + j).SetNumber(this.struct16_0.items[state.Cursor.Index + j]);
                         }
                         break;
                     }
@@ -1150,11 +1150,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int k = 0; k < pending; k++)
                         {
-                            values.method_2(start + k).method_15(this.struct16_1.items[state.Cursor.Index + k].NumberValue());
+                            values.GetCell(start + k).SetNumber(this.struct16_1.items[state.Cursor.Index + k].NumberValue());
                         }
                         for (int l = pending; l < count; l++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + l].WriteValueRaw(ref state, values.method_2(start + l));
+                            this.struct16_1.items[state.Cursor.Index + l].WriteValueRaw(ref state, values.GetCell(start + l));
                         }
                         break;
                     }
@@ -1162,7 +1162,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int m = 0; m < count; m++)
                         {
-                            this.Rows()[this.struct16_2.items[state.Cursor.Index + m]].ApplyTo(this.Sheet(), values.method_2(start + m));
+                            this.Rows()[this.struct16_2.items[state.Cursor.Index + m]].ApplyTo(this.Sheet(), values.GetCell(start + m));
                         }
                         break;
                     }
@@ -1170,7 +1170,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            values.method_2(start + n).method_11(ref state, this.struct16_2.items[state.Cursor.Index + n]);
+                            values.GetCell(start + n).SetCode(ref state, this.struct16_2.items[state.Cursor.Index + n]);
                         }
                         break;
                     }

@@ -181,7 +181,7 @@ internal class SeriesErrorBarsPanel : OptionsPanelBase {
         return GetChartContext().Chart;
     }
     private ChartContext GetChartContext() {
-        return GetChartRecords().GetChartContext();
+        return GetChartRecords().GetSeriesGroup();
     }
     private bool IncludesMinus() {
         SpreadsheetGear.Charts.ErrorBarInclude include = GetInclude();

@@ -49,7 +49,7 @@ internal struct ShapeDrawItem
 				return;
 			}
 			RenderContext renderContext = context.GetRenderer();
-			ChartRecords.ChartRecord.DataPoint.DataPointCollection points = this.renderer.ChartFormat().GetSeriesDataRef();
+			ChartRecords.ChartRecord.DataPoint.DataPointCollection points = this.renderer.ChartFormat().GetPoints();
 			ChartFormat format = points.GetPointLabelSet();
 			SpreadsheetGear.Shapes.IFillFormat fillFormat = ((IChartFormat)format).Fill;
 			SpreadsheetGear.Shapes.ILineFormat lineFormat = ((IChartFormat)format).Line;

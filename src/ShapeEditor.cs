@@ -19,7 +19,7 @@ internal abstract class ShapeEditor : EditSession
             }
             this.SetMode(dataType);
             this.SetState(mode);
-            this.IsFormatted(text);
+            this.SetText(text);
         }
 
         internal override Color GetFillColor()
@@ -37,7 +37,7 @@ internal abstract class ShapeEditor : EditSession
             return ColorPalette.GetFontColor(this.GetTextFrame().Characters.Font);
         }
 
-        internal override CellFormat GetRichText()
+        internal override CellFormat GetFormat()
         {
             return ((CharacterRange)this.GetTextFrame().Characters).FirstFormat();
         }
@@ -76,13 +76,13 @@ internal abstract class ShapeEditor : EditSession
             }
         }
 
-        internal override bool CanModify()
+        internal override bool IsEditable()
         {
             bool isProtected;
             bool isLocked;
             // Only the locked result decides the outcome; the protected result is read but
             // ignored.
-            this.GetSheet().ShapeHost().imethod_8(this.GetShape(), out isProtected, out isLocked);
+            this.GetSheet().ShapeHost().GetLockState(this.GetShape(), out isProtected, out isLocked);
             return !isLocked;
         }
 
@@ -118,9 +118,9 @@ internal abstract class ShapeEditor : EditSession
             return null;
         }
 
-        internal override void Release()
+        internal override void Detach()
         {
-            base.Release();
+            base.Detach();
             this.shapeEditor = null;
         }
 
@@ -218,7 +218,7 @@ internal abstract class ShapeEditor : EditSession
         return (ShapeEditor.ShapeEditContext)this.GetSession();
     }
 
-    internal override LineStyle3 GetShapeKind()
+    internal override LineStyle3 GetMode()
     {
         switch (this.GetShapeContext().GetShape().Type)
         {
@@ -231,13 +231,13 @@ internal abstract class ShapeEditor : EditSession
         }
     }
 
-    internal override bool TryApply(EditSession.EditSessionState state)
+    internal override bool Begin(EditSession.EditSessionState state)
     {
         if (state.CanModify())
         {
             this.SetSession(state);
             this.SetMode(EditMode.Edit);
-            this.OnReset();
+            this.Show();
             return true;
         }
         // A locked shape leaves the mode unchanged and returns false; the user sees this message
@@ -246,13 +246,13 @@ internal abstract class ShapeEditor : EditSession
         return false;
     }
 
-    internal override bool Dismiss(EditOptions options)
+    internal override bool Finish(EditOptions options)
     {
         this.SetMode(EditMode.Ready);
         return true;
     }
 
-    internal override Direction ExecuteAction(Axis axis, EditOptions options)
+    internal override Direction ProcessInput(Axis axis, EditOptions options)
     {
         // When Force is set, exceptions are not displayed, and a failed command reports Down
         // rather than Right.
@@ -284,28 +284,28 @@ internal abstract class ShapeEditor : EditSession
         return result;
     }
 
-    internal override void OnKeyDown3(object sender, OptionsState e)
+    internal override void HandleEvent1(object sender, OptionsState e)
     {
         Key key = e.ReadMode();
         if (key == Key.Tab || key == Key.Escape)
         {
             // method_28 and method_30 bracket the forwarding of the key, and the finally block
             // ensures method_30 runs even if forwarding throws.
-            this.RefreshView();
+            this.LockHost();
             try
             {
-                this.GetHostView().imethod_12().method_5(e);
+                this.GetHostView().GetKeyHandler().Dispatch(e);
                 e.WriteAdvanced(true);
                 e.WriteTertiary(true);
             }
             finally
             {
-                this.CommitChanges();
+                this.UnlockHost();
             }
         }
     }
 
-    internal override void OnKeyUp3(object sender, OptionsState e)
+    internal override void HandleEvent3(object sender, OptionsState e)
     {
         Key key = e.ReadMode();
         if (key == Key.Tab || key == Key.Escape)
@@ -327,12 +327,12 @@ internal abstract class ShapeEditor : EditSession
             switch (this.enum27_0 = mode)
             {
             case EditMode.Ready:
-                this.OnDeactivate();
+                this.ResetControl();
                 break;
             }
             if (wasActive != base.HasState())
             {
-                this.GetSession().method_22();
+                this.GetSession().ReportChange();
             }
             if (!base.HasState())
             {

@@ -136,7 +136,7 @@ internal abstract class ShapeEditorBase : ICellView
 	{
 		if (this.chartBuilder.IsUpdating())
 		{
-			return ChartPositionHelper.GetElementName(this.ChartDescriptor().GetElementKind());
+			return ChartPositionHelper.GetElementName(this.ChartDescriptor().GetTargetKind());
 		}
 		return this.Selection().GetText();
 	}
@@ -460,7 +460,7 @@ internal abstract class ShapeEditorBase : ICellView
 		bool flag3 = chartTool.IsRangeLocked();
 		if (selecting)
 		{
-			if (flag && !flag2 && !flag3 && this.ChartDescriptor().IsSelectable())
+			if (flag && !flag2 && !flag3 && this.ChartDescriptor().HasActiveTarget())
 			{
 				this.SelectionHandle().SetParentTool(parentTool);
 				tool = this.SelectionHandle();

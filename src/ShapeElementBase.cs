@@ -212,7 +212,7 @@ internal abstract class ShapeElementBase : SheetTool
 
 	private void UpdateFillRange()
 	{
-		GridLayout document = this.GetPrimaryLayout().GetGrid();
+		GridLayout document = this.GetPrimaryLayout().GetRangeView();
 
 		// The lock is taken only when the row or column layout needs it, and the finally block
 		// releases it only in that case.

@@ -39,11 +39,11 @@ internal abstract class ShapeFrameBase : SheetTool
 
 		int row = args.ReadOffsetX(); int column = args.ReadOffsetY();
 
-		if (this.GetView().HitsColumnHeader(row, column, false))
+		if (this.GetView().HitTestColumns(row, column, false))
 			return CursorKind.ColumnSelect;
-		if (this.GetView().HitsRowHeader(row, column, false))
+		if (this.GetView().HitTestRows(row, column, false))
 			return CursorKind.RowSelect;
-		if (this.GetView().HitsCorner(row, column))
+		if (this.GetView().HitTestBody(row, column))
 			return CursorKind.SelectAll;
 		if (this.GetColumnTracker().IsInCells(row, column))
 			return CursorKind.Cell;
@@ -64,7 +64,9 @@ internal abstract class ShapeFrameBase : SheetTool
 			int num2 = struct2.Column();
 			// Merged cells resolve to their top-left cell, so the comment and hyperlink lookups
 			// use the merge anchor.
-			this.GetRowTracker().GetMergedCells().ToTopLeft(ref num, ref num2);
+			IRange mergeArea = sheet.Cells[num, num2].MergeArea;
+			num = mergeArea.Row;
+			num2 = mergeArea.Column;
 			// Empty cells are skipped unless a hover from an earlier cell still has to be cleared.
 			if ( (this.hoverHyperlink != null) || (this.hoverComment != null) || sheet.HasCellContent(num, num2) )
 			{
@@ -80,9 +82,9 @@ internal abstract class ShapeFrameBase : SheetTool
 						this.hoverComment = comment;
 					}
 
-					if (!this.GetRangeInfo().IsReferenceMode())
+					if (!this.GetRangeInfo().CanCommit())
 					{
-						IHyperlink link = this.GetSelectionTracker().GetHyperlinkHandler().FindHyperlink(sheet, num, num2);
+						IHyperlink link = this.GetSelectionTracker().GetDataStore().GetHyperlink(sheet, num, num2);
 						this.SetHyperlink(link);
 					}
 				}
@@ -120,13 +122,13 @@ internal abstract class ShapeFrameBase : SheetTool
 		// selection, no drag selection starts.
 		int num = this.GetLockManager().SelectionVersion();
 
-		bool flag = this.GetRangeInfo().IsEntryMode();
+		bool flag = this.GetRangeInfo().CanCommit();
 
-		if (!this.GetRangeInfo().TryEndEdit())
+		if (!this.GetRangeInfo().CanNavigateAway())
 			return;
 
 		// True when ending the edit is what put the range into entry mode.
-		bool shiftCopy = !flag && this.GetRangeInfo().IsEntryMode();
+		bool shiftCopy = !flag && this.GetRangeInfo().CanCommit();
 
 		if ( this.IsInEditMode() && this.GetSheetContext().HasSharedOwner() )
 			return;
@@ -138,7 +140,7 @@ internal abstract class ShapeFrameBase : SheetTool
 		{
 			if (this.IsSelectionActive() && !this.IsSheetReadOnly() && !this.IsRangeLocked() && (this.hoverHyperlink == null))
 			{
-				this.GetRangeInfo().BeginEdit(DataType.Boolean, EditMode.Edit, EditOptions.None, null);
+				this.GetRangeInfo().BeginEditSession(DataType.Boolean, EditMode.Edit, EditOptions.None, null);
 			}
 			return;
 		}
@@ -181,7 +183,7 @@ internal abstract class ShapeFrameBase : SheetTool
 			if (flag5)
 				selection.SetActiveAreaIndex(activeCellAreaIndex);
 
-			bool flag6 = !selection.GetAreas().Contains(this.anchorRange);
+			bool flag6 = !selection.GetAreas().Contains(this.anchorRange.FirstColumn(), this.anchorRange.Top());
 			if (this.IsSelectionActive() | flag6 | flag5)
 			{
 				Targets flags3 = Targets.Cells | Targets.Shapes;
@@ -246,7 +248,7 @@ internal abstract class ShapeFrameBase : SheetTool
 	{
 		base.OnActivate();
 
-		if (!this.GetRangeInfo().IsBusy())
+		if (!this.GetRangeInfo().HasActiveSession())
 		{
 			this.SetCommentPopup(true);
 			this.UpdateScreenTip(true);
@@ -281,7 +283,7 @@ internal abstract class ShapeFrameBase : SheetTool
 		if (this.hoverComment != null)
 		{
 			// Comments whose shape is always visible keep their state.
-			if (!this.GetObjectLayer().IsAlwaysVisible(this.hoverComment.Shape))
+			if (!this.GetObjectLayer().Selection().IsShapeVisible(this.hoverComment.Shape))
 			{
 				this.AcquireLock();
 				try
@@ -310,11 +312,11 @@ internal abstract class ShapeFrameBase : SheetTool
 				int num = (struct2.GetX() + struct2.GetRight()) / 2;
 				// The tip sits centred under the cell, 5 px below its bottom edge.
 				int num2 = struct2.GetBottom() + 5;
-				this.GetLockManager().ToolTips().Show(Rotation.ThreeQuarter, Precision.Whole, null, screenTip, num, num2, 0xf4240, false);
+				this.GetLockManager().GetQueryTable().Show(Rotation.ThreeQuarter, Precision.Whole, null, screenTip, num, num2, 0xf4240, false);
 			}
 		}
 		else
-			this.GetLockManager().ToolTips().Hide(Rotation.ThreeQuarter);
+			this.GetLockManager().GetQueryTable().Hide(Rotation.ThreeQuarter);
 	}
 
 	private void CancelHyperlink()
@@ -330,7 +332,7 @@ internal abstract class ShapeFrameBase : SheetTool
 	{
 		if (this.hoverHyperlink != null)
 		{
-			this.GetSelectionTracker().GetHyperlinkHandler().Follow(this.hoverHyperlink, this.GetLockManager());
+			this.GetSelectionTracker().GetDataStore().FollowHyperlink(this.hoverHyperlink, this.GetLockManager());
 			this.hoverHyperlink = null;
 		}
 	}
@@ -347,7 +349,7 @@ internal abstract class ShapeFrameBase : SheetTool
 
 	private void ExtendSelection()
 	{
-		GridLayout document = this.GetPrimaryLayout().GetGrid();
+		GridLayout document = this.GetPrimaryLayout().GetRangeView();
 
 		bool flag = document.Rows().RequiresLock() || document.Columns().RequiresLock();
 		if (flag)

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using SpreadsheetGear.Windows.Forms;
-using SG = SpreadsheetGear;
 
 /// <summary>
 /// Implements in-place editing of the text of a shape.
@@ -89,7 +88,7 @@ internal class ShapeTextEditor : ShapeEditor
 			EditSnapshot layout = EditTarget.ApplyLayout(Visible, true);
 			IntRectangle bounds = layout.GetBounds();
 			IntRectangle textBounds = layout.Stamp();
-			SG.HAlign halign = layout.HorizontalAlign;
+			SpreadsheetGear.HAlign halign = layout.get_HorizontalAlign();
 			SetBounds(bounds.GetX(), bounds.GetY(), bounds.GetWidth(), bounds.GetHeight());
 			textBox.SetBounds(textBounds.GetX(), textBounds.GetY(), textBounds.GetWidth(), textBounds.GetHeight());
 
@@ -97,13 +96,13 @@ internal class ShapeTextEditor : ShapeEditor
 			{
 				switch (halign)
 				{
-					case SG.HAlign.Left:
+					case SpreadsheetGear.HAlign.Left:
 						this.textBox.TextAlign = System.Windows.Forms.HorizontalAlignment.Left;
 						break;
-					case SG.HAlign.Center:
+					case SpreadsheetGear.HAlign.Center:
 						this.textBox.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
 						break;
-					case SG.HAlign.Right:
+					case SpreadsheetGear.HAlign.Right:
 						this.textBox.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 						break;
 				}
@@ -238,7 +237,7 @@ internal class ShapeTextEditor : ShapeEditor
 					{
 						// The snapshot and the TextChanged shape event are bracketed by method_28
 						// and method_30, and the closing call runs even if a handler throws.
-						editManager.RefreshView();
+						editManager.LockHost();
 						try
 						{
 							editManager.GetOwner().AddSnapshotHandler(this, CreateSnapshot());
@@ -247,7 +246,7 @@ internal class ShapeTextEditor : ShapeEditor
 						}
 						finally
 						{
-							editManager.CommitChanges();
+							editManager.UnlockHost();
 						}
 					}
 				}
@@ -261,13 +260,13 @@ internal class ShapeTextEditor : ShapeEditor
 			{
 				ClearBounds();
 				ShapeEditor.ShapeEditContext context = parentControl.EditTarget;
-				this.BackColor = SG.Drawing.Color.GetDrawingColor(context.GetFillColor());
+				this.BackColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(context.GetFillColor());
 				parentControl.BackColor = this.BackColor;
-				this.ForeColor = SG.Drawing.Color.GetDrawingColor(context.GetFontColor());
+				this.ForeColor = SpreadsheetGear.Drawing.Color.GetDrawingColor(context.GetFontColor());
 				GdiRenderer renderer = context.BeginLayout() as GdiRenderer;
 				try
 				{
-					System.Drawing.Font gdipFont = renderer.GetFont(context.GetRichText());
+					System.Drawing.Font gdipFont = renderer.GetFont(context.GetFormat());
 					font = (System.Drawing.Font) gdipFont.Clone();
 					this.Font = font;
 				}
@@ -393,7 +392,7 @@ internal class ShapeTextEditor : ShapeEditor
 			void ITextEditor.ApplySnapshot(EditSnapshot others)
 			{
 				// Sets only the text, with no caret placement.
-				this.Text = others.Content;
+				this.Text = others.get_Content();
 			}
 
 			#endregion
@@ -435,7 +434,7 @@ internal class ShapeTextEditor : ShapeEditor
 
 	#region Protected Properties
 
-	internal override ITextEditor GetActiveTextTarget()
+	internal override ITextEditor GetStyle()
 	{
 		return control.GetTextBox();
 	}
@@ -450,12 +449,12 @@ internal class ShapeTextEditor : ShapeEditor
 	#endregion
 
 	#region Internal Methods
-	internal override LoadStage GetEditorKind()
+	internal override LoadStage GetCapabilities()
 	{
 		return LoadStage.Middle;
 	}
 
-	internal override void RefreshVisibility(bool relayout)
+	internal override void UpdateControl(bool relayout)
 	{
 		if (this.control.Visible != this.IsSameSheet())
 			this.control.Visible = this.IsSameSheet();
@@ -463,21 +462,21 @@ internal class ShapeTextEditor : ShapeEditor
 			this.control.LayoutText();
 	}
 
-	internal override void AttachToView(EditSession.EditSessionState state)
+	internal override void SetSession(EditSession.EditSessionState state)
 	{
-		base.AttachToView(state);
+		base.SetSession(state);
 		GetWorkbookControl().Controls.Add(control);
 	}
 
-	internal override void DetachFromView()
+	internal override void End()
 	{
 		GetWorkbookControl().Controls.Remove(control);
-		base.DetachFromView();
+		base.End();
 	}
 
-	internal override void DisposeEditor()
+	internal override void Close()
 	{
-		base.DisposeEditor();
+		base.Close();
 		if (this.control != null)
 		{
 			this.control.Dispose();
@@ -485,7 +484,7 @@ internal class ShapeTextEditor : ShapeEditor
 		}
 	}
 
-	internal override void ClearEditor()
+	internal override void ResetControl()
 	{
 		this.control.ResetLayout();
 	}
@@ -498,13 +497,13 @@ internal class ShapeTextEditor : ShapeEditor
 		GetWorkbookView().HandleMouseWheel(e);
 	}
 
-	internal override void ShowEditor()
+	internal override void Show()
 	{
-		base.ShowEditor();
+		base.Show();
 		control.Show();
 	}
 
-	internal override void SetEditorText(object sender, EditSnapshot text)
+	internal override void ApplyChange(object sender, EditSnapshot text)
 	{
 		// Changes that come from this editor's own text box are ignored, since the text box
 		// already holds that text.
@@ -513,7 +512,7 @@ internal class ShapeTextEditor : ShapeEditor
 
 		if (!GetShapeContext().GetChange().CanMergeWith(text))
 		{
-			this.GetShapeContext().GetRuns(text);
+			this.GetShapeContext().SetChange(text);
 		}
 	}
 

@@ -109,7 +109,7 @@ internal abstract class FormControlBase : LockableControlShape
     internal WorkbookSetContext GetWorkbookContext() { return this.GetSheetHost().GetSortService(); }
     internal IntRectangle LocateCell(out int I_0)
     {
-        IntRectangle returnValue = this.GetLinkedControl().ShapeHost().imethod_6(GetShape(), GetOwnerIndex(), out I_0);
+        IntRectangle returnValue = this.GetLinkedControl().ShapeHost().GetShapeBounds(GetShape(), GetOwnerIndex(), out I_0);
         // Subtracts 3 from the offset and clamps at 0, so an offset of 2 becomes 0 and 10 becomes
         // 7.
         I_0 = Math.Max(I_0 - 3, 0);
@@ -169,7 +169,7 @@ internal class HyperlinkOpener
     /// not thrown.
     /// </summary>
     internal void FollowHyperlink(IHyperlink A_0, IApplicationWindow A_1)
-    { try { Level linkKind = GetHyperlinkKind(A_0); switch (linkKind) { case Level.Debug: string address = A_0.Address; string subAddress = A_0.SubAddress; if (subAddress != null) address = address + "#" + subAddress; CommonHelpers.OpenUrlInBrowser(address); break; case Level.Info: CommonHelpers.OpenUrlInBrowser(A_0.Address); break; case Level.Warning: string workbookAddress = A_0.Address; if (workbookAddress != null && GetContext().IsDesignerAvailable()) { IWorkbook wb = RangeHelper.smethod_41(GetContext().GetWorkbooks(), workbookAddress); if (wb == null) { try { wb = GetContext().OpenWorkbook(workbookAddress); } catch (Exception ex0) { if (ex0.Message != null && ex0.Message.Contains("Corrupt"))throw new ArgumentException("Hyperlink must be linked to a valid workbook file."); else throw ex0; } } if (wb != null) { GetContext().GetHostFor(wb); string worksheetName = A_0.SubAddress; if (worksheetName != null && wb.Worksheets.Count > 0) GetContext().ApplyValidationRange(wb.Worksheets[0], worksheetName, Speed.Crawl); } } break; case Level.Critical: GetContext().ValidateInput(A_0.SubAddress); break; } } catch (Exception ex) { GetContext().ShowException(ex); } }
+    { try { Level linkKind = GetHyperlinkKind(A_0); switch (linkKind) { case Level.Debug: string address = A_0.Address; string subAddress = A_0.SubAddress; if (subAddress != null) address = address + "#" + subAddress; CommonHelpers.OpenUrlInBrowser(address); break; case Level.Info: CommonHelpers.OpenUrlInBrowser(A_0.Address); break; case Level.Warning: string workbookAddress = A_0.Address; if (workbookAddress != null && GetContext().IsDesignerAvailable()) { IWorkbook wb = RangeHelper.GetWorkbookByName(GetContext().GetWorkbooks(), workbookAddress); if (wb == null) { try { wb = GetContext().OpenWorkbook(workbookAddress); } catch (Exception ex0) { if (ex0.Message != null && ex0.Message.Contains("Corrupt"))throw new ArgumentException("Hyperlink must be linked to a valid workbook file."); else throw ex0; } } if (wb != null) { GetContext().GetHostFor(wb); string worksheetName = A_0.SubAddress; if (worksheetName != null && wb.Worksheets.Count > 0) GetContext().ApplyValidationRange(wb.Worksheets[0], worksheetName, Speed.Crawl); } } break; case Level.Critical: GetContext().ValidateInput(A_0.SubAddress); break; } } catch (Exception ex) { GetContext().ShowException(ex); } }
     internal IHyperlink GetHyperlink(IWorksheet A_0, int A_1, int A_2) { return ((Worksheet2)A_0).GetConditionalRuleAt(A_1, A_2); }
     /// <summary>
     /// Order matters: a sub-address with an empty address is an internal link, even if other

@@ -859,7 +859,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                             string inputTitle = validation.InputTitle;
                             int tipX = (cellBounds.GetX() + cellBounds.GetRight()) / 2;
                             int tipY = cellBounds.GetBottom() + 5;
-                            this.GetHost().GetQueryTable().imethod_4(Rotation.Full, Precision.Whole, inputTitle, inputMessage, tipX, tipY, 1000000, false);
+                            this.GetHost().GetQueryTable().Show(Rotation.Full, Precision.Whole, inputTitle, inputMessage, tipX, tipY, 1000000, false);
                             shown = true;
                         }
                     }
@@ -868,7 +868,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         }
         if (!shown)
         {
-            this.GetHost().GetQueryTable().imethod_1(Rotation.Full);
+            this.GetHost().GetQueryTable().Hide(Rotation.Full);
         }
     }
 

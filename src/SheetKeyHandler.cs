@@ -80,7 +80,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                   .AppendFormat("\n.NET Framework: {0}", System.Environment.Version)
                   .Append(IntPtr.Size == 8 ? " 64 Bit" : "")
                   .AppendFormat("\nMemory Used: {0}", System.GC.GetTotalMemory(true));
-                this.GetWorkbook().GetQueryTable().imethod_4(Rotation.Quarter,
+                this.GetWorkbook().GetQueryTable().Show(Rotation.Quarter,
                   Precision.Tenth, "Performance Spreadsheet Components",
                   sb.ToString(), 64, 32, 15000, true);
                 return true;
@@ -96,7 +96,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 // Toggles underline from the selected range's current state. Only Single switches
                 // to None; any other style, such as Double or None, becomes Single. The new value
                 // is then applied to the active range.
-                command.HandleException().method_10(
+                command.method_4().method_10(
                   this.GetSelectedRange().Font.Underline == SpreadsheetGear.UnderlineStyle.Single ?
                   SpreadsheetGear.UnderlineStyle.None :
                   SpreadsheetGear.UnderlineStyle.Single
@@ -115,7 +115,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
                 // Bold and italic are toggled the same way. The new value is the negation of the
                 // selected range's current flag and is written to the active range.
-                command.HandleException().method_4(!this.GetSelectedRange().Font.Bold);
+                command.method_4().method_4(!this.GetSelectedRange().Font.Bold);
                 this.RunCommand(command, true);
                 return true;
               }
@@ -168,7 +168,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
               if (this.GetValidator().method_37())
               {
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
-                command.HandleException().method_5(!this.GetSelectedRange().Font.Italic);
+                command.method_4().method_5(!this.GetSelectedRange().Font.Italic);
                 this.RunCommand(command, true);
                 return true;
               }
@@ -401,7 +401,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
             GridLayout viewable = info.GetRangeView();
             // Nothing left to page through, or already at the last page going down. The key is
             // consumed without moving.
-            if (info.GetPaneState().GetBoundsBottom() <= 0 || (isDown && viewable.GetNextRow() >= viewable.GetView().imethod_8()))
+            if (info.GetPaneState().GetBoundsBottom() <= 0 || (isDown && viewable.GetNextRow() >= viewable.GetView().GetLastRow()))
               return true; // done in the previous operation
 
             int saveStartRow = viewable.GetFirstRow();
@@ -469,7 +469,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
             CellHitInfo info = this.GetPanes().SelectPane(totalRangesRows, hidEXt7, ScrollAlignment.const_1, true);
             GridLayout viewable = info.GetRangeView();
-            if (info.GetPaneState().GetBoundsRight() <= 0 || (isDown && viewable.GetNextColumn() >= viewable.GetView().imethod_7()))
+            if (info.GetPaneState().GetBoundsRight() <= 0 || (isDown && viewable.GetNextColumn() >= viewable.GetView().GetLastColumn()))
               return true; // done in the previous operation
 
             int saveStartCol = viewable.GetFirstColumn();
@@ -1181,7 +1181,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           if (this.IsObjectSelected() || this.IsEditing())
           {
             CellRange currentRange = this.GetSelectionRanges().Last();
-            newRange = RangeHelper.smethod_66(this.GetWorksheet(), currentRange);
+            newRange = RangeHelper.GetRectRange(this.GetWorksheet(), currentRange);
 
             if (this.IsObjectSelected())
               newRange = newRange.EntireColumn;
@@ -1193,7 +1193,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
       if (newRange != null)
       {
-        CellRange coords = RangeHelper.smethod_58(newRange);
+        CellRange coords = RangeHelper.ToCellRect(newRange);
         this.ApplySelection(coords, Speed.Normal, Modifiers.Shift);
 
         // The advanced flag is set only when the selection actually changed.

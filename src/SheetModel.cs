@@ -129,7 +129,7 @@ internal class SheetModel {
           CellRange area;
           enumerator.GetCurrent(out area);
           if (expandMerged) {
-            area = RangeHelper.ExpandToMerged(worksheet, area);
+            area = RangeHelper.GetMergedRect(worksheet, area);
           }
           this.primaryRects.Add(area);
         }

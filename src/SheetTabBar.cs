@@ -112,7 +112,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 			// Returns null on the last tab, so callers must check before activating.
 			if (activeIndex < workbookTabs.TabCount() - 1)
 			{
-				return workbookTabs.TabAt(activeIndex + 1);
+				return workbookTabs.GetTab(activeIndex + 1);
 			}
 			return null;
 		}
@@ -123,7 +123,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 			int activeIndex = workbookTabs.ActiveTabIndex();
 			if (activeIndex > 0)
 			{
-				return workbookTabs.TabAt(activeIndex - 1);
+				return workbookTabs.GetTab(activeIndex - 1);
 			}
 			return null;
 		}
@@ -283,7 +283,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 				// right edge is inside the strip bounds.
 				SheetTabBar.SheetTab lastTab = this.tabs[this.TabCount() - 1];
 				WorkbookTabs workbookTabs = this.owner.GetHost().GetWorkbookTabs();
-				if (lastTab.GetSheetItem() == workbookTabs.TabAt(workbookTabs.TabCount() - 1) && lastTab.Left() + lastTab.Width() <= this.bounds.GetX() + this.bounds.GetWidth())
+				if (lastTab.GetSheetItem() == workbookTabs.GetTab(workbookTabs.TabCount() - 1) && lastTab.Left() + lastTab.Width() <= this.bounds.GetX() + this.bounds.GetWidth())
 				{
 					return true;
 				}
@@ -366,7 +366,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 								{
 									index += i;
 								}
-								ActiveSheetInfo sheet = workbookTabs.TabAt(index);
+								ActiveSheetInfo sheet = workbookTabs.GetTab(index);
 								SheetTabBar.SheetTab tab = this.tabs.Add();
 								int left = this.bounds.GetX() + offset;
 								int tabWidth = tab.ArrangeTab(context, sheet, fontName, fontSize, left, top, height);
@@ -499,7 +499,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 		{
 			for (int i = 0; i < this.GetButtonCount(); i++)
 			{
-				this.buttons[i].Draw(context);
+				this.buttons[i].Render(context);
 			}
 		}
 
@@ -644,9 +644,9 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 				while (index-- > 0)
 				{
 					SheetTabBar.SheetTab tab = this[index];
-					if (tab.IsHighlighted() == highlighted)
+					if (tab.IsSelected() == highlighted)
 					{
-						tab.Draw(context);
+						tab.Render(context);
 					}
 				}
 			}
@@ -667,7 +667,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 		[System.Runtime.CompilerServices.SpecialName]
 		internal int GetNextOffset()
 		{
-			return this.Width() + (int)this.get_Effects().GetSpacing();
+			return this.Width() + (int)this.get_Effects().GetX();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -718,7 +718,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 		internal int ArrangeTab(RenderContext context, ActiveSheetInfo sheet, string fontName, float fontSize, int left, int top, int height)
 		{
 			this.sheet = sheet;
-			this.SetHighlighted(sheet.IsSelected());
+			this.SetSelected(sheet.IsSelected());
 			this.set_IsGrouped(false);
 			this.set_IsOutlined(false);
 			this.set_VerticalAlign(VAlign.Bottom);
@@ -740,12 +740,12 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 			return this.GetNextOffset();
 		}
 
-		internal override void Draw(RenderContext context)
+		internal override void Render(RenderContext context)
 		{
 			this.set_FillColor(SystemColors.WindowText);
 			BorderStyle2 fill;
 			LineStyle2 line;
-			if (this.IsHighlighted())
+			if (this.IsSelected())
 			{
 				fill = context.GetFillForKind(BorderKind.ActiveTab);
 				line = context.GetLineForKind(FillMode2.ActiveTabOutline);
@@ -775,7 +775,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 				}
 				line = context.GetLineForKind(FillMode2.TabOutline);
 			}
-			base.DrawBackground(context, fill, line);
+			base.PaintWith(context, fill, line);
 		}
 
 		internal void Shift(int delta)
@@ -854,15 +854,15 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 
 		internal void ResetButton(RenderContext context)
 		{
-			this.Release(context, SortOrder2.Custom);
+			this.Remove(context, SortOrder2.Custom);
 		}
 
 		internal bool SetHovered(bool hovered)
 		{
-			if (this.IsHighlighted() != hovered)
+			if (this.IsSelected() != hovered)
 			{
-				this.SetHighlighted(hovered);
-				this.SetPressed(false);
+				this.SetSelected(hovered);
+				this.SetFrozen(false);
 				this.owner.GetOwner().InvalidateRect(this.GetBounds(), Targets.Cells | Targets.Shapes);
 				return true;
 			}
@@ -881,9 +881,9 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 				{
 					dirty = bar.Bounds();
 				}
-				if (!this.IsPressed())
+				if (!this.IsFrozen())
 				{
-					this.SetPressed(true);
+					this.SetFrozen(true);
 					if (dirty.IsEmpty())
 					{
 						dirty = this.GetBounds();
@@ -1102,16 +1102,16 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 		this.InvalidateRect(this.Bounds(), targets);
 	}
 
-	internal override void Draw(RenderContext context)
+	internal override void Render(RenderContext context)
 	{
 		if (this.needsReset)
 		{
-			this.Release(context, SortOrder2.Unsorted);
-			this.OnRecreated();
+			this.Remove(context, SortOrder2.Unsorted);
+			this.Reset();
 			this.needsReset = false;
 		}
-		this.PrepareDraw(context);
-		this.BeginClip(context, true);
+		this.Attach(context);
+		this.CompleteFrom(context, true);
 		// An inactive bar releases its tabs and buttons, so no old elements stay on screen.
 		if (this.IsActive())
 		{
@@ -1122,7 +1122,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 				if (!this.UsesCompactLayout())
 				{
 					BorderStyle2 background = context.GetFillForKind(BorderKind.TabBarBackground);
-					this.element.DrawBackground(context, background, null);
+					this.element.PaintWith(context, background, null);
 				}
 				// Order matters: background, plain tabs, frame, then the active tab over the frame
 				// so that it opens into the sheet above, then the buttons.
@@ -1149,7 +1149,7 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 			this.tabStrip.ClearTabs(context);
 			this.navigationButtons.ClearButtons(context);
 		}
-		this.EndClip(context, true);
+		this.DetachFrom(context, true);
 	}
 
 	internal void ScrollTabs(bool forward)

@@ -87,7 +87,7 @@ internal class SnapshotRenderer : SheetLayoutBase
                 {
                     CellRange range = default(CellRange);
                     flags.GetChangedRange(ref range, false, false);
-                    this.GetScrollSettings().GetHost().method_11(range);
+                    this.GetScrollSettings().GetHost().AddDirtyRect(range);
                     item.GetSurfaceInfo().ApplyFlags(BorderFlags.Top | BorderFlags.Left | BorderFlags.Right, ViewFlags.Headings, BorderFlag.flag_0);
                     if (flags.IsShifted())
                     {
@@ -126,7 +126,7 @@ internal class SnapshotRenderer : SheetLayoutBase
                             }
                             if (extent.IsValid())
                             {
-                                this.GetScrollSettings().GetHost().method_25(extent);
+                                this.GetScrollSettings().GetHost().MarkCell(extent);
                             }
                         }
                         Rectangle dest = ShapeGeometry.ToRectangle(flags.GetDestination());

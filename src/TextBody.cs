@@ -913,7 +913,7 @@ internal class TextBody : IFileStream {
     handler.reader.ReadAttributes(new ReaderCallback(handler.HandleBodyProperty));
     if(handler.hasRotation) {
       host.SetRotation(handler.rotation, handler.isWordArtVertical);
-      handler.reader.RootPackage.method_10();
+      handler.reader.RootPackage.FinishCurrentAxis();
     }
     // Without shape properties there is nowhere to store auto-fit, so the children are skipped.
     if(host.Properties != null)

@@ -289,7 +289,7 @@ internal abstract class ViewMetrics
             workbookContext.struct2_0.struct98_0.method_16(0);
             CharBuffer.TextRun[] runs = null;
             var rotation = format.method_47();
-            store.struct18_0.gparam_0[cursor.int_2].method_36(store, cursor.int_0, result, flag);
+            store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, cursor.Position, result, flag);
             if (!result.method_3())
             {
                 NumberFormat2.RenderOptions options = 0;
@@ -305,7 +305,7 @@ internal abstract class ViewMetrics
                 format.method_29().FormatNumber(workbook, result, ref workbookContext.struct2_0, options, 10, worksheet.method_106().DisplayZeros);
                 if (result.method_9())
                 {
-                    runs = store.struct18_0.gparam_0[cursor.int_2].method_20(store, cursor.int_0);
+                    runs = store.struct18_0.Items[cursor.SegmentIndex].GetTextRuns(store, cursor.Position);
                     // Rich-text runs are used only while the buffer still matches the result text;
                     // otherwise the plain string is measured.
                     if (runs != null && !workbookContext.struct2_0.struct98_0.method_72(ref result.struct98_0))

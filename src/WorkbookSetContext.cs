@@ -1089,14 +1089,14 @@ internal class WorkbookSetContext : IWorkbookNotifier
 							// Names whose scope is the workbook are added by their plain name.
 							// Names scoped to a sheet are added only when they apply to this
 							// worksheet, and a duplicate of such a name is skipped.
-							if (!RangeHelper.smethod_54(name))
+							if (!RangeHelper.IsHiddenName(name))
 							{
 								string name2 = name.Name;
 								list.Add(name2);
 							}
-							else if (RangeHelper.smethod_55(name, worksheet))
+							else if (RangeHelper.NameRefersToSheet(name, worksheet))
 							{
-								string text2 = RangeHelper.smethod_36(name);
+								string text2 = RangeHelper.GetShortName(name);
 								if (!list.Contains(text2))
 								{
 									list.Add(text2);
@@ -1137,7 +1137,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			SelectionState activeValidator = GetCommandManager().ActiveValidator;
 			// A reference that cannot be resolved throws ArgumentException before the current
 			// selection is recorded or any workbook is activated.
-			IRange range = RangeHelper.smethod_38(A_0, A_1);
+			IRange range = RangeHelper.EvaluateRangeOnSheet(A_0, A_1);
 			if (range == null)
 			{
 				throw new System.ArgumentException("Invalid range reference or defined name.");
@@ -1445,7 +1445,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		// A direct save as Excel8 is attempted only when Save As is not allowed and the helper
 		// accepts the workbook. Every other case goes through the save dialog, and only a Button
 		// answer counts as saved.
-		if (!allowSaveAs && RangeHelper.smethod_53(workbook))
+		if (!allowSaveAs && RangeHelper.IsWorkbookProtected(workbook))
 		{
 			return GetCommandManager().Execute(new WorkbookCommand.SaveWorkbookCommand(workbook, FileFormat.Excel8, null, false));
 		}

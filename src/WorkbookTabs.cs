@@ -370,7 +370,7 @@ internal class WorkbookTabs
         if (formula != null)
         {
           if (formula is ValueError)
-            item_text = RangeHelper.GetErrorText(workbookSet, (ValueError)formula);
+            item_text = RangeHelper.GetValueErrorText(workbookSet, (ValueError)formula);
           else
             item_text = formula.ToString();
         }

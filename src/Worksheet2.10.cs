@@ -535,7 +535,7 @@ internal partial class Worksheet2
 					{
 						format = this.GetCellAt(row, col);
 						FormulaNodes.ResultWriter result = writer.Compressor;
-						store.struct18_0.Items[cursor.SegmentIndex].LoadValue(store, row, result, false);
+						store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
 						if (cursor.Kind == RunStore.RunKind.Formula)
 						{
 							formulaCursor.method_7(store, ref cursor);

@@ -26,7 +26,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             RunStore store = bounds[boundsIndex].rowBlocks;
             RunStore.RunSpec spec = store.struct18_0.Items[A_6[A_2].Position];
-            int limit = Math.Min(A_3, spec.method_9());
+            int limit = Math.Min(A_3, spec.EndIndex());
             // Caps the height so the block never exceeds A_9 cells. For example, with A_9 = 255
             // and A_1 = 10, the limit becomes 264 at most.
             if (limit - A_1 >= A_9)
@@ -43,7 +43,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     break;
                 }
-                boundsIndex = store.struct16_1.items[spec.int_2 + (lastRow + 1 - spec.int_0)].method_21();
+                boundsIndex = store.struct16_1.items[spec.dataOffset + (lastRow + 1 - spec.startIndex)].GetNodeIndex();
                 if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
                 {
                     break;
@@ -70,7 +70,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     break;
                 }
                 spec = store.struct18_0.Items[cursor.SegmentIndex];
-                if (spec.method_9() < lastRow)
+                if (spec.EndIndex() < lastRow)
                 {
                     break;
                 }
@@ -79,7 +79,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // node. scanRow stops short of lastRow + 1 when a different node appears.
                 while (true)
                 {
-                    boundsIndex = store.struct16_1.items[spec.int_2 + (scanRow - spec.int_0)].method_21();
+                    boundsIndex = store.struct16_1.items[spec.dataOffset + (scanRow - spec.startIndex)].GetNodeIndex();
                     if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
                     {
                         break;
@@ -236,7 +236,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     RunStore store = class1256_0[column];
                     cursor.SetAndLocate(store, ref states[column].Position, row);
-                    if (cursor.Kind != RunStore.RunKind.const_4)
+                    if (cursor.Kind != RunStore.RunKind.Error)
                     {
                         if (cursor.Kind == RunStore.RunKind.Formula)
                         {
@@ -254,7 +254,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             A_0.WriteIntAttribute("s", styleIndex);
                         }
-                        store.struct18_0.Items[cursor.SegmentIndex].method_36(store, row, result, false);
+                        store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
                         switch (result.GetKind())
                         {
                             case FormulaNodes.ArgumentKind.Number2:

@@ -918,7 +918,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // below runs on every path through this branch, so levels stay balanced.
                     engine.Context.State.PushLevel();
                     FormulaNodes.ResultWriter cellValue = engine.Context.State.CurrentNode2();
-                    sheet.GetColumnStore(column).LoadValue(row, cellValue, false);
+                    sheet.GetColumnRuns(column).VisitCell(row, cellValue, false);
                     if (!cellValue.method_4())
                     {
                         bool failed = false;

@@ -808,7 +808,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         /// </summary>
         SpreadsheetGear.IHyperlink SpreadsheetGear.IHyperlinks.Add(SpreadsheetGear.IRange A_0, string A_1, string A_2, string A_3, string A_4)
         {
-            this.method_58();
+            this.EnsureValid();
             return this.worksheet.Hyperlinks2.Add(A_0, A_1, A_2, A_3, A_4);
         }
 
@@ -816,7 +816,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 ConditionalRule.ConditionalRuleList hyperlinks = this.worksheet.Hyperlinks2;
                 int count = hyperlinks.GetCount();
                 int index = 0;
@@ -843,7 +843,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 int count = this.worksheet.Hyperlinks2.GetCount();
                 return this.worksheet.Hyperlinks2.CountOverlapping(ref this.range, 0, count);
             }
@@ -851,7 +851,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         void SpreadsheetGear.IHyperlinks.Delete()
         {
-            this.method_58();
+            this.EnsureValid();
             ConditionalRule.ConditionalRuleList hyperlinks = this.worksheet.Hyperlinks2;
             int index = hyperlinks.GetCount();
             // The loop walks backward so that deleting an entry does not shift the entries still
@@ -871,7 +871,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             CellArea other = obj as CellArea;
             // Equal ranges need the same sheet, the same area count, the same kind and the same
             // first area; the later areas are then compared in order.
-            if (((other != null) && (this.worksheet == other.worksheet)) && ((this.GetAreaCount() == other.GetAreaCount()) && ((this.method_76() == other.method_76()) && this.range.IsSameRange(other.range))))
+            if (((other != null) && (this.worksheet == other.worksheet)) && ((this.GetAreaCount() == other.GetAreaCount()) && ((this.GetRangeFlags() == other.GetRangeFlags()) && this.range.IsSameRange(other.range))))
             {
                 // The loop starts at 1 because area 0 is already checked through this.range.
                 for (int i = 1; i < this.GetAreaCount(); i++)
@@ -890,7 +890,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // The hash uses only the sheet, the kind and the first area. Multi-area ranges that
             // differ only in later areas collide but still stay consistent with Equals.
-            return Hashing.Mix2(Hashing.Mix2(Hashing.Mix2(Hashing.Mix2(Hashing.Mix2(this.worksheet.GetBaseHashCode(), (int)this.method_76()), this.range.FirstColumn()), this.range.LastColumn()), this.range.Top()), this.range.Bottom());
+            return Hashing.Mix2(Hashing.Mix2(Hashing.Mix2(Hashing.Mix2(Hashing.Mix2(this.worksheet.GetBaseHashCode(), (int)this.GetRangeFlags()), this.range.FirstColumn()), this.range.LastColumn()), this.range.Top()), this.range.Bottom());
         }
 
         public override string ToString()
@@ -906,11 +906,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 CellRange area;
                 WorkbookContext context = this.worksheet.workbookSet;
                 context.struct98_2.method_56(reference);
-                FormulaCursor cursor = new FormulaCursor(this.method_36(), context.struct98_2);
+                FormulaCursor cursor = new FormulaCursor(this.GetFormulaContext(), context.struct98_2);
                 // A reference is resolved relative to this range's top-left cell; "A1" on a range
                 // starting at C3 gives C3.
                 int rowOffset = this.range.Top();
@@ -1033,12 +1033,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.method_55().method_0();
+                return this.GetFormatState().method_0();
             }
             set
             {
-                this.method_58();
-                this.method_57(false, false, false, true);
+                this.EnsureValid();
+                this.ValidateEdit(false, false, false, true);
                 bool changed = false;
                 Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this, false);
                 while (cells.method_9() != null)
@@ -1057,7 +1057,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
                 if (changed)
                 {
-                    this.method_53(CalcRequest.Formats);
+                    this.CommitChange(CalcRequest.Formats);
                 }
             }
         }
@@ -1066,7 +1066,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.method_55().method_1();
+                return this.GetFormatState().method_1();
             }
         }
 
@@ -1086,7 +1086,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     return true;
                 }
-                Worksheet2.CellArea.FormatState state = this.method_55();
+                Worksheet2.CellArea.FormatState state = this.GetFormatState();
                 // With the sheet unprotected, every cell is editable. Otherwise the state has to
                 // show unlocked and not mixed.
                 return !state.method_17() && state.method_18();
@@ -1113,7 +1113,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.method_55().method_3();
+                return this.GetFormatState().method_3();
             }
         }
 
@@ -1144,7 +1144,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         private Worksheet2.CellArea GetSubRange(Worksheet2.CellArea.RangeKind A_0)
         {
             // When the kind already matches, the same object is returned rather than a copy.
-            if (this.method_76() == A_0)
+            if (this.GetRangeFlags() == A_0)
             {
                 return this;
             }
@@ -1168,14 +1168,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 bool defined;
-                return this.method_68(out defined);
+                return this.GetColumnWidth(out defined);
             }
             set
             {
-                this.method_58();
-                this.method_72(value);
+                this.EnsureValid();
+                this.SetColumnWidth(value);
             }
         }
 
@@ -1183,9 +1183,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 bool defined;
-                this.method_68(out defined);
+                this.GetColumnWidth(out defined);
                 return defined;
             }
         }
@@ -1194,8 +1194,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
-                this.method_61();
+                this.EnsureValid();
+                this.CheckSingleCell();
                 DrawingTypes.ShapeImpl.ShapeCollection shapes = this.worksheet.shapes;
                 if (shapes != null)
                 {
@@ -1212,11 +1212,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // For row or column views, Count is the number of rows or columns. Otherwise it is
                 // the cell count, which throws past Int32.MaxValue; for example, a full sheet has
                 // 17,179,869,184 cells.
-                if (this.method_34())
+                if (this.CoversEntireRows())
                 {
                     return this.range.RowCount();
                 }
-                if (this.method_32())
+                if (this.CoversEntireColumns())
                 {
                     return this.range.ColumnCount();
                 }
@@ -1252,7 +1252,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 RunStore.RangeCursor cursor = this.worksheet.method_27(this.range.Top(), this.range.FirstColumn());
                 if (!cursor.method_45() && cursor.method_84().vmethod_6())
                 {
@@ -1266,7 +1266,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 // The region starts from the top-left cell only and grows to merged bounds. The
                 // same object comes back when the result equals this range.
                 CellRange region = new CellRange(this.range.Top(), this.range.FirstColumn());
@@ -1283,7 +1283,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 // End navigation uses the active cell taken from struct95_0, not the top-left
                 // corner. The step of +1 or -1 sets the direction.
                 return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), 1), this.range.struct95_0.Column());
@@ -1294,7 +1294,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), -1));
             }
         }
@@ -1303,7 +1303,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), 1));
             }
         }
@@ -1312,7 +1312,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), -1), this.range.struct95_0.Column());
             }
         }
@@ -1321,7 +1321,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.method_69(Worksheet2.CellArea.RangeKind.ColumnsOnly);
+                return this.WithRangeFlags(Worksheet2.CellArea.RangeKind.ColumnsOnly);
             }
         }
 
@@ -1329,7 +1329,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                this.method_58();
+                this.EnsureValid();
                 CellRange area = this.range;
                 bool merged = this.worksheet.UnionMergedArea(ref area);
                 CellRange[] areas = this.GetAreaArray();

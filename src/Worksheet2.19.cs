@@ -13,7 +13,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public IRange EntireRow{get{return GetEntireRange(RangeKind.RowsOnly);}}
+		public IRange EntireRow{get{return WithRangeFlags(RangeKind.RowsOnly);}}
 
 		///<summary>
 		///For internal use.
@@ -159,7 +159,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			get
 			{
-				EnsureValid(); if((GetRangeKind() & RangeKind.ColumnsOnly) != 0)return worksheet.IsRowHidden(struct96_0.FirstColumn()); if((GetRangeKind() & RangeKind.RowsOnly) != 0)return worksheet.IsColumnHiddenFlag(struct96_0.Top()); throw new InvalidOperationException(GetStrings().RowOrColumnRequired);
+				EnsureValid(); if((GetRangeFlags() & RangeKind.ColumnsOnly) != 0)return worksheet.IsRowHidden(struct96_0.FirstColumn()); if((GetRangeFlags() & RangeKind.RowsOnly) != 0)return worksheet.IsColumnHiddenFlag(struct96_0.Top()); throw new InvalidOperationException(GetFormulaContext().RowOrColumnRequired);
 			}
 
 			set
@@ -167,7 +167,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// Outline range and sheet protection are checked before any change. Whole-column
 				// ranges set the column hidden flags. Otherwise row state is set per area, and row
 				// heights are refreshed after each area.
-				EnsureValid(); EnsureOutlineRange(); worksheet.ThrowIfProtected(); bool bEntireColumns = CoversEntireColumns(); PrepareHide(CoversEntireRows(), bEntireColumns, false);
+				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireColumns = CoversEntireColumns(); InvalidateFormatRange(CoversEntireRows(), bEntireColumns, false);
 				CellRangeEnumerator areas = new CellRangeEnumerator(this, bEntireColumns); CellRange area; while(areas.TryGetNext(out area))
 					if(CoversEntireColumns())
 						worksheet.SetColumnHidden(area.FirstColumn(), area.LastColumn(), value); else
@@ -249,7 +249,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public bool IsVolatileOrCircularFormula{get{EnsureValid(); if(struct96_0.IsSingleCell() && GetAreaArray() == null) {RunStore.RangeCursor cursor = worksheet.GetCellCursor(struct96_0.Top(), struct96_0.FirstColumn()); if(cursor.method_45()) return false; cursor.method_42(); return cursor.method_71();} throw new InvalidOperationException();}}
+		public bool IsVolatileOrCircularFormula{get{EnsureValid(); if(struct96_0.IsSingleCell() && GetAreaArray() == null) {RunStore.RangeCursor cursor = worksheet.method_27(struct96_0.Top(), struct96_0.FirstColumn()); if(cursor.method_45()) return false; cursor.method_42(); return cursor.method_71();} throw new InvalidOperationException();}}
 
 		///<summary>
 		///For internal use.
@@ -282,7 +282,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			get
 			{
-				EnsureValid(); EnsureSingleArea(); CellRange[] merged = worksheet.struct96_0; int count = worksheet.mergedAreaCount;
+				EnsureValid(); CheckSingleArea(); CellRange[] merged = worksheet.struct96_0; int count = worksheet.mergedAreaCount;
 				// This is a linear scan over mergedAreaCount entries. The first merge holding the
 				// top-left cell wins, and a cell outside every merge returns this range itself.
 				for(int index = 0 ; index < count ; index++) {CellRange area = merged[index]; if(area.ContainsRow(Row) && area.ContainsColumn(Column)) return new CellArea(worksheet, merged[index]);}
@@ -444,19 +444,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		public int OutlineLevel
 		{
 			// The level is read as 0-based and returned 1-based.
-			get{EnsureValid(); EnsureOutlineRange(); bool bDefined; return GetOutlineLevel(out bDefined) + 1;}
+			get{EnsureValid(); CheckRowsOrColumns(); bool bDefined; return GetOutlineLevel(out bDefined) + 1;}
 			set
 			{
 				// The public level runs from 1 to 8 and is stored as 0 to 7; the getter adds the 1
 				// back. Out-of-range values throw before the protection check.
-				EnsureValid(); if(value < 1 || value > 8) throw new ArgumentException("OutlineLevel must be between 1 and 8."); EnsureOutlineRange(); worksheet.ThrowIfProtected(); SetOutlineLevel(value - 1); CommitChange(CalcRequest.Visibility);
+				EnsureValid(); if(value < 1 || value > 8) throw new ArgumentException("OutlineLevel must be between 1 and 8."); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); SetOutlineLevel(value - 1); CommitChange(CalcRequest.Visibility);
 			}
 		}
 
 		///<summary>
 		///For internal use.
 		///</summary>
-		public bool OutlineLevelDefined{get{EnsureValid(); bool bDefined = false; if((GetRangeKind() & (RangeKind.ColumnsOnly | RangeKind.RowsOnly)) != 0) GetOutlineLevel(out bDefined); return bDefined;}}
+		public bool OutlineLevelDefined{get{EnsureValid(); bool bDefined = false; if((GetRangeFlags() & (RangeKind.ColumnsOnly | RangeKind.RowsOnly)) != 0) GetOutlineLevel(out bDefined); return bDefined;}}
 
 		///<summary>
 		///For internal use.
@@ -563,15 +563,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Row outlines use the summary-below setting and column outlines use the
 				// summary-right setting. The matching outline state is prepared before it is read.
-				EnsureValid(); EnsureOutlineRange(); if(CoversEntireRows()) {PrepareRowOutline(); return worksheet.IsRunBoundaryClear(ref worksheet.rowOutlineState, struct96_0.Top(), worksheet.OutlinePrefs.summaryRowsBelow);} PrepareColumnOutline(); return worksheet.IsRunBoundaryClear(ref worksheet.columnOutlineState, struct96_0.FirstColumn(), worksheet.OutlinePrefs.summaryColumnsRight);
+				EnsureValid(); CheckRowsOrColumns(); if(CoversEntireRows()) {CheckSingleRow(); return worksheet.IsRunBoundaryClear(ref worksheet.rowOutlineState, struct96_0.Top(), worksheet.OutlinePrefs.summaryRowsBelow);} CheckSingleColumn(); return worksheet.IsRunBoundaryClear(ref worksheet.columnOutlineState, struct96_0.FirstColumn(), worksheet.OutlinePrefs.summaryColumnsRight);
 			}
 
 			set
 			{
 				// Drawing objects are updated over the whole sheet before the outline changes. The
 				// rows flag is set for row outlines and the columns flag for column outlines.
-				EnsureValid(); EnsureOutlineRange(); worksheet.ThrowIfProtected(); bool bEntireRows = CoversEntireRows(); worksheet.UpdateDrawingObjects(0, 0, 1048575, 16383, bEntireRows, !bEntireRows, false);
-				if(bEntireRows) {PrepareRowOutline(); worksheet.SetDetailHidden(ref worksheet.rowOutlineState, struct96_0.Top(), worksheet.OutlinePrefs.summaryRowsBelow, value);} else {PrepareColumnOutline(); worksheet.SetDetailHidden(ref worksheet.columnOutlineState, struct96_0.FirstColumn(), worksheet.OutlinePrefs.summaryColumnsRight, value);}
+				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireRows = CoversEntireRows(); worksheet.UpdateDrawingObjects(0, 0, 1048575, 16383, bEntireRows, !bEntireRows, false);
+				if(bEntireRows) {CheckSingleRow(); worksheet.SetDetailHidden(ref worksheet.rowOutlineState, struct96_0.Top(), worksheet.OutlinePrefs.summaryRowsBelow, value);} else {CheckSingleColumn(); worksheet.SetDetailHidden(ref worksheet.columnOutlineState, struct96_0.FirstColumn(), worksheet.OutlinePrefs.summaryColumnsRight, value);}
 				worksheet.ApplyChange(SheetChangeKind.Outline);
 			}
 		}
@@ -744,7 +744,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			get
 			{
-				EnsureValid(); return worksheet.SumRowHeightPointsInRange(GetMeasureContext(), struct96_0.FirstColumn(), struct96_0.LastColumn());
+				EnsureValid(); return worksheet.SumRowHeightPointsInRange(GetFormatSet(), struct96_0.FirstColumn(), struct96_0.LastColumn());
 			}
 		}
 
@@ -805,7 +805,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// If the current selection contains the new active cell, the selection is kept and
 				// only the active index moves. If not, the selection collapses to the active cell
 				// with index 0.
-				CellArea selection = windowInfo.GetSelection(); int index = windowInfo.GetActiveIndex(); if(!selection.TryFindCell(row, column, ref index)) {selection = active; index = 0;} windowInfo.selectionHandler.SetSelection(active, index, selection, true);
+				CellArea selection = windowInfo.GetSelection(); int index = windowInfo.GetActiveIndex(); if(!selection.TryFindArea(row, column, ref index)) {selection = active; index = 0;} windowInfo.selectionHandler.SetSelection(active, index, selection, true);
 			}
 			worksheet.NotifyWindowInfoChanged(windowInfo, ActivateKind.Selection);
 		}
@@ -816,7 +816,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		public IComment AddComment(string text)
 		{
 			// A cell can hold only one comment, so adding a second throws.
-			EnsureValid(); EnsureSingleArea(); if(Comment != null) throw new InvalidOperationException(Address + " already contains a comment");
+			EnsureValid(); CheckSingleArea(); if(Comment != null) throw new InvalidOperationException(Address + " already contains a comment");
 			int r = Row; int c = Column; double l, t, w, h;
 			// The comment shape is placed from the cell's bounds in points.
 			worksheet.GetCellBoundsPoints(r, c, out l, out t, out w, out h);

@@ -11,11 +11,11 @@ internal partial class Worksheet2 {
             SpreadsheetGear.IRange destination,
             SpreadsheetGear.AutoFillType autoFillType)
         {
-            method_58();
-            method_64();
-            method_39(destination);
+            EnsureValid();
+            CheckSingleArea();
+            CheckSameSheet(destination);
             Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
-            target.method_64();
+            target.CheckSingleArea();
             // fillArea is a copy of the destination bounds and is narrowed below. The destination
             // range itself stays unchanged.
             CellRange fillArea = target.struct96_0;
@@ -63,7 +63,7 @@ internal partial class Worksheet2 {
                 this.worksheet.method_150(fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
             }
             else {
-                method_57(true, false, false, true);
+                ValidateEdit(true, false, false, true);
                 this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
             }
             SpreadsheetGear.DataSeriesType seriesType = SpreadsheetGear.DataSeriesType.AutoFill;
@@ -182,7 +182,7 @@ internal partial class Worksheet2 {
             // The source and the destination both end up marked for the calc request.
             // Recalculation is requested over the whole destination, source included.
             this.worksheet.SetRowsFlag(target.struct96_0.FirstColumn(), target.struct96_0.LastColumn(), false);
-            target.method_53(CalcRequest.Values);
+            target.CommitChange(CalcRequest.Values);
         }
 
         private void ThrowIfAutoFilterActive() {
@@ -200,20 +200,20 @@ internal partial class Worksheet2 {
             double stop,
             bool trend)
         {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             this.ThrowIfAutoFilterActive();
-            this.method_57(true, false, false, true);
+            this.ValidateEdit(true, false, false, true);
             this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
             // True fills along rows, which is the down direction; false fills along columns.
             new Worksheet2.SeriesFiller().InitializeWithStep(this.worksheet, this.struct96_0, fillDown ? Worksheet2.SeriesFiller.FillDirection.FillDown : Worksheet2.SeriesFiller.FillDirection.FillRight, type, date, step, stop, trend);
             this.worksheet.SetRowsFlag(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), false);
-            this.method_53(CalcRequest.Values);
+            this.CommitChange(CalcRequest.Values);
         }
 
         public void FillDown() {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             int first = this.struct96_0.Top();
             int last = this.struct96_0.Bottom();
             // A single-row selection fills from the row just above it. For example, row 5 alone is
@@ -227,8 +227,8 @@ internal partial class Worksheet2 {
         }
 
         public void FillLeft() {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             int first = this.struct96_0.FirstColumn();
             int last = this.struct96_0.LastColumn();
             // A single column fills from the column to its right. On the last column index, 16383,
@@ -242,8 +242,8 @@ internal partial class Worksheet2 {
         }
 
         public void FillRight() {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             int first = this.struct96_0.FirstColumn();
             int last = this.struct96_0.LastColumn();
             // A single column fills from the column to its left. On column 0 nothing happens.
@@ -255,8 +255,8 @@ internal partial class Worksheet2 {
         }
 
         public void FillUp() {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             int first = this.struct96_0.Top();
             int last = this.struct96_0.Bottom();
             // A single row fills from the row below it. On the last row index, 1048575, nothing
@@ -269,14 +269,14 @@ internal partial class Worksheet2 {
         }
 
         public void AutoFilter() {
-            this.method_58();
+            this.EnsureValid();
             // Calling this while a filter already exists toggles it through method_87. Otherwise a
             // new one is created, and it is an error if none results.
             if (this.worksheet.ProtectedRanges != null) {
                 this.worksheet.method_87(true);
             }
             else {
-                this.method_64();
+                this.CheckSingleArea();
                 this.worksheet.method_89(this.struct96_0);
                 if (this.worksheet.ProtectedRanges == null)
                     throw new System.InvalidOperationException("Unable to apply an autofilter to the specified range.");
@@ -291,21 +291,21 @@ internal partial class Worksheet2 {
             object criteria2,
             bool visibleDropDown)
         {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             this.worksheet.method_90(this.struct96_0, field, criteria1, op, criteria2, visibleDropDown);
             this.worksheet.ProtectedRanges.method_12();
         }
 
         public void AutoFit() {
-            this.method_58();
+            this.EnsureValid();
             this.worksheet.ThrowIfProtected();
-            this.method_65();
-            this.method_74(this.method_34(), this.method_32(), false);
+            this.CheckRowsOrColumns();
+            this.InvalidateFormatRange(this.CoversEntireRows(), this.CoversEntireColumns(), false);
             CalcEngine engine = this.worksheet.workbookSet.class724_0;
             engine.Context.struct84_0.method_150();
             FormulaNodes.ResultSink sink = engine.Context.struct84_0.method_15();
-            ViewMetrics metrics = this.method_49();
+            ViewMetrics metrics = this.GetFormatSet();
             CellRange area = this.struct96_0;
             int index = 0;
             // The padding is 1/36 of the metric's paper width. It is added to the fitted width and
@@ -313,7 +313,7 @@ internal partial class Worksheet2 {
             double padding = metrics.PaperWidth() * 0.027777777777777776;
             while (true) {
                 bool hasMergedCells = this.worksheet.HasNonSingleAreaCell(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
-                if (this.method_32()) {
+                if (this.CoversEntireColumns()) {
                     // These masks are fixed bit patterns. The clear value is the bitwise
                     // complement of 104, so it clears exactly the bits in 104, and the set value
                     // is applied afterwards.
@@ -324,7 +324,7 @@ internal partial class Worksheet2 {
                         RunStore cells = this.worksheet.GetColumnRuns(column);
                         // The scan stops at the last row the column store holds. Rows past it have
                         // no cells to measure, which also bounds the work for full-column ranges.
-                        int lastRow = Math.Min(area.Bottom(), cells.method_129() - 1);
+                        int lastRow = Math.Min(area.Bottom(), cells.Length() - 1);
                         RunStore.RunCursor cursor = new RunStore.RunCursor();
                         for (int row = area.Top(); row <= lastRow; ++row) {
                             // Rows with the hidden flag set do not count toward the width.
@@ -332,11 +332,11 @@ internal partial class Worksheet2 {
                                 CellFormat2 format = this.worksheet.GetCellAt(row, column);
                                 if (!hasMergedCells || !this.worksheet.IsMultiCellRange(row, column)) {
                                     if (format.method_39() != SpreadsheetGear.HAlign.CenterAcrossSelection) {
-                                        cursor.method_5(cells, row);
+                                        cursor.SetPositionOn(cells, row);
                                         // Rotated numeric results are measured with their
                                         // rotation. Only vertical text, at plus or minus 90, gets
                                         // the row-based indent.
-                                        if (format.method_84() && cursor.enum170_0 != RunStore.RunKind.const_4 && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.Medium) {
+                                        if (format.method_84() && cursor.Kind != RunStore.RunKind.Error && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.Medium) {
                                             int rotation = format.method_47();
                                             bool vertical = Math.Abs(rotation) == 90;
                                             int indent = vertical ? metrics.ToTwips(this.worksheet.struct8_3.method_1(row)) : 0;
@@ -378,7 +378,7 @@ internal partial class Worksheet2 {
                         }
                     }
                 }
-                if (this.method_34()) {
+                if (this.CoversEntireRows()) {
                     int row = area.Top();
                     // -297 is the bitwise complement of 296. ANDing with it clears exactly the
                     // row-height bits tested below and leaves every other flag untouched.
@@ -414,7 +414,7 @@ internal partial class Worksheet2 {
             // This closes the measurement context opened before the loop. An exception thrown in
             // between skips it.
             engine.Context.struct84_0.method_143();
-            this.method_53(CalcRequest.Size);
+            this.CommitChange(CalcRequest.Size);
         }
 
         internal void RefreshRanges() {
@@ -424,25 +424,25 @@ internal partial class Worksheet2 {
                 this.worksheet.method_170(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 if (++index == this.GetAreaCount())
                     break;
-                range = this.method_50(index);
+                range = this.GetArea(index);
             }
         }
 
         public void Clear() {
-            this.method_58();
-            this.method_57(true, false, true, true);
+            this.EnsureValid();
+            this.ValidateEdit(true, false, true, true);
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.method_4(out range)) {
                 // Per area, the order is contents, then row and column formats, then cell formats,
                 // then the two further clear steps.
                 this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
-                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.method_34() || range.IsFullRow(), this.method_32() || range.IsFullColumn(), true, false, true);
+                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
                 this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 this.worksheet.method_167(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
             }
-            this.method_53(CalcRequest.Values);
+            this.CommitChange(CalcRequest.Values);
             // An existing autofilter is told about the cleared range after the calc request.
             this.NotifyAutoFilter();
         }
@@ -455,7 +455,7 @@ internal partial class Worksheet2 {
         }
 
         public void ClearComments() {
-            this.method_58();
+            this.EnsureValid();
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.method_4(out range))
@@ -463,8 +463,8 @@ internal partial class Worksheet2 {
         }
 
         public void ClearOutline() {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             int firstRow = 0;
             int lastRow = 1048575;
             int firstColumn = 0;
@@ -472,12 +472,12 @@ internal partial class Worksheet2 {
             bool rows;
             // The non-short-circuit OR evaluates both checks. If the range is neither whole rows
             // nor whole columns, both row and column outlines are cleared over the whole sheet.
-            if (rows = this.method_34() | this.IsEntireRows) {
+            if (rows = this.CoversEntireRows() | this.IsEntireRows) {
                 firstRow = this.struct96_0.Top();
                 lastRow = this.struct96_0.Bottom();
             }
             bool columns;
-            if (columns = this.method_32() | this.IsEntireColumns) {
+            if (columns = this.CoversEntireColumns() | this.IsEntireColumns) {
                 firstColumn = this.struct96_0.FirstColumn();
                 lastColumn = this.struct96_0.LastColumn();
             }
@@ -504,7 +504,7 @@ internal partial class Worksheet2 {
             // The do-while reads area 0 before it checks the count, so the range must have at
             // least one area.
             do {
-                CellRange range = this.method_50(index);
+                CellRange range = this.GetArea(index);
                 shapes.method_10(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), ref firstFlag, ref secondFlag);
             }
             while (++index < this.GetAreaCount());
@@ -523,21 +523,21 @@ internal partial class Worksheet2 {
                 return;
             int index = 0;
             do {
-                CellRange range = this.method_50(index);
+                CellRange range = this.GetArea(index);
                 shapes.SetLockedInArea(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
             }
             while (++index < this.GetAreaCount());
         }
 
         public void ClearContents() {
-            this.method_58();
+            this.EnsureValid();
             this.ClearValues();
-            this.method_53(CalcRequest.Values);
+            this.CommitChange(CalcRequest.Values);
             this.NotifyAutoFilter();
         }
 
         internal void ClearValues() {
-            this.method_57(true, false, true, true);
+            this.ValidateEdit(true, false, true, true);
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.method_4(out range))
@@ -545,23 +545,23 @@ internal partial class Worksheet2 {
         }
 
         public void ClearFormats() {
-            this.method_58();
-            this.method_57(false, false, false, true);
+            this.EnsureValid();
+            this.ValidateEdit(false, false, false, true);
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.method_4(out range)) {
                 this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
-                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.method_34() || range.IsFullRow(), this.method_32() || range.IsFullColumn(), true, false, true);
+                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
             }
-            this.method_53(CalcRequest.Formats);
+            this.CommitChange(CalcRequest.Formats);
             this.NotifyAutoFilter();
         }
 
         public void Copy(SpreadsheetGear.IRange destination) {
-            this.method_58();
-            this.method_64();
+            this.EnsureValid();
+            this.CheckSingleArea();
             Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
-            Worksheet2.ChangeFlags prepared = target.method_57(true, false, true, true);
+            Worksheet2.ChangeFlags prepared = target.ValidateEdit(true, false, true, true);
             // A sheet that is still loading is recalculated over the source before copying.
             if (this.worksheet.IsLoading)
                 this.UpdateCalculation(true);
@@ -570,17 +570,17 @@ internal partial class Worksheet2 {
             try {
                 int count = target.GetAreaCount();
                 for (int index = 0; index < count; ++index) {
-                    CellRange targetRange = target.method_50(index);
+                    CellRange targetRange = target.GetArea(index);
                     // When preparation reports Standard and method_35 holds, the source is pasted
                     // in two steps. The first step anchors at the top-left cell, and the second
                     // copies formats over the whole area.
-                    if ((prepared & Worksheet2.ChangeFlags.Standard) != 0 && this.method_35()) {
+                    if ((prepared & Worksheet2.ChangeFlags.Standard) != 0 && this.IsSingleCell()) {
                         target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Top(), targetRange.FirstColumn(), false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, true, false, false);
                         target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, false, true, false);
                     }
                     else {
                         bool skipped;
-                        bool changed = this.method_66(ref targetRange, false, out skipped);
+                        bool changed = this.AlignToMergeGrid(ref targetRange, false, out skipped);
                         if (!skipped) {
                             target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
                             if (changed)
@@ -592,7 +592,7 @@ internal partial class Worksheet2 {
             finally {
                 this.worksheet.parentWorkbook.method_129();
             }
-            target.method_53(request);
+            target.CommitChange(request);
         }
 
         public void Copy(
@@ -602,7 +602,7 @@ internal partial class Worksheet2 {
             bool skipBlanks,
             bool transpose)
         {
-            this.method_58();
+            this.EnsureValid();
             this.PasteInternal(destination, pasteType, pasteOperation, skipBlanks, transpose, null);
         }
 
@@ -620,9 +620,9 @@ internal partial class Worksheet2 {
             bool transpose,
             Worksheet2.CellArea colOnly)
         {
-            this.method_64();
+            this.CheckSingleArea();
             Worksheet2.CellArea target = (Worksheet2.CellArea)destination;
-            this.method_57(true, false, true, false);
+            this.ValidateEdit(true, false, true, false);
             bool hasSource = colOnly != null;
             switch (pasteType) {
                 case SpreadsheetGear.PasteType.All:
@@ -654,15 +654,15 @@ internal partial class Worksheet2 {
                 while (true) {
                     int count = target.GetAreaCount();
                     for (int index = 0; index < count; ++index) {
-                        CellRange targetRange = target.method_50(index);
+                        CellRange targetRange = target.GetArea(index);
                         bool skipped;
                         // Areas that method_66 marks as skipped are left out of both passes. The
                         // changed flag is reported after the area is written.
-                        bool changed = this.method_66(ref targetRange, transpose, out skipped);
+                        bool changed = this.AlignToMergeGrid(ref targetRange, transpose, out skipped);
                         if (skipped)
                             continue;
                         if (preparing) {
-                            target.method_37().method_153(true, pasteOperation != SpreadsheetGear.PasteOperation.None, true, true, targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn());
+                            target.GetWorksheet().method_153(true, pasteOperation != SpreadsheetGear.PasteOperation.None, true, true, targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn());
                             continue;
                         }
                         switch (pasteType) {
@@ -710,12 +710,12 @@ internal partial class Worksheet2 {
             // Column-only state from colOnly is applied only when both ranges belong to the same
             // workbook.
             if (colOnly != null && object.ReferenceEquals(target.GetWorkbookData(), colOnly.GetWorkbookData()))
-                target.method_45(colOnly);
-            target.method_53(request);
+                target.MoveTo(colOnly);
+            target.CommitChange(request);
         }
 
         internal void FillRange(int sourceTop, int sourceLeft, int sourceBottom, int sourceRight, int targetTop, int targetLeft, int targetBottom, int targetRight, bool vertical) {
-            this.method_64();
+            this.CheckSingleArea();
             // The source is prepared with different flags from the target, which is prepared with
             // all flags set.
             this.worksheet.method_153(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
@@ -756,7 +756,7 @@ internal partial class Worksheet2 {
             finally {
                 this.worksheet.parentWorkbook.method_129();
             }
-            this.method_53(request);
+            this.CommitChange(request);
         }
 
         public void CopyDown() {

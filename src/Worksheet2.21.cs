@@ -13,7 +13,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public void CopyFromDataTable(System.Data.DataTable dataTable, SpreadsheetGear.Data.SetDataFlags flags)
 		{
 			EnsureValid();
-			CheckWritable();
+			CheckSingleArea();
 			System.Data.DataColumnCollection columns = dataTable.Columns;
 			int columnCount = columns.Count;
 			System.Data.DataRowCollection rows = dataTable.Rows;
@@ -243,10 +243,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public void Delete(SpreadsheetGear.DeleteShiftDirection shiftDirection)
 		{
 			EnsureValid();
-			CheckWritable();
+			CheckSingleArea();
 			worksheet.ThrowIfProtected();
 			ShiftDelete(shiftDirection);
-			RequestCalculation(CalcRequest.Delete);
+			CommitChange(CalcRequest.Delete);
 		}
 
 		/// <summary>
@@ -612,9 +612,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					}
 					int position = 0;
 					int countBefore = count;
-					RunStore store = worksheet.GetColumnStore(column);
+					RunStore store = worksheet.GetColumnRuns(column);
 					int runIndex = store.FindSegmentIndex(row);
-					RunStore.RunKind kind = worksheet.GetColumnStore(column).GetRunKind(row, runIndex);
+					RunStore.RunKind kind = worksheet.GetColumnRuns(column).GetRunKind(row, runIndex);
 					if (kind != RunStore.RunKind.Error)
 					{
 						CharBuffer text = CharBuffer.Empty;
@@ -758,13 +758,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		internal double ReadNumericValue()
 		{
 			double value = 0d;
-			worksheet.GetColumnStore(struct96_0.FirstColumn()).TryGetNumber(struct96_0.Top(), ref value, false);
+			worksheet.GetColumnRuns(struct96_0.FirstColumn()).TryGetNumber(struct96_0.Top(), ref value, false);
 			return value;
 		}
 
 		internal bool HasContent()
 		{
-			return worksheet.GetColumnStore(struct96_0.FirstColumn()).HasValue(struct96_0.Top());
+			return worksheet.GetColumnRuns(struct96_0.FirstColumn()).IsWithinSegment(struct96_0.Top());
 		}
 
 		public string GetAddress(bool rowAbsolute, bool colAbsolute, SpreadsheetGear.ReferenceStyle referenceStyle, bool external, SpreadsheetGear.IRange relativeTo)
@@ -816,7 +816,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				throw new System.IndexOutOfRangeException();
 			}
 			// A range with one area is returned as itself instead of as a copy.
-			if (count == 1 && GetKind() == 0)
+			if (count == 1 && GetRangeFlags() == 0)
 			{
 				return this;
 			}
@@ -830,7 +830,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				throw new System.ArgumentException("Invalid character range");
 			}
-			if (!HasTextValue())
+			if (!HasContent())
 			{
 				throw new System.InvalidOperationException();
 			}
@@ -843,7 +843,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			System.Data.DataSet dataSet = new System.Data.DataSet();
 			for (int i = 0; i < GetAreaCount(); i++)
 			{
-				dataSet.Tables.Add(CreateDataTable(i, flags));
+				dataSet.Tables.Add(ToDataTable(i, flags));
 			}
 			return dataSet;
 		}
@@ -851,7 +851,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public System.Data.DataTable GetDataTable(SpreadsheetGear.Data.GetDataFlags flags)
 		{
 			EnsureValid();
-			return CreateDataTable(0, flags);
+			return ToDataTable(0, flags);
 		}
 
 		public System.Collections.IEnumerator GetEnumerator()
@@ -896,7 +896,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public void Insert(SpreadsheetGear.InsertShiftDirection shiftDirection)
 		{
 			EnsureValid();
-			CheckWritable();
+			CheckSingleArea();
 			worksheet.ThrowIfProtected();
 			bool fits;
 			CellRange saved = struct96_0;
@@ -924,7 +924,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					// The range is checked as if it ran to the sheet's last row, since every cell
 					// below moves down.
 					struct96_0.Bottom(1048575);
-					ValidateOperation(true, false, true, false);
+					ValidateEdit(true, false, true, false);
 					struct96_0.Bottom(bottom);
 					// The insert fits only if the last RowCount rows of those columns are empty,
 					// because they would be pushed off the sheet.
@@ -937,7 +937,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 						ThrowFilteredRowsError();
 					}
 					struct96_0.LastColumn(16383);
-					ValidateOperation(true, false, true, false);
+					ValidateEdit(true, false, true, false);
 					struct96_0.LastColumn(saved.LastColumn());
 					// The insert fits only if the last ColumnCount columns of those rows are
 					// empty, because they would be pushed off the sheet.
@@ -951,7 +951,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					throw new System.InvalidOperationException("Insert would force values beyond worksheet bounds.");
 				}
 				worksheet.InsertCells(struct96_0.Top(), struct96_0.FirstColumn(), struct96_0.Bottom(), struct96_0.LastColumn(), shiftDirection);
-				RequestCalculation(CalcRequest.Insert);
+				CommitChange(CalcRequest.Insert);
 			}
 			finally
 			{
@@ -986,7 +986,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					first.Intersect(second);
 					if (first.AreaCount() != 0)
 					{
-						return FromRangeSet(worksheet, first);
+						return FromCellSet(worksheet, first);
 					}
 				}
 			}
@@ -1009,7 +1009,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				area.Shift(row, col);
 				if (area.IsValid())
 				{
-					return new CellArea(worksheet, area, GetKind());
+					return new CellArea(worksheet, area, GetRangeFlags());
 				}
 				throw new System.InvalidOperationException("Invalid range.");
 			}
@@ -1027,7 +1027,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				throw new System.InvalidOperationException("Invalid range.");
 			}
-			return new CellAreaList(worksheet, shifted, GetKind());
+			return new CellAreaList(worksheet, shifted, GetRangeFlags());
 		}
 
 		public void SaveAs(string filename, SpreadsheetGear.FileFormat fileFormat)
@@ -1053,8 +1053,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public void Sort(SpreadsheetGear.SortOrientation orientation, bool caseSensitive, params SpreadsheetGear.SortKey[] keys)
 		{
 			EnsureValid();
-			CheckWritable();
-			ValidateOperation(false, true, false, true);
+			CheckSingleArea();
+			ValidateEdit(false, true, false, true);
 			worksheet.ValidateSortRange(struct96_0.Top(), struct96_0.FirstColumn(), struct96_0.Bottom(), struct96_0.LastColumn());
 			// Sort keys index columns when sorting rows and rows when sorting columns, from zero.
 			int maxKey = (orientation == SpreadsheetGear.SortOrientation.Rows ? ColumnCount : RowCount) - 1;
@@ -1073,7 +1073,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				bool shapesMoved = false;
 				bool flag = new Worksheet2.SortRow.RowSorter(worksheet, struct96_0, orientation, caseSensitive, keys).SortRows(ref shapesMoved);
 				worksheet.SetRowsFlag(struct96_0.FirstColumn(), struct96_0.LastColumn(), flag);
-				RequestCalculation(CalcRequest.Recalc);
+				CommitChange(CalcRequest.Recalc);
 				if (shapesMoved)
 				{
 					GetWorksheet().ApplyChange(SheetChangeKind.Shapes);
@@ -1094,7 +1094,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				set.Subtract((CellArea)range2);
 				if (!set.IsEmpty())
 				{
-					return FromRangeSet(worksheet, set);
+					return FromCellSet(worksheet, set);
 				}
 				return null;
 			}
@@ -1105,7 +1105,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public void Table(SpreadsheetGear.IRange rowInput, SpreadsheetGear.IRange columnInput)
 		{
 			EnsureValid();
-			CheckWritable();
+			CheckSingleArea();
 			if (struct96_0.RowCount() < 2 || struct96_0.ColumnCount() < 2)
 			{
 				throw new System.ArgumentException("Data table requires at least two rows and two columns.");
@@ -1127,19 +1127,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				hasRowInput = true;
 				firstInput = new CellPosition(rowRange.struct96_0.Top(), rowRange.struct96_0.FirstColumn());
-				rowRange.EnsureSingleCell();
+				rowRange.CheckSingleCell();
 				if (columnRange != null)
 				{
 					hasColumnInput = true;
 					secondInput = new CellPosition(columnRange.struct96_0.Top(), columnRange.struct96_0.FirstColumn());
-					columnRange.EnsureSingleCell();
+					columnRange.CheckSingleCell();
 				}
 			}
 			else if (columnRange != null)
 			{
 				hasColumnInput = true;
 				firstInput = new CellPosition(columnRange.struct96_0.Top(), columnRange.struct96_0.FirstColumn());
-				columnRange.EnsureSingleCell();
+				columnRange.CheckSingleCell();
 			}
 			else
 			{
@@ -1151,7 +1151,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			worksheet.SetRowsFlag(firstColumn, lastColumn, true);
 			FormulaNodes.FormulaNode formula = worksheet.GetCalcEngine().CreateArray(worksheet, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, firstInput, secondInput, hasRowInput, hasColumnInput, false, false);
 			worksheet.SetFormulaRange(formula, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, true);
-			RequestCalculation(CalcRequest.Recalc);
+			CommitChange(CalcRequest.Recalc);
 		}
 
 		public void Ungroup()

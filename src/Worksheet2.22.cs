@@ -209,7 +209,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             /// </summary>
             internal void Apply(CellArea area)
             {
-                area.GetChangeFlags(false, false, false, true);
+                area.ValidateEdit(false, false, false, true);
                 CellEnumerator cursor = new CellEnumerator(area, true);
                 while (cursor.GetCurrent() != null)
                 {
@@ -288,7 +288,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     cursor.Apply();
                 }
-                area.NotifyChange(CalcRequest.Format);
+                area.CommitChange(CalcRequest.Format);
             }
 
             private BorderEdge edge;
@@ -703,7 +703,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             private void MarkChanged()
             {
-                this.range.InvalidateSheetCache();
+                this.range.EnsureValid();
             }
 
             /// <summary>
@@ -966,11 +966,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 this.source = format;
                 if (format != null)
                 {
-                    format.Range3().GetChangeFlags(false, false, false, true);
+                    format.Range3().ValidateEdit(false, false, false, true);
                 }
                 else
                 {
-                    span.OwnerRange().GetChangeFlags(false, false, false, true);
+                    span.OwnerRange().ValidateEdit(false, false, false, true);
                 }
                 this.usingRange = false;
                 this.cursor = default(CellArea.CellEnumerator);
@@ -1123,7 +1123,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 RunStore.CellFormat cellFormat = default(RunStore.CellFormat);
                 Worksheet2 sheet = this.source.Range3().worksheet;
-                if (!sheet.method_28(this.row, this.column, ref cellFormat))
+                if (!sheet.TryGetCellFormat(this.row, this.column, ref cellFormat))
                 {
                     return false;
                 }

@@ -14,14 +14,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// with int_0 = 10 and int_1 = 5, row 12 maps to slot int_2 + 2, while row 15
 					// gives an offset of 5, which is not below 5, and so returns -1.
 					RunStore store = this.range.worksheet.GetColumnRuns(this.range.Column);
-					int specIndex = store.method_116(this.range.Row);
-					RunStore.RunSpec spec = store.struct18_0.gparam_0[specIndex];
-					if (spec.enum170_0 == RunStore.RunKind.const_2)
+					int specIndex = store.FindSegmentIndex(this.range.Row);
+					RunStore.RunSpec spec = store.struct18_0.Items[specIndex];
+					if (spec.Kind == RunStore.RunKind.Text)
 					{
-						int num = this.range.Row - spec.int_0;
-						if (num < spec.int_1)
+						int num = this.range.Row - spec.startIndex;
+						if (num < spec.length)
 						{
-							return store.struct16_2.gparam_1[spec.int_2 + num];
+							return store.struct16_2.items[spec.dataOffset + num];
 						}
 					}
 					return -1;
@@ -99,7 +99,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				internal void Invalidate()
 				{
-					this.range.method_58();
+					this.range.EnsureValid();
 				}
 				internal void StoreRuns(ref CharBuffer text, CharBuffer.TextRun[] runs, int count)
 				{
@@ -1157,15 +1157,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						state.class670_0.method_53(CalcRequest.Formats);
 						return;
 					}
-					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().method_53(CalcRequest.Formats);
+					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().CommitChange(CalcRequest.Formats);
 				}
 
 				private void MarkDirtyFull()
 				{
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
 					Worksheet2.CellArea area = (state != null) ? state.class670_0 : ((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange();
-					area.method_40();
-					area.method_53(CalcRequest.Formats);
+					area.InvalidateRowHeights();
+					area.CommitChange(CalcRequest.Formats);
 				}
 
 				internal FontFormat(Workbook2 workbook, object owner)

@@ -250,11 +250,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // method drops its own reference whether or not the rule was built.
                     if (firstNode != null)
                     {
-                        firstNode.ReleaseFrom(worksheet.GetCalcEngine());
+                        firstNode.vmethod_49(worksheet.GetCalcEngine());
                     }
                     if (secondNode != null)
                     {
-                        secondNode.ReleaseFrom(worksheet.GetCalcEngine());
+                        secondNode.vmethod_49(worksheet.GetCalcEngine());
                     }
                 }
             }
@@ -286,11 +286,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     if (firstNode != null)
                     {
-                        firstNode.ReleaseFrom(worksheet.GetCalcEngine());
+                        firstNode.vmethod_49(worksheet.GetCalcEngine());
                     }
                     if (secondNode != null)
                     {
-                        secondNode.ReleaseFrom(worksheet.GetCalcEngine());
+                        secondNode.vmethod_49(worksheet.GetCalcEngine());
                     }
                 }
             }
@@ -374,7 +374,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             if (constant != null)
                             {
                                 context.scratchBuffer.SetValue(constant.GetValue());
-                                node.ReleaseFrom(engine);
+                                node.vmethod_49(engine);
                                 context.scratchBuffer.Replace(settings.ListSeparator(), '\0');
                                 node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.scratchBuffer, worksheet.parentWorkbook));
                                 node.AddRef();
@@ -455,7 +455,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             internal void EnsureAccess()
             {
-                this.cellRange.InvalidateSheetCache();
+                this.cellRange.EnsureValid();
             }
 
             /// <summary>
@@ -465,7 +465,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             internal DataValidationSet.DataValidation GetValidation()
             {
                 CellArea area = this.cellRange;
-                area.InvalidateSheetCache();
+                area.EnsureValid();
                 bool consistent;
                 DataValidationSet.DataValidation validation = area.worksheet.DataValidations.FindItem(area, out consistent);
                 if (validation == null)
@@ -554,6 +554,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             Primary = 1,
             Secondary = 2,
+            /// <summary>Entire columns (the Columns view).</summary>
+            ColumnsOnly = Primary,
+            /// <summary>Entire rows (the Rows view).</summary>
+            RowsOnly = Secondary,
         }
     }
 
@@ -664,12 +668,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         firstCursor.SetPositionOn(firstRuns = sheet.GetColumnRuns(this.range.FirstColumn() + first), this.range.Top() + offset);
                         secondCursor.SetPositionOn(secondRuns = sheet.GetColumnRuns(this.range.FirstColumn() + second), this.range.Top() + offset);
                     }
-                    if (firstCursor.kind == RunStore.RunKind.Error)
+                    if (firstCursor.Kind == RunStore.RunKind.Error)
                     {
-                        if (secondCursor.kind == RunStore.RunKind.Error) continue;
+                        if (secondCursor.Kind == RunStore.RunKind.Error) continue;
                         return 1;
                     }
-                    if (secondCursor.kind == RunStore.RunKind.Error)
+                    if (secondCursor.Kind == RunStore.RunKind.Error)
                     {
                         return -1;
                     }
@@ -683,8 +687,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             case FilterKind.NoBorder:
                             case FilterKind.Thin:
                                 {
-                                    double firstNumber = firstRuns.segments.items[firstCursor.SegmentIndex].GetNumber(firstRuns, firstCursor.Position);
-                                    double secondNumber = secondRuns.segments.items[secondCursor.SegmentIndex].GetNumber(secondRuns, secondCursor.Position);
+                                    double firstNumber = firstRuns.struct18_0.Items[firstCursor.SegmentIndex].GetNumber(firstRuns, firstCursor.Position);
+                                    double secondNumber = secondRuns.struct18_0.Items[secondCursor.SegmentIndex].GetNumber(secondRuns, secondCursor.Position);
                                     if (!(firstNumber <= secondNumber))
                                     {
                                         return sortKey.KeySign;
@@ -694,8 +698,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                             case FilterKind.Thick:
                                 {
-                                    bool firstLogical = firstRuns.segments.items[firstCursor.SegmentIndex].GetLogical(firstRuns, firstCursor.Position);
-                                    bool secondLogical = secondRuns.segments.items[secondCursor.SegmentIndex].GetLogical(secondRuns, secondCursor.Position);
+                                    bool firstLogical = firstRuns.struct18_0.Items[firstCursor.SegmentIndex].HasBooleanValue(firstRuns, firstCursor.Position);
+                                    bool secondLogical = secondRuns.struct18_0.Items[secondCursor.SegmentIndex].HasBooleanValue(secondRuns, secondCursor.Position);
                                     if (firstLogical == secondLogical) continue;
                                     // Within a key, false orders before true when the key is
                                     // ascending.
@@ -716,8 +720,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         buffers = this.GetScratch();
                                     }
-                                    CharBuffer leftText = firstRuns.segments.items[firstCursor.SegmentIndex].GetText(firstRuns, firstCursor.Position, ref buffers.firstText, false);
-                                    CharBuffer rightText = secondRuns.segments.items[secondCursor.SegmentIndex].GetText(secondRuns, secondCursor.Position, ref buffers.secondText, false);
+                                    CharBuffer leftText = firstRuns.struct18_0.Items[firstCursor.SegmentIndex].GetValueRef(firstRuns, firstCursor.Position, ref buffers.firstText, false);
+                                    CharBuffer rightText = secondRuns.struct18_0.Items[secondCursor.SegmentIndex].GetValueRef(secondRuns, secondCursor.Position, ref buffers.secondText, false);
                                     int textResult = this.caseSensitive ? sheet.GetFormatter().CompareCaseSensitive(ref leftText, ref rightText) : sheet.GetFormatter().Compare(ref leftText, ref rightText);
                                     if (textResult == 0) continue;
                                     return textResult * sortKey.KeySign;
@@ -729,8 +733,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         buffers = this.GetScratch();
                     }
-                    firstRuns.segments.items[firstCursor.SegmentIndex].WriteValue(firstRuns, firstCursor.Position, buffers.firstValue, false);
-                    secondRuns.segments.items[secondCursor.SegmentIndex].WriteValue(secondRuns, secondCursor.Position, buffers.secondValue, false);
+                    firstRuns.struct18_0.Items[firstCursor.SegmentIndex].VisitCell(firstRuns, firstCursor.Position, buffers.firstValue, false);
+                    secondRuns.struct18_0.Items[secondCursor.SegmentIndex].VisitCell(secondRuns, secondCursor.Position, buffers.secondValue, false);
                     // With the Normal option, text values are coerced from text, using the
                     // workbook's 1904 date setting, before being compared.
                     if (sortKey.DataOption == SortDataOption.Normal)
@@ -1067,7 +1071,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         // Ensures storage exists for the target column before the source column's
                         // cells are copied into it.
-                        RunStore targetRuns = sheet.EnsureColumnRuns(targetColumn)[targetColumn];
+                        RunStore targetRuns = sheet.EnsureRowBlocks(targetColumn)[targetColumn];
                         if (targetRuns.CopyRangeTo(sheet.GetColumnRuns(sourceColumn), top, top, rowCount, rowCount, false, true, null, false, false, true))
                         {
                             changed = true;

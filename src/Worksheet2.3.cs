@@ -153,7 +153,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			RunStore sourceStore = source.GetColumnRuns(sourceColumn);
 			if (sourceStore.HasContiguousRun(sourceFirstRow, sourceLastRow))
 			{
-				RunStore targetStore = this.method_72(targetColumn)[targetColumn];
+				RunStore targetStore = this.EnsureRowBlocks(targetColumn)[targetColumn];
 				result |= targetStore.CopyRangeTo(sourceStore, sourceFirstRow, targetFirstRow, targetLastRow - targetFirstRow + 1, sourceLastRow - sourceFirstRow + 1, true, adjustReferences, context, true, true, true);
 			}
 			else if (targetColumn < this.class1256_0.Length)
@@ -536,7 +536,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							if (sourceHasRun)
 							{
-								RunStore targetStore = this.method_72(targetColumn)[targetColumn];
+								RunStore targetStore = this.EnsureRowBlocks(targetColumn)[targetColumn];
 								changed |= sourceFilter.method_6(sourceStore, sourceRow, targetStore, targetRow, (flags & PasteFlags.Feature3) != 0, context, true, pasteFormats);
 							}
 							else
@@ -658,7 +658,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 												resultFilter.SetError(SpreadsheetGear.ValueError.Num);
 											}
 										}
-										resultFilter.method_6(sourceStore, -1, this.method_72(targetColumn)[targetColumn], targetRow, true, context, true, pasteFormats);
+										resultFilter.method_6(sourceStore, -1, this.EnsureRowBlocks(targetColumn)[targetColumn], targetRow, true, context, true, pasteFormats);
 									}
 								}
 							}
@@ -668,7 +668,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								if (sourceFormula != null)
 								{
 									bool shared;
-									CalcMode2 mode = sourceStore.struct16_1.gparam_1[sourceCursor.Index].method_32(this.GetWorkbookSet(), out shared);
+									CalcMode2 mode = sourceStore.struct16_1.items[sourceCursor.Index].GetKindOf(this.GetWorkbookSet(), out shared);
 									// The source formula is translated to the target position and
 									// wrapped in parentheses. That keeps its own precedence inside
 									// the combined expression, for example (A1+B1)*(C1).

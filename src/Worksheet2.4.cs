@@ -680,7 +680,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal void GetCellValue(int A_0, int A_1, bool A_2, out CharBuffer A_3)
 	{
-		this.GetColumnStore(A_1).GetStyle(A_0, A_2, out A_3);
+		this.GetColumnRuns(A_1).GetStyle(A_0, A_2, out A_3);
 	}
 
 	internal void FormatNumericCell(NumberFormat2 A_0, double A_1, out CharBuffer A_2)
@@ -842,7 +842,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		bool result;
 		try
 		{
-			FormulaNodes.FormulaNode @class = this.GetColumnStore(A_1).TryGetFormula(A_0);
+			FormulaNodes.FormulaNode @class = this.GetColumnRuns(A_1).GetReference(A_0);
 			if (@class != null && @class.IsHyperlinkCall())
 			{
 				result = true;
@@ -876,7 +876,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal ConditionalRule GetConditionalRuleAt(int A_0, int A_1)
 	{
-		FormulaNodes.FormulaNode @class = this.GetColumnStore(A_1).GetFormula(A_0);
+		FormulaNodes.FormulaNode @class = this.GetColumnRuns(A_1).GetReference(A_0);
 		if (@class != null && @class.IsHyperlinkCall())
 		{
 			string text = this.GetCalcEngine().EvaluateToString(this, @class, A_0, A_1);

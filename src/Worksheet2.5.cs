@@ -231,7 +231,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int height = metrics.MeasureWidth(ElementKind.const_21, format.method_27());
 			// Drops stores whose method_129 bound is at or before this row, so class1256_0 is only
 			// indexed for columns that may hold content at this row.
-			while (lastColumn >= 0 && row >= class1256_0[lastColumn].method_129())
+			while (lastColumn >= 0 && row >= class1256_0[lastColumn].Length())
 			{
 				lastColumn--;
 			}
@@ -268,7 +268,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				if (column <= lastColumn)
 				{
-					bool runsChanged = measureRuns && class1256_0[column].method_127(ref cursor, row, ref end);
+					bool runsChanged = measureRuns && class1256_0[column].TryExtendRun(ref cursor, row, ref end);
 					// A cell is measured when its content runs changed or method_84 or method_83
 					// is set on its format. Measuring also shrinks the run to one row, because
 					// that height belongs to this row alone.
@@ -317,7 +317,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										{
 											columnWidth = 0;
 										}
-										while (column < 16383 && !method_26(column + 1).method_42(row) && GetCellAt(row, column + 1).method_39() == SpreadsheetGear.HAlign.CenterAcrossSelection)
+										while (column < 16383 && !GetColumnRuns(column + 1).IsWithinSegment(row) && GetCellAt(row, column + 1).method_39() == SpreadsheetGear.HAlign.CenterAcrossSelection)
 										{
 											column++;
 											if (!IsRowHidden(column))
@@ -1072,7 +1072,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	private static bool TryGetLastColumnInfo(RunStore store, ref int value, ref int lastIndex)
 	{
-		int last = store.method_129() - 1;
+		int last = store.Length() - 1;
 		if (last >= 0)
 		{
 			lastIndex = last;
@@ -1088,12 +1088,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			if (row < runEnd)
 			{
-				row = Math.Min(runEnd, store.method_130(row));
+				row = Math.Min(runEnd, store.FindRunEnd(row));
 			}
 		}
 		else if (row > runStart)
 		{
-			row = Math.Max(runStart, store.method_132(row));
+			row = Math.Max(runStart, store.FindRunStart(row));
 		}
 		return row;
 	}
@@ -1240,8 +1240,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	private int FindNextVisibleRowFrom(int row, int column, int step)
 	{
-		RunStore store = method_26(column);
-		bool startHasContent = store.method_42(row);
+		RunStore store = GetColumnRuns(column);
+		bool startHasContent = store.IsWithinSegment(row);
 		bool first = true;
 		int result = row;
 		while (true)
@@ -1261,7 +1261,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			struct8_2.GetRangeAt(next, out start, out end, out flags);
 			if ((flags & 8) == 0)
 			{
-				if (store.method_42(next))
+				if (store.IsWithinSegment(next))
 				{
 					if (!startHasContent)
 					{
@@ -1335,7 +1335,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				int column = firstColumn;
 				while (true)
 				{
-					method_26(column).method_84(row, sink, true);
+					GetColumnRuns(column).VisitCell(row, sink, true);
 					if (!sink.method_3())
 					{
 						GetCellAt(row, column).method_29().method_18(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
@@ -1366,7 +1366,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal string GetFormulaAddress(int row, int column, SpreadsheetGear.ReferenceStyle style)
 	{
 		class1348_0.struct98_2.method_16(0);
-		method_26(column).FormatReference(ref class1348_0.class724_0.Context.struct84_0, row, ref class1348_0.struct98_2, style, false);
+		GetColumnRuns(column).FormatReference(ref class1348_0.class724_0.Context.struct84_0, row, ref class1348_0.struct98_2, style, false);
 		// An empty result gives an empty string instead of converting the buffer.
 		if (class1348_0.struct98_2.method_15() == 0)
 		{

@@ -278,7 +278,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
      // The run stops before the next column that holds a value in this row or that carries a
      // different format object.
-     while (current < last && !class1256_0[current + 1].method_42(row) && (object)format == struct10_0[current + 1].method_1(row))
+     while (current < last && !class1256_0[current + 1].IsWithinSegment(row) && (object)format == struct10_0[current + 1].method_1(row))
      {
       current++;
      }
@@ -459,7 +459,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  private static void UpdateExtents(RunStore store, ref int min, ref int max)
  {
-  int last = store.method_129() - 1;
+  int last = store.Length() - 1;
   if (last >= 0)
   {
    if (last > max)
@@ -516,12 +516,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  private bool HasContent(int row, int column)
  {
-  return column < class1256_0.Length && class1256_0[column].method_42(row);
+  return column < class1256_0.Length && class1256_0[column].IsWithinSegment(row);
  }
 
  private bool IsFilled(int row, int column)
  {
-  return column < class1256_0.Length && class1256_0[column].method_45(row);
+  return column < class1256_0.Length && class1256_0[column].IsFormulaRun(row);
  }
 
  private bool ContainsInRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
@@ -532,7 +532,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   }
   for (int column = firstColumn; column <= lastColumn; column++)
   {
-   if (class1256_0[column].method_46(firstRow, lastRow))
+   if (class1256_0[column].HasContiguousRun(firstRow, lastRow))
    {
     return true;
    }
@@ -549,7 +549,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   int end;
   if (column < class1256_0.Length)
   {
-   bool changed = class1256_0[column].method_43(row, out end);
+   bool changed = class1256_0[column].TryGetNextBoundary(row, out end);
    if (end < next)
    {
     next = end;
@@ -571,7 +571,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   // row < method_129() treats method_129 as an exclusive end row. The format map's LastEnd is
   // inclusive, hence <=.
-  if (column < class1256_0.Length && row < class1256_0[column].method_129())
+  if (column < class1256_0.Length && row < class1256_0[column].Length())
   {
    return true;
   }
@@ -650,7 +650,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    RunStore[] stores = class1256_0;
    while (++column < stores.Length)
    {
-    if (stores[column].method_129() != 0)
+    if (stores[column].Length() != 0)
     {
      return column;
     }
@@ -684,10 +684,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   }
   if (result > row + 1)
   {
-   RunStore store = method_26(column);
-   if (store.method_129() > row)
+   RunStore store = GetColumnRuns(column);
+   if (store.Length() > row)
    {
-    next = store.method_40(row + 1);
+    next = store.NextBoundary(row + 1);
     if (next < result)
     {
      result = next;
@@ -728,7 +728,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     // fills each vacated slot.
     for (int column = class1256_0.Length - 1; column >= firstColumn; column--)
     {
-     if (class1256_0[column].method_129() != 0)
+     if (class1256_0[column].Length() != 0)
      {
       if (column + columnCount >= class1256_0.Length)
       {
@@ -812,17 +812,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      int copied = 0;
      RunStore source = class1256_0[column - columnCount];
-     int last = Math.Min(lastRow, source.method_129() - 1);
-     if (last >= firstRow && source.method_46(firstRow, last))
+     int last = Math.Min(lastRow, source.Length() - 1);
+     if (last >= firstRow && source.HasContiguousRun(firstRow, last))
      {
       copied = last - firstRow + 1;
-      RunStore target = method_72(column)[column];
-      target.method_138(source, firstRow, firstRow, copied, copied, false, true, null, false, false, true);
-      target.method_141(firstRow, last);
+      RunStore target = EnsureRowBlocks(column)[column];
+      target.CopyRangeTo(source, firstRow, firstRow, copied, copied, false, true, null, false, false, true);
+      target.ScanRange(firstRow, last);
      }
      if (copied < rowCount && column < class1256_0.Length)
      {
-      class1256_0[column].method_140(firstRow + copied, rowCount - copied, false);
+      class1256_0[column].SplitAt(firstRow + copied, rowCount - copied, false);
      }
     }
     // Target formats are rewritten only where they differ from the source. This avoids splitting
@@ -854,7 +854,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      if (column < class1256_0.Length)
      {
-      class1256_0[column].method_140(firstRow, rowCount, false);
+      class1256_0[column].SplitAt(firstRow, rowCount, false);
      }
      if (column < struct10_0.Length)
      {
@@ -969,9 +969,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       }
      }
     }
-    if (column < class1256_0.Length && firstRow < class1256_0[column].method_129())
+    if (column < class1256_0.Length && firstRow < class1256_0[column].Length())
     {
-     class1256_0[column].method_152(firstRow, rowOffset);
+     class1256_0[column].AssignRange(firstRow, rowOffset);
     }
    }
    ConditionalFormats.method_22(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
@@ -1010,7 +1010,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   int last = Math.Min(lastColumn, class1256_0.Length - 1);
   for (int i = firstColumn; i <= last; i++)
   {
-   if (class1256_0[i].method_46(firstRow, lastRow))
+   if (class1256_0[i].HasContiguousRun(firstRow, lastRow))
    {
     return false;
    }

@@ -1120,6 +1120,43 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	}
 
 	/// <summary>
+	/// The value store of a column; a column without one gets it first.
+	/// </summary>
+	internal override RunStore GetColumnRuns(int column)
+	{
+		return this.EnsureRowBlocks(column)[column];
+	}
+
+	/// <summary>
+	/// The calculation chain entries of the workbook set.
+	/// </summary>
+	internal RunStore.RunBounds[] method_69()
+	{
+		return this.workbookSet.GetStyleTables();
+	}
+
+	/// <summary>
+	/// A cursor on the formula cell at row and column, or the empty cursor when the cell holds
+	/// no formula.
+	/// </summary>
+	internal RunStore.RangeCursor method_27(int row, int column)
+	{
+		if (column < this.class1256_0.Length)
+		{
+			return this.class1256_0[column].GetCellInfo(row);
+		}
+		return RunStore.RangeCursor.smethod_0();
+	}
+
+	/// <summary>
+	/// For a text cell, points format at its shared string; false for any other cell.
+	/// </summary>
+	internal bool TryGetCellFormat(int row, int column, ref RunStore.CellFormat format)
+	{
+		return column < this.class1256_0.Length && this.class1256_0[column].TryGetCellFormat(row, ref format);
+	}
+
+	/// <summary>
 	/// record is passed to the store, which marks the cell changed only when it is set.
 	/// </summary>
 	internal void SetCellNumber(int row, int column, double value, bool record)

@@ -1110,7 +1110,7 @@ internal partial class Worksheet2
                                 {
                                     case RunStore.RunKind.Formula:
                                     {
-                                        FormulaNodes.FormulaNode node = store.struct16_1.gparam_1[cursor.Index].GetNode(worksheet.GetWorkbookSet());
+                                        FormulaNodes.FormulaNode node = store.struct16_1.items[cursor.Index].GetNode(worksheet.GetWorkbookSet());
                                         if (isInitialized)
                                         {
                                             if (node.IsReference() != isHidden)
@@ -1132,7 +1132,7 @@ internal partial class Worksheet2
                                     case RunStore.RunKind.Text:
                                     {
                                         SharedStringTable strings = worksheet.SharedStrings;
-                                        int num6 = store.struct16_2.method_1(cursor.Index);
+                                        int num6 = store.struct16_2[cursor.Index];
                                         runs = strings.GetSlots()[num6].GetRuns(strings, num6);
                                         break;
                                     }
@@ -1298,7 +1298,7 @@ internal partial class Worksheet2
                     set
                     {
                         Invalidate();
-                        range.GetChangeFlags(false, false, false, true);
+                        range.ValidateEdit(false, false, false, true);
                         // null is treated as empty, so setting null deletes the span.
                         if (value == null)
                         {
@@ -1392,7 +1392,7 @@ internal partial class Worksheet2
                             }
                         }
                         StoreRuns(ref context.struct98_2, array, num5);
-                        range.NotifyChange(CalcRequest.Values);
+                        range.CommitChange(CalcRequest.Values);
                     }
                 }
 

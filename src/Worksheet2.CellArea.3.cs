@@ -10,5 +10,13 @@ internal partial class Worksheet2
         /// the same storage.
         /// </summary>
         internal ref CellRange struct96_0 => ref this.range;
+
+        /// <summary>
+        /// Makes the range's sheet the active sheet of its workbook.
+        /// </summary>
+        private void ActivateSheet()
+        {
+            this.worksheet.parentWorkbook.ResetSheetWindow(this.worksheet);
+        }
     }
 }

@@ -211,7 +211,7 @@ internal partial class Worksheet2
           if (formatsOld != null)
             sheet.ConditionalFormats.UpdateForRanges(this.range);
           sheet.ConditionalFormats.SetRanges(formatsNew, this.range);
-          this.range.NotifyChange(CalcRequest.Formats);
+          this.range.CommitChange(CalcRequest.Formats);
           return this[index];
         }
         catch
@@ -228,9 +228,9 @@ internal partial class Worksheet2
         this.Refresh();
         // Clears the conditional formats on the range's cells, then raises the same change
         // notification as Add.
-        this.range.GetChangeFlags(false, false, true, true);
+        this.range.ValidateEdit(false, false, true, true);
         this.range.worksheet.SetColumnStyle(this.range);
-        this.range.NotifyChange(CalcRequest.Formats);
+        this.range.CommitChange(CalcRequest.Formats);
       }
 
       internal FormatConditions2(Worksheet2.CellArea range)
@@ -241,7 +241,7 @@ internal partial class Worksheet2
       internal Worksheet2.BorderCache.ConditionalFormat.ConditionalFormatCollection GetConditionSet()
       {
         Worksheet2.CellArea area = range;
-        area.InvalidateSheetCache();
+        area.EnsureValid();
         bool flag;
         Worksheet2.BorderCache.ConditionalFormat.ConditionalFormatCollection formats = area.worksheet.ConditionalFormats.FindEntry(area, out flag);
         if (formats == null)
@@ -260,7 +260,7 @@ internal partial class Worksheet2
 
       internal void Refresh()
       {
-        range.InvalidateSheetCache();
+        range.EnsureValid();
       }
 
       [SpecialName]
@@ -350,7 +350,7 @@ internal partial class Worksheet2
         // The rule is removed from the shared collection in place, so indexes held by other
         // FormatCondition objects for this range shift down by one.
         this.GetRecord().get_Range().RemoveRuleAt(this.index);
-        this.GetRange().NotifyChange(CalcRequest.Formats);
+        this.GetRange().CommitChange(CalcRequest.Formats);
       }
 
       internal FormatCondition(Worksheet2.CellArea.FormatConditions2 conditions, int index)
@@ -1017,7 +1017,7 @@ internal partial class Worksheet2
             this.formatCondition.conditions.Delete();
             range.worksheet.ConditionalFormats.SetRanges(this.working.get_Range(), range);
           }
-          range.NotifyChange(request);
+          range.CommitChange(request);
         }
       }
 

@@ -29,7 +29,7 @@ internal partial class Worksheet2
 
 		public void UnMerge()
 		{
-			InvalidateSheetCache();
+			EnsureValid();
 			SetMerged(false);
 		}
 
@@ -254,7 +254,7 @@ internal partial class Worksheet2
 			}
 		}
 
-		internal void InvalidateAreas()
+		internal void InvalidateRowHeights()
 		{
 			this.worksheet.ClearRowFlags(this.struct96_0.Top(), this.struct96_0.Bottom());
 
@@ -469,7 +469,7 @@ internal partial class Worksheet2
 				for(int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
 				{
 					DataColumn @struct = dataTable.Columns[j - struct2.FirstColumn()];
-					RunStore class2 = worksheet.GetColumnStore(j);
+					RunStore class2 = worksheet.GetColumnRuns(j);
 
 					if( class2.IsWithinSegment(method_) )
 					{
@@ -544,7 +544,7 @@ internal partial class Worksheet2
 				return this.struct96_0;
 		}
 
-		internal void SetOutlineLevel(int A_0)
+		internal void ChangeOutlineLevel(int A_0)
 		{
 			this.CheckSingleArea();
 			this.CheckRowsOrColumns();
@@ -571,7 +571,7 @@ internal partial class Worksheet2
 				throw new InvalidOperationException("Outline level cannot be set " + (A_0 > 0 ? "higher." : "lower."));
 			}
 
-			this.NotifyChange(CalcRequest.Visibility);
+			this.CommitChange(CalcRequest.Visibility);
 		}
 
 
@@ -586,7 +586,7 @@ internal partial class Worksheet2
 			this.CheckNotRowsOrColumns();
 			this.CheckNotSingleCells();
 
-			this.GetChangeFlags(true, true, true, true);
+			this.ValidateEdit(true, true, true, true);
 
 			CellRange[] structs = this.worksheet.struct96_0;
 			int num = this.worksheet.mergedAreaCount;
@@ -700,11 +700,11 @@ internal partial class Worksheet2
 			this.worksheet.mergedAreaCount = num;
 			this.worksheet.MarkMergeChanged();
 
-			this.NotifyChange(CalcRequest.Merge);
+			this.CommitChange(CalcRequest.Merge);
 		}
 
 
-		internal void NotifyChange(CalcRequest A_0)
+		internal void CommitChange(CalcRequest A_0)
 		{
 			this.worksheet.NotifyRangeChanged(this, A_0);
 		}
@@ -716,7 +716,7 @@ internal partial class Worksheet2
 		}
 
 
-		private FormatState EnsureHyperlinks()
+		private FormatState GetFormatState()
 		{
 			if (this.Format == null)
 			{
@@ -726,7 +726,7 @@ internal partial class Worksheet2
 		}
 
 
-		private void ClearDirtyAreas()
+		private void RefreshNumberFormat()
 		{
 			if(this.worksheet.ShowFlagA())
 			{
@@ -739,7 +739,7 @@ internal partial class Worksheet2
 		}
 
 
-		internal ChangeFlags GetChangeFlags(bool A_0, bool A_1, bool A_2, bool A_3)
+		internal ChangeFlags ValidateEdit(bool A_0, bool A_1, bool A_2, bool A_3)
 		{
 			ChangeFlags flags = this.worksheet.ApplyRangeAttributes(A_0, A_1, A_2, A_3, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
 			for (int i = 1; i < this.GetAreaCount(); i++)
@@ -752,7 +752,7 @@ internal partial class Worksheet2
 			return flags;
 		}
 
-		private void InvalidateSheetCache()
+		internal void EnsureValid()
 		{
 			this.worksheet.BeginAccess();
 		}
@@ -1189,11 +1189,11 @@ internal partial class Worksheet2
 				column = structs4[i].LastColumn();
 			}
 
-			NotifyChange(CalcRequest.Size);
+			CommitChange(CalcRequest.Size);
 		}
 
 
-		private void SetIndentLevel(int A_0)
+		private void SetOutlineLevel(int A_0)
 		{
 			if ((this.GetRangeFlags() & RangeKind.Primary) != 0)
 			{
@@ -1307,7 +1307,7 @@ internal partial class Worksheet2
 				bottom = structs2[i].Bottom();
 			}
 
-			NotifyChange(CalcRequest.Size);
+			CommitChange(CalcRequest.Size);
 		}
 
 

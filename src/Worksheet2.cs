@@ -265,7 +265,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			name.Delete();
 		}
 		this.SetFlag1();
-		range.NotifyChange(CalcRequest.Visibility);
+		range.CommitChange(CalcRequest.Visibility);
 	}
 
 	private bool TryGetAutoFilterRange(out FormulaNodes.CellReference3 reference, out CellRange range)

@@ -345,7 +345,7 @@ internal class ChartTypeItem : PickerItem {
     /// </summary>
     private void FormatPreviewChart( IChart chart, ChartType chartType ) {
         IChartGroup chartGroup = chart.ChartGroups[0];
-        // The group is cast to ChartContext only to ask IsPercentStacked further down.
+        // The group is cast to ChartContext only to ask IsStacked100 further down.
         ChartContext context = ( ChartContext )chartGroup;
         IAxis categoryAxis = chart.Axes[AxisType.Category];
         IAxis valueAxis = chart.Axes[AxisType.Value];
@@ -488,13 +488,13 @@ internal class ChartTypeItem : PickerItem {
             }
             // 100% stacked charts are skipped because their value range is 0..100%, not the 0..4
             // the sample data targets.
-            if ( fixCategoryScale && !context.IsPercentStacked() ) {
+            if ( fixCategoryScale && !context.IsStacked100() ) {
                 SetFixedScale( categoryAxis );
             }
         }
         if ( valueAxis != null ) {
             HideAxisDecorations( valueAxis );
-            if ( fixValueScale && !context.IsPercentStacked() ) {
+            if ( fixValueScale && !context.IsStacked100() ) {
                 SetFixedScale( valueAxis );
             }
         }

@@ -5,7 +5,7 @@ namespace SpreadsheetGear
 		bool BlackAndWhite { get; set; }
 		double BottomMargin { get; set; }
 		string CenterFooter { get; set; }
-		string CenterHeader { get; }
+		string CenterHeader { get; set; }
 		bool CenterHorizontally { get; set; }
 		bool CenterVertically { get; set; }
 		int FirstPageNumber { get; set; }
@@ -15,7 +15,7 @@ namespace SpreadsheetGear
 		double FooterMargin { get; set; }
 		double HeaderMargin { get; set; }
 		string LeftFooter { get; set; }
-		string LeftHeader { get; }
+		string LeftHeader { get; set; }
 		double LeftMargin { get; set; }
 		Order Order { get; set; }
 		PageOrientation Orientation { get; set; }
@@ -27,7 +27,7 @@ namespace SpreadsheetGear
 		string PrintTitleColumns { get; set; }
 		string PrintTitleRows { get; set; }
 		string RightFooter { get; set; }
-		string RightHeader { get; }
+		string RightHeader { get; set; }
 		double RightMargin { get; set; }
 		double TopMargin { get; set; }
 		int Zoom { get; set; }

@@ -14,7 +14,7 @@ namespace SpreadsheetGear
 		long CellCount { get; }
 		int Column { get; }
 		int ColumnCount { get; }
-		double ColumnWidth { set; }
+		double ColumnWidth { get; set; }
 		IRange Columns { get; }
 		IComment Comment { get; }
 		IRange EndDown { get; }
@@ -53,7 +53,7 @@ namespace SpreadsheetGear
 		bool OrientationDefined { get; }
 		int Row { get; }
 		int RowCount { get; }
-		double RowHeight { set; }
+		double RowHeight { get; set; }
 		IRange Rows { get; }
 		bool ShowDetail { set; }
 		string Text { get; }
@@ -90,6 +90,7 @@ namespace SpreadsheetGear
 		IRange GetArea(int index);
 		ICharacters GetCharacters(int start, int length);
 		DataTable GetDataTable(Data.GetDataFlags flags);
+		bool GoalSeek(double goal, IRange changingCell);
 		void Group();
 		void Insert();
 		void Insert(InsertShiftDirection shiftDirection);

@@ -13,7 +13,7 @@ namespace SpreadsheetGear
 		bool ProtectContents { get; set; }
 		IRange Range { get; }
 		IShapes Shapes { get; }
-		double StandardWidth { set; }
+		double StandardWidth { get; set; }
 		IRange UsedRange { get; }
 		IVPageBreaks VPageBreaks { get; }
 		IWorksheetWindowInfo WindowInfo { get; }

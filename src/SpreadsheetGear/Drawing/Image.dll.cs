@@ -311,7 +311,7 @@ namespace SpreadsheetGear.Drawing
 			}
 			// A range of another implementation type becomes null here, and CheckValid then fails.
 			_range = (range as Worksheet2.CellArea);
-			_range.CheckValid();
+			_range.EnsureValid();
 		}
 
 		public Image(IShape shape)

@@ -1,0 +1,228 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+using SpreadsheetGear;
+
+namespace RENNOTIA.Windows.Forms
+{
+	/// <summary>
+	/// Top 10 AutoFilter of one column: the top or bottom items or percent. The AutoFilter menu
+	/// that opens it is the target of its DialogArgs and gives the column, the operator to start
+	/// with (SecondOperator) and the count (DialogTopCount). A count of items runs from 1 to 500,
+	/// a percent from 1 to 100.
+	/// </summary>
+	class AutoFilterTop10Dialog : DialogFormBase
+	{
+		private TableLayoutPanel tableLayoutPanelMain;
+		private TableLayoutPanel tableLayoutPanelButtons;
+		private Label labelShow;
+		private ComboBox comboBoxTopBottom;
+		private NumericUpDown numericUpDownCount;
+		private ComboBox comboBoxItemsPercent;
+		private Button buttonOK;
+		private Button buttonCancel;
+		private NumericValidator countValidator;
+		private AutoFilterMenu menu;
+
+		internal AutoFilterTop10Dialog(IWorkbookSet workbookSet) : base(workbookSet)
+		{
+			InitializeComponent();
+			countValidator = new NumericValidator(Host, _errorProvider, numericUpDownCount, numericUpDownCount, new ChangeHandler(Count_Change), Tone.Five, 1, 500);
+		}
+
+		internal override void InitEx()
+		{
+			menu = (AutoFilterMenu)((IWindowBounds)this).GetPendingArgs().GetTarget();
+			AutoFilterOperator filterOperator = menu.SecondOperator();
+			bool bottom = filterOperator == AutoFilterOperator.Bottom10Items || filterOperator == AutoFilterOperator.Bottom10Percent;
+			bool percent = filterOperator == AutoFilterOperator.Top10Percent || filterOperator == AutoFilterOperator.Bottom10Percent;
+			comboBoxTopBottom.SelectedIndex = bottom ? 1 : 0;
+			comboBoxItemsPercent.SelectedIndex = percent ? 1 : 0;
+			numericUpDownCount.Value = Math.Max(numericUpDownCount.Minimum, Math.Min(numericUpDownCount.Maximum, menu.DialogTopCount()));
+		}
+
+		internal override bool CheckUIStateChange(HostEventArgs e)
+		{
+			return true;
+		}
+
+		internal override void ValidateUIStateEx()
+		{
+			buttonOK.Enabled = Validator.CanActOnWorksheet;
+		}
+
+		/// <summary>
+		/// A percent cannot pass 100.
+		/// </summary>
+		private void Count_Change(object sender, ChangeEventArgs e)
+		{
+			e.SetMaximum(comboBoxItemsPercent.SelectedIndex == 1 ? 100 : 500);
+		}
+
+		private void OK_Click(object sender, EventArgs e)
+		{
+			if (!countValidator.ValidateInput())
+				return;
+			bool bottom = comboBoxTopBottom.SelectedIndex == 1;
+			AutoFilterOperator filterOperator;
+			if (comboBoxItemsPercent.SelectedIndex == 1)
+				filterOperator = bottom ? AutoFilterOperator.Bottom10Percent : AutoFilterOperator.Top10Percent;
+			else
+				filterOperator = bottom ? AutoFilterOperator.Bottom10Items : AutoFilterOperator.Top10Items;
+			GetLock();
+			try
+			{
+				if (!ExecuteCommand(new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), countValidator.GetParsedInteger(), null, filterOperator)))
+					return;
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+			Close();
+		}
+
+		private void Cancel_Click(object sender, EventArgs e)
+		{
+			Close();
+		}
+
+		private void InitializeComponent()
+		{
+			this.tableLayoutPanelMain = new TableLayoutPanel();
+			this.tableLayoutPanelButtons = new TableLayoutPanel();
+			this.labelShow = new Label();
+			this.comboBoxTopBottom = new ComboBox();
+			this.numericUpDownCount = new NumericUpDown();
+			this.comboBoxItemsPercent = new ComboBox();
+			this.buttonOK = new Button();
+			this.buttonCancel = new Button();
+			((System.ComponentModel.ISupportInitialize)this.numericUpDownCount).BeginInit();
+			this.tableLayoutPanelMain.SuspendLayout();
+			this.tableLayoutPanelButtons.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// tableLayoutPanelMain
+			// 
+			this.tableLayoutPanelMain.AutoSize = true;
+			this.tableLayoutPanelMain.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.tableLayoutPanelMain.ColumnCount = 3;
+			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelMain.Controls.Add(this.labelShow, 0, 0);
+			this.tableLayoutPanelMain.Controls.Add(this.comboBoxTopBottom, 0, 1);
+			this.tableLayoutPanelMain.Controls.Add(this.numericUpDownCount, 1, 1);
+			this.tableLayoutPanelMain.Controls.Add(this.comboBoxItemsPercent, 2, 1);
+			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 2);
+			this.tableLayoutPanelMain.Location = new Point(10, 10);
+			this.tableLayoutPanelMain.Margin = new Padding(0);
+			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
+			this.tableLayoutPanelMain.RowCount = 3;
+			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelMain.TabIndex = 0;
+			// 
+			// labelShow
+			// 
+			this.labelShow.AutoSize = true;
+			this.tableLayoutPanelMain.SetColumnSpan(this.labelShow, 3);
+			this.labelShow.Name = "labelShow";
+			this.labelShow.TabIndex = 0;
+			this.labelShow.Text = "Show";
+			// 
+			// comboBoxTopBottom
+			// 
+			this.comboBoxTopBottom.DropDownStyle = ComboBoxStyle.DropDownList;
+			this.comboBoxTopBottom.FormattingEnabled = true;
+			this.comboBoxTopBottom.Items.AddRange(new object[] { "Top", "Bottom" });
+			this.comboBoxTopBottom.Name = "comboBoxTopBottom";
+			this.comboBoxTopBottom.Size = new Size(80, 21);
+			this.comboBoxTopBottom.TabIndex = 1;
+			// 
+			// numericUpDownCount
+			// 
+			this.numericUpDownCount.Maximum = new decimal(new int[] { 500, 0, 0, 0 });
+			this.numericUpDownCount.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
+			this.numericUpDownCount.Name = "numericUpDownCount";
+			this.numericUpDownCount.Size = new Size(60, 20);
+			this.numericUpDownCount.TabIndex = 2;
+			this.numericUpDownCount.Value = new decimal(new int[] { 10, 0, 0, 0 });
+			// 
+			// comboBoxItemsPercent
+			// 
+			this.comboBoxItemsPercent.DropDownStyle = ComboBoxStyle.DropDownList;
+			this.comboBoxItemsPercent.FormattingEnabled = true;
+			this.comboBoxItemsPercent.Items.AddRange(new object[] { "Items", "Percent" });
+			this.comboBoxItemsPercent.Name = "comboBoxItemsPercent";
+			this.comboBoxItemsPercent.Size = new Size(80, 21);
+			this.comboBoxItemsPercent.TabIndex = 3;
+			// 
+			// tableLayoutPanelButtons
+			// 
+			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
+			this.tableLayoutPanelButtons.AutoSize = true;
+			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.tableLayoutPanelButtons.ColumnCount = 2;
+			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
+			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
+			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 3);
+			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
+			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
+			this.tableLayoutPanelButtons.RowCount = 1;
+			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelButtons.TabIndex = 4;
+			// 
+			// buttonOK
+			// 
+			this.buttonOK.AutoSize = true;
+			this.buttonOK.MinimumSize = new Size(75, 0);
+			this.buttonOK.Name = "buttonOK";
+			this.buttonOK.TabIndex = 0;
+			this.buttonOK.Text = "OK";
+			this.buttonOK.UseVisualStyleBackColor = true;
+			this.buttonOK.Click += new EventHandler(this.OK_Click);
+			// 
+			// buttonCancel
+			// 
+			this.buttonCancel.AutoSize = true;
+			this.buttonCancel.DialogResult = DialogResult.Cancel;
+			this.buttonCancel.MinimumSize = new Size(75, 0);
+			this.buttonCancel.Name = "buttonCancel";
+			this.buttonCancel.TabIndex = 1;
+			this.buttonCancel.Text = "Cancel";
+			this.buttonCancel.UseVisualStyleBackColor = true;
+			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
+			// 
+			// AutoFilterTop10Dialog
+			// 
+			this.AcceptButton = this.buttonOK;
+			this.AutoScaleDimensions = new SizeF(6F, 13F);
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.AutoSize = true;
+			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.CancelButton = this.buttonCancel;
+			this.Controls.Add(this.tableLayoutPanelMain);
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "AutoFilterTop10Dialog";
+			this.Padding = new Padding(10);
+			this.ShowIcon = false;
+			this.ShowInTaskbar = false;
+			this.StartPosition = FormStartPosition.CenterParent;
+			this.Text = "Top 10 AutoFilter";
+			this.tableLayoutPanelButtons.ResumeLayout(false);
+			this.tableLayoutPanelButtons.PerformLayout();
+			this.tableLayoutPanelMain.ResumeLayout(false);
+			this.tableLayoutPanelMain.PerformLayout();
+			((System.ComponentModel.ISupportInitialize)this.numericUpDownCount).EndInit();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+	}
+}

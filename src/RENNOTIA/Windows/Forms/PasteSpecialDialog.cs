@@ -1,0 +1,280 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+using SpreadsheetGear;
+
+namespace RENNOTIA.Windows.Forms
+{
+	/// <summary>
+	/// Pastes the clipboard into the selection with the chosen paste type and operation, through
+	/// the command manager's paste special command.
+	/// </summary>
+	class PasteSpecialDialog : DialogFormBase
+	{
+		private TableLayoutPanel tableLayoutPanelMain;
+		private TableLayoutPanel tableLayoutPanelButtons;
+		private GroupBox groupBoxPaste;
+		private GroupBox groupBoxOperation;
+		private RadioButton[] radioButtonsPaste;
+		private RadioButton[] radioButtonsOperation;
+		private CheckBox checkBoxSkipBlanks;
+		private CheckBox checkBoxTranspose;
+		private Button buttonOK;
+		private Button buttonCancel;
+
+		private static readonly PasteType[] PasteTypes = new PasteType[]
+		{
+			PasteType.All,
+			PasteType.Formulas,
+			PasteType.Values,
+			PasteType.Formats,
+			PasteType.Comments,
+			PasteType.Validation,
+			PasteType.AllExceptBorders,
+			PasteType.ColumnWidths,
+			PasteType.FormulasAndNumberFormats,
+			PasteType.ValuesAndNumberFormats
+		};
+
+		private static readonly string[] PasteTypeTexts = new string[]
+		{
+			"&All",
+			"&Formulas",
+			"&Values",
+			"Forma&ts",
+			"&Comments",
+			"Validatio&n",
+			"All e&xcept borders",
+			"Column &widths",
+			"Formulas and number formats",
+			"Values and number formats"
+		};
+
+		private static readonly PasteOperation[] PasteOperations = new PasteOperation[]
+		{
+			PasteOperation.None,
+			PasteOperation.Add,
+			PasteOperation.Subtract,
+			PasteOperation.Multiply
+		};
+
+		private static readonly string[] PasteOperationTexts = new string[]
+		{
+			"N&one",
+			"A&dd",
+			"&Subtract",
+			"&Multiply"
+		};
+
+		internal PasteSpecialDialog(IWorkbookSet workbookSet) : base(workbookSet)
+		{
+			InitializeComponent();
+		}
+
+		internal override void InitEx()
+		{
+			radioButtonsPaste[0].Checked = true;
+			radioButtonsOperation[0].Checked = true;
+		}
+
+		internal override bool CheckUIStateChange(HostEventArgs e)
+		{
+			return true;
+		}
+
+		internal override void ValidateUIStateEx()
+		{
+			buttonOK.Enabled = Validator.CanPasteSelection;
+		}
+
+		private void OK_Click(object sender, EventArgs e)
+		{
+			PasteType pasteType = PasteTypes[CheckedIndex(radioButtonsPaste)];
+			PasteOperation pasteOperation = PasteOperations[CheckedIndex(radioButtonsOperation)];
+			GetLock();
+			try
+			{
+				if (!ExecuteCommand(Host.GetCommandManager().CreateCommandPasteSpecial(SelectedRange, pasteType, pasteOperation, checkBoxSkipBlanks.Checked, checkBoxTranspose.Checked)))
+					return;
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+			Close();
+		}
+
+		private void Cancel_Click(object sender, EventArgs e)
+		{
+			Close();
+		}
+
+		private static int CheckedIndex(RadioButton[] radioButtons)
+		{
+			for (int i = 0; i < radioButtons.Length; i++)
+			{
+				if (radioButtons[i].Checked)
+					return i;
+			}
+			return 0;
+		}
+
+		private static RadioButton[] CreateRadioButtons(GroupBox groupBox, string name, string[] texts)
+		{
+			RadioButton[] radioButtons = new RadioButton[texts.Length];
+			for (int i = 0; i < texts.Length; i++)
+			{
+				RadioButton radioButton = new RadioButton();
+				radioButton.AutoSize = true;
+				radioButton.Location = new Point(10, 20 + 23 * i);
+				radioButton.Name = name + i;
+				radioButton.TabIndex = i;
+				radioButton.Text = texts[i];
+				radioButton.UseVisualStyleBackColor = true;
+				groupBox.Controls.Add(radioButton);
+				radioButtons[i] = radioButton;
+			}
+			groupBox.Size = new Size(200, 30 + 23 * texts.Length);
+			return radioButtons;
+		}
+
+		private void InitializeComponent()
+		{
+			this.tableLayoutPanelMain = new TableLayoutPanel();
+			this.tableLayoutPanelButtons = new TableLayoutPanel();
+			this.groupBoxPaste = new GroupBox();
+			this.groupBoxOperation = new GroupBox();
+			this.checkBoxSkipBlanks = new CheckBox();
+			this.checkBoxTranspose = new CheckBox();
+			this.buttonOK = new Button();
+			this.buttonCancel = new Button();
+			this.tableLayoutPanelMain.SuspendLayout();
+			this.tableLayoutPanelButtons.SuspendLayout();
+			this.groupBoxPaste.SuspendLayout();
+			this.groupBoxOperation.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// tableLayoutPanelMain
+			// 
+			this.tableLayoutPanelMain.AutoSize = true;
+			this.tableLayoutPanelMain.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.tableLayoutPanelMain.ColumnCount = 2;
+			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelMain.Controls.Add(this.groupBoxPaste, 0, 0);
+			this.tableLayoutPanelMain.Controls.Add(this.groupBoxOperation, 1, 0);
+			this.tableLayoutPanelMain.Controls.Add(this.checkBoxSkipBlanks, 0, 1);
+			this.tableLayoutPanelMain.Controls.Add(this.checkBoxTranspose, 1, 1);
+			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 2);
+			this.tableLayoutPanelMain.Location = new Point(10, 10);
+			this.tableLayoutPanelMain.Margin = new Padding(0);
+			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
+			this.tableLayoutPanelMain.RowCount = 3;
+			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelMain.TabIndex = 0;
+			// 
+			// groupBoxPaste
+			// 
+			this.radioButtonsPaste = CreateRadioButtons(this.groupBoxPaste, "radioButtonPaste", PasteTypeTexts);
+			this.groupBoxPaste.Name = "groupBoxPaste";
+			this.groupBoxPaste.TabIndex = 0;
+			this.groupBoxPaste.TabStop = false;
+			this.groupBoxPaste.Text = "Paste";
+			// 
+			// groupBoxOperation
+			// 
+			this.radioButtonsOperation = CreateRadioButtons(this.groupBoxOperation, "radioButtonOperation", PasteOperationTexts);
+			this.groupBoxOperation.Anchor = AnchorStyles.Top | AnchorStyles.Left;
+			this.groupBoxOperation.Name = "groupBoxOperation";
+			this.groupBoxOperation.TabIndex = 1;
+			this.groupBoxOperation.TabStop = false;
+			this.groupBoxOperation.Text = "Operation";
+			// 
+			// checkBoxSkipBlanks
+			// 
+			this.checkBoxSkipBlanks.AutoSize = true;
+			this.checkBoxSkipBlanks.Name = "checkBoxSkipBlanks";
+			this.checkBoxSkipBlanks.TabIndex = 2;
+			this.checkBoxSkipBlanks.Text = "Skip &blanks";
+			this.checkBoxSkipBlanks.UseVisualStyleBackColor = true;
+			// 
+			// checkBoxTranspose
+			// 
+			this.checkBoxTranspose.AutoSize = true;
+			this.checkBoxTranspose.Name = "checkBoxTranspose";
+			this.checkBoxTranspose.TabIndex = 3;
+			this.checkBoxTranspose.Text = "Transpos&e";
+			this.checkBoxTranspose.UseVisualStyleBackColor = true;
+			// 
+			// tableLayoutPanelButtons
+			// 
+			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
+			this.tableLayoutPanelButtons.AutoSize = true;
+			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.tableLayoutPanelButtons.ColumnCount = 2;
+			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
+			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
+			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
+			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 2);
+			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
+			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
+			this.tableLayoutPanelButtons.RowCount = 1;
+			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
+			this.tableLayoutPanelButtons.TabIndex = 4;
+			// 
+			// buttonOK
+			// 
+			this.buttonOK.AutoSize = true;
+			this.buttonOK.MinimumSize = new Size(75, 0);
+			this.buttonOK.Name = "buttonOK";
+			this.buttonOK.TabIndex = 0;
+			this.buttonOK.Text = "OK";
+			this.buttonOK.UseVisualStyleBackColor = true;
+			this.buttonOK.Click += new EventHandler(this.OK_Click);
+			// 
+			// buttonCancel
+			// 
+			this.buttonCancel.AutoSize = true;
+			this.buttonCancel.DialogResult = DialogResult.Cancel;
+			this.buttonCancel.MinimumSize = new Size(75, 0);
+			this.buttonCancel.Name = "buttonCancel";
+			this.buttonCancel.TabIndex = 1;
+			this.buttonCancel.Text = "Cancel";
+			this.buttonCancel.UseVisualStyleBackColor = true;
+			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
+			// 
+			// PasteSpecialDialog
+			// 
+			this.AcceptButton = this.buttonOK;
+			this.AutoScaleDimensions = new SizeF(6F, 13F);
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.AutoSize = true;
+			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.CancelButton = this.buttonCancel;
+			this.Controls.Add(this.tableLayoutPanelMain);
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "PasteSpecialDialog";
+			this.Padding = new Padding(10);
+			this.ShowIcon = false;
+			this.ShowInTaskbar = false;
+			this.StartPosition = FormStartPosition.CenterParent;
+			this.Text = "Paste Special";
+			this.groupBoxPaste.ResumeLayout(false);
+			this.groupBoxPaste.PerformLayout();
+			this.groupBoxOperation.ResumeLayout(false);
+			this.groupBoxOperation.PerformLayout();
+			this.tableLayoutPanelButtons.ResumeLayout(false);
+			this.tableLayoutPanelButtons.PerformLayout();
+			this.tableLayoutPanelMain.ResumeLayout(false);
+			this.tableLayoutPanelMain.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+	}
+}
