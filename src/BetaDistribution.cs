@@ -20,7 +20,7 @@ internal struct BetaDistribution
 
 	internal static double Pdf(double x, double alpha, double beta, double lower, double upper)
 	{
-		double logBeta = GammaFunctions.smethod_6(alpha) + GammaFunctions.smethod_6(beta) - GammaFunctions.smethod_6(alpha + beta);
+		double logBeta = GammaFunctions.LogGamma(alpha) + GammaFunctions.LogGamma(beta) - GammaFunctions.LogGamma(alpha + beta);
 		double logDensity = 0.0;
 		// Skipping exponent 1 avoids 0 * log(0) = NaN at x = 0 or x = 1.
 		if (alpha != 1.0)
@@ -130,7 +130,7 @@ internal struct BetaDistribution
 			// until the Cdf lies strictly between 0 and 1.
 			if (attempts == 0)
 			{
-				double z = -NormalMath.smethod_1(probability);
+				double z = -NormalMath.InverseStandardNormalCdf(probability);
 				double lambda = (z * z - 3.0) / 6.0;
 				x = 2.0 / (1.0 / (2.0 * alpha - 1.0) + 1.0 / (2.0 + beta - 1.0));
 				x = 2.0 * (z * Math.Sqrt(x + lambda) / x - (1.0 / (2.0 * beta - 1.0) - 1.0 / (2.0 * alpha - 1.0)) * (lambda + 5.0 / 6.0 - 2.0 / (3.0 * x)));
@@ -292,7 +292,7 @@ internal struct BetaDistribution
 		// space when the total is at least 150 or the product overflows or turns NaN.
 		if (df1 + df2 < 150.0)
 		{
-			double gammaRatio = GammaFunctions.smethod_5((df1 + df2) / 2.0) / (GammaFunctions.smethod_5(df1 / 2.0) * GammaFunctions.smethod_5(df2 / 2.0));
+			double gammaRatio = GammaFunctions.Gamma((df1 + df2) / 2.0) / (GammaFunctions.Gamma(df1 / 2.0) * GammaFunctions.Gamma(df2 / 2.0));
 			double ratioPower = Math.Pow(df1 / df2, df1 / 2.0);
 			double xPower = Math.Pow(x, df1 / 2.0 - 1.0);
 			double tail = Math.Pow(1.0 + df1 * x / df2, -0.5 * (df1 + df2));
@@ -300,7 +300,7 @@ internal struct BetaDistribution
 		}
 		if (df1 + df2 >= 150.0 || !(density >= 0.0) || !(density <= double.MaxValue))
 		{
-			double logGammaRatio = GammaFunctions.smethod_6((df1 + df2) / 2.0) - (GammaFunctions.smethod_6(df1 / 2.0) + GammaFunctions.smethod_6(df2 / 2.0));
+			double logGammaRatio = GammaFunctions.LogGamma((df1 + df2) / 2.0) - (GammaFunctions.LogGamma(df1 / 2.0) + GammaFunctions.LogGamma(df2 / 2.0));
 			double logRatioPower = Math.Log(df1 / df2) * (df1 / 2.0);
 			double logXPower = Math.Log(x) * (df1 / 2.0 - 1.0);
 			double logTail = Math.Log(1.0 + df1 * x / df2) * (-0.5 * (df1 + df2));
@@ -338,11 +338,11 @@ internal struct BetaDistribution
 		// difference to avoid overflow.
 		if (degreesOfFreedom < 300.0)
 		{
-			factor = GammaFunctions.smethod_5((degreesOfFreedom + 1.0) / 2.0) / (Math.Sqrt(degreesOfFreedom * Math.PI) * GammaFunctions.smethod_5(degreesOfFreedom / 2.0));
+			factor = GammaFunctions.Gamma((degreesOfFreedom + 1.0) / 2.0) / (Math.Sqrt(degreesOfFreedom * Math.PI) * GammaFunctions.Gamma(degreesOfFreedom / 2.0));
 		}
 		else
 		{
-			factor = Math.Exp(GammaFunctions.smethod_6((degreesOfFreedom + 1.0) / 2.0) - GammaFunctions.smethod_6(degreesOfFreedom / 2.0)) / Math.Sqrt(degreesOfFreedom * Math.PI);
+			factor = Math.Exp(GammaFunctions.LogGamma((degreesOfFreedom + 1.0) / 2.0) - GammaFunctions.LogGamma(degreesOfFreedom / 2.0)) / Math.Sqrt(degreesOfFreedom * Math.PI);
 		}
 		double tail = Math.Pow(1.0 + t * t / degreesOfFreedom, -0.5 * (degreesOfFreedom + 1.0));
 		return factor * tail;
@@ -352,7 +352,7 @@ internal struct BetaDistribution
 	{
 		this.alpha = alpha;
 		this.beta = beta;
-		logNormalizer = GammaFunctions.smethod_6(alpha + beta) - GammaFunctions.smethod_6(alpha) - GammaFunctions.smethod_6(beta);
+		logNormalizer = GammaFunctions.LogGamma(alpha + beta) - GammaFunctions.LogGamma(alpha) - GammaFunctions.LogGamma(beta);
 		// The switch point between the direct fraction and the mirrored one 1 - I_(1-x)(beta,
 		// alpha) chosen for convergence. Example: alpha = 2 and beta = 2 give 3 / 6 = 0.5.
 		splitPoint = (alpha + 1.0) / (alpha + beta + 2.0);

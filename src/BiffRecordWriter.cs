@@ -48,7 +48,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     }
     internal void BeginContinuation() {
         int start = ReadPos;
-        positions = new Positions(start, Data, ReadPos, WritePos - ReadPos, Sync.openPassword, Sync.GetLocale());
+        positions = new Positions(start, Data, ReadPos, WritePos - ReadPos, Sync.openPassword, Sync.method_79());
         if ((object)Book != null) {
             Book.RestoreLinkState(Sync.openPassword, positions.Kind == Positions.ContinuationKind.Rc4);
         }

@@ -493,7 +493,7 @@ internal class BlockNode
             }
             tail = last;
             SetNeedsRefresh();
-            context.class724_0.method_13();
+            context.calcEngine.MarkDirty();
         }
     } // BlockNode.AdoptChain
 
@@ -1168,7 +1168,7 @@ internal class BlockNode
     { // BlockNode.RefreshAll
         Normalize(false);
         RunStore.RunBounds[] nodes = Nodes();
-        CalcEngine engine = context.class724_0;
+        CalcEngine engine = context.calcEngine;
         int index = HeadIndex();
         while (index != 0)
         {

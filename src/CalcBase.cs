@@ -7,7 +7,7 @@ using System;
 /// either child levels or leaf block nodes. A level is marked dirty while something under it
 /// waits to be calculated, so that clean subtrees are skipped.
 /// </summary>
-internal abstract class CalcBase
+internal abstract class CalcBase : IdentifiedObject
 {
     internal CalcBase parent;
 
@@ -62,6 +62,35 @@ internal abstract class CalcBase
     {
         this.nodes = nodes;
         this.count = count;
+    }
+
+    /// <summary>
+    /// Makes the given levels the children of this level (the engine holds the workbooks, a
+    /// workbook its sheets); only the first count entries are used. The array is kept, not
+    /// copied.
+    /// </summary>
+    internal void method_19(CalcBase[] children, int count)
+    {
+        this.children = children;
+        this.count = count;
+    }
+
+    /// <summary>
+    /// The chain node of the given level: one of this level's three chains, or else one of the
+    /// chains of a level above; null when no level holds it.
+    /// </summary>
+    internal BlockNode method_0(CalcLevel level)
+    {
+        for (CalcBase owner = this; owner != null; owner = owner.parent)
+        {
+            if (owner.chain1.Kind() == level)
+                return owner.chain1;
+            if (owner.chain2.Kind() == level)
+                return owner.chain2;
+            if (owner.chain3.Kind() == level)
+                return owner.chain3;
+        }
+        return null;
     }
 
     internal bool IsDirty()

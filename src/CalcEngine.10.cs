@@ -93,7 +93,7 @@ internal sealed partial class CalcEngine : CalcBase
                 // An unevaluated node first checks the node level of the formula's sheet. The
                 // non-short-circuit & makes Resolve run whatever that check returns.
                 FormulaNodes.FormulaNode.EvalResult result = node.IsUnevaluated()
-                    ? CompareNodeLevel(get_Formula().class1299_1) & node.Resolve(ref this, count, mode)
+                    ? CompareNodeLevel(get_Formula().chain2) & node.Resolve(ref this, count, mode)
                     : node.Resolve(ref this, count, mode);
 
                 // Both flags set means the run resolved in place. It is marked and counted, and
@@ -228,10 +228,10 @@ internal sealed partial class CalcEngine : CalcBase
             }
             // Buckets are processed in order. An empty bucket ends the whole calculation with
             // false, even if later buckets have entries.
-            for (int bucket = 0; bucket < node.struct94_0.Length; bucket++)
+            for (int bucket = 0; bucket < node.buckets.Length; bucket++)
             {
-                int count = node.struct94_0[bucket].method_0();
-                BlockNode.Slot[] slots = node.struct94_0[bucket].method_2();
+                int count = node.buckets[bucket].Count();
+                BlockNode.Slot[] slots = node.buckets[bucket].Slots();
                 if (count == 0)
                 {
                     return false;
@@ -241,7 +241,7 @@ internal sealed partial class CalcEngine : CalcBase
                 // calculated.
                 for (int i = 1; i < count; i++)
                 {
-                    if (CalculateRange(node, slots[i].int_0))
+                    if (CalculateRange(node, slots[i].head))
                     {
                         return true;
                     }
@@ -635,7 +635,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 size = minimum;
             }
-            ArrayUtil.smethod_4<FormulaNodes.ResultWriter>(ref Slots, size);
+            ArrayUtil.Resize<FormulaNodes.ResultWriter>(ref Slots, size);
             while (depthLimit < Slots.Length)
             {
                 Slots[depthLimit] = new FormulaNodes.ResultWriter();
@@ -743,7 +743,7 @@ internal sealed partial class CalcEngine : CalcBase
                         try
                         {
                             WorkbookContext book = owner.struct84_0.Book;
-                            cursor.method_50()[cursor.method_53()].method_55(book, ref owner.struct84_0, cursor.method_55(), ref owner.struct84_0.struct98_0, book.method_6(), true);
+                            cursor.method_50()[cursor.method_53()].method_55(book, ref owner.struct84_0, cursor.method_55(), ref owner.struct84_0.struct98_0, book.GetReferenceStyle(), true);
                             return owner.struct84_0.struct98_0.ToString();
                         }
                         finally

@@ -342,7 +342,7 @@ internal sealed partial class CalcEngine : CalcBase
                             top = top + 1;
                             // The stored name index is one-based. It is converted to zero-based
                             // before lookup, with the local scope passed in.
-                            node = new FormulaNodes.CellReference(kind, reader.GetBook().method_51().method_37(reader.Tracker.class1246_3, block.method_8() - 1, localScope), sheet);
+                            node = new FormulaNodes.CellReference(kind, reader.GetBook().method_51().method_37(reader.Tracker.Items732, block.method_8() - 1, localScope), sheet);
                             block.method_9(2);
                             break;
                         }
@@ -594,19 +594,19 @@ internal sealed partial class CalcEngine : CalcBase
                             block.method_9(2);
                             FormulaNodes.AreaReference areaReference = null;
                             FormulaNodes.CellReference3 cellReference = null;
-                            if (arrayBlock != null && arrayBlock.method_26().method_27() != null && arrayBlock.method_26().method_27().Count != 0)
+                            if (arrayBlock != null && arrayBlock.method_26().CacheData() != null && arrayBlock.method_26().CacheData().Count != 0)
                             {
                                 // This combination of block state is reported before the list
                                 // lookup is attempted.
-                                if (arrayBlock.method_26().method_35() && !arrayBlock.method_26().method_29())
+                                if (arrayBlock.method_26().IsAttached() && !arrayBlock.method_26().AutoUpdate())
                                 {
                                     reader.OnEndOfData();
                                 }
-                                areaReference = arrayBlock.method_26().method_27().method_20(reader, nameIndex);
+                                areaReference = arrayBlock.method_26().CacheData().method_20(reader, nameIndex);
                             }
                             else
                             {
-                                cellReference = reader.GetBook().method_51().method_37(reader.Tracker.class1246_3, nameIndex, localScope);
+                                cellReference = reader.GetBook().method_51().method_37(reader.Tracker.Items732, nameIndex, localScope);
                             }
                             top = top + 1;
                             node = new FormulaNodes.AreaReferenceNode(kind, arrayBlock, areaReference, cellReference, sheet);
@@ -774,7 +774,7 @@ internal sealed partial class CalcEngine : CalcBase
     /// </summary>
     internal FormulaNodes.FormulaNode WrapResult(FormulaNodes.FormulaNode node, CalcMode2 mode, bool wrapAsReference)
     {
-        if (wrapAsReference & this.Context2.bool_25)
+        if (wrapAsReference & this.Context2.enabledFlag)
         {
             node = this.Intern(new FormulaNodes.ReferenceNode(node));
         }

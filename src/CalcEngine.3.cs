@@ -402,7 +402,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// nArgCount. With zero arguments the array is empty and the copy is skipped.
 				FormulaNodes.FormulaNode[] adArg2 = new FormulaNodes.FormulaNode[nArgCount];
 				if (nArgCount > 0)
-					ArrayUtil.Copy(adArg, nArgIndex, adArg2, 0, nArgCount);
+					ArrayUtil.CopyElementsAt(adArg, nArgIndex, adArg2, 0, nArgCount);
 				return new FormulaNodes.UnsupportedFunction(eA, adArg2, nA);
 			}
 		}
@@ -430,7 +430,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// With zero arguments it stays an empty array.
 			FormulaNodes.FormulaNode[] adArg2 = new FormulaNodes.FormulaNode[nArgCount];
 			if (nArgCount > 0)
-				ArrayUtil.Copy(adArg, nArgIndex, adArg2, 0, nArgCount);
+				ArrayUtil.CopyElementsAt(adArg, nArgIndex, adArg2, 0, nArgCount);
 			// Every code except 255 goes to CreateFunction with a private copy of its arguments.
 			if (nA != 255)
 				return CreateFunction(eA, nA, adArg2, eRefStyle, oConvention);

@@ -522,7 +522,7 @@ internal sealed partial class CalcEngine : CalcBase
 	/// </summary>
 	internal FormulaNodes.FormulaNode EvaluateFormulaText(CalculationSettings settings, string text, Worksheet2 sheet, int row, int column, CalcMode2 mode, SpreadsheetGear.ReferenceStyle style, Worksheet2 targetSheet, CalcEngine.CellLocation.ParseMode parseMode, bool parseFlag1, bool parseFlag2, bool wrapFlag, bool parseFlag3)
 	{
-		this.Context2.struct98_1.method_56(text);
+		this.Context2.struct98_1.SetText(text);
 		FormulaCursor cursor = new FormulaCursor(settings, this.Context2.struct98_1);
 		cursor.Accept('=');
 		return this.EvaluateInternal(ref cursor, sheet, row, column, mode, style, targetSheet, parseMode, parseFlag1, parseFlag2, wrapFlag, parseFlag3);
@@ -543,7 +543,7 @@ internal sealed partial class CalcEngine : CalcBase
 		FormulaNodes.FormulaNode result;
 		try
 		{
-			FormulaNodes.FormulaNode node = this.struct83_0.Parse(this, ref cursor, sheet, row, column, mode, style, targetSheet, parseMode, parseFlag1, parseFlag2, parseFlag3);
+			FormulaNodes.FormulaNode node = this.cellLocation.Parse(this, ref cursor, sheet, row, column, mode, style, targetSheet, parseMode, parseFlag1, parseFlag2, parseFlag3);
 
 			this.Context.struct84_0.SetCurrentWorkbook(null);
 			this.DisableSharing = false;
@@ -604,10 +604,10 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			this.lastFunction = null;
 		}
-		if (this.Context2.method_51() != 0)
+		if (this.Context2.GetWorkbookCount() != 0)
 		{
 			this.MarkVolatile();
-			this.method_11();
+			this.MarkDirty();
 		}
 	}
 

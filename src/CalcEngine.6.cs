@@ -29,7 +29,7 @@ internal sealed partial class CalcEngine : CalcBase
 	}
 	internal bool IsStopRequested()
 	{
-		return this.Context2.method_82();
+		return this.Context2.IsCalculationPending();
 	}
 	internal bool TryEvaluateCell(ref CalcEngine.EvalState A_0)
 	{
@@ -108,9 +108,9 @@ internal sealed partial class CalcEngine : CalcBase
 			int num;
 			try
 			{
-				for (i = 0; i < CalcEngine.enum199_0.Length; i++)
+				for (i = 0; i < CalcEngine.calcLevels.Length; i++)
 				{
-					level = CalcEngine.enum199_0[i];
+					level = CalcEngine.calcLevels[i];
 					if (level > A_0.chain3.Kind())
 					{
 						break;
@@ -423,11 +423,11 @@ internal sealed partial class CalcEngine : CalcBase
 		this.isStarted = false;
 		this.enum176_0 = CalcEngine.CalcPhase.None;
 		this.calcActive = true;
-		this.Context2.method_88();
+		this.Context2.BeginNestedCall();
 	}
 	private void EndCalc()
 	{
-		this.Context2.method_89();
+		this.Context2.EndNestedCall();
 		this.calcActive = false;
 	}
 	/// <summary>
@@ -438,7 +438,7 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		int num = A_0.GetPosition();
 		A_0.SkipXlfnPrefix();
-		FormulaNodes.FunctionDefinition result = CalcEngine.struct45_0.method_0(A_0);
+		FormulaNodes.FunctionDefinition result = CalcEngine.argumentTable.Find(A_0);
 		A_0.SetPosition(num);
 		return result;
 	}
@@ -493,7 +493,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				this.calcId = 1;
 				this.ReleaseAllCells();
-				this.Context2.method_74();
+				this.Context2.RecalculateAll();
 			}
 		}
 	}
@@ -883,12 +883,12 @@ internal sealed partial class CalcEngine : CalcBase
 				A_1.method_58(ref A_0, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
 				if (A_1.method_9())
 				{
-					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal && (this.Criterion.struct98_0.method_15() == 0 || !this.MatchesBlank))
+					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal && (this.Criterion.struct98_0.Length() == 0 || !this.MatchesBlank))
 					{
 						this.compareMode |= CalculationSettings.CompareMode.flag_0;
 					}
 					CalculationSettings.AnalyzePattern(ref A_1.struct98_0, ref this.compareMode);
-					if (this.MatchesBlank && A_1.struct98_0.method_15() == 0)
+					if (this.MatchesBlank && A_1.struct98_0.Length() == 0)
 					{
 						this.HasMatch = true;
 					}
@@ -896,7 +896,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			else
 			{
-				A_1.struct98_0.method_17();
+				A_1.struct98_0.Clear();
 				if (A_1.method_3())
 				{
 					A_1.method_56();
@@ -920,7 +920,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal)
 				{
-					if (this.Criterion.struct98_0.method_15() == 0)
+					if (this.Criterion.struct98_0.Length() == 0)
 					{
 						if (A_2.method_1() == 0)
 						{
@@ -943,7 +943,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					// An empty criterion with an ordered comparison never matches, even when the
 					// order check passes.
-					if (this.Criterion.struct98_0.method_15() == 0)
+					if (this.Criterion.struct98_0.Length() == 0)
 					{
 						return false;
 					}
@@ -952,7 +952,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					// Blank value against blank criterion: the result comes from MatchesBlank
 					// instead of the pattern test.
-					if (A_2.method_1() == 0 && this.Criterion.struct98_0.method_15() == 0)
+					if (A_2.method_1() == 0 && this.Criterion.struct98_0.Length() == 0)
 					{
 						return this.MatchesBlank;
 					}
@@ -1037,7 +1037,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				if (this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal)
 				{
-					if (this.Criterion.struct98_0.method_15() == 0)
+					if (this.Criterion.struct98_0.Length() == 0)
 					{
 						if (A_1.Length() == 0)
 						{
@@ -1057,14 +1057,14 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return false;
 					}
-					if (this.Criterion.struct98_0.method_15() == 0)
+					if (this.Criterion.struct98_0.Length() == 0)
 					{
 						return false;
 					}
 				}
 				else
 				{
-					if (A_1.Length() == 0 && this.Criterion.struct98_0.method_15() == 0)
+					if (A_1.Length() == 0 && this.Criterion.struct98_0.Length() == 0)
 					{
 						return this.MatchesBlank;
 					}
@@ -1239,13 +1239,13 @@ internal sealed partial class CalcEngine : CalcBase
 					switch (this.compareKind)
 					{
 					case FormulaNodes.ArgumentTypes.FunctionKind.NotEqual:
-						if (this.Criterion.struct98_0.method_15() == 0)
+						if (this.Criterion.struct98_0.Length() == 0)
 						{
 							return false;
 						}
 						break;
 					case FormulaNodes.ArgumentTypes.FunctionKind.Equal:
-						if (this.Criterion.struct98_0.method_15() != 0 || (this.isText && !this.MatchesBlank))
+						if (this.Criterion.struct98_0.Length() != 0 || (this.isText && !this.MatchesBlank))
 						{
 							return false;
 						}

@@ -372,7 +372,7 @@ internal sealed partial class CalcEngine : CalcBase
                 if (link == null)
                     return false;
                 if (first == null)
-                    first = last = link.method_24(0);
+                    first = last = link.GetSheetLinkAt(0);
                 block = this.document.method_52().method_22(link, first, last, false);
                 this.compiler.struct89_0.method_1(block);
             }
@@ -622,7 +622,7 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             else if (branch1 == null)
                             {
-                                branch1 = link.method_24(0);
+                                branch1 = link.GetSheetLinkAt(0);
                                 if (branch1.method_9() != null && (definedName = names.method_28(ref this.struct97_0.struct103_1, branch1.method_9(), false)) == null)
                                     branch1 = null;
                             }
@@ -632,8 +632,8 @@ internal sealed partial class CalcEngine : CalcBase
                 if (definedName != null)
                 {
                     Worksheet2 scope = definedName.Scope();
-                    branch1 = scope != null ? link.method_24(scope.Index) : null;
-                    if (definedName.method_15() == this.document)
+                    branch1 = scope != null ? link.GetSheetLinkAt(scope.Index) : null;
+                    if (definedName.Manager() == this.document)
                     {
                         block = this.document.method_52().method_22(link, branch1, branch1, false);
                         this.compiler.struct89_0.method_1(block);
@@ -643,7 +643,7 @@ internal sealed partial class CalcEngine : CalcBase
                         block = this.document.method_52().method_22(link, null, null, false);
                         this.compiler.struct89_0.method_1(block);
                         FormulaCursor nameText = new FormulaCursor(this.struct103_0.GetSymbols(), definedName.NameText());
-                        area = block.method_26().GetOrCreateCacheData().method_24(scope != null ? scope.Index : -1, nameText, null, definedName, FormulaNodes.AreaReference.Enum149.flag_0);
+                        area = block.method_26().GetOrCreateCacheData().method_24(scope != null ? scope.Index : -1, nameText, null, definedName, FormulaNodes.AreaReference.Enum149.DefinedName);
                         this.compiler.struct89_0.method_1(area);
                         definedName = null;
                     }
@@ -653,7 +653,7 @@ internal sealed partial class CalcEngine : CalcBase
                     if (!this.struct97_0.struct103_1.IsUnquotedName(this.GetGraph()))
                         return false;
                     block = this.document.method_52().method_22(link, null, null, false);
-                    area = link.GetOrCreateCacheData().method_24(branch1 != null ? branch1.method_5() : -1, this.struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.flag_0);
+                    area = link.GetOrCreateCacheData().method_24(branch1 != null ? branch1.method_5() : -1, this.struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.DefinedName);
                     this.compiler.struct89_0.method_1(area);
                 }
             }
@@ -677,7 +677,7 @@ internal sealed partial class CalcEngine : CalcBase
             if (area == null)
             {
                 FormulaNodes.FormulaNode errorNode = engine.InternNode(this.GetEngine().GetError(SpreadsheetGear.ValueError.Ref));
-                area = cache.method_24(-1, nameText, errorNode, null, FormulaNodes.AreaReference.Enum149.flag_0);
+                area = cache.method_24(-1, nameText, errorNode, null, FormulaNodes.AreaReference.Enum149.DefinedName);
             }
             engine.struct89_0.method_1(area);
             this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;

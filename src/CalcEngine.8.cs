@@ -129,14 +129,14 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 Int32 row = struct97_0.struct96_0.Top();
                 Int32 column = struct97_0.struct96_0.FirstColumn();
-                if (struct97_0.struct96_0.struct95_0.method_11())
+                if (struct97_0.struct96_0.struct95_0.Marked())
                 {
                     // Relative rows are stored as an offset from the base row, wrapped into the
                     // row range by the mask. For example, row 2 with a base of 5 gives (2 - 5) &
                     // 1048575 = 1048573, not a negative number.
                     row = (row - columnBase) & 1048575;
                 }
-                if (struct97_0.struct96_0.struct95_0.method_5())
+                if (struct97_0.struct96_0.struct95_0.Pinned())
                 {
                     // Relative columns wrap the same way inside the column range. For example,
                     // column 1 with an offset of 3 gives (1 - 3) & 16383 = 16382.
@@ -144,11 +144,11 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 if (enum151_0 == FunctionKind.Reference)
                 {
-                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), isArrayFormula);
                 }
                 else if (enum151_0 == FunctionKind.Reference3D)
                 {
-                    opStack[++argIndex] = compiler.CreateCellRef(enum151_0, block, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateCellRef(enum151_0, block, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), isArrayFormula);
                 }
                 else
                 {
@@ -156,17 +156,17 @@ internal sealed partial class CalcEngine : CalcBase
                     Int32 lastColumn = struct97_0.struct96_0.LastColumn();
                     // The far corner of an area carries its own relative flags, so it is wrapped
                     // on its own and may differ from the first corner.
-                    if (struct97_0.struct96_0.struct95_1.method_11())
+                    if (struct97_0.struct96_0.struct95_1.Marked())
                     {
                         lastRow = (lastRow - columnBase) & 1048575;
                     }
-                    if (struct97_0.struct96_0.struct95_1.method_5())
+                    if (struct97_0.struct96_0.struct95_1.Pinned())
                     {
                         lastColumn = (lastColumn - columnOffset) & 16383;
                     }
                     opStack[++argIndex] = enum151_0 == FunctionKind.Area
-                        ? compiler.MakeReferenceNode(enum151_0, contextCell, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), lastRow, struct97_0.struct96_0.struct95_1.method_11(), lastColumn, struct97_0.struct96_0.struct95_1.method_5(), enum181_0)
-                        : compiler.MakeNameNode(enum151_0, block, row, struct97_0.struct96_0.struct95_0.method_11(), column, struct97_0.struct96_0.struct95_0.method_5(), lastRow, struct97_0.struct96_0.struct95_1.method_11(), lastColumn, struct97_0.struct96_0.struct95_1.method_5(), enum181_0);
+                        ? compiler.MakeReferenceNode(enum151_0, contextCell, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), lastRow, struct97_0.struct96_0.struct95_1.Marked(), lastColumn, struct97_0.struct96_0.struct95_1.Pinned(), enum181_0)
+                        : compiler.MakeNameNode(enum151_0, block, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), lastRow, struct97_0.struct96_0.struct95_1.Marked(), lastColumn, struct97_0.struct96_0.struct95_1.Pinned(), enum181_0);
                 }
             }
             else
@@ -421,7 +421,7 @@ internal sealed partial class CalcEngine : CalcBase
             else
             {
                 FormulaNodes.Class1243 key = new FormulaNodes.Class1243(struct97_0.BookPath, struct97_0.BookName);
-                link = document.method_66().method_28(key);
+                link = document.GetSheetState().AddDdeLink(key);
             }
             FormulaNodes.ArrayFormulaBlock block = document.method_52().method_22(link, null, null, false);
             // Both the block and the area are registered with the compiler before the node is
@@ -433,7 +433,7 @@ internal sealed partial class CalcEngine : CalcBase
             // an unknown external name still yields a node.
             if (area == null)
             {
-                area = record.method_24(0, struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.flag_7);
+                area = record.method_24(0, struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.LinkItem);
             }
             compiler.struct89_0.method_1(area);
             opStack[++argIndex] = new FormulaNodes.AreaReferenceNode(FunctionKind.NameX, block, area, null, null);
@@ -441,7 +441,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         private Boolean TryResolveFunctionName()
         {
-            FormulaNodes.FunctionBase function = CalcEngine.struct46_0.method_0(struct97_0.struct103_1);
+            FormulaNodes.FunctionBase function = CalcEngine.struct46_0.Find(struct97_0.struct103_1);
             // Only functions with an id up to 379 are accepted here. Higher ids fall through as
             // unresolved.
             if (function != null && function.functionId <= 379)
@@ -778,7 +778,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal SpreadsheetGear.ReferenceStyle ReferenceMode;
 
-        internal CharBuffer Text;
+        internal CharBuffer struct98_0;
 
         internal Boolean IsArrayMode;
 
@@ -794,7 +794,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         private NumberFormat2 cachedFormula;
 
-        private CallFrame[] frames;
+        private CallFrame[] struct86_0;
 
         private Int32 frameCount;
 
@@ -879,7 +879,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.cachedFormula = null;
             this.IsFinal = false;
             this.currentRow = 0;
-            this.frames = null;
+            this.struct86_0 = null;
             this.frameCount = 0;
             this.frameCapacity = 0;
             this.currentReference = null;
@@ -945,7 +945,7 @@ internal sealed partial class CalcEngine : CalcBase
             // the index has been set.
             this.SlotIndex = -1;
             this.depthLimit = 0;
-            this.Text = CharBuffer.Empty;
+            this.struct98_0 = CharBuffer.Empty;
             this.IsArrayMode = false;
             this.ResultNode = new FormulaNodes.ResultWriter();
             this.Scope = null;
@@ -992,15 +992,15 @@ internal sealed partial class CalcEngine : CalcBase
                 return this.cachedFormula;
             }
             this.cachedFormula = new NumberFormat2();
-            this.GetWorkbookCalculator().GetBuiltInFormat(ref this.Text, 7);
-            Int32 num = this.Text.IndexOf('_', 0);
+            this.GetWorkbookCalculator().GetBuiltInFormat(ref this.struct98_0, 7);
+            Int32 num = this.struct98_0.IndexOf('_', 0);
             // An underscore directly followed by ')' is removed as a two-character pair before the
             // text is parsed.
-            if (num >= 0 && num + 1 < this.Text.Length() && this.Text.CharAt(num + 1) == ')')
+            if (num >= 0 && num + 1 < this.struct98_0.Length() && this.struct98_0.CharAt(num + 1) == ')')
             {
-                this.Text.Remove(num, 2);
+                this.struct98_0.Remove(num, 2);
             }
-            FormulaCursor cursor = new FormulaCursor(this.GetWorkbookCalculator(), this.Text);
+            FormulaCursor cursor = new FormulaCursor(this.GetWorkbookCalculator(), this.struct98_0);
             // The parse runs inside a pushed level, and the level is popped afterwards.
             this.PushLevel();
             this.cachedFormula.ParseSections(this.Book, ref cursor, ref this.CurrentNode2().struct98_0, false);

@@ -93,7 +93,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal bool IsWorkbookDirty()
 		{
-			return this.Book.method_82();
+			return this.Book.IsCalculationPending();
 		}
 
 		internal bool get_IsIterating()
@@ -393,7 +393,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// chain.
 			if (cursor.method_84().IsMultiCell())
 			{
-				this.Book.class724_0.CalculateIfNeeded(true);
+				this.Book.calcEngine.CalculateIfNeeded(true);
 				return;
 			}
 			if (cursor.method_70())
@@ -434,7 +434,7 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					if (current == next || current.Kind() >= next.Kind())
 					{
-						this.Book.method_9(true);
+						this.Book.CalculateWith(true);
 						break;
 					}
 					current = next;
@@ -443,7 +443,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// Notifications left over from the walk trigger a full calculation.
 				if (this.Compiler.notifyQueue.Count != 0)
 				{
-					this.Book.class724_0.CalculateIfNeeded(true);
+					this.Book.calcEngine.CalculateIfNeeded(true);
 				}
 			}
 		}
@@ -488,7 +488,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (value >= 0 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.smethod_2(value * 0.5, (double)degrees * 0.5);
+				double num = GammaFunctions.RegularizedUpperGamma(value * 0.5, (double)degrees * 0.5);
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -507,7 +507,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (value >= 0 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.smethod_0(value * 0.5, (double)degrees * 0.5);
+				double num = GammaFunctions.RegularizedLowerGamma(value * 0.5, (double)degrees * 0.5);
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -532,7 +532,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// and exponentiated once.
 				if (degrees <= 100L && value <= 300 && Math.Log10(value) * (double)degrees <= 100)
 				{
-					num = this.Exp(-value / 2) * this.SafePower(value, (double)degrees / 2 - 1) / (this.SafePower(2, (double)degrees / 2) * GammaFunctions.smethod_5((double)degrees / 2));
+					num = this.Exp(-value / 2) * this.SafePower(value, (double)degrees / 2 - 1) / (this.SafePower(2, (double)degrees / 2) * GammaFunctions.Gamma((double)degrees / 2));
 				}
 				else
 				{
@@ -557,7 +557,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (probability >= 0 && probability <= 1 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.smethod_4(1 - probability, (double)degrees * 0.5) * 2;
+				double num = GammaFunctions.InverseRegularizedGamma(1 - probability, (double)degrees * 0.5) * 2;
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -576,7 +576,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (probability >= 0 && probability <= 1 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.smethod_4(probability, (double)degrees * 0.5) * 2;
+				double num = GammaFunctions.InverseRegularizedGamma(probability, (double)degrees * 0.5) * 2;
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -597,7 +597,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// with a null char.
 			if (code >= 1 && code <= 255)
 			{
-				return this.Book.method_79().method_21((byte)code);
+				return this.Book.method_79().CharFromCode((byte)code);
 			}
 			this.set_Error(ValueError.Value);
 			return '\0';
@@ -693,7 +693,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal int GetCharCode(char character)
 		{
-			byte b = this.Book.method_79().method_22(character);
+			byte b = this.Book.method_79().CodeFromChar(character);
 			// A zero byte means the character has no code in the workbook's code page, which is
 			// reported as #VALUE.
 			if (b == 0)
@@ -952,7 +952,7 @@ internal sealed partial class CalcEngine : CalcBase
 			int i = result.GetIndex(row, column);
 			for (int num = 0; num < count; num++)
 			{
-				result.method_2(i + num).method_39();
+				result.GetCell(i + num).method_39();
 			}
 		}
 
@@ -1173,7 +1173,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal bool get_IsCalculationEnabled()
 		{
 			// Calculation is enabled only when mode is not Manual and NeverRecalc is off.
-			return this.Book.method_0() != Calculation.Manual && !this.Book.NeverRecalc;
+			return this.Book.CalculationMode() != Calculation.Manual && !this.Book.NeverRecalc;
 		}
 
 		internal void ProcessDependency(ref Worksheet2.ResultSlot slot)
@@ -1373,7 +1373,7 @@ internal sealed partial class CalcEngine : CalcBase
 			if (value > 0)
 			{
 				int sign;
-				double num2 = GammaFunctions.smethod_7(value, out sign);
+				double num2 = GammaFunctions.LogGammaWithSign(value, out sign);
 				double magnitude = Math.Abs(num2);
 				if (magnitude <= double.MaxValue)
 				{

@@ -20,7 +20,7 @@ internal sealed partial class CalcEngine : CalcBase
 			: base(workbook, null, CalcLevel.Engine)
 		{
 			this.Context2 = workbook;
-			this.formulaContext = new CellLocation.LocationKey(workbook.GetWorkbookSet().GetCulture(), CellLocation.LocationKey.KeyMode.Binary, FormulaNodes.ArgumentTypes.FunctionKind.Union);
+			this.formulaContext = new CellLocation.LocationKey(workbook.method_79().ListSeparator().ToString(), CellLocation.LocationKey.KeyMode.Binary, FormulaNodes.ArgumentTypes.FunctionKind.Union);
 			this.customFunctions = new Dictionary<string, SpreadsheetGear.CustomFunctions.Function>();
 			this.Context = new EvalContext(this);
 			this.calcId = 1;
@@ -48,7 +48,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal BlockNode DirtyCells;
 		internal BlockNode CurrentCell;
 		internal static FormulaNodes.FunctionBase[] FunctionTable;
-		internal static FormulaNodes.FunctionBase.FunctionBaseTable functionBases;
+		internal static FormulaNodes.FunctionBase.FunctionBaseTable struct46_0;
 		internal static FormulaNodes.FunctionDefinition.ArgumentTable argumentTable;
 		internal Snapshot snapshot;
 		internal CellLocation cellLocation;
@@ -59,8 +59,8 @@ internal sealed partial class CalcEngine : CalcBase
 		private SpreadsheetGear.CustomFunctions.Function lastFunction;
 		private bool isEvaluating;
 		private bool DisableSharing;
-		internal FormulaNodes.CellRangeNode.ArrayState firstArrayState;
-		internal FormulaNodes.CellRangeNode.ArrayState secondArrayState;
+		internal FormulaNodes.CellRangeNode.ArrayState struct61_0;
+		internal FormulaNodes.CellRangeNode.ArrayState struct61_1;
 
 		internal readonly FormulaNodes.NumericConstantNode BlankValue = new FormulaNodes.NumericConstantNode.BlankNode();
 
@@ -85,7 +85,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal readonly FormulaNodes.EmptyValueNode BlankNode = new FormulaNodes.EmptyValueNode();
 
 		private BlockNode[] chains = new BlockNode[1];
-		private CellRef[] cellRefs = new CellRef[1];
+		private CellRef[] struct87_0 = new CellRef[1];
 
 		internal bool IsEvaluating() { return this.isEvaluating; }
 		internal bool HasPendingWork()
@@ -108,7 +108,7 @@ internal sealed partial class CalcEngine : CalcBase
 			else
 				this.lastFunction = function;
 			// With no sheets there are no formulas to refresh, so dirty-marking is skipped.
-			if (this.Context2.SheetCount() != 0)
+			if (this.Context2.GetWorkbookCount() != 0)
 			{
 				this.RecalculateDirty2();
 				this.MarkVolatile();
@@ -151,7 +151,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// With dirtyOnly the cells are only marked; calculation and the Done state are
 				// left for a later call.
 				this.TryCalculateChain(allowInterrupt);
-				this.Context2.SetCalculationState(CalculationState.Done);
+				this.Context2.RaiseEndCalculate(CalculationState.Done);
 			}
 		}
 
@@ -166,7 +166,7 @@ internal sealed partial class CalcEngine : CalcBase
 			if (!dirtyOnly)
 			{
 				this.TryCalculateChain(allowInterrupt);
-				this.Context2.SetCalculationState(CalculationState.Done);
+				this.Context2.RaiseEndCalculate(CalculationState.Done);
 			}
 		}
 
@@ -191,7 +191,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// The state is set to Done only when calculation was needed and the chain attempt
 			// returned false.
 			if (this.NeedsCalculation() && !this.TryCalculateChain(nested))
-				this.Context2.SetCalculationState(CalculationState.Done);
+				this.Context2.RaiseEndCalculate(CalculationState.Done);
 		}
 
 
@@ -212,7 +212,7 @@ internal sealed partial class CalcEngine : CalcBase
 				this.Context.State.RecalculateChain(cursor);
 				// Done is set only when no dirty or chained work remains after this chain.
 				if (!this.HasPendingWork())
-					this.Context2.SetCalculationState(CalculationState.Done);
+					this.Context2.RaiseEndCalculate(CalculationState.Done);
 			}
 			finally
 			{
@@ -260,7 +260,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				this.Context.State.MarkBlocked();
 				this.Context.State.set_Formula(sheet);
-				this.Context.State.SetFormulaSource(this.SourceNode);
+				this.Context.State.SetFormulaSource(this.chain3);
 				this.Context.State.SetRowBase(baseIndex);
 				this.Context.State.set_RowSeed(baseIndex);
 				this.Context.State.SetCurrentRow(currentIndex);
@@ -298,7 +298,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				this.Context.State.MarkBlocked();
 				this.Context.State.set_Formula(sheet);
-				this.Context.State.SetFormulaSource(this.SourceNode);
+				this.Context.State.SetFormulaSource(this.chain3);
 				// Array evaluation starts from row and column 0 rather than a cell position.
 				this.Context.State.SetCurrentRow(0);
 				this.Context.State.set_ColumnSeed(0);
@@ -385,14 +385,14 @@ internal sealed partial class CalcEngine : CalcBase
 			// refreshes cells and chains; volatile-only work skips the name rebuild.
 			if (this.mustRecompute)
 			{
-				int num = this.Context2.SheetCount();
+				int num = this.Context2.GetWorkbookCount();
 				this.isBatching = true;
 				for (int index = 0; index < num; ++index)
-					this.Context2.GetSheet(index).NameTable().RebuildFormulas();
+					this.Context2.GetWorkbookAt(index).method_51().RebuildFormulas();
 				this.isBatching = false;
 				this.CurrentCell.RefreshAll();
 				this.RebuildChains();
-				this.RootNode.Refresh(true);
+				this.chain3.Refresh(true);
 			}
 			else if (this.IsVolatile)
 			{
@@ -412,11 +412,78 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (this.needsChildRecalc)
 			{
-				int num = this.Context2.SheetCount();
+				int num = this.Context2.GetWorkbookCount();
 				for (int index = 0; index < num; ++index)
-					this.Context2.GetSheet(index).CellTable().UpdateChildren();
+					this.Context2.GetWorkbookAt(index).GetSheetState().RefreshAllCaches();
 				this.needsChildRecalc = false;
 			}
+		}
+
+		/// <summary>
+		/// True while some level of the calculation tree is marked as having work.
+		/// </summary>
+		internal bool NeedsCalculation()
+		{
+			return this.IsDirty();
+		}
+
+		/// <summary>
+		/// Marks every block of every level (the engine's, each workbook's, each sheet's and the
+		/// leaf blocks) as needing a refresh, so the next pass calculates all formulas.
+		/// </summary>
+		internal void MarkAllDirty()
+		{
+			this.MergeDirtyList();
+			CalcEngine.MarkAllDirty(this);
+		}
+
+		private static void MarkAllDirty(CalcBase level)
+		{
+			int count = level.Count();
+			CalcBase[] children = level.Children();
+			if (children != null)
+			{
+				for (int index = 0; index < count; ++index)
+					CalcEngine.MarkAllDirty(children[index]);
+			}
+			else if (level.Nodes() != null)
+			{
+				BlockNode[] nodes = level.Nodes();
+				for (int index = 0; index < count; ++index)
+					nodes[index].MarkDirty();
+			}
+			level.chain1.MarkDirty();
+			level.chain2.MarkDirty();
+			level.chain3.MarkDirty();
+		}
+
+		/// <summary>
+		/// Refreshes the formulas held by every block of the tree: deferred formulas are accepted
+		/// again and changed entries are marked, as RefreshAll does for one block.
+		/// </summary>
+		internal void RebuildChains()
+		{
+			CalcEngine.RebuildChains(this);
+		}
+
+		private static void RebuildChains(CalcBase level)
+		{
+			int count = level.Count();
+			CalcBase[] children = level.Children();
+			if (children != null)
+			{
+				for (int index = 0; index < count; ++index)
+					CalcEngine.RebuildChains(children[index]);
+			}
+			else if (level.Nodes() != null)
+			{
+				BlockNode[] nodes = level.Nodes();
+				for (int index = 0; index < count; ++index)
+					nodes[index].RefreshAll();
+			}
+			level.chain1.RefreshAll();
+			level.chain2.RefreshAll();
+			level.chain3.RefreshAll();
 		}
 
 		internal bool IsTracked(FormulaNodes.FormulaNode node) { return !this.DisableSharing && this.FormulaCells.Contains(node); }
@@ -556,10 +623,10 @@ internal sealed partial class CalcEngine : CalcBase
 			if (!reader.HasExtra)
 			{
 				this.isBatching = true;
-				TrackedList<FormulaNodes.CellReference3, FormulaNodes.CellReference3.CellRecordInfo> names = reader.Tracker.NameList;
+				TrackedList<FormulaNodes.CellReference3, FormulaNodes.CellReference3.CellRecordInfo> names = reader.Tracker.Items732;
 				for (int index = 0; index < reader.Marker; ++index)
 				{
-					FormulaNodes.FormulaNode node = names.GetItem(index).Formula();
+					FormulaNodes.FormulaNode node = names.GetAt(index).Formula();
 					if (node != null && node.IsDeferred())
 					{
 						node.Release();
@@ -605,6 +672,6 @@ internal sealed partial class CalcEngine : CalcBase
 		private BucketSetBase<FormulaNodes.FormulaNode>.BucketSet FormulaCells;
 		private BucketSetBase<FormulaNodes.Formula>.BucketSet NameCells;
 
-		private CalcPhase phase;
+		private CalcPhase enum176_0;
 		#endregion
 }

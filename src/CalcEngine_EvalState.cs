@@ -49,9 +49,9 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal double ReadArrayNumber(Matrix2 matrix)
 		{
-			int row = ((matrix.Rows() != 1) ? ParseDepth : 0);
-			int column = ((matrix.Columns() != 1) ? ColumnCursor : 0);
-			if (row < matrix.Rows() && column < matrix.Columns())
+			int row = ((matrix.Rows != 1) ? ParseDepth : 0);
+			int column = ((matrix.Columns != 1) ? ColumnCursor : 0);
+			if (row < matrix.Rows && column < matrix.Columns)
 			{
 				return matrix.method_1(row, column);
 			}
@@ -78,7 +78,7 @@ internal sealed partial class CalcEngine : CalcBase
 			int column = ((array.Columns() != 1) ? ColumnCursor : 0);
 			if (row < array.Rows() && column < array.Columns())
 			{
-				return array.method_3(row, column);
+				return array.GetCell(row, column);
 			}
 			set_Error(ValueError.NA);
 			IncrementIterations();
@@ -728,7 +728,7 @@ internal sealed partial class CalcEngine : CalcBase
 				CallFrame[] frames = new CallFrame[System.Math.Max(frameCapacity * 2, 64)];
 				if (frameCount > 0)
 				{
-					ArrayUtil.smethod_8(struct86_0, frames, frameCount);
+					ArrayUtil.CopyElements(struct86_0, frames, frameCount);
 				}
 				struct86_0 = frames;
 				frameCapacity = frames.Length;
@@ -752,7 +752,7 @@ internal sealed partial class CalcEngine : CalcBase
 				FormulaNodes.FormulaNode[] arguments = new FormulaNodes.FormulaNode[System.Math.Max(argCapacity * 2, 256)];
 				if (argCount > 0)
 				{
-					ArrayUtil.smethod_8(Writers, arguments, argCount);
+					ArrayUtil.CopyElements(Writers, arguments, argCount);
 				}
 				Writers = arguments;
 				argCapacity = arguments.Length;

@@ -33,14 +33,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             CellEnumerator cells = new CellEnumerator(target.range, false);
                             // The loop moves on only through cells.Apply(), so Apply must run for
                             // every cell, including ones left unchanged.
-                            while (cells.GetCurrent() != null)
+                            while (cells.Current() != null)
                             {
                                 // A cell is rewritten when the smethod_1 test on its background
                                 // passes or when its fill is not applied yet; either way ApplyFill
                                 // ends true.
-                                if (ColorValue2.AreDifferent(cells.GetCurrent().Fill().GetBackground(), color) || !cells.GetCurrent().ApplyFill())
+                                if (ColorValue2.AreDifferent(cells.Current().Fill().GetBackground(), color) || !cells.Current().ApplyFill())
                                 {
-                                    CellFormat2 format = cells.GetOrLoadCell();
+                                    CellFormat2 format = cells.GetEditable();
                                     // The format's fill goes through method_13 and the edited
                                     // result through method_15 before SetFill; the Fill2 from
                                     // Fill() is not edited directly.
@@ -50,7 +50,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
-                                cells.Apply();
+                                cells.MoveNext();
                             }
                             // NotifyChanged runs at most once per call, and only if some cell
                             // changed.
@@ -80,17 +80,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
-                        while (cells.GetCurrent() != null)
+                        while (cells.Current() != null)
                         {
-                            Fill2 fill = cells.GetCurrent().Fill();
+                            Fill2 fill = cells.Current().Fill();
                             // The colour combines the new index with method_1 of the cell's own
                             // background, so cells in one range can end up with different colours.
                             ColorValue2 color = ColorValue2.FromTheme(value, fill.GetBackground().GetTint());
                             // Cells whose pattern is 0 are always rewritten, whatever the colour
                             // test and ApplyFill say.
-                            if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                            if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                             {
-                                CellFormat2 format = cells.GetOrLoadCell();
+                                CellFormat2 format = cells.GetEditable();
                                 // From here fill refers to the method_13 result; the Fill2 read
                                 // above is not edited.
                                 fill = workbook.GetFillsState().method_13(fill);
@@ -99,7 +99,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 format.SetApplyFill(true);
                                 changed = true;
                             }
-                            cells.Apply();
+                            cells.MoveNext();
                         }
                         if (changed)
                         {
@@ -121,9 +121,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
-                        while (cells.GetCurrent() != null)
+                        while (cells.Current() != null)
                         {
-                            Fill2 fill = cells.GetCurrent().Fill();
+                            Fill2 fill = cells.Current().Fill();
                             // Only cells whose background is ColorKind.const_3 are touched; the
                             // others are still advanced by Apply.
                             if (fill.GetBackground().GetKind() == ColorValue2.ColorKind.Theme)
@@ -131,9 +131,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 // Built per cell from the background's method_10(true) and
                                 // smethod_3(value).
                                 ColorValue2 color = ColorValue2.FromTheme(fill.GetBackground().GetThemeColor(true), ColorValue2.ToTintValue(value));
-                                if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                                if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
-                                    CellFormat2 format = cells.GetOrLoadCell();
+                                    CellFormat2 format = cells.GetEditable();
                                     fill = workbook.GetFillsState().method_13(fill);
                                     fill.SetBackground(color);
                                     // A cell with no pattern is given Pattern.Solid;
@@ -147,7 +147,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     changed = true;
                                 }
                             }
-                            cells.Apply();
+                            cells.MoveNext();
                         }
                         if (changed)
                         {
@@ -169,22 +169,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
-                        while (cells.GetCurrent() != null)
+                        while (cells.Current() != null)
                         {
-                            Fill2 fill = cells.GetCurrent().Fill();
+                            Fill2 fill = cells.Current().Fill();
                             // Same per-cell scheme as PatternThemeColor, applied to the foreground
                             // instead of the background.
                             ColorValue2 color = ColorValue2.FromTheme(value, fill.GetForeground().GetTint());
-                            if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                            if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                             {
-                                CellFormat2 format = cells.GetOrLoadCell();
+                                CellFormat2 format = cells.GetEditable();
                                 fill = workbook.GetFillsState().method_13(fill);
                                 fill.SetForegroundColor(color);
                                 format.SetFill(workbook.GetFillsState().method_15(fill));
                                 format.SetApplyFill(true);
                                 changed = true;
                             }
-                            cells.Apply();
+                            cells.MoveNext();
                         }
                         if (changed)
                         {
@@ -206,17 +206,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         target.range.ValidateEdit(false, false, false, true);
                         bool changed = false;
                         CellEnumerator cells = new CellEnumerator(target.range, false);
-                        while (cells.GetCurrent() != null)
+                        while (cells.Current() != null)
                         {
-                            Fill2 fill = cells.GetCurrent().Fill();
+                            Fill2 fill = cells.Current().Fill();
                             // Only cells whose foreground is ColorKind.const_3 get a new value;
                             // others keep theirs.
                             if (fill.GetForeground().GetKind() == ColorValue2.ColorKind.Theme)
                             {
                                 ColorValue2 color = ColorValue2.FromTheme(fill.GetForeground().GetThemeColor(true), ColorValue2.ToTintValue(value));
-                                if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.GetCurrent().ApplyFill() || fill.GetPattern() == 0)
+                                if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
-                                    CellFormat2 format = cells.GetOrLoadCell();
+                                    CellFormat2 format = cells.GetEditable();
                                     fill = workbook.GetFillsState().method_13(fill);
                                     fill.SetForegroundColor(color);
                                     format.SetFill(workbook.GetFillsState().method_15(fill));
@@ -224,7 +224,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     changed = true;
                                 }
                             }
-                            cells.Apply();
+                            cells.MoveNext();
                         }
                         if (changed)
                         {

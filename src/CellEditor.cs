@@ -512,8 +512,8 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                     {
                         EditSnapshot percentSnapshot = new EditSnapshot();
                         percentSnapshot.MergeRangeFrom(snapshot);
-                        CellStyle style = percentSnapshot.get_Formatting().GetCellStyle();
-                        style.SetText(style.GetText() + "%");
+                        CellStyle style = percentSnapshot.get_Formatting().First;
+                        style.Text = style.Text + "%";
                         percentSnapshot.SetCaretOffset(length);
                         snapshot = percentSnapshot;
                         this.SetPercentFlag(false);

@@ -336,7 +336,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			&& ColorValue2.AreEqual(other.color, color)
 			&& other.Underline == Underline
 			&& other.FontScheme == FontScheme
-			&& Registry().GetLocale().TextEquals(other.name, name);
+			&& Registry().method_79().TextEquals(other.name, name);
 	}
 
 	bool IKeyedSet<CellFormat>.IsEquivalentTo(CellFormat other)

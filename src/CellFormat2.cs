@@ -1979,7 +1979,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		/// </summary>
 		internal void AddGroupOperation(CellFormat2 cell, int index, CellFormat2.BorderSet operation)
 		{
-			if (!cell.Registry().bool_22)
+			if (!cell.Registry().readVba)
 				return;
 			if (this.groups == null)
 				this.groups = new List<CellFormat2.BorderSet.ApplyContext>();

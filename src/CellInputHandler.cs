@@ -52,9 +52,9 @@ internal abstract class CellInputHandler : WorkbookCommandHandler
 				ChartElementKind kind = GetSelectionState().GetElementKind();
 				// Delete clears shapes only when the chart selection is a shape element and the
 				// validator allows use of the shape selection.
-				if (kind != ChartElementKind.None && kind == ChartElementKind.Shape && GetValidator().CanUseShapeSelection())
+				if (kind != ChartElementKind.None && kind == ChartElementKind.Shape && GetValidator().CanUseShapeSelection)
 				{
-					Command id = new ShapeRangeCommand.ClearShapesCommand(GetValidator().ShapeSelection());
+					Command id = new ShapeRangeCommand.ClearShapesCommand(GetValidator().ShapeSelection);
 					RunCommand(id, true);
 					result = true;
 				}

@@ -108,7 +108,7 @@ internal class CellTextEditor : CellEditor
 				CellEditor.RangeEditor target = EditFontBase;
 				SheetContext sheet = target.GetCellOwner();
 				SpreadsheetGear.IRange mergeArea = target.GetTargetCell().MergeArea;
-				CellHitInfo hitInfo = sheet.LayoutPanes().Insert(mergeArea.Row, mergeArea.Column, ScrollAlignment.const_2, true);
+				CellHitInfo hitInfo = sheet.LayoutPanes().SelectPane(mergeArea.Row, mergeArea.Column, ScrollAlignment.const_2, true);
 				GridLayout layout = hitInfo.GetRangeView();
 				CellRange address = RangeHelper.ToCellRect(mergeArea);
 
@@ -766,8 +766,8 @@ internal class CellTextEditor : CellEditor
 		if (this.control != null)
 		{
 			if (workbookContext != null)
-				workbookContext.method_88();
-			// method_88 and method_89 bracket the disposal of the control, and the closing call
+				workbookContext.BeginNestedCall();
+			// The disposal of the control runs as a nested call, and the closing call
 			// runs even if Dispose throws.
 			try
 			{
@@ -776,7 +776,7 @@ internal class CellTextEditor : CellEditor
 			finally
 			{
 				if (workbookContext != null)
-					workbookContext.method_89();
+					workbookContext.EndNestedCall();
 			}
 			this.control = null;
 		}

@@ -201,7 +201,7 @@ internal class CellValue2 : IEquatable<CellValue2>, IComparable
                     this.kind = CellKind2.Number;
                     return;
                 }
-                IWorkbook workbook = worksheet.method_107();
+                IWorkbook workbook = worksheet.parentWorkbook;
                 if (DateHelper.IsValidSerial(this.number, workbook.Date1904))
                 {
                     this.dateTime = workbook.NumberToDateTime(this.number);

@@ -67,7 +67,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
 
     internal override IWorksheetWindowInfo GetWindowInfo()
     {
-        return this.ChartSheetModel().GetSheet().method_106();
+        return this.ChartSheetModel().GetSheet().GetWindowInfo();
     }
 
     internal override bool HasPendingWork()
@@ -90,12 +90,12 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     }
 
     /// <summary>
-    /// Bounds are always marked dirty, but the viewport is only computed while empty; ResetViewport
-    /// clears it so the next call measures again.
+    /// The sheet-only flags are always dropped, but the viewport is only computed while empty;
+    /// ResetViewport clears it so the next call measures again.
     /// </summary>
     internal override void PrepareLayout(PendingState state)
     {
-        this.MarkBoundsDirty();
+        this.DropSheetFlags();
         if (!this.viewport.IsEmpty())
             return;
         int num1 = this.GetLeft();
@@ -134,7 +134,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     internal override void Invalidate(DirtyFlags flags)
     {
         this.GetRefreshState().AddOptions(flags);
-        this.MarkBoundsDirty();
+        this.DropSheetFlags();
     }
 
     internal override void AttachSheet(
@@ -156,19 +156,19 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
         this.ChartOptions().SetFlags(flag);
         if (!this.ChartOptions().HasAnyFlag())
             return;
-        this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
+        this.Invalidate(DirtyFlags.flag_7 | DirtyFlags.flag_8);
     }
 
     internal override void ResetState()
     {
         this.ResetViewport();
-        this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
+        this.Invalidate(DirtyFlags.flag_7 | DirtyFlags.flag_8);
     }
 
     internal override void RefreshDependents()
     {
         this.ChartOptions().SetFlags(BorderFlag.Rebuild);
-        this.Invalidate(DirtyFlags.Content | DirtyFlags.Paint);
+        this.Invalidate(DirtyFlags.flag_7 | DirtyFlags.flag_8);
     }
 
     internal override void UpdateEditState()
@@ -209,14 +209,18 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
         }
     }
 
-    private void MarkBoundsDirty()
+    /// <summary>
+    /// A chart view has no cell layout and no cell or shape selection to reload, so the relayout
+    /// (flag_2) and the two selection-reload flags (flag_5, flag_6) are dropped again.
+    /// </summary>
+    private void DropSheetFlags()
     {
-        this.GetRefreshState().RemoveOptions(DirtyFlags.Bounds | DirtyFlags.Position | DirtyFlags.Size);
+        this.GetRefreshState().RemoveOptions(DirtyFlags.flag_2 | DirtyFlags.flag_5 | DirtyFlags.flag_6);
     }
 
     private void ResetViewport()
     {
-        this.viewport = IntRectangle.struct132_0;
+        this.viewport = IntRectangle.Empty;
     }
 
     IChart IChartHost.Chart()
@@ -255,7 +259,7 @@ internal abstract class ChartController : ChartElementBase, IChartHost, ICellVie
     void ICellView.Invalidate(Targets targets)
     {
         this.GetWorkbookSetContext().RefreshChartWindow();
-        this.NotifyHost(targets, DirtyFlags.Paint);
+        this.NotifyHost(targets, DirtyFlags.flag_8);
     }
 
 }

@@ -287,7 +287,7 @@ internal class ChartSeriesReference
             return;
         }
 
-        FormulaOptions().method_47(this, formula);
+        FormulaOptions().NotifyCellEdit(this, formula);
         if (node != null)
         {
             node.AddRef();
@@ -1344,8 +1344,8 @@ internal class ChartSeriesReference
             WorkbookContext context;
             context = FormulaOptions();
             bool previousFlag;
-            previousFlag = context.bool_12;
-            context.bool_12 = true;
+            previousFlag = context.userFlag;
+            context.userFlag = true;
             try
             {
                 FormulaNodes.FormulaNode node;
@@ -1358,7 +1358,7 @@ internal class ChartSeriesReference
             }
             finally
             {
-                context.bool_12 = previousFlag;
+                context.userFlag = previousFlag;
             }
         }
         return null;

@@ -14,9 +14,9 @@ internal abstract class ChartShapeBase : HeaderResizeBase
 		// drag up, Max(250, 280) gives 280, which is height 0.
 		int num = this.AnchorOffset() + this.GetCellCount();
 		num = Math.Max(num, this.AnchorOffset() - this.hitPart.GetSize());
-		num = this.GetSheetContext().ClampToClientY(num);
-		this.lineStart = new GridPoint(this.GetSheetContext().ClientLeft(), num);
-		this.lineEnd = new GridPoint(this.GetSheetContext().ClientRight(), num);
+		num = this.GetSheetContext().ClampY(num);
+		this.lineStart = new GridPoint(this.GetSheetContext().GetLeft(), num);
+		this.lineEnd = new GridPoint(this.GetSheetContext().GetRight(), num);
 	}
 
 	//---------------------------------------------------------------------------------
@@ -73,7 +73,7 @@ internal abstract class ChartShapeBase : HeaderResizeBase
 
 	internal override GridParts HitTest(SlotLayout args, out int offset, out bool hiddenBoundary)
 	{
-		return this.GetView().HitRowDivider(this.GetHyperlinkWorksheet(), args.ReadOffsetX(), args.ReadOffsetY(), out offset, out hiddenBoundary);
+		return this.GetView().HitTestRowHeader(this.GetHyperlinkWorksheet(), args.ReadOffsetX(), args.ReadOffsetY(), out offset, out hiddenBoundary);
 	}
 
 	[SpecialName]

@@ -18,6 +18,6 @@ class ChartShapeRenderer: ChartShapeBase
     }
     private SpreadsheetGear.Windows.Forms.WorkbookView OwnerView
     {
-        get { return (SpreadsheetGear.Windows.Forms.WorkbookView)base.GetOwner(); }
+        get { return (SpreadsheetGear.Windows.Forms.WorkbookView)base.GetLockManager(); }
     }
 }

@@ -62,7 +62,7 @@ internal abstract class ContextMenuBase
 	/// </summary>
 	internal bool IsEditAllowed()
 	{
-		return GetApplicationWindow().GetSelectionState().CanEditWorkbook();
+		return GetActiveValidator().CanEditWorkbook;
 	}
 
 	/// <summary>
@@ -79,14 +79,14 @@ internal abstract class ContextMenuBase
 			SelectionState selectionState = GetActiveValidator();
 			SelectionCommands selectionCommands = GetSelectionCommands();
 			bool to_show = GetApplicationWindow().AllowEditCommands;
-			this.cutMenuItem.SetEnabled(to_show && selectionState.CanMoveSelection());
-			this.copyMenuItem.SetEnabled(to_show && selectionState.CanSizeSelection());
-			this.pasteMenuItem.SetEnabled(to_show && selectionState.CanCopySelection());
+			this.cutMenuItem.SetEnabled(to_show && selectionState.CanMoveSelection);
+			this.copyMenuItem.SetEnabled(to_show && selectionState.CanSizeSelection);
+			this.pasteMenuItem.SetEnabled(to_show && selectionState.CanCopySelection);
 			// A shape selection hides the cell and comment items and shows Order plus either Chart
 			// Explorer or Shape Explorer. The else branch reverses this, so each branch must set
 			// every item the other branch touches, or an item left hidden by one menu would stay
 			// hidden on the next.
-			if (selectionState.HasShapeSelection())
+			if (selectionState.HasShapeSelection)
 			{
 				this.pasteSpecialMenuItem.SetVisible(false);
 				this.insertCellsMenuItem.SetVisible(false);
@@ -104,7 +104,7 @@ internal abstract class ContextMenuBase
 				this.hyperlinkMenuItem.SetVisible(false);
 				// Only one of the two explorers is shown at a time. An active chart picks Chart
 				// Explorer, and any other shape picks Shape Explorer.
-				if (selectionState.HasActiveChart())
+				if (selectionState.HasActiveChart)
 				{
 					this.chartExplorerMenuItem.SetEnabled(GetApplicationWindow().AllowChartExplorer);
 					this.chartExplorerMenuItem.SetVisible(true);
@@ -119,7 +119,7 @@ internal abstract class ContextMenuBase
 			}
 			else
 			{
-				this.pasteSpecialMenuItem.SetEnabled(to_show && selectionState.CanPasteSelection());
+				this.pasteSpecialMenuItem.SetEnabled(to_show && selectionState.CanPasteSelection);
 				this.pasteSpecialMenuItem.SetVisible(true);
 				this.insertCellsMenuItem.SetEnabled(to_show && selectionCommands.CanInsert());
 				// Captions are set on every refresh because the selection commands supply text
@@ -129,7 +129,7 @@ internal abstract class ContextMenuBase
 				this.deleteCellsMenuItem.SetEnabled(to_show && selectionCommands.CanDeleteSelection());
 				this.deleteCellsMenuItem.Text = selectionCommands.GetDeleteCaption();
 				this.deleteCellsMenuItem.SetVisible(true);
-				this.clearContentsMenuItem.SetEnabled(to_show && selectionState.CanCopySelectionRange());
+				this.clearContentsMenuItem.SetEnabled(to_show && selectionState.CanCopySelectionRange);
 				this.clearContentsMenuItem.SetVisible(true);
 				this.insertCommentMenuItem.SetVisible(selectionCommands.CanInsertShift());
 				this.editCommentMenuItem.SetVisible(selectionCommands.CanDeleteCells());
@@ -140,7 +140,7 @@ internal abstract class ContextMenuBase
 				// uses the same five checks as the calls above, so a change to any of them must be
 				// made here too.
 				this.commentsSeparator.SetVisible(selectionCommands.CanInsertShift() || selectionCommands.CanDeleteCells() || selectionCommands.CanFormat() || selectionCommands.CanPaste() || selectionCommands.CanInsertAtSelection());
-				this.findReplaceMenuItem.SetEnabled(to_show && selectionState.CanCopySelectionRange());
+				this.findReplaceMenuItem.SetEnabled(to_show && selectionState.CanCopySelectionRange);
 				this.findReplaceMenuItem.SetVisible(true);
 				this.rangeExplorerMenuItem.SetEnabled(GetApplicationWindow().AllowRangeExplorer);
 				this.rangeExplorerMenuItem.SetVisible(true);
@@ -440,7 +440,7 @@ internal abstract class ContextMenuBase
 
 	private SpreadsheetGear.IRange GetSelectionRange()
 	{
-		return this.GetActiveValidator().SelectionRange();
+		return this.GetActiveValidator().SelectionRange;
 	}
 
 	private SelectionCommands GetSelectionCommands()
@@ -450,7 +450,7 @@ internal abstract class ContextMenuBase
 
 	private SpreadsheetGear.Shapes.IShapeRange GetShapeSelection()
 	{
-		return this.GetActiveValidator().ShapeSelection();
+		return this.GetActiveValidator().ShapeSelection;
 	}
 
 	private ViewControllerBase GetViewController()

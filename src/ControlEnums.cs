@@ -892,7 +892,7 @@ internal class ControlEnums {
 		if (A_0 != null && A_0.Length != 0) {
 			WorkbookContext context = this.worksheet.workbookSet;
 			context.struct98_1.method_56(A_0);
-			FormulaCursor cursor = new FormulaCursor(context.GetLocale(), context.struct98_1);
+			FormulaCursor cursor = new FormulaCursor(context.method_79(), context.struct98_1);
 			cursor.Accept('=');
 			FormulaNodes.FormulaNode formula;
 			formula = context.calcEngine.EvaluateInternal(ref cursor, this.worksheet, 0, 0, CalcMode2.Normal, context.GetReferenceStyle(), null, CalcEngine.CellLocation.ParseMode.None, true, false, false, false);
@@ -1569,7 +1569,7 @@ internal class ControlEnums {
 					} else {
 						sink.method_32(ref engine.Context.struct84_0, ref context.struct98_2);
 						if (sink.method_4()) {
-							text = context.GetLocale().ErrorText(sink.method_0());
+							text = context.method_79().ErrorText(sink.method_0());
 						} else {
 							text = context.struct98_2.ToString();
 						}

@@ -2,7 +2,9 @@ using System;
 
 /// <summary>
 /// What a view or its controller has to bring up to date before the next paint. flag_0 is the
-/// empty set; the named members are the flags the chart, message and canvas views use.
+/// empty set. flag_1 suspends invalidation, flag_2 asks for a relayout, flag_3 for the scroll
+/// bars, flag_4 for the chart window, flag_5 and flag_6 reload the cell and shape selection;
+/// flag_7 to flag_11 repaint the Open, Closed, Pending, Ready and Stale tracks.
 /// </summary>
 [Flags]
 internal enum DirtyFlags
@@ -20,18 +22,5 @@ internal enum DirtyFlags
 	flag_10 = 0x200,
 	flag_11 = 0x400,
 	flag_12 = 0x800,
-	flag_13 = 0x1000,
-	ShapeSelection = 0x2000,
-	Selection = 0x4000,
-	OpenTrack = 0x8000,
-	ClosedTrack = 0x10000,
-	PendingTrack = 0x20000,
-	ReadyTrack = 0x40000,
-	StaleTrack = 0x80000,
-	Bounds = 0x100000,
-	Paint = 0x200000,
-	Full = 0x400000,
-	Content = 0x800000,
-	Position = 0x1000000,
-	Size = 0x2000000
+	flag_13 = 0x1000
 }

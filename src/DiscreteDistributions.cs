@@ -283,7 +283,7 @@ internal class DiscreteDistributions
     {
         if (trials > 0 && probability >= 0.0 && probability <= 1.0 && (alpha > 0.0 && alpha < 1.0))
         {
-            int guess = (int)Math.Floor((double)trials * probability + NormalMath.InverseStandardNormal(alpha) * Math.Sqrt((double)trials * probability * (1.0 - probability)));
+            int guess = (int)Math.Floor((double)trials * probability + NormalMath.InverseStandardNormalCdf(alpha) * Math.Sqrt((double)trials * probability * (1.0 - probability)));
             if (guess < 0)
                 guess = 0;
             else if ((double)guess > (double)trials)

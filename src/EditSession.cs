@@ -84,7 +84,7 @@ internal abstract class EditSession
 		[System.Runtime.CompilerServices.SpecialName]
 		internal string GetChangeText()
 		{
-			return GetChange().get_RunCount();
+			return GetChange().get_Content();
 		}
 
 		/// <summary>
@@ -205,7 +205,7 @@ internal abstract class EditSession
 			}
 			EditSnapshot inner = new EditSnapshot();
 			inner.Initialize();
-			inner.LoadRuns(ref formulaOrString, structArray);
+			inner.LoadRuns(ref formulaOrString, structArray, GetFormat());
 			inner.SetCaretOffset(-1);
 			SetChange(inner);
 		}

@@ -115,12 +115,12 @@ internal class EditSnapshot : ShapeElement
 
     internal void MergeRangeFrom(EditSnapshot other)
     {
-        get_Formatting().method_14(other.get_Formatting());
+        get_Formatting().CopyFrom(other.get_Formatting());
     }
 
     internal bool CanMergeWith(EditSnapshot other)
     {
-        return get_Formatting().method_15(other.get_Formatting());
+        return get_Formatting().HasSameRunsAs(other.get_Formatting());
     }
 
     /// <summary>
@@ -133,10 +133,10 @@ internal class EditSnapshot : ShapeElement
         snapshot.Reset();
         CellStyle.CharacterRuns sourceRuns = this.get_Formatting();
         CellStyle.CharacterRuns targetRuns = snapshot.get_Formatting();
-        CellStyle sourceStyle = sourceRuns.ResizeRuns();
-        CellStyle targetStyle = targetRuns.ResizeRuns();
-        targetStyle.method_23(sourceStyle);
-        targetStyle.method_18(name);
+        CellStyle sourceStyle = sourceRuns.First;
+        CellStyle targetStyle = targetRuns.First;
+        targetStyle.CopyFrom(sourceStyle);
+        targetStyle.Text = name;
         return snapshot;
     }
 
@@ -144,7 +144,7 @@ internal class EditSnapshot : ShapeElement
     {
         base.ResetBounds();
         // The stamp is reset together with the bounds.
-        Stamp(IntRectangle.struct132_0);
+        Stamp(IntRectangle.Empty);
     }
 
     /// <summary>

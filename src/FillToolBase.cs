@@ -64,7 +64,7 @@ internal abstract class FillToolBase : ThresholdDragTool
 
     private void UpdateFill()
     {
-        this.UpdateDrag(this.GetFirstColumn(), this.GetCellCount(), this.GetFirstColumn(), this.GetCellCount(), LayoutRegion.struct135_0);
+        this.UpdateDrag(this.GetFirstColumn(), this.GetCellCount(), this.GetFirstColumn(), this.GetCellCount(), LayoutRegion.Empty);
     }
 
     private void UpdateFillLocked()

@@ -273,10 +273,10 @@ internal abstract class FormControlShape : FormControlBase
 
 		if (!IsLocked())
 		{
-			// Only design mode or a right click is handed to the sheet view. The view then
-			// captures the mouse, and coordinates are shifted from control space to view space
-			// first.
-			if (IsDesignMode() || e.Button == MouseButtons.Right)
+			// Only a read-only (design-mode) control or a right click is handed to the sheet
+			// view. The view then captures the mouse, and coordinates are shifted from control
+			// space to view space first.
+			if (IsReadOnly() || e.Button == MouseButtons.Right)
 			{
 				e = ToViewCoordinates(e);
 				GetWorkbookView().Capture = true;

@@ -2298,7 +2298,7 @@ internal struct FormulaCursor
         int start = position;
         bool isName = false;
         CellRange range;
-        if (CalculationSettings.IsNameStartChar(Current()) && !TryParseReference(0, 0, out range, context.method_6(), false, false))
+        if (CalculationSettings.IsNameStartChar(Current()) && !TryParseReference(0, 0, out range, context.GetReferenceStyle(), false, false))
         {
             int index = position + 1;
             while (index < end && CalculationSettings.IsNameChar(buffer.CharAt(index)))

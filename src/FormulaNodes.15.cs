@@ -616,7 +616,7 @@ internal partial class FormulaNodes
 
 				A_5.Append(A_0.GetWorkbookCalculator().SheetSeparator);
 			}
-			A_0.Book.method_58(str, num, num2, A_3 <= 2, (A_3 & 1) != 0, false, false, A_4 ? ReferenceStyle.A1 : ReferenceStyle.R1C1, ref A_5);
+			A_0.Book.AppendReference(str, num, num2, A_3 <= 2, (A_3 & 1) != 0, false, false, A_4 ? ReferenceStyle.A1 : ReferenceStyle.R1C1, ref A_5);
         }
 	}
 	

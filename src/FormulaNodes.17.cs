@@ -966,7 +966,7 @@ internal partial class FormulaNodes
                     {
                         // Values are stored 1-based, one per column of the range, across a single
                         // row.
-                        values.SetValue(0, i, source.FirstColumn() + i + 1);
+                        values.method_2(0, i, source.FirstColumn() + i + 1);
                     }
                     return;
                 }

@@ -632,9 +632,9 @@ internal partial class FormulaNodes
 						// mark the ones after it. Each failure is stored in its own element.
 						state.ClearError();
 						result.EvaluateIntoResult(ref state, cell);
-						EvaluateWith(ref state, cell, array.method_2(index));
+						EvaluateWith(ref state, cell, array.GetCell(index));
 						if (state.HasError())
-							array.method_2(index).method_1(state.get_Error());
+							array.GetCell(index).method_1(state.get_Error());
 						index++;
 					}
 				}
@@ -691,9 +691,9 @@ internal partial class FormulaNodes
 							right.EvaluateIntoResult(ref state, rightValue);
 						else if (rightValue.method_4())
 							state.set_Error(rightValue.method_0());
-						ApplyPair(ref state, leftValue, rightValue, array.method_2(index));
+						ApplyPair(ref state, leftValue, rightValue, array.GetCell(index));
 						if (state.HasError())
-							array.method_2(index).method_1(state.get_Error());
+							array.GetCell(index).method_1(state.get_Error());
 						index++;
 					}
 				}
@@ -751,9 +751,9 @@ internal partial class FormulaNodes
 							else if (target.method_4())
 								state.set_Error(target.method_0());
 						}
-						StoreError(ref state, scratchStart, array.method_2(index));
+						StoreError(ref state, scratchStart, array.GetCell(index));
 						if (state.HasError())
-							array.method_2(index).method_1(state.get_Error());
+							array.GetCell(index).method_1(state.get_Error());
 						index++;
 					}
 				}

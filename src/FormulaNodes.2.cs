@@ -488,7 +488,7 @@ internal partial class FormulaNodes
 			/// </summary>
 			internal void AddSimpleFunction(FormulaNodes.ATFuncNum function, int minArgs, int maxArgs)
 			{
-				this.AddFunction(function, minArgs, maxArgs, global::ArgumentKind.Value, global::ArgumentKind.Any, CalcEngine.DefaultArgumentKinds);
+				this.AddFunction(function, minArgs, maxArgs, global::ArgumentKind.Value, global::ArgumentKind.Any, CalcEngine.noArguments);
 			}
 
 			/// <summary>

@@ -451,7 +451,7 @@ internal partial class FormulaNodes
             WritePrefix(parent, ref buffer);
             // The absolute flags are passed negated because the writer takes "is absolute" where
             // this node stores "is relative".
-            state.Book.method_59(this.GetRowIndex(ref state), this.GetColumnIndex(ref state), state.RowBase(), state.CurrentRow(), !this.isRowRelative, !this.isColumnRelative, false, false, state.ReferenceMode, ref buffer);
+            state.Book.AppendCellRange(this.GetRowIndex(ref state), this.GetColumnIndex(ref state), state.RowBase(), state.CurrentRow(), !this.isRowRelative, !this.isColumnRelative, false, false, state.ReferenceMode, ref buffer);
             this.method_60(ref state, ref buffer);
             WriteSuffix(parent, ref buffer);
         }

@@ -975,7 +975,7 @@ using System.Threading;
 					}
 					else
 					{
-						A_0.Book.method_58(this.start, 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
+						A_0.Book.AppendReference(this.start, 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
 					}
 				}
 				A_2.Append(settings.ListSeparator());
@@ -987,7 +987,7 @@ using System.Threading;
 					}
 					else
 					{
-						A_0.Book.method_58((wholeSheet ? this.end : this.start), 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
+						A_0.Book.AppendReference((wholeSheet ? this.end : this.start), 0, 0, isR1C1, isR1C1, false, false, A_0.ReferenceMode, ref A_2);
 					}
 				}
 				A_2.Append(')');
@@ -1127,7 +1127,7 @@ using System.Threading;
 				}
 				// Cells are applied only in phase 0 and when calculation is not SemiAutomatic. In
 				// any other case nothing is written and the node is not attached.
-				if ((int)A_0.Compiler.GetCalcPhase() == 0 && A_0.Book.method_0() != SpreadsheetGear.Calculation.SemiAutomatic)
+				if ((int)A_0.Compiler.GetCalcPhase() == 0 && A_0.Book.CalculationMode() != SpreadsheetGear.Calculation.SemiAutomatic)
 				{
 					if (!A_0.IsLocked())
 					{

@@ -163,11 +163,11 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    this.CellRange.method_3(A_1, A_2).method_33(ref A_0, A_3);
+                    this.CellRange.GetCell(A_1, A_2).method_33(ref A_0, A_3);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    this.Cells.method_3(A_1, A_2).method_33(ref A_0, A_3);
+                    this.Cells.GetCell(A_1, A_2).method_33(ref A_0, A_3);
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
@@ -233,11 +233,11 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    this.CellRange.method_3(A_1, A_2).method_33(ref A_0, A_3);
+                    this.CellRange.GetCell(A_1, A_2).method_33(ref A_0, A_3);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    this.Cells.method_3(A_1, A_2).method_33(ref A_0, A_3);
+                    this.Cells.GetCell(A_1, A_2).method_33(ref A_0, A_3);
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
@@ -436,10 +436,10 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.CellRef:
                         // Takes the top-left element into this holder and loops again to box
                         // whatever kind that element turned out to be.
-                        this.CellRange.method_2(0).method_33(ref A_0, this);
+                        this.CellRange.GetCell(0).method_33(ref A_0, this);
                         continue;
                     case FormulaNodes.ArgumentKind.CellRangeRef:
-                        this.Cells.method_2(0).method_33(ref A_0, this);
+                        this.Cells.GetCell(0).method_33(ref A_0, this);
                         continue;
                     case FormulaNodes.ArgumentKind.NameRef:
                         return BoxCache.BoxDouble(this.NameRangeValue.method_1(0, 0));
@@ -687,7 +687,7 @@ internal partial class FormulaNodes
             {
                 if (A_2 >= 0 && A_3 >= 0)
                 {
-                    A_1.method_3(A_2, A_3).method_33(ref A_0, this);
+                    A_1.GetCell(A_2, A_3).method_33(ref A_0, this);
                     return;
                 }
                 if (A_2 == -1)
@@ -1215,7 +1215,7 @@ internal partial class FormulaNodes
                 for (int j = 0; j < length2; j++)
                 {
                     object value = values[i, j];
-                    FormulaNodes.ResultSink @class = this.CellRange.method_3(i, j);
+                    FormulaNodes.ResultSink @class = this.CellRange.GetCell(i, j);
                     if (value is double)
                     {
                         double num = (double)value;

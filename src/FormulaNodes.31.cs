@@ -644,7 +644,7 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void ClearAll(ref CalcEngine.EvalState A_0)
+		internal void PushValues(ref CalcEngine.EvalState A_0)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
@@ -1048,7 +1048,7 @@ internal partial class FormulaNodes
 			{
 				this.Flush();
 				WorkbookContext book = this.Registry();
-				this.method_61(this.Registry().method_6(), false, ref book.struct98_2);
+				this.method_61(this.Registry().GetReferenceStyle(), false, ref book.struct98_2);
 				return book.struct98_2.ToString();
 			}
 			set
@@ -1061,7 +1061,7 @@ internal partial class FormulaNodes
 				}
 				WorkbookContext book = this.Registry();
 				book.struct98_1.method_56(value);
-				this.method_74(book.struct98_1, book.method_79(), false, this.Registry().method_6());
+				this.method_74(book.struct98_1, book.method_79(), false, this.Registry().GetReferenceStyle());
 				this.Manager().method_113(EditOperation.DefinedNames);
 			}
 		}

@@ -186,7 +186,7 @@ internal partial class FormulaNodes
 					// is one.
 					if (book == null || A_0.Registry() != this.GetRegistry())
 					{
-						book = this.GetRegistry().method_31(reference.DirectoryBuffer());
+						book = this.GetRegistry().FindWorkbook(reference.DirectoryBuffer);
 						if (book != null)
 						{
 							reference = book.method_30();
@@ -195,7 +195,7 @@ internal partial class FormulaNodes
 					// The attached flag is set only when the resolved book is this collection's
 					// own manager, and auto-update is carried over only in that case.
 					bool flag = book == link.Manager();
-					link.LoadLink(reference.Path(), book, flag, flag && A_0.AutoUpdate(), A_0.KeepAlive(), false);
+					link.LoadLink(reference.Path, book, flag, flag && A_0.AutoUpdate(), A_0.KeepAlive(), false);
 				}
 				ExternalLink result = this.Swap(link);
 				// Sheet links are copied only when Swap returned a link with no sheet links yet,
@@ -222,7 +222,7 @@ internal partial class FormulaNodes
 				Class1229 reader = new Class1229();
 				reader.class1182_0 = this;
 				reader.class2_0 = A_0;
-				reader.class2_0.method_14(new ReaderCallback(reader.method_0));
+				reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 			}
 
 			internal void WriteAllLinks(ElementWriter2 A_0)
@@ -235,7 +235,7 @@ internal partial class FormulaNodes
 				base.ForEachValue(new Action<ExternalLink>(writer.method_0));
 				if (writer.int_0 != 1)
 				{
-					writer.class576_0.method_59();
+					writer.class576_0.CloseElement();
 				}
 			}
 
@@ -244,34 +244,34 @@ internal partial class FormulaNodes
 				Class1231 reader = new Class1231();
 				reader.class1182_0 = this;
 				reader.class2_0 = A_0;
-				reader.class2_0.method_32();
-				reader.class2_0.method_19("externalLink", NameScope.SpreadsheetMlNamespace, new ReaderCallback(reader.method_0));
+				reader.class2_0.MoveToRootElement();
+				reader.class2_0.ReadRootElement("externalLink", NameScope.SpreadsheetMlNamespace, new ReaderCallback(reader.method_0));
 			}
 
-			internal void LoadOleLinks(ElementReader A_0)
+			internal void LoadDdeLinks(ElementReader A_0)
 			{
 				Class1232 reader = new Class1232();
 				reader.class2_0 = A_0;
 				reader.class1243_0 = new Class1243();
-				reader.class2_0.method_10(new ReaderCallback(reader.method_0));
+				reader.class2_0.ReadAttributes(new ReaderCallback(reader.method_0));
 				ExternalLink link = this.Take();
 				link.SetLinkSource(reader.class1243_0);
 				// The link is registered under the result of Swap, and its cache is read from that
 				// same instance.
-				reader.class2_0.method_62().class1247_0.class1246_5.method_2(link = this.Swap(link));
+				reader.class2_0.Context.exportContext.Items733.AddAndInit(link = this.Swap(link));
 				link.GetOrCreateCacheData().method_26(reader.class2_0);
 			}
 
-			internal void LoadDdeLinks(ElementReader A_0)
+			internal void LoadOleLinks(ElementReader A_0)
 			{
 				Class1233 reader = new Class1233();
 				reader.class2_0 = A_0;
 				reader.class1243_0 = new Class1243();
 				reader.class1243_0.bool_0 = true;
-				reader.class2_0.method_10(new ReaderCallback(reader.method_0));
+				reader.class2_0.ReadAttributes(new ReaderCallback(reader.method_0));
 				ExternalLink link = this.Take();
 				link.SetLinkSource(reader.class1243_0);
-				reader.class2_0.method_62().class1247_0.class1246_5.method_2(link = this.Swap(link));
+				reader.class2_0.Context.exportContext.Items733.AddAndInit(link = this.Swap(link));
 				link.GetOrCreateCacheData().method_28(reader.class2_0);
 			}
 
@@ -279,8 +279,8 @@ internal partial class FormulaNodes
 			{
 				Class1234 reader = new Class1234();
 				reader.class2_0 = A_0;
-				string attribute = reader.class2_0.method_4().GetAttribute("id", NameScope.RelationshipsNamespace);
-				SpreadsheetGear.IO.Packaging.IPackageRelationship packageRelationship = reader.class2_0.method_67(attribute);
+				string attribute = reader.class2_0.GetReader().GetAttribute("id", NameScope.RelationshipsNamespace);
+				SpreadsheetGear.IO.Packaging.IPackageRelationship packageRelationship = reader.class2_0.GetRelationship(attribute);
 				string text = packageRelationship.GetExternalTarget();
 				string relationshipType;
 				if ((relationshipType = packageRelationship.RelationshipType) != null)
@@ -316,8 +316,8 @@ internal partial class FormulaNodes
 				reader.class733_0.LoadLink(text, null, false, false, false, false);
 				// The result of Swap, not the taken item, is registered and kept for the callback,
 				// because Swap may hand back a different, equivalent link.
-				reader.class2_0.method_62().class1247_0.class1246_5.method_2(reader.class733_0 = this.Swap(reader.class733_0));
-				reader.class2_0.method_15(new ReaderCallback(reader.method_0));
+				reader.class2_0.Context.exportContext.Items733.AddAndInit(reader.class733_0 = this.Swap(reader.class733_0));
+				reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 			}
 		}
 		internal const char SentinelChar = '\u0003';
@@ -382,7 +382,7 @@ internal partial class FormulaNodes
 
 		internal bool HasOpenBook()
 		{
-			return this.GetBookReference() != null && this.GetBookReference().HasDirectory();
+			return this.GetBookReference() != null && this.GetBookReference().HasDirectory;
 		}
 
 		internal bool AutoUpdate()
@@ -460,7 +460,7 @@ internal partial class FormulaNodes
 				ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[this.sheetLinks.Length + 1];
 				if (A_1 != 0)
 				{
-					ArrayUtil.smethod_9(this.sheetLinks, 0, array, 0, A_1);
+					ArrayUtil.CopyElementsAt(this.sheetLinks, 0, array, 0, A_1);
 				}
 				array[A_1] = new ExternalLink.SelectionItem(this, A_0.method_35(A_1), A_1);
 				for (int i = A_1 + 1; i < array.Length; i++)
@@ -507,11 +507,11 @@ internal partial class FormulaNodes
 				ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[this.sheetLinks.Length - (A_2 - A_1 + 1)];
 				if (A_1 != 0)
 				{
-					ArrayUtil.smethod_9(this.sheetLinks, 0, array, 0, A_1);
+					ArrayUtil.CopyElementsAt(this.sheetLinks, 0, array, 0, A_1);
 				}
 				if (A_2 + 1 < this.sheetLinks.Length)
 				{
-					ArrayUtil.smethod_9(this.sheetLinks, A_2 + 1, array, A_1, this.sheetLinks.Length - (A_2 + 1));
+					ArrayUtil.CopyElementsAt(this.sheetLinks, A_2 + 1, array, A_1, this.sheetLinks.Length - (A_2 + 1));
 				}
 				this.sheetLinks = array;
 				for (int i = 0; i < array.Length; i++)
@@ -592,15 +592,15 @@ internal partial class FormulaNodes
 				{
 					return A_0 == A_2;
 				}
-				return A_0.method_91(A_3.DirectoryBuffer(), false);
+				return A_0.method_91(A_3.DirectoryBuffer, false);
 			}
 			else
 			{
 				if (A_2 != null)
 				{
-					return A_2.method_91(A_1.DirectoryBuffer(), false);
+					return A_2.method_91(A_1.DirectoryBuffer, false);
 				}
-				return Workbook2.smethod_2(this.Registry(), A_1.DirectoryBuffer(), A_3.DirectoryBuffer(), false);
+				return Workbook2.smethod_2(this.Registry(), A_1.DirectoryBuffer, A_3.DirectoryBuffer, false);
 			}
 		}
 
@@ -620,7 +620,7 @@ internal partial class FormulaNodes
 			{
 				if (this.bookReference != null)
 				{
-					num = this.bookReference.DirectoryBuffer().method_84();
+					num = this.bookReference.DirectoryBuffer.GetHash();
 					return Hashing.Mix4(num, this.isAttached ? 11 : 17, this.autoUpdate ? 19 : 23, this.keepAlive ? 29 : 31);
 				}
 				return this.linkSource.GetHashCode();
@@ -698,7 +698,7 @@ internal partial class FormulaNodes
 			else
 			{
 				this.bookReference = new PathSplitter();
-				this.bookReference.Path(A_0);
+				this.bookReference.Path = A_0;
 			}
 			this.linkedBook = A_1;
 			this.autoUpdate = A_3;
@@ -762,7 +762,7 @@ internal partial class FormulaNodes
 			reader.class733_0 = this;
 			reader.class2_0 = A_0;
 			reader.list_0 = new List<ExternalLink.SelectionItem>();
-			reader.class2_0.method_14(new ReaderCallback(reader.method_0));
+			reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 			this.sheetLinks = reader.list_0.ToArray();
 		}
 
@@ -771,7 +771,7 @@ internal partial class FormulaNodes
 			Class1242 reader = new Class1242();
 			reader.class733_0 = this;
 			reader.class2_0 = A_0;
-			reader.class2_0.method_14(new ReaderCallback(reader.method_0));
+			reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 		}
 
 		internal void WriteExternalLink(ElementWriter2 A_0)
@@ -812,7 +812,7 @@ internal partial class FormulaNodes
 		{
 			A_0.Writer().WriteStartElement("externalBook");
 			string text = A_0.NextRelationshipId();
-			string text2 = this.GetBookReference().Path();
+			string text2 = this.GetBookReference().Path;
 			if (this.HasOpenBook())
 			{
 				string startupPath = this.Registry().StartupPath;
@@ -896,11 +896,11 @@ internal partial class FormulaNodes
 				uint num = this.ReleaseAll();
 				if (!A_1)
 				{
-					A_0.method_56().class1265_0.struct84_0.UpdateLinks(this.Manager(), A_0);
+					A_0.GetCalcEngine().Context.struct84_0.UpdateLinks(this.Manager(), A_0);
 					A_1 = true;
 				}
 				this.bookReference = new PathSplitter();
-				this.bookReference.Path(A_0.FullName);
+				this.bookReference.Path = A_0.FullName;
 				this.linkedBook = null;
 				for (int i = 0; i < this.sheetLinks.Length; i++)
 				{
@@ -962,7 +962,7 @@ internal partial class FormulaNodes
 			{
 				var updated = false;
 				if (this.IsAttached() == false && this.linkedBook == null) {
-					var newBook = this.Registry().method_31(this.bookReference.DirectoryBuffer());
+					var newBook = this.Registry().FindWorkbook(this.bookReference.DirectoryBuffer);
 					// A newly resolved book changes the hash, so the item is released and restored
 					// around the change.
 					if (newBook != null) {
@@ -1025,7 +1025,7 @@ internal partial class FormulaNodes
 							newLinkSheets = new ExternalLink.SelectionItem[count];
 							if (i != 0)
 							{
-								ArrayUtil.smethod_8(oldLinkSheets, newLinkSheets, i);
+								ArrayUtil.CopyElements(oldLinkSheets, newLinkSheets, i);
 								for (int k = 0; k < i; k++) {
 									oldLinkSheets[k] = null;
 								}

@@ -634,10 +634,10 @@ internal partial class FormulaNodes
 				value.GetFirstVector().PushValues(ref state);
 				break;
 			case ArgumentKind.NameRef:
-				state.WriteArray(value.GetSecondMatrix().Values(), value.GetSecondMatrix().Length());
+				state.WriteArray(value.GetSecondMatrix().Data, value.GetSecondMatrix().ElementCount);
 				break;
 			case ArgumentKind.NameRangeRef:
-				state.WriteArray(value.GetFirstMatrix().Values(), value.GetFirstMatrix().Length());
+				state.WriteArray(value.GetFirstMatrix().Data, value.GetFirstMatrix().ElementCount);
 				break;
 			}
 		}

@@ -50,6 +50,29 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// The wrapped node writes its text with this sink as its parent, which adds the space.
+		/// </summary>
+		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode parent, ref CharBuffer buffer)
+		{
+			this.operand.WriteFormulaText(ref state, this, ref buffer);
+		}
+
+		/// <summary>
+		/// A token without operands gets the Attribute token just before it; a node with operands
+		/// writes it before its own closing token (Compile).
+		/// </summary>
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
+		{
+			if (this.operand.ArgumentCount() == 0)
+			{
+				this.WriteAttribute(ref state);
+				this.operand.WriteBytecode(ref state);
+				return;
+			}
+			this.operand.Compile(ref state, this);
+		}
+
+		/// <summary>
 		/// Writes the Attribute token that records the space.
 		/// </summary>
 		internal void WriteAttribute(ref CalcEngine.EvalState state)

@@ -197,25 +197,31 @@ internal partial class FormulaNodes
 		internal abstract void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer);
 
 		/// <summary>
-		/// The white space kept by parent that comes before the node's text: the kinds with bit 2
-		/// clear (before the token, before an open parenthesis).
+		/// The white space kept by parent that comes before the node's text: spaces (kind 0) or
+		/// line breaks (kind 1) before the token, spaces before the whole formula (kind 6).
 		/// </summary>
 		internal static void WritePrefix(FormulaNode parent, ref CharBuffer buffer)
 		{
 			CodeSink sink = parent as CodeSink;
-			if (sink != null && (sink.attribute & 4) == 0)
-				buffer.Append((sink.attribute & 1) == 0 ? ' ' : '\n', sink.attribute >> 8);
+			if (sink == null)
+				return;
+			int kind = sink.attribute & 0xFF;
+			if (kind == 0 || kind == 1 || kind == 6)
+				buffer.Append(kind == 1 ? '\n' : ' ', sink.attribute >> 8);
 		}
 
 		/// <summary>
-		/// The white space kept by parent that comes after the node's text: the kinds with bit 2
-		/// set (before a closing parenthesis, at the end).
+		/// The white space kept by parent that comes after the node's own text: spaces or line
+		/// breaks before an opening (kinds 2, 3) or closing (kinds 4, 5) parenthesis.
 		/// </summary>
 		internal static void WriteSuffix(FormulaNode parent, ref CharBuffer buffer)
 		{
 			CodeSink sink = parent as CodeSink;
-			if (sink != null && (sink.attribute & 4) != 0)
-				buffer.Append((sink.attribute & 1) == 0 ? ' ' : '\n', sink.attribute >> 8);
+			if (sink == null)
+				return;
+			int kind = sink.attribute & 0xFF;
+			if (kind >= 2 && kind <= 5)
+				buffer.Append((kind & 1) != 0 ? '\n' : ' ', sink.attribute >> 8);
 		}
 
 		#endregion

@@ -125,7 +125,7 @@ internal partial class FormulaNodes
     CalcEngine engine = workbook.method_56();
     // While this flag is off, no function node is built and nothing is parsed. The engine is
     // fetched first but is not used on this path.
-    if (!WorkbookContext.bool_1)
+    if (!WorkbookContext.FeatureEnabled)
       return null;
     FormulaNodes.FormulaNode parseNode = formulaNode;
     FormulaCursor cursor;
@@ -151,7 +151,7 @@ internal partial class FormulaNodes
     cursor.SkipXlfnPrefix();
     FormulaNodes.FunctionDefinition definition;
     // An unrecognised name returns null before any argument count is checked.
-    if ((definition = CalcEngine.struct45_0.method_0(cursor)) == null)
+    if ((definition = CalcEngine.argumentTable.Find(cursor)) == null)
       return null;
     // Both bounds are inclusive. For ACCRINT, registered as 6 to 8, a call with 5 or 9 arguments
     // skips the switch and gets the generic node below; 6, 7 or 8 arguments get the dedicated

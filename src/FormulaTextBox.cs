@@ -124,7 +124,7 @@ internal class FormulaTextBox : System.Windows.Forms.TextBox, ISynchronizedInvok
     /// </summary>
     private void LoadSnapshot(EditSnapshot snapshot)
     {
-        string content = snapshot.Content;
+        string content = snapshot.get_Content();
         SetEditorText(content);
         if (snapshot.IsRestored()) 
         {

@@ -86,7 +86,7 @@ class GoalSeeker
 		this.context = this.worksheet.method_108();
 		// Snapshot of the calculation version; TryStep stops stepping once the context reports a
 		// different one.
-		this.calcVersion = this.CalcContext().method_26();
+		this.calcVersion = this.CalcContext().NextVersion();
 		this.Target.ValidateEdit(true, false, true, true);
 		this.Target.CheckSingleCell();
 		this.Source.CheckSingleCell();
@@ -216,7 +216,7 @@ class GoalSeeker
 		GoalSeeker obj = this;
 		lock (obj)
 		{
-			if (this.stopped || this.worksheet.method_158() || this.calcVersion != this.CalcContext().method_26())
+			if (this.stopped || this.worksheet.method_158() || this.calcVersion != this.CalcContext().NextVersion())
 			{
 				flag = false;
 			}

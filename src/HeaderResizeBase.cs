@@ -58,7 +58,7 @@ internal abstract class HeaderResizeBase : SheetTool
 	internal override bool CanHandle(SlotLayout args)
 	{
 		// Resizing is refused while a cell is being edited or the sheet's contents are protected.
-		if (!this.GetRangeInfo().IsEditing() && !this.GetHyperlinkWorksheet().ProtectContents)
+		if (!this.GetRangeInfo().HasActiveSession() && !this.GetHyperlinkWorksheet().ProtectContents)
 		{
 			this.hitPart = this.HitTest(args, out this.anchorOffset, out this.isHiddenBoundary);
 			return (this.hitPart != null);

@@ -46,7 +46,7 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     IRange GetCurrentSelection();
     IShapeRange GetCurrentShapeSelection();
     ICommandFactory GetCommandFactory();
-    Pattern2 GetPattern();
+    Pattern2 GetControlType();
     bool IsInCellEdit();
     IShapeHost GetShapeHost();
     bool IsReadOnly();
@@ -202,4 +202,17 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     /// A count that changes whenever the view's selection changes.
     /// </summary>
     int SelectionVersion();
+    /// <summary>
+    /// Whether the view is loading its workbook; windows are then reused and no events raised.
+    /// </summary>
+    bool IsLoading();
+    /// <summary>
+    /// Makes the view the active view of its workbook set.
+    /// </summary>
+    void Activate();
+    /// <summary>
+    /// Whether double-clicking a shape opens its explorer.
+    /// </summary>
+    void SetDoubleClickOnShape(bool value);
+    void UpdateTitleBar();
 }

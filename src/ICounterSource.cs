@@ -1,9 +1,11 @@
 /// <summary>
-/// Brackets rebuilds of calculation dependencies and reports the current iteration count.
+/// A reference count: Acquire adds a reference, Release drops one, GetCount reads the count.
 /// </summary>
 internal interface ICounterSource
 {
-    void OnCalculationDependencyRebuildStart();
-    void OnCalculationDependencyRebuildEnd();
-    uint CalculationIteration { get; }
+    void Acquire();
+
+    void Release();
+
+    uint GetCount();
 }

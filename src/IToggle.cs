@@ -3,6 +3,9 @@
 /// </summary>
 internal interface IToggle
 {
-    bool Enabled { get; set; }
+    bool IsOn();
+
+    void SetOn(bool value);
+
     void Visit(System.Action<CellSortKey> action);
 }

@@ -28,6 +28,11 @@ internal interface IWorkbookForm : ISynchronizedInvoke
     void Attach(IApplicationWindow dialogForm);
     void UpdateTitle();
     void UpdateMenus();
+    /// <summary>
+    /// Drops a file that could not be opened because it is missing from the form's list of
+    /// recent files.
+    /// </summary>
+    void RemoveRecentFile(string fileName);
     void Close();
     List<IWorkbookView> GetViews();
     void RefreshViews();

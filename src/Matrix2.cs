@@ -50,6 +50,14 @@ partial class Matrix2 {
 	internal int Columns {
 		get { return columns; }
 	}
+	/// <summary>The element at (row, column), as the indexer reads it.</summary>
+	internal double method_1(int row, int column) {
+		return this[row, column];
+	}
+	/// <summary>Sets the element at (row, column), as the indexer writes it.</summary>
+	internal void method_2(int row, int column, double value) {
+		this[row, column] = value;
+	}
 	internal int Stride {
 		get { return stride; }
 	}
@@ -125,10 +133,10 @@ partial class Matrix2 {
 		int rowCount = Rows;
 		int columnCount = Columns;
 		if (Stride == rowCount && source.Stride == rowCount) {
-			ArrayUtil.smethod_18(source.Data, source.Offset, Data, Offset, rowCount * columnCount);
+			ArrayUtil.CopyDoublesAt(source.Data, source.Offset, Data, Offset, rowCount * columnCount);
 		} else {
 			for (int i = 0; i < columnCount; i++)
-			ArrayUtil.smethod_18(source.Data, source.ColumnStartIndex(i), Data, ColumnStartIndex(i), rowCount);
+			ArrayUtil.CopyDoublesAt(source.Data, source.ColumnStartIndex(i), Data, ColumnStartIndex(i), rowCount);
 		}
 	}
 	/// <summary>
@@ -138,7 +146,7 @@ partial class Matrix2 {
 	internal void CopyBlockFrom(Matrix2 source, int firstRow, int firstColumn, int lastRow, int lastColumn) {
 		int rowCount = lastRow - firstRow + 1;
 		for (int i = firstColumn; i <= lastColumn; i++)
-			ArrayUtil.smethod_18(source.Data, source.ElementIndex(firstRow, i), Data, ColumnStartIndex(i - firstColumn), rowCount);
+			ArrayUtil.CopyDoublesAt(source.Data, source.ElementIndex(firstRow, i), Data, ColumnStartIndex(i - firstColumn), rowCount);
 	}
 	/// <summary>
 	/// Shifts every later column left by one stride-width block; the array is not shrunk, so the
@@ -146,7 +154,7 @@ partial class Matrix2 {
 	/// </summary>
 	internal void RemoveColumn(int column) {
 		if (column + 1 < Columns)
-			ArrayUtil.smethod_18(data, ColumnStartIndex(column + 1), data, ColumnStartIndex(column), (Columns - (column + 1)) * Stride);
+			ArrayUtil.CopyDoublesAt(data, ColumnStartIndex(column + 1), data, ColumnStartIndex(column), (Columns - (column + 1)) * Stride);
 		columns--;
 	}
 	internal void ApplyExp( ) {
@@ -399,13 +407,13 @@ partial class Matrix2 {
 			if (rowCount > Stride) {
 				int column = Columns;
 				while ((column = column - 1) > 0)
-					ArrayUtil.smethod_18(data, ColumnStartIndex(column), data, offset + column * rowCount, Rows);
+					ArrayUtil.CopyDoublesAt(data, ColumnStartIndex(column), data, offset + column * rowCount, Rows);
 				stride = rowCount;
 			}
 		} else {
 			double[ ] newData = new double[required];
 			for (int column = 0; column < Columns; column++)
-				ArrayUtil.smethod_18(data, ColumnStartIndex(column), newData, column * rowCount, Rows);
+				ArrayUtil.CopyDoublesAt(data, ColumnStartIndex(column), newData, column * rowCount, Rows);
 			data = newData;
 			stride = rowCount;
 			offset = 0;
@@ -646,7 +654,7 @@ partial class Matrix2 {
 		/// Copies only this permutation's own length entries from the source.
 		/// </summary>
 		internal void CopyFrom(ref Permutation source) {
-			ArrayUtil.smethod_16(source.indices, source.start, indices, start, length);
+			ArrayUtil.CopyIntsAt(source.indices, source.start, indices, start, length);
 		}
 		/// <summary>
 		/// Takes the caller's array without copying and overwrites its slice with the identity

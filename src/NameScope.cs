@@ -278,7 +278,7 @@ internal class NameScope : IDisposable
                     // A wrong password raises InvalidOperationException with a localized message.
                     // A malformed record raises IOException instead, so callers can tell the two
                     // apart.
-                    throw new InvalidOperationException(context.GetLocale().InvalidPasswordMessage);
+                    throw new InvalidOperationException(context.method_79().InvalidPasswordMessage);
                 }
             }
             return result;
@@ -445,7 +445,7 @@ internal class NameScope : IDisposable
         try
         {
             queue = new BackgroundWorkQueue();
-            openedPackage = GetFactory().OpenPackage(stream, FileMode.Open, FileAccess.Read, context.GetLocale());
+            openedPackage = GetFactory().OpenPackage(stream, FileMode.Open, FileAccess.Read, context.method_79());
             NameScope result = new NameScope(openedPackage, context, queue, stream);
             return result;
         }

@@ -395,9 +395,9 @@ internal class NumberFormat2 : IRunnable
     [System.Runtime.CompilerServices.SpecialName]
     private void SetInterned(NumberFormat2 target)
     {
-        if (cache.book.method_16())
+        if (cache.book.IsBusy())
         {
-            cache.book.method_20(this);
+            cache.book.RegisterDeferred(this);
             interned = target;
         }
     }
@@ -2932,7 +2932,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.LocaleCode:
                         if (HasDecimalOrTimeFlag())
                         {
-                            settings = context.method_64((int)tokens[i] | (int)tokens[i + 1] << 16);
+                            settings = context.GetLocaleFor((int)tokens[i] | (int)tokens[i + 1] << 16);
                         }
                         i += 2;
                         break;

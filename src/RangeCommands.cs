@@ -549,7 +549,7 @@ internal abstract partial class RangeCommands : CommandRange
 			// number. For example "+A1" becomes "=+A1". A lone "+" or "-" is never rewritten.
 			if (_inputValue.Length > 1 && (_inputValue[0] == '+' || _inputValue[0] == '-') && Range.NumberFormatType != NumberFormatType.Text) // Begins with plus or minus in a cell not formatted as text
 			{
-				var converters = new FormulaCursor(((WorkbookContext) WorkbookSet).GetLocale(), new CharBuffer(_inputValue));
+				var converters = new FormulaCursor(((WorkbookContext) WorkbookSet).method_79(), new CharBuffer(_inputValue));
 				Double dummy = 0;
 				Int32 count = 0;
 				if (!converters.TryParseNumber(ref dummy, ref count, true, false))

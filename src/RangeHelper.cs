@@ -78,7 +78,7 @@ internal class RangeHelper : ColorPalette
 
     internal static string GetValueErrorText(SpreadsheetGear.IWorkbookSet workbookSet, SpreadsheetGear.ValueError error)
     {
-        return ((WorkbookContext)workbookSet).GetLocale().ErrorText(error);
+        return ((WorkbookContext)workbookSet).method_79().ErrorText(error);
     }
 
     internal static string GetCellAddressText(SpreadsheetGear.IRange range, bool absolute)
@@ -260,7 +260,7 @@ internal class RangeHelper : ColorPalette
         {
             if (i != 0)
             {
-                text += ((WorkbookContext)workbookSet).GetLocale().ListSeparator();
+                text += ((WorkbookContext)workbookSet).method_79().ListSeparator();
             }
             text += BuildRectAddress(workbookSet, worksheet, areas.GetItem(i), external, rowAbsolute, columnAbsolute);
         }

@@ -14,9 +14,9 @@ internal abstract class RangeShapeBase : HeaderResizeBase
 		// drag left, Max(100, 136) gives 136, which is width 0.
 		int num = this.AnchorOffset() + this.GetFirstColumn();
 		num = Math.Max(num, this.AnchorOffset() - this.hitPart.GetSize());
-		num = this.GetSheetContext().ClampToClientX(num);
-		this.lineStart = new GridPoint(num, this.GetSheetContext().ClientTop());
-		this.lineEnd = new GridPoint(num, this.GetSheetContext().ClientBottom());
+		num = this.GetSheetContext().ClampX(num);
+		this.lineStart = new GridPoint(num, this.GetSheetContext().GetTop());
+		this.lineEnd = new GridPoint(num, this.GetSheetContext().GetBottom());
 	}
 
 	//---------------------------------------------------------------------------------
@@ -74,7 +74,7 @@ internal abstract class RangeShapeBase : HeaderResizeBase
 
 	internal override GridParts HitTest(SlotLayout args, out int offset, out bool hiddenBoundary)
 	{
-		return this.GetView().HitColumnDivider(this.GetHyperlinkWorksheet(), args.ReadOffsetX(), args.ReadOffsetY(), out offset, out hiddenBoundary);
+		return this.GetView().HitTestColumnHeader(this.GetHyperlinkWorksheet(), args.ReadOffsetX(), args.ReadOffsetY(), out offset, out hiddenBoundary);
 	}
 
 	[SpecialName]

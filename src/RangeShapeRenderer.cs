@@ -17,6 +17,6 @@ class RangeShapeRenderer: RangeShapeBase
     }
     private SpreadsheetGear.Windows.Forms.WorkbookView OwnerView
     {
-        get { return (SpreadsheetGear.Windows.Forms.WorkbookView)base.GetOwner(); }
+        get { return (SpreadsheetGear.Windows.Forms.WorkbookView)base.GetLockManager(); }
     }
 }

@@ -141,7 +141,7 @@ internal struct ReferenceParser
 
             cursor.Slice(out this.BookName, 0, closing);
             cursor.AdvanceBy(closing + 1);
-            var scope = context.class724_0.class1265_0.struct84_0.method_24();
+            var scope = context.calcEngine.Context.struct84_0.get_Parent();
             if (!this.Resolved && scope != null)
             {
                 var position = this.BookName.GetPosition();
@@ -153,8 +153,8 @@ internal struct ReferenceParser
                 if (isNumber)
                 {
                     bookIndex--;
-                    if (bookIndex >= 0 && bookIndex < scope.exportContext.class1246_5.Count &&
-                        scope.exportContext.class1246_5.method_0(bookIndex).method_32() &&
+                    if (bookIndex >= 0 && bookIndex < scope.exportContext.Items733.Count &&
+                        scope.exportContext.Items733.GetAt(bookIndex).HasLinkSource() &&
                         this.TryParseBangSuffix(ref cursor)) return true;
                 }
             }
@@ -240,7 +240,7 @@ internal struct ReferenceParser
         {
             // When the context flag is set, absolute ($) markers are dropped from the parsed
             // range.
-            if (context.bool_12) this.struct96_0.ClearAllPinnedAndMarked();
+            if (context.userFlag) this.struct96_0.ClearAllPinnedAndMarked();
 
             if (this.struct96_0.IsDirty()) return this.Resolved ? FunctionKind.Area3D : FunctionKind.Area;
 
@@ -303,14 +303,14 @@ internal struct ReferenceParser
             result = workbook.method_101(this.BookName, false);
             if (result == null) return null;
 
-            workbook.class1348_0.class724_0.struct89_0.method_1(result);
+            workbook.owningSet.calcEngine.struct89_0.method_1(result);
             if (!this.FirstSheet.IsEnd())
             {
-                first = result.method_25(this.FirstSheet);
+                first = result.FindSheetLink(this.FirstSheet);
                 if (first == null) return null;
                 if (!this.LastSheet.IsEnd())
                 {
-                    last = result.method_25(this.LastSheet);
+                    last = result.FindSheetLink(this.LastSheet);
                     if (last == null)
                     {
                         first = null;
@@ -325,17 +325,17 @@ internal struct ReferenceParser
         }
         else
         {
-            result = workbook.class1348_0.class724_0.class1265_0.struct84_0.method_22();
+            result = workbook.owningSet.calcEngine.Context.struct84_0.get_Context();
             if (result == null)
             {
                 result = workbook.method_102(false);
-                workbook.class1348_0.class724_0.struct89_0.method_1(result);
+                workbook.owningSet.calcEngine.struct89_0.method_1(result);
             }
 
-            first = result.method_25(this.FirstSheet);
+            first = result.FindSheetLink(this.FirstSheet);
             if (first != null)
             {
-                last = this.LastSheet.GetEnd() == 0 ? first : result.method_25(this.LastSheet);
+                last = this.LastSheet.GetEnd() == 0 ? first : result.FindSheetLink(this.LastSheet);
                 if (last == null)
                 {
                     first = null;
@@ -351,7 +351,7 @@ internal struct ReferenceParser
                 result = workbook.method_101(this.FirstSheet, false);
                 if (result == null) return null;
 
-                workbook.class1348_0.class724_0.struct89_0.method_1(result);
+                workbook.owningSet.calcEngine.struct89_0.method_1(result);
             }
         }
 

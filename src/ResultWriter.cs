@@ -248,10 +248,10 @@ internal partial class FormulaNodes
 				}
 				return;
 			case ArgumentKind.CellRef:
-				CellRange.ClearAll(ref state);
+				CellRange.PushValues(ref state);
 				return;
 			case ArgumentKind.CellRangeRef:
-				Cells.ClearAll(ref state);
+				Cells.PushValues(ref state);
 				return;
 			case ArgumentKind.NameRef:
 				state.WriteArray(NameRangeValue.Data(), NameRangeValue.ElementCount());
@@ -551,7 +551,7 @@ internal partial class FormulaNodes
 				if (method_4()) 
 				{
 					CellRange.Resize(1, 1);
-					CellRange.method_2(0).method_1(method_0());
+					CellRange.GetCell(0).method_1(method_0());
 					item.ClearSheet();
 				}
 				// When the grid would overflow the limit, the longer side is cut so the remaining
@@ -625,19 +625,19 @@ internal partial class FormulaNodes
 			switch (GetKind())
 			{
 				case ArgumentKind.Empty2:
-					EnsureCellGrid(1, 1).method_3(0, 0).method_39();
+					EnsureCellGrid(1, 1).GetCell(0, 0).method_39();
 					return;
 
 				case ArgumentKind.Number2:
-					EnsureCellGrid(1, 1).method_3(0, 0).method_15(NumericValue);
+					EnsureCellGrid(1, 1).GetCell(0, 0).SetNumber(NumericValue);
 					return;
 
 				case ArgumentKind.Name2:
-					EnsureCellGrid(1, 1).method_3(0, 0).method_47(ref struct98_0);
+					EnsureCellGrid(1, 1).GetCell(0, 0).method_47(ref struct98_0);
 					return;
 
 				case ArgumentKind.Boolean:
-					EnsureCellGrid(1, 1).method_3(0, 0).method_13(LogicalValue);
+					EnsureCellGrid(1, 1).GetCell(0, 0).method_13(LogicalValue);
 					return;
 
 				case ArgumentKind.ErrorValue:
@@ -646,13 +646,13 @@ internal partial class FormulaNodes
 
 				case ArgumentKind.SheetCell:
 					RunStore cellStore = ResolveCell(ref state);
-					ResultSink cellTarget = EnsureCellGrid(1, 1).method_3(0, 0);
+					ResultSink cellTarget = EnsureCellGrid(1, 1).GetCell(0, 0);
 					cellStore.method_82(ref state, cellTarget);
 					return;
 
 				case ArgumentKind.Union2:
 					RunStore errorStore = ResolveErrorReference(ref state);
-					ResultSink errorTarget = EnsureCellGrid(1, 1).method_3(0, 0);
+					ResultSink errorTarget = EnsureCellGrid(1, 1).GetCell(0, 0);
 					errorStore.method_82(ref state, errorTarget);
 					return;
 

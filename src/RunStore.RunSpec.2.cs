@@ -249,7 +249,7 @@ internal partial class RunStore
 		private void AppendValueText(RunStore store, int position, ref CharBuffer text)
 		{
 			int index = this.dataOffset + (position - this.startIndex);
-			CalculationSettings settings = store.Tables().GetLocale();
+			CalculationSettings settings = store.Tables().method_79();
 			switch (this.Kind)
 			{
 				case RunStore.RunKind.Number:

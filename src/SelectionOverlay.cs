@@ -89,9 +89,9 @@ internal class SelectionOverlay : UIElement.ElementBase
 		if (showColumnBand)
 		{
 			this.columnBand.SetX(columnX);
-			this.columnBand.SetY(this.sheetContext.GetContentTop());
+			this.columnBand.SetY(this.sheetContext.GetTop());
 			this.columnBand.SetWidth(5);
-			this.columnBand.SetHeight(this.sheetContext.GetContentHeight());
+			this.columnBand.SetHeight(this.sheetContext.GetHeight());
 		}
 		else
 		{
@@ -99,9 +99,9 @@ internal class SelectionOverlay : UIElement.ElementBase
 		}
 		if (showRowBand)
 		{
-			this.rowBand.SetX(this.sheetContext.GetContentLeft());
+			this.rowBand.SetX(this.sheetContext.GetLeft());
 			this.rowBand.SetY(rowY);
-			this.rowBand.SetWidth(this.sheetContext.GetContentWidth());
+			this.rowBand.SetWidth(this.sheetContext.GetWidth());
 			this.rowBand.SetHeight(5);
 		}
 		else
@@ -120,18 +120,18 @@ internal class SelectionOverlay : UIElement.ElementBase
 		if (pendingKind == Track.Stale)
 		{
 			RenderContext context = pendingState.PendingTarget();
-			base.BeginUpdate(context, true);
-			this.ClearOverlay();
-			// During live drag each band is drawn as one dashed line running to the client-area
-			// edge, and the shaded fill is skipped.
-			bool singleLine = this.sheetContext.IsLiveDrag();
+			base.CompleteFrom(context, true);
+			this.Reset();
+			// With frozen panes each band is drawn as one dashed line running to the view's edge,
+			// and the shaded fill is skipped.
+			bool singleLine = this.sheetContext.IsFrozen();
 			if (this.IsRowBandEmpty())
 			{
 				int left = this.rowBand.GetX();
 				int top = this.rowBand.GetY();
 				if (singleLine)
 				{
-					int right = this.sheetContext.GetClientArea().GetRight();
+					int right = this.sheetContext.GetBounds().GetRight();
 					LineStyle2 liveLine = context.GetLineForKind(FillMode2.Dashed);
 					this.lineRenderer.AddElement(context, liveLine, left, top, right, top);
 				}
@@ -150,7 +150,7 @@ internal class SelectionOverlay : UIElement.ElementBase
 				int top = this.columnBand.GetY();
 				if (singleLine)
 				{
-					int bottom = this.sheetContext.GetClientArea().GetBottom();
+					int bottom = this.sheetContext.GetBounds().GetBottom();
 					LineStyle2 liveLine = context.GetLineForKind(FillMode2.Dashed);
 					this.lineRenderer.AddElement(context, liveLine, left, top, left, bottom);
 				}
@@ -181,18 +181,18 @@ internal class SelectionOverlay : UIElement.ElementBase
 				LineStyle2 pointLine = context.GetLineForKind(FillMode2.Dotted);
 				this.lineRenderer.AddFromPoints(context, pointLine, this.startPoint, this.endPoint);
 			}
-			this.RemoveOverlay(context, SortOrder2.Ascending);
-			base.EndUpdate(context, true);
+			this.Remove(context, SortOrder2.Ascending);
+			base.DetachFrom(context, true);
 		}
 	}
 
-	internal override void ClearOverlay()
+	internal override void Reset()
 	{
 		this.fillElements.Reset(0);
 		this.lineRenderer.Reset(0);
 	}
 
-	internal override void RemoveOverlay(RenderContext context, SortOrder2 order)
+	internal override void Remove(RenderContext context, SortOrder2 order)
 	{
 		this.fillElements.RemoveUIElements(context, SortOrder2.Ascending);
 		this.lineRenderer.RemoveUIElements(context, SortOrder2.Ascending);

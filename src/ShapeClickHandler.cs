@@ -8,19 +8,19 @@ class ShapeClickHandler : ChartHandle
     {
 
     }
-    internal override void OnShapeClick(SlotLayout point)
+    internal override void OnPointerDown(SlotLayout point)
     {
         // Base handling runs first, so the selection check below sees its effects.
-        base.OnShapeClick(point);
+        base.OnPointerDown(point);
         // Only a shape that is not selected reports the click to the view.
         if (!this.IsShapeSelected())
         {
             this.RaiseShapeAction(ShapeActionType.Click);
         }
     }
-    internal override void OnShapeDoubleClick(SlotLayout point)
+    internal override void OnPointerUp(SlotLayout point)
     {
-        base.OnShapeDoubleClick(point);
+        base.OnPointerUp(point);
         if (!this.IsShapeSelected())
         {
             this.RaiseShapeAction(ShapeActionType.DoubleClick);
@@ -34,6 +34,6 @@ class ShapeClickHandler : ChartHandle
     private WorkbookView OwnerView
     {
         // Throws InvalidCastException if the owner is not a WorkbookView.
-        get { return (WorkbookView)base.GetOwner(); }
+        get { return (WorkbookView)base.GetLockManager(); }
     }
 }

@@ -29,7 +29,7 @@ internal abstract class ShapeContainerBase : SheetTool
 	{
 		base.TryGetChildTool(args, out nextTool);
 
-		if (this.IsSelectionActive() && !this.GetRangeInfo().IsEditing())
+		if (this.IsSelectionActive() && !this.GetRangeInfo().HasActiveSession())
 		{
 			// Both are cleared on each press, and at most one is set from the hit point. A level
 			// takes precedence over a button.

@@ -140,7 +140,7 @@ internal abstract class ShapeEditor : EditSession
                     {
                         HAlign hAlign = this.GetHorizontalAlign();
                         VAlign vAlign = this.GetVerticalAlign();
-                        IntRectangle clip = shapeBase.GetContainer().GetBounds();
+                        IntRectangle clip = new IntRectangle(shapeBase.GetContainer().GetBoundsLeft(), shapeBase.GetContainer().GetBoundsTop(), shapeBase.GetContainer().GetBoundsRight(), shapeBase.GetContainer().GetBoundsBottom());
                         IntRectangle bounds = shapeBase.GetBounds();
                         int clipLeft = clip.GetX();
                         int clipTop = clip.GetY();
@@ -233,7 +233,7 @@ internal abstract class ShapeEditor : EditSession
 
     internal override bool Begin(EditSession.EditSessionState state)
     {
-        if (state.CanModify())
+        if (state.IsEditable())
         {
             this.SetSession(state);
             this.SetMode(EditMode.Edit);
@@ -319,12 +319,12 @@ internal abstract class ShapeEditor : EditSession
 
     private void SetMode(EditMode mode)
     {
-        if (this.enum27_0 != mode)
+        if (this.editMode != mode)
         {
             // The activity state is captured before the change, so method_22 fires only when the
             // switch actually changes it.
             bool wasActive = base.HasState();
-            switch (this.enum27_0 = mode)
+            switch (this.editMode = mode)
             {
             case EditMode.Ready:
                 this.ResetControl();

@@ -183,7 +183,7 @@ internal abstract class ShapeEditorBase : ICellView
 	/// </summary>
 	internal void RefreshSelection()
 	{
-		if (this.ViewContext().GetRefreshState().IsDirty())
+		if (this.ViewContext().GetRefreshState().HasOptionSix())
 		{
 			shapeLayout.Clear(false);
 			IShapeRange shapeRange = this.ShapeRange();
@@ -191,7 +191,7 @@ internal abstract class ShapeEditorBase : ICellView
 			{
 				shapeLayout.AddRange(shapeRange);
 			}
-			this.ViewContext().GetRefreshState().Reset(DirtyFlags.ShapeSelection);
+			this.ViewContext().GetRefreshState().RemoveOptions(DirtyFlags.flag_6);
 		}
 	}
 
@@ -385,7 +385,7 @@ internal abstract class ShapeEditorBase : ICellView
 		IShapeRange shapeRange = this.SelectedShapeRange();
 		if (this.ShapeHost().MoveShapes(shapeRange, this.recordedShapes, left, top, right, bottom, region))
 		{
-			this.WorkbookCommands().Invalidate(IntRectangle.Empty, Lane.Middle, Targets.Shapes);
+			this.WorkbookCommands().InvalidateRegion(IntRectangle.Empty, Lane.Middle, Targets.Shapes);
 		}
 	}
 
@@ -435,7 +435,7 @@ internal abstract class ShapeEditorBase : ICellView
 	[System.Runtime.CompilerServices.SpecialName]
 	private ShapeBase ChartHandleShape()
 	{
-		return this.ChartHandle().GetTargetShape();
+		return this.ChartHandle().GetCurrentWrapper();
 	}
 
 	/// <summary>
@@ -472,7 +472,7 @@ internal abstract class ShapeEditorBase : ICellView
 			ChartShape chartShape = this.GetHandleChart();
 			bool flag4 = layout.IsSingle();
 			// An active chart keeps the chart tool only while the selection is not a single shape.
-			if (chartShape.IsChartActive() && !flag4)
+			if (chartShape.GetChartModel() != null && !flag4)
 			{
 				tool = chartTool;
 				return true;

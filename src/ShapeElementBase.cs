@@ -62,9 +62,9 @@ internal abstract class ShapeElementBase : SheetTool
 		if (!this.IsSelectionActive() && !this.IsInEditMode())
 			return;
 
-		if (!this.GetRangeInfo().IsReferenceMode())
+		if (!this.GetRangeInfo().CanCommit())
 		{
-			if (this.GetRangeInfo().AllowsFillDrag())
+			if (this.GetRangeInfo().CanNavigateAway())
 			{
 				this.isDragging = true;
 				this.ResetFillStates();
@@ -113,7 +113,7 @@ internal abstract class ShapeElementBase : SheetTool
 			// Every pane's drag range is cleared before the fill runs, so no pane still shows the
 			// drag outline if the command fails.
 			this.ResetFillStates();
-			this.ExecuteCommandWithOptions(Targets.Cells, DirtyFlags.Selection);
+			this.ExecuteCommandWithOptions(Targets.Cells, DirtyFlags.flag_8);
 
 			// The new selection is applied only when the fill command reports success.
 			if (this.ExecuteFill(array, item))
@@ -121,8 +121,8 @@ internal abstract class ShapeElementBase : SheetTool
 				IRange sourceRange = RangeHelper.GetRectRange(this.GetWorksheet(), item);
 				IWorksheetWindowInfo info = this.GetSheetContext().ActiveWindowInfo();
 				info.SetSelection(sourceRange, info.ActiveCell, info.ActiveCellAreaIndex);
-				this.GetCellEditor().Invalidate();
-				this.ExecuteCommandWithOptions(Targets.Cells | Targets.Shapes, DirtyFlags.Selection);
+				this.GetCellEditor().DeferRefresh();
+				this.ExecuteCommandWithOptions(Targets.Cells | Targets.Shapes, DirtyFlags.flag_8);
 			}
 
 			this.isDragging = false;
@@ -142,7 +142,7 @@ internal abstract class ShapeElementBase : SheetTool
 		{
 			Command command = null;
 
-			if (this.GetActiveValidator().IsAlternateMode())
+			if (this.GetActiveValidator().HasFilterApplied)
 			{
 				if (!this.IsRangeLocked())
 				{
@@ -227,7 +227,7 @@ internal abstract class ShapeElementBase : SheetTool
 			CellRange array	= item;
 
 			IntRectangle cellBounds;
-			CellPosition cell = this.GetPrimaryLayout().GetGrid().GetCellBoundsAt(this.GetVisibleRowCount(), this.GetVisibleColumnCount(), out cellBounds);
+			CellPosition cell = this.GetPrimaryLayout().GetRangeView().GetCellAt(this.GetVisibleRowCount(), this.GetVisibleColumnCount(), out cellBounds);
 			int num			= cell.Row();
 			int num2		= cell.Column();
 
@@ -313,7 +313,7 @@ internal abstract class ShapeElementBase : SheetTool
 
 			// Repaint only when some pane's drag range actually changed.
 			if (this.SetFillRange(array))
-				this.ExecuteCommandWithOptions(Targets.Cells | Targets.Shapes, DirtyFlags.Selection);
+				this.ExecuteCommandWithOptions(Targets.Cells | Targets.Shapes, DirtyFlags.flag_8);
 		}
 		finally
 		{

@@ -30,7 +30,7 @@ internal abstract class ShapeInputHandler : WorkbookCommandHandler
 			{
 			case Key.Back:
 			case Key.Delete:
-				if (GetValidator().CanUseShapeSelection())
+				if (GetValidator().CanUseShapeSelection)
 				{
 					Command command = new ShapeRangeCommand.ClearShapesCommand(GetShapeRange());
 					RunCommand(command, true);
@@ -38,7 +38,7 @@ internal abstract class ShapeInputHandler : WorkbookCommandHandler
 				}
 				break;
 			case Key.D:
-				if (IsObjectSelected() && !IsEditing() && GetValidator().CanUseShapeSelection())
+				if (IsObjectSelected() && !IsEditing() && GetValidator().CanUseShapeSelection)
 				{
 					result = true;
 				}

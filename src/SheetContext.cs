@@ -1106,7 +1106,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         this.hitPane = this.EnsurePanesLaid().FindPaneAt(args.ReadOffsetX(), args.ReadOffsetY(), false, false);
         if (this.hitPane != null)
         {
-            InteractionTool tool = this.SheetView().ResolveHandle(this.hitPane.GetElementHost(), args);
+            InteractionTool tool = this.SheetView().ResolveHandle(this.hitPane.GetHitTestContext(), args);
             if (tool != null)
             {
                 return tool;
@@ -1255,7 +1255,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             {
                 this.Invalidate(DirtyFlags.flag_9 | DirtyFlags.flag_10);
             }
-            if (calcState.HasExtendedFlags() && pane.GetElementHost().HasChart())
+            if (calcState.HasExtendedFlags() && pane.GetHitTestContext().HasChart())
             {
                 this.Invalidate(DirtyFlags.flag_9);
             }
@@ -1274,7 +1274,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         for (int i = 0; i < this.paneList.Count; i++)
         {
             CellHitInfo pane = this.paneList[i];
-            ShapeBase.ShapeContainer container = pane.GetElementHost();
+            ShapeBase.ShapeContainer container = pane.GetHitTestContext();
             if (container.HasFormControl())
             {
                 pane.GetSurfaceInfo().AddSecondaryFlags(ViewFlags.Grid);
@@ -1582,7 +1582,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             }
             if (rowHeaderColumn)
             {
-                if (!headers.GetEnd())
+                if (!headers.HasAltSpan())
                 {
                     throw new InvalidOperationException("Row header must be visible.");
                 }
@@ -1923,7 +1923,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             for (int i = 0; i < this.paneList.Count; i++)
             {
                 CellHitInfo pane = this.paneList[i];
-                if (pane.GetLayout().GetEnd())
+                if (pane.GetLayout().HasAltSpan())
                 {
                     if (pane.GetSurfaceInfo().HasSecondaryAxis())
                     {
@@ -2193,7 +2193,7 @@ List<RecordedShape> IShapeEditor.RecordShapes(IShapeRange shapes)
 		Worksheet2.ColumnOutline window = (Worksheet2.ColumnOutline)this.ActiveWindowInfo();
 		CellHitInfo pane = this.CurrentPane();
 		GridLayout layout = pane.GetRangeView();
-		ShapeBase.ShapeContainer container = pane.GetElementHost();
+		ShapeBase.ShapeContainer container = pane.GetHitTestContext();
 		int firstRow = layout.GetStartRow();
 		int firstColumn = layout.GetStartColumn();
 		for (int i = 0; i < shapes.Count; i++)
@@ -2253,7 +2253,7 @@ bool IShapeEditor.MoveShapes(IShapeRange shapes, List<RecordedShape> recorded, i
 		Worksheet2.ColumnOutline window = (Worksheet2.ColumnOutline)this.ActiveWindowInfo();
 		CellHitInfo pane = this.CurrentPane();
 		GridLayout layout = pane.GetRangeView();
-		ShapeBase.ShapeContainer container = pane.GetElementHost();
+		ShapeBase.ShapeContainer container = pane.GetHitTestContext();
 		// When region is empty, the offsets are clamped so that no shape is dragged above or left
 		// of the sheet origin. minTop is the pane's content top minus the pixel height of the rows
 		// scrolled out of view. For example, a content top of 20 with 300 px of hidden rows gives

@@ -397,7 +397,7 @@ internal abstract class SheetInputHandler
 						}
 					}
 				}
-				else if (this.Selection().ProcessRows(true, (args.ReadLastIndex() < 0) ? ScrollMode.Step : ScrollMode.None, false, ArrayUtil.SafeAbs(args.ReadLastIndex() / 40)))
+				else if (this.Selection().ProcessRows(true, (args.ReadLastIndex() < 0) ? ScrollControllerBase.ScrollMode.Step : ScrollControllerBase.ScrollMode.None, false, ArrayUtil.SafeAbs(args.ReadLastIndex() / 40)))
 				{
 					args.WriteEnabled(true);
 				}

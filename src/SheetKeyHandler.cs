@@ -56,7 +56,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.R:
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_32())
+              if (this.GetValidator().CanCopySelectionRange)
               {
                 Command command = new RangeCommands.InsertRangeCommand(this.GetActiveRange());
                 this.RunCommand(command, true);
@@ -90,13 +90,13 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.U:
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_37())
+              if (this.GetValidator().CanEditSelectionContents)
               {
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
                 // Toggles underline from the selected range's current state. Only Single switches
                 // to None; any other style, such as Double or None, becomes Single. The new value
                 // is then applied to the active range.
-                command.method_4().method_10(
+                command.GetFontOptions().SetUnderline(
                   this.GetSelectedRange().Font.Underline == SpreadsheetGear.UnderlineStyle.Single ?
                   SpreadsheetGear.UnderlineStyle.None :
                   SpreadsheetGear.UnderlineStyle.Single
@@ -110,12 +110,12 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.B:
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_37())
+              if (this.GetValidator().CanEditSelectionContents)
               {
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
                 // Bold and italic are toggled the same way. The new value is the negation of the
                 // selected range's current flag and is written to the active range.
-                command.method_4().method_4(!this.GetSelectedRange().Font.Bold);
+                command.GetFontOptions().SetBold(!this.GetSelectedRange().Font.Bold);
                 this.RunCommand(command, true);
                 return true;
               }
@@ -124,7 +124,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.D:    // Ctrl + D
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_32())
+              if (this.GetValidator().CanCopySelectionRange)
               {
                 Command command = new RangeCommands.DeleteRangeCommand(this.GetActiveRange());
                 this.RunCommand(command, true);
@@ -135,7 +135,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.F:    // Ctrl + F -> Find
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_32())
+              if (this.GetValidator().CanCopySelectionRange)
               {
                 // Find and Replace both look for the same pane by name. Find calls Refresh and
                 // Replace calls Reset. If the pane is absent, the key stays unhandled.
@@ -151,7 +151,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.H:    // Ctrl + H -> Replace
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_32())
+              if (this.GetValidator().CanCopySelectionRange)
               {
                 IRefreshable findDlg = this.FindPane("FindReplaceDialog") as IRefreshable;
                 if (findDlg != null)
@@ -165,10 +165,10 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.I:
             if (this.IsObjectSelected() && !this.IsEditing())
             {
-              if (this.GetValidator().method_37())
+              if (this.GetValidator().CanEditSelectionContents)
               {
                 RangeCommands.CellFontCommand command = new RangeCommands.CellFontCommand(this.GetActiveRange());
-                command.method_4().method_5(!this.GetSelectedRange().Font.Italic);
+                command.GetFontOptions().SetItalic(!this.GetSelectedRange().Font.Italic);
                 this.RunCommand(command, true);
                 return true;
               }
@@ -177,7 +177,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           case Key.Delete:   // Del -> Clear Contents
             // Unlike the letter shortcuts, Delete does not check IsObjectSelected. It clears
             // contents whenever the sheet is not editing and the validator allows it.
-            if (!this.IsEditing() && this.GetValidator().method_32())
+            if (!this.IsEditing() && this.GetValidator().CanCopySelectionRange)
             {
               Command command = this.GetCommandManager().CreateCommandClearContents(this.GetActiveRange());
               this.RunCommand(command, true);
@@ -219,7 +219,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
             }
             break;
           case Key.F5:
-            if (!this.IsLocked() && !this.IsObjectSelected() && this.IsEditing() && this.GetWorkbook().AllowEditCommands && this.GetValidator().method_32() && this.FindPane("FindReplaceDialog") != null)
+            if (!this.IsLocked() && !this.IsObjectSelected() && this.IsEditing() && this.GetWorkbook().AllowEditCommands && this.GetValidator().CanCopySelectionRange && this.FindPane("FindReplaceDialog") != null)
             {
               return true;
             }
@@ -659,15 +659,15 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         case Key.L:    // Ctrl + L
           if(this.IsObjectSelected())
           {
-            if (this.IsEditing() && !this.IsLocked() && (this.GetValidator().method_18() || this.GetValidator().method_20()))
+            if (this.IsEditing() && !this.IsLocked() && (this.GetValidator().CanInsertAutoFilter || this.GetValidator().CanReapplyAutoFilter))
             {
-              Command command = new RangeCommands.InsertLinkCommand(this.GetActiveRange(), this.GetValidator().method_18());
+              Command command = new RangeCommands.InsertLinkCommand(this.GetActiveRange(), this.GetValidator().CanInsertAutoFilter);
               this.RunCommand(command, true);
               handled = true;
             }
-            else if (this.IsLocked() && !this.IsEditing() && this.GetValidator().method_21())
+            else if (this.IsLocked() && !this.IsEditing() && this.GetValidator().CanClearFilter)
             {
-              Command command = new RangeCommands.RemoveLinkCommand(this.GetValidator().method_72(), true);
+              Command command = new RangeCommands.RemoveLinkCommand(this.GetValidator().SelectionRange, true);
               this.RunCommand(command, true);
               handled = true;
             }

@@ -147,7 +147,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			int visibleCount = (!vertical) ? layout.GetColumnTrack().GetCount() : layout.GetRowTrack().GetCount();
 			if (visibleCount > 0)
 			{
-				IRange usedRange = this.GetSheet().WorksheetHost().method_104();
+				IRange usedRange = this.GetSheet().WorksheetHost().UsedRange;
 				int position;
 				int last;
 				int minimum;

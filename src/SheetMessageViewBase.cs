@@ -37,7 +37,7 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 
 	internal override void PrepareLayout(PendingState state)
 	{
-		this.Invalidate();
+		this.DropSheetFlags();
 	}
 
 	internal override WorkbookCommandHandler GetCommandHandler()
@@ -56,13 +56,13 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 
 	internal override void Invalidate(DirtyFlags flags)
 	{
-		this.GetRefreshState().Apply(flags);
-		this.Invalidate();
+		this.GetRefreshState().AddOptions(flags);
+		this.DropSheetFlags();
 	}
 
 	internal override void ResetState()
 	{
-		this.Invalidate(DirtyFlags.Full);
+		this.Invalidate(DirtyFlags.flag_3 | DirtyFlags.flag_7);
 	}
 
 	internal override void UpdateEditState()
@@ -86,7 +86,7 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 			this.messageElement.set_Content(this.MessageText());
 			this.messageElement.Place(this.GetLeft(), this.GetTop(), this.GetWidth(), this.GetHeight());
 			this.messageElement.PrepareForVisit(context);
-			this.messageElement.Render(context, border, null);
+			this.messageElement.PaintWith(context, border, null);
 		}
 	}
 
@@ -111,11 +111,11 @@ internal abstract class SheetMessageViewBase : ChartElementBase
 	}
 
 	/// <summary>
-	/// Resets the bounds, paint and shape-selection dirty flags after every update or selection
-	/// change.
+	/// A message view has no layout, cell selection or shape selection, so the relayout (flag_2)
+	/// and the two selection-reload flags (flag_5, flag_6) are dropped after every update.
 	/// </summary>
-	private void Invalidate()
+	private void DropSheetFlags()
 	{
-		this.GetRefreshState().Reset(DirtyFlags.Bounds | DirtyFlags.Paint | DirtyFlags.ShapeSelection);
+		this.GetRefreshState().RemoveOptions(DirtyFlags.flag_2 | DirtyFlags.flag_5 | DirtyFlags.flag_6);
 	}
 }

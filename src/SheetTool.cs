@@ -29,7 +29,7 @@ internal abstract class SheetTool : InteractionTool
 	internal override bool IsSuspended()
 	{
 		// Suspended exactly while the sheet context is inactive.
-		return !this.GetSheetContext().IsActive();
+		return !this.GetSheetContext().RequiresRefresh();
 	}
 
 	internal override void TryGetChildTool(SlotLayout A_0, out InteractionTool A_1)
@@ -43,7 +43,7 @@ internal abstract class SheetTool : InteractionTool
 	[System.Runtime.CompilerServices.SpecialName]
 	internal RangeIndex GetWorksheetTools()
 	{
-		return this.GetSheetContext().GetRangeIndex();
+		return this.GetSheetContext().SelectionRanges();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -63,13 +63,13 @@ internal abstract class SheetTool : InteractionTool
 	[System.Runtime.CompilerServices.SpecialName]
 	internal CellHitInfo GetPrimaryLayout()
 	{
-		return this.GetSheetContext().PrimaryPane();
+		return this.GetSheetContext().EffectivePane();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal CellHitInfo GetSecondaryLayout()
 	{
-		return this.GetSheetContext().SecondaryPane();
+		return this.GetSheetContext().HitPaneOrDefault();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -81,7 +81,7 @@ internal abstract class SheetTool : InteractionTool
 	[System.Runtime.CompilerServices.SpecialName]
 	internal IRange GetRange()
 	{
-		return this.GetSheetContext().Range();
+		return this.GetSheetContext().SelectionRange();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -99,25 +99,25 @@ internal abstract class SheetTool : InteractionTool
 	[System.Runtime.CompilerServices.SpecialName]
 	internal ShapeEditorBase GetObjectLayer()
 	{
-		return this.GetSheetContext().ShapeEditor();
+		return this.GetSheetContext().SheetView();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal ActiveSheetInfo GetHyperlink()
 	{
-		return this.GetSheetContext().ActiveSheetInfo();
+		return this.GetSheetContext().GetSheetInfo();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal IWorksheet GetWorksheet()
 	{
-		return this.GetSheetContext().Worksheet();
+		return this.GetSheetContext().ActiveWorksheet();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Worksheet2 GetSelectionPolicy()
 	{
-		return this.GetSheetContext().WorksheetImpl();
+		return this.GetSheetContext().WorksheetHost();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -135,12 +135,12 @@ internal abstract class SheetTool : InteractionTool
 
 	internal ViewMetrics GetWorkbookHandle()
 	{
-		return this.GetSheetContext().ViewMetrics();
+		return this.GetSheetContext().BeginMetrics();
 	}
 
 	internal void Refresh()
 	{
-		this.GetSheetContext().Refresh();
+		this.GetSheetContext().EndMetrics();
 	}
 
 	internal SheetTool(SheetInputHandler A_0, SheetContext A_1) : base(A_0)

@@ -50,7 +50,7 @@ internal abstract class ThresholdDragTool : InteractionTool
 	internal void CommitDrag()
 	{
 		this.GetLayer().OnSelectionIdle();
-		this.GetShapeContainer().EndDrag();
+		this.GetShapeContainer().ClearPending();
 		this.dragPending = false;
 	}
 

@@ -19,7 +19,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 		// throws if that call returns.
 		if (index >= base.Count)
 		{
-			context.method_28();
+			context.ThrowCorruptStream();
 		}
 		return base[index];
 	}
@@ -31,15 +31,15 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 	[SpecialName]
 	internal void SetAt(int index, T item)
 	{
-		((ICounterSource)item).imethod_0();
-		((ICounterSource)this[index]).imethod_1();
+		((ICounterSource)item).Acquire();
+		((ICounterSource)this[index]).Release();
 		base[index] = item;
 	}
 
 	internal void AddAndInit(T item)
 	{
 		base.Add(item);
-		((ICounterSource)item).imethod_0();
+		((ICounterSource)item).Acquire();
 	}
 
 	/// <summary>
@@ -56,7 +56,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 		int count = base.Count;
 		for (int i = 0; i < count; i++)
 		{
-			((ICounterSource)GetAt(i)).imethod_1();
+			((ICounterSource)GetAt(i)).Release();
 		}
 	}
 }

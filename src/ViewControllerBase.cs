@@ -100,7 +100,7 @@ internal abstract class ViewControllerBase
                 if (workbook != null)
                 {
                     Workbook2 workbookImpl = (Workbook2)workbook;
-                    metrics = workbookImpl.class1348_0.method_63(metrics, workbookImpl, false, 100);
+                    metrics = workbookImpl.owningSet.GetFormulaCache(metrics, workbookImpl, false, 100);
                 }
             }
             return metrics;
@@ -442,8 +442,10 @@ internal abstract class ViewControllerBase
                                 if (shape.Type == ShapeType.Comment)
                                 {
                                     ShapeNote note = shape.Note;
-                                    int row = note.method_55();
-                                    int column = note.method_53();
+                                    // The note's position accessors carry each other's names:
+                                    // GetColumn reads the row and GetRow the column.
+                                    int row = note.GetColumn();
+                                    int column = note.GetRow();
                                     InvalidateCells(shapes.Worksheet, row, column, row, column, false, false, false);
                                 }
                             }

@@ -419,7 +419,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		if (notifier != null)
 		{
 			bool cancel = false;
-			notifier.imethod_15(this, ref cancel);
+			notifier.OnWorkbookClosing(this, ref cancel);
 			if (cancel)
 				return;
 		}
@@ -468,7 +468,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		EnsureNotClosed();
 
 		this.owningSet.struct98_2.method_56(reference);
-		FormulaCursor cursor = new FormulaCursor(this.owningSet.GetLocale(), this.owningSet.struct98_2);
+		FormulaCursor cursor = new FormulaCursor(this.owningSet.method_79(), this.owningSet.struct98_2);
 		FormulaNodes.FormulaNode node = null;
 		try
 		{
@@ -549,7 +549,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		isSaved = true;
 		if (notifier != null)
 		{
-			notifier.imethod_17(this);
+			notifier.OnWorkbookActivated(this);
 		}
 	}
 
@@ -793,7 +793,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal CalculationSettings GetCalcSettings()
 	{
-		return owningSet.GetLocale();
+		return owningSet.method_79();
 	}
 
 	internal long GetCachedSize()
@@ -908,7 +908,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		sheet.Select();
 		if (index < sheetCount)
 		{
-			owningSet.method_53(this, index);
+			owningSet.CopyStateToWorkbooks(this, index);
 		}
 		return sheet;
 	}
@@ -944,7 +944,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void ThrowIfStructureProtected()
 	{
 		if (ProtectStructure)
-			throw new InvalidOperationException(owningSet.GetLocale().StructureProtectedMessage);
+			throw new InvalidOperationException(owningSet.method_79().StructureProtectedMessage);
 	}
 
 	internal void SelectNextSheet()
@@ -960,7 +960,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void Dispose2()
 	{
 		InvalidateWorksheetCache();
-		owningSet.method_73(this);
+		owningSet.CopyWindowStateToWorkbooks(this);
 		for (int index = 0; index < sheetCount; ++index)
 			sheetArray[index].ClearAll();
 		names.method_24();
@@ -977,7 +977,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		colors = null;
 		names = null;
 		if (notifier != null)
-			notifier.imethod_16(this);
+			notifier.OnWorkbookClosed(this);
 	}
 
 	internal bool IsOwnedBy(Worksheet2 sheet)
@@ -1009,7 +1009,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			sheet.ResetContent();
 			UnregisterSheet(sheet);
 		}
-		owningSet.method_55(this, first, last);
+		owningSet.ShiftReferencesInWorkbooks(this, first, last);
 		names.method_22(first, last);
 		int source = last + 1;
 		for (int index = first; index < sheetCount; ++index)
@@ -1088,7 +1088,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal bool FindSheetByReference(CharBuffer name, bool exact)
 	{
-		FormulaCursor cursor = new FormulaCursor(owningSet.GetLocale(), name);
+		FormulaCursor cursor = new FormulaCursor(owningSet.method_79(), name);
 		return FindSheetByStruct(cursor, exact);
 	}
 
@@ -1152,7 +1152,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal static bool BufferMatchesPath(WorkbookContext context, CharBuffer name, CharBuffer path, bool exact)
 	{
-		return Workbook2.CursorMatchesBuffer(new FormulaCursor(context.GetLocale(), name), path, exact);
+		return Workbook2.CursorMatchesBuffer(new FormulaCursor(context.method_79(), name), path, exact);
 	}
 
 	internal static bool CursorMatchesBuffer(FormulaCursor cursor, CharBuffer path, bool exact)
@@ -1211,7 +1211,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_13(this, EditOperation.BeforeSave);
+		notifier.OnEditOperation(this, EditOperation.BeforeSave);
 	}
 
 	internal void SaveStateCommit()
@@ -1373,7 +1373,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			sheet.SetSheetIndex(newIndex);
 			sheetArray[newIndex] = sheet;
 			InvalidateWorksheetCache();
-			owningSet.method_54(this, oldIndex, newIndex);
+			owningSet.MoveSheetsStateInWorkbooks(this, oldIndex, newIndex);
 			if (wasActive)
 				sheet.Select();
 		}
@@ -1385,7 +1385,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_3(chart, kind);
+		notifier.OnChartChanged(chart, kind);
 	}
 
 	internal void NotifyRangeChanged(IRange range, CalcRequest kind)
@@ -1394,7 +1394,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_5(range, kind);
+		notifier.OnRangeChanged(range, kind);
 	}
 
 	internal void NotifyObjectChanged(IWorksheetShapes shape, ObjectChangeKind kind)
@@ -1404,7 +1404,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_6(shape, kind);
+		notifier.OnShapesChanged(shape, kind);
 	}
 
 	internal void NotifySheetChanged(Worksheet2 sheet, SheetChangeKind kind)
@@ -1413,7 +1413,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_9(sheet, kind);
+		notifier.OnSheetChanged(sheet, kind);
 	}
 
 	internal void NotifyCellsChanged(Worksheet2 sheet, int row, int column, bool flag)
@@ -1422,7 +1422,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = this.owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_10(sheet, row, column, flag);
+		notifier.OnHeadersChanged(sheet, row, column, flag);
 	}
 
 	internal void NotifyRectChanged(Worksheet2 sheet, int row1, int column1, int row2, int column2, bool flag)
@@ -1431,7 +1431,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_11(sheet, row1, column1, row2, column2, flag);
+		notifier.OnCellsChanged(sheet, row1, column1, row2, column2, flag);
 	}
 
 	internal void NotifyStyleChanged(ItemEta style, bool markSheets, bool skipRemap)
@@ -1453,7 +1453,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_19(info, kind);
+		notifier.OnWorkbookWindowChanged(info, kind);
 	}
 
 	internal void NotifyWindowSheetChanged(IWorksheetWindowInfo info, ActivateKind kind)
@@ -1463,7 +1463,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_20(info, kind);
+		notifier.OnWorksheetWindowChanged(info, kind);
 	}
 
 	internal void NotifyWorkbookChanged(EditOperation operation)
@@ -1472,7 +1472,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_13(this, operation);
+		notifier.OnEditOperation(this, operation);
 	}
 
 	internal void NotifyBeforeChange(WorkbookEmptyKind kind)
@@ -1480,14 +1480,14 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
 			return;
-		notifier.imethod_12(this, kind);
+		notifier.OnWorkbookStateChanged(this, kind);
 	}
 
 	internal void NotifyAfterChange()
 	{
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier != null)
-			notifier.imethod_14(this);
+			notifier.OnWorkbookOpened(this);
 		isSaved = true;
 	}
 

@@ -107,9 +107,9 @@ internal class WorkbookCanvas : ViewControllerBase
 		DrawStaleTrack(context, visible);
 		// Invalidations are committed and the change tracker is reset only after all passes have
 		// run, so changes made while drawing are dropped with the rest.
-		GetHost().GetInvalidator().Commit();
+		GetHost().UpdateScrollBars();
 		FlushPendingChanges();
-		GetRefreshState().GetChangeTracker().Reset();
+		GetRefreshState().GetHost().ResetPrimary();
 	}
 
 	/// <summary>
@@ -162,7 +162,7 @@ internal class WorkbookCanvas : ViewControllerBase
 	/// </summary>
 	private void UpdateBitmap(GraphicsContext context)
 	{
-		if (GetRefreshState().IsBitmapStale())
+		if (GetRefreshState().HasOptionSeven())
 		{
 			if (bitmap == null)
 			{
@@ -206,7 +206,7 @@ internal class WorkbookCanvas : ViewControllerBase
 					}
 				}
 			}
-			GetRefreshState().Clear(DirtyFlags.OpenTrack);
+			GetRefreshState().RemoveOptions(DirtyFlags.flag_7);
 		}
 	}
 
@@ -216,7 +216,7 @@ internal class WorkbookCanvas : ViewControllerBase
 		{
 			LoadContent(context, Track.Closed);
 		}
-		GetRefreshState().Clear(DirtyFlags.ClosedTrack);
+		GetRefreshState().RemoveOptions(DirtyFlags.flag_8);
 	}
 
 	private void DrawPendingTrack(RenderContext context, bool visible)
@@ -225,7 +225,7 @@ internal class WorkbookCanvas : ViewControllerBase
 		{
 			LoadContent(context, Track.Pending);
 		}
-		GetRefreshState().Clear(DirtyFlags.PendingTrack);
+		GetRefreshState().RemoveOptions(DirtyFlags.flag_9);
 	}
 
 	private void DrawReadyTrack(RenderContext context, bool visible)
@@ -234,7 +234,7 @@ internal class WorkbookCanvas : ViewControllerBase
 		{
 			LoadContent(context, Track.Ready);
 		}
-		GetRefreshState().Clear(DirtyFlags.ReadyTrack);
+		GetRefreshState().RemoveOptions(DirtyFlags.flag_10);
 	}
 
 	private void DrawStaleTrack(RenderContext context, bool visible)
@@ -243,6 +243,6 @@ internal class WorkbookCanvas : ViewControllerBase
 		{
 			LoadContent(context, Track.Stale);
 		}
-		GetRefreshState().Clear(DirtyFlags.StaleTrack);
+		GetRefreshState().RemoveOptions(DirtyFlags.flag_11);
 	}
 }

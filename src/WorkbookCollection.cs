@@ -91,7 +91,7 @@ internal partial class WorkbookContext
                 for (int i = 0; i < workbookSet.workbookCount; i++)
                 {
                     SpreadsheetGear.IWorkbook workbook = workbookSet.workbooks [i];
-                    commandManager.imethod_15(workbook, ref workbookDisposed);
+                    commandManager.OnWorkbookClosing(workbook, ref workbookDisposed);
                     if (workbookDisposed)
                         return;
                 }
@@ -159,7 +159,7 @@ internal partial class WorkbookContext
                 // a consistent form.
                 if (filename.Length > 2 && ( char.IsLower (filename [0]) && filename [1] == ':'))
                 {
-                    workbookSet.struct98_2.SetChar(workbookSet.GetLocale().ToUpper(filename [0]));
+                    workbookSet.struct98_2.SetChar(workbookSet.method_79().ToUpper(filename [0]));
                     workbookSet.struct98_2.Append(filename, 1, filename.Length - 1);
                     filename = workbookSet.struct98_2.ToString();
                 }
@@ -308,7 +308,7 @@ internal partial class WorkbookContext
                 }
                 else
                 {
-                    Workbook2 workbook = Workbook2.CsvWorkbookLoader.smethod_0(workbookSet, name, useName, stream);
+                    Workbook2 workbook = Workbook2.CsvWorkbookLoader.LoadCsv(workbookSet, name, useName, stream);
                     if (workbook != null)
                     {
                         workbookSet.AddWorkbook(workbook);

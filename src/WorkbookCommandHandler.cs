@@ -52,7 +52,7 @@ internal abstract class WorkbookCommandHandler
 	[SpecialName]
 	internal IShapeHost GetDesignerHost()
 	{
-		return GetWorkbook().DesignerHost();
+		return GetWorkbook().GetShapeHost();
 	}
 
 	[SpecialName]
@@ -70,13 +70,13 @@ internal abstract class WorkbookCommandHandler
 	[SpecialName]
 	internal SheetInputHandler GetInputState()
 	{
-		return GetView().SheetInput();
+		return GetView().GetInputHandler();
 	}
 
 	[SpecialName]
 	internal SheetViewHost GetOverlay()
 	{
-		return GetView().ViewHost();
+		return GetView().GetViewHost();
 	}
 
 	[SpecialName]
@@ -103,13 +103,13 @@ internal abstract class WorkbookCommandHandler
 	[SpecialName]
 	internal WorkbookSetContext GetWorkbookHost()
 	{
-		return GetWorkbook().Context();
+		return GetWorkbook().GetWorkbookSetContext();
 	}
 
 	[SpecialName]
 	internal IApplicationWindow GetWorkbook()
 	{
-		return GetView().Window();
+		return GetView().GetWindow();
 	}
 
 	internal bool RunCommand(Command command, bool refresh)
@@ -133,21 +133,21 @@ internal abstract class WorkbookCommandHandler
 			switch (args.ReadMode())
 			{
 			case Key.C:
-				if (IsObjectSelected() && !IsEditing() && GetValidator().CanSizeSelection())
+				if (IsObjectSelected() && !IsEditing() && GetValidator().CanSizeSelection)
 				{
 					GetWorkbook().Copy();
 					result = true;
 				}
 				break;
 			case Key.V:
-				if (IsObjectSelected() && !IsEditing() && GetValidator().CanCopySelection())
+				if (IsObjectSelected() && !IsEditing() && GetValidator().CanCopySelection)
 				{
 					GetWorkbook().Paste();
 					result = true;
 				}
 				break;
 			case Key.X:
-				if (IsObjectSelected() && !IsEditing() && GetValidator().CanMoveSelection())
+				if (IsObjectSelected() && !IsEditing() && GetValidator().CanMoveSelection)
 				{
 					GetWorkbook().Cut();
 					result = true;
@@ -234,7 +234,7 @@ internal abstract class WorkbookCommandHandler
 		// instead, and Shift suppresses the scroll but still consumes the key.
 		if (IsObjectSelected())
 		{
-			GetWorkbook().WorksheetTabs().MoveToSheet(pageDown);
+			GetWorkbook().GetTabBar().ScrollTabs(pageDown);
 			result = true;
 		}
 		else if (IsDrawingActive())

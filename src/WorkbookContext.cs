@@ -225,7 +225,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         get
         {
             EnsureLock();
-            return GetLocale().Culture();
+            return method_79().Culture();
         }
     }
 
@@ -239,7 +239,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (customListEntries == null)
         {
             customListEntries = new List<List<string>>(4);
-            GetLocale().AddBuiltInLists(this);
+            method_79().AddBuiltInLists(this);
             AddListEntries(customLists);
         }
         return customListEntries;
@@ -263,7 +263,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 List<string> list = lists[listIndex];
                 for (int entryIndex = 0; entryIndex < list.Count; entryIndex++)
                 {
-                    if (GetLocale().TextEquals(ref text, list[entryIndex]))
+                    if (method_79().TextEquals(ref text, list[entryIndex]))
                     {
                         entries = list;
                         index = entryIndex;
@@ -717,7 +717,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (count != 0)
         {
             for (int i = 0; i < count; i++)
-                deferredActions[i].imethod_0();
+                deferredActions[i].Run();
             deferredActions.Clear();
         }
     }
@@ -776,7 +776,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 // Restoring the manager here re-enables the notifications that BeginUpdate muted.
                 pendingCommandManager = commandManager;
                 if (pendingCommandManager != null)
-                    pendingCommandManager.imethod_4();
+                    pendingCommandManager.OnSelectionChanged();
             }
         }
         else
@@ -845,10 +845,10 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         buffer.Append(sheet.Name);
         int sheetLength = buffer.Length() - sheetStart;
         // When either span check reports true, the whole written span is wrapped in single quotes.
-        if (FormulaNodes.IsValidNameSpan(GetLocale(), ref buffer, bookStart, bookLength, true) || FormulaNodes.IsValidNameSpan(GetLocale(), ref buffer, sheetStart, sheetLength, false))
+        if (FormulaNodes.IsValidNameSpan(method_79(), ref buffer, bookStart, bookLength, true) || FormulaNodes.IsValidNameSpan(method_79(), ref buffer, sheetStart, sheetLength, false))
             buffer.Quote(start, buffer.Length() - start, '\'');
         // The locale's sheet separator goes after any closing quote.
-        buffer.Append(GetLocale().SheetSeparator);
+        buffer.Append(method_79().SheetSeparator);
     }
 
     public void GetLock()
@@ -906,7 +906,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                     CalculateIfNeeded();
                 IWorkbookNotifier notifier = pendingCommandManager;
                 if (notifier != null)
-                    notifier.imethod_7(false);
+                    notifier.OnEditModeChanged(false);
             }
             lock (this)
             {
@@ -1121,7 +1121,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         return commandManager;
     }
 
-    internal void AttachCommandManager(IWorkbookNotifier manager)
+    internal void method_37(IWorkbookNotifier manager)
     {
         // Only one manager may be attached. Passing null detaches the current one.
         if (commandManager != null && manager != null)
@@ -1270,7 +1270,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         // Such a position is written as the locale's #REF! error text instead of an address.
         if (position.Highlighted())
         {
-            buffer.Append(GetLocale().ErrorText(SpreadsheetGear.ValueError.Ref));
+            buffer.Append(method_79().ErrorText(SpreadsheetGear.ValueError.Ref));
             return;
         }
         AppendCellRange(position.Row(), position.Column(), baseRow, baseColumn, rowAbsolute, columnAbsolute, omitRow, omitColumn, referenceStyle, ref buffer);
@@ -1283,13 +1283,13 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             if (!omitColumn)
             {
                 if (columnAbsolute)
-                    buffer.Append(GetLocale().AbsoluteMarker);
+                    buffer.Append(method_79().AbsoluteMarker);
                 AppendColumnLetters(column, ref buffer);
             }
             if (!omitRow)
             {
                 if (rowAbsolute)
-                    buffer.Append(GetLocale().AbsoluteMarker);
+                    buffer.Append(method_79().AbsoluteMarker);
                 // Rows are stored zero-based. Row 0 is written as 1.
                 buffer.AppendInt(row + 1);
             }
@@ -1301,7 +1301,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 // In R1C1, an absolute index is written one-based. A relative offset is written in
                 // brackets, for example row 5 from base 3 gives [2]. With no offset, only the
                 // marker is written.
-                buffer.Append(GetLocale().RowLetter);
+                buffer.Append(method_79().RowLetter);
                 if (rowAbsolute)
                 {
                     buffer.AppendInt(row + 1);
@@ -1315,7 +1315,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             }
             if (!omitColumn)
             {
-                buffer.Append(GetLocale().ColumnLetter);
+                buffer.Append(method_79().ColumnLetter);
                 if (columnAbsolute)
                 {
                     buffer.AppendInt(column + 1);
@@ -1343,7 +1343,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))
             || range.IsDirty() && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? range.RowCount() : range.ColumnCount()) > 1))
         {
-            buffer.Append(GetLocale().RangeSeparator);
+            buffer.Append(method_79().RangeSeparator);
             AppendReference(range.struct95_1, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }
@@ -1362,7 +1362,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))
             || (firstRow != lastRow || firstColumn != lastColumn) && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? lastRow - firstRow : lastColumn - firstColumn) != 0))
         {
-            buffer.Append(GetLocale().RangeSeparator);
+            buffer.Append(method_79().RangeSeparator);
             AppendCellRange(lastRow, lastColumn, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }
@@ -1421,7 +1421,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     internal CalculationSettings GetLocaleFor(int lcid)
     {
         if (lcid == localeId)
-            return GetLocale();
+            return method_79();
         // An id the platform rejects falls back to this set's locale.
         try
         {
@@ -1430,7 +1430,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         catch (Exception)
         {
         }
-        return GetLocale();
+        return method_79();
     }
 
     internal void RaiseEndCalculate(CalculationState state)
@@ -1449,13 +1449,13 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             }
         }
         if (pendingCommandManager != null)
-            pendingCommandManager.imethod_2(state);
+            pendingCommandManager.OnCalculationStateChanged(state);
     }
 
     internal void NotifyCommandManager(WorkbookSetChangeKind kind)
     {
         if (pendingCommandManager != null)
-            pendingCommandManager.imethod_18(kind);
+            pendingCommandManager.OnWorkbookSetChanged(kind);
     }
 
     internal void RemoveWorkbook(Workbook2 workbook)
@@ -1682,7 +1682,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             while (true)
             {
                 if (commandManager != null)
-                    commandManager.imethod_1(true);
+                    commandManager.SetSuspended(true);
                 try
                 {
                     CalculateIfNeeded();
@@ -1690,7 +1690,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 finally
                 {
                     if (commandManager != null)
-                        commandManager.imethod_1(false);
+                        commandManager.SetSuspended(false);
                 }
                 // Stops early when a foreground thread has requested the lock. Otherwise goal
                 // seeking may step and calculate again.
@@ -1708,7 +1708,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 lockState = LockState.Idle;
             }
             if (pendingCommandManager != null)
-                pendingCommandManager.imethod_7(stillPending);
+                pendingCommandManager.OnEditModeChanged(stillPending);
             lock (this)
             {
                 lockOwner = null;
@@ -1748,7 +1748,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         return struct71_0.struct70_0;
     }
 
-    internal CalculationSettings GetLocale()
+    internal CalculationSettings method_79()
     {
         return locale;
     }
@@ -1857,17 +1857,17 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         return builder.ToString();
     }
 
-    bool IToggle.imethod_0()
+    bool IToggle.IsOn()
     {
         return toggleState;
     }
 
-    void IToggle.imethod_1(bool value)
+    void IToggle.SetOn(bool value)
     {
         toggleState = value;
     }
 
-    void IToggle.imethod_2(Action<CellSortKey> action)
+    void IToggle.Visit(Action<CellSortKey> action)
     {
         for (int bookIndex = 0; bookIndex < workbookCount; bookIndex++)
         {

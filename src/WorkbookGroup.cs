@@ -64,7 +64,7 @@ internal class WorkbookGroup
       if (!this.Host().IsLoading())
       {
         this.Host().RaiseEvent(EventKind.WindowInfoChanging);
-        Workbook2.WindowInfoHelper.CloseWindowInfo(this.WindowInfo());
+        Workbook2.WindowInfoHelper.Apply(this.WindowInfo());
         this.Host().RaiseEvent(EventKind.WindowInfoChanged);
         this.windowInfo = this.Workbook().WindowInfo;
       }
@@ -92,7 +92,7 @@ internal class WorkbookGroup
     else
     {
       this.Host().RaiseEvent(EventKind.WindowInfoChanging);
-      this.windowInfo = Workbook2.WindowInfoHelper.CreateWindowInfo(this.Workbook());
+      this.windowInfo = Workbook2.WindowInfoHelper.CreateCopy(this.Workbook());
       this.Host().RaiseEvent(EventKind.WindowInfoChanged);
     }
   } // InitWindowInfo

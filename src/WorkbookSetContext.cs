@@ -87,7 +87,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		// The cast throws InvalidCastException for any IWorkbookSet that is not a WorkbookContext,
 		// so only sets of that concrete type can carry a context.
 		WorkbookContext context = (WorkbookContext)A_0;
-		if (context.method_36() == null)
+		if (context.GetCommandManager() == null)
 		{
 			WorkbookSetContext setContext = new WorkbookSetContext(A_0);
 			// The context is stored on the set before the command manager is created, so anything
@@ -96,7 +96,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			context.method_37(setContext);
 			setContext.commandManager = CommandManager.CreateCommandManager(A_0);
 		}
-		return (WorkbookSetContext)context.method_36();
+		return (WorkbookSetContext)context.GetCommandManager();
 	}
 
 	[SpecialName]
@@ -106,7 +106,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	}
 
 	[SpecialName]
-	void IWorkbookNotifier.imethod_1(bool A_0)
+	void IWorkbookNotifier.SetSuspended(bool A_0)
 	{
 		// Status text updates are best effort. Any failure, including a host that cannot
 		// BeginInvoke, is swallowed so that calculation is never interrupted.
@@ -117,7 +117,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				string arg;
 				if (!A_0)
 				{
-					arg = ((WorkbookContext)GetWorkbookSet()).method_49();
+					arg = ((WorkbookContext)GetWorkbookSet()).GetStatusText();
 				}
 				else
 				{
@@ -136,20 +136,20 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	void IWorkbookNotifier.imethod_2(CalculationState A_0)
+	void IWorkbookNotifier.OnCalculationStateChanged(CalculationState A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.Calculate);
 		eventArgs.SetCalculationState(A_0);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.NotifyIdle()
+	void IWorkbookNotifier.OnSelectionChanged()
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_2);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_5(IRange A_0, CalcRequest A_1)
+	void IWorkbookNotifier.OnRangeChanged(IRange A_0, CalcRequest A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.RangeChanged);
 		eventArgs.SetRange(A_0);
@@ -157,7 +157,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_6(IWorksheetShapes A_0, ObjectChangeKind A_1)
+	void IWorkbookNotifier.OnShapesChanged(IWorksheetShapes A_0, ObjectChangeKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.ShapesChanged);
 		eventArgs.SetShapes(A_0);
@@ -165,7 +165,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_3(IChart A_0, CellEventKind A_1)
+	void IWorkbookNotifier.OnChartChanged(IChart A_0, CellEventKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.ChartChanged);
 		eventArgs.SetChart(A_0);
@@ -173,7 +173,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_7(bool A_0)
+	void IWorkbookNotifier.OnEditModeChanged(bool A_0)
 	{
 		if (!A_0)
 		{
@@ -189,7 +189,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	void IWorkbookNotifier.imethod_8(IWorksheet A_0, int A_1, int A_2)
+	void IWorkbookNotifier.OnActiveCellChanged(IWorksheet A_0, int A_1, int A_2)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.RowsChanged);
 		eventArgs.SetSheet(A_0);
@@ -197,7 +197,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_9(ISheet A_0, SheetChangeKind A_1)
+	void IWorkbookNotifier.OnSheetChanged(ISheet A_0, SheetChangeKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.SheetChanged);
 		eventArgs.SetSheet(A_0);
@@ -205,7 +205,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_10(IWorksheet A_0, int A_1, int A_2, bool A_3)
+	void IWorkbookNotifier.OnHeadersChanged(IWorksheet A_0, int A_1, int A_2, bool A_3)
 	{
 		// Cell changes on the same worksheet are merged into one growing rectangle. For example,
 		// cells (2,3) and then (5,1) become rows 2 to 5, columns 1 to 3. Only a change on a
@@ -229,7 +229,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		pendingIsRangeChange = A_3;
 	}
 
-	void IWorkbookNotifier.imethod_11(IWorksheet A_0, int A_1, int A_2, int A_3, int A_4, bool A_5)
+	void IWorkbookNotifier.OnCellsChanged(IWorksheet A_0, int A_1, int A_2, int A_3, int A_4, bool A_5)
 	{
 		// This mirrors the single-cell overload, but the whole area passed in is added to the
 		// rectangle.
@@ -261,7 +261,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			// cleared on the next line.
 			IRange value = pendingWorksheet.Cells[pendingRange.Top(), pendingRange.FirstColumn(), pendingRange.Bottom(), pendingRange.LastColumn()];
 			pendingWorksheet = null;
-			((IWorkbookNotifier)this).imethod_5(value, CalcRequest.Values);
+			((IWorkbookNotifier)this).OnRangeChanged(value, CalcRequest.Values);
 			pendingIsRangeChange = false;
 		}
 		else
@@ -274,14 +274,14 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	void IWorkbookNotifier.imethod_14(IWorkbook A_0)
+	void IWorkbookNotifier.OnWorkbookOpened(IWorkbook A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_9);
 		eventArgs.SetWorkbook(A_0);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_13(IWorkbook A_0, EditOperation A_1)
+	void IWorkbookNotifier.OnEditOperation(IWorkbook A_0, EditOperation A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookChanged);
 		eventArgs.SetWorkbook(A_0);
@@ -289,29 +289,29 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_12(IWorkbook A_0, WorkbookEmptyKind A_1)
+	void IWorkbookNotifier.OnWorkbookStateChanged(IWorkbook A_0, WorkbookEmptyKind A_1)
 	{
 	}
 
-	void IWorkbookNotifier.imethod_15(IWorkbook A_0, ref bool A_1)
+	void IWorkbookNotifier.OnWorkbookClosing(IWorkbook A_0, ref bool A_1)
 	{
 	}
 
-	void IWorkbookNotifier.imethod_16(IWorkbook A_0)
+	void IWorkbookNotifier.OnWorkbookClosed(IWorkbook A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_11);
 		eventArgs.SetWorkbook(A_0);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_17(IWorkbook A_0)
+	void IWorkbookNotifier.OnWorkbookActivated(IWorkbook A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_12);
 		eventArgs.SetWorkbook(A_0);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_18(WorkbookSetChangeKind A_0)
+	void IWorkbookNotifier.OnWorkbookSetChanged(WorkbookSetChangeKind A_0)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookSetChanged);
 		eventArgs.SetWorkbookSet(GetWorkbookSet());
@@ -319,7 +319,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_19(IWorkbookWindowInfo A_0, WorkbookEventKind A_1)
+	void IWorkbookNotifier.OnWorkbookWindowChanged(IWorkbookWindowInfo A_0, WorkbookEventKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookWindowChanged);
 		eventArgs.SetWorkbookWindowInfo(A_0);
@@ -327,7 +327,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.imethod_20(IWorksheetWindowInfo A_0, ActivateKind A_1)
+	void IWorkbookNotifier.OnWorksheetWindowChanged(IWorksheetWindowInfo A_0, ActivateKind A_1)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorksheetWindowChanged);
 		eventArgs.SetWorksheetWindowInfo(A_0);
@@ -374,7 +374,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 
 	private void SetStatusText(string A_0)
 	{
-		GetHost().imethod_23(A_0);
+		GetHost().SetStatusText(A_0);
 	}
 
 	private HostEventArgs CreateEventArgs(EventKind A_0)
@@ -434,11 +434,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			GetExplorers().DispatchEvent2(this, A_0);
 			if (IsHosted())
 			{
-				GetHost().imethod_24(this, A_0);
+				GetHost().OnHostChanged(this, A_0);
 			}
 			if (HasChartWindow())
 			{
-				GetChartWindow().imethod_9(this, A_0);
+				GetChartWindow().OnHostChanged(this, A_0);
 			}
 		}
 		finally
@@ -578,7 +578,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 		if (IsHosted())
 		{
-			return GetHost().imethod_10();
+			return GetHost().GetShapeHost();
 		}
 		return null;
 	}
@@ -722,7 +722,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	[SpecialName]
 	internal bool IsTrialRestricted()
 	{
-		return IsTrial() && !WorkbookContext.bool_8;
+		return IsTrial() && !WorkbookContext.CanRun;
 	}
 
 	[SpecialName]
@@ -773,6 +773,19 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		return host;
 	}
 
+	/// <summary>
+	/// The set's host, which supplies custom shape controls when it is a UIManager.
+	/// </summary>
+	internal object GetUIManager()
+	{
+		return host;
+	}
+
+	internal object GetCustomControl(IShape A_0)
+	{
+		return ((UIManager)GetUIManager()).GetCustomControl(A_0);
+	}
+
 	[SpecialName]
 	internal void SetHost(IWorkbookForm A_0)
 	{
@@ -813,7 +826,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		if (IsHosted())
 		{
-			GetHost().imethod_26();
+			GetHost().Show();
 		}
 		IApplicationWindow @interface = GetWorkbookState().GetWindow(A_0);
 		if (@interface != null)
@@ -829,7 +842,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		AttachChartWindowOf(A_0);
 		if (A_1 && IsHosted())
 		{
-			GetHost().imethod_14(A_0);
+			GetHost().Attach(A_0);
 		}
 	}
 
@@ -842,10 +855,10 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		// Nothing happens if the session is already this window, or if the session already reports
 		// this context as its owner. Any chart window attached before is detached first.
-		if (chartWindow != A_0 && A_0.imethod_5() != this)
+		if (chartWindow != A_0 && A_0.GetWorkbookSetContext() != this)
 		{
 			DetachChartWindow();
-			A_0.imethod_6(this);
+			A_0.SetWorkbookSetContext(this);
 		}
 	}
 
@@ -881,7 +894,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		if (HasShapeInspector())
 		{
-			return GetShapeInspector().imethod_0(A_0);
+			return GetShapeInspector().GetLabel(A_0);
 		}
 		return null;
 	}
@@ -919,7 +932,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		// A disposed chart window is not called, and in that case the field keeps its value.
 		if (HasChartWindow() && !GetChartWindow().IsDisposed)
 		{
-			GetChartWindow().imethod_6(null);
+			GetChartWindow().SetWorkbookSetContext(null);
 			chartWindow = null;
 		}
 	}
@@ -928,7 +941,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	{
 		if (HasChartWindow())
 		{
-			GetChartWindow().imethod_10();
+			GetChartWindow().CancelEdit();
 		}
 	}
 
@@ -1047,7 +1060,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		try
 		{
 			List<string> list = new List<string>();
-			IWorksheet worksheet = GetCommandManager().ActiveValidator.Worksheet();
+			IWorksheet worksheet = GetCommandManager().ActiveValidator.Worksheet;
 			if (worksheet != null)
 			{
 				if (A_0)
@@ -1123,9 +1136,9 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	internal void ValidateTarget(string A_0, Speed A_1)
 	{
 		SelectionState activeValidator = GetCommandManager().ActiveValidator;
-		if (activeValidator.HasActiveWorksheet())
+		if (activeValidator.HasActiveWorksheet)
 		{
-			ApplyValidationRange(activeValidator.Worksheet(), A_0, A_1);
+			ApplyValidationRange(activeValidator.Worksheet, A_0, A_1);
 		}
 	}
 
@@ -1142,11 +1155,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			{
 				throw new System.ArgumentException("Invalid range reference or defined name.");
 			}
-			if (activeValidator.HasSelectionRange())
+			if (activeValidator.HasSelectionRange)
 			{
 				// The selection before the jump is remembered, so the user can return to it from
 				// the recent ranges list.
-				RememberRecentRange(activeValidator.SelectionRange());
+				RememberRecentRange(activeValidator.SelectionRange);
 			}
 			IApplicationWindow @interface = ActivateWorkbook(range.Worksheet.Workbook, true);
 			if (@interface != null)
@@ -1366,12 +1379,12 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		{
 			if (@class.HasFileName() && @class.HasWorkbook() && IsHosted())
 			{
-				GetHost().imethod_16();
+				GetHost().UpdateMenus();
 			}
 		}
 		else if (@class.IsMissingFile() && IsHosted())
 		{
-			GetHost().imethod_22(A_0);
+			GetHost().RemoveRecentFile(A_0);
 		}
 		return @class;
 	}

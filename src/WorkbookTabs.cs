@@ -86,8 +86,8 @@ internal class WorkbookTabs
     for (int i = 0; i < this.groups.Count; i++)
     {
       Workbook2.WorkbookView2 view = (Workbook2.WorkbookView2)this.groups[i].WindowInfo();
-      view.RefreshLayout();
-      view.RefreshView();
+      view.ValidateActiveTab();
+      view.ValidateFirstTab();
     }
   } // RefreshGroupViews
 
@@ -209,7 +209,7 @@ internal class WorkbookTabs
     if (GetTabForSheet(sheet) is ActiveSheetInfo tab)
     {
       tab.Activate(selected);
-      Host().OnSheetActivated(sheet);
+      Host().SetCurrentSheet(sheet);
     }
   } // SetSheetSelected
 

@@ -530,7 +530,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     int nodeIndex = destination.GetNodeIndex();
                     if (context.GetStyleTables()[nodeIndex].method_35() == null)
                     {
-                        target.Context().method_24(nodeIndex);
+                        target.Context().MarkCellDirty(nodeIndex);
                         return;
                     }
                 }

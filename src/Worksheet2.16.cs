@@ -612,7 +612,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				case FormulaNodes.ArgumentKind.Boolean:
 					// A boolean is turned into its locale text and then compared as text with the
 					// choices.
-					ComparisonValue.struct98_0.method_56(engine.Context2.GetLocale().BooleanText(ComparisonValue.method_12()));
+					ComparisonValue.struct98_0.method_56(engine.Context2.method_79().BooleanText(ComparisonValue.method_12()));
 					goto case FormulaNodes.ArgumentKind.Name2;
 				case FormulaNodes.ArgumentKind.Name2:
 					for (int i = 0; i < array.Length; i++)

@@ -1033,7 +1033,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.GetFormatState().method_0();
+                return this.GetFormatState().GetAddIndent();
             }
             set
             {
@@ -1041,19 +1041,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 this.ValidateEdit(false, false, false, true);
                 bool changed = false;
                 Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this, false);
-                while (cells.method_9() != null)
+                while (cells.Current() != null)
                 {
                     // A cell is rewritten when its value differs or the property is not yet
                     // defined on it, so setting a value also marks it as defined. A recalculation
                     // request is made only if some cell changed.
-                    if ((cells.method_9().method_25() != value) || !cells.method_9().method_59())
+                    if ((cells.Current().method_25() != value) || !cells.Current().method_59())
                     {
-                        CellFormat2 format = cells.method_12();
+                        CellFormat2 format = cells.GetEditable();
                         format.method_26(value);
                         format.method_60(true);
                         changed = true;
                     }
-                    cells.method_14();
+                    cells.MoveNext();
                 }
                 if (changed)
                 {
@@ -1066,7 +1066,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.GetFormatState().method_1();
+                return this.GetFormatState().IsAddIndentDefined();
             }
         }
 
@@ -1089,7 +1089,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 Worksheet2.CellArea.FormatState state = this.GetFormatState();
                 // With the sheet unprotected, every cell is editable. Otherwise the state has to
                 // show unlocked and not mixed.
-                return !state.method_17() && state.method_18();
+                return !state.GetLocked() && state.IsLockedDefined();
             }
         }
 
@@ -1113,7 +1113,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             get
             {
-                return this.GetFormatState().method_3();
+                return this.GetFormatState().Borders2();
             }
         }
 

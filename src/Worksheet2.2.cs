@@ -343,7 +343,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal CalculationSettings GetFormatter()
 	{
-		return workbookSet.GetLocale();
+		return workbookSet.method_79();
 	}
 
 	internal long LastModifiedStamp()
@@ -742,7 +742,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (format.WrapText() || format.HasTextRotation())
 			{
 				struct8_2.SetValue(row, (ushort)((uint)(ushort)struct8_2.GetValue(row) & 0xFEFFu));
-				notifier.InvalidateRows(this, row, row);
+				notifier.OnActiveCellChanged(this, row, row);
 			}
 		}
 		else
@@ -789,7 +789,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		IWorkbookNotifier notifier = workbookSet.GetPendingCommandManager();
 		if (notifier != null)
 		{
-			notifier.InvalidateRows(this, num, value);
+			notifier.OnActiveCellChanged(this, num, value);
 		}
 	}
 
@@ -1007,7 +1007,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal int FindStyleIndex(CharBuffer name)
 	{
-		return workbookSet.GetLocale().IndexOf(ref sheetName, ref name);
+		return workbookSet.method_79().IndexOf(ref sheetName, ref name);
 	}
 
 	internal void MarkDirty()

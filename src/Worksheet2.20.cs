@@ -631,14 +631,14 @@ internal partial class Worksheet2 {
                 case SpreadsheetGear.PasteType.FormulasAndNumberFormats:
                     // In manual mode a sheet still loading is recalculated over the source before
                     // formulas are copied.
-                    if (this.worksheet.IsLoading && this.GetWorkbookData().method_0() == SpreadsheetGear.Calculation.Manual)
+                    if (this.worksheet.IsLoading && this.GetWorkbookData().CalculationMode() == SpreadsheetGear.Calculation.Manual)
                         this.UpdateCalculation(true);
                     break;
                 case SpreadsheetGear.PasteType.Values:
                 case SpreadsheetGear.PasteType.ValuesAndNumberFormats:
                     // A values paste copies the computed results, so the source is recalculated
                     // first unless calculation is automatic.
-                    if (this.GetWorkbookData().method_0() != SpreadsheetGear.Calculation.Automatic)
+                    if (this.GetWorkbookData().CalculationMode() != SpreadsheetGear.Calculation.Automatic)
                         this.UpdateCalculation(false);
                     break;
             }

@@ -690,8 +690,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							// The next search begins after the new text, e.g. replacing "a" with
 							// "bb" in "aXa" leaves "bbXa", so the search goes on from 2.
 							position = matchEnd + (replacement.Length - (matchEnd - matchStart));
-							context.scratch.CopyFrom(ref replaceWriter.struct98_0);
-							text = context.scratch;
+							context.struct98_2.CopyFrom(ref replaceWriter.struct98_0);
+							text = context.struct98_2;
 							firstPass = false;
 						}
 						if (countBefore != count)
@@ -775,7 +775,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				return "#InvalidIRange!";
 			}
-			CharBuffer buffer = context.scratch;
+			CharBuffer buffer = context.struct98_2;
 			buffer.SetLength(0);
 			int baseRow = 0;
 			int baseColumn = 0;
@@ -804,7 +804,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			// The scratch buffer may have been replaced while growing, so it is stored back into
 			// the context.
-			context.scratch = buffer;
+			context.struct98_2 = buffer;
 			return buffer.ToString();
 		}
 

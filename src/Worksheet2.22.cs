@@ -191,12 +191,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             private void ApplyEdge(ref CellEnumerator cursor, BordersIndex index)
             {
-                this.edge = cursor.GetCurrent().Border().GetEdge(index);
+                this.edge = cursor.Current().Border().GetEdge(index);
                 if (this.Commit())
                 {
                     // The writable cell format is made lazily, on the first edge at this position
                     // that actually changes.
-                    CellFormat2 cellFormat = cursor.GetOrLoadCell();
+                    CellFormat2 cellFormat = cursor.GetEditable();
                     cellFormat.SetBorderSide(index, this.edge);
                     cellFormat.SetApplyBorder(true);
                 }
@@ -211,71 +211,71 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 area.ValidateEdit(false, false, false, true);
                 CellEnumerator cursor = new CellEnumerator(area, true);
-                while (cursor.GetCurrent() != null)
+                while (cursor.Current() != null)
                 {
                     int column = cursor.GetRow();
                     int row = cursor.GetColumn();
-                    if (cursor.bounds.ContainsRow(row))
+                    if (cursor.struct96_0.ContainsRow(row))
                     {
                         // Cells at or before the first column take their left edge from the outer
                         // left setting, or from the inside vertical setting when the cursor
                         // reports IsAtEnd. Cells further in take a left edge only for inside
                         // vertical lines, so both cells beside an inner line receive the same
                         // edge.
-                        if (column <= cursor.bounds.FirstColumn())
+                        if (column <= cursor.struct96_0.FirstColumn())
                         {
                             if (cursor.IsAtEnd() ? this.insideVerticalSet : this.edgeLeftSet)
                             {
                                 this.ApplyEdge(ref cursor, BordersIndex.EdgeLeft);
                             }
                         }
-                        else if (column <= cursor.bounds.LastColumn() && this.insideVerticalSet)
+                        else if (column <= cursor.struct96_0.LastColumn() && this.insideVerticalSet)
                         {
                             this.ApplyEdge(ref cursor, BordersIndex.EdgeLeft);
                         }
                         // This is not an else branch. In a one-column range the same cell is both
                         // the first and the last column, so it gets both outer edges.
-                        if (column >= cursor.bounds.LastColumn())
+                        if (column >= cursor.struct96_0.LastColumn())
                         {
                             if (cursor.IsAtEnd() ? this.insideVerticalSet : this.edgeRightSet)
                             {
                                 this.ApplyEdge(ref cursor, BordersIndex.EdgeRight);
                             }
                         }
-                        else if (column >= cursor.bounds.FirstColumn() && this.insideVerticalSet)
+                        else if (column >= cursor.struct96_0.FirstColumn() && this.insideVerticalSet)
                         {
                             this.ApplyEdge(ref cursor, BordersIndex.EdgeRight);
                         }
                     }
-                    if (cursor.bounds.ContainsColumn(column))
+                    if (cursor.struct96_0.ContainsColumn(column))
                     {
                         // Rows follow the same scheme, with IsSkipped in place of IsAtEnd.
-                        if (row <= cursor.bounds.Top())
+                        if (row <= cursor.struct96_0.Top())
                         {
                             if (cursor.IsSkipped() ? this.insideHorizontalSet : this.edgeTopSet)
                             {
                                 this.ApplyEdge(ref cursor, BordersIndex.EdgeTop);
                             }
                         }
-                        else if (row <= cursor.bounds.Bottom() && this.insideHorizontalSet)
+                        else if (row <= cursor.struct96_0.Bottom() && this.insideHorizontalSet)
                         {
                             this.ApplyEdge(ref cursor, BordersIndex.EdgeTop);
                         }
-                        if (row >= cursor.bounds.Bottom())
+                        if (row >= cursor.struct96_0.Bottom())
                         {
                             if (cursor.IsSkipped() ? this.insideHorizontalSet : this.edgeBottomSet)
                             {
                                 this.ApplyEdge(ref cursor, BordersIndex.EdgeBottom);
                             }
                         }
-                        else if (row >= cursor.bounds.Top() && this.insideHorizontalSet)
+                        else if (row >= cursor.struct96_0.Top() && this.insideHorizontalSet)
                         {
                             this.ApplyEdge(ref cursor, BordersIndex.EdgeBottom);
                         }
                     }
                     // Diagonals belong to one cell rather than to a shared line, so they are
                     // written only for cells inside the bounds.
-                    if (cursor.bounds.ContainsCell(row, column))
+                    if (cursor.struct96_0.ContainsCell(row, column))
                     {
                         if (this.diagonalDownSet)
                         {
@@ -286,7 +286,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             this.ApplyEdge(ref cursor, BordersIndex.DiagonalUp);
                         }
                     }
-                    cursor.Apply();
+                    cursor.MoveNext();
                 }
                 area.CommitChange(CalcRequest.Format);
             }
@@ -993,28 +993,28 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             [SpecialName]
-            internal CellFormat GetCurrent()
+            internal CellFormat method_0()
             {
                 if (this.usingRange)
                 {
-                    return this.cursor.GetCurrent().Font();
+                    return this.cursor.Current().Font();
                 }
                 return this.runEditor.CurrentRun();
             }
 
             [SpecialName]
-            internal bool HasCurrent()
+            internal bool method_1()
             {
                 // In run mode there is always a current position. In cell mode only cells with
                 // ApplyFont set count.
-                return !this.usingRange || this.cursor.GetCurrent().ApplyFont();
+                return !this.usingRange || this.cursor.Current().ApplyFont();
             }
 
             /// <summary>
             /// Returns a writable font, made on first use: either the cell's font format or a new
             /// run.
             /// </summary>
-            internal CellFormat Peek()
+            internal CellFormat method_2()
             {
                 if (this.usingRange)
                 {
@@ -1028,7 +1028,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             /// and for a span walk whose font format was loaded, that font is also inserted as a
             /// run. In run mode any pending run edits are committed.
             /// </summary>
-            internal void Dispose3()
+            internal void method_3()
             {
                 if (this.usingRange)
                 {
@@ -1040,18 +1040,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         return;
                     }
-                    this.runEditor.Insert2(this.cursor.GetCurrent().Font());
+                    this.runEditor.Insert2(this.cursor.Current().Font());
                     return;
                 }
                 this.runEditor.CommitPending();
             }
 
-            internal void MoveNext2()
+            internal void method_4()
             {
                 if (this.usingRange)
                 {
-                    this.cursor.Apply();
-                    if (this.cursor.GetCurrent() != null)
+                    this.cursor.MoveNext();
+                    if (this.cursor.Current() != null)
                     {
                         return;
                     }
@@ -1170,8 +1170,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 this.column = (this.row = 0);
                 this.shrinking = (this.atEnd = false);
                 this.changed = false;
-                this.state = CellArea.CellEnumerator.CellWalkState.Cells2;
-                this.bounds = default(CellRange);
+                this.enum136_0 = CellArea.CellEnumerator.CellWalkState.Cells2;
+                this.struct96_0 = default(CellRange);
                 this.format = null;
                 this.cell = null;
                 this.current = null;
@@ -1202,7 +1202,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             [SpecialName]
             internal CellArea.CellEnumerator.CellWalkState GetState()
             {
-                return this.state;
+                return this.enum136_0;
             }
 
             [SpecialName]
@@ -1236,7 +1236,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             [SpecialName]
-            internal CellFormat2 GetCurrent()
+            internal CellFormat2 Current()
             {
                 return this.current;
             }
@@ -1253,7 +1253,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     CellFormat2 defaultFormat = this.GetSheet().parentWorkbook.struct10_0.method_1(this.GetColumn());
                     if (defaultFormat != null && !object.ReferenceEquals(defaultFormat, this.current))
                     {
-                        this.GetOrLoadCell();
+                        this.GetEditable();
                     }
                 }
             }
@@ -1273,7 +1273,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             /// <summary>
             /// Made on the first call from current; later calls return the same cell format.
             /// </summary>
-            internal CellFormat2 GetOrLoadCell()
+            internal CellFormat2 GetEditable()
             {
                 if (this.cell != null)
                 {
@@ -1308,7 +1308,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
             }
 
-            internal CellRange bounds;
+            internal CellRange struct96_0;
 
             private bool fromRange;
 
@@ -1316,7 +1316,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             private int column;
 
-            private CellArea.CellEnumerator.CellWalkState state;
+            private CellArea.CellEnumerator.CellWalkState enum136_0;
 
             private bool atEnd;
 

@@ -1138,7 +1138,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
 					if (state != null)
 					{
-						state.method_35();
+						state.EnsureLoaded();
 						return;
 					}
 					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).RefreshRuns();
@@ -1154,7 +1154,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
 					if (state != null)
 					{
-						state.class670_0.method_53(CalcRequest.Formats);
+						state.range.method_53(CalcRequest.Formats);
 						return;
 					}
 					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().CommitChange(CalcRequest.Formats);
@@ -1163,7 +1163,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				private void MarkDirtyFull()
 				{
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
-					Worksheet2.CellArea area = (state != null) ? state.class670_0 : ((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange();
+					Worksheet2.CellArea area = (state != null) ? state.range : ((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange();
 					area.InvalidateRowHeights();
 					area.CommitChange(CalcRequest.Formats);
 				}
@@ -1209,18 +1209,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					set
 					{
 						this.method_5();
-						this.target.class670_0.method_57(false, false, false, true);
+						this.target.range.method_57(false, false, false, true);
 						bool flag = false;
-						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
-						while (cells.method_9() != null)
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
+						while (cells.Current() != null)
 						{
-							SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
+							SpreadsheetGear.Pattern cellPattern = cells.Current().method_45().GetPattern();
 							// The new color is built for each cell, because its form depends on
 							// whether that cell's pattern is non-solid.
 							ColorValue2 newColor = ColorValue2.FromCellColor(value, Fill2.HasNonSolidPattern(cellPattern));
-							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63())
+							if (ColorValue2.AreDifferent(cells.Current().method_45().GetForeground(), newColor) || !cells.Current().method_63())
 							{
-								CellFormat2 format = cells.method_12();
+								CellFormat2 format = cells.GetEditable();
 								// The fill is copied, edited, and then passed back through
 								// method_15 before it is assigned. The cell's existing fill object
 								// is never changed in place.
@@ -1230,7 +1230,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								format.method_64(true);
 								flag = true;
 							}
-							cells.method_14();
+							cells.MoveNext();
 						}
 						if (flag)
 						{
@@ -1254,24 +1254,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// pattern to None instead.
 					if (!value.IsNone())
 					{
-						this.target.class670_0.method_57(false, false, false, true);
+						this.target.range.method_57(false, false, false, true);
 						bool flag = false;
-						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
-						while (cells.method_9() != null)
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
+						while (cells.Current() != null)
 						{
-							SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
+							SpreadsheetGear.Pattern cellPattern = cells.Current().method_45().GetPattern();
 							// Cells with pattern None are always rewritten, even when their color
 							// already matches.
-							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetForeground(), value) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+							if (ColorValue2.AreDifferent(cells.Current().method_45().GetForeground(), value) || !cells.Current().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
 							{
-								CellFormat2 format = cells.method_12();
+								CellFormat2 format = cells.GetEditable();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
 								fill.SetForegroundColor(value);
 								format.method_46(this.workbook.method_72().method_15(fill));
 								format.method_64(true);
 								flag = true;
 							}
-							cells.method_14();
+							cells.MoveNext();
 						}
 						if (flag)
 						{
@@ -1307,23 +1307,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// The index -2 is not a color. It clears the pattern to None instead.
 						if (value != -2)
 						{
-							this.target.class670_0.method_57(false, false, false, true);
+							this.target.range.method_57(false, false, false, true);
 							bool flag = false;
-							Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
-							while (cells.method_9() != null)
+							Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
+							while (cells.Current() != null)
 							{
-								SpreadsheetGear.Pattern cellPattern = cells.method_9().method_45().GetPattern();
+								SpreadsheetGear.Pattern cellPattern = cells.Current().method_45().GetPattern();
 								ColorValue2 newColor = Fill2.HasNonSolidPattern(cellPattern) ? ColorValue2.FromColorIndex(value) : ColorValue2.FromBackgroundColorIndex(value);
-								if (ColorValue2.AreDifferent(cells.method_9().method_45().GetForeground(), newColor) || !cells.method_9().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+								if (ColorValue2.AreDifferent(cells.Current().method_45().GetForeground(), newColor) || !cells.Current().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
 								{
-									CellFormat2 format = cells.method_12();
+									CellFormat2 format = cells.GetEditable();
 									Fill2 fill = this.workbook.method_72().method_13(format.method_45());
 									fill.SetForegroundColor(newColor);
 									format.method_46(this.workbook.method_72().method_15(fill));
 									format.method_64(true);
 									flag = true;
 								}
-								cells.method_14();
+								cells.MoveNext();
 							}
 							if (flag)
 							{
@@ -1348,7 +1348,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					set
 					{
 						this.method_5();
-						this.target.class670_0.method_57(false, false, false, true);
+						this.target.range.method_57(false, false, false, true);
 						// Automatic is stored as Solid, and the change is made before validation,
 						// so validation never sees Automatic.
 						if (value == SpreadsheetGear.Pattern.Automatic)
@@ -1357,19 +1357,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						SpreadsheetLimits.ValidatePattern(value);
 						bool flag = false;
-						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
-						while (cells.method_9() != null)
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
+						while (cells.Current() != null)
 						{
-							if (cells.method_9().method_45().GetPattern() != value || !cells.method_9().method_63())
+							if (cells.Current().method_45().GetPattern() != value || !cells.Current().method_63())
 							{
-								CellFormat2 format = cells.method_12();
+								CellFormat2 format = cells.GetEditable();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
 								fill.ChangePattern(value);
 								format.method_46(this.workbook.method_72().method_15(fill));
 								format.method_64(true);
 								flag = true;
 							}
-							cells.method_14();
+							cells.MoveNext();
 						}
 						if (flag)
 						{
@@ -1397,25 +1397,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					set
 					{
 						this.method_5();
-						this.target.class670_0.method_57(false, false, false, true);
+						this.target.range.method_57(false, false, false, true);
 						this.workbook.method_99(value);
 						bool flag = false;
 						ColorValue2 newColor = ColorValue2.FromCellColor(value, false);
-						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
-						while (cells.method_9() != null)
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
+						while (cells.Current() != null)
 						{
 							// Cells with pattern None are always rewritten so that the background
 							// color is set.
-							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetBackground(), newColor) || cells.method_9().method_45().GetPattern() == SpreadsheetGear.Pattern.None || !cells.method_9().method_63())
+							if (ColorValue2.AreDifferent(cells.Current().method_45().GetBackground(), newColor) || cells.Current().method_45().GetPattern() == SpreadsheetGear.Pattern.None || !cells.Current().method_63())
 							{
-								CellFormat2 format = cells.method_12();
+								CellFormat2 format = cells.GetEditable();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
 								fill.SetBackgroundColor(newColor);
 								format.method_46(this.workbook.method_72().method_15(fill));
 								format.method_64(true);
 								flag = true;
 							}
-							cells.method_14();
+							cells.MoveNext();
 						}
 						if (flag)
 						{
@@ -1437,21 +1437,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					this.method_5();
 					if (!value.IsNone())
 					{
-						this.target.class670_0.method_57(false, false, false, true);
+						this.target.range.method_57(false, false, false, true);
 						bool flag = false;
-						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.class670_0, false);
-						while (cells.method_9() != null)
+						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
+						while (cells.Current() != null)
 						{
-							if (ColorValue2.AreDifferent(cells.method_9().method_45().GetBackground(), value) || !cells.method_9().method_63())
+							if (ColorValue2.AreDifferent(cells.Current().method_45().GetBackground(), value) || !cells.Current().method_63())
 							{
-								CellFormat2 format = cells.method_12();
+								CellFormat2 format = cells.GetEditable();
 								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
 								fill.SetBackgroundColor(value);
 								format.method_46(this.workbook.method_72().method_15(fill));
 								format.method_64(true);
 								flag = true;
 							}
-							cells.method_14();
+							cells.MoveNext();
 						}
 						if (flag)
 						{

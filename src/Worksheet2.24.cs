@@ -373,10 +373,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             FormulaNodes.NumericConstantNode constant = node as FormulaNodes.NumericConstantNode;
                             if (constant != null)
                             {
-                                context.scratchBuffer.SetValue(constant.GetValue());
+                                context.struct98_1.SetValue(constant.GetValue());
                                 node.vmethod_49(engine);
-                                context.scratchBuffer.Replace(settings.ListSeparator(), '\0');
-                                node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.scratchBuffer, worksheet.parentWorkbook));
+                                context.struct98_1.Replace(settings.ListSeparator(), '\0');
+                                node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.struct98_1, worksheet.parentWorkbook));
                                 node.AddRef();
                             }
                         }
@@ -389,10 +389,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         throw new ArgumentException("Invalid data validation formula.");
                     }
                 }
-                context.scratchBuffer.SetString(formula);
+                context.struct98_1.SetString(formula);
                 if (!isList)
                 {
-                    FormulaCursor cursor = new FormulaCursor(settings, context.scratchBuffer);
+                    FormulaCursor cursor = new FormulaCursor(settings, context.struct98_1);
                     cursor.SkipSpaces();
                     cursor.GetPosition();
                     double number = 0d;
@@ -425,17 +425,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     // Lists over 255 characters are rejected with InvalidOperationException rather
                     // than ArgumentException.
-                    if (context.scratchBuffer.GetLength() > 255)
+                    if (context.struct98_1.GetLength() > 255)
                     {
                         throw new InvalidOperationException(string.Format("Data Validation lists are limited to {0} characters.", 255));
                     }
                     // Items are stored '\0'-delimited. Example: "Yes,No" with a ',' separator
                     // becomes "Yes\0No".
-                    context.scratchBuffer.Replace(settings.ListSeparator(), '\0');
+                    context.struct98_1.Replace(settings.ListSeparator(), '\0');
                 }
                 if (node == null)
                 {
-                    node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.scratchBuffer, worksheet.parentWorkbook));
+                    node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.struct98_1, worksheet.parentWorkbook));
                 }
                 // Every non-null result carries one added reference that the caller must release.
                 node.AddRef();

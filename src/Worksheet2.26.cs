@@ -382,7 +382,7 @@ internal partial class Worksheet2
                 bool firstUpper = false;
                 int upperCount = 0;
                 int length = text.Length();
-                CalculationSettings locale = Owner.workbookSet.GetLocale();
+                CalculationSettings locale = Owner.workbookSet.method_79();
                 for (int i = 0; i < length; i++)
                 {
                     if (locale.IsUpper(text.CharAt(i)))
@@ -563,7 +563,7 @@ internal partial class Worksheet2
                             string entry = textList[_listIndex];
                             workbookSet.struct98_2.AssignText(entry);
                             char first = workbookSet.struct98_2.CharAt(0);
-                            CalculationSettings locale = workbookSet.GetLocale();
+                            CalculationSettings locale = workbookSet.method_79();
                             bool isUpper = locale.IsUpper(first);
                             // Down writes the whole entry in upper case, Nearest capitalises the
                             // first character, and Up lowers it.

@@ -560,11 +560,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								if (sourceHasRun && sourceFilter.IsFormula())
 								{
-									sourceFormula = sourceFilter.method_7(source.method_69()).method_25();
+									sourceFormula = sourceFilter.method_7(source.method_69()).Unwrap();
 								}
 								if (targetHasRun && targetFilter.IsFormula())
 								{
-									targetFormula = targetFilter.method_7(this.method_69()).method_25();
+									targetFormula = targetFilter.method_7(this.method_69()).Unwrap();
 								}
 							}
 							if (sourceFormula == null && targetFormula == null)
@@ -680,9 +680,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								else
 								{
-									sourceFormula = this.GetCalcEngine().class1154_0;
+									sourceFormula = this.GetCalcEngine().BlankValue;
 								}
-								sourceFormula = this.GetCalcEngine().method_60(sourceFormula);
+								sourceFormula = this.GetCalcEngine().Intern(sourceFormula);
 								if (targetFormula != null)
 								{
 									targetFormula = new FormulaNodes.ParenthesisNode(targetFormula);
@@ -693,33 +693,33 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								else
 								{
-									targetFormula = this.GetCalcEngine().class1154_0;
+									targetFormula = this.GetCalcEngine().BlankValue;
 								}
-								targetFormula = this.GetCalcEngine().method_60(targetFormula);
+								targetFormula = this.GetCalcEngine().Intern(targetFormula);
 								// The workbook's shared operand array holds both sides only while
 								// the combined node is built. Both slots are cleared again
 								// afterwards, so the array holds no nodes between pastes.
-								operands = this.GetCalcEngine().class742_0;
+								operands = this.GetCalcEngine().Arguments;
 								operands[0] = targetFormula;
 								operands[1] = sourceFormula;
 								switch (operation)
 								{
 								default:
-									targetFormula = this.GetCalcEngine().method_66(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().MakeCompareNode(targetFormula, sourceFormula, 0);
 									break;
 								case SpreadsheetGear.PasteOperation.Add:
-									targetFormula = this.GetCalcEngine().method_63(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().MakeBinaryOperator(targetFormula, sourceFormula, 0);
 									break;
 								case SpreadsheetGear.PasteOperation.Subtract:
-									targetFormula = this.GetCalcEngine().method_81(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().CreateProduct(targetFormula, sourceFormula, 0);
 									break;
 								case SpreadsheetGear.PasteOperation.Multiply:
-									targetFormula = this.GetCalcEngine().method_75(targetFormula, sourceFormula, 0);
+									targetFormula = this.GetCalcEngine().CreateDoubleComparison(targetFormula, sourceFormula, 0);
 									break;
 								}
-								targetFormula = this.GetCalcEngine().method_60(targetFormula);
+								targetFormula = this.GetCalcEngine().Intern(targetFormula);
 								operands[0] = (operands[1] = null);
-								targetFormula = this.GetCalcEngine().method_58(targetFormula, CalcMode2.Cell, true);
+								targetFormula = this.GetCalcEngine().WrapResult(targetFormula, CalcMode2.Cell, true);
 								this.SetCellFormula(targetRow, targetColumn, targetFormula);
 								changed = true;
 							}

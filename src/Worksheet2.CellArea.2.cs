@@ -12,14 +12,14 @@ internal partial class Worksheet2
             /// one area the state moves Start, Rows2, Columns2, Cells2; Begin then moves to the
             /// next area, and current becomes null once none remain.
             /// </summary>
-            internal void Apply()
+            internal void MoveNext()
             {
                 Worksheet2 worksheet = owner.worksheet;
                 // A pending format becomes a font on the loaded cell and is cleared before the
                 // cell is stored, so it is applied once and not carried to the next position.
                 if (format != null)
                 {
-                    GetOrLoadCell().SetFont(worksheet.parentWorkbook.GetStyleCollection().method_15(format));
+                    GetEditable().SetFont(worksheet.parentWorkbook.GetStyleCollection().method_15(format));
                     cell.SetApplyFont(true);
                     format = null;
                 }
@@ -273,7 +273,7 @@ internal partial class Worksheet2
             /// </summary>
             private void Begin()
             {
-                if (struct38_0.TryMoveNext(out struct96_0))
+                if (areaWalker.TryMoveNext(out struct96_0))
                 {
                     atEnd = struct96_0.IsFullRow();
                     shrinking = struct96_0.IsFullColumn();
@@ -662,14 +662,14 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsBold()
+            internal bool GetAddIndent()
             {
                 EnsureLoaded();
                 return isBold;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsItalic()
+            internal bool IsAddIndentDefined()
             {
                 EnsureLoaded();
                 return isItalic;
@@ -692,7 +692,7 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal SpreadsheetGear.IFont Font2()
+            internal SpreadsheetGear.IFont GetFont()
             {
                 // Created on demand without EnsureLoaded; its values are filled by ApplyCell on
                 // the next Load.
@@ -704,28 +704,28 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsUnderlined()
+            internal bool GetFormulaHidden()
             {
                 EnsureLoaded();
                 return isUnderlined;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsLocked()
+            internal bool IsFormulaHiddenDefined()
             {
                 EnsureLoaded();
                 return isLocked;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsHidden()
+            internal bool GetHasArray()
             {
                 EnsureLoaded();
                 return isHidden;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsShrunk()
+            internal bool IsHasArrayDefined()
             {
                 EnsureLoaded();
                 return isShrunk;
@@ -739,28 +739,28 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsStyled()
+            internal bool IsHasFormulaDefined()
             {
                 EnsureLoaded();
                 return isStyled;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal SpreadsheetGear.HAlign HorizontalAlignment()
+            internal SpreadsheetGear.HAlign GetHorizontalAlignment()
             {
                 EnsureLoaded();
                 return horizontalAlignment;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsIndented()
+            internal bool IsHorizontalAlignmentDefined()
             {
                 EnsureLoaded();
                 return isIndented;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal int IndentLevel()
+            internal int GetIndentLevel()
             {
                 EnsureLoaded();
                 return indentLevel;
@@ -774,7 +774,7 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal SpreadsheetGear.IInterior Interior2()
+            internal SpreadsheetGear.IInterior GetInterior()
             {
                 if (interior == null)
                 {
@@ -794,21 +794,21 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasFormula()
+            internal bool GetLocked()
             {
                 EnsureLoaded();
                 return hasFormula;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasNumberFormat()
+            internal bool IsLockedDefined()
             {
                 EnsureLoaded();
                 return hasNumberFormat;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal string DisplayText()
+            internal string GetNumberFormat()
             {
                 EnsureLoaded();
                 // displayText is cleared whenever a Load seeds from its first cell, so it is
@@ -825,42 +825,42 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal NumberFormat2 NumberFormat()
+            internal NumberFormat2 GetNumberFormatObject()
             {
                 EnsureLoaded();
                 return numberFormat;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasCustomFormat()
+            internal bool IsNumberFormatDefined()
             {
                 EnsureLoaded();
                 return hasCustomFormat;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal int Decimals()
+            internal int GetOrientation()
             {
                 EnsureLoaded();
                 return decimals;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsPrefixed()
+            internal bool IsOrientationDefined()
             {
                 EnsureLoaded();
                 return isPrefixed;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal char PrefixCharacter()
+            internal char GetPrefixCharacter()
             {
                 EnsureLoaded();
                 return prefixCharacter;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasPrefixCharacter()
+            internal bool IsPrefixCharacterDefined()
             {
                 EnsureLoaded();
                 return hasPrefixCharacter;
@@ -873,56 +873,56 @@ internal partial class Worksheet2
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool WrapText()
+            internal bool GetShrinkToFit()
             {
                 EnsureLoaded();
                 return wrapText;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasWrapText()
+            internal bool IsShrinkToFitDefined()
             {
                 EnsureLoaded();
                 return hasWrapText;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal ItemEta CellStyle()
+            internal ItemEta GetStyle()
             {
                 EnsureLoaded();
                 return cellStyle;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasCellStyle()
+            internal bool IsStyleDefined()
             {
                 EnsureLoaded();
                 return hasCellStyle;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal SpreadsheetGear.VAlign VerticalAlignment()
+            internal SpreadsheetGear.VAlign GetVerticalAlignment()
             {
                 EnsureLoaded();
                 return verticalAlignment;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasVerticalAlignment()
+            internal bool IsVerticalAlignmentDefined()
             {
                 EnsureLoaded();
                 return hasVerticalAlignment;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool IsShrinkToFit()
+            internal bool GetWrapText()
             {
                 EnsureLoaded();
                 return isShrinkToFit;
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal bool HasShrinkToFit()
+            internal bool IsWrapTextDefined()
             {
                 EnsureLoaded();
                 return hasShrinkToFit;
@@ -1365,11 +1365,11 @@ internal partial class Worksheet2
                                                 else
                                                 {
                                                     CellEnumerator cursor = new CellEnumerator(OwnerRange(), false);
-                                                    if (cursor.GetCurrent().Font() != run.Font())
+                                                    if (cursor.Current().Font() != run.Font())
                                                     {
-                                                        cursor.GetOrLoadCell().SetFont(run.Font());
+                                                        cursor.GetEditable().SetFont(run.Font());
                                                         cursor.GetCell().SetApplyFont(true);
-                                                        cursor.Apply();
+                                                        cursor.MoveNext();
                                                     }
                                                 }
                                             }

@@ -128,7 +128,7 @@ internal partial class Worksheet2
           // The dependent is registered on the slot before method_24 is given the cursor position,
           // and only for rows that passed the check above.
           slots[slotIndex].AddDependent(this.Owner, this.Scope.Context.Owner.int_1);
-          this.Scope.Context.Worksheet.GetCalcEngine().method_24(cursor.method_13());
+          this.Scope.Context.Worksheet.GetCalcEngine().MarkCellDirty(cursor.method_13());
         }
       }
 

@@ -149,7 +149,7 @@ internal partial class Worksheet2
 
 			while (i < A_2.Length)
 			{
-				currentReusableParser.scratchBuffer.SetLength(0);
+				currentReusableParser.struct98_1.SetLength(0);
 
 				while (i < A_2.Length)
 				{
@@ -160,10 +160,10 @@ internal partial class Worksheet2
 					if (c2 == ' ')
 						break;
 
-					currentReusableParser.scratchBuffer.Append(c2);
+					currentReusableParser.struct98_1.Append(c2);
 				}
 
-				FormulaCursor @struct = new FormulaCursor(A_1, currentReusableParser.scratchBuffer);
+				FormulaCursor @struct = new FormulaCursor(A_1, currentReusableParser.struct98_1);
 
 				CellRange parsed;
 				if(@struct.TryParseReference(0, 0, out parsed, ReferenceStyle.A1, false, false))
@@ -395,15 +395,15 @@ internal partial class Worksheet2
 			if (worksheet.ProtectContents)
 			{
 				CellArea.CellEnumerator struct37 = new CellArea.CellEnumerator(this, false);
-				while (struct37.GetCurrent() != null)
+				while (struct37.Current() != null)
 				{
-					if (struct37.GetCurrent().Locked())
+					if (struct37.Current().Locked())
 					{
-						CellFormat2 class739 = struct37.GetOrLoadCell();
+						CellFormat2 class739 = struct37.GetEditable();
 						class739.SetLocked(false);
 						class739.SetApplyProtection(true);
 					}
-					struct37.Apply();
+					struct37.MoveNext();
 				}
 			}
 		}

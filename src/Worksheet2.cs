@@ -932,7 +932,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	internal bool IsSameSheet(Worksheet2 other)
 	{
-		return this == other || (this.sheetName.Length() != 0 && this.workbookSet.GetLocale().TextEquals(ref this.sheetName, ref other.sheetName));
+		return this == other || (this.sheetName.Length() != 0 && this.workbookSet.method_79().TextEquals(ref this.sheetName, ref other.sheetName));
 	}
 
 	public override int GetHashCode()

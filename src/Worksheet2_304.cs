@@ -872,7 +872,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // State changes only when context.bool_25 is set; otherwise the call is ignored. The
             // primary flag picks which of the two states is adjusted.
-            if (context.bool_25)
+            if (context.enabledFlag)
             {
                 if (primary)
                 {

@@ -76,7 +76,7 @@ partial class Matrix2 {
         matrices[1] = new Matrix2();
       } else if (matrixCount == matrices.Length) {
         Matrix2[ ] grown = new Matrix2[matrixCount * 2];
-        ArrayUtil.smethod_8(matrices, grown, matrixCount);
+        ArrayUtil.CopyElements(matrices, grown, matrixCount);
         for (int i = matrixCount; i < grown.Length; i++)
         grown[i] = new Matrix2();
         matrices = grown;
@@ -103,7 +103,7 @@ partial class Matrix2 {
         permutations[1] = new Permutation();
       } else if (permutationCount == permutations.Length) {
         Permutation[ ] grown = new Permutation[permutationCount * 2];
-        ArrayUtil.smethod_8(permutations, grown, permutationCount);
+        ArrayUtil.CopyElements(permutations, grown, permutationCount);
         for (int i = permutationCount; i < grown.Length; i++)
         grown[i] = new Permutation();
         permutations = grown;
@@ -128,7 +128,7 @@ partial class Matrix2 {
       if (marks == null || markCount == marks.Length) {
         WorkspaceMark[ ] grown = new WorkspaceMark[Math.Max(4, markCount * 3 / 2)];
         if (markCount != 0)
-        ArrayUtil.smethod_8(marks, grown, markCount);
+        ArrayUtil.CopyElements(marks, grown, markCount);
         marks = grown;
       }
       marks[markCount++].Capture(this);

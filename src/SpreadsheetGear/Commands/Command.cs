@@ -198,7 +198,7 @@ namespace SpreadsheetGear.Commands
 			// Nothing is restored when no window was active at first execution.
 			if (_activeWorkbookView != null)
 			{
-				_activeWorkbookView.SetActive(true);
+				_activeWorkbookView.Activate();
 				// The tab is selected only if its workbook still lists it, since the sheet may
 				// have been removed after the command ran.
 				if ((_activeTab != null) && _activeTab.GetWorkbook().GetTabs().Contains(_activeTab))

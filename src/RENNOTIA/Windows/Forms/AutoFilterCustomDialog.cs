@@ -54,8 +54,8 @@ namespace RENNOTIA.Windows.Forms
 					text2 = menu.Criteria2Operator() != ComparisonKind.None ? menu.Criteria2Text() : "";
 					or = menu.FilterOperator() == AutoFilterOperator.Or;
 				}
-				comboBoxOperator1.Text = CommonHelpers.GetFilterOperatorText(operator1);
-				comboBoxOperator2.Text = CommonHelpers.GetFilterOperatorText(operator2);
+				comboBoxOperator1.SelectedIndex = Array.IndexOf(CommonHelpers.ComparisonKindOrder, operator1);
+				comboBoxOperator2.SelectedIndex = Array.IndexOf(CommonHelpers.ComparisonKindOrder, operator2);
 				textBoxValue1.Text = text1;
 				textBoxValue2.Text = text2;
 				if (or)

@@ -38,7 +38,7 @@ namespace RENNOTIA.Windows.Forms
 			DynamicFilterCriteria criteria = menu.DynamicCriteria();
 			if (!CommonHelpers.IsNotAverageCriteria(criteria))
 				criteria = DynamicFilterCriteria.Today;
-			comboBoxCriteria.Text = CommonHelpers.GetDynamicCriteriaText(criteria);
+			comboBoxCriteria.SelectedIndex = Array.IndexOf(CommonHelpers.DynamicFilterCriteriaOrder, criteria);
 		}
 
 		internal override bool CheckUIStateChange(HostEventArgs e)
