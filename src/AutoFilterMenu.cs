@@ -1353,7 +1353,7 @@ internal class AutoFilterMenu
             items.Add(colorItem);
             // Colors are compared by ARGB value. Only the first matching swatch is flagged, so
             // duplicate choices never flag two items.
-            if (isCurrent && !found && choice.GetFill().Color.ToArgb() == color.ToArgb())
+            if (isCurrent && !found && choice.GetFill().get_Color().ToArgb() == color.ToArgb())
             {
                 colorItem.SetChecked(true);
                 found = true;
@@ -1755,7 +1755,7 @@ internal class AutoFilterMenu
 
     private void ApplyColor(PatternFill fill, AutoFilterOperator colorOperator)
     {
-        this.ApplyFilter(fill.Color, null, colorOperator);
+        this.ApplyFilter(fill.get_Color(), null, colorOperator);
     }
 
     private void ApplyOperatorItem(IControlItem item, AutoFilterOperator filterOperator)

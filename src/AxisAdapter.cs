@@ -2515,7 +2515,7 @@ internal class AxisAdapter : IAxis
 			entry.CopyFrom(chart.GetDefaultTextFormat());
 			entry.SetBold(true);
 			CellFormat textFormat = cache.Swap(entry);
-			textFormat.Retain();
+			textFormat.method_17();
 			GetContext().GetOrCreateRichText().SetSingleRun(textFormat);
 			return true;
 		}

@@ -102,7 +102,7 @@ internal class BiffRecordWriter : BinaryBuffer {
             }
             index--;
         }
-        return Tracker.Items737.GetAt(index);
+        return Tracker.Items737.method_0(index);
     }
     /// <summary>
     /// Reads the four-byte header (type, then length) and limits the readable window to that
@@ -133,7 +133,7 @@ internal class BiffRecordWriter : BinaryBuffer {
         Length = BinaryBuffer.ReadIntFromArray(Data, offset);
         Mark = Data[offset + 2];
         int formatIndex = BinaryBuffer.ReadIntFromArray(Data, offset + 4);
-        Sink = Tracker.Items739A.GetAt(formatIndex);
+        Sink = Tracker.Items739A.method_0(formatIndex);
         if (Sink.IsStyleXf()) {
             Sink = Book.GetChartsSubstream();
         }
@@ -283,7 +283,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     internal void ReadNameReference(int offset) {
         offset += ReadPos;
         int formatIndex = Data[offset] | Data[offset + 1] << 8;
-        Sink = Tracker.Items739A.GetAt(formatIndex);
+        Sink = Tracker.Items739A.method_0(formatIndex);
         if (Sink.IsStyleXf()) {
             Sink = Book.GetChartsSubstream();
         }

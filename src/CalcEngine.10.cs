@@ -880,7 +880,7 @@ internal sealed partial class CalcEngine : CalcBase
             }
 
             /// <summary>
-            /// Only sum is cleared. last keeps its value until ResetLast is called.
+            /// Only sum is cleared. last keeps its value until method_5 is called.
             /// </summary>
             internal void Reset()
             {
@@ -891,6 +891,24 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 sum += value;
                 last = value;
+            }
+
+            /// <summary>Adds value, as method_2 does.</summary>
+            internal void Push(double value)
+            {
+                method_2(value);
+            }
+
+            /// <summary>Adds value, as method_2 does.</summary>
+            internal void Add(double value)
+            {
+                method_2(value);
+            }
+
+            /// <summary>Adds an empty value, which counts as 0.</summary>
+            internal void AddZero()
+            {
+                method_2(0d);
             }
 
             /// <summary>
@@ -924,7 +942,7 @@ internal sealed partial class CalcEngine : CalcBase
                 sum = total;
             }
 
-            internal void ResetLast()
+            internal void method_5()
             {
                 last = 0d;
             }

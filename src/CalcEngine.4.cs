@@ -772,7 +772,7 @@ internal sealed partial class CalcEngine : CalcBase
 			this.Context.struct84_0.struct52_1.short_0 = 255;
 		}
 		this.Context.struct84_0.SavedSerializer.method_2(false);
-		this.Context.struct84_0.struct98_0.method_16(0);
+		this.Context.struct84_0.struct98_0.SetLength(0);
 		// An unevaluated node gets a preset kind and two counters in the primary serializer before
 		// vmethod_53 runs.
 		if (node.IsUnevaluated())

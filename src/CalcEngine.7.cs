@@ -556,7 +556,7 @@ internal sealed partial class CalcEngine : CalcBase
                             this.struct97_0.struct103_1 = new FormulaCursor(this.GetGraph().method_79(), nameText);
                             if ((definedName = names.method_28(ref this.struct97_0.struct103_1, null, false)) == null)
                             {
-                                definedName = names.method_12();
+                                definedName = names.Take();
                                 FormulaNodes.FormulaNode errorNode = this.compiler.InternNode(this.GetEngine().GetError(SpreadsheetGear.ValueError.Name));
                                 definedName.method_63(nameText, null, errorNode, false, false);
                                 definedName.method_64();
@@ -571,7 +571,7 @@ internal sealed partial class CalcEngine : CalcBase
                         }
                         else
                         {
-                            definedName = names.method_12();
+                            definedName = names.Take();
                             definedName.method_65(ref this.struct97_0.struct103_1, this.struct97_0.IsResolved() ? sheet : null, true, true);
                             this.compiler.struct89_0.method_1(definedName);
                         }

@@ -709,7 +709,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Int32 SpillColumn;
 
-        internal ReferenceState RefState;
+        internal ReferenceState ReferenceTracking;
 
         internal BlockNode CurrentNode;
 
@@ -725,9 +725,9 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal RunStore.RangeCursor struct69_1;
 
-        internal DateHelper Dates;
+        internal DateHelper struct78_0;
 
-        internal CellRange Range;
+        internal CellRange struct96_0;
 
         internal Worksheet2 TargetSheet;
 
@@ -740,6 +740,40 @@ internal sealed partial class CalcEngine : CalcBase
         internal FormulaNodes.IterationState Iteration;
 
         internal FormulaNodes.ArgumentTypes.FormulaSerializer Serializer;
+
+        // The nodes add numbers to the running total (struct85_0) under these names as well;
+        // each is struct85_0 itself, by reference.
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal Accumulator => ref this.struct85_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal ValueStack => ref this.struct85_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal valueStack => ref this.struct85_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal Stack => ref this.struct85_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal Output => ref this.struct85_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal ResultStack => ref this.struct85_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref RunningTotal Statistics => ref this.struct85_0;
+
+        // The date parts of a serial are read through struct78_0 under these names as well.
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref DateHelper DateParts => ref this.struct78_0;
+
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref DateHelper dateHelper => ref this.struct78_0;
+
+        /// <summary>The text buffer (struct98_0), as the text functions name it.</summary>
+        [System.Diagnostics.CodeAnalysis.UnscopedRef]
+        internal ref CharBuffer Scratch => ref this.struct98_0;
 
         // The nodes write to the primary serializer under these names as well; each is Serializer
         // itself, by reference.
@@ -774,7 +808,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Double FirstNumber;
 
-        internal CellRange[] Areas;
+        internal CellRange[] struct96_1;
 
         internal SpreadsheetGear.ReferenceStyle ReferenceMode;
 
@@ -782,7 +816,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Boolean IsArrayMode;
 
-        internal FormulaNodes.ResultWriter ResultNode;
+        internal FormulaNodes.ResultWriter class1215_0;
 
         internal FormulaNodes.ArgumentTypes.FormulaSerializer SavedSerializer;
 
@@ -890,8 +924,8 @@ internal sealed partial class CalcEngine : CalcBase
             this.activeSheet = null;
             this.cachedContext = null;
             this.activeFormula = null;
-            this.Dates = default(DateHelper);
-            this.Range = default(CellRange);
+            this.struct78_0 = default(DateHelper);
+            this.struct96_0 = default(CellRange);
             this.TargetSheet = null;
             this.changed = false;
             this.Iteration = default(FormulaNodes.IterationState);
@@ -921,13 +955,13 @@ internal sealed partial class CalcEngine : CalcBase
             this.DateSerial = 0.0;
             this.struct85_0 = default(RunningTotal);
             this.LastNode = null;
-            this.RefState = default(ReferenceState);
+            this.ReferenceTracking = default(ReferenceState);
             this.identityTable = new MathHelper.RandomGenerator();
             // The identity seed mixes the engine hash, the tick count and a static counter that
             // increases each time, so states created in the same tick still get distinct seeds.
             // The counter is not incremented atomically.
             this.identityTable.Seed(Hashing.Mix3(engine.GetBaseHashCode(), TextAndByteHelpers.CurrentTickCount(), ++EvalState.nextIdentity));
-            this.Areas = null;
+            this.struct96_1 = null;
             this.ReferenceMode = SpreadsheetGear.ReferenceStyle.A1;
             this.RowSeed = 0;
             this.ColumnSeed = 0;
@@ -947,7 +981,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.depthLimit = 0;
             this.struct98_0 = CharBuffer.Empty;
             this.IsArrayMode = false;
-            this.ResultNode = new FormulaNodes.ResultWriter();
+            this.class1215_0 = new FormulaNodes.ResultWriter();
             this.Scope = null;
             this.SavedSerializer = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
             this.HasDeferred = false;

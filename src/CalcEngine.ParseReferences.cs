@@ -27,7 +27,7 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				this.releases = new List<Action>();
 			}
-			item.Retain();
+			item.method_17();
 			this.releases.Add(item.Drop);
 		}
 

@@ -626,7 +626,7 @@ internal sealed partial class CalcEngine : CalcBase
 				TrackedList<FormulaNodes.CellReference3, FormulaNodes.CellReference3.CellRecordInfo> names = reader.Tracker.Items732;
 				for (int index = 0; index < reader.Marker; ++index)
 				{
-					FormulaNodes.FormulaNode node = names.GetAt(index).Formula();
+					FormulaNodes.FormulaNode node = names.method_0(index).Formula();
 					if (node != null && node.IsDeferred())
 					{
 						node.Release();

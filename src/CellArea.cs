@@ -18,7 +18,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return struct76_1.method_17(workbook, false);
+                        return patternColor.method_17(workbook, false);
                     }
                     set
                     {
@@ -44,9 +44,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // The format's fill goes through method_13 and the edited
                                     // result through method_15 before SetFill; the Fill2 from
                                     // Fill() is not edited directly.
-                                    Fill2 fill = workbook.GetFillsState().method_13(format.Fill());
+                                    Fill2 fill = workbook.GetFillsState().TakeFor(format.Fill());
                                     fill.SetBackgroundColor(color);
-                                    format.SetFill(workbook.GetFillsState().method_15(fill));
+                                    format.SetFill(workbook.GetFillsState().Swap(fill));
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
@@ -72,7 +72,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return struct76_1.method_10(false);
+                        return patternColor.method_10(false);
                     }
                     set
                     {
@@ -93,9 +93,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 CellFormat2 format = cells.GetEditable();
                                 // From here fill refers to the method_13 result; the Fill2 read
                                 // above is not edited.
-                                fill = workbook.GetFillsState().method_13(fill);
+                                fill = workbook.GetFillsState().TakeFor(fill);
                                 fill.SetBackgroundColor(color);
-                                format.SetFill(workbook.GetFillsState().method_15(fill));
+                                format.SetFill(workbook.GetFillsState().Swap(fill));
                                 format.SetApplyFill(true);
                                 changed = true;
                             }
@@ -113,7 +113,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return struct76_1.method_0();
+                        return patternColor.method_0();
                     }
                     set
                     {
@@ -134,7 +134,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
                                     CellFormat2 format = cells.GetEditable();
-                                    fill = workbook.GetFillsState().method_13(fill);
+                                    fill = workbook.GetFillsState().TakeFor(fill);
                                     fill.SetBackground(color);
                                     // A cell with no pattern is given Pattern.Solid;
                                     // PatternThemeColor and ThemeColor leave the pattern as it is.
@@ -142,7 +142,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         fill.SetPattern(Pattern.Solid);
                                     }
-                                    format.SetFill(workbook.GetFillsState().method_15(fill));
+                                    format.SetFill(workbook.GetFillsState().Swap(fill));
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
@@ -161,7 +161,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return struct76_0.method_10(true);
+                        return color.method_10(true);
                     }
                     set
                     {
@@ -178,9 +178,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                             {
                                 CellFormat2 format = cells.GetEditable();
-                                fill = workbook.GetFillsState().method_13(fill);
+                                fill = workbook.GetFillsState().TakeFor(fill);
                                 fill.SetForegroundColor(color);
-                                format.SetFill(workbook.GetFillsState().method_15(fill));
+                                format.SetFill(workbook.GetFillsState().Swap(fill));
                                 format.SetApplyFill(true);
                                 changed = true;
                             }
@@ -198,7 +198,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return struct76_0.method_0();
+                        return color.method_0();
                     }
                     set
                     {
@@ -217,9 +217,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
                                     CellFormat2 format = cells.GetEditable();
-                                    fill = workbook.GetFillsState().method_13(fill);
+                                    fill = workbook.GetFillsState().TakeFor(fill);
                                     fill.SetForegroundColor(color);
-                                    format.SetFill(workbook.GetFillsState().method_15(fill));
+                                    format.SetFill(workbook.GetFillsState().Swap(fill));
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
@@ -247,7 +247,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 internal void ReconcileWith(CellFormat2 A_0)
                 {
                     Fill2 fill = A_0.Fill();
-                    if (ColorValue2.AreDifferent(struct76_0, fill.GetForeground()))
+                    if (ColorValue2.AreDifferent(color, fill.GetForeground()))
                     {
                         colorDefined = false;
                     }
@@ -255,7 +255,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         patternDefined = false;
                     }
-                    if (ColorValue2.AreDifferent(struct76_1, fill.GetBackground()))
+                    if (ColorValue2.AreDifferent(patternColor, fill.GetBackground()))
                     {
                         patternColorDefined = false;
                     }
@@ -277,11 +277,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 internal void LoadFrom(CellFormat2 A_0)
                 {
                     Fill2 fill = A_0.Fill();
-                    struct76_0 = fill.GetForeground();
+                    color = fill.GetForeground();
                     colorDefined = true;
                     pattern = fill.GetPattern();
                     patternDefined = true;
-                    struct76_1 = fill.GetBackground();
+                    patternColor = fill.GetBackground();
                     patternColorDefined = true;
                 }
 
@@ -295,8 +295,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     target.EnsureLoaded();
                     if (pattern == 0)
                     {
-                        struct76_0 = ColorValue2.Empty;
-                        struct76_1 = ColorValue2.Empty;
+                        color = ColorValue2.Empty;
+                        patternColor = ColorValue2.Empty;
                     }
                 }
 

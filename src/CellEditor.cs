@@ -141,7 +141,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         internal override void GetRuns(out CharBuffer.TextRun[] runs)
         {
             IRange range = this.GetTargetCell();
-            ColorPalette.GetTextRuns(this.GetSheetView(), range.Row, range.Column, out runs);
+            ColorPalette.GetRunsForRange(this.GetSheetView(), range.Row, range.Column, out runs);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         internal RangeCommands.CommandRequest CreateEditRequest(Axis axis, string text)
         {
             RangeCommands.CommandRequest request = new RangeCommands.CommandRequest(this.GetTargetRange(), this.GetTargetCell(), text, axis);
-            request.SetFormatting(this.GetChange().get_Formatting());
+            request.SetRichTextRuns(this.GetChange().get_Formatting());
             return request;
         }
 
@@ -709,7 +709,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 {
                     direction = Direction.Left;
                 }
-                else if (force || !this.GetOwner().IsSession(this) || (request.HasError() && request.GetError().GetKind() == ShapeKind.Checkbox))
+                else if (force || !this.GetOwner().IsSession(this) || (request.HasValidationException() && request.GetValidationException().GetConfirmResult() == ShapeKind.Checkbox))
                 {
                     direction = Direction.Down;
                 }

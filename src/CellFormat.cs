@@ -314,7 +314,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		flags &= FontFlags.DefaultFlag;
 	}
 
-	internal override void CopyFrom(CellFormat other)
+	internal override void Attach(CellFormat other)
 	{
 		size = other.size;
 		flags = other.flags;
@@ -1014,7 +1014,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				result[i] = new CharBuffer.TextRun(position, font);
 				// A reference is added only when the caller asks for it.
 				if (retain)
-					font.Retain();
+					font.method_17();
 			}
 			return result;
 		}

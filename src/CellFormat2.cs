@@ -112,7 +112,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		if ((uint) this.CurrentCount() > 0U)
 		{
 			if (value != null)
-				value.Retain();
+				value.method_17();
 			if (this.font != null)
 				this.font.Drop();
 		}
@@ -224,7 +224,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		if ((uint) this.CurrentCount() > 0U)
 		{
 			if (value != null)
-				value.Retain();
+				value.method_17();
 			if (this.border != null)
 				this.border.Drop();
 		}
@@ -244,7 +244,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		if ((uint) this.CurrentCount() > 0U)
 		{
 			if (value != null)
-				value.Retain();
+				value.method_17();
 			if (this.fill != null)
 				this.fill.Drop();
 		}
@@ -561,13 +561,13 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	{
 		this.Manager().SetSmallestLevel(Math.Abs(this.TextRotation()));
 		if (this.font != null)
-			this.font.Retain();
+			this.font.method_17();
 		if (this.border != null)
-			this.border.Retain();
+			this.border.method_17();
 		if (this.fill != null)
-			this.fill.Retain();
+			this.fill.method_17();
 		if (this.parent != null)
-			this.parent.Retain();
+			this.parent.method_17();
 	}
 
 	#endregion
@@ -589,7 +589,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// Copies all settings, mapping font, border and fill into this workbook's collections. The
 	/// number format is remapped only when the source belongs to another workbook.
 	/// </summary>
-	internal override void CopyFrom(CellFormat2 source)
+	internal override void Attach(CellFormat2 source)
 	{
 		this.font = this.Manager().GetStyleCollection().EnsureOwned(source.font);
 		this.numberFormat = (object) this.Manager() != (object) source.Manager() ? this.Manager().GetFontCollectionState().method_11(source.numberFormat) : source.numberFormat;
@@ -724,7 +724,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			{
 				// Retaining before dropping keeps the part alive when the parent's part is the one
 				// already held.
-				styleFont.Retain();
+				styleFont.method_17();
 				this.font.Drop();
 			}
 			this.font = styleFont;
@@ -745,7 +745,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			CellBorders styleBorder = this.Parent().border;
 			if (retain)
 			{
-				styleBorder.Retain();
+				styleBorder.method_17();
 				this.border.Drop();
 			}
 			this.border = styleBorder;
@@ -755,7 +755,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			Fill2 styleFill = this.Parent().fill;
 			if (retain)
 			{
-				styleFill.Retain();
+				styleFill.method_17();
 				this.fill.Drop();
 			}
 			this.fill = styleFill;
@@ -1139,7 +1139,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// </summary>
 	internal void RegisterStyle(TrackedListRegistry registry)
 	{
-		if (this.method_1() != ushort.MaxValue)
+		if (this.GetIndex2() != ushort.MaxValue)
 			return;
 		if (this.IsStyleXf())
 			registry.Items739B.AddRaw(this);
@@ -1468,7 +1468,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		uint retained = this.ReleaseAll();
 		this.parent.Drop();
 		this.parent = replacement;
-		replacement.Retain();
+		replacement.method_17();
 		this.MergeFrom(true);
 		closure.replacement = this.Owner2()[this];
 		if (closure.replacement != null)
@@ -1736,7 +1736,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			internal void ApplyStyleNode(CellFormat2 format)
 			{
 				// Styles below 16 were already written from slots.
-				if (format.method_1() < CellFormat2.ShrinkToFitBit)
+				if (format.GetIndex2() < CellFormat2.ShrinkToFitBit)
 					return;
 				this.position = format.WriteXfRecord(this.writer, this.position, ref this.state, this.recordIndex++);
 			}
@@ -2294,7 +2294,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			if ((object) format != (object) this.target)
 				return;
 			format = this.replacement;
-			this.replacement.Retain();
+			this.replacement.method_17();
 		}
 	}
 

@@ -134,7 +134,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 						}
 						// Each copied run took its own reference above, so the reference held by
 						// the old run is released here.
-						run.Font().method_21();
+						run.Font().Drop();
 					}
 					runs = newRuns;
 				}
@@ -298,7 +298,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					else
 					{
 						// A merged-away run's reference to its format is released.
-						run.Font().method_21();
+						run.Font().Drop();
 					}
 				}
 				int count = last + 1;
@@ -448,7 +448,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					}
 					// The run takes a reference to the new format before dropping its old one.
 					pendingFormat.method_17();
-					runs[runIndex].Font().method_21();
+					runs[runIndex].Font().Drop();
 					runs[runIndex].SetFont(pendingFormat);
 				}
 			}

@@ -1295,13 +1295,13 @@ internal class ChartAdapter : IPrintable, IChart
 
         // valueExpr is taken from struct84_0 after method_150 and formatted before method_143, so
         // FormatValue must stay between those two calls.
-        engine.Context.struct84_0.method_150();
-        FormulaNodes.ResultSink valueExpr = engine.Context.struct84_0.method_15();
+        engine.Context.struct84_0.PushLevel();
+        FormulaNodes.ResultSink valueExpr = engine.Context.struct84_0.CurrentNode2();
         valueExpr.SetNumber(value);
 
         format.FormatValue(GetWorkbookSettings(), valueExpr, ref context.struct2_0, maxLength, true);
 
-        engine.Context.struct84_0.method_143();
+        engine.Context.struct84_0.PopLevel();
 
         result.Append(ref context.struct2_0.struct98_0);
     }
@@ -3012,7 +3012,7 @@ internal class ChartAdapter : IPrintable, IChart
 
             CellFormat textFormat = CreateDefaultTextFormat();
             // The format is retained before it is handed to the rich text.
-            textFormat.Retain();
+            textFormat.method_17();
             label.GetOrCreateRichText().SetSingleRun(textFormat);
         }
 
@@ -4570,7 +4570,7 @@ internal class ChartAdapter : IPrintable, IChart
                 return false;
 
             CellFormat textFormat = CreateTextFormat();
-            textFormat.Retain();
+            textFormat.method_17();
             GetContext().GetOrCreateRichText().SetSingleRun(textFormat);
             return true;
         }

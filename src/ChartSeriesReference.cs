@@ -1436,7 +1436,7 @@ internal class ChartSeriesReference
             flags = this.RenderFlags();
             CalcEngine engine;
             engine = this.FormulaContext();
-            engine.Context.struct84_0.method_21(this.Sheet());
+            engine.Context.struct84_0.set_Formula(this.Sheet());
             seriesData.ComputeStatistics(ref engine.Context.struct84_0, flags, evaluate);
             if ((flags & Permissions.Admin) != 0)
             {
@@ -1446,7 +1446,7 @@ internal class ChartSeriesReference
             {
                 this.ClearCachedValue();
             }
-            engine.Context.struct84_0.method_21(null);
+            engine.Context.struct84_0.set_Formula(null);
         }
     }
 

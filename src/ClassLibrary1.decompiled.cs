@@ -13,9 +13,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 internal void LoadFromFormat(BiffRecordWriter A_0, bool A_1)
                 {
                     ItemIota.DxfCollection dxfs = A_0.GetBook().method_69();
-                    ItemIota format = dxfs.method_12();
+                    ItemIota format = dxfs.Take();
                     format.ReadBinaryDxf(A_0);
-                    cellFormat = dxfs.method_15(format);
+                    cellFormat = dxfs.Swap(format);
                     Fill2 fill = cellFormat.GetFill();
                     // A_1 selects font mode. There a solid fill whose background satisfies
                     // method_4 means automatic font colour. In cell mode, a null fill, no pattern,

@@ -35,7 +35,7 @@ internal partial class Worksheet2
 				// A rule without a format set writes no dxfId.
 				if (this.formatSet != null)
 				{
-					writer.WriteIntAttribute("dxfId", this.formatSet.method_8());
+					writer.WriteIntAttribute("dxfId", this.formatSet.Index());
 				}
 				// priority is shared across rules written in turn. It is bumped before use, so
 				// with 0 on entry this rule writes 1 and leaves 1 for the caller.
@@ -473,7 +473,7 @@ internal partial class Worksheet2
 				this.secondFormula.Assign(engine, null);
 				if (this.formatSet != null)
 				{
-					this.formatSet.method_21();
+					this.formatSet.Drop();
 					this.formatSet = null;
 				}
 			}
@@ -689,8 +689,8 @@ internal partial class Worksheet2
 			{
 				if (this.formatSet != null)
 				{
-					ItemIota detached = this.ownerRange.Sheet().parentWorkbook.GetBordersState().method_13(this.formatSet);
-					this.formatSet.method_21();
+					ItemIota detached = this.ownerRange.Sheet().parentWorkbook.GetBordersState().TakeFor(this.formatSet);
+					this.formatSet.Drop();
 					this.formatSet = detached;
 				}
 			}
@@ -698,7 +698,7 @@ internal partial class Worksheet2
 			{
 				if (this.formatSet != null)
 				{
-					this.formatSet = this.formatSet.method_14().method_15(this.formatSet);
+					this.formatSet = this.formatSet.Owner2().method_15(this.formatSet);
 					this.formatSet.method_17();
 				}
 			}
@@ -710,7 +710,7 @@ internal partial class Worksheet2
 			{
 				if (this.formatSet == null)
 				{
-					this.formatSet = this.ownerRange.Sheet().parentWorkbook.GetBordersState().method_12();
+					this.formatSet = this.ownerRange.Sheet().parentWorkbook.GetBordersState().Take();
 					this.formatSet.Touch();
 				}
 				return this.formatSet;

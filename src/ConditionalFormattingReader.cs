@@ -581,7 +581,7 @@ internal partial class BorderCache {
                     case "dxfId":
                         // The differential format gains a reference so it stays alive while this
                         // rule uses it.
-                        this.rule.differentialFormat = this.reader.Context.exportContext.Items735.GetAt(this.reader.ReadInt());
+                        this.rule.differentialFormat = this.reader.Context.exportContext.Items735.method_0(this.reader.ReadInt());
                         this.rule.differentialFormat.AddReference();
                         return;
                     case "priority":

@@ -185,8 +185,8 @@ internal class AutoFilterButton : DropDownButtonBase, AutoFilterMenu.IMenuBuilde
 			{
 				ToolStripMenuItem menuItem = item as ToolStripMenuItem;
 				ColorPickerControl colorPicker = new ColorPickerControl();
-				colorPicker.SetAllowAutomatic(false);
-				colorPicker.AddColorSelectedHandler(new System.EventHandler(this.HandleColorSelected));
+				// The swatch picker lists only the given colours; it has no Automatic entry to turn off.
+				colorPicker.AddSelectionChanged(new System.EventHandler(this.HandleColorSelected));
 				ToolStripControlHost host = new ToolStripControlHost(colorPicker);
 				System.Windows.Forms.ToolStripDropDown subMenu = new System.Windows.Forms.ToolStripDropDown();
 				subMenu.Items.Add(host);

@@ -490,13 +490,13 @@ internal class ControlEnums {
 				} else {
 					// Paired with the method_21(null) call below; keep both around the
 					// evaluations.
-					engine.Context.struct84_0.method_21(this.worksheet);
+					engine.Context.struct84_0.set_Formula(this.worksheet);
 					ControlEnums.ObjType objType = this.objType;
 					switch (objType) {
 					case ControlEnums.ObjType.Spinner:
 					case ControlEnums.ObjType.ScrollBar: {
 							double num2 = link.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.method_35()) {
+							if (!engine.Context.struct84_0.HasError()) {
 								num = num2;
 							}
 							break;
@@ -504,7 +504,7 @@ internal class ControlEnums {
 					case ControlEnums.ObjType.ListBox:
 					case ControlEnums.ObjType.ComboBox: {
 							double num2 = link.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.method_35()) {
+							if (!engine.Context.struct84_0.HasError()) {
 								// The linked cell holds a 1-based position, so a cell value of 3
 								// selects index 2.
 								num = num2 - 1.0;
@@ -513,10 +513,10 @@ internal class ControlEnums {
 						}
 					case ControlEnums.ObjType.CheckBox: {
 							bool flag = link.EvaluateBoolean(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.method_35()) {
+							if (!engine.Context.struct84_0.HasError()) {
 								num = (flag ? 1.0 : 0.0);
 							} else {
-								if (engine.Context.struct84_0.method_28() == ValueError.NA) {
+								if (engine.Context.struct84_0.get_Error() == ValueError.NA) {
 									// Here only #N/A changes the value, to 2, its index in
 									// CheckBoxValues. Other results leave the box as it is.
 									num = 2.0;
@@ -527,7 +527,7 @@ internal class ControlEnums {
 					case ControlEnums.ObjType.GroupBox:
 						break;
 					}
-					engine.Context.struct84_0.method_21(null);
+					engine.Context.struct84_0.set_Formula(null);
 				}
 				if (num != -2.147483648E+09) {
 					this.ApplyValue(num, false);

@@ -39,6 +39,18 @@ internal struct DateHelper
 
     private int weekday;
 
+    /// <summary>Breaks serial into its parts, as SetSerial does.</summary>
+    internal void FromValue(double serial, bool date1904)
+    {
+        SetSerial(serial, date1904);
+    }
+
+    /// <summary>Breaks serial into its parts, as SetSerial does.</summary>
+    internal void FromSerial(double serial, bool date1904)
+    {
+        SetSerial(serial, date1904);
+    }
+
     /// <summary>
     /// Breaks serial into its parts. The time of day is rounded to the millisecond.
     /// </summary>

@@ -143,7 +143,7 @@ internal partial class DrawingTypes
 
 		internal void AddRef()
 		{
-			Retain();
+			method_17();
 		}
 
 		internal void Release()

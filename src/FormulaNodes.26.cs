@@ -41,7 +41,7 @@ internal partial class FormulaNodes {
 		/// </summary>
 		internal override void AddRef() {
 			if (this.GetUseCount() == 0u) {
-				this.reference.Retain();
+				this.reference.method_17();
 			}
 			base.AddRef();
 		}
@@ -138,7 +138,7 @@ internal partial class FormulaNodes {
 				// reaches a zero count in between.
 				bool replace = replacement != null && !object.ReferenceEquals(replacement, this.reference);
 				if (replace) {
-					replacement.Retain();
+					replacement.method_17();
 					this.reference.Drop();
 					this.reference = replacement;
 				}
@@ -285,13 +285,13 @@ internal partial class FormulaNodes {
 		internal override void AddRef() {
 			bool unused = this.GetUseCount() == 0u;
 			if (unused) {
-				this.sheetReference.Retain();
+				this.sheetReference.method_17();
 				bool hasArea = this.areaReference != null;
 				if (hasArea) {
-					this.areaReference.Retain();
+					this.areaReference.method_17();
 				}
 				else {
-					this.cellReference.Retain();
+					this.cellReference.method_17();
 				}
 			}
 			base.AddRef();
@@ -403,7 +403,7 @@ internal partial class FormulaNodes {
 				bool replaced = !object.ReferenceEquals(current, this.areaReference);
 				if (replaced) {
 					engine.RemoveFormulaCell(this);
-					current.Retain();
+					current.method_17();
 					this.areaReference.Drop();
 					this.areaReference = current;
 					engine.AddTrackedExpression(this);
@@ -421,7 +421,7 @@ internal partial class FormulaNodes {
 					if (missing) {
 						replacement = book.NameTable().Create(this.cellReference.NameText(), null, true);
 					}
-					replacement.Retain();
+					replacement.method_17();
 					// Removal and re-adding go through the linked book's engine, not the engine
 					// passed in, because that is where the name lives.
 					book.GetCalcEngine().RemoveFormulaCell(this);

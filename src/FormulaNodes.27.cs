@@ -1152,7 +1152,7 @@ internal partial class FormulaNodes
             // use count is zero at that point.
             if (this.GetUseCount() == 0u)
             {
-                this.nameTarget.method_21();
+                this.nameTarget.Drop();
             }
         }
 

@@ -213,7 +213,7 @@ using System.Threading;
 				base.vmethod_49(A_0);
 				if (this.GetUseCount() == 0u)
 				{
-					this.sheet.method_21();
+					this.sheet.Drop();
 				}
 			}
 

@@ -146,13 +146,13 @@ internal partial class FormulaNodes
 			internal void EndUpdateAll()
 			{
 				// The pool is reset before each link ends its update.
-				this.OnReset();
+				this.method_8();
 				this.ForEachUnordered(be.nx ?? (be.nx = new Action<ExternalLink>(be.nv.method_1)));
 			}
 
 			internal void ResetAll2()
 			{
-				this.ResetAll();
+				this.method_9();
 				this.ForEachUnordered(be.ny ?? (be.ny = new Action<ExternalLink>(be.nv.method_2)));
 			}
 

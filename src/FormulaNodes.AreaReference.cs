@@ -293,7 +293,7 @@ internal partial class FormulaNodes
 			/// </summary>
 			internal void Keep(AreaReference area)
 			{
-				area.Retain();
+				area.method_17();
 				this.readOrder.Add(area);
 			}
 

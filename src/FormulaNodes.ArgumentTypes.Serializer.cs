@@ -204,7 +204,7 @@ internal partial class FormulaNodes
 			/// </summary>
 			internal FormulaNodes.ArrayFormulaBlock method_1(BiffRecordWriter reader)
 			{
-				return reader.Tracker.Items731.GetAt(this.method_8());
+				return reader.Tracker.Items731.method_0(this.method_8());
 			}
 
 			internal byte method_2()

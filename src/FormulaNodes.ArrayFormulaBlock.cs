@@ -499,7 +499,7 @@ internal partial class FormulaNodes
 				ArrayFormulaBlock block = this.Find(link, first, last, false);
 				if (retain)
 				{
-					block.Retain();
+					block.method_17();
 				}
 				return block;
 			}
@@ -537,7 +537,7 @@ internal partial class FormulaNodes
 					int linkIndex = reader.ReadUInt16();
 					int firstIndex = reader.ReadUInt16();
 					int lastIndex = reader.ReadUInt16();
-					ExternalLink link = reader.Tracker.Items733.GetAt(linkIndex);
+					ExternalLink link = reader.Tracker.Items733.method_0(linkIndex);
 					ArrayFormulaBlock block;
 					if (firstIndex == 65534 || lastIndex == 65534 || firstIndex >= link.SheetCount() && firstIndex != 65535)
 					{
@@ -579,7 +579,7 @@ internal partial class FormulaNodes
 				for (int i = 0; i < blocks.Length; i++)
 				{
 					ArrayFormulaBlock block = blocks[i];
-					block.SetIndex(i);
+					block.method_2(i);
 					writer.WriteUInt16(block.link.Index());
 					if (block.deleted)
 					{

@@ -23,7 +23,7 @@ internal partial class FormulaNodes
 			{
 				this.class576_0.WriteStartElement("externalReferences");
 			}
-			link.SetIndex(this.int_0 - 1);
+			link.method_2(this.int_0 - 1);
 			string relationshipId = this.class576_0.NextRelationshipId();
 			this.class576_0.AddPart(NameScope.WorkbookFolder + "externalLinks/externalLink" + this.int_0 + ".xml", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLink", "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml", relationshipId, new System.Action<ElementWriter2>(link.WriteExternalLink));
 			this.class576_0.WriteStartElement("externalReference");

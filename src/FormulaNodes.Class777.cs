@@ -99,7 +99,7 @@ internal partial class FormulaNodes
 			base.vmethod_49(A_0);
 			if (this.GetUseCount() == 0u)
 			{
-				this.sheet.method_21();
+				this.sheet.Drop();
 			}
 		}
 

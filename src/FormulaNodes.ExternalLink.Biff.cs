@@ -150,7 +150,7 @@ internal partial class FormulaNodes
 			/// </summary>
 			internal void method_42()
 			{
-				this.ResetCounters();
+				this.method_10();
 			}
 
 			/// <summary>
@@ -164,7 +164,7 @@ internal partial class FormulaNodes
 				for (int i = 0; i < links.Length; i++)
 				{
 					ExternalLink link = links[i];
-					link.SetIndex(i);
+					link.method_2(i);
 					writer.WriteRecordHeader(BiffRecordWriter.RecordType2.SupBook);
 					if (link.IsAttached())
 					{
@@ -199,7 +199,7 @@ internal partial class FormulaNodes
 				for (int i = 0; i < names.Length; i++)
 				{
 					AreaReference area = names[i];
-					area.SetIndex(i);
+					area.method_2(i);
 					writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ExternName);
 					writer.WriteUInt16((link.HasLinkSource() && link.IsOleLink()) ? 8 : 0);
 					writer.WriteUInt16((area.Kind() == AreaReference.Enum149.DefinedName && area.SheetIndex() >= 0) ? area.SheetIndex() + 1 : 0);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using SpreadsheetGear.Shapes;
+using SpreadsheetGear.Windows.Forms;
 
 /// <summary>
 /// The render context over a System.Drawing.Graphics: the view, printing and images draw through

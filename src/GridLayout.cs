@@ -690,7 +690,7 @@ internal class GridLayout
 	internal CellPosition GetCellAt(int x, int y, out IntRectangle bounds)
 	{
 		CellPosition cell = this.GetCellAt(x, y);
-		bounds = this.GetRangeBounds(new CellRange(cell.Row, cell.Column), true);
+		bounds = this.GetRangeBounds(new CellRange(cell.Row(), cell.Column()), true);
 		return cell;
 	}
 

@@ -52,10 +52,6 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     bool IsReadOnly();
     bool IsProtected();
     bool IsCalculating();
-    string                  DisplayReference    { get; set; }
-    string                  DisplayReferenceName{ get; set; }
-    bool IsToolbarVisible();
-    void SetToolbarVisible(bool show);
     IPageSource GetPageSource();
     WindowInfo GetWindowInfo();
     /// <summary>
@@ -89,8 +85,6 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     bool AcceptsInput();
     bool CanRedo();
     bool CanDelete();
-    bool GetAutoScroll();
-    void SetAutoScroll(bool value);
     KeyHandlerBase GetDefaultKeyHandler();
     WorksheetState GetWorksheetState();
     SheetInputHandler GetDefaultInputHandler();
@@ -108,7 +102,6 @@ internal interface IApplicationWindow : ISynchronizedInvoke
     WorkbookTabs GetWorkbookTabs();
     IQueryTable GetQueryTable();
     WorkbookSetContext GetWorkbookSetContext();
-    string WorkbookSetState                     { get; set; }
     void Invalidate(bool immediate);
     void UpdateScrollBars();
     /// <summary>

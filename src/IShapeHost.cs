@@ -11,8 +11,6 @@ internal interface IShapeHost
 	/// </summary>
 	void GetControlSize(FormControlType controlType, out double width, out double height);
 
-	IntRectangle GetBounds();
-
 	ShapeKind ApplyStyle(WorkbookHolder holder);
 
 	void Commit();

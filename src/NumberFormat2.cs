@@ -1146,8 +1146,8 @@ internal class NumberFormat2 : IRunnable
             scaled = false;
             text.SetLength(0);
             CalcEngine engine = sheet.GetCalcEngine();
-            engine.Context.struct84_0.method_150();
-            FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
+            engine.Context.struct84_0.PushLevel();
+            FormulaNodes.ResultSink value = engine.Context.struct84_0.CurrentNode2();
             bool result = true;
             if (sheet.method_30(row, column, value, true))
             {
@@ -1171,7 +1171,7 @@ internal class NumberFormat2 : IRunnable
                     }
                 }
             }
-            engine.Context.struct84_0.method_143();
+            engine.Context.struct84_0.PopLevel();
             return result;
         }
         internal void FlushFill()
@@ -1204,11 +1204,11 @@ internal class NumberFormat2 : IRunnable
             hasColor = false;
             text.SetLength(0);
             CalcEngine engine = sheet.GetCalcEngine();
-            engine.Context.struct84_0.method_150();
-            FormulaNodes.ResultSink value = engine.Context.struct84_0.method_15();
+            engine.Context.struct84_0.PushLevel();
+            FormulaNodes.ResultSink value = engine.Context.struct84_0.CurrentNode2();
             value.SetNumber(number);
             bool result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.parentWorkbook, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
-            engine.Context.struct84_0.method_143();
+            engine.Context.struct84_0.PopLevel();
             return result;
         }
     }

@@ -121,12 +121,12 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
     {
         // The value is stored and counted only while the context is tracking changes; otherwise
         // nothing is set, and GetOrCreate hands back an uncounted value.
-        if (Registry().IsTracking())
+        if (Registry().IsBusy())
         {
             Owner = value;
             // Tracking is registered before the new value is counted; IRunnable.Run undoes this
             // later by releasing the value and clearing it.
-            Registry().Track(this);
+            Registry().RegisterDeferred(this);
             ((ICounterSource)value).Acquire();
         }
     }
@@ -159,7 +159,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
      * Increases internal Count by 1. If this is the first reference to this
      * item it is added to its pool.
      */
-    internal void Retain()
+    internal void method_17()
     {
         // Stamp counts references; only the step from 0 to 1 puts the item into its pool and calls
         // OnAcquired, so later Retain calls just count up.
@@ -270,7 +270,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
 
     void ICounterSource.Acquire()
     {
-        Retain();
+        method_17();
     }
 
     void ICounterSource.Release()
@@ -339,7 +339,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
 
         internal CalcEngine GetStorage()
         {
-            return workbook.GetEngine();
+            return workbook.GetCalcEngine();
         }
 
         /// <summary>
@@ -348,7 +348,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
 
         internal CalculationSettings GetClock()
         {
-            return workbook.GetSettings();
+            return workbook.GetCalcSettings();
         }
 
 
@@ -367,7 +367,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
 
         internal WorkbookContext GetRegistry()
         {
-            return workbook.Context;
+            return workbook.owningSet;
         }
 
 
@@ -421,23 +421,23 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
         /// </summary>
         internal void FlushManager()
         {
-            workbook.Rebuild();
+            workbook.EnsureNotClosed();
         }
 
-        internal void OnReset()
+        internal void method_8()
         {
         }
 
-        internal void ResetAll()
+        internal void method_9()
         {
-            OnReset();
+            method_8();
         }
 
         /**
          * Marks every item as having no index and restarts the numbering
          * at 0.
          */
-        internal void ResetCounters()
+        internal void method_10()
         {
             ForEachUnordered(delegate(T item)
             {
@@ -558,7 +558,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
 
             ForEachUnordered(delegate(T item)
             {
-                item.SetIndex(counter++);
+                item.method_2(counter++);
             });
         }
 
@@ -571,7 +571,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
         {
             // nextIndex is a ushort, so after 65535 it wraps to 0, and the index 65535 itself is
             // the "no index" mark.
-            item.SetIndex(nextIndex++);
+            item.method_2(nextIndex++);
         }
 
         /**

@@ -668,7 +668,7 @@ internal struct RangeMap
 			int length = next - sourceIndex;
 			if (value != null)
 			{
-				value = record.method_16(value);
+				value = record.EnsureOwned(value);
 			}
 			if (value != defaultValue)
 			{
@@ -1345,7 +1345,7 @@ internal struct RangeMap
 	{
 		if (value != null)
 		{
-			value.method_21();
+			value.Drop();
 		}
 	}
 
@@ -1573,13 +1573,13 @@ internal struct RangeMap
 
 	internal void ReleaseSpan(ref Span span)
 	{
-		span.Value().method_21();
+		span.Value().Drop();
 		span.SetValue(null);
 	}
 
 	internal void Release(CellFormat2 value)
 	{
-		value.method_21();
+		value.Drop();
 	}
 
 	/// <summary>

@@ -154,7 +154,7 @@ internal struct ReferenceParser
                 {
                     bookIndex--;
                     if (bookIndex >= 0 && bookIndex < scope.exportContext.Items733.Count &&
-                        scope.exportContext.Items733.GetAt(bookIndex).HasLinkSource() &&
+                        scope.exportContext.Items733.method_0(bookIndex).HasLinkSource() &&
                         this.TryParseBangSuffix(ref cursor)) return true;
                 }
             }

@@ -52,7 +52,7 @@ internal class SharedStringTable
 				{
 					for (int i = 0; i < rPrs.Length; i++)
 					{
-						rPrs[i].Font().method_21();
+						rPrs[i].Font().Drop();
 					}
 				}
 				this.State.Table.slots[num2].method_5();

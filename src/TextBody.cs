@@ -745,16 +745,16 @@ internal class TextBody : IFileStream {
       for(int i = 0; i < runs.Length; i++) {
         CellFormat format = runs[i].Font();
         CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
-        CellFormat updated = formats.method_13(format);
+        CellFormat updated = formats.TakeFor(format);
         if(A_0 != null)
           updated.method_57(A_0);
         if(A_1 != null)
           updated.method_57(A_1);
         updated.method_110();
         updated.method_111();
-        updated = formats.method_15(updated);
+        updated = formats.Swap(updated);
         updated.method_17();
-        format.method_21();
+        format.Drop();
         runs[i].SetFont(updated);
       }
     }
@@ -767,7 +767,7 @@ internal class TextBody : IFileStream {
   internal void TrimRuns(bool A_0) {
     if(runs != null) {
       for(int i = A_0 ? 1 : 0; i < runs.Length; i++)
-        runs[i].Font().method_21();
+        runs[i].Font().Drop();
       if(A_0 && HasRuns) {
         CellFormat first = FirstRun;
         runs = new CharBuffer.TextRun[1];
@@ -835,7 +835,7 @@ internal class TextBody : IFileStream {
   internal void DetachRuns() {
     if(runs != null) {
       for(int i = 0; i < runs.Length; i++)
-        runs[i].Font().method_21();
+        runs[i].Font().Drop();
     }
   }
 
@@ -1224,11 +1224,11 @@ internal class TextBody : IFileStream {
   internal void ApplyColor(BiffRecordWriter A_0, int A_1, bool A_2) {
     CellFormat format = A_0.GetSheetReference();
     CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
-    CellFormat updated = formats.method_13(format);
+    CellFormat updated = formats.TakeFor(format);
     // A_1 packs red, green and blue in bits 16-23, 8-15 and 0-7; for example 0x336699 gives 51,
     // 102, 153.
     updated.method_39(ColorValue2.FromRgb((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
-    format = formats.method_15(updated);
+    format = formats.Swap(updated);
     if(A_2)
       format.method_17();
     SetSingleRun(format);

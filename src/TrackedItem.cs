@@ -29,7 +29,7 @@ internal abstract class TrackedItem<T> : BucketSetBase<T> where T : TrackedItem<
 	}
 
 	[SpecialName]
-	internal void SetIndex(int index)
+	internal void method_2(int index)
 	{
 		// Values above 65535 wrap silently in the ushort cast.
 		IndexValue = (ushort)index;

@@ -13,7 +13,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 	}
 
 	[SpecialName]
-	internal T GetAt(int index)
+	internal T method_0(int index)
 	{
 		// An index at or past Count calls context.method_28 before indexing, and List<T> still
 		// throws if that call returns.
@@ -56,7 +56,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 		int count = base.Count;
 		for (int i = 0; i < count; i++)
 		{
-			((ICounterSource)GetAt(i)).Release();
+			((ICounterSource)method_0(i)).Release();
 		}
 	}
 }

@@ -271,10 +271,10 @@ internal abstract class ViewMetrics
         internal void RenderCell(RunStore store, ref RunStore.RunCursor cursor, CellFormat2 format, int maxWidth, out double width, out double height, bool flag)
         {
             var engine = store.Context();
-            engine.Context.struct84_0.method_150();
-            var result = engine.Context.struct84_0.method_15();
+            engine.Context.struct84_0.PushLevel();
+            var result = engine.Context.struct84_0.CurrentNode2();
             RenderCellCore(store, ref cursor, format, result, maxWidth, out width, out height, flag);
-            engine.Context.struct84_0.method_143();
+            engine.Context.struct84_0.PopLevel();
         }
 
         internal virtual void RenderCellCore(RunStore store, ref RunStore.RunCursor cursor, CellFormat2 format, FormulaNodes.ResultSink result, int maxWidth, out double width, out double height, bool flag)

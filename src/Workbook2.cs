@@ -1318,7 +1318,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal FormulaNodes.ExternalLink FindWorksheetByRange(FormulaCursor cursor, bool includeAll)
 	{
-		NameScope scope = this.owningSet.calcEngine.Context.struct84_0.method_24();
+		NameScope scope = this.owningSet.calcEngine.Context.struct84_0.get_Parent();
 		Workbook2 workbook = null;
 		if (scope != null)
 		{
@@ -1998,12 +1998,12 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 						if (propertyCount == 0)
 							break;
 						CellFormat2 original = reader.Tracker.Items739A.method_0(xfIndex);
-						CellFormat2 format = original.IsStyleXf() ? original : cellFormats.method_13(original);
+						CellFormat2 format = original.IsStyleXf() ? original : cellFormats.TakeFor(original);
 						format.ReadRecords(reader, propertyCount);
 						if (format == original)
 							break;
-						format = cellFormats.method_15(format);
-						reader.Tracker.Items739A.method_1(xfIndex, format);
+						format = cellFormats.Swap(format);
+						reader.Tracker.Items739A.SetAt(xfIndex, format);
 						if (original != defaultCellFormat)
 							break;
 						SetChartsSubstream(format);
@@ -2678,9 +2678,9 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.dxfs.method_10();
 		this.styles.method_10();
 		ItemEta[] styleArray = this.styles.method_20();
-		tables.defaultFill.method_23(registry.Items736);
-		tables.grayFill.method_23(registry.Items736);
-		tables.defaultBorder.method_23(registry.Items734);
+		tables.defaultFill.CollectInto(registry.Items736);
+		tables.grayFill.CollectInto(registry.Items736);
+		tables.defaultBorder.CollectInto(registry.Items734);
 		this.GetActiveSubstream().method_34().RegisterStyle(registry);
 		this.GetChartsSubstream().RegisterStyle(registry);
 		for (int index = 0; index < styleArray.Length; ++index)
@@ -2691,9 +2691,9 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			else
 				style.method_35(registry);
 		}
-		this.GetNamesCollection().method_5(format => format.RegisterStyle(registry));
-		this.GetBordersState().method_5(dxf => dxf.method_23(registry.Items735));
-		this.GetStyleCollection().method_5(font =>
+		this.GetNamesCollection().ForEachValue(format => format.RegisterStyle(registry));
+		this.GetBordersState().ForEachValue(dxf => dxf.method_23(registry.Items735));
+		this.GetStyleCollection().ForEachValue(font =>
 		{
 			ulong useCount = font.method_3();
 			int offset;

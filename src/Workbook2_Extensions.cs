@@ -673,9 +673,9 @@ internal partial class Workbook2
 
 		internal void Release()
 		{
-			this.defaultFill.method_21();
-			this.grayFill.method_21();
-			this.defaultBorder.method_21();
+			this.defaultFill.Drop();
+			this.grayFill.Drop();
+			this.defaultBorder.Drop();
 		}
 	}
 

@@ -30,7 +30,7 @@ internal partial class Workbook2
 		format.method_17();
 		if (this.defaultCellFormat != null)
 		{
-			this.defaultCellFormat.method_21();
+			this.defaultCellFormat.Drop();
 		}
 		this.defaultCellFormat = format;
 	}

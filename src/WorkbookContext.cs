@@ -426,7 +426,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                     {
                         EnsureOwnCalcSettings();
                         GetCalcSettings().MaxChange2 = value;
-                        calcEngine.Context.struct84_0.method_40(value);
+                        calcEngine.Context.struct84_0.set_Tolerance(value);
                         NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     }
@@ -434,7 +434,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                     {
                         EnsureOwnCalcSettings();
                         GetCalcSettings().MaxChange2 = 0d;
-                        calcEngine.Context.struct84_0.method_40(value);
+                        calcEngine.Context.struct84_0.set_Tolerance(value);
                         NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     }
@@ -478,12 +478,12 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         get
         {
             EnsureLock();
-            return calcEngine.Context.struct84_0.int_19;
+            return calcEngine.Context.struct84_0.BufferCapacity;
         }
         set
         {
             EnsureLock();
-            calcEngine.Context.struct84_0.int_19 = value;
+            calcEngine.Context.struct84_0.BufferCapacity = value;
         }
     }
 
@@ -684,7 +684,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal void RegisterListener(IndexAction listener)
     {
-        calcEngine.Context.struct84_0.method_62(calcEngine, listener);
+        calcEngine.Context.struct84_0.AttachHandler(calcEngine, listener);
     }
 
     internal void ForEachCell(Action<RunStore> action)
@@ -1176,13 +1176,13 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     internal void NotifyCellChanged(Worksheet2 sheet, int row, int column, int count, FormulaNodes.FormulaNode node)
     {
         if (changeHandler != null)
-            changeHandler.method_6(sheet, row, column, count, node);
+            changeHandler.AddPendingFormula(sheet, row, column, count, node);
     }
 
     internal void NotifyCellEdit(FormulaNodes.IDataSeriesSink sink, FormulaNodes.FormulaNode node)
     {
         if (changeHandler != null)
-            changeHandler.method_7(this, sink, node);
+            changeHandler.AddPendingSink(this, sink, node);
     }
 
     internal void NotifyCellValue(Worksheet2 sheet, int row, int column)
@@ -1191,7 +1191,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         {
             RunStore.RunFilter filter = default(RunStore.RunFilter);
             sheet.method_35(ref filter, row, column);
-            changeHandler.method_8(sheet, row, column, ref filter);
+            changeHandler.AddPendingFill(sheet, row, column, ref filter);
         }
     }
 
@@ -1740,7 +1740,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         calcSettings = settings;
         UpdateBackgroundFlag();
         // Keeps the engine's MaxChange in step with the active settings.
-        calcEngine.Context.struct84_0.method_40(settings.MaxChange2);
+        calcEngine.Context.struct84_0.set_Tolerance(settings.MaxChange2);
     }
 
     internal RunStore.RunBounds[] GetStyleTables()

@@ -127,7 +127,7 @@ internal class WorkbookStateManager
 		IApplicationWindow[] targets = windows.ToArray();
 		foreach (IApplicationWindow window in targets)
 		{
-			window.GetViewController().HandleHostEvent(sender, e);
+			window.OnHostChanged(sender, e);
 		}
 	}
 }

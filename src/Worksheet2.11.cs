@@ -938,10 +938,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             // method_150 is paired with method_143 in the finally block, so it is undone even if
             // writing fails.
-            engine.Context.State.method_150();
+            engine.Context.State.PushLevel();
             try
             {
-                FormulaNodes.ResultSink value = engine.Context.State.method_15();
+                FormulaNodes.ResultSink value = engine.Context.State.CurrentNode2();
                 int row = firstRow;
                 while (true)
                 {
@@ -1027,7 +1027,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             finally
             {
-                engine.Context.State.method_143();
+                engine.Context.State.PopLevel();
             }
         }
     }

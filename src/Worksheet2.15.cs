@@ -802,7 +802,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// Clone leaves ranges out, so they are copied here to make the snapshot
 					// complete.
 					copy.CopyRangesFrom(this);
-					handler.method_5(copy);
+					handler.AddValidation(copy);
 				}
 			}
 

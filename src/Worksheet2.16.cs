@@ -278,9 +278,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					break;
 				case SpreadsheetGear.ValidationType.TextLength:
-					engine.Context.struct84_0.method_77();
+					engine.Context.struct84_0.ClearError();
 					value.method_32(ref engine.Context.struct84_0, ref Owner.workbookSet.struct98_2);
-					if (engine.Context.struct84_0.method_35())
+					if (engine.Context.struct84_0.HasError())
 					{
 						return false;
 					}
@@ -411,7 +411,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				else if (CacheStamp != engine.GetCalcId() || CachedRow != row || CachedColumn != column)
 				{
 					FormulaNodes.ResultWriter writer = engine.Evaluate(Owner, formula, row, column, false);
-					engine.Context.struct84_0.method_150();
+					engine.Context.struct84_0.PushLevel();
 					try
 					{
 						CacheStamp = engine.ResetCalcIdFlag();
@@ -425,7 +425,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						int firstColumn = 0;
 						WorksheetBase sheet = null;
 						Worksheet2 worksheet = null;
-						if (!engine.Context.struct84_0.method_35())
+						if (!engine.Context.struct84_0.HasError())
 						{
 							switch (writer.GetKind())
 							{
@@ -486,7 +486,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// the trim below.
 								if (sheet == null || sheet.HasCellValue(i + firstRow, j + firstColumn))
 								{
-									engine.Context.struct84_0.method_77();
+									engine.Context.struct84_0.ClearError();
 									writer.VisitAtAlternate(ref engine.Context.struct84_0, i, j, current);
 									if (worksheet != null)
 									{
@@ -518,7 +518,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 										}
 										written++;
 									}
-									else if (!engine.Context.struct84_0.method_35())
+									else if (!engine.Context.struct84_0.HasError())
 									{
 										while (written < visited)
 										{
@@ -550,7 +550,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						// Pairs with method_150 above, so the context is restored even when
 						// evaluation throws.
-						engine.Context.struct84_0.method_143();
+						engine.Context.struct84_0.PopLevel();
 					}
 				}
 				return CachedFormulas;
@@ -573,7 +573,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				case FormulaNodes.ArgumentKind.Number2:
 				{
 					FormulaNodes.ResultWriter writer = engine.Context.struct84_0.class1215_0;
-					engine.Context.struct84_0.method_21(Owner);
+					engine.Context.struct84_0.set_Formula(Owner);
 					try
 					{
 						// With cell-backed choices, only cells holding numbers are compared. Their
@@ -593,11 +593,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						for (int k = 0; k < array.Length; k++)
 						{
-							engine.Context.struct84_0.method_77();
+							engine.Context.struct84_0.ClearError();
 							string formula = array[k];
 							writer.SetText(formula);
 							double num = writer.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.method_35() && MathHelper.CompareRounded(ref num, ref ComparisonValue.NumericValue) == 0)
+							if (!engine.Context.struct84_0.HasError() && MathHelper.CompareRounded(ref num, ref ComparisonValue.NumericValue) == 0)
 							{
 								return true;
 							}
@@ -606,7 +606,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					finally
 					{
-						engine.Context.struct84_0.method_21(null);
+						engine.Context.struct84_0.set_Formula(null);
 					}
 				}
 				case FormulaNodes.ArgumentKind.Boolean:
@@ -649,7 +649,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				CalcEngine engine = Owner.GetCalcEngine();
 				double result = engine.Evaluate(Owner, formula, row, column, true).EvaluateDouble(ref engine.Context.struct84_0);
-				if (engine.Context.struct84_0.method_35())
+				if (engine.Context.struct84_0.HasError())
 				{
 					failed = true;
 				}

@@ -168,7 +168,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// ranges set the column hidden flags. Otherwise row state is set per area, and row
 				// heights are refreshed after each area.
 				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireColumns = CoversEntireColumns(); InvalidateFormatRange(CoversEntireRows(), bEntireColumns, false);
-				CellRangeEnumerator areas = new CellRangeEnumerator(this, bEntireColumns); CellRange area; while(areas.TryGetNext(out area))
+				CellRangeEnumerator areas = new CellRangeEnumerator(this, bEntireColumns); CellRange area; while(areas.TryMoveNext(out area))
 					if(CoversEntireColumns())
 						worksheet.SetColumnHidden(area.FirstColumn(), area.LastColumn(), value); else
 						{worksheet.SetColumnHiddenRange(area.Top(), area.Bottom(), value); worksheet.RefreshRowHeights();}

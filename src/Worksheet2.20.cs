@@ -303,8 +303,8 @@ internal partial class Worksheet2 {
             this.CheckRowsOrColumns();
             this.InvalidateFormatRange(this.CoversEntireRows(), this.CoversEntireColumns(), false);
             CalcEngine engine = this.worksheet.workbookSet.class724_0;
-            engine.Context.struct84_0.method_150();
-            FormulaNodes.ResultSink sink = engine.Context.struct84_0.method_15();
+            engine.Context.struct84_0.PushLevel();
+            FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
             ViewMetrics metrics = this.GetFormatSet();
             CellRange area = this.struct96_0;
             int index = 0;
@@ -413,7 +413,7 @@ internal partial class Worksheet2 {
             }
             // This closes the measurement context opened before the loop. An exception thrown in
             // between skips it.
-            engine.Context.struct84_0.method_143();
+            engine.Context.struct84_0.PopLevel();
             this.CommitChange(CalcRequest.Size);
         }
 
@@ -433,7 +433,7 @@ internal partial class Worksheet2 {
             this.ValidateEdit(true, false, true, true);
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
-            while (enumerator.method_4(out range)) {
+            while (enumerator.TryMoveNext(out range)) {
                 // Per area, the order is contents, then row and column formats, then cell formats,
                 // then the two further clear steps.
                 this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
@@ -458,7 +458,7 @@ internal partial class Worksheet2 {
             this.EnsureValid();
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
-            while (enumerator.method_4(out range))
+            while (enumerator.TryMoveNext(out range))
                 this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
         }
 
@@ -540,7 +540,7 @@ internal partial class Worksheet2 {
             this.ValidateEdit(true, false, true, true);
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
-            while (enumerator.method_4(out range))
+            while (enumerator.TryMoveNext(out range))
                 this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
         }
 
@@ -549,7 +549,7 @@ internal partial class Worksheet2 {
             this.ValidateEdit(false, false, false, true);
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
-            while (enumerator.method_4(out range)) {
+            while (enumerator.TryMoveNext(out range)) {
                 this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
             }

@@ -460,8 +460,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				backward = true;
 				advance = false;
-				areas.MoveToEnd();
-				if (!areas.MovePrevious(out area))
+				areas.StartFromEnd();
+				if (!areas.TryMovePrevious(out area))
 				{
 					return 0;
 				}
@@ -470,7 +470,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			else
 			{
-				if (!areas.MoveNext(out area))
+				if (!areas.TryMoveNext(out area))
 				{
 					return 0;
 				}
@@ -487,7 +487,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					advance = true;
 					while (!area.ContainsCell(row, column))
 					{
-						if (backward ? !areas.MovePrevious(out area) : !areas.MoveNext(out area))
+						if (backward ? !areas.TryMovePrevious(out area) : !areas.TryMoveNext(out area))
 						{
 							throw new System.ArgumentException("Find: 'after' is not contained by the range being searched.");
 						}
@@ -495,7 +495,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				}
 				// With wrap on, moving past the last area returns to the first, so the loop always
 				// comes back to its start cell.
-				areas.wrap = true;
+				areas.Looping = true;
 				worksheet.RecalculateUsedRange();
 				CellRange usedRange = worksheet.usedRange;
 				// Each area is widened over the used range when they overlap, or cut to its start
@@ -552,7 +552,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 								{
 									if (++row > area.Bottom())
 									{
-										areas.MoveNext(out area);
+										areas.TryMoveNext(out area);
 										MergeAreaInto(ref usedRange, ref area);
 										row = area.Top();
 									}
@@ -563,7 +563,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							{
 								if (--row < area.Top())
 								{
-									areas.MovePrevious(out area);
+									areas.TryMovePrevious(out area);
 									MergeAreaInto(ref usedRange, ref area);
 									row = area.Bottom();
 								}
@@ -576,7 +576,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							{
 								if (++column > area.LastColumn())
 								{
-									areas.MoveNext(out area);
+									areas.TryMoveNext(out area);
 									MergeAreaInto(ref usedRange, ref area);
 									column = area.FirstColumn();
 								}
@@ -587,7 +587,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 						{
 							if (--column < area.FirstColumn())
 							{
-								areas.MovePrevious(out area);
+								areas.TryMovePrevious(out area);
 								MergeAreaInto(ref usedRange, ref area);
 								column = area.LastColumn();
 							}
@@ -598,14 +598,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					// after one full wrap.
 					if (started)
 					{
-						if (startRow == row && startColumn == column && startIndex == areas.Index())
+						if (startRow == row && startColumn == column && startIndex == areas.RowIndex())
 						{
 							return count;
 						}
 					}
 					else
 					{
-						startIndex = areas.Index();
+						startIndex = areas.RowIndex();
 						startRow = row;
 						startColumn = column;
 						started = true;

@@ -915,14 +915,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 /// and ColorIndex perform.
                 /// </summary>
                 [SpecialName]
-                public ColorValue2 GetFormat()
+                public ColorValue2 GetColor()
                 {
                     this.EnsureLoaded();
                     return this.color;
                 }
 
                 [SpecialName]
-                public void SetFormat(ColorValue2 value)
+                public void SetColor(ColorValue2 value)
                 {
                     this.MarkChanged();
                     BorderUpdate update = default(BorderUpdate);
@@ -1279,7 +1279,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     return this.cell;
                 }
-                return this.cell = this.cells.method_13(this.current);
+                return this.cell = this.cells.TakeFor(this.current);
             }
 
             /// <summary>

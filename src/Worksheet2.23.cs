@@ -169,7 +169,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								else
 								{
-									format.method_21();
+									format.Drop();
 								}
 							}
 							int num = j + 1;
@@ -179,7 +179,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// ownedRuns.
 							for (int i = 0; i < num; i++)
 							{
-								this.ownedRuns[i].Font().method_21();
+								this.ownedRuns[i].Font().Drop();
 							}
 							this.ownedRuns = null;
 						}
@@ -335,7 +335,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// one, which keeps the format alive when both are the same
 								// instance.
 								this.pendingRun.method_17();
-								this.runs[this.cursor].Font().method_21();
+								this.runs[this.cursor].Font().Drop();
 								this.runs[this.cursor].SetFont(this.pendingRun);
 							}
 						}
@@ -1154,7 +1154,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					Worksheet2.CellArea.FormatState state = this.owner as Worksheet2.CellArea.FormatState;
 					if (state != null)
 					{
-						state.range.method_53(CalcRequest.Formats);
+						state.range.CommitChange(CalcRequest.Formats);
 						return;
 					}
 					((Worksheet2.CellArea.FormatState.CharacterSpan)this.owner).OwnerRange().CommitChange(CalcRequest.Formats);
@@ -1201,15 +1201,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						// The second argument depends on whether the pattern is Solid, so the same
 						// stored color can read differently for patterned fills.
 						return this.color.ToColor(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
 					}
 					set
 					{
-						this.method_5();
-						this.target.range.method_57(false, false, false, true);
+						this.BeginEdit();
+						this.target.range.ValidateEdit(false, false, false, true);
 						bool flag = false;
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
@@ -1234,7 +1234,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (flag)
 						{
-							this.method_2();
+							this.NotifyChanged();
 						}
 					}
 				}
@@ -1242,19 +1242,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				[System.Runtime.CompilerServices.SpecialName]
 				public ColorValue2 ColorSpec()
 				{
-					this.method_4();
+					this.EnsureLoaded();
 					return this.color;
 				}
 
 				[System.Runtime.CompilerServices.SpecialName]
 				public void ColorSpec(ColorValue2 value)
 				{
-					this.method_5();
+					this.BeginEdit();
 					// A value for which method_7 is true is not stored as a color. It clears the
 					// pattern to None instead.
 					if (!value.IsNone())
 					{
-						this.target.range.method_57(false, false, false, true);
+						this.target.range.ValidateEdit(false, false, false, true);
 						bool flag = false;
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
@@ -1275,7 +1275,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (flag)
 						{
-							this.method_2();
+							this.NotifyChanged();
 							return;
 						}
 					}
@@ -1289,7 +1289,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						return this.colorDefined;
 					}
 				}
@@ -1298,16 +1298,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						return this.color.ToColorIndex(this.workbook, this.pattern != SpreadsheetGear.Pattern.Solid);
 					}
 					set
 					{
-						this.method_5();
+						this.BeginEdit();
 						// The index -2 is not a color. It clears the pattern to None instead.
 						if (value != -2)
 						{
-							this.target.range.method_57(false, false, false, true);
+							this.target.range.ValidateEdit(false, false, false, true);
 							bool flag = false;
 							Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 							while (cells.Current() != null)
@@ -1327,7 +1327,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 							if (flag)
 							{
-								this.method_2();
+								this.NotifyChanged();
 								return;
 							}
 						}
@@ -1342,13 +1342,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						return this.pattern;
 					}
 					set
 					{
-						this.method_5();
-						this.target.range.method_57(false, false, false, true);
+						this.BeginEdit();
+						this.target.range.ValidateEdit(false, false, false, true);
 						// Automatic is stored as Solid, and the change is made before validation,
 						// so validation never sees Automatic.
 						if (value == SpreadsheetGear.Pattern.Automatic)
@@ -1373,7 +1373,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (flag)
 						{
-							this.method_2();
+							this.NotifyChanged();
 						}
 					}
 				}
@@ -1382,7 +1382,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						return this.patternDefined;
 					}
 				}
@@ -1391,13 +1391,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						return this.patternColor.ToColor(this.workbook, false);
 					}
 					set
 					{
-						this.method_5();
-						this.target.range.method_57(false, false, false, true);
+						this.BeginEdit();
+						this.target.range.ValidateEdit(false, false, false, true);
 						this.workbook.method_99(value);
 						bool flag = false;
 						ColorValue2 newColor = ColorValue2.FromCellColor(value, false);
@@ -1419,7 +1419,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (flag)
 						{
-							this.method_2();
+							this.NotifyChanged();
 						}
 					}
 				}
@@ -1427,17 +1427,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				[System.Runtime.CompilerServices.SpecialName]
 				public ColorValue2 PatternColorSpec()
 				{
-					this.method_4();
+					this.EnsureLoaded();
 					return this.patternColor;
 				}
 
 				[System.Runtime.CompilerServices.SpecialName]
 				public void PatternColorSpec(ColorValue2 value)
 				{
-					this.method_5();
+					this.BeginEdit();
 					if (!value.IsNone())
 					{
-						this.target.range.method_57(false, false, false, true);
+						this.target.range.ValidateEdit(false, false, false, true);
 						bool flag = false;
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
@@ -1455,7 +1455,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (flag)
 						{
-							this.method_2();
+							this.NotifyChanged();
 							return;
 						}
 					}
@@ -1469,7 +1469,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					get
 					{
-						this.method_4();
+						this.EnsureLoaded();
 						return this.patternColorDefined;
 					}
 				}

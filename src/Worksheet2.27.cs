@@ -851,7 +851,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     parser.Flags = parser.Flags | ColumnFlags.Hidden;
                     parser.Width = -1;
                 }
-                CellFormat2 format = Reader.Context.exportContext.Items739A.GetAt(parser.Style);
+                CellFormat2 format = Reader.Context.exportContext.Items739A.method_0(parser.Style);
                 // Columns skipped between the previous col element and this one get the default
                 // format from method_6. Only gaps ahead of nextColumn are filled, so an element
                 // starting at or before nextColumn fills nothing.

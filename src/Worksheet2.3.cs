@@ -205,12 +205,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					else
 					{
-						resolved = formatTable.method_16(sourceFormat);
+						resolved = formatTable.EnsureOwned(sourceFormat);
 					}
 					resolved.method_17();
 					if (currentFormat != null)
 					{
-						currentFormat.method_21();
+						currentFormat.Drop();
 					}
 					currentFormat = resolved;
 				}
@@ -269,7 +269,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		if (currentFormat != null)
 		{
-			currentFormat.method_21();
+			currentFormat.Drop();
 		}
 	}
 
@@ -487,7 +487,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								}
 								else if (pasteFormats)
 								{
-									resolved = remapper.method_16(sourceFormat);
+									resolved = remapper.EnsureOwned(sourceFormat);
 								}
 								else
 								{
@@ -497,7 +497,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								resolved.method_17();
 								if (currentFormat != null)
 								{
-									currentFormat.method_21();
+									currentFormat.Drop();
 								}
 								currentFormat = resolved;
 								// Keep-borders builds a copy of the format that carries the target
@@ -513,7 +513,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 										copy.CopyBorder(targetFormat);
 										resolved = this.parentWorkbook.method_70().method_15(copy);
 										resolved.method_17();
-										currentFormat.method_21();
+										currentFormat.Drop();
 										currentFormat = resolved;
 									}
 								}
@@ -781,7 +781,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			}
 			if (currentFormat != null)
 			{
-				currentFormat.method_21();
+				currentFormat.Drop();
 			}
 		}
 		if ((flags & PasteFlags.Feature4) != 0 | operationOnly)

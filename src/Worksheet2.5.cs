@@ -1305,8 +1305,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal bool TryGetDisplayText(int row, int column, out CharBuffer text)
 	{
 		CalcEngine engine = method_70();
-		engine.Context.struct84_0.method_150();
-		FormulaNodes.ResultSink sink = engine.Context.struct84_0.method_15();
+		engine.Context.struct84_0.PushLevel();
+		FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
 		bool result = method_30(row, column, sink, true);
 		if (result)
 		{
@@ -1317,7 +1317,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			text = CharBuffer.Empty;
 		}
-		engine.Context.struct84_0.method_143();
+		engine.Context.struct84_0.PopLevel();
 		return result;
 	}
 
@@ -1325,10 +1325,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		StringBuilder stringBuilder = new StringBuilder();
 		CalcEngine engine = method_70();
-		engine.Context.struct84_0.method_150();
+		engine.Context.struct84_0.PushLevel();
 		try
 		{
-			FormulaNodes.ResultSink sink = engine.Context.struct84_0.method_15();
+			FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
 			int row = firstRow;
 			while (true)
 			{
@@ -1359,7 +1359,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		finally
 		{
-			engine.Context.struct84_0.method_143();
+			engine.Context.struct84_0.PopLevel();
 		}
 	}
 

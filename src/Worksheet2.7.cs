@@ -326,7 +326,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					if ((rowOptions & 0x80) != 0)
 					{
 						int styleIndex = rowExtra & 0xfff;
-						this.struct10_2.SetDefault(row, A_0.Tracker.Items739A.GetAt(styleIndex));
+						this.struct10_2.SetDefault(row, A_0.Tracker.Items739A.method_0(styleIndex));
 					}
 					break;
 

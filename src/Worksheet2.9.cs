@@ -109,7 +109,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// read but ignored.
 					if (customFormat)
 					{
-						rowFormat = reader.Context.exportContext.Items739A.GetAt(styleIndex);
+						rowFormat = reader.Context.exportContext.Items739A.method_0(styleIndex);
 						this.struct10_2.SetDefault(row, rowFormat);
 					}
 				}
@@ -163,7 +163,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								cellState = this.struct10_1[column];
 							}
-							CellFormat2 cellFormat = reader.Context.exportContext.Items739A.GetAt(cellStyleIndex);
+							CellFormat2 cellFormat = reader.Context.exportContext.Items739A.method_0(cellStyleIndex);
 							if (cellFormat != cellState)
 							{
 								this.SetCellStyle(row, column, cellFormat);

@@ -19,7 +19,7 @@ internal partial class Worksheet2
                 // cell is stored, so it is applied once and not carried to the next position.
                 if (format != null)
                 {
-                    GetEditable().SetFont(worksheet.parentWorkbook.GetStyleCollection().method_15(format));
+                    GetEditable().SetFont(worksheet.parentWorkbook.GetStyleCollection().Swap(format));
                     cell.SetApplyFont(true);
                     format = null;
                 }
@@ -27,7 +27,7 @@ internal partial class Worksheet2
                 {
                     // What gets stored is whatever cells.method_15 returns, which may be a
                     // different instance from the one edited above.
-                    cell = cells.method_15(cell);
+                    cell = cells.Swap(cell);
                 }
                 switch (enum136_0)
                 {
@@ -1009,7 +1009,7 @@ internal partial class Worksheet2
                         hasShrinkToFit = false;
                     }
                     font.ReconcileWith(cell.Font());
-                    interior.method_1(cell);
+                    interior.ReconcileWith(cell);
                     return;
                 }
                 isBold = cell.JustifyLastLine();
@@ -1046,7 +1046,7 @@ internal partial class Worksheet2
                 {
                     interior = new InteriorFormat(workbook, this);
                 }
-                interior.method_3(cell);
+                interior.LoadFrom(cell);
                 // Set last, so the first cell of every Load takes the seeding branch.
                 isInitialized = true;
             }

@@ -41,9 +41,9 @@ internal partial class Worksheet2
         /// </summary>
         internal void ApplyFill()
         {
-          int row = struct95_0.Row();
-          int column = struct95_0.Column();
-          switch (enum170_0)
+          int row = position.Row();
+          int column = position.Column();
+          switch (kind)
           {
             default:
               worksheet.method_54(row, column, 1, true);
@@ -65,7 +65,7 @@ internal partial class Worksheet2
               worksheet.method_47(row, column, this.GetFillOffset());
               break;
           }
-          this.method_0();
+          this.Release();
           worksheet.NotifyCellChange(row, column, false);
         }
 
@@ -127,7 +127,7 @@ internal partial class Worksheet2
             return;
           // The dependent is registered on the slot before method_24 is given the cursor position,
           // and only for rows that passed the check above.
-          slots[slotIndex].AddDependent(this.Owner, this.Scope.Context.Owner.int_1);
+          slots[slotIndex].AddDependent(this.Owner, this.Scope.Context.Owner.firstRow);
           this.Scope.Context.Worksheet.GetCalcEngine().MarkCellDirty(cursor.method_13());
         }
       }
@@ -300,7 +300,7 @@ internal partial class Worksheet2
       {
         get
         {
-          return this.GetRecord().get_Operator();
+          return this.GetRecord().Operator;
         }
       }
 
@@ -308,7 +308,7 @@ internal partial class Worksheet2
       {
         get
         {
-          return this.GetRecord().get_ConditionType();
+          return this.GetRecord().ConditionType;
         }
       }
 
@@ -349,7 +349,7 @@ internal partial class Worksheet2
       {
         // The rule is removed from the shared collection in place, so indexes held by other
         // FormatCondition objects for this range shift down by one.
-        this.GetRecord().get_Range().RemoveRuleAt(this.index);
+        this.GetRecord().Range.RemoveRuleAt(this.index);
         this.GetRange().CommitChange(CalcRequest.Formats);
       }
 
@@ -991,8 +991,8 @@ internal partial class Worksheet2
           // When the record's collection also covers cells outside this range, it is cloned and
           // the rule at this index is edited in the clone, so the other cells keep their formats.
           // Otherwise the record is detached from its format set and edited in place.
-          if (!this.working.get_Range().ContainsRange(this.formatCondition.GetRange()))
-            this.working = this.working.get_Range().Clone(false).method_0(this.formatCondition.index);
+          if (!this.working.Range.ContainsRange(this.formatCondition.GetRange()))
+            this.working = this.working.Range.Clone(false).method_0(this.formatCondition.index);
           else
             this.working.DetachFormatSet();
           return this.working;
@@ -1015,7 +1015,7 @@ internal partial class Worksheet2
           if ((object) this.working != (object) this.original)
           {
             this.formatCondition.conditions.Delete();
-            range.worksheet.ConditionalFormats.SetRanges(this.working.get_Range(), range);
+            range.worksheet.ConditionalFormats.SetRanges(this.working.Range, range);
           }
           range.CommitChange(request);
         }
@@ -1338,13 +1338,13 @@ internal partial class Worksheet2
         }
 
         [SpecialName]
-        public ColorValue2 GetColorValue()
+        public ColorValue2 GetColor()
         {
           return ColorValue2.FromIndex(this.GetSideColorIndex());
         }
 
         [SpecialName]
-        public void SetColorValue(ColorValue2 value)
+        public void SetColor(ColorValue2 value)
         {
           this.BeginUpdate();
           // The colour value is resolved to a palette index first, so borders store only indexes

@@ -1405,7 +1405,7 @@ internal partial class Worksheet2
 
 			internal bool				Loaded;
 			private readonly Border[]	borderItems;
-			private ColorValue2			color;
+			private ColorValue2			struct76_0;
 			private bool				colorDefined;
 			private LineStyle			lineStyle;
 			private bool				isInside;

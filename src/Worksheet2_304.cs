@@ -1266,7 +1266,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     table.RemoveExtraRuns(slot);
                     for (int i = 0; i < array.Length; i++)
                     {
-                        array[i].Font().method_21();
+                        array[i].Font().Drop();
                     }
                 }
             }
@@ -1291,7 +1291,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         table.RemoveExtraRuns(slot);
                         for (int i = 0; i < array.Length; i++)
                         {
-                            array[i].Font().method_21();
+                            array[i].Font().Drop();
                         }
                     }
                     if (this.Length != 0)
