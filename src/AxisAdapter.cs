@@ -2512,7 +2512,7 @@ internal class AxisAdapter : IAxis
 			ChartAdapter chart = GetChart();
 			CellFormat.ItemZetaRecord cache = chart.GetWorkbookSettings().GetStyleCollection();
 			CellFormat entry = cache.Take();
-			entry.CopyFrom(chart.GetDefaultTextFormat());
+			entry.Attach(chart.GetDefaultTextFormat());
 			entry.SetBold(true);
 			CellFormat textFormat = cache.Swap(entry);
 			textFormat.method_17();

@@ -530,7 +530,7 @@ internal class BlockNode
     internal void ReleaseAll()
     { // BlockNode.ReleaseAll
         RunStore.RunBounds[] nodes = Nodes();
-        ForEachIndex(index => nodes[index].method_55((WorkbookContext workbook, ref Worksheet2.ResultSlot slot) => slot.method_23()));
+        ForEachIndex(index => nodes[index].method_55((WorkbookContext workbook, ref Worksheet2.ResultSlot slot) => slot.IsStored()));
     } // BlockNode.ReleaseAll
 
     internal void ForEachNode(IndexAction action)

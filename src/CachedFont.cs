@@ -15,9 +15,9 @@ internal sealed class CachedFont : FontHolderBase
   {
     this.SetValue(renderer.ScaleFactor());
     // Masking with 11 keeps Bold, Italic and Strikeout and drops Underline (value 4).
-    FontStyle fontStyle = (FontStyle) ((int) format.method_105() & 11);
-    float size = (float) (format.method_30() * this.GetValue());
-    this.font = CreateFont(format.method_34(), size, fontStyle, format.method_27());
+    FontStyle fontStyle = (FontStyle) ((int) format.GetFlags() & 11);
+    float size = (float) (format.GetSize() * this.GetValue());
+    this.font = CreateFont(format.GetName(), size, fontStyle, format.GetCharset());
     // Height in twips, since GetHeight(1440) uses 1440 dpi; scaled by the view percentage and
     // rounded up.
     this.height = (int) Math.Ceiling((double) this.font.GetHeight(1440f) * (double) renderer.PercentScale());

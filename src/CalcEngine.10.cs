@@ -12,11 +12,11 @@ internal sealed partial class CalcEngine : CalcBase
         /// </summary>
         private int ExecuteStep(ref Worksheet2.ResultSlot slot)
         {
-            slot.method_110();
-            slot.method_27(Book).ReadCoordinate(ref this, ref slot);
-            slot.method_105();
-            GetStyleTable()[slot.method_21()].method_21(RowBase());
-            return slot.method_21();
+            slot.SetDirtyFlag();
+            slot.GetNode(Book).ReadCoordinate(ref this, ref slot);
+            slot.ClearDirtyFlag();
+            GetStyleTable()[slot.GetNodeIndex()].GetNodeIndex(RowBase());
+            return slot.GetNodeIndex();
         }
 
         /// <summary>
@@ -743,7 +743,7 @@ internal sealed partial class CalcEngine : CalcBase
                         try
                         {
                             WorkbookContext book = owner.struct84_0.Book;
-                            cursor.method_50()[cursor.method_53()].method_55(book, ref owner.struct84_0, cursor.method_55(), ref owner.struct84_0.struct98_0, book.GetReferenceStyle(), true);
+                            cursor.method_50()[cursor.method_53()].Format(book, ref owner.struct84_0, cursor.Format(), ref owner.struct84_0.struct98_0, book.GetReferenceStyle(), true);
                             return owner.struct84_0.struct98_0.ToString();
                         }
                         finally
@@ -933,11 +933,11 @@ internal sealed partial class CalcEngine : CalcBase
             /// </summary>
             internal void AddTokens(Worksheet2.ResultSlot[] values, int start, int count)
             {
-                last = values[start + count - 1].method_50();
-                double total = sum + values[start].method_50();
+                last = values[start + count - 1].NumberValue();
+                double total = sum + values[start].NumberValue();
                 for (int i = 1; i < count; i++)
                 {
-                    total += values[start + i].method_50();
+                    total += values[start + i].NumberValue();
                 }
                 sum = total;
             }
@@ -995,13 +995,13 @@ internal sealed partial class CalcEngine : CalcBase
                             int lastExponent = MathHelper.GetExponent(ref last);
                             if (MathHelper.GetExponent(ref sum) - lastExponent >= -49 || last == 0d || last == -sum)
                             {
-                                slot.method_117(ref state, sum);
+                                slot.SetNumberRaw(ref state, sum);
                                 return;
                             }
                         }
                         // A subnormal sum, or one lost to cancellation, takes this branch and no
                         // number is written.
-                        slot.method_127(state.Book);
+                        slot.ClearNumber(state.Book);
                         return;
                     }
                     state.set_Error(ValueError.Num);

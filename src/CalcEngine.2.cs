@@ -342,7 +342,7 @@ internal sealed partial class CalcEngine : CalcBase
                             top = top + 1;
                             // The stored name index is one-based. It is converted to zero-based
                             // before lookup, with the local scope passed in.
-                            node = new FormulaNodes.CellReference(kind, reader.GetBook().method_51().method_37(reader.Tracker.Items732, block.method_8() - 1, localScope), sheet);
+                            node = new FormulaNodes.CellReference(kind, reader.GetBook().GetDefinedNamesState().method_37(reader.Tracker.Items732, block.method_8() - 1, localScope), sheet);
                             block.method_9(2);
                             break;
                         }
@@ -606,7 +606,7 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             else
                             {
-                                cellReference = reader.GetBook().method_51().method_37(reader.Tracker.Items732, nameIndex, localScope);
+                                cellReference = reader.GetBook().GetDefinedNamesState().method_37(reader.Tracker.Items732, nameIndex, localScope);
                             }
                             top = top + 1;
                             node = new FormulaNodes.AreaReferenceNode(kind, arrayBlock, areaReference, cellReference, sheet);

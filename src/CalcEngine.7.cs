@@ -538,7 +538,7 @@ internal sealed partial class CalcEngine : CalcBase
                 Worksheet2 sheet = this.contextCell;
                 if (this.struct97_0.IsResolved() && (sheet = this.struct97_0.ResolveSheetOnly(sheet.parentWorkbook)) == null)
                     return false;
-                FormulaNodes.CellReference3.CellRecordInfo names = sheet.parentWorkbook.method_51();
+                FormulaNodes.CellReference3.CellRecordInfo names = sheet.parentWorkbook.GetDefinedNamesState();
                 definedName = names.method_28(ref this.struct97_0.struct103_1, sheet, true);
                 if (definedName == null)
                 {
@@ -602,7 +602,7 @@ internal sealed partial class CalcEngine : CalcBase
                         if (sheet != null && sheet.parentWorkbook != linkedBook)
                             sheet = null;
                     }
-                    FormulaNodes.CellReference3.CellRecordInfo names = linkedBook.method_51();
+                    FormulaNodes.CellReference3.CellRecordInfo names = linkedBook.GetDefinedNamesState();
                     if (sheet != null)
                     {
                         definedName = names.method_28(ref this.struct97_0.struct103_1, sheet, false);

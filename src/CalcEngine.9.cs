@@ -1079,27 +1079,27 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				return PassKind.Idle;
 			}
-			BlockNode node = book.GetStyleTables()[slot.method_21()].method_35();
-			if (node.Kind() < this.FormulaSource().Kind() && book.GetStyleTables()[slot.method_21()].method_65() && slot.method_47(book, this.struct69_1.method_55()))
+			BlockNode node = book.GetStyleTables()[slot.GetNodeIndex()].method_35();
+			if (node.Kind() < this.FormulaSource().Kind() && book.GetStyleTables()[slot.GetNodeIndex()].method_65() && slot.method_47(book, this.struct69_1.method_55()))
 			{
 				node.Normalize(false);
 			}
-			Worksheet2.ResultSlot.Enum122 flags = slot.method_20();
+			Worksheet2.ResultSlot.CellFlags flags = slot.GetFlags2();
 			// The slot belongs to the block being evaluated, so it is either skipped (flag_3 on an
 			// unexpanded node) or moved in place. Only with flag_1 is it redirected to the leaf
 			// child.
 			if (node == this.FormulaSource())
 			{
-				if ((flags & Worksheet2.ResultSlot.Enum122.flag_3) != 0 && !node.IsExpanded())
+				if ((flags & Worksheet2.ResultSlot.CellFlags.Tertiary) != 0 && !node.IsExpanded())
 				{
 					return PassKind.Idle;
 				}
-				if ((flags & Worksheet2.ResultSlot.Enum122.flag_1) == 0)
+				if ((flags & Worksheet2.ResultSlot.CellFlags.Primary) == 0)
 				{
 					this.struct69_2.method_20(ref this.struct69_1);
 					if (this.struct69_0.method_39())
 					{
-						slot.method_107();
+						slot.SetVolatile();
 					}
 					node.MoveItemFast(ref this.struct69_0, ref this.struct69_1);
 					return this.ContinueDependency(node);
@@ -1112,7 +1112,7 @@ internal sealed partial class CalcEngine : CalcBase
 					return PassKind.Idle;
 				}
 			}
-			else if ((flags & Worksheet2.ResultSlot.Enum122.flag_1) != 0)
+			else if ((flags & Worksheet2.ResultSlot.CellFlags.Primary) != 0)
 			{
 				node = node.GetLeafChild();
 				this.RestoreStates();
@@ -1120,19 +1120,19 @@ internal sealed partial class CalcEngine : CalcBase
 			if (this.FormulaSource().Kind() <= node.Kind())
 			{
 				node = this.ResolveNodeChain(node);
-				if (node == this.FormulaSource() && book.GetStyleTables()[slot.method_21()].method_35().Kind() < node.Kind())
+				if (node == this.FormulaSource() && book.GetStyleTables()[slot.GetNodeIndex()].method_35().Kind() < node.Kind())
 				{
 					this.struct69_2.method_20(ref this.struct69_1);
 					return this.ContinueDependency(node);
 				}
 				this.LinkNode(node);
-				node = book.GetStyleTables()[slot.method_21()].method_35();
+				node = book.GetStyleTables()[slot.GetNodeIndex()].method_35();
 			}
-			else if (this.FormulaSource().GroupKind() < book.GetStyleTables()[slot.method_21()].method_35().GroupKind())
+			else if (this.FormulaSource().GroupKind() < book.GetStyleTables()[slot.GetNodeIndex()].method_35().GroupKind())
 			{
 				this.BuildDependencyChain(node.GroupKind());
 			}
-			if ((flags & Worksheet2.ResultSlot.Enum122.flag_1) != 0)
+			if ((flags & Worksheet2.ResultSlot.CellFlags.Primary) != 0)
 			{
 				node.SetLocked();
 				return PassKind.Idle;
@@ -1181,7 +1181,7 @@ internal sealed partial class CalcEngine : CalcBase
 			switch (this.ResolveDependency(this.Book, ref slot))
 			{
 			case PassKind.Scanning:
-				this.GetStyleTable()[slot.method_21()].method_37().ReadCoordinate(ref this, ref slot);
+				this.GetStyleTable()[slot.GetNodeIndex()].method_37().ReadCoordinate(ref this, ref slot);
 				this.ResetState();
 				return;
 			case PassKind.Evaluating:
@@ -1226,23 +1226,23 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void EvaluateInstruction(ref Worksheet2.ResultSlot slot)
 		{
-			double num = (slot.method_33() == Worksheet2.FilterKind.Thin) ? slot.method_50() : 0;
-			slot.method_27(this.Book).ReadCoordinate(ref this, ref slot);
+			double num = (slot.method_33() == Worksheet2.FilterKind.Thin) ? slot.NumberValue() : 0;
+			slot.GetNode(this.Book).ReadCoordinate(ref this, ref slot);
 			Worksheet2.FilterKind kind = slot.method_33();
 			if (kind != Worksheet2.FilterKind.NoBorder)
 			{
 				// Each case compares the value from before the reread with the current one, within
 				// Tolerance. For const_1 that is the slot's old and new number; for const_0 it is
 				// the old number alone. Reaching Tolerance marks the owner through method_62.
-				if (kind == Worksheet2.FilterKind.Thin && Math.Abs(slot.method_50() - num) >= this.get_Tolerance())
+				if (kind == Worksheet2.FilterKind.Thin && Math.Abs(slot.NumberValue() - num) >= this.get_Tolerance())
 				{
-					slot.method_53(this.Book).method_62();
+					slot.GetBlock(this.Book).method_62();
 					return;
 				}
 			}
 			else if (Math.Abs(num) >= this.get_Tolerance())
 			{
-				slot.method_53(this.Book).method_62();
+				slot.GetBlock(this.Book).method_62();
 			}
 		}
 

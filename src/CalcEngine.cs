@@ -388,7 +388,7 @@ internal sealed partial class CalcEngine : CalcBase
 				int num = this.Context2.GetWorkbookCount();
 				this.isBatching = true;
 				for (int index = 0; index < num; ++index)
-					this.Context2.GetWorkbookAt(index).method_51().RebuildFormulas();
+					this.Context2.GetWorkbookAt(index).GetDefinedNamesState().RebuildFormulas();
 				this.isBatching = false;
 				this.CurrentCell.RefreshAll();
 				this.RebuildChains();

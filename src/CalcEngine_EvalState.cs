@@ -41,7 +41,7 @@ internal sealed partial class CalcEngine : CalcBase
 				Scope = scope;
 				for (int i = 0; i < workbook.method_67(); i++)
 				{
-					workbook.method_35(i).method_55(ref this);
+					workbook.GetSheetByIndex(i).method_55(ref this);
 				}
 				Scope = null;
 			}
@@ -1097,13 +1097,13 @@ internal sealed partial class CalcEngine : CalcBase
 		internal void WriteResult(ref Worksheet2.ResultSlot slot)
 		{
 			// Writing a result also clears the error, so the next cell starts error-free.
-			slot.method_16(Book, error);
+			slot.SetError(Book, error);
 			error = ValueError.None;
 		}
 
 		internal void WriteResultOrError(ref Worksheet2.ResultSlot slot, ValueError value)
 		{
-			slot.method_16(Book, IsErrorFree() ? value : error);
+			slot.SetError(Book, IsErrorFree() ? value : error);
 			error = ValueError.None;
 		}
 
@@ -1111,7 +1111,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (IsErrorFree())
 			{
-				slot.method_45(Book, value);
+				slot.SetLogical(Book, value);
 			}
 			else
 			{
@@ -1123,7 +1123,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (IsErrorFree())
 			{
-				slot.method_125(Book, ref text);
+				slot.SetTextRef(Book, ref text);
 			}
 			else
 			{
@@ -1370,10 +1370,10 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				Worksheet2.ResultSlot[] slots = struct69_0.method_50();
 				int slot = struct69_0.method_53();
-				slots[slot].method_110();
+				slots[slot].SetDirtyFlag();
 				bounds[index].method_37().ReadCoordinate(ref this, ref slots[slot]);
-				slots[slot].method_105();
-				index = slots[slot].method_21();
+				slots[slot].ClearDirtyFlag();
+				index = slots[slot].GetNodeIndex();
 				bounds = GetStyleTable();
 				bounds[index].method_21(RowBase());
 				if (!struct69_2.method_45())

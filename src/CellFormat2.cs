@@ -630,7 +630,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				if (styleKey == null)
 				{
 					styleKey = styles.GetOrCreate(sourceKey);
-					styleKey.Retain();
+					styleKey.method_17();
 				}
 				this.parent = styleKey.method_34();
 			}

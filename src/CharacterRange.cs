@@ -9,7 +9,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 	{
 		get
 		{
-			return source.GetWorkbook().class1348_0;
+			return source.GetWorkbook().owningSet;
 		}
 	}
 
@@ -89,7 +89,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			// The resulting length is checked before anything is built, so an over-long result
 			// changes neither text nor runs.
 			SpreadsheetLimits.ValidateCellTextLength(buffer.Length() - removedLength + insertedLength);
-			WorkbookContext context = source.GetWorkbook().class1348_0;
+			WorkbookContext context = source.GetWorkbook().owningSet;
 			// The new text is assembled as prefix, replacement, then suffix in the shared builder
 			// on the workbook context.
 			context.struct98_2.method_54(ref buffer, 0, startIndex);
@@ -211,7 +211,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 
 	internal void Touch()
 	{
-		source.GetWorkbook().method_38();
+		source.GetWorkbook().EnsureNotClosed();
 	}
 
 	private readonly IFileStream source;
@@ -668,7 +668,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (!workbook.class1348_0.method_79().method_31(cursor.Current().method_34(), value))
+					if (!workbook.owningSet.method_79().method_31(cursor.Current().method_34(), value))
 					{
 						cursor.SplitRun().method_35(value);
 						cursor.ApplyChange();

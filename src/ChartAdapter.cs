@@ -1254,9 +1254,9 @@ internal class ChartAdapter : IPrintable, IChart
         if (value != null && !value.method_3())
         {
             WorkbookContext context = GetCalcContext();
-            format.FormatValue(GetWorkbookSettings(), value, ref context.struct2_0, 10, true);
+            format.FormatValue(GetWorkbookSettings(), value, ref context.renderState, 10, true);
 
-            return context.struct2_0.method_10();
+            return context.renderState.GetText();
         }
         return CharBuffer.Empty;
     }
@@ -1266,9 +1266,9 @@ internal class ChartAdapter : IPrintable, IChart
         if (value != null && !value.method_3())
         {
             WorkbookContext context = GetCalcContext();
-            format.FormatValue(GetWorkbookSettings(), value, ref context.struct2_0, 10, true);
+            format.FormatValue(GetWorkbookSettings(), value, ref context.renderState, 10, true);
 
-            result.Append(ref context.struct2_0.struct98_0);
+            result.Append(ref context.renderState.text);
         }
     }
 
@@ -1279,12 +1279,12 @@ internal class ChartAdapter : IPrintable, IChart
         if (value != null && (always || !value.method_3()))
         {
             WorkbookContext context = GetCalcContext();
-            format.FormatValue(GetWorkbookSettings(), value, ref context.struct2_0, 10, true);
+            format.FormatValue(GetWorkbookSettings(), value, ref context.renderState, 10, true);
 
-            result.Append(ref context.struct2_0.struct98_0);
+            result.Append(ref context.renderState.text);
 
-            if (context.struct2_0.method_6())
-                color = context.struct2_0.method_0();
+            if (context.renderState.HasColor())
+                color = context.renderState.GetColor();
         }
     }
 
@@ -1299,11 +1299,11 @@ internal class ChartAdapter : IPrintable, IChart
         FormulaNodes.ResultSink valueExpr = engine.Context.struct84_0.CurrentNode2();
         valueExpr.SetNumber(value);
 
-        format.FormatValue(GetWorkbookSettings(), valueExpr, ref context.struct2_0, maxLength, true);
+        format.FormatValue(GetWorkbookSettings(), valueExpr, ref context.renderState, maxLength, true);
 
         engine.Context.struct84_0.PopLevel();
 
-        result.Append(ref context.struct2_0.struct98_0);
+        result.Append(ref context.renderState.text);
     }
 
     internal NumberFormat2 GetAxisFormula()
@@ -1324,8 +1324,8 @@ internal class ChartAdapter : IPrintable, IChart
     internal NumberFormat2 ParseFormula(string text, bool create)
     {
         WorkbookContext context = GetCalcContext();
-        context.struct98_1.method_58(text);
-        if (context.struct98_1.method_15() == 0)
+        context.struct98_1.SetText(text);
+        if (context.struct98_1.Length() == 0)
             context.method_79().SetGeneralFormat(ref context.struct98_1);
         return GetWorkbookSettings().GetFontCollectionState().AddEntry(context.struct98_1, create);
     }
@@ -1349,7 +1349,7 @@ internal class ChartAdapter : IPrintable, IChart
         WorkbookContext context = GetCalcContext();
         // context.struct98_2 is reset and refilled on every call, so the returned buffer changes
         // with the next call.
-        context.struct98_2.method_16(0);
+        context.struct98_2.SetLength(0);
         format.AppendSections(ref context.struct98_2, localized);
         return context.struct98_2;
     }
@@ -2257,7 +2257,7 @@ internal class ChartAdapter : IPrintable, IChart
                     else if (type == BiffRecordWriter.RecordType2.Window2 && isChartSheet)
                     {
                         Worksheet2.ColumnOutline windowInfo = GetChartObjectState();
-                        windowInfo.viewFlags = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
+                        windowInfo.enum139_0 = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
                         windowInfo.SetScrollRowOrigin(reader.ReadUInt16());
                         windowInfo.SetScrollColumnOrigin(reader.ReadUInt16());
                         windowInfo.SetGridlineColorIndex(reader.ReadInt16());
@@ -2702,7 +2702,7 @@ internal class ChartAdapter : IPrintable, IChart
         WriteWindowOptions(writer);
         WriteZoom(writer);
 
-        if (isChartSheet && worksheet.codeName.method_15() != 0)
+        if (isChartSheet && worksheet.codeName.Length() != 0)
         {
             writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CodeName);
             writer.WriteCellRange(ref worksheet.codeName);
@@ -2735,7 +2735,7 @@ internal class ChartAdapter : IPrintable, IChart
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
         Workbook2 workbook = GetWorkbookSettings();
         Worksheet2 sheet = GetWorksheet();
-        Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().viewFlags;
+        Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().enum139_0;
 
         // When this sheet's index matches workbook.windowInfo.ActiveTabIndex(), two extra flags are ORed
         // in for the record only; the stored flags stay unchanged.
@@ -4609,7 +4609,7 @@ internal class ChartAdapter : IPrintable, IChart
             ChartAdapter chart = GetChart();
             CellFormat.ItemZetaRecord cache = chart.GetWorkbookSettings().GetStyleCollection();
             CellFormat entry = cache.Take();
-            entry.CopyFrom(chart.GetDefaultTextFormat());
+            entry.Attach(chart.GetDefaultTextFormat());
 
             // title text defaults to bold at a larger size ...
             entry.SetBold(true);

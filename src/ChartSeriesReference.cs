@@ -1372,12 +1372,12 @@ internal class ChartSeriesReference
         WorkbookContext context;
         context = FormulaOptions();
 
-        context.struct98_2.method_16(0);
+        context.struct98_2.SetLength(0);
         if (node != null)
         {
             engine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, Sheet(), 0, 0, node, style, ref context.struct98_2);
         }
-        if (context.struct98_2.method_15() == 0)
+        if (context.struct98_2.Length() == 0)
         {
             return "";
         }

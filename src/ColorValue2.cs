@@ -338,6 +338,22 @@ internal struct ColorValue2
     }
 
     /// <summary>
+    /// The drawing colour for this colour: a theme colour keeps its slot with the tint as a
+    /// lightness change (the reverse of ColorValue.ToStyle), any other colour becomes the RGB
+    /// value it shows in workbook.
+    /// </summary>
+    internal ColorValue ToShapeColor(Workbook2 workbook, bool isForeground)
+    {
+        if (kind == ColorKind.Theme)
+        {
+            ColorValue.ColorBuilder builder = new ColorValue.ColorBuilder((ColorSchemeIndex)value);
+            builder.SetTintAndShade(GetTintAndShade());
+            return builder.Build();
+        }
+        return new ColorValue(ToColor(workbook, isForeground));
+    }
+
+    /// <summary>
     /// Adds this colour to the extension of a BIFF format record as the given property, when
     /// the plain record cannot hold it.
     /// </summary>

@@ -193,10 +193,73 @@ internal class CompoundFileReader
 	/// </summary>
 	internal CompoundStorage CreateStorage(string name)
 	{
-		CompoundFileReader.Entry entry = this.AddEntry(name, TypeStorage, 0);
+		return this.CreateStorage(name, 0);
+	}
+
+	/// <summary>
+	/// Adds a storage called name to the storage with entry id storage; streams and storages are
+	/// added to the new one through the CompoundStorage returned.
+	/// </summary>
+	internal CompoundStorage CreateStorage(string name, int storage)
+	{
+		int id = this.entries.Count;
+		CompoundFileReader.Entry entry = this.AddEntry(name, TypeStorage, storage);
 		entry.children = new List<int>();
 		entry.storage = new CompoundStorage(new byte[0], 0, false);
+		entry.storage.SetEntry(this, id);
 		return entry.storage;
+	}
+
+	/// <summary>
+	/// The entry id of the storage called name (compared without regard to case) in the storage
+	/// with entry id storage, or -1 when there is none.
+	/// </summary>
+	internal int FindStorage(string name, int storage)
+	{
+		int id = this.FindChild(storage, name);
+		if (id < 0 || this.entries[id].type != TypeStorage)
+		{
+			return -1;
+		}
+		return id;
+	}
+
+	/// <summary>
+	/// The entry ids of the children of the storage with entry id storage, read from its sibling
+	/// tree.
+	/// </summary>
+	internal List<int> GetChildren(int storage)
+	{
+		List<int> children = new List<int>();
+		Stack<uint> pending = new Stack<uint>();
+		pending.Push(this.entries[storage].child);
+		while (pending.Count != 0)
+		{
+			uint id = pending.Pop();
+			if (id >= (uint)this.entries.Count)
+			{
+				continue;
+			}
+			if (children.Count > this.entries.Count)
+			{
+				CompoundFileReader.ThrowCorrupt();
+			}
+			children.Add((int)id);
+			CompoundFileReader.Entry entry = this.entries[(int)id];
+			pending.Push(entry.left);
+			pending.Push(entry.right);
+		}
+		return children;
+	}
+
+	internal string GetEntryName(int id)
+	{
+		return this.entries[id].name;
+	}
+
+	internal bool IsStorage(int id)
+	{
+		return this.entries[id].type == TypeStorage;
 	}
 
 	/// <summary>

@@ -698,7 +698,7 @@ internal partial class Worksheet2
 			{
 				if (this.formatSet != null)
 				{
-					this.formatSet = this.formatSet.Owner2().method_15(this.formatSet);
+					this.formatSet = this.formatSet.Owner2().Swap(this.formatSet);
 					this.formatSet.method_17();
 				}
 			}

@@ -891,7 +891,7 @@ internal class ControlEnums {
 	internal FormulaNodes.FormulaNode ParseFormula(string A_0) {
 		if (A_0 != null && A_0.Length != 0) {
 			WorkbookContext context = this.worksheet.workbookSet;
-			context.struct98_1.method_56(A_0);
+			context.struct98_1.SetText(A_0);
 			FormulaCursor cursor = new FormulaCursor(context.method_79(), context.struct98_1);
 			cursor.Accept('=');
 			FormulaNodes.FormulaNode formula;
@@ -906,14 +906,14 @@ internal class ControlEnums {
 	}
 	internal string GetFormulaText(ControlEnums.ControlRecord A_0) {
 		WorkbookContext context = this.worksheet.workbookSet;
-		context.struct98_2.method_16(0);
+		context.struct98_2.SetLength(0);
 		if (A_0 != null) {
 			FormulaNodes.FormulaNode formula = A_0.GetFormula();
 			if (formula != null) {
 				context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, this.worksheet, 0, 0, formula, context.GetReferenceStyle(), ref context.struct98_2);
 			}
 		}
-		if (context.struct98_2.method_15() == 0) {
+		if (context.struct98_2.Length() == 0) {
 			return "";
 		}
 		return context.struct98_2.ToString();

@@ -233,6 +233,16 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
+			/// The internal drop-down button of an AutoFilter column.
+			/// </summary>
+			internal ShapeImpl AddAutoFilterDropDown()
+			{
+				ShapeImpl shape = AddNew(ShapeType.FormControl, ControlEnums.ObjType.ComboBox, AnchorAt(0.0, 0.0, 15.0, 15.0));
+				shape.Obj.MakeInternal(ControlEnums.DropDownStyleKind.AutoFilter);
+				return shape;
+			}
+
+			/// <summary>
 			/// The shapes of the range ordered back to front.
 			/// </summary>
 			internal ShapeImpl[] GetInZOrder(ShapeRange range)

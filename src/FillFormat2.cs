@@ -567,8 +567,8 @@ internal class FillFormat2
 		{
 			isNone = false;
 			ColorValue primary = this.PrimaryColor;
-			color = primary.Resolve(workbook.method_31());
-			index = workbook.method_99(color);
+			color = primary.Resolve(workbook.GetThemeState());
+			index = workbook.FindClosestColorIndex(color);
 
 			switch (this.FillType)
 			{
@@ -576,7 +576,7 @@ internal class FillFormat2
 					isNone = true;
 					return true;
 				case FillKind.Solid:
-					return color == workbook.method_117(index);
+					return color == workbook.GetPaletteColor(index);
 				default:
 					return false;
 			}
@@ -1123,7 +1123,7 @@ internal class FillFormat2
 					PropertyBag.XlsRecordItem item = new PropertyBag.XlsRecordItem();
 					foreach (GradientStop stop in stops)
 					{
-						builder.Add(item.Init(new PropertyBag.XlsColorStop(props.GetWorkbook().method_31(), stop.Color, color), stop.Position));
+						builder.Add(item.Init(new PropertyBag.XlsColorStop(props.GetWorkbook().GetThemeState(), stop.Color, color), stop.Position));
 					}
 					props.Merge(new PropertyBag((PropertyBag.LinePropertyId)407, builder.ToArray()));
 				}

@@ -37,10 +37,10 @@ internal partial class FormulaNodes
                         // number.
                         return data.ValidateNumber(result);
                     }
-                    data.Error = ValueError.Num;
+                    data.set_Error(ValueError.Num);
                 }
                 else
-                    data.Error = ValueError.Num;
+                    data.set_Error(ValueError.Num);
             }
             // When an error is set, 0 is returned as a placeholder. Callers must read data.Error,
             // not the value.
@@ -136,7 +136,7 @@ internal partial class FormulaNodes
                     double price = (100d + issueToMaturity * rate * 100d) / (1d + settlementToMaturity * yieldRate) - issueToSettlement * rate * 100d;
                     return data.ValidateNumber(price);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -214,7 +214,7 @@ internal partial class FormulaNodes
                     double result = 1d / settlementToMaturity * ((100d + issueToMaturity * rate * 100d) / (price + issueToSettlement * rate * 100d) - 1d);
                     return data.ValidateNumber(result);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -290,7 +290,7 @@ internal partial class FormulaNodes
                     double result = redemption - discount * redemption * yearFraction;
                     return data.ValidateNumber(result);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -365,7 +365,7 @@ internal partial class FormulaNodes
                     double result = (redemption - investment) / investment / yearFraction;
                     return data.ValidateNumber(result);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -438,7 +438,7 @@ internal partial class FormulaNodes
                     double result = (redemption - price) / price / yearFraction;
                     return data.ValidateNumber(result);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -511,7 +511,7 @@ internal partial class FormulaNodes
                     double result = (redemption - price) / redemption / yearFraction;
                     return data.ValidateNumber(result);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -584,7 +584,7 @@ internal partial class FormulaNodes
                     double result = investment / (1d - discount * yearFraction);
                     return data.ValidateNumber(result);
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }
@@ -694,7 +694,7 @@ internal partial class FormulaNodes
                     // then (couponCount − 1 + fraction) / frequency.
                     return weighted / total / frequency;
                 }
-                data.Error = ValueError.Num;
+                data.set_Error(ValueError.Num);
             }
             return 0d;
         }

@@ -23,7 +23,7 @@ internal partial class FormulaNodes
 			}
 			else
 			{
-				state.Error = SpreadsheetGear.ValueError.Value;
+				state.set_Error(SpreadsheetGear.ValueError.Value);
 				state.WriteResult(ref slot);
 			}
 			state.PopTwoLevels();
@@ -60,7 +60,7 @@ internal partial class FormulaNodes
 				// On overflow the buffer is emptied and #VALUE! is set, so partial text never
 				// reaches the caller.
 				buffer.SetLength(0);
-				state.Error = SpreadsheetGear.ValueError.Value;
+				state.set_Error(SpreadsheetGear.ValueError.Value);
 			}
 			state.PopLevel();
 		}
@@ -121,7 +121,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, this.value);
+			slot.method_114(ref state, this.value);
 		}
 
 		internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -191,7 +191,7 @@ internal partial class FormulaNodes
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 			{
-				slot.SetEmpty(state.Book);
+				slot.SetBlank(state.Book);
 			}
 
 			internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -247,7 +247,7 @@ internal partial class FormulaNodes
 			double divisor = this.right.ReadDouble(ref state);
 			if (divisor != 0.0)
 			{
-				slot.SetCheckedNumber(ref state, dividend / divisor);
+				slot.method_116(ref state, dividend / divisor);
 				return;
 			}
 			state.WriteResultOrError(ref slot, SpreadsheetGear.ValueError.Div0);
@@ -261,7 +261,7 @@ internal partial class FormulaNodes
 			{
 				return state.ValidateNumber(dividend / divisor);
 			}
-			state.Error = SpreadsheetGear.ValueError.Div0;
+			state.set_Error(SpreadsheetGear.ValueError.Div0);
 			return 0.0;
 		}
 
@@ -275,7 +275,7 @@ internal partial class FormulaNodes
 				state.ValueStack.Push(dividend / divisor);
 				return;
 			}
-			state.Error = SpreadsheetGear.ValueError.Div0;
+			state.set_Error(SpreadsheetGear.ValueError.Div0);
 		}
 
 		internal override FormulaNode CloneWith(NodeVisitor visitor)
@@ -338,7 +338,7 @@ internal partial class FormulaNodes
 			double divisor = this.right.ReadDouble(ref state);
 			if (divisor != 0.0)
 			{
-				slot.SetCheckedNumber(ref state, this.dividend / divisor);
+				slot.method_116(ref state, this.dividend / divisor);
 				return;
 			}
 			state.WriteResultOrError(ref slot, SpreadsheetGear.ValueError.Div0);
@@ -351,7 +351,7 @@ internal partial class FormulaNodes
 			{
 				return state.ValidateNumber(this.dividend / divisor);
 			}
-			state.Error = SpreadsheetGear.ValueError.Div0;
+			state.set_Error(SpreadsheetGear.ValueError.Div0);
 			return 0.0;
 		}
 
@@ -363,7 +363,7 @@ internal partial class FormulaNodes
 				state.ValueStack.Push(this.dividend / divisor);
 				return;
 			}
-			state.Error = SpreadsheetGear.ValueError.Div0;
+			state.set_Error(SpreadsheetGear.ValueError.Div0);
 		}
 
 		internal override FormulaNode CloneWith(NodeVisitor visitor)
@@ -408,7 +408,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetCheckedNumber(ref state, this.left.ReadDouble(ref state) / this.divisor);
+			slot.method_116(ref state, this.left.ReadDouble(ref state) / this.divisor);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -470,18 +470,18 @@ internal partial class FormulaNodes
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
-			state.Error = this.error;
+			state.set_Error(this.error);
 			return 0.0;
 		}
 
 		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
-			state.Error = this.error;
+			state.set_Error(this.error);
 		}
 
 		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
-			state.Error = this.error;
+			state.set_Error(this.error);
 			buffer.SetLength(0);
 		}
 
@@ -708,7 +708,7 @@ internal partial class FormulaNodes
 						this.cacheCell = null;
 						if (state.HasError())
 						{
-							result.method_1(state.Error);
+							result.method_1(state.get_Error());
 						}
 						if (result.method_5())
 						{
@@ -908,7 +908,7 @@ internal partial class FormulaNodes
 					double value = this.cachedValue;
 					if (this.MatchesActive(key))
 					{
-						slot.SetNumber(ref state, value);
+						slot.method_114(ref state, value);
 						return;
 					}
 				}

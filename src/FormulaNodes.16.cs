@@ -116,7 +116,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ReadDouble(ref state));
+			slot.method_114(ref state, ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.ArcSine(operand.ReadDouble(ref state)));
+			slot.method_114(ref state, state.ArcSine(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -221,7 +221,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.InverseSinh(operand.ReadDouble(ref state)));
+			slot.method_114(ref state, state.InverseSinh(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -256,7 +256,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.ArcTangent(operand.ReadDouble(ref state)));
+			slot.method_114(ref state, state.ArcTangent(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -291,7 +291,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.ArcTangent2(First.ReadDouble(ref state), Second.ReadDouble(ref state)));
+			slot.method_114(ref state, state.ArcTangent2(First.ReadDouble(ref state), Second.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -404,7 +404,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.InverseTanh(operand.ReadDouble(ref state)));
+			slot.method_114(ref state, state.InverseTanh(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -459,21 +459,21 @@ internal partial class FormulaNodes
 		{
 			if (state.Iteration.Pass == 0)
 			{
-				double sum = state.Iteration.Total + values[pos].ToDouble();
+				double sum = state.Iteration.Total + values[pos].NumberValue();
 
 				state.Iteration.Count += count;
 
 				for (int i=1; i<count; i++)
-					sum += values[pos + i].ToDouble();
+					sum += values[pos + i].NumberValue();
 
 				state.Iteration.Total = sum;
 				return;
 			}
 
-			double deviation = state.Iteration.SecondarySum + Math.Abs(values[pos].ToDouble() - state.Iteration.Total);
+			double deviation = state.Iteration.SecondarySum + Math.Abs(values[pos].NumberValue() - state.Iteration.Total);
 
 			for (int i=1; i<count; i++)
-				deviation += Math.Abs(values[pos + i].ToDouble() - state.Iteration.Total);
+				deviation += Math.Abs(values[pos + i].NumberValue() - state.Iteration.Total);
 
 			state.Iteration.SecondarySum = deviation;
 		}
@@ -518,7 +518,7 @@ internal partial class FormulaNodes
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			EvaluateAggregate(ref state, false);
-			slot.AssignFrom(ref state);
+			slot.SetNumber(ref state);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -627,12 +627,12 @@ internal partial class FormulaNodes
 
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int pos, int count)
 		{
-			double sum = state.Iteration.Total + values[pos].ToDouble();
+			double sum = state.Iteration.Total + values[pos].NumberValue();
 
 			state.Iteration.Count += count;
 
 			for (int i=1; i<count; i++)
-				sum += values[pos + i].ToDouble();
+				sum += values[pos + i].NumberValue();
 
 			state.Iteration.Total = sum;
 		}
@@ -667,7 +667,7 @@ internal partial class FormulaNodes
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			EvaluateAggregate(ref state, false);
-			slot.AssignFrom(ref state);
+			slot.SetNumber(ref state);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -895,7 +895,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, Interpolate(ref state,
+			slot.method_114(ref state, Interpolate(ref state,
 				arguments[0].ReadDouble(ref state),
 				arguments[1].ReadDouble(ref state),
 				arguments[2].ReadDouble(ref state),

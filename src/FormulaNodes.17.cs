@@ -15,7 +15,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.SetNumber(ref state, FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, base.FirstArgument.ReadIndex(ref state), base.SecondArgument.ReadIndex(ref state), base.ThirdArgument.ReadDouble(ref state), base.FourthArgument.ReadBool(ref state)));
+            slot.method_114(ref state, FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, base.FirstArgument.ReadIndex(ref state), base.SecondArgument.ReadIndex(ref state), base.ThirdArgument.ReadDouble(ref state), base.FourthArgument.ReadBool(ref state)));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -157,7 +157,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.SetNumber(ref state, state.Modulus(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
+            slot.method_114(ref state, state.Modulus(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -304,7 +304,7 @@ internal partial class FormulaNodes
             {
                 if (output.method_5())
                 {
-                    slot.SetNumber(ref state, output.method_14());
+                    slot.method_114(ref state, output.method_14());
                 }
                 else
                 {
@@ -551,7 +551,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.SetNumber(ref state, state.Power(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
+            slot.method_114(ref state, state.Power(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -582,7 +582,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.SetNumber(ref state, state.ChiSquareInverseRight(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
+            slot.method_114(ref state, state.ChiSquareInverseRight(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {

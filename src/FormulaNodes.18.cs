@@ -6,7 +6,7 @@ internal partial class FormulaNodes
 	{
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ReadDouble(ref state));
+			slot.method_114(ref state, ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -60,7 +60,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ReadDouble(ref state));
+			slot.method_114(ref state, ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -95,7 +95,7 @@ internal partial class FormulaNodes
 			switch (kind)
 			{
 				case ArgumentKind.ErrorValue:
-					state.Error = argument.method_0();
+					state.set_Error(argument.method_0());
 					return 0d;
 				default:
 					return 1d;
@@ -103,12 +103,12 @@ internal partial class FormulaNodes
 				case ArgumentKind.Reference:
 					return argument.ColEnd - argument.ColStart + 1;
 				case ArgumentKind.Array2:
-					state.Error = SpreadsheetGear.ValueError.Ref;
+					state.set_Error(SpreadsheetGear.ValueError.Ref);
 					return 0d;
 				case ArgumentKind.Name2:
 				case ArgumentKind.Boolean:
 				case ArgumentKind.ArrayArea:
-					state.Error = SpreadsheetGear.ValueError.Value;
+					state.set_Error(SpreadsheetGear.ValueError.Value);
 					return 0d;
 				case ArgumentKind.CellRef:
 				case ArgumentKind.CellRangeRef:
@@ -141,7 +141,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.ComputeSeries(First.ReadIndex(ref state), Second.ReadIndex(ref state)));
+			slot.method_114(ref state, state.ComputeSeries(First.ReadIndex(ref state), Second.ReadIndex(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -173,7 +173,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ComputeZScore(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadIndex(ref state)));
+			slot.method_114(ref state, ComputeZScore(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadIndex(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -207,7 +207,7 @@ internal partial class FormulaNodes
 					return 0d;
 				}
 			}
-			state.Error = SpreadsheetGear.ValueError.Num;
+			state.set_Error(SpreadsheetGear.ValueError.Num);
 			return 0d;
 		}
 	}
@@ -413,7 +413,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ReadDouble(ref state));
+			slot.method_114(ref state, ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -426,7 +426,7 @@ internal partial class FormulaNodes
 			state.PopLevel();
 			if (!writer.struct98_0.IsEmpty())
 				return state.GetCharCode(writer.struct98_0.CharAt(0));
-			state.Error = SpreadsheetGear.ValueError.Value;
+			state.set_Error(SpreadsheetGear.ValueError.Value);
 			return 0d;
 		}
 	}
@@ -451,7 +451,7 @@ internal partial class FormulaNodes
 				{
 					// The first argument that raises an error stops the loop, and that error, not
 					// #VALUE!, becomes the result.
-					sink.method_1(state.Error);
+					sink.method_1(state.get_Error());
 					return;
 				}
 				// When the sink is the same slot as this argument, the argument text is already in
@@ -504,7 +504,7 @@ internal partial class FormulaNodes
 				// with #VALUE! and empties the buffer. The caller then never sees partial text.
 				if (!state.IsErrorFree() || buffer.Length() + writer.struct98_0.Length() > 32767)
 				{
-					state.Error = SpreadsheetGear.ValueError.Value;
+					state.set_Error(SpreadsheetGear.ValueError.Value);
 					buffer.SetLength(0);
 					break;
 				}
@@ -732,7 +732,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.CosineChecked(operand.ReadDouble(ref state)));
+			slot.method_114(ref state, state.CosineChecked(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -764,7 +764,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, state.CoshChecked(operand.ReadDouble(ref state)));
+			slot.method_114(ref state, state.CoshChecked(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -818,7 +818,7 @@ internal partial class FormulaNodes
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			int count = CountValues(ref state, false);
-			slot.SetNumber(ref state, count);
+			slot.method_114(ref state, count);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -905,7 +905,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, AggregateValues(ref state, false));
+			slot.method_114(ref state, AggregateValues(ref state, false));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

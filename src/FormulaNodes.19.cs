@@ -9,7 +9,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.SetNumber(ref state, ComputeChecked(ref state, firstArgument.ReadIndex(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
+			target.method_114(ref state, ComputeChecked(ref state, firstArgument.ReadIndex(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(
@@ -77,7 +77,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.SetNumber(ref state, ComputeDate(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
+			target.method_114(ref state, ComputeDate(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -130,7 +130,7 @@ internal partial class FormulaNodes {
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
 			thirdArgument.BindTo(ref state, writer);
-			target.SetNumber(ref state, ComputeDateDifference(ref state, (int)firstArgument.ReadDouble(ref state), (int)secondArgument.ReadDouble(ref state), writer));
+			target.method_114(ref state, ComputeDateDifference(ref state, (int)firstArgument.ReadDouble(ref state), (int)secondArgument.ReadDouble(ref state), writer));
 			state.PopLevel();
 		}
 
@@ -331,7 +331,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.SetNumber(ref state, ComputeComponent(ref state, operand.ReadDouble(ref state)));
+			target.method_114(ref state, ComputeComponent(ref state, operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -426,7 +426,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.SetNumber(ref state, ComputeDays360(ref state, arguments[0].ReadDouble(ref state), arguments[1].ReadDouble(ref state), (ArgumentCount() != 2 && arguments[2].ReadBool(ref state)), Flag()));
+			target.method_114(ref state, ComputeDays360(ref state, arguments[0].ReadDouble(ref state), arguments[1].ReadDouble(ref state), (ArgumentCount() != 2 && arguments[2].ReadBool(ref state)), Flag()));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -477,58 +477,58 @@ internal partial class FormulaNodes {
 			// Dispatch is on argumentCount, which is used here as the function selector.
 			switch (argumentCount) {
                 case 41:
-					state.Accumulator.Total += value;
+					state.Iteration.Total += value;
 					break;
                 case 42:
-					state.Accumulator.Total += value;
-					state.Accumulator.Count++;
+					state.Iteration.Total += value;
+					state.Iteration.Count++;
 					break;
                 case 189:
 					// The first value seeds the product, and Count marks that seeding has
 					// happened. Later products that fall below the smallest normal double are
 					// flushed to zero.
-					if (state.Accumulator.Count != 0) {
-						state.Accumulator.Total *= value;
-						if (System.Math.Abs(state.Accumulator.Total) < 2.2250738585072014e-308)
-							state.Accumulator.Total = 0;
+					if (state.Iteration.Count != 0) {
+						state.Iteration.Total *= value;
+						if (System.Math.Abs(state.Iteration.Total) < 2.2250738585072014e-308)
+							state.Iteration.Total = 0;
 					}
 					else {
-						state.Accumulator.Total = value;
-						state.Accumulator.Count = 1;
+						state.Iteration.Total = value;
+						state.Iteration.Count = 1;
 					}
 					break;
                 case 43:
-					if (state.Accumulator.Count != 0) {
+					if (state.Iteration.Count != 0) {
 						// Minimum and maximum keep only the extreme value, seeded by the first
 						// value seen.
-						if (state.Accumulator.Total > value)
-							state.Accumulator.Total = value;
+						if (state.Iteration.Total > value)
+							state.Iteration.Total = value;
 					}
 					else {
-						state.Accumulator.Total = value;
-						state.Accumulator.Count = 1;
+						state.Iteration.Total = value;
+						state.Iteration.Count = 1;
 					}
 					break;
                 case 44:
-					if (state.Accumulator.Count != 0) {
-						if (state.Accumulator.Total < value)
-							state.Accumulator.Total = value;
+					if (state.Iteration.Count != 0) {
+						if (state.Iteration.Total < value)
+							state.Iteration.Total = value;
 					}
 					else {
-						state.Accumulator.Total = value;
-						state.Accumulator.Count = 1;
+						state.Iteration.Total = value;
+						state.Iteration.Count = 1;
 					}
 					break;
 				case 45: case 47: case 195: case 196:
 					// Two passes. Pass 0 gathers count and sum. Later passes add squared
 					// deviations from Total, so Total must hold the mean by then.
-					if (state.Accumulator.Pass == 0) {
-						state.Accumulator.Count++;
-						state.Accumulator.Total += value;
+					if (state.Iteration.Pass == 0) {
+						state.Iteration.Count++;
+						state.Iteration.Total += value;
 					}
 					else {
-						double num = value - state.Accumulator.Total;
-						state.Accumulator.SumOfSquares += num * num;
+						double num = value - state.Iteration.Total;
+						state.Iteration.SecondarySum += num * num;
 					}
 					break;
 			}
@@ -543,38 +543,38 @@ internal partial class FormulaNodes {
                 case 41:
 					break;
                 case 42:
-					state.Accumulator.Count++;
+					state.Iteration.Count++;
 					break;
                 case 189:
-					state.Accumulator.Total = 0;
-					state.Accumulator.Count = 1;
+					state.Iteration.Total = 0;
+					state.Iteration.Count = 1;
 					break;
                 case 43:
-					if (state.Accumulator.Count != 0) {
-						if (state.Accumulator.Total > 0)
-							state.Accumulator.Total = 0;
+					if (state.Iteration.Count != 0) {
+						if (state.Iteration.Total > 0)
+							state.Iteration.Total = 0;
 					}
 					else {
-						state.Accumulator.Total = 0;
-						state.Accumulator.Count = 1;
+						state.Iteration.Total = 0;
+						state.Iteration.Count = 1;
 					}
 					break;
                 case 44:
-					if (state.Accumulator.Count != 0) {
-						if (state.Accumulator.Total < 0)
-							state.Accumulator.Total = 0;
+					if (state.Iteration.Count != 0) {
+						if (state.Iteration.Total < 0)
+							state.Iteration.Total = 0;
 					}
 					else {
-						state.Accumulator.Total = 0;
-						state.Accumulator.Count = 1;
+						state.Iteration.Total = 0;
+						state.Iteration.Count = 1;
 					}
 					break;
 				case 45: case 47: case 195: case 196:
-					if (state.Accumulator.Pass == 0) {
-						state.Accumulator.Count++;
+					if (state.Iteration.Pass == 0) {
+						state.Iteration.Count++;
 					}
 					else
-						state.Accumulator.SumOfSquares += state.Accumulator.Total * state.Accumulator.Total;
+						state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
 					break;
 			}
 		}

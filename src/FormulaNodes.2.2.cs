@@ -398,7 +398,7 @@ internal partial class FormulaNodes
 		internal virtual void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
 		{
 			for (int i = 0; i < count; i++)
-				PutNumber(ref state, values[start + i].method_50());
+				PutNumber(ref state, values[start + i].NumberValue());
 		}
 
 		internal virtual void Begin(ref CalcEngine.EvalState state)

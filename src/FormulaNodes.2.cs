@@ -1081,12 +1081,12 @@ internal partial class FormulaNodes
 			bool result;
 			if (this.ArgumentCount() < count)
 			{
-				state.Error = ValueError.NA;
+				state.set_Error(ValueError.NA);
 				result = false;
 			}
 			else if (this.ArgumentCount() > count)
 			{
-				state.Error = ValueError.Value;
+				state.set_Error(ValueError.Value);
 				result = false;
 			}
 			else
@@ -1101,12 +1101,12 @@ internal partial class FormulaNodes
 			bool result;
 			if (this.ArgumentCount() < minCount)
 			{
-				state.Error = ValueError.NA;
+				state.set_Error(ValueError.NA);
 				result = false;
 			}
 			else if (this.ArgumentCount() > maxCount)
 			{
-				state.Error = ValueError.Value;
+				state.set_Error(ValueError.Value);
 				result = false;
 			}
 			else

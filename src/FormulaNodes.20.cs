@@ -101,7 +101,7 @@ internal partial class FormulaNodes
                         this.thirdArgument.ReadCoordinate(ref state, ref slot);
                         return;
                     }
-                    slot.SetBoolean(state.Book, false);
+                    slot.SetLogical(state.Book, false);
                     return;
                 }
             }
@@ -712,7 +712,7 @@ internal partial class FormulaNodes
             {
                 if (value.method_5())
                 {
-                    slot.SetNumber(ref state, value.method_14());
+                    slot.method_114(ref state, value.method_14());
                 }
                 else
                 {
@@ -891,7 +891,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.SetNumber(ref state, state.SafeCeiling(this.operand.ReadDouble(ref state)));
+            slot.method_114(ref state, state.SafeCeiling(this.operand.ReadDouble(ref state)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -923,7 +923,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.SetNumber(ref state, this.ComputeInterest(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0d, (this.ArgumentCount() > 5) ? this.arguments[5].ReadDouble(ref state) : 0d));
+            slot.method_114(ref state, this.ComputeInterest(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0d, (this.ArgumentCount() > 5) ? this.arguments[5].ReadDouble(ref state) : 0d));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -1021,7 +1021,7 @@ internal partial class FormulaNodes
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
             this.EvaluateRate(ref state);
-            slot.SetFromResult(ref state);
+            slot.SetNumber(ref state);
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)

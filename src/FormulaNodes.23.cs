@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
+			slot.method_114(ref state, ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
@@ -50,10 +50,10 @@ internal partial class FormulaNodes
 						return quotient;
 					return 0d;
 				}
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 			}
 			else
-				state.Error = ValueError.Div0;
+				state.set_Error(ValueError.Div0);
 			return 0d;
 		}
 	}
@@ -151,7 +151,7 @@ internal partial class FormulaNodes
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			EvaluateSnapshot(ref state, false);
-			slot.StoreStateResult(ref state);
+			slot.SetNumber(ref state);
 		}
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
@@ -234,7 +234,7 @@ internal partial class FormulaNodes
 					state.ValidateDateSerial();
 					return;
 				}
-				state.Error = ValueError.Div0;
+				state.set_Error(ValueError.Div0);
 				return;
 			// Codes 12 and 366 divide by Count - 1, so fewer than two values give Div0. For the
 			// values 2, 4 and 6 this is sqrt(8/2) = 2.
@@ -246,7 +246,7 @@ internal partial class FormulaNodes
 					state.ValidateDateSerial();
 					return;
 				}
-				state.Error = ValueError.Div0;
+				state.set_Error(ValueError.Div0);
 				return;
 			// Codes 46 and 367 are the same as the previous case without the square root. For the
 			// values 2, 4 and 6 this gives 4.
@@ -258,7 +258,7 @@ internal partial class FormulaNodes
 					state.ValidateDateSerial();
 					return;
 				}
-				state.Error = ValueError.Div0;
+				state.set_Error(ValueError.Div0);
 				return;
 			// Code 318 returns the raw sum of squared differences. With no values it reports Num
 			// rather than Div0.
@@ -269,7 +269,7 @@ internal partial class FormulaNodes
 					state.ValidateDateSerial();
 					return;
 				}
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return;
 			// Codes 194 and 365 give SumOfSquares / Count with no square root. For the values 2, 4
 			// and 6 this gives 8/3.
@@ -281,7 +281,7 @@ internal partial class FormulaNodes
 					state.ValidateDateSerial();
 					return;
 				}
-				state.Error = ValueError.Div0;
+				state.set_Error(ValueError.Div0);
 				return;
 			}
 		}
@@ -383,7 +383,7 @@ internal partial class FormulaNodes
 				if(position < 0)
 					return;
 			}
-			state.Error = ValueError.Value;
+			state.set_Error(ValueError.Value);
 			text.SetLength(0);
 		}
 	}
@@ -424,7 +424,7 @@ internal partial class FormulaNodes
 					state.Iteration.Count++;
 					return;
 				}
-				state.Error = error;
+				state.set_Error(error);
 			}
 		}
 		internal void AccumulateAggregateValue(ref CalcEngine.EvalState state, AggregateKind kind, ref double value)
@@ -618,7 +618,7 @@ internal partial class FormulaNodes
 			AggregateKind kind = (AggregateKind)code;
 			// The read range allows values from 12 to 100, and those are rejected here.
 			if(code < 1 || code > 11)
-				state.Error = ValueError.Value;
+				state.set_Error(ValueError.Value);
 			for(int i = 1; state.IsErrorFree() && i < ArgumentCount(); i++)
 			{
 				ResultWriter argument = state.Slots[baseIndex + i];
@@ -633,13 +633,13 @@ internal partial class FormulaNodes
 				// Every data argument has to resolve to a reference on a Worksheet2. Any other
 				// value produces the Value error.
 				if(!(sheet is Worksheet2))
-					state.Error = ValueError.Value;
+					state.set_Error(ValueError.Value);
 			}
 			// This early return comes before the accumulators are reset, so the saved values never
 			// need restoring on this path.
 			if(state.HasError())
 			{
-				sink.method_1(state.Error);
+				sink.method_1(state.get_Error());
 				return;
 			}
 			state.Iteration.SecondarySum = 0d;
@@ -756,7 +756,7 @@ internal partial class FormulaNodes
 				whenTrue.ApplyValueTo(ref state);
 				if(state.HasError())
 				{
-					whenTrue.method_1(state.Error);
+					whenTrue.method_1(state.get_Error());
 					state.ClearError();
 				}
 				ResultWriter whenFalse = null;
@@ -797,7 +797,7 @@ internal partial class FormulaNodes
 					SelectBranch(ref state, condition, whenTrue, whenFalse, sink);
 					return;
 				}
-				sink.method_1(state.Error);
+				sink.method_1(state.get_Error());
 			}
 		}
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -819,15 +819,15 @@ internal partial class FormulaNodes
 				state.PushLevel();
 				ResultWriter slot = state.CurrentNode2();
 				node = arguments[i];
-				int iterations = state.Iterations;
+				int iterations = state.get_Iterations();
 				bool hadError = state.HasError();
 				node.Emit(ref state, slot);
 				// Only a new error from the true branch is stored and cleared, and only when
 				// emitting it did not change the iteration count. Errors already present, and
 				// errors from other arguments, are left on the state.
-				if(state.HasError() && !hadError && i == 1 && iterations == state.Iterations)
+				if(state.HasError() && !hadError && i == 1 && iterations == state.get_Iterations())
 				{
-					slot.method_1(state.Error);
+					slot.method_1(state.get_Error());
 					state.ClearError();
 				}
 				needsArray |= method_56(ref state, node, slot, i);
@@ -840,11 +840,11 @@ internal partial class FormulaNodes
 			else
 				StoreError(ref state, baseIndex, writer);
 			state.PopLevels(ArgumentCount() - 1);
-			state.IsIterating = flag;
+			state.set_IsIterating(flag);
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.SetNumber(ref state, ReadDouble(ref state));
+			slot.method_114(ref state, ReadDouble(ref state));
 		}
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{

@@ -60,7 +60,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_45(state.Book, true);
+            slot.SetLogical(state.Book, true);
         }
         internal override bool ReadBool(ref CalcEngine.EvalState state)
         {
@@ -108,7 +108,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_117(ref state, state.get_TimeSerial());
+            slot.SetNumberRaw(ref state, state.get_TimeSerial());
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -359,7 +359,7 @@ internal partial class FormulaNodes
             {
                 state.Iteration.Count += count;
                 for (int i = 0; i < count; i++)
-                    mean += slots[offset + i].method_50();
+                    mean += slots[offset + i].NumberValue();
                 state.Iteration.Total = mean;
             }
             else
@@ -367,7 +367,7 @@ internal partial class FormulaNodes
                 double squares = state.Iteration.SecondarySum;
                 for (int j = 0; j < count; j++)
                 {
-                    double deviation = slots[offset + j].method_50() - mean;
+                    double deviation = slots[offset + j].NumberValue() - mean;
                     squares += deviation * deviation;
                 }
                 state.Iteration.SecondarySum = squares;

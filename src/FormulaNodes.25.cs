@@ -317,7 +317,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.WriteNumber(ref A_0, value);
+            A_1.SetNumberValue(ref A_0, value);
         }
 
         internal override void WriteBack(ref CalcEngine.EvalState A_0)
@@ -452,7 +452,7 @@ internal partial class FormulaNodes
 
             internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
             {
-                A_1.WriteBlank(A_0.Book);
+                A_1.SetBlank(A_0.Book);
             }
 
             internal override void WriteBack(ref CalcEngine.EvalState A_0)
@@ -911,7 +911,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.WriteBlank(A_0.Book);
+            A_1.SetBlank(A_0.Book);
         }
 
         internal override int ReadIndex(ref CalcEngine.EvalState A_0)
@@ -1003,7 +1003,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.WriteCheckedNumber(ref A_0, left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
+            A_1.method_116(ref A_0, left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1065,7 +1065,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.WriteCheckedNumber(ref A_0, RightOperand().ReadDouble(ref A_0) * factor);
+            A_1.method_116(ref A_0, RightOperand().ReadDouble(ref A_0) * factor);
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1126,7 +1126,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.WriteCheckedNumber(ref A_0, LeftOperand().ReadDouble(ref A_0) * factor);
+            A_1.method_116(ref A_0, LeftOperand().ReadDouble(ref A_0) * factor);
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)

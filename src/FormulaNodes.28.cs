@@ -62,7 +62,7 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_16(A_0.Book, SpreadsheetGear.ValueError.Ref);
+				A_1.SetError(A_0.Book, SpreadsheetGear.ValueError.Ref);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -165,7 +165,7 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_16(A_0.Book, SpreadsheetGear.ValueError.Ref);
+				A_1.SetError(A_0.Book, SpreadsheetGear.ValueError.Ref);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -340,7 +340,7 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_126(A_0.get_Formula(), ref this.value);
+				A_1.SetTextValue(A_0.get_Formula(), ref this.value);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -442,7 +442,7 @@ using System.Threading;
 
 				internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 				{
-					A_1.method_109(A_0.Book);
+					A_1.SetBlank(A_0.Book);
 				}
 
 				internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
@@ -604,7 +604,7 @@ using System.Threading;
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
 				SubtractRounded(ref A_0, this.left.ReadDouble(ref A_0), this.right.ReadDouble(ref A_0));
-				A_1.method_113(ref A_0);
+				A_1.SetNumber(ref A_0);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)

@@ -64,7 +64,7 @@ internal partial class FormulaNodes
 					store.IsFlagged(ref this.filter, this.target.Row());
 					if (this.filter.Kind == RunStore.RunKind.Formula)
 					{
-						int index = this.filter.Slot.SlotIndex();
+						int index = this.filter.Slot.GetNodeIndex();
 						RunStore.RunBounds[] bounds = this.sheet.method_69();
 						this.block = bounds[index].method_35();
 						// A pending bounds entry is normalized before an item is removed, so that
@@ -233,7 +233,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.StoreNumber(ref state, -this.operand.ReadDouble(ref state));
+			slot.method_114(ref state, -this.operand.ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -525,9 +525,9 @@ internal partial class FormulaNodes
 				case ArgumentKind.CellRangeRef:
 					return this.Cells.Rows() > 1 || this.Cells.Columns() > 1;
 				case ArgumentKind.NameRef:
-					return this.NameRangeValue.Rows() > 1 || this.NameRangeValue.Columns() > 1;
+					return this.NameRangeValue.Rows > 1 || this.NameRangeValue.Columns > 1;
 				case ArgumentKind.NameRangeRef:
-					return this.NameValue.Rows() > 1 || this.NameValue.Columns() > 1;
+					return this.NameValue.Rows > 1 || this.NameValue.Columns > 1;
 				default:
 					return false;
 			}
@@ -669,12 +669,12 @@ internal partial class FormulaNodes
 				}
 				case ArgumentKind.NameRef:
 				{
-					this.NameRangeValue.SetWindow(0, 0, 1, this.NameRangeValue.Columns());
+					this.NameRangeValue.SetWindow(0, 0, 1, this.NameRangeValue.Columns);
 					break;
 				}
 				case ArgumentKind.NameRangeRef:
 				{
-					int columns = NameValue.Columns();
+					int columns = NameValue.Columns;
 					if (NameRangeValue != null)
 						NameRangeValue.Allocate(1, columns);
 					else
@@ -730,14 +730,14 @@ internal partial class FormulaNodes
 				}
 				case ArgumentKind.NameRef:
 				{
-					rows = this.NameRangeValue.Rows();
-					columns = this.NameRangeValue.Columns();
+					rows = this.NameRangeValue.Rows;
+					columns = this.NameRangeValue.Columns;
 					break;
 				}
 				case ArgumentKind.NameRangeRef:
 				{
-					rows = this.NameValue.Rows();
-					columns = this.NameValue.Columns();
+					rows = this.NameValue.Rows;
+					columns = this.NameValue.Columns;
 					break;
 				}
 				case ArgumentKind.ArrayArea:
@@ -759,9 +759,9 @@ internal partial class FormulaNodes
 
 		internal void CheckFiniteValues(ref CalcEngine.EvalState state)
 		{
-			double[] data = this.NameRangeValue.Data();
-			int rows = this.NameRangeValue.Rows();
-			int columns = this.NameRangeValue.Columns();
+			double[] data = this.NameRangeValue.Data;
+			int rows = this.NameRangeValue.Rows;
+			int columns = this.NameRangeValue.Columns;
 			for (int i = 0; i < columns; ++i)
 			{
 				int start = this.NameRangeValue.ColumnStartIndex(i);
@@ -1130,11 +1130,11 @@ internal partial class FormulaNodes
 
 		internal void CopyToMatrix(ref CalcEngine.EvalState state, Matrix2 source)
 		{
-			Matrix2 grid = EnsureNumberGrid(source.Rows(), source.Columns());
-			double[] target = grid.Data();
-			double[] values = source.Data();
-			int offset = source.Offset();
-			int count = source.ElementCount();
+			Matrix2 grid = EnsureNumberGrid(source.Rows, source.Columns);
+			double[] target = grid.Data;
+			double[] values = source.Data;
+			int offset = source.Offset;
+			int count = source.ElementCount;
 			// Writes the values from the source's offset into a grid of the same shape. Overflow
 			// and NaN stop with #NUM!, and subnormal values become 0, as in CheckFiniteValues.
 			for (int i = 0; i < count; ++i)

@@ -36,6 +36,15 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// The node form of FormulaNodes.EvaluateNumber, which the instance method above would
+		/// otherwise hide from the function classes.
+		/// </summary>
+		internal static double EvaluateNumber(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node)
+		{
+			return FormulaNodes.EvaluateNumber(ref state, node);
+		}
+
+		/// <summary>
 		/// Same as EvaluateNumber, except that a Boolean is stored back as 1 or 0 and that number
 		/// is returned.
 		/// </summary>

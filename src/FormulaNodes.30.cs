@@ -647,7 +647,7 @@ internal partial class FormulaNodes
             int num4 = A_3;
             // Row and column must each be below the size, and -1 widens that dimension to its full
             // span. For example, (-1, 2) on a 4x3 grid selects rows 0 to 3 of column 2.
-            if (A_2 < A_1.Rows() && A_3 < A_1.Columns())
+            if (A_2 < A_1.Rows && A_3 < A_1.Columns)
             {
                 if (A_2 >= 0 && A_3 >= 0)
                 {
@@ -657,12 +657,12 @@ internal partial class FormulaNodes
                 if (A_2 == -1)
                 {
                     num = 0;
-                    num2 = A_1.Rows() - 1;
+                    num2 = A_1.Rows - 1;
                 }
                 if (A_3 == -1)
                 {
                     num3 = 0;
-                    num4 = A_1.Columns() - 1;
+                    num4 = A_1.Columns - 1;
                 }
                 // When the source is this holder's own grid, it is narrowed in place rather than
                 // copied into itself.

@@ -101,7 +101,7 @@ internal partial class FormulaNodes
 				bool flag4 = A_0.IsErrorFree();
 				if (flag4)
 				{
-					A_1.method_127(A_0.Book);
+					A_1.ClearNumber(A_0.Book);
 					return;
 				}
 			}
@@ -324,12 +324,12 @@ internal partial class FormulaNodes
 			}
 			case FormulaNodes.ArgumentKind.NameRef:
 			{
-				A_0.FillValues(this.NameRangeValue.Data(), this.NameRangeValue.ElementCount());
+				A_0.FillValues(this.NameRangeValue.Data, this.NameRangeValue.ElementCount);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.NameRangeRef:
 			{
-				A_0.FillValues(this.NameValue.Data(), this.NameValue.ElementCount());
+				A_0.FillValues(this.NameValue.Data, this.NameValue.ElementCount);
 				return;
 			}
 			}
@@ -398,14 +398,14 @@ internal partial class FormulaNodes
 				}
 				case FormulaNodes.ArgumentKind.NameRef:
 				{
-					bool flag3 = this.GetSecondMatrix().IsVector();
+					bool flag3 = this.GetSecondMatrix().IsVector;
 					if (flag3)
 					{
 						this.GetSecondMatrix().TransposeInPlace();
 					}
 					else
 					{
-						A_1.EnsureNumberGrid(this.GetSecondMatrix().Columns(), this.GetSecondMatrix().Rows()).AssignTransposeOf(this.GetSecondMatrix());
+						A_1.EnsureNumberGrid(this.GetSecondMatrix().Columns, this.GetSecondMatrix().Rows).AssignTransposeOf(this.GetSecondMatrix());
 						this.SwapNameRange(ref A_1.NameRangeValue);
 					}
 					return;
@@ -415,13 +415,13 @@ internal partial class FormulaNodes
 					bool flag4 = this.NameRangeValue != null && this.NameRangeValue != this.GetFirstMatrix();
 					if (flag4)
 					{
-						this.NameRangeValue.Allocate(this.GetFirstMatrix().Columns(), this.GetFirstMatrix().Rows());
+						this.NameRangeValue.Allocate(this.GetFirstMatrix().Columns, this.GetFirstMatrix().Rows);
 						this.NameRangeValue.AssignTransposeOf(this.GetFirstMatrix());
 						this.method_18(FormulaNodes.ArgumentKind.NameRef);
 					}
 					else
 					{
-						A_1.EnsureNumberGrid(this.GetFirstMatrix().Columns(), this.GetFirstMatrix().Rows()).AssignTransposeOf(this.GetFirstMatrix());
+						A_1.EnsureNumberGrid(this.GetFirstMatrix().Columns, this.GetFirstMatrix().Rows).AssignTransposeOf(this.GetFirstMatrix());
 						this.SwapNameRange(ref A_1.NameRangeValue);
 					}
 					return;
@@ -625,7 +625,7 @@ internal partial class FormulaNodes
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
-			double[] array2 = A_1.Data();
+			double[] array2 = A_1.Data;
 			for (int i = 0; i < num; i++)
 			{
 				array[i].method_54(ref A_0, array2[i]);
@@ -658,7 +658,7 @@ internal partial class FormulaNodes
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
-			double[] array2 = A_1.Data();
+			double[] array2 = A_1.Data;
 			for (int i = 0; i < num; i++)
 			{
 				array[i].method_30(ref A_0, ref array2[i]);
@@ -898,7 +898,7 @@ internal partial class FormulaNodes
 				bool flag2 = sheet == null;
 				if (flag2)
 				{
-					sheet = this.Manager().method_35(0);
+					sheet = this.Manager().GetSheetByIndex(0);
 				}
 				CalcEngine engine = this.Storage();
 				FormulaNodes.ResultWriter value = engine.Evaluate(sheet, this.formula, 0, 0, false);
@@ -1282,7 +1282,7 @@ internal partial class FormulaNodes
 			}
 			else
 			{
-				result = this.Manager().method_46();
+				result = this.Manager().GetActiveWorksheetState();
 			}
 			return result;
 		}

@@ -569,7 +569,7 @@ internal partial class FormulaNodes {
 			double sum = state.Iteration.Total;
 			if (state.Iteration.Pass == 0) {
 				for (int i = 0; i < count; i++) {
-					sum += values[offset + i].method_50();
+					sum += values[offset + i].NumberValue();
 				}
 				state.Iteration.Total = sum;
 				state.Iteration.Count += count;
@@ -577,7 +577,7 @@ internal partial class FormulaNodes {
 			}
 			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++) {
-				double deviation = values[offset + j].method_50() - sum;
+				double deviation = values[offset + j].NumberValue() - sum;
 				squares += deviation * deviation;
 			}
 			state.Iteration.SecondarySum = squares;
@@ -624,7 +624,7 @@ internal partial class FormulaNodes {
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			if (this.CheckCountRange(ref state, 1, 254)) {
 				this.EvaluateIsolated(ref state, false);
-				slot.method_113(ref state);
+				slot.SetNumber(ref state);
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -779,16 +779,16 @@ internal partial class FormulaNodes {
 		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int offset, int count) {
 			if (state.Iteration.Pass == 0) {
 				state.Iteration.Count += count;
-				double sum = state.Iteration.Total + values[offset].method_50();
+				double sum = state.Iteration.Total + values[offset].NumberValue();
 				for (int i = 1; i < count; i++) {
-					sum += values[offset + i].method_50();
+					sum += values[offset + i].NumberValue();
 				}
 				state.Iteration.Total = sum;
 				return;
 			}
 			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++) {
-				double deviation = values[offset + j].method_50() - state.Iteration.Total;
+				double deviation = values[offset + j].NumberValue() - state.Iteration.Total;
 				squares += deviation * deviation;
 			}
 			state.Iteration.SecondarySum = squares;

@@ -171,7 +171,7 @@ internal partial class FormulaNodes
 				state.Iteration.Count += count;
 				for (i = 0; i < count; i++)
 				{
-					accumulator += values[offset + i].method_50();
+					accumulator += values[offset + i].NumberValue();
 				}
 				state.Iteration.Total = accumulator;
 				return;
@@ -179,7 +179,7 @@ internal partial class FormulaNodes
 			double squares = state.Iteration.SecondarySum;
 			for (int j = 0; j < count; j++)
 			{
-				double deviation = values[offset + j].method_50() - accumulator;
+				double deviation = values[offset + j].NumberValue() - accumulator;
 				squares += deviation * deviation;
 			}
 			state.Iteration.SecondarySum = squares;
@@ -796,7 +796,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 1, 254))
 			{
 				ComputeMode(ref state, false);
-				slot.method_113(ref state);
+				slot.SetNumber(ref state);
 				return;
 			}
 			state.WriteResult(ref slot);

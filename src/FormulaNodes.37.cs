@@ -870,7 +870,7 @@ internal partial class FormulaNodes
                     if (!state.Iteration.Flag || (serial >= state.Iteration.Count && serial <= state.Iteration.High))
                     {
                         DateHelper date = default(DateHelper);
-                        date.SetSerial(serial, UseDate1904());
+                        date.SetSerial(serial, UseDate1904);
                         // weekendDayIndexes maps the DayOfWeek result to a position in the
                         // seven-character pattern, where '0' marks a working day.
                         if (state.Iteration.Pattern.CharAt(weekendDayIndexes[date.Weekday()]) == '0')
@@ -1161,7 +1161,7 @@ internal partial class FormulaNodes
                         }
                     }
                 }
-                slot.SetNumber(ref state, AddWorkdays(ref state, EvaluateValue(ref state, arguments[0]), EvaluateValue(ref state, arguments[1]), weekend, workdays, holidays));
+                slot.method_114(ref state, AddWorkdays(ref state, EvaluateValue(ref state, arguments[0]), EvaluateValue(ref state, arguments[1]), weekend, workdays, holidays));
                 // Pops the one or two levels pushed above, for the weekend and the optional
                 // holidays. With two arguments, it pops none.
                 state.PopLevels(ArgumentCount() - 2);

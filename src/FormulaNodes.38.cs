@@ -5,7 +5,7 @@ internal partial class FormulaNodes
 	{
 		internal double AddWorkdays(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
 		{
-			bool			fValue2							= UseDate1904();
+			bool			fValue2							= UseDate1904;
 			int				day_strt						= (int)A_1;
 			int				val_count						= (int)A_2;
 			// Only the start date is checked with smethod_7; the day count is bounded to plus or
@@ -381,7 +381,7 @@ internal partial class FormulaNodes
 		}
 		internal double CountWorkdaysBetween(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
 		{
-			bool			fValue2							= UseDate1904();
+			bool			fValue2							= UseDate1904;
 			int				startDay						= (int)A_1;
 			int				endDay							= (int)A_2;
 			// Both dates must pass smethod_7, otherwise the result is #NUM with 0.

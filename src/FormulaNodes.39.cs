@@ -462,7 +462,7 @@ internal partial class FormulaNodes
 				{
 					ArrayUtil.CopyElementsAt(this.sheetLinks, 0, array, 0, A_1);
 				}
-				array[A_1] = new ExternalLink.SelectionItem(this, A_0.method_35(A_1), A_1);
+				array[A_1] = new ExternalLink.SelectionItem(this, A_0.GetSheetByIndex(A_1), A_1);
 				for (int i = A_1 + 1; i < array.Length; i++)
 				{
 					ExternalLink.SelectionItem item = this.sheetLinks[i - 1];
@@ -685,7 +685,7 @@ internal partial class FormulaNodes
 		internal void LoadLink(string A_0, Workbook2 A_1, bool A_2, bool A_3, bool A_4, bool A_5)
 		{
 			Workbook2 otherBook = null;
-			if (A_1 != null && A_1.class1348_0 != this.Registry())
+			if (A_1 != null && A_1.owningSet != this.Registry())
 			{
 				A_0 = A_1.Name;
 				otherBook = A_1;
@@ -970,7 +970,7 @@ internal partial class FormulaNodes
 						this.bookReference = newBook.method_30();
 						this.linkedBook = newBook;
 						this.Restore(prevIndex);
-						newBook.class1348_0.class724_0.RecalculateDirty2();
+						newBook.owningSet.class724_0.RecalculateDirty2();
 					}
 				}
 				if (this.linkedBook != null)
@@ -988,7 +988,7 @@ internal partial class FormulaNodes
 
 					for (int i = 0; i < count; i++)
 					{
-						var sheet = this.linkedBook.method_35(i);
+						var sheet = this.linkedBook.GetSheetByIndex(i);
 
 						ExternalLink.SelectionItem linkSheet;
 						if (i < oldCount)
@@ -1118,7 +1118,7 @@ internal partial class FormulaNodes
 			ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[num];
 			for (int i = 0; i < num; i++)
 			{
-				array[i] = new ExternalLink.SelectionItem(this, A_0.method_35(i).method_141(), i);
+				array[i] = new ExternalLink.SelectionItem(this, A_0.GetSheetByIndex(i).method_141(), i);
 			}
 			this.sheetLinks = array;
 		}

@@ -6,7 +6,7 @@ internal partial class FormulaNodes {
                 // Return type defaults to 1 when the second argument is absent.
                 int returnType = (this.ArgumentCount() != 2) ? 1 : this.CountValuesWith(ref state, this.arguments[1], 1.0);
                 if (!state.HasError()) {
-                    result.SetNumber(ref state, this.CountPeriodDays(ref state, serial, returnType));
+                    result.method_114(ref state, this.CountPeriodDays(ref state, serial, returnType));
                     return;
                 }
             } else {
@@ -35,7 +35,7 @@ internal partial class FormulaNodes {
                 validType = entry != -1;
             }
             if (!validType) {
-                state.Error = SpreadsheetGear.ValueError.Num;
+                state.set_Error(SpreadsheetGear.ValueError.Num);
             }
             if (!state.HasError()) {
                 int weekNumber = 0;
@@ -185,7 +185,7 @@ internal partial class FormulaNodes {
                 return;
             }
             if (!state.HasError()) {
-                result.SetNumber(ref state, ComputeYearFraction(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), (this.ArgumentCount() == 3) ? this.CountValues(ref state, this.arguments[2]) : 0, this.Is1904System()));
+                result.method_114(ref state, ComputeYearFraction(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), (this.ArgumentCount() == 3) ? this.CountValues(ref state, this.arguments[2]) : 0, this.Is1904System()));
                 return;
             }
             state.WriteResult(ref result);
@@ -310,7 +310,7 @@ internal partial class FormulaNodes {
                     }
                     return state.ValidateNumber(fraction);
                 }
-                state.Error = SpreadsheetGear.ValueError.Num;
+                state.set_Error(SpreadsheetGear.ValueError.Num);
             }
             return 0.0;
         }
@@ -336,7 +336,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckCountRange(ref state, 6, 8)) {
                 if (!state.HasError()) {
-                    result.SetNumber(ref state, this.ComputeOddPrice(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateNumericOr(ref state, this.arguments[4], 1000.0), this.CountValues(ref state, this.arguments[5]), (this.ArgumentCount() > 6) ? this.CountValues(ref state, this.arguments[6]) : 0, (this.ArgumentCount() > 7) ? this.EvaluateBool(ref state, this.arguments[7]) : true));
+                    result.method_114(ref state, this.ComputeOddPrice(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateNumericOr(ref state, this.arguments[4], 1000.0), this.CountValues(ref state, this.arguments[5]), (this.ArgumentCount() > 6) ? this.CountValues(ref state, this.arguments[6]) : 0, (this.ArgumentCount() > 7) ? this.EvaluateBool(ref state, this.arguments[7]) : true));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -380,14 +380,14 @@ internal partial class FormulaNodes {
                         // ToSerial returns a negative value for a date it cannot represent. That
                         // is turned into #NUM instead of being used as a serial.
                         if (candidate < 0) {
-                            state.Error = SpreadsheetGear.ValueError.Num;
+                            state.set_Error(SpreadsheetGear.ValueError.Num);
                             return 0.0;
                         }
                         firstDate.SetSerial(candidate, use1904);
                         if (firstDate.Month() < settleDate.Month() || (firstDate.Month() == settleDate.Month() && firstDate.Day() < settleDate.Day())) {
                             candidate = DateHelper.ToSerial(settleDate.Year() + 1, firstDate.Month(), firstDate.Day(), use1904);
                             if (candidate < 0) {
-                                state.Error = SpreadsheetGear.ValueError.Num;
+                                state.set_Error(SpreadsheetGear.ValueError.Num);
                                 return 0.0;
                             }
                             firstDate.SetSerial(candidate, use1904);
@@ -398,7 +398,7 @@ internal partial class FormulaNodes {
                             while (!DateHelper.IsLeapYear(firstDate.Year())) {
                                 candidate = DateHelper.ToSerial(firstDate.Year() + 1, firstDate.Month(), firstDate.Day(), use1904);
                                 if (candidate < 0) {
-                                    state.Error = SpreadsheetGear.ValueError.Num;
+                                    state.set_Error(SpreadsheetGear.ValueError.Num);
                                     return 0.0;
                                 }
                                 firstDate.SetSerial(candidate, use1904);
@@ -406,7 +406,7 @@ internal partial class FormulaNodes {
                         }
                         firstInterest = DateHelper.ToSerial(firstDate.Year(), firstDate.Month(), firstDate.Day(), use1904);
                         if (firstInterest < 0) {
-                            state.Error = SpreadsheetGear.ValueError.Num;
+                            state.set_Error(SpreadsheetGear.ValueError.Num);
                             return 0.0;
                         }
                     }
@@ -447,7 +447,7 @@ internal partial class FormulaNodes {
                     }
                     return state.ValidateNumber(par * (rate / frequency) * accruedFraction);
                 }
-                state.Error = SpreadsheetGear.ValueError.Num;
+                state.set_Error(SpreadsheetGear.ValueError.Num);
             }
             return 0.0;
         }
@@ -471,7 +471,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckCountRange(ref state, 3, 5)) {
                 if (!state.HasError()) {
-                    result.SetNumber(ref state, this.ComputeAccruedInterest(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), (this.ArgumentCount() > 3) ? this.EvaluateNumericOr(ref state, this.arguments[3], 1000.0) : 1000.0, (this.ArgumentCount() == 5) ? this.CountValues(ref state, this.arguments[4]) : 0));
+                    result.method_114(ref state, this.ComputeAccruedInterest(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), (this.ArgumentCount() > 3) ? this.EvaluateNumericOr(ref state, this.arguments[3], 1000.0) : 1000.0, (this.ArgumentCount() == 5) ? this.CountValues(ref state, this.arguments[4]) : 0));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -498,7 +498,7 @@ internal partial class FormulaNodes {
                 if (DateHelper.IsValidSerial(issueSerial, use1904) && DateHelper.IsValidSerial(settlementSerial, use1904) && issue != 0 && settlement != 0 && issue < settlement && !(rate <= 0.0) && !(par <= 0.0) && basis >= 0 && basis <= 4) {
                     return state.ValidateNumber(rate * par * FormulaNodes.DaySpanAmount.ComputeYearFraction(ref state, issue, settlement, basis, use1904));
                 }
-                state.Error = SpreadsheetGear.ValueError.Num;
+                state.set_Error(SpreadsheetGear.ValueError.Num);
             }
             return 0.0;
         }
@@ -523,7 +523,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckExactCount(ref state, 6)) {
                 if (!state.HasError()) {
-                    result.SetNumber(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), true));
+                    result.method_114(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), true));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -578,7 +578,7 @@ internal partial class FormulaNodes {
                         return state.ValidateNumber(total);
                     }
                 } else {
-                    state.Error = SpreadsheetGear.ValueError.Num;
+                    state.set_Error(SpreadsheetGear.ValueError.Num);
                 }
             }
             return 0.0;
@@ -604,7 +604,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckExactCount(ref state, 6)) {
                 if (!state.HasError()) {
-                    result.SetNumber(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), false));
+                    result.method_114(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), false));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -642,7 +642,7 @@ internal partial class FormulaNodes {
                 return;
             }
             if (!state.HasError()) {
-                result.SetNumber(ref state, ComputeDaysBeforeCoupon(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
+                result.method_114(ref state, ComputeDaysBeforeCoupon(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
                 return;
             }
             state.WriteResult(ref result);
@@ -685,7 +685,7 @@ internal partial class FormulaNodes {
                     }
                     return state.ValidateNumber(days);
                 }
-                state.Error = SpreadsheetGear.ValueError.Num;
+                state.set_Error(SpreadsheetGear.ValueError.Num);
             }
             return 0.0;
         }
@@ -711,7 +711,7 @@ internal partial class FormulaNodes {
                 return;
             }
             if (!state.HasError()) {
-                result.SetNumber(ref state, Calculate(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
+                result.method_114(ref state, Calculate(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
                 return;
             }
             state.WriteResult(ref result);

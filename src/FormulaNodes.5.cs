@@ -31,7 +31,7 @@ internal partial class FormulaNodes
 					}
 					return state.ValidateNumber(days);
 				}
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 			}
 			return 0.0;
 		}
@@ -59,7 +59,7 @@ internal partial class FormulaNodes
 			int frequency = CountCellsValue(ref state, state.Slots[index + 2]);
 			// A missing fourth argument means basis 0.
 			int basis = ArgumentCount() == 4 ? CountCellsValue(ref state, state.Slots[index + 3]) : 0;
-			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System ) );
+			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System() ) );
 		}
 
 		internal override void ReadCoordinate( ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot )
@@ -67,7 +67,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.SetNumber( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System ) );
+				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -83,7 +83,7 @@ internal partial class FormulaNodes
 				return 0.0;
 
 			int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System );
+			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() );
 		}
 
 		internal static double Calculate( ref CalcEngine.EvalState state, int settlement, int maturity, int frequency, int basis, bool use1904System )
@@ -94,7 +94,7 @@ internal partial class FormulaNodes
 			if (!(DateHelper.IsValidSerial(settlement, use1904System) && DateHelper.IsValidSerial(maturity, use1904System) && settlement < maturity
 				&& frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4))
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 
@@ -208,7 +208,7 @@ internal partial class FormulaNodes
 			int maturity = CountCellsValue(ref state, state.Slots[index + 1]);
 			int frequency = CountCellsValue(ref state, state.Slots[index + 2]);
 			int basis = ArgumentCount() == 4 ? CountCellsValue(ref state, state.Slots[index + 3]) : 0;
-			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System ) );
+			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System() ) );
 		}
 
 		internal override void ReadCoordinate( ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot )
@@ -216,7 +216,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.SetNumber( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System ) );
+				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -230,7 +230,7 @@ internal partial class FormulaNodes
 				return 0.0;
 
 			int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System );
+			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() );
 		}
 
 		internal static double Calculate( ref CalcEngine.EvalState state, int settlement, int maturity, int frequency, int basis, bool use1904System )
@@ -241,7 +241,7 @@ internal partial class FormulaNodes
 			if (!(DateHelper.IsValidSerial(settlement, use1904System) && DateHelper.IsValidSerial(maturity, use1904System) && settlement < maturity
 				&& frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4))
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 
@@ -270,7 +270,7 @@ internal partial class FormulaNodes
 
 			int serial = DateHelper.ToSerial(year, month, day, use1904System);
 			if (serial < 0)
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 			return state.ValidateNumber(serial);
 		}
 	}
@@ -296,7 +296,7 @@ internal partial class FormulaNodes
 			int maturity = CountCellsValue(ref state, state.Slots[index + 1]);
 			int frequency = CountCellsValue(ref state, state.Slots[index + 2]);
 			int basis = ArgumentCount() == 4 ? CountCellsValue(ref state, state.Slots[index + 3]) : 0;
-			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System ) );
+			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System() ) );
 		}
 
 		internal override void ReadCoordinate( ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot )
@@ -304,7 +304,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.SetNumber( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System ) );
+				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -318,7 +318,7 @@ internal partial class FormulaNodes
 				return 0.0;
 
 			int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System );
+			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() );
 		}
 
 		internal static double Calculate( ref CalcEngine.EvalState state, int settlement, int maturity, int frequency, int basis, bool use1904System )
@@ -329,7 +329,7 @@ internal partial class FormulaNodes
 			if (!(DateHelper.IsValidSerial(settlement, use1904System) && DateHelper.IsValidSerial(maturity, use1904System) && settlement < maturity
 				&& frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4))
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 
@@ -368,7 +368,7 @@ internal partial class FormulaNodes
 			int maturity = CountCellsValue(ref state, state.Slots[index + 1]);
 			int frequency = CountCellsValue(ref state, state.Slots[index + 2]);
 			int basis = ArgumentCount() == 4 ? CountCellsValue(ref state, state.Slots[index + 3]) : 0;
-			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System ) );
+			result.SetNumber( Calculate( ref state, settlement, maturity, frequency, basis, Is1904System() ) );
 		}
 
 		internal override void ReadCoordinate( ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot )
@@ -376,7 +376,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.SetNumber( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System ) );
+				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -390,7 +390,7 @@ internal partial class FormulaNodes
 				return 0.0;
 
 			int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System );
+			return Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() );
 		}
 
 		internal static double Calculate( ref CalcEngine.EvalState state, int settlement, int maturity, int frequency, int basis, bool use1904System )
@@ -401,7 +401,7 @@ internal partial class FormulaNodes
 			if (!(DateHelper.IsValidSerial(settlement, use1904System) && DateHelper.IsValidSerial(maturity, use1904System) && settlement < maturity
 				&& frequency >= 1 && frequency <= 4 && frequency != 3 && basis >= 0 && basis <= 4))
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 
@@ -423,7 +423,7 @@ internal partial class FormulaNodes
 			int serial = DateHelper.ToSerial(year, month, day, use1904System);
 			if (serial < 0)
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 
@@ -450,7 +450,7 @@ internal partial class FormulaNodes
 				}
 				if (serial < 0)
 				{
-					state.Error = ValueError.Num;
+					state.set_Error(ValueError.Num);
 					return 0.0;
 				}
 			}
@@ -472,7 +472,7 @@ internal partial class FormulaNodes
 			serial = DateHelper.ToSerial(year, month, day, use1904System);
 			if (serial < 0)
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 
@@ -509,7 +509,7 @@ internal partial class FormulaNodes
 			serial = DateHelper.ToSerial(year, month, day, use1904System);
 			if (serial < 0)
 			{
-				state.Error = ValueError.Num;
+				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
 			return state.ValidateNumber(serial);
@@ -530,7 +530,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate( ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot )
 		{
-			slot.SetNumber( ref state, ReadDouble( ref state ) );
+			slot.method_114( ref state, ReadDouble( ref state ) );
 		}
 
 		internal override void StoreNumber( ref CalcEngine.EvalState state )
@@ -594,7 +594,7 @@ internal partial class FormulaNodes
 			case ArgumentKind.ErrorValue:
 				// The error is always recorded. An empty value is pushed in its place only when
 				// the iteration skips errors.
-				state.Error = value.method_0();
+				state.set_Error(value.method_0());
 				if (state.Iteration.CountsAllValues())
 					state.WriteEmpty();
 				break;

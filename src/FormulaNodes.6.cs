@@ -375,7 +375,7 @@ internal partial class FormulaNodes
 
 				if (!state.HasError())
 				{
-					slot.SetNumber(ref state, ComputeValue(ref state, value));
+					slot.method_114(ref state, ComputeValue(ref state, value));
 					return;
 				}
 				// Load failed, so the slot receives whatever error state now holds.
@@ -448,7 +448,7 @@ internal partial class FormulaNodes
 
 				if (!state.HasError())
 				{
-					slot.SetNumber(ref state, ComputeValue(ref state, value));
+					slot.method_114(ref state, ComputeValue(ref state, value));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -518,7 +518,7 @@ internal partial class FormulaNodes
 
 				if (!state.HasError())
 				{
-					slot.SetNumber(ref state, ComputeValue(ref state, value));
+					slot.method_114(ref state, ComputeValue(ref state, value));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -546,7 +546,7 @@ internal partial class FormulaNodes
 			// passed through ValidateNumber, but the error already recorded in state governs.
 			if (value.GetReal() == 0.0 && value.GetImaginary() == 0.0)
 			{
-				state.Error = SpreadsheetGear.ValueError.Div0;
+				state.set_Error(SpreadsheetGear.ValueError.Div0);
 			}
 			return state.ValidateNumber(value.GetArgument());
 		}
@@ -644,7 +644,7 @@ internal partial class FormulaNodes
 		{
 			// The computation overwrites the local copy, since Complex is a struct passed by
 			// value. The caller's argument is not changed.
-			value.SetSqrt(value);
+			value.SetConjugate(value);
 			value.Format(ref state, ref buffer);
 		}
 	}
@@ -725,7 +725,7 @@ internal partial class FormulaNodes
 
 		private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer buffer)
 		{
-			value.SetLog10(value);
+			value.SetCos(value);
 			value.Format(ref state, ref buffer);
 		}
 	}
@@ -903,7 +903,7 @@ internal partial class FormulaNodes
 
 		private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer buffer)
 		{
-			value.SetLog2(value);
+			value.SetExp(value);
 			value.Format(ref state, ref buffer);
 		}
 	}
@@ -984,7 +984,7 @@ internal partial class FormulaNodes
 
 		private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer buffer)
 		{
-			value.SetCos(value);
+			value.SetLn(value);
 			value.Format(ref state, ref buffer);
 		}
 	}
@@ -1065,7 +1065,7 @@ internal partial class FormulaNodes
 
 		private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer buffer)
 		{
-			value.SetSin(value);
+			value.SetLog10(value);
 			value.Format(ref state, ref buffer);
 		}
 	}

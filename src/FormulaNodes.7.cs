@@ -9,7 +9,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_5(ref state, state.get_Slots()[index]);
+                value.LoadSlot(ref state, state.get_Slots()[index]);
                 sink.method_40();
                 this.StoreResult(ref state, value, ref sink.struct98_0);
             }
@@ -20,7 +20,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 // The scratch level supplies a writer for the result text. The slot gets the cell
                 // result only when no error was raised and otherwise gets the error, and the level
                 // is popped on both paths.
@@ -50,15 +50,15 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 this.StoreResult(ref state, value, ref text);
             }
         }
 
         private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer text)
         {
-            value.method_14(value);
-            value.method_3(ref state, ref text);
+            value.SetLog2(value);
+            value.Format(ref state, ref text);
         }
 
     }
@@ -79,7 +79,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 double amount = base.EvaluateValue(ref state, base.arguments[1]);
                 writer.method_40();
                 this.StoreResult(ref state, value, amount, ref writer.struct98_0);
@@ -91,7 +91,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_5(ref state, state.get_Slots()[index]);
+                value.LoadSlot(ref state, state.get_Slots()[index]);
                 // The amount comes from the slot following the complex value, so the caller must
                 // have placed the two arguments in adjacent slots.
                 double amount = base.EvaluateNumber(ref state, state.get_Slots()[index + 1]);
@@ -105,7 +105,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 double amount = base.EvaluateValue(ref state, base.arguments[1]);
                 state.PushLevel();
                 ResultWriter writer = state.CurrentNode2();
@@ -131,7 +131,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 double amount = base.EvaluateValue(ref state, base.arguments[1]);
                 this.StoreResult(ref state, value, amount, ref text);
             }
@@ -139,8 +139,8 @@ internal partial class FormulaNodes
 
         private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, double amount, ref CharBuffer text)
         {
-            value.method_15(value, amount);
-            value.method_3(ref state, ref text);
+            value.SetPower(value, amount);
+            value.Format(ref state, ref text);
         }
 
     }
@@ -270,11 +270,11 @@ internal partial class FormulaNodes
             {
                 // One Complex is reused for every factor, and each read overwrites it. Slots are
                 // indexed from first, so first must point at the first argument's slot.
-                factor.method_5(ref state, state.get_Slots()[first + i]);
+                factor.LoadSlot(ref state, state.get_Slots()[first + i]);
                 product = FormulaNodes.Complex.Multiply(product, factor);
                 i++;
             }
-            product.method_3(ref state, ref text);
+            product.Format(ref state, ref text);
         }
 
     }
@@ -301,7 +301,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_5(ref state, state.get_Slots()[index]);
+                value.LoadSlot(ref state, state.get_Slots()[index]);
                 // ReadValue runs only when reading the complex value raised no error. Otherwise
                 // the sink is left as it is, with the error in state.
                 if (!state.HasError())
@@ -316,7 +316,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 if (!state.HasError())
                 {
                     slot.method_114(ref state, this.ReadValue(ref state, value));
@@ -337,7 +337,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 return this.ReadValue(ref state, value);
             }
             // A wrong argument count returns 0.0. The error set by the count check is what callers
@@ -347,7 +347,7 @@ internal partial class FormulaNodes
 
         private double ReadValue(ref CalcEngine.EvalState state, FormulaNodes.Complex value)
         {
-            return state.ValidateNumber(value.method_1());
+            return state.ValidateNumber(value.GetReal());
         }
 
     }
@@ -369,7 +369,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 writer.method_40();
                 this.StoreResult(ref state, value, ref writer.struct98_0);
             }
@@ -380,7 +380,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_5(ref state, state.get_Slots()[index]);
+                value.LoadSlot(ref state, state.get_Slots()[index]);
                 sink.method_40();
                 this.StoreResult(ref state, value, ref sink.struct98_0);
             }
@@ -391,7 +391,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 state.PushLevel();
                 ResultWriter writer = state.CurrentNode2();
                 writer.method_40();
@@ -417,15 +417,15 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 this.StoreResult(ref state, value, ref text);
             }
         }
 
         private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer text)
         {
-            value.method_16(value);
-            value.method_3(ref state, ref text);
+            value.SetSin(value);
+            value.Format(ref state, ref text);
         }
 
     }
@@ -446,7 +446,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 writer.method_40();
                 this.StoreResult(ref state, value, ref writer.struct98_0);
             }
@@ -457,7 +457,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_5(ref state, state.get_Slots()[index]);
+                value.LoadSlot(ref state, state.get_Slots()[index]);
                 sink.method_40();
                 this.StoreResult(ref state, value, ref sink.struct98_0);
             }
@@ -468,7 +468,7 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 state.PushLevel();
                 ResultWriter writer = state.CurrentNode2();
                 this.StoreResult(ref state, value, ref writer.struct98_0);
@@ -493,15 +493,15 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 1))
             {
                 FormulaNodes.Complex value = new FormulaNodes.Complex();
-                value.method_4(ref state, base.arguments[0]);
+                value.Load(ref state, base.arguments[0]);
                 this.StoreResult(ref state, value, ref text);
             }
         }
 
         private void StoreResult(ref CalcEngine.EvalState state, FormulaNodes.Complex value, ref CharBuffer text)
         {
-            value.method_17(value);
-            value.method_3(ref state, ref text);
+            value.SetSqrt(value);
+            value.Format(ref state, ref text);
         }
 
     }
@@ -523,9 +523,9 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex left = new FormulaNodes.Complex();
-                left.method_4(ref state, base.arguments[0]);
+                left.Load(ref state, base.arguments[0]);
                 FormulaNodes.Complex right = new FormulaNodes.Complex();
-                right.method_4(ref state, base.arguments[1]);
+                right.Load(ref state, base.arguments[1]);
                 writer.method_40();
                 this.StoreResult(ref state, left, right, ref writer.struct98_0);
             }
@@ -536,11 +536,11 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex left = new FormulaNodes.Complex();
-                left.method_5(ref state, state.get_Slots()[index]);
+                left.LoadSlot(ref state, state.get_Slots()[index]);
                 FormulaNodes.Complex right = new FormulaNodes.Complex();
                 // The right operand is read from the slot after the left, so the two arguments
                 // must be adjacent.
-                right.method_5(ref state, state.get_Slots()[index + 1]);
+                right.LoadSlot(ref state, state.get_Slots()[index + 1]);
                 sink.method_40();
                 this.StoreResult(ref state, left, right, ref sink.struct98_0);
             }
@@ -551,9 +551,9 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex left = new FormulaNodes.Complex();
-                left.method_4(ref state, base.arguments[0]);
+                left.Load(ref state, base.arguments[0]);
                 FormulaNodes.Complex right = new FormulaNodes.Complex();
-                right.method_4(ref state, base.arguments[1]);
+                right.Load(ref state, base.arguments[1]);
                 state.PushLevel();
                 ResultWriter writer = state.CurrentNode2();
                 this.StoreResult(ref state, left, right, ref writer.struct98_0);
@@ -578,9 +578,9 @@ internal partial class FormulaNodes
             if (base.CheckExactCount(ref state, 2))
             {
                 FormulaNodes.Complex left = new FormulaNodes.Complex();
-                left.method_4(ref state, base.arguments[0]);
+                left.Load(ref state, base.arguments[0]);
                 FormulaNodes.Complex right = new FormulaNodes.Complex();
-                right.method_4(ref state, base.arguments[1]);
+                right.Load(ref state, base.arguments[1]);
                 this.StoreResult(ref state, left, right, ref text);
             }
         }
@@ -589,7 +589,7 @@ internal partial class FormulaNodes
         {
             // Reassigning left changes only this local copy of the parameter.
             left = FormulaNodes.Complex.Subtract(left, right);
-            left.method_3(ref state, ref text);
+            left.Format(ref state, ref text);
         }
 
     }
@@ -715,11 +715,11 @@ internal partial class FormulaNodes
             {
                 // Slots must be consecutive from first. An error raised while reading a term is
                 // left in state for the caller to check.
-                term.method_5(ref state, state.get_Slots()[first + i]);
+                term.LoadSlot(ref state, state.get_Slots()[first + i]);
                 sum = FormulaNodes.Complex.Add(sum, term);
                 i++;
             }
-            sum.method_3(ref state, ref text);
+            sum.Format(ref state, ref text);
         }
 
     }
@@ -1084,10 +1084,10 @@ internal partial class FormulaNodes
                         // The second lookup is tried only when the first returns -1. A character
                         // that neither lookup recognises, or one at or above the radix, gives
                         // #NUM!.
-                        int digit = struct98_0.method_77(ch, 0);
+                        int digit = UpperHexDigits.IndexOf(ch, 0);
                         if (digit == -1)
                         {
-                            digit = struct98_1.method_77(ch, 0);
+                            digit = LowerHexDigits.IndexOf(ch, 0);
                         }
                         // Only a full ten-character string can be negative, and the sign is taken
                         // from its leftmost character. "1111111111" gives -1, while "111111111"
@@ -1099,10 +1099,10 @@ internal partial class FormulaNodes
                         while (index-- > 0)
                         {
                             ch = text.CharAt(index);
-                            digit = struct98_0.method_77(ch, 0);
+                            digit = UpperHexDigits.IndexOf(ch, 0);
                             if (digit == -1)
                             {
-                                digit = struct98_1.method_77(ch, 0);
+                                digit = LowerHexDigits.IndexOf(ch, 0);
                             }
                             if ((digit == -1) || (digit >= radix))
                             {

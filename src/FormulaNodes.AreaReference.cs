@@ -359,7 +359,7 @@ internal partial class FormulaNodes
 					}
 					Worksheet2 sheet = (area.sheetIndex >= 0 && area.sheetIndex < this.link.SheetCount()) ? this.link.GetSheetLinkAt(area.sheetIndex).method_9() : null;
 					FormulaCursor cursor = new FormulaCursor(this.GetClock(), area.name);
-					area.definedName = workbook.method_51().method_28(ref cursor, sheet, false);
+					area.definedName = workbook.GetDefinedNamesState().method_28(ref cursor, sheet, false);
 				}
 			}
 

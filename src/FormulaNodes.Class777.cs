@@ -51,7 +51,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
-			A_1.method_16(A_0.Book, SpreadsheetGear.ValueError.Ref);
+			A_1.SetError(A_0.Book, SpreadsheetGear.ValueError.Ref);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState A_0)

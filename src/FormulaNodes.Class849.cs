@@ -52,7 +52,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckCountRange(ref state, 2, 3))
 			{
-				slot.SetNumber(ref state, this.ReadDouble(ref state));
+				slot.method_114(ref state, this.ReadDouble(ref state));
 				return;
 			}
 			state.WriteResult(ref slot);

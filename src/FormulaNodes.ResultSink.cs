@@ -561,7 +561,7 @@ internal partial class FormulaNodes
 						state.WriteResultOrError(ref slot, method_0());
 						return;
 					default:
-						slot.method_127(state.Book);
+						slot.ClearNumber(state.Book);
 						return;
 				}
 			}

@@ -3,15 +3,11 @@
 /// </summary>
 internal interface IEditSession
 {
-    string GetTitle();
     ITextEditor GetTextEditor();
     object GetValue();
-    string GetText();
-    void SetText(string value);
     bool IsDisposed { get; }
     WorkbookSetContext GetWorkbookSetContext();
     void SetWorkbookSetContext(WorkbookSetContext value);
-    void BeginEdit();
     void EndEdit();
     void OnHostChanged(object sender, HostEventArgs e);
     void CancelEdit();

@@ -192,7 +192,7 @@ internal class LineFormat2
 
 	internal void WriteProperties(PropertyBag.GradientStopOps properties)
 	{
-		this.WritePropertiesCore(properties, this.GetColor(properties.GetWorkbook().GetColorContext()));
+		this.WritePropertiesCore(properties, this.GetColor(properties.GetWorkbook().GetThemeState()));
 	}
 
 	internal void WritePropertiesCore(PropertyBag.GradientStopOps properties, SpreadsheetGear.Color color)

@@ -202,7 +202,7 @@ internal class NumberFormat2 : IRunnable
 
     internal bool FormatNumber(Workbook2 book, FormulaNodes.ResultSink value, ref RenderState state, RenderOptions options, int maxDigits, bool showZero)
     {
-        WorkbookContext context = book.class1348_0;
+        WorkbookContext context = book.owningSet;
         state.SetSectionIndex(maxDigits);
         state.text.SetLength(0);
         if (value.method_3())
@@ -2231,7 +2231,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal bool RenderNumber(Workbook2 book, double value, ref RenderState state, RenderOptions options, bool showSign, int sectionIndex, bool showZero)
         {
-            WorkbookContext context = book.class1348_0;
+            WorkbookContext context = book.owningSet;
             ApplyColor(ref state, book);
             CharBuffer output = state.text;
             bool negative = false;

@@ -680,7 +680,7 @@ internal class PropertyBag
     internal void SetColor(Workbook2 workbook, XlsColorRole role, ColorValue color, ColorValue basis)
     {
       role.ForEach(new PropertyIdHandler(this.RemoveProperty));
-      this.SetValue(role.ColorId, XlsColorStop.ToRaw(new XlsColorStop(workbook.GetColorContext(), color, basis)));
+      this.SetValue(role.ColorId, XlsColorStop.ToRaw(new XlsColorStop(workbook.GetThemeState(), color, basis)));
     }
 
     internal ColorValue GetColorValue(Workbook2 workbook, XlsColorRole role)
@@ -738,7 +738,7 @@ internal class PropertyBag
           ShapeStyle style = this.owner.Style;
           if (style != null)
           {
-            style.ApplyFillStyle(this.owner.Workbook.GetColorContext(), this.fill);
+            style.ApplyFillStyle(this.owner.Workbook.GetThemeState(), this.fill);
             this.fillState = FormatState.Inherited;
           }
         }
@@ -768,7 +768,7 @@ internal class PropertyBag
           ShapeStyle style = this.owner.Style;
           if (style != null)
           {
-            style.ApplyLineStyle(this.owner.Workbook.GetColorContext(), this.line);
+            style.ApplyLineStyle(this.owner.Workbook.GetThemeState(), this.line);
             this.lineState = FormatState.Inherited;
           }
         }
@@ -1072,7 +1072,7 @@ internal class PropertyBag
           this.GetLine();
       }
       if (this.fill != null && this.fillState != FormatState.Loaded)
-        this.fill.ApplyFill(this, this.owner.Style == null ? null : this.owner.Style.GetColor(XlsColorRole.Fill, this.GetWorkbook().GetColorContext()));
+        this.fill.ApplyFill(this, this.owner.Style == null ? null : this.owner.Style.GetColor(XlsColorRole.Fill, this.GetWorkbook().GetThemeState()));
       if (!skipLine && this.line != null && this.lineState != FormatState.Loaded)
         this.line.WriteProperties(this);
     }
@@ -1155,7 +1155,7 @@ internal class PropertyBag
       if ((value & PropertyBag.PaletteFlag) != 0)
         index = (int) value & ~(int) PropertyBag.PaletteFlag;
       else
-        index = workbook.GetNearestPaletteIndex(color);
+        index = workbook.FindClosestColorIndex(color);
       return false;
     }
 
@@ -1199,8 +1199,8 @@ internal class PropertyBag
       if (line.GetFill().HasFill)
       {
         Workbook2 workbook = this.GetWorkbook();
-        color = line.GetColor(workbook.GetColorContext());
-        index = workbook.GetNearestPaletteIndex(color);
+        color = line.GetColor(workbook.GetThemeState());
+        index = workbook.FindClosestColorIndex(color);
 
         switch (line.GetDashStyle())
         {

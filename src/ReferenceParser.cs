@@ -273,7 +273,7 @@ internal struct ReferenceParser
     internal Worksheet2 ResolveSheetOnly(Workbook2 workbook)
     {
         return this.BookName.IsEnd() && !this.FirstSheet.IsEnd() && this.LastSheet.IsEnd()
-            ? workbook.method_37(this.FirstSheet)
+            ? workbook.GetSheetByReference(this.FirstSheet)
             : null;
     }
 

@@ -205,7 +205,7 @@ internal class RenderState {
 
   internal Workbook2 GetSheetInfo()
   {
-    return this.GetSheet().GetWorkbook();
+    return this.GetSheet().GetParentWorkbook();
   }
 
   internal Worksheet2 GetSheet()

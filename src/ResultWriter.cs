@@ -126,7 +126,7 @@ internal partial class FormulaNodes
 					{
 						// The existing matrix is reshaped to the source's size before the copy, so
 						// the copy always sees matching dimensions.
-						NameRangeValue.Allocate(matrix.Rows(), matrix.Columns());
+						NameRangeValue.Allocate(matrix.Rows, matrix.Columns);
 						NameRangeValue.CopyFrom(matrix);
 					}
 					else 
@@ -254,10 +254,10 @@ internal partial class FormulaNodes
 				Cells.PushValues(ref state);
 				return;
 			case ArgumentKind.NameRef:
-				state.WriteArray(NameRangeValue.Data(), NameRangeValue.ElementCount());
+				state.WriteArray(NameRangeValue.Data, NameRangeValue.ElementCount);
 				return;
 			case ArgumentKind.NameRangeRef:
-				state.WriteArray(NameValue.Data(), NameValue.ElementCount());
+				state.WriteArray(NameValue.Data, NameValue.ElementCount);
 				return;
 			}
 		}
@@ -739,11 +739,11 @@ internal partial class FormulaNodes
 					return;
 
 				case ArgumentKind.NameRef:
-					EnsureCellGrid(NameRangeValue.Rows(), NameRangeValue.Columns()).SetValues(ref state, NameRangeValue);
+					EnsureCellGrid(NameRangeValue.Rows, NameRangeValue.Columns).SetValues(ref state, NameRangeValue);
 					return;
 
 				case ArgumentKind.NameRangeRef:
-					EnsureCellGrid(NameValue.Rows(), NameValue.Columns()).SetValues(ref state, NameValue);
+					EnsureCellGrid(NameValue.Rows, NameValue.Columns).SetValues(ref state, NameValue);
 					return;
 			}
 			method_42(ref state, ValueError.Value);
@@ -780,10 +780,10 @@ internal partial class FormulaNodes
 					state.set_Error(method_0());
 					break;
 				case ArgumentKind.SheetCell:
-					ResolveCell(ref state).FillSingleDouble(ref state, EnsureNumberGrid(1, 1).Data(), 0);
+					ResolveCell(ref state).FillSingleDouble(ref state, EnsureNumberGrid(1, 1).Data, 0);
 					break;
 				case ArgumentKind.Union2:
-					ResolveErrorReference(ref state).FillSingleDouble(ref state, EnsureNumberGrid(1, 1).Data(), 0);
+					ResolveErrorReference(ref state).FillSingleDouble(ref state, EnsureNumberGrid(1, 1).Data, 0);
 					break;
 
 				case ArgumentKind.SheetArea:
@@ -815,7 +815,7 @@ internal partial class FormulaNodes
 					// The copy is made only when the view and the owned matrix differ. If they are
 					// the same object, only the kind is switched back to NameRef.
 					if ((object)NameValue != (object)NameRangeValue)
-						EnsureNumberGrid(NameValue.Rows(), NameValue.Columns()).CopyFrom(NameValue);
+						EnsureNumberGrid(NameValue.Rows, NameValue.Columns).CopyFrom(NameValue);
 					else
 						method_18(ArgumentKind.NameRef);
 					break;

@@ -29,7 +29,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
     /// </summary>
     internal void PrepareEdit()
     {
-        workbook.method_38();
+        workbook.EnsureNotClosed();
     }
 
     // IShapeColor
@@ -54,7 +54,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
         {
             {
                 PrepareEdit();
-                return colorBinding.GetColor().Resolve(workbook.method_31());
+                return colorBinding.GetColor().Resolve(workbook.GetThemeState());
             }
         }
         set
@@ -89,7 +89,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
             {
                 PrepareEdit();
                 return workbook
-                    .method_99(colorBinding.GetColor().Resolve(workbook.method_31()));
+                    .FindClosestColorIndex(colorBinding.GetColor().Resolve(workbook.GetThemeState()));
             }
         }
         // Indexes 64 and 65 map to the system window-text and window colors. The other indexes
@@ -110,7 +110,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
                     default:
                         if (value >= 0 && value <= 65)
                         {
-                            builder.SetRgb(workbook.method_117(value));
+                            builder.SetRgb(workbook.GetPaletteColor(value));
                             break;
                         }
 

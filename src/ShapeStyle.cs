@@ -205,7 +205,7 @@ internal class ShapeStyle
 		context.style = this;
 		context.reader = reader;
 		context.reader.SkipAttributes();
-		context.colors = context.reader.Context.Workbook.method_31();
+		context.colors = context.reader.Context.Workbook.GetThemeState();
 		context.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(context.OnElement));
 	}
 
@@ -236,13 +236,13 @@ internal class ShapeStyle
 		// The style's fill color wins. If it has none, the color already in the properties is
 		// written back and used.
 		ColorValue color;
-		if (!this.TryGetColor(PropertyBag.XlsColorRole.Fill, out color, properties.GetWorkbook().method_31()))
+		if (!this.TryGetColor(PropertyBag.XlsColorRole.Fill, out color, properties.GetWorkbook().GetThemeState()))
 		{
 			ColorValue fallback = properties.GetColorValue(properties.GetWorkbook(), PropertyBag.XlsColorRole.Fill);
 			color = fallback;
 		}
 		properties.SetColor(properties.GetWorkbook(), PropertyBag.XlsColorRole.Fill, color, null);
-		FillFormat2 fill = this.GetFillStyle(properties.GetWorkbook().method_31());
+		FillFormat2 fill = this.GetFillStyle(properties.GetWorkbook().GetThemeState());
 		fill.ApplyFill(properties, color);
 	}
 

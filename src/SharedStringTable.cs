@@ -391,7 +391,7 @@ internal class SharedStringTable
 		xmlWriter_.WriteAttributeString("count", A_2.ToString());
 		xmlWriter_.WriteAttributeString("uniqueCount", A_1.ToString());
 		Workbook2 class_ = A_0.PackageContext().Workbook;
-		WorkbookContext @class = class_.class1348_0;
+		WorkbookContext @class = class_.owningSet;
 		for (int i = 0; i < this.slots.Length; i++)
 		{
 			if (this.slots[i].uint_0 != 0u)

@@ -397,7 +397,7 @@ internal class TextBody : IFileStream {
         }
         string value;
         // Which text read is used depends on two workbook format flags.
-        if((owner.Worksheet2.method_107().method_161() & (Workbook2.FormatFlags2.flag_2 | Workbook2.FormatFlags2.flag_3)) != 0)
+        if((owner.Worksheet2.GetParentWorkbook().GetVersionFlags() & (Workbook2.FormatFlags2.Version4 | Workbook2.FormatFlags2.Version5)) != 0)
           value = reader.ReadText();
         else
           value = reader.ReadElementText();
@@ -481,42 +481,42 @@ internal class TextBody : IFileStream {
           reader.SkipAttribute();
           return;
         case "strike":
-          runFormat.method_44(reader.ReadString() == "sngStrike");
-          runFormat.method_100(true);
+          runFormat.SetStrikethrough(reader.ReadString() == "sngStrike");
+          runFormat.SetStrikeOverride(true);
           return;
         case "sz":
           // The size is stored in hundredths of a point and kept in twentieths: 1100 * 0.2 = 220.
-          runFormat.method_31((int) Math.Round(reader.ReadInt() * 0.2));
-          runFormat.method_96(true);
+          runFormat.SetSize((int) Math.Round(reader.ReadInt() * 0.2));
+          runFormat.SetSizeOverride(true);
           return;
         case "baseline": {
           int num2 = reader.ReadInt();
           // Offsets of -25000 or less count as subscript and 30000 or more as superscript; values
           // in between are dropped. WriteRunProperties writes back exactly these two values.
           if(num2 <= -25000) {
-            runFormat.method_46(true);
-            runFormat.method_104(true);
+            runFormat.SetSubscript(true);
+            runFormat.SetVertAlignOverride(true);
           }
           else if(num2 >= 30000) {
-            runFormat.method_48(true);
-            runFormat.method_104(true);
+            runFormat.SetSuperscript(true);
+            runFormat.SetVertAlignOverride(true);
           }
           return;
         }
         case "b":
-          runFormat.method_26(reader.ReadBool());
-          runFormat.method_89(true);
+          runFormat.SetBold(reader.ReadBool());
+          runFormat.SetBoldOverride(true);
           return;
         case "u":
           switch(reader.ReadString()) {
             case "sng":
             case "words":
-              runFormat.method_52(UnderlineStyle.Single);
-              runFormat.method_102(true);
+              runFormat.SetUnderlineStyle(UnderlineStyle.Single);
+              runFormat.SetUnderlineOverride(true);
               return;
             case "dbl":
-              runFormat.method_52(UnderlineStyle.Double);
-              runFormat.method_102(true);
+              runFormat.SetUnderlineStyle(UnderlineStyle.Double);
+              runFormat.SetUnderlineOverride(true);
               return;
             // Underline styles other than single, words and double are ignored, leaving the format
             // unchanged.
@@ -524,8 +524,8 @@ internal class TextBody : IFileStream {
               return;
           }
         case "i":
-          runFormat.method_33(reader.ReadBool());
-          runFormat.method_92(true);
+          runFormat.SetItalic(reader.ReadBool());
+          runFormat.SetItalicOverride(true);
           return;
         default:
           reader.SkipAttribute();
@@ -549,14 +549,14 @@ internal class TextBody : IFileStream {
         // Typefaces that fail the font name check fall back to the workbook's default font.
         if(!SpreadsheetLimits.IsValidFontName(text2))
           text2 = owner.Worksheet2.workbookSet.DefaultFontName;
-        runFormat.method_35(text2);
-        runFormat.method_98(true);
+        runFormat.SetName(text2);
+        runFormat.SetNameOverride(true);
         return;
       }
       // An empty solidFill element yields a default color value instead of being parsed.
       ColorValue color = (reader.GetReader().IsEmptyElement ? new ColorValue() : ColorValue.ColorIo.Read(reader, true));
-      runFormat.method_39(color.ToStyle(owner.Worksheet2.parentWorkbook.method_31()));
-      runFormat.method_94(true);
+      runFormat.SetColor(color.ToStyle(owner.Worksheet2.parentWorkbook.GetThemeState()));
+      runFormat.SetColorOverride(true);
     }
   }
 
@@ -744,14 +744,14 @@ internal class TextBody : IFileStream {
     if(runs != null) {
       for(int i = 0; i < runs.Length; i++) {
         CellFormat format = runs[i].Font();
-        CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
+        CellFormat.ItemZetaRecord formats = Worksheet2.GetParentWorkbook().GetStyleCollection();
         CellFormat updated = formats.TakeFor(format);
         if(A_0 != null)
-          updated.method_57(A_0);
+          updated.MergeFrom(A_0);
         if(A_1 != null)
-          updated.method_57(A_1);
-        updated.method_110();
-        updated.method_111();
+          updated.MergeFrom(A_1);
+        updated.ClearAllButDefault();
+        updated.ClearOverridesKeepDefault();
         updated = formats.Swap(updated);
         updated.method_17();
         format.Drop();
@@ -820,7 +820,7 @@ internal class TextBody : IFileStream {
     // Runs are mapped from the source workbook into this host's workbook, since their formats
     // belong to a workbook.
     if(A_0.runs != null)
-      runs = host.Worksheet.parentWorkbook.method_54().method_22(A_0.runs, A_0.Worksheet2.parentWorkbook, true);
+      runs = host.Worksheet.parentWorkbook.GetStyleCollection().CloneRuns(A_0.runs, A_0.Worksheet2.parentWorkbook, true);
 
     chunkRecord = A_0.chunkRecord;
     content.Assign(ref A_0.content);
@@ -1019,7 +1019,7 @@ internal class TextBody : IFileStream {
   private void FlushPendingFormat(LayoutState A_0) {
     if(A_0.CachedNode != null) {
       if(A_0.Active)
-        A_0.PendingNode = Worksheet2.method_107().method_54().method_13(A_0.CachedNode);
+        A_0.PendingNode = Worksheet2.GetParentWorkbook().GetStyleCollection().TakeFor(A_0.CachedNode);
       TrimRuns(false);
       A_0.CachedNode = null;
       A_0.SecondaryNode = null;
@@ -1177,17 +1177,17 @@ internal class TextBody : IFileStream {
 
     if(!A_4)
       A_0.WriteStringAttribute("lang", "en-US");
-    if(flag || A_3.method_30() != A_2.method_30())
-      A_0.WriteIntAttribute("sz", A_2.method_30() * 5);
-    if(flag || A_3.method_25() != A_2.method_25())
-      A_0.WriteBoolAttribute("b", A_2.method_25());
+    if(flag || A_3.GetSize() != A_2.GetSize())
+      A_0.WriteIntAttribute("sz", A_2.GetSize() * 5);
+    if(flag || A_3.IsBold() != A_2.IsBold())
+      A_0.WriteBoolAttribute("b", A_2.IsBold());
     // Italic, underline, strike and baseline are written only when set, since a run without them
     // matches the default.
-    if(A_2.method_32())
-      A_0.WriteBoolAttribute("i", A_2.method_32());
-    if(A_2.method_51() != UnderlineStyle.None) {
+    if(A_2.IsItalic())
+      A_0.WriteBoolAttribute("i", A_2.IsItalic());
+    if(A_2.GetUnderlineStyle() != UnderlineStyle.None) {
       string text = null;
-      switch(A_2.method_51()) {
+      switch(A_2.GetUnderlineStyle()) {
         case UnderlineStyle.Single:
           text = "sng";
           break;
@@ -1198,23 +1198,23 @@ internal class TextBody : IFileStream {
       if(text != null)
         A_0.WriteStringAttribute("u", text);
     }
-    if(A_2.method_43())
+    if(A_2.IsStrikethrough())
       A_0.WriteStringAttribute("strike", "sngStrike");
     int num = 0;
-    if(A_2.method_45())
+    if(A_2.IsSubscript())
       num = -25000;
-    else if(A_2.method_47())
+    else if(A_2.IsSuperscript())
       num = 30000;
     if(num != 0)
       A_0.WriteIntAttribute("baseline", num);
-    if(ColorValue2.AreDifferent(A_3.method_38(), A_2.method_38())) {
+    if(ColorValue2.AreDifferent(A_3.GetColor(), A_2.GetColor())) {
       A_0.WriteStartNsElement("a", "solidFill");
-      ColorValue.ColorIo.Write(A_2.method_38().method_19(Worksheet2.method_107(), true), A_0);
+      ColorValue.ColorIo.Write(A_2.GetColor().ToShapeColor(Worksheet2.GetParentWorkbook(), true), A_0);
       A_0.CloseElement();
     }
-    if(A_3.method_34() != A_2.method_34()) {
+    if(A_3.GetName() != A_2.GetName()) {
       A_0.WriteStartNsElement("a", "latin");
-      A_0.WriteStringAttribute("typeface", A_2.method_34());
+      A_0.WriteStringAttribute("typeface", A_2.GetName());
       A_0.CloseElement();
     }
 
@@ -1223,11 +1223,11 @@ internal class TextBody : IFileStream {
 
   internal void ApplyColor(BiffRecordWriter A_0, int A_1, bool A_2) {
     CellFormat format = A_0.GetSheetReference();
-    CellFormat.ItemZetaRecord formats = Worksheet2.method_107().method_54();
+    CellFormat.ItemZetaRecord formats = Worksheet2.GetParentWorkbook().GetStyleCollection();
     CellFormat updated = formats.TakeFor(format);
     // A_1 packs red, green and blue in bits 16-23, 8-15 and 0-7; for example 0x336699 gives 51,
     // 102, 153.
-    updated.method_39(ColorValue2.FromRgb((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
+    updated.SetColor(ColorValue2.FromRgb((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
     format = formats.Swap(updated);
     if(A_2)
       format.method_17();
@@ -1295,7 +1295,7 @@ internal class TextBody : IFileStream {
           format = A_0.GetSheetReference();
         }
         else {
-          format = A_0.Tracker.class1246_6.method_0(0);
+          format = A_0.Tracker.Items737.method_0(0);
           A_0.SkipBytes(2); // reserved
         }
         runs[i] = new CharBuffer.TextRun(num4, format);
@@ -1375,9 +1375,9 @@ internal class TextBody : IFileStream {
     // The paragraph's pending format is merged in, the host adjusts it, and the result is passed
     // through the workbook's format table before comparing.
     if(A_0.PendingNode != null)
-      A_1.method_57(A_0.PendingNode);
+      A_1.MergeFrom(A_0.PendingNode);
     host.ApplyRunFormat(A_1);
-    A_1 = Worksheet2.method_107().method_54().method_15(A_1);
+    A_1 = Worksheet2.GetParentWorkbook().GetStyleCollection().Swap(A_1);
     // A run is added only when the format differs from the last one, so repeated identical formats
     // do not split runs; the run starts at the current text end.
     if(A_1 != A_0.SecondaryNode) {
@@ -1391,12 +1391,12 @@ internal class TextBody : IFileStream {
   }
 
   private CellFormat CreateRunFormat(LayoutState A_0) {
-    CellFormat format = Worksheet2.method_107().method_54().method_13(A_0.CurrentNode);
+    CellFormat format = Worksheet2.GetParentWorkbook().GetStyleCollection().TakeFor(A_0.CurrentNode);
     // In the legacy layout the copied format has two properties reset before the run's own
     // attributes are applied.
     if(A_0.Active) {
-      format.method_111();
-      format.method_109();
+      format.ClearOverridesKeepDefault();
+      format.MarkDefault();
     }
 
     return format;
@@ -1413,7 +1413,7 @@ internal class TextBody : IFileStream {
 
   [SpecialName]
   long IFileStream.Checksum() {
-    return host.Worksheet.method_137();
+    return host.Worksheet.LastModifiedStamp();
   }
 
   void IFileStream.Read(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {

@@ -35,7 +35,7 @@ internal class TrackedListRegistry
 	internal TrackedListRegistry(Workbook2 workbook)
 	{
 		this.workbook = workbook;
-		WorkbookContext context = workbook.class1348_0;
+		WorkbookContext context = workbook.owningSet;
 		Items740 = new TrackedList<DrawingTypes.CatalogEntry, DrawingTypes.CatalogEntry.CatalogEntryRecord>(context);
 		Items734 = new TrackedList<CellBorders, CellBorders.BorderFactory>(context);
 		Items736 = new TrackedList<Fill2, Fill2.FillFactory>(context);
@@ -60,7 +60,7 @@ internal class TrackedListRegistry
 		Items740.UpdateAll();
 		Items734.UpdateAll();
 		Items736.UpdateAll();
-		workbook.method_51().method_32(Items732);
+		workbook.GetDefinedNamesState().method_32(Items732);
 		Items730.UpdateAll();
 		Items733.UpdateAll();
 		Items737.UpdateAll();

@@ -159,7 +159,7 @@ internal abstract class ViewMetrics
         internal void Initialize(Workbook2 workbook, bool wide, int zoomPercent, double dpiX, double dpiY)
         {
             if (workbook != null)
-                context = workbook.class1348_0;
+                context = workbook.owningSet;
             isDoubleWidth = wide;
             zoom = zoomPercent;
             horizontalDpi = dpiX;
@@ -180,15 +180,15 @@ internal abstract class ViewMetrics
             // Without a default format, only the font fields get fallbacks. Digit width and the
             // width factors stay zero, so the width conversions that divide by them yield infinity
             // or NaN.
-            var format = (CellFormat)(workbook != null ? workbook.method_49() : null);
+            var format = (CellFormat)(workbook != null ? workbook.GetCellStyleHelper() : null);
             if (format != null)
             {
-                fontFlag = format.method_25();
-                fontStyle = format.method_27();
-                fontSize = format.method_30();
-                fontOption = format.method_32();
-                fontName = format.method_34();
-                isEnabled = format.method_43();
+                fontFlag = format.IsBold();
+                fontStyle = format.GetCharset();
+                fontSize = format.GetSize();
+                fontOption = format.IsItalic();
+                fontName = format.GetName();
+                isEnabled = format.IsStrikethrough();
                 // Subtracting the width of seven zeros from eight cancels the side padding and
                 // leaves one digit. For example, 61 - 54 = 7 pixels per digit.
                 MeasureText(ElementKind.const_21, GetEightZeros(), format, out double width, out double height);
@@ -225,7 +225,7 @@ internal abstract class ViewMetrics
 
         internal void Attach(Worksheet2 worksheet, bool wide, int zoomPercent)
         {
-            ApplyWorkbook(worksheet.method_107(), wide, zoomPercent);
+            ApplyWorkbook(worksheet.GetParentWorkbook(), wide, zoomPercent);
             worksheet.method_120(this);
         }
 
@@ -242,7 +242,7 @@ internal abstract class ViewMetrics
         /// True only when zoom, width mode and every cached font property match, so the measured
         /// factors can be reused.
         /// </summary>
-        internal bool MatchesFormat(bool wide, int zoomPercent, CellFormat format) => isDoubleWidth == wide && zoom == zoomPercent && fontSize == format.method_30() && fontName.Equals(format.method_34()) && fontFlag == format.method_25() && fontStyle == format.method_27() && fontOption == format.method_32() && isEnabled == format.method_43();
+        internal bool MatchesFormat(bool wide, int zoomPercent, CellFormat format) => isDoubleWidth == wide && zoom == zoomPercent && fontSize == format.GetSize() && fontName.Equals(format.GetName()) && fontFlag == format.IsBold() && fontStyle == format.GetCharset() && fontOption == format.IsItalic() && isEnabled == format.IsStrikethrough();
 
         internal void RotateIfValid(double angle, ref DoublePoint size)
         {
@@ -282,11 +282,11 @@ internal abstract class ViewMetrics
             var cellFormat = format.method_27();
             var size = DoublePoint.Empty;
             var worksheet = store.calculator;
-            var workbook = worksheet.method_107();
-            var workbookContext = workbook.class1348_0;
+            var workbook = worksheet.GetParentWorkbook();
+            var workbookContext = workbook.owningSet;
             // Clears the shared text buffer so text from an earlier cell does not carry into this
             // one.
-            workbookContext.struct2_0.struct98_0.method_16(0);
+            workbookContext.renderState.text.SetLength(0);
             CharBuffer.TextRun[] runs = null;
             var rotation = format.method_47();
             store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, cursor.Position, result, flag);
@@ -302,21 +302,21 @@ internal abstract class ViewMetrics
                     options |= NumberFormat2.RenderOptions.NegativeSection;
                 else
                     options |= NumberFormat2.RenderOptions.PositiveSection;
-                format.method_29().FormatNumber(workbook, result, ref workbookContext.struct2_0, options, 10, worksheet.method_106().DisplayZeros);
+                format.method_29().FormatNumber(workbook, result, ref workbookContext.renderState, options, 10, worksheet.method_106().DisplayZeros);
                 if (result.method_9())
                 {
                     runs = store.struct18_0.Items[cursor.SegmentIndex].GetTextRuns(store, cursor.Position);
                     // Rich-text runs are used only while the buffer still matches the result text;
                     // otherwise the plain string is measured.
-                    if (runs != null && !workbookContext.struct2_0.struct98_0.method_72(ref result.struct98_0))
+                    if (runs != null && !workbookContext.renderState.text.method_72(ref result.struct98_0))
                         runs = null;
                 }
             }
             if (runs != null && runs.Length != 0)
-                size = MeasureRuns(ElementKind.const_21, runs, ref workbookContext.struct2_0.struct98_0, format, maxWidth);
+                size = MeasureRuns(ElementKind.const_21, runs, ref workbookContext.renderState.text, format, maxWidth);
             else
             {
-                string text = workbookContext.struct2_0.struct98_0.ToString();
+                string text = workbookContext.renderState.text.ToString();
                 if (rotation == 255)
                     size = MeasureLabelSize(ElementKind.const_21, text, cellFormat);
                 else

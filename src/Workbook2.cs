@@ -668,7 +668,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					format = null;
 				}
 			}
-			ItemEta newStyle = styles.vmethod_0();
+			ItemEta newStyle = styles.CreateValue();
 			newStyle.method_45(format);
 			SetActiveSubstream(newStyle);
 		}
@@ -738,7 +738,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		return names;
 	}
 
-	internal FormulaNodes.ArrayFormulaBlock.ItemSetKappaRecord GetNamesHelperA()
+	internal FormulaNodes.ArrayFormulaBlock.ItemSetKappaRecord method_52()
 	{
 		return namesHelperA;
 	}
@@ -1436,7 +1436,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void NotifyStyleChanged(ItemEta style, bool markSheets, bool skipRemap)
 	{
-		if (style.method_34().method_3() > 1U)
+		if (style.method_34().Count2() > 1U)
 		{
 			if (!skipRemap)
 				cellFormats.RemapStyleKey(style);
@@ -2686,16 +2686,16 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		for (int index = 0; index < styleArray.Length; ++index)
 		{
 			ItemEta style = styleArray[index];
-			if (style.method_24() && !style.method_30() && style.method_34().method_3() <= 1U)
+			if (style.method_24() && !style.method_30() && style.method_34().Count2() <= 1U)
 				style.method_34().Font().MarkDefault();
 			else
 				style.method_35(registry);
 		}
 		this.GetNamesCollection().ForEachValue(format => format.RegisterStyle(registry));
-		this.GetBordersState().ForEachValue(dxf => dxf.method_23(registry.Items735));
+		this.GetBordersState().ForEachValue(dxf => dxf.CollectInto(registry.Items735));
 		this.GetStyleCollection().ForEachValue(font =>
 		{
-			ulong useCount = font.method_3();
+			ulong useCount = font.Count2();
 			int offset;
 			if (!font.HasInheritedFlag())
 				offset = 0;
@@ -2703,7 +2703,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				offset = -1;
 			if ((long) useCount - (long) offset <= 0L)
 				return;
-			font.method_23(registry.Items737);
+			font.CollectInto(registry.Items737);
 		});
 	}
 
@@ -2842,7 +2842,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void RefreshNamesAndStyles()
 	{
-		GetNamesHelperA().method_28();
+		method_52().method_28();
 		GetNamesHelperB().method_28();
 	}
 

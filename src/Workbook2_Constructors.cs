@@ -104,4 +104,91 @@ internal partial class Workbook2
 	};
 
 	private static object[] DefaultPaletteObjects = new object[83];
+
+	/// <summary>
+	/// The workbook's calculation level under the engine and its empty format collections.
+	/// </summary>
+	private Workbook2(WorkbookContext context)
+		: base(context, context.calcEngine, CalcLevel.const_18)
+	{
+		owningSet = context;
+		fontRecords = new CellFormat.ItemZetaRecord(this);
+		numberFormats = new NumberFormat2.NumberFormatCache(context);
+		sharedStrings = new SharedStringTable(context);
+		styles = new ItemEta.ItemEtaRecord(this);
+		dxfs = new ItemIota.DxfCollection(this);
+		styleFormats = new CellFormat2.ItemThetaRecord(this, true);
+		cellFormats = new CellFormat2.ItemThetaRecord(this, false);
+		borders = new CellBorders.BorderFactory(this);
+		fills = new Fill2.FillFactory(this);
+	}
+
+	/// <summary>
+	/// A new workbook with SheetsInNewWorkbook empty worksheets when workbookStream is null, else
+	/// the workbook read from the Workbook stream of a BIFF8 compound file, with the VBA project of
+	/// the file when the workbook set reads VBA.
+	/// </summary>
+	internal Workbook2(WorkbookContext context, string path, bool hasPath, CompoundFileReader compoundFile, CompoundStorage workbookStream)
+		: this(context)
+	{
+		Initialize(path, hasPath);
+		if (workbookStream == null)
+		{
+			InitializeStyles(null);
+			for (int index = 0; index < context.SheetsInNewWorkbook; index++)
+				CreateSheet(index, SheetType.Worksheet);
+			GetSheetByIndex(0).Select();
+			isSaved = true;
+			return;
+		}
+		fileFormat = FileFormat.Excel8;
+		originalFileFormat = fileFormat;
+		BiffRecordWriter reader = new BiffRecordWriter();
+		reader.Initialize(context, this, workbookStream, true);
+		try
+		{
+			ReadBiff(reader);
+			InitializeStyles(reader.Tracker);
+			reader.FlushPendingIds();
+		}
+		finally
+		{
+			reader.FlushReadAhead();
+		}
+		if (context.ReadVBA)
+			vbaProject = Class1692.Class1693.Read(compoundFile, VbaProjectStream);
+	}
+
+	/// <summary>
+	/// The workbook of an Open XML package: the theme, styles and shared strings parts are read
+	/// before the workbook part and its sheets; vbaStream is the package's VBA project, kept as it is
+	/// for saving.
+	/// </summary>
+	internal Workbook2(WorkbookContext context, string path, bool hasPath, ElementReader workbookReader, ElementReader themeReader, ElementReader stylesReader, ElementReader sharedStringsReader, System.IO.Stream vbaStream, bool macroEnabled)
+		: this(context)
+	{
+		Initialize(path, hasPath);
+		fileFormat = macroEnabled ? FileFormat.OpenXMLWorkbookMacroEnabled : FileFormat.OpenXMLWorkbook;
+		originalFileFormat = fileFormat;
+		NameScope scope = workbookReader.Context;
+		scope.Workbook = this;
+		scope.exportContext = new TrackedListRegistry(this);
+		if (themeReader != null)
+			ReadTheme(themeReader);
+		if (stylesReader != null)
+			ReadStyleSheet(stylesReader);
+		if (sharedStringsReader != null)
+			scope.SheetIndexes = ReadSheetIds(sharedStringsReader);
+		ReadWorkbook(workbookReader);
+		InitializeStyles(scope.exportContext);
+		sharedStrings.ApplyIndices(scope);
+		scope.exportContext.FlushAll();
+		scope.exportContext = null;
+		if (vbaStream != null)
+		{
+			System.IO.MemoryStream data = new System.IO.MemoryStream();
+			vbaStream.CopyTo(data);
+			vbaProjectData = data.ToArray();
+		}
+	}
 }

@@ -278,7 +278,7 @@ internal partial class WorkbookContext
                                 if (opc != null)
                                 {
                                     opc.encryptionKey = workbookSet.openPassword;
-                                    opc.bool_8 = true;
+                                    opc.reservedFlag = true;
                                     return opc;
                                 }
                             }

@@ -109,6 +109,10 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     internal static bool DefaultReadObjects;
     private bool readVba;
     internal static bool DefaultReadVba;
+    /// <summary>
+    /// Set once a Workbook Designer is loaded from saved designer data (FactoryImpl.LoadDesignerFromBase64).
+    /// </summary>
+    internal static bool IsDesignerMode;
     private int sheetsInNewWorkbook;
     private string startupPath;
     private int updateDepth;

@@ -240,7 +240,7 @@ internal class FactoryImpl : IntegrationFactory
 					IWorkbookView candidate = windows[num];
 					if (candidate.ExposeActiveWorkbook().Sheets.Contains(sheet))
 					{
-						candidate.ExposeView().GetTabStrip().SelectSheet(sheet, true);
+						candidate.ExposeView().GetWorkbookTabs().SetSheetSelected(sheet, true);
 						view = candidate;
 						break;
 					}

@@ -959,7 +959,7 @@ internal partial class Worksheet2
 			}
 		}
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
-		Worksheet2.ColumnOutline.RowFlags viewOptions = view.viewFlags;
+		Worksheet2.ColumnOutline.RowFlags viewOptions = view.enum139_0;
 		if (this.parentWorkbook.windowInfo.ActiveTabIndex() == this.Index)
 		{
 			// The active tab is also marked as selected and paged.
@@ -985,10 +985,10 @@ internal partial class Worksheet2
 		if (paneCount != 1)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pane);
-			writer.WriteShort(view.splitState.SplitColumn);
-			writer.WriteShort(view.splitState.SplitRow);
-			writer.WriteShort(System.Math.Min(view.splitState.GetScrollRow(), 65535));
-			writer.WriteShort(System.Math.Min(view.splitState.GetScrollColumn(), 255));
+			writer.WriteShort(view.struct43_0.SplitColumn);
+			writer.WriteShort(view.struct43_0.SplitRow);
+			writer.WriteShort(System.Math.Min(view.struct43_0.GetScrollRow(), 65535));
+			writer.WriteShort(System.Math.Min(view.struct43_0.GetScrollColumn(), 255));
 			writer.WriteShort((int)view.ActivePane2.GetPosition());
 			writer.FinishRecord();
 		}

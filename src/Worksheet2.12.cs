@@ -491,7 +491,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        internal FilterKind GetValueKind() {
+        internal FilterKind method_33() {
             return Kind();
         }
 
@@ -592,7 +592,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        internal bool IsNumeric() {
+        internal bool method_40() {
             return Kind() == FilterKind.Thin;
         }
 
@@ -635,7 +635,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return (int)Number;
         }
 
-        internal bool IsPresent(WorkbookContext A_0, int A_1) {
+        internal bool method_47(WorkbookContext A_0, int A_1) {
             return A_0.GetStyleTables()[GetNodeIndex()].method_6(A_1);
         }
 

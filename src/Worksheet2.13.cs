@@ -839,12 +839,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void SetNumber(ref CalcEngine.EvalState state)
         {
-            SetNumberFromStruct(ref state, state.DateSerial);
+            method_114(ref state, state.DateSerial);
         }
 
-        internal void SetNumberFromStruct(ref CalcEngine.EvalState state, double value)
+        internal void method_114(ref CalcEngine.EvalState state, double value)
         {
-            // Same ordering as SetNumberChecked: an error already on the state replaces the value
+            // Same ordering as method_116 (the checked form): an error already on the state replaces the value
             // and is consumed. Zero is stored as the NoBorder kind, not as Thin with 0.
             if (state.IsErrorFree())
             {
@@ -903,7 +903,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
         }
 
-        internal void SetNumberChecked(ref CalcEngine.EvalState state, double value)
+        internal void method_116(ref CalcEngine.EvalState state, double value)
         {
             double magnitude = Math.Abs(value);
             // A pending error on the state wins over the value. It is moved into this slot and

@@ -70,7 +70,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
             if (this.Kind() == FilterKind.Double)
             {
-                state.Error = this.ErrorValue();
+                state.get_Error() = this.ErrorValue();
             }
         }
 

@@ -983,10 +983,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // Text that is not a complete list of references is looked up as a name, first
                 // from the cursor and then from the whole string. A name without a formula is
                 // rejected.
-                FormulaNodes.CellReference3 name = this.worksheet.parentWorkbook.method_51().method_28(ref cursor, this.worksheet, true);
+                FormulaNodes.CellReference3 name = this.worksheet.parentWorkbook.GetDefinedNamesState().method_28(ref cursor, this.worksheet, true);
                 if (name == null)
                 {
-                    name = this.worksheet.parentWorkbook.method_51().method_20(context.struct98_2, null);
+                    name = this.worksheet.parentWorkbook.GetDefinedNamesState().method_20(context.struct98_2, null);
                 }
                 if ((name == null) || (name.Formula() == null))
                 {

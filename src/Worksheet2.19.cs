@@ -592,7 +592,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public IStyle Style{get{return GetFormatState().GetStyle();} set{EnsureValid(); ValidateEdit(false, false, false, true); if(ApplyStyle(((ItemEta)(object)value).GetCellFormat())) CommitChange(CalcRequest.Formats);}}
+		public IStyle Style{get{return GetFormatState().GetStyle();} set{EnsureValid(); ValidateEdit(false, false, false, true); if(ApplyStyle(((ItemEta)(object)value).method_34())) CommitChange(CalcRequest.Formats);}}
 
 		internal bool ApplyStyle(CellFormat2 style)
 		{

@@ -727,7 +727,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Names are compared through the workbook's comparer, not by ordinal
 							// equality.
-							if (!this.workbook.class1348_0.method_79().method_31(walker.method_0().method_34(), value) || !walker.method_1())
+							if (!this.workbook.owningSet.method_79().method_31(walker.method_0().method_34(), value) || !walker.method_1())
 							{
 								walker.method_2().method_35(value);
 								walker.method_3();
@@ -1146,7 +1146,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 				private void BeginEdit()
 				{
-					this.workbook.method_38();
+					this.workbook.EnsureNotClosed();
 				}
 
 				private void MarkDirty()

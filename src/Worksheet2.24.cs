@@ -1124,10 +1124,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     internal partial class ColumnOutline : IWorksheetWindowInfo, IPanes
     {
         internal ColumnRule ActivePane2;
-        internal RowFlags viewFlags;
+        internal RowFlags enum139_0;
         internal int GridlineColorId;
         internal ushort WorkbookViewId;
-        internal SplitState splitState;
+        internal SplitState struct43_0;
         private int MinColumn;
         private int TopRow;
         private short frozenColumns;
@@ -1179,7 +1179,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             get
             {
                 // One pane, or two per split direction: two with one split, four with both.
-                return (this.splitState.SplitColumn != 0 ? 2 : 1) * (this.splitState.SplitRow != 0 ? 2 : 1);
+                return (this.struct43_0.SplitColumn != 0 ? 2 : 1) * (this.struct43_0.SplitRow != 0 ? 2 : 1);
             }
         }
 

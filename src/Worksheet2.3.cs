@@ -294,7 +294,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// Only cut pastes take this step, and it runs before anything on the target is
 			// written.
-			this.parentWorkbook.method_51().method_27(source, this, context);
+			this.parentWorkbook.GetDefinedNamesState().method_27(source, this, context);
 		}
 		int sourceColumnCount = sourceLastColumn - sourceFirstColumn + 1;
 		int targetColumnCount = targetLastColumn - targetFirstColumn + 1;

@@ -667,7 +667,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					ColumnOutline windowOutline = this.OutlineSettings;
 					ColumnOutline.RowFlags windowFlags = (ColumnOutline.RowFlags) A_0.ReadUInt16();
-					windowOutline.viewFlags = windowFlags & ((ColumnOutline.RowFlags) 0xf9ff);
+					windowOutline.enum139_0 = windowFlags & ((ColumnOutline.RowFlags) 0xf9ff);
 					windowOutline.SetScrollRowOrigin(A_0.ReadUInt16());
 					windowOutline.SetScrollColumnOrigin(A_0.ReadUInt16());
 					windowOutline.SetGridlineColorIndex(A_0.ReadInt16());
@@ -681,10 +681,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						break;
 					}
-					this.OutlineSettings.splitState.SplitColumn = A_0.ReadUInt16();
-					this.OutlineSettings.splitState.SplitRow = A_0.ReadUInt16();
-					this.OutlineSettings.splitState.SetScrollRow(A_0.ReadUInt16());
-					this.OutlineSettings.splitState.SetScrollColumn(A_0.ReadByte());
+					this.OutlineSettings.struct43_0.SplitColumn = A_0.ReadUInt16();
+					this.OutlineSettings.struct43_0.SplitRow = A_0.ReadUInt16();
+					this.OutlineSettings.struct43_0.SetScrollRow(A_0.ReadUInt16());
+					this.OutlineSettings.struct43_0.SetScrollColumn(A_0.ReadByte());
 					A_0.SkipBytes(1);
 					ColumnOutline.ColumnKind activePane = (ColumnOutline.ColumnKind) A_0.ReadUInt16();
 					if (!ColumnOutline.IsValidPane(activePane))
@@ -1162,9 +1162,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			this.pageSetupState.PrinterData = null;
 		}
-		if ((this.OutlineSettings.splitState.SplitColumn | this.OutlineSettings.splitState.SplitRow) == 0)
+		if ((this.OutlineSettings.struct43_0.SplitColumn | this.OutlineSettings.struct43_0.SplitRow) == 0)
 		{
-			this.OutlineSettings.viewFlags &= (ColumnOutline.RowFlags) 0xfff7;
+			this.OutlineSettings.enum139_0 &= (ColumnOutline.RowFlags) 0xfff7;
 		}
 		for (int i = 0; i < this.struct8_1.SegmentCount(); i++)
 		{

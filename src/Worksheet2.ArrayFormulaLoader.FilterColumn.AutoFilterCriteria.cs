@@ -75,6 +75,16 @@ internal partial class Worksheet2
                     return copy;
                 }
 
+                /// <summary>
+                /// Whether the criteria are saved in an AUTOFILTER12 record, whose body WriteRecord
+                /// writes from the filter type on; otherwise WriteRecord writes the AUTOFILTER body
+                /// after the column index.
+                /// </summary>
+                internal virtual bool UsesFutureRecord()
+                {
+                    return false;
+                }
+
                 internal abstract void WriteRecord(BiffRecordWriter writer);
 
                 internal abstract void WriteXml(ElementWriter2 writer);

@@ -918,14 +918,14 @@ namespace SpreadsheetGear.Commands
 			// Only a hosting UI gets refresh calls. Without a host the stacks change with no
 			// notice.
 			if (UIManager.IsHosted())
-				UIManager.GetHost().imethod_18();
+				UIManager.GetHost().InvalidateUndo();
 		}
 
 		// Called when we are changing UI state and want to make sure a cached UI value is reloaded.
 		private void ValidateUndo()
 		{
 			if (UIManager.IsHosted())
-				UIManager.GetHost().imethod_25();
+				UIManager.GetHost().ValidateUndo();
 		}
 
 		private void InvalidateValidator()

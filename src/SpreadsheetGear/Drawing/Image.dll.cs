@@ -421,7 +421,7 @@ namespace SpreadsheetGear.Drawing
 		{
 			get
 			{
-				return Worksheet.GetWorkbook();
+				return Worksheet.GetParentWorkbook();
 			}
 		}
 
