@@ -199,7 +199,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
                         else if (obj2 != null)
                         {
                             T[] localArray2 = (T[]) obj2;
-                            ArrayUtil.smethod_9(localArray2, 0, localArray, index, localArray2.Length);
+                            ArrayUtil.CopyElementsAt(localArray2, 0, localArray, index, localArray2.Length);
                             index += localArray2.Length;
                         }
                     }
@@ -242,7 +242,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
                         // Arrays are replaced rather than resized in place, so a bucket never has
                         // spare null entries and its length equals its item count.
                         T[] localArray3 = new T[localArray2.Length + 1];
-                        ArrayUtil.smethod_8(localArray2, localArray3, localArray2.Length);
+                        ArrayUtil.CopyElements(localArray2, localArray3, localArray2.Length);
                         localArray3[localArray2.Length] = item;
                         this.table[index] = localArray3;
                         this.IncrementCount();
@@ -305,7 +305,7 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
                         }
                     }
                     T[] localArray3 = new T[localArray2.Length + 1];
-                    ArrayUtil.smethod_8(localArray2, localArray3, localArray2.Length);
+                    ArrayUtil.CopyElements(localArray2, localArray3, localArray2.Length);
                     localArray3[localArray2.Length] = item;
                     this.table[index] = localArray3;
                     this.IncrementCount();
@@ -396,11 +396,11 @@ internal abstract class BucketSetBase<T> : IdentifiedObject where T: class, IKey
                                 // left by one. For length 5 with index 1, that is 1 item followed
                                 // by 3.
                                 T[] localArray2 = new T[localArray.Length - 1];
-                                ArrayUtil.smethod_8(localArray, localArray2, startIndex);
+                                ArrayUtil.CopyElements(localArray, localArray2, startIndex);
                                 int num3 = localArray2.Length - startIndex;
                                 if (num3 != 0)
                                 {
-                                    ArrayUtil.smethod_9(localArray, startIndex + 1, localArray2, startIndex, num3);
+                                    ArrayUtil.CopyElementsAt(localArray, startIndex + 1, localArray2, startIndex, num3);
                                 }
                                 this.table[index] = localArray2;
                             }

@@ -15,7 +15,7 @@ internal sealed partial class CalcEngine : CalcBase
             slot.SetDirtyFlag();
             slot.GetNode(Book).ReadCoordinate(ref this, ref slot);
             slot.ClearDirtyFlag();
-            GetStyleTable()[slot.GetNodeIndex()].GetNodeIndex(RowBase());
+            GetStyleTable()[slot.GetNodeIndex()].method_21(RowBase());
             return slot.GetNodeIndex();
         }
 
@@ -743,7 +743,7 @@ internal sealed partial class CalcEngine : CalcBase
                         try
                         {
                             WorkbookContext book = owner.struct84_0.Book;
-                            cursor.method_50()[cursor.method_53()].Format(book, ref owner.struct84_0, cursor.Format(), ref owner.struct84_0.struct98_0, book.GetReferenceStyle(), true);
+                            cursor.method_50()[cursor.method_53()].Format(book, ref owner.struct84_0, cursor.method_55(), ref owner.struct84_0.struct98_0, book.GetReferenceStyle(), true);
                             return owner.struct84_0.struct98_0.ToString();
                         }
                         finally
@@ -763,7 +763,7 @@ internal sealed partial class CalcEngine : CalcBase
 
             string IArguments.CurrentFunctionName
             {
-                get { return owner.struct84_0.activeFormula.method_66(true); }
+                get { return owner.struct84_0.activeFormula.FormatReference(true); }
             }
 
             IWorksheet IArguments.CurrentWorksheet

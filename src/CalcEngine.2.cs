@@ -221,7 +221,7 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             else if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.Sum) != 0)
                             {
-                                node = new FormulaNodes.Class1082(FormulaNodes.ArgumentTypes.FunctionKind.FunctionVarValue, stack[top]);
+                                node = new FormulaNodes.SingleSumFunction(FormulaNodes.ArgumentTypes.FunctionKind.FunctionVarValue, stack[top]);
                             }
                             else if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.Space) != 0)
                             {
@@ -866,7 +866,7 @@ internal sealed partial class CalcEngine : CalcBase
         FormulaNodes.FormulaNode result;
         if (sheet != null)
         {
-            result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.AreaValue ? new FormulaNodes.Class771(kind, sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Class772(sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
+            result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.AreaValue ? new FormulaNodes.SheetAreaReference(kind, sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.SheetAreaValueReference(sheet, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
         }
         else if (kind != FormulaNodes.ArgumentTypes.FunctionKind.AreaValue)
         {
@@ -874,7 +874,7 @@ internal sealed partial class CalcEngine : CalcBase
         }
         else
         {
-            result = new FormulaNodes.Class770(firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative);
+            result = new FormulaNodes.AreaValueReference(firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative);
         }
         return result;
     }
@@ -885,7 +885,7 @@ internal sealed partial class CalcEngine : CalcBase
     internal FormulaNodes.FormulaNode MakeNameNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.ArrayFormulaBlock arrayBlock, int firstRow, bool firstRowRelative, int firstColumn, bool firstColumnRelative, int lastRow, bool lastRowRelative, int lastColumn, bool lastColumnRelative, CalcMode2 mode)
     {
         FormulaNodes.FormulaNode result;
-        result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.Area3DValue ? new FormulaNodes.Class773(kind, arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Class774(arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
+        result = (kind != FormulaNodes.ArgumentTypes.FunctionKind.Area3DValue ? new FormulaNodes.Area3DReference(kind, arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode) : new FormulaNodes.Area3DValueReference(arrayBlock, firstRow, firstRowRelative, firstColumn, firstColumnRelative, lastRow, lastRowRelative, lastColumn, lastColumnRelative, mode));
         return result;
     }
 

@@ -334,13 +334,13 @@ internal sealed partial class CalcEngine : CalcBase
 				return new FormulaNodes.ConditionalCombiner(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2]);
 			case 281:
 			case 282:
-				return new FormulaNodes.FDistributionFunction(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2], nA);
+				return new FormulaNodes.FDistributionNode(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2], nA);
 			case 283:
 				return new FormulaNodes.FisherFunction(eA, adArg[nArgIndex]);
 			case 284:
 				return new FormulaNodes.FisherInverseFunction(eA, adArg[nArgIndex]);
 			case 285:
-				return new FormulaNodes.FloorFunction(eA, adArg[nArgIndex], adArg[nArgIndex + 1]);
+				return new FormulaNodes.FloorNode(eA, adArg[nArgIndex], adArg[nArgIndex + 1]);
 			case 286:
 				return new FormulaNodes.QuadrupleMath(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2], adArg[nArgIndex + 3]);
 			case 287:
@@ -348,7 +348,7 @@ internal sealed partial class CalcEngine : CalcBase
 			case 288:
 				return new FormulaNodes.QuotientFunction(eA, adArg[nArgIndex], adArg[nArgIndex + 1]);
 			case 289:
-				return new FormulaNodes.HypergeometricFunction(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2], adArg[nArgIndex + 3]);
+				return new FormulaNodes.HypergeometricNode(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2], adArg[nArgIndex + 3]);
 			case 290:
 				return new FormulaNodes.LogNormalInvFunction(eA, adArg[nArgIndex], adArg[nArgIndex + 1], adArg[nArgIndex + 2]);
 			case 291:

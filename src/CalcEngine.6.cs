@@ -922,7 +922,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					if (this.Criterion.struct98_0.Length() == 0)
 					{
-						if (A_2.method_1() == 0)
+						if (A_2.GetLength() == 0)
 						{
 							return !this.MatchesBlank;
 						}
@@ -935,7 +935,7 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
-					A_2.method_25(A_0, ref A_1.struct98_0);
+					A_2.LoadInto(A_0, ref A_1.struct98_0);
 					int order = A_1.GetWorkbookCalculator().Compare(ref A_1.struct98_0, ref this.Criterion.struct98_0);
 					if (!this.AcceptsCompare(order))
 					{
@@ -952,7 +952,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					// Blank value against blank criterion: the result comes from MatchesBlank
 					// instead of the pattern test.
-					if (A_2.method_1() == 0 && this.Criterion.struct98_0.Length() == 0)
+					if (A_2.GetLength() == 0 && this.Criterion.struct98_0.Length() == 0)
 					{
 						return this.MatchesBlank;
 					}
@@ -973,7 +973,7 @@ internal sealed partial class CalcEngine : CalcBase
 						{
 							this.ResultRef = new FormulaNodes.ResultWriter();
 						}
-						A_2.method_25(A_0, ref A_1.struct98_0);
+						A_2.LoadInto(A_0, ref A_1.struct98_0);
 						this.ResultRef.struct98_0 = A_1.struct98_0;
 						this.ResultRef.method_45();
 						ValueError valueError = A_1.get_Error();

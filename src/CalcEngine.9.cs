@@ -463,7 +463,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// Rounds the quotient and multiplies back by the divisor. Overflowing or NaN products
 			// fall through to the error branch. When dividend or divisor is 0, no error is
 			// recorded and 0 is returned.
-			double num = MathHelper.RoundingHelper.Floor(dividend / divisor);
+			double num = MathHelper.RoundingHelper.Ceiling(dividend / divisor);
 			if (num >= 1 || divisor > 0)
 			{
 				num *= divisor;
@@ -1233,16 +1233,16 @@ internal sealed partial class CalcEngine : CalcBase
 			{
 				// Each case compares the value from before the reread with the current one, within
 				// Tolerance. For const_1 that is the slot's old and new number; for const_0 it is
-				// the old number alone. Reaching Tolerance marks the owner through method_62.
+				// the old number alone. Reaching Tolerance marks the block dirty.
 				if (kind == Worksheet2.FilterKind.Thin && Math.Abs(slot.NumberValue() - num) >= this.get_Tolerance())
 				{
-					slot.GetBlock(this.Book).method_62();
+					slot.GetBlock(this.Book).MarkDirty();
 					return;
 				}
 			}
 			else if (Math.Abs(num) >= this.get_Tolerance())
 			{
-				slot.GetBlock(this.Book).method_62();
+				slot.GetBlock(this.Book).MarkDirty();
 			}
 		}
 
@@ -1347,7 +1347,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			// Same shape as Modulus but uses the other rounding helper, and it lets a non-negative
 			// quotient through for any divisor sign.
-			double num = MathHelper.RoundingHelper.Ceiling(dividend / divisor);
+			double num = MathHelper.RoundingHelper.Floor(dividend / divisor);
 			if (num >= 0 || divisor > 0)
 			{
 				num *= divisor;

@@ -39,7 +39,7 @@ internal sealed partial class CalcEngine : CalcBase
 			if (workbook.SaveLinkValues)
 			{
 				Scope = scope;
-				for (int i = 0; i < workbook.method_67(); i++)
+				for (int i = 0; i < workbook.GetSheetCount(); i++)
 				{
 					workbook.GetSheetByIndex(i).method_55(ref this);
 				}

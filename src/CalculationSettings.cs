@@ -29,6 +29,13 @@ internal sealed class CalculationSettings
 
     internal readonly string FilterDatabaseName = "_FilterDatabase";
 
+    /// <summary>
+    /// The names of the defined names that hold a sheet's print area and print titles.
+    /// </summary>
+    internal readonly string PrintAreaName = "Print_Area";
+
+    internal readonly string PrintTitlesName = "Print_Titles";
+
     internal readonly string InvalidPasswordMessage = "The password is not correct.";
 
     internal readonly string LockedCellsMessage = "Locked cells cannot be changed while the worksheet is protected.";
@@ -40,6 +47,10 @@ internal sealed class CalculationSettings
     internal readonly string InvalidAddressMessage = "The text is not a valid range address.";
 
     internal readonly string RowOrColumnRequired = "Operation is valid only for rows or columns.";
+
+    internal readonly string InvalidCellMessage = "The row or column lies outside the worksheet.";
+
+    internal readonly string InvalidValueType = "The type of the value is not supported.";
 
     /// <summary>
     /// Marks an absolute row or column in an A1 reference.
@@ -378,11 +389,11 @@ internal sealed class CalculationSettings
     }
 
     /// <summary>
-    /// Sets text to the format code of the General format.
+    /// Appends the format code of the General format to text.
     /// </summary>
-    internal void SetGeneralFormat(ref CharBuffer text)
+    internal void AppendGeneralFormat(ref CharBuffer text)
     {
-        GetBuiltInFormat(ref text, 0);
+        text.Append("General");
     }
 
     private string QuotedCurrency()

@@ -44,9 +44,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // The format's fill goes through method_13 and the edited
                                     // result through method_15 before SetFill; the Fill2 from
                                     // Fill() is not edited directly.
-                                    Fill2 fill = workbook.GetFillsState().TakeFor(format.Fill());
+                                    Fill2 fill = workbook.method_72().TakeFor(format.Fill());
                                     fill.SetBackgroundColor(color);
-                                    format.SetFill(workbook.GetFillsState().Swap(fill));
+                                    format.SetFill(workbook.method_72().Swap(fill));
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
@@ -93,9 +93,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 CellFormat2 format = cells.GetEditable();
                                 // From here fill refers to the method_13 result; the Fill2 read
                                 // above is not edited.
-                                fill = workbook.GetFillsState().TakeFor(fill);
+                                fill = workbook.method_72().TakeFor(fill);
                                 fill.SetBackgroundColor(color);
-                                format.SetFill(workbook.GetFillsState().Swap(fill));
+                                format.SetFill(workbook.method_72().Swap(fill));
                                 format.SetApplyFill(true);
                                 changed = true;
                             }
@@ -134,7 +134,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
                                     CellFormat2 format = cells.GetEditable();
-                                    fill = workbook.GetFillsState().TakeFor(fill);
+                                    fill = workbook.method_72().TakeFor(fill);
                                     fill.SetBackground(color);
                                     // A cell with no pattern is given Pattern.Solid;
                                     // PatternThemeColor and ThemeColor leave the pattern as it is.
@@ -142,7 +142,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         fill.SetPattern(Pattern.Solid);
                                     }
-                                    format.SetFill(workbook.GetFillsState().Swap(fill));
+                                    format.SetFill(workbook.method_72().Swap(fill));
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
@@ -178,9 +178,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                             {
                                 CellFormat2 format = cells.GetEditable();
-                                fill = workbook.GetFillsState().TakeFor(fill);
+                                fill = workbook.method_72().TakeFor(fill);
                                 fill.SetForegroundColor(color);
-                                format.SetFill(workbook.GetFillsState().Swap(fill));
+                                format.SetFill(workbook.method_72().Swap(fill));
                                 format.SetApplyFill(true);
                                 changed = true;
                             }
@@ -217,9 +217,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 if (ColorValue2.AreDifferent(fill.GetForeground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
                                     CellFormat2 format = cells.GetEditable();
-                                    fill = workbook.GetFillsState().TakeFor(fill);
+                                    fill = workbook.method_72().TakeFor(fill);
                                     fill.SetForegroundColor(color);
-                                    format.SetFill(workbook.GetFillsState().Swap(fill));
+                                    format.SetFill(workbook.method_72().Swap(fill));
                                     format.SetApplyFill(true);
                                     changed = true;
                                 }
@@ -420,7 +420,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // from the old array keep their content.
                                     while (count < grown.Length)
                                     {
-                                        grown[count++].Initialize(sheet.parentWorkbook.GetNamesCollection(), null, 1048575);
+                                        grown[count++].Initialize(sheet.parentWorkbook.method_70(), null, 1048575);
                                     }
                                     columnFormats = grown;
                                 }
@@ -627,7 +627,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     for (int i = 0; i < validations.Count; i++)
                     {
-                        validations[i].Reset9();
+                        validations[i].Release();
                     }
                     validations = null;
                 }
@@ -846,7 +846,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             context.Worksheet.ProtectedRanges.method_27();
                         }
                         context.Worksheet.ProtectedRanges = savedFilter;
-                        savedFilter.method_9();
+                        savedFilter.Initialize();
                         context.Worksheet.RefreshAutoFilterState();
                         savedFilter.method_12();
                         savedFilter = null;
@@ -912,7 +912,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 if ((options & UpdateOptions.Option9) != 0)
                 {
                     A_0.GetRanges().Subtract(range);
-                    if (!A_0.HasRanges())
+                    if (!A_0.IsValid())
                     {
                         A_0.RebindFormulas();
                         return;
@@ -990,7 +990,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     if (A_3.Count() == 0)
                     {
-                        A_3.Initialize(range.worksheet.parentWorkbook.GetNamesCollection(), A_2.DefaultValue(), A_6);
+                        A_3.Initialize(range.worksheet.parentWorkbook.method_70(), A_2.DefaultValue(), A_6);
                     }
                     A_3.CopyRangeFrom(ref A_2, A_4, A_5, A_4, A_5);
                 }

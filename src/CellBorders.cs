@@ -82,7 +82,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
                 // When every remaining edge is empty, the shared empty array is used in place of a
                 // new zero-length array.
                 var newBorders = (index != 0) ? new BorderEdge[index] : BordersEmptyArray;
-                ArrayUtil.Copy(borders, newBorders, index);
+                ArrayUtil.CopyElements(borders, newBorders, index);
                 borders = newBorders;
                 return;
             }
@@ -97,7 +97,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
         {
             // Up-size borders
             var newBorders = new BorderEdge[index + 1];
-            ArrayUtil.Copy(borders, newBorders, borders.Length);
+            ArrayUtil.CopyElements(borders, newBorders, borders.Length);
             // Gaps between the old end and the new index are filled with empty edges, for example
             // setting index 3 on a 1-long array fills 1 and 2.
             for (var i = borders.Length; i < index; i++)
@@ -385,7 +385,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
             var newBorders = pool.TakeFor(this);
             if (length != newBorders.borders.Length)
                 newBorders.borders = length == 0 ? BordersEmptyArray : new BorderEdge[length];
-            ArrayUtil.Copy(edges, newBorders.borders, length);
+            ArrayUtil.CopyElements(edges, newBorders.borders, length);
             return pool.Swap(newBorders);
         }
         return this;
@@ -418,7 +418,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
             if (lastIndex + 1 < newBorders.borders.Length)
             {
                 var trimmed = new BorderEdge[lastIndex + 1];
-                ArrayUtil.Copy(newBorders.borders, trimmed, trimmed.Length);
+                ArrayUtil.CopyElements(newBorders.borders, trimmed, trimmed.Length);
                 newBorders.borders = trimmed;
             }
             return pool.Swap(newBorders);
@@ -582,7 +582,7 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
         // invariant.
         if (lastIndex + 1 != borders.Length)
             borders = new BorderEdge[lastIndex + 1];
-        ArrayUtil.Copy(newBorders, borders, lastIndex + 1);
+        ArrayUtil.CopyElements(newBorders, borders, lastIndex + 1);
     }
 
     /// <summary>
@@ -741,11 +741,11 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
     /// </summary>
     private static readonly CellFormat2.BorderEdge[] edgeKinds =
     {
-        CellFormat2.BorderEdge.Left,
-        CellFormat2.BorderEdge.Right,
-        CellFormat2.BorderEdge.Top,
-        CellFormat2.BorderEdge.Bottom,
-        CellFormat2.BorderEdge.Diagonal
+        CellFormat2.BorderEdge.SetBorderLeft,
+        CellFormat2.BorderEdge.SetBorderRight,
+        CellFormat2.BorderEdge.SetBorderTop,
+        CellFormat2.BorderEdge.SetBorderBottom,
+        CellFormat2.BorderEdge.SetBorderDiagonal
     };
 
     /// <summary>

@@ -282,7 +282,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		Underline = value;
 	}
 
-	internal void AddColorRecord(CellFormat2.BorderSet.ApplyContext context)
+	internal void method_53(CellFormat2.BorderSet.ApplyContext context)
 	{
 		if (HasColorOverride())
 			color.ApplyTo(context, CellFormat2.BorderEdge.SetFontSize);
@@ -307,7 +307,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		name = "";
 		if (extension != null)
 		{
-			extension.Apply();
+			extension.Dispose();
 			extension = null;
 		}
 		// Keeps only DefaultFlag. All style and override bits are cleared.
@@ -646,7 +646,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 		// Same extension release as Reset, so a released font holds no extension.
 		if (extension != null)
 		{
-			extension.Apply();
+			extension.Dispose();
 			extension = null;
 		}
 	}

@@ -53,7 +53,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		return Hashing.Mix2(Hashing.Mix4(Hashing.Mix4(Hashing.Mix4(this.font.GetBaseHashCode(), (int) this.numberFormat.GetIdentityHash(), this.border.GetBaseHashCode(), this.fill.GetBaseHashCode()), (int) this.flags, (int) this.horizontal, (int) this.vertical), (int) this.readingOrder, (int) this.indent, this.parent.GetBaseHashCode()), (int) this.rotation);
 	}
 
-	internal bool HasCustomFillOrBorder()
+	internal bool method_24()
 	{
 		if (this.border.HasAnyStyle())
 			return true;
@@ -592,9 +592,9 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal override void Attach(CellFormat2 source)
 	{
 		this.font = this.Manager().GetStyleCollection().EnsureOwned(source.font);
-		this.numberFormat = (object) this.Manager() != (object) source.Manager() ? this.Manager().GetFontCollectionState().method_11(source.numberFormat) : source.numberFormat;
+		this.numberFormat = (object) this.Manager() != (object) source.Manager() ? this.Manager().GetFontCollectionState().Intern(source.numberFormat) : source.numberFormat;
 		this.border = this.Manager().GetFontsState().EnsureOwned(source.border);
-		this.fill = this.Manager().GetFillsState().EnsureOwned(source.fill);
+		this.fill = this.Manager().method_72().EnsureOwned(source.fill);
 		this.flags = source.flags;
 		this.horizontal = source.horizontal;
 		this.vertical = source.vertical;
@@ -680,7 +680,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// <summary>
 	/// Uses the same copy-and-swap as WithBorderColors.
 	/// </summary>
-	internal CellFormat2 MergeBorder(CellFormat2 other)
+	internal CellFormat2 method_89(CellFormat2 other)
 	{
 		CellBorders mapped = this.border.WithoutEdgesOf(other.border);
 		if ((object) mapped != (object) this.border)
@@ -788,7 +788,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal Fill2 EnsureFill(ref Fill2 target)
 	{
 		if (target == null)
-			target = this.Manager().GetFillsState().TakeFor(this.fill);
+			target = this.Manager().method_72().TakeFor(this.fill);
 		return target;
 	}
 
@@ -825,9 +825,9 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 					this.EnsureFill(ref newFill).SetBackground(this.ReadThemeColor(reader));
 					continue;
 				// In the binary form the colours of a non-solid pattern are swapped, so this
-				// colour goes to the foreground only for a solid fill. SetFillColorPattern does
+				// colour goes to the foreground only for a solid fill. PatternColor does
 				// the reverse.
-				case CellFormat2.BorderEdge.SetFillColorSolid:
+				case CellFormat2.BorderEdge.FillColor:
 					this.EnsureFill(ref newFill);
 					if (newFill.GetPattern() == Pattern.Solid)
 					{
@@ -836,7 +836,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 					}
 					newFill.SetBackground(this.ReadColor(reader));
 					continue;
-				case CellFormat2.BorderEdge.SetFillColorPattern:
+				case CellFormat2.BorderEdge.PatternColor:
 					this.EnsureFill(ref newFill);
 					if (newFill.GetPattern() == Pattern.Solid)
 					{
@@ -889,7 +889,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		if (newFont != null)
 			this.SetFont(this.Manager().GetStyleCollection().Swap(newFont));
 		if (newFill != null)
-			this.SetFill(this.Manager().GetFillsState().Swap(newFill));
+			this.SetFill(this.Manager().method_72().Swap(newFill));
 		if (newBorder == null)
 			return;
 		this.SetBorder(this.Manager().GetFontsState().Swap(newBorder));
@@ -992,7 +992,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		}
 		ColorValue2 foregroundColor = ColorValue2.FromIndex(foreground);
 		ColorValue2 backgroundColor = ColorValue2.FromIndex(background);
-		this.fill = this.Manager().GetFillsState().method_21(pattern, foregroundColor, backgroundColor);
+		this.fill = this.Manager().method_72().Create(pattern, foregroundColor, backgroundColor);
 		this.MarkDirty();
 	}
 
@@ -1229,7 +1229,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		// inverted, so false sets it, and WriteCellFormat writes the matching value.
 		formatReader.expectedValue = !this.IsStyleXf();
 		formatReader.reader.ReadAttributes(new ReaderCallback(formatReader.ReadXfAttribute));
-		this.numberFormat = this.Manager().GetFontCollectionState().method_1(formatReader.numFmtId);
+		this.numberFormat = this.Manager().GetFontCollectionState().GetEntryOrDefault(formatReader.numFmtId);
 		TrackedListRegistry registry = formatReader.reader.Context.exportContext;
 		this.font = registry.Items737.method_0(formatReader.fontId);
 		this.fill = registry.Items736.method_0(formatReader.fillId);
@@ -1530,9 +1530,9 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			if (format.Value() != null)
 				return format.Value();
 			// Style copies go to the pool from GetNamesCollection with Locked cleared.
-			CellFormat2 copy = this.GetManager().GetNamesCollection().TakeFor(format);
+			CellFormat2 copy = this.GetManager().method_70().TakeFor(format);
 			copy.SetLocked(false);
-			copy = this.GetManager().GetNamesCollection().Swap(copy);
+			copy = this.GetManager().method_70().Swap(copy);
 			format.SetValue(copy);
 			return copy;
 		}
@@ -1557,7 +1557,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		internal CellFormat2 ReadCell(BiffRecordWriter reader)
 		{
 			CellFormat cellFont = reader.GetSheetReference();
-			NumberFormat2 format = reader.GetBook().GetFontCollectionState().method_5(reader);
+			NumberFormat2 format = reader.GetBook().GetFontCollectionState().GetCellEntry(reader);
 			ushort protection = reader.ReadUInt16();
 			CellFormat2 style = (CellFormat2) null;
 			CellFormat2.ItemThetaRecord owner = this;
@@ -1974,12 +1974,12 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		#region Internal Methods
 
 		/// <summary>
-		/// Operations are recorded only when the registry's bool_22 is set. Consecutive operations
+		/// Operations are recorded only when the registry's ReadVBA is set. Consecutive operations
 		/// share the last group, and a new group starts unless that group Matches.
 		/// </summary>
 		internal void AddGroupOperation(CellFormat2 cell, int index, CellFormat2.BorderSet operation)
 		{
-			if (!cell.Registry().readVba)
+			if (!cell.Registry().ReadVBA)
 				return;
 			if (this.groups == null)
 				this.groups = new List<CellFormat2.BorderSet.ApplyContext>();
@@ -2059,8 +2059,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	{
 		SetFillForeground = 0,
 		SetFillBackground = 1,
-		SetFillColorSolid = 4,
-		SetFillColorPattern = 5,
+		FillColor = 4,
+		PatternColor = 5,
 		Unused = 6,
 		SetBorderTop = 7,
 		SetBorderBottom = 8,

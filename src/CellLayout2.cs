@@ -311,8 +311,8 @@ internal class CellLayout2 : ShapeElement
                 loc_4.LayoutText(A_0, loc_3);
                 // Plain content on both sides is compared as strings; anything else is compared
                 // through the full text format.
-                if (this.textFormat.GetText().IsPlain()) {
-                    if (loc_4.textFormat.GetText().IsPlain()) {
+                if (this.textFormat.GetText().IsEmpty()) {
+                    if (loc_4.textFormat.GetText().IsEmpty()) {
                         return !string.Equals(this.get_Content(), loc_4.get_Content());
                     }
                 }
@@ -373,7 +373,7 @@ internal class CellLayout2 : ShapeElement
                         case 0: {
                             // With General alignment and no rotation, non-text values go right
                             // unless the number format id is 49. Text always goes left.
-                            loc_12 = ((!loc_5 && ((Worksheet2.CellArea)A_1).GetNumberFormatObject().GetFormatId() != 49) ? SpreadsheetGear.HAlign.Right : SpreadsheetGear.HAlign.Left);
+                            loc_12 = ((!loc_5 && ((Worksheet2.CellArea)A_1).GetNumberFormatObject().GetIndex() != 49) ? SpreadsheetGear.HAlign.Right : SpreadsheetGear.HAlign.Left);
                             break;
                             }
                         case -90: {
@@ -544,7 +544,7 @@ internal class CellLayout2 : ShapeElement
             CellFormat.FontFlags loc_9 = (CellFormat.FontFlags)((int)loc_8 & 11);
             SpreadsheetGear.UnderlineStyle loc_10 = (((loc_8 & FontStyle2.Underline) != 0) ? SpreadsheetGear.UnderlineStyle.Single : SpreadsheetGear.UnderlineStyle.None);
             bool loc_11 = false;
-            loc_2.ApplyConditionalFont(this.Row(), this.Column(), ref loc_9, ref loc_10, ref loc_7, ref loc_11);
+            loc_2.GetCellFont(this.Row(), this.Column(), ref loc_9, ref loc_10, ref loc_7, ref loc_11);
             if (loc_11) {
                 // When conditional formatting reports so, printing is suppressed for the whole
                 // render state.

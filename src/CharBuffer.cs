@@ -1057,6 +1057,146 @@ internal struct CharBuffer
     }
 
     /// <summary>
+    /// Appends the text to builder.
+    /// </summary>
+    internal void method_67(System.Text.StringBuilder builder)
+    {
+        builder.Append(chars, 1, chars[0]);
+    }
+
+    // The members below are the names callers use for members above.
+
+    internal char method_0(int index)
+    {
+        return CharAt(index);
+    }
+
+    internal void method_1(int index, char value)
+    {
+        SetCharAt(index, value);
+    }
+
+    internal char[] method_9()
+    {
+        return GetStorage();
+    }
+
+    internal bool method_12()
+    {
+        return IsCompressible();
+    }
+
+    internal bool method_13()
+    {
+        return IsEmpty();
+    }
+
+    internal int method_15()
+    {
+        return Length();
+    }
+
+    internal int GetLength()
+    {
+        return Length();
+    }
+
+    internal void method_16(int length)
+    {
+        SetLength(length);
+    }
+
+    internal void method_21(double value, CalculationSettings settings)
+    {
+        AppendNumber(value, settings);
+    }
+
+    internal void method_31(ref CharBuffer source)
+    {
+        Append(ref source);
+    }
+
+    internal void method_34(ref CharBuffer source, int start, int count)
+    {
+        Append(ref source, start, count);
+    }
+
+    internal void AppendRange(ref CharBuffer source, int start, int count)
+    {
+        Append(ref source, start, count);
+    }
+
+    internal void method_53(ref CharBuffer source)
+    {
+        Assign(ref source);
+    }
+
+    internal void CopyFrom(ref CharBuffer source)
+    {
+        Assign(ref source);
+    }
+
+    internal void SetValue(CharBuffer source)
+    {
+        Assign(ref source);
+    }
+
+    internal void method_54(ref CharBuffer source, int start, int count)
+    {
+        Assign(ref source, start, count);
+    }
+
+    internal void AssignRange(ref CharBuffer source, int start, int count)
+    {
+        Assign(ref source, start, count);
+    }
+
+    internal void method_56(string text)
+    {
+        SetText(text);
+    }
+
+    internal void AssignText(string text)
+    {
+        SetText(text);
+    }
+
+    internal void SetString(string text)
+    {
+        SetText(text);
+    }
+
+    internal bool method_74(string text)
+    {
+        return Equals(text);
+    }
+
+    internal bool method_76(string text)
+    {
+        return Equals(text);
+    }
+
+    internal bool ContentEquals(ref CharBuffer other)
+    {
+        return Equals(ref other);
+    }
+
+    internal void method_88(int index, char value)
+    {
+        Insert(index, value);
+    }
+
+    internal void InsertRepeated(int index, char value, int count)
+    {
+        Insert(index, value, count);
+    }
+
+    internal string method_107(int start, int count)
+    {
+        return ToString(start, count);
+    }
+
+    /// <summary>
     /// One formatting run of rich text: the font that applies from a character position on.
     /// </summary>
     internal struct TextRun

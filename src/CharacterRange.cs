@@ -109,7 +109,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				if (index < runs.Length)
 				{
 					CharBuffer.TextRun[] newRuns = new CharBuffer.TextRun[runs.Length];
-					ArrayUtil.smethod_8(runs, newRuns, index);
+					ArrayUtil.CopyElements(runs, newRuns, index);
 					int count = index;
 					for (; index < runs.Length; index++)
 					{
@@ -305,7 +305,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				if (changedRuns.Length != count)
 				{
 					CharBuffer.TextRun[] trimmed = new CharBuffer.TextRun[count];
-					ArrayUtil.smethod_8(changedRuns, trimmed, count);
+					ArrayUtil.CopyElements(changedRuns, trimmed, count);
 					changedRuns = trimmed;
 				}
 				owner.source.Write(ref buffer, changedRuns);
@@ -338,7 +338,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					if (runs[0].Position() > end)
 					{
 						changedRuns = new CharBuffer.TextRun[runCount + 1];
-						ArrayUtil.smethod_9(runs, 0, changedRuns, 1, runCount);
+						ArrayUtil.CopyElementsAt(runs, 0, changedRuns, 1, runCount);
 						runs = changedRuns;
 						runs[0].Set(end, currentFormat);
 						currentFormat.method_17();
@@ -356,7 +356,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				}
 				// The edited copy is exchanged for a shared equivalent, so later reference
 				// comparisons can detect equal neighbours.
-				pendingFormat = owner.source.GetWorkbook().method_54().method_15(pendingFormat);
+				pendingFormat = owner.source.GetWorkbook().GetStyleCollection().Swap(pendingFormat);
 				if (runIndex < runCount)
 				{
 					// The cursor run began before position, so a new run must begin at position,
@@ -374,7 +374,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 							// stops before the next run begins.
 							int splitAfter = (end < runs[runIndex].Position()) ? 1 : 0;
 							changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
-							ArrayUtil.smethod_8(runs, changedRuns, runIndex);
+							ArrayUtil.CopyElements(runs, changedRuns, runIndex);
 							changedRuns[runIndex].Set(position, pendingFormat);
 							pendingFormat.method_17();
 							if (splitAfter != 0)
@@ -384,7 +384,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 							}
 							if (runIndex < runCount)
 							{
-								ArrayUtil.smethod_9(runs, runIndex, changedRuns, runIndex + 1 + splitAfter, runCount - runIndex);
+								ArrayUtil.CopyElementsAt(runs, runIndex, changedRuns, runIndex + 1 + splitAfter, runCount - runIndex);
 							}
 							runCount = runCount + 1 + splitAfter;
 							runs = changedRuns;
@@ -407,7 +407,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 								changedRuns[1].Set(end, currentFormat);
 								currentFormat.method_17();
 							}
-							ArrayUtil.smethod_9(runs, 0, changedRuns, 1 + splitAfter, runCount);
+							ArrayUtil.CopyElementsAt(runs, 0, changedRuns, 1 + splitAfter, runCount);
 							runCount = runCount + 1 + splitAfter;
 							runs = changedRuns;
 						}
@@ -419,7 +419,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					changedRuns = new CharBuffer.TextRun[runCount + 1 + splitAfter];
 					if (runs != null)
 					{
-						ArrayUtil.smethod_8(runs, changedRuns, runCount);
+						ArrayUtil.CopyElements(runs, changedRuns, runCount);
 					}
 					runs = changedRuns;
 					runs[runCount].Set(position, pendingFormat);
@@ -439,8 +439,8 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					if (runIndex + 1 < runCount && runs[runIndex + 1].Position() > end || runIndex + 1 == runCount && end < buffer.Length())
 					{
 						changedRuns = new CharBuffer.TextRun[runCount + 1];
-						ArrayUtil.smethod_8(runs, changedRuns, runIndex + 1);
-						ArrayUtil.smethod_9(runs, runIndex, changedRuns, runIndex + 1, runCount - runIndex);
+						ArrayUtil.CopyElements(runs, changedRuns, runIndex + 1);
+						ArrayUtil.CopyElementsAt(runs, runIndex, changedRuns, runIndex + 1, runCount - runIndex);
 						runs = changedRuns;
 						runs[runIndex + 1].SetPosition(end);
 						runs[runIndex + 1].Font().method_17();
@@ -462,7 +462,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		internal CellFormat SplitRun()
 		{
 			changedRuns = runs;
-			return pendingFormat = owner.source.GetWorkbook().method_54().method_13(currentFormat);
+			return pendingFormat = owner.source.GetWorkbook().GetStyleCollection().TakeFor(currentFormat);
 		}
 
 		internal void MoveNext()
@@ -534,9 +534,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					// Only runs whose value differs are split, so an unchanged range leaves the
 					// runs untouched.
-					if (cursor.Current().method_25() != value)
+					if (cursor.Current().IsBold() != value)
 					{
-						cursor.SplitRun().method_26(value);
+						cursor.SplitRun().SetBold(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -567,9 +567,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 			while (cursor.Current() != null)
 			{
-				if (ColorValue2.AreDifferent(cursor.Current().method_38(), color))
+				if (ColorValue2.AreDifferent(cursor.Current().GetColor(), color))
 				{
-					cursor.SplitRun().method_39(color);
+					cursor.SplitRun().SetColor(color);
 					cursor.ApplyChange();
 				}
 				cursor.MoveNext();
@@ -612,9 +612,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (ColorValue2.AreDifferent(cursor.Current().method_38(), color))
+					if (ColorValue2.AreDifferent(cursor.Current().GetColor(), color))
 					{
-						cursor.SplitRun().method_39(color);
+						cursor.SplitRun().SetColor(color);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -635,9 +635,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_32() != value)
+					if (cursor.Current().IsItalic() != value)
 					{
-						cursor.SplitRun().method_33(value);
+						cursor.SplitRun().SetItalic(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -668,9 +668,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (!workbook.owningSet.method_79().method_31(cursor.Current().method_34(), value))
+					if (!workbook.owningSet.method_79().TextEquals(cursor.Current().GetName(), value))
 					{
-						cursor.SplitRun().method_35(value);
+						cursor.SplitRun().SetName(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -700,9 +700,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_36() != value)
+					if (cursor.Current().IsOutline() != value)
 					{
-						cursor.SplitRun().method_37(value);
+						cursor.SplitRun().SetOutline(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -732,9 +732,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_41() != value)
+					if (cursor.Current().IsShadow() != value)
 					{
-						cursor.SplitRun().method_42(value);
+						cursor.SplitRun().SetShadow(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -771,9 +771,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_30() != newSize)
+					if (cursor.Current().GetSize() != newSize)
 					{
-						cursor.SplitRun().method_31(newSize);
+						cursor.SplitRun().SetSize(newSize);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -803,9 +803,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_43() != value)
+					if (cursor.Current().IsStrikethrough() != value)
 					{
-						cursor.SplitRun().method_44(value);
+						cursor.SplitRun().SetStrikethrough(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -835,9 +835,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_45() != value)
+					if (cursor.Current().IsSubscript() != value)
 					{
-						cursor.SplitRun().method_46(value);
+						cursor.SplitRun().SetSubscript(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -867,9 +867,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_47() != value)
+					if (cursor.Current().IsSuperscript() != value)
 					{
-						cursor.SplitRun().method_48(value);
+						cursor.SplitRun().SetSuperscript(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -901,10 +901,10 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					// The current color's second component is kept so only the theme color
 					// changes.
-					ColorValue2 color = ColorValue2.FromTheme(value, cursor.Current().method_38().method_1());
-					if (ColorValue2.AreDifferent(cursor.Current().method_38(), color))
+					ColorValue2 color = ColorValue2.FromTheme(value, cursor.Current().GetColor().method_1());
+					if (ColorValue2.AreDifferent(cursor.Current().GetColor(), color))
 					{
-						cursor.SplitRun().method_39(color);
+						cursor.SplitRun().SetColor(color);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -925,12 +925,12 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					ColorValue2 color = ColorValue2.FromTheme(cursor.Current().method_38().method_10(true), ColorValue2.ToTintValue(value));
+					ColorValue2 color = ColorValue2.FromTheme(cursor.Current().GetColor().method_10(true), ColorValue2.ToTintValue(value));
 					// Tint and shade are applied only to runs whose color comes out as the theme
 					// kind; other colors are left alone.
-					if (color.GetKind() == ColorValue2.ColorKind.Theme && ColorValue2.AreDifferent(cursor.Current().method_38(), color))
+					if (color.GetKind() == ColorValue2.ColorKind.Theme && ColorValue2.AreDifferent(cursor.Current().GetColor(), color))
 					{
-						cursor.SplitRun().method_39(color);
+						cursor.SplitRun().SetColor(color);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -951,9 +951,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					if (cursor.Current().method_51() != value)
+					if (cursor.Current().GetUnderlineStyle() != value)
 					{
-						cursor.SplitRun().method_52(value);
+						cursor.SplitRun().SetUnderlineStyle(value);
 						cursor.ApplyChange();
 					}
 					cursor.MoveNext();
@@ -982,49 +982,49 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		/// </summary>
 		internal void ClearDifferingDefinitions(CellFormat format)
 		{
-			if (bold != format.method_25())
+			if (bold != format.IsBold())
 			{
 				boldDefined = false;
 			}
-			if (ColorValue2.AreDifferent(fontColor, format.method_38()))
+			if (ColorValue2.AreDifferent(fontColor, format.GetColor()))
 			{
 				colorDefined = false;
 			}
-			if (sizeTwips != format.method_30())
+			if (sizeTwips != format.GetSize())
 			{
 				sizeDefined = false;
 			}
-			if (italic != format.method_32())
+			if (italic != format.IsItalic())
 			{
 				italicDefined = false;
 			}
 			// Font names are compared without regard to case, so "Arial" and "ARIAL" count as the
 			// same.
-			if (string.Compare(fontName, format.method_34(), System.StringComparison.InvariantCultureIgnoreCase) != 0)
+			if (string.Compare(fontName, format.GetName(), System.StringComparison.InvariantCultureIgnoreCase) != 0)
 			{
 				nameDefined = false;
 			}
-			if (outline != format.method_36())
+			if (outline != format.IsOutline())
 			{
 				outlineDefined = false;
 			}
-			if (shadow != format.method_41())
+			if (shadow != format.IsShadow())
 			{
 				shadowDefined = false;
 			}
-			if (strikethrough != format.method_43())
+			if (strikethrough != format.IsStrikethrough())
 			{
 				strikethroughDefined = false;
 			}
-			if (subscript != format.method_45())
+			if (subscript != format.IsSubscript())
 			{
 				subscriptDefined = false;
 			}
-			if (superscript != format.method_47())
+			if (superscript != format.IsSuperscript())
 			{
 				superscriptDefined = false;
 			}
-			if (underline != format.method_51())
+			if (underline != format.GetUnderlineStyle())
 			{
 				underlineDefined = false;
 			}
@@ -1036,27 +1036,27 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 		/// </summary>
 		internal void LoadFormat(CellFormat format)
 		{
-			bold = format.method_25();
+			bold = format.IsBold();
 			boldDefined = true;
-			fontColor = format.method_38();
+			fontColor = format.GetColor();
 			colorDefined = true;
-			sizeTwips = format.method_30();
+			sizeTwips = format.GetSize();
 			sizeDefined = true;
-			italic = format.method_32();
+			italic = format.IsItalic();
 			italicDefined = true;
-			fontName = format.method_34();
+			fontName = format.GetName();
 			nameDefined = true;
-			outline = format.method_36();
+			outline = format.IsOutline();
 			outlineDefined = true;
-			shadow = format.method_41();
+			shadow = format.IsShadow();
 			shadowDefined = true;
-			strikethrough = format.method_43();
+			strikethrough = format.IsStrikethrough();
 			strikethroughDefined = true;
-			subscript = format.method_45();
+			subscript = format.IsSubscript();
 			subscriptDefined = true;
-			superscript = format.method_47();
+			superscript = format.IsSuperscript();
 			superscriptDefined = true;
-			underline = format.method_51();
+			underline = format.GetUnderlineStyle();
 			underlineDefined = true;
 		}
 

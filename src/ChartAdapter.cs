@@ -1326,7 +1326,7 @@ internal class ChartAdapter : IPrintable, IChart
         WorkbookContext context = GetCalcContext();
         context.struct98_1.SetText(text);
         if (context.struct98_1.Length() == 0)
-            context.method_79().SetGeneralFormat(ref context.struct98_1);
+            context.method_79().AppendGeneralFormat(ref context.struct98_1);
         return GetWorkbookSettings().GetFontCollectionState().AddEntry(context.struct98_1, create);
     }
 

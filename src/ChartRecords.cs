@@ -719,7 +719,7 @@ internal class ChartRecords : ISeries, IResourceLookup
     /// These are the values reported when the series has no error bars: nothing included, fixed
     /// value, capped ends, amount 1.
     /// </summary>
-    internal void SetErrorBarsDirection(ErrorBarDirection direction, out ErrorBarInclude include, out ErrorBarType type, out EndStyleCap endStyle, out double amount, out string plusValues, out string minusValues)
+    internal void GetErrorBars(ErrorBarDirection direction, out ErrorBarInclude include, out ErrorBarType type, out EndStyleCap endStyle, out double amount, out string plusValues, out string minusValues)
     {
         CheckWorksheet();
         include = ErrorBarInclude.None;

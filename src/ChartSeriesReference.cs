@@ -666,7 +666,7 @@ internal class ChartSeriesReference
         try
         {
             SpreadsheetGear.ReferenceStyle style;
-            if (WorksheetOf().method_163())
+            if (WorksheetOf().IsLegacyVersion())
             {
                 style = engine.Context2.GetReferenceStyle();
             }
@@ -1352,7 +1352,7 @@ internal class ChartSeriesReference
                 node = engine.EvaluateFormulaText(settings, text, sheet, 0, 0, CalcMode2.Normal, style, null, CalcEngine.CellLocation.ParseMode.Suspended, false, false, false, false);
                 if (node != null)
                 {
-                    node = node.method_41(engine);
+                    node = node.RebindTarget(engine);
                 }
                 return node;
             }

@@ -438,8 +438,8 @@ internal class ChartUpdateContext
 		if (this.IsDragging())
 		{
 			this.overlayNode = new EmptyLayoutNode();
-			this.overlayNode.PrepareOverlay(this.GetRenderer());
-			this.overlayNode.DrawOverlay(this.GetRenderer(), true);
+			this.overlayNode.Attach(this.GetRenderer());
+			this.overlayNode.CompleteFrom(this.GetRenderer(), true);
 		}
 		this.ReportRectUpdate(rect);
 	}
@@ -449,7 +449,7 @@ internal class ChartUpdateContext
 		this.ReportRectReset();
 		if (this.IsDragging())
 		{
-			this.overlayNode.EraseOverlay(this.GetRenderer(), true);
+			this.overlayNode.DetachFrom(this.GetRenderer(), true);
 			this.overlayNode = null;
 		}
 	}

@@ -12,7 +12,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 internal void LoadFromFormat(BiffRecordWriter A_0, bool A_1)
                 {
-                    ItemIota.DxfCollection dxfs = A_0.GetBook().method_69();
+                    ItemIota.DxfCollection dxfs = A_0.GetBook().GetBordersState();
                     ItemIota format = dxfs.Take();
                     format.ReadBinaryDxf(A_0);
                     cellFormat = dxfs.Swap(format);
@@ -129,7 +129,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // In font mode the cell's font colour is tested, otherwise its fill
                     // foreground. The colour is resolved before the NoFill test even though NoFill
                     // ignores it.
-                    ColorValue2 format = (fontMode ? cell.Font().method_38() : cell.Fill().GetForeground());
+                    ColorValue2 format = (fontMode ? cell.Font().GetColor() : cell.Fill().GetForeground());
                     Color color = format.ToColor(worksheet.parentWorkbook, fontMode);
                     if (autoFilterOperator == AutoFilterOperator.NoFill)
                     {
@@ -346,10 +346,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Record087F);
                         A_0.WriteShort(2175);
                         A_0.WriteShort(1);
-                        A_0.WriteShort(owner.class626_0.struct96_0.method_15());
-                        A_0.WriteShort(owner.class626_0.struct96_0.method_17());
-                        A_0.WriteShort(owner.class626_0.struct96_0.method_4());
-                        A_0.WriteShort(owner.class626_0.struct96_0.method_6());
+                        A_0.WriteShort(owner.class626_0.filterRange.Top());
+                        A_0.WriteShort(owner.class626_0.filterRange.Bottom());
+                        A_0.WriteShort(owner.class626_0.filterRange.FirstColumn());
+                        A_0.WriteShort(owner.class626_0.filterRange.LastColumn());
                         double value;
                         Top10Kind kind;
                         if (i == 0)
@@ -455,7 +455,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // default and average cases return earlier and skip this check.
                     if (matches)
                     {
-                        return owner.class626_0.worksheet.GetCellStyle(A_0, A_1).method_6();
+                        return owner.class626_0.worksheet.GetCellStyle(A_0, A_1).StartsWithNumberOrLiteral();
                     }
                     return false;
                 }
@@ -619,7 +619,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.BelowAverage:
                             // Only minValue holds the average. maxValue is not used by the average
                             // comparisons.
-                            minValue = worksheet.CalculateDynamicAverage(loader.struct96_0.method_4() + owner.int_0, loader.struct96_0.method_15() + 1, loader.struct96_0.method_17());
+                            minValue = worksheet.CalculateDynamicAverage(loader.filterRange.FirstColumn() + owner.int_0, loader.filterRange.Top() + 1, loader.filterRange.Bottom());
                             break;
                     }
                 }

@@ -129,7 +129,7 @@ internal class ColorPalette {
             // jumps past it. size is overwritten here but never returned from this path.
             if (first != last)
             {
-                sheet.columnRuns.GetRun(first, out first, out last, out size);
+                sheet.struct8_3.GetRangeAt(first, out first, out last, out size);
             }
             start = last + 1;
         }
@@ -160,7 +160,7 @@ internal class ColorPalette {
             }
             if (first != last)
             {
-                sheet.columnRuns.GetRun(last, out first, out last, out size);
+                sheet.struct8_3.GetRangeAt(last, out first, out last, out size);
             }
             start = first - 1;
         }
@@ -191,7 +191,7 @@ internal class ColorPalette {
             }
             if (first != last)
             {
-                sheet.rowRuns.GetRun(first, out first, out last, out size);
+                sheet.struct8_1.GetRangeAt(first, out first, out last, out size);
             }
             start = last + 1;
         }
@@ -221,7 +221,7 @@ internal class ColorPalette {
             }
             if (first != last)
             {
-                sheet.rowRuns.GetRun(last, out first, out last, out size);
+                sheet.struct8_1.GetRangeAt(last, out first, out last, out size);
             }
             start = first - 1;
         }
@@ -491,9 +491,9 @@ internal class ColorPalette {
 
     internal static Color GetCellFontColor(CellFormat format)
     {
-        if (format.GetColor().ToColorIndex(format.GetPalette(), true) == -1)
+        if (format.GetColor().ToColorIndex(format.Manager(), true) == -1)
             return ColorPalette.DefaultFontColor;
-        return format.GetColor().ToColor(format.GetPalette(), true);
+        return format.GetColor().ToColor(format.Manager(), true);
     }
 
     /// <summary>
@@ -728,9 +728,9 @@ internal class ColorPalette {
     internal static void GetRunsForRange(Worksheet2 sheet, int row, int column, out CharBuffer.TextRun[] runs)
     {
         RunStore.CellFormat cell = default(RunStore.CellFormat);
-        if (sheet.TryGetCell(row, column, ref cell))
+        if (sheet.TryGetCellFormat(row, column, ref cell))
         {
-            runs = sheet.stringTable.GetItems()[cell.GetEntryIndex()].GetRuns(sheet.stringTable, cell.GetEntryIndex());
+            runs = sheet.SharedStrings.GetSlots()[cell.GetEntryIndex()].GetRuns(sheet.SharedStrings, cell.GetEntryIndex());
             if (runs != null)
             {
                 int count = runs.Length;

@@ -678,6 +678,23 @@ internal sealed class ColorValue
 	}
 
 	/// <summary>
+	/// This colour without its transparency: the colour part that a colour format shows.
+	/// </summary>
+	internal ColorValue WithoutTransparency()
+	{
+		return WithTransparency(0.0);
+	}
+
+	/// <summary>
+	/// The given colour with this colour's transparency, so that setting the colour part keeps the
+	/// transparency.
+	/// </summary>
+	internal ColorValue WithColor(ColorValue color)
+	{
+		return color.WithTransparency(GetTransparency());
+	}
+
+	/// <summary>
 	/// The signed lightness change that SetTintAndShade records: lumMod f alone gives f - 1,
 	/// lumMod with lumOff gives the offset; anything else gives 0.
 	/// </summary>

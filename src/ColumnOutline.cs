@@ -309,11 +309,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.CheckWorksheetState();
 			// Automatic gridlines report silver. GridlineColorIndex reports -1 for the same state.
 			if (this.IsAutomaticGridline()) return SilverColor;
-			return this.Owner.parentWorkbook.method_117(this.GridlineColorId);
+			return this.Owner.parentWorkbook.GetPaletteColor(this.GridlineColorId);
 		}
 		set {
 			this.CheckWorksheetState();
-			Int32 i = this.Owner.parentWorkbook.method_99(value);
+			Int32 i = this.Owner.parentWorkbook.FindClosestColorIndex(value);
 			if (this.IsAutomaticGridline() || i != this.GridlineColorId) {
 				this.SetAutomaticGridline(false);
 				this.GridlineColorId = i;

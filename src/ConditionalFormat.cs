@@ -131,7 +131,7 @@ internal partial class Worksheet2
 				int secondLength = record.ReadUInt16();
 				uint flags = record.ReadUInt32();
 				record.SkipBytes(2);
-				CalcEngine internalRawRangeReadWrite = record.GetSync().class724_0;
+				CalcEngine internalRawRangeReadWrite = record.GetSync().calcEngine;
 				// This bit announces the font block. Its layout mirrors the one written in
 				// WriteRecord: 64 skipped bytes, size, options, weight, underline, color index,
 				// then the override masks.
@@ -941,7 +941,7 @@ internal partial class Worksheet2
 					int num = this.GetRuleCount();
 					for (int i = 0; i < num; i++)
 					{
-						if (this.rules[i].get_IsComplete())
+						if (this.rules[i].IsComplete)
 						{
 							return true;
 						}

@@ -131,7 +131,7 @@ internal partial class BorderCache {
             }
 
             private void RecordUndoState() {
-                CellArea.UndoRecorder recorder = sheet.bookContext.GetUndoRecorder();
+                CellArea.UndoRecorder recorder = sheet.workbookSet.GetUndoRecorder();
                 if (recorder != null)
                 {
                     // Clone(true) followed by CopyFrom gives a full snapshot of rules and ranges

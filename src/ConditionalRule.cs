@@ -160,12 +160,12 @@ internal sealed class ConditionalRule : IHyperlink
     /// </summary>
     internal void SetRow(int row)
     {
-        range.Shift(row - range.Top, 0);
+        range.Shift(row - range.Top(), 0);
     }
 
     internal void SetColumn(int column)
     {
-        range.Shift(0, column - range.FirstColumn);
+        range.Shift(0, column - range.FirstColumn());
     }
 
     internal void SetRange(CellRange value)
@@ -550,11 +550,11 @@ internal sealed class ConditionalRule : IHyperlink
                     continue;
                 }
                 CellRange cells = rule.range;
-                int newBottom = cells.Bottom + rowOffset;
-                int newLast = cells.LastColumn + columnOffset;
+                int newBottom = cells.Bottom() + rowOffset;
+                int newLast = cells.LastColumn() + columnOffset;
                 if (newBottom >= top && newLast >= firstColumn)
                 {
-                    rule.range.SetBounds(cells.Top + rowOffset, cells.FirstColumn + columnOffset, newBottom, newLast);
+                    rule.range.SetBounds(cells.Top() + rowOffset, cells.FirstColumn() + columnOffset, newBottom, newLast);
                 }
                 else
                 {
@@ -645,7 +645,7 @@ internal sealed class ConditionalRule : IHyperlink
         {
             StringBuilder text = new StringBuilder();
             AppendCell(text, range.Top(), range.FirstColumn());
-            if (range.Top != range.Bottom || range.FirstColumn != range.LastColumn)
+            if (range.Top() != range.Bottom() || range.FirstColumn() != range.LastColumn())
             {
                 text.Append(':');
                 AppendCell(text, range.Bottom(), range.LastColumn());

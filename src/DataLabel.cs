@@ -1210,7 +1210,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		Color seriesColor;
 		if (HasCustomText())
 		{
-			seriesColor = GetTextBody().GetColor().method_16(theme, true);
+			seriesColor = GetTextBody().GetColor().ToColor(theme, true);
 		}
 		else
 		{

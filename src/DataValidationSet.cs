@@ -3,6 +3,11 @@ using System;
 internal partial class Worksheet2 {
 internal partial class DataValidationSet {
     private const int ChunkSize = 512;
+    /// <summary>
+    /// The most ranges one DV record carries; 256 ranges of 8 bytes keep a record well within
+    /// the BIFF8 record size with its texts and formulas.
+    /// </summary>
+    private const int RecordBlockSize = 256;
     private const int NoObject = -1;
     private ValidationBlockType flags;
     private int anchorRow;
@@ -31,7 +36,7 @@ internal partial class DataValidationSet {
             // 17.
             DataValidation[] grown = new DataValidation[Math.Max(3, count * 17 / 10)];
             if (items != null) {
-                ArrayUtil.CopyPrefix(items, grown, count);
+                ArrayUtil.CopyElements(items, grown, count);
             }
             items = grown;
         }
@@ -119,7 +124,7 @@ internal partial class DataValidationSet {
     internal void RemoveAt(int index) {
         items[index].Release();
         if ((index + 1) < count) {
-            ArrayUtil.CopyRange(items, index + 1, items, index, count - (index + 1));
+            ArrayUtil.CopyElementsAt(items, index + 1, items, index, count - (index + 1));
         }
         items[--count] = null;
     }
@@ -208,7 +213,7 @@ internal partial class DataValidationSet {
         return item;
     }
     internal void ReadHeader(BiffRecordWriter record) {
-        if (record.GetSync().ShouldLoadValidations()) {
+        if (record.GetSync().IsSupported()) {
             flags = (ValidationBlockType)record.ReadUInt16();
             anchorRow = record.ReadInt32();
             anchorCol = record.ReadInt32();
@@ -224,7 +229,7 @@ internal partial class DataValidationSet {
         handler.Owner = this;
         handler.Reader = reader;
         handler.IsStrictMode = option;
-        if (sheet.bookContext.ShouldLoadValidations()) {
+        if (sheet.workbookSet.IsSupported()) {
             handler.Reader.ReadAttributes(new ReaderCallback(handler.ReadSetAttribute));
             handler.Reader.ReadChildren(new ReaderCallback(handler.ReadChild));
             // A drawing validation element with no items is reported as invalid.

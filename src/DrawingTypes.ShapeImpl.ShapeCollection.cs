@@ -170,7 +170,11 @@ internal partial class DrawingTypes
 			{
 				worksheet.BeginAccess();
 				ShapeImpl shape = AddNew(ShapeType.Chart, ControlEnums.ObjType.Chart, AnchorAt(left, top, width, height));
-				shape.SetChart(new ChartAdapter(worksheet, shape));
+				ChartAdapter chart = new ChartAdapter(worksheet, shape);
+				shape.SetChart(chart);
+				// A new chart gets the default parts (a chart group, the axes, the legend), which
+				// SetSourceData and the other members need.
+				chart.ApplyChartType(AccessFlags.Read);
 				return shape;
 			}
 

@@ -307,7 +307,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
                 // being cast. Otherwise the raw flags are returned as the style.
                 if ((flags & FillFormat2.ShadeFlags2.Bit16) != 0)
                 {
-                    return (SpreadsheetGear.Shapes.GradientStyle)ArrayUtil.smethod_24((int)flags, 28);
+                    return (SpreadsheetGear.Shapes.GradientStyle)ArrayUtil.SignExtend((int)flags, 28);
                 }
 
                 return (SpreadsheetGear.Shapes.GradientStyle)flags;

@@ -849,7 +849,7 @@ internal class FillFormat2
 					&& this.rotateWithShape == other.rotateWithShape
 					&& object.Equals(this.fillToRect, other.fillToRect)
 					&& object.Equals(this.tileRect, other.tileRect)
-					&& ArrayUtil.smethod_20<GradientStop>(this.stops, other.stops);
+					&& ArrayUtil.ListsEqual<GradientStop>(this.stops, other.stops);
 			}
 			return false;
 		}

@@ -303,7 +303,7 @@ internal class FormatStyle : UIElement.ElementBase
         LineStyle2 line = context.GetLineForKind(FillMode2.const_1);
         // Heading pass: the selection comes from the sheet model, the corner is always drawn as
         // selected, and selectionPass is false.
-        this.RenderLines(context, columnFill, rowFill, line, this.renderer.GetSheetModel().method_8(), true, false);
+        this.RenderLines(context, columnFill, rowFill, line, this.renderer.GetSheetModel().GetPrimaryRects(), true, false);
     }
 
     internal void RenderRows(RenderContext context)

@@ -798,7 +798,7 @@ internal partial class FormulaNodes
             // Slots are read as number, count, count, number, count, number, then the optional
             // basis. This order must stay the same as arguments[] in ReadCoordinate.
             if (CheckCountRange(ref data, 6, 7) && !data.HasError())
-                sink.SetNumber(method_92(ref data, EvaluateNumber(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), EvaluateNumber(ref data, data.Slots[argumentNumber + 5]), ArgumentCount() == 7 ? CountCellsValue(ref data, data.Slots[argumentNumber + 6]) : 0));
+                sink.SetNumber(ComputeDepreciation(ref data, EvaluateNumber(ref data, data.Slots[argumentNumber]), CountCellsValue(ref data, data.Slots[argumentNumber + 1]), CountCellsValue(ref data, data.Slots[argumentNumber + 2]), EvaluateNumber(ref data, data.Slots[argumentNumber + 3]), CountCellsValue(ref data, data.Slots[argumentNumber + 4]), EvaluateNumber(ref data, data.Slots[argumentNumber + 5]), ArgumentCount() == 7 ? CountCellsValue(ref data, data.Slots[argumentNumber + 6]) : 0));
         }
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState data, ref Worksheet2.ResultSlot returnData)
@@ -808,7 +808,7 @@ internal partial class FormulaNodes
                 // When an argument has already set an error, that error is written out and
                 // method_92 is not called.
                 if (!data.HasError())
-                    returnData.method_114(ref data, method_92(ref data, EvaluateValue(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), EvaluateValue(ref data, arguments[5]), ArgumentCount() == 7 ? CountValues(ref data, arguments[6]) : 0));
+                    returnData.method_114(ref data, ComputeDepreciation(ref data, EvaluateValue(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), EvaluateValue(ref data, arguments[5]), ArgumentCount() == 7 ? CountValues(ref data, arguments[6]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }

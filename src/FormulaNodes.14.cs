@@ -16,9 +16,9 @@ internal partial class FormulaNodes
 			right.EvaluateText(ref state, ref second.struct98_0);
 			// 32767 characters is the upper limit on the joined text. A longer result becomes a
 			// #VALUE! error.
-			if (first.struct98_0.GetLength() + second.struct98_0.GetLength() <= 32767)
+			if (first.struct98_0.Length() + second.struct98_0.Length() <= 32767)
 			{
-				first.struct98_0.AppendBuffer(ref second.struct98_0);
+				first.struct98_0.Append(ref second.struct98_0);
 				state.WriteCellResult(ref slot, ref first.struct98_0);
 			}
 			else
@@ -51,7 +51,7 @@ internal partial class FormulaNodes
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
 			right.EvaluateText(ref state, ref second.struct98_0);
-			if (buffer.Length() + second.struct98_0.GetLength() <= 32767)
+			if (buffer.Length() + second.struct98_0.Length() <= 32767)
 			{
 				buffer.Append(ref second.struct98_0);
 			}
@@ -538,7 +538,7 @@ internal partial class FormulaNodes
 		{
 			if (state.Slots[state.SlotIndex].TryVisit(ref state))
 			{
-				state.CurrentNode2().Evaluate(ref state, ref state.Frame.GetSlots()[state.Frame.GetSlotIndex()]);
+				state.CurrentNode2().Evaluate(ref state, ref state.struct69_0.method_50()[state.struct69_0.method_53()]);
 				state.PopLevel();
 				state.PopArgument();
 				if (this.inverted)
@@ -721,11 +721,11 @@ internal partial class FormulaNodes
 							// stamp stays 0, so the next read misses.
 							if (this.innerNode.IsLazy() && result.IsArrayKind())
 							{
-								if (state.Frame.IsTransient())
+								if (state.struct69_0.method_45())
 								{
 									return;
 								}
-								ArrayProvider provider = state.Frame.GetProvider() as ArrayProvider;
+								ArrayProvider provider = state.struct69_0.method_84() as ArrayProvider;
 								if (provider == null)
 								{
 									return;

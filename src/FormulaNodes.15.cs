@@ -327,7 +327,7 @@ internal partial class FormulaNodes
 			FormulaNode.EvalResult result = FormulaNode.EvalResult.flag_1 | FormulaNode.EvalResult.flag_2;
 			Function function = customFunction;
 			if (function != null && function.Volatility != default(Volatility))
-				result = A_0.CompareNodeLevel(A_0.get_Formula().class1299_1);
+				result = A_0.CompareNodeLevel(A_0.get_Formula().chain2);
 			return result & base.Resolve(ref A_0, A_1, A_2);
 		}
 		
@@ -484,7 +484,7 @@ internal partial class FormulaNodes
 			int colIndex = A_0.get_Slots()[A_1 + 1].method_25(ref A_0);
 			int arefStyle = 1;
 			bool defaultAbsolute = true;
-			A_2.struct98_0.method_16(0);
+			A_2.struct98_0.SetLength(0);
 			if (this.ArgumentCount() >= 3)
 			{
 				arefStyle = A_0.get_Slots()[A_1 + 2].method_27(ref A_0, 1, 4, 1);

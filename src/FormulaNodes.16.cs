@@ -320,7 +320,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Any index other than 0 selects Second, so only 0 and 1 are meaningful.
 		/// </summary>
-		internal override FormulaNode this[int index]
+		internal FormulaNode this[int index]
 		{
 			get
 			{
@@ -337,6 +337,16 @@ internal partial class FormulaNodes
 				}
 				Second = value;
 			}
+		}
+
+		internal override FormulaNode GetChild(int index)
+		{
+			return this[index];
+		}
+
+		internal override void SetChild(int index, FormulaNode child)
+		{
+			this[index] = child;
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -811,7 +821,7 @@ internal partial class FormulaNodes
 			if (wasActive)
 			{
 				state.ReferenceTracking = saved;
-				state.ReferenceTracking.Resume();
+				state.ReferenceTracking.Start();
 			}
 		}
 
@@ -821,7 +831,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		private static void SaveState(ref CalcEngine.EvalState state, out bool wasActive, out ReferenceState saved)
 		{
-			wasActive = state.ReferenceTracking.IsActive();
+			wasActive = state.ReferenceTracking.IsRunning;
 			if (wasActive)
 				state.ReferenceTracking.Stop();
 

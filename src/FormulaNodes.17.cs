@@ -359,8 +359,8 @@ internal partial class FormulaNodes
                                             if (ownerSheet != null && ownerSheet != state.get_Formula())
                                             {
                                                 CharBuffer prefix = CharBuffer.Empty;
-                                                prefix.Append(ownerSheet.Workbook().Name);
-                                                CharBuffer sheetName = ownerSheet.GetNameText();
+                                                prefix.Append(ownerSheet.GetParentWorkbook().Name);
+                                                CharBuffer sheetName = ownerSheet.SheetName();
                                                 // Quotes are needed if either the workbook name or
                                                 // the sheet name fails the plain name-token test.
                                                 // The test runs before the brackets are added, so
@@ -376,7 +376,7 @@ internal partial class FormulaNodes
                                                 prefix.Append('!');
                                                 sink.AppendText(ref prefix);
                                             }
-                                            state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.struct98_0);
+                                            state.Book.AppendCellRange(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.struct98_0);
                                             return;
                                         }
                                     case 1:
@@ -385,7 +385,7 @@ internal partial class FormulaNodes
                                         sink.SetNumber((double)(column + 1));
                                         return;
                                     case 2:
-                                        sink.SetNumber(worksheet.FindCellAt(row, column).GetFormat().GetColorIndex(ref state.FormatContext, worksheet.Workbook()));
+                                        sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().GetColorIndex(ref state.FormatContext, worksheet.GetParentWorkbook()));
                                         return;
                                     case 3:
                                     // "contents" and "type" share the fetch of the cell value.
@@ -424,12 +424,12 @@ internal partial class FormulaNodes
                                         break;
                                     case 4:
                                         sink.SetText("$A:");
-                                        state.Book.FormatCellReference(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.struct98_0);
+                                        state.Book.AppendCellRange(row, column, 0, 0, true, true, false, false, state.ReferenceMode, ref sink.struct98_0);
                                         return;
                                     case 5:
                                         // An empty full name skips the bracket wrapping, so only
                                         // the sheet name is returned.
-                                        sink.struct98_0.Assign(worksheet.Workbook().GetFullName());
+                                        sink.struct98_0.Assign(worksheet.GetParentWorkbook().GetFullName());
                                         // When the full name does not already end in ']', the
                                         // file-name part after the last '/', ':' or '\' is wrapped
                                         // in brackets. For example, C:\dir\Book.xlsx becomes
@@ -438,7 +438,7 @@ internal partial class FormulaNodes
                                         // bracket is placed at index 0.
                                         if (sink.struct98_0.Length() > 0 && sink.struct98_0.CharAt(sink.struct98_0.Length() - 1) != ']')
                                         {
-                                            sink.struct98_0.AppendChar(']');
+                                            sink.struct98_0.Append(']');
                                             int position = sink.struct98_0.Length();
                                             while (--position >= 0)
                                             {
@@ -450,13 +450,13 @@ internal partial class FormulaNodes
                                             }
                                             sink.struct98_0.Insert(position + 1, '[');
                                         }
-                                        sink.struct98_0.AppendString(worksheet.Name);
+                                        sink.struct98_0.Append(worksheet.Name);
                                         sink.method_45();
                                         return;
                                     case 6:
                                         {
                                             sink.SetText("");
-                                            if (!worksheet.FindCellAt(row, column).GetFormat().TryFormatCode(ref sink.struct98_0, ref state.FormatContext, worksheet.Workbook()))
+                                            if (!worksheet.FindCellAt(row, column).NumberFormat().TryFormatCode(ref sink.struct98_0, ref state.FormatContext, worksheet.GetParentWorkbook()))
                                             {
                                                 sink.method_42(ref state, ValueError.Value);
                                                 return;
@@ -464,11 +464,11 @@ internal partial class FormulaNodes
                                             break;
                                         }
                                     case 7:
-                                        sink.SetNumber(worksheet.FindCellAt(row, column).GetFormat().GetParenthesesFlag());
+                                        sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().GetParenthesesFlag());
                                         return;
                                     case 8:
                                         sink.SetText("");
-                                        switch (worksheet.FindCellAt(row, column).GetHorizontalAlignment())
+                                        switch (worksheet.FindCellAt(row, column).HorizontalAlignment())
                                         {
                                             case HAlign.General:
                                             case HAlign.Left:
@@ -478,23 +478,23 @@ internal partial class FormulaNodes
                                                 // alignment: ' for left-like alignments, ^ for
                                                 // centred, " for right, \ for fill. Any other
                                                 // alignment leaves empty text.
-                                                sink.struct98_0.AppendChar('\'');
+                                                sink.struct98_0.Append('\'');
                                                 return;
                                             case HAlign.Center:
                                             case HAlign.CenterAcrossSelection:
-                                                sink.struct98_0.AppendChar('^');
+                                                sink.struct98_0.Append('^');
                                                 return;
                                             case HAlign.Right:
-                                                sink.struct98_0.AppendChar('"');
+                                                sink.struct98_0.Append('"');
                                                 return;
                                             case HAlign.Fill:
-                                                sink.struct98_0.AppendChar('\\');
+                                                sink.struct98_0.Append('\\');
                                                 return;
                                             default:
                                                 return;
                                         }
                                     case 9:
-                                        sink.SetNumber(worksheet.FindCellAt(row, column).IsLocked() ? 1.0 : 0.0);
+                                        sink.SetNumber(worksheet.FindCellAt(row, column).Locked() ? 1.0 : 0.0);
                                         return;
                                     case 10:
                                         sink.SetNumber((double)(row + 1));
@@ -774,7 +774,7 @@ internal partial class FormulaNodes
                         FormulaNodes.ResultWriter choice = state.CurrentNode2();
                         FormulaNodes.FormulaNode argument = base.arguments[i];
                         argument.Emit(ref state, choice);
-                        this.NormalizeArgument(ref state, argument, choice);
+                        this.method_58(ref state, argument, choice);
                         if (state.HasError())
                         {
                             state.CurrentNode2().method_41(ref state);
@@ -827,7 +827,7 @@ internal partial class FormulaNodes
             FormulaNodes.ResultWriter selector = state.CurrentNode2();
             // If the selector can be reduced, its value picks one branch. Only that branch is then
             // visited, after the selector level is popped.
-            if (this.TryReduceArgument(ref state, selector))
+            if (selector.TryVisit(ref state))
             {
                 state.PopArgument();
                 int index = selector.EvaluateIndexInRange(ref state, 1, this.ArgumentCount() - 1);
@@ -848,7 +848,7 @@ internal partial class FormulaNodes
         }
         internal override void Accept(CalcEngine engine)
         {
-            this.AcceptArgumentArray(engine, FormulaNodes.FunctionFlags.None | FormulaNodes.ChooseFunction.CommonFlags(base.arguments) | FormulaNodes.FunctionFlags.flag_15, base.arguments);
+            this.method_50(engine, FormulaNodes.FunctionFlags.None | FormulaNodes.ChooseFunction.CommonFlags(base.arguments) | FormulaNodes.FunctionFlags.flag_15, base.arguments);
         }
         internal override void Visit(ref CalcEngine.EvalState state)
         {

@@ -196,7 +196,7 @@ internal partial class FormulaNodes
 		{
 			if (alpha > 0d && alpha < 1d && deviation > 0d && size > 0)
 			{
-				double result = -NormalMath.InverseStandardNormal(alpha * 0.5) * deviation / Math.Sqrt(size);
+				double result = -NormalMath.InverseStandardNormalCdf(alpha * 0.5) * deviation / Math.Sqrt(size);
 				double magnitude = Math.Abs(result);
 				// NaN and infinity fall through to #NUM!. A subnormal result is flushed to 0, the
 				// same way StatisticFunction handles it.
@@ -357,7 +357,7 @@ internal partial class FormulaNodes
 			argument.struct98_0.Clean();
 			// When the argument slot is the sink, the cleaned text is already in place.
 			if (argument != sink)
-				sink.SetText(ref argument.struct98_0);
+				sink.method_47(ref argument.struct98_0);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)

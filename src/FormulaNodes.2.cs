@@ -828,12 +828,12 @@ internal partial class FormulaNodes
 
 	internal static double StandardNormalCdf(double x)
 	{
-		return NormalMath.StandardCdf(x);
+		return NormalMath.StandardNormalCdf(x);
 	}
 
 	internal static double StandardNormalQuantile(double probability)
 	{
-		return NormalMath.StandardQuantile(probability);
+		return NormalMath.InverseStandardNormalCdf(probability);
 	}
 
 	/// <summary>

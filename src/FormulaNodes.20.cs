@@ -150,7 +150,7 @@ internal partial class FormulaNodes
             FormulaNodes.ResultWriter condition = state.CurrentNode2();
             if (!this.method_58(ref state, this.firstArgument, condition))
             {
-                if (this.TryEvaluateCondition(ref state, condition))
+                if (condition.TryVisit(ref state))
                 {
                     state.PopArgument();
                     state.PopArgument();
@@ -486,7 +486,7 @@ internal partial class FormulaNodes
                 }
                 state.PushLevel();
                 FormulaNodes.ResultWriter scratch = state.CurrentNode2();
-                scratch.SetText(ref text.struct98_0);
+                scratch.method_47(ref text.struct98_0);
                 if (state.IsErrorFree())
                 {
                     ReferenceFunction.ResolveName(ref state, scratch, a1Style, true);
@@ -594,7 +594,7 @@ internal partial class FormulaNodes
                     if (bracketClosed)
                     {
                         FormulaCursor bookName = new FormulaCursor(ref sheetName, start, sheetName.GetPosition());
-                        book = context.FindWorkbook(bookName);
+                        book = context.FindWorkbookByKey(bookName);
                         if (book != null)
                         {
                             sheetName.Advance();
@@ -610,7 +610,7 @@ internal partial class FormulaNodes
                 {
                     found = true;
                 }
-                else if ((book = context.FindWorkbook(sheetName)) != null)
+                else if ((book = context.FindWorkbookByKey(sheetName)) != null)
                 {
                     sheet = book.GetSheet(0);
                     found = true;

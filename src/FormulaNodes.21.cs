@@ -754,7 +754,7 @@ internal partial class FormulaNodes
             writer.WriteToBuffer(ref A_0);
             if (writer != A_2)
             {
-                A_2.SetText(ref writer.struct98_0);
+                A_2.method_47(ref writer.struct98_0);
             }
             // The optional second argument is read as a count in the range 0 to int.MaxValue.
             int count = (this.ArgumentCount() == 2) ? A_0.get_Slots()[A_1 + 1].EvaluateIndexInRange(ref A_0, 0, int.MaxValue) : 1;
@@ -1023,7 +1023,7 @@ internal partial class FormulaNodes
                 A_0.set_Error(ValueError.Num);
                 return 0.0;
             }
-            double result = Math.Exp(NormalMath.InverseStandardNormal(A_1) * A_3 + A_2);
+            double result = Math.Exp(NormalMath.InverseStandardNormalCdf(A_1) * A_3 + A_2);
             double magnitude = Math.Abs(result);
             // Overflow to infinity is a number error. Subnormal results are flushed to zero.
             if (!(magnitude <= double.MaxValue))
@@ -1062,7 +1062,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.SetNumber(ref A_0, LogNormalInvFunction.ComputeLogNormalDistribution(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
+            A_1.method_114(ref A_0, LogNormalInvFunction.ComputeLogNormalDistribution(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)

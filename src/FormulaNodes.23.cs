@@ -100,7 +100,7 @@ internal partial class FormulaNodes
 			if(state.Iteration.Pass == 0)
 			{
 				for(int i = 0; i < count; i++)
-					total += values[start + i].GetNumber();
+					total += values[start + i].NumberValue();
 				state.Iteration.Total = total;
 				state.Iteration.Count += count;
 				return;
@@ -108,7 +108,7 @@ internal partial class FormulaNodes
 			double squares = state.Iteration.SecondarySum;
 			for(int i = 0; i < count; i++)
 			{
-				double difference = values[start + i].GetNumber() - total;
+				double difference = values[start + i].NumberValue() - total;
 				squares += difference * difference;
 			}
 			state.Iteration.SecondarySum = squares;
@@ -170,7 +170,7 @@ internal partial class FormulaNodes
 			int count = state.Iteration.Count;
 			// When isolated evaluation is not possible, the state is left untouched and nothing is
 			// written.
-			if(CanEvaluateIsolated(ref state, true))
+			if(method_59(ref state, true))
 			{
 				state.Iteration.SecondarySum = 0d;
 				state.Iteration.Total = 0d;
@@ -222,7 +222,7 @@ internal partial class FormulaNodes
 		}
 		private void ComputeStatistic(ref CalcEngine.EvalState state)
 		{
-			switch(functionId)
+			switch(FunctionId())
 			{
 			// Codes 193 and 364 give the square root of SumOfSquares / Count. For the values 2, 4
 			// and 6, the mean is 4, SumOfSquares is 8, and the result is sqrt(8/3) ≈ 1.633.
@@ -770,7 +770,7 @@ internal partial class FormulaNodes
 				// An error from the condition or the false branch stops the selection. The levels
 				// are still popped.
 				if(state.IsErrorFree())
-					SelectBranch(ref state, writer, whenTrue, whenFalse, writer);
+					SumOrCountMatches(ref state, writer, whenTrue, whenFalse, writer);
 				// One level was pushed for each branch argument, which is ArgumentCount() - 1 in
 				// total.
 				state.PopLevels(ArgumentCount() - 1);
@@ -794,7 +794,7 @@ internal partial class FormulaNodes
 				}
 				if(state.IsErrorFree())
 				{
-					SelectBranch(ref state, condition, whenTrue, whenFalse, sink);
+					SumOrCountMatches(ref state, condition, whenTrue, whenFalse, sink);
 					return;
 				}
 				sink.method_1(state.get_Error());

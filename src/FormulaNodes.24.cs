@@ -681,16 +681,16 @@ internal partial class FormulaNodes
         }
         internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
         {
-            // The operand is evaluated as a reference, then resolved with method_110 against the
+            // The operand is evaluated as text, then turned to upper case with the rules of the
             // workbook calculator before the writer is marked by method_45.
             this.operand.EvaluateText(ref state, ref writer.struct98_0);
-            writer.struct98_0.method_110(state.GetWorkbookCalculator());
+            writer.struct98_0.ToUpper(state.GetWorkbookCalculator());
             writer.method_45();
         }
         internal override void EvaluateWith(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, FormulaNodes.ResultSink sink)
         {
             writer.WriteToBuffer(ref state);
-            writer.struct98_0.method_110(state.GetWorkbookCalculator());
+            writer.struct98_0.ToUpper(state.GetWorkbookCalculator());
             // The result is only copied when sink and writer are different objects. Copying a
             // buffer into itself is skipped.
             if (!object.ReferenceEquals(sink, writer))
@@ -701,7 +701,7 @@ internal partial class FormulaNodes
             state.PushLevel();
             FormulaNodes.ResultWriter writer = state.CurrentNode2();
             this.operand.EvaluateText(ref state, ref writer.struct98_0);
-            writer.struct98_0.method_110(state.GetWorkbookCalculator());
+            writer.struct98_0.ToUpper(state.GetWorkbookCalculator());
             state.WriteCellResult(ref slot, ref writer.struct98_0);
             state.PopLevel();
         }

@@ -387,7 +387,7 @@ internal partial class FormulaNodes {
 			}
 		}
 
-		internal override FormulaNodes.ArrayFormulaBlock GetSheetReference() {
+		internal override FormulaNodes.ArrayFormulaBlock GetSheet() {
 			return this.sheetReference;
 		}
 

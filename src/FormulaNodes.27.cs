@@ -361,7 +361,7 @@ internal partial class FormulaNodes
                 // before merging into the column's run store.
                 state.ExpectedArgs = (state.ParenDepth = 1);
                 RunStore store = sheet.GetColumnRuns(columnIndex);
-                if (store.TryMergeSegment(ref state, this, mode, sheet.method_177(ref state, store)))
+                if (store.TryMergeSegment(ref state, this, mode, sheet.UpdateCellCursor(ref state, store)))
                 {
                     return EvalResult.None;
                 }
@@ -373,7 +373,7 @@ internal partial class FormulaNodes
                 state.RowEnd += state.ParenDepth - 1;
                 state.ArgumentCount = columnIndex;
                 state.ColumnEnd = (columnIndex + state.ExpectedArgs - 1);
-                if (sheet.method_178(ref state, this, mode))
+                if (sheet.ApplyCellFilter(ref state, this, mode))
                 {
                     return EvalResult.None;
                 }
@@ -464,7 +464,7 @@ internal partial class FormulaNodes
             // Both coordinates must pass smethod_3 against the 65535-row and 255-column limits
             // before anything is written. Otherwise nothing is written here and EmitPrologue runs
             // instead.
-            if (smethod_3(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && smethod_3(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
+            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && ToTokenIndex(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
             {
                 // Relative references written while deferred output is pending are stored under
                 // the node kind shifted by 8. Absolute references keep their kind.
@@ -1102,7 +1102,7 @@ internal partial class FormulaNodes
             this.nameTarget.method_32(ref state, this.GetRowIndex(ref state), this.GetColumnIndex(ref state));
         }
 
-        internal override ArrayFormulaBlock GetNameDefinition()
+        internal override ArrayFormulaBlock GetSheet()
         {
             return this.nameTarget;
         }
@@ -1174,7 +1174,7 @@ internal partial class FormulaNodes
             int columnValue = (int)this.column;
             // Unlike the cell form, deferred output is passed as false here, so a named reference
             // never gets its kind shifted by 8.
-            if (smethod_3(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && smethod_3(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), false))
+            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), false))
             {
                 state.struct52_1.WriteKind(this.GetNodeType());
                 // The name target is written between the kind and the row, so readers expect kind,

@@ -920,7 +920,7 @@ using System.Threading;
 
 			internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.EvalMode A_2)
 			{
-				FormulaNode.EvalResult result = A_0.CompareNodeLevel(A_0.get_Formula().class1299_0);
+				FormulaNode.EvalResult result = A_0.CompareNodeLevel(A_0.get_Formula().chain1);
 				bool changed = false;
 				// Each method_178 call sees a different cell set in the row and column fields. The
 				// whole-sheet case adds an extra pass at the first column. The last pass spans A_1
@@ -929,16 +929,16 @@ using System.Threading;
 				if (this.IsWholeSheet())
 				{
 					A_0.ArgumentCount = (A_0.ColumnEnd = this.range.FirstColumn() - 1);
-					changed = A_0.get_Formula().method_178(ref A_0, null, A_2);
+					changed = A_0.get_Formula().ApplyCellFilter(ref A_0, null, A_2);
 				}
 				A_0.ArgumentCount = (A_0.ColumnEnd = A_0.CurrentRow());
-				changed |= A_0.get_Formula().method_178(ref A_0, null, A_2);
+				changed |= A_0.get_Formula().ApplyCellFilter(ref A_0, null, A_2);
 				A_0.ReferenceDepth = A_0.RowBase();
 				A_0.RowEnd = A_0.ReferenceDepth + A_1 - 1;
 				A_0.ColumnEnd = (A_0.ArgumentCount = this.range.FirstColumn() - 1);
 				// When any pass reported a change, the mask is 0 and clears the result. Otherwise
 				// the result is ANDed with 3.
-				return result & (FormulaNode.EvalResult)(((changed |= A_0.get_Formula().method_178(ref A_0, null, A_2)) ? 0 : 3));
+				return result & (FormulaNode.EvalResult)(((changed |= A_0.get_Formula().ApplyCellFilter(ref A_0, null, A_2)) ? 0 : 3));
 			}
 
 			internal override void Accept(CalcEngine A_0)

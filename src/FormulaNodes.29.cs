@@ -32,12 +32,12 @@ internal partial class FormulaNodes
 				Acquire();
 			}
 
-			internal bool Matches(Worksheet2 sheet, int row, int column)
+			internal bool method_0(Worksheet2 sheet, int row, int column)
 			{
 				return this.sheet == sheet && this.target.Row() == row && this.target.Column() == column;
 			}
 
-			internal void Release()
+			internal void method_1()
 			{
 				if (this.sheet != null)
 				{
@@ -46,7 +46,7 @@ internal partial class FormulaNodes
 				}
 			}
 
-			internal bool IsShared()
+			internal bool method_2()
 			{
 				return this.filter.Kind == RunStore.RunKind.Formula;
 			}

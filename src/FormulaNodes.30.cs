@@ -782,7 +782,7 @@ internal partial class FormulaNodes
                                             // that is valid yet, so copying is skipped. For larger
                                             // counts, the earlier hits are preserved while the
                                             // buffer grows one slot at a time.
-                                            ArrayUtil.smethod_8(A_0.struct96_1, array, num3 - 1);
+                                            ArrayUtil.CopyElements(A_0.struct96_1, array, num3 - 1);
                                         }
                                         A_0.struct96_1 = array;
                                     }
@@ -1046,25 +1046,25 @@ internal partial class FormulaNodes
                 switch (this.GetKind())
                 {
                     case FormulaNodes.ArgumentKind.Empty2:
-                        this.struct98_0.method_16(0);
+                        this.struct98_0.SetLength(0);
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     case FormulaNodes.ArgumentKind.Number2:
-                        this.struct98_0.method_16(0);
-                        this.struct98_0.method_22(this.NumericValue, 15, A_0.GetWorkbookCalculator());
+                        this.struct98_0.SetLength(0);
+                        this.struct98_0.AppendNumber(this.NumericValue, 15, A_0.GetWorkbookCalculator());
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     case FormulaNodes.ArgumentKind.Name2:
                         return;
                     case FormulaNodes.ArgumentKind.Boolean:
-                        this.struct98_0.method_56(A_0.GetWorkbookCalculator().BooleanText(this.method_12()));
+                        this.struct98_0.SetText(A_0.GetWorkbookCalculator().BooleanText(this.method_12()));
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     case FormulaNodes.ArgumentKind.ErrorValue:
                         // An error value becomes empty text and is also copied into the evaluation
                         // state.
                         A_0.set_Error(this.method_0());
-                        this.struct98_0.method_16(0);
+                        this.struct98_0.SetLength(0);
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     default:
@@ -1156,7 +1156,7 @@ internal partial class FormulaNodes
                         // The areas are copied, so the list returned here does not share storage
                         // with this holder.
                         CellRange[] array = new CellRange[this.AreaCount];
-                        ArrayUtil.smethod_8(this.struct96_0, array, this.AreaCount);
+                        ArrayUtil.CopyElements(this.struct96_0, array, this.AreaCount);
                         return new Worksheet2.CellArea.CellAreaList(@class, array);
                     }
                 }

@@ -209,7 +209,7 @@ internal partial class FormulaNodes
 			{
 				this.struct96_0 = new CellRange[A_2];
 			}
-			ArrayUtil.smethod_8(A_1, this.struct96_0, A_2);
+			ArrayUtil.CopyElements(A_1, this.struct96_0, A_2);
 			this.InitFromArrayArea(A_0, A_2);
 		}
 
@@ -457,7 +457,7 @@ internal partial class FormulaNodes
 						bool flag4 = num > 1;
 						if (flag4)
 						{
-							ArrayUtil.smethod_8(this.struct96_0, array, num);
+							ArrayUtil.CopyElements(this.struct96_0, array, num);
 						}
 						this.struct96_0 = array;
 					}
@@ -473,7 +473,7 @@ internal partial class FormulaNodes
 					}
 					else
 					{
-						ArrayUtil.smethod_9(A_1.struct96_0, 0, this.struct96_0, num, num2);
+						ArrayUtil.CopyElementsAt(A_1.struct96_0, 0, this.struct96_0, num, num2);
 					}
 					this.AreaCount = num3;
 					this.method_18(FormulaNodes.ArgumentKind.Array2);
@@ -713,7 +713,7 @@ internal partial class FormulaNodes
 			if (flag)
 			{
 				FormulaNodes.ResultSink[] array = new FormulaNodes.ResultSink[A_0 * A_1];
-				ArrayUtil.smethod_8(this.cells, array, this.cells.Length);
+				ArrayUtil.CopyElements(this.cells, array, this.cells.Length);
 				for (int i = this.cells.Length; i < array.Length; i++)
 				{
 					array[i] = new FormulaNodes.ResultSink(true);
@@ -966,16 +966,16 @@ internal partial class FormulaNodes
 				else
 				{
 					WorkbookContext book = this.Registry();
-					book.struct98_2.method_16(0);
-					CharBuffer sheetName = this.scope.method_141();
-					book.struct98_2.method_31(ref sheetName);
+					book.struct98_2.SetLength(0);
+					CharBuffer sheetName = this.scope.SheetName();
+					book.struct98_2.Append(ref sheetName);
 					bool flag2 = FormulaNodes.IsValidNameToken(this.Clock(), ref sheetName, false);
 					if (flag2)
 					{
-						book.struct98_2.method_97('\'');
+						book.struct98_2.Quote('\'');
 					}
 					book.struct98_2.method_18('!');
-					book.struct98_2.method_31(ref this.name);
+					book.struct98_2.Append(ref this.name);
 					result = book.struct98_2.ToString();
 				}
 				return result;
@@ -992,7 +992,7 @@ internal partial class FormulaNodes
 				bool flag2 = sheet != null;
 				if (flag2)
 				{
-					CharBuffer sheetName = sheet.method_141();
+					CharBuffer sheetName = sheet.SheetName();
 					int num = value.IndexOf('!');
 					bool flag3 = num >= 0;
 					if (flag3)
@@ -1034,10 +1034,10 @@ internal partial class FormulaNodes
 					this.name = newName;
 					this.Restore(num2);
 					this.Owner3().method_42();
-					book.class724_0.class1299_0.method_66(true);
-					this.Registry().class724_0.MarkVolatile();
-					this.Registry().class724_0.MarkDeepCalc();
-					this.Manager().method_113(EditOperation.DefinedNames);
+					book.calcEngine.chain1.Refresh(true);
+					this.Registry().calcEngine.MarkVolatile();
+					this.Registry().calcEngine.MarkDeepCalc();
+					this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 				}
 			}
 		}
@@ -1060,9 +1060,9 @@ internal partial class FormulaNodes
 					throw new System.ArgumentNullException();
 				}
 				WorkbookContext book = this.Registry();
-				book.struct98_1.method_56(value);
+				book.struct98_1.SetText(value);
 				this.method_74(book.struct98_1, book.method_79(), false, this.Registry().GetReferenceStyle());
-				this.Manager().method_113(EditOperation.DefinedNames);
+				this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 			}
 		}
 
@@ -1084,9 +1084,9 @@ internal partial class FormulaNodes
 					throw new System.ArgumentNullException();
 				}
 				WorkbookContext book = this.Registry();
-				book.struct98_1.method_56(value);
+				book.struct98_1.SetText(value);
 				this.method_74(book.struct98_1, book.method_79(), false, SpreadsheetGear.ReferenceStyle.R1C1);
-				this.Manager().method_113(EditOperation.DefinedNames);
+				this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 			}
 		}
 
@@ -1112,7 +1112,7 @@ internal partial class FormulaNodes
 				if (flag)
 				{
 					this.method_82(value);
-					this.Manager().method_113(EditOperation.DefinedNames);
+					this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 				}
 			}
 		}
@@ -1121,7 +1121,7 @@ internal partial class FormulaNodes
 		{
 			this.Flush();
 			this.Detach();
-			this.Manager().method_113(EditOperation.DefinedNames);
+			this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 		}
 
 		internal void Detach()
@@ -1139,7 +1139,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal SpreadsheetGear.CustomFunctions.Function Function()
 		{
-			return this.Registry().class724_0.FindFunction(this.FormatName(true));
+			return this.Registry().calcEngine.FindFunction(this.FormatName(true));
 		}
 
 		internal FormulaNodes.FormulaNode.EvalResult EvaluateFormula(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.EvalMode A_2)
@@ -1227,7 +1227,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsInScope()
 		{
-			bool flag = this.scope != null && this.scope.Index >= this.Manager().method_67();
+			bool flag = this.scope != null && this.scope.Index >= this.Manager().GetSheetCount();
 			return !flag && this.name.Length() != 0;
 		}
 
@@ -1348,7 +1348,7 @@ internal partial class FormulaNodes
 					{
 						this.method_80(true);
 					}
-					this.Registry().class724_0.MarkVolatile();
+					this.Registry().calcEngine.MarkVolatile();
 				}
 			}
 		}
@@ -1406,7 +1406,7 @@ internal partial class FormulaNodes
 							}
 							else
 							{
-								result = this.scope.method_173(A_0.scope.method_141());
+								result = this.scope.method_173(A_0.scope.SheetName());
 							}
 						}
 					}

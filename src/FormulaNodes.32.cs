@@ -40,7 +40,7 @@ internal partial class FormulaNodes
 			// result.
 			if (CheckCountRange(ref state, 3, 255))
 			{
-				method_94(ref state, result, ValueNodeBase2.ValueMode.const_3);
+				EvaluateIfs(ref state, result, ValueNodeBase2.ValueMode.Average);
 			}
 			else
 			{
@@ -288,10 +288,10 @@ internal partial class FormulaNodes
 			{
 				CalcEngine.RangeVisitor visitor;
 				visitor = default(CalcEngine.RangeVisitor);
-				visitor.struct82_0.method_0(ref state, criteria, false, CalculationSettings.CompareMode.Wildcards);
+				visitor.Criteria.Prepare(ref state, criteria, false, CalculationSettings.CompareMode.Wildcards);
 				visitor.Init(range, averageRange, false, true);
 				int cellCount = range.CountRectangleCells();
-				if (cellCount != 0 && !visitor.struct82_0.bool_3)
+				if (cellCount != 0 && !visitor.Criteria.IsCompiled)
 				{
 					columnCount -= cellCount;
 					if (averageRange != null)

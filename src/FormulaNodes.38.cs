@@ -506,9 +506,9 @@ internal partial class FormulaNodes
 			{
 				// The sign of the divisor is ignored. smethod_0 rounds the quotient, and the
 				// result is scaled back by the divisor. For example, 7.5 with divisor -2 gives
-				// quotient 3.75, then 3 times 2, which is 6.
+				// quotient 3.75, then 4 times 2, which is 8.
 				A_2							= System.Math.Abs( A_2);
-				double			rounded							= global::MathHelper.RoundingHelper.Floor(A_1 / A_2);
+				double			rounded							= global::MathHelper.RoundingHelper.Ceiling(A_1 / A_2);
 				if (rounded != 0)
 				{
 					rounded					*= A_2;
@@ -568,7 +568,7 @@ internal partial class FormulaNodes
 				// This mirrors RoundDownToMultiple but uses smethod_1 on the quotient. An overflow
 				// here returns 0 and sets no error.
 				A_2							= System.Math.Abs( A_2);
-				double			rounded							= global::MathHelper.RoundingHelper.Ceiling(A_1 / A_2);
+				double			rounded							= global::MathHelper.RoundingHelper.Floor(A_1 / A_2);
 				if (rounded != 0)
 				{
 					rounded					*= A_2;

@@ -592,15 +592,15 @@ internal partial class FormulaNodes
 				{
 					return A_0 == A_2;
 				}
-				return A_0.method_91(A_3.DirectoryBuffer, false);
+				return A_0.FindSheetByReference(A_3.DirectoryBuffer, false);
 			}
 			else
 			{
 				if (A_2 != null)
 				{
-					return A_2.method_91(A_1.DirectoryBuffer, false);
+					return A_2.FindSheetByReference(A_1.DirectoryBuffer, false);
 				}
-				return Workbook2.smethod_2(this.Registry(), A_1.DirectoryBuffer, A_3.DirectoryBuffer, false);
+				return Workbook2.BufferMatchesPath(this.Registry(), A_1.DirectoryBuffer, A_3.DirectoryBuffer, false);
 			}
 		}
 
@@ -922,7 +922,7 @@ internal partial class FormulaNodes
 		{
 			if (this.LinkedBook() != null)
 			{
-				while (!this.GetSheetLinkAt(A_1).method_9().method_178(ref A_0, A_3, A_4))
+				while (!this.GetSheetLinkAt(A_1).method_9().ApplyCellFilter(ref A_0, A_3, A_4))
 				{
 					if (++A_1 > A_2)
 					{
@@ -970,7 +970,7 @@ internal partial class FormulaNodes
 						this.bookReference = newBook.method_30();
 						this.linkedBook = newBook;
 						this.Restore(prevIndex);
-						newBook.owningSet.class724_0.RecalculateDirty2();
+						newBook.owningSet.calcEngine.RecalculateDirty2();
 					}
 				}
 				if (this.linkedBook != null)
@@ -1079,7 +1079,7 @@ internal partial class FormulaNodes
 					}
 					if (updated)
 					{
-						this.Manager().method_155();
+						this.Manager().RefreshNamesAndStyles();
 					}
 				}
 				else if (this.sheetLinks != null)
@@ -1114,11 +1114,11 @@ internal partial class FormulaNodes
 
 		internal void InitializeSheetLinks(Workbook2 A_0)
 		{
-			int num = A_0.method_67();
+			int num = A_0.GetSheetCount();
 			ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[num];
 			for (int i = 0; i < num; i++)
 			{
-				array[i] = new ExternalLink.SelectionItem(this, A_0.GetSheetByIndex(i).method_141(), i);
+				array[i] = new ExternalLink.SelectionItem(this, A_0.GetSheetByIndex(i).SheetName(), i);
 			}
 			this.sheetLinks = array;
 		}

@@ -739,7 +739,7 @@ internal partial class FormulaNodes
 			if (ArgumentCount() == 3)
 				basis = EvaluateValue(ref state, arguments[2]);
 
-			slot.SetNumber(ref state, ComputeYearFrac(ref state, startDate, endDate, basis));
+			slot.method_114(ref state, ComputeInternalRate(ref state, startDate, endDate, basis));
 			// Both levels pushed above must be popped here so the stack stays balanced.
 			state.PopTwoLevels();
 		}
@@ -763,14 +763,14 @@ internal partial class FormulaNodes
 			else
 				arguments[1].BindTo(ref state, endDate);
 
-			double result = ComputeYearFrac(ref state, startDate, endDate, ArgumentCount() == 3 ? EvaluateValue(ref state, arguments[2]) : 0.1);
+			double result = ComputeInternalRate(ref state, startDate, endDate, ArgumentCount() == 3 ? EvaluateValue(ref state, arguments[2]) : 0.1);
 			state.PopTwoLevels();
 			return result;
 		}
 
 		private void StoreYearFrac( ref CalcEngine.EvalState state, ResultWriter startDate, ResultWriter endDate, double basis, ResultSink result )
 		{
-			result.SetNumber( ComputeYearFrac( ref state, startDate, endDate, basis ) );
+			result.SetNumber( ComputeInternalRate( ref state, startDate, endDate, basis ) );
 		}
 	}
 }

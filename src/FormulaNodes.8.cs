@@ -1022,7 +1022,7 @@ internal partial class FormulaNodes
                 else
                 {
                     order = System.Math.Floor(order);
-                    return state.ValidateNumber(smethod_10(ref state, order, x));
+                    return state.ValidateNumber(BesselJ(ref state, order, x));
                 }
             }
             return 0.0;

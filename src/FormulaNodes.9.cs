@@ -6,6 +6,8 @@ internal partial class FormulaNodes
 {
 	internal partial class BesselKFunction : ArgumentCheckedFunctionBase
 	{
+		internal BesselKFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode parent) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, parent) {}
+
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink result)
 		{
 			if (!CheckExactCount(ref state, 2)) return;
@@ -283,7 +285,7 @@ internal partial class FormulaNodes
 			}
 
 			double angle = Math.PI * n;
-			return (Math.Cos(angle) * GammaVariantFunction.smethod_10(ref state, n, x) - GammaVariantFunction.smethod_10(ref state, -n, x)) / Math.Sin(angle);
+			return (Math.Cos(angle) * GammaVariantFunction.BesselJ(ref state, n, x) - GammaVariantFunction.BesselJ(ref state, -n, x)) / Math.Sin(angle);
 		}
 
 		/// <summary>
@@ -352,7 +354,7 @@ internal partial class FormulaNodes
 				}
 				y = x * x;
 				value = (((((((15592.436785523574 * y - 1.466392959039716e+07) * y + 5.435264770518765e+09) * y - 9.821360657179115e+11) * y + 8.75906394395367e+13) * y - 3.466283033847297e+15) * y + 4.4273326857256984e+16) * y - 1.8495080043698668e+16) / (((((((y + 1041.2835366425984) * y + 626107.330137135) * y + 2.6891963339381415e+08) * y + 8.64002487103935e+10) * y + 2.0297961275010555e+13) * y + 3.1715775284297505e+15) * y + 2.5059625617265306e+17);
-				value += TwoOverPi * Math.Log(x) * GammaVariantFunction.smethod_11(x);
+				value += TwoOverPi * Math.Log(x) * GammaVariantFunction.BesselJ0(x);
 				return value;
 			}
 
@@ -380,7 +382,7 @@ internal partial class FormulaNodes
 				}
 				y = x * x;
 				value = x * (((((1.2632047479017804e+09 * y - 6.473558763791603e+11) * y + 1.1450951154182373e+14) * y - 8.127702555013251e+15) * y + 2.024394757135949e+17) * y - 7.788771962659501e+17) / ((((((((y + 594.3015923461282) * y + 235564.09294306856) * y + 7.348119444597217e+07) * y + 1.8760131610870617e+10) * y + 3.8823127749623857e+12) * y + 6.205577271469538e+14) * y + 6.871410873553005e+16) * y + 3.9727060811656064e+18);
-				value += TwoOverPi * (GammaVariantFunction.smethod_12(x) * Math.Log(x) - 1 / x);
+				value += TwoOverPi * (GammaVariantFunction.BesselJ1(x) * Math.Log(x) - 1 / x);
 				return value;
 			}
 

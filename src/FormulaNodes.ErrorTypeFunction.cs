@@ -117,7 +117,7 @@ internal partial class FormulaNodes
 			{
 				case ArgumentKind.Name2:
 					if (!object.ReferenceEquals(argument, sink))
-						sink.SetText(ref argument.struct98_0);
+						sink.method_47(ref argument.struct98_0);
 					break;
 				case ArgumentKind.ErrorValue:
 					sink.method_42(ref state, argument.method_0());

@@ -237,6 +237,26 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// Turns a reference's stored row or column into the index its token holds: a relative
+		/// part becomes the index in the cell being written (within mask, the grid being written),
+		/// or, while deferred (shared) output is pending, its offset kept within mask. False when
+		/// the index passes limit, the most the token can hold.
+		/// </summary>
+		protected static bool ToTokenIndex(ref int value, int limit, int mask, bool relative, int seed, bool deferred)
+		{
+			if (relative)
+			{
+				if (deferred)
+				{
+					value &= mask;
+					return true;
+				}
+				value = (value + seed) & mask;
+			}
+			return value <= limit;
+		}
+
+		/// <summary>
 		/// Writes the children's tokens, then the Attribute token of sink (when there is one) and
 		/// the node's own token.
 		/// </summary>

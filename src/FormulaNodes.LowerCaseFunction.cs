@@ -29,7 +29,7 @@ internal partial class FormulaNodes
 			argument.WriteToBuffer(ref state);
 			ToLower(state.GetWorkbookCalculator(), ref argument.struct98_0);
 			if (!object.ReferenceEquals(argument, sink))
-				sink.SetText(ref argument.struct98_0);
+				sink.method_47(ref argument.struct98_0);
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -73,7 +73,7 @@ internal partial class FormulaNodes
 			argument.WriteToBuffer(ref state);
 			ToProper(state.GetWorkbookCalculator(), ref argument.struct98_0);
 			if (!object.ReferenceEquals(argument, sink))
-				sink.SetText(ref argument.struct98_0);
+				sink.method_47(ref argument.struct98_0);
 		}
 
 		internal override void Accept(CalcEngine engine)
@@ -127,7 +127,7 @@ internal partial class FormulaNodes
 			argument.WriteToBuffer(ref state);
 			TrimSpaces(ref argument.struct98_0);
 			if (!object.ReferenceEquals(argument, sink))
-				sink.SetText(ref argument.struct98_0);
+				sink.method_47(ref argument.struct98_0);
 		}
 
 		internal override void Accept(CalcEngine engine)

@@ -135,6 +135,54 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// Registers the area, over the count rows of the formula block being resolved (the rows
+		/// a relative part moves through), as a dependency of the formula on its sheet.
+		/// </summary>
+		internal override EvalResult Resolve(ref CalcEngine.EvalState state, int count, EvalMode mode)
+		{
+			this.SetDependencyBounds(ref state, count);
+			Worksheet2 sheet = this.GetSheet(ref state) as Worksheet2;
+			if (sheet != null && sheet.ApplyCellFilter(ref state, this, mode))
+			{
+				return EvalResult.None;
+			}
+			return EvalResult.flag_1 | EvalResult.flag_2;
+		}
+
+		/// <summary>
+		/// Puts the area into the state's row and column bounds, widened as for a cell reference.
+		/// </summary>
+		protected void SetDependencyBounds(ref CalcEngine.EvalState state, int count)
+		{
+			CellRange area = this.GetArea(ref state);
+			state.ReferenceDepth = area.Top();
+			state.RowEnd = area.Bottom();
+			if ((this.isFirstRowRelative || this.isLastRowRelative) && !state.get_IsIterating())
+			{
+				state.RowEnd += count - 1;
+			}
+			state.ArgumentCount = area.FirstColumn();
+			state.ColumnEnd = area.LastColumn();
+			if (!state.HasErrors)
+			{
+				state.ExpectedArgs = (state.ParenDepth = 1);
+			}
+			else
+			{
+				state.RowEnd += state.ParenDepth - 1;
+				state.ColumnEnd += state.ExpectedArgs - 1;
+			}
+			if (state.RowEnd > LastRowIndex)
+			{
+				state.RowEnd = LastRowIndex;
+			}
+			if (state.ColumnEnd > LastColumnIndex)
+			{
+				state.ColumnEnd = LastColumnIndex;
+			}
+		}
+
+		/// <summary>
 		/// The area in the cell being evaluated, with its corners in order.
 		/// </summary>
 		internal CellRange GetArea(ref CalcEngine.EvalState state)

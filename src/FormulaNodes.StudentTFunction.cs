@@ -86,7 +86,7 @@ internal partial class FormulaNodes
 			int start = state.ToIntChecked(state.get_Slots()[index + 1].EvaluateDouble(ref state));
 			int count = state.ToIntChecked(state.get_Slots()[index + 2].EvaluateDouble(ref state));
 			if (!object.ReferenceEquals(sink, source))
-				sink.SetText(ref source.struct98_0);
+				sink.method_47(ref source.struct98_0);
 			Slice(ref state, ref sink.struct98_0, start, count);
 		}
 

@@ -129,7 +129,7 @@ internal partial class FormulaNodes
 		internal static void WriteFormatted(ref CalcEngine.EvalState state, NumberFormat2 format, ResultSink value, ResultSink sink)
 		{
 			format.FormatValue(state.ParentWorkbook(), value, ref state.Render, GeneralWidth, true);
-			sink.SetText(ref state.Render.text);
+			sink.method_47(ref state.Render.text);
 		}
 	}
 

@@ -122,7 +122,7 @@ internal partial class FormulaNodes
     FormulaNodes.FormulaNode[] arguments,
     FormulaNodes.FormulaNode formulaNode)
   {
-    CalcEngine engine = workbook.method_56();
+    CalcEngine engine = workbook.GetCalcEngine();
     // While this flag is off, no function node is built and nothing is parsed. The engine is
     // fetched first but is not used on this path.
     if (!WorkbookContext.FeatureEnabled)
@@ -171,7 +171,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.AMORDEGRC:
           return new FormulaNodes.ExtendedPeriodFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.AMORLINC:
-          return new FormulaNodes.Class835(engine, kind, arguments, formulaNode, workbook.Date1904);
+          return new FormulaNodes.AmortizationFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.AVERAGEIF:
           return new FormulaNodes.AverageRangeNode(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.AVERAGEIFS:
@@ -213,7 +213,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.CHISQ_TEST:
           return new FormulaNodes.ConcatenateFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.COMPLEX:
-          return new FormulaNodes.Class858(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.ComplexFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.CONFIDENCE_NORM:
           return new FormulaNodes.ThreeArgumentFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.CONFIDENCE_T:
@@ -221,7 +221,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.CONVERT:
           return new FormulaNodes.ConvertFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.COUNTIFS:
-          return new FormulaNodes.Class908(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.CountIfsFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.COUPDAYBS:
           return new FormulaNodes.CleanPriceAmount(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.COUPDAYS:
@@ -326,7 +326,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.HYPGEOM_DIST:
           return new FormulaNodes.HypergeometricFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.IFERROR:
-          return new FormulaNodes.Class905(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.IfErrorFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.IMABS:
           return new FormulaNodes.ComplexModulus(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.IMAGINARY:
@@ -454,7 +454,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.STDEV_S:
           return new FormulaNodes.DeviationFunction(engine, kind, arguments, formulaNode, 145);
         case FormulaNodes.ATFuncNum.SUMIFS:
-          return new FormulaNodes.Class907(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.SumIfsFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.TBILLEQ:
           return new FormulaNodes.TreasuryBillEquivalentYield(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.TBILLPRICE:

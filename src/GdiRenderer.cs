@@ -234,7 +234,7 @@ internal class GdiRenderer : ViewMetrics
   internal void InitializeFor(Worksheet2 worksheet, System.Drawing.Graphics graphics, bool flag, int value)
   {
     this.SetGraphics(worksheet.parentWorkbook, graphics, flag, value);
-    worksheet.method_120((ViewMetrics) this);
+    worksheet.UpdateViewport((ViewMetrics) this);
   }
 
   internal override void RenderChart(IChart chart)
@@ -270,8 +270,8 @@ internal class GdiRenderer : ViewMetrics
     double maxWidth)
   {
     DoublePoint size = DoublePoint.Empty;
-    CellFormat cellFormat = format.method_27();
-    int rotation = (int) format.method_47();
+    CellFormat cellFormat = format.Font();
+    int rotation = (int) format.TextRotation();
     int runIndex = 0;
     int start = 0;
     int end = buffer.Length();

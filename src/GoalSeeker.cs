@@ -83,7 +83,7 @@ class GoalSeeker
 		this.tolerance = Math.Max(Math.Abs(goal) * 1E-08, 1E-07);
 		this.solver = solver;
 		this.worksheet = (Worksheet2)source.Worksheet;
-		this.context = this.worksheet.method_108();
+		this.context = this.worksheet.GetWorkbookSet();
 		// Snapshot of the calculation version; TryStep stops stepping once the context reports a
 		// different one.
 		this.calcVersion = this.CalcContext().NextVersion();
@@ -95,7 +95,7 @@ class GoalSeeker
 
 	internal void RequestRecalc()
 	{
-		if (!this.worksheet.method_158())
+		if (!this.worksheet.IsDisposed())
 		{
 			this.Target.CommitChange(CalcRequest.Values);
 		}
@@ -121,7 +121,7 @@ class GoalSeeker
 	private void SetTargetValue(double value)
 	{
 		int column = this.Target.Column;
-		this.Sheet().method_44(this.Target.Row, column, value, true);
+		this.Sheet().SetCellNumber(this.Target.Row, column, value, true);
 		this.targetValue = value;
 		this.Sheet().SetRowFlag(column, false);
 	}
@@ -216,7 +216,7 @@ class GoalSeeker
 		GoalSeeker obj = this;
 		lock (obj)
 		{
-			if (this.stopped || this.worksheet.method_158() || this.calcVersion != this.CalcContext().NextVersion())
+			if (this.stopped || this.worksheet.IsDisposed() || this.calcVersion != this.CalcContext().NextVersion())
 			{
 				flag = false;
 			}
@@ -225,9 +225,9 @@ class GoalSeeker
 		{
 			result = this.Next();
 		}
-		if (!result && this.CalcContext().class1279_0 == this)
+		if (!result && this.CalcContext().goalSeeker == this)
 		{
-			this.CalcContext().class1279_0 = null;
+			this.CalcContext().goalSeeker = null;
 		}
 		return result;
 	}

@@ -63,7 +63,7 @@ class GradientStopCollection : IEnumerable<IGradientStop>, IGradientStops
 		// Checking the first fill up front short-circuits the per-item scan.
 		return firstFill.FillType == FillFormat2.FillKind.Gradient && PropertyBag.GradientStopOps.AllFills(shape, inEffectRange, (e) => 
 			e.FillType == FillFormat2.FillKind.Gradient &&
-			ArrayUtil.smethod_20<FillFormat2.GradientStop>(firstFill.GradientStops, e.GradientStops));
+			ArrayUtil.ListsEqual<FillFormat2.GradientStop>(firstFill.GradientStops, e.GradientStops));
 	}
 
 	internal static void ThrowIfNotModifiable(IWorksheetItems shape, bool inEffectRange)

@@ -110,7 +110,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 		{
 			CheckDisposed();
 			ThrowIfNotModifiable();
-			return (float)stop.Color.method_7();
+			return (float)stop.Color.GetTransparency();
 		}
 		set
 		{
@@ -119,14 +119,14 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 			// The stop is read once and its colour is taken from that copy. The position is taken
 			// again from the current stop when the new stop is built.
 			var currentStop = stop;
-			stop = new FillFormat2.GradientStop(stop.Position, currentStop.Color.method_4(value));
+			stop = new FillFormat2.GradientStop(stop.Position, currentStop.Color.WithTransparency(value));
 		}
 	}
 
 	ColorValue IShapeLineFormat.GetColor()
 	{
 		ThrowIfNotModifiable();
-		return stop.Color.method_2();
+		return stop.Color.WithoutTransparency();
 	}
 
 	void IShapeLineFormat.SetColor(ColorValue color)
@@ -135,7 +135,7 @@ class GradientStopItem : IGradientStop, IShapeLineFormat
 		// The current stop is read once here, and its colour is the only part of it that is used,
 		// so the new colour is built on it.
 		var currentStop = stop;
-		stop = new FillFormat2.GradientStop(stop.Position, currentStop.Color.method_3(color));
+		stop = new FillFormat2.GradientStop(stop.Position, currentStop.Color.WithColor(color));
 	}
 
 	bool IShapeLineFormat.AllShareColor()

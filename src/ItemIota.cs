@@ -23,7 +23,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	{
 		// Groups with no set flags hash to fixed constants. This keeps the hash consistent with
 		// IsEquivalentTo, which treats those groups as equal to null.
-		return Hashing.Mix3((((this.fill != null) && (this.fill.GetMaskedFlags() != 0)) ? this.fill.GetHashCode() : 7), (((this.font != null) && (this.font.method_87() != 0)) ? this.font.GetHashCode() : 13), (((this.borders != null) && (this.borders.GetMaskedFlags() != 0)) ? this.borders.GetHashCode() : 0x11));
+		return Hashing.Mix3((((this.fill != null) && (this.fill.GetMaskedFlags() != 0)) ? this.fill.GetHashCode() : 7), (((this.font != null) && (this.font.GetOverrideBits() != 0)) ? this.font.GetHashCode() : 13), (((this.borders != null) && (this.borders.GetMaskedFlags() != 0)) ? this.borders.GetHashCode() : 0x11));
 	}
 
 	internal override void Reset()
@@ -43,7 +43,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	{
 		// A group counts only when it has at least one flag set. An object with no flags is the
 		// same as no override.
-		return ((((this.font != null) && (this.font.method_87() != 0)) || ((this.fill != null) && (this.fill.GetMaskedFlags() != 0))) || ((this.borders != null) && (this.borders.GetMaskedFlags() != 0)));
+		return ((((this.font != null) && (this.font.GetOverrideBits() != 0)) || ((this.fill != null) && (this.fill.GetMaskedFlags() != 0))) || ((this.borders != null) && (this.borders.GetMaskedFlags() != 0)));
 	}
 
 	private void ReadDxfElement(ElementReader reader)
@@ -53,7 +53,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			string elementName = reader.GetLocalName();
 			if (elementName == "font")
 			{
-				this.GetOrCreateFontObject().method_58(reader, false);
+				this.GetOrCreateFontObject().ReadFont(reader, false);
 			}
 			else if (elementName == "numFmt")
 			{
@@ -91,9 +91,9 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	private void WriteDxf(ElementWriter2 writer)
 	{
 		writer.WriteStartElement("dxf");
-		if (this.font != null && this.font.method_87() != 0)
+		if (this.font != null && this.font.GetOverrideBits() != 0)
 		{
-			this.font.method_60(writer, false, this.font.method_105());
+			this.font.WriteTo(writer, false, this.font.GetFlags());
 		}
 		if (this.fill != null && this.fill.GetMaskedFlags() != 0)
 		{
@@ -138,20 +138,20 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			CellFormat fontFormat = this.GetOrCreateFontObject();
 			if (hasStyle)
 			{
-				fontFormat.method_26(bold);
-				fontFormat.method_33(italic);
-				fontFormat.method_89(true);
-				fontFormat.method_92(true);
+				fontFormat.SetBold(bold);
+				fontFormat.SetItalic(italic);
+				fontFormat.SetBoldOverride(true);
+				fontFormat.SetItalicOverride(true);
 			}
 			if (hasStrikeout)
 			{
-				fontFormat.method_44(strikeout);
-				fontFormat.method_100(true);
+				fontFormat.SetStrikethrough(strikeout);
+				fontFormat.SetStrikeOverride(true);
 			}
 			if (hasUnderline)
 			{
-				fontFormat.method_52(underline);
-				fontFormat.method_102(true);
+				fontFormat.SetUnderlineStyle(underline);
+				fontFormat.SetUnderlineOverride(true);
 			}
 			if (colorIndex != -1)
 			{
@@ -162,8 +162,8 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 					colorIndex = 64;
 				}
 
-				fontFormat.method_39(ColorValue2.FromIndex(colorIndex));
-				fontFormat.method_94(true);
+				fontFormat.SetColor(ColorValue2.FromIndex(colorIndex));
+				fontFormat.SetColorOverride(true);
 			}
 		}
 		if ((flags & 268435456) != 0)
@@ -255,7 +255,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 		// bits are set. Each property that is present then clears its own exclusion bit.
 		uint flags = 2151677951u;
 		CellFormat fontFormat = this.GetFont();
-		bool hasFont = fontFormat != null && fontFormat.method_87() != 0;
+		bool hasFont = fontFormat != null && fontFormat.GetOverrideBits() != 0;
 		// The context starts empty and collects color data from font, fill and borders. The caller
 		// then writes that data as the extension block.
 		context = new CellFormat2.BorderSet.ApplyContext(null, 0);
@@ -326,14 +326,14 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 		{
 			writer.WritePadding(64);
 			// A height of -1 marks the height as unset.
-			writer.WriteInt32(fontFormat.method_95() ? fontFormat.method_30() : -1);
+			writer.WriteInt32(fontFormat.HasSizeOverride() ? fontFormat.GetSize() : -1);
 			int fontFlags = 0;
-			if (fontFormat.method_32())
+			if (fontFormat.IsItalic())
 			{
 				fontFlags = 2;
 			}
 
-			if (fontFormat.method_43())
+			if (fontFormat.IsStrikethrough())
 			{
 				fontFlags |= 128;
 			}
@@ -341,11 +341,11 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			writer.WriteInt32(fontFlags);
 			// The weight is written as 700 for bold, 400 otherwise, or -1 when the style is not
 			// set. ReadBinary reads 700 or more as bold.
-			writer.WriteUInt16(fontFormat.method_88() ? (fontFormat.method_25() ? 700 : 400) : -1);
+			writer.WriteUInt16(fontFormat.HasBoldOverride() ? (fontFormat.IsBold() ? 700 : 400) : -1);
 			writer.WriteShort(65535);
-			if (fontFormat.method_101())
+			if (fontFormat.HasUnderlineOverride())
 			{
-				fontFlags = (int)fontFormat.method_51();
+				fontFlags = (int)fontFormat.GetUnderlineStyle();
 			}
 			else
 			{
@@ -356,9 +356,9 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 
 			writer.WriteInt32(fontFlags);
 			int colorIndex = -1;
-			if (fontFormat.method_93())
+			if (fontFormat.HasColorOverride())
 			{
-				colorIndex = fontFormat.method_38().method_20(workbook, true);
+				colorIndex = fontFormat.GetColor().method_20(workbook, true);
 				// A color outside 8..63 is written as 32767, which ReadBinary then maps to 64.
 				if (colorIndex < 8 || colorIndex > 63)
 				{
@@ -369,25 +369,25 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			writer.WriteInt32(colorIndex);
 			writer.WritePadding(4);
 			uint excludeFlags = 4294967295u;
-			if (fontFormat.method_90())
+			if (fontFormat.HasStyleOverride())
 			{
 				excludeFlags &= 4294967292u;
 			}
 
-			if (fontFormat.method_101())
+			if (fontFormat.HasUnderlineOverride())
 			{
 				excludeFlags &= 4294967291u;
 			}
 
-			if (fontFormat.method_99())
+			if (fontFormat.HasStrikeOverride())
 			{
 				excludeFlags &= 4294967167u;
 			}
 
 			writer.WriteUInt32(excludeFlags);
 			writer.WriteInt32(1);
-			writer.WriteInt32(fontFormat.method_101() ? 0 : 1);
-			writer.WriteInt32(fontFormat.method_90() ? 0 : 1);
+			writer.WriteInt32(fontFormat.HasUnderlineOverride() ? 0 : 1);
+			writer.WriteInt32(fontFormat.HasStyleOverride() ? 0 : 1);
 			writer.WriteInt32(1);
 			writer.WritePadding(8);
 			writer.WriteUInt16(1);
@@ -480,7 +480,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	{
 		if (fontFormat == null)
 		{
-			fontFormat = this.Manager().method_54().TakeFor(this.font);
+			fontFormat = this.Manager().GetStyleCollection().TakeFor(this.font);
 		}
 		return fontFormat;
 	}
@@ -518,65 +518,65 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			int length = reader.ReadUInt16();
 			switch (recordType)
 			{
-				case CellFormat2.BorderEdge.const_0:
+				case CellFormat2.BorderEdge.SetFillForeground:
 				{
 					Fill2 target = this.GetOrCreateFill(ref fillFormat);
 					target.SetForeground(reader.ReadColor2());
 					target.SetForegroundFlag(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_1:
+				case CellFormat2.BorderEdge.SetFillBackground:
 				{
 					Fill2 target = this.GetOrCreateFill(ref fillFormat);
 					target.SetBackground(reader.ReadColor2());
 					target.SetBackgroundFlag(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_2:
+				case CellFormat2.BorderEdge.FillColor:
 				{
 					Fill2 target = this.GetOrCreateFill(ref fillFormat);
 					target.SetBackground(reader.ReadColorValue());
 					target.SetBackgroundFlag(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_3:
+				case CellFormat2.BorderEdge.PatternColor:
 				{
 					Fill2 target = this.GetOrCreateFill(ref fillFormat);
 					target.SetForeground(reader.ReadColorValue());
 					target.SetForegroundFlag(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_5:
+				case CellFormat2.BorderEdge.SetBorderTop:
 				{
 					this.ReadBorderEdge(reader, ref borderFormat, SpreadsheetGear.BordersIndex.EdgeTop);
 					borderFormat.SetTop(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_6:
+				case CellFormat2.BorderEdge.SetBorderBottom:
 				{
 					this.ReadBorderEdge(reader, ref borderFormat, SpreadsheetGear.BordersIndex.EdgeBottom);
 					borderFormat.SetBottom(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_7:
+				case CellFormat2.BorderEdge.SetBorderLeft:
 				{
 					this.ReadBorderEdge(reader, ref borderFormat, SpreadsheetGear.BordersIndex.EdgeLeft);
 					borderFormat.SetLeft(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_8:
+				case CellFormat2.BorderEdge.SetBorderRight:
 				{
 					this.ReadBorderEdge(reader, ref borderFormat, SpreadsheetGear.BordersIndex.EdgeRight);
 					borderFormat.SetRight(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_9:
+				case CellFormat2.BorderEdge.SetBorderDiagonal:
 				{
 					// This record is applied to whichever diagonal is already set, down before up.
 					// If neither is set, nothing is read.
 					if (borderFormat == null)
 					{
-						borderFormat = this.Manager().method_71().TakeFor(this.borders);
+						borderFormat = this.Manager().GetFontsState().TakeFor(this.borders);
 					}
 					if (borderFormat.HasDiagonalDown())
 					{
@@ -588,18 +588,18 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 					}
 					break;
 				}
-				case CellFormat2.BorderEdge.const_10:
+				case CellFormat2.BorderEdge.SetFontSize:
 				{
 					CellFormat target = this.GetOrCreateFont(ref fontFormat);
-					target.method_39(reader.ReadColorValue());
-					target.method_94(true);
+					target.SetColor(reader.ReadColorValue());
+					target.SetColorOverride(true);
 					break;
 				}
-				case CellFormat2.BorderEdge.const_11:
+				case CellFormat2.BorderEdge.SetFontScheme:
 				{
 					CellFormat target = this.GetOrCreateFont(ref fontFormat);
-					target.method_50((SpreadsheetGear.Themes.ThemeFont)reader.ReadByte());
-					target.method_94(true);
+					target.SetScheme((SpreadsheetGear.Themes.ThemeFont)reader.ReadByte());
+					target.SetColorOverride(true);
 					break;
 				}
 				default:
@@ -629,7 +629,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 		CellFormat2.BorderSet.ApplyContext context = null;
 		this.WriteBinary(writer, ref context);
 		// WriteBinary always replaces context with a new instance, so it is non-null here.
-		context.method_6(writer);
+		context.WriteGroupBody(writer);
 	}
 
 	internal void Touch()
@@ -641,7 +641,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	{
 		if (this.font == null)
 		{
-			this.font = new CellFormat(this.Owner2().GetManager().method_54(), CellFormat.Enum180.flag_29);
+			this.font = new CellFormat(this.Owner2().GetManager().GetStyleCollection(), CellFormat.FontFlags.DefaultFlag);
 		}
 		return this.font;
 	}
@@ -659,7 +659,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	{
 		if (this.borders == null)
 		{
-			this.borders = new CellBorders(this.Owner2().GetManager().method_71(), CellBorders.BorderFlags.uint_2);
+			this.borders = new CellBorders(this.Owner2().GetManager().GetFontsState(), CellBorders.BorderFlags.Dirty);
 		}
 		return this.borders;
 	}
@@ -668,7 +668,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 	{
 		// The flag sets must match first. The value comparisons run only where both sides have an
 		// object, so a null group on one side falls back to the flag check.
-		bool sameFlags = Fill2.HaveSameFlags(this.fill, other.fill) && CellFormat.smethod_0(this.font, other.font) && CellBorders.HaveSameFlags(this.borders, other.borders);
+		bool sameFlags = Fill2.HaveSameFlags(this.fill, other.fill) && CellFormat.HaveSameOverrideBits(this.font, other.font) && CellBorders.HaveSameFlags(this.borders, other.borders);
 		bool result;
 		if (sameFlags)
 		{
@@ -680,7 +680,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			{
 				result = false;
 			}
-			else if (this.font != null && other.font != null && !this.font.method_55(other.font))
+			else if (this.font != null && other.font != null && !this.font.EqualsFont(other.font))
 			{
 				result = false;
 			}

@@ -187,7 +187,7 @@ internal class LineFormat2
 
 	internal SpreadsheetGear.Color GetColor(ColorContext context)
 	{
-		return this.fill.PrimaryColor.ToColor(context);
+		return this.fill.PrimaryColor.Resolve(context);
 	}
 
 	internal void WriteProperties(PropertyBag.GradientStopOps properties)

@@ -32,7 +32,7 @@ internal class NumberFormat2 : IRunnable
         return base.GetHashCode();
     }
 
-    void IRunnable.imethod_0()
+    void IRunnable.Run()
     {
         interned = null;
     }
@@ -244,17 +244,17 @@ internal class NumberFormat2 : IRunnable
         {
             if ((sectionCount != 0 && sections[sectionCount - 1].IsTextKind()) || (sectionCount == 4 && (sections[3].IsEmptyKind() || sections[3].IsLiteralKind())))
             {
-                state.digits.SetText(context.method_79().method_15(value.method_12()));
+                state.digits.SetText(context.method_79().BooleanText(value.method_12()));
                 sections[sectionCount - 1].RenderText(book, ref state.digits, ref state, options);
             }
             else
             {
-                state.text.SetText(context.method_79().method_15(value.method_12()));
+                state.text.SetText(context.method_79().BooleanText(value.method_12()));
             }
         }
         else if (value.method_4())
         {
-            state.text.SetText(context.method_79().method_51(value.method_0()));
+            state.text.SetText(context.method_79().ErrorText(value.method_0()));
         }
         return true;
     }
@@ -473,7 +473,7 @@ internal class NumberFormat2 : IRunnable
                 if (result == null || !result.IsLoaded())
                 {
                     CharBuffer text = CharBuffer.Empty;
-                    book.method_79().method_38(ref text, id);
+                    book.method_79().GetBuiltInFormat(ref text, id);
                     if (text.Length() == 0)
                     {
                         int fallback = 0;
@@ -538,7 +538,7 @@ internal class NumberFormat2 : IRunnable
                                 fallback = 45 + (id - 79);
                                 break;
                         }
-                        book.method_79().method_38(ref text, fallback);
+                        book.method_79().GetBuiltInFormat(ref text, fallback);
                     }
                     FormulaCursor cursor = new FormulaCursor(book.method_79(), text);
                     NumberFormat2 parsed = new NumberFormat2(this, id);
@@ -651,7 +651,7 @@ internal class NumberFormat2 : IRunnable
         internal NumberFormat2 GetEntryIfBuiltin(int id)
         {
             NumberFormat2 result = null;
-            if (id >= 164 || book.method_79().method_37(id))
+            if (id >= 164 || book.method_79().IsBuiltInFormat(id))
             {
                 result = GetEntry(id);
             }
@@ -909,7 +909,7 @@ internal class NumberFormat2 : IRunnable
             if (required > entries.Length)
             {
                 NumberFormat2[] array = new NumberFormat2[Math.Max(entries.Length * 3 / 2, required)];
-                ArrayUtil.smethod_8(entries, array, entries.Length);
+                ArrayUtil.CopyElements(entries, array, entries.Length);
                 entries = array;
             }
         }
@@ -1011,8 +1011,8 @@ internal class NumberFormat2 : IRunnable
                 char[] newChars = new char[size];
                 if (repeatCount != 0)
                 {
-                    ArrayUtil.smethod_15(repeatPositions, newPositions, repeatCount);
-                    ArrayUtil.smethod_13(repeatChars, newChars, repeatCount);
+                    ArrayUtil.CopyInts(repeatPositions, newPositions, repeatCount);
+                    ArrayUtil.CopyChars(repeatChars, newChars, repeatCount);
                 }
                 repeatPositions = newPositions;
                 repeatChars = newChars;
@@ -1028,7 +1028,7 @@ internal class NumberFormat2 : IRunnable
                 int[] newPositions = new int[Math.Max(1, spacerCount * 2)];
                 if (spacerCount != 0)
                 {
-                    ArrayUtil.smethod_15(spacerPositions, newPositions, spacerCount);
+                    ArrayUtil.CopyInts(spacerPositions, newPositions, spacerCount);
                 }
                 spacerPositions = newPositions;
             }
@@ -1149,10 +1149,10 @@ internal class NumberFormat2 : IRunnable
             engine.Context.struct84_0.PushLevel();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.CurrentNode2();
             bool result = true;
-            if (sheet.method_30(row, column, value, true))
+            if (sheet.TryGetCellValue(row, column, value, true))
             {
                 RenderOptions options = GetRenderOptions(sheet, forDisplay);
-                result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.parentWorkbook, value, ref this, options, 10, showZero);
+                result = sheet.GetCellAt(row, column).NumberFormat().FormatNumber(sheet.parentWorkbook, value, ref this, options, 10, showZero);
                 if (spacerCount != 0)
                 {
                     if (spacerCount > 1)
@@ -1207,7 +1207,7 @@ internal class NumberFormat2 : IRunnable
             engine.Context.struct84_0.PushLevel();
             FormulaNodes.ResultSink value = engine.Context.struct84_0.CurrentNode2();
             value.SetNumber(number);
-            bool result = sheet.GetCellAt(row, column).method_29().FormatNumber(sheet.parentWorkbook, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
+            bool result = sheet.GetCellAt(row, column).NumberFormat().FormatNumber(sheet.parentWorkbook, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
             engine.Context.struct84_0.PopLevel();
             return result;
         }
@@ -3046,7 +3046,7 @@ internal class NumberFormat2 : IRunnable
             }
             if (book != null)
             {
-                state.SetColor(book.method_117(color - ColorIndex.Black));
+                state.SetColor(book.GetPaletteColor(color - ColorIndex.Black));
                 return;
             }
             state.SetHasColor(false);
@@ -3340,14 +3340,14 @@ internal class NumberFormat2 : IRunnable
                             }
                             hasDigitLiteral = true;
                         }
-                        if (context.method_79().method_5().Length >= 1 && current == context.method_79().method_5()[0] && (kind == SectionKind.None || kind == SectionKind.Number))
+                        if (context.method_79().CurrencySymbol().Length >= 1 && current == context.method_79().CurrencySymbol()[0] && (kind == SectionKind.None || kind == SectionKind.Number))
                         {
                             int matched = 1;
-                            while (matched < context.method_79().method_5().Length && cursor.PeekAt(matched) == context.method_79().method_5()[matched])
+                            while (matched < context.method_79().CurrencySymbol().Length && cursor.PeekAt(matched) == context.method_79().CurrencySymbol()[matched])
                             {
                                 matched++;
                             }
-                            if (matched == context.method_79().method_5().Length)
+                            if (matched == context.method_79().CurrencySymbol().Length)
                             {
                                 TryMarkNumberDate();
                                 output.Append((char)FormatToken.QuotedLiteral);
@@ -3654,7 +3654,7 @@ internal class NumberFormat2 : IRunnable
                                     closed = true;
                                     break;
                                 }
-                                if (matchesCurrency && (length >= context.method_79().method_5().Length || context.method_79().method_5()[length] != current))
+                                if (matchesCurrency && (length >= context.method_79().CurrencySymbol().Length || context.method_79().CurrencySymbol()[length] != current))
                                 {
                                     matchesCurrency = false;
                                 }
@@ -3666,7 +3666,7 @@ internal class NumberFormat2 : IRunnable
                                 return false;
                             }
                             output.SetCharAt(lengthSlot, (char)length);
-                            if (matchesCurrency && length == context.method_79().method_5().Length)
+                            if (matchesCurrency && length == context.method_79().CurrencySymbol().Length)
                             {
                                 currencyLiterals++;
                             }
@@ -3909,7 +3909,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.DigitSpace:
                         if (useThousands && placesLeft >= 3 && placesLeft % 3 == 0 && placesLeft < (int)integerDigits)
                         {
-                            output.Append(invariant ? ',' : context.method_79().method_11());
+                            output.Append(invariant ? ',' : context.method_79().ThousandsSeparator());
                         }
                         switch (token)
                         {
@@ -3926,11 +3926,11 @@ internal class NumberFormat2 : IRunnable
                         placesLeft--;
                         if (placesLeft == 0 && scale != 0)
                         {
-                            output.Append(invariant ? ',' : context.method_79().method_11(), (int)scale);
+                            output.Append(invariant ? ',' : context.method_79().ThousandsSeparator(), (int)scale);
                         }
                         break;
                     case FormatToken.DecimalPoint:
-                        output.Append(invariant ? '.' : context.method_79().method_7());
+                        output.Append(invariant ? '.' : context.method_79().DecimalSeparator());
                         if (HasDecimalOrTimeFlag())
                         {
                             output.Append('0', (int)tokens[i++]);
@@ -3948,7 +3948,7 @@ internal class NumberFormat2 : IRunnable
                         i += 2;
                         break;
                     case FormatToken.General:
-                        context.method_79().method_14(ref output);
+                        context.method_79().AppendGeneralFormat(ref output);
                         break;
                     case FormatToken.GeneralLower:
                         output.Append('g');
@@ -4091,7 +4091,7 @@ internal class NumberFormat2 : IRunnable
                         {
                             int length = (int)tokens[i++];
                             bool quoted = false;
-                            if (invariant || length != 1 || !context.method_79().method_20((char)tokens[i]))
+                            if (invariant || length != 1 || !context.method_79().IsCurrencyChar((char)tokens[i]))
                             {
                                 quoted = true;
                                 output.Append('"');

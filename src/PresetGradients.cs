@@ -336,12 +336,12 @@ internal static class PresetGradients
     {
         for (int index = 0; index < PresetGradients.allPresetStops.Length; ++index)
         {
-            if (ArrayUtil.smethod_21<FillFormat2.GradientStop>(PresetGradients.allPresetStops[index], stops, (first, second) =>
+            if (ArrayUtil.ListsEqualBy<FillFormat2.GradientStop>(PresetGradients.allPresetStops[index], stops, (first, second) =>
             {
                 // Positions are compared through GradientPosition rather than as raw floats, so
                 // small float differences in stored stops can still match; colours must be equal.
-                if (PropertyBag.GradientPosition.smethod_6(PropertyBag.GradientPosition.FromFloat(first.Position()), PropertyBag.GradientPosition.FromFloat(second.Position())))
-                    return first.Color().Equals(second.Color());
+                if (PropertyBag.GradientPosition.AreEqual(PropertyBag.GradientPosition.FromFloat(first.Position), PropertyBag.GradientPosition.FromFloat(second.Position)))
+                    return first.Color.Equals(second.Color);
                 return false;
             }))
                 return (PresetGradientType) index;

@@ -1574,7 +1574,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // currentColumn, and never past the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesWide != 0 ? 
                     printRange.LastColumn() : 
-                    Math.Min (GetSheetInternal ().GetVPageBreaks ().method_11 (currentColumn, 16384) - 1, printRange.LastColumn());
+                    Math.Min (GetSheetInternal ().GetVPageBreaks ().FindBreakAfter (currentColumn, 16384) - 1, printRange.LastColumn());
             }
         }
 
@@ -1594,7 +1594,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesTall != 0 ? 
                     printRange.Bottom() : 
-                    Math.Min (GetSheetInternal ().GetHPageBreaks ().method_11 (currentRow, 1048576) - 1, printRange.Bottom());
+                    Math.Min (GetSheetInternal ().GetHPageBreaks ().FindBreakAfter (currentRow, 1048576) - 1, printRange.Bottom());
             }
         }
 

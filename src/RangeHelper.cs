@@ -204,6 +204,14 @@ internal class RangeHelper : ColorPalette
         return (object)((FormulaNodes.CellReference3)name).Scope() == worksheet;
     }
 
+    /// <summary>
+    /// The name of the worksheet of range: the key the sort history keeps a sheet's sort under.
+    /// </summary>
+    internal static string GetSheetName(SpreadsheetGear.IRange range)
+    {
+        return range.Worksheet.Name;
+    }
+
     internal static string GetA1Address(SpreadsheetGear.IRange range)
     {
         return range.GetAddress(false, false, SpreadsheetGear.ReferenceStyle.A1, false, null);

@@ -378,6 +378,22 @@ internal struct RangeMap
 		}
 	}
 
+	/// <summary>
+	/// The indexer's getter.
+	/// </summary>
+	internal CellFormat2 method_1(int index)
+	{
+		return this[index];
+	}
+
+	/// <summary>
+	/// The indexer's setter.
+	/// </summary>
+	internal void method_2(int index, CellFormat2 value)
+	{
+		this[index] = value;
+	}
+
 	[SpecialName]
 	internal int Count()
 	{
@@ -1360,11 +1376,11 @@ internal struct RangeMap
 		{
 			Span[] array = new Span[Math.Max(count + extra, Math.Min(count * 3 / 2, MaxIndex() + 1))];
 			int growth = array.Length - spans.Length;
-			ArrayUtil.smethod_8(spans, array, gapStart);
+			ArrayUtil.CopyElements(spans, array, gapStart);
 			int tail = count - gapStart;
 			if (tail != 0)
 			{
-				ArrayUtil.smethod_9(spans, gapStart + gapLength, array, array.Length - tail, tail);
+				ArrayUtil.CopyElementsAt(spans, gapStart + gapLength, array, array.Length - tail, tail);
 			}
 			spans = array;
 			gapLength += growth;

@@ -661,10 +661,10 @@ internal struct RangeMap2
         this.segments = new RangeMap2.Segment[source.SegmentCount()];
         this.count = (this.gapStart = this.segments.Length);
         this.gapSize = 0;
-        ArrayUtil.smethod_8(source.segments, this.segments, source.gapStart);
+        ArrayUtil.CopyElements(source.segments, this.segments, source.gapStart);
         if (this.count > source.gapStart)
         {
-            ArrayUtil.smethod_9(source.segments, (source.gapStart + source.gapSize), this.segments, source.gapStart, (this.count - source.gapStart));
+            ArrayUtil.CopyElementsAt(source.segments, (source.gapStart + source.gapSize), this.segments, source.gapStart, (this.count - source.gapStart));
         }
         if (this.SegmentCount() != 0)
         {
@@ -1504,11 +1504,11 @@ internal struct RangeMap2
         {
             RangeMap2.Segment[] grown = new RangeMap2.Segment[System.Math.Max((this.count + extra), System.Math.Min(((this.count * 3) / 2), (this.GetLimit() + 1)))];
             int added = (grown.Length - this.segments.Length);
-            ArrayUtil.smethod_8(this.segments, grown, this.gapStart);
+            ArrayUtil.CopyElements(this.segments, grown, this.gapStart);
             int tail = (this.count - this.gapStart);
             if ((tail != 0))
             {
-                ArrayUtil.smethod_9(this.segments, (this.gapStart + this.gapSize), grown, (grown.Length - tail), tail);
+                ArrayUtil.CopyElementsAt(this.segments, (this.gapStart + this.gapSize), grown, (grown.Length - tail), tail);
             }
             this.segments = grown;
             this.gapSize += added;
@@ -1675,12 +1675,12 @@ internal struct RangeMap2
                 if ((index < this.gapStart))
                 {
                     int moved = (this.gapStart - index);
-                    ArrayUtil.smethod_9(this.segments, index, this.segments, (index + this.gapSize), moved);
+                    ArrayUtil.CopyElementsAt(this.segments, index, this.segments, (index + this.gapSize), moved);
                 }
                 else
                 {
                     int moved = (index - this.gapStart);
-                    ArrayUtil.smethod_9(this.segments, (this.gapStart + this.gapSize), this.segments, this.gapStart, moved);
+                    ArrayUtil.CopyElementsAt(this.segments, (this.gapStart + this.gapSize), this.segments, this.gapStart, moved);
                 }
             }
             this.gapStart = index;

@@ -146,6 +146,15 @@ internal sealed class RangeSet
         Add(range);
     }
 
+    /// <summary>
+    /// Makes the set the areas of the range.
+    /// </summary>
+    internal void SetArea(Worksheet2.CellArea area)
+    {
+        count = 0;
+        Add(area);
+    }
+
     internal void CopyFrom(RangeSet other)
     {
         if (other == this)

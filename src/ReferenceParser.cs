@@ -328,7 +328,7 @@ internal struct ReferenceParser
             result = workbook.owningSet.calcEngine.Context.struct84_0.get_Context();
             if (result == null)
             {
-                result = workbook.method_102(false);
+                result = workbook.GetThisSheetEntry(false);
                 workbook.owningSet.calcEngine.struct89_0.method_1(result);
             }
 

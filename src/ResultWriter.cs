@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 				break;
 
 			case ArgumentKind.Name2:
-				struct98_0.method_53(ref source.struct98_0);
+				struct98_0.Assign(ref source.struct98_0);
 				break;
 
 			case ArgumentKind.Boolean:
@@ -84,7 +84,7 @@ internal partial class FormulaNodes
 				if (struct96_0 == null || count > struct96_0.Length)
 					struct96_0 = new CellRange[count];
 
-				ArrayUtil.smethod_8(source.struct96_0, struct96_0, count);
+				ArrayUtil.CopyElements(source.struct96_0, struct96_0, count);
 				sheet = source.sheet;
 				break;
 
@@ -270,7 +270,7 @@ internal partial class FormulaNodes
 			if (GetKind() == ArgumentKind.SheetArea)
 			{
 				LoadBounds(ref state);
-				worksheet.method_176(ref state, function, kind, flag);
+				worksheet.ApplyToRange(ref state, function, kind, flag);
 				return;
 			}
 
@@ -280,7 +280,7 @@ internal partial class FormulaNodes
 				state.ArgumentCount = struct96_0[i].FirstColumn();
 				state.RowEnd = struct96_0[i].Bottom();
 				state.ColumnEnd = struct96_0[i].LastColumn();
-				worksheet.method_176(ref state, function, kind, flag);
+				worksheet.ApplyToRange(ref state, function, kind, flag);
 				// Processing stops at the first area that raises an error, so later areas are not
 				// aggregated.
 				if (state.HasError())

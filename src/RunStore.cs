@@ -989,7 +989,7 @@ internal partial class RunStore : IArraySearch
                     {
                         int index = this.struct16_1.items[cursor.Index + j].GetNodeIndex();
                         int end = System.Math.Min(lastRow, bounds[index].int_8);
-                        if (bounds[index].method_37().vmethod_9())
+                        if (bounds[index].method_37().IsMultiCell())
                         {
                             if (end > bounds[index].int_9)
                             {

@@ -264,7 +264,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 			WorkbookContext workbookContext = context.Metrics().Context();
 			// The calculation setting is saved and restored around the rebuild, because
 			// enumerating shapes and charts may change it.
-			SpreadsheetGear.Calculation calculation = workbookContext.GetCalculation();
+			SpreadsheetGear.Calculation calculation = workbookContext.SuspendBackgroundMode();
 
 			this.Attach(context);
 			this.CompleteFrom(context, false);
@@ -329,7 +329,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 				this.GetHost().ClearChartFlags(BorderFlag.All);
 			}
 			this.DetachFrom(context, false);
-			workbookContext.SetCalculation(calculation);
+			workbookContext.SetBackgroundMode(calculation);
 		}
 
 		internal void ClearItems(RenderContext context, bool render)
@@ -735,7 +735,7 @@ internal abstract class ShapeBase : UIElement.ElementBase
 		ViewMetrics metrics = this.GetContainer().GetHostLayer();
 		if (metrics == null)
 		{
-			metrics = this.GetShapeImpl().Worksheet.GetViewMetrics();
+			metrics = this.GetShapeImpl().Worksheet.GetViewport();
 		}
 		return metrics;
 	}

@@ -35,13 +35,13 @@ internal class SharedStringTable
 			else
 			{
 				CharBuffer.TextRun[] rPrs;
-				this.Context.method_54().method_26(this.State.Reader, ref this.buffer, out rPrs);
+				this.Context.GetStyleCollection().ReadRichText(this.State.Reader, ref this.buffer, out rPrs);
 				// The index array doubles when full, since uniqueCount only sets a starting size
 				// of at most 7.
 				if (this.Count == this.State.Indices.Length)
 				{
 					int[] destinationArray = new int[System.Math.Max(this.State.Indices.Length * 2, this.Count + 1)];
-					ArrayUtil.smethod_15(this.State.Indices, destinationArray, this.Count);
+					ArrayUtil.CopyInts(this.State.Indices, destinationArray, this.Count);
 					this.State.Indices = destinationArray;
 				}
 				// If the returned index differs from the free slot taken before the call, the text
@@ -137,7 +137,7 @@ internal class SharedStringTable
 	/// </summary>
 	internal int ImportIndex(Workbook2 A_0, Workbook2 A_1, int A_2)
 	{
-		SharedStringTable table = A_1.method_65();
+		SharedStringTable table = A_1.GetVbaReaderState();
 		if (this != table)
 		{
 			return this.FindOrInsertSlot(A_0, A_1, ref table.GetSlots()[A_2], table, A_2);
@@ -211,7 +211,7 @@ internal class SharedStringTable
 	private Worksheet2.RefBounds[] CreateSlots(int A_0)
 	{
 		Worksheet2.RefBounds[] array = new Worksheet2.RefBounds[A_0];
-		ArrayUtil.smethod_8(this.slots, array, this.slots.Length);
+		ArrayUtil.CopyElements(this.slots, array, this.slots.Length);
 		for (int i = this.slots.Length; i < array.Length; i++)
 		{
 			array[i].int_0 = i + 1;
@@ -248,7 +248,7 @@ internal class SharedStringTable
 		{
 			// Runs from the source workbook are converted through the destination workbook before
 			// being stored.
-			array = A_0.method_54().method_22(array, A_1, false);
+			array = A_0.GetStyleCollection().CloneRuns(array, A_1, false);
 		}
 		this.slots[slot].method_37(this, slot, ref A_2, A_3, array, this.buckets[num2]);
 		this.buckets[num2] = slot;
@@ -397,7 +397,7 @@ internal class SharedStringTable
 			if (this.slots[i].uint_0 != 0u)
 			{
 				this.slots[i].method_25(this, ref @class.struct98_2);
-				class_.method_54().method_27(A_0, "si", ref @class.struct98_2, this.slots[i].method_34(this, i));
+				class_.GetStyleCollection().WriteRichTextRuns(A_0, "si", ref @class.struct98_2, this.slots[i].method_34(this, i));
 			}
 		}
 		// Only slots whose usage count is non-zero are written, in slot order, so written

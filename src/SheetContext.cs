@@ -446,6 +446,14 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         return this.hasRowSplit;
     }
 
+    /// <summary>
+    /// True when the window is split neither way, so it shows a single pane.
+    /// </summary>
+    internal bool IsSinglePane()
+    {
+        return !this.HasColumnSplit() && !this.HasRowSplit();
+    }
+
     internal IWorksheet ActiveWorksheet()
     {
         return this.GetSheetInfo().GetWorksheet();

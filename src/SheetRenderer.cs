@@ -276,7 +276,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
       this.RenderCellFills(state);
       this.borderRenderer.BuildBorderGrid(state);
       // The cell pass completes while calculation is still suspended, before it is restored.
-      state.GetSheet().CompleteCellPass();
+      state.GetSheet().ClearFormatCache();
       this.RestoreCalculation(calculation);
       // Clears the Top flag after the pass, so a later prepare skips the fill work unless the flag
       // is set again.
@@ -339,7 +339,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
         Color cellColor = ColorPalette.GetInteriorColor(interior);
         Color secondaryColor = ColorPalette.GetPatternColor(interior);
         bool bkgrdColorIsActive = false;
-        sheet.ApplyConditionalFill(cell.Row, cell.Column, ref pattern, ref cellColor, ref secondaryColor, ref bkgrdColorIsActive);
+        sheet.SetCellPattern(cell.Row, cell.Column, ref pattern, ref cellColor, ref secondaryColor, ref bkgrdColorIsActive);
         if (bkgrdColorIsActive) {
           state.SetPrintSuppressed(true);
         }
@@ -453,11 +453,11 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
   private void RestoreCalculation(Calculation calculation)
   {
     WorkbookContext workbookContext = (WorkbookContext)this.GetWorkbookSet();
-    workbookContext.RestoreCalculation(calculation);
+    workbookContext.SetBackgroundMode(calculation);
     // Bumps the calc id only under background calculation with pending work and a conditional
     // background colour seen, so fills that depend on values refresh once calculation finishes.
     if (workbookContext.BackgroundCalculation && this.renderState.IsPrintSuppressed()) {
-      CalcEngine engine = workbookContext.Engine;
+      CalcEngine engine = workbookContext.calcEngine;
       if (engine.HasPendingWork()) {
         engine.IncrementCalcId();
       }
@@ -467,7 +467,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
   private Calculation BeginCalculationSuspend()
   {
     Calculation calculationState;
-    calculationState = ((WorkbookContext)this.GetWorkbookSet()).SuspendCalculation();
+    calculationState = ((WorkbookContext)this.GetWorkbookSet()).SuspendBackgroundMode();
     return calculationState;
   }
 

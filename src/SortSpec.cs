@@ -132,8 +132,8 @@ internal class SortSpec
 
     internal void LoadRange(IRange source)
     {
-        range = RangeHelper.smethod_58(source);
-        sheetName = RangeHelper.smethod_57(source);
+        range = RangeHelper.ToCellRect(source);
+        sheetName = RangeHelper.GetSheetName(source);
     }
 
     private int NextFreeKey()

@@ -209,7 +209,7 @@ internal abstract class SortNodeBase : ExplorerNode
             // every other case starts from a fresh spec with one key.
             if (IsSheetProtected() && GetVisibleRange().AreaCount == 1)
             {
-                string name = RangeHelper.smethod_57(GetVisibleRange());
+                string name = RangeHelper.GetSheetName(GetVisibleRange());
                 sortSpec = GetSortCache().FindSortByName(name);
                 // When nothing is remembered under this name, a one-key spec is built and filled
                 // from the range. The early return leaves the remembered spec untouched when one

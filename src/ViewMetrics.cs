@@ -226,7 +226,7 @@ internal abstract class ViewMetrics
         internal void Attach(Worksheet2 worksheet, bool wide, int zoomPercent)
         {
             ApplyWorkbook(worksheet.GetParentWorkbook(), wide, zoomPercent);
-            worksheet.method_120(this);
+            worksheet.UpdateViewport(this);
         }
 
         internal virtual void Reset()
@@ -279,7 +279,7 @@ internal abstract class ViewMetrics
 
         internal virtual void RenderCellCore(RunStore store, ref RunStore.RunCursor cursor, CellFormat2 format, FormulaNodes.ResultSink result, int maxWidth, out double width, out double height, bool flag)
         {
-            var cellFormat = format.method_27();
+            var cellFormat = format.Font();
             var size = DoublePoint.Empty;
             var worksheet = store.calculator;
             var workbook = worksheet.GetParentWorkbook();
@@ -288,7 +288,7 @@ internal abstract class ViewMetrics
             // one.
             workbookContext.renderState.text.SetLength(0);
             CharBuffer.TextRun[] runs = null;
-            var rotation = format.method_47();
+            var rotation = format.TextRotation();
             store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, cursor.Position, result, flag);
             if (!result.method_3())
             {
@@ -302,13 +302,13 @@ internal abstract class ViewMetrics
                     options |= NumberFormat2.RenderOptions.NegativeSection;
                 else
                     options |= NumberFormat2.RenderOptions.PositiveSection;
-                format.method_29().FormatNumber(workbook, result, ref workbookContext.renderState, options, 10, worksheet.method_106().DisplayZeros);
+                format.NumberFormat().FormatNumber(workbook, result, ref workbookContext.renderState, options, 10, worksheet.GetWindowInfo().DisplayZeros);
                 if (result.method_9())
                 {
                     runs = store.struct18_0.Items[cursor.SegmentIndex].GetTextRuns(store, cursor.Position);
                     // Rich-text runs are used only while the buffer still matches the result text;
                     // otherwise the plain string is measured.
-                    if (runs != null && !workbookContext.renderState.text.method_72(ref result.struct98_0))
+                    if (runs != null && !workbookContext.renderState.text.Equals(ref result.struct98_0))
                         runs = null;
                 }
             }

@@ -16,7 +16,7 @@ internal abstract class WindowInfo
 	{
 		if (notifier != null)
 		{
-			WindowInfo factory = notifier.GetDrawingFactory();
+			WindowInfo factory = notifier.GetWindowInfo();
 			if (factory != null)
 			{
 				return factory;

@@ -369,7 +369,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	SpreadsheetGear.Themes.ITheme IWorkbook.Theme => theme;
 
-	internal PathSplitter GetWorkbookSetState()
+	internal PathSplitter method_30()
 	{
 		return location;
 	}
@@ -674,7 +674,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		}
 		if (defaultCellFormat == null)
 		{
-			CellFormat2 cellFormat = GetNamesCollection().CreateValue();
+			CellFormat2 cellFormat = method_70().CreateValue();
 			cellFormat.ResetToDefault();
 			SetChartsSubstream(cellFormat);
 		}
@@ -845,7 +845,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		return this.dxfs;
 	}
 
-	internal CellFormat2.ItemThetaRecord GetNamesCollection()
+	internal CellFormat2.ItemThetaRecord method_70()
 	{
 		return this.cellFormats;
 	}
@@ -855,7 +855,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		return this.borders;
 	}
 
-	internal Fill2.FillFactory GetFillsState()
+	internal Fill2.FillFactory method_72()
 	{
 		return this.fills;
 	}
@@ -864,7 +864,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		Worksheet2 sheet = CreateSheet(index, SheetType.Worksheet);
 		sheet.MarkDirty();
-		GetCalcEngine().chain1.method_66(true);
+		GetCalcEngine().chain1.Refresh(true);
 		return sheet;
 	}
 
@@ -1316,7 +1316,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.worksheets.Invalidate();
 	}
 
-	internal FormulaNodes.ExternalLink FindWorksheetByRange(FormulaCursor cursor, bool includeAll)
+	internal FormulaNodes.ExternalLink method_101(FormulaCursor cursor, bool includeAll)
 	{
 		NameScope scope = this.owningSet.calcEngine.Context.struct84_0.get_Parent();
 		Workbook2 workbook = null;
@@ -2082,7 +2082,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 							checksum = reader.ComputeChecksum(checksum);
 							xfCount++;
 						}
-						GetNamesCollection().ReadCell(reader);
+						method_70().ReadCell(reader);
 					}
 					break;
 				case 235:
@@ -2691,7 +2691,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			else
 				style.method_35(registry);
 		}
-		this.GetNamesCollection().ForEachValue(format => format.RegisterStyle(registry));
+		this.method_70().ForEachValue(format => format.RegisterStyle(registry));
 		this.GetBordersState().ForEachValue(dxf => dxf.CollectInto(registry.Items735));
 		this.GetStyleCollection().ForEachValue(font =>
 		{

@@ -113,6 +113,10 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     /// Set once a Workbook Designer is loaded from saved designer data (FactoryImpl.LoadDesignerFromBase64).
     /// </summary>
     internal static bool IsDesignerMode;
+    /// <summary>
+    /// The text the evaluation notice (TrialDialog) shows. No text is set for it anywhere in the code.
+    /// </summary>
+    internal static string EvaluationMessage { get; set; }
     private int sheetsInNewWorkbook;
     private string startupPath;
     private int updateDepth;

@@ -246,7 +246,7 @@ internal class WorkbookOptionsPanel : OptionsPanelBase
 		IApplicationWindow window = GetContext().GetWorkbookState().GetWindow(workbook);
 		if (window != null)
 		{
-			SpreadsheetGear.IWorkbookWindowInfo result = window.GetWindowInfo();
+			SpreadsheetGear.IWorkbookWindowInfo result = window.ActiveWorkbookWindowInfo;
 			if (result != GetWindowInfo())
 			{
 				return result;

@@ -680,7 +680,7 @@ internal partial class Worksheet2
 									writer.WriteShort(bounds.FirstColumn());
 									// Only the top-left cell of an array or table writes the Array
 									// or Table record; the other cells hold just the reference.
-									if (formulaCursor.method_55() == bounds.Top && formulaCursor.method_58() == bounds.FirstColumn)
+									if (formulaCursor.method_55() == bounds.Top() && formulaCursor.method_58() == bounds.FirstColumn())
 									{
 										writer.FinishRecord();
 										if (isRange)
@@ -748,8 +748,8 @@ internal partial class Worksheet2
 											writer.WriteShort(options);
 											if (!rangeNode.startInvalid)
 											{
-												writer.WriteShort(corner.Row);
-												writer.WriteShort(corner.Column);
+												writer.WriteShort(corner.Row());
+												writer.WriteShort(corner.Column());
 											}
 											else
 											{
@@ -760,8 +760,8 @@ internal partial class Worksheet2
 											corner = rangeNode.GetBottomRight();
 											if (!rangeNode.endInvalid)
 											{
-												writer.WriteShort(corner.Row);
-												writer.WriteShort(corner.Column);
+												writer.WriteShort(corner.Row());
+												writer.WriteShort(corner.Column());
 											}
 											else
 											{

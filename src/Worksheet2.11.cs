@@ -665,7 +665,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         ArrayUtil.CopyElements(struct10_0, columns, struct10_0.Length);
         for (int i = struct10_0.Length; i < columns.Length; i++)
         {
-            columns[i].Initialize(parentWorkbook.GetNamesCollection(), null, 1048575);
+            columns[i].Initialize(parentWorkbook.method_70(), null, 1048575);
         }
         struct10_0 = columns;
     }
@@ -1071,7 +1071,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
         internal bool IsShapeFiltered(DrawingTypes.ShapeImpl A_0)
         {
-            FilterColumn column = method_10(A_0.GetAnchor().FirstColumn());
+            FilterColumn column = GetColumn(A_0.GetAnchor().FirstColumn());
             return column != null && column.method_0(A_0);
         }
 

@@ -974,7 +974,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // The style call may rewrite Number in place. A zero result resets the kind byte to 0,
             // so a zero is never kept under the Thin kind.
-            GetSheet(context).GetCellStyleOrDefault(index, GetBlockLength(context)).method_21(ref Number);
+            GetSheet(context).GetCellStyleOrDefault(index, GetBlockLength(context)).FormatDouble(ref Number);
             if (Number == 0)
             {
                 Extra = 0;

@@ -259,7 +259,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// The header fields are written in record layout order. Each rule's records then
 				// follow.
 				writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DVal);
-				writer.WriteShort((ushort)enum134_0);
+				writer.WriteShort((ushort)flags);
 				writer.WriteInt32(anchorRow);
 				writer.WriteInt32(anchorCol);
 				writer.WriteInt32(objectId);
@@ -534,24 +534,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
-			internal  bool HasRanges()
+			internal  bool IsValid()
 			{
 				return !Ranges.IsEmpty();
 			}
 
-			internal  void ResetExtraFlags()
+			internal  void Reset()
 			{
 				// Only CacheStamp is cleared; Flags are untouched.
 				CacheStamp = 0;
 			}
 
-			internal  void SetRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			internal  void AddArea(int firstRow, int firstColumn, int lastRow, int lastColumn)
 			{
 				Ranges.Add(firstColumn, firstRow, lastColumn, lastRow);
 				RefreshPromptShape();
 			}
 
-			internal  void AddRanges(CellArea area)
+			internal  void AddArea(CellArea area)
 			{
 				Ranges.Add(area);
 				RefreshPromptShape();
@@ -579,13 +579,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 			}
 
-			internal  void OffsetRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			internal  void Move(int firstRow, int firstColumn, int lastRow, int lastColumn)
 			{
 				Ranges.Subtract(firstColumn, firstRow, lastColumn, lastRow);
 				RefreshPromptShape();
 			}
 
-			internal  void SetRanges(RangeSet ranges)
+			internal  void ApplyRange(RangeSet ranges)
 			{
 				Ranges.Subtract(ranges);
 				RefreshPromptShape();
@@ -671,19 +671,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return copy;
 			}
 
-			internal  void ShiftRanges(DataValidation source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
+			internal  void CopyRange(DataValidation source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 			{
 				Ranges.CopyArea(source.Ranges, sourceFirstColumn, sourceFirstRow, sourceLastColumn, sourceLastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
 				RefreshPromptShape();
 			}
 
-			internal  void TransformRanges(int value0, int value1, int value2, int value3, int value4, int value5)
+			internal  void Offset(int value0, int value1, int value2, int value3, int value4, int value5)
 			{
 				Ranges = Ranges.Offset(value0, value1, value2, value3, value4, value5);
 				RefreshPromptShape();
 			}
 
-			internal  bool IsSameAs(DataValidation other)
+			internal  bool IsEquivalentTo(DataValidation other)
 			{
 				// Formulas are compared by reference, and ranges are ignored.
 				return Flags == other.Flags && Formula12.GetNode() == other.Formula12.GetNode() && Formula22.GetNode() == other.Formula22.GetNode() && Prompt.Equals(other.Prompt) && PromptTitle.Equals(other.PromptTitle) && ErrorMessage2.Equals(other.ErrorMessage2) && ErrorTitle2.Equals(other.ErrorTitle2);
@@ -699,7 +699,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return Formula22.GetNode() == formula2;
 			}
 
-			internal  void SplitByFormula(FormulaNodes.NodeVisitor visitor, ref RangeSet coveredRanges)
+			internal  void Recalculate(FormulaNodes.NodeVisitor visitor, ref RangeSet coveredRanges)
 			{
 				FormulaNodes.FormulaNode first;
 				FormulaNodes.FormulaNode second;
@@ -766,7 +766,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									copy.Formula22.Assign(engine, newSecond);
 									// The run is carved out of this rule and given to a clone that
 									// carries the run's own resolved formulas.
-									this.OffsetRange(row, column, row + visitor.RowCount - 1, column);
+									this.Move(row, column, row + visitor.RowCount - 1, column);
 									validations.SetItemSpan(copy, row, column, visitor.RowCount);
 								}
 								// visitor.int_0 is the length of the run just resolved; it must be
@@ -894,13 +894,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 										case SpreadsheetGear.ValidationType.Time:
 											{
 												CharBuffer timeText;
-												Owner.FormatNumericCell(Owner.parentWorkbook.method_55().method_0(19), number, out timeText);
+												Owner.FormatNumericCell(Owner.parentWorkbook.GetFontCollectionState().GetEntry(19), number, out timeText);
 												return timeText.ToString();
 											}
 										case SpreadsheetGear.ValidationType.Date:
 											{
 												CharBuffer dateText;
-												Owner.FormatNumericCell(Owner.parentWorkbook.method_55().method_0(14), number, out dateText);
+												Owner.FormatNumericCell(Owner.parentWorkbook.GetFontCollectionState().GetEntry(14), number, out dateText);
 												return dateText.ToString();
 											}
 									}
@@ -942,7 +942,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return "";
 			}
 
-			internal  void ShiftRangesBy(int value0, int value1, int value2, int value3, int value4, int value5)
+			internal  void Adjust(int value0, int value1, int value2, int value3, int value4, int value5)
 			{
 				Ranges = Ranges.Move(value0, value1, value2, value3, value4, value5);
 				RefreshPromptShape();
@@ -964,12 +964,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return true;
 			}
 
-			internal  bool HasRangeAt(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			internal  bool Intersects(int firstRow, int firstColumn, int lastRow, int lastColumn)
 			{
 				return Ranges.Intersects(firstColumn, firstRow, lastColumn, lastRow);
 			}
 
-			internal  bool IntersectsAny(CellArea area)
+			internal  bool Intersects(CellArea area)
 			{
 				return Ranges.Intersects(area);
 			}
@@ -979,7 +979,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return Ranges.Intersects(range);
 			}
 
-			internal  bool HasRangesIn(CellArea area)
+			internal  bool AllowsEdit(CellArea area)
 			{
 				return Ranges.IsWithin(area);
 			}

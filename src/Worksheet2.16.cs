@@ -201,7 +201,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			/// </summary>
 			internal void AddCopyTo(CellArea area, ref List<DataValidation> list)
 			{
-				if (IntersectsAny(area))
+				if (Intersects(area))
 				{
 					DataValidation copy = Clone();
 					copy.Ranges.Add(area);
@@ -670,7 +670,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 			}
 
-			internal void Reset9()
+			internal void Release()
 			{
 				RebindFormulas();
 			}
@@ -847,20 +847,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// </summary>
 		internal Worksheet2 GetSheet(FormulaCursor name)
 		{
-			name.CopyRangeTo(ref lookupKey.struct98_0);
+			name.CopyRangeTo(ref lookupKey.sheetName);
 			return this[lookupKey];
 		}
 
 		internal Worksheet2 GetSheet(CharBuffer name)
 		{
-			lookupKey.struct98_0.method_53(ref name);
+			lookupKey.sheetName.method_53(ref name);
 			return this[lookupKey];
 		}
 
 		internal WorksheetCollection(Workbook2 workbook) : base(3)
 		{
 			lookupKey = new Worksheet2(workbook.owningSet);
-			lookupKey.struct98_0 = CharBuffer.Empty;
+			lookupKey.sheetName = CharBuffer.Empty;
 		}
 	}
 
@@ -1082,13 +1082,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal sealed partial class ConditionalFormatList : SpreadsheetGear.IHPageBreaks, SpreadsheetGear.IVPageBreaks
 	{
-		private PageBreak2[] breaks;
+		private PageBreak2[] class663_1;
 
-		private int count;
+		private int int_0;
 
-		private bool isVertical;
+		private bool bool_0;
 
-		private Worksheet2 worksheet;
+		private Worksheet2 class723_0;
 
 		SpreadsheetGear.IHPageBreak SpreadsheetGear.IHPageBreaks.this[int index]
 		{
@@ -1126,29 +1126,29 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			return pageBreak;
 		}
 
-		public int Count => count;
+		public int Count => int_0;
 
 		internal ConditionalFormatList(Worksheet2 worksheet, bool isVertical)
 		{
-			this.worksheet = worksheet;
-			this.isVertical = isVertical;
-			breaks = emptyBreaks;
+			this.class723_0 = worksheet;
+			this.bool_0 = isVertical;
+			class663_1 = emptyBreaks;
 		}
 
 		internal PageBreak2 GetBreak(int index)
 		{
 			// The array can be larger than count, so the index is checked against count and not
 			// against the array length.
-			if (index < 0 || index >= count)
+			if (index < 0 || index >= int_0)
 			{
 				throw new IndexOutOfRangeException();
 			}
-			return breaks[index];
+			return class663_1[index];
 		}
 
 		internal PageBreak2 GetOrAddBreak(SpreadsheetGear.IRange range)
 		{
-			if (!isVertical)
+			if (!bool_0)
 			{
 				return AddBreak(range.Row, 0, 16383);
 			}

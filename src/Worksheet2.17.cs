@@ -651,7 +651,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// Any failure to evaluate the defined name yields "" rather than an exception.
 				try
 				{
-					SpreadsheetGear.IRange range = class723_0.EvaluateRange(class723_0.GetNameConstants().PrintAreaName);
+					SpreadsheetGear.IRange range = class723_0.EvaluateRange(class723_0.GetFormatter().PrintAreaName);
 					if (range != null)
 					{
 						return range.Address;
@@ -674,11 +674,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						throw new ArgumentException("Invalid print area: '" + value + "'.");
 					}
-					class723_0.Names.Add(class723_0.GetNameConstants().PrintAreaName, "=" + range.Address, (SpreadsheetGear.ReferenceStyle)1);
+					class723_0.Names.Add(class723_0.GetFormatter().PrintAreaName, "=" + range.Address, (SpreadsheetGear.ReferenceStyle)1);
 				}
 				else
 				{
-					SpreadsheetGear.IName name = class723_0.Names[class723_0.GetNameConstants().PrintAreaName];
+					SpreadsheetGear.IName name = class723_0.Names[class723_0.GetFormatter().PrintAreaName];
 					if (name != null)
 					{
 						name.Delete();
@@ -702,7 +702,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					// Print title columns and rows share one defined name. Only the areas that are
 					// entire columns are returned here, joined with the workbook's list separator.
-					SpreadsheetGear.IRange range = class723_0.ParseRangeAddress(class723_0.GetNameConstants().PrintTitlesName, SpreadsheetGear.ReferenceStyle.A1);
+					SpreadsheetGear.IRange range = class723_0.ParseRangeAddress(class723_0.GetFormatter().PrintTitlesName, SpreadsheetGear.ReferenceStyle.A1);
 					if (range != null)
 					{
 						StringBuilder stringBuilder = new StringBuilder();
@@ -713,7 +713,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								if (stringBuilder.Length != 0)
 								{
-									stringBuilder.Append(class723_0.GetNameConstants().GetListSeparator());
+									stringBuilder.Append(class723_0.GetFormatter().ListSeparator());
 								}
 								stringBuilder.Append(area.Address);
 							}
@@ -758,7 +758,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					if (stringBuilder.Length > 1)
 					{
-						stringBuilder.Append(workbook.GetNameConstants().GetListSeparator());
+						stringBuilder.Append(workbook.method_79().ListSeparator());
 					}
 					stringBuilder.Append(printTitleRows);
 				}
@@ -766,10 +766,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// name is deleted instead of stored.
 				if (stringBuilder.Length > 1)
 				{
-					class723_0.Names.Add(class723_0.GetNameConstants().PrintTitlesName, stringBuilder.ToString(), (SpreadsheetGear.ReferenceStyle)1);
+					class723_0.Names.Add(class723_0.GetFormatter().PrintTitlesName, stringBuilder.ToString(), (SpreadsheetGear.ReferenceStyle)1);
 					return;
 				}
-				SpreadsheetGear.IName name = class723_0.Names[class723_0.GetNameConstants().PrintTitlesName];
+				SpreadsheetGear.IName name = class723_0.Names[class723_0.GetFormatter().PrintTitlesName];
 				if (name != null)
 				{
 					name.Delete();
@@ -790,7 +790,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				EnsureSheetReady();
 				try
 				{
-					SpreadsheetGear.IRange range = class723_0.ParseRangeAddress(class723_0.GetNameConstants().PrintTitlesName, SpreadsheetGear.ReferenceStyle.A1);
+					SpreadsheetGear.IRange range = class723_0.ParseRangeAddress(class723_0.GetFormatter().PrintTitlesName, SpreadsheetGear.ReferenceStyle.A1);
 					if (range != null)
 					{
 						StringBuilder stringBuilder = new StringBuilder();
@@ -801,7 +801,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								if (stringBuilder.Length != 0)
 								{
-									stringBuilder.Append(class723_0.GetNameConstants().GetListSeparator());
+									stringBuilder.Append(class723_0.GetFormatter().ListSeparator());
 								}
 								stringBuilder.Append(area.Address);
 							}
@@ -840,16 +840,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					if (stringBuilder.Length > 1)
 					{
-						stringBuilder.Append(workbook.GetNameConstants().GetListSeparator());
+						stringBuilder.Append(workbook.method_79().ListSeparator());
 					}
 					stringBuilder.Append(range.Address);
 				}
 				if (stringBuilder.Length > 1)
 				{
-					class723_0.Names.Add(class723_0.GetNameConstants().PrintTitlesName, stringBuilder.ToString(), (SpreadsheetGear.ReferenceStyle)1);
+					class723_0.Names.Add(class723_0.GetFormatter().PrintTitlesName, stringBuilder.ToString(), (SpreadsheetGear.ReferenceStyle)1);
 					return;
 				}
-				SpreadsheetGear.IName name = class723_0.Names[class723_0.GetNameConstants().PrintTitlesName];
+				SpreadsheetGear.IName name = class723_0.Names[class723_0.GetFormatter().PrintTitlesName];
 				if (name != null)
 				{
 					name.Delete();
@@ -1226,7 +1226,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 		internal void EnsureSheetReady()
 		{
-			class723_0.VerifyAccess();
+			class723_0.BeginAccess();
 		}
 	}
 
@@ -1294,11 +1294,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					Delete();
 					try
 					{
-						breaks.AddBreak(value);
+						breaks.GetOrAddBreak(value);
 					}
 					catch (Exception)
 					{
-						breaks.AddBreak(ToRange(breaks));
+						breaks.GetOrAddBreak(ToRange(breaks));
 						throw;
 					}
 					NotifyChanged();
@@ -1366,7 +1366,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal void InvalidateSheet()
 			{
-				owner.class723_0.VerifyAccess();
+				owner.class723_0.BeginAccess();
 			}
 
 			internal void GetWriteValues(int A_0, int A_1, out int A_2, out int A_3, out int A_4)
@@ -1430,7 +1430,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// equals the break just before it. For example, with A_0 = 4 and A_1 = -3, a break at 5
 		/// moves to 2 and is removed, and a break at 10 moves to 7 and is kept.
 		/// </summary>
-		private void ShiftBreaks(int A_0, int A_1, int A_2)
+		private void AdjustBreaks(int A_0, int A_1, int A_2)
 		{
 			for (int i = 0; i < int_0; i++)
 			{
@@ -1464,7 +1464,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// Shifts the tail left one slot and clears the freed last slot so it holds no stale
 			// reference.
-			ArrayUtil.Move(class663_1, A_0 + 1, class663_1, A_0, int_0 - (A_0 + 1));
+			ArrayUtil.CopyElementsAt(class663_1, A_0 + 1, class663_1, A_0, int_0 - (A_0 + 1));
 			class663_1[--int_0] = null;
 		}
 
@@ -1489,7 +1489,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// Grows by about five thirds. For example, a full array of 3 becomes 4 * 5 / 3 = 6
 				// slots, and an empty array becomes 1 slot.
 				PageBreak2[] array = new PageBreak2[(int_0 + 1) * 5 / 3];
-				ArrayUtil.Copy(class663_1, array, int_0);
+				ArrayUtil.CopyElements(class663_1, array, int_0);
 				class663_1 = array;
 			}
 			int num = -1;
@@ -1500,7 +1500,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (A_0 > num && A_0 < pageBreak.GetPosition())
 				{
 					PageBreak2 inserted = new PageBreak2(this, A_0, A_1, A_2);
-					ArrayUtil.Move(class663_1, i, class663_1, i + 1, int_0 - i);
+					ArrayUtil.CopyElementsAt(class663_1, i, class663_1, i + 1, int_0 - i);
 					class663_1[i] = inserted;
 					int_0++;
 					return inserted;
@@ -1528,7 +1528,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 		internal void InvalidateSheet()
 		{
-			class723_0.VerifyAccess();
+			class723_0.BeginAccess();
 		}
 
 		internal void CopyFrom(ConditionalFormatList A_0)

@@ -111,7 +111,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // A continuation record is appended after the existing printer bytes. This needs
             // ReadPrinterData to have run first, because PrinterData must not be null here.
             byte[] destinationArray = new byte[this.PrinterData.Length + A_0.AvailableBytes()];
-            ArrayUtil.smethod_11(this.PrinterData, destinationArray, this.PrinterData.Length);
+            ArrayUtil.CopyBytes(this.PrinterData, destinationArray, this.PrinterData.Length);
             A_0.ReadBytes(destinationArray, this.PrinterData.Length, A_0.AvailableBytes());
             this.PrinterData = destinationArray;
         }
@@ -934,7 +934,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         if (areaCount >= areas.Length)
                         {
                             CellRange[] array = new CellRange[areaCount];
-                            ArrayUtil.smethod_8(areas, array, areaCount - 1);
+                            ArrayUtil.CopyElements(areas, array, areaCount - 1);
                             areas = array;
                         }
                         areas[areaCount - 1] = area;
@@ -944,7 +944,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     {
                         if (!cursor.IsEnd())
                         {
-                            throw new ArgumentException(context.method_79().string_9);
+                            throw new ArgumentException(context.method_79().InvalidAddressMessage);
                         }
                         if (areas == null)
                         {
@@ -953,7 +953,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                                 area.Shift(rowOffset, columnOffset);
                                 return new Worksheet2.CellArea(this.worksheet, area);
                             }
-                            throw new ArgumentException(context.method_79().string_9);
+                            throw new ArgumentException(context.method_79().InvalidAddressMessage);
                         }
                         // The areas are offset from the last to the first; the last parsed area is
                         // still in the local variable and has not been stored yet.
@@ -962,7 +962,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         {
                             if (!SpreadsheetLimits.IsValidRangeAddress(area.Top() + rowOffset, area.FirstColumn() + columnOffset, area.Bottom() + rowOffset, area.LastColumn() + columnOffset))
                             {
-                                throw new ArgumentException(context.method_79().string_9);
+                                throw new ArgumentException(context.method_79().InvalidAddressMessage);
                             }
                             area.Shift(rowOffset, columnOffset);
                             areas[index] = area;
@@ -990,7 +990,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
                 if ((name == null) || (name.Formula() == null))
                 {
-                    throw new ArgumentException(context.method_79().string_9);
+                    throw new ArgumentException(context.method_79().InvalidAddressMessage);
                 }
                 return name.method_70(this.worksheet);
             }
@@ -1007,7 +1007,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 col += this.range.FirstColumn();
                 if (!SpreadsheetLimits.IsValidCellAddress(row, col))
                 {
-                    throw new ArgumentException(this.worksheet.parentWorkbook.method_60().string_10);
+                    throw new ArgumentException(this.worksheet.parentWorkbook.GetCalcSettings().InvalidCellMessage);
                 }
                 return new Worksheet2.CellArea(this.worksheet, row, col);
             }
@@ -1023,7 +1023,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 column2 += this.range.FirstColumn();
                 if (!SpreadsheetLimits.IsValidRangeAddress(row1, column1, row2, column2))
                 {
-                    throw new ArgumentException(this.worksheet.parentWorkbook.method_60().string_10);
+                    throw new ArgumentException(this.worksheet.parentWorkbook.GetCalcSettings().InvalidCellMessage);
                 }
                 return new Worksheet2.CellArea(this.worksheet, new CellRange(row1, column1, row2, column2));
             }
@@ -1046,11 +1046,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // A cell is rewritten when its value differs or the property is not yet
                     // defined on it, so setting a value also marks it as defined. A recalculation
                     // request is made only if some cell changed.
-                    if ((cells.Current().method_25() != value) || !cells.Current().method_59())
+                    if ((cells.Current().JustifyLastLine() != value) || !cells.Current().ApplyAlignment())
                     {
                         CellFormat2 format = cells.GetEditable();
-                        format.method_26(value);
-                        format.method_60(true);
+                        format.SetJustifyLastLine(value);
+                        format.SetApplyAlignment(true);
                         changed = true;
                     }
                     cells.MoveNext();
@@ -1254,9 +1254,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 this.EnsureValid();
                 RunStore.RangeCursor cursor = this.worksheet.method_27(this.range.Top(), this.range.FirstColumn());
-                if (!cursor.method_45() && cursor.method_84().vmethod_6())
+                if (!cursor.method_45() && cursor.method_84().IsRange())
                 {
-                    return new Worksheet2.CellArea(this.worksheet, cursor.method_84().vmethod_3());
+                    return new Worksheet2.CellArea(this.worksheet, cursor.method_84().GetBounds());
                 }
                 return null;
             }
@@ -1352,7 +1352,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         if (result == null)
                         {
                             result = new CellRange[areas.Length];
-                            ArrayUtil.smethod_8(areas, result, result.Length);
+                            ArrayUtil.CopyElements(areas, result, result.Length);
                         }
                         result[index] = area;
                     }

@@ -80,8 +80,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// applied, so setting an inherited value still marks it as applied. Commit
 					// happens only if at least one cell changed, which avoids a needless recalc
 					// request.
-					if(cells.Current().GetFormulaHidden() != value || !cells.Current().IsProtectionApplied())
-						{CellFormat2 format = cells.GetEditable(); format.SetFormulaHidden(value); format.SetProtectionApplied(true); bHandled = true;}
+					if(cells.Current().Hidden() != value || !cells.Current().ApplyProtection())
+						{CellFormat2 format = cells.GetEditable(); format.SetHidden(value); format.SetApplyProtection(true); bHandled = true;}
 					cells.MoveNext();
 				}
 				if(bHandled)CommitChange(CalcRequest.Formats);
@@ -188,8 +188,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 					{
-						if(cells.Current().GetHorizontalAlignment() != value || !cells.Current().IsAlignmentApplied())
-							{CellFormat2 format = cells.GetEditable(); format.SetHorizontalAlignment(value); format.SetAlignmentApplied(true); bHandled = true;}
+						if(cells.Current().HorizontalAlignment() != value || !cells.Current().ApplyAlignment())
+							{CellFormat2 format = cells.GetEditable(); format.SetHorizontalAlignment(value); format.SetApplyAlignment(true); bHandled = true;}
 						cells.MoveNext();
 					}
 					if(bHandled)
@@ -223,8 +223,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// A nonzero indent keeps Left, Right or Distributed alignment and forces any
 					// other alignment to Left. A zero indent leaves the alignment as it is. A cell
 					// is rewritten if either value differs or alignment was not yet applied.
-					HAlign alignment = cells.Current().GetHorizontalAlignment(); if(value != 0 && alignment != HAlign.Left && alignment != HAlign.Right && alignment != HAlign.Distributed) alignment = HAlign.Left; if(cells.Current().GetIndentLevel() != value || cells.Current().GetHorizontalAlignment() != alignment || !cells.Current().IsAlignmentApplied())
-						{CellFormat2 format = cells.GetEditable(); format.SetIndentLevel(value); format.SetHorizontalAlignment(alignment); format.SetAlignmentApplied(true); bHandled = true;}
+					HAlign alignment = cells.Current().HorizontalAlignment(); if(value != 0 && alignment != HAlign.Left && alignment != HAlign.Right && alignment != HAlign.Distributed) alignment = HAlign.Left; if(cells.Current().Indent() != value || cells.Current().HorizontalAlignment() != alignment || !cells.Current().ApplyAlignment())
+						{CellFormat2 format = cells.GetEditable(); format.SetIndent(value); format.SetHorizontalAlignment(alignment); format.SetApplyAlignment(true); bHandled = true;}
 					cells.MoveNext();
 				}
 				if(bHandled)CommitChange(CalcRequest.Formats);
@@ -262,8 +262,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(false, false, false, true); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
-					if(cells.Current().GetLocked() != value || !cells.Current().IsProtectionApplied())
-						{CellFormat2 format = cells.GetEditable(); format.SetLocked(value); format.SetProtectionApplied(true); bHandled = true;}
+					if(cells.Current().Locked() != value || !cells.Current().ApplyProtection())
+						{CellFormat2 format = cells.GetEditable(); format.SetLocked(value); format.SetApplyProtection(true); bHandled = true;}
 					cells.MoveNext();
 				}
 				if(bHandled)CommitChange(CalcRequest.Formats);
@@ -359,7 +359,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
 					// The format is compared by object identity, not by text.
-					if((object)cells.Current().GetNumberFormat() != (object)numberFormat || !cells.Current().IsNumberFormatApplied()){CellFormat2 format = cells.GetEditable(); format.SetNumberFormat(numberFormat); format.SetNumberFormatApplied(true); bHandled = true;}
+					if((object)cells.Current().NumberFormat() != (object)numberFormat || !cells.Current().ApplyNumberFormat()){CellFormat2 format = cells.GetEditable(); format.SetNumberFormat(numberFormat); format.SetApplyNumberFormat(true); bHandled = true;}
 					cells.MoveNext();
 				}
 				// RefreshNumberFormat runs even when no cell changed; only the commit depends on
@@ -378,7 +378,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// The kind is masked before the switch. In the None case, the Meridiem and Number
 				// flags are tested on the unmasked kind. Only the cell at Row and Column is read,
 				// not the whole range.
-				EnsureValid(); NumberFormat2.SectionKind kind = worksheet.GetCellAt(Row, Column).GetNumberFormat().FirstKind(); switch(kind & (NumberFormat2.SectionKind)0xFDFD)
+				EnsureValid(); NumberFormat2.SectionKind kind = worksheet.GetCellAt(Row, Column).NumberFormat().FirstKind(); switch(kind & (NumberFormat2.SectionKind)0xFDFD)
 				{
 				case NumberFormat2.SectionKind.None: if((kind & NumberFormat2.SectionKind.Meridiem) != 0) return NumberFormatType.Time; if((kind & NumberFormat2.SectionKind.Number) != 0) return NumberFormatType.Number; return NumberFormatType.None;
 				case NumberFormat2.SectionKind.Literal: return NumberFormatType.General;
@@ -420,8 +420,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					bool bHandled = false;
 					CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 					{
-						if(cells.Current().GetOrientation() != value || !cells.Current().IsAlignmentApplied())
-							{CellFormat2 format = cells.GetEditable(); format.SetOrientation(value); format.SetAlignmentApplied(true); bHandled = true;}
+						if(cells.Current().TextRotation() != value || !cells.Current().ApplyAlignment())
+							{CellFormat2 format = cells.GetEditable(); format.SetTextRotation(value); format.SetApplyAlignment(true); bHandled = true;}
 						cells.MoveNext();
 					}
 					// Orientation affects text extent, so row heights are invalidated before the
@@ -509,8 +509,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			bool bHandled = false;
 			CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 			{
-				if(cells.Current().GetHasPrefix() != hasPrefix)
-					{cells.GetEditable().SetHasPrefix(hasPrefix); bHandled = true;}
+				if(cells.Current().QuotePrefix() != hasPrefix)
+					{cells.GetEditable().SetQuotePrefix(hasPrefix); bHandled = true;}
 				cells.MoveNext();
 			}
 			if(bHandled)
@@ -581,7 +581,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///</summary>
 		public bool ShrinkToFit
 		{
-			get{return GetFormatState().GetShrinkToFit();} set{EnsureValid(); ValidateEdit(false, false, false, true); bool bHandled = false; CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null) {if(cells.Current().GetShrinkToFit() != value || !cells.Current().IsAlignmentApplied()){CellFormat2 format = cells.GetEditable(); format.SetShrinkToFit(value); format.SetAlignmentApplied(true); bHandled = true;} cells.MoveNext();} if(bHandled)CommitChange(CalcRequest.Formats);}
+			get{return GetFormatState().GetShrinkToFit();} set{EnsureValid(); ValidateEdit(false, false, false, true); bool bHandled = false; CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null) {if(cells.Current().ShrinkToFit() != value || !cells.Current().ApplyAlignment()){CellFormat2 format = cells.GetEditable(); format.SetShrinkToFit(value); format.SetApplyAlignment(true); bHandled = true;} cells.MoveNext();} if(bHandled)CommitChange(CalcRequest.Formats);}
 		}
 
 		///<summary>
@@ -599,7 +599,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// The new style replaces the cell's style, and the style-applied flag is cleared. A
 			// cell already using the style is left alone. The return value tells the caller
 			// whether anything changed, so it can decide whether to commit.
-			bool bHandled = false; CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null) {if(!cells.Current().UsesStyle(style)){CellFormat2 format = cells.GetEditable(); format.SetStyle(style); format.SetStyleApplied(false); bHandled = true;} cells.MoveNext();} return bHandled;
+			bool bHandled = false; CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null) {if(!cells.Current().IsSameAs(style)){CellFormat2 format = cells.GetEditable(); format.SetParent(style); format.SetStyleXf(false); bHandled = true;} cells.MoveNext();} return bHandled;
 		}
 
 		///<summary>
@@ -725,7 +725,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			set
 			{
 				EnsureValid(); ValidateEdit(false, false, false, true); if(SpreadsheetLimits.IsValidVAlign(value)) {bool bHandled = false;
-				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null) {if(cells.Current().GetVerticalAlignment() != value || !cells.Current().IsAlignmentApplied()){CellFormat2 format = cells.GetEditable(); format.SetVerticalAlignment(value); format.SetAlignmentApplied(true); bHandled = true;} cells.MoveNext();}
+				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null) {if(cells.Current().VerticalAlignment() != value || !cells.Current().ApplyAlignment()){CellFormat2 format = cells.GetEditable(); format.SetVerticalAlignment(value); format.SetApplyAlignment(true); bHandled = true;} cells.MoveNext();}
 				if(bHandled)
 					CommitChange(CalcRequest.Formats);}
 				else throw new ArgumentException("VerticalAlignment");
@@ -774,8 +774,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(false, false, false, true); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
-					if(cells.Current().GetWrapText() != value || !cells.Current().IsAlignmentApplied())
-						{CellFormat2 format = cells.GetEditable(); format.SetWrapText(value); format.SetAlignmentApplied(true); bHandled = true;}
+					if(cells.Current().WrapText() != value || !cells.Current().ApplyAlignment())
+						{CellFormat2 format = cells.GetEditable(); format.SetWrapText(value); format.SetApplyAlignment(true); bHandled = true;}
 					cells.MoveNext();
 				}
 				// Wrapping changes text height, so row heights are invalidated before the commit.

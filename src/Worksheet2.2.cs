@@ -162,7 +162,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		struct8_1 = default(RangeMap2);
 		struct8_1.Initialize(2340, 16383);
 		struct10_1 = default(RangeMap);
-		struct10_1.Initialize(workbook.GetNamesCollection(), workbook.GetChartsSubstream(), 16383);
+		struct10_1.Initialize(workbook.method_70(), workbook.GetChartsSubstream(), 16383);
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		AutoPageBreaks = true;
@@ -177,7 +177,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		struct8_3 = default(RangeMap2);
 		struct8_3.Initialize(255, 1048575);
 		struct10_2 = default(RangeMap);
-		struct10_2.Initialize(workbook.GetNamesCollection(), null, 1048575);
+		struct10_2.Initialize(workbook.method_70(), null, 1048575);
 		codeName = CharBuffer.Empty;
 		FirstPageHeaderFooter = new ConditionalFormatList(this, true);
 		OutlineSettings = new ColumnOutline(this);
@@ -510,7 +510,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		for (int i = 0; i < struct10_1.Count(); i++)
 		{
-			if ((object)struct10_1.Spans()[struct10_1.ToPhysicalIndex(i)].GetValue() != format)
+			if ((object)struct10_1.Spans()[struct10_1.ToPhysicalIndex(i)].Value() != format)
 			{
 				return false;
 			}
@@ -920,7 +920,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						num = num2;
 					}
 				}
-				else if (!clearRowStyles && (object)struct10_1.GetValue(i) != format)
+				else if (!clearRowStyles && (object)struct10_1[i] != format)
 				{
 					EnsureColumn(i);
 					struct10_0[i].SetRange(firstRow, lastRow, format);

@@ -273,11 +273,11 @@ internal partial class Worksheet2 {
             // Calling this while a filter already exists toggles it through method_87. Otherwise a
             // new one is created, and it is an error if none results.
             if (this.worksheet.ProtectedRanges != null) {
-                this.worksheet.method_87(true);
+                this.worksheet.RemoveAutoFilter(true);
             }
             else {
                 this.CheckSingleArea();
-                this.worksheet.method_89(this.struct96_0);
+                this.worksheet.CreateAutoFilter(this.struct96_0);
                 if (this.worksheet.ProtectedRanges == null)
                     throw new System.InvalidOperationException("Unable to apply an autofilter to the specified range.");
                 this.worksheet.ProtectedRanges.method_12();
@@ -293,7 +293,7 @@ internal partial class Worksheet2 {
         {
             this.EnsureValid();
             this.CheckSingleArea();
-            this.worksheet.method_90(this.struct96_0, field, criteria1, op, criteria2, visibleDropDown);
+            this.worksheet.ApplyAutoFilter(this.struct96_0, field, criteria1, op, criteria2, visibleDropDown);
             this.worksheet.ProtectedRanges.method_12();
         }
 
@@ -331,15 +331,15 @@ internal partial class Worksheet2 {
                             if (!this.worksheet.IsColumnHiddenFlag(row)) {
                                 CellFormat2 format = this.worksheet.GetCellAt(row, column);
                                 if (!hasMergedCells || !this.worksheet.IsMultiCellRange(row, column)) {
-                                    if (format.method_39() != SpreadsheetGear.HAlign.CenterAcrossSelection) {
+                                    if (format.HorizontalAlignment() != SpreadsheetGear.HAlign.CenterAcrossSelection) {
                                         cursor.SetPositionOn(cells, row);
                                         // Rotated numeric results are measured with their
                                         // rotation. Only vertical text, at plus or minus 90, gets
                                         // the row-based indent.
-                                        if (format.method_84() && cursor.Kind != RunStore.RunKind.Error && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.Medium) {
-                                            int rotation = format.method_47();
+                                        if (format.WrapText() && cursor.Kind != RunStore.RunKind.Error && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.Medium) {
+                                            int rotation = format.TextRotation();
                                             bool vertical = Math.Abs(rotation) == 90;
-                                            int indent = vertical ? metrics.ToTwips(this.worksheet.struct8_3.method_1(row)) : 0;
+                                            int indent = vertical ? metrics.ToTwips(this.worksheet.struct8_3.GetValue(row)) : 0;
                                             double width;
                                             double height;
                                             metrics.RenderCellCore(cells, ref cursor, format, sink, indent, out width, out height, true);
@@ -348,7 +348,7 @@ internal partial class Worksheet2 {
                                             // the column. A rotation of 255 is left out of the
                                             // cap.
                                             if (!vertical && rotation != 255)
-                                                width = Math.Min(metrics.ToPixels(this.worksheet.struct8_1.method_1(column)) - padding, width);
+                                                width = Math.Min(metrics.ToPixels(this.worksheet.struct8_1.GetValue(column)) - padding, width);
                                             if (width > maxWidth)
                                                 maxWidth = width;
                                         }
@@ -373,8 +373,8 @@ internal partial class Worksheet2 {
                         // at most 65280.
                         if (maxWidth != 0.0) {
                             int pixels = metrics.ToPixelsRounded(maxWidth + padding);
-                            this.worksheet.struct8_1.method_2(column, Math.Min(pixels, 65280));
-                            this.worksheet.struct8_0.method_36(column, column, widthFlagsClear, widthFlagsSet);
+                            this.worksheet.struct8_1.SetValue(column, Math.Min(pixels, 65280));
+                            this.worksheet.struct8_0.ApplyMask(column, column, widthFlagsClear, widthFlagsSet);
                         }
                     }
                 }
@@ -390,11 +390,11 @@ internal partial class Worksheet2 {
                         int runStart;
                         int runEnd;
                         int flags;
-                        this.worksheet.struct8_2.method_18(row, out runStart, out runEnd, out flags);
+                        this.worksheet.struct8_2.GetRangeAt(row, out runStart, out runEnd, out flags);
                         if ((flags & 296) != 0) {
                             if (runEnd > area.Bottom())
                                 runEnd = area.Bottom();
-                            this.worksheet.struct8_2.method_37(row, runEnd, flags & heightFlagsClear);
+                            this.worksheet.struct8_2.SetRangeValue(row, runEnd, flags & heightFlagsClear);
                         }
                         row = runEnd + 1;
                     }
@@ -402,8 +402,8 @@ internal partial class Worksheet2 {
                     // For a full-column area the sheet's default row flags are cleared too, so
                     // rows that do not exist yet follow the same rule.
                     if (area.IsFullColumn())
-                        this.worksheet.struct8_2.method_7(this.worksheet.struct8_2.method_6() & heightFlagsClear);
-                    this.worksheet.struct8_3.method_11(area.Top(), area.Bottom());
+                        this.worksheet.struct8_2.SetDefaultValue(this.worksheet.struct8_2.GetDefaultValue() & heightFlagsClear);
+                    this.worksheet.struct8_3.ClearRange(area.Top(), area.Bottom());
                 }
                 // The first pass uses struct96_0. Later passes take the remaining areas of a
                 // multi-area range, and the loop ends after GetAreaCount() areas.
@@ -484,11 +484,11 @@ internal partial class Worksheet2 {
             // Rows are cleared when the range spans rows, and also when it spans neither rows nor
             // columns.
             if (rows || !columns) {
-                this.worksheet.method_110(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.SummaryBelow);
+                this.worksheet.ShiftRowBreaks(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.SummaryBelow);
                 this.worksheet.OutlinePrefs.method_5();
             }
             if (columns || !rows) {
-                this.worksheet.method_110(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.SummaryRight);
+                this.worksheet.ShiftRowBreaks(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.SummaryRight);
                 this.worksheet.OutlinePrefs.method_4();
             }
             this.worksheet.ApplyChange(SheetChangeKind.Outline);
@@ -566,7 +566,7 @@ internal partial class Worksheet2 {
             if (this.worksheet.IsLoading)
                 this.UpdateCalculation(true);
             CalcRequest request = CalcRequest.Values;
-            this.worksheet.parentWorkbook.method_128();
+            this.worksheet.parentWorkbook.BeginEdit();
             try {
                 int count = target.GetAreaCount();
                 for (int index = 0; index < count; ++index) {
@@ -590,7 +590,7 @@ internal partial class Worksheet2 {
                 }
             }
             finally {
-                this.worksheet.parentWorkbook.method_129();
+                this.worksheet.parentWorkbook.EndEdit();
             }
             target.CommitChange(request);
         }
@@ -645,7 +645,7 @@ internal partial class Worksheet2 {
             CalcRequest request = CalcRequest.Values;
             // Every method_128 call is paired with a method_129 call in finally, even when pasting
             // throws.
-            this.worksheet.parentWorkbook.method_128();
+            this.worksheet.parentWorkbook.BeginEdit();
             try {
                 // Two passes are made over the target areas. The first only prepares every area,
                 // and cells are written only in the second pass, so all preparation is done before
@@ -705,7 +705,7 @@ internal partial class Worksheet2 {
                 }
             }
             finally {
-                this.worksheet.parentWorkbook.method_129();
+                this.worksheet.parentWorkbook.EndEdit();
             }
             // Column-only state from colOnly is applied only when both ranges belong to the same
             // workbook.
@@ -721,7 +721,7 @@ internal partial class Worksheet2 {
             this.worksheet.method_153(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
             this.worksheet.method_153(true, true, true, true, targetTop, targetLeft, targetBottom, targetRight);
             CalcRequest request = CalcRequest.Values;
-            this.worksheet.parentWorkbook.method_128();
+            this.worksheet.parentWorkbook.BeginEdit();
             try {
                 // While IsRecalcPending is set, the fill is written one row run at a time, as
                 // found by TryFindNextRowRunForward, instead of in a single block. The flag is
@@ -754,7 +754,7 @@ internal partial class Worksheet2 {
                 }
             }
             finally {
-                this.worksheet.parentWorkbook.method_129();
+                this.worksheet.parentWorkbook.EndEdit();
             }
             this.CommitChange(request);
         }

@@ -668,7 +668,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 								}
 								// Locked cells on a protected sheet are left unchanged; an array
 								// counts as locked if any cell of its bounds is locked.
-								if (worksheet.ProtectContents && (isArrayFormula ? worksheet.IsRangeLocked(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()) : worksheet.GetCellAt(row, column).IsLocked()))
+								if (worksheet.ProtectContents && (isArrayFormula ? worksheet.IsRangeLocked(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()) : worksheet.GetCellAt(row, column).Locked()))
 								{
 									break;
 								}

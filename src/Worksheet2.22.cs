@@ -106,7 +106,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             [SpecialName]
-            internal void SetTintAndShade(short value)
+            internal void SetTintAndShade(int value)
             {
                 this.tintAndShade = value;
                 this.tintAndShadeSet = true;
@@ -288,7 +288,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     cursor.MoveNext();
                 }
-                area.CommitChange(CalcRequest.Format);
+                area.CommitChange(CalcRequest.Borders);
             }
 
             private BorderEdge edge;
@@ -321,7 +321,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             private bool themeColorSet;
 
-            private short tintAndShade;
+            private int tintAndShade;
 
             private bool tintAndShadeSet;
 
@@ -1267,7 +1267,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     return this.format;
                 }
-                return this.format = this.owner.worksheet.parentWorkbook.method_54().method_13(this.current.Font());
+                return this.format = this.owner.worksheet.parentWorkbook.GetStyleCollection().TakeFor(this.current.Font());
             }
 
             /// <summary>
@@ -1301,7 +1301,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.current = sheet.struct10_1.method_1(16383);
                     return;
                 }
-                if (sheet.struct10_2.method_21(ref this.column))
+                if (sheet.struct10_2.AdvanceTo(ref this.column))
                 {
                     this.current = sheet.struct10_2.method_1(this.column);
                     return;

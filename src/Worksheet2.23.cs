@@ -212,7 +212,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// method_17 is then called on every entry, because the whole array
 								// is now owned by this editor.
 								this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
-								ArrayUtil.smethod_9(this.runs, 0, this.ownedRuns, 1, this.runCount);
+								ArrayUtil.CopyElementsAt(this.runs, 0, this.ownedRuns, 1, this.runCount);
 								this.runs = this.ownedRuns;
 								this.runs[0].Set(this.end, format);
 								this.runCount++;
@@ -237,7 +237,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// The pending format is replaced by the instance returned from the
 							// workbook's format table. Reference comparisons against existing runs
 							// below depend on this.
-							this.pendingRun = this.range.worksheet.parentWorkbook.method_54().method_15(this.pendingRun);
+							this.pendingRun = this.range.worksheet.parentWorkbook.GetStyleCollection().Swap(this.pendingRun);
 							if (this.cursor < this.runCount)
 							{
 								// The cursor run starts before the span. The span either joins the
@@ -254,12 +254,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									else
 									{
 										this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
-										ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.cursor);
+										ArrayUtil.CopyElements(this.runs, this.ownedRuns, this.cursor);
 										this.ownedRuns[this.cursor].Set(this.start, this.pendingRun);
 										this.pendingRun.method_17();
 										if (this.cursor < this.runCount)
 										{
-											ArrayUtil.smethod_9(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
+											ArrayUtil.CopyElementsAt(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
 										}
 										this.runCount++;
 										this.runs = this.ownedRuns;
@@ -288,7 +288,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 												this.ownedRuns[1].Set(this.end, this.currentRun);
 												this.currentRun.method_17();
 											}
-											ArrayUtil.smethod_9(this.runs, 0, this.ownedRuns, 1 + num, this.runCount);
+											ArrayUtil.CopyElementsAt(this.runs, 0, this.ownedRuns, 1 + num, this.runCount);
 											this.runCount += 1 + num;
 											this.runs = this.ownedRuns;
 										}
@@ -303,7 +303,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1 + num];
 								if (this.runs != null)
 								{
-									ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.runCount);
+									ArrayUtil.CopyElements(this.runs, this.ownedRuns, this.runCount);
 								}
 								this.runs = this.ownedRuns;
 								this.runs[this.runCount].Set(this.start, this.pendingRun);
@@ -324,8 +324,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								if ((this.cursor + 1 < this.runCount && this.runs[this.cursor + 1].Position() > this.end) || (this.cursor + 1 == this.runCount && this.end < this.text.Length()))
 								{
 									this.ownedRuns = new CharBuffer.TextRun[this.runCount + 1];
-									ArrayUtil.smethod_8(this.runs, this.ownedRuns, this.cursor + 1);
-									ArrayUtil.smethod_9(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
+									ArrayUtil.CopyElements(this.runs, this.ownedRuns, this.cursor + 1);
+									ArrayUtil.CopyElementsAt(this.runs, this.cursor, this.ownedRuns, this.cursor + 1, this.runCount - this.cursor);
 									this.runs = this.ownedRuns;
 									this.runs[this.cursor + 1].SetPosition(this.end);
 									this.runs[this.cursor + 1].Font().method_17();
@@ -359,7 +359,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 							this.runs = this.ownedRuns;
 						}
-						return this.pendingRun = this.range.worksheet.parentWorkbook.method_54().method_13(this.currentRun);
+						return this.pendingRun = this.range.worksheet.parentWorkbook.GetStyleCollection().TakeFor(this.currentRun);
 					}
 
 					/// <summary>
@@ -415,7 +415,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								this.runCount = this.runs.Length;
 							}
-							this.currentRun = this.range.worksheet.GetCellAt(this.range.Row, this.range.Column).method_27();
+							this.currentRun = this.range.worksheet.GetCellAt(this.range.Row, this.range.Column).Font();
 						}
 						// The span end is clamped to the text length. A span running past the text
 						// therefore edits only the existing characters.
@@ -519,9 +519,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_25() != value || !walker.method_1())
+							if (walker.method_0().IsBold() != value || !walker.method_1())
 							{
-								walker.method_2().method_26(value);
+								walker.method_2().SetBold(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -561,9 +561,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					bool flag = false;
 					while (walker.method_0() != null)
 					{
-						if (ColorValue2.AreDifferent(walker.method_0().method_38(), value) || !walker.method_1())
+						if (ColorValue2.AreDifferent(walker.method_0().GetColor(), value) || !walker.method_1())
 						{
-							walker.method_2().method_39(value);
+							walker.method_2().SetColor(value);
 							walker.method_3();
 							flag = true;
 						}
@@ -612,9 +612,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (ColorValue2.AreDifferent(walker.method_0().method_38(), newColor) || !walker.method_1())
+							if (ColorValue2.AreDifferent(walker.method_0().GetColor(), newColor) || !walker.method_1())
 							{
-								walker.method_2().method_39(newColor);
+								walker.method_2().SetColor(newColor);
 								walker.method_3();
 								flag = true;
 							}
@@ -648,9 +648,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_30() != size || !walker.method_1())
+							if (walker.method_0().GetSize() != size || !walker.method_1())
 							{
-								walker.method_2().method_31(size);
+								walker.method_2().SetSize(size);
 								walker.method_3();
 								flag = true;
 							}
@@ -686,9 +686,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_32() != value || !walker.method_1())
+							if (walker.method_0().IsItalic() != value || !walker.method_1())
 							{
-								walker.method_2().method_33(value);
+								walker.method_2().SetItalic(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -727,9 +727,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Names are compared through the workbook's comparer, not by ordinal
 							// equality.
-							if (!this.workbook.owningSet.method_79().method_31(walker.method_0().method_34(), value) || !walker.method_1())
+							if (!this.workbook.owningSet.method_79().TextEquals(walker.method_0().GetName(), value) || !walker.method_1())
 							{
-								walker.method_2().method_35(value);
+								walker.method_2().SetName(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -765,9 +765,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_36() != value || !walker.method_1())
+							if (walker.method_0().IsOutline() != value || !walker.method_1())
 							{
-								walker.method_2().method_37(value);
+								walker.method_2().SetOutline(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -803,9 +803,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_41() != value || !walker.method_1())
+							if (walker.method_0().IsShadow() != value || !walker.method_1())
 							{
-								walker.method_2().method_42(value);
+								walker.method_2().SetShadow(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -841,9 +841,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_43() != value || !walker.method_1())
+							if (walker.method_0().IsStrikethrough() != value || !walker.method_1())
 							{
-								walker.method_2().method_44(value);
+								walker.method_2().SetStrikethrough(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -879,9 +879,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_45() != value || !walker.method_1())
+							if (walker.method_0().IsSubscript() != value || !walker.method_1())
 							{
-								walker.method_2().method_46(value);
+								walker.method_2().SetSubscript(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -917,9 +917,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_47() != value || !walker.method_1())
+							if (walker.method_0().IsSuperscript() != value || !walker.method_1())
 							{
-								walker.method_2().method_48(value);
+								walker.method_2().SetSuperscript(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -957,10 +957,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// The new color keeps the second component (method_1) of each cell's
 							// existing color, so only the theme slot changes.
-							ColorValue2 newColor = ColorValue2.FromTheme(value, walker.method_0().method_38().method_1());
-							if (ColorValue2.AreDifferent(walker.method_0().method_38(), newColor) || !walker.method_1())
+							ColorValue2 newColor = ColorValue2.FromTheme(value, walker.method_0().GetColor().method_1());
+							if (ColorValue2.AreDifferent(walker.method_0().GetColor(), newColor) || !walker.method_1())
 							{
-								walker.method_2().method_39(newColor);
+								walker.method_2().SetColor(newColor);
 								walker.method_3();
 								flag = true;
 							}
@@ -989,12 +989,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Only colors of kind const_3 are changed. Other colors are left as
 							// they are, and if none qualifies the sheet is not marked dirty.
-							if (walker.method_0().method_38().method_8() == ColorValue2.ColorKind.Theme)
+							if (walker.method_0().GetColor().method_8() == ColorValue2.ColorKind.Theme)
 							{
-								ColorValue2 newColor = ColorValue2.FromTheme(walker.method_0().method_38().method_10(true), ColorValue2.ToTintValue(value));
-								if (ColorValue2.AreDifferent(walker.method_0().method_38(), newColor) || !walker.method_1())
+								ColorValue2 newColor = ColorValue2.FromTheme(walker.method_0().GetColor().method_10(true), ColorValue2.ToTintValue(value));
+								if (ColorValue2.AreDifferent(walker.method_0().GetColor(), newColor) || !walker.method_1())
 								{
-									walker.method_2().method_39(newColor);
+									walker.method_2().SetColor(newColor);
 									walker.method_3();
 									flag = true;
 								}
@@ -1022,9 +1022,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							if (walker.method_0().method_51() != value || !walker.method_1())
+							if (walker.method_0().GetUnderlineStyle() != value || !walker.method_1())
 							{
-								walker.method_2().method_52(value);
+								walker.method_2().SetUnderlineStyle(value);
 								walker.method_3();
 								flag = true;
 							}
@@ -1056,48 +1056,48 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				/// </summary>
 				internal void ReconcileWith(CellFormat format)
 				{
-					if (this.boldValue != format.method_25())
+					if (this.boldValue != format.IsBold())
 					{
 						this.boldDefined = false;
 					}
-					if (ColorValue2.AreDifferent(this.color, format.method_38()))
+					if (ColorValue2.AreDifferent(this.color, format.GetColor()))
 					{
 						this.colorDefined = false;
 					}
-					if (this.sizeTwips != format.method_30())
+					if (this.sizeTwips != format.GetSize())
 					{
 						this.sizeDefined = false;
 					}
-					if (this.italicValue != format.method_32())
+					if (this.italicValue != format.IsItalic())
 					{
 						this.italicDefined = false;
 					}
 					// Font names are matched case-insensitively with the invariant culture.
-					if (string.Compare(this.name, format.method_34(), StringComparison.InvariantCultureIgnoreCase) != 0)
+					if (string.Compare(this.name, format.GetName(), StringComparison.InvariantCultureIgnoreCase) != 0)
 					{
 						this.nameDefined = false;
 					}
-					if (this.outlineValue != format.method_36())
+					if (this.outlineValue != format.IsOutline())
 					{
 						this.outlineDefined = false;
 					}
-					if (this.shadowValue != format.method_41())
+					if (this.shadowValue != format.IsShadow())
 					{
 						this.shadowDefined = false;
 					}
-					if (this.strikethroughValue != format.method_43())
+					if (this.strikethroughValue != format.IsStrikethrough())
 					{
 						this.strikethroughDefined = false;
 					}
-					if (this.subscriptValue != format.method_45())
+					if (this.subscriptValue != format.IsSubscript())
 					{
 						this.subscriptDefined = false;
 					}
-					if (this.superscriptValue != format.method_47())
+					if (this.superscriptValue != format.IsSuperscript())
 					{
 						this.superscriptDefined = false;
 					}
-					if (this.underlineStyle != format.method_51())
+					if (this.underlineStyle != format.GetUnderlineStyle())
 					{
 						this.underlineDefined = false;
 					}
@@ -1109,27 +1109,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				/// </summary>
 				internal void LoadFrom(CellFormat format)
 				{
-					this.boldValue = format.method_25();
+					this.boldValue = format.IsBold();
 					this.boldDefined = true;
-					this.color = format.method_38();
+					this.color = format.GetColor();
 					this.colorDefined = true;
-					this.sizeTwips = format.method_30();
+					this.sizeTwips = format.GetSize();
 					this.sizeDefined = true;
-					this.italicValue = format.method_32();
+					this.italicValue = format.IsItalic();
 					this.italicDefined = true;
-					this.name = format.method_34();
+					this.name = format.GetName();
 					this.nameDefined = true;
-					this.outlineValue = format.method_36();
+					this.outlineValue = format.IsOutline();
 					this.outlineDefined = true;
-					this.shadowValue = format.method_41();
+					this.shadowValue = format.IsShadow();
 					this.shadowDefined = true;
-					this.strikethroughValue = format.method_43();
+					this.strikethroughValue = format.IsStrikethrough();
 					this.strikethroughDefined = true;
-					this.subscriptValue = format.method_45();
+					this.subscriptValue = format.IsSubscript();
 					this.subscriptDefined = true;
-					this.superscriptValue = format.method_47();
+					this.superscriptValue = format.IsSuperscript();
 					this.superscriptDefined = true;
-					this.underlineStyle = format.method_51();
+					this.underlineStyle = format.GetUnderlineStyle();
 					this.underlineDefined = true;
 				}
 
@@ -1214,20 +1214,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
 						{
-							SpreadsheetGear.Pattern cellPattern = cells.Current().method_45().GetPattern();
+							SpreadsheetGear.Pattern cellPattern = cells.Current().Fill().GetPattern();
 							// The new color is built for each cell, because its form depends on
 							// whether that cell's pattern is non-solid.
 							ColorValue2 newColor = ColorValue2.FromCellColor(value, Fill2.HasNonSolidPattern(cellPattern));
-							if (ColorValue2.AreDifferent(cells.Current().method_45().GetForeground(), newColor) || !cells.Current().method_63())
+							if (ColorValue2.AreDifferent(cells.Current().Fill().GetForeground(), newColor) || !cells.Current().ApplyFill())
 							{
 								CellFormat2 format = cells.GetEditable();
 								// The fill is copied, edited, and then passed back through
 								// method_15 before it is assigned. The cell's existing fill object
 								// is never changed in place.
-								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 								fill.SetForegroundColor(newColor);
-								format.method_46(this.workbook.method_72().method_15(fill));
-								format.method_64(true);
+								format.SetFill(this.workbook.method_72().Swap(fill));
+								format.SetApplyFill(true);
 								flag = true;
 							}
 							cells.MoveNext();
@@ -1259,16 +1259,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
 						{
-							SpreadsheetGear.Pattern cellPattern = cells.Current().method_45().GetPattern();
+							SpreadsheetGear.Pattern cellPattern = cells.Current().Fill().GetPattern();
 							// Cells with pattern None are always rewritten, even when their color
 							// already matches.
-							if (ColorValue2.AreDifferent(cells.Current().method_45().GetForeground(), value) || !cells.Current().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+							if (ColorValue2.AreDifferent(cells.Current().Fill().GetForeground(), value) || !cells.Current().ApplyFill() || cellPattern == SpreadsheetGear.Pattern.None)
 							{
 								CellFormat2 format = cells.GetEditable();
-								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 								fill.SetForegroundColor(value);
-								format.method_46(this.workbook.method_72().method_15(fill));
-								format.method_64(true);
+								format.SetFill(this.workbook.method_72().Swap(fill));
+								format.SetApplyFill(true);
 								flag = true;
 							}
 							cells.MoveNext();
@@ -1312,15 +1312,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 							while (cells.Current() != null)
 							{
-								SpreadsheetGear.Pattern cellPattern = cells.Current().method_45().GetPattern();
+								SpreadsheetGear.Pattern cellPattern = cells.Current().Fill().GetPattern();
 								ColorValue2 newColor = Fill2.HasNonSolidPattern(cellPattern) ? ColorValue2.FromColorIndex(value) : ColorValue2.FromBackgroundColorIndex(value);
-								if (ColorValue2.AreDifferent(cells.Current().method_45().GetForeground(), newColor) || !cells.Current().method_63() || cellPattern == SpreadsheetGear.Pattern.None)
+								if (ColorValue2.AreDifferent(cells.Current().Fill().GetForeground(), newColor) || !cells.Current().ApplyFill() || cellPattern == SpreadsheetGear.Pattern.None)
 								{
 									CellFormat2 format = cells.GetEditable();
-									Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+									Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 									fill.SetForegroundColor(newColor);
-									format.method_46(this.workbook.method_72().method_15(fill));
-									format.method_64(true);
+									format.SetFill(this.workbook.method_72().Swap(fill));
+									format.SetApplyFill(true);
 									flag = true;
 								}
 								cells.MoveNext();
@@ -1360,13 +1360,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
 						{
-							if (cells.Current().method_45().GetPattern() != value || !cells.Current().method_63())
+							if (cells.Current().Fill().GetPattern() != value || !cells.Current().ApplyFill())
 							{
 								CellFormat2 format = cells.GetEditable();
-								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 								fill.ChangePattern(value);
-								format.method_46(this.workbook.method_72().method_15(fill));
-								format.method_64(true);
+								format.SetFill(this.workbook.method_72().Swap(fill));
+								format.SetApplyFill(true);
 								flag = true;
 							}
 							cells.MoveNext();
@@ -1398,7 +1398,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						this.BeginEdit();
 						this.target.range.ValidateEdit(false, false, false, true);
-						this.workbook.method_99(value);
+						this.workbook.FindClosestColorIndex(value);
 						bool flag = false;
 						ColorValue2 newColor = ColorValue2.FromCellColor(value, false);
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
@@ -1406,13 +1406,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Cells with pattern None are always rewritten so that the background
 							// color is set.
-							if (ColorValue2.AreDifferent(cells.Current().method_45().GetBackground(), newColor) || cells.Current().method_45().GetPattern() == SpreadsheetGear.Pattern.None || !cells.Current().method_63())
+							if (ColorValue2.AreDifferent(cells.Current().Fill().GetBackground(), newColor) || cells.Current().Fill().GetPattern() == SpreadsheetGear.Pattern.None || !cells.Current().ApplyFill())
 							{
 								CellFormat2 format = cells.GetEditable();
-								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 								fill.SetBackgroundColor(newColor);
-								format.method_46(this.workbook.method_72().method_15(fill));
-								format.method_64(true);
+								format.SetFill(this.workbook.method_72().Swap(fill));
+								format.SetApplyFill(true);
 								flag = true;
 							}
 							cells.MoveNext();
@@ -1442,13 +1442,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						Worksheet2.CellArea.CellEnumerator cells = new Worksheet2.CellArea.CellEnumerator(this.target.range, false);
 						while (cells.Current() != null)
 						{
-							if (ColorValue2.AreDifferent(cells.Current().method_45().GetBackground(), value) || !cells.Current().method_63())
+							if (ColorValue2.AreDifferent(cells.Current().Fill().GetBackground(), value) || !cells.Current().ApplyFill())
 							{
 								CellFormat2 format = cells.GetEditable();
-								Fill2 fill = this.workbook.method_72().method_13(format.method_45());
+								Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 								fill.SetBackgroundColor(value);
-								format.method_46(this.workbook.method_72().method_15(fill));
-								format.method_64(true);
+								format.SetFill(this.workbook.method_72().Swap(fill));
+								format.SetApplyFill(true);
 								flag = true;
 							}
 							cells.MoveNext();

@@ -520,7 +520,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     if (this.working == null)
                     {
                         this.working = this.original;
-                        if (!this.working.HasRangesIn(this.validation.cellRange))
+                        if (!this.working.AllowsEdit(this.validation.cellRange))
                         {
                             this.working = this.working.Clone();
                         }
@@ -769,11 +769,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     return null;
                 }
-                Workbook2 workbook = format.GetWorkbook();
-                CellFormat2 copy = workbook.GetNamesCollection().CreateCopy(format);
+                Workbook2 workbook = format.Manager();
+                CellFormat2 copy = workbook.method_70().TakeFor(format);
                 copy.CopyBorder(other);
-                CellFormat2 interned = workbook.GetNamesCollection().Intern(copy);
-                interned.AddRef();
+                CellFormat2 interned = workbook.method_70().Swap(copy);
+                interned.method_17();
                 format = interned;
                 return interned;
             }
@@ -824,7 +824,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     IntrospectiveSort.SortSegment<SortRow>(order, 0, order.Length, this, true);
                 }
                 // Notes are collected before any cell moves, keyed by their original positions.
-                Dictionary<CellPosition, DrawingTypes.ShapeNote> notes = null;
+                Dictionary<CellPosition, ShapeNote> notes = null;
                 if (this.worksheet.shapes != null)
                 {
                     this.worksheet.shapes.CollectNotes(ref this.range, ref notes, this.orientation == SortOrientation.Rows);
@@ -881,13 +881,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             {
                                 int column = left + j;
                                 bool beyondData = true;
-                                if (column < sheet.struct10_1.Length)
+                                if (column < sheet.struct10_0.Length)
                                 {
                                     beyondData = false;
                                     int spanStart;
                                     int spanEnd;
                                     CellFormat2 spanFormat;
-                                    sheet.struct10_1[column].TryGetRange(top + i, out spanStart, out spanEnd, out spanFormat);
+                                    sheet.struct10_0[column].TryGetRange(top + i, out spanStart, out spanEnd, out spanFormat);
                                     // If one column format span and one row format span both cover
                                     // the rest of the range, every cell there has the same format
                                     // and nothing moves. Only wrap-text forces the row flags to be
@@ -902,13 +902,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     else
                                     {
                                         RangeMap map = default(RangeMap);
-                                        map.Initialize(sheet.parentWorkbook.GetNamesCollection(), sheet.struct10_1[column].DefaultValue(), 1048575);
+                                        map.Initialize(sheet.parentWorkbook.method_70(), sheet.struct10_0[column].DefaultValue(), 1048575);
                                         for (int k = top + i; k <= this.range.Bottom(); ++k)
                                         {
                                             CellFormat2 source = sheet.GetCellAt(top + order[k - top].GetIndex(), column);
                                             CellFormat2 target = sheet.GetCellAt(k, column);
                                             CellFormat2 merged = this.MergeCellChain(ref source, target);
-                                            CellFormat2 inherited = sheet.struct10_2.GetValue(k);
+                                            CellFormat2 inherited = sheet.struct10_2[k];
                                             if (inherited == null)
                                             {
                                                 inherited = sheet.columnDefaults.GetValue(column);
@@ -917,13 +917,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                             // inherited row format, or the column default when
                                             // there is no row format. This keeps the map from
                                             // holding redundant explicit formats.
-                                            map.SetValue(k, !ReferenceEquals(source, inherited) ? source : null);
+                                            map[k] = !ReferenceEquals(source, inherited) ? source : null;
                                             // The extra reference MergeCellChain added is dropped
                                             // once the value has been placed in the map.
                                             if (merged == null) continue;
-                                            merged.Release();
+                                            merged.Drop();
                                         }
-                                        sheet.struct10_1[column].CopyRangeFrom(ref map, top + i, this.range.Bottom(), top + i, this.range.Bottom());
+                                        sheet.struct10_0[column].CopyRangeFrom(ref map, top + i, this.range.Bottom(), top + i, this.range.Bottom());
                                         rowFlagsChanged = true;
                                         map.Clear();
                                     }
@@ -979,7 +979,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             {
                                 for (int j = 0; j < columnCount; ++j)
                                 {
-                                    DrawingTypes.ShapeNote note;
+                                    ShapeNote note;
                                     if (notes.TryGetValue(new CellPosition(sourceRow, left + j), out note))
                                     {
                                         if (note.Visible)
@@ -1032,7 +1032,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         CellFormat2 format = sheet.GetCellAt(top + j, firstColumn);
                         // The reference is held because the first column's formats are overwritten
                         // during the cycle. It is released in the final loop.
-                        format.AddRef();
+                        format.method_17();
                         savedFormats[j] = format;
                     }
                     int previousIndex = i;
@@ -1054,7 +1054,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             for (int j = 0; j < rowCount; ++j)
                             {
-                                DrawingTypes.ShapeNote note;
+                                ShapeNote note;
                                 if (!notes.TryGetValue(new CellPosition(top + j, sourceColumn), out note)) continue;
                                 if (note.Visible)
                                 {
@@ -1084,7 +1084,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             CellFormat2 merged = this.MergeCellChain(ref source, target);
                             sheet.SetEffectiveCellStyle(top + j, targetColumn, source);
                             if (merged == null) continue;
-                            merged.Release();
+                            merged.Drop();
                         }
                         previousIndex = nextIndex;
                         targetColumn = sourceColumn;
@@ -1101,9 +1101,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         // the interned merged copy. When a merge happened, the reference taken on
                         // the saved format is released below, so each path drops exactly what it
                         // took.
-                        format.Release();
+                        format.Drop();
                         if (merged == null) continue;
-                        savedFormats[j].Release();
+                        savedFormats[j].Drop();
                     }
                     if (targetColumn >= sheet.columnRuns.Length) continue;
                     sheet.columnRuns[targetColumn].PropagateFormulaChanges(top, this.range.Bottom());

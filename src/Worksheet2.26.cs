@@ -36,7 +36,7 @@ internal partial class Worksheet2
                         for (int r = struct96_0.Top(); r <= struct96_0.Bottom(); r++)
                         {
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
-                            FillSeries2 newads = ads.Extend(r, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).GetNumberFormat());
+                            FillSeries2 newads = ads.Extend(r, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).NumberFormat());
                             if (newads != ads)
                                 SeriesSteps.Add(ads = newads);
                         }
@@ -75,7 +75,7 @@ internal partial class Worksheet2
                         for (int r = struct96_0.Bottom(); r >= struct96_0.Top(); r--)
                         {
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
-                            FillSeries2 newads = ads.Extend(r, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).GetNumberFormat());
+                            FillSeries2 newads = ads.Extend(r, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).NumberFormat());
                             if (newads != ads)
                                 SeriesSteps.Add(ads = newads);
                         }
@@ -104,7 +104,7 @@ internal partial class Worksheet2
                         {
                             RunStore cells = Sheet.GetColumnRuns(s);
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
-                            FillSeries2 newads = ads.Extend(s, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).GetNumberFormat());
+                            FillSeries2 newads = ads.Extend(s, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).NumberFormat());
                             if (newads != ads)
                                 SeriesSteps.Add(ads = newads);
                         }
@@ -133,7 +133,7 @@ internal partial class Worksheet2
                         {
                             RunStore cells = Sheet.GetColumnRuns(s);
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
-                            FillSeries2 newads = ads.Extend(s, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).GetNumberFormat());
+                            FillSeries2 newads = ads.Extend(s, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).NumberFormat());
                             if (newads != ads)
                                 SeriesSteps.Add(ads = newads);
                         }
@@ -255,7 +255,7 @@ internal partial class Worksheet2
                     _numberStep = _forward ? 1 : -1;
                     // The first cell's text stays in struct98_0 as the reference that later cells
                     // are compared with.
-                    _kind = ParseSource(cells, ref valueAndFormula, ref valueInfo, ref struct98_0, out _prefixLength, out _digitCount, out _number, out textList, out _listIndex);
+                    _kind = ParseSource(cells, ref valueAndFormula, ref valueInfo, ref sheetName, out _prefixLength, out _digitCount, out _number, out textList, out _listIndex);
                     if (_kind == SeriesKind.Geometric)
                         AddValue(valueInfo.GetNumber());
                     else if (trend)
@@ -265,7 +265,7 @@ internal partial class Worksheet2
                         // The list step defaults to one entry in the fill direction until a second
                         // entry fixes it.
                         _listStep = _numberStep;
-                        ClassifyCase(ref struct98_0);
+                        ClassifyCase(ref sheetName);
                     }
                     return this;
                 }
@@ -290,7 +290,7 @@ internal partial class Worksheet2
                                 // Later cells need the same text and prefix length. The second
                                 // cell fixes the step ("A1" then "A3" gives 2), and every later
                                 // cell must continue it.
-                                if (workbookSet.struct98_2.ContentEquals(ref struct98_0) && prefixLength == _prefixLength)
+                                if (workbookSet.struct98_2.ContentEquals(ref sheetName) && prefixLength == _prefixLength)
                                 {
                                     count++;
                                     if (count == 2)
@@ -345,7 +345,7 @@ internal partial class Worksheet2
                     {
                         // A copy segment keeps absorbing number-in-text cells while its reference
                         // text or digit width is non-empty.
-                        if (kind == SeriesKind.Yearly && _kind == SeriesKind.Linear && struct98_0.Length() + _digitCount != 0)
+                        if (kind == SeriesKind.Yearly && _kind == SeriesKind.Linear && sheetName.Length() + _digitCount != 0)
                         {
                             count++;
                             return this;
@@ -517,7 +517,7 @@ internal partial class Worksheet2
 
                         case SeriesKind.Yearly:
                         default:
-                            workbookSet.struct98_2.AssignRange(ref struct98_0, 0, _prefixLength);
+                            workbookSet.struct98_2.AssignRange(ref sheetName, 0, _prefixLength);
                             if (_numberStep > 0)
                             {
                                 // At long.MaxValue the number stops growing and is written
@@ -546,10 +546,10 @@ internal partial class Worksheet2
                                 workbookSet.struct98_2.InsertRepeated(_prefixLength, '0', padding);
                             // Whatever followed the prefix in the parsed source text is appended
                             // after the number.
-                            workbookSet.struct98_2.Append(ref struct98_0, _prefixLength, struct98_0.Length() - _prefixLength);
+                            workbookSet.struct98_2.Append(ref sheetName, _prefixLength, sheetName.Length() - _prefixLength);
                             Owner.SetTextInternal(row, column, ref workbookSet.struct98_2);
                             // The lock is only ever set here, never cleared.
-                            if (Owner.GetCellAt(sourceRow, sourceColumn).IsLocked())
+                            if (Owner.GetCellAt(sourceRow, sourceColumn).Locked())
                                 Owner.SetLocked(row, column, true);
                             break;
 

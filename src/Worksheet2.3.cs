@@ -364,7 +364,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				if (entireColumns)
 				{
-					CellFormat2 defaultFormat = this.parentWorkbook.method_70().method_16(source.struct10_1.DefaultValue());
+					CellFormat2 defaultFormat = this.parentWorkbook.method_70().EnsureOwned(source.struct10_1.DefaultValue());
 					this.struct10_1.SetDefaultValue(defaultFormat);
 				}
 				this.struct10_2.CopyRangeFrom(ref source.struct10_2, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
@@ -372,7 +372,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// get the source's column default, remapped into this workbook.
 				if (!entireColumns && this.struct10_2.IsRangeFree(targetFirstRow, targetLastRow))
 				{
-					CellFormat2 fillFormat = this.parentWorkbook.method_70().method_16(source.struct10_1.DefaultValue());
+					CellFormat2 fillFormat = this.parentWorkbook.method_70().EnsureOwned(source.struct10_1.DefaultValue());
 					this.struct10_2.FillRange(targetFirstRow, targetLastRow, fillFormat);
 				}
 			}
@@ -492,7 +492,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								else
 								{
 									lastSourceFormat = null;
-									resolved = remapper.GetOrAddFormat(this.GetCellAt(targetRow, targetColumn), this.parentWorkbook.method_55().method_11(sourceFormat.NumberFormat()));
+									resolved = remapper.GetOrAddFormat(this.GetCellAt(targetRow, targetColumn), this.parentWorkbook.GetFontCollectionState().Intern(sourceFormat.NumberFormat()));
 								}
 								resolved.method_17();
 								if (currentFormat != null)
@@ -509,9 +509,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									CellFormat2 targetFormat = this.GetCellAt(targetRow, targetColumn);
 									if (!targetFormat.HasSameBorder(currentFormat))
 									{
-										CellFormat2 copy = this.parentWorkbook.method_70().method_13(currentFormat);
+										CellFormat2 copy = this.parentWorkbook.method_70().TakeFor(currentFormat);
 										copy.CopyBorder(targetFormat);
-										resolved = this.parentWorkbook.method_70().method_15(copy);
+										resolved = this.parentWorkbook.method_70().Swap(copy);
 										resolved.method_17();
 										currentFormat.Drop();
 										currentFormat = resolved;

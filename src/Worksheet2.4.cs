@@ -65,7 +65,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				num3 = this.struct10_0.Length - (A_3 + 1);
 				if (num3 > 0)
 				{
-					ArrayUtil.Copy(this.struct10_0, A_3 + 1, this.struct10_0, A_1, num3);
+					ArrayUtil.CopyElements(this.struct10_0, A_3 + 1, this.struct10_0, A_1, num3);
 				}
 				// Only slots at or after both the old tail start and A_1 still hold copied-from
 				// data. Those slots are cleared here.
@@ -129,7 +129,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						if (this.GetCellAt(j, i) != class4)
 						{
 							this.EnsureColumn(i);
-							this.struct10_0[i].SetValue(j, class4);
+							this.struct10_0[i][j] = class4;
 						}
 					}
 				}
@@ -174,11 +174,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					int num6 = A_0;
 					while (true)
 					{
-						CellFormat2 class5 = (num6 + result2 <= 1048575) ? this.GetCellAt(num6 + result2, i) : this.struct10_1.GetValue(i);
-						CellFormat2 class6 = this.struct10_2.GetValue(num6);
+						CellFormat2 class5 = (num6 + result2 <= 1048575) ? this.GetCellAt(num6 + result2, i) : this.struct10_1[i];
+						CellFormat2 class6 = this.struct10_2[num6];
 						if (class6 == null)
 						{
-							class6 = this.struct10_1.GetValue(i);
+							class6 = this.struct10_1[i];
 						}
 						int num7 = num6;
 						this.FindNearestBoundary(ref num7, i);
@@ -269,17 +269,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal bool IsSameCellValue(ref CharBuffer A_0)
 	{
-		return this.sharedState.GetSymbols().TextEquals(ref this.struct98_0, ref A_0);
+		return this.sharedState.GetSymbols().TextEquals(ref this.sheetName, ref A_0);
 	}
 
 	internal bool IsSameCellText(CharBuffer A_0)
 	{
-		return this.sharedState.GetSymbols().TextEquals(ref this.struct98_0, ref A_0);
+		return this.sharedState.GetSymbols().TextEquals(ref this.sheetName, ref A_0);
 	}
 
 	internal bool IsInSelection(FormulaCursor A_0)
 	{
-		return A_0.TryMatchText(ref this.struct98_0) && A_0.IsEnd();
+		return A_0.TryMatchText(ref this.sheetName) && A_0.IsEnd();
 	}
 
 	internal static ValueError ToValueError(ErrorCode A_0)
@@ -461,9 +461,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		if (A_0 <= 1048575 && A_1 <= 16383)
 		{
 			CellFormat2 @class = this.GetCellAt(A_0, A_1);
-			Pattern pattern = @class.GetInterior().GetPattern();
-			struct3 = @class.GetBorders().GetEdge(BordersIndex.EdgeTop);
-			struct4 = @class.GetBorders().GetEdge(BordersIndex.EdgeLeft);
+			Pattern pattern = @class.Fill().GetPattern();
+			struct3 = @class.Border().GetEdge(BordersIndex.EdgeTop);
+			struct4 = @class.Border().GetEdge(BordersIndex.EdgeLeft);
 			this.ConditionalFormats.ApplyTopLeftBorders(A_0, A_1, ref struct3, ref flag3, ref struct4, ref flag4, ref pattern, ref A_11);
 			if (pattern != 0)
 			{
@@ -475,8 +475,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		if (A_2 >= 0 && A_1 <= 16383)
 		{
 			CellFormat2 @class = this.GetCellAt(A_2, A_1);
-			Pattern pattern2 = @class.GetInterior().GetPattern();
-			BorderEdge struct6 = @class.GetBorders().GetEdge(BordersIndex.EdgeBottom);
+			Pattern pattern2 = @class.Fill().GetPattern();
+			BorderEdge struct6 = @class.Border().GetEdge(BordersIndex.EdgeBottom);
 			bool flag5 = false;
 			this.ConditionalFormats.ApplyBottomBorder(A_2, A_1, ref struct6, ref flag5, ref pattern2, ref A_11);
 			// The neighbor's bottom border competes with this cell's top border for the shared
@@ -493,8 +493,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		if (A_3 >= 0 && A_0 <= 1048575)
 		{
 			CellFormat2 @class = this.GetCellAt(A_0, A_3);
-			Pattern pattern3 = @class.GetInterior().GetPattern();
-			struct5 = @class.GetBorders().GetEdge(BordersIndex.EdgeRight);
+			Pattern pattern3 = @class.Fill().GetPattern();
+			struct5 = @class.Border().GetEdge(BordersIndex.EdgeRight);
 			bool flag5 = false;
 			this.ConditionalFormats.ApplyRightBorder(A_0, A_3, ref struct5, ref flag5, ref pattern3, ref A_11);
 			if (struct5.CompareBorders(flag5, struct4, flag4, this.parentWorkbook) > 0)
@@ -555,7 +555,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		int num = this.GetColumnWidthPixels(A_0, A_1);
 		int num2 = Math.Min(A_3 ? num : this.GetRowHeightPixels(A_0, A_2), num);
-		CellFormat @class = this.struct10_1.DefaultValue().GetBaseFormat();
+		CellFormat @class = this.struct10_1.DefaultValue().Font();
 		int index = A_0.MeasureWidth(ElementKind.ColumnWidth, @class);
 		int num3 = A_0.ToTwips(index);
 		return Math.Max(Math.Min(num2, num3), 0);
@@ -910,17 +910,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal NumberFormat2 GetCellStyle(int A_0, int A_1)
 	{
-		return this.GetCellAt(A_0, A_1).GetNumberFormat();
+		return this.GetCellAt(A_0, A_1).NumberFormat();
 	}
 
 	internal NumberFormat2 GetCellStyleOrDefault(int A_0, int A_1)
 	{
-		return this.FindCellAt(A_0, A_1).GetNumberFormat();
+		return this.FindCellAt(A_0, A_1).NumberFormat();
 	}
 
 	internal void GetSelectionRange(out FormulaCursor A_0)
 	{
-		A_0 = new FormulaCursor(this.sharedState.GetSymbols(), this.struct98_0);
+		A_0 = new FormulaCursor(this.sharedState.GetSymbols(), this.sheetName);
 	}
 
 	internal int GetColumnFormatIndex(int A_0)

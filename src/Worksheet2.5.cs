@@ -227,8 +227,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				format = struct10_1.DefaultValue();
 			}
-			CellFormat lastFont = format.method_27();
-			int height = metrics.MeasureWidth(ElementKind.const_21, format.method_27());
+			CellFormat lastFont = format.Font();
+			int height = metrics.MeasureWidth(ElementKind.const_21, format.Font());
 			// Drops stores whose method_129 bound is at or before this row, so class1256_0 is only
 			// indexed for columns that may hold content at this row.
 			while (lastColumn >= 0 && row >= class1256_0[lastColumn].Length())
@@ -272,16 +272,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// A cell is measured when its content runs changed or method_84 or method_83
 					// is set on its format. Measuring also shrinks the run to one row, because
 					// that height belongs to this row alone.
-					if (runsChanged | format.method_84() | format.method_83())
+					if (runsChanged | format.WrapText() | format.HasTextRotation())
 					{
 						end = row;
 						RunStore store = class1256_0[column];
 						if (store.method_41(ref cursor, row))
 						{
-							if (format.method_84() && store.GetResultType(ref cursor) == FilterKind.Medium)
+							if (format.WrapText() && store.GetResultType(ref cursor) == FilterKind.Medium)
 							{
 								int width;
-								if (format.method_83())
+								if (format.HasTextRotation())
 								{
 									// A width of 0 is passed to RenderCell when method_83 is set.
 									width = 0;
@@ -311,13 +311,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											}
 										}
 									}
-									else if (format.method_39() == SpreadsheetGear.HAlign.CenterAcrossSelection)
+									else if (format.HorizontalAlignment() == SpreadsheetGear.HAlign.CenterAcrossSelection)
 									{
 										if (IsRowHidden(column))
 										{
 											columnWidth = 0;
 										}
-										while (column < 16383 && !GetColumnRuns(column + 1).IsWithinSegment(row) && GetCellAt(row, column + 1).method_39() == SpreadsheetGear.HAlign.CenterAcrossSelection)
+										while (column < 16383 && !GetColumnRuns(column + 1).IsWithinSegment(row) && GetCellAt(row, column + 1).HorizontalAlignment() == SpreadsheetGear.HAlign.CenterAcrossSelection)
 										{
 											column++;
 											if (!IsRowHidden(column))
@@ -338,7 +338,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								}
 								continue;
 							}
-							if (runsChanged || format.method_83())
+							if (runsChanged || format.HasTextRotation())
 							{
 								double textWidth;
 								double textHeight;
@@ -353,12 +353,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 					}
 				}
-				CellFormat font = format.method_27();
+				CellFormat font = format.Font();
 				// The height is measured again only when the font object changes. Equal fonts are
 				// compared by reference, so an equal but separate instance is still measured.
 				if (!object.ReferenceEquals(font, lastFont))
 				{
-					int fontHeight = metrics.MeasureWidth(ElementKind.const_21, format.method_27());
+					int fontHeight = metrics.MeasureWidth(ElementKind.const_21, format.Font());
 					if (fontHeight > height)
 					{
 						height = fontHeight;
@@ -1292,7 +1292,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal CellFormat GetCellFormat(int row, int column)
 	{
-		return GetCellAt(row, column).method_27();
+		return GetCellAt(row, column).Font();
 	}
 
 	internal string GetCellText(int row, int column)
@@ -1307,10 +1307,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		CalcEngine engine = method_70();
 		engine.Context.struct84_0.PushLevel();
 		FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
-		bool result = method_30(row, column, sink, true);
+		bool result = TryGetCellValue(row, column, sink, true);
 		if (result)
 		{
-			GetCellAt(row, column).method_29().method_18(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
+			GetCellAt(row, column).NumberFormat().FormatValue(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
 			text = class1348_0.struct2_0.method_10();
 		}
 		else
@@ -1338,7 +1338,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					GetColumnRuns(column).VisitCell(row, sink, true);
 					if (!sink.method_3())
 					{
-						GetCellAt(row, column).method_29().method_18(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
+						GetCellAt(row, column).NumberFormat().FormatValue(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
 						class1348_0.struct2_0.method_10().method_40(stringBuilder);
 					}
 					if (++column > lastColumn)
@@ -1377,6 +1377,6 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void CopyEmptyText(ref CharBuffer text)
 	{
-		text.Assign(ref struct98_0);
+		text.Assign(ref sheetName);
 	}
 }

@@ -179,7 +179,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      right = shapeRight;
     }
-    if ((int)method_103().PrintComments == 0)
+    if ((int)GetPageSetup().PrintComments == 0)
     {
      struct96_1.GrowToIncludeArea(shapeTop, shapeLeft, shapeBottom, shapeRight);
     }
@@ -580,7 +580,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal void SetSheetProperties(CharBuffer name, SheetType type, SheetVisibility visibility, bool isDefault)
  {
-  struct98_0 = new CharBuffer(ref name);
+  sheetName = new CharBuffer(ref name);
   SheetKind = type;
   sheetVisibility = visibility;
   IsDefaultSheet = isDefault;
@@ -588,7 +588,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal void SetNameAndVisibility(string name, SheetVisibility visibility)
  {
-  struct98_0 = new CharBuffer(name);
+  sheetName = new CharBuffer(name);
   sheetVisibility = visibility;
  }
 
@@ -768,7 +768,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     if (lastMoved >= firstColumn)
     {
      EnsureColumn(lastColumn + 1 + (lastMoved - firstColumn));
-     ArrayUtil.smethod_9(struct10_0, firstColumn, struct10_0, lastColumn + 1, lastMoved - firstColumn + 1);
+     ArrayUtil.CopyElementsAt(struct10_0, firstColumn, struct10_0, lastColumn + 1, lastMoved - firstColumn + 1);
     }
     int lastReset = Math.Min(struct10_0.Length - 1, lastColumn);
     for (int column = firstColumn; column <= lastReset; column++)
@@ -909,7 +909,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     struct8_2.ShiftRanges(firstRow, rowCount);
     struct8_2.MaskRange(firstRow, lastRow, 8, false);
     OutlinePrefs.method_5();
-    CellFormat2 rowFormat = struct10_2.method_1(firstRow) ?? method_113();
+    CellFormat2 rowFormat = struct10_2.method_1(firstRow) ?? ColumnRuns();
     struct10_2.InsertSpan(firstRow, rowCount, class720_0.method_70(), rowFormat);
     OutlineSettings.InsertRows(firstRow, rowCount);
     EvenOddHeaderFooter.method_2(firstRow, rowCount);
@@ -999,7 +999,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   Hyperlinks2.Shift(firstRow, firstColumn, lastRow, lastColumn, rowOffset, columnOffset);
   if (ProtectedRanges != null)
   {
-   ProtectedRanges.method_7(firstRow, firstColumn, firstRow + rowCount - 1, firstColumn + columnCount - 1, rowOffset, columnOffset);
+   ProtectedRanges.ApplyFilterChange(firstRow, firstColumn, firstRow + rowCount - 1, firstColumn + columnCount - 1, rowOffset, columnOffset);
   }
   method_161(firstRow, lastRow);
   SetRowsFlag(firstColumn, lastColumn, true);

@@ -9,7 +9,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void LoadRecords(BiffRecordWriter A_0)
 	{
 		IsWritingSheet = true;
-		struct10_1.Initialize(parentWorkbook.GetNamesCollection(), parentWorkbook.GetChartsSubstream(), 0x3fff);
+		struct10_1.Initialize(parentWorkbook.method_70(), parentWorkbook.GetChartsSubstream(), 0x3fff);
 		GetPageSetup().SetDefaultMargins();
 		WorkbookContext.LoadSettings2 settings = null;
 		if (workbookSet.IsDefaultCalcSettings())
@@ -21,7 +21,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			settings = workbookSet.GetCalcSettings();
 		}
 		bool hyperlinksPending = false;
-		parentWorkbook.GetNamesCollection();
+		parentWorkbook.method_70();
 		CalcEngine calcEngine = GetCalcEngine();
 		if (A_0.IsFinished)
 		{

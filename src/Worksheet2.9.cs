@@ -548,7 +548,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void Accept(BiffRecordWriter writer)
 	{
 		writer.SetContext(this);
-		this.GetShapes().method_2(writer);
+		this.GetShapes().ReadChart(writer);
 	}
 
 	public void SaveAs(string path, FileFormat fileFormat)
@@ -665,9 +665,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				CellFormat2 newFormat = null;
 				if (baseFormat.NumberFormat() != numberFormat)
 				{
-					CellFormat2 edited = this.parentWorkbook.GetNamesCollection().TakeFor(current);
+					CellFormat2 edited = this.parentWorkbook.method_70().TakeFor(current);
 					edited.SetNumberFormat(numberFormat);
-					newFormat = this.parentWorkbook.GetNamesCollection().Swap(edited);
+					newFormat = this.parentWorkbook.method_70().Swap(edited);
 					if (newFormat == baseFormat)
 					{
 						newFormat = null;
@@ -683,9 +683,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		if (format.NumberFormat() != numberFormat)
 		{
-			CellFormat2 edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+			CellFormat2 edited = this.parentWorkbook.method_70().TakeFor(format);
 			edited.SetNumberFormat(numberFormat);
-			format = this.parentWorkbook.GetNamesCollection().Swap(edited);
+			format = this.parentWorkbook.method_70().Swap(edited);
 		}
 		// Null means the cell uses the format it would inherit anyway, so no separate style is
 		// stored.
@@ -701,9 +701,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		CellFormat2 format = this.GetCellAt(row, column);
 		if (format.QuotePrefixFlag() != value)
 		{
-			CellFormat2 edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+			CellFormat2 edited = this.parentWorkbook.method_70().TakeFor(format);
 			edited.SetQuotePrefixFlag(value);
-			this.SetCellStyle(row, column, this.parentWorkbook.GetNamesCollection().Swap(edited));
+			this.SetCellStyle(row, column, this.parentWorkbook.method_70().Swap(edited));
 		}
 	}
 
@@ -817,7 +817,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// format is made only when that flag or the text mark must change.
 			if (quoted != format.QuotePrefixFlag() || (markText && !format.WrapText()))
 			{
-				edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+				edited = this.parentWorkbook.method_70().TakeFor(format);
 				edited.SetQuotePrefixFlag(quoted);
 				if (markText)
 				{
@@ -852,14 +852,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					if (edited == null)
 					{
-						edited = this.parentWorkbook.GetNamesCollection().TakeFor(format);
+						edited = this.parentWorkbook.method_70().TakeFor(format);
 					}
 					edited.SetNumberFormat(parsedFormat);
 				}
 			}
 			if (edited != null)
 			{
-				this.SetCellStyle(row, column, this.parentWorkbook.GetNamesCollection().Swap(edited));
+				this.SetCellStyle(row, column, this.parentWorkbook.method_70().Swap(edited));
 				formatChanged = true;
 			}
 			this.SetRowFlag(column, isFormula);

@@ -136,8 +136,9 @@ internal partial class Worksheet2
             /// </summary>
             internal void method_18(bool showRows)
             {
+                bool filtered = this.criteria != null;
                 this.criteria = null;
-                if (showRows)
+                if (showRows && filtered)
                 {
                     this.class626_0.ShowRows();
                 }
@@ -176,6 +177,17 @@ internal partial class Worksheet2
                 CustomValuesModel model = new CustomValuesModel(this);
                 model.ReadXml(reader);
                 this.criteria = model;
+            }
+
+            /// <summary>
+            /// Reads the criteria element of a filterColumn element.
+            /// </summary>
+            internal void ReadCriteria(ElementReader reader)
+            {
+                FilterColumnReader children = new FilterColumnReader();
+                children.Reader = reader;
+                children.Column2 = this;
+                reader.ReadChildren(children.ReadChild);
             }
 
             internal int GetSheetColumn()

@@ -219,7 +219,8 @@ internal partial class Worksheet2
 
         /// <summary>
         /// Whether the row passes the criteria of every column but the given sheet column; these
-        /// are the rows whose values the column's drop-down lists.
+        /// are the rows whose values the column's drop-down lists. The criteria are judged with
+        /// the bounds worked out when they were last applied.
         /// </summary>
         internal bool method_28(int row, int column)
         {
@@ -228,7 +229,6 @@ internal partial class Worksheet2
                 FilterColumn filter = this.filterColumns[i];
                 if (filter.GetSheetColumn() != column && filter.On)
                 {
-                    filter.method_3().ComputeRange();
                     if (!filter.MatchesRow(row))
                     {
                         return false;
@@ -252,12 +252,12 @@ internal partial class Worksheet2
             int flags = reader.ReadUInt16();
             if ((flags & 0x10) != 0)
             {
-                TopItemModel model = new TopItemModel(column);
+                FilterColumn.TopItemModel model = new FilterColumn.TopItemModel(column);
                 model.ReadRecord(reader, flags);
                 column.SetCriteria(model);
                 return;
             }
-            CustomFilterModel custom = new CustomFilterModel(column);
+            FilterColumn.CustomFilterModel custom = new FilterColumn.CustomFilterModel(column);
             if (custom.ReadRecord(reader, flags))
             {
                 column.SetCriteria(custom);
@@ -332,10 +332,7 @@ internal partial class Worksheet2
             }
             FilterColumn column = this.filterColumns[attributes.ColumnId];
             column.SetShowButton(attributes.ShowButton && !attributes.HiddenButton);
-            FilterColumn.FilterColumnReader children = new FilterColumn.FilterColumnReader();
-            children.Reader = reader;
-            children.Column2 = column;
-            reader.ReadChildren(children.ReadChild);
+            column.ReadCriteria(reader);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ internal partial class Worksheet2
                 {
                     if (cell != null)
                     {
-                        worksheet.struct10_1.method_7(cell);
+                        worksheet.struct10_1.SetDefaultValue(cell);
                         cell = null;
                     }
                     enum136_0 = CellWalkState.Rows2;
@@ -46,7 +46,7 @@ internal partial class Worksheet2
                 {
                     // A struct10_1 run ends at method_22(row) - 1, clipped to the area. Example:
                     // row 8, method_22 returning 30 and LastColumn 20 give num = min(29, 20) = 20.
-                    int num = System.Math.Min(worksheet.struct10_1.method_22(row) - 1, struct96_0.LastColumn());
+                    int num = System.Math.Min(worksheet.struct10_1.NextBoundary(row) - 1, struct96_0.LastColumn());
                     // In range mode the first row of the area is written alone and the run stops
                     // one short of LastColumn, so both edges get their own step. Continuing with
                     // FirstColumn 5: 20 >= 20, so num = max(8, 19) = 19 and the next step starts
@@ -64,7 +64,7 @@ internal partial class Worksheet2
                     }
                     if (cell != null)
                     {
-                        worksheet.struct10_1.method_36(row, num, cell);
+                        worksheet.struct10_1.SetRange(row, num, cell);
                         cell = null;
                     }
                     // row ends one past the written run; once it passes LastColumn the rows are
@@ -93,7 +93,7 @@ internal partial class Worksheet2
                 }
                 case CellWalkState.Columns2:
                 {
-                    int num = worksheet.struct10_2.method_22(column) - 1;
+                    int num = worksheet.struct10_2.NextBoundary(column) - 1;
                     if (IsRangeMode() && num > column)
                     {
                         if (column <= struct96_0.Top())
@@ -147,13 +147,13 @@ internal partial class Worksheet2
                     // workbook-level store for IsFullRow areas, then from the row entry. Each
                     // source whose run ends sooner shortens num, so one span never crosses a
                     // change in any of them.
-                    worksheet.struct10_2.method_18(column, out first, out last, out inheritedCell);
+                    worksheet.struct10_2.TryGetRange(column, out first, out last, out inheritedCell);
                     int num = System.Math.Min(last, struct96_0.Bottom());
                     // Row-level storage exists only for rows below struct10_0.Length; beyond it
                     // storedCell stays null.
                     if (row < worksheet.struct10_0.Length)
                     {
-                        worksheet.struct10_0[row].method_18(column, out first, out last, out storedCell);
+                        worksheet.struct10_0[row].TryGetRange(column, out first, out last, out storedCell);
                         if (last < num)
                         {
                             num = last;
@@ -189,12 +189,12 @@ internal partial class Worksheet2
                         if (cell != inheritedCell)
                         {
                             worksheet.EnsureColumn(row);
-                            worksheet.struct10_0[row].method_36(column, num, cell);
+                            worksheet.struct10_0[row].SetRange(column, num, cell);
                             changed = true;
                         }
                         else if (storedCell != null)
                         {
-                            worksheet.struct10_0[row].method_11(column, num);
+                            worksheet.struct10_0[row].ApplyRange(column, num);
                             changed = true;
                         }
                         cell = null;
@@ -204,7 +204,7 @@ internal partial class Worksheet2
                         // With no pending cell, a stored entry that is the same object as the
                         // inherited one also goes through method_11. changed records that this row
                         // was touched, which blocks the skip below.
-                        worksheet.struct10_0[row].method_11(column, num);
+                        worksheet.struct10_0[row].ApplyRange(column, num);
                         changed = true;
                     }
                     column = num + 1;
@@ -223,7 +223,7 @@ internal partial class Worksheet2
                         // returning 50 skip rows 10 to 49, so the next row is 50.
                         if (!changed && row - 1 >= worksheet.struct10_0.Length && worksheet.struct10_1.method_1(row - 1) == worksheet.struct10_1.method_1(row))
                         {
-                            num2 = worksheet.struct10_1.method_22(row);
+                            num2 = worksheet.struct10_1.NextBoundary(row);
                             // In range mode no jump happens while row is within the first two rows
                             // of the area, and a jump is capped at LastColumn - 1, so the last two
                             // rows are still visited. Example: FirstColumn 0, LastColumn 100 and
@@ -257,7 +257,7 @@ internal partial class Worksheet2
                     // method_10 run on it.
                     if (atEnd)
                     {
-                        worksheet.struct10_2.method_15(ref worksheet.parentWorkbook.struct10_0, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
+                        worksheet.struct10_2.CopyRangeFrom(ref worksheet.parentWorkbook.struct10_0, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
                         worksheet.parentWorkbook.struct10_0.method_10();
                     }
                     Begin();
@@ -284,7 +284,7 @@ internal partial class Worksheet2
                         if (atEnd)
                         {
                             enum136_0 = CellWalkState.Start;
-                            current = owner.worksheet.struct10_1.method_6();
+                            current = owner.worksheet.struct10_1.DefaultValue();
                         }
                         else
                         {
@@ -1058,7 +1058,7 @@ internal partial class Worksheet2
                 // A fresh stamp here invalidates the tags ApplyCell left on cells in earlier
                 // loads.
                 stamp = new object();
-                worksheet.parentWorkbook.GetNamesCollection();
+                worksheet.parentWorkbook.method_70();
                 isInitialized = false;
                 // isStyled and isShrunk start true and are cleared as cells disagree. isMerged
                 // holds whether the first cell has a formula and isHidden whether that formula's
@@ -1206,7 +1206,7 @@ internal partial class Worksheet2
                             // finished.
                             if (column > lastStoredColumn && reachedEnd)
                             {
-                                worksheet.struct10_1.method_18(column, out int _, out var last, out var _);
+                                worksheet.struct10_1.TryGetRange(column, out int _, out var last, out var _);
                                 if ((column = last + 1) > area.LastColumn())
                                 {
                                     break;

@@ -368,7 +368,7 @@ internal partial class Worksheet2
       {
         Worksheet2.BorderCache.ConditionalFormat.ConditionalFormatCollection formats = conditions.GetConditionSet();
         formats.ValidateIndex(index);
-        return formats.method_0(index);
+        return formats[index];
       }
 
       [SpecialName]
@@ -992,7 +992,7 @@ internal partial class Worksheet2
           // the rule at this index is edited in the clone, so the other cells keep their formats.
           // Otherwise the record is detached from its format set and edited in place.
           if (!this.working.Range.ContainsRange(this.formatCondition.GetRange()))
-            this.working = this.working.Range.Clone(false).method_0(this.formatCondition.index);
+            this.working = this.working.Range.Clone(false)[this.formatCondition.index];
           else
             this.working.DetachFormatSet();
           return this.working;

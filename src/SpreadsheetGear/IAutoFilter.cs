@@ -2,5 +2,8 @@ namespace SpreadsheetGear
 {
 	public interface IAutoFilter
 	{
+		IFilters Filters { get; }
+		void ApplyFilter();
+		void ShowAllData();
 	}
 }

@@ -17,6 +17,7 @@ namespace SpreadsheetGear
 		IRange UsedRange { get; }
 		IVPageBreaks VPageBreaks { get; }
 		IWorksheetWindowInfo WindowInfo { get; }
+		object EvaluateValue(string formula);
 		void Protect(string password);
 		void Select();
 		void Unprotect(string password);

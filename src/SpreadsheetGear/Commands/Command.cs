@@ -201,7 +201,7 @@ namespace SpreadsheetGear.Commands
 				_activeWorkbookView.Activate();
 				// The tab is selected only if its workbook still lists it, since the sheet may
 				// have been removed after the command ran.
-				if ((_activeTab != null) && _activeTab.GetWorkbook().GetTabs().Contains(_activeTab))
+				if ((_activeTab != null) && _activeTab.GetTabs().Tabs().Contains(_activeTab))
 					_activeTab.Activate(false);
 			}
 		}

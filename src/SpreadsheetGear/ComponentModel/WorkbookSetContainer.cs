@@ -85,7 +85,7 @@ namespace SpreadsheetGear.ComponentModel
 						// so 10 chars are read. An odd count never reaches zero.
 						for (; count != 0; count -= 2)
 							sb.Append(ReadChar(stream));
-						((Workbook2)workbook).GetWorkbookSetState().Path = sb.ToString();
+						((Workbook2)workbook).method_30().Path = sb.ToString();
 						break;
 
 					case Token.End:

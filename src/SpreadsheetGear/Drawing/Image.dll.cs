@@ -234,7 +234,7 @@ namespace SpreadsheetGear.Drawing
 			CheckLock();
 			// The workbook set is locked-checked and prepared before Start swaps the factory type.
 			// Finish always restores that type, even when painting throws.
-			WorkbookSet.PrepareForDrawing();
+			WorkbookSet.CalculateIfNeeded();
 			Start(graphics);
 			try
 			{
@@ -448,7 +448,7 @@ namespace SpreadsheetGear.Drawing
 
 		private void CheckLock()
 		{
-			WorkbookSet.CheckLock();
+			WorkbookSet.EnsureLock();
 		}
 
 		private void CheckSize(IntRectangle destRect)
@@ -464,8 +464,8 @@ namespace SpreadsheetGear.Drawing
 		{
 			// The previous factory type is saved so Finish can put it back. Nested Start calls on
 			// one instance would overwrite the saved value.
-			_factoryType = WorkbookSet.GetFactoryType();
-			WorkbookSet.SetFactoryType(factoryType);
+			_factoryType = WorkbookSet.GetDisplayMode();
+			WorkbookSet.SetDisplayMode(factoryType);
 		}
 
 		/// <summary>
@@ -487,7 +487,7 @@ namespace SpreadsheetGear.Drawing
 				}
 				_graphicsCore = null;
 			}
-			WorkbookSet.SetFactoryType(_factoryType);
+			WorkbookSet.SetDisplayMode(_factoryType);
 		}
 
 		private int GetLineWidth(IShape shape)

@@ -1403,12 +1403,12 @@ namespace RENNOTIA.Windows.Forms
 					int row = range.Row;
 					int column = range.Column;
 					SheetContext context = window.GetSheetContext();
-					CellHitInfo hitInfo = context.GetScroller().ScrollIntoView(row, column, ScrollAlignment.Center, true);
+					CellHitInfo hitInfo = context.LayoutPanes().SelectPane(row, column, ScrollAlignment.Center, true);
 					SheetRenderer renderer = hitInfo.GetPaneState();
 					IGridView view = renderer.GetHostView();
 					GridLayout layout = renderer.GetCellModel();
-					Worksheet2 worksheet = context.GetWorksheet();
-					ViewMetrics metrics = context.GetMetrics();
+					Worksheet2 worksheet = context.WorksheetHost();
+					ViewMetrics metrics = context.BeginMetrics();
 					try
 					{
 						// Keep the match out from under the dialog when the two overlap.
@@ -1546,7 +1546,7 @@ namespace RENNOTIA.Windows.Forms
 					{
 						// The sheet context must always be released, even when a layout call
 						// throws.
-						context.Release();
+						context.EndMetrics();
 					}
 				}
 
