@@ -2108,7 +2108,7 @@ internal class AutoFilterMenu
         this.fontColorChoices.Complete();
         this.valueKind = this.valueScanner.DominantKind();
         this.hasBlanks = this.valueScanner.HasBlanks();
-        sheet.method_117();
+        sheet.ClearFormatCache();
     }
 
     private void ShowCustomDialog(ComparisonKind operator1)

@@ -18,7 +18,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return patternColor.method_17(workbook, false);
+                        return patternColor.ToColorIndex(workbook, false);
                     }
                     set
                     {
@@ -72,7 +72,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return patternColor.method_10(false);
+                        return patternColor.GetThemeColor(false);
                     }
                     set
                     {
@@ -113,7 +113,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return patternColor.method_0();
+                        return patternColor.GetTintAndShade();
                     }
                     set
                     {
@@ -161,7 +161,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return color.method_10(true);
+                        return color.GetThemeColor(true);
                     }
                     set
                     {
@@ -198,7 +198,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     get
                     {
                         EnsureLoaded();
-                        return color.method_0();
+                        return color.GetTintAndShade();
                     }
                     set
                     {
@@ -531,11 +531,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     area = areas[index];
                 }
                 // Every live snapshot stays in linkedList_0 until Dispose removes it.
-                if (sheet.linkedList_0 == null)
+                if (sheet.linkedItems == null)
                 {
-                    sheet.linkedList_0 = new LinkedList<CellRangeSegment>();
+                    sheet.linkedItems = new LinkedList<CellRangeSegment>();
                 }
-                sheet.linkedList_0.AddLast(this);
+                sheet.linkedItems.AddLast(this);
             }
 
             internal void InvalidateRange()
@@ -633,7 +633,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
                 // Removes the entry added at the end of the constructor; range.worksheet is read
                 // before range is cleared.
-                range.worksheet.linkedList_0.Remove(this);
+                range.worksheet.linkedItems.Remove(this);
                 range = null;
             }
 
@@ -1115,7 +1115,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case RunStore.RunKind.Text:
                             SetFillCount(A_3.Index);
                             // Release passes this same count to method_31.
-                            store.Sheet().method_3(GetFillCount(), store, A_1);
+                            store.Sheet().ApplyFormat(GetFillCount(), store, A_1);
                             break;
                         case RunStore.RunKind.Boolean:
                             SetFillOffset(A_3.GetCode());
@@ -1132,7 +1132,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             fillSource.vmethod_49(store.Context());
                             break;
                         case RunStore.RunKind.Text:
-                            store.Rows()[GetFillCount()].method_31(store, position.Row(), GetFillCount());
+                            store.Rows()[GetFillCount()].ReleaseAndNotify(store, position.Row(), GetFillCount());
                             break;
                     }
                     // Setting kind to Error makes a repeated Release do nothing.

@@ -1076,7 +1076,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				name = biff.GetSync().DefaultFontName;
 			font.Initialize(size, dwFlag, ColorValue2.FromIndex(colorIndex), underline, ThemeFont.None, family, charset, name);
 			font = Swap(font);
-			biff.Tracker.class1246_6.method_2(font);
+			biff.Tracker.Items737.AddAndInit(font);
 			return font;
 		}
 
@@ -1221,7 +1221,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			font.Initialize(GetRegistry().GetDefaultFontSize(), FontFlags.None, CellFormat.black, UnderlineStyle.None, ThemeFont.None, 0, 0, GetRegistry().DefaultFontName);
 			font.ReadFont(reader, false);
 			font = Swap(font);
-			reader.Context.exportContext.class1246_6.method_2(font);
+			reader.Context.exportContext.Items737.AddAndInit(font);
 		}
 
 		internal void WriteFontTable(BiffRecordWriter biff)

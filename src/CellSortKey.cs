@@ -25,11 +25,11 @@ internal struct CellSortKey : System.IComparable<CellSortKey> {
     }
     [System.Runtime.CompilerServices.SpecialName]
     public double GetLeft() {
-        return cellRecord.GetSecondaryRange().method_2();
+        return cellRecord.GetSecondaryRange().ElapsedSeconds;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public double GetTop() {
-        return cellRecord.GetPrimaryRange().method_2();
+        return cellRecord.GetPrimaryRange().ElapsedSeconds;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public double GetExtent() {

@@ -901,7 +901,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				{
 					// The current color's second component is kept so only the theme color
 					// changes.
-					ColorValue2 color = ColorValue2.FromTheme(value, cursor.Current().GetColor().method_1());
+					ColorValue2 color = ColorValue2.FromTheme(value, cursor.Current().GetColor().GetTint());
 					if (ColorValue2.AreDifferent(cursor.Current().GetColor(), color))
 					{
 						cursor.SplitRun().SetColor(color);
@@ -925,7 +925,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				CharacterRange.RunCursor cursor = new CharacterRange.RunCursor(this);
 				while (cursor.Current() != null)
 				{
-					ColorValue2 color = ColorValue2.FromTheme(cursor.Current().GetColor().method_10(true), ColorValue2.ToTintValue(value));
+					ColorValue2 color = ColorValue2.FromTheme(cursor.Current().GetColor().GetThemeColor(true), ColorValue2.ToTintValue(value));
 					// Tint and shade are applied only to runs whose color comes out as the theme
 					// kind; other colors are left alone.
 					if (color.GetKind() == ColorValue2.ColorKind.Theme && ColorValue2.AreDifferent(cursor.Current().GetColor(), color))

@@ -1061,7 +1061,7 @@ internal class ChartAdapter : IPrintable, IChart
 
     internal void Visit(FormulaNodes.NodeVisitor visitor)
     {
-        visitor.BeginChart();
+        visitor.method_11();
 
         axes.Visit(visitor);
         seriesCollection.ApplyStyleSheet(visitor);
@@ -1075,7 +1075,7 @@ internal class ChartAdapter : IPrintable, IChart
         if (dataTable != null)
             dataTable.Visit(visitor);
 
-        visitor.EndChart();
+        visitor.method_12();
     }
 
     internal void ResetStyles()

@@ -84,7 +84,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     // The filter colour is always read from the background of the dxf fill, in
                     // font mode as well as cell mode.
-                    return cellFormat.GetFill().GetBackground().method_16(cellFormat.method_15(), IsFontColorMode());
+                    return cellFormat.GetFill().GetBackground().ToColor(cellFormat.Manager(), IsFontColorMode());
                 }
 
                 internal override object GetValue()
@@ -169,7 +169,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 internal override void WriteXml(ElementWriter2 A_0)
                 {
                     A_0.WriteStartElement("colorFilter");
-                    A_0.WriteIntAttribute("dxfId", cellFormat.method_8());
+                    A_0.WriteIntAttribute("dxfId", cellFormat.Index());
                     // This attribute holds for both CellColor and NoFill and fails for both font
                     // modes. The NoFill and Automatic variants are not written separately;
                     // ReadFilter recovers them from the dxf fill.
@@ -194,7 +194,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             // dxfId is resolved against the reader context's collection of
                             // differential formats.
-                            owner.cellFormat = reader.Context.exportContext.class1246_10.method_0(reader.ReadInt());
+                            owner.cellFormat = reader.Context.exportContext.Items735.method_0(reader.ReadInt());
                         }
                         else if (name == "cellColor")
                         {
@@ -404,7 +404,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter3:
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter4:
                             {
-                                bool date = owner.class626_0.worksheet.class720_0.Date1904;
+                                bool date = owner.class626_0.worksheet.parentWorkbook.Date1904;
                                 if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
@@ -431,7 +431,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodNovember:
                         case DynamicFilterCriteria.AllDatesInPeriodDecember:
                             {
-                                bool date = owner.class626_0.worksheet.class720_0.Date1904;
+                                bool date = owner.class626_0.worksheet.parentWorkbook.Date1904;
                                 if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
@@ -462,7 +462,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 private double ToSerial(DateTime A_0)
                 {
-                    bool date = owner.class626_0.worksheet.class720_0.Date1904;
+                    bool date = owner.class626_0.worksheet.parentWorkbook.Date1904;
                     // Flooring drops the time of day, so every bound falls on a day boundary. The
                     // workbook's Date1904 flag is passed along with the ticks.
                     return Math.Floor(DateHelper.SerialFromTicks(A_0.Ticks, date));

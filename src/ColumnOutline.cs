@@ -55,7 +55,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (!this.GetShowZeros()) writer.WriteBoolAttribute("showZeros", false);
 			if (this.GetRightToLeft()) writer.WriteBoolAttribute("rightToLeft", true);
 		}
-		if (sheet.parentWorkbook.windowInfo.method_2() == sheet.Index) writer.WriteBoolAttribute("tabSelected", true);
+		if (sheet.parentWorkbook.windowInfo.ActiveTabIndex() == sheet.Index) writer.WriteBoolAttribute("tabSelected", true);
 		if (!isChartSheet) {
 			if (!this.GetShowOutlineSymbols()) writer.WriteBoolAttribute("showOutlineSymbols", false);
 			if (!this.IsAutomaticGridline()) {

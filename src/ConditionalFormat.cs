@@ -934,14 +934,14 @@ internal partial class Worksheet2
 				}
 
 				/// <summary>
-				/// True when at least one rule is complete. An empty collection returns false.
+				/// True when at least one rule is skipped (incomplete). An empty collection returns false.
 				/// </summary>
 				internal bool HasAnyRuleSet()
 				{
 					int num = this.GetRuleCount();
 					for (int i = 0; i < num; i++)
 					{
-						if (this.rules[i].IsComplete)
+						if (this.rules[i].IsSkipped)
 						{
 							return true;
 						}

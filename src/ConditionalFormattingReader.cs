@@ -13,13 +13,13 @@ internal partial class BorderCache {
             /// cell range may need its own copy, split off into a new collection.
             /// </summary>
             internal void UpdateRuleFormulas(FormulaNodes.NodeVisitor visitor, ref RangeSet affected) {
-                int ruleCount = RuleCount();
+                int ruleCount = GetRuleCount();
                 bool hasRelative = false;
                 CalcEngine engine = sheet.GetCalcEngine();
                 // One relative rule is enough to take the per-area path for the whole collection.
                 for (int index = 0; index < ruleCount; index++)
                 {
-                    if (rules[index].IsRelative())
+                    if (rules[index].IsRelative)
                     {
                         hasRelative = true;
                         break;
@@ -30,8 +30,8 @@ internal partial class BorderCache {
                     for (int index = 0; index < ruleCount; index++)
                     {
                         ConditionalFormat rule = rules[index];
-                        FormulaNodes.FormulaNode formula1 = rule.formula1.Formula();
-                        FormulaNodes.FormulaNode formula2 = rule.formula2.Formula();
+                        FormulaNodes.FormulaNode formula1 = rule.firstFormula.GetNode();
+                        FormulaNodes.FormulaNode formula2 = rule.secondFormula.GetNode();
                         FormulaNodes.FormulaNode shifted1 = ShiftFormula(formula1, visitor);
                         FormulaNodes.FormulaNode shifted2 = ShiftFormula(formula2, visitor);
                         // The visitor returns the same node when nothing moved, so a reference
@@ -42,8 +42,8 @@ internal partial class BorderCache {
                             // The undo copy is taken before the first SetFormula so it holds the
                             // old formulas; this path may record once per changed rule.
                             RecordUndoState();
-                            rule.formula1.SetFormula(engine, shifted1);
-                            rule.formula2.SetFormula(engine, shifted2);
+                            rule.firstFormula.Assign(engine, shifted1);
+                            rule.secondFormula.Assign(engine, shifted2);
                         }
                     }
                     return;
@@ -88,8 +88,8 @@ internal partial class BorderCache {
                             for (int index = 0; index < ruleCount; index++)
                             {
                                 ConditionalFormat rule = rules[index];
-                                FormulaNodes.FormulaNode formula1 = rule.formula1.Formula();
-                                FormulaNodes.FormulaNode formula2 = rule.formula2.Formula();
+                                FormulaNodes.FormulaNode formula1 = rule.firstFormula.GetNode();
+                                FormulaNodes.FormulaNode formula2 = rule.secondFormula.GetNode();
                                 FormulaNodes.FormulaNode shifted1 = ShiftFormulaInArea(formula1, row, column, visitor);
                                 FormulaNodes.FormulaNode shifted2 = ShiftFormulaInArea(formula2, row, column, visitor);
                                 if ((object)shifted1 != (object)formula1 || (object)shifted2 != (object)formula2)
@@ -107,17 +107,17 @@ internal partial class BorderCache {
                                         // run needs a single AddCollection call.
                                         shiftedRules = Clone(true);
                                     }
-                                    ConditionalFormat shiftedRule = shiftedRules.GetRule(index);
-                                    shiftedRule.formula1.SetFormula(engine, shifted1);
-                                    shiftedRule.formula2.SetFormula(engine, shifted2);
+                                    ConditionalFormat shiftedRule = shiftedRules[index];
+                                    shiftedRule.firstFormula.Assign(engine, shifted1);
+                                    shiftedRule.secondFormula.Assign(engine, shifted2);
                                 }
                             }
                             if (shiftedRules != null)
                             {
                                 // The run is taken out of this collection before the shifted copy
                                 // is added, so a cell never belongs to both.
-                                RemoveArea(row, column, row + visitor.RowCount - 1, column);
-                                formats.AddCollection(shiftedRules, row, column, visitor.RowCount);
+                                ShiftRanges(row, column, row + visitor.RowCount - 1, column);
+                                formats.SetRectangle(shiftedRules, row, column, visitor.RowCount);
                             }
                             // RowCount is read after the inner loop, where Visit may have changed
                             // it; advancing by it keeps every row visited exactly once.
@@ -131,14 +131,14 @@ internal partial class BorderCache {
             }
 
             private void RecordUndoState() {
-                CellArea.UndoRecorder recorder = sheet.workbookSet.GetUndoRecorder();
+                CellArea.CellRangeSegment recorder = sheet.workbookSet.GetChangeHandler();
                 if (recorder != null)
                 {
-                    // Clone(true) followed by CopyFrom gives a full snapshot of rules and ranges
+                    // Clone(true) followed by AddCollection gives a full snapshot of rules and ranges
                     // for undo; nothing is recorded when no undo recorder is active.
                     ConditionalFormatCollection copy = Clone(true);
-                    copy.CopyFrom(this);
-                    recorder.Record(copy);
+                    copy.AddCollection(this);
+                    recorder.AddConditionalFormat(copy);
                 }
             }
 
@@ -164,7 +164,7 @@ internal partial class BorderCache {
 
             internal void ShiftRanges(int A_0, int A_1, int A_2, int A_3, int A_4, int A_5) {
                 ranges = ranges.Move(A_0, A_1, A_2, A_3, A_4, A_5);
-                OnRangesChanged();
+                NotifyRangeChanged();
             }
 
             internal bool IntersectsArea(int A_0, int A_1, int A_2, int A_3) {
@@ -258,14 +258,14 @@ internal partial class BorderCache {
             /// </summary>
             internal void WriteConditionalFormatting(ElementWriter2 writer, ref int priority) {
                 int index = 0;
-                for (; index < RuleCount(); index++)
+                for (; index < GetRuleCount(); index++)
                 {
-                    if (!GetRule(index).IsSkipped())
+                    if (!this[index].IsSkipped)
                     {
                         break;
                     }
                 }
-                if (index >= RuleCount())
+                if (index >= GetRuleCount())
                 {
                     return;
                 }
@@ -276,12 +276,12 @@ internal partial class BorderCache {
                 // rule formulas are written against.
                 ranges.WriteSqref(writer, out anchorRow, out anchorColumn);
                 writer.Writer().WriteEndAttribute();
-                for (; index < RuleCount(); index++)
+                for (; index < GetRuleCount(); index++)
                 {
-                    ConditionalFormat rule = GetRule(index);
-                    if (!rule.IsSkipped())
+                    ConditionalFormat rule = this[index];
+                    if (!rule.IsSkipped)
                     {
-                        rule.WriteXml(writer, anchorRow, anchorColumn, ref priority);
+                        rule.WriteCfRule(writer, anchorRow, anchorColumn, ref priority);
                     }
                 }
                 writer.CloseElement();
@@ -313,7 +313,7 @@ internal partial class BorderCache {
                 {
                     ConditionalFormat rule = rules[index];
                     // Rules are tried in order and the first that applies wins.
-                    if (rule.Applies(row, column))
+                    if (rule.Evaluate(row, column))
                     {
                         return rule;
                     }
@@ -328,13 +328,13 @@ internal partial class BorderCache {
             internal void ResetRules() {
                 for (int index = 0; index < rules.Length; index++)
                 {
-                    rules[index].Reset();
+                    rules[index].Release();
                 }
             }
 
             /// <summary>
             /// Areas outside sheet limits are dropped by clipping. Areas are written in batches of
-            /// int_0, each batch with its own header and bounding box.
+            /// ChunkSize, each batch with its own header and bounding box.
             /// </summary>
             internal void WriteRules(BiffRecordWriter writer) {
                 CellRange bounds = default(CellRange);
@@ -355,7 +355,7 @@ internal partial class BorderCache {
                             bounds = range;
                         }
                         batch.Add(range);
-                        if (batch.Count == int_0)
+                        if (batch.Count == ChunkSize)
                         {
                             WriteRuleBatch(writer, batch, bounds);
                             batch.Clear();
@@ -373,7 +373,7 @@ internal partial class BorderCache {
                 int writtenRules = 0;
                 for (int index = 0; index < rules.Length; index++)
                 {
-                    if (!rules[index].IsSkipped())
+                    if (!rules[index].IsSkipped)
                     {
                         writtenRules++;
                     }
@@ -407,7 +407,7 @@ internal partial class BorderCache {
                     for (int index = 0; index < rules.Length; index++)
                     {
                         ConditionalFormat rule = rules[index];
-                        if (!rule.IsSkipped())
+                        if (!rule.IsSkipped)
                         {
                             rule.WriteRecord(writer);
                         }
@@ -437,7 +437,7 @@ internal partial class BorderCache {
             private bool ComputeEffectiveRules() {
                 for (int index = 0; index < rules.Length; index++)
                 {
-                    if (rules[index].IsEffective())
+                    if (rules[index].IsEffective)
                     {
                         return true;
                     }
@@ -478,7 +478,7 @@ internal partial class BorderCache {
                             this.reader.SkipAttribute();
                             return;
                         }
-                        this.owner.ranges.Parse(this.owner.Sheet().GetParseContext(), this.reader.XmlNamespaces, this.reader.ReadString(), ref this.anchorRow, ref this.anchorColumn, this.parseOption);
+                        this.owner.ranges.Parse(this.owner.Sheet().GetWorkbookSet(), this.reader.XmlNamespaces, this.reader.ReadString(), ref this.anchorRow, ref this.anchorColumn, this.parseOption);
                         return;
                     }
                     this.supported = false;
@@ -501,7 +501,7 @@ internal partial class BorderCache {
                         ConditionalFormat rule = new ConditionalFormat(this.owner);
                         // At most three rules are kept; a fourth marks the element unsupported and
                         // is skipped.
-                        if (this.owner.RuleCount() >= 3)
+                        if (this.owner.GetRuleCount() >= 3)
                         {
                             this.reader.SkipElement();
                             this.supported = false;
@@ -510,8 +510,8 @@ internal partial class BorderCache {
 
                         // The rule is added before it is read, so a rule that fails to read still
                         // counts toward the limit.
-                        this.owner.AddRule(rule);
-                        this.supported &= rule.ReadXml(this.reader, this.anchorRow, this.anchorColumn);
+                        this.owner.AppendRule(rule);
+                        this.supported &= rule.ResolveWithNotifier(this.reader, this.anchorRow, this.anchorColumn);
                     }
                 }
             }
@@ -581,8 +581,8 @@ internal partial class BorderCache {
                     case "dxfId":
                         // The differential format gains a reference so it stays alive while this
                         // rule uses it.
-                        this.rule.differentialFormat = this.reader.Context.exportContext.Items735.method_0(this.reader.ReadInt());
-                        this.rule.differentialFormat.AddReference();
+                        this.rule.formatSet = this.reader.Context.exportContext.Items735.method_0(this.reader.ReadInt());
+                        this.rule.formatSet.method_17();
                         return;
                     case "priority":
                         this.reader.SkipAttribute();
@@ -651,10 +651,10 @@ internal partial class BorderCache {
                         switch (this.formulaIndex++)
                         {
                             case 0:
-                                this.rule.ReadFormula(this.reader, this.rule.formula1, 1, this.anchorRow, this.anchorColumn);
+                                this.rule.ApplyTo(this.reader, this.rule.firstFormula, 1, this.anchorRow, this.anchorColumn);
                                 return;
                             case 1:
-                                this.rule.ReadFormula(this.reader, this.rule.formula2, 2, this.anchorRow, this.anchorColumn);
+                                this.rule.ApplyTo(this.reader, this.rule.secondFormula, 2, this.anchorRow, this.anchorColumn);
                                 return;
                             case 2:
                                 this.supported = false;

@@ -493,7 +493,7 @@ internal partial class FormulaNodes
 			{
 				return this;
 			}
-			return visitor.Intern(visitor.Engine().GetError(this.error));
+			return visitor.Intern(visitor.method_0().GetError(this.error));
 		}
 
 		internal override void Accept(CalcEngine engine)

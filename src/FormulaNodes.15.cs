@@ -213,7 +213,7 @@ internal partial class FormulaNodes
 		    FormulaNode[] array = A_0.VisitArguments(arguments);
 		    if (object.ReferenceEquals(array, arguments))
 		        return this;
-            return A_0.Intern(A_0.Engine().CreateFunction(this.GetNodeType(), this.FunctionId(), array, A_0.Mode(), A_0.Workbook()));
+            return A_0.Intern(A_0.method_0().CreateFunction(this.GetNodeType(), this.FunctionId(), array, A_0.Mode(), A_0.Workbook()));
 		}
 
         internal override void Accept(CalcEngine A_0)
@@ -989,7 +989,7 @@ internal partial class FormulaNodes
             FormulaNode class742_2 = this.operand.CloneWith(A_0);
             if (Object.ReferenceEquals(class742_2, this.operand))
                 return this;
-            return A_0.Intern(A_0.Engine().CallFunctionOneArg(this.GetNodeType(), this.FunctionId(), class742_2, A_0.Workbook()));
+            return A_0.Intern(A_0.method_0().CallFunctionOneArg(this.GetNodeType(), this.FunctionId(), class742_2, A_0.Workbook()));
         }
 
         internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState A_0, int A_1, EvalMode A_2)

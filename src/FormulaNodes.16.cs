@@ -366,7 +366,7 @@ internal partial class FormulaNodes
 			if ((object)first == (object)First && (object)second == (object)Second)
 				return this;
 
-			return visitor.Intern(visitor.Engine().CallFunctionTwoArgs(GetNodeType(), FunctionId(), first, second, visitor.Workbook()));
+			return visitor.Intern(visitor.method_0().CallFunctionTwoArgs(GetNodeType(), FunctionId(), first, second, visitor.Workbook()));
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int slot, EvalMode mode)
@@ -816,7 +816,7 @@ internal partial class FormulaNodes
 		private static void RestoreState(ref CalcEngine.EvalState state, bool wasActive, ref ReferenceState saved)
 		{
 			state.ReferenceTracking.Stop();
-			state.get_Formula().RecordReferences(state.RowBase(), state.CurrentRow(), state.ReferenceTracking, true);
+			state.get_Formula().AddOrGetCellRegion(state.RowBase(), state.CurrentRow(), state.ReferenceTracking, true);
 
 			if (wasActive)
 			{
@@ -857,7 +857,7 @@ internal partial class FormulaNodes
 			state.ReferenceTracking.Start();
 			FormulaNode.EvalResult result = operand.Resolve(ref state, slot, mode);
 			state.ReferenceTracking.Stop();
-			state.get_Formula().RecordReferences(state.RowBase(), state.CurrentRow(), state.ReferenceTracking, false);
+			state.get_Formula().AddOrGetCellRegion(state.RowBase(), state.CurrentRow(), state.ReferenceTracking, false);
 			return result;
 		}
 	}

@@ -109,7 +109,7 @@ internal partial class FormulaNodes
             {
                 return this;
             }
-            return visitor.Intern(visitor.Engine().CallFunctionFourArgs(this.GetNodeType(), this.FunctionId(), first, second, third, fourth, visitor.Workbook()));
+            return visitor.Intern(visitor.method_0().CallFunctionFourArgs(this.GetNodeType(), this.FunctionId(), first, second, third, fourth, visitor.Workbook()));
         }
         internal override FormulaNodes.FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int depth, FormulaNodes.EvalMode mode)
         {
@@ -385,7 +385,7 @@ internal partial class FormulaNodes
                                         sink.SetNumber((double)(column + 1));
                                         return;
                                     case 2:
-                                        sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().GetColorIndex(ref state.FormatContext, worksheet.GetParentWorkbook()));
+                                        sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().FormatSecondSection(ref state.Render, worksheet.GetParentWorkbook()));
                                         return;
                                     case 3:
                                     // "contents" and "type" share the fetch of the cell value.
@@ -429,7 +429,7 @@ internal partial class FormulaNodes
                                     case 5:
                                         // An empty full name skips the bracket wrapping, so only
                                         // the sheet name is returned.
-                                        sink.struct98_0.Assign(worksheet.GetParentWorkbook().GetFullName());
+                                        sink.struct98_0.SetText(worksheet.GetParentWorkbook().FullName ?? string.Empty);
                                         // When the full name does not already end in ']', the
                                         // file-name part after the last '/', ':' or '\' is wrapped
                                         // in brackets. For example, C:\dir\Book.xlsx becomes
@@ -456,7 +456,7 @@ internal partial class FormulaNodes
                                     case 6:
                                         {
                                             sink.SetText("");
-                                            if (!worksheet.FindCellAt(row, column).NumberFormat().TryFormatCode(ref sink.struct98_0, ref state.FormatContext, worksheet.GetParentWorkbook()))
+                                            if (!worksheet.FindCellAt(row, column).NumberFormat().WriteSectionPrefix(ref sink.struct98_0, ref state.Render, worksheet.GetParentWorkbook()))
                                             {
                                                 sink.method_42(ref state, ValueError.Value);
                                                 return;
@@ -464,7 +464,7 @@ internal partial class FormulaNodes
                                             break;
                                         }
                                     case 7:
-                                        sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().GetParenthesesFlag());
+                                        sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().HasTrailingFill());
                                         return;
                                     case 8:
                                         sink.SetText("");
@@ -950,7 +950,7 @@ internal partial class FormulaNodes
                 {
                     CellRange source;
                     // Without an array caller, the range is built from the current row.
-                    object caller = state.CallerChain.IsEmpty() ? null : state.CallerChain.Current();
+                    object caller = state.struct69_0.method_45() ? null : state.struct69_0.method_84();
                     FormulaNodes.ArrayProvider provider = caller as FormulaNodes.ArrayProvider;
                     if (provider != null)
                     {

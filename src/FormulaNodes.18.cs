@@ -262,7 +262,7 @@ internal partial class FormulaNodes
 			// instead of being rebuilt.
 			if (first == firstArgument && second == secondArgument && third == thirdArgument)
 				return this;
-			return visitor.Intern(visitor.Engine().CallFunctionThreeArgs(GetNodeType(), FunctionId(), first, second, third, visitor.Mode(), visitor.Workbook()));
+			return visitor.Intern(visitor.method_0().CallFunctionThreeArgs(GetNodeType(), FunctionId(), first, second, third, visitor.Mode(), visitor.Workbook()));
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, EvalMode mode)

@@ -499,7 +499,7 @@ internal partial class FormulaNodes
         internal override FormulaNodes.FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, FormulaNodes.EvalMode mode)
         {
             base.Resolve(ref state, index, mode);
-            state.CompareNodeLevel(state.Compiler.CurrentNode);
+            state.CompareNodeLevel(state.Compiler.chain1);
             state.ResetFrame();
             return FormulaNodes.FormulaNode.EvalResult.None;
         }
@@ -514,7 +514,7 @@ internal partial class FormulaNodes
             WorkbookContext context = state.Book;
             Worksheet2 currentSheet = state.get_Formula();
             Workbook2 currentBook = currentSheet.parentWorkbook;
-            CalculationSettings settings = context.GetSettings();
+            CalculationSettings settings = context.method_79();
             FormulaCursor empty = new FormulaCursor(settings, CharBuffer.Empty);
             FormulaCursor text = new FormulaCursor(settings, target.struct98_0);
             FormulaCursor sheetName = empty;
@@ -598,7 +598,7 @@ internal partial class FormulaNodes
                         if (book != null)
                         {
                             sheetName.Advance();
-                            sheet = book.FindSheet(sheetName);
+                            sheet = book.GetSheetByReference(sheetName);
                             if (sheet != null)
                             {
                                 found = true;
@@ -606,13 +606,13 @@ internal partial class FormulaNodes
                         }
                     }
                 }
-                else if ((sheet = currentBook.FindSheet(sheetName)) != null)
+                else if ((sheet = currentBook.GetSheetByReference(sheetName)) != null)
                 {
                     found = true;
                 }
                 else if ((book = context.FindWorkbookByKey(sheetName)) != null)
                 {
-                    sheet = book.GetSheet(0);
+                    sheet = book.GetSheetByIndex(0);
                     found = true;
                 }
                 if (!found)
@@ -644,10 +644,10 @@ internal partial class FormulaNodes
             else
             {
                 text.TrimTrailingSpaces();
-                name = book.GetNameTable().FindName(ref text, sheet, true);
+                name = book.GetDefinedNamesState().method_28(ref text, sheet, true);
                 if (name == null)
                 {
-                    name = book.GetNameTable().FindName(ref text, null, true);
+                    name = book.GetDefinedNamesState().method_28(ref text, null, true);
                 }
                 if (name != null)
                 {
@@ -746,7 +746,7 @@ internal partial class FormulaNodes
                 case 1:
                     {
                         WorkbookContext context = state.Book;
-                        int workbookIndex = context.WorkbookCount();
+                        int workbookIndex = context.GetWorkbookCount();
                         int sheetCount = 0;
                         while (workbookIndex-- > 0)
                         {
@@ -767,7 +767,7 @@ internal partial class FormulaNodes
                     }
                 case 4:
                     {
-                        sink.SetText(state.Book.GetCalculationSettings().CalculationMode == SpreadsheetGear.Calculation.Manual ? "Manual" : "Automatic");
+                        sink.SetText(state.Book.CalculationMode() == SpreadsheetGear.Calculation.Manual ? "Manual" : "Automatic");
                         return;
                     }
                 case 5:

@@ -377,7 +377,7 @@ internal partial class FormulaNodes
             }
             // When rewriting, the engine's shared instance for the code replaces this node, which
             // keeps equal constants interned.
-            return A_0.Intern(A_0.Engine().GetInt(code));
+            return A_0.Intern(A_0.method_0().GetInt(code));
         }
 
         internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)

@@ -125,13 +125,13 @@ internal partial class FormulaNodes {
 					if (scoped) {
 						bool noFormula = this.reference.Formula() == null;
 						if (noFormula) {
-							replacement = this.sheet.parentWorkbook.NameTable().Lookup(this.reference.NameText(), null);
+							replacement = this.sheet.parentWorkbook.GetDefinedNamesState().method_20(this.reference.NameText(), null);
 						}
 					}
 					else {
 						// An unscoped name is looked up relative to this node's sheet, so a
 						// sheet-level name defined later can take over from the one bound now.
-						replacement = this.sheet.parentWorkbook.NameTable().Find(this.reference.NameText(), this.sheet, true);
+						replacement = this.sheet.parentWorkbook.GetDefinedNamesState().method_29(this.reference.NameText(), this.sheet, true);
 					}
 				}
 				// Retain the replacement before dropping the old reference so a shared entry never
@@ -182,7 +182,7 @@ internal partial class FormulaNodes {
 			// The name is qualified when the text is written inside a parent or directly after an
 			// array node.
 			this.WriteReferenceTo(ref buffer, hasParent || state.LastNode is FormulaNodes.ArrayNode);
-			this.WriteReferenceSuffix(ref state, ref buffer);
+			this.method_60(ref state, ref buffer);
 			FormulaNodes.FormulaNode.WriteSuffix(parent, ref buffer);
 		}
 
@@ -416,10 +416,10 @@ internal partial class FormulaNodes {
 				bool rebind = this.cellReference.NeedsRebind();
 				if (rebind) {
 					Workbook2 book = this.sheetReference.Link().LinkedBook();
-					FormulaNodes.CellReference3 replacement = book.NameTable().Find(this.cellReference.NameText(), null, false);
+					FormulaNodes.CellReference3 replacement = book.GetDefinedNamesState().method_29(this.cellReference.NameText(), null, false);
 					bool missing = replacement == null;
 					if (missing) {
-						replacement = book.NameTable().Create(this.cellReference.NameText(), null, true);
+						replacement = book.GetDefinedNamesState().Create(this.cellReference.NameText(), null, true);
 					}
 					replacement.method_17();
 					// Removal and re-adding go through the linked book's engine, not the engine
@@ -478,7 +478,7 @@ internal partial class FormulaNodes {
 				bool quotePrefix = this.sheetReference.AppendQuotedPrefix(ref state, ref buffer);
 				int start = buffer.Length();
 				this.WriteAreaTo(ref buffer, true);
-				this.WriteReferenceSuffix(ref state, ref buffer);
+				this.method_60(ref state, ref buffer);
 				bool needsQuotes = quotePrefix || FormulaNodes.IsValidNameSpan(state.GetActiveCalculator(), ref buffer, start, buffer.Length() - start, false);
 				if (needsQuotes) {
 					buffer.Quote(start, buffer.Length() - start, '\'');
@@ -499,14 +499,14 @@ internal partial class FormulaNodes {
 					bool hasParent = state.get_Parent() != null;
 					this.WriteAreaTo(ref buffer, hasParent || state.LastNode is FormulaNodes.ArrayNode);
 				}
-				this.WriteReferenceSuffix(ref state, ref buffer);
+				this.method_60(ref state, ref buffer);
 			}
 			FormulaNodes.FormulaNode.WriteSuffix(parent, ref buffer);
 		}
 
 		internal override void WriteBytecode(ref CalcEngine.EvalState state) {
 			state.serializer.WriteKind(this.GetNodeType());
-			state.serializer.WriteBlock(this.sheetReference);
+			state.serializer.method_4(this.sheetReference);
 			// Writes the cell index when present, otherwise the area index, plus one, followed by
 			// a zero word.
 			state.serializer.WriteUInt16(((this.cellReference != null) ? this.cellReference.Index() : this.areaReference.Index()) + 1);
@@ -632,7 +632,7 @@ internal partial class FormulaNodes {
 			}
 			else {
 				// The test is numeric, so negative zero also maps to the shared zero.
-				FormulaNodes.FormulaNode copy = (this.number == 0.0) ? visitor.Engine().zeroValue : new FormulaNodes.NumberNode(this.number);
+				FormulaNodes.FormulaNode copy = (this.number == 0.0) ? visitor.method_0().zeroValue : new FormulaNodes.NumberNode(this.number);
 				result = visitor.Intern(copy);
 			}
 			return result;

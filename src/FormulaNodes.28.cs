@@ -369,7 +369,7 @@ using System.Threading;
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
 			{
 				Workbook2 workbook = A_0.Workbook();
-				CalcEngine engine = A_0.Engine();
+				CalcEngine engine = A_0.method_0();
 				// The node is reused when no change is requested and either its date system
 				// already matches the workbook or the text is empty. An empty text is reused even
 				// across date systems. Otherwise a new node is built for the target workbook and
@@ -812,7 +812,7 @@ using System.Threading;
 				: base(ArgumentTypes.FunctionKind.Table, (FormulaNodes.FunctionFlags)16408, 0)
 			{
 				// method_174 is called on the sheet before any field is set.
-				A_0.method_174();
+				A_0.MarkDirty();
 				this.range = new CellRange(A_1, A_2, A_3, A_4);
 				this.start = A_5;
 				this.end = A_6;

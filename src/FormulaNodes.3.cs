@@ -286,7 +286,7 @@ internal partial class FormulaNodes
 			FormulaNodes.FormulaNode[] args = visitor.VisitArguments(this.arguments);
 			if (target != this.targetNode || args != this.arguments)
 			{
-				FormulaNodes.ArrayNode node = new FormulaNodes.ArrayNode(visitor.Engine(), this.GetNodeType(), args, target);
+				FormulaNodes.ArrayNode node = new FormulaNodes.ArrayNode(visitor.method_0(), this.GetNodeType(), args, target);
 				return visitor.Intern(node);
 			}
 			return this;

@@ -1303,7 +1303,7 @@ internal partial class FormulaNodes
 			if (flag)
 			{
 				int num = A_0.Length();
-				this.scope.method_148(ref A_0);
+				this.scope.ApplyStyle(ref A_0);
 				bool flag2 = FormulaNodes.IsValidNameSpan(this.Clock(), ref A_0, num, A_0.Length() - num, false);
 				if (flag2)
 				{
@@ -1406,7 +1406,7 @@ internal partial class FormulaNodes
 							}
 							else
 							{
-								result = this.scope.method_173(A_0.scope.SheetName());
+								result = this.scope.FindStyleIndex(A_0.scope.SheetName());
 							}
 						}
 					}

@@ -113,6 +113,22 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// Would finish an array formula after an inverted end marker (BooleanNode) in a final
+		/// pass. Nothing makes inverted markers (EvalState.CloneTopArgument has no caller), so
+		/// this is never reached; what it should do is not known.
+		/// </summary>
+		internal static void CompleteFinal(ref CalcEngine.EvalState state)
+		{
+			throw new System.NotSupportedException("Array completion after an inverted end marker.");
+		}
+
+		/// <summary>As CompleteFinal, outside a final pass.</summary>
+		internal static void CompletePartial(ref CalcEngine.EvalState state)
+		{
+			throw new System.NotSupportedException("Array completion after an inverted end marker.");
+		}
+
+		/// <summary>
 		/// The tokens are the formula's own, as the array formula record holds them.
 		/// </summary>
 		internal override void WriteBytecode(ref CalcEngine.EvalState state)

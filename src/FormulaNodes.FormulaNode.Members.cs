@@ -224,6 +224,30 @@ internal partial class FormulaNodes
 				buffer.Append((kind & 1) != 0 ? '\n' : ' ', sink.attribute >> 8);
 		}
 
+		/// <summary>
+		/// Called after the text of an operand token (a cell reference, a name, #REF! or the name
+		/// of a called function) is written. The notation the engine reads has nothing that
+		/// follows such a token (no spill operator), so nothing is written.
+		/// </summary>
+		internal void method_60(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		{
+		}
+
+		/// <summary>True for a formula that is a HYPERLINK call (the cell holds a link).</summary>
+		internal bool IsHyperlinkCall()
+		{
+			return this is HyperlinkFunction;
+		}
+
+		/// <summary>
+		/// True for the blank value (an empty value or a missing argument): the formula of a cell
+		/// that holds nothing.
+		/// </summary>
+		internal bool IsEmpty()
+		{
+			return this is NumericConstantNode.BlankNode || this is EmptyValueNode;
+		}
+
 		#endregion
 
 		#region Byte code

@@ -11,7 +11,7 @@ internal partial class FormulaNodes
 	{
 		private readonly CalcEngine engine;
 
-		private readonly Workbook2 workbook;
+		private Workbook2 workbook;
 
 		private readonly bool alwaysCopy;
 
@@ -31,7 +31,7 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>The engine that rewritten nodes belong to.</summary>
-		internal CalcEngine Engine()
+		internal CalcEngine method_0()
 		{
 			return this.engine;
 		}
@@ -40,6 +40,12 @@ internal partial class FormulaNodes
 		internal Workbook2 Workbook()
 		{
 			return this.workbook;
+		}
+
+		/// <summary>Sets the workbook that rewritten nodes belong to (that of the formula visited).</summary>
+		protected void SetWorkbook(Workbook2 workbook)
+		{
+			this.workbook = workbook;
 		}
 
 		/// <summary>True when every node is rebuilt, changed or not.</summary>
@@ -129,9 +135,9 @@ internal partial class FormulaNodes
 		internal abstract FormulaNodes.ArrayFormulaBlock MapSheet(FormulaNodes.ArrayFormulaBlock sheet);
 
 		/// <summary>Called before the formulas of a chart are visited.</summary>
-		internal abstract void BeginChart();
+		internal abstract void method_11();
 
 		/// <summary>Called after the formulas of a chart are visited.</summary>
-		internal abstract void EndChart();
+		internal abstract void method_12();
 	}
 }

@@ -77,6 +77,27 @@ internal partial class FormulaNodes
 			return true;
 		}
 
+		/// <summary>The stored first row: an index, or for a relative row an offset.</summary>
+		internal int FirstRow()
+		{
+			return this.firstRow;
+		}
+
+		internal int LastRow()
+		{
+			return this.lastRow;
+		}
+
+		internal int FirstColumn()
+		{
+			return this.firstColumn;
+		}
+
+		internal int LastColumn()
+		{
+			return this.lastColumn;
+		}
+
 		internal override bool IsMultiCell()
 		{
 			return true;

@@ -29,6 +29,11 @@ internal partial class FormulaNodes
 		{
 			return this.sheet;
 		}
+
+		internal Worksheet2 BoundSheet()
+		{
+			return this.sheet;
+		}
 	}
 
 	/// <summary>

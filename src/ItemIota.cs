@@ -358,7 +358,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 			int colorIndex = -1;
 			if (fontFormat.HasColorOverride())
 			{
-				colorIndex = fontFormat.GetColor().method_20(workbook, true);
+				colorIndex = fontFormat.GetColor().ToIndex(workbook, true);
 				// A color outside 8..63 is written as 32767, which ReadBinary then maps to 64.
 				if (colorIndex < 8 || colorIndex > 63)
 				{
@@ -771,7 +771,7 @@ internal class ItemIota : PooledItem<ItemIota, ItemIota.DxfCollection>, IKeyedSe
 					ItemIota item = this.Take();
 					item.ReadDxfElement(reader);
 					item = this.Swap(item);
-					reader.Context.exportContext.class1246_10.method_2(item);
+					reader.Context.exportContext.Items735.AddAndInit(item);
 				}
 				else
 				{

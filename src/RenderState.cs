@@ -354,7 +354,7 @@ internal class RenderState {
   internal void PrepareLayout(bool resetPicture)
   {
     GridParts.Track columns = this.GetCellModel().GetColumnTrack();
-    int shearAngle = this.GetSheetInfo().GetShearAngle();
+    int shearAngle = this.GetSheetInfo().GetSmallestLevel();
     this.firstColumn = columns.GetFirst();
     this.lastColumn = columns.GetLast();
     this.isVisible = !columns.IsChanged();

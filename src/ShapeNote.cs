@@ -31,7 +31,7 @@ internal class ShapeNote : TextBody, IComment
 			// notice for the new author.
 			this.NotifyChanged();
 			this.author = value;
-			this.Host().NotifyState(ObjectChangeKind.const_7);
+			this.Host.NotifyState(ObjectChangeKind.const_7);
 		}
 	}
 
@@ -39,7 +39,7 @@ internal class ShapeNote : TextBody, IComment
 	{
 		get
 		{
-			return (DrawingTypes.ShapeImpl)this.Host();
+			return (DrawingTypes.ShapeImpl)this.Host;
 		}
 	}
 
@@ -65,7 +65,7 @@ internal class ShapeNote : TextBody, IComment
 				{
 					this.flags &= ~CommentFlags.Visible2;
 				}
-				this.Host().NotifyState(ObjectChangeKind.const_0);
+				this.Host.NotifyState(ObjectChangeKind.const_0);
 			}
 			IShape shape = this.Shape;
 			shape.Visible = value;

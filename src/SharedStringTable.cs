@@ -55,7 +55,7 @@ internal class SharedStringTable
 						rPrs[i].Font().Drop();
 					}
 				}
-				this.State.Table.slots[num2].method_5();
+				this.State.Table.slots[num2].AddRef();
 				int[] int_ = this.State.Indices;
 				int num3 = this.Count;
 				this.Count = num3 + 1;
@@ -89,7 +89,7 @@ internal class SharedStringTable
 	[System.Runtime.CompilerServices.SpecialName]
 	internal byte[] GetByteTable()
 	{
-		return this.byteStore.gparam_1;
+		return this.byteStore.items;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -108,7 +108,7 @@ internal class SharedStringTable
 	{
 		this.workbookContext = A_0;
 		this.Initialize(3);
-		this.byteStore.method_4();
+		this.byteStore.Reset();
 	}
 
 	/// <summary>
@@ -154,7 +154,7 @@ internal class SharedStringTable
 
 	internal void ApplyFormat(int A_0, RunStore A_1, int A_2)
 	{
-		this.slots[A_0].method_3(A_1, A_2, A_0);
+		this.slots[A_0].AcquireFor(A_1, A_2, A_0);
 	}
 
 	internal int GetOrAddIndex(CharBuffer A_0)
@@ -191,7 +191,7 @@ internal class SharedStringTable
 
 	private void LinkSlot(int A_0)
 	{
-		int num = this.slots[A_0].method_29(this, A_0);
+		int num = this.slots[A_0].ComputeHash(this, A_0);
 		int num2 = this.GetBucket(num);
 		int num3 = this.buckets[num2];
 		this.buckets[num2] = A_0;
@@ -221,14 +221,14 @@ internal class SharedStringTable
 
 	internal int FindOrInsertSlot(Workbook2 A_0, Workbook2 A_1, ref Worksheet2.RefBounds A_2, SharedStringTable A_3, int A_4)
 	{
-		int num = A_2.method_29(A_3, A_4);
+		int num = A_2.ComputeHash(A_3, A_4);
 		int num2 = 0;
 		if (this.buckets.Length != 0)
 		{
 			num2 = this.GetBucket(num);
 			for (int i = this.buckets[num2]; i >= 0; i = this.slots[i].int_0)
 			{
-				if (this.slots[i].method_33(this, i, ref A_2, A_3, A_4))
+				if (this.slots[i].IsEqualTo(this, i, ref A_2, A_3, A_4))
 				{
 					return i;
 				}
@@ -243,14 +243,14 @@ internal class SharedStringTable
 			num2 = this.GetBucket(num);
 		}
 		this.freeSlot = this.slots[slot].int_0;
-		CharBuffer.TextRun[] array = A_2.method_34(A_3, A_4);
+		CharBuffer.TextRun[] array = A_2.GetRuns(A_3, A_4);
 		if (array != null)
 		{
 			// Runs from the source workbook are converted through the destination workbook before
 			// being stored.
 			array = A_0.GetStyleCollection().CloneRuns(array, A_1, false);
 		}
-		this.slots[slot].method_37(this, slot, ref A_2, A_3, array, this.buckets[num2]);
+		this.slots[slot].CopyFrom(this, slot, ref A_2, A_3, array, this.buckets[num2]);
 		this.buckets[num2] = slot;
 		return slot;
 	}
@@ -258,7 +258,7 @@ internal class SharedStringTable
 	internal int GetOrAddIndex(ref CharBuffer A_0, CharBuffer.TextRun[] A_1)
 	{
 		bool flag = A_0.IsCompressible();
-		int num = Worksheet2.RefBounds.smethod_0(ref A_0, A_1);
+		int num = Worksheet2.RefBounds.ComputeHashCode(ref A_0, A_1);
 		int num2 = 0;
 		int num3;
 		if (this.buckets.Length != 0)
@@ -266,7 +266,7 @@ internal class SharedStringTable
 			num2 = this.GetBucket(num);
 			for (num3 = this.buckets[num2]; num3 >= 0; num3 = this.slots[num3].int_0)
 			{
-				if (this.slots[num3].method_32(this, num3, ref A_0, flag, A_1))
+				if (this.slots[num3].MatchesString(this, num3, ref A_0, flag, A_1))
 				{
 					return num3;
 				}
@@ -279,7 +279,7 @@ internal class SharedStringTable
 			num2 = this.GetBucket(num);
 		}
 		this.freeSlot = this.slots[num3].int_0;
-		this.slots[num3].method_36(this, num3, ref A_0, flag, A_1, this.buckets[num2]);
+		this.slots[num3].Store(this, num3, ref A_0, flag, A_1, this.buckets[num2]);
 		this.buckets[num2] = num3;
 		return num3;
 	}
@@ -317,7 +317,7 @@ internal class SharedStringTable
 				A_0.SkipBytes(num3);
 			}
 			int num4 = this.GetOrAddIndex(ref buffer, array2);
-			this.slots[num4].method_4(this, num4);
+			this.slots[num4].AcquireOn(this, num4);
 			if (i == array.Length)
 			{
 				// Growth never exceeds the declared count num.
@@ -342,7 +342,7 @@ internal class SharedStringTable
 				{
 					break;
 				}
-				this.slots[num].method_30(this, num);
+				this.slots[num].Release(this, num);
 			}
 		}
 	}
@@ -394,10 +394,10 @@ internal class SharedStringTable
 		WorkbookContext @class = class_.owningSet;
 		for (int i = 0; i < this.slots.Length; i++)
 		{
-			if (this.slots[i].uint_0 != 0u)
+			if (this.slots[i].LockCount != 0u)
 			{
-				this.slots[i].method_25(this, ref @class.struct98_2);
-				class_.GetStyleCollection().WriteRichTextRuns(A_0, "si", ref @class.struct98_2, this.slots[i].method_34(this, i));
+				this.slots[i].LoadInto(this, ref @class.struct98_2);
+				class_.GetStyleCollection().WriteRichTextRuns(A_0, "si", ref @class.struct98_2, this.slots[i].GetRuns(this, i));
 			}
 		}
 		// Only slots whose usage count is non-zero are written, in slot order, so written
@@ -411,7 +411,7 @@ internal class SharedStringTable
 	/// </summary>
 	internal void RemoveSlot(int A_0)
 	{
-		int num = this.slots[A_0].method_29(this, A_0);
+		int num = this.slots[A_0].ComputeHash(this, A_0);
 		int num2 = this.GetBucket(num);
 		int num3 = this.buckets[num2];
 		if (num3 == A_0)
@@ -445,7 +445,7 @@ internal class SharedStringTable
 		int[] array = null;
 		for (int i = 0; i < this.slots.Length; i++)
 		{
-			if (this.slots[i].uint_0 > 0u)
+			if (this.slots[i].LockCount > 0u)
 			{
 				if (i != A_0)
 				{
@@ -456,13 +456,13 @@ internal class SharedStringTable
 						// every earlier slot, and those were all in place until now.
 						for (int j = 0; j < i; j++)
 						{
-							array[j] = ((this.slots[j].uint_0 > 0u) ? j : -1);
+							array[j] = ((this.slots[j].LockCount > 0u) ? j : -1);
 						}
 					}
 					array[i] = A_0;
 				}
 				A_0++;
-				A_1 += this.slots[i].uint_0;
+				A_1 += this.slots[i].LockCount;
 			}
 			else if (array != null)
 			{
@@ -505,10 +505,10 @@ internal class SharedStringTable
 					array2[num4].Offset = A_0.GetStreamPosition();
 					array2[num4++].Length = (short)(A_0.PendingBytes() + 4);
 				}
-				int num5 = this.slots[i].method_1();
-				this.slots[i].method_25(this, ref A_0.textBuffer);
+				int num5 = this.slots[i].GetLength();
+				this.slots[i].LoadInto(this, ref A_0.textBuffer);
 				CharBuffer buffer = A_0.textBuffer;
-				CharBuffer.TextRun[] array3 = this.slots[i].method_34(this, i);
+				CharBuffer.TextRun[] array3 = this.slots[i].GetRuns(this, i);
 				A_0.EnsureCapacity((array3 == null) ? 3 : 5);
 				A_0.WriteShort(buffer.Length());
 				// Caps the characters written into the current record so the header, flag byte
@@ -553,12 +553,12 @@ internal class SharedStringTable
 
 	internal void StoreValue(int A_0, int A_1)
 	{
-		this.byteStore.method_15(A_0, A_1);
+		this.byteStore.ReleaseRange(A_0, A_1);
 	}
 
 	internal int LookupValue(int A_0)
 	{
-		return this.byteStore.method_5(A_0, null);
+		return this.byteStore.Allocate(A_0, null);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

@@ -194,7 +194,7 @@ internal abstract class ValueNodeBase2 : FormulaNodes.ArgumentCheckedFunctionBas
 	}
 
 	/// <summary>True when the value in cell meets criteria.</summary>
-	private static bool Meets(ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch criteria, FormulaNodes.ResultSink cell)
+	internal static bool Meets(ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch criteria, FormulaNodes.ResultSink cell)
 	{
 		switch (cell.GetKind())
 		{

@@ -107,12 +107,12 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		get
 		{
-			return location.Path();
+			return location.Path;
 		}
 		set
 		{
 			EnsureNotClosed();
-			location.Path(value);
+			location.Path = value;
 			hasPath = true;
 			CalcEngine engine = GetCalcEngine();
 			engine.MarkNeedsRecalc();
@@ -125,7 +125,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		get
 		{
-			return location.FileName();
+			return location.FileName;
 		}
 	}
 
@@ -687,7 +687,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		workbookCodeName = CharBuffer.Empty;
 		namesHelperA = new FormulaNodes.ArrayFormulaBlock.ItemSetKappaRecord(this);
 		namesHelperB = new FormulaNodes.ArrayFormulaBlock.ItemSetKappaRecord(this);
-		location.Path(path);
+		location.Path = path;
 		names = new FormulaNodes.CellReference3.CellRecordInfo(this);
 		palette = DefaultPalette;
 		paletteObjects = DefaultPaletteObjects;
@@ -765,7 +765,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal CharBuffer GetDefaultSheetName()
 	{
-		return location.DirectoryBuffer();
+		return location.DirectoryBuffer;
 	}
 
 	internal bool GetModifiedFlag()
@@ -775,7 +775,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal bool GetCalcPending()
 	{
-		return location.HasDirectory();
+		return location.HasDirectory;
 	}
 
 	public bool IsModified
@@ -807,12 +807,12 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal CharBuffer GetNameFileSettings()
 	{
-		return location.FileNameBuffer();
+		return location.FileNameBuffer;
 	}
 
 	internal string GetFileNameString()
 	{
-		return location.DirectoryName();
+		return location.DirectoryName;
 	}
 
 	internal DrawingTypes GetVbaState()
@@ -1083,7 +1083,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal bool FindSheetByName(string name, bool exact)
 	{
-		return Workbook2.NameMatchesPath(GetCalcSettings(), name, location.Path(), exact);
+		return Workbook2.NameMatchesPath(GetCalcSettings(), name, location.Path, exact);
 	}
 
 	internal bool FindSheetByReference(CharBuffer name, bool exact)
@@ -1094,7 +1094,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal bool FindSheetByStruct(FormulaCursor cursor, bool exact)
 	{
-		return Workbook2.CursorMatchesPath(cursor, location.Path(), exact);
+		return Workbook2.CursorMatchesPath(cursor, location.Path, exact);
 	}
 
 	internal static bool NameMatchesPath(CalculationSettings settings, string name, string path, bool exact)
@@ -1494,7 +1494,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void RefreshSheetsColors()
 	{
 		for (int index = 0; index < this.GetSheetCount(); ++index)
-			this.GetSheetByIndex(index).method_64();
+			this.GetSheetByIndex(index).ClearFormatCache();
 		this.externalLinks.RefreshAllCaches();
 	}
 
@@ -1962,13 +1962,13 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					}
 					else if (type == RecordType2.Template)
 					{
-						string name = location.Path();
+						string name = location.Path;
 						int length = name.Length;
 						if (length > 4)
 						{
 							if (name[length - 4] == '.')
-								location.Path(name.Substring(0, name.Length - 4));
-							location.Path(Name + "1");
+								location.Path = name.Substring(0, name.Length - 4);
+							location.Path = Name + "1";
 							hasPath = false;
 						}
 					}
@@ -3015,7 +3015,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal void AccumulateSheetStats(ref long A0, ref long A1, ref long A2, ref long A3, ref long A4, ref long A5, ref long A6, ref long A7, ref long A8, ref long A9, ref long A10, ref double A11, ref double A12)
 	{
 		for (int index = 0; index < this.sheetCount; ++index)
-			this.GetSheetByIndex(index).method_75(ref A0, ref A1, ref A2, ref A3, ref A4, ref A5, ref A6, ref A7, ref A8, ref A9, ref A10, ref A11, ref A12);
+			this.GetSheetByIndex(index).ReadCounters(ref A0, ref A1, ref A2, ref A3, ref A4, ref A5, ref A6, ref A7, ref A8, ref A9, ref A10, ref A11, ref A12);
 	}
 
 	internal bool HasPendingLinkState()

@@ -602,7 +602,7 @@ internal partial class Workbook2
 			{
 				return;
 			}
-			scope.get_Resources().method_1(new QueuedAction(this.Load));
+			scope.Resources.method_1(new QueuedAction(this.Load));
 		}
 
 		internal bool HasPart()
@@ -623,7 +623,7 @@ internal partial class Workbook2
 			{
 				if (this.reader == null && this.scope != null)
 				{
-					this.reader = this.scope.OpenRelationshipPart(this.scope.get_WorkbookPart(), this.relationshipId, out this.part);
+					this.reader = this.scope.OpenRelationshipPart(this.scope.WorkbookPart, this.relationshipId, out this.part);
 					this.relationshipId = null;
 					this.scope = null;
 				}

@@ -703,7 +703,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             for (int sheetIndex = 0; sheetIndex < workbook.GetSheetCount(); sheetIndex++)
             {
                 Worksheet2 sheet = workbook.GetSheetByIndex(sheetIndex);
-                for (int storeIndex = 0; storeIndex < sheet.method_38(); storeIndex++)
+                for (int storeIndex = 0; storeIndex < sheet.GetColumnCount(); storeIndex++)
                 {
                     RunStore store = sheet.GetColumnRuns(storeIndex);
                     action(store);
@@ -1198,7 +1198,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (changeHandler != null)
         {
             RunStore.RunFilter filter = default(RunStore.RunFilter);
-            sheet.method_35(ref filter, row, column);
+            sheet.ReadCell(ref filter, row, column);
             changeHandler.AddPendingFill(sheet, row, column, ref filter);
         }
     }

@@ -603,7 +603,7 @@ internal partial class Worksheet2
 									// Volatile formulas are shared only when the workbook allows
 									// it. The extent is capped at 255 columns, and the record
 									// stores the cell count in a single byte.
-									if (!formula.NeedsEvaluation(row, col) && !(this.parentWorkbook.AvoidSharedVolatile & result.IsVolatile()) && this.TryExtendSharedFormula(formulaCursor, row, col, 65535, out sharedEndRow, out sharedEndColumn, rowStates, row, 6, 255))
+									if (!formula.NeedsEvaluation(row, col) && !(this.parentWorkbook.AvoidSharedVolatile & formula.IsUnevaluated()) && this.TryExtendSharedFormula(formulaCursor, row, col, 65535, out sharedEndRow, out sharedEndColumn, rowStates, row, 6, 255))
 									{
 										if (sharedEndColumn > 255)
 										{

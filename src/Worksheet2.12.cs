@@ -83,7 +83,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// </summary>
         internal void Store(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4, int A_5) {
             IsCompact = A_3;
-            SheetIndex = A_5;
+            int_0 = A_5;
             Length = (ushort)A_2.Length();
             // Empty text reserves no bytes and keeps its previous DataOffset; the copy loops then
             // write nothing.
@@ -112,7 +112,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
 
         internal void CopyFrom(SharedStringTable A_0, int A_1, ref RefBounds A_2, SharedStringTable A_3, CharBuffer.TextRun[] A_4, int A_5) {
             IsCompact = A_2.IsCompact;
-            SheetIndex = A_5;
+            int_0 = A_5;
             // Same sizing as Store: num becomes the byte count, doubled for wide text. With length
             // 0, zero bytes are copied and DataOffset is left as it was.
             int num = A_2.GetLength();

@@ -520,7 +520,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 destination.CopyContentFrom(target.calculator, source.calculator, ref this);
                 if (copyArgs != null)
                 {
-                    copyArgs.method_0().method_87();
+                    copyArgs.method_0().ReleaseCallStack();
                 }
                 // With keepPending, a node whose method_35 is null is handed to the context and
                 // the method returns early. Without keepPending, byte_1 is forced to 255 on the
@@ -1059,7 +1059,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             if (Kind() == Worksheet2.FilterKind.Medium)
             {
                 slot = get_IntegerValue();
-                CharBuffer buffer = pool.method_1(slot);
+                CharBuffer buffer = pool.Slots()[slot];
                 if (buffer.Capacity() < length)
                 {
                     buffer.SetStorage(CharBuffer.NewStorage(length));

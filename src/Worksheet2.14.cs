@@ -70,7 +70,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
             if (this.Kind() == FilterKind.Double)
             {
-                state.get_Error() = this.ErrorValue();
+                state.SetError(this.ErrorValue());
             }
         }
 
@@ -326,7 +326,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
         }
 
-        internal void GetBorders(int row, int column, ref BorderEdge firstEdge, ref bool hasFirstEdge, ref BorderEdge secondEdge, ref bool hasSecondEdge, ref SpreadsheetGear.Pattern pattern, ref bool supported)
+        internal void ApplyTopLeftBorders(int row, int column, ref BorderEdge firstEdge, ref bool hasFirstEdge, ref BorderEdge secondEdge, ref bool hasSecondEdge, ref SpreadsheetGear.Pattern pattern, ref bool supported)
         {
             this.CacheCell(row, column, ref supported);
             if (this.cachedRule != null)
@@ -335,7 +335,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
         }
 
-        internal void GetTopBorder(int row, int column, ref BorderEdge edge, ref bool hasEdge, ref SpreadsheetGear.Pattern pattern, ref bool supported)
+        internal void ApplyBottomBorder(int row, int column, ref BorderEdge edge, ref bool hasEdge, ref SpreadsheetGear.Pattern pattern, ref bool supported)
         {
             this.CacheCell(row, column, ref supported);
             if (this.cachedRule != null)
@@ -344,7 +344,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
         }
 
-        internal void GetBottomBorder(int row, int column, ref BorderEdge edge, ref bool hasEdge, ref SpreadsheetGear.Pattern pattern, ref bool supported)
+        internal void ApplyRightBorder(int row, int column, ref BorderEdge edge, ref bool hasEdge, ref SpreadsheetGear.Pattern pattern, ref bool supported)
         {
             this.CacheCell(row, column, ref supported);
             if (this.cachedRule != null)
@@ -573,7 +573,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     engine.ReleaseCallStack();
                     return formula;
                 }
-                context.struct98_1.Assign(text);
+                context.struct98_1.SetText(text);
                 FormulaNodes.FormulaNode constant = null;
                 FormulaCursor cursor = new FormulaCursor(settings, context.struct98_1);
                 cursor.SkipSpaces();
@@ -752,11 +752,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     if ((object)target == (object)this.ownerRange & shareFormat)
                     {
                         copy.formatSet = this.formatSet;
-                        this.formatSet.AddRef();
+                        this.formatSet.method_17();
                     }
                     else
                     {
-                        copy.formatSet = target.Sheet().parentWorkbook.GetBordersState().Register(this.formatSet);
+                        copy.formatSet = target.Sheet().parentWorkbook.GetBordersState().TakeFor(this.formatSet);
                         if (shareFormat)
                         {
                             copy.CompactFormatSet();
@@ -779,14 +779,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     FormulaNodes.FormulaNode node = this.firstFormula.GetNode();
                     if (node != null)
                     {
-                        copy.firstFormula.Assign(engine, context.CopyExpression(node, 0, 0, 0, 0, CalcMode2.Normal, null, false));
-                        context.GetEngine().ReleaseCallStack();
+                        copy.firstFormula.Assign(engine, context.method_15(node, 0, 0, 0, 0, CalcMode2.Normal, null, false));
+                        context.method_0().ReleaseCallStack();
                     }
                     node = this.secondFormula.GetNode();
                     if (node != null)
                     {
-                        copy.secondFormula.Assign(engine, context.CopyExpression(node, 0, 0, 0, 0, CalcMode2.Normal, null, false));
-                        context.GetEngine().ReleaseCallStack();
+                        copy.secondFormula.Assign(engine, context.method_15(node, 0, 0, 0, 0, CalcMode2.Normal, null, false));
+                        context.method_0().ReleaseCallStack();
                     }
                 }
                 return copy;
@@ -822,7 +822,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 this.secondFormula.Assign(engine, formula2);
             }
 
-            internal bool IsComplete
+            internal bool IsSkipped
             {
                 get
                 {
@@ -839,7 +839,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
             }
 
-            internal bool HasErrorFormula
+            internal bool IsRelative
             {
                 get
                 {
@@ -871,7 +871,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
             }
 
-            internal bool HasFormulaReference
+            internal bool IsEffective
             {
                 get
                 {
@@ -1256,15 +1256,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             internal bool ResolveWithNotifier(ElementReader reader, int row, int column)
             {
                 CfRuleReader ruleReader = new CfRuleReader();
-                ruleReader.Rule = this;
-                ruleReader.Reader = reader;
-                ruleReader.Row = row;
-                ruleReader.Column = column;
-                ruleReader.Result = true;
-                ruleReader.Reader.ReadAttributes(new ReaderCallback(ruleReader.ReadRuleAttribute));
-                ruleReader.ChildIndex = 0;
-                ruleReader.Reader.ReadChildren(new ReaderCallback(ruleReader.ReadRuleChild));
-                return ruleReader.Result;
+                ruleReader.rule = this;
+                ruleReader.reader = reader;
+                ruleReader.anchorRow = row;
+                ruleReader.anchorColumn = column;
+                ruleReader.supported = true;
+                ruleReader.reader.ReadAttributes(new ReaderCallback(ruleReader.ReadRuleAttribute));
+                ruleReader.formulaIndex = 0;
+                ruleReader.reader.ReadChildren(new ReaderCallback(ruleReader.ReadRuleChild));
+                return ruleReader.supported;
             }
         }
     }

@@ -623,7 +623,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					if (translator != null)
 					{
 						this.Formula12.Assign(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
-						translator.method_0().method_87();
+						translator.method_0().ReleaseCallStack();
 					}
 					else
 					{
@@ -636,7 +636,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					if (translator != null)
 					{
 						this.Formula22.Assign(engine, translator.method_15(formula, 0, 0, 0, 0, CalcMode2.Normal, null, false));
-						translator.method_0().method_87();
+						translator.method_0().ReleaseCallStack();
 					}
 					else
 					{
@@ -1229,5 +1229,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 			}
 		}
+	}
+	/// <summary>
+	/// True when every cell of range passes validation.
+	/// </summary>
+	internal bool method_66(CellRange range, DataValidationSet.DataValidation validation)
+	{
+		for (int column = range.FirstColumn(); column <= range.LastColumn(); column++)
+		{
+			RunStore store = GetColumnRuns(column);
+			for (int row = range.Top(); row <= range.Bottom(); row++)
+			{
+				if (!validation.IsValidValue(store, row))
+				{
+					return false;
+				}
+			}
+		}
+		return true;
 	}
 }

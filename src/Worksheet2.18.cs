@@ -358,12 +358,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // concatenate onto them and WriteSection can read Length without a null check. The
             // array must have at least three slots.
             A_1[0] = A_1[1] = A_1[2] = "";
-            FormulaCursor cursor = new FormulaCursor(this.Owner.method_136(), A_0);
+            FormulaCursor cursor = new FormulaCursor(this.class723_0.GetFormatter(), A_0);
             // Text before any &L, &C or &R code belongs to the centre section. For example,
             // "Title&RPage" gives centre "Title" and right "Page".
             int section = 1;
             int start = 0;
-            CalculationSettings settings = this.Owner.method_136();
+            CalculationSettings settings = this.class723_0.GetFormatter();
             while (!cursor.IsEnd())
             {
                 // An '&' as the last character has no code after it and is kept as ordinary text.
@@ -476,7 +476,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     try
                     {
-                        this.Owner.method_118().vmethod_14(this);
+                        this.class723_0.GetViewport().vmethod_14(this);
                     }
                     catch (Exception)
                     {
@@ -487,7 +487,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         private void NotifyChanged()
         {
-            this.Owner.ApplyChange(SheetChangeKind.PageSetup);
+            this.class723_0.ApplyChange(SheetChangeKind.PageSetup);
         }
 
         private void SetStringIfChanged(ref string A_0, string A_1)
@@ -762,15 +762,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // The oddHeader element is routed through ParseFooter, which fills
                     // HeaderTexts; together with the crossed Parse methods this lands the text
                     // where WriteHeaderFooter reads it back for "oddHeader".
-                    this.Reader.ReadRichText(ref this.PageSetup.Owner.class1348_0.struct98_2);
-                    this.PageSetup.ParseFooter(ref this.PageSetup.Owner.class1348_0.struct98_2);
+                    this.Reader.ReadRichText(ref this.PageSetup.class723_0.workbookSet.struct98_2);
+                    this.PageSetup.ParseFooter(ref this.PageSetup.class723_0.workbookSet.struct98_2);
                 }
                 else
                 {
                     if (str == "oddFooter")
                     {
-                        this.Reader.ReadRichText(ref this.PageSetup.Owner.class1348_0.struct98_2);
-                        this.PageSetup.ParseHeader(ref this.PageSetup.Owner.class1348_0.struct98_2);
+                        this.Reader.ReadRichText(ref this.PageSetup.class723_0.workbookSet.struct98_2);
+                        this.PageSetup.ParseHeader(ref this.PageSetup.class723_0.workbookSet.struct98_2);
                         return;
                     }
                     if (((str != "evenHeader") && (str != "evenFooter")) && ((str != "firstHeader") && (str != "firstFooter")))

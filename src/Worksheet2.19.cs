@@ -33,7 +33,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public bool FormatConditionsDefined{get{EnsureValid(); return worksheet.ConditionalFormats.HasFormatConditions(this);}}
+		public bool FormatConditionsDefined{get{EnsureValid(); return worksheet.ConditionalFormats.IsFullyCovered(this);}}
 
 		///<summary>
 		///For internal use.
@@ -171,7 +171,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				CellRangeEnumerator areas = new CellRangeEnumerator(this, bEntireColumns); CellRange area; while(areas.TryMoveNext(out area))
 					if(CoversEntireColumns())
 						worksheet.SetColumnHidden(area.FirstColumn(), area.LastColumn(), value); else
-						{worksheet.SetColumnHiddenRange(area.Top(), area.Bottom(), value); worksheet.RefreshRowHeights();}
+						{worksheet.SetColumnHiddenRange(area.Top(), area.Bottom(), value); worksheet.RefreshVisibility();}
 				CommitChange(CalcRequest.Visibility);
 			}
 		}
@@ -325,7 +325,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Only a single-area range can match a name. The first name referring to exactly
 				// this range is returned, or null if none does.
-				EnsureValid(); if(GetAreaCount() == 1) {foreach(FormulaNodes.CellReference3 name in worksheet.parentWorkbook.GetNameTable().GetNames()) if(name.RefersToRange(worksheet, ref struct96_0)) return name;} return null;
+				EnsureValid(); if(GetAreaCount() == 1) {foreach(FormulaNodes.CellReference3 name in worksheet.parentWorkbook.GetDefinedNamesState().GetNames()) if(name.RefersToRange(worksheet, ref struct96_0)) return name;} return null;
 			}
 		}
 
@@ -352,10 +352,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(false, false, false, true); WorkbookContext context = worksheet.workbookSet; if(value == null) throw new ArgumentNullException();
 				// An empty format string is replaced by the General format text before lookup, so
 				// "" behaves like General. Null is rejected above instead.
-				context.struct98_1.Assign(value); if(context.struct98_1.Length() == 0) context.GetFormatDefaults().AppendGeneral(ref context.struct98_1);
+				context.struct98_1.Assign(value); if(context.struct98_1.Length() == 0) context.method_79().AppendGeneral(ref context.struct98_1);
 				// GetOrAdd returning null means the text could not be parsed as a number format.
 				// The exception comes before any cell is changed.
-				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetNumberFormats().GetOrAdd(context.struct98_1, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
+				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetFontCollectionState().AddEntry(context.struct98_1, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
 					// The format is compared by object identity, not by text.
@@ -563,7 +563,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Row outlines use the summary-below setting and column outlines use the
 				// summary-right setting. The matching outline state is prepared before it is read.
-				EnsureValid(); CheckRowsOrColumns(); if(CoversEntireRows()) {CheckSingleRow(); return worksheet.IsRunBoundaryClear(ref worksheet.rowOutlineState, struct96_0.Top(), worksheet.OutlinePrefs.summaryRowsBelow);} CheckSingleColumn(); return worksheet.IsRunBoundaryClear(ref worksheet.columnOutlineState, struct96_0.FirstColumn(), worksheet.OutlinePrefs.summaryColumnsRight);
+				EnsureValid(); CheckRowsOrColumns(); if(CoversEntireRows()) {CheckSingleRow(); return worksheet.IsRunBoundaryClear(ref worksheet.struct8_2, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow);} CheckSingleColumn(); return worksheet.IsRunBoundaryClear(ref worksheet.struct8_0, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight);
 			}
 
 			set
@@ -571,7 +571,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// Drawing objects are updated over the whole sheet before the outline changes. The
 				// rows flag is set for row outlines and the columns flag for column outlines.
 				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireRows = CoversEntireRows(); worksheet.UpdateDrawingObjects(0, 0, 1048575, 16383, bEntireRows, !bEntireRows, false);
-				if(bEntireRows) {CheckSingleRow(); worksheet.SetDetailHidden(ref worksheet.rowOutlineState, struct96_0.Top(), worksheet.OutlinePrefs.summaryRowsBelow, value);} else {CheckSingleColumn(); worksheet.SetDetailHidden(ref worksheet.columnOutlineState, struct96_0.FirstColumn(), worksheet.OutlinePrefs.summaryColumnsRight, value);}
+				if(bEntireRows) {CheckSingleRow(); worksheet.SetDetailHidden(ref worksheet.struct8_2, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow, value);} else {CheckSingleColumn(); worksheet.SetDetailHidden(ref worksheet.struct8_0, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight, value);}
 				worksheet.ApplyChange(SheetChangeKind.Outline);
 			}
 		}
@@ -637,7 +637,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					// Each area's pastes sit inside one workbook batch. EndBatch always runs in
 					// the finally block, so a failing paste still closes the batch.
-					worksheet.parentWorkbook.BeginBatch();
+					worksheet.parentWorkbook.BeginEdit();
 					try
 					{
 						if(worksheet.IsRecalcPending)
@@ -658,15 +658,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									// When no further run exists before lastRow, the loop stops
 									// and the rows below the last run stay untouched.
 									if(!worksheet.TryFindNextRowRunForward(runEnd + 1, lastRow, ref runStart, ref runEnd)) break;
-									worksheet.PasteRange(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, runStart, area.FirstColumn(), runEnd, area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
+									worksheet.method_191(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, runStart, area.FirstColumn(), runEnd, area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
 								}
 							}
 							finally {worksheet.IsRecalcPending = true;}
 						}
 						else
-							worksheet.PasteRange(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
+							worksheet.method_191(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
 					}
-					finally {worksheet.parentWorkbook.EndBatch();}
+					finally {worksheet.parentWorkbook.EndEdit();}
 				}
 			}
 			while((areaIndex += 1) < GetAreaCount());
@@ -714,7 +714,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public SpreadsheetGear.ValueType ValueType {get {EnsureValid(); return worksheet.GetColumnData(Column).GetValueType(Row);}}
+		public SpreadsheetGear.ValueType ValueType {get {EnsureValid(); return worksheet.GetColumnRuns(Column).GetValueType(Row);}}
 
 		///<summary>
 		///For internal use.
@@ -797,7 +797,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			EnsureValid(); ActivateSheet(); Worksheet2.ColumnOutline windowInfo = worksheet.OutlineSettings; CellArea active = windowInfo.GetActiveCell(); int row = Row; int column = Column;
 			// The selection is replaced only when the active cell moves or a selection is pending.
 			// The window-info notification is sent in every case.
-			if(active.Row != row || active.Column != column || windowInfo.pendingSelection != null)
+			if(active.Row != row || active.Column != column || windowInfo.Selection != null)
 			{
 				// The existing range object is reused as the active cell only when it is a single
 				// cell. Otherwise a one-cell range is made at its top-left.
@@ -805,7 +805,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// If the current selection contains the new active cell, the selection is kept and
 				// only the active index moves. If not, the selection collapses to the active cell
 				// with index 0.
-				CellArea selection = windowInfo.GetSelection(); int index = windowInfo.GetActiveIndex(); if(!selection.TryFindArea(row, column, ref index)) {selection = active; index = 0;} windowInfo.selectionHandler.SetSelection(active, index, selection, true);
+				CellArea selection = windowInfo.GetSelectionRange(); int index = windowInfo.GetActiveCellId(); if(!selection.TryFindArea(row, column, ref index)) {selection = active; index = 0;} windowInfo.ActivePane2.SetSelection(active, index, selection, true);
 			}
 			worksheet.NotifyWindowInfoChanged(windowInfo, ActivateKind.Selection);
 		}

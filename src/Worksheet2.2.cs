@@ -62,7 +62,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			parentWorkbook.MoveSheet(this, index);
 			parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 		}
-		return Workbook2.WorkbookSheets.Wrap(this);
+		return Workbook2.WorkbookSheets.ToSheet(this);
 	}
 
 	public SpreadsheetGear.ISheet MoveBefore(SpreadsheetGear.ISheet sheet)
@@ -83,7 +83,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			parentWorkbook.MoveSheet(this, index);
 			parentWorkbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
 		}
-		return Workbook2.WorkbookSheets.Wrap(this);
+		return Workbook2.WorkbookSheets.ToSheet(this);
 	}
 
 	public void Select()
@@ -166,8 +166,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		AutoPageBreaks = true;
-		stringPool = new SlotPool<CharBuffer>();
-		stringPool.Acquire(CharBuffer.Empty);
+		class578_0 = new SlotPool<CharBuffer>();
+		class578_0.Acquire(CharBuffer.Empty);
 		EvenOddHeaderFooter = new ConditionalFormatList(this, false);
 		OutlinePrefs = new OutlinePrefs2(this);
 		struct8_2 = default(RangeMap2);
@@ -461,7 +461,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		target.Append(ref sheetName);
 	}
 
-	internal void ResetRowRange(int firstRow, int lastRow)
+	internal void method_149(int firstRow, int lastRow)
 	{
 		if (IsWritingSheet)
 		{
@@ -484,7 +484,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 	}
 
-	internal void ValidateMergeRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
+	internal void method_150(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
 		CellRange[] array = struct96_0;
 		int num = mergedAreaCount;
@@ -635,7 +635,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private static void ApplyDefaultAction(RunStore runs, int firstRow, int lastRow)
 	{
-		runs.ForEachStruct(firstRow, lastRow, arrayFormulaCheck);
+		runs.ForEachStruct(firstRow, lastRow, indexAction);
 	}
 
 	private static void ApplyAction(RunStore runs, int firstRow, int lastRow, IndexAction action)
@@ -1159,7 +1159,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			CalcRequest request = CalcRequest.None;
 			HasDefaultColWidth = source.HasDefaultColWidth;
-			PasteWithOptions(source, 0, 0, 1048575, 16383, 0, 0, 1048575, 16383, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, true, ref request, false, false, false, false, true);
+			method_191(source, 0, 0, 1048575, 16383, 0, 0, 1048575, 16383, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, true, ref request, false, false, false, false, true);
 			ConditionalFormats.CopyFrom(source.ConditionalFormats);
 			DataValidations.CopyFrom(source.DataValidations);
 			AutoPageBreaks = source.AutoPageBreaks;
@@ -1193,7 +1193,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 				}
 				name.Append(" (");
-				name.AppendNumber(num);
+				name.AppendInt(num);
 				name.Append(')');
 				// Names are capped at 31 characters, and the excess is taken from the end of the
 				// base name so the " (n)" suffix survives. Example: a 30-character base plus "

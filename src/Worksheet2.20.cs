@@ -59,7 +59,7 @@ internal partial class Worksheet2 {
             // reset and mark the source range itself, because their result is fitted from the
             // source values.
             if (autoFillType != SpreadsheetGear.AutoFillType.GrowthTrend && autoFillType != SpreadsheetGear.AutoFillType.LinearTrend) {
-                this.worksheet.method_153(true, false, false, true, fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
+                this.worksheet.ApplyRangeAttributes(true, false, false, true, fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
                 this.worksheet.method_150(fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
             }
             else {
@@ -302,7 +302,7 @@ internal partial class Worksheet2 {
             this.worksheet.ThrowIfProtected();
             this.CheckRowsOrColumns();
             this.InvalidateFormatRange(this.CoversEntireRows(), this.CoversEntireColumns(), false);
-            CalcEngine engine = this.worksheet.workbookSet.class724_0;
+            CalcEngine engine = this.worksheet.workbookSet.calcEngine;
             engine.Context.struct84_0.PushLevel();
             FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
             ViewMetrics metrics = this.GetFormatSet();
@@ -421,7 +421,7 @@ internal partial class Worksheet2 {
             int index = 0;
             CellRange range = this.struct96_0;
             while (true) {
-                this.worksheet.method_170(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.ClearCellFormulas(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
                 if (++index == this.GetAreaCount())
                     break;
                 range = this.GetArea(index);
@@ -436,11 +436,11 @@ internal partial class Worksheet2 {
             while (enumerator.TryMoveNext(out range)) {
                 // Per area, the order is contents, then row and column formats, then cell formats,
                 // then the two further clear steps.
-                this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
-                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
-                this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
-                this.worksheet.method_167(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
-                this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.ClearCellRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
+                this.worksheet.ClearRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
+                this.worksheet.ResizeRows(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.SetColumnWidths(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.MoveShapes(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
             }
             this.CommitChange(CalcRequest.Values);
             // An existing autofilter is told about the cleared range after the calc request.
@@ -459,7 +459,7 @@ internal partial class Worksheet2 {
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.TryMoveNext(out range))
-                this.worksheet.method_163(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.MoveShapes(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
         }
 
         public void ClearOutline() {
@@ -485,11 +485,11 @@ internal partial class Worksheet2 {
             // columns.
             if (rows || !columns) {
                 this.worksheet.ShiftRowBreaks(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.SummaryBelow);
-                this.worksheet.OutlinePrefs.method_5();
+                this.worksheet.OutlinePrefs.MarkRowsDirty();
             }
             if (columns || !rows) {
                 this.worksheet.ShiftRowBreaks(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.SummaryRight);
-                this.worksheet.OutlinePrefs.method_4();
+                this.worksheet.OutlinePrefs.MarkColumnsDirty();
             }
             this.worksheet.ApplyChange(SheetChangeKind.Outline);
         }
@@ -541,7 +541,7 @@ internal partial class Worksheet2 {
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.TryMoveNext(out range))
-                this.worksheet.method_162(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
+                this.worksheet.ClearCellRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), true);
         }
 
         public void ClearFormats() {
@@ -550,8 +550,8 @@ internal partial class Worksheet2 {
             Worksheet2.CellArea.CellRangeEnumerator enumerator = new Worksheet2.CellArea.CellRangeEnumerator(this);
             CellRange range;
             while (enumerator.TryMoveNext(out range)) {
-                this.worksheet.method_164(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
-                this.worksheet.method_168(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
+                this.worksheet.ResizeRows(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn());
+                this.worksheet.ClearRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), this.CoversEntireRows() || range.IsFullRow(), this.CoversEntireColumns() || range.IsFullColumn(), true, false, true);
             }
             this.CommitChange(CalcRequest.Formats);
             this.NotifyAutoFilter();
@@ -607,9 +607,9 @@ internal partial class Worksheet2 {
         }
 
         private void UpdateCalculation(bool full) {
-            if (!this.worksheet.method_179(full, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn()))
+            if (!this.worksheet.AnyCellMatches(full, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn()))
                 return;
-            this.GetWorkbookData().class724_0.CalculateIfNeeded(false);
+            this.GetWorkbookData().calcEngine.CalculateIfNeeded(false);
         }
 
         internal void PasteInternal(
@@ -662,7 +662,7 @@ internal partial class Worksheet2 {
                         if (skipped)
                             continue;
                         if (preparing) {
-                            target.GetWorksheet().method_153(true, pasteOperation != SpreadsheetGear.PasteOperation.None, true, true, targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn());
+                            target.GetWorksheet().ApplyRangeAttributes(true, pasteOperation != SpreadsheetGear.PasteOperation.None, true, true, targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn());
                             continue;
                         }
                         switch (pasteType) {
@@ -671,7 +671,7 @@ internal partial class Worksheet2 {
                                 target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, pasteType == SpreadsheetGear.PasteType.AllExceptBorders, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, true, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.ColumnWidths:
-                                target.worksheet.method_195(this.worksheet, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), targetRange.FirstColumn(), targetRange.LastColumn());
+                                target.worksheet.ClearRangeLayouts(this.worksheet, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), targetRange.FirstColumn(), targetRange.LastColumn());
                                 request = CalcRequest.Size;
                                 break;
                             case SpreadsheetGear.PasteType.Comments:
@@ -718,8 +718,8 @@ internal partial class Worksheet2 {
             this.CheckSingleArea();
             // The source is prepared with different flags from the target, which is prepared with
             // all flags set.
-            this.worksheet.method_153(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
-            this.worksheet.method_153(true, true, true, true, targetTop, targetLeft, targetBottom, targetRight);
+            this.worksheet.ApplyRangeAttributes(true, false, true, false, sourceTop, sourceLeft, sourceBottom, sourceRight);
+            this.worksheet.ApplyRangeAttributes(true, true, true, true, targetTop, targetLeft, targetBottom, targetRight);
             CalcRequest request = CalcRequest.Values;
             this.worksheet.parentWorkbook.BeginEdit();
             try {

@@ -91,11 +91,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				// With InsertCells only the template rows are prepared; the rows inserted below
 				// are created by InsertCells itself.
-				sheet.PrepareRangeChange(true, false, true, true, firstRow, firstColumn, firstRow + headerRows + 1, firstColumn + columnCount - 1);
+				sheet.ApplyRangeAttributes(true, false, true, true, firstRow, firstColumn, firstRow + headerRows + 1, firstColumn + columnCount - 1);
 			}
 			else
 			{
-				sheet.PrepareRangeChange(true, false, true, true, firstRow, firstColumn, firstRow + headerRows + rowCount - 1, firstColumn + columnCount - 1);
+				sheet.ApplyRangeAttributes(true, false, true, true, firstRow, firstColumn, firstRow + headerRows + rowCount - 1, firstColumn + columnCount - 1);
 			}
 			while (true)
 			{
@@ -133,15 +133,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 						{
 							// The copy runs inside a batch, and EndBatch is in finally so the
 							// batch always closes even if the copy throws.
-							sheet.parentWorkbook.BeginBatch();
+							sheet.parentWorkbook.BeginEdit();
 							try
 							{
 								CalcRequest request = CalcRequest.None;
-								sheet.CopyCells(sheet, firstRow, lastDataColumn, firstRow, lastColumn, firstRow + 1, lastDataColumn, lastRow - 1, lastColumn, false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
+								sheet.method_191(sheet, firstRow, lastDataColumn, firstRow, lastColumn, firstRow + 1, lastDataColumn, lastRow - 1, lastColumn, false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
 							}
 							finally
 							{
-								sheet.parentWorkbook.EndBatch();
+								sheet.parentWorkbook.EndEdit();
 							}
 						}
 						break;
@@ -184,13 +184,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				// existing sheets are never reused.
 				do
 				{
-					sheetName = sheet.parentWorkbook.context.scratch;
-					sheetName.Assign(ref worksheet.nameText);
+					sheetName = sheet.parentWorkbook.owningSet.struct98_2;
+					sheetName.Assign(ref worksheet.sheetName);
 					sheetName.Append(" (");
 					sheetName.AppendInt(sheetNumber++);
 					sheetName.Append(')');
 				}
-				while (sheet.parentWorkbook.FindSheet(sheetName) != null);
+				while (sheet.parentWorkbook.GetSheetByName(sheetName) != null);
 				sheet.Name = sheetName.ToString();
 				// Overflow sheets use the WrapNoColumnHeaders flag, not NoColumnHeaders, to decide
 				// whether they repeat the header row.
@@ -326,7 +326,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		{
 			// Cells may shift freely only when the sheet has no filter or the range covers whole
 			// columns.
-			return !worksheet.HasFilter() || struct96_0.IsFullColumn();
+			return !worksheet.IsAutoFilterActive() || struct96_0.IsFullColumn();
 		}
 
 		/// <summary>
@@ -371,7 +371,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				// On a filtered sheet each run is deleted on its own; all runs are prepared before
 				// any is deleted, and the bottom-first order keeps the row numbers of the
 				// remaining runs valid.
-				System.Collections.Generic.List<CellRange> list = GetFilteredAreas(ref worksheet.filterRows);
+				System.Collections.Generic.List<CellRange> list = GetFilteredAreas(ref worksheet.struct8_2);
 				for (int i = 0; i < list.Count; i++)
 				{
 					CellRange area = list[i];
@@ -400,7 +400,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				if (!SpreadsheetLimits.IsFullRowRange(top, bottom))
 				{
 					whole = false;
-					worksheet.PrepareRangeChange(true, false, true, false, top, left, bottom, 16383);
+					worksheet.ApplyRangeAttributes(true, false, true, false, top, left, bottom, 16383);
 				}
 				break;
 			// A partial-column delete moves cells below the range, so everything down to the last
@@ -409,13 +409,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				if (!SpreadsheetLimits.IsFullColumnRange(left, right))
 				{
 					whole = false;
-					worksheet.PrepareRangeChange(true, false, true, false, top, left, 1048575, right);
+					worksheet.ApplyRangeAttributes(true, false, true, false, top, left, 1048575, right);
 				}
 				break;
 			default:
 				throw new System.ArgumentOutOfRangeException("Invalid DeleteShiftDirection");
 			}
-			worksheet.PrepareRangeChange(whole, false, whole, true, top, left, bottom, right);
+			worksheet.ApplyRangeAttributes(whole, false, whole, true, top, left, bottom, right);
 		}
 
 		/// <summary>
@@ -437,7 +437,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		internal int FindOrReplaceCore(string what, string replacement, SpreadsheetGear.IRange after, SpreadsheetGear.FindLookIn lookIn, SpreadsheetGear.LookAt lookAt, SpreadsheetGear.SearchOrder searchOrder, SpreadsheetGear.SearchDirection searchDirection, bool caseSensitive, ref int foundRow, ref int foundColumn)
 		{
 			CellRange arrayBounds = default(CellRange);
-			WorkbookContext context = worksheet.context;
+			WorkbookContext context = worksheet.workbookSet;
 			CalcEngine calcEngine = context.calcEngine;
 			// Two result writers are pushed: one holds the search text, the other builds each
 			// replacement; one Release in finally pops them.
@@ -497,7 +497,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				// comes back to its start cell.
 				areas.Looping = true;
 				worksheet.RecalculateUsedRange();
-				CellRange usedRange = worksheet.usedRange;
+				CellRange usedRange = worksheet.struct96_4;
 				// Each area is widened over the used range when they overlap, or cut to its start
 				// cell when they don't.
 				MergeAreaInto(ref usedRange, ref area);
@@ -636,7 +636,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							int matchEnd;
 							// The search is repeated within one cell, so Replace changes every
 							// match in the text, not only the first.
-							int matchStart = worksheet.GetTextSearcher().IndexOf(ref text, position, out matchEnd, ref searchWriter.struct98_0, 0, caseSensitive);
+							int matchStart = worksheet.GetFormatter().IndexOf(ref text, position, out matchEnd, ref searchWriter.struct98_0, 0, caseSensitive);
 							bool matched = (lookAt == SpreadsheetGear.LookAt.Part) ? matchStart >= 0 : (matchStart == 0 && matchEnd == text.Length());
 							if (!matched)
 							{
@@ -668,7 +668,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 								}
 								// Locked cells on a protected sheet are left unchanged; an array
 								// counts as locked if any cell of its bounds is locked.
-								if (worksheet.ProtectContents && (isArrayFormula ? worksheet.IsRangeLocked(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()) : worksheet.GetCellAt(row, column).Locked()))
+								if (worksheet.ProtectContents && (isArrayFormula ? worksheet.IsRangeEmpty2(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()) : worksheet.GetCellAt(row, column).Locked()))
 								{
 									break;
 								}
@@ -698,7 +698,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 						{
 							// Undo is saved before the cell is written, so undoing restores the
 							// old text.
-							context.SaveCellUndo(worksheet, row, column);
+							context.NotifyCellValue(worksheet, row, column);
 							if (!isArrayFormula)
 							{
 								bool converted;
@@ -770,7 +770,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public string GetAddress(bool rowAbsolute, bool colAbsolute, SpreadsheetGear.ReferenceStyle referenceStyle, bool external, SpreadsheetGear.IRange relativeTo)
 		{
 			EnsureValid();
-			WorkbookContext context = worksheet.context;
+			WorkbookContext context = worksheet.workbookSet;
 			if (context == null)
 			{
 				return "#InvalidIRange!";
@@ -795,12 +795,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				}
 				// Area 0 comes from struct96_0; any more areas come from the area array, joined by
 				// the locale's list separator.
-				context.AppendAddress(index == 0 ? struct96_0 : areas[index], baseRow, baseColumn, rowAbsolute, colAbsolute, rowAbsolute, colAbsolute, false, referenceStyle, ref buffer);
+				context.AppendArea(index == 0 ? struct96_0 : areas[index], baseRow, baseColumn, rowAbsolute, colAbsolute, rowAbsolute, colAbsolute, false, referenceStyle, ref buffer);
 				if (areas == null || ++index == areas.Length)
 				{
 					break;
 				}
-				buffer.Append(context.GetLocaleSettings().ListSeparator());
+				buffer.Append(context.method_79().ListSeparator());
 			}
 			// The scratch buffer may have been replaced while growing, so it is stored back into
 			// the context.
@@ -1032,17 +1032,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 
 		public void SaveAs(string filename, SpreadsheetGear.FileFormat fileFormat)
 		{
-			worksheet.parentWorkbook.SaveRange(worksheet, this, filename, fileFormat);
+			worksheet.parentWorkbook.SaveToPath(worksheet, this, filename, fileFormat);
 		}
 
 		public byte[] SaveToMemory(SpreadsheetGear.FileFormat fileFormat)
 		{
-			return worksheet.parentWorkbook.SaveRangeToMemory(worksheet, this, fileFormat);
+			return worksheet.parentWorkbook.SaveToByteArray(worksheet, this, fileFormat);
 		}
 
 		public void SaveToStream(System.IO.Stream stream, SpreadsheetGear.FileFormat fileFormat)
 		{
-			worksheet.parentWorkbook.SaveRangeToStream(worksheet, this, stream, fileFormat);
+			worksheet.parentWorkbook.WriteToStream(worksheet, this, stream, fileFormat);
 		}
 
 		public void Select()
@@ -1114,7 +1114,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			// below and to their right.
 			int firstRow = struct96_0.Top() + 1;
 			int firstColumn = struct96_0.FirstColumn() + 1;
-			worksheet.PrepareRangeChange(true, false, true, true, firstRow, firstColumn, struct96_0.Bottom(), struct96_0.LastColumn());
+			worksheet.ApplyRangeAttributes(true, false, true, true, firstRow, firstColumn, struct96_0.Bottom(), struct96_0.LastColumn());
 			CellPosition firstInput = default(CellPosition);
 			CellPosition secondInput = default(CellPosition);
 			bool hasRowInput = false;

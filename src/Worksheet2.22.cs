@@ -369,7 +369,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.EnsureLoaded();
                     // The getters report the aggregate of the outline edges only. Inside lines and
                     // diagonals never reach the collection's own MergeEdge.
-                    return this.struct76_0.method_16(this.range.worksheet.parentWorkbook, true);
+                    return this.struct76_0.ToColor(this.range.worksheet.parentWorkbook, true);
                 }
                 set
                 {
@@ -397,7 +397,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 get
                 {
                     this.EnsureLoaded();
-                    return this.struct76_0.method_17(this.range.worksheet.parentWorkbook, true);
+                    return this.struct76_0.ToColorIndex(this.range.worksheet.parentWorkbook, true);
                 }
                 set
                 {
@@ -445,7 +445,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 get
                 {
                     this.EnsureLoaded();
-                    return this.struct76_0.method_10(true);
+                    return this.struct76_0.GetThemeColor(true);
                 }
                 set
                 {
@@ -462,7 +462,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 get
                 {
                     this.EnsureLoaded();
-                    return this.struct76_0.method_0();
+                    return this.struct76_0.GetTintAndShade();
                 }
                 set
                 {
@@ -1127,7 +1127,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     return false;
                 }
-                if (sheet.SharedStrings.method_24()[cellFormat.GetEntryIndex()].method_34(sheet.SharedStrings, cellFormat.GetEntryIndex()) == null)
+                if (sheet.SharedStrings.GetSlots()[cellFormat.GetEntryIndex()].GetRuns(sheet.SharedStrings, cellFormat.GetEntryIndex()) == null)
                 {
                     return false;
                 }
@@ -1250,7 +1250,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 if (this.IsAtEnd() && !this.IsSkipped() && (this.GetRow() >= this.GetSheet().struct10_0.Length || this.GetSheet().struct10_0[this.GetRow()].method_1(this.GetColumn()) == null))
                 {
-                    CellFormat2 defaultFormat = this.GetSheet().parentWorkbook.struct10_0.method_1(this.GetColumn());
+                    CellFormat2 defaultFormat = this.GetSheet().parentWorkbook.formatRanges.method_1(this.GetColumn());
                     if (defaultFormat != null && !object.ReferenceEquals(defaultFormat, this.current))
                     {
                         this.GetEditable();

@@ -51,7 +51,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// The cached result is reused until the sheet version moves. lastVersion is
 					// written only at the end, so a failure part-way leaves the cache stale and
 					// the next call retries.
-					if (this.lastVersion == sheet.method_137())
+					if (this.lastVersion == sheet.LastModifiedStamp())
 					{
 						return;
 					}
@@ -95,7 +95,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 						}
 					}
-					this.lastVersion = sheet.method_137();
+					this.lastVersion = sheet.LastModifiedStamp();
 				}
 				internal void Invalidate()
 				{
@@ -409,8 +409,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						if (this.runIndex >= 0)
 						{
 							SharedStringTable table = this.range.worksheet.SharedStrings;
-							table.GetSlots()[this.runIndex].method_25(table, ref this.text);
-							this.runs = table.GetSlots()[this.runIndex].method_34(table, this.runIndex);
+							table.GetSlots()[this.runIndex].LoadInto(table, ref this.text);
+							this.runs = table.GetSlots()[this.runIndex].GetRuns(table, this.runIndex);
 							if (this.runs != null)
 							{
 								this.runCount = this.runs.Length;
@@ -957,7 +957,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// The new color keeps the second component (method_1) of each cell's
 							// existing color, so only the theme slot changes.
-							ColorValue2 newColor = ColorValue2.FromTheme(value, walker.method_0().GetColor().method_1());
+							ColorValue2 newColor = ColorValue2.FromTheme(value, walker.method_0().GetColor().GetTint());
 							if (ColorValue2.AreDifferent(walker.method_0().GetColor(), newColor) || !walker.method_1())
 							{
 								walker.method_2().SetColor(newColor);
@@ -989,9 +989,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							// Only colors of kind const_3 are changed. Other colors are left as
 							// they are, and if none qualifies the sheet is not marked dirty.
-							if (walker.method_0().GetColor().method_8() == ColorValue2.ColorKind.Theme)
+							if (walker.method_0().GetColor().GetKind() == ColorValue2.ColorKind.Theme)
 							{
-								ColorValue2 newColor = ColorValue2.FromTheme(walker.method_0().GetColor().method_10(true), ColorValue2.ToTintValue(value));
+								ColorValue2 newColor = ColorValue2.FromTheme(walker.method_0().GetColor().GetThemeColor(true), ColorValue2.ToTintValue(value));
 								if (ColorValue2.AreDifferent(walker.method_0().GetColor(), newColor) || !walker.method_1())
 								{
 									walker.method_2().SetColor(newColor);

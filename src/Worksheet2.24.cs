@@ -911,7 +911,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                             CellFormat2 inherited = sheet.struct10_2[k];
                                             if (inherited == null)
                                             {
-                                                inherited = sheet.columnDefaults.GetValue(column);
+                                                inherited = sheet.struct10_1.method_1(column);
                                             }
                                             // A null is stored where the moved format equals the
                                             // inherited row format, or the column default when
@@ -928,10 +928,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                         map.Clear();
                                     }
                                 }
-                                if (column < sheet.GetColumnRunCount())
+                                if (column < sheet.GetColumnCount())
                                 {
                                     beyondData = false;
-                                    sheet.columnRuns[column].MarkFormulasDirty(top + i, this.range.Bottom());
+                                    sheet.class1256_0[column].MarkFormulasDirty(top + i, this.range.Bottom());
                                 }
                                 // The column loop stops at the first column that has neither a
                                 // format entry nor runs, because nothing lies beyond it.
@@ -1022,9 +1022,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         savedFormats = new CellFormat2[rowCount];
                     }
                     int firstColumn = left + i;
-                    if (firstColumn < sheet.columnRuns.Length)
+                    if (firstColumn < sheet.class1256_0.Length)
                     {
-                        sheet.columnRuns[firstColumn].TouchBoundary(top, this.range.Bottom());
+                        sheet.class1256_0[firstColumn].TouchBoundary(top, this.range.Bottom());
                     }
                     for (int j = 0; j < rowCount; ++j)
                     {
@@ -1065,9 +1065,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             }
                         }
                         if (nextIndex == i) break;
-                        if (sourceColumn < sheet.columnRuns.Length)
+                        if (sourceColumn < sheet.class1256_0.Length)
                         {
-                            sheet.columnRuns[sourceColumn].TouchBoundary(top, this.range.Bottom());
+                            sheet.class1256_0[sourceColumn].TouchBoundary(top, this.range.Bottom());
                         }
                         // Ensures storage exists for the target column before the source column's
                         // cells are copied into it.
@@ -1105,8 +1105,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         if (merged == null) continue;
                         savedFormats[j].Drop();
                     }
-                    if (targetColumn >= sheet.columnRuns.Length) continue;
-                    sheet.columnRuns[targetColumn].PropagateFormulaChanges(top, this.range.Bottom());
+                    if (targetColumn >= sheet.class1256_0.Length) continue;
+                    sheet.class1256_0[targetColumn].PropagateFormulaChanges(top, this.range.Bottom());
                 }
                 return changed;
             }

@@ -247,10 +247,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				// Re-expands the selection to whole merge areas once each time the sheet's int_10
 				// value moves, then caches that value.
-				if (CachedVersion != Owner.Owner.int_10)
+				if (CachedVersion != Owner.Owner.mergeVersion)
 				{
 					SelectedRange = (CellArea)SelectedRange.EntireMergeArea;
-					CachedVersion = Owner.Owner.int_10;
+					CachedVersion = Owner.Owner.mergeVersion;
 				}
 				return SelectedRange;
 			}
@@ -305,6 +305,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// Every assignment, including the one in the constructor, calls SetFlag0 on the
 				// sheet.
 				Owner.Owner.SetFlag0();
+			}
+
+			/// <summary>
+			/// The top-left cell shown in the pane.
+			/// </summary>
+			internal void GetTopLeft(out int row, out int column)
+			{
+				row = ScrollRow;
+				column = ScrollColumn;
 			}
 		}
 
@@ -416,7 +425,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			public ElementReader Reader;
 
-			public ColumnOutline.ColumnKind ActivePane;
+			public ColumnOutline.ColumnKind Pane;
 
 			public ColumnOutline Window;
 
@@ -457,7 +466,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							}
 							else
 							{
-								ActivePane = ColumnOutline.ParsePaneName(Reader.ReadString(), Reader);
+								Pane = ColumnOutline.ParsePaneName(Reader.ReadString(), Reader);
 							}
 						}
 						else
@@ -1066,7 +1075,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					if (type == DataSeriesType.AutoFill || trend)
 					{
 						column = Math.Min(range.LastColumn(), sheet.class1256_0.Length - 1);
-						while (column > range.FirstColumn() && !sheet.method_42(row, column))
+						while (column > range.FirstColumn() && !sheet.HasContent(row, column))
 						{
 							column--;
 						}
@@ -1142,7 +1151,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							continue;
 						}
-						while (column < range.LastColumn() && !sheet.method_42(row, column))
+						while (column < range.LastColumn() && !sheet.HasContent(row, column))
 						{
 							column++;
 						}

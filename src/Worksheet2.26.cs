@@ -19,13 +19,13 @@ internal partial class Worksheet2
             RunStore.RunFilter _valueInfo = default(RunStore.RunFilter);
             RunStore.RunCursor _valueAndFormula = default(RunStore.RunCursor);
             SeriesSteps = new List<FillSeries2>();
-            switch (enum143_0)
+            switch (direction)
             {
                 default:
                     break;
 
                 case FillDirection.FillDown:
-                    for (int s = struct96_0.FirstColumn(); s <= struct96_0.LastColumn(); s++)
+                    for (int s = sourceRange.FirstColumn(); s <= sourceRange.LastColumn(); s++)
                     {
                         SeriesSteps.Clear();
                         FillSeries2 ads = new FillSeries2();
@@ -33,7 +33,7 @@ internal partial class Worksheet2
                         ads.Initialize(this, s, true, true);
 
                         RunStore cells = Sheet.GetColumnRuns(s);
-                        for (int r = struct96_0.Top(); r <= struct96_0.Bottom(); r++)
+                        for (int r = sourceRange.Top(); r <= sourceRange.Bottom(); r++)
                         {
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
                             FillSeries2 newads = ads.Extend(r, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).NumberFormat());
@@ -46,7 +46,7 @@ internal partial class Worksheet2
 
                         // With a trend, writing starts at the first cell of struct96_0, so the
                         // source cells are rewritten as well.
-                        for (int d = 0, r = TrendEnabled ? struct96_0.Top() : struct96_1.Top(); r <= struct96_1.Bottom(); )
+                        for (int d = 0, r = TrendEnabled ? sourceRange.Top() : targetRange.Top(); r <= targetRange.Bottom(); )
                         {
                             FillSeries2 dataSeries = SeriesSteps[d];
                             // Segments are taken in turn and wrap back to the first, which repeats
@@ -55,14 +55,14 @@ internal partial class Worksheet2
                                 d = 0;
                             // Returning false stops this line only; the next column or row starts
                             // afresh.
-                            if (!dataSeries.Advance(ref r, struct96_1.Bottom(), SeriesSteps.Count))
+                            if (!dataSeries.Advance(ref r, targetRange.Bottom(), SeriesSteps.Count))
                                 break;
                         }
                     }
                     break;
 
                 case FillDirection.FillUp:
-                    for (int s = struct96_0.FirstColumn(); s <= struct96_0.LastColumn(); s++)
+                    for (int s = sourceRange.FirstColumn(); s <= sourceRange.LastColumn(); s++)
                     {
                         SeriesSteps.Clear();
                         FillSeries2 ads = new FillSeries2();
@@ -72,7 +72,7 @@ internal partial class Worksheet2
                         RunStore cells = Sheet.GetColumnRuns(s);
                         // Scanning runs bottom to top, so each segment is built from its highest
                         // row downwards.
-                        for (int r = struct96_0.Bottom(); r >= struct96_0.Top(); r--)
+                        for (int r = sourceRange.Bottom(); r >= sourceRange.Top(); r--)
                         {
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
                             FillSeries2 newads = ads.Extend(r, cells, ref _valueAndFormula, ref _valueInfo, Sheet.GetCellAt(r, s).NumberFormat());
@@ -81,26 +81,26 @@ internal partial class Worksheet2
                         }
                         ads.Finish(SeriesSteps.Count == 1);
 
-                        for (int d = 0, r = TrendEnabled ? struct96_0.Bottom() : struct96_1.Bottom(); r >= struct96_1.Top(); )
+                        for (int d = 0, r = TrendEnabled ? sourceRange.Bottom() : targetRange.Bottom(); r >= targetRange.Top(); )
                         {
                             FillSeries2 dataSeries = SeriesSteps[d];
                             if (++d == SeriesSteps.Count)
                                 d = 0;
-                            if (!dataSeries.Advance(ref r, struct96_1.Top(), SeriesSteps.Count))
+                            if (!dataSeries.Advance(ref r, targetRange.Top(), SeriesSteps.Count))
                                 break;
                         }
                     }
                     break;
 
                 case FillDirection.FillLeft:
-                    for (int r = struct96_0.Top(); r <= struct96_0.Bottom(); r++)
+                    for (int r = sourceRange.Top(); r <= sourceRange.Bottom(); r++)
                     {
                         SeriesSteps.Clear();
                         FillSeries2 ads = new FillSeries2();
                         SeriesSteps.Add(ads);
                         ads.Initialize(this, r, false, false);
 
-                        for (int s = struct96_0.LastColumn(); s >= struct96_0.FirstColumn(); s--)
+                        for (int s = sourceRange.LastColumn(); s >= sourceRange.FirstColumn(); s--)
                         {
                             RunStore cells = Sheet.GetColumnRuns(s);
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
@@ -110,26 +110,26 @@ internal partial class Worksheet2
                         }
                         ads.Finish(SeriesSteps.Count == 1);
 
-                        for (int d = 0, s = TrendEnabled ? struct96_0.LastColumn() : struct96_1.LastColumn(); s >= struct96_1.FirstColumn(); )
+                        for (int d = 0, s = TrendEnabled ? sourceRange.LastColumn() : targetRange.LastColumn(); s >= targetRange.FirstColumn(); )
                         {
                             FillSeries2 dataSeries = SeriesSteps[d];
                             if (++d == SeriesSteps.Count)
                                 d = 0;
-                            if (!dataSeries.Advance(ref s, struct96_1.FirstColumn(), SeriesSteps.Count))
+                            if (!dataSeries.Advance(ref s, targetRange.FirstColumn(), SeriesSteps.Count))
                                 break;
                         }
                     }
                     break;
 
                 case FillDirection.FillRight:
-                    for (int r = struct96_0.Top(); r <= struct96_0.Bottom(); r++)
+                    for (int r = sourceRange.Top(); r <= sourceRange.Bottom(); r++)
                     {
                         SeriesSteps.Clear();
                         FillSeries2 ads = new FillSeries2();
                         SeriesSteps.Add(ads);
                         ads.Initialize(this, r, false, true);
 
-                        for (int s = struct96_0.FirstColumn(); s <= struct96_0.LastColumn(); s++)
+                        for (int s = sourceRange.FirstColumn(); s <= sourceRange.LastColumn(); s++)
                         {
                             RunStore cells = Sheet.GetColumnRuns(s);
                             cells.TryGetRun(r, ref _valueAndFormula, ref _valueInfo);
@@ -139,12 +139,12 @@ internal partial class Worksheet2
                         }
                         ads.Finish(SeriesSteps.Count == 1);
 
-                        for (int d = 0, s = TrendEnabled ? struct96_0.FirstColumn() : struct96_1.FirstColumn(); s <= struct96_1.LastColumn(); )
+                        for (int d = 0, s = TrendEnabled ? sourceRange.FirstColumn() : targetRange.FirstColumn(); s <= targetRange.LastColumn(); )
                         {
                             FillSeries2 dataSeries = SeriesSteps[d];
                             if (++d == SeriesSteps.Count)
                                 d = 0;
-                            if (!dataSeries.Advance(ref s, struct96_1.LastColumn(), SeriesSteps.Count))
+                            if (!dataSeries.Advance(ref s, targetRange.LastColumn(), SeriesSteps.Count))
                                 break;
                         }
                     }
@@ -255,7 +255,7 @@ internal partial class Worksheet2
                     _numberStep = _forward ? 1 : -1;
                     // The first cell's text stays in struct98_0 as the reference that later cells
                     // are compared with.
-                    _kind = ParseSource(cells, ref valueAndFormula, ref valueInfo, ref sheetName, out _prefixLength, out _digitCount, out _number, out textList, out _listIndex);
+                    _kind = ParseSource(cells, ref valueAndFormula, ref valueInfo, ref struct98_0, out _prefixLength, out _digitCount, out _number, out textList, out _listIndex);
                     if (_kind == SeriesKind.Geometric)
                         AddValue(valueInfo.GetNumber());
                     else if (trend)
@@ -265,7 +265,7 @@ internal partial class Worksheet2
                         // The list step defaults to one entry in the fill direction until a second
                         // entry fixes it.
                         _listStep = _numberStep;
-                        ClassifyCase(ref sheetName);
+                        ClassifyCase(ref struct98_0);
                     }
                     return this;
                 }
@@ -290,7 +290,7 @@ internal partial class Worksheet2
                                 // Later cells need the same text and prefix length. The second
                                 // cell fixes the step ("A1" then "A3" gives 2), and every later
                                 // cell must continue it.
-                                if (workbookSet.struct98_2.ContentEquals(ref sheetName) && prefixLength == _prefixLength)
+                                if (workbookSet.struct98_2.ContentEquals(ref struct98_0) && prefixLength == _prefixLength)
                                 {
                                     count++;
                                     if (count == 2)
@@ -345,7 +345,7 @@ internal partial class Worksheet2
                     {
                         // A copy segment keeps absorbing number-in-text cells while its reference
                         // text or digit width is non-empty.
-                        if (kind == SeriesKind.Yearly && _kind == SeriesKind.Linear && sheetName.Length() + _digitCount != 0)
+                        if (kind == SeriesKind.Yearly && _kind == SeriesKind.Linear && struct98_0.Length() + _digitCount != 0)
                         {
                             count++;
                             return this;
@@ -460,7 +460,7 @@ internal partial class Worksheet2
                         }
                     }
                     CalcRequest request = CalcRequest.None;
-                    Owner.PasteWithOptions(Owner, source.Top(), source.FirstColumn(), source.Bottom(), source.LastColumn(), target.Top(), target.FirstColumn(), target.Bottom(), target.LastColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
+                    Owner.method_191(Owner, source.Top(), source.FirstColumn(), source.Bottom(), source.LastColumn(), target.Top(), target.FirstColumn(), target.Bottom(), target.LastColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
                     position = end + step;
                     return true;
                 }
@@ -493,7 +493,7 @@ internal partial class Worksheet2
                         case SeriesKind.Weekdays:
                             // When blanks were counted as positions in the fit, a skipped cell
                             // still advances stepCount, so later values stay on their positions.
-                            if (_checkSource && !Owner.HasValue(sourceRow, sourceColumn))
+                            if (_checkSource && !Owner.HasContent(sourceRow, sourceColumn))
                             {
                                 if (_countBlanks)
                                     stepCount++;
@@ -503,21 +503,21 @@ internal partial class Worksheet2
                             {
                                 double _value = ComputeValue();
                                 if (!MathHelper.IsFinite(ref _value))
-                                    Owner.SetErrorValue(row, column, ValueError.Num);
+                                    Owner.SetCellError(row, column, ValueError.Num);
                                 else
                                 {
                                     // Passing Limit in the step's direction stops the line, and
                                     // this cell is not written.
                                     if (stepValue >= 0 ? _value > _autoFill.Limit : _value < _autoFill.Limit)
                                         return false;
-                                    Owner.SetNumber(row, column, _value, true);
+                                    Owner.SetCellNumber(row, column, _value, true);
                                 }
                             }
                             break;
 
                         case SeriesKind.Yearly:
                         default:
-                            workbookSet.struct98_2.AssignRange(ref sheetName, 0, _prefixLength);
+                            workbookSet.struct98_2.AssignRange(ref struct98_0, 0, _prefixLength);
                             if (_numberStep > 0)
                             {
                                 // At long.MaxValue the number stops growing and is written
@@ -537,7 +537,7 @@ internal partial class Worksheet2
                                     _number += _numberStep * 2;
                                 }
                             }
-                            workbookSet.struct98_2.AppendNumber(_number);
+                            workbookSet.struct98_2.AppendLong(_number);
                             // This zero-pads to the source's digit width. Example: prefix "A",
                             // width 3 and number 7 give "A7", so padding is 2 and the result is
                             // "A007".
@@ -546,7 +546,7 @@ internal partial class Worksheet2
                                 workbookSet.struct98_2.InsertRepeated(_prefixLength, '0', padding);
                             // Whatever followed the prefix in the parsed source text is appended
                             // after the number.
-                            workbookSet.struct98_2.Append(ref sheetName, _prefixLength, sheetName.Length() - _prefixLength);
+                            workbookSet.struct98_2.Append(ref struct98_0, _prefixLength, struct98_0.Length() - _prefixLength);
                             Owner.SetTextInternal(row, column, ref workbookSet.struct98_2);
                             // The lock is only ever set here, never cleared.
                             if (Owner.GetCellAt(sourceRow, sourceColumn).Locked())
@@ -571,11 +571,11 @@ internal partial class Worksheet2
                             {
                                 case CaseMode.Nearest:
                                     if (!isUpper)
-                                        workbookSet.struct98_2.SetChar(0, locale.ToUpper(first));
+                                        workbookSet.struct98_2.SetCharAt(0, locale.ToUpper(first));
                                     break;
                                 case CaseMode.Up:
                                     if (isUpper)
-                                        workbookSet.struct98_2.SetChar(0, locale.ToLower(first));
+                                        workbookSet.struct98_2.SetCharAt(0, locale.ToLower(first));
                                     break;
                                 case CaseMode.Down:
                                     workbookSet.struct98_2.ToUpper(locale);

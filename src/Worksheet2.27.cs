@@ -10,7 +10,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         private partial class FillSeries2
         {
             // Fields
-            private CharBuffer textBuffer = CharBuffer.Empty;
+            private CharBuffer struct98_0 = CharBuffer.Empty;
 
             // Methods
             private double ComputeValue()

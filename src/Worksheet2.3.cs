@@ -61,7 +61,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 	}
 
-	internal void PasteWithOptions(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool formats, bool numberFormats, bool keepBorders, bool adjustReferences, bool contents, bool skipBlanks, bool transpose, SpreadsheetGear.PasteOperation operation, bool isCut, ref CalcRequest calcRequest, bool contextOption, bool validations, bool shapes, bool excludeMergedAreas, bool excludeConditionalFormats)
+	internal void method_191(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool formats, bool numberFormats, bool keepBorders, bool adjustReferences, bool contents, bool skipBlanks, bool transpose, SpreadsheetGear.PasteOperation operation, bool isCut, ref CalcRequest calcRequest, bool contextOption, bool validations, bool shapes, bool excludeMergedAreas, bool excludeConditionalFormats)
 	{
 		PasteFlags pasteFlags = (PasteFlags)0;
 		if (formats)
@@ -144,7 +144,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			}
 			if (lastNeeded >= targetFirstColumn)
 			{
-				this.method_72(lastNeeded);
+				this.EnsureRowBlocks(lastNeeded);
 			}
 		}
 		int sourceColumn = sourceFirstColumn;
@@ -543,7 +543,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								// A blank source cell still acts on the target cell, one cell at a
 								// time.
-								this.method_54(targetRow, targetColumn, 1, true);
+								this.ClearCells(targetRow, targetColumn, 1, true);
 							}
 						}
 						else if (operationOnly)
@@ -915,10 +915,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		BorderEdge[] edges = null;
 		CellFormat2 firstFormat = this.GetCellAt(firstRow, firstColumn);
-		BorderEdge leftEdge = firstFormat.Border().method_24(0);
-		BorderEdge rightEdge = firstFormat.Border().method_24(1);
-		BorderEdge topEdge = firstFormat.Border().method_24(2);
-		BorderEdge bottomEdge = firstFormat.Border().method_24(3);
+		BorderEdge leftEdge = firstFormat.Border().GetEdge(0);
+		BorderEdge rightEdge = firstFormat.Border().GetEdge(1);
+		BorderEdge topEdge = firstFormat.Border().GetEdge(2);
+		BorderEdge bottomEdge = firstFormat.Border().GetEdge(3);
 		bool leftCleared = leftEdge.IsEmpty();
 		bool topCleared = topEdge.IsEmpty();
 		bool rightCleared = false;
@@ -926,19 +926,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		for (int column = firstColumn; column <= lastColumn; column++)
 		{
 			CellFormat2 edgeFormat = this.GetCellAt(firstRow, column);
-			this.MergeBorderEdge(ref topEdge, edgeFormat.Border().method_24(2), ref topCleared, column == firstColumn);
+			this.MergeBorderEdge(ref topEdge, edgeFormat.Border().GetEdge(2), ref topCleared, column == firstColumn);
 			if (firstRow != lastRow)
 			{
 				edgeFormat = this.GetCellAt(lastRow, column);
 			}
-			this.MergeBorderEdge(ref bottomEdge, edgeFormat.Border().method_24(3), ref bottomCleared, column == firstColumn);
+			this.MergeBorderEdge(ref bottomEdge, edgeFormat.Border().GetEdge(3), ref bottomCleared, column == firstColumn);
 		}
 		int row = firstRow;
 		while (row <= lastRow)
 		{
 			int spanEnd;
 			CellFormat2 spanFormat = this.GetCellAndSpan(row, lastRow, firstColumn, out spanEnd);
-			this.MergeBorderEdge(ref leftEdge, spanFormat.Border().method_24(0), ref leftCleared, row == firstRow);
+			this.MergeBorderEdge(ref leftEdge, spanFormat.Border().GetEdge(0), ref leftCleared, row == firstRow);
 			if (firstColumn != lastColumn)
 			{
 				int otherEnd;
@@ -948,7 +948,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					spanEnd = otherEnd;
 				}
 			}
-			this.MergeBorderEdge(ref rightEdge, spanFormat.Border().method_24(1), ref rightCleared, row == firstRow);
+			this.MergeBorderEdge(ref rightEdge, spanFormat.Border().GetEdge(1), ref rightCleared, row == firstRow);
 			// The first row, and any span that reaches the last row, are walked one row at a time.
 			// This matches the write loop, which gives the first and last rows their own segments.
 			if (row != firstRow && (spanEnd != lastRow || row >= lastRow))
@@ -964,7 +964,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// cleared.
 		if (leftCleared)
 		{
-			leftEdge = BorderEdge.struct65_0;
+			leftEdge = BorderEdge.Empty;
 		}
 		else if (leftEdge.IsEmpty())
 		{
@@ -972,7 +972,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		if (rightCleared)
 		{
-			rightEdge = BorderEdge.struct65_0;
+			rightEdge = BorderEdge.Empty;
 		}
 		else if (rightEdge.IsEmpty())
 		{
@@ -980,7 +980,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		if (topCleared)
 		{
-			topEdge = BorderEdge.struct65_0;
+			topEdge = BorderEdge.Empty;
 		}
 		else if (topEdge.IsEmpty())
 		{
@@ -988,7 +988,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		if (bottomCleared)
 		{
-			bottomEdge = BorderEdge.struct65_0;
+			bottomEdge = BorderEdge.Empty;
 		}
 		else if (bottomEdge.IsEmpty())
 		{
@@ -1002,7 +1002,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			do
 			{
 				firstFormat = this.GetCellAt(firstRow, firstColumn);
-				firstFormat.Border().method_40();
+				firstFormat.Border().GetEdgeCount();
 				int spanEnd;
 				CellFormat2 currentFormat = this.GetCellAndSpan(spanStart, lastRow, column, out spanEnd);
 				// The first row is always its own segment. A span that reaches the last row stops
@@ -1019,7 +1019,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					spanEnd = firstRow;
 				}
 				CellFormat2 updatedFormat = firstFormat;
-				if (!allCleared || currentFormat.Border().method_40() != 0)
+				if (!allCleared || currentFormat.Border().GetEdgeCount() != 0)
 				{
 					if (edges == null)
 					{
@@ -1062,7 +1062,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 							break;
 						}
-						edges[k] = (cleared ? BorderEdge.struct65_0 : edge);
+						edges[k] = (cleared ? BorderEdge.Empty : edge);
 					}
 					updatedFormat = firstFormat.WithBorderColors(edges);
 				}

@@ -11,10 +11,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		int result2 = A_2 - A_0 + 1;
 		int num = 0;
 		int num2 = 0;
-		this.ClearCellsInRange(A_0, A_1, A_2, A_3, false);
-		this.RemoveFormulasInRange(A_0, A_1, A_2, A_3);
-		this.RemoveArraysInRange(A_0, A_1, A_2, A_3);
-		this.InvalidateCellRange(A_0, A_1, A_2, A_3);
+		this.ClearCellRange(A_0, A_1, A_2, A_3, false);
+		this.ResizeRows(A_0, A_1, A_2, A_3);
+		this.SetColumnWidths(A_0, A_1, A_2, A_3);
+		this.MoveShapes(A_0, A_1, A_2, A_3);
 		if (A_4 == 0)
 		{
 			this.UpdateDrawingObjects(A_0, A_1, A_2, 16383, false, true, true);
@@ -25,30 +25,30 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			{
 				this.struct8_1.TruncateRange(A_1, result);
 				this.struct8_0.TruncateRange(A_1, result);
-				this.OutlinePrefs.OnColumnsDeleted();
+				this.OutlinePrefs.MarkColumnsDirty();
 				this.struct10_1.InsertGap(A_1, result);
 				this.OutlineSettings.DeleteColumns(A_1, result);
-				this.FirstPageHeaderFooter.DeleteColumns(A_1, result);
+				this.FirstPageHeaderFooter.ShiftHorizontalBreaksBackward(A_1, result);
 				int i;
 				// num3 counts the columns to the right of the block that must slide left. Example:
 				// with 16384 stores, A_1 = 2 and A_3 = 4, the 16380 stores from index 5 onward
 				// move to index 2 and onward.
-				int num3 = this.columnStores.Length - 1 - A_3;
+				int num3 = this.class1256_0.Length - 1 - A_3;
 				if (num3 > 0)
 				{
 					for (i = A_1; i < A_1 + num3; i++)
 					{
-						RunStore class2 = this.columnStores[i + result];
+						RunStore class2 = this.class1256_0[i + result];
 						// The moved store is renumbered to its new column index before it is
 						// placed there.
 						class2.version = i;
-						this.columnStores[i] = class2;
+						this.class1256_0[i] = class2;
 					}
 					// Tail slots vacated by the shift get fresh empty stores, so no store appears
 					// at two indices.
-					for (; i < this.columnStores.Length; i++)
+					for (; i < this.class1256_0.Length; i++)
 					{
-						this.columnStores[i] = new RunStore(this, i);
+						this.class1256_0[i] = new RunStore(this, i);
 					}
 				}
 				for (i = A_1; i <= A_3; i++)
@@ -65,7 +65,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				num3 = this.struct10_0.Length - (A_3 + 1);
 				if (num3 > 0)
 				{
-					ArrayUtil.CopyElements(this.struct10_0, A_3 + 1, this.struct10_0, A_1, num3);
+					ArrayUtil.CopyElementsAt(this.struct10_0, A_3 + 1, this.struct10_0, A_1, num3);
 				}
 				// Only slots at or after both the old tail start and A_1 still hold copied-from
 				// data. Those slots are cleared here.
@@ -80,7 +80,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				for (; i < this.struct10_0.Length; i++)
 				{
 					this.struct10_0[i] = default(RangeMap);
-					this.struct10_0[i].Initialize(this.parentWorkbook.GetCellFormats(), null, 1048575);
+					this.struct10_0[i].Initialize(this.parentWorkbook.method_70(), null, 1048575);
 				}
 			}
 			else
@@ -88,19 +88,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				// Partial-height delete: for each column from A_1 on, rows A_0..A_2 are pulled in
 				// from the column result places to the right. Whatever part of the band has no
 				// source cells is removed.
-				for (int i = A_1; i < this.columnStores.Length; i++)
+				for (int i = A_1; i < this.class1256_0.Length; i++)
 				{
 					int num3 = 0;
-					if (i + result < this.columnStores.Length)
+					if (i + result < this.class1256_0.Length)
 					{
-						RunStore class2 = this.columnStores[i + result];
+						RunStore class2 = this.class1256_0[i + result];
 						// num4 caps the copy at the source's used length, so empty source tails
 						// are not copied.
 						int num4 = Math.Min(A_2, class2.Length() - 1);
 						if (num4 >= A_0 && class2.HasContiguousRun(A_0, num4))
 						{
 							num3 = num4 - A_0 + 1;
-							RunStore class3 = this.columnStores[i];
+							RunStore class3 = this.class1256_0[i];
 							class3.CopyRangeTo(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
 							class3.ScanRange(A_0, num4);
 						}
@@ -109,7 +109,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					// down to result2 rows, is emptied.
 					if (num3 < result2)
 					{
-						this.columnStores[i].RemoveCells(A_0 + num3, result2 - num3, false);
+						this.class1256_0[i].RemoveCells(A_0 + num3, result2 - num3, false);
 					}
 				}
 				int num5 = Math.Max(this.struct10_0.Length - 1, this.struct10_1.LastEnd());
@@ -123,7 +123,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					{
 						// Columns past the grid edge have no source, so they take the default
 						// format.
-						CellFormat2 class4 = (i <= 16383) ? this.GetCellAt(j, i + result) : this.GetDefaultFormat();
+						CellFormat2 class4 = (i <= 16383) ? this.GetCellAt(j, i + result) : this.ColumnRuns();
 						// A format is only written when it differs. This avoids growing the
 						// per-column map for unchanged cells.
 						if (this.GetCellAt(j, i) != class4)
@@ -149,15 +149,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			{
 				this.struct8_3.TruncateRange(A_0, result2);
 				this.struct8_2.TruncateRange(A_0, result2);
-				this.OutlinePrefs.OnRowsDeleted();
+				this.OutlinePrefs.MarkRowsDirty();
 				this.struct10_2.InsertGap(A_0, result2);
 			}
 			if (result == 16384)
 			{
 				this.OutlineSettings.DeleteRows(A_0, result2);
-				this.EvenOddHeaderFooter.DeleteRows(A_0, result2);
+				this.EvenOddHeaderFooter.ShiftVerticalBreaksBackward(A_0, result2);
 			}
-			int num5 = Math.Max(this.columnStores.Length, this.struct10_0.Length) - 1;
+			int num5 = Math.Max(this.class1256_0.Length, this.struct10_0.Length) - 1;
 			num5 = Math.Max(num5, this.struct10_1.LastEnd());
 			if (num5 > A_3)
 			{
@@ -210,14 +210,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				{
 					this.struct10_0[i].InsertGap(A_0, result2);
 				}
-				if (i < this.columnStores.Length)
+				if (i < this.class1256_0.Length)
 				{
 					// Only rows that exist in the column store are deleted. Example: with a used
 					// length of 10, A_0 = 3 and A_2 = 20, 7 rows are removed.
-					int num6 = Math.Min(A_2 + 1, this.columnStores[i].GetUsedLength()) - A_0;
+					int num6 = Math.Min(A_2 + 1, this.class1256_0[i].GetUsedLength()) - A_0;
 					if (num6 > 0)
 					{
-						this.columnStores[i].DeleteRows(A_0, num6);
+						this.class1256_0[i].DeleteRows(A_0, num6);
 					}
 				}
 			}
@@ -240,7 +240,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				if (int_ >= A_0 && int_2 >= A_1)
 				{
 					this.struct96_0[num10++].SetBounds(@struct.Top() + num, @struct.FirstColumn() + num2, int_, int_2);
-					this.OnMergedAreasChanged();
+					this.MarkMergeChanged();
 				}
 			}
 			else
@@ -252,7 +252,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		// copies and are no longer read.
 		this.mergedAreaCount = num10;
 		this.Hyperlinks2.AdjustForDelete(A_0, A_1, A_2, A_3, num, num2);
-		this.ConditionalFormats.AdjustForDelete(A_0, A_1, A_2, A_3, num, num2);
+		this.ConditionalFormats.OffsetRanges(A_0, A_1, A_2, A_3, num, num2);
 		this.DataValidations.OffsetItems(A_0, A_1, A_2, A_3, num, num2);
 		if (this.ProtectedRanges != null)
 		{
@@ -262,19 +262,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 		// Formula references are rewritten after all structures have shifted, using the same
 		// deltas num and num2.
-		new FormulaNodes.RangeAction(this, A_0, A_1, A_2, A_3, num, num2).Run();
-		this.InvalidateRows(A_0, A_2);
+		new FormulaNodes.RangeAction(this, A_0, A_1, A_2, A_3, num, num2).method_15();
+		this.ClearRowFlags(A_0, A_2);
 		this.SetRowsFlag(A_1, A_3, true);
 	}
 
 	internal bool IsSameCellValue(ref CharBuffer A_0)
 	{
-		return this.sharedState.GetSymbols().TextEquals(ref this.sheetName, ref A_0);
+		return this.workbookSet.method_79().TextEquals(ref this.sheetName, ref A_0);
 	}
 
 	internal bool IsSameCellText(CharBuffer A_0)
 	{
-		return this.sharedState.GetSymbols().TextEquals(ref this.sheetName, ref A_0);
+		return this.workbookSet.method_79().TextEquals(ref this.sheetName, ref A_0);
 	}
 
 	internal bool IsInSelection(FormulaCursor A_0)
@@ -311,13 +311,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		{
 			this.shapes.UpdateFormulas(A_0);
 		}
-		this.ConditionalFormats.UpdateFormulas(A_0);
+		this.ConditionalFormats.Refresh(A_0);
 		this.DataValidations.RecalculateItems(A_0);
 	}
 
 	internal void GetPanePosition(out int A_0, out int A_1)
 	{
-		this.OutlineSettings.GetActivePane().GetTopLeft(out A_0, out A_1);
+		this.OutlineSettings.ActivePane2.GetTopLeft(out A_0, out A_1);
 	}
 
 	internal int FindNearestRangeEdge(int A_0, int A_1, int A_2, int A_3, bool A_4)
@@ -548,7 +548,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetPageBreakCount()
 	{
-		return this.OutlinePrefs.GetRowBreakCount();
+		return this.OutlinePrefs.GetRowLevelCount();
 	}
 
 	internal int MeasureTextLength(ViewMetrics A_0, int A_1, int A_2, bool A_3)
@@ -685,23 +685,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal void FormatNumericCell(NumberFormat2 A_0, double A_1, out CharBuffer A_2)
 	{
-		this.sharedState.textBuffer.SetLength(0);
+		this.workbookSet.struct98_2.SetLength(0);
 		// Date-like values with a date-first format are shown with built-in format 22 when the
 		// format has a time part, otherwise 14.
 		if (A_0.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.parentWorkbook.Date1904))
 		{
 			if (A_0.FirstHasTime())
 			{
-				A_0 = this.parentWorkbook.GetNumberFormats().GetBuiltIn(22);
+				A_0 = this.parentWorkbook.GetFontCollectionState().GetEntry(22);
 			}
 			else
 			{
-				A_0 = this.parentWorkbook.GetNumberFormats().GetBuiltIn(14);
+				A_0 = this.parentWorkbook.GetFontCollectionState().GetEntry(14);
 			}
 		}
 		else if (A_0.FirstHasTime() && DateHelper.IsTimeValue(A_1, this.parentWorkbook.Date1904))
 		{
-			A_0 = this.parentWorkbook.GetNumberFormats().GetBuiltIn(19);
+			A_0 = this.parentWorkbook.GetFontCollectionState().GetEntry(19);
 		}
 		else
 		{
@@ -710,15 +710,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			if (A_0.StartsWithPercent() && MathHelper.IsWholeNumber(A_1 * 100.0))
 			{
 				A_1 *= 100.0;
-				this.sharedState.textBuffer.AppendNumber(A_1, this.GetNumberCulture());
-				this.sharedState.textBuffer.Append('%');
+				this.workbookSet.struct98_2.AppendNumber(A_1, this.GetFormatter());
+				this.workbookSet.struct98_2.Append('%');
 				// The returned buffer is the shared text buffer. It is overwritten by the next
 				// call.
-				A_2 = this.sharedState.textBuffer;
+				A_2 = this.workbookSet.struct98_2;
 				return;
 			}
-			this.sharedState.textBuffer.AppendNumber(A_1, this.GetNumberCulture());
-			A_2 = this.sharedState.textBuffer;
+			this.workbookSet.struct98_2.AppendNumber(A_1, this.GetFormatter());
+			A_2 = this.workbookSet.struct98_2;
 			return;
 		}
 		CalcEngine class2 = this.GetCalcEngine();
@@ -727,9 +727,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		class2.Context.State.PushLevel();
 		FormulaNodes.ResultSink @class = class2.Context.State.CurrentNode2();
 		@class.SetNumber(A_1);
-		A_0.FormatValue(this.parentWorkbook, @class, ref this.sharedState.formatBuffer, 10, true);
+		A_0.FormatValue(this.parentWorkbook, @class, ref this.workbookSet.renderState, 10, true);
 		class2.Context.State.PopLevel();
-		A_2 = this.sharedState.formatBuffer.ToCharBuffer();
+		A_2 = this.workbookSet.renderState.GetText();
 	}
 
 	internal int CountVisibleIndices(ref RangeMap2 A_0, int A_1, int A_2)
@@ -770,7 +770,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		// If nothing in the block is hidden, the plain copy is used.
 		if (num == int_2 - int_ + 1 && num2 == int_4 - int_3 + 1)
 		{
-			this.CopyRangeStyle(ref A_0, A_1);
+			this.PrepareValue(ref A_0, A_1);
 			return;
 		}
 		A_1.EnsureCellGrid(num, num2);
@@ -822,7 +822,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						A_0.RowEnd = num6;
 						A_0.ArgumentCount = num10;
 						A_0.ColumnEnd = num12;
-						this.CopyBlockStyle(ref A_0, A_1.GetSecondVector(), num3, num9);
+						this.ReadArrayValues(ref A_0, A_1.GetSecondVector(), num3, num9);
 						// num9 and num3 are destination offsets that count only visible columns
 						// and rows, so hidden spans collapse out.
 						num9 += num12 - num10 + 1;
@@ -920,7 +920,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal void GetSelectionRange(out FormulaCursor A_0)
 	{
-		A_0 = new FormulaCursor(this.sharedState.GetSymbols(), this.sheetName);
+		A_0 = new FormulaCursor(this.workbookSet.method_79(), this.sheetName);
 	}
 
 	internal int GetColumnFormatIndex(int A_0)
@@ -930,12 +930,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetColumnBreakCount()
 	{
-		return this.OutlinePrefs.GetColumnBreakCount();
+		return this.OutlinePrefs.GetColumnLevelCount();
 	}
 
 	internal int GetColumnWidthUnits(int A_0)
 	{
-		this.EnsureColumnWidths(A_0, A_0);
+		this.method_149(A_0, A_0);
 		if (!this.IsColumnHiddenFlag(A_0))
 		{
 			return this.struct8_3.GetValue(A_0);
@@ -947,7 +947,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_1 != 1048576)
 		{
-			this.EnsureColumnWidths(A_1, A_1);
+			this.method_149(A_1, A_1);
 			if (!this.IsColumnHiddenFlag(A_1))
 			{
 				return A_0.ToTwips(this.struct8_3.GetValue(A_1));
@@ -958,7 +958,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int SumColumnWidthPixels(ViewMetrics A_0, int A_1, int A_2)
 	{
-		this.EnsureColumnWidths(A_1, A_2);
+		this.method_149(A_1, A_2);
 		int num = 0;
 		do
 		{
@@ -991,7 +991,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_0 != 1048576)
 		{
-			this.EnsureColumnWidths(A_0, A_0);
+			this.method_149(A_0, A_0);
 			if (!this.IsColumnHiddenFlag(A_0))
 			{
 				// Stored widths are divided by 20. Example: 300 gives 15.0.
@@ -1005,7 +1005,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_0 != 1048576)
 		{
-			this.EnsureColumnWidths(A_0, A_0);
+			this.method_149(A_0, A_0);
 			return this.struct8_3.GetValue(A_0) / 20.0;
 		}
 		return 0.0;
@@ -1178,5 +1178,309 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	internal void RefreshLayout(double A_0)
 	{
 		this.GetColumnFromPoints(A_0);
+	}
+
+	// The members below give the calculation engine the cells of an area of this sheet. The area
+	// is the state's rows ReferenceDepth..RowEnd and columns ArgumentCount..ColumnEnd; each column
+	// is handed to its value store, and columns past the stored ones hold no cells.
+
+	/// <summary>
+	/// The value store of the column (the store's index is the column).
+	/// </summary>
+	internal override RunStore GetRowStore(int column)
+	{
+		return this.GetColumnRuns(column);
+	}
+
+	/// <summary>
+	/// The number of columns at the right end of the area that hold no cell in its rows, so that a
+	/// scan can stop before them.
+	/// </summary>
+	internal override int CountCells(int firstRow, int firstColumn, int lastRow, int lastColumn)
+	{
+		int column = Math.Min(lastColumn, this.class1256_0.Length - 1);
+		while (column >= firstColumn && !this.class1256_0[column].HasContiguousRun(firstRow, lastRow))
+		{
+			column--;
+		}
+		if (column < firstColumn)
+		{
+			column = firstColumn - 1;
+		}
+		return lastColumn - column;
+	}
+
+	internal override int GetColumnCount()
+	{
+		return this.class1256_0.Length;
+	}
+
+	/// <summary>
+	/// The first row from row on that holds no cell in the column.
+	/// </summary>
+	internal override int NextBlankRow(int row, int column)
+	{
+		if (column < this.class1256_0.Length)
+		{
+			RunStore store = this.class1256_0[column];
+			while (row < store.Length() && store.IsWithinSegment(row))
+			{
+				row++;
+			}
+		}
+		return row;
+	}
+
+	internal override bool HasCellValue(int row, int column)
+	{
+		return this.HasContent(row, column);
+	}
+
+	/// <summary>
+	/// The number of blank cells of the area; the columns past the stored ones are blank through.
+	/// </summary>
+	internal override double EvaluateNumber(ref CalcEngine.EvalState state)
+	{
+		int rows = state.RowEnd - state.ReferenceDepth + 1;
+		double total = 0.0;
+		for (int column = state.ArgumentCount; column <= state.ColumnEnd; column++)
+		{
+			total += column < this.class1256_0.Length ? this.class1256_0[column].CountRuns(ref state) : rows;
+		}
+		return total;
+	}
+
+	/// <summary>
+	/// Pushes every cell of the area into the state.
+	/// </summary>
+	internal override void EvaluateToState(ref CalcEngine.EvalState state)
+	{
+		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		for (int column = state.ArgumentCount; column <= last; column++)
+		{
+			this.class1256_0[column].ApplyValues(ref state);
+		}
+	}
+
+	/// <summary>
+	/// Reads the area as numbers into values, one column of values for each column of the area.
+	/// </summary>
+	internal override void FillNumberGrid(ref CalcEngine.EvalState state, Matrix2 values)
+	{
+		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		for (int column = state.ArgumentCount; column <= last; column++)
+		{
+			this.class1256_0[column].FillDoubles(ref state, values.Data, values.Offset + (column - state.ArgumentCount) * values.Stride);
+		}
+	}
+
+	/// <summary>
+	/// Sizes the writer's grid to the area and reads the area into it.
+	/// </summary>
+	internal override void PrepareValue(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
+	{
+		writer.EnsureCellGrid(state.RowEnd - state.ReferenceDepth + 1, state.ColumnEnd - state.ArgumentCount + 1);
+		this.ReadArrayValues(ref state, writer.GetSecondVector(), 0, 0);
+	}
+
+	/// <summary>
+	/// Fills the writer's grid for area from the state's area of this sheet, leaving out hidden
+	/// rows and columns when visibleOnly is set, and records the sheet and bounds in area.
+	/// </summary>
+	internal override void FillArrayCells(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, RangeArea area, bool visibleOnly)
+	{
+		area.SetSheetAndBounds(this, state.ReferenceDepth, state.ArgumentCount, state.RowEnd, state.ColumnEnd);
+		if (visibleOnly)
+		{
+			this.CopyVisibleRangeStyle(ref state, writer);
+		}
+		else
+		{
+			this.PrepareValue(ref state, writer);
+		}
+	}
+
+	/// <summary>
+	/// Writes the area into values from (rowOffset, columnOffset) on.
+	/// </summary>
+	internal override void ReadArrayValues(ref CalcEngine.EvalState state, FormulaNodes.ArrayResult values, int rowOffset, int columnOffset)
+	{
+		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		for (int column = state.ArgumentCount; column <= last; column++)
+		{
+			this.class1256_0[column].WriteValues(ref state, values, rowOffset, columnOffset + column - state.ArgumentCount);
+		}
+	}
+
+	/// <summary>
+	/// Brings the formulas of the area up to date, from the writer's current cell on. False, with
+	/// the writer left at the cell to resume from, when a recalculation changed the row count.
+	/// </summary>
+	internal override bool AdvanceArea(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
+	{
+		int last = Math.Min((int)writer.ColEnd, this.class1256_0.Length - 1);
+		for (int column = writer.Column; column <= last; column++)
+		{
+			state.ReferenceDepth = writer.Row;
+			state.RowEnd = writer.EndRow;
+			if (!this.class1256_0[column].AdvanceRecalc(ref state, writer))
+			{
+				writer.Column = (short)column;
+				return false;
+			}
+			writer.Row = writer.FirstRow;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Adds the numbers of the area to the state's statistics.
+	/// </summary>
+	internal override void WriteResult(ref CalcEngine.EvalState state)
+	{
+		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		for (int column = state.ArgumentCount; column <= last; column++)
+		{
+			this.class1256_0[column].CopyValuesTo(ref state);
+		}
+	}
+
+	/// <summary>
+	/// Pushes the area's cells as numbers into the state.
+	/// </summary>
+	internal override void PushArea(ref CalcEngine.EvalState state)
+	{
+		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		for (int column = state.ArgumentCount; column <= last; column++)
+		{
+			this.class1256_0[column].WriteRuns(ref state);
+		}
+	}
+
+	/// <summary>
+	/// Writes the cached values of this sheet as a sheetData element of an external link part: a
+	/// row element for each row that holds a cell, and a cell element for each such cell.
+	/// </summary>
+	internal override void WriteExternalSheetData(ElementWriter2 writer)
+	{
+		int lastRow = -1;
+		for (int column = 0; column < this.class1256_0.Length; column++)
+		{
+			lastRow = Math.Max(lastRow, this.class1256_0[column].Length() - 1);
+		}
+		SpreadsheetGear.Advanced.Cells.IValues values = this;
+		for (int row = 0; row <= lastRow; row++)
+		{
+			bool rowOpen = false;
+			for (int column = 0; column < this.class1256_0.Length; column++)
+			{
+				SpreadsheetGear.Advanced.Cells.IValue value = this.HasContent(row, column) ? values[row, column] : null;
+				if (value == null)
+				{
+					continue;
+				}
+				if (!rowOpen)
+				{
+					writer.WriteStartElement("row");
+					writer.WriteIntAttribute("r", row + 1);
+					rowOpen = true;
+				}
+				writer.WriteStartElement("cell");
+				writer.WriteRangeAttribute("r", new CellPosition(row, column));
+				string text;
+				switch (value.Type)
+				{
+				case SpreadsheetGear.Advanced.Cells.ValueType.Logical:
+					writer.WriteStringAttribute("t", "b");
+					text = value.Logical ? "1" : "0";
+					break;
+				case SpreadsheetGear.Advanced.Cells.ValueType.Error:
+					writer.WriteStringAttribute("t", "e");
+					text = CalculationSettings.Invariant.ErrorText(value.Error);
+					break;
+				case SpreadsheetGear.Advanced.Cells.ValueType.Text:
+					writer.WriteStringAttribute("t", "str");
+					text = value.Text;
+					break;
+				default:
+					text = System.Xml.XmlConvert.ToString(value.Number);
+					break;
+				}
+				writer.WriteStartElement("v");
+				writer.WriteEscapedText(text);
+				writer.CloseElement();
+				writer.CloseElement();
+			}
+			if (rowOpen)
+			{
+				writer.CloseElement();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Reads the cell at (row, column) into filter.
+	/// </summary>
+	internal void ReadCell(ref RunStore.RunFilter filter, int row, int column)
+	{
+		filter.Clear();
+		if (column < this.class1256_0.Length)
+		{
+			RunStore.RunCursor cursor = default(RunStore.RunCursor);
+			this.class1256_0[column].TryGetRun(row, ref cursor, ref filter);
+		}
+	}
+
+	/// <summary>
+	/// Writes the cell read by ReadCell back at (row, column).
+	/// </summary>
+	internal void WriteCell(ref RunStore.RunFilter filter, int row, int column, bool first, bool second, bool third)
+	{
+		this.GetColumnRuns(column).SetCell(row, ref filter, first, second, third);
+	}
+
+	/// <summary>
+	/// Adds the counters of every value store of the sheet (see RunStore.ReadCounters).
+	/// </summary>
+	internal void ReadCounters(ref long counter0, ref long counter1, ref long counter2, ref long counter3, ref long counter4, ref long counter5, ref long counter6, ref long counter7, ref long counter8, ref long counter9, ref long counter10, ref double total0, ref double total1)
+	{
+		for (int column = 0; column < this.class1256_0.Length; column++)
+		{
+			this.class1256_0[column].ReadCounters(ref counter0, ref counter1, ref counter2, ref counter3, ref counter4, ref counter5, ref counter6, ref counter7, ref counter8, ref counter9, ref counter10, ref total0, ref total1);
+		}
+	}
+
+	/// <summary>
+	/// The value of the cell as an object: null for an empty cell, else a double, string, bool or
+	/// ValueError (for a formula, its result).
+	/// </summary>
+	internal object GetCellValue(int row, int column)
+	{
+		if (column >= this.class1256_0.Length)
+		{
+			return null;
+		}
+		return this.class1256_0[column].method_97(row);
+	}
+
+	/// <summary>
+	/// The value of the cell for IValues, or null for an empty cell.
+	/// </summary>
+	internal SpreadsheetGear.Advanced.Cells.IValue GetValueAt(int row, int column)
+	{
+		if (column >= this.class1256_0.Length)
+		{
+			return null;
+		}
+		return this.class1256_0[column].GetValue2(row);
+	}
+
+	/// <summary>
+	/// Drops the sheet's link to its workbook when the sheet is torn down, which IsDisposed then
+	/// reports.
+	/// </summary>
+	private void ResetBase()
+	{
+		this.parentWorkbook = null;
 	}
 }

@@ -172,7 +172,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void GetCellBoundsPoints(int row, int column, out double left, out double top, out double width, out double height)
 	{
 		CellRange range = new CellRange(row, column);
-		method_146(ref range);
+		TryFindMergedArea(ref range);
 		// The bounds are taken from the range after method_146, so the left edge sits past its
 		// last column. The size returned is a fixed box in points.
 		left = OutlineSettings.ColumnToPoints(range.LastColumn() + 1) + 9.0;
@@ -198,7 +198,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	private void AutoFitRows(int firstRow, int lastRow, int endLimit)
 	{
-		ViewMetrics metrics = method_118();
+		ViewMetrics metrics = GetViewport();
 		bool hasMerged = IsLockedAt(firstRow, endLimit);
 		int row = firstRow;
 		int end;
@@ -436,14 +436,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		if (ProtectContents)
 		{
-			throw new InvalidOperationException(method_136().string_3);
+			throw new InvalidOperationException(GetFormatter().SheetProtectedMessage);
 		}
 	}
 
 	internal SpreadsheetGear.IRange ParseRangeAddress(string address, SpreadsheetGear.ReferenceStyle style)
 	{
-		class1348_0.struct98_1.method_56(address);
-		FormulaCursor cursor = new FormulaCursor(method_136(), class1348_0.struct98_1);
+		workbookSet.struct98_1.method_56(address);
+		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.struct98_1);
 		SpreadsheetGear.IRange result = ParseRangeCore(ref cursor, CalcEngine.CellLocation.ParseMode.Suspended, style);
 		// The parse counts only when the whole string was used; trailing text after whitespace
 		// makes the result null.
@@ -461,7 +461,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	private SpreadsheetGear.IRange ParseRangeCore(ref FormulaCursor cursor, CalcEngine.CellLocation.ParseMode mode, SpreadsheetGear.ReferenceStyle style)
 	{
 		FormulaNodes.FormulaNode node = null;
-		CalcEngine engine = method_70();
+		CalcEngine engine = GetCalcEngine();
 		try
 		{
 			int paneRow;
@@ -490,13 +490,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	private object EvaluateCellValue(ref FormulaCursor cursor, CalcEngine.CellLocation.ParseMode mode)
 	{
 		FormulaNodes.FormulaNode node = null;
-		CalcEngine engine = method_70();
+		CalcEngine engine = GetCalcEngine();
 		try
 		{
 			int paneRow;
 			int paneColumn;
 			GetPanePosition(out paneRow, out paneColumn);
-			node = engine.EvaluateInternal(ref cursor, this, paneRow, paneColumn, CalcMode2.Cell, class1348_0.method_6(), this, mode, true, false, false, false);
+			node = engine.EvaluateInternal(ref cursor, this, paneRow, paneColumn, CalcMode2.Cell, workbookSet.GetReferenceStyle(), this, mode, true, false, false, false);
 			if (node != null)
 			{
 				node.AddRef();
@@ -951,9 +951,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				break;
 			}
 		}
-		if (changed && smethod_14(ref map))
+		if (changed && IsFullColumnRange(ref map))
 		{
-			method_175();
+			RefreshVisibility();
 		}
 		return index;
 	}
@@ -1304,14 +1304,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal bool TryGetDisplayText(int row, int column, out CharBuffer text)
 	{
-		CalcEngine engine = method_70();
+		CalcEngine engine = GetCalcEngine();
 		engine.Context.struct84_0.PushLevel();
 		FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
 		bool result = TryGetCellValue(row, column, sink, true);
 		if (result)
 		{
-			GetCellAt(row, column).NumberFormat().FormatValue(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
-			text = class1348_0.struct2_0.method_10();
+			GetCellAt(row, column).NumberFormat().FormatValue(parentWorkbook, sink, ref workbookSet.renderState, 10, OutlineSettings.DisplayZeros);
+			text = workbookSet.renderState.GetText();
 		}
 		else
 		{
@@ -1324,7 +1324,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal string GetRangeText(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
 		StringBuilder stringBuilder = new StringBuilder();
-		CalcEngine engine = method_70();
+		CalcEngine engine = GetCalcEngine();
 		engine.Context.struct84_0.PushLevel();
 		try
 		{
@@ -1338,8 +1338,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					GetColumnRuns(column).VisitCell(row, sink, true);
 					if (!sink.method_3())
 					{
-						GetCellAt(row, column).NumberFormat().FormatValue(class720_0, sink, ref class1348_0.struct2_0, 10, OutlineSettings.DisplayZeros);
-						class1348_0.struct2_0.method_10().method_40(stringBuilder);
+						GetCellAt(row, column).NumberFormat().FormatValue(parentWorkbook, sink, ref workbookSet.renderState, 10, OutlineSettings.DisplayZeros);
+						workbookSet.renderState.GetText().method_67(stringBuilder);
 					}
 					if (++column > lastColumn)
 					{
@@ -1365,14 +1365,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal string GetFormulaAddress(int row, int column, SpreadsheetGear.ReferenceStyle style)
 	{
-		class1348_0.struct98_2.method_16(0);
-		GetColumnRuns(column).FormatReference(ref class1348_0.class724_0.Context.struct84_0, row, ref class1348_0.struct98_2, style, false);
+		workbookSet.struct98_2.method_16(0);
+		GetColumnRuns(column).FormatReference(ref workbookSet.calcEngine.Context.struct84_0, row, ref workbookSet.struct98_2, style, false);
 		// An empty result gives an empty string instead of converting the buffer.
-		if (class1348_0.struct98_2.method_15() == 0)
+		if (workbookSet.struct98_2.method_15() == 0)
 		{
 			return "";
 		}
-		return class1348_0.struct98_2.ToString();
+		return workbookSet.struct98_2.ToString();
 	}
 
 	internal void CopyEmptyText(ref CharBuffer text)

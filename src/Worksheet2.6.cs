@@ -183,7 +183,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      struct96_1.GrowToIncludeArea(shapeTop, shapeLeft, shapeBottom, shapeRight);
     }
-    if (class720_0.DisplayDrawingObjects != DisplayDrawingObjects.Hide)
+    if (parentWorkbook.DisplayDrawingObjects != DisplayDrawingObjects.Hide)
     {
      shapes.method_16(ref struct96_1);
     }
@@ -719,10 +719,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     struct8_1.ShiftRanges(firstColumn, columnCount);
     struct8_0.ShiftRanges(firstColumn, columnCount);
     struct8_0.MaskRange(firstColumn, lastColumn, 8, false);
-    OutlinePrefs.method_4();
-    struct10_1.InsertSpan(firstColumn, columnCount, class720_0.method_70(), struct10_1.method_1(firstColumn));
+    OutlinePrefs.MarkColumnsDirty();
+    struct10_1.InsertSpan(firstColumn, columnCount, parentWorkbook.method_70(), struct10_1.method_1(firstColumn));
     OutlineSettings.InsertColumns(firstColumn, columnCount);
-    FirstPageHeaderFooter.method_3(firstColumn, columnCount);
+    FirstPageHeaderFooter.ShiftHorizontalBreaksForward(firstColumn, columnCount);
     // Stores are moved from the right end down to firstColumn, so that no store is overwritten
     // before it has moved. Each store's version is updated to its new column, and an empty store
     // fills each vacated slot.
@@ -732,7 +732,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      {
       if (column + columnCount >= class1256_0.Length)
       {
-       method_73(column + columnCount);
+       EnsureRowBlocks(column + columnCount);
       }
       do
       {
@@ -800,7 +800,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
      else
      {
-      struct10_0[column].Initialize(class720_0.method_70(), null, 1048575);
+      struct10_0[column].Initialize(parentWorkbook.method_70(), null, 1048575);
      }
     }
    }
@@ -885,13 +885,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
     }
    }
-   ConditionalFormats.method_22(firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset);
+   ConditionalFormats.ReplaceRanges(firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset);
    DataValidations.AdjustItems(firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset);
    new FormulaNodes.RangeAction(this, firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset).method_15();
    if (firstColumn > 0)
    {
-    ConditionalFormats.method_2(firstRow, firstColumn, lastRow, lastColumn);
-    ConditionalFormats.method_7(null, ConditionalFormats, firstRow, firstColumn - 1, lastRow, firstColumn - 1, firstRow, firstColumn, lastRow, lastColumn);
+    ConditionalFormats.UpdateRanges(firstRow, firstColumn, lastRow, lastColumn);
+    ConditionalFormats.CopyEntriesInRange(null, ConditionalFormats, firstRow, firstColumn - 1, lastRow, firstColumn - 1, firstRow, firstColumn, lastRow, lastColumn);
     DataValidations.MoveItems(firstRow, firstColumn, lastRow, lastColumn);
     DataValidations.CopyRange(null, DataValidations, firstRow, firstColumn - 1, lastRow, firstColumn - 1, firstRow, firstColumn, lastRow, lastColumn);
    }
@@ -908,11 +908,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     struct8_3.ShiftRanges(firstRow, rowCount);
     struct8_2.ShiftRanges(firstRow, rowCount);
     struct8_2.MaskRange(firstRow, lastRow, 8, false);
-    OutlinePrefs.method_5();
+    OutlinePrefs.MarkRowsDirty();
     CellFormat2 rowFormat = struct10_2.method_1(firstRow) ?? ColumnRuns();
-    struct10_2.InsertSpan(firstRow, rowCount, class720_0.method_70(), rowFormat);
+    struct10_2.InsertSpan(firstRow, rowCount, parentWorkbook.method_70(), rowFormat);
     OutlineSettings.InsertRows(firstRow, rowCount);
-    EvenOddHeaderFooter.method_2(firstRow, rowCount);
+    EvenOddHeaderFooter.ShiftVerticalBreaksForward(firstRow, rowCount);
    }
    int lastRowFormat = struct10_2.LastEnd();
    // A plain row insert is enough when this is a full-width insert or when no row format reaches
@@ -925,7 +925,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      if (column < struct10_0.Length)
      {
-      struct10_0[column].InsertSpan(firstRow, rowCount, class720_0.method_70(), GetCellAt(firstRow, column));
+      struct10_0[column].InsertSpan(firstRow, rowCount, parentWorkbook.method_70(), GetCellAt(firstRow, column));
      }
     }
     else
@@ -974,13 +974,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      class1256_0[column].AssignRange(firstRow, rowOffset);
     }
    }
-   ConditionalFormats.method_22(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
+   ConditionalFormats.ReplaceRanges(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
    DataValidations.AdjustItems(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
    new FormulaNodes.RangeAction(this, firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset).method_15();
    if (firstRow > 0)
    {
-    ConditionalFormats.method_2(firstRow, firstColumn, lastRow, lastColumn);
-    ConditionalFormats.method_7(null, ConditionalFormats, firstRow - 1, firstColumn, firstRow - 1, lastColumn, firstRow, firstColumn, lastRow, lastColumn);
+    ConditionalFormats.UpdateRanges(firstRow, firstColumn, lastRow, lastColumn);
+    ConditionalFormats.CopyEntriesInRange(null, ConditionalFormats, firstRow - 1, firstColumn, firstRow - 1, lastColumn, firstRow, firstColumn, lastRow, lastColumn);
     DataValidations.MoveItems(firstRow, firstColumn, lastRow, lastColumn);
     DataValidations.CopyRange(null, DataValidations, firstRow - 1, firstColumn, firstRow - 1, lastColumn, firstRow, firstColumn, lastRow, lastColumn);
    }
@@ -993,7 +993,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    if (struct96_0[i].Overlaps(firstRow, firstColumn, lastRow, lastColumn))
    {
     struct96_0[i].Shift(rowOffset, columnOffset);
-    method_147();
+    MarkMergeChanged();
    }
   }
   Hyperlinks2.Shift(firstRow, firstColumn, lastRow, lastColumn, rowOffset, columnOffset);
@@ -1001,7 +1001,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   {
    ProtectedRanges.ApplyFilterChange(firstRow, firstColumn, firstRow + rowCount - 1, firstColumn + columnCount - 1, rowOffset, columnOffset);
   }
-  method_161(firstRow, lastRow);
+  ClearRowFlags(firstRow, lastRow);
   SetRowsFlag(firstColumn, lastColumn, true);
  }
 
@@ -1164,7 +1164,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   // Setting changeSequence to 0 on each change notice marks the sheet as changed, and most of
   // these notices also set usedRangeDirty.
   changeSequence = 0L;
-  class720_0.method_104(chart, kind);
+  parentWorkbook.NotifyChartChanged(chart, kind);
  }
 
  internal void AddShape(IWorksheetShapes shape, ObjectChangeKind kind)
@@ -1176,7 +1176,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    changeSequence = 0L;
    usedRangeDirty = true;
   }
-  class720_0.method_106(shape, kind);
+  parentWorkbook.NotifyObjectChanged(shape, kind);
  }
 
  internal void MarkDirty(bool reset)
@@ -1197,7 +1197,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   changeSequence = 0L;
   usedRangeDirty = true;
-  class720_0.method_105(range, request);
+  parentWorkbook.NotifyRangeChanged(range, request);
  }
 
  internal void ResetAndNotify(IRange range)
@@ -1210,28 +1210,28 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   changeSequence = 0L;
   usedRangeDirty = true;
-  class720_0.method_107(this, kind);
+  parentWorkbook.NotifySheetChanged(this, kind);
  }
 
  internal void NotifyCellChange(int row, int column, bool flag)
  {
   changeSequence = 0L;
   usedRangeDirty = true;
-  class720_0.method_108(this, row, column, flag);
+  parentWorkbook.NotifyCellsChanged(this, row, column, flag);
  }
 
  internal void NotifyRangeUpdate(int firstRow, int firstColumn, int lastRow, int lastColumn, bool flag)
  {
   changeSequence = 0L;
   usedRangeDirty = true;
-  class720_0.method_109(this, firstRow, firstColumn, lastRow, lastColumn, flag);
+  parentWorkbook.NotifyRectChanged(this, firstRow, firstColumn, lastRow, lastColumn, flag);
  }
 
  internal void NotifyStructRange(ref CellRange range, bool flag)
  {
   changeSequence = 0L;
   usedRangeDirty = true;
-  class720_0.method_109(this, range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), flag);
+  parentWorkbook.NotifyRectChanged(this, range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), flag);
  }
 
  internal void NotifyWindowInfoChanged(IWorksheetWindowInfo info, ActivateKind kind)
@@ -1241,6 +1241,6 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    changeSequence = 0L;
    usedRangeDirty = true;
   }
-  class720_0.method_112(info, kind);
+  parentWorkbook.NotifyWindowSheetChanged(info, kind);
  }
 }

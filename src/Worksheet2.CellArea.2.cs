@@ -118,7 +118,7 @@ internal partial class Worksheet2
                         // starts empty.
                         if (!worksheet.IsEntirelyOwnedBy(cell))
                         {
-                            owner.worksheet.parentWorkbook.struct10_0.method_36(column, num, cell);
+                            owner.worksheet.parentWorkbook.formatRanges.SetRange(column, num, cell);
                         }
                         cell = null;
                     }
@@ -161,7 +161,7 @@ internal partial class Worksheet2
                     }
                     if (atEnd)
                     {
-                        owner.worksheet.parentWorkbook.struct10_0.method_18(column, out first, out last, out inheritedCell);
+                        owner.worksheet.parentWorkbook.formatRanges.TryGetRange(column, out first, out last, out inheritedCell);
                         if (last < num)
                         {
                             num = last;
@@ -257,8 +257,8 @@ internal partial class Worksheet2
                     // method_10 run on it.
                     if (atEnd)
                     {
-                        worksheet.struct10_2.CopyRangeFrom(ref worksheet.parentWorkbook.struct10_0, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
-                        worksheet.parentWorkbook.struct10_0.method_10();
+                        worksheet.struct10_2.CopyRangeFrom(ref worksheet.parentWorkbook.formatRanges, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
+                        worksheet.parentWorkbook.formatRanges.Clear();
                     }
                     Begin();
                     break;

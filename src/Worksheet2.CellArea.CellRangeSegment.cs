@@ -46,10 +46,10 @@ internal partial class Worksheet2
           switch (kind)
           {
             default:
-              worksheet.method_54(row, column, 1, true);
+              worksheet.ClearCells(row, column, 1, true);
               break;
             case RunStore.RunKind.Number:
-              worksheet.method_44(row, column, fillValue, false);
+              worksheet.SetCellNumber(row, column, fillValue, false);
               break;
             case RunStore.RunKind.Formula:
               worksheet.SetCellFormula(row, column, fillSource);
@@ -59,7 +59,7 @@ internal partial class Worksheet2
               // is passed both to the cell and to class1306_0 together with this column's
               // method_26 value.
               worksheet.method_46(row, column, this.GetFillCount());
-              worksheet.SharedStrings.method_3(this.GetFillCount(), worksheet.GetColumnRuns(column), row);
+              worksheet.SharedStrings.ApplyFormat(this.GetFillCount(), worksheet.GetColumnRuns(column), row);
               break;
             case RunStore.RunKind.Boolean:
               worksheet.method_47(row, column, this.GetFillOffset());

@@ -374,7 +374,7 @@ internal partial class Worksheet2
 			WorkbookContext settings = worksheet.workbookSet;
 			// Runs only when A_0 shares this workbook set, its workbook is in the context and
 			// changes are tracked on its sheet. Otherwise nothing happens.
-			if((object)A_0.GetWorkbookData() == (object)settings && settings.ContainsWorkbook(A_0.worksheet.parentWorkbook) && A_0.worksheet.parentWorkbook.TracksChanges(A_0.worksheet))
+			if((object)A_0.GetWorkbookData() == (object)settings && settings.ContainsWorkbook(A_0.worksheet.parentWorkbook) && A_0.worksheet.parentWorkbook.IsOwnedBy(A_0.worksheet))
 			{
 				new FormulaNodes.MoveOperation(
 					A_0.worksheet, 
@@ -419,11 +419,11 @@ internal partial class Worksheet2
 
 				if (@struct.IsFullColumn())
 				{
-					@struct.Bottom(worksheet.usedRange.Bottom());
+					@struct.Bottom(worksheet.struct96_4.Bottom());
 				}
 				if (@struct.IsFullRow())
 				{
-					@struct.LastColumn(worksheet.usedRange.LastColumn());
+					@struct.LastColumn(worksheet.struct96_4.LastColumn());
 				}
 			}
 
@@ -557,12 +557,12 @@ internal partial class Worksheet2
 			// the requested direction and this throws.
 			if ((this.GetRangeFlags() & RangeKind.Primary) != 0)
 			{
-				flag = this.worksheet.AdjustIndent(ref this.worksheet.columnInfo, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), A_0);
+				flag = this.worksheet.AdjustIndent(ref this.worksheet.struct8_0, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), A_0);
 				this.worksheet.OutlinePrefs.MarkColumnsDirty();
 			}
 			if ((this.GetRangeFlags() & RangeKind.Secondary) != 0)
 			{
-				flag |= this.worksheet.AdjustIndent(ref this.worksheet.rowInfo, this.struct96_0.Top(), this.struct96_0.Bottom(), A_0);
+				flag |= this.worksheet.AdjustIndent(ref this.worksheet.struct8_2, this.struct96_0.Top(), this.struct96_0.Bottom(), A_0);
 				this.worksheet.OutlinePrefs.MarkRowsDirty();
 			}
 
@@ -663,7 +663,7 @@ internal partial class Worksheet2
 							int num7;
 							for (num7 = @struct.FirstColumn(); num7 <= @struct.LastColumn(); num7++)
 							{
-								if (this.worksheet.HasValue(row, num7))
+								if (this.worksheet.HasContent(row, num7))
 								{
 									break;
 								}
@@ -678,7 +678,7 @@ internal partial class Worksheet2
 									// The paste must run before the ClearCellRange calls below,
 									// which empty every cell except the top-left. The other order
 									// would lose the value.
-									this.worksheet.PasteWithOptions(this.worksheet, row, num7, row, num7, @struct.Top(), @struct.FirstColumn(), @struct.Top(), @struct.FirstColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref affected, false, true, true, false, false);
+									this.worksheet.method_191(this.worksheet, row, num7, row, num7, @struct.Top(), @struct.FirstColumn(), @struct.Top(), @struct.FirstColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref affected, false, true, true, false, false);
 								}
 								row = @struct.Bottom();
 							}
@@ -834,7 +834,7 @@ internal partial class Worksheet2
 			// returns false without touching the target.
 			if (this.worksheet.IsRecalcPending)
 			{
-				rows = this.worksheet.CountVisibleRunLength(ref this.worksheet.rowInfo, this.struct96_0.Top(), this.struct96_0.Bottom());
+				rows = this.worksheet.CountVisibleRunLength(ref this.worksheet.struct8_2, this.struct96_0.Top(), this.struct96_0.Bottom());
 				if (rows == 0)
 				{
 					A_2 = true;
@@ -911,7 +911,7 @@ internal partial class Worksheet2
 				if (c > end + 1)
 					c = end + 1;
 
-				this.worksheet.columnInfo.GetRangeAt(i, out start, out end, out attribs);
+				this.worksheet.struct8_0.GetRangeAt(i, out start, out end, out attribs);
 				if ((attribs & 8) != 0)
 					width = 0;
 				if (c > end + 1)
@@ -1002,7 +1002,7 @@ internal partial class Worksheet2
 					}
 					num2 = this.struct96_0.FirstColumn();
 					num3 = this.struct96_0.LastColumn();
-					struct2 = this.worksheet.columnInfo;
+					struct2 = this.worksheet.struct8_0;
 				}
 				else
 				{
@@ -1012,7 +1012,7 @@ internal partial class Worksheet2
 					}
 					num2 = this.struct96_0.Top();
 					num3 = this.struct96_0.Bottom();
-					struct2 = this.worksheet.rowInfo;
+					struct2 = this.worksheet.struct8_2;
 				}
 				int num4 = 0;
 				while (true)
@@ -1077,7 +1077,7 @@ internal partial class Worksheet2
 				// Each pass covers one run where the row attributes and the stored height stay the
 				// same. tmp96 is clamped to the end of whichever run ends first, so a pass never
 				// crosses a change.
-				this.worksheet.rowInfo.GetRangeAt(left, out hidden, out outline, out attribs);
+				this.worksheet.struct8_2.GetRangeAt(left, out hidden, out outline, out attribs);
 
 				if (tmp96 > (outline + 1))
 				{
@@ -1170,13 +1170,13 @@ internal partial class Worksheet2
 					// in favour of the new default.
 					mask &= -33;
 					visibility &= -33;
-					worksheet.columnInfo.SetDefaultValue(worksheet.columnInfo.GetDefaultValue() & mask | visibility);
+					worksheet.struct8_0.SetDefaultValue(worksheet.struct8_0.GetDefaultValue() & mask | visibility);
 					worksheet.struct8_1.Reset();
 					worksheet.struct8_1.SetDefaultValue(width);
 					worksheet.HasDefaultColWidth = true;
 				}
 
-				worksheet.columnInfo.ApplyMask(row, column, mask, visibility);
+				worksheet.struct8_0.ApplyMask(row, column, mask, visibility);
 
 				CellRange[] structs4 = GetAreaArray();
 
@@ -1199,12 +1199,12 @@ internal partial class Worksheet2
 			{
 				// -8 keeps every bit but the low three, the same bits GetOutlineLevel reads with &
 				// 7.
-				this.worksheet.columnInfo.ApplyMask(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), -8, A_0);
+				this.worksheet.struct8_0.ApplyMask(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), -8, A_0);
 				this.worksheet.OutlinePrefs.MarkColumnsDirty();
 			}
 			if ((this.GetRangeFlags() & RangeKind.Secondary) != 0)
 			{
-				this.worksheet.rowInfo.ApplyMask(this.struct96_0.Top(), this.struct96_0.Bottom(), -8, A_0);
+				this.worksheet.struct8_2.ApplyMask(this.struct96_0.Top(), this.struct96_0.Bottom(), -8, A_0);
 				this.worksheet.OutlinePrefs.MarkRowsDirty();
 			}
 		}
@@ -1271,8 +1271,8 @@ internal partial class Worksheet2
 			{
 				// Both pane positions are worked out from rowInfo before it is changed below. They
 				// are stored only after ApplyMask.
-				int scrollRow = worksheet.ExpandRange(ref worksheet.rowInfo, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetVisibleScrollRow());
-				int lastPaneRow = worksheet.ExpandRange(ref worksheet.rowInfo, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetLastPaneRow());
+				int scrollRow = worksheet.ExpandRange(ref worksheet.struct8_2, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetVisibleScrollRow());
+				int lastPaneRow = worksheet.ExpandRange(ref worksheet.struct8_2, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetLastPaneRow());
 
 				// A span covering every row, 0 to 1048575, changes the sheet defaults instead of a
 				// run. For a zero height the stored heights are left as they were, and only the
@@ -1286,7 +1286,7 @@ internal partial class Worksheet2
 				}
 				else
 				{
-					worksheet.rowInfo.SetDefaultValue(worksheet.rowInfo.GetDefaultValue() & mask | visibility);
+					worksheet.struct8_2.SetDefaultValue(worksheet.struct8_2.GetDefaultValue() & mask | visibility);
 					if (rowHeight != 0)
 					{
 						worksheet.struct8_3.Reset();
@@ -1294,7 +1294,7 @@ internal partial class Worksheet2
 					}
 				}
 
-				worksheet.rowInfo.ApplyMask(top, bottom, mask, visibility);
+				worksheet.struct8_2.ApplyMask(top, bottom, mask, visibility);
 				worksheet.OutlineSettings.SetVisibleScrollRow(scrollRow);
 				worksheet.OutlineSettings.SetLastPaneRow(lastPaneRow);
 

@@ -70,7 +70,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private bool recalcPending;
 
-	private SlotPool<CharBuffer> stringPool;
+	private SlotPool<CharBuffer> class578_0;
 
 	private RangeMap2 struct8_2;
 
@@ -145,7 +145,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	internal void FilterColumn(int row, int column, int lastRow, Worksheet2.ArrayFormulaLoader.FilterColumn.AutoFilterCriteria criteria)
 	{
-		this.GetRowBlock(column).ApplyUpdates(row, lastRow, !this.IsRecalcPending, criteria);
+		this.GetColumnRuns(column).ApplyUpdates(row, lastRow, !this.IsRecalcPending, criteria);
 		this.IsRecalcPending = true;
 	}
 
@@ -594,7 +594,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			Worksheet2.CallbackInvoker invoker = new Worksheet2.CallbackInvoker();
 			invoker.Callback = holder;
-			invoker.Key = new CellSortKey(this);
+			invoker.SortKey = new CellSortKey(this);
 			this.cellRegions.ForEachUnordered(new Action<Worksheet2.CellAddress>(invoker.Invoke));
 		}
 	}
@@ -636,7 +636,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		return this.tabColor;
 	}
 
-	ColorValue2 ITabStyle.GetTabColorInternal()
+	ColorValue2 ITabStyle.GetColor()
 	{
 		this.BeginAccess();
 		return this.tabColor;
@@ -737,7 +737,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		get
 		{
-			return this.GetCellValue(row, column);
+			return this.GetValueAt(row, column);
 		}
 	}
 
@@ -824,13 +824,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.SetFormula(int row, int column, string formula)
 	{
-		base.workbookSet.struct98_1.Assign(formula);
+		base.workbookSet.struct98_1.SetText(formula);
 		this.SetFormulaInternal(row, column);
 	}
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetFormula(int row, int column, StringBuilder formula)
 	{
-		base.workbookSet.struct98_1.Assign(formula);
+		base.workbookSet.struct98_1.SetText(formula.ToString());
 		this.SetFormulaInternal(row, column);
 	}
 
@@ -859,7 +859,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetText(int row, int column, string text)
 	{
-		base.workbookSet.struct98_1.Assign(text);
+		base.workbookSet.struct98_1.SetText(text);
 		this.SetTextInternal(row, column, ref base.workbookSet.struct98_1);
 		this.SetRowFlag(column, false);
 		this.NotifyCellChange(row, column, false);
@@ -867,13 +867,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private void SetTextInternal(int row, int column, ref CharBuffer text)
 	{
-		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().AddText(ref text));
+		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref text));
 	}
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetText(int row, int column, StringBuilder text)
 	{
-		base.workbookSet.struct98_1.Assign(text);
-		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().AddText(ref base.workbookSet.struct98_1));
+		base.workbookSet.struct98_1.SetText(text.ToString());
+		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref base.workbookSet.struct98_1));
 		this.SetRowFlag(column, false);
 		this.NotifyCellChange(row, column, false);
 	}
@@ -1456,7 +1456,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		Worksheet2 copy = workbook.CreateSheet(sheet.Index + 1, this.Type);
 		copy.CopyFrom(this);
 		workbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
-		return Workbook2.WorkbookSheets.ToPublicSheet(copy);
+		return Workbook2.WorkbookSheets.ToSheet(copy);
 	}
 
 	public SpreadsheetGear.ISheet CopyBefore(SpreadsheetGear.ISheet sheet)
@@ -1468,7 +1468,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		Worksheet2 copy = workbook.CreateSheet(sheet.Index, this.Type);
 		copy.CopyFrom(this);
 		workbook.NotifyWorkbookChanged(EditOperation.SheetsChanged);
-		return Workbook2.WorkbookSheets.ToPublicSheet(copy);
+		return Workbook2.WorkbookSheets.ToSheet(copy);
 	}
 
 	public SpreadsheetGear.IRange EvaluateRange(string formula)
@@ -1486,7 +1486,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		this.BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		base.workbookSet.struct98_1.Assign(formula);
+		base.workbookSet.struct98_1.SetText(formula);
 		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
 		List<SpreadsheetGear.IRange> list = new List<SpreadsheetGear.IRange>();
 		for (;;)
@@ -1516,7 +1516,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		this.BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		base.workbookSet.struct98_1.Assign(formula);
+		base.workbookSet.struct98_1.SetText(formula);
 		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
 		object result = this.EvaluateCellValue(ref cursor, CalcEngine.CellLocation.ParseMode.Suspended);
 		if (result != null)

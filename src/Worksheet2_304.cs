@@ -893,7 +893,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         /// </summary>
         internal uint LockCount;
 
-        internal int SheetIndex;
+        internal int int_0;
 
         internal int DataOffset;
 
