@@ -599,7 +599,7 @@ internal class BlockNode
                 {
                     // A root on the other side has no NextNode, so the calculator supplies the
                     // next node for the store's version.
-                    other = store.calculator.method_21(other.context, store.version);
+                    other = store.calculator.GetCell(other.context, store.version);
                 }
                 else
                 {
@@ -1196,7 +1196,7 @@ internal class BlockNode
                 }
                 changed = true;
             }
-            else if ((int)Kind() < 17 && formula.method_54())
+            else if ((int)Kind() < 17 && formula.IsDirty())
             {
                 changed = true;
             }

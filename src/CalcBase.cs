@@ -125,6 +125,33 @@ internal abstract class CalcBase : IdentifiedObject
     }
 
     /// <summary>
+    /// Told that one of its leaf nodes was normalized: the level is marked as having work.
+    /// </summary>
+    internal void method_14()
+    {
+        MarkDirty();
+    }
+
+    /// <summary>
+    /// Told that the cells of one of its leaf nodes are to be calculated again, normalized first
+    /// when normalize is set (see BlockNode.PropagatePins): like method_12, the level is marked
+    /// as having work.
+    /// </summary>
+    internal void method_15(bool normalize)
+    {
+        MarkDirty();
+    }
+
+    /// <summary>
+    /// Marks every block of this level and of the levels below it as needing a refresh, so that
+    /// the next calculation calculates all their formulas again.
+    /// </summary>
+    internal void MarkTreeDirty()
+    {
+        CalcEngine.MarkAllDirty(this);
+    }
+
+    /// <summary>
     /// Clears the work marks of this level and of every level below it.
     /// </summary>
     internal virtual void OnReset()

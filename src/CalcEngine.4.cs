@@ -607,7 +607,7 @@ internal sealed partial class CalcEngine : CalcBase
 		if (this.Context2.GetWorkbookCount() != 0)
 		{
 			this.MarkVolatile();
-			this.MarkDirty();
+			this.MarkTreeDirty();
 		}
 	}
 

@@ -820,6 +820,12 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal FormulaNodes.ArgumentTypes.FormulaSerializer SavedSerializer;
 
+        /// <summary>Options of the token stream being written.</summary>
+        internal TokenOptions Options;
+
+        /// <summary>A position kept while a column's cells are written and restored afterwards.</summary>
+        internal PositionCounter stack;
+
         internal Boolean HasDeferred;
 
         internal Boolean IsRecursive;

@@ -437,7 +437,7 @@ internal sealed partial class CalcEngine : CalcBase
 			CalcEngine.MarkAllDirty(this);
 		}
 
-		private static void MarkAllDirty(CalcBase level)
+		internal static void MarkAllDirty(CalcBase level)
 		{
 			int count = level.Count();
 			CalcBase[] children = level.Children();

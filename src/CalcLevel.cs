@@ -24,6 +24,6 @@ internal enum CalcLevel
 	const_9 = 0x32,
 	const_10 = 0x33,
 	/// <summary>Level of the engine itself.</summary>
-	Engine = 0x40,
+	Engine = 0x30,
 	const_19 = 0xF0,
 }

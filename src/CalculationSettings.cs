@@ -652,6 +652,72 @@ internal sealed class CalculationSettings
     }
 
     /// <summary>
+    /// The first position from start at which the pattern, from patternStart on, matches in text,
+    /// or -1; end is set past the longest match there. '*' stands for any run of characters, '?'
+    /// for one character, and '~' makes the next character literal; case is ignored unless
+    /// caseSensitive.
+    /// </summary>
+    internal int IndexOf(ref CharBuffer text, int start, out int end, ref CharBuffer pattern, int patternStart, bool caseSensitive)
+    {
+        int length = text.Length();
+        for (int position = Math.Max(start, 0); position <= length; position++)
+        {
+            end = MatchAt(ref text, position, ref pattern, patternStart, caseSensitive);
+            if (end >= 0)
+            {
+                return position;
+            }
+        }
+        end = -1;
+        return -1;
+    }
+
+    /// <summary>
+    /// The end of the longest match of the pattern from p on with the text from t on, or -1.
+    /// </summary>
+    private int MatchAt(ref CharBuffer text, int t, ref CharBuffer pattern, int p, bool caseSensitive)
+    {
+        int patternLength = pattern.Length();
+        int textLength = text.Length();
+        while (p < patternLength)
+        {
+            char c = pattern.CharAt(p);
+            if (c == '*')
+            {
+                int best = -1;
+                for (int k = textLength; k >= t; k--)
+                {
+                    best = Math.Max(best, MatchAt(ref text, k, ref pattern, p + 1, caseSensitive));
+                }
+                return best;
+            }
+            if (t >= textLength)
+            {
+                return -1;
+            }
+            if (c == '~' && p + 1 < patternLength)
+            {
+                p++;
+                c = pattern.CharAt(p);
+            }
+            else if (c == '?')
+            {
+                p++;
+                t++;
+                continue;
+            }
+            char d = text.CharAt(t);
+            if (caseSensitive ? c != d : ToUpper(c) != ToUpper(d))
+            {
+                return -1;
+            }
+            p++;
+            t++;
+        }
+        return t;
+    }
+
+    /// <summary>
     /// Orders two texts the way the locale sorts them, ignoring case.
     /// </summary>
     internal int Compare(ref CharBuffer first, ref CharBuffer second)

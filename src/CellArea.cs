@@ -330,7 +330,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             private List<ConditionalRule> hyperlinks;
             private List<PendingSink> pendingSinks;
             private List<FillWriter> pendingFills;
-            private List<DrawingTypes.ShapeImpl.Class1402> shapeStates;
+            private List<DrawingTypes.ShapeImpl.SavedComment> shapeStates;
             private ArrayFormulaLoader savedFilter;
             private List<BorderCache.ConditionalFormat.ConditionalFormatCollection> conditionalFormats;
             private List<DataValidationSet.DataValidation> validations;
@@ -436,7 +436,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if ((A_1 & UpdateOptions.Option10) != 0 && sheet.shapes != null)
                     {
-                        sheet.shapes.method_26(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), ref shapeStates);
+                        sheet.shapes.SaveComments(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), ref shapeStates);
                     }
                     if ((A_1 & UpdateOptions.Option2) != 0)
                     {
@@ -606,7 +606,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     for (int i = 0; i < shapeStates.Count; i++)
                     {
-                        shapeStates[i].method_0();
+                        shapeStates[i].Discard();
                     }
                     shapeStates = null;
                 }
@@ -826,7 +826,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     for (int i = 0; i < shapeStates.Count; i++)
                     {
-                        shapeStates[i].method_1();
+                        shapeStates[i].Restore();
                     }
                     shapeStates = null;
                 }
@@ -1037,7 +1037,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             // Fill is capped at the rows still left, rowCount - done, and returns
                             // how many it wrote.
                             int filled = slots[start].Fill(worksheet.workbookSet, slots, start, cursor.method_55(), rowCount - done, formula);
-                            cursor.method_73().method_55(cursor.method_13());
+                            cursor.method_73().Unlink(cursor.method_13());
                             for (int k = 0; k < filled; k++)
                             {
                                 slots[start + k].ClearPendingFlag();

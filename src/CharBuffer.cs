@@ -12,7 +12,7 @@ internal struct CharBuffer
     /// <summary>
     /// The shared empty buffer. It has no room, so the first write to a copy of it allocates.
     /// </summary>
-    internal static readonly CharBuffer Empty = new CharBuffer(0);
+    internal static CharBuffer Empty = new CharBuffer(0);
 
     private char[] chars;
 

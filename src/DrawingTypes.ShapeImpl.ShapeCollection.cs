@@ -490,6 +490,100 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
+			/// Whether the shape is the comment of a cell in the area.
+			/// </summary>
+			private static bool IsCommentIn(ShapeImpl shape, int firstRow, int firstColumn, int lastRow, int lastColumn)
+			{
+				ShapeNote note = shape.Note;
+				if (note == null || shape.Type != ShapeType.Comment)
+				{
+					return false;
+				}
+				int row = note.GetColumn();
+				int column = note.GetRow();
+				return row >= firstRow && row <= lastRow && column >= firstColumn && column <= lastColumn;
+			}
+
+			/// <summary>
+			/// Removes the comments of the cells in the area.
+			/// </summary>
+			internal void RemoveComments(int firstRow, int firstColumn, int lastRow, int lastColumn)
+			{
+				for (int i = shapes.Count - 1; i >= 0; i--)
+				{
+					if (IsCommentIn(shapes[i], firstRow, firstColumn, lastRow, lastColumn))
+					{
+						Remove(shapes[i]);
+					}
+				}
+			}
+
+			/// <summary>
+			/// Adds to saved a copy of each comment of the cells in the area, for a snapshot of the
+			/// cells to put back.
+			/// </summary>
+			internal void SaveComments(int firstRow, int firstColumn, int lastRow, int lastColumn, ref List<SavedComment> saved)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (!IsCommentIn(shape, firstRow, firstColumn, lastRow, lastColumn))
+					{
+						continue;
+					}
+					if (saved == null)
+					{
+						saved = new List<SavedComment>();
+					}
+					saved.Add(new SavedComment(this, shape.CloneInto(this, shape.GetAnchor().Clone())));
+				}
+			}
+
+			/// <summary>
+			/// Tells whether the cells of the area have a hidden comment (hidden) and a shown one
+			/// (shown); either flag already set stays set.
+			/// </summary>
+			internal void GetCommentStates(int firstRow, int firstColumn, int lastRow, int lastColumn, ref bool hidden, ref bool shown)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (IsCommentIn(shape, firstRow, firstColumn, lastRow, lastColumn))
+					{
+						if (shape.Visible)
+						{
+							shown = true;
+						}
+						else
+						{
+							hidden = true;
+						}
+					}
+				}
+			}
+
+			/// <summary>
+			/// Grows the range to the cells of the visible shapes that print, comments aside.
+			/// </summary>
+			internal void IncludePrintedShapes(ref CellRange range)
+			{
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (shape.Visible && shape.PrintObject && shape.Type != ShapeType.Comment)
+					{
+						ShapeAnchor anchor = shape.GetAnchor();
+						range.GrowToIncludeArea(anchor.FirstRow(), anchor.FirstColumn(), anchor.LastRow(), anchor.LastColumn());
+					}
+				}
+			}
+
+			/// <summary>
+			/// Whether the sheet has shapes, whose anchors depend on the row heights.
+			/// </summary>
+			internal bool HasShapes()
+			{
+				return shapes.Count != 0;
+			}
+
+			/// <summary>
 			/// Replaces the shapes with copies of the source's shapes.
 			/// </summary>
 			internal void CopyFrom(ShapeCollection source)

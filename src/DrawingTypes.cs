@@ -144,6 +144,31 @@ internal partial class DrawingTypes
 		imageParts = new Dictionary<CatalogEntry, string>();
 	}
 
+	/// <summary>
+	/// The end of a save: the picture store is committed as the other pools are.
+	/// </summary>
+	internal void CommitPictures()
+	{
+		blipStore.method_8();
+	}
+
+	/// <summary>
+	/// After the sheets past the end were reset: the picture store is compacted as the other
+	/// pools are.
+	/// </summary>
+	internal void CompactPictures()
+	{
+		blipStore.method_9();
+	}
+
+	/// <summary>
+	/// After a BIFF save, the numbers given to the pictures for it are dropped.
+	/// </summary>
+	internal void ClearPictureNumbers()
+	{
+		blipStore.method_10();
+	}
+
 	internal void DetachImageWriter()
 	{
 		imageScope = null;

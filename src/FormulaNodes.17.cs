@@ -508,7 +508,7 @@ internal partial class FormulaNodes
                                         {
                                             // Stored width is divided by 262.6 and rounded to
                                             // whole characters. For example, 2626 becomes 10.
-                                            double width = worksheet.ColumnWidths.GetWidth(column) / 262.6;
+                                            double width = worksheet.struct8_1.GetValue(column) / 262.6;
                                             sink.SetNumber(System.Math.Round(width));
                                             return;
                                         }

@@ -394,7 +394,7 @@ internal partial class FormulaNodes
 		internal AggregateFunction(WorkbookContext context, ArgumentTypes.FunctionKind kind, FormulaNode[] arguments) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, arguments, 344)
 		{
 			// Each instance is registered with the workbook context when it is constructed.
-			context.RegisterSubtotal();
+			context.SetCalcFlagged();
 		}
 		internal void CountNonEmpty(ref CalcEngine.EvalState state, AggregateKind kind)
 		{

@@ -170,6 +170,22 @@ internal partial class FormulaNodes
 				return this.Swap(link);
 			}
 
+			/// <summary>
+			/// The link to the workbook that the text at the cursor names and that is not open: the
+			/// link already held for that path, or else a new one.
+			/// </summary>
+			internal ExternalLink AddPathLink(FormulaCursor A_0)
+			{
+				ExternalLink found = this.FindLink(A_0);
+				if (found != null)
+				{
+					return found;
+				}
+				ExternalLink link = this.Take();
+				link.LoadLink(A_0.ToString(), null, false, false, false, false);
+				return this.Swap(link);
+			}
+
 			internal ExternalLink AddLinkCopy(ExternalLink A_0)
 			{
 				ExternalLink link = this.Take();

@@ -93,6 +93,15 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// True when the name, evaluated for sheet, refers to exactly the one area range of sheet.
+		/// </summary>
+		internal bool RefersToArea(Worksheet2 sheet, ref CellRange range)
+		{
+			SpreadsheetGear.IRange cells = this.method_70(sheet);
+			return cells != null && (object)cells.Worksheet == sheet && cells.AreaCount == 1 && cells.Row == range.Top() && cells.Column == range.FirstColumn() && cells.RowCount == range.RowCount() && cells.ColumnCount == range.ColumnCount();
+		}
+
+		/// <summary>
 		/// Sets the formula (null makes the name undefined). Giving an undefined name a formula
 		/// takes the name's reference on itself, taking the formula away gives it back. With
 		/// notify the pool is reordered and formulas that use names are calculated again.

@@ -21,6 +21,14 @@ internal partial class FormulaNodes
 
 			private Worksheet2 cache;
 
+			/// <summary>
+			/// The cell format index read from a record, as it stands.
+			/// </summary>
+			internal static int smethod_0(int value)
+			{
+				return value;
+			}
+
 			internal SelectionItem(ExternalLink link, Worksheet2 sheet, int index)
 			{
 				this.link = link;

@@ -149,13 +149,13 @@ internal abstract class LayoutElement : ShapeElement, IEnumSource
 
     internal override void Render(RenderContext context)
     {
-        this.SetDirty(false);
+        this.set_IsEnabled(false);
         base.Render(context);
     }
 
     internal override void PaintWith(RenderContext context, BorderStyle2 fill, LineStyle2 line)
     {
-        this.SetDirty(false);
+        this.set_IsEnabled(false);
         base.PaintWith(context, fill, line);
     }
 

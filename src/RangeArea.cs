@@ -601,7 +601,7 @@ internal class RangeArea
 				int num = range.Count();
 				for (int j = 0; j < num; j++)
 				{
-					range.GetCell(j).method_35(ref A_0);
+					range.GetCell(j).method_34(ref A_0);
 				}
 			}
 		}

@@ -878,7 +878,7 @@ internal partial class RunStore : IArraySearch
         A_1.AddRef();
         int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, A_0, RunStore.RunKind.Formula, A_2);
         int num = this.GetOrCreateIndex(A_0, A_1);
-        A_1.BindEngine(this.Context());
+        A_1.vmethod_49(this.Context());
         this.struct16_1.items[slot].Initialize(this.calculator, num);
         // Only a lookup entry with no owner marks the cell dirty. An entry that already has one is
         // not marked again here.

@@ -826,6 +826,14 @@ internal partial class RunStore : IArraySearch
 			index = this.struct18_0.NextIndex(index);
 		}
 	}
+	/// <summary>
+	/// Deletes count cells from start on: they are cleared and the cells below move up by count.
+	/// </summary>
+	internal void DeleteRows(int start, int count)
+	{
+		this.SplitAt(start, count, false);
+		this.AssignRange(start + count, -count);
+	}
 	internal void ScanRange(int first, int last)
 	{
 		int position = first;

@@ -153,7 +153,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				{
 					GetSheetByIndex(i).SetShowFlagA(value);
 				}
-				method_11();
+				MarkTreeDirty();
 				NotifyWorkbookChanged(EditOperation.Options);
 			}
 		}
@@ -863,7 +863,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal Worksheet2 AddSheetAt(int index)
 	{
 		Worksheet2 sheet = CreateSheet(index, SheetType.Worksheet);
-		sheet.MarkDirty();
+		((CalcBase)sheet).MarkDirty();
 		GetCalcEngine().chain1.Refresh(true);
 		return sheet;
 	}
@@ -1225,7 +1225,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.namesHelperB.method_8();
 		this.names.method_8();
 		if (this.drawings != null)
-			this.drawings.method_4();
+			this.drawings.CommitPictures();
 		this.borders.method_8();
 		this.fills.method_8();
 		this.fontRecords.method_8();
@@ -1243,7 +1243,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			}
 		}
 		if (this.drawings != null)
-			this.drawings.method_5();
+			this.drawings.CompactPictures();
 		this.styles.method_9();
 		this.cellFormats.method_9();
 		this.styleFormats.method_9();
@@ -1347,7 +1347,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			return this.GetThisSheetEntry(includeAll);
 		if (workbook != null)
 			return this.externalLinks.AddWorkbookLink(workbook, false, includeAll, false, true);
-		return this.externalLinks.method_20(cursor);
+		return this.externalLinks.AddPathLink(cursor);
 	}
 
 	internal FormulaNodes.ExternalLink GetThisSheetEntry(bool includeAll)
@@ -1934,13 +1934,13 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					{
 						pendingCount = reader.ReadUInt16() & 32767;
 						linkSheetIndex = reader.ReadUInt16();
-						if (!currentLink.method_24(linkSheetIndex).method_16(reader))
+						if (!currentLink.GetSheetLinkAt(linkSheetIndex).method_16(reader))
 							pendingCount = 0;
 					}
 					break;
 				case 90:
 					if (type == RecordType2.Crn && pendingCount > 0)
-						currentLink.method_24(linkSheetIndex).method_18(reader);
+						currentLink.GetSheetLinkAt(linkSheetIndex).method_18(reader);
 					break;
 				case 91:
 					if (type == RecordType2.FileSharing)
@@ -3004,7 +3004,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.externalLinks.method_42();
 		if (this.drawings == null)
 			return;
-		this.drawings.method_9();
+		this.drawings.ClearPictureNumbers();
 	}
 
 	internal void ClearSheetCaches(Action<string> action)

@@ -109,7 +109,7 @@ internal partial class Workbook2
 	/// The workbook's calculation level under the engine and its empty format collections.
 	/// </summary>
 	private Workbook2(WorkbookContext context)
-		: base(context, context.calcEngine, CalcLevel.const_18)
+		: base(context, context.calcEngine, CalcLevel.const_17)
 	{
 		owningSet = context;
 		fontRecords = new CellFormat.ItemZetaRecord(this);

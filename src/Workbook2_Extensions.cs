@@ -602,7 +602,7 @@ internal partial class Workbook2
 			{
 				return;
 			}
-			scope.Resources.method_1(new QueuedAction(this.Load));
+			scope.Resources.Enqueue(new QueuedAction(this.Load));
 		}
 
 		internal bool HasPart()

@@ -64,6 +64,12 @@ internal partial class Workbook2
 
 	internal bool reservedFlag;
 
+	/// <summary>
+	/// When set, a BIFF save writes volatile formulas cell by cell instead of sharing them; off
+	/// unless set.
+	/// </summary>
+	internal bool AvoidSharedVolatile;
+
 	private bool structureProtected;
 
 	private bool windowsProtected;

@@ -222,7 +222,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             {
                 calculationOnDemand = value;
                 if (value)
-                    calcEngine.method_17();
+                    calcEngine.OnReset();
                 NotifyCommandManager(WorkbookSetChangeKind.Calculation);
             }
         }

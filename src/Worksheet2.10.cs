@@ -580,7 +580,7 @@ internal partial class Worksheet2
 							}
 							options = 0;
 							FormulaNodes.FormulaNode formula = formulaCursor.method_84();
-							if (formulaCursor.method_84().IsUnevaluated() | formulaCursor.method_73().IsOutOfLine())
+							if (formulaCursor.method_84().IsUnevaluated() | formulaCursor.method_73().IsCollapsed())
 							{
 								options = 1;
 							}

@@ -280,7 +280,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             FormulaNodes.FormulaNode formula = rangeCursor.method_84();
                             // Marks the formula for always-calculate if it is unevaluated, or if
                             // either of the cursor checks reports so.
-                            bool alwaysCalculate = formula.IsUnevaluated() | rangeCursor.method_73().method_16() | rangeCursor.method_71();
+                            bool alwaysCalculate = formula.IsUnevaluated() | rangeCursor.method_73().IsCollapsed() | rangeCursor.method_71();
                             if (formula.IsRange())
                             {
                                 CellRange arrayBounds = formula.GetBounds();

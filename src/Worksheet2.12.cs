@@ -654,7 +654,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Number and Extra unchanged.
         /// </summary>
         internal void ApplyUpdate(WorkbookContext A_0, FormulaNodes.ResultSink A_1, int A_2) {
-            if (IsPresent(A_0, A_2)) {
+            if (method_47(A_0, A_2)) {
                 switch (A_1.GetKind()) {
                     case FormulaNodes.ArgumentKind.Number2: {
                         double num = A_1.NumericValue;

@@ -26,29 +26,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         /// Error, HasValue and IntegerValue all reuse Number. Only one meaning holds at a time,
         /// chosen by the caller.
         /// </summary>
-        private SpreadsheetGear.ValueError Error
+        private SpreadsheetGear.ValueError get_Error()
         {
-            get
-            {
-                return (SpreadsheetGear.ValueError)(int)this.Number;
-            }
-            set
-            {
-                this.Number = (int)value;
-            }
+            return (SpreadsheetGear.ValueError)(int)this.Number;
         }
 
-        private bool HasValue
+        private void set_Error(SpreadsheetGear.ValueError value)
         {
-            get
-            {
-                // Any non-zero Number reads as true. The setter writes exactly 1 or 0.
-                return this.Number != 0.0;
-            }
-            set
-            {
-                this.Number = (value ? 1.0 : 0.0);
-            }
+            this.Number = (int)value;
+        }
+
+        private bool get_HasValue()
+        {
+            // Any non-zero Number reads as true. The setter writes exactly 1 or 0.
+            return this.Number != 0.0;
+        }
+
+        private void set_HasValue(bool value)
+        {
+            this.Number = (value ? 1.0 : 0.0);
         }
 
         /// <summary>
@@ -74,25 +70,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
         }
 
-        private int IntegerValue
+        private int get_IntegerValue()
         {
-            get
-            {
-                // The cast truncates toward zero: 2.9 gives 2, and -2.9 gives -2.
-                return (int)this.Number;
-            }
-            set
-            {
-                this.Number = value;
-            }
+            // The cast truncates toward zero: 2.9 gives 2, and -2.9 gives -2.
+            return (int)this.Number;
         }
 
-        private bool HasPrimaryFlag
+        private void set_IntegerValue(int value)
         {
-            get
-            {
-                return (this.GetFlags() & CellFlags.Primary) != 0;
-            }
+            this.Number = value;
+        }
+
+        private bool get_HasPrimaryFlag()
+        {
+            return (this.GetFlags() & CellFlags.Primary) != 0;
         }
 
         [Flags]

@@ -476,7 +476,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     try
                     {
-                        this.class723_0.GetViewport().vmethod_14(this);
+                        this.class723_0.GetViewport().ApplyPageSetup(this);
                     }
                     catch (Exception)
                     {

@@ -135,7 +135,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public bool HasFormula{get{worksheet.EnsureCalculated(); return worksheet.IsFilled(struct96_0.Top(), struct96_0.FirstColumn());}}
+		public bool HasFormula{get{worksheet.BeginAccess(); return worksheet.IsFilled(struct96_0.Top(), struct96_0.FirstColumn());}}
 
 		///<summary>
 		///For internal use.
@@ -325,7 +325,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Only a single-area range can match a name. The first name referring to exactly
 				// this range is returned, or null if none does.
-				EnsureValid(); if(GetAreaCount() == 1) {foreach(FormulaNodes.CellReference3 name in worksheet.parentWorkbook.GetDefinedNamesState().GetNames()) if(name.RefersToRange(worksheet, ref struct96_0)) return name;} return null;
+				EnsureValid(); if(GetAreaCount() == 1) {foreach(FormulaNodes.CellReference3 name in worksheet.parentWorkbook.GetDefinedNamesState().GetNames()) if(name.RefersToArea(worksheet, ref struct96_0)) return name;} return null;
 			}
 		}
 
@@ -352,7 +352,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(false, false, false, true); WorkbookContext context = worksheet.workbookSet; if(value == null) throw new ArgumentNullException();
 				// An empty format string is replaced by the General format text before lookup, so
 				// "" behaves like General. Null is rejected above instead.
-				context.struct98_1.Assign(value); if(context.struct98_1.Length() == 0) context.method_79().AppendGeneral(ref context.struct98_1);
+				context.struct98_1.SetText(value); if(context.struct98_1.Length() == 0) context.method_79().AppendGeneralFormat(ref context.struct98_1);
 				// GetOrAdd returning null means the text could not be parsed as a number format.
 				// The exception comes before any cell is changed.
 				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetFontCollectionState().AddEntry(context.struct98_1, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
@@ -714,7 +714,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		///<summary>
 		///For internal use.
 		///</summary>
-		public SpreadsheetGear.ValueType ValueType {get {EnsureValid(); return worksheet.GetColumnRuns(Column).GetValueType(Row);}}
+		public SpreadsheetGear.ValueType ValueType {get {EnsureValid(); return worksheet.GetColumnRuns(Column).GetValue(Row);}}
 
 		///<summary>
 		///For internal use.
@@ -805,7 +805,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// If the current selection contains the new active cell, the selection is kept and
 				// only the active index moves. If not, the selection collapses to the active cell
 				// with index 0.
-				CellArea selection = windowInfo.GetSelectionRange(); int index = windowInfo.GetActiveCellId(); if(!selection.TryFindArea(row, column, ref index)) {selection = active; index = 0;} windowInfo.ActivePane2.SetSelection(active, index, selection, true);
+				CellArea selection = windowInfo.GetSelectionRange(); int index = windowInfo.GetActiveCellId(); if(!selection.TryFindArea(row, column, ref index)) {selection = active; index = 0;} windowInfo.ActivePane2.SetRange(active, index, selection, true);
 			}
 			worksheet.NotifyWindowInfoChanged(windowInfo, ActivateKind.Selection);
 		}

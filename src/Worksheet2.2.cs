@@ -818,7 +818,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		DrawingTypes.ShapeImpl.ShapeCollection collection = shapes;
 		if (collection != null)
 		{
-			collection.OffsetShapes(firstRow, firstColumn, lastRow, lastColumn);
+			collection.RemoveComments(firstRow, firstColumn, lastRow, lastColumn);
 		}
 	}
 
@@ -1073,9 +1073,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal bool UpdateCellCursor(ref CalcEngine.EvalState state, RunStore runs)
 	{
 		BlockNode node;
-		if (state.position.GetRunStore() == runs)
+		if (state.struct69_0.method_54() == runs)
 		{
-			node = state.get_Formula().GetRowNode(state.Book, state.CurrentRow());
+			node = state.get_Formula().GetCell(state.Book, state.CurrentRow());
 		}
 		else if (this == state.get_Formula())
 		{
@@ -1095,7 +1095,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if (node.Kind() > state.FormulaSource().Kind())
 			{
-				state.CurrentNode = node.FindCommonAncestor(state.FormulaSource(), state.position.GetRunStore());
+				state.CurrentNode = node.FindCommonAncestor(state.FormulaSource(), state.struct69_0.method_54());
 				state.PendingCount = 0;
 				return true;
 			}
@@ -1126,7 +1126,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		for (int i = state.ArgumentCount; i <= lastColumn; i++)
 		{
 			RunStore runs = class1256_0[i];
-			bool cursorMoved = runs == state.position.GetRunStore() && UpdateCellCursor(ref state, runs);
+			bool cursorMoved = runs == state.struct69_0.method_54() && UpdateCellCursor(ref state, runs);
 			if (runs.TryMergeSegment(ref state, node, mode, cursorMoved))
 			{
 				return true;

@@ -505,7 +505,7 @@ internal partial class Worksheet2 {
             // least one area.
             do {
                 CellRange range = this.GetArea(index);
-                shapes.method_10(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), ref firstFlag, ref secondFlag);
+                shapes.GetCommentStates(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), ref firstFlag, ref secondFlag);
             }
             while (++index < this.GetAreaCount());
         }

@@ -81,7 +81,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				columnCount = lastColumn - firstColumn + 1;
 			}
-			GetWorkbookData().PrepareForChange();
+			GetWorkbookData().EnsureLock();
 			int sourceRow = 0;
 			Worksheet2 sheet = worksheet;
 			// Sheets added for overflow get names made from the first sheet's name plus " (2)", "
@@ -168,7 +168,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							sheet.SetTextValue(firstRow + rowOffset, firstColumn + columnOffset, value.ToString());
 							continue;
 						}
-						sheet.ClearCell(firstRow + rowOffset, firstColumn + columnOffset);
+						sheet.ClearCells(firstRow + rowOffset, firstColumn + columnOffset, 1, true);
 					}
 				}
 				// Each sheet is told of its value change before moving on, since the loop then
@@ -361,7 +361,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				if (overlaps)
 				{
-					worksheet.RefreshProtectedRanges(true);
+					worksheet.ProtectedRanges.method_22(this);
 				}
 				DeleteRegion(top, left, bottom, right, direction);
 				worksheet.DeleteCells(top, left, bottom, right, direction);
@@ -379,7 +379,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				}
 				if (overlaps)
 				{
-					worksheet.RefreshProtectedRanges(true);
+					worksheet.ProtectedRanges.method_22(this);
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
@@ -441,10 +441,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			CalcEngine calcEngine = context.calcEngine;
 			// Two result writers are pushed: one holds the search text, the other builds each
 			// replacement; one Release in finally pops them.
-			calcEngine.Context.writers.Push();
-			FormulaNodes.ResultWriter searchWriter = calcEngine.Context.writers.Current();
-			calcEngine.Context.writers.Push();
-			FormulaNodes.ResultWriter replaceWriter = calcEngine.Context.writers.Current();
+			calcEngine.Context.State.PushLevel();
+			FormulaNodes.ResultWriter searchWriter = calcEngine.Context.State.CurrentNode2();
+			calcEngine.Context.State.PushLevel();
+			FormulaNodes.ResultWriter replaceWriter = calcEngine.Context.State.CurrentNode2();
 			CellRangeEnumerator areas = new CellRangeEnumerator(this);
 			// An empty or null search string finds nothing and returns 0.
 			if (what == null || what.Length == 0)
@@ -723,7 +723,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			finally
 			{
-				calcEngine.Context.writers.Release();
+				calcEngine.Context.State.PopLevels(2);
 			}
 		}
 
@@ -1055,7 +1055,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			EnsureValid();
 			CheckSingleArea();
 			ValidateEdit(false, true, false, true);
-			worksheet.ValidateSortRange(struct96_0.Top(), struct96_0.FirstColumn(), struct96_0.Bottom(), struct96_0.LastColumn());
+			worksheet.ApplyRangeAttributes(false, false, true, false, struct96_0.Top(), struct96_0.FirstColumn(), struct96_0.Bottom(), struct96_0.LastColumn());
 			// Sort keys index columns when sorting rows and rows when sorting columns, from zero.
 			int maxKey = (orientation == SpreadsheetGear.SortOrientation.Rows ? ColumnCount : RowCount) - 1;
 			for (int i = 0; i < keys.Length; i++)
@@ -1147,7 +1147,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			int lastRow = struct96_0.Bottom();
 			int lastColumn = struct96_0.LastColumn();
-			worksheet.PrepareTableRange(firstRow, firstColumn, lastRow, lastColumn);
+			worksheet.ClearCellRange(firstRow, firstColumn, lastRow, lastColumn, false);
 			worksheet.SetRowsFlag(firstColumn, lastColumn, true);
 			FormulaNodes.FormulaNode formula = worksheet.GetCalcEngine().CreateArray(worksheet, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, firstInput, secondInput, hasRowInput, hasColumnInput, false, false);
 			worksheet.SetFormulaRange(formula, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, true);

@@ -750,7 +750,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     // The case-sensitive comparison is used only if both values are still text
                     // after coercion.
-                    int result = this.caseSensitive && buffers.firstValue.method_9() && buffers.secondValue.method_9() ? sheet.GetFormatter().CompareCaseSensitive(ref buffers.firstValue.struct98_0, ref buffers.secondValue.struct98_0) : buffers.firstValue.CompareWith(ref engine.Context.state, buffers.secondValue);
+                    int result = this.caseSensitive && buffers.firstValue.method_9() && buffers.secondValue.method_9() ? sheet.GetFormatter().CompareCaseSensitive(ref buffers.firstValue.struct98_0, ref buffers.secondValue.struct98_0) : buffers.firstValue.CompareWith(ref engine.Context.State, buffers.secondValue);
                     if (result == 0) continue;
                     return result * sortKey.KeySign;
                 }

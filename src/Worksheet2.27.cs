@@ -207,7 +207,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // Slots without dependents are not checked against the range.
             if (slot.HasDependents(context))
             {
-                if (!slot.GetNode(context).GetBounds().method_23(FirstRow, FirstColumn, LastRow, LastColumn))
+                if (!slot.GetNode(context).GetBounds().IsWithinBounds(FirstRow, FirstColumn, LastRow, LastColumn))
                 {
                     throw new InvalidOperationException("Operation is not valid for a partial array formula or data table.");
                 }

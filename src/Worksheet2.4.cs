@@ -109,7 +109,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					// down to result2 rows, is emptied.
 					if (num3 < result2)
 					{
-						this.class1256_0[i].RemoveCells(A_0 + num3, result2 - num3, false);
+						this.class1256_0[i].SplitAt(A_0 + num3, result2 - num3, false);
 					}
 				}
 				int num5 = Math.Max(this.struct10_0.Length - 1, this.struct10_1.LastEnd());
@@ -214,7 +214,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				{
 					// Only rows that exist in the column store are deleted. Example: with a used
 					// length of 10, A_0 = 3 and A_2 = 20, 7 rows are removed.
-					int num6 = Math.Min(A_2 + 1, this.class1256_0[i].GetUsedLength()) - A_0;
+					int num6 = Math.Min(A_2 + 1, this.class1256_0[i].Length()) - A_0;
 					if (num6 > 0)
 					{
 						this.class1256_0[i].DeleteRows(A_0, num6);

@@ -211,7 +211,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		int lastColumn = class1256_0.Length - 1;
 		RunStore.RunCursor cursor = default(RunStore.RunCursor);
-		bool measureRuns = metrics.IsSupported() && class1306_0.method_25();
+		bool measureRuns = metrics.IsSupported() && SharedStrings.HasExtraRuns();
 		do
 		{
 			int start;

@@ -185,7 +185,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     }
     if (parentWorkbook.DisplayDrawingObjects != DisplayDrawingObjects.Hide)
     {
-     shapes.method_16(ref struct96_1);
+     shapes.IncludePrintedShapes(ref struct96_1);
     }
    }
    // If no axis got any extent, the result is an empty range and the method returns false.
@@ -592,6 +592,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   sheetVisibility = visibility;
  }
 
+ /// <summary>
+ /// Cleared by the view once it has drawn the sheet's drawing layer again.
+ /// </summary>
+ internal void SetBackgroundDirty(bool value)
+ {
+  backgroundDirty = value;
+ }
+
  internal void SetSheetType(SheetType type)
  {
   SheetKind = type;
@@ -599,7 +607,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal void UpdateDrawings()
  {
-  if (shapes != null && shapes.method_34())
+  if (shapes != null && shapes.HasShapes())
   {
    method_149(0, 1048575);
   }

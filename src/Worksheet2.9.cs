@@ -1174,6 +1174,69 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		store.SetInt(row, index, true);
 	}
 
+	/// <summary>
+	/// index is a slot of the shared string table. Unlike SetCellText the cell takes no reference
+	/// on it here; the caller gives it one.
+	/// </summary>
+	internal void method_46(int row, int column, int index)
+	{
+		this.EnsureRowBlocks(column)[column].SetInt(row, index, true);
+	}
+
+	/// <summary>
+	/// code is a logical or error value as the cell store keeps it.
+	/// </summary>
+	internal void method_47(int row, int column, int code)
+	{
+		this.EnsureRowBlocks(column)[column].SetErrorCode(row, code, true);
+	}
+
+	/// <summary>
+	/// Copies the cells of rowCount rows and columnCount columns from row and column into the
+	/// stores of a snapshot, at rowOffset and columnOffset; stores grows to hold the columns,
+	/// each new store empty. A column the sheet has no store for stays empty.
+	/// </summary>
+	internal void method_33(int row, int column, ref RunStore[] stores, int rowOffset, int columnOffset, int rowCount, int columnCount)
+	{
+		int length = stores == null ? 0 : stores.Length;
+		if (columnOffset + columnCount > length)
+		{
+			RunStore[] grown = new RunStore[columnOffset + columnCount];
+			if (length != 0)
+			{
+				ArrayUtil.CopyElements(stores, grown, length);
+			}
+			for (int i = length; i < grown.Length; i++)
+			{
+				grown[i] = new RunStore(this, column - columnOffset + i);
+			}
+			stores = grown;
+		}
+		for (int i = 0; i < columnCount && column + i < this.class1256_0.Length; i++)
+		{
+			stores[columnOffset + i].CopyRangeTo(this.class1256_0[column + i], row, rowOffset, rowCount, rowCount, false, true, null, false, false, true);
+		}
+	}
+
+	/// <summary>
+	/// Called once the cell data of a file were read: the cells were stored without the change
+	/// notices, so the used range is worked out again on its next use.
+	/// </summary>
+	internal void method_25()
+	{
+		this.usedRangeDirty = true;
+	}
+
+	/// <summary>
+	/// The workbook state.Scope, which formulas of this sheet may refer to, is about to be
+	/// detached: pending calculation is done first, so that the results the cells keep are taken
+	/// from it while it is still open.
+	/// </summary>
+	internal void method_55(ref CalcEngine.EvalState state)
+	{
+		this.GetCalcEngine().CalculateIfNeeded(false);
+	}
+
 	internal void SetCellError(int row, int column, SpreadsheetGear.ValueError error)
 	{
 		this.EnsureRowBlocks(column)[column].SetErrorKind(row, error, true);

@@ -12,7 +12,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal int calcOrder;
 
-	private bool IsSaving;
+	private bool backgroundDirty;
 
 	private bool IsLoading;
 
@@ -1053,7 +1053,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.BeginCopy();
 			this.sheetName.SetText(value);
 			this.EndCopy();
-			this.GetCalcEngine().referenceGraph.Invalidate(true);
+			this.GetCalcEngine().chain1.Refresh(true);
 			this.ApplyChange(SheetChangeKind.Renamed);
 		}
 	}
@@ -1095,7 +1095,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			this.BeginCopy();
 			this.sheetName.Assign(ref this.workbookSet.struct98_1);
 			this.EndCopy();
-			this.GetCalcEngine().referenceGraph.Invalidate(true);
+			this.GetCalcEngine().chain1.Refresh(true);
 			this.ApplyChange(SheetChangeKind.Renamed);
 		}
 	}

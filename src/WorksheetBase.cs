@@ -6,7 +6,7 @@ using SpreadsheetGear;
 /// workbook set. The cell storage belongs to the derived sheet, which supplies the members the
 /// calculation reads through this base.
 /// </summary>
-internal abstract class WorksheetBase : CalcBase
+internal abstract class WorksheetBase : CellTable
 {
     internal Workbook2 parentWorkbook;
 
@@ -27,7 +27,7 @@ internal abstract class WorksheetBase : CalcBase
     }
 
     internal WorksheetBase(Workbook2 workbook, CalcBase parent)
-        : base(workbook.owningSet, parent, CalcLevel.const_17)
+        : base(workbook.owningSet, parent, CalcLevel.const_16, CalcLevel.const_1)
     {
         parentWorkbook = workbook;
         workbookSet = workbook.owningSet;

@@ -1897,5 +1897,15 @@ namespace RENNOTIA.Windows.Forms
 			comboBoxFind.SelectAll();
 			comboBoxFind.Focus();
 		}
+
+		/// <summary>
+		/// Settings the dialog reads. With UseWorkbookTabs a search that wraps goes on through the
+		/// tabs of the active workbook window instead of the sheets of the workbooks; it is off
+		/// unless the host turns it on.
+		/// </summary>
+		internal static class Options
+		{
+			internal static bool UseWorkbookTabs;
+		}
 	}
 }
