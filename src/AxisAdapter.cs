@@ -1369,6 +1369,17 @@ internal class AxisAdapter : IAxis
 		private double crossesAt;
 		private bool reversed;
 
+		// The bounds and units of category and value scales, which set them in Reset. A series
+		// scale has none: their accessors throw unless HasBounds.
+		protected double minimum;
+		protected double maximum;
+		protected double majorUnit;
+		protected double minorUnit;
+		protected bool minimumAuto;
+		protected bool maximumAuto;
+		protected bool majorUnitAuto;
+		protected bool minorUnitAuto;
+
 		protected AxisScale(AxisAdapter axis)
 		{
 			this.axis = axis;
@@ -1439,6 +1450,11 @@ internal class AxisAdapter : IAxis
 			return false;
 		}
 
+		internal virtual bool HasBounds()
+		{
+			return false;
+		}
+
 		internal virtual bool IsBetweenCategories()
 		{
 			return InvalidAxisType<bool>();
@@ -1489,24 +1505,24 @@ internal class AxisAdapter : IAxis
 			InvalidAxisType<bool>();
 		}
 
-		internal virtual double GetMajorUnit()
+		internal double GetMajorUnit()
 		{
-			return InvalidAxisType<double>();
+			return HasBounds() ? majorUnit : InvalidAxisType<double>();
 		}
 
-		internal virtual void SetMajorUnit(double value)
+		internal void SetMajorUnit(double value)
 		{
-			InvalidAxisType<bool>();
+			majorUnit = HasBounds() ? value : InvalidAxisType<double>();
 		}
 
-		internal virtual bool IsMajorUnitAuto()
+		internal bool IsMajorUnitAuto()
 		{
-			return InvalidAxisType<bool>();
+			return HasBounds() ? majorUnitAuto : InvalidAxisType<bool>();
 		}
 
-		internal virtual void SetMajorUnitAuto(bool value)
+		internal void SetMajorUnitAuto(bool value)
 		{
-			InvalidAxisType<bool>();
+			majorUnitAuto = HasBounds() ? value : InvalidAxisType<bool>();
 		}
 
 		internal virtual TimeUnit GetMajorUnitScale()
@@ -1519,64 +1535,64 @@ internal class AxisAdapter : IAxis
 			InvalidAxisType<bool>();
 		}
 
-		internal virtual double GetMaximum()
+		internal double GetMaximum()
 		{
-			return InvalidAxisType<double>();
+			return HasBounds() ? maximum : InvalidAxisType<double>();
 		}
 
-		internal virtual void SetMaximum(double value)
+		internal void SetMaximum(double value)
 		{
-			InvalidAxisType<bool>();
+			maximum = HasBounds() ? value : InvalidAxisType<double>();
 		}
 
-		internal virtual bool IsMaximumAuto()
+		internal bool IsMaximumAuto()
 		{
-			return InvalidAxisType<bool>();
+			return HasBounds() ? maximumAuto : InvalidAxisType<bool>();
 		}
 
-		internal virtual void SetMaximumAuto(bool value)
+		internal void SetMaximumAuto(bool value)
 		{
-			InvalidAxisType<bool>();
+			maximumAuto = HasBounds() ? value : InvalidAxisType<bool>();
 		}
 
-		internal virtual double GetMinimum()
+		internal double GetMinimum()
 		{
-			return InvalidAxisType<double>();
+			return HasBounds() ? minimum : InvalidAxisType<double>();
 		}
 
-		internal virtual void SetMinimum(double value)
+		internal void SetMinimum(double value)
 		{
-			InvalidAxisType<bool>();
+			minimum = HasBounds() ? value : InvalidAxisType<double>();
 		}
 
-		internal virtual bool IsMinimumAuto()
+		internal bool IsMinimumAuto()
 		{
-			return InvalidAxisType<bool>();
+			return HasBounds() ? minimumAuto : InvalidAxisType<bool>();
 		}
 
-		internal virtual void SetMinimumAuto(bool value)
+		internal void SetMinimumAuto(bool value)
 		{
-			InvalidAxisType<bool>();
+			minimumAuto = HasBounds() ? value : InvalidAxisType<bool>();
 		}
 
-		internal virtual double GetMinorUnit()
+		internal double GetMinorUnit()
 		{
-			return InvalidAxisType<double>();
+			return HasBounds() ? minorUnit : InvalidAxisType<double>();
 		}
 
-		internal virtual void SetMinorUnit(double value)
+		internal void SetMinorUnit(double value)
 		{
-			InvalidAxisType<bool>();
+			minorUnit = HasBounds() ? value : InvalidAxisType<double>();
 		}
 
-		internal virtual bool IsMinorUnitAuto()
+		internal bool IsMinorUnitAuto()
 		{
-			return InvalidAxisType<bool>();
+			return HasBounds() ? minorUnitAuto : InvalidAxisType<bool>();
 		}
 
-		internal virtual void SetMinorUnitAuto(bool value)
+		internal void SetMinorUnitAuto(bool value)
 		{
-			InvalidAxisType<bool>();
+			minorUnitAuto = HasBounds() ? value : InvalidAxisType<bool>();
 		}
 
 		internal virtual TimeUnit GetMinorUnitScale()
@@ -1807,18 +1823,10 @@ internal class AxisAdapter : IAxis
 			internal class CategoryAxisScale : CategoryScaleBase
 			{
 				private CategoryType categoryType;
-				private double minimum;
-				private double maximum;
-				private double majorUnit;
-				private double minorUnit;
 				private double crossDate;
 				private TimeUnit majorUnitScale;
 				private TimeUnit minorUnitScale;
 				private TimeUnit baseUnit;
-				private bool minimumAuto;
-				private bool maximumAuto;
-				private bool majorUnitAuto;
-				private bool minorUnitAuto;
 				private bool baseUnitAuto;
 
 				/// <summary>
@@ -1827,6 +1835,11 @@ internal class AxisAdapter : IAxis
 				internal CategoryAxisScale(AxisAdapter axis)
 					: base(axis)
 				{
+				}
+
+				internal override bool HasBounds()
+				{
+					return true;
 				}
 
 				internal override CategoryType GetCategoryType()
@@ -1859,26 +1872,6 @@ internal class AxisAdapter : IAxis
 					baseUnitAuto = value;
 				}
 
-				internal override double GetMajorUnit()
-				{
-					return majorUnit;
-				}
-
-				internal override void SetMajorUnit(double value)
-				{
-					majorUnit = value;
-				}
-
-				internal override bool IsMajorUnitAuto()
-				{
-					return majorUnitAuto;
-				}
-
-				internal override void SetMajorUnitAuto(bool value)
-				{
-					majorUnitAuto = value;
-				}
-
 				internal override TimeUnit GetMajorUnitScale()
 				{
 					return majorUnitScale;
@@ -1887,66 +1880,6 @@ internal class AxisAdapter : IAxis
 				internal override void SetMajorUnitScale(TimeUnit value)
 				{
 					majorUnitScale = value;
-				}
-
-				internal override double GetMaximum()
-				{
-					return maximum;
-				}
-
-				internal override void SetMaximum(double value)
-				{
-					maximum = value;
-				}
-
-				internal override bool IsMaximumAuto()
-				{
-					return maximumAuto;
-				}
-
-				internal override void SetMaximumAuto(bool value)
-				{
-					maximumAuto = value;
-				}
-
-				internal override double GetMinimum()
-				{
-					return minimum;
-				}
-
-				internal override void SetMinimum(double value)
-				{
-					minimum = value;
-				}
-
-				internal override bool IsMinimumAuto()
-				{
-					return minimumAuto;
-				}
-
-				internal override void SetMinimumAuto(bool value)
-				{
-					minimumAuto = value;
-				}
-
-				internal override double GetMinorUnit()
-				{
-					return minorUnit;
-				}
-
-				internal override void SetMinorUnit(double value)
-				{
-					minorUnit = value;
-				}
-
-				internal override bool IsMinorUnitAuto()
-				{
-					return minorUnitAuto;
-				}
-
-				internal override void SetMinorUnitAuto(bool value)
-				{
-					minorUnitAuto = value;
 				}
 
 				internal override TimeUnit GetMinorUnitScale()
@@ -2153,16 +2086,8 @@ internal class AxisAdapter : IAxis
 		/// </summary>
 		internal class NumericAxisScale : AxisScale
 		{
-			private double minimum;
-			private double maximum;
-			private double majorUnit;
-			private double minorUnit;
 			private double logBase;
 			private ScaleType scaleType;
-			private bool minimumAuto;
-			private bool maximumAuto;
-			private bool majorUnitAuto;
-			private bool minorUnitAuto;
 
 			internal NumericAxisScale(AxisAdapter axis)
 				: base(axis)
@@ -2171,6 +2096,11 @@ internal class AxisAdapter : IAxis
 			}
 
 			internal override bool IsValueScale()
+			{
+				return true;
+			}
+
+			internal override bool HasBounds()
 			{
 				return true;
 			}
@@ -2193,86 +2123,6 @@ internal class AxisAdapter : IAxis
 			internal override void SetScaleType(ScaleType value)
 			{
 				scaleType = value;
-			}
-
-			internal override double GetMajorUnit()
-			{
-				return majorUnit;
-			}
-
-			internal override void SetMajorUnit(double value)
-			{
-				majorUnit = value;
-			}
-
-			internal override bool IsMajorUnitAuto()
-			{
-				return majorUnitAuto;
-			}
-
-			internal override void SetMajorUnitAuto(bool value)
-			{
-				majorUnitAuto = value;
-			}
-
-			internal override double GetMaximum()
-			{
-				return maximum;
-			}
-
-			internal override void SetMaximum(double value)
-			{
-				maximum = value;
-			}
-
-			internal override bool IsMaximumAuto()
-			{
-				return maximumAuto;
-			}
-
-			internal override void SetMaximumAuto(bool value)
-			{
-				maximumAuto = value;
-			}
-
-			internal override double GetMinimum()
-			{
-				return minimum;
-			}
-
-			internal override void SetMinimum(double value)
-			{
-				minimum = value;
-			}
-
-			internal override bool IsMinimumAuto()
-			{
-				return minimumAuto;
-			}
-
-			internal override void SetMinimumAuto(bool value)
-			{
-				minimumAuto = value;
-			}
-
-			internal override double GetMinorUnit()
-			{
-				return minorUnit;
-			}
-
-			internal override void SetMinorUnit(double value)
-			{
-				minorUnit = value;
-			}
-
-			internal override bool IsMinorUnitAuto()
-			{
-				return minorUnitAuto;
-			}
-
-			internal override void SetMinorUnitAuto(bool value)
-			{
-				minorUnitAuto = value;
 			}
 
 			internal override double GetMaxBackward()

@@ -116,12 +116,22 @@ internal abstract class CalcBase : IdentifiedObject
     }
 
     /// <summary>
-    /// Told by a node of this level that it was refreshed at the given level; the level is
-    /// marked so the next calculation visits it.
+    /// Told by a node of this level that it was refreshed at the given level: the formulas of the
+    /// chains above that level, here and in every level above, may read what changed, so they are
+    /// to be calculated again (see BlockNode.PropagatePins), and the level is marked so the next
+    /// calculation visits it.
     /// </summary>
     internal void method_12(CalcLevel level, bool normalize)
     {
         MarkDirty();
+        if (chain1.Kind() > level)
+            chain1.PropagatePins(normalize);
+        if (chain2.Kind() > level)
+            chain2.PropagatePins(normalize);
+        if (chain3.Kind() > level)
+            chain3.PropagatePins(normalize);
+        if (parent != null)
+            parent.method_12(level, normalize);
     }
 
     /// <summary>
@@ -133,13 +143,14 @@ internal abstract class CalcBase : IdentifiedObject
     }
 
     /// <summary>
-    /// Told that the cells of one of its leaf nodes are to be calculated again, normalized first
-    /// when normalize is set (see BlockNode.PropagatePins): like method_12, the level is marked
-    /// as having work.
+    /// Told that a cell of one of its leaf nodes changed and their formulas are to be calculated
+    /// again, normalized first when normalize is set (see BlockNode.PropagatePins): as method_12
+    /// for a refresh at the leaf level, so the formulas of this level and the levels above that
+    /// read the cell are calculated again too.
     /// </summary>
     internal void method_15(bool normalize)
     {
-        MarkDirty();
+        method_12(CalcLevel.const_1, normalize);
     }
 
     /// <summary>

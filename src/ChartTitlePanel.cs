@@ -55,8 +55,8 @@ internal class ChartTitlePanel : OptionsPanelBase
 		{
 			// Text is read through the title adapter, so the cast in GetChartTitleAdapter must
 			// hold for every chart title reaching here.
-			text = this.GetChartTitleAdapter().GetResolvedText();
-			includeInLayout = this.GetChartTitle().IncludeInLayout;
+			text = this.GetTitleText();
+			includeInLayout = this.GetTitleIncludeInLayout();
 		}
 		this.textBoxText.Text = text;
 		this.checkBoxIncludeInLayout.Checked = includeInLayout;
@@ -69,7 +69,7 @@ internal class ChartTitlePanel : OptionsPanelBase
 		if (sender == this.buttonApply)
 		{
 			string text = this.textBoxText.Text;
-			ChartCommand.ChartTitleCommand command = new ChartCommand.ChartTitleCommand(this.GetChart(), text);
+			SpreadsheetGear.Commands.Command command = this.CreateTextCommand(text);
 			this.ExecuteCommand(command);
 		}
 		else
@@ -77,7 +77,7 @@ internal class ChartTitlePanel : OptionsPanelBase
 			if (sender == this.checkBoxIncludeInLayout)
 			{
 				bool includeInLayout = this.checkBoxIncludeInLayout.Checked;
-				ChartCommand.ChartTitleLayoutCommand command = new ChartCommand.ChartTitleLayoutCommand(this.GetChart(), includeInLayout);
+				SpreadsheetGear.Commands.Command command = this.CreateLayoutCommand(includeInLayout);
 				this.ExecuteCommand(command);
 			}
 		}
@@ -120,10 +120,38 @@ internal class ChartTitlePanel : OptionsPanelBase
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	private bool HasEditableTitle()
+	internal virtual bool HasEditableTitle()
 	{
 		// Short-circuits so GetChart is reached only when a host exists.
 		return this.HasHost() && this.GetChart().HasTitle;
+	}
+
+	// What the panel reads and the commands it makes; PanelChartAxisTitle points them at an
+	// axis title.
+	internal virtual string GetTitleText()
+	{
+		return this.GetChartTitleAdapter().GetResolvedText();
+	}
+
+	internal virtual bool GetTitleIncludeInLayout()
+	{
+		return this.GetChartTitle().IncludeInLayout;
+	}
+
+	internal virtual SpreadsheetGear.Commands.Command CreateTextCommand(string text)
+	{
+		return new ChartCommand.ChartTitleCommand(this.GetChart(), text);
+	}
+
+	internal virtual SpreadsheetGear.Commands.Command CreateLayoutCommand(bool includeInLayout)
+	{
+		return new ChartCommand.ChartTitleLayoutCommand(this.GetChart(), includeInLayout);
+	}
+
+	internal void SetCaptions(string includeInLayoutText, string name)
+	{
+		this.checkBoxIncludeInLayout.Text = includeInLayoutText;
+		base.Name = name;
 	}
 
 	private void buttonApply_Click(object sender, EventArgs e)

@@ -43,7 +43,7 @@ using System.Threading;
 		/// Constant that yields #REF! on every read path. Numeric reads also return 0, so callers
 		/// must check the error state rather than the value.
 		/// </summary>
-		internal sealed class ErrorValueNode : LeafNode
+		internal class ErrorValueNode : LeafNode
 		{
 			internal ErrorValueNode(FormulaNodes.ArgumentTypes.FunctionKind A_0)
 				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
@@ -119,7 +119,7 @@ using System.Threading;
 		/// A #REF! constant that still remembers its sheet. The sheet is used for matching,
 		/// hashing, formula text and encoding, not for the value.
 		/// </summary>
-		internal sealed class SheetErrorNode : LeafNode
+		internal class SheetErrorNode : LeafNode
 		{
 			private FormulaNodes.ArrayFormulaBlock sheet;
 

@@ -47,6 +47,20 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// A block in use holds its link, as a cell format holds its font, so the link keeps its
+		/// sheets while a reference names them.
+		/// </summary>
+		internal override void OnAcquired()
+		{
+			this.link.method_17();
+		}
+
+		internal override void OnReleased()
+		{
+			this.link.Drop();
+		}
+
+		/// <summary>
 		/// The link's own hash and the identities of the two sheets, so the hash agrees with
 		/// IsEquivalentTo.
 		/// </summary>

@@ -64,6 +64,15 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// The node's own result kind narrowed by both operands', as BinaryNode does; both operands
+		/// are resolved, so each can name the block the formula depends on.
+		/// </summary>
+		internal override FormulaNodes.FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, FormulaNodes.EvalMode mode)
+		{
+			return FormulaNodes.FormulaNode.GetResultKind(this.GetFlags()) & this.left.Resolve(ref state, index, mode) & this.right.Resolve(ref state, index, mode);
+		}
+
+		/// <summary>
 		/// The operator as written between the operands, such as "-" or "&lt;=".
 		/// </summary>
 		protected abstract string OperatorText(ref CalcEngine.EvalState state);

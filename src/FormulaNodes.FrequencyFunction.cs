@@ -9,31 +9,11 @@ internal partial class FormulaNodes
 	/// the last element counts the numbers above the highest bin. The bins keep their order;
 	/// of equal bins the first one takes the count.
 	/// </summary>
-	internal sealed class FrequencyFunction : ArrayFunction
+	internal sealed class FrequencyFunction : NumberListFunction
 	{
 		internal FrequencyFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 252)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -73,12 +53,8 @@ internal partial class FormulaNodes
 		{
 			if (state.HasError())
 				return;
-			state.Iteration.Begin();
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			int start = state.Iteration.ValueCount();
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
 			data.PushToState(ref state);
 			int binStart = state.Iteration.ValueCount();
 			bins.PushToState(ref state);
@@ -115,10 +91,7 @@ internal partial class FormulaNodes
 				}
 				counts[low == binCount ? binCount : order[low]]++;
 			}
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			if (state.HasError())
 				return;
 			Matrix2 grid = target.EnsureNumberGrid(binCount + 1, 1);
@@ -133,31 +106,11 @@ internal partial class FormulaNodes
 	/// variance over the smaller. Fewer than two numbers in an array, or a variance of 0, gives
 	/// #DIV/0!. F.TEST is FTest.
 	/// </summary>
-	internal sealed class FTestFunction : ArrayFunction
+	internal sealed class FTestFunction : NumberListFunction
 	{
 		internal FTestFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 310)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -199,12 +152,8 @@ internal partial class FormulaNodes
 		{
 			if (state.HasError())
 				return 0.0;
-			state.Iteration.Begin();
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			int start = state.Iteration.ValueCount();
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
 			first.PushToState(ref state);
 			int middle = state.Iteration.ValueCount();
 			second.PushToState(ref state);
@@ -214,10 +163,7 @@ internal partial class FormulaNodes
 			int secondCount = end - middle;
 			double firstVariance = SampleVariance(values, start, firstCount);
 			double secondVariance = SampleVariance(values, middle, secondCount);
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			if (state.HasError())
 				return 0.0;
 			if (firstCount < 2 || secondCount < 2 || !(firstVariance > 0.0) || !(secondVariance > 0.0))

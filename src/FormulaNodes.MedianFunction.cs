@@ -7,7 +7,7 @@ internal partial class FormulaNodes
 	/// MIN (id 6) and MINA (id 363): the smallest of the numbers in the arguments, 0 when there is
 	/// none. MINA also counts text and FALSE as 0 and TRUE as 1.
 	/// </summary>
-	internal sealed class MinFunction : ArrayFunction
+	internal sealed class MinFunction : RunningTotalFunction
 	{
 		internal MinFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, int functionId)
 			: base(kind, arguments, functionId)
@@ -29,39 +29,14 @@ internal partial class FormulaNodes
 			this.PutNumber(ref state, 0.0);
 		}
 
-		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
+		internal override IterationState.AccumulatorMode GetAccumulatorMode()
 		{
-			writer.SetNumber(this.EvaluateAggregate(ref state, true));
+			return this.FunctionId() == 363 ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
 		}
 
-		internal override double ReadDouble(ref CalcEngine.EvalState state)
+		internal override double GetResult(ref CalcEngine.EvalState state, double total, int count)
 		{
-			return this.EvaluateAggregate(ref state, false);
-		}
-
-		private double EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
-		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveTotal = state.Iteration.Total;
-			int saveCount = state.Iteration.Count;
-			state.Iteration.Total = 0.0;
-			state.Iteration.Count = 0;
-			state.Iteration.Mode = this.FunctionId() == 363 ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
-			double result = state.Iteration.Total;
-			state.Iteration.Total = saveTotal;
-			state.Iteration.Count = saveCount;
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
-			return result;
+			return total;
 		}
 	}
 
@@ -69,7 +44,7 @@ internal partial class FormulaNodes
 	/// MAX (id 7) and MAXA (id 362): the largest of the numbers in the arguments, 0 when there is
 	/// none. MAXA also counts text and FALSE as 0 and TRUE as 1.
 	/// </summary>
-	internal sealed class MaxFunction : ArrayFunction
+	internal sealed class MaxFunction : RunningTotalFunction
 	{
 		internal MaxFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, int functionId)
 			: base(kind, arguments, functionId)
@@ -91,39 +66,14 @@ internal partial class FormulaNodes
 			this.PutNumber(ref state, 0.0);
 		}
 
-		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
+		internal override IterationState.AccumulatorMode GetAccumulatorMode()
 		{
-			writer.SetNumber(this.EvaluateAggregate(ref state, true));
+			return this.FunctionId() == 362 ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
 		}
 
-		internal override double ReadDouble(ref CalcEngine.EvalState state)
+		internal override double GetResult(ref CalcEngine.EvalState state, double total, int count)
 		{
-			return this.EvaluateAggregate(ref state, false);
-		}
-
-		private double EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
-		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveTotal = state.Iteration.Total;
-			int saveCount = state.Iteration.Count;
-			state.Iteration.Total = 0.0;
-			state.Iteration.Count = 0;
-			state.Iteration.Mode = this.FunctionId() == 362 ? IterationState.AccumulatorMode.AllValues : IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
-			double result = state.Iteration.Total;
-			state.Iteration.Total = saveTotal;
-			state.Iteration.Count = saveCount;
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
-			return result;
+			return total;
 		}
 	}
 
@@ -131,7 +81,7 @@ internal partial class FormulaNodes
 	/// GEOMEAN (id 319): the n-th root of the product of the n numbers, computed from the mean of
 	/// their logarithms. A number of 0 or less, or no number at all, gives #NUM!.
 	/// </summary>
-	internal sealed class GeometricMeanFunction : ArrayFunction
+	internal sealed class GeometricMeanFunction : RunningTotalFunction
 	{
 		internal GeometricMeanFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 319)
@@ -152,43 +102,14 @@ internal partial class FormulaNodes
 			this.PutNumber(ref state, 0.0);
 		}
 
-		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
+		internal override double GetResult(ref CalcEngine.EvalState state, double total, int count)
 		{
-			writer.SetNumber(this.EvaluateAggregate(ref state, true));
-		}
-
-		internal override double ReadDouble(ref CalcEngine.EvalState state)
-		{
-			return this.EvaluateAggregate(ref state, false);
-		}
-
-		private double EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
-		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveTotal = state.Iteration.Total;
-			int saveCount = state.Iteration.Count;
-			state.Iteration.Total = 0.0;
-			state.Iteration.Count = 0;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
+			if (count == 0)
 			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
-			double result = 0.0;
-			if (state.Iteration.Count == 0)
 				state.set_Error(ValueError.Num);
-			else
-				result = state.ValidateNumber(Math.Exp(state.Iteration.Total / state.Iteration.Count));
-			state.Iteration.Total = saveTotal;
-			state.Iteration.Count = saveCount;
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
-			return result;
+				return 0.0;
+			}
+			return state.ValidateNumber(Math.Exp(total / count));
 		}
 	}
 
@@ -196,7 +117,7 @@ internal partial class FormulaNodes
 	/// HARMEAN (id 320): n divided by the sum of the reciprocals of the n numbers. A number of 0
 	/// or less, or no number at all, gives #NUM!.
 	/// </summary>
-	internal sealed class HarmonicMeanFunction : ArrayFunction
+	internal sealed class HarmonicMeanFunction : RunningTotalFunction
 	{
 		internal HarmonicMeanFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 320)
@@ -217,43 +138,14 @@ internal partial class FormulaNodes
 			this.PutNumber(ref state, 0.0);
 		}
 
-		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
+		internal override double GetResult(ref CalcEngine.EvalState state, double total, int count)
 		{
-			writer.SetNumber(this.EvaluateAggregate(ref state, true));
-		}
-
-		internal override double ReadDouble(ref CalcEngine.EvalState state)
-		{
-			return this.EvaluateAggregate(ref state, false);
-		}
-
-		private double EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
-		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveTotal = state.Iteration.Total;
-			int saveCount = state.Iteration.Count;
-			state.Iteration.Total = 0.0;
-			state.Iteration.Count = 0;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
+			if (count == 0)
 			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
-			double result = 0.0;
-			if (state.Iteration.Count == 0)
 				state.set_Error(ValueError.Num);
-			else
-				result = state.ValidateNumber(state.Iteration.Count / state.Iteration.Total);
-			state.Iteration.Total = saveTotal;
-			state.Iteration.Count = saveCount;
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
-			return result;
+				return 0.0;
+			}
+			return state.ValidateNumber(count / total);
 		}
 	}
 
@@ -261,31 +153,11 @@ internal partial class FormulaNodes
 	/// MEDIAN (id 227): the middle of the numbers in the arguments once sorted, or the mean of the
 	/// two middle ones when their count is even. No number gives #NUM!.
 	/// </summary>
-	internal sealed class MedianFunction : ArrayFunction
+	internal sealed class MedianFunction : NumberListFunction
 	{
 		internal MedianFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 227)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -304,19 +176,9 @@ internal partial class FormulaNodes
 		/// </summary>
 		private double EvaluateMedian(ref CalcEngine.EvalState state, bool asArray)
 		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Begin();
-			int start = state.Iteration.ValueCount();
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
+			this.PushArguments(ref state, asArray);
 			int count = state.Iteration.ValueCount() - start;
 			double result = 0.0;
 			if (count == 0)
@@ -328,10 +190,7 @@ internal partial class FormulaNodes
 				int middle = start + count / 2;
 				result = (count & 1) != 0 ? values[middle] : (values[middle - 1] + values[middle]) / 2.0;
 			}
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			return result;
 		}
 	}
@@ -341,31 +200,11 @@ internal partial class FormulaNodes
 	/// arguments. KURT needs 4 numbers and SKEW 3, and a standard deviation of 0 gives #DIV/0! as
 	/// well.
 	/// </summary>
-	internal sealed class MomentFunction : ArrayFunction
+	internal sealed class MomentFunction : NumberListFunction
 	{
 		internal MomentFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, int functionId)
 			: base(kind, arguments, functionId)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -380,24 +219,11 @@ internal partial class FormulaNodes
 
 		private double EvaluateMoment(ref CalcEngine.EvalState state, bool asArray)
 		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Begin();
-			int start = state.Iteration.ValueCount();
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
+			this.PushArguments(ref state, asArray);
 			double result = ComputeMoment(ref state, state.Iteration.GetValues(), start, state.Iteration.ValueCount() - start, this.FunctionId() == 322);
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			return result;
 		}
 

@@ -7,7 +7,7 @@ internal partial class FormulaNodes
 	/// <summary>
 	/// SUM(number1, ...) (id 4): the sum of the numbers in the arguments. SumFunction is IMSUM.
 	/// </summary>
-	internal sealed class NumberSumFunction : ArrayFunction
+	internal sealed class NumberSumFunction : RunningTotalFunction
 	{
 		internal NumberSumFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 4)
@@ -35,36 +35,9 @@ internal partial class FormulaNodes
 			state.Iteration.Total = total;
 		}
 
-		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
+		internal override double GetResult(ref CalcEngine.EvalState state, double total, int count)
 		{
-			writer.SetNumber(this.EvaluateAggregate(ref state, true));
-		}
-
-		internal override double ReadDouble(ref CalcEngine.EvalState state)
-		{
-			return this.EvaluateAggregate(ref state, false);
-		}
-
-		private double EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
-		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveTotal = state.Iteration.Total;
-			state.Iteration.Total = 0.0;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
-			double result = state.ValidateNumber(state.Iteration.Total);
-			state.Iteration.Total = saveTotal;
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
-			return result;
+			return state.ValidateNumber(total);
 		}
 	}
 
@@ -72,7 +45,7 @@ internal partial class FormulaNodes
 	/// PRODUCT(number1, ...) (id 183): the product of the numbers in the arguments, 0 when there
 	/// is none. ProductFunction is the complex-number product.
 	/// </summary>
-	internal sealed class NumberProductFunction : ArrayFunction
+	internal sealed class NumberProductFunction : RunningTotalFunction
 	{
 		internal NumberProductFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 183)
@@ -85,39 +58,14 @@ internal partial class FormulaNodes
 			state.Iteration.Count++;
 		}
 
-		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
+		internal override double InitialTotal()
 		{
-			writer.SetNumber(this.EvaluateAggregate(ref state, true));
+			return 1.0;
 		}
 
-		internal override double ReadDouble(ref CalcEngine.EvalState state)
+		internal override double GetResult(ref CalcEngine.EvalState state, double total, int count)
 		{
-			return this.EvaluateAggregate(ref state, false);
-		}
-
-		private double EvaluateAggregate(ref CalcEngine.EvalState state, bool asArray)
-		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			double saveTotal = state.Iteration.Total;
-			int saveCount = state.Iteration.Count;
-			state.Iteration.Total = 1.0;
-			state.Iteration.Count = 0;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
-			double result = state.Iteration.Count == 0 ? 0.0 : state.ValidateNumber(state.Iteration.Total);
-			state.Iteration.Total = saveTotal;
-			state.Iteration.Count = saveCount;
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
-			return result;
+			return count == 0 ? 0.0 : state.ValidateNumber(total);
 		}
 	}
 
@@ -126,31 +74,11 @@ internal partial class FormulaNodes
 	/// greater than number (smaller, when order is not 0). A number not in ref gives #N/A.
 	/// RankFunction is RANK.EQ and RANK.AVG.
 	/// </summary>
-	internal sealed class NumberRankFunction : ArrayFunction
+	internal sealed class NumberRankFunction : NumberListFunction
 	{
 		internal NumberRankFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 216)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -184,12 +112,8 @@ internal partial class FormulaNodes
 		{
 			if (state.HasError())
 				return 0.0;
-			state.Iteration.Begin();
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			int start = state.Iteration.ValueCount();
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
 			reference.PushToState(ref state);
 			double[] values = state.Iteration.GetValues();
 			bool found = false;
@@ -202,10 +126,7 @@ internal partial class FormulaNodes
 				else if (order == 0.0 ? value > number : value < number)
 					before++;
 			}
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			if (!found)
 			{
 				state.set_Error(ValueError.NA);
@@ -222,31 +143,11 @@ internal partial class FormulaNodes
 	/// numbers gives #N/A, a significance below 1 #NUM!. PercentRankFunction is PERCENTRANK.INC
 	/// and PERCENTRANK.EXC.
 	/// </summary>
-	internal sealed class NumberPercentRankFunction : ArrayFunction
+	internal sealed class NumberPercentRankFunction : NumberListFunction
 	{
 		internal NumberPercentRankFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 329)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
@@ -287,12 +188,8 @@ internal partial class FormulaNodes
 				state.set_Error(ValueError.Num);
 				return 0.0;
 			}
-			state.Iteration.Begin();
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			int start = state.Iteration.ValueCount();
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
 			array.PushToState(ref state);
 			int count = state.Iteration.ValueCount() - start;
 			state.Iteration.SortFrom(start);
@@ -322,10 +219,7 @@ internal partial class FormulaNodes
 					}
 				}
 			}
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			if (double.IsNaN(rank))
 			{
 				state.set_Error(ValueError.NA);
@@ -341,31 +235,11 @@ internal partial class FormulaNodes
 	/// frequent numbers the one met first. No number that occurs twice gives #N/A. ModeFunction is
 	/// MODE.SNGL and MODE.MULT.
 	/// </summary>
-	internal sealed class NumberModeFunction : ArrayFunction
+	internal sealed class NumberModeFunction : NumberListFunction
 	{
 		internal NumberModeFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 330)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -380,19 +254,9 @@ internal partial class FormulaNodes
 
 		private double Evaluate(ref CalcEngine.EvalState state, bool asArray)
 		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Begin();
-			int start = state.Iteration.ValueCount();
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			if (asArray)
-				this.EvaluatePass(ref state, true, 1, false);
-			else
-			{
-				for (int i = 0; i < this.ArgumentCount(); i++)
-					this.arguments[i].WriteBack(ref state);
-			}
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
+			this.PushArguments(ref state, asArray);
 			int count = state.Iteration.ValueCount() - start;
 			double[] values = state.Iteration.GetValues();
 			Dictionary<double, int> occurrences = new Dictionary<double, int>();
@@ -415,10 +279,7 @@ internal partial class FormulaNodes
 					result = values[start + i];
 				}
 			}
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			if (best < 2)
 			{
 				state.set_Error(ValueError.NA);

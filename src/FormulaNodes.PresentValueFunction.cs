@@ -212,31 +212,11 @@ internal partial class FormulaNodes
 	/// (-NPV(reinvest, positives) (1+reinvest)^n / (NPV(finance, negatives) (1+finance)))^(1/(n-1)) - 1.
 	/// Without both a positive and a negative flow the result is #DIV/0!.
 	/// </summary>
-	internal sealed class ModifiedIrrFunction : ArrayFunction
+	internal sealed class ModifiedIrrFunction : NumberListFunction
 	{
 		internal ModifiedIrrFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments)
 			: base(kind, arguments, 61)
 		{
-		}
-
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int start, int count)
-		{
-			state.Iteration.AddNumbers(values, start, count);
-		}
-
-		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] values, int start, int count)
-		{
-			state.Iteration.AddValues(values, start, count);
-		}
-
-		internal override void Begin(ref CalcEngine.EvalState state)
-		{
-			state.Iteration.AddZero();
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -277,12 +257,8 @@ internal partial class FormulaNodes
 		{
 			if (state.HasError())
 				return 0.0;
-			state.Iteration.Begin();
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			int start = state.Iteration.ValueCount();
+			SavedAccumulator saved;
+			int start = this.BeginNumberList(ref state, out saved);
 			int rows = 1;
 			int columns = 1;
 			values.GetMaxDimensions(ref rows, ref columns);
@@ -317,10 +293,7 @@ internal partial class FormulaNodes
 				else if (flow < 0.0)
 					negative += flow / global::MathHelper.Power(financeFactor, i + 1);
 			}
-			state.Iteration.Truncate(start);
-			state.Iteration.End();
-			state.Iteration.Mode = saveMode;
-			state.Iteration.Owner = saveOwner;
+			EndNumberList(ref state, start, saved);
 			if (positive == 0.0 || negative == 0.0 || count < 2)
 			{
 				state.set_Error(ValueError.Div0);

@@ -36,6 +36,14 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
+		/// A wrapper resolves as its operand does.
+		/// </summary>
+		internal override FormulaNodes.FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, FormulaNodes.EvalMode mode)
+		{
+			return this.operand.Resolve(ref state, index, mode);
+		}
+
+		/// <summary>
 		/// The node takes its operand's flags again.
 		/// </summary>
 		internal override void Accept(CalcEngine engine)

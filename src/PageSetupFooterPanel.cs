@@ -70,9 +70,9 @@ internal class PageSetupFooterPanel : OptionsPanelBase
         string leftFooter, centerFooter, rightFooter;
         if (HasPrintable())
         {
-            leftFooter = GetPageSetup().LeftFooter;
-            centerFooter = GetPageSetup().CenterFooter;
-            rightFooter = GetPageSetup().RightFooter;
+            leftFooter = LeftText;
+            centerFooter = CenterText;
+            rightFooter = RightText;
         }
         else
             leftFooter = (centerFooter = (rightFooter = ""));
@@ -88,11 +88,11 @@ internal class PageSetupFooterPanel : OptionsPanelBase
         if (HasPrintable())
         {
             if (source == textBoxLeft)
-                GetPageSetup().LeftFooter = textBoxLeft.Text;
+                LeftText = textBoxLeft.Text;
             else if (source == textBoxCenter)
-                GetPageSetup().CenterFooter = textBoxCenter.Text;
+                CenterText = textBoxCenter.Text;
             else if (source == textBoxRight)
-                GetPageSetup().RightFooter = textBoxRight.Text;
+                RightText = textBoxRight.Text;
         }
     }
 
@@ -108,6 +108,42 @@ internal class PageSetupFooterPanel : OptionsPanelBase
     }
 
     #endregion Internal Methods
+
+    #region Protected Members
+
+    // The three texts the panel shows and edits; PageSetupHeaderPanel points them at the headers.
+    protected virtual string LeftText
+    {
+        get { return GetPageSetup().LeftFooter; }
+        set { GetPageSetup().LeftFooter = value; }
+    }
+
+    protected virtual string CenterText
+    {
+        get { return GetPageSetup().CenterFooter; }
+        set { GetPageSetup().CenterFooter = value; }
+    }
+
+    protected virtual string RightText
+    {
+        get { return GetPageSetup().RightFooter; }
+        set { GetPageSetup().RightFooter = value; }
+    }
+
+    protected IPageSetup PageSetup
+    {
+        get { return GetPageSetup(); }
+    }
+
+    protected void SetCaptions(string left, string center, string right, string name)
+    {
+        labelLeft.Text = left;
+        labelCenter.Text = center;
+        labelRight.Text = right;
+        this.Name = name;
+    }
+
+    #endregion Protected Members
 
     #region Private Methods
     private bool HasPrintable()

@@ -1,28 +1,11 @@
 using SpreadsheetGear.Charts;
-using System;
-using System.Windows.Forms;
-using System.Drawing;
 
 /// <summary>
 /// Options panel for the title text of one axis and whether that title takes part in automatic
 /// chart layout.
 /// </summary>
-internal class PanelChartAxisTitle : OptionsPanelBase
+internal class PanelChartAxisTitle : ChartTitlePanel
 {
-	private System.ComponentModel.IContainer components;
-
-	private TableLayoutPanel tableLayoutPanelMain;
-
-	private Label labelText;
-
-	private TextBox textBoxText;
-
-	private TableLayoutPanel tableLayoutPanelButtons;
-
-	private Button buttonApply;
-
-	private CheckBox checkBoxIncludeInLayout;
-
 	private IAxis axis;
 
 	public PanelChartAxisTitle() :
@@ -33,7 +16,7 @@ internal class PanelChartAxisTitle : OptionsPanelBase
 	internal PanelChartAxisTitle(WorkbookSetContext context) :
 		base(context)
 	{
-		InitializeComponent();
+		this.SetCaptions("&Include the axis title in automatic chart layout", "PanelChartAxisTitle");
 	}
 
 	/// <summary>
@@ -45,173 +28,36 @@ internal class PanelChartAxisTitle : OptionsPanelBase
 		base.RunGuarded();
 	}
 
-	internal override void UpdateEnabled()
-	{
-		// The panel is enabled only while a chart is hosted; the layout box also needs a title to
-		// edit.
-		this.Enabled = this.IsHosted();
-		if (this.Enabled)
-		{
-			this.checkBoxIncludeInLayout.Enabled = this.HasEditableTitle();
-		}
-	}
-
-	internal override void Apply()
-	{
-		string text = "";
-		bool includeInLayout = false;
-		if (this.HasEditableTitle())
-		{
-			text = this.GetAxisTitleWrapper().GetDisplayText(true);
-			includeInLayout = this.axis.AxisTitle.IncludeInLayout;
-		}
-		this.textBoxText.Text = text;
-		this.checkBoxIncludeInLayout.Checked = includeInLayout;
-	}
-
-	internal override void OnAction(object sender)
-	{
-		// Text is committed only on Apply; an empty text removes the title.
-		if (sender == this.buttonApply)
-		{
-			ChartCommand.AxisTitleCommand command = new ChartCommand.AxisTitleCommand(this.GetChart(), this.axis, this.textBoxText.Text);
-			this.ExecuteCommand(command);
-		}
-		else if (sender == this.checkBoxIncludeInLayout)
-		{
-			ChartCommand.AxisTitleLayoutCommand command = new ChartCommand.AxisTitleLayoutCommand(this.GetChart(), this.axis, this.checkBoxIncludeInLayout.Checked);
-			this.ExecuteCommand(command);
-		}
-	}
-
 	internal override string GetTitle()
 	{
 		return "Select or enter axis title options";
 	}
 
-	private IChart GetChart()
-	{
-		return this.GetActiveValidator().ActiveChart;
-	}
-
-	private AxisAdapter.AxisTitleWrapper GetAxisTitleWrapper()
-	{
-		return (AxisAdapter.AxisTitleWrapper)this.axis.AxisTitle;
-	}
-
-	private bool IsHosted()
-	{
-		return this.GetActiveValidator().CanEditChartSheet;
-	}
-
-	private bool HasEditableTitle()
+	internal override bool HasEditableTitle()
 	{
 		return this.GetActiveValidator().HasActiveChart && this.axis != null && this.axis.HasTitle;
 	}
 
-	private void buttonApply_Click(object sender, EventArgs e)
+	internal override string GetTitleText()
 	{
-		this.HandleAction(sender);
+		return ((AxisAdapter.AxisTitleWrapper)this.axis.AxisTitle).GetDisplayText(true);
 	}
 
-	private void checkBoxIncludeInLayout_CheckedChanged(object sender, EventArgs e)
+	internal override bool GetTitleIncludeInLayout()
 	{
-		this.HandleAction(sender);
+		return this.axis.AxisTitle.IncludeInLayout;
 	}
 
-	protected override void Dispose(bool disposing)
+	/// <summary>
+	/// An empty text removes the title.
+	/// </summary>
+	internal override SpreadsheetGear.Commands.Command CreateTextCommand(string text)
 	{
-		if (disposing && this.components != null)
-		{
-			this.components.Dispose();
-		}
-		base.Dispose(disposing);
+		return new ChartCommand.AxisTitleCommand(this.GetActiveValidator().ActiveChart, this.axis, text);
 	}
 
-	private void InitializeComponent()
+	internal override SpreadsheetGear.Commands.Command CreateLayoutCommand(bool includeInLayout)
 	{
-		this.tableLayoutPanelMain = new TableLayoutPanel();
-		this.checkBoxIncludeInLayout = new CheckBox();
-		this.tableLayoutPanelButtons = new TableLayoutPanel();
-		this.buttonApply = new Button();
-		this.labelText = new Label();
-		this.textBoxText = new TextBox();
-		this.tableLayoutPanelMain.SuspendLayout();
-		this.tableLayoutPanelButtons.SuspendLayout();
-		base.SuspendLayout();
-		this.tableLayoutPanelMain.ColumnCount = 1;
-		this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
-		this.tableLayoutPanelMain.Controls.Add(this.checkBoxIncludeInLayout, 0, 4);
-		this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 2);
-		this.tableLayoutPanelMain.Controls.Add(this.labelText, 0, 0);
-		this.tableLayoutPanelMain.Controls.Add(this.textBoxText, 0, 1);
-		this.tableLayoutPanelMain.Dock = DockStyle.Fill;
-		this.tableLayoutPanelMain.Location = new Point(0, 0);
-		this.tableLayoutPanelMain.Margin = new Padding(0);
-		this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
-		this.tableLayoutPanelMain.Padding = new Padding(8);
-		this.tableLayoutPanelMain.RowCount = 5;
-		this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-		this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-		this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-		this.tableLayoutPanelMain.RowStyles.Add(new RowStyle(SizeType.Absolute, 5f));
-		this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-		this.tableLayoutPanelMain.Size = new Size(480, 480);
-		this.tableLayoutPanelMain.TabIndex = 0;
-		this.checkBoxIncludeInLayout.AutoSize = true;
-		this.checkBoxIncludeInLayout.Location = new Point(11, 164);
-		this.checkBoxIncludeInLayout.Name = "checkBoxIncludeInLayout";
-		this.checkBoxIncludeInLayout.Size = new Size(243, 17);
-		this.checkBoxIncludeInLayout.TabIndex = 3;
-		this.checkBoxIncludeInLayout.Text = "&Include the axis title in automatic chart layout";
-		this.checkBoxIncludeInLayout.UseVisualStyleBackColor = true;
-		this.checkBoxIncludeInLayout.CheckedChanged += new EventHandler(this.checkBoxIncludeInLayout_CheckedChanged);
-		this.tableLayoutPanelButtons.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
-		this.tableLayoutPanelButtons.AutoSize = true;
-		this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-		this.tableLayoutPanelButtons.ColumnCount = 1;
-		this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-		this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 20f));
-		this.tableLayoutPanelButtons.Controls.Add(this.buttonApply, 0, 0);
-		this.tableLayoutPanelButtons.Location = new Point(391, 124);
-		this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
-		this.tableLayoutPanelButtons.RowCount = 1;
-		this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
-		this.tableLayoutPanelButtons.Size = new Size(78, 29);
-		this.tableLayoutPanelButtons.TabIndex = 2;
-		this.buttonApply.AutoSize = true;
-		this.buttonApply.Location = new Point(3, 3);
-		this.buttonApply.Margin = new Padding(3, 3, 0, 3);
-		this.buttonApply.MinimumSize = new Size(75, 0);
-		this.buttonApply.Name = "buttonApply";
-		this.buttonApply.Size = new Size(75, 23);
-		this.buttonApply.TabIndex = 0;
-		this.buttonApply.Text = "&Apply";
-		this.buttonApply.UseVisualStyleBackColor = true;
-		this.buttonApply.Click += new EventHandler(this.buttonApply_Click);
-		this.labelText.Anchor = (AnchorStyles.Left | AnchorStyles.Right);
-		this.labelText.AutoSize = true;
-		this.labelText.Location = new Point(11, 8);
-		this.labelText.Name = "labelText";
-		this.labelText.Size = new Size(458, 13);
-		this.labelText.TabIndex = 0;
-		this.labelText.Text = "&Text:";
-		this.textBoxText.AcceptsReturn = true;
-		this.textBoxText.Dock = DockStyle.Fill;
-		this.textBoxText.Location = new Point(11, 24);
-		this.textBoxText.Multiline = true;
-		this.textBoxText.Name = "textBoxText";
-		this.textBoxText.Size = new Size(458, 94);
-		this.textBoxText.TabIndex = 1;
-		base.AutoScaleDimensions = new SizeF(6f, 13f);
-		base.AutoScaleMode = AutoScaleMode.Font;
-		base.Controls.Add(this.tableLayoutPanelMain);
-		base.Name = "PanelChartAxisTitle";
-		base.Size = new Size(480, 480);
-		this.tableLayoutPanelMain.ResumeLayout(false);
-		this.tableLayoutPanelMain.PerformLayout();
-		this.tableLayoutPanelButtons.ResumeLayout(false);
-		this.tableLayoutPanelButtons.PerformLayout();
-		base.ResumeLayout(false);
+		return new ChartCommand.AxisTitleLayoutCommand(this.GetActiveValidator().ActiveChart, this.axis, includeInLayout);
 	}
 }

@@ -776,7 +776,7 @@ internal partial class RunStore : IArraySearch
             {
                 A_1 = 0;
             }
-            this.struct16_0.items[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.struct16_0, A_0, RunStore.RunKind.Number, true)] = A_1;
+            this.struct16_0[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.struct16_0, A_0, RunStore.RunKind.Number, true)] = A_1;
             return;
         }
         this.SetError(A_0, SpreadsheetGear.ValueError.Num);
@@ -789,12 +789,12 @@ internal partial class RunStore : IArraySearch
 
     internal void SetErrorCode(int A_0, int A_1, bool A_2 = true)
     {
-        this.struct16_2.items[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = A_1;
+        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = A_1;
     }
 
     internal void SetDouble(int A_0, double A_1, bool A_2)
     {
-        this.struct16_0.items[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.struct16_0, A_0, RunStore.RunKind.Number, A_2)] = A_1;
+        this.struct16_0[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.struct16_0, A_0, RunStore.RunKind.Number, A_2)] = A_1;
     }
 
     /// <summary>
@@ -817,7 +817,7 @@ internal partial class RunStore : IArraySearch
                 this.SetReference(A_0, A_1.Slot.GetNode(this.Tables()), A_2, A_3);
                 return;
             }
-            this.struct16_1.items[this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, A_0, RunStore.RunKind.Formula, A_2)] = A_1.Slot;
+            this.struct16_1[this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, A_0, RunStore.RunKind.Formula, A_2)] = A_1.Slot;
             return;
         }
         else if (kind == RunStore.RunKind.Text)
@@ -908,17 +908,17 @@ internal partial class RunStore : IArraySearch
 
     internal void SetInt(int A_0, int A_1, bool A_2)
     {
-        this.struct16_2.items[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Text, A_2)] = A_1;
+        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Text, A_2)] = A_1;
     }
 
     internal void SetBool(int A_0, bool A_1, bool A_2)
     {
-        this.struct16_2.items[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.BoolToByte(A_1);
+        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.BoolToByte(A_1);
     }
 
     internal void SetErrorKind(int A_0, SpreadsheetGear.ValueError A_1, bool A_2)
     {
-        this.struct16_2.items[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.ErrorToByte(A_1);
+        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.ErrorToByte(A_1);
     }
 
     /// <summary>

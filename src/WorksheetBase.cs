@@ -48,13 +48,16 @@ internal abstract class WorksheetBase : CellTable
     }
 
     /// <summary>
-    /// Records error in the evaluation state; there is no cell store to return.
+    /// Records error in the evaluation state and returns a cell store with no cells, so that a
+    /// read goes on and the result reports the error.
     /// </summary>
     internal static RunStore SetError(ref CalcEngine.EvalState state, ValueError error)
     {
         state.set_Error(error);
-        return null;
+        return ErrorSource;
     }
+
+    private static readonly RunStore ErrorSource = new RunStore(null, 0);
 
     /// <summary>
     /// The length to grow an array of per-column data to so that index fits: at least half as

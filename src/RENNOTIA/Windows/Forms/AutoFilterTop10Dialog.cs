@@ -15,7 +15,6 @@ namespace RENNOTIA.Windows.Forms
 	class AutoFilterTop10Dialog : DialogFormBase
 	{
 		private TableLayoutPanel tableLayoutPanelMain;
-		private TableLayoutPanel tableLayoutPanelButtons;
 		private Label labelShow;
 		private ComboBox comboBoxTopBottom;
 		private NumericUpDown numericUpDownCount;
@@ -83,30 +82,19 @@ namespace RENNOTIA.Windows.Forms
 			Close();
 		}
 
-		private void Cancel_Click(object sender, EventArgs e)
-		{
-			Close();
-		}
-
 		private void InitializeComponent()
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();
-			this.tableLayoutPanelButtons = new TableLayoutPanel();
 			this.labelShow = new Label();
 			this.comboBoxTopBottom = new ComboBox();
 			this.numericUpDownCount = new NumericUpDown();
 			this.comboBoxItemsPercent = new ComboBox();
-			this.buttonOK = new Button();
-			this.buttonCancel = new Button();
 			((System.ComponentModel.ISupportInitialize)this.numericUpDownCount).BeginInit();
 			this.tableLayoutPanelMain.SuspendLayout();
-			this.tableLayoutPanelButtons.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// tableLayoutPanelMain
 			// 
-			this.tableLayoutPanelMain.AutoSize = true;
-			this.tableLayoutPanelMain.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			this.tableLayoutPanelMain.ColumnCount = 3;
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
@@ -115,15 +103,10 @@ namespace RENNOTIA.Windows.Forms
 			this.tableLayoutPanelMain.Controls.Add(this.comboBoxTopBottom, 0, 1);
 			this.tableLayoutPanelMain.Controls.Add(this.numericUpDownCount, 1, 1);
 			this.tableLayoutPanelMain.Controls.Add(this.comboBoxItemsPercent, 2, 1);
-			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 2);
-			this.tableLayoutPanelMain.Location = new Point(10, 10);
-			this.tableLayoutPanelMain.Margin = new Padding(0);
-			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
 			this.tableLayoutPanelMain.RowCount = 3;
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelMain.TabIndex = 0;
 			// 
 			// labelShow
 			// 
@@ -159,70 +142,8 @@ namespace RENNOTIA.Windows.Forms
 			this.comboBoxItemsPercent.Name = "comboBoxItemsPercent";
 			this.comboBoxItemsPercent.Size = new Size(80, 21);
 			this.comboBoxItemsPercent.TabIndex = 3;
-			// 
-			// tableLayoutPanelButtons
-			// 
-			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
-			this.tableLayoutPanelButtons.AutoSize = true;
-			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.tableLayoutPanelButtons.ColumnCount = 2;
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
-			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 3);
-			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
-			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
-			this.tableLayoutPanelButtons.RowCount = 1;
-			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelButtons.TabIndex = 4;
-			// 
-			// buttonOK
-			// 
-			this.buttonOK.AutoSize = true;
-			this.buttonOK.MinimumSize = new Size(75, 0);
-			this.buttonOK.Name = "buttonOK";
-			this.buttonOK.TabIndex = 0;
-			this.buttonOK.Text = "OK";
-			this.buttonOK.UseVisualStyleBackColor = true;
-			this.buttonOK.Click += new EventHandler(this.OK_Click);
-			// 
-			// buttonCancel
-			// 
-			this.buttonCancel.AutoSize = true;
-			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.MinimumSize = new Size(75, 0);
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.TabIndex = 1;
-			this.buttonCancel.Text = "Cancel";
-			this.buttonCancel.UseVisualStyleBackColor = true;
-			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
-			// 
-			// AutoFilterTop10Dialog
-			// 
-			this.AcceptButton = this.buttonOK;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.AutoSize = true;
-			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.CancelButton = this.buttonCancel;
-			this.Controls.Add(this.tableLayoutPanelMain);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "AutoFilterTop10Dialog";
-			this.Padding = new Padding(10);
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Top 10 AutoFilter";
-			this.tableLayoutPanelButtons.ResumeLayout(false);
-			this.tableLayoutPanelButtons.PerformLayout();
-			this.tableLayoutPanelMain.ResumeLayout(false);
-			this.tableLayoutPanelMain.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)this.numericUpDownCount).EndInit();
-			this.ResumeLayout(false);
-			this.PerformLayout();
+			LayOutFixedDialog(this.tableLayoutPanelMain, "AutoFilterTop10Dialog", "Top 10 AutoFilter", new EventHandler(this.OK_Click), out this.buttonOK, out this.buttonCancel);
 		}
 	}
 }

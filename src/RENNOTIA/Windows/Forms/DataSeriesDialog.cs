@@ -14,7 +14,6 @@ namespace RENNOTIA.Windows.Forms
 	{
 		private TableLayoutPanel tableLayoutPanelMain;
 		private TableLayoutPanel tableLayoutPanelValues;
-		private TableLayoutPanel tableLayoutPanelButtons;
 		private GroupBox groupBoxSeriesIn;
 		private GroupBox groupBoxType;
 		private GroupBox groupBoxDateUnit;
@@ -130,11 +129,6 @@ namespace RENNOTIA.Windows.Forms
 			Close();
 		}
 
-		private void Cancel_Click(object sender, EventArgs e)
-		{
-			Close();
-		}
-
 		private static int CheckedIndex(RadioButton[] radioButtons)
 		{
 			for (int i = 0; i < radioButtons.Length; i++)
@@ -168,7 +162,6 @@ namespace RENNOTIA.Windows.Forms
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();
 			this.tableLayoutPanelValues = new TableLayoutPanel();
-			this.tableLayoutPanelButtons = new TableLayoutPanel();
 			this.groupBoxSeriesIn = new GroupBox();
 			this.groupBoxType = new GroupBox();
 			this.groupBoxDateUnit = new GroupBox();
@@ -177,11 +170,8 @@ namespace RENNOTIA.Windows.Forms
 			this.textBoxStep = new TextBox();
 			this.labelStop = new Label();
 			this.textBoxStop = new TextBox();
-			this.buttonOK = new Button();
-			this.buttonCancel = new Button();
 			this.tableLayoutPanelMain.SuspendLayout();
 			this.tableLayoutPanelValues.SuspendLayout();
-			this.tableLayoutPanelButtons.SuspendLayout();
 			this.groupBoxSeriesIn.SuspendLayout();
 			this.groupBoxType.SuspendLayout();
 			this.groupBoxDateUnit.SuspendLayout();
@@ -189,8 +179,6 @@ namespace RENNOTIA.Windows.Forms
 			// 
 			// tableLayoutPanelMain
 			// 
-			this.tableLayoutPanelMain.AutoSize = true;
-			this.tableLayoutPanelMain.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			this.tableLayoutPanelMain.ColumnCount = 3;
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
@@ -200,16 +188,11 @@ namespace RENNOTIA.Windows.Forms
 			this.tableLayoutPanelMain.Controls.Add(this.groupBoxDateUnit, 2, 0);
 			this.tableLayoutPanelMain.Controls.Add(this.checkBoxTrend, 0, 1);
 			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelValues, 0, 2);
-			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 3);
-			this.tableLayoutPanelMain.Location = new Point(10, 10);
-			this.tableLayoutPanelMain.Margin = new Padding(0);
-			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
 			this.tableLayoutPanelMain.RowCount = 4;
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelMain.TabIndex = 0;
 			// 
 			// groupBoxSeriesIn
 			// 
@@ -298,63 +281,6 @@ namespace RENNOTIA.Windows.Forms
 			this.textBoxStop.Name = "textBoxStop";
 			this.textBoxStop.Size = new Size(80, 20);
 			this.textBoxStop.TabIndex = 3;
-			// 
-			// tableLayoutPanelButtons
-			// 
-			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
-			this.tableLayoutPanelButtons.AutoSize = true;
-			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.tableLayoutPanelButtons.ColumnCount = 2;
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
-			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 3);
-			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
-			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
-			this.tableLayoutPanelButtons.RowCount = 1;
-			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelButtons.TabIndex = 5;
-			// 
-			// buttonOK
-			// 
-			this.buttonOK.AutoSize = true;
-			this.buttonOK.MinimumSize = new Size(75, 0);
-			this.buttonOK.Name = "buttonOK";
-			this.buttonOK.TabIndex = 0;
-			this.buttonOK.Text = "OK";
-			this.buttonOK.UseVisualStyleBackColor = true;
-			this.buttonOK.Click += new EventHandler(this.OK_Click);
-			// 
-			// buttonCancel
-			// 
-			this.buttonCancel.AutoSize = true;
-			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.MinimumSize = new Size(75, 0);
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.TabIndex = 1;
-			this.buttonCancel.Text = "Cancel";
-			this.buttonCancel.UseVisualStyleBackColor = true;
-			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
-			// 
-			// DataSeriesDialog
-			// 
-			this.AcceptButton = this.buttonOK;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.AutoSize = true;
-			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.CancelButton = this.buttonCancel;
-			this.Controls.Add(this.tableLayoutPanelMain);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "DataSeriesDialog";
-			this.Padding = new Padding(10);
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Series";
 			this.groupBoxSeriesIn.ResumeLayout(false);
 			this.groupBoxSeriesIn.PerformLayout();
 			this.groupBoxType.ResumeLayout(false);
@@ -363,12 +289,7 @@ namespace RENNOTIA.Windows.Forms
 			this.groupBoxDateUnit.PerformLayout();
 			this.tableLayoutPanelValues.ResumeLayout(false);
 			this.tableLayoutPanelValues.PerformLayout();
-			this.tableLayoutPanelButtons.ResumeLayout(false);
-			this.tableLayoutPanelButtons.PerformLayout();
-			this.tableLayoutPanelMain.ResumeLayout(false);
-			this.tableLayoutPanelMain.PerformLayout();
-			this.ResumeLayout(false);
-			this.PerformLayout();
+			LayOutFixedDialog(this.tableLayoutPanelMain, "DataSeriesDialog", "Series", new EventHandler(this.OK_Click), out this.buttonOK, out this.buttonCancel);
 		}
 	}
 }

@@ -99,6 +99,91 @@ namespace RENNOTIA.Windows.Forms
 			return context.GetCommandManager().Execute(command);
 		}
 
+		/// <summary>
+		/// Adds the row of OK and Cancel buttons to the last row of the dialog's main panel, across
+		/// all its columns, after the fields; OK runs okClick and Cancel closes the dialog.
+		/// </summary>
+		internal void AddOKCancelRow(TableLayoutPanel main, EventHandler okClick, out Button buttonOK, out Button buttonCancel)
+		{
+			TableLayoutPanel buttons = new TableLayoutPanel();
+			buttonOK = new Button();
+			buttonCancel = new Button();
+			buttons.SuspendLayout();
+			buttons.Anchor = AnchorStyles.Right;
+			buttons.AutoSize = true;
+			buttons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			buttons.ColumnCount = 2;
+			buttons.ColumnStyles.Add(new ColumnStyle());
+			buttons.ColumnStyles.Add(new ColumnStyle());
+			buttons.Controls.Add(buttonOK, 0, 0);
+			buttons.Controls.Add(buttonCancel, 1, 0);
+			buttons.Margin = new Padding(3, 10, 0, 0);
+			buttons.Name = "tableLayoutPanelButtons";
+			buttons.RowCount = 1;
+			buttons.RowStyles.Add(new RowStyle());
+			buttons.TabIndex = main.Controls.Count;
+			main.Controls.Add(buttons, 0, main.RowCount - 1);
+			main.SetColumnSpan(buttons, main.ColumnCount);
+			buttonOK.AutoSize = true;
+			buttonOK.MinimumSize = new Size(75, 0);
+			buttonOK.Name = "buttonOK";
+			buttonOK.TabIndex = 0;
+			buttonOK.Text = "OK";
+			buttonOK.UseVisualStyleBackColor = true;
+			buttonOK.Click += okClick;
+			buttonCancel.AutoSize = true;
+			buttonCancel.DialogResult = DialogResult.Cancel;
+			buttonCancel.MinimumSize = new Size(75, 0);
+			buttonCancel.Name = "buttonCancel";
+			buttonCancel.TabIndex = 1;
+			buttonCancel.Text = "Cancel";
+			buttonCancel.UseVisualStyleBackColor = true;
+			buttonCancel.Click += new EventHandler(this.Cancel_Click);
+			buttons.ResumeLayout(false);
+			buttons.PerformLayout();
+		}
+
+		/// <summary>
+		/// Ends the layout of a small fixed dialog: adds the OK and Cancel row to the main panel
+		/// (AddOKCancelRow), fits the form to the panel, 10 pixels in, and resumes the layout of
+		/// the panel and the form, which the caller suspended.
+		/// </summary>
+		internal void LayOutFixedDialog(TableLayoutPanel main, string name, string text, EventHandler okClick, out Button buttonOK, out Button buttonCancel)
+		{
+			AddOKCancelRow(main, okClick, out buttonOK, out buttonCancel);
+			main.AutoSize = true;
+			main.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			main.Location = new Point(10, 10);
+			main.Margin = new Padding(0);
+			main.Name = "tableLayoutPanelMain";
+			main.TabIndex = 0;
+			this.AcceptButton = buttonOK;
+			this.AutoScaleDimensions = new SizeF(6F, 13F);
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.AutoSize = true;
+			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.CancelButton = buttonCancel;
+			this.Controls.Add(main);
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = name;
+			this.Padding = new Padding(10);
+			this.ShowIcon = false;
+			this.ShowInTaskbar = false;
+			this.StartPosition = FormStartPosition.CenterParent;
+			this.Text = text;
+			main.ResumeLayout(false);
+			main.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+
+		private void Cancel_Click(object sender, EventArgs e)
+		{
+			Close();
+		}
+
 		internal virtual Size SettingDefaultSize
 		{
 			get { return Size; }

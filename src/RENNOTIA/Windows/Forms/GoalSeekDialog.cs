@@ -15,7 +15,6 @@ namespace RENNOTIA.Windows.Forms
 	class GoalSeekDialog : DialogFormBase, RangeCommands.GoalSeekCommand.IGoalSeekTarget
 	{
 		private TableLayoutPanel tableLayoutPanelMain;
-		private TableLayoutPanel tableLayoutPanelButtons;
 		private Label labelSetCell;
 		private TextBox textBoxSetCell;
 		private Label labelToValue;
@@ -123,15 +122,9 @@ namespace RENNOTIA.Windows.Forms
 			Close();
 		}
 
-		private void Cancel_Click(object sender, EventArgs e)
-		{
-			Close();
-		}
-
 		private void InitializeComponent()
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();
-			this.tableLayoutPanelButtons = new TableLayoutPanel();
 			this.labelSetCell = new Label();
 			this.textBoxSetCell = new TextBox();
 			this.labelToValue = new Label();
@@ -139,16 +132,11 @@ namespace RENNOTIA.Windows.Forms
 			this.labelChangingCell = new Label();
 			this.textBoxChangingCell = new TextBox();
 			this.labelStatus = new Label();
-			this.buttonOK = new Button();
-			this.buttonCancel = new Button();
 			this.tableLayoutPanelMain.SuspendLayout();
-			this.tableLayoutPanelButtons.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// tableLayoutPanelMain
 			// 
-			this.tableLayoutPanelMain.AutoSize = true;
-			this.tableLayoutPanelMain.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			this.tableLayoutPanelMain.ColumnCount = 2;
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
@@ -159,17 +147,12 @@ namespace RENNOTIA.Windows.Forms
 			this.tableLayoutPanelMain.Controls.Add(this.labelChangingCell, 0, 2);
 			this.tableLayoutPanelMain.Controls.Add(this.textBoxChangingCell, 1, 2);
 			this.tableLayoutPanelMain.Controls.Add(this.labelStatus, 0, 3);
-			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 4);
-			this.tableLayoutPanelMain.Location = new Point(10, 10);
-			this.tableLayoutPanelMain.Margin = new Padding(0);
-			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
 			this.tableLayoutPanelMain.RowCount = 5;
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelMain.TabIndex = 0;
 			// 
 			// labelSetCell
 			// 
@@ -220,69 +203,7 @@ namespace RENNOTIA.Windows.Forms
 			this.labelStatus.MaximumSize = new Size(240, 0);
 			this.labelStatus.Name = "labelStatus";
 			this.labelStatus.TabIndex = 6;
-			// 
-			// tableLayoutPanelButtons
-			// 
-			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
-			this.tableLayoutPanelButtons.AutoSize = true;
-			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.tableLayoutPanelButtons.ColumnCount = 2;
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
-			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 2);
-			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
-			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
-			this.tableLayoutPanelButtons.RowCount = 1;
-			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelButtons.TabIndex = 7;
-			// 
-			// buttonOK
-			// 
-			this.buttonOK.AutoSize = true;
-			this.buttonOK.MinimumSize = new Size(75, 0);
-			this.buttonOK.Name = "buttonOK";
-			this.buttonOK.TabIndex = 0;
-			this.buttonOK.Text = "OK";
-			this.buttonOK.UseVisualStyleBackColor = true;
-			this.buttonOK.Click += new EventHandler(this.OK_Click);
-			// 
-			// buttonCancel
-			// 
-			this.buttonCancel.AutoSize = true;
-			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.MinimumSize = new Size(75, 0);
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.TabIndex = 1;
-			this.buttonCancel.Text = "Cancel";
-			this.buttonCancel.UseVisualStyleBackColor = true;
-			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
-			// 
-			// GoalSeekDialog
-			// 
-			this.AcceptButton = this.buttonOK;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.AutoSize = true;
-			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.CancelButton = this.buttonCancel;
-			this.Controls.Add(this.tableLayoutPanelMain);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "GoalSeekDialog";
-			this.Padding = new Padding(10);
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Goal Seek";
-			this.tableLayoutPanelButtons.ResumeLayout(false);
-			this.tableLayoutPanelButtons.PerformLayout();
-			this.tableLayoutPanelMain.ResumeLayout(false);
-			this.tableLayoutPanelMain.PerformLayout();
-			this.ResumeLayout(false);
-			this.PerformLayout();
+			LayOutFixedDialog(this.tableLayoutPanelMain, "GoalSeekDialog", "Goal Seek", new EventHandler(this.OK_Click), out this.buttonOK, out this.buttonCancel);
 		}
 	}
 }

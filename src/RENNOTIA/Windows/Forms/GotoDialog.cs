@@ -15,7 +15,6 @@ namespace RENNOTIA.Windows.Forms
 	class GotoDialog : DialogFormBase
 	{
 		private TableLayoutPanel tableLayoutPanelMain;
-		private TableLayoutPanel tableLayoutPanelButtons;
 		private Label labelGoTo;
 		private ListBox listBoxAddresses;
 		private Label labelReference;
@@ -83,23 +82,14 @@ namespace RENNOTIA.Windows.Forms
 			Close();
 		}
 
-		private void Cancel_Click(object sender, EventArgs e)
-		{
-			Close();
-		}
-
 		private void InitializeComponent()
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();
-			this.tableLayoutPanelButtons = new TableLayoutPanel();
 			this.labelGoTo = new Label();
 			this.listBoxAddresses = new ListBox();
 			this.labelReference = new Label();
 			this.textBoxReference = new TextBox();
-			this.buttonOK = new Button();
-			this.buttonCancel = new Button();
 			this.tableLayoutPanelMain.SuspendLayout();
-			this.tableLayoutPanelButtons.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// tableLayoutPanelMain
@@ -110,7 +100,6 @@ namespace RENNOTIA.Windows.Forms
 			this.tableLayoutPanelMain.Controls.Add(this.listBoxAddresses, 0, 1);
 			this.tableLayoutPanelMain.Controls.Add(this.labelReference, 0, 2);
 			this.tableLayoutPanelMain.Controls.Add(this.textBoxReference, 0, 3);
-			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 4);
 			this.tableLayoutPanelMain.Dock = DockStyle.Fill;
 			this.tableLayoutPanelMain.Margin = new Padding(0);
 			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
@@ -150,44 +139,7 @@ namespace RENNOTIA.Windows.Forms
 			this.textBoxReference.Dock = DockStyle.Fill;
 			this.textBoxReference.Name = "textBoxReference";
 			this.textBoxReference.TabIndex = 3;
-			// 
-			// tableLayoutPanelButtons
-			// 
-			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
-			this.tableLayoutPanelButtons.AutoSize = true;
-			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.tableLayoutPanelButtons.ColumnCount = 2;
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
-			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 1);
-			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
-			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
-			this.tableLayoutPanelButtons.RowCount = 1;
-			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelButtons.TabIndex = 4;
-			// 
-			// buttonOK
-			// 
-			this.buttonOK.AutoSize = true;
-			this.buttonOK.MinimumSize = new Size(75, 0);
-			this.buttonOK.Name = "buttonOK";
-			this.buttonOK.TabIndex = 0;
-			this.buttonOK.Text = "OK";
-			this.buttonOK.UseVisualStyleBackColor = true;
-			this.buttonOK.Click += new EventHandler(this.OK_Click);
-			// 
-			// buttonCancel
-			// 
-			this.buttonCancel.AutoSize = true;
-			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.MinimumSize = new Size(75, 0);
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.TabIndex = 1;
-			this.buttonCancel.Text = "Cancel";
-			this.buttonCancel.UseVisualStyleBackColor = true;
-			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
+			AddOKCancelRow(this.tableLayoutPanelMain, new EventHandler(this.OK_Click), out this.buttonOK, out this.buttonCancel);
 			// 
 			// GotoDialog
 			// 
@@ -205,8 +157,6 @@ namespace RENNOTIA.Windows.Forms
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.Text = "Go To";
-			this.tableLayoutPanelButtons.ResumeLayout(false);
-			this.tableLayoutPanelButtons.PerformLayout();
 			this.tableLayoutPanelMain.ResumeLayout(false);
 			this.tableLayoutPanelMain.PerformLayout();
 			this.ResumeLayout(false);

@@ -13,7 +13,6 @@ namespace RENNOTIA.Windows.Forms
 	class PasteSpecialDialog : DialogFormBase
 	{
 		private TableLayoutPanel tableLayoutPanelMain;
-		private TableLayoutPanel tableLayoutPanelButtons;
 		private GroupBox groupBoxPaste;
 		private GroupBox groupBoxOperation;
 		private RadioButton[] radioButtonsPaste;
@@ -105,11 +104,6 @@ namespace RENNOTIA.Windows.Forms
 			Close();
 		}
 
-		private void Cancel_Click(object sender, EventArgs e)
-		{
-			Close();
-		}
-
 		private static int CheckedIndex(RadioButton[] radioButtons)
 		{
 			for (int i = 0; i < radioButtons.Length; i++)
@@ -142,23 +136,17 @@ namespace RENNOTIA.Windows.Forms
 		private void InitializeComponent()
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();
-			this.tableLayoutPanelButtons = new TableLayoutPanel();
 			this.groupBoxPaste = new GroupBox();
 			this.groupBoxOperation = new GroupBox();
 			this.checkBoxSkipBlanks = new CheckBox();
 			this.checkBoxTranspose = new CheckBox();
-			this.buttonOK = new Button();
-			this.buttonCancel = new Button();
 			this.tableLayoutPanelMain.SuspendLayout();
-			this.tableLayoutPanelButtons.SuspendLayout();
 			this.groupBoxPaste.SuspendLayout();
 			this.groupBoxOperation.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// tableLayoutPanelMain
 			// 
-			this.tableLayoutPanelMain.AutoSize = true;
-			this.tableLayoutPanelMain.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			this.tableLayoutPanelMain.ColumnCount = 2;
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
 			this.tableLayoutPanelMain.ColumnStyles.Add(new ColumnStyle());
@@ -166,15 +154,10 @@ namespace RENNOTIA.Windows.Forms
 			this.tableLayoutPanelMain.Controls.Add(this.groupBoxOperation, 1, 0);
 			this.tableLayoutPanelMain.Controls.Add(this.checkBoxSkipBlanks, 0, 1);
 			this.tableLayoutPanelMain.Controls.Add(this.checkBoxTranspose, 1, 1);
-			this.tableLayoutPanelMain.Controls.Add(this.tableLayoutPanelButtons, 0, 2);
-			this.tableLayoutPanelMain.Location = new Point(10, 10);
-			this.tableLayoutPanelMain.Margin = new Padding(0);
-			this.tableLayoutPanelMain.Name = "tableLayoutPanelMain";
 			this.tableLayoutPanelMain.RowCount = 3;
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
 			this.tableLayoutPanelMain.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelMain.TabIndex = 0;
 			// 
 			// groupBoxPaste
 			// 
@@ -208,73 +191,11 @@ namespace RENNOTIA.Windows.Forms
 			this.checkBoxTranspose.TabIndex = 3;
 			this.checkBoxTranspose.Text = "Transpos&e";
 			this.checkBoxTranspose.UseVisualStyleBackColor = true;
-			// 
-			// tableLayoutPanelButtons
-			// 
-			this.tableLayoutPanelButtons.Anchor = AnchorStyles.Right;
-			this.tableLayoutPanelButtons.AutoSize = true;
-			this.tableLayoutPanelButtons.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.tableLayoutPanelButtons.ColumnCount = 2;
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.ColumnStyles.Add(new ColumnStyle());
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonOK, 0, 0);
-			this.tableLayoutPanelButtons.Controls.Add(this.buttonCancel, 1, 0);
-			this.tableLayoutPanelMain.SetColumnSpan(this.tableLayoutPanelButtons, 2);
-			this.tableLayoutPanelButtons.Margin = new Padding(3, 10, 0, 0);
-			this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
-			this.tableLayoutPanelButtons.RowCount = 1;
-			this.tableLayoutPanelButtons.RowStyles.Add(new RowStyle());
-			this.tableLayoutPanelButtons.TabIndex = 4;
-			// 
-			// buttonOK
-			// 
-			this.buttonOK.AutoSize = true;
-			this.buttonOK.MinimumSize = new Size(75, 0);
-			this.buttonOK.Name = "buttonOK";
-			this.buttonOK.TabIndex = 0;
-			this.buttonOK.Text = "OK";
-			this.buttonOK.UseVisualStyleBackColor = true;
-			this.buttonOK.Click += new EventHandler(this.OK_Click);
-			// 
-			// buttonCancel
-			// 
-			this.buttonCancel.AutoSize = true;
-			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.MinimumSize = new Size(75, 0);
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.TabIndex = 1;
-			this.buttonCancel.Text = "Cancel";
-			this.buttonCancel.UseVisualStyleBackColor = true;
-			this.buttonCancel.Click += new EventHandler(this.Cancel_Click);
-			// 
-			// PasteSpecialDialog
-			// 
-			this.AcceptButton = this.buttonOK;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.AutoSize = true;
-			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.CancelButton = this.buttonCancel;
-			this.Controls.Add(this.tableLayoutPanelMain);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "PasteSpecialDialog";
-			this.Padding = new Padding(10);
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Paste Special";
 			this.groupBoxPaste.ResumeLayout(false);
 			this.groupBoxPaste.PerformLayout();
 			this.groupBoxOperation.ResumeLayout(false);
 			this.groupBoxOperation.PerformLayout();
-			this.tableLayoutPanelButtons.ResumeLayout(false);
-			this.tableLayoutPanelButtons.PerformLayout();
-			this.tableLayoutPanelMain.ResumeLayout(false);
-			this.tableLayoutPanelMain.PerformLayout();
-			this.ResumeLayout(false);
-			this.PerformLayout();
+			LayOutFixedDialog(this.tableLayoutPanelMain, "PasteSpecialDialog", "Paste Special", new EventHandler(this.OK_Click), out this.buttonOK, out this.buttonCancel);
 		}
 	}
 }
