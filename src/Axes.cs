@@ -355,11 +355,18 @@ internal class Axes
 		}
 
 		/// <summary>
-		/// A chart group of the new type needs its axis group.
+		/// A chart group of the new type needs its axis group. On the secondary group the category
+		/// axis is hidden and crossed at its maximum, so the value axis stands on the far side.
 		/// </summary>
 		internal void ApplyChartType(ChartType chartType, int index)
 		{
 			EnsureAxisGroup(index);
+			if (index > 0)
+			{
+				AxisAdapter categoryAxis = groups[index].GetAxis(AxisType.Category);
+				categoryAxis.SetVisible(false);
+				categoryAxis.GetScale().SetCrosses(AxisCrosses.Maximum);
+			}
 		}
 
 		/// <summary>

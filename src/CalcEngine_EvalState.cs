@@ -920,7 +920,7 @@ internal sealed partial class CalcEngine : CalcBase
 				if (exponent < 325.0)
 				{
 					int power = RoundToInt(exponent);
-					MathHelper.ScaleByPowerOfTen(ref value, power);
+					MathHelper.Round(ref value, power, MathHelper.RoundMode.Nearest);
 				}
 				else
 				{

@@ -1019,6 +1019,17 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			return result;
 		}
 
+		/// <summary>
+		/// The workbook set's default font (name, size and theme font), which a new workbook's
+		/// Normal style uses.
+		/// </summary>
+		internal CellFormat CreateDefaultFont()
+		{
+			CellFormat font = Take();
+			font.SetDefaults();
+			return Swap(font);
+		}
+
 		internal CellFormat CreateFont(int size, FontFlags dwFlag, string name)
 		{
 			CellFormat font = Take();

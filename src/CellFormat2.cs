@@ -1480,10 +1480,15 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			this.Restore(retained);
 	}
 
+	/// <summary>
+	/// Puts the format under the style: it keeps only the apply flags the style also has and takes
+	/// the style's other groups.
+	/// </summary>
 	internal void SetParent(CellFormat2 style)
 	{
 		this.parent = style;
 		this.flags = this.MergeFlagsWith(style);
+		this.MergeFrom(false);
 	}
 
 	internal ItemEta GetKey()

@@ -614,7 +614,7 @@ internal abstract class CellHitInfo :
         case Track.Open:
           if (IsReady())
           {
-            // Excludes this viewport from the clip while the pane and its fillers paint, and
+            // Limits the clip to this viewport while the pane and its fillers paint, and
             // ClearRects drops it afterwards so later panes start clean.
             context.RemoveRect(GetViewport());
             GetPaneState().PaintItem(context);

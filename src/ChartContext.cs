@@ -1103,7 +1103,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         if (firstStyle != null)
         {
             lines = firstStyle.GetShapeFormat().get_LineHidden();
-            markers = firstStyle.GetMarker().GetStyle() != MarkerStyle.None;
+            markers = firstStyle.GetMarker().IsVisible();
             exploded = firstStyle.GetExplosion().HasExplosion();
             bubble3D = firstStyle.GetFlags3().GetBubble3D();
         }
@@ -1122,7 +1122,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         bool smooth = style.GetFlags3().GetSmooth();
         bool exploded = GetSeriesCollection().GetFirstSeries().GetSeriesData().GetExplosion().HasExplosion();
         bool lines = style.GetShapeFormat().get_LineHidden();
-        bool markers = style.GetMarker().GetStyle() != MarkerStyle.None;
+        bool markers = style.GetMarker().IsVisible();
         bool bubble3D = style.GetFlags3().GetBubble3D();
         return ResolveChartTypeFromFlags(GetChartTypeKind(), barShape, lines, markers, exploded, bubble3D, smooth);
     }
@@ -2575,7 +2575,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         {
             seriesStyle.GetBarShape().WriteShape(A_0);
         }
-        if ((flags & SeriesFlags.Marker) != 0 && seriesStyle.GetMarker().GetStyle() != MarkerStyle.None)
+        if ((flags & SeriesFlags.Marker) != 0 && seriesStyle.GetMarker().IsVisible())
         {
             A_0.WriteBoolValueElementNs("c", "marker", true);
         }

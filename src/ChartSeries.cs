@@ -379,7 +379,7 @@ internal class ChartSeries : UIElement.ElementBase.ChartElementBase, IEnumSource
                     if (kind == Month2.April)
                     {
                         SeriesStyle.MarkerSettings markerFormat = seriesFormat.GetMarker();
-                        MarkerStyle markerStyle = markerFormat.GetStyle();
+                        MarkerStyle markerStyle = markerFormat.GetRawStyle();
                         if (markerStyle != default(MarkerStyle))
                         {
                             int middleX = (this.symbolBounds.GetX() + this.symbolBounds.GetRight()) / 2;

@@ -41,6 +41,37 @@ internal sealed class ColorContext : ITheme
     private readonly List<FillFormat2> backgroundFillStyles = new List<FillFormat2>();
 
     /// <summary>
+    /// The theme of a workbook that has no theme part: the standard colour and font schemes, with
+    /// plain fills and lines of three widths in the format scheme.
+    /// </summary>
+    private static readonly string DefaultThemeXml =
+        "<a:theme xmlns:a=\"" + NameScope.DrawingMainNamespace + "\" name=\"Office Theme\"><a:themeElements>" +
+        "<a:clrScheme name=\"Office\"><a:dk1><a:sysClr val=\"windowText\" lastClr=\"000000\"/></a:dk1>" +
+        "<a:lt1><a:sysClr val=\"window\" lastClr=\"FFFFFF\"/></a:lt1><a:dk2><a:srgbClr val=\"1F497D\"/></a:dk2>" +
+        "<a:lt2><a:srgbClr val=\"EEECE1\"/></a:lt2><a:accent1><a:srgbClr val=\"4F81BD\"/></a:accent1>" +
+        "<a:accent2><a:srgbClr val=\"C0504D\"/></a:accent2><a:accent3><a:srgbClr val=\"9BBB59\"/></a:accent3>" +
+        "<a:accent4><a:srgbClr val=\"8064A2\"/></a:accent4><a:accent5><a:srgbClr val=\"4BACC6\"/></a:accent5>" +
+        "<a:accent6><a:srgbClr val=\"F79646\"/></a:accent6><a:hlink><a:srgbClr val=\"0000FF\"/></a:hlink>" +
+        "<a:folHlink><a:srgbClr val=\"800080\"/></a:folHlink></a:clrScheme>" +
+        "<a:fontScheme name=\"Office\"><a:majorFont><a:latin typeface=\"Cambria\"/><a:ea typeface=\"\"/><a:cs typeface=\"\"/></a:majorFont>" +
+        "<a:minorFont><a:latin typeface=\"Calibri\"/><a:ea typeface=\"\"/><a:cs typeface=\"\"/></a:minorFont></a:fontScheme>" +
+        "<a:fmtScheme name=\"Office\"><a:fillStyleLst><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill>" +
+        "<a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill></a:fillStyleLst>" +
+        "<a:lnStyleLst><a:ln w=\"9525\"><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill></a:ln>" +
+        "<a:ln w=\"25400\"><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill></a:ln>" +
+        "<a:ln w=\"38100\"><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill></a:ln></a:lnStyleLst>" +
+        "<a:bgFillStyleLst><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill><a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill>" +
+        "<a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill></a:bgFillStyleLst></a:fmtScheme></a:themeElements></a:theme>";
+
+    internal static ColorContext CreateDefault(Workbook2 workbook)
+    {
+        using (ElementReader reader = NameScope.CreatePartReader(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(DefaultThemeXml)), workbook))
+        {
+            return ReadTheme(reader);
+        }
+    }
+
+    /// <summary>
     /// Reads the theme part the reader is at.
     /// </summary>
     internal static ColorContext ReadTheme(ElementReader reader)

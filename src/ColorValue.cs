@@ -275,13 +275,18 @@ internal sealed class ColorValue
 		}
 
 		/// <summary>
-		/// Makes the base colour an explicit RGB or system colour; the transforms are kept.
+		/// Makes the colour an explicit RGB or system colour; of the transforms only the alpha
+		/// (transparency) is kept, so a style's shade or tint does not alter the colour given.
 		/// </summary>
 		internal void SetRgb(SpreadsheetGear.Color color)
 		{
 			source = ColorSourceType.Rgb;
 			rgb = color;
 			scheme = default(ColorSchemeIndex);
+			if (transforms != null)
+			{
+				transforms.RemoveAll(t => t.Kind != ColorTransform.ColorTransformKind.Alpha);
+			}
 		}
 	}
 

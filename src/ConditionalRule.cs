@@ -471,6 +471,12 @@ internal sealed class ConditionalRule : IHyperlink
                 RemoveInRange(cells.Top(), cells.FirstColumn(), cells.Bottom(), cells.LastColumn());
                 ConditionalRule rule = new ConditionalRule(this, cells, textToDisplay, true, screenTip, subAddress, address, null);
                 rules.Add(rule);
+                // The text to display is written, as text, into the first cell of the area.
+                if (textToDisplay != null)
+                {
+                    worksheet.SetTextValue(cells.Top(), cells.FirstColumn(), textToDisplay);
+                    new Worksheet2.CellArea(worksheet, cells).CommitChange(CalcRequest.Values);
+                }
                 if (first == null)
                 {
                     first = rule;

@@ -710,10 +710,11 @@ internal partial class DrawingTypes
 					{
 						continue;
 					}
-					int x1 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Column1));
-					int y1 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Row1));
-					int x2 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Column2));
-					int y2 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Row2));
+					// ViewMetrics' GetRowPosition measures along the columns, GetColumnPosition along the rows.
+					int x1 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Column1));
+					int y1 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Row1));
+					int x2 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Column2));
+					int y2 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Row2));
 					IntRectangle shapeBounds = new IntRectangle(x1, y1, x2 - x1, y2 - y1);
 					IntRectangle anchorBounds = shapeBounds;
 					ShapeNote note = shape.Note;
@@ -721,10 +722,10 @@ internal partial class DrawingTypes
 					{
 						int row = note.GetColumn();
 						int column = note.GetRow();
-						int cellX = (int)Math.Round(metrics.GetColumnPosition(worksheet, column));
-						int cellY = (int)Math.Round(metrics.GetRowPosition(worksheet, row));
-						int cellRight = (int)Math.Round(metrics.GetColumnPosition(worksheet, column + 1));
-						int cellBottom = (int)Math.Round(metrics.GetRowPosition(worksheet, row + 1));
+						int cellX = (int)Math.Round(metrics.GetRowPosition(worksheet, column));
+						int cellY = (int)Math.Round(metrics.GetColumnPosition(worksheet, row));
+						int cellRight = (int)Math.Round(metrics.GetRowPosition(worksheet, column + 1));
+						int cellBottom = (int)Math.Round(metrics.GetColumnPosition(worksheet, row + 1));
 						anchorBounds = new IntRectangle(cellX, cellY, cellRight - cellX, cellBottom - cellY);
 					}
 					layout.PlaceShape(metrics, shape, shapeBounds, anchorBounds);

@@ -224,7 +224,7 @@ internal partial class DrawingTypes
 			imageParts[entry] = fileName;
 		}
 		string relationshipId = writer.NextRelationshipId();
-		writer.AddRelationship(new Uri("../media/" + fileName, UriKind.Relative), NameScope.ImageRelationshipType, relationshipId);
+		writer.AddRelationship(new Uri("/" + NameScope.WorkbookFolder + "media/" + fileName, UriKind.Relative), NameScope.ImageRelationshipType, relationshipId);
 		return relationshipId;
 	}
 }

@@ -148,6 +148,18 @@ internal partial class FormulaNodes
 		{
 		}
 
+		/// <summary>
+		/// SUM is no fixed-argument function, so a rewritten operand gets a node of this class
+		/// again rather than the unary path's token.
+		/// </summary>
+		internal override FormulaNode CloneWith(NodeVisitor visitor)
+		{
+			FormulaNode operand = this.operand.CloneWith(visitor);
+			if (object.ReferenceEquals(operand, this.operand))
+				return this;
+			return visitor.Intern(new SingleSumFunction(this.GetNodeType(), operand));
+		}
+
 		internal override int FunctionId()
 		{
 			return 4;

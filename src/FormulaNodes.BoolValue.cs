@@ -28,6 +28,11 @@ internal partial class FormulaNodes
 			result.method_13(this.value);
 		}
 
+		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
+		{
+			result.method_13(this.value);
+		}
+
 		internal override bool ReadBool(ref CalcEngine.EvalState state)
 		{
 			return this.value;

@@ -206,11 +206,12 @@ internal partial class FormulaNodes
 					}
 					text = text.Substring(separator + 1);
 				}
-				if (text.Length == 0)
+				CharBuffer nameText = new CharBuffer(text);
+				// The same rule as IName.Name: a name, not a cell reference or other text.
+				if (!new FormulaCursor(this.GetRegistry().method_79(), nameText).IsUnquotedName(this.GetRegistry()))
 				{
 					throw new ArgumentException("Illegal defined name.");
 				}
-				CharBuffer nameText = new CharBuffer(text);
 				FormulaNodes.CellReference3 name = this.Lookup(nameText, scope, false);
 				if (name == null)
 				{

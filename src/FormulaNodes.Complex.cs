@@ -108,13 +108,16 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
-		/// Appends the value as text: the real part, then the signed imaginary part and its unit
+		/// Sets the buffer to the value as text: the real part, then the signed imaginary part and its unit
 		/// ("i" unless an operand used "j"); a zero part is left out, and 1 and -1 are written as
 		/// the bare unit. Operands that used both units give #VALUE!, a part that is not finite
 		/// gives #NUM!.
 		/// </summary>
 		internal void Format(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
+			// The buffer is set to the text, not appended to: callers pass the buffer of an
+			// EvaluateText, which holds the text of an earlier value.
+			buffer.SetLength(0);
 			if (this.flags == (UnitFlags.I | UnitFlags.J))
 			{
 				state.set_Error(ValueError.Value);

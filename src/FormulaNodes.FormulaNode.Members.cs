@@ -63,7 +63,8 @@ internal partial class FormulaNodes
 
 		/// <summary>
 		/// Evaluates the node and gives the kind of its value, with the error when it is one (see
-		/// ResultWriter.ResolveKind).
+		/// ResultWriter.ResolveKind). An error raised by the node is its value: it is taken from
+		/// the state and cleared there, so it does not stay behind for the next evaluation.
 		/// </summary>
 		internal ArgumentKind ResolveKind(ref CalcEngine.EvalState state, out SpreadsheetGear.ValueError error, bool flag)
 		{
@@ -71,6 +72,7 @@ internal partial class FormulaNodes
 			ResultWriter value = state.CurrentNode2();
 			Emit(ref state, value);
 			ArgumentKind kind = value.ResolveKind(ref state, out error, flag);
+			state.ClearError();
 			state.PopLevel();
 			return kind;
 		}

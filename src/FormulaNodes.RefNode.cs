@@ -8,7 +8,7 @@ internal partial class FormulaNodes
 	/// column seed when the node is evaluated; an absolute one is used as it stands. The corners
 	/// are put in order once the offsets are applied.
 	/// </summary>
-	internal class RefNode : FormulaNode
+	internal class RefNode : FormulaSelector
 	{
 		private const int LastRowIndex = 1048575;
 
@@ -40,7 +40,7 @@ internal partial class FormulaNodes
 		}
 
 		internal RefNode(ArgumentTypes.FunctionKind kind, FunctionFlags flags, int firstRow, bool firstRowRelative, int firstColumn, bool firstColumnRelative, int lastRow, bool lastRowRelative, int lastColumn, bool lastColumnRelative)
-			: base(kind, flags, 0)
+			: base(kind, flags)
 		{
 			this.firstRow = firstRow;
 			this.lastRow = lastRow;
@@ -213,6 +213,15 @@ internal partial class FormulaNodes
 			int left = ColumnIndex(ref state, this.firstColumn, this.isFirstColumnRelative);
 			int right = ColumnIndex(ref state, this.lastColumn, this.isLastColumnRelative);
 			return new CellRange(Math.Min(top, bottom), Math.Min(left, right), Math.Max(top, bottom), Math.Max(left, right));
+		}
+
+		internal override void GetArea(int row, int column, out CellRange range)
+		{
+			int top = this.isFirstRowRelative ? (this.firstRow + row) & LastRowIndex : this.firstRow;
+			int bottom = this.isLastRowRelative ? (this.lastRow + row) & LastRowIndex : this.lastRow;
+			int left = this.isFirstColumnRelative ? (this.firstColumn + column) & LastColumnIndex : this.firstColumn;
+			int right = this.isLastColumnRelative ? (this.lastColumn + column) & LastColumnIndex : this.lastColumn;
+			range = new CellRange(Math.Min(top, bottom), Math.Min(left, right), Math.Max(top, bottom), Math.Max(left, right));
 		}
 
 		/// <summary>

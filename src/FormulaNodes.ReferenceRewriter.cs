@@ -446,6 +446,9 @@ internal partial class FormulaNodes
 				int count = Math.Max(1, Math.Min(this.RowCount, last - row + 1));
 				if (!object.ReferenceEquals(rewritten, formula))
 				{
+					// A command recording its changes keeps the formula as it read, at the place
+					// it stood before the change, for its undo to put back.
+					context.NotifyCellChanged(this.formulaSheet, this.formulaRow, this.formulaColumn, count, formula);
 					this.Replace(context, store, row, count, rewritten);
 				}
 				row += count;

@@ -190,7 +190,7 @@ internal partial class FormulaNodes
 			for (int row = 0; row < cells.Rows(); row++)
 			{
 				for (int column = 0; column <= variables; column++)
-					cells.GetCell(row, column).method_42(ref state, ValueError.NA);
+					cells.GetCell(row, column).method_1(ValueError.NA);
 			}
 			for (int column = 0; column <= variables; column++)
 			{

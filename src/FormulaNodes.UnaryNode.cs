@@ -30,6 +30,11 @@ internal partial class FormulaNodes
 			this.operand = child;
 		}
 
+		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
+		{
+			this.operand.BindTo(ref state, result);
+		}
+
 		internal override void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter result)
 		{
 			this.operand.Emit(ref state, result);

@@ -430,12 +430,12 @@ internal class GraphicsContext : RenderContext
 	}
 
 	/// <summary>
-	/// Keeps drawing out of the bounds until ClearRects.
+	/// Limits drawing to the bounds until ClearRects (the shapes to their container's area, a
+	/// selection to the cells).
 	/// </summary>
 	internal override void RemoveRect(IntRectangle bounds)
 	{
-		clips.Push(graphics.Clip);
-		graphics.ExcludeClip(ShapeGeometry.ToRectangle(bounds));
+		PushClip(bounds);
 	}
 
 	/// <summary>

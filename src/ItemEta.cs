@@ -217,7 +217,7 @@ internal sealed class ItemEta : PooledItem<ItemEta, ItemEta.ItemEtaRecord>, IKey
         if (format == null)
         {
             format = workbook.GetDrawingsState().Take();
-            format.InitializeParts(workbook.GetChartsCollection(), workbook.GetFontCollectionState().GetGeneralEntry(), workbook.GetFontsState().CreateCleared(), workbook.method_72().CreateDefault());
+            format.InitializeParts(workbook.GetStyleCollection().CreateDefaultFont(), workbook.GetFontCollectionState().GetGeneralEntry(), workbook.GetFontsState().CreateCleared(), workbook.method_72().CreateDefault());
         }
         this.format = format;
         format.SetKey(this);

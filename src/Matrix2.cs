@@ -329,7 +329,7 @@ partial class Matrix2 {
 	/// </summary>
 	internal void MultiplyByMatrix(Matrix2 left, Matrix2 right) {
 		bool transposedInPlace = false;
-		if (left.Rows != 1) {
+		if (left.Rows != 1 || left.Columns != 1) {
 			if (left.Columns == left.Rows) {
 				left.TransposeInPlace();
 				transposedInPlace = true;

@@ -475,6 +475,17 @@ internal class NameScope : IDisposable
         }, name);
     }
 
+    /// <summary>
+    /// A reader over one XML part held in memory, with no package (the default theme).
+    /// </summary>
+    internal static ElementReader CreatePartReader(System.IO.Stream stream, Workbook2 workbook)
+    {
+        return new ElementReader(new NameScope(null, workbook.owningSet, null, null)
+        {
+            parentWorkbook = workbook
+        }, null, stream);
+    }
+
     internal bool TryParseDouble(string text, out double value)
     {
         return XmlReaderWrapper.TryParseDouble(text, out value);

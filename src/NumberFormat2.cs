@@ -772,7 +772,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal void SaveEntries(ElementWriter2 writer)
         {
-            writer.WriteStartElement("");
+            writer.WriteStartElement("numFmts");
             int next = 164;
             int saved = 0;
             LoadBuiltins();

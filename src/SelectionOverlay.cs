@@ -10,8 +10,8 @@ internal class SelectionOverlay : UIElement.ElementBase
 
 	private SheetContext sheetContext;
 
-	private TabBarElement.TabBarElementList fillElements;
-	private BoundedElement.LineRenderer lineRenderer;
+	private TabBarElement.TabBarElementList fillElements = new TabBarElement.TabBarElementList();
+	private BoundedElement.LineRenderer lineRenderer = new BoundedElement.LineRenderer();
 
 	private IntRectangle rowBand;
 	private IntRectangle columnBand;
@@ -28,8 +28,6 @@ internal class SelectionOverlay : UIElement.ElementBase
 	internal SelectionOverlay(SheetContext context)
 	{
 		sheetContext = context;
-		fillElements = new TabBarElement.TabBarElementList();
-		lineRenderer = new BoundedElement.LineRenderer();
 	}
 
 	#endregion

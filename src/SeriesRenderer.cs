@@ -861,9 +861,9 @@ internal abstract class SeriesRenderer
                 {
                   markerFormat = defaultMarker;
                 }
-                int markerSize = markerFormat.GetSize();
+                int markerSize = markerFormat.GetRawSize();
                 size = metrics.ToIndent(markerSize);
-                marker = markerFormat.GetStyle();
+                marker = markerFormat.GetRawStyle();
                 // A point outside either axis range keeps its place in the line but gets no marker
                 // and no label.
                 visible = (xAxis.IsTickVisible(xValue, true, true) && yAxis.IsTickVisible(yValue, true, true));
@@ -1265,9 +1265,9 @@ internal abstract class SeriesRenderer
                 {
                   markerFormat = defaultMarker;
                 }
-                int markerSize = markerFormat.GetSize();
+                int markerSize = markerFormat.GetRawSize();
                 size = metrics.ToIndent(markerSize);
-                marker = markerFormat.GetStyle();
+                marker = markerFormat.GetRawStyle();
                 // An out-of-range value keeps its line vertex but loses its marker and label.
                 if (axis.IsTickVisible(value, false, true))
                 {
@@ -2214,7 +2214,7 @@ internal abstract class SeriesRenderer
         {
           ChartLayout.SeriesItemLayout.TrendlineLayout info = infos.GetItem(i);
           // Only trend lines that pass this check get a renderer.
-          if (info.HasLabel())
+          if (info.HasFit())
           {
             SeriesRenderer.TrendLine trendLine = new SeriesRenderer.TrendLine(this);
             trendLine.Bind(info);
@@ -2481,7 +2481,7 @@ internal abstract class SeriesRenderer
         {
           this.points = list.ToArray();
           bool hasText = false;
-          if (Info().HasFit())
+          if (Info().HasLabel())
           {
             ChartRecords.DataLabelBase labelInfo = limits.GetLabel();
             if (labelInfo != null && labelInfo.IsShown())

@@ -770,7 +770,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 			format.set_FillColor(value);
 			// A manual marker with style None is made automatic so that a colour set on it can
 			// show.
-			if (!IsCustom())
+			if (!IsVisible())
 			{
 				SetAutomatic(true);
 			}
@@ -786,7 +786,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 		internal void SetLineColor(SpreadsheetGear.Color value)
 		{
 			format.set_LineColor(value);
-			if (!IsCustom())
+			if (!IsVisible())
 			{
 				SetAutomatic(true);
 			}
@@ -1136,7 +1136,7 @@ internal class SeriesStyle : ChartFormat.IChartLinesSource
 		}
 
 		[SpecialName]
-		internal bool IsCustom()
+		internal bool IsVisible()
 		{
 			// Custom means either automatic, or manual with a visible style.
 			if (!automatic)

@@ -76,8 +76,9 @@ internal class ShapeLayer : UIElement.ElementBase
 		// ShapeNote's GetColumn gives the row and GetRow the column.
 		int row = note.GetColumn();
 		int column = note.GetRow();
-		int x = container.GetBoundsLeft() + (int)Math.Round(metrics.GetColumnPosition(sheet, column + 1));
-		int y = container.GetBoundsTop() + (int)Math.Round(metrics.GetRowPosition(sheet, row));
+		// ViewMetrics' GetRowPosition measures along the columns, GetColumnPosition along the rows.
+		int x = container.GetBoundsLeft() + (int)Math.Round(metrics.GetRowPosition(sheet, column + 1));
+		int y = container.GetBoundsTop() + (int)Math.Round(metrics.GetColumnPosition(sheet, row));
 		this.current = new ShapeItem(shape, new GridPoint(x, y));
 		this.items.Add(this.current);
 	}

@@ -78,7 +78,7 @@ internal class SheetPainter : UIElement.ElementBase
 		ShapeLayoutInfo selection = this.GetHostView().EnsureCellSelection();
 		bool showSelection = this.GetHostView().RequiresRefresh();
 		bool highlight = showSelection && this.GetHostView().IsTargetCompatible();
-		// The active cell area is excluded so highlight fills don't cover it.
+		// The selection is drawn within the cell area, inside its top-left grid line.
 		if (showSelection)
 		{
 			context.RemoveRect(this.GetCellBounds());

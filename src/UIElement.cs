@@ -166,8 +166,12 @@ internal abstract class UIElement
 		}
 	}
 
+	/// <summary>
+	/// Readies the element for a use: the same step as Reset, which the elements override.
+	/// </summary>
 	internal virtual void Initialize()
 	{
+		Reset();
 	}
 
 	internal virtual void Offset(int x, int y)

@@ -697,6 +697,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		writeReservedBy = new CharBuffer(0);
 		sheetsByName = new Worksheet2.WorksheetCollection(this);
 		sheetArray = new Worksheet2[1];
+		theme = ColorContext.CreateDefault(this);
 	}
 
 	private void InitializeStyles(TrackedListRegistry registry)
@@ -2687,7 +2688,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		{
 			ItemEta style = styleArray[index];
 			if (style.method_24() && !style.method_30() && style.method_34().Count2() <= 1U)
-				style.method_34().Font().MarkDefault();
+				style.method_34().Font().MarkInherited();
 			else
 				style.method_35(registry);
 		}

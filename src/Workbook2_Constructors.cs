@@ -177,6 +177,8 @@ internal partial class Workbook2
 			ReadTheme(themeReader);
 		if (stylesReader != null)
 			ReadStyleSheet(stylesReader);
+		// The Normal style is set up before the shared strings, whose rich text runs start from its font.
+		ReadPartsLayout(scope.exportContext);
 		if (sharedStringsReader != null)
 			scope.SheetIndexes = ReadSheetIds(sharedStringsReader);
 		ReadWorkbook(workbookReader);

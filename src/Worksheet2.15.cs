@@ -981,6 +981,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  bool AllowsEdit(CellArea area)
 			{
+				return Ranges.Contains(area);
+			}
+
+			internal  bool HasRangesIn(CellArea area)
+			{
 				return Ranges.IsWithin(area);
 			}
 

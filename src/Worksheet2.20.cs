@@ -637,8 +637,8 @@ internal partial class Worksheet2 {
                 case SpreadsheetGear.PasteType.Values:
                 case SpreadsheetGear.PasteType.ValuesAndNumberFormats:
                     // A values paste copies the computed results, so the source is recalculated
-                    // first unless calculation is automatic.
-                    if (this.GetWorkbookData().CalculationMode() != SpreadsheetGear.Calculation.Automatic)
+                    // first unless calculation is manual.
+                    if (this.GetWorkbookData().CalculationMode() != SpreadsheetGear.Calculation.Manual)
                         this.UpdateCalculation(false);
                     break;
             }

@@ -1007,7 +1007,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				CellRange area = struct96_0;
 				area.Shift(row, col);
-				if (area.IsValid())
+				if (SpreadsheetLimits.IsValidRangeAddress(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn()))
 				{
 					return new CellArea(worksheet, area, GetRangeFlags());
 				}
@@ -1020,7 +1020,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				CellRange area = areas[i];
 				area.Shift(row, col);
 				// One area moved off the sheet makes the whole offset throw, not just that area.
-				valid &= area.IsValid();
+				valid &= SpreadsheetLimits.IsValidRangeAddress(area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn());
 				shifted[i] = area;
 			}
 			if (!valid)

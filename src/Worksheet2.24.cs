@@ -520,7 +520,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     if (this.working == null)
                     {
                         this.working = this.original;
-                        if (!this.working.AllowsEdit(this.validation.cellRange))
+                        if (!this.working.HasRangesIn(this.validation.cellRange))
                         {
                             this.working = this.working.Clone();
                         }
@@ -779,6 +779,35 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             /// <summary>
+            /// Moving a cell copies the string index of a text cell without a new reference, while
+            /// a text cell that is overwritten may let go of its string. So the strings of the
+            /// range's text cells are held, one reference per cell, while the cells move; their
+            /// counts are put back afterwards, as the same cells hold them in another order.
+            /// </summary>
+            private Dictionary<int, uint> HoldTexts()
+            {
+                Dictionary<int, uint> counts = new Dictionary<int, uint>();
+                RunStore.RunFilter cell = default(RunStore.RunFilter);
+                Worksheet2.RefBounds[] slots = this.worksheet.SharedStrings.GetSlots();
+                for (int column = this.range.FirstColumn(); column <= this.range.LastColumn() && column < this.worksheet.GetColumnCount(); ++column)
+                {
+                    RunStore runs = this.worksheet.GetColumnRuns(column);
+                    for (int row = this.range.Top(); row <= this.range.Bottom(); ++row)
+                    {
+                        if (runs.IsFlagged(ref cell, row) && cell.Kind == RunStore.RunKind.Text)
+                        {
+                            if (!counts.ContainsKey(cell.Index))
+                            {
+                                counts.Add(cell.Index, slots[cell.Index].LockCount);
+                            }
+                            slots[cell.Index].LockCount++;
+                        }
+                    }
+                }
+                return counts;
+            }
+
+            /// <summary>
             /// Returns whether any cell content changed. shapesMoved is set when any note is moved.
             /// </summary>
             internal bool SortRows(ref bool shapesMoved)
@@ -853,6 +882,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     rules[ruleRange.FirstColumn() - this.range.FirstColumn()] = rule;
                 }
+                Dictionary<int, uint> heldTexts = this.HoldTexts();
                 RunStore.RunFilter[] saved = null;
                 CellFormat2[] savedFormats = null;
                 bool prepared = false;
@@ -1107,6 +1137,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if (targetColumn >= sheet.class1256_0.Length) continue;
                     sheet.class1256_0[targetColumn].PropagateFormulaChanges(top, this.range.Bottom());
+                }
+                foreach (KeyValuePair<int, uint> held in heldTexts)
+                {
+                    this.worksheet.SharedStrings.GetSlots()[held.Key].LockCount = held.Value;
                 }
                 return changed;
             }

@@ -1194,7 +1194,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// <summary>
 	/// Copies the cells of rowCount rows and columnCount columns from row and column into the
 	/// stores of a snapshot, at rowOffset and columnOffset; stores grows to hold the columns,
-	/// each new store empty. A column the sheet has no store for stays empty.
+	/// each new store empty. A column the sheet has no store for stays empty. The cells are copied
+	/// as owned by the snapshot (strings counted, formulas bound to its stores), as its Commit and
+	/// Dispose hand them back or release them.
 	/// </summary>
 	internal void method_33(int row, int column, ref RunStore[] stores, int rowOffset, int columnOffset, int rowCount, int columnCount)
 	{
@@ -1214,7 +1216,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		for (int i = 0; i < columnCount && column + i < this.class1256_0.Length; i++)
 		{
-			stores[columnOffset + i].CopyRangeTo(this.class1256_0[column + i], row, rowOffset, rowCount, rowCount, false, true, null, false, false, true);
+			stores[columnOffset + i].CopyRangeTo(this.class1256_0[column + i], row, rowOffset, rowCount, rowCount, true, true, null, false, false, true);
 		}
 	}
 

@@ -796,7 +796,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	private bool TrySetFormula(ref FormulaCursor cursor, int row, int column, SpreadsheetGear.ReferenceStyle referenceStyle)
 	{
-		FormulaNodes.FormulaNode formula = this.GetCalcEngine().EvaluateInternal(ref cursor, this, row, column, CalcMode2.Normal, referenceStyle, this, CalcEngine.CellLocation.ParseMode.Suspended, false, false, true, false);
+		FormulaNodes.FormulaNode formula = this.GetCalcEngine().EvaluateInternal(ref cursor, this, row, column, CalcMode2.Cell, referenceStyle, this, CalcEngine.CellLocation.ParseMode.Suspended, false, false, true, false);
 		if (formula == null)
 		{
 			return false;

@@ -28,7 +28,9 @@ namespace SpreadsheetGear
 		IFormatConditions FormatConditions { get; }
 		bool FormatConditionsDefined { get; }
 		string Formula { get; set; }
+		IStyle Style { get; set; }
 		string FormulaArray { set; }
+		string FormulaR1C1 { get; set; }
 		bool FormulaHidden { get; set; }
 		bool FormulaHiddenDefined { get; }
 		bool HasFormula { get; }
@@ -77,6 +79,7 @@ namespace SpreadsheetGear
 		void ClearContents();
 		void ClearFormats();
 		void ClearOutline();
+		void CopyFromDataTable(DataTable dataTable, Data.SetDataFlags flags);
 		void Copy(IRange destination, PasteType pasteType, PasteOperation pasteOperation, bool skipBlanks, bool transpose);
 		void DataSeries(bool fillDown, DataSeriesType type, DataSeriesDate date, double step, double stop, bool trend);
 		void Delete();
@@ -86,6 +89,9 @@ namespace SpreadsheetGear
 		void FillRight();
 		void FillUp();
 		IRange Find(string what, IRange after, FindLookIn lookIn, LookAt lookAt, SearchOrder searchOrder, SearchDirection searchDirection, bool caseSensitive);
+		IRange Intersect(IRange range2);
+		IRange Offset(int row, int col);
+		IRange Union(IRange range2);
 		string GetAddress(bool rowAbsolute, bool colAbsolute, ReferenceStyle referenceStyle, bool external, IRange relativeTo);
 		IRange GetArea(int index);
 		ICharacters GetCharacters(int start, int length);
@@ -97,6 +103,7 @@ namespace SpreadsheetGear
 		int Replace(string what, string replacement, LookAt lookAt, SearchOrder searchOrder, bool caseSensitive);
 		void Select();
 		void Sort(SortOrientation orientation, bool caseSensitive, params SortKey[] keys);
+		void Table(IRange rowInput, IRange columnInput);
 		void Ungroup();
 	}
 }

@@ -28,6 +28,12 @@ namespace SpreadsheetGear
 		void Protect(string password, bool protectStructure, bool protectWindows);
 		void Save();
 		void SaveAs(string path, FileFormat fileFormat);
+		void SaveAs(string path, FileFormat fileFormat, string password);
+		byte[] SaveToMemory(FileFormat fileFormat);
+		byte[] SaveToMemory(FileFormat fileFormat, string password);
+		void SaveToStream(System.IO.Stream stream, FileFormat fileFormat);
+		void SaveToStream(System.IO.Stream stream, FileFormat fileFormat, string password);
+		System.Data.DataSet GetDataSet(Data.GetDataFlags flags);
 		void Unprotect(string password);
 	}
 }

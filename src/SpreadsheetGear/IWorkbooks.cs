@@ -10,5 +10,8 @@ namespace SpreadsheetGear
 		IWorkbook Open(string filename);
 		IWorkbook Open(string filename, string password);
 		IWorkbook OpenFromMemory(byte[] buffer);
+		IWorkbook OpenFromMemory(byte[] buffer, string password);
+		IWorkbook OpenFromStream(System.IO.Stream stream);
+		IWorkbook OpenFromStream(System.IO.Stream stream, string password);
 	}
 }

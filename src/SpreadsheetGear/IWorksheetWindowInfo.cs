@@ -12,7 +12,7 @@ namespace SpreadsheetGear
 		bool DisplayHeadings { get; set; }
 		bool DisplayOutline { get; set; }
 		bool DisplayZeros { get; set; }
-		bool FreezePanes { get; }
+		bool FreezePanes { get; set; }
 		Color GridlineColor { get; }
 		int GridlineColorIndex { get; set; }
 		IPanes Panes { get; }
@@ -20,9 +20,9 @@ namespace SpreadsheetGear
 		int ScrollColumn { get; set; }
 		int ScrollRow { get; set; }
 		IShapeRange ShapeSelection { get; }
-		int SplitColumns { get; }
+		int SplitColumns { get; set; }
 		double SplitHorizontal { get; }
-		int SplitRows { get; }
+		int SplitRows { get; set; }
 		double SplitVertical { get; }
 		IWorksheet Worksheet { get; }
 		int Zoom { get; set; }

@@ -1,6 +1,9 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+// Windows Forms under Mono keeps one X connection: test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Tests begin behind the licence check: this puts, before the first workbook set, the state that a
 /// passing check leaves (WorkbookContext's shared default calculation settings). Nothing else sets it.

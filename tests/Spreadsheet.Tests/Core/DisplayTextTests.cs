@@ -24,6 +24,8 @@ namespace Spreadsheet.Tests.Core
             Assert.Equal("0.00", cells["A1"].NumberFormat);
             Assert.Equal(1234.5678, cells["A1"].Value);
             Assert.Equal("2023-03-15", cells["A2"].Text);
+            Assert.Throws<ArgumentException>(() => cells["A1"].NumberFormat = "0.0\"");
+            Assert.Equal("0.00", cells["A1"].NumberFormat);
         }
 
         [Fact]

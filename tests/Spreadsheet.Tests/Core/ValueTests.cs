@@ -1,5 +1,7 @@
 using SpreadsheetGear;
+using SpreadsheetGear.Advanced.Cells;
 using System;
+using System.Text;
 using Xunit;
 
 namespace Spreadsheet.Tests.Core
@@ -65,6 +67,36 @@ namespace Spreadsheet.Tests.Core
             for (int row = 0; row < 8; row++)
                 column[row] = cells[row, 0].Value;
             Assert.Equal(new object[] { 1.0, 2.0, 30.0, false, 5.0, 6.0, 7.0, null }, column);
+        }
+
+        [Fact]
+        public void FastCellAccessReadsAndWritesThroughIValues()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            IValues values = (IValues)sheet;
+            values.SetNumber(0, 0, 2.5);
+            values.SetText(1, 0, new StringBuilder("text"));
+            values.SetLogical(2, 0, true);
+            values.SetError(3, 0, ValueError.Ref);
+            values.SetFormula(4, 0, "=A1*4");
+            sheet.Cells["B1"].Value = 3.0;
+
+            Assert.Equal(2.5, sheet.Cells["A1"].Value);
+            Assert.Equal("text", values[1, 0].Text);
+            Assert.Equal(SpreadsheetGear.Advanced.Cells.ValueType.Logical, values[2, 0].Type);
+            Assert.Equal(ValueError.Ref, values[3, 0].Error);
+            Assert.True(values[4, 0].HasFormula);
+            Assert.Equal("=A1*4", values[4, 0].Formula);
+            Assert.Equal(10.0, values[4, 0].Number);
+            Assert.Equal(3.0, values[0, 1].Number);
+            Assert.Null(values[5, 0]);
+            double sum = 0;
+            values.ForEachNumber(0, 0, 9, 1, number => sum += number); // constants only, not formula results
+            Assert.Equal(5.5, sum);
+            values.Clear(0, 0);
+            Assert.Null(sheet.Cells["A1"].Value);
+            Assert.False(values.IsValidNumber(double.NaN));
+            Assert.Throws<ArgumentException>(() => values.SetFormula(0, 0, "=1+"));
         }
     }
 }

@@ -118,7 +118,7 @@ namespace SpreadsheetGear.Drawing.Printing
 							// paper into the settings before pages are measured.
 							CopyPageSetupToPageSettings(PageSetupInitialized, pageSettings);
 						}
-						using (System.Drawing.Graphics graphics = PrinterSettings.CreateMeasurementGraphics(pageSettings))
+						using (System.Drawing.Graphics graphics = CreateMeasurementGraphics(pageSettings))
 						{
 							// Measurement uses pixels, so page counts match OnPrintPage, which
 							// also switches to pixels.
@@ -580,6 +580,22 @@ namespace SpreadsheetGear.Drawing.Printing
 				catch
 				{
 				}
+			}
+		}
+
+		/// <summary>
+		/// The printer's measurement graphics. A runtime without them (Mono throws
+		/// NotImplementedException) measures on a bitmap's graphics at the screen resolution.
+		/// </summary>
+		private System.Drawing.Graphics CreateMeasurementGraphics(PageSettings pageSettings)
+		{
+			try
+			{
+				return PrinterSettings.CreateMeasurementGraphics(pageSettings);
+			}
+			catch (NotImplementedException)
+			{
+				return System.Drawing.Graphics.FromImage(new Bitmap(1, 1));
 			}
 		}
 

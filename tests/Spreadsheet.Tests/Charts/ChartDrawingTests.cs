@@ -1,0 +1,135 @@
+using SpreadsheetGear;
+using SpreadsheetGear.Charts;
+using System;
+using System.Drawing;
+using Xunit;
+using Color = System.Drawing.Color;
+
+namespace Spreadsheet.Tests.Charts
+{
+    public class ChartDrawingTests
+    {
+        private static readonly Color SeriesBlue = Color.FromArgb(0x4F, 0x81, 0xBD);
+        private static readonly SpreadsheetGear.Color Green = SpreadsheetGear.Color.FromArgb(0, 255, 0);
+
+        public ChartDrawingTests()
+        {
+            LicensedState.Ensure();
+        }
+
+        // Pixels of the chart's image near the colour; with no legend they lie in the plot area or the titles.
+        private static int Count(IChart chart, Color color)
+        {
+            int count = 0;
+            using (Bitmap bitmap = new SpreadsheetGear.Drawing.Image(chart).GetBitmap())
+                for (int y = 0; y < bitmap.Height; y++)
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        Color p = bitmap.GetPixel(x, y);
+                        if (Math.Abs(p.R - color.R) < 30 && Math.Abs(p.G - color.G) < 30 && Math.Abs(p.B - color.B) < 30)
+                            count++;
+                    }
+            return count;
+        }
+
+        [Theory]
+        [InlineData(ChartType.ColumnClustered, "A1:C4")]
+        [InlineData(ChartType.ColumnStacked100, "A1:C4")]
+        [InlineData(ChartType.BarStacked, "A1:C4")]
+        [InlineData(ChartType.Line, "A1:C4")]
+        [InlineData(ChartType.LineMarkersStacked, "A1:C4")]
+        [InlineData(ChartType.Area, "A1:C4")]
+        [InlineData(ChartType.AreaStacked, "A1:C4")]
+        [InlineData(ChartType.Pie, "A1:C4")]
+        [InlineData(ChartType.PieExploded, "A1:C4")]
+        [InlineData(ChartType.XYScatter, "A1:C4")]
+        [InlineData(ChartType.XYScatterSmoothNoMarkers, "A1:C4")]
+        [InlineData(ChartType.Bubble, "A1:C4")]
+        [InlineData(ChartType.Radar, "A1:C4")]
+        [InlineData(ChartType.RadarFilled, "A1:C4")]
+        [InlineData(ChartType.StockHLC, "I1:K4")]
+        [InlineData(ChartType.StockOHLC, "H1:K4")]
+        [InlineData(ChartType.StockVOHLC, "G1:K4")]
+        public void EveryLaidOutChartTypeDrawsItsSeries(ChartType type, string source)
+        {
+            IChart chart = ChartTests.AddChart(ChartTests.Sheet(), source);
+            chart.ChartType = type;
+            chart.HasLegend = false;
+            Color expected = SeriesBlue;
+            if (type.ToString().StartsWith("Stock"))
+            {
+                // The price series draw no line of their own: the high-low lines join them.
+                chart.ChartGroups[chart.ChartGroups.Count - 1].HiLoLines.Format.Line.ForeColor.RGB = Green;
+                expected = Color.Lime;
+            }
+
+            Assert.Equal(type, chart.ChartType);
+            Assert.True(Count(chart, expected) > 50, type + " shows no series");
+        }
+
+        [Theory]
+        [InlineData("title")]
+        [InlineData("axis title")]
+        [InlineData("gridlines")]
+        [InlineData("data labels")]
+        [InlineData("trendline")]
+        [InlineData("error bars")]
+        [InlineData("down bars")]
+        [InlineData("series fill")]
+        [InlineData("point fill")]
+        [InlineData("plot area")]
+        [InlineData("legend")]
+        public void ChartElementsAreDrawnWithTheirFormat(string element)
+        {
+            IChart chart = ChartTests.AddChart(ChartTests.Sheet(), "A1:C4");
+            chart.HasLegend = false;
+            Assert.Equal(0, Count(chart, Color.Lime));
+            ISeries series = chart.SeriesCollection[0];
+            switch (element)
+            {
+                case "title":
+                    chart.HasTitle = true;
+                    chart.ChartTitle.Text = "Sales";
+                    chart.ChartTitle.Font.Color = Green;
+                    break;
+                case "axis title":
+                    chart.Axes[AxisType.Category].HasTitle = true;
+                    chart.Axes[AxisType.Category].AxisTitle.Font.Color = Green;
+                    break;
+                case "gridlines":
+                    chart.Axes[AxisType.Value].MajorGridlines.Format.Line.ForeColor.RGB = Green;
+                    break;
+                case "data labels":
+                    series.HasDataLabels = true;
+                    series.DataLabels.Font.Color = Green;
+                    break;
+                case "trendline":
+                    series.Trendlines.Add(TrendlineType.Linear).Format.Line.ForeColor.RGB = Green;
+                    break;
+                case "error bars":
+                    series.ErrorBar(ErrorBarDirection.Y, ErrorBarInclude.Both, ErrorBarType.FixedValue, 1.0).Format.Line.ForeColor.RGB = Green;
+                    break;
+                case "down bars":
+                    chart.ChartType = ChartType.Line;
+                    chart.ChartGroups[0].HasUpDownBars = true;
+                    chart.ChartGroups[0].DownBars.Format.Fill.ForeColor.RGB = Green;
+                    break;
+                case "series fill":
+                    series.Format.Fill.ForeColor.RGB = Green;
+                    break;
+                case "point fill":
+                    series.Points[1].Format.Fill.ForeColor.RGB = Green;
+                    break;
+                case "plot area":
+                    chart.PlotArea.Format.Fill.ForeColor.RGB = Green;
+                    break;
+                case "legend":
+                    chart.HasLegend = true;
+                    chart.Legend.Font.Color = Green;
+                    break;
+            }
+
+            Assert.True(Count(chart, Color.Lime) > 20, element + " is not drawn");
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using SpreadsheetGear;
+using SpreadsheetGear.Themes;
+using System;
+using Xunit;
+
+namespace Spreadsheet.Tests.Core
+{
+    public class ColorTests
+    {
+        public ColorTests()
+        {
+            LicensedState.Ensure();
+        }
+
+        [Fact]
+        public void ColorIndexesReadTheWorkbookPalette()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1"].Font.ColorIndex = 2;
+            cells["A2"].Interior.ColorIndex = 4;
+            cells["A3"].Font.Color = Color.FromArgb(250, 5, 5);
+
+            Assert.Equal(56, workbook.Colors.Count);
+            Assert.Equal(Color.FromArgb(0, 0, 0), workbook.Colors[0]);
+            Assert.Equal(workbook.Colors[2], cells["A1"].Font.Color);
+            Assert.Equal(Color.FromArgb(255, 0, 0), cells["A1"].Font.Color);
+            Assert.Equal(workbook.Colors[4], cells["A2"].Interior.Color);
+            Assert.Equal(2, cells["A3"].Font.ColorIndex);
+            Assert.Throws<IndexOutOfRangeException>(() => workbook.Colors[56]);
+        }
+
+        [Fact]
+        public void ThemeColorsFollowTheWorkbookTheme()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1"].Font.ThemeColor = ColorSchemeIndex.Accent1;
+            cells["A2"].Interior.ThemeColor = ColorSchemeIndex.Accent2;
+            cells["A3"].Interior.ThemeColor = ColorSchemeIndex.Accent2;
+            cells["A3"].Interior.TintAndShade = 0.5;
+            workbook.Worksheets[0].Tab.ThemeColor = ColorSchemeIndex.Accent3;
+
+            Assert.Equal(ColorSchemeIndex.Accent1, cells["A1"].Font.ThemeColor);
+            Assert.Equal(Color.FromArgb(0x4F, 0x81, 0xBD), cells["A1"].Font.Color);
+            Assert.Equal(Color.FromArgb(0xC0, 0x50, 0x4D), cells["A2"].Interior.Color);
+            Assert.Equal(Color.FromArgb(0x9B, 0xBB, 0x59), workbook.Worksheets[0].Tab.Color);
+            Assert.Equal(0.5, cells["A3"].Interior.TintAndShade, 4);
+            Assert.NotEqual(cells["A2"].Interior.Color, cells["A3"].Interior.Color);
+            Assert.Equal(ColorSchemeIndex.None, cells["A4"].Interior.ThemeColor);
+            Assert.Throws<ArgumentOutOfRangeException>(() => cells["A4"].Interior.Pattern = (Pattern)200);
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using SpreadsheetGear;
+using System;
+using Xunit;
+
+namespace Spreadsheet.Tests.Ranges
+{
+    public class SortFilterFindTests
+    {
+        public SortFilterFindTests()
+        {
+            LicensedState.Ensure();
+        }
+
+        private static IRange Table(params object[] rows)
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            for (int i = 0; i < rows.Length; i += 2)
+            {
+                cells[i / 2, 0].Value = rows[i];
+                cells[i / 2, 1].Value = rows[i + 1];
+            }
+            return cells;
+        }
+
+        private static bool[] Visible(IRange cells, int rows)
+        {
+            bool[] visible = new bool[rows];
+            for (int row = 0; row < rows; row++)
+                visible[row] = cells[row, 0].EntireRow.RowHeight > 0;
+            return visible;
+        }
+
+        [Fact]
+        public void SortOrdersRowsByKeysKeepingEachRowTogether()
+        {
+            IRange cells = Table("b", 2.0, "a", 3.0, "b", 1.0, "a", 4.0);
+
+            cells["A1:B4"].Sort(SortOrientation.Rows, false, new SortKey(0, SortOrder.Ascending, SortDataOption.Normal), new SortKey(1, SortOrder.Descending, SortDataOption.Normal));
+
+            Assert.Equal(new object[] { "a", 4.0, "a", 3.0, "b", 2.0, "b", 1.0 }, new[] { cells["A1"].Value, cells["B1"].Value, cells["A2"].Value, cells["B2"].Value, cells["A3"].Value, cells["B3"].Value, cells["A4"].Value, cells["B4"].Value });
+            Assert.Throws<ArgumentOutOfRangeException>(() => cells["A1:B4"].Sort(SortOrientation.Rows, false, new SortKey(2, SortOrder.Ascending, SortDataOption.Normal)));
+        }
+
+        [Fact]
+        public void AutoFilterHidesRowsThatFailTheCriteriaUntilShowAllData()
+        {
+            IRange cells = Table("Name", "Score", "x", 10.0, "y", 30.0, "z", 20.0, "y", 5.0);
+            IWorksheet sheet = cells.Worksheet;
+
+            cells["A1:B5"].AutoFilter(1, ">=20", AutoFilterOperator.And, null, true);
+            cells["A1:B5"].AutoFilter(0, new[] { "y" }, AutoFilterOperator.Values, null, true);
+
+            Assert.True(sheet.AutoFilter.Filters[1].On);
+            Assert.Equal(">=20", sheet.AutoFilter.Filters[1].Criteria1);
+            Assert.Equal(new[] { true, false, true, false, false }, Visible(cells, 5));
+            Assert.Throws<ArgumentOutOfRangeException>(() => cells["A1:B5"].AutoFilter(2, "x", AutoFilterOperator.Values, null, true));
+
+            sheet.AutoFilter.ShowAllData();
+            Assert.False(sheet.AutoFilter.Filters[0].On);
+            Assert.Equal(new[] { true, true, true, true, true }, Visible(cells, 5));
+        }
+
+        [Fact]
+        public void FindLocatesMatchesInOrderAndReplaceCountsChanges()
+        {
+            IRange cells = Table("apple pie", "Apple", "pear", "=\"app\"&\"le\"");
+
+            IRange first = cells.Find("apple", null, FindLookIn.Values, LookAt.Whole, SearchOrder.ByRows, SearchDirection.Next, false);
+            IRange next = cells.Find("apple", first, FindLookIn.Values, LookAt.Whole, SearchOrder.ByRows, SearchDirection.Next, false);
+            IRange inFormula = cells.Find("app\"", null, FindLookIn.Formulas, LookAt.Part, SearchOrder.ByColumns, SearchDirection.Next, true);
+
+            Assert.Equal("$B$1", first.Address);
+            Assert.Equal("$B$2", next.Address);
+            Assert.Equal("$B$2", inFormula.Address);
+            Assert.Null(cells.Find("PIE", null, FindLookIn.Values, LookAt.Part, SearchOrder.ByRows, SearchDirection.Next, true));
+            Assert.Throws<ArgumentException>(() => cells["A1:A2"].Find("pear", cells["B1"], FindLookIn.Values, LookAt.Whole, SearchOrder.ByRows, SearchDirection.Next, false));
+
+            Assert.Equal(4, cells["A1:A2"].Replace("p", "b", LookAt.Part, SearchOrder.ByRows, true));
+            Assert.Equal(new object[] { "abble bie", "Apple", "bear" }, new[] { cells["A1"].Value, cells["B1"].Value, cells["A2"].Value });
+        }
+    }
+}
