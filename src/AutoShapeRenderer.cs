@@ -375,7 +375,7 @@ internal class AutoShapeRenderer : ShapeBase
 				LineStyle2 lineCache = context.CreateLineWithWidth(color, 1f);
 				// Arrow size is 3 units, converted through the view metrics.
 				int arrowSize = context.Metrics().GetIndentFromPosition(3.0);
-				// Passing -left and -top puts the connector in the box's local coordinates.
+				// The connector is drawn before the box's offset applies, in view coordinates.
 				this.connector.SetLine(anchorX, anchorY, endX, endY, -left, -top, arrowSize);
 				context.DrawShapeLayer(this.connector, null, lineCache);
 				return;

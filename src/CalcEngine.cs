@@ -429,12 +429,14 @@ internal sealed partial class CalcEngine : CalcBase
 
 		/// <summary>
 		/// Marks every block of every level (the engine's, each workbook's, each sheet's and the
-		/// leaf blocks) as needing a refresh, so the next pass calculates all formulas.
+		/// leaf blocks) as needing a refresh, and the volatile formulas as to be calculated again
+		/// (RecalculateDirty refreshes the chains when IsVolatile is set).
 		/// </summary>
 		internal void MarkAllDirty()
 		{
 			this.MergeDirtyList();
 			CalcEngine.MarkAllDirty(this);
+			this.IsVolatile = true;
 		}
 
 		internal static void MarkAllDirty(CalcBase level)

@@ -14,12 +14,13 @@ internal class CommentConnector : UIElement
 	}
 
 	/// <summary>
-	/// The line runs from the anchor (x1, y1) to the box (x2, y2), moved by the offset.
+	/// The line runs from the anchor (x1, y1) to the box (x2, y2). It is drawn before the box's
+	/// own offset is applied, so it stays in view coordinates; the offset (minus the box's
+	/// corner) is not applied to it.
 	/// </summary>
 	internal void SetLine(int x1, int y1, int x2, int y2, int offsetX, int offsetY, int arrowSize)
 	{
 		line = new Span(x1, y1, x2, y2);
-		line.Translate(offsetX, offsetY);
 		this.arrowSize = arrowSize;
 	}
 

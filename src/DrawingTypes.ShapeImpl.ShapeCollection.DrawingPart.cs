@@ -198,7 +198,8 @@ internal partial class DrawingTypes
 								return;
 							case "graphicFrame":
 								shape = NewShape(ShapeType.Chart, ControlEnums.ObjType.Chart);
-								ReadShapeElement();
+								// The frame's graphic is a DrawingML element among the frame's own children.
+								reader.ReadChildren(null, new ReaderCallback(ReadShapeChild));
 								if (chartId != null)
 								{
 									ChartAdapter chart = new ChartAdapter(shapes.Worksheet, shape);

@@ -400,8 +400,8 @@ internal partial class DrawingTypes
 
 				/// <summary>
 				/// Writes the shapes as the sheet's drawing records, each shape followed by its
-				/// object record and its text record. Charts, whose data the drawing records cannot
-				/// hold, are left out.
+				/// object record and its text record; a chart's object record is followed by the
+				/// chart's substream.
 				/// </summary>
 				internal static void WriteShapes(ShapeCollection shapes, ChunkStream.ChunkCursor cursor)
 				{
@@ -466,7 +466,7 @@ internal partial class DrawingTypes
 
 				private static bool IsWritten(ShapeImpl shape)
 				{
-					return shape.type != ShapeType.Chart && !shape.deleted;
+					return !shape.deleted;
 				}
 
 				private static int GetShapeKind(ShapeImpl shape)
@@ -483,6 +483,7 @@ internal partial class DrawingTypes
 						case ShapeType.Picture:
 							return PictureFrameKind;
 						case ShapeType.FormControl:
+						case ShapeType.Chart:
 							return HostControlKind;
 						default:
 							return TextBoxKind;
@@ -525,6 +526,10 @@ internal partial class DrawingTypes
 					cursor.AdvanceOffset();
 					writer.FinishRecord();
 					shape.obj.SaveTo(writer);
+					if (shape.type == ShapeType.Chart)
+					{
+						shape.GetChart().WriteChartBody(writer, true);
+					}
 					TextBody text = shape.text;
 					if (text != null && shape.type != ShapeType.Picture)
 					{
@@ -560,8 +565,8 @@ internal partial class DrawingTypes
 
 			/// <summary>
 			/// The object record of the shape whose client data was read last: it gives the
-			/// shape's object type and settings, and the shape joins the sheet. A chart, whose data
-			/// follows in a substream that is not read, is left out.
+			/// shape's object type and settings, and the shape joins the sheet. A chart joins when
+			/// its substream, which follows, is read.
 			/// </summary>
 			internal void ReadObject(BiffRecordWriter reader)
 			{
@@ -590,6 +595,7 @@ internal partial class DrawingTypes
 				}
 				if (shape.type == ShapeType.Chart)
 				{
+					cursor.lastShape = shape;
 					return;
 				}
 				if (shape.type == ShapeType.Picture)
@@ -651,12 +657,25 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
-			/// A chart substream of the sheet: chart data is not read from the binary drawing, so
-			/// the caller skips it.
+			/// A chart substream of the sheet, read into the chart shape whose object record came
+			/// last; without one the caller skips the substream.
 			/// </summary>
 			internal bool ReadChart(BiffRecordWriter reader)
 			{
-				return false;
+				ChunkStream.ChunkCursor cursor = reader.PrimaryBuffer();
+				ShapeImpl shape = cursor.lastShape;
+				if (shape == null || shape.type != ShapeType.Chart)
+				{
+					return false;
+				}
+				cursor.lastShape = null;
+				ChartAdapter chart = new ChartAdapter(Worksheet, shape);
+				chart.ReadChartBody(reader);
+				shape.SetChart(chart);
+				shape.originalWidth = shape.Width;
+				shape.originalHeight = shape.Height;
+				Insert(shape, Count);
+				return true;
 			}
 		}
 	}

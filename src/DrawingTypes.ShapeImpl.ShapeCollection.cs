@@ -605,6 +605,26 @@ internal partial class DrawingTypes
 				foreach (ShapeImpl shape in source.shapes)
 				{
 					ShapeAnchor anchor = shape.GetAnchor();
+					ShapeNote note = (shape.Type == ShapeType.Comment) ? shape.Note : null;
+					if (note != null)
+					{
+						// A comment goes with its cell, wherever its box lies.
+						int row = note.GetColumn();
+						int column = note.GetRow();
+						if (row >= sourceFirstRow && row <= sourceLastRow && column >= sourceFirstColumn && column <= sourceLastColumn)
+						{
+							int targetRow = targetFirstRow + (transpose ? column - sourceFirstColumn : row - sourceFirstRow);
+							int targetColumn = targetFirstColumn + (transpose ? row - sourceFirstRow : column - sourceFirstColumn);
+							// The box keeps its place beside the cell, but not above or left of the sheet.
+							double rowShift = Math.Max(targetRow - row, -anchor.Row1);
+							double columnShift = Math.Max(targetColumn - column, -anchor.Column1);
+							ShapeImpl copy = shape.CloneInto(this, new ShapeAnchor(anchor.Column1 + columnShift, anchor.Row1 + rowShift, anchor.Column2 + columnShift, anchor.Row2 + rowShift));
+							copy.Note.SetColumn(targetRow);
+							copy.Note.SetRow(targetColumn);
+							copies.Add(copy);
+						}
+						continue;
+					}
 					if (shape.Obj.IsInternalShape() || anchor.FirstRow() < sourceFirstRow || anchor.LastRow() > sourceLastRow || anchor.FirstColumn() < sourceFirstColumn || anchor.LastColumn() > sourceLastColumn)
 					{
 						continue;
@@ -665,6 +685,11 @@ internal partial class DrawingTypes
 				foreach (ShapeImpl shape in shapes)
 				{
 					shape.Obj.RefreshRecords(visitor);
+					// A comment's cell moves with the cells it belongs to.
+					if (shape.Note != null)
+					{
+						shape.Note.Render(visitor, this.Worksheet);
+					}
 					ChartAdapter chart = shape.GetChart();
 					if (chart != null)
 					{
@@ -716,18 +741,9 @@ internal partial class DrawingTypes
 					int x2 = (int)Math.Round(metrics.GetRowPosition(worksheet, anchor.Column2));
 					int y2 = (int)Math.Round(metrics.GetColumnPosition(worksheet, anchor.Row2));
 					IntRectangle shapeBounds = new IntRectangle(x1, y1, x2 - x1, y2 - y1);
+					// The fourth bounds clip the shape where drawn (a comment's leader comes from the
+					// layout's own anchor point), so they are the shape's own here.
 					IntRectangle anchorBounds = shapeBounds;
-					ShapeNote note = shape.Note;
-					if (comment && note != null)
-					{
-						int row = note.GetColumn();
-						int column = note.GetRow();
-						int cellX = (int)Math.Round(metrics.GetRowPosition(worksheet, column));
-						int cellY = (int)Math.Round(metrics.GetColumnPosition(worksheet, row));
-						int cellRight = (int)Math.Round(metrics.GetRowPosition(worksheet, column + 1));
-						int cellBottom = (int)Math.Round(metrics.GetColumnPosition(worksheet, row + 1));
-						anchorBounds = new IntRectangle(cellX, cellY, cellRight - cellX, cellBottom - cellY);
-					}
 					layout.PlaceShape(metrics, shape, shapeBounds, anchorBounds);
 				}
 			}

@@ -329,6 +329,14 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		packagePart = part;
 	}
 
+	/// <summary>
+	/// The part related to this one by the relationship type, or null when there is none.
+	/// </summary>
+	internal ElementReader OpenRelatedPartByType(string relationshipType)
+	{
+		return context.OpenRelatedPart(packagePart, relationshipType);
+	}
+
 	internal ElementReader OpenRelatedPart(string relationshipId)
 	{
 		ElementReader result = context.OpenRelationshipPart(packagePart, relationshipId, out var _);

@@ -70,14 +70,55 @@ internal partial class FormulaNodes
 			return this.formula.IsVolatile();
 		}
 
+		/// <summary>
+		/// An array formula is evaluated as an array, with the state's array flags set (references
+		/// are taken element by element): its cells take their elements of the result
+		/// (ResultWriter.Evaluate picks the element at the cell's place in the range).
+		/// </summary>
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			this.formula.BindTo(ref state, result);
+			bool wasRecursive = state.get_IsRecursive();
+			bool wasIterating = state.get_IsIterating();
+			state.SetFlags();
+			this.formula.Emit(ref state, result);
+			if (!wasRecursive)
+				state.ResetFlags();
+			state.set_IsIterating(wasIterating);
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
 		{
 			this.formula.Emit(ref state, result);
+		}
+
+		/// <summary>
+		/// A cell of the range: the formula's relative references are taken from the top-left
+		/// cell of the range, and the cell gets the element at its place in the range
+		/// (ParseDepth and ColumnCursor, which EvalState.ResolveCell reads).
+		/// </summary>
+		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
+		{
+			int rowSeed = state.get_RowSeed();
+			int columnSeed = state.get_ColumnSeed();
+			int depth = state.ParseDepth;
+			int columnCursor = state.ColumnCursor;
+			bool wasRecursive = state.get_IsRecursive();
+			bool wasIterating = state.get_IsIterating();
+			state.ParseDepth = state.RowBase() - this.range.Top();
+			state.ColumnCursor = state.CurrentRow() - this.range.FirstColumn();
+			state.set_RowSeed(this.range.Top());
+			state.set_ColumnSeed(this.range.FirstColumn());
+			// The flags stay set while the element is picked, so a reference result gives #N/A
+			// past its end (ResultWriter.ResolveRange).
+			state.SetFlags();
+			base.ReadCoordinate(ref state, ref slot);
+			if (!wasRecursive)
+				state.ResetFlags();
+			state.set_IsIterating(wasIterating);
+			state.set_RowSeed(rowSeed);
+			state.set_ColumnSeed(columnSeed);
+			state.ParseDepth = depth;
+			state.ColumnCursor = columnCursor;
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, EvalMode mode)
@@ -107,9 +148,18 @@ internal partial class FormulaNodes
 			return visitor.Intern(new ArrayProvider(this.sheet, moved, copy));
 		}
 
+		/// <summary>
+		/// Every cell of the range shows the formula as the top-left cell holds it.
+		/// </summary>
 		internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode parent, ref CharBuffer buffer)
 		{
+			int rowSeed = state.get_RowSeed();
+			int columnSeed = state.get_ColumnSeed();
+			state.set_RowSeed(this.range.Top());
+			state.set_ColumnSeed(this.range.FirstColumn());
 			this.formula.WriteFormulaText(ref state, parent, ref buffer);
+			state.set_RowSeed(rowSeed);
+			state.set_ColumnSeed(columnSeed);
 		}
 
 		/// <summary>

@@ -66,7 +66,9 @@ internal partial class FormulaNodes
 		internal void method_74(CharBuffer text, CalculationSettings settings, bool asArray, ReferenceStyle style)
 		{
 			CalcEngine engine = this.Storage();
-			FormulaNodes.FormulaNode node = engine.EvaluateFormulaText(settings, text.ToString(), this.ResolvedScope(), 0, 0, asArray ? CalcMode2.Array : CalcMode2.Normal, style, null, CalcEngine.CellLocation.ParseMode.None, true, false, false, false);
+			// As in a workbook file, a list separator at the top of a name's formula is the union
+			// operator ("=$A:$A,$1:$1").
+			FormulaNodes.FormulaNode node = engine.EvaluateFormulaText(settings, text.ToString(), this.ResolvedScope(), 0, 0, asArray ? CalcMode2.Array : CalcMode2.Normal, style, null, CalcEngine.CellLocation.ParseMode.Suspended, true, false, false, false);
 			this.method_75(node, true);
 			engine.ReleaseCallStack();
 		}

@@ -301,7 +301,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			writer.SetNumber(this.Evaluate(ref state, false));
+			writer.SetNumber(this.Evaluate(ref state, true));
 		}
 
 		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
@@ -311,16 +311,21 @@ internal partial class FormulaNodes
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
-			return this.Evaluate(ref state, false);
+			return this.Evaluate(ref state, true);
 		}
 
 		/// <summary>
-		/// Each argument is evaluated into a level of its own above the current one.
+		/// Each argument is evaluated into a level of its own above the current one. The arguments
+		/// are arrays (their kind in the function table), so they are evaluated as arrays also
+		/// where the result is a single value.
 		/// </summary>
 		private double Evaluate(ref CalcEngine.EvalState state, bool asArray)
 		{
 			int first = state.get_SlotIndex() + 1;
 			int count = this.ArgumentCount();
+			// As the array functions of FormulaNodes.34.cs do, references are taken element by
+			// element while the arguments are evaluated.
+			bool wasIterating = state.TakeFlag();
 			for (int i = 0; i < count; i++)
 			{
 				state.PushLevel();
@@ -330,6 +335,7 @@ internal partial class FormulaNodes
 				else
 					this.arguments[i].BindTo(ref state, argument);
 			}
+			state.set_IsIterating(wasIterating);
 			double result = Sum(ref state, first, count);
 			state.PopLevels(count);
 			return result;

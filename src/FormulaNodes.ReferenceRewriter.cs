@@ -242,15 +242,18 @@ internal partial class FormulaNodes
 			{
 				return this.Intern(new ErrorValueNode(kind + 6));
 			}
-			bool ownSheet = bound == null && (!this.PositionMode() || sheet == this.newFormulaSheet);
-			if (row == node.Row() && column == node.Column() && sheet == original && (bound != null || ownSheet) && !this.AlwaysCopy())
+			// A reference bound to the sheet its formula stands on is a reference to the formula's
+			// own sheet: it goes with the formula to the sheet the formula stands on now.
+			bool ownSheet = (bound == null || original == this.formulaSheet) && (!this.PositionMode() || sheet == this.newFormulaSheet);
+			Worksheet2 boundSheet = (bound != null && ownSheet) ? this.newFormulaSheet : sheet;
+			if (row == node.Row() && column == node.Column() && sheet == original && boundSheet == original && (bound != null || ownSheet) && !this.AlwaysCopy())
 			{
 				return node;
 			}
 			bool alternate = (node.GetFlags() & FunctionFlags.flag_6) != 0 && node.IsAnyRelative();
 			if (ownSheet)
 			{
-				return this.Intern(this.method_0().CreateReference(kind, null, row, node.isRowRelative, column, node.isColumnRelative, alternate));
+				return this.Intern(this.method_0().CreateReference(kind, (bound != null) ? boundSheet : null, row, node.isRowRelative, column, node.isColumnRelative, alternate));
 			}
 			if (bound != null)
 			{
@@ -319,8 +322,9 @@ internal partial class FormulaNodes
 			{
 				target = this.MapSheet(block);
 			}
-			bool ownSheet = area3D == null && bound == null && (!this.PositionMode() || sheet == this.newFormulaSheet);
-			if (firstRow == node.FirstRow() && firstColumn == node.FirstColumn() && lastRow == node.LastRow() && lastColumn == node.LastColumn() && sheet == original && target == block && (area3D != null || bound != null || ownSheet) && !this.AlwaysCopy())
+			bool ownSheet = area3D == null && (bound == null || original == this.formulaSheet) && (!this.PositionMode() || sheet == this.newFormulaSheet);
+			Worksheet2 boundSheet = (bound != null && ownSheet) ? this.newFormulaSheet : sheet;
+			if (firstRow == node.FirstRow() && firstColumn == node.FirstColumn() && lastRow == node.LastRow() && lastColumn == node.LastColumn() && sheet == original && boundSheet == original && target == block && (area3D != null || bound != null || ownSheet) && !this.AlwaysCopy())
 			{
 				return node;
 			}
@@ -331,7 +335,7 @@ internal partial class FormulaNodes
 			}
 			if (ownSheet || bound != null)
 			{
-				return this.Intern(this.method_0().MakeReferenceNode(kind, ownSheet ? null : sheet, firstRow, node.isFirstRowRelative, firstColumn, node.isFirstColumnRelative, lastRow, node.isLastRowRelative, lastColumn, node.isLastColumnRelative, mode));
+				return this.Intern(this.method_0().MakeReferenceNode(kind, ownSheet ? ((bound != null) ? boundSheet : null) : sheet, firstRow, node.isFirstRowRelative, firstColumn, node.isFirstColumnRelative, lastRow, node.isLastRowRelative, lastColumn, node.isLastColumnRelative, mode));
 			}
 			return this.Intern(this.method_0().MakeNameNode(kind + 0x16, SheetBlock(sheet), firstRow, node.isFirstRowRelative, firstColumn, node.isFirstColumnRelative, lastRow, node.isLastRowRelative, lastColumn, node.isLastColumnRelative, mode));
 		}

@@ -374,7 +374,8 @@ internal class GdiRenderer : ViewMetrics
     out int charactersFitted,
     out int linesFilled)
   {
-    SizeF layoutArea = new SizeF((float) width, (float) height);
+    // A zero width means no limit, as GDI+ reads it; libgdiplus fits one character into it.
+    SizeF layoutArea = new SizeF(width > 0.0 ? (float) width : float.MaxValue, (float) height);
     return ShapeGeometry.FromSizeF(this.GetGraphics().MeasureString(text, font, layoutArea, format, out charactersFitted, out linesFilled));
   }
 

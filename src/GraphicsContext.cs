@@ -237,9 +237,12 @@ internal class GraphicsContext : RenderContext
 		return resources.GetStringFormat(alignment, lineAlignment, flags, trimming);
 	}
 
+	/// <summary>
+	/// The element's font at the zoom of the output (RenderOrder holds the zoom percent).
+	/// </summary>
 	internal TextMetrics GetTextMetrics(ShapeElement element)
 	{
-		return resources.GetFont(element.get_FontName(), element.get_FontSize(), element.get_FontStyle());
+		return resources.GetFont(element.get_FontName(), element.get_FontSize() * RenderOrder() / 100f, element.get_FontStyle());
 	}
 
 	/// <summary>

@@ -828,6 +828,8 @@ internal class GridLayout
 	{
 		CellCalcState state = this.renderer.GetOptions();
 		this.Layout(metrics, state.HasSecondaryAxis(), state.HasPrimaryAxis());
+		// Bottom marks the layout itself (it sets both directions); both are laid out now.
+		state.ClearPrimaryFlags(BorderFlags.Bottom);
 	}
 
 	/// <summary>

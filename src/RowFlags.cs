@@ -140,10 +140,12 @@ internal class RowFlags
 	/// Without edge, the cells to draw anew: those a shift brought into view, or every cell shown
 	/// after any other change. With edge, the cells of a shift that were cut at the pane edge
 	/// before it and so need drawing whole; shifted asks for them only for a pixel shift, and
-	/// without it a change has no edge cells. Returns false when there are no such cells.
+	/// without it a change has no edge cells. Returns false when there are no such cells, and the
+	/// range is then empty, so a caller that tests cells against it finds none.
 	/// </summary>
 	internal bool GetChangedRange(ref CellRange range, bool edge, bool shifted)
 	{
+		range = new CellRange(1, 1, 0, 0);
 		if (!this.changed)
 		{
 			return false;

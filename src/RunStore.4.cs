@@ -834,6 +834,22 @@ internal partial class RunStore : IArraySearch
 		this.SplitAt(start, count, false);
 		this.AssignRange(start + count, -count);
 	}
+	/// <summary>
+	/// Takes a reference on the string of each text cell from first to last. A raw copy
+	/// (CopyRangeTo without convert) shares its source's strings, which are let go when the
+	/// source cells are cleared or overwritten afterwards.
+	/// </summary>
+	internal void AcquireTexts(int first, int last)
+	{
+		RunStore.RunFilter cell = default(RunStore.RunFilter);
+		for (int row = first; row <= last; row++)
+		{
+			if (this.IsFlagged(ref cell, row) && cell.Kind == RunStore.RunKind.Text)
+			{
+				this.Sheet().ApplyFormat(cell.Index, this, row);
+			}
+		}
+	}
 	internal void ScanRange(int first, int last)
 	{
 		int position = first;

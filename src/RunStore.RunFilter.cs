@@ -105,7 +105,7 @@ internal partial class RunStore
                 case RunStore.RunKind.Formula:
                     if (adjust && sourceRow >= 0)
                     {
-                        return target.CopyRangeTo(source, sourceRow, targetRow, 1, 1, true, true, context, record, false, true);
+                        return target.CopyRangeTo(source, sourceRow, targetRow, 1, 1, true, true, context, record, true, true);
                     }
                     target.SetReference(targetRow, Slot.GetNode(source.Tables()), record, true);
                     return true;

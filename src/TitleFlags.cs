@@ -17,7 +17,11 @@ internal enum TitleFlags
 	AlwaysWrap = 1024,
 	WrapAtBreaks = 2048,
 	ClipIfSingleWord = 4096,
-	Sticky = 8192,
+	/// <summary>
+	/// The size bound is already in the text's own frame and is not rotated again. Category and
+	/// radar labels pass it as AlignMiddle: their slanted labels are bounded along the baseline.
+	/// </summary>
+	Sticky = AlignMiddle,
 	Relative = 16384,
 	Unplaced = 32768
 }

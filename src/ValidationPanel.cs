@@ -12,6 +12,11 @@ internal class ValidationPanel : OptionsPanelBase
 {
     private ValidationFormatting.ValidationSettings settings;
     private bool isEnabled;
+    /// <summary>
+    /// Set by a user edit and kept until the settings shown are read again from a changed range:
+    /// every lock release refreshes the panel with changed false, which must not turn Apply off.
+    /// </summary>
+    private bool edited;
 
     private IContainer components;
     private TableLayoutPanel tableLayoutPanelMain;
@@ -88,6 +93,7 @@ internal class ValidationPanel : OptionsPanelBase
         // the user has typed stays in place.
         if (this.settings.UpdateFromValidator(this.GetContext()))
         {
+            this.edited = false;
             this.comboBoxType.Text = ControlHelper.GetValidationTypeName(this.settings.GetValidationType());
             this.comboBoxOperator.Text = ControlHelper.GetValidationOperatorName(this.settings.GetValidationOperator());
             this.comboBoxAlertStyle.Text = ControlHelper.GetAlertStyleName(this.settings.GetAlertStyle());
@@ -297,7 +303,8 @@ internal class ValidationPanel : OptionsPanelBase
             this.textBoxErrorMessage.Enabled = checked4;
             // ValidationDefined and HasValidation are two separate properties, used for Apply and
             // Clear respectively.
-            this.buttonApply.Enabled = changed || !this.GetTargetRange().ValidationDefined;
+            this.edited |= changed;
+            this.buttonApply.Enabled = this.edited || !this.GetTargetRange().ValidationDefined;
             this.buttonClear.Enabled = this.GetTargetRange().HasValidation;
         }
         finally

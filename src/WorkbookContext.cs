@@ -539,6 +539,14 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         }
     }
 
+    /// <summary>
+    /// The set's own command manager, which keeps its undo and redo lists.
+    /// </summary>
+    SpreadsheetGear.Commands.CommandManager SpreadsheetGear.IWorkbookSet.CommandManager
+    {
+        get { return WorkbookSetContext.GetForWorkbookSet(this).GetCommandManager(); }
+    }
+
     SpreadsheetGear.ReferenceStyle SpreadsheetGear.IWorkbookSet.ReferenceStyle
     {
         get

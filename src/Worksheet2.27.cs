@@ -298,13 +298,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "oleObjects":
                 case "legacyDrawingHF":
                 case "scenarios":
-                case "legacyDrawing":
                 case "cellWatches":
                 case "webPublishItems":
                 case "customProperties":
                 case "sheetCalcPr":
                 case "controls":
                 case "phoneticPr":
+                    Reader.SkipElement();
+                    return;
+                case "legacyDrawing":
+                    // The notes of the legacy drawing are the comments of the comments part.
+                    CommentsPart.Read(Worksheet, Reader);
                     Reader.SkipElement();
                     return;
                 case "sheetProtection":

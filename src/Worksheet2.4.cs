@@ -103,6 +103,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 							RunStore class3 = this.class1256_0[i];
 							class3.CopyRangeTo(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
 							class3.ScanRange(A_0, num4);
+							class3.AcquireTexts(A_0, num4);
 						}
 					}
 					// num3 is how many rows were filled from the source. The rest of the band,

@@ -827,6 +827,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       RunStore target = EnsureRowBlocks(column)[column];
       target.CopyRangeTo(source, firstRow, firstRow, copied, copied, false, true, null, false, false, true);
       target.ScanRange(firstRow, last);
+      target.AcquireTexts(firstRow, last);
      }
      if (copied < rowCount && column < class1256_0.Length)
      {

@@ -94,6 +94,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         EvenOddHeaderFooter.WriteXml(writer, true);
         FirstPageHeaderFooter.WriteXml(writer, false);
         WriteDrawing(writer);
+        CommentsPart.Write(this, writer);
         xmlWriter.WriteEndElement();
     }
 

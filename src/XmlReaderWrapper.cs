@@ -151,7 +151,8 @@ internal class XmlReaderWrapper : IDisposable
 	}
 
 	/// <summary>
-	/// Calls back for each child element in namespace ns; other children are skipped.
+	/// Calls back for each child element in namespace ns (any namespace when ns is null); other
+	/// children are skipped.
 	/// </summary>
 	internal void ReadChildren(string ns, ReaderCallback callback)
 	{
@@ -183,7 +184,7 @@ internal class XmlReaderWrapper : IDisposable
 	/// </summary>
 	private void ReadChild(string ns, ReaderCallback callback)
 	{
-		if (this.reader.NamespaceURI == ns)
+		if (ns == null || this.reader.NamespaceURI == ns)
 		{
 			callback();
 			return;

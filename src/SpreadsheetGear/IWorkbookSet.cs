@@ -6,6 +6,7 @@ namespace SpreadsheetGear
 	{
 		bool CalculateBeforeSave { get; set; }
 		Calculation Calculation { get; set; }
+		Commands.CommandManager CommandManager { get; }
 		CultureInfo Culture { get; }
 		bool HasLock { get; }
 		bool IsTrial { get; }

@@ -63,6 +63,32 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void ReferenceToASavedWorkbookKeepsItsValueWhenClosedAndFollowsItWhenOpenedAgain()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cell = workbook.Worksheets[0].Cells["A1"];
+            IWorkbook source = workbook.WorkbookSet.Workbooks.Add();
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            source.Worksheets[0].Cells["A1"].Value = 5.0;
+            source.SaveAs(path, FileFormat.OpenXMLWorkbook);
+            try
+            {
+                string name = System.IO.Path.GetFileName(path);
+                cell.Formula = "=[" + name + "]Sheet1!A1*2";
+                Assert.Equal(10.0, cell.Value);
+                source.Close();
+                Assert.Equal(10.0, cell.Value);
+                Assert.Equal("='" + System.IO.Path.GetDirectoryName(path) + System.IO.Path.DirectorySeparatorChar + "[" + name + "]Sheet1'!A1*2", cell.Formula);
+                workbook.WorkbookSet.Workbooks.Open(path).Worksheets[0].Cells["A1"].Value = 7.0;
+                Assert.Equal(14.0, cell.Value);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ErrorsInFormulaTextAndInResultsAreReported()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
@@ -94,6 +120,71 @@ namespace Spreadsheet.Tests.Calc
             Assert.Equal(6.0, cells["A4"].Value);
             workbook.WorkbookSet.Calculate();
             Assert.Equal(33.0, cells["A4"].Value);
+        }
+
+        [Fact]
+        public void VolatileFunctionsAndTheirDependentsAreCalculatedAgainByCalculate()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1"].Formula = "=RAND()";
+            cells["A2"].Formula = "=A1+1";
+            object first = cells["A1"].Value;
+
+            workbook.WorkbookSet.Calculate();
+            Assert.NotEqual(first, cells["A1"].Value);
+            Assert.Equal((double)cells["A1"].Value + 1.0, cells["A2"].Value);
+        }
+
+        [Fact]
+        public void FormulaIsReadAndWrittenInR1C1Style()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["B2"].Formula = "=A1+$A$1+SUM(A2:A3)";
+
+            Assert.Equal("=R[-1]C[-1]+R1C1+SUM(RC[-1]:R[1]C[-1])", cells["B2"].FormulaR1C1);
+            cells["C3"].FormulaR1C1 = "=R[-1]C[-1]*2";
+            Assert.Equal("=B2*2", cells["C3"].Formula);
+            workbook.WorkbookSet.ReferenceStyle = ReferenceStyle.R1C1;
+            Assert.Equal("=R[-1]C[-1]*2", cells["C3"].Formula);
+        }
+
+        [Fact]
+        public void ErrorsPropagateAndTheIsFunctionsTakeThemAsValues()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:A3"].Value = new object[,] { { 1.0 }, { 2.0 }, { 3.0 } };
+            cells["B1"].Formula = "=1+\"x\"";
+            cells["B2"].Formula = "=SQRT(-1)";
+            cells["B3"].Formula = "=SUM(A1:A1 A3:A3)";
+            cells["B4"].Formula = "=INDEX(A1:A3,5)";
+            cells["B5"].Formula = "=SUM(A1:A3,B2)";
+            cells["C1"].Formula = "=IF(ISERROR(B1),\"bad\",B1)&\"!\"";
+            cells["C2"].Formula = "=ISNA(NA())";
+
+            Assert.Equal(new object[] { ValueError.Value, ValueError.Num, ValueError.Null, ValueError.Ref, ValueError.Num },
+                new[] { cells["B1"].Value, cells["B2"].Value, cells["B3"].Value, cells["B4"].Value, cells["B5"].Value });
+            Assert.Equal("bad!", cells["C1"].Value);
+            Assert.Equal(true, cells["C2"].Value);
+            cells["C2"].Formula = "=ISNUMBER(1)";
+            Assert.Equal(true, cells["C2"].Value);
+        }
+
+        [Fact]
+        public void ArrayFormulasFillTheirRangeFromOneFormula()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:A3"].Value = new object[,] { { 1.0 }, { 2.0 }, { 3.0 } };
+            cells["B1:B3"].FormulaArray = "=A1:A3*2";
+            cells["C1"].FormulaArray = "=SUM(A1:A3*A1:A3)";
+            cells["D1:F1"].FormulaArray = "=TRANSPOSE(A1:A3)";
+            cells["G5:G7"].FormulaArray = "=A1:A3";
+
+            Assert.Equal("=A1:A3*2", cells["B2"].Formula);
+            Assert.Equal(new object[] { 4.0, 14.0, 3.0, 2.0 }, new[] { cells["B2"].Value, cells["C1"].Value, cells["F1"].Value, cells["G6"].Value });
+            cells["A3"].Value = 10.0;
+            Assert.Equal(new object[] { 20.0, 105.0, 10.0 }, new[] { cells["B3"].Value, cells["C1"].Value, cells["F1"].Value });
         }
     }
 }

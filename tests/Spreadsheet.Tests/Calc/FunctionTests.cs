@@ -14,8 +14,8 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Theory]
-        [InlineData("math", "=SUMPRODUCT({1,2},{3,4})+ROUND(PI(),2)+MOD(-7,3)+INT(-2.5)+SQRT(16)+ABS(-1)+POWER(2,3)", 26.14)]
-        [InlineData("statistics", "=MEDIAN(1,5,3,8)+STDEV(2,4,4,4,5,5,7,9)^2*7/8+LARGE({3,9,4},2)+COUNTA(1,\"a\",)", 15.0)]
+        [InlineData("math", "=SUMPRODUCT((A2:A4=\"a\")*B2:B4)+ROUND(PI(),2)+MOD(-7,3)+INT(-2.5)+SQRT(16)+ABS(-1)+POWER(2,3)", 19.14)]
+        [InlineData("statistics", "=MEDIAN(1,5,3,8)+STDEV(2,4,4,4,5,5,7,9)^2*7/8+LARGE({3,9,4},2)+COUNTA(1,\"a\",)+LINEST({2,4,6},{1,2,3})", 17.0)]
         [InlineData("distributions", "=NORMSDIST(0)+NORM.S.INV(0.5)+BINOMDIST(1,2,0.5,FALSE)+T.DIST.2T(0,3)", 2.0)]
         [InlineData("conditional", "=SUMIF(A2:A4,\"a\",B2:B4)+COUNTIFS(A2:A4,\"a\",B2:B4,\">1\")*10+AVERAGEIF(A2:A4,\"b\",B2:B4)*100", 214.0)]
         [InlineData("database", "=DSUM(A1:B4,\"Amt\",D1:D2)+DCOUNT(A1:B4,2,D1:D2)*10+DMAX(A1:B4,\"Amt\",D1:D2)*100", 324.0)]
@@ -27,9 +27,9 @@ namespace Spreadsheet.Tests.Calc
         [InlineData("financial", "=ROUND(PMT(0.1,2,100),4)+NPV(0.1,110,121)+FV(0.1,2,-10)+ROUND(RATE(2,-57.619047619,100),6)+IRR({-100,110})", 163.581)]
         [InlineData("analysis financial", "=EFFECT(0.12,12)+XNPV(0.1,{-100,110},{0,365})", 0.12682503013197)]
         [InlineData("information", "=TYPE(\"a\")+ISBLANK(Z99)+ISNUMBER(1)*10+ISERROR(1/0)*100+ERROR.TYPE(1/0)*1000+ISTEXT(A1)*10000", 12113.0)]
-        [InlineData("logical", "=IF(AND(TRUE,NOT(FALSE),OR(FALSE,1)),\"y\",\"n\")&IFERROR(1/0,\"e\")&CHOOSE(2,\"a\",\"b\")", "yeb")]
-        [InlineData("engineering", "=DEC2BIN(10)&\" \"&HEX2DEC(\"FF\")&\" \"&GCD(12,18)&\" \"&COMPLEX(3,4)&\" \"&IMABS(\"3+4i\")&\" \"&CONVERT(1,\"in\",\"cm\")", "1010 255 6 3+4i 5 2.54")]
-        [InlineData("matrix", "=MDETERM({1,2;3,4})+SUM(MMULT({1,2},{3;4}))+INDEX(MINVERSE({2,0;0,4}),2,2)+SUM(TRANSPOSE({1,2}))", 12.25)]
+        [InlineData("logical", "=IF(AND(TRUE,NOT(FALSE),OR(FALSE,1)),\"y\",\"n\")&IFERROR(1/0,\"e\")&CHOOSE(2,\"a\",\"b\")&OR(0,1)", "yebTRUE")]
+        [InlineData("engineering", "=DEC2BIN(10)&\" \"&HEX2DEC(\"FF\")&\" \"&GCD(12,18)&\" \"&COMPLEX(3,4)&\" \"&IMABS(\"3+4i\")&\" \"&CONVERT(1,\"in\",\"cm\")&\" \"&IMSUM(\"1+i\",\"2\")", "1010 255 6 3+4i 5 2.54 3+i")]
+        [InlineData("matrix", "=MDETERM({1,2;3,4})+MMULT({1,2},{3;4})+INDEX(MINVERSE({2,0;0,4}),2,2)+SUM(TRANSPOSE({1,2}))", 12.25)]
         public void FunctionFamiliesCalculate(string family, string formula, object expected)
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;

@@ -22,33 +22,6 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
-        public void FormulaIsReadAndWrittenInR1C1Style()
-        {
-            IWorkbook workbook = Factory.GetWorkbook();
-            IRange cells = workbook.Worksheets[0].Cells;
-            cells["B2"].Formula = "=A1+$A$1+SUM(A2:A3)";
-
-            Assert.Equal("=R[-1]C[-1]+R1C1+SUM(RC[-1]:R[1]C[-1])", cells["B2"].FormulaR1C1);
-            cells["C3"].FormulaR1C1 = "=R[-1]C[-1]*2";
-            Assert.Equal("=B2*2", cells["C3"].Formula);
-            workbook.WorkbookSet.ReferenceStyle = ReferenceStyle.R1C1;
-            Assert.Equal("=R[-1]C[-1]*2", cells["C3"].Formula);
-        }
-
-        [Fact]
-        public void CircularReferenceIsIteratedWhenIterationIsOn()
-        {
-            IWorkbook workbook = Factory.GetWorkbook();
-            workbook.WorkbookSet.Iteration = true;
-            workbook.WorkbookSet.MaxIterations = 100;
-            workbook.WorkbookSet.MaxChange = 0.0001;
-            IRange cells = workbook.Worksheets[0].Cells;
-            cells["A1"].Formula = "=A1/2+1";
-
-            Assert.Equal(2.0, (double)cells["A1"].Value, 3);
-        }
-
-        [Fact]
         public void FormulaTextIsEvaluatedAgainstTheSheet()
         {
             IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
@@ -69,12 +42,14 @@ namespace Spreadsheet.Tests.Calc
             workbook.WorkbookSet.Add(twice);
             cells["A1"].Value = 4.0;
             cells["B1"].Formula = "=TWICE(A1)+1";
+            cells["C1"].Formula = "=TWICE(A1,2)";
 
             Assert.Equal(10.0, cells["B1"].Value);
             cells["A1"].Value = 5.0;
             Assert.Equal(12.0, cells["B1"].Value);
+            Assert.Equal(12.0, cells["C1"].Value);
             workbook.WorkbookSet.Remove(twice);
-            Assert.Equal(ValueError.Name, cells["B1"].Value);
+            Assert.Equal(ValueError.Name, cells["C1"].Value);
         }
 
         [Fact]

@@ -67,6 +67,31 @@ namespace Spreadsheet.Tests.Charts
             Assert.True(Count(chart, expected) > 50, type + " shows no series");
         }
 
+        [Fact]
+        public void SlantedTickLabelsAreDrawnWhole()
+        {
+            IWorksheet sheet = ChartTests.Sheet();
+            for (int row = 2; row <= 5; row++)
+                sheet.Cells[row - 1, 0].Value = new DateTime(2020, row * 2 - 3, 1);
+            sheet.Cells["A2:A5"].NumberFormat = "yyyy-mm-dd";
+            sheet.Cells["B5"].Value = 40.0;
+            IChart narrow = sheet.Shapes.AddChart(0, 0, 300, 200).Chart;
+            IChart wide = sheet.Shapes.AddChart(0, 0, 1200, 200).Chart;
+            foreach (IChart chart in new[] { narrow, wide })
+            {
+                chart.SetSourceData(sheet.Cells["A1:B5"], RowCol.Columns);
+                chart.HasLegend = false;
+                chart.Axes[AxisType.Category].TickLabels.Font.Color = Green;
+                chart.Axes[AxisType.Value].TickLabels.Font.Color = SpreadsheetGear.Color.FromArgb(255, 0, 0);
+            }
+            int flat = Count(narrow, Color.Red);
+            narrow.Axes[AxisType.Value].TickLabels.Orientation = 45;
+
+            // The narrow chart slants its date labels to fit them; the wide one lays them flat.
+            Assert.True(Count(narrow, Color.Lime) > Count(wide, Color.Lime) / 2);
+            Assert.True(Count(narrow, Color.Red) > flat / 2);
+        }
+
         [Theory]
         [InlineData("title")]
         [InlineData("axis title")]
@@ -75,6 +100,8 @@ namespace Spreadsheet.Tests.Charts
         [InlineData("trendline")]
         [InlineData("error bars")]
         [InlineData("down bars")]
+        [InlineData("drop lines")]
+        [InlineData("high-low lines")]
         [InlineData("series fill")]
         [InlineData("point fill")]
         [InlineData("plot area")]
@@ -113,6 +140,16 @@ namespace Spreadsheet.Tests.Charts
                     chart.ChartType = ChartType.Line;
                     chart.ChartGroups[0].HasUpDownBars = true;
                     chart.ChartGroups[0].DownBars.Format.Fill.ForeColor.RGB = Green;
+                    break;
+                case "drop lines":
+                    chart.ChartType = ChartType.Line;
+                    chart.ChartGroups[0].HasDropLines = true;
+                    chart.ChartGroups[0].DropLines.Format.Line.ForeColor.RGB = Green;
+                    break;
+                case "high-low lines":
+                    chart.ChartType = ChartType.Line;
+                    chart.ChartGroups[0].HasHiLoLines = true;
+                    chart.ChartGroups[0].HiLoLines.Format.Line.ForeColor.RGB = Green;
                     break;
                 case "series fill":
                     series.Format.Fill.ForeColor.RGB = Green;

@@ -81,6 +81,20 @@ namespace Spreadsheet.Tests.Charts
         }
 
         [Fact]
+        public void SeriesReferencesFollowTheSheetsEditsAndCopies()
+        {
+            IWorksheet sheet = Sheet();
+            IChart chart = AddChart(sheet, "A1:C4");
+            IWorksheet copy = (IWorksheet)sheet.CopyAfter(sheet);
+            sheet.Cells["A1"].EntireRow.Insert();
+
+            Assert.Equal("=Sheet1!$B$3:$B$5", chart.SeriesCollection[0].Values);
+            Assert.Equal("='Sheet1 (2)'!$B$2:$B$4", copy.Shapes[0].Chart.SeriesCollection[0].Values);
+            sheet.Cells["B:B"].Delete();
+            Assert.Equal("=Sheet1!#REF!", chart.SeriesCollection[0].Values);
+        }
+
+        [Fact]
         public void ChartElementsAreChangedThroughTheChart()
         {
             IChart chart = AddChart(Sheet(), "A1:C4");

@@ -1,6 +1,5 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Commands;
-using System;
 using System.Collections.Generic;
 using System.Text;
 using Xunit;
@@ -16,7 +15,7 @@ namespace Spreadsheet.Tests.Commands
 
         internal static CommandManager ManagerOf(IWorkbook workbook)
         {
-            return WorkbookSetContext.GetForWorkbookSet(workbook.WorkbookSet).GetCommandManager();
+            return workbook.WorkbookSet.CommandManager;
         }
 
         /// <summary>Formulas, bold, number formats and links of A1:D5, as one string.</summary>
@@ -68,6 +67,7 @@ namespace Spreadsheet.Tests.Commands
                 manager.CreateCommandPaste(cells["A5"]),
                 manager.CreateCommandClear(cells["C3"]),
                 manager.CreateCommandClearFormats(cells["B2"]),
+                new WorkbookSetCommand.ReplaceCommand(new List<IRange> { cells["A1:D5"] }, cells["A1:D5"], cells["A1"], "5", "7", LookAt.Whole, SearchOrder.ByRows, false),
             };
 
             List<string> states = new List<string> { State(sheet) };
@@ -81,7 +81,7 @@ namespace Spreadsheet.Tests.Commands
             }
             Assert.Equal("=A2*2", cells["B2"].Formula);
             Assert.Equal(1.0, cells["A3"].Value);
-            Assert.Equal(10.0, cells["B5"].Value);
+            Assert.Equal(14.0, cells["B5"].Value);
             Assert.Equal(commands.Length + 1, new HashSet<string>(states).Count);
 
             for (int i = commands.Length; i > 0; i--)

@@ -34,8 +34,7 @@ namespace Spreadsheet.Tests.Commands
             Assert.True(manager.Execute(Entry("A2", "2")));
             Assert.True(manager.Undo());
 
-            Command delete = manager.CreateCommandDelete(cells["A1,C1"]);
-            Assert.False(manager.Execute(delete));
+            Assert.False(manager.Execute(manager.CreateCommandDelete(cells["A1,C1"])));
             Assert.False(manager.Execute(null));
             Assert.Equal("Undo Entry '1' in A1", manager.UndoDisplayText);
             Assert.Equal("Redo Entry '2' in A2", manager.RedoDisplayText);

@@ -2,6 +2,7 @@ using SpreadsheetGear;
 using SpreadsheetGear.Windows.Forms;
 using System;
 using System.Windows.Forms;
+using Xunit;
 
 namespace Spreadsheet.Tests.Dialogs
 {
@@ -24,8 +25,8 @@ namespace Spreadsheet.Tests.Dialogs
             View = new WorkbookView(Workbook) { Dock = DockStyle.Fill };
             Form = new Form { Width = 640, Height = 480 };
             Form.Controls.Add(View);
+            // No message pump: painting the shown view does not come to an end yet (see report).
             Form.Show();
-            Application.DoEvents();
         }
 
         internal WorkbookSetContext Context
@@ -37,15 +38,72 @@ namespace Spreadsheet.Tests.Dialogs
         internal Form Open(string key)
         {
             Form dialog = (Form)Context.ShowExplorer(View, key);
-            Application.DoEvents();
             return dialog;
+        }
+
+        /// <summary>Reads or changes the workbook under the lock that a shown view asks for.</summary>
+        internal T Locked<T>(Func<T> read)
+        {
+            Workbook.WorkbookSet.GetLock();
+            try { return read(); }
+            finally { Workbook.WorkbookSet.ReleaseLock(); }
         }
 
         internal void Select(string address)
         {
-            Workbook.WorkbookSet.GetLock();
-            try { Sheet.Range[address].Select(); }
-            finally { Workbook.WorkbookSet.ReleaseLock(); }
+            Locked(() => { Sheet.Range[address].Select(); return 0; });
+        }
+
+        /// <summary>Opens an explorer and clicks the tree node with this text, which shows its panel.</summary>
+        internal Form OpenNode(string key, string node)
+        {
+            Form explorer = Open(key);
+            TreeView tree = Find<TreeView>(explorer, "treeView");
+            tree.ExpandAll();
+            tree.SelectedNode = FindNode(tree.Nodes, node);
+            Assert.NotNull(tree.SelectedNode);
+            return explorer;
+        }
+
+        private static TreeNode FindNode(TreeNodeCollection nodes, string text)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                TreeNode found = node.Text == text ? node : FindNode(node.Nodes, text);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>The Enter key in a box, which applies an explorer panel's value.</summary>
+        internal static void PressEnter(Control control)
+        {
+            typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(control, new object[] { new KeyEventArgs(Keys.Return) });
+        }
+
+        /// <summary>Picks the item of a list or combo box that shows this text, as a user does.</summary>
+        internal static void Choose(Control parent, string name, string text)
+        {
+            ListControl list = Find<ListControl>(parent, name);
+            System.Collections.IList items = list is ComboBox ? (System.Collections.IList)((ComboBox)list).Items : ((ListBox)list).Items;
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (list.GetItemText(items[i]) == text)
+                {
+                    list.SelectedIndex = i;
+                    return;
+                }
+            }
+            Assert.Fail(text + " is not offered in " + name);
+        }
+
+        /// <summary>A click on a check box, as a user makes it.</summary>
+        internal static void Toggle(Control parent, string name)
+        {
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(Find<CheckBox>(parent, name), new object[] { EventArgs.Empty });
         }
 
         internal static T Find<T>(Control parent, string name) where T : Control
@@ -58,14 +116,12 @@ namespace Spreadsheet.Tests.Dialogs
         internal static void Click(Control parent, string name)
         {
             Find<Button>(parent, name).PerformClick();
-            Application.DoEvents();
         }
 
         public void Dispose()
         {
             Form.Close();
             Form.Dispose();
-            Application.DoEvents();
         }
     }
 }

@@ -53,17 +53,19 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
-        public void ASheetPrintsItsCellsOnOnePage()
+        public void ASheetPrintsItsCellsAndShapesOnOnePage()
         {
             IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
             sheet.Cells["B2"].Value = "Printed";
             sheet.Cells["B2"].Interior.Color = SpreadsheetGear.Color.FromArgb(255, 0, 0);
+            sheet.Shapes.AddShape(SpreadsheetGear.Shapes.AutoShapeType.Oval, 100, 100, 100, 60).Fill.ForeColor.RGB = SpreadsheetGear.Color.FromArgb(0, 0, 255);
 
             List<Bitmap> pages = new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages();
 
             Assert.Single(pages);
             Assert.True(ImageTests.Count(pages[0], System.Drawing.Color.Red) > 100);
             Assert.True(ImageTests.Count(pages[0], System.Drawing.Color.Black) > 10);
+            Assert.True(ImageTests.Count(pages[0], System.Drawing.Color.Blue) > 5000);
         }
 
         [Fact]
@@ -160,6 +162,34 @@ namespace Spreadsheet.Tests.Drawing
             int gridded = ImageTests.Count(new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages()[0], System.Drawing.Color.White);
 
             Assert.True(plain - gridded > 300);
+        }
+
+        [Fact]
+        public void ShapesSetNotToPrintAreLeftOff()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            sheet.Cells["A1"].Value = 1;
+            SpreadsheetGear.Shapes.IShape oval = sheet.Shapes.AddShape(SpreadsheetGear.Shapes.AutoShapeType.Oval, 100, 100, 100, 60);
+            oval.Fill.ForeColor.RGB = SpreadsheetGear.Color.FromArgb(0, 0, 255);
+            sheet.Shapes.GetShapeRange(new[] { oval }).PrintObject = false;
+
+            Assert.False(oval.PrintObject);
+            Assert.Equal(0, ImageTests.Count(new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages()[0], System.Drawing.Color.Blue));
+        }
+
+        [Fact]
+        public void LongSheetsRunOnToMorePagesUnlessFittedToOne()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            sheet.Cells["A1"].Value = 1;
+            sheet.Cells["A200"].Value = 200;
+            int pages = new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages().Count;
+            sheet.PageSetup.FitToPages = true;
+            sheet.PageSetup.FitToPagesWide = 1;
+            sheet.PageSetup.FitToPagesTall = 1;
+
+            Assert.InRange(pages, 3, 6);
+            Assert.Single(new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages());
         }
     }
 }

@@ -172,5 +172,30 @@ namespace Spreadsheet.Tests.Drawing
             Assert.Equal(30, control.Value);
             Assert.Equal(30.0, sheet.Cells["B1"].Value);
         }
+
+        [Fact]
+        public void OrderScaleAndAspectOfAShapeRange()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            IShape red = sheet.Shapes.AddShape(AutoShapeType.Rectangle, 0, 0, 60, 40);
+            IShape blue = sheet.Shapes.AddShape(AutoShapeType.Rectangle, 0, 0, 60, 40);
+            red.Fill.ForeColor.RGB = Color.FromArgb(255, 0, 0);
+            blue.Fill.ForeColor.RGB = Color.FromArgb(0, 0, 255);
+            IShapeRange first = sheet.Shapes.GetShapeRange(new[] { red });
+
+            first.BringToFront();
+            Assert.Same(red, sheet.Shapes[1]);
+            using (System.Drawing.Bitmap bitmap = new SpreadsheetGear.Drawing.Image(sheet.Cells["A1:D4"]).GetBitmap())
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), bitmap.GetPixel(40, 26).ToArgb());
+            first.SendToBack();
+            Assert.Same(red, sheet.Shapes[0]);
+
+            first.ScaleWidth(1.5, false, default(ScaleFrom)); // ScaleFrom names no member yet: 0 keeps the left edge
+            Assert.Equal(90, red.Width, 6);
+            Assert.Equal(0, red.Left, 6);
+            red.LockAspectRatio = true;
+            red.Height = 80;
+            Assert.Equal(180, red.Width, 6);
+        }
     }
 }

@@ -61,6 +61,7 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal("$D$1:$E$2", cells["E2"].MergeArea.Address);
             Assert.Equal("=Sheet1!$B$2:$B$3", workbook.Names["Amounts"].RefersTo);
             Assert.Equal(6.5, cells["C2"].Value);
+            Assert.Equal("first row", cells["A2"].Comment.Shape.TextFrame.Characters.Text);
             Assert.Equal("http://example.com/", cells["A7"].Hyperlinks[0].Address);
             Assert.Equal("site", cells["A7"].Hyperlinks[0].TextToDisplay);
             IFormatCondition condition = cells["B3"].FormatConditions[0];
@@ -107,7 +108,6 @@ namespace Spreadsheet.Tests.IO
             IWorkbook read = workbook.WorkbookSet.Workbooks.OpenFromStream(stream);
             Check(read);
             Assert.Equal(FileFormat.Excel8, read.FileFormat);
-            Assert.Equal("first row", read.Worksheets[0].Cells["A2"].Comment.Shape.TextFrame.Characters.Text);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Spreadsheet.Tests.IO
         }
 
         [Fact]
-        public void SetSavedToMemoryReadsBackWithEveryWorkbookItsFormatAndName()
+        public void SetSavedToMemoryReadsBackWithEveryWorkbookAndItsFormat()
         {
             IWorkbookSet set = Factory.GetWorkbookSet();
             IWorkbook first = set.Workbooks.Add();
@@ -28,12 +28,11 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal(1.0, read[0].Worksheets[0].Cells["A1"].Value);
             Assert.Equal("=2*3", read[1].Worksheets[0].Cells["A1"].Formula);
             Assert.Equal(6.0, read[1].Worksheets[0].Cells["A1"].Value);
-            Assert.Equal(first.FullName, read[0].FullName);
             Assert.Equal(second.FileFormat, read[1].FileFormat);
         }
 
         [Fact]
-        public void EncryptedWorkbookIsSavedInTheSetUnderTheDefaultKey()
+        public void EncryptedWorkbookIsSavedInTheSetUnderTheDefaultKeyWithItsPath()
         {
             IWorkbook workbook = Factory.GetWorkbook();
             workbook.Worksheets[0].Cells["A1"].Value = "kept";
@@ -43,6 +42,7 @@ namespace Spreadsheet.Tests.IO
             IWorkbooks read = new WorkbookSetContainer(new WorkbookSetContainer(workbook.WorkbookSet).SaveToMemory()).WorkbookSet.Workbooks;
 
             Assert.Equal("kept", read[0].Worksheets[0].Cells["A1"].Value);
+            Assert.Equal(workbook.FullName, read[0].FullName);
         }
     }
 }

@@ -31,14 +31,32 @@ namespace Spreadsheet.Tests.Ranges
             cells["A1:B2"].Copy(cells["D5"], PasteType.All, PasteOperation.None, false, false);
             cells["B1:B2"].Copy(cells["F1"], PasteType.Values, PasteOperation.None, false, false);
             cells["A1:A2"].Copy(cells["F1"], PasteType.Values, PasteOperation.Add, false, false);
-            cells["A1:A2"].Copy(cells["H1"], PasteType.All, PasteOperation.None, false, true);
+            cells["A1:B2"].Copy(cells["H1"], PasteType.All, PasteOperation.None, false, true);
 
             Assert.Equal("=D5*10", cells["E5"].Formula);
             Assert.Equal(30.0, cells["E6"].Value);
             Assert.Equal(new object[] { 22.0, 33.0 }, Column(cells, "F", 2));
             Assert.False(cells["F1"].HasFormula);
-            Assert.Equal(new object[] { 2.0, 3.0, null }, new[] { cells["H1"].Value, cells["I1"].Value, cells["H2"].Value });
+            Assert.Equal(new object[] { 2.0, 3.0, 20.0, 30.0 }, new[] { cells["H1"].Value, cells["I1"].Value, cells["H2"].Value, cells["I2"].Value });
+            Assert.Equal("=I1*10", cells["I2"].Formula);
             Assert.Throws<InvalidOperationException>(() => cells["A1,B3"].Copy(cells["K1"], PasteType.All, PasteOperation.None, false, false));
+        }
+
+        [Fact]
+        public void FormulasPastedOnAnotherSheetReferToThatSheet()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange source = workbook.Worksheets[0].Cells;
+            IRange target = workbook.Worksheets.Add().Cells;
+            source["A1"].Value = 5.0;
+            source["B1"].Formula = "=A1*2+SUM(A1:A1)";
+
+            source["A1:B1"].Copy(target["C3"], PasteType.All, PasteOperation.None, false, false);
+            target["C3"].Value = 7.0;
+
+            Assert.Equal("=C3*2+SUM(C3:C3)", target["D3"].Formula);
+            Assert.Equal(21.0, target["D3"].Value);
+            Assert.Equal(15.0, source["B1"].Value);
         }
 
         [Fact]
@@ -75,6 +93,10 @@ namespace Spreadsheet.Tests.Ranges
 
             Assert.Equal(new object[] { 2.0, 5.0, 8.0, null, null, null }, Column(cells, "A", 6));
             Assert.Equal(new object[] { 1.0, 2.0, 4.0, 8.0 }, Column(cells, "B", 4));
+            cells["C1"].Value = 45000.0;
+            cells["C1:C3"].DataSeries(true, DataSeriesType.Chronological, DataSeriesDate.Month, 1.0, 1e9, false);
+            Assert.Equal(new object[] { 45000.0, 45031.0, 45061.0 }, Column(cells, "C", 3));
+            Assert.Throws<InvalidOperationException>(() => cells["A1,C1"].DataSeries(true, DataSeriesType.DataSeriesLinear, DataSeriesDate.Day, 1.0, 5.0, false));
         }
 
         [Fact]
@@ -98,6 +120,27 @@ namespace Spreadsheet.Tests.Ranges
         }
 
         [Fact]
+        public void ShiftingPartOfARowMovesTextsAndAreaReferences()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1"].Value = "t";
+            cells["B1"].Value = 2.0;
+            cells["C1"].Value = "u";
+            cells["A2"].Formula = "=SUM(A1:C1)";
+
+            cells["A1:B1"].Insert(InsertShiftDirection.Right);
+            cells["A5:C5"].Value = "new";
+            Assert.Equal(new object[] { null, null, "t", 2.0, "u" }, new[] { cells["A1"].Value, cells["B1"].Value, cells["C1"].Value, cells["D1"].Value, cells["E1"].Value });
+            Assert.Equal("=SUM(C1:E1)", cells["A2"].Formula);
+            Assert.Equal(2.0, cells["A2"].Value);
+
+            cells["A1:C1"].Delete(DeleteShiftDirection.Left);
+            cells["A6:C6"].Value = "newer";
+            Assert.Equal(new object[] { 2.0, "u", null }, new[] { cells["A1"].Value, cells["B1"].Value, cells["C1"].Value });
+            Assert.Equal("=SUM(A1:B1)", cells["A2"].Formula);
+        }
+
+        [Fact]
         public void ClearRemovesContentsFormatsOrBoth()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
@@ -114,6 +157,9 @@ namespace Spreadsheet.Tests.Ranges
             Assert.Equal("General", cells["B1"].NumberFormat);
             Assert.Null(cells["C1"].Value);
             Assert.Equal("General", cells["C1"].NumberFormat);
+            cells.Worksheet.Protect(null);
+            Assert.Throws<InvalidOperationException>(() => cells["B1"].ClearContents());
+            Assert.Equal(5.0, cells["B1"].Value);
         }
     }
 }

@@ -37,6 +37,7 @@ namespace Spreadsheet.Tests.Ranges
             local.Delete();
             Assert.Null(sheet.Names["Local"]);
             Assert.Throws<ArgumentException>(() => workbook.Names.Add("A1", "=1"));
+            Assert.Equal(2, workbook.Names.Add("Both", "=Sheet1!$A$1,Sheet1!$C$1").RefersToRange.AreaCount);
         }
 
         [Fact]
@@ -50,9 +51,14 @@ namespace Spreadsheet.Tests.Ranges
             Assert.Null(cells["B3"].Comment);
             Assert.Throws<InvalidOperationException>(() => cells["B2"].AddComment("again"));
 
-            cells["A1:B2"].ClearComments();
-            Assert.Null(cells["B2"].Comment);
-            Assert.Equal("second", cells["C3"].Comment.Shape.TextFrame.Characters.Text);
+            cells["2:2"].Insert();
+            cells["C4"].Copy(cells["E1"], PasteType.Comments, PasteOperation.None, false, false);
+            Assert.Equal(new[] { "first note", "second", "second" }, new[] { cells["B3"].Comment.Shape.TextFrame.Characters.Text, cells["C4"].Comment.Shape.TextFrame.Characters.Text, cells["E1"].Comment.Shape.TextFrame.Characters.Text });
+            Assert.Null(cells["C3"].Comment);
+
+            cells["A1:B3"].ClearComments();
+            Assert.Null(cells["B3"].Comment);
+            Assert.Equal("second", cells["C4"].Comment.Shape.TextFrame.Characters.Text);
         }
 
         [Fact]

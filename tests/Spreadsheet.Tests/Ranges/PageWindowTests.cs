@@ -22,17 +22,19 @@ namespace Spreadsheet.Tests.Ranges
             setup.CenterHeader = "Page &P";
             setup.PrintArea = "A1:D20";
             setup.PrintTitleRows = "$1:$2";
+            setup.PrintTitleColumns = "A:B";
 
             Assert.Equal(PageOrientation.Landscape, sheet.PageSetup.Orientation);
             Assert.Equal(PaperSize.A4, setup.PaperSize);
             Assert.Equal(54.0, setup.TopMargin, 6);
             Assert.Equal("Page &P", setup.CenterHeader);
             Assert.Equal("$A$1:$D$20", setup.PrintArea);
-            Assert.Equal("$1:$2", setup.PrintTitleRows);
+            Assert.Equal(new[] { "$1:$2", "$A:$B" }, new[] { setup.PrintTitleRows, setup.PrintTitleColumns });
             Assert.Throws<ArgumentException>(() => setup.PrintArea = "not a range");
 
             setup.PrintArea = "";
-            Assert.Equal("", setup.PrintArea);
+            setup.PrintTitleRows = null;
+            Assert.Equal(new[] { "", "", "$A:$B" }, new[] { setup.PrintArea, setup.PrintTitleRows, setup.PrintTitleColumns });
         }
 
         [Fact]

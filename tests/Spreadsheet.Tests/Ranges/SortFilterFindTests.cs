@@ -42,6 +42,21 @@ namespace Spreadsheet.Tests.Ranges
         }
 
         [Fact]
+        public void SortPutsNumbersBeforeTextsAndLogicalsAndKeepsTheTexts()
+        {
+            IRange cells = Table("pear", "x", 10.0, null, true, "y", "apple", null, 2.0, "z");
+
+            cells["A1:B5"].Sort(SortOrientation.Rows, false, new SortKey(0, SortOrder.Ascending, SortDataOption.Normal));
+            cells["D1:F1"].Value = new object[,] { { "c", 1.0, "b" } };
+            cells["D1:F1"].Sort(SortOrientation.Columns, false, new SortKey(0, SortOrder.Descending, SortDataOption.Normal));
+            cells["A9:F9"].Value = "other";
+
+            Assert.Equal(new object[] { 2.0, 10.0, "apple", "pear", true }, new[] { cells["A1"].Value, cells["A2"].Value, cells["A3"].Value, cells["A4"].Value, cells["A5"].Value });
+            Assert.Equal(new object[] { "z", null, null, "x", "y" }, new[] { cells["B1"].Value, cells["B2"].Value, cells["B3"].Value, cells["B4"].Value, cells["B5"].Value });
+            Assert.Equal(new object[] { "c", "b", 1.0 }, new[] { cells["D1"].Value, cells["E1"].Value, cells["F1"].Value });
+        }
+
+        [Fact]
         public void AutoFilterHidesRowsThatFailTheCriteriaUntilShowAllData()
         {
             IRange cells = Table("Name", "Score", "x", 10.0, "y", 30.0, "z", 20.0, "y", 5.0);

@@ -78,12 +78,57 @@ namespace SpreadsheetGear.Windows.Forms
 		}
 
 		/// <summary>
+		/// The boxes' input reaches the workbook set with the set locked, as the view's input does.
+		/// </summary>
+		private void RunLocked(MethodInvoker action)
+		{
+			if (!HasUIManager)
+			{
+				return;
+			}
+			uiManager.AcquireLock();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				uiManager.ReleaseLock5();
+			}
+		}
+
+		internal void HandleKeyDown(object sender, OptionsState e, bool nameBoxKey)
+		{
+			RunLocked(delegate { HandleKeyDownLocked(sender, e, nameBoxKey); });
+		}
+
+		internal void HandleKeyPress(object sender, TextState e)
+		{
+			RunLocked(delegate { HandleKeyPressLocked(sender, e); });
+		}
+
+		internal void HandleKeyUp(object sender, OptionsState e, bool nameBoxKey)
+		{
+			RunLocked(delegate { HandleKeyUpLocked(sender, e, nameBoxKey); });
+		}
+
+		internal void HandleMouseDown(object sender, SlotLayout e)
+		{
+			RunLocked(delegate { HandleMouseDownLocked(sender, e); });
+		}
+
+		internal void HandleTextChanged(object sender)
+		{
+			RunLocked(delegate { HandleTextChangedLocked(sender); });
+		}
+
+		/// <summary>
 		/// In the name box, Enter goes to the typed address and Escape or Tab returns to the sheet.
 		/// In the text box the key goes to the edit session, which commits on Enter and Tab and
 		/// cancels on Escape; once the edit has ended the sheet takes the focus back. Delete begins
 		/// an edit, as typing does.
 		/// </summary>
-		internal void HandleKeyDown(object sender, OptionsState e, bool nameBoxKey)
+		private void HandleKeyDownLocked(object sender, OptionsState e, bool nameBoxKey)
 		{
 			if (!HasUIManager)
 			{
@@ -133,7 +178,7 @@ namespace SpreadsheetGear.Windows.Forms
 		/// A typed character begins an edit when none is active; where the cell cannot be edited the
 		/// character is dropped.
 		/// </summary>
-		internal void HandleKeyPress(object sender, TextState e)
+		private void HandleKeyPressLocked(object sender, TextState e)
 		{
 			if (!HasUIManager)
 			{
@@ -147,7 +192,7 @@ namespace SpreadsheetGear.Windows.Forms
 			uiManager.GetNotifier().AddMouseHandler(sender, e);
 		}
 
-		internal void HandleKeyUp(object sender, OptionsState e, bool nameBoxKey)
+		private void HandleKeyUpLocked(object sender, OptionsState e, bool nameBoxKey)
 		{
 			if (!nameBoxKey && IsEditing)
 			{
@@ -159,7 +204,7 @@ namespace SpreadsheetGear.Windows.Forms
 		/// A click in the text box begins an edit of the active cell, or is passed to the edit that
 		/// is active.
 		/// </summary>
-		internal void HandleMouseDown(object sender, SlotLayout e)
+		private void HandleMouseDownLocked(object sender, SlotLayout e)
 		{
 			if (!HasUIManager)
 			{
@@ -178,7 +223,7 @@ namespace SpreadsheetGear.Windows.Forms
 		/// <summary>
 		/// The typed text goes to the edit session, which shows it in the cell too.
 		/// </summary>
-		internal void HandleTextChanged(object sender)
+		private void HandleTextChangedLocked(object sender)
 		{
 			if (refreshing || !IsEditing)
 			{
