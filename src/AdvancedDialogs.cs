@@ -553,8 +553,10 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
             this.GetContext().ShowException(exception);
         }
         finally {
-            this.validating = false;
+            // The lock is released first: its release refreshes the panel, which must still see
+            // the validation running.
             this.EndOperation();
+            this.validating = false;
         }
     }
     internal virtual bool Validate(object A_0) {

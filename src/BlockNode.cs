@@ -992,8 +992,8 @@ internal class BlockNode
 
     internal void ClearPinned()
     { // BlockNode.ClearPinned
-        // Mask 64 is assumed to be flag_6; likewise 16, 32 and 8 below. ClearNeedsRefresh clears
-        // 48, which is both 16 and 32.
+        // Mask 64 is flag_8 (IsLocked), 16 flag_6, 32 flag_7 (IsExpanded) and 8 flag_5
+        // (NeedsRefresh); ClearNeedsRefresh clears 48, flag_6 and flag_7.
         SetFlags(CurrentFlags() & ~(NodeFlags)64);
     } // BlockNode.ClearPinned
 

@@ -34,7 +34,9 @@ internal abstract class CalcBase : IdentifiedObject
         this.parent = parent;
         chain1 = new BlockNode(context, this, level + 1, NodeFlags.None, 0);
         chain2 = new BlockNode(context, this, level + 2, NodeFlags.None, 0);
-        chain3 = new BlockNode(context, this, level + 3, NodeFlags.None, 0);
+        // chain3 takes the cells of circular references (BlockNode.GetLeafChild); its blocks are
+        // the ones iterated (flag_4, BlockNode.IsQueued).
+        chain3 = new BlockNode(context, this, level + 3, NodeFlags.flag_4, 0);
     }
 
     /// <summary>

@@ -402,25 +402,35 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
-			/// Moves the anchors of the shapes after the cells inserted or deleted in the area: a
-			/// row insert pushes the shapes at or below the first row down by the row count of the
-			/// area, a delete pulls them up, and the same for columns.
+			/// Row heights, column widths or hidden flags in the area are about to change (cells
+			/// inserted or deleted go through the overload with a count): the anchors are cells, so
+			/// they stay and the shapes follow their cells.
 			/// </summary>
 			internal void ShiftAnchors(int firstRow, int firstColumn, int lastRow, int lastColumn, bool shiftRows, bool shiftColumns, bool insert)
 			{
-				int rowCount = lastRow - firstRow + 1;
-				int columnCount = lastColumn - firstColumn + 1;
+			}
+
+			/// <summary>
+			/// Moves the anchors of the shapes after cells of the block are inserted (count above
+			/// zero) or deleted (count below zero): shifting rows, a shape whose columns lie within
+			/// the block's moves with the cells at or below the block's first row, and the same for
+			/// columns.
+			/// </summary>
+			internal void ShiftAnchors(int firstRow, int firstColumn, int lastRow, int lastColumn, bool shiftRows, int count)
+			{
+				bool insert = count > 0;
+				count = Math.Abs(count);
 				for (int i = shapes.Count - 1; i >= 0; i--)
 				{
 					ShapeImpl shape = shapes[i];
 					ShapeAnchor anchor = shape.GetAnchor();
 					if (shiftRows && anchor.FirstColumn() >= firstColumn && anchor.LastColumn() <= lastColumn)
 					{
-						ShiftAxis(ref anchor.Row1, ref anchor.Row2, firstRow, rowCount, insert, shape.Placement);
+						ShiftAxis(ref anchor.Row1, ref anchor.Row2, firstRow, count, insert, shape.Placement);
 					}
-					if (shiftColumns && anchor.FirstRow() >= firstRow && anchor.LastRow() <= lastRow)
+					if (!shiftRows && anchor.FirstRow() >= firstRow && anchor.LastRow() <= lastRow)
 					{
-						ShiftAxis(ref anchor.Column1, ref anchor.Column2, firstColumn, columnCount, insert, shape.Placement);
+						ShiftAxis(ref anchor.Column1, ref anchor.Column2, firstColumn, count, insert, shape.Placement);
 					}
 				}
 			}

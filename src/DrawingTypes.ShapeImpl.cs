@@ -241,9 +241,11 @@ internal partial class DrawingTypes
 		{
 			get
 			{
+				// Read for every shape by the selection's flags (ShapeHelpers2.GetShapeFlags), which
+				// use it only for form controls: other shapes give the first type.
 				if (type != ShapeType.FormControl)
 				{
-					throw new InvalidOperationException("The shape is not a form control.");
+					return default(FormControlType);
 				}
 				return ToFormControlType(obj.GetObjType());
 			}

@@ -426,7 +426,7 @@ internal partial class FormulaNodes
 
     internal sealed class ReferenceFunction : FormulaNodes.VariadicFunction
     {
-        internal ReferenceFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_19, arguments, 148)
+        internal ReferenceFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.ContextDependent, arguments, 148)
         {
         }
 
@@ -506,7 +506,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine engine)
         {
-            this.method_50(engine, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.flag_19, this.arguments);
+            this.method_50(engine, FormulaNodes.FunctionFlags.flag_12 | FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_16 | FormulaNodes.FunctionFlags.Volatile | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15 | FormulaNodes.FunctionFlags.ContextDependent, this.arguments);
         }
 
         private static void ResolveName(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter target, bool a1Style, bool emit)

@@ -41,7 +41,14 @@ internal partial class FormulaNodes
 		flag_16 = 0x8000,
 		flag_17 = 0x10000,
 		flag_18 = 0x20000,
-		flag_19 = 0x40000,
+		/// <summary>Set on the functions whose reference is worked out when they run (INDIRECT, OFFSET).</summary>
+		ContextDependent = 0x40000,
+		/// <summary>
+		/// The bits that a node takes from its operands (see the FormulaNode constructor): the
+		/// kinds of reference, the re-check of names and custom functions (IsDirty, IsDeferred)
+		/// and volatility.
+		/// </summary>
+		flag_19 = flag_1 | flag_2 | flag_3 | flag_4 | Volatile | ContextDependent,
 		/// <summary>The result-type bits.</summary>
 		ResultTypeMask = Number | Text | Boolean | Error,
 	}

@@ -375,7 +375,7 @@ internal partial class FormulaNodes
 	internal sealed class OffsetFunction : VariadicFunction
 	{
 		internal OffsetFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] arguments, CalcMode2 mode)
-			: base(kind, FunctionFlags.flag_12 | FunctionFlags.flag_3 | FunctionFlags.flag_16 | FunctionFlags.Volatile | FunctionFlags.flag_6 | FunctionFlags.flag_15 | FunctionFlags.flag_19, arguments, 78)
+			: base(kind, FunctionFlags.flag_12 | FunctionFlags.flag_3 | FunctionFlags.flag_16 | FunctionFlags.Volatile | FunctionFlags.flag_6 | FunctionFlags.flag_15 | FunctionFlags.ContextDependent, arguments, 78)
 		{
 		}
 
@@ -407,7 +407,7 @@ internal partial class FormulaNodes
 
 		internal override void Accept(CalcEngine engine)
 		{
-			this.method_50(engine, FunctionFlags.flag_12 | FunctionFlags.flag_3 | FunctionFlags.flag_16 | FunctionFlags.Volatile | FunctionFlags.flag_6 | FunctionFlags.flag_15 | FunctionFlags.flag_19, this.arguments);
+			this.method_50(engine, FunctionFlags.flag_12 | FunctionFlags.flag_3 | FunctionFlags.flag_16 | FunctionFlags.Volatile | FunctionFlags.flag_6 | FunctionFlags.flag_15 | FunctionFlags.ContextDependent, this.arguments);
 		}
 
 		private void ReadSizes(ref CalcEngine.EvalState state, ResultWriter reference)

@@ -15,9 +15,13 @@ internal partial class RunStore
 			return RunStore.RangeCursor.Empty;
 		}
 
+		/// <summary>
+		/// Ends the cell's calculation (the counterpart of method_64 when a dependency was
+		/// calculated in its own frame), so that a later reference to it is not taken as circular.
+		/// </summary>
 		internal void method_2()
 		{
-			this = RunStore.RangeCursor.Empty;
+			this.method_38();
 		}
 
 		internal void method_4(ref RunStore.RangeCursor other)

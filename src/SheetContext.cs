@@ -1215,6 +1215,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     internal override void AttachSheet(ActiveSheetInfo sheetInfo, IntRectangle bounds)
     {
         base.AttachSheet(sheetInfo, bounds);
+        // The sheet's pending drop-down buttons and prompt are placed before the sheet is shown.
+        this.FlushChanges();
         this.GetRefreshState().AddBehaviorFlags(ViewSyncMode.flag_1);
         this.Invalidate(DirtyFlags.flag_2 | DirtyFlags.flag_5 | DirtyFlags.flag_6);
         this.ApplyFlags(BorderFlags.All, ViewFlags.Full, BorderFlag.flag_13);

@@ -236,8 +236,9 @@ internal abstract class ValidatedControlBinder
 		}
 		finally
 		{
-			isValidating = false;
+			// The release refreshes the panels, and Apply must still see the validation running.
 			EndLock();
+			isValidating = false;
 		}
 	}
 

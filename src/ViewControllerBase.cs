@@ -590,6 +590,8 @@ internal abstract class ViewControllerBase
             // The full repaint runs even when the range is on another sheet.
             if (refreshAll)
             {
+                // The sheet's pending buttons and input prompt are placed before the prompt shows.
+                view.FlushChanges();
                 view.UpdateEditState();
             }
         }
@@ -615,6 +617,8 @@ internal abstract class ViewControllerBase
             }
             if (refreshAll)
             {
+                // The sheet's pending buttons and input prompt are placed before the prompt shows.
+                view.FlushChanges();
                 view.UpdateEditState();
             }
         }
@@ -667,6 +671,8 @@ internal abstract class ViewControllerBase
             }
             if (refreshAll)
             {
+                // The sheet's pending buttons and input prompt are placed before the prompt shows.
+                view.FlushChanges();
                 view.UpdateEditState();
             }
         }

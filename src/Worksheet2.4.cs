@@ -17,7 +17,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		this.MoveShapes(A_0, A_1, A_2, A_3);
 		if (A_4 == 0)
 		{
-			this.UpdateDrawingObjects(A_0, A_1, A_2, 16383, false, true, true);
+			this.ShiftDrawingObjects(A_0, A_1, A_2, A_3, false, -result);
 			num2 = -result;
 			// The block spans all 1048576 rows, so whole columns go. Column-level stores are
 			// truncated and shifted instead of moving cells one by one.
@@ -142,7 +142,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 		else
 		{
-			this.UpdateDrawingObjects(A_0, A_1, 1048575, A_3, true, false, true);
+			this.ShiftDrawingObjects(A_0, A_1, A_2, A_3, true, -result2);
 			num = -result2;
 			// Row-level stores are truncated only when whole rows go, or when the recalc flag is
 			// set and the block touches a protected range.
@@ -547,9 +547,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return (this.struct8_0.GetValue(A_0) & 7) + 1;
 	}
 
+	/// <summary>
+	/// The column outline's level count (its callers lay out the bar above the column headers).
+	/// </summary>
 	internal int GetPageBreakCount()
 	{
-		return this.OutlinePrefs.GetRowLevelCount();
+		return this.OutlinePrefs.GetColumnLevelCount();
 	}
 
 	internal int MeasureTextLength(ViewMetrics A_0, int A_1, int A_2, bool A_3)
@@ -929,9 +932,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return (this.struct8_2.GetValue(A_0) & 7) + 1;
 	}
 
+	/// <summary>
+	/// The row outline's level count (its callers lay out the bar left of the row headers).
+	/// </summary>
 	internal int GetColumnBreakCount()
 	{
-		return this.OutlinePrefs.GetColumnLevelCount();
+		return this.OutlinePrefs.GetRowLevelCount();
 	}
 
 	internal int GetColumnWidthUnits(int A_0)

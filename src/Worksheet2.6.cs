@@ -630,6 +630,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  }
 
  /// <summary>
+ /// The cells of the block are inserted (count above zero) or deleted (count below zero), moving
+ /// the cells after them down (shiftRows) or right by count: the shapes over those cells move too.
+ /// </summary>
+ internal void ShiftDrawingObjects(int firstRow, int firstColumn, int lastRow, int lastColumn, bool shiftRows, int count)
+ {
+  if (shapes != null)
+  {
+   IsWritingSheet = true;
+   shapes.ShiftAnchors(firstRow, firstColumn, lastRow, lastColumn, shiftRows, count);
+   IsWritingSheet = false;
+  }
+  if (!isLoading)
+  {
+   ResetStateFlags();
+  }
+ }
+
+ /// <summary>
  /// Returns the next column after column that holds flags, formats or cells, or limit + 1 when
  /// there is none. The store scan runs only when nothing nearer than column + 1 was found.
  /// </summary>
@@ -718,7 +736,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   int columnOffset = 0;
   if ((int)direction == 0)
   {
-   UpdateDrawingObjects(firstRow, firstColumn, lastRow, 32767, false, true, true);
+   ShiftDrawingObjects(firstRow, firstColumn, lastRow, lastColumn, false, columnCount);
    columnOffset = columnCount;
    // A full-height insert is a whole-column insert. Column flags, column formats, outlines and
    // headers shift too, and the inserted columns lose the hidden bit (8).
@@ -910,7 +928,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   }
   else
   {
-   UpdateDrawingObjects(firstRow, firstColumn, 1048575, lastColumn, true, false, true);
+   ShiftDrawingObjects(firstRow, firstColumn, lastRow, lastColumn, true, rowCount);
    rowOffset = rowCount;
    if (columnCount == 16384)
    {

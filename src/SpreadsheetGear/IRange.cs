@@ -2,7 +2,7 @@ using System.Data;
 
 namespace SpreadsheetGear
 {
-	public interface IRange
+	public interface IRange : IPrintable
 	{
 		IRange this[int row, int col] { get; }
 		IRange this[int row1, int column1, int row2, int column2] { get; }

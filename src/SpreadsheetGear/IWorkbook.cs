@@ -2,7 +2,7 @@ using System;
 
 namespace SpreadsheetGear
 {
-	public interface IWorkbook
+	public interface IWorkbook : IPrintable
 	{
 		IWorksheet ActiveWorksheet { get; }
 		IColors Colors { get; }

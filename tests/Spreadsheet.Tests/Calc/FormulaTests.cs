@@ -123,6 +123,23 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void CircularFormulasConvergeWhenIterationIsOn()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            workbook.WorkbookSet.Iteration = true;
+            workbook.WorkbookSet.MaxIterations = 100;
+            workbook.WorkbookSet.MaxChange = 1e-9;
+            cells["A1"].Formula = "=A1/2+1";
+            cells["B1"].Formula = "=B3+1";
+            cells["B2"].Formula = "=B1/2";
+            cells["B3"].Formula = "=B2";
+
+            Assert.Equal(2.0, (double)cells["A1"].Value, 6);
+            Assert.Equal(2.0, (double)cells["B1"].Value, 6);
+        }
+
+        [Fact]
         public void VolatileFunctionsAndTheirDependentsAreCalculatedAgainByCalculate()
         {
             IWorkbook workbook = Factory.GetWorkbook();

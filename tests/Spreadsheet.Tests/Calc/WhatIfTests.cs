@@ -50,6 +50,7 @@ namespace Spreadsheet.Tests.Calc
             Assert.Equal(12.0, cells["C1"].Value);
             workbook.WorkbookSet.Remove(twice);
             Assert.Equal(ValueError.Name, cells["C1"].Value);
+            Assert.Equal(ValueError.Name, cells["B1"].Value);
         }
 
         [Fact]

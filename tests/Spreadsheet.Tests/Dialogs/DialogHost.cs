@@ -25,8 +25,9 @@ namespace Spreadsheet.Tests.Dialogs
             View = new WorkbookView(Workbook) { Dock = DockStyle.Fill };
             Form = new Form { Width = 640, Height = 480 };
             Form.Controls.Add(View);
-            // No message pump: painting the shown view does not come to an end yet (see report).
             Form.Show();
+            // The first paint chooses the view of the active sheet, which takes the keys.
+            Application.DoEvents();
         }
 
         internal WorkbookSetContext Context
@@ -83,6 +84,39 @@ namespace Spreadsheet.Tests.Dialogs
                 .Invoke(control, new object[] { new KeyEventArgs(Keys.Return) });
         }
 
+        /// <summary>
+        /// Runs act on the form of this name once it shows: a modal dialog runs its own message
+        /// loop, in which the timer ticks. A failure closes the dialog and is thrown by Rethrow.
+        /// </summary>
+        internal static void WhenShown(string name, Action<Form> act)
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if ((form.Name == name || form.GetType().Name == name) && form.Visible)
+                    {
+                        timer.Dispose();
+                        try { act(form); }
+                        catch (Exception e) { failure = e; form.Close(); }
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        private static Exception failure;
+
+        internal static void Rethrow()
+        {
+            Exception e = failure;
+            failure = null;
+            if (e != null)
+                throw new InvalidOperationException("The dialog's steps failed", e);
+        }
+
         /// <summary>Picks the item of a list or combo box that shows this text, as a user does.</summary>
         internal static void Choose(Control parent, string name, string text)
         {
@@ -97,6 +131,13 @@ namespace Spreadsheet.Tests.Dialogs
                 }
             }
             Assert.Fail(text + " is not offered in " + name);
+        }
+
+        /// <summary>A press of the left mouse button on a control, as on the first item of a picker.</summary>
+        internal static void MouseDown(Control parent, string name, int x, int y)
+        {
+            typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(Find<Control>(parent, name), new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
 
         /// <summary>A click on a check box, as a user makes it.</summary>

@@ -92,5 +92,48 @@ namespace Spreadsheet.Tests.Dialogs
                 Assert.Equal("http://example.com/", host.Locked(() => host.Sheet.Cells["B2"].Hyperlinks[0].Address));
             }
         }
+
+        /// <summary>New Conditional Format, its bounds entered with Enter; a bad expression is refused.</summary>
+        [Fact]
+        public void ANewConditionalFormatTakesItsBounds()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Select("B2");
+                Form explorer = host.OpenNode("RangeExplorer", "Conditional Formats");
+                DialogHost.Find<TreeView>(explorer, "treeView").ContextMenuStrip.Items["newConditionalFormatMenuItem"].PerformClick();
+                foreach (string box in new[] { "textBoxFormula1", "textBoxFormula2" })
+                {
+                    TextBox bound = DialogHost.Find<TextBox>(explorer, box);
+                    bound.Text = box == "textBoxFormula1" ? "1" : "10";
+                    DialogHost.PressEnter(bound);
+                }
+                IFormatCondition condition = host.Locked(() => host.Sheet.Cells["B2"].FormatConditions[0]);
+                Assert.Equal("=1 =10", host.Locked(() => condition.Formula1 + " " + condition.Formula2));
+                DialogHost.Choose(explorer, "comboBoxType", "Formula Is");
+                TextBox formula = DialogHost.Find<TextBox>(explorer, "textBoxFormula1");
+                formula.Text = "=(";
+                DialogHost.PressEnter(formula);
+                Assert.Equal("=1", host.Locked(() => host.Sheet.Cells["B2"].FormatConditions[0].Formula1));
+            }
+        }
+
+        /// <summary>A click on the black swatch of the interior colors, or on the medium border style.</summary>
+        [Theory]
+        [InlineData("Interior", "colorPickerColor", 30, 30)]
+        [InlineData("Outside", "borderPickerStyle", 110, 14)]
+        public void APickerPanelFormatsTheSelection(string node, string picker, int x, int y)
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Select("B2");
+                IRange b2 = host.Locked(() => host.Sheet.Cells["B2"]);
+                System.Func<string> read = () => node == "Interior" ? b2.Interior.Pattern + " " + b2.Interior.Color.ToArgb() : b2.Borders[BordersIndex.EdgeTop].LineStyle.ToString();
+                string before = host.Locked(read);
+                Form explorer = host.OpenNode("RangeExplorer", node);
+                DialogHost.MouseDown(explorer, picker, x, y);
+                Assert.NotEqual(before, host.Locked(read));
+            }
+        }
     }
 }

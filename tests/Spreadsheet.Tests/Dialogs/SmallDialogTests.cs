@@ -142,5 +142,60 @@ namespace Spreadsheet.Tests.Dialogs
                 Assert.Equal(4.0, (double)host.Locked(() => host.Sheet.Cells["A1"].Value), 6);
             }
         }
+
+        /// <summary>Manual calculation, and a maximum of iterations applied with Enter; 0 is out of range.</summary>
+        [Fact]
+        public void OptionsSetTheWorkbookSetsCalculation()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                Form dialog = host.Open("OptionsDialog");
+                DialogHost.Find<RadioButton>(dialog, "radioButtonCalcManual").Checked = true;
+                Assert.Equal(Calculation.Manual, host.Locked(() => host.Workbook.WorkbookSet.Calculation));
+                TextBox iterations = DialogHost.Find<TextBox>(dialog, "textBoxMaxIterations");
+                foreach (string text in new[] { "0", "50" })
+                {
+                    iterations.Text = text;
+                    DialogHost.PressEnter(iterations);
+                }
+                Assert.Equal(50, host.Locked(() => host.Workbook.WorkbookSet.MaxIterations));
+                iterations.Text = "0";
+                DialogHost.PressEnter(iterations);
+                Assert.Equal(50, host.Locked(() => host.Workbook.WorkbookSet.MaxIterations));
+                DialogHost.Click(dialog, "buttonClose");
+                Assert.False(dialog.Visible);
+            }
+        }
+
+        [Fact]
+        public void AboutShowsTheProductAndCloses()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                Form dialog = host.Open("AboutDialog");
+                Assert.NotEqual("", DialogHost.Find<Label>(dialog, "labelProductInfo").Text);
+                DialogHost.Click(dialog, "buttonOK");
+                Assert.False(dialog.Visible);
+            }
+        }
+
+        /// <summary>A1 (2) copied, pasted on B1 (3) as values with Add.</summary>
+        [Fact]
+        public void PasteSpecialAddsTheCopiedValues()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Locked(() => { host.Sheet.Cells["A1"].Value = 2; host.Sheet.Cells["B1"].Value = 3; return 0; });
+                host.Select("A1");
+                host.Locked(() => { ((IApplicationWindow)host.View).Copy(); return 0; });
+                host.Select("B1");
+                Form dialog = host.Open("PasteSpecialDialog");
+                DialogHost.Find<RadioButton>(dialog, "radioButtonPaste2").Checked = true;
+                DialogHost.Find<RadioButton>(dialog, "radioButtonOperation1").Checked = true;
+                DialogHost.Click(dialog, "buttonOK");
+                Assert.False(dialog.Visible);
+                Assert.Equal(5.0, host.Locked(() => host.Sheet.Cells["B1"].Value));
+            }
+        }
     }
 }

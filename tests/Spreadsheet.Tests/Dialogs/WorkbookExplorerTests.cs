@@ -16,7 +16,6 @@ namespace Spreadsheet.Tests.Dialogs
         [Theory]
         [InlineData("Book1", "checkBoxSheetTabs")]
         [InlineData("Sheet1", "checkBoxGridlines")]
-        [InlineData("Sheet1", "checkBoxProtectContents")]
         [InlineData("Outline", "checkBoxSummaryRow")]
         public void AnOptionBoxChangesTheWorkbook(string node, string box)
         {
@@ -25,7 +24,6 @@ namespace Spreadsheet.Tests.Dialogs
                 System.Func<object> read = () =>
                     box == "checkBoxSheetTabs" ? host.Workbook.WindowInfo.DisplayWorkbookTabs
                     : box == "checkBoxGridlines" ? host.Sheet.WindowInfo.DisplayGridlines
-                    : box == "checkBoxProtectContents" ? host.Sheet.ProtectContents
                     : (object)host.Sheet.Outline.SummaryRow;
                 object before = host.Locked(read);
                 Form explorer = host.OpenNode("WorkbookExplorer", node);
@@ -77,9 +75,66 @@ namespace Spreadsheet.Tests.Dialogs
                 {
                     typeof(TreeView).GetMethod("OnAfterLabelEdit", BindingFlags.Instance | BindingFlags.NonPublic)
                         .Invoke(tree, new object[] { new NodeLabelEditEventArgs(tree.SelectedNode, label) });
-                    Assert.Equal(label == "" ? 1 : 1, host.Locked(() => host.Workbook.Names.Count));
+                    Assert.Equal(label == "" ? "BookName1" : "Total", host.Locked(() => host.Workbook.Names[0].Name));
                 }
-                Assert.Equal("Total", host.Locked(() => host.Workbook.Names[0].Name));
+            }
+        }
+
+        /// <summary>
+        /// Protect sheet asks for a password and its confirmation (one that differs is refused),
+        /// unprotect asks for it again (a wrong one is refused).
+        /// </summary>
+        [Fact]
+        public void ProtectingTheSheetAsksForAPassword()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                Form explorer = host.OpenNode("WorkbookExplorer", "Sheet1");
+                System.Collections.Generic.List<bool> refused = new System.Collections.Generic.List<bool>();
+                DialogHost.WhenShown("PasswordDialog", dialog =>
+                {
+                    DialogHost.Find<TextBox>(dialog, "textBoxPassword").Text = "pw";
+                    DialogHost.Find<TextBox>(dialog, "textBoxConfirm").Text = "px";
+                    DialogHost.Click(dialog, "buttonOK");
+                    refused.Add(dialog.DialogResult == DialogResult.None);
+                    DialogHost.Find<TextBox>(dialog, "textBoxConfirm").Text = "pw";
+                    DialogHost.Click(dialog, "buttonOK");
+                });
+                DialogHost.Toggle(explorer, "checkBoxProtectContents");
+                DialogHost.Rethrow();
+                Assert.True(host.Locked(() => host.Sheet.ProtectContents));
+                DialogHost.WhenShown("PasswordDialog", dialog =>
+                {
+                    DialogHost.Find<TextBox>(dialog, "textBoxPassword").Text = "wrong";
+                    DialogHost.Click(dialog, "buttonOK");
+                    refused.Add(dialog.DialogResult == DialogResult.None);
+                    DialogHost.Find<TextBox>(dialog, "textBoxPassword").Text = "pw";
+                    DialogHost.Click(dialog, "buttonOK");
+                });
+                DialogHost.Toggle(explorer, "checkBoxProtectContents");
+                DialogHost.Rethrow();
+                Assert.False(host.Locked(() => host.Sheet.ProtectContents));
+                Assert.Equal(new[] { true, true }, refused);
+            }
+        }
+
+        /// <summary>Print Preview of the page setup panel shows the sheet's pages in the preview window.</summary>
+        [Fact]
+        public void PrintPreviewShowsTheSheet()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Locked(() => host.Sheet.Cells["A1"].Value = "Printed");
+                Form explorer = host.OpenNode("WorkbookExplorer", "Header");
+                System.Drawing.Printing.PrintDocument shown = null;
+                DialogHost.WhenShown("PrintPreviewWindow", preview =>
+                {
+                    shown = ((PrintPreviewDialog)preview).Document;
+                    preview.Close();
+                });
+                DialogHost.Click(explorer, "buttonPrintPreview");
+                DialogHost.Rethrow();
+                Assert.IsType<SpreadsheetGear.Drawing.Printing.WorkbookPrintDocument>(shown);
             }
         }
     }

@@ -17,7 +17,9 @@ namespace Spreadsheet.Tests.Drawing
 
         /// <summary>
         /// Runs the loop of PrintDocument.Print, drawing each page into a bitmap at 96 pixels an
-        /// inch: with no printer installed the runtime's own Print cannot read page settings.
+        /// inch. Mono's Print (and OnQueryPageSettings here) read PageSettings.PaperSize and
+        /// Landscape, which throw InvalidPrinterException unless a CUPS printer is installed,
+        /// before any PrintController.OnStartPage runs.
         /// </summary>
         private sealed class BitmapPrinter : WorkbookPrintDocument
         {

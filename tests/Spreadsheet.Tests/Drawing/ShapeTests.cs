@@ -197,5 +197,44 @@ namespace Spreadsheet.Tests.Drawing
             red.Height = 80;
             Assert.Equal(180, red.Width, 6);
         }
+
+        [Fact]
+        public void InsertedRowsMoveTheShapesBelowThemDown()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            IWorksheetWindowInfo info = sheet.WindowInfo;
+            IShape above = sheet.Shapes.AddShape(AutoShapeType.Rectangle, 0, info.RowToPoints(1), 20, 10);
+            IShape below = sheet.Shapes.AddShape(AutoShapeType.Rectangle, 0, info.RowToPoints(5), 20, 10);
+            double height = info.RowToPoints(3) - info.RowToPoints(0);
+
+            sheet.Cells["A3:A5"].EntireRow.Insert();
+            Assert.Equal(info.RowToPoints(1), above.Top, 6);
+            Assert.Equal(info.RowToPoints(5) + height, below.Top, 6);
+            Assert.Equal("$A$9", below.TopLeftCell.Address);
+            sheet.Cells["A1:C1"].Insert(InsertShiftDirection.Down);
+            Assert.Equal(info.RowToPoints(9), below.Top, 6);
+            sheet.Cells["A3:A5"].EntireRow.Delete();
+            Assert.Equal("$A$7", below.TopLeftCell.Address);
+            Assert.Equal(10, below.Height, 6);
+        }
+
+        [Fact]
+        public void ShapesKeepTheirCellsWhenARowGrowsAndMoveRightWithInsertedCells()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            IWorksheetWindowInfo info = sheet.WindowInfo;
+            IShape shape = sheet.Shapes.AddShape(AutoShapeType.Rectangle, info.ColumnToPoints(2), info.RowToPoints(5), 20, 10);
+            double top = shape.Top;
+            sheet.Cells["A2"].Font.Size = 30;
+            sheet.Cells["A2"].Value = "Tall";
+
+            Assert.True(info.RowToPoints(5) > top);
+            Assert.Equal(info.RowToPoints(5), shape.Top, 6);
+            Assert.Equal("$C$6", shape.TopLeftCell.Address);
+            sheet.Cells["A6:B6"].Insert(InsertShiftDirection.Right);
+            Assert.Equal("$E$6", shape.TopLeftCell.Address);
+            sheet.Cells["A7:B7"].Insert(InsertShiftDirection.Right);
+            Assert.Equal("$E$6", shape.TopLeftCell.Address);
+        }
     }
 }

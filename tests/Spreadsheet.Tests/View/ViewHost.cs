@@ -14,11 +14,16 @@ namespace Spreadsheet.Tests.View
     {
         private readonly Form form;
 
-        internal ViewHost(IWorkbook workbook) : base(workbook)
+        internal ViewHost(IWorkbook workbook, Control beside = null) : base(workbook)
         {
             form = new Form { Width = 640, Height = 420 };
             Dock = DockStyle.Fill;
             form.Controls.Add(this);
+            if (beside != null)
+            {
+                beside.Dock = DockStyle.Top;
+                form.Controls.Add(beside);
+            }
             form.Show();
             Pump();
         }
@@ -48,6 +53,20 @@ namespace Spreadsheet.Tests.View
                 Application.DoEvents();
         }
 
+        /// <summary>Waits for the set's background calculation, then lets the view take its events.</summary>
+        internal void Settle()
+        {
+            var set = (WorkbookContext)((IApplicationWindow)this).ActiveWorkbookSet;
+            for (int i = 0; i < 100; i++)
+            {
+                Locked(() => 0);
+                System.Threading.Thread.Sleep(5);
+                if (set.IsIdle())
+                    break;
+            }
+            Pump();
+        }
+
         /// <summary>The client point in the middle of a cell of the shown sheet.</summary>
         internal Point At(string address)
         {
@@ -59,8 +78,29 @@ namespace Spreadsheet.Tests.View
             return new Point((int)((x0 + x1) / 2), (int)((y0 + y1) / 2));
         }
 
+        /// <summary>The bottom right corner of a cell, less a pixel: where the fill handle is.</summary>
+        internal Point Corner(string address)
+        {
+            IRange cell = Locked(() => Sheet.Cells[address]);
+            int row = Locked(() => cell.Row), column = Locked(() => cell.Column);
+            double x, y;
+            ((IApplicationWindow)this).RangeToLocation(row + 1, column + 1, out x, out y);
+            return new Point((int)x - 1, (int)y - 1);
+        }
+
+        /// <summary>A point on the sheet, given in points from the top left of A1, in client pixels.</summary>
+        internal Point OnSheet(double left, double top)
+        {
+            double x, y;
+            ((IApplicationWindow)this).RangeToLocation(0, 0, out x, out y);
+            using (Graphics g = CreateGraphics())
+                return new Point((int)(x + left * g.DpiX / 72), (int)(y + top * g.DpiY / 72));
+        }
+
         internal void Click(Point p, MouseButtons button = MouseButtons.Left, int clicks = 1)
         {
+            if (clicks == 2)
+                Click(p, button);
             OnMouseDown(new MouseEventArgs(button, clicks, p.X, p.Y, 0));
             OnMouseUp(new MouseEventArgs(button, clicks, p.X, p.Y, 0));
             if (clicks == 1)
@@ -82,8 +122,10 @@ namespace Spreadsheet.Tests.View
             Pump();
         }
 
+        /// <summary>The pointer comes over the start point, presses, moves and lets go.</summary>
         internal void Drag(Point from, Point to)
         {
+            OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, from.X, from.Y, 0));
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, (from.Y + to.Y) / 2, 0));
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
@@ -97,13 +139,44 @@ namespace Spreadsheet.Tests.View
             Pump();
         }
 
-        /// <summary>A key to the in-place editor, which has the focus while a cell is edited.</summary>
-        internal void EditorKey(Keys key)
+        /// <summary>Characters typed into a text box, as the keyboard sends them.</summary>
+        internal static void TypeInto(Control box, string text)
         {
-            Control editor = FocusedEditor();
+            foreach (char c in text)
+                Send(box, 0x102, c);
+            Pump();
+        }
+
+        /// <summary>A key to the in-place editor, which has the focus while a cell is edited.</summary>
+        internal void EditorKey(Keys key, Control editor = null)
+        {
+            editor = editor ?? FocusedEditor();
             Send(editor, 0x100, (int)key);
             if (!editor.IsDisposed)
                 Send(editor, 0x101, (int)key);
+            Pump();
+        }
+
+        /// <summary>The first child control of the type, at any depth.</summary>
+        internal T Child<T>(Control parent = null) where T : Control
+        {
+            foreach (Control c in (parent ?? this).Controls)
+            {
+                T found = c as T ?? Child<T>(c);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>A left click on a child control, as the mouse sends it.</summary>
+        internal static void ClickControl(Control control, int y = -1)
+        {
+            int xy = ((y < 0 ? control.Height / 2 : y) << 16) | 4;
+            Message down = Message.Create(control.Handle, 0x201, (IntPtr)1, (IntPtr)xy);
+            control.WindowTarget.OnMessage(ref down);
+            Message up = Message.Create(control.Handle, 0x202, IntPtr.Zero, (IntPtr)xy);
+            control.WindowTarget.OnMessage(ref up);
             Pump();
         }
 

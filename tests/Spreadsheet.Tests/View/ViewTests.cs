@@ -1,4 +1,5 @@
 using SpreadsheetGear;
+using SpreadsheetGear.Windows.Forms;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -24,6 +25,14 @@ namespace Spreadsheet.Tests.View
                 int filled = ViewHost.Dark(view.Draw(), cell);
                 Assert.Equal(0, empty);
                 Assert.True(filled > 20, "text pixels: " + filled);
+
+                // The headers carry their letters and numbers; a selected range is shaded.
+                Point c3 = view.At("C3");
+                view.Drag(view.At("B2"), c3);
+                Bitmap bitmap = view.Draw();
+                Assert.True(ViewHost.Dark(bitmap, new Rectangle(c3.X - 10, 0, 20, view.At("A1").Y - 8)) > 5);
+                Assert.True(ViewHost.Dark(bitmap, new Rectangle(0, c3.Y - 6, view.At("A1").X - 30, 12)) > 5);
+                Assert.NotEqual(System.Drawing.Color.White.ToArgb(), bitmap.GetPixel(c3.X, c3.Y).ToArgb());
             }
         }
 
@@ -50,7 +59,11 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal("$B$2", view.Active);
                 view.Key(Keys.Home);
                 Assert.Equal("$A$2", view.Active);
-                view.Locked(() => view.Sheet.Cells["A2"].Value = 5.0);
+                view.Locked(() => view.Sheet.Cells["A2"].Value = "abc");
+                view.Settle();
+                view.Key(Keys.F2);
+                Assert.Equal("abc", view.FocusedEditor()?.Text);
+                view.EditorKey(Keys.Escape);
                 view.Key(Keys.Delete);
                 Assert.Null(view.Value("A2"));
             }
@@ -68,10 +81,29 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal("=6*7", view.Locked(() => view.Sheet.Cells["A1"].Formula));
                 Assert.Equal("$A$2", view.Active);
 
+                // The entry's background calculation ends before the next one starts.
+                view.Settle();
                 view.Type("9");
                 view.EditorKey(Keys.Escape);
                 Assert.Null(view.Value("A2"));
                 Assert.Null(view.FocusedEditor());
+            }
+        }
+
+        [Fact]
+        public void TheFormulaBarBesideTheViewEditsTheActiveCell()
+        {
+            var bar = new FormulaBar();
+            using (var view = new ViewHost(Factory.GetWorkbook(), bar))
+            {
+                view.Click(view.At("B2"));
+                FormulaTextBox box = view.Child<FormulaTextBox>(bar);
+                box.Focus();
+                ViewHost.TypeInto(box, "=2+3");
+                view.EditorKey(Keys.Enter, box);
+                Assert.Equal(5.0, view.Value("B2"));
+                view.Click(view.At("B2"));
+                Assert.Equal("=2+3", box.Text);
             }
         }
 
@@ -101,6 +133,19 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal(3, view.Locked(() => view.Sheet.WindowInfo.ScrollRow));
                 view.Wheel(120);
                 Assert.Equal(0, view.Locked(() => view.Sheet.WindowInfo.ScrollRow));
+            }
+        }
+
+        [Fact]
+        public void TheScrollBarScrollsTheSheet()
+        {
+            using (var view = new ViewHost(Factory.GetWorkbook()))
+            {
+                VScrollBar bar = view.Child<VScrollBar>();
+                Assert.True(bar.Visible);
+                // A click on the bar's lower arrow steps one row down.
+                ViewHost.ClickControl(bar, bar.Height - 4);
+                Assert.Equal(1, view.Locked(() => view.Sheet.WindowInfo.ScrollRow));
             }
         }
 

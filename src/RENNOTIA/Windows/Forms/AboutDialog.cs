@@ -24,6 +24,15 @@ namespace RENNOTIA.Windows.Forms
 			this.labelFramework.Text = ".NET Framework: " + Environment.Version;
 		}
 
+		/// <summary>
+		/// The dialog result closes it only when it is shown modally; the registry shows it
+		/// modeless.
+		/// </summary>
+		private void OK_Click(object sender, EventArgs e)
+		{
+			Close();
+		}
+
 		private void InitializeComponent()
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();
@@ -75,6 +84,7 @@ namespace RENNOTIA.Windows.Forms
 			this.buttonOK.TabIndex = 2;
 			this.buttonOK.Text = "OK";
 			this.buttonOK.UseVisualStyleBackColor = true;
+			this.buttonOK.Click += new EventHandler(this.OK_Click);
 			// 
 			// AboutDialog
 			// 

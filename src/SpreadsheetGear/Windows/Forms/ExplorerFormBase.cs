@@ -83,6 +83,10 @@ namespace SpreadsheetGear.Windows.Forms
 		/// </summary>
 		internal override void OnUIStateChange(HostEventArgs e)
 		{
+			// Building the root node reads the workbook set, whose lock releases come here before
+			// the node is kept.
+			if (this.rootNode == null)
+				return;
 			switch (e.GetKind())
 			{
 				case EventKind.Calculate:

@@ -1,0 +1,53 @@
+using SpreadsheetGear;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Spreadsheet.Tests.Dialogs
+{
+    public class FindSortTests
+    {
+        public FindSortTests()
+        {
+            LicensedState.Ensure();
+        }
+
+        /// <summary>Find Next of a missing text shows an error; Replace All changes every match.</summary>
+        [Fact]
+        public void FindAndReplaceReplacesEveryMatch()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Locked(() => { host.Sheet.Cells["A1"].Value = "apple"; host.Sheet.Cells["A2"].Value = "pear"; host.Sheet.Cells["A3"].Value = "apple pie"; return 0; });
+                RENNOTIA.Windows.Forms.DialogFormBase dialog = (RENNOTIA.Windows.Forms.DialogFormBase)host.Open("FindReplaceDialog");
+                ComboBox find = DialogHost.Find<ComboBox>(dialog, "comboBoxFind");
+                find.Text = "plum";
+                DialogHost.Click(dialog, "buttonFindNext");
+                Assert.Equal("No match was found.", dialog._errorProvider.GetError(find));
+                find.Text = "apple";
+                DialogHost.Find<ComboBox>(dialog, "comboBoxReplace").Text = "fig";
+                DialogHost.Click(dialog, "buttonReplaceAll");
+                Assert.Equal("fig", host.Locked(() => host.Sheet.Cells["A1"].Text));
+                Assert.Equal("pear", host.Locked(() => host.Sheet.Cells["A2"].Text));
+                Assert.Equal("fig pie", host.Locked(() => host.Sheet.Cells["A3"].Text));
+            }
+        }
+
+        /// <summary>Sort with the first key ascending, then with the key's order set to descending.</summary>
+        [Fact]
+        public void TheSortExplorerSortsTheSelection()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Locked(() => { host.Sheet.Cells["A1"].Value = 3; host.Sheet.Cells["A2"].Value = 1; host.Sheet.Cells["A3"].Value = 2; return 0; });
+                host.Select("A1:A3");
+                Form explorer = host.Open("SortExplorer");
+                DialogHost.Click(explorer, "buttonSort");
+                Assert.Equal("1 2 3", host.Locked(() => host.Sheet.Cells["A1"].Text + " " + host.Sheet.Cells["A2"].Text + " " + host.Sheet.Cells["A3"].Text));
+                explorer = host.OpenNode("SortExplorer", "Key 1");
+                DialogHost.Find<RadioButton>(explorer, "radioButtonOrderDescending").Checked = true;
+                DialogHost.Click(explorer, "buttonSort");
+                Assert.Equal("3 2 1", host.Locked(() => host.Sheet.Cells["A1"].Text + " " + host.Sheet.Cells["A2"].Text + " " + host.Sheet.Cells["A3"].Text));
+            }
+        }
+    }
+}
