@@ -506,23 +506,26 @@ internal sealed class CalculationSettings
     }
 
     /// <summary>
-    /// Reads an integer with an optional sign at the cursor; hasSign reports a leading '+' or
-    /// '-'.
+    /// Reads the name of a month at the cursor (the date part between day and year, as in
+    /// "29-Feb-2024"): the culture's full name or its abbreviation, in any case. value is the
+    /// month, 1 to 12; abbreviated tells which form was read.
     /// </summary>
-    internal bool TryParseInteger(ref FormulaCursor cursor, out int value, out bool hasSign)
+    internal bool TryParseMonthName(ref FormulaCursor cursor, out int value, out bool abbreviated)
     {
-        char c = cursor.Current();
-        hasSign = c == '+' || c == '-';
-        int start = cursor.GetPosition();
-        if (c == '+')
+        for (int pass = 0; pass < 2; pass++)
         {
-            cursor.Advance();
+            abbreviated = pass == 1;
+            for (value = 1; value <= 12; value++)
+            {
+                string name = abbreviated ? AbbreviatedMonthName(value) : MonthName(value);
+                if (name.Length != 0 && cursor.TryAcceptText(name))
+                {
+                    return true;
+                }
+            }
         }
-        if (cursor.TryParseDigits(out value))
-        {
-            return true;
-        }
-        cursor.SetPosition(start);
+        value = 0;
+        abbreviated = false;
         return false;
     }
 

@@ -1193,7 +1193,7 @@ internal struct FormulaCursor
     internal bool TryParseSignedInt(out int value)
     {
         bool flag;
-        return settings.TryParseInteger(ref this, out value, out flag);
+        return settings.TryParseMonthName(ref this, out value, out flag);
     }
 
     /// <summary>

@@ -386,6 +386,28 @@ internal partial class FormulaNodes
 			return null;
 		}
 
+		/// <summary>
+		/// As FindSheetLink, but a link to a book that is not open takes a sheet it does not know
+		/// yet as its next sheet: the sheet reads #REF! until the book opens and RefreshSheetLinks
+		/// matches it by name.
+		/// </summary>
+		internal ExternalLink.SelectionItem FindOrAddSheetLink(FormulaCursor A_0)
+		{
+			int position = A_0.GetPosition();
+			ExternalLink.SelectionItem item = this.FindSheetLink(A_0);
+			if (item != null || this.linkedBook != null || this.isAttached || !this.HasBookReference())
+			{
+				return item;
+			}
+			A_0.SetPosition(position);
+			int count = this.sheetLinks.Length;
+			ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[count + 1];
+			ArrayUtil.CopyElements(this.sheetLinks, array, count);
+			array[count] = new ExternalLink.SelectionItem(this, new CharBuffer(A_0.ToString()), count);
+			this.sheetLinks = array;
+			return array[count];
+		}
+
 		internal Class1243 LinkSource()
 		{
 			return this.linkSource;

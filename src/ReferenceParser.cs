@@ -306,11 +306,11 @@ internal struct ReferenceParser
             workbook.owningSet.calcEngine.struct89_0.method_1(result);
             if (!this.FirstSheet.IsEnd())
             {
-                first = result.FindSheetLink(this.FirstSheet);
+                first = result.FindOrAddSheetLink(this.FirstSheet);
                 if (first == null) return null;
                 if (!this.LastSheet.IsEnd())
                 {
-                    last = result.FindSheetLink(this.LastSheet);
+                    last = result.FindOrAddSheetLink(this.LastSheet);
                     if (last == null)
                     {
                         first = null;

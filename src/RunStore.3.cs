@@ -682,6 +682,13 @@ internal partial class RunStore : IArraySearch
             }
             default:
             {
+                // The store that WorksheetBase.SetError hands back holds no cell: the error it
+                // set (#N/A past an array's end, #REF! for a sheet that is not there) is the value.
+                if (!A_0.IsErrorFree())
+                {
+                    A_0.WriteResult(ref A_1);
+                    return;
+                }
                 A_1.ClearNumber(A_0.Book);
                 return;
             }

@@ -89,6 +89,30 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void ReferenceToAWorkbookNotYetOpenGivesRefUntilItIsOpened()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cell = workbook.Worksheets[0].Cells["A1"];
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            IWorkbook source = Factory.GetWorkbook();
+            source.Worksheets[0].Cells["A1"].Value = 5.0;
+            source.SaveAs(path, FileFormat.OpenXMLWorkbook);
+            try
+            {
+                string formula = "='" + System.IO.Path.GetDirectoryName(path) + System.IO.Path.DirectorySeparatorChar + "[" + System.IO.Path.GetFileName(path) + "]Sheet1'!A1*2";
+                cell.Formula = formula;
+                Assert.Equal(formula, cell.Formula);
+                Assert.Equal(ValueError.Ref, cell.Value);
+                workbook.WorkbookSet.Workbooks.Open(path);
+                Assert.Equal(10.0, cell.Value);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ErrorsInFormulaTextAndInResultsAreReported()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
@@ -151,6 +175,9 @@ namespace Spreadsheet.Tests.Calc
             workbook.WorkbookSet.Calculate();
             Assert.NotEqual(first, cells["A1"].Value);
             Assert.Equal((double)cells["A1"].Value + 1.0, cells["A2"].Value);
+            object second = cells["A1"].Value;
+            workbook.WorkbookSet.CalculateFull();
+            Assert.NotEqual(second, cells["A1"].Value);
         }
 
         [Fact]
@@ -196,10 +223,10 @@ namespace Spreadsheet.Tests.Calc
             cells["B1:B3"].FormulaArray = "=A1:A3*2";
             cells["C1"].FormulaArray = "=SUM(A1:A3*A1:A3)";
             cells["D1:F1"].FormulaArray = "=TRANSPOSE(A1:A3)";
-            cells["G5:G7"].FormulaArray = "=A1:A3";
+            cells["G5:G8"].FormulaArray = "=A1:A3";
 
             Assert.Equal("=A1:A3*2", cells["B2"].Formula);
-            Assert.Equal(new object[] { 4.0, 14.0, 3.0, 2.0 }, new[] { cells["B2"].Value, cells["C1"].Value, cells["F1"].Value, cells["G6"].Value });
+            Assert.Equal(new object[] { 4.0, 14.0, 3.0, 2.0, ValueError.NA }, new[] { cells["B2"].Value, cells["C1"].Value, cells["F1"].Value, cells["G6"].Value, cells["G8"].Value });
             cells["A3"].Value = 10.0;
             Assert.Equal(new object[] { 20.0, 105.0, 10.0 }, new[] { cells["B3"].Value, cells["C1"].Value, cells["F1"].Value });
         }
