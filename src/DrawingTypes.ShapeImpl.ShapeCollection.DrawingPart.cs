@@ -102,6 +102,18 @@ internal partial class DrawingTypes
 
 					private string imageId;
 
+					/// <summary>
+					/// The offset, extent, child offset and child extent (x then y each) of the
+					/// transform read last, in points.
+					/// </summary>
+					private double[] frame = new double[8];
+
+					/// <summary>
+					/// Inside a group, the map from its child coordinates to the sheet: scale x, scale
+					/// y, shift x, shift y (points); null outside a group.
+					/// </summary>
+					private double[] group;
+
 					internal void ReadRoot()
 					{
 						string name = reader.GetLocalName();
@@ -196,6 +208,22 @@ internal partial class DrawingTypes
 									}
 								}
 								return;
+							case "grpSp":
+							{
+								double[] outer = group;
+								reader.ReadChildren(NameScope.SpreadsheetDrawingNamespace, new ReaderCallback(ReadGroupChild));
+								group = outer;
+								return;
+							}
+							case "grpSpPr":
+							{
+								reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(ReadGroupProperty));
+								double[] bounds = group != null ? MapFrame() : AnchorBounds();
+								double scaleX = frame[6] != 0.0 ? bounds[2] / frame[6] : 0.0;
+								double scaleY = frame[7] != 0.0 ? bounds[3] / frame[7] : 0.0;
+								group = new double[] { scaleX, scaleY, bounds[0] - frame[4] * scaleX, bounds[1] - frame[5] * scaleY };
+								return;
+							}
 							case "graphicFrame":
 								shape = NewShape(ShapeType.Chart, ControlEnums.ObjType.Chart);
 								// The frame's graphic is a DrawingML element among the frame's own children.
@@ -221,6 +249,68 @@ internal partial class DrawingTypes
 								reader.SkipElement();
 								return;
 						}
+					}
+
+					/// <summary>
+					/// A member of a group is a shape of its own, placed where the group's transform
+					/// puts it on the sheet.
+					/// </summary>
+					private void ReadGroupChild()
+					{
+						ShapeImpl last = shape;
+						bool nested = reader.GetLocalName() == "grpSp";
+						frame = new double[8];
+						ReadAnchorChild();
+						if (shape != last && !nested)
+						{
+							Worksheet2.ColumnOutline info = shapes.Worksheet.GetWindowInfo();
+							double[] bounds = MapFrame();
+							shape.anchor = new ShapeAnchor(info.PointsToColumn(bounds[0]), info.PointsToRow(bounds[1]), info.PointsToColumn(bounds[0] + bounds[2]), info.PointsToRow(bounds[1] + bounds[3]));
+						}
+					}
+
+					/// <summary>
+					/// The sheet bounds (left, top, width, height in points) of the offset and extent
+					/// read last, through the group's map.
+					/// </summary>
+					private double[] MapFrame()
+					{
+						return new double[] { group[2] + frame[0] * group[0], group[3] + frame[1] * group[1], frame[2] * group[0], frame[3] * group[1] };
+					}
+
+					/// <summary>
+					/// The sheet bounds of the anchor read so far, in points.
+					/// </summary>
+					private double[] AnchorBounds()
+					{
+						Worksheet2.ColumnOutline info = shapes.Worksheet.GetWindowInfo();
+						double x = hasFrom ? info.ColumnToPoints(fromColumn) : left;
+						double y = hasFrom ? info.RowToPoints(fromRow) : top;
+						return new double[] { x, y, hasTo ? info.ColumnToPoints(toColumn) - x : width, hasTo ? info.RowToPoints(toRow) - y : height };
+					}
+
+					/// <summary>
+					/// Of a group's properties only the transform is read: the group itself is no shape.
+					/// </summary>
+					private void ReadGroupProperty()
+					{
+						if (reader.GetLocalName() == "xfrm")
+						{
+							reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(ReadTransformChild));
+							return;
+						}
+						reader.SkipElement();
+					}
+
+					private void ReadTransformChild()
+					{
+						int index = Array.IndexOf(new string[] { "off", "ext", "chOff", "chExt" }, reader.GetLocalName());
+						if (index >= 0)
+						{
+							frame[2 * index] = ReadEmuAttribute(index % 2 == 0 ? "x" : "cx");
+							frame[2 * index + 1] = ReadEmuAttribute(index % 2 == 0 ? "y" : "cy");
+						}
+						reader.SkipElement();
 					}
 
 					private void ReadClientDataAttribute()
@@ -360,6 +450,9 @@ internal partial class DrawingTypes
 							case "graphic":
 								reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(ReadGraphicChild));
 								return;
+							case "xfrm":
+								ReadShapeProperty();
+								return;
 							default:
 								reader.SkipElement();
 								return;
@@ -415,7 +508,7 @@ internal partial class DrawingTypes
 						{
 							case "xfrm":
 								reader.ReadAttributes(new ReaderCallback(ReadTransformAttribute));
-								reader.SkipElement();
+								reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(ReadTransformChild));
 								return;
 							case "prstGeom":
 							{

@@ -623,7 +623,7 @@ internal struct FormulaCursor
     {
         if ((yearLength <= ((year < 100) ? 2 : 4)) && (monthLength <= 2) && (dayLength <= 2))
         {
-            return DateHelper.ToSerial(year, month, day, date1904, false);
+            return DateHelper.ToSerial(year, month, day, date1904, true);
         }
         return -1;
     }
