@@ -474,6 +474,10 @@ internal sealed partial class CalcEngine : CalcBase
                     Compiler.IncrementCalcId();
                 } while (!node.Head().method_45());
             }
+            // The iterated cells are calculated now: a later read takes their values as they stand
+            // instead of iterating again.
+            RunStore.RunBounds[] runs = GetStyleTable();
+            node.ForEachIndex(index => runs[index].method_11());
             node.ClearLocked();
             return false;
         }

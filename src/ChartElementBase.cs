@@ -31,7 +31,7 @@ internal abstract class ChartElementBase : UIElement.ElementBase
 	internal abstract void PrepareLayout(PendingState state);
 
 	/// <summary>
-	/// Called when the view stops being the one shown.
+	/// Hides the prompt the view shows for the active cell (the worksheet's input message).
 	/// </summary>
 	internal abstract void Deactivate();
 
@@ -75,6 +75,9 @@ internal abstract class ChartElementBase : UIElement.ElementBase
 		return "";
 	}
 
+	/// <summary>
+	/// Drops the laid-out panes or chart; called on the view being left and on views released.
+	/// </summary>
 	internal virtual void ResetLayout()
 	{
 	}

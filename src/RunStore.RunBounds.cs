@@ -99,11 +99,14 @@ internal partial class RunStore
 		}
 
 		/// <summary>
-		/// True when the cell under the state's cursor still has to be calculated.
+		/// True when the cell under the state's cursor still has to be calculated, or when it sits
+		/// in an iterated chain above the formula being calculated (a cycle found in this pass moved
+		/// it there): the formula is then linked behind it (ResolveDependency) and calculated again
+		/// from the cycle's final values.
 		/// </summary>
 		internal bool method_5(ref CalcEngine.EvalState state)
 		{
-			return this.method_6(state.Cursor.Position);
+			return this.method_6(state.Cursor.Position) || (this.block != null && this.block.IsQueued() && state.FormulaSource() != null && !state.FormulaSource().IsRoot() && state.FormulaSource().Kind() < this.block.Kind());
 		}
 
 		/// <summary>

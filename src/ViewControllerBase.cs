@@ -215,9 +215,9 @@ internal abstract class ViewControllerBase
 
     internal virtual void ReleaseViews()
     {
-        chartView.Deactivate();
-        sheetView.Deactivate();
-        shapeView.Deactivate();
+        chartView.ResetLayout();
+        sheetView.ResetLayout();
+        shapeView.ResetLayout();
     }
 
     /// <summary>
@@ -934,7 +934,7 @@ internal abstract class ViewControllerBase
             // The view being left is released only when it differs from the new one.
             if (previous != activeView)
             {
-                previous.Deactivate();
+                previous.ResetLayout();
             }
             GetRefreshState().RemoveOptions(DirtyFlags.flag_1);
         }

@@ -158,9 +158,15 @@ namespace Spreadsheet.Tests.Calc
             cells["B1"].Formula = "=B3+1";
             cells["B2"].Formula = "=B1/2";
             cells["B3"].Formula = "=B2";
+            cells["F1"].Formula = "=F2*10";
+            cells["F2"].Formula = "=F2/2+1";
 
             Assert.Equal(2.0, (double)cells["A1"].Value, 6);
             Assert.Equal(2.0, (double)cells["B1"].Value, 6);
+            // A dependent of a cycle is calculated from the cycle's final values, and reading the
+            // cycle again does not iterate it again.
+            Assert.Equal(20.0, (double)cells["F1"].Value, 6);
+            Assert.Equal(cells["F2"].Value, cells["F2"].Value);
         }
 
         [Fact]
