@@ -92,6 +92,9 @@ internal partial class FormulaNodes {
             // Bounds are checked before RoundToInt so out-of-range doubles never reach the integer
             // conversion. Year and month must fit in a short, and day in an int.
             if (year > short.MinValue && year < short.MaxValue && month > short.MinValue && month < short.MaxValue && day > int.MinValue && day < int.MaxValue) {
+                // A year from 0 to 1899 counts from 1900.
+                if (year >= 0 && year < 1900)
+                    year += 1900;
                 int n = DateHelper.ToSerial(state.RoundToInt(year), state.RoundToInt(month), state.RoundToInt(day), Flag());
                 // A negative serial from ToSerial marks a date that cannot be represented. It
                 // becomes #NUM.

@@ -374,8 +374,9 @@ internal class GdiRenderer : ViewMetrics
     out int charactersFitted,
     out int linesFilled)
   {
-    // A zero width means no limit, as GDI+ reads it; libgdiplus fits one character into it.
-    SizeF layoutArea = new SizeF(width > 0.0 ? (float) width : float.MaxValue, (float) height);
+    // A zero width or height means no limit, as GDI+ reads it; libgdiplus fits one character
+    // into a zero width and no line into a zero height.
+    SizeF layoutArea = new SizeF(width > 0.0 ? (float) width : float.MaxValue, height > 0.0 ? (float) height : float.MaxValue);
     return ShapeGeometry.FromSizeF(this.GetGraphics().MeasureString(text, font, layoutArea, format, out charactersFitted, out linesFilled));
   }
 

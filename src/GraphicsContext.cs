@@ -635,12 +635,13 @@ internal class GraphicsContext : RenderContext
 	}
 
 	/// <summary>
-	/// Lays out the text of the element and gives its width.
+	/// Lays out the text of the element and gives its width (MeasureCell leaves the laid-out
+	/// width in WidthLimit and the height in Width).
 	/// </summary>
 	internal override double MeasureObject(ShapeElement shape)
 	{
 		textRenderer.MeasureCell(shape);
-		return shape.get_Width();
+		return shape.get_WidthLimit();
 	}
 
 	internal void FillBackground(BorderStyle2 fill, int left, int top, int width, int height)

@@ -22,7 +22,7 @@ namespace Spreadsheet.Tests.Calc
         [InlineData("lookup", "=VLOOKUP(2,{1,\"a\";2,\"b\"},2,FALSE)&INDEX({\"x\",\"y\",\"z\"},MATCH(5,{1,5,9},0))&HLOOKUP(3,{1,3;\"p\",\"q\"},2)&LOOKUP(2.5,{1,2,3},{\"u\",\"v\",\"w\"})", "byqv")]
         [InlineData("reference", "=ROWS(A1:B4)+COLUMNS(A1:B4)*10+SUM(OFFSET(A1,1,1,2,1))*100+SUM(INDIRECT(\"B2:B4\"))*1000+ROW(B3)*10000", 36324.0)]
         [InlineData("text", "=CONCATENATE(UPPER(LEFT(\"hello\",2)),MID(\"abcdef\",3,2),TEXT(1.5,\"0.00\"),SUBSTITUTE(\"a-b\",\"-\",\"+\"),LEN(TRIM(\"  x  y \")),FIND(\"c\",\"abc\"),REPT(\"z\",2),VALUE(\"7\"))", "HEcd1.50a+b33zz7")]
-        [InlineData("date", "=DATE(2024,3,1)-DATE(2024,2,1)+YEAR(DATE(2020,12,31))+WEEKDAY(DATE(2024,1,1))+DAYS360(DATE(2024,1,1),DATE(2024,3,1))+HOUR(TIME(5,30,0))+DATEVALUE(\"29-Feb-2024\")-DATEVALUE(\"2/28/2024\")+ISERROR(DATEVALUE(\"29-Feb-2023\"))*10000", 12117.0)]
+        [InlineData("date", "=DATE(2024,3,1)-DATE(2024,2,1)+YEAR(DATE(2020,12,31))+WEEKDAY(DATE(2024,1,1))+DAYS360(DATE(2024,1,1),DATE(2024,3,1))+HOUR(TIME(5,30,0))+DATEVALUE(\"29-Feb-2024\")-DATEVALUE(\"2/28/2024\")+ISERROR(DATEVALUE(\"29-Feb-2023\"))*10000+(YEAR(DATE(23,1,1))=1923)*100000", 112117.0)]
         [InlineData("analysis dates", "=EOMONTH(DATE(2024,1,15),1)-DATE(2024,1,1)+NETWORKDAYS(DATE(2024,1,1),DATE(2024,1,7))+YEARFRAC(DATE(2024,1,1),DATE(2024,7,1))", 64.5)]
         [InlineData("financial", "=ROUND(PMT(0.1,2,100),4)+NPV(0.1,110,121)+FV(0.1,2,-10)+ROUND(RATE(2,-57.619047619,100),6)+IRR({-100,110})", 163.581)]
         [InlineData("analysis financial", "=EFFECT(0.12,12)+XNPV(0.1,{-100,110},{0,365})", 0.12682503013197)]

@@ -73,7 +73,7 @@ namespace Spreadsheet.Tests.Charts
             IWorksheet sheet = ChartTests.Sheet();
             for (int row = 2; row <= 5; row++)
                 sheet.Cells[row - 1, 0].Value = new DateTime(2020, row * 2 - 3, 1);
-            sheet.Cells["A2:A5"].NumberFormat = "yyyy-mm-dd";
+            sheet.Cells["A2:A5"].NumberFormat = "dd.mm.yyyy";
             sheet.Cells["B5"].Value = 40.0;
             IChart narrow = sheet.Shapes.AddChart(0, 0, 300, 200).Chart;
             IChart wide = sheet.Shapes.AddChart(0, 0, 1200, 200).Chart;
@@ -167,6 +167,44 @@ namespace Spreadsheet.Tests.Charts
             }
 
             Assert.True(Count(chart, Color.Lime) > 20, element + " is not drawn");
+        }
+
+        [Fact]
+        public void ALongChartTitleWrapsInsideTheChart()
+        {
+            IChart chart = ChartTests.AddChart(ChartTests.Sheet(), "A1:C4");
+            chart.HasTitle = true;
+            chart.ChartTitle.Font.Color = Green;
+            chart.ChartTitle.Text = "Quarterly";
+            int width;
+            Rectangle line = Ink(chart, out width);
+            chart.ChartTitle.Text = "Quarterly sales of the northern and the southern regions in every year";
+            Rectangle ink = Ink(chart, out width);
+
+            // The title breaks onto a second text row instead of running past the chart's sides.
+            Assert.True(ink.Height > line.Height * 3 / 2, ink + " is one row high; one row is " + line);
+            Assert.True(ink.Left > 2 && ink.Right < width - 2, ink + " leaves the chart");
+        }
+
+        // Bounds of the pixels near lime in the chart's image.
+        private static Rectangle Ink(IChart chart, out int width)
+        {
+            int left = int.MaxValue, top = int.MaxValue, right = -1, bottom = -1;
+            using (Bitmap bitmap = new SpreadsheetGear.Drawing.Image(chart).GetBitmap())
+            {
+                width = bitmap.Width;
+                for (int y = 0; y < bitmap.Height; y++)
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        Color p = bitmap.GetPixel(x, y);
+                        if (p.G > 200 && p.R < 100 && p.B < 100)
+                        {
+                            left = Math.Min(left, x); right = Math.Max(right, x + 1);
+                            top = Math.Min(top, y); bottom = Math.Max(bottom, y + 1);
+                        }
+                    }
+            }
+            return Rectangle.FromLTRB(left, top, right, bottom);
         }
     }
 }
