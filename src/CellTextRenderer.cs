@@ -22,12 +22,12 @@ internal class CellTextRenderer
 			bool placed = element.get_IsPlaced();
 			if (placed)
 			{
-				// The clip is inset by one pixel on the top and left, so text drawn inside it
-				// cannot paint over the outline's top and left edges.
+				// The clip starts one pixel in on the top and left, where DrawText puts the text,
+				// and keeps the text's full width there, so a box as wide as its text cuts none.
 				IntRectangle clip = IntRectangle.Empty;
 				clip.SetX(left + 1);
 				clip.SetY(top + 1);
-				clip.SetWidth(width - 1);
+				clip.SetWidth(width);
 				clip.SetHeight(height - 1);
 				this.GetContext().PushClip(clip);
 			}

@@ -186,6 +186,24 @@ namespace Spreadsheet.Tests.Charts
             Assert.True(ink.Left > 2 && ink.Right < width - 2, ink + " leaves the chart");
         }
 
+        [Fact]
+        public void LegendEntriesAreDrawnAsWideAsTheSameTickLabel()
+        {
+            IWorksheet sheet = ChartTests.Sheet();
+            IChart chart = sheet.Shapes.AddChart(0, 0, 400, 270).Chart;
+            chart.SetSourceData(sheet.Cells["A1:B4"], RowCol.Rows);
+            chart.SeriesCollection[0].Name = "North";
+            int width;
+            chart.Legend.Font.Color = Green;
+            Rectangle entry = Ink(chart, out width);
+            chart.Legend.Font.Color = SpreadsheetGear.Color.FromArgb(0, 0, 0);
+            chart.Axes[AxisType.Category].TickLabels.Font.Color = Green;
+            Rectangle label = Ink(chart, out width);
+
+            // The entry "North" is not clipped short of the unclipped tick label "North".
+            Assert.True(entry.Width >= label.Width, entry + " is narrower than " + label);
+        }
+
         // Bounds of the pixels near lime in the chart's image.
         private static Rectangle Ink(IChart chart, out int width)
         {
