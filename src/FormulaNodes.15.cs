@@ -754,17 +754,26 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
 		{
+			EvaluateLogicals(this, ref A_0);
+		}
+
+		/// <summary>
+		/// The in-place evaluation that AND and OR share: the accumulator counts the logicals of
+		/// the arguments under the node as owner.
+		/// </summary>
+		internal static void EvaluateLogicals(ArrayFunction node, ref CalcEngine.EvalState A_0)
+		{
 			FormulaNode class742_2 = A_0.Iteration.Owner;
 			IterationState.AccumulatorMode enum148_ = A_0.Iteration.Mode;
 			int int_ = A_0.Iteration.Count;
 			bool bool_ = A_0.Iteration.Flag;
-			if (this.method_59(ref A_0, true))
+			if (node.method_59(ref A_0, true))
 			{
 				A_0.Iteration.Count = 0;
 				A_0.Iteration.Flag = false;
 				A_0.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
-				A_0.Iteration.Owner = this;
-				this.EvaluateRepeated(ref A_0, 1);
+				A_0.Iteration.Owner = node;
+				node.EvaluateRepeated(ref A_0, 1);
 				A_0.CurrentNode2().method_13(A_0.Iteration.Flag);
 				if (A_0.Iteration.Count == 0)
 				    A_0.CurrentNode2().method_42(ref A_0, ValueError.Value);

@@ -70,7 +70,7 @@ internal partial class FormulaNodes
 		/// Like EvaluatePass but with the arguments already in the slots, starting at the current
 		/// slot index rather than one past it. Nothing is pushed, so nothing is popped.
 		/// </summary>
-		protected void EvaluateRepeated(ref CalcEngine.EvalState state, int passes)
+		internal void EvaluateRepeated(ref CalcEngine.EvalState state, int passes)
 		{
 			int savedPass = state.Iteration.Pass;
 			state.Iteration.Pass = 0;

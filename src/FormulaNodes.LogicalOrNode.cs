@@ -81,31 +81,9 @@ internal partial class FormulaNodes
 			return this.EvaluateAll(ref state);
 		}
 
-		/// <summary>
-		/// As LogicalAndNode.EvaluateInPlace: the enclosing accumulator is saved and restored, and
-		/// no value seen gives #VALUE!.
-		/// </summary>
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			FormulaNode saveOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode saveMode = state.Iteration.Mode;
-			int saveCount = state.Iteration.Count;
-			bool saveFlag = state.Iteration.Flag;
-			if (this.method_59(ref state, true))
-			{
-				state.Iteration.Count = 0;
-				state.Iteration.Flag = false;
-				state.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
-				state.Iteration.Owner = this;
-				this.EvaluateRepeated(ref state, 1);
-				state.CurrentNode2().method_13(state.Iteration.Flag);
-				if (state.Iteration.Count == 0)
-					state.CurrentNode2().method_42(ref state, ValueError.Value);
-				state.Iteration.Count = saveCount;
-				state.Iteration.Flag = saveFlag;
-				state.Iteration.Mode = saveMode;
-				state.Iteration.Owner = saveOwner;
-			}
+			LogicalAndNode.EvaluateLogicals(this, ref state);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

@@ -1,9 +1,9 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Windows.Forms;
+using Spreadsheet.Tests.View;
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -11,14 +11,7 @@ namespace Spreadsheet.Tests.Designer
 {
     public class DesignerTests : IDisposable
     {
-        private sealed class KeyedView : WorkbookView
-        {
-            internal KeyedView(IWorkbook workbook) : base(workbook) { }
-
-            internal void Press(Keys keys) { OnKeyDown(new KeyEventArgs(keys)); }
-        }
-
-        private readonly Form host = new Form();
+        private ViewHost view;
 
         public DesignerTests()
         {
@@ -27,45 +20,27 @@ namespace Spreadsheet.Tests.Designer
 
         public void Dispose()
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            foreach (Form form in Application.OpenForms.OfType<WorkbookDesigner>().ToArray())
                 form.Close();
-            host.Dispose();
+            view.Dispose();
         }
 
         private WorkbookDesigner OpenFromView(IWorkbook workbook)
         {
-            KeyedView view = new KeyedView(workbook) { Dock = DockStyle.Fill };
-            host.Controls.Add(view);
-            host.Show();
-            Application.DoEvents();
-            view.Press(Keys.F3);
-            Application.DoEvents();
+            view = new ViewHost(workbook);
+            view.Key(Keys.F3);
             return Application.OpenForms.OfType<WorkbookDesigner>().Single();
-        }
-
-        private static T Locked<T>(IWorkbookSet set, Func<T> read)
-        {
-            set.GetLock();
-            try { return read(); }
-            finally { set.ReleaseLock(); }
         }
 
         /// <summary>
         /// Types into the formula bar's text box, as keys reach it, and ends with Enter.
         /// </summary>
-        private static void TypeInFormulaBar(WorkbookDesigner designer, string text)
+        private void TypeInFormulaBar(WorkbookDesigner designer, string text)
         {
-            TextBox box = designer.Controls.OfType<FormulaBar>().Single().Controls.OfType<TextBox>().Single();
+            TextBox box = view.Child<TextBox>(designer.Controls.OfType<FormulaBar>().Single());
             box.Focus();
-            Type type = typeof(Control);
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            foreach (char c in text)
-            {
-                type.GetMethod("OnKeyPress", flags).Invoke(box, new object[] { new KeyPressEventArgs(c) });
-                box.SelectedText = c.ToString();
-            }
-            type.GetMethod("OnKeyDown", flags).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
-            Application.DoEvents();
+            ViewHost.TypeInto(box, text);
+            view.EditorKey(Keys.Enter, box);
         }
 
         private static void Click(WorkbookDesigner designer, string menu, string item)
@@ -92,10 +67,10 @@ namespace Spreadsheet.Tests.Designer
             WorkbookDesigner designer = OpenFromView(workbook);
             Click(designer, "&File", "&New");
 
-            Assert.Equal(2, Locked(workbook.WorkbookSet, () => workbook.WorkbookSet.Workbooks.Count));
+            Assert.Equal(2, view.Locked(() => workbook.WorkbookSet.Workbooks.Count));
             WorkbookWindow[] windows = designer.MdiChildren.OfType<WorkbookWindow>().ToArray();
             Assert.Equal(2, windows.Length);
-            IWorkbook added = Locked(workbook.WorkbookSet, () => workbook.WorkbookSet.Workbooks[1]);
+            IWorkbook added = view.Locked(() => workbook.WorkbookSet.Workbooks[1]);
             windows.Single(w => ((IWorkbookView)w).ExposeActiveWorkbook() == workbook).Activate();
             Application.DoEvents();
             Assert.Same(workbook, ((IWorkbookView)designer.ActiveMdiChild).ExposeActiveWorkbook());
@@ -117,13 +92,13 @@ namespace Spreadsheet.Tests.Designer
             IWorkbook reopened = Factory.GetWorkbookSet().Workbooks.Open(path);
             Assert.Equal(42.0, reopened.Worksheets[0].Cells["A1"].Value);
 
-            Locked(workbook.WorkbookSet, () => { workbook.Close(); return 0; });
+            view.Locked(() => workbook.Close());
             Application.DoEvents();
             ToolStripMenuItem file = designer.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == "&File");
             file.DropDownItems.OfType<ToolStripMenuItem>().First(i => path.Equals(i.Tag)).PerformClick();
             Application.DoEvents();
             IWorkbook opened = designer.MdiChildren.OfType<WorkbookWindow>().Select(w => ((IWorkbookView)w).ExposeActiveWorkbook()).Single(b => b != null);
-            Assert.Equal(42.0, Locked(opened.WorkbookSet, () => opened.Worksheets[0].Cells["A1"].Value));
+            Assert.Equal(42.0, view.Locked(() => opened.Worksheets[0].Cells["A1"].Value));
             File.Delete(path);
         }
 
@@ -146,8 +121,9 @@ namespace Spreadsheet.Tests.Designer
             };
             for (int i = 0; i < items.GetLength(0); i++)
             {
+                Form[] before = Application.OpenForms.Cast<Form>().ToArray();
                 Click(designer, items[i, 0], items[i, 1]);
-                Form opened = Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.GetType().Name == items[i, 2]);
+                Form opened = Application.OpenForms.Cast<Form>().Except(before).SingleOrDefault(f => f.GetType().Name == items[i, 2]);
                 Assert.True(opened != null, items[i, 1] + " opened no " + items[i, 2]);
                 opened.Close();
                 Application.DoEvents();
