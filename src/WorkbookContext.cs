@@ -636,9 +636,9 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     public void CalculateFull()
     {
         EnsureLock();
-        // Every formula, the volatile ones with them, is marked and calculated, as Calculate does;
-        // CalculateWith only marks the engine and calculates what is already pending.
-        calcEngine.Recalculate(HasLock && BackgroundCalculation && CalculationMode() != default(SpreadsheetGear.Calculation), false);
+        // The engine recomputes every formula, the volatile ones with them.
+        calcEngine.MarkVolatile();
+        CalculateWith(false);
     }
 
     internal void CalculateWith(bool rebuild)
