@@ -406,19 +406,19 @@ internal partial class DrawingTypes
 
 		/// <summary>
 		/// Scales the height by the factor, of the current height or of the original one; the
-		/// position keeps the top edge (0), the middle (1) or the bottom edge (2) in place.
+		/// position keeps the top edge, the middle or the bottom edge in place.
 		/// </summary>
 		public void ScaleHeight(double factor, bool useOriginalSize, ScaleFrom position)
 		{
 			double top = Top;
 			double height = Height;
 			double newHeight = (useOriginalSize ? originalHeight : height) * factor;
-			switch ((int)position)
+			switch (position)
 			{
-				case 1:
+				case ScaleFrom.Middle:
 					top += (height - newHeight) / 2.0;
 					break;
-				case 2:
+				case ScaleFrom.BottomRight:
 					top += height - newHeight;
 					break;
 			}
@@ -430,12 +430,12 @@ internal partial class DrawingTypes
 			double left = Left;
 			double width = Width;
 			double newWidth = (useOriginalSize ? originalWidth : width) * factor;
-			switch ((int)position)
+			switch (position)
 			{
-				case 1:
+				case ScaleFrom.Middle:
 					left += (width - newWidth) / 2.0;
 					break;
-				case 2:
+				case ScaleFrom.BottomRight:
 					left += width - newWidth;
 					break;
 			}

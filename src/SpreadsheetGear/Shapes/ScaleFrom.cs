@@ -5,5 +5,8 @@ namespace SpreadsheetGear.Shapes
 	/// </summary>
 	public enum ScaleFrom
 	{
+		TopLeft,
+		Middle,
+		BottomRight
 	}
 }

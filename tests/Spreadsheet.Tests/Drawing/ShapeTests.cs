@@ -190,7 +190,7 @@ namespace Spreadsheet.Tests.Drawing
             first.SendToBack();
             Assert.Same(red, sheet.Shapes[0]);
 
-            first.ScaleWidth(1.5, false, default(ScaleFrom)); // ScaleFrom names no member yet: 0 keeps the left edge
+            first.ScaleWidth(1.5, false, ScaleFrom.TopLeft);
             Assert.Equal(90, red.Width, 6);
             Assert.Equal(0, red.Left, 6);
             red.LockAspectRatio = true;
