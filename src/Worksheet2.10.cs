@@ -888,7 +888,7 @@ internal partial class Worksheet2
 						continue;
 					}
 				}
-				// A formatted blank cell is written as Blank, or as MulBlank when it has formatted
+				// A formatted blank cell is written as BlankCell, or as MulBlank when it has formatted
 				// neighbours. Unformatted blanks are skipped up to blankEnd.
 				if ((format = this.SearchCellForward(row, col, out blankEnd, ref cellIndex)) != null)
 				{
@@ -923,7 +923,7 @@ internal partial class Worksheet2
 					}
 					else
 					{
-						writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Blank);
+						writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BlankCell);
 						writer.WriteShort(row);
 						writer.WriteShort(col);
 						writer.WriteNameReference(format);
