@@ -781,6 +781,10 @@ internal class CsvSource : System.IO.TextReader {
         this.decoder = ((encoding != null) ? encoding.GetDecoder() : null);
     }
     
+    internal bool HasPreamble() {
+        return this.preambleLength != 0;
+    }
+    
     internal void DetectEncoding() {
         System.Text.Encoding encoding = null;
         // The first installed encoding whose non-empty preamble matches the start of the buffer

@@ -69,6 +69,7 @@ internal partial class Workbook2
 			}
 			Workbook2 workbook = new Workbook2(context, path, hasPath);
 			Worksheet2.CsvFile.ParseCsv(workbook.GetSheetByIndex(0), source, separator);
+			workbook.fileFormat = separator == '\t' && source.HasPreamble() ? FileFormat.UnicodeText : FileFormat.CSV;
 			return workbook;
 		}
 	}

@@ -1,6 +1,7 @@
 using SpreadsheetGear;
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -58,6 +59,28 @@ namespace Spreadsheet.Tests.IO
         {
             string text = Encoding.GetEncoding(codePage).GetString(Build().SaveToMemory(format)).TrimStart('\uFEFF');
             Assert.Equal(string.Join(separator, "\"name, with comma\"", "\"say \"\"hi\"\"\"", "Grüße €") + "\r\n" + string.Join(separator, "1.5", "3", "TRUE") + "\r\n", text);
+        }
+
+        [Theory]
+        [InlineData(FileFormat.CSV, 1252, ",")]
+        [InlineData(FileFormat.UnicodeText, 1200, "\t")]
+        public void OpenedTextIsSavedInTheFormatItWasReadAs(FileFormat format, int codePage, string separator)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + (format == FileFormat.CSV ? ".csv" : ".txt"));
+            Encoding encoding = Encoding.GetEncoding(codePage);
+            File.WriteAllBytes(path, encoding.GetPreamble().Concat(encoding.GetBytes("a" + separator + "b\r\n")).ToArray());
+            try
+            {
+                IWorkbook workbook = Factory.GetWorkbookSet().Workbooks.Open(path);
+                Assert.Equal(format, workbook.FileFormat);
+                workbook.Worksheets[0].Cells["C1"].Value = "c";
+                workbook.Save();
+                Assert.Equal(string.Join(separator, "a", "b", "c") + "\r\n", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
