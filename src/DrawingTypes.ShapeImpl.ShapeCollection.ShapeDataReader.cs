@@ -451,7 +451,6 @@ internal partial class DrawingTypes
 					}
 					cursor.PopOffsetScope();
 					cursor.PopOffsetScope();
-					writer.FinishRecord();
 					// The note records of the comments follow the drawing.
 					for (int i = 0; i < shapes.Count; i++)
 					{

@@ -16,7 +16,7 @@ internal class TextBody : IFileStream {
 
     /// <summary>
     /// Writes the chunk record, then a header record, then up to two Continue records (characters,
-    /// then runs), and finally opens a closing record. The run block byte count in the header must
+    /// then runs), each closed. The run block byte count in the header must
     /// match what the second Continue record actually writes.
     /// </summary>
     internal static void WriteState(TextBody A_0, ChunkStream.ChunkCursor A_1) {
@@ -68,7 +68,6 @@ internal class TextBody : IFileStream {
         }
         xlbiff8Record_0.FinishRecord();
       }
-      xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.MsoDrawing);
     }
   }
 
