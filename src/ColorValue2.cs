@@ -114,7 +114,7 @@ internal struct ColorValue2
 
     internal static Color ParseRgb(string text)
     {
-        return Color.FromArgb(unchecked((int)uint.Parse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture)));
+        return Color.FromArgb(unchecked((int)(uint.Parse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture) | 0xFF000000u)));
     }
 
     /// <summary>
