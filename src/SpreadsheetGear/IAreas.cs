@@ -3,5 +3,7 @@ namespace SpreadsheetGear
 	public interface IAreas
 	{
 		IRange this[int index] { get; }
+		int Count { get; }
+		IWorkbookSet WorkbookSet { get; }
 	}
 }

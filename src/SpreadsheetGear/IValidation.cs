@@ -18,5 +18,6 @@ namespace SpreadsheetGear
 		bool Value { get; }
 		void Add(ValidationType type, ValidationAlertStyle alertStyle, ValidationOperator op, string formula1, string formula2);
 		void Delete();
+		void Modify(ValidationType type, ValidationAlertStyle alertStyle, ValidationOperator op, string formula1, string formula2);
 	}
 }

@@ -74,6 +74,21 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void MergeAndUnMergeCellsAndReadTheCurrentRegion()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["B2:C3"].Merge();
+            Assert.Equal("$B$2:$C$3", cells["C3"].MergeArea.Address);
+            cells["C2"].MergeArea.UnMerge();
+            Assert.False(cells["B2"].MergeCells);
+
+            cells["B2:C3"].Value = 1.0;
+            cells["D4"].Value = 2.0;
+            Assert.Equal("$B$2:$D$4", cells["C2"].CurrentRegion.Address);
+            Assert.Equal("$F$6", cells["F6"].CurrentRegion.Address);
+        }
+
+        [Fact]
         public void GroupedRowsAndColumnsCollapseByOutlineLevel()
         {
             IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
