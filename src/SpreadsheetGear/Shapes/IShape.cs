@@ -5,7 +5,7 @@ namespace SpreadsheetGear.Shapes
 	/// </summary>
 	public interface IShape
 	{
-		AutoShapeType AutoShapeType { get; }
+		AutoShapeType AutoShapeType { get; set; }
 
 		IRange BottomRightCell { get; }
 
@@ -31,13 +31,14 @@ namespace SpreadsheetGear.Shapes
 
 		bool LockAspectRatio { get; set; }
 
-		bool Locked { get; }
+		bool Locked { get; set; }
 
 		string Name { get; set; }
 
 		IPictureFormat PictureFormat { get; }
+		Placement Placement { get; set; }
 
-		bool PrintObject { get; }
+		bool PrintObject { get; set; }
 
 		ISheet Sheet { get; }
 
@@ -55,6 +56,15 @@ namespace SpreadsheetGear.Shapes
 
 		double Width { get; set; }
 
+		void BringForward();
+		void BringToFront();
+		void Delete();
+		void IncrementLeft(double increment);
+		void IncrementTop(double increment);
+		void ScaleHeight(double factor, bool useOriginalSize, ScaleFrom position);
+		void ScaleWidth(double factor, bool useOriginalSize, ScaleFrom position);
 		void Select(bool replace);
+		void SendBackward();
+		void SendToBack();
 	}
 }

@@ -102,6 +102,21 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
+        public void AShapeIsDeletedAndAnotherBroughtToFront()
+        {
+            IShapes shapes = Factory.GetWorkbook().Worksheets[0].Shapes;
+            IShape a = shapes.AddShape(AutoShapeType.Rectangle, 10, 10, 20, 20);
+            IShape b = shapes.AddShape(AutoShapeType.Oval, 20, 10, 20, 20);
+            IShape c = shapes.AddTextBox(30, 10, 20, 20);
+
+            b.Delete();
+            a.BringToFront();
+            Assert.Equal(2, shapes.Count);
+            Assert.Same(c, shapes[0]);
+            Assert.Same(a, shapes[1]);
+        }
+
+        [Fact]
         public void ACommentIsAShapeOnItsCell()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;

@@ -62,6 +62,17 @@ namespace Spreadsheet.Tests.Ranges
         }
 
         [Fact]
+        public void ACommentIsShownThroughItsVisibleFlag()
+        {
+            IComment comment = Factory.GetWorkbook().Worksheets[0].Cells["B2"].AddComment("Note");
+            Assert.False(comment.Visible);
+
+            comment.Visible = true;
+            Assert.True(comment.Visible);
+            Assert.True(comment.Shape.Visible);
+        }
+
+        [Fact]
         public void HyperlinksAreAddedToCellsAndDeleted()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
