@@ -2,7 +2,7 @@ namespace SpreadsheetGear
 {
 	public interface IColors
 	{
-		Color this[int index] { get; }
+		Color this[int index] { get; set; }
 
 		int Count { get; }
 	}

@@ -2,7 +2,8 @@ namespace SpreadsheetGear
 {
 	public interface IHPageBreak
 	{
-		IRange Location { get; }
+		PageBreakExtent Extent { get; }
+		IRange Location { get; set; }
 		void Delete();
 	}
 }

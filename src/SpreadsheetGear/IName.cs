@@ -6,8 +6,9 @@ namespace SpreadsheetGear
 		int Index { get; }
 		string Name { get; set; }
 		string RefersTo { get; set; }
+		string RefersToR1C1 { get; set; }
 		IRange RefersToRange { get; }
-		bool Visible { get; }
+		bool Visible { get; set; }
 		void Delete();
 	}
 }

@@ -8,6 +8,7 @@ namespace SpreadsheetGear
 		string CenterHeader { get; set; }
 		bool CenterHorizontally { get; set; }
 		bool CenterVertically { get; set; }
+		bool Draft { get; set; }
 		int FirstPageNumber { get; set; }
 		bool FitToPages { get; set; }
 		int FitToPagesTall { get; set; }
@@ -22,8 +23,12 @@ namespace SpreadsheetGear
 		PaperSize PaperSize { get; set; }
 		string PrintArea { get; set; }
 		PrintLocation PrintComments { get; set; }
+		PrintErrors PrintErrors { get; set; }
 		bool PrintGridlines { get; set; }
 		bool PrintHeadings { get; set; }
+		bool PrintNotes { get; set; }
+		int PrintQuality { get; set; }
+		int PrintQualityVertical { get; set; }
 		string PrintTitleColumns { get; set; }
 		string PrintTitleRows { get; set; }
 		string RightFooter { get; set; }

@@ -13,7 +13,11 @@ namespace SpreadsheetGear
 		ISheet CopyBefore(ISheet sheet);
 		void Delete();
 		IRange EvaluateRange(string formula);
+		IRange[] EvaluateRanges(string formula);
+		object EvaluateValue(string formula);
+		object[] EvaluateValues(string formula);
 		ISheet MoveAfter(ISheet sheet);
 		ISheet MoveBefore(ISheet sheet);
+		void Select();
 	}
 }

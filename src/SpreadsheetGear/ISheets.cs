@@ -7,6 +7,8 @@ namespace SpreadsheetGear
 		ISheet this[int index] { get; }
 		ISheet this[string name] { get; }
 		int Count { get; }
+		IWorkbookSet WorkbookSet { get; }
+		void AddSheet();
 		bool Contains(ISheet sheet);
 	}
 }

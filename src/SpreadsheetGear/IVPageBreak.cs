@@ -2,7 +2,8 @@ namespace SpreadsheetGear
 {
 	public interface IVPageBreak
 	{
-		IRange Location { get; }
+		PageBreakExtent Extent { get; }
+		IRange Location { get; set; }
 		void Delete();
 	}
 }

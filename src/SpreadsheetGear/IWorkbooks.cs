@@ -5,7 +5,9 @@ namespace SpreadsheetGear
 		IWorkbook this[int index] { get; }
 		IWorkbook this[string name] { get; }
 		int Count { get; }
+		IWorkbookSet WorkbookSet { get; }
 		IWorkbook Add();
+		void Close();
 		bool Contains(IWorkbook workbook);
 		IWorkbook Open(string filename);
 		IWorkbook Open(string filename, string password);

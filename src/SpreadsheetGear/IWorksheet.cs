@@ -5,8 +5,11 @@ namespace SpreadsheetGear
 	public interface IWorksheet : ISheet, IPrintable
 	{
 		IAutoFilter AutoFilter { get; }
+		bool AutoFilterMode { get; set; }
 		IRange Cells { get; }
+		bool DisplayAutomaticPageBreaks { get; set; }
 		IHPageBreaks HPageBreaks { get; }
+		IHyperlinks Hyperlinks { get; }
 		INames Names { get; }
 		IOutline Outline { get; }
 		IPageSetup PageSetup { get; }
@@ -14,12 +17,15 @@ namespace SpreadsheetGear
 		IRange Range { get; }
 		IShapes Shapes { get; }
 		double StandardWidth { get; set; }
+		bool TransitionExpEval { get; set; }
+		bool TransitionFormEntry { get; set; }
 		IRange UsedRange { get; }
 		IVPageBreaks VPageBreaks { get; }
 		IWorksheetWindowInfo WindowInfo { get; }
-		object EvaluateValue(string formula);
 		void Protect(string password);
-		void Select();
+		void SaveAs(string path, FileFormat fileFormat);
+		byte[] SaveToMemory(FileFormat fileFormat);
+		void SaveToStream(System.IO.Stream stream, FileFormat fileFormat);
 		void Unprotect(string password);
 	}
 }

@@ -31,6 +31,21 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void AChangedPaletteEntryColoursTheCellsThatUseIt()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cell = workbook.Worksheets[0].Cells["A1"];
+            cell.Interior.ColorIndex = 4;
+
+            workbook.Colors[4] = Color.FromArgb(10, 20, 30);
+            Assert.Equal(Color.FromArgb(10, 20, 30), workbook.Colors[4]);
+            Assert.Equal(Color.FromArgb(10, 20, 30), cell.Interior.Color);
+            Assert.Equal(4, cell.Interior.ColorIndex);
+            using (System.Drawing.Bitmap bitmap = new SpreadsheetGear.Drawing.Image(cell).GetBitmap())
+                Assert.Equal(System.Drawing.Color.FromArgb(10, 20, 30), bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2));
+        }
+
+        [Fact]
         public void ThemeColorsFollowTheWorkbookTheme()
         {
             IWorkbook workbook = Factory.GetWorkbook();

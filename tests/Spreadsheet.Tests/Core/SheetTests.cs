@@ -32,6 +32,18 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void TheWorkbooksOfASetAreClosedTogether()
+        {
+            IWorkbooks workbooks = Factory.GetWorkbook().WorkbookSet.Workbooks;
+            workbooks.Add();
+            Assert.Equal(2, workbooks.Count);
+
+            workbooks.Close();
+            Assert.Equal(0, workbooks.Count);
+            Assert.Null(workbooks["Book1"]);
+        }
+
+        [Fact]
         public void SheetsAreAddedRenamedAndDeleted()
         {
             IWorkbook workbook = Factory.GetWorkbook();
