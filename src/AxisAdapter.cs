@@ -2303,6 +2303,12 @@ internal class AxisAdapter : IAxis
 			set { SetRotation(value); }
 		}
 
+		string IAxisTitle.Text
+		{
+			get { return GetDisplayText(false); }
+			set { SetText(value); }
+		}
+
 		/// <summary>
 		/// The reference rotation: 90 on vertical axes, 0 otherwise.
 		/// </summary>

@@ -9,5 +9,6 @@ namespace SpreadsheetGear.Charts
 		IChartFormat Format { get; }
 		bool IncludeInLayout { get; set; }
 		int Orientation { get; set; }
+		string Text { get; set; }
 	}
 }

@@ -170,6 +170,24 @@ namespace Spreadsheet.Tests.Charts
         }
 
         [Fact]
+        public void ANamedAxisTitleIsDrawnWithItsOwnText()
+        {
+            IChart chart = ChartTests.AddChart(ChartTests.Sheet(), "A1:C4");
+            chart.HasLegend = false;
+            IAxis axis = chart.Axes[AxisType.Category];
+            axis.HasTitle = true;
+            axis.AxisTitle.Font.Color = Green;
+            int width;
+            Rectangle unnamed = Ink(chart, out width);
+            axis.AxisTitle.Text = "Quarters of the year";
+            Rectangle named = Ink(chart, out width);
+
+            // The drawn title is the named text, twice as long as the default caption.
+            Assert.True(named.Width > unnamed.Width * 3 / 2, named + " is no wider than " + unnamed);
+            Assert.Equal("Quarters of the year", axis.AxisTitle.Text);
+        }
+
+        [Fact]
         public void ALongChartTitleWrapsInsideTheChart()
         {
             IChart chart = ChartTests.AddChart(ChartTests.Sheet(), "A1:C4");
