@@ -1,9 +1,14 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Drawing.Printing;
 using SpreadsheetGear.Printing;
+using SpreadsheetGear.Windows.Forms;
+using Spreadsheet.Tests.Dialogs;
+using Spreadsheet.Tests.View;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Spreadsheet.Tests.Drawing
@@ -16,10 +21,8 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         /// <summary>
-        /// Runs the loop of PrintDocument.Print, drawing each page into a bitmap at 96 pixels an
-        /// inch. Mono's Print (and OnQueryPageSettings here) read PageSettings.PaperSize and
-        /// Landscape, which throw InvalidPrinterException unless a CUPS printer is installed,
-        /// before any PrintController.OnStartPage runs.
+        /// Previews the document: PrintDocument.Print through the preview controller, as the print
+        /// preview window runs it, and each page's bitmap.
         /// </summary>
         private sealed class BitmapPrinter : WorkbookPrintDocument
         {
@@ -29,28 +32,13 @@ namespace Spreadsheet.Tests.Drawing
 
             internal List<Bitmap> PrintPages()
             {
-                List<Bitmap> pages = new List<Bitmap>();
                 // The page is the whole paper (Mono's Bounds leave out these margins); the sheet's
                 // page setup gives the margins.
                 DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
-                OnBeginPrint(new PrintEventArgs());
-                PrintPageEventArgs e;
-                do
-                {
-                    PageSettings settings = (PageSettings)DefaultPageSettings.Clone();
-                    Rectangle bounds = settings.Bounds;
-                    Bitmap page = new Bitmap(bounds.Width * 96 / 100, bounds.Height * 96 / 100);
-                    pages.Add(page);
-                    using (Graphics graphics = Graphics.FromImage(page))
-                    {
-                        graphics.Clear(System.Drawing.Color.White);
-                        e = new PrintPageEventArgs(graphics, bounds, bounds, settings);
-                        OnPrintPage(e);
-                    }
-                }
-                while (e.HasMorePages && pages.Count < 20);
-                OnEndPrint(new PrintEventArgs());
-                return pages;
+                PreviewPrintController controller = new PreviewPrintController();
+                PrintController = controller;
+                Print();
+                return controller.GetPreviewPageInfo().Select(page => (Bitmap)page.Image).ToList();
             }
         }
 
@@ -79,10 +67,14 @@ namespace Spreadsheet.Tests.Drawing
             sheet.HPageBreaks.Add(sheet.Cells["A10"]);
             sheet.PageSetup.Orientation = PageOrientation.Landscape;
 
-            List<Bitmap> pages = new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages();
+            BitmapPrinter printer = new BitmapPrinter(sheet, PrintWhat.Sheet);
+            bool landscape = false;
+            // Mono's preview draws every page on a bitmap of the portrait paper.
+            printer.PrintPage += (s, e) => landscape = e.PageSettings.Landscape;
+            List<Bitmap> pages = printer.PrintPages();
 
             Assert.Equal(2, pages.Count);
-            Assert.True(pages[0].Width > pages[0].Height);
+            Assert.True(landscape);
             sheet.HPageBreaks[0].Delete();
             Assert.Single(new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages());
         }
@@ -129,7 +121,8 @@ namespace Spreadsheet.Tests.Drawing
             List<Bitmap> pages = new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages();
 
             int margin = (int)(sheet.PageSetup.TopMargin * 96 / 72);
-            int height = pages[0].Height;
+            // Mono's preview bitmap holds the paper at 100 pixels an inch; the page is drawn at 96.
+            int height = pages[0].Height * 96 / 100;
             Assert.Equal(0, ImageTests.Count(plain[0], System.Drawing.Color.Black, 0, margin));
             Assert.True(ImageTests.Count(pages[0], System.Drawing.Color.Black, 0, margin) > 20);
             Assert.True(ImageTests.Count(pages[0], System.Drawing.Color.Black, height - margin, height) > 20);
@@ -180,18 +173,54 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
-        public void LongSheetsRunOnToMorePagesUnlessFittedToOne()
+        public void ALongSheetFittedToOnePagePrintsOnOne()
         {
             IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
             sheet.Cells["A1"].Value = 1;
             sheet.Cells["A200"].Value = 200;
-            int pages = new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages().Count;
             sheet.PageSetup.FitToPages = true;
             sheet.PageSetup.FitToPagesWide = 1;
             sheet.PageSetup.FitToPagesTall = 1;
 
-            Assert.InRange(pages, 3, 6);
             Assert.Single(new BitmapPrinter(sheet, PrintWhat.Sheet).PrintPages());
+        }
+
+        /// <summary>A sheet of 150 rows and 4 columns of text, each cell reading R{row}C{column}.</summary>
+        private static IWorksheet LongSheet(IWorkbook workbook)
+        {
+            IWorksheet sheet = workbook.Worksheets[0];
+            for (int row = 0; row < 150; row++)
+                for (int column = 0; column < 4; column++)
+                    sheet.Cells[row, column].Value = "R" + (row + 1) + "C" + (column + 1);
+            return sheet;
+        }
+
+        [Fact]
+        public void PrintPreviewFromTheDesignersFileMenuShowsTheSheetsPages()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            LongSheet(workbook);
+            using (ViewHost view = new ViewHost(workbook))
+            {
+                view.Key(Keys.F3);
+                WorkbookDesigner designer = Application.OpenForms.OfType<WorkbookDesigner>().Single();
+                int pages = 0;
+                DialogHost.WhenShown("PrintPreviewWindow", preview =>
+                {
+                    PrintPreviewControl control = ((PrintPreviewDialog)preview).PrintPreviewControl;
+                    control.Refresh();
+                    // The control's start page stops at the last pages it holds.
+                    control.StartPage = int.MaxValue;
+                    pages = control.StartPage + control.Rows * control.Columns;
+                    preview.Close();
+                });
+                ToolStripMenuItem file = designer.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(i => i.Text == "&File");
+                file.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Print Pre&view").PerformClick();
+                DialogHost.Rethrow();
+                designer.Close();
+
+                Assert.Equal(4, pages);
+            }
         }
     }
 }
