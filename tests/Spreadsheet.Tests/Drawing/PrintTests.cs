@@ -4,10 +4,14 @@ using SpreadsheetGear.Printing;
 using SpreadsheetGear.Windows.Forms;
 using Spreadsheet.Tests.Dialogs;
 using Spreadsheet.Tests.View;
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -193,6 +197,60 @@ namespace Spreadsheet.Tests.Drawing
                 for (int column = 0; column < 4; column++)
                     sheet.Cells[row, column].Value = "R" + (row + 1) + "C" + (column + 1);
             return sheet;
+        }
+
+        private static string Run(string program, string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>The ids of the PDF printer's completed jobs.</summary>
+        private static string[] CompletedJobs()
+        {
+            return Regex.Matches(Run("lpstat", "-W completed -o PDF"), @"^PDF-(\d+)", RegexOptions.Multiline).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        /// <summary>
+        /// Prints to the PDF printer and waits for the file its job leaves: cups-pdf writes
+        /// ~/PDF/{title}-job_{id}.pdf before the job completes.
+        /// </summary>
+        private static string PrintToPdf(PrintDocument document)
+        {
+            string[] before = CompletedJobs();
+            document.PrinterSettings.PrinterName = "PDF";
+            document.PrintController = new StandardPrintController();
+            document.Print();
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            Stopwatch waited = Stopwatch.StartNew();
+            while (waited.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                string job = CompletedJobs().Except(before).SingleOrDefault();
+                string[] files = job == null || !Directory.Exists(folder) ? new string[0] : Directory.GetFiles(folder, "*-job_" + job + ".pdf");
+                if (files.Length == 1)
+                    return files[0];
+                System.Threading.Thread.Sleep(100);
+            }
+            throw new TimeoutException("The PDF printer left no file in " + folder);
+        }
+
+        [Fact]
+        public void PrintingToThePdfPrinterGivesThePreviewsPages()
+        {
+            WorkbookPrintDocument document = new WorkbookPrintDocument(LongSheet(Factory.GetWorkbook()), PrintWhat.Sheet);
+            PreviewPrintController controller = new PreviewPrintController();
+            document.PrintController = controller;
+            document.Print();
+            int preview = controller.GetPreviewPageInfo().Length;
+
+            string pdf = PrintToPdf(document);
+
+            Assert.Equal(4, preview);
+            Assert.Equal(preview.ToString(), Regex.Match(Run("pdfinfo", pdf), @"Pages:\s*(\d+)").Groups[1].Value);
         }
 
         [Fact]

@@ -585,7 +585,9 @@ namespace SpreadsheetGear.Drawing.Printing
 
 		/// <summary>
 		/// The printer's measurement graphics. A runtime without them (Mono throws
-		/// NotImplementedException) measures on a bitmap's graphics at the screen resolution.
+		/// NotImplementedException) measures on a bitmap's graphics at the screen resolution, and
+		/// the printer draws at that resolution too: Mono makes the printer's Graphics from
+		/// DefaultPageSettings (the first area's settings) at their printer resolution.
 		/// </summary>
 		private System.Drawing.Graphics CreateMeasurementGraphics(PageSettings pageSettings)
 		{
@@ -595,7 +597,9 @@ namespace SpreadsheetGear.Drawing.Printing
 			}
 			catch (NotImplementedException)
 			{
-				return System.Drawing.Graphics.FromImage(new Bitmap(1, 1));
+				System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(new Bitmap(1, 1));
+				pageSettings.PrinterResolution = new PrinterResolution { Kind = PrinterResolutionKind.Custom, X = (int)graphics.DpiX, Y = (int)graphics.DpiY };
+				return graphics;
 			}
 		}
 
