@@ -239,7 +239,7 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
-        public void PrintingToThePdfPrinterGivesThePreviewsPages()
+        public void PrintingToThePdfPrinterGivesThePreviewsPagesWithTheCellsText()
         {
             WorkbookPrintDocument document = new WorkbookPrintDocument(LongSheet(Factory.GetWorkbook()), PrintWhat.Sheet);
             PreviewPrintController controller = new PreviewPrintController();
@@ -251,6 +251,9 @@ namespace Spreadsheet.Tests.Drawing
 
             Assert.Equal(4, preview);
             Assert.Equal(preview.ToString(), Regex.Match(Run("pdfinfo", pdf), @"Pages:\s*(\d+)").Groups[1].Value);
+            string[] words = Run("pdftotext", pdf + " -").Split();
+            Assert.Subset(new HashSet<string>(words), new HashSet<string>(Enumerable.Range(0, 600).Select(i => "R" + (i / 4 + 1) + "C" + (i % 4 + 1))));
+            File.Delete(pdf);
         }
 
         [Fact]

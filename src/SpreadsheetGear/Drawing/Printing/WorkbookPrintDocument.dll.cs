@@ -176,6 +176,15 @@ namespace SpreadsheetGear.Drawing.Printing
 			GraphicsUnit systemPageUnit = systemGraphics.PageUnit;
 			// The original unit is kept so the error page can be drawn in the printer's own units.
 			systemGraphics.PageUnit = GraphicsUnit.Pixel;
+			if (systemGraphics.VisibleClipBounds.IsEmpty)
+			{
+				// Mono's printer Graphics (a PostScript page: no visible bounds, one Graphics for
+				// all pages) sizes text at 96 dpi and places it in points whatever its PageUnit, so
+				// its pixels are drawn as points scaled to their inches.
+				systemGraphics.PageUnit = GraphicsUnit.Point;
+				systemGraphics.ResetTransform();
+				systemGraphics.ScaleTransform(72f / systemGraphics.DpiX, 72f / systemGraphics.DpiY);
+			}
 			GetLock();
 			try
 			{
@@ -200,6 +209,7 @@ namespace SpreadsheetGear.Drawing.Printing
 			{
 				e.HasMorePages = false;
 				systemGraphics.PageUnit = systemPageUnit;
+				systemGraphics.ResetTransform();
 				systemGraphics.FillRectangle(Brushes.White, e.PageBounds);
 				RectangleF rectPageMargins = new RectangleF(e.MarginBounds.X, e.MarginBounds.Y, e.MarginBounds.Width, e.MarginBounds.Height);
 				e.Graphics.DrawString("An error occured while printing:\n\n    " + exception.Message, new Font("Arial", 10f), Brushes.Black, rectPageMargins, GdiRenderer.MeasureStringFormat);
