@@ -404,6 +404,10 @@ internal sealed partial class CalcEngine : CalcBase
 			this.IsVolatile = false;
 			this.mustRecompute = false;
 			this.hasPendingChanges = false;
+			// Work to do means values may have changed: values cached under the old calc id are
+			// calculated again.
+			if (this.NeedsCalculation())
+				this.IncrementCalcId();
 			if (!this.Context2.NeverRecalc)
 				this.TryEvaluateCell(ref this.Context.State);
 		}
