@@ -45,10 +45,10 @@ internal partial class FormulaNodes
 		ContextDependent = 0x40000,
 		/// <summary>
 		/// The bits that a node takes from its operands (see the FormulaNode constructor): the
-		/// kinds of reference, the re-check of names and custom functions (IsDirty, IsDeferred)
-		/// and volatility.
+		/// kinds of reference, whether the result differs by cell or is the same for every cell,
+		/// the re-check of names and custom functions (IsDirty, IsDeferred) and volatility.
 		/// </summary>
-		flag_19 = flag_1 | flag_2 | flag_3 | flag_4 | Volatile | ContextDependent,
+		flag_19 = flag_1 | flag_2 | flag_3 | flag_4 | flag_5 | flag_6 | Volatile | ContextDependent,
 		/// <summary>The result-type bits.</summary>
 		ResultTypeMask = Number | Text | Boolean | Error,
 	}

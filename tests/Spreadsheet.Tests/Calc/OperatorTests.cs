@@ -22,5 +22,31 @@ namespace Spreadsheet.Tests.Calc
             workbook.WorkbookSet.Calculate();
             Assert.True((double)cell.Value > first);
         }
+
+        [Fact]
+        public void ProductTermsCountInSumsOfCellsSetOneAtATime()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["B2"].Value = 4.0;
+            cells["C3"].Value = 5.0;
+            cells["D1"].Formula = "=B2+C3*C3-1";
+            cells["D2"].Formula = "=A9+C3*C3-1";
+            cells["D3"].Formula = "=B2+$C$3*C$3-SUM($B2:C3)";
+
+            Assert.Equal(new object[] { 28.0, 24.0, 20.0 }, new[] { cells["D1"].Value, cells["D2"].Value, cells["D3"].Value });
+            cells["C3"].Value = 6.0;
+            Assert.Equal(new object[] { 39.0, 35.0, 30.0 }, new[] { cells["D1"].Value, cells["D2"].Value, cells["D3"].Value });
+        }
+
+        [Fact]
+        public void VolatileDatesInComparisonsAndDifferencesAreSet()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1"].Formula = "=NOW()<TODAY()+1";
+            cells["A2"].Formula = "=EDATE(TODAY(),12)-TODAY()";
+
+            Assert.Equal(true, cells["A1"].Value);
+            Assert.Contains(cells["A2"].Value, new object[] { 365.0, 366.0 });
+        }
     }
 }
