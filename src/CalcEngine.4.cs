@@ -557,14 +557,12 @@ internal sealed partial class CalcEngine : CalcBase
 				result = null;
 			}
 		}
-		catch (Exception ex)
+		catch (Exception)
 		{
 			this.Context.struct84_0.SetCurrentWorkbook(null);
 			this.DisableSharing = false;
 			this.ReleaseCallStack();
-			// Rethrowing with "throw ex" resets the stack trace to this frame; "throw;" would keep
-			// it.
-			throw ex;
+			throw;
 		}
 		return result;
 	}
