@@ -29,6 +29,12 @@ internal partial class FormulaNodes
 			state.PopTwoLevels();
 		}
 
+		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
+		{
+			EvaluateText(ref state, ref result.struct98_0);
+			result.method_45();
+		}
+
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
 			state.PushLevel();

@@ -48,5 +48,17 @@ namespace Spreadsheet.Tests.Calc
             Assert.Equal(true, cells["A1"].Value);
             Assert.Contains(cells["A2"].Value, new object[] { 365.0, 366.0 });
         }
+
+        [Fact]
+        public void ConcatenationIsAValueForIndirectAndEvaluateValue()
+        {
+            IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
+            sheet.Cells["A4"].Value = 9.0;
+            sheet.Cells["B1"].Value = "ab";
+            sheet.Cells["B2"].Value = "xyz";
+            sheet.Cells["C1"].Formula = "=INDIRECT(\"A\"&4)";
+
+            Assert.Equal(new object[] { 9.0, "abq", "AB3" }, new[] { sheet.Cells["C1"].Value, sheet.EvaluateValue("B1&\"q\""), sheet.EvaluateValue("UPPER(B1)&LEN(B2)") });
+        }
     }
 }
