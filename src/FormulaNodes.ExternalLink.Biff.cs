@@ -132,8 +132,9 @@ internal partial class FormulaNodes
 			}
 
 			/// <summary>
-			/// Before workbook closes: every link to it keeps only its path, and the books that
-			/// use it are brought up to date once.
+			/// Before workbook closes: every link to it keeps its path (and, when the book holding
+			/// the link saves link values, the values of its sheets), and the books that use it are
+			/// brought up to date once.
 			/// </summary>
 			internal void method_40(Workbook2 workbook)
 			{

@@ -143,13 +143,19 @@ internal partial class FormulaNodes
 			}
 
 			/// <summary>
-			/// Sets the open sheet, or detaches it with null; the name of a detached sheet is kept.
+			/// Sets the open sheet, or detaches it with null; the name of a detached sheet is kept,
+			/// and its values too when the workbook holding the link saves link values.
 			/// </summary>
 			internal void method_15(Worksheet2 value)
 			{
 				if (this.sheet != null)
 				{
 					this.name = this.sheet.SheetName();
+					if (value == null && this.link.Manager().SaveLinkValues)
+					{
+						this.cache = null;
+						this.sheet.CopyValuesTo(this.EnsureCache());
+					}
 				}
 				this.sheet = value;
 			}

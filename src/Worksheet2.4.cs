@@ -1365,6 +1365,32 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	}
 
 	/// <summary>
+	/// Puts the value of each cell of this sheet (a formula's result) into target, a sheet of
+	/// cached values of an external link.
+	/// </summary>
+	internal void CopyValuesTo(Worksheet2 target)
+	{
+		for (int column = 0; column < this.class1256_0.Length; column++)
+		{
+			for (int row = 0; row < this.class1256_0[column].Length(); row++)
+			{
+				object value = this.GetCellValue(row, column);
+				if (value is double)
+					target.SetCellNumber(row, column, (double)value, false);
+				else if (value is string)
+				{
+					CharBuffer text = new CharBuffer((string)value);
+					target.SetTextInternal(row, column, ref text);
+				}
+				else if (value is bool)
+					target.SetCellLogical(row, column, (bool)value);
+				else if (value is ValueError)
+					target.SetCellError(row, column, (ValueError)value);
+			}
+		}
+	}
+
+	/// <summary>
 	/// Writes the cached values of this sheet as a sheetData element of an external link part: a
 	/// row element for each row that holds a cell, and a cell element for each such cell.
 	/// </summary>

@@ -89,6 +89,30 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void ReferencesToAClosedWorkbookKeepItsLastValuesThroughCalculate()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            IWorkbook source = workbook.WorkbookSet.Workbooks.Add();
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            source.Worksheets[0].Cells["A1:A3"].Value = new object[,] { { 1.0 }, { 2.0 }, { 3.0 } };
+            source.SaveAs(path, FileFormat.OpenXMLWorkbook);
+            try
+            {
+                string name = System.IO.Path.GetFileName(path);
+                cells["A1"].Formula = "=[" + name + "]Sheet1!A1";
+                cells["A2"].Formula = "=SUM([" + name + "]Sheet1!A1:A3)*2";
+                source.Close();
+                workbook.WorkbookSet.Calculate();
+                Assert.Equal(new object[] { 1.0, 12.0 }, new[] { cells["A1"].Value, cells["A2"].Value });
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ReferenceToAWorkbookNotYetOpenGivesRefUntilItIsOpened()
         {
             IWorkbook workbook = Factory.GetWorkbook();
