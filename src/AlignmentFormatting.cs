@@ -383,7 +383,7 @@ internal abstract class AlignmentFormatting
 			}
 
 			/// <summary>
-			/// Needs both a shape selection and a selection kind carrying HasTextFrame; shapes
+			/// Needs both a shape selection and a selection kind carrying Alignment; shapes
 			/// without text frames cannot be aligned.
 			/// </summary>
 			internal override bool IsFormatted()

@@ -217,7 +217,7 @@ internal class AutoFilterMenu
     internal bool IsFilterActive()
     {
         // A filter counts as active only when a value or date selection was loaded and neither the
-        // Filters item nor the Filter by Color item reports imethod_2.
+        // Filters item nor the Filter by Color item reports GetChecked.
         return (this.SelectedValues() != null || this.SelectedDateGroups() != null) && !this.filterItem.GetChecked() && !this.filterByColorItem.GetChecked();
     }
 
@@ -1291,7 +1291,7 @@ internal class AutoFilterMenu
 
     /// <summary>
     /// Appends a label, swatch items, an optional More Colors picker and an optional default item
-    /// for one color type. Nothing is added when the choice list's method_5 returns false.
+    /// for one color type. Nothing is added when the choice list's HasChoices returns false.
     /// </summary>
     private void AddColorItems(List<IControlItem> items, AutoFilterOperator colorOperator)
     {
@@ -1743,7 +1743,7 @@ internal class AutoFilterMenu
 
     private void ApplyColorChoice(IControlItem item, ColorChoice choice, AutoFilterOperator colorOperator)
     {
-        // Clicking the item that already reflects the current filter (imethod_2) clears the filter
+        // Clicking the item that already reflects the current filter (GetChecked) clears the filter
         // instead of applying it again.
         if (item.GetChecked())
         {

@@ -26,7 +26,7 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 		this.InitializeComponent();
 
 		// Spacings and the crossing value are limited to 1 through 2147483646. Spacings are read
-		// back with GetInteger, so the upper bound keeps them within int range.
+		// back with GetParsedInteger, so the upper bound keeps them within int range.
 		double min = 1.0;
 		double max = 2147483646.0;
 		this.ctrlTickFrequency = this.CreateRangeValidator(this.textBoxTickMarkSpacing, Tone.Five, min, max);
@@ -148,7 +148,7 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 			ChartCommand.AxisCategoryScaleCommand cmd = new ChartCommand.AxisCategoryScaleCommand(this.Chart, this.Axis);
 			if (tickFreq)
 			{
-				// Commit comes before GetInteger so the value read is the validated one.
+				// Commit comes before GetParsedInteger so the value read is the validated one.
 				this.ctrlTickFrequency.ValidateInput();
 				cmd.SetTickMarkSpacing(this.ctrlTickFrequency.GetParsedInteger());
 			}

@@ -317,7 +317,7 @@ internal class BiffRecordWriter : BinaryBuffer {
             OnEndOfData();
             break;
         }
-        // Kind const_0 and unknown kinds both end up returning this default value.
+        // Kind Automatic and unknown kinds both end up returning this default value.
         return ColorValue2.Automatic;
     }
     /// <summary>

@@ -228,8 +228,8 @@ internal class BlockNode
     /// <summary>
     /// Walks up the owner levels one step at a time from the node's own level, normalizing each
     /// node it reaches, and stops at target or after step 8. Step numbers whose remainder mod 3 is
-    /// 0 use class1299_0 (the owner's own only at step 0), 1 uses class1299_1 and 2 uses
-    /// class1299_2. Levels without a case are left untouched.
+    /// 0 use chain1 (the owner's own only at step 0), 1 uses chain2 and 2 uses
+    /// chain3. Levels without a case are left untouched.
     /// </summary>
     private static void NormalizeChain(BlockNode node, BlockNode target, bool lockNode = false)
     { // BlockNode.NormalizeChain
@@ -585,7 +585,7 @@ internal class BlockNode
         {
             if (node.owner == other.owner)
             {
-                // With the same owner, equal levels share the owner's class1299_0 node; otherwise
+                // With the same owner, equal levels share the owner's chain1 node; otherwise
                 // the higher level wins.
                 return (node.Kind() == other.Kind()) ? node.owner.chain1 : Higher(node, other);
             }

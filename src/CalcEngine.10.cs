@@ -339,7 +339,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     return FinishSweep(cursor);
                 }
-                // Only FilterKind.const_1 carries a previous numeric value. Other kinds compare
+                // Only FilterKind.Thin carries a previous numeric value. Other kinds compare
                 // against 0.
                 double before = cursor.method_18() == Worksheet2.FilterKind.Thin ? cursor.method_17() : 0d;
                 LoadCursor(cursor);
@@ -385,7 +385,7 @@ internal sealed partial class CalcEngine : CalcBase
         }
 
         /// <summary>
-        /// Returns flag_0 and retargets when node must be calculated before the current source.
+        /// Returns None and retargets when node must be calculated before the current source.
         /// Otherwise it returns both flags, meaning the formula can resolve here.
         /// </summary>
         internal FormulaNodes.FormulaNode.EvalResult CompareNodeLevel(BlockNode node)
@@ -483,7 +483,7 @@ internal sealed partial class CalcEngine : CalcBase
         }
 
         /// <summary>
-        /// StoreValue has to pop the argument stack. These loops terminate only because each call
+        /// EvaluateInPlace has to pop the argument stack. These loops terminate only because each call
         /// lowers argCount.
         /// </summary>
         private void UnwindOps()

@@ -117,8 +117,8 @@ internal sealed partial class CalcEngine : CalcBase
                     case FormulaNodes.ArgumentTypes.FunctionKind.Intersect:
                         {
                             top = top - 1;
-                            // The three kinds below use the kind last set by the const_36 or
-                            // const_39 family, not their own token kind.
+                            // The three kinds below use the kind last set by the MemArea or
+                            // MemoryFunction family, not their own token kind.
                             node = new FormulaNodes.IntersectionOperator(operatorKind, stack[top], stack[top + 1]);
                             break;
                         }
@@ -213,7 +213,7 @@ internal sealed partial class CalcEngine : CalcBase
                         {
                             FormulaNodes.ArgumentTypes.InstructionFlags flags = (FormulaNodes.ArgumentTypes.InstructionFlags)block.method_2();
                             ushort attribute = block.method_8();
-                            // flag_1 skips a table of attribute+1 two-byte entries. For example,
+                            // AttributeChoose skips a table of attribute+1 two-byte entries. For example,
                             // attribute 3 skips 8 bytes. No node is produced.
                             if ((flags & FormulaNodes.ArgumentTypes.InstructionFlags.AttributeChoose) != 0)
                             {
@@ -452,7 +452,7 @@ internal sealed partial class CalcEngine : CalcBase
                     case FormulaNodes.ArgumentTypes.FunctionKind.MemoryFunctionArray:
                         {
                             // This token resets operatorKind to its own kind. Before any such
-                            // token, operatorKind starts at const_39.
+                            // token, operatorKind starts at MemoryFunction.
                             operatorKind = kind;
                             block.method_9(2);
                             break;
@@ -503,7 +503,7 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             top = top + 1;
                             // These token kinds are built as the reference kind 8 below them. For
-                            // example, const_42 becomes const_34.
+                            // example, ReferenceN becomes Reference.
                             node = this.CreateReference((FormulaNodes.ArgumentTypes.FunctionKind)((int)kind - 8), reader.GetContext(), row, rowRelative, column, columnRelative, referenceOption);
                             break;
                         }
@@ -724,7 +724,7 @@ internal sealed partial class CalcEngine : CalcBase
                             inner = inner.GetChild(0);
                         }
                         // A trailing attribute is attached only to an argument node for which
-                        // method_61 is false, or to a parenthesis node. Otherwise it stays pending
+                        // IsUnevaluated is false, or to a parenthesis node. Otherwise it stays pending
                         // for a later node.
                         if (inner is FormulaNodes.ArgumentNode && !inner.IsUnevaluated() || inner is FormulaNodes.ParenthesisNode)
                         {
@@ -770,7 +770,7 @@ internal sealed partial class CalcEngine : CalcBase
     /// <summary>
     /// The reference wrapper is added only when both flags are set. The &amp; operator evaluates
     /// both operands with no short-circuit. Inline nodes get a parenthesis node unless the mode is
-    /// const_2.
+    /// Array.
     /// </summary>
     internal FormulaNodes.FormulaNode WrapResult(FormulaNodes.FormulaNode node, CalcMode2 mode, bool wrapAsReference)
     {
@@ -858,7 +858,7 @@ internal sealed partial class CalcEngine : CalcBase
     }
 
     /// <summary>
-    /// The node type depends on whether a sheet is known and on whether the kind is const_56, which
+    /// The node type depends on whether a sheet is known and on whether the kind is AreaValue, which
     /// has dedicated types. Only the sheet-bound types receive the mode.
     /// </summary>
     internal FormulaNodes.FormulaNode MakeReferenceNode(FormulaNodes.ArgumentTypes.FunctionKind kind, Worksheet2 sheet, int firstRow, bool firstRowRelative, int firstColumn, bool firstColumnRelative, int lastRow, bool lastRowRelative, int lastColumn, bool lastColumnRelative, CalcMode2 mode)
@@ -880,7 +880,7 @@ internal sealed partial class CalcEngine : CalcBase
     }
 
     /// <summary>
-    /// const_69 gets its own type, and every other kind keeps its kind.
+    /// Area3DValue gets its own type, and every other kind keeps its kind.
     /// </summary>
     internal FormulaNodes.FormulaNode MakeNameNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.ArrayFormulaBlock arrayBlock, int firstRow, bool firstRowRelative, int firstColumn, bool firstColumnRelative, int lastRow, bool lastRowRelative, int lastColumn, bool lastColumnRelative, CalcMode2 mode)
     {

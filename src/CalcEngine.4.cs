@@ -384,7 +384,7 @@ internal sealed partial class CalcEngine : CalcBase
 	/// <summary>
 	/// A reference with no sheet is local to the current sheet. When a sheet is given, fully
 	/// absolute row and column select the fixed variants, and any relative part keeps the flags.
-	/// Kind const_55 always selects the variant that does not take a kind.
+	/// Kind ReferenceValue always selects the variant that does not take a kind.
 	/// </summary>
 	internal FormulaNodes.FormulaNode CreateReference(FormulaNodes.ArgumentTypes.FunctionKind kind, Worksheet2 sheet, int row, bool rowAbsolute, int column, bool columnAbsolute, bool external)
 	{
@@ -589,7 +589,7 @@ internal sealed partial class CalcEngine : CalcBase
 	}
 
 	/// <summary>
-	/// The cached lastFunction is only cleared, not removed from the dictionary. When method_51 is
+	/// The cached lastFunction is only cleared, not removed from the dictionary. When GetWorkbookCount is
 	/// nonzero, a forced recompute is scheduled so formulas using the function are re-evaluated.
 	/// </summary>
 	internal void RemoveFunction(SpreadsheetGear.CustomFunctions.Function function)
@@ -772,7 +772,7 @@ internal sealed partial class CalcEngine : CalcBase
 		this.Context.struct84_0.SavedSerializer.method_2(false);
 		this.Context.struct84_0.struct98_0.SetLength(0);
 		// An unevaluated node gets a preset kind and two counters in the primary serializer before
-		// vmethod_53 runs.
+		// WriteBytecode runs.
 		if (node.IsUnevaluated())
 		{
 			this.Context.struct84_0.struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);

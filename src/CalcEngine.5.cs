@@ -96,8 +96,8 @@ internal sealed partial class CalcEngine : CalcBase
         List<ArgumentKind> list = new List<ArgumentKind>(256);
         list.Add(ArgumentKind.Reference);
         // The loop runs 0x7f = 127 times and adds two kinds each time, so with the seed entry
-        // above the list holds 1 + 127 * 2 = 255 kinds. The pattern is const_4, then
-        // const_4/const_3 pairs. If the loop bound changes, the maximum counts of AVERAGEIFS,
+        // above the list holds 1 + 127 * 2 = 255 kinds. The pattern is Reference, then
+        // Reference/Value pairs. If the loop bound changes, the maximum counts of AVERAGEIFS,
         // SUMIFS and COUNTIFS change with it, because they read the array lengths.
         for (int i = 0; i < 0x7f; i++)
         {
@@ -108,14 +108,14 @@ internal sealed partial class CalcEngine : CalcBase
         // snapshot must be taken before the removal. Swapping these two steps would give both
         // arrays the 254-entry layout.
         ArgumentKind[] rangeValuePairs = list.ToArray();
-        // Removing only the seed entry leaves 254 kinds that start directly on a pair: const_4,
-        // const_3, const_4, const_3 and so on. This is 127 complete pairs for functions that have
+        // Removing only the seed entry leaves 254 kinds that start directly on a pair: Reference,
+        // Value, Reference, Value and so on. This is 127 complete pairs for functions that have
         // no leading extra argument.
         list.RemoveAt(0);
         ArgumentKind[] messageArray18 = list.ToArray();
         // The arguments are, in order: function, minimum count, maximum count, two ArgumentKind
         // values, and an array of kinds for the leading argument positions. AVERAGEIF takes 2 or 3
-        // arguments, and messageArray9 lists const_4 then const_3 for the first two.
+        // arguments, and messageArray9 lists Reference then Value for the first two.
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.AVERAGEIF,       2,   3  , ArgumentKind.Value, ArgumentKind.Reference, messageArray9);
         // AVERAGEIFS and SUMIFS share rangeValuePairs, whose first slot is an extra leading
         // argument followed by the repeating pairs. The minimum of 3 is that leading argument plus
@@ -136,7 +136,7 @@ internal sealed partial class CalcEngine : CalcBase
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.CONFIDENCE_T,    3,   3  , ArgumentKind.Value, ArgumentKind.Value, noArguments);
         // COUNTIFS uses messageArray18, which has no leading slot, so its minimum of 2 is exactly
         // one pair. Its maximum is 254, the length of that array. Example: five arguments would
-        // take the kinds const_4, const_3, const_4, const_3, const_4.
+        // take the kinds Reference, Value, Reference, Value, Reference.
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.COUNTIFS,        2,   messageArray18.Length, ArgumentKind.Value, ArgumentKind.Value, messageArray18);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.COVARIANCE_P,    2,   2  , ArgumentKind.Value, ArgumentKind.Array, noArguments);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.COVARIANCE_S,    2,   2  , ArgumentKind.Value, ArgumentKind.Array, noArguments);
@@ -166,7 +166,7 @@ internal sealed partial class CalcEngine : CalcBase
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.LOGNORM_DIST,    4,   4  , ArgumentKind.Value, ArgumentKind.Value, noArguments);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.LOGNORM_INV,     3,   3  , ArgumentKind.Value, ArgumentKind.Value, noArguments);
         // MODE_MULT, MODE_SNGL, STDEV_* and VAR_* accept 1 to 254 arguments and differ from the
-        // scalar statistics rows only in the fifth kind, const_12.
+        // scalar statistics rows only in the fifth kind, Any.
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.MODE_MULT,       1,   254, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.MODE_SNGL,       1,   254, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.NEGBINOM_DIST,   4,   4  , ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -189,7 +189,7 @@ internal sealed partial class CalcEngine : CalcBase
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.STDEV_P,         1,   254, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.STDEV_S,         1,   254, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         // SUMIFS uses the same layout and limits as AVERAGEIFS (3 to 255). Example: five arguments
-        // take the kinds const_4, const_4, const_3, const_4, const_3, which is the leading
+        // take the kinds Reference, Reference, Value, Reference, Value, which is the leading
         // argument followed by two pairs.
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.SUMIFS,          3,   rangeValuePairs.Length, ArgumentKind.Value, ArgumentKind.Value, rangeValuePairs);
         argumentTable.AddFunction(FormulaNodes.ATFuncNum.T_DIST,          3,   3  , ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -249,7 +249,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0x1a, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x1b, 2, 2, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x1c, 2, 3, ArgumentKind.Value, ArgumentKind.const_11, messageArray10);
-        // This is one of the few rows whose result kind is const_4 instead of const_3. It also
+        // This is one of the few rows whose result kind is Reference instead of Value. It also
         // pairs a const_13 kind with a one-entry per-position array.
         CalcEngine.RegisterRule(0x1d, 1, 4, ArgumentKind.Reference, ArgumentKind.const_13, messageArray3);
         CalcEngine.RegisterRule(30, 2, 2, ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -264,7 +264,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0x27, 2, 2, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         // Ids 40 through 0x2f (except 0x2e) and 0xbd, 0xc3, 0xc4, 0xc7 and 0xeb all take exactly 3
         // arguments. They share messageArray15, which fixes the kinds of the first two positions
-        // as const_4 and const_6.
+        // as Reference and const_6.
         CalcEngine.RegisterRule(40, 3, 3, ArgumentKind.Value, ArgumentKind.Reference, messageArray15);
         CalcEngine.RegisterRule(0x29, 3, 3, ArgumentKind.Value, ArgumentKind.Reference, messageArray15);
         CalcEngine.RegisterRule(0x2a, 3, 3, ArgumentKind.Value, ArgumentKind.Reference, messageArray15);
@@ -280,7 +280,7 @@ internal sealed partial class CalcEngine : CalcBase
             ArgumentKind.Value, 
             ArgumentKind.Value, 
             noArguments);
-        // Ids 0x31 through 0x34 use const_5 as the result kind. They alternate between
+        // Ids 0x31 through 0x34 use Array as the result kind. They alternate between
         // messageArray4 (two positions) and messageArray5 (three positions), while all accept 1 to
         // 4 arguments.
         CalcEngine.RegisterRule(0x31, 1, 4, ArgumentKind.Array, ArgumentKind.const_6, messageArray4);
@@ -295,8 +295,8 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0x3d, 3, 3, ArgumentKind.Value, ArgumentKind.Value, messageArray3);
         CalcEngine.RegisterRule(0x3e, 1, 2, ArgumentKind.Value, ArgumentKind.Value, messageArray3);
         CalcEngine.RegisterRule(0x3f, 0, 0, ArgumentKind.Value, ArgumentKind.Value, noArguments);
-        // This row takes 2 or 3 arguments. messageArray12 sets the first to const_3 and the second
-        // to const_12, and the fifth kind, const_15, appears in only a few rows.
+        // This row takes 2 or 3 arguments. messageArray12 sets the first to Value and the second
+        // to Any, and the fifth kind, const_15, appears in only a few rows.
         CalcEngine.RegisterRule(0x40, 2, 3, ArgumentKind.Value, ArgumentKind.const_15, messageArray12);
         CalcEngine.RegisterRule(0x41, 3, 3, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x42, 3, 3, ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -323,8 +323,8 @@ internal sealed partial class CalcEngine : CalcBase
         // Id 100 requires at least 2 arguments and allows up to 255. messageArray6 describes only
         // the first position.
         CalcEngine.RegisterRule(100, 2, 0xff, ArgumentKind.Value, ArgumentKind.Reference, messageArray6);
-       // Ids 0x65 and 0x66 take 3 or 4 arguments. messageArray14 gives const_3 for the first
-       // position and const_4 for the next two.
+       // Ids 0x65 and 0x66 take 3 or 4 arguments. messageArray14 gives Value for the first
+       // position and Reference for the next two.
        CalcEngine.RegisterRule(0x65, 3, 4, ArgumentKind.Value, ArgumentKind.Value, messageArray14);
         CalcEngine.RegisterRule(0x66, 3, 4, ArgumentKind.Value, ArgumentKind.Value, messageArray14);
         CalcEngine.RegisterRule(0x69, 1, 1, ArgumentKind.Value, ArgumentKind.Any, noArguments);
@@ -357,7 +357,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(150, 1, 0xff, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         CalcEngine.RegisterRule(0xa2, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0xa3, 1, 1, ArgumentKind.Value, ArgumentKind.Array, noArguments);
-        // Ids 0xa4 and 0xa5 use const_5 both as the result kind and as the fifth kind.
+        // Ids 0xa4 and 0xa5 use Array both as the result kind and as the fifth kind.
         CalcEngine.RegisterRule(0xa4, 1, 1, ArgumentKind.Array, ArgumentKind.Array, noArguments);
         CalcEngine.RegisterRule(0xa5, 2, 2, ArgumentKind.Array, ArgumentKind.Array, noArguments);
         CalcEngine.RegisterRule(0xa7, 4, 6, ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -391,8 +391,8 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0xdd, 0, 0, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0xde, 5, 7, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0xe3, 1, 0xff, ArgumentKind.Value, ArgumentKind.Any, noArguments);
-        // This row allows up to 255 arguments but uses const_5 as its fifth kind instead of the
-        // const_12 used by most open-ended rows.
+        // This row allows up to 255 arguments but uses Array as its fifth kind instead of the
+        // Any used by most open-ended rows.
         CalcEngine.RegisterRule(0xe4, 1, 0xff, ArgumentKind.Value, ArgumentKind.Array, noArguments);
         CalcEngine.RegisterRule(0xe5, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(230, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -403,7 +403,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0xeb, 3, 3, ArgumentKind.Value, ArgumentKind.Reference, messageArray15);
         CalcEngine.RegisterRule(0xf4, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0xf7, 4, 5, ArgumentKind.Value, ArgumentKind.Value, noArguments);
-        // This row uses const_5 as the result kind and const_4 as the fifth kind, with
+        // This row uses Array as the result kind and Reference as the fifth kind, with
         // messageArray4 giving const_11 for both of its exactly two arguments.
         CalcEngine.RegisterRule(0xfc, 2, 2, ArgumentKind.Array, ArgumentKind.Reference, messageArray4);
         CalcEngine.RegisterRule(0x105, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
@@ -442,7 +442,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0x12c, 3, 3, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x12d, 3, 3, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x12e, 4, 4, ArgumentKind.Value, ArgumentKind.Value, noArguments);
-        // Ids 0x12f through 0x13b mostly take exactly two arguments with const_5 as the fifth
+        // Ids 0x12f through 0x13b mostly take exactly two arguments with Array as the fifth
         // kind. The exception is 0x135, which takes three and adds messageArray10 for the first
         // position.
         CalcEngine.RegisterRule(0x12f, 2, 2, ArgumentKind.Value, ArgumentKind.Array, noArguments);
@@ -458,7 +458,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0x139, 2, 2, ArgumentKind.Value, ArgumentKind.Array, noArguments);
         CalcEngine.RegisterRule(0x13a, 2, 2, ArgumentKind.Value, ArgumentKind.Array, noArguments);
         CalcEngine.RegisterRule(0x13b, 2, 2, ArgumentKind.Value, ArgumentKind.Array, noArguments);
-        // messageArray2 sets the first two positions to const_5, while these rows take 4 and 3–4
+        // messageArray2 sets the first two positions to Array, while these rows take 4 and 3–4
         // arguments respectively.
         CalcEngine.RegisterRule(0x13c, 4, 4, ArgumentKind.Value, ArgumentKind.Value, messageArray2);
         CalcEngine.RegisterRule(0x13d, 3, 4, ArgumentKind.Value, ArgumentKind.Value, messageArray2);
@@ -469,7 +469,7 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(0x142, 1, 0xff, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         CalcEngine.RegisterRule(0x143, 1, 0xff, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         // Ids 0x144 through 0x14b mostly share messageArray7, which sets the first position to
-        // const_12. Some rows accept 2 or 3 arguments and others exactly 2.
+        // Any. Some rows accept 2 or 3 arguments and others exactly 2.
         CalcEngine.RegisterRule(0x144, 2, 3, ArgumentKind.Value, ArgumentKind.Value, messageArray7);
         CalcEngine.RegisterRule(0x145, 2, 2, ArgumentKind.Value, ArgumentKind.Value, messageArray7);
         CalcEngine.RegisterRule(0x146, 2, 2, ArgumentKind.Value, ArgumentKind.Value, messageArray7);
@@ -479,14 +479,14 @@ internal sealed partial class CalcEngine : CalcBase
         CalcEngine.RegisterRule(330, 1, 0xff, ArgumentKind.Value, ArgumentKind.Array, noArguments);
         CalcEngine.RegisterRule(0x14b, 2, 2, ArgumentKind.Value, ArgumentKind.Value, messageArray7);
         CalcEngine.RegisterRule(0x14c, 2, 2, ArgumentKind.Value, ArgumentKind.Value, noArguments);
-        // This row accepts up to 255 arguments, but its fifth kind is const_3 rather than the
-        // const_12 used by most open-ended rows.
+        // This row accepts up to 255 arguments, but its fifth kind is Value rather than the
+        // Any used by most open-ended rows.
         CalcEngine.RegisterRule(0x150, 1, 0xff, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x151, 2, 2, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x156, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         CalcEngine.RegisterRule(0x157, 1, 1, ArgumentKind.Value, ArgumentKind.Value, noArguments);
         // This row requires at least 2 arguments, with messageArray10 setting the first position
-        // to const_3 and no fixed upper limit below 255.
+        // to Value and no fixed upper limit below 255.
         CalcEngine.RegisterRule(0x158, 2, 0xff, ArgumentKind.Value, ArgumentKind.Reference, messageArray10);
         CalcEngine.RegisterRule(0x159, 2, 3, ArgumentKind.Value, ArgumentKind.Reference, messageArray9);
         CalcEngine.RegisterRule(0x15a, 2, 2, ArgumentKind.Value, ArgumentKind.Value, messageArray8);
@@ -515,7 +515,7 @@ internal sealed partial class CalcEngine : CalcBase
         // Id 0x17b requires at least 3 arguments, the highest minimum among the open-ended rows.
         CalcEngine.RegisterRule(0x17b, 3, 0xff, ArgumentKind.Value, ArgumentKind.Any, noArguments);
         // Ids 380 to 0x17e are the last rule ids, and 0x17e = 382 is the highest index
-        // FunctionTable can hold. They use const_4 both as the result kind and as the fifth kind.
+        // FunctionTable can hold. They use Reference both as the result kind and as the fifth kind.
         CalcEngine.RegisterRule(380, 2, 2, ArgumentKind.Reference, ArgumentKind.Reference, noArguments);
         CalcEngine.RegisterRule(0x17d, 2, 2, ArgumentKind.Reference, ArgumentKind.Reference, noArguments);
         CalcEngine.RegisterRule(0x17e, 2, 2, ArgumentKind.Reference, ArgumentKind.Reference, noArguments);

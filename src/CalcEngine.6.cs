@@ -91,8 +91,8 @@ internal sealed partial class CalcEngine : CalcBase
 		this.struct87_0[this.Budget++].targetIndex = A_1;
 	}
 	/// <summary>
-	/// Recalculates level by level in the order of enum199_0. Levels above the kind of
-	/// A_0.class1299_2 are never visited. Returns true as soon as any step reports a stop.
+	/// Recalculates level by level in the order of calcLevels. Levels above the kind of
+	/// A_0.chain3 are never visited. Returns true as soon as any step reports a stop.
 	/// </summary>
 	internal bool EvaluateDependents(CalcBase A_0, ref CalcEngine.EvalState A_1)
 	{
@@ -204,10 +204,10 @@ internal sealed partial class CalcEngine : CalcBase
 		return false;
 	}
 	/// <summary>
-	/// Walks the tree recursively. Below the level of class1299_0 it descends into children, or
+	/// Walks the tree recursively. Below the level of chain1 it descends into children, or
 	/// into the leaf node array when there are no children. At the level of one of the three
-	/// class1299 nodes it queues that node. Nodes that need a refresh but are empty are unlocked
-	/// instead of queued.
+	/// chain nodes (chain1, chain2, chain3) it queues that node. Nodes that need a refresh but
+	/// are empty are unlocked instead of queued.
 	/// </summary>
 	private void CollectDirtyCells(CalcBase A_0, ref CalcEngine.EvalState A_1, CalcLevel A_2)
 	{
@@ -224,7 +224,7 @@ internal sealed partial class CalcEngine : CalcBase
 						for (int i = 0; i < num; i++)
 						{
 							CalcBase child = array[i];
-							// Only children for which method_2 returns true are searched, so clean
+							// Only children for which IsDirty returns true are searched, so clean
 							// subtrees are skipped.
 							if (child.IsDirty())
 							{
@@ -286,8 +286,8 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					return;
 				}
-				// Reached only when A_2 is at or above the kind of class1299_0 and matches neither
-				// class1299_0 nor class1299_1. This node is queued or cleared without a refresh
+				// Reached only when A_2 is at or above the kind of chain1 and matches neither
+				// chain1 nor chain2. This node is queued or cleared without a refresh
 				// check.
 				if (!A_0.chain3.IsEmpty())
 				{
@@ -1109,7 +1109,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		/// <summary>
 		/// A numeric criterion is compared directly. Non-numeric criteria match a number only in
-		/// const_14 mode.
+		/// NotEqual mode.
 		/// </summary>
 		internal bool MatchesNumber(ref CalcEngine.EvalState A_0, double A_1)
 		{
@@ -1258,8 +1258,8 @@ internal sealed partial class CalcEngine : CalcBase
 			return true;
 		}
 		/// <summary>
-		/// Maps an order to a match. const_9 needs order &lt; 0, const_10 needs &lt;= 0, const_11
-		/// needs 0 and no HasMatch, const_12 needs &gt;= 0, const_14 needs a non-zero order or
+		/// Maps an order to a match. LessThan needs order &lt; 0, LessOrEqual needs &lt;= 0, Equal
+		/// needs 0 and no HasMatch, GreaterOrEqual needs &gt;= 0, NotEqual needs a non-zero order or
 		/// HasMatch, and any other kind needs &gt; 0.
 		/// </summary>
 		private bool AcceptsCompare(int A_0)

@@ -1085,8 +1085,8 @@ internal sealed partial class CalcEngine : CalcBase
 				node.Normalize(false);
 			}
 			Worksheet2.ResultSlot.CellFlags flags = slot.GetFlags2();
-			// The slot belongs to the block being evaluated, so it is either skipped (flag_3 on an
-			// unexpanded node) or moved in place. Only with flag_1 is it redirected to the leaf
+			// The slot belongs to the block being evaluated, so it is either skipped (Tertiary on an
+			// unexpanded node) or moved in place. Only with Primary is it redirected to the leaf
 			// child.
 			if (node == this.FormulaSource())
 			{
@@ -1232,7 +1232,7 @@ internal sealed partial class CalcEngine : CalcBase
 			if (kind != Worksheet2.FilterKind.NoBorder)
 			{
 				// Each case compares the value from before the reread with the current one, within
-				// Tolerance. For const_1 that is the slot's old and new number; for const_0 it is
+				// Tolerance. For Thin that is the slot's old and new number; for NoBorder it is
 				// the old number alone. Reaching Tolerance marks the block dirty.
 				if (kind == Worksheet2.FilterKind.Thin && Math.Abs(slot.NumberValue() - num) >= this.get_Tolerance())
 				{

@@ -941,7 +941,7 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				return value;
 			}
-			// Digits below -309 round everything to 0. Only const_5 mode with a nonzero value
+			// Digits below -309 round everything to 0. Only Up mode with a nonzero value
 			// reports this as the Num error.
 			if (mode == MathHelper.RoundMode.Up && value != 0.0)
 			{

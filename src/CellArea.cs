@@ -35,14 +35,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             // every cell, including ones left unchanged.
                             while (cells.Current() != null)
                             {
-                                // A cell is rewritten when the smethod_1 test on its background
+                                // A cell is rewritten when the AreDifferent test on its background
                                 // passes or when its fill is not applied yet; either way ApplyFill
                                 // ends true.
                                 if (ColorValue2.AreDifferent(cells.Current().Fill().GetBackground(), color) || !cells.Current().ApplyFill())
                                 {
                                     CellFormat2 format = cells.GetEditable();
-                                    // The format's fill goes through method_13 and the edited
-                                    // result through method_15 before SetFill; the Fill2 from
+                                    // The format's fill goes through TakeFor and the edited
+                                    // result through Swap before SetFill; the Fill2 from
                                     // Fill() is not edited directly.
                                     Fill2 fill = workbook.method_72().TakeFor(format.Fill());
                                     fill.SetBackgroundColor(color);
@@ -83,7 +83,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         while (cells.Current() != null)
                         {
                             Fill2 fill = cells.Current().Fill();
-                            // The colour combines the new index with method_1 of the cell's own
+                            // The colour combines the new index with GetTint of the cell's own
                             // background, so cells in one range can end up with different colours.
                             ColorValue2 color = ColorValue2.FromTheme(value, fill.GetBackground().GetTint());
                             // Cells whose pattern is 0 are always rewritten, whatever the colour
@@ -91,7 +91,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                             {
                                 CellFormat2 format = cells.GetEditable();
-                                // From here fill refers to the method_13 result; the Fill2 read
+                                // From here fill refers to the TakeFor result; the Fill2 read
                                 // above is not edited.
                                 fill = workbook.method_72().TakeFor(fill);
                                 fill.SetBackgroundColor(color);
@@ -124,12 +124,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         while (cells.Current() != null)
                         {
                             Fill2 fill = cells.Current().Fill();
-                            // Only cells whose background is ColorKind.const_3 are touched; the
+                            // Only cells whose background is ColorKind.Theme are touched; the
                             // others are still advanced by Apply.
                             if (fill.GetBackground().GetKind() == ColorValue2.ColorKind.Theme)
                             {
-                                // Built per cell from the background's method_10(true) and
-                                // smethod_3(value).
+                                // Built per cell from the background's GetThemeColor(true) and
+                                // ToTintValue(value).
                                 ColorValue2 color = ColorValue2.FromTheme(fill.GetBackground().GetThemeColor(true), ColorValue2.ToTintValue(value));
                                 if (ColorValue2.AreDifferent(fill.GetBackground(), color) || !cells.Current().ApplyFill() || fill.GetPattern() == 0)
                                 {
@@ -209,7 +209,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         while (cells.Current() != null)
                         {
                             Fill2 fill = cells.Current().Fill();
-                            // Only cells whose foreground is ColorKind.const_3 get a new value;
+                            // Only cells whose foreground is ColorKind.Theme get a new value;
                             // others keep theirs.
                             if (fill.GetForeground().GetKind() == ColorValue2.ColorKind.Theme)
                             {
@@ -240,7 +240,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
 
                 /// <summary>
-                /// A Defined flag is cleared when smethod_1 holds for the cached colour and this
+                /// A Defined flag is cleared when AreDifferent holds for the cached colour and this
                 /// cell's colour, or when the pattern differs. Nothing here sets a flag back to
                 /// true; only LoadFrom does.
                 /// </summary>
@@ -500,7 +500,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     hyperlinks = new List<ConditionalRule>();
                                 }
                                 // Same duplicate guard as for merged areas, matched through
-                                // method_10 on method_2.
+                                // IsSameRange on GetRange.
                                 if (index != 0)
                                 {
                                     bool found = false;
@@ -530,7 +530,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     area = areas[index];
                 }
-                // Every live snapshot stays in linkedList_0 until Dispose removes it.
+                // Every live snapshot stays in linkedItems until Dispose removes it.
                 if (sheet.linkedItems == null)
                 {
                     sheet.linkedItems = new LinkedList<CellRangeSegment>();
@@ -881,7 +881,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             /// <summary>
-            /// With Option11, the snapshot range is passed to method_34 on the entry's range index;
+            /// With Option11, the snapshot range is passed to Subtract on the entry's range index;
             /// an entry that is still not empty has ResetRules run and is not saved. Otherwise, and
             /// always without Option11, it is saved for Commit.
             /// </summary>
@@ -904,7 +904,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             /// <summary>
-            /// With Option9, an entry left with no ranges after method_34 gets RebindFormulas and
+            /// With Option9, an entry left with no ranges after Subtract gets RebindFormulas and
             /// is not saved; the rest are saved for Commit.
             /// </summary>
             internal void AddValidation(DataValidationSet.DataValidation A_0)
@@ -1114,7 +1114,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             break;
                         case RunStore.RunKind.Text:
                             SetFillCount(A_3.Index);
-                            // Release passes this same count to method_31.
+                            // Release passes this same count to ReleaseAndNotify.
                             store.Sheet().ApplyFormat(GetFillCount(), store, A_1);
                             break;
                         case RunStore.RunKind.Boolean:

@@ -544,7 +544,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                 }
             }
             // Percent-formatted cells enable both the auto '%' suffix and the keep-format behavior
-            // that is used in OnKeyPress2.
+            // that is used in HandleEvent2.
             if (this.targetCell.NumberFormatType == SpreadsheetGear.NumberFormatType.Percent)
             {
                 this.SetPercentFlag(true);
@@ -893,7 +893,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
 
     private void ForwardKey(OptionsState e)
     {
-        // Events are suspended so the routed key does not echo back into this editor. ResumeEvents
+        // Events are suspended so the routed key does not echo back into this editor. UnlockHost
         // runs even if routing throws.
         this.LockHost();
         try
@@ -1039,7 +1039,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
         if (this.editMode != mode)
         {
             // The mode-change notification fires only when the mode crosses between editing and
-            // not editing. OnEditEnded runs every time the new mode is not an editing mode.
+            // not editing. End runs every time the new mode is not an editing mode.
             bool wasEditing = this.HasState();
             this.editMode = mode;
             switch (mode)

@@ -329,7 +329,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 
 	internal bool EqualsFont(CellFormat other)
 	{
-		// Names are compared through the workbook locale's method_31 rather than by ordinal
+		// Names are compared through the workbook locale's TextEquals rather than by ordinal
 		// equality.
 		return other.size == size
 			&& other.Flag == Flag
@@ -1134,7 +1134,7 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 				}
 				else if (element == "rPh" || element == "phoneticPr")
 				{
-					// Phonetic elements go through method_12 rather than the unknown-element path.
+					// Phonetic elements go through SkipElement rather than the unknown-element path.
 					reader.SkipElement();
 				}
 				else

@@ -1134,7 +1134,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	}
 
 	/// <summary>
-	/// Formats whose method_1 is not ushort.MaxValue are skipped. Style XFs and cell XFs go to
+	/// Formats whose GetIndex2 is not ushort.MaxValue are skipped. Style XFs and cell XFs go to
 	/// separate lists, and each part is collected into its own list.
 	/// </summary>
 	internal void RegisterStyle(TrackedListRegistry registry)
@@ -1534,7 +1534,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		{
 			if (format.Value() != null)
 				return format.Value();
-			// Style copies go to the pool from GetNamesCollection with Locked cleared.
+			// Style copies go to the pool from method_70 with Locked cleared.
 			CellFormat2 copy = this.GetManager().method_70().TakeFor(format);
 			copy.SetLocked(false);
 			copy = this.GetManager().method_70().Swap(copy);

@@ -807,7 +807,7 @@ internal abstract class CellHitInfo :
     }
 
     /// <summary>
-    /// Does nothing while the window reports imethod_37. A split view on the fixed side scrolls the
+    /// Does nothing while the window reports IsScrollLocked. A split view on the fixed side scrolls the
     /// whole window; otherwise only this pane scrolls, and never before its minimum column. Each
     /// change is wrapped in the WindowInfoChanging, then WindowInfoChanged and
     /// ScrollPositionChanged events, and an unchanged column raises none.
@@ -847,7 +847,7 @@ internal abstract class CellHitInfo :
     }
 
     /// <summary>
-    /// Row counterpart of imethod_3. In the window-wide branch the guard checks CanSplitRows, not
+    /// Row counterpart of SetScrollColumn. In the window-wide branch the guard checks CanSplitRows, not
     /// the selection flag.
     /// </summary>
     void IGridView.SetScrollRow(int row)

@@ -597,7 +597,7 @@ internal class CellLayout2 : ShapeElement
                 double[] loc_23 = null;
                 int loc_24 = 0;
                 // Rotated text grows until its width passes the cell height; other text grows
-                // until WidthLimit passes the available width. The second loop then backs off one
+                // until get_WidthLimit passes the available width. The second loop then backs off one
                 // step at a time until it fits again.
                 while (loc_3 ? this.get_Width() <= this.Height() : this.get_WidthLimit() <= loc_20) {
                     this.textFormat.ExpandFillAt(ref loc_19, 1);
@@ -674,7 +674,7 @@ internal class CellLayout2 : ShapeElement
                     this.UpdateBounds(A_0);
                 }
             }
-            // Shortening is tried only when no fill was applied. A failed TryShorten leaves loc_5
+            // Shortening is tried only when no fill was applied. A failed RenderScaled leaves loc_5
             // false, which later leads to the "#" display for non-text values.
             if (loc_16 == 0) {
                 while (loc_3 ? this.get_Width() > this.Height() : this.get_WidthLimit() > this.Width()) {

@@ -90,7 +90,7 @@ internal class CellTextEditor : CellEditor
 		/// </summary>
 		internal void LayoutText(bool growOnly)
 		{
-			// Returns at once when method_15 is false, which also stops text-change notifications
+			// Returns at once when HasState is false, which also stops text-change notifications
 			// from re-entering layout.
 			if (!EditManager.HasState())
 				return;
@@ -100,7 +100,7 @@ internal class CellTextEditor : CellEditor
 				return;
 			}
 
-			// method_28 and method_30 bracket the layout work, and the finally block ensures the
+			// LockHost and UnlockHost bracket the layout work, and the finally block ensures the
 			// closing call runs even on early returns.
 			EditManager.LockHost();
 			try
@@ -146,7 +146,7 @@ internal class CellTextEditor : CellEditor
 				bool wrapText;
 				target.GetAlignment(out halign, out valign, out wrapText);
 
-				// While method_5 reports suspended, the text is laid out left aligned whatever the
+				// While GetOwner reports suspended, the text is laid out left aligned whatever the
 				// cell format says.
 				if (EditManager.GetOwner().IsSuspended())
 					halign = SpreadsheetGear.HAlign.Left;
@@ -485,7 +485,7 @@ internal class CellTextEditor : CellEditor
 
 			/// <summary>
 			/// Each change regrows the layout before the snapshot goes to the controller, and only
-			/// while method_15 holds.
+			/// while HasState holds.
 			/// </summary>
 			protected override void OnTextChanged(EventArgs e)
 			{

@@ -23,7 +23,7 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			// Bit 8 of const_22 is set on every shape. Each shape is then notified with Text.
+			// Bit 8 of Id00BF is set on every shape. Each shape is then notified with Text.
 			ShapeHelpers.ApplyFillSetting(this.GetShapes(), PropertyBag.LinePropertyId.Id00BF, 8u, value, MarkerStyle2.Text);
 		}
 	}
@@ -83,7 +83,7 @@ internal class CharactersView : ITextFrame
 	private double GetMargin(PropertyBag.LinePropertyId id)
 	{
 		this.Validate();
-		// Reads the first shape only. smethod_7 and smethod_8 convert between the stored value and
+		// Reads the first shape only. EmuToPoints and PointsToEmu convert between the stored value and
 		// the double seen here, so getter and setter must use the matching pair.
 		double result = PropertyBag.EmuToPoints(this.GetShapes()[0].Properties.Get(id).GetUInt());
 		return result;
@@ -327,7 +327,7 @@ internal class CharactersView : ITextFrame
 		{
 			this.EnsureValid();
 			this.Validate();
-			// Compares the shapes' const_16 property, not the text bodies that the Orientation
+			// Compares the shapes' Id0088 property, not the text bodies that the Orientation
 			// getter reads.
 			bool result = ShapeHelpers.AllSameStyle(this.GetShapes(), PropertyBag.LinePropertyId.Id0088);
 			return result;

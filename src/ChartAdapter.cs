@@ -520,7 +520,7 @@ internal class ChartAdapter : IPrintable, IChart
     /// Builds series from a single-area range. The top-left, top-right and bottom-left cells decide
     /// whether the first row and first column hold names or categories. The rest is data, one
     /// series per column or row, or per pair of them for bubble charts (values, then sizes). Slots
-    /// are filled by index through method_15, and the collection is then resized to the filled
+    /// are filled by index through GetOrAddSeries, and the collection is then resized to the filled
     /// count.
     /// </summary>
     public void SetSourceData(IRange source, RowCol plotBy)
@@ -1246,7 +1246,7 @@ internal class ChartAdapter : IPrintable, IChart
     }
 
     /// <summary>
-    /// Output goes into context.struct2_0, which every formatting helper in this class overwrites.
+    /// Output goes into context.renderState, which every formatting helper in this class overwrites.
     /// A null value, or one for which method_3 is true, returns CharBuffer.Empty.
     /// </summary>
     internal CharBuffer GetRangeFormula(FormulaNodes.ResultSink value, NumberFormat2 format)
@@ -1275,7 +1275,7 @@ internal class ChartAdapter : IPrintable, IChart
     internal void ReadRangeFormulaWithColor(FormulaNodes.ResultSink value, NumberFormat2 format, bool always, ref CharBuffer result, ref Color color)
     {
         // With always set, the value is formatted even when method_3 is true. color only changes
-        // when method_6 reports one.
+        // when HasColor reports one.
         if (value != null && (always || !value.method_3()))
         {
             WorkbookContext context = GetCalcContext();
@@ -1293,7 +1293,7 @@ internal class ChartAdapter : IPrintable, IChart
         WorkbookContext context = GetCalcContext();
         CalcEngine engine = context.calcEngine;
 
-        // valueExpr is taken from struct84_0 after method_150 and formatted before method_143, so
+        // valueExpr is taken from struct84_0 after PushLevel and formatted before PopLevel, so
         // FormatValue must stay between those two calls.
         engine.Context.struct84_0.PushLevel();
         FormulaNodes.ResultSink valueExpr = engine.Context.struct84_0.CurrentNode2();
@@ -1637,14 +1637,14 @@ internal class ChartAdapter : IPrintable, IChart
 
         // Main record loop. Each open context (axisParent, axis, label, frame, activeLegend,
         // group, record, seriesStyle) is stored with the nesting depth at which it was opened. The
-        // const_210 handler clears it once depth falls back to that value. A depth of 0 also means
+        // End handler clears it once depth falls back to that value. A depth of 0 also means
         // "not set", so a context opened at the outermost level is cleared by any end-block that
         // returns to 0.
         while (true)
         {
             // A Continue record does not replace previousType, so previousType still names the
             // record being extended. Case 60 relies on this to append a Continue to the printer
-            // data only when it follows a const_98.
+            // data only when it follows a Pls.
             if (reader.RecordType() != BiffRecordWriter.RecordType2.Continue)
                 previousType = reader.RecordType();
 
@@ -1654,12 +1654,12 @@ internal class ChartAdapter : IPrintable, IChart
             if (type == BiffRecordWriter.RecordType2.Bof)
             {
                 // A nested Bof opens an embedded substream. Its records are skipped until the
-                // matching const_42.
+                // matching Eof.
                 bofDepth++;
                 continue;
             }
 
-            // At depth 0, const_42 ends this chart's own stream and leaves the loop. Inside an
+            // At depth 0, Eof ends this chart's own stream and leaves the loop. Inside an
             // embedded substream it only closes that substream.
             if (type == BiffRecordWriter.RecordType2.Eof)
             {
@@ -1674,7 +1674,7 @@ internal class ChartAdapter : IPrintable, IChart
                 continue;
 
             // Dispatch uses only the low byte of the record type. Several types share a low byte
-            // (case 20 serves both const_203 and const_62), so every case tests the full type
+            // (case 20 serves both ChartFormat and Header), so every case tests the full type
             // again before reading. A new record type belongs under its low-byte case and must be
             // matched by full value there.
             switch ((int)type & 0xFF)
@@ -1699,7 +1699,7 @@ internal class ChartAdapter : IPrintable, IChart
                         int row = reader.ReadUInt16();
                         int index = reader.ReadUInt16();
                         // Point records whose series index lies beyond the records read so far are
-                        // dropped. source, last set by const_243, selects which reference of the
+                        // dropped. source, last set by SiIndex, selects which reference of the
                         // record they feed.
                         if (index < records.Count)
                             records[index].GetReference(source).ResetPoint(reader, row);
@@ -1856,7 +1856,7 @@ internal class ChartAdapter : IPrintable, IChart
                 case 21:
                     if (type == BiffRecordWriter.RecordType2.Legend)
                     {
-                        // A preceding const_206 leaves activeLegend pointing at the data table's
+                        // A preceding Dat leaves activeLegend pointing at the data table's
                         // legend. In that case this record configures that legend, and no chart
                         // legend is created.
                         if (activeLegend == null)
@@ -2041,8 +2041,8 @@ internal class ChartAdapter : IPrintable, IChart
                 case 39:
                     if (type == BiffRecordWriter.RecordType2.ObjectLink)
                     {
-                        // const_222 is only processed while resetLabelText is false. After a
-                        // const_245 record that holds only for the throwaway label created there.
+                        // ObjectLink is only processed while resetLabelText is false. After a
+                        // Text record that holds only for the throwaway label created there.
                         if (resetLabelText)
                             break;
                         ushort linkKind = reader.ReadUInt16();
@@ -2101,8 +2101,8 @@ internal class ChartAdapter : IPrintable, IChart
                     if (type == BiffRecordWriter.RecordType2.Frame)
                     {
                         // frame is resolved once per frame block, trying the open label's frame,
-                        // then the legend, then the chart area. A preceding const_227 presets
-                        // frame to the plot area's state, so the next const_214 targets the plot
+                        // then the legend, then the chart area. A preceding PlotArea presets
+                        // frame to the plot area's state, so the next Frame targets the plot
                         // area.
                         if (frame == null)
                         {
@@ -2128,7 +2128,7 @@ internal class ChartAdapter : IPrintable, IChart
 
                 case 52:
                     // End of a block. pendingLayout, reference, currentFormat and series are
-                    // dropped on every end-block, whatever depth set them. A const_229, const_239
+                    // dropped on every end-block, whatever depth set them. A Pos, SeriesText
                     // or format record therefore only reaches a target set up inside the same
                     // block.
                     if (type == BiffRecordWriter.RecordType2.End)
@@ -2279,7 +2279,7 @@ internal class ChartAdapter : IPrintable, IChart
                     if (type == BiffRecordWriter.RecordType2.AxisParent)
                     {
                         // Index 0 is the primary axis group. It carries the inner plot-area
-                        // defaults, which also become the target of the next const_229. For index
+                        // defaults, which also become the target of the next Pos. For index
                         // 1, 16 bytes are skipped.
                         int axisIndex = reader.ReadUInt16();
                         axisParent = axes.GetGroup(axisIndex);
@@ -2302,7 +2302,7 @@ internal class ChartAdapter : IPrintable, IChart
                     {
                         ushort entryIndex = reader.ReadUInt16();
                         ChartLegend.LegendEntry entry;
-                        // 65535 selects the record-wide entry through method_60. Any other value
+                        // 65535 selects the record-wide entry through GetOrCreateTextProperties. Any other value
                         // indexes a point entry. The returned label becomes the label context for
                         // the records that follow.
                         if (entryIndex == 65535)
@@ -2509,7 +2509,7 @@ internal class ChartAdapter : IPrintable, IChart
                 case 170:
                     if (type == BiffRecordWriter.RecordType2.UserSViewBegin)
                     {
-                        // Every record up to and including the next const_169 is consumed without
+                        // Every record up to and including the next UserSViewEnd is consumed without
                         // being interpreted.
                         do
                         {
@@ -2709,7 +2709,7 @@ internal class ChartAdapter : IPrintable, IChart
             writer.FinishRecord();
         }
 
-        // Bof and const_42 bracket the stream only when the caller asked for a Bof.
+        // Bof and Eof bracket the stream only when the caller asked for a Bof.
         if (writeBof)
         {
             writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Eof);
@@ -4218,7 +4218,7 @@ internal class ChartAdapter : IPrintable, IChart
                 return;
 
             writer.WriteStartNsElement("c", "view3D");
-            // rotX carries the elevation and rotY the rotation; family const_4 writes the first
+            // rotX carries the elevation and rotY the rotation; family Pie writes the first
             // group's slice angle instead. hPercent is left out while auto scaling is on, matching
             // the loader, where only an hPercent element turns auto scaling off.
             writer.WriteNsIntValue2("c", "rotX", elevation);
@@ -4259,10 +4259,10 @@ internal class ChartAdapter : IPrintable, IChart
             gapDepth = reader.ReadInt16();
             flags = (TextFlags)reader.ReadUInt16();
 
-            // The binary load normalises per family. const_4 turns perspective on with value 0,
+            // The binary load normalises per family. Pie turns perspective on with value 0,
             // moves the rotation into the group's first slice angle, and sets auto scaling only
-            // when the height is 100. Horizontal bars of const_1 get right-angle axes and
-            // perspective 30. Every family other than const_4 turns auto scaling off.
+            // when the height is 100. Horizontal bars of Bar get right-angle axes and
+            // perspective 30. Every family other than Pie turns auto scaling off.
             switch (group.GetSeriesKind())
             {
                 case ChartFamily.Pie:
@@ -4394,7 +4394,7 @@ internal class ChartAdapter : IPrintable, IChart
                 {
                     case "hPercent":
                         view3D.SetAutoScaling(false);
-                        // The bounds passed to method_58 match the ranges the ChartAdapter setters
+                        // The bounds passed to ReadBoundedIntVal match the ranges the ChartAdapter setters
                         // check.
                         view3D.heightPercent = (short)reader.ReadBoundedIntVal(5, 500, 100);
                         break;

@@ -145,7 +145,7 @@ class ChartAxisValuePanel : OptionsPanelBase
 
 	internal override void Apply()
 	{
-		// HasAxis is read through the AxisAdapter cast, while every other setting is read from the
+		// IsVisible is read through the AxisAdapter cast, while every other setting is read from the
 		// IAxis interface.
 		this.checkBoxHasAxis.Checked = this.AxisAn.IsVisible();
 		this.checkBoxHasMajorGridlines.Checked = this.AnyIAxis.HasMajorGridlines;

@@ -1086,7 +1086,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
 
     /// <summary>
     /// Derives the concrete ChartType from a kind plus style flags. Values start from the
-    /// group-level style. If the group has series, the first series' LineHidden value, marker
+    /// group-level style. If the group has series, the first series' get_LineHidden value, marker
     /// visibility, explosion and bubble 3D flag replace them. With no series, lines and markers
     /// count as true and bubble 3D as false.
     /// </summary>

@@ -67,7 +67,7 @@ internal abstract class ChartHandle : ThresholdDragTool
     internal override bool CanHandle(SlotLayout slot)
     {
         // The flag is reset on every hit test so a previous adjust-handle hit does not carry over.
-        // method_38 is checked before method_37. A hit there switches to the const_5 cursor and
+        // GetShapeAt is checked before HitTest. A hit there switches to the const_5 cursor and
         // rules out text editing.
         this.onAdjustHandle = false;
         this.currentShape = this.GetShapeItem().GetShapeAt(slot.ReadOffsetX(), slot.ReadOffsetY());
@@ -97,7 +97,7 @@ internal abstract class ChartHandle : ThresholdDragTool
         {
             // Text editing needs all of these: the pointer is not on an adjust handle, the sheet
             // is not read-only, the range is not locked and a selection is active. A false
-            // method_37 stops it before anything is selected.
+            // CanEnterEdit stops it before anything is selected.
             if ((!this.onAdjustHandle && !this.IsSheetReadOnly()) && (!this.IsRangeLocked() && this.IsSelectionActive()) && this.IsEditableText())
             {
                 if (!this.GetRangeInfo().CanEnterEdit())

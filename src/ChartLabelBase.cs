@@ -241,7 +241,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	}
 
 	/// <summary>
-	/// Unknown children are passed to method_38 and extLst to method_12, so reading moves past
+	/// Unknown children are passed to SkipElement and extLst to SkipElement, so reading moves past
 	/// elements this class does not model.
 	/// </summary>
 	internal void BindTitleHandler(ElementReader reader)

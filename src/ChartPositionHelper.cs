@@ -760,7 +760,7 @@ internal class ChartPositionHelper
 	internal static double RoundToStep(double value, double step)
 	{
 		// Gets the quotient, then rounds it to the nearest integer. If the product of step and
-		// that integer equals the value as processed by smethod_62, the whole number is returned.
+		// that integer equals the value as processed by RoundSignificant, the whole number is returned.
 		// Otherwise the unrounded quotient is returned. This removes small floating-point noise
 		// only when the rounded result checks back exactly.
 		double num = MathHelper.Log(value, step);
@@ -776,7 +776,7 @@ internal class ChartPositionHelper
 	internal static double RoundToStepReverse(double left, double right)
 	{
 		// This is the mirror of RoundToStep with the operand roles swapped. The whole number is
-		// kept only when multiplying it back by left reproduces right as processed by smethod_62.
+		// kept only when multiplying it back by left reproduces right as processed by RoundSignificant.
 		double num = MathHelper.Power(left, right);
 		int num2 = (int)Math.Round(num);
 		double num3 = MathHelper.Log((double)num2, left);

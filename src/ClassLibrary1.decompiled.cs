@@ -18,8 +18,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     cellFormat = dxfs.Swap(format);
                     Fill2 fill = cellFormat.GetFill();
                     // A_1 selects font mode. There a solid fill whose background satisfies
-                    // method_4 means automatic font colour. In cell mode, a null fill, no pattern,
-                    // or a foreground satisfying method_7 means no fill.
+                    // IsAutomatic means automatic font colour. In cell mode, a null fill, no pattern,
+                    // or a foreground satisfying IsNone means no fill.
                     if (A_1)
                     {
                         bool automatic = fill != null && fill.GetPattern() == Pattern.Solid && fill.GetBackground().IsAutomatic();
@@ -49,7 +49,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     Fill2 fill = cellFormat.GetOrCreateFillObject();
                     // The operator is refined only after every attribute has been read, because
                     // dxfId and cellColor may appear in either order and the refinement needs
-                    // both. Font mode becomes AutomaticFontColor when method_8 on the background
+                    // both. Font mode becomes AutomaticFontColor when GetKind on the background
                     // is 0. Cell mode becomes NoFill when the fill has no pattern.
                     if (autoFilterOperator == AutoFilterOperator.FontColor)
                     {
@@ -138,7 +138,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if (autoFilterOperator == AutoFilterOperator.AutomaticFontColor)
                     {
-                        // An automatic font colour matches only when method_2 is false and the
+                        // An automatic font colour matches only when IsRgb is false and the
                         // resolved colour equals SystemColors.WindowText.
                         return !format.IsRgb() && !(color != SystemColors.WindowText);
                     }
@@ -412,7 +412,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // The four quarter members are taken to be consecutive enum
                                     // values starting at 17, so this yields 1 to 4 (for example 19
                                     // - 17 + 1 = 3). The result is compared with
-                                    // helper.method_10(). Inserting or reordering enum members
+                                    // helper.Quarter(). Inserting or reordering enum members
                                     // breaks the match silently.
                                     matches = helper.Quarter() == (int)(criteria - 17 + 1);
                                 }
@@ -439,7 +439,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // The twelve month members are taken to be consecutive enum
                                     // values starting at 21, so January gives 1 and December gives
                                     // 12 (for example 23 - 21 + 1 = 3). The result is compared
-                                    // with helper.method_9().
+                                    // with helper.Month().
                                     matches = helper.Month() == (int)(criteria - 21 + 1);
                                 }
                                 break;
@@ -451,7 +451,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.BelowAverage:
                             return A_2 < minValue;
                     }
-                    // A date match only counts when method_6 on the cell's style also holds. The
+                    // A date match only counts when StartsWithNumberOrLiteral on the cell's style also holds. The
                     // default and average cases return earlier and skip this check.
                     if (matches)
                     {

@@ -125,7 +125,7 @@ internal class ColorPalette {
                 index = first;
                 return true;
             }
-            // A multi-entry run is widened to its full extent from columnRuns so the next step
+            // A multi-entry run is widened to its full extent from struct8_3 so the next step
             // jumps past it. size is overwritten here but never returned from this path.
             if (first != last)
             {
@@ -171,7 +171,7 @@ internal class ColorPalette {
 
     /// <summary>
     /// Row counterpart of FindNextMatchForward, testing row heights and skipping runs taken from
-    /// rowRuns.
+    /// struct8_1.
     /// </summary>
     internal static bool FindNextNonEmptyForward(ViewMetrics metrics, Worksheet2 sheet, int start, int end, out int index, out int size)
     {

@@ -104,7 +104,7 @@ internal class ColorPalette2 : PickerGrid<ColorSwatch>
   {
     index = ControlHelper.NavigateGrid(index, this.GetRowCount(), this.GetColumnCount(), forward, wrap);
     int last = this.GetSwatchCount() - 1;
-    // MoveGridIndex works on the full rows-by-columns grid, so it can land on an empty cell in the
+    // NavigateGrid works on the full rows-by-columns grid, so it can land on an empty cell in the
     // last row. That index wraps to 0 or clamps to the last swatch.
     if (index > last)
       index = wrap ? 0 : last;

@@ -566,7 +566,7 @@ internal class CommonHelpers
     }
 
     /// <summary>
-    /// Null entries are skipped. Returns true on the first item whose imethod_2 is true; an empty
+    /// Null entries are skipped. Returns true on the first item whose GetChecked is true; an empty
     /// array gives false.
     /// </summary>
     internal static bool AnyItemFlagged(IControlItem[] items)

@@ -682,7 +682,7 @@ internal partial class Worksheet2
 				return this.formatSet.GetBorder();
 			}
 			/// <summary>
-			/// The replacement is obtained while the old set is still held; method_21 is called on
+			/// The replacement is obtained while the old set is still held; Drop is called on
 			/// the old set only afterwards.
 			/// </summary>
 			internal void DetachFormatSet()
@@ -1142,7 +1142,7 @@ internal partial class Worksheet2
 
 				/// <summary>
 				/// Unlike the other range methods, this replaces the range set with the one
-				/// method_17 returns.
+				/// Offset returns.
 				/// </summary>
 				internal void ResizeRange(int firstRow, int firstColumn, int lastRow, int lastColumn, int rowOffset, int columnOffset)
 				{

@@ -39,7 +39,7 @@ internal partial class BorderCache {
                         // recording a no-op.
                         if ((object)shifted1 != (object)formula1 || (object)shifted2 != (object)formula2)
                         {
-                            // The undo copy is taken before the first SetFormula so it holds the
+                            // The undo copy is taken before the first Assign so it holds the
                             // old formulas; this path may record once per changed rule.
                             RecordUndoState();
                             rule.firstFormula.Assign(engine, shifted1);

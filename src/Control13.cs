@@ -82,7 +82,7 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 	/// <summary>
 	/// Checks the first visible swatch whose color equals the value. The more-colors item takes on
 	/// the value first, so it matches when no visible swatch earlier in the order does.
-	/// SelectionChanged is raised when the checked swatch changes, or when the more-colors swatch
+	/// selectionChanged is raised when the checked swatch changes, or when the more-colors swatch
 	/// stays checked with a new colour.
 	/// </summary>
 	[System.Runtime.CompilerServices.SpecialName]
@@ -92,7 +92,7 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 		state.targetColor = value;
 		state.matchFound = false;
 		state.changed = false;
-		// ApplySelection raises SelectionChanged when another swatch gets checked; a new colour on
+		// ApplySelection raises selectionChanged when another swatch gets checked; a new colour on
 		// the more-colors swatch that stays checked is raised here.
 		if (!ApplySelection(new Predicate<ColorSwatchItem>(state.Matches)) && state.changed)
 		{
@@ -122,7 +122,7 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 		state.targetValue = value;
 		state.matchFound = false;
 		state.changed = false;
-		// ApplySelection raises SelectionChanged when another swatch gets checked; a new colour on
+		// ApplySelection raises selectionChanged when another swatch gets checked; a new colour on
 		// the more-colors swatch that stays checked is raised here.
 		if (!ApplySelection(new Predicate<ColorSwatchItem>(state.Matches)) && state.changed)
 		{

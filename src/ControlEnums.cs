@@ -488,7 +488,7 @@ internal class ControlEnums {
 						}
 					}
 				} else {
-					// Paired with the method_21(null) call below; keep both around the
+					// Paired with the set_Formula(null) call below; keep both around the
 					// evaluations.
 					engine.Context.struct84_0.set_Formula(this.worksheet);
 					ControlEnums.ObjType objType = this.objType;

@@ -1,5 +1,5 @@
 /// <summary>
-/// What changed on a workbook, as workbook-change notices (IWorkbookNotifier.imethod_13) report
+/// What changed on a workbook, as workbook-change notices (IWorkbookNotifier.OnEditOperation) report
 /// it.
 /// </summary>
 internal enum EditOperation

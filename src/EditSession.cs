@@ -161,8 +161,8 @@ internal abstract class EditSession
 		#endregion
 
 		/// <summary>
-		/// Does nothing when detached or when the window's method_4 is true. Otherwise the host
-		/// always gets imethod_58(true), and the pending view is applied only when apply is set.
+		/// Does nothing when detached or when the window's IsDetached is true. Otherwise the host
+		/// always gets Invalidate(true), and the pending view is applied only when apply is set.
 		/// </summary>
 		internal void ApplyPending(bool apply)
 		{

@@ -702,7 +702,7 @@ internal class ElementLayout
     }
 
     /// <summary>
-    /// "edge" maps to Front and "factor" to Back. Any other value goes to vmethod_0 and leaves
+    /// "edge" maps to Front and "factor" to Back. Any other value goes to ReportError and leaves
     /// Back.
     /// </summary>
     private Side ReadMode(ElementReader A_0)
@@ -945,7 +945,7 @@ internal class ElementLayout
     }
 
     /// <summary>
-    /// Only manualLayout is parsed. extLst goes to method_12 and any other child to method_38.
+    /// Only manualLayout is parsed. extLst goes to SkipElement and any other child to SkipElement.
     /// </summary>
     private sealed class ManualLayoutHandler
     {
@@ -1019,7 +1019,7 @@ internal class ElementLayout
             this.layout = this.owner.GetOrCreateInnerLayout();
             break;
           case "extLst":
-          // hMode and wMode are passed to method_12 and not stored.
+          // hMode and wMode are passed to SkipElement and not stored.
           case "hMode":
           case "wMode":
             this.reader.SkipElement();

@@ -372,7 +372,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 
 	/// <summary>
 	/// Tint is only applied on the theme branch. With tint alone, or only "auto", Kind stays
-	/// const_0 and the default value is returned.
+	/// Automatic and the default value is returned.
 	/// </summary>
 	internal ColorValue2 ReadColor(bool autoFallback, bool useLegacyIndex)
 	{

@@ -204,7 +204,7 @@ internal class ElementWriter2 : IDisposable
 	}
 
 	/// <summary>
-	/// This method and WriteRangeAttribute reuse the context's shared buffer addressBuffer. The buffer
+	/// This method and WriteRangeAttribute reuse the context's shared buffer struct98_2. The buffer
 	/// is reset first, and its A1 text must be written out before anything else appends to it.
 	/// </summary>
 	internal void WriteReferenceAttribute(string name, ref CellRange range)
@@ -514,7 +514,7 @@ internal class ElementWriter2 : IDisposable
 		{		
 			if (checkSpace)
 			{
-				// Only the first and last characters are tested against smethod_0.
+				// Only the first and last characters are tested against IsWhitespace.
 				if (XmlReaderWrapper.IsWhitespace(buffer.CharAt(start)) || XmlReaderWrapper.IsWhitespace(buffer.CharAt(start + count - 1)))
 					xmlWriter.WriteAttributeString("xml", "space", null, "preserve");
 			}

@@ -303,7 +303,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
                 && AllFillsMatch(val => first.Equals(val)))
             {
                 var flags = first.ShadeFlags();
-                // When Bit16 is set, the flags pass through ArrayUtil.smethod_24 with 28 before
+                // When Bit16 is set, the flags pass through ArrayUtil.SignExtend with 28 before
                 // being cast. Otherwise the raw flags are returned as the style.
                 if ((flags & FillFormat2.ShadeFlags2.Bit16) != 0)
                 {
@@ -448,7 +448,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     private SpreadsheetGear.Shapes.FillType GetFillType(
         PropertyBag.GradientStopOps item)
     {
-        // Items for which method_14 is true take their type from property const_84. Other items
+        // Items for which IsFillFromFile is true take their type from property Id0180. Other items
         // use their fill kind. Unlisted values in both switches fall back to Solid, as does
         // NoFill.
         if (item.IsFillFromFile())

@@ -749,7 +749,7 @@ internal class FillFormat2
 
 		/// <summary>
 		/// The default stops are three Accent1 shades at 0, 0.5 and 1. The builder is reused, so
-		/// each method_9 call replaces the first transform's value before the next stop is built.
+		/// each SetTransform call replaces the first transform's value before the next stop is built.
 		/// </summary>
 		internal GradientFill(FillFormat2 owner)
 			: base(owner)
@@ -1958,7 +1958,7 @@ internal class FillFormat2
 				case "zigZag":
 					return global::FillKind.ZigZag;
 			}
-			// An unknown preset pattern is skipped in the reader and falls back to const_11.
+			// An unknown preset pattern is skipped in the reader and falls back to Percent90.
 			reader.ReportError();
 			return global::FillKind.Percent90;
 		}

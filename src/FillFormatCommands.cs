@@ -179,7 +179,7 @@ internal abstract class FillFormatCommands
 			}
 
 			/// <summary>
-			/// The selection must include shapes, and its kind must carry the CanFill flag.
+			/// The selection must include shapes, and its kind must carry the Fill flag.
 			/// </summary>
 			internal override bool HasFillFormat { get { return GetValidator().HasShapeSelection && (GetValidator().GetSelectionKind & ShapeFlags2.Fill) != 0; } }
 			internal override bool IsEditable { get { return GetValidator().CanEditShapesCharts; } }

@@ -300,7 +300,7 @@ internal abstract class FontFormatCommands
 				get 
 				{
 					// Outside edit mode the selection must include shapes, and its kind must carry
-					// CanFormatText.
+					// Font.
 					if (!HasSelection)
 						return HasTextShape;
 					return CanRunShapeTask;

@@ -312,8 +312,8 @@ internal class FormatStyle : UIElement.ElementBase
         BorderStyle2 columnFill = context.GetFillForKind(BorderKind.const_4);
         BorderStyle2 rowFill = context.GetFillForKind(BorderKind.const_12);
         LineStyle2 line = context.GetLineForKind(FillMode2.const_2);
-        // The selection is used only when method_6 is true. The corner counts as selected only
-        // when method_8 is also true.
+        // The selection is used only when IsHighlighted is true. The corner counts as selected only
+        // when IncludesAllCells is also true.
         bool flag = info.IsHighlighted();
         RangeIndex selection = flag ? info.GetAreas() : null;
         bool flag2 = flag && info.IncludesAllCells();
@@ -491,7 +491,7 @@ internal class FormatStyle : UIElement.ElementBase
             {
                 if (index == -1)
                 {
-                    // An index of -1 means the end edge, so the column after imethod_7 is used.
+                    // An index of -1 means the end edge, so the column after GetLastColumn is used.
                     index = this.HostView().GetLastColumn() + 1;
                 }
                 GridParts part = this.Layout().GetHiddenColumnBefore(metrics, index);
@@ -503,7 +503,7 @@ internal class FormatStyle : UIElement.ElementBase
             }
             finally
             {
-                // Runs even when method_55 throws, so imethod_23 and the lock release always
+                // Runs even when GetHiddenColumnBefore throws, so EndGraphics and the lock release always
                 // follow a successful entry into the try.
                 this.HostView().EndGraphics();
                 worksheet.WorkbookSet.ReleaseLock();

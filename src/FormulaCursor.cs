@@ -137,7 +137,7 @@ internal struct FormulaCursor
         end = (ushort)(length - 1);
         if (normalize)
         {
-            // After normalisation the length is read back from the buffer, because method_6 can
+            // After normalisation the length is read back from the buffer, because Unescape can
             // change it.
             buffer.Unescape();
             end = (ushort)buffer.Length();
@@ -532,7 +532,7 @@ internal struct FormulaCursor
     }
 
     /// <summary>
-    /// Compares both sides through method_49, so case folding applies to each side. It advances
+    /// Compares both sides through ToUpper, so case folding applies to each side. It advances
     /// only on a full match.
     /// </summary>
     internal bool TryMatchText(ref CharBuffer text)
@@ -693,7 +693,7 @@ internal struct FormulaCursor
         {
             int serial;
             // Three parts are read year-first when the first is 1900..9999, so "2024-3-5" is March
-            // 5. Otherwise settings.method_34 reorders the parts and the third part becomes the
+            // 5. Otherwise settings.ToMonthDayYear reorders the parts and the third part becomes the
             // year.
             if (first < 1900 || first > 9999 || (serial = ToDateSerial(first, second, third, firstLength, secondLength, thirdLength, date1904)) < 0)
             {
@@ -765,7 +765,7 @@ internal struct FormulaCursor
                             }
                             else if (Accept(settings.ListSeparator()))
                             {
-                                // After the list separator, a smethod_4 character must follow
+                                // After the list separator, a IsSpace character must follow
                                 // before the year, otherwise the date is rejected.
                                 if (CalculationSettings.IsSpace(Current()))
                                 {
@@ -886,7 +886,7 @@ internal struct FormulaCursor
 
     /// <summary>
     /// Tries each error value from Null through NA in enum order against its text from
-    /// settings.method_51. This relies on those enum members being contiguous.
+    /// settings.ErrorText. This relies on those enum members being contiguous.
     /// </summary>
     internal bool TryParseError(out SpreadsheetGear.ValueError error)
     {
@@ -1147,7 +1147,7 @@ internal struct FormulaCursor
     }
 
     /// <summary>
-    /// Reads up to nine hex digits, case-folded through method_49. Stops at the first non-hex
+    /// Reads up to nine hex digits, case-folded through ToUpper. Stops at the first non-hex
     /// character and consumes only what it read.
     /// </summary>
     internal bool TryParseHex(out int value)
@@ -1257,7 +1257,7 @@ internal struct FormulaCursor
         int digitCount = 0;
         double mantissa = 0.0;
         bool decimalFirst = false;
-        // Prefix loop. Each of sign, currency and percent may appear once. smethod_4 characters
+        // Prefix loop. Each of sign, currency and percent may appear once. IsSpace characters
         // are skipped, and anything else is invalid.
         while (c < '0' || c > '9')
         {
@@ -1450,7 +1450,7 @@ internal struct FormulaCursor
             exponent += negativeExponent ? -exponentValue : exponentValue;
         }
         // Suffix loop. It accepts a ')' closing a leading '(', a single percent if there is no
-        // currency yet, one currency symbol, smethod_4 characters, and fractions.
+        // currency yet, one currency symbol, IsSpace characters, and fractions.
         while (c != '\0')
         {
             if (c == ')' && (sign & NumberParseFlags.Parenthesized) != 0)
@@ -1582,7 +1582,7 @@ internal struct FormulaCursor
     /// <summary>
     /// Parses a signed decimal with at most maxDigits significant digits, rounding half up on the
     /// next digit. "0.0012" keeps 12 with exponent -4. A second '-' or a second decimal separator
-    /// is invalid. Leading smethod_4 characters are skipped.
+    /// is invalid. Leading IsSpace characters are skipped.
     /// </summary>
     internal bool TryParseDecimalWithDigits(ref double value, int maxDigits)
     {
@@ -1785,7 +1785,7 @@ internal struct FormulaCursor
     }
 
     /// <summary>
-    /// Skips every method_44 whitespace character but counts only plain spaces.
+    /// Skips every IsFormulaSpace whitespace character but counts only plain spaces.
     /// </summary>
     internal int CountSpaces()
     {
@@ -2025,7 +2025,7 @@ internal struct FormulaCursor
     }
 
     /// <summary>
-    /// Matches a keyword whose text is already in the form that method_49 gives, and only the input
+    /// Matches a keyword whose text is already in the form that ToUpper gives, and only the input
     /// side is folded. A following name character rejects the match, so "TRUEX" is not a boolean.
     /// </summary>
     internal bool TryAcceptWord(string word)

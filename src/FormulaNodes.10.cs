@@ -358,7 +358,7 @@ internal partial class FormulaNodes
             }
             // Metric prefix handling runs only when the whole name is unknown and has at least two
             // characters. For example, "km" is not listed, so 'k' is found at prefix index 5 for a
-            // scale of 1E3, and the remaining "m" is looked up again. TakeRight trims the buffer
+            // scale of 1E3, and the remaining "m" is looked up again. KeepRight trims the buffer
             // itself, so later reads of this unit see the name without its prefix.
             if (item == -1 && fromLength > 1)
             {

@@ -806,7 +806,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 6, 7))
             {
                 // When an argument has already set an error, that error is written out and
-                // method_92 is not called.
+                // ComputeDepreciation is not called.
                 if (!data.HasError())
                     returnData.method_114(ref data, ComputeDepreciation(ref data, EvaluateValue(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), EvaluateValue(ref data, arguments[5]), ArgumentCount() == 7 ? CountValues(ref data, arguments[6]) : 0));
                 else

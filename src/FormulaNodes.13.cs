@@ -115,7 +115,7 @@ internal partial class FormulaNodes
 				case ArgumentKind.Number2:
 					// Each value starts with a tag: 1 for a number, 2 for text, 4 for a boolean
 					// and 16 for an error. Booleans and errors also add padding through
-					// method_13(7).
+					// WriteZeros(7).
 					writer.WriteByte(1);
 					writer.WriteDouble(ref NumericValue);
 					break;
@@ -144,7 +144,7 @@ internal partial class FormulaNodes
 		internal SpreadsheetGear.ValueError method_0()
 		{
 			// The error is kept in one byte, so only ValueError values from 0 to 255 round-trip
-			// through SetError and GetError.
+			// through SetError and method_0.
 			return (SpreadsheetGear.ValueError) errorCode;
 		}
 

@@ -152,8 +152,8 @@ internal partial class FormulaNodes
     internal abstract partial class VariadicFunction : ArgumentNode
     {
         /// <summary>
-        /// Child flags are combined unless defaultValue is 255 and the modifiers carry flag_11. In
-        /// that case only flag_0 is passed on.
+        /// Child flags are combined unless defaultValue is 255 and the modifiers carry Error. In
+        /// that case only None is passed on.
         /// </summary>
         internal VariadicFunction(ArgumentTypes.FunctionKind code, FunctionFlags modifiers, FormulaNode[] children, int defaultValue) : base(code, modifiers, defaultValue != 255 || (modifiers & FunctionFlags.Error) == 0 ? CombineFlags(children) : FunctionFlags.None, children.Length)
         {
@@ -621,7 +621,7 @@ internal partial class FormulaNodes
 	}
 	
 	/// <summary>
-	/// AND node. Iteration.int_6 marks that at least one value has been seen, and bool_0 holds the
+	/// AND node. Iteration.Count marks that at least one value has been seen, and Iteration.Flag holds the
 	/// running conjunction.
 	/// </summary>
 	internal sealed class LogicalAndNode : ArrayFunction

@@ -539,7 +539,7 @@ internal partial class FormulaNodes
 
 		/// <summary>
 		/// The accumulator fields are saved and restored, so an enclosing aggregate that shares
-		/// state.Iteration keeps its partial totals. The restore happens only when PrepareArguments
+		/// state.Iteration keeps its partial totals. The restore happens only when method_59
 		/// succeeds.
 		/// </summary>
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)

@@ -854,7 +854,7 @@ internal partial class FormulaNodes
         {
             state.PushArgument(this);
             // Only the selector is visited here. The chosen branch is visited later in
-            // ResolveReference.
+            // EvaluateInPlace.
             base.arguments[0].Visit(ref state);
         }
         internal override void Compile(ref CalcEngine.EvalState state, FormulaNodes.CodeSink sink)
@@ -915,7 +915,7 @@ internal partial class FormulaNodes
             state.Scratch.SetLength(scratchStart);
         }
         /// <summary>
-        /// Only Flag18 is kept, and only when every choice argument has it. The node claims that
+        /// Only flag_18 is kept, and only when every choice argument has it. The node claims that
         /// property only if each branch would have it. arguments[1] is read without a check, so at
         /// least one choice is assumed.
         /// </summary>
@@ -933,7 +933,7 @@ internal partial class FormulaNodes
     internal sealed partial class RowFunction : FormulaNodes.VariadicFunction
     {
         /// <summary>
-        /// With no arguments, Flag8 is added to the node flags.
+        /// With no arguments, Number is added to the node flags.
         /// </summary>
         internal RowFunction(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] arguments) : base(kind, (FormulaNodes.FunctionFlags)(16 | (ushort)((arguments.Length == 0) ? FormulaNodes.FunctionFlags.Number : FormulaNodes.FunctionFlags.None) | 16384), arguments, 9)
         {

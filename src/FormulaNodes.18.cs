@@ -187,8 +187,8 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
-		/// Returns -InverseStandardNormal(alpha/2) * deviation / sqrt(size). For example, alpha
-		/// 0.05, deviation 2 and size 16 give -InverseStandardNormal(0.025) * 2 / 4. Alpha must be
+		/// Returns -InverseStandardNormalCdf(alpha/2) * deviation / sqrt(size). For example, alpha
+		/// 0.05, deviation 2 and size 16 give -InverseStandardNormalCdf(0.025) * 2 / 4. Alpha must be
 		/// strictly between 0 and 1, deviation must be positive and size must be at least 1, or the
 		/// result is #NUM!.
 		/// </summary>

@@ -625,7 +625,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int index, EvalMode mode) {
-			// The base result is discarded, and Flag0 is always reported.
+			// The base result is discarded, and None is always reported.
 			base.Resolve(ref state, index, mode);
 			return FormulaNode.EvalResult.None;
 		}

@@ -46,7 +46,7 @@ internal partial class FormulaNodes
 			method_63(kind);
 			if (IsHighVariant(kind))
 				flags |= FunctionFlags.flag_13;
-			// The nodes inherit different bits depending on flag_7: flag_19 when flag_7 is clear,
+			// The nodes inherit different bits depending on Constant: flag_19 when Constant is clear,
 			// flag_4 when it is set.
 			if ((flags & FunctionFlags.Constant) == 0)
 				flags |= inheritedFlags & FunctionFlags.flag_19;
@@ -245,7 +245,7 @@ internal partial class FormulaNodes
 
 		internal static EvalResult GetResultKind(FunctionFlags flags)
 		{
-			// Inline or flag_12 nodes resolve to flag_0, and all other nodes to flag_1 | flag_2.
+			// Inline or flag_12 nodes resolve to None, and all other nodes to flag_1 | flag_2.
 			if ((flags & (FunctionFlags.flag_12 | FunctionFlags.flag_13)) != 0)
 				return EvalResult.None;
 			return EvalResult.flag_1 | EvalResult.flag_2;

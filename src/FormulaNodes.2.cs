@@ -666,8 +666,8 @@ internal partial class FormulaNodes
 
 	internal static bool MatchesFlagSet15Exact(FormulaNodes.FunctionFlags flags)
 	{
-		// The flags outside the mask are ignored. Among Flag3, Flag5, Flag6 and Flag15, only
-		// Flag15 may be set.
+		// The flags outside the mask are ignored. Among flag_3, flag_5, flag_6 and flag_15, only
+		// flag_15 may be set.
 		return (flags & (FormulaNodes.FunctionFlags.flag_3 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15)) == FormulaNodes.FunctionFlags.flag_15;
 	}
 
@@ -678,7 +678,7 @@ internal partial class FormulaNodes
 
 	internal static bool MatchesFlagSet6And15(FormulaNodes.FunctionFlags flags)
 	{
-		// Flag3 and Flag8 are not tested here. Flag5 must be clear, and Flag6 and Flag15 must both
+		// flag_3 and Number are not tested here. flag_5 must be clear, and flag_6 and flag_15 must both
 		// be set.
 		return (flags & (FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15)) == (FormulaNodes.FunctionFlags.flag_6 | FormulaNodes.FunctionFlags.flag_15);
 	}

@@ -188,7 +188,7 @@ internal partial class FormulaNodes
 			}
 		}
 		/// <summary>
-		/// Follows the same save, reset and restore sequence as EvaluateIsolated. The result is
+		/// Follows the same save, reset and restore sequence as EvaluateInPlace. The result is
 		/// left in state.DateSerial for the caller to read.
 		/// </summary>
 		private void EvaluateSnapshot(ref CalcEngine.EvalState state, bool asArray)
@@ -224,8 +224,8 @@ internal partial class FormulaNodes
 		{
 			switch(FunctionId())
 			{
-			// Codes 193 and 364 give the square root of SumOfSquares / Count. For the values 2, 4
-			// and 6, the mean is 4, SumOfSquares is 8, and the result is sqrt(8/3) ≈ 1.633.
+			// Codes 193 and 364 give the square root of SecondarySum / Count. For the values 2, 4
+			// and 6, the mean is 4, SecondarySum is 8, and the result is sqrt(8/3) ≈ 1.633.
 			case 193:
 			case 364:
 				if(state.Iteration.Count != 0)
@@ -271,7 +271,7 @@ internal partial class FormulaNodes
 				}
 				state.set_Error(ValueError.Num);
 				return;
-			// Codes 194 and 365 give SumOfSquares / Count with no square root. For the values 2, 4
+			// Codes 194 and 365 give SecondarySum / Count with no square root. For the values 2, 4
 			// and 6 this gives 8/3.
 			case 194:
 			case 365:

@@ -327,8 +327,8 @@ internal partial class FormulaNodes
         {
         }
         /// <summary>
-        /// Two-pass accumulator used by ComputePooledTTest. Pass 0 (int_5 == 0) adds up the count
-        /// and the sum. Pass 1 adds up squared deviations from the mean that is stored in double_0
+        /// Two-pass accumulator used by ComputePooledTTest. Pass 0 (Pass == 0) adds up the count
+        /// and the sum. Pass 1 adds up squared deviations from the mean that is stored in Total
         /// between the passes.
         /// </summary>
         internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count)
@@ -520,7 +520,7 @@ internal partial class FormulaNodes
             // set.
             if (firstCount >= 2)
             {
-                // The sum becomes the mean before pass 1, because pass 1 reads double_0 as the
+                // The sum becomes the mean before pass 1, because pass 1 reads Total as the
                 // mean.
                 state.Iteration.Total /= firstCount;
                 double firstMean = state.Iteration.Total;
@@ -880,7 +880,7 @@ internal partial class FormulaNodes
             {
                 state.struct78_0.FromValue(serial, date1904);
                 int day = state.struct78_0.Weekday();
-                // Type 2 shifts the day from method_16 so that 1 becomes 7 and 2 becomes 1. Type 3
+                // Type 2 shifts the day from Weekday so that 1 becomes 7 and 2 becomes 1. Type 3
                 // shifts it to 0 to 6 in the same order. Example: a day of 2 gives 1 with type 2
                 // and 0 with type 3.
                 if (returnType == 2)

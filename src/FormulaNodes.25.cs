@@ -1008,7 +1008,7 @@ internal partial class FormulaNodes
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
         {
-            // Only this read validates the product. PushValue adds it to the accumulator
+            // Only this read validates the product. StoreNumber adds it to the accumulator
             // unchecked.
             return A_0.ValidateNumber(left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }

@@ -737,7 +737,7 @@ internal partial class FormulaNodes {
 
 		/// <summary>
 		/// Percent divides the operand by 100, e.g. 5% gives 0.05; the result is validated except
-		/// in PushNumber, which pushes it unchecked.
+		/// in StoreNumber, which pushes it unchecked.
 		/// </summary>
 		internal override void BindTo(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer) {
 			writer.method_54(ref state, this.operand.ReadDouble(ref state) / 100.0);

@@ -9,7 +9,7 @@ internal partial class FormulaNodes
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
             // Math.Sqrt returns NaN for a negative input. This path writes that value to the slot
-            // directly, while EvaluateValue passes it through ValidateNumber.
+            // directly, while ReadDouble passes it through ValidateNumber.
             slot.method_116(ref state, Math.Sqrt(this.left.ReadDouble(ref state)));
         }
 
@@ -101,7 +101,7 @@ internal partial class FormulaNodes
         internal override EvalResult Resolve(ref CalcEngine.EvalState state, int count, EvalMode mode)
         {
             // The requested mode is raised to at least EvalMode.Value before the base resolves,
-            // and the frame is reset afterwards. The result is always flag_0.
+            // and the frame is reset afterwards. The result is always None.
             base.Resolve(ref state, count, FormulaNodes.MaxValueKind(EvalMode.Value, mode));
             state.ResetFrame();
             return EvalResult.None;
@@ -244,7 +244,7 @@ internal partial class FormulaNodes
         protected override bool HasDependency(int rowOffset, int columnOffset)
         {
             // Returns true when the offset position lies past row 65535 or column 255, the same
-            // limits SaveReference passes to smethod_3.
+            // limits WriteBytecode passes to ToTokenIndex.
             return this.RowWithOffset(rowOffset) > 65535 || this.ColumnWithOffset(columnOffset) > 255;
         }
 
@@ -315,7 +315,7 @@ internal partial class FormulaNodes
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            // Kinds other than const_55 push a new level holding the cell location. Only const_55
+            // Kinds other than ReferenceValue push a new level holding the cell location. Only ReferenceValue
             // reads the cell's value through the run store.
             if (this.GetNodeType() != ArgumentTypes.FunctionKind.ReferenceValue)
             {
@@ -378,7 +378,7 @@ internal partial class FormulaNodes
                     return EvalResult.None;
                 }
             }
-            // flag_1 | flag_2 is returned whenever neither the segment merge nor method_178
+            // flag_1 | flag_2 is returned whenever neither the segment merge nor ApplyCellFilter
             // accepts the reference.
             return EvalResult.flag_1 | EvalResult.flag_2;
         }
@@ -461,7 +461,7 @@ internal partial class FormulaNodes
             ArgumentTypes.FunctionKind kind = this.GetNodeType();
             int rowValue = this.row;
             int columnValue = (int)this.column;
-            // Both coordinates must pass smethod_3 against the 65535-row and 255-column limits
+            // Both coordinates must pass ToTokenIndex against the 65535-row and 255-column limits
             // before anything is written. Otherwise nothing is written here and EmitPrologue runs
             // instead.
             if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && ToTokenIndex(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
@@ -572,7 +572,7 @@ internal partial class FormulaNodes
     }
 
     /// <summary>
-    /// Uses kind const_55 and binds through the run store (method_82) instead of initializing the
+    /// Uses kind ReferenceValue and binds through the run store (method_82) instead of initializing the
     /// writer from a sheet location.
     /// </summary>
     internal sealed class DirectCellReference : CellReference2
@@ -897,7 +897,7 @@ internal partial class FormulaNodes
     }
 
     /// <summary>
-    /// An explicit-sheet reference of kind const_55 that binds through the sheet's run store.
+    /// An explicit-sheet reference of kind ReferenceValue that binds through the sheet's run store.
     /// </summary>
     internal sealed class LinkedSheetReference : SheetCellReference
     {
@@ -1033,7 +1033,7 @@ internal partial class FormulaNodes
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            // Here the value-reading kind is const_68. Other kinds push a level initialized from
+            // Here the value-reading kind is Reference3DValue. Other kinds push a level initialized from
             // the name target.
             if (this.GetNodeType() != ArgumentTypes.FunctionKind.Reference3DValue)
             {

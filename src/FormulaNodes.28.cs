@@ -143,7 +143,7 @@ using System.Threading;
 
 			internal override void AddRef()
 			{
-				// Only the first reference calls sheet.method_17. Unregister calls method_21 only
+				// Only the first reference calls sheet.method_17. Unregister calls Drop only
 				// after the count returns to 0, so the two calls stay paired once per life of the
 				// node.
 				if (this.GetUseCount() == 0u)
@@ -648,8 +648,8 @@ using System.Threading;
 				if (double.MaxValue >= num)
 				{
 					// A nonzero result is kept only if it is at least the smallest normal double
-					// (2.2250738585072014E-308) and smethod_10 of the result is no more than 49
-					// below smethod_10 of A_1. The second test is waived when either operand is
+					// (2.2250738585072014E-308) and GetExponent of the result is no more than 49
+					// below GetExponent of A_1. The second test is waived when either operand is
 					// exactly 0. An exact 0 result falls through and stays 0.
 					if (num >= 2.2250738585072014E-308 && (global::MathHelper.GetExponent(ref A_0.DateSerial) - global::MathHelper.GetExponent(ref A_1) >= -49 || A_1 == 0.0 || A_2 == 0.0))
 					{
@@ -811,7 +811,7 @@ using System.Threading;
 			internal CellRangeNode(Worksheet2 A_0, int A_1, int A_2, int A_3, int A_4, CellPosition A_5, CellPosition A_6, bool A_7, bool A_8, bool A_9, bool A_10)
 				: base(ArgumentTypes.FunctionKind.Table, (FormulaNodes.FunctionFlags)16408, 0)
 			{
-				// method_174 is called on the sheet before any field is set.
+				// MarkDirty is called on the sheet before any field is set.
 				A_0.MarkDirty();
 				this.range = new CellRange(A_1, A_2, A_3, A_4);
 				this.start = A_5;
@@ -922,7 +922,7 @@ using System.Threading;
 			{
 				FormulaNode.EvalResult result = A_0.CompareNodeLevel(A_0.get_Formula().chain1);
 				bool changed = false;
-				// Each method_178 call sees a different cell set in the row and column fields. The
+				// Each ApplyCellFilter call sees a different cell set in the row and column fields. The
 				// whole-sheet case adds an extra pass at the first column. The last pass spans A_1
 				// rows from RowBase.
 				A_0.ReferenceDepth = (A_0.RowEnd = this.range.Top() - 1);

@@ -59,7 +59,7 @@ internal partial class FormulaNodes
 				{
 					RunStore store = this.sheet.GetColumnRuns(this.target.Column());
 					// Fills the filter with the target row's run state. Restore later hands this
-					// same filter back to RestoreRun, so it must not be cleared or overwritten
+					// same filter back to SetCell, so it must not be cleared or overwritten
 					// between Acquire and Restore.
 					store.IsFlagged(ref this.filter, this.target.Row());
 					if (this.filter.Kind == RunStore.RunKind.Formula)
@@ -96,7 +96,7 @@ internal partial class FormulaNodes
 					}
 				}
 				// The filter is cleared on every path, including source equal to target, so a
-				// later IsShared returns false until the next Acquire.
+				// later method_2 returns false until the next Acquire.
 				this.filter.Clear();
 			}
 
@@ -213,7 +213,7 @@ internal partial class FormulaNodes
 
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			// A zero operand gives SetZero rather than the number minus zero, so negating 0 never
+			// A zero operand gives method_56 rather than the number minus zero, so negating 0 never
 			// yields a negative zero.
 			double d = this.operand.ReadDouble(ref state);
 			if (d != 0)

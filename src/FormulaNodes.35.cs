@@ -465,8 +465,8 @@ internal partial class FormulaNodes {
 		}
 		/// <summary>
 		/// Evaluates each argument into its own new level, then pushes every slot once per pass
-		/// with int_5 set to the pass number, so accumulators can tell a summing pass from a
-		/// deviation pass. The caller's int_5 is restored at the end, which lets these calls nest.
+		/// with Pass set to the pass number, so accumulators can tell a summing pass from a
+		/// deviation pass. The caller's Pass is restored at the end, which lets these calls nest.
 		/// </summary>
 		protected void EvaluateArguments(ref CalcEngine.EvalState state, bool lazy, int passes, bool clearErrors) {
 			int savedPass = state.Iteration.Pass;
@@ -545,9 +545,9 @@ internal partial class FormulaNodes {
 			return true;
 		}
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count) {
-			// Two passes share these accumulators: pass 0 (int_5 == 0) sums values into double_0
-			// and counts them in int_6; FinishAggregate then turns double_0 into the mean, and
-			// pass 1 adds squared deviations from that mean into double_1. Example: values 2, 4, 6
+			// Two passes share these accumulators: pass 0 (Pass == 0) sums values into Total
+			// and counts them in Count; FinishAggregate then turns Total into the mean, and
+			// pass 1 adds squared deviations from that mean into SecondarySum. Example: values 2, 4, 6
 			// give sum 12, count 3, mean 4, squares 4 + 0 + 4 = 8.
 			double sum = state.Iteration.Total;
 			if (state.Iteration.Pass == 0) {
@@ -594,7 +594,7 @@ internal partial class FormulaNodes {
 		/// <summary>
 		/// An item reached through Begin counts as a value in pass 0 without adding to the sum, so
 		/// it acts as zero; in pass 1 its deviation is 0 minus the mean, and the square of that is
-		/// double_0 squared.
+		/// Total squared.
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState state) {
 			if (state.Iteration.Pass == 0) {
@@ -757,7 +757,7 @@ internal partial class FormulaNodes {
 		}
 		/// <summary>
 		/// Like DeviationFunction, pass 0 sums and counts and pass 1 sums squared deviations from
-		/// double_0. The first element is added before the loop, so count must be at least 1 here.
+		/// Total. The first element is added before the loop, so count must be at least 1 here.
 		/// </summary>
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count) {
 			if (state.Iteration.Pass == 0) {
@@ -804,7 +804,7 @@ internal partial class FormulaNodes {
 		}
 		/// <summary>
 		/// A Begin item counts as a value without adding to the sum in pass 0, and in pass 1
-		/// contributes the square of the current double_0.
+		/// contributes the square of the current Total.
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState state) {
 			if (state.Iteration.Pass == 0) {

@@ -43,8 +43,8 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
-		/// Two-pass sample variance using the shared accumulator. The first pass (int_5 = 0) counts
-		/// and sums the values. The sum is then turned into the mean, and the second pass (int_5 =
+		/// Two-pass sample variance using the shared accumulator. The first pass (Pass = 0) counts
+		/// and sums the values. The sum is then turned into the mean, and the second pass (Pass =
 		/// 1) adds up squared deviations from that mean. The caller's accumulator fields are saved
 		/// first and restored at the end, so a nested statistical call cannot corrupt an enclosing
 		/// one.
@@ -72,7 +72,7 @@ internal partial class FormulaNodes
 			if (firstCount >= 2)
 			{
 				// The sum becomes the mean before the second pass, because that pass reads
-				// double_0 as the centre for each deviation.
+				// Total as the centre for each deviation.
 				state.Iteration.Total /= (double) firstCount;
 				state.Iteration.Pass = 1;
 				first.PushToState(ref state);
@@ -136,7 +136,7 @@ internal partial class FormulaNodes
 
 		/// <summary>
 		/// The pass flag picks the behaviour. Pass 0 adds to the count and the sum. Pass 1 adds
-		/// squared deviations from the mean that ComputeTTestByType already stored in double_0. The
+		/// squared deviations from the mean that ComputeTTestByType already stored in Total. The
 		/// mean is read once into a local, because nothing in the loop changes it.
 		/// </summary>
 		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] values, int offset, int count)
@@ -198,7 +198,7 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
-		/// Begin adds to the count in pass 0 and adds the square of double_0 in pass 1, both
+		/// Begin adds to the count in pass 0 and adds the square of Total in pass 1, both
 		/// without a value argument.
 		/// </summary>
 		internal override void Begin(ref CalcEngine.EvalState state)
@@ -818,7 +818,7 @@ internal partial class FormulaNodes
 			{
 				if (CheckCountRange(ref state, 1, 254))
 				{
-					// method_10 and method_13 bracket this call. The stack tops saved here are
+					// Begin and End bracket this call. The stack tops saved here are
 					// restored after the result is written, which drops this call's entries.
 					state.Iteration.Begin();
 					FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;

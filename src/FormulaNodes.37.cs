@@ -871,7 +871,7 @@ internal partial class FormulaNodes
                     {
                         DateHelper date = default(DateHelper);
                         date.SetSerial(serial, UseDate1904);
-                        // weekendDayIndexes maps the DayOfWeek result to a position in the
+                        // weekendDayIndexes maps the Weekday result to a position in the
                         // seven-character pattern, where '0' marks a working day.
                         if (state.Iteration.Pattern.CharAt(weekendDayIndexes[date.Weekday()]) == '0')
                         {

@@ -8,7 +8,7 @@ internal partial class FormulaNodes
 			bool			fValue2							= UseDate1904;
 			int				day_strt						= (int)A_1;
 			int				val_count						= (int)A_2;
-			// Only the start date is checked with smethod_7; the day count is bounded to plus or
+			// Only the start date is checked with IsValidSerial; the day count is bounded to plus or
 			// minus 2958465 instead. Any failure here, or an error already pending, gives #NUM and
 			// 0.
 			if (DateHelper.IsValidSerial(A_1, fValue2) && !(A_2 > 2958465.0) && !(A_2 < -2958465.0) && !A_0.HasError())
@@ -20,7 +20,7 @@ internal partial class FormulaNodes
 				int				intPtr							= 0;
 				int				ptr								= -1;
 				int				count							= -1;
-				// method_10 here is paired with method_13 below, and every field saved in this
+				// Begin here is paired with End below, and every field saved in this
 				// block is put back before returning, so that a caller using the same accumulator
 				// finds its state as it left it.
 				A_0.Iteration.Begin();
@@ -171,7 +171,7 @@ internal partial class FormulaNodes
 						}
 					}
 				}
-				// The saved state is restored in the reverse order it was installed. method_29
+				// The saved state is restored in the reverse order it was installed. Truncate
 				// trims the holiday values back to holidayStart.
 				A_0.Iteration.Flag			= savedFlag;
 				A_0.Iteration.Pattern		= savedPattern;
@@ -384,7 +384,7 @@ internal partial class FormulaNodes
 			bool			fValue2							= UseDate1904;
 			int				startDay						= (int)A_1;
 			int				endDay							= (int)A_2;
-			// Both dates must pass smethod_7, otherwise the result is #NUM with 0.
+			// Both dates must pass IsValidSerial, otherwise the result is #NUM with 0.
 			if (DateHelper.IsValidSerial(A_1, fValue2) && DateHelper.IsValidSerial(A_2, fValue2) && !A_0.HasError())
 			{
 				bool			flag							= false;
@@ -424,7 +424,7 @@ internal partial class FormulaNodes
 					int				savedEnd						= A_0.Iteration.High;
 					CharBuffer		savedPattern					= A_0.Iteration.Pattern;
 					bool			savedFlag						= A_0.Iteration.Flag;
-					// The date bounds and bool_0 = true are set before PushArgument so that the
+					// The date bounds and Flag = true are set before PushArgument so that the
 					// holiday values gathered can be limited to this range and pattern.
 					A_0.Iteration.Count						= startDay;
 					A_0.Iteration.High						= endDay;
@@ -504,7 +504,7 @@ internal partial class FormulaNodes
 		{
 			if (!A_0.HasError())
 			{
-				// The sign of the divisor is ignored. smethod_0 rounds the quotient, and the
+				// The sign of the divisor is ignored. Ceiling rounds the quotient, and the
 				// result is scaled back by the divisor. For example, 7.5 with divisor -2 gives
 				// quotient 3.75, then 4 times 2, which is 8.
 				A_2							= System.Math.Abs( A_2);
@@ -565,7 +565,7 @@ internal partial class FormulaNodes
 		{
 			if (!A_0.HasError())
 			{
-				// This mirrors RoundDownToMultiple but uses smethod_1 on the quotient. An overflow
+				// This mirrors RoundDownToMultiple but uses Floor on the quotient. An overflow
 				// here returns 0 and sets no error.
 				A_2							= System.Math.Abs( A_2);
 				double			rounded							= global::MathHelper.RoundingHelper.Floor(A_1 / A_2);

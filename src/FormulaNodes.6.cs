@@ -335,7 +335,7 @@ internal partial class FormulaNodes
 	internal class ComplexModulus : FormulaNodes.ArgumentCheckedFunctionBase
 	{
 		/// <summary>
-		/// NumberResult with ScalarArguments. The node yields one number and accepts only single
+		/// Number with flag_15. The node yields one number and accepts only single
 		/// values, not ranges.
 		/// </summary>
 		internal ComplexModulus(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Number | FormulaNodes.FunctionFlags.flag_15), args, parent)
@@ -559,7 +559,7 @@ internal partial class FormulaNodes
 	internal class ComplexSqrt : FormulaNodes.ArgumentCheckedFunctionBase
 	{
 		/// <summary>
-		/// TextResult: every path writes characters into a buffer instead of setting a number.
+		/// Text: every path writes characters into a buffer instead of setting a number.
 		/// </summary>
 		internal ComplexSqrt(CalcEngine engine, FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.FormulaNode[] args, FormulaNodes.FormulaNode parent) : base(engine, kind, (FormulaNodes.FunctionFlags.Text | FormulaNodes.FunctionFlags.flag_15), args, parent)
 		{
@@ -572,7 +572,7 @@ internal partial class FormulaNodes
 				FormulaNodes.Complex value = default(FormulaNodes.Complex);
 				value.Load(ref state, this.arguments[0]);
 
-				// BeginText prepares the writer's text buffer before StoreResult appends to it.
+				// method_40 prepares the writer's text buffer before StoreResult appends to it.
 				writer.method_40();
 
 				StoreResult(ref state, value, ref writer.struct98_0);
@@ -786,7 +786,7 @@ internal partial class FormulaNodes
 
 				FormulaNodes.ResultWriter writer = state.CurrentNode2();
 
-				// Unlike the one-argument text nodes, BeginText is not called on this writer
+				// Unlike the one-argument text nodes, method_40 is not called on this writer
 				// before StoreResult.
 				StoreResult(ref state, dividend, divisor, ref writer.struct98_0);
 

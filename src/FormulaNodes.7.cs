@@ -65,7 +65,7 @@ internal partial class FormulaNodes
 
 
     /// <summary>
-    /// Two arguments: a complex value and a real number amount, which are combined by method_15.
+    /// Two arguments: a complex value and a real number amount, which are combined by SetPower.
     /// </summary>
     internal class PairedReferenceFunction : ArgumentCheckedFunctionBase
     {
@@ -281,7 +281,7 @@ internal partial class FormulaNodes
 
 
     /// <summary>
-    /// Reads one complex argument and returns a double (flag_8) rather than text. The result passes
+    /// Reads one complex argument and returns a double (Number) rather than text. The result passes
     /// through ValidateNumber, so an invalid double becomes an error.
     /// </summary>
     internal class ValueOnlyFunction : ArgumentCheckedFunctionBase
@@ -354,7 +354,7 @@ internal partial class FormulaNodes
 
 
     /// <summary>
-    /// Single complex argument transformed by method_16, with the same evaluate, push and write
+    /// Single complex argument transformed by SetSin, with the same evaluate, push and write
     /// pattern as ComplexTangent.
     /// </summary>
     internal class NegatedReferenceFunction : ArgumentCheckedFunctionBase
@@ -432,7 +432,7 @@ internal partial class FormulaNodes
 
 
     /// <summary>
-    /// Single complex argument transformed by method_17.
+    /// Single complex argument transformed by SetSqrt.
     /// </summary>
     internal class ReciprocalReferenceFunction : ArgumentCheckedFunctionBase
     {
@@ -727,7 +727,7 @@ internal partial class FormulaNodes
 
     /// <summary>
     /// Shared base for functions that take exactly one argument holding binary digits and return a
-    /// double (flag_8). A derived class supplies ComputeValue.
+    /// double (Number). A derived class supplies ComputeValue.
     /// </summary>
     internal abstract class BinaryToDecimalBase : ArgumentCheckedFunctionBase
     {

@@ -636,7 +636,7 @@ internal class GraphicsContext : RenderContext
 
 	/// <summary>
 	/// Lays out the text of the element and gives its width (MeasureCell leaves the laid-out
-	/// width in WidthLimit and the height in Width).
+	/// width in get_WidthLimit and the height in get_Width).
 	/// </summary>
 	internal override double MeasureObject(ShapeElement shape)
 	{

@@ -119,7 +119,7 @@ class Hashing
 	{
 		int num = count + 12345;
 		int num2 = offset + count;
-		// Each char goes through the settings' method_49 before mixing, so chars it maps to the
+		// Each char goes through the settings' ToUpper before mixing, so chars it maps to the
 		// same value hash alike.
 		CalculationSettings settings = CalculationSettings.Invariant;
 		while (offset < num2)

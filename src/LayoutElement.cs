@@ -38,7 +38,7 @@ internal abstract class LayoutElement : ShapeElement, IEnumSource
     {
         this.set_HorizontalAlign(HAlign.Center);
         this.set_VerticalAlign(VAlign.Top);
-        // Rotation is set before IsRotated and IsUnrotated are read, so both reflect the new
+        // Rotation is set before get_IsRotated and get_IsUnrotated are read, so both reflect the new
         // angle.
         this.set_Rotation(rotation);
         bool isRotated = this.get_IsRotated();

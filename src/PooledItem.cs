@@ -257,7 +257,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
      */
     internal void CollectInto(List<T> list)
     {
-        // 65535 marks an item with no index (see ResetCounters), so each item gets an index and is
+        // 65535 marks an item with no index (see method_10), so each item gets an index and is
         // added to the list only once between resets.
         if (GetIndex2() == 65535)
         {
@@ -553,7 +553,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
         internal void AssignIndices()
         {
             // The counter is captured by the delegate, so indices follow the pool's unordered
-            // enumeration starting at 0. Unlike ResetCounters, this leaves nextIndex unchanged.
+            // enumeration starting at 0. Unlike method_10, this leaves nextIndex unchanged.
             int counter = 0;
 
             ForEachUnordered(delegate(T item)

@@ -32,7 +32,7 @@ internal abstract class PositionToolBase : ThresholdDragTool
     internal override void TryGetChildTool(SlotLayout slot, out InteractionTool nextTool)
     {
         base.TryGetChildTool(slot, out nextTool);
-        // The drag starts only when method_37 is true.
+        // The drag starts only when CanEnterEdit is true.
         if (this.GetRangeInfo().CanEnterEdit())
         {
             this.BeginDrag();

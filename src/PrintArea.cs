@@ -452,7 +452,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                             else if (i + 1 < text_.Length)
                             {
                                 char_ = text_[++i];
-                                // Codes are matched after mapping through settings.method_49, so a
+                                // Codes are matched after mapping through settings.ToUpper, so a
                                 // code's case or form may differ from the labels below.
                                 switch (settings.ToUpper (char_))
                                 {
@@ -778,7 +778,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             FitToBounds (chartBounds, contentBounds, out fittedBounds, out ratio);
             
             // zoom is set to RenderOrder () / ratio for this page only and restored below, and
-            // each change is followed by imethod_6. Example: 100 / 1.5 truncates to 66.
+            // each change is followed by RefreshGraphics. Example: 100 / 1.5 truncates to 66.
             int scaledZoom = (int) (context.RenderOrder () / ratio);
             int savedZoom  = zoom;
             if (scaledZoom != savedZoom)
@@ -1077,7 +1077,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                     if (titleColumnCount != 0)
                     {
                         // LayoutPane must run first, because the corner size is read back from the
-                        // active layout's method_5 and method_7 plus the headings.
+                        // active layout's GetWidth and GetHeight plus the headings.
                         LayoutPane (context, PrintPane.TitleCorner, bodyBounds, rowHeadingWidth, columnHeadingHeight);
                         // Both title rows and title columns were found.
                         int cornerWidth     = GetActiveLayout ().GetWidth () + rowHeadingWidth;
@@ -1198,7 +1198,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                         LayoutPane (context, PrintPane.Body, paneBounds, headingWidth, headingHeight);
                     }
 
-                    // currentRow advances to method_20 of the pane just laid out. Once that passes
+                    // currentRow advances to GetNextRow of the pane just laid out. Once that passes
                     // printRange.Bottom(), the row strip is finished.
                     currentRow = GetActiveLayout ().GetNextRow ();
 
@@ -1321,7 +1321,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 if (setup.CenterHorizontally)
                 {
                     // The offset is half the space left in bodyBounds beside the laid-out cells
-                    // and headings, never negative. Example: width 900, method_5 700 and heading
+                    // and headings, never negative. Example: width 900, GetWidth 700 and heading
                     // 40 give (900 − 740) / 2 = 80.
                     set_CenterOffsetX (Math.Max ((bodyBounds.GetWidth () - (GetActiveLayout ().GetWidth () + headingWidth)) / 2, 0));
                 }
@@ -1364,7 +1364,7 @@ internal abstract class PrintArea : UIElement.ElementBase
 
             if (setup.PrintGridlines || setup.PrintHeadings)
             {
-                // The frame is drawn after the body pane, so method_10 and method_9 come from the
+                // The frame is drawn after the body pane, so GetRight and GetBottom come from the
                 // body layout. It spans from the title corner's origin to those values.
                 LineStyle2 line = context.CreateLineWithWidth (Colors.Black, context.ThinWidth ());
                 context.StrokeIntRect (
@@ -1384,7 +1384,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             // Move on to the next page.
             if (setup.Order == SpreadsheetGear.Order.DownThenOver)
             {
-                // method_20 and method_25 must come from the body layout, which is active because
+                // GetNextRow and GetNextColumn must come from the body layout, which is active because
                 // the body was painted last. This order moves down first and wraps to the next
                 // column strip at the bottom. The other order moves across and wraps to the next
                 // row band at the right edge.
@@ -1570,7 +1570,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             case PrintPane.TitleRows:
             default:
                 // When fitting to pages wide, the body may run to the last column. Otherwise it
-                // ends one before the column method_11 returns from GetVPageBreaks for
+                // ends one before the column FindBreakAfter returns from GetVPageBreaks for
                 // currentColumn, and never past the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesWide != 0 ? 
                     printRange.LastColumn() : 
@@ -1590,7 +1590,7 @@ internal abstract class PrintArea : UIElement.ElementBase
             case PrintPane.Body:
             default:
                 // When fitting to pages tall, the body may run to the bottom row. Otherwise it
-                // ends one before the row method_11 returns from GetHPageBreaks, and never past
+                // ends one before the row FindBreakAfter returns from GetHPageBreaks, and never past
                 // the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesTall != 0 ? 
                     printRange.Bottom() : 

@@ -232,7 +232,7 @@ internal class RangeHelper : ColorPalette
     }
 
     /// <summary>
-    /// The area count goes to method_0 first, then each area's rectangle is added in area order.
+    /// The area count goes to Clear first, then each area's rectangle is added in area order.
     /// </summary>
     internal static void CopyAreas(SpreadsheetGear.IRange range, RangeIndex areas)
     {

@@ -647,7 +647,7 @@ internal struct RangeMap
 	/// <summary>
 	/// Copies formats of source positions sourceStart..sourceEnd onto targetStart..targetEnd,
 	/// repeating the source when the target is longer. Example: source 0..1 onto target 0..4 writes
-	/// the pattern a b a b a. Each value goes through record.method_16 before it is stored.
+	/// the pattern a b a b a. Each value goes through record.EnsureOwned before it is stored.
 	/// </summary>
 	internal void CopyRangeFrom(ref RangeMap source, int sourceStart, int sourceEnd, int targetStart, int targetEnd)
 	{

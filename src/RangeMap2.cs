@@ -652,7 +652,7 @@ internal struct RangeMap2
 
     /// <summary>
     /// Copies into a new array that is exactly full, with no gap, leaving the segments in logical
-    /// order. Cursor and default value are not copied. ArrayUtil.smethod_8 and smethod_9 are used
+    /// order. Cursor and default value are not copied. ArrayUtil.CopyElements and CopyElementsAt are used
     /// here as the front and tail copy steps around the source gap.
     /// </summary>
     internal void CopyFrom(ref RangeMap2 source)

@@ -534,7 +534,7 @@ internal struct RangeMap3
 	}
 
 	/// <summary>
-	/// Folds current into touching neighbours whose value passes smethod_0, first backwards and
+	/// Folds current into touching neighbours whose value passes AreEqual, first backwards and
 	/// then forwards, until neither side merges.
 	/// </summary>
 	internal void MergeAdjacent()
@@ -717,7 +717,7 @@ internal struct RangeMap3
 			}
 			if ((newStart <= newEnd))
 			{
-				// A shifted segment that reaches the previous one is folded into it when smethod_1
+				// A shifted segment that reaches the previous one is folded into it when AreEqual
 				// is false for their values.
 				if (((Cursor != 0)
 							&& (((segments[ToPhysicalIndex((Cursor - 1))].End + 1) >= newStart)

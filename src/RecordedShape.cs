@@ -2,7 +2,7 @@ using SpreadsheetGear.Shapes;
 
 /// <summary>
 /// A shape's position when a move or resize drag starts: its edges in points and in view pixels,
-/// and its flips. ArrangeShapes places the shapes from these, so an edge that did not move keeps
+/// and its flips. MoveShapes places the shapes from these, so an edge that did not move keeps
 /// its exact point position.
 /// </summary>
 internal class RecordedShape

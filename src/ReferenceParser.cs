@@ -223,7 +223,7 @@ internal struct ReferenceParser
 
     /// <summary>
     /// Reads a prefix, then a cell range, a name or #REF!, and maps the result to a node kind. On
-    /// no match it returns const_0 and the cursor is back at start.
+    /// no match it returns None and the cursor is back at start.
     /// </summary>
     internal FunctionKind ParseOutcome(WorkbookContext context, ref FormulaCursor cursor, int row, int column, ReferenceStyle style, bool extended)
     {

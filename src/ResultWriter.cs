@@ -162,7 +162,7 @@ internal partial class FormulaNodes
 
 		internal void EvaluateToState(ref CalcEngine.EvalState state)
 		{
-			// The mark is taken before anything is pushed. On success, method_22(mark) can then
+			// The mark is taken before anything is pushed. On success, SortFrom(mark) can then
 			// refer back to exactly what this argument added.
 			int mark = state.Iteration.ValueCount();
 			ArgumentKind kind = GetKind();
@@ -170,7 +170,7 @@ internal partial class FormulaNodes
 			{
 				LoadBounds(ref state);
 				CellRange area = new CellRange(state.ReferenceDepth, state.ArgumentCount, state.RowEnd, state.ColumnEnd);
-				// If method_14 returns true the area has been handled by the iteration state, and
+				// If TryReuseArea returns true the area has been handled by the iteration state, and
 				// the direct sheet read below is skipped.
 				if (state.Iteration.TryReuseArea(ref state, IterationState.IterationMode.Array, sheet, ref area))
 					return; 

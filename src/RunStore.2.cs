@@ -604,7 +604,7 @@ internal partial class RunStore : IArraySearch
 				int i = 0;
 				while (i < count)
 				{
-					// NextSpan moves i to the next row still included at this level and returns
+					// GetNextBoundary moves i to the next row still included at this level and returns
 					// the end of that span. Rows are passed relative to ReferenceDepth, the same
 					// offset Exclude takes. The outer while repeats until i reaches count.
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
@@ -698,7 +698,7 @@ internal partial class RunStore : IArraySearch
 	{
 		int first = 0;
 		int last = state.RowEnd - state.ReferenceDepth;
-		// GetRange narrows first and last to the rows still included at this level, relative to
+		// GetRunBounds narrows first and last to the rows still included at this level, relative to
 		// ReferenceDepth. With ReferenceDepth 10 and RowEnd 30 the range starts as 0..20. If first
 		// > last, no row remains.
 		tracker.Spans.GetRunBounds(tracker.Level, ref first, ref last);

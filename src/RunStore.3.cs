@@ -180,7 +180,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// NaN returns 0 because both tests fail. Logical values return 2 and error codes return 3, as
-    /// in CompareToNumber.
+    /// in method_70.
     /// </summary>
     internal int method_75(ref CalcEngine.EvalState A_0)
     {
@@ -503,7 +503,7 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Same as WriteToSink except that formulas are written through WriteValueDirect.
+    /// Same as method_82 except that formulas are written through WriteValueDirect.
     /// </summary>
     internal void method_83(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
     {

@@ -479,7 +479,7 @@ internal partial class RunStore : IArraySearch
 				while (j < count)
 				{
 					int node = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
-					// Cells up to the node's LastPosition are skipped in one step. A cell is only
+					// Cells up to the node's int_8 are skipped in one step. A cell is only
 					// recomputed once the cursor is past that position.
 					int skip = bounds[node].int_8 - state.Cursor.Position + 1;
 					if (skip > 0)

@@ -2,7 +2,7 @@ internal partial class RunStore : IArraySearch
 {
     /// <summary>
     /// Single-entry segment list used to initialise every store on Reset. It holds one run of kind
-    /// const_4 starting at row 0, so a fresh store has one segment covering the whole column.
+    /// Error starting at row 0, so a fresh store has one segment covering the whole column.
     /// </summary>
     private static RunStore.RunSpec[] defaultSegments;
 
@@ -11,15 +11,15 @@ internal partial class RunStore : IArraySearch
     internal SharedStringStore<double, RunStore.RunItem> struct16_0;
 
     /// <summary>
-    /// Result slots for formula cells. Runs of kind const_1 index into this store through their
+    /// Result slots for formula cells. Runs of kind Formula index into this store through their
     /// cursor position.
     /// </summary>
     internal SharedStringStore<Worksheet2.ResultSlot, RunStore.RunItem> struct16_1;
 
     /// <summary>
-    /// Shared store of integers. Text runs (const_2) keep indices into the sheet's shared string
-    /// slots here, and logical/error runs (const_3) keep packed codes that smethod_9, smethod_5 and
-    /// smethod_6 decode.
+    /// Shared store of integers. Text runs (Text) keep indices into the sheet's shared string
+    /// slots here, and logical/error runs (Boolean) keep packed codes that IsTrueOrFalse, IsNonZero and
+    /// ToValueError decode.
     /// </summary>
     internal SharedStringStore<int, RunStore.RunItem> struct16_2;
 
@@ -62,7 +62,7 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Returns const_4 when the row lies past the end of the given segment, so callers can pass a
+    /// Returns Error when the row lies past the end of the given segment, so callers can pass a
     /// segment that does not reach the row.
     /// </summary>
     internal RunStore.RunKind GetRunKind(int row, int segment)
@@ -76,7 +76,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Maps the row to its slot in the shared index store by adding the row's offset inside the
-    /// segment to the segment's base (int_2). For example, a segment starting at row 10 with base
+    /// segment to the segment's base (dataOffset). For example, a segment starting at row 10 with base
     /// 40 maps row 13 to slot 43. The segment must be a text run for the stored value to be a
     /// string slot.
     /// </summary>
@@ -86,8 +86,8 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Logical/error runs (const_3) are split by smethod_9: codes it accepts give const_3 and all
-    /// others give const_4. Kinds with no case of their own read their type from the formula slot.
+    /// Logical/error runs (Boolean) are split by IsTrueOrFalse: codes it accepts give Thick and all
+    /// others give Double. Kinds with no case of their own read their type from the formula slot.
     /// </summary>
     internal Worksheet2.FilterKind GetResultType(ref RunStore.RunCursor cursor)
     {
@@ -130,7 +130,7 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Both segment arrays hold the same single const_4 run. The smethod_3 arguments 8, 1 and 4
+    /// Both segment arrays hold the same single Error run. The SetGrowthMode arguments 8, 1 and 4
     /// match the byte sizes of double, byte and int for each store's element type.
     /// </summary>
     static RunStore()
@@ -227,7 +227,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Inserts the segment first and then lets the stored spec allocate count items in the given
-    /// store. The position is re-resolved through method_0 because inserting may move the entry.
+    /// store. The position is re-resolved through PhysicalIndex because inserting may move the entry.
     /// </summary>
     private int InsertSegmentValue<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int count) where U : struct, ICountable
     {
@@ -250,9 +250,9 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Walks the rows in runs and sets or clears flag_1 on each row according to the filter's
-    /// verdict for the cell's kind. Rows that already carry flag_1 are skipped unless includeHidden
-    /// is set. method_123 is called only when the flag actually changes, which avoids redundant row
+    /// Walks the rows in runs and sets or clears Hidden on each row according to the filter's
+    /// verdict for the cell's kind. Rows that already carry Hidden are skipped unless includeHidden
+    /// is set. SetRowFlags is called only when the flag actually changes, which avoids redundant row
     /// writes.
     /// </summary>
     internal void ApplyUpdates(int firstRow, int lastRow, bool includeHidden, Worksheet2.ArrayFormulaLoader.FilterColumn.AutoFilterCriteria filter)
@@ -331,8 +331,8 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Sums the lengths contributed by each run. Formula cells add their own method_68 count, text
-    /// cells add their string slot's method_2, and const_4 runs add one per row. Numbers and
+    /// Sums the lengths contributed by each run. Formula cells add their own IsEmptyStringValue count, text
+    /// cells add their string slot's GetEmptyCount, and Error runs add one per row. Numbers and
     /// logical/error codes add nothing.
     /// </summary>
     internal int CountRuns(ref CalcEngine.EvalState state)
@@ -373,7 +373,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Writes the single cell under the cursor into state. Text is written only when
-    /// Iteration.method_0() holds, and const_4 writes nothing.
+    /// Iteration.CountsAllValues() holds, and Error writes nothing.
     /// </summary>
     internal void ApplyDirect(ref CalcEngine.EvalState state)
     {
@@ -412,7 +412,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Decodes a packed logical/error code. A logical becomes 1.0 or empty when
-    /// Iteration.method_0() holds, and otherwise a boolean. An error sets the error, and
+    /// Iteration.CountsAllValues() holds, and otherwise a boolean. An error sets the error, and
     /// additionally writes empty in that same mode.
     /// </summary>
     internal static void ApplyNumber(ref CalcEngine.EvalState state, int code)
@@ -495,7 +495,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// The result depends on the kind: the formula's own length, the text slot's length, 1 for
-    /// const_4, and 0 for numbers and logical/error codes.
+    /// Error, and 0 for numbers and logical/error codes.
     /// </summary>
     internal int GetRunLength(ref CalcEngine.EvalState state)
     {
@@ -787,7 +787,7 @@ internal partial class RunStore : IArraySearch
                     block = bounds[index].method_35();
                     int lastRow = bounds[index].int_8;
                     int startRow = state.Cursor.Position;
-                    // Jumps to the last row of the block, clamped to RowEnd. The method_4 call at
+                    // Jumps to the last row of the block, clamped to RowEnd. The Next call at
                     // the bottom of the loop then moves one row past it.
                     state.Cursor.Advance(System.Math.Min(lastRow, state.RowEnd) - startRow);
                     if (block != null)
@@ -946,7 +946,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// With checkCells false, it reports true when any formula block reaching into the range
-    /// extends past int_9, optionally ignoring slots flagged flag_1 or flag_3. With checkCells
+    /// extends past int_9, optionally ignoring slots flagged Primary or Tertiary. With checkCells
     /// true, only blocks whose method_37 passes are inspected, down to the cell level.
     /// </summary>
     internal bool HasRunOfKind(bool checkCells, int firstRow, int lastRow, bool skipFlagged)
@@ -1026,7 +1026,7 @@ internal partial class RunStore : IArraySearch
     }
 
     /// <summary>
-    /// Copies the range as doubles into target starting at offset. Text and const_4 cells become
+    /// Copies the range as doubles into target starting at offset. Text and Error cells become
     /// zero through ClearArray. Logical/error codes become 0.0 and may set an error.
     /// </summary>
     internal void FillDoubles(ref CalcEngine.EvalState state, double[] target, int offset)
@@ -1186,7 +1186,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Compares the value in writer with the cell under the cursor. The sign is negated for the
-    /// plain kinds. found is false only for kinds with no value, such as const_4.
+    /// plain kinds. found is false only for kinds with no value, such as Error.
     /// </summary>
     internal int ComputeDelta(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, out bool found)
     {
@@ -1209,7 +1209,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// Returns the row of the first text or formula cell matching text under the compare mode
-    /// chosen by smethod_14, or -1 if none matches. Formula runs are scanned without evaluation, so
+    /// chosen by AnalyzePattern, or -1 if none matches. Formula runs are scanned without evaluation, so
     /// only cells from the first pending one onward are tested.
     /// </summary>
     internal int FindFirstMatch(ref CalcEngine.EvalState state, ref CharBuffer text)

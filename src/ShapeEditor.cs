@@ -183,8 +183,8 @@ internal abstract class ShapeEditor : EditSession
                 }
                 finally
                 {
-                    // EndLayout and method_21 run even when layout throws, which keeps them paired
-                    // with method_20 and BeginLayout.
+                    // EndLayout and Discard run even when layout throws, which keeps them paired
+                    // with Flush and BeginLayout.
                     this.EndLayout();
                     this.Discard();
                 }
@@ -289,8 +289,8 @@ internal abstract class ShapeEditor : EditSession
         Key key = e.ReadMode();
         if (key == Key.Tab || key == Key.Escape)
         {
-            // method_28 and method_30 bracket the forwarding of the key, and the finally block
-            // ensures method_30 runs even if forwarding throws.
+            // LockHost and UnlockHost bracket the forwarding of the key, and the finally block
+            // ensures UnlockHost runs even if forwarding throws.
             this.LockHost();
             try
             {
@@ -321,7 +321,7 @@ internal abstract class ShapeEditor : EditSession
     {
         if (this.editMode != mode)
         {
-            // The activity state is captured before the change, so method_22 fires only when the
+            // The activity state is captured before the change, so ReportChange fires only when the
             // switch actually changes it.
             bool wasActive = base.HasState();
             switch (this.editMode = mode)

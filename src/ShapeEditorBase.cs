@@ -179,7 +179,7 @@ internal abstract class ShapeEditorBase : ICellView
 
 	/// <summary>
 	/// Rebuilds the cached layout from the host's selected range only when the refresh state is
-	/// dirty, then clears the ShapeSelection flag; a null range leaves the layout empty.
+	/// dirty, then clears the flag_6 flag; a null range leaves the layout empty.
 	/// </summary>
 	internal void RefreshSelection()
 	{
@@ -336,7 +336,7 @@ internal abstract class ShapeEditorBase : ICellView
 	/// <summary>
 	/// Publishes the staged selection to the host. Pending state is cleared first, so a repeat call
 	/// returns false. Events are raised only when the range actually changes, and a refused change
-	/// raises SelectionCanceled instead.
+	/// raises ShapeSelectionCanceled instead.
 	/// </summary>
 	internal bool CommitSelection()
 	{

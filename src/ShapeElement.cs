@@ -595,7 +595,7 @@ internal class ShapeElement : TabBarElement
         // limits set next.
         this.ResetDefaults();
         this.set_WidthLimit((double)this.Width());
-        // Width receives Height() here, while WidthLimit receives Width().
+        // set_Width receives Height() here, while set_WidthLimit receives Width().
         this.set_Width((double)this.Height());
         this.AcceptVisitor(context);
     }

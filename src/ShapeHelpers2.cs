@@ -66,7 +66,7 @@ internal class ShapeHelpers2 : ColorPalette
 	}
 
 	/// <summary>
-	/// A shape with no Obj reports const_0, so callers never need to test Obj for null themselves.
+	/// A shape with no Obj reports None, so callers never need to test Obj for null themselves.
 	/// </summary>
 	internal static ControlEnums.DropDownStyleKind GetShapeKind(IShape shape)
 	{

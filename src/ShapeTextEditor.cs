@@ -235,8 +235,8 @@ internal class ShapeTextEditor : ShapeEditor
 					ShapeTextEditor editManager = parentControl.Editor;
 					if (editManager.HasState())
 					{
-						// The snapshot and the TextChanged shape event are bracketed by method_28
-						// and method_30, and the closing call runs even if a handler throws.
+						// The snapshot and the TextChanged shape event are bracketed by LockHost
+						// and UnlockHost, and the closing call runs even if a handler throws.
 						editManager.LockHost();
 						try
 						{

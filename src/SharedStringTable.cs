@@ -479,7 +479,7 @@ internal class SharedStringTable
 		// num ends as the count of used slots and num2 as the sum of their usage counts; these
 		// become the unique count and total count in the record.
 		int[] array = this.CollectUsedIndices(ref num, ref num2);
-		// With no used strings no SST record is written at all.
+		// With no used strings no Sst record is written at all.
 		if (num == 0)
 		{
 			return;

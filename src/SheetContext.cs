@@ -590,7 +590,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     IPane firstPane = windowInfo.Panes[0];
                     int splitColumns = windowInfo.SplitColumns;
                     int splitRows = windowInfo.SplitRows;
-                    // Frozen extent is the pixel sum from the later of method_10() and
+                    // Frozen extent is the pixel sum from the later of GetFirstColumn() and
                     // ScrollColumn through ScrollColumn + SplitColumns - 1. For example,
                     // ScrollColumn 3 and SplitColumns 2 cover indices 3..4.
                     if (this.hasColumnSplit = (splitColumns > 0))
@@ -800,7 +800,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal ShapeLayoutInfo EnsurePendingSelection()
     {
-        // When method_5() is false, both rectangles are seeded with the active cell so the
+        // When HasSelection() is false, both rectangles are seeded with the active cell so the
         // reference selection starts there.
         if (!this.pendingSelectionInfo.HasSelection())
         {
@@ -1070,7 +1070,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         bool selectionChanged = !currentRange.Equals(newRange) || !currentCell.Equals(newCell) || currentAreaIndex != newAreaIndex;
         if (selectionChanged || paneChanged)
         {
-            // If imethod_66 rejects the new range, RangeSelectionCanceled is raised and the window is left
+            // If CanChangeSelection rejects the new range, RangeSelectionCanceled is raised and the window is left
             // unchanged.
             if (raiseEvents && selectionChanged && !this.GetHost().CanChangeSelection(newRange))
             {
@@ -1144,7 +1144,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     }
 
     /// <summary>
-    /// Ranges for which method_36 or method_37 report true are not grown to cover merged cells.
+    /// Ranges for which IsEntireColumns or IsEntireRows report true are not grown to cover merged cells.
     /// </summary>
     internal CellRange NormalizeRange(CellRange range)
     {
@@ -1359,7 +1359,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         SheetModel model = this.DrawState();
         for (int i = 0; i < this.paneList.Count; i++)
         {
-            // A fresh range is built for each pane because method_40 rewrites it by reference.
+            // A fresh range is built for each pane because FilterRects rewrites it by reference.
             CellRange range = new CellRange(firstRow, firstColumn, lastRow, lastColumn);
             SheetRenderer renderer = this.paneList[i].GetPaneState();
             renderer.GetRenderState().FilterRects(ref range);
@@ -1627,7 +1627,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     {
         this.selectionSpeed = speed;
         this.selectionModifiers = modifiers;
-        // Corners are normalized before method_31, so every branch below sees top-left before
+        // Corners are normalized before Clip, so every branch below sees top-left before
         // bottom-right.
         anchor.NormalizeCorners();
         active.NormalizeCorners();
@@ -1637,7 +1637,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         bool changed;
         switch (speed)
         {
-        // Slow writes both rectangles and points the index at method_10() - 1.
+        // Slow writes both rectangles and points the index at GetAreaCount() - 1.
         case Speed.Slow:
             anchor = this.NormalizeRange(anchor);
             active = this.NormalizeRange(active);
@@ -1670,7 +1670,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             this.ActiveSelection().SetActiveAreaIndex(0);
             break;
         }
-        // The compound assignment always evaluates ViewSettingsState().method_15(true), even when
+        // The compound assignment always evaluates ViewSettingsState().SetActiveCell(true), even when
         // the selection itself did not change.
         bool extend = (changed |= this.ViewSettingsState().Clear(true)) && this.IsExtendSelection();
         bool add = this.IsAddSelection();
@@ -1680,8 +1680,8 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             int row = active.Top();
             int column = active.FirstColumn();
             // For Normal and Fast, a row or column can be pinned to the current anchor so that
-            // scrolling does not jump along that axis. This happens when method_36/method_37
-            // report it and method_6/method_5 do not.
+            // scrolling does not jump along that axis. This happens when IsEntireColumns/IsEntireRows
+            // report it and HasSingleRow/HasSingleColumn do not.
             if (speed == Speed.Normal || speed == Speed.Fast)
             {
                 bool keepRow = !this.GetSheetInfo().HasSingleRow() && this.GetSheetInfo().IsEntireColumns(anchor);
@@ -1768,7 +1768,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal bool SelectCell(CellRange range, Speed speed, Modifiers modifiers, Targets targets)
     {
-        // The active cell starts at the range's top-left. method_29 may then adjust both the range
+        // The active cell starts at the range's top-left. ClipSelection may then adjust both the range
         // and the active cell.
         CellRange activeCell = new CellRange(range.Top(), range.FirstColumn());
         this.GetSheetInfo().ClipSelection(ref range, ref activeCell);
@@ -1819,7 +1819,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             CellHitInfo pane = this.LayoutPanes().SelectPane(row, column, ScrollAlignment.const_1, true);
             GridLayout layout = pane.GetRangeView();
             int firstRow = layout.GetFirstRow();
-            // A first index of -1 means no row is laid out yet. method_32 scrolls once and the
+            // A first index of -1 means no row is laid out yet. GetViewHost scrolls once and the
             // layout is re-read before comparing.
             if (firstRow == -1)
             {
@@ -1841,7 +1841,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                     ViewMetrics metrics = this.BeginMetrics();
                     try
                     {
-                        // Forward scroll distance is method_61's result minus the current first
+                        // Forward scroll distance is GetScrollRowFor's result minus the current first
                         // row. A result of 0 or less means no scroll.
                         int rowsDown = layout.GetScrollRowFor(metrics, row) - firstRow;
                         if (rowsDown > 0)
@@ -1921,7 +1921,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
     }
 
     /// <summary>
-    /// method_43 is taken only when a pane needs flushing or the digit count changed, and method_46
+    /// Lock is taken only when a pane needs flushing or the digit count changed, and Unlock
     /// is called only if it was taken.
     /// </summary>
     private void RefreshHeaderDigits()

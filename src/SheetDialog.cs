@@ -125,7 +125,7 @@ internal class TrialDialog : RENNOTIA.Windows.Forms.DialogFormBase
         this.labelEvalMessage.TabIndex = 0;
         this.labelEvalMessage.Text = "Eval Message Here";
         // 
-        // SheetDialog
+        // TrialDialog
         // 
         this.AcceptButton = this.buttonBuyNow;
         this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);

@@ -428,7 +428,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
               int hidEXt4 = observedRow - saveStartRow;
 
               pRow = hidEXt1 + hidEXt4;
-              // An in-view result is adjusted by method_106. A result outside the view is clamped
+              // An in-view result is adjusted by PreviousRow. A result outside the view is clamped
               // into [first, last] instead.
               if (pRow >= hidEXt1 && pRow <= hidEXt2)
                 pRow = this.GetSheetContext().PreviousRow(pRow);
@@ -735,7 +735,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
           // the anchor cell's own bottom edge.
           newEndRow = this.IsEditing() ? (hidEXt6 ? startRow : endRow) : newEndRow;
           // With an object selected, the jump uses the worksheet's EndDown, which is a data-edge
-          // jump. Otherwise method_110 gives the next row.
+          // jump. Otherwise FindPreviousRow gives the next row.
           if (this.IsObjectSelected())
             newEndRow = this.GetWorksheet().Cells[newEndRow, totalRangesCols].EndDown.Row;
           else
@@ -1007,7 +1007,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
 
           // is it GOOD ?
           CellRange newGoodRange = new CellRange(searchRow, searchCol);
-          // method_115 returns the range enclosing the cell. When it equals the single cell, the
+          // NormalizeRange returns the range enclosing the cell. When it equals the single cell, the
           // position is accepted.
           CellRange goodRange = this.GetSheetContext().NormalizeRange(newGoodRange);
           if (newGoodRange.IsSameRange(goodRange))
@@ -1234,7 +1234,7 @@ internal abstract class SheetKeyHandler : WorkbookCommandHandler
         modifiers |= Modifiers.Command;
 
       bool retresu = this.GetSheetContext().SelectCell(area, speed, modifiers, (Targets.Cells | Targets.Shapes));
-      // method_113 runs after every selection attempt, even when method_121 reports failure.
+      // ApplySelection runs after every selection attempt, even when SelectCell reports failure.
       this.GetSheetContext().ApplySelection();
       return retresu;
     }

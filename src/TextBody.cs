@@ -736,7 +736,7 @@ internal class TextBody : IFileStream {
 
   /// <summary>
   /// Each run's format is copied, merged with the given formats (either may be null), passed
-  /// through the workbook's format table, and swapped in; the old format gets method_21, as
+  /// through the workbook's format table, and swapped in; the old format gets Drop, as
   /// DetachRuns does.
   /// </summary>
   internal void ApplyRunFormatting(CellFormat A_0, CellFormat A_1) {

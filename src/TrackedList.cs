@@ -15,7 +15,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 	[SpecialName]
 	internal T method_0(int index)
 	{
-		// An index at or past Count calls context.method_28 before indexing, and List<T> still
+		// An index at or past Count calls context.ThrowCorruptStream before indexing, and List<T> still
 		// throws if that call returns.
 		if (index >= base.Count)
 		{
@@ -25,7 +25,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 	}
 
 	/// <summary>
-	/// The incoming item gets imethod_0 before the outgoing one gets imethod_1, and only then is
+	/// The incoming item gets Acquire before the outgoing one gets Release, and only then is
 	/// the slot replaced.
 	/// </summary>
 	[SpecialName]
@@ -43,7 +43,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 	}
 
 	/// <summary>
-	/// Adds without calling imethod_0, unlike AddAndInit.
+	/// Adds without calling Acquire, unlike AddAndInit.
 	/// </summary>
 	internal void AddRaw(T item)
 	{

@@ -52,7 +52,7 @@ internal class TrackedListRegistry
 
 	/// <summary>
 	/// Refreshes every list in a fixed order. Items732 is passed to the object returned by
-	/// workbook.method_51 instead of being refreshed through UpdateAll, and Items735 is refreshed
+	/// workbook.GetDefinedNamesState instead of being refreshed through UpdateAll, and Items735 is refreshed
 	/// between Items739A and Items739B.
 	/// </summary>
 	internal void FlushAll()

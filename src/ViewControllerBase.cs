@@ -87,7 +87,7 @@ internal abstract class ViewControllerBase
 
     internal ViewMetrics GetRenderResult()
     {
-        // Whatever method_41 begins, method_42 in the finally block always closes, even when the
+        // Whatever BeginMetrics begins, EndMetrics in the finally block always closes, even when the
         // fallback below throws.
         ViewMetrics metrics = GetCurrentView().BeginMetrics();
         try
@@ -265,7 +265,7 @@ internal abstract class ViewControllerBase
     }
 
     /// <summary>
-    /// Compares method_22 and method_23 against width and height; the view is resized and
+    /// Compares GetWidth and GetHeight against width and height; the view is resized and
     /// OnViewChanged runs only when one differs.
     /// </summary>
     internal void SetBounds(IntRectangle bounds)
@@ -884,7 +884,7 @@ internal abstract class ViewControllerBase
             {
                 bool rowsChanged;
                 ChartElementBase view = GetCurrentView();
-                // vmethod_29 reports whether any row in the span mattered; content flag two is
+                // InvalidateRows reports whether any row in the span mattered; content flag two is
                 // added only when the rows themselves changed.
                 if (view.InvalidateRows(pendingRows.Top(), pendingRows.Bottom(), out rowsChanged))
                 {
@@ -904,7 +904,7 @@ internal abstract class ViewControllerBase
 
     /// <summary>
     /// Chooses the view only while option one is set: chart sheets use the chart view, worksheets
-    /// with method_19 use the shape view, and everything else uses the sheet view.
+    /// with GetWorksheet use the shape view, and everything else uses the sheet view.
     /// </summary>
     private void SelectActiveView()
     {

@@ -807,7 +807,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     public string GetAddress(int row, int col)
     {
         EnsureLock();
-        // addressBuffer is shared by every address helper. Each call resets it, so a string must
+        // struct98_2 is shared by every address helper. Each call resets it, so a string must
         // be taken before the next call.
         struct98_2.SetLength(0);
         SpreadsheetLimits.ValidateRowColumn(row, col);
@@ -826,7 +826,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     }
 
     /// <summary>
-    /// The returned buffer is the shared addressBuffer. Its contents are overwritten by the next
+    /// The returned buffer is the shared struct98_2. Its contents are overwritten by the next
     /// address call.
     /// </summary>
     internal CharBuffer GetAddressBuffer(int firstRow, int firstColumn, int lastRow, int lastColumn)

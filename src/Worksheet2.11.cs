@@ -63,7 +63,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
                 store = class1256_0[lastColumn + 1];
                 cursor.SetAndLocate(store, ref A_6[lastColumn + 1].Position, A_1);
-                // A neighbouring column can join only if it holds a formula run (const_1) at the
+                // A neighbouring column can join only if it holds a formula run (Formula) at the
                 // anchor row, and that run reaches at least to lastRow.
                 if (cursor.Kind != RunStore.RunKind.Formula)
                 {
@@ -121,7 +121,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     internal void WriteSheetData(ElementWriter2 A_0)
     {
         RowState[] states = new RowState[class1256_0.Length];
-        // When workbookSet.isEnabled is set, the step is so large that lastWritten + step never
+        // When workbookSet.isEnabled is set, the step is so large that lastRowWritten + addressStep never
         // equals the current index, so every row and cell gets an explicit "r". Otherwise "r" is
         // written only when an index is skipped.
         int addressStep = workbookSet.isEnabled ? 1073741823 : 1;
@@ -801,7 +801,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if (text.Length() != 0)
                     {
-                        // A leading apostrophe goes through method_99 instead of normal entry
+                        // A leading apostrophe goes through SetTextInternal instead of normal entry
                         // parsing.
                         if (text.CharAt(0) == '\'')
                         {
@@ -936,7 +936,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 A_2.WriteByte((byte)187);
                 A_2.WriteByte((byte)191);
             }
-            // method_150 is paired with method_143 in the finally block, so it is undone even if
+            // PushLevel is paired with PopLevel in the finally block, so it is undone even if
             // writing fails.
             engine.Context.State.PushLevel();
             try

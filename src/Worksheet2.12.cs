@@ -474,8 +474,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         }
 
         /// <summary>
-        /// Only range nodes give const_2, with A_1 set to the negation of method_64. Every other
-        /// node gives const_0 with A_1 false.
+        /// Only range nodes give Array, with A_1 set to the negation of method_64. Every other
+        /// node gives Cell with A_1 false.
         /// </summary>
         internal static CalcMode2 ClassifyKind(FormulaNodes.FormulaNode A_0, out bool A_1) {
             if (A_0.IsRange()) {

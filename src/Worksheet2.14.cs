@@ -23,8 +23,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         }
 
         /// <summary>
-        /// Error, HasValue and IntegerValue all reuse Number. Only one meaning holds at a time,
-        /// chosen by the caller.
+        /// get_Error, get_HasValue and get_IntegerValue (with their setters) all reuse Number. Only one
+        /// meaning holds at a time, chosen by the caller.
         /// </summary>
         private SpreadsheetGear.ValueError get_Error()
         {
@@ -1014,7 +1014,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
 
             /// <summary>
-            /// Returns the shared formulaText buffer of the workbook context, which the next call
+            /// Returns the shared struct98_1 buffer of the workbook context, which the next call
             /// overwrites. Callers that keep the text must copy it, as the ToString in
             /// GetFormula1Text does. Empty output returns CharBuffer.Empty.
             /// </summary>
@@ -1241,7 +1241,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
 
             /// <summary>
-            /// Attributes are read before children, and ChildIndex is reset just before the
+            /// Attributes are read before children, and formulaIndex is reset just before the
             /// children are read. Result starts true for the callbacks to clear.
             /// </summary>
             internal bool ResolveWithNotifier(ElementReader reader, int row, int column)

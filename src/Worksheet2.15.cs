@@ -745,7 +745,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								FormulaNodes.FormulaNode newFirst;
 								FormulaNodes.FormulaNode newSecond;
-								// The second ResolveFormulaRange call takes visitor.int_0 from
+								// The second ResolveFormulaRange call takes visitor.RowCount from
 								// this first call as its row count, so the two calls must stay in
 								// this order.
 								newFirst = this.ResolveFormulaRange(first, row, column, area.Bottom() - row + 1, visitor);
@@ -769,7 +769,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									this.Move(row, column, row + visitor.RowCount - 1, column);
 									validations.SetItemSpan(copy, row, column, visitor.RowCount);
 								}
-								// visitor.int_0 is the length of the run just resolved; it must be
+								// visitor.RowCount is the length of the run just resolved; it must be
 								// at least 1 or this loop never ends.
 								row += visitor.RowCount;
 							}

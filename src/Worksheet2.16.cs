@@ -479,7 +479,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							for (int j = 0; j < columnCount; j++)
 							{
-								// A cell rejected by method_42 adds no item but still counts in
+								// A cell rejected by HasCellValue adds no item but still counts in
 								// visited. When a later cell is written, the gap is filled with ""
 								// and marked as a blank item. For example, a, skipped, c gives
 								// "a", "", "c". A trailing gap is never filled and is cut off by
@@ -548,7 +548,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					finally
 					{
-						// Pairs with method_150 above, so the context is restored even when
+						// Pairs with PushLevel above, so the context is restored even when
 						// evaluation throws.
 						engine.Context.struct84_0.PopLevel();
 					}
@@ -658,7 +658,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal void WriteOptionalString(BiffRecordWriter writer, string text)
 			{
-				// An empty text is written with method_60(1) instead of as a string.
+				// An empty text is written with WriteInt32(1) instead of as a string.
 				if (text.Length != 0)
 				{
 					writer.textBuffer.SetText(text);

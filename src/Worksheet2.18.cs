@@ -466,7 +466,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         internal void ResetIfDefault(bool A_0)
         {
             // This does something only while Flag4 is set. It restores the defaults and, if asked,
-            // passes the page setup on through method_118; any exception from that notification is
+            // passes the page setup on through GetViewport; any exception from that notification is
             // swallowed so the reset still completes.
             if (this.GetFlag4())
             {
@@ -571,7 +571,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     case "verticalDpi":
                     {
                         ushort verticalDpi;
-                        // When method_49 cannot read the value, the DPI already in place is kept.
+                        // When TryReadUShort cannot read the value, the DPI already in place is kept.
                         if (!this.Reader.TryReadUShort(out verticalDpi))
                         {
                             return;

@@ -353,7 +353,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// An empty format string is replaced by the General format text before lookup, so
 				// "" behaves like General. Null is rejected above instead.
 				context.struct98_1.SetText(value); if(context.struct98_1.Length() == 0) context.method_79().AppendGeneralFormat(ref context.struct98_1);
-				// GetOrAdd returning null means the text could not be parsed as a number format.
+				// AddEntry returning null means the text could not be parsed as a number format.
 				// The exception comes before any cell is changed.
 				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetFontCollectionState().AddEntry(context.struct98_1, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
@@ -635,7 +635,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				bool bSourceOnly = area.Top() == sourceRow && area.Bottom() == sourceRow && area.FirstColumn() == sourceColumn && area.LastColumn() == sourceColumn;
 				if(!bSourceOnly)
 				{
-					// Each area's pastes sit inside one workbook batch. EndBatch always runs in
+					// Each area's pastes sit inside one workbook batch. EndEdit always runs in
 					// the finally block, so a failing paste still closes the batch.
 					worksheet.parentWorkbook.BeginEdit();
 					try

@@ -270,7 +270,7 @@ internal partial class Worksheet2 {
 
         public void AutoFilter() {
             this.EnsureValid();
-            // Calling this while a filter already exists toggles it through method_87. Otherwise a
+            // Calling this while a filter already exists toggles it through RemoveAutoFilter. Otherwise a
             // new one is created, and it is an error if none results.
             if (this.worksheet.ProtectedRanges != null) {
                 this.worksheet.RemoveAutoFilter(true);
@@ -571,7 +571,7 @@ internal partial class Worksheet2 {
                 int count = target.GetAreaCount();
                 for (int index = 0; index < count; ++index) {
                     CellRange targetRange = target.GetArea(index);
-                    // When preparation reports Standard and method_35 holds, the source is pasted
+                    // When preparation reports Standard and IsSingleCell holds, the source is pasted
                     // in two steps. The first step anchors at the top-left cell, and the second
                     // copies formats over the whole area.
                     if ((prepared & Worksheet2.ChangeFlags.Standard) != 0 && this.IsSingleCell()) {
@@ -643,7 +643,7 @@ internal partial class Worksheet2 {
                     break;
             }
             CalcRequest request = CalcRequest.Values;
-            // Every method_128 call is paired with a method_129 call in finally, even when pasting
+            // Every BeginEdit call is paired with an EndEdit call in finally, even when pasting
             // throws.
             this.worksheet.parentWorkbook.BeginEdit();
             try {
@@ -656,7 +656,7 @@ internal partial class Worksheet2 {
                     for (int index = 0; index < count; ++index) {
                         CellRange targetRange = target.GetArea(index);
                         bool skipped;
-                        // Areas that method_66 marks as skipped are left out of both passes. The
+                        // Areas that AlignToMergeGrid marks as skipped are left out of both passes. The
                         // changed flag is reported after the area is written.
                         bool changed = this.AlignToMergeGrid(ref targetRange, transpose, out skipped);
                         if (skipped)

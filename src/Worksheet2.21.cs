@@ -131,7 +131,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 						int lastDataColumn = firstColumn + columnCount - 1;
 						if (lastDataColumn < lastColumn)
 						{
-							// The copy runs inside a batch, and EndBatch is in finally so the
+							// The copy runs inside a batch, and EndEdit is in finally so the
 							// batch always closes even if the copy throws.
 							sheet.parentWorkbook.BeginEdit();
 							try

@@ -134,18 +134,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     if (this.themeColorSet)
                     {
-                        // A new theme colour is combined with method_1 of the edge's present
+                        // A new theme colour is combined with GetTint of the edge's present
                         // colour source, so that part of the old colour carries over.
                         this.color = ColorValue2.FromTheme(this.themeColor, this.edge.GetColorSource().GetTint());
                     }
                     else if (this.tintAndShadeSet)
                     {
-                        // A tint on its own keeps the edge's present theme colour (method_10) and
+                        // A tint on its own keeps the edge's present theme colour (GetThemeColor) and
                         // only replaces the tint.
                         this.color = ColorValue2.FromTheme(this.edge.GetColorSource().GetThemeColor(true), this.tintAndShade);
                     }
                     this.edge.SetColorSource(this.color);
-                    // When method_7 holds for the new colour, the edge is switched off. Otherwise
+                    // When IsNone holds for the new colour, the edge is switched off. Otherwise
                     // a colour given to an edge with no line also gets a thin line, so the colour
                     // can show.
                     if (this.color.IsNone())
@@ -169,7 +169,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         this.edge.SetStyle(BorderEdge.FromWeightAndLineStyle(this.weight, this.edge.GetLineStyle()));
                     }
-                    // After a style change, a visible edge whose colour source satisfies method_7
+                    // After a style change, a visible edge whose colour source satisfies IsNone
                     // gets the default colour, and an edge with no line has its colour cleared.
                     // This keeps colour and style consistent.
                     if (this.edge.GetStyle() != BorderStyle3.None)
@@ -469,7 +469,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.MarkChanged();
                     BorderUpdate update = default(BorderUpdate);
                     update.MarkAllEdges();
-                    // TintAndShade is stored as a short, so smethod_3 converts the double before
+                    // TintAndShade is stored as a short, so ToTintValue converts the double before
                     // it reaches the update.
                     update.SetTintAndShade(ColorValue2.ToTintValue(value));
                     update.Apply(this.range);
@@ -1116,7 +1116,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             /// <summary>
             /// Prepares a run editor over the cell at row and column, from character 0 to the entry
-            /// length. Returns false, so the scan moves on, when method_28 finds no format there or
+            /// length. Returns false, so the scan moves on, when TryGetCellFormat finds no format there or
             /// the entry lookup yields null.
             /// </summary>
             internal bool TryLoadCell()
@@ -1285,7 +1285,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             /// <summary>
             /// Looks up current in struct10_2 for this column. If nothing is found, a walk that is
             /// not shrinking falls back to struct10_1 at column 16383. A shrinking walk instead
-            /// lets method_21 move the column and reloads there. If method_21 fails, current stays
+            /// lets AdvanceTo move the column and reloads there. If AdvanceTo fails, current stays
             /// null.
             /// </summary>
             internal void LoadCurrent()

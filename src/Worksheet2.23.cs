@@ -10,8 +10,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				internal int FontIndex()
 				{
-					// Returns -1 when the cell's row falls outside a const_2 entry. For example,
-					// with int_0 = 10 and int_1 = 5, row 12 maps to slot int_2 + 2, while row 15
+					// Returns -1 when the cell's row falls outside a Text entry. For example,
+					// with startIndex = 10 and length = 5, row 12 maps to slot dataOffset + 2, while row 15
 					// gives an offset of 5, which is not below 5, and so returns -1.
 					RunStore store = this.range.worksheet.GetColumnRuns(this.range.Column);
 					int specIndex = store.FindSegmentIndex(this.range.Row);
@@ -158,7 +158,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							int j = 0;
 							// Compacts the array in place, merging neighbours that hold the same
 							// format reference. Only the first start offset of each merged group
-							// is kept. Each dropped duplicate gets method_21 to match the
+							// is kept. Each dropped duplicate gets Drop to match the
 							// method_17 it received when it was copied.
 							for (int i = 1; i < this.ownedRuns.Length; i++)
 							{
@@ -174,7 +174,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 							int num = j + 1;
 							this.span.StoreRuns(ref this.text, this.ownedRuns, num);
-							// After storing, method_21 is called once for every kept entry, which
+							// After storing, Drop is called once for every kept entry, which
 							// balances the method_17 calls made when the entries entered
 							// ownedRuns.
 							for (int i = 0; i < num; i++)
@@ -331,7 +331,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 									this.runs[this.cursor + 1].Font().method_17();
 									this.runCount++;
 								}
-								// method_17 on the new format comes before method_21 on the old
+								// method_17 on the new format comes before Drop on the old
 								// one, which keeps the format alive when both are the same
 								// instance.
 								this.pendingRun.method_17();
@@ -530,7 +530,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						if (flag)
 						{
 							// Bold, size, italic, name, strikethrough, sub/superscript and
-							// underline go through MarkDirtyFull, which also calls method_40 on
+							// underline go through MarkDirtyFull, which also calls InvalidateRowHeights on
 							// the range. Color, outline and shadow use only MarkDirty.
 							this.MarkDirtyFull();
 						}
@@ -987,7 +987,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						bool flag = false;
 						while (walker.method_0() != null)
 						{
-							// Only colors of kind const_3 are changed. Other colors are left as
+							// Only colors of kind Theme are changed. Other colors are left as
 							// they are, and if none qualifies the sheet is not marked dirty.
 							if (walker.method_0().GetColor().GetKind() == ColorValue2.ColorKind.Theme)
 							{
@@ -1052,7 +1052,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 				/// <summary>
 				/// This can only clear Defined flags and never sets them, so it must run after
-				/// LoadFrom. In this check smethod_1 returning true counts as a color mismatch.
+				/// LoadFrom. In this check AreDifferent returning true counts as a color mismatch.
 				/// </summary>
 				internal void ReconcileWith(CellFormat format)
 				{
@@ -1222,7 +1222,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								CellFormat2 format = cells.GetEditable();
 								// The fill is copied, edited, and then passed back through
-								// method_15 before it is assigned. The cell's existing fill object
+								// Swap before it is assigned. The cell's existing fill object
 								// is never changed in place.
 								Fill2 fill = this.workbook.method_72().TakeFor(format.Fill());
 								fill.SetForegroundColor(newColor);
@@ -1250,7 +1250,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				public void ColorSpec(ColorValue2 value)
 				{
 					this.BeginEdit();
-					// A value for which method_7 is true is not stored as a color. It clears the
+					// A value for which IsNone is true is not stored as a color. It clears the
 					// pattern to None instead.
 					if (!value.IsNone())
 					{

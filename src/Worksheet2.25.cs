@@ -245,7 +245,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					SetTopLeftRange(range = new CellArea(Owner.Owner, 0, 0));
 					SelectedRange = range;
 				}
-				// Re-expands the selection to whole merge areas once each time the sheet's int_10
+				// Re-expands the selection to whole merge areas once each time the sheet's mergeVersion
 				// value moves, then caches that value.
 				if (CachedVersion != Owner.Owner.mergeVersion)
 				{

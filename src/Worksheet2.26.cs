@@ -10,8 +10,8 @@ internal partial class Worksheet2
     {
         /// <summary>
         /// For each column (the first two cases) or row (the last two), this splits the cells of
-        /// struct96_0 into segments and finishes them. It then writes the line by taking the
-        /// segments in turn until it reaches the far end of struct96_1.
+        /// sourceRange into segments and finishes them. It then writes the line by taking the
+        /// segments in turn until it reaches the far end of targetRange.
         /// </summary>
         internal void Run()
         {
@@ -44,7 +44,7 @@ internal partial class Worksheet2
                         // Extend.
                         ads.Finish(SeriesSteps.Count == 1);
 
-                        // With a trend, writing starts at the first cell of struct96_0, so the
+                        // With a trend, writing starts at the first cell of sourceRange, so the
                         // source cells are rewritten as well.
                         for (int d = 0, r = TrendEnabled ? sourceRange.Top() : targetRange.Top(); r <= targetRange.Bottom(); )
                         {

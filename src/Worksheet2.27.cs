@@ -47,7 +47,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             // every result.
                             value = (((weeks * 7.0) + value) + (seedValue - Math.Floor(seedValue))) - serialEpochOffset;
                             // Weekday results leave the loop here, so they never reach the
-                            // smethod_43 check, the monthly branch or the time adjustment below.
+                            // IsFinite check, the monthly branch or the time adjustment below.
                             break;
                         }
                         value = -value;
@@ -96,7 +96,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     {
                         if (DateHelper.IsValidSerial(value, date1904))
                         {
-                            // The day is at least 1 whatever method_1 returns.
+                            // The day is at least 1 whatever Day returns.
                             int day = Math.Max(_dateTime.Day(), 1);
                             // In this branch value counts months, not days. A count of 24301
                             // splits into month index 1 and year 2025, and month + 1 below makes
@@ -124,7 +124,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         }
                         return double.NaN;
                     }
-                    // Results for other sources go through smethod_62 and skip the time adjustment
+                    // Results for other sources go through RoundSignificant and skip the time adjustment
                     // below.
                     if (!sourceCell.StartsWithNumberOrLiteral())
                     {
@@ -224,7 +224,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         internal void Process()
         {
             string name = Reader.GetLocalName();
-            // Children handed to method_12 are passed over whole. Any name not listed here goes to
+            // Children handed to SkipElement are passed over whole. Any name not listed here goes to
             // ReportError, so a child that should be tolerated needs its own case.
             switch (name)
             {
@@ -597,7 +597,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 case "deleteColumns":
                 case "hashValue":
                 case "insertRows":
-                    // These attributes are consumed with method_11 and nothing from them is
+                    // These attributes are consumed with SkipAttribute and nothing from them is
                     // stored.
                     Reader.SkipAttribute();
                     break;
@@ -857,14 +857,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
                 CellFormat2 format = Reader.Context.exportContext.Items739A.method_0(parser.Style);
                 // Columns skipped between the previous col element and this one get the default
-                // format from method_6. Only gaps ahead of nextColumn are filled, so an element
+                // format from DefaultValue. Only gaps ahead of nextColumn are filled, so an element
                 // starting at or before nextColumn fills nothing.
                 if (parser.MinColumn > nextColumn)
                 {
                     Worksheet.struct10_1.SetRange(nextColumn, parser.MinColumn - 1, Worksheet.struct10_1.DefaultValue());
                 }
-                // A range ending at column 16383 sets the format through method_7 instead of a
-                // ranged method_36 call.
+                // A range ending at column 16383 sets the format through SetDefaultValue instead of a
+                // ranged SetRange call.
                 if (parser.MaxColumn == 16383)
                 {
                     Worksheet.struct10_1.SetDefaultValue(format);
@@ -873,7 +873,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     Worksheet.struct10_1.SetRange(parser.MinColumn, parser.MaxColumn, format);
                 }
-                // A width equal to the default from method_6 is not stored per column.
+                // A width equal to the default from GetDefaultValue is not stored per column.
                 if (parser.Width > 0 && parser.Width != Worksheet.struct8_1.GetDefaultValue())
                 {
                     Worksheet.struct8_1.SetRangeValue(parser.MinColumn, parser.MaxColumn, parser.Width);

@@ -172,7 +172,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void ApplyCellStyles(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 	{
 		// The last source format is cached so formats are resolved once per change. Every resolved
-		// format gets method_17, and it gets method_21 when it is replaced or when the method
+		// format gets method_17, and it gets Drop when it is replaced or when the method
 		// ends.
 		CellFormat2 lastSourceFormat = null;
 		CellFormat2 currentFormat = null;
@@ -502,7 +502,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								currentFormat = resolved;
 								// Keep-borders builds a copy of the format that carries the target
 								// cell's borders. The newly resolved format takes over
-								// currentFormat's method_17/method_21 pairing.
+								// currentFormat's method_17/Drop pairing.
 								if ((flags & PasteFlags.Feature2) != 0)
 								{
 									lastSourceFormat = null;

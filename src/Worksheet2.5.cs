@@ -173,7 +173,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		CellRange range = new CellRange(row, column);
 		TryFindMergedArea(ref range);
-		// The bounds are taken from the range after method_146, so the left edge sits past its
+		// The bounds are taken from the range after TryFindMergedArea, so the left edge sits past its
 		// last column. The size returned is a fixed box in points.
 		left = OutlineSettings.ColumnToPoints(range.LastColumn() + 1) + 9.0;
 		top = Math.Max(OutlineSettings.RowToPoints(row) + -5.0, 2.0);
@@ -229,7 +229,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			CellFormat lastFont = format.Font();
 			int height = metrics.MeasureWidth(ElementKind.const_21, format.Font());
-			// Drops stores whose method_129 bound is at or before this row, so class1256_0 is only
+			// Drops stores whose Length bound is at or before this row, so class1256_0 is only
 			// indexed for columns that may hold content at this row.
 			while (lastColumn >= 0 && row >= class1256_0[lastColumn].Length())
 			{
@@ -269,7 +269,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				if (column <= lastColumn)
 				{
 					bool runsChanged = measureRuns && class1256_0[column].TryExtendRun(ref cursor, row, ref end);
-					// A cell is measured when its content runs changed or method_84 or method_83
+					// A cell is measured when its content runs changed or WrapText or HasTextRotation
 					// is set on its format. Measuring also shrinks the run to one row, because
 					// that height belongs to this row alone.
 					if (runsChanged | format.WrapText() | format.HasTextRotation())
@@ -283,7 +283,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								int width;
 								if (format.HasTextRotation())
 								{
-									// A width of 0 is passed to RenderCell when method_83 is set.
+									// A width of 0 is passed to RenderCell when HasTextRotation is set.
 									width = 0;
 								}
 								else

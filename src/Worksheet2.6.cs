@@ -569,7 +569,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  private bool HasDataAt(int row, int column)
  {
-  // row < method_129() treats method_129 as an exclusive end row. The format map's LastEnd is
+  // row < Length() treats Length as an exclusive end row. The format map's LastEnd is
   // inclusive, hence <=.
   if (column < class1256_0.Length && row < class1256_0[column].Length())
   {

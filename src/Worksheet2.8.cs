@@ -264,7 +264,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
     private void ReadDimension(ElementReader reader)
     {
-        // When the ref attribute is missing, the reader's vmethod_0 is called before the range is
+        // When the ref attribute is missing, the reader's ReportError is called before the range is
         // read.
         if (!reader.GetReader().MoveToAttribute("ref"))
             reader.ReportError();
@@ -423,7 +423,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 lastColumn = widthEnd;
             // A run is emitted only where it differs from the sheet defaults (flags, width or
             // style). In the binary form, a run reaching column 255 is also emitted when its
-            // format differs from class720_0.method_167(), even if nothing else differs.
+            // format differs from parentWorkbook.GetChartsSubstream(), even if nothing else differs.
             if (flags != (int)flag2 || columnWidth != width || format.Index() != style || record != null && lastColumn >= 255 && (object)format != (object)parentWorkbook.GetChartsSubstream())
             {
                 if (writer != null)
@@ -537,8 +537,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         reader.ApplyBoolFlag(false);
         // The first character of the t attribute selects the kind: a one-letter "b", "e", "n" or
-        // "s", or the full "inlineStr" or "str". Anything else is reported through vmethod_0 and
-        // treated as const_0.
+        // "s", or the full "inlineStr" or "str". Anything else is reported through ReportError and
+        // treated as Number.
         switch ((int)reader.valueCursor.Current())
         {
             case 98:

@@ -69,7 +69,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							hasHeight = true;
 							// Row heights are read in points and stored in twentieths of a point,
 							// rounded. For example, ht="15" gives 300 and ht="0.3" gives 6. Any
-							// height that rounds to 0 also marks the row with flag_1, the same
+							// height that rounds to 0 also marks the row with Hidden, the same
 							// flag the "hidden" attribute sets.
 							height = (int)Math.Round(reader.ReadDouble() * 20.0);
 							if (height == 0)
@@ -99,7 +99,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 					}
 					while (xmlReader.MoveToNextAttribute());
-					// A zero height is not stored as a value. It is recorded only through flag_1
+					// A zero height is not stored as a value. It is recorded only through Hidden
 					// above.
 					if (height != 0)
 					{
@@ -287,7 +287,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										{
 											// Zero and subnormal values fall below the smallest
 											// normal double, 2.2250738585072014E-308. They are
-											// switched to const_1, which is later stored as
+											// switched to Zero, which is later stored as
 											// exactly 0.0.
 											if (magnitude >= 2.2250738585072014E-308)
 											{
@@ -339,7 +339,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							}
 							if (reader.GetStartElementName() == "is" && !xmlReader.IsEmptyElement)
 							{
-								// Inline strings are accepted only when the cell type is const_4
+								// Inline strings are accepted only when the cell type is InlineString
 								// and there is no formula element.
 								if (cellFlags != 0 || valueKind != Worksheet2.CellValueKind.InlineString)
 								{
@@ -586,7 +586,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		int start = this.ExpandRange(ref this.struct8_0, firstColumn, lastColumn, hidden, this.OutlineSettings.GetVisibleScrollColumn());
 		int end = this.ExpandRange(ref this.struct8_0, firstColumn, lastColumn, hidden, this.OutlineSettings.GetSecondPaneColumn());
-		// The end position is never allowed below method_17, unless ExpandRange returned a
+		// The end position is never allowed below GetFrozenColumnEnd, unless ExpandRange returned a
 		// negative value.
 		if (end >= 0 && end < this.OutlineSettings.GetFrozenColumnEnd())
 		{
@@ -813,7 +813,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 			}
 			CellFormat2 edited = null;
-			// The flag read by method_49 is set to whether the entry was quoted. A copy of the
+			// The flag read by QuotePrefixFlag is set to whether the entry was quoted. A copy of the
 			// format is made only when that flag or the text mark must change.
 			if (quoted != format.QuotePrefixFlag() || (markText && !format.WrapText()))
 			{
@@ -866,7 +866,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		finally
 		{
-			// The parser state is reset by method_87 on every exit, including the early false
+			// The parser state is reset by ReleaseCallStack on every exit, including the early false
 			// return and any exception.
 			this.GetCalcEngine().ReleaseCallStack();
 		}
@@ -910,7 +910,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				return false;
 			}
 			// For a range of more than one cell, the first cell's entry is copied across the rest
-			// of the range. Only a multi-cell range pays for the method_128/method_129 bracket.
+			// of the range. Only a multi-cell range pays for the BeginEdit/EndEdit bracket.
 			if (firstRow != lastRow || firstColumn != lastColumn)
 			{
 				this.parentWorkbook.BeginEdit();

@@ -25,7 +25,7 @@ internal partial class Worksheet2
                 }
                 if (cell != null)
                 {
-                    // What gets stored is whatever cells.method_15 returns, which may be a
+                    // What gets stored is whatever cells.Swap returns, which may be a
                     // different instance from the one edited above.
                     cell = cells.Swap(cell);
                 }
@@ -44,8 +44,8 @@ internal partial class Worksheet2
                 }
                 case CellWalkState.Rows2:
                 {
-                    // A struct10_1 run ends at method_22(row) - 1, clipped to the area. Example:
-                    // row 8, method_22 returning 30 and LastColumn 20 give num = min(29, 20) = 20.
+                    // A struct10_1 run ends at NextBoundary(row) - 1, clipped to the area. Example:
+                    // row 8, NextBoundary returning 30 and LastColumn 20 give num = min(29, 20) = 20.
                     int num = System.Math.Min(worksheet.struct10_1.NextBoundary(row) - 1, struct96_0.LastColumn());
                     // In range mode the first row of the area is written alone and the run stops
                     // one short of LastColumn, so both edges get their own step. Continuing with
@@ -183,7 +183,7 @@ internal partial class Worksheet2
                         }
                     }
                     // A pending cell equal to the inherited one is not written. If the row store
-                    // already holds an entry there, method_11 is applied to the span instead.
+                    // already holds an entry there, ApplyRange is applied to the span instead.
                     if (cell != null)
                     {
                         if (cell != inheritedCell)
@@ -202,7 +202,7 @@ internal partial class Worksheet2
                     else if (storedCell == inheritedCell)
                     {
                         // With no pending cell, a stored entry that is the same object as the
-                        // inherited one also goes through method_11. changed records that this row
+                        // inherited one also goes through ApplyRange. changed records that this row
                         // was touched, which blocks the skip below.
                         worksheet.struct10_0[row].ApplyRange(column, num);
                         changed = true;
@@ -218,8 +218,8 @@ internal partial class Worksheet2
                     if (num2 <= struct96_0.LastColumn())
                     {
                         // If the finished row changed nothing, has no row store and shares its
-                        // struct10_1 entry with the next row, the walk jumps to method_22(row),
-                        // which Rows2 treats as one past the run. Example: row 10 and method_22
+                        // struct10_1 entry with the next row, the walk jumps to NextBoundary(row),
+                        // which Rows2 treats as one past the run. Example: row 10 and NextBoundary
                         // returning 50 skip rows 10 to 49, so the next row is 50.
                         if (!changed && row - 1 >= worksheet.struct10_0.Length && worksheet.struct10_1.method_1(row - 1) == worksheet.struct10_1.method_1(row))
                         {
@@ -227,7 +227,7 @@ internal partial class Worksheet2
                             // In range mode no jump happens while row is within the first two rows
                             // of the area, and a jump is capped at LastColumn - 1, so the last two
                             // rows are still visited. Example: FirstColumn 0, LastColumn 100 and
-                            // method_22 returning 120 give row 99.
+                            // NextBoundary returning 120 give row 99.
                             if (IsRangeMode())
                             {
                                 if (row <= struct96_0.FirstColumn() + 1)
@@ -253,8 +253,8 @@ internal partial class Worksheet2
                         }
                     }
                     // This runs only after every row of an IsFullRow area is done, so the Cells2
-                    // reads of the workbook-level store above happen before method_15 and
-                    // method_10 run on it.
+                    // reads of the workbook-level store above happen before CopyRangeFrom and
+                    // Clear run on it.
                     if (atEnd)
                     {
                         worksheet.struct10_2.CopyRangeFrom(ref worksheet.parentWorkbook.formatRanges, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
@@ -267,7 +267,7 @@ internal partial class Worksheet2
             }
 
             /// <summary>
-            /// Starts the next area from struct38_0. IsFullRow and IsFullColumn together start at
+            /// Starts the next area from areaWalker. IsFullRow and IsFullColumn together start at
             /// Start, IsFullColumn alone at Rows2, IsFullRow alone at Columns2, neither at Cells2.
             /// row and column are set before any state reads them.
             /// </summary>
@@ -468,7 +468,7 @@ internal partial class Worksheet2
             }
 
             /// <summary>
-            /// Sets rowIndex to AreaCount so the first TryMovePrevious yields the last area;
+            /// Sets rowIndex to GetAreaCount so the first TryMovePrevious yields the last area;
             /// started makes ResetPosition return here too.
             /// </summary>
             internal void StartFromEnd()
@@ -583,7 +583,7 @@ internal partial class Worksheet2
                         }
                         continue;
                     }
-                    // The backward walk counts rowIndex down from the AreaCount set by
+                    // The backward walk counts rowIndex down from the GetAreaCount set by
                     // StartFromEnd and stops at 0; there is no whole-range fallback here.
                     if (rowIndex == 0)
                     {
@@ -813,7 +813,7 @@ internal partial class Worksheet2
                 EnsureLoaded();
                 // displayText is cleared whenever a Load seeds from its first cell, so it is
                 // rebuilt from that load's numberFormat. It is built in the worksheet's shared
-                // class1348_0 buffer and kept as a string.
+                // workbookSet buffer and kept as a string.
                 if (displayText == null)
                 {
                     WorkbookContext context = range.worksheet.workbookSet;

@@ -35,7 +35,7 @@ internal partial class Worksheet2
       internal partial class FillWriter
       {
         /// <summary>
-        /// Writes the pending value into its cell according to its kind, then calls method_0 and
+        /// Writes the pending value into its cell according to its kind, then calls Release and
         /// raises the cell-change notification. The notification runs for every kind, including the
         /// default.
         /// </summary>
@@ -56,8 +56,8 @@ internal partial class Worksheet2
               break;
             case RunStore.RunKind.Text:
               // Text kinds keep an integer in the double field, read back through GetFillCount. It
-              // is passed both to the cell and to class1306_0 together with this column's
-              // method_26 value.
+              // is passed both to the cell and to SharedStrings together with this column's
+              // GetColumnRuns value.
               worksheet.method_46(row, column, this.GetFillCount());
               worksheet.SharedStrings.ApplyFormat(this.GetFillCount(), worksheet.GetColumnRuns(column), row);
               break;
@@ -125,7 +125,7 @@ internal partial class Worksheet2
           // instance are skipped without registering a dependent.
           if ((object) cursor.method_15()[nodeIndex].rowBlocks != (object) this.Scope.Target)
             return;
-          // The dependent is registered on the slot before method_24 is given the cursor position,
+          // The dependent is registered on the slot before MarkCellDirty is given the cursor position,
           // and only for rows that passed the check above.
           slots[slotIndex].AddDependent(this.Owner, this.Scope.Context.Owner.firstRow);
           this.Scope.Context.Worksheet.GetCalcEngine().MarkCellDirty(cursor.method_13());
@@ -1348,7 +1348,7 @@ internal partial class Worksheet2
         {
           this.BeginUpdate();
           // The colour value is resolved to a palette index first, so borders store only indexes
-          // and GetColorValue rebuilds a value from that index.
+          // and GetColor rebuilds a value from that index.
           this.ApplySideColorIndex(value.ToIndex(this.condition.GetPalette(), true));
         }
 

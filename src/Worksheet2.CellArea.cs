@@ -294,7 +294,7 @@ internal partial class Worksheet2
 		/// <summary>
 		/// Searches from A_2 and wraps round, so with 3 areas and A_2 = 2 the order is 2, 0, 1. It
 		/// returns false after a full cycle. On success A_2 is set to the matching index. A_2 must
-		/// lie in 0 to AreaCount - 1.
+		/// lie in 0 to GetAreaCount - 1.
 		/// </summary>
 		internal bool TryFindArea(int A_0, int A_1, ref int A_2)
 		{
@@ -1269,7 +1269,7 @@ internal partial class Worksheet2
 
 			while (true)
 			{
-				// Both pane positions are worked out from rowInfo before it is changed below. They
+				// Both pane positions are worked out from struct8_2 before it is changed below. They
 				// are stored only after ApplyMask.
 				int scrollRow = worksheet.ExpandRange(ref worksheet.struct8_2, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetVisibleScrollRow());
 				int lastPaneRow = worksheet.ExpandRange(ref worksheet.struct8_2, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetLastPaneRow());

@@ -106,7 +106,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         string name = this.Reader.GetLocalName();
                         // Handles one attribute per call, matching names case-sensitively. "type"
                         // goes through ParseCriteria, "val" and "maxVal" set minValue and
-                        // maxValue, and any other name goes to method_31.
+                        // maxValue, and any other name goes to SkipAttribute.
                         if (name == "type")
                         {
                             this.Filter.criteria = DynamicFilter.ParseCriteria(this.Reader, this.Reader.ReadString());
@@ -185,8 +185,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     string name = this.Reader.GetLocalName();
                     switch (name)
                     {
-                        // Extension lists and icon filters both go to method_12 without being
-                        // read. Unknown elements go to method_38 instead.
+                        // Extension lists and icon filters both go to SkipElement without being
+                        // read. Unknown elements go to SkipElement instead.
                         case "extLst":
                         case "iconFilter":
                             this.Reader.SkipElement();
@@ -263,7 +263,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             internal void ReadAttributes()
             {
                 // Same one-attribute-per-call pattern as the dynamic filter loader; unrecognized
-                // names go to method_31.
+                // names go to SkipAttribute.
                 string name = this.Reader.GetLocalName();
                 if (name == "colId")
                 {
@@ -870,7 +870,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void AddRange(WorkbookContext context, ReferenceState state, bool primary)
         {
-            // State changes only when context.bool_25 is set; otherwise the call is ignored. The
+            // State changes only when context.enabledFlag is set; otherwise the call is ignored. The
             // primary flag picks which of the two states is adjusted.
             if (context.enabledFlag)
             {
@@ -1260,7 +1260,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 if (this.HasDependents)
                 {
                     // The run list must be fetched before RemoveExtraRuns drops it from the table.
-                    // Each run then gets method_21, the counterpart of the method_17 call made
+                    // Each run then gets Drop, the counterpart of the method_17 call made
                     // when the first reference was taken.
                     CharBuffer.TextRun[] array = table.GetExtraRuns(slot);
                     table.RemoveExtraRuns(slot);

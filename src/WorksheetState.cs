@@ -128,7 +128,7 @@ internal class WorksheetState
     }
 
     /// <summary>
-    /// True when the Writer access bit is set, and otherwise only when OptionOne is set among the
+    /// True when the Writer access bit is set, and otherwise only when flag_1 is set among the
     /// dirty flags.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]

@@ -309,7 +309,7 @@ namespace SpreadsheetGear.Drawing
 			{
 				throw new ArgumentNullException("range");
 			}
-			// A range of another implementation type becomes null here, and CheckValid then fails.
+			// A range of another implementation type becomes null here, and EnsureValid then fails.
 			_range = (range as Worksheet2.CellArea);
 			_range.EnsureValid();
 		}

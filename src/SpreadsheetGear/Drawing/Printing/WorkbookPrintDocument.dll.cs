@@ -31,7 +31,7 @@ namespace SpreadsheetGear.Drawing.Printing
 
 		bool IRangeIterator.IsPrintCancelled()
 		{
-			// Valid only during BeginPrint, EndPrint or QueryPageSettings, while _printEventArgs
+			// Valid only during OnBeginPrint, OnEndPrint or OnQueryPageSettings, while _printEventArgs
 			// is set.
 			return _printEventArgs.Cancel;
 		}
