@@ -129,35 +129,6 @@ namespace RENNOTIA.Windows.Forms
 			Close();
 		}
 
-		private static int CheckedIndex(RadioButton[] radioButtons)
-		{
-			for (int i = 0; i < radioButtons.Length; i++)
-			{
-				if (radioButtons[i].Checked)
-					return i;
-			}
-			return 0;
-		}
-
-		private static RadioButton[] CreateRadioButtons(GroupBox groupBox, string name, string[] texts)
-		{
-			RadioButton[] radioButtons = new RadioButton[texts.Length];
-			for (int i = 0; i < texts.Length; i++)
-			{
-				RadioButton radioButton = new RadioButton();
-				radioButton.AutoSize = true;
-				radioButton.Location = new Point(10, 20 + 23 * i);
-				radioButton.Name = name + i;
-				radioButton.TabIndex = i;
-				radioButton.Text = texts[i];
-				radioButton.UseVisualStyleBackColor = true;
-				groupBox.Controls.Add(radioButton);
-				radioButtons[i] = radioButton;
-			}
-			groupBox.Size = new Size(200, 30 + 23 * texts.Length);
-			return radioButtons;
-		}
-
 		private void InitializeComponent()
 		{
 			this.tableLayoutPanelMain = new TableLayoutPanel();

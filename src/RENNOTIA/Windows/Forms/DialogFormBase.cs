@@ -179,6 +179,40 @@ namespace RENNOTIA.Windows.Forms
 			this.PerformLayout();
 		}
 
+		/// <summary>The index of the checked button, or 0 when none is checked.</summary>
+		internal static int CheckedIndex(RadioButton[] radioButtons)
+		{
+			for (int i = 0; i < radioButtons.Length; i++)
+			{
+				if (radioButtons[i].Checked)
+					return i;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// One radio button a text in the group box, stacked 23 pixels apart, named name + index; the
+		/// group box is sized to hold them.
+		/// </summary>
+		internal static RadioButton[] CreateRadioButtons(GroupBox groupBox, string name, string[] texts)
+		{
+			RadioButton[] radioButtons = new RadioButton[texts.Length];
+			for (int i = 0; i < texts.Length; i++)
+			{
+				RadioButton radioButton = new RadioButton();
+				radioButton.AutoSize = true;
+				radioButton.Location = new Point(10, 20 + 23 * i);
+				radioButton.Name = name + i;
+				radioButton.TabIndex = i;
+				radioButton.Text = texts[i];
+				radioButton.UseVisualStyleBackColor = true;
+				groupBox.Controls.Add(radioButton);
+				radioButtons[i] = radioButton;
+			}
+			groupBox.Size = new Size(200, 30 + 23 * texts.Length);
+			return radioButtons;
+		}
+
 		private void Cancel_Click(object sender, EventArgs e)
 		{
 			Close();
