@@ -129,17 +129,7 @@ namespace RENNOTIA.Windows.Forms
 				criteria2 = null;
 			}
 			AutoFilterOperator filterOperator = criteria2 == null ? AutoFilterOperator.Custom : (radioButtonOr.Checked ? AutoFilterOperator.Or : AutoFilterOperator.And);
-			GetLock();
-			try
-			{
-				if (!ExecuteCommand(new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), criteria1, criteria2, filterOperator)))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			ExecuteAndClose(() => new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), criteria1, criteria2, filterOperator));
 		}
 
 		private void InitializeComponent()

@@ -53,17 +53,7 @@ namespace RENNOTIA.Windows.Forms
 		private void OK_Click(object sender, EventArgs e)
 		{
 			DynamicFilterCriteria criteria = CommonHelpers.ParseDynamicCriteria(comboBoxCriteria.Text);
-			GetLock();
-			try
-			{
-				if (!ExecuteCommand(new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), criteria, null, AutoFilterOperator.Dynamic)))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			ExecuteAndClose(() => new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), criteria, null, AutoFilterOperator.Dynamic));
 		}
 
 		private void InitializeComponent()

@@ -69,17 +69,7 @@ namespace RENNOTIA.Windows.Forms
 				filterOperator = bottom ? AutoFilterOperator.Bottom10Percent : AutoFilterOperator.Top10Percent;
 			else
 				filterOperator = bottom ? AutoFilterOperator.Bottom10Items : AutoFilterOperator.Top10Items;
-			GetLock();
-			try
-			{
-				if (!ExecuteCommand(new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), countValidator.GetParsedInteger(), null, filterOperator)))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			ExecuteAndClose(() => new RangeCommands.FilterCommand(menu.FilterRange(), menu.ColumnOffset(), countValidator.GetParsedInteger(), null, filterOperator));
 		}
 
 		private void InitializeComponent()

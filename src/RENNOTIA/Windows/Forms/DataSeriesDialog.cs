@@ -114,19 +114,8 @@ namespace RENNOTIA.Windows.Forms
 			if (!stopValidator.ValidateInput() || !stepValid)
 				return;
 			double stop = stopValidator.IsTextEmpty() ? double.NaN : stopValidator.GetParsedValue();
-			GetLock();
-			try
-			{
-				// The range fills down its columns when the series is in columns.
-				RangeCommands.DataSeriesCommand command = new RangeCommands.DataSeriesCommand(SelectedRange, SeriesTypes[CheckedIndex(radioButtonsType)], DateUnits[CheckedIndex(radioButtonsDateUnit)], radioButtonsSeriesIn[1].Checked, checkBoxTrend.Checked, stepValidator.GetParsedValue(), stop);
-				if (!ExecuteCommand(command))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			// The range fills down its columns when the series is in columns.
+			ExecuteAndClose(() => new RangeCommands.DataSeriesCommand(SelectedRange, SeriesTypes[CheckedIndex(radioButtonsType)], DateUnits[CheckedIndex(radioButtonsDateUnit)], radioButtonsSeriesIn[1].Checked, checkBoxTrend.Checked, stepValidator.GetParsedValue(), stop));
 		}
 
 		private void InitializeComponent()

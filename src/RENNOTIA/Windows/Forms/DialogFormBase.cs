@@ -100,6 +100,25 @@ namespace RENNOTIA.Windows.Forms
 		}
 
 		/// <summary>
+		/// Makes the command and runs it under the set's lock, then closes the dialog; a command
+		/// that does not run leaves the dialog open.
+		/// </summary>
+		internal void ExecuteAndClose(Func<Command> makeCommand)
+		{
+			GetLock();
+			try
+			{
+				if (!ExecuteCommand(makeCommand()))
+					return;
+			}
+			finally
+			{
+				ReleaseLock();
+			}
+			Close();
+		}
+
+		/// <summary>
 		/// Adds the row of OK and Cancel buttons to the last row of the dialog's main panel, across
 		/// all its columns, after the fields; OK runs okClick and Cancel closes the dialog.
 		/// </summary>

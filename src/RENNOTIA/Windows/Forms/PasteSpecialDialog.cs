@@ -91,17 +91,7 @@ namespace RENNOTIA.Windows.Forms
 		{
 			PasteType pasteType = PasteTypes[CheckedIndex(radioButtonsPaste)];
 			PasteOperation pasteOperation = PasteOperations[CheckedIndex(radioButtonsOperation)];
-			GetLock();
-			try
-			{
-				if (!ExecuteCommand(Host.GetCommandManager().CreateCommandPasteSpecial(SelectedRange, pasteType, pasteOperation, checkBoxSkipBlanks.Checked, checkBoxTranspose.Checked)))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			ExecuteAndClose(() => Host.GetCommandManager().CreateCommandPasteSpecial(SelectedRange, pasteType, pasteOperation, checkBoxSkipBlanks.Checked, checkBoxTranspose.Checked));
 		}
 
 		private void InitializeComponent()

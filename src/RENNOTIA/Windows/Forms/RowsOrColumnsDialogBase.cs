@@ -63,17 +63,7 @@ namespace RENNOTIA.Windows.Forms
 
 		private void OK_Click(object sender, EventArgs e)
 		{
-			GetLock();
-			try
-			{
-				if (!ExecuteCommand(CreateCommand(SelectedRange, radioButtonRows.Checked)))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			ExecuteAndClose(() => CreateCommand(SelectedRange, radioButtonRows.Checked));
 		}
 
 		private void InitializeComponent(string name, string text)

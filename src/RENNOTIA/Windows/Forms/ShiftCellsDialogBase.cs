@@ -59,24 +59,14 @@ namespace RENNOTIA.Windows.Forms
 
 		private void OK_Click(object sender, EventArgs e)
 		{
-			GetLock();
-			try
+			ExecuteAndClose(() =>
 			{
 				IRange range = SelectedRange;
 				CommandManager manager = Host.GetCommandManager();
-				Command command;
 				if (radioButtonEntireRow.Checked || radioButtonEntireColumn.Checked)
-					command = CreateCommand(manager, radioButtonEntireRow.Checked ? range.EntireRow : range.EntireColumn, range);
-				else
-					command = CreateCommand(manager, range, radioButtonShiftAcross.Checked);
-				if (!ExecuteCommand(command))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+					return CreateCommand(manager, radioButtonEntireRow.Checked ? range.EntireRow : range.EntireColumn, range);
+				return CreateCommand(manager, range, radioButtonShiftAcross.Checked);
+			});
 		}
 
 		private void InitializeComponent(string name, string text, string across, string acrossText, string along, string alongText)

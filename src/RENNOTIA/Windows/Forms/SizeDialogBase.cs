@@ -71,17 +71,7 @@ namespace RENNOTIA.Windows.Forms
 		{
 			if (!valueValidator.ValidateInput())
 				return;
-			GetLock();
-			try
-			{
-				if (!ExecuteCommand(CreateCommand(valueValidator.GetParsedValue())))
-					return;
-			}
-			finally
-			{
-				ReleaseLock();
-			}
-			Close();
+			ExecuteAndClose(() => CreateCommand(valueValidator.GetParsedValue()));
 		}
 
 		private void InitializeComponent(string name, string text, string label)
