@@ -6,43 +6,15 @@ internal partial class FormulaNodes
 	/// <summary>
 	/// MULTINOMIAL(number1, [number2], ...): the multinomial coefficient.
 	/// </summary>
-	internal sealed class Class855 : FormulaNodes.ArrayFunctionBase
+	internal sealed class Class855 : FormulaNodes.CollectedNumbersFunction
 	{
-		internal Class855(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, owner)
+		internal Class855(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner) : base(engine, kind, args, owner)
 		{
 		}
 
-		internal override void PutNumber(ref CalcEngine.EvalState state, double value)
-		{
-			state.Iteration.AddNumber(value);
-		}
-
-		/// <summary>
-		/// Collects the numbers of every argument on the iteration value stack, passes them to
-		/// Compute and drops them again, restoring the stack's owner and mode.
-		/// </summary>
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
-			if (!this.CheckCountRange(ref state, 1, 255))
-			{
-				return 0.0;
-			}
-			state.Iteration.Begin();
-			FormulaNode savedOwner = state.Iteration.Owner;
-			IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
-			int start = state.Iteration.ValueCount();
-			state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-			state.Iteration.Owner = this;
-			for (int i = 0; i < this.ArgumentCount(); i++)
-			{
-				this.arguments[i].WriteBack(ref state);
-			}
-			double result = state.HasError() ? 0.0 : Class855.Compute(ref state, state.Iteration.GetValues(), start, state.Iteration.ValueCount() - start);
-			state.Iteration.Truncate(start);
-			state.Iteration.Mode = savedMode;
-			state.Iteration.Owner = savedOwner;
-			state.Iteration.End();
-			return result;
+			return this.CheckCountRange(ref state, 1, 255) ? this.ComputeOverNumbers(ref state, 0, Class855.Compute) : 0.0;
 		}
 
 		/// <summary>
