@@ -973,6 +973,68 @@ internal partial class FormulaNodes
         private static string[] weekendPatterns = new string[] { "", "0000011", "1000001", "1100000", "0110000", "0011000", "0001100", "0000110", "", "", "", "0000001", "1000000", "0100000", "0010000", "0001000", "0000100", "0000010" };
         internal static int[] weekendDayCounts = new int[] { 0, 5, 5, 5, 5, 5, 5, 5, 0, 0, 0, 6, 6, 6, 6, 6, 6, 6 };
         internal static int[] weekendDayIndexes = new int[] { 0, 6, 0, 1, 2, 3, 4, 5 };
+
+        /// <summary>Counts or steps working days from first by second (see the two users).</summary>
+        internal delegate double WorkdayCompute(ref CalcEngine.EvalState state, double first, double second, CharBuffer weekend, int workdays, ResultWriter holidays);
+
+        /// <summary>
+        /// The forms with the fixed Saturday and Sunday weekend (pattern "0000011", five working
+        /// days) and optional holidays as the third argument. The holidays are evaluated into the
+        /// result node itself, which is then overwritten by the number.
+        /// </summary>
+        internal void BindFixedWeekend(ref CalcEngine.EvalState state, ResultWriter result, WorkdayCompute compute)
+        {
+            if (this.CheckCountRange(ref state, 2, 3))
+            {
+                if (this.ArgumentCount() == 3)
+                {
+                    if (this.arguments[2].ReturnsNumber())
+                    {
+                        this.arguments[2].Emit(ref state, result);
+                    }
+                    else
+                    {
+                        this.arguments[2].BindTo(ref state, result);
+                    }
+                }
+                result.SetNumber(compute(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), new CharBuffer("0000011"), 5, (this.ArgumentCount() == 3) ? result : null));
+            }
+        }
+
+        /// <summary>BindFixedWeekend on arguments already evaluated into consecutive slots.</summary>
+        internal void StoreFixedWeekend(ref CalcEngine.EvalState state, int index, ResultSink sink, WorkdayCompute compute)
+        {
+            if (this.CheckCountRange(ref state, 2, 3))
+            {
+                sink.SetNumber(compute(ref state, this.EvaluateNumber(ref state, state.get_Slots()[index]), this.EvaluateNumber(ref state, state.get_Slots()[index + 1]), new CharBuffer("0000011"), 5, (this.ArgumentCount() == 3) ? state.get_Slots()[index + 2] : null));
+            }
+        }
+
+        /// <summary>BindFixedWeekend as a number, the holidays evaluated on a level of their own.</summary>
+        internal double ReadFixedWeekend(ref CalcEngine.EvalState state, WorkdayCompute compute)
+        {
+            if (!this.CheckCountRange(ref state, 2, 3))
+            {
+                return 0.0;
+            }
+            ResultWriter holidays = null;
+            if (this.ArgumentCount() == 3)
+            {
+                state.PushLevel();
+                holidays = state.CurrentNode2();
+                if (this.arguments[2].ReturnsNumber())
+                {
+                    this.arguments[2].Emit(ref state, holidays);
+                }
+                else
+                {
+                    this.arguments[2].BindTo(ref state, holidays);
+                }
+            }
+            double result = compute(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), new CharBuffer("0000011"), 5, holidays);
+            state.PopLevels(this.ArgumentCount() - 2);
+            return result;
+        }
     }
 
     internal partial class NetworkDaysFunction : WeekendFunctionBase

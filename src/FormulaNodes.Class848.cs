@@ -16,36 +16,14 @@ internal partial class FormulaNodes
 			return false;
 		}
 
-		/// <summary>
-		/// The holidays are evaluated into the result node itself, which is then overwritten by
-		/// the number.
-		/// </summary>
 		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
 		{
-			if (this.CheckCountRange(ref state, 2, 3))
-			{
-				if (this.ArgumentCount() == 3)
-				{
-					if (this.arguments[2].ReturnsNumber())
-					{
-						this.arguments[2].Emit(ref state, result);
-					}
-					else
-					{
-						this.arguments[2].BindTo(ref state, result);
-					}
-				}
-				result.SetNumber(this.CountWorkdaysBetween(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), new CharBuffer("0000011"), 5, (this.ArgumentCount() == 3) ? result : null));
-			}
+			this.BindFixedWeekend(ref state, result, this.CountWorkdaysBetween);
 		}
 
-		/// <summary>The arguments are already evaluated into consecutive slots.</summary>
 		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
 		{
-			if (this.CheckCountRange(ref state, 2, 3))
-			{
-				sink.SetNumber(this.CountWorkdaysBetween(ref state, this.EvaluateNumber(ref state, state.get_Slots()[index]), this.EvaluateNumber(ref state, state.get_Slots()[index + 1]), new CharBuffer("0000011"), 5, (this.ArgumentCount() == 3) ? state.get_Slots()[index + 2] : null));
-			}
+			this.StoreFixedWeekend(ref state, index, sink, this.CountWorkdaysBetween);
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
@@ -60,27 +38,7 @@ internal partial class FormulaNodes
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
-			if (!this.CheckCountRange(ref state, 2, 3))
-			{
-				return 0.0;
-			}
-			ResultWriter holidays = null;
-			if (this.ArgumentCount() == 3)
-			{
-				state.PushLevel();
-				holidays = state.CurrentNode2();
-				if (this.arguments[2].ReturnsNumber())
-				{
-					this.arguments[2].Emit(ref state, holidays);
-				}
-				else
-				{
-					this.arguments[2].BindTo(ref state, holidays);
-				}
-			}
-			double result = this.CountWorkdaysBetween(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), new CharBuffer("0000011"), 5, holidays);
-			state.PopLevels(this.ArgumentCount() - 2);
-			return result;
+			return this.ReadFixedWeekend(ref state, this.CountWorkdaysBetween);
 		}
 	}
 }
