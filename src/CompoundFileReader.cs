@@ -325,19 +325,19 @@ internal class CompoundFileReader
 		{
 			CompoundFileReader.ThrowCorrupt();
 		}
-		int sectorShift = ReadUInt16(header, 30);
-		int miniSectorShift = ReadUInt16(header, 32);
+		int sectorShift = ArrayUtil.ReadUInt16(header, 30);
+		int miniSectorShift = ArrayUtil.ReadUInt16(header, 32);
 		if ((sectorShift != 9 && sectorShift != 12) || miniSectorShift != 6)
 		{
 			CompoundFileReader.ThrowCorrupt();
 		}
 		this.sectorSize = 1 << sectorShift;
 		this.miniSectorSize = 1 << miniSectorShift;
-		int fatCount = (int)ReadUInt32(header, 44);
-		uint firstDirectory = ReadUInt32(header, 48);
-		this.miniStreamCutoff = (int)ReadUInt32(header, 56);
-		uint firstMiniFat = ReadUInt32(header, 60);
-		uint firstDifat = ReadUInt32(header, 68);
+		int fatCount = (int)ArrayUtil.ReadUInt32(header, 44);
+		uint firstDirectory = ArrayUtil.ReadUInt32(header, 48);
+		this.miniStreamCutoff = (int)ArrayUtil.ReadUInt32(header, 56);
+		uint firstMiniFat = ArrayUtil.ReadUInt32(header, 60);
+		uint firstDifat = ArrayUtil.ReadUInt32(header, 68);
 		int perSector = this.sectorSize / 4;
 		long sectorLimit = (this.stream.Length + this.sectorSize - 1) / this.sectorSize;
 		if (fatCount < 0 || fatCount > sectorLimit)
@@ -349,7 +349,7 @@ internal class CompoundFileReader
 		List<uint> fatSectors = new List<uint>(fatCount);
 		for (int i = 0; i < HeaderDifatCount && fatSectors.Count < fatCount; i++)
 		{
-			fatSectors.Add(ReadUInt32(header, 76 + i * 4));
+			fatSectors.Add(ArrayUtil.ReadUInt32(header, 76 + i * 4));
 		}
 		uint difat = firstDifat;
 		int difatVisits = 0;
@@ -362,9 +362,9 @@ internal class CompoundFileReader
 			byte[] sector = this.ReadSector(difat);
 			for (int i = 0; i < perSector - 1 && fatSectors.Count < fatCount; i++)
 			{
-				fatSectors.Add(ReadUInt32(sector, i * 4));
+				fatSectors.Add(ArrayUtil.ReadUInt32(sector, i * 4));
 			}
-			difat = ReadUInt32(sector, (perSector - 1) * 4);
+			difat = ArrayUtil.ReadUInt32(sector, (perSector - 1) * 4);
 		}
 		this.fat = new uint[fatCount * perSector];
 		for (int i = 0; i < fatCount; i++)
@@ -376,7 +376,7 @@ internal class CompoundFileReader
 			byte[] sector = this.ReadSector(fatSectors[i]);
 			for (int j = 0; j < perSector; j++)
 			{
-				this.fat[i * perSector + j] = ReadUInt32(sector, j * 4);
+				this.fat[i * perSector + j] = ArrayUtil.ReadUInt32(sector, j * 4);
 			}
 		}
 		byte[] directory = this.ReadChain(this.fat, firstDirectory, -1, this.sectorSize, false);
@@ -392,7 +392,7 @@ internal class CompoundFileReader
 		this.miniFat = new uint[miniFatBytes.Length / 4];
 		for (int i = 0; i < this.miniFat.Length; i++)
 		{
-			this.miniFat[i] = ReadUInt32(miniFatBytes, i * 4);
+			this.miniFat[i] = ArrayUtil.ReadUInt32(miniFatBytes, i * 4);
 		}
 		CompoundFileReader.Entry root = this.entries[0];
 		this.miniStream = this.ReadChain(this.fat, root.start, (int)root.size, this.sectorSize, false);
@@ -469,20 +469,20 @@ internal class CompoundFileReader
 	private static CompoundFileReader.Entry ReadEntry(byte[] data, int offset, bool version3)
 	{
 		CompoundFileReader.Entry entry = new CompoundFileReader.Entry();
-		int nameLength = ReadUInt16(data, offset + 64);
+		int nameLength = ArrayUtil.ReadUInt16(data, offset + 64);
 		int chars = Math.Max(0, Math.Min(nameLength, 64) / 2 - 1);
 		entry.name = Encoding.Unicode.GetString(data, offset, chars * 2);
 		entry.type = data[offset + 66];
 		entry.color = data[offset + 67];
-		entry.left = ReadUInt32(data, offset + 68);
-		entry.right = ReadUInt32(data, offset + 72);
-		entry.child = ReadUInt32(data, offset + 76);
-		entry.start = ReadUInt32(data, offset + 116);
+		entry.left = ArrayUtil.ReadUInt32(data, offset + 68);
+		entry.right = ArrayUtil.ReadUInt32(data, offset + 72);
+		entry.child = ArrayUtil.ReadUInt32(data, offset + 76);
+		entry.start = ArrayUtil.ReadUInt32(data, offset + 116);
 		// Version 3 files keep only the low 32 bits of the size meaningful.
-		entry.size = ReadUInt32(data, offset + 120);
+		entry.size = ArrayUtil.ReadUInt32(data, offset + 120);
 		if (!version3)
 		{
-			entry.size |= (long)ReadUInt32(data, offset + 124) << 32;
+			entry.size |= (long)ArrayUtil.ReadUInt32(data, offset + 124) << 32;
 		}
 		if (entry.size > int.MaxValue)
 		{
@@ -592,21 +592,21 @@ internal class CompoundFileReader
 		}
 		byte[] header = new byte[HeaderSize];
 		Array.Copy(Signature, header, Signature.Length);
-		WriteUInt16(header, 24, 62);
-		WriteUInt16(header, 26, 3);
-		WriteUInt16(header, 28, 65534);
-		WriteUInt16(header, 30, 9);
-		WriteUInt16(header, 32, 6);
-		WriteUInt32(header, 44, (uint)fatSectors);
-		WriteUInt32(header, 48, firstDirectory);
-		WriteUInt32(header, 56, MiniStreamCutoff);
-		WriteUInt32(header, 60, firstMiniFat);
-		WriteUInt32(header, 64, (uint)miniFatSectors);
-		WriteUInt32(header, 68, firstDifat);
-		WriteUInt32(header, 72, (uint)difatSectors);
+		ArrayUtil.WriteUInt16(header, 24, 62);
+		ArrayUtil.WriteUInt16(header, 26, 3);
+		ArrayUtil.WriteUInt16(header, 28, 65534);
+		ArrayUtil.WriteUInt16(header, 30, 9);
+		ArrayUtil.WriteUInt16(header, 32, 6);
+		ArrayUtil.WriteUInt32(header, 44, (uint)fatSectors);
+		ArrayUtil.WriteUInt32(header, 48, firstDirectory);
+		ArrayUtil.WriteUInt32(header, 56, MiniStreamCutoff);
+		ArrayUtil.WriteUInt32(header, 60, firstMiniFat);
+		ArrayUtil.WriteUInt32(header, 64, (uint)miniFatSectors);
+		ArrayUtil.WriteUInt32(header, 68, firstDifat);
+		ArrayUtil.WriteUInt32(header, 72, (uint)difatSectors);
 		for (int i = 0; i < HeaderDifatCount; i++)
 		{
-			WriteUInt32(header, 76 + i * 4, i < fatSectors ? (uint)i : FreeSector);
+			ArrayUtil.WriteUInt32(header, 76 + i * 4, i < fatSectors ? (uint)i : FreeSector);
 		}
 		this.stream.Write(header, 0, header.Length);
 		this.WriteTable(table, table.Length);
@@ -616,9 +616,9 @@ internal class CompoundFileReader
 			for (int i = 0; i < perSector - 1; i++)
 			{
 				int fatIndex = HeaderDifatCount + d * (perSector - 1) + i;
-				WriteUInt32(sector, i * 4, fatIndex < fatSectors ? (uint)fatIndex : FreeSector);
+				ArrayUtil.WriteUInt32(sector, i * 4, fatIndex < fatSectors ? (uint)fatIndex : FreeSector);
 			}
-			WriteUInt32(sector, (perSector - 1) * 4, d == difatSectors - 1 ? EndOfChain : (uint)(fatSectors + d + 1));
+			ArrayUtil.WriteUInt32(sector, (perSector - 1) * 4, d == difatSectors - 1 ? EndOfChain : (uint)(fatSectors + d + 1));
 			this.stream.Write(sector, 0, sector.Length);
 		}
 		uint[] miniTable = miniChain.ToArray();
@@ -632,9 +632,9 @@ internal class CompoundFileReader
 			}
 			else
 			{
-				WriteUInt32(directory, i * EntrySize + 68, NoStream);
-				WriteUInt32(directory, i * EntrySize + 72, NoStream);
-				WriteUInt32(directory, i * EntrySize + 76, NoStream);
+				ArrayUtil.WriteUInt32(directory, i * EntrySize + 68, NoStream);
+				ArrayUtil.WriteUInt32(directory, i * EntrySize + 72, NoStream);
+				ArrayUtil.WriteUInt32(directory, i * EntrySize + 76, NoStream);
 			}
 		}
 		this.stream.Write(directory, 0, directory.Length);
@@ -674,7 +674,7 @@ internal class CompoundFileReader
 		byte[] bytes = new byte[count * 4];
 		for (int i = 0; i < count; i++)
 		{
-			WriteUInt32(bytes, i * 4, i < table.Length ? table[i] : FreeSector);
+			ArrayUtil.WriteUInt32(bytes, i * 4, i < table.Length ? table[i] : FreeSector);
 		}
 		this.stream.Write(bytes, 0, bytes.Length);
 	}
@@ -742,42 +742,18 @@ internal class CompoundFileReader
 	{
 		string name = entry.name.Length > 31 ? entry.name.Substring(0, 31) : entry.name;
 		Encoding.Unicode.GetBytes(name, 0, name.Length, data, offset);
-		WriteUInt16(data, offset + 64, (name.Length + 1) * 2);
+		ArrayUtil.WriteUInt16(data, offset + 64, (ushort)((name.Length + 1) * 2));
 		data[offset + 66] = (byte)entry.type;
 		data[offset + 67] = (byte)(entry.type == TypeRoot ? Black : entry.color);
-		WriteUInt32(data, offset + 68, entry.left);
-		WriteUInt32(data, offset + 72, entry.right);
-		WriteUInt32(data, offset + 76, entry.child);
-		WriteUInt32(data, offset + 116, entry.type == TypeStorage ? 0u : entry.start);
-		WriteUInt32(data, offset + 120, (uint)entry.size);
+		ArrayUtil.WriteUInt32(data, offset + 68, entry.left);
+		ArrayUtil.WriteUInt32(data, offset + 72, entry.right);
+		ArrayUtil.WriteUInt32(data, offset + 76, entry.child);
+		ArrayUtil.WriteUInt32(data, offset + 116, entry.type == TypeStorage ? 0u : entry.start);
+		ArrayUtil.WriteUInt32(data, offset + 120, (uint)entry.size);
 	}
 
 	private static void ThrowCorrupt()
 	{
 		throw new IOException("Invalid or damaged compound file.");
-	}
-
-	private static int ReadUInt16(byte[] data, int offset)
-	{
-		return data[offset] | data[offset + 1] << 8;
-	}
-
-	private static uint ReadUInt32(byte[] data, int offset)
-	{
-		return (uint)(data[offset] | data[offset + 1] << 8 | data[offset + 2] << 16 | data[offset + 3] << 24);
-	}
-
-	private static void WriteUInt16(byte[] data, int offset, int value)
-	{
-		data[offset] = (byte)value;
-		data[offset + 1] = (byte)(value >> 8);
-	}
-
-	private static void WriteUInt32(byte[] data, int offset, uint value)
-	{
-		data[offset] = (byte)value;
-		data[offset + 1] = (byte)(value >> 8);
-		data[offset + 2] = (byte)(value >> 16);
-		data[offset + 3] = (byte)(value >> 24);
 	}
 }

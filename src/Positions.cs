@@ -66,12 +66,12 @@ internal class Positions
 		{
 			key = Positions.DefaultKey;
 		}
-		if (length < 6 || ReadUInt16(data, offset) != 1)
+		if (length < 6 || ArrayUtil.ReadUInt16(data, offset) != 1)
 		{
 			Positions.ThrowUnsupported();
 		}
-		int major = ReadUInt16(data, offset + 2);
-		int minor = ReadUInt16(data, offset + 4);
+		int major = ArrayUtil.ReadUInt16(data, offset + 2);
+		int minor = ArrayUtil.ReadUInt16(data, offset + 4);
 		int end = offset + length;
 		byte[] salt = new byte[SaltSize];
 		byte[] verifier = new byte[16];
@@ -91,20 +91,20 @@ internal class Positions
 		else if (minor == 2 && major >= 2 && major <= 4)
 		{
 			this.Kind = Positions.ContinuationKind.Rc4CryptoApi;
-			int headerSize = (int)ReadUInt32(data, offset + 10);
+			int headerSize = (int)ArrayUtil.ReadUInt32(data, offset + 10);
 			int header = offset + 14;
 			if (headerSize < 32 || header + headerSize + 60 > end)
 			{
 				Positions.ThrowUnsupported();
 			}
 			// A key size of zero stands for 40 bits.
-			this.keySize = (int)ReadUInt32(data, header + 16);
+			this.keySize = (int)ArrayUtil.ReadUInt32(data, header + 16);
 			if (this.keySize == 0)
 			{
 				this.keySize = 40;
 			}
 			int verifierStart = header + headerSize;
-			if (this.keySize < 40 || this.keySize > 128 || this.keySize % 8 != 0 || ReadUInt32(data, verifierStart) != SaltSize || ReadUInt32(data, verifierStart + 36) != 20)
+			if (this.keySize < 40 || this.keySize > 128 || this.keySize % 8 != 0 || ArrayUtil.ReadUInt32(data, verifierStart) != SaltSize || ArrayUtil.ReadUInt32(data, verifierStart + 36) != 20)
 			{
 				Positions.ThrowUnsupported();
 			}
@@ -156,9 +156,9 @@ internal class Positions
 		if (kind == Positions.ContinuationKind.Rc4)
 		{
 			this.filePass = new byte[54];
-			WriteUInt16(this.filePass, 0, 1);
-			WriteUInt16(this.filePass, 2, 1);
-			WriteUInt16(this.filePass, 4, 1);
+			ArrayUtil.WriteUInt16(this.filePass, 0, 1);
+			ArrayUtil.WriteUInt16(this.filePass, 2, 1);
+			ArrayUtil.WriteUInt16(this.filePass, 4, 1);
 			Array.Copy(salt, 0, this.filePass, 6, SaltSize);
 			Array.Copy(verifier, 0, this.filePass, 22, 16);
 			Array.Copy(verifierHash, 0, this.filePass, 38, 16);
@@ -169,26 +169,26 @@ internal class Positions
 			// in UTF-16LE; the verifier part is salt size, salt, verifier, hash size and hash.
 			int headerSize = 32 + (CryptoProviderName.Length + 1) * 2;
 			this.filePass = new byte[14 + headerSize + 60];
-			WriteUInt16(this.filePass, 0, 1);
-			WriteUInt16(this.filePass, 2, 2);
-			WriteUInt16(this.filePass, 4, 2);
-			WriteUInt32(this.filePass, 6, 4u);
-			WriteUInt32(this.filePass, 10, (uint)headerSize);
+			ArrayUtil.WriteUInt16(this.filePass, 0, 1);
+			ArrayUtil.WriteUInt16(this.filePass, 2, 2);
+			ArrayUtil.WriteUInt16(this.filePass, 4, 2);
+			ArrayUtil.WriteUInt32(this.filePass, 6, 4u);
+			ArrayUtil.WriteUInt32(this.filePass, 10, (uint)headerSize);
 			int header = 14;
-			WriteUInt32(this.filePass, header, 4u);
-			WriteUInt32(this.filePass, header + 8, 26625u);
-			WriteUInt32(this.filePass, header + 12, 32772u);
-			WriteUInt32(this.filePass, header + 16, (uint)this.keySize);
-			WriteUInt32(this.filePass, header + 20, 1u);
+			ArrayUtil.WriteUInt32(this.filePass, header, 4u);
+			ArrayUtil.WriteUInt32(this.filePass, header + 8, 26625u);
+			ArrayUtil.WriteUInt32(this.filePass, header + 12, 32772u);
+			ArrayUtil.WriteUInt32(this.filePass, header + 16, (uint)this.keySize);
+			ArrayUtil.WriteUInt32(this.filePass, header + 20, 1u);
 			for (int i = 0; i < CryptoProviderName.Length; i++)
 			{
-				WriteUInt16(this.filePass, header + 32 + i * 2, CryptoProviderName[i]);
+				ArrayUtil.WriteUInt16(this.filePass, header + 32 + i * 2, CryptoProviderName[i]);
 			}
 			int verifierStart = header + headerSize;
-			WriteUInt32(this.filePass, verifierStart, SaltSize);
+			ArrayUtil.WriteUInt32(this.filePass, verifierStart, SaltSize);
 			Array.Copy(salt, 0, this.filePass, verifierStart + 4, SaltSize);
 			Array.Copy(verifier, 0, this.filePass, verifierStart + 20, 16);
-			WriteUInt32(this.filePass, verifierStart + 36, 20u);
+			ArrayUtil.WriteUInt32(this.filePass, verifierStart + 36, 20u);
 			Array.Copy(verifierHash, 0, this.filePass, verifierStart + 40, 20);
 		}
 		this.block = -1;
@@ -361,7 +361,7 @@ internal class Positions
 	{
 		byte[] input = new byte[this.passwordHash.Length + 4];
 		Array.Copy(this.passwordHash, input, this.passwordHash.Length);
-		WriteUInt32(input, this.passwordHash.Length, (uint)blockNumber);
+		ArrayUtil.WriteUInt32(input, this.passwordHash.Length, (uint)blockNumber);
 		byte[] key = new byte[16];
 		if (this.Kind == Positions.ContinuationKind.Rc4)
 		{
@@ -383,29 +383,5 @@ internal class Positions
 	private static void ThrowUnsupported()
 	{
 		throw new IOException("Unsupported or invalid Excel encryption.");
-	}
-
-	private static int ReadUInt16(byte[] data, int offset)
-	{
-		return data[offset] | data[offset + 1] << 8;
-	}
-
-	private static uint ReadUInt32(byte[] data, int offset)
-	{
-		return (uint)(data[offset] | data[offset + 1] << 8 | data[offset + 2] << 16 | data[offset + 3] << 24);
-	}
-
-	private static void WriteUInt16(byte[] data, int offset, int value)
-	{
-		data[offset] = (byte)value;
-		data[offset + 1] = (byte)(value >> 8);
-	}
-
-	private static void WriteUInt32(byte[] data, int offset, uint value)
-	{
-		data[offset] = (byte)value;
-		data[offset + 1] = (byte)(value >> 8);
-		data[offset + 2] = (byte)(value >> 16);
-		data[offset + 3] = (byte)(value >> 24);
 	}
 }

@@ -35,9 +35,9 @@ internal class ZipReader : ZipContainer
 		{
 			ZipContainer.ThrowInvalid();
 		}
-		int count = ReadUInt16(tail, end + 10);
-		long directorySize = ReadUInt32(tail, end + 12);
-		long directoryOffset = ReadUInt32(tail, end + 16);
+		int count = ArrayUtil.ReadUInt16(tail, end + 10);
+		long directorySize = ArrayUtil.ReadUInt32(tail, end + 12);
+		long directoryOffset = ArrayUtil.ReadUInt32(tail, end + 16);
 		if (count == 65535 || directorySize == uint.MaxValue || directoryOffset == uint.MaxValue)
 		{
 			long endPosition = length - tailLength + end;
@@ -46,17 +46,17 @@ internal class ZipReader : ZipContainer
 				byte[] locator = new byte[20];
 				stream.Position = endPosition - 20;
 				ZipContainer.ReadFully(stream, locator, 20);
-				if (ReadUInt32(locator, 0) == 117853008u)
+				if (ArrayUtil.ReadUInt32(locator, 0) == 117853008u)
 				{
 					byte[] record = new byte[56];
-					stream.Position = ReadInt64(locator, 8);
+					stream.Position = ArrayUtil.ReadInt64(locator, 8);
 					ZipContainer.ReadFully(stream, record, 56);
-					if (ReadUInt32(record, 0) != 101075792u)
+					if (ArrayUtil.ReadUInt32(record, 0) != 101075792u)
 					{
 						ZipContainer.ThrowInvalid();
 					}
-					directorySize = ReadInt64(record, 40);
-					directoryOffset = ReadInt64(record, 48);
+					directorySize = ArrayUtil.ReadInt64(record, 40);
+					directoryOffset = ArrayUtil.ReadInt64(record, 48);
 				}
 			}
 		}
@@ -74,20 +74,5 @@ internal class ZipReader : ZipContainer
 		{
 			this.entries.Add(ZipContainer.ZipEntry.ReadCentralDirectoryEntry(stream, directory, ref offset));
 		}
-	}
-
-	private static int ReadUInt16(byte[] data, int offset)
-	{
-		return data[offset] | data[offset + 1] << 8;
-	}
-
-	private static uint ReadUInt32(byte[] data, int offset)
-	{
-		return (uint)(data[offset] | data[offset + 1] << 8 | data[offset + 2] << 16 | data[offset + 3] << 24);
-	}
-
-	private static long ReadInt64(byte[] data, int offset)
-	{
-		return (long)ReadUInt32(data, offset) | (long)ReadUInt32(data, offset + 4) << 32;
 	}
 }
