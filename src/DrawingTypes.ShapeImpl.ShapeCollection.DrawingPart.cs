@@ -22,23 +22,8 @@ internal partial class DrawingTypes
 				/// </summary>
 				private const double EmuPerPoint = 12700.0;
 
-				private static readonly AutoShapeType[] presetTypes = new AutoShapeType[]
-				{
-					AutoShapeType.Rectangle, AutoShapeType.Parallelogram, AutoShapeType.Trapezoid, AutoShapeType.Diamond,
-					AutoShapeType.Oval, AutoShapeType.Arc, AutoShapeType.IsoscelesTriangle, AutoShapeType.RightTriangle,
-					AutoShapeType.Octagon, AutoShapeType.Hexagon, AutoShapeType.RegularPentagon, AutoShapeType.Cross,
-					AutoShapeType.RightArrow, AutoShapeType.LeftArrow, AutoShapeType.UpArrow, AutoShapeType.DownArrow,
-					AutoShapeType.LeftRightArrow, AutoShapeType.UpDownArrow, AutoShapeType.RightArrowCallout,
-					AutoShapeType.LeftArrowCallout, AutoShapeType.UpArrowCallout, AutoShapeType.DownArrowCallout,
-					AutoShapeType.LeftRightArrowCallout, AutoShapeType.UpDownArrowCallout, AutoShapeType.FlowchartManualInput,
-					AutoShapeType.FlowchartOffpageConnector, AutoShapeType.FlowchartPreparation, AutoShapeType.FlowchartConnector,
-					AutoShapeType.FlowchartProcess, AutoShapeType.FlowchartDecision, AutoShapeType.FlowchartData,
-					AutoShapeType.FlowchartManualOperation, AutoShapeType.FlowchartExtract, AutoShapeType.FlowchartMerge,
-					AutoShapeType.FlowchartCollate, AutoShapeType.FlowchartSort
-				};
-
 				/// <summary>
-				/// The preset geometry names, in the order of presetTypes.
+				/// The preset geometry names, in the order of ShapeDataReader.autoShapeTypes.
 				/// </summary>
 				private static readonly string[] presetNames = new string[]
 				{
@@ -516,7 +501,7 @@ internal partial class DrawingTypes
 								int index = preset == null ? -1 : Array.IndexOf(presetNames, preset);
 								if (index >= 0 && shape.type == ShapeType.AutoShape)
 								{
-									shape.autoShapeType = presetTypes[index];
+									shape.autoShapeType = ShapeDataReader.autoShapeTypes[index];
 								}
 								reader.SkipElement();
 								return;
@@ -798,7 +783,7 @@ internal partial class DrawingTypes
 					}
 					else
 					{
-						int index = Array.IndexOf(presetTypes, shape.autoShapeType);
+						int index = Array.IndexOf(ShapeDataReader.autoShapeTypes, shape.autoShapeType);
 						preset = index >= 0 ? presetNames[index] : "rect";
 					}
 					WritePresetGeometry(writer, preset);

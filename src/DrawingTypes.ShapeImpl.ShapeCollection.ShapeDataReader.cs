@@ -35,7 +35,11 @@ internal partial class DrawingTypes
 
 				private const int TextBoxKind = 202;
 
-				private static readonly AutoShapeType[] autoShapeTypes = new AutoShapeType[]
+				/// <summary>
+				/// The auto shape types the binary and the xml drawings carry, in the order of their
+				/// kinds here and of the drawing part's preset names.
+				/// </summary>
+				internal static readonly AutoShapeType[] autoShapeTypes = new AutoShapeType[]
 				{
 					AutoShapeType.Rectangle, AutoShapeType.Parallelogram, AutoShapeType.Trapezoid, AutoShapeType.Diamond,
 					AutoShapeType.Oval, AutoShapeType.Arc, AutoShapeType.IsoscelesTriangle, AutoShapeType.RightTriangle,
