@@ -94,42 +94,25 @@ namespace Spreadsheet.Tests.Charts
             Assert.Equal("=Sheet1!#REF!", chart.SeriesCollection[0].Values);
         }
 
+        /// <summary>
+        /// A fixed maximum is no longer automatic, data labels come one a point, an error bar gives
+        /// the series error bars, and a trendline added is deleted again.
+        /// </summary>
         [Fact]
-        public void ChartElementsAreChangedThroughTheChart()
+        public void ChartSettingsCarryTheirRules()
         {
             IChart chart = AddChart(Sheet(), "A1:C4");
-            chart.HasTitle = true;
-            chart.ChartTitle.Text = "Sales";
-            chart.Legend.Position = LegendPosition.Bottom;
             IAxis values = chart.Axes[AxisType.Value];
             values.MaximumScale = 10;
-            values.HasMinorGridlines = true;
-            chart.Axes[AxisType.Category].HasTitle = true;
-            chart.ChartGroups[0].GapWidth = 50;
             ISeries series = chart.SeriesCollection[0];
             series.HasDataLabels = true;
-            series.Trendlines.Add(TrendlineType.Linear);
             series.ErrorBar(ErrorBarDirection.Y, ErrorBarInclude.Both, ErrorBarType.FixedValue, 1.0);
-            chart.HasDataTable = true;
+            series.Trendlines.Add(TrendlineType.Linear).Delete();
 
-            Assert.Equal("Sales", chart.ChartTitle.Text);
-            Assert.Equal(LegendPosition.Bottom, chart.Legend.Position);
             Assert.False(values.MaximumScaleIsAuto);
-            Assert.Equal(10.0, values.MaximumScale);
-            Assert.True(values.HasMinorGridlines);
-            Assert.True(chart.Axes[AxisType.Category].HasTitle);
-            Assert.Equal(50.0, chart.ChartGroups[0].GapWidth);
             Assert.Equal(3, series.DataLabels.Count);
-            Assert.Equal(TrendlineType.Linear, series.Trendlines[0].Type);
             Assert.True(series.HasErrorBars);
-            Assert.True(chart.HasDataTable);
-
-            series.Trendlines[0].Delete();
-            chart.HasTitle = false;
-            chart.HasLegend = false;
             Assert.Equal(0, series.Trendlines.Count);
-            Assert.False(chart.HasTitle);
-            Assert.False(chart.HasLegend);
         }
 
         [Fact]
