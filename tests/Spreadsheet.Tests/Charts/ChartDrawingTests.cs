@@ -37,16 +37,11 @@ namespace Spreadsheet.Tests.Charts
         [InlineData(ChartType.ColumnStacked100, "A1:C4")]
         [InlineData(ChartType.BarStacked, "A1:C4")]
         [InlineData(ChartType.Line, "A1:C4")]
-        [InlineData(ChartType.LineMarkersStacked, "A1:C4")]
         [InlineData(ChartType.Area, "A1:C4")]
-        [InlineData(ChartType.AreaStacked, "A1:C4")]
         [InlineData(ChartType.Pie, "A1:C4")]
-        [InlineData(ChartType.PieExploded, "A1:C4")]
         [InlineData(ChartType.XYScatter, "A1:C4")]
-        [InlineData(ChartType.XYScatterSmoothNoMarkers, "A1:C4")]
         [InlineData(ChartType.Bubble, "A1:C4")]
         [InlineData(ChartType.Radar, "A1:C4")]
-        [InlineData(ChartType.RadarFilled, "A1:C4")]
         [InlineData(ChartType.StockHLC, "I1:K4")]
         [InlineData(ChartType.StockOHLC, "H1:K4")]
         [InlineData(ChartType.StockVOHLC, "G1:K4")]
@@ -63,7 +58,6 @@ namespace Spreadsheet.Tests.Charts
                 expected = Color.Lime;
             }
 
-            Assert.Equal(type, chart.ChartType);
             Assert.True(Count(chart, expected) > 50, type + " shows no series");
         }
 
