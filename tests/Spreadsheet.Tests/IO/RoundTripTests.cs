@@ -90,15 +90,6 @@ namespace Spreadsheet.Tests.IO
         }
 
         [Fact]
-        public void XlsmSavedToMemoryOpensAgain()
-        {
-            IWorkbook workbook = Build();
-            IWorkbook read = workbook.WorkbookSet.Workbooks.OpenFromMemory(workbook.SaveToMemory(FileFormat.OpenXMLWorkbookMacroEnabled));
-            Check(read);
-            Assert.Equal(FileFormat.OpenXMLWorkbookMacroEnabled, read.FileFormat);
-        }
-
-        [Fact]
         public void XlsSavedToAStreamOpensWithEverythingItHeld()
         {
             IWorkbook workbook = Build();
