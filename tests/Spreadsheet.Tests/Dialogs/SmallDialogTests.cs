@@ -1,4 +1,5 @@
 using SpreadsheetGear;
+using SpreadsheetGear.Commands;
 using System.Windows.Forms;
 using Xunit;
 
@@ -186,8 +187,8 @@ namespace Spreadsheet.Tests.Dialogs
             using (DialogHost host = new DialogHost())
             {
                 host.Locked(() => { host.Sheet.Cells["A1"].Value = 2; host.Sheet.Cells["B1"].Value = 3; return 0; });
-                host.Select("A1");
-                host.Locked(() => { ((IApplicationWindow)host.View).Copy(); return 0; });
+                CommandManager manager = host.Workbook.WorkbookSet.CommandManager;
+                host.Locked(() => manager.Execute(manager.CreateCommandCopy(host.Sheet.Cells["A1"])));
                 host.Select("B1");
                 Form dialog = host.Open("PasteSpecialDialog");
                 DialogHost.Find<RadioButton>(dialog, "radioButtonPaste2").Checked = true;
