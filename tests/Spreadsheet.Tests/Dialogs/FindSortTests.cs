@@ -32,6 +32,29 @@ namespace Spreadsheet.Tests.Dialogs
             }
         }
 
+        /// <summary>Find and Replace opens with the remembered Within, Look in, Search and case choices.</summary>
+        [Fact]
+        public void FindAndReplaceShowsTheRememberedOptions()
+        {
+            SpreadsheetGear.Windows.Forms.Properties.Settings settings = SpreadsheetGear.Windows.Forms.Properties.Settings.Default;
+            settings.FindWithin = settings.FindLookIn = settings.FindSearchOrder = 1;
+            settings.FindCaseSensitive = true;
+            try
+            {
+                using (DialogHost host = new DialogHost())
+                {
+                    Form dialog = host.Open("FindReplaceDialog");
+                    Assert.Equal("Workbook Values By Columns True", DialogHost.Find<ComboBox>(dialog, "comboBoxWithin").Text + " " + DialogHost.Find<ComboBox>(dialog, "comboBoxLookIn").Text
+                        + " " + DialogHost.Find<ComboBox>(dialog, "comboBoxSearchOrder").Text + " " + DialogHost.Find<CheckBox>(dialog, "checkBoxCaseSensitive").Checked);
+                }
+            }
+            finally
+            {
+                settings.FindWithin = settings.FindLookIn = settings.FindSearchOrder = 0;
+                settings.FindCaseSensitive = false;
+            }
+        }
+
         /// <summary>Sort with the first key ascending, then with the key's order set to descending.</summary>
         [Fact]
         public void TheSortExplorerSortsTheSelection()

@@ -284,6 +284,7 @@ namespace RENNOTIA.Windows.Forms
 		internal virtual void Form_Load(object sender, EventArgs e)
 		{
 			ControlHelper.OnWindowLoad(sender, e);
+			LoadSettings();
 			InitEx();
 			ValidateUIStateEx();
 		}
