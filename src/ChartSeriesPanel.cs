@@ -83,11 +83,7 @@ internal class ChartSeriesPanel : OptionsPanelBase
 	internal override void OnAction(object sender)
 	{
 		if (sender == this.radioButtonPrimaryAxis || sender == this.radioButtonSecondaryAxis)
-		{
-			// Both buttons raise CheckedChanged on a switch; only the checked one sends the command.
-			if (((RadioButton)sender).Checked)
-				this.ExecuteCommand(new ChartCommand.AxisGroupCommand(this.GetChart(), this.series, sender == this.radioButtonSecondaryAxis ? AxisGroup.Secondary : AxisGroup.Primary));
-		}
+			this.ExecuteCommand(new ChartCommand.AxisGroupCommand(this.GetChart(), this.series, sender == this.radioButtonSecondaryAxis ? AxisGroup.Secondary : AxisGroup.Primary));
 		else if (sender == this.checkBoxSmooth || sender == this.numericUpDownExplosion)
 		{
 			ChartCommand.SeriesOptionsCommand command = new ChartCommand.SeriesOptionsCommand(this.GetChart(), this.series);
@@ -141,9 +137,16 @@ internal class ChartSeriesPanel : OptionsPanelBase
 		return ((ChartRecords)this.series).GetSeriesGroup();
 	}
 
+	/// <summary>
+	/// Both axis buttons raise CheckedChanged on a switch; only the checked one is an action. The
+	/// other is not handled at all: handling releases the lock, which reloads the panel from the
+	/// series and so checks the old button again before the new one reports.
+	/// </summary>
 	private void Control_Changed(object sender, EventArgs e)
 	{
-		this.HandleAction(sender);
+		RadioButton axisButton = sender as RadioButton;
+		if (axisButton == null || axisButton.Checked)
+			this.HandleAction(sender);
 	}
 
 	protected override void Dispose(bool disposing)

@@ -89,6 +89,23 @@ namespace Spreadsheet.Tests.Dialogs
             }
         }
 
+        /// <summary>Secondary axis on a series' panel moves the series there, and the panel shows it when opened again.</summary>
+        [Fact]
+        public void TheChartExplorerPutsASeriesOnTheSecondaryAxis()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                IChart chart = AddChart(host);
+                string name = host.Locked(() => chart.SeriesCollection[0].Name);
+                Form explorer = host.OpenNode("ChartExplorer", name);
+                DialogHost.Find<RadioButton>(explorer, "radioButtonSecondaryAxis").Checked = true;
+                Assert.Equal(AxisGroup.Secondary, host.Locked(() => chart.SeriesCollection[0].AxisGroup));
+                explorer.Close();
+                explorer = host.OpenNode("ChartExplorer", name);
+                Assert.True(DialogHost.Find<RadioButton>(explorer, "radioButtonSecondaryAxis").Checked);
+            }
+        }
+
         /// <summary>The title panel applies its text; New Trendline adds a trendline to the series.</summary>
         [Fact]
         public void TheChartExplorerSetsTheTitleAndAddsATrendline()
