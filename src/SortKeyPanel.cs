@@ -132,7 +132,7 @@ partial class SortKeyPanel : OptionsPanelBase
 
 		listBoxKey.Items.Clear();
 
-		if (sortData.GetOrientation() == SpreadsheetGear.SortOrientation.Columns)
+		if (sortData.GetOrientation() == SpreadsheetGear.SortOrientation.Rows)
 		{
 			// Header text comes from the row just above the range, so a range starting at row 0
 			// has no headers.

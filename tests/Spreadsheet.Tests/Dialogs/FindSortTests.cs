@@ -72,5 +72,20 @@ namespace Spreadsheet.Tests.Dialogs
                 Assert.Equal("3 2 1", host.Locked(() => host.Sheet.Cells["A1"].Text + " " + host.Sheet.Cells["A2"].Text + " " + host.Sheet.Cells["A3"].Text));
             }
         }
+
+        /// <summary>A top-to-bottom sort offers the columns as keys and sorts the rows by the one picked.</summary>
+        [Fact]
+        public void TheSortExplorerOffersTheColumnsAsKeys()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Locked(() => { host.Sheet.Cells["A1:B3"].Value = new object[,] { { 1, 3 }, { 2, 1 }, { 3, 2 } }; return 0; });
+                host.Select("A1:B3");
+                Form explorer = host.OpenNode("SortExplorer", "Key 1");
+                DialogHost.Choose(explorer, "listBoxKey", "Column B");
+                DialogHost.Click(explorer, "buttonSort");
+                Assert.Equal("2 3 1", host.Locked(() => host.Sheet.Cells["A1"].Text + " " + host.Sheet.Cells["A2"].Text + " " + host.Sheet.Cells["A3"].Text));
+            }
+        }
     }
 }
