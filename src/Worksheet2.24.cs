@@ -711,10 +711,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                             case FilterKind.Medium:
                             case FilterKind.Dotted:
-                                // Text takes the fast path only when DataOption is not Normal.
-                                // Normal text goes through the general path so that it can be
-                                // coerced first.
-                                if (sortKey.DataOption != SortDataOption.Normal)
+                                // Text takes the fast path only when DataOption is not
+                                // TextAsNumbers. Such text goes through the general path so that
+                                // it can be coerced first.
+                                if (sortKey.DataOption != SortDataOption.TextAsNumbers)
                                 {
                                     if (buffers == null)
                                     {
@@ -735,9 +735,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     firstRuns.struct18_0.Items[firstCursor.SegmentIndex].VisitCell(firstRuns, firstCursor.Position, buffers.firstValue, false);
                     secondRuns.struct18_0.Items[secondCursor.SegmentIndex].VisitCell(secondRuns, secondCursor.Position, buffers.secondValue, false);
-                    // With the Normal option, text values are coerced from text, using the
-                    // workbook's 1904 date setting, before being compared.
-                    if (sortKey.DataOption == SortDataOption.Normal)
+                    // With the TextAsNumbers option, text values are coerced from text, using
+                    // the workbook's 1904 date setting, before being compared.
+                    if (sortKey.DataOption == SortDataOption.TextAsNumbers)
                     {
                         if (buffers.firstValue.method_9())
                         {

@@ -56,6 +56,23 @@ namespace Spreadsheet.Tests.Ranges
             Assert.Equal(new object[] { "c", "b", 1.0 }, new[] { cells["D1"].Value, cells["E1"].Value, cells["F1"].Value });
         }
 
+        /// <summary>Text as numbers places "10" and "2" among the numbers; Normal keeps texts after numbers.</summary>
+        [Fact]
+        public void SortDataOptionsDoWhatTheirNamesSay()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:B4"].Formula = "'10";
+            cells["A2:B2"].Value = 9.0;
+            cells["A3:B3"].Formula = "'2";
+            cells["A4:B4"].Value = 1.0;
+
+            cells["A1:A4"].Sort(SortOrientation.Rows, false, new SortKey(0, SortOrder.Ascending, SortDataOption.TextAsNumbers));
+            cells["B1:B4"].Sort(SortOrientation.Rows, false, new SortKey(0, SortOrder.Ascending, SortDataOption.Normal));
+
+            Assert.Equal(new object[] { 1.0, "2", 9.0, "10" }, new[] { cells["A1"].Value, cells["A2"].Value, cells["A3"].Value, cells["A4"].Value });
+            Assert.Equal(new object[] { 1.0, 9.0, "10", "2" }, new[] { cells["B1"].Value, cells["B2"].Value, cells["B3"].Value, cells["B4"].Value });
+        }
+
         [Fact]
         public void AutoFilterHidesRowsThatFailTheCriteriaUntilShowAllData()
         {
