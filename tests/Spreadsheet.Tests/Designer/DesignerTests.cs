@@ -102,6 +102,21 @@ namespace Spreadsheet.Tests.Designer
             File.Delete(path);
         }
 
+        /// <summary>File > Page Setup opens the sheet's page setup, whose change the sheet then reads.</summary>
+        [Fact]
+        public void PageSetupInTheFileMenuSetsTheSheetsPageSetup()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            WorkbookDesigner designer = OpenFromView(workbook);
+            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+            Click(designer, "&File", "Page Set&up...");
+
+            Form explorer = Application.OpenForms.Cast<Form>().Except(before).Single(f => f.GetType().Name == "WorkbookExplorer");
+            explorer.Controls.Find("radioButtonLandscape", true).OfType<RadioButton>().Single().Checked = true;
+            Assert.Equal(PageOrientation.Landscape, view.Locked(() => workbook.Worksheets[0].PageSetup.Orientation));
+            explorer.Close();
+        }
+
         [Fact]
         public void EachDialogAndExplorerOpensFromItsMenuItem()
         {

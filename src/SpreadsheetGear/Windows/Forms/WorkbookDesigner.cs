@@ -65,6 +65,7 @@ namespace SpreadsheetGear.Windows.Forms
 			AddCommand(fileMenu, null, "Save &As...", null, Keys.None, delegate { uiManager.SaveWorkbookLocked(GetActiveView().ActiveWorkbook, true, false); }, true);
 			fileMenu.DropDownItems.Add(new ToolStripSeparator());
 			toolStrip.Items.Add(new ToolStripSeparator());
+			AddCommand(fileMenu, null, "Page Set&up...", null, Keys.None, delegate { uiManager.GetSelectionTracker().ShowPageSetup(this); }, true);
 			AddCommand(fileMenu, toolStrip, "&Print...", Properties.Resources.filePrint_Image, Keys.Control | Keys.P, delegate { GetActiveView().Print(true); }, true);
 			AddCommand(fileMenu, toolStrip, "Print Pre&view", Properties.Resources.filePrintPreview_Image, Keys.None, delegate { GetActiveView().PrintPreview(); }, true);
 			// The recent files are listed above the last two items, the separator and Exit.
