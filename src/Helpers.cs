@@ -64,8 +64,8 @@ class SelectionState
 				return EditController.IsEditActive();
 			IShapeRange shapeRange = ShapeSelection;
 			if (shapeRange != null)
-				return ShapeRangeHelper.CanCutShapes(shapeRange);
-			return ShapeRangeHelper.CanCut(SelectionModel, SelectionRange);
+				return ShapeRangeHelper.CanMoveShapes(shapeRange);
+			return ShapeRangeHelper.CanMoveRange(SelectionModel, SelectionRange);
 		}
 	}
 	internal bool CanSizeSelection
@@ -75,8 +75,8 @@ class SelectionState
 				return EditController.IsSessionOpen();
 			IShapeRange shapeRange = ShapeSelection;
 			if (shapeRange != null)
-				return ShapeRangeHelper.CanCopyShapes(shapeRange);
-			return ShapeRangeHelper.CanCopy(SelectionModel, SelectionRange);
+				return ShapeRangeHelper.CanSizeShapes(shapeRange);
+			return ShapeRangeHelper.CanSizeRange(SelectionModel, SelectionRange);
 		}
 	}
 	internal bool CanCopySelection
@@ -86,8 +86,8 @@ class SelectionState
 				return EditController.IsSessionLive();
 			IShapeRange shapeRange = ShapeSelection;
 			if (shapeRange != null)
-				return ShapeRangeHelper.CanPasteOverShapes(shapeRange);
-			return ShapeRangeHelper.CanPaste(SelectionModel, SelectionRange);
+				return ShapeRangeHelper.CanCopyShapes(shapeRange);
+			return ShapeRangeHelper.CanCopyRange(SelectionModel, SelectionRange);
 		}
 	}
 	internal bool CanPasteSelection
@@ -98,7 +98,7 @@ class SelectionState
 				return false;
 			if (ShapeSelection != null)
 				return false;
-			return ShapeRangeHelper.CanPaste(SelectionModel, SelectionRange);
+			return ShapeRangeHelper.CanCopyRange(SelectionModel, SelectionRange);
 		}
 	}
 	internal ICommandFactory SelectionModel

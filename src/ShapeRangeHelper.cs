@@ -14,7 +14,8 @@ using SpreadsheetGear.Shapes;
 /// clipboard still holds that range or text from elsewhere. A range paste copies from the live
 /// source range; a paste of a cut moves it, after which the clipboard is spent until an undo
 /// restores it. Text from other programs is pasted cell by cell as if typed.
-/// Shapes have no clipboard here: the commands act on ranges only.
+/// Selected shapes are taken in the same way instead of a range, and pasted as copies at the
+/// target's top-left cell; a paste of cut shapes deletes them.
 /// </summary>
 internal static class ShapeRangeHelper
 {
@@ -42,6 +43,14 @@ internal static class ShapeRangeHelper
 	private static bool cutPasted;
 
 	/// <summary>
+	/// The shapes the last Copy or Cut took instead of a range, or null; cutShapes holds them
+	/// again while a Cut waits for its paste.
+	/// </summary>
+	private static IShapeRange sourceShapes;
+
+	private static IShapeRange cutShapes;
+
+	/// <summary>
 	/// The marker put on the system clipboard with the source, or null when the source went only
 	/// to this process (no sheet view, or the system clipboard was not reachable).
 	/// </summary>
@@ -51,7 +60,7 @@ internal static class ShapeRangeHelper
 
 	internal static void Copy(ICommandFactory view, IRange range)
 	{
-		Take(view, range, false);
+		Take(view, range, null, false);
 	}
 
 	/// <summary>
@@ -59,7 +68,20 @@ internal static class ShapeRangeHelper
 	/// </summary>
 	internal static void Cut(ICommandFactory view, IRange range)
 	{
-		Take(view, range, true);
+		Take(view, range, null, true);
+	}
+
+	internal static void CopyShapes(ICommandFactory view, IShapeRange shapes)
+	{
+		Take(view, null, shapes, false);
+	}
+
+	/// <summary>
+	/// Marks the shapes for moving; they stay until the paste.
+	/// </summary>
+	internal static void CutShapes(ICommandFactory view, IShapeRange shapes)
+	{
+		Take(view, null, shapes, true);
 	}
 
 	/// <summary>
@@ -71,12 +93,24 @@ internal static class ShapeRangeHelper
 	{
 		lock (sync)
 		{
-			if (sourceRange != null && marker != null && !SystemClipboardHolds(marker))
+			if ((sourceRange != null || sourceShapes != null) && marker != null && !SystemClipboardHolds(marker))
 			{
 				// Another program, or a copy of text, replaced the clipboard.
 				Forget();
 			}
 			return sourceRange;
+		}
+	}
+
+	/// <summary>
+	/// The shapes a paste copies now, or null, as GetSourceRange.
+	/// </summary>
+	private static IShapeRange GetSourceShapes()
+	{
+		lock (sync)
+		{
+			GetSourceRange();
+			return sourceShapes;
 		}
 	}
 
@@ -107,6 +141,12 @@ internal static class ShapeRangeHelper
 	/// </summary>
 	internal static void Paste(ICommandFactory view, IRange range, PasteType pasteType, PasteOperation pasteOperation, bool skipBlanks, bool transpose)
 	{
+		IShapeRange shapes = GetSourceShapes();
+		if (shapes != null)
+		{
+			PasteShapes(range, shapes);
+			return;
+		}
 		IRange source = GetSourceRange();
 		if (source != null)
 		{
@@ -129,51 +169,59 @@ internal static class ShapeRangeHelper
 	}
 
 	/// <summary>
-	/// Shapes have no clipboard: cut is not offered for them.
+	/// Cut: the selected shapes can be deleted, as on a sheet whose contents are not protected.
 	/// </summary>
-	internal static bool CanCutShapes(IShapeRange shapes)
+	internal static bool CanMoveShapes(IShapeRange shapes)
 	{
-		return false;
+		return shapes.Count > 0 && !((IWorksheet)shapes.Sheet).ProtectContents;
 	}
 
 	/// <summary>
-	/// Shapes have no clipboard: copy is not offered for them.
+	/// Copy: any selected shape can be copied.
+	/// </summary>
+	internal static bool CanSizeShapes(IShapeRange shapes)
+	{
+		return shapes.Count > 0;
+	}
+
+	/// <summary>
+	/// Paste while shapes are selected: shapes not yet spent to paste on an unprotected sheet.
 	/// </summary>
 	internal static bool CanCopyShapes(IShapeRange shapes)
 	{
-		return false;
+		if (GetSourceShapes() == null || ((IWorksheet)shapes.Sheet).ProtectContents)
+			return false;
+		lock (sync)
+		{
+			return !cutPasted;
+		}
 	}
 
 	/// <summary>
-	/// Paste needs a target range, which a shape selection does not give.
+	/// Cut: a cut needs one area whose cells can be cleared.
 	/// </summary>
-	internal static bool CanPasteOverShapes(IShapeRange shapes)
-	{
-		return false;
-	}
-
-	/// <summary>
-	/// A cut needs one area whose cells can be cleared.
-	/// </summary>
-	internal static bool CanCut(ICommandFactory view, IRange range)
+	internal static bool CanMoveRange(ICommandFactory view, IRange range)
 	{
 		return IsSingleArea(range) && IsEditable(range);
 	}
 
-	internal static bool CanCopy(ICommandFactory view, IRange range)
+	/// <summary>
+	/// Copy: a copy needs one area.
+	/// </summary>
+	internal static bool CanSizeRange(ICommandFactory view, IRange range)
 	{
 		return IsSingleArea(range);
 	}
 
 	/// <summary>
-	/// A paste needs one editable area and something to paste: a range not yet spent, or text on
-	/// the system clipboard.
+	/// Paste: a paste needs one editable area and something to paste: a range or shapes not yet
+	/// spent, or text on the system clipboard.
 	/// </summary>
-	internal static bool CanPaste(ICommandFactory view, IRange range)
+	internal static bool CanCopyRange(ICommandFactory view, IRange range)
 	{
 		if (!IsSingleArea(range) || !IsEditable(range))
 			return false;
-		if (GetSourceRange() != null)
+		if (GetSourceRange() != null || GetSourceShapes() != null)
 		{
 			lock (sync)
 			{
@@ -183,21 +231,26 @@ internal static class ShapeRangeHelper
 		return view != null && SystemClipboardHasText();
 	}
 
-	private static void Take(ICommandFactory view, IRange range, bool cut)
+	/// <summary>
+	/// Takes a range, or else shapes, whose system clipboard text is empty.
+	/// </summary>
+	private static void Take(ICommandFactory view, IRange range, IShapeRange shapes, bool cut)
 	{
-		if (range == null)
+		if (range == null && shapes == null)
 			throw new ArgumentNullException("range");
 		string newMarker = null;
 		if (view != null)
 		{
 			newMarker = "SpreadsheetGear:" + Interlocked.Increment(ref markerCount) + ":" + Guid.NewGuid().ToString("N");
-			if (!PutOnSystemClipboard(GetText(range), newMarker))
+			if (!PutOnSystemClipboard(range != null ? GetText(range) : string.Empty, newMarker))
 				newMarker = null;
 		}
 		lock (sync)
 		{
 			sourceRange = range;
 			cutRange = cut ? range : null;
+			sourceShapes = shapes;
+			cutShapes = cut ? shapes : null;
 			cutPasted = false;
 			marker = newMarker;
 		}
@@ -207,6 +260,8 @@ internal static class ShapeRangeHelper
 	{
 		sourceRange = null;
 		cutRange = null;
+		sourceShapes = null;
+		cutShapes = null;
 		cutPasted = false;
 		marker = null;
 	}
@@ -249,6 +304,45 @@ internal static class ShapeRangeHelper
 		{
 			cutRange = null;
 			cutPasted = true;
+		}
+	}
+
+	/// <summary>
+	/// Copies the shapes to the target's sheet, moved by whole cells so that the first cell they
+	/// cover is the target's top-left cell; a paste of a cut then deletes them, which spends the
+	/// clipboard.
+	/// </summary>
+	private static void PasteShapes(IRange target, IShapeRange shapes)
+	{
+		bool moving;
+		lock (sync)
+		{
+			if (cutPasted)
+				return;
+			moving = cutShapes != null;
+		}
+		int firstRow = int.MaxValue, firstColumn = int.MaxValue;
+		foreach (DrawingTypes.ShapeImpl shape in shapes)
+		{
+			firstRow = Math.Min(firstRow, shape.GetAnchor().FirstRow());
+			firstColumn = Math.Min(firstColumn, shape.GetAnchor().FirstColumn());
+		}
+		DrawingTypes.ShapeImpl.ShapeCollection collection = ((Worksheet2)target.Worksheet).GetShapes();
+		foreach (DrawingTypes.ShapeImpl shape in shapes)
+		{
+			DrawingTypes.ShapeImpl.ShapeAnchor anchor = shape.GetAnchor().Clone();
+			anchor.OffsetRows(target.Row - firstRow);
+			anchor.OffsetColumns(target.Column - firstColumn);
+			collection.Insert(shape.CloneInto(collection, anchor), collection.Count);
+		}
+		if (moving)
+		{
+			shapes.Delete();
+			lock (sync)
+			{
+				cutShapes = null;
+				cutPasted = true;
+			}
 		}
 	}
 

@@ -1,4 +1,5 @@
 using SpreadsheetGear;
+using SpreadsheetGear.Shapes;
 using SpreadsheetGear.Windows.Forms;
 using System.Drawing;
 using System.Windows.Forms;
@@ -161,6 +162,28 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal(5.0, view.Value("C3"));
                 view.Menu(view.At("C3"), "clearContentsMenuItem");
                 Assert.Null(view.Value("C3"));
+            }
+        }
+
+        /// <summary>A selected shape is copied and pasted at a cell through the context menu, then cut and pasted at another.</summary>
+        [Fact]
+        public void TheContextMenuCopiesCutsAndPastesAShape()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Shapes.AddShape(AutoShapeType.Oval, 100, 40, 60, 60);
+            using (var view = new ViewHost(workbook))
+            {
+                Point onOval = view.OnSheet(130, 70);
+                view.Click(onOval);
+                view.Menu(onOval, "copyMenuItem");
+                view.Click(view.At("A10"));
+                view.Menu(view.At("A10"), "pasteMenuItem");
+                view.Click(onOval);
+                view.Menu(onOval, "cutMenuItem");
+                view.Click(view.At("F1"));
+                view.Menu(view.At("F1"), "pasteMenuItem");
+                Assert.Equal("$A$10 $F$1", view.Locked(() => view.Sheet.Shapes[0].TopLeftCell.Address + " " + view.Sheet.Shapes[1].TopLeftCell.Address));
+                Assert.Equal(2, view.Locked(() => view.Sheet.Shapes.Count));
             }
         }
     }
