@@ -513,7 +513,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// least 20 units shown. A frozen split is the width in points of the frozen
 				// columns.
 				if (!this.GetFrozen()) return i.IndentToPoints(Math.Max(this.struct43_0.SplitColumn - this.GetTopRowOffset(), 20));
-				return i.GetColumnPoints(this.Owner.SumRowHeightsInRange(i, this.GetScrollColumnOrigin(), this.GetScrollColumnOrigin() + this.struct43_0.SplitColumn - 1));
+				return i.GetColumnPoints(this.Owner.SumColumnWidthPixelsInRange(i, this.GetScrollColumnOrigin(), this.GetScrollColumnOrigin() + this.struct43_0.SplitColumn - 1));
 			}
 			return 0;
 		}
@@ -566,7 +566,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (this.struct43_0.SplitRow != 0) {
 				ViewMetrics i = this.GetViewRange();
 				if (!this.GetFrozen()) return i.PointsFromIndent(Math.Max(this.struct43_0.SplitRow - this.GetLeftColumnOffset(), 20));
-				return i.GetRowPoints(this.Owner.SumColumnWidthPixels(i, this.GetScrollRowOrigin(), this.GetScrollRowOrigin() + this.struct43_0.SplitRow - 1));
+				return i.GetRowPoints(this.Owner.SumRowHeightPixelsInRange(i, this.GetScrollRowOrigin(), this.GetScrollRowOrigin() + this.struct43_0.SplitRow - 1));
 			}
 			return 0;
 		}

@@ -1010,12 +1010,11 @@ internal class GridLayout
 		}
 		ViewMetrics session = this.Measure(ref metrics);
 		Worksheet2 sheet = (Worksheet2)this.GetView().GetWorksheet();
-		// Named like GetSize's accessors: SumColumnWidthPixels sums row heights.
 		if (rows)
 		{
-			return sheet.SumColumnWidthPixels(session, first, last);
+			return sheet.SumRowHeightPixelsInRange(session, first, last);
 		}
-		return sheet.SumRowHeightsInRange(session, first, last);
+		return sheet.SumColumnWidthPixelsInRange(session, first, last);
 	}
 
 	internal ViewMetrics Measure(ref ViewMetrics metrics)

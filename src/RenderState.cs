@@ -240,7 +240,7 @@ internal class RenderState {
   }
 
   internal int AdvanceRange(int firstRow, int lastRow) {
-    return this.GetSheet().SumRowHeightsInRange(this.GetLayoutInfo(), firstRow, lastRow);
+    return this.GetSheet().SumColumnWidthPixelsInRange(this.GetLayoutInfo(), firstRow, lastRow);
   }
 
   /// <summary>

@@ -177,8 +177,8 @@ internal class RowRenderer : UIElement.ElementBase
 		int cellHeight = bounds.GetHeight();
 		if (merged)
 		{
-			width = sheet.SumColumnWidthPixels(metrics, first, last);
-			cellHeight = sheet.SumRowHeightsInRange(metrics, row, row + area.RowCount - 1);
+			width = sheet.SumColumnWidthPixelsInRange(metrics, first, last);
+			cellHeight = sheet.SumRowHeightPixelsInRange(metrics, row, row + area.RowCount - 1);
 		}
 		CellLayout2 layout = this.cells.Add();
 		// A pooled layout keeps the state of its last cell until it is reset.

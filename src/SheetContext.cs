@@ -599,7 +599,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                         int scrollColumn = firstPane.ScrollColumn;
                         int startColumn = Math.Max(firstFrozenColumn, scrollColumn);
                         int endColumn = scrollColumn + splitColumns - 1;
-                        frozenWidth = sheet.SumRowHeightsInRange(metrics, startColumn, endColumn);
+                        frozenWidth = sheet.SumColumnWidthPixelsInRange(metrics, startColumn, endColumn);
                     }
                     if (this.hasRowSplit = (splitRows > 0))
                     {
@@ -607,7 +607,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
                         int scrollRow = firstPane.ScrollRow;
                         int startRow = Math.Max(firstFrozenRow, scrollRow);
                         int endRow = scrollRow + splitRows - 1;
-                        frozenHeight = sheet.SumColumnWidthPixels(metrics, startRow, endRow);
+                        frozenHeight = sheet.SumRowHeightPixelsInRange(metrics, startRow, endRow);
                     }
                 }
                 else
@@ -2174,7 +2174,7 @@ IntRectangle IShapeEditor.GetShapeBounds(IShape shape, int paneIndex, out int te
 		int firstRow = layout.GetStartRow();
 		int firstColumn = layout.GetStartColumn();
 		double left = metrics.GetRowOffset(sheet, firstColumn, column) + layout.GetLeft();
-		double right = left + sheet.SumRowHeightsInRange(metrics, column, lastColumn);
+		double right = left + sheet.SumColumnWidthPixelsInRange(metrics, column, lastColumn);
 		double top = metrics.GetColumnOffset(sheet, firstRow, row) + layout.GetTop();
 		double bottom = top + sheet.GetColumnWidthPixels(metrics, row);
 		IntRectangle bounds = new IntRectangle((int)left, (int)top, (int)(right - left), (int)(bottom - top));
@@ -2278,14 +2278,14 @@ bool IShapeEditor.MoveShapes(IShapeRange shapes, List<RecordedShape> recorded, i
 			if (firstRow > 0)
 			{
 				int startRow = this.GetSheetInfo().GetFirstRow();
-				int hiddenHeight = sheet.SumColumnWidthPixels(metrics, startRow, firstRow - 1);
+				int hiddenHeight = sheet.SumRowHeightPixelsInRange(metrics, startRow, firstRow - 1);
 				minTop -= hiddenHeight;
 			}
 			int minLeft = container.GetBoundsLeft();
 			if (firstColumn > 0)
 			{
 				int startColumn = this.GetSheetInfo().GetFirstColumn();
-				int hiddenWidth = sheet.SumRowHeightsInRange(metrics, startColumn, firstColumn - 1);
+				int hiddenWidth = sheet.SumColumnWidthPixelsInRange(metrics, startColumn, firstColumn - 1);
 				minLeft -= hiddenWidth;
 			}
 			for (int i = 0; i < shapes.Count; i++)

@@ -474,7 +474,7 @@ internal abstract class ViewMetrics
             if (index != 0)
             {
                 SpreadsheetLimits.ValidateRow(index - 1);
-                offset = worksheet.SumColumnWidthPixels(this, 0, index - 1);
+                offset = worksheet.SumRowHeightPixelsInRange(this, 0, index - 1);
             }
             if (position != 0.0)
             {
@@ -484,7 +484,7 @@ internal abstract class ViewMetrics
             return offset;
         }
 
-        internal double GetColumnStart(Worksheet2 worksheet, int column) => column != 0 ? worksheet.SumColumnWidthPixels(this, 0, column - 1) : 0.0;
+        internal double GetColumnStart(Worksheet2 worksheet, int column) => column != 0 ? worksheet.SumRowHeightPixelsInRange(this, 0, column - 1) : 0.0;
 
         /// <summary>
         /// Same fractional-index scheme as GetColumnPosition, applied to row heights.
@@ -497,7 +497,7 @@ internal abstract class ViewMetrics
             if (index != 0)
             {
                 SpreadsheetLimits.ValidateColumn(index - 1);
-                offset = worksheet.SumRowHeightsInRange(this, 0, index - 1);
+                offset = worksheet.SumColumnWidthPixelsInRange(this, 0, index - 1);
             }
             if (position != 0.0)
             {
@@ -507,7 +507,7 @@ internal abstract class ViewMetrics
             return offset;
         }
 
-        internal double GetRowStart(Worksheet2 worksheet, int row) => row != 0 ? worksheet.SumRowHeightsInRange(this, 0, row - 1) : 0.0;
+        internal double GetRowStart(Worksheet2 worksheet, int row) => row != 0 ? worksheet.SumColumnWidthPixelsInRange(this, 0, row - 1) : 0.0;
 
         internal double ToSheetX(Worksheet2 worksheet, double offset) => worksheet.FindColumnAtOffset(this, offset);
 

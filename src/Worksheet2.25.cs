@@ -905,7 +905,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				ViewMetrics metrics = GetViewRange();
 				// Converts the cell count into display units: the summed sizes of the cells that
 				// scroll off, plus the header offset.
-				split = metrics.ToColumnUnits(Owner.SumRowHeightsInRange(metrics, GetScrollColumnOrigin(), end - 1)) + GetTopRowOffset();
+				split = metrics.ToColumnUnits(Owner.SumColumnWidthPixelsInRange(metrics, GetScrollColumnOrigin(), end - 1)) + GetTopRowOffset();
 			}
 			// Any write clears frozen and split state. The second pane's scroll only moves
 			// forward, never back.
@@ -939,7 +939,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			if (split != 0)
 			{
 				ViewMetrics metrics = GetViewRange();
-				split = metrics.ToRowUnits(Owner.SumColumnWidthPixels(metrics, GetScrollRowOrigin(), GetScrollRowOrigin() + split - 1)) + GetLeftColumnOffset();
+				split = metrics.ToRowUnits(Owner.SumRowHeightPixelsInRange(metrics, GetScrollRowOrigin(), GetScrollRowOrigin() + split - 1)) + GetLeftColumnOffset();
 			}
 			if (struct43_0.SplitRow != split || end > struct43_0.GetScrollRow() || GetFrozen())
 			{

@@ -579,7 +579,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return 0;
 	}
 
-	internal int SumRowHeightsInRange(ViewMetrics A_0, int A_1, int A_2)
+	internal int SumColumnWidthPixelsInRange(ViewMetrics A_0, int A_1, int A_2)
 	{
 		int num = 0;
 		// Walks runs of equal height, cutting each step at the nearer end of the height run or the
@@ -963,7 +963,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return 0;
 	}
 
-	internal int SumColumnWidthPixels(ViewMetrics A_0, int A_1, int A_2)
+	internal int SumRowHeightPixelsInRange(ViewMetrics A_0, int A_1, int A_2)
 	{
 		this.method_149(A_1, A_2);
 		int num = 0;

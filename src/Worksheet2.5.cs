@@ -1220,7 +1220,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							from = column;
 							to = next + step;
 						}
-						width += SumRowHeightsInRange(metrics, from, to);
+						width += SumColumnWidthPixelsInRange(metrics, from, to);
 					}
 					if (width > maxWidth)
 					{

@@ -535,8 +535,8 @@ namespace SpreadsheetGear.Drawing
 			{
 				// The +1 leaves room for the closing gridline or border on the far edge. The sums
 				// run over the range's columns for width and its rows for height.
-				widthPixels = Worksheet.SumRowHeightsInRange(GraphicsCore, Range.Column, Range.Column + Range.ColumnCount - 1) + 1;
-				heightPixels = Worksheet.SumColumnWidthPixels(GraphicsCore, Range.Row, Range.Row + Range.RowCount - 1) + 1;
+				widthPixels = Worksheet.SumColumnWidthPixelsInRange(GraphicsCore, Range.Column, Range.Column + Range.ColumnCount - 1) + 1;
+				heightPixels = Worksheet.SumRowHeightPixelsInRange(GraphicsCore, Range.Row, Range.Row + Range.RowCount - 1) + 1;
 			}
 			return new IntPoint(widthPixels, heightPixels);
 		}

@@ -1418,11 +1418,11 @@ namespace RENNOTIA.Windows.Forms
 						int firstRow = view.GetFirstRow();
 						int lastRow = view.GetLastRow();
 						int rowHeight = worksheet.GetColumnWidthPixels(metrics, row);
-						int rowOffset = worksheet.SumColumnWidthPixels(metrics, firstRow, row) - rowHeight;
+						int rowOffset = worksheet.SumRowHeightPixelsInRange(metrics, firstRow, row) - rowHeight;
 						int firstColumn = view.GetFirstColumn();
 						int lastColumn = view.GetLastColumn();
 						int columnWidth = worksheet.GetRowHeightPixels(metrics, column);
-						int columnOffset = worksheet.SumRowHeightsInRange(metrics, firstColumn, column) - columnWidth;
+						int columnOffset = worksheet.SumColumnWidthPixelsInRange(metrics, firstColumn, column) - columnWidth;
 
 						// Only when the dialog overlaps the pane is the usable area narrowed to
 						// one side of it. Without an overlap the whole pane counts.
