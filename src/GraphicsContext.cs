@@ -574,7 +574,7 @@ internal class GraphicsContext : RenderContext
 
 	/// <summary>
 	/// Paints one element with the fill and line: text elements through the text renderer,
-	/// pictures, rectangles, lines and polylines directly.
+	/// pictures, tab bar buttons, rectangles, lines and polylines directly.
 	/// </summary>
 	internal override void DrawShapeLayer(UIElement element, BorderStyle2 fill, LineStyle2 line)
 	{
@@ -594,6 +594,16 @@ internal class GraphicsContext : RenderContext
 				graphics.DrawImage(ShapeGeometry.CastToOutline(picture.Handle()).Image(), ShapeGeometry.ToRectangle(bounds));
 			}
 			StrokeRectangle(line, bounds);
+			return;
+		}
+		SheetTabBar.NavigationButton button = element as SheetTabBar.NavigationButton;
+		if (button != null)
+		{
+			FillPolygon(fill, button.GetTriangle());
+			if (button.IsPrevious())
+			{
+				StrokeLine(line, button.GetGuide().GetX1(), button.GetGuide().GetY1(), button.GetGuide().GetX2(), button.GetGuide().GetY2());
+			}
 			return;
 		}
 		TabBarElement box = element as TabBarElement;

@@ -898,6 +898,15 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 			return false;
 		}
 
+		/// <summary>
+		/// Draws the arrow and, on a jump button, its bar in the window text colour over the bar's
+		/// background.
+		/// </summary>
+		internal override void Render(RenderContext context)
+		{
+			base.PaintWith(context, context.CreateSolidFill(SystemColors.WindowText), context.CreateLine(SystemColors.WindowText));
+		}
+
 		internal override void Place(int x, int y, int width, int height)
 		{
 			base.Place(x, y, width, height);

@@ -41,5 +41,17 @@ namespace Spreadsheet.Tests.View
                 Assert.InRange(Run(bitmap, c, false), width - 1, width + 1);
             }
         }
+
+        [Fact]
+        public void TheTabBarDrawsItsFourNavigationArrows()
+        {
+            using (var view = new ViewHost(Factory.GetWorkbook()))
+            {
+                Bitmap bitmap = view.Draw();
+                // The four buttons, about 14 pixels wide each, sit left of the first tab under the sheet.
+                for (int i = 0; i < 4; i++)
+                    Assert.True(ViewHost.Dark(bitmap, new Rectangle(i * 14, bitmap.Height - 20, 14, 20)) > 5, "button " + i);
+            }
+        }
     }
 }
