@@ -19,6 +19,8 @@ internal partial class DrawingTypes
 
 			private int lastShapeId;
 
+			private readonly List<KeptPlace> kept = new List<KeptPlace>();
+
 			internal ShapeCollection(Worksheet2 worksheet)
 			{
 				this.worksheet = worksheet;
@@ -402,12 +404,85 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
-			/// Row heights, column widths or hidden flags in the area are about to change (cells
-			/// inserted or deleted go through the overload with a count): the anchors are cells, so
-			/// they stay and the shapes follow their cells.
+			/// Row heights (shiftRows), column widths or hidden flags from the area's first row or
+			/// column are about to change (cells inserted or deleted go through the overload with a
+			/// count). A shape that moves and sizes with its cells keeps its anchor; the others
+			/// are kept in points as their placement asks, and re-anchored when an anchor is next
+			/// read: one that moves keeps its size, a free-floating one its place and size.
 			/// </summary>
 			internal void ShiftAnchors(int firstRow, int firstColumn, int lastRow, int lastColumn, bool shiftRows, bool shiftColumns, bool insert)
 			{
+				PlaceKept();
+				Worksheet2.ColumnOutline info = worksheet.GetWindowInfo();
+				foreach (ShapeImpl shape in shapes)
+				{
+					if (shape.Placement == Placement.MoveAndSize)
+					{
+						continue;
+					}
+					ShapeAnchor anchor = shape.anchor;
+					if (shiftRows && anchor.LastRow() >= firstRow)
+					{
+						kept.Add(new KeptPlace(shape, true, info.RowToPoints(anchor.Row1), info.RowToPoints(anchor.Row2)));
+					}
+					if (shiftColumns && anchor.LastColumn() >= firstColumn)
+					{
+						kept.Add(new KeptPlace(shape, false, info.ColumnToPoints(anchor.Column1), info.ColumnToPoints(anchor.Column2)));
+					}
+				}
+			}
+
+			/// <summary>
+			/// Re-anchors the shapes kept in points since the last change of sizes.
+			/// </summary>
+			internal void PlaceKept()
+			{
+				if (kept.Count == 0)
+				{
+					return;
+				}
+				KeptPlace[] places = kept.ToArray();
+				kept.Clear();
+				Worksheet2.ColumnOutline info = worksheet.GetWindowInfo();
+				bool writing = worksheet.IsWritingSheet;
+				worksheet.IsWritingSheet = true;
+				foreach (KeptPlace place in places)
+				{
+					ShapeAnchor anchor = place.Shape.anchor;
+					bool moves = place.Shape.Placement == Placement.Move;
+					if (place.Rows)
+					{
+						double start = moves ? info.RowToPoints(anchor.Row1) : place.Start;
+						anchor.Row1 = moves ? anchor.Row1 : info.PointsToRow(start);
+						anchor.Row2 = info.PointsToRow(start + place.End - place.Start);
+					}
+					else
+					{
+						double start = moves ? info.ColumnToPoints(anchor.Column1) : place.Start;
+						anchor.Column1 = moves ? anchor.Column1 : info.PointsToColumn(start);
+						anchor.Column2 = info.PointsToColumn(start + place.End - place.Start);
+					}
+				}
+				worksheet.IsWritingSheet = writing;
+			}
+
+			private struct KeptPlace
+			{
+				internal readonly ShapeImpl Shape;
+
+				internal readonly bool Rows;
+
+				internal readonly double Start;
+
+				internal readonly double End;
+
+				internal KeptPlace(ShapeImpl shape, bool rows, double start, double end)
+				{
+					Shape = shape;
+					Rows = rows;
+					Start = start;
+					End = end;
+				}
 			}
 
 			/// <summary>

@@ -316,11 +316,13 @@ internal partial class DrawingTypes
 
 		internal ShapeAnchor GetAnchor()
 		{
+			owner.PlaceKept();
 			return anchor;
 		}
 
 		internal void SetAnchor(ShapeAnchor value)
 		{
+			owner.PlaceKept();
 			anchor = value;
 			NotifyChanged(ObjectChangeKind.const_1);
 		}
@@ -332,19 +334,19 @@ internal partial class DrawingTypes
 
 		public double Left
 		{
-			get { return WindowInfo().ColumnToPoints(anchor.Column1); }
+			get { return WindowInfo().ColumnToPoints(GetAnchor().Column1); }
 			set { SetBounds(value, Top, Width, Height); }
 		}
 
 		public double Top
 		{
-			get { return WindowInfo().RowToPoints(anchor.Row1); }
+			get { return WindowInfo().RowToPoints(GetAnchor().Row1); }
 			set { SetBounds(Left, value, Width, Height); }
 		}
 
 		public double Width
 		{
-			get { return WindowInfo().ColumnToPoints(anchor.Column2) - Left; }
+			get { return WindowInfo().ColumnToPoints(GetAnchor().Column2) - Left; }
 			set
 			{
 				CheckSize(value);
@@ -360,7 +362,7 @@ internal partial class DrawingTypes
 
 		public double Height
 		{
-			get { return WindowInfo().RowToPoints(anchor.Row2) - Top; }
+			get { return WindowInfo().RowToPoints(GetAnchor().Row2) - Top; }
 			set
 			{
 				CheckSize(value);
@@ -388,6 +390,7 @@ internal partial class DrawingTypes
 		internal void SetBounds(double left, double top, double width, double height)
 		{
 			Worksheet2.ColumnOutline info = WindowInfo();
+			owner.PlaceKept();
 			left = Math.Max(0.0, left);
 			top = Math.Max(0.0, top);
 			anchor = new ShapeAnchor(info.PointsToColumn(left), info.PointsToRow(top), info.PointsToColumn(left + width), info.PointsToRow(top + height));
@@ -444,12 +447,12 @@ internal partial class DrawingTypes
 
 		public IRange TopLeftCell
 		{
-			get { return ((IWorksheet)owner.Worksheet).Cells[anchor.FirstRow(), anchor.FirstColumn()]; }
+			get { return ((IWorksheet)owner.Worksheet).Cells[GetAnchor().FirstRow(), GetAnchor().FirstColumn()]; }
 		}
 
 		public IRange BottomRightCell
 		{
-			get { return ((IWorksheet)owner.Worksheet).Cells[anchor.LastRow(), anchor.LastColumn()]; }
+			get { return ((IWorksheet)owner.Worksheet).Cells[GetAnchor().LastRow(), GetAnchor().LastColumn()]; }
 		}
 
 		public Placement Placement
