@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SpreadsheetGear;
 
 internal class CellTextRenderer
@@ -119,6 +120,10 @@ internal class CellTextRenderer
 				}
 				System.Drawing.StringFormat format = GdiRenderer.LineLimitStringFormat;
 				size = renderer.MeasureStringInBox(text, font, availableWidth, availableHeight, format, out charCount, out lineCount);
+				if (element.get_StyleIndex() > 1)
+				{
+					size = this.LayRuns(element, FloatRectangle.Empty, (float)availableWidth, null, out lineCount);
+				}
 				// Any zero or sub-pixel result is treated as no visible text, and everything is
 				// reset to empty.
 				if (lineCount == 0 || charCount == 0 || size.X() < 1.0 || size.Y() < 1.0)
@@ -174,8 +179,12 @@ internal class CellTextRenderer
 			}
 			size = renderer.MeasureFormatted(text, font, (int)availableWidth, GdiRenderer.NoWrapStringFormat);
 			// Unwrapped text is always exactly one line high, whatever height the measurement
-			// returned.
+			// returned: that of its tallest run when it has runs.
 			size.Y(lineSpacing);
+			if (element.get_StyleIndex() > 1)
+			{
+				size = this.LayRuns(element, FloatRectangle.Empty, 0f, null, out lineCount);
+			}
 		}
 		if (size.IsEmpty())
 		{
@@ -458,7 +467,14 @@ internal class CellTextRenderer
 			buffer.Append('.', 3);
 			text = buffer.ToString();
 		}
-		if (fitToBounds)
+		// Rich text draws each run in its own font and colour.
+		if (element.get_StyleIndex() > 1 && !unrotated)
+		{
+			bool wraps = fitToBounds && (format.FormatFlags & System.Drawing.StringFormatFlags.NoWrap) == 0;
+			int lines;
+			this.LayRuns(element, fitToBounds ? bounds : new FloatRectangle(bounds.GetX(), bounds.GetY(), 0f, 0f), wraps ? bounds.GetWidth() : 0f, fill, out lines, format.Alignment, format.LineAlignment);
+		}
+		else if (fitToBounds)
 		{
 			this.GetContext().DrawStringInRect(text, font, fill, ShapeGeometry.ToRectangleF(bounds), format);
 		}
@@ -471,6 +487,110 @@ internal class CellTextRenderer
 		if (rotated)
 		{
 			this.GetContext().PopTransform();
+		}
+	}
+
+	/// <summary>
+	/// Lays out the runs of the element's text, each in its own font, left to right in lines that
+	/// break at line feeds and, with a wrap width above zero, between words before that width.
+	/// With a fill it draws them in bounds by the alignments: a run in the element's colour with
+	/// that fill, the others in their own colours. Gives the size of the text.
+	/// </summary>
+	private DoublePoint LayRuns(ShapeElement element, FloatRectangle bounds, float wrapWidth, BorderStyle2 fill, out int lineCount, System.Drawing.StringAlignment horizontal = System.Drawing.StringAlignment.Near, System.Drawing.StringAlignment vertical = System.Drawing.StringAlignment.Near)
+	{
+		CellStyle.CharacterRuns runs = element.get_Formatting();
+		List<List<RunPiece>> lines = new List<List<RunPiece>>();
+		lines.Add(new List<RunPiece>());
+		float lineWidth = 0f;
+		for (int i = 0; i < runs.Count; i++)
+		{
+			System.Drawing.Font font = this.GetContext().GetTextMetrics(runs[i]).Font();
+			string text = runs[i].DisplayText;
+			for (int start = 0, end; start < text.Length; start = end)
+			{
+				if (text[start] == '\n')
+				{
+					lines.Add(new List<RunPiece>());
+					lineWidth = 0f;
+					end = start + 1;
+					continue;
+				}
+				// A word with the spaces after it.
+				end = text.IndexOfAny(new[] { ' ', '\n' }, start);
+				end = end < 0 ? text.Length : end;
+				while (end < text.Length && text[end] == ' ')
+				{
+					end++;
+				}
+				RunPiece piece = new RunPiece(runs[i], font, text.Substring(start, end - start), this.GetGraphics());
+				if (wrapWidth > 0f && lineWidth > 0f && lineWidth + piece.Width > wrapWidth)
+				{
+					lines.Add(new List<RunPiece>());
+					lineWidth = 0f;
+				}
+				lines[lines.Count - 1].Add(piece);
+				lineWidth += piece.Width;
+			}
+		}
+		float lineHeight = 0f;
+		float width = 0f;
+		for (int i = 0; i < runs.Count; i++)
+		{
+			lineHeight = Math.Max(lineHeight, this.GetContext().GetTextMetrics(runs[i]).Font().GetHeight(this.GetGraphics()));
+		}
+		foreach (List<RunPiece> line in lines)
+		{
+			width = Math.Max(width, RunPiece.LineWidth(line));
+		}
+		lineCount = lines.Count;
+		float height = lineHeight * lineCount;
+		float y = bounds.GetY() + (vertical == System.Drawing.StringAlignment.Center ? (bounds.GetHeight() - height) / 2f : (vertical == System.Drawing.StringAlignment.Far ? bounds.GetHeight() - height : 0f));
+		for (int i = 0; fill != null && i < lines.Count; i++, y += lineHeight)
+		{
+			float free = bounds.GetWidth() - RunPiece.LineWidth(lines[i]);
+			float x = bounds.GetX() + (horizontal == System.Drawing.StringAlignment.Center ? free / 2f : (horizontal == System.Drawing.StringAlignment.Far ? free : 0f));
+			foreach (RunPiece piece in lines[i])
+			{
+				BorderStyle2 runFill = piece.Run.FontColor == element.get_FillColor() ? fill : this.GetContext().GetFillStyle(piece.Run.FontColor);
+				// Runs of one line share its baseline, near enough as their bottoms.
+				this.GetContext().DrawStringAt(piece.Text, piece.Font, runFill, x, y + lineHeight - piece.Font.GetHeight(this.GetGraphics()), RunPiece.Format);
+				x += piece.Width;
+			}
+		}
+		return new DoublePoint(width, height);
+	}
+
+	/// <summary>
+	/// A word of a run, measured in the run's font without the padding GDI+ puts around a string.
+	/// </summary>
+	private sealed class RunPiece
+	{
+		internal static readonly System.Drawing.StringFormat Format = new System.Drawing.StringFormat(System.Drawing.StringFormat.GenericTypographic) { FormatFlags = System.Drawing.StringFormatFlags.MeasureTrailingSpaces | System.Drawing.StringFormatFlags.NoWrap | System.Drawing.StringFormatFlags.NoClip };
+
+		internal readonly CellStyle Run;
+
+		internal readonly System.Drawing.Font Font;
+
+		internal readonly string Text;
+
+		internal readonly float Width;
+
+		internal RunPiece(CellStyle run, System.Drawing.Font font, string text, System.Drawing.Graphics graphics)
+		{
+			Run = run;
+			Font = font;
+			Text = text;
+			Width = graphics.MeasureString(text, font, System.Drawing.PointF.Empty, Format).Width;
+		}
+
+		internal static float LineWidth(List<RunPiece> line)
+		{
+			float width = 0f;
+			foreach (RunPiece piece in line)
+			{
+				width += piece.Width;
+			}
+			return width;
 		}
 	}
 

@@ -238,11 +238,20 @@ internal class GraphicsContext : RenderContext
 	}
 
 	/// <summary>
-	/// The element's font at the zoom of the output (RenderOrder holds the zoom percent).
+	/// The element's font (that of its first run) at the zoom of the output (RenderOrder holds the
+	/// zoom percent).
 	/// </summary>
 	internal TextMetrics GetTextMetrics(ShapeElement element)
 	{
-		return resources.GetFont(element.get_FontName(), element.get_FontSize() * RenderOrder() / 100f, element.get_FontStyle());
+		return GetTextMetrics(element.get_Style());
+	}
+
+	/// <summary>
+	/// The font of one run of an element's text at the zoom of the output.
+	/// </summary>
+	internal TextMetrics GetTextMetrics(CellStyle run)
+	{
+		return resources.GetFont(run.FontName, run.FontSize * RenderOrder() / 100f, run.Style);
 	}
 
 	/// <summary>
