@@ -186,5 +186,26 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal(2, view.Locked(() => view.Sheet.Shapes.Count));
             }
         }
+
+        [Fact]
+        public void CtrlCXAndVCopyCutAndPasteAShape()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Shapes.AddShape(AutoShapeType.Oval, 100, 40, 60, 60);
+            using (var view = new ViewHost(workbook))
+            {
+                Point onOval = view.OnSheet(130, 70);
+                view.Click(onOval);
+                RealKeys.Press(view, Keys.Control | Keys.C);
+                view.Click(view.At("A10"));
+                RealKeys.Press(view, Keys.Control | Keys.V);
+                view.Click(onOval);
+                RealKeys.Press(view, Keys.Control | Keys.X);
+                view.Click(view.At("F1"));
+                RealKeys.Press(view, Keys.Control | Keys.V);
+                Assert.Equal("$A$10 $F$1", view.Locked(() => view.Sheet.Shapes[0].TopLeftCell.Address + " " + view.Sheet.Shapes[1].TopLeftCell.Address));
+                Assert.Equal(2, view.Locked(() => view.Sheet.Shapes.Count));
+            }
+        }
     }
 }
