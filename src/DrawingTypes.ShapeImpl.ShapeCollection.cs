@@ -792,8 +792,9 @@ internal partial class DrawingTypes
 				foreach (ShapeImpl shape in shapes)
 				{
 					bool comment = shape.Type == ShapeType.Comment;
-					// A hidden comment is still laid out, for the marker of its cell, but not placed.
-					bool shown = shape.Visible || (comment && shape.PoppedUp != PopState.Hidden);
+					// A hidden comment is still laid out, for the marker of its cell, but not placed;
+					// a popped-up comment or validation drop-down is placed.
+					bool shown = shape.Visible || shape.PoppedUp != PopState.Hidden;
 					if (!shown && !comment)
 					{
 						continue;

@@ -529,6 +529,8 @@ internal abstract class ViewControllerBase
                             }
                             selectionSet = windowInfo.ShapeSelection == null;
                             InvalidateSheetSelection(worksheet, true);
+                            // The new active cell's validation drop-down is placed.
+                            GetCurrentView().FlushChanges();
                             return;
                         }
                     case ActivateKind.Activate:
