@@ -1425,7 +1425,9 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
 
     internal override void UpdateEditState()
     {
-        if (!this.GetEditController().CanNavigateAway())
+        // A refresh leaves an open entry to the user: submitting it here would bring a refused
+        // entry's prompt back after every Retry.
+        if (this.GetEditController().HasActiveSession())
         {
             return;
         }

@@ -33,5 +33,38 @@ namespace Spreadsheet.Tests.View
                 arrow.GetDropDown().Dispose();
             }
         }
+
+        [Fact]
+        public void RetryOnAStopValidationReturnsToTheEditorWithTheText()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["A1"].Validation.Add(ValidationType.WholeNumber, ValidationAlertStyle.Stop, ValidationOperator.Between, "1", "10");
+            int prompts = 0;
+            // The first prompt is answered Retry, any further one Cancel, which ends the edit.
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                    foreach (Control c in form.Controls)
+                        if (form.Visible && c is Button b && b.Text == (prompts == 0 ? "Retry" : "Cancel"))
+                        {
+                            prompts++;
+                            b.PerformClick();
+                            return;
+                        }
+            };
+            using (var view = new ViewHost(workbook))
+            {
+                timer.Start();
+                view.Type("99");
+                view.EditorKey(Keys.Enter);
+                view.Settle();
+                timer.Dispose();
+                Assert.Equal(1, prompts);
+                Assert.Equal("99", view.FocusedEditor()?.Text);
+                Assert.Null(view.Value("A1"));
+                view.EditorKey(Keys.Escape);
+            }
+        }
     }
 }
