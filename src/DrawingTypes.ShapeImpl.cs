@@ -676,9 +676,12 @@ internal partial class DrawingTypes
 			text = value;
 		}
 
+		/// <summary>
+		/// Whether the shape holds a text frame, empty or not, as a form control does from the start.
+		/// </summary>
 		internal bool HasText
 		{
-			get { return text != null && text.HasText; }
+			get { return text != null; }
 		}
 
 		internal ShapeNote Note

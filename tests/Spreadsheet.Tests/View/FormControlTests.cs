@@ -66,5 +66,18 @@ namespace Spreadsheet.Tests.View
                 view.EditorKey(Keys.Escape);
             }
         }
+
+        [Fact]
+        public void AButtonWithoutCaptionIsDrawn()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Shapes.AddFormControl(FormControlType.ButtonControl, 100, 60, 80, 20);
+            using (var view = new ViewHost(workbook))
+            {
+                // A paint that throws shows a red X in place of the whole view.
+                view.Draw();
+                Assert.NotNull(view.Child<Button>());
+            }
+        }
     }
 }
