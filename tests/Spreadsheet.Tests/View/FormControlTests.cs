@@ -79,5 +79,27 @@ namespace Spreadsheet.Tests.View
                 Assert.NotNull(view.Child<Button>());
             }
         }
+
+        [Fact]
+        public void LinkedControlsFollowTheirCells()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IShapes shapes = workbook.Worksheets[0].Shapes;
+            shapes.AddFormControl(FormControlType.CheckBox, 100, 60, 80, 20).ControlFormat.LinkedCell = "A1";
+            workbook.Worksheets[0].Cells["C1:C2"].Value = "x";
+            shapes.AddFormControl(FormControlType.ListBox, 100, 100, 80, 60).ControlFormat.ListFillRange = "C1:C2";
+            using (var view = new ViewHost(workbook))
+            {
+                view.Type("TRUE");
+                view.EditorKey(Keys.Enter);
+                view.Settle();
+                view.Click(view.At("C1"));
+                view.Type("z");
+                view.EditorKey(Keys.Enter);
+                view.Settle();
+                Assert.True(view.Child<CheckBox>().Checked);
+                Assert.Equal("z", view.Child<ListBox>().Items[0]);
+            }
+        }
     }
 }
