@@ -80,14 +80,15 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
-			/// The formula of the cell the control's value is linked to.
+			/// The formula of the cell the control's value is linked to. A new link takes the
+			/// cell's value into the control; the cell is written only when the control changes.
 			/// </summary>
 			public string LinkedCell
 			{
 				get { return Control.GetLinkText(); }
 				set
 				{
-					Control.SetLinkText(value);
+					Control.LinkToFormula(value, false);
 					Changed();
 				}
 			}

@@ -90,6 +90,8 @@ namespace Spreadsheet.Tests.View
             {
                 CheckBox check = view.Child<CheckBox>();
                 Assert.NotNull(check);
+                // Linked and shown, the box leaves its cell alone until it is clicked.
+                Assert.Null(view.Value("A1"));
                 ViewHost.ClickControl(check);
                 Assert.Equal(true, view.Value("A1"));
             }
