@@ -116,10 +116,10 @@ internal partial class DrawingTypes
 			/// </summary>
 			public int ListIndex
 			{
-				get { return (int)Control.ReadCurrentValue(true); }
+				get { return (int)Control.ReadCurrentValue(true) + 1; }
 				set
 				{
-					Control.ApplyValue(value, true);
+					Control.ApplyValue(value - 1, true);
 					Changed();
 				}
 			}

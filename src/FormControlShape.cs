@@ -678,7 +678,7 @@ internal abstract class FormControlShape : FormControlBase
 
 		internal override void Bind(IShape shape)
 		{
-			listIndex = ((DrawingTypes.ShapeImpl)shape).InternalControlFormat.ListIndex;
+			listIndex = ((DrawingTypes.ShapeImpl)shape).InternalControlFormat.ListIndex - 1;
 			dropDownList = new ListDropDownControl(shape);
 			dropDownList.GetDropDown().Closed += new ToolStripDropDownClosedEventHandler(DropDown_Closed);
 			dropDownList.GetListBox().SelectedIndexChanged += new EventHandler(listBox_SelectedIndexChanged);

@@ -19,10 +19,10 @@ internal abstract class FormControlBase : LockableControlShape
     [System.Runtime.CompilerServices.SpecialName]
     internal double GetLargeChange() { return (this.GetControlFormat().LargeChange); }
     [System.Runtime.CompilerServices.SpecialName]
-    internal int GetListIndex() { return (this.GetControlFormat().ListIndex); }
+    internal int GetListIndex() { return (this.GetControlFormat().ListIndex - 1); }
     [System.Runtime.CompilerServices.SpecialName]
     internal void SetListIndex(int A_0)
-    { if (!this.IsDisposed()) { this.AcquireLock(); try { DrawingTypes.ShapeImpl.ControlShape control = this.GetShapeControl(); if (control.ListIndex != A_0) { IRange listFillRange = control.GetLinkedRange(); if (listFillRange != null) { RangeCommands.SetControlListIndexCommand command = new RangeCommands.SetControlListIndexCommand(listFillRange, control, A_0); this.ExecuteCommand(command); } else control.ListIndex = A_0; } } catch (Exception E_0) { this.HandleError(E_0); } finally { this.ReleaseLock3(); } } }
+    { A_0++; if (!this.IsDisposed()) { this.AcquireLock(); try { DrawingTypes.ShapeImpl.ControlShape control = this.GetShapeControl(); if (control.ListIndex != A_0) { IRange listFillRange = control.GetLinkedRange(); if (listFillRange != null) { RangeCommands.SetControlListIndexCommand command = new RangeCommands.SetControlListIndexCommand(listFillRange, control, A_0); this.ExecuteCommand(command); } else control.ListIndex = A_0; } } catch (Exception E_0) { this.HandleError(E_0); } finally { this.ReleaseLock3(); } } }
     [System.Runtime.CompilerServices.SpecialName]
     internal double GetMax() { return (this.GetControlFormat().Max); }
     [System.Runtime.CompilerServices.SpecialName]

@@ -101,5 +101,29 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal("z", view.Child<ListBox>().Items[0]);
             }
         }
+
+        [Fact]
+        public void ListIndexCountsFromOneAsTheLinkedCellDoes()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["C1:C3"].Value = "x";
+            IControlFormat list = workbook.Worksheets[0].Shapes.AddFormControl(FormControlType.ListBox, 100, 100, 80, 60).ControlFormat;
+            list.ListFillRange = "C1:C3";
+            list.LinkedCell = "A1";
+            using (var view = new ViewHost(workbook))
+            {
+                view.Child<ListBox>().SelectedIndex = 1;
+                ViewHost.Pump();
+                Assert.Equal(2.0, view.Value("A1"));
+                Assert.Equal(2, view.Locked(() => list.ListIndex));
+                view.Type("3");
+                view.EditorKey(Keys.Enter);
+                view.Settle();
+                Assert.Equal(3, view.Locked(() => list.ListIndex));
+                Assert.Equal(2, view.Child<ListBox>().SelectedIndex);
+                view.Locked(() => list.ListIndex = 1);
+                Assert.Equal(1.0, view.Value("A1"));
+            }
+        }
     }
 }
