@@ -370,16 +370,15 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
-			/// Locks or unlocks the shapes anchored in the cells.
+			/// Shows or hides the comments of the cells.
 			/// </summary>
-			internal void SetLockedInArea(int firstRow, int firstColumn, int lastRow, int lastColumn, bool locked)
+			internal void SetCommentsVisibleInArea(int firstRow, int firstColumn, int lastRow, int lastColumn, bool visible)
 			{
 				foreach (ShapeImpl shape in shapes)
 				{
-					ShapeAnchor anchor = shape.GetAnchor();
-					if (anchor.FirstRow() >= firstRow && anchor.LastRow() <= lastRow && anchor.FirstColumn() >= firstColumn && anchor.LastColumn() <= lastColumn)
+					if (IsCommentIn(shape, firstRow, firstColumn, lastRow, lastColumn))
 					{
-						shape.Locked = locked;
+						shape.Note.Visible = visible;
 					}
 				}
 			}
@@ -624,10 +623,11 @@ internal partial class DrawingTypes
 			}
 
 			/// <summary>
-			/// Tells whether the cells of the area have a hidden comment (hidden) and a shown one
-			/// (shown); either flag already set stays set.
+			/// Tells whether the cells of the area have a shown comment (shown), which the context menu
+			/// offers to hide, and a hidden one (hidden), which it offers to show; either flag already
+			/// set stays set.
 			/// </summary>
-			internal void GetCommentStates(int firstRow, int firstColumn, int lastRow, int lastColumn, ref bool hidden, ref bool shown)
+			internal void GetCommentStates(int firstRow, int firstColumn, int lastRow, int lastColumn, ref bool shown, ref bool hidden)
 			{
 				foreach (ShapeImpl shape in shapes)
 				{

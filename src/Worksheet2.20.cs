@@ -524,7 +524,7 @@ internal partial class Worksheet2 {
             int index = 0;
             do {
                 CellRange range = this.GetArea(index);
-                shapes.SetLockedInArea(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
+                shapes.SetCommentsVisibleInArea(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), locked);
             }
             while (++index < this.GetAreaCount());
         }

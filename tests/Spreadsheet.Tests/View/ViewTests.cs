@@ -207,5 +207,20 @@ namespace Spreadsheet.Tests.View
                 Assert.Equal(2, view.Locked(() => view.Sheet.Shapes.Count));
             }
         }
+
+        [Fact]
+        public void TheContextMenuShowsAndHidesComments()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IComment comment = workbook.Worksheets[0].Cells["B2"].AddComment("Note");
+            using (var view = new ViewHost(workbook))
+            {
+                view.Click(view.At("B2"));
+                view.Menu(view.At("B2"), "showCommentsMenuItem");
+                Assert.True(view.Locked(() => comment.Shape.Visible));
+                view.Menu(view.At("B2"), "hideCommentsMenuItem");
+                Assert.False(view.Locked(() => comment.Shape.Visible));
+            }
+        }
     }
 }
