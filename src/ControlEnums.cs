@@ -12,7 +12,6 @@ internal class ControlEnums {
 	private DrawingTypes.ShapeImpl shape;
 	private Worksheet2 worksheet;
 	private int calcStamp;
-	private long calcVersion;
 	private bool refreshing;
 	internal ControlEnums(DrawingTypes.ShapeImpl A_0, ControlEnums.ObjType A_1, int A_2, ControlEnums.ShapeFlags A_3) : this(A_0) {
 		this.objType = A_1;
@@ -345,14 +344,11 @@ internal class ControlEnums {
 	}
 	internal void EnsureCalcState(bool A_0, bool A_1) {
 		CalcEngine engine = this.worksheet.GetCalcEngine();
-		long version = this.worksheet.workbookSet.NextVersion();
-		// A refresh runs when the engine's calc id no longer matches the stored stamp, or the
-		// workbooks changed since the last refresh (as a chart's series do). While
+		// A refresh runs when the engine's calc id no longer matches the stored stamp. While
 		// automatic calculation still has pending work, a stamp of -1 means a refresh already ran
 		// for this pass, so the next one waits until the engine is idle or in manual mode.
-		if ((engine.GetCalcId() != this.calcStamp || version != this.calcVersion) && (!engine.HasPendingWork() || engine.Context2.CalculationMode() == Calculation.Manual || this.calcStamp != -1)) {
+		if (engine.GetCalcId() != this.calcStamp && (!engine.HasPendingWork() || engine.Context2.CalculationMode() == Calculation.Manual || this.calcStamp != -1)) {
 			this.RefreshFromCell(A_0, A_1);
-			this.calcVersion = version;
 			// -1 means refreshed but not stamped. A real id is stored only when the engine is idle
 			// or manual, so a refresh taken mid-calculation runs once more after it.
 			this.calcStamp = -1;
