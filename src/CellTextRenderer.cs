@@ -502,9 +502,11 @@ internal class CellTextRenderer
 		List<List<RunPiece>> lines = new List<List<RunPiece>>();
 		lines.Add(new List<RunPiece>());
 		float lineWidth = 0f;
+		float lineHeight = 0f;
 		for (int i = 0; i < runs.Count; i++)
 		{
 			System.Drawing.Font font = this.GetContext().GetTextMetrics(runs[i]).Font();
+			lineHeight = Math.Max(lineHeight, font.GetHeight(this.GetGraphics()));
 			string text = runs[i].DisplayText;
 			for (int start = 0, end; start < text.Length; start = end)
 			{
@@ -532,12 +534,7 @@ internal class CellTextRenderer
 				lineWidth += piece.Width;
 			}
 		}
-		float lineHeight = 0f;
 		float width = 0f;
-		for (int i = 0; i < runs.Count; i++)
-		{
-			lineHeight = Math.Max(lineHeight, this.GetContext().GetTextMetrics(runs[i]).Font().GetHeight(this.GetGraphics()));
-		}
 		foreach (List<RunPiece> line in lines)
 		{
 			width = Math.Max(width, RunPiece.LineWidth(line));
