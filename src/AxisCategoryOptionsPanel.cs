@@ -148,7 +148,7 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 			ChartCommand.AxisCategoryScaleCommand cmd = new ChartCommand.AxisCategoryScaleCommand(this.Chart, this.Axis);
 			if (tickFreq)
 			{
-				// Commit comes before GetParsedInteger so the value read is the validated one.
+				// ValidateInput comes before GetParsedInteger so the value read is the validated one.
 				this.ctrlTickFrequency.ValidateInput();
 				cmd.SetTickMarkSpacing(this.ctrlTickFrequency.GetParsedInteger());
 			}

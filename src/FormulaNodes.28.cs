@@ -143,7 +143,7 @@ using System.Threading;
 
 			internal override void AddRef()
 			{
-				// Only the first reference calls sheet.method_17. Unregister calls Drop only
+				// Only the first reference calls sheet.method_17. vmethod_49 calls Drop only
 				// after the count returns to 0, so the two calls stay paired once per life of the
 				// node.
 				if (this.GetUseCount() == 0u)

@@ -1672,7 +1672,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             this.ActiveSelection().SetActiveAreaIndex(0);
             break;
         }
-        // The compound assignment always evaluates ViewSettingsState().SetActiveCell(true), even when
+        // The compound assignment always evaluates ViewSettingsState().Clear(true), even when
         // the selection itself did not change.
         bool extend = (changed |= this.ViewSettingsState().Clear(true)) && this.IsExtendSelection();
         bool add = this.IsAddSelection();
