@@ -1289,13 +1289,14 @@ internal static class ControlHelper
 	}
 
 	/// <summary>
-	/// A closed window no longer receives the context's events.
+	/// A closed window saves its settings and no longer receives the context's events.
 	/// </summary>
 	internal static void OnWindowClosed(WorkbookSetContext context, object sender, FormClosedEventArgs e)
 	{
 		IWindowBounds window = sender as IWindowBounds;
 		if (context != null && window != null)
 		{
+			window.SaveSettings();
 			context.GetExplorers().Unregister(window);
 		}
 	}

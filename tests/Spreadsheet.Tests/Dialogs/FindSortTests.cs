@@ -55,6 +55,30 @@ namespace Spreadsheet.Tests.Dialogs
             }
         }
 
+        /// <summary>Find and Replace closed with Within set to Workbook and Match case ticked opens again with them.</summary>
+        [Fact]
+        public void FindAndReplaceOpensAgainWithTheOptionsLastUsed()
+        {
+            SpreadsheetGear.Windows.Forms.Properties.Settings settings = SpreadsheetGear.Windows.Forms.Properties.Settings.Default;
+            try
+            {
+                using (DialogHost host = new DialogHost())
+                {
+                    Form dialog = host.Open("FindReplaceDialog");
+                    DialogHost.Choose(dialog, "comboBoxWithin", "Workbook");
+                    DialogHost.Toggle(dialog, "checkBoxCaseSensitive");
+                    DialogHost.Click(dialog, "buttonClose");
+                    dialog = host.Open("FindReplaceDialog");
+                    Assert.Equal("Workbook True", DialogHost.Find<ComboBox>(dialog, "comboBoxWithin").Text + " " + DialogHost.Find<CheckBox>(dialog, "checkBoxCaseSensitive").Checked);
+                }
+            }
+            finally
+            {
+                settings.FindWithin = 0;
+                settings.FindCaseSensitive = false;
+            }
+        }
+
         /// <summary>Sort with the first key ascending, then with the key's order set to descending.</summary>
         [Fact]
         public void TheSortExplorerSortsTheSelection()
