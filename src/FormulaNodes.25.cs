@@ -280,8 +280,8 @@ internal partial class FormulaNodes
 
         internal override int ReadCount(ref CalcEngine.EvalState A_0)
         {
-            // code is unsigned, so this branch is taken only for 0: zero counts as no entry and
-            // anything else counts as one.
+            // code is unsigned, so this branch is taken only for 0: the sign of zero is 0 and that
+            // of anything else is 1.
             if (code <= 0)
             {
                 return 0;
@@ -405,8 +405,7 @@ internal partial class FormulaNodes
         }
 
         /// <summary>
-        /// Zero variant. It writes a blank or empty result in place of a numeric 0 for coordinates
-        /// and write-back, and counts as no entry.
+        /// Zero variant. It writes a numeric 0 for coordinates and write-back, and its sign is 0.
         /// </summary>
         internal sealed class ZeroConstant : NumberConstant
         {
@@ -452,12 +451,12 @@ internal partial class FormulaNodes
 
             internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
             {
-                A_1.SetBlank(A_0.Book);
+                A_1.SetNumberValue(ref A_0, 0d);
             }
 
             internal override void WriteBack(ref CalcEngine.EvalState A_0)
             {
-                A_0.WriteEmpty();
+                A_0.WriteNumber(0d);
             }
 
             internal override int ReadIndex(ref CalcEngine.EvalState A_0)

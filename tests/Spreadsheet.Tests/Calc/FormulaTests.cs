@@ -245,6 +245,27 @@ namespace Spreadsheet.Tests.Calc
             Assert.Equal(true, cells["C2"].Value);
         }
 
+        [Theory]
+        [InlineData("=0")]
+        [InlineData("=IF(FALSE,1,0)")]
+        [InlineData("=IF(TRUE,0,1)")]
+        [InlineData("=IF(A1>1,0,1)")]
+        [InlineData("=CHOOSE(1,0,5)")]
+        [InlineData("=PRODUCT(4,0)")]
+        [InlineData("=PRODUCT(0,4)")]
+        [InlineData("=PRODUCT(B1,0)")]
+        [InlineData("=LCM(4,0)")]
+        public void LiteralZeroIsTheNumberZero(string formula)
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1"].Value = 3.0;
+            cells["B1"].Value = 10.0;
+            cells["C1"].Formula = formula;
+
+            Assert.Equal(0.0, cells["C1"].Value);
+            Assert.Equal("0", cells["C1"].Text);
+        }
+
         [Fact]
         public void ArrayFormulasFillTheirRangeFromOneFormula()
         {
