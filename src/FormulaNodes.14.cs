@@ -35,6 +35,22 @@ internal partial class FormulaNodes
 			result.method_45();
 		}
 
+		internal override void ApplyPair(ref CalcEngine.EvalState state, ResultWriter first, ResultWriter second, ResultSink sink)
+		{
+			first.WriteToBuffer(ref state);
+			second.WriteToBuffer(ref state);
+			if (first.struct98_0.Length() + second.struct98_0.Length() <= 32767)
+			{
+				if (sink != first)
+				{
+					sink.method_47(ref first.struct98_0);
+				}
+				sink.AppendText(ref second.struct98_0);
+				return;
+			}
+			sink.method_42(ref state, SpreadsheetGear.ValueError.Value);
+		}
+
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
 			state.PushLevel();

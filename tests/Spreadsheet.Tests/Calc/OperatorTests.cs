@@ -60,5 +60,15 @@ namespace Spreadsheet.Tests.Calc
 
             Assert.Equal(new object[] { 9.0, "abq", "AB3" }, new[] { sheet.Cells["C1"].Value, sheet.EvaluateValue("B1&\"q\""), sheet.EvaluateValue("UPPER(B1)&LEN(B2)") });
         }
+
+        [Fact]
+        public void ConcatenationJoinsEachCellOfARangeInAnArrayFormula()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["B1:B2"].Value = new object[,] { { 10.0 }, { 20.0 } };
+            cells["F1:F2"].FormulaArray = "=B1:B2&\"q\"";
+
+            Assert.Equal(new object[] { "10q", "20q" }, new[] { cells["F1"].Value, cells["F2"].Text });
+        }
     }
 }
