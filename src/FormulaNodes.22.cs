@@ -447,7 +447,7 @@ internal partial class FormulaNodes
 
     internal sealed class RowFunction2 : VariadicFunction
     {
-        internal RowFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15 | (A_1.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, A_1, 8)
+        internal RowFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.flag_5 | FunctionFlags.Text | FunctionFlags.flag_15 | (A_1.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, A_1, 8)
         {
         }
 
@@ -528,7 +528,7 @@ internal partial class FormulaNodes
 
         internal override void Accept(CalcEngine A_0)
         {
-            base.method_50(A_0, FunctionFlags.Text | FunctionFlags.flag_15 | (this.arguments.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, this.arguments);
+            base.method_50(A_0, FunctionFlags.flag_5 | FunctionFlags.Text | FunctionFlags.flag_15 | (this.arguments.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, this.arguments);
         }
     }
 

@@ -211,6 +211,22 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void RowAndColumnBesideACellReferenceAreThoseOfTheirOwnCell()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            for (int i = 1; i <= 12; i++)
+                cells["A" + i].Value = i * 10.0;
+            cells["C4"].Formula = "=A1+ROW()+COLUMN()";
+            cells["C5"].Formula = "=ROW()+COLUMN()+A1";
+            cells["C6"].Formula = "=COLUMN()+ROW()+A1";
+            cells["C8"].Formula = "=ROW()+COLUMN()+$A$1";
+            cells["C10"].Formula = "=SUM(ROW(),COLUMN(),A1)";
+
+            Assert.Equal(new object[] { 17.0, 18.0, 19.0, 21.0, 23.0 },
+                new[] { cells["C4"].Value, cells["C5"].Value, cells["C6"].Value, cells["C8"].Value, cells["C10"].Value });
+        }
+
+        [Fact]
         public void FormulaIsReadAndWrittenInR1C1Style()
         {
             IWorkbook workbook = Factory.GetWorkbook();
