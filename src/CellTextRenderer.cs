@@ -496,7 +496,7 @@ internal class CellTextRenderer
 	/// With a fill it draws them in bounds by the alignments: a run in the element's colour with
 	/// that fill, the others in their own colours. Gives the size of the text.
 	/// </summary>
-	private DoublePoint LayRuns(ShapeElement element, FloatRectangle bounds, float wrapWidth, BorderStyle2 fill, out int lineCount, System.Drawing.StringAlignment horizontal = System.Drawing.StringAlignment.Near, System.Drawing.StringAlignment vertical = System.Drawing.StringAlignment.Near)
+	internal DoublePoint LayRuns(ShapeElement element, FloatRectangle bounds, float wrapWidth, BorderStyle2 fill, out int lineCount, System.Drawing.StringAlignment horizontal = System.Drawing.StringAlignment.Near, System.Drawing.StringAlignment vertical = System.Drawing.StringAlignment.Near)
 	{
 		CellStyle.CharacterRuns runs = element.get_Formatting();
 		List<List<RunPiece>> lines = new List<List<RunPiece>>();

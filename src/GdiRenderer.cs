@@ -284,7 +284,7 @@ internal class GdiRenderer : ViewMetrics
       double segmentWidth;
       double segmentHeight;
       // Rotation 255 means stacked text: widths take the maximum and heights add up; otherwise
-      // widths add and heights take the maximum.
+      // the runs are laid out as the drawing lays them out, each in its own font.
       if (rotation == (int) byte.MaxValue)
       {
         this.MeasureLabel(kind, segment, cellFormat, out segmentWidth, out segmentHeight);
@@ -294,10 +294,16 @@ internal class GdiRenderer : ViewMetrics
       }
       else
       {
-        this.MeasureWrappedText(kind, segment, cellFormat, maxWidth, out segmentWidth, out segmentHeight);
-        size.X(size.X() + segmentWidth);
-        if (segmentHeight > size.Y())
-          size.Y(segmentHeight);
+        TextRenderingHint hint = this.graphics.TextRenderingHint;
+        using (GraphicsContext context = new GraphicsContext())
+        {
+          context.Initialize(this.graphics, (ViewMetrics) this, false, false, false);
+          ShapeElement element = new ShapeElement();
+          element.LoadRuns(ref buffer, runs, cellFormat);
+          int lines;
+          size = new CellTextRenderer(context).LayRuns(element, FloatRectangle.Empty, (float) maxWidth, (BorderStyle2) null, out lines);
+        }
+        this.graphics.TextRenderingHint = hint;
       }
       start += length;
       // The next segment uses the format of the run just passed.
@@ -380,7 +386,7 @@ internal class GdiRenderer : ViewMetrics
     return ShapeGeometry.FromSizeF(this.GetGraphics().MeasureString(text, font, layoutArea, format, out charactersFitted, out linesFilled));
   }
 
-  internal override bool IsSupported() => false;
+  internal override bool IsSupported() => true;
 
   internal override void DrawFrame(
     DrawingSurface surface,

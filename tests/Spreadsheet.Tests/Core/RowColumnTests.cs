@@ -54,6 +54,21 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void AutoFitRowFitsTheLargestRichTextRun()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1"].Value = "small BIG";
+            cells["A1"].GetCharacters(6, 3).Font.Size = 24;
+            cells["A2"].Value = "BIG";
+            cells["A2"].Font.Size = 24;
+            cells["A1:A2"].Rows.AutoFit();
+
+            // The row fits the 24 pt run: the line height of that font, without the padding a
+            // cell's own font gets.
+            Assert.InRange(cells["A1"].RowHeight, cells["A2"].RowHeight - 2, cells["A2"].RowHeight);
+        }
+
+        [Fact]
         public void MergedCellsFormOneArea()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
