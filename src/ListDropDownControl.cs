@@ -42,6 +42,7 @@ internal class ListDropDownControl : DropDownButtonBase
 		DropDownHost.DropDownListBox listBox = GetListBox();
 		listBox.SetMinimumWidth(Width);
 		listBox.ApplyLayoutIfDirty();
+		listBox.Bounds = GetDropDown().Items[0].Bounds;
 		GetDropDown().Show(this, new Point(0, Height));
 	}
 

@@ -35,6 +35,23 @@ namespace Spreadsheet.Tests.View
         }
 
         [Fact]
+        public void AValidationListOpensWithAllItsItemsShown()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["B2"].Validation.Add(ValidationType.List, ValidationAlertStyle.Stop, ValidationOperator.Default, "red,green,blue", null);
+            using (var view = new ViewHost(workbook))
+            {
+                view.Click(view.At("B2"));
+                ListDropDownControl arrow = view.Child<ListDropDownControl>();
+                ViewHost.ClickControl(arrow);
+                ListBox list = arrow.GetListBox();
+                Assert.True(arrow.GetDropDown().ClientRectangle.Contains(list.Bounds), list.Bounds.ToString());
+                Assert.True(list.ClientRectangle.Contains(list.GetItemRectangle(2)), list.ClientRectangle.ToString());
+                arrow.GetDropDown().Dispose();
+            }
+        }
+
+        [Fact]
         public void RetryOnAStopValidationReturnsToTheEditorWithTheText()
         {
             IWorkbook workbook = Factory.GetWorkbook();
