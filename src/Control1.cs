@@ -871,11 +871,12 @@ internal abstract class DropDownButtonBase : System.Windows.Forms.Control
 			}
 
 			/// <summary>
-			/// Any mouse release in the list closes the drop-down, and the base handler is not
-			/// called.
+			/// Any mouse release in the list closes the drop-down, after the base handler has
+			/// picked the item under it.
 			/// </summary>
 			protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs mouseEventArgs)
 			{
+				base.OnMouseUp(mouseEventArgs);
 				this.ownerDropDown.CloseOwner();
 			}
 

@@ -1,5 +1,6 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Shapes;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -25,9 +26,9 @@ namespace Spreadsheet.Tests.View
                 ViewHost.ClickControl(arrow);
                 ListBox list = arrow.GetListBox();
                 Assert.True(list.Visible);
-                // A pick in the list, then the release that closes it.
-                list.SelectedIndex = 1;
-                ViewHost.ClickControl(list);
+                // A click on the second item picks it and closes the list.
+                Rectangle item = list.GetItemRectangle(1);
+                ViewHost.ClickControl(list, item.Y + item.Height / 2);
                 Assert.Equal("b", view.Value("B2"));
                 // Mono's tool strips fail in their finalizer when left undisposed.
                 arrow.GetDropDown().Dispose();
