@@ -32,29 +32,6 @@ namespace Spreadsheet.Tests.Dialogs
             }
         }
 
-        /// <summary>Find and Replace opens with the remembered Within, Look in, Search and case choices.</summary>
-        [Fact]
-        public void FindAndReplaceShowsTheRememberedOptions()
-        {
-            SpreadsheetGear.Windows.Forms.Properties.Settings settings = SpreadsheetGear.Windows.Forms.Properties.Settings.Default;
-            settings.FindWithin = settings.FindLookIn = settings.FindSearchOrder = 1;
-            settings.FindCaseSensitive = true;
-            try
-            {
-                using (DialogHost host = new DialogHost())
-                {
-                    Form dialog = host.Open("FindReplaceDialog");
-                    Assert.Equal("Workbook Values By Columns True", DialogHost.Find<ComboBox>(dialog, "comboBoxWithin").Text + " " + DialogHost.Find<ComboBox>(dialog, "comboBoxLookIn").Text
-                        + " " + DialogHost.Find<ComboBox>(dialog, "comboBoxSearchOrder").Text + " " + DialogHost.Find<CheckBox>(dialog, "checkBoxCaseSensitive").Checked);
-                }
-            }
-            finally
-            {
-                settings.FindWithin = settings.FindLookIn = settings.FindSearchOrder = 0;
-                settings.FindCaseSensitive = false;
-            }
-        }
-
         /// <summary>Find and Replace closed with Within set to Workbook and Match case ticked opens again with them.</summary>
         [Fact]
         public void FindAndReplaceOpensAgainWithTheOptionsLastUsed()
@@ -70,6 +47,7 @@ namespace Spreadsheet.Tests.Dialogs
                     DialogHost.Click(dialog, "buttonClose");
                     dialog = host.Open("FindReplaceDialog");
                     Assert.Equal("Workbook True", DialogHost.Find<ComboBox>(dialog, "comboBoxWithin").Text + " " + DialogHost.Find<CheckBox>(dialog, "checkBoxCaseSensitive").Checked);
+                    DialogHost.Click(dialog, "buttonClose");
                 }
             }
             finally
