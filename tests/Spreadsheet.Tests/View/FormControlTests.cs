@@ -130,15 +130,16 @@ namespace Spreadsheet.Tests.View
             list.LinkedCell = "A1";
             using (var view = new ViewHost(workbook))
             {
-                view.Child<ListBox>().SelectedIndex = 1;
-                ViewHost.Pump();
+                ListBox box = view.Child<ListBox>();
+                Rectangle item = box.GetItemRectangle(1);
+                ViewHost.ClickControl(box, item.Y + item.Height / 2);
                 Assert.Equal(2.0, view.Value("A1"));
                 Assert.Equal(2, view.Locked(() => list.ListIndex));
                 view.Type("3");
                 view.EditorKey(Keys.Enter);
                 view.Settle();
                 Assert.Equal(3, view.Locked(() => list.ListIndex));
-                Assert.Equal(2, view.Child<ListBox>().SelectedIndex);
+                Assert.Equal(2, box.SelectedIndex);
                 view.Locked(() => list.ListIndex = 1);
                 Assert.Equal(1.0, view.Value("A1"));
             }
