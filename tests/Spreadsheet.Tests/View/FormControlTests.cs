@@ -1,6 +1,5 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Shapes;
-using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -25,29 +24,13 @@ namespace Spreadsheet.Tests.View
                 Assert.True(arrow != null && arrow.Visible);
                 ViewHost.ClickControl(arrow);
                 ListBox list = arrow.GetListBox();
-                Assert.True(list.Visible);
-                // A click on the second item picks it and closes the list.
-                Rectangle item = list.GetItemRectangle(1);
-                ViewHost.ClickControl(list, item.Y + item.Height / 2);
-                Assert.Equal("b", view.Value("B2"));
-                // Mono's tool strips fail in their finalizer when left undisposed.
-                arrow.GetDropDown().Dispose();
-            }
-        }
-
-        [Fact]
-        public void AValidationListOpensWithAllItsItemsShown()
-        {
-            IWorkbook workbook = Factory.GetWorkbook();
-            workbook.Worksheets[0].Cells["B2"].Validation.Add(ValidationType.List, ValidationAlertStyle.Stop, ValidationOperator.Default, "red,green,blue", null);
-            using (var view = new ViewHost(workbook))
-            {
-                view.Click(view.At("B2"));
-                ListDropDownControl arrow = view.Child<ListDropDownControl>();
-                ViewHost.ClickControl(arrow);
-                ListBox list = arrow.GetListBox();
+                // The list lies in its drop-down and shows every item.
                 Assert.True(arrow.GetDropDown().ClientRectangle.Contains(list.Bounds), list.Bounds.ToString());
                 Assert.True(list.ClientRectangle.Contains(list.GetItemRectangle(2)), list.ClientRectangle.ToString());
+                // A click on the second item picks it and closes the list.
+                ViewHost.ClickItem(list, 1);
+                Assert.Equal("b", view.Value("B2"));
+                // Mono's tool strips fail in their finalizer when left undisposed.
                 arrow.GetDropDown().Dispose();
             }
         }
@@ -131,8 +114,7 @@ namespace Spreadsheet.Tests.View
             using (var view = new ViewHost(workbook))
             {
                 ListBox box = view.Child<ListBox>();
-                Rectangle item = box.GetItemRectangle(1);
-                ViewHost.ClickControl(box, item.Y + item.Height / 2);
+                ViewHost.ClickItem(box, 1);
                 Assert.Equal(2.0, view.Value("A1"));
                 Assert.Equal(2, view.Locked(() => list.ListIndex));
                 view.Type("3");

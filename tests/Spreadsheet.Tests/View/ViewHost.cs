@@ -180,6 +180,13 @@ namespace Spreadsheet.Tests.View
             Pump();
         }
 
+        /// <summary>A left click on the middle of a list's item.</summary>
+        internal static void ClickItem(ListBox list, int index)
+        {
+            Rectangle item = list.GetItemRectangle(index);
+            ClickControl(list, item.Y + item.Height / 2);
+        }
+
         /// <summary>A window message through the control's public window target.</summary>
         private static void Send(Control target, int msg, int wParam)
         {
