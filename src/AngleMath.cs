@@ -282,6 +282,15 @@ internal static class AngleMath
 				lastField = TriangleField.AdjacentSide;
 				break;
 			}
+			switch (previousField)
+			{
+			case TriangleField.AdjacentSide:
+				previousField = TriangleField.OppositeSide;
+				break;
+			case TriangleField.OppositeSide:
+				previousField = TriangleField.AdjacentSide;
+				break;
+			}
 		}
 	}
 
