@@ -324,10 +324,6 @@ internal struct BetaDistribution
 	{
 		double half = degreesOfFreedom / 2.0;
 		double probability = BetaDistribution.Cdf((t + Math.Sqrt(t * t + degreesOfFreedom)) / (2.0 * Math.Sqrt(t * t + degreesOfFreedom)), half, half);
-		if (t < 0.0)
-		{
-			probability += -1.0;
-		}
 		return probability;
 	}
 
