@@ -370,12 +370,17 @@ internal class BlockNode
         {
             return Nodes()[tail].method_7();
         }
-        // When the main chain is empty the last entry is the tail of the highest slot in bucket 0,
-        // which is count - 1 because slot 0 is never used.
+        // When the main chain is empty the last entry is the tail of the highest slot in the last
+        // bucket in use, which is count - 1 because slot 0 is never used.
         if (buckets.Length != 0 && buckets[0].Count() != 0)
         {
-            int last = buckets[0].Count() - 1;
-            return Nodes()[buckets[0].Slots()[last].tail].method_7();
+            int bucket = 0;
+            while (bucket + 1 < buckets.Length && buckets[bucket + 1].Count() != 0)
+            {
+                bucket++;
+            }
+            int last = buckets[bucket].Count() - 1;
+            return Nodes()[buckets[bucket].Slots()[last].tail].method_7();
         }
         return RunStore.RangeCursor.smethod_0();
     } // BlockNode.LastItem
