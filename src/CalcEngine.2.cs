@@ -206,7 +206,7 @@ internal sealed partial class CalcEngine : CalcBase
                                     }
                             }
                             block.method_9(skip);
-                            node = this.GetError(SpreadsheetGear.ValueError.Name);
+                            node = (top >= 0 ? this.GetError(SpreadsheetGear.ValueError.Name) : null);
                             break;
                         }
                     case FormulaNodes.ArgumentTypes.FunctionKind.Attribute:
