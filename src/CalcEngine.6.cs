@@ -183,6 +183,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// Both buffers are cleared only up to their first null entry. This relies on
 				// entries being packed from index 0, and it stops the reused arrays from keeping
 				// nodes alive between calculations.
+				array = this.chains;
 				for (int j = 0; j < array.Length; j++)
 				{
 					if (array[j] == null)
