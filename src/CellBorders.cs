@@ -564,9 +564,8 @@ internal class CellBorders : PooledItem<CellBorders, CellBorders.BorderFactory>,
 
                 default:
                     reader.SkipElement();
-                    // An unknown child leaves borderIndex at -1; the edge loaded after the skip is
-                    // then only stored if it is non-empty, which would index slot -1.
-                    break;
+                    // An unknown child is skipped and no edge is read or stored for it.
+                    return;
             }
             border.LoadFromElement(reader);
             if (!border.IsEmpty())

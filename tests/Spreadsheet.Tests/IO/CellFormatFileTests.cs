@@ -48,5 +48,28 @@ namespace Spreadsheet.Tests.IO
 
             Assert.Equal(Color.FromArgb(255, 204, 0).ToArgb(), read["A1"].Interior.Color.ToArgb());
         }
+
+        [Fact]
+        public void XlsxBorderWithAStartEdgeIsRead()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["A1"].Borders[BordersIndex.EdgeLeft].LineStyle = LineStyle.Continuous;
+            var file = new MemoryStream();
+            byte[] saved = workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
+            file.Write(saved, 0, saved.Length);
+            using (var zip = new ZipArchive(file, ZipArchiveMode.Update, true))
+            using (Stream part = zip.GetEntry("xl/styles.xml").Open())
+            using (var writer = new StreamWriter(part))
+            {
+                // Other programs write the start edge of the schema before left.
+                string styles = new StreamReader(part).ReadToEnd().Replace("<left style=\"thin\">", "<start style=\"thin\"/><left style=\"thin\">");
+                part.SetLength(0);
+                writer.Write(styles);
+            }
+
+            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file.ToArray()).Worksheets[0].Cells;
+
+            Assert.Equal(LineStyle.Continuous, read["A1"].Borders[BordersIndex.EdgeLeft].LineStyle);
+        }
     }
 }
