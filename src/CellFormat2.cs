@@ -868,7 +868,10 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 						continue;
 					}
 					if (!newBorder.HasDiagonalUp())
+					{
+						reader.SkipBytes(length - 4);
 						continue;
+					}
 					this.ApplyBorderSide(reader, ref newBorder, BordersIndex.DiagonalUp);
 					continue;
 				case CellFormat2.BorderEdge.SetFontSize:
