@@ -246,9 +246,9 @@ internal struct CellRange
                     if (newFirstColumn < firstColumn - 1) newFirstColumn = firstColumn - 1;
                 }
 
-                // Unlike the row branch, the last column moves only while it lies inside the moved
-                // span.
-                if (newLastColumn >= firstColumn && newLastColumn <= lastColumn)
+                // As in the row branch, the last column moves once it lies at or past the moved
+                // span's first column.
+                if (newLastColumn >= firstColumn)
                 {
                     newLastColumn += columnShift;
                     if (newLastColumn < firstColumn - 1) newLastColumn = firstColumn - 1;
