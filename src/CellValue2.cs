@@ -39,7 +39,7 @@ internal class CellValue2 : IEquatable<CellValue2>, IComparable
     {
         if (this.kind == CellKind2.Date)
             return Hashing.Mix2((int) this.kind, this.dateTime.GetHashCode());
-        return Hashing.HashString(this.text);
+        return StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.text);
     }
 
     [System.Runtime.CompilerServices.SpecialName]
