@@ -156,7 +156,8 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	}
 
 	/// <summary>
-	/// Reads the line state without resolving it first.
+	/// Reads the line state without resolving it first. True when the line is drawn (automatic or
+	/// filled); chart type resolution takes it as the lines flag.
 	/// </summary>
 	[System.Runtime.CompilerServices.SpecialName]
 	internal bool get_LineHidden()
@@ -961,6 +962,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 		[System.Runtime.CompilerServices.SpecialName]
 		internal ChartFormat First()
 		{
+			RefreshItems();
 			return GetItem(0);
 		}
 
