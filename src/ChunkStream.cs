@@ -132,8 +132,8 @@ internal class ChunkStream
             {
                 return shapeContext;
             }
-            // Clearing the context unwinds every open read scope. Restoring each scope reassigns
-            // ShapeContext, which nests back into this setter.
+            // Clearing the context unwinds every open read scope. Restoring each scope assigns the
+            // saved context field directly, without going through this setter.
             set
             {
                 if (value == null)
@@ -421,7 +421,7 @@ internal class ChunkStream
             {
                 cursor.scopeRemaining = scopeRemaining;
                 cursor.currentShape = currentShape;
-                cursor.ShapeContext = shapeContext;
+                cursor.shapeContext = shapeContext;
             }
 #endregion
         }
