@@ -61,7 +61,9 @@ internal class ColorPalette2 : PickerGrid<ColorSwatch>
   {
     int count = this.GetSwatchCount();
     int columns = this.GetColumnCount();
-    // This is a ceiling division. An empty list gives 0 columns and therefore divides by zero.
+    // This is a ceiling division. An empty list gives 0 columns and therefore 0 rows.
+    if (columns == 0)
+      return 0;
     int rows = count / columns;
     if (count % columns > 0)
       ++rows;
