@@ -382,9 +382,9 @@ internal partial class BorderCache {
                 {
                     int areaCount = areas.Count;
                     writer.WriteRecordHeader(BiffRecordWriter.RecordType2.CondFmt);
-                    // The header count is the full rule array length, while only rules that are
-                    // not skipped follow.
-                    writer.WriteShort(rules.Length);
+                    // The header count is the number of rules that are not skipped, matching the
+                    // records that follow.
+                    writer.WriteShort(writtenRules);
                     writer.WriteShort(HasEffectiveRules() ? 1 : 0);
                     writer.WriteShort(bounds.Top());
                     writer.WriteShort(bounds.Bottom());
