@@ -301,6 +301,10 @@ internal abstract class DropDownButtonBase : System.Windows.Forms.Control
 		{
 			this.components.Dispose();
 		}
+		if(disposing && (this.dropDown != null))
+		{
+			this.dropDown.Dispose();
+		}
 		base.Dispose(disposing);
 	}
 
@@ -399,7 +403,8 @@ internal abstract class DropDownButtonBase : System.Windows.Forms.Control
 				case Keys.Up: 
 				case Keys.Down: 
 				case Keys.Return: 
-					this.SetOpen(true);
+					if(this.CanOpen())
+						this.SetOpen(true);
 					break;
 				default:
 					kea.Handled = false;
