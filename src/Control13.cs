@@ -289,10 +289,10 @@ internal class ColorSwatchItem : PickerItem
 		{
 			ColorDialog dialog = new ColorDialog();
 			ColorSwatchItem current = palette.GetCheckedItem();
-			if (current != null)
+			if (current != null && GetWorkbook() != null)
 			{
-				// Resolving the current color needs a workbook, because GetWorkbook is
-				// dereferenced here without a null check.
+				// Resolving the current color needs a workbook, so without one the dialog
+				// starts from its default color.
 				dialog.Color = SpreadsheetGear.Drawing.Color.GetDrawingColor(current.GetColor().Resolve(GetWorkbook().GetThemeState()));
 			}
 			dialog.FullOpen = true;
