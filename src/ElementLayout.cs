@@ -413,7 +413,7 @@ internal class ElementLayout
     {
       if (this.HasData())
       {
-        ElementLayout.ManualLayoutData data = this.primaryData;
+        ElementLayout.ManualLayoutData data = this.primaryData ?? this.secondaryData;
         if (this.host.IsLayoutLoaded())
         {
           double num1 = this.GetSafeAreaWidth();
