@@ -1479,6 +1479,7 @@ internal struct FormulaCursor
                         break;
                     }
                     int fractionStart = position;
+                    double wholePart = mantissa;
                     double numerator = 0.0;
                     bool hasSlash = false;
                     if (CalculationSettings.IsDigit(c))
@@ -1512,6 +1513,7 @@ internal struct FormulaCursor
                     }
                     if ((format & (NumberParseFlags.SimpleFraction | NumberParseFlags.MixedFraction)) == 0)
                     {
+                        mantissa = wholePart;
                         SetPosition(fractionStart);
                         break;
                     }
