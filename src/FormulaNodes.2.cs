@@ -205,6 +205,7 @@ internal partial class FormulaNodes
 				break;
 			case FormulaNodes.ATFuncNum.QUARTILE_INC:
 				this.name = new CharBuffer("QUARTILE.INC");
+				this.isAddInFunction = true;
 				break;
 			case FormulaNodes.ATFuncNum.RANK_AVG:
 				this.name = new CharBuffer("RANK.AVG");
