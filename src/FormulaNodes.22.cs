@@ -1010,7 +1010,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(Math.Sqrt(this.operand.ReadDouble(ref A_0)));
+            A_0.struct85_0.method_2(A_0.ValidateNumber(Math.Sqrt(this.operand.ReadDouble(ref A_0))));
         }
     }
 }

@@ -21,7 +21,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(Math.Sqrt(this.left.ReadDouble(ref state)));
+            state.struct85_0.method_2(state.ValidateNumber(Math.Sqrt(this.left.ReadDouble(ref state))));
         }
 
         internal override FormulaNode CloneWith(NodeVisitor visitor)
