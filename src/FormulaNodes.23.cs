@@ -785,7 +785,10 @@ internal partial class FormulaNodes
 			{
 				whenTrue.ApplyValueTo(ref state);
 				if(state.HasError())
+				{
+					whenTrue.method_1(state.get_Error());
 					state.ClearError();
+				}
 				ResultWriter whenFalse = null;
 				if(ArgumentCount() == 3)
 				{
