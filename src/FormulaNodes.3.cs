@@ -566,8 +566,8 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>
-		/// Both bounds are rounded away from zero to whole numbers, then a random value between
-		/// them is rounded. For example, -1.5 becomes -2 and 1.2 becomes 2 for the lower bound,
+		/// Both bounds are rounded away from zero to whole numbers, then a whole number between
+		/// them is picked with equal chance. For example, -1.5 becomes -2 and 1.2 becomes 2 for the lower bound,
 		/// while the upper bound 3.8 becomes 3.
 		/// </summary>
 		private double RandBetween(ref CalcEngine.EvalState state, double bottom, double top)
@@ -580,7 +580,7 @@ internal partial class FormulaNodes
 				// If the rounded lower bound overshoots the top, the range collapses to that
 				// single value. For example, bounds 1.2 and 1.8 always give 2.
 				double upper = (num > top) ? num : ((top >= 0.0) ? Math.Floor(top) : Math.Ceiling(top));
-				result = state.ValidateNumber(Math.Round(num + (upper - num) * state.NextRandom()));
+				result = state.ValidateNumber(num + Math.Floor((upper - num + 1.0) * state.NextRandom()));
 			}
 			else
 			{

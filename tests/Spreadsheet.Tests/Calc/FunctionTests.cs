@@ -43,6 +43,16 @@ namespace Spreadsheet.Tests.Calc
                 Assert.Equal(expected, cells["F1"].Value);
         }
 
+        [Fact]
+        public void RandBetweenGivesEachWholeNumberTheSameChance()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:A3000"].Formula = "=RANDBETWEEN(1,3)";
+            cells["C1"].Formula = "=COUNTIF(A1:A3000,2)";
+            double middle = (double)cells["C1"].Value;
+            Assert.True(middle > 850 && middle < 1150, "2 came " + middle + " times in 3000");
+        }
+
         private static IEnumerable<string> HeldFunctionNames()
         {
             Type nodes = typeof(Factory).Assembly.GetType("FormulaNodes", true);
