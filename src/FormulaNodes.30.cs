@@ -797,7 +797,7 @@ internal partial class FormulaNodes
                     }
                     if (num3 == 1)
                     {
-                        this.InitFromArea(this.sheet, ref @struct);
+                        this.InitFromArea(A_1.sheet, ref @struct);
                         return;
                     }
                     if (num3 != 0)
