@@ -486,11 +486,12 @@ internal partial class FormulaNodes
                     }
                 }
                 state.PopTwoLevels();
-                if (count != 0)
+                double denominator = count * squares - (firstSum - secondSum) * (firstSum - secondSum);
+                if (count > 1 && denominator > 0)
                 {
                     // t = sqrt(n-1) * |sum of differences| / sqrt(n * sum of squared differences -
-                    // (sum of differences)^2), with n - 1 degrees of freedom. When n is 1, this
-                    // gives a non-finite statistic.
+                    // (sum of differences)^2), with n - 1 degrees of freedom. A zero denominator
+                    // (one pair or equal differences) gives #DIV/0!.
                     sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt(count - 1) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt(count * squares - (firstSum - secondSum) * (firstSum - secondSum)), count - 1, tails));
                     return;
                 }

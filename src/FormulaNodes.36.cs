@@ -384,7 +384,8 @@ internal partial class FormulaNodes
 					}
 				}
 				state.PopTwoLevels();
-				if (pairCount != 0)
+				double denominator = (double) pairCount * squaredDifferences - (firstSum - secondSum) * (firstSum - secondSum);
+				if (pairCount > 1 && denominator > 0.0)
 				{
 					// Let D be the sum of the differences, SS the sum of squared differences and n
 					// the number of pairs. Then t = sqrt(n-1)*|D| / sqrt(n*SS - D^2), which is
@@ -635,7 +636,7 @@ internal partial class FormulaNodes
 					{
 						argument.BindTo(ref state, sigma);
 					}
-					if (method_58(ref state, arguments[1], sigma))
+					if (method_58(ref state, arguments[2], sigma))
 					{
 						hasArray = true;
 					}

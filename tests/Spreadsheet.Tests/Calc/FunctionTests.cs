@@ -17,6 +17,7 @@ namespace Spreadsheet.Tests.Calc
         [InlineData("math", "=SUMPRODUCT((A2:A4=\"a\")*B2:B4)+ROUND(PI(),2)+MOD(-7,3)+INT(-2.5)+SQRT(16)+ABS(-1)+POWER(2,3)", 19.14)]
         [InlineData("statistics", "=MEDIAN(1,5,3,8)+STDEV(2,4,4,4,5,5,7,9)^2*7/8+LARGE({3,9,4},2)+COUNTA(1,\"a\",)+LINEST({2,4,6},{1,2,3})", 17.0)]
         [InlineData("distributions", "=NORMSDIST(0)+NORM.S.INV(0.5)+BINOMDIST(1,2,0.5,FALSE)+T.DIST.2T(0,3)", 2.0)]
+        [InlineData("paired t-test of equal differences", "=ERROR.TYPE(TTEST(B2:B4,{0;1;2},2,1))+ERROR.TYPE(T.TEST(B2:B4,{0;1;2},2,1))*10", 22.0)]
         [InlineData("conditional", "=SUMIF(A2:A4,\"a\",B2:B4)+COUNTIFS(A2:A4,\"a\",B2:B4,\">1\")*10+AVERAGEIF(A2:A4,\"b\",B2:B4)*100", 214.0)]
         [InlineData("database", "=DSUM(A1:B4,\"Amt\",D1:D2)+DCOUNT(A1:B4,2,D1:D2)*10+DMAX(A1:B4,\"Amt\",D1:D2)*100", 324.0)]
         [InlineData("lookup", "=VLOOKUP(2,{1,\"a\";2,\"b\"},2,FALSE)&INDEX({\"x\",\"y\",\"z\"},MATCH(5,{1,5,9},0))&HLOOKUP(3,{1,3;\"p\",\"q\"},2)&LOOKUP(2.5,{1,2,3},{\"u\",\"v\",\"w\"})", "byqv")]
