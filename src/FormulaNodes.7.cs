@@ -192,6 +192,7 @@ internal partial class FormulaNodes
         {
             if (base.CheckCountRange(ref state, 1, 255))
             {
+                sink.method_40();
                 this.StoreResult(ref state, index, ref sink.struct98_0);
             }
         }
@@ -777,8 +778,9 @@ internal partial class FormulaNodes
                 }
                 else
                 {
-                    // This branch sets the error but writes nothing to slot.
+                    // This branch sets the error and writes it to slot.
                     state.set_Error(ValueError.Value);
+                    state.WriteResult(ref slot);
                 }
             }
             else
