@@ -292,7 +292,7 @@ internal partial class FormulaNodes
         }
         internal override double ComputeValue(ref CalcEngine.EvalState state, ResultWriter input)
         {
-            return state.ValidateNumber(BaseConverter.ParseBinaryValue(ref state, input, 16, -549755813888L, 549877813887L));
+            return state.ValidateNumber(BaseConverter.ParseBinaryValue(ref state, input, 16, -549755813888L, 549755813887L));
         }
     }
 
