@@ -410,7 +410,8 @@ internal class GammaFunctions
 		{
 			return MathHelper.Factorial(n - 1);
 		}
-		return Math.Exp(LogGamma(x));
+		int sign;
+		return Math.Exp(LogGammaWithSign(x, out sign)) * sign;
 	}
 	internal static double LogGamma(double x)
 	{
