@@ -1066,6 +1066,8 @@ abstract class WorkbookCommand : Command
 					throw new System.Exception("A workbook with the same filename is already opened.  You must choose a different filename in order to save.");
 				if (!_saveCopy)
 					Workbook.SaveAs(_filename, _fileFormat);
+				else
+					System.IO.File.WriteAllBytes(_filename, Workbook.SaveToMemory(_fileFormat));
 			}
 			else
 				Workbook.Save();
