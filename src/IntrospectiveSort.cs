@@ -621,7 +621,7 @@ internal class IntrospectiveSort
 			while (true)
 			{
 				left = items[high - tailLength];
-				if (left > right)
+				if (!(left <= right))
 				{
 					break;
 				}
