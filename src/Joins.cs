@@ -6,5 +6,5 @@ internal enum Joins
 {
 	NoneJoin = 0,
 	Round = 1,
-	Miter = 1
+	Miter = 2
 }
