@@ -119,11 +119,11 @@ internal abstract class MatrixFillBase : ShapeRendererBase
       {
         Blend blend;
         float midpoint = stops[1].Position;
-        // The middle position is compared with 100, 50 and 0, but positions elsewhere are treated
-        // as 0..1, so for most three-stop inputs the custom branch runs.
-        if ((double) midpoint == 100.0)
+        // The middle position is compared with 1, 0.5 and 0, matching the 0..1 positions used
+        // elsewhere; any other value uses the custom branch.
+        if ((double) midpoint == 1.0)
           blend = GradientFill.fadeInBlend;
-        else if ((double) midpoint == 50.0)
+        else if ((double) midpoint == 0.5)
           blend = GradientFill.peakBlend;
         else if ((double) midpoint == 0.0)
         {
