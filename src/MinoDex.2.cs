@@ -423,10 +423,19 @@ internal class ChunkStream2 : System.IO.MemoryStream {
     internal static ChunkStream2 FromStream(System.IO.Stream source) {
         byte[] array;
         try {
-            long length = source.Length;
+            long length = source.Length - source.Position;
             if (length == (long)((int)length)) {
                 array = new byte[length];
-                source.Read(array, 0, (int)length);
+                int total = 0;
+                int read;
+                while (total < array.Length && (read = source.Read(array, total, array.Length - total)) > 0) {
+                    total += read;
+                }
+                if (total < array.Length) {
+                    ChunkStream2 partial = new ChunkStream2();
+                    partial.Write(array, 0, total);
+                    return partial;
+                }
                 return new ChunkStream2(array);
             }
         }
