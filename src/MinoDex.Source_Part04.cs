@@ -64,7 +64,7 @@ internal partial class RunStore : IArraySearch
         case RunStore.RunKind.Number:
           if (kind == FormulaNodes.ArgumentKind.Number2)
           {
-            found = start;
+            found = this.startIndex + first;
             return true;
           }
           break;
@@ -88,7 +88,7 @@ internal partial class RunStore : IArraySearch
         case RunStore.RunKind.Text:
           if (kind == FormulaNodes.ArgumentKind.Name2)
           {
-            found = start;
+            found = this.startIndex + first;
             return true;
           }
           break;
