@@ -128,7 +128,7 @@ internal struct HslColor
     {
       // Math.Round rounds halves to even. Lightness 0.5 gives 127.5, which becomes 128.
       int gray = (int) Math.Round(255.0 * light);
-      return SpreadsheetGear.Color.FromArgb(gray, gray, gray);
+      return SpreadsheetGear.Color.FromArgb(alpha, gray, gray, gray);
     }
     double hueFraction = this.hue * 0.002777777777777778;
     double position = hueFraction + 1.0 / 3.0;
