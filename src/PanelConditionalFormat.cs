@@ -17,6 +17,7 @@ class PanelConditionalFormat : OptionsPanelBase
 	FormatConditionOperator lastOperator;
 	string lastFormula1;
 	string lastFormula2;
+	bool refreshPending;
 	System.ComponentModel.IContainer components;
 	System.Windows.Forms.TableLayoutPanel tableLayoutPanelMain;
 	System.Windows.Forms.Label labelType;
@@ -73,10 +74,11 @@ class PanelConditionalFormat : OptionsPanelBase
 		string formula2 = this.formatCondition.Formula2;
 		// Skips refreshing when nothing changed since the last refresh, so text the user has typed
 		// is not overwritten by an unrelated refresh.
-		if (this.lastType == type && this.lastOperator == @operator && this.lastFormula1 == formula && this.lastFormula2 == formula2)
+		if (!this.refreshPending && this.lastType == type && this.lastOperator == @operator && this.lastFormula1 == formula && this.lastFormula2 == formula2)
 		{
 			return;
 		}
+		this.refreshPending = false;
 		this.lastType = type;
 		this.lastOperator = @operator;
 		this.lastFormula1 = formula;
@@ -109,6 +111,7 @@ class PanelConditionalFormat : OptionsPanelBase
 		// When the command fails, RunGuarded refreshes the panel from the condition.
 		if (!base.ExecuteCommand(command))
 		{
+			this.refreshPending = true;
 			base.RunGuarded();
 		}
 	}
