@@ -311,11 +311,11 @@ internal static class PresetGradients
                     }
                 }
                 // Fills the second half by reflecting the first half about 0.5, so a stop at 0.2
-                // gains a twin at 0.8. The last written entry comes from index length - 1 -
-                // distinctCount, so the stop at 0.5 is not duplicated when the halves meet there.
+                // gains a twin at 0.8. The first-half entry at 0.5 (the last, or the first when
+                // reversed) is skipped, so it is not duplicated when the halves meet there.
                 for (int index = distinctCount; index < length; ++index)
                 {
-                    FillFormat2.GradientStop stop = gradientStopArray[index - distinctCount];
+                    FillFormat2.GradientStop stop = gradientStopArray[index - distinctCount + (reverse ? 1 : 0)];
                     gradientStopArray[index] = new FillFormat2.GradientStop(1f - stop.Position, stop.Color);
                 }
                 return gradientStopArray;
