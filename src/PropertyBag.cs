@@ -2126,7 +2126,7 @@ internal class PropertyBag
 
         case ColorRefKind.Scheme:
           SchemeColorRef scheme = ToScheme(this);
-          if (scheme.IsSystemColor())
+          if (scheme.IsSystemColor() && scheme.GetSystemIndex() < systemColors.Length)
             result = new ColorValue.ColorBuilder(Color.FromKnownColor(systemColors[scheme.GetSystemIndex()]));
           else if (scheme.IsSchemeReference())
           {
