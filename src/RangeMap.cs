@@ -633,6 +633,7 @@ internal struct RangeMap
 		gapStart = spans.Length;
 		count = spans.Length;
 		record = source.record;
+		SetDefaultValue(source.DefaultValue());
 		for (int i = 0; i < spans.Length; i++)
 		{
 			spans[i] = source.spans[source.ToPhysicalIndex(i)];
