@@ -426,7 +426,7 @@ internal struct RangeMap
 			nextStart = span.End() + 1;
 		}
 		// The tail from the last span through MaxIndex is filled with the old default.
-		if (nextStart < MaxIndex())
+		if (nextStart <= MaxIndex())
 		{
 			AddSpan(nextStart, MaxIndex(), defaultValue, value, spans.Length - 1, ref written, ref list);
 		}

@@ -444,7 +444,7 @@ internal struct RangeMap2
                 next = (segment.GetEnd() + 1);
             }
             // The trailing hole up to limit also held the old default.
-            if (next < this.GetLimit())
+            if (next <= this.GetLimit())
             {
                 this.AppendSegment(next, this.GetLimit(), this.defaultValue, newDefault, (this.segments.Length - 1), ref written, ref rebuilt);
             }
@@ -1008,7 +1008,7 @@ internal struct RangeMap2
     {
         if (((((sourceFirst == 0) && (targetFirst == 0)) && (sourceLast == this.GetLimit())) && (targetLast == this.GetLimit())))
         {
-            this.defaultValue = Blend(this.defaultValue, source.defaultValue, mask);
+            this.defaultValue = Blend(source.defaultValue, this.defaultValue, mask);
         }
         int position = sourceFirst;
         while (targetFirst <= targetLast)
@@ -1441,9 +1441,9 @@ internal struct RangeMap2
                 last = System.Math.Min(last, (this.segments[this.MapIndex((this.GetCursor() + 1))].GetStart() - 1));
             }
         }
-        // The position passes through MapIndex before SetValue, so SetValue receives a slot-mapped
-        // number that only matches position while position is below gapStart.
-        this.SetValue(this.MapIndex(position), value);
+        // The position is passed to SetValue as is, since SetValue takes a position and not a
+        // slot number.
+        this.SetValue(position, value);
         if ((position < last))
         {
             position = last;

@@ -356,7 +356,7 @@ internal struct RangeMap3
 			nextStart = (range.End + 1);
 			index++;
 		}
-		if ((nextStart < MaxIndex))
+		if ((nextStart <= MaxIndex))
 		{
 			AddSegment(nextStart, MaxIndex, defaultValue, value, (segments.Length - 1), ref newCount, ref list);
 		}
