@@ -1219,7 +1219,7 @@ internal struct RangeMap3
 				end = Math.Min(end, (segments[ToPhysicalIndex((Cursor + 1))].Start - 1));
 			}
 		}
-		this[ToPhysicalIndex(position)] = value;
+		this[position] = value;
 		if ((position < end))
 		{
 			position = end;
