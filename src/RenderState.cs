@@ -299,16 +299,19 @@ internal class RenderState {
   }
 
   /// <summary>
-  /// A single pass over the list: if growing the area makes it overlap a merge earlier in the list,
-  /// that merge is not included.
+  /// Scans the list again after each growth, so a merge earlier in the list that the grown area
+  /// now overlaps is also included.
   /// </summary>
   internal void FilterRects(ref CellRange area) {
     if (this.mergedRanges != null) {
+      bool[] taken = new bool[this.mergedRanges.Count];
       for (int i = 0; i < this.mergedRanges.Count; i++) {
         CellRange merged;
         merged = this.mergedRanges[i];
-        if (area.OverlapsRangeRef(ref merged)) {
+        if (!taken[i] && area.OverlapsRangeRef(ref merged)) {
           area.GrowToInclude(merged);
+          taken[i] = true;
+          i = -1;
         }
       }
     }
