@@ -206,14 +206,13 @@ internal partial class FormulaNodes
 				state.WriteResult(ref struct98_0);
 				return;
 			case ArgumentKind.Boolean:
-				// TRUE is written as the number 1.0, while FALSE is written as an empty entry
-				// rather than 0.
+				// TRUE is written as the number 1.0, while FALSE is written as the number 0.0.
 				if (LogicalValue)
 				{
 					state.WriteNumber(1.0);
 					return;
 				}
-				state.WriteEmpty();
+				state.WriteNumber(0.0);
 				return;
 			case ArgumentKind.ErrorValue:
 				state.set_Error(method_0());
