@@ -237,6 +237,8 @@ internal struct SegmentList<T>
     internal void Reset()
     {
         Items = Empty;
+        GapLength = 0;
+        GapStart = 0;
     }
 
     internal void SetBuffer(T[] items)
