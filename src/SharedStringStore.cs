@@ -212,7 +212,7 @@ internal struct SharedStringStore<T, U> where U: struct, ICountable
 				return start;
 			}
 			this.GrowStorage(count, available, existing, ref position, search);
-			if (position >= 0)
+			if ((search != null) && (position >= 0))
 				return position;
 		}
 		int result = this.top;
