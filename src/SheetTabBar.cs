@@ -65,9 +65,9 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 		[System.Runtime.CompilerServices.SpecialName]
 		internal SheetTabBar.SheetTab CurrentTab()
 		{
-			// Indexes the laid-out list at firstIndex, which is a workbook tab index. The two only
-			// line up while firstIndex is below the number of laid-out tabs.
-			return this.tabs[this.firstIndex];
+			// The laid-out list starts at firstIndex, so its first element is the tab at that
+			// workbook tab index.
+			return this.tabs[0];
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
