@@ -18,8 +18,14 @@ internal class SortHistory
 
     internal void Remember(SortSpec spec)
     {
-        // Equal specs are not added twice, so a repeat does not renew an entry's place.
-        if (!entries.Contains(spec))
+        // Equal specs are not added twice; a repeat moves the existing entry to the newest place.
+        LinkedListNode<SortSpec> existing = entries.Find(spec);
+        if (existing != null)
+        {
+            entries.Remove(existing);
+            entries.AddLast(existing);
+        }
+        else
         {
             entries.AddLast(spec);
             Trim();
