@@ -133,7 +133,7 @@ internal class SurfaceSegment : TabBarElement
 			}
 			// When the merge succeeds, the last added item is dropped by reducing Count. This
 			// relies on current always being the list's last item.
-			if (previous != null && previous.TryMergeSolid(color, current))
+			if (previous != null && previous != current && previous.TryMergeSolid(color, current))
 			{
 				current = previous;
 				base.Count--;
@@ -148,7 +148,7 @@ internal class SurfaceSegment : TabBarElement
 				current = Add();
 				current.InitializeFill(kind, color1, color2, ref rect);
 			}
-			if (previous != null && previous.TryMergeFill(kind, color1, color2, current))
+			if (previous != null && previous != current && previous.TryMergeFill(kind, color1, color2, current))
 			{
 				current = previous;
 				base.Count--;
