@@ -255,7 +255,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       bool flag = window != null && window.IsActive();
       ExplorerNode selectedNode = this.GetSelectedNode();
       OptionsPanelBase current = this.GetContentControl();
-      OptionsPanelBase control = selectedNode.CreateValue(this.controlRegistry);
+      OptionsPanelBase control = selectedNode != null ? selectedNode.CreateValue(this.controlRegistry) : (OptionsPanelBase) null;
       if (current != control)
       {
         this.MainPanel.Controls.Clear();
@@ -552,7 +552,8 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     this.treeViewState = TreeViewState.FromXml(this.SettingTreeViewState);
     if (this.treeViewState != null && this.GetPendingNavigation() == null)
       this.SetPendingNavigation(DialogArgs.Create((object) null, (string) null, false, false, false, false));
-    this.GetPendingNavigation().SetTreeViewState(this.treeViewState);
+    if (this.GetPendingNavigation() != null)
+      this.GetPendingNavigation().SetTreeViewState(this.treeViewState);
   }
 
   void IWindowBounds.Restore()
