@@ -34,11 +34,12 @@ internal class TreeViewState {
         try {
           XmlDocument xmlDocument = new XmlDocument();
           xmlDocument.XmlResolver = null;
-          xmlDocument.LoadXml(xml);
+          XmlDocumentFragment fragment = xmlDocument.CreateDocumentFragment();
+          fragment.InnerXml = xml;
           TreeViewState state = new TreeViewState();
-          // ChildNodes of the document is just the root element here; a comment or declaration
+          // ChildNodes of the fragment are the top-level elements here; a comment or declaration
           // node would fail the XmlElement cast and yield null.
-          state.ReadNodes(xmlDocument.ChildNodes, state.nodes);
+          state.ReadNodes(fragment.ChildNodes, state.nodes);
           return state;
         }
         catch (Exception) {
@@ -48,15 +49,16 @@ internal class TreeViewState {
     }
 
     /// <summary>
-    /// Any failure, including an empty state with no root element, returns "".
+    /// Any failure returns "", as does an empty state.
     /// </summary>
     internal string ToXml() {
       string result = "";
       try {
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.PreserveWhitespace = false;
-        WriteNodes(xmlDocument, xmlDocument, nodes);
-        result = xmlDocument.DocumentElement.OuterXml;
+        XmlDocumentFragment fragment = xmlDocument.CreateDocumentFragment();
+        WriteNodes(xmlDocument, fragment, nodes);
+        result = fragment.InnerXml;
       }
       catch (Exception) {
       }
