@@ -172,8 +172,13 @@ internal abstract class ViewControllerBase
         if (viewsInvalidated)
         {
             previousView = GetCurrentView();
+            IntRectangle bounds = GetBounds();
+            bool wasChart = previousView == chartView;
+            bool wasShape = previousView == shapeView;
             ReleaseViews();
             CreateViews();
+            activeView = wasChart ? chartView : (wasShape ? shapeView : sheetView);
+            activeView.AttachSheet(GetHost().GetActiveSheetInfo(), bounds);
             viewsInvalidated = false;
         }
         SelectActiveView();
