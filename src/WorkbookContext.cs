@@ -1515,6 +1515,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     {
         if (BackgroundCalculation)
         {
+            EnsureOwnCalcSettings();
             GetCalcSettings().Mode = mode;
             UpdateBackgroundFlag();
         }
