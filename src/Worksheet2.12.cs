@@ -650,18 +650,17 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         }
 
         /// <summary>
-        /// Nothing is written unless the row is present. A numeric result of exactly 0.0 leaves
-        /// Number and Extra unchanged.
+        /// Nothing is written unless the row is present. A numeric result, 0.0 included, sets the
+        /// number kind and writes Number.
         /// </summary>
         internal void ApplyUpdate(WorkbookContext A_0, FormulaNodes.ResultSink A_1, int A_2) {
             if (method_47(A_0, A_2)) {
                 switch (A_1.GetKind()) {
                     case FormulaNodes.ArgumentKind.Number2: {
                         double num = A_1.NumericValue;
-                        if (num != 0.0) {
-                            Extra = 1;
-                            Number = num;
-                        }
+                        SetKind(A_0, FilterKind.Thin);
+                        Extra = 1;
+                        Number = num;
                         break;
                     }
                     case FormulaNodes.ArgumentKind.Name2:
