@@ -1789,7 +1789,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					// Only manual breaks that are not point breaks, and whose position and extents
 					// lie within the limits, are kept.
-					if (isManual && !isPointBreak && position >= 0 && position <= positionLimit && minExtent >= 0 && minExtent <= maxExtent && maxExtent <= extentLimit)
+					if (isManual && !isPointBreak && position > 0 && position <= positionLimit && minExtent >= 0 && minExtent <= maxExtent && maxExtent <= extentLimit)
 					{
 						AddBreak(position, minExtent, maxExtent);
 					}

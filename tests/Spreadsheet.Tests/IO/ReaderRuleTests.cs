@@ -1,6 +1,7 @@
 using SpreadsheetGear;
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Text;
 using Xunit;
 
@@ -78,6 +79,30 @@ namespace Spreadsheet.Tests.IO
             Assert.False(read.GetCharacters(5, 5).Font.Bold);
             Assert.False(read.GetCharacters(5, 5).Font.Italic);
             Assert.True(read.GetCharacters(11, 6).Font.Italic);
+        }
+
+        [Fact]
+        public void XlsxPageBreakAtTheFirstRowIsSkipped()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].HPageBreaks.Add(workbook.Worksheets[0].Cells["A10"]);
+            workbook.Worksheets[0].HPageBreaks.Add(workbook.Worksheets[0].Cells["A20"]);
+            var file = new MemoryStream();
+            byte[] saved = workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
+            file.Write(saved, 0, saved.Length);
+            using (var zip = new ZipArchive(file, ZipArchiveMode.Update, true))
+            using (Stream part = zip.GetEntry("xl/worksheets/sheet1.xml").Open())
+            using (var writer = new StreamWriter(part))
+            {
+                string sheet = new StreamReader(part).ReadToEnd().Replace("<brk id=\"9\"", "<brk id=\"0\"");
+                part.SetLength(0);
+                writer.Write(sheet);
+            }
+
+            IWorksheet read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file.ToArray()).Worksheets[0];
+
+            Assert.Equal(1, read.HPageBreaks.Count);
+            Assert.Equal(19, read.HPageBreaks[0].Location.Row);
         }
 
         [Theory]
