@@ -108,7 +108,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(true, false, false, true); CalcRequest eProlog = CalcRequest.Values; bool bOK;
 				if(!worksheet.TrySetTextValue(struct96_0.Top(), struct96_0.FirstColumn(), value, ReferenceStyle.R1C1, out bOK, true))
 					throw new ArgumentException("Invalid formula.");
-				if(!struct96_0.IsSingleCell())
+				if(!IsSingleCell())
 					PropagateFormula(bOK, ref eProlog);
 				CommitChange(eProlog);
 			}

@@ -241,6 +241,15 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void FormulaR1C1IsWrittenToEveryArea()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1,C3:C4"].FormulaR1C1 = "=ROW()";
+
+            Assert.Equal(new object[] { 1.0, 3.0, 4.0 }, new[] { cells["A1"].Value, cells["C3"].Value, cells["C4"].Value });
+        }
+
+        [Fact]
         public void ErrorsPropagateAndTheIsFunctionsTakeThemAsValues()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
