@@ -133,7 +133,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		key = ProtectionPasswordHash;
 		IsProtected = false;
-		key = 0;
+		ProtectionPasswordHash = 0;
 	}
 
 	internal void SetProtectionState(bool isProtected, int passwordHash)
