@@ -859,7 +859,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.worksheet.shapes.CollectNotes(ref this.range, ref notes, this.orientation == SortOrientation.Rows);
                 }
                 // Only rules lying entirely inside the range are carried along, indexed by their
-                // offset in the range. In a row sort they must also be exactly one row tall.
+                // offset in the range. In a row sort they must also be exactly one row tall, and in
+                // a column sort exactly one column wide.
                 ConditionalRule[] rules = null;
                 for (int i = 0; i < this.worksheet.Hyperlinks2.GetCount(); ++i)
                 {
@@ -876,6 +877,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         rules[ruleRange.Top() - this.range.Top()] = rule;
                         continue;
                     }
+                    if (ruleRange.ColumnCount() != 1) continue;
                     if (rules == null)
                     {
                         rules = new ConditionalRule[this.range.ColumnCount()];
