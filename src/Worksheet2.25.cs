@@ -1087,7 +1087,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						if (column >= range.LastColumn())
 						{
-							return;
+							continue;
 						}
 					}
 					else
@@ -1155,10 +1155,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						{
 							column++;
 						}
-						// Returns as well, ending the remaining rows.
+						// Rows with nothing to fill are skipped.
 						if (column >= range.LastColumn())
 						{
-							return;
+							continue;
 						}
 					}
 					else

@@ -100,6 +100,18 @@ namespace Spreadsheet.Tests.Ranges
         }
 
         [Fact]
+        public void DataSeriesAlongRowsSkipsAFullRowAndFillsTheNext()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:C1"].Value = new object[,] { { 1.0, 2.0, 3.0 } };
+            cells["A2:B2"].Value = new object[,] { { 2.0, 4.0 } };
+
+            cells["A1:C2"].DataSeries(false, DataSeriesType.DataSeriesLinear, DataSeriesDate.Day, 1.0, 100.0, true);
+
+            Assert.Equal(6.0, cells["C2"].Value);
+        }
+
+        [Fact]
         public void InsertAndDeleteShiftCellsAndTheirReferences()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
