@@ -903,8 +903,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	private bool IsRunBoundaryClear(ref RangeMap2 map, int index, bool summaryBelow)
 	{
-		GetRunEdge(ref map, index, summaryBelow);
-		if (index != -1)
+		index = GetRunEdge(ref map, index, summaryBelow);
+		if (index >= 0 && index <= map.Length())
 		{
 			return (map.GetValue(index) & CollapsedFlag) == 0;
 		}
