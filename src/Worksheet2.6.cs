@@ -669,12 +669,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   {
    result = next;
   }
-  // The store scan returns the first non-empty store without comparing it to result, so it can
-  // return a column beyond a closer flag or format hit.
+  // The store scan stops at result, so it returns a store column only when it lies nearer than any
+  // flag or format hit.
   if (result > column + 1)
   {
    RunStore[] stores = class1256_0;
-   while (++column < stores.Length)
+   while (++column < stores.Length && column < result)
    {
     if (stores[column].Length() != 0)
     {
