@@ -673,7 +673,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						newFormat = null;
 					}
 				}
-				this.SetCellStyleRange(firstRow, column, lastRow, newFormat);
+				this.SetCellStyleRange(firstRow, column, spanEnd, newFormat);
 			}
 			firstRow = spanEnd + 1;
 		}
