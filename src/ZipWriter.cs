@@ -13,6 +13,8 @@ internal class ZipWriter : ZipContainer
 
 	private DateTime timestamp;
 
+	private bool finished;
+
 	internal ZipWriter(Stream stream)
 	{
 		this.stream = stream;
@@ -30,6 +32,11 @@ internal class ZipWriter : ZipContainer
 
 	internal void Finish()
 	{
+		if (this.finished)
+		{
+			return;
+		}
+		this.finished = true;
 		this.WriteCentralDirectory();
 	}
 
