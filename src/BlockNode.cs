@@ -734,7 +734,7 @@ internal class BlockNode
                 }
                 nodes[index].method_27(target);
                 nodes[index].method_29(previous);
-                nodes[index].method_48(index);
+                nodes[index].QueueRecalc(index);
             }
         }
         else
@@ -915,7 +915,7 @@ internal class BlockNode
         nodes[index].method_32(this, notify, bucket);
         if (refresh)
         {
-            nodes[index].method_48(index);
+            nodes[index].QueueRecalc(index);
         }
     } // BlockNode.InsertNodeAfter
 
@@ -945,7 +945,7 @@ internal class BlockNode
         nodes[index].method_32(this, notify, bucket);
         if (refresh)
         {
-            nodes[index].method_48(index);
+            nodes[index].QueueRecalc(index);
         }
     } // BlockNode.InsertNodeBefore
 

@@ -85,8 +85,8 @@ internal sealed partial class CalcEngine : CalcBase
                     return true;
                 }
 
-                int first = runs[index].int_7;
-                int count = runs[index].int_8 - first + 1;
+                int first = runs[index].firstRow;
+                int count = runs[index].lastRow - first + 1;
                 ParentIndex = runs[index].method_28();
                 InitializeFrom(runs[index].rowBlocks, first);
                 FormulaNodes.FormulaNode node = runs[index].method_37();
@@ -130,7 +130,7 @@ internal sealed partial class CalcEngine : CalcBase
 
                 // Past this point the run depends on another node. The index is taken from the
                 // cursor, because evaluation may have moved it.
-                index = struct69_0.method_13();
+                index = evalCursor.method_13();
                 AllowSpill = false;
                 LastOperatorIndex = -1;
 
@@ -199,10 +199,10 @@ internal sealed partial class CalcEngine : CalcBase
             while (true)
             {
                 int first = runs[index].method_71();
-                if (first <= runs[index].int_8)
+                if (first <= runs[index].lastRow)
                 {
                     InitializeFrom(runs[index].rowBlocks, first);
-                    struct69_2 = struct69_0;
+                    struct69_2 = evalCursor;
                     struct69_2.method_21(index);
                     return RunCursorLoop();
                 }
@@ -260,7 +260,7 @@ internal sealed partial class CalcEngine : CalcBase
             while (!IsWorkbookDirty())
             {
                 int first = runs[index].method_71();
-                int count = runs[index].int_8 - first + 1;
+                int count = runs[index].lastRow - first + 1;
                 if (count > 1)
                 {
                     InitializeFrom(runs[index].rowBlocks, first);
@@ -272,7 +272,7 @@ internal sealed partial class CalcEngine : CalcBase
                 else if (count == 1)
                 {
                     InitializeFrom(runs[index].rowBlocks, first);
-                    runs[index].method_37().ReadCoordinate(ref this, ref struct69_0.method_50()[struct69_0.method_53()]);
+                    runs[index].method_37().ReadCoordinate(ref this, ref evalCursor.method_50()[evalCursor.method_53()]);
                 }
                 runs[index].method_11();
                 index = runs[index].method_26();
@@ -303,7 +303,7 @@ internal sealed partial class CalcEngine : CalcBase
                 struct69_2 = cursor.method_25();
                 LoadCursor(cursor);
                 cursor.method_64();
-                cursor.method_84().ReadCoordinate(ref this, ref cursor.method_50()[cursor.method_53()]);
+                cursor.FormulaAtCursor().ReadCoordinate(ref this, ref cursor.method_50()[cursor.method_53()]);
                 cursor.method_67();
                 cursor.method_65();
                 cursor = struct69_2;
@@ -344,7 +344,7 @@ internal sealed partial class CalcEngine : CalcBase
                 double before = cursor.method_18() == Worksheet2.FilterKind.Thin ? cursor.method_17() : 0d;
                 LoadCursor(cursor);
                 cursor.method_64();
-                cursor.method_84().ReadCoordinate(ref this, ref cursor.method_50()[cursor.method_53()]);
+                cursor.FormulaAtCursor().ReadCoordinate(ref this, ref cursor.method_50()[cursor.method_53()]);
                 cursor.method_67();
                 cursor.method_65();
                 Worksheet2.FilterKind kind = cursor.method_18();
@@ -374,7 +374,7 @@ internal sealed partial class CalcEngine : CalcBase
         /// </summary>
         internal void SetCurrentNode(BlockNode node, int pending)
         {
-            BlockNode ancestor = node.FindCommonAncestor(CurrentNode == null ? FormulaSource() : CurrentNode, struct69_0.method_54());
+            BlockNode ancestor = node.FindCommonAncestor(CurrentNode == null ? FormulaSource() : CurrentNode, evalCursor.method_54());
             if (CurrentNode == ancestor)
             {
                 PendingCount = 0;
@@ -526,7 +526,7 @@ internal sealed partial class CalcEngine : CalcBase
                 previous = struct69_1;
                 previous.method_19();
             }
-            RunStore.RangeCursor frame = struct69_0;
+            RunStore.RangeCursor frame = evalCursor;
             int i = frameCount - 1;
             while (true)
             {
@@ -556,7 +556,7 @@ internal sealed partial class CalcEngine : CalcBase
         /// </summary>
         private void BuildDependencyChain(CalcLevel level)
         {
-            RunStore.RangeCursor frame = struct69_0;
+            RunStore.RangeCursor frame = evalCursor;
             int i = frameCount - 1;
             RunStore.RangeCursor head = RunStore.RangeCursor.smethod_0();
             while (true)
@@ -580,7 +580,7 @@ internal sealed partial class CalcEngine : CalcBase
                     break;
                 }
             }
-            currentReference = struct69_0.method_73();
+            currentReference = evalCursor.method_73();
         }
 
         private void FinishFormula()
@@ -588,7 +588,7 @@ internal sealed partial class CalcEngine : CalcBase
             PrepareCursor();
             int rowCount = get_RowCount();
             PushArgument(FormulaNodes.BooleanNode.TrueValue);
-            struct69_1.method_84().Visit(ref this);
+            struct69_1.FormulaAtCursor().Visit(ref this);
             if (struct69_1.method_73().IsQueued())
             {
                 struct69_1.method_73().SetLocked();
@@ -606,7 +606,7 @@ internal sealed partial class CalcEngine : CalcBase
         private BlockNode ResolveNodeChain(BlockNode node)
         {
             BlockNode source = FormulaSource();
-            node = node.FindCommonAncestor(source, struct69_0.method_54());
+            node = node.FindCommonAncestor(source, evalCursor.method_54());
             int i = frameCount - 1;
             while (i >= 0)
             {
@@ -618,7 +618,7 @@ internal sealed partial class CalcEngine : CalcBase
                 if (source != frame.method_73())
                 {
                     source = frame.method_73();
-                    node = node.FindCommonAncestor(source, struct69_0.method_54());
+                    node = node.FindCommonAncestor(source, evalCursor.method_54());
                 }
             }
             return node;
@@ -662,7 +662,7 @@ internal sealed partial class CalcEngine : CalcBase
         /// </summary>
         private void RestoreStates()
         {
-            RunStore.RangeCursor frame = struct69_0;
+            RunStore.RangeCursor frame = evalCursor;
             int i = frameCount;
             while (true)
             {
@@ -700,7 +700,7 @@ internal sealed partial class CalcEngine : CalcBase
 
             private FormulaNodes.ResultWriter[] GetValues()
             {
-                return owner.struct84_0.get_Slots();
+                return owner.StateRef.get_Slots();
             }
 
             /// <summary>
@@ -717,7 +717,7 @@ internal sealed partial class CalcEngine : CalcBase
                         throw new IndexOutOfRangeException();
                     }
                     FormulaNodes.ResultWriter value = GetValues()[argStart + index];
-                    value.ApplyValueTo(ref owner.struct84_0);
+                    value.ApplyValueTo(ref owner.StateRef);
                     return value;
                 }
             }
@@ -729,7 +729,7 @@ internal sealed partial class CalcEngine : CalcBase
 
             int IArguments.CurrentColumn
             {
-                get { return owner.struct84_0.CurrentRow(); }
+                get { return owner.StateRef.CurrentRow(); }
             }
 
             /// <summary>
@@ -740,19 +740,19 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 get
                 {
-                    RunStore.RangeCursor cursor = owner.struct84_0.struct69_0;
+                    RunStore.RangeCursor cursor = owner.StateRef.evalCursor;
                     if (!cursor.method_45())
                     {
-                        owner.struct84_0.ResetChainState();
+                        owner.StateRef.ResetChainState();
                         try
                         {
-                            WorkbookContext book = owner.struct84_0.Book;
-                            cursor.method_50()[cursor.method_53()].Format(book, ref owner.struct84_0, cursor.method_55(), ref owner.struct84_0.struct98_0, book.GetReferenceStyle(), true);
-                            return owner.struct84_0.struct98_0.ToString();
+                            WorkbookContext book = owner.StateRef.Book;
+                            cursor.method_50()[cursor.method_53()].Format(book, ref owner.StateRef, cursor.method_55(), ref owner.StateRef.struct98_0, book.GetReferenceStyle(), true);
+                            return owner.StateRef.struct98_0.ToString();
                         }
                         finally
                         {
-                            owner.struct84_0.LoadCursor(cursor);
+                            owner.StateRef.LoadCursor(cursor);
                         }
                     }
                     // Returns null when there is no current cell cursor.
@@ -762,22 +762,22 @@ internal sealed partial class CalcEngine : CalcBase
 
             int IArguments.CurrentRow
             {
-                get { return owner.struct84_0.RowBase(); }
+                get { return owner.StateRef.RowBase(); }
             }
 
             string IArguments.CurrentFunctionName
             {
-                get { return owner.struct84_0.activeFormula.FormatReference(true); }
+                get { return owner.StateRef.activeFormula.FormatReference(true); }
             }
 
             IWorksheet IArguments.CurrentWorksheet
             {
-                get { return owner.struct84_0.get_Formula(); }
+                get { return owner.StateRef.get_Formula(); }
             }
 
             void IArguments.ClearError()
             {
-                owner.struct84_0.ClearError();
+                owner.StateRef.ClearError();
             }
 
             /// <summary>
@@ -797,9 +797,9 @@ internal sealed partial class CalcEngine : CalcBase
 
             bool IArguments.GetArrayFormulaInfo(ref int row1, ref int column1, ref int row2, ref int column2)
             {
-                if (!owner.struct84_0.struct69_0.method_45())
+                if (!owner.StateRef.evalCursor.method_45())
                 {
-                    FormulaNodes.ArrayProvider provider = owner.struct84_0.struct69_0.method_84() as FormulaNodes.ArrayProvider;
+                    FormulaNodes.ArrayProvider provider = owner.StateRef.evalCursor.FormulaAtCursor() as FormulaNodes.ArrayProvider;
                     if (provider != null)
                     {
                         CellRange bounds = provider.GetBounds();
@@ -829,10 +829,10 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 // The element is written into a fresh writer, taken inside a pushed level, so the
                 // argument's own writer is not overwritten.
-                owner.struct84_0.PushLevel();
-                FormulaNodes.ResultWriter result = owner.struct84_0.CurrentNode2();
-                value.VisitAt(ref owner.struct84_0, row, column, result);
-                owner.struct84_0.PopLevel();
+                owner.StateRef.PushLevel();
+                FormulaNodes.ResultWriter result = owner.StateRef.CurrentNode2();
+                value.VisitAt(ref owner.StateRef, row, column, result);
+                owner.StateRef.PopLevel();
                 return result;
             }
 
@@ -842,7 +842,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     throw new IndexOutOfRangeException();
                 }
-                return GetValues()[argStart + index].EvaluateBoolean(ref owner.struct84_0);
+                return GetValues()[argStart + index].EvaluateBoolean(ref owner.StateRef);
             }
 
             double IArguments.GetNumber(int index)
@@ -851,7 +851,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     throw new IndexOutOfRangeException();
                 }
-                return GetValues()[argStart + index].EvaluateDouble(ref owner.struct84_0);
+                return GetValues()[argStart + index].EvaluateDouble(ref owner.StateRef);
             }
 
             string IArguments.GetText(int index)
@@ -861,7 +861,7 @@ internal sealed partial class CalcEngine : CalcBase
                     throw new IndexOutOfRangeException();
                 }
                 FormulaNodes.ResultWriter value = GetValues()[argStart + index];
-                value.WriteToBuffer(ref owner.struct84_0);
+                value.WriteToBuffer(ref owner.StateRef);
                 if (!value.method_9())
                 {
                     // An empty string is returned when the value produces no text.
@@ -1067,7 +1067,7 @@ internal sealed partial class CalcEngine : CalcBase
             /// </summary>
             internal void SaveFrom(ref CalcEngine.EvalState state)
             {
-                cursor.method_4(ref state.struct69_0);
+                cursor.method_4(ref state.evalCursor);
                 runCursor.CopyFrom(ref state.Cursor);
                 savedRow = state.lastRowIndex;
                 savedRowSpan = (short)state.currentRow;
@@ -1075,7 +1075,7 @@ internal sealed partial class CalcEngine : CalcBase
                 savedColSpan = (short)state.ColumnCursor;
                 savedStart = state.RowSeed;
                 savedStartSpan = (short)state.ColumnSeed;
-                total.CopyFrom(ref state.struct85_0);
+                total.CopyFrom(ref state.runningTotal);
                 savedEngine = state.activeSheet;
                 savedNode = state.currentReference;
                 savedRowEnd = state.ReferenceDepth;
@@ -1091,7 +1091,7 @@ internal sealed partial class CalcEngine : CalcBase
 
             internal void RestoreTo(ref CalcEngine.EvalState state)
             {
-                state.struct69_0.method_4(ref cursor);
+                state.evalCursor.method_4(ref cursor);
                 state.Cursor.CopyFrom(ref runCursor);
                 state.lastRowIndex = savedRow;
                 state.currentRow = savedRowSpan;
@@ -1099,7 +1099,7 @@ internal sealed partial class CalcEngine : CalcBase
                 state.ColumnCursor = savedColSpan;
                 state.set_RowSeed(savedStart);
                 state.set_ColumnSeed(savedStartSpan);
-                state.struct85_0.CopyFrom(ref total);
+                state.runningTotal.CopyFrom(ref total);
                 state.activeSheet = savedEngine;
                 // The node is taken from the restored cursor when there is one. The saved node is
                 // used only when the cursor is empty.

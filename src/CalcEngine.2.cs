@@ -16,7 +16,7 @@ internal sealed partial class CalcEngine : CalcBase
         int top = -1;
         // The current workbook is set for the duration of the decode, and cleared on both the
         // success path and the failure path.
-        this.Context.struct84_0.SetCurrentWorkbook(reader.GetBook());
+        this.Context.StateRef.SetCurrentWorkbook(reader.GetBook());
         try
         {
             // resetMark clears the mark first, before the column offsets below read it.
@@ -165,9 +165,9 @@ internal sealed partial class CalcEngine : CalcBase
                         }
                     case FormulaNodes.ArgumentTypes.FunctionKind.String:
                         {
-                            block.method_6(this.Context2, ref this.Context2.struct98_2);
+                            block.method_6(this.Context2, ref this.Context2.scratchBuffer);
                             top = top + 1;
-                            node = this.CreateStructRef(ref this.Context2.struct98_2, reader.GetBook());
+                            node = this.CreateStructRef(ref this.Context2.scratchBuffer, reader.GetBook());
                             break;
                         }
                     case FormulaNodes.ArgumentTypes.FunctionKind.Extended:
@@ -746,7 +746,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.ResolveArrayRange(0, 1);
             FormulaNodes.FormulaNode result = stack[0];
             result = this.WrapResult(result, mode, wrapAsReference);
-            this.Context.struct84_0.SetCurrentWorkbook(null);
+            this.Context.StateRef.SetCurrentWorkbook(null);
             return result;
         }
         catch
@@ -762,7 +762,7 @@ internal sealed partial class CalcEngine : CalcBase
             }
             // Clearing the current workbook is needed on this path too, otherwise a failed decode
             // would leave the context pointing at this book.
-            this.Context.struct84_0.SetCurrentWorkbook(null);
+            this.Context.StateRef.SetCurrentWorkbook(null);
             throw;
         }
     }

@@ -346,11 +346,11 @@ internal sealed partial class CalcEngine : CalcBase
 		FormulaNodes.FormulaNode result;
 		if (exponent.IsOutOfLine() && !baseNode.IsOutOfLine())
 		{
-			this.Context.struct84_0.ClearError();
-			double num = exponent.ReadDouble(ref this.Context.struct84_0);
+			this.Context.StateRef.ClearError();
+			double num = exponent.ReadDouble(ref this.Context.StateRef);
 			// If reading the exponent sets an error, the code falls back to the general operator
 			// node instead of baking the value in.
-			if (this.Context.struct84_0.IsErrorFree())
+			if (this.Context.StateRef.IsErrorFree())
 			{
 				if (num >= 2.0)
 				{
@@ -513,7 +513,7 @@ internal sealed partial class CalcEngine : CalcBase
 	internal void ResetCalculation()
 	{
 		this.RecalculateShallow(false, false);
-		this.Context.struct84_0.ResetState2();
+		this.Context.StateRef.ResetState2();
 	}
 
 	/// <summary>
@@ -522,8 +522,8 @@ internal sealed partial class CalcEngine : CalcBase
 	/// </summary>
 	internal FormulaNodes.FormulaNode EvaluateFormulaText(CalculationSettings settings, string text, Worksheet2 sheet, int row, int column, CalcMode2 mode, SpreadsheetGear.ReferenceStyle style, Worksheet2 targetSheet, CalcEngine.CellLocation.ParseMode parseMode, bool parseFlag1, bool parseFlag2, bool wrapFlag, bool parseFlag3)
 	{
-		this.Context2.struct98_1.SetText(text);
-		FormulaCursor cursor = new FormulaCursor(settings, this.Context2.struct98_1);
+		this.Context2.formulaBuffer.SetText(text);
+		FormulaCursor cursor = new FormulaCursor(settings, this.Context2.formulaBuffer);
 		cursor.Accept('=');
 		return this.EvaluateInternal(ref cursor, sheet, row, column, mode, style, targetSheet, parseMode, parseFlag1, parseFlag2, wrapFlag, parseFlag3);
 	}
@@ -539,13 +539,13 @@ internal sealed partial class CalcEngine : CalcBase
 			this.RecalculateChildren();
 		}
 		this.DisableSharing = true;
-		this.Context.struct84_0.SetCurrentWorkbook(sheet.parentWorkbook);
+		this.Context.StateRef.SetCurrentWorkbook(sheet.parentWorkbook);
 		FormulaNodes.FormulaNode result;
 		try
 		{
 			FormulaNodes.FormulaNode node = this.cellLocation.Parse(this, ref cursor, sheet, row, column, mode, style, targetSheet, parseMode, parseFlag1, parseFlag2, parseFlag3);
 
-			this.Context.struct84_0.SetCurrentWorkbook(null);
+			this.Context.StateRef.SetCurrentWorkbook(null);
 			this.DisableSharing = false;
 			if (node != null)
 			{
@@ -559,7 +559,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		catch (Exception)
 		{
-			this.Context.struct84_0.SetCurrentWorkbook(null);
+			this.Context.StateRef.SetCurrentWorkbook(null);
 			this.DisableSharing = false;
 			this.ReleaseCallStack();
 			throw;
@@ -733,54 +733,54 @@ internal sealed partial class CalcEngine : CalcBase
 
 	internal void EvaluateAt(RunStore.RangeCursor cursor, bool deferred, out FormulaNodes.ArgumentTypes.FormulaSerializer primary, out FormulaNodes.ArgumentTypes.FormulaSerializer secondary)
 	{
-		this.Context.struct84_0.LoadCursor(cursor);
-		this.EvaluateCore(cursor.method_84(), false, deferred, false, out primary, out secondary);
-		this.Context.struct84_0.ResetChainState();
+		this.Context.StateRef.LoadCursor(cursor);
+		this.EvaluateCore(cursor.FormulaAtCursor(), false, deferred, false, out primary, out secondary);
+		this.Context.StateRef.ResetChainState();
 	}
 
 	internal void EvaluateWithOffsets(int row, int column, FormulaNodes.FormulaNode node, bool flag, bool deferred, out FormulaNodes.ArgumentTypes.FormulaSerializer primary, out FormulaNodes.ArgumentTypes.FormulaSerializer secondary)
 	{
-		this.Context.struct84_0.set_RowSeed(row);
-		this.Context.struct84_0.set_ColumnSeed(column);
+		this.Context.StateRef.set_RowSeed(row);
+		this.Context.StateRef.set_ColumnSeed(column);
 		this.EvaluateCore(node, flag, deferred, false, out primary, out secondary);
 	}
 
 	internal void EvaluateRelative(FormulaNodes.FormulaNode node, bool flag, bool deferred, out FormulaNodes.ArgumentTypes.FormulaSerializer primary, out FormulaNodes.ArgumentTypes.FormulaSerializer secondary)
 	{
-		this.Context.struct84_0.set_ColumnSeed(0);
-		this.Context.struct84_0.set_RowSeed(0);
+		this.Context.StateRef.set_ColumnSeed(0);
+		this.Context.StateRef.set_RowSeed(0);
 		this.EvaluateCore(node, flag, deferred, true, out primary, out secondary);
 	}
 
 	private void EvaluateCore(FormulaNodes.FormulaNode node, bool flag, bool deferred, bool useLegacyLimits, out FormulaNodes.ArgumentTypes.FormulaSerializer primary, out FormulaNodes.ArgumentTypes.FormulaSerializer secondary)
 	{
-		this.Context.struct84_0.HasDeferred = deferred;
-		this.Context.struct84_0.struct52_1.method_2(flag);
+		this.Context.StateRef.HasDeferred = deferred;
+		this.Context.StateRef.struct52_1.method_2(flag);
 		if (!useLegacyLimits)
 		{
 			// Evaluate with sheet bounds of 1048575 last row and 16383 last column (zero-based);
 			// the other branch uses 65535 and 255, so relative evaluation works within the smaller
 			// grid.
-			this.Context.struct84_0.struct52_1.int_1 = 1048575;
-			this.Context.struct84_0.struct52_1.short_0 = 16383;
+			this.Context.StateRef.struct52_1.int_1 = 1048575;
+			this.Context.StateRef.struct52_1.short_0 = 16383;
 		}
 		else
 		{
-			this.Context.struct84_0.struct52_1.int_1 = 65535;
-			this.Context.struct84_0.struct52_1.short_0 = 255;
+			this.Context.StateRef.struct52_1.int_1 = 65535;
+			this.Context.StateRef.struct52_1.short_0 = 255;
 		}
-		this.Context.struct84_0.SavedSerializer.method_2(false);
-		this.Context.struct84_0.struct98_0.SetLength(0);
+		this.Context.StateRef.SavedSerializer.method_2(false);
+		this.Context.StateRef.struct98_0.SetLength(0);
 		// An unevaluated node gets a preset kind and two counters in the primary serializer before
 		// WriteBytecode runs.
 		if (node.IsUnevaluated())
 		{
-			this.Context.struct84_0.struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
-			this.Context.struct84_0.struct52_1.WriteByte(1);
-			this.Context.struct84_0.struct52_1.WriteZeros(2);
+			this.Context.StateRef.struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
+			this.Context.StateRef.struct52_1.WriteByte(1);
+			this.Context.StateRef.struct52_1.WriteZeros(2);
 		}
-		node.WriteBytecode(ref this.Context.struct84_0);
-		primary = this.Context.struct84_0.struct52_1;
-		secondary = this.Context.struct84_0.SavedSerializer;
+		node.WriteBytecode(ref this.Context.StateRef);
+		primary = this.Context.StateRef.struct52_1;
+		secondary = this.Context.StateRef.SavedSerializer;
 	}
 }

@@ -22,44 +22,44 @@ internal sealed partial class CalcEngine : CalcBase
 	/// </summary>
 	internal bool TryCalculate()
 	{
-		this.EvaluateDependents(this, ref this.Context.struct84_0);
-		this.Context.struct84_0.ResetChainState();
-		this.Context.struct84_0.struct69_2.method_47();
+		this.EvaluateDependents(this, ref this.Context.StateRef);
+		this.Context.StateRef.ResetChainState();
+		this.Context.StateRef.struct69_2.method_47();
 		return this.IsStopRequested();
 	}
 	internal bool IsStopRequested()
 	{
 		return this.Context2.IsCalculationPending();
 	}
-	internal bool TryEvaluateCell(ref CalcEngine.EvalState A_0)
+	internal bool TryEvaluateCell(ref CalcEngine.EvalState state)
 	{
 		bool result;
 		// Dirty entries are merged first, so the refresh check below sees the latest marks.
 		this.MergeDirtyList();
 		if (this.CurrentCell.NeedsRefresh())
 		{
-			A_0.ClearError();
+			state.ClearError();
 			// The finally block resets the chain state on every exit, including an early true
 			// return or an exception.
 			try
 			{
-				A_0.MarkReady();
+				state.MarkReady();
 				// A true result from either phase ends the call at once and is passed up to the
 				// caller.
-				if (A_0.CalculateNode(this.CurrentCell))
+				if (state.CalculateNode(this.CurrentCell))
 				{
 					result = true;
 					return result;
 				}
 				// Marking blocked comes only after the calculate phase has finished for this cell.
 				// The evaluate step below depends on that order.
-				A_0.MarkBlocked();
+				state.MarkBlocked();
 				result = this.EvaluateCell(this.CurrentCell);
 				return result;
 			}
 			finally
 			{
-				A_0.ResetChainState();
+				state.ResetChainState();
 			}
 		}
 		result = false;
@@ -83,21 +83,21 @@ internal sealed partial class CalcEngine : CalcBase
 	/// </summary>
 	internal void PushDependency(BlockNode A_0, int A_1)
 	{
-		if (this.Budget == this.struct87_0.Length)
+		if (this.Budget == this.pendingCells.Length)
 		{
-			System.Array.Resize<CalcEngine.CellRef>(ref this.struct87_0, this.Budget * 2);
+			System.Array.Resize<CalcEngine.CellRef>(ref this.pendingCells, this.Budget * 2);
 		}
-		this.struct87_0[this.Budget].targetNode = A_0;
-		this.struct87_0[this.Budget++].targetIndex = A_1;
+		this.pendingCells[this.Budget].targetNode = A_0;
+		this.pendingCells[this.Budget++].targetIndex = A_1;
 	}
 	/// <summary>
 	/// Recalculates level by level in the order of calcLevels. Levels above the kind of
 	/// A_0.chain3 are never visited. Returns true as soon as any step reports a stop.
 	/// </summary>
-	internal bool EvaluateDependents(CalcBase A_0, ref CalcEngine.EvalState A_1)
+	internal bool EvaluateDependents(CalcBase A_0, ref CalcEngine.EvalState state)
 	{
 		BlockNode[] array = null;
-		if (this.TryEvaluateCell(ref A_1))
+		if (this.TryEvaluateCell(ref state))
 		{
 			return true;
 		}
@@ -119,8 +119,8 @@ internal sealed partial class CalcEngine : CalcBase
 					// in the array but are ignored, because only the first DepthCounter entries
 					// are read.
 					this.DepthCounter = 0;
-					A_1.MarkReady();
-					this.CollectDirtyCells(A_0, ref A_1, level);
+					state.MarkReady();
+					this.CollectDirtyCells(A_0, ref state, level);
 					array = this.chains;
 					if (this.IsStopRequested())
 					{
@@ -140,13 +140,13 @@ internal sealed partial class CalcEngine : CalcBase
 							// calculated.
 							for (int j = 0; j < num; j++)
 							{
-								if (A_1.CalculateNode(array[j]))
+								if (state.CalculateNode(array[j]))
 								{
 									bool result = true;
 									return result;
 								}
 							}
-							A_1.MarkBlocked();
+							state.MarkBlocked();
 							for (int j = 0; j < num; j++)
 							{
 								if (this.EvaluateCell(array[j]))
@@ -160,11 +160,11 @@ internal sealed partial class CalcEngine : CalcBase
 						{
 							// Queued batches are marked blocked before iterating. After each node
 							// finishes its iterations, its owner, if present, is notified.
-							A_1.MarkBlocked();
+							state.MarkBlocked();
 							for (int j = 0; j < num; j++)
 							{
 								BlockNode node = array[j];
-								if (A_1.RunIterations(node))
+								if (state.RunIterations(node))
 								{
 									bool result = true;
 									return result;
@@ -192,13 +192,13 @@ internal sealed partial class CalcEngine : CalcBase
 					}
 					array[j] = null;
 				}
-				for (int j = 0; j < this.struct87_0.Length; j++)
+				for (int j = 0; j < this.pendingCells.Length; j++)
 				{
-					if (this.struct87_0[j].targetNode == null)
+					if (this.pendingCells[j].targetNode == null)
 					{
 						break;
 					}
-					this.struct87_0[j].targetNode = null;
+					this.pendingCells[j].targetNode = null;
 				}
 			}
 		}
@@ -210,7 +210,7 @@ internal sealed partial class CalcEngine : CalcBase
 	/// chain nodes (chain1, chain2, chain3) it queues that node. Nodes that need a refresh but
 	/// are empty are unlocked instead of queued.
 	/// </summary>
-	private void CollectDirtyCells(CalcBase A_0, ref CalcEngine.EvalState A_1, CalcLevel A_2)
+	private void CollectDirtyCells(CalcBase A_0, ref CalcEngine.EvalState state, CalcLevel A_2)
 	{
 		if (!this.IsStopRequested())
 		{
@@ -229,7 +229,7 @@ internal sealed partial class CalcEngine : CalcBase
 							// subtrees are skipped.
 							if (child.IsDirty())
 							{
-								this.CollectDirtyCells(child, ref A_1, A_2);
+								this.CollectDirtyCells(child, ref state, A_2);
 							}
 						}
 					}
@@ -312,8 +312,8 @@ internal sealed partial class CalcEngine : CalcBase
 		if (num != 0)
 		{
 			A_0.ClearCollapsed();
-			this.Context.struct84_0.SetFormulaSource(A_0);
-			if (this.Context.struct84_0.EvaluateNextFormula(num))
+			this.Context.StateRef.SetFormulaSource(A_0);
+			if (this.Context.StateRef.EvaluateNextFormula(num))
 			{
 				return true;
 			}
@@ -337,7 +337,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			try
 			{
-				this.Context.struct84_0.ClearError();
+				this.Context.StateRef.ClearError();
 				if (this.TryCalculate() || this.ResolvePending())
 				{
 					// The notify queue is drained only when the pass or the pending resolution
@@ -392,17 +392,17 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			return false;
 		}
-		this.enum176_0 = CalcEngine.CalcPhase.Partial;
+		this.calcPhase = CalcEngine.CalcPhase.Partial;
 		try
 		{
 			do
 			{
 				RunStore.RangeCursor value = first.Value;
-				FormulaNodes.CellRangeNode @class = (FormulaNodes.CellRangeNode)value.method_84();
-				this.Context.struct84_0.LoadCursor(value);
+				FormulaNodes.CellRangeNode @class = (FormulaNodes.CellRangeNode)value.FormulaAtCursor();
+				this.Context.StateRef.LoadCursor(value);
 				// On a stop the range stays at the head of the queue, so a later call resumes with
 				// it.
-				if (@class.TryCalculate(ref this.Context.struct84_0, value))
+				if (@class.TryCalculate(ref this.Context.StateRef, value))
 				{
 					return true;
 				}
@@ -411,18 +411,18 @@ internal sealed partial class CalcEngine : CalcBase
 				first = this.notifyQueue.First;
 			}
 			while (first != null);
-			this.enum176_0 = CalcEngine.CalcPhase.Full;
+			this.calcPhase = CalcEngine.CalcPhase.Full;
 			return this.TryCalculate();
 		}
 		finally
 		{
-			this.enum176_0 = CalcEngine.CalcPhase.None;
+			this.calcPhase = CalcEngine.CalcPhase.None;
 		}
 	}
 	private void BeginCalc()
 	{
 		this.isStarted = false;
-		this.enum176_0 = CalcEngine.CalcPhase.None;
+		this.calcPhase = CalcEngine.CalcPhase.None;
 		this.calcActive = true;
 		this.Context2.BeginNestedCall();
 	}
@@ -449,21 +449,21 @@ internal sealed partial class CalcEngine : CalcBase
 	}
 	internal CalcEngine.CalcPhase GetCalcPhase()
 	{
-		return this.enum176_0;
+		return this.calcPhase;
 	}
 	/// <summary>
 	/// True when either of the two dependency tables holds the given sheet, row and column.
 	/// </summary>
-	internal bool HasDependencyAt(Worksheet2 A_0, int A_1, int A_2)
+	internal bool HasDependencyAt(Worksheet2 sheet, int A_1, int A_2)
 	{
 		bool result;
-		if (this.struct61_0.method_0(A_0, A_1, A_2))
+		if (this.struct61_0.method_0(sheet, A_1, A_2))
 		{
 			result = true;
 		}
 		else
 		{
-			if (this.struct61_1.method_0(A_0, A_1, A_2))
+			if (this.struct61_1.method_0(sheet, A_1, A_2))
 			{
 				result = true;
 			}
@@ -529,12 +529,12 @@ internal sealed partial class CalcEngine : CalcBase
 		/// Counts one visit. With an end cell, the offset cell is handled and false is returned.
 		/// Without one, the result says whether either boundary is included.
 		/// </summary>
-		internal bool VisitCell(ref CalcEngine.EvalState A_0, int A_1)
+		internal bool VisitCell(ref CalcEngine.EvalState state, int A_1)
 		{
 			this.Visits += 1.0;
 			if (this.EndCell != null)
 			{
-				this.EndCell.GetOffsetCell(ref A_0, A_1, this.Depth).method_66(ref A_0);
+				this.EndCell.GetOffsetCell(ref state, A_1, this.Depth).method_66(ref state);
 				return false;
 			}
 			return this.IncludeStart || this.IncludeEnd;
@@ -543,29 +543,29 @@ internal sealed partial class CalcEngine : CalcBase
 		/// Counts A_2 cells. ReferenceDepth and RowEnd are swapped out for the call and restored
 		/// afterwards. Example: FirstRow 10, A_1 3, A_2 4 gives rows 13 through 16.
 		/// </summary>
-		internal void VisitRange(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		internal void VisitRange(ref CalcEngine.EvalState state, int A_1, int A_2)
 		{
 			this.Visits += (double)A_2;
 			if (this.EndCell != null)
 			{
-				int referenceDepth = A_0.ReferenceDepth;
-				int rowEnd = A_0.RowEnd;
-				A_0.ReferenceDepth = this.EndCell.FirstRow + A_1;
-				A_0.RowEnd = A_0.ReferenceDepth + A_2 - 1;
-				this.EndCell.GetOwner().GetColumnRuns(this.EndCell.ColStart + this.Depth).CopyValuesTo(ref A_0);
-				A_0.ReferenceDepth = referenceDepth;
-				A_0.RowEnd = rowEnd;
+				int referenceDepth = state.ReferenceDepth;
+				int rowEnd = state.RowEnd;
+				state.ReferenceDepth = this.EndCell.FirstRow + A_1;
+				state.RowEnd = state.ReferenceDepth + A_2 - 1;
+				this.EndCell.GetOwner().GetColumnRuns(this.EndCell.ColStart + this.Depth).CopyValuesTo(ref state);
+				state.ReferenceDepth = referenceDepth;
+				state.RowEnd = rowEnd;
 			}
 		}
 		/// <summary>
 		/// Counts a visit only when the offset cell check passes. Without an end cell it always
 		/// returns true.
 		/// </summary>
-		internal bool VisitCellSafe(ref CalcEngine.EvalState A_0, int A_1)
+		internal bool VisitCellSafe(ref CalcEngine.EvalState state, int A_1)
 		{
 			if (this.EndCell != null)
 			{
-				if (this.EndCell.GetOffsetCell(ref A_0, A_1, this.Depth).TryPushNext(ref A_0))
+				if (this.EndCell.GetOffsetCell(ref state, A_1, this.Depth).TryPushNext(ref state))
 				{
 					this.Visits += 1.0;
 				}
@@ -867,7 +867,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// Resets every match field, then classifies the criterion. HasMatch is set only for an
 		/// empty criterion string after a blank-matching token.
 		/// </summary>
-		internal void Prepare(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, bool A_2, CalculationSettings.CompareMode A_3)
+		internal void Prepare(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1, bool A_2, CalculationSettings.CompareMode A_3)
 		{
 			this.Criterion = A_1;
 			this.isText = A_2;
@@ -880,8 +880,8 @@ internal sealed partial class CalcEngine : CalcBase
 			if (this.IsFormula)
 			{
 				// TryReadFormulaToken's result is stored in MatchesBlank.
-				this.MatchesBlank = FormulaNodes.TryReadFormulaToken(A_0.GetWorkbookCalculator(), ref A_1.struct98_0, ref this.compareKind);
-				A_1.method_58(ref A_0, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
+				this.MatchesBlank = FormulaNodes.TryReadFormulaToken(state.GetWorkbookCalculator(), ref A_1.struct98_0, ref this.compareKind);
+				A_1.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
 				if (A_1.method_9())
 				{
 					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal && (this.Criterion.struct98_0.Length() == 0 || !this.MatchesBlank))
@@ -915,7 +915,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// Compares a sheet value against the criterion. The evaluation error is saved and restored
 		/// around the comparison, so a failed conversion does not leak into the caller's state.
 		/// </summary>
-		internal bool MatchesSheetValue(SharedStringTable A_0, ref CalcEngine.EvalState A_1, ref Worksheet2.RefBounds A_2)
+		internal bool MatchesSheetValue(SharedStringTable stringTable, ref CalcEngine.EvalState state, ref Worksheet2.RefBounds A_2)
 		{
 			if (this.isPrepared)
 			{
@@ -932,12 +932,12 @@ internal sealed partial class CalcEngine : CalcBase
 							return false;
 						}
 					}
-					return A_1.GetWorkbookCalculator().Matches(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
+					return state.GetWorkbookCalculator().Matches(stringTable, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
 				}
 				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
-					A_2.LoadInto(A_0, ref A_1.struct98_0);
-					int order = A_1.GetWorkbookCalculator().Compare(ref A_1.struct98_0, ref this.Criterion.struct98_0);
+					A_2.LoadInto(stringTable, ref state.struct98_0);
+					int order = state.GetWorkbookCalculator().Compare(ref state.struct98_0, ref this.Criterion.struct98_0);
 					if (!this.AcceptsCompare(order))
 					{
 						return false;
@@ -957,7 +957,7 @@ internal sealed partial class CalcEngine : CalcBase
 					{
 						return this.MatchesBlank;
 					}
-					return !A_1.GetWorkbookCalculator().Matches(A_0, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
+					return !state.GetWorkbookCalculator().Matches(stringTable, ref this.Criterion.struct98_0, ref A_2, this.compareMode);
 				}
 			}
 			else
@@ -974,13 +974,13 @@ internal sealed partial class CalcEngine : CalcBase
 						{
 							this.ResultRef = new FormulaNodes.ResultWriter();
 						}
-						A_2.LoadInto(A_0, ref A_1.struct98_0);
-						this.ResultRef.struct98_0 = A_1.struct98_0;
+						A_2.LoadInto(stringTable, ref state.struct98_0);
+						this.ResultRef.struct98_0 = state.struct98_0;
 						this.ResultRef.method_45();
-						ValueError valueError = A_1.get_Error();
-						this.ResultRef.method_58(ref A_1, FormulaNodes.ResultSink.ValueFlags.Text);
-						int order = this.ResultRef.CompareWith(ref A_1, this.Criterion);
-						A_1.SetError(valueError);
+						ValueError valueError = state.get_Error();
+						this.ResultRef.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.Text);
+						int order = this.ResultRef.CompareWith(ref state, this.Criterion);
+						state.SetError(valueError);
 						switch (this.compareKind)
 						{
 						case FormulaNodes.ArgumentTypes.FunctionKind.LessThan:
@@ -1032,7 +1032,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			return true;
 		}
-		internal bool MatchesRange(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+		internal bool MatchesRange(ref CalcEngine.EvalState state, ref CharBuffer text)
 		{
 			if (this.isPrepared)
 			{
@@ -1040,7 +1040,7 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					if (this.Criterion.struct98_0.Length() == 0)
 					{
-						if (A_1.Length() == 0)
+						if (text.Length() == 0)
 						{
 							return !this.MatchesBlank;
 						}
@@ -1049,11 +1049,11 @@ internal sealed partial class CalcEngine : CalcBase
 							return false;
 						}
 					}
-					return A_0.GetWorkbookCalculator().Matches(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
+					return state.GetWorkbookCalculator().Matches(ref this.Criterion.struct98_0, ref text, this.compareMode);
 				}
 				if (this.compareKind != FormulaNodes.ArgumentTypes.FunctionKind.NotEqual)
 				{
-					int order = A_0.GetWorkbookCalculator().Compare(ref A_1, ref this.Criterion.struct98_0);
+					int order = state.GetWorkbookCalculator().Compare(ref text, ref this.Criterion.struct98_0);
 					if (!this.AcceptsCompare(order))
 					{
 						return false;
@@ -1065,11 +1065,11 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				else
 				{
-					if (A_1.Length() == 0 && this.Criterion.struct98_0.Length() == 0)
+					if (text.Length() == 0 && this.Criterion.struct98_0.Length() == 0)
 					{
 						return this.MatchesBlank;
 					}
-					return !A_0.GetWorkbookCalculator().Matches(ref this.Criterion.struct98_0, ref A_1, this.compareMode);
+					return !state.GetWorkbookCalculator().Matches(ref this.Criterion.struct98_0, ref text, this.compareMode);
 				}
 			}
 			else
@@ -1086,12 +1086,12 @@ internal sealed partial class CalcEngine : CalcBase
 						{
 							this.ResultRef = new FormulaNodes.ResultWriter();
 						}
-						this.ResultRef.struct98_0 = A_1;
+						this.ResultRef.struct98_0 = text;
 						this.ResultRef.method_45();
-						ValueError valueError = A_0.get_Error();
-						this.ResultRef.method_58(ref A_0, FormulaNodes.ResultSink.ValueFlags.Text);
-						int order = this.ResultRef.CompareWith(ref A_0, this.Criterion);
-						A_0.SetError(valueError);
+						ValueError valueError = state.get_Error();
+						this.ResultRef.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.Text);
+						int order = this.ResultRef.CompareWith(ref state, this.Criterion);
+						state.SetError(valueError);
 						if (order != 0 || this.HasMatch)
 						{
 							return false;
@@ -1112,7 +1112,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// A numeric criterion is compared directly. Non-numeric criteria match a number only in
 		/// NotEqual mode.
 		/// </summary>
-		internal bool MatchesNumber(ref CalcEngine.EvalState A_0, double A_1)
+		internal bool MatchesNumber(ref CalcEngine.EvalState state, double A_1)
 		{
 			if (this.isNumericCrit)
 			{
@@ -1131,7 +1131,7 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			return true;
 		}
-		internal bool MatchesZero(ref CalcEngine.EvalState A_0)
+		internal bool MatchesZero(ref CalcEngine.EvalState state)
 		{
 			if (this.isNumericCrit)
 			{
@@ -1153,17 +1153,17 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			return true;
 		}
-		internal bool MatchesNegation(ref CalcEngine.EvalState A_0, bool A_1)
+		internal bool MatchesNegation(ref CalcEngine.EvalState state, bool A_1)
 		{
 			if (this.Criterion != null)
 			{
 				if (this.Criterion.method_6())
 				{
-					ValueError valueError = A_0.get_Error();
+					ValueError valueError = state.get_Error();
 					// The comparison runs criterion against value, so it is negated to get the
 					// value-against-criterion order that AcceptsCompare expects.
-					int order = -this.Criterion.CompareBool(ref A_0, A_1);
-					A_0.SetError(valueError);
+					int order = -this.Criterion.CompareBool(ref state, A_1);
+					state.SetError(valueError);
 					if (!this.AcceptsCompare(order))
 					{
 						return false;
@@ -1183,17 +1183,17 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			return true;
 		}
-		internal bool MatchesError(ref CalcEngine.EvalState A_0, ValueError A_1)
+		internal bool MatchesError(ref CalcEngine.EvalState state, ValueError A_1)
 		{
 			if (this.Criterion != null)
 			{
 				if (this.Criterion.method_4())
 				{
-					ValueError valueError = A_0.get_Error();
+					ValueError valueError = state.get_Error();
 					// Negated for the same reason as in MatchesNegation. The error state is
 					// restored after the comparison.
-					int order = -this.Criterion.CompareError(ref A_0, A_1);
-					A_0.SetError(valueError);
+					int order = -this.Criterion.CompareError(ref state, A_1);
+					state.SetError(valueError);
 					if (!this.AcceptsCompare(order))
 					{
 						return false;
@@ -1423,7 +1423,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// </summary>
 		internal bool HasFrame()
 		{
-			return this.GetEngine().Context.struct84_0.get_Parent() != null;
+			return this.GetEngine().Context.StateRef.get_Parent() != null;
 		}
 	}
 }

@@ -406,7 +406,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.allowImplicit = allowImplicit;
             this.enum173_0 = parseMode;
             this.allowSpaces = allowSpaces;
-            engine.Context.struct84_0.set_Formula(sheet);
+            engine.Context.StateRef.set_Formula(sheet);
             this.isArray = false;
             this.enum182_0 = (ArgumentKind)mode;
             this.hasRangeOperand = false;
@@ -441,15 +441,15 @@ internal sealed partial class CalcEngine : CalcBase
                 engine.ReleaseCallStack();
             else
                 cursor = this.struct103_0;
-            engine.Context.struct84_0.set_Formula(null);
+            engine.Context.StateRef.set_Formula(null);
             return result;
         }
 
         internal bool ReadArrayConstant()
         {
-            this.compiler.Context.struct84_0.PushLevel();
-            FormulaNodes.ArrayResult values = this.compiler.Context.struct84_0.CurrentNode2().GetOrCreateRange(1, 1);
-            this.compiler.Context.struct84_0.PopLevel();
+            this.compiler.Context.StateRef.PushLevel();
+            FormulaNodes.ArrayResult values = this.compiler.Context.StateRef.CurrentNode2().GetOrCreateRange(1, 1);
+            this.compiler.Context.StateRef.PopLevel();
             int savedCount = this.opCount;
             int columns = 1;
             int rows = 0;
@@ -532,7 +532,7 @@ internal sealed partial class CalcEngine : CalcBase
             FormulaNodes.ArrayFormulaBlock block = null;
             FormulaNodes.CellReference3 definedName = null;
             FormulaNodes.AreaReference area = null;
-            bool ownerWorkbookSet = this.GetEngine().Context.struct84_0.get_Parent() != null;
+            bool ownerWorkbookSet = this.GetEngine().Context.StateRef.get_Parent() != null;
             if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Name)
             {
                 Worksheet2 sheet = this.contextCell;

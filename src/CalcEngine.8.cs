@@ -129,14 +129,14 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 Int32 row = struct97_0.struct96_0.Top();
                 Int32 column = struct97_0.struct96_0.FirstColumn();
-                if (struct97_0.struct96_0.struct95_0.Marked())
+                if (struct97_0.struct96_0.startCell.Marked())
                 {
                     // Relative rows are stored as an offset from the base row, wrapped into the
                     // row range by the mask. For example, row 2 with a base of 5 gives (2 - 5) &
                     // 1048575 = 1048573, not a negative number.
                     row = (row - columnBase) & 1048575;
                 }
-                if (struct97_0.struct96_0.struct95_0.Pinned())
+                if (struct97_0.struct96_0.startCell.Pinned())
                 {
                     // Relative columns wrap the same way inside the column range. For example,
                     // column 1 with an offset of 3 gives (1 - 3) & 16383 = 16382.
@@ -144,11 +144,11 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 if (enum151_0 == FunctionKind.Reference)
                 {
-                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), isArrayFormula);
                 }
                 else if (enum151_0 == FunctionKind.Reference3D)
                 {
-                    opStack[++argIndex] = compiler.CreateCellRef(enum151_0, block, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateCellRef(enum151_0, block, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), isArrayFormula);
                 }
                 else
                 {
@@ -156,17 +156,17 @@ internal sealed partial class CalcEngine : CalcBase
                     Int32 lastColumn = struct97_0.struct96_0.LastColumn();
                     // The far corner of an area carries its own relative flags, so it is wrapped
                     // on its own and may differ from the first corner.
-                    if (struct97_0.struct96_0.struct95_1.Marked())
+                    if (struct97_0.struct96_0.endCell.Marked())
                     {
                         lastRow = (lastRow - columnBase) & 1048575;
                     }
-                    if (struct97_0.struct96_0.struct95_1.Pinned())
+                    if (struct97_0.struct96_0.endCell.Pinned())
                     {
                         lastColumn = (lastColumn - columnOffset) & 16383;
                     }
                     opStack[++argIndex] = enum151_0 == FunctionKind.Area
-                        ? compiler.MakeReferenceNode(enum151_0, contextCell, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), lastRow, struct97_0.struct96_0.struct95_1.Marked(), lastColumn, struct97_0.struct96_0.struct95_1.Pinned(), enum181_0)
-                        : compiler.MakeNameNode(enum151_0, block, row, struct97_0.struct96_0.struct95_0.Marked(), column, struct97_0.struct96_0.struct95_0.Pinned(), lastRow, struct97_0.struct96_0.struct95_1.Marked(), lastColumn, struct97_0.struct96_0.struct95_1.Pinned(), enum181_0);
+                        ? compiler.MakeReferenceNode(enum151_0, contextCell, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), lastRow, struct97_0.struct96_0.endCell.Marked(), lastColumn, struct97_0.struct96_0.endCell.Pinned(), enum181_0)
+                        : compiler.MakeNameNode(enum151_0, block, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), lastRow, struct97_0.struct96_0.endCell.Marked(), lastColumn, struct97_0.struct96_0.endCell.Pinned(), enum181_0);
                 }
             }
             else
@@ -641,7 +641,7 @@ internal sealed partial class CalcEngine : CalcBase
         internal EvalState State;
 
         /// <summary>The same state as State, under the name most callers use.</summary>
-        internal ref EvalState struct84_0 => ref this.State;
+        internal ref EvalState StateRef => ref this.State;
 
         internal EvalContext Owner;
 
@@ -653,7 +653,7 @@ internal sealed partial class CalcEngine : CalcBase
 
     internal partial struct EvalState
     {
-        internal RunStore.RangeCursor struct69_0;
+        internal RunStore.RangeCursor evalCursor;
 
         internal RunStore.RunCursor Cursor;
 
@@ -669,7 +669,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Int32 ColumnSeed;
 
-        internal RunningTotal struct85_0;
+        internal RunningTotal runningTotal;
 
         private Worksheet2 activeSheet;
 
@@ -741,28 +741,28 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal FormulaNodes.ArgumentTypes.FormulaSerializer Serializer;
 
-        // The nodes add numbers to the running total (struct85_0) under these names as well;
-        // each is struct85_0 itself, by reference.
+        // The nodes add numbers to the running total (runningTotal) under these names as well;
+        // each is runningTotal itself, by reference.
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal Accumulator => ref this.struct85_0;
+        internal ref RunningTotal Accumulator => ref this.runningTotal;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal ValueStack => ref this.struct85_0;
+        internal ref RunningTotal ValueStack => ref this.runningTotal;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal valueStack => ref this.struct85_0;
+        internal ref RunningTotal valueStack => ref this.runningTotal;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal Stack => ref this.struct85_0;
+        internal ref RunningTotal Stack => ref this.runningTotal;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal Output => ref this.struct85_0;
+        internal ref RunningTotal Output => ref this.runningTotal;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal ResultStack => ref this.struct85_0;
+        internal ref RunningTotal ResultStack => ref this.runningTotal;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref RunningTotal Statistics => ref this.struct85_0;
+        internal ref RunningTotal Statistics => ref this.runningTotal;
 
         // The date parts of a serial are read through struct78_0 under these names as well.
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
@@ -894,7 +894,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal void ResetFrame()
         {
-            this.GetStyleTable()[this.struct69_0.method_13()].method_8();
+            this.GetStyleTable()[this.evalCursor.method_13()].method_8();
         }
 
         internal EvalState(CalcEngine engine, CalcEngine.EvalContext host)
@@ -911,7 +911,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.PendingCount = 0;
             this.CurrentNode = null;
             this.ParentIndex = 0;
-            this.struct69_0 = default(RunStore.RangeCursor);
+            this.evalCursor = default(RunStore.RangeCursor);
             this.Cursor = default(RunStore.RunCursor);
             this.struct69_1 = RunStore.RangeCursor.smethod_0();
             this.ColumnEnd = 0;
@@ -959,7 +959,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.FirstNumber = 0.0;
             this.PreviousNumber = 0.0;
             this.DateSerial = 0.0;
-            this.struct85_0 = default(RunningTotal);
+            this.runningTotal = default(RunningTotal);
             this.LastNode = null;
             this.ReferenceTracking = default(ReferenceState);
             this.identityTable = new MathHelper.RandomGenerator();
@@ -1068,9 +1068,9 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal void InitializeFrom(RunStore store, Int32 row)
         {
-            this.struct69_0.method_8(store, row);
+            this.evalCursor.method_8(store, row);
             this.activeSheet = store.calculator;
-            this.currentReference = this.struct69_0.method_73();
+            this.currentReference = this.evalCursor.method_73();
             // The row base and the row seed both start at the given row.
             this.RowSeed = (this.lastRowIndex = row);
             // The store version seeds both the current row and the column seed.
@@ -1079,14 +1079,14 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal void ResetCursor()
         {
-            this.struct69_0.method_80();
-            this.RowSeed = (this.lastRowIndex = this.struct69_0.method_55());
-            this.currentReference = this.struct69_0.method_73();
+            this.evalCursor.method_80();
+            this.RowSeed = (this.lastRowIndex = this.evalCursor.method_55());
+            this.currentReference = this.evalCursor.method_73();
         }
 
         internal void LoadCursor(RunStore.RangeCursor cursor)
         {
-            this.struct69_0 = cursor;
+            this.evalCursor = cursor;
             this.activeSheet = cursor.method_76();
             this.currentReference = cursor.method_73();
             this.RowSeed = (this.lastRowIndex = cursor.method_55());

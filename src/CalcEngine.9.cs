@@ -391,7 +391,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			// A multi-cell cursor defers to a full workbook calculation instead of walking the
 			// chain.
-			if (cursor.method_84().IsMultiCell())
+			if (cursor.FormulaAtCursor().IsMultiCell())
 			{
 				this.Book.calcEngine.CalculateIfNeeded(true);
 				return;
@@ -673,7 +673,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void ResetChainState()
 		{
-			this.struct69_0.method_47();
+			this.evalCursor.method_47();
 			this.currentReference = null;
 			this.activeSheet = null;
 		}
@@ -1071,7 +1071,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		private PassKind ResolveDependency(WorkbookContext book, ref Worksheet2.ResultSlot slot)
 		{
-			if (this.struct69_0.method_45())
+			if (this.evalCursor.method_45())
 			{
 				if (this.get_IsCalculationEnabled())
 				{
@@ -1097,11 +1097,11 @@ internal sealed partial class CalcEngine : CalcBase
 				if ((flags & Worksheet2.ResultSlot.CellFlags.Primary) == 0)
 				{
 					this.struct69_2.method_20(ref this.struct69_1);
-					if (this.struct69_0.method_39())
+					if (this.evalCursor.method_39())
 					{
 						slot.SetVolatile();
 					}
-					node.MoveItemFast(ref this.struct69_0, ref this.struct69_1);
+					node.MoveItemFast(ref this.evalCursor, ref this.struct69_1);
 					return this.ContinueDependency(node);
 				}
 				node = node.GetLeafChild();
@@ -1221,7 +1221,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void ExecuteCurrent()
 		{
-			this.EvaluateInstruction(ref this.struct69_0.method_50()[this.struct69_0.method_53()]);
+			this.EvaluateInstruction(ref this.evalCursor.method_50()[this.evalCursor.method_53()]);
 		}
 
 		internal void EvaluateInstruction(ref Worksheet2.ResultSlot slot)

@@ -85,7 +85,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal readonly FormulaNodes.EmptyValueNode BlankNode = new FormulaNodes.EmptyValueNode();
 
 		private BlockNode[] chains = new BlockNode[1];
-		private CellRef[] struct87_0 = new CellRef[1];
+		private CellRef[] pendingCells = new CellRef[1];
 
 		internal bool IsEvaluating() { return this.isEvaluating; }
 		internal bool HasPendingWork()
@@ -678,6 +678,6 @@ internal sealed partial class CalcEngine : CalcBase
 		private BucketSetBase<FormulaNodes.FormulaNode>.BucketSet FormulaCells;
 		private BucketSetBase<FormulaNodes.Formula>.BucketSet NameCells;
 
-		private CalcPhase enum176_0;
+		private CalcPhase calcPhase;
 		#endregion
 }

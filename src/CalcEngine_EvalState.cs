@@ -1237,12 +1237,12 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void FillValues(double[] values, int count)
 		{
-			struct85_0.AddValues(values, 0, count);
+			runningTotal.AddValues(values, 0, count);
 		}
 
 		internal void FillValuesRange(double[] values, int start, int count)
 		{
-			struct85_0.AddValues(values, start, count);
+			runningTotal.AddValues(values, start, count);
 		}
 
 		internal double SafeTan(double angle)
@@ -1319,7 +1319,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void ResetState()
 		{
-			struct69_0.method_2();
+			evalCursor.method_2();
 			// Frame restore must come after the store reset, because the popped frame overwrites
 			// the state fields.
 			PopFrame();
@@ -1365,11 +1365,11 @@ internal sealed partial class CalcEngine : CalcBase
 		private bool RunCursorLoop()
 		{
 			RunStore.RunBounds[] bounds = GetStyleTable();
-			int index = struct69_0.method_13();
+			int index = evalCursor.method_13();
 			while (!IsWorkbookDirty())
 			{
-				Worksheet2.ResultSlot[] slots = struct69_0.method_50();
-				int slot = struct69_0.method_53();
+				Worksheet2.ResultSlot[] slots = evalCursor.method_50();
+				int slot = evalCursor.method_53();
 				slots[slot].SetDirtyFlag();
 				bounds[index].method_37().ReadCoordinate(ref this, ref slots[slot]);
 				slots[slot].ClearDirtyFlag();
@@ -1383,15 +1383,15 @@ internal sealed partial class CalcEngine : CalcBase
 				// The run ends when the row leaves the bounds, when the next row is not
 				// contiguous, or when the sheet changes. In those cases the loop switches to the
 				// next run or stops.
-				if (RowBase() >= bounds[index].int_8 || RowBase() + 1 != struct69_2.method_55() || struct69_0.method_54() != struct69_2.method_54())
+				if (RowBase() >= bounds[index].lastRow || RowBase() + 1 != struct69_2.method_55() || evalCursor.method_54() != struct69_2.method_54())
 				{
 					int next = bounds[index].method_26();
 					index = next;
-					if (next != 0 && bounds[index].int_7 == struct69_2.method_55() && bounds[index].rowBlocks == struct69_2.method_54())
+					if (next != 0 && bounds[index].firstRow == struct69_2.method_55() && bounds[index].rowBlocks == struct69_2.method_54())
 					{
-						struct69_0 = struct69_2;
-						currentRow = (ColumnSeed = struct69_0.method_58());
-						activeSheet = struct69_0.method_76();
+						evalCursor = struct69_2;
+						currentRow = (ColumnSeed = evalCursor.method_58());
+						activeSheet = evalCursor.method_76();
 					}
 					else
 					{
@@ -1401,18 +1401,18 @@ internal sealed partial class CalcEngine : CalcBase
 							// workbook is still clean.
 							return false;
 						}
-						struct69_0 = struct69_2;
-						currentRow = (ColumnSeed = struct69_0.method_58());
-						activeSheet = struct69_0.method_76();
-						index = struct69_0.method_13();
+						evalCursor = struct69_2;
+						currentRow = (ColumnSeed = evalCursor.method_58());
+						activeSheet = evalCursor.method_76();
+						index = evalCursor.method_13();
 						currentReference = bounds[index].method_35();
 					}
 				}
 				else
 				{
-					struct69_0.method_80();
+					evalCursor.method_80();
 				}
-				lastRowIndex = (RowSeed = struct69_0.method_55());
+				lastRowIndex = (RowSeed = evalCursor.method_55());
 				struct69_2.method_21(struct69_2.method_13());
 			}
 			return true;

@@ -380,7 +380,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 if ((A_1 & UpdateOptions.Option12) != 0 && sheet.ProtectedRanges != null)
                 {
                     savedFilter = new ArrayFormulaLoader(sheet, sheet.ProtectedRanges);
-                    CopyMap(ref sheet.struct8_2, ref savedRows, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
+                    CopyMap(ref sheet.rowFlagMap, ref savedRows, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
                 }
                 if ((A_1 & UpdateOptions.Option11) != 0)
                 {
@@ -400,13 +400,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     if ((A_1 & UpdateOptions.Option1) != 0)
                     {
                         int count = columnFormats == null ? 0 : columnFormats.Length;
-                        // Columns past the end of struct10_0 are skipped. Walking down from the
+                        // Columns past the end of columnCellFormats are skipped. Walking down from the
                         // last column means the first column stored has the largest offset, so
                         // columnFormats usually grows once per area. Example: firstColumn 3 and
                         // column 7 give offset 4 and an array of 5.
-                        for (int column = Math.Min(area.LastColumn(), sheet.struct10_0.Length - 1); column >= area.FirstColumn(); column--)
+                        for (int column = Math.Min(area.LastColumn(), sheet.columnCellFormats.Length - 1); column >= area.FirstColumn(); column--)
                         {
-                            if (!sheet.struct10_0[column].CanFit(area.Top(), area.Bottom()))
+                            if (!sheet.columnCellFormats[column].CanFit(area.Top(), area.Bottom()))
                             {
                                 int offset = column - firstColumn;
                                 if (offset >= count)
@@ -426,13 +426,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                                 // Rows are stored shifted by firstRow: sheet rows Top..Bottom land
                                 // at rowStart..rowEnd.
-                                columnFormats[offset].CopyRangeFrom(ref sheet.struct10_0[column], area.Top(), area.Bottom(), rowStart, rowEnd);
+                                columnFormats[offset].CopyRangeFrom(ref sheet.columnCellFormats[column], area.Top(), area.Bottom(), rowStart, rowEnd);
                             }
                         }
                         // Row and column format maps are copied only for whole rows or whole
                         // columns; CopyFormats checks this.
-                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref sheet.struct10_2, ref savedRowFormat, area.Top(), area.Bottom(), 1048575);
-                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref sheet.struct10_1, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref sheet.rowFormatMap, ref savedRowFormat, area.Top(), area.Bottom(), 1048575);
+                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref sheet.columnFormatMap, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), 16383);
                     }
                     if ((A_1 & UpdateOptions.Option10) != 0 && sheet.shapes != null)
                     {
@@ -446,13 +446,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if ((A_1 & UpdateOptions.Option5) != 0)
                     {
-                        CopyMap(ref sheet.struct8_2, ref savedRows, area.Top(), area.Bottom(), 1048575);
-                        CopyMap(ref sheet.struct8_3, ref savedRowsExtra, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref sheet.rowFlagMap, ref savedRows, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref sheet.rowHeights, ref savedRowsExtra, area.Top(), area.Bottom(), 1048575);
                     }
                     if ((A_1 & UpdateOptions.Option6) != 0)
                     {
-                        CopyMap(ref sheet.struct8_0, ref savedColumns, area.FirstColumn(), area.LastColumn(), 16383);
-                        CopyMap(ref sheet.struct8_1, ref savedColumnsExtra, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref sheet.columnFlagMap, ref savedColumns, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref sheet.columnWidths, ref savedColumnsExtra, area.FirstColumn(), area.LastColumn(), 16383);
                     }
                     if ((A_1 & UpdateOptions.Option4) != 0)
                     {
@@ -707,21 +707,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         if (columnFormats != null)
                         {
                             // Bounded by the saved columns; the sheet's columns are grown when a
-                            // saved column lies past struct10_0.
+                            // saved column lies past columnCellFormats.
                             for (int column = Math.Min(area.LastColumn(), columnFormats.Length + firstColumn - 1); column >= area.FirstColumn(); column--)
                             {
                                 if (!columnFormats[column - firstColumn].CanFit(rowStart, rowEnd))
                                 {
-                                    if (column >= context.Worksheet.struct10_0.Length)
+                                    if (column >= context.Worksheet.columnCellFormats.Length)
                                     {
                                         context.Worksheet.GrowColumns(column);
                                     }
-                                    context.Worksheet.struct10_0[column].CopyRangeFrom(ref columnFormats[column - firstColumn], rowStart, rowEnd, area.Top(), area.Bottom());
+                                    context.Worksheet.columnCellFormats[column].CopyRangeFrom(ref columnFormats[column - firstColumn], rowStart, rowEnd, area.Top(), area.Bottom());
                                 }
                             }
                         }
-                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.struct10_2, area.Top(), area.Bottom(), 1048575);
-                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.struct10_1, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.rowFormatMap, area.Top(), area.Bottom(), 1048575);
+                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.columnFormatMap, area.FirstColumn(), area.LastColumn(), 16383);
                     }
                     // rowBlocks covers every area, so it is written back during the first area and
                     // then set to null, and later areas skip it.
@@ -749,15 +749,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if ((options & UpdateOptions.Option5) != 0)
                     {
-                        CopyMap(ref savedRows, ref context.Worksheet.struct8_2, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref savedRows, ref context.Worksheet.rowFlagMap, area.Top(), area.Bottom(), 1048575);
                         context.Worksheet.OutlinePrefs.MarkRowsDirty();
-                        CopyMap(ref savedRowsExtra, ref context.Worksheet.struct8_3, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref savedRowsExtra, ref context.Worksheet.rowHeights, area.Top(), area.Bottom(), 1048575);
                     }
                     if ((options & UpdateOptions.Option6) != 0)
                     {
-                        CopyMap(ref savedColumns, ref context.Worksheet.struct8_0, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref savedColumns, ref context.Worksheet.columnFlagMap, area.FirstColumn(), area.LastColumn(), 16383);
                         context.Worksheet.OutlinePrefs.MarkColumnsDirty();
-                        CopyMap(ref savedColumnsExtra, ref context.Worksheet.struct8_1, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref savedColumnsExtra, ref context.Worksheet.columnWidths, area.FirstColumn(), area.LastColumn(), 16383);
                     }
                     // Merges and links are only removed inside this loop and re-added after it, so
                     // a saved merge spanning two areas is not removed by the later area's pass.
@@ -837,7 +837,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     if (savedFilter != null)
                     {
-                        CopyMap(ref savedRows, ref context.Worksheet.struct8_2, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
+                        CopyMap(ref savedRows, ref context.Worksheet.rowFlagMap, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
                         // The filter being replaced gets method_12 and then method_27, the same
                         // call Dispose makes on a saved filter that was never installed.
                         if (context.Worksheet.ProtectedRanges != null)
@@ -1029,8 +1029,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         RunStore.RangeCursor cursor = worksheet.method_27(position.Row() + done, position.Column());
                         // Rows already holding this formula are skipped to the end of their run:
-                        // with int_8 at 14 and method_55 at 10, done grows by 5.
-                        if (!object.ReferenceEquals(cursor.method_84(), formula))
+                        // with lastRow at 14 and method_55 at 10, done grows by 5.
+                        if (!object.ReferenceEquals(cursor.FormulaAtCursor(), formula))
                         {
                             ResultSlot[] slots = cursor.method_50();
                             int start = cursor.method_53();
@@ -1049,7 +1049,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             RunStore.RunBounds[] bounds = cursor.method_15();
                             int boundIndex = cursor.method_13();
-                            done += bounds[boundIndex].int_8 - cursor.method_55() + 1;
+                            done += bounds[boundIndex].lastRow - cursor.method_55() + 1;
                         }
                     }
                 }

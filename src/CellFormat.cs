@@ -1077,12 +1077,12 @@ internal class CellFormat : PooledItem<CellFormat, CellFormat.ItemZetaRecord>, I
 			biff.SkipBytes(1);
 			int nChars = biff.ReadByte();
 			int options = biff.ReadByte();
-			biff.ReadContinuedValues(nChars, options, ref biff.GetSync().struct98_2);
+			biff.ReadContinuedValues(nChars, options, ref biff.GetSync().scratchBuffer);
 			CellFormat font = Take();
 			// Same one-point floor as the XML reader.
 			if (size < 20)
 				size = 20;
-			string name = biff.GetSync().struct98_2.ToString();
+			string name = biff.GetSync().scratchBuffer.ToString();
 			if (!SpreadsheetLimits.IsValidFontName(name))
 				name = biff.GetSync().DefaultFontName;
 			font.Initialize(size, dwFlag, ColorValue2.FromIndex(colorIndex), underline, ThemeFont.None, family, charset, name);

@@ -680,7 +680,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// <summary>
 	/// Uses the same copy-and-swap as WithBorderColors.
 	/// </summary>
-	internal CellFormat2 method_89(CellFormat2 other)
+	internal CellFormat2 WithoutBordersOf(CellFormat2 other)
 	{
 		CellBorders mapped = this.border.WithoutEdgesOf(other.border);
 		if ((object) mapped != (object) this.border)

@@ -5,10 +5,10 @@
 internal struct CellRange
 {
     /// <summary>Top-left corner (start).</summary>
-    internal CellPosition struct95_0;
+    internal CellPosition startCell;
 
     /// <summary>Bottom-right corner (end).</summary>
-    internal CellPosition struct95_1;
+    internal CellPosition endCell;
 
     /// <summary>
     /// Sorts each pair first, so FromBounds(5, 3, 2, 1) gives rows 2..5 and columns 1..3.
@@ -24,13 +24,13 @@ internal struct CellRange
 
     internal CellRange(int row, int column)
     {
-        this.struct95_0 = (this.struct95_1 = new CellPosition(row, column));
+        this.startCell = (this.endCell = new CellPosition(row, column));
     }
 
     internal CellRange(int top, int firstColumn, int bottom, int lastColumn)
     {
-        this.struct95_0 = new CellPosition(top, firstColumn);
-        this.struct95_1 = new CellPosition(bottom, lastColumn);
+        this.startCell = new CellPosition(top, firstColumn);
+        this.endCell = new CellPosition(bottom, lastColumn);
         // A range covering more than one cell is flagged Selected on both corners, which IsDirty
         // reads later.
         if (bottom != top || lastColumn != firstColumn) this.Selected(true);
@@ -38,39 +38,39 @@ internal struct CellRange
 
     internal void ResetColumns()
     {
-        this.struct95_0.Column(0);
+        this.startCell.Column(0);
         // 16383 and 1048575 are the last column and last row index of the sheet; ResetColumns and
         // ResetRows make the range span the whole sheet in that direction.
-        this.struct95_1.Column(16383);
+        this.endCell.Column(16383);
     }
 
     internal void ResetRows()
     {
-        this.struct95_0.Row(0);
-        this.struct95_1.Row(1048575);
+        this.startCell.Row(0);
+        this.endCell.Row(1048575);
     }
 
     internal void SetColumns(int firstColumn, int lastColumn)
     {
-        this.struct95_0.Column(firstColumn);
-        this.struct95_1.Column(lastColumn);
+        this.startCell.Column(firstColumn);
+        this.endCell.Column(lastColumn);
     }
 
     internal void SetRows(int top, int bottom)
     {
-        this.struct95_0.Row(top);
-        this.struct95_1.Row(bottom);
+        this.startCell.Row(top);
+        this.endCell.Row(bottom);
     }
 
-    internal int FirstColumn() => this.struct95_0.Column();
+    internal int FirstColumn() => this.startCell.Column();
 
-    internal void FirstColumn(int value) => this.struct95_0.Column(value);
+    internal void FirstColumn(int value) => this.startCell.Column(value);
 
-    internal int LastColumn() => this.struct95_1.Column();
+    internal int LastColumn() => this.endCell.Column();
 
-    internal void LastColumn(int value) => this.struct95_1.Column(value);
+    internal void LastColumn(int value) => this.endCell.Column(value);
 
-    internal int ColumnCount() => this.struct95_1.Column() - this.struct95_0.Column() + 1;
+    internal int ColumnCount() => this.endCell.Column() - this.startCell.Column() + 1;
 
     /// <summary>
     /// Widened to long because a full sheet holds 1048576 * 16384 cells, which overflows int.
@@ -82,33 +82,33 @@ internal struct CellRange
     /// Selected flag.
     /// </summary>
     internal bool IsDirty() => this.Top() != this.Bottom() || this.FirstColumn() != this.LastColumn() ||
-                             this.struct95_0.Selected();
+                             this.startCell.Selected();
 
     internal void Selected(bool value)
     {
-        this.struct95_0.Selected(value);
-        this.struct95_1.Selected(value);
+        this.startCell.Selected(value);
+        this.endCell.Selected(value);
     }
 
     /// <summary>
     /// Uses the non-short-circuit &amp; operator; the result equals the &amp;&amp; form.
     /// </summary>
-    internal bool IsSingleCell() => this.struct95_0.Row() == this.struct95_1.Row() &
-                                  this.struct95_0.Column() == this.struct95_1.Column();
+    internal bool IsSingleCell() => this.startCell.Row() == this.endCell.Row() &
+                                  this.startCell.Column() == this.endCell.Column();
 
-    internal bool IsFullColumn() => this.struct95_1.Row() == 1048575 && this.struct95_0.Row() == 0;
+    internal bool IsFullColumn() => this.endCell.Row() == 1048575 && this.startCell.Row() == 0;
 
-    internal bool IsFullRow() => this.struct95_1.Column() == 16383 && this.struct95_0.Column() == 0;
+    internal bool IsFullRow() => this.endCell.Column() == 16383 && this.startCell.Column() == 0;
 
-    internal int Top() => this.struct95_0.Row();
+    internal int Top() => this.startCell.Row();
 
-    internal void Top(int value) => this.struct95_0.Row(value);
+    internal void Top(int value) => this.startCell.Row(value);
 
-    internal int Bottom() => this.struct95_1.Row();
+    internal int Bottom() => this.endCell.Row();
 
-    internal void Bottom(int value) => this.struct95_1.Row(value);
+    internal void Bottom(int value) => this.endCell.Row(value);
 
-    internal int RowCount() => this.struct95_1.Row() - this.struct95_0.Row() + 1;
+    internal int RowCount() => this.endCell.Row() - this.startCell.Row() + 1;
 
     internal void Shift(int rows, int columns)
     {
@@ -120,8 +120,8 @@ internal struct CellRange
         if (this.IsFullRow())
             columns = 0;
 
-        this.struct95_0.Offset(rows, columns);
-        this.struct95_1.Offset(rows, columns);
+        this.startCell.Offset(rows, columns);
+        this.endCell.Offset(rows, columns);
     }
 
     internal void ClearSelectedIfSingleCell()
@@ -263,11 +263,11 @@ internal struct CellRange
     internal bool MatchesBounds(int top, int firstColumn, int bottom, int lastColumn) =>
         this.Top() == top && this.Bottom() == bottom && this.FirstColumn() == firstColumn && this.LastColumn() == lastColumn;
 
-    internal bool IsSameRange(CellRange other) => this.struct95_0.IsSameAs(ref other.struct95_0) &&
-                                             this.struct95_1.IsSameAs(ref other.struct95_1);
+    internal bool IsSameRange(CellRange other) => this.startCell.IsSameAs(ref other.startCell) &&
+                                             this.endCell.IsSameAs(ref other.endCell);
 
-    internal bool IsSameRangeRef(ref CellRange other) => this.struct95_0.IsSameAs(ref other.struct95_0) &&
-                                                 this.struct95_1.IsSameAs(ref other.struct95_1);
+    internal bool IsSameRangeRef(ref CellRange other) => this.startCell.IsSameAs(ref other.startCell) &&
+                                                 this.endCell.IsSameAs(ref other.endCell);
 
     internal void ExpandByOne()
     {
@@ -292,7 +292,7 @@ internal struct CellRange
         }
     }
 
-    internal int ComputeHash() => this.struct95_0.ComputeHash() * 31 + this.struct95_1.ComputeHash();
+    internal int ComputeHash() => this.startCell.ComputeHash() * 31 + this.endCell.ComputeHash();
 
     internal void SetBounds(int top, int firstColumn, int bottom, int lastColumn)
     {
@@ -389,9 +389,9 @@ internal struct CellRange
             var top = this.Top();
             this.Top(this.Bottom());
             this.Bottom(top);
-            var marked = this.struct95_0.Marked();
-            this.struct95_0.Marked(this.struct95_1.Marked());
-            this.struct95_1.Marked(marked);
+            var marked = this.startCell.Marked();
+            this.startCell.Marked(this.endCell.Marked());
+            this.endCell.Marked(marked);
         }
 
         if (this.FirstColumn() > this.LastColumn())
@@ -399,9 +399,9 @@ internal struct CellRange
             var firstColumn = this.FirstColumn();
             this.FirstColumn(this.LastColumn());
             this.LastColumn(firstColumn);
-            var pinned = this.struct95_0.Pinned();
-            this.struct95_0.Pinned(this.struct95_1.Pinned());
-            this.struct95_1.Pinned(pinned);
+            var pinned = this.startCell.Pinned();
+            this.startCell.Pinned(this.endCell.Pinned());
+            this.endCell.Pinned(pinned);
         }
     }
 
@@ -462,8 +462,8 @@ internal struct CellRange
 
     internal void ClearAllPinnedAndMarked()
     {
-        this.struct95_0.ClearPinnedAndMarked();
-        this.struct95_1.ClearPinnedAndMarked();
+        this.startCell.ClearPinnedAndMarked();
+        this.endCell.ClearPinnedAndMarked();
     }
 
     internal void GrowToInclude(CellRange other)

@@ -92,9 +92,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			WorkbookContext context = source.GetWorkbook().owningSet;
 			// The new text is assembled as prefix, replacement, then suffix in the shared builder
 			// on the workbook context.
-			context.struct98_2.method_54(ref buffer, 0, startIndex);
-			context.struct98_2.method_35(value);
-			context.struct98_2.method_34(ref buffer, startIndex + removedLength, buffer.Length() - (startIndex + removedLength));
+			context.scratchBuffer.method_54(ref buffer, 0, startIndex);
+			context.scratchBuffer.method_35(value);
+			context.scratchBuffer.method_34(ref buffer, startIndex + removedLength, buffer.Length() - (startIndex + removedLength));
 			// When the lengths match, run starts stay valid and the array is passed on unchanged.
 			if (runs != null && insertedLength != removedLength)
 			{
@@ -139,7 +139,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					runs = newRuns;
 				}
 			}
-			source.Write(ref context.struct98_2, runs);
+			source.Write(ref context.scratchBuffer, runs);
 		}
 	}
 

@@ -1293,15 +1293,15 @@ internal class ChartAdapter : IPrintable, IChart
         WorkbookContext context = GetCalcContext();
         CalcEngine engine = context.calcEngine;
 
-        // valueExpr is taken from struct84_0 after PushLevel and formatted before PopLevel, so
+        // valueExpr is taken from StateRef after PushLevel and formatted before PopLevel, so
         // FormatValue must stay between those two calls.
-        engine.Context.struct84_0.PushLevel();
-        FormulaNodes.ResultSink valueExpr = engine.Context.struct84_0.CurrentNode2();
+        engine.Context.StateRef.PushLevel();
+        FormulaNodes.ResultSink valueExpr = engine.Context.StateRef.CurrentNode2();
         valueExpr.SetNumber(value);
 
         format.FormatValue(GetWorkbookSettings(), valueExpr, ref context.renderState, maxLength, true);
 
-        engine.Context.struct84_0.PopLevel();
+        engine.Context.StateRef.PopLevel();
 
         result.Append(ref context.renderState.text);
     }
@@ -1324,10 +1324,10 @@ internal class ChartAdapter : IPrintable, IChart
     internal NumberFormat2 ParseFormula(string text, bool create)
     {
         WorkbookContext context = GetCalcContext();
-        context.struct98_1.SetText(text);
-        if (context.struct98_1.Length() == 0)
-            context.method_79().AppendGeneralFormat(ref context.struct98_1);
-        return GetWorkbookSettings().GetFontCollectionState().AddEntry(context.struct98_1, create);
+        context.formulaBuffer.SetText(text);
+        if (context.formulaBuffer.Length() == 0)
+            context.method_79().AppendGeneralFormat(ref context.formulaBuffer);
+        return GetWorkbookSettings().GetFontCollectionState().AddEntry(context.formulaBuffer, create);
     }
 
     /// <summary>
@@ -1347,11 +1347,11 @@ internal class ChartAdapter : IPrintable, IChart
     internal CharBuffer GetFormulaValue(NumberFormat2 format, bool localized)
     {
         WorkbookContext context = GetCalcContext();
-        // context.struct98_2 is reset and refilled on every call, so the returned buffer changes
+        // context.scratchBuffer is reset and refilled on every call, so the returned buffer changes
         // with the next call.
-        context.struct98_2.SetLength(0);
-        format.AppendSections(ref context.struct98_2, localized);
-        return context.struct98_2;
+        context.scratchBuffer.SetLength(0);
+        format.AppendSections(ref context.scratchBuffer, localized);
+        return context.scratchBuffer;
     }
 
     /// <summary>
@@ -2257,7 +2257,7 @@ internal class ChartAdapter : IPrintable, IChart
                     else if (type == BiffRecordWriter.RecordType2.Window2 && isChartSheet)
                     {
                         Worksheet2.ColumnOutline windowInfo = GetChartObjectState();
-                        windowInfo.enum139_0 = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
+                        windowInfo.windowOptions = (Worksheet2.ColumnOutline.RowFlags)(ushort)(reader.ReadUInt16() & 0xF9FF);
                         windowInfo.SetScrollRowOrigin(reader.ReadUInt16());
                         windowInfo.SetScrollColumnOrigin(reader.ReadUInt16());
                         windowInfo.SetGridlineColorIndex(reader.ReadInt16());
@@ -2735,7 +2735,7 @@ internal class ChartAdapter : IPrintable, IChart
         writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
         Workbook2 workbook = GetWorkbookSettings();
         Worksheet2 sheet = GetWorksheet();
-        Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().enum139_0;
+        Worksheet2.ColumnOutline.RowFlags flags = GetChartObjectState().windowOptions;
 
         // When this sheet's index matches workbook.windowInfo.ActiveTabIndex(), two extra flags are ORed
         // in for the record only; the stored flags stay unchanged.

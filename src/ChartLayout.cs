@@ -1839,7 +1839,7 @@ internal class ChartLayout
 			{
 				SpreadsheetGear.Charts.TrendlineType type = this.GetEffectiveType();
 				ChartAdapter chart = this.GetChart();
-				CharBuffer buffer = chart.GetCalcContext().struct98_2;
+				CharBuffer buffer = chart.GetCalcContext().scratchBuffer;
 				buffer.SetLength(0);
 				NumberFormat2 format = label.GetFormatting().GetNumberFormat();
 				if (format == null)

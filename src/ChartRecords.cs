@@ -3732,7 +3732,7 @@ internal class ChartRecords : ISeries, IResourceLookup
                 internal string BuildPointLabelText(DataLabel context, int index, out Color color)
                 {
                     ChartAdapter chart = GetChartBook();
-                    CharBuffer buffer = chart.GetCalcContext().struct98_2;
+                    CharBuffer buffer = chart.GetCalcContext().scratchBuffer;
                     buffer.SetLength(0);
                     NumberFormat2 format = context.GetFormatting().GetNumberFormat();
                     color = Colors.Empty;

@@ -952,7 +952,7 @@ internal class ChartSeriesReference
             ChartAdapter adapter;
             adapter = this.WorkbookContext();
             CharBuffer buffer;
-            buffer = adapter.GetCalcContext().struct98_2;
+            buffer = adapter.GetCalcContext().scratchBuffer;
             buffer.SetLength(0);
             int count;
             count = seriesData.Index();
@@ -1105,7 +1105,7 @@ internal class ChartSeriesReference
                 node.AddRef();
                 bool firstFlag;
                 bool secondFlag;
-                engine.Evaluate(Sheet(), node, 0, 0, false).GetDimensionFlags(ref engine.Context.struct84_0, out firstFlag, out secondFlag);
+                engine.Evaluate(Sheet(), node, 0, 0, false).GetDimensionFlags(ref engine.Context.StateRef, out firstFlag, out secondFlag);
                 switch (source)
                 {
                     case Source.User:
@@ -1372,16 +1372,16 @@ internal class ChartSeriesReference
         WorkbookContext context;
         context = FormulaOptions();
 
-        context.struct98_2.SetLength(0);
+        context.scratchBuffer.SetLength(0);
         if (node != null)
         {
-            engine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, Sheet(), 0, 0, node, style, ref context.struct98_2);
+            engine.EvaluateRangeAt(ref context.calcEngine.Context.StateRef, Sheet(), 0, 0, node, style, ref context.scratchBuffer);
         }
-        if (context.struct98_2.Length() == 0)
+        if (context.scratchBuffer.Length() == 0)
         {
             return "";
         }
-        return context.struct98_2.ToString();
+        return context.scratchBuffer.ToString();
     }
 
     private ChartSeriesReference GetValuesReference()
@@ -1436,8 +1436,8 @@ internal class ChartSeriesReference
             flags = this.RenderFlags();
             CalcEngine engine;
             engine = this.FormulaContext();
-            engine.Context.struct84_0.set_Formula(this.Sheet());
-            seriesData.ComputeStatistics(ref engine.Context.struct84_0, flags, evaluate);
+            engine.Context.StateRef.set_Formula(this.Sheet());
+            seriesData.ComputeStatistics(ref engine.Context.StateRef, flags, evaluate);
             if ((flags & Permissions.Admin) != 0)
             {
                 this.EnsureCachedValue();
@@ -1446,7 +1446,7 @@ internal class ChartSeriesReference
             {
                 this.ClearCachedValue();
             }
-            engine.Context.struct84_0.set_Formula(null);
+            engine.Context.StateRef.set_Formula(null);
         }
     }
 

@@ -125,11 +125,11 @@ internal class ColorPalette {
                 index = first;
                 return true;
             }
-            // A multi-entry run is widened to its full extent from struct8_3 so the next step
+            // A multi-entry run is widened to its full extent from rowHeights so the next step
             // jumps past it. size is overwritten here but never returned from this path.
             if (first != last)
             {
-                sheet.struct8_3.GetRangeAt(first, out first, out last, out size);
+                sheet.rowHeights.GetRangeAt(first, out first, out last, out size);
             }
             start = last + 1;
         }
@@ -160,7 +160,7 @@ internal class ColorPalette {
             }
             if (first != last)
             {
-                sheet.struct8_3.GetRangeAt(last, out first, out last, out size);
+                sheet.rowHeights.GetRangeAt(last, out first, out last, out size);
             }
             start = first - 1;
         }
@@ -171,7 +171,7 @@ internal class ColorPalette {
 
     /// <summary>
     /// Row counterpart of FindNextMatchForward, testing row heights and skipping runs taken from
-    /// struct8_1.
+    /// columnWidths.
     /// </summary>
     internal static bool FindNextNonEmptyForward(ViewMetrics metrics, Worksheet2 sheet, int start, int end, out int index, out int size)
     {
@@ -191,7 +191,7 @@ internal class ColorPalette {
             }
             if (first != last)
             {
-                sheet.struct8_1.GetRangeAt(first, out first, out last, out size);
+                sheet.columnWidths.GetRangeAt(first, out first, out last, out size);
             }
             start = last + 1;
         }
@@ -221,7 +221,7 @@ internal class ColorPalette {
             }
             if (first != last)
             {
-                sheet.struct8_1.GetRangeAt(last, out first, out last, out size);
+                sheet.columnWidths.GetRangeAt(last, out first, out last, out size);
             }
             start = first - 1;
         }

@@ -63,7 +63,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// Colour id 64 is left out and so is read back as the default.
 				if (this.GridlineColorId != 64) writer.WriteIntAttribute("colorId", this.GridlineColorId);
 			}
-			if ((enum139_0 & RowFlags.PageBreakPreview) != 0) writer.WriteStringAttribute("view", "pageBreakPreview");
+			if ((windowOptions & RowFlags.PageBreakPreview) != 0) writer.WriteStringAttribute("view", "pageBreakPreview");
 			if ((this.GetScrollRowOrigin() | this.GetScrollColumnOrigin()) != 0) writer.WriteRangeAttribute("topLeftCell", new CellPosition(this.GetScrollRowOrigin(), this.GetScrollColumnOrigin()));
 		}
 		// Stored 0 means the default 100, so neither is written.
@@ -85,16 +85,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	internal void WritePane(ElementWriter2 writer, Worksheet2 sheet) {
 		// The pane element is written only when there is a split in either direction.
-		if ((this.struct43_0.SplitColumn | this.struct43_0.SplitRow) != 0) {
+		if ((this.paneSplit.SplitColumn | this.paneSplit.SplitRow) != 0) {
 			writer.WriteStartElement("pane");
-			writer.WriteIntAttribute("xSplit", this.struct43_0.SplitColumn);
-			writer.WriteIntAttribute("ySplit", this.struct43_0.SplitRow);
-			writer.WriteRangeAttribute("topLeftCell", new CellPosition(this.struct43_0.GetScrollRow(), this.struct43_0.GetScrollColumn()));
+			writer.WriteIntAttribute("xSplit", this.paneSplit.SplitColumn);
+			writer.WriteIntAttribute("ySplit", this.paneSplit.SplitRow);
+			writer.WriteRangeAttribute("topLeftCell", new CellPosition(this.paneSplit.GetScrollRow(), this.paneSplit.GetScrollColumn()));
 			if (this.ActivePane2.GetPosition() != ColumnKind.TopLeft) writer.WriteStringAttribute("activePane", FormatPaneName(this.ActivePane2.GetPosition()));
 			// The state attribute depends on how the panes were made. Frozen alone means an
 			// existing split was frozen ("frozenSplit"). Frozen plus NoSplitWhenFrozen means
 			// freezing made the panes ("frozen"). An unfrozen split writes no state.
-			RowFlags i = this.enum139_0 & (RowFlags.NoSplitWhenFrozen | RowFlags.Frozen);
+			RowFlags i = this.windowOptions & (RowFlags.NoSplitWhenFrozen | RowFlags.Frozen);
 			if (i == RowFlags.Frozen) {
 				writer.WriteStringAttribute("state", "frozenSplit");
 			} else if (i == (RowFlags.NoSplitWhenFrozen | RowFlags.Frozen)) {
@@ -176,10 +176,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// The last frozen row is k = ScrollRow + SplitRow - 1. An insert at or above it enlarges
 		// the frozen block, capped so one row stays below. With ScrollRow 0 and SplitRow 3,
 		// inserting 2 at index 1 gives SplitRow 5.
-		if (this.GetFrozen() && this.struct43_0.SplitRow != 0) {
+		if (this.GetFrozen() && this.paneSplit.SplitRow != 0) {
 			Int32 j = this.ScrollRow;
-			Int32 k = j + this.struct43_0.SplitRow - 1;
-			if (k >= index) this.struct43_0.SplitRow = Math.Min(k + count, 1048574) - j + 1;
+			Int32 k = j + this.paneSplit.SplitRow - 1;
+			if (k >= index) this.paneSplit.SplitRow = Math.Min(k + count, 1048574) - j + 1;
 		}
 	}
 	internal void DeleteRows(Int32 index, Int32 count) {
@@ -188,14 +188,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// The lower pane moves up by count but not onto or above the visible scroll row.
 		// GetVisibleScrollRow returns -1 while rows are frozen, so the floor is then 0.
 		if (i > index) this.SetLastPaneRow(j = Math.Max(i - count, this.GetVisibleScrollRow() + 1));
-		if (this.GetFrozen() && this.struct43_0.SplitRow != 0) {
+		if (this.GetFrozen() && this.paneSplit.SplitRow != 0) {
 			Int32 k = this.ScrollRow;
-			Int32 l = k + this.struct43_0.SplitRow - 1;
+			Int32 l = k + this.paneSplit.SplitRow - 1;
 			if (l >= index) {
 				// The frozen block shrinks but always keeps at least one row. With ScrollRow 0 and
 				// SplitRow 5, deleting 2 at index 1 gives SplitRow 3.
-				this.struct43_0.SplitRow = Math.Max(l - count, k) - k + 1;
-				l = k + this.struct43_0.SplitRow - 1;
+				this.paneSplit.SplitRow = Math.Max(l - count, k) - k + 1;
+				l = k + this.paneSplit.SplitRow - 1;
 			}
 			// If the delete moved the lower pane into the frozen rows, it restarts on the first
 			// row after them.
@@ -205,24 +205,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void InsertColumns(Int32 index, Int32 count) {
 		Int32 i = this.GetSecondPaneColumn();
 		if (i > index) this.SetSecondPaneColumn(Math.Min(i + count, 16383));
-		if (this.GetFrozen() && this.struct43_0.SplitColumn != 0) {
-			Int32 j = this.ScrollColumn + this.struct43_0.SplitColumn - 1;
+		if (this.GetFrozen() && this.paneSplit.SplitColumn != 0) {
+			Int32 j = this.ScrollColumn + this.paneSplit.SplitColumn - 1;
 			// Same rule as InsertRows, measured from the column scroll origin and capped so one
 			// column stays to the right.
-			if (j >= index) this.struct43_0.SplitColumn = Math.Min(j + count, 16382) - this.GetScrollColumnOrigin() + 1;
+			if (j >= index) this.paneSplit.SplitColumn = Math.Min(j + count, 16382) - this.GetScrollColumnOrigin() + 1;
 		}
 	}
 	internal void DeleteColumns(Int32 index, Int32 count) {
 		Int32 i = this.GetSecondPaneColumn();
 		Int32 j = i;
 		if (i > index) this.SetSecondPaneColumn(j = Math.Max(i - count, this.GetVisibleScrollColumn() + 1));
-		if (this.GetFrozen() && this.struct43_0.SplitColumn != 0) {
+		if (this.GetFrozen() && this.paneSplit.SplitColumn != 0) {
 			Int32 k = this.ScrollColumn;
-			Int32 l = k + this.struct43_0.SplitColumn - 1;
+			Int32 l = k + this.paneSplit.SplitColumn - 1;
 			if (l >= index) {
 				// Same rule as DeleteRows: at least one frozen column remains.
-				this.struct43_0.SplitColumn = Math.Max(l - count, k) - this.GetScrollColumnOrigin() + 1;
-				l = k + this.struct43_0.SplitColumn - 1;
+				this.paneSplit.SplitColumn = Math.Max(l - count, k) - this.GetScrollColumnOrigin() + 1;
+				l = k + this.paneSplit.SplitColumn - 1;
 			}
 			if (j <= l && i > l) this.SetSecondPaneColumn(l + 1);
 		}
@@ -238,7 +238,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			Int32 j = 0;
 			if (freeze) {
 				ColumnRule active = this.ActivePane2;
-				if (this.struct43_0.SplitColumn == 0 && this.struct43_0.SplitRow == 0) {
+				if (this.paneSplit.SplitColumn == 0 && this.paneSplit.SplitRow == 0) {
 					// The split is measured from the scroll origin, and any nonzero position keeps
 					// at least one frozen line. With row origin 10 and row 15, 5 rows freeze; row
 					// 3 gives 1 row. Freezing at (0,0) freezes one row and one column.
@@ -250,26 +250,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						k = 1;
 						l = 1;
 					}
-					this.struct43_0.SplitColumn = (UInt16)k;
-					this.struct43_0.SplitRow = (UInt16)l;
+					this.paneSplit.SplitColumn = (UInt16)k;
+					this.paneSplit.SplitRow = (UInt16)l;
 					this.SetSplitFlag(true);
 				} else {
 					// While unfrozen, the stored split is not a line count. SplitColumns and
 					// SplitRows return the number of visible lines, which is the frozen size.
-					if (this.struct43_0.SplitColumn != 0) this.struct43_0.SplitColumn = (UInt16)Math.Max(this.SplitColumns, 1);
-					if (this.struct43_0.SplitRow != 0) this.struct43_0.SplitRow = (UInt16)Math.Max(this.SplitRows, 1);
+					if (this.paneSplit.SplitColumn != 0) this.paneSplit.SplitColumn = (UInt16)Math.Max(this.SplitColumns, 1);
+					if (this.paneSplit.SplitRow != 0) this.paneSplit.SplitRow = (UInt16)Math.Max(this.SplitRows, 1);
 				}
 				// Moves the scrolling pane to start just past the frozen lines, capped at the last
 				// column or row.
-				if (this.struct43_0.SplitColumn != 0) {
-					Int32 k = this.GetScrollColumnOrigin() + this.struct43_0.SplitColumn;
+				if (this.paneSplit.SplitColumn != 0) {
+					Int32 k = this.GetScrollColumnOrigin() + this.paneSplit.SplitColumn;
 					if (k > 16383) k = 16383;
-					if (k > this.struct43_0.GetScrollColumn()) this.struct43_0.SetScrollColumn(k);
+					if (k > this.paneSplit.GetScrollColumn()) this.paneSplit.SetScrollColumn(k);
 				}
-				if (this.struct43_0.SplitRow != 0) {
-					Int32 l = this.GetScrollRowOrigin() + this.struct43_0.SplitRow;
+				if (this.paneSplit.SplitRow != 0) {
+					Int32 l = this.GetScrollRowOrigin() + this.paneSplit.SplitRow;
 					if (l > 1048575) l = 1048575;
-					if (l > this.struct43_0.GetScrollRow()) this.struct43_0.SetScrollRow(l);
+					if (l > this.paneSplit.GetScrollRow()) this.paneSplit.SetScrollRow(l);
 				}
 				// Every pane gets the active pane's selection, so the switch to the new active
 				// pane below keeps it.
@@ -283,19 +283,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// Counts are read before being cleared. For a split that came from a user split,
 				// they are applied again after SetFrozen(false) through ScrollColumnsBy and
 				// ScrollRowsBy, the path the SplitColumns and SplitRows setters use.
-				i = this.struct43_0.SplitColumn;
-				j = this.struct43_0.SplitRow;
+				i = this.paneSplit.SplitColumn;
+				j = this.paneSplit.SplitRow;
 				if (this.GetSplitFlag()) {
 					i = 0;
 					j = 0;
-					this.struct43_0.SetScrollColumn(0);
-					this.struct43_0.SetScrollRow(0);
+					this.paneSplit.SetScrollColumn(0);
+					this.paneSplit.SetScrollRow(0);
 					this.SetSplitFlag(false);
 				}
-				this.struct43_0.SplitColumn = 0;
-				this.struct43_0.SplitRow = 0;
-				this.struct43_0.SetScrollRow(0);
-				this.struct43_0.SetScrollColumn(0);
+				this.paneSplit.SplitColumn = 0;
+				this.paneSplit.SplitRow = 0;
+				this.paneSplit.SetScrollRow(0);
+				this.paneSplit.SetScrollColumn(0);
 				this.SetFrozen(false);
 				if (i != 0) this.ScrollColumnsBy(i);
 				if (j != 0) this.ScrollRowsBy(j);
@@ -385,11 +385,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (!SpreadsheetLimits.IsValidColumn(value)) throw new System.ArgumentOutOfRangeException();
 			// While columns are frozen, this moves only the scrolling pane, and never to a column
 			// inside the frozen block. The frozen origin is unchanged.
-			if (this.GetFrozen() && this.struct43_0.SplitColumn != 0) {
+			if (this.GetFrozen() && this.paneSplit.SplitColumn != 0) {
 				Int32 i = this.GetScrollColumnOrigin() + this.SplitColumns;
 				if (value < i) value = i;
-				if (value != this.struct43_0.GetScrollColumn()) {
-					this.struct43_0.SetScrollColumn(value);
+				if (value != this.paneSplit.GetScrollColumn()) {
+					this.paneSplit.SetScrollColumn(value);
 					this.NotifyChanged(ActivateKind.Scroll);
 				}
 			} else if (this.GetScrollColumnOrigin() != value) {
@@ -402,7 +402,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal Int32 GetVisibleScrollColumn() {
 		// -1 means the origin is fixed by frozen columns. SetVisibleScrollColumn ignores -1, so
 		// the two round-trip.
-		if (this.GetFrozen() && this.struct43_0.SplitColumn != 0) return -1;
+		if (this.GetFrozen() && this.paneSplit.SplitColumn != 0) return -1;
 		return this.GetScrollColumnOrigin();
 	}
 	[System.Runtime.CompilerServices.SpecialName]
@@ -434,11 +434,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if (!SpreadsheetLimits.IsValidRowPosition(value)) throw new System.ArgumentOutOfRangeException();
 			// While rows are frozen, this moves only the scrolling pane, kept below the frozen
 			// rows.
-			if (this.GetFrozen() && this.struct43_0.SplitRow != 0) {
+			if (this.GetFrozen() && this.paneSplit.SplitRow != 0) {
 				Int32 i = this.GetScrollRowOrigin() + this.SplitRows;
 				if (value < i) value = i;
-				if (value != this.struct43_0.GetScrollRow()) {
-					this.struct43_0.SetScrollRow(value);
+				if (value != this.paneSplit.GetScrollRow()) {
+					this.paneSplit.SetScrollRow(value);
 					this.NotifyChanged(ActivateKind.Scroll);
 				}
 			} else if (this.GetScrollRowOrigin() != value) {
@@ -450,7 +450,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Int32 GetVisibleScrollRow() {
-		if (this.GetFrozen() && this.struct43_0.SplitRow != 0) return -1;
+		if (this.GetFrozen() && this.paneSplit.SplitRow != 0) return -1;
 		return this.GetScrollRowOrigin();
 	}
 	[System.Runtime.CompilerServices.SpecialName]
@@ -463,12 +463,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Int32 GetFrozenColumnEnd() {
 		// The first column after the frozen ones, or 0 when no columns are frozen.
-		if (this.GetFrozen() && this.struct43_0.SplitColumn != 0) return this.GetScrollColumnOrigin() + this.struct43_0.SplitColumn;
+		if (this.GetFrozen() && this.paneSplit.SplitColumn != 0) return this.GetScrollColumnOrigin() + this.paneSplit.SplitColumn;
 		return 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Int32 GetFrozenRowEnd() {
-		if (this.GetFrozen() && this.struct43_0.SplitRow != 0) return this.GetScrollRowOrigin() + this.struct43_0.SplitRow;
+		if (this.GetFrozen() && this.paneSplit.SplitRow != 0) return this.GetScrollRowOrigin() + this.paneSplit.SplitRow;
 		return 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
@@ -488,12 +488,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	public Int32 SplitColumns {
 		get {
 			this.CheckWorksheetState();
-			if (!this.GetFrozen() && this.struct43_0.SplitColumn != 0) {
+			if (!this.GetFrozen() && this.paneSplit.SplitColumn != 0) {
 				Int32 i;
 				Int32 j;
 				return this.CountVisibleColumns(out i, out j);
 			}
-			return (Int32)this.struct43_0.SplitColumn;
+			return (Int32)this.paneSplit.SplitColumn;
 		}
 		set {
 			this.CheckWorksheetState();
@@ -507,13 +507,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	public Double SplitHorizontal {
 		get {
 			this.CheckWorksheetState();
-			if (this.struct43_0.SplitColumn != 0) {
+			if (this.paneSplit.SplitColumn != 0) {
 				ViewMetrics i = this.GetViewRange();
 				// An unfrozen split is kept in internal units offset by GetTopRowOffset, with at
 				// least 20 units shown. A frozen split is the width in points of the frozen
 				// columns.
-				if (!this.GetFrozen()) return i.IndentToPoints(Math.Max(this.struct43_0.SplitColumn - this.GetTopRowOffset(), 20));
-				return i.GetColumnPoints(this.Owner.SumColumnWidthPixelsInRange(i, this.GetScrollColumnOrigin(), this.GetScrollColumnOrigin() + this.struct43_0.SplitColumn - 1));
+				if (!this.GetFrozen()) return i.IndentToPoints(Math.Max(this.paneSplit.SplitColumn - this.GetTopRowOffset(), 20));
+				return i.GetColumnPoints(this.Owner.SumColumnWidthPixelsInRange(i, this.GetScrollColumnOrigin(), this.GetScrollColumnOrigin() + this.paneSplit.SplitColumn - 1));
 			}
 			return 0;
 		}
@@ -523,16 +523,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// throws, and always unfreezes.
 			Int32 i = this.GetViewRange().ToColumnUnitsDouble(value);
 			if (i > 0) i = i + this.GetTopRowOffset();
-			if (this.struct43_0.SplitColumn == i && !this.GetFrozen())
+			if (this.paneSplit.SplitColumn == i && !this.GetFrozen())
 				return;
 			else if (i == (UInt16)i) {
 				this.SetFrozen(false);
 				this.SetSplitFlag(false);
-				this.struct43_0.SplitColumn = (UInt16)i;
-				if (this.struct43_0.SplitColumn != 0) {
+				this.paneSplit.SplitColumn = (UInt16)i;
+				if (this.paneSplit.SplitColumn != 0) {
 					Int32 j; Int32 k;
 					this.CountVisibleColumns(out j, out k);
-					this.struct43_0.SetScrollColumn(k);
+					this.paneSplit.SetScrollColumn(k);
 				}
 			} else
 				throw new System.ArgumentOutOfRangeException();
@@ -544,12 +544,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	public Int32 SplitRows {
 		get {
 			this.CheckWorksheetState();
-			if (!this.GetFrozen() && this.struct43_0.SplitRow != 0) {
+			if (!this.GetFrozen() && this.paneSplit.SplitRow != 0) {
 				Int32 i;
 				Int32 j;
 				return this.CountVisibleRows(out i, out j);
 			}
-			return (Int32)this.struct43_0.SplitRow;
+			return (Int32)this.paneSplit.SplitRow;
 		}
 		set {
 			this.CheckWorksheetState();
@@ -563,10 +563,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	public Double SplitVertical {
 		get {
 			this.CheckWorksheetState();
-			if (this.struct43_0.SplitRow != 0) {
+			if (this.paneSplit.SplitRow != 0) {
 				ViewMetrics i = this.GetViewRange();
-				if (!this.GetFrozen()) return i.PointsFromIndent(Math.Max(this.struct43_0.SplitRow - this.GetLeftColumnOffset(), 20));
-				return i.GetRowPoints(this.Owner.SumRowHeightPixelsInRange(i, this.GetScrollRowOrigin(), this.GetScrollRowOrigin() + this.struct43_0.SplitRow - 1));
+				if (!this.GetFrozen()) return i.PointsFromIndent(Math.Max(this.paneSplit.SplitRow - this.GetLeftColumnOffset(), 20));
+				return i.GetRowPoints(this.Owner.SumRowHeightPixelsInRange(i, this.GetScrollRowOrigin(), this.GetScrollRowOrigin() + this.paneSplit.SplitRow - 1));
 			}
 			return 0;
 		}
@@ -575,15 +575,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// Same as SplitHorizontal for rows: 0 removes the split, anything else unfreezes.
 			Int32 i = this.GetViewRange().ToRowUnitsFromTwips(value);
 			if (i > 0) i = i + this.GetLeftColumnOffset();
-			if (this.struct43_0.SplitRow == i && !this.GetFrozen()) return;
+			if (this.paneSplit.SplitRow == i && !this.GetFrozen()) return;
 			if (i == (UInt16)i) {
 				this.SetFrozen(false);
 				this.SetSplitFlag(false);
-				this.struct43_0.SplitRow = (UInt16)i;
-				if (this.struct43_0.SplitRow != 0) {
+				this.paneSplit.SplitRow = (UInt16)i;
+				if (this.paneSplit.SplitRow != 0) {
 					Int32 j; Int32 k;
 					this.CountVisibleRows(out j, out k);
-					this.struct43_0.SetScrollRow(k);
+					this.paneSplit.SetScrollRow(k);
 				}
 			} else
 				throw new System.ArgumentOutOfRangeException();
@@ -714,7 +714,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	internal ColumnOutline(Worksheet2 owner) {
 		this.Owner = owner;
-		this.enum139_0 = RowFlags.ViewOptionsMask;
+		this.windowOptions = RowFlags.ViewOptionsMask;
 		this.Panes2 = new ColumnRule[4];
 		this.ActivePane2 = this.GetPane(ColumnKind.TopLeft);
 		owner.ResetStateFlags();
@@ -743,102 +743,102 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean IsAutomaticGridline() {
-		return (this.enum139_0 & RowFlags.ShowFormulas) != 0;
+		return (this.windowOptions & RowFlags.ShowFormulas) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetAutomaticGridline(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.ShowFormulas;
+			this.windowOptions |= RowFlags.ShowFormulas;
 		else
-			this.enum139_0 &= ~RowFlags.ShowFormulas;
+			this.windowOptions &= ~RowFlags.ShowFormulas;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetShowFormulas() {
-		return (this.enum139_0 & RowFlags.Selected) != 0;
+		return (this.windowOptions & RowFlags.Selected) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetShowFormulas(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.Selected;
+			this.windowOptions |= RowFlags.Selected;
 		else
-			this.enum139_0 &= ~RowFlags.Selected;
+			this.windowOptions &= ~RowFlags.Selected;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetShowGridLines() {
-		return (this.enum139_0 & RowFlags.Hidden) != 0;
+		return (this.windowOptions & RowFlags.Hidden) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetShowGridLines(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.Hidden;
+			this.windowOptions |= RowFlags.Hidden;
 		else
-			this.enum139_0 &= ~RowFlags.Hidden;
+			this.windowOptions &= ~RowFlags.Hidden;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetShowRowColHeaders() {
-		return (this.enum139_0 & RowFlags.Active) != 0;
+		return (this.windowOptions & RowFlags.Active) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetShowRowColHeaders(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.Active;
+			this.windowOptions |= RowFlags.Active;
 		else
-			this.enum139_0 &= ~RowFlags.Active;
+			this.windowOptions &= ~RowFlags.Active;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetShowOutlineSymbols() {
-		return (this.enum139_0 & RowFlags.ShowRuler) != 0;
+		return (this.windowOptions & RowFlags.ShowRuler) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetShowOutlineSymbols(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.ShowRuler;
+			this.windowOptions |= RowFlags.ShowRuler;
 		else
-			this.enum139_0 &= ~RowFlags.ShowRuler;
+			this.windowOptions &= ~RowFlags.ShowRuler;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetRightToLeft() {
-		return (this.enum139_0 & RowFlags.ShowZeros) != 0;
+		return (this.windowOptions & RowFlags.ShowZeros) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetRightToLeft(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.ShowZeros;
+			this.windowOptions |= RowFlags.ShowZeros;
 		else
-			this.enum139_0 &= ~RowFlags.ShowZeros;
+			this.windowOptions &= ~RowFlags.ShowZeros;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetShowZeros() {
-		return (this.enum139_0 & RowFlags.ShowGridLines) != 0;
+		return (this.windowOptions & RowFlags.ShowGridLines) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetShowZeros(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.ShowGridLines;
+			this.windowOptions |= RowFlags.ShowGridLines;
 		else
-			this.enum139_0 &= ~RowFlags.ShowGridLines;
+			this.windowOptions &= ~RowFlags.ShowGridLines;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetFrozen() {
-		return (this.enum139_0 & RowFlags.Frozen) != 0;
+		return (this.windowOptions & RowFlags.Frozen) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetFrozen(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.Frozen;
+			this.windowOptions |= RowFlags.Frozen;
 		else
-			this.enum139_0 &= ~RowFlags.Frozen;
+			this.windowOptions &= ~RowFlags.Frozen;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Boolean GetSplitFlag() {
-		return (this.enum139_0 & RowFlags.NoSplitWhenFrozen) != 0;
+		return (this.windowOptions & RowFlags.NoSplitWhenFrozen) != 0;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetSplitFlag(Boolean value) {
 		if (value)
-			this.enum139_0 |= RowFlags.NoSplitWhenFrozen;
+			this.windowOptions |= RowFlags.NoSplitWhenFrozen;
 		else
-			this.enum139_0 &= ~RowFlags.NoSplitWhenFrozen;
+			this.windowOptions &= ~RowFlags.NoSplitWhenFrozen;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal CellArea GetSelectionRange() {
@@ -846,15 +846,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal SpreadsheetGear.WindowView GetWindowView() {
-		if ((this.enum139_0 & RowFlags.PageBreakPreview) != 0) return SpreadsheetGear.WindowView.PageBreakPreview;
+		if ((this.windowOptions & RowFlags.PageBreakPreview) != 0) return SpreadsheetGear.WindowView.PageBreakPreview;
 		return SpreadsheetGear.WindowView.Normal;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetWindowView(SpreadsheetGear.WindowView view) {
 		if (view == SpreadsheetGear.WindowView.PageBreakPreview)
-			this.enum139_0 |= RowFlags.PageBreakPreview;
+			this.windowOptions |= RowFlags.PageBreakPreview;
 		else
-			this.enum139_0 &= ~RowFlags.PageBreakPreview;
+			this.windowOptions &= ~RowFlags.PageBreakPreview;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Int32 GetScrollColumnOrigin() {
@@ -887,13 +887,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void UpdatePaneState() {
 		ColumnKind i = this.ActivePane2.GetPosition();
 		if (this.GetFrozen()) {
-			if (this.struct43_0.SplitColumn != 0) {
-				if (this.struct43_0.SplitRow != 0)
+			if (this.paneSplit.SplitColumn != 0) {
+				if (this.paneSplit.SplitRow != 0)
 					i = ColumnKind.BottomRight;
 				else
 					i = ColumnKind.BottomLeft;
 			} else {
-				if (this.struct43_0.SplitRow != 0)
+				if (this.paneSplit.SplitRow != 0)
 					i = ColumnKind.TopRight;
 				else
 					i = ColumnKind.TopLeft;
@@ -901,20 +901,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		} else {
 			switch (this.ActivePane2.GetPosition()) {
 				case ColumnKind.BottomRight:
-					if (this.struct43_0.SplitRow == 0) {
-						if (this.struct43_0.SplitColumn == 0)
+					if (this.paneSplit.SplitRow == 0) {
+						if (this.paneSplit.SplitColumn == 0)
 							i = ColumnKind.TopLeft;
 						else
 							i = ColumnKind.BottomLeft;
-					} else if (this.struct43_0.SplitColumn == 0)
+					} else if (this.paneSplit.SplitColumn == 0)
 						i = ColumnKind.TopRight;
 					break;
 				case ColumnKind.BottomLeft:
-					if (this.struct43_0.SplitColumn == 0)
+					if (this.paneSplit.SplitColumn == 0)
 						i = ColumnKind.TopLeft;
 					break;
 				case ColumnKind.TopRight:
-					if (this.struct43_0.SplitRow == 0)
+					if (this.paneSplit.SplitRow == 0)
 						i = ColumnKind.TopLeft;
 					break;
 			}

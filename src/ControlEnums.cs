@@ -460,7 +460,7 @@ internal class ControlEnums {
 			FormulaNodes.ResultWriter link = this.GetLinkFormula();
 			if (link != null) {
 				CalcEngine engine = this.worksheet.GetCalcEngine();
-				link.ApplyValueNested(ref engine.Context.struct84_0);
+				link.ApplyValueNested(ref engine.Context.StateRef);
 				// Sentinel for no value read; ApplyValue is skipped if it survives. Internal
 				// shapes start at -1 instead, so an unmatched combo entry clears the selection.
 				double num = -2147483648.0;
@@ -472,7 +472,7 @@ internal class ControlEnums {
 							text = link.struct98_0;
 						} else {
 							text = new CharBuffer(0);
-							link.WriteText(ref engine.Context.struct84_0, ref text);
+							link.WriteText(ref engine.Context.StateRef, ref text);
 						}
 						string[] array = this.GetItemStrings();
 						if (array != null) {
@@ -480,7 +480,7 @@ internal class ControlEnums {
 							for (int i = 0; i < array.Length; i++) {
 								// The first item that matches the cell, by formula result or by
 								// text, becomes the selection.
-								if ((array2 != null && array2[i] != null && link.CompareDispatch(ref engine.Context.struct84_0, array2[i]) == 0) || (array[i] != null && text.Equals(array[i]))) {
+								if ((array2 != null && array2[i] != null && link.CompareDispatch(ref engine.Context.StateRef, array2[i]) == 0) || (array[i] != null && text.Equals(array[i]))) {
 									num = (double)i;
 									break;
 								}
@@ -490,21 +490,21 @@ internal class ControlEnums {
 				} else {
 					// Paired with the set_Formula(null) call below; keep both around the
 					// evaluations.
-					engine.Context.struct84_0.set_Formula(this.worksheet);
+					engine.Context.StateRef.set_Formula(this.worksheet);
 					ControlEnums.ObjType objType = this.objType;
 					switch (objType) {
 					case ControlEnums.ObjType.Spinner:
 					case ControlEnums.ObjType.ScrollBar: {
-							double num2 = link.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.HasError()) {
+							double num2 = link.EvaluateDouble(ref engine.Context.StateRef);
+							if (!engine.Context.StateRef.HasError()) {
 								num = num2;
 							}
 							break;
 						}
 					case ControlEnums.ObjType.ListBox:
 					case ControlEnums.ObjType.ComboBox: {
-							double num2 = link.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.HasError()) {
+							double num2 = link.EvaluateDouble(ref engine.Context.StateRef);
+							if (!engine.Context.StateRef.HasError()) {
 								// The linked cell holds a 1-based position, so a cell value of 3
 								// selects index 2.
 								num = num2 - 1.0;
@@ -512,11 +512,11 @@ internal class ControlEnums {
 							break;
 						}
 					case ControlEnums.ObjType.CheckBox: {
-							bool flag = link.EvaluateBoolean(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.HasError()) {
+							bool flag = link.EvaluateBoolean(ref engine.Context.StateRef);
+							if (!engine.Context.StateRef.HasError()) {
 								num = (flag ? 1.0 : 0.0);
 							} else {
-								if (engine.Context.struct84_0.get_Error() == ValueError.NA) {
+								if (engine.Context.StateRef.get_Error() == ValueError.NA) {
 									// Here only #N/A changes the value, to 2, its index in
 									// CheckBoxValues. Other results leave the box as it is.
 									num = 2.0;
@@ -527,7 +527,7 @@ internal class ControlEnums {
 					case ControlEnums.ObjType.GroupBox:
 						break;
 					}
-					engine.Context.struct84_0.set_Formula(null);
+					engine.Context.StateRef.set_Formula(null);
 				}
 				if (num != -2.147483648E+09) {
 					this.ApplyValue(num, false);
@@ -891,8 +891,8 @@ internal class ControlEnums {
 	internal FormulaNodes.FormulaNode ParseFormula(string A_0) {
 		if (A_0 != null && A_0.Length != 0) {
 			WorkbookContext context = this.worksheet.workbookSet;
-			context.struct98_1.SetText(A_0);
-			FormulaCursor cursor = new FormulaCursor(context.method_79(), context.struct98_1);
+			context.formulaBuffer.SetText(A_0);
+			FormulaCursor cursor = new FormulaCursor(context.method_79(), context.formulaBuffer);
 			cursor.Accept('=');
 			FormulaNodes.FormulaNode formula;
 			formula = context.calcEngine.EvaluateInternal(ref cursor, this.worksheet, 0, 0, CalcMode2.Normal, context.GetReferenceStyle(), null, CalcEngine.CellLocation.ParseMode.None, true, false, false, false);
@@ -906,17 +906,17 @@ internal class ControlEnums {
 	}
 	internal string GetFormulaText(ControlEnums.ControlRecord A_0) {
 		WorkbookContext context = this.worksheet.workbookSet;
-		context.struct98_2.SetLength(0);
+		context.scratchBuffer.SetLength(0);
 		if (A_0 != null) {
 			FormulaNodes.FormulaNode formula = A_0.GetFormula();
 			if (formula != null) {
-				context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, this.worksheet, 0, 0, formula, context.GetReferenceStyle(), ref context.struct98_2);
+				context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.StateRef, this.worksheet, 0, 0, formula, context.GetReferenceStyle(), ref context.scratchBuffer);
 			}
 		}
-		if (context.struct98_2.Length() == 0) {
+		if (context.scratchBuffer.Length() == 0) {
 			return "";
 		}
-		return context.struct98_2.ToString();
+		return context.scratchBuffer.ToString();
 	}
 	internal void SaveTo(BiffRecordWriter A_0) {
 		this.EnsureCalcState(true, true);
@@ -1562,16 +1562,16 @@ internal class ControlEnums {
 					this.items = new string[rows];
 				}
 				for (int i = 0; i < rows; i++) {
-					source.VisitAtAlternate(ref engine.Context.struct84_0, i, 0, sink);
+					source.VisitAtAlternate(ref engine.Context.StateRef, i, 0, sink);
 					string text = "";
 					if (sink.method_9()) {
 						text = sink.struct98_0.ToString();
 					} else {
-						sink.method_32(ref engine.Context.struct84_0, ref context.struct98_2);
+						sink.method_32(ref engine.Context.StateRef, ref context.scratchBuffer);
 						if (sink.method_4()) {
 							text = context.method_79().ErrorText(sink.method_0());
 						} else {
-							text = context.struct98_2.ToString();
+							text = context.scratchBuffer.ToString();
 						}
 					}
 					this.items[i] = text;

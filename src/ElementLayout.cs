@@ -335,28 +335,28 @@ internal class ElementLayout
     /// Deep copy. Existing data objects and the inner layout are reused, and they are set to null
     /// when the source has none. The host is not copied.
     /// </summary>
-    internal void CopyFrom(ElementLayout A_0)
+    internal void CopyFrom(ElementLayout source)
     {
-      this.autoPosition = A_0.autoPosition;
-      this.autoSize = A_0.autoSize;
-      this.isEnabled = A_0.isEnabled;
-      this.left = A_0.left;
-      this.top = A_0.top;
-      this.width = A_0.width;
-      this.height = A_0.height;
-      this.xMode = A_0.xMode;
-      this.yMode = A_0.yMode;
-      this.target = A_0.target;
-      if (A_0.HasPrimaryData())
-        this.GetOrCreatePrimaryData().CopyFrom(A_0.primaryData);
+      this.autoPosition = source.autoPosition;
+      this.autoSize = source.autoSize;
+      this.isEnabled = source.isEnabled;
+      this.left = source.left;
+      this.top = source.top;
+      this.width = source.width;
+      this.height = source.height;
+      this.xMode = source.xMode;
+      this.yMode = source.yMode;
+      this.target = source.target;
+      if (source.HasPrimaryData())
+        this.GetOrCreatePrimaryData().CopyFrom(source.primaryData);
       else
         this.primaryData = null;
-      if (A_0.HasSecondaryData())
-        this.GetOrCreateSecondaryData().CopyFrom(A_0.secondaryData);
+      if (source.HasSecondaryData())
+        this.GetOrCreateSecondaryData().CopyFrom(source.secondaryData);
       else
         this.secondaryData = null;
-      if (A_0.HasInnerLayout())
-        this.GetOrCreateInnerLayout().CopyFrom(A_0.innerLayout);
+      if (source.HasInnerLayout())
+        this.GetOrCreateInnerLayout().CopyFrom(source.innerLayout);
       else
         this.innerLayout = null;
     }
@@ -452,65 +452,65 @@ internal class ElementLayout
       this.innerLayout.LoadLayout();
     }
 
-    internal void ReadPrimaryData(BiffRecordWriter A_0)
+    internal void ReadPrimaryData(BiffRecordWriter reader)
     {
-      this.GetOrCreatePrimaryData().ReadFrom(A_0);
+      this.GetOrCreatePrimaryData().ReadFrom(reader);
     }
 
-    internal void ReadPrimaryDefaults(BiffRecordWriter A_0)
+    internal void ReadPrimaryDefaults(BiffRecordWriter reader)
     {
-      this.GetOrCreatePrimaryData().ReadDefaults(A_0);
+      this.GetOrCreatePrimaryData().ReadDefaults(reader);
     }
 
     /// <summary>
     /// Without stored data, the values are computed from the current fractions.
     /// </summary>
-    internal void WritePrimaryData(BiffRecordWriter A_0)
+    internal void WritePrimaryData(BiffRecordWriter writer)
     {
       if (this.HasPrimaryData())
-        this.primaryData.WriteValues(A_0);
+        this.primaryData.WriteValues(writer);
       else
-        this.WriteDefaultValues(A_0);
+        this.WriteDefaultValues(writer);
     }
 
-    internal void ReadSecondaryDefaults(BiffRecordWriter A_0)
+    internal void ReadSecondaryDefaults(BiffRecordWriter reader)
     {
-      this.GetOrCreateSecondaryData().ReadDefaults(A_0);
+      this.GetOrCreateSecondaryData().ReadDefaults(reader);
     }
 
-    internal void WriteSecondaryData(BiffRecordWriter A_0, bool A_1)
+    internal void WriteSecondaryData(BiffRecordWriter writer, bool A_1)
     {
       if (this.HasSecondaryData())
-        this.secondaryData.WriteValues(A_0);
+        this.secondaryData.WriteValues(writer);
       else if (A_1)
-        A_0.WritePadding(16);
+        writer.WritePadding(16);
       else
-        this.WriteDefaultValues(A_0);
+        this.WriteDefaultValues(writer);
     }
 
-    internal void WritePrimaryRecord(BiffRecordWriter A_0, bool A_1)
+    internal void WritePrimaryRecord(BiffRecordWriter writer, bool A_1)
     {
       if (this.HasPrimaryData())
       {
-        this.primaryData.WriteTo(A_0);
+        this.primaryData.WriteTo(writer);
       }
       else
       {
         if (A_1)
-          ElementLayout.WriteEmptyLayoutRecord(A_0, Step2.Fourth, Step2.Third);
+          ElementLayout.WriteEmptyLayoutRecord(writer, Step2.Fourth, Step2.Third);
         else
-          this.WriteLayoutRecord(A_0, Step2.Last, this.IsAutoSize() ? Step2.Third : Step2.Second, Unit.Centimetre, Unit.Inch, false, true);
+          this.WriteLayoutRecord(writer, Step2.Last, this.IsAutoSize() ? Step2.Third : Step2.Second, Unit.Centimetre, Unit.Inch, false, true);
       }
     }
 
-    internal void WritePrimaryDefaultRecord(BiffRecordWriter A_0, bool A_1)
+    internal void WritePrimaryDefaultRecord(BiffRecordWriter writer, bool A_1)
     {
       if (this.HasPrimaryData())
-        this.primaryData.WriteTo(A_0);
+        this.primaryData.WriteTo(writer);
       else if (A_1)
-        this.WriteLayoutRecord(A_0, Step2.Third, Step2.Third, Unit.Centimetre, Unit.Centimetre, false, false);
+        this.WriteLayoutRecord(writer, Step2.Third, Step2.Third, Unit.Centimetre, Unit.Centimetre, false, false);
       else
-        ElementLayout.WriteEmptyLayoutRecord(A_0, Step2.Third, Step2.Third);
+        ElementLayout.WriteEmptyLayoutRecord(writer, Step2.Third, Step2.Third);
     }
 
     internal void ResetSecondaryData(BiffRecordWriter A_0)
@@ -518,55 +518,55 @@ internal class ElementLayout
       this.GetOrCreateSecondaryData().ReadDefaults(A_0);
     }
 
-    internal void WriteSecondaryRecord(BiffRecordWriter A_0, bool A_1)
+    internal void WriteSecondaryRecord(BiffRecordWriter writer, bool A_1)
     {
       if (this.HasSecondaryData())
-        this.secondaryData.WriteValues(A_0);
+        this.secondaryData.WriteValues(writer);
       else if (A_1)
-        this.WriteDefaultValues(A_0);
+        this.WriteDefaultValues(writer);
       else
       {
-        A_0.WriteInt32(-55);
-        A_0.WriteInt32(-79);
-        A_0.WritePadding(8);
+        writer.WriteInt32(-55);
+        writer.WriteInt32(-79);
+        writer.WritePadding(8);
       }
     }
 
-    internal void WriteSecondaryDefaultRecord(BiffRecordWriter A_0, bool A_1)
+    internal void WriteSecondaryDefaultRecord(BiffRecordWriter writer, bool A_1)
     {
       if (this.HasPrimaryData())
-        this.primaryData.WriteTo(A_0);
+        this.primaryData.WriteTo(writer);
       else if (A_1)
-        this.WriteLayoutRecord(A_0, Step2.Third, Step2.Third, Unit.Point, Unit.Centimetre, true, true);
+        this.WriteLayoutRecord(writer, Step2.Third, Step2.Third, Unit.Point, Unit.Centimetre, true, true);
       else
-        ElementLayout.WriteEmptyLayoutRecord(A_0, Step2.Third, Step2.Third);
+        ElementLayout.WriteEmptyLayoutRecord(writer, Step2.Third, Step2.Third);
     }
 
     /// <summary>
     /// Writes a full record: the two modes, then the four values. Passing true requires the host
     /// refresh before any value is computed.
     /// </summary>
-    private void WriteLayoutRecord(BiffRecordWriter A_0, Step2 A_1, Step2 A_2, Unit A_3, Unit A_4, bool A_5, bool A_6)
+    private void WriteLayoutRecord(BiffRecordWriter writer, Step2 A_1, Step2 A_2, Unit A_3, Unit A_4, bool A_5, bool A_6)
     {
-      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-      A_0.WriteShort((int) A_1);
-      A_0.WriteShort((int) A_2);
-      this.WriteValues(A_0, A_3, A_4, A_5, A_6, true);
-      A_0.FinishRecord();
+      writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
+      writer.WriteShort((int) A_1);
+      writer.WriteShort((int) A_2);
+      this.WriteValues(writer, A_3, A_4, A_5, A_6, true);
+      writer.FinishRecord();
     }
 
-    private static void WriteEmptyLayoutRecord(BiffRecordWriter A_0, Step2 A_1, Step2 A_2)
+    private static void WriteEmptyLayoutRecord(BiffRecordWriter writer, Step2 A_1, Step2 A_2)
     {
-      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-      A_0.WriteShort((int) A_1);
-      A_0.WriteShort((int) A_2);
-      A_0.WritePadding(16);
-      A_0.FinishRecord();
+      writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
+      writer.WriteShort((int) A_1);
+      writer.WriteShort((int) A_2);
+      writer.WritePadding(16);
+      writer.FinishRecord();
     }
 
-    private void WriteDefaultValues(BiffRecordWriter A_0)
+    private void WriteDefaultValues(BiffRecordWriter writer)
     {
-      this.WriteValues(A_0, Unit.Centimetre, Unit.Centimetre, false, false, false);
+      this.WriteValues(writer, Unit.Centimetre, Unit.Centimetre, false, false, false);
     }
 
     /// <summary>
@@ -575,7 +575,7 @@ internal class ElementLayout
     /// succeeds when A_5 is set. Otherwise all four values are written as zero. Casts truncate
     /// toward zero.
     /// </summary>
-    private void WriteValues(BiffRecordWriter A_0, Unit A_1, Unit A_2, bool A_3, bool A_4, bool A_5)
+    private void WriteValues(BiffRecordWriter writer, Unit A_1, Unit A_2, bool A_3, bool A_4, bool A_5)
     {
       int x = 0;
       int y = 0;
@@ -620,17 +620,17 @@ internal class ElementLayout
           }
         }
       }
-      A_0.WriteInt32(x);
-      A_0.WriteInt32(y);
-      A_0.WriteInt32(w);
-      A_0.WriteInt32(h);
+      writer.WriteInt32(x);
+      writer.WriteInt32(y);
+      writer.WriteInt32(w);
+      writer.WriteInt32(h);
     }
 
-    internal void BindReader(ElementReader A_0)
+    internal void BindReader(ElementReader xmlReader)
     {
       ElementLayout.ManualLayoutHandler handler = new ElementLayout.ManualLayoutHandler();
       handler.layout = this;
-      handler.reader = A_0;
+      handler.reader = xmlReader;
       handler.reader.ReadChildren(new ReaderCallback(handler.HandleElement));
     }
 
@@ -638,27 +638,27 @@ internal class ElementLayout
     /// A fully automatic element writes no layout element. LoadLayout runs first so pending binary
     /// values reach the output.
     /// </summary>
-    internal void WriteLayout(ElementWriter2 A_0)
+    internal void WriteLayout(ElementWriter2 writer)
     {
       this.LoadLayout();
       if (this.IsAutomatic())
         return;
-      A_0.WriteStartNsElement("c", "layout");
-      this.WriteManualLayout(A_0);
-      A_0.CloseElement();
+      writer.WriteStartNsElement("c", "layout");
+      this.WriteManualLayout(writer);
+      writer.CloseElement();
     }
 
-    internal void WriteOverlay(ElementWriter2 A_0)
+    internal void WriteOverlay(ElementWriter2 writer)
     {
       // The stored flag is written inverted.
-      A_0.WriteBoolValueElementNs("c", "overlay", !this.OverlayFlag());
+      writer.WriteBoolValueElementNs("c", "overlay", !this.OverlayFlag());
     }
 
-    private void ReadManualLayout(ElementReader A_0)
+    private void ReadManualLayout(ElementReader xmlReader)
     {
       ElementLayout.LayoutElementParser parser = new ElementLayout.LayoutElementParser();
       parser.owner = this;
-      parser.reader = A_0;
+      parser.reader = xmlReader;
       parser.layout = this;
       parser.yModeValue = Side.Back;
       parser.xModeValue = Side.Back;
@@ -679,40 +679,40 @@ internal class ElementLayout
       parser.layout.ClampValues();
     }
 
-    private void WriteManualLayout(ElementWriter2 A_0)
+    private void WriteManualLayout(ElementWriter2 writer)
     {
       // With an inner target, the values written come from the inner layout, while the auto flags
       // still come from this one.
       ElementLayout source = this.target == Mark.Clear ? this.innerLayout : this;
-      A_0.WriteStartNsElement("c", "manualLayout");
-      this.WriteTarget(A_0, this.target);
+      writer.WriteStartNsElement("c", "manualLayout");
+      this.WriteTarget(writer, this.target);
       if (!this.autoPosition)
       {
-        this.WriteMode(A_0, source.xMode, "xMode");
-        this.WriteMode(A_0, source.yMode, "yMode");
-        A_0.WriteNsDoubleValue("c", "x", source.left);
-        A_0.WriteNsDoubleValue("c", "y", source.top);
+        this.WriteMode(writer, source.xMode, "xMode");
+        this.WriteMode(writer, source.yMode, "yMode");
+        writer.WriteNsDoubleValue("c", "x", source.left);
+        writer.WriteNsDoubleValue("c", "y", source.top);
       }
       if (!this.autoSize)
       {
-        A_0.WriteNsDoubleValue("c", "w", source.width);
-        A_0.WriteNsDoubleValue("c", "h", source.height);
+        writer.WriteNsDoubleValue("c", "w", source.width);
+        writer.WriteNsDoubleValue("c", "h", source.height);
       }
-      A_0.CloseElement();
+      writer.CloseElement();
     }
 
     /// <summary>
     /// "edge" maps to Front and "factor" to Back. Any other value goes to ReportError and leaves
     /// Back.
     /// </summary>
-    private Side ReadMode(ElementReader A_0)
+    private Side ReadMode(ElementReader reader)
     {
       Side side = Side.Back;
-      string str = A_0.ReadStringVal("factor");
+      string str = reader.ReadStringVal("factor");
       if (!(str == "edge"))
       {
         if (!(str == "factor"))
-          A_0.ReportError();
+          reader.ReportError();
         else
           side = Side.Back;
       }
@@ -725,21 +725,21 @@ internal class ElementLayout
     /// Back (factor) is left out when writing, and a missing mode reads back as Back, so the round
     /// trip keeps it.
     /// </summary>
-    private void WriteMode(ElementWriter2 A_0, Side A_1, string A_2)
+    private void WriteMode(ElementWriter2 writer, Side A_1, string A_2)
     {
       if (A_1 == Side.Back)
         return;
-      A_0.WriteNsValueElement("c", A_2, "edge");
+      writer.WriteNsValueElement("c", A_2, "edge");
     }
 
-    private Mark ReadTarget(ElementReader A_0)
+    private Mark ReadTarget(ElementReader reader)
     {
       Mark mark = Mark.Set;
-      string str = A_0.ReadStringVal("outer");
+      string str = reader.ReadStringVal("outer");
       if (!(str == "inner"))
       {
         if (!(str == "outer"))
-          A_0.ReportError();
+          reader.ReportError();
         else
           mark = Mark.Set;
       }
@@ -752,11 +752,11 @@ internal class ElementLayout
     /// The outer target is left out, matching ReadTarget, which gives Set when the attribute is
     /// absent.
     /// </summary>
-    private void WriteTarget(ElementWriter2 A_0, Mark A_1)
+    private void WriteTarget(ElementWriter2 writer, Mark A_1)
     {
       if (A_1 == Mark.Set)
         return;
-      A_0.WriteNsValueElement("c", "layoutTarget", "inner");
+      writer.WriteNsValueElement("c", "layoutTarget", "inner");
     }
 
     private ChartAdapter.ChartArea2 GetPlotArea()
@@ -882,60 +882,60 @@ internal class ElementLayout
         return this.height;
       }
 
-      internal void CopyFrom(ElementLayout.ManualLayoutData A_0)
+      internal void CopyFrom(ElementLayout.ManualLayoutData source)
       {
-        this.xMode = A_0.xMode;
-        this.yMode = A_0.yMode;
-        this.x = A_0.x;
-        this.y = A_0.y;
-        this.width = A_0.width;
-        this.height = A_0.height;
+        this.xMode = source.xMode;
+        this.yMode = source.yMode;
+        this.x = source.x;
+        this.y = source.y;
+        this.width = source.width;
+        this.height = source.height;
       }
 
-      internal void ReadFrom(BiffRecordWriter A_0)
+      internal void ReadFrom(BiffRecordWriter reader)
       {
-        this.xMode = (Step2) A_0.ReadUInt16();
-        this.yMode = (Step2) A_0.ReadUInt16();
-        this.x = A_0.ReadInt32();
-        this.y = A_0.ReadInt32();
-        this.width = A_0.ReadInt32();
-        this.height = A_0.ReadInt32();
+        this.xMode = (Step2) reader.ReadUInt16();
+        this.yMode = (Step2) reader.ReadUInt16();
+        this.x = reader.ReadInt32();
+        this.y = reader.ReadInt32();
+        this.width = reader.ReadInt32();
+        this.height = reader.ReadInt32();
       }
 
-      internal void WriteTo(BiffRecordWriter A_0)
+      internal void WriteTo(BiffRecordWriter writer)
       {
-        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-        A_0.WriteShort((int) this.xMode);
-        A_0.WriteShort((int) this.yMode);
-        A_0.WriteInt32(this.x);
-        A_0.WriteInt32(this.y);
-        A_0.WriteInt32(this.width);
-        A_0.WriteInt32(this.height);
-        A_0.FinishRecord();
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
+        writer.WriteShort((int) this.xMode);
+        writer.WriteShort((int) this.yMode);
+        writer.WriteInt32(this.x);
+        writer.WriteInt32(this.y);
+        writer.WriteInt32(this.width);
+        writer.WriteInt32(this.height);
+        writer.FinishRecord();
       }
 
       /// <summary>
       /// Reads only the four values. Both modes are set to Third.
       /// </summary>
-      internal void ReadDefaults(BiffRecordWriter A_0)
+      internal void ReadDefaults(BiffRecordWriter reader)
       {
         this.xMode = Step2.Third;
         this.yMode = Step2.Third;
-        this.x = A_0.ReadInt32();
-        this.y = A_0.ReadInt32();
-        this.width = A_0.ReadInt32();
-        this.height = A_0.ReadInt32();
+        this.x = reader.ReadInt32();
+        this.y = reader.ReadInt32();
+        this.width = reader.ReadInt32();
+        this.height = reader.ReadInt32();
       }
 
       /// <summary>
       /// Writes the four values only, with no header or modes.
       /// </summary>
-      internal void WriteValues(BiffRecordWriter A_0)
+      internal void WriteValues(BiffRecordWriter writer)
       {
-        A_0.WriteInt32(this.x);
-        A_0.WriteInt32(this.y);
-        A_0.WriteInt32(this.width);
-        A_0.WriteInt32(this.height);
+        writer.WriteInt32(this.x);
+        writer.WriteInt32(this.y);
+        writer.WriteInt32(this.width);
+        writer.WriteInt32(this.height);
       }
 
       internal ManualLayoutData(ElementLayout A_0)

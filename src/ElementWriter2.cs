@@ -204,23 +204,23 @@ internal class ElementWriter2 : IDisposable
 	}
 
 	/// <summary>
-	/// This method and WriteRangeAttribute reuse the context's shared buffer struct98_2. The buffer
+	/// This method and WriteRangeAttribute reuse the context's shared buffer scratchBuffer. The buffer
 	/// is reset first, and its A1 text must be written out before anything else appends to it.
 	/// </summary>
 	internal void WriteReferenceAttribute(string name, ref CellRange range)
 	{
 		WorkbookContext context = this.PackageContext().Options;
-		context.struct98_2.SetLength(0);
-		context.AppendRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.struct98_2);
-		this.WriteFullBufferAttribute(name, ref context.struct98_2);
+		context.scratchBuffer.SetLength(0);
+		context.AppendRange(range.Top(), range.FirstColumn(), range.Bottom(), range.LastColumn(), 0, 0, false, false, false, false, false, true, ReferenceStyle.A1, ref context.scratchBuffer);
+		this.WriteFullBufferAttribute(name, ref context.scratchBuffer);
 	}
 
 	internal void WriteRangeAttribute(string name, CellPosition position)
 	{
 		WorkbookContext context = this.PackageContext().Options;
-		context.struct98_2.SetLength(0);
-		context.AppendReference(position, 0, 0, false, false, false, false, ReferenceStyle.A1, ref context.struct98_2);
-		this.WriteFullBufferAttribute(name, ref context.struct98_2);
+		context.scratchBuffer.SetLength(0);
+		context.AppendReference(position, 0, 0, false, false, false, false, ReferenceStyle.A1, ref context.scratchBuffer);
+		this.WriteFullBufferAttribute(name, ref context.scratchBuffer);
 	}
 
 	internal void WriteBufferAttribute(string name, ref CharBuffer buffer)

@@ -270,7 +270,7 @@ internal struct FormulaCursor
         ushort start = position;
         range = default(CellRange);
         SkipWhitespace();
-        if (TryParseCell(baseRow, baseColumn, out range.struct95_0, style))
+        if (TryParseCell(baseRow, baseColumn, out range.startCell, style))
         {
             int afterFirst = position;
             SkipWhitespace();
@@ -279,12 +279,12 @@ internal struct FormulaCursor
             if (!Accept(settings.RangeSeparator))
             {
                 SetPosition(afterFirst);
-                range.struct95_1 = range.struct95_0;
+                range.endCell = range.startCell;
             }
             else
             {
                 SkipWhitespace();
-                if (TryParseCell(baseRow, baseColumn, out range.struct95_1, style))
+                if (TryParseCell(baseRow, baseColumn, out range.endCell, style))
                 {
                     range.Selected(true);
                     if (!keepCorners)
@@ -297,14 +297,14 @@ internal struct FormulaCursor
                     // A cell followed by the separator but not by a second cell. In A1 style, a
                     // column part is still tried as the far corner, keeping the first corner's
                     // row.
-                    range.struct95_1 = range.struct95_0;
+                    range.endCell = range.startCell;
                     int lastColumn;
                     bool columnRelative;
                     bool columnHasNumber;
                     if (style == SpreadsheetGear.ReferenceStyle.A1 && TryReadRowOrColumnPart(settings.ColumnLetter, out lastColumn, out columnRelative, out columnHasNumber, baseColumn))
                     {
                         range.LastColumn(lastColumn);
-                        range.struct95_1.Pinned(columnRelative);
+                        range.endCell.Pinned(columnRelative);
                         range.Selected(true);
                         if (!keepCorners)
                         {
@@ -349,10 +349,10 @@ internal struct FormulaCursor
                             range = new CellRange(first, 0, second, 16383);
                             // Marked is set from row relativity, so a '$' in front of the number
                             // clears it. Whole-row ranges are never column-relative.
-                            range.struct95_0.Marked(!firstAbsolute);
-                            range.struct95_1.Marked(!secondAbsolute);
-                            range.struct95_1.Pinned(false);
-                            range.struct95_0.Pinned(false);
+                            range.startCell.Marked(!firstAbsolute);
+                            range.endCell.Marked(!secondAbsolute);
+                            range.endCell.Pinned(false);
+                            range.startCell.Pinned(false);
                             return true;
                         }
                     }
@@ -378,10 +378,10 @@ internal struct FormulaCursor
                         range = new CellRange(0, first, 1048575, last);
                         // For whole columns, Pinned holds column relativity and both Marked flags
                         // are cleared.
-                        range.struct95_0.Pinned(!firstAbsolute);
-                        range.struct95_1.Pinned(!lastAbsolute);
-                        range.struct95_1.Marked(false);
-                        range.struct95_0.Marked(false);
+                        range.startCell.Pinned(!firstAbsolute);
+                        range.endCell.Pinned(!lastAbsolute);
+                        range.endCell.Marked(false);
+                        range.startCell.Marked(false);
                         return true;
                     }
                 }
@@ -430,10 +430,10 @@ internal struct FormulaCursor
                         if (!CalculationSettings.IsNameChar(Current()))
                         {
                             range = new CellRange(first, 0, second, 16383);
-                            range.struct95_0.Marked(firstRelative);
-                            range.struct95_1.Marked(secondRelative);
-                            range.struct95_1.Pinned(false);
-                            range.struct95_0.Pinned(false);
+                            range.startCell.Marked(firstRelative);
+                            range.endCell.Marked(secondRelative);
+                            range.endCell.Pinned(false);
+                            range.startCell.Pinned(false);
                             return true;
                         }
                         int column;
@@ -442,10 +442,10 @@ internal struct FormulaCursor
                         if (TryReadRowOrColumnPart(settings.ColumnLetter, out column, out columnRelative, out columnHasNumber, baseColumn) && !CalculationSettings.IsNameChar(Current()))
                         {
                             range = new CellRange(first, column, second, column);
-                            range.struct95_0.Marked(firstRelative);
-                            range.struct95_1.Marked(secondRelative);
-                            range.struct95_1.Pinned(columnRelative);
-                            range.struct95_0.Pinned(columnRelative);
+                            range.startCell.Marked(firstRelative);
+                            range.endCell.Marked(secondRelative);
+                            range.endCell.Pinned(columnRelative);
+                            range.startCell.Pinned(columnRelative);
                             return true;
                         }
                     }
@@ -461,10 +461,10 @@ internal struct FormulaCursor
                     if (!CalculationSettings.IsNameChar(Current()))
                     {
                         range = new CellRange(first, 0, first, 16383);
-                        range.struct95_0.Marked(firstRelative);
-                        range.struct95_1.Marked(firstRelative);
-                        range.struct95_1.Pinned(false);
-                        range.struct95_0.Pinned(false);
+                        range.startCell.Marked(firstRelative);
+                        range.endCell.Marked(firstRelative);
+                        range.endCell.Pinned(false);
+                        range.startCell.Pinned(false);
                         return true;
                     }
                     // The row part was followed by a name character that did not form a reference.
@@ -502,10 +502,10 @@ internal struct FormulaCursor
                     if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.IsNameChar(Current()))
                     {
                         range = new CellRange(0, first, 1048575, last);
-                        range.struct95_0.Pinned(firstRelative);
-                        range.struct95_1.Pinned(lastRelative);
-                        range.struct95_1.Marked(false);
-                        range.struct95_0.Marked(false);
+                        range.startCell.Pinned(firstRelative);
+                        range.endCell.Pinned(lastRelative);
+                        range.endCell.Marked(false);
+                        range.startCell.Marked(false);
                         return true;
                     }
                 }
@@ -518,10 +518,10 @@ internal struct FormulaCursor
                     if (!CalculationSettings.IsNameChar(Current()))
                     {
                         range = new CellRange(0, first, 1048575, first);
-                        range.struct95_0.Pinned(firstRelative);
-                        range.struct95_1.Pinned(firstRelative);
-                        range.struct95_1.Marked(false);
-                        range.struct95_0.Marked(false);
+                        range.startCell.Pinned(firstRelative);
+                        range.endCell.Pinned(firstRelative);
+                        range.endCell.Marked(false);
+                        range.startCell.Marked(false);
                         return true;
                     }
                 }

@@ -273,7 +273,7 @@ internal class FormulaEditor
         CellRange range;
         if (cursor.TryParseReference(0, 0, out range, SpreadsheetGear.ReferenceStyle.A1, true, false))
         {
-            CellPosition position = range.struct95_0;
+            CellPosition position = range.startCell;
             bool flag = !position.Marked();
             bool flag2 = !position.Pinned();
             // The two position flags are compared to pick the next combination for the rewritten

@@ -31,7 +31,7 @@ internal partial class FormulaNodes
                 if (ArgumentCount() == 2)
                     number2 = EvaluateValue(ref state, arguments[1]);
                 if (!state.HasError())
-                    slot.method_114(ref state, CompareEqual(ref state, number1, number2));
+                    slot.StoreNumberValue(ref state, CompareEqual(ref state, number1, number2));
                 else
                     state.WriteResult(ref slot);
             }
@@ -95,7 +95,7 @@ internal partial class FormulaNodes
                 if (ArgumentCount() == 2)
                     step = EvaluateValue(ref state, arguments[1]);
                 if (!state.HasError())
-                    slot.method_114(ref state, CompareGreaterEqual(ref state, number, step));
+                    slot.StoreNumberValue(ref state, CompareGreaterEqual(ref state, number, step));
                 else
                     state.WriteResult(ref slot);
             }
@@ -147,7 +147,7 @@ internal partial class FormulaNodes
                 double dollar = EvaluateValue(ref state, arguments[0]);
                 double fraction = EvaluateValue(ref state, arguments[1]);
                 if (!state.HasError())
-                    slot.method_114(ref state, ToDecimalDollar(ref state, dollar, fraction));
+                    slot.StoreNumberValue(ref state, ToDecimalDollar(ref state, dollar, fraction));
                 else
                     state.WriteResult(ref slot);
             }
@@ -218,7 +218,7 @@ internal partial class FormulaNodes
                 double dollar = EvaluateValue(ref state, arguments[0]);
                 double fraction = EvaluateValue(ref state, arguments[1]);
                 if (!state.HasError())
-                    slot.method_114(ref state, ToFractionalDollar(ref state, dollar, fraction));
+                    slot.StoreNumberValue(ref state, ToFractionalDollar(ref state, dollar, fraction));
                 else
                     state.WriteResult(ref slot);
             }
@@ -296,7 +296,7 @@ internal partial class FormulaNodes
                 state.PushLevel();
                 ResultWriter toWriter = state.CurrentNode2();
                 if (!state.HasError() && EvaluateBoolInContext(ref state, arguments[1], fromWriter) && EvaluateBoolInContext(ref state, arguments[2], toWriter))
-                    slot.method_114(ref state, ConvertValue(ref state, number, fromWriter.GetText(), toWriter.GetText()));
+                    slot.StoreNumberValue(ref state, ConvertValue(ref state, number, fromWriter.GetText(), toWriter.GetText()));
                 else
                     state.WriteResult(ref slot);
                 state.PopTwoLevels();

@@ -194,7 +194,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
             if (CheckCountRange(ref state, 6, 7)) {
                 if (!state.HasError()) {
-                    slot.method_114(ref state, EvaluatePrice(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), EvaluateValue(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), CountValues(ref state, arguments[5]), ArgumentCount() == 7 ? CountValues(ref state, arguments[6]) : 0));
+                    slot.StoreNumberValue(ref state, EvaluatePrice(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), EvaluateValue(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), CountValues(ref state, arguments[5]), ArgumentCount() == 7 ? CountValues(ref state, arguments[6]) : 0));
                     return;
                 }
                 state.WriteResult(ref slot);
@@ -270,7 +270,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
             if (CheckCountRange(ref state, 6, 7)) {
                 if (!state.HasError()) {
-                    slot.method_114(ref state, EvaluateOddFirstPrice(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), EvaluateValue(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), CountValues(ref state, arguments[5]), ArgumentCount() == 7 ? CountValues(ref state, arguments[6]) : 0));
+                    slot.StoreNumberValue(ref state, EvaluateOddFirstPrice(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), EvaluateValue(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), CountValues(ref state, arguments[5]), ArgumentCount() == 7 ? CountValues(ref state, arguments[6]) : 0));
                     return;
                 }
                 state.WriteResult(ref slot);
@@ -332,7 +332,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
             if (CheckCountRange(ref state, 8, 9)) {
                 if (!state.HasError()) {
-                    slot.method_114(ref state, EvaluateOddLastPrice(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), CountValues(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), EvaluateValue(ref state, arguments[6]), CountValues(ref state, arguments[7]), ArgumentCount() == 9 ? CountValues(ref state, arguments[8]) : 0));
+                    slot.StoreNumberValue(ref state, EvaluateOddLastPrice(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), CountValues(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), EvaluateValue(ref state, arguments[6]), CountValues(ref state, arguments[7]), ArgumentCount() == 9 ? CountValues(ref state, arguments[8]) : 0));
                     return;
                 }
                 state.WriteResult(ref slot);
@@ -408,7 +408,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
             if (CheckCountRange(ref state, 8, 9)) {
                 if (!state.HasError()) {
-                    slot.method_114(ref state, EvaluateOddLastYield(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), CountValues(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), EvaluateValue(ref state, arguments[6]), CountValues(ref state, arguments[7]), ArgumentCount() == 9 ? CountValues(ref state, arguments[8]) : 0));
+                    slot.StoreNumberValue(ref state, EvaluateOddLastYield(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), CountValues(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), EvaluateValue(ref state, arguments[6]), CountValues(ref state, arguments[7]), ArgumentCount() == 9 ? CountValues(ref state, arguments[8]) : 0));
                     return;
                 }
                 state.WriteResult(ref slot);
@@ -461,7 +461,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
             if (CheckCountRange(ref state, 7, 8)) {
                 if (!state.HasError()) {
-                    slot.method_114(ref state, EvaluateSingleYield(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), CountValues(ref state, arguments[6]), ArgumentCount() == 8 ? CountValues(ref state, arguments[7]) : 0));
+                    slot.StoreNumberValue(ref state, EvaluateSingleYield(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), CountValues(ref state, arguments[6]), ArgumentCount() == 8 ? CountValues(ref state, arguments[7]) : 0));
                     return;
                 }
                 state.WriteResult(ref slot);
@@ -528,7 +528,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
             if (CheckCountRange(ref state, 7, 8)) {
                 if (!state.HasError()) {
-                    slot.method_114(ref state, ComputeBondYield(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), CountValues(ref state, arguments[6]), ArgumentCount() == 8 ? CountValues(ref state, arguments[7]) : 0));
+                    slot.StoreNumberValue(ref state, ComputeBondYield(ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), EvaluateValue(ref state, arguments[3]), EvaluateValue(ref state, arguments[4]), EvaluateValue(ref state, arguments[5]), CountValues(ref state, arguments[6]), ArgumentCount() == 8 ? CountValues(ref state, arguments[7]) : 0));
                     return;
                 }
                 state.WriteResult(ref slot);

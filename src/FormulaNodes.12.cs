@@ -101,7 +101,7 @@ internal partial class FormulaNodes
                 // When an argument has already set an error, that error is written to the slot and
                 // no price is computed.
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeDollarPrice(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), EvaluateValue(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeDollarPrice(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), EvaluateValue(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -181,7 +181,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 5, 6))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeBillYield(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), EvaluateValue(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeBillYield(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), EvaluateValue(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -259,7 +259,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 4, 5))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeDiscountRate(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeDiscountRate(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -335,7 +335,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 4, 5))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeSimpleRate(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeSimpleRate(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -409,7 +409,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 4, 5))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeSimpleYield(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeSimpleYield(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -482,7 +482,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 4, 5))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeDiscountYield(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeDiscountYield(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -555,7 +555,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 4, 5))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeBillPrice(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeBillPrice(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), ArgumentCount() == 5 ? CountValues(ref data, arguments[4]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -630,7 +630,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 5, 6))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeCompoundRate(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeCompoundRate(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -738,7 +738,7 @@ internal partial class FormulaNodes
             if (CheckCountRange(ref data, 5, 6))
             {
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeCompoundValue(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeCompoundValue(ref data, CountValues(ref data, arguments[0]), CountValues(ref data, arguments[1]), EvaluateValue(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), ArgumentCount() == 6 ? CountValues(ref data, arguments[5]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }
@@ -808,7 +808,7 @@ internal partial class FormulaNodes
                 // When an argument has already set an error, that error is written out and
                 // ComputeDepreciation is not called.
                 if (!data.HasError())
-                    returnData.method_114(ref data, ComputeDepreciation(ref data, EvaluateValue(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), EvaluateValue(ref data, arguments[5]), ArgumentCount() == 7 ? CountValues(ref data, arguments[6]) : 0));
+                    returnData.StoreNumberValue(ref data, ComputeDepreciation(ref data, EvaluateValue(ref data, arguments[0]), CountValues(ref data, arguments[1]), CountValues(ref data, arguments[2]), EvaluateValue(ref data, arguments[3]), CountValues(ref data, arguments[4]), EvaluateValue(ref data, arguments[5]), ArgumentCount() == 7 ? CountValues(ref data, arguments[6]) : 0));
                 else
                     data.WriteResult(ref returnData);
             }

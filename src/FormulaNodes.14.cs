@@ -143,7 +143,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, this.value);
+			slot.StoreNumberValue(ref state, this.value);
 		}
 
 		internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -269,7 +269,7 @@ internal partial class FormulaNodes
 			double divisor = this.right.ReadDouble(ref state);
 			if (divisor != 0.0)
 			{
-				slot.method_116(ref state, dividend / divisor);
+				slot.StoreCheckedNumber(ref state, dividend / divisor);
 				return;
 			}
 			state.WriteResultOrError(ref slot, SpreadsheetGear.ValueError.Div0);
@@ -360,7 +360,7 @@ internal partial class FormulaNodes
 			double divisor = this.right.ReadDouble(ref state);
 			if (divisor != 0.0)
 			{
-				slot.method_116(ref state, this.dividend / divisor);
+				slot.StoreCheckedNumber(ref state, this.dividend / divisor);
 				return;
 			}
 			state.WriteResultOrError(ref slot, SpreadsheetGear.ValueError.Div0);
@@ -430,7 +430,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_116(ref state, this.left.ReadDouble(ref state) / this.divisor);
+			slot.StoreCheckedNumber(ref state, this.left.ReadDouble(ref state) / this.divisor);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -560,7 +560,7 @@ internal partial class FormulaNodes
 		{
 			if (state.Slots[state.SlotIndex].TryVisit(ref state))
 			{
-				state.CurrentNode2().Evaluate(ref state, ref state.struct69_0.method_50()[state.struct69_0.method_53()]);
+				state.CurrentNode2().Evaluate(ref state, ref state.evalCursor.method_50()[state.evalCursor.method_53()]);
 				state.PopLevel();
 				state.PopArgument();
 				if (this.inverted)
@@ -743,11 +743,11 @@ internal partial class FormulaNodes
 							// stamp stays 0, so the next read misses.
 							if (this.innerNode.IsLazy() && result.IsArrayKind())
 							{
-								if (state.struct69_0.method_45())
+								if (state.evalCursor.method_45())
 								{
 									return;
 								}
-								ArrayProvider provider = state.struct69_0.method_84() as ArrayProvider;
+								ArrayProvider provider = state.evalCursor.FormulaAtCursor() as ArrayProvider;
 								if (provider == null)
 								{
 									return;
@@ -930,7 +930,7 @@ internal partial class FormulaNodes
 					double value = this.cachedValue;
 					if (this.MatchesActive(key))
 					{
-						slot.method_114(ref state, value);
+						slot.StoreNumberValue(ref state, value);
 						return;
 					}
 				}

@@ -867,12 +867,12 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
-			A_1.method_114(ref A_0, this.ReadDouble(ref A_0));
+			A_1.StoreNumberValue(ref A_0, this.ReadDouble(ref A_0));
 		}
 
 		internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 		{
-			A_0.struct85_0.method_2(this.ReadDouble(ref A_0));
+			A_0.runningTotal.method_2(this.ReadDouble(ref A_0));
 		}
 
 		internal override bool AcceptsArgumentIndex(int A_0)
@@ -911,7 +911,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
-			A_1.method_114(ref A_0, Math.Abs(this.operand.ReadDouble(ref A_0)));
+			A_1.StoreNumberValue(ref A_0, Math.Abs(this.operand.ReadDouble(ref A_0)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -921,7 +921,7 @@ internal partial class FormulaNodes
 
 		internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 		{
-			A_0.struct85_0.method_2(Math.Abs(this.operand.ReadDouble(ref A_0)));
+			A_0.runningTotal.method_2(Math.Abs(this.operand.ReadDouble(ref A_0)));
 		}
 	}
 	
@@ -949,7 +949,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
-			A_1.method_114(ref A_0, A_0.InverseCosh(this.operand.ReadDouble(ref A_0)));
+			A_1.StoreNumberValue(ref A_0, A_0.InverseCosh(this.operand.ReadDouble(ref A_0)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -959,7 +959,7 @@ internal partial class FormulaNodes
 
 		internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 		{
-			A_0.struct85_0.method_2(A_0.InverseCosh(this.operand.ReadDouble(ref A_0)));
+			A_0.runningTotal.method_2(A_0.InverseCosh(this.operand.ReadDouble(ref A_0)));
 		}
 	}
 	
@@ -1045,7 +1045,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 		{
-			A_1.method_114(ref A_0, A_0.ArcCosine(this.operand.ReadDouble(ref A_0)));
+			A_1.StoreNumberValue(ref A_0, A_0.ArcCosine(this.operand.ReadDouble(ref A_0)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1055,7 +1055,7 @@ internal partial class FormulaNodes
 
 		internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 		{
-			A_0.struct85_0.method_2(A_0.ArcCosine(this.operand.ReadDouble(ref A_0)));
+			A_0.runningTotal.method_2(A_0.ArcCosine(this.operand.ReadDouble(ref A_0)));
 		}
 	}
 }

@@ -116,7 +116,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.ArcSine(operand.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.ArcSine(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -221,7 +221,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.InverseSinh(operand.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.InverseSinh(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -256,7 +256,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.ArcTangent(operand.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.ArcTangent(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -291,7 +291,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.ArcTangent2(First.ReadDouble(ref state), Second.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.ArcTangent2(First.ReadDouble(ref state), Second.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -414,7 +414,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.InverseTanh(operand.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.InverseTanh(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -905,7 +905,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, Interpolate(ref state,
+			slot.StoreNumberValue(ref state, Interpolate(ref state,
 				arguments[0].ReadDouble(ref state),
 				arguments[1].ReadDouble(ref state),
 				arguments[2].ReadDouble(ref state),

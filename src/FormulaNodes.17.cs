@@ -15,7 +15,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, base.FirstArgument.ReadIndex(ref state), base.SecondArgument.ReadIndex(ref state), base.ThirdArgument.ReadDouble(ref state), base.FourthArgument.ReadBool(ref state)));
+            slot.StoreNumberValue(ref state, FormulaNodes.FourArgumentFunction.ComputeDistribution(ref state, base.FirstArgument.ReadIndex(ref state), base.SecondArgument.ReadIndex(ref state), base.ThirdArgument.ReadDouble(ref state), base.FourthArgument.ReadBool(ref state)));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -157,7 +157,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, state.Modulus(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
+            slot.StoreNumberValue(ref state, state.Modulus(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -304,7 +304,7 @@ internal partial class FormulaNodes
             {
                 if (output.method_5())
                 {
-                    slot.method_114(ref state, output.method_14());
+                    slot.StoreNumberValue(ref state, output.method_14());
                 }
                 else
                 {
@@ -508,7 +508,7 @@ internal partial class FormulaNodes
                                         {
                                             // Stored width is divided by 262.6 and rounded to
                                             // whole characters. For example, 2626 becomes 10.
-                                            double width = worksheet.struct8_1.GetValue(column) / 262.6;
+                                            double width = worksheet.columnWidths.GetValue(column) / 262.6;
                                             sink.SetNumber(System.Math.Round(width));
                                             return;
                                         }
@@ -551,7 +551,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, state.Power(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
+            slot.StoreNumberValue(ref state, state.Power(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -582,7 +582,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, state.ChiSquareInverseRight(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
+            slot.StoreNumberValue(ref state, state.ChiSquareInverseRight(this.First.ReadDouble(ref state), state.ToLongChecked(this.Second.ReadDouble(ref state))));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -950,7 +950,7 @@ internal partial class FormulaNodes
                 {
                     CellRange source;
                     // Without an array caller, the range is built from the current row.
-                    object caller = state.struct69_0.method_45() ? null : state.struct69_0.method_84();
+                    object caller = state.evalCursor.method_45() ? null : state.evalCursor.FormulaAtCursor();
                     FormulaNodes.ArrayProvider provider = caller as FormulaNodes.ArrayProvider;
                     if (provider != null)
                     {

@@ -6,7 +6,7 @@ internal partial class FormulaNodes
 	{
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -60,7 +60,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -141,7 +141,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.ComputeSeries(First.ReadIndex(ref state), Second.ReadIndex(ref state)));
+			slot.StoreNumberValue(ref state, state.ComputeSeries(First.ReadIndex(ref state), Second.ReadIndex(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -173,7 +173,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ComputeZScore(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadIndex(ref state)));
+			slot.StoreNumberValue(ref state, ComputeZScore(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadIndex(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -413,7 +413,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -732,7 +732,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.CosineChecked(operand.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.CosineChecked(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -764,7 +764,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.CoshChecked(operand.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.CoshChecked(operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -818,7 +818,7 @@ internal partial class FormulaNodes
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
 			int count = CountValues(ref state, false);
-			slot.method_114(ref state, count);
+			slot.StoreNumberValue(ref state, count);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -905,7 +905,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, AggregateValues(ref state, false));
+			slot.StoreNumberValue(ref state, AggregateValues(ref state, false));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

@@ -9,7 +9,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.method_114(ref state, ComputeChecked(ref state, firstArgument.ReadIndex(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
+			target.StoreNumberValue(ref state, ComputeChecked(ref state, firstArgument.ReadIndex(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(
@@ -77,7 +77,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.method_114(ref state, ComputeDate(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
+			target.StoreNumberValue(ref state, ComputeDate(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -133,7 +133,7 @@ internal partial class FormulaNodes {
 			state.PushLevel();
 			ResultWriter writer = state.CurrentNode2();
 			thirdArgument.BindTo(ref state, writer);
-			target.method_114(ref state, ComputeDateDifference(ref state, (int)firstArgument.ReadDouble(ref state), (int)secondArgument.ReadDouble(ref state), writer));
+			target.StoreNumberValue(ref state, ComputeDateDifference(ref state, (int)firstArgument.ReadDouble(ref state), (int)secondArgument.ReadDouble(ref state), writer));
 			state.PopLevel();
 		}
 
@@ -334,7 +334,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.method_114(ref state, ComputeComponent(ref state, operand.ReadDouble(ref state)));
+			target.StoreNumberValue(ref state, ComputeComponent(ref state, operand.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -429,7 +429,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot target) {
-			target.method_114(ref state, ComputeDays360(ref state, arguments[0].ReadDouble(ref state), arguments[1].ReadDouble(ref state), (ArgumentCount() != 2 && arguments[2].ReadBool(ref state)), Flag()));
+			target.StoreNumberValue(ref state, ComputeDays360(ref state, arguments[0].ReadDouble(ref state), arguments[1].ReadDouble(ref state), (ArgumentCount() != 2 && arguments[2].ReadBool(ref state)), Flag()));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {

@@ -854,16 +854,16 @@ internal partial class FormulaNodes
 		{
 			// last is the final position to read. For example, starting at 5 with count 3 gives 7.
 			// The method returns true if it stops early because the workbook is dirty.
-			int last = state.struct69_0.method_55() + count - 1;
+			int last = state.evalCursor.method_55() + count - 1;
 			while (true)
 			{
-				state.SetRowBase(state.RowSeed = state.struct69_0.method_55());
+				state.SetRowBase(state.RowSeed = state.evalCursor.method_55());
 				if (state.IsWorkbookDirty())
 					return true;
-				ReadCoordinate(ref state, ref state.struct69_0.method_50()[state.struct69_0.method_53()]);
-				if (state.struct69_0.method_55() == last)
+				ReadCoordinate(ref state, ref state.evalCursor.method_50()[state.evalCursor.method_53()]);
+				if (state.evalCursor.method_55() == last)
 					return false;
-				state.struct69_0.method_80();
+				state.evalCursor.method_80();
 			}
 		}
 

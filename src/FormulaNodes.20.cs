@@ -712,7 +712,7 @@ internal partial class FormulaNodes
             {
                 if (value.method_5())
                 {
-                    slot.method_114(ref state, value.method_14());
+                    slot.StoreNumberValue(ref state, value.method_14());
                 }
                 else
                 {
@@ -891,7 +891,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, state.SafeCeiling(this.operand.ReadDouble(ref state)));
+            slot.StoreNumberValue(ref state, state.SafeCeiling(this.operand.ReadDouble(ref state)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -923,7 +923,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, this.ComputeInterest(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0d, (this.ArgumentCount() > 5) ? this.arguments[5].ReadDouble(ref state) : 0d));
+            slot.StoreNumberValue(ref state, this.ComputeInterest(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0d, (this.ArgumentCount() > 5) ? this.arguments[5].ReadDouble(ref state) : 0d));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)

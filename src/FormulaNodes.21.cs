@@ -467,7 +467,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, ComputeRatioFunction.ComputeRatio(ref A_0, this.FirstArgument.ReadDouble(ref A_0), this.SecondArgument.ReadDouble(ref A_0), this.ThirdArgument.ReadDouble(ref A_0), this.FourthArgument.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, ComputeRatioFunction.ComputeRatio(ref A_0, this.FirstArgument.ReadDouble(ref A_0), this.SecondArgument.ReadDouble(ref A_0), this.ThirdArgument.ReadDouble(ref A_0), this.FourthArgument.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -830,7 +830,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, this.ReadDouble(ref A_0));
+            A_1.StoreNumberValue(ref A_0, this.ReadDouble(ref A_0));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -868,7 +868,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.SafeNaturalLog(this.operand.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, A_0.SafeNaturalLog(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -914,7 +914,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, (this.ArgumentCount() == 1) ? A_0.SafeLog10(this.arguments[0].ReadDouble(ref A_0)) : A_0.SafeLogWithBase(this.arguments[0].ReadDouble(ref A_0), this.arguments[1].ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, (this.ArgumentCount() == 1) ? A_0.SafeLog10(this.arguments[0].ReadDouble(ref A_0)) : A_0.SafeLogWithBase(this.arguments[0].ReadDouble(ref A_0), this.arguments[1].ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -960,7 +960,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.SafeLog10(this.operand.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, A_0.SafeLog10(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -997,7 +997,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, LogNormalFunction.ComputeLogNormal(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, LogNormalFunction.ComputeLogNormal(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1062,7 +1062,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, LogNormalInvFunction.ComputeLogNormalDistribution(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, LogNormalInvFunction.ComputeLogNormalDistribution(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)

@@ -10,9 +10,9 @@ internal partial class FormulaNodes
         /// with each accepted estimate. A_5 selects the payment-timing variant of the update
         /// formula. The result is 0 with no change to state when an error is already pending.
         /// </summary>
-        internal static double Solve(ref CalcEngine.EvalState A_0, double A_1, double A_2, double A_3, double A_4, double A_5, double A_6)
+        internal static double Solve(ref CalcEngine.EvalState state, double A_1, double A_2, double A_3, double A_4, double A_5, double A_6)
         {
-            if (A_0.HasError())
+            if (state.HasError())
             {
                 return 0.0;
             }
@@ -84,15 +84,15 @@ internal partial class FormulaNodes
                     // estimate.
                     if (double.IsNaN(num2))
                     {
-                        num2 = CashFlowEvaluator.Payment(ref A_0, A_6, A_1, A_3, A_4, A_5);
+                        num2 = CashFlowEvaluator.Payment(ref state, A_6, A_1, A_3, A_4, A_5);
                     }
-                    double num6 = CashFlowEvaluator.Payment(ref A_0, num4, A_1, A_3, A_4, A_5);
+                    double num6 = CashFlowEvaluator.Payment(ref state, num4, A_1, A_3, A_4, A_5);
                     // Any error raised while probing a candidate is cleared here, so it cannot
                     // leak into the caller's state. Such a candidate is treated as a failed step.
-                    bool hasError = A_0.HasError();
+                    bool hasError = state.HasError();
                     if (hasError)
                     {
-                        A_0.ClearError();
+                        state.ClearError();
                     }
                     // If the candidate does not reduce the distance to A_2, iteration stops at the
                     // current estimate, and the best step size so far serves as the convergence
@@ -129,7 +129,7 @@ internal partial class FormulaNodes
                 }
                 return 0.0;
             }
-            A_0.set_Error(ValueError.Num);
+            state.set_Error(ValueError.Num);
             return 0.0;
         }
     }
@@ -205,7 +205,7 @@ internal partial class FormulaNodes
         /// example, with length 5, start 4 and length 10, the slice starts at index 3 and its
         /// length is cut to 2.
         /// </summary>
-        private void SliceValues(ref CalcEngine.EvalState A_0, ref CharBuffer A_1, int A_2, int A_3, ref CharBuffer A_4)
+        private void SliceValues(ref CalcEngine.EvalState state, ref CharBuffer A_1, int A_2, int A_3, ref CharBuffer A_4)
         {
             int num = A_1.Length();
             // A start below 1 or a negative length gives #VALUE! and clears the buffer to length
@@ -226,7 +226,7 @@ internal partial class FormulaNodes
                 A_1.Replace(A_2, A_3, ref A_4);
                 return;
             }
-            A_0.set_Error(ValueError.Value);
+            state.set_Error(ValueError.Value);
             A_1.SetLength(0);
         }
     }
@@ -339,12 +339,12 @@ internal partial class FormulaNodes
         /// A numeric option is clamped to 0..4. For a non-numeric option, a true-like value maps to
         /// form 0 and any other value maps to form 4.
         /// </summary>
-        private static int ReadFormOption(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+        private static int ReadFormOption(ref CalcEngine.EvalState state, ResultWriter A_1)
         {
-            A_1.ApplyValueTo(ref A_0);
+            A_1.ApplyValueTo(ref state);
             if (!A_1.method_6())
             {
-                return A_1.EvaluateIndexInRange(ref A_0, 0, 4);
+                return A_1.EvaluateIndexInRange(ref state, 0, 4);
             }
             if (!A_1.method_12())
             {
@@ -377,7 +377,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -387,7 +387,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
+            A_0.runningTotal.method_2(A_0.ScaleByPowerOfTen(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0)));
         }
     }
 
@@ -431,7 +431,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
+            A_1.StoreNumberValue(ref A_0, A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -441,7 +441,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
+            A_0.runningTotal.method_2(A_0.RoundToDecimals(this.First.ReadDouble(ref A_0), this.Second.ReadDouble(ref A_0), this.roundMode));
         }
     }
 
@@ -474,7 +474,7 @@ internal partial class FormulaNodes
                 CellRange range;
                 // An array provider exists only when the state is not flagged by method_45.
                 // Otherwise the current row alone is used as a one-row range.
-                ArrayProvider provider = (!A_0.struct69_0.method_45()) ? (A_0.struct69_0.method_84() as ArrayProvider) : null;
+                ArrayProvider provider = (!A_0.evalCursor.method_45()) ? (A_0.evalCursor.FormulaAtCursor() as ArrayProvider) : null;
                 if (provider != null)
                 {
                     range = provider.GetBounds();
@@ -513,7 +513,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, this.ReadDouble(ref A_0));
+            A_1.StoreNumberValue(ref A_0, this.ReadDouble(ref A_0));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -557,7 +557,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, this.ReadDouble(ref A_0));
+            A_1.StoreNumberValue(ref A_0, this.ReadDouble(ref A_0));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -578,30 +578,30 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(this.ReadDouble(ref A_0));
+            A_0.runningTotal.method_2(this.ReadDouble(ref A_0));
         }
 
         /// <summary>
         /// Counts rows. Names and booleans give #VALUE!, error values propagate, and plain arrays
         /// give #REF!. Any other kind counts as a single row.
         /// </summary>
-        private static double CountCells(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+        private static double CountCells(ref CalcEngine.EvalState state, ResultWriter A_1)
         {
             switch (A_1.GetKind())
             {
                 case ArgumentKind.Name2:
                 case ArgumentKind.Boolean:
-                    A_0.set_Error(ValueError.Value);
+                    state.set_Error(ValueError.Value);
                     return 0.0;
                 case ArgumentKind.ErrorValue:
-                    A_0.set_Error(A_1.method_0());
+                    state.set_Error(A_1.method_0());
                     return 0.0;
                 case ArgumentKind.SheetArea:
                 case ArgumentKind.Reference:
                     // The row bounds are inclusive. For example, rows 2..6 give 5.
                     return (double)(A_1.EndRow - A_1.FirstRow + 1);
                 case ArgumentKind.Array2:
-                    A_0.set_Error(ValueError.Ref);
+                    state.set_Error(ValueError.Ref);
                     return 0.0;
                 case ArgumentKind.ArrayArea:
                 case ArgumentKind.CellRef:
@@ -644,7 +644,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.Sign(this.operand.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, A_0.Sign(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -654,7 +654,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(A_0.Sign(this.operand.ReadDouble(ref A_0)));
+            A_0.runningTotal.method_2(A_0.Sign(this.operand.ReadDouble(ref A_0)));
         }
     }
 
@@ -681,7 +681,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -691,7 +691,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
+            A_0.runningTotal.method_2(A_0.SafeSin(this.operand.ReadDouble(ref A_0)));
         }
     }
 
@@ -718,7 +718,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -728,7 +728,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
+            A_0.runningTotal.method_2(A_0.SafeSinh(this.operand.ReadDouble(ref A_0)));
         }
     }
 
@@ -755,7 +755,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_114(ref A_0, RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
+            A_1.StoreNumberValue(ref A_0, RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -765,13 +765,13 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
+            A_0.runningTotal.method_2(RatioFunction.ComputeRatio(ref A_0, this.firstArgument.ReadDouble(ref A_0), this.secondArgument.ReadDouble(ref A_0), this.thirdArgument.ReadDouble(ref A_0)));
         }
 
         /// <summary>
         /// Computes (A_1 − A_2) / A_3. An infinite or NaN quotient fails the &lt;= MaxValue test.
         /// </summary>
-        private static double ComputeRatio(ref CalcEngine.EvalState A_0, double A_1, double A_2, double A_3)
+        private static double ComputeRatio(ref CalcEngine.EvalState state, double A_1, double A_2, double A_3)
         {
             double num = (A_1 - A_2) / A_3;
             double num2 = Math.Abs(num);
@@ -779,7 +779,7 @@ internal partial class FormulaNodes
             {
                 // A zero divisor reports #DIV/0! even for 0/0, which is NaN. Other overflow
                 // reports #NUM!.
-                A_0.set_Error((A_3 == 0.0) ? ValueError.Div0 : ValueError.Num);
+                state.set_Error((A_3 == 0.0) ? ValueError.Div0 : ValueError.Num);
                 return 0.0;
             }
             // Quotients below the smallest normal double are returned as exactly 0.
@@ -797,24 +797,24 @@ internal partial class FormulaNodes
         {
         }
 
-        internal override void PutValues(ref CalcEngine.EvalState A_0, Worksheet2.ResultSlot[] A_1, int A_2, int A_3)
+        internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] A_1, int A_2, int A_3)
         {
-            A_0.Iteration.AddValues(A_1, A_2, A_3);
+            state.Iteration.AddValues(A_1, A_2, A_3);
         }
 
-        internal override void PutNumbers(ref CalcEngine.EvalState A_0, double[] A_1, int A_2, int A_3)
+        internal override void PutNumbers(ref CalcEngine.EvalState state, double[] A_1, int A_2, int A_3)
         {
-            A_0.Iteration.AddNumbers(A_1, A_2, A_3);
+            state.Iteration.AddNumbers(A_1, A_2, A_3);
         }
 
-        internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
+        internal override void PutNumber(ref CalcEngine.EvalState state, double A_1)
         {
-            A_0.Iteration.AddNumber(A_1);
+            state.Iteration.AddNumber(A_1);
         }
 
-        internal override void Begin(ref CalcEngine.EvalState A_0)
+        internal override void Begin(ref CalcEngine.EvalState state)
         {
-            A_0.Iteration.AddZero();
+            state.Iteration.AddZero();
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -856,26 +856,26 @@ internal partial class FormulaNodes
         /// reads the statistic argument from A_2. The accumulator's node, mode and length are
         /// restored afterwards on every path, so nested calls see their own block.
         /// </summary>
-        private void ComputePercentile(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultWriter A_2, ResultSink A_3)
+        private void ComputePercentile(ref CalcEngine.EvalState state, ResultWriter A_1, ResultWriter A_2, ResultSink sink)
         {
-            if (A_0.HasError())
+            if (state.HasError())
             {
-                A_3.method_1(A_0.get_Error());
+                sink.method_1(state.get_Error());
                 return;
             }
-            FormulaNode savedNode = A_0.Iteration.Owner;
-            IterationState.AccumulatorMode savedMode = A_0.Iteration.Mode;
-            int num = A_0.Iteration.ValueCount();
-            A_0.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-            A_0.Iteration.Owner = this;
-            A_1.EvaluateToState(ref A_0);
+            FormulaNode savedNode = state.Iteration.Owner;
+            IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+            int num = state.Iteration.ValueCount();
+            state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
+            state.Iteration.Owner = this;
+            A_1.EvaluateToState(ref state);
             // num2 is the number of values this call added. An empty block, or an error raised
             // during collection, gives #NUM!.
-            int num2 = A_0.Iteration.ValueCount() - num;
-            double num3 = A_2.EvaluateDouble(ref A_0);
-            if (num2 != 0 && A_0.IsErrorFree())
+            int num2 = state.Iteration.ValueCount() - num;
+            double num3 = A_2.EvaluateDouble(ref state);
+            if (num2 != 0 && state.IsErrorFree())
             {
-                double[] array = A_0.Iteration.GetValues();
+                double[] array = state.Iteration.GetValues();
                 switch (this.argumentCount)
                 {
                     case 331:
@@ -891,40 +891,40 @@ internal partial class FormulaNodes
                             {
                                 num8 += array[num + i];
                             }
-                            A_3.method_52(num8 / (double)(num2 - num5));
+                            sink.method_52(num8 / (double)(num2 - num5));
                         }
                         else
                         {
-                            A_0.set_Error(ValueError.Num);
+                            state.set_Error(ValueError.Num);
                         }
                         break;
                     case 326:
                         {
                             // The rank k is rounded. The k-th entry from the start of the block is
                             // returned, so k = 1 reads the first entry.
-                            int num9 = A_0.RoundToInt(num3);
+                            int num9 = state.RoundToInt(num3);
                             if (num9 >= 1 && num3 <= (double)num2)
                             {
-                                A_3.SetNumber(array[num + num9 - 1]);
+                                sink.SetNumber(array[num + num9 - 1]);
                             }
                             else
                             {
-                                A_0.set_Error(ValueError.Num);
+                                state.set_Error(ValueError.Num);
                             }
                             break;
                         }
                     case 325:
                         {
-                            int num10 = A_0.RoundToInt(num3);
+                            int num10 = state.RoundToInt(num3);
                             if (num10 >= 1 && num3 <= (double)num2)
                             {
                                 // The k-th entry counted from the end of the block, so k = 1 reads
                                 // the last entry.
-                                A_3.SetNumber(array[num + (num2 - num10)]);
+                                sink.SetNumber(array[num + (num2 - num10)]);
                             }
                             else
                             {
-                                A_0.set_Error(ValueError.Num);
+                                state.set_Error(ValueError.Num);
                             }
                             break;
                         }
@@ -933,7 +933,7 @@ internal partial class FormulaNodes
                         {
                             // A quartile number from 0 to 4 becomes a fraction in steps of 0.25.
                             // For example, 3 becomes 0.75.
-                            num3 = A_0.ToIntChecked(num3) * 0.25;
+                            num3 = state.ToIntChecked(num3) * 0.25;
                         }
                         if (num3 >= 0.0 && num3 <= 1.0)
                         {
@@ -950,28 +950,28 @@ internal partial class FormulaNodes
                             // is the last entry.
                             if (num7 <= num3 * 2.2204460492503131E-16)
                             {
-                                A_3.SetNumber(array[num + num6]);
+                                sink.SetNumber(array[num + num6]);
                             }
                             else
                             {
-                                A_3.method_54(ref A_0, array[num + num6] + (array[num + num6 + 1] - array[num + num6]) * num7);
+                                sink.method_54(ref state, array[num + num6] + (array[num + num6 + 1] - array[num + num6]) * num7);
                             }
                         }
                         else
                         {
-                            A_0.set_Error(ValueError.Num);
+                            state.set_Error(ValueError.Num);
                         }
                         break;
                 }
             }
             else
             {
-                A_0.set_Error(ValueError.Num);
+                state.set_Error(ValueError.Num);
             }
-            A_0.Iteration.Truncate(num);
-            A_0.Iteration.Mode = savedMode;
-            A_0.Iteration.Owner = savedNode;
-            A_0.Iteration.End();
+            state.Iteration.Truncate(num);
+            state.Iteration.Mode = savedMode;
+            state.Iteration.Owner = savedNode;
+            state.Iteration.End();
         }
     }
 
@@ -1000,7 +1000,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_116(ref A_0, Math.Sqrt(this.operand.ReadDouble(ref A_0)));
+            A_1.StoreCheckedNumber(ref A_0, Math.Sqrt(this.operand.ReadDouble(ref A_0)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1010,7 +1010,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState A_0)
         {
-            A_0.struct85_0.method_2(A_0.ValidateNumber(Math.Sqrt(this.operand.ReadDouble(ref A_0))));
+            A_0.runningTotal.method_2(A_0.ValidateNumber(Math.Sqrt(this.operand.ReadDouble(ref A_0))));
         }
     }
 }

@@ -22,7 +22,7 @@ internal partial class FormulaNodes
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, ComputeQuotient(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadDouble(ref state), thirdArgument.ReadDouble(ref state)));
 		}
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{
@@ -847,7 +847,7 @@ internal partial class FormulaNodes
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
 		{

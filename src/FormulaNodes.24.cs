@@ -26,7 +26,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
+            slot.StoreNumberValue(ref state, state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -34,7 +34,7 @@ internal partial class FormulaNodes
         }
         internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
+            state.runningTotal.method_2(state.RoundToDigits(this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 2 ? this.arguments[1].ReadDouble(ref state) : 0));
         }
 
     }
@@ -78,7 +78,7 @@ internal partial class FormulaNodes
         }
         internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(1);
+            state.runningTotal.method_2(1);
         }
         internal override void Accept(CalcEngine engine)
         {
@@ -122,7 +122,7 @@ internal partial class FormulaNodes
         }
         internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(state.get_TimeSerial());
+            state.runningTotal.method_2(state.get_TimeSerial());
         }
         internal override void Accept(CalcEngine engine)
         {
@@ -202,7 +202,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
+            slot.StoreNumberValue(ref state, FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
@@ -210,7 +210,7 @@ internal partial class FormulaNodes
         }
         internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2.0, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
+            state.runningTotal.method_2(FormulaNodes.CriticalBinomialFunction.ComputeBinomialDifference(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), this.arguments[3].ReadDouble(ref state), this.arguments[4].ReadDouble(ref state), this.ArgumentCount() > 5 ? this.arguments[5].ReadDouble(ref state) : 2.0, this.ArgumentCount() > 6 ? this.arguments[6].ReadDouble(ref state) : 0.0));
         }
         private static double ComputeBinomialDifference(ref CalcEngine.EvalState state, double cost, double salvage, double life, double startPeriod, double endPeriod, double factor, double noSwitch)
         {
@@ -660,7 +660,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, this.ReadDouble(ref state));
+            slot.StoreNumberValue(ref state, this.ReadDouble(ref state));
         }
         internal override bool AcceptsArgumentIndex(int index)
         {
@@ -787,7 +787,7 @@ internal partial class FormulaNodes
             this.BindTo(ref state, writer);
             // The writer lives in a level that is pushed for this call, so it is read before
             // PopLevel.
-            slot.method_114(ref state, writer.NumericValue);
+            slot.StoreNumberValue(ref state, writer.NumericValue);
             state.PopLevel();
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -822,7 +822,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, this.FirstArgument.ReadDouble(ref state), this.SecondArgument.ReadDouble(ref state), this.ThirdArgument.ReadDouble(ref state), this.FourthArgument.ReadBool(ref state)));
+            slot.StoreNumberValue(ref state, FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, this.FirstArgument.ReadDouble(ref state), this.SecondArgument.ReadDouble(ref state), this.ThirdArgument.ReadDouble(ref state), this.FourthArgument.ReadBool(ref state)));
         }
 
     }
@@ -863,7 +863,7 @@ internal partial class FormulaNodes
         }
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            slot.method_114(ref state, this.ComputeWeekday(ref state, this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 1 ? 1 : this.arguments[1].ReadIndexRange(ref state, 1, 3)));
+            slot.StoreNumberValue(ref state, this.ComputeWeekday(ref state, this.arguments[0].ReadDouble(ref state), this.ArgumentCount() == 1 ? 1 : this.arguments[1].ReadIndexRange(ref state, 1, 3)));
         }
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {

@@ -1002,7 +1002,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_116(ref A_0, left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
+            A_1.StoreCheckedNumber(ref A_0, left.ReadDouble(ref A_0) * right.ReadDouble(ref A_0));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1064,7 +1064,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_116(ref A_0, RightOperand().ReadDouble(ref A_0) * factor);
+            A_1.StoreCheckedNumber(ref A_0, RightOperand().ReadDouble(ref A_0) * factor);
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -1125,7 +1125,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
         {
-            A_1.method_116(ref A_0, LeftOperand().ReadDouble(ref A_0) * factor);
+            A_1.StoreCheckedNumber(ref A_0, LeftOperand().ReadDouble(ref A_0) * factor);
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)

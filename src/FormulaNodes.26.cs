@@ -752,7 +752,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
-			slot.method_116(ref state, this.operand.ReadDouble(ref state) / 100.0);
+			slot.StoreCheckedNumber(ref state, this.operand.ReadDouble(ref state) / 100.0);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -819,7 +819,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
-			slot.method_116(ref state, state.SafePower(this.left.ReadDouble(ref state), this.right.ReadDouble(ref state)));
+			slot.StoreCheckedNumber(ref state, state.SafePower(this.left.ReadDouble(ref state), this.right.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -865,7 +865,7 @@ internal partial class FormulaNodes {
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			double value = this.left.ReadDouble(ref state);
-			slot.method_116(ref state, value * value * value);
+			slot.StoreCheckedNumber(ref state, value * value * value);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -910,7 +910,7 @@ internal partial class FormulaNodes {
 		}
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
-			slot.method_116(ref state, state.SafePower(this.left.ReadDouble(ref state), this.exponent));
+			slot.StoreCheckedNumber(ref state, state.SafePower(this.left.ReadDouble(ref state), this.exponent));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {
@@ -951,7 +951,7 @@ internal partial class FormulaNodes {
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			double value = this.left.ReadDouble(ref state);
-			slot.method_116(ref state, value * value);
+			slot.StoreCheckedNumber(ref state, value * value);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state) {

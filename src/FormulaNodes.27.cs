@@ -10,7 +10,7 @@ internal partial class FormulaNodes
         {
             // Math.Sqrt returns NaN for a negative input. This path writes that value to the slot
             // directly, while ReadDouble passes it through ValidateNumber.
-            slot.method_116(ref state, Math.Sqrt(this.left.ReadDouble(ref state)));
+            slot.StoreCheckedNumber(ref state, Math.Sqrt(this.left.ReadDouble(ref state)));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -21,7 +21,7 @@ internal partial class FormulaNodes
 
         internal override void StoreNumber(ref CalcEngine.EvalState state)
         {
-            state.struct85_0.method_2(state.ValidateNumber(Math.Sqrt(this.left.ReadDouble(ref state))));
+            state.runningTotal.method_2(state.ValidateNumber(Math.Sqrt(this.left.ReadDouble(ref state))));
         }
 
         internal override FormulaNode CloneWith(NodeVisitor visitor)
@@ -310,7 +310,7 @@ internal partial class FormulaNodes
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
-            return this.GetCellSource(ref state).method_77(ref state);
+            return this.GetCellSource(ref state).ReadNumber(ref state);
         }
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
@@ -692,7 +692,7 @@ internal partial class FormulaNodes
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
-            return this.GetSheetCellSource(ref state).method_77(ref state);
+            return this.GetSheetCellSource(ref state).ReadNumber(ref state);
         }
 
         internal override void StoreNumber(ref CalcEngine.EvalState state)
@@ -837,7 +837,7 @@ internal partial class FormulaNodes
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
-            return this.GetOffsetCellSource(ref state).method_77(ref state);
+            return this.GetOffsetCellSource(ref state).ReadNumber(ref state);
         }
 
         internal override void StoreNumber(ref CalcEngine.EvalState state)
@@ -1028,7 +1028,7 @@ internal partial class FormulaNodes
 
         internal override double ReadDouble(ref CalcEngine.EvalState state)
         {
-            return this.GetNameCellSource(ref state).method_77(ref state);
+            return this.GetNameCellSource(ref state).ReadNumber(ref state);
         }
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)

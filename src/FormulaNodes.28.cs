@@ -358,7 +358,7 @@ using System.Threading;
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(A_0.GetNumericValue(ref this.value));
+				A_0.runningTotal.method_2(A_0.GetNumericValue(ref this.value));
 			}
 
 			internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
@@ -528,7 +528,7 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_116(ref A_0, this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
+				A_1.StoreCheckedNumber(ref A_0, this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -538,7 +538,7 @@ using System.Threading;
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
+				A_0.runningTotal.method_2(this.left.ReadDouble(ref A_0) - this.right.ReadDouble(ref A_0));
 			}
 
 			/// <summary>
@@ -616,7 +616,7 @@ using System.Threading;
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
 				SubtractRounded(ref A_0, this.left.ReadDouble(ref A_0), this.right.ReadDouble(ref A_0));
-				A_0.struct85_0.method_2(A_0.DateSerial);
+				A_0.runningTotal.method_2(A_0.DateSerial);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
@@ -701,7 +701,7 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_116(ref A_0, this.constant - this.right.ReadDouble(ref A_0));
+				A_1.StoreCheckedNumber(ref A_0, this.constant - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -711,7 +711,7 @@ using System.Threading;
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(this.constant - this.right.ReadDouble(ref A_0));
+				A_0.runningTotal.method_2(this.constant - this.right.ReadDouble(ref A_0));
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
@@ -767,7 +767,7 @@ using System.Threading;
 
 			internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
 			{
-				A_1.method_116(ref A_0, this.left.ReadDouble(ref A_0) - this.constant);
+				A_1.StoreCheckedNumber(ref A_0, this.left.ReadDouble(ref A_0) - this.constant);
 			}
 
 			internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -777,7 +777,7 @@ using System.Threading;
 
 			internal override void StoreNumber(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct85_0.method_2(this.left.ReadDouble(ref A_0) - this.constant);
+				A_0.runningTotal.method_2(this.left.ReadDouble(ref A_0) - this.constant);
 			}
 
 			internal override FormulaNode CloneWith(NodeVisitor A_0)
@@ -908,7 +908,7 @@ using System.Threading;
 			{
 				// The range result is written into the current argument slot before that argument
 				// is popped and the state is reset.
-				this.WriteRangeToBuffer(ref A_0, ref A_0.struct69_0.method_50()[A_0.struct69_0.method_53()]);
+				this.WriteRangeToBuffer(ref A_0, ref A_0.evalCursor.method_50()[A_0.evalCursor.method_53()]);
 				A_0.PopArgument();
 				A_0.ResetState();
 			}
@@ -1139,7 +1139,7 @@ using System.Threading;
 							this.ApplyCell(ref A_0, this.GetRightEdge(row, column));
 						}
 						this.ApplyCell(ref A_0, this.ClampEnd(row, column));
-						A_0.Compiler.AttachNode(A_0.struct69_0);
+						A_0.Compiler.AttachNode(A_0.evalCursor);
 						return;
 					}
 					object obj;
@@ -1149,7 +1149,7 @@ using System.Threading;
 					Monitor.Enter(obj = A_0.Compiler.PendingNodes());
 					try
 					{
-						A_0.Compiler.AttachNode(A_0.struct69_0);
+						A_0.Compiler.AttachNode(A_0.evalCursor);
 					}
 					finally
 					{

@@ -233,7 +233,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, -this.operand.ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, -this.operand.ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

@@ -458,7 +458,7 @@ internal partial class FormulaNodes
 				double denominator = this.EvaluateValue(ref state, this.arguments[1]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.Quotient(ref state, numerator, denominator));
+					slot.StoreNumberValue(ref state, this.Quotient(ref state, numerator, denominator));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -539,7 +539,7 @@ internal partial class FormulaNodes
 				double top = this.EvaluateValue(ref state, this.arguments[1]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.RandBetween(ref state, bottom, top));
+					slot.StoreNumberValue(ref state, this.RandBetween(ref state, bottom, top));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -621,7 +621,7 @@ internal partial class FormulaNodes
 				double number = this.EvaluateValue(ref state, this.arguments[0]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.SqrtPi(ref state, number));
+					slot.StoreNumberValue(ref state, this.SqrtPi(ref state, number));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -692,7 +692,7 @@ internal partial class FormulaNodes
 				double number = this.EvaluateValue(ref state, this.arguments[0]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.DoubleFactorial(ref state, number));
+					slot.StoreNumberValue(ref state, this.DoubleFactorial(ref state, number));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -773,7 +773,7 @@ internal partial class FormulaNodes
 				double multiple = this.EvaluateValue(ref state, this.arguments[1]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.RoundedQuotient(ref state, number, multiple));
+					slot.StoreNumberValue(ref state, this.RoundedQuotient(ref state, number, multiple));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -978,7 +978,7 @@ internal partial class FormulaNodes
 				double months = this.EvaluateValue(ref state, this.arguments[1]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.AddMonths(ref state, serial, months));
+					slot.StoreNumberValue(ref state, this.AddMonths(ref state, serial, months));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -1099,7 +1099,7 @@ internal partial class FormulaNodes
 				double months = this.EvaluateValue(ref state, this.arguments[1]);
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, this.EndOfMonth(ref state, serial, months));
+					slot.StoreNumberValue(ref state, this.EndOfMonth(ref state, serial, months));
 					return;
 				}
 				state.WriteResult(ref slot);

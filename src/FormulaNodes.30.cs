@@ -5,78 +5,78 @@ internal partial class FormulaNodes
 {
     internal partial class ResultWriter : FormulaNodes.ResultSink
     {
-        internal void Accept(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+        internal void Accept(ref CalcEngine.EvalState state, FormulaNodes.ResultSink sink)
         {
             switch (this.GetKind())
             {
                 case FormulaNodes.ArgumentKind.Empty2:
-                    A_1.method_56();
+                    sink.method_56();
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_1.SetNumber(this.NumericValue);
+                    sink.SetNumber(this.NumericValue);
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
-                    A_1.method_47(ref this.struct98_0);
+                    sink.method_47(ref this.struct98_0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Boolean:
-                    A_1.method_13(this.method_12());
+                    sink.method_13(this.method_12());
                     return;
 
                 case FormulaNodes.ArgumentKind.ErrorValue:
-                    A_1.method_42(ref A_0, this.method_0());
+                    sink.method_42(ref state, this.method_0());
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetCell:
-                    this.ResolveCell(ref A_0).method_82(ref A_0, A_1);
+                    this.ResolveCell(ref state).method_82(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.Union2:
-                    this.ResolveErrorReference(ref A_0).method_82(ref A_0, A_1);
+                    this.ResolveErrorReference(ref state).method_82(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetArea:
-                    this.ResolveRange(ref A_0).method_82(ref A_0, A_1);
+                    this.ResolveRange(ref state).method_82(ref state, sink);
                     return;
 
                 // Any kind with no case of its own is reported as #VALUE!.
                 default:
-                    A_1.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.Reference:
-                    A_1.method_42(ref A_0, ValueError.Ref);
+                    sink.method_42(ref state, ValueError.Ref);
                     return;
 
                 case FormulaNodes.ArgumentKind.Array2:
-                    A_1.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.ArrayArea:
-                    A_1.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    A_0.AssignCell(this.CellRange, A_1);
+                    state.AssignCell(this.CellRange, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    A_0.AssignCell(this.Cells, A_1);
+                    state.AssignCell(this.Cells, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_1.SetNumber(A_0.ReadArrayNumber(this.NameRangeValue));
+                    sink.SetNumber(state.ReadArrayNumber(this.NameRangeValue));
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_1.SetNumber(A_0.ReadArrayNumber(this.NameValue));
+                    sink.SetNumber(state.ReadArrayNumber(this.NameValue));
                     return;
             }
         }
 
-        internal bool TryExtend(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+        internal bool TryExtend(ref CalcEngine.EvalState state, int A_1, int A_2)
         {
             FormulaNodes.ArgumentKind @enum = this.GetKind();
             if (@enum != FormulaNodes.ArgumentKind.SheetCell && @enum != FormulaNodes.ArgumentKind.SheetArea)
@@ -87,7 +87,7 @@ internal partial class FormulaNodes
             // bounds to extend.
             if (@enum == FormulaNodes.ArgumentKind.SheetCell)
             {
-                this.Prepare(ref A_0);
+                this.Prepare(ref state);
             }
             // The extended corner must still be a valid sheet address; otherwise nothing is
             // changed. The area only ever grows: an end that is already past the new corner is
@@ -107,43 +107,43 @@ internal partial class FormulaNodes
             return true;
         }
 
-        internal void VisitAt(ref CalcEngine.EvalState A_0, int A_1, int A_2, FormulaNodes.ResultSink A_3)
+        internal void VisitAt(ref CalcEngine.EvalState state, int A_1, int A_2, FormulaNodes.ResultSink sink)
         {
             switch (this.GetKind())
             {
                 case FormulaNodes.ArgumentKind.Empty2:
-                    A_3.method_39();
+                    sink.method_39();
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_3.SetNumber(this.NumericValue);
+                    sink.SetNumber(this.NumericValue);
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
                     // The self-check avoids copying this holder's text buffer onto itself when the
                     // sink is this same object.
-                    if (A_3 != this)
-                        A_3.method_47(ref this.struct98_0);
+                    if (sink != this)
+                        sink.method_47(ref this.struct98_0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Boolean:
-                    A_3.method_13(this.method_12());
+                    sink.method_13(this.method_12());
                     return;
 
                 case FormulaNodes.ArgumentKind.ErrorValue:
-                    A_3.method_42(ref A_0, this.method_0());
+                    sink.method_42(ref state, this.method_0());
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetCell:
-                    this.ResolveCell(ref A_0).method_82(ref A_0, A_3);
+                    this.ResolveCell(ref state).method_82(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.Union2:
-                    this.ResolveErrorReference(ref A_0).method_82(ref A_0, A_3);
+                    this.ResolveErrorReference(ref state).method_82(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetArea:
-                    this.GetOffsetCell(ref A_0, A_1, A_2).method_82(ref A_0, A_3);
+                    this.GetOffsetCell(ref state, A_1, A_2).method_82(ref state, sink);
                     return;
 
                 // Unlisted kinds send nothing to the sink, while Accept sends #VALUE! for them.
@@ -151,141 +151,141 @@ internal partial class FormulaNodes
                     return;
 
                 case FormulaNodes.ArgumentKind.Reference:
-                    A_3.method_42(ref A_0, ValueError.Ref);
+                    sink.method_42(ref state, ValueError.Ref);
                     return;
 
                 case FormulaNodes.ArgumentKind.Array2:
-                    A_3.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.ArrayArea:
-                    A_3.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    this.CellRange.GetCell(A_1, A_2).method_33(ref A_0, A_3);
+                    this.CellRange.GetCell(A_1, A_2).method_33(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    this.Cells.GetCell(A_1, A_2).method_33(ref A_0, A_3);
+                    this.Cells.GetCell(A_1, A_2).method_33(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_3.SetNumber(this.NameRangeValue.method_1(A_1, A_2));
+                    sink.SetNumber(this.NameRangeValue.method_1(A_1, A_2));
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_3.SetNumber(this.NameValue.method_1(A_1, A_2));
+                    sink.SetNumber(this.NameValue.method_1(A_1, A_2));
                     return;
             }
         }
 
-        internal void VisitAtAlternate(ref CalcEngine.EvalState A_0, int A_1, int A_2, FormulaNodes.ResultSink A_3)
+        internal void VisitAtAlternate(ref CalcEngine.EvalState state, int A_1, int A_2, FormulaNodes.ResultSink sink)
         {
             switch (this.GetKind())
             {
                 case FormulaNodes.ArgumentKind.Empty2:
-                    A_3.method_39();
+                    sink.method_39();
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_3.SetNumber(this.NumericValue);
+                    sink.SetNumber(this.NumericValue);
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
-                    if (A_3 != this)
-                        A_3.method_47(ref this.struct98_0);
+                    if (sink != this)
+                        sink.method_47(ref this.struct98_0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Boolean:
-                    A_3.method_13(this.method_12());
+                    sink.method_13(this.method_12());
                     return;
 
                 case FormulaNodes.ArgumentKind.ErrorValue:
-                    A_3.method_42(ref A_0, this.method_0());
+                    sink.method_42(ref state, this.method_0());
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetCell:
-                    this.ResolveCell(ref A_0).method_83(ref A_0, A_3);
+                    this.ResolveCell(ref state).method_83(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.Union2:
-                    this.ResolveErrorReference(ref A_0).method_83(ref A_0, A_3);
+                    this.ResolveErrorReference(ref state).method_83(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetArea:
-                    this.GetOffsetCell(ref A_0, A_1, A_2).method_83(ref A_0, A_3);
+                    this.GetOffsetCell(ref state, A_1, A_2).method_83(ref state, sink);
                     return;
 
                 default:
                     return;
 
                 case FormulaNodes.ArgumentKind.Reference:
-                    A_3.method_42(ref A_0, ValueError.Ref);
+                    sink.method_42(ref state, ValueError.Ref);
                     return;
 
                 case FormulaNodes.ArgumentKind.Array2:
-                    A_3.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.ArrayArea:
-                    A_3.method_42(ref A_0, ValueError.Value);
+                    sink.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    this.CellRange.GetCell(A_1, A_2).method_33(ref A_0, A_3);
+                    this.CellRange.GetCell(A_1, A_2).method_33(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    this.Cells.GetCell(A_1, A_2).method_33(ref A_0, A_3);
+                    this.Cells.GetCell(A_1, A_2).method_33(ref state, sink);
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_3.SetNumber(this.NameRangeValue.method_1(A_1, A_2));
+                    sink.SetNumber(this.NameRangeValue.method_1(A_1, A_2));
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_3.SetNumber(this.NameValue.method_1(A_1, A_2));
+                    sink.SetNumber(this.NameValue.method_1(A_1, A_2));
                     return;
             }
         }
 
-        internal bool TryVisit(ref CalcEngine.EvalState A_0)
+        internal bool TryVisit(ref CalcEngine.EvalState state)
         {
             switch (this.GetKind())
             {
                 case FormulaNodes.ArgumentKind.SheetCell:
-                    return this.ResolveCell(ref A_0).method_80(ref A_0, this);
+                    return this.ResolveCell(ref state).method_80(ref state, this);
 
                 case FormulaNodes.ArgumentKind.Union2:
-                    return this.ResolveErrorReference(ref A_0).method_80(ref A_0, this);
+                    return this.ResolveErrorReference(ref state).method_80(ref state, this);
 
                 case FormulaNodes.ArgumentKind.SheetArea:
-                    return this.ResolveRange(ref A_0).method_80(ref A_0, this);
+                    return this.ResolveRange(ref state).method_80(ref state, this);
 
                 case FormulaNodes.ArgumentKind.Reference:
-                    this.method_42(ref A_0, ValueError.Ref);
+                    this.method_42(ref state, ValueError.Ref);
                     return true;
 
                 case FormulaNodes.ArgumentKind.Array2:
                 case FormulaNodes.ArgumentKind.ArrayArea:
-                    this.method_42(ref A_0, ValueError.Value);
+                    this.method_42(ref state, ValueError.Value);
                     return true;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    A_0.AssignCell(this.CellRange, this);
+                    state.AssignCell(this.CellRange, this);
                     return true;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    A_0.AssignCell(this.Cells, this);
+                    state.AssignCell(this.Cells, this);
                     return true;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    this.SetNumber(A_0.ReadArrayNumber(this.NameRangeValue));
+                    this.SetNumber(state.ReadArrayNumber(this.NameRangeValue));
                     return true;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    this.SetNumber(A_0.ReadArrayNumber(this.NameValue));
+                    this.SetNumber(state.ReadArrayNumber(this.NameValue));
                     return true;
 
                 default:
@@ -293,91 +293,91 @@ internal partial class FormulaNodes
             }
         }
 
-        internal void WriteText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal void WriteText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             FormulaNodes.ArgumentKind @enum = this.GetKind();
             FormulaNodes.ResultSink class1214;
             switch (@enum)
             {
                 case FormulaNodes.ArgumentKind.Empty2:
-                    A_1.SetLength(0);
+                    text.SetLength(0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Number2:
-                    A_1.SetLength(0);
+                    text.SetLength(0);
                     // Numbers are written with 15 significant digits, using the workbook's
                     // formatting settings.
-                    A_1.AppendNumber(this.NumericValue, 15, A_0.GetWorkbookCalculator());
+                    text.AppendNumber(this.NumericValue, 15, state.GetWorkbookCalculator());
                     return;
 
                 case FormulaNodes.ArgumentKind.Name2:
-                    A_1.Assign(ref this.struct98_0);
+                    text.Assign(ref this.struct98_0);
                     return;
 
                 case FormulaNodes.ArgumentKind.Boolean:
-                    A_1.SetText(A_0.GetWorkbookCalculator().BooleanText(this.method_12()));
+                    text.SetText(state.GetWorkbookCalculator().BooleanText(this.method_12()));
                     return;
 
                 case FormulaNodes.ArgumentKind.ErrorValue:
-                    A_1.SetLength(0);
-                    A_0.set_Error(this.method_0());
+                    text.SetLength(0);
+                    state.set_Error(this.method_0());
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetCell:
-                    this.ResolveCell(ref A_0).method_81(ref A_0, ref A_1);
+                    this.ResolveCell(ref state).method_81(ref state, ref text);
                     return;
 
                 case FormulaNodes.ArgumentKind.Union2:
-                    this.ResolveErrorReference(ref A_0).method_81(ref A_0, ref A_1);
+                    this.ResolveErrorReference(ref state).method_81(ref state, ref text);
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetArea:
-                    this.ResolveRange(ref A_0).method_81(ref A_0, ref A_1);
+                    this.ResolveRange(ref state).method_81(ref state, ref text);
                     return;
 
                 case FormulaNodes.ArgumentKind.Reference:
-                    A_0.set_Error(ValueError.Ref);
-                    A_1.SetLength(0);
+                    state.set_Error(ValueError.Ref);
+                    text.SetLength(0);
                     return;
 
                 case FormulaNodes.ArgumentKind.CellRef:
-                    class1214 = A_0.ResolveCell(this.CellRange);
+                    class1214 = state.ResolveCell(this.CellRange);
                     if (class1214 != null)
                     {
-                        class1214.method_32(ref A_0, ref A_1);
+                        class1214.method_32(ref state, ref text);
                         return;
                     }
                     break;
 
                 case FormulaNodes.ArgumentKind.CellRangeRef:
-                    class1214 = A_0.ResolveCell(this.Cells);
+                    class1214 = state.ResolveCell(this.Cells);
                     if (class1214 != null)
                     {
-                        class1214.method_32(ref A_0, ref A_1);
+                        class1214.method_32(ref state, ref text);
                         return;
                     }
                     break;
 
                 case FormulaNodes.ArgumentKind.NameRef:
-                    A_1.SetLength(0);
-                    A_1.AppendNumber(A_0.ReadArrayNumber(this.NameRangeValue), 15, A_0.GetWorkbookCalculator());
+                    text.SetLength(0);
+                    text.AppendNumber(state.ReadArrayNumber(this.NameRangeValue), 15, state.GetWorkbookCalculator());
                     return;
 
                 case FormulaNodes.ArgumentKind.NameRangeRef:
-                    A_1.SetLength(0);
-                    A_1.AppendNumber(A_0.ReadArrayNumber(this.NameValue), 15, A_0.GetWorkbookCalculator());
+                    text.SetLength(0);
+                    text.AppendNumber(state.ReadArrayNumber(this.NameValue), 15, state.GetWorkbookCalculator());
                     return;
             }
             // Reached only when the grid element could not be resolved. The text stays as it was
             // and #VALUE! is set in the state.
-            A_0.set_Error(ValueError.Value);
+            state.set_Error(ValueError.Value);
         }
 
-        internal FormulaNodes.ArgumentKind ResolveKind(ref CalcEngine.EvalState A_0, out ValueError A_1, bool A_2)
+        internal FormulaNodes.ArgumentKind ResolveKind(ref CalcEngine.EvalState state, out ValueError A_1, bool A_2)
         {
             // When the state already holds an error, that error is returned and this holder is
             // left unchanged.
-            if (A_0.IsErrorFree())
+            if (state.IsErrorFree())
             {
                 // Keeping references as they are is only allowed for area and grid kinds. Every
                 // other kind is always turned into a plain value.
@@ -398,16 +398,16 @@ internal partial class FormulaNodes
                 }
                 if (!A_2)
                 {
-                    this.ApplyValueTo(ref A_0);
+                    this.ApplyValueTo(ref state);
                 }
                 A_1 = (this.method_4() ? this.method_0() : ValueError.Null);
                 return this.GetKind();
             }
-            A_1 = A_0.get_Error();
+            A_1 = state.get_Error();
             return FormulaNodes.ArgumentKind.ErrorValue;
         }
 
-        internal object GetValueObject(ref CalcEngine.EvalState A_0)
+        internal object GetValueObject(ref CalcEngine.EvalState state)
         {
             while (true)
             {
@@ -423,11 +423,11 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.ErrorValue:
                         return BoxCache.BoxValueError(this.method_0());
                     case FormulaNodes.ArgumentKind.SheetCell:
-                        return this.ResolveCell(ref A_0).method_97(A_0.Cursor.Position);
+                        return this.ResolveCell(ref state).GetCellObject(state.Cursor.Position);
                     case FormulaNodes.ArgumentKind.Union2:
-                        return this.ResolveErrorReference(ref A_0).method_97(A_0.Cursor.Position);
+                        return this.ResolveErrorReference(ref state).GetCellObject(state.Cursor.Position);
                     case FormulaNodes.ArgumentKind.SheetArea:
-                        return this.ResolveRange(ref A_0).method_97(A_0.Cursor.Position);
+                        return this.ResolveRange(ref state).GetCellObject(state.Cursor.Position);
                     case FormulaNodes.ArgumentKind.Reference:
                         return BoxCache.BoxValueError(ValueError.Ref);
                     case FormulaNodes.ArgumentKind.Array2:
@@ -436,10 +436,10 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.CellRef:
                         // Takes the top-left element into this holder and loops again to box
                         // whatever kind that element turned out to be.
-                        this.CellRange.GetCell(0).method_33(ref A_0, this);
+                        this.CellRange.GetCell(0).method_33(ref state, this);
                         continue;
                     case FormulaNodes.ArgumentKind.CellRangeRef:
-                        this.Cells.GetCell(0).method_33(ref A_0, this);
+                        this.Cells.GetCell(0).method_33(ref state, this);
                         continue;
                     case FormulaNodes.ArgumentKind.NameRef:
                         return BoxCache.BoxDouble(this.NameRangeValue.method_1(0, 0));
@@ -451,13 +451,13 @@ internal partial class FormulaNodes
             }
         }
 
-        internal void SetRangeFromNumbers(ref CalcEngine.EvalState A_0, double A_1, double A_2, double A_3, int A_4)
+        internal void SetRangeFromNumbers(ref CalcEngine.EvalState state, double A_1, double A_2, double A_3, int A_4)
         {
             if (!(A_1 >= 0 &&
                 A_2 >= 0 &&
                 A_3 >= 0))
             {
-                this.method_42(ref A_0, ValueError.Value);
+                this.method_42(ref state, ValueError.Value);
                 return;
             }
             // Values at or above int.MaxValue cannot be cast safely, so they are reported as #REF!
@@ -466,7 +466,7 @@ internal partial class FormulaNodes
                 A_2 < 2147483647 &&
                 A_3 < 2147483647))
             {
-                this.method_42(ref A_0, ValueError.Ref);
+                this.method_42(ref state, ValueError.Ref);
                 return;
             }
             // Positions arrive 1-based and become 0-based here, so an argument of 0 turns into -1.
@@ -496,7 +496,7 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.Array2:
                         if (num3 >= this.AreaCount)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 < 0)
@@ -516,7 +516,7 @@ internal partial class FormulaNodes
                             // all, is in range in each dimension.
                             if (num > 0 || num2 > 0 || num3 != 0)
                             {
-                                this.method_42(ref A_0, ValueError.Ref);
+                                this.method_42(ref state, ValueError.Ref);
                             }
                             return;
                         }
@@ -525,7 +525,7 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.SheetCell:
                         if (num > 0 || num2 > 0 || num3 > 0)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 == 0)
@@ -540,7 +540,7 @@ internal partial class FormulaNodes
                         {
                             if (this.FirstRow + num > this.EndRow)
                             {
-                                this.method_42(ref A_0, ValueError.Ref);
+                                this.method_42(ref state, ValueError.Ref);
                                 return;
                             }
                             // Row, FirstRow and EndRow all collapse to the chosen row, so the area
@@ -551,14 +551,14 @@ internal partial class FormulaNodes
                         {
                             if ((int)this.ColStart + num2 > (int)this.ColEnd)
                             {
-                                this.method_42(ref A_0, ValueError.Ref);
+                                this.method_42(ref state, ValueError.Ref);
                                 return;
                             }
                             this.Column = (this.ColStart = (this.ColEnd = (short)((int)this.ColStart + num2)));
                         }
                         if (num3 > 0)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 == 0)
@@ -577,12 +577,12 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.CellRef:
                         if (num3 > 0)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 == 0)
                         {
-                            this.SetCellRange(ref A_0, this.CellRange, num, num2);
+                            this.SetCellRange(ref state, this.CellRange, num, num2);
                             return;
                         }
                         break;
@@ -590,12 +590,12 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.CellRangeRef:
                         if (num3 > 0)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 == 0)
                         {
-                            this.SetCellRange(ref A_0, this.Cells, num, num2);
+                            this.SetCellRange(ref state, this.Cells, num, num2);
                             return;
                         }
                         break;
@@ -603,12 +603,12 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.NameRef:
                         if (num3 > 0)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 == 0)
                         {
-                            this.SetNumberRange(ref A_0, this.NameRangeValue, num, num2);
+                            this.SetNumberRange(ref state, this.NameRangeValue, num, num2);
                             return;
                         }
                         break;
@@ -616,12 +616,12 @@ internal partial class FormulaNodes
                     case FormulaNodes.ArgumentKind.NameRangeRef:
                         if (num3 > 0)
                         {
-                            this.method_42(ref A_0, ValueError.Ref);
+                            this.method_42(ref state, ValueError.Ref);
                             return;
                         }
                         if (num3 == 0)
                         {
-                            this.SetNumberRange(ref A_0, this.NameValue, num, num2);
+                            this.SetNumberRange(ref state, this.NameValue, num, num2);
                             return;
                         }
                         break;
@@ -634,12 +634,12 @@ internal partial class FormulaNodes
                 {
                     this.method_1(ValueError.Value);
                 }
-                A_0.set_Error(this.method_0());
+                state.set_Error(this.method_0());
                 return;
             }
         }
 
-        internal void SetNumberRange(ref CalcEngine.EvalState A_0, Matrix2 A_1, int A_2, int A_3)
+        internal void SetNumberRange(ref CalcEngine.EvalState state, Matrix2 matrix, int A_2, int A_3)
         {
             int num = A_2;
             int num2 = A_2;
@@ -647,37 +647,37 @@ internal partial class FormulaNodes
             int num4 = A_3;
             // Row and column must each be below the size, and -1 widens that dimension to its full
             // span. For example, (-1, 2) on a 4x3 grid selects rows 0 to 3 of column 2.
-            if (A_2 < A_1.Rows && A_3 < A_1.Columns)
+            if (A_2 < matrix.Rows && A_3 < matrix.Columns)
             {
                 if (A_2 >= 0 && A_3 >= 0)
                 {
-                    this.SetNumber(A_1.method_1(A_2, A_3));
+                    this.SetNumber(matrix.method_1(A_2, A_3));
                     return;
                 }
                 if (A_2 == -1)
                 {
                     num = 0;
-                    num2 = A_1.Rows - 1;
+                    num2 = matrix.Rows - 1;
                 }
                 if (A_3 == -1)
                 {
                     num3 = 0;
-                    num4 = A_1.Columns - 1;
+                    num4 = matrix.Columns - 1;
                 }
                 // When the source is this holder's own grid, it is narrowed in place rather than
                 // copied into itself.
-                if (object.ReferenceEquals(A_1, this.NameRangeValue))
+                if (object.ReferenceEquals(matrix, this.NameRangeValue))
                 {
-                    A_1.SetWindow(num, num3, num2 - num + 1, num4 - num3 + 1);
+                    matrix.SetWindow(num, num3, num2 - num + 1, num4 - num3 + 1);
                     return;
                 }
-                this.EnsureNumberGrid(num2 - num + 1, num4 - num3 + 1).CopyBlockFrom(A_1, num, num3, num2, num4);
+                this.EnsureNumberGrid(num2 - num + 1, num4 - num3 + 1).CopyBlockFrom(matrix, num, num3, num2, num4);
                 return;
             }
-            this.method_42(ref A_0, ValueError.Ref);
+            this.method_42(ref state, ValueError.Ref);
         }
 
-        internal void SetCellRange(ref CalcEngine.EvalState A_0, FormulaNodes.ArrayResult A_1, int A_2, int A_3)
+        internal void SetCellRange(ref CalcEngine.EvalState state, FormulaNodes.ArrayResult A_1, int A_2, int A_3)
         {
             int num = A_2;
             int num2 = A_2;
@@ -687,7 +687,7 @@ internal partial class FormulaNodes
             {
                 if (A_2 >= 0 && A_3 >= 0)
                 {
-                    A_1.GetCell(A_2, A_3).method_33(ref A_0, this);
+                    A_1.GetCell(A_2, A_3).method_33(ref state, this);
                     return;
                 }
                 if (A_2 == -1)
@@ -712,16 +712,16 @@ internal partial class FormulaNodes
                 this.EnsureCellGrid(num5, num6).CopyBlock(A_1, num, num3, num5, num6);
                 return;
             }
-            this.method_42(ref A_0, ValueError.Ref);
+            this.method_42(ref state, ValueError.Ref);
         }
 
-        internal void IntersectAreas(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2)
+        internal void IntersectAreas(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2)
         {
-            A_1.ResolveArea(ref A_0);
-            A_2.ResolveArea(ref A_0);
-            if (A_0.HasError())
+            A_1.ResolveArea(ref state);
+            A_2.ResolveArea(ref state);
+            if (state.HasError())
             {
-                this.method_41(ref A_0);
+                this.method_41(ref state);
                 return;
             }
             // Areas on different sheets cannot intersect, which gives #VALUE!. An empty
@@ -734,16 +734,16 @@ internal partial class FormulaNodes
                 {
                     // The intersection of two single areas keeps the larger start and the smaller
                     // end on each axis. For example, rows 2-8 against rows 5-10 give rows 5-8.
-                    A_0.ReferenceDepth = Math.Max(A_1.FirstRow, A_2.FirstRow);
-                    A_0.RowEnd = Math.Min(A_1.EndRow, A_2.EndRow);
-                    A_0.ArgumentCount = Math.Max((int)A_1.ColStart, (int)A_2.ColStart);
-                    A_0.ColumnEnd = Math.Min((int)A_1.ColEnd, (int)A_2.ColEnd);
-                    if (A_0.ReferenceDepth <= A_0.RowEnd && A_0.ArgumentCount <= A_0.ColumnEnd)
+                    state.ReferenceDepth = Math.Max(A_1.FirstRow, A_2.FirstRow);
+                    state.RowEnd = Math.Min(A_1.EndRow, A_2.EndRow);
+                    state.ArgumentCount = Math.Max((int)A_1.ColStart, (int)A_2.ColStart);
+                    state.ColumnEnd = Math.Min((int)A_1.ColEnd, (int)A_2.ColEnd);
+                    if (state.ReferenceDepth <= state.RowEnd && state.ArgumentCount <= state.ColumnEnd)
                     {
-                        this.InitFromSheetArea(A_1.sheet, ref A_0);
+                        this.InitFromSheetArea(A_1.sheet, ref state);
                         return;
                     }
-                    this.method_42(ref A_0, ValueError.Null);
+                    this.method_42(ref state, ValueError.Null);
                     return;
                 }
                 else
@@ -773,7 +773,7 @@ internal partial class FormulaNodes
                                 }
                                 else
                                 {
-                                    if (A_0.struct96_1 == null || A_0.struct96_1.Length < num3)
+                                    if (state.struct96_1 == null || state.struct96_1.Length < num3)
                                     {
                                         CellRange[] array = new CellRange[num3];
                                         if (num3 != 2)
@@ -782,15 +782,15 @@ internal partial class FormulaNodes
                                             // that is valid yet, so copying is skipped. For larger
                                             // counts, the earlier hits are preserved while the
                                             // buffer grows one slot at a time.
-                                            ArrayUtil.CopyElements(A_0.struct96_1, array, num3 - 1);
+                                            ArrayUtil.CopyElements(state.struct96_1, array, num3 - 1);
                                         }
-                                        A_0.struct96_1 = array;
+                                        state.struct96_1 = array;
                                     }
                                     if (num3 == 2)
                                     {
-                                        A_0.struct96_1[0] = @struct;
+                                        state.struct96_1[0] = @struct;
                                     }
-                                    A_0.struct96_1[num3 - 1] = struct2;
+                                    state.struct96_1[num3 - 1] = struct2;
                                 }
                             }
                         }
@@ -802,14 +802,14 @@ internal partial class FormulaNodes
                     }
                     if (num3 != 0)
                     {
-                        this.InitFromArrayAreas(A_1.sheet, A_0.struct96_1, num3);
+                        this.InitFromArrayAreas(A_1.sheet, state.struct96_1, num3);
                         return;
                     }
-                    this.method_42(ref A_0, ValueError.Null);
+                    this.method_42(ref state, ValueError.Null);
                     return;
                 }
             }
-            this.method_42(ref A_0, ValueError.Value);
+            this.method_42(ref state, ValueError.Value);
         }
 
         /// <summary>
@@ -821,7 +821,7 @@ internal partial class FormulaNodes
             return @class != null && @class == this.ReferenceSource.method_28();
         }
 
-        internal bool AdvanceArea(ref CalcEngine.EvalState A_0)
+        internal bool AdvanceArea(ref CalcEngine.EvalState state)
         {
             // IsDirty latches once it is true, so every later call returns true without doing any
             // more work.
@@ -830,23 +830,23 @@ internal partial class FormulaNodes
                 switch (this.GetKind())
                 {
                     case FormulaNodes.ArgumentKind.SheetCell:
-                        return this.IsDirty = this.ResolveCell(ref A_0).method_134(ref A_0);
+                        return this.IsDirty = this.ResolveCell(ref state).method_134(ref state);
 
                     case FormulaNodes.ArgumentKind.Union2:
-                        return this.IsDirty = this.ResolveErrorReference(ref A_0).method_134(ref A_0);
+                        return this.IsDirty = this.ResolveErrorReference(ref state).method_134(ref state);
 
                     case FormulaNodes.ArgumentKind.SheetArea:
-                        return this.IsDirty = this.sheet.AdvanceArea(ref A_0, this);
+                        return this.IsDirty = this.sheet.AdvanceArea(ref state, this);
 
                     case FormulaNodes.ArgumentKind.Reference:
-                        return this.IsDirty = this.ReferenceSource.method_38(ref A_0, this);
+                        return this.IsDirty = this.ReferenceSource.method_38(ref state, this);
 
                     case FormulaNodes.ArgumentKind.Array2:
                     case FormulaNodes.ArgumentKind.ArrayArea:
                         // Moves through the areas of a multi-area reference. Each time the current
                         // area finishes, the bounds load from the next one. Reaching AreaCount
                         // marks the holder done.
-                        while (this.sheet.AdvanceArea(ref A_0, this))
+                        while (this.sheet.AdvanceArea(ref state, this))
                         {
                             this.areaIndex = this.areaIndex + 1;
                             if (this.areaIndex == this.AreaCount)
@@ -898,7 +898,7 @@ internal partial class FormulaNodes
             return this.NameRangeValue;
         }
 
-        internal void Prepare(ref CalcEngine.EvalState A_0)
+        internal void Prepare(ref CalcEngine.EvalState state)
         {
             switch (this.GetKind())
             {
@@ -911,12 +911,12 @@ internal partial class FormulaNodes
                     this.method_18(FormulaNodes.ArgumentKind.SheetArea);
                     return;
                 default:
-                    this.method_42(ref A_0, ValueError.Value);
+                    this.method_42(ref state, ValueError.Value);
                     return;
             }
         }
 
-        internal void SetNumberFromRef(ref CalcEngine.EvalState A_0)
+        internal void SetNumberFromRef(ref CalcEngine.EvalState state)
         {
             // Does nothing when the holder already satisfies method_5, so an existing value is not
             // evaluated again.
@@ -924,11 +924,11 @@ internal partial class FormulaNodes
             {
                 return;
             }
-            this.NumericValue = this.EvaluateDouble(ref A_0);
+            this.NumericValue = this.EvaluateDouble(ref state);
             this.method_18(FormulaNodes.ArgumentKind.Number2);
         }
 
-        internal void ResolveArea(ref CalcEngine.EvalState A_0)
+        internal void ResolveArea(ref CalcEngine.EvalState state)
         {
             switch (this.GetKind())
             {
@@ -945,12 +945,12 @@ internal partial class FormulaNodes
                     this.method_18(FormulaNodes.ArgumentKind.Array2);
                     return;
                 default:
-                    this.method_42(ref A_0, ValueError.Value);
+                    this.method_42(ref state, ValueError.Value);
                     return;
             }
         }
 
-        internal void FillSeries(ref CalcEngine.EvalState A_0, bool A_1, bool A_2)
+        internal void FillSeries(ref CalcEngine.EvalState state, bool A_1, bool A_2)
         {
             switch (this.GetKind())
             {
@@ -966,7 +966,7 @@ internal partial class FormulaNodes
                     break;
 
                 default:
-                    this.method_42(ref A_0, ValueError.Value);
+                    this.method_42(ref state, ValueError.Value);
                     return;
 
                 case FormulaNodes.ArgumentKind.SheetArea:
@@ -974,7 +974,7 @@ internal partial class FormulaNodes
                     break;
 
                 case FormulaNodes.ArgumentKind.Array2:
-                    this.method_42(ref A_0, ValueError.Ref);
+                    this.method_42(ref state, ValueError.Ref);
                     return;
             }
             if (A_1)
@@ -989,13 +989,13 @@ internal partial class FormulaNodes
                         this.SetNumber((double)(this.FirstRow + 1));
                         return;
                     }
-                    int num = this.FirstRow + A_0.ParseDepth;
+                    int num = this.FirstRow + state.ParseDepth;
                     if (num <= this.EndRow)
                     {
                         this.SetNumber((double)(num + 1));
                         return;
                     }
-                    this.method_42(ref A_0, ValueError.NA);
+                    this.method_42(ref state, ValueError.NA);
                     return;
                 }
                 else
@@ -1016,13 +1016,13 @@ internal partial class FormulaNodes
                     this.SetNumber((double)((int)this.ColStart + 1));
                     return;
                 }
-                int num2 = (int)this.ColStart + A_0.ColumnCursor;
+                int num2 = (int)this.ColStart + state.ColumnCursor;
                 if (num2 <= (int)this.ColEnd)
                 {
                     this.SetNumber((double)(num2 + 1));
                     return;
                 }
-                this.method_42(ref A_0, ValueError.NA);
+                this.method_42(ref state, ValueError.NA);
                 return;
             }
             else
@@ -1037,7 +1037,7 @@ internal partial class FormulaNodes
             }
         }
 
-        internal void WriteToBuffer(ref CalcEngine.EvalState A_0)
+        internal void WriteToBuffer(ref CalcEngine.EvalState state)
         {
             // Kinds other than the simple ones are first reduced to a value, and the loop then
             // repeats until a text form results.
@@ -1051,42 +1051,42 @@ internal partial class FormulaNodes
                         return;
                     case FormulaNodes.ArgumentKind.Number2:
                         this.struct98_0.SetLength(0);
-                        this.struct98_0.AppendNumber(this.NumericValue, 15, A_0.GetWorkbookCalculator());
+                        this.struct98_0.AppendNumber(this.NumericValue, 15, state.GetWorkbookCalculator());
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     case FormulaNodes.ArgumentKind.Name2:
                         return;
                     case FormulaNodes.ArgumentKind.Boolean:
-                        this.struct98_0.SetText(A_0.GetWorkbookCalculator().BooleanText(this.method_12()));
+                        this.struct98_0.SetText(state.GetWorkbookCalculator().BooleanText(this.method_12()));
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     case FormulaNodes.ArgumentKind.ErrorValue:
                         // An error value becomes empty text and is also copied into the evaluation
                         // state.
-                        A_0.set_Error(this.method_0());
+                        state.set_Error(this.method_0());
                         this.struct98_0.SetLength(0);
                         this.method_18(FormulaNodes.ArgumentKind.Name2);
                         return;
                     default:
-                        this.ApplyValueTo(ref A_0);
+                        this.ApplyValueTo(ref state);
                         continue;
                 }
             }
         }
 
-        internal void UnionAreas(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2)
+        internal void UnionAreas(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1, FormulaNodes.ResultWriter A_2)
         {
-            A_1.ResolveArea(ref A_0);
-            A_2.ResolveArea(ref A_0);
-            if (A_0.HasError())
+            A_1.ResolveArea(ref state);
+            A_2.ResolveArea(ref state);
+            if (state.HasError())
             {
-                this.method_41(ref A_0);
+                this.method_41(ref state);
                 return;
             }
             // Both sides must sit on the same sheet object; otherwise the result is #VALUE!.
             if (!object.ReferenceEquals(A_1.sheet, A_2.sheet))
             {
-                this.method_42(ref A_0, ValueError.Value);
+                this.method_42(ref state, ValueError.Value);
                 return;
             }
             CellRange struct2;

@@ -14,7 +14,7 @@ internal partial class FormulaNodes
 					break;
 				case FormulaNodes.ArgumentKind.Number2:
 				{
-					A_1.method_114(ref A_0, this.method_14());
+					A_1.StoreNumberValue(ref A_0, this.method_14());
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Name2:
@@ -84,12 +84,12 @@ internal partial class FormulaNodes
 				}
 				case FormulaNodes.ArgumentKind.NameRef:
 				{
-					A_1.method_114(ref A_0, A_0.ReadArrayNumber(this.NameRangeValue));
+					A_1.StoreNumberValue(ref A_0, A_0.ReadArrayNumber(this.NameRangeValue));
 					return;
 				}
 				case FormulaNodes.ArgumentKind.NameRangeRef:
 				{
-					A_1.method_114(ref A_0, A_0.ReadArrayNumber(this.NameValue));
+					A_1.StoreNumberValue(ref A_0, A_0.ReadArrayNumber(this.NameValue));
 					return;
 				}
 				default:
@@ -259,12 +259,12 @@ internal partial class FormulaNodes
 				return;
 			case FormulaNodes.ArgumentKind.Number2:
 			{
-				A_0.struct85_0.method_2(this.NumericValue);
+				A_0.runningTotal.method_2(this.NumericValue);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Name2:
 			{
-				A_0.struct85_0.method_2(A_0.GetNumericValue(ref this.struct98_0));
+				A_0.runningTotal.method_2(A_0.GetNumericValue(ref this.struct98_0));
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Boolean:
@@ -272,7 +272,7 @@ internal partial class FormulaNodes
 				bool flag = this.method_12();
 				if (flag)
 				{
-					A_0.struct85_0.method_2(1.0);
+					A_0.runningTotal.method_2(1.0);
 				}
 				return;
 			}
@@ -925,7 +925,7 @@ internal partial class FormulaNodes
 					}
 					case FormulaNodes.ArgumentKind.SheetCell:
 					{
-						object obj = value.ResolveCell(ref engine.Context.struct84_0).method_97(engine.Context.struct84_0.Cursor.Position);
+						object obj = value.ResolveCell(ref engine.Context.StateRef).GetCellObject(engine.Context.StateRef.Cursor.Position);
 						bool flag3 = obj != null;
 						if (flag3)
 						{
@@ -935,7 +935,7 @@ internal partial class FormulaNodes
 					}
 					case FormulaNodes.ArgumentKind.SheetArea:
 					{
-						object obj2 = value.ResolveRange(ref engine.Context.struct84_0).method_97(engine.Context.struct84_0.Cursor.Position);
+						object obj2 = value.ResolveRange(ref engine.Context.StateRef).GetCellObject(engine.Context.StateRef.Cursor.Position);
 						bool flag4 = obj2 != null;
 						if (flag4)
 						{
@@ -966,17 +966,17 @@ internal partial class FormulaNodes
 				else
 				{
 					WorkbookContext book = this.Registry();
-					book.struct98_2.SetLength(0);
+					book.scratchBuffer.SetLength(0);
 					CharBuffer sheetName = this.scope.SheetName();
-					book.struct98_2.Append(ref sheetName);
+					book.scratchBuffer.Append(ref sheetName);
 					bool flag2 = FormulaNodes.IsValidNameToken(this.Clock(), ref sheetName, false);
 					if (flag2)
 					{
-						book.struct98_2.Quote('\'');
+						book.scratchBuffer.Quote('\'');
 					}
-					book.struct98_2.method_18('!');
-					book.struct98_2.Append(ref this.name);
-					result = book.struct98_2.ToString();
+					book.scratchBuffer.method_18('!');
+					book.scratchBuffer.Append(ref this.name);
+					result = book.scratchBuffer.ToString();
 				}
 				return result;
 			}
@@ -1048,8 +1048,8 @@ internal partial class FormulaNodes
 			{
 				this.Flush();
 				WorkbookContext book = this.Registry();
-				this.method_61(this.Registry().GetReferenceStyle(), false, ref book.struct98_2);
-				return book.struct98_2.ToString();
+				this.method_61(this.Registry().GetReferenceStyle(), false, ref book.scratchBuffer);
+				return book.scratchBuffer.ToString();
 			}
 			set
 			{
@@ -1060,8 +1060,8 @@ internal partial class FormulaNodes
 					throw new System.ArgumentNullException();
 				}
 				WorkbookContext book = this.Registry();
-				book.struct98_1.SetText(value);
-				this.method_74(book.struct98_1, book.method_79(), false, this.Registry().GetReferenceStyle());
+				book.formulaBuffer.SetText(value);
+				this.method_74(book.formulaBuffer, book.method_79(), false, this.Registry().GetReferenceStyle());
 				this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 			}
 		}
@@ -1072,8 +1072,8 @@ internal partial class FormulaNodes
 			{
 				this.Flush();
 				WorkbookContext book = this.Registry();
-				this.method_61(SpreadsheetGear.ReferenceStyle.R1C1, false, ref book.struct98_2);
-				return book.struct98_2.ToString();
+				this.method_61(SpreadsheetGear.ReferenceStyle.R1C1, false, ref book.scratchBuffer);
+				return book.scratchBuffer.ToString();
 			}
 			set
 			{
@@ -1084,8 +1084,8 @@ internal partial class FormulaNodes
 					throw new System.ArgumentNullException();
 				}
 				WorkbookContext book = this.Registry();
-				book.struct98_1.SetText(value);
-				this.method_74(book.struct98_1, book.method_79(), false, SpreadsheetGear.ReferenceStyle.R1C1);
+				book.formulaBuffer.SetText(value);
+				this.method_74(book.formulaBuffer, book.method_79(), false, SpreadsheetGear.ReferenceStyle.R1C1);
 				this.Manager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 			}
 		}

@@ -19,7 +19,7 @@ internal partial class FormulaNodes
 				state.WriteResultOrError(ref slot, ValueError.Value);
 				break;
 			case ArgumentKind.Number2:
-				slot.method_116(ref state, result.method_14());
+				slot.StoreCheckedNumber(ref state, result.method_14());
 				break;
 			case ArgumentKind.Name2:
 				state.WriteCellResult(ref slot, ref result.struct98_0);
@@ -230,7 +230,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -249,7 +249,7 @@ internal partial class FormulaNodes
 		internal override void StoreNumber(ref CalcEngine.EvalState state)
 		{
 			// Adds this average to the enclosing running total.
-			state.struct85_0.method_2(ReadDouble(ref state));
+			state.runningTotal.method_2(ReadDouble(ref state));
 		}
 
 		/// <summary>
@@ -265,8 +265,8 @@ internal partial class FormulaNodes
 			// The running total is shared through the state, so it is saved here and restored at
 			// the end; a nested average evaluated inside another one would otherwise mix their
 			// sums.
-			CalcEngine.EvalState.RunningTotal savedTotal = state.struct85_0;
-			state.struct85_0.Reset();
+			CalcEngine.EvalState.RunningTotal savedTotal = state.runningTotal;
+			state.runningTotal.Reset();
 			int rowCount = range.EndRow - range.FirstRow + 1;
 			int columnCount = range.ColEnd - range.ColStart + 1;
 			if (averageRange != null)
@@ -325,7 +325,7 @@ internal partial class FormulaNodes
 				// also left in the state.
 				if (visitor.Visits > 0.0)
 				{
-					sink.SetNumber(state.struct85_0.GetResult(ref state) / visitor.Visits);
+					sink.SetNumber(state.runningTotal.GetResult(ref state) / visitor.Visits);
 				}
 				else
 				{
@@ -335,7 +335,7 @@ internal partial class FormulaNodes
 			}
 			// Restored on every path, including the error path, so the caller's running total is
 			// unchanged.
-			state.struct85_0 = savedTotal;
+			state.runningTotal = savedTotal;
 		}
 	}
 
@@ -430,7 +430,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckCountRange(ref state, 4, 6))
 			{
-				slot.method_114(ref state, ComputeDistribution(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2]), EvaluateBoolean(ref state, arguments[3]), (ArgumentCount() > 4) ? EvaluateNumber(ref state, arguments[4]) : 0.0, (ArgumentCount() > 5) ? EvaluateNumber(ref state, arguments[5]) : 1.0));
+				slot.StoreNumberValue(ref state, ComputeDistribution(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2]), EvaluateBoolean(ref state, arguments[3]), (ArgumentCount() > 4) ? EvaluateNumber(ref state, arguments[4]) : 0.0, (ArgumentCount() > 5) ? EvaluateNumber(ref state, arguments[5]) : 1.0));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -575,7 +575,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckCountRange(ref state, 3, 5))
 			{
-				slot.method_114(ref state, ComputeInverse(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2]), (ArgumentCount() > 3) ? EvaluateNumberWithDefault(ref state, arguments[3], 0.0) : 0.0, (ArgumentCount() > 4) ? EvaluateNumberWithDefault(ref state, arguments[4], 1.0) : 1.0));
+				slot.StoreNumberValue(ref state, ComputeInverse(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2]), (ArgumentCount() > 3) ? EvaluateNumberWithDefault(ref state, arguments[3], 0.0) : 0.0, (ArgumentCount() > 4) ? EvaluateNumberWithDefault(ref state, arguments[4], 1.0) : 1.0));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -702,7 +702,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 4))
 			{
-				slot.method_114(ref state, FourArgumentFunction.ComputeDistribution(ref state, EvaluateCount(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2]), EvaluateBoolean(ref state, arguments[3])));
+				slot.StoreNumberValue(ref state, FourArgumentFunction.ComputeDistribution(ref state, EvaluateCount(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2]), EvaluateBoolean(ref state, arguments[3])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -806,7 +806,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, MathHelpers.ComputeChecked(ref state, EvaluateCount(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2])));
+				slot.StoreNumberValue(ref state, MathHelpers.ComputeChecked(ref state, EvaluateCount(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateNumber(ref state, arguments[2])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -929,10 +929,10 @@ internal partial class FormulaNodes
 			{
 				if (EvaluateBoolean(ref state, arguments[2]))
 				{
-					slot.method_114(ref state, state.PowerAlt(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+					slot.StoreNumberValue(ref state, state.PowerAlt(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 					return;
 				}
-				slot.method_114(ref state, state.ChiSquareDensity(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				slot.StoreNumberValue(ref state, state.ChiSquareDensity(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -1046,7 +1046,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				slot.method_114(ref state, state.Power(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				slot.StoreNumberValue(ref state, state.Power(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 				return;
 			}
 			state.WriteResult(ref slot);

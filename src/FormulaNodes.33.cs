@@ -132,7 +132,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				slot.method_114(ref state, state.ChiSquareInverseLeft(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				slot.StoreNumberValue(ref state, state.ChiSquareInverseLeft(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 			}
 			else
 			{
@@ -245,7 +245,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 2))
 			{
-				slot.method_114(ref state, state.ChiSquareInverseRight(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
+				slot.StoreNumberValue(ref state, state.ChiSquareInverseRight(EvaluateNumber(ref state, arguments[0]), state.ToLongChecked(EvaluateNumber(ref state, arguments[1]))));
 			}
 			else
 			{
@@ -423,7 +423,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, TripleCombiner.ComputeZScore(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
+				slot.StoreNumberValue(ref state, TripleCombiner.ComputeZScore(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
 			}
 			else
 			{
@@ -532,7 +532,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, ConfidenceInterval(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
+				slot.StoreNumberValue(ref state, ConfidenceInterval(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
 			}
 			else
 			{
@@ -873,7 +873,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
+				slot.StoreNumberValue(ref state, ConditionalCombiner.Compute(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateNumber(ref state, arguments[1]), EvaluateBoolean(ref state, arguments[2])));
 			}
 			else
 			{
@@ -993,7 +993,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, ChiSquareValue(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
+				slot.StoreNumberValue(ref state, ChiSquareValue(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
 			}
 			else
 			{
@@ -1144,7 +1144,7 @@ internal partial class FormulaNodes
 		{
 			if (CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, ComputeInverse(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
+				slot.StoreNumberValue(ref state, ComputeInverse(ref state, EvaluateNumber(ref state, arguments[0]), EvaluateCount(ref state, arguments[1]), EvaluateCount(ref state, arguments[2])));
 			}
 			else
 			{

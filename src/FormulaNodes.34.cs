@@ -176,7 +176,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 4))
             {
-                target.method_114(ref state, ComputeCumulative(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateCount(ref state, arguments[1]), FormulaNodes.EvaluateCount(ref state, arguments[2]), FormulaNodes.EvaluateBoolean(ref state, arguments[3])));
+                target.StoreNumberValue(ref state, ComputeCumulative(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateCount(ref state, arguments[1]), FormulaNodes.EvaluateCount(ref state, arguments[2]), FormulaNodes.EvaluateBoolean(ref state, arguments[3])));
                 return;
             }
             state.WriteResult(ref target);
@@ -335,7 +335,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 3))
             {
-                target.method_114(ref state, ComputeInverseSimple(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateCount(ref state, arguments[1]), FormulaNodes.EvaluateCount(ref state, arguments[2])));
+                target.StoreNumberValue(ref state, ComputeInverseSimple(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateCount(ref state, arguments[1]), FormulaNodes.EvaluateCount(ref state, arguments[2])));
                 return;
             }
             state.WriteResult(ref target);
@@ -479,7 +479,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 4))
             {
-                target.method_114(ref state, QuadrupleMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateNumber(ref state, arguments[1]), FormulaNodes.EvaluateNumber(ref state, arguments[2]), FormulaNodes.EvaluateBoolean(ref state, arguments[3])));
+                target.StoreNumberValue(ref state, QuadrupleMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateNumber(ref state, arguments[1]), FormulaNodes.EvaluateNumber(ref state, arguments[2]), FormulaNodes.EvaluateBoolean(ref state, arguments[3])));
                 return;
             }
             state.WriteResult(ref target);
@@ -593,7 +593,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 3))
             {
-                target.method_114(ref state, TripleMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateNumber(ref state, arguments[1]), FormulaNodes.EvaluateNumber(ref state, arguments[2])));
+                target.StoreNumberValue(ref state, TripleMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateNumber(ref state, arguments[1]), FormulaNodes.EvaluateNumber(ref state, arguments[2])));
                 return;
             }
             state.WriteResult(ref target);
@@ -707,7 +707,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 1))
             {
-                target.method_114(ref state, state.LogGamma(FormulaNodes.EvaluateNumber(ref state, arguments[0])));
+                target.StoreNumberValue(ref state, state.LogGamma(FormulaNodes.EvaluateNumber(ref state, arguments[0])));
                 return;
             }
             state.WriteResult(ref target);
@@ -821,7 +821,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 5))
             {
-                target.method_114(ref state, ComputeHypergeometric(ref state, FormulaNodes.EvaluateCount(ref state, arguments[0]), FormulaNodes.EvaluateCount(ref state, arguments[1]), FormulaNodes.EvaluateCount(ref state, arguments[2]), FormulaNodes.EvaluateCount(ref state, arguments[3]), FormulaNodes.EvaluateBoolean(ref state, arguments[4])));
+                target.StoreNumberValue(ref state, ComputeHypergeometric(ref state, FormulaNodes.EvaluateCount(ref state, arguments[0]), FormulaNodes.EvaluateCount(ref state, arguments[1]), FormulaNodes.EvaluateCount(ref state, arguments[2]), FormulaNodes.EvaluateCount(ref state, arguments[3]), FormulaNodes.EvaluateBoolean(ref state, arguments[4])));
                 return;
             }
             state.WriteResult(ref target);
@@ -968,7 +968,7 @@ internal partial class FormulaNodes
         {
             if (CheckExactCount(ref state, 4))
             {
-                target.method_114(ref state, ComputeLogNormal(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateNumber(ref state, arguments[1]), FormulaNodes.EvaluateNumber(ref state, arguments[2]), FormulaNodes.EvaluateBoolean(ref state, arguments[3])));
+                target.StoreNumberValue(ref state, ComputeLogNormal(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), FormulaNodes.EvaluateNumber(ref state, arguments[1]), FormulaNodes.EvaluateNumber(ref state, arguments[2]), FormulaNodes.EvaluateBoolean(ref state, arguments[3])));
                 return;
             }
             state.WriteResult(ref target);

@@ -64,7 +64,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			if (this.CheckExactCount(ref state, 2)) {
-				slot.method_114(ref state, FormulaNodes.PowerFunction3.ComputePower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				slot.StoreNumberValue(ref state, FormulaNodes.PowerFunction3.ComputePower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -159,7 +159,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			if (this.CheckExactCount(ref state, 2)) {
-				slot.method_114(ref state, FormulaNodes.SignedPowerFunction.ComputeSignedPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				slot.StoreNumberValue(ref state, FormulaNodes.SignedPowerFunction.ComputeSignedPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -257,7 +257,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			if (this.CheckExactCount(ref state, 2)) {
-				slot.method_114(ref state, state.ComputeFDistributionInverse(FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				slot.StoreNumberValue(ref state, state.ComputeFDistributionInverse(FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -333,7 +333,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			if (this.CheckExactCount(ref state, 2)) {
-				slot.method_114(ref state, FormulaNodes.SymmetricPowerFunction.ComputeSymmetricPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
+				slot.StoreNumberValue(ref state, FormulaNodes.SymmetricPowerFunction.ComputeSymmetricPower(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -433,7 +433,7 @@ internal partial class FormulaNodes {
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
 			if (this.CheckExactCount(ref state, 4)) {
-				slot.method_114(ref state, FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
+				slot.StoreNumberValue(ref state, FormulaNodes.QuadArgumentFunction.ComputeWeibull(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -453,10 +453,10 @@ internal partial class FormulaNodes {
 			result.SetNumber(this.ReadDouble(ref state));
 		}
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot) {
-			slot.method_114(ref state, this.ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, this.ReadDouble(ref state));
 		}
 		internal override void StoreNumber(ref CalcEngine.EvalState state) {
-			state.struct85_0.method_2(this.ReadDouble(ref state));
+			state.runningTotal.method_2(this.ReadDouble(ref state));
 		}
 		internal override bool AcceptsArgumentIndex(int index) {
 			return false;

@@ -1223,7 +1223,7 @@ internal partial class FormulaNodes
                         }
                     }
                 }
-                slot.method_114(ref state, AddWorkdays(ref state, EvaluateValue(ref state, arguments[0]), EvaluateValue(ref state, arguments[1]), weekend, workdays, holidays));
+                slot.StoreNumberValue(ref state, AddWorkdays(ref state, EvaluateValue(ref state, arguments[0]), EvaluateValue(ref state, arguments[1]), weekend, workdays, holidays));
                 // Pops the one or two levels pushed above, for the weekend and the optional
                 // holidays. With two arguments, it pops none.
                 state.PopLevels(ArgumentCount() - 2);

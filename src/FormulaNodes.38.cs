@@ -333,7 +333,7 @@ internal partial class FormulaNodes
 							arguments[3].BindTo(ref A_0, holidays);
 					}
 				}
-				A_1.method_114(ref A_0, CountWorkdaysBetween(ref A_0, EvaluateValue(ref A_0, arguments[0]), EvaluateValue(ref A_0, arguments[1]), weekendPattern, workdaysPerWeek, holidays));
+				A_1.StoreNumberValue(ref A_0, CountWorkdaysBetween(ref A_0, EvaluateValue(ref A_0, arguments[0]), EvaluateValue(ref A_0, arguments[1]), weekendPattern, workdaysPerWeek, holidays));
 				// This pops the weekend level and, with 4 arguments, the holidays level. With 2
 				// arguments nothing was pushed.
 				A_0.PopLevels(ArgumentCount() - 2);
@@ -489,7 +489,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref A_0, 1, 2))
 			{
 				if (!A_0.HasError())
-					A_1.method_114(ref A_0, RoundDownToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d));
+					A_1.StoreNumberValue(ref A_0, RoundDownToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d));
 				else
 					A_0.WriteResult(ref A_1);
 			}
@@ -552,7 +552,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref A_0, 1, 2))
 			{
 				if (!A_0.HasError())
-					A_1.method_114(ref A_0, RoundUpToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d));
+					A_1.StoreNumberValue(ref A_0, RoundUpToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d));
 				else
 					A_0.WriteResult(ref A_1);
 			}

@@ -30,30 +30,30 @@ internal partial class FormulaNodes
 		{
 		}
 
-		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter A_1)
 		{
-			A_1.SetNumber(this.ReadDouble(ref A_0));
+			A_1.SetNumber(this.ReadDouble(ref state));
 		}
 
-		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
+		internal override void StoreError(ref CalcEngine.EvalState state, int A_1, ResultSink sink)
 		{
 			// Here the argument count may be 1 to 5, where NumericFunction allows up to 255.
-			if (this.CheckCountRange(ref A_0, 1, 5))
+			if (this.CheckCountRange(ref state, 1, 5))
 			{
-				A_0.set_Error(SpreadsheetGear.ValueError.Name);
+				state.set_Error(SpreadsheetGear.ValueError.Name);
 			}
 		}
 
-		internal override void ReadCoordinate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot A_1)
 		{
-			if (this.CheckCountRange(ref A_0, 1, 5))
+			if (this.CheckCountRange(ref state, 1, 5))
 			{
-				A_0.set_Error(SpreadsheetGear.ValueError.Name);
-				A_0.WriteResult(ref A_1);
+				state.set_Error(SpreadsheetGear.ValueError.Name);
+				state.WriteResult(ref A_1);
 			}
 			else
 			{
-				A_0.WriteResult(ref A_1);
+				state.WriteResult(ref A_1);
 			}
 		}
 
@@ -83,7 +83,7 @@ internal partial class FormulaNodes
 			/// Duplicates are allowed, so equal links can be held more than once without Swap
 			/// rejecting them.
 			/// </summary>
-			internal ExternalLinkCollection(Workbook2 A_0) : base(A_0, 0) {
+			internal ExternalLinkCollection(Workbook2 book) : base(book, 0) {
 				this.AllowDuplicates = true;
 			}
 
@@ -103,27 +103,27 @@ internal partial class FormulaNodes
 				return finder.class733_0;
 			}
 
-			internal void InsertSheetInAll(Workbook2 A_0, int A_1)
+			internal void InsertSheetInAll(Workbook2 book, int A_1)
 			{
 				Class1225 action = new Class1225();
-				action.class720_0 = A_0;
+				action.class720_0 = book;
 				action.int_0 = A_1;
 				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
 			}
 
-			internal void MoveSheetInAll(Workbook2 A_0, int A_1, int A_2)
+			internal void MoveSheetInAll(Workbook2 book, int A_1, int A_2)
 			{
 				Class1226 action = new Class1226();
-				action.class720_0 = A_0;
+				action.class720_0 = book;
 				action.int_0 = A_1;
 				action.int_1 = A_2;
 				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
 			}
 
-			internal void RemoveSheetInAll(Workbook2 A_0, int A_1, int A_2)
+			internal void RemoveSheetInAll(Workbook2 book, int A_1, int A_2)
 			{
 				Class1227 action = new Class1227();
-				action.class720_0 = A_0;
+				action.class720_0 = book;
 				action.int_0 = A_1;
 				action.int_1 = A_2;
 				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
@@ -163,10 +163,10 @@ internal partial class FormulaNodes
 				return this.Swap(link);
 			}
 
-			internal ExternalLink AddWorkbookLink(Workbook2 A_0, bool A_1, bool A_2, bool A_3, bool A_4)
+			internal ExternalLink AddWorkbookLink(Workbook2 book, bool A_1, bool A_2, bool A_3, bool A_4)
 			{
 				ExternalLink link = this.Take();
-				link.LoadLink(null, A_0, A_1, A_2, A_3, A_4);
+				link.LoadLink(null, book, A_1, A_2, A_3, A_4);
 				return this.Swap(link);
 			}
 
@@ -233,18 +233,18 @@ internal partial class FormulaNodes
 				this.ForEachUnordered(be.nz ?? (be.nz = new Action<ExternalLink>(be.nv.method_3)));
 			}
 
-			internal void LoadLinkCollection(ElementReader A_0)
+			internal void LoadLinkCollection(ElementReader xmlReader)
 			{
 				Class1229 reader = new Class1229();
 				reader.class1182_0 = this;
-				reader.class2_0 = A_0;
+				reader.class2_0 = xmlReader;
 				reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 			}
 
-			internal void WriteAllLinks(ElementWriter2 A_0)
+			internal void WriteAllLinks(ElementWriter2 xmlWriter)
 			{
 				Class1230 writer = new Class1230();
-				writer.class576_0 = A_0;
+				writer.class576_0 = xmlWriter;
 				// The counter starts at 1, and the closing element is written only when the
 				// callback changed it, so no end tag is written when nothing was opened.
 				writer.int_0 = 1;
@@ -255,19 +255,19 @@ internal partial class FormulaNodes
 				}
 			}
 
-			internal void LoadExternalLinks(ElementReader A_0)
+			internal void LoadExternalLinks(ElementReader xmlReader)
 			{
 				Class1231 reader = new Class1231();
 				reader.class1182_0 = this;
-				reader.class2_0 = A_0;
+				reader.class2_0 = xmlReader;
 				reader.class2_0.MoveToRootElement();
 				reader.class2_0.ReadRootElement("externalLink", NameScope.SpreadsheetMlNamespace, new ReaderCallback(reader.method_0));
 			}
 
-			internal void LoadDdeLinks(ElementReader A_0)
+			internal void LoadDdeLinks(ElementReader xmlReader)
 			{
 				Class1232 reader = new Class1232();
-				reader.class2_0 = A_0;
+				reader.class2_0 = xmlReader;
 				reader.class1243_0 = new Class1243();
 				reader.class2_0.ReadAttributes(new ReaderCallback(reader.method_0));
 				ExternalLink link = this.Take();
@@ -278,10 +278,10 @@ internal partial class FormulaNodes
 				link.GetOrCreateCacheData().method_26(reader.class2_0);
 			}
 
-			internal void LoadOleLinks(ElementReader A_0)
+			internal void LoadOleLinks(ElementReader xmlReader)
 			{
 				Class1233 reader = new Class1233();
-				reader.class2_0 = A_0;
+				reader.class2_0 = xmlReader;
 				reader.class1243_0 = new Class1243();
 				reader.class1243_0.bool_0 = true;
 				reader.class2_0.ReadAttributes(new ReaderCallback(reader.method_0));
@@ -291,10 +291,10 @@ internal partial class FormulaNodes
 				link.GetOrCreateCacheData().method_28(reader.class2_0);
 			}
 
-			internal void LoadExternalLinkPart(ElementReader A_0)
+			internal void LoadExternalLinkPart(ElementReader xmlReader)
 			{
 				Class1234 reader = new Class1234();
-				reader.class2_0 = A_0;
+				reader.class2_0 = xmlReader;
 				string attribute = reader.class2_0.GetReader().GetAttribute("id", NameScope.RelationshipsNamespace);
 				SpreadsheetGear.IO.Packaging.IPackageRelationship packageRelationship = reader.class2_0.GetRelationship(attribute);
 				string text = packageRelationship.GetExternalTarget();
@@ -489,9 +489,9 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Only links to the given book change; links to other books ignore sheet inserts.
 		/// </summary>
-		internal void InsertSheet(Workbook2 A_0, int A_1)
+		internal void InsertSheet(Workbook2 book, int A_1)
 		{
-			if (this.linkedBook == A_0)
+			if (this.linkedBook == book)
 			{
 				// The array grows by one, with the new slot at the insert position, and every
 				// later item gets its index moved up by one to match its new slot.
@@ -500,7 +500,7 @@ internal partial class FormulaNodes
 				{
 					ArrayUtil.CopyElementsAt(this.sheetLinks, 0, array, 0, A_1);
 				}
-				array[A_1] = new ExternalLink.SelectionItem(this, A_0.GetSheetByIndex(A_1), A_1);
+				array[A_1] = new ExternalLink.SelectionItem(this, book.GetSheetByIndex(A_1), A_1);
 				for (int i = A_1 + 1; i < array.Length; i++)
 				{
 					ExternalLink.SelectionItem item = this.sheetLinks[i - 1];
@@ -516,9 +516,9 @@ internal partial class FormulaNodes
 		/// item goes into the target slot. Moving from 1 to 3 shifts items 2 and 3 down to slots 1
 		/// and 2. The array keeps its length.
 		/// </summary>
-		internal void MoveSheet(Workbook2 A_0, int A_1, int A_2)
+		internal void MoveSheet(Workbook2 book, int A_1, int A_2)
 		{
-			if (this.linkedBook == A_0)
+			if (this.linkedBook == book)
 			{
 				ExternalLink.SelectionItem moved = this.sheetLinks[A_1];
 				int num = Math.Sign(A_2 - A_1);
@@ -535,9 +535,9 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void RemoveSheets(Workbook2 A_0, int A_1, int A_2)
+		internal void RemoveSheets(Workbook2 book, int A_1, int A_2)
 		{
-			if (this.linkedBook == A_0)
+			if (this.linkedBook == book)
 			{
 				// The range from the first to the last index, both included, is removed: taking
 				// 1..2 from 5 items leaves 3. Every remaining item is then given its new slot
@@ -592,20 +592,20 @@ internal partial class FormulaNodes
 		/// before each later sheet, so every sheet in the range starts from the same state. The
 		/// range includes both ends.
 		/// </summary>
-		internal void EvaluateSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		internal void EvaluateSheets(ref CalcEngine.EvalState state, int A_1, int A_2)
 		{
-			int depth = A_0.ReferenceDepth;
-			int argumentCount = A_0.ArgumentCount;
-			int rowEnd = A_0.RowEnd;
-			int columnEnd = A_0.ColumnEnd;
-			this.GetSheetLinkAt(A_1).method_11(ref A_0);
+			int depth = state.ReferenceDepth;
+			int argumentCount = state.ArgumentCount;
+			int rowEnd = state.RowEnd;
+			int columnEnd = state.ColumnEnd;
+			this.GetSheetLinkAt(A_1).method_11(ref state);
 			while (++A_1 <= A_2)
 			{
-				A_0.ReferenceDepth = depth;
-				A_0.ArgumentCount = argumentCount;
-				A_0.RowEnd = rowEnd;
-				A_0.ColumnEnd = columnEnd;
-				this.GetSheetLinkAt(A_1).method_11(ref A_0);
+				state.ReferenceDepth = depth;
+				state.ArgumentCount = argumentCount;
+				state.RowEnd = rowEnd;
+				state.ColumnEnd = columnEnd;
+				this.GetSheetLinkAt(A_1).method_11(ref state);
 			}
 		}
 
@@ -613,9 +613,9 @@ internal partial class FormulaNodes
 		/// Links with a source never match a book reference. Attached links match on their flags
 		/// only, without comparing books.
 		/// </summary>
-		internal bool MatchesReference(PathSplitter A_0, Workbook2 A_1, bool A_2, bool A_3, bool A_4)
+		internal bool MatchesReference(PathSplitter A_0, Workbook2 book, bool A_2, bool A_3, bool A_4)
 		{
-			return !this.HasLinkSource() && this.isAttached == A_2 && (A_2 || this.SameBook(this.linkedBook, this.bookReference, A_1, A_0)) && this.autoUpdate == A_3 && this.KeepAlive() == A_4;
+			return !this.HasLinkSource() && this.isAttached == A_2 && (A_2 || this.SameBook(this.linkedBook, this.bookReference, book, A_0)) && this.autoUpdate == A_3 && this.KeepAlive() == A_4;
 		}
 
 		/// <summary>
@@ -696,18 +696,18 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void RefreshSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		internal void RefreshSheets(ref CalcEngine.EvalState state, int A_1, int A_2)
 		{
-			this.GetSheetLinkAt(A_1).method_12(ref A_0);
+			this.GetSheetLinkAt(A_1).method_12(ref state);
 			while (++A_1 <= A_2)
 			{
-				this.GetSheetLinkAt(A_1).method_12(ref A_0);
+				this.GetSheetLinkAt(A_1).method_12(ref state);
 			}
 		}
 
-		internal ExternalLink.SelectionItem GetSheetLink(Worksheet2 A_0)
+		internal ExternalLink.SelectionItem GetSheetLink(Worksheet2 sheet)
 		{
-			return this.sheetLinks[A_0.Index];
+			return this.sheetLinks[sheet.Index];
 		}
 
 		internal void SetLinkSource(Class1243 A_0)
@@ -720,25 +720,25 @@ internal partial class FormulaNodes
 		/// A book from another registry is kept only by its name, and its sheet names are taken
 		/// later when no sheets resolve.
 		/// </summary>
-		internal void LoadLink(string A_0, Workbook2 A_1, bool A_2, bool A_3, bool A_4, bool A_5)
+		internal void LoadLink(string A_0, Workbook2 book, bool A_2, bool A_3, bool A_4, bool A_5)
 		{
 			Workbook2 otherBook = null;
-			if (A_1 != null && A_1.owningSet != this.Registry())
+			if (book != null && book.owningSet != this.Registry())
 			{
-				A_0 = A_1.Name;
-				otherBook = A_1;
-				A_1 = null;
+				A_0 = book.Name;
+				otherBook = book;
+				book = null;
 			}
-			if (A_1 != null)
+			if (book != null)
 			{
-				this.bookReference = A_1.method_30();
+				this.bookReference = book.method_30();
 			}
 			else
 			{
 				this.bookReference = new PathSplitter();
 				this.bookReference.Path = A_0;
 			}
-			this.linkedBook = A_1;
+			this.linkedBook = book;
 			this.autoUpdate = A_3;
 			this.keepAlive = A_4;
 			this.isAttached = A_2;
@@ -757,13 +757,13 @@ internal partial class FormulaNodes
 		/// The flags byte is used as the sheet cursor, and it never starts below the first sheet.
 		/// On each next sheet the row and column go back to the start of the area.
 		/// </summary>
-		internal bool SearchSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2, ResultWriter A_3)
+		internal bool SearchSheets(ref CalcEngine.EvalState state, int A_1, int A_2, ResultWriter A_3)
 		{
 			if (A_3.Flags < A_1)
 			{
 				A_3.Flags = (byte)A_1;
 			}
-			while (this.GetSheetLinkAt((int)A_3.Flags).method_20(ref A_0, A_3))
+			while (this.GetSheetLinkAt((int)A_3.Flags).method_20(ref state, A_3))
 			{
 				if (A_3.Flags == A_2)
 				{
@@ -794,62 +794,62 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void LoadSheetLinks(ElementReader A_0)
+		internal void LoadSheetLinks(ElementReader xmlReader)
 		{
 			Class1241 reader = new Class1241();
 			reader.class733_0 = this;
-			reader.class2_0 = A_0;
+			reader.class2_0 = xmlReader;
 			reader.list_0 = new List<ExternalLink.SelectionItem>();
 			reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 			this.sheetLinks = reader.list_0.ToArray();
 		}
 
-		internal void LoadLinkReferences(ElementReader A_0)
+		internal void LoadLinkReferences(ElementReader xmlReader)
 		{
 			Class1242 reader = new Class1242();
 			reader.class733_0 = this;
-			reader.class2_0 = A_0;
+			reader.class2_0 = xmlReader;
 			reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
 		}
 
-		internal void WriteExternalLink(ElementWriter2 A_0)
+		internal void WriteExternalLink(ElementWriter2 writer)
 		{
-			A_0.Writer().WriteStartElement("externalLink", NameScope.SpreadsheetMlNamespace);
+			writer.Writer().WriteStartElement("externalLink", NameScope.SpreadsheetMlNamespace);
 			if (this.IsDdeLink())
 			{
-				this.WriteDdeLink(A_0);
+				this.WriteDdeLink(writer);
 			}
 			else if (this.IsOleLink())
 			{
-				this.WriteOleLink(A_0);
+				this.WriteOleLink(writer);
 			}
 			else
 			{
-				this.WriteExternalBook(A_0);
+				this.WriteExternalBook(writer);
 			}
-			A_0.CloseElement();
+			writer.CloseElement();
 		}
 
-		internal void WriteDdeLink(ElementWriter2 A_0)
+		internal void WriteDdeLink(ElementWriter2 writer)
 		{
-			A_0.WriteStartElement("ddeLink");
-			this.linkSource.method_9(A_0);
-			this.linkCache.method_27(A_0);
-			A_0.CloseElement();
+			writer.WriteStartElement("ddeLink");
+			this.linkSource.method_9(writer);
+			this.linkCache.method_27(writer);
+			writer.CloseElement();
 		}
 
-		internal void WriteOleLink(ElementWriter2 A_0)
+		internal void WriteOleLink(ElementWriter2 writer)
 		{
-			A_0.WriteStartElement("oleLink");
-			this.linkSource.method_10(A_0);
-			this.linkCache.method_29(A_0);
-			A_0.CloseElement();
+			writer.WriteStartElement("oleLink");
+			this.linkSource.method_10(writer);
+			this.linkCache.method_29(writer);
+			writer.CloseElement();
 		}
 
-		internal void WriteExternalBook(ElementWriter2 A_0)
+		internal void WriteExternalBook(ElementWriter2 writer)
 		{
-			A_0.Writer().WriteStartElement("externalBook");
-			string text = A_0.NextRelationshipId();
+			writer.Writer().WriteStartElement("externalBook");
+			string text = writer.NextRelationshipId();
 			string text2 = this.GetBookReference().Path;
 			if (this.HasOpenBook())
 			{
@@ -859,34 +859,34 @@ internal partial class FormulaNodes
 				if (startupPath.Length > 0 && text2.StartsWith(startupPath))
 				{
 					text2 = text2.Substring(startupPath.Length);
-					A_0.AddExternalRelationship(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlStartup", text);
+					writer.AddExternalRelationship(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlStartup", text);
 				}
 				else
 				{
 					text2 = ElementWriter2.ResolveUri(text2, this.Manager().FullName);
-					A_0.AddExternalRelationship(text2, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath", text);
+					writer.AddExternalRelationship(text2, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLinkPath", text);
 				}
 			}
 			else
 			{
-				A_0.AddExternalRelationship(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing", text);
+				writer.AddExternalRelationship(text2, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing", text);
 			}
-			A_0.Writer().WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
-			A_0.Writer().WriteAttributeString("r", "id", null, text);
+			writer.Writer().WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
+			writer.Writer().WriteAttributeString("r", "id", null, text);
 			if (this.SheetCount() != 0)
 			{
-				A_0.WriteStartElement("sheetNames");
+				writer.WriteStartElement("sheetNames");
 				for (int i = 0; i < this.SheetCount(); i++)
 				{
-					A_0.WriteStartElement("sheetName");
-					A_0.WriteBufferAttributeCopy("val", this.GetSheetLinkAt(i).method_7());
-					A_0.CloseElement();
+					writer.WriteStartElement("sheetName");
+					writer.WriteBufferAttributeCopy("val", this.GetSheetLinkAt(i).method_7());
+					writer.CloseElement();
 				}
-				A_0.CloseElement();
+				writer.CloseElement();
 			}
 			if (this.linkCache != null)
 			{
-				this.linkCache.method_31(A_0);
+				this.linkCache.method_31(writer);
 			}
 			// A sheetDataSet element is opened only when at least one sheet has data, and each
 			// sheetData entry carries the sheet's index as its sheetId.
@@ -900,21 +900,21 @@ internal partial class FormulaNodes
 					{
 						if (!flag)
 						{
-							A_0.WriteStartElement("sheetDataSet");
+							writer.WriteStartElement("sheetDataSet");
 							flag = true;
 						}
-						A_0.WriteStartElement("sheetData");
-						A_0.WriteIntAttribute("sheetId", j);
-						sheet.WriteExternalSheetData(A_0);
-						A_0.CloseElement();
+						writer.WriteStartElement("sheetData");
+						writer.WriteIntAttribute("sheetId", j);
+						sheet.WriteExternalSheetData(writer);
+						writer.CloseElement();
 					}
 				}
 				if (flag)
 				{
-					A_0.CloseElement();
+					writer.CloseElement();
 				}
 			}
-			A_0.CloseElement();
+			writer.CloseElement();
 		}
 
 		internal override void OnReleased()
@@ -927,18 +927,18 @@ internal partial class FormulaNodes
 		/// the book. Dependent books are updated only once per detach pass, which the ref flag
 		/// tracks.
 		/// </summary>
-		internal void DetachFromBook(Workbook2 A_0, ref bool A_1)
+		internal void DetachFromBook(Workbook2 book, ref bool A_1)
 		{
-			if (this.linkedBook == A_0)
+			if (this.linkedBook == book)
 			{
 				uint num = this.ReleaseAll();
 				if (!A_1)
 				{
-					A_0.GetCalcEngine().Context.struct84_0.UpdateLinks(this.Manager(), A_0);
+					book.GetCalcEngine().Context.StateRef.UpdateLinks(this.Manager(), book);
 					A_1 = true;
 				}
 				this.bookReference = new PathSplitter();
-				this.bookReference.Path = A_0.FullName;
+				this.bookReference.Path = book.FullName;
 				this.linkedBook = null;
 				for (int i = 0; i < this.sheetLinks.Length; i++)
 				{
@@ -946,7 +946,7 @@ internal partial class FormulaNodes
 				}
 				if (this.linkCache != null)
 				{
-					this.linkCache.method_23(A_0);
+					this.linkCache.method_23(book);
 				}
 				this.Restore(num);
 			}
@@ -956,11 +956,11 @@ internal partial class FormulaNodes
 		/// Sheets are searched from the first to the last index, both included, and the search
 		/// stops at the first one that succeeds. A link with no open book always gives false.
 		/// </summary>
-		internal bool FindMatchingSheet(ref CalcEngine.EvalState A_0, int A_1, int A_2, FormulaNode A_3, EvalMode A_4)
+		internal bool FindMatchingSheet(ref CalcEngine.EvalState state, int A_1, int A_2, FormulaNode A_3, EvalMode A_4)
 		{
 			if (this.LinkedBook() != null)
 			{
-				while (!this.GetSheetLinkAt(A_1).method_9().ApplyCellFilter(ref A_0, A_3, A_4))
+				while (!this.GetSheetLinkAt(A_1).method_9().ApplyCellFilter(ref state, A_3, A_4))
 				{
 					if (++A_1 > A_2)
 					{
@@ -972,20 +972,20 @@ internal partial class FormulaNodes
 			return false;
 		}
 
-		internal void PrecalculateSheets(ref CalcEngine.EvalState A_0, int A_1, int A_2)
+		internal void PrecalculateSheets(ref CalcEngine.EvalState state, int A_1, int A_2)
 		{
-			int depth = A_0.ReferenceDepth;
-			int argumentCount = A_0.ArgumentCount;
-			int rowEnd = A_0.RowEnd;
-			int columnEnd = A_0.ColumnEnd;
-			this.GetSheetLinkAt(A_1).method_22(ref A_0);
+			int depth = state.ReferenceDepth;
+			int argumentCount = state.ArgumentCount;
+			int rowEnd = state.RowEnd;
+			int columnEnd = state.ColumnEnd;
+			this.GetSheetLinkAt(A_1).method_22(ref state);
 			while (++A_1 <= A_2)
 			{
-				A_0.ReferenceDepth = depth;
-				A_0.ArgumentCount = argumentCount;
-				A_0.RowEnd = rowEnd;
-				A_0.ColumnEnd = columnEnd;
-				this.GetSheetLinkAt(A_1).method_22(ref A_0);
+				state.ReferenceDepth = depth;
+				state.ArgumentCount = argumentCount;
+				state.RowEnd = rowEnd;
+				state.ColumnEnd = columnEnd;
+				this.GetSheetLinkAt(A_1).method_22(ref state);
 			}
 		}
 
@@ -1150,13 +1150,13 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void InitializeSheetLinks(Workbook2 A_0)
+		internal void InitializeSheetLinks(Workbook2 book)
 		{
-			int num = A_0.GetSheetCount();
+			int num = book.GetSheetCount();
 			ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[num];
 			for (int i = 0; i < num; i++)
 			{
-				array[i] = new ExternalLink.SelectionItem(this, A_0.GetSheetByIndex(i).SheetName(), i);
+				array[i] = new ExternalLink.SelectionItem(this, book.GetSheetByIndex(i).SheetName(), i);
 			}
 			this.sheetLinks = array;
 		}

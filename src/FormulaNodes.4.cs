@@ -6,7 +6,7 @@ internal partial class FormulaNodes {
                 // Return type defaults to 1 when the second argument is absent.
                 int returnType = (this.ArgumentCount() != 2) ? 1 : this.CountValuesWith(ref state, this.arguments[1], 1.0);
                 if (!state.HasError()) {
-                    result.method_114(ref state, this.CountPeriodDays(ref state, serial, returnType));
+                    result.StoreNumberValue(ref state, this.CountPeriodDays(ref state, serial, returnType));
                     return;
                 }
             } else {
@@ -185,7 +185,7 @@ internal partial class FormulaNodes {
                 return;
             }
             if (!state.HasError()) {
-                result.method_114(ref state, ComputeYearFraction(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), (this.ArgumentCount() == 3) ? this.CountValues(ref state, this.arguments[2]) : 0, this.Is1904System()));
+                result.StoreNumberValue(ref state, ComputeYearFraction(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), (this.ArgumentCount() == 3) ? this.CountValues(ref state, this.arguments[2]) : 0, this.Is1904System()));
                 return;
             }
             state.WriteResult(ref result);
@@ -336,7 +336,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckCountRange(ref state, 6, 8)) {
                 if (!state.HasError()) {
-                    result.method_114(ref state, this.ComputeOddPrice(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateNumericOr(ref state, this.arguments[4], 1000.0), this.CountValues(ref state, this.arguments[5]), (this.ArgumentCount() > 6) ? this.CountValues(ref state, this.arguments[6]) : 0, (this.ArgumentCount() > 7) ? this.EvaluateBool(ref state, this.arguments[7]) : true));
+                    result.StoreNumberValue(ref state, this.ComputeOddPrice(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateNumericOr(ref state, this.arguments[4], 1000.0), this.CountValues(ref state, this.arguments[5]), (this.ArgumentCount() > 6) ? this.CountValues(ref state, this.arguments[6]) : 0, (this.ArgumentCount() > 7) ? this.EvaluateBool(ref state, this.arguments[7]) : true));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -471,7 +471,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckCountRange(ref state, 3, 5)) {
                 if (!state.HasError()) {
-                    result.method_114(ref state, this.ComputeAccruedInterest(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), (this.ArgumentCount() > 3) ? this.EvaluateNumericOr(ref state, this.arguments[3], 1000.0) : 1000.0, (this.ArgumentCount() == 5) ? this.CountValues(ref state, this.arguments[4]) : 0));
+                    result.StoreNumberValue(ref state, this.ComputeAccruedInterest(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), (this.ArgumentCount() > 3) ? this.EvaluateNumericOr(ref state, this.arguments[3], 1000.0) : 1000.0, (this.ArgumentCount() == 5) ? this.CountValues(ref state, this.arguments[4]) : 0));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -523,7 +523,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckExactCount(ref state, 6)) {
                 if (!state.HasError()) {
-                    result.method_114(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), true));
+                    result.StoreNumberValue(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), true));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -604,7 +604,7 @@ internal partial class FormulaNodes {
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot result) {
             if (this.CheckExactCount(ref state, 6)) {
                 if (!state.HasError()) {
-                    result.method_114(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), false));
+                    result.StoreNumberValue(ref state, FormulaNodes.CumulativeInterestFunction.ComputeCumulativeInterest(ref state, this.EvaluateValue(ref state, this.arguments[0]), this.EvaluateValue(ref state, this.arguments[1]), this.EvaluateValue(ref state, this.arguments[2]), this.EvaluateValue(ref state, this.arguments[3]), this.EvaluateValue(ref state, this.arguments[4]), this.EvaluateValue(ref state, this.arguments[5]), false));
                     return;
                 }
                 state.WriteResult(ref result);
@@ -642,7 +642,7 @@ internal partial class FormulaNodes {
                 return;
             }
             if (!state.HasError()) {
-                result.method_114(ref state, ComputeDaysBeforeCoupon(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
+                result.StoreNumberValue(ref state, ComputeDaysBeforeCoupon(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
                 return;
             }
             state.WriteResult(ref result);
@@ -711,7 +711,7 @@ internal partial class FormulaNodes {
                 return;
             }
             if (!state.HasError()) {
-                result.method_114(ref state, Calculate(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
+                result.StoreNumberValue(ref state, Calculate(ref state, this.CountValues(ref state, this.arguments[0]), this.CountValues(ref state, this.arguments[1]), this.CountValues(ref state, this.arguments[2]), (this.ArgumentCount() == 4) ? this.CountValues(ref state, this.arguments[3]) : 0, this.Is1904System()));
                 return;
             }
             state.WriteResult(ref result);

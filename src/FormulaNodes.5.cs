@@ -67,7 +67,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
+				slot.StoreNumberValue( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -216,7 +216,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
+				slot.StoreNumberValue( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -304,7 +304,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
+				slot.StoreNumberValue( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -376,7 +376,7 @@ internal partial class FormulaNodes
 			if (CheckCountRange(ref state, 3, 4) && !state.HasError())
 			{
 				int basis = ArgumentCount() == 4 ? CountValues(ref state, arguments[3]) : 0;
-				slot.method_114( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
+				slot.StoreNumberValue( ref state, Calculate( ref state, CountValues(ref state, arguments[0]), CountValues(ref state, arguments[1]), CountValues(ref state, arguments[2]), basis, Is1904System() ) );
 			}
 			else
 			{
@@ -530,7 +530,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate( ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot )
 		{
-			slot.method_114( ref state, ReadDouble( ref state ) );
+			slot.StoreNumberValue( ref state, ReadDouble( ref state ) );
 		}
 
 		internal override void StoreNumber( ref CalcEngine.EvalState state )
@@ -739,7 +739,7 @@ internal partial class FormulaNodes
 			if (ArgumentCount() == 3)
 				basis = EvaluateValue(ref state, arguments[2]);
 
-			slot.method_114(ref state, ComputeInternalRate(ref state, startDate, endDate, basis));
+			slot.StoreNumberValue(ref state, ComputeInternalRate(ref state, startDate, endDate, basis));
 			// Both levels pushed above must be popped here so the stack stays balanced.
 			state.PopTwoLevels();
 		}

@@ -375,7 +375,7 @@ internal partial class FormulaNodes
 
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, ComputeValue(ref state, value));
+					slot.StoreNumberValue(ref state, ComputeValue(ref state, value));
 					return;
 				}
 				// Load failed, so the slot receives whatever error state now holds.
@@ -448,7 +448,7 @@ internal partial class FormulaNodes
 
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, ComputeValue(ref state, value));
+					slot.StoreNumberValue(ref state, ComputeValue(ref state, value));
 					return;
 				}
 				state.WriteResult(ref slot);
@@ -518,7 +518,7 @@ internal partial class FormulaNodes
 
 				if (!state.HasError())
 				{
-					slot.method_114(ref state, ComputeValue(ref state, value));
+					slot.StoreNumberValue(ref state, ComputeValue(ref state, value));
 					return;
 				}
 				state.WriteResult(ref slot);

@@ -320,7 +320,7 @@ internal partial class FormulaNodes
                 value.Load(ref state, base.arguments[0]);
                 if (!state.HasError())
                 {
-                    slot.method_114(ref state, this.ReadValue(ref state, value));
+                    slot.StoreNumberValue(ref state, this.ReadValue(ref state, value));
                 }
                 else
                 {
@@ -768,7 +768,7 @@ internal partial class FormulaNodes
                     this.arguments[0].BindTo(ref state, argument);
                     if (!state.HasError())
                     {
-                        slot.method_114(ref state, this.ComputeValue(ref state, argument));
+                        slot.StoreNumberValue(ref state, this.ComputeValue(ref state, argument));
                     }
                     else
                     {

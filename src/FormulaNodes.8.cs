@@ -420,7 +420,7 @@ internal partial class FormulaNodes
                 double order = this.EvaluateValue(ref state, this.arguments[1]);
                 if (!state.HasError())
                 {
-                    slot.method_114(ref state, ComputeDistribution(ref state, x, order));
+                    slot.StoreNumberValue(ref state, ComputeDistribution(ref state, x, order));
                 }
                 else
                 {
@@ -988,7 +988,7 @@ internal partial class FormulaNodes
                 double order = this.EvaluateValue(ref state, this.arguments[1]);
                 if (!state.HasError())
                 {
-                    slot.method_114(ref state, ComputeDistribution(ref state, x, order));
+                    slot.StoreNumberValue(ref state, ComputeDistribution(ref state, x, order));
                 }
                 else
                 {

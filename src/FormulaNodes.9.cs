@@ -27,7 +27,7 @@ internal partial class FormulaNodes
 				double n = EvaluateValue(ref state, arguments[1]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeBesselK(ref state, x, n));
+					result.StoreNumberValue(ref state, this.ComputeBesselK(ref state, x, n));
 					return;
 				}
 			}
@@ -244,7 +244,7 @@ internal partial class FormulaNodes
 				double n = EvaluateValue(ref state, arguments[1]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeBesselY(ref state, x, n));
+					result.StoreNumberValue(ref state, this.ComputeBesselY(ref state, x, n));
 					return;
 				}
 			}
@@ -432,7 +432,7 @@ internal partial class FormulaNodes
 				double value = EvaluateValue(ref state, arguments[2]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeYield(ref state, settlement, maturity, value));
+					result.StoreNumberValue(ref state, this.ComputeYield(ref state, settlement, maturity, value));
 					return;
 				}
 			}
@@ -632,7 +632,7 @@ internal partial class FormulaNodes
 					upper = EvaluateValue(ref state, arguments[1]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeNormalDifference(ref state, lower, upper));
+					result.StoreNumberValue(ref state, this.ComputeNormalDifference(ref state, lower, upper));
 					return;
 				}
 			}
@@ -776,7 +776,7 @@ internal partial class FormulaNodes
 				double x = EvaluateValue(ref state, arguments[0]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeErf(ref state, x));
+					result.StoreNumberValue(ref state, this.ComputeErf(ref state, x));
 					return;
 				}
 			}
@@ -830,7 +830,7 @@ internal partial class FormulaNodes
 				double npery = EvaluateValue(ref state, arguments[1]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeEffectiveRate(ref state, nominal_rate, npery));
+					result.StoreNumberValue(ref state, this.ComputeEffectiveRate(ref state, nominal_rate, npery));
 					return;
 				}
 			}
@@ -891,7 +891,7 @@ internal partial class FormulaNodes
 				double npery = EvaluateValue(ref state, arguments[1]);
 				if (!state.HasError())
 				{
-					result.method_114(ref state, this.ComputeNominalRate(ref state, effect_rate, npery));
+					result.StoreNumberValue(ref state, this.ComputeNominalRate(ref state, effect_rate, npery));
 					return;
 				}
 			}

@@ -30,7 +30,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, BinomialDistribution.Compute(ref state, this.firstArgument.ReadIndex(ref state), this.secondArgument.ReadIndex(ref state), this.thirdArgument.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, BinomialDistribution.Compute(ref state, this.firstArgument.ReadIndex(ref state), this.secondArgument.ReadIndex(ref state), this.thirdArgument.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

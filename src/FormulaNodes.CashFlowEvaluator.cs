@@ -24,7 +24,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, CashFlowEvaluator.Payment(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), (this.ArgumentCount() > 3) ? this.arguments[3].ReadDouble(ref state) : 0.0, (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0.0));
+			slot.StoreNumberValue(ref state, CashFlowEvaluator.Payment(ref state, this.arguments[0].ReadDouble(ref state), this.arguments[1].ReadDouble(ref state), this.arguments[2].ReadDouble(ref state), (this.ArgumentCount() > 3) ? this.arguments[3].ReadDouble(ref state) : 0.0, (this.ArgumentCount() > 4) ? this.arguments[4].ReadDouble(ref state) : 0.0));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

@@ -219,8 +219,8 @@ internal partial class FormulaNodes
 					name.method_63(nameText, scope, null, false, false);
 				}
 				WorkbookContext context = this.GetRegistry();
-				context.struct98_1.SetText(refersTo);
-				name.method_74(context.struct98_1, context.method_79(), false, style);
+				context.formulaBuffer.SetText(refersTo);
+				name.method_74(context.formulaBuffer, context.method_79(), false, style);
 				this.GetManager().NotifyWorkbookChanged(EditOperation.DefinedNames);
 				return name;
 			}
@@ -587,8 +587,8 @@ internal partial class FormulaNodes
 					{
 						writer.WriteBoolAttribute("function", true);
 					}
-					name.method_61(ReferenceStyle.A1, true, ref context.struct98_2);
-					writer.WriteEscapedText(context.struct98_2.ToString());
+					name.method_61(ReferenceStyle.A1, true, ref context.scratchBuffer);
+					writer.WriteEscapedText(context.scratchBuffer.ToString());
 					writer.CloseElement();
 				}
 				writer.CloseElement();

@@ -33,7 +33,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		/// <summary>The criteria are the arguments at even positions from 2 on.</summary>
@@ -66,7 +66,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, ReadDouble(ref state));
 		}
 
 		/// <summary>The criteria are the arguments at odd positions.</summary>

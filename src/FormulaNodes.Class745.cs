@@ -29,7 +29,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_116(ref state, this.constant + this.right.ReadDouble(ref state));
+			slot.StoreCheckedNumber(ref state, this.constant + this.right.ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

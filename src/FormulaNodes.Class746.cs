@@ -29,7 +29,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_116(ref state, this.left.ReadDouble(ref state) + this.constant);
+			slot.StoreCheckedNumber(ref state, this.left.ReadDouble(ref state) + this.constant);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

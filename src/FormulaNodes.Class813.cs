@@ -25,7 +25,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, this.ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, this.ReadDouble(ref state));
 		}
 
 		/// <summary>

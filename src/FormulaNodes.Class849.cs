@@ -30,7 +30,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckCountRange(ref state, 2, 3))
 			{
-				slot.method_114(ref state, this.ReadDouble(ref state));
+				slot.StoreNumberValue(ref state, this.ReadDouble(ref state));
 				return;
 			}
 			state.WriteResult(ref slot);

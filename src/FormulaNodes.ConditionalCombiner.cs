@@ -29,7 +29,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, ConditionalCombiner.Compute(ref state, this.firstArgument.ReadDouble(ref state), this.secondArgument.ReadDouble(ref state), this.thirdArgument.ReadBool(ref state)));
+			slot.StoreNumberValue(ref state, ConditionalCombiner.Compute(ref state, this.firstArgument.ReadDouble(ref state), this.secondArgument.ReadDouble(ref state), this.thirdArgument.ReadBool(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

@@ -24,8 +24,8 @@ internal partial class FormulaNodes
 			{
 				sumRange = null;
 			}
-			CalcEngine.EvalState.RunningTotal savedTotal = state.struct85_0;
-			state.struct85_0.Reset();
+			CalcEngine.EvalState.RunningTotal savedTotal = state.runningTotal;
+			state.runningTotal.Reset();
 			int columnCount = range.ColEnd - range.ColStart + 1;
 			if (sumRange != null)
 			{
@@ -53,14 +53,14 @@ internal partial class FormulaNodes
 				}
 				else
 				{
-					sink.method_54(ref state, state.struct85_0.GetResult(ref state));
+					sink.method_54(ref state, state.runningTotal.GetResult(ref state));
 				}
 			}
 			else
 			{
 				sink.method_1(state.get_Error());
 			}
-			state.struct85_0 = savedTotal;
+			state.runningTotal = savedTotal;
 		}
 	}
 }

@@ -129,7 +129,7 @@ internal partial class FormulaNodes
 				bool flag = FormulaNodes.EvaluateBoolean(ref state, this.arguments[1]);
 				if (state.IsErrorFree())
 				{
-					slot.method_116(ref state, flag ? FormulaNodes.StandardNormalCdf(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])) : FormulaNodes.StandardNormalPdf(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])));
+					slot.StoreCheckedNumber(ref state, flag ? FormulaNodes.StandardNormalCdf(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])) : FormulaNodes.StandardNormalPdf(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])));
 					return;
 				}
 				state.WriteResult(ref slot);

@@ -103,7 +103,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, FormulaNodes.CumulativeThreeArgumentFunction.ComputePowerDistribution(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[2])));
+				slot.StoreNumberValue(ref state, FormulaNodes.CumulativeThreeArgumentFunction.ComputePowerDistribution(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[2])));
 				return;
 			}
 			state.WriteResult(ref slot);

@@ -92,7 +92,7 @@ internal partial class FormulaNodes
 				double value = ReadDouble(ref data);
 				if (!data.HasError())
 				{
-					returnData.method_114(ref data, value);
+					returnData.StoreNumberValue(ref data, value);
 					return;
 				}
 			}

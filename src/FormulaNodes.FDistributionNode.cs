@@ -46,7 +46,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, this.Compute(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadIndex(ref state), thirdArgument.ReadIndex(ref state)));
+			slot.StoreNumberValue(ref state, this.Compute(ref state, firstArgument.ReadDouble(ref state), secondArgument.ReadIndex(ref state), thirdArgument.ReadIndex(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -127,7 +127,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, state.ModulusAlt(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
+			slot.StoreNumberValue(ref state, state.ModulusAlt(this.First.ReadDouble(ref state), this.Second.ReadDouble(ref state)));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)
@@ -169,7 +169,7 @@ internal partial class FormulaNodes
 
 		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
 		{
-			slot.method_114(ref state, this.ReadDouble(ref state));
+			slot.StoreNumberValue(ref state, this.ReadDouble(ref state));
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState state)

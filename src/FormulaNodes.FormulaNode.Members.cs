@@ -369,7 +369,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal virtual void StoreNumber(ref CalcEngine.EvalState state)
 		{
-			state.struct85_0.method_2(ReadDouble(ref state));
+			state.runningTotal.method_2(ReadDouble(ref state));
 		}
 
 		#endregion

@@ -107,7 +107,7 @@ internal partial class FormulaNodes
 			if (this.CheckExactCount(ref state, 4))
 			{
 				// Writes the scalar result into a single coordinate of an array result.
-				slot.method_114(ref state, FormulaNodes.FourArgumentMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
+				slot.StoreNumberValue(ref state, FormulaNodes.FourArgumentMath.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
 				return;
 			}
 			state.WriteResult(ref slot);

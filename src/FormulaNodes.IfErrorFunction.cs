@@ -45,7 +45,7 @@ internal partial class FormulaNodes
 			switch (result.GetKind())
 			{
 			case ArgumentKind.Number2:
-				slot.method_114(ref state, result.method_14());
+				slot.StoreNumberValue(ref state, result.method_14());
 				break;
 			case ArgumentKind.Name2:
 				state.WriteCellResult(ref slot, ref result.struct98_0);
@@ -57,7 +57,7 @@ internal partial class FormulaNodes
 				state.WriteResultOrError(ref slot, result.method_0());
 				break;
 			default:
-				slot.method_114(ref state, 0.0);
+				slot.StoreNumberValue(ref state, 0.0);
 				break;
 			}
 			state.PopLevel();

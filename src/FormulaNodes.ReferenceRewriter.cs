@@ -439,8 +439,8 @@ internal partial class FormulaNodes
 				return;
 			}
 			int column = store.version;
-			int first = table[entry].int_7;
-			int last = table[entry].int_8;
+			int first = table[entry].firstRow;
+			int last = table[entry].lastRow;
 			bool shared;
 			CalcMode2 mode = Worksheet2.ResultSlot.ClassifyKind(formula, out shared);
 			int row = first;
@@ -462,19 +462,19 @@ internal partial class FormulaNodes
 		private void Replace(WorkbookContext context, RunStore store, int row, int count, FormulaNodes.FormulaNode node)
 		{
 			int slot = store.GetIndex(row);
-			int index = store.struct16_1.items[slot].GetNodeIndex();
+			int index = store.resultSlotStore.items[slot].GetNodeIndex();
 			RunStore.RunBounds[] table = context.GetStyleTables();
-			if (table[index].int_7 == row && table[index].method_49() == count)
+			if (table[index].firstRow == row && table[index].method_49() == count)
 			{
 				FormulaNodes.FormulaNode old = table[index].method_37();
 				table[index].method_38(node);
 				old.vmethod_49(this.method_0());
-				table[index].method_48(index);
+				table[index].QueueRecalc(index);
 				return;
 			}
-			store.struct16_1.items[slot].ReplaceRange(context, row, count, node);
-			index = store.struct16_1.items[slot].GetNodeIndex();
-			context.GetStyleTables()[index].method_48(index);
+			store.resultSlotStore.items[slot].ReplaceRange(context, row, count, node);
+			index = store.resultSlotStore.items[slot].GetNodeIndex();
+			context.GetStyleTables()[index].QueueRecalc(index);
 		}
 
 		/// <summary>

@@ -549,7 +549,7 @@ internal partial class FormulaNodes
 				switch (kind)
 				{
 					case ArgumentKind.Number2:
-						slot.method_114(ref state, NumericValue);
+						slot.StoreNumberValue(ref state, NumericValue);
 						return;
 					case ArgumentKind.Name2:
 						state.WriteCellResult(ref slot, ref struct98_0);
@@ -609,14 +609,14 @@ internal partial class FormulaNodes
 			switch (kind)
 			{
 				case ArgumentKind.Number2:
-					state.struct85_0.method_2(NumericValue);
+					state.runningTotal.method_2(NumericValue);
 					return;
 				case ArgumentKind.Name2:
-					state.struct85_0.method_2(state.GetNumericValue(ref struct98_0));
+					state.runningTotal.method_2(state.GetNumericValue(ref struct98_0));
 					return;
 				case ArgumentKind.Boolean:
 					if (LogicalValue)
-						state.struct85_0.method_2(1.0);
+						state.runningTotal.method_2(1.0);
 					return;
 				case ArgumentKind.ErrorValue:
 					state.set_Error(method_0());

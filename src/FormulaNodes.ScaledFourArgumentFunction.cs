@@ -105,7 +105,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 4))
 			{
-				slot.method_114(ref state, FormulaNodes.ScaledFourArgumentFunction.ComputeDistribution(ref state, FormulaNodes.EvaluateCount(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
+				slot.StoreNumberValue(ref state, FormulaNodes.ScaledFourArgumentFunction.ComputeDistribution(ref state, FormulaNodes.EvaluateCount(ref state, this.arguments[0]), FormulaNodes.EvaluateCount(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2]), FormulaNodes.EvaluateBoolean(ref state, this.arguments[3])));
 				return;
 			}
 			state.WriteResult(ref slot);

@@ -105,7 +105,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 1))
 			{
-				slot.method_116(ref state, FormulaNodes.StandardNormalQuantile(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])));
+				slot.StoreCheckedNumber(ref state, FormulaNodes.StandardNormalQuantile(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])));
 				return;
 			}
 			state.WriteResult(ref slot);
@@ -116,7 +116,7 @@ internal partial class FormulaNodes
 			if (this.CheckExactCount(ref state, 1))
 			{
 				// The scalar path validates the quantile through ValidateNumber, as the array
-				// paths do through method_54 and method_116.
+				// paths do through method_54 and StoreCheckedNumber.
 				return state.ValidateNumber(FormulaNodes.StandardNormalQuantile(FormulaNodes.EvaluateNumber(ref state, this.arguments[0])));
 			}
 			return 0.0;

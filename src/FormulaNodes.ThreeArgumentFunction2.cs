@@ -106,7 +106,7 @@ internal partial class FormulaNodes
 		{
 			if (this.CheckExactCount(ref state, 3))
 			{
-				slot.method_114(ref state, FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
+				slot.StoreNumberValue(ref state, FormulaNodes.ThreeArgumentSeries.Compute(ref state, FormulaNodes.EvaluateNumber(ref state, this.arguments[0]), FormulaNodes.EvaluateNumber(ref state, this.arguments[1]), FormulaNodes.EvaluateNumber(ref state, this.arguments[2])));
 				return;
 			}
 			state.WriteResult(ref slot);

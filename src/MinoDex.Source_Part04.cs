@@ -69,7 +69,7 @@ internal partial class RunStore : IArraySearch
           }
           break;
         case RunStore.RunKind.Formula:
-          Worksheet2.ResultSlot[] slots = store.struct16_1.items;
+          Worksheet2.ResultSlot[] slots = store.resultSlotStore.items;
           while (true)
           {
             // GetResultKind reads through state, so state must point at the cell being tested
@@ -97,7 +97,7 @@ internal partial class RunStore : IArraySearch
           // cell has to be checked.
           if (kind == FormulaNodes.ArgumentKind.ErrorValue || kind == FormulaNodes.ArgumentKind.Boolean)
           {
-            int[] codes = store.struct16_2.items;
+            int[] codes = store.integerStore.items;
             while (true)
             {
               int code = codes[this.dataOffset + first];
@@ -138,17 +138,17 @@ internal partial class RunStore : IArraySearch
       switch (this.Kind)
       {
         case RunStore.RunKind.Number:
-          sink.SetNumber(store.struct16_0.items[this.dataOffset + offset]);
+          sink.SetNumber(store.numberStore.items[this.dataOffset + offset]);
           break;
         case RunStore.RunKind.Formula:
-          store.struct16_1.items[this.dataOffset + offset].ApplyValueTo(store.Tables(), position, sink, recalc);
+          store.resultSlotStore.items[this.dataOffset + offset].ApplyValueTo(store.Tables(), position, sink, recalc);
           break;
         case RunStore.RunKind.Text:
           // For text cells the int slot is an index into store.Rows(), not the text itself.
-          store.Rows()[store.struct16_2.items[this.dataOffset + offset]].WriteTo(store.Sheet(), sink);
+          store.Rows()[store.integerStore.items[this.dataOffset + offset]].WriteTo(store.Sheet(), sink);
           break;
         default:
-          sink.method_10(store.struct16_2.items[this.dataOffset + offset]);
+          sink.method_10(store.integerStore.items[this.dataOffset + offset]);
           break;
       }
       return true;
@@ -162,7 +162,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       if (offset >= this.length || this.Kind != RunStore.RunKind.Formula)
         return;
-      store.struct16_1.items[this.dataOffset + offset].ApplyUpdate(store.Tables(), sink, position);
+      store.resultSlotStore.items[this.dataOffset + offset].ApplyUpdate(store.Tables(), sink, position);
     }
 
     /// <summary>
@@ -174,7 +174,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       if (offset >= this.length || this.Kind != RunStore.RunKind.Formula)
         return false;
-      Worksheet2.FilterKind filterKind = store.struct16_1.items[this.dataOffset + offset].GetKindNow();
+      Worksheet2.FilterKind filterKind = store.resultSlotStore.items[this.dataOffset + offset].GetKindNow();
       return filterKind == Worksheet2.FilterKind.Thin || filterKind == Worksheet2.FilterKind.NoBorder;
     }
 
@@ -190,10 +190,10 @@ internal partial class RunStore : IArraySearch
         switch (this.Kind)
         {
           case RunStore.RunKind.Number:
-            value = store.struct16_0.items[this.dataOffset + offset];
+            value = store.numberStore.items[this.dataOffset + offset];
             return true;
           case RunStore.RunKind.Formula:
-            return store.struct16_1.items[this.dataOffset + offset].TryGetNumberRef(store.Tables(), position, ref value, recalc);
+            return store.resultSlotStore.items[this.dataOffset + offset].TryGetNumberRef(store.Tables(), position, ref value, recalc);
         }
       }
       return false;
@@ -209,9 +209,9 @@ internal partial class RunStore : IArraySearch
       switch (this.Kind)
       {
         case RunStore.RunKind.Number:
-          return store.struct16_0.items[this.dataOffset + offset];
+          return store.numberStore.items[this.dataOffset + offset];
         default:
-          return store.struct16_1.items[this.dataOffset + offset].NumberValue();
+          return store.resultSlotStore.items[this.dataOffset + offset].NumberValue();
       }
     }
 
@@ -220,7 +220,7 @@ internal partial class RunStore : IArraySearch
       int offset = position - this.startIndex;
       // Non-boolean runs are read as formula slots, so callers may use this only on boolean or
       // formula cells.
-      return this.Kind != RunStore.RunKind.Boolean ? store.struct16_1.items[this.dataOffset + offset].LogicalValue() : RunStore.IsNonZero(store.struct16_2.items[this.dataOffset + offset]);
+      return this.Kind != RunStore.RunKind.Boolean ? store.resultSlotStore.items[this.dataOffset + offset].LogicalValue() : RunStore.IsNonZero(store.integerStore.items[this.dataOffset + offset]);
     }
 
     internal CharBuffer GetValueRef(
@@ -239,13 +239,13 @@ internal partial class RunStore : IArraySearch
             // inputs.
             if (recalc)
             {
-              store.struct16_1.items[this.dataOffset + offset].EnsureCalculated(store.Tables(), position);
-              return store.struct16_1.items[this.dataOffset + offset].GetReferenceOrBlank(store.Tables());
+              store.resultSlotStore.items[this.dataOffset + offset].EnsureCalculated(store.Tables(), position);
+              return store.resultSlotStore.items[this.dataOffset + offset].GetReferenceOrBlank(store.Tables());
             }
-            return store.struct16_1.items[this.dataOffset + offset].GetReferenceOrBlank(store.Tables());
+            return store.resultSlotStore.items[this.dataOffset + offset].GetReferenceOrBlank(store.Tables());
           case RunStore.RunKind.Text:
             // Text is written into the caller's buffer, and that same buffer is returned.
-            store.Rows()[store.struct16_2.items[this.dataOffset + offset]].LoadInto(store.Sheet(), ref buffer);
+            store.Rows()[store.integerStore.items[this.dataOffset + offset]].LoadInto(store.Sheet(), ref buffer);
             return buffer;
         }
       }
@@ -262,13 +262,13 @@ internal partial class RunStore : IArraySearch
       switch (this.Kind)
       {
         case RunStore.RunKind.Number:
-          return store.struct16_0.items[index];
+          return store.numberStore.items[index];
         case RunStore.RunKind.Formula:
-          return store.struct16_1.items[index].GetObjectValue(store.Tables(), position);
+          return store.resultSlotStore.items[index].GetObjectValue(store.Tables(), position);
         case RunStore.RunKind.Text:
-          return store.Rows()[store.struct16_2.items[index]].GetValueObject(store.Sheet(), store.Tables());
+          return store.Rows()[store.integerStore.items[index]].GetValueObject(store.Sheet(), store.Tables());
         default:
-          int code = store.struct16_2.items[index];
+          int code = store.integerStore.items[index];
           // Boolean codes map to the shared TrueValue/FalseValue. Every other code goes through
           // the errorValues table.
           return !RunStore.IsTrueOrFalse(code) ? RunSpec.errorValues[(int) RunStore.ToValueError(code)] : (RunStore.IsNonZero(code) ? RunSpec.TrueValue : RunSpec.FalseValue);
@@ -317,12 +317,12 @@ internal partial class RunStore : IArraySearch
         case RunStore.RunKind.Number:
           return SpreadsheetGear.ValueType.Number;
         case RunStore.RunKind.Formula:
-          return store.struct16_1.items[this.dataOffset + offset].GetPublicValueType(store.Tables(), position);
+          return store.resultSlotStore.items[this.dataOffset + offset].GetPublicValueType(store.Tables(), position);
         case RunStore.RunKind.Text:
           return SpreadsheetGear.ValueType.Text;
         default:
           // Boolean and error runs are told apart per cell by code, not by run kind.
-          return !RunStore.IsTrueOrFalse(store.struct16_2.items[this.dataOffset + offset]) ? SpreadsheetGear.ValueType.Error : SpreadsheetGear.ValueType.Logical;
+          return !RunStore.IsTrueOrFalse(store.integerStore.items[this.dataOffset + offset]) ? SpreadsheetGear.ValueType.Error : SpreadsheetGear.ValueType.Logical;
       }
     }
   }

@@ -317,9 +317,9 @@ internal class NumberFormat2 : IRunnable
 
     internal string FormatToString(bool invariant)
     {
-        cache.book.struct98_1.method_16(0);
-        AppendSections(ref cache.book.struct98_1, invariant);
-        return cache.book.struct98_1.ToString();
+        cache.book.formulaBuffer.method_16(0);
+        AppendSections(ref cache.book.formulaBuffer, invariant);
+        return cache.book.formulaBuffer.ToString();
     }
 
     internal void AppendSections(ref CharBuffer output, bool invariant)
@@ -542,7 +542,7 @@ internal class NumberFormat2 : IRunnable
                     }
                     FormulaCursor cursor = new FormulaCursor(book.method_79(), text);
                     NumberFormat2 parsed = new NumberFormat2(this, id);
-                    parsed.ParseSections(book, ref cursor, ref book.struct98_2, false);
+                    parsed.ParseSections(book, ref cursor, ref book.scratchBuffer, false);
                     if (result != null)
                     {
                         if (!result.IsSameFormat(parsed))
@@ -668,9 +668,9 @@ internal class NumberFormat2 : IRunnable
         internal bool TryAddFormat(string formatCode)
         {
             NumberFormat2 format = new NumberFormat2();
-            book.struct98_1.method_56(formatCode);
-            FormulaCursor cursor = new FormulaCursor(book.method_79(), book.struct98_1);
-            return format.ParseSections(book, ref cursor, ref book.struct98_2, false);
+            book.formulaBuffer.method_56(formatCode);
+            FormulaCursor cursor = new FormulaCursor(book.method_79(), book.formulaBuffer);
+            return format.ParseSections(book, ref cursor, ref book.scratchBuffer, false);
         }
         internal NumberFormat2 AddEntry(CharBuffer formatCode, bool invariant)
         {
@@ -682,7 +682,7 @@ internal class NumberFormat2 : IRunnable
                 entries[slot] = (format = new NumberFormat2(this, slot));
             }
             FormulaCursor cursor = new FormulaCursor(book.method_79(), formatCode);
-            if (!format.ParseSections(book, ref cursor, ref book.struct98_2, invariant))
+            if (!format.ParseSections(book, ref cursor, ref book.scratchBuffer, invariant))
             {
                 return null;
             }
@@ -822,9 +822,9 @@ internal class NumberFormat2 : IRunnable
                 codeReader.reader.ReportError();
             }
             NumberFormat2 format = new NumberFormat2(this, codeReader.formatId);
-            book.struct98_1.method_56(codeReader.formatCode);
-            FormulaCursor cursor = new FormulaCursor(book.method_79(), book.struct98_1);
-            if (!format.ParseSections(book, ref cursor, ref book.struct98_2, true))
+            book.formulaBuffer.method_56(codeReader.formatCode);
+            FormulaCursor cursor = new FormulaCursor(book.method_79(), book.formulaBuffer);
+            if (!format.ParseSections(book, ref cursor, ref book.scratchBuffer, true))
             {
                 format = null;
             }
@@ -837,10 +837,10 @@ internal class NumberFormat2 : IRunnable
         internal void WriteFormatEntry(ElementWriter2 writer, NumberFormat2 format)
         {
             writer.WriteStartElement("numFmt");
-            book.struct98_1.method_16(0);
-            format.AppendSections(ref book.struct98_1, true);
+            book.formulaBuffer.method_16(0);
+            format.AppendSections(ref book.formulaBuffer, true);
             writer.WriteIntAttribute("numFmtId", format.GetIndex());
-            writer.WriteFullBufferAttribute("formatCode", ref book.struct98_1);
+            writer.WriteFullBufferAttribute("formatCode", ref book.formulaBuffer);
             writer.CloseElement();
         }
         internal NumberFormat2 ReadFormatRecord(BiffRecordWriter reader)
@@ -856,7 +856,7 @@ internal class NumberFormat2 : IRunnable
             }
             NumberFormat2 format = new NumberFormat2(this, id);
             FormulaCursor cursor = new FormulaCursor(book.method_79(), reader.textBuffer);
-            if (!format.ParseSections(book, ref cursor, ref book.struct98_2, true))
+            if (!format.ParseSections(book, ref cursor, ref book.scratchBuffer, true))
             {
                 return null;
             }
@@ -1146,8 +1146,8 @@ internal class NumberFormat2 : IRunnable
             scaled = false;
             text.SetLength(0);
             CalcEngine engine = sheet.GetCalcEngine();
-            engine.Context.struct84_0.PushLevel();
-            FormulaNodes.ResultSink value = engine.Context.struct84_0.CurrentNode2();
+            engine.Context.StateRef.PushLevel();
+            FormulaNodes.ResultSink value = engine.Context.StateRef.CurrentNode2();
             bool result = true;
             if (sheet.TryGetCellValue(row, column, value, true))
             {
@@ -1171,7 +1171,7 @@ internal class NumberFormat2 : IRunnable
                     }
                 }
             }
-            engine.Context.struct84_0.PopLevel();
+            engine.Context.StateRef.PopLevel();
             return result;
         }
         internal void FlushFill()
@@ -1204,11 +1204,11 @@ internal class NumberFormat2 : IRunnable
             hasColor = false;
             text.SetLength(0);
             CalcEngine engine = sheet.GetCalcEngine();
-            engine.Context.struct84_0.PushLevel();
-            FormulaNodes.ResultSink value = engine.Context.struct84_0.CurrentNode2();
+            engine.Context.StateRef.PushLevel();
+            FormulaNodes.ResultSink value = engine.Context.StateRef.CurrentNode2();
             value.SetNumber(number);
             bool result = sheet.GetCellAt(row, column).NumberFormat().FormatNumber(sheet.parentWorkbook, value, ref this, GetRenderOptions(sheet, forDisplay), maxDigits, true);
-            engine.Context.struct84_0.PopLevel();
+            engine.Context.StateRef.PopLevel();
             return result;
         }
     }

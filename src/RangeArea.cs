@@ -35,9 +35,9 @@ internal class RangeArea
 
 		private bool sorted;
 
-		internal AreaCollection(Workbook2 A_0)
+		internal AreaCollection(Workbook2 book)
 		{
-			workbook = A_0;
+			workbook = book;
 			areas = new List<RangeArea>();
 			rowMajor = true;
 		}
@@ -246,23 +246,23 @@ internal class RangeArea
 		/// <summary>
 		/// RangeArea.CopyFrom clears the sheet, so copied areas lose their sheet link.
 		/// </summary>
-		internal void CopyFrom(AreaCollection A_0)
+		internal void CopyFrom(AreaCollection source)
 		{
-			int num = A_0.AreaCount();
+			int num = source.AreaCount();
 			SetAreaCount(num);
 			for (int i = 0; i < num; i++)
 			{
-				areas[i].CopyFrom(A_0.areas[i]);
+				areas[i].CopyFrom(source.areas[i]);
 			}
-			rowMajor = A_0.rowMajor;
-			minValue = A_0.minValue;
-			minStep = A_0.minStep;
-			maxValue = A_0.maxValue;
-			maxAbs = A_0.maxAbs;
-			sorted = A_0.sorted;
-			sum = A_0.sum;
-			absSum = A_0.absSum;
-			index = A_0.index;
+			rowMajor = source.rowMajor;
+			minValue = source.minValue;
+			minStep = source.minStep;
+			maxValue = source.maxValue;
+			maxAbs = source.maxAbs;
+			sorted = source.sorted;
+			sum = source.sum;
+			absSum = source.absSum;
+			index = source.index;
 		}
 
 		/// <summary>
@@ -459,7 +459,7 @@ internal class RangeArea
 			return result;
 		}
 
-		internal void ComputeStatistics(ref CalcEngine.EvalState A_0, Permissions A_1, bool A_2)
+		internal void ComputeStatistics(ref CalcEngine.EvalState state, Permissions A_1, bool A_2)
 		{
 			double num = 0.0;
 			double num2 = 0.0;
@@ -481,7 +481,7 @@ internal class RangeArea
 					ResultSink cell = range.GetCell(j);
 					if (A_2)
 					{
-						cell.method_34(ref A_0);
+						cell.method_34(ref state);
 					}
 					bool flag5;
 					double num9;
@@ -648,23 +648,23 @@ internal class RangeArea
 		sheet = null;
 	}
 
-	internal void CopyFrom(RangeArea A_0)
+	internal void CopyFrom(RangeArea source)
 	{
-		if (A_0.values != null)
+		if (source.values != null)
 		{
-			values = new ArrayResult(A_0.values);
+			values = new ArrayResult(source.values);
 		}
 		else
 		{
 			values = null;
 		}
-		bounds = A_0.bounds;
+		bounds = source.bounds;
 		sheet = null;
 	}
 
-	internal void SetSheetAndBounds(Worksheet2 A_0, int A_1, int A_2, int A_3, int A_4)
+	internal void SetSheetAndBounds(Worksheet2 worksheet, int A_1, int A_2, int A_3, int A_4)
 	{
-		sheet = A_0;
+		sheet = worksheet;
 		bounds.SetBounds(A_1, A_2, A_3, A_4);
 	}
 }

@@ -1089,7 +1089,7 @@ internal struct RangeMap
 
 	/// <summary>
 	/// Opens length positions at index. The new positions take the format the previous position has
-	/// after method_89, or stay default when that position has none.
+	/// after WithoutBordersOf, or stay default when that position has none.
 	/// </summary>
 	internal void InsertSpan(int index, int length, CellFormat2.ItemThetaRecord source, CellFormat2 value)
 	{
@@ -1098,7 +1098,7 @@ internal struct RangeMap
 		{
 			if (Seek(index - 1))
 			{
-				CellFormat2 inherited = current.Value().method_89(value);
+				CellFormat2 inherited = current.Value().WithoutBordersOf(value);
 				SetRange(index, index + length - 1, inherited);
 			}
 			else

@@ -141,7 +141,7 @@ internal struct ReferenceParser
 
             cursor.Slice(out this.BookName, 0, closing);
             cursor.AdvanceBy(closing + 1);
-            var scope = context.calcEngine.Context.struct84_0.get_Parent();
+            var scope = context.calcEngine.Context.StateRef.get_Parent();
             if (!this.Resolved && scope != null)
             {
                 var position = this.BookName.GetPosition();
@@ -325,7 +325,7 @@ internal struct ReferenceParser
         }
         else
         {
-            result = workbook.owningSet.calcEngine.Context.struct84_0.get_Context();
+            result = workbook.owningSet.calcEngine.Context.StateRef.get_Context();
             if (result == null)
             {
                 result = workbook.GetThisSheetEntry(false);

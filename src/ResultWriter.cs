@@ -845,13 +845,13 @@ internal partial class FormulaNodes
 					return 0.0;
 
 				case ArgumentKind.SheetCell:
-					return ResolveCell(ref state).method_77(ref state);
+					return ResolveCell(ref state).ReadNumber(ref state);
 
 				case ArgumentKind.Union2:
-					return ResolveErrorReference(ref state).method_77(ref state);
+					return ResolveErrorReference(ref state).ReadNumber(ref state);
 
 				case ArgumentKind.SheetArea:
-					return ResolveRange(ref state).method_77(ref state);
+					return ResolveRange(ref state).ReadNumber(ref state);
 
 				case ArgumentKind.Reference:
 					state.set_Error(ValueError.Ref);

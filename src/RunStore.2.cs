@@ -18,7 +18,7 @@ internal partial class RunStore : IArraySearch
 			{
 				for (int i = 0; i < count; i++)
 				{
-					if (writer.CompareDoubleRounded(ref state, ref struct16_0.items[state.Cursor.Index + i]) == 0)
+					if (writer.CompareDoubleRounded(ref state, ref numberStore.items[state.Cursor.Index + i]) == 0)
 					{
 						return state.Cursor.Position + i;
 					}
@@ -32,14 +32,14 @@ internal partial class RunStore : IArraySearch
 				int evaluated = ScanRuns(ref state, count, false);
 				for (int i = 0; i < evaluated; i++)
 				{
-					if (writer.CompareDoubleRounded(ref state, ref struct16_1.items[state.Cursor.Index + i].Number) == 0)
+					if (writer.CompareDoubleRounded(ref state, ref resultSlotStore.items[state.Cursor.Index + i].Number) == 0)
 					{
 						return state.Cursor.Position + i;
 					}
 				}
 				for (int j = evaluated; j < count; j++)
 				{
-					if (struct16_1.items[state.Cursor.Index + j].ApplyTallyNegated(ref state, writer) == 0)
+					if (resultSlotStore.items[state.Cursor.Index + j].ApplyTallyNegated(ref state, writer) == 0)
 					{
 						return state.Cursor.Position + j;
 					}
@@ -51,7 +51,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (Rows()[struct16_2.items[state.Cursor.Index + i]].CompareToCell(Sheet(), ref state, writer) == 0)
+						if (Rows()[integerStore.items[state.Cursor.Index + i]].CompareToCell(Sheet(), ref state, writer) == 0)
 						{
 							return state.Cursor.Position + i;
 						}
@@ -68,7 +68,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (writer.CompareErrorCode(ref state, struct16_2.items[state.Cursor.Index + i]) == 0)
+						if (writer.CompareErrorCode(ref state, integerStore.items[state.Cursor.Index + i]) == 0)
 						{
 							return state.Cursor.Position + i;
 						}
@@ -104,7 +104,7 @@ internal partial class RunStore : IArraySearch
 			{
 				for (int i = 0; i < count; i++)
 				{
-					if (struct16_0.items[state.Cursor.Index + i] == value)
+					if (numberStore.items[state.Cursor.Index + i] == value)
 					{
 						return state.Cursor.Position + i;
 					}
@@ -116,14 +116,14 @@ internal partial class RunStore : IArraySearch
 				int evaluated = ScanRuns(ref state, count, false);
 				for (int i = 0; i < evaluated; i++)
 				{
-					if (struct16_1.items[state.Cursor.Index + i].Number == value)
+					if (resultSlotStore.items[state.Cursor.Index + i].Number == value)
 					{
 						return state.Cursor.Position + i;
 					}
 				}
 				for (int j = evaluated; j < count; j++)
 				{
-					if (struct16_1.items[state.Cursor.Index + j].CompareDoubleOrdered(ref state, ref value) == 0)
+					if (resultSlotStore.items[state.Cursor.Index + j].CompareDoubleOrdered(ref state, ref value) == 0)
 					{
 						return state.Cursor.Position + j;
 					}
@@ -148,18 +148,18 @@ internal partial class RunStore : IArraySearch
 			switch (kind)
 			{
 			case RunKind.Number:
-				state.WriteArrayRange(struct16_0.items, state.Cursor.Index, count);
+				state.WriteArrayRange(numberStore.items, state.Cursor.Index, count);
 				break;
 			case RunKind.Formula:
 				for (int i = 0; i < count; i++)
 				{
-					struct16_1.items[state.Cursor.Index + i].WriteNumberOrZero(ref state);
+					resultSlotStore.items[state.Cursor.Index + i].WriteNumberOrZero(ref state);
 				}
 				break;
 			case RunKind.Boolean:
 				for (int i = 0; i < count; i++)
 				{
-					ApplyNumber(ref state, struct16_2.items[state.Cursor.Index + i]);
+					ApplyNumber(ref state, integerStore.items[state.Cursor.Index + i]);
 				}
 				break;
 			}
@@ -178,11 +178,11 @@ internal partial class RunStore : IArraySearch
 	internal int NextBoundary(int position)
 	{
 		int segment = FindSegmentIndex(position);
-		if (position <= struct18_0.Items[segment].EndIndex())
+		if (position <= runSegments.Items[segment].EndIndex())
 		{
 			return position;
 		}
-		return (segment = struct18_0.NextIndex(segment)) < struct18_0.Items.Length ? struct18_0.Items[segment].startIndex : 1048576;
+		return (segment = runSegments.NextIndex(segment)) < runSegments.Items.Length ? runSegments.Items[segment].startIndex : 1048576;
 	}
 
 	/// <summary>
@@ -196,7 +196,7 @@ internal partial class RunStore : IArraySearch
 
 	internal bool IsWithinSegment(int position)
 	{
-		return position <= struct18_0.Items[FindSegmentIndex(position)].EndIndex();
+		return position <= runSegments.Items[FindSegmentIndex(position)].EndIndex();
 	}
 
 	/// <summary>
@@ -206,27 +206,27 @@ internal partial class RunStore : IArraySearch
 	internal bool TryGetNextBoundary(int position, out int boundary)
 	{
 		int segment = FindSegmentIndex(position);
-		int end = struct18_0.Items[segment].EndIndex();
+		int end = runSegments.Items[segment].EndIndex();
 		if (position <= end)
 		{
 			boundary = end + 1;
 			return true;
 		}
-		int next = struct18_0.NextIndex(segment);
+		int next = runSegments.NextIndex(segment);
 		segment = next;
-		boundary = ((next < struct18_0.Items.Length) ? struct18_0.Items[segment].startIndex : 1048576);
+		boundary = ((next < runSegments.Items.Length) ? runSegments.Items[segment].startIndex : 1048576);
 		return false;
 	}
 
 	internal bool HasFormulas()
 	{
-		return !struct16_1.IsEmpty();
+		return !resultSlotStore.IsEmpty();
 	}
 
 	internal bool IsFormulaRun(int position)
 	{
 		int segment = FindSegmentIndex(position);
-		RunSpec[] items = struct18_0.Items;
+		RunSpec[] items = runSegments.Items;
 		if (items[segment].Kind == RunKind.Formula)
 		{
 			return position <= items[segment].EndIndex();
@@ -240,10 +240,10 @@ internal partial class RunStore : IArraySearch
 	internal bool HasContiguousRun(int first, int last)
 	{
 		int segment = FindSegmentIndex(first);
-		if (first > struct18_0.Items[segment].EndIndex())
+		if (first > runSegments.Items[segment].EndIndex())
 		{
-			segment = struct18_0.NextIndex(segment);
-			if (segment >= struct18_0.Items.Length || last < struct18_0.Items[segment].startIndex)
+			segment = runSegments.NextIndex(segment);
+			if (segment >= runSegments.Items.Length || last < runSegments.Items[segment].startIndex)
 			{
 				return false;
 			}
@@ -264,7 +264,7 @@ internal partial class RunStore : IArraySearch
 			{
 				for (int i = 0; i < count; i++)
 				{
-					struct16_1.items[cursor.Index + i].SplitAt(Tables(), cursor.Position + i);
+					resultSlotStore.items[cursor.Index + i].SplitAt(Tables(), cursor.Position + i);
 				}
 			}
 			cursor.Position += count;
@@ -287,7 +287,7 @@ internal partial class RunStore : IArraySearch
 			{
 				for (int i = 0; i < count; i++)
 				{
-					Lookups()[struct16_1.items[cursor.Index + i].GetNodeIndex()].Refresh(this, first, last);
+					Lookups()[resultSlotStore.items[cursor.Index + i].GetNodeIndex()].Refresh(this, first, last);
 				}
 			}
 			cursor.Position += count;
@@ -335,7 +335,7 @@ internal partial class RunStore : IArraySearch
 			{
 				for (int i = 0; i < count; i++)
 				{
-					struct16_1.items[cursor.Index + i].SetDirty(flag);
+					resultSlotStore.items[cursor.Index + i].SetDirty(flag);
 				}
 				break;
 			}
@@ -344,7 +344,7 @@ internal partial class RunStore : IArraySearch
 				int i;
 				for (i = 0; i < count; i++)
 				{
-					sheet.GetCellStyle(cursor.Position + i, column).FormatDouble(ref struct16_0.items[cursor.Index + i]);
+					sheet.GetCellStyle(cursor.Position + i, column).FormatDouble(ref numberStore.items[cursor.Index + i]);
 				}
 				break;
 			}
@@ -371,11 +371,11 @@ internal partial class RunStore : IArraySearch
 		{
 			int segment = FindSegmentIndex(start);
 			int stop = end;
-			if (start <= struct18_0.Items[segment].EndIndex())
+			if (start <= runSegments.Items[segment].EndIndex())
 			{
 				if (!overwrite)
 				{
-					start = struct18_0.Items[segment].EndIndex() + 1;
+					start = runSegments.Items[segment].EndIndex() + 1;
 					continue;
 				}
 				if (column == excludedColumn)
@@ -391,19 +391,19 @@ internal partial class RunStore : IArraySearch
 					}
 				}
 			}
-			int next = struct18_0.NextIndex(segment);
-			if (next < struct18_0.Items.Length && stop >= struct18_0.Items[next].startIndex)
+			int next = runSegments.NextIndex(segment);
+			if (next < runSegments.Items.Length && stop >= runSegments.Items[next].startIndex)
 			{
-				stop = struct18_0.Items[next].startIndex - 1;
+				stop = runSegments.Items[next].startIndex - 1;
 			}
-			int slot = ResolveRun(ref struct16_1, start, stop - start + 1, RunKind.Formula, true, true);
+			int slot = ResolveRun(ref resultSlotStore, start, stop - start + 1, RunKind.Formula, true, true);
 			int nodeIndex = GetOrCreateIndex(start, node);
-			Worksheet2.ResultSlot[] slots = struct16_1.items;
+			Worksheet2.ResultSlot[] slots = resultSlotStore.items;
 			RunBounds[] bounds = Tables().GetStyleTables();
 			while (true)
 			{
 				slots[slot].Initialize(calculator, nodeIndex);
-				bounds[nodeIndex].int_8 = start;
+				bounds[nodeIndex].lastRow = start;
 				// Nodes that have no owner yet are handed to Context().Track.
 				if (bounds[nodeIndex].method_35() == null)
 				{
@@ -424,7 +424,7 @@ internal partial class RunStore : IArraySearch
 		int segment = FindSegmentIndex(first);
 		// Each segment's ApplyToRange returns false to stop the walk. Otherwise it goes on until
 		// no segment is left.
-		while (struct18_0.Items[segment].ApplyToRange(this, first, last, ref total, ref count) && (segment = struct18_0.NextIndex(segment)) < struct18_0.Items.Length)
+		while (runSegments.Items[segment].ApplyToRange(this, first, last, ref total, ref count) && (segment = runSegments.NextIndex(segment)) < runSegments.Items.Length)
 		{
 		}
 	}
@@ -440,7 +440,7 @@ internal partial class RunStore : IArraySearch
 		{
 			return AdvanceScan(ref state);
 		}
-		return Math.Min(struct18_0.Items[state.Cursor.SegmentIndex].EndIndex(), state.RowEnd) - state.Cursor.Position + 1;
+		return Math.Min(runSegments.Items[state.Cursor.SegmentIndex].EndIndex(), state.RowEnd) - state.Cursor.Position + 1;
 	}
 
 	internal int StartSpanScan(ref CalcEngine.EvalState state)
@@ -450,16 +450,16 @@ internal partial class RunStore : IArraySearch
 		{
 			return AdvanceScan(ref state);
 		}
-		return Math.Min(struct18_0.Items[state.Cursor.SegmentIndex].EndIndex(), state.RowEnd) - state.Cursor.Position + 1;
+		return Math.Min(runSegments.Items[state.Cursor.SegmentIndex].EndIndex(), state.RowEnd) - state.Cursor.Position + 1;
 	}
 
 	internal int AdvanceScan(ref CalcEngine.EvalState state)
 	{
-		int next = struct18_0.NextIndex(state.Cursor.SegmentIndex);
-		if (next < struct18_0.Items.Length)
+		int next = runSegments.NextIndex(state.Cursor.SegmentIndex);
+		if (next < runSegments.Items.Length)
 		{
 			state.Cursor.SegmentIndex = next;
-			return struct18_0.Items[next].BeginScan(ref state);
+			return runSegments.Items[next].BeginScan(ref state);
 		}
 		return 0;
 	}
@@ -467,20 +467,20 @@ internal partial class RunStore : IArraySearch
 	internal int BeginRun(out RunCursor cursor, int start, int end)
 	{
 		cursor = new RunCursor(start, FindSegmentIndex(start));
-		if (struct18_0.Items[cursor.SegmentIndex].Locate(ref cursor) == RunKind.Error)
+		if (runSegments.Items[cursor.SegmentIndex].Locate(ref cursor) == RunKind.Error)
 		{
 			return AdvanceRun(ref cursor, end);
 		}
-		return Math.Min(struct18_0.Items[cursor.SegmentIndex].EndIndex(), end) - start + 1;
+		return Math.Min(runSegments.Items[cursor.SegmentIndex].EndIndex(), end) - start + 1;
 	}
 
 	internal int AdvanceRun(ref RunCursor cursor, int end)
 	{
-		int next = struct18_0.NextIndex(cursor.SegmentIndex);
-		if (next < struct18_0.Items.Length)
+		int next = runSegments.NextIndex(cursor.SegmentIndex);
+		if (next < runSegments.Items.Length)
 		{
 			cursor.SegmentIndex = next;
-			return struct18_0.Items[next].BeginRun(ref cursor, end);
+			return runSegments.Items[next].BeginRun(ref cursor, end);
 		}
 		return 0;
 	}
@@ -490,22 +490,22 @@ internal partial class RunStore : IArraySearch
 		state.Cursor.Position = state.ReferenceDepth;
 		if (GetKind(ref state.Cursor) != RunKind.Error)
 		{
-			return Math.Min(struct18_0.Items[state.Cursor.SegmentIndex].EndIndex(), state.RowEnd) - state.Cursor.Position + 1;
+			return Math.Min(runSegments.Items[state.Cursor.SegmentIndex].EndIndex(), state.RowEnd) - state.Cursor.Position + 1;
 		}
-		int next = struct18_0.NextIndex(state.Cursor.SegmentIndex);
+		int next = runSegments.NextIndex(state.Cursor.SegmentIndex);
 		// In a gap, the length runs up to the row before the next segment, or to 1048575 past the
 		// last one, and is still clamped to RowEnd. For example, cursor 12, next segment at 18 and
 		// RowEnd 30 give 6.
-		int stop = ((next < struct18_0.Items.Length) ? (struct18_0.Items[next].startIndex - 1) : 1048575);
+		int stop = ((next < runSegments.Items.Length) ? (runSegments.Items[next].startIndex - 1) : 1048575);
 		return Math.Min(state.RowEnd, stop) - state.Cursor.Position + 1;
 	}
 
 	internal int CountRemaining(ref CalcEngine.EvalState state)
 	{
-		int next = struct18_0.NextIndex(state.Cursor.SegmentIndex);
-		if (next < struct18_0.Items.Length)
+		int next = runSegments.NextIndex(state.Cursor.SegmentIndex);
+		if (next < runSegments.Items.Length)
 		{
-			return struct18_0.Items[next].BeginSpan(ref state, next);
+			return runSegments.Items[next].BeginSpan(ref state, next);
 		}
 		state.Cursor.Kind = RunKind.Error;
 		return state.RowEnd - state.Cursor.Position + 1;
@@ -516,19 +516,19 @@ internal partial class RunStore : IArraySearch
 		cursor = new RunCursor(start, FindSegmentIndex(start));
 		if (GetKind(ref cursor) != RunKind.Error)
 		{
-			return Math.Min(struct18_0.Items[cursor.SegmentIndex].EndIndex(), end) - start + 1;
+			return Math.Min(runSegments.Items[cursor.SegmentIndex].EndIndex(), end) - start + 1;
 		}
-		int next = struct18_0.NextIndex(cursor.SegmentIndex);
-		int stop = ((next < struct18_0.Items.Length) ? (struct18_0.Items[next].startIndex - 1) : 1048575);
+		int next = runSegments.NextIndex(cursor.SegmentIndex);
+		int stop = ((next < runSegments.Items.Length) ? (runSegments.Items[next].startIndex - 1) : 1048575);
 		return Math.Min(end, stop) - start + 1;
 	}
 
 	internal int AdvanceBoundedRun(ref RunCursor cursor, int end)
 	{
-		int next = struct18_0.NextIndex(cursor.SegmentIndex);
-		if (next < struct18_0.Items.Length)
+		int next = runSegments.NextIndex(cursor.SegmentIndex);
+		if (next < runSegments.Items.Length)
 		{
-			return struct18_0.Items[next].BeginBoundedRun(ref cursor, end, next);
+			return runSegments.Items[next].BeginBoundedRun(ref cursor, end, next);
 		}
 		// Past the last segment, everything up to end is reported as one Error-kind gap.
 		cursor.Kind = RunKind.Error;
@@ -543,7 +543,7 @@ internal partial class RunStore : IArraySearch
 			switch (kind)
 			{
 			case RunKind.Number:
-				state.struct85_0.AddValues(struct16_0.items, state.Cursor.Index, count);
+				state.runningTotal.AddValues(numberStore.items, state.Cursor.Index, count);
 				break;
 			case RunKind.Formula:
 			{
@@ -551,11 +551,11 @@ internal partial class RunStore : IArraySearch
 				int evaluated = ScanRuns(ref state, count, true);
 				if (evaluated != 0)
 				{
-					state.struct85_0.AddTokens(struct16_1.items, state.Cursor.Index, evaluated);
+					state.runningTotal.AddTokens(resultSlotStore.items, state.Cursor.Index, evaluated);
 				}
 				for (int i = evaluated; i < count; i++)
 				{
-					struct16_1.items[state.Cursor.Index + i].PushValue(ref state);
+					resultSlotStore.items[state.Cursor.Index + i].PushValue(ref state);
 				}
 				break;
 			}
@@ -563,7 +563,7 @@ internal partial class RunStore : IArraySearch
 			{
 				for (int i = 0; i < count; i++)
 				{
-					SetErrorValue(ref state, struct16_2.items[state.Cursor.Index + i]);
+					SetErrorValue(ref state, integerStore.items[state.Cursor.Index + i]);
 				}
 				break;
 			}
@@ -609,7 +609,7 @@ internal partial class RunStore : IArraySearch
 					// offset Exclude takes. The outer while repeats until i reaches count.
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
-						if (!tracker.Criteria.MatchesNumber(ref state, struct16_0.items[cursor.Index + i]))
+						if (!tracker.Criteria.MatchesNumber(ref state, numberStore.items[cursor.Index + i]))
 						{
 							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
@@ -625,7 +625,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, evaluated); i < stop; i++)
 					{
-						if (!tracker.Criteria.MatchesNumber(ref state, struct16_1.items[cursor.Index + i].NumberValue()))
+						if (!tracker.Criteria.MatchesNumber(ref state, resultSlotStore.items[cursor.Index + i].NumberValue()))
 						{
 							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
@@ -636,7 +636,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref j, count); j < stop; j++)
 					{
-						if (!struct16_1.items[cursor.Index + j].DispatchOnSheet(ref state, calculator, ref tracker.Criteria))
+						if (!resultSlotStore.items[cursor.Index + j].DispatchOnSheet(ref state, calculator, ref tracker.Criteria))
 						{
 							tracker.Spans.AddCell(cursor.Position + j - state.ReferenceDepth);
 						}
@@ -651,7 +651,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
-						if (!Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref tracker.Criteria))
+						if (!Rows()[integerStore.items[cursor.Index + i]].Relate(Sheet(), ref state, ref tracker.Criteria))
 						{
 							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
@@ -666,7 +666,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
-						if (!CheckCriteriaStatic(ref state, ref tracker.Criteria, struct16_2.items[cursor.Index + i]))
+						if (!CheckCriteriaStatic(ref state, ref tracker.Criteria, integerStore.items[cursor.Index + i]))
 						{
 							tracker.Spans.AddCell(cursor.Position + i - state.ReferenceDepth);
 						}
@@ -722,7 +722,7 @@ internal partial class RunStore : IArraySearch
 					if (i < stop)
 					{
 						tracker.Total += stop - i;
-						state.struct85_0.AddValues(struct16_0.items, cursor.Index + i, stop - i);
+						state.runningTotal.AddValues(numberStore.items, cursor.Index + i, stop - i);
 						i = stop;
 					}
 				}
@@ -745,12 +745,12 @@ internal partial class RunStore : IArraySearch
 						if (evaluated != 0)
 						{
 							tracker.Total += evaluated;
-							state.struct85_0.AddTokens(struct16_1.items, state.Cursor.Index, evaluated);
+							state.runningTotal.AddTokens(resultSlotStore.items, state.Cursor.Index, evaluated);
 							i += evaluated;
 						}
 						while (i < stop)
 						{
-							struct16_1.items[cursor.Index + i].Accumulate(ref state, ref tracker);
+							resultSlotStore.items[cursor.Index + i].Accumulate(ref state, ref tracker);
 							i++;
 						}
 					}
@@ -764,7 +764,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int stop = tracker.Spans.GetNextBoundary(cursor.Position - state.ReferenceDepth, ref i, count); i < stop; i++)
 					{
-						int code = struct16_2.items[cursor.Index + i];
+						int code = integerStore.items[cursor.Index + i];
 						// The first error code sets the state error and ends this run. Setting i =
 						// count also ends the outer while.
 						if (!IsTrueOrFalse(code))
@@ -803,7 +803,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (visitor.Criteria.MatchesNumber(ref state, struct16_0.items[cursor.Index + i]))
+						if (visitor.Criteria.MatchesNumber(ref state, numberStore.items[cursor.Index + i]))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -813,9 +813,9 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (visitor.Criteria.MatchesNumber(ref state, struct16_0.items[cursor.Index + i]) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
+						if (visitor.Criteria.MatchesNumber(ref state, numberStore.items[cursor.Index + i]) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
 						{
-							state.struct85_0.method_2(struct16_0.items[cursor.Index + i]);
+							state.runningTotal.method_2(numberStore.items[cursor.Index + i]);
 						}
 					}
 				}
@@ -828,14 +828,14 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < evaluated; i++)
 					{
-						if (visitor.Criteria.MatchesNumber(ref state, struct16_1.items[cursor.Index + i].NumberValue()))
+						if (visitor.Criteria.MatchesNumber(ref state, resultSlotStore.items[cursor.Index + i].NumberValue()))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
 					}
 					for (int i = evaluated; i < count; i++)
 					{
-						if (struct16_1.items[cursor.Index + i].DispatchOnSheet(ref state, calculator, ref visitor.Criteria))
+						if (resultSlotStore.items[cursor.Index + i].DispatchOnSheet(ref state, calculator, ref visitor.Criteria))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -845,16 +845,16 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < evaluated; i++)
 					{
-						if (visitor.Criteria.MatchesNumber(ref state, struct16_1.items[cursor.Index + i].NumberValue()) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
+						if (visitor.Criteria.MatchesNumber(ref state, resultSlotStore.items[cursor.Index + i].NumberValue()) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
 						{
-							state.struct85_0.method_2(struct16_1.items[cursor.Index + i].NumberValue());
+							state.runningTotal.method_2(resultSlotStore.items[cursor.Index + i].NumberValue());
 						}
 					}
 					for (int i = evaluated; i < count; i++)
 					{
-						if (struct16_1.items[cursor.Index + i].DispatchOnSheet(ref state, calculator, ref visitor.Criteria) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
+						if (resultSlotStore.items[cursor.Index + i].DispatchOnSheet(ref state, calculator, ref visitor.Criteria) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
 						{
-							struct16_1.items[cursor.Index + i].PushValue(ref state);
+							resultSlotStore.items[cursor.Index + i].PushValue(ref state);
 						}
 					}
 				}
@@ -871,7 +871,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref visitor.Criteria))
+						if (Rows()[integerStore.items[cursor.Index + i]].Relate(Sheet(), ref state, ref visitor.Criteria))
 						{
 							visitor.VisitCellSafe(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -881,7 +881,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						if (Rows()[struct16_2.items[cursor.Index + i]].Relate(Sheet(), ref state, ref visitor.Criteria))
+						if (Rows()[integerStore.items[cursor.Index + i]].Relate(Sheet(), ref state, ref visitor.Criteria))
 						{
 							visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth);
 						}
@@ -893,7 +893,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						int code = struct16_2.items[cursor.Index + i];
+						int code = integerStore.items[cursor.Index + i];
 						if (CheckCriteriaStatic(ref state, ref visitor.Criteria, code) && visitor.VisitCell(ref state, cursor.Position + i - state.ReferenceDepth))
 						{
 							SetErrorValue(ref state, code);
@@ -904,7 +904,7 @@ internal partial class RunStore : IArraySearch
 				{
 					for (int i = 0; i < count; i++)
 					{
-						int code = struct16_2.items[cursor.Index + i];
+						int code = integerStore.items[cursor.Index + i];
 						if (!CheckCriteriaStatic(ref state, ref visitor.Criteria, code))
 						{
 							continue;
@@ -963,14 +963,14 @@ internal partial class RunStore : IArraySearch
 		switch (GetKind(ref state.Cursor))
 		{
 		case RunKind.Number:
-			state.struct85_0.method_2(struct16_0.items[state.Cursor.Index]);
+			state.runningTotal.method_2(numberStore.items[state.Cursor.Index]);
 			break;
 		case RunKind.Formula:
-			struct16_1.items[state.Cursor.Index].PushNumber(ref state);
+			resultSlotStore.items[state.Cursor.Index].PushNumber(ref state);
 			break;
 		case RunKind.Boolean:
 		{
-			int code = struct16_2.items[state.Cursor.Index];
+			int code = integerStore.items[state.Cursor.Index];
 			if (!IsTrueOrFalse(code))
 			{
 				state.set_Error(ToValueError(code));
@@ -989,13 +989,13 @@ internal partial class RunStore : IArraySearch
 		switch (GetKind(ref state.Cursor))
 		{
 		case RunKind.Number:
-			state.struct85_0.method_2(struct16_0.items[state.Cursor.Index]);
+			state.runningTotal.method_2(numberStore.items[state.Cursor.Index]);
 			return true;
 		case RunKind.Formula:
-			return struct16_1.items[state.Cursor.Index].TryPushNumber(ref state);
+			return resultSlotStore.items[state.Cursor.Index].TryPushNumber(ref state);
 		case RunKind.Boolean:
 		{
-			int code = struct16_2.items[state.Cursor.Index];
+			int code = integerStore.items[state.Cursor.Index];
 			if (!IsTrueOrFalse(code))
 			{
 				SetErrorValue(ref state, code);
@@ -1016,14 +1016,14 @@ internal partial class RunStore : IArraySearch
 		switch (kind)
 		{
 		case RunKind.Number:
-			return FormulaNodes.ResultWriter.DoubleToOrder(ref struct16_0.items[state.Cursor.Index]);
+			return FormulaNodes.ResultWriter.DoubleToOrder(ref numberStore.items[state.Cursor.Index]);
 		case RunKind.Formula:
-			return struct16_1.items[state.Cursor.Index].GetSortRank(ref state);
+			return resultSlotStore.items[state.Cursor.Index].GetSortRank(ref state);
 		case RunKind.Text:
-			return Rows()[struct16_2.items[state.Cursor.Index]].GetPriority(ref state);
+			return Rows()[integerStore.items[state.Cursor.Index]].GetPriority(ref state);
 		case RunKind.Boolean:
 		{
-			int code = struct16_2.items[state.Cursor.Index];
+			int code = integerStore.items[state.Cursor.Index];
 			if (IsTrueOrFalse(code))
 			{
 				return FormulaNodes.ResultWriter.BoolToOrder(IsNonZero(code));
@@ -1049,12 +1049,12 @@ internal partial class RunStore : IArraySearch
 		case RunKind.Number:
 			return -2;
 		case RunKind.Formula:
-			return struct16_1.items[state.Cursor.Index].GetSearchRank(ref state, descending);
+			return resultSlotStore.items[state.Cursor.Index].GetSearchRank(ref state, descending);
 		case RunKind.Text:
-			return Rows()[struct16_2.items[state.Cursor.Index]].CompareLess(ref state, descending);
+			return Rows()[integerStore.items[state.Cursor.Index]].CompareLess(ref state, descending);
 		case RunKind.Boolean:
 		{
-			int code = struct16_2.items[state.Cursor.Index];
+			int code = integerStore.items[state.Cursor.Index];
 			if (IsTrueOrFalse(code))
 			{
 				return (IsNonZero(code) ? 1 : 0) - (descending ? 1 : 0);

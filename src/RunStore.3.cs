@@ -16,19 +16,19 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return MathHelper.Compare(ref this.struct16_0.items[A_0.Cursor.Index], ref A_1);
+                return MathHelper.Compare(ref this.numberStore.items[A_0.Cursor.Index], ref A_1);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].CompareToDouble(ref A_0, ref A_1);
+                return this.resultSlotStore.items[A_0.Cursor.Index].CompareToDouble(ref A_0, ref A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareGreater(ref A_0, ref A_1);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareGreater(ref A_0, ref A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 // An error code records the error on the state and returns 3; true or false
                 // returns 2. Neither is an ordering against A_1.
                 if (!RunStore.IsTrueOrFalse(code))
@@ -67,11 +67,11 @@ internal partial class RunStore : IArraySearch
         {
             if (kind == RunStore.RunKind.Text)
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Compare(this.Sheet(), ref A_0, ref A_1);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Compare(this.Sheet(), ref A_0, ref A_1);
             }
             else if (kind == RunStore.RunKind.Boolean)
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 if (RunStore.IsTrueOrFalse(code))
                 {
                     return 1;
@@ -81,7 +81,7 @@ internal partial class RunStore : IArraySearch
             }
             return CharBuffer.Empty.CompareTo(ref A_1);
         }
-        return this.struct16_1.items[A_0.Cursor.Index].CompareToRef(ref A_0, ref A_1);
+        return this.resultSlotStore.items[A_0.Cursor.Index].CompareToRef(ref A_0, ref A_1);
     }
 
     /// <summary>
@@ -95,19 +95,19 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return -A_1.ReadNumberCount(ref A_0, ref this.struct16_0.items[A_0.Cursor.Index]);
+                return -A_1.ReadNumberCount(ref A_0, ref this.numberStore.items[A_0.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].ApplyVisitorNegated(ref A_0, A_1);
+                return this.resultSlotStore.items[A_0.Cursor.Index].ApplyVisitorNegated(ref A_0, A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareWithCalc(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareWithCalc(this.Sheet(), ref A_0, A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 if (!RunStore.IsTrueOrFalse(code))
                 {
                     A_0.set_Error(RunStore.ToValueError(code));
@@ -129,19 +129,19 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return -A_1.CompareDouble(ref A_0, ref this.struct16_0.items[A_0.Cursor.Index]);
+                return -A_1.CompareDouble(ref A_0, ref this.numberStore.items[A_0.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].ApplyCalculatorNegated(ref A_0, A_1);
+                return this.resultSlotStore.items[A_0.Cursor.Index].ApplyCalculatorNegated(ref A_0, A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                return -A_1.CompareErrorCode(ref A_0, this.struct16_2.items[A_0.Cursor.Index]);
+                return -A_1.CompareErrorCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
             }
             default:
             {
@@ -157,19 +157,19 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return -A_1.CompareDoubleRounded(ref A_0, ref this.struct16_0.items[A_0.Cursor.Index]);
+                return -A_1.CompareDoubleRounded(ref A_0, ref this.numberStore.items[A_0.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].ApplyComparerNegated(ref A_0, A_1);
+                return this.resultSlotStore.items[A_0.Cursor.Index].ApplyComparerNegated(ref A_0, A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                return -A_1.CompareErrorCode(ref A_0, this.struct16_2.items[A_0.Cursor.Index]);
+                return -A_1.CompareErrorCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
             }
             default:
             {
@@ -189,7 +189,7 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                double number = this.struct16_0.items[A_0.Cursor.Index];
+                double number = this.numberStore.items[A_0.Cursor.Index];
                 if (number > 0)
                 {
                     return 1;
@@ -205,15 +205,15 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].GetSign(ref A_0);
+                return this.resultSlotStore.items[A_0.Cursor.Index].GetSign(ref A_0);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].GetNonEmpty(ref A_0);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].GetNonEmpty(ref A_0);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 if (!RunStore.IsTrueOrFalse(code))
                 {
                     A_0.set_Error(RunStore.ToValueError(code));
@@ -236,17 +236,17 @@ internal partial class RunStore : IArraySearch
         RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
         if (kind == RunStore.RunKind.Number)
         {
-            return !(this.struct16_0.items[A_0.Cursor.Index] == 0);
+            return !(this.numberStore.items[A_0.Cursor.Index] == 0);
         }
         if (kind != RunStore.RunKind.Formula)
         {
             if (kind == RunStore.RunKind.Text)
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
             }
             else if (kind == RunStore.RunKind.Boolean)
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 if (RunStore.IsTrueOrFalse(code))
                 {
                     return RunStore.IsNonZero(code);
@@ -255,28 +255,28 @@ internal partial class RunStore : IArraySearch
             }
             return false;
         }
-        return this.struct16_1.items[A_0.Cursor.Index].TryGetBool(ref A_0);
+        return this.resultSlotStore.items[A_0.Cursor.Index].TryGetBool(ref A_0);
     }
 
-    internal double method_77(ref CalcEngine.EvalState A_0)
+    internal double ReadNumber(ref CalcEngine.EvalState A_0)
     {
         switch (this.GetKind(ref A_0.Cursor))
         {
             case RunStore.RunKind.Number:
             {
-                return this.struct16_0.items[A_0.Cursor.Index];
+                return this.numberStore.items[A_0.Cursor.Index];
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].GetNumber(ref A_0);
+                return this.resultSlotStore.items[A_0.Cursor.Index].GetNumber(ref A_0);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].GetNumber(this.Sheet(), ref A_0);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].GetNumber(this.Sheet(), ref A_0);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 // Errors set the state error and give 0. True gives 1 and false gives 0.
                 if (!RunStore.IsTrueOrFalse(code))
                 {
@@ -310,7 +310,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].GetResultKind(ref A_0);
+                return this.resultSlotStore.items[A_0.Cursor.Index].GetResultKind(ref A_0);
             }
             case RunStore.RunKind.Text:
             {
@@ -320,7 +320,7 @@ internal partial class RunStore : IArraySearch
             {
                 // Logical runs hold both booleans and error codes, so the stored code decides the
                 // reported type.
-                if (!RunStore.IsTrueOrFalse(this.struct16_2.items[A_0.Cursor.Index]))
+                if (!RunStore.IsTrueOrFalse(this.integerStore.items[A_0.Cursor.Index]))
                 {
                     return FormulaNodes.ArgumentKind.ErrorValue;
                 }
@@ -346,16 +346,16 @@ internal partial class RunStore : IArraySearch
             {
                 A_0.PopArgument();
                 A_0.PushLevel();
-                A_0.CurrentNode2().SetNumber(this.struct16_0.items[A_0.Cursor.Index]);
+                A_0.CurrentNode2().SetNumber(this.numberStore.items[A_0.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                if (this.struct16_1.items[A_0.Cursor.Index].IsUnchanged(ref A_0))
+                if (this.resultSlotStore.items[A_0.Cursor.Index].IsUnchanged(ref A_0))
                 {
                     A_0.PopArgument();
                     A_0.PushLevel();
-                    this.struct16_1.items[A_0.Cursor.Index].WriteValue(ref A_0, A_0.CurrentNode2());
+                    this.resultSlotStore.items[A_0.Cursor.Index].WriteValue(ref A_0, A_0.CurrentNode2());
                     return;
                 }
                 break;
@@ -364,14 +364,14 @@ internal partial class RunStore : IArraySearch
             {
                 A_0.PopArgument();
                 A_0.PushLevel();
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_0.CurrentNode2());
+                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_0.CurrentNode2());
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
                 A_0.PopArgument();
                 A_0.PushLevel();
-                A_0.CurrentNode2().method_10(this.struct16_2.items[A_0.Cursor.Index]);
+                A_0.CurrentNode2().method_10(this.integerStore.items[A_0.Cursor.Index]);
                 return;
             }
             default:
@@ -395,26 +395,26 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumber(this.struct16_0.items[A_0.Cursor.Index]);
+                A_1.SetNumber(this.numberStore.items[A_0.Cursor.Index]);
                 return true;
             }
             case RunStore.RunKind.Formula:
             {
-                if (!this.struct16_1.items[A_0.Cursor.Index].IsUnchanged(ref A_0))
+                if (!this.resultSlotStore.items[A_0.Cursor.Index].IsUnchanged(ref A_0))
                 {
                     return false;
                 }
-                this.struct16_1.items[A_0.Cursor.Index].WriteValue(ref A_0, A_1);
+                this.resultSlotStore.items[A_0.Cursor.Index].WriteValue(ref A_0, A_1);
                 return true;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
+                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
                 return true;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_1.SetCode(ref A_0, this.struct16_2.items[A_0.Cursor.Index]);
+                A_1.SetCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
                 return true;
             }
             default:
@@ -435,22 +435,22 @@ internal partial class RunStore : IArraySearch
                 A_1.Clear();
                 // Numbers are formatted with 15 significant digits, using the workbook
                 // calculator's settings.
-                A_1.AppendNumber(this.struct16_0.items[A_0.Cursor.Index], 15, A_0.GetWorkbookCalculator());
+                A_1.AppendNumber(this.numberStore.items[A_0.Cursor.Index], 15, A_0.GetWorkbookCalculator());
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.struct16_1.items[A_0.Cursor.Index].WriteText(ref A_0, ref A_1);
+                this.resultSlotStore.items[A_0.Cursor.Index].WriteText(ref A_0, ref A_1);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Load(this.Sheet(), ref A_1);
+                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Load(this.Sheet(), ref A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.struct16_2.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[A_0.Cursor.Index];
                 // An error leaves the buffer empty and records the error on the state.
                 if (!RunStore.IsTrueOrFalse(code))
                 {
@@ -476,22 +476,22 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumber(this.struct16_0.items[A_0.Cursor.Index]);
+                A_1.SetNumber(this.numberStore.items[A_0.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.struct16_1.items[A_0.Cursor.Index].WriteValue(ref A_0, A_1);
+                this.resultSlotStore.items[A_0.Cursor.Index].WriteValue(ref A_0, A_1);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
+                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_1.SetCode(ref A_0, this.struct16_2.items[A_0.Cursor.Index]);
+                A_1.SetCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
                 return;
             }
             default:
@@ -512,22 +512,22 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumber(this.struct16_0.items[A_0.Cursor.Index]);
+                A_1.SetNumber(this.numberStore.items[A_0.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.struct16_1.items[A_0.Cursor.Index].WriteValueDirect(ref A_0, A_1);
+                this.resultSlotStore.items[A_0.Cursor.Index].WriteValueDirect(ref A_0, A_1);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
+                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_1.SetCode(ref A_0, this.struct16_2.items[A_0.Cursor.Index]);
+                A_1.SetCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
                 return;
             }
             default:
@@ -540,27 +540,27 @@ internal partial class RunStore : IArraySearch
 
     internal bool VisitCell(int A_0, FormulaNodes.ResultSink A_1, bool A_2)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].VisitCell(this, A_0, A_1, A_2);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].VisitCell(this, A_0, A_1, A_2);
     }
 
     internal void AcceptCell(int A_0, FormulaNodes.ResultSink A_1)
     {
-        this.struct18_0.Items[this.FindSegmentIndex(A_0)].NotifyCell(this, A_0, A_1);
+        this.runSegments.Items[this.FindSegmentIndex(A_0)].NotifyCell(this, A_0, A_1);
     }
 
     internal bool IsCellFlagged(int A_0)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].IsCellResolved(this, A_0);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].IsCellResolved(this, A_0);
     }
 
     internal bool TryGetNumber(int A_0, ref double A_1, bool A_2)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].TryGetNumber(this, A_0, ref A_1, A_2);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].TryGetNumber(this, A_0, ref A_1, A_2);
     }
 
     internal CharBuffer GetStructValue(int A_0, ref CharBuffer A_1, bool A_2)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetValueRef(this, A_0, ref A_1, A_2);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetValueRef(this, A_0, ref A_1, A_2);
     }
 
     internal bool CheckCriteria(ref CalcEngine.EvalState A_0, ref CalcEngine.CriteriaMatch A_1)
@@ -570,19 +570,19 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return A_1.MatchesNumber(ref A_0, this.struct16_0.items[A_0.Cursor.Index]);
+                return A_1.MatchesNumber(ref A_0, this.numberStore.items[A_0.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.struct16_1.items[A_0.Cursor.Index].Dispatch(ref A_0, ref A_1);
+                return this.resultSlotStore.items[A_0.Cursor.Index].Dispatch(ref A_0, ref A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Relate(this.Sheet(), ref A_0, ref A_1);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Relate(this.Sheet(), ref A_0, ref A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                return RunStore.CheckCriteriaStatic(ref A_0, ref A_1, this.struct16_2.items[A_0.Cursor.Index]);
+                return RunStore.CheckCriteriaStatic(ref A_0, ref A_1, this.integerStore.items[A_0.Cursor.Index]);
             }
             default:
             {
@@ -616,7 +616,7 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                return !(this.struct16_0.items[A_0.Cursor.Index] == 0d);
+                return !(this.numberStore.items[A_0.Cursor.Index] == 0d);
             }
             case RunStore.RunKind.Formula:
             {
@@ -624,11 +624,11 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
+                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
             }
             case RunStore.RunKind.Boolean:
             {
-                return RunStore.IsEmptyStatic(ref A_0, this.struct16_2.items[A_0.Cursor.Index]);
+                return RunStore.IsEmptyStatic(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
             }
             default:
             {
@@ -662,22 +662,22 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumberValue(ref A_0, this.struct16_0.items[A_0.Cursor.Index]);
+                A_1.SetNumberValue(ref A_0, this.numberStore.items[A_0.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.struct16_1.items[A_0.Cursor.Index].ApplyTo(ref A_0, ref A_1);
+                this.resultSlotStore.items[A_0.Cursor.Index].ApplyTo(ref A_0, ref A_1);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.struct16_2.items[A_0.Cursor.Index]].Store(this.Sheet(), ref A_0, ref A_1);
+                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Store(this.Sheet(), ref A_0, ref A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                RunStore.SetCellFromCode(A_0.Book, ref A_1, this.struct16_2.items[A_0.Cursor.Index]);
+                RunStore.SetCellFromCode(A_0.Book, ref A_1, this.integerStore.items[A_0.Cursor.Index]);
                 return;
             }
             default:
@@ -697,12 +697,12 @@ internal partial class RunStore : IArraySearch
 
     internal RunStore.RangeCursor GetCellInfo(int A_0)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetCellInfo(this, A_0);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetCellInfo(this, A_0);
     }
 
     internal bool TryGetCellFormat(int A_0, ref RunStore.CellFormat A_1)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].TryGetCellFormat(this, A_0, ref A_1);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].TryGetCellFormat(this, A_0, ref A_1);
     }
 
     /// <summary>
@@ -726,17 +726,17 @@ internal partial class RunStore : IArraySearch
                 return null;
             }
             Thread.MemoryBarrier();
-            segments = this.struct18_0.Items;
+            segments = this.runSegments.Items;
             segment = this.FindSegmentIndex(A_0);
             // The same array reference means the segment index from FindSegmentIndex belongs to
             // this snapshot. Otherwise it could point into a newer array.
-            if (segments == this.struct18_0.Items)
+            if (segments == this.runSegments.Items)
             {
                 if (segments[segment].Kind != RunStore.RunKind.Formula || A_0 > segments[segment].EndIndex())
                 {
                     return null;
                 }
-                slots = this.struct16_1.items;
+                slots = this.resultSlotStore.items;
                 slot = segments[segment].dataOffset + (A_0 - segments[segment].startIndex);
                 if (slot < slots.Length)
                 {
@@ -761,12 +761,12 @@ internal partial class RunStore : IArraySearch
 
     internal FormulaNodes.FormulaNode GetReference(int A_0)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetReference(this, A_0);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetReference(this, A_0);
     }
 
-    internal object method_97(int A_0)
+    internal object GetCellObject(int A_0)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetObjectValue(this, A_0);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetObjectValue(this, A_0);
     }
 
     /// <summary>
@@ -783,7 +783,7 @@ internal partial class RunStore : IArraySearch
             {
                 A_1 = 0;
             }
-            this.struct16_0[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.struct16_0, A_0, RunStore.RunKind.Number, true)] = A_1;
+            this.numberStore[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.numberStore, A_0, RunStore.RunKind.Number, true)] = A_1;
             return;
         }
         this.SetError(A_0, SpreadsheetGear.ValueError.Num);
@@ -796,12 +796,12 @@ internal partial class RunStore : IArraySearch
 
     internal void SetErrorCode(int A_0, int A_1, bool A_2 = true)
     {
-        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = A_1;
+        this.integerStore[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.integerStore, A_0, RunStore.RunKind.Boolean, A_2)] = A_1;
     }
 
     internal void SetDouble(int A_0, double A_1, bool A_2)
     {
-        this.struct16_0[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.struct16_0, A_0, RunStore.RunKind.Number, A_2)] = A_1;
+        this.numberStore[this.GetOrAddSlot<double, RunStore.RunItem>(ref this.numberStore, A_0, RunStore.RunKind.Number, A_2)] = A_1;
     }
 
     /// <summary>
@@ -824,7 +824,7 @@ internal partial class RunStore : IArraySearch
                 this.SetReference(A_0, A_1.Slot.GetNode(this.Tables()), A_2, A_3);
                 return;
             }
-            this.struct16_1[this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, A_0, RunStore.RunKind.Formula, A_2)] = A_1.Slot;
+            this.resultSlotStore[this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2)] = A_1.Slot;
             return;
         }
         else if (kind == RunStore.RunKind.Text)
@@ -858,18 +858,18 @@ internal partial class RunStore : IArraySearch
         int offset;
         index = 0;
         segment = this.FindSegmentIndex(A_0);
-        segments = this.struct18_0.Items;
+        segments = this.runSegments.Items;
         dataOffset = segments[segment].dataOffset;
         offset = A_0 - segments[segment].startIndex;
         if (offset != 0)
         {
-            index = this.struct16_1.items[dataOffset + offset - 1].GetNodeIndex();
+            index = this.resultSlotStore.items[dataOffset + offset - 1].GetNodeIndex();
             if (this.Lookups()[index].TryExtend(A_0, A_1))
             {
                 return index;
             }
         }
-        index = this.Tables().struct71_0.method_0();
+        index = this.Tables().styleStore.method_0();
         this.Lookups()[index].method_0(this, A_0, A_0, -1, A_1);
         A_1.AddRef();
         return index;
@@ -883,10 +883,10 @@ internal partial class RunStore : IArraySearch
     internal void SetFormula(int A_0, FormulaNodes.FormulaNode A_1, bool A_2)
     {
         A_1.AddRef();
-        int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, A_0, RunStore.RunKind.Formula, A_2);
+        int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2);
         int num = this.GetOrCreateIndex(A_0, A_1);
         A_1.vmethod_49(this.Context());
-        this.struct16_1.items[slot].Initialize(this.calculator, num);
+        this.resultSlotStore.items[slot].Initialize(this.calculator, num);
         // Only a lookup entry with no owner marks the cell dirty. An entry that already has one is
         // not marked again here.
         if (this.Lookups()[num].method_35() == null)
@@ -905,27 +905,27 @@ internal partial class RunStore : IArraySearch
         {
             A_1.AddRef();
         }
-        int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, A_0, RunStore.RunKind.Formula, A_2);
-        this.struct16_1.items[slot].InitializeFrom(this, A_0, A_1);
+        int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2);
+        this.resultSlotStore.items[slot].InitializeFrom(this, A_0, A_1);
         if (A_3)
         {
-            this.Context().MarkCellDirty(this.struct16_1.items[slot].GetNodeIndex());
+            this.Context().MarkCellDirty(this.resultSlotStore.items[slot].GetNodeIndex());
         }
     }
 
     internal void SetInt(int A_0, int A_1, bool A_2)
     {
-        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Text, A_2)] = A_1;
+        this.integerStore[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.integerStore, A_0, RunStore.RunKind.Text, A_2)] = A_1;
     }
 
     internal void SetBool(int A_0, bool A_1, bool A_2)
     {
-        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.BoolToByte(A_1);
+        this.integerStore[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.integerStore, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.BoolToByte(A_1);
     }
 
     internal void SetErrorKind(int A_0, SpreadsheetGear.ValueError A_1, bool A_2)
     {
-        this.struct16_2[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.struct16_2, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.ErrorToByte(A_1);
+        this.integerStore[this.GetOrAddSlot<int, RunStore.RunItem>(ref this.integerStore, A_0, RunStore.RunKind.Boolean, A_2)] = RunStore.ErrorToByte(A_1);
     }
 
     /// <summary>
@@ -935,9 +935,9 @@ internal partial class RunStore : IArraySearch
     internal void ForEachNumber(int A_0, int A_1, Action<double> A_2)
     {
         int segment = this.FindSegmentIndex(A_0);
-        while (this.struct18_0.Items[segment].ForEachNumber(this, A_0, A_1, A_2))
+        while (this.runSegments.Items[segment].ForEachNumber(this, A_0, A_1, A_2))
         {
-            if ((segment = this.struct18_0.NextIndex(segment)) >= this.struct18_0.Items.Length)
+            if ((segment = this.runSegments.NextIndex(segment)) >= this.runSegments.Items.Length)
             {
                 break;
             }
@@ -946,7 +946,7 @@ internal partial class RunStore : IArraySearch
 
     internal T ReadWith<T>(int A_0, ValueReader<T> A_1)
     {
-        RunStore.RunSpec spec = this.struct18_0.Items[this.FindSegmentIndex(A_0)];
+        RunStore.RunSpec spec = this.runSegments.Items[this.FindSegmentIndex(A_0)];
         if (spec.Kind == RunStore.RunKind.Formula)
         {
             // FindSegmentIndex may return a run that ends before the position, so the offset is
@@ -954,7 +954,7 @@ internal partial class RunStore : IArraySearch
             int offset = A_0 - spec.startIndex;
             if (offset < spec.length)
             {
-                return A_1(this.Tables(), ref this.struct16_1.items[spec.dataOffset + offset]);
+                return A_1(this.Tables(), ref this.resultSlotStore.items[spec.dataOffset + offset]);
             }
         }
         return default(T);
@@ -962,13 +962,13 @@ internal partial class RunStore : IArraySearch
 
     internal void ReadFormulaWith(int A_0, IndexAction A_1)
     {
-        RunStore.RunSpec spec = this.struct18_0.Items[this.FindSegmentIndex(A_0)];
+        RunStore.RunSpec spec = this.runSegments.Items[this.FindSegmentIndex(A_0)];
         if (spec.Kind == RunStore.RunKind.Formula)
         {
             int offset = A_0 - spec.startIndex;
             if (offset < spec.length)
             {
-                A_1(this.Tables(), ref this.struct16_1.items[spec.dataOffset + offset]);
+                A_1(this.Tables(), ref this.resultSlotStore.items[spec.dataOffset + offset]);
             }
         }
     }
@@ -976,9 +976,9 @@ internal partial class RunStore : IArraySearch
     internal void ForEachBool(int A_0, int A_1, IndexAction A_2)
     {
         int segment = this.FindSegmentIndex(A_0);
-        while (this.struct18_0.Items[segment].ForEachBool(this, A_0, A_1, A_2))
+        while (this.runSegments.Items[segment].ForEachBool(this, A_0, A_1, A_2))
         {
-            if ((segment = this.struct18_0.NextIndex(segment)) >= this.struct18_0.Items.Length)
+            if ((segment = this.runSegments.NextIndex(segment)) >= this.runSegments.Items.Length)
             {
                 break;
             }
@@ -988,9 +988,9 @@ internal partial class RunStore : IArraySearch
     internal void ForEachStruct(int A_0, int A_1, IndexAction A_2)
     {
         int segment = this.FindSegmentIndex(A_0);
-        while (this.struct18_0.Items[segment].ForEachStruct(this, A_0, A_1, A_2))
+        while (this.runSegments.Items[segment].ForEachStruct(this, A_0, A_1, A_2))
         {
-            if ((segment = this.struct18_0.NextIndex(segment)) >= this.struct18_0.Items.Length)
+            if ((segment = this.runSegments.NextIndex(segment)) >= this.runSegments.Items.Length)
             {
                 break;
             }
@@ -1000,9 +1000,9 @@ internal partial class RunStore : IArraySearch
     internal void ForEachDelegate(int A_0, int A_1, ValueAction2 A_2)
     {
         int segment = this.FindSegmentIndex(A_0);
-        while (this.struct18_0.Items[segment].ForEachDelegate(this, A_0, A_1, A_2))
+        while (this.runSegments.Items[segment].ForEachDelegate(this, A_0, A_1, A_2))
         {
-            if ((segment = this.struct18_0.NextIndex(segment)) >= this.struct18_0.Items.Length)
+            if ((segment = this.runSegments.NextIndex(segment)) >= this.runSegments.Items.Length)
             {
                 break;
             }
@@ -1014,7 +1014,7 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal bool HasEntry(int A_0, int A_1)
     {
-        return this.struct18_0.Items[A_1].Contains(A_0);
+        return this.runSegments.Items[A_1].Contains(A_0);
     }
 
     /// <summary>
@@ -1025,13 +1025,13 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal int FindSegmentIndex(int A_0)
     {
-        RunStore.RunSpec[] segments = this.struct18_0.Items;
-        int low = this.struct18_0.GapStart + this.struct18_0.GapLength;
+        RunStore.RunSpec[] segments = this.runSegments.Items;
+        int low = this.runSegments.GapStart + this.runSegments.GapLength;
         int high = segments.Length - 1;
         if (low > high || A_0 < segments[low].startIndex)
         {
             low = 0;
-            high = this.struct18_0.GapStart - 1;
+            high = this.runSegments.GapStart - 1;
         }
         while (true)
         {
@@ -1061,15 +1061,15 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal RunStore.RunKind GetKind(ref RunStore.RunCursor A_0)
     {
-        RunStore.RunSpec[] segments = this.struct18_0.Items;
-        int low = this.struct18_0.GapStart + this.struct18_0.GapLength;
+        RunStore.RunSpec[] segments = this.runSegments.Items;
+        int low = this.runSegments.GapStart + this.runSegments.GapLength;
         int high = segments.Length;
         int segment = A_0.SegmentIndex;
         int position = A_0.Position;
         if (low >= high || position < segments[low].startIndex)
         {
             low = 0;
-            high = this.struct18_0.GapStart;
+            high = this.runSegments.GapStart;
         }
         if (segment >= low && segment < high)
         {
@@ -1129,7 +1129,7 @@ internal partial class RunStore : IArraySearch
 
     internal IValue GetValue2(int A_0)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(A_0)].GetValue(this, A_0);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetValue(this, A_0);
     }
 
     /// <summary>
@@ -1145,21 +1145,21 @@ internal partial class RunStore : IArraySearch
         int offset;
         int next;
         segment = this.FindSegmentIndex(A_1);
-        spec = this.struct18_0.Items[segment];
+        spec = this.runSegments.Items[segment];
         offset = A_1 - spec.startIndex;
         if (spec.Kind != A_2)
         {
             if (offset >= spec.length)
             {
-                next = this.struct18_0.NextIndex(segment);
+                next = this.runSegments.NextIndex(segment);
                 // A new one-item run is inserted unless the next run starts exactly one past this
                 // position and has the requested kind. In that case that run grows backward
                 // instead, so adjacent runs of one kind stay merged.
-                if (next >= this.struct18_0.Items.Length || A_1 + 1 != this.struct18_0.Items[next].startIndex || this.struct18_0.Items[next].Kind != A_2)
+                if (next >= this.runSegments.Items.Length || A_1 + 1 != this.runSegments.Items[next].startIndex || this.runSegments.Items[next].Kind != A_2)
                 {
-                    return this.InsertSegmentValue<T, U>(ref A_0, this.struct18_0.LogicalIndex(segment) + 1, A_2, A_1, 1);
+                    return this.InsertSegmentValue<T, U>(ref A_0, this.runSegments.LogicalIndex(segment) + 1, A_2, A_1, 1);
                 }
-                return this.struct18_0.Items[next].ExtendBackward<T, U>(this, ref A_0, 1);
+                return this.runSegments.Items[next].ExtendBackward<T, U>(this, ref A_0, 1);
             }
             else
             {
@@ -1176,7 +1176,7 @@ internal partial class RunStore : IArraySearch
                 // Appending right after the run grows it in place. ExtendForward's result plus the
                 // offset gives the new item's data index. A gap of one or more positions after the
                 // run gets a separate run instead.
-                return this.struct18_0.Items[segment].ExtendForward<T, U>(this, ref A_0, spec.length + 1) + offset;
+                return this.runSegments.Items[segment].ExtendForward<T, U>(this, ref A_0, spec.length + 1) + offset;
             }
         }
         else
@@ -1187,7 +1187,7 @@ internal partial class RunStore : IArraySearch
             }
             return spec.dataOffset + offset;
         }
-        return this.InsertSegmentValue<T, U>(ref A_0, this.struct18_0.LogicalIndex(segment) + 1, A_2, A_1, 1);
+        return this.InsertSegmentValue<T, U>(ref A_0, this.runSegments.LogicalIndex(segment) + 1, A_2, A_1, 1);
     }
 
     /// <summary>

@@ -98,9 +98,9 @@ internal partial class RunStore : IArraySearch
 		/// </summary>
 		internal bool IsValid(RunStore store)
 		{
-			RunStore.RunSpec[] @struct = store.struct18_0.Items;
+			RunStore.RunSpec[] @struct = store.runSegments.Items;
 			int segment = this.SegmentIndex;
-			return store.struct18_0.IsValidIndex(segment) && @struct[segment].Contains(this.Position) && @struct[segment].DataIndexOf(this.Position) == this.Index;
+			return store.runSegments.IsValidIndex(segment) && @struct[segment].Contains(this.Position) && @struct[segment].DataIndexOf(this.Position) == this.Index;
 		}
 		[Conditional("DEBUG")]
 		internal void CheckInvariant(RunStore store)
@@ -113,7 +113,7 @@ internal partial class RunStore : IArraySearch
 		}
 		internal void DetachFromRun(RunStore store)
 		{
-			store.struct16_1.items[this.Index].EnsureCalculated(store.Tables(), this.Position);
+			store.resultSlotStore.items[this.Index].EnsureCalculated(store.Tables(), this.Position);
 		}
 	}
 	internal struct CellFormat
@@ -299,7 +299,7 @@ internal partial class RunStore : IArraySearch
 	private int ResolveRun<T, U>(ref SharedStringStore<T, U> store, int start, int count, RunStore.RunKind kind, bool preserve, bool release) where U : struct, ICountable
 	{
 		int i = this.FindSegmentIndex(start);
-		RunStore.RunSpec segment = this.struct18_0.Items[i];
+		RunStore.RunSpec segment = this.runSegments.Items[i];
 		int offset = start - segment.startIndex;
 		int next = 0;
 		// `offset <= length` also accepts a start exactly one past the run's end, so appending to
@@ -329,34 +329,34 @@ internal partial class RunStore : IArraySearch
 			// list. `segment` is a copy taken before the split, so its length is still the old
 			// one.
 			i = this.FindSegmentIndex(start);
-			return this.struct18_0.Items[i].ExtendForward<T, U>(this, ref store, segment.length + extra) + offset;
+			return this.runSegments.Items[i].ExtendForward<T, U>(this, ref store, segment.length + extra) + offset;
 		}
 		else
 		{
 			if (offset >= segment.length)
 			{
-				next = this.struct18_0.NextIndex(i);
+				next = this.runSegments.NextIndex(i);
 				// Taken only when the range ends inside the next run (or right before it) and that
 				// run has the same kind. The next run then grows backward by nextStart - start
 				// cells.
-				if (next < this.struct18_0.Items.Length && start + count >= this.struct18_0.Items[next].startIndex && start + count - 1 <= this.struct18_0.Items[next].EndIndex() && this.struct18_0.Items[next].Kind == kind)
+				if (next < this.runSegments.Items.Length && start + count >= this.runSegments.Items[next].startIndex && start + count - 1 <= this.runSegments.Items[next].EndIndex() && this.runSegments.Items[next].Kind == kind)
 				{
 					if (release)
 					{
-						int overlap2 = start + count - this.struct18_0.Items[next].startIndex;
+						int overlap2 = start + count - this.runSegments.Items[next].startIndex;
 						if (overlap2 != 0)
 						{
-							this.struct18_0.Items[next].ReleaseCells(this, this.struct18_0.Items[next].startIndex, overlap2);
+							this.runSegments.Items[next].ReleaseCells(this, this.runSegments.Items[next].startIndex, overlap2);
 						}
 					}
-					return this.struct18_0.Items[next].ExtendBackward<T, U>(this, ref store, this.struct18_0.Items[next].startIndex - start);
+					return this.runSegments.Items[next].ExtendBackward<T, U>(this, ref store, this.runSegments.Items[next].startIndex - start);
 				}
 			}
 			// The range ends before the next run, so it fits in a gap and gets a new run after
 			// logical index i.
-			if (offset >= segment.length && (next >= this.struct18_0.Items.Length || start + count - 1 < this.struct18_0.Items[next].startIndex))
+			if (offset >= segment.length && (next >= this.runSegments.Items.Length || start + count - 1 < this.runSegments.Items[next].startIndex))
 			{
-				return this.InsertSegmentValue<T, U>(ref store, this.struct18_0.LogicalIndex(i) + 1, kind, start, count);
+				return this.InsertSegmentValue<T, U>(ref store, this.runSegments.LogicalIndex(i) + 1, kind, start, count);
 			}
 			// The range mixes kinds or crosses another run. It is cleared first, and the retry
 			// passes false for preserve and release.
@@ -372,11 +372,11 @@ internal partial class RunStore : IArraySearch
 	{
 		cursor.Position = position;
 		RunStore.RunKind kind = this.GetKind(ref cursor);
-		int last = this.struct18_0.Items[cursor.SegmentIndex].EndIndex();
+		int last = this.runSegments.Items[cursor.SegmentIndex].EndIndex();
 		if (kind == RunStore.RunKind.Text && position <= last)
 		{
 			SharedStringTable table = this.Sheet();
-			int slot = this.struct16_2.items[cursor.Index];
+			int slot = this.integerStore.items[cursor.Index];
 			if (table.GetSlots()[slot].HasDependents)
 			{
 				end = position;
@@ -388,10 +388,10 @@ internal partial class RunStore : IArraySearch
 				return false;
 			}
 		}
-		int next = this.struct18_0.NextIndex(cursor.SegmentIndex);
-		if (next < this.struct18_0.Items.Length)
+		int next = this.runSegments.NextIndex(cursor.SegmentIndex);
+		if (next < this.runSegments.Items.Length)
 		{
-			int nextStart = this.struct18_0.Items[next].startIndex;
+			int nextStart = this.runSegments.Items[next].startIndex;
 			if (end >= nextStart)
 			{
 				end = nextStart - 1;
@@ -401,12 +401,12 @@ internal partial class RunStore : IArraySearch
 	}
 	internal CharBuffer.TextRun[] GetRunInfos(int position)
 	{
-		return this.struct18_0.Items[this.FindSegmentIndex(position)].GetTextRuns(this, position);
+		return this.runSegments.Items[this.FindSegmentIndex(position)].GetTextRuns(this, position);
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal int Length()
 	{
-		return this.struct18_0.Items[this.struct18_0.LastIndex].EndIndex() + 1;
+		return this.runSegments.Items[this.runSegments.LastIndex].EndIndex() + 1;
 	}
 	/// <summary>
 	/// For a position in a gap, returns the cell before the next run starts. After the last run it
@@ -415,14 +415,14 @@ internal partial class RunStore : IArraySearch
 	internal int FindRunEnd(int position)
 	{
 		int index = this.FindSegmentIndex(position);
-		int last = this.struct18_0.Items[index].EndIndex();
+		int last = this.runSegments.Items[index].EndIndex();
 		if (position <= last)
 		{
 			return last;
 		}
-		if ((index = this.struct18_0.NextIndex(index)) < this.struct18_0.Items.Length)
+		if ((index = this.runSegments.NextIndex(index)) < this.runSegments.Items.Length)
 		{
-			return this.struct18_0.Items[index].startIndex - 1;
+			return this.runSegments.Items[index].startIndex - 1;
 		}
 		return 1048575;
 	}
@@ -430,13 +430,13 @@ internal partial class RunStore : IArraySearch
 	{
 		position++;
 		int index = this.FindSegmentIndex(position);
-		if (position <= this.struct18_0.Items[index].EndIndex())
+		if (position <= this.runSegments.Items[index].EndIndex())
 		{
 			return position;
 		}
-		if ((index = this.struct18_0.NextIndex(index)) < this.struct18_0.Items.Length)
+		if ((index = this.runSegments.NextIndex(index)) < this.runSegments.Items.Length)
 		{
-			return this.struct18_0.Items[index].startIndex;
+			return this.runSegments.Items[index].startIndex;
 		}
 		// 1048576 is one past the last valid position and means there is no further run.
 		return 1048576;
@@ -444,24 +444,24 @@ internal partial class RunStore : IArraySearch
 	internal int FindRunStart(int position)
 	{
 		int index = this.FindSegmentIndex(position);
-		int last = this.struct18_0.Items[index].EndIndex();
+		int last = this.runSegments.Items[index].EndIndex();
 		if (position <= last)
 		{
-			return this.struct18_0.Items[index].startIndex;
+			return this.runSegments.Items[index].startIndex;
 		}
 		// In a gap, returns the first empty cell after the preceding run.
 		return last + 1;
 	}
 	internal int method_133()
 	{
-		return this.struct18_0.Items[this.struct18_0.PhysicalIndex(1)].startIndex;
+		return this.runSegments.Items[this.runSegments.PhysicalIndex(1)].startIndex;
 	}
 	/// <summary>
 	/// Also true for cells that are not formulas.
 	/// </summary>
 	internal bool method_134(ref CalcEngine.EvalState state)
 	{
-		return this.GetKind(ref state.Cursor) != RunStore.RunKind.Formula || this.struct16_1.items[state.Cursor.Index].IsUnchanged(ref state);
+		return this.GetKind(ref state.Cursor) != RunStore.RunKind.Formula || this.resultSlotStore.items[state.Cursor.Index].IsUnchanged(ref state);
 	}
 	/// <summary>
 	/// Returns false, with writer.Row set to the current position, when a recompute changes the row
@@ -478,10 +478,10 @@ internal partial class RunStore : IArraySearch
 				int j = 0;
 				while (j < count)
 				{
-					int node = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
-					// Cells up to the node's int_8 are skipped in one step. A cell is only
+					int node = this.resultSlotStore.items[state.Cursor.Index].GetNodeIndex();
+					// Cells up to the node's lastRow are skipped in one step. A cell is only
 					// recomputed once the cursor is past that position.
-					int skip = bounds[node].int_8 - state.Cursor.Position + 1;
+					int skip = bounds[node].lastRow - state.Cursor.Position + 1;
 					if (skip > 0)
 					{
 						state.Cursor.Advance(skip);
@@ -490,7 +490,7 @@ internal partial class RunStore : IArraySearch
 					else
 					{
 						int rows = state.get_RowCount();
-						this.struct16_1.items[state.Cursor.Index].RecomputeState(ref state);
+						this.resultSlotStore.items[state.Cursor.Index].RecomputeState(ref state);
 						if (rows != state.get_RowCount())
 						{
 							writer.Row = state.Cursor.Position;
@@ -524,15 +524,15 @@ internal partial class RunStore : IArraySearch
 		while (count > 0)
 		{
 			int i = this.FindSegmentIndex(targetStart);
-			int occupied = this.struct18_0.Items[i].EndIndex() - targetStart + 1;
+			int occupied = this.runSegments.Items[i].EndIndex() - targetStart + 1;
 			if (occupied > 0)
 			{
 				targetStart += occupied;
 				sourceStart += occupied;
 				count -= occupied;
 			}
-			int next = this.struct18_0.NextIndex(i);
-			int free = Math.Min(count, ((next < this.struct18_0.Items.Length) ? this.struct18_0.Items[next].startIndex : 1048576) - targetStart);
+			int next = this.runSegments.NextIndex(i);
+			int free = Math.Min(count, ((next < this.runSegments.Items.Length) ? this.runSegments.Items[next].startIndex : 1048576) - targetStart);
 			if (free > 0)
 			{
 				this.CopyRangeTo(source, sourceStart, targetStart, free, free, true, withFormulas, null, false, false, true);
@@ -549,7 +549,7 @@ internal partial class RunStore : IArraySearch
 	internal bool MoveCell(int from, int to)
 	{
 		int i = this.FindSegmentIndex(from);
-		RunStore.RunSpec @struct = this.struct18_0.Items[i];
+		RunStore.RunSpec @struct = this.runSegments.Items[i];
 		if (from <= @struct.EndIndex())
 		{
 			if (@struct.Contains(to))
@@ -557,18 +557,18 @@ internal partial class RunStore : IArraySearch
 				switch (@struct.Kind)
 				{
 				case RunStore.RunKind.Number:
-					this.struct16_0.items[@struct.dataOffset + (to - @struct.startIndex)] = this.struct16_0.items[@struct.dataOffset + (from - @struct.startIndex)];
+					this.numberStore.items[@struct.dataOffset + (to - @struct.startIndex)] = this.numberStore.items[@struct.dataOffset + (from - @struct.startIndex)];
 					return false;
 				case RunStore.RunKind.Formula:
 				default:
-					this.struct16_1.items[@struct.dataOffset + (to - @struct.startIndex)] = this.struct16_1.items[@struct.dataOffset + (from - @struct.startIndex)];
+					this.resultSlotStore.items[@struct.dataOffset + (to - @struct.startIndex)] = this.resultSlotStore.items[@struct.dataOffset + (from - @struct.startIndex)];
 					// The copied formula slot is released at `to`, so the copy is not treated as
 					// the cell at `from`.
-					this.struct16_1.items[@struct.dataOffset + (to - @struct.startIndex)].ReleaseCell(this, to);
+					this.resultSlotStore.items[@struct.dataOffset + (to - @struct.startIndex)].ReleaseCell(this, to);
 					return true;
 				case RunStore.RunKind.Text:
 				case RunStore.RunKind.Boolean:
-					this.struct16_2.items[@struct.dataOffset + (to - @struct.startIndex)] = this.struct16_2.items[@struct.dataOffset + (from - @struct.startIndex)];
+					this.integerStore.items[@struct.dataOffset + (to - @struct.startIndex)] = this.integerStore.items[@struct.dataOffset + (from - @struct.startIndex)];
 					return false;
 				}
 			}
@@ -577,22 +577,22 @@ internal partial class RunStore : IArraySearch
 				switch (@struct.Kind)
 				{
 				case RunStore.RunKind.Number:
-					this.SetDouble(to, this.struct16_0.items[@struct.dataOffset + (from - @struct.startIndex)], false);
+					this.SetDouble(to, this.numberStore.items[@struct.dataOffset + (from - @struct.startIndex)], false);
 					return false;
 				case RunStore.RunKind.Formula:
 				default:
 				{
-					int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, to, RunStore.RunKind.Formula, false);
+					int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, to, RunStore.RunKind.Formula, false);
 					// `from` is looked up after GetOrAddSlot, which can move formula storage.
-					this.struct16_1.items[slot] = this.struct16_1.items[this.GetIndex(from)];
-					this.struct16_1.items[slot].ReleaseCell(this, to);
+					this.resultSlotStore.items[slot] = this.resultSlotStore.items[this.GetIndex(from)];
+					this.resultSlotStore.items[slot].ReleaseCell(this, to);
 					return true;
 				}
 				case RunStore.RunKind.Text:
-					this.SetInt(to, this.struct16_2.items[@struct.dataOffset + (from - @struct.startIndex)], false);
+					this.SetInt(to, this.integerStore.items[@struct.dataOffset + (from - @struct.startIndex)], false);
 					return false;
 				case RunStore.RunKind.Boolean:
-					this.SetErrorCode(to, this.struct16_2.items[@struct.dataOffset + (from - @struct.startIndex)], false);
+					this.SetErrorCode(to, this.integerStore.items[@struct.dataOffset + (from - @struct.startIndex)], false);
 					return false;
 				}
 			}
@@ -625,26 +625,26 @@ internal partial class RunStore : IArraySearch
 			{
 				segmentIndex = source.FindSegmentIndex(position);
 				// Logical index 0 is never copied from; every loop over runs starts at logical 1.
-				if (segmentIndex == source.struct18_0.PhysicalIndex(0))
+				if (segmentIndex == source.runSegments.PhysicalIndex(0))
 				{
-					segmentIndex = source.struct18_0.NextIndex(segmentIndex);
+					segmentIndex = source.runSegments.NextIndex(segmentIndex);
 				}
 			}
 			// 1048576 means no more data, so the gap runs to the end of the block.
 			int dataStart = 1048576;
-			if (segmentIndex < source.struct18_0.Items.Length)
+			if (segmentIndex < source.runSegments.Items.Length)
 			{
-				@struct = source.struct18_0.Items[segmentIndex];
+				@struct = source.runSegments.Items[segmentIndex];
 				if (position <= @struct.EndIndex())
 				{
 					dataStart = Math.Max(@struct.startIndex, position);
 				}
 				else
 				{
-					int nextIndex = source.struct18_0.NextIndex(segmentIndex);
-					if (nextIndex < source.struct18_0.Items.Length)
+					int nextIndex = source.runSegments.NextIndex(segmentIndex);
+					if (nextIndex < source.runSegments.Items.Length)
 					{
-						dataStart = source.struct18_0.Items[nextIndex].startIndex;
+						dataStart = source.runSegments.Items[nextIndex].startIndex;
 					}
 				}
 			}
@@ -718,10 +718,10 @@ internal partial class RunStore : IArraySearch
 					// `count` cells by repeating it.
 					if (length == period)
 					{
-						this.CopyRange<double, RunStore.RunItem>(ref this.struct16_0, targetStart, count, RunStore.RunKind.Number, preserve, source, ref source.struct16_0, position, sourceOffset, period);
+						this.CopyRange<double, RunStore.RunItem>(ref this.numberStore, targetStart, count, RunStore.RunKind.Number, preserve, source, ref source.numberStore, position, sourceOffset, period);
 						return false;
 					}
-					this.CopyRangeSimple<double, RunStore.RunItem>(ref this.struct16_0, targetStart, length, RunStore.RunKind.Number, preserve, source, ref source.struct16_0, position, sourceOffset);
+					this.CopyRangeSimple<double, RunStore.RunItem>(ref this.numberStore, targetStart, length, RunStore.RunKind.Number, preserve, source, ref source.numberStore, position, sourceOffset);
 					break;
 				case RunStore.RunKind.Formula:
 					if (!withFormulas)
@@ -735,7 +735,7 @@ internal partial class RunStore : IArraySearch
 								// to GetIndex(position + k).
 								sourceOffset = source.GetIndex(position + k) - k;
 							}
-							source.struct16_1.items[sourceOffset + k].AssignInto(source, this, targetStart + k, preserve);
+							source.resultSlotStore.items[sourceOffset + k].AssignInto(source, this, targetStart + k, preserve);
 						}
 						break;
 					}
@@ -743,21 +743,21 @@ internal partial class RunStore : IArraySearch
 					{
 						if (convert)
 						{
-							this.CopyObjectsWrapped(ref this.struct16_1, targetStart, count, preserve, source, ref source.struct16_1, position, sourceOffset, period, args, adjust);
+							this.CopyObjectsWrapped(ref this.resultSlotStore, targetStart, count, preserve, source, ref source.resultSlotStore, position, sourceOffset, period, args, adjust);
 						}
 						else
 						{
-							this.CopyRange<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, targetStart, count, RunStore.RunKind.Formula, preserve, source, ref source.struct16_1, position, sourceOffset, period);
+							this.CopyRange<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, targetStart, count, RunStore.RunKind.Formula, preserve, source, ref source.resultSlotStore, position, sourceOffset, period);
 						}
 						return true;
 					}
 					if (convert)
 					{
-						this.CopyObjectsSimple(ref this.struct16_1, targetStart, length, preserve, source, ref source.struct16_1, position, sourceOffset, args, adjust);
+						this.CopyObjectsSimple(ref this.resultSlotStore, targetStart, length, preserve, source, ref source.resultSlotStore, position, sourceOffset, args, adjust);
 					}
 					else
 					{
-						this.CopyRangeSimple<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, targetStart, length, RunStore.RunKind.Formula, preserve, source, ref source.struct16_1, position, sourceOffset);
+						this.CopyRangeSimple<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, targetStart, length, RunStore.RunKind.Formula, preserve, source, ref source.resultSlotStore, position, sourceOffset);
 					}
 					result = true;
 					break;
@@ -766,30 +766,30 @@ internal partial class RunStore : IArraySearch
 					{
 						if (convert)
 						{
-							this.CopyIntRange(ref this.struct16_2, targetStart, count, RunStore.RunKind.Text, preserve, source, ref source.struct16_2, position, sourceOffset, period, withFormulas, args);
+							this.CopyIntRange(ref this.integerStore, targetStart, count, RunStore.RunKind.Text, preserve, source, ref source.integerStore, position, sourceOffset, period, withFormulas, args);
 						}
 						else
 						{
-							this.CopyRange<int, RunStore.RunItem>(ref this.struct16_2, targetStart, count, RunStore.RunKind.Text, preserve, source, ref source.struct16_2, position, sourceOffset, period);
+							this.CopyRange<int, RunStore.RunItem>(ref this.integerStore, targetStart, count, RunStore.RunKind.Text, preserve, source, ref source.integerStore, position, sourceOffset, period);
 						}
 						return false;
 					}
 					if (convert)
 					{
-						this.CopyIntsWithCalc(ref this.struct16_2, targetStart, length, RunStore.RunKind.Text, preserve, source, ref source.struct16_2, position, sourceOffset, withFormulas, args);
+						this.CopyIntsWithCalc(ref this.integerStore, targetStart, length, RunStore.RunKind.Text, preserve, source, ref source.integerStore, position, sourceOffset, withFormulas, args);
 					}
 					else
 					{
-						this.CopyRangeSimple<int, RunStore.RunItem>(ref this.struct16_2, targetStart, length, RunStore.RunKind.Text, preserve, source, ref source.struct16_2, position, sourceOffset);
+						this.CopyRangeSimple<int, RunStore.RunItem>(ref this.integerStore, targetStart, length, RunStore.RunKind.Text, preserve, source, ref source.integerStore, position, sourceOffset);
 					}
 					break;
 				case RunStore.RunKind.Boolean:
 					if (length == period)
 					{
-						this.CopyRange<int, RunStore.RunItem>(ref this.struct16_2, targetStart, count, RunStore.RunKind.Boolean, preserve, source, ref source.struct16_2, position, sourceOffset, period);
+						this.CopyRange<int, RunStore.RunItem>(ref this.integerStore, targetStart, count, RunStore.RunKind.Boolean, preserve, source, ref source.integerStore, position, sourceOffset, period);
 						return false;
 					}
-					this.CopyRangeSimple<int, RunStore.RunItem>(ref this.struct16_2, targetStart, length, RunStore.RunKind.Boolean, preserve, source, ref source.struct16_2, position, sourceOffset);
+					this.CopyRangeSimple<int, RunStore.RunItem>(ref this.integerStore, targetStart, length, RunStore.RunKind.Boolean, preserve, source, ref source.integerStore, position, sourceOffset);
 					break;
 				}
 				position += length;
@@ -801,7 +801,7 @@ internal partial class RunStore : IArraySearch
 				locate = sameStore;
 				if (!sameStore)
 				{
-					segmentIndex = source.struct18_0.NextIndex(segmentIndex);
+					segmentIndex = source.runSegments.NextIndex(segmentIndex);
 				}
 			}
 		}
@@ -812,7 +812,7 @@ internal partial class RunStore : IArraySearch
 		int count = this.SegmentCount();
 		for (int i = 1; i < count; i++)
 		{
-			this.struct18_0.Items[this.struct18_0.PhysicalIndex(i)].Clear(this);
+			this.runSegments.Items[this.runSegments.PhysicalIndex(i)].Clear(this);
 		}
 	}
 	/// <summary>
@@ -821,9 +821,9 @@ internal partial class RunStore : IArraySearch
 	internal void SplitAt(int start, int count, bool preserve)
 	{
 		int index = this.FindSegmentIndex(start);
-		while (index < this.struct18_0.Items.Length && this.struct18_0.Items[index].Split(this, start, count, ref index, preserve))
+		while (index < this.runSegments.Items.Length && this.runSegments.Items[index].Split(this, start, count, ref index, preserve))
 		{
-			index = this.struct18_0.NextIndex(index);
+			index = this.runSegments.NextIndex(index);
 		}
 	}
 	/// <summary>
@@ -854,11 +854,11 @@ internal partial class RunStore : IArraySearch
 	{
 		int position = first;
 		int i = this.FindSegmentIndex(position);
-		while (i < this.struct18_0.Items.Length)
+		while (i < this.runSegments.Items.Length)
 		{
-			int segmentStart = this.struct18_0.Items[i].startIndex;
-			int segmentEnd = this.struct18_0.Items[i].EndIndex();
-			RunStore.RunKind kind = this.struct18_0.Items[i].Kind;
+			int segmentStart = this.runSegments.Items[i].startIndex;
+			int segmentEnd = this.runSegments.Items[i].EndIndex();
+			RunStore.RunKind kind = this.runSegments.Items[i].Kind;
 			if (position < segmentStart)
 			{
 				position = segmentStart;
@@ -869,16 +869,16 @@ internal partial class RunStore : IArraySearch
 			}
 			if (position <= segmentEnd && kind == RunStore.RunKind.Formula)
 			{
-				int slot = this.struct18_0.Items[i].dataOffset + (position - segmentStart);
+				int slot = this.runSegments.Items[i].dataOffset + (position - segmentStart);
 				// SplitRange returns the next position to scan. If that position is still inside
 				// this run, the same run is scanned again.
-				position = this.struct16_1.items[slot].SplitRange(this, first, last, this.struct16_1.items, slot);
+				position = this.resultSlotStore.items[slot].SplitRange(this, first, last, this.resultSlotStore.items, slot);
 				if (position <= segmentEnd)
 				{
 					continue;
 				}
 			}
-			i = this.struct18_0.NextIndex(i);
+			i = this.runSegments.NextIndex(i);
 		}
 	}
 	internal void ApplyRecalc(ref CalcEngine.EvalState state)
@@ -886,7 +886,7 @@ internal partial class RunStore : IArraySearch
 		int count = this.SegmentCount();
 		for (int i = 1; i < count; i++)
 		{
-			this.struct18_0.Items[this.struct18_0.PhysicalIndex(i)].Recalculate(ref state, this);
+			this.runSegments.Items[this.runSegments.PhysicalIndex(i)].Recalculate(ref state, this);
 		}
 	}
 	/// <summary>
@@ -896,10 +896,10 @@ internal partial class RunStore : IArraySearch
 	private int CopyRunsInto<T, U>(ref SharedStringStore<T, U> store, RunStore.RunKind kind, T[] target, int offset, int limit, ref int position, int step) where U : struct, ICountable
 	{
 		int count = this.SegmentCount();
-		RunStore.RunSpec[] segments = this.struct18_0.Items;
+		RunStore.RunSpec[] segments = this.runSegments.Items;
 		for (int i = 1; i < count; i++)
 		{
-			int index = this.struct18_0.PhysicalIndex(i);
+			int index = this.runSegments.PhysicalIndex(i);
 			if (segments[index].Kind == kind || (kind == RunStore.RunKind.Text && segments[index].Kind == RunStore.RunKind.Boolean))
 			{
 				if (segments[index].length != 0)
@@ -912,15 +912,15 @@ internal partial class RunStore : IArraySearch
 	}
 	internal int CopyDoublesInto(double[] target, int offset, int limit, ref int position, int step)
 	{
-		return this.CopyRunsInto<double, RunStore.RunItem>(ref this.struct16_0, RunStore.RunKind.Number, target, offset, limit, ref position, step);
+		return this.CopyRunsInto<double, RunStore.RunItem>(ref this.numberStore, RunStore.RunKind.Number, target, offset, limit, ref position, step);
 	}
 	internal int CopyObjectsInto(Worksheet2.ResultSlot[] target, int offset, int limit, ref int position, int step)
 	{
-		return this.CopyRunsInto<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, RunStore.RunKind.Formula, target, offset, limit, ref position, step);
+		return this.CopyRunsInto<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, RunStore.RunKind.Formula, target, offset, limit, ref position, step);
 	}
 	internal int CopyIntsInto(int[] target, int offset, int limit, ref int position, int step)
 	{
-		return this.CopyRunsInto<int, RunStore.RunItem>(ref this.struct16_2, RunStore.RunKind.Text, target, offset, limit, ref position, step);
+		return this.CopyRunsInto<int, RunStore.RunItem>(ref this.integerStore, RunStore.RunKind.Text, target, offset, limit, ref position, step);
 	}
 	internal static bool IsNonZero(int code)
 	{
@@ -983,7 +983,7 @@ internal partial class RunStore : IArraySearch
 		int count = this.SegmentCount();
 		for (int i = 1; i < count; i++)
 		{
-			this.struct18_0.Items[this.struct18_0.PhysicalIndex(i)].Reset(this);
+			this.runSegments.Items[this.runSegments.PhysicalIndex(i)].Reset(this);
 		}
 	}
 	[Conditional("DEBUG")]
@@ -992,7 +992,7 @@ internal partial class RunStore : IArraySearch
 	}
 	private void MarkRunDirty(int index)
 	{
-		this.struct18_0.RemoveRange(index, 1);
+		this.runSegments.RemoveRange(index, 1);
 	}
 	internal void SetRangeFlags(int first, int last)
 	{
@@ -1000,9 +1000,9 @@ internal partial class RunStore : IArraySearch
 		int next;
 		while (true)
 		{
-			this.struct18_0.Items[i].ApplyFlags(this, first, last, ref i);
-			next = this.struct18_0.NextIndex(i);
-			if (next >= this.struct18_0.Items.Length)
+			this.runSegments.Items[i].ApplyFlags(this, first, last, ref i);
+			next = this.runSegments.NextIndex(i);
+			if (next >= this.runSegments.Items.Length)
 			{
 				break;
 			}
@@ -1014,13 +1014,13 @@ internal partial class RunStore : IArraySearch
 	/// </summary>
 	internal void CompactStorage()
 	{
-		if (this.struct18_0.GapLength != 0)
+		if (this.runSegments.GapLength != 0)
 		{
-			this.struct18_0.TrimToCount();
+			this.runSegments.TrimToCount();
 		}
-		this.struct16_0.TrimStorage();
-		this.struct16_1.TrimStorage();
-		this.struct16_2.TrimStorage();
+		this.numberStore.TrimStorage();
+		this.resultSlotStore.TrimStorage();
+		this.integerStore.TrimStorage();
 	}
 	/// <summary>
 	/// Moves every run at or after `start` by `delta`. A run that straddles `start` is split so
@@ -1029,17 +1029,17 @@ internal partial class RunStore : IArraySearch
 	internal void AssignRange(int start, int delta)
 	{
 		int i = this.FindSegmentIndex(start);
-		if (i == this.struct18_0.PhysicalIndex(0))
+		if (i == this.runSegments.PhysicalIndex(0))
 		{
-			i = this.struct18_0.NextIndex(i);
+			i = this.runSegments.NextIndex(i);
 		}
-		while (i != this.struct18_0.Items.Length)
+		while (i != this.runSegments.Items.Length)
 		{
-			RunStore.RunSpec @struct = this.struct18_0.Items[i];
+			RunStore.RunSpec @struct = this.runSegments.Items[i];
 			int segmentStart = @struct.startIndex;
 			if (start <= segmentStart)
 			{
-				this.struct18_0.Items[i].Shift(this, delta);
+				this.runSegments.Items[i].Shift(this, delta);
 			}
 			else
 			{
@@ -1057,8 +1057,8 @@ internal partial class RunStore : IArraySearch
 					// than the head.
 					if (@struct.Kind == RunStore.RunKind.Formula)
 					{
-						int node = this.struct16_1.items[tail.dataOffset].GetNodeIndex();
-						if (this.Lookups()[node].int_7 < tail.startIndex)
+						int node = this.resultSlotStore.items[tail.dataOffset].GetNodeIndex();
+						if (this.Lookups()[node].firstRow < tail.startIndex)
 						{
 							if (tail.length <= @struct.length)
 							{
@@ -1070,20 +1070,20 @@ internal partial class RunStore : IArraySearch
 							}
 						}
 					}
-					int logical = this.struct18_0.LogicalIndex(i);
+					int logical = this.runSegments.LogicalIndex(i);
 					this.InsertSegment(logical + 1, tail);
 					// Inserting can move physical positions, so the head's index is resolved again
 					// from its logical index.
-					i = this.struct18_0.PhysicalIndex(logical);
-					int next = this.struct18_0.NextIndex(i);
+					i = this.runSegments.PhysicalIndex(logical);
+					int next = this.runSegments.NextIndex(i);
 					// This shortens the stored head; the change at the earlier line only affected
 					// the local copy.
-					this.struct18_0.Items[i].length -= tail.length;
-					this.struct18_0.Items[next].Shift(this, delta);
+					this.runSegments.Items[i].length -= tail.length;
+					this.runSegments.Items[next].Shift(this, delta);
 					i = next;
 				}
 			}
-			i = this.struct18_0.NextIndex(i);
+			i = this.runSegments.NextIndex(i);
 		}
 	}
 	internal void ReadCounters(ref long counter0, ref long counter1, ref long counter2, ref long counter3, ref long counter4, ref long counter5, ref long counter6, ref long counter7, ref long counter8, ref long counter9, ref long counter10, ref double total0, ref double total1)
@@ -1091,7 +1091,7 @@ internal partial class RunStore : IArraySearch
 		int count = this.SegmentCount();
 		for (int i = 1; i < count; i++)
 		{
-			this.struct18_0.Items[this.struct18_0.PhysicalIndex(i)].AddCounters(this, ref counter0, ref counter1, ref counter2, ref counter3, ref counter4, ref counter5, ref counter6, ref counter7, ref counter8, ref counter9, ref counter10, ref total0, ref total1);
+			this.runSegments.Items[this.runSegments.PhysicalIndex(i)].AddCounters(this, ref counter0, ref counter1, ref counter2, ref counter3, ref counter4, ref counter5, ref counter6, ref counter7, ref counter8, ref counter9, ref counter10, ref total0, ref total1);
 		}
 	}
 	internal void OnResize(int size)
@@ -1104,18 +1104,18 @@ internal partial class RunStore : IArraySearch
 	{
 		if (target is double[])
 		{
-			return this.CopyRunsInto<double, RunStore.RunItem>(ref this.struct16_0, RunStore.RunKind.Number, (double[])(object)target, offset, limit, ref position, step);
+			return this.CopyRunsInto<double, RunStore.RunItem>(ref this.numberStore, RunStore.RunKind.Number, (double[])(object)target, offset, limit, ref position, step);
 		}
 		if (target is Worksheet2.ResultSlot[])
 		{
-			return this.CopyRunsInto<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.struct16_1, RunStore.RunKind.Formula, (Worksheet2.ResultSlot[])(object)target, offset, limit, ref position, step);
+			return this.CopyRunsInto<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, RunStore.RunKind.Formula, (Worksheet2.ResultSlot[])(object)target, offset, limit, ref position, step);
 		}
-		return this.CopyRunsInto<int, RunStore.RunItem>(ref this.struct16_2, RunStore.RunKind.Text, (int[])(object)target, offset, limit, ref position, step);
+		return this.CopyRunsInto<int, RunStore.RunItem>(ref this.integerStore, RunStore.RunKind.Text, (int[])(object)target, offset, limit, ref position, step);
 	}
 	internal bool TryGetRun(int position, ref RunStore.RunCursor cursor, ref RunStore.RunFilter filter)
 	{
 		cursor.Position = position;
 		this.GetKind(ref cursor);
-		return this.struct18_0.Items[cursor.SegmentIndex].ReadCell(this, position, ref filter);
+		return this.runSegments.Items[cursor.SegmentIndex].ReadCell(this, position, ref filter);
 	}
 }

@@ -107,7 +107,7 @@ internal partial class RunStore
 			while (index > 0)
 			{
 				int first = Math.Max(row, table[index].method_71());
-				if (first <= table[index].int_8)
+				if (first <= table[index].lastRow)
 				{
 					this = new RunStore.RangeCursor(table[index].rowBlocks, first);
 					return;
@@ -126,7 +126,7 @@ internal partial class RunStore
 		{
 			RunStore.RunBounds[] table = this.method_15();
 			int node = this.method_13();
-			if (this.Index < table[node].int_8)
+			if (this.Index < table[node].lastRow)
 			{
 				return new RunStore.RangeCursor(this.store, this.Index + 1);
 			}
@@ -221,7 +221,7 @@ internal partial class RunStore
 
 		internal Worksheet2.ResultSlot[] method_50()
 		{
-			return this.store.struct16_1.items;
+			return this.store.resultSlotStore.items;
 		}
 
 		/// <summary>
@@ -364,10 +364,10 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_83(ref CalcEngine.EvalState state)
 		{
-			this.method_84().ReadCoordinate(ref state, ref this.method_50()[this.Offset]);
+			this.FormulaAtCursor().ReadCoordinate(ref state, ref this.method_50()[this.Offset]);
 		}
 
-		internal FormulaNodes.FormulaNode method_84()
+		internal FormulaNodes.FormulaNode FormulaAtCursor()
 		{
 			return this.method_15()[this.method_13()].method_37();
 		}

@@ -3,7 +3,7 @@ using System;
 internal partial class RunStore
 {
 	/// <summary>
-	/// One entry of the calculation chain: the rows int_7 .. int_8 of one column store that hold
+	/// One entry of the calculation chain: the rows firstRow .. lastRow of one column store that hold
 	/// the same formula node. Entries live in the workbook set's table (StyleStore) and are named
 	/// by their index there; index 0 is never used, so a link of 0 ends a chain. An entry sits in
 	/// one BlockNode, either in its main chain or in a bucket slot chain, whose ends carry the
@@ -18,9 +18,9 @@ internal partial class RunStore
 		/// </summary>
 		internal RunStore rowBlocks;
 
-		internal int int_7;
+		internal int firstRow;
 
-		internal int int_8;
+		internal int lastRow;
 
 		internal int int_9;
 
@@ -57,8 +57,8 @@ internal partial class RunStore
 		internal void method_0(RunStore store, int first, int last, int calculated, FormulaNodes.FormulaNode node)
 		{
 			this.rowBlocks = store;
-			this.int_7 = first;
-			this.int_8 = last;
+			this.firstRow = first;
+			this.lastRow = last;
 			this.int_9 = Math.Max(calculated, first - 1);
 			this.formula = node;
 			this.block = null;
@@ -89,13 +89,13 @@ internal partial class RunStore
 			RunStore.RunBounds[] table = store.Lookups();
 			for (int row = first; row <= last; row++)
 			{
-				store.struct16_1.items[store.GetIndex(row)].SetNodeIndex(table, index);
+				store.resultSlotStore.items[store.GetIndex(row)].SetNodeIndex(table, index);
 			}
 		}
 
 		internal RunStore.RangeCursor method_4()
 		{
-			return new RunStore.RangeCursor(this.rowBlocks, this.int_7);
+			return new RunStore.RangeCursor(this.rowBlocks, this.firstRow);
 		}
 
 		/// <summary>
@@ -114,12 +114,12 @@ internal partial class RunStore
 		/// </summary>
 		internal bool method_6(int row)
 		{
-			return row > this.int_9 && row <= this.int_8 && row >= this.int_7;
+			return row > this.int_9 && row <= this.lastRow && row >= this.firstRow;
 		}
 
 		internal RunStore.RangeCursor method_7()
 		{
-			return new RunStore.RangeCursor(this.rowBlocks, this.int_8);
+			return new RunStore.RangeCursor(this.rowBlocks, this.lastRow);
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_11()
 		{
-			this.int_9 = this.int_8;
+			this.int_9 = this.lastRow;
 		}
 
 		/// <summary>
@@ -153,30 +153,30 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_13(int index, int first, int last)
 		{
-			if (first <= this.int_7 && last >= this.int_8)
+			if (first <= this.firstRow && last >= this.lastRow)
 			{
 				WorkbookContext context = this.rowBlocks.Tables();
 				if (this.block != null)
 				{
 					this.block.Unlink(index);
 				}
-				context.struct71_0.Free(index);
+				context.styleStore.Free(index);
 				return;
 			}
-			if (first <= this.int_7)
+			if (first <= this.firstRow)
 			{
-				this.int_7 = last + 1;
+				this.firstRow = last + 1;
 				return;
 			}
-			if (last >= this.int_8)
+			if (last >= this.lastRow)
 			{
 				this.method_64(first - 1);
 				return;
 			}
 			WorkbookContext owner = this.rowBlocks.Tables();
-			int tail = owner.struct71_0.method_0();
+			int tail = owner.styleStore.method_0();
 			RunStore.RunBounds[] table = owner.GetStyleTables();
-			table[tail].method_1(ref table[index], tail, last + 1, table[index].int_8);
+			table[tail].method_1(ref table[index], tail, last + 1, table[index].lastRow);
 			table[index].method_64(first - 1);
 			if (table[index].block != null)
 			{
@@ -189,9 +189,9 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_14(int index, int first, int last)
 		{
-			if (this.int_9 >= first && first <= this.int_8)
+			if (this.int_9 >= first && first <= this.lastRow)
 			{
-				this.int_9 = Math.Max(first, this.int_7) - 1;
+				this.int_9 = Math.Max(first, this.firstRow) - 1;
 			}
 		}
 
@@ -211,7 +211,7 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_22()
 		{
-			this.int_9 = this.int_7 - 1;
+			this.int_9 = this.firstRow - 1;
 			this.byte_0 = 0;
 		}
 
@@ -336,7 +336,7 @@ internal partial class RunStore
 
 		internal bool method_39(int row)
 		{
-			return this.int_7 == row;
+			return this.firstRow == row;
 		}
 
 		/// <summary>
@@ -348,11 +348,11 @@ internal partial class RunStore
 			RunStore store = this.rowBlocks;
 			FormulaNodes.FormulaNode node = this.formula;
 			WorkbookContext context = store.Tables();
-			int index = context.struct71_0.method_0();
+			int index = context.styleStore.method_0();
 			RunStore.RunBounds[] table = context.GetStyleTables();
 			table[index].method_0(store, row, row, -1, node);
 			node.AddRef();
-			store.struct16_1.items[store.GetIndex(row)].SetNodeIndex(table, index);
+			store.resultSlotStore.items[store.GetIndex(row)].SetNodeIndex(table, index);
 			store.Context().MarkCellDirty(index);
 		}
 
@@ -361,7 +361,7 @@ internal partial class RunStore
 		/// </summary>
 		internal bool method_42()
 		{
-			return this.int_7 == this.int_8;
+			return this.firstRow == this.lastRow;
 		}
 
 		/// <summary>
@@ -375,7 +375,7 @@ internal partial class RunStore
 		/// <summary>
 		/// The entry is calculated again: it is queued with the engine when no block holds it.
 		/// </summary>
-		internal void method_48(int index)
+		internal void QueueRecalc(int index)
 		{
 			this.method_22();
 			if (this.block == null)
@@ -391,7 +391,7 @@ internal partial class RunStore
 		/// </summary>
 		internal int method_49()
 		{
-			return this.int_8 - this.int_7 + 1;
+			return this.lastRow - this.firstRow + 1;
 		}
 
 		internal Workbook2 GetWorkbook()
@@ -411,9 +411,9 @@ internal partial class RunStore
 		{
 			RunStore store = this.rowBlocks;
 			WorkbookContext context = store.Tables();
-			for (int row = this.int_7; row <= this.int_8; row++)
+			for (int row = this.firstRow; row <= this.lastRow; row++)
 			{
-				action(context, ref store.struct16_1.items[store.GetIndex(row)]);
+				action(context, ref store.resultSlotStore.items[store.GetIndex(row)]);
 			}
 		}
 
@@ -444,7 +444,7 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_64(int last)
 		{
-			this.int_8 = last;
+			this.lastRow = last;
 			if (this.int_9 > last)
 			{
 				this.int_9 = last;
@@ -476,16 +476,16 @@ internal partial class RunStore
 		}
 
 		/// <summary>
-		/// The first row still to calculate (past int_8 when all are calculated).
+		/// The first row still to calculate (past lastRow when all are calculated).
 		/// </summary>
 		internal int method_71()
 		{
-			return Math.Max(this.int_7, this.int_9 + 1);
+			return Math.Max(this.firstRow, this.int_9 + 1);
 		}
 
 		internal bool Contains(int row)
 		{
-			return row >= this.int_7 && row <= this.int_8;
+			return row >= this.firstRow && row <= this.lastRow;
 		}
 
 		/// <summary>
@@ -494,9 +494,9 @@ internal partial class RunStore
 		/// </summary>
 		internal void Refresh(RunStore store, int first, int last)
 		{
-			if (store == this.rowBlocks && first <= this.int_8 && last >= this.int_7)
+			if (store == this.rowBlocks && first <= this.lastRow && last >= this.firstRow)
 			{
-				int from = Math.Max(first, this.int_7);
+				int from = Math.Max(first, this.firstRow);
 				if (this.int_9 >= from)
 				{
 					this.int_9 = from - 1;
@@ -509,15 +509,15 @@ internal partial class RunStore
 		}
 
 		/// <summary>
-		/// Splits the entry (at index) so that first .. int_8 go to a new entry after it and the
+		/// Splits the entry (at index) so that first .. lastRow go to a new entry after it and the
 		/// entry ends at last.
 		/// </summary>
 		internal void SplitBefore(int index, int first, int last, int segment)
 		{
 			WorkbookContext context = this.rowBlocks.Tables();
-			int tail = context.struct71_0.method_0();
+			int tail = context.styleStore.method_0();
 			RunStore.RunBounds[] table = context.GetStyleTables();
-			table[tail].method_1(ref table[index], tail, first, table[index].int_8);
+			table[tail].method_1(ref table[index], tail, first, table[index].lastRow);
 			table[index].method_64(last);
 			if (table[index].block != null)
 			{
@@ -526,16 +526,16 @@ internal partial class RunStore
 		}
 
 		/// <summary>
-		/// Splits the entry (at index) so that int_7 .. last go to a new entry before it and the
+		/// Splits the entry (at index) so that firstRow .. last go to a new entry before it and the
 		/// entry starts at first.
 		/// </summary>
 		internal void SplitAfter(int index, int last, int first, int segment)
 		{
 			WorkbookContext context = this.rowBlocks.Tables();
-			int head = context.struct71_0.method_0();
+			int head = context.styleStore.method_0();
 			RunStore.RunBounds[] table = context.GetStyleTables();
-			table[head].method_1(ref table[index], head, table[index].int_7, last);
-			table[index].int_7 = first;
+			table[head].method_1(ref table[index], head, table[index].firstRow, last);
+			table[index].firstRow = first;
 			if (table[index].block != null)
 			{
 				table[index].block.InsertNodeBefore(head, index, false, false);
@@ -547,9 +547,9 @@ internal partial class RunStore
 		/// </summary>
 		internal bool TryExtend(int row, FormulaNodes.FormulaNode node)
 		{
-			if (this.formula == node && this.int_8 + 1 == row)
+			if (this.formula == node && this.lastRow + 1 == row)
 			{
-				this.int_8 = row;
+				this.lastRow = row;
 				return true;
 			}
 			return false;

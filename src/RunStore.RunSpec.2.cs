@@ -118,16 +118,16 @@ internal partial class RunStore
 			switch (this.Kind)
 			{
 				case RunStore.RunKind.Number:
-					filter.Number = store.struct16_0.items[index];
+					filter.Number = store.numberStore.items[index];
 					break;
 				case RunStore.RunKind.Formula:
-					filter.Slot = store.struct16_1.items[index];
+					filter.Slot = store.resultSlotStore.items[index];
 					break;
 				case RunStore.RunKind.Text:
-					filter.Index = store.struct16_2.items[index];
+					filter.Index = store.integerStore.items[index];
 					break;
 				default:
-					filter.Code = store.struct16_2.items[index];
+					filter.Code = store.integerStore.items[index];
 					break;
 			}
 			return true;
@@ -151,7 +151,7 @@ internal partial class RunStore
 			int offset = position - this.startIndex;
 			if (offset < this.length && this.Kind == RunStore.RunKind.Text)
 			{
-				format.Assign(store.Sheet(), store.struct16_2.items[this.dataOffset + offset]);
+				format.Assign(store.Sheet(), store.integerStore.items[this.dataOffset + offset]);
 				return true;
 			}
 			return false;
@@ -162,7 +162,7 @@ internal partial class RunStore
 			int offset = position - this.startIndex;
 			if (offset < this.length && this.Kind == RunStore.RunKind.Formula)
 			{
-				return store.struct16_1.items[this.dataOffset + offset].GetNode(store.Tables());
+				return store.resultSlotStore.items[this.dataOffset + offset].GetNode(store.Tables());
 			}
 			return null;
 		}
@@ -178,14 +178,14 @@ internal partial class RunStore
 			switch (this.Kind)
 			{
 				case RunStore.RunKind.Number:
-					return new Worksheet2.NumberValue(store.struct16_0.items[index]);
+					return new Worksheet2.NumberValue(store.numberStore.items[index]);
 				case RunStore.RunKind.Formula:
 					return new Worksheet2.FormulaValue(store, position);
 				case RunStore.RunKind.Text:
-					return new Worksheet2.TextValue(store.Sheet(), store.struct16_2.items[index]);
+					return new Worksheet2.TextValue(store.Sheet(), store.integerStore.items[index]);
 				default:
 					{
-						int code = store.struct16_2.items[index];
+						int code = store.integerStore.items[index];
 						if (RunStore.IsTrueOrFalse(code))
 						{
 							return Worksheet2.LogicalValue.Of(RunStore.IsNonZero(code));
@@ -200,7 +200,7 @@ internal partial class RunStore
 			int offset = position - this.startIndex;
 			if (offset < this.length && this.Kind == RunStore.RunKind.Text)
 			{
-				int slot = store.struct16_2.items[this.dataOffset + offset];
+				int slot = store.integerStore.items[this.dataOffset + offset];
 				return store.Rows()[slot].GetRuns(store.Sheet(), slot);
 			}
 			return null;
@@ -221,7 +221,7 @@ internal partial class RunStore
 			if (this.Kind == RunStore.RunKind.Formula && !showResult)
 			{
 				CalcEngine engine = store.Context();
-				store.struct16_1.items[this.dataOffset + offset].Format(store.Tables(), ref engine.Context.State, position, ref text, ReferenceStyle.A1, false);
+				store.resultSlotStore.items[this.dataOffset + offset].Format(store.Tables(), ref engine.Context.State, position, ref text, ReferenceStyle.A1, false);
 				return;
 			}
 			this.AppendValueText(store, position, ref text);
@@ -236,7 +236,7 @@ internal partial class RunStore
 			int offset = position - this.startIndex;
 			if (offset < this.length && this.Kind == RunStore.RunKind.Formula)
 			{
-				store.struct16_1.items[this.dataOffset + offset].Format(store.Tables(), ref state, position, ref text, style, flag);
+				store.resultSlotStore.items[this.dataOffset + offset].Format(store.Tables(), ref state, position, ref text, style, flag);
 				return;
 			}
 			text.SetLength(0);
@@ -253,11 +253,11 @@ internal partial class RunStore
 			switch (this.Kind)
 			{
 				case RunStore.RunKind.Number:
-					text.AppendNumber(store.struct16_0.items[index], 15, settings);
+					text.AppendNumber(store.numberStore.items[index], 15, settings);
 					break;
 				case RunStore.RunKind.Formula:
 					{
-						object value = store.struct16_1.items[index].GetObjectValue(store.Tables(), position);
+						object value = store.resultSlotStore.items[index].GetObjectValue(store.Tables(), position);
 						if (value is double)
 						{
 							text.AppendNumber((double)value, 15, settings);
@@ -277,10 +277,10 @@ internal partial class RunStore
 						break;
 					}
 				case RunStore.RunKind.Text:
-					store.Rows()[store.struct16_2.items[index]].AppendTo(store.Sheet(), ref text);
+					store.Rows()[store.integerStore.items[index]].AppendTo(store.Sheet(), ref text);
 					break;
 				default:
-					text.Append(RunStore.ErrorOrNumberText(store.struct16_2.items[index], settings));
+					text.Append(RunStore.ErrorOrNumberText(store.integerStore.items[index], settings));
 					break;
 			}
 		}
@@ -297,7 +297,7 @@ internal partial class RunStore
 			{
 				for (int row = from; row <= to; row++)
 				{
-					total += store.struct16_0.items[this.dataOffset + (row - this.startIndex)];
+					total += store.numberStore.items[this.dataOffset + (row - this.startIndex)];
 					count++;
 				}
 			}
@@ -306,7 +306,7 @@ internal partial class RunStore
 				for (int row = from; row <= to; row++)
 				{
 					double value = 0.0;
-					if (store.struct16_1.items[this.dataOffset + (row - this.startIndex)].TryGetNumberRef(store.Tables(), row, ref value, true))
+					if (store.resultSlotStore.items[this.dataOffset + (row - this.startIndex)].TryGetNumberRef(store.Tables(), row, ref value, true))
 					{
 						total += value;
 						count++;
@@ -327,7 +327,7 @@ internal partial class RunStore
 				int to = Math.Min(last, this.EndIndex());
 				for (int row = Math.Max(first, this.startIndex); row <= to; row++)
 				{
-					action(store.struct16_0.items[this.dataOffset + (row - this.startIndex)]);
+					action(store.numberStore.items[this.dataOffset + (row - this.startIndex)]);
 				}
 			}
 			return last > this.EndIndex();
@@ -345,7 +345,7 @@ internal partial class RunStore
 				int to = Math.Min(last, this.EndIndex());
 				for (int row = Math.Max(first, this.startIndex); row <= to; row++)
 				{
-					action(context, ref store.struct16_1.items[store.GetIndex(row)]);
+					action(context, ref store.resultSlotStore.items[store.GetIndex(row)]);
 				}
 			}
 			return last > this.EndIndex();
@@ -385,7 +385,7 @@ internal partial class RunStore
 				RunStore.RunBounds[] table = store.Lookups();
 				for (int row = position; row < position + count; row++)
 				{
-					int node = store.struct16_1.items[this.dataOffset + (row - this.startIndex)].GetNodeIndex();
+					int node = store.resultSlotStore.items[this.dataOffset + (row - this.startIndex)].GetNodeIndex();
 					table[node].Refresh(store, row, row);
 				}
 			}
@@ -402,14 +402,14 @@ internal partial class RunStore
 				WorkbookContext context = store.Tables();
 				for (int row = position; row < position + count; row++)
 				{
-					store.struct16_1.items[store.GetIndex(row)].BindTo(context, row);
+					store.resultSlotStore.items[store.GetIndex(row)].BindTo(context, row);
 				}
 			}
 			else if (this.Kind == RunStore.RunKind.Text)
 			{
 				for (int row = position; row < position + count; row++)
 				{
-					int slot = store.struct16_2.items[this.dataOffset + (row - this.startIndex)];
+					int slot = store.integerStore.items[this.dataOffset + (row - this.startIndex)];
 					store.Rows()[slot].ReleaseAndNotify(store, row, slot);
 				}
 			}
@@ -420,13 +420,13 @@ internal partial class RunStore
 			switch (this.Kind)
 			{
 				case RunStore.RunKind.Number:
-					store.struct16_0.ReleaseRange(offset, count);
+					store.numberStore.ReleaseRange(offset, count);
 					break;
 				case RunStore.RunKind.Formula:
-					store.struct16_1.ReleaseRange(offset, count);
+					store.resultSlotStore.ReleaseRange(offset, count);
 					break;
 				default:
-					store.struct16_2.ReleaseRange(offset, count);
+					store.integerStore.ReleaseRange(offset, count);
 					break;
 			}
 		}
@@ -464,14 +464,14 @@ internal partial class RunStore
 			}
 			this.ReleaseCells(store, from, removed);
 			// Releasing formula cells can change the run list; the run is read again.
-			RunStore.RunSpec[] items = store.struct18_0.Items;
+			RunStore.RunSpec[] items = store.runSegments.Items;
 			int offset = items[index].dataOffset + (from - items[index].startIndex);
 			items[index].FreeData(store, offset, removed);
 			if (from == items[index].startIndex && to == last)
 			{
-				int logical = store.struct18_0.LogicalIndex(index);
+				int logical = store.runSegments.LogicalIndex(index);
 				store.MarkRunDirty(logical);
-				index = store.struct18_0.PhysicalIndex(logical - 1);
+				index = store.runSegments.PhysicalIndex(logical - 1);
 				return end > last;
 			}
 			if (from == items[index].startIndex)
@@ -488,7 +488,7 @@ internal partial class RunStore
 			}
 			RunStore.RunSpec tail = new RunStore.RunSpec(items[index].Kind, to + 1, last, items[index].dataOffset + (to + 1 - items[index].startIndex));
 			items[index].length = from - items[index].startIndex;
-			store.InsertSegment(store.struct18_0.LogicalIndex(index) + 1, tail);
+			store.InsertSegment(store.runSegments.LogicalIndex(index) + 1, tail);
 			return false;
 		}
 
@@ -504,7 +504,7 @@ internal partial class RunStore
 				for (int row = first; row <= last; row++)
 				{
 					state.Cursor.SetPositionOn(store, row);
-					store.struct16_1.items[state.Cursor.Index].EnsureReady(ref state);
+					store.resultSlotStore.items[state.Cursor.Index].EnsureReady(ref state);
 				}
 			}
 		}
@@ -536,10 +536,10 @@ internal partial class RunStore
 				int previous = 0;
 				for (int i = 0; i < this.length; i++)
 				{
-					int node = store.struct16_1.items[this.dataOffset + i].GetNodeIndex();
+					int node = store.resultSlotStore.items[this.dataOffset + i].GetNodeIndex();
 					if (node != previous)
 					{
-						store.struct16_1.items[this.dataOffset + i].AddDependent(store, delta);
+						store.resultSlotStore.items[this.dataOffset + i].AddDependent(store, delta);
 						previous = node;
 					}
 				}
@@ -562,7 +562,7 @@ internal partial class RunStore
 					numbers += this.length;
 					for (int i = 0; i < this.length; i++)
 					{
-						numberTotal += store.struct16_0.items[this.dataOffset + i];
+						numberTotal += store.numberStore.items[this.dataOffset + i];
 					}
 					break;
 				case RunStore.RunKind.Formula:
@@ -571,7 +571,7 @@ internal partial class RunStore
 						int previous = 0;
 						for (int i = 0; i < this.length; i++)
 						{
-							Worksheet2.ResultSlot slot = store.struct16_1.items[this.dataOffset + i];
+							Worksheet2.ResultSlot slot = store.resultSlotStore.items[this.dataOffset + i];
 							if (slot.IsStored())
 							{
 								storedResults++;
@@ -592,13 +592,13 @@ internal partial class RunStore
 					texts += this.length;
 					for (int i = 0; i < this.length; i++)
 					{
-						characters += store.Rows()[store.struct16_2.items[this.dataOffset + i]].GetLength();
+						characters += store.Rows()[store.integerStore.items[this.dataOffset + i]].GetLength();
 					}
 					break;
 				default:
 					for (int i = 0; i < this.length; i++)
 					{
-						if (RunStore.IsTrueOrFalse(store.struct16_2.items[this.dataOffset + i]))
+						if (RunStore.IsTrueOrFalse(store.integerStore.items[this.dataOffset + i]))
 						{
 							logicals++;
 						}

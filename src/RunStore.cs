@@ -6,22 +6,22 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     private static RunStore.RunSpec[] defaultSegments;
 
-    internal SegmentList<RunStore.RunSpec> struct18_0;
+    internal SegmentList<RunStore.RunSpec> runSegments;
 
-    internal SharedStringStore<double, RunStore.RunItem> struct16_0;
+    internal SharedStringStore<double, RunStore.RunItem> numberStore;
 
     /// <summary>
     /// Result slots for formula cells. Runs of kind Formula index into this store through their
     /// cursor position.
     /// </summary>
-    internal SharedStringStore<Worksheet2.ResultSlot, RunStore.RunItem> struct16_1;
+    internal SharedStringStore<Worksheet2.ResultSlot, RunStore.RunItem> resultSlotStore;
 
     /// <summary>
     /// Shared store of integers. Text runs (Text) keep indices into the sheet's shared string
     /// slots here, and logical/error runs (Boolean) keep packed codes that IsTrueOrFalse, IsNonZero and
     /// ToValueError decode.
     /// </summary>
-    internal SharedStringStore<int, RunStore.RunItem> struct16_2;
+    internal SharedStringStore<int, RunStore.RunItem> integerStore;
 
     internal readonly WorksheetBase workbook;
 
@@ -58,7 +58,7 @@ internal partial class RunStore : IArraySearch
     [System.Runtime.CompilerServices.SpecialName]
     internal int SegmentCount()
     {
-        return this.struct18_0.Count;
+        return this.runSegments.Count;
     }
 
     /// <summary>
@@ -67,9 +67,9 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal RunStore.RunKind GetRunKind(int row, int segment)
     {
-        if (row <= this.struct18_0.Items[segment].EndIndex())
+        if (row <= this.runSegments.Items[segment].EndIndex())
         {
-            return this.struct18_0.Items[segment].Kind;
+            return this.runSegments.Items[segment].Kind;
         }
         return RunStore.RunKind.Error;
     }
@@ -82,7 +82,7 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal string GetText(int row, int segment)
     {
-        return this.Rows()[this.struct16_2.items[this.struct18_0.Items[segment].dataOffset + row - this.struct18_0.Items[segment].startIndex]].GetString(this.Sheet());
+        return this.Rows()[this.integerStore.items[this.runSegments.Items[segment].dataOffset + row - this.runSegments.Items[segment].startIndex]].GetString(this.Sheet());
     }
 
     /// <summary>
@@ -97,13 +97,13 @@ internal partial class RunStore : IArraySearch
                 return Worksheet2.FilterKind.Thin;
 
             default:
-                return this.struct16_1[cursor.Index].GetKindNow();
+                return this.resultSlotStore[cursor.Index].GetKindNow();
 
             case RunStore.RunKind.Text:
                 return Worksheet2.FilterKind.Medium;
 
             case RunStore.RunKind.Boolean:
-                if (!RunStore.IsTrueOrFalse(this.struct16_2[cursor.Index]))
+                if (!RunStore.IsTrueOrFalse(this.integerStore[cursor.Index]))
                 {
                     return Worksheet2.FilterKind.Double;
                 }
@@ -113,7 +113,7 @@ internal partial class RunStore : IArraySearch
 
     internal SpreadsheetGear.ValueType GetValue(int row)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(row)].GetValueType(this, row);
+        return this.runSegments.Items[this.FindSegmentIndex(row)].GetValueType(this, row);
     }
 
     /// <summary>
@@ -123,10 +123,10 @@ internal partial class RunStore : IArraySearch
     private void Reset(int newVersion)
     {
         this.version = newVersion;
-        this.struct16_0.Reset();
-        this.struct16_1.Reset();
-        this.struct16_2.Reset();
-        this.struct18_0.SetBuffer(RunStore.defaultSegments);
+        this.numberStore.Reset();
+        this.resultSlotStore.Reset();
+        this.integerStore.Reset();
+        this.runSegments.SetBuffer(RunStore.defaultSegments);
     }
 
     /// <summary>
@@ -155,14 +155,14 @@ internal partial class RunStore : IArraySearch
     internal int GetIndex(int row)
     {
         int segment = this.FindSegmentIndex(row);
-        return this.struct18_0.Items[segment].dataOffset + (row - this.struct18_0.Items[segment].startIndex);
+        return this.runSegments.Items[segment].dataOffset + (row - this.runSegments.Items[segment].startIndex);
     }
 
     internal int GetIndexWithSheet(int row, out int segmentIndex)
     {
         int segment = this.FindSegmentIndex(row);
         segmentIndex = segment;
-        return this.struct18_0.Items[segment].dataOffset + row - this.struct18_0.Items[segment].startIndex;
+        return this.runSegments.Items[segment].dataOffset + row - this.runSegments.Items[segment].startIndex;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -214,15 +214,15 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     private void InsertSegment(int position, RunStore.RunSpec spec)
     {
-        if (position < this.struct18_0.Count)
+        if (position < this.runSegments.Count)
         {
-            this.struct18_0.ReserveGap(position, 1);
+            this.runSegments.ReserveGap(position, 1);
         }
         else
         {
-            this.struct18_0.ExtendTo(position + 1);
+            this.runSegments.ExtendTo(position + 1);
         }
-        this.struct18_0[position] = spec;
+        this.runSegments[position] = spec;
     }
 
     /// <summary>
@@ -232,7 +232,7 @@ internal partial class RunStore : IArraySearch
     private int InsertSegmentValue<T, U>(ref SharedStringStore<T, U> store, int position, RunStore.RunKind kind, int start, int count) where U : struct, ICountable
     {
         this.InsertSegment(position, new RunStore.RunSpec(kind, start));
-        return this.struct18_0.Items[this.struct18_0.PhysicalIndex(position)].Allocate<T, U>(this, ref store, count);
+        return this.runSegments.Items[this.runSegments.PhysicalIndex(position)].Allocate<T, U>(this, ref store, count);
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ internal partial class RunStore : IArraySearch
 
     internal bool IsFlagged(ref RunStore.RunFilter filter, int row)
     {
-        return this.struct18_0.Items[this.FindSegmentIndex(row)].ReadCell(this, row, ref filter);
+        return this.runSegments.Items[this.FindSegmentIndex(row)].ReadCell(this, row, ref filter);
     }
 
     /// <summary>
@@ -277,21 +277,21 @@ internal partial class RunStore : IArraySearch
                             visible = filter.IsMatch(cursor.Position, currentVersion);
                             break;
                         case RunStore.RunKind.Number:
-                            visible = filter.IsMatch(cursor.Position, currentVersion, this.struct16_0.items[cursor.Index]);
+                            visible = filter.IsMatch(cursor.Position, currentVersion, this.numberStore.items[cursor.Index]);
                             break;
                         case RunStore.RunKind.Formula:
-                            visible = this.struct16_1.items[cursor.Index].AssignToTarget(this.Tables(), cursor.Position, filter);
+                            visible = this.resultSlotStore.items[cursor.Index].AssignToTarget(this.Tables(), cursor.Position, filter);
                             break;
                         case RunStore.RunKind.Text:
-                            // Loads the text into the shared scratch buffer struct98_2 on the
+                            // Loads the text into the shared scratch buffer scratchBuffer on the
                             // sheet's context, which the filter then reads. The buffer is
                             // overwritten for every text cell.
-                            this.Rows()[this.struct16_2.items[cursor.Index]].LoadInto(this.Sheet(), ref sheet.workbookSet.struct98_2);
-                            visible = filter.IsMatch(cursor.Position, currentVersion, sheet.workbookSet.struct98_2);
+                            this.Rows()[this.integerStore.items[cursor.Index]].LoadInto(this.Sheet(), ref sheet.workbookSet.scratchBuffer);
+                            visible = filter.IsMatch(cursor.Position, currentVersion, sheet.workbookSet.scratchBuffer);
                             break;
                         case RunStore.RunKind.Boolean:
                             {
-                                int code = this.struct16_2.items[cursor.Index];
+                                int code = this.integerStore.items[cursor.Index];
                                 if (RunStore.IsTrueOrFalse(code))
                                 {
                                     visible = filter.IsMatch(cursor.Position, currentVersion, RunStore.IsNonZero(code));
@@ -347,13 +347,13 @@ internal partial class RunStore : IArraySearch
                     // date and only cells from the first pending index onward are counted here.
                     for (int i = this.ScanRuns(ref state, count, true); i < count; i++)
                     {
-                        total += this.struct16_1.items[state.Cursor.Index + i].IsEmptyStringValue();
+                        total += this.resultSlotStore.items[state.Cursor.Index + i].IsEmptyStringValue();
                     }
                     break;
                 case RunStore.RunKind.Text:
                     for (int j = 0; j < count; j++)
                     {
-                        total += this.Rows()[this.struct16_2.items[state.Cursor.Index + j]].GetEmptyCount();
+                        total += this.Rows()[this.integerStore.items[state.Cursor.Index + j]].GetEmptyCount();
                     }
                     break;
                 case RunStore.RunKind.Error:
@@ -381,26 +381,26 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
                 {
-                    state.WriteNumber(this.struct16_0.items[state.Cursor.Index]);
+                    state.WriteNumber(this.numberStore.items[state.Cursor.Index]);
                     return;
                 }
             case RunStore.RunKind.Formula:
                 {
-                    this.struct16_1.items[state.Cursor.Index].WriteTo(ref state);
+                    this.resultSlotStore.items[state.Cursor.Index].WriteTo(ref state);
                     return;
                 }
             case RunStore.RunKind.Text:
                 {
                     if (state.Iteration.CountsAllValues())
                     {
-                        this.Rows()[this.struct16_2.items[state.Cursor.Index]].RemoveFlag(ref state);
+                        this.Rows()[this.integerStore.items[state.Cursor.Index]].RemoveFlag(ref state);
                         return;
                     }
                     return;
                 }
             case RunStore.RunKind.Boolean:
                 {
-                    RunStore.ApplyNumber(ref state, this.struct16_2.items[state.Cursor.Index]);
+                    RunStore.ApplyNumber(ref state, this.integerStore.items[state.Cursor.Index]);
                     return;
                 }
             default:
@@ -455,13 +455,13 @@ internal partial class RunStore : IArraySearch
         int startSegment = segment;
         if (row <= upperBound)
         {
-            while (this.struct18_0.Items[segment].startIndex <= upperBound)
+            while (this.runSegments.Items[segment].startIndex <= upperBound)
             {
-                if (this.struct18_0.Items[segment].FindMatchingCell(ref state, this, row, upperBound, kind, ref position, 1))
+                if (this.runSegments.Items[segment].FindMatchingCell(ref state, this, row, upperBound, kind, ref position, 1))
                 {
                     return true;
                 }
-                if ((segment = this.struct18_0.NextIndex(segment)) >= this.struct18_0.Items.Length)
+                if ((segment = this.runSegments.NextIndex(segment)) >= this.runSegments.Items.Length)
                 {
                     break;
                 }
@@ -470,18 +470,18 @@ internal partial class RunStore : IArraySearch
         row = position - 1;
         if (row >= lowerBound)
         {
-            for (segment = startSegment; segment > 0; segment = this.struct18_0.PreviousIndex(segment))
+            for (segment = startSegment; segment > 0; segment = this.runSegments.PreviousIndex(segment))
             {
-                if (this.struct18_0.Items[segment].startIndex <= row)
+                if (this.runSegments.Items[segment].startIndex <= row)
                 {
-                    while (this.struct18_0.Items[segment].EndIndex() >= lowerBound)
+                    while (this.runSegments.Items[segment].EndIndex() >= lowerBound)
                     {
-                        if (this.struct18_0.Items[segment].FindMatchingCell(ref state, this, row, lowerBound, kind, ref position, -1))
+                        if (this.runSegments.Items[segment].FindMatchingCell(ref state, this, row, lowerBound, kind, ref position, -1))
                         {
                             upperBound = position;
                             return true;
                         }
-                        if ((segment = this.struct18_0.PreviousIndex(segment)) <= 0)
+                        if ((segment = this.runSegments.PreviousIndex(segment)) <= 0)
                         {
                             break;
                         }
@@ -502,9 +502,9 @@ internal partial class RunStore : IArraySearch
         switch (this.GetKind(ref state.Cursor))
         {
             case RunStore.RunKind.Formula:
-                return this.struct16_1.items[state.Cursor.Index].IsEmptyStringFlag(ref state);
+                return this.resultSlotStore.items[state.Cursor.Index].IsEmptyStringFlag(ref state);
             case RunStore.RunKind.Text:
-                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].GetEmptyCount();
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].GetEmptyCount();
             default:
                 return 0;
             case RunStore.RunKind.Error:
@@ -524,7 +524,7 @@ internal partial class RunStore : IArraySearch
         int scanned = 0;
         while (true)
         {
-            int index = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
+            int index = this.resultSlotStore.items[state.Cursor.Index].GetNodeIndex();
             RunStore.RunBounds[] bounds = this.Lookups();
             int step;
             if (!state.IsLocked())
@@ -541,8 +541,8 @@ internal partial class RunStore : IArraySearch
                         }
                         break;
                     }
-                    this.struct16_1.items[state.Cursor.Index].RefreshState(ref state);
-                    if (this.struct16_1.items[state.Cursor.Index].IsStored() && scanned < firstPending)
+                    this.resultSlotStore.items[state.Cursor.Index].RefreshState(ref state);
+                    if (this.resultSlotStore.items[state.Cursor.Index].IsStored() && scanned < firstPending)
                     {
                         firstPending = scanned;
                     }
@@ -568,8 +568,8 @@ internal partial class RunStore : IArraySearch
                 {
                     firstPending = scanned;
                 }
-                // While the state is locked, blocks are skipped up to int_8 instead of int_9.
-                step = bounds[index].int_8 - state.Cursor.Position + 1;
+                // While the state is locked, blocks are skipped up to lastRow instead of int_9.
+                step = bounds[index].lastRow - state.Cursor.Position + 1;
             }
             state.Cursor.Advance(step);
             scanned += step;
@@ -596,13 +596,13 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            RunStore.ApplyNumber(ref state, this.struct16_2.items[state.Cursor.Index + j]);
+                            RunStore.ApplyNumber(ref state, this.integerStore.items[state.Cursor.Index + j]);
                         }
                         break;
                     }
                 case RunStore.RunKind.Number:
                     {
-                        state.WriteArrayRange(this.struct16_0.items, state.Cursor.Index, count);
+                        state.WriteArrayRange(this.numberStore.items, state.Cursor.Index, count);
                         break;
                     }
                 case RunStore.RunKind.Formula:
@@ -610,11 +610,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         if (pending != 0)
                         {
-                            state.WriteValues(this.struct16_1.items, state.Cursor.Index, pending);
+                            state.WriteValues(this.resultSlotStore.items, state.Cursor.Index, pending);
                         }
                         for (int k = pending; k < count; k++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + k].WriteDirect(ref state);
+                            this.resultSlotStore.items[state.Cursor.Index + k].WriteDirect(ref state);
                         }
                         break;
                     }
@@ -624,7 +624,7 @@ internal partial class RunStore : IArraySearch
                         {
                             for (int l = 0; l < count; l++)
                             {
-                                this.Rows()[this.struct16_2.items[state.Cursor.Index + l]].RemoveFlag(ref state);
+                                this.Rows()[this.integerStore.items[state.Cursor.Index + l]].RemoveFlag(ref state);
                             }
                         }
                         break;
@@ -640,14 +640,14 @@ internal partial class RunStore : IArraySearch
 
     internal void GetStyle(int row, bool flag, out CharBuffer text)
     {
-        RunStore.RunSpec[] array = this.struct18_0.Items;
+        RunStore.RunSpec[] array = this.runSegments.Items;
         int segment = this.FindSegmentIndex(row);
         array[segment].method_7(this, row, flag, out text);
     }
 
     internal void FormatReference(ref CalcEngine.EvalState state, int row, ref CharBuffer text, SpreadsheetGear.ReferenceStyle style, bool flag)
     {
-        RunStore.RunSpec[] array = this.struct18_0.Items;
+        RunStore.RunSpec[] array = this.runSegments.Items;
         int segment = this.FindSegmentIndex(row);
         array[segment].method_8(ref state, this, row, ref text, style, flag);
     }
@@ -662,7 +662,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            writer.method_10(this.struct16_2.items[state.Cursor.Index + j]);
+                            writer.method_10(this.integerStore.items[state.Cursor.Index + j]);
                             function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
                         }
                         break;
@@ -671,7 +671,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int k = 0; k < count; k++)
                         {
-                            function.PutNumber(ref state, this.struct16_0.items[state.Cursor.Index + k]);
+                            function.PutNumber(ref state, this.numberStore.items[state.Cursor.Index + k]);
                         }
                         break;
                     }
@@ -680,11 +680,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int l = 0; l < pending; l++)
                         {
-                            function.PutNumber(ref state, this.struct16_1.items[state.Cursor.Index + l].NumberValue());
+                            function.PutNumber(ref state, this.resultSlotStore.items[state.Cursor.Index + l].NumberValue());
                         }
                         for (int m = pending; m < count; m++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + m].Emit(ref state, writer, function);
+                            this.resultSlotStore.items[state.Cursor.Index + m].Emit(ref state, writer, function);
                         }
                         break;
                     }
@@ -692,7 +692,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            this.Sheet().GetSlots()[this.struct16_2.items[state.Cursor.Index + n]].WriteTo(this.Sheet(), writer);
+                            this.Sheet().GetSlots()[this.integerStore.items[state.Cursor.Index + n]].WriteTo(this.Sheet(), writer);
                             function.PutNumber(ref state, function.EvaluateNumber(ref state, writer));
                         }
                         break;
@@ -716,7 +716,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            int code = this.struct16_2.items[state.Cursor.Index + j];
+                            int code = this.integerStore.items[state.Cursor.Index + j];
                             if (RunStore.IsTrueOrFalse(code))
                             {
                                 aggregate.IncrementCount(ref state, kind);
@@ -732,7 +732,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int k = 0; k < count; k++)
                         {
-                            aggregate.AccumulateAggregateValue(ref state, kind, ref this.struct16_0.items[state.Cursor.Index + k]);
+                            aggregate.AccumulateAggregateValue(ref state, kind, ref this.numberStore.items[state.Cursor.Index + k]);
                         }
                         break;
                     }
@@ -742,7 +742,7 @@ internal partial class RunStore : IArraySearch
                         // and the shared advance after the switch does not move it a second time.
                         for (int l = 0; l < count; l++)
                         {
-                            this.struct16_1.items[state.Cursor.Index].Visit(ref state, aggregate, kind);
+                            this.resultSlotStore.items[state.Cursor.Index].Visit(ref state, aggregate, kind);
                             state.Cursor.Next();
                         }
                         count = 0;
@@ -783,9 +783,9 @@ internal partial class RunStore : IArraySearch
             {
                 while (true)
                 {
-                    int index = this.struct16_1.items[state.Cursor.Index].GetNodeIndex();
+                    int index = this.resultSlotStore.items[state.Cursor.Index].GetNodeIndex();
                     block = bounds[index].method_35();
-                    int lastRow = bounds[index].int_8;
+                    int lastRow = bounds[index].lastRow;
                     int startRow = state.Cursor.Position;
                     // Jumps to the last row of the block, clamped to RowEnd. The Next call at
                     // the bottom of the loop then moves one row past it.
@@ -829,7 +829,7 @@ internal partial class RunStore : IArraySearch
                                 }
                                 else if (!bounds[index].bool_1)
                                 {
-                                    int current = state.struct69_0.method_13();
+                                    int current = state.evalCursor.method_13();
                                     if (index != current)
                                     {
                                         if (bounds[current].byte_0 != 0 && bounds[index].bool_0)
@@ -877,8 +877,8 @@ internal partial class RunStore : IArraySearch
                                         result = true;
                                         if (!state.get_IsIterating())
                                         {
-                                            int firstRow = bounds[index].int_7;
-                                            int endRow = bounds[index].int_8;
+                                            int firstRow = bounds[index].firstRow;
+                                            int endRow = bounds[index].lastRow;
                                             FormulaNodes.CellReference2 cellReference = node as FormulaNodes.CellReference2;
                                             if (cellReference != null)
                                             {
@@ -963,11 +963,11 @@ internal partial class RunStore : IArraySearch
                     int i = 0;
                     while (i < count)
                     {
-                        int index = this.struct16_1.items[cursor.Index + i].GetNodeIndex();
-                        int end = System.Math.Min(lastRow, bounds[index].int_8);
+                        int index = this.resultSlotStore.items[cursor.Index + i].GetNodeIndex();
+                        int end = System.Math.Min(lastRow, bounds[index].lastRow);
                         if (end > bounds[index].int_9)
                         {
-                            if (skipFlagged && (this.struct16_1.items[cursor.Index + i].GetFlags2() & (Worksheet2.ResultSlot.CellFlags.Primary | Worksheet2.ResultSlot.CellFlags.Tertiary)) != 0)
+                            if (skipFlagged && (this.resultSlotStore.items[cursor.Index + i].GetFlags2() & (Worksheet2.ResultSlot.CellFlags.Primary | Worksheet2.ResultSlot.CellFlags.Tertiary)) != 0)
                             {
                                 i++;
                                 continue;
@@ -987,8 +987,8 @@ internal partial class RunStore : IArraySearch
                     int j = 0;
                     while (j < count)
                     {
-                        int index = this.struct16_1.items[cursor.Index + j].GetNodeIndex();
-                        int end = System.Math.Min(lastRow, bounds[index].int_8);
+                        int index = this.resultSlotStore.items[cursor.Index + j].GetNodeIndex();
+                        int end = System.Math.Min(lastRow, bounds[index].lastRow);
                         if (bounds[index].method_37().IsMultiCell())
                         {
                             if (end > bounds[index].int_9)
@@ -997,7 +997,7 @@ internal partial class RunStore : IArraySearch
                             }
                             while (true)
                             {
-                                if (this.struct16_1.items[cursor.Index + j].IsMarkedDirty())
+                                if (this.resultSlotStore.items[cursor.Index + j].IsMarkedDirty())
                                 {
                                     return true;
                                 }
@@ -1037,7 +1037,7 @@ internal partial class RunStore : IArraySearch
             {
                 case RunStore.RunKind.Number:
                     {
-                        ArrayUtil.CopyDoublesAt(this.struct16_0.items, state.Cursor.Index, target, offset, count);
+                        ArrayUtil.CopyDoublesAt(this.numberStore.items, state.Cursor.Index, target, offset, count);
                         break;
                     }
                 case RunStore.RunKind.Formula:
@@ -1045,11 +1045,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         if (pending != 0)
                         {
-                            Worksheet2.ResultSlot.CopyNumbers(this.struct16_1.items, state.Cursor.Index, target, offset, pending);
+                            Worksheet2.ResultSlot.CopyNumbers(this.resultSlotStore.items, state.Cursor.Index, target, offset, pending);
                         }
                         for (int j = pending; j < count; j++)
                         {
-                            target[offset + j] = this.struct16_1.items[state.Cursor.Index + j].GetNumericValue(ref state);
+                            target[offset + j] = this.resultSlotStore.items[state.Cursor.Index + j].GetNumericValue(ref state);
                         }
                         break;
                     }
@@ -1057,7 +1057,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int k = 0; k < count; k++)
                         {
-                            RunStore.ReadCodeAsDouble(ref state, this.struct16_2.items[state.Cursor.Index + k], ref target[offset + k]);
+                            RunStore.ReadCodeAsDouble(ref state, this.integerStore.items[state.Cursor.Index + k], ref target[offset + k]);
                         }
                         break;
                     }
@@ -1103,17 +1103,17 @@ internal partial class RunStore : IArraySearch
         {
             case RunStore.RunKind.Number:
                 {
-                    target[offset] = this.struct16_0.items[state.Cursor.Index];
+                    target[offset] = this.numberStore.items[state.Cursor.Index];
                     return;
                 }
             case RunStore.RunKind.Formula:
                 {
-                    target[offset] = this.struct16_1.items[state.Cursor.Index].GetNumberOrZero(ref state);
+                    target[offset] = this.resultSlotStore.items[state.Cursor.Index].GetNumberOrZero(ref state);
                     return;
                 }
             default:
                 {
-                    RunStore.ReadCodeAsDouble(ref state, this.struct16_2.items[state.Cursor.Index], ref target[offset]);
+                    RunStore.ReadCodeAsDouble(ref state, this.integerStore.items[state.Cursor.Index], ref target[offset]);
                     return;
                 }
             case RunStore.RunKind.Text:
@@ -1141,7 +1141,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int j = 0; j < count; j++)
                         {
-                            values.GetCell(start + j).SetNumber(this.struct16_0.items[state.Cursor.Index + j]);
+                            values.GetCell(start + j).SetNumber(this.numberStore.items[state.Cursor.Index + j]);
                         }
                         break;
                     }
@@ -1150,11 +1150,11 @@ internal partial class RunStore : IArraySearch
                         int pending = this.ScanRuns(ref state, count, true);
                         for (int k = 0; k < pending; k++)
                         {
-                            values.GetCell(start + k).SetNumber(this.struct16_1.items[state.Cursor.Index + k].NumberValue());
+                            values.GetCell(start + k).SetNumber(this.resultSlotStore.items[state.Cursor.Index + k].NumberValue());
                         }
                         for (int l = pending; l < count; l++)
                         {
-                            this.struct16_1.items[state.Cursor.Index + l].WriteValueRaw(ref state, values.GetCell(start + l));
+                            this.resultSlotStore.items[state.Cursor.Index + l].WriteValueRaw(ref state, values.GetCell(start + l));
                         }
                         break;
                     }
@@ -1162,7 +1162,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int m = 0; m < count; m++)
                         {
-                            this.Rows()[this.struct16_2.items[state.Cursor.Index + m]].ApplyTo(this.Sheet(), values.GetCell(start + m));
+                            this.Rows()[this.integerStore.items[state.Cursor.Index + m]].ApplyTo(this.Sheet(), values.GetCell(start + m));
                         }
                         break;
                     }
@@ -1170,7 +1170,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            values.GetCell(start + n).SetCode(ref state, this.struct16_2.items[state.Cursor.Index + n]);
+                            values.GetCell(start + n).SetCode(ref state, this.integerStore.items[state.Cursor.Index + n]);
                         }
                         break;
                     }
@@ -1197,13 +1197,13 @@ internal partial class RunStore : IArraySearch
                 found = false;
                 return -writer.GetSignOfValue(ref state);
             case RunStore.RunKind.Number:
-                return -writer.CompareDoubleRounded(ref state, ref this.struct16_0.items[state.Cursor.Index]);
+                return -writer.CompareDoubleRounded(ref state, ref this.numberStore.items[state.Cursor.Index]);
             case RunStore.RunKind.Formula:
-                return this.struct16_1.items[state.Cursor.Index].ApplyComparerNegated(ref state, writer);
+                return this.resultSlotStore.items[state.Cursor.Index].ApplyComparerNegated(ref state, writer);
             case RunStore.RunKind.Text:
-                return this.Rows()[this.struct16_2.items[state.Cursor.Index]].CompareToCell(this.Sheet(), ref state, writer);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].CompareToCell(this.Sheet(), ref state, writer);
             case RunStore.RunKind.Boolean:
-                return -writer.CompareErrorCode(ref state, this.struct16_2.items[state.Cursor.Index]);
+                return -writer.CompareErrorCode(ref state, this.integerStore.items[state.Cursor.Index]);
         }
     }
 
@@ -1227,7 +1227,7 @@ internal partial class RunStore : IArraySearch
                         {
                             for (int i = 0; i < count; i++)
                             {
-                                if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + i]].MatchesKey(ref state, ref text, table))
+                                if (table.GetSlots()[this.integerStore.items[state.Cursor.Index + i]].MatchesKey(ref state, ref text, table))
                                 {
                                     return state.Cursor.Position + i;
                                 }
@@ -1236,7 +1236,7 @@ internal partial class RunStore : IArraySearch
                         }
                         for (int j = 0; j < count; j++)
                         {
-                            if (table.GetSlots()[this.struct16_2.items[state.Cursor.Index + j]].MatchesRange(table, ref state, ref text, compareMode))
+                            if (table.GetSlots()[this.integerStore.items[state.Cursor.Index + j]].MatchesRange(table, ref state, ref text, compareMode))
                             {
                                 return state.Cursor.Position + j;
                             }
@@ -1247,7 +1247,7 @@ internal partial class RunStore : IArraySearch
                     {
                         for (int k = this.ScanRuns(ref state, count, false); k < count; k++)
                         {
-                            if (this.struct16_1.items[state.Cursor.Index + k].MatchesCriteria(ref state, ref text, compareMode))
+                            if (this.resultSlotStore.items[state.Cursor.Index + k].MatchesCriteria(ref state, ref text, compareMode))
                             {
                                 return state.Cursor.Position + k;
                             }

@@ -150,8 +150,8 @@ internal abstract class ShapeFrameBase : SheetTool
 		{
 			this.isSelecting = (this.IsSelectionActive() && (num == this.GetLockManager().SelectionVersion()));
 			this.currentCell = this.GetColumnTracker().GetCellAt(this.GetFirstRow(), this.GetLastRow());
-			this.anchorRange.struct95_0 = this.currentCell;
-			this.anchorRange.struct95_1 = this.currentCell;
+			this.anchorRange.startCell = this.currentCell;
+			this.anchorRange.endCell = this.currentCell;
 			this.GetSecondaryLayout().ApplyScrollBounds(ref this.anchorRange, this.GetFirstRow(), this.GetLastRow());
 
 			Speed eMode; Modifiers fOption;
@@ -362,8 +362,8 @@ internal abstract class ShapeFrameBase : SheetTool
 			{
 				this.CancelHyperlink();
 				this.currentCell = struct2;
-				this.extendRange.struct95_0 = this.currentCell;
-				this.extendRange.struct95_1 = this.currentCell;
+				this.extendRange.startCell = this.currentCell;
+				this.extendRange.endCell = this.currentCell;
 
 				// An entire-column anchor keeps the extension full height, and an entire-row
 				// anchor keeps it full width.

@@ -396,8 +396,8 @@ internal class SharedStringTable
 		{
 			if (this.slots[i].LockCount != 0u)
 			{
-				this.slots[i].LoadInto(this, ref @class.struct98_2);
-				class_.GetStyleCollection().WriteRichTextRuns(A_0, "si", ref @class.struct98_2, this.slots[i].GetRuns(this, i));
+				this.slots[i].LoadInto(this, ref @class.scratchBuffer);
+				class_.GetStyleCollection().WriteRichTextRuns(A_0, "si", ref @class.scratchBuffer, this.slots[i].GetRuns(this, i));
 			}
 		}
 		// Only slots whose usage count is non-zero are written, in slot order, so written

@@ -332,7 +332,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         {
             if (this.IsRangeSelection())
             {
-                CellPosition position = this.SelectionAnchor().struct95_0;
+                CellPosition position = this.SelectionAnchor().startCell;
                 return RangeHelper.GetCellAddressAt(this.ActiveWorksheet(), position.Row(), position.Column(), true);
             }
             return RangeHelper.GetCellAddressText(this.ActiveCell(), true);
@@ -388,7 +388,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
             else
             {
                 CellRange anchor = this.SelectionAnchor();
-                return RangeHelper.GetA1Address(RangeHelper.GetCellAt(this.ActiveWorksheet(), anchor.struct95_0));
+                return RangeHelper.GetA1Address(RangeHelper.GetCellAt(this.ActiveWorksheet(), anchor.startCell));
             }
         }
         else
@@ -1045,7 +1045,7 @@ internal abstract class SheetContext : ChartElementBase , FormulaEditor.IFormula
         IRange currentRange = this.SelectionRange();
         IRange newRange = RangeHelper.GetRangeFromAreas(this.ActiveWorksheet(), selection.GetAreas());
         IRange currentCell = this.ActiveCell();
-        IRange newCell = RangeHelper.GetCellAt(this.ActiveWorksheet(), selection.GetActiveCell().struct95_0);
+        IRange newCell = RangeHelper.GetCellAt(this.ActiveWorksheet(), selection.GetActiveCell().startCell);
         int currentAreaIndex = this.ActiveCellAreaIndex();
         int newAreaIndex = selection.GetActiveAreaIndex();
         int currentPaneIndex = this.ActivePaneIndex();

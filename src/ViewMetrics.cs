@@ -271,10 +271,10 @@ internal abstract class ViewMetrics
         internal void RenderCell(RunStore store, ref RunStore.RunCursor cursor, CellFormat2 format, int maxWidth, out double width, out double height, bool flag)
         {
             var engine = store.Context();
-            engine.Context.struct84_0.PushLevel();
-            var result = engine.Context.struct84_0.CurrentNode2();
+            engine.Context.StateRef.PushLevel();
+            var result = engine.Context.StateRef.CurrentNode2();
             RenderCellCore(store, ref cursor, format, result, maxWidth, out width, out height, flag);
-            engine.Context.struct84_0.PopLevel();
+            engine.Context.StateRef.PopLevel();
         }
 
         internal virtual void RenderCellCore(RunStore store, ref RunStore.RunCursor cursor, CellFormat2 format, FormulaNodes.ResultSink result, int maxWidth, out double width, out double height, bool flag)
@@ -289,7 +289,7 @@ internal abstract class ViewMetrics
             workbookContext.renderState.text.SetLength(0);
             CharBuffer.TextRun[] runs = null;
             var rotation = format.TextRotation();
-            store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, cursor.Position, result, flag);
+            store.runSegments.Items[cursor.SegmentIndex].VisitCell(store, cursor.Position, result, flag);
             if (!result.method_3())
             {
                 NumberFormat2.RenderOptions options = 0;
@@ -305,7 +305,7 @@ internal abstract class ViewMetrics
                 format.NumberFormat().FormatNumber(workbook, result, ref workbookContext.renderState, options, 10, worksheet.GetWindowInfo().DisplayZeros);
                 if (result.method_9())
                 {
-                    runs = store.struct18_0.Items[cursor.SegmentIndex].GetTextRuns(store, cursor.Position);
+                    runs = store.runSegments.Items[cursor.SegmentIndex].GetTextRuns(store, cursor.Position);
                     // Rich-text runs are used only while the buffer still matches the result text;
                     // otherwise the plain string is measured.
                     if (runs != null && !workbookContext.renderState.text.Equals(ref result.struct98_0))

@@ -467,8 +467,8 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		EnsureNotClosed();
 
-		this.owningSet.struct98_2.method_56(reference);
-		FormulaCursor cursor = new FormulaCursor(this.owningSet.method_79(), this.owningSet.struct98_2);
+		this.owningSet.scratchBuffer.method_56(reference);
+		FormulaCursor cursor = new FormulaCursor(this.owningSet.method_79(), this.owningSet.scratchBuffer);
 		FormulaNodes.FormulaNode node = null;
 		try
 		{
@@ -873,7 +873,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		int num = sheetCount + 1;
 		SpreadsheetLimits.ValidateSheetCount(num);
-		CharBuffer sheetName = owningSet.struct98_2;
+		CharBuffer sheetName = owningSet.scratchBuffer;
 		while (true)
 		{
 			sheetName.SetText("Sheet");
@@ -1184,9 +1184,9 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		if (!(node is FormulaNodes.BinaryOperatorNode) && !(node is FormulaNodes.CachedNode))
 		{
 			System.Data.DataTable dataTable = ((IRange)GetCalcEngine().Evaluate(worksheet, node, 0, 0, false).GetSheetArea()).GetDataTable(flags);
-			owningSet.struct98_2.method_16(0);
-			this.GetCalcEngine().EvaluateRangeAt(ref owningSet.calcEngine.Context.struct84_0, worksheet, 0, 0, node, owningSet.GetReferenceStyle(), ref owningSet.struct98_2);
-			string str = owningSet.struct98_2.ToString();
+			owningSet.scratchBuffer.method_16(0);
+			this.GetCalcEngine().EvaluateRangeAt(ref owningSet.calcEngine.Context.StateRef, worksheet, 0, 0, node, owningSet.GetReferenceStyle(), ref owningSet.scratchBuffer);
+			string str = owningSet.scratchBuffer.ToString();
 			dataTable.TableName = str;
 			dataSet.Tables.Add(dataTable);
 		}
@@ -1319,7 +1319,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal FormulaNodes.ExternalLink method_101(FormulaCursor cursor, bool includeAll)
 	{
-		NameScope scope = this.owningSet.calcEngine.Context.struct84_0.get_Parent();
+		NameScope scope = this.owningSet.calcEngine.Context.StateRef.get_Parent();
 		Workbook2 workbook = null;
 		if (scope != null)
 		{
@@ -2017,11 +2017,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 						ushort sheetFlags = reader.ReadUInt16();
 						int nameLength = reader.ReadByte();
 						int nameOptions = reader.ReadByte();
-						reader.ReadContinuedValues(nameLength, nameOptions, ref owningSet.struct98_2);
+						reader.ReadContinuedValues(nameLength, nameOptions, ref owningSet.scratchBuffer);
 						SheetType sheetType = (SheetType)((sheetFlags & 3840) >> 8);
 						SheetVisibility visibility = (SheetVisibility)(sheetFlags & 3);
 						Worksheet2 sheet = GetOrAddSheet(sheetCount);
-						sheet.SetSheetProperties(owningSet.struct98_2, sheetType, visibility, PrecisionAsDisplayed);
+						sheet.SetSheetProperties(owningSet.scratchBuffer, sheetType, visibility, PrecisionAsDisplayed);
 						AppendSheet(sheet);
 						sheetTotal++;
 					}
@@ -2957,11 +2957,11 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			sheet.FlushPendingChanges(true);
 			int sheetFlags = (int) sheet.Visible | (int) sheet.Type << 8;
 			writer.WriteShort(sheetFlags);
-			sheet.CopyEmptyText(ref this.owningSet.struct98_2);
-			writer.WriteByte(this.owningSet.struct98_2.method_15());
-			int options = this.owningSet.struct98_2.method_12() ? 0 : 1;
+			sheet.CopyEmptyText(ref this.owningSet.scratchBuffer);
+			writer.WriteByte(this.owningSet.scratchBuffer.method_15());
+			int options = this.owningSet.scratchBuffer.method_12() ? 0 : 1;
 			writer.WriteByte(options);
-			writer.WriteCellValues(ref this.owningSet.struct98_2, this.owningSet.struct98_2.method_15(), options);
+			writer.WriteCellValues(ref this.owningSet.scratchBuffer, this.owningSet.scratchBuffer.method_15(), options);
 			writer.FinishRecord();
 		}
 		writer.WriteRecordHeader(RecordType2.Country);

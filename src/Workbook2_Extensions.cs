@@ -755,8 +755,8 @@ internal partial class Workbook2
 			get
 			{
 				this.EnsureNotClosed();
-				this.parentWorkbook.owningSet.struct98_2.method_56(name);
-				return Workbook2.WorkbookSheets.ToSheet(this.parentWorkbook.GetSheetByName(this.parentWorkbook.owningSet.struct98_2));
+				this.parentWorkbook.owningSet.scratchBuffer.method_56(name);
+				return Workbook2.WorkbookSheets.ToSheet(this.parentWorkbook.GetSheetByName(this.parentWorkbook.owningSet.scratchBuffer));
 			}
 		}
 
@@ -850,8 +850,8 @@ internal partial class Workbook2
 			get
 			{
 				this.EnsureNotClosed();
-				this.parentWorkbook.owningSet.struct98_2.method_56(name);
-				Worksheet2 sheet = this.parentWorkbook.GetSheetByName(this.parentWorkbook.owningSet.struct98_2);
+				this.parentWorkbook.owningSet.scratchBuffer.method_56(name);
+				Worksheet2 sheet = this.parentWorkbook.GetSheetByName(this.parentWorkbook.owningSet.scratchBuffer);
 				if (sheet != null && sheet.Type == SheetType.Worksheet)
 				{
 					return sheet;

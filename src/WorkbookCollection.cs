@@ -159,9 +159,9 @@ internal partial class WorkbookContext
                 // a consistent form.
                 if (filename.Length > 2 && ( char.IsLower (filename [0]) && filename [1] == ':'))
                 {
-                    workbookSet.struct98_2.SetChar(workbookSet.method_79().ToUpper(filename [0]));
-                    workbookSet.struct98_2.Append(filename, 1, filename.Length - 1);
-                    filename = workbookSet.struct98_2.ToString();
+                    workbookSet.scratchBuffer.SetChar(workbookSet.method_79().ToUpper(filename [0]));
+                    workbookSet.scratchBuffer.Append(filename, 1, filename.Length - 1);
+                    filename = workbookSet.scratchBuffer.ToString();
                 }
                 return OpenWorkbook(filename, true, fileStream);
             }
@@ -228,9 +228,9 @@ internal partial class WorkbookContext
             int n = 1;
             while (true)
             {
-                workbookSet.struct98_2.SetText("Book");
-                workbookSet.struct98_2.AppendInt(n);
-                name = workbookSet.struct98_2.ToString();
+                workbookSet.scratchBuffer.SetText("Book");
+                workbookSet.scratchBuffer.AppendInt(n);
+                name = workbookSet.scratchBuffer.ToString();
                 if (workbookSet.FindWorkbookByName(name) != null)
                     ++n;
                 else

@@ -27,15 +27,15 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     internal static CharBuffer ProductInfo;
     internal NumberFormat2.RenderState renderState;
     internal readonly CalcEngine calcEngine;
-    internal RunStore.RunBounds.StyleStore struct71_0;
+    internal RunStore.RunBounds.StyleStore styleStore;
     /// <summary>
     /// Fixed at construction. Font defaults and address separators come from it.
     /// </summary>
     private readonly CalculationSettings locale;
     internal readonly int localeId;
-    internal CharBuffer struct98_1;
+    internal CharBuffer formulaBuffer;
     internal CharBuffer.BufferMark bufferMark;
-    internal CharBuffer struct98_2;
+    internal CharBuffer scratchBuffer;
     private LoadSettings2 calcSettings;
     private static int buildNumber;
     private static bool licenseChecked;
@@ -434,7 +434,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                     {
                         EnsureOwnCalcSettings();
                         GetCalcSettings().MaxChange2 = value;
-                        calcEngine.Context.struct84_0.set_Tolerance(value);
+                        calcEngine.Context.StateRef.set_Tolerance(value);
                         NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     }
@@ -442,7 +442,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                     {
                         EnsureOwnCalcSettings();
                         GetCalcSettings().MaxChange2 = 0d;
-                        calcEngine.Context.struct84_0.set_Tolerance(value);
+                        calcEngine.Context.StateRef.set_Tolerance(value);
                         NotifyCommandManager(WorkbookSetChangeKind.Calculation);
                         return;
                     }
@@ -486,12 +486,12 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         get
         {
             EnsureLock();
-            return calcEngine.Context.struct84_0.BufferCapacity;
+            return calcEngine.Context.StateRef.BufferCapacity;
         }
         set
         {
             EnsureLock();
-            calcEngine.Context.struct84_0.BufferCapacity = value;
+            calcEngine.Context.StateRef.BufferCapacity = value;
         }
     }
 
@@ -702,7 +702,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal void RegisterListener(IndexAction listener)
     {
-        calcEngine.Context.struct84_0.AttachHandler(calcEngine, listener);
+        calcEngine.Context.StateRef.AttachHandler(calcEngine, listener);
     }
 
     internal void ForEachCell(Action<RunStore> action)
@@ -807,41 +807,41 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     public string GetAddress(int row, int col)
     {
         EnsureLock();
-        // struct98_2 is shared by every address helper. Each call resets it, so a string must
+        // scratchBuffer is shared by every address helper. Each call resets it, so a string must
         // be taken before the next call.
-        struct98_2.SetLength(0);
+        scratchBuffer.SetLength(0);
         SpreadsheetLimits.ValidateRowColumn(row, col);
-        AppendReference(new CellPosition(row, col), 0, 0, false, false, false, false, SpreadsheetGear.ReferenceStyle.A1, ref struct98_2);
-        return struct98_2.ToString();
+        AppendReference(new CellPosition(row, col), 0, 0, false, false, false, false, SpreadsheetGear.ReferenceStyle.A1, ref scratchBuffer);
+        return scratchBuffer.ToString();
     }
 
     string SpreadsheetGear.IWorkbookSet.GetAddress(int firstRow, int firstColumn, int lastRow, int lastColumn, int baseRow, int baseColumn, bool firstRowAbsolute, bool firstColumnAbsolute, bool lastRowAbsolute, bool lastColumnAbsolute, bool forceRange, SpreadsheetGear.ReferenceStyle referenceStyle)
     {
         EnsureLock();
-        struct98_2.SetLength(0);
+        scratchBuffer.SetLength(0);
         SpreadsheetLimits.ValidateRowColumnRange(firstRow, firstColumn, lastRow, lastColumn);
         SpreadsheetLimits.ValidateRowColumn(baseRow, baseColumn);
-        AppendRange(firstRow, firstColumn, lastRow, lastColumn, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, lastRowAbsolute, lastColumnAbsolute, forceRange, false, referenceStyle, ref struct98_2);
-        return struct98_2.ToString();
+        AppendRange(firstRow, firstColumn, lastRow, lastColumn, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, lastRowAbsolute, lastColumnAbsolute, forceRange, false, referenceStyle, ref scratchBuffer);
+        return scratchBuffer.ToString();
     }
 
     /// <summary>
-    /// The returned buffer is the shared struct98_2. Its contents are overwritten by the next
+    /// The returned buffer is the shared scratchBuffer. Its contents are overwritten by the next
     /// address call.
     /// </summary>
     internal CharBuffer GetAddressBuffer(int firstRow, int firstColumn, int lastRow, int lastColumn)
     {
-        struct98_2.SetLength(0);
+        scratchBuffer.SetLength(0);
         // plainCells is true, so a full row or column is still written with both corners.
-        AppendRange(firstRow, firstColumn, lastRow, lastColumn, 0, 0, false, false, false, false, false, true, SpreadsheetGear.ReferenceStyle.A1, ref struct98_2);
-        return struct98_2;
+        AppendRange(firstRow, firstColumn, lastRow, lastColumn, 0, 0, false, false, false, false, false, true, SpreadsheetGear.ReferenceStyle.A1, ref scratchBuffer);
+        return scratchBuffer;
     }
 
     internal string GetSheetAddress(Worksheet2 sheet, bool includeWorkbook)
     {
-        struct98_2.SetLength(0);
-        AppendSheetName(sheet, includeWorkbook, ref struct98_2);
-        return struct98_2.ToString();
+        scratchBuffer.SetLength(0);
+        AppendSheetName(sheet, includeWorkbook, ref scratchBuffer);
+        return scratchBuffer.ToString();
     }
 
     internal void AppendSheetName(Worksheet2 sheet, bool includeWorkbook, ref CharBuffer buffer)
@@ -1009,7 +1009,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal WorkbookContext(CalculationSettings settings)
     {
-        struct71_0 = new RunStore.RunBounds.StyleStore(this);
+        styleStore = new RunStore.RunBounds.StyleStore(this);
         locale = settings;
         localeId = settings.Lcid();
         fallbackFontName = "Tahoma";
@@ -1056,11 +1056,11 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         workbookCollection = new WorkbookCollection(this);
         altStartupPath = libraryPath = startupPath = "";
         calculationOnDemand = false;
-        struct98_1 = new CharBuffer(29);
+        formulaBuffer = new CharBuffer(29);
         sheetsInNewWorkbook = 1;
         bufferMark = default(CharBuffer.BufferMark);
         bufferMark.EnsureCapacity(25);
-        struct98_2 = new CharBuffer(127);
+        scratchBuffer = new CharBuffer(127);
         renderState = default(NumberFormat2.RenderState);
         renderState.Reset();
         backgroundCalculation = true;
@@ -1354,7 +1354,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         // agree. Those rows are then written without column parts.
         bool entireRows = range.IsFullRow() && firstColumnAbsolute == lastColumnAbsolute;
         bool entireColumns = !entireRows && range.IsFullColumn() && firstRowAbsolute == lastRowAbsolute;
-        AppendReference(range.struct95_0, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
+        AppendReference(range.startCell, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         // The second corner is written when forced or when the range has more than one cell. In
         // R1C1 a single whole row or column is written once, while A1 always writes both ends, as
         // in 3:3.
@@ -1362,7 +1362,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
             || range.IsDirty() && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows) || (entireRows ? range.RowCount() : range.ColumnCount()) > 1))
         {
             buffer.Append(method_79().RangeSeparator);
-            AppendReference(range.struct95_1, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
+            AppendReference(range.endCell, baseRow, baseColumn, lastRowAbsolute, lastColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         }
     }
 
@@ -1387,9 +1387,9 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal string GetColumnLetters(int column)
     {
-        struct98_2.SetLength(0);
-        AppendColumnLetters(column, ref struct98_2);
-        return struct98_2.ToString();
+        scratchBuffer.SetLength(0);
+        AppendColumnLetters(column, ref scratchBuffer);
+        return scratchBuffer.ToString();
     }
 
     /// <summary>
@@ -1759,12 +1759,12 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         calcSettings = settings;
         UpdateBackgroundFlag();
         // Keeps the engine's MaxChange in step with the active settings.
-        calcEngine.Context.struct84_0.set_Tolerance(settings.MaxChange2);
+        calcEngine.Context.StateRef.set_Tolerance(settings.MaxChange2);
     }
 
     internal RunStore.RunBounds[] GetStyleTables()
     {
-        return struct71_0.struct70_0;
+        return styleStore.struct70_0;
     }
 
     internal CalculationSettings method_79()

@@ -221,7 +221,7 @@ internal partial class Worksheet2
 		this.SynchronizeRowState();
 		// One state slot per column, capped at 256 because the format has at most 256 columns.
 		// SharedLastRow -1 means no shared formula is open in that column.
-		Worksheet2.RowState[] rowStates = new Worksheet2.RowState[System.Math.Min(this.class1256_0.Length, 256)];
+		Worksheet2.RowState[] rowStates = new Worksheet2.RowState[System.Math.Min(this.columnStores.Length, 256)];
 		for (int i = 0; i < rowStates.Length; i++)
 		{
 			rowStates[i].SharedLastRow = -1;
@@ -270,7 +270,7 @@ internal partial class Worksheet2
 		int options = 0;
 		// The sheet default row flags are mapped bit by bit onto the record's option bits 1, 2, 4
 		// and 8.
-		Worksheet2.RowFlags sheetRowFlags = (Worksheet2.RowFlags)(ushort)this.struct8_2.GetDefaultValue();
+		Worksheet2.RowFlags sheetRowFlags = (Worksheet2.RowFlags)(ushort)this.rowFlagMap.GetDefaultValue();
 		if ((sheetRowFlags & Worksheet2.RowFlags.CustomHeight) != 0)
 		{
 			options = 1;
@@ -288,7 +288,7 @@ internal partial class Worksheet2
 			options |= 8;
 		}
 		writer.WriteShort(options);
-		writer.WriteShort(this.struct8_3.GetDefaultValue());
+		writer.WriteShort(this.rowHeights.GetDefaultValue());
 		writer.FinishRecord();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.WsBool);
 		options = (this.TransitionEvaluation ? 16384 : 0);
@@ -434,7 +434,7 @@ internal partial class Worksheet2
 		BinaryBuffer.RkEncoder nextRk = default(BinaryBuffer.RkEncoder);
 		// Mask 65279 clears bit 256 of the row flags, so that bit never counts when a row is
 		// compared with the default.
-		Worksheet2.RowFlags defaultFlags = (Worksheet2.RowFlags)(ushort)((ushort)this.struct8_2.GetDefaultValue() & 65279);
+		Worksheet2.RowFlags defaultFlags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlagMap.GetDefaultValue() & 65279);
 		int firstUsedColumn = dimensions.FirstColumn();
 		int lastUsedColumn = dimensions.LastColumn();
 		RunStore.RunCursor cursor = default(RunStore.RunCursor);
@@ -459,19 +459,19 @@ internal partial class Worksheet2
 			}
 			int col = firstCell;
 			int lastCol = lastCell;
-			int height = this.struct8_3.GetValue(row);
-			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.struct8_2.GetValue(row) & 65279);
-			CellFormat2 rowFormat = this.struct10_2[row];
-			if (col > lastCol && (object)rowFormat == (object)this.struct10_1.DefaultValue() && this.struct10_1.IsEmpty())
+			int height = this.rowHeights.GetValue(row);
+			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlagMap.GetValue(row) & 65279);
+			CellFormat2 rowFormat = this.rowFormatMap[row];
+			if (col > lastCol && (object)rowFormat == (object)this.columnFormatMap.DefaultValue() && this.columnFormatMap.IsEmpty())
 			{
 				rowFormat = null;
 			}
 			// A row with no cells, default height and flags and no format writes nothing. The loop
 			// jumps to just before the next boundary of any row store, because rows up to there
 			// look the same.
-			if (col > lastCol && ((flags & Worksheet2.RowFlags.CustomHeight) == 0 || height == this.struct8_3.GetDefaultValue()) && flags == defaultFlags && rowFormat == null)
+			if (col > lastCol && ((flags & Worksheet2.RowFlags.CustomHeight) == 0 || height == this.rowHeights.GetDefaultValue()) && flags == defaultFlags && rowFormat == null)
 			{
-				row = ArrayUtil.Min(nextSortRow, this.struct10_2.NextBoundary(row), this.struct8_2.NextBoundary(row), this.struct8_3.NextBoundary(row)) - 1;
+				row = ArrayUtil.Min(nextSortRow, this.rowFormatMap.NextBoundary(row), this.rowFlagMap.NextBoundary(row), this.rowHeights.NextBoundary(row)) - 1;
 				continue;
 			}
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Row);
@@ -527,7 +527,7 @@ internal partial class Worksheet2
 				int blankEnd;
 				if (col < rowStates.Length)
 				{
-					RunStore store = this.class1256_0[col];
+					RunStore store = this.columnStores[col];
 					// Each column keeps its own cursor position so seeks move forward only as the
 					// rows advance.
 					cursor.SetAndLocate(store, ref rowStates[col].Position, row);
@@ -535,7 +535,7 @@ internal partial class Worksheet2
 					{
 						format = this.GetCellAt(row, col);
 						FormulaNodes.ResultWriter result = writer.Compressor;
-						store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
+						store.runSegments.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
 						if (cursor.Kind == RunStore.RunKind.Formula)
 						{
 							formulaCursor.method_7(store, ref cursor);
@@ -579,8 +579,8 @@ internal partial class Worksheet2
 								break;
 							}
 							options = 0;
-							FormulaNodes.FormulaNode formula = formulaCursor.method_84();
-							if (formulaCursor.method_84().IsUnevaluated() | formulaCursor.method_73().IsCollapsed())
+							FormulaNodes.FormulaNode formula = formulaCursor.FormulaAtCursor();
+							if (formulaCursor.FormulaAtCursor().IsUnevaluated() | formulaCursor.method_73().IsCollapsed())
 							{
 								options = 1;
 							}
@@ -798,7 +798,7 @@ internal partial class Worksheet2
 								writer.WriteShort(row);
 								writer.WriteShort(col);
 								writer.WriteNameReference(format);
-								writer.WriteInt32(writer.MapIndex(store.struct16_2.items[cursor.Index]));
+								writer.WriteInt32(writer.MapIndex(store.integerStore.items[cursor.Index]));
 								break;
 							case FormulaNodes.ArgumentKind.Number2:
 								// Numbers that fit the RK encoding are packed with their RK
@@ -810,9 +810,9 @@ internal partial class Worksheet2
 									bool wroteMulRk = false;
 									if (col < lastCol && col + 1 < rowStates.Length)
 									{
-										store = this.class1256_0[col + 1];
+										store = this.columnStores[col + 1];
 										cursor.SetAndLocate(store, ref rowStates[col + 1].Position, row);
-										if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.struct16_0.items[cursor.Index]))
+										if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.numberStore.items[cursor.Index]))
 										{
 											writer.WriteRecordHeader(BiffRecordWriter.RecordType2.MulRk);
 											writer.WriteShort(row);
@@ -832,9 +832,9 @@ internal partial class Worksheet2
 												done = true;
 												if (col < lastCol && col + 1 < rowStates.Length)
 												{
-													store = this.class1256_0[col + 1];
+													store = this.columnStores[col + 1];
 													cursor.SetAndLocate(store, ref rowStates[col + 1].Position, row);
-													if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.struct16_0.items[cursor.Index]))
+													if (cursor.Kind == RunStore.RunKind.Number && nextRk.EncodeRk(store.numberStore.items[cursor.Index]))
 													{
 														col++;
 														done = false;
@@ -959,7 +959,7 @@ internal partial class Worksheet2
 			}
 		}
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Window2);
-		Worksheet2.ColumnOutline.RowFlags viewOptions = view.enum139_0;
+		Worksheet2.ColumnOutline.RowFlags viewOptions = view.windowOptions;
 		if (this.parentWorkbook.windowInfo.ActiveTabIndex() == this.Index)
 		{
 			// The active tab is also marked as selected and paged.
@@ -985,10 +985,10 @@ internal partial class Worksheet2
 		if (paneCount != 1)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pane);
-			writer.WriteShort(view.struct43_0.SplitColumn);
-			writer.WriteShort(view.struct43_0.SplitRow);
-			writer.WriteShort(System.Math.Min(view.struct43_0.GetScrollRow(), 65535));
-			writer.WriteShort(System.Math.Min(view.struct43_0.GetScrollColumn(), 255));
+			writer.WriteShort(view.paneSplit.SplitColumn);
+			writer.WriteShort(view.paneSplit.SplitRow);
+			writer.WriteShort(System.Math.Min(view.paneSplit.GetScrollRow(), 65535));
+			writer.WriteShort(System.Math.Min(view.paneSplit.GetScrollColumn(), 255));
 			writer.WriteShort((int)view.ActivePane2.GetPosition());
 			writer.FinishRecord();
 		}
@@ -1025,7 +1025,7 @@ internal partial class Worksheet2
 		if (this.HasDefaultColWidth || zeroStandardWidth)
 		{
 			writer.WriteRecordHeader(BiffRecordWriter.RecordType2.StandardWidth);
-			writer.WriteShort(zeroStandardWidth ? 0 : this.struct8_1.GetDefaultValue());
+			writer.WriteShort(zeroStandardWidth ? 0 : this.columnWidths.GetDefaultValue());
 			writer.FinishRecord();
 		}
 		if (this.mergedAreaCount != 0)

@@ -18,14 +18,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         int boundsIndex = A_0.method_13();
         RunStore.RunBounds[] bounds = GetWorkbookSet().GetStyleTables();
         FormulaNodes.FormulaNode formula = bounds[boundsIndex].method_37();
-        int boundEnd = bounds[boundsIndex].int_8;
+        int boundEnd = bounds[boundsIndex].lastRow;
         // Extension is tried only when the setting in workbookSet.noSharedFormulas is off, and only if the
         // current run reaches past the anchor row or the formula node is used more than once. A
         // single-use, single-row node has nothing to share.
         if (!workbookSet.noSharedFormulas && (A_1 < boundEnd || formula.GetUseCount() > 1u))
         {
             RunStore store = bounds[boundsIndex].rowBlocks;
-            RunStore.RunSpec spec = store.struct18_0.Items[A_6[A_2].Position];
+            RunStore.RunSpec spec = store.runSegments.Items[A_6[A_2].Position];
             int limit = Math.Min(A_3, spec.EndIndex());
             // Caps the height so the block never exceeds A_9 cells. For example, with A_9 = 255
             // and A_1 = 10, the limit becomes 264 at most.
@@ -43,12 +43,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     break;
                 }
-                boundsIndex = store.struct16_1.items[spec.dataOffset + (lastRow + 1 - spec.startIndex)].GetNodeIndex();
+                boundsIndex = store.resultSlotStore.items[spec.dataOffset + (lastRow + 1 - spec.startIndex)].GetNodeIndex();
                 if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
                 {
                     break;
                 }
-                boundEnd = bounds[boundsIndex].int_8;
+                boundEnd = bounds[boundsIndex].lastRow;
             }
             int lastColumn = A_2;
             RunStore.RunCursor cursor = default(RunStore.RunCursor);
@@ -61,7 +61,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     break;
                 }
-                store = class1256_0[lastColumn + 1];
+                store = columnStores[lastColumn + 1];
                 cursor.SetAndLocate(store, ref A_6[lastColumn + 1].Position, A_1);
                 // A neighbouring column can join only if it holds a formula run (Formula) at the
                 // anchor row, and that run reaches at least to lastRow.
@@ -69,7 +69,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     break;
                 }
-                spec = store.struct18_0.Items[cursor.SegmentIndex];
+                spec = store.runSegments.Items[cursor.SegmentIndex];
                 if (spec.EndIndex() < lastRow)
                 {
                     break;
@@ -79,12 +79,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // node. scanRow stops short of lastRow + 1 when a different node appears.
                 while (true)
                 {
-                    boundsIndex = store.struct16_1.items[spec.dataOffset + (scanRow - spec.startIndex)].GetNodeIndex();
+                    boundsIndex = store.resultSlotStore.items[spec.dataOffset + (scanRow - spec.startIndex)].GetNodeIndex();
                     if (!ReferenceEquals(bounds[boundsIndex].method_37(), formula))
                     {
                         break;
                     }
-                    scanRow = bounds[boundsIndex].int_8 + 1;
+                    scanRow = bounds[boundsIndex].lastRow + 1;
                     if (scanRow > lastRow)
                     {
                         break;
@@ -120,7 +120,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal void WriteSheetData(ElementWriter2 A_0)
     {
-        RowState[] states = new RowState[class1256_0.Length];
+        RowState[] states = new RowState[columnStores.Length];
         // When workbookSet.isEnabled is set, the step is so large that lastRowWritten + addressStep never
         // equals the current index, so every row and cell gets an explicit "r". Otherwise "r" is
         // written only when an index is skipped.
@@ -136,7 +136,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         FormulaNodes.ResultWriter result = new FormulaNodes.ResultWriter();
         // Bit 0x100 is masked out of row flags before comparison, both here and for each row, so
         // that bit alone never forces a row to be written.
-        RowFlags defaultRowFlags = (RowFlags)(ushort)(this.struct8_2.GetDefaultValue() & 0xFEFF);
+        RowFlags defaultRowFlags = (RowFlags)(ushort)(this.rowFlagMap.GetDefaultValue() & 0xFEFF);
         int lastRowWritten = -1;
         int firstColumn = struct96_3.FirstColumn();
         int lastColumn = struct96_3.LastColumn();
@@ -161,21 +161,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             int column = dataFirstColumn;
             int endColumn = dataLastColumn;
-            int height = struct8_3.GetValue(row);
-            RowFlags rowFlags = (RowFlags)(ushort)(this.struct8_2.GetValue(row) & 0xFEFF);
-            CellFormat2 rowStyle = struct10_2[row];
+            int height = rowHeights.GetValue(row);
+            RowFlags rowFlags = (RowFlags)(ushort)(this.rowFlagMap.GetValue(row) & 0xFEFF);
+            CellFormat2 rowStyle = rowFormatMap[row];
             // A row style equal to the column default adds nothing, but only if no column carries
             // its own style.
-            if (column > endColumn && ReferenceEquals(rowStyle, struct10_1.DefaultValue()) && struct10_1.IsEmpty())
+            if (column > endColumn && ReferenceEquals(rowStyle, columnFormatMap.DefaultValue()) && columnFormatMap.IsEmpty())
             {
                 rowStyle = null;
             }
-            if (column > endColumn && ((rowFlags & RowFlags.CustomHeight) == 0 || height == struct8_3.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
+            if (column > endColumn && ((rowFlags & RowFlags.CustomHeight) == 0 || height == rowHeights.GetDefaultValue()) && rowFlags == defaultRowFlags && rowStyle == null)
             {
                 // Skips a whole stretch of empty rows at once by jumping to the nearest point
                 // where data, row style, flags or height can change. The -1 is there because the
                 // loop will increment.
-                row = ArrayUtil.Min(nextDataRow, struct10_2.NextBoundary(row), this.struct8_2.NextBoundary(row), struct8_3.NextBoundary(row)) - 1;
+                row = ArrayUtil.Min(nextDataRow, rowFormatMap.NextBoundary(row), this.rowFlagMap.NextBoundary(row), rowHeights.NextBoundary(row)) - 1;
                 continue;
             }
             writer.WriteStartElement("row");
@@ -186,7 +186,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             lastRowWritten = row;
             // Height is written when it differs from the default, or when either flag set carries
             // CustomWidthFlag.
-            if (height != struct8_3.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
+            if (height != rowHeights.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
             {
                 A_0.WriteDoubleAttribute("ht", height / 20d);
             }
@@ -234,7 +234,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // the style-only search below.
                 if (column < states.Length)
                 {
-                    RunStore store = class1256_0[column];
+                    RunStore store = columnStores[column];
                     cursor.SetAndLocate(store, ref states[column].Position, row);
                     if (cursor.Kind != RunStore.RunKind.Error)
                     {
@@ -254,7 +254,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             A_0.WriteIntAttribute("s", styleIndex);
                         }
-                        store.struct18_0.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
+                        store.runSegments.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
                         switch (result.GetKind())
                         {
                             case FormulaNodes.ArgumentKind.Number2:
@@ -277,7 +277,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         if (cursor.Kind == RunStore.RunKind.Formula)
                         {
-                            FormulaNodes.FormulaNode formula = rangeCursor.method_84();
+                            FormulaNodes.FormulaNode formula = rangeCursor.FormulaAtCursor();
                             // Marks the formula for always-calculate if it is unevaluated, or if
                             // either of the cursor checks reports so.
                             bool alwaysCalculate = formula.IsUnevaluated() | rangeCursor.method_73().IsCollapsed() | rangeCursor.method_71();
@@ -300,9 +300,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         A_0.WriteBoolAttribute("ca", true);
                                     }
-                                    workbookSet.struct98_1.SetLength(0);
-                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
+                                    workbookSet.formulaBuffer.SetLength(0);
+                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.formulaBuffer, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.formulaBuffer, 1);
                                     A_0.CloseElement();
                                 }
                                 else if (alwaysCalculate)
@@ -370,7 +370,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     int sharedLastColumn;
                                     // 1048575 is the last row index. 2 is the minimum block size
                                     // and 255 is the maximum, both measured in cells.
-                                    if (!rangeCursor.method_84().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, 1048575, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
+                                    if (!rangeCursor.FormulaAtCursor().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, 1048575, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
                                     {
                                         A_0.WriteStringAttribute("t", "shared");
                                         A_0.WriteIntAttribute("si", sharedIndex);
@@ -379,9 +379,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                         // used, so shared indexes run 0, 1, 2 in document order.
                                         sharedIndex++;
                                     }
-                                    workbookSet.struct98_1.SetLength(0);
-                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.struct98_1, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.struct98_1, 1);
+                                    workbookSet.formulaBuffer.SetLength(0);
+                                    rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.formulaBuffer, ReferenceStyle.A1, false);
+                                    A_0.WriteBufferFrom(ref workbookSet.formulaBuffer, 1);
                                 }
                                 else
                                 {
@@ -403,7 +403,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     writer.WriteStartElement("v");
                                     // Constant strings are written as their shared-string table
                                     // index.
-                                    writer.WriteValue(A_0.PackageContext().MapSheetId(store.struct16_2.items[cursor.Index]));
+                                    writer.WriteValue(A_0.PackageContext().MapSheetId(store.integerStore.items[cursor.Index]));
                                     writer.WriteEndElement();
                                 }
                                 else
@@ -506,7 +506,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         int spanStart = int.MaxValue;
         // The scan stops at the last column that has any storage, or at A_1 + 1 if that comes
         // first.
-        int limit = Math.Max(struct10_0.Length, class1256_0.Length);
+        int limit = Math.Max(columnCellFormats.Length, columnStores.Length);
         if (A_1 + 1 < limit)
         {
             limit = A_1 + 1;
@@ -515,22 +515,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         while (true)
         {
             bool hasContent = false;
-            if (column < struct10_0.Length)
+            if (column < columnCellFormats.Length)
             {
                 int start;
                 int end;
                 CellFormat2 style;
-                struct10_0[column].TryGetRange(A_4, out start, out end, out style);
+                columnCellFormats[column].TryGetRange(A_4, out start, out end, out style);
                 hasContent = style != null;
                 if (end + 1 < A_2)
                 {
                     A_2 = end + 1;
                 }
             }
-            if (column < class1256_0.Length)
+            if (column < columnStores.Length)
             {
                 int next;
-                hasContent |= class1256_0[column].TryGetNextBoundary(A_4, out next);
+                hasContent |= columnStores[column].TryGetNextBoundary(A_4, out next);
                 if (next < A_2)
                 {
                     A_2 = next;
@@ -561,7 +561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal void SetCellStyle(int A_0, int A_1, CellFormat2 A_2)
     {
-        if (A_1 >= struct10_0.Length)
+        if (A_1 >= columnCellFormats.Length)
         {
             if (A_2 == null)
             {
@@ -569,12 +569,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             GrowColumns(A_1);
         }
-        struct10_0[A_1][A_0] = A_2;
+        columnCellFormats[A_1][A_0] = A_2;
     }
 
     internal void SetCellStyleRange(int A_0, int A_1, int A_2, CellFormat2 A_3)
     {
-        if (A_1 >= struct10_0.Length)
+        if (A_1 >= columnCellFormats.Length)
         {
             if (A_3 == null)
             {
@@ -582,12 +582,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
             GrowColumns(A_1);
         }
-        struct10_0[A_1].SetRange(A_0, A_2, A_3);
+        columnCellFormats[A_1].SetRange(A_0, A_2, A_3);
     }
 
     internal void SetColumnStyleRange(int A_0, int A_1, int A_2, int A_3, CellFormat2 A_4)
     {
-        if (A_3 >= struct10_0.Length)
+        if (A_3 >= columnCellFormats.Length)
         {
             if (A_4 != null)
             {
@@ -596,21 +596,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             else
             {
                 // Clearing past the allocated columns touches only the existing ones.
-                A_3 = struct10_0.Length - 1;
+                A_3 = columnCellFormats.Length - 1;
             }
         }
         for (; A_1 <= A_3; A_1++)
         {
-            struct10_0[A_1].SetRange(A_0, A_2, A_4);
+            columnCellFormats[A_1].SetRange(A_0, A_2, A_4);
         }
     }
 
     internal void SetEffectiveCellStyle(int A_0, int A_1, CellFormat2 A_2)
     {
-        CellFormat2 inherited = struct10_2[A_0];
+        CellFormat2 inherited = rowFormatMap[A_0];
         if (inherited == null)
         {
-            inherited = struct10_1[A_1];
+            inherited = columnFormatMap[A_1];
         }
         SetCellStyle(A_0, A_1, !ReferenceEquals(A_2, inherited) ? A_2 : null);
     }
@@ -641,7 +641,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private void EnsureColumn(int A_0)
     {
-        if (A_0 >= struct10_0.Length)
+        if (A_0 >= columnCellFormats.Length)
         {
             GrowColumns(A_0);
         }
@@ -649,9 +649,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private CharBuffer.TextRun[] GetRowSpans(int A_0, int A_1)
     {
-        if (A_1 < class1256_0.Length)
+        if (A_1 < columnStores.Length)
         {
-            return class1256_0[A_1].GetRunInfos(A_0);
+            return columnStores[A_1].GetRunInfos(A_0);
         }
         return null;
     }
@@ -661,13 +661,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // The new length is computed by WorksheetBase.GrowLength from the requested column, the
         // current length and dimensionLastColumn, capped at 16384. New columns start with the
         // default style over rows 0 to 1048575.
-        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, struct10_0.Length, dimensionLastColumn, 16384)];
-        ArrayUtil.CopyElements(struct10_0, columns, struct10_0.Length);
-        for (int i = struct10_0.Length; i < columns.Length; i++)
+        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, columnCellFormats.Length, dimensionLastColumn, 16384)];
+        ArrayUtil.CopyElements(columnCellFormats, columns, columnCellFormats.Length);
+        for (int i = columnCellFormats.Length; i < columns.Length; i++)
         {
             columns[i].Initialize(parentWorkbook.method_70(), null, 1048575);
         }
-        struct10_0 = columns;
+        columnCellFormats = columns;
     }
 
     internal ChartAdapter GetOrCreateChart()
@@ -783,7 +783,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             int row = 0;
             int column = 0;
-            CharBuffer text = A_0.workbookSet.struct98_1;
+            CharBuffer text = A_0.workbookSet.formulaBuffer;
             text.SetLength(0);
             bool atBeginning = false;
             bool atStart = false;

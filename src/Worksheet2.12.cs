@@ -9,8 +9,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// little-endian otherwise. A wide char 0x263A is held as 0x3A then 0x26. Length and
         /// compactness must both match before any byte is read.
         /// </summary>
-        internal bool MatchesString(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4) {
-            if (Length != A_2.Length() || IsCompact != A_3) {
+        internal bool MatchesString(SharedStringTable stringTable, int A_1, ref CharBuffer text, bool A_3, CharBuffer.TextRun[] A_4) {
+            if (Length != text.Length() || IsCompact != A_3) {
                 return false;
             }
             // Extra runs take part in equality only when the stored side has them. A candidate
@@ -23,21 +23,21 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 if (A_4 == null) {
                     return false;
                 }
-                if (!CharBuffer.TextRun.DependentHasher.AreEqual(A_0.GetExtraRuns(A_1), A_4)) {
+                if (!CharBuffer.TextRun.DependentHasher.AreEqual(stringTable.GetExtraRuns(A_1), A_4)) {
                     return false;
                 }
             }
-            byte[] array = A_0.GetByteTable();
+            byte[] array = stringTable.GetByteTable();
             if (A_3) {
                 for (int i = 0; i < Length; i++) {
-                    if (array[DataOffset + i] != A_2.CharAt(i)) {
+                    if (array[DataOffset + i] != text.CharAt(i)) {
                         return false;
                     }
                 }
                 return true;
             }
             for (int j = 0; j < Length; j++) {
-                if ((ushort)(array[DataOffset + j * 2] | (array[DataOffset + j * 2 + 1] << 8)) != A_2.CharAt(j)) {
+                if ((ushort)(array[DataOffset + j * 2] | (array[DataOffset + j * 2 + 1] << 8)) != text.CharAt(j)) {
                     return false;
                 }
             }
@@ -65,15 +65,15 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return true;
         }
 
-        internal CharBuffer.TextRun[] GetRuns(SharedStringTable A_0, int A_1) {
+        internal CharBuffer.TextRun[] GetRuns(SharedStringTable stringTable, int A_1) {
             if (!HasDependents) {
                 return null;
             }
-            return A_0.GetExtraRuns(A_1);
+            return stringTable.GetExtraRuns(A_1);
         }
 
-        internal bool Relate(SharedStringTable A_0, ref CalcEngine.EvalState A_1, ref CalcEngine.CriteriaMatch A_2) {
-            return A_2.MatchesSheetValue(A_0, ref A_1, ref this);
+        internal bool Relate(SharedStringTable stringTable, ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch A_2) {
+            return A_2.MatchesSheetValue(stringTable, ref state, ref this);
         }
 
         /// <summary>
@@ -81,31 +81,31 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// keeps only the low byte of each char, so A_3 may be true only when every char fits in a
         /// byte.
         /// </summary>
-        internal void Store(SharedStringTable A_0, int A_1, ref CharBuffer A_2, bool A_3, CharBuffer.TextRun[] A_4, int A_5) {
+        internal void Store(SharedStringTable stringTable, int A_1, ref CharBuffer text, bool A_3, CharBuffer.TextRun[] A_4, int A_5) {
             IsCompact = A_3;
             int_0 = A_5;
-            Length = (ushort)A_2.Length();
+            Length = (ushort)text.Length();
             // Empty text reserves no bytes and keeps its previous DataOffset; the copy loops then
             // write nothing.
             if (Length != 0) {
-                DataOffset = A_0.LookupValue(A_3 ? Length : (Length * 2));
+                DataOffset = stringTable.LookupValue(A_3 ? Length : (Length * 2));
             }
             HasDependents = false;
             if (A_4 != null) {
                 HasDependents = true;
-                A_0.AddExtraRuns(A_1, A_4);
+                stringTable.AddExtraRuns(A_1, A_4);
             }
             // The table is fetched after the reservation, so the writes land in the array that
             // holds the new offset.
-            byte[] array = A_0.GetByteTable();
+            byte[] array = stringTable.GetByteTable();
             if (A_3) {
                 for (int i = 0; i < Length; i++) {
-                    array[DataOffset + i] = (byte)A_2.CharAt(i);
+                    array[DataOffset + i] = (byte)text.CharAt(i);
                 }
             } else {
                 for (int j = 0; j < Length; j++) {
-                    array[DataOffset + j * 2] = (byte)A_2.CharAt(j);
-                    array[DataOffset + j * 2 + 1] = (byte)(A_2.CharAt(j) >> 8);
+                    array[DataOffset + j * 2] = (byte)text.CharAt(j);
+                    array[DataOffset + j * 2 + 1] = (byte)(text.CharAt(j) >> 8);
                 }
             }
         }
@@ -159,9 +159,9 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// </summary>
         internal string GetFormula(ref RunStore.RangeCursor A_0) {
             WorkbookContext workbook = A_0.method_76().workbookSet;
-            workbook.struct98_2.method_16(0);
-            Format(workbook, ref workbook.calcEngine.Context.struct84_0, A_0.method_55(), ref workbook.struct98_2, workbook.GetReferenceStyle(), false);
-            return workbook.struct98_2.ToString();
+            workbook.scratchBuffer.method_16(0);
+            Format(workbook, ref workbook.calcEngine.Context.StateRef, A_0.method_55(), ref workbook.scratchBuffer, workbook.GetReferenceStyle(), false);
+            return workbook.scratchBuffer.ToString();
         }
 
         internal bool GetLogical(ref RunStore.RangeCursor A_0) {
@@ -213,20 +213,20 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return get_IntegerValue();
         }
 
-        private CharBuffer[] GetStringTable(WorkbookContext A_0) {
-            return GetSheet(A_0).class578_0.Slots();
+        private CharBuffer[] GetStringTable(WorkbookContext context) {
+            return GetSheet(context).stringSlots.Slots();
         }
 
-        private CharBuffer[] GetStringTableOf(Worksheet2 A_0) {
-            return A_0.class578_0.Slots();
+        private CharBuffer[] GetStringTableOf(Worksheet2 sheet) {
+            return sheet.stringSlots.Slots();
         }
 
-        private SlotPool<CharBuffer> GetStringStoreOf(Worksheet2 A_0) {
-            return A_0.class578_0;
+        private SlotPool<CharBuffer> GetStringStoreOf(Worksheet2 sheet) {
+            return sheet.stringSlots;
         }
 
-        internal SpreadsheetGear.Advanced.Cells.ValueType GetValueType(WorkbookContext A_0, int A_1) {
-            EnsureCalculated(A_0, A_1);
+        internal SpreadsheetGear.Advanced.Cells.ValueType GetValueType(WorkbookContext context, int A_1) {
+            EnsureCalculated(context, A_1);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                 case FilterKind.Thin:
@@ -241,8 +241,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             }
         }
 
-        internal SpreadsheetGear.ValueType GetPublicValueType(WorkbookContext A_0, int A_1) {
-            EnsureCalculated(A_0, A_1);
+        internal SpreadsheetGear.ValueType GetPublicValueType(WorkbookContext context, int A_1) {
+            EnsureCalculated(context, A_1);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                 case FilterKind.Thin:
@@ -259,9 +259,9 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
 
         internal void GetFormulaInto(ref RunStore.RangeCursor A_0, StringBuilder A_1) {
             WorkbookContext workbook = A_0.method_76().workbookSet;
-            workbook.struct98_2.method_16(0);
-            Format(A_0.method_63(), ref workbook.calcEngine.Context.struct84_0, A_0.method_55(), ref workbook.struct98_2, workbook.GetReferenceStyle(), false);
-            workbook.struct98_2.method_67(A_1);
+            workbook.scratchBuffer.method_16(0);
+            Format(A_0.method_63(), ref workbook.calcEngine.Context.StateRef, A_0.method_55(), ref workbook.scratchBuffer, workbook.GetReferenceStyle(), false);
+            workbook.scratchBuffer.method_67(A_1);
         }
 
         /// <summary>
@@ -279,20 +279,20 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// <summary>
         /// Number and Extra start at 0. FlagBits starts at 2 only when the sheet's ShowFlagA is on.
         /// </summary>
-        internal void Initialize(Worksheet2 A_0, int A_1) {
+        internal void Initialize(Worksheet2 sheet, int A_1) {
             NodeIndex = A_1;
             Number = 0.0;
-            FlagBits = (byte)(A_0.ShowFlagA() ? 2 : 0);
+            FlagBits = (byte)(sheet.ShowFlagA() ? 2 : 0);
             Extra = 0;
         }
 
         /// <summary>
         /// A fresh node is allocated and set up to cover the single row A_1.
         /// </summary>
-        internal void InitializeFrom(RunStore A_0, int A_1, FormulaNodes.FormulaNode A_2) {
+        internal void InitializeFrom(RunStore A_0, int A_1, FormulaNodes.FormulaNode node) {
             WorkbookContext workbook = A_0.Tables();
-            NodeIndex = workbook.struct71_0.method_0();
-            workbook.GetStyleTables()[NodeIndex].method_0(A_0, A_1, A_1, -1, A_2);
+            NodeIndex = workbook.styleStore.method_0();
+            workbook.GetStyleTables()[NodeIndex].method_0(A_0, A_1, A_1, -1, node);
             Number = 0.0;
             FlagBits = (byte)(A_0.calculator.ShowFlagA() ? 2 : 0);
             Extra = 0;
@@ -303,8 +303,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return get_Error();
         }
 
-        internal void SetError(WorkbookContext A_0, SpreadsheetGear.ValueError A_1) {
-            SetKind(A_0, FilterKind.Double);
+        internal void SetError(WorkbookContext context, SpreadsheetGear.ValueError A_1) {
+            SetKind(context, FilterKind.Double);
             set_Error(A_1);
         }
 
@@ -313,17 +313,17 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return get_HasPrimaryFlag();
         }
 
-        internal void Unlink(WorkbookContext A_0) {
-            A_0.GetStyleTables()[GetNodeIndex()].method_48(GetNodeIndex());
+        internal void Unlink(WorkbookContext context) {
+            context.GetStyleTables()[GetNodeIndex()].QueueRecalc(GetNodeIndex());
         }
 
         /// <summary>
         /// The dirty flag is held only while ReadCoordinate runs. If that call throws, the flag
         /// stays set.
         /// </summary>
-        internal void Visit(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1) {
+        internal void Visit(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node) {
             SetDirtyFlag();
-            A_1.ReadCoordinate(ref A_0, ref this);
+            node.ReadCoordinate(ref state, ref this);
             ClearDirtyFlag();
         }
 
@@ -360,16 +360,16 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return Kind() <= FilterKind.Thin;
         }
 
-        internal int GetBlockLength(WorkbookContext A_0) {
-            return A_0.GetStyleTables()[NodeIndex].method_43();
+        internal int GetBlockLength(WorkbookContext context) {
+            return context.GetStyleTables()[NodeIndex].method_43();
         }
 
-        internal void Accept(ref CalcEngine.EvalState A_0) {
-            A_0.get_Formula().method_69()[NodeIndex].method_37().ReadCoordinate(ref A_0, ref this);
+        internal void Accept(ref CalcEngine.EvalState state) {
+            state.get_Formula().method_69()[NodeIndex].method_37().ReadCoordinate(ref state, ref this);
         }
 
-        internal FormulaNodes.FormulaNode GetNode(WorkbookContext A_0) {
-            return A_0.GetStyleTables()[GetNodeIndex()].method_37();
+        internal FormulaNodes.FormulaNode GetNode(WorkbookContext context) {
+            return context.GetStyleTables()[GetNodeIndex()].method_37();
         }
 
         /// <summary>
@@ -377,51 +377,51 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// that node directly. Otherwise row A_1 is moved into a new node of its own, which takes
         /// the formula and this slot's NodeIndex.
         /// </summary>
-        internal void Detach(WorkbookContext A_0, int A_1, FormulaNodes.FormulaNode A_2) {
+        internal void Detach(WorkbookContext context, int A_1, FormulaNodes.FormulaNode node) {
             int num = GetNodeIndex();
-            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            RunStore.RunBounds[] array = context.GetStyleTables();
             if (array[num].method_42()) {
-                array[num].method_38(A_2);
-                array[num].method_48(num);
+                array[num].method_38(node);
+                array[num].QueueRecalc(num);
                 return;
             }
-            int num2 = A_0.struct71_0.method_0();
+            int num2 = context.styleStore.method_0();
             // The table is read again after allocating a node, because the allocation may replace
             // the array. Earlier references into it must not be reused.
-            array = A_0.GetStyleTables();
-            array[num2].method_0(array[num].rowBlocks, A_1, A_1, -1, A_2);
+            array = context.GetStyleTables();
+            array[num2].method_0(array[num].rowBlocks, A_1, A_1, -1, node);
             if (IsStored()) {
                 array[num2].method_62();
             }
             NodeIndex = num2;
-            A_2.AddRef();
+            node.AddRef();
             array[num].method_12(num, A_1);
-            array = A_0.GetStyleTables();
+            array = context.GetStyleTables();
             Rebalance(array, num2, num, true, true);
         }
 
-        internal int Fill(WorkbookContext A_0, ResultSlot[] A_1, int A_2, int A_3, int A_4, FormulaNodes.FormulaNode A_5) {
+        internal int Fill(WorkbookContext context, ResultSlot[] A_1, int A_2, int A_3, int A_4, FormulaNodes.FormulaNode node) {
             int num = GetNodeIndex();
-            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            RunStore.RunBounds[] array = context.GetStyleTables();
             // When the node spans exactly the requested rows, the formula is swapped in place and
             // no node is allocated.
-            if (array[num].int_7 == A_3 && array[num].method_49() == A_4) {
-                array[num].method_38(A_5);
-                array[num].method_48(num);
+            if (array[num].firstRow == A_3 && array[num].method_49() == A_4) {
+                array[num].method_38(node);
+                array[num].QueueRecalc(num);
             } else {
                 // Clamp the request to the rows left in the old node from A_3 on. For a node over
                 // rows 10..19, A_3 = 15 and A_4 = 10, only 5 rows (15..19) are covered. The
                 // clamped count is returned so the caller can advance and call again for the rest.
-                int num2 = array[num].int_8 - A_3 + 1;
+                int num2 = array[num].lastRow - A_3 + 1;
                 if (A_4 > num2) {
                     A_4 = num2;
                 }
-                int num3 = A_0.struct71_0.method_0();
-                array = A_0.GetStyleTables();
-                array[num3].method_0(array[num].rowBlocks, A_3, A_3 + A_4 - 1, -1, A_5);
-                A_5.AddRef();
+                int num3 = context.styleStore.method_0();
+                array = context.GetStyleTables();
+                array[num3].method_0(array[num].rowBlocks, A_3, A_3 + A_4 - 1, -1, node);
+                node.AddRef();
                 array[num].method_13(num, A_3, A_3 + A_4 - 1);
-                array = A_0.GetStyleTables();
+                array = context.GetStyleTables();
                 // Every slot in the covered run must point at the new node. Only stored
                 // (non-inline) kinds add to its count, matching SetNodeIndex.
                 for (int i = 0; i < A_4; i++) {
@@ -435,24 +435,24 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return A_4;
         }
 
-        internal int ReplaceRange(WorkbookContext A_0, int A_1, int A_2, FormulaNodes.FormulaNode A_3) {
+        internal int ReplaceRange(WorkbookContext context, int A_1, int A_2, FormulaNodes.FormulaNode node) {
             int num = GetNodeIndex();
-            RunStore.RunBounds[] array = A_0.GetStyleTables();
+            RunStore.RunBounds[] array = context.GetStyleTables();
             // Nothing changes when the node already spans exactly A_1..A_1+A_2-1. Unlike Fill, A_2
             // is not clamped and is returned unchanged.
-            if (array[num].int_7 != A_1 || array[num].method_49() != A_2) {
+            if (array[num].firstRow != A_1 || array[num].method_49() != A_2) {
                 array[num].method_14(num, A_1, A_1 + A_2 - 1);
-                int num2 = A_0.struct71_0.method_0();
-                array = A_0.GetStyleTables();
-                array[num2].method_0(array[num].rowBlocks, A_1, A_1 + A_2 - 1, -1, A_3);
+                int num2 = context.styleStore.method_0();
+                array = context.GetStyleTables();
+                array[num2].method_0(array[num].rowBlocks, A_1, A_1 + A_2 - 1, -1, node);
                 // The new node takes over the old node's method_61 state.
                 if (array[num].method_61()) {
                     array[num2].method_62();
                 }
                 NodeIndex = num2;
-                A_3.AddRef();
+                node.AddRef();
                 array[num].method_13(num, A_1, A_1 + A_2 - 1);
-                array = A_0.GetStyleTables();
+                array = context.GetStyleTables();
                 Rebalance(array, num2, num, true, true);
             }
             return A_2;
@@ -465,7 +465,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         private void Rebalance(RunStore.RunBounds[] A_0, int A_1, int A_2, bool A_3, bool A_4) {
             BlockNode node = A_0[A_2].method_35();
             if (node != null) {
-                if (A_0[A_1].int_8 < A_0[A_2].int_7) {
+                if (A_0[A_1].lastRow < A_0[A_2].firstRow) {
                     node.InsertNodeBefore(A_1, A_2, A_3, A_4);
                 } else {
                     node.InsertNodeAfter(A_1, A_2, A_3, A_4);
@@ -477,17 +477,17 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Only range nodes give Array, with A_1 set to the negation of method_64. Every other
         /// node gives Cell with A_1 false.
         /// </summary>
-        internal static CalcMode2 ClassifyKind(FormulaNodes.FormulaNode A_0, out bool A_1) {
-            if (A_0.IsRange()) {
-                A_1 = !((FormulaNodes.ArrayProvider)A_0).method_64();
+        internal static CalcMode2 ClassifyKind(FormulaNodes.FormulaNode node, out bool A_1) {
+            if (node.IsRange()) {
+                A_1 = !((FormulaNodes.ArrayProvider)node).method_64();
                 return CalcMode2.Array;
             }
             A_1 = false;
             return CalcMode2.Cell;
         }
 
-        internal CalcMode2 GetKindOf(WorkbookContext A_0, out bool A_1) {
-            return ClassifyKind(GetNode(A_0), out A_1);
+        internal CalcMode2 GetKindOf(WorkbookContext context, out bool A_1) {
+            return ClassifyKind(GetNode(context), out A_1);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -495,13 +495,13 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return Kind();
         }
 
-        internal bool HasDependents(WorkbookContext A_0) {
-            return GetNode(A_0).IsReference();
+        internal bool HasDependents(WorkbookContext context) {
+            return GetNode(context).IsReference();
         }
 
-        internal void EnsureStart(WorkbookContext A_0, int A_1) {
-            if (!A_0.GetStyleTables()[GetNodeIndex()].method_39(A_1)) {
-                TrimStart(A_0, A_1);
+        internal void EnsureStart(WorkbookContext context, int A_1) {
+            if (!context.GetStyleTables()[GetNodeIndex()].method_39(A_1)) {
+                TrimStart(context, A_1);
             }
         }
 
@@ -509,14 +509,14 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// The row is carved into its own node only when the node does not report method_42. The
         /// returned index is NodeIndex, which this call does not change.
         /// </summary>
-        internal int SplitAt(WorkbookContext A_0, int A_1) {
+        internal int SplitAt(WorkbookContext context, int A_1) {
             int num = GetNodeIndex();
-            if (!A_0.GetStyleTables()[num].method_42()) {
-                int num2 = A_0.struct71_0.method_0();
-                RunStore.RunBounds[] array = A_0.GetStyleTables();
+            if (!context.GetStyleTables()[num].method_42()) {
+                int num2 = context.styleStore.method_0();
+                RunStore.RunBounds[] array = context.GetStyleTables();
                 array[num2].method_1(ref array[num], num2, A_1, A_1);
                 array[num].method_12(num, A_1);
-                array = A_0.GetStyleTables();
+                array = context.GetStyleTables();
                 Rebalance(array, num2, num, false, false);
             }
             return GetNodeIndex();
@@ -529,22 +529,22 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// new index is returned. For A_1 = 2, the new node takes 0..1 and the old one, now 2..9,
         /// is returned. NodeIndex of this slot is not changed.
         /// </summary>
-        internal int TrimStart(WorkbookContext A_0, int A_1) {
+        internal int TrimStart(WorkbookContext context, int A_1) {
             int num = GetNodeIndex();
-            RunStore.RunBounds[] array = A_0.GetStyleTables();
-            if (array[num].int_7 != A_1) {
-                int num2 = A_0.struct71_0.method_0();
-                array = A_0.GetStyleTables();
-                if (A_1 - array[num].int_7 >= array[num].int_8 - A_1) {
-                    array[num2].method_1(ref array[num], num2, A_1, array[num].int_8);
+            RunStore.RunBounds[] array = context.GetStyleTables();
+            if (array[num].firstRow != A_1) {
+                int num2 = context.styleStore.method_0();
+                array = context.GetStyleTables();
+                if (A_1 - array[num].firstRow >= array[num].lastRow - A_1) {
+                    array[num2].method_1(ref array[num], num2, A_1, array[num].lastRow);
                     array[num].method_64(A_1 - 1);
                     if (array[num].method_35() != null) {
                         array[num].method_35().InsertNodeAfter(num2, num, false, false);
                     }
                     return num2;
                 }
-                array[num2].method_1(ref array[num], num2, array[num].int_7, A_1 - 1);
-                array[num].int_7 = A_1;
+                array[num2].method_1(ref array[num], num2, array[num].firstRow, A_1 - 1);
+                array[num].firstRow = A_1;
                 if (array[num].method_35() != null) {
                     array[num].method_35().InsertNodeBefore(num2, num, false, false);
                 }
@@ -559,25 +559,25 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// and the old index (0..6) is returned. For A_1 = 1, the new node takes 0..1 and is itself
         /// returned.
         /// </summary>
-        internal int TrimEnd(WorkbookContext A_0, int A_1) {
+        internal int TrimEnd(WorkbookContext context, int A_1) {
             int num = GetNodeIndex();
-            RunStore.RunBounds[] array = A_0.GetStyleTables();
-            if (array[num].int_8 != A_1) {
+            RunStore.RunBounds[] array = context.GetStyleTables();
+            if (array[num].lastRow != A_1) {
                 int num2;
-                if (A_1 + 1 - array[num].int_7 >= array[num].int_8 - (A_1 + 1)) {
-                    num2 = A_0.struct71_0.method_0();
-                    array = A_0.GetStyleTables();
-                    array[num2].method_1(ref array[num], num2, A_1 + 1, array[num].int_8);
+                if (A_1 + 1 - array[num].firstRow >= array[num].lastRow - (A_1 + 1)) {
+                    num2 = context.styleStore.method_0();
+                    array = context.GetStyleTables();
+                    array[num2].method_1(ref array[num], num2, A_1 + 1, array[num].lastRow);
                     array[num].method_64(A_1);
                     if (array[num].method_35() != null) {
                         array[num].method_35().InsertNodeAfter(num2, num, false, false);
                     }
                     return num;
                 }
-                int num3 = A_0.struct71_0.method_0();
-                array = A_0.GetStyleTables();
-                array[num3].method_1(ref array[num], num3, array[num].int_7, A_1);
-                array[num].int_7 = A_1 + 1;
+                int num3 = context.styleStore.method_0();
+                array = context.GetStyleTables();
+                array[num3].method_1(ref array[num], num3, array[num].firstRow, A_1);
+                array[num].firstRow = A_1 + 1;
                 if (array[num].method_35() != null) {
                     array[num].method_35().InsertNodeBefore(num3, num, false, false);
                 }
@@ -596,8 +596,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return Kind() == FilterKind.Thin;
         }
 
-        internal bool IsShared(WorkbookContext A_0) {
-            return A_0.GetStyleTables()[GetNodeIndex()].method_42();
+        internal bool IsShared(WorkbookContext context) {
+            return context.GetStyleTables()[GetNodeIndex()].method_42();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -609,10 +609,10 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// A collapsed or queued block always counts as volatile. Otherwise the formula node
         /// decides.
         /// </summary>
-        internal bool IsVolatile(WorkbookContext A_0) {
-            BlockNode node = GetBlock(A_0);
+        internal bool IsVolatile(WorkbookContext context) {
+            BlockNode node = GetBlock(context);
             if (!node.IsCollapsed() && !node.IsQueued()) {
-                return GetNode(A_0).IsUnevaluated();
+                return GetNode(context).IsUnevaluated();
             }
             return true;
         }
@@ -622,8 +622,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return get_HasValue();
         }
 
-        internal void SetLogical(WorkbookContext A_0, bool A_1) {
-            SetKind(A_0, FilterKind.Thick);
+        internal void SetLogical(WorkbookContext context, bool A_1) {
+            SetKind(context, FilterKind.Thick);
             set_HasValue(A_1);
         }
 
@@ -635,15 +635,15 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return (int)Number;
         }
 
-        internal bool method_47(WorkbookContext A_0, int A_1) {
-            return A_0.GetStyleTables()[GetNodeIndex()].method_6(A_1);
+        internal bool method_47(WorkbookContext context, int A_1) {
+            return context.GetStyleTables()[GetNodeIndex()].method_6(A_1);
         }
 
         /// <summary>
         /// True when the row is present, or else when the slot is marked dirty.
         /// </summary>
-        internal bool IsPresentOrFlagged(WorkbookContext A_0, int A_1) {
-            if (!A_0.GetStyleTables()[GetNodeIndex()].method_6(A_1)) {
+        internal bool IsPresentOrFlagged(WorkbookContext context, int A_1) {
+            if (!context.GetStyleTables()[GetNodeIndex()].method_6(A_1)) {
                 return IsMarkedDirty();
             }
             return true;
@@ -653,34 +653,34 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Nothing is written unless the row is present. A numeric result, 0.0 included, sets the
         /// number kind and writes Number.
         /// </summary>
-        internal void ApplyUpdate(WorkbookContext A_0, FormulaNodes.ResultSink A_1, int A_2) {
-            if (method_47(A_0, A_2)) {
-                switch (A_1.GetKind()) {
+        internal void ApplyUpdate(WorkbookContext context, FormulaNodes.ResultSink sink, int A_2) {
+            if (method_47(context, A_2)) {
+                switch (sink.GetKind()) {
                     case FormulaNodes.ArgumentKind.Number2: {
-                        double num = A_1.NumericValue;
-                        SetKind(A_0, FilterKind.Thin);
+                        double num = sink.NumericValue;
+                        SetKind(context, FilterKind.Thin);
                         Extra = 1;
                         Number = num;
                         break;
                     }
                     case FormulaNodes.ArgumentKind.Name2:
-                        SetTextValue(GetSheet(A_0), ref A_1.struct98_0);
+                        SetTextValue(GetSheet(context), ref sink.struct98_0);
                         break;
                     case FormulaNodes.ArgumentKind.Boolean:
-                        SetLogical(A_0, A_1.method_12());
+                        SetLogical(context, sink.method_12());
                         break;
                     case FormulaNodes.ArgumentKind.ErrorValue:
-                        SetError(A_0, A_1.method_0());
+                        SetError(context, sink.method_0());
                         break;
                 }
                 // A non-root block is refreshed after the write, whatever kind was written.
-                BlockNode node = GetBlock(A_0);
+                BlockNode node = GetBlock(context);
                 if (!node.IsRoot()) {
                     node.Refresh(true);
                 }
             }
             // The sink's method_39 runs whether or not the row was present.
-            A_1.method_39();
+            sink.method_39();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -702,8 +702,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             }
         }
 
-        internal BlockNode GetBlock(WorkbookContext A_0) {
-            return A_0.GetStyleTables()[NodeIndex].method_35();
+        internal BlockNode GetBlock(WorkbookContext context) {
+            return context.GetStyleTables()[NodeIndex].method_35();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -715,19 +715,19 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// With A_5 set and a range node, the output is wrapped as "{=...}". For any other node A_5
         /// is cleared, so no closing brace is added.
         /// </summary>
-        internal void Format(WorkbookContext A_0, ref CalcEngine.EvalState A_1, int A_2, ref CharBuffer A_3, SpreadsheetGear.ReferenceStyle A_4, bool A_5) {
-            A_3.SetLength(0);
+        internal void Format(WorkbookContext context, ref CalcEngine.EvalState state, int A_2, ref CharBuffer text, SpreadsheetGear.ReferenceStyle A_4, bool A_5) {
+            text.SetLength(0);
             if (A_5) {
-                if (GetNode(A_0).IsRange()) {
-                    A_3.SetChar('{');
+                if (GetNode(context).IsRange()) {
+                    text.SetChar('{');
                 } else {
                     A_5 = false;
                 }
             }
-            A_3.Append('=');
-            A_0.calcEngine.EvaluateReferenceStyle(ref A_1, new RunStore.RangeCursor(GetOwnerCell(A_0), A_2), GetNode(A_0), A_4, ref A_3);
+            text.Append('=');
+            context.calcEngine.EvaluateReferenceStyle(ref state, new RunStore.RangeCursor(GetOwnerCell(context), A_2), GetNode(context), A_4, ref text);
             if (A_5) {
-                A_3.Append('}');
+                text.Append('}');
             }
         }
 
@@ -735,19 +735,19 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// An error is recorded in the state before its rank is returned. Empty and the
         /// empty-string kind both rank 0.
         /// </summary>
-        internal int GetSortRank(ref CalcEngine.EvalState A_0) {
-            EnsureReady(ref A_0);
+        internal int GetSortRank(ref CalcEngine.EvalState state) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                     return 0;
                 case FilterKind.Thin:
                     return FormulaNodes.ResultWriter.DoubleToOrder(ref Number);
                 case FilterKind.Medium:
-                    return FormulaNodes.ResultWriter.StringToOrder(ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                    return FormulaNodes.ResultWriter.StringToOrder(ref GetStringTable(state.Book)[get_IntegerValue()]);
                 case FilterKind.Thick:
                     return FormulaNodes.ResultWriter.BoolToOrder(LogicalValue());
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return FormulaNodes.ResultWriter.ErrorToOrder(ErrorValue());
                 case FilterKind.Dotted:
                     return 0;
@@ -760,8 +760,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Result codes: -2 for number or empty, -1 for text, 1 for error (also recorded in the
         /// state), and GetInteger less one when A_1 is set for logical.
         /// </summary>
-        internal int GetSearchRank(ref CalcEngine.EvalState A_0, bool A_1) {
-            EnsureReady(ref A_0);
+        internal int GetSearchRank(ref CalcEngine.EvalState state, bool A_1) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                 case FilterKind.Thin:
@@ -769,7 +769,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 case FilterKind.Thick:
                     return GetInteger() - (A_1 ? 1 : 0);
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return 1;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
@@ -783,8 +783,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Empty compares as 0: against 5 it gives -1, against -3 it gives 1. Logical gives 2 and
         /// error gives 3. Text gives 1, the same code as greater.
         /// </summary>
-        internal int CompareToDouble(ref CalcEngine.EvalState A_0, ref double A_1) {
-            EnsureReady(ref A_0);
+        internal int CompareToDouble(ref CalcEngine.EvalState state, ref double A_1) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                     if (0.0 < A_1) {
@@ -796,7 +796,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 case FilterKind.Thick:
                     return 2;
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return 3;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
@@ -810,7 +810,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Same codes as CompareToDouble but without EnsureReady, so the caller must have readied
         /// the slot.
         /// </summary>
-        internal int CompareDoubleOrdered(ref CalcEngine.EvalState A_0, ref double A_1) {
+        internal int CompareDoubleOrdered(ref CalcEngine.EvalState state, ref double A_1) {
             switch (Kind()) {
                 case FilterKind.NoBorder:
                     if (0.0 < A_1) {
@@ -822,7 +822,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 case FilterKind.Thick:
                     return 2;
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return 3;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
@@ -834,23 +834,23 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
 
         /// <summary>
         /// Number and empty give -1, logical 1, error 2. The empty-string kind compares the shared
-        /// empty buffer with A_1.
+        /// empty buffer with text.
         /// </summary>
-        internal int CompareToRef(ref CalcEngine.EvalState A_0, ref CharBuffer A_1) {
-            EnsureReady(ref A_0);
+        internal int CompareToRef(ref CalcEngine.EvalState state, ref CharBuffer text) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                 case FilterKind.Thin:
                     return -1;
                 case FilterKind.Medium:
-                    return A_0.GetWorkbookCalculator().Compare(ref GetStringTable(A_0.Book)[get_IntegerValue()], ref A_1);
+                    return state.GetWorkbookCalculator().Compare(ref GetStringTable(state.Book)[get_IntegerValue()], ref text);
                 case FilterKind.Thick:
                     return 1;
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return 2;
                 case FilterKind.Dotted:
-                    return CharBuffer.Empty.CompareTo(ref A_1);
+                    return CharBuffer.Empty.CompareTo(ref text);
                 default:
                     return 0;
             }
@@ -860,64 +860,64 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// The callee compares from the argument's side, so each result is negated to read as this
         /// slot against the argument.
         /// </summary>
-        internal int ApplyVisitorNegated(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1) {
-            EnsureReady(ref A_0);
+        internal int ApplyVisitorNegated(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    return -A_1.ReadLength(ref A_0);
+                    return -node.ReadLength(ref state);
                 case FilterKind.Thin:
-                    return -A_1.ReadNumberCount(ref A_0, ref Number);
+                    return -node.ReadNumberCount(ref state, ref Number);
                 case FilterKind.Medium:
-                    return -A_1.ReadValueInto(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                    return -node.ReadValueInto(ref state, ref GetStringTable(state.Book)[get_IntegerValue()]);
                 case FilterKind.Thick:
-                    return -A_1.ReadCountFlagged(ref A_0, LogicalValue());
+                    return -node.ReadCountFlagged(ref state, LogicalValue());
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return -1;
                 case FilterKind.Dotted:
-                    return -A_1.ReadValue(ref A_0, CharBuffer.Empty);
+                    return -node.ReadValue(ref state, CharBuffer.Empty);
                 default:
                     return 0;
             }
         }
 
-        internal int ApplyCalculatorNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
-            EnsureReady(ref A_0);
+        internal int ApplyCalculatorNegated(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    return -A_1.CompareNumber(ref A_0);
+                    return -A_1.CompareNumber(ref state);
                 case FilterKind.Thin:
-                    return -A_1.CompareDouble(ref A_0, ref Number);
+                    return -A_1.CompareDouble(ref state, ref Number);
                 case FilterKind.Medium:
-                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                    return -A_1.CompareStringTo(ref state, ref GetStringTable(state.Book)[get_IntegerValue()]);
                 case FilterKind.Thick:
-                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                    return -A_1.CompareBool(ref state, LogicalValue());
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
-                    return -A_1.CompareError(ref A_0, ErrorValue());
+                    state.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref state, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
+                    return -A_1.CompareText(ref state, CharBuffer.Empty);
                 default:
                     return 0;
             }
         }
 
-        internal int ApplyComparerNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
-            EnsureReady(ref A_0);
+        internal int ApplyComparerNegated(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    return -A_1.CompareNumber(ref A_0);
+                    return -A_1.CompareNumber(ref state);
                 case FilterKind.Thin:
-                    return -A_1.CompareDoubleRounded(ref A_0, ref Number);
+                    return -A_1.CompareDoubleRounded(ref state, ref Number);
                 case FilterKind.Medium:
-                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                    return -A_1.CompareStringTo(ref state, ref GetStringTable(state.Book)[get_IntegerValue()]);
                 case FilterKind.Thick:
-                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                    return -A_1.CompareBool(ref state, LogicalValue());
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
-                    return -A_1.CompareError(ref A_0, ErrorValue());
+                    state.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref state, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
+                    return -A_1.CompareText(ref state, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -926,21 +926,21 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// <summary>
         /// Same as ApplyCalculatorNegated but without EnsureReady; the slot must already be ready.
         /// </summary>
-        internal int ApplyCounterNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
+        internal int ApplyCounterNegated(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1) {
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    return -A_1.CompareNumber(ref A_0);
+                    return -A_1.CompareNumber(ref state);
                 case FilterKind.Thin:
-                    return -A_1.CompareDouble(ref A_0, ref Number);
+                    return -A_1.CompareDouble(ref state, ref Number);
                 case FilterKind.Medium:
-                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                    return -A_1.CompareStringTo(ref state, ref GetStringTable(state.Book)[get_IntegerValue()]);
                 case FilterKind.Thick:
-                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                    return -A_1.CompareBool(ref state, LogicalValue());
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
-                    return -A_1.CompareError(ref A_0, ErrorValue());
+                    state.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref state, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
+                    return -A_1.CompareText(ref state, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -949,21 +949,21 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// <summary>
         /// Rounded variant of ApplyCounterNegated, also without EnsureReady.
         /// </summary>
-        internal int ApplyTallyNegated(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1) {
+        internal int ApplyTallyNegated(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1) {
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    return -A_1.CompareNumber(ref A_0);
+                    return -A_1.CompareNumber(ref state);
                 case FilterKind.Thin:
-                    return -A_1.CompareDoubleRounded(ref A_0, ref Number);
+                    return -A_1.CompareDoubleRounded(ref state, ref Number);
                 case FilterKind.Medium:
-                    return -A_1.CompareStringTo(ref A_0, ref GetStringTable(A_0.Book)[get_IntegerValue()]);
+                    return -A_1.CompareStringTo(ref state, ref GetStringTable(state.Book)[get_IntegerValue()]);
                 case FilterKind.Thick:
-                    return -A_1.CompareBool(ref A_0, LogicalValue());
+                    return -A_1.CompareBool(ref state, LogicalValue());
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
-                    return -A_1.CompareError(ref A_0, ErrorValue());
+                    state.set_Error(ErrorValue());
+                    return -A_1.CompareError(ref state, ErrorValue());
                 case FilterKind.Dotted:
-                    return -A_1.CompareText(ref A_0, CharBuffer.Empty);
+                    return -A_1.CompareText(ref state, CharBuffer.Empty);
                 default:
                     return 0;
             }
@@ -972,8 +972,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// <summary>
         /// Only numbers give a true sign; text gives 1, logical 2 and error 3.
         /// </summary>
-        internal int GetSign(ref CalcEngine.EvalState A_0) {
-            EnsureReady(ref A_0);
+        internal int GetSign(ref CalcEngine.EvalState state) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
                     return 0;
@@ -985,7 +985,7 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
                 case FilterKind.Thick:
                     return 2;
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
+                    state.set_Error(ErrorValue());
                     return 3;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
@@ -995,8 +995,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             }
         }
 
-        internal int IsEmptyStringFlag(ref CalcEngine.EvalState A_0) {
-            EnsureReady(ref A_0);
+        internal int IsEmptyStringFlag(ref CalcEngine.EvalState state) {
+            EnsureReady(ref state);
             if (Kind() != FilterKind.Dotted) {
                 return 0;
             }
@@ -1014,36 +1014,36 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// When Iteration.method_0() holds, a logical becomes 1.0 for true and empty for false,
         /// and text or error become empty. Errors are recorded in the state in either mode.
         /// </summary>
-        internal void WriteTo(ref CalcEngine.EvalState A_0) {
-            EnsureReady(ref A_0);
+        internal void WriteTo(ref CalcEngine.EvalState state) {
+            EnsureReady(ref state);
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    A_0.WriteEmpty();
+                    state.WriteEmpty();
                     break;
                 case FilterKind.Thin:
-                    A_0.WriteNumber(Number);
+                    state.WriteNumber(Number);
                     break;
                 case FilterKind.Thick:
-                    if (A_0.Iteration.CountsAllValues()) {
+                    if (state.Iteration.CountsAllValues()) {
                         if (LogicalValue()) {
-                            A_0.WriteNumber(1.0);
+                            state.WriteNumber(1.0);
                         } else {
-                            A_0.WriteEmpty();
+                            state.WriteEmpty();
                         }
                     } else {
-                        A_0.WriteBool(LogicalValue());
+                        state.WriteBool(LogicalValue());
                     }
                     break;
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
-                    if (A_0.Iteration.CountsAllValues()) {
-                        A_0.WriteEmpty();
+                    state.set_Error(ErrorValue());
+                    if (state.Iteration.CountsAllValues()) {
+                        state.WriteEmpty();
                     }
                     break;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
-                    if (A_0.Iteration.CountsAllValues()) {
-                        A_0.WriteEmpty();
+                    if (state.Iteration.CountsAllValues()) {
+                        state.WriteEmpty();
                     }
                     break;
             }
@@ -1053,27 +1053,27 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// For an error, the error is taken from A_1, not from this slot. Text is written out first
         /// and then passed on as the number A_2 evaluates from A_1.
         /// </summary>
-        internal void Emit(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1, FormulaNodes.ArgumentCheckedFunctionBase A_2) {
+        internal void Emit(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1, FormulaNodes.ArgumentCheckedFunctionBase A_2) {
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    A_2.PutNumber(ref A_0, 0.0);
+                    A_2.PutNumber(ref state, 0.0);
                     break;
                 case FilterKind.Thin:
-                    A_2.PutNumber(ref A_0, Number);
+                    A_2.PutNumber(ref state, Number);
                     break;
                 case FilterKind.Thick:
-                    A_2.PutBoolean(ref A_0, LogicalValue());
+                    A_2.PutBoolean(ref state, LogicalValue());
                     break;
                 case FilterKind.Double:
-                    A_0.set_Error(A_1.method_0());
-                    if (A_0.Iteration.CountsAllValues()) {
-                        A_0.WriteEmpty();
+                    state.set_Error(A_1.method_0());
+                    if (state.Iteration.CountsAllValues()) {
+                        state.WriteEmpty();
                     }
                     break;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
-                    WriteValueDirect(ref A_0, A_1);
-                    A_2.PutNumber(ref A_0, A_2.EvaluateNumber(ref A_0, A_1));
+                    WriteValueDirect(ref state, A_1);
+                    A_2.PutNumber(ref state, A_2.EvaluateNumber(ref state, A_1));
                     break;
             }
         }
@@ -1081,35 +1081,35 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// <summary>
         /// Same output as WriteTo without EnsureReady.
         /// </summary>
-        internal void WriteDirect(ref CalcEngine.EvalState A_0) {
+        internal void WriteDirect(ref CalcEngine.EvalState state) {
             switch (Kind()) {
                 case FilterKind.NoBorder:
-                    A_0.WriteEmpty();
+                    state.WriteEmpty();
                     break;
                 case FilterKind.Thin:
-                    A_0.WriteNumber(Number);
+                    state.WriteNumber(Number);
                     break;
                 case FilterKind.Thick:
-                    if (A_0.Iteration.CountsAllValues()) {
+                    if (state.Iteration.CountsAllValues()) {
                         if (LogicalValue()) {
-                            A_0.WriteNumber(1.0);
+                            state.WriteNumber(1.0);
                         } else {
-                            A_0.WriteEmpty();
+                            state.WriteEmpty();
                         }
                     } else {
-                        A_0.WriteBool(LogicalValue());
+                        state.WriteBool(LogicalValue());
                     }
                     break;
                 case FilterKind.Double:
-                    A_0.set_Error(ErrorValue());
-                    if (A_0.Iteration.CountsAllValues()) {
-                        A_0.WriteEmpty();
+                    state.set_Error(ErrorValue());
+                    if (state.Iteration.CountsAllValues()) {
+                        state.WriteEmpty();
                     }
                     break;
                 case FilterKind.Medium:
                 case FilterKind.Dotted:
-                    if (A_0.Iteration.CountsAllValues()) {
-                        A_0.WriteEmpty();
+                    if (state.Iteration.CountsAllValues()) {
+                        state.WriteEmpty();
                     }
                     break;
             }
@@ -1118,11 +1118,11 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// <summary>
         /// Only numbers and empty cells write anything; other kinds leave the state untouched.
         /// </summary>
-        internal void WriteNumberOrZero(ref CalcEngine.EvalState A_0) {
+        internal void WriteNumberOrZero(ref CalcEngine.EvalState state) {
             if (Kind() == FilterKind.Thin) {
-                A_0.Iteration.AddNumber(Number);
+                state.Iteration.AddNumber(Number);
             } else if (Kind() == FilterKind.NoBorder) {
-                A_0.Iteration.AddZero();
+                state.Iteration.AddZero();
             }
         }
     }

@@ -22,9 +22,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // The shared buffer on the context is reset and reused. The result refers to that same
             // buffer, so the next GetText call writes over it.
-            context.struct98_2.method_16(0);
-            Format(context, ref context.calcEngine.Context.struct84_0, index, ref context.struct98_2, context.GetReferenceStyle(), flag);
-            result = context.struct98_2;
+            context.scratchBuffer.method_16(0);
+            Format(context, ref context.calcEngine.Context.StateRef, index, ref context.scratchBuffer, context.GetReferenceStyle(), flag);
+            result = context.scratchBuffer;
         }
 
         /// <summary>
@@ -420,8 +420,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             WorkbookContext context = store.Tables();
             RunStore.RunBounds[] bounds = context.GetStyleTables();
-            bounds[GetNodeIndex()].int_7 = bounds[GetNodeIndex()].int_7 + offset;
-            bounds[GetNodeIndex()].int_8 = bounds[GetNodeIndex()].int_8 + offset;
+            bounds[GetNodeIndex()].firstRow = bounds[GetNodeIndex()].firstRow + offset;
+            bounds[GetNodeIndex()].lastRow = bounds[GetNodeIndex()].lastRow + offset;
             bounds[GetNodeIndex()].rowBlocks = store;
             ReleaseNode(context);
         }
@@ -436,8 +436,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             int node = GetNodeIndex();
             WorkbookContext context = store.Tables();
             RunStore.RunBounds[] bounds = context.GetStyleTables();
-            int start = bounds[node].int_7;
-            int end = bounds[node].int_8;
+            int start = bounds[node].firstRow;
+            int end = bounds[node].lastRow;
             // This only acts when the run belongs to a different store. If the run lies wholly
             // inside [first, last], ownership just moves to this store. Otherwise the part that
             // overlaps is split off into a new node.
@@ -459,7 +459,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     {
                         last = end;
                     }
-                    int newNode = context.struct71_0.method_0();
+                    int newNode = context.styleStore.method_0();
                     // Allocating a node can replace the bounds array, so the reference is read
                     // again before any further indexing. The same holds after method_13 below.
                     bounds = context.GetStyleTables();
@@ -759,7 +759,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             int stringIndex = GetStringIndex();
             if (stringIndex != 0)
             {
-                bounds[node].method_53().class578_0.ReleaseUnlocked(stringIndex);
+                bounds[node].method_53().stringSlots.ReleaseUnlocked(stringIndex);
                 // Once the string has been released, the kind byte moves away from Medium so that
                 // the slot never points at a freed pool entry.
                 Extra = 1;
@@ -839,12 +839,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void SetNumber(ref CalcEngine.EvalState state)
         {
-            method_114(ref state, state.DateSerial);
+            StoreNumberValue(ref state, state.DateSerial);
         }
 
-        internal void method_114(ref CalcEngine.EvalState state, double value)
+        internal void StoreNumberValue(ref CalcEngine.EvalState state, double value)
         {
-            // Same ordering as method_116 (the checked form): an error already on the state replaces the value
+            // Same ordering as StoreCheckedNumber (the checked form): an error already on the state replaces the value
             // and is consumed. Zero is stored as the NoBorder kind, not as Thin with 0.
             if (state.IsErrorFree())
             {
@@ -903,7 +903,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
         }
 
-        internal void method_116(ref CalcEngine.EvalState state, double value)
+        internal void StoreCheckedNumber(ref CalcEngine.EvalState state, double value)
         {
             double magnitude = Math.Abs(value);
             // A pending error on the state wins over the value. It is moved into this slot and
@@ -1004,7 +1004,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         private void ReleaseTextRef(Worksheet2 sheet)
         {
-            sheet.class578_0.Release(get_IntegerValue());
+            sheet.stringSlots.Release(get_IntegerValue());
         }
 
         /// <summary>
@@ -1204,12 +1204,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             EnsureReady(ref state);
             if (Kind() == Worksheet2.FilterKind.Thin)
             {
-                state.struct85_0.method_2(Number);
+                state.runningTotal.method_2(Number);
                 return;
             }
             if (Kind() == Worksheet2.FilterKind.NoBorder)
             {
-                state.struct85_0.method_5();
+                state.runningTotal.method_5();
                 return;
             }
             if (Kind() == Worksheet2.FilterKind.Double)
@@ -1227,12 +1227,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             EnsureReady(ref state);
             if (Kind() == Worksheet2.FilterKind.Thin)
             {
-                state.struct85_0.method_2(Number);
+                state.runningTotal.method_2(Number);
                 return true;
             }
             if (Kind() == Worksheet2.FilterKind.NoBorder)
             {
-                state.struct85_0.method_5();
+                state.runningTotal.method_5();
                 return true;
             }
             if (Kind() == Worksheet2.FilterKind.Double)
@@ -1250,12 +1250,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             if (Kind() == Worksheet2.FilterKind.Thin)
             {
-                state.struct85_0.method_2(Number);
+                state.runningTotal.method_2(Number);
                 return;
             }
             if (Kind() == Worksheet2.FilterKind.NoBorder)
             {
-                state.struct85_0.method_5();
+                state.runningTotal.method_5();
                 return;
             }
             if (Kind() == Worksheet2.FilterKind.Double)
@@ -1271,7 +1271,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             if (context.CalculationMode() != (SpreadsheetGear.Calculation)0 && !context.NeverRecalc)
             {
                 CalcEngine engine = context.calcEngine;
-                if (engine.Context.struct84_0.struct69_0.method_45())
+                if (engine.Context.StateRef.evalCursor.method_45())
                 {
                     bool calculating;
                     // Outside a calculation pass, dirty cells are recalculated first. Inside a

@@ -564,9 +564,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     engine.ReleaseCallStack();
                     return formula;
                 }
-                context.struct98_1.SetText(text);
+                context.formulaBuffer.SetText(text);
                 FormulaNodes.FormulaNode constant = null;
-                FormulaCursor cursor = new FormulaCursor(settings, context.struct98_1);
+                FormulaCursor cursor = new FormulaCursor(settings, context.formulaBuffer);
                 cursor.SkipSpaces();
                 cursor.GetPosition();
                 double number = 0.0;
@@ -594,11 +594,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     {
                         // The limit is on the whole text, leading spaces included. 255 characters
                         // is accepted and 256 throws.
-                        if (sheet.workbookSet.struct98_1.GetLength() > 255)
+                        if (sheet.workbookSet.formulaBuffer.GetLength() > 255)
                         {
                             throw new InvalidOperationException(string.Format("Conditional format text limited to {0} characters.", 255));
                         }
-                        constant = engine.Intern(engine.CreateStructRef(ref sheet.workbookSet.struct98_1, sheet.parentWorkbook));
+                        constant = engine.Intern(engine.CreateStructRef(ref sheet.workbookSet.formulaBuffer, sheet.parentWorkbook));
                     }
                 }
                 constant.AddRef();
@@ -1014,7 +1014,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
 
             /// <summary>
-            /// Returns the shared struct98_1 buffer of the workbook context, which the next call
+            /// Returns the shared formulaBuffer buffer of the workbook context, which the next call
             /// overwrites. Callers that keep the text must copy it, as the ToString in
             /// GetFormula1Text does. Empty output returns CharBuffer.Empty.
             /// </summary>
@@ -1022,7 +1022,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 Worksheet2 sheet = this.ownerRange.Sheet();
                 WorkbookContext context = sheet.workbookSet;
-                context.struct98_1.SetLength(0);
+                context.formulaBuffer.SetLength(0);
                 if (node != null)
                 {
                     node.GetNodeType();
@@ -1030,7 +1030,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // requested.
                     if (!useA1)
                     {
-                        context.struct98_1.Append('=');
+                        context.formulaBuffer.Append('=');
                     }
                     if (node != null)
                     {
@@ -1043,11 +1043,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         {
                             referenceStyle = context.GetReferenceStyle();
                         }
-                        context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.State, sheet, row, column, node, referenceStyle, ref context.struct98_1);
+                        context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.State, sheet, row, column, node, referenceStyle, ref context.formulaBuffer);
                     }
-                    if (context.struct98_1.GetLength() != 0)
+                    if (context.formulaBuffer.GetLength() != 0)
                     {
-                        return context.struct98_1;
+                        return context.formulaBuffer;
                     }
                 }
                 return CharBuffer.Empty;

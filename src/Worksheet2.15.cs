@@ -831,7 +831,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				context = Owner.workbookSet;
 				// The workbook context shares one text buffer across calls. It is reset here, and
 				// the result must be turned into a string before BuildFormulaText runs again.
-				context.struct98_1.method_16(0);
+				context.formulaBuffer.method_16(0);
 				if (formula != null)
 				{
 					SpreadsheetGear.ValidationType validationType;
@@ -842,11 +842,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								if (validationType == SpreadsheetGear.ValidationType.List && forXml)
 								{
-									context.struct98_1.method_18('"');
+									context.formulaBuffer.method_18('"');
 								}
 								CharBuffer text;
 								text = ((FormulaNodes.NumericConstantNode)formula).GetValue();
-								context.struct98_1.method_31(ref text);
+								context.formulaBuffer.method_31(ref text);
 								// List items are stored separated by '\0'. Embedded quotes are
 								// doubled and each '\0' becomes ',' for XML or the settings'
 								// separator otherwise. For example, a\0b"c becomes "a,b""c" in
@@ -854,25 +854,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								if (validationType == SpreadsheetGear.ValidationType.List)
 								{
 									int i;
-									for (i = 1; i < context.struct98_1.method_15(); i++)
+									for (i = 1; i < context.formulaBuffer.method_15(); i++)
 									{
-										switch (context.struct98_1.method_0(i))
+										switch (context.formulaBuffer.method_0(i))
 										{
 											case '"':
 												// The inserted quote is skipped by the pre-increment
 												// so it isn't doubled again.
-												context.struct98_1.method_88(++i, '"');
+												context.formulaBuffer.method_88(++i, '"');
 												continue;
 											default:
 												continue;
 											case '\0':
 												break;
 										}
-										context.struct98_1.method_1(i, forXml ? ',' : settings.ListSeparator());
+										context.formulaBuffer.method_1(i, forXml ? ',' : settings.ListSeparator());
 									}
 									if (forXml)
 									{
-										context.struct98_1.method_18('"');
+										context.formulaBuffer.method_18('"');
 									}
 								}
 								formula = null;
@@ -882,7 +882,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						case FormulaNodes.ArgumentTypes.FunctionKind.Number:
 							{
 								double number;
-								number = formula.ReadDouble(ref context.calcEngine.Context.struct84_0);
+								number = formula.ReadDouble(ref context.calcEngine.Context.StateRef);
 								// In the UI, Date and Time rules show their bound as a formatted
 								// date or time and return early. XML always writes the raw number.
 								if (!forXml)
@@ -905,7 +905,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 											}
 									}
 								}
-								context.struct98_1.method_21(number, settings);
+								context.formulaBuffer.method_21(number, settings);
 								formula = null;
 								break;
 							}
@@ -914,7 +914,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							{
 								// Only UI text gets the leading '='. XML formula elements hold the
 								// bare expression.
-								context.struct98_1.method_18('=');
+								context.formulaBuffer.method_18('=');
 							}
 							break;
 					}
@@ -931,11 +931,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						{
 							referenceStyle = context.GetReferenceStyle();
 						}
-						context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.struct84_0, Owner, row, column, formula, referenceStyle, ref context.struct98_1);
+						context.calcEngine.EvaluateRangeAt(ref context.calcEngine.Context.StateRef, Owner, row, column, formula, referenceStyle, ref context.formulaBuffer);
 					}
-					if (context.struct98_1.method_15() != 0)
+					if (context.formulaBuffer.method_15() != 0)
 					{
-						return context.struct98_1.ToString();
+						return context.formulaBuffer.ToString();
 					}
 				}
 				// A null formula or an empty buffer gives "".

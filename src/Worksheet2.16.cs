@@ -278,21 +278,21 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					break;
 				case SpreadsheetGear.ValidationType.TextLength:
-					engine.Context.struct84_0.ClearError();
-					value.method_32(ref engine.Context.struct84_0, ref Owner.workbookSet.struct98_2);
-					if (engine.Context.struct84_0.HasError())
+					engine.Context.StateRef.ClearError();
+					value.method_32(ref engine.Context.StateRef, ref Owner.workbookSet.scratchBuffer);
+					if (engine.Context.StateRef.HasError())
 					{
 						return false;
 					}
 					// For text length, the number compared is the character count, so "abc"
 					// compares as 3.
-					number = Owner.workbookSet.struct98_2.method_15();
+					number = Owner.workbookSet.scratchBuffer.method_15();
 					break;
 				case SpreadsheetGear.ValidationType.Custom:
 					if (Formula12.GetNode() != null)
 					{
 						value = engine.Evaluate(Owner, Formula12.GetNode(), row, column, true);
-						bool result = value.method_29(ref engine.Context.struct84_0, false);
+						bool result = value.method_29(ref engine.Context.StateRef, false);
 						// A custom rule passes only if its formula gives a true value that is not
 						// an error. Without a formula, it fails.
 						return !value.method_4() && result;
@@ -390,7 +390,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					int position = 0;
 					for (int i = 0; i < itemCount; i++)
 					{
-						context.struct98_2.method_16(0);
+						context.scratchBuffer.method_16(0);
 						while (position < length)
 						{
 							char c = text.CharAt(position++);
@@ -400,18 +400,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 							// A space is dropped until the item has a character, so leading spaces
 							// are trimmed. "a\0 b" yields "a" and "b".
-							if (c != ' ' || context.struct98_2.method_15() != 0)
+							if (c != ' ' || context.scratchBuffer.method_15() != 0)
 							{
-								context.struct98_2.method_18(c);
+								context.scratchBuffer.method_18(c);
 							}
 						}
-						CachedFormulas[i] = context.struct98_2.ToString();
+						CachedFormulas[i] = context.scratchBuffer.ToString();
 					}
 				}
 				else if (CacheStamp != engine.GetCalcId() || CachedRow != row || CachedColumn != column)
 				{
 					FormulaNodes.ResultWriter writer = engine.Evaluate(Owner, formula, row, column, false);
-					engine.Context.struct84_0.PushLevel();
+					engine.Context.StateRef.PushLevel();
 					try
 					{
 						CacheStamp = engine.ResetCalcIdFlag();
@@ -425,7 +425,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						int firstColumn = 0;
 						WorksheetBase sheet = null;
 						Worksheet2 worksheet = null;
-						if (!engine.Context.struct84_0.HasError())
+						if (!engine.Context.StateRef.HasError())
 						{
 							switch (writer.GetKind())
 							{
@@ -472,7 +472,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 						}
 						CachedFormulas = new string[Math.Max(rowCount, columnCount)];
-						FormulaNodes.ResultSink current = engine.Context.struct84_0.class1215_0;
+						FormulaNodes.ResultSink current = engine.Context.StateRef.class1215_0;
 						int written = 0;
 						int visited = 0;
 						for (int i = 0; i < rowCount; i++)
@@ -486,8 +486,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								// the trim below.
 								if (sheet == null || sheet.HasCellValue(i + firstRow, j + firstColumn))
 								{
-									engine.Context.struct84_0.ClearError();
-									writer.VisitAtAlternate(ref engine.Context.struct84_0, i, j, current);
+									engine.Context.StateRef.ClearError();
+									writer.VisitAtAlternate(ref engine.Context.StateRef, i, j, current);
 									if (worksheet != null)
 									{
 										while (written < visited)
@@ -503,7 +503,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 											FormulaRefs = new FormulaNodes.ResultSink[CachedFormulas.Length];
 										}
 										FormulaNodes.ResultSink item = (FormulaRefs[written] = new FormulaNodes.ResultSink(false));
-										current.method_33(ref engine.Context.struct84_0, item);
+										current.method_33(ref engine.Context.StateRef, item);
 										if (item.method_9())
 										{
 											if (item.struct98_0.method_13())
@@ -518,7 +518,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 										}
 										written++;
 									}
-									else if (!engine.Context.struct84_0.HasError())
+									else if (!engine.Context.StateRef.HasError())
 									{
 										while (written < visited)
 										{
@@ -527,7 +527,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 										}
 										if (!current.method_9())
 										{
-											current.method_32(ref engine.Context.struct84_0, ref current.struct98_0);
+											current.method_32(ref engine.Context.StateRef, ref current.struct98_0);
 										}
 										if (current.struct98_0.method_15() == 0)
 										{
@@ -550,7 +550,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						// Pairs with PushLevel above, so the context is restored even when
 						// evaluation throws.
-						engine.Context.struct84_0.PopLevel();
+						engine.Context.StateRef.PopLevel();
 					}
 				}
 				return CachedFormulas;
@@ -572,8 +572,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 				case FormulaNodes.ArgumentKind.Number2:
 				{
-					FormulaNodes.ResultWriter writer = engine.Context.struct84_0.class1215_0;
-					engine.Context.struct84_0.set_Formula(Owner);
+					FormulaNodes.ResultWriter writer = engine.Context.StateRef.class1215_0;
+					engine.Context.StateRef.set_Formula(Owner);
 					try
 					{
 						// With cell-backed choices, only cells holding numbers are compared. Their
@@ -593,11 +593,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						for (int k = 0; k < array.Length; k++)
 						{
-							engine.Context.struct84_0.ClearError();
+							engine.Context.StateRef.ClearError();
 							string formula = array[k];
 							writer.SetText(formula);
-							double num = writer.EvaluateDouble(ref engine.Context.struct84_0);
-							if (!engine.Context.struct84_0.HasError() && MathHelper.CompareRounded(ref num, ref ComparisonValue.NumericValue) == 0)
+							double num = writer.EvaluateDouble(ref engine.Context.StateRef);
+							if (!engine.Context.StateRef.HasError() && MathHelper.CompareRounded(ref num, ref ComparisonValue.NumericValue) == 0)
 							{
 								return true;
 							}
@@ -606,7 +606,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					finally
 					{
-						engine.Context.struct84_0.set_Formula(null);
+						engine.Context.StateRef.set_Formula(null);
 					}
 				}
 				case FormulaNodes.ArgumentKind.Boolean:
@@ -648,8 +648,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					return defaultValue;
 				}
 				CalcEngine engine = Owner.GetCalcEngine();
-				double result = engine.Evaluate(Owner, formula, row, column, true).EvaluateDouble(ref engine.Context.struct84_0);
-				if (engine.Context.struct84_0.HasError())
+				double result = engine.Evaluate(Owner, formula, row, column, true).EvaluateDouble(ref engine.Context.StateRef);
+				if (engine.Context.StateRef.HasError())
 				{
 					failed = true;
 				}
@@ -953,7 +953,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			Worksheet.ThrowIfProtected();
 			// The non-short-circuit | makes sure both rows and columns are updated even when the
 			// first call reports a change.
-			if (Worksheet.UpdateOutlineLevels(ref Worksheet.struct8_2, rowLevels, Worksheet.OutlinePrefs.SummaryBelow) | Worksheet.UpdateOutlineLevels(ref Worksheet.struct8_0, columnLevels, Worksheet.OutlinePrefs.SummaryRight))
+			if (Worksheet.UpdateOutlineLevels(ref Worksheet.rowFlagMap, rowLevels, Worksheet.OutlinePrefs.SummaryBelow) | Worksheet.UpdateOutlineLevels(ref Worksheet.columnFlagMap, columnLevels, Worksheet.OutlinePrefs.SummaryRight))
 			{
 				Worksheet.RefreshVisibility();
 				Worksheet.ApplyChange(SheetChangeKind.Outline);
@@ -1033,11 +1033,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if (RowsDirty)
 			{
-				ComputeLevels(ref Worksheet.struct8_2, out RowExtent, out RowLevelCount);
+				ComputeLevels(ref Worksheet.rowFlagMap, out RowExtent, out RowLevelCount);
 			}
 			if (ColumnsDirty)
 			{
-				ComputeLevels(ref Worksheet.struct8_0, out ColumnExtent, out ColumnLevelCount);
+				ComputeLevels(ref Worksheet.columnFlagMap, out ColumnExtent, out ColumnLevelCount);
 			}
 			ColumnsDirty = false;
 			RowsDirty = false;
@@ -1082,7 +1082,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal sealed partial class ConditionalFormatList : SpreadsheetGear.IHPageBreaks, SpreadsheetGear.IVPageBreaks
 	{
-		private PageBreak2[] class663_1;
+		private PageBreak2[] pageBreaks;
 
 		private int int_0;
 
@@ -1132,7 +1132,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			this.class723_0 = worksheet;
 			this.bool_0 = isVertical;
-			class663_1 = emptyBreaks;
+			pageBreaks = emptyBreaks;
 		}
 
 		internal PageBreak2 GetBreak(int index)
@@ -1143,7 +1143,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				throw new IndexOutOfRangeException();
 			}
-			return class663_1[index];
+			return pageBreaks[index];
 		}
 
 		internal PageBreak2 GetOrAddBreak(SpreadsheetGear.IRange range)

@@ -976,9 +976,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		internal PageSetup2(Worksheet2 A_0)
+		internal PageSetup2(Worksheet2 sheet)
 		{
-			class723_0 = A_0;
+			class723_0 = sheet;
 			Zoom2 = 4;
 			// Index 0, 1 and 2 are the left, center and right sections. Starting them as empty
 			// strings means the getters return "" until a value is set.
@@ -1314,7 +1314,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				int i;
 				// Finds this break by reference. If it is no longer in the collection, nothing
 				// changes.
-				for (i = 0; i < owner.int_0 && owner.class663_1[i] != this; i++)
+				for (i = 0; i < owner.int_0 && owner.pageBreaks[i] != this; i++)
 				{
 				}
 				if (i != owner.int_0)
@@ -1434,7 +1434,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			for (int i = 0; i < int_0; i++)
 			{
-				PageBreak2 pageBreak = class663_1[i];
+				PageBreak2 pageBreak = pageBreaks[i];
 				if (pageBreak.GetPosition() < A_0)
 				{
 					continue;
@@ -1447,7 +1447,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				pageBreak.SetPosition(num);
 				// Only the neighbour before is compared. That is enough because positions stay in
 				// ascending order, and clamping to A_2 can only stack breaks at the end.
-				if (num < A_0 || num == 0 || (i > 0 && pageBreak.IsEquivalentTo(class663_1[i - 1])))
+				if (num < A_0 || num == 0 || (i > 0 && pageBreak.IsEquivalentTo(pageBreaks[i - 1])))
 				{
 					RemoveAtIndex(i);
 					// Steps back so the break shifted into slot i is examined on the next pass.
@@ -1464,8 +1464,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// Shifts the tail left one slot and clears the freed last slot so it holds no stale
 			// reference.
-			ArrayUtil.CopyElementsAt(class663_1, A_0 + 1, class663_1, A_0, int_0 - (A_0 + 1));
-			class663_1[--int_0] = null;
+			ArrayUtil.CopyElementsAt(pageBreaks, A_0 + 1, pageBreaks, A_0, int_0 - (A_0 + 1));
+			pageBreaks[--int_0] = null;
 		}
 
 		/// <summary>
@@ -1484,24 +1484,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				throw new ArgumentOutOfRangeException("Page break cannot be before first row/column.");
 			}
-			if (int_0 == class663_1.Length)
+			if (int_0 == pageBreaks.Length)
 			{
 				// Grows by about five thirds. For example, a full array of 3 becomes 4 * 5 / 3 = 6
 				// slots, and an empty array becomes 1 slot.
 				PageBreak2[] array = new PageBreak2[(int_0 + 1) * 5 / 3];
-				ArrayUtil.CopyElements(class663_1, array, int_0);
-				class663_1 = array;
+				ArrayUtil.CopyElements(pageBreaks, array, int_0);
+				pageBreaks = array;
 			}
 			int num = -1;
 			int i = 0;
 			while (i != int_0)
 			{
-				PageBreak2 pageBreak = class663_1[i];
+				PageBreak2 pageBreak = pageBreaks[i];
 				if (A_0 > num && A_0 < pageBreak.GetPosition())
 				{
 					PageBreak2 inserted = new PageBreak2(this, A_0, A_1, A_2);
-					ArrayUtil.CopyElementsAt(class663_1, i, class663_1, i + 1, int_0 - i);
-					class663_1[i] = inserted;
+					ArrayUtil.CopyElementsAt(pageBreaks, i, pageBreaks, i + 1, int_0 - i);
+					pageBreaks[i] = inserted;
 					int_0++;
 					return inserted;
 				}
@@ -1521,7 +1521,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				i++;
 			}
 			PageBreak2 appended = new PageBreak2(this, A_0, A_1, A_2);
-			class663_1[i] = appended;
+			pageBreaks[i] = appended;
 			int_0++;
 			return appended;
 		}
@@ -1531,18 +1531,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			class723_0.BeginAccess();
 		}
 
-		internal void CopyFrom(ConditionalFormatList A_0)
+		internal void CopyFrom(ConditionalFormatList source)
 		{
 			// Deep copy: each break is recreated with this collection as its owner, and the array
 			// is sized exactly to the count.
-			class663_1 = new PageBreak2[A_0.int_0];
-			for (int i = 0; i < class663_1.Length; i++)
+			pageBreaks = new PageBreak2[source.int_0];
+			for (int i = 0; i < pageBreaks.Length; i++)
 			{
-				PageBreak2 pageBreak = A_0.class663_1[i];
-				class663_1[i] = new PageBreak2(this, pageBreak.GetPosition(), pageBreak.GetMinExtent(), pageBreak.GetMaxExtent());
+				PageBreak2 pageBreak = source.pageBreaks[i];
+				pageBreaks[i] = new PageBreak2(this, pageBreak.GetPosition(), pageBreak.GetMinExtent(), pageBreak.GetMaxExtent());
 			}
-			int_0 = A_0.int_0;
-			bool_0 = A_0.bool_0;
+			int_0 = source.int_0;
+			bool_0 = source.bool_0;
 		}
 
 		/// <summary>
@@ -1561,7 +1561,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			while (num <= num2)
 			{
 				int num3 = (num + num2) / 2;
-				int num4 = class663_1[num3].GetPosition();
+				int num4 = pageBreaks[num3].GetPosition();
 				if (num4 <= A_0)
 				{
 					num = num3 + 1;
@@ -1584,11 +1584,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			int num = 0;
 			for (int i = 0; i < int_0; i++)
 			{
-				PageBreak2 pageBreak = class663_1[i];
-				class663_1[i] = null;
+				PageBreak2 pageBreak = pageBreaks[i];
+				pageBreaks[i] = null;
 				if (pageBreak.GetPosition() != A_0)
 				{
-					class663_1[num++] = pageBreak;
+					pageBreaks[num++] = pageBreak;
 				}
 			}
 			int_0 = num;
@@ -1596,26 +1596,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 		internal void Reset()
 		{
-			class663_1 = emptyBreaks;
+			pageBreaks = emptyBreaks;
 			int_0 = 0;
 		}
 
 		/// <summary>
 		/// Read our break collection from BIFF.
 		/// </summary>
-		/// <param name="A_0">The record stream reader</param>
-		internal void ReadBreaks(BiffRecordWriter A_0)
+		/// <param name="reader">The record stream reader</param>
+		internal void ReadBreaks(BiffRecordWriter reader)
 		{
 			// Entries are stored from int_0 upward, so the collection is expected to be empty on
 			// entry. The array is sized to the declared count, but invalid entries are skipped, so
 			// int_0 may end up smaller.
-			int num = A_0.ReadUInt16();
+			int num = reader.ReadUInt16();
 			PageBreak2[] array = new PageBreak2[num];
 			for (int i = 0; i < num; i++)
 			{
-				int num2 = A_0.ReadUInt16();
-				int num3 = A_0.ReadUInt16();
-				int num4 = A_0.ReadUInt16();
+				int num2 = reader.ReadUInt16();
+				int num3 = reader.ReadUInt16();
+				int num4 = reader.ReadUInt16();
 				if (num2 != 0 && num3 <= num4)
 				{
 					// The binary format has at most 256 columns and 65536 rows. A column break
@@ -1657,14 +1657,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					array[int_0++] = new PageBreak2(this, num2, num3, num4);
 				}
 			}
-			class663_1 = array;
+			pageBreaks = array;
 		}
 
 		/// <summary>
 		/// Write our break collection to BIFF.
 		/// </summary>
-		/// <param name="A_0">The record stream writer.</param>
-		internal void WriteBreaks(BiffRecordWriter A_0)
+		/// <param name="writer">The record stream writer.</param>
+		internal void WriteBreaks(BiffRecordWriter writer)
 		{
 			// a_ is the largest position the binary format can hold and a_2 the largest extent.
 			// Column breaks swap the two limits.
@@ -1680,18 +1680,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				// The record count is taken before writing, so it must use the same CoversSpan
 				// test as the write loop. Otherwise the count would not match the entries written.
-				if (class663_1[i].CoversSpan(a_, a_2))
+				if (pageBreaks[i].CoversSpan(a_, a_2))
 				{
 					num++;
 				}
 			}
 			if (num != 0)
 			{
-				A_0.WriteRecordHeader(bool_0 ? BiffRecordWriter.RecordType2.VerticalPageBreaks : BiffRecordWriter.RecordType2.HorizontalPageBreaks);
-				A_0.WriteUInt16(num);
+				writer.WriteRecordHeader(bool_0 ? BiffRecordWriter.RecordType2.VerticalPageBreaks : BiffRecordWriter.RecordType2.HorizontalPageBreaks);
+				writer.WriteUInt16(num);
 				for (int j = 0; j < int_0; j++)
 				{
-					PageBreak2 pageBreak = class663_1[j];
+					PageBreak2 pageBreak = pageBreaks[j];
 					if (pageBreak.CoversSpan(a_, a_2))
 					{
 						int breakPosition;
@@ -1700,12 +1700,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// maxExtent is clamped to the format limit, so a full column break ending
 						// at row 1048575 is written ending at 65535.
 						pageBreak.GetWriteValues(a_, a_2, out breakPosition, out breakMin, out breakMax);
-						A_0.WriteUInt16(breakPosition);
-						A_0.WriteUInt16(breakMin);
-						A_0.WriteUInt16(breakMax);
+						writer.WriteUInt16(breakPosition);
+						writer.WriteUInt16(breakMin);
+						writer.WriteUInt16(breakMax);
 					}
 				}
-				A_0.FinishRecord();
+				writer.FinishRecord();
 			}
 		}
 
@@ -1736,7 +1736,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						capacity = positionLimit;
 					}
-					class663_1 = new PageBreak2[capacity];
+					pageBreaks = new PageBreak2[capacity];
 				}
 				else if (!(attributeName == "count"))
 				{
@@ -1804,38 +1804,38 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// <summary>
 		/// Save
 		/// </summary>
-		/// <param name="A_0">Writer</param>
+		/// <param name="writer">Writer</param>
 		/// <param name="A_1">rows?</param>
-		internal void WriteXml(ElementWriter2 A_0, bool A_1)
+		internal void WriteXml(ElementWriter2 writer, bool A_1)
 		{
 			if (int_0 != 0)
 			{
-				A_0.WriteStartElement(A_1 ? "rowBreaks" : "colBreaks");
-				A_0.WriteIntAttribute("count", int_0);
+				writer.WriteStartElement(A_1 ? "rowBreaks" : "colBreaks");
+				writer.WriteIntAttribute("count", int_0);
 				// Every stored break is manual, so both counts equal int_0.
-				A_0.WriteIntAttribute("manualBreakCount", int_0);
+				writer.WriteIntAttribute("manualBreakCount", int_0);
 				for (int i = 0; i < int_0; i++)
 				{
-					PageBreak2 pageBreak = class663_1[i];
+					PageBreak2 pageBreak = pageBreaks[i];
 					int num = pageBreak.GetPosition();
 					int num2 = pageBreak.GetMinExtent();
 					int num3 = pageBreak.GetMaxExtent();
-					A_0.WriteStartElement("brk");
-					A_0.WriteIntAttribute("id", num);
+					writer.WriteStartElement("brk");
+					writer.WriteIntAttribute("id", num);
 					// min and max are left out when zero, and ReadXml defaults a missing value to
 					// 0.
 					if (num2 != 0)
 					{
-						A_0.WriteIntAttribute("min", num2);
+						writer.WriteIntAttribute("min", num2);
 					}
 					if (num3 != 0)
 					{
-						A_0.WriteIntAttribute("max", num3);
+						writer.WriteIntAttribute("max", num3);
 					}
-					A_0.WriteBoolAttribute("man", true);
-					A_0.CloseElement();
+					writer.WriteBoolAttribute("man", true);
+					writer.CloseElement();
 				}
-				A_0.CloseElement();
+				writer.CloseElement();
 			}
 		}
 

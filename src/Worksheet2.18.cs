@@ -762,15 +762,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // The oddHeader element is routed through ParseFooter, which fills
                     // HeaderTexts; together with the crossed Parse methods this lands the text
                     // where WriteHeaderFooter reads it back for "oddHeader".
-                    this.Reader.ReadRichText(ref this.PageSetup.class723_0.workbookSet.struct98_2);
-                    this.PageSetup.ParseFooter(ref this.PageSetup.class723_0.workbookSet.struct98_2);
+                    this.Reader.ReadRichText(ref this.PageSetup.class723_0.workbookSet.scratchBuffer);
+                    this.PageSetup.ParseFooter(ref this.PageSetup.class723_0.workbookSet.scratchBuffer);
                 }
                 else
                 {
                     if (str == "oddFooter")
                     {
-                        this.Reader.ReadRichText(ref this.PageSetup.class723_0.workbookSet.struct98_2);
-                        this.PageSetup.ParseHeader(ref this.PageSetup.class723_0.workbookSet.struct98_2);
+                        this.Reader.ReadRichText(ref this.PageSetup.class723_0.workbookSet.scratchBuffer);
+                        this.PageSetup.ParseHeader(ref this.PageSetup.class723_0.workbookSet.scratchBuffer);
                         return;
                     }
                     if (((str != "evenHeader") && (str != "evenFooter")) && ((str != "firstHeader") && (str != "firstFooter")))
@@ -909,8 +909,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 this.EnsureValid();
                 CellRange area;
                 WorkbookContext context = this.worksheet.workbookSet;
-                context.struct98_2.method_56(reference);
-                FormulaCursor cursor = new FormulaCursor(this.GetFormulaContext(), context.struct98_2);
+                context.scratchBuffer.method_56(reference);
+                FormulaCursor cursor = new FormulaCursor(this.GetFormulaContext(), context.scratchBuffer);
                 // A reference is resolved relative to this range's top-left cell; "A1" on a range
                 // starting at C3 gives C3.
                 int rowOffset = this.range.Top();
@@ -986,7 +986,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 FormulaNodes.CellReference3 name = this.worksheet.parentWorkbook.GetDefinedNamesState().method_28(ref cursor, this.worksheet, true);
                 if (name == null)
                 {
-                    name = this.worksheet.parentWorkbook.GetDefinedNamesState().method_20(context.struct98_2, null);
+                    name = this.worksheet.parentWorkbook.GetDefinedNamesState().method_20(context.scratchBuffer, null);
                 }
                 if ((name == null) || (name.Formula() == null))
                 {
@@ -1254,9 +1254,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 this.EnsureValid();
                 RunStore.RangeCursor cursor = this.worksheet.method_27(this.range.Top(), this.range.FirstColumn());
-                if (!cursor.method_45() && cursor.method_84().IsRange())
+                if (!cursor.method_45() && cursor.FormulaAtCursor().IsRange())
                 {
-                    return new Worksheet2.CellArea(this.worksheet, cursor.method_84().GetBounds());
+                    return new Worksheet2.CellArea(this.worksheet, cursor.FormulaAtCursor().GetBounds());
                 }
                 return null;
             }
@@ -1284,9 +1284,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.EnsureValid();
-                // End navigation uses the active cell taken from struct95_0, not the top-left
+                // End navigation uses the active cell taken from startCell, not the top-left
                 // corner. The step of +1 or -1 sets the direction.
-                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), 1), this.range.struct95_0.Column());
+                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.startCell.Row(), this.range.startCell.Column(), 1), this.range.startCell.Column());
             }
         }
 
@@ -1295,7 +1295,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.EnsureValid();
-                return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), -1));
+                return new Worksheet2.CellArea(this.worksheet, this.range.startCell.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.startCell.Row(), this.range.startCell.Column(), -1));
             }
         }
 
@@ -1304,7 +1304,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.EnsureValid();
-                return new Worksheet2.CellArea(this.worksheet, this.range.struct95_0.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), 1));
+                return new Worksheet2.CellArea(this.worksheet, this.range.startCell.Row(), this.worksheet.FindNextVisibleColumnFrom(this.range.startCell.Row(), this.range.startCell.Column(), 1));
             }
         }
 
@@ -1313,7 +1313,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             get
             {
                 this.EnsureValid();
-                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.struct95_0.Row(), this.range.struct95_0.Column(), -1), this.range.struct95_0.Column());
+                return new Worksheet2.CellArea(this.worksheet, this.worksheet.FindNextVisibleRowFrom(this.range.startCell.Row(), this.range.startCell.Column(), -1), this.range.startCell.Column());
             }
         }
 

@@ -352,10 +352,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				EnsureValid(); ValidateEdit(false, false, false, true); WorkbookContext context = worksheet.workbookSet; if(value == null) throw new ArgumentNullException();
 				// An empty format string is replaced by the General format text before lookup, so
 				// "" behaves like General. Null is rejected above instead.
-				context.struct98_1.SetText(value); if(context.struct98_1.Length() == 0) context.method_79().AppendGeneralFormat(ref context.struct98_1);
+				context.formulaBuffer.SetText(value); if(context.formulaBuffer.Length() == 0) context.method_79().AppendGeneralFormat(ref context.formulaBuffer);
 				// AddEntry returning null means the text could not be parsed as a number format.
 				// The exception comes before any cell is changed.
-				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetFontCollectionState().AddEntry(context.struct98_1, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
+				NumberFormat2 numberFormat = worksheet.parentWorkbook.GetFontCollectionState().AddEntry(context.formulaBuffer, false); if(numberFormat == null) throw new ArgumentException("Invalid number format."); bool bHandled = false;
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
 					// The format is compared by object identity, not by text.
@@ -563,7 +563,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Row outlines use the summary-below setting and column outlines use the
 				// summary-right setting. The matching outline state is prepared before it is read.
-				EnsureValid(); CheckRowsOrColumns(); if(CoversEntireRows()) {CheckSingleRow(); return worksheet.IsRunBoundaryClear(ref worksheet.struct8_2, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow);} CheckSingleColumn(); return worksheet.IsRunBoundaryClear(ref worksheet.struct8_0, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight);
+				EnsureValid(); CheckRowsOrColumns(); if(CoversEntireRows()) {CheckSingleRow(); return worksheet.IsRunBoundaryClear(ref worksheet.rowFlagMap, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow);} CheckSingleColumn(); return worksheet.IsRunBoundaryClear(ref worksheet.columnFlagMap, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight);
 			}
 
 			set
@@ -571,7 +571,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// Drawing objects are updated over the whole sheet before the outline changes. The
 				// rows flag is set for row outlines and the columns flag for column outlines.
 				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireRows = CoversEntireRows(); worksheet.UpdateDrawingObjects(0, 0, 1048575, 16383, bEntireRows, !bEntireRows, false);
-				if(bEntireRows) {CheckSingleRow(); worksheet.SetDetailHidden(ref worksheet.struct8_2, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow, value);} else {CheckSingleColumn(); worksheet.SetDetailHidden(ref worksheet.struct8_0, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight, value);}
+				if(bEntireRows) {CheckSingleRow(); worksheet.SetDetailHidden(ref worksheet.rowFlagMap, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow, value);} else {CheckSingleColumn(); worksheet.SetDetailHidden(ref worksheet.columnFlagMap, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight, value);}
 				worksheet.ApplyChange(SheetChangeKind.Outline);
 			}
 		}
@@ -658,13 +658,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									// When no further run exists before lastRow, the loop stops
 									// and the rows below the last run stay untouched.
 									if(!worksheet.TryFindNextRowRunForward(runEnd + 1, lastRow, ref runStart, ref runEnd)) break;
-									worksheet.method_191(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, runStart, area.FirstColumn(), runEnd, area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
+									worksheet.PasteRangeFrom(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, runStart, area.FirstColumn(), runEnd, area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
 								}
 							}
 							finally {worksheet.IsRecalcPending = true;}
 						}
 						else
-							worksheet.method_191(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
+							worksheet.PasteRangeFrom(worksheet, sourceRow, sourceColumn, sourceRow, sourceColumn, area.Top(), area.FirstColumn(), area.Bottom(), area.LastColumn(), false, bOK, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
 					}
 					finally {worksheet.parentWorkbook.EndEdit();}
 				}

@@ -7,8 +7,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		workbookSet.struct98_1.SetText(formula);
-		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.struct98_1);
+		workbookSet.formulaBuffer.SetText(formula);
+		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.formulaBuffer);
 		List<object> values = new List<object>();
 		while (true)
 		{
@@ -156,28 +156,28 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		: base(workbook, workbook)
 	{
 		cachedRowCount = rowCount;
-		struct10_0 = emptyColumnMaps;
-		struct8_0 = default(RangeMap2);
-		struct8_0.Initialize(0, 16383);
-		struct8_1 = default(RangeMap2);
-		struct8_1.Initialize(2340, 16383);
-		struct10_1 = default(RangeMap);
-		struct10_1.Initialize(workbook.method_70(), workbook.GetChartsSubstream(), 16383);
+		columnCellFormats = emptyColumnMaps;
+		columnFlagMap = default(RangeMap2);
+		columnFlagMap.Initialize(0, 16383);
+		columnWidths = default(RangeMap2);
+		columnWidths.Initialize(2340, 16383);
+		columnFormatMap = default(RangeMap);
+		columnFormatMap.Initialize(workbook.method_70(), workbook.GetChartsSubstream(), 16383);
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		AutoPageBreaks = true;
-		class578_0 = new SlotPool<CharBuffer>();
-		class578_0.Acquire(CharBuffer.Empty);
+		stringSlots = new SlotPool<CharBuffer>();
+		stringSlots.Acquire(CharBuffer.Empty);
 		EvenOddHeaderFooter = new ConditionalFormatList(this, false);
 		OutlinePrefs = new OutlinePrefs2(this);
-		struct8_2 = default(RangeMap2);
+		rowFlagMap = default(RangeMap2);
 		WorkbookContext.Touch();
-		struct8_2.Initialize(0, 1048575);
-		struct8_2.fastPathEnabled = true;
-		struct8_3 = default(RangeMap2);
-		struct8_3.Initialize(255, 1048575);
-		struct10_2 = default(RangeMap);
-		struct10_2.Initialize(workbook.method_70(), null, 1048575);
+		rowFlagMap.Initialize(0, 1048575);
+		rowFlagMap.fastPathEnabled = true;
+		rowHeights = default(RangeMap2);
+		rowHeights.Initialize(255, 1048575);
+		rowFormatMap = default(RangeMap);
+		rowFormatMap.Initialize(workbook.method_70(), null, 1048575);
 		codeName = CharBuffer.Empty;
 		FirstPageHeaderFooter = new ConditionalFormatList(this, true);
 		OutlineSettings = new ColumnOutline(this);
@@ -189,7 +189,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal CellFormat2 ColumnRuns()
 	{
-		return struct10_1.DefaultValue();
+		return columnFormatMap.DefaultValue();
 	}
 
 	internal CharBuffer FormulaBuffer()
@@ -229,33 +229,33 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// Without an explicit default column width, the default follows the current view metrics.
 		if (!HasDefaultColWidth)
 		{
-			struct8_1.SetDefaultValue(metrics.RowHeightPx());
+			columnWidths.SetDefaultValue(metrics.RowHeightPx());
 		}
 	}
 
 	internal RowFlags RowFlags2()
 	{
-		return (RowFlags)(ushort)struct8_2.GetDefaultValue();
+		return (RowFlags)(ushort)rowFlagMap.GetDefaultValue();
 	}
 
 	internal RowFlags GetRowFlags(int row)
 	{
-		return (RowFlags)(ushort)struct8_2.GetValue(row);
+		return (RowFlags)(ushort)rowFlagMap.GetValue(row);
 	}
 
 	internal void SetRowFlags(int row, RowFlags flags)
 	{
-		struct8_2.SetValue(row, (ushort)flags);
+		rowFlagMap.SetValue(row, (ushort)flags);
 	}
 
 	internal ColumnFlags ColumnFlags2()
 	{
-		return (ColumnFlags)(ushort)struct8_0.GetDefaultValue();
+		return (ColumnFlags)(ushort)columnFlagMap.GetDefaultValue();
 	}
 
 	internal ColumnFlags GetColumnFlags(int column)
 	{
-		return (ColumnFlags)(ushort)struct8_0.GetValue(column);
+		return (ColumnFlags)(ushort)columnFlagMap.GetValue(column);
 	}
 
 	internal int FindNextUsedRow(int row, int limit)
@@ -461,7 +461,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		target.Append(ref sheetName);
 	}
 
-	internal void method_149(int firstRow, int lastRow)
+	internal void AutoFitRowsInRange(int firstRow, int lastRow)
 	{
 		if (IsWritingSheet)
 		{
@@ -469,7 +469,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		while (true)
 		{
-			struct8_2.GetRangeAt(firstRow, out int start, out int end, out int flags);
+			rowFlagMap.GetRangeAt(firstRow, out int start, out int end, out int flags);
 			// Runs whose flags share any bit with 296 are not auto-fitted. The loop steps one flag
 			// run at a time until lastRow is passed.
 			if (((ushort)flags & 296) == 0)
@@ -504,13 +504,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal bool IsEntirelyOwnedBy(CellFormat2 format)
 	{
 		// The test is by reference: the default and every span must be this exact object.
-		if ((object)struct10_1.DefaultValue() != format)
+		if ((object)columnFormatMap.DefaultValue() != format)
 		{
 			return false;
 		}
-		for (int i = 0; i < struct10_1.Count(); i++)
+		for (int i = 0; i < columnFormatMap.Count(); i++)
 		{
-			if ((object)struct10_1.Spans()[struct10_1.ToPhysicalIndex(i)].Value() != format)
+			if ((object)columnFormatMap.Spans()[columnFormatMap.ToPhysicalIndex(i)].Value() != format)
 			{
 				return false;
 			}
@@ -578,7 +578,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// the merge and protection checks apply.
 		if ((validateArrays || rejectArrays) && (recalcPending | IsLoading))
 		{
-			int num2 = Math.Min(validator.LastColumn, class1256_0.Length - 1);
+			int num2 = Math.Min(validator.LastColumn, columnStores.Length - 1);
 			int j = validator.FirstColumn;
 			if (j <= num2)
 			{
@@ -588,7 +588,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					for (int k = j; k <= num2; k++)
 					{
-						ApplyDefaultAction(class1256_0[k], validator.FirstRow, validator.LastRow);
+						ApplyDefaultAction(columnStores[k], validator.FirstRow, validator.LastRow);
 					}
 				}
 				else
@@ -600,19 +600,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// extends to its left.
 					if (j != 0)
 					{
-						ApplyAction(class1256_0[j], validator.FirstRow, validator.LastRow, value);
+						ApplyAction(columnStores[j], validator.FirstRow, validator.LastRow, value);
 						j++;
 					}
 					// The last column is checked only if it was not clamped to the stored columns
 					// and is not column 16383, the right edge of the sheet.
 					if (j <= num2 && num2 == validator.LastColumn && num2 < 16383)
 					{
-						ApplyAction(class1256_0[num2], validator.FirstRow, validator.LastRow, value);
+						ApplyAction(columnStores[num2], validator.FirstRow, validator.LastRow, value);
 						num2--;
 					}
 					for (int l = j; l <= num2; l++)
 					{
-						RunStore runs = class1256_0[l];
+						RunStore runs = columnStores[l];
 						ApplyAction(runs, validator.FirstRow, validator.FirstRow, value);
 						if (validator.LastRow > validator.FirstRow)
 						{
@@ -653,9 +653,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void ClearOverflowCell(int row, int column)
 	{
-		if (column < class1256_0.Length)
+		if (column < columnStores.Length)
 		{
-			RunStore runs = class1256_0[column];
+			RunStore runs = columnStores[column];
 			// Only acts when the column is stored and the row falls inside a segment.
 			if (runs.IsWithinSegment(row))
 			{
@@ -700,10 +700,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		cachedRowCount = -1;
 		viewMetrics = null;
-		struct10_0 = null;
-		struct8_0 = default(RangeMap2);
-		struct8_1 = default(RangeMap2);
-		struct10_1 = default(RangeMap);
+		columnCellFormats = null;
+		columnFlagMap = default(RangeMap2);
+		columnWidths = default(RangeMap2);
+		columnFormatMap = default(RangeMap);
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		EvenOddHeaderFooter = null;
@@ -711,9 +711,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		changeSequence = 0L;
 		sheetName = CharBuffer.Empty;
 		OutlinePrefs = null;
-		struct8_2 = default(RangeMap2);
-		struct8_3 = default(RangeMap2);
-		struct10_2 = default(RangeMap);
+		rowFlagMap = default(RangeMap2);
+		rowHeights = default(RangeMap2);
+		rowFormatMap = default(RangeMap);
 		codeName = CharBuffer.Empty;
 		FirstPageHeaderFooter = null;
 		OutlineSettings = null;
@@ -729,7 +729,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal void ClearUnusedFlag(int row, int column)
 	{
 		// Nothing to do while isEnabled is set or bit 0x100 of the row's flags is clear.
-		if (isEnabled || ((uint)struct8_2.GetValue(row) & 0x100u) == 0)
+		if (isEnabled || ((uint)rowFlagMap.GetValue(row) & 0x100u) == 0)
 		{
 			return;
 		}
@@ -741,13 +741,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// rotate text, and that row is repainted. Without one, it is cleared unconditionally.
 			if (format.WrapText() || format.HasTextRotation())
 			{
-				struct8_2.SetValue(row, (ushort)((uint)(ushort)struct8_2.GetValue(row) & 0xFEFFu));
+				rowFlagMap.SetValue(row, (ushort)((uint)(ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
 				notifier.OnActiveCellChanged(this, row, row);
 			}
 		}
 		else
 		{
-			struct8_2.SetValue(row, (ushort)((uint)(ushort)struct8_2.GetValue(row) & 0xFEFFu));
+			rowFlagMap.SetValue(row, (ushort)((uint)(ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
 		}
 	}
 
@@ -757,7 +757,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		int value = -1;
 		while (true)
 		{
-			struct8_2.GetRangeAt(firstRow, out int start, out int end, out int rawFlags);
+			rowFlagMap.GetRangeAt(firstRow, out int start, out int end, out int rawFlags);
 			RowFlags flags = (RowFlags)(ushort)rawFlags;
 			if ((flags & RowFlags.AutoFitted) != 0)
 			{
@@ -767,7 +767,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				// Clears bit 0x100 in every run that has AutoFitted, trimming the last run to
 				// lastRow.
-				struct8_2.SetRangeValue(firstRow, end, (ushort)flags & 0xFEFF);
+				rowFlagMap.SetRangeValue(firstRow, end, (ushort)flags & 0xFEFF);
 				if (num > firstRow)
 				{
 					num = firstRow;
@@ -800,7 +800,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			Hyperlinks2.RemoveInRange(firstRow, firstColumn, lastRow, lastColumn);
 		}
 		SetRowsFlag(firstColumn, lastColumn, false);
-		RunStore[] array = class1256_0;
+		RunStore[] array = columnStores;
 		// Columns beyond the stored blocks hold no cells, so they are skipped.
 		if (lastColumn >= array.Length)
 		{
@@ -859,41 +859,41 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// spans.
 			if (firstColumn == 0 && lastColumn == 16383)
 			{
-				struct10_1.Clear();
-				struct10_1.SetDefaultValue(format);
+				columnFormatMap.Clear();
+				columnFormatMap.SetDefaultValue(format);
 			}
-			else if ((object)struct10_1.DefaultValue() == format)
+			else if ((object)columnFormatMap.DefaultValue() == format)
 			{
-				struct10_1.ApplyRange(firstColumn, lastColumn);
+				columnFormatMap.ApplyRange(firstColumn, lastColumn);
 			}
 			else
 			{
 				flag = true;
-				struct10_1.SetRange(firstColumn, lastColumn, format);
+				columnFormatMap.SetRange(firstColumn, lastColumn, format);
 			}
 		}
 		else
 		{
 			// flag records that column styles still carry something other than the default, so row
 			// or cell formats must be written out explicitly.
-			flag = !struct10_1.CanFit(firstColumn, lastColumn) || (struct10_1.DefaultValue() != null && (object)struct10_1.DefaultValue() != parentWorkbook.GetChartsSubstream());
+			flag = !columnFormatMap.CanFit(firstColumn, lastColumn) || (columnFormatMap.DefaultValue() != null && (object)columnFormatMap.DefaultValue() != parentWorkbook.GetChartsSubstream());
 		}
 		bool flag2 = false;
 		if (clearRowStyles)
 		{
 			if (!flag)
 			{
-				struct10_2.ApplyRange(firstRow, lastRow);
+				rowFormatMap.ApplyRange(firstRow, lastRow);
 			}
 			else
 			{
 				flag2 = true;
-				struct10_2.SetRange(firstRow, lastRow, format);
+				rowFormatMap.SetRange(firstRow, lastRow, format);
 			}
 		}
 		else
 		{
-			flag2 = !struct10_2.CanFit(firstRow, lastRow);
+			flag2 = !rowFormatMap.CanFit(firstRow, lastRow);
 		}
 		// When styles could not simply be dropped, each cell's format is overwritten with format
 		// only where it differs. Work moves one row-style span at a time.
@@ -901,9 +901,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			for (int i = firstColumn; i <= lastColumn; i++)
 			{
-				if (i < struct10_0.Length)
+				if (i < columnCellFormats.Length)
 				{
-					struct10_0[i].ApplyRange(firstRow, lastRow);
+					columnCellFormats[i].ApplyRange(firstRow, lastRow);
 				}
 				if (flag2)
 				{
@@ -911,31 +911,31 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					while (num <= lastRow)
 					{
 						CellFormat2 cellFormat = GetCellAt(num, i);
-						int num2 = Math.Min(struct10_2.NextBoundary(num), lastRow + 1);
+						int num2 = Math.Min(rowFormatMap.NextBoundary(num), lastRow + 1);
 						if ((object)cellFormat != format)
 						{
 							EnsureColumn(i);
-							struct10_0[i].SetRange(num, num2 - 1, format);
+							columnCellFormats[i].SetRange(num, num2 - 1, format);
 						}
 						num = num2;
 					}
 				}
-				else if (!clearRowStyles && (object)struct10_1[i] != format)
+				else if (!clearRowStyles && (object)columnFormatMap[i] != format)
 				{
 					EnsureColumn(i);
-					struct10_0[i].SetRange(firstRow, lastRow, format);
+					columnCellFormats[i].SetRange(firstRow, lastRow, format);
 				}
 			}
 			return;
 		}
 		// Otherwise only the stored column formats are cleared, clamped to the columns that exist.
-		if (lastColumn >= struct10_0.Length)
+		if (lastColumn >= columnCellFormats.Length)
 		{
-			lastColumn = struct10_0.Length - 1;
+			lastColumn = columnCellFormats.Length - 1;
 		}
 		for (int j = firstColumn; j <= lastColumn; j++)
 		{
-			struct10_0[j].ApplyRange(firstRow, lastRow);
+			columnCellFormats[j].ApplyRange(firstRow, lastRow);
 		}
 	}
 
@@ -988,12 +988,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		// Each block is reset before the empty array replaces it. ResetState runs last, after the
 		// collections are cleared.
 		isEnabled = true;
-		RunStore[] array = class1256_0;
+		RunStore[] array = columnStores;
 		foreach (RunStore runs in array)
 		{
 			runs.ResetSegments();
 		}
-		class1256_0 = EmptyRowBlocks;
+		columnStores = EmptyRowBlocks;
 		DisposeLinkedItems();
 		if (!(shapes is null))
 		{
@@ -1035,7 +1035,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		isDrawingDirty = true;
 		int firstRow = state.ReferenceDepth;
 		int lastRow = state.RowEnd;
-		RunStore[] array = class1256_0;
+		RunStore[] array = columnStores;
 		int num = Math.Min(state.ColumnEnd, array.Length - 1);
 		for (int num2 = state.ArgumentCount; num2 <= num; num2++)
 		{
@@ -1044,11 +1044,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			int num3 = Math.Min(lastRow, runs.Length() - 1);
 			if (skipHidden)
 			{
-				int segmentIndex = struct8_2.SegmentCount() / 2;
+				int segmentIndex = rowFlagMap.SegmentCount() / 2;
 				RangeMap2.Segment segment = default(RangeMap2.Segment);
 				for (int i = firstRow; i <= num3; i = segment.GetEnd() + 1)
 				{
-					struct8_2.GetNextRange(i, ref segmentIndex, ref segment);
+					rowFlagMap.GetNextRange(i, ref segmentIndex, ref segment);
 					// Only runs without bit 8 in the row flags are passed on. ReferenceDepth and
 					// RowEnd are overwritten with each run's bounds.
 					if (((uint)segment.GetValue() & 8u) == 0)
@@ -1073,7 +1073,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal bool UpdateCellCursor(ref CalcEngine.EvalState state, RunStore runs)
 	{
 		BlockNode node;
-		if (state.struct69_0.method_54() == runs)
+		if (state.evalCursor.method_54() == runs)
 		{
 			node = state.get_Formula().GetCell(state.Book, state.CurrentRow());
 		}
@@ -1095,7 +1095,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if (node.Kind() > state.FormulaSource().Kind())
 			{
-				state.CurrentNode = node.FindCommonAncestor(state.FormulaSource(), state.struct69_0.method_54());
+				state.CurrentNode = node.FindCommonAncestor(state.FormulaSource(), state.evalCursor.method_54());
 				state.PendingCount = 0;
 				return true;
 			}
@@ -1119,14 +1119,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				return true;
 			}
 		}
-		if (lastColumn >= class1256_0.Length)
+		if (lastColumn >= columnStores.Length)
 		{
-			lastColumn = class1256_0.Length - 1;
+			lastColumn = columnStores.Length - 1;
 		}
 		for (int i = state.ArgumentCount; i <= lastColumn; i++)
 		{
-			RunStore runs = class1256_0[i];
-			bool cursorMoved = runs == state.struct69_0.method_54() && UpdateCellCursor(ref state, runs);
+			RunStore runs = columnStores[i];
+			bool cursorMoved = runs == state.evalCursor.method_54() && UpdateCellCursor(ref state, runs);
 			if (runs.TryMergeSegment(ref state, node, mode, cursorMoved))
 			{
 				return true;
@@ -1137,13 +1137,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal bool AnyCellMatches(bool value, int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
-		if (lastColumn > class1256_0.Length - 1)
+		if (lastColumn > columnStores.Length - 1)
 		{
-			lastColumn = class1256_0.Length - 1;
+			lastColumn = columnStores.Length - 1;
 		}
 		for (int i = firstColumn; i <= lastColumn; i++)
 		{
-			if (class1256_0[i].HasRunOfKind(value, firstRow, lastRow, false))
+			if (columnStores[i].HasRunOfKind(value, firstRow, lastRow, false))
 			{
 				return true;
 			}
@@ -1159,7 +1159,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			CalcRequest request = CalcRequest.None;
 			HasDefaultColWidth = source.HasDefaultColWidth;
-			method_191(source, 0, 0, 1048575, 16383, 0, 0, 1048575, 16383, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, true, ref request, false, false, false, false, true);
+			PasteRangeFrom(source, 0, 0, 1048575, 16383, 0, 0, 1048575, 16383, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, true, ref request, false, false, false, false, true);
 			ConditionalFormats.CopyFrom(source.ConditionalFormats);
 			DataValidations.CopyFrom(source.DataValidations);
 			AutoPageBreaks = source.AutoPageBreaks;
@@ -1168,7 +1168,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// The sheet is unregistered before its name is replaced and registered again after the
 			// new name is set. Keep the name change between BeginCopy and EndCopy.
 			BeginCopy();
-			CharBuffer name = workbookSet.struct98_1;
+			CharBuffer name = workbookSet.formulaBuffer;
 			// Suffix counter for the copy's name. The first candidate is "Name (2)", and the
 			// counter goes up until no sheet in the workbook has that name.
 			int num = 2;

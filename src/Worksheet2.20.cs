@@ -77,7 +77,7 @@ internal partial class Worksheet2 {
                     switch (direction) {
                         case Worksheet2.SeriesFiller.FillDirection.FillDown:
                         case Worksheet2.SeriesFiller.FillDirection.FillRight:
-                            this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                            this.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
                             break;
                         case Worksheet2.SeriesFiller.FillDirection.FillUp:
                         {
@@ -90,12 +90,12 @@ internal partial class Worksheet2 {
                             // If the fill area is shorter than the source, it is all remainder and
                             // no whole copy fits.
                             if (fillArea.RowCount() > remainder)
-                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top() + remainder, fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                                this.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top() + remainder, fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
                             // Only the leftover partial block is copied here, from the tail of the
                             // source. A remainder of zero means the whole repeats above already
                             // covered the fill area.
                             if (remainder != 0)
-                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top() + (this.struct96_0.RowCount() - remainder), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Top() + remainder - 1, fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                                this.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top() + (this.struct96_0.RowCount() - remainder), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Top() + remainder - 1, fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
                             break;
                         }
                         default:
@@ -106,9 +106,9 @@ internal partial class Worksheet2 {
                             // source's last column.
                             int remainder = fillArea.ColumnCount() % this.struct96_0.ColumnCount();
                             if (fillArea.ColumnCount() > remainder)
-                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn() + remainder, fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                                this.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn() + remainder, fillArea.Bottom(), fillArea.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
                             if (remainder != 0)
-                                this.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn() + (this.struct96_0.ColumnCount() - remainder), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.FirstColumn() + remainder - 1, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
+                                this.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn() + (this.struct96_0.ColumnCount() - remainder), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.FirstColumn() + remainder - 1, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, true, false);
                             break;
                         }
                     }
@@ -303,8 +303,8 @@ internal partial class Worksheet2 {
             this.CheckRowsOrColumns();
             this.InvalidateFormatRange(this.CoversEntireRows(), this.CoversEntireColumns(), false);
             CalcEngine engine = this.worksheet.workbookSet.calcEngine;
-            engine.Context.struct84_0.PushLevel();
-            FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
+            engine.Context.StateRef.PushLevel();
+            FormulaNodes.ResultSink sink = engine.Context.StateRef.CurrentNode2();
             ViewMetrics metrics = this.GetFormatSet();
             CellRange area = this.struct96_0;
             int index = 0;
@@ -339,7 +339,7 @@ internal partial class Worksheet2 {
                                         if (format.WrapText() && cursor.Kind != RunStore.RunKind.Error && cells.GetResultType(ref cursor) == Worksheet2.FilterKind.Medium) {
                                             int rotation = format.TextRotation();
                                             bool vertical = Math.Abs(rotation) == 90;
-                                            int indent = vertical ? metrics.ToTwips(this.worksheet.struct8_3.GetValue(row)) : 0;
+                                            int indent = vertical ? metrics.ToTwips(this.worksheet.rowHeights.GetValue(row)) : 0;
                                             double width;
                                             double height;
                                             metrics.RenderCellCore(cells, ref cursor, format, sink, indent, out width, out height, true);
@@ -348,7 +348,7 @@ internal partial class Worksheet2 {
                                             // the column. A rotation of 255 is left out of the
                                             // cap.
                                             if (!vertical && rotation != 255)
-                                                width = Math.Min(metrics.ToPixels(this.worksheet.struct8_1.GetValue(column)) - padding, width);
+                                                width = Math.Min(metrics.ToPixels(this.worksheet.columnWidths.GetValue(column)) - padding, width);
                                             if (width > maxWidth)
                                                 maxWidth = width;
                                         }
@@ -373,8 +373,8 @@ internal partial class Worksheet2 {
                         // at most 65280.
                         if (maxWidth != 0.0) {
                             int pixels = metrics.ToPixelsRounded(maxWidth + padding);
-                            this.worksheet.struct8_1.SetValue(column, Math.Min(pixels, 65280));
-                            this.worksheet.struct8_0.ApplyMask(column, column, widthFlagsClear, widthFlagsSet);
+                            this.worksheet.columnWidths.SetValue(column, Math.Min(pixels, 65280));
+                            this.worksheet.columnFlagMap.ApplyMask(column, column, widthFlagsClear, widthFlagsSet);
                         }
                     }
                 }
@@ -390,11 +390,11 @@ internal partial class Worksheet2 {
                         int runStart;
                         int runEnd;
                         int flags;
-                        this.worksheet.struct8_2.GetRangeAt(row, out runStart, out runEnd, out flags);
+                        this.worksheet.rowFlagMap.GetRangeAt(row, out runStart, out runEnd, out flags);
                         if ((flags & 296) != 0) {
                             if (runEnd > area.Bottom())
                                 runEnd = area.Bottom();
-                            this.worksheet.struct8_2.SetRangeValue(row, runEnd, flags & heightFlagsClear);
+                            this.worksheet.rowFlagMap.SetRangeValue(row, runEnd, flags & heightFlagsClear);
                         }
                         row = runEnd + 1;
                     }
@@ -402,8 +402,8 @@ internal partial class Worksheet2 {
                     // For a full-column area the sheet's default row flags are cleared too, so
                     // rows that do not exist yet follow the same rule.
                     if (area.IsFullColumn())
-                        this.worksheet.struct8_2.SetDefaultValue(this.worksheet.struct8_2.GetDefaultValue() & heightFlagsClear);
-                    this.worksheet.struct8_3.ClearRange(area.Top(), area.Bottom());
+                        this.worksheet.rowFlagMap.SetDefaultValue(this.worksheet.rowFlagMap.GetDefaultValue() & heightFlagsClear);
+                    this.worksheet.rowHeights.ClearRange(area.Top(), area.Bottom());
                 }
                 // The first pass uses struct96_0. Later passes take the remaining areas of a
                 // multi-area range, and the loop ends after GetAreaCount() areas.
@@ -413,7 +413,7 @@ internal partial class Worksheet2 {
             }
             // This closes the measurement context opened before the loop. An exception thrown in
             // between skips it.
-            engine.Context.struct84_0.PopLevel();
+            engine.Context.StateRef.PopLevel();
             this.CommitChange(CalcRequest.Size);
         }
 
@@ -484,11 +484,11 @@ internal partial class Worksheet2 {
             // Rows are cleared when the range spans rows, and also when it spans neither rows nor
             // columns.
             if (rows || !columns) {
-                this.worksheet.ShiftRowBreaks(ref this.worksheet.struct8_2, firstRow, lastRow, this.worksheet.OutlinePrefs.SummaryBelow);
+                this.worksheet.ShiftRowBreaks(ref this.worksheet.rowFlagMap, firstRow, lastRow, this.worksheet.OutlinePrefs.SummaryBelow);
                 this.worksheet.OutlinePrefs.MarkRowsDirty();
             }
             if (columns || !rows) {
-                this.worksheet.ShiftRowBreaks(ref this.worksheet.struct8_0, firstColumn, lastColumn, this.worksheet.OutlinePrefs.SummaryRight);
+                this.worksheet.ShiftRowBreaks(ref this.worksheet.columnFlagMap, firstColumn, lastColumn, this.worksheet.OutlinePrefs.SummaryRight);
                 this.worksheet.OutlinePrefs.MarkColumnsDirty();
             }
             this.worksheet.ApplyChange(SheetChangeKind.Outline);
@@ -575,14 +575,14 @@ internal partial class Worksheet2 {
                     // in two steps. The first step anchors at the top-left cell, and the second
                     // copies formats over the whole area.
                     if ((prepared & Worksheet2.ChangeFlags.Standard) != 0 && this.IsSingleCell()) {
-                        target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Top(), targetRange.FirstColumn(), false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, true, false, false);
-                        target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, false, true, false);
+                        target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Top(), targetRange.FirstColumn(), false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, true, false, false);
+                        target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, false, false, true, false);
                     }
                     else {
                         bool skipped;
                         bool changed = this.AlignToMergeGrid(ref targetRange, false, out skipped);
                         if (!skipped) {
-                            target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
+                            target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
                             if (changed)
                                 target.worksheet.NotifyStructRange(ref targetRange, false);
                         }
@@ -668,32 +668,32 @@ internal partial class Worksheet2 {
                         switch (pasteType) {
                             case SpreadsheetGear.PasteType.All:
                             case SpreadsheetGear.PasteType.AllExceptBorders:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, pasteType == SpreadsheetGear.PasteType.AllExceptBorders, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, true, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, pasteType == SpreadsheetGear.PasteType.AllExceptBorders, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, true, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.ColumnWidths:
                                 target.worksheet.ClearRangeLayouts(this.worksheet, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), targetRange.FirstColumn(), targetRange.LastColumn());
                                 request = CalcRequest.Size;
                                 break;
                             case SpreadsheetGear.PasteType.Comments:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, true, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, true, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.Formats:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, skipBlanks, transpose, SpreadsheetGear.PasteOperation.None, false, ref request, hasSource, false, false, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), true, false, false, false, false, skipBlanks, transpose, SpreadsheetGear.PasteOperation.None, false, ref request, hasSource, false, false, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.Formulas:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.FormulasAndNumberFormats:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, true, false, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, true, false, true, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.Validation:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, false, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, false, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, true, false, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.Values:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, false, false, false, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
                                 break;
                             case SpreadsheetGear.PasteType.ValuesAndNumberFormats:
-                                target.worksheet.method_191(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, true, false, false, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
+                                target.worksheet.PasteRangeFrom(this.worksheet, this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn(), targetRange.Top(), targetRange.FirstColumn(), targetRange.Bottom(), targetRange.LastColumn(), false, true, false, false, true, skipBlanks, transpose, pasteOperation, false, ref request, hasSource, false, false, false, false);
                                 break;
                         }
                         if (changed)
@@ -742,7 +742,7 @@ internal partial class Worksheet2 {
                                 sourceTop = runStart;
                                 sourceBottom = runEnd;
                             }
-                            this.worksheet.method_191(this.worksheet, sourceTop, sourceLeft, sourceBottom, sourceRight, runStart, targetLeft, runEnd, targetRight, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, false, false, false);
+                            this.worksheet.PasteRangeFrom(this.worksheet, sourceTop, sourceLeft, sourceBottom, sourceRight, runStart, targetLeft, runEnd, targetRight, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, false, false, false);
                         }
                     }
                     finally {
@@ -750,7 +750,7 @@ internal partial class Worksheet2 {
                     }
                 }
                 else {
-                    this.worksheet.method_191(this.worksheet, sourceTop, sourceLeft, sourceBottom, sourceRight, targetTop, targetLeft, targetBottom, targetRight, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, false, false, false);
+                    this.worksheet.PasteRangeFrom(this.worksheet, sourceTop, sourceLeft, sourceBottom, sourceRight, targetTop, targetLeft, targetBottom, targetRight, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, false, false, false);
                 }
             }
             finally {

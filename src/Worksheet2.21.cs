@@ -137,7 +137,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							try
 							{
 								CalcRequest request = CalcRequest.None;
-								sheet.method_191(sheet, firstRow, lastDataColumn, firstRow, lastColumn, firstRow + 1, lastDataColumn, lastRow - 1, lastColumn, false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
+								sheet.PasteRangeFrom(sheet, firstRow, lastDataColumn, firstRow, lastColumn, firstRow + 1, lastDataColumn, lastRow - 1, lastColumn, false, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, false, ref request, false, true, true, false, false);
 							}
 							finally
 							{
@@ -184,7 +184,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				// existing sheets are never reused.
 				do
 				{
-					sheetName = sheet.parentWorkbook.owningSet.struct98_2;
+					sheetName = sheet.parentWorkbook.owningSet.scratchBuffer;
 					sheetName.Assign(ref worksheet.sheetName);
 					sheetName.Append(" (");
 					sheetName.AppendInt(sheetNumber++);
@@ -371,7 +371,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				// On a filtered sheet each run is deleted on its own; all runs are prepared before
 				// any is deleted, and the bottom-first order keeps the row numbers of the
 				// remaining runs valid.
-				System.Collections.Generic.List<CellRange> list = GetFilteredAreas(ref worksheet.struct8_2);
+				System.Collections.Generic.List<CellRange> list = GetFilteredAreas(ref worksheet.rowFlagMap);
 				for (int i = 0; i < list.Count; i++)
 				{
 					CellRange area = list[i];
@@ -430,7 +430,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			else
 			{
-				target.struct95_1 = target.struct95_0;
+				target.endCell = target.startCell;
 			}
 		}
 
@@ -653,7 +653,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							{
 								if (kind == RunStore.RunKind.Formula)
 								{
-									FormulaNodes.FormulaNode formula = store.struct18_0.Items[runIndex].GetReference(store, row);
+									FormulaNodes.FormulaNode formula = store.runSegments.Items[runIndex].GetReference(store, row);
 									isArrayFormula = formula.IsRange();
 									if (isArrayFormula)
 									{
@@ -690,8 +690,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 							// The next search begins after the new text, e.g. replacing "a" with
 							// "bb" in "aXa" leaves "bbXa", so the search goes on from 2.
 							position = matchEnd + (replacement.Length - (matchEnd - matchStart));
-							context.struct98_2.CopyFrom(ref replaceWriter.struct98_0);
-							text = context.struct98_2;
+							context.scratchBuffer.CopyFrom(ref replaceWriter.struct98_0);
+							text = context.scratchBuffer;
 							firstPass = false;
 						}
 						if (countBefore != count)
@@ -775,7 +775,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			{
 				return "#InvalidIRange!";
 			}
-			CharBuffer buffer = context.struct98_2;
+			CharBuffer buffer = context.scratchBuffer;
 			buffer.SetLength(0);
 			int baseRow = 0;
 			int baseColumn = 0;
@@ -804,7 +804,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			}
 			// The scratch buffer may have been replaced while growing, so it is stored back into
 			// the context.
-			context.struct98_2 = buffer;
+			context.scratchBuffer = buffer;
 			return buffer.ToString();
 		}
 

@@ -369,7 +369,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.EnsureLoaded();
                     // The getters report the aggregate of the outline edges only. Inside lines and
                     // diagonals never reach the collection's own MergeEdge.
-                    return this.struct76_0.ToColor(this.range.worksheet.parentWorkbook, true);
+                    return this.borderColorValue.ToColor(this.range.worksheet.parentWorkbook, true);
                 }
                 set
                 {
@@ -397,7 +397,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 get
                 {
                     this.EnsureLoaded();
-                    return this.struct76_0.ToColorIndex(this.range.worksheet.parentWorkbook, true);
+                    return this.borderColorValue.ToColorIndex(this.range.worksheet.parentWorkbook, true);
                 }
                 set
                 {
@@ -445,7 +445,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 get
                 {
                     this.EnsureLoaded();
-                    return this.struct76_0.GetThemeColor(true);
+                    return this.borderColorValue.GetThemeColor(true);
                 }
                 set
                 {
@@ -462,7 +462,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 get
                 {
                     this.EnsureLoaded();
-                    return this.struct76_0.GetTintAndShade();
+                    return this.borderColorValue.GetTintAndShade();
                 }
                 set
                 {
@@ -526,7 +526,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 if (this.Loaded)
                 {
-                    if (ColorValue2.AreDifferent(this.struct76_0, edge.GetColorSource()))
+                    if (ColorValue2.AreDifferent(this.borderColorValue, edge.GetColorSource()))
                     {
                         this.colorDefined = false;
                     }
@@ -539,7 +539,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
                 else
                 {
-                    this.struct76_0 = edge.GetColorSource();
+                    this.borderColorValue = edge.GetColorSource();
                     this.colorDefined = true;
                     this.lineStyle = edge.GetLineStyle();
                     this.isInside = true;
@@ -1078,7 +1078,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         Worksheet2 sheet = this.source.Range3().worksheet;
                         // Columns beyond the column store hold no cells. Jumping to the area's
                         // last column moves the scan on to the next area.
-                        if (this.column >= sheet.class1256_0.Length)
+                        if (this.column >= sheet.columnStores.Length)
                         {
                             this.column = this.area.LastColumn();
                         }
@@ -1086,7 +1086,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             // Rows are clamped to the column's stored length, so rows past its end
                             // are never probed.
-                            int lastRow = Math.Min(this.area.Bottom(), sheet.class1256_0[this.column].Length() - 1);
+                            int lastRow = Math.Min(this.area.Bottom(), sheet.columnStores[this.column].Length() - 1);
                             while (++this.row <= lastRow)
                             {
                                 if (this.TryLoadCell())
@@ -1243,12 +1243,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             /// <summary>
             /// Applies only when IsAtEnd is set, IsSkipped is not, and the row holds no entry for
-            /// this column. If the workbook-level struct10_0 then has a format for the column that
+            /// this column. If the workbook-level columnCellFormats then has a format for the column that
             /// differs from current, a cell is loaded.
             /// </summary>
             internal void SkipToCell()
             {
-                if (this.IsAtEnd() && !this.IsSkipped() && (this.GetRow() >= this.GetSheet().struct10_0.Length || this.GetSheet().struct10_0[this.GetRow()].method_1(this.GetColumn()) == null))
+                if (this.IsAtEnd() && !this.IsSkipped() && (this.GetRow() >= this.GetSheet().columnCellFormats.Length || this.GetSheet().columnCellFormats[this.GetRow()].method_1(this.GetColumn()) == null))
                 {
                     CellFormat2 defaultFormat = this.GetSheet().parentWorkbook.formatRanges.method_1(this.GetColumn());
                     if (defaultFormat != null && !object.ReferenceEquals(defaultFormat, this.current))
@@ -1283,27 +1283,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             /// <summary>
-            /// Looks up current in struct10_2 for this column. If nothing is found, a walk that is
-            /// not shrinking falls back to struct10_1 at column 16383. A shrinking walk instead
+            /// Looks up current in rowFormatMap for this column. If nothing is found, a walk that is
+            /// not shrinking falls back to columnFormatMap at column 16383. A shrinking walk instead
             /// lets AdvanceTo move the column and reloads there. If AdvanceTo fails, current stays
             /// null.
             /// </summary>
             internal void LoadCurrent()
             {
                 Worksheet2 sheet = this.owner.worksheet;
-                this.current = sheet.struct10_2.method_1(this.column);
+                this.current = sheet.rowFormatMap.method_1(this.column);
                 if (this.current != null)
                 {
                     return;
                 }
                 if (!this.shrinking)
                 {
-                    this.current = sheet.struct10_1.method_1(16383);
+                    this.current = sheet.columnFormatMap.method_1(16383);
                     return;
                 }
-                if (sheet.struct10_2.AdvanceTo(ref this.column))
+                if (sheet.rowFormatMap.AdvanceTo(ref this.column))
                 {
-                    this.current = sheet.struct10_2.method_1(this.column);
+                    this.current = sheet.rowFormatMap.method_1(this.column);
                     return;
                 }
             }

@@ -15,13 +15,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// gives an offset of 5, which is not below 5, and so returns -1.
 					RunStore store = this.range.worksheet.GetColumnRuns(this.range.Column);
 					int specIndex = store.FindSegmentIndex(this.range.Row);
-					RunStore.RunSpec spec = store.struct18_0.Items[specIndex];
+					RunStore.RunSpec spec = store.runSegments.Items[specIndex];
 					if (spec.Kind == RunStore.RunKind.Text)
 					{
 						int num = this.range.Row - spec.startIndex;
 						if (num < spec.length)
 						{
-							return store.struct16_2.items[spec.dataOffset + num];
+							return store.integerStore.items[spec.dataOffset + num];
 						}
 					}
 					return -1;

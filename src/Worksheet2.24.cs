@@ -373,10 +373,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             FormulaNodes.NumericConstantNode constant = node as FormulaNodes.NumericConstantNode;
                             if (constant != null)
                             {
-                                context.struct98_1.SetValue(constant.GetValue());
+                                context.formulaBuffer.SetValue(constant.GetValue());
                                 node.vmethod_49(engine);
-                                context.struct98_1.Replace(settings.ListSeparator(), '\0');
-                                node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.struct98_1, worksheet.parentWorkbook));
+                                context.formulaBuffer.Replace(settings.ListSeparator(), '\0');
+                                node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.formulaBuffer, worksheet.parentWorkbook));
                                 node.AddRef();
                             }
                         }
@@ -389,10 +389,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         throw new ArgumentException("Invalid data validation formula.");
                     }
                 }
-                context.struct98_1.SetString(formula);
+                context.formulaBuffer.SetString(formula);
                 if (!isList)
                 {
-                    FormulaCursor cursor = new FormulaCursor(settings, context.struct98_1);
+                    FormulaCursor cursor = new FormulaCursor(settings, context.formulaBuffer);
                     cursor.SkipSpaces();
                     cursor.GetPosition();
                     double number = 0d;
@@ -425,17 +425,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     // Lists over 255 characters are rejected with InvalidOperationException rather
                     // than ArgumentException.
-                    if (context.struct98_1.GetLength() > 255)
+                    if (context.formulaBuffer.GetLength() > 255)
                     {
                         throw new InvalidOperationException(string.Format("Data Validation lists are limited to {0} characters.", 255));
                     }
                     // Items are stored '\0'-delimited. Example: "Yes,No" with a ',' separator
                     // becomes "Yes\0No".
-                    context.struct98_1.Replace(settings.ListSeparator(), '\0');
+                    context.formulaBuffer.Replace(settings.ListSeparator(), '\0');
                 }
                 if (node == null)
                 {
-                    node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.struct98_1, worksheet.parentWorkbook));
+                    node = engine.Intern(engine.CreateStructRef(ref worksheet.workbookSet.formulaBuffer, worksheet.parentWorkbook));
                 }
                 // Every non-null result carries one added reference that the caller must release.
                 node.AddRef();
@@ -687,8 +687,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             case FilterKind.NoBorder:
                             case FilterKind.Thin:
                                 {
-                                    double firstNumber = firstRuns.struct18_0.Items[firstCursor.SegmentIndex].GetNumber(firstRuns, firstCursor.Position);
-                                    double secondNumber = secondRuns.struct18_0.Items[secondCursor.SegmentIndex].GetNumber(secondRuns, secondCursor.Position);
+                                    double firstNumber = firstRuns.runSegments.Items[firstCursor.SegmentIndex].GetNumber(firstRuns, firstCursor.Position);
+                                    double secondNumber = secondRuns.runSegments.Items[secondCursor.SegmentIndex].GetNumber(secondRuns, secondCursor.Position);
                                     if (!(firstNumber <= secondNumber))
                                     {
                                         return sortKey.KeySign;
@@ -698,8 +698,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                             case FilterKind.Thick:
                                 {
-                                    bool firstLogical = firstRuns.struct18_0.Items[firstCursor.SegmentIndex].HasBooleanValue(firstRuns, firstCursor.Position);
-                                    bool secondLogical = secondRuns.struct18_0.Items[secondCursor.SegmentIndex].HasBooleanValue(secondRuns, secondCursor.Position);
+                                    bool firstLogical = firstRuns.runSegments.Items[firstCursor.SegmentIndex].HasBooleanValue(firstRuns, firstCursor.Position);
+                                    bool secondLogical = secondRuns.runSegments.Items[secondCursor.SegmentIndex].HasBooleanValue(secondRuns, secondCursor.Position);
                                     if (firstLogical == secondLogical) continue;
                                     // Within a key, false orders before true when the key is
                                     // ascending.
@@ -720,8 +720,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     {
                                         buffers = this.GetScratch();
                                     }
-                                    CharBuffer leftText = firstRuns.struct18_0.Items[firstCursor.SegmentIndex].GetValueRef(firstRuns, firstCursor.Position, ref buffers.firstText, false);
-                                    CharBuffer rightText = secondRuns.struct18_0.Items[secondCursor.SegmentIndex].GetValueRef(secondRuns, secondCursor.Position, ref buffers.secondText, false);
+                                    CharBuffer leftText = firstRuns.runSegments.Items[firstCursor.SegmentIndex].GetValueRef(firstRuns, firstCursor.Position, ref buffers.firstText, false);
+                                    CharBuffer rightText = secondRuns.runSegments.Items[secondCursor.SegmentIndex].GetValueRef(secondRuns, secondCursor.Position, ref buffers.secondText, false);
                                     int textResult = this.caseSensitive ? sheet.GetFormatter().CompareCaseSensitive(ref leftText, ref rightText) : sheet.GetFormatter().Compare(ref leftText, ref rightText);
                                     if (textResult == 0) continue;
                                     return textResult * sortKey.KeySign;
@@ -733,8 +733,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         buffers = this.GetScratch();
                     }
-                    firstRuns.struct18_0.Items[firstCursor.SegmentIndex].VisitCell(firstRuns, firstCursor.Position, buffers.firstValue, false);
-                    secondRuns.struct18_0.Items[secondCursor.SegmentIndex].VisitCell(secondRuns, secondCursor.Position, buffers.secondValue, false);
+                    firstRuns.runSegments.Items[firstCursor.SegmentIndex].VisitCell(firstRuns, firstCursor.Position, buffers.firstValue, false);
+                    secondRuns.runSegments.Items[secondCursor.SegmentIndex].VisitCell(secondRuns, secondCursor.Position, buffers.secondValue, false);
                     // With the TextAsNumbers option, text values are coerced from text, using
                     // the workbook's 1904 date setting, before being compared.
                     if (sortKey.DataOption == SortDataOption.TextAsNumbers)
@@ -913,18 +913,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             {
                                 int column = left + j;
                                 bool beyondData = true;
-                                if (column < sheet.struct10_0.Length)
+                                if (column < sheet.columnCellFormats.Length)
                                 {
                                     beyondData = false;
                                     int spanStart;
                                     int spanEnd;
                                     CellFormat2 spanFormat;
-                                    sheet.struct10_0[column].TryGetRange(top + i, out spanStart, out spanEnd, out spanFormat);
+                                    sheet.columnCellFormats[column].TryGetRange(top + i, out spanStart, out spanEnd, out spanFormat);
                                     // If one column format span and one row format span both cover
                                     // the rest of the range, every cell there has the same format
                                     // and nothing moves. Only wrap-text forces the row flags to be
                                     // cleared.
-                                    if (spanEnd >= this.range.Bottom() && sheet.struct10_2.ContainsRange(top + i, this.range.Bottom()))
+                                    if (spanEnd >= this.range.Bottom() && sheet.rowFormatMap.ContainsRange(top + i, this.range.Bottom()))
                                     {
                                         if (spanFormat != null && spanFormat.WrapText())
                                         {
@@ -934,16 +934,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     else
                                     {
                                         RangeMap map = default(RangeMap);
-                                        map.Initialize(sheet.parentWorkbook.method_70(), sheet.struct10_0[column].DefaultValue(), 1048575);
+                                        map.Initialize(sheet.parentWorkbook.method_70(), sheet.columnCellFormats[column].DefaultValue(), 1048575);
                                         for (int k = top + i; k <= this.range.Bottom(); ++k)
                                         {
                                             CellFormat2 source = sheet.GetCellAt(top + order[k - top].GetIndex(), column);
                                             CellFormat2 target = sheet.GetCellAt(k, column);
                                             CellFormat2 merged = this.MergeCellChain(ref source, target);
-                                            CellFormat2 inherited = sheet.struct10_2[k];
+                                            CellFormat2 inherited = sheet.rowFormatMap[k];
                                             if (inherited == null)
                                             {
-                                                inherited = sheet.struct10_1.method_1(column);
+                                                inherited = sheet.columnFormatMap.method_1(column);
                                             }
                                             // A null is stored where the moved format equals the
                                             // inherited row format, or the column default when
@@ -955,7 +955,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                             if (merged == null) continue;
                                             merged.Drop();
                                         }
-                                        sheet.struct10_0[column].CopyRangeFrom(ref map, top + i, this.range.Bottom(), top + i, this.range.Bottom());
+                                        sheet.columnCellFormats[column].CopyRangeFrom(ref map, top + i, this.range.Bottom(), top + i, this.range.Bottom());
                                         rowFlagsChanged = true;
                                         map.Clear();
                                     }
@@ -963,7 +963,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 if (column < sheet.GetColumnCount())
                                 {
                                     beyondData = false;
-                                    sheet.class1256_0[column].MarkFormulasDirty(top + i, this.range.Bottom());
+                                    sheet.columnStores[column].MarkFormulasDirty(top + i, this.range.Bottom());
                                 }
                                 // The column loop stops at the first column that has neither a
                                 // format entry nor runs, because nothing lies beyond it.
@@ -1054,9 +1054,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         savedFormats = new CellFormat2[rowCount];
                     }
                     int firstColumn = left + i;
-                    if (firstColumn < sheet.class1256_0.Length)
+                    if (firstColumn < sheet.columnStores.Length)
                     {
-                        sheet.class1256_0[firstColumn].TouchBoundary(top, this.range.Bottom());
+                        sheet.columnStores[firstColumn].TouchBoundary(top, this.range.Bottom());
                     }
                     for (int j = 0; j < rowCount; ++j)
                     {
@@ -1097,9 +1097,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             }
                         }
                         if (nextIndex == i) break;
-                        if (sourceColumn < sheet.class1256_0.Length)
+                        if (sourceColumn < sheet.columnStores.Length)
                         {
-                            sheet.class1256_0[sourceColumn].TouchBoundary(top, this.range.Bottom());
+                            sheet.columnStores[sourceColumn].TouchBoundary(top, this.range.Bottom());
                         }
                         // Ensures storage exists for the target column before the source column's
                         // cells are copied into it.
@@ -1137,8 +1137,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         if (merged == null) continue;
                         savedFormats[j].Drop();
                     }
-                    if (targetColumn >= sheet.class1256_0.Length) continue;
-                    sheet.class1256_0[targetColumn].PropagateFormulaChanges(top, this.range.Bottom());
+                    if (targetColumn >= sheet.columnStores.Length) continue;
+                    sheet.columnStores[targetColumn].PropagateFormulaChanges(top, this.range.Bottom());
                 }
                 foreach (KeyValuePair<int, uint> held in heldTexts)
                 {
@@ -1160,10 +1160,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     internal partial class ColumnOutline : IWorksheetWindowInfo, IPanes
     {
         internal ColumnRule ActivePane2;
-        internal RowFlags enum139_0;
+        internal RowFlags windowOptions;
         internal int GridlineColorId;
         internal ushort WorkbookViewId;
-        internal SplitState struct43_0;
+        internal SplitState paneSplit;
         private int MinColumn;
         private int TopRow;
         private short frozenColumns;
@@ -1215,7 +1215,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             get
             {
                 // One pane, or two per split direction: two with one split, four with both.
-                return (this.struct43_0.SplitColumn != 0 ? 2 : 1) * (this.struct43_0.SplitRow != 0 ? 2 : 1);
+                return (this.paneSplit.SplitColumn != 0 ? 2 : 1) * (this.paneSplit.SplitRow != 0 ? 2 : 1);
             }
         }
 

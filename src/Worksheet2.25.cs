@@ -112,7 +112,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// scroll.
 					if (!IsTopPane())
 					{
-						return Owner.struct43_0.GetScrollColumn();
+						return Owner.paneSplit.GetScrollColumn();
 					}
 					return Owner.GetScrollColumnOrigin();
 				}
@@ -133,7 +133,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						else
 						{
-							Owner.struct43_0.SetScrollColumn(value);
+							Owner.paneSplit.SetScrollColumn(value);
 						}
 						Owner.NotifyChanged(ActivateKind.Scroll);
 					}
@@ -147,7 +147,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					EnsureLoaded();
 					if (!IsLeftPane())
 					{
-						return Owner.struct43_0.GetScrollRow();
+						return Owner.paneSplit.GetScrollRow();
 					}
 					return Owner.GetScrollRowOrigin();
 				}
@@ -166,7 +166,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						}
 						else
 						{
-							Owner.struct43_0.SetScrollRow(value);
+							Owner.paneSplit.SetScrollRow(value);
 						}
 						Owner.NotifyChanged(ActivateKind.Scroll);
 					}
@@ -373,7 +373,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// Only pageBreakPreview sets a flag here, and this reader never clears it.
 					if (text == "pageBreakPreview")
 					{
-						Window.enum139_0 = Window.enum139_0 | RowFlags.PageBreakPreview;
+						Window.windowOptions = Window.windowOptions | RowFlags.PageBreakPreview;
 					}
 					break;
 				case "workbookViewId":
@@ -455,12 +455,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									{
 										if (text == "frozenSplit")
 										{
-											Window.enum139_0 = Window.enum139_0 | ColumnOutline.RowFlags.Frozen;
+											Window.windowOptions = Window.windowOptions | ColumnOutline.RowFlags.Frozen;
 										}
 									}
 									else
 									{
-										Window.enum139_0 = Window.enum139_0 | (ColumnOutline.RowFlags.Frozen | ColumnOutline.RowFlags.NoSplitWhenFrozen);
+										Window.windowOptions = Window.windowOptions | (ColumnOutline.RowFlags.Frozen | ColumnOutline.RowFlags.NoSplitWhenFrozen);
 									}
 								}
 							}
@@ -476,18 +476,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							int row = 0;
 							int column = 0;
 							Reader.ReadCellRange(ref row, ref column);
-							Window.struct43_0.SetScrollRow(row);
-							Window.struct43_0.SetScrollColumn(column);
+							Window.paneSplit.SetScrollRow(row);
+							Window.paneSplit.SetScrollColumn(column);
 						}
 					}
 					else
 					{
-						Window.struct43_0.SplitRow = (int)Reader.ReadDouble();
+						Window.paneSplit.SplitRow = (int)Reader.ReadDouble();
 					}
 				}
 				else
 				{
-					Window.struct43_0.SplitColumn = (int)Reader.ReadDouble();
+					Window.paneSplit.SplitColumn = (int)Reader.ReadDouble();
 				}
 			}
 		}
@@ -578,8 +578,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			// Only the bits in ViewStateMask (0x1DF) travel. ShowFormulas (0x20),
 			// ShowOutlineSymbols, RightToLeft and PageBreakPreview are left out.
-			flags = (enum139_0 & RowFlags.ViewStateMask);
-			split = struct43_0;
+			flags = (windowOptions & RowFlags.ViewStateMask);
+			split = paneSplit;
 		}
 
 		internal void SetViewState(RowFlags flags, SplitState split)
@@ -588,15 +588,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// Bits outside the mask keep their current values. Example: with ShowFormulas set,
 			// passing 0 clears Selected through NoSplitWhenFrozen but keeps ShowFormulas. One
 			// notification is raised only if flags or split actually differ.
-			RowFlags updated = (enum139_0 & ~RowFlags.ViewStateMask) | flags;
-			if (updated != enum139_0)
+			RowFlags updated = (windowOptions & ~RowFlags.ViewStateMask) | flags;
+			if (updated != windowOptions)
 			{
-				enum139_0 = updated;
+				windowOptions = updated;
 				changed = true;
 			}
-			if (!struct43_0.IsSameViewAs(ref split))
+			if (!paneSplit.IsSameViewAs(ref split))
 			{
-				struct43_0 = split;
+				paneSplit = split;
 				changed = true;
 			}
 			if (changed)
@@ -607,12 +607,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 		internal void CopyFrom(ColumnOutline source)
 		{
-			if (GetActiveCell() != source.GetActiveCell() || GetActiveCellId() != source.GetActiveCellId() || GetSelectionRange() != source.GetSelectionRange() || Selection != source.Selection || ActivePane2.GetPosition() != source.ActivePane2.GetPosition() || enum139_0 != source.enum139_0 || GridlineColorId != source.GridlineColorId || WorkbookViewId != source.WorkbookViewId || !struct43_0.IsSameViewAs(ref source.struct43_0) || GetScrollRowOrigin() != source.GetScrollRowOrigin() || GetScrollColumnOrigin() != source.GetScrollColumnOrigin() || ZoomScale != source.ZoomScale)
+			if (GetActiveCell() != source.GetActiveCell() || GetActiveCellId() != source.GetActiveCellId() || GetSelectionRange() != source.GetSelectionRange() || Selection != source.Selection || ActivePane2.GetPosition() != source.ActivePane2.GetPosition() || windowOptions != source.windowOptions || GridlineColorId != source.GridlineColorId || WorkbookViewId != source.WorkbookViewId || !paneSplit.IsSameViewAs(ref source.paneSplit) || GetScrollRowOrigin() != source.GetScrollRowOrigin() || GetScrollColumnOrigin() != source.GetScrollColumnOrigin() || ZoomScale != source.ZoomScale)
 			{
-				enum139_0 = source.enum139_0;
+				windowOptions = source.windowOptions;
 				GridlineColorId = source.GridlineColorId;
 				WorkbookViewId = source.WorkbookViewId;
-				struct43_0 = source.struct43_0;
+				paneSplit = source.paneSplit;
 				SetScrollRowOrigin(source.GetScrollRowOrigin());
 				SetScrollColumnOrigin(source.GetScrollColumnOrigin());
 				ZoomScale = source.ZoomScale;
@@ -681,13 +681,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 		internal void RefreshTopPanes()
 		{
-			if (struct43_0.SplitRow != 0)
+			if (paneSplit.SplitRow != 0)
 			{
-				CellArea range = new CellArea(Owner, struct43_0.GetScrollRow(), GetScrollColumnOrigin());
+				CellArea range = new CellArea(Owner, paneSplit.GetScrollRow(), GetScrollColumnOrigin());
 				GetPane(ColumnKind.TopRight).SetRange(range, 0, range, true);
-				if (struct43_0.SplitColumn != 0)
+				if (paneSplit.SplitColumn != 0)
 				{
-					range = new CellArea(Owner, struct43_0.GetScrollRow(), struct43_0.GetScrollColumn());
+					range = new CellArea(Owner, paneSplit.GetScrollRow(), paneSplit.GetScrollColumn());
 					GetPane(ColumnKind.BottomRight).SetRange(range, 0, range, true);
 				}
 			}
@@ -695,13 +695,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 		internal void RefreshLeftPanes()
 		{
-			if (struct43_0.SplitColumn != 0)
+			if (paneSplit.SplitColumn != 0)
 			{
-				CellArea range = new CellArea(Owner, GetScrollRowOrigin(), struct43_0.GetScrollColumn());
+				CellArea range = new CellArea(Owner, GetScrollRowOrigin(), paneSplit.GetScrollColumn());
 				GetPane(ColumnKind.BottomLeft).SetRange(range, 0, range, true);
-				if (struct43_0.SplitRow != 0)
+				if (paneSplit.SplitRow != 0)
 				{
-					range = new CellArea(Owner, struct43_0.GetScrollRow(), struct43_0.GetScrollColumn());
+					range = new CellArea(Owner, paneSplit.GetScrollRow(), paneSplit.GetScrollColumn());
 					GetPane(ColumnKind.BottomRight).SetRange(range, 0, range, true);
 				}
 			}
@@ -716,7 +716,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			ViewMetrics metrics = GetViewRange();
 			// The limit is at least 20 units, even when the split is narrower than the header
 			// offset or absent.
-			int limit = metrics.ToIndent(Math.Max(struct43_0.SplitColumn - GetTopRowOffset(), 20));
+			int limit = metrics.ToIndent(Math.Max(paneSplit.SplitColumn - GetTopRowOffset(), 20));
 			int size;
 			// Adds sizes from the origin until they reach the limit. A cell that only partly fits
 			// is counted only if less than half of it is cut off. Example: origin 5, sizes 64,
@@ -754,7 +754,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int value = GetScrollRowOrigin();
 			int total = 0;
 			ViewMetrics metrics = GetViewRange();
-			int limit = metrics.ToTwips(Math.Max(struct43_0.SplitRow - GetLeftColumnOffset(), 20));
+			int limit = metrics.ToTwips(Math.Max(paneSplit.SplitRow - GetLeftColumnOffset(), 20));
 			int size;
 			// Same rule as CountVisibleColumns, bounded at 1048575.
 			while (value < 1048575)
@@ -799,7 +799,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 		internal ColumnKind GetPaneForIndex(int index)
 		{
-			return ComputePaneForIndex(index, struct43_0.SplitColumn, struct43_0.SplitRow);
+			return ComputePaneForIndex(index, paneSplit.SplitColumn, paneSplit.SplitRow);
 		}
 
 		internal static ColumnKind ComputePaneForIndex(int index, int splitColumn, int splitRow)
@@ -823,7 +823,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 		internal int GetPaneIndex(ColumnKind pane)
 		{
-			return ComputePaneIndex(pane, struct43_0.SplitColumn, struct43_0.SplitRow);
+			return ComputePaneIndex(pane, paneSplit.SplitColumn, paneSplit.SplitRow);
 		}
 
 		/// <summary>
@@ -909,7 +909,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			// Any write clears frozen and split state. The second pane's scroll only moves
 			// forward, never back.
-			if (struct43_0.SplitColumn != split || end > struct43_0.GetScrollColumn() || GetFrozen())
+			if (paneSplit.SplitColumn != split || end > paneSplit.GetScrollColumn() || GetFrozen())
 			{
 				// The split is stored in 16 bits, so a sum of sizes above 65535 units throws
 				// rather than wrapping.
@@ -917,10 +917,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					SetFrozen(false);
 					SetSplitFlag(false);
-					struct43_0.SplitColumn = (ushort)split;
-					if (end > struct43_0.GetScrollColumn())
+					paneSplit.SplitColumn = (ushort)split;
+					if (end > paneSplit.GetScrollColumn())
 					{
-						struct43_0.SetScrollColumn(end);
+						paneSplit.SetScrollColumn(end);
 					}
 					return true;
 				}
@@ -941,16 +941,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				ViewMetrics metrics = GetViewRange();
 				split = metrics.ToRowUnits(Owner.SumRowHeightPixelsInRange(metrics, GetScrollRowOrigin(), GetScrollRowOrigin() + split - 1)) + GetLeftColumnOffset();
 			}
-			if (struct43_0.SplitRow != split || end > struct43_0.GetScrollRow() || GetFrozen())
+			if (paneSplit.SplitRow != split || end > paneSplit.GetScrollRow() || GetFrozen())
 			{
 				if ((ushort)split == split)
 				{
 					SetFrozen(false);
 					SetSplitFlag(false);
-					struct43_0.SplitRow = (ushort)split;
-					if (end > struct43_0.GetScrollRow())
+					paneSplit.SplitRow = (ushort)split;
+					if (end > paneSplit.GetScrollRow())
 					{
-						struct43_0.SetScrollRow(end);
+						paneSplit.SetScrollRow(end);
 					}
 					return true;
 				}
@@ -1074,7 +1074,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					int column = range.FirstColumn();
 					if (type == DataSeriesType.AutoFill || trend)
 					{
-						column = Math.Min(range.LastColumn(), sheet.class1256_0.Length - 1);
+						column = Math.Min(range.LastColumn(), sheet.columnStores.Length - 1);
 						while (column > range.FirstColumn() && !sheet.HasContent(row, column))
 						{
 							column--;
@@ -1147,7 +1147,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					if (type == DataSeriesType.AutoFill || trend)
 					{
 						column = range.FirstColumn();
-						if (column >= sheet.class1256_0.Length)
+						if (column >= sheet.columnStores.Length)
 						{
 							continue;
 						}

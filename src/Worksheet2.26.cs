@@ -277,7 +277,7 @@ internal partial class Worksheet2
                     List<string> list;
                     int listIndex;
                     WorkbookContext workbookSet = Owner.workbookSet;
-                    SeriesKind kind = ParseSource(cells, ref valueAndFormula, ref valueInfo, ref workbookSet.struct98_2, out prefixLength, out digitCount, out number, out list, out listIndex);
+                    SeriesKind kind = ParseSource(cells, ref valueAndFormula, ref valueInfo, ref workbookSet.scratchBuffer, out prefixLength, out digitCount, out number, out list, out listIndex);
                     if (kind == _kind)
                     {
                         switch (kind)
@@ -290,7 +290,7 @@ internal partial class Worksheet2
                                 // Later cells need the same text and prefix length. The second
                                 // cell fixes the step ("A1" then "A3" gives 2), and every later
                                 // cell must continue it.
-                                if (workbookSet.struct98_2.ContentEquals(ref struct98_0) && prefixLength == _prefixLength)
+                                if (workbookSet.scratchBuffer.ContentEquals(ref struct98_0) && prefixLength == _prefixLength)
                                 {
                                     count++;
                                     if (count == 2)
@@ -328,7 +328,7 @@ internal partial class Worksheet2
                                     {
                                         _listIndex = listIndex;
                                         if (!_forward)
-                                            ClassifyCase(ref workbookSet.struct98_2);
+                                            ClassifyCase(ref workbookSet.scratchBuffer);
                                         return this;
                                     }
                                     _kind = SeriesKind.Linear;
@@ -460,7 +460,7 @@ internal partial class Worksheet2
                         }
                     }
                     CalcRequest request = CalcRequest.None;
-                    Owner.method_191(Owner, source.Top(), source.FirstColumn(), source.Bottom(), source.LastColumn(), target.Top(), target.FirstColumn(), target.Bottom(), target.LastColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
+                    Owner.PasteRangeFrom(Owner, source.Top(), source.FirstColumn(), source.Bottom(), source.LastColumn(), target.Top(), target.FirstColumn(), target.Bottom(), target.LastColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref request, false, false, false, false, false);
                     position = end + step;
                     return true;
                 }
@@ -517,7 +517,7 @@ internal partial class Worksheet2
 
                         case SeriesKind.Yearly:
                         default:
-                            workbookSet.struct98_2.AssignRange(ref struct98_0, 0, _prefixLength);
+                            workbookSet.scratchBuffer.AssignRange(ref struct98_0, 0, _prefixLength);
                             if (_numberStep > 0)
                             {
                                 // At long.MaxValue the number stops growing and is written
@@ -537,17 +537,17 @@ internal partial class Worksheet2
                                     _number += _numberStep * 2;
                                 }
                             }
-                            workbookSet.struct98_2.AppendLong(_number);
+                            workbookSet.scratchBuffer.AppendLong(_number);
                             // This zero-pads to the source's digit width. Example: prefix "A",
                             // width 3 and number 7 give "A7", so padding is 2 and the result is
                             // "A007".
-                            int padding = _digitCount - (workbookSet.struct98_2.Length() - _prefixLength);
+                            int padding = _digitCount - (workbookSet.scratchBuffer.Length() - _prefixLength);
                             if (padding > 0)
-                                workbookSet.struct98_2.InsertRepeated(_prefixLength, '0', padding);
+                                workbookSet.scratchBuffer.InsertRepeated(_prefixLength, '0', padding);
                             // Whatever followed the prefix in the parsed source text is appended
                             // after the number.
-                            workbookSet.struct98_2.Append(ref struct98_0, _prefixLength, struct98_0.Length() - _prefixLength);
-                            Owner.SetTextInternal(row, column, ref workbookSet.struct98_2);
+                            workbookSet.scratchBuffer.Append(ref struct98_0, _prefixLength, struct98_0.Length() - _prefixLength);
+                            Owner.SetTextInternal(row, column, ref workbookSet.scratchBuffer);
                             // The lock is only ever set here, never cleared.
                             if (Owner.GetCellAt(sourceRow, sourceColumn).Locked())
                                 Owner.SetLocked(row, column, true);
@@ -561,8 +561,8 @@ internal partial class Worksheet2
                             while (_listIndex < 0)
                                 _listIndex += textList.Count;
                             string entry = textList[_listIndex];
-                            workbookSet.struct98_2.AssignText(entry);
-                            char first = workbookSet.struct98_2.CharAt(0);
+                            workbookSet.scratchBuffer.AssignText(entry);
+                            char first = workbookSet.scratchBuffer.CharAt(0);
                             CalculationSettings locale = workbookSet.method_79();
                             bool isUpper = locale.IsUpper(first);
                             // Down writes the whole entry in upper case, Nearest capitalises the
@@ -571,17 +571,17 @@ internal partial class Worksheet2
                             {
                                 case CaseMode.Nearest:
                                     if (!isUpper)
-                                        workbookSet.struct98_2.SetCharAt(0, locale.ToUpper(first));
+                                        workbookSet.scratchBuffer.SetCharAt(0, locale.ToUpper(first));
                                     break;
                                 case CaseMode.Up:
                                     if (isUpper)
-                                        workbookSet.struct98_2.SetCharAt(0, locale.ToLower(first));
+                                        workbookSet.scratchBuffer.SetCharAt(0, locale.ToLower(first));
                                     break;
                                 case CaseMode.Down:
-                                    workbookSet.struct98_2.ToUpper(locale);
+                                    workbookSet.scratchBuffer.ToUpper(locale);
                                     break;
                             }
-                            Owner.SetTextInternal(row, column, ref workbookSet.struct98_2);
+                            Owner.SetTextInternal(row, column, ref workbookSet.scratchBuffer);
                             break;
                     }
                     // SeriesType 0 copies the full style of the current cycling source cell. Other
@@ -931,7 +931,7 @@ internal partial class Worksheet2
                         case FilterKind.Medium:
                             if (_autoFill.SeriesType != 0)
                                 return SeriesKind.Custom;
-                            CharBuffer value = valueInfo.GetText(cells, ref valueAndFormula, ref Owner.workbookSet.struct98_1, false);
+                            CharBuffer value = valueInfo.GetText(cells, ref valueAndFormula, ref Owner.workbookSet.formulaBuffer, false);
                             FormulaCursor parser = new FormulaCursor(Owner.GetFormatter(), value, 0, value.Length());
                             int start = parser.SkipSpaces();
                             if (parser.TryParseLong(out number))

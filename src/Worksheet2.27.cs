@@ -778,7 +778,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     // Widths are kept scaled by 256 after adding 1.42578125, so baseColWidth 8
                     // gives round(9.42578125 * 256) = 2413.
-                    Worksheet.struct8_1.SetDefaultValue((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
+                    Worksheet.columnWidths.SetDefaultValue((int)Math.Round((Reader.ReadDouble() + 1.42578125) * 256.0));
                     Worksheet.HasDefaultColWidth = true;
                     return;
                 case "outlineLevelRow":
@@ -792,7 +792,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     int height = (int)Math.Round(Reader.ReadDouble() * 20.0);
                     if (height != 0)
                     {
-                        Worksheet.struct8_3.SetDefaultValue(height);
+                        Worksheet.rowHeights.SetDefaultValue(height);
                         return;
                     }
                     rowFlags |= RowFlags.Hidden;
@@ -806,7 +806,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     int width = (int)Math.Round(Reader.ReadDouble() * 256.0);
                     if (width != 0)
                     {
-                        Worksheet.struct8_1.SetDefaultValue(width);
+                        Worksheet.columnWidths.SetDefaultValue(width);
                         Worksheet.HasDefaultColWidth = true;
                         hasDefaultColWidth = true;
                         return;
@@ -861,27 +861,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // starting at or before nextColumn fills nothing.
                 if (parser.MinColumn > nextColumn)
                 {
-                    Worksheet.struct10_1.SetRange(nextColumn, parser.MinColumn - 1, Worksheet.struct10_1.DefaultValue());
+                    Worksheet.columnFormatMap.SetRange(nextColumn, parser.MinColumn - 1, Worksheet.columnFormatMap.DefaultValue());
                 }
                 // A range ending at column 16383 sets the format through SetDefaultValue instead of a
                 // ranged SetRange call.
                 if (parser.MaxColumn == 16383)
                 {
-                    Worksheet.struct10_1.SetDefaultValue(format);
+                    Worksheet.columnFormatMap.SetDefaultValue(format);
                 }
                 else
                 {
-                    Worksheet.struct10_1.SetRange(parser.MinColumn, parser.MaxColumn, format);
+                    Worksheet.columnFormatMap.SetRange(parser.MinColumn, parser.MaxColumn, format);
                 }
                 // A width equal to the default from GetDefaultValue is not stored per column.
-                if (parser.Width > 0 && parser.Width != Worksheet.struct8_1.GetDefaultValue())
+                if (parser.Width > 0 && parser.Width != Worksheet.columnWidths.GetDefaultValue())
                 {
-                    Worksheet.struct8_1.SetRangeValue(parser.MinColumn, parser.MaxColumn, parser.Width);
+                    Worksheet.columnWidths.SetRangeValue(parser.MinColumn, parser.MaxColumn, parser.Width);
                 }
                 // Flags equal to ColumnFlags2() are not stored per column.
                 if (parser.Flags != Worksheet.ColumnFlags2())
                 {
-                    Worksheet.struct8_0.SetRangeValue(parser.MinColumn, parser.MaxColumn, (ushort)parser.Flags);
+                    Worksheet.columnFlagMap.SetRangeValue(parser.MinColumn, parser.MaxColumn, (ushort)parser.Flags);
                 }
                 // The next gap is measured from just past this range.
                 nextColumn = parser.MaxColumn + 1;

@@ -61,7 +61,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 	}
 
-	internal void method_191(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool formats, bool numberFormats, bool keepBorders, bool adjustReferences, bool contents, bool skipBlanks, bool transpose, SpreadsheetGear.PasteOperation operation, bool isCut, ref CalcRequest calcRequest, bool contextOption, bool validations, bool shapes, bool excludeMergedAreas, bool excludeConditionalFormats)
+	internal void PasteRangeFrom(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool formats, bool numberFormats, bool keepBorders, bool adjustReferences, bool contents, bool skipBlanks, bool transpose, SpreadsheetGear.PasteOperation operation, bool isCut, ref CalcRequest calcRequest, bool contextOption, bool validations, bool shapes, bool excludeMergedAreas, bool excludeConditionalFormats)
 	{
 		PasteFlags pasteFlags = (PasteFlags)0;
 		if (formats)
@@ -128,7 +128,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// allocated column stores of both sheets are dropped from the copy. For example,
 			// source 0-9 with 6 stores and target 20-29 with 25 stores gives excess min(4, 5) = 4,
 			// so columns 0-5 map to 20-25.
-			int excess = Math.Min(sourceLastColumn + 1 - source.class1256_0.Length, targetLastColumn + 1 - this.class1256_0.Length);
+			int excess = Math.Min(sourceLastColumn + 1 - source.columnStores.Length, targetLastColumn + 1 - this.columnStores.Length);
 			if (excess > 0)
 			{
 				sourceLastColumn -= excess;
@@ -137,7 +137,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			int lastNeeded = targetLastColumn;
 			// Target storage is grown once, up to the last column that pairs with an allocated
 			// source column, instead of column by column inside the loop.
-			excess = Math.Min(sourceLastColumn - sourceFirstColumn + 1, sourceLastColumn + 1 - source.class1256_0.Length);
+			excess = Math.Min(sourceLastColumn - sourceFirstColumn + 1, sourceLastColumn + 1 - source.columnStores.Length);
 			if (excess > 0)
 			{
 				lastNeeded -= excess;
@@ -156,9 +156,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				RunStore targetStore = this.EnsureRowBlocks(targetColumn)[targetColumn];
 				result |= targetStore.CopyRangeTo(sourceStore, sourceFirstRow, targetFirstRow, targetLastRow - targetFirstRow + 1, sourceLastRow - sourceFirstRow + 1, true, adjustReferences, context, true, true, true);
 			}
-			else if (targetColumn < this.class1256_0.Length)
+			else if (targetColumn < this.columnStores.Length)
 			{
-				this.class1256_0[targetColumn].SplitAt(targetFirstRow, targetLastRow - targetFirstRow + 1, true);
+				this.columnStores[targetColumn].SplitAt(targetFirstRow, targetLastRow - targetFirstRow + 1, true);
 			}
 			// The source column wraps, so a narrower source is tiled across the target.
 			if (++sourceColumn > sourceLastColumn)
@@ -215,10 +215,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					currentFormat = resolved;
 				}
 				cellFormat = currentFormat;
-				CellFormat2 defaultFormat = this.struct10_2.method_1(targetRow);
+				CellFormat2 defaultFormat = this.rowFormatMap.method_1(targetRow);
 				if (defaultFormat == null)
 				{
-					defaultFormat = this.struct10_1.method_1(targetColumn);
+					defaultFormat = this.columnFormatMap.method_1(targetColumn);
 				}
 				if (cellFormat == defaultFormat)
 				{
@@ -256,10 +256,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				this.SetCellStyleRange(targetRow, targetColumn, targetRow + span - 1, cellFormat);
 				j += span - 1;
-				if (span == targetRowCount && cellFormat == null && sourceColumn >= source.struct10_0.Length && targetColumn >= this.struct10_0.Length)
+				if (span == targetRowCount && cellFormat == null && sourceColumn >= source.columnCellFormats.Length && targetColumn >= this.columnCellFormats.Length)
 				{
-					int sourceNext = source.struct10_1.NextBoundary(sourceColumn);
-					int targetNext = this.struct10_1.NextBoundary(targetColumn);
+					int sourceNext = source.columnFormatMap.NextBoundary(sourceColumn);
+					int targetNext = this.columnFormatMap.NextBoundary(targetColumn);
 					int columnSpan = Math.Min(sourceNext - sourceColumn, targetNext - targetColumn);
 					// For example, at offset 2 of 5 source columns with 10 matching columns, i
 					// advances by min(10, 3) - 1 = 2.
@@ -280,7 +280,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// A paste that is not a cut is split into runs when the count from the source's row
 			// data covers some, but not all, of the source rows.
-			int runLength = source.CountVisibleRunLength(ref source.struct8_2, sourceFirstRow, sourceLastRow);
+			int runLength = source.CountVisibleRunLength(ref source.rowFlagMap, sourceFirstRow, sourceLastRow);
 			if (runLength != 0 && runLength != sourceRowCount)
 			{
 				this.PasteSegmented(source, sourceFirstRow, sourceFirstColumn, sourceLastRow, sourceLastColumn, targetFirstRow, targetFirstColumn, targetLastRow, targetLastColumn, flags, operation, ref calcRequest);
@@ -355,8 +355,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if ((flags & PasteFlags.Feature0) != 0)
 			{
-				this.struct8_3.CopyRange(ref source.struct8_3, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
-				this.struct8_2.CopyRange(ref source.struct8_2, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
+				this.rowHeights.CopyRange(ref source.rowHeights, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
+				this.rowFlagMap.CopyRange(ref source.rowFlagMap, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
 				this.OutlinePrefs.MarkRowsDirty();
 				calcRequest = CalcRequest.const_9;
 			}
@@ -364,16 +364,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				if (entireColumns)
 				{
-					CellFormat2 defaultFormat = this.parentWorkbook.method_70().EnsureOwned(source.struct10_1.DefaultValue());
-					this.struct10_1.SetDefaultValue(defaultFormat);
+					CellFormat2 defaultFormat = this.parentWorkbook.method_70().EnsureOwned(source.columnFormatMap.DefaultValue());
+					this.columnFormatMap.SetDefaultValue(defaultFormat);
 				}
-				this.struct10_2.CopyRangeFrom(ref source.struct10_2, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
+				this.rowFormatMap.CopyRangeFrom(ref source.rowFormatMap, sourceFirstRow, sourceLastRow, targetFirstRow, targetLastRow);
 				// After copying row defaults for whole rows, target rows still without a default
 				// get the source's column default, remapped into this workbook.
-				if (!entireColumns && this.struct10_2.IsRangeFree(targetFirstRow, targetLastRow))
+				if (!entireColumns && this.rowFormatMap.IsRangeFree(targetFirstRow, targetLastRow))
 				{
-					CellFormat2 fillFormat = this.parentWorkbook.method_70().EnsureOwned(source.struct10_1.DefaultValue());
-					this.struct10_2.FillRange(targetFirstRow, targetLastRow, fillFormat);
+					CellFormat2 fillFormat = this.parentWorkbook.method_70().EnsureOwned(source.columnFormatMap.DefaultValue());
+					this.rowFormatMap.FillRange(targetFirstRow, targetLastRow, fillFormat);
 				}
 			}
 		}
@@ -381,14 +381,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if ((flags & PasteFlags.Feature0) != 0)
 			{
-				this.struct8_1.CopyRange(ref source.struct8_1, sourceFirstColumn, sourceLastColumn, targetFirstColumn, targetLastColumn);
-				this.struct8_0.CopyRange(ref source.struct8_0, sourceFirstColumn, sourceLastColumn, targetFirstColumn, targetLastColumn);
+				this.columnWidths.CopyRange(ref source.columnWidths, sourceFirstColumn, sourceLastColumn, targetFirstColumn, targetLastColumn);
+				this.columnFlagMap.CopyRange(ref source.columnFlagMap, sourceFirstColumn, sourceLastColumn, targetFirstColumn, targetLastColumn);
 				this.OutlinePrefs.MarkColumnsDirty();
 				calcRequest = CalcRequest.const_9;
 			}
 			if ((flags & (PasteFlags.Feature0 | PasteFlags.Feature1)) != 0)
 			{
-				this.struct10_1.CopyRangeFrom(ref source.struct10_1, sourceFirstColumn, sourceLastColumn, targetFirstColumn, targetLastColumn);
+				this.columnFormatMap.CopyRangeFrom(ref source.columnFormatMap, sourceFirstColumn, sourceLastColumn, targetFirstColumn, targetLastColumn);
 			}
 		}
 		bool pasteFormats = false;
@@ -522,10 +522,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// row has none, is stored as null. The cell then keeps no format of
 							// its own.
 							cellFormat = currentFormat;
-							CellFormat2 defaultFormat = this.struct10_2.method_1(targetRow);
+							CellFormat2 defaultFormat = this.rowFormatMap.method_1(targetRow);
 							if (defaultFormat == null)
 							{
-								defaultFormat = this.struct10_1.method_1(targetColumn);
+								defaultFormat = this.columnFormatMap.method_1(targetColumn);
 							}
 							if (cellFormat == defaultFormat)
 							{
@@ -668,7 +668,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 								if (sourceFormula != null)
 								{
 									bool shared;
-									CalcMode2 mode = sourceStore.struct16_1.items[sourceCursor.Index].GetKindOf(this.GetWorkbookSet(), out shared);
+									CalcMode2 mode = sourceStore.resultSlotStore.items[sourceCursor.Index].GetKindOf(this.GetWorkbookSet(), out shared);
 									// The source formula is translated to the target position and
 									// wrapped in parentheses. That keeps its own precedence inside
 									// the combined expression, for example (A1+B1)*(C1).
@@ -765,10 +765,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// past all stores, later columns sharing the same column default are
 						// skipped too. The skip is capped at the source columns left before the
 						// wrap.
-						if (span == targetRowCount && cellFormat == null && sourceColumn >= source.class1256_0.Length && sourceColumn >= source.struct10_0.Length && targetColumn >= this.class1256_0.Length && targetColumn >= this.struct10_0.Length)
+						if (span == targetRowCount && cellFormat == null && sourceColumn >= source.columnStores.Length && sourceColumn >= source.columnCellFormats.Length && targetColumn >= this.columnStores.Length && targetColumn >= this.columnCellFormats.Length)
 						{
-							int sourceNext = source.struct10_1.NextBoundary(sourceColumn);
-							int targetNext = this.struct10_1.NextBoundary(targetColumn);
+							int sourceNext = source.columnFormatMap.NextBoundary(sourceColumn);
+							int targetNext = this.columnFormatMap.NextBoundary(targetColumn);
 							int columnSpan = Math.Min(sourceNext - sourceColumn, targetNext - targetColumn);
 							i += Math.Min(columnSpan, sourceColumnCount - (sourceColumn - sourceFirstColumn)) - 1;
 						}
@@ -792,8 +792,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void ClearRangeLayouts(Worksheet2 source, int sourceFirst, int sourceLast, int targetFirst, int targetLast)
 	{
-		this.struct8_1.CopyRange(ref source.struct8_1, sourceFirst, sourceLast, targetFirst, targetLast);
-		this.struct8_0.CombineRange(ref source.struct8_0, sourceFirst, sourceLast, targetFirst, targetLast, 104);
+		this.columnWidths.CopyRange(ref source.columnWidths, sourceFirst, sourceLast, targetFirst, targetLast);
+		this.columnFlagMap.CombineRange(ref source.columnFlagMap, sourceFirst, sourceLast, targetFirst, targetLast, 104);
 	}
 
 	internal void CopyShapes(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool transpose)

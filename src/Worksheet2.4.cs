@@ -23,64 +23,64 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			// truncated and shifted instead of moving cells one by one.
 			if (result2 == 1048576)
 			{
-				this.struct8_1.TruncateRange(A_1, result);
-				this.struct8_0.TruncateRange(A_1, result);
+				this.columnWidths.TruncateRange(A_1, result);
+				this.columnFlagMap.TruncateRange(A_1, result);
 				this.OutlinePrefs.MarkColumnsDirty();
-				this.struct10_1.InsertGap(A_1, result);
+				this.columnFormatMap.InsertGap(A_1, result);
 				this.OutlineSettings.DeleteColumns(A_1, result);
 				this.FirstPageHeaderFooter.ShiftHorizontalBreaksBackward(A_1, result);
 				int i;
 				// num3 counts the columns to the right of the block that must slide left. Example:
 				// with 16384 stores, A_1 = 2 and A_3 = 4, the 16380 stores from index 5 onward
 				// move to index 2 and onward.
-				int num3 = this.class1256_0.Length - 1 - A_3;
+				int num3 = this.columnStores.Length - 1 - A_3;
 				if (num3 > 0)
 				{
 					for (i = A_1; i < A_1 + num3; i++)
 					{
-						RunStore class2 = this.class1256_0[i + result];
+						RunStore class2 = this.columnStores[i + result];
 						// The moved store is renumbered to its new column index before it is
 						// placed there.
 						class2.version = i;
-						this.class1256_0[i] = class2;
+						this.columnStores[i] = class2;
 					}
 					// Tail slots vacated by the shift get fresh empty stores, so no store appears
 					// at two indices.
-					for (; i < this.class1256_0.Length; i++)
+					for (; i < this.columnStores.Length; i++)
 					{
-						this.class1256_0[i] = new RunStore(this, i);
+						this.columnStores[i] = new RunStore(this, i);
 					}
 				}
 				for (i = A_1; i <= A_3; i++)
 				{
-					if (i >= this.struct10_0.Length)
+					if (i >= this.columnCellFormats.Length)
 					{
 						break;
 					}
-					this.struct10_0[i].Clear();
+					this.columnCellFormats[i].Clear();
 				}
 				// Per-column formats right of the block are copied left over the deleted columns.
 				// The tail is then cleared and re-initialized so it does not hold duplicates of
 				// shifted entries.
-				num3 = this.struct10_0.Length - (A_3 + 1);
+				num3 = this.columnCellFormats.Length - (A_3 + 1);
 				if (num3 > 0)
 				{
-					ArrayUtil.CopyElementsAt(this.struct10_0, A_3 + 1, this.struct10_0, A_1, num3);
+					ArrayUtil.CopyElementsAt(this.columnCellFormats, A_3 + 1, this.columnCellFormats, A_1, num3);
 				}
 				// Only slots at or after both the old tail start and A_1 still hold copied-from
 				// data. Those slots are cleared here.
-				for (i = Math.Max(this.struct10_0.Length - result, A_1); i <= A_3; i++)
+				for (i = Math.Max(this.columnCellFormats.Length - result, A_1); i <= A_3; i++)
 				{
-					if (i >= this.struct10_0.Length)
+					if (i >= this.columnCellFormats.Length)
 					{
 						break;
 					}
-					this.struct10_0[i].Clear();
+					this.columnCellFormats[i].Clear();
 				}
-				for (; i < this.struct10_0.Length; i++)
+				for (; i < this.columnCellFormats.Length; i++)
 				{
-					this.struct10_0[i] = default(RangeMap);
-					this.struct10_0[i].Initialize(this.parentWorkbook.method_70(), null, 1048575);
+					this.columnCellFormats[i] = default(RangeMap);
+					this.columnCellFormats[i].Initialize(this.parentWorkbook.method_70(), null, 1048575);
 				}
 			}
 			else
@@ -88,19 +88,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				// Partial-height delete: for each column from A_1 on, rows A_0..A_2 are pulled in
 				// from the column result places to the right. Whatever part of the band has no
 				// source cells is removed.
-				for (int i = A_1; i < this.class1256_0.Length; i++)
+				for (int i = A_1; i < this.columnStores.Length; i++)
 				{
 					int num3 = 0;
-					if (i + result < this.class1256_0.Length)
+					if (i + result < this.columnStores.Length)
 					{
-						RunStore class2 = this.class1256_0[i + result];
+						RunStore class2 = this.columnStores[i + result];
 						// num4 caps the copy at the source's used length, so empty source tails
 						// are not copied.
 						int num4 = Math.Min(A_2, class2.Length() - 1);
 						if (num4 >= A_0 && class2.HasContiguousRun(A_0, num4))
 						{
 							num3 = num4 - A_0 + 1;
-							RunStore class3 = this.class1256_0[i];
+							RunStore class3 = this.columnStores[i];
 							class3.CopyRangeTo(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
 							class3.ScanRange(A_0, num4);
 							class3.AcquireTexts(A_0, num4);
@@ -110,15 +110,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					// down to result2 rows, is emptied.
 					if (num3 < result2)
 					{
-						this.class1256_0[i].SplitAt(A_0 + num3, result2 - num3, false);
+						this.columnStores[i].SplitAt(A_0 + num3, result2 - num3, false);
 					}
 				}
-				int num5 = Math.Max(this.struct10_0.Length - 1, this.struct10_1.LastEnd());
+				int num5 = Math.Max(this.columnCellFormats.Length - 1, this.columnFormatMap.LastEnd());
 				for (int i = A_1; i <= num5; i++)
 				{
-					if (i < this.struct10_0.Length)
+					if (i < this.columnCellFormats.Length)
 					{
-						this.struct10_0[i].ApplyRange(A_0, A_2);
+						this.columnCellFormats[i].ApplyRange(A_0, A_2);
 					}
 					for (int j = A_0; j <= A_2; j++)
 					{
@@ -130,7 +130,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						if (this.GetCellAt(j, i) != class4)
 						{
 							this.EnsureColumn(i);
-							this.struct10_0[i][j] = class4;
+							this.columnCellFormats[i][j] = class4;
 						}
 					}
 				}
@@ -148,18 +148,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			// set and the block touches a protected range.
 			if (result == 16384 || (this.IsRecalcPending && this.ProtectedRanges.Intersects(A_0, A_1, A_2, A_3)))
 			{
-				this.struct8_3.TruncateRange(A_0, result2);
-				this.struct8_2.TruncateRange(A_0, result2);
+				this.rowHeights.TruncateRange(A_0, result2);
+				this.rowFlagMap.TruncateRange(A_0, result2);
 				this.OutlinePrefs.MarkRowsDirty();
-				this.struct10_2.InsertGap(A_0, result2);
+				this.rowFormatMap.InsertGap(A_0, result2);
 			}
 			if (result == 16384)
 			{
 				this.OutlineSettings.DeleteRows(A_0, result2);
 				this.EvenOddHeaderFooter.ShiftVerticalBreaksBackward(A_0, result2);
 			}
-			int num5 = Math.Max(this.class1256_0.Length, this.struct10_0.Length) - 1;
-			num5 = Math.Max(num5, this.struct10_1.LastEnd());
+			int num5 = Math.Max(this.columnStores.Length, this.columnCellFormats.Length) - 1;
+			num5 = Math.Max(num5, this.columnFormatMap.LastEnd());
 			if (num5 > A_3)
 			{
 				num5 = A_3;
@@ -169,17 +169,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				// Partial-width up shift: the run is rebuilt piece by piece between format
 				// boundaries, unless the row map can take the range directly. In that case the gap
 				// is inserted without walking.
-				if (result != 16384 && !this.struct10_2.CanFit(A_0, 1048575))
+				if (result != 16384 && !this.rowFormatMap.CanFit(A_0, 1048575))
 				{
 					this.EnsureColumn(i);
 					int num6 = A_0;
 					while (true)
 					{
-						CellFormat2 class5 = (num6 + result2 <= 1048575) ? this.GetCellAt(num6 + result2, i) : this.struct10_1[i];
-						CellFormat2 class6 = this.struct10_2[num6];
+						CellFormat2 class5 = (num6 + result2 <= 1048575) ? this.GetCellAt(num6 + result2, i) : this.columnFormatMap[i];
+						CellFormat2 class6 = this.rowFormatMap[num6];
 						if (class6 == null)
 						{
-							class6 = this.struct10_1[i];
+							class6 = this.columnFormatMap[i];
 						}
 						int num7 = num6;
 						this.FindNearestBoundary(ref num7, i);
@@ -198,7 +198,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						}
 						// null is stored where the cell format equals the row-level format, so the
 						// row format applies there instead of a copy.
-						this.struct10_0[i].SetRange(num6, num6 + num8 - 1, (class6 != class5) ? class5 : null);
+						this.columnCellFormats[i].SetRange(num6, num6 + num8 - 1, (class6 != class5) ? class5 : null);
 						// The walk stops once the boundary search reaches one past the last row.
 						if (num7 == 1048576)
 						{
@@ -207,18 +207,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						num6 += num8;
 					}
 				}
-				else if (i < this.struct10_0.Length)
+				else if (i < this.columnCellFormats.Length)
 				{
-					this.struct10_0[i].InsertGap(A_0, result2);
+					this.columnCellFormats[i].InsertGap(A_0, result2);
 				}
-				if (i < this.class1256_0.Length)
+				if (i < this.columnStores.Length)
 				{
 					// Only rows that exist in the column store are deleted. Example: with a used
 					// length of 10, A_0 = 3 and A_2 = 20, 7 rows are removed.
-					int num6 = Math.Min(A_2 + 1, this.class1256_0[i].Length()) - A_0;
+					int num6 = Math.Min(A_2 + 1, this.columnStores[i].Length()) - A_0;
 					if (num6 > 0)
 					{
-						this.class1256_0[i].DeleteRows(A_0, num6);
+						this.columnStores[i].DeleteRows(A_0, num6);
 					}
 				}
 			}
@@ -544,7 +544,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		// The low three bits hold a 0-based index. Example: a stored value of 13 gives (13 & 7) +
 		// 1 = 6.
-		return (this.struct8_0.GetValue(A_0) & 7) + 1;
+		return (this.columnFlagMap.GetValue(A_0) & 7) + 1;
 	}
 
 	/// <summary>
@@ -559,7 +559,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		int num = this.GetColumnWidthPixels(A_0, A_1);
 		int num2 = Math.Min(A_3 ? num : this.GetRowHeightPixels(A_0, A_2), num);
-		CellFormat @class = this.struct10_1.DefaultValue().Font();
+		CellFormat @class = this.columnFormatMap.DefaultValue().Font();
 		int index = A_0.MeasureWidth(ElementKind.ColumnWidth, @class);
 		int num3 = A_0.ToTwips(index);
 		return Math.Max(Math.Min(num2, num3), 0);
@@ -567,14 +567,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetRowHeightRaw(int A_0)
 	{
-		return this.struct8_1.GetValue(A_0);
+		return this.columnWidths.GetValue(A_0);
 	}
 
 	internal int GetRowHeightPixels(ViewMetrics A_0, int A_1)
 	{
 		if (A_1 != 16384 && !this.IsRowHidden(A_1))
 		{
-			return A_0.ToPixelsInt(this.struct8_1.GetValue(A_1));
+			return A_0.ToPixelsInt(this.columnWidths.GetValue(A_1));
 		}
 		return 0;
 	}
@@ -592,12 +592,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num5;
 			int num6;
-			this.struct8_1.GetRangeAt(A_1, out num3, out num4, out num5);
+			this.columnWidths.GetRangeAt(A_1, out num3, out num4, out num5);
 			if (num4 + 1 < num2)
 			{
 				num2 = num4 + 1;
 			}
-			this.struct8_0.GetRangeAt(A_1, out num3, out num4, out num6);
+			this.columnFlagMap.GetRangeAt(A_1, out num3, out num4, out num6);
 			if (num4 + 1 < num2)
 			{
 				num2 = num4 + 1;
@@ -616,7 +616,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_1 != 16384 && !this.IsRowHidden(A_1))
 		{
-			return A_0.ColumnWidthScaled(this.struct8_1.GetValue(A_1));
+			return A_0.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
 		return 0.0;
 	}
@@ -625,7 +625,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_1 != 16384)
 		{
-			return A_0.ColumnWidthScaled(this.struct8_1.GetValue(A_1));
+			return A_0.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
 		return 0.0;
 	}
@@ -640,12 +640,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num5;
 			int num6;
-			this.struct8_1.GetRangeAt(A_1, out num3, out num4, out num5);
+			this.columnWidths.GetRangeAt(A_1, out num3, out num4, out num5);
 			if (num4 + 1 < num2)
 			{
 				num2 = num4 + 1;
 			}
-			this.struct8_0.GetRangeAt(A_1, out num3, out num4, out num6);
+			this.columnFlagMap.GetRangeAt(A_1, out num3, out num4, out num6);
 			if (num4 + 1 < num2)
 			{
 				num2 = num4 + 1;
@@ -689,7 +689,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal void FormatNumericCell(NumberFormat2 A_0, double A_1, out CharBuffer A_2)
 	{
-		this.workbookSet.struct98_2.SetLength(0);
+		this.workbookSet.scratchBuffer.SetLength(0);
 		// Date-like values with a date-first format are shown with built-in format 22 when the
 		// format has a time part, otherwise 14.
 		if (A_0.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.parentWorkbook.Date1904))
@@ -714,15 +714,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			if (A_0.StartsWithPercent() && MathHelper.IsWholeNumber(A_1 * 100.0))
 			{
 				A_1 *= 100.0;
-				this.workbookSet.struct98_2.AppendNumber(A_1, this.GetFormatter());
-				this.workbookSet.struct98_2.Append('%');
+				this.workbookSet.scratchBuffer.AppendNumber(A_1, this.GetFormatter());
+				this.workbookSet.scratchBuffer.Append('%');
 				// The returned buffer is the shared text buffer. It is overwritten by the next
 				// call.
-				A_2 = this.workbookSet.struct98_2;
+				A_2 = this.workbookSet.scratchBuffer;
 				return;
 			}
-			this.workbookSet.struct98_2.AppendNumber(A_1, this.GetFormatter());
-			A_2 = this.workbookSet.struct98_2;
+			this.workbookSet.scratchBuffer.AppendNumber(A_1, this.GetFormatter());
+			A_2 = this.workbookSet.scratchBuffer;
 			return;
 		}
 		CalcEngine class2 = this.GetCalcEngine();
@@ -769,8 +769,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		int int_2 = A_0.RowEnd;
 		int int_3 = A_0.ArgumentCount;
 		int int_4 = A_0.ColumnEnd;
-		int num = this.CountVisibleIndices(ref this.struct8_2, int_, int_2);
-		int num2 = this.CountVisibleIndices(ref this.struct8_0, int_3, int_4);
+		int num = this.CountVisibleIndices(ref this.rowFlagMap, int_, int_2);
+		int num2 = this.CountVisibleIndices(ref this.columnFlagMap, int_3, int_4);
 		// If nothing in the block is hidden, the plain copy is used.
 		if (num == int_2 - int_ + 1 && num2 == int_4 - int_3 + 1)
 		{
@@ -791,7 +791,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num6;
 			int num7;
-			this.struct8_2.GetRangeAt(i, out num4, out num6, out num7);
+			this.rowFlagMap.GetRangeAt(i, out num4, out num6, out num7);
 			if (num4 < i)
 			{
 				num4 = i;
@@ -809,7 +809,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					int num10;
 					int num12;
 					int num13;
-					this.struct8_0.GetRangeAt(num8, out num10, out num12, out num13);
+					this.columnFlagMap.GetRangeAt(num8, out num10, out num12, out num13);
 					if (num10 < num8)
 					{
 						num10 = num8;
@@ -929,7 +929,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetColumnFormatIndex(int A_0)
 	{
-		return (this.struct8_2.GetValue(A_0) & 7) + 1;
+		return (this.rowFlagMap.GetValue(A_0) & 7) + 1;
 	}
 
 	/// <summary>
@@ -942,10 +942,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetColumnWidthUnits(int A_0)
 	{
-		this.method_149(A_0, A_0);
+		this.AutoFitRowsInRange(A_0, A_0);
 		if (!this.IsColumnHiddenFlag(A_0))
 		{
-			return this.struct8_3.GetValue(A_0);
+			return this.rowHeights.GetValue(A_0);
 		}
 		return 0;
 	}
@@ -954,10 +954,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_1 != 1048576)
 		{
-			this.method_149(A_1, A_1);
+			this.AutoFitRowsInRange(A_1, A_1);
 			if (!this.IsColumnHiddenFlag(A_1))
 			{
-				return A_0.ToTwips(this.struct8_3.GetValue(A_1));
+				return A_0.ToTwips(this.rowHeights.GetValue(A_1));
 			}
 		}
 		return 0;
@@ -965,7 +965,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int SumRowHeightPixelsInRange(ViewMetrics A_0, int A_1, int A_2)
 	{
-		this.method_149(A_1, A_2);
+		this.AutoFitRowsInRange(A_1, A_2);
 		int num = 0;
 		do
 		{
@@ -974,12 +974,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num5;
 			int num6;
-			this.struct8_3.GetRangeAt(A_1, out num3, out num4, out num5);
+			this.rowHeights.GetRangeAt(A_1, out num3, out num4, out num5);
 			if (num4 + 1 < num2)
 			{
 				num2 = num4 + 1;
 			}
-			this.struct8_2.GetRangeAt(A_1, out num3, out num4, out num6);
+			this.rowFlagMap.GetRangeAt(A_1, out num3, out num4, out num6);
 			if (num4 + 1 < num2)
 			{
 				num2 = num4 + 1;
@@ -998,11 +998,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_0 != 1048576)
 		{
-			this.method_149(A_0, A_0);
+			this.AutoFitRowsInRange(A_0, A_0);
 			if (!this.IsColumnHiddenFlag(A_0))
 			{
 				// Stored widths are divided by 20. Example: 300 gives 15.0.
-				return this.struct8_3.GetValue(A_0) / 20.0;
+				return this.rowHeights.GetValue(A_0) / 20.0;
 			}
 		}
 		return 0.0;
@@ -1012,8 +1012,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	{
 		if (A_0 != 1048576)
 		{
-			this.method_149(A_0, A_0);
-			return this.struct8_3.GetValue(A_0) / 20.0;
+			this.AutoFitRowsInRange(A_0, A_0);
+			return this.rowHeights.GetValue(A_0) / 20.0;
 		}
 		return 0.0;
 	}
@@ -1032,9 +1032,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num5;
 			int num6;
-			this.struct8_1.GetRangeAt(num, out num3, out num4, out num5);
+			this.columnWidths.GetRangeAt(num, out num3, out num4, out num5);
 			int num8 = num4 + 1;
-			this.struct8_0.GetRangeAt(num, out num3, out num4, out num6);
+			this.columnFlagMap.GetRangeAt(num, out num3, out num4, out num6);
 			if (num8 > num4 + 1)
 			{
 				num8 = num4 + 1;
@@ -1087,9 +1087,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num5;
 			int num6;
-			this.struct8_1.GetRangeAt(num, out num3, out num4, out num5);
+			this.columnWidths.GetRangeAt(num, out num3, out num4, out num5);
 			int num8 = num4 + 1;
-			this.struct8_0.GetRangeAt(num, out num3, out num4, out num6);
+			this.columnFlagMap.GetRangeAt(num, out num3, out num4, out num6);
 			if (num8 > num4 + 1)
 			{
 				num8 = num4 + 1;
@@ -1139,9 +1139,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num4;
 			int num5;
 			int num6;
-			this.struct8_3.GetRangeAt(num, out num3, out num4, out num5);
+			this.rowHeights.GetRangeAt(num, out num3, out num4, out num5);
 			int num8 = num4 + 1;
-			this.struct8_2.GetRangeAt(num, out num3, out num4, out num6);
+			this.rowFlagMap.GetRangeAt(num, out num3, out num4, out num6);
 			if (num8 > num4 + 1)
 			{
 				num8 = num4 + 1;
@@ -1205,8 +1205,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override int CountCells(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
-		int column = Math.Min(lastColumn, this.class1256_0.Length - 1);
-		while (column >= firstColumn && !this.class1256_0[column].HasContiguousRun(firstRow, lastRow))
+		int column = Math.Min(lastColumn, this.columnStores.Length - 1);
+		while (column >= firstColumn && !this.columnStores[column].HasContiguousRun(firstRow, lastRow))
 		{
 			column--;
 		}
@@ -1219,7 +1219,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal override int GetColumnCount()
 	{
-		return this.class1256_0.Length;
+		return this.columnStores.Length;
 	}
 
 	/// <summary>
@@ -1227,9 +1227,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override int NextBlankRow(int row, int column)
 	{
-		if (column < this.class1256_0.Length)
+		if (column < this.columnStores.Length)
 		{
-			RunStore store = this.class1256_0[column];
+			RunStore store = this.columnStores[column];
 			while (row < store.Length() && store.IsWithinSegment(row))
 			{
 				row++;
@@ -1252,7 +1252,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		double total = 0.0;
 		for (int column = state.ArgumentCount; column <= state.ColumnEnd; column++)
 		{
-			total += column < this.class1256_0.Length ? this.class1256_0[column].CountRuns(ref state) : rows;
+			total += column < this.columnStores.Length ? this.columnStores[column].CountRuns(ref state) : rows;
 		}
 		return total;
 	}
@@ -1262,10 +1262,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override void EvaluateToState(ref CalcEngine.EvalState state)
 	{
-		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		int last = Math.Min(state.ColumnEnd, this.columnStores.Length - 1);
 		for (int column = state.ArgumentCount; column <= last; column++)
 		{
-			this.class1256_0[column].ApplyValues(ref state);
+			this.columnStores[column].ApplyValues(ref state);
 		}
 	}
 
@@ -1274,10 +1274,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override void FillNumberGrid(ref CalcEngine.EvalState state, Matrix2 values)
 	{
-		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		int last = Math.Min(state.ColumnEnd, this.columnStores.Length - 1);
 		for (int column = state.ArgumentCount; column <= last; column++)
 		{
-			this.class1256_0[column].FillDoubles(ref state, values.Data, values.Offset + (column - state.ArgumentCount) * values.Stride);
+			this.columnStores[column].FillDoubles(ref state, values.Data, values.Offset + (column - state.ArgumentCount) * values.Stride);
 		}
 	}
 
@@ -1312,10 +1312,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override void ReadArrayValues(ref CalcEngine.EvalState state, FormulaNodes.ArrayResult values, int rowOffset, int columnOffset)
 	{
-		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		int last = Math.Min(state.ColumnEnd, this.columnStores.Length - 1);
 		for (int column = state.ArgumentCount; column <= last; column++)
 		{
-			this.class1256_0[column].WriteValues(ref state, values, rowOffset, columnOffset + column - state.ArgumentCount);
+			this.columnStores[column].WriteValues(ref state, values, rowOffset, columnOffset + column - state.ArgumentCount);
 		}
 	}
 
@@ -1325,12 +1325,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override bool AdvanceArea(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
 	{
-		int last = Math.Min((int)writer.ColEnd, this.class1256_0.Length - 1);
+		int last = Math.Min((int)writer.ColEnd, this.columnStores.Length - 1);
 		for (int column = writer.Column; column <= last; column++)
 		{
 			state.ReferenceDepth = writer.Row;
 			state.RowEnd = writer.EndRow;
-			if (!this.class1256_0[column].AdvanceRecalc(ref state, writer))
+			if (!this.columnStores[column].AdvanceRecalc(ref state, writer))
 			{
 				writer.Column = (short)column;
 				return false;
@@ -1345,10 +1345,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override void WriteResult(ref CalcEngine.EvalState state)
 	{
-		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		int last = Math.Min(state.ColumnEnd, this.columnStores.Length - 1);
 		for (int column = state.ArgumentCount; column <= last; column++)
 		{
-			this.class1256_0[column].CopyValuesTo(ref state);
+			this.columnStores[column].CopyValuesTo(ref state);
 		}
 	}
 
@@ -1357,10 +1357,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override void PushArea(ref CalcEngine.EvalState state)
 	{
-		int last = Math.Min(state.ColumnEnd, this.class1256_0.Length - 1);
+		int last = Math.Min(state.ColumnEnd, this.columnStores.Length - 1);
 		for (int column = state.ArgumentCount; column <= last; column++)
 		{
-			this.class1256_0[column].WriteRuns(ref state);
+			this.columnStores[column].WriteRuns(ref state);
 		}
 	}
 
@@ -1370,9 +1370,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal void CopyValuesTo(Worksheet2 target)
 	{
-		for (int column = 0; column < this.class1256_0.Length; column++)
+		for (int column = 0; column < this.columnStores.Length; column++)
 		{
-			for (int row = 0; row < this.class1256_0[column].Length(); row++)
+			for (int row = 0; row < this.columnStores[column].Length(); row++)
 			{
 				object value = this.GetCellValue(row, column);
 				if (value is double)
@@ -1397,15 +1397,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	internal override void WriteExternalSheetData(ElementWriter2 writer)
 	{
 		int lastRow = -1;
-		for (int column = 0; column < this.class1256_0.Length; column++)
+		for (int column = 0; column < this.columnStores.Length; column++)
 		{
-			lastRow = Math.Max(lastRow, this.class1256_0[column].Length() - 1);
+			lastRow = Math.Max(lastRow, this.columnStores[column].Length() - 1);
 		}
 		SpreadsheetGear.Advanced.Cells.IValues values = this;
 		for (int row = 0; row <= lastRow; row++)
 		{
 			bool rowOpen = false;
-			for (int column = 0; column < this.class1256_0.Length; column++)
+			for (int column = 0; column < this.columnStores.Length; column++)
 			{
 				SpreadsheetGear.Advanced.Cells.IValue value = this.HasContent(row, column) ? values[row, column] : null;
 				if (value == null)
@@ -1457,10 +1457,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	internal void ReadCell(ref RunStore.RunFilter filter, int row, int column)
 	{
 		filter.Clear();
-		if (column < this.class1256_0.Length)
+		if (column < this.columnStores.Length)
 		{
 			RunStore.RunCursor cursor = default(RunStore.RunCursor);
-			this.class1256_0[column].TryGetRun(row, ref cursor, ref filter);
+			this.columnStores[column].TryGetRun(row, ref cursor, ref filter);
 		}
 	}
 
@@ -1477,9 +1477,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal void ReadCounters(ref long counter0, ref long counter1, ref long counter2, ref long counter3, ref long counter4, ref long counter5, ref long counter6, ref long counter7, ref long counter8, ref long counter9, ref long counter10, ref double total0, ref double total1)
 	{
-		for (int column = 0; column < this.class1256_0.Length; column++)
+		for (int column = 0; column < this.columnStores.Length; column++)
 		{
-			this.class1256_0[column].ReadCounters(ref counter0, ref counter1, ref counter2, ref counter3, ref counter4, ref counter5, ref counter6, ref counter7, ref counter8, ref counter9, ref counter10, ref total0, ref total1);
+			this.columnStores[column].ReadCounters(ref counter0, ref counter1, ref counter2, ref counter3, ref counter4, ref counter5, ref counter6, ref counter7, ref counter8, ref counter9, ref counter10, ref total0, ref total1);
 		}
 	}
 
@@ -1489,11 +1489,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal object GetCellValue(int row, int column)
 	{
-		if (column >= this.class1256_0.Length)
+		if (column >= this.columnStores.Length)
 		{
 			return null;
 		}
-		return this.class1256_0[column].method_97(row);
+		return this.columnStores[column].GetCellObject(row);
 	}
 
 	/// <summary>
@@ -1501,11 +1501,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal SpreadsheetGear.Advanced.Cells.IValue GetValueAt(int row, int column)
 	{
-		if (column >= this.class1256_0.Length)
+		if (column >= this.columnStores.Length)
 		{
 			return null;
 		}
-		return this.class1256_0[column].GetValue2(row);
+		return this.columnStores[column].GetValue2(row);
 	}
 
 	/// <summary>

@@ -24,9 +24,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int flags;
 			// Each pass handles the longest run on which both the height map and the flag map stay
 			// constant, so the run end is the smaller of the two run ends.
-			struct8_3.GetRangeAt(row, out start, out end, out height);
+			rowHeights.GetRangeAt(row, out start, out end, out height);
 			int next = end + 1;
-			struct8_2.GetRangeAt(row, out start, out end, out flags);
+			rowFlagMap.GetRangeAt(row, out start, out end, out flags);
 			if (next > end + 1)
 			{
 				next = end + 1;
@@ -83,7 +83,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal double SumRowHeightPoints(int firstRow, int lastRow)
 	{
-		method_149(firstRow, lastRow);
+		AutoFitRowsInRange(firstRow, lastRow);
 		double total = 0.0;
 		do
 		{
@@ -92,12 +92,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int runEnd;
 			int height;
 			int flags;
-			struct8_3.GetRangeAt(firstRow, out start, out runEnd, out height);
+			rowHeights.GetRangeAt(firstRow, out start, out runEnd, out height);
 			if (runEnd + 1 < end)
 			{
 				end = runEnd + 1;
 			}
-			struct8_2.GetRangeAt(firstRow, out start, out runEnd, out flags);
+			rowFlagMap.GetRangeAt(firstRow, out start, out runEnd, out flags);
 			if (runEnd + 1 < end)
 			{
 				end = runEnd + 1;
@@ -116,10 +116,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal int GetRowHeight(int row)
 	{
-		method_149(row, row);
+		AutoFitRowsInRange(row, row);
 		if (!IsColumnHiddenFlag(row))
 		{
-			return struct8_3.GetValue(row);
+			return rowHeights.GetValue(row);
 		}
 		return 0;
 	}
@@ -129,7 +129,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal int SumRowHeights(int firstRow, int lastRow)
 	{
-		method_149(firstRow, lastRow);
+		AutoFitRowsInRange(firstRow, lastRow);
 		int total = 0;
 		do
 		{
@@ -138,12 +138,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int runEnd;
 			int height;
 			int flags;
-			struct8_3.GetRangeAt(firstRow, out start, out runEnd, out height);
+			rowHeights.GetRangeAt(firstRow, out start, out runEnd, out height);
 			if (runEnd + 1 < end)
 			{
 				end = runEnd + 1;
 			}
-			struct8_2.GetRangeAt(firstRow, out start, out runEnd, out flags);
+			rowFlagMap.GetRangeAt(firstRow, out start, out runEnd, out flags);
 			if (runEnd + 1 < end)
 			{
 				end = runEnd + 1;
@@ -202,14 +202,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		bool hasMerged = IsLockedAt(firstRow, endLimit);
 		int row = firstRow;
 		int end;
-		int mapCount = struct10_0.Length;
+		int mapCount = columnCellFormats.Length;
 		// Trims trailing column format maps whose last range ends before firstRow, so later
 		// lookups skip them.
-		while (mapCount != 0 && struct10_0[mapCount - 1].LastEnd() < firstRow)
+		while (mapCount != 0 && columnCellFormats[mapCount - 1].LastEnd() < firstRow)
 		{
 			mapCount--;
 		}
-		int lastColumn = class1256_0.Length - 1;
+		int lastColumn = columnStores.Length - 1;
 		RunStore.RunCursor cursor = default(RunStore.RunCursor);
 		bool measureRuns = metrics.IsSupported() && SharedStrings.HasExtraRuns();
 		do
@@ -217,7 +217,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int start;
 			int runEnd;
 			CellFormat2 format;
-			struct10_2.TryGetRange(row, out start, out runEnd, out format);
+			rowFormatMap.TryGetRange(row, out start, out runEnd, out format);
 			end = endLimit;
 			if (runEnd < end)
 			{
@@ -225,13 +225,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			if (format == null)
 			{
-				format = struct10_1.DefaultValue();
+				format = columnFormatMap.DefaultValue();
 			}
 			CellFormat lastFont = format.Font();
 			int height = metrics.MeasureWidth(ElementKind.const_21, format.Font());
-			// Drops stores whose Length bound is at or before this row, so class1256_0 is only
+			// Drops stores whose Length bound is at or before this row, so columnStores is only
 			// indexed for columns that may hold content at this row.
-			while (lastColumn >= 0 && row >= class1256_0[lastColumn].Length())
+			while (lastColumn >= 0 && row >= columnStores[lastColumn].Length())
 			{
 				lastColumn--;
 			}
@@ -248,7 +248,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				format = null;
 				if (column < mapCount)
 				{
-					struct10_0[column].TryGetRange(row, out start, out runEnd, out format);
+					columnCellFormats[column].TryGetRange(row, out start, out runEnd, out format);
 					if (runEnd < end)
 					{
 						end = runEnd;
@@ -256,7 +256,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				if (format == null)
 				{
-					struct10_2.TryGetRange(row, out start, out runEnd, out format);
+					rowFormatMap.TryGetRange(row, out start, out runEnd, out format);
 					if (runEnd < end)
 					{
 						end = runEnd;
@@ -264,18 +264,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				if (format == null)
 				{
-					format = struct10_1.method_1(column);
+					format = columnFormatMap.method_1(column);
 				}
 				if (column <= lastColumn)
 				{
-					bool runsChanged = measureRuns && class1256_0[column].TryExtendRun(ref cursor, row, ref end);
+					bool runsChanged = measureRuns && columnStores[column].TryExtendRun(ref cursor, row, ref end);
 					// A cell is measured when its content runs changed or WrapText or HasTextRotation
 					// is set on its format. Measuring also shrinks the run to one row, because
 					// that height belongs to this row alone.
 					if (runsChanged | format.WrapText() | format.HasTextRotation())
 					{
 						end = row;
-						RunStore store = class1256_0[column];
+						RunStore store = columnStores[column];
 						if (store.method_41(ref cursor, row))
 						{
 							if (format.WrapText() && store.GetResultType(ref cursor) == FilterKind.Medium)
@@ -288,7 +288,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 								}
 								else
 								{
-									int columnWidth = metrics.ToPixelsInt(struct8_1.GetValue(column));
+									int columnWidth = metrics.ToPixelsInt(columnWidths.GetValue(column));
 									// A merged cell or a center-across-selection span is measured
 									// over the summed pixel width of every visible column it
 									// covers. The loop also moves column past the covered columns
@@ -307,7 +307,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											column++;
 											if (!IsRowHidden(column))
 											{
-												columnWidth += metrics.ToPixelsInt(struct8_1.GetValue(column));
+												columnWidth += metrics.ToPixelsInt(columnWidths.GetValue(column));
 											}
 										}
 									}
@@ -322,7 +322,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 											column++;
 											if (!IsRowHidden(column))
 											{
-												columnWidth += metrics.ToPixelsInt(struct8_1.GetValue(column));
+												columnWidth += metrics.ToPixelsInt(columnWidths.GetValue(column));
 											}
 										}
 									}
@@ -369,7 +369,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				{
 					// Past all maps and stores, the column jumps to the end of the default
 					// format's current range, which skips columns that all share that format.
-					column = struct10_1.NextBoundary(column) - 1;
+					column = columnFormatMap.NextBoundary(column) - 1;
 				}
 			}
 			// Caps the row height at 8180 twentieths, which is 409 points.
@@ -399,12 +399,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// a single range.
 				if (row == 0 && end == 1048575)
 				{
-					struct8_3.Reset();
-					struct8_3.SetDefaultValue(rowHeight);
+					rowHeights.Reset();
+					rowHeights.SetDefaultValue(rowHeight);
 				}
 				else
 				{
-					struct8_3.SetRangeValue(row, end, rowHeight);
+					rowHeights.SetRangeValue(row, end, rowHeight);
 				}
 			}
 			row = end + 1;
@@ -412,7 +412,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		while (row <= lastRow);
 		// Sets flag 256 on the fitted rows, which clears the 0x128 test in GetColumnFromPoints so
 		// the same rows are not fitted again there.
-		struct8_2.MaskRange(firstRow, end, 256, true);
+		rowFlagMap.MaskRange(firstRow, end, 256, true);
 	}
 
 	/// <summary>
@@ -424,7 +424,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		int start;
 		int end;
 		int value;
-		struct8_3.GetRangeAt(firstRow, out start, out end, out value);
+		rowHeights.GetRangeAt(firstRow, out start, out end, out value);
 		if (lastRow <= end)
 		{
 			return value == height;
@@ -442,8 +442,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal SpreadsheetGear.IRange ParseRangeAddress(string address, SpreadsheetGear.ReferenceStyle style)
 	{
-		workbookSet.struct98_1.method_56(address);
-		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.struct98_1);
+		workbookSet.formulaBuffer.method_56(address);
+		FormulaCursor cursor = new FormulaCursor(GetFormatter(), workbookSet.formulaBuffer);
 		SpreadsheetGear.IRange result = ParseRangeCore(ref cursor, CalcEngine.CellLocation.ParseMode.Suspended, style);
 		// The parse counts only when the whole string was used; trailing text after whitespace
 		// makes the result null.
@@ -500,7 +500,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			if (node != null)
 			{
 				node.AddRef();
-				return engine.Evaluate(this, node, paneRow, paneColumn, false).GetValueObject(ref engine.Context.struct84_0);
+				return engine.Evaluate(this, node, paneRow, paneColumn, false).GetValueObject(ref engine.Context.StateRef);
 			}
 			return null;
 		}
@@ -522,7 +522,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	private void ExpandToMergedBounds(ref CellRange area)
 	{
-		int lastColumn = class1256_0.Length - 1;
+		int lastColumn = columnStores.Length - 1;
 		// When there are no column stores, lastColumn is -1, and both the content growth and the
 		// SetBounds step are skipped.
 		while (lastColumn >= 0)
@@ -705,18 +705,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal int FindNextRunIndex(int index, int last, int level, bool matchLevel, bool rows)
 	{
-		RangeMap2 map = ((!rows) ? struct8_0 : struct8_2);
+		RangeMap2 map = ((!rows) ? columnFlagMap : rowFlagMap);
 		return FindNextRunWithSize(ref map, index, last, level, matchLevel);
 	}
 
 	internal bool TryFindNextRowRun(int index, int first, ref int runStart, ref int runEnd)
 	{
-		return SearchRunBackward(ref struct8_2, index, first, ref runStart, ref runEnd);
+		return SearchRunBackward(ref rowFlagMap, index, first, ref runStart, ref runEnd);
 	}
 
 	internal bool TryFindPreviousRowRun(int index, int first, ref int runStart, ref int runEnd)
 	{
-		return SearchRunBackward(ref struct8_0, index, first, ref runStart, ref runEnd);
+		return SearchRunBackward(ref columnFlagMap, index, first, ref runStart, ref runEnd);
 	}
 
 	private bool SearchRunBackward(ref RangeMap2 map, int index, int first, ref int runStart, ref int runEnd)
@@ -783,12 +783,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal bool TryFindNextRowRunForward(int index, int last, ref int runStart, ref int runEnd)
 	{
-		return SearchRunForward(ref struct8_2, index, last, ref runStart, ref runEnd);
+		return SearchRunForward(ref rowFlagMap, index, last, ref runStart, ref runEnd);
 	}
 
 	internal bool TryFindNextColumnRun(int index, int last, ref int runStart, ref int runEnd)
 	{
-		return SearchRunForward(ref struct8_0, index, last, ref runStart, ref runEnd);
+		return SearchRunForward(ref columnFlagMap, index, last, ref runStart, ref runEnd);
 	}
 
 	private bool SearchRunForward(ref RangeMap2 map, int index, int last, ref int runStart, ref int runEnd)
@@ -812,7 +812,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal int CountVisibleRows(int first, int last)
 	{
-		return CountVisibleRunLength(ref struct8_2, first, last);
+		return CountVisibleRunLength(ref rowFlagMap, first, last);
 	}
 
 	private int CountVisibleRunLength(ref RangeMap2 map, int first, int last)
@@ -1017,7 +1017,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal int FindNextDetailSize(int index, int first, int level, bool matchLevel, bool rows)
 	{
-		RangeMap2 map = ((!rows) ? struct8_0 : struct8_2);
+		RangeMap2 map = ((!rows) ? columnFlagMap : rowFlagMap);
 		return FindPreviousDetailSize(ref map, index, first, level, matchLevel);
 	}
 
@@ -1123,7 +1123,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		bool startHasContent = HasContent(row, column);
 		bool first = true;
 		int result = column;
-		int lastColumn = class1256_0.Length - 1;
+		int lastColumn = columnStores.Length - 1;
 		while (true)
 		{
 			int next = column + step;
@@ -1138,7 +1138,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int start;
 			int end;
 			int flags;
-			struct8_0.GetRangeAt(next, out start, out end, out flags);
+			columnFlagMap.GetRangeAt(next, out start, out end, out flags);
 			if ((flags & 8) == 0)
 			{
 				if (HasContent(row, next))
@@ -1177,7 +1177,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		width = 0;
 		int result = column;
-		int lastColumn = class1256_0.Length - 1;
+		int lastColumn = columnStores.Length - 1;
 		while (true)
 		{
 			int next = column + step;
@@ -1190,10 +1190,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				int start;
 				int end;
 				int flags;
-				struct8_0.GetRangeAt(next, out start, out end, out flags);
+				columnFlagMap.GetRangeAt(next, out start, out end, out flags);
 				if ((flags & 8) == 0)
 				{
-					width += metrics.ToPixelsInt(struct8_1.GetValue(next));
+					width += metrics.ToPixelsInt(columnWidths.GetValue(next));
 					if (HasContent(row, next))
 					{
 						result = next;
@@ -1258,7 +1258,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int start;
 			int end;
 			int flags;
-			struct8_2.GetRangeAt(next, out start, out end, out flags);
+			rowFlagMap.GetRangeAt(next, out start, out end, out flags);
 			if ((flags & 8) == 0)
 			{
 				if (store.IsWithinSegment(next))
@@ -1305,8 +1305,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal bool TryGetDisplayText(int row, int column, out CharBuffer text)
 	{
 		CalcEngine engine = GetCalcEngine();
-		engine.Context.struct84_0.PushLevel();
-		FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
+		engine.Context.StateRef.PushLevel();
+		FormulaNodes.ResultSink sink = engine.Context.StateRef.CurrentNode2();
 		bool result = TryGetCellValue(row, column, sink, true);
 		if (result)
 		{
@@ -1317,7 +1317,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			text = CharBuffer.Empty;
 		}
-		engine.Context.struct84_0.PopLevel();
+		engine.Context.StateRef.PopLevel();
 		return result;
 	}
 
@@ -1325,10 +1325,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		StringBuilder stringBuilder = new StringBuilder();
 		CalcEngine engine = GetCalcEngine();
-		engine.Context.struct84_0.PushLevel();
+		engine.Context.StateRef.PushLevel();
 		try
 		{
-			FormulaNodes.ResultSink sink = engine.Context.struct84_0.CurrentNode2();
+			FormulaNodes.ResultSink sink = engine.Context.StateRef.CurrentNode2();
 			int row = firstRow;
 			while (true)
 			{
@@ -1359,20 +1359,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		}
 		finally
 		{
-			engine.Context.struct84_0.PopLevel();
+			engine.Context.StateRef.PopLevel();
 		}
 	}
 
 	internal string GetFormulaAddress(int row, int column, SpreadsheetGear.ReferenceStyle style)
 	{
-		workbookSet.struct98_2.method_16(0);
-		GetColumnRuns(column).FormatReference(ref workbookSet.calcEngine.Context.struct84_0, row, ref workbookSet.struct98_2, style, false);
+		workbookSet.scratchBuffer.method_16(0);
+		GetColumnRuns(column).FormatReference(ref workbookSet.calcEngine.Context.StateRef, row, ref workbookSet.scratchBuffer, style, false);
 		// An empty result gives an empty string instead of converting the buffer.
-		if (workbookSet.struct98_2.method_15() == 0)
+		if (workbookSet.scratchBuffer.method_15() == 0)
 		{
 			return "";
 		}
-		return workbookSet.struct98_2.ToString();
+		return workbookSet.scratchBuffer.ToString();
 	}
 
 	internal void CopyEmptyText(ref CharBuffer text)

@@ -44,7 +44,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    int left = 16384;
    int bottom = -1;
    int right = -1;
-   RunStore[] stores = class1256_0;
+   RunStore[] stores = columnStores;
    int column = 0;
    // Scans from the left for the first column whose store reports content. That column becomes
    // both left and right until a later column with content is found.
@@ -105,9 +105,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    int contentRight = right;
    // Formats are kept per column. left and right widen for any column that has a format map, and
    // the content bounds widen only when TryExpandBounds reports a qualifying span.
-   for (int j = 0; j < struct10_0.Length; j++)
+   for (int j = 0; j < columnCellFormats.Length; j++)
    {
-    if (struct10_0[j].Count() != 0)
+    if (columnCellFormats[j].Count() != 0)
     {
      if (j < left)
      {
@@ -117,8 +117,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      {
       right = j;
      }
-     struct10_0[j].ExpandBounds(ref top, ref bottom);
-     if (struct10_0[j].TryExpandBounds(ref contentTop, ref contentBottom))
+     columnCellFormats[j].ExpandBounds(ref top, ref bottom);
+     if (columnCellFormats[j].TryExpandBounds(ref contentTop, ref contentBottom))
      {
       if (j < contentLeft)
       {
@@ -150,10 +150,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // Row-wide and column-wide formats and the masked bits of the row and column flags widen only
    // the final used range (struct96_4). They do not affect struct96_1 or struct96_3, which were
    // already fixed above.
-   struct10_1.ExpandToValue(ref left, ref right);
-   struct8_0.FindMaskedBounds(ref left, ref right, 23);
-   struct10_2.ExpandBounds(ref top, ref bottom);
-   struct8_2.FindMaskedBounds(ref top, ref bottom, 23);
+   columnFormatMap.ExpandToValue(ref left, ref right);
+   columnFlagMap.FindMaskedBounds(ref left, ref right, 23);
+   rowFormatMap.ExpandBounds(ref top, ref bottom);
+   rowFlagMap.FindMaskedBounds(ref top, ref bottom, 23);
    // Shapes widen the used range. They feed struct96_1 only when PrintComments is 0 or when
    // drawing objects are not hidden.
    if (shapes != null)
@@ -219,12 +219,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  /// </summary>
  internal CellFormat2 GetCell(int row, int column)
  {
-  CellFormat2 format = struct10_2.method_1(row);
+  CellFormat2 format = rowFormatMap.method_1(row);
   if (format != null)
   {
    return format;
   }
-  return struct10_1.method_1(column);
+  return columnFormatMap.method_1(column);
  }
 
  /// <summary>
@@ -247,18 +247,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    first = 0;
    last = 16383;
    CellFormat2 columnFormat = null;
-   CellFormat2 rowFormat = struct10_2.method_1(row);
+   CellFormat2 rowFormat = rowFormatMap.method_1(row);
    if (rowFormat == null)
    {
-    struct10_1.TryGetRange(column, out first, out last, out columnFormat);
+    columnFormatMap.TryGetRange(column, out first, out last, out columnFormat);
    }
-   if (column < struct10_0.Length)
+   if (column < columnCellFormats.Length)
    {
-    if (last > struct10_0.Length - 1)
+    if (last > columnCellFormats.Length - 1)
     {
-     last = struct10_0.Length - 1;
+     last = columnCellFormats.Length - 1;
     }
-    CellFormat2 format = struct10_0[column].method_1(row);
+    CellFormat2 format = columnCellFormats[column].method_1(row);
     result = format;
     if (result != null)
     {
@@ -270,35 +270,35 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       result = null;
      }
     }
-    if (column < class1256_0.Length)
+    if (column < columnStores.Length)
     {
-     if (last > class1256_0.Length - 1)
+     if (last > columnStores.Length - 1)
      {
-      last = class1256_0.Length - 1;
+      last = columnStores.Length - 1;
      }
      // The run stops before the next column that holds a value in this row or that carries a
      // different format object.
-     while (current < last && !class1256_0[current + 1].IsWithinSegment(row) && (object)format == struct10_0[current + 1].method_1(row))
+     while (current < last && !columnStores[current + 1].IsWithinSegment(row) && (object)format == columnCellFormats[current + 1].method_1(row))
      {
       current++;
      }
     }
     else
     {
-     while (current < last && (object)format == struct10_0[current + 1].method_1(row))
+     while (current < last && (object)format == columnCellFormats[current + 1].method_1(row))
      {
       current++;
      }
     }
    }
-   else if (column < class1256_0.Length)
+   else if (column < columnStores.Length)
    {
-    if (last > class1256_0.Length - 1)
+    if (last > columnStores.Length - 1)
     {
-     last = class1256_0.Length - 1;
+     last = columnStores.Length - 1;
     }
     RunStore.RunCursor cursor = default(RunStore.RunCursor);
-    while (current < last && !class1256_0[current + 1].method_41(ref cursor, row))
+    while (current < last && !columnStores[current + 1].method_41(ref cursor, row))
     {
      current++;
     }
@@ -317,24 +317,24 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  /// </summary>
  internal CellFormat2 FindNextCellBoundary(int row, int column, out int nextRow)
  {
-  if (column < struct10_0.Length)
+  if (column < columnCellFormats.Length)
   {
    CellFormat2 format;
    int start;
    int end;
-   struct10_0[column].TryGetRange(row, out start, out end, out format);
+   columnCellFormats[column].TryGetRange(row, out start, out end, out format);
    nextRow = end + 1;
    if (format != null)
    {
     CellFormat2 inherited;
-    struct10_2.TryGetRange(row, out start, out end, out inherited);
+    rowFormatMap.TryGetRange(row, out start, out end, out inherited);
     if (end + 1 < nextRow)
     {
      nextRow = end + 1;
     }
     if (inherited == null)
     {
-     inherited = struct10_1.method_1(column);
+     inherited = columnFormatMap.method_1(column);
     }
     if ((object)format != inherited)
     {
@@ -371,11 +371,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal void ForEachCell(CellVisitor visitor)
  {
-  InvokeOnCells(ref struct10_1, visitor);
-  InvokeOnCells(ref struct10_2, visitor);
-  for (int i = 0; i < struct10_0.Length; i++)
+  InvokeOnCells(ref columnFormatMap, visitor);
+  InvokeOnCells(ref rowFormatMap, visitor);
+  for (int i = 0; i < columnCellFormats.Length; i++)
   {
-   InvokeOnCells(ref struct10_0[i], visitor);
+   InvokeOnCells(ref columnCellFormats[i], visitor);
   }
  }
 
@@ -385,39 +385,39 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  internal CellFormat2 GetCellAt(int row, int column)
  {
   CellFormat2 format;
-  if (column < struct10_0.Length)
+  if (column < columnCellFormats.Length)
   {
-   format = struct10_0[column].method_1(row);
+   format = columnCellFormats[column].method_1(row);
    if (format != null)
    {
     return format;
    }
   }
-  format = struct10_2.method_1(row);
+  format = rowFormatMap.method_1(row);
   if (format != null)
   {
    return format;
   }
-  return struct10_1.method_1(column);
+  return columnFormatMap.method_1(column);
  }
 
  internal CellFormat2 FindCellAt(int row, int column)
  {
   CellFormat2 format;
-  if (column < struct10_0.Length)
+  if (column < columnCellFormats.Length)
   {
-   format = struct10_0[column].FindValue(row);
+   format = columnCellFormats[column].FindValue(row);
    if (format != null)
    {
     return format;
    }
   }
-  format = struct10_2.FindValue(row);
+  format = rowFormatMap.FindValue(row);
   if (format != null)
   {
    return format;
   }
-  return struct10_1.FindValue(column);
+  return columnFormatMap.FindValue(column);
  }
 
  /// <summary>
@@ -429,9 +429,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   int start;
   int end;
   CellFormat2 format;
-  if (column < struct10_0.Length)
+  if (column < columnCellFormats.Length)
   {
-   if (struct10_0[column].TryGetRange(row, out start, out end, out format))
+   if (columnCellFormats[column].TryGetRange(row, out start, out end, out format))
    {
     spanEnd = Math.Min(lastRow, end);
     return format;
@@ -441,10 +441,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     lastRow = end;
    }
   }
-  struct10_2.TryGetRange(row, out start, out end, out format);
+  rowFormatMap.TryGetRange(row, out start, out end, out format);
   if (format == null)
   {
-   format = struct10_1.method_1(column);
+   format = columnFormatMap.method_1(column);
   }
   spanEnd = Math.Min(lastRow, end);
   return format;
@@ -454,7 +454,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   // The next row where either the column's cell format map or the row-format map changes. Columns
   // without a map count as unchanged to the sheet end (1048576).
-  row = Math.Min((column < struct10_0.Length) ? struct10_0[column].NextBoundary(row) : 1048576, struct10_2.NextBoundary(row));
+  row = Math.Min((column < columnCellFormats.Length) ? columnCellFormats[column].NextBoundary(row) : 1048576, rowFormatMap.NextBoundary(row));
  }
 
  private static void UpdateExtents(RunStore store, ref int min, ref int max)
@@ -516,23 +516,23 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  private bool HasContent(int row, int column)
  {
-  return column < class1256_0.Length && class1256_0[column].IsWithinSegment(row);
+  return column < columnStores.Length && columnStores[column].IsWithinSegment(row);
  }
 
  private bool IsFilled(int row, int column)
  {
-  return column < class1256_0.Length && class1256_0[column].IsFormulaRun(row);
+  return column < columnStores.Length && columnStores[column].IsFormulaRun(row);
  }
 
  private bool ContainsInRange(int firstRow, int firstColumn, int lastRow, int lastColumn)
  {
-  if (lastColumn >= class1256_0.Length)
+  if (lastColumn >= columnStores.Length)
   {
-   lastColumn = class1256_0.Length - 1;
+   lastColumn = columnStores.Length - 1;
   }
   for (int column = firstColumn; column <= lastColumn; column++)
   {
-   if (class1256_0[column].HasContiguousRun(firstRow, lastRow))
+   if (columnStores[column].HasContiguousRun(firstRow, lastRow))
    {
     return true;
    }
@@ -547,9 +547,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  private bool TryGetNextChange(int row, int column, ref int next)
  {
   int end;
-  if (column < class1256_0.Length)
+  if (column < columnStores.Length)
   {
-   bool changed = class1256_0[column].TryGetNextBoundary(row, out end);
+   bool changed = columnStores[column].TryGetNextBoundary(row, out end);
    if (end < next)
    {
     next = end;
@@ -571,11 +571,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   // row < Length() treats Length as an exclusive end row. The format map's LastEnd is
   // inclusive, hence <=.
-  if (column < class1256_0.Length && row < class1256_0[column].Length())
+  if (column < columnStores.Length && row < columnStores[column].Length())
   {
    return true;
   }
-  return column < struct10_0.Length && row <= struct10_0[column].LastEnd();
+  return column < columnCellFormats.Length && row <= columnCellFormats[column].LastEnd();
  }
 
  internal void SetSheetProperties(CharBuffer name, SheetType type, SheetVisibility visibility, bool isDefault)
@@ -609,7 +609,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   if (shapes != null && shapes.HasShapes())
   {
-   method_149(0, 1048575);
+   AutoFitRowsInRange(0, 1048575);
   }
  }
 
@@ -655,17 +655,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   int result = limit + 1;
   int next = column;
-  if (struct8_0.AdvanceTo(ref next) && next < result)
+  if (columnFlagMap.AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
   next = column;
-  if (struct10_1.AdvanceTo(ref next) && next < result)
+  if (columnFormatMap.AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
   next = column;
-  if (struct8_1.AdvanceTo(ref next) && next < result)
+  if (columnWidths.AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
@@ -673,7 +673,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   // flag or format hit.
   if (result > column + 1)
   {
-   RunStore[] stores = class1256_0;
+   RunStore[] stores = columnStores;
    while (++column < stores.Length && column < result)
    {
     if (stores[column].Length() != 0)
@@ -689,22 +689,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   int result = limit + 1;
   int next = row;
-  if (column < struct10_0.Length && struct10_0[column].AdvanceTo(ref next) && next < result)
+  if (column < columnCellFormats.Length && columnCellFormats[column].AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
   next = row;
-  if (struct8_2.AdvanceTo(ref next) && next < result)
+  if (rowFlagMap.AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
   next = row;
-  if (struct10_2.AdvanceTo(ref next) && next < result)
+  if (rowFormatMap.AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
   next = row;
-  if (struct8_3.AdvanceTo(ref next) && next < result)
+  if (rowHeights.AdvanceTo(ref next) && next < result)
   {
    result = next;
   }
@@ -742,30 +742,30 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // headers shift too, and the inserted columns lose the hidden bit (8).
    if (rowCount == 1048576)
    {
-    struct8_1.ShiftRanges(firstColumn, columnCount);
-    struct8_0.ShiftRanges(firstColumn, columnCount);
-    struct8_0.MaskRange(firstColumn, lastColumn, 8, false);
+    columnWidths.ShiftRanges(firstColumn, columnCount);
+    columnFlagMap.ShiftRanges(firstColumn, columnCount);
+    columnFlagMap.MaskRange(firstColumn, lastColumn, 8, false);
     OutlinePrefs.MarkColumnsDirty();
-    struct10_1.InsertSpan(firstColumn, columnCount, parentWorkbook.method_70(), struct10_1.method_1(firstColumn));
+    columnFormatMap.InsertSpan(firstColumn, columnCount, parentWorkbook.method_70(), columnFormatMap.method_1(firstColumn));
     OutlineSettings.InsertColumns(firstColumn, columnCount);
     FirstPageHeaderFooter.ShiftHorizontalBreaksForward(firstColumn, columnCount);
     // Stores are moved from the right end down to firstColumn, so that no store is overwritten
     // before it has moved. Each store's version is updated to its new column, and an empty store
     // fills each vacated slot.
-    for (int column = class1256_0.Length - 1; column >= firstColumn; column--)
+    for (int column = columnStores.Length - 1; column >= firstColumn; column--)
     {
-     if (class1256_0[column].Length() != 0)
+     if (columnStores[column].Length() != 0)
      {
-      if (column + columnCount >= class1256_0.Length)
+      if (column + columnCount >= columnStores.Length)
       {
        EnsureRowBlocks(column + columnCount);
       }
       do
       {
-       RunStore store = class1256_0[column];
+       RunStore store = columnStores[column];
        store.version = column + columnCount;
-       class1256_0[column + columnCount] = store;
-       class1256_0[column] = new RunStore(this, column);
+       columnStores[column + columnCount] = store;
+       columnStores[column] = new RunStore(this, column);
        column--;
       }
       while (column >= firstColumn);
@@ -775,37 +775,37 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     bool copyPrevious = false;
     // New columns copy the formats of the column to their left, as spreadsheet apps do on insert,
     // but only when that column has a format map.
-    if (firstColumn != 0 && firstColumn <= struct10_0.Length && !struct10_0[firstColumn - 1].IsEmpty())
+    if (firstColumn != 0 && firstColumn <= columnCellFormats.Length && !columnCellFormats[firstColumn - 1].IsEmpty())
     {
      EnsureColumn(lastColumn);
      copyPrevious = true;
     }
-    int lastMoved = struct10_0.Length - 1;
+    int lastMoved = columnCellFormats.Length - 1;
     // Columns pushed past 16383 are dropped. Their maps are cleared rather than moved.
     if (lastMoved + columnCount > 16383)
     {
      lastMoved = 16383 - columnCount;
     }
     int cleared = lastMoved;
-    while (++cleared < struct10_0.Length)
+    while (++cleared < columnCellFormats.Length)
     {
-     struct10_0[cleared].Clear();
+     columnCellFormats[cleared].Clear();
     }
     if (lastMoved >= firstColumn)
     {
      EnsureColumn(lastColumn + 1 + (lastMoved - firstColumn));
-     ArrayUtil.CopyElementsAt(struct10_0, firstColumn, struct10_0, lastColumn + 1, lastMoved - firstColumn + 1);
+     ArrayUtil.CopyElementsAt(columnCellFormats, firstColumn, columnCellFormats, lastColumn + 1, lastMoved - firstColumn + 1);
     }
-    int lastReset = Math.Min(struct10_0.Length - 1, lastColumn);
+    int lastReset = Math.Min(columnCellFormats.Length - 1, lastColumn);
     for (int column = firstColumn; column <= lastReset; column++)
     {
-     struct10_0[column] = default(RangeMap);
+     columnCellFormats[column] = default(RangeMap);
      if (copyPrevious)
      {
-      struct10_0[column].CopyFrom(ref struct10_0[column - 1]);
+      columnCellFormats[column].CopyFrom(ref columnCellFormats[column - 1]);
       if (column == firstColumn)
       {
-       // The first inserted column keeps, run by run, the result of method_89 applied to the left
+       // The first inserted column keeps, run by run, the result of WithoutBordersOf applied to the left
        // neighbour's format and the format of the shifted column on its right.
        int row = 0;
        while (row <= 1048575)
@@ -815,10 +815,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         int followingEnd;
         CellFormat2 following = GetCellAndSpan(row, 1048575, lastColumn + 1, out followingEnd);
         spanEnd = Math.Min(spanEnd, followingEnd);
-        CellFormat2 merged = current.method_89(following);
+        CellFormat2 merged = current.WithoutBordersOf(following);
         if ((object)merged != current)
         {
-         struct10_0[column].SetRange(row, spanEnd, merged);
+         columnCellFormats[column].SetRange(row, spanEnd, merged);
         }
         row = spanEnd + 1;
        }
@@ -826,7 +826,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
      else
      {
-      struct10_0[column].Initialize(parentWorkbook.method_70(), null, 1048575);
+      columnCellFormats[column].Initialize(parentWorkbook.method_70(), null, 1048575);
      }
     }
    }
@@ -834,10 +834,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    {
     // A partial-height right shift moves only rows firstRow..lastRow. Columns are walked from the
     // right so that each source is read before it is overwritten.
-    for (int column = Math.Min(class1256_0.Length + columnCount - 1, 16383); column > lastColumn; column--)
+    for (int column = Math.Min(columnStores.Length + columnCount - 1, 16383); column > lastColumn; column--)
     {
      int copied = 0;
-     RunStore source = class1256_0[column - columnCount];
+     RunStore source = columnStores[column - columnCount];
      int last = Math.Min(lastRow, source.Length() - 1);
      if (last >= firstRow && source.HasContiguousRun(firstRow, last))
      {
@@ -847,18 +847,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       target.ScanRange(firstRow, last);
       target.AcquireTexts(firstRow, last);
      }
-     if (copied < rowCount && column < class1256_0.Length)
+     if (copied < rowCount && column < columnStores.Length)
      {
-      class1256_0[column].SplitAt(firstRow + copied, rowCount - copied, false);
+      columnStores[column].SplitAt(firstRow + copied, rowCount - copied, false);
      }
     }
     // Target formats are rewritten only where they differ from the source. This avoids splitting
     // runs that are already equal.
-    for (int column = Math.Min(Math.Max(struct10_0.Length - 1, struct10_1.LastEnd()) + columnCount, 16383); column > lastColumn; column--)
+    for (int column = Math.Min(Math.Max(columnCellFormats.Length - 1, columnFormatMap.LastEnd()) + columnCount, 16383); column > lastColumn; column--)
     {
-     if (column < struct10_0.Length)
+     if (column < columnCellFormats.Length)
      {
-      struct10_0[column].ApplyRange(firstRow, lastRow);
+      columnCellFormats[column].ApplyRange(firstRow, lastRow);
      }
      int row = firstRow;
      while (row <= lastRow)
@@ -872,20 +872,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       if ((object)GetCellAt(row, column) != format)
       {
        EnsureColumn(column);
-       struct10_0[column].SetRange(row, Math.Min(next - 1, lastRow), format);
+       columnCellFormats[column].SetRange(row, Math.Min(next - 1, lastRow), format);
       }
       row = next;
      }
     }
     for (int column = firstColumn; column <= lastColumn; column++)
     {
-     if (column < class1256_0.Length)
+     if (column < columnStores.Length)
      {
-      class1256_0[column].SplitAt(firstRow, rowCount, false);
+      columnStores[column].SplitAt(firstRow, rowCount, false);
      }
-     if (column < struct10_0.Length)
+     if (column < columnCellFormats.Length)
      {
-      struct10_0[column].ApplyRange(firstRow, lastRow);
+      columnCellFormats[column].ApplyRange(firstRow, lastRow);
      }
      for (int row = firstRow; row <= lastRow; row++)
      {
@@ -895,19 +895,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
        format = GetCellAt(row, column - 1);
        if (column == firstColumn)
        {
-        format = format.method_89(GetCellAt(row, lastColumn + 1));
+        format = format.WithoutBordersOf(GetCellAt(row, lastColumn + 1));
        }
       }
       else
       {
        // Inserting at column 0 has no left neighbour, so the row format or the sheet default is
        // used.
-       format = struct10_2.method_1(row) ?? struct10_1.DefaultValue();
+       format = rowFormatMap.method_1(row) ?? columnFormatMap.DefaultValue();
       }
       if ((object)GetCellAt(row, column) != format)
       {
        EnsureColumn(column);
-       struct10_0[column].method_2(row, format);
+       columnCellFormats[column].method_2(row, format);
       }
      }
     }
@@ -932,16 +932,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    rowOffset = rowCount;
    if (columnCount == 16384)
    {
-    struct8_3.ShiftRanges(firstRow, rowCount);
-    struct8_2.ShiftRanges(firstRow, rowCount);
-    struct8_2.MaskRange(firstRow, lastRow, 8, false);
+    rowHeights.ShiftRanges(firstRow, rowCount);
+    rowFlagMap.ShiftRanges(firstRow, rowCount);
+    rowFlagMap.MaskRange(firstRow, lastRow, 8, false);
     OutlinePrefs.MarkRowsDirty();
-    CellFormat2 rowFormat = struct10_2.method_1(firstRow) ?? ColumnRuns();
-    struct10_2.InsertSpan(firstRow, rowCount, parentWorkbook.method_70(), rowFormat);
+    CellFormat2 rowFormat = rowFormatMap.method_1(firstRow) ?? ColumnRuns();
+    rowFormatMap.InsertSpan(firstRow, rowCount, parentWorkbook.method_70(), rowFormat);
     OutlineSettings.InsertRows(firstRow, rowCount);
     EvenOddHeaderFooter.ShiftVerticalBreaksForward(firstRow, rowCount);
    }
-   int lastRowFormat = struct10_2.LastEnd();
+   int lastRowFormat = rowFormatMap.LastEnd();
    // A plain row insert is enough when this is a full-width insert or when no row format reaches
    // firstRow. Otherwise rows are moved one by one below, so that row formats do not leak into
    // cells.
@@ -950,9 +950,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    {
     if (shiftWhole)
     {
-     if (column < struct10_0.Length)
+     if (column < columnCellFormats.Length)
      {
-      struct10_0[column].InsertSpan(firstRow, rowCount, parentWorkbook.method_70(), GetCellAt(firstRow, column));
+      columnCellFormats[column].InsertSpan(firstRow, rowCount, parentWorkbook.method_70(), GetCellAt(firstRow, column));
      }
     }
     else
@@ -960,7 +960,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      // Rows are copied from the bottom up, starting no lower than 1048575 - rowCount so that row +
      // rowCount stays within the sheet.
      int row = 1048575 - rowCount;
-     int lastUsed = Math.Max((column < struct10_0.Length) ? struct10_0[column].LastEnd() : (-1), lastRowFormat);
+     int lastUsed = Math.Max((column < columnCellFormats.Length) ? columnCellFormats[column].LastEnd() : (-1), lastRowFormat);
      if (lastUsed < row)
      {
       row = lastUsed;
@@ -971,34 +971,34 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       do
       {
        CellFormat2 format = GetCellAt(row, column);
-       struct10_0[column].method_2(row + rowCount, null);
+       columnCellFormats[column].method_2(row + rowCount, null);
        if ((object)GetCellAt(row + rowCount, column) != format)
        {
-        struct10_0[column].method_2(row + rowCount, format);
+        columnCellFormats[column].method_2(row + rowCount, format);
        }
       }
       while (--row >= firstRow);
      }
-     // Inserted rows take the format method_89 gives for the rows above and below. Row 0 has
+     // Inserted rows take the format WithoutBordersOf gives for the rows above and below. Row 0 has
      // nothing above, so it uses the column format instead.
-     CellFormat2 fill = (firstRow != 0) ? GetCellAt(firstRow - 1, column) : struct10_1.method_1(column);
-     fill = fill.method_89(GetCellAt(lastRow + 1, column));
-     if (column < struct10_0.Length)
+     CellFormat2 fill = (firstRow != 0) ? GetCellAt(firstRow - 1, column) : columnFormatMap.method_1(column);
+     fill = fill.WithoutBordersOf(GetCellAt(lastRow + 1, column));
+     if (column < columnCellFormats.Length)
      {
-      struct10_0[column].ApplyRange(firstRow, lastRow);
+      columnCellFormats[column].ApplyRange(firstRow, lastRow);
      }
      for (row = firstRow; row <= lastRow; row++)
      {
       if ((object)GetCellAt(row, column) != fill)
       {
        EnsureColumn(column);
-       struct10_0[column].method_2(row, fill);
+       columnCellFormats[column].method_2(row, fill);
       }
      }
     }
-    if (column < class1256_0.Length && firstRow < class1256_0[column].Length())
+    if (column < columnStores.Length && firstRow < columnStores[column].Length())
     {
-     class1256_0[column].AssignRange(firstRow, rowOffset);
+     columnStores[column].AssignRange(firstRow, rowOffset);
     }
    }
    ConditionalFormats.ReplaceRanges(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
@@ -1034,10 +1034,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal bool IsRangeEmpty(int firstRow, int firstColumn, int lastRow, int lastColumn)
  {
-  int last = Math.Min(lastColumn, class1256_0.Length - 1);
+  int last = Math.Min(lastColumn, columnStores.Length - 1);
   for (int i = firstColumn; i <= last; i++)
   {
-   if (class1256_0[i].HasContiguousRun(firstRow, lastRow))
+   if (columnStores[i].HasContiguousRun(firstRow, lastRow))
    {
     return false;
    }
@@ -1065,16 +1065,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal bool IsRowHidden(int index)
  {
-  return ((ushort)struct8_0.GetValue(index) & 8) != 0;
+  return ((ushort)columnFlagMap.GetValue(index) & 8) != 0;
  }
 
  internal bool IsRowShown(int index)
  {
-  if (((ushort)struct8_0.GetValue(index) & 8) != 0)
+  if (((ushort)columnFlagMap.GetValue(index) & 8) != 0)
   {
    return false;
   }
-  return struct8_1.GetValue(index) != 0;
+  return columnWidths.GetValue(index) != 0;
  }
 
  internal bool HasRangeWithValue(int row, int column)
@@ -1178,12 +1178,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal bool IsColumnHiddenFlag(int index)
  {
-  return ((ushort)struct8_2.GetValue(index) & 8) != 0;
+  return ((ushort)rowFlagMap.GetValue(index) & 8) != 0;
  }
 
  internal bool IsColumnVisible(int index)
  {
-  return ((ushort)struct8_2.GetValue(index) & 8) == 0;
+  return ((ushort)rowFlagMap.GetValue(index) & 8) == 0;
  }
 
  internal void AddChart(IChart chart, CellEventKind kind)

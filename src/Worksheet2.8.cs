@@ -7,13 +7,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // The flags of the last row (1048575) are compared to the default with bit 8 masked off
         // (65279 = 0xFEFF). Only a difference in the other bits rebases the default onto the last
         // row.
-        if ((struct8_2.GetValue(1048575) & 65279) != (struct8_2.GetDefaultValue() & 65279))
-            struct8_2.RebaseDefault(struct8_2.GetValue(1048575));
+        if ((rowFlagMap.GetValue(1048575) & 65279) != (rowFlagMap.GetDefaultValue() & 65279))
+            rowFlagMap.RebaseDefault(rowFlagMap.GetValue(1048575));
         // Row heights rebase onto the last row's value whenever it differs. This keeps
         // defaultRowHeight in step with the bulk of rows before writing.
-        if (struct8_3.GetValue(1048575) == struct8_3.GetDefaultValue())
+        if (rowHeights.GetValue(1048575) == rowHeights.GetDefaultValue())
             return;
-        struct8_3.RebaseDefault(struct8_3.GetValue(1048575));
+        rowHeights.RebaseDefault(rowHeights.GetValue(1048575));
     }
 
     internal void ReadTabColor(BiffRecordWriter record)
@@ -345,12 +345,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         state.Reader = reader;
         // Defaults are passed into the callback state and written back afterwards, so attributes
         // absent from sheetFormatPr keep the current defaults.
-        state.rowFlags = (Worksheet2.RowFlags)(ushort)struct8_2.GetDefaultValue();
-        state.columnFlags = (Worksheet2.ColumnFlags)(ushort)struct8_0.GetDefaultValue();
+        state.rowFlags = (Worksheet2.RowFlags)(ushort)rowFlagMap.GetDefaultValue();
+        state.columnFlags = (Worksheet2.ColumnFlags)(ushort)columnFlagMap.GetDefaultValue();
         state.hasDefaultColWidth = false;
         state.Reader.ReadAttributes(new ReaderCallback(state.ReadFormatAttribute));
-        struct8_2.SetDefaultValue((ushort)state.rowFlags);
-        struct8_0.SetDefaultValue((ushort)state.columnFlags);
+        rowFlagMap.SetDefaultValue((ushort)state.rowFlags);
+        columnFlagMap.SetDefaultValue((ushort)state.columnFlags);
     }
 
     private void WriteSheetFormatPr(ElementWriter2 writer)
@@ -359,12 +359,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         if ((ColumnFlags2() & Worksheet2.ColumnFlags.Hidden) != 0)
             writer.WriteIntAttribute("defaultColWidth", 0);
         else if (HasDefaultColWidth)
-            writer.WriteDoubleAttribute("defaultColWidth", struct8_1.GetDefaultValue() * 3.90625E-03);
+            writer.WriteDoubleAttribute("defaultColWidth", columnWidths.GetDefaultValue() * 3.90625E-03);
         // Default row height is held in twentieths of a point, so a stored 300 is written as 15
         // points.
-        double num = struct8_3.GetDefaultValue() / 20.0;
+        double num = rowHeights.GetDefaultValue() / 20.0;
         writer.WriteDoubleAttribute("defaultRowHeight", num);
-        Worksheet2.RowFlags flag = (Worksheet2.RowFlags)(ushort)struct8_2.GetDefaultValue();
+        Worksheet2.RowFlags flag = (Worksheet2.RowFlags)(ushort)rowFlagMap.GetDefaultValue();
         writer.WriteTrueAttribute("customHeight", (flag & Worksheet2.RowFlags.CustomHeight) != 0);
         writer.WriteTrueAttribute("zeroHeight", (flag & Worksheet2.RowFlags.Hidden) != 0);
         writer.WriteTrueAttribute("thickTop", (flag & Worksheet2.RowFlags.ThickTop) != 0);
@@ -394,7 +394,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         int column = 0;
         bool flag1 = false;
         Worksheet2.ColumnFlags flag2 = ColumnFlags2();
-        int width = struct8_1.GetDefaultValue();
+        int width = columnWidths.GetDefaultValue();
         if ((flag2 & Worksheet2.ColumnFlags.Hidden) != 0)
             width = 0;
         // The XML form compares run styles against 0, the binary form against 15, so runs carrying
@@ -405,15 +405,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             int flagsStart;
             int flagsEnd;
             int flags;
-            struct8_0.GetRangeAt(column, out flagsStart, out flagsEnd, out flags);
+            columnFlagMap.GetRangeAt(column, out flagsStart, out flagsEnd, out flags);
             int formatStart;
             int formatEnd;
             CellFormat2 format;
-            struct10_1.TryGetRange(column, out formatStart, out formatEnd, out format);
+            columnFormatMap.TryGetRange(column, out formatStart, out formatEnd, out format);
             int widthStart;
             int widthEnd;
             int columnWidth;
-            struct8_1.GetRangeAt(column, out widthStart, out widthEnd, out columnWidth);
+            columnWidths.GetRangeAt(column, out widthStart, out widthEnd, out columnWidth);
             // The emitted run ends at the nearest boundary among the flags, format and width runs,
             // so each col element covers one uniform span of all three.
             int lastColumn = flagsEnd;

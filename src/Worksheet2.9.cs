@@ -103,14 +103,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// above.
 					if (height != 0)
 					{
-						this.struct8_3.SetIfDifferent(row, height);
+						this.rowHeights.SetIfDifferent(row, height);
 					}
 					// The row style is applied only when customFormat is true. Otherwise "s" is
 					// read but ignored.
 					if (customFormat)
 					{
 						rowFormat = reader.Context.exportContext.Items739A.method_0(styleIndex);
-						this.struct10_2.SetDefault(row, rowFormat);
+						this.rowFormatMap.SetDefault(row, rowFormat);
 					}
 				}
 				// A row with no "ht" and no "customHeight" takes only the CustomWidthFlag bit from
@@ -118,9 +118,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// state.
 				if (!hasHeight)
 				{
-					rowFlags |= (Worksheet2.RowFlags)(this.struct8_2.GetDefaultValue() & CustomWidthFlag);
+					rowFlags |= (Worksheet2.RowFlags)(this.rowFlagMap.GetDefaultValue() & CustomWidthFlag);
 				}
-				this.struct8_2.SetIfDifferent(row, (ushort)rowFlags);
+				this.rowFlagMap.SetIfDifferent(row, (ushort)rowFlags);
 				if (!isEmpty)
 				{
 					while (!xmlReader.EOF)
@@ -161,7 +161,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							CellFormat2 cellState = rowFormat;
 							if (cellState == null)
 							{
-								cellState = this.struct10_1[column];
+								cellState = this.columnFormatMap[column];
 							}
 							CellFormat2 cellFormat = reader.Context.exportContext.Items739A.method_0(cellStyleIndex);
 							if (cellFormat != cellState)
@@ -538,10 +538,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void SetFormulaRange(FormulaNodes.FormulaNode formula, int row, int column, int firstRow, int firstColumn, int lastRow, int lastColumn, bool isArray)
 	{
 		this.EnsureRowBlocks(lastColumn);
-		this.class1256_0[column].SetFormula(row, formula, true);
+		this.columnStores[column].SetFormula(row, formula, true);
 		for (int i = firstColumn; i <= lastColumn; i++)
 		{
-			this.class1256_0[i].RebuildSegments(formula, row, column, isArray, firstRow, lastRow);
+			this.columnStores[i].RebuildSegments(formula, row, column, isArray, firstRow, lastRow);
 		}
 	}
 
@@ -584,8 +584,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetColumnHidden(int firstColumn, int lastColumn, bool hidden)
 	{
-		int start = this.ExpandRange(ref this.struct8_0, firstColumn, lastColumn, hidden, this.OutlineSettings.GetVisibleScrollColumn());
-		int end = this.ExpandRange(ref this.struct8_0, firstColumn, lastColumn, hidden, this.OutlineSettings.GetSecondPaneColumn());
+		int start = this.ExpandRange(ref this.columnFlagMap, firstColumn, lastColumn, hidden, this.OutlineSettings.GetVisibleScrollColumn());
+		int end = this.ExpandRange(ref this.columnFlagMap, firstColumn, lastColumn, hidden, this.OutlineSettings.GetSecondPaneColumn());
 		// The end position is never allowed below GetFrozenColumnEnd, unless ExpandRange returned a
 		// negative value.
 		if (end >= 0 && end < this.OutlineSettings.GetFrozenColumnEnd())
@@ -600,7 +600,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		// columns beyond the stored runs follow the change.
 		if (firstColumn == 0 && lastColumn == 16383)
 		{
-			Worksheet2.ColumnFlags flags = (Worksheet2.ColumnFlags)(ushort)this.struct8_0.GetDefaultValue();
+			Worksheet2.ColumnFlags flags = (Worksheet2.ColumnFlags)(ushort)this.columnFlagMap.GetDefaultValue();
 			if (hidden)
 			{
 				flags |= Worksheet2.ColumnFlags.Hidden;
@@ -609,9 +609,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				flags &= ~Worksheet2.ColumnFlags.Hidden;
 			}
-			this.struct8_0.SetDefaultValue((ushort)flags | CustomWidthFlag);
+			this.columnFlagMap.SetDefaultValue((ushort)flags | CustomWidthFlag);
 		}
-		this.struct8_0.ApplyMask(firstColumn, lastColumn, mask, value);
+		this.columnFlagMap.ApplyMask(firstColumn, lastColumn, mask, value);
 		this.OutlineSettings.SetVisibleScrollColumn(start);
 		this.OutlineSettings.SetSecondPaneColumn(end);
 	}
@@ -628,10 +628,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	{
 		if (Worksheet2.NeedsTextQuote(value))
 		{
-			this.workbookSet.struct98_1.SetChar('\'');
-			this.workbookSet.struct98_1.method_18(value);
+			this.workbookSet.formulaBuffer.SetChar('\'');
+			this.workbookSet.formulaBuffer.method_18(value);
 			bool formatChanged;
-			this.TrySetEntry(row, column, this.workbookSet.struct98_1, ReferenceStyle.A1, false, false, out formatChanged, false);
+			this.TrySetEntry(row, column, this.workbookSet.formulaBuffer, ReferenceStyle.A1, false, false, out formatChanged, false);
 			return;
 		}
 		// A NUL character clears the cell instead of storing text.
@@ -640,8 +640,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			this.ClearCells(row, column, 1, true);
 			return;
 		}
-		this.workbookSet.struct98_1.SetChar(value);
-		this.SetTextInternal(row, column, ref this.workbookSet.struct98_1);
+		this.workbookSet.formulaBuffer.SetChar(value);
+		this.SetTextInternal(row, column, ref this.workbookSet.formulaBuffer);
 	}
 
 	internal bool TrySetTextValue(int row, int column, string text, ReferenceStyle referenceStyle, out bool formatChanged, bool skipEdge)
@@ -649,8 +649,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		SpreadsheetLimits.ValidateFormulaLength(text.Length);
 		bool setTextFlag = false;
 		bool parseNumbers = false;
-		this.workbookSet.struct98_1.SetEntryText(text, ref setTextFlag, ref parseNumbers);
-		return this.TrySetEntry(row, column, this.workbookSet.struct98_1, referenceStyle, setTextFlag, parseNumbers, out formatChanged, skipEdge);
+		this.workbookSet.formulaBuffer.SetEntryText(text, ref setTextFlag, ref parseNumbers);
+		return this.TrySetEntry(row, column, this.workbookSet.formulaBuffer, referenceStyle, setTextFlag, parseNumbers, out formatChanged, skipEdge);
 	}
 
 	internal void SetStyleRange(int firstRow, int lastRow, int column, NumberFormat2 numberFormat)
@@ -917,7 +917,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				try
 				{
 					CalcRequest calcRequest = CalcRequest.Values;
-					this.method_191(this, firstRow, firstColumn, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, false, formatChanged, false, true, true, false, false, PasteOperation.None, false, ref calcRequest, false, false, false, false, false);
+					this.PasteRangeFrom(this, firstRow, firstColumn, firstRow, firstColumn, firstRow, firstColumn, lastRow, lastColumn, false, formatChanged, false, true, true, false, false, PasteOperation.None, false, ref calcRequest, false, false, false, false, false);
 					this.SetRowsFlag(firstColumn, lastColumn, false);
 				}
 				finally
@@ -942,7 +942,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal void ApplyRowStyle(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
 		this.ShowFlagA();
-		RunStore[] array = this.class1256_0;
+		RunStore[] array = this.columnStores;
 		// Columns beyond the allocated stores have nothing to clear, so the range is clamped to
 		// the existing array.
 		if (lastColumn > array.Length - 1)
@@ -994,8 +994,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetColumnHiddenRange(int firstRow, int lastRow, bool hidden)
 	{
-		int start = this.ExpandRange(ref this.struct8_2, firstRow, lastRow, hidden, this.OutlineSettings.GetVisibleScrollRow());
-		int end = this.ExpandRange(ref this.struct8_2, firstRow, lastRow, hidden, this.OutlineSettings.GetLastPaneRow());
+		int start = this.ExpandRange(ref this.rowFlagMap, firstRow, lastRow, hidden, this.OutlineSettings.GetVisibleScrollRow());
+		int end = this.ExpandRange(ref this.rowFlagMap, firstRow, lastRow, hidden, this.OutlineSettings.GetLastPaneRow());
 		if (end >= 0 && end < this.OutlineSettings.GetFrozenRowEnd())
 		{
 			end = this.OutlineSettings.GetFrozenRowEnd();
@@ -1003,7 +1003,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		// Only a span covering all rows, 0 to 1048575, updates the default row flags.
 		if (firstRow == 0 && lastRow == 1048575)
 		{
-			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)this.struct8_2.GetDefaultValue();
+			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)this.rowFlagMap.GetDefaultValue();
 			if (hidden)
 			{
 				flags |= Worksheet2.RowFlags.Hidden;
@@ -1012,9 +1012,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				flags &= ~Worksheet2.RowFlags.Hidden;
 			}
-			this.struct8_2.SetDefaultValue((ushort)flags);
+			this.rowFlagMap.SetDefaultValue((ushort)flags);
 		}
-		this.struct8_2.MaskRange(firstRow, lastRow, 8, hidden);
+		this.rowFlagMap.MaskRange(firstRow, lastRow, 8, hidden);
 		this.OutlineSettings.SetVisibleScrollRow(start);
 		this.OutlineSettings.SetLastPaneRow(end);
 	}
@@ -1074,8 +1074,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void SetTextValue(int row, int column, string text)
 	{
-		this.workbookSet.struct98_1.SetText(text);
-		this.SetCellText(row, column, this.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref this.workbookSet.struct98_1));
+		this.workbookSet.formulaBuffer.SetText(text);
+		this.SetCellText(row, column, this.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref this.workbookSet.formulaBuffer));
 		this.SetRowFlag(column, false);
 	}
 
@@ -1083,7 +1083,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// The value store of each column; every slot holds a store, and columns past the end have
 	/// none yet.
 	/// </summary>
-	private RunStore[] class1256_0 = EmptyRowBlocks;
+	private RunStore[] columnStores = EmptyRowBlocks;
 
 	private static readonly RunStore[] EmptyRowBlocks = new RunStore[0];
 
@@ -1097,11 +1097,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal RunStore[] EnsureRowBlocks(int column)
 	{
-		if (column >= this.class1256_0.Length)
+		if (column >= this.columnStores.Length)
 		{
 			this.GrowRowBlocks(column);
 		}
-		return this.class1256_0;
+		return this.columnStores;
 	}
 
 	/// <summary>
@@ -1110,13 +1110,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	private void GrowRowBlocks(int column)
 	{
-		RunStore[] stores = new RunStore[WorksheetBase.GrowLength(column, this.class1256_0.Length, this.dimensionLastColumn, 16384)];
-		ArrayUtil.CopyElements(this.class1256_0, stores, this.class1256_0.Length);
-		for (int i = this.class1256_0.Length; i < stores.Length; i++)
+		RunStore[] stores = new RunStore[WorksheetBase.GrowLength(column, this.columnStores.Length, this.dimensionLastColumn, 16384)];
+		ArrayUtil.CopyElements(this.columnStores, stores, this.columnStores.Length);
+		for (int i = this.columnStores.Length; i < stores.Length; i++)
 		{
 			stores[i] = new RunStore(this, i);
 		}
-		this.class1256_0 = stores;
+		this.columnStores = stores;
 	}
 
 	/// <summary>
@@ -1141,9 +1141,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal RunStore.RangeCursor method_27(int row, int column)
 	{
-		if (column < this.class1256_0.Length)
+		if (column < this.columnStores.Length)
 		{
-			return this.class1256_0[column].GetCellInfo(row);
+			return this.columnStores[column].GetCellInfo(row);
 		}
 		return RunStore.RangeCursor.smethod_0();
 	}
@@ -1153,7 +1153,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal bool TryGetCellFormat(int row, int column, ref RunStore.CellFormat format)
 	{
-		return column < this.class1256_0.Length && this.class1256_0[column].TryGetCellFormat(row, ref format);
+		return column < this.columnStores.Length && this.columnStores[column].TryGetCellFormat(row, ref format);
 	}
 
 	/// <summary>
@@ -1214,9 +1214,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			stores = grown;
 		}
-		for (int i = 0; i < columnCount && column + i < this.class1256_0.Length; i++)
+		for (int i = 0; i < columnCount && column + i < this.columnStores.Length; i++)
 		{
-			stores[columnOffset + i].CopyRangeTo(this.class1256_0[column + i], row, rowOffset, rowCount, rowCount, true, true, null, false, false, true);
+			stores[columnOffset + i].CopyRangeTo(this.columnStores[column + i], row, rowOffset, rowCount, rowCount, true, true, null, false, false, true);
 		}
 	}
 
@@ -1254,9 +1254,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal void ClearCells(int row, int column, int count, bool record)
 	{
-		if (column < this.class1256_0.Length)
+		if (column < this.columnStores.Length)
 		{
-			this.class1256_0[column].SplitAt(row, count, record);
+			this.columnStores[column].SplitAt(row, count, record);
 		}
 	}
 
@@ -1265,11 +1265,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal FormulaNodes.FormulaNode GetCellFormula(int row, int column)
 	{
-		if (column >= this.class1256_0.Length)
+		if (column >= this.columnStores.Length)
 		{
 			return null;
 		}
-		return this.class1256_0[column].GetReference(row);
+		return this.columnStores[column].GetReference(row);
 	}
 
 	/// <summary>
@@ -1286,6 +1286,6 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	internal bool TryGetCellValue(int row, int column, FormulaNodes.ResultSink sink, bool recalc)
 	{
-		return column < this.class1256_0.Length && this.class1256_0[column].VisitCell(row, sink, recalc);
+		return column < this.columnStores.Length && this.columnStores[column].VisitCell(row, sink, recalc);
 	}
 }

@@ -35,18 +35,18 @@ internal partial class Worksheet2
                 {
                     if (cell != null)
                     {
-                        worksheet.struct10_1.SetDefaultValue(cell);
+                        worksheet.columnFormatMap.SetDefaultValue(cell);
                         cell = null;
                     }
                     enum136_0 = CellWalkState.Rows2;
-                    current = owner.worksheet.struct10_1.method_1(row);
+                    current = owner.worksheet.columnFormatMap.method_1(row);
                     break;
                 }
                 case CellWalkState.Rows2:
                 {
-                    // A struct10_1 run ends at NextBoundary(row) - 1, clipped to the area. Example:
+                    // A columnFormatMap run ends at NextBoundary(row) - 1, clipped to the area. Example:
                     // row 8, NextBoundary returning 30 and LastColumn 20 give num = min(29, 20) = 20.
-                    int num = System.Math.Min(worksheet.struct10_1.NextBoundary(row) - 1, struct96_0.LastColumn());
+                    int num = System.Math.Min(worksheet.columnFormatMap.NextBoundary(row) - 1, struct96_0.LastColumn());
                     // In range mode the first row of the area is written alone and the run stops
                     // one short of LastColumn, so both edges get their own step. Continuing with
                     // FirstColumn 5: 20 >= 20, so num = max(8, 19) = 19 and the next step starts
@@ -64,7 +64,7 @@ internal partial class Worksheet2
                     }
                     if (cell != null)
                     {
-                        worksheet.struct10_1.SetRange(row, num, cell);
+                        worksheet.columnFormatMap.SetRange(row, num, cell);
                         cell = null;
                     }
                     // row ends one past the written run; once it passes LastColumn the rows are
@@ -72,7 +72,7 @@ internal partial class Worksheet2
                     row = num + 1;
                     if (row <= struct96_0.LastColumn())
                     {
-                        current = worksheet.struct10_1.method_1(row);
+                        current = worksheet.columnFormatMap.method_1(row);
                         break;
                     }
                     row = struct96_0.FirstColumn();
@@ -93,7 +93,7 @@ internal partial class Worksheet2
                 }
                 case CellWalkState.Columns2:
                 {
-                    int num = worksheet.struct10_2.NextBoundary(column) - 1;
+                    int num = worksheet.rowFormatMap.NextBoundary(column) - 1;
                     if (IsRangeMode() && num > column)
                     {
                         if (column <= struct96_0.Top())
@@ -105,11 +105,11 @@ internal partial class Worksheet2
                             num = System.Math.Max(column, struct96_0.Bottom() - 1);
                         }
                     }
-                    // With no pending cell the existing struct10_2 entry is used, so the column
+                    // With no pending cell the existing rowFormatMap entry is used, so the column
                     // span is still handed to the workbook-level store.
                     if (cell == null)
                     {
-                        cell = worksheet.struct10_2.method_1(column);
+                        cell = worksheet.rowFormatMap.method_1(column);
                     }
                     if (cell != null)
                     {
@@ -147,13 +147,13 @@ internal partial class Worksheet2
                     // workbook-level store for IsFullRow areas, then from the row entry. Each
                     // source whose run ends sooner shortens num, so one span never crosses a
                     // change in any of them.
-                    worksheet.struct10_2.TryGetRange(column, out first, out last, out inheritedCell);
+                    worksheet.rowFormatMap.TryGetRange(column, out first, out last, out inheritedCell);
                     int num = System.Math.Min(last, struct96_0.Bottom());
-                    // Row-level storage exists only for rows below struct10_0.Length; beyond it
+                    // Row-level storage exists only for rows below columnCellFormats.Length; beyond it
                     // storedCell stays null.
-                    if (row < worksheet.struct10_0.Length)
+                    if (row < worksheet.columnCellFormats.Length)
                     {
-                        worksheet.struct10_0[row].TryGetRange(column, out first, out last, out storedCell);
+                        worksheet.columnCellFormats[row].TryGetRange(column, out first, out last, out storedCell);
                         if (last < num)
                         {
                             num = last;
@@ -169,7 +169,7 @@ internal partial class Worksheet2
                     }
                     if (inheritedCell == null)
                     {
-                        inheritedCell = worksheet.struct10_1.method_1(row);
+                        inheritedCell = worksheet.columnFormatMap.method_1(row);
                     }
                     if (IsRangeMode() && num > column)
                     {
@@ -189,12 +189,12 @@ internal partial class Worksheet2
                         if (cell != inheritedCell)
                         {
                             worksheet.EnsureColumn(row);
-                            worksheet.struct10_0[row].SetRange(column, num, cell);
+                            worksheet.columnCellFormats[row].SetRange(column, num, cell);
                             changed = true;
                         }
                         else if (storedCell != null)
                         {
-                            worksheet.struct10_0[row].ApplyRange(column, num);
+                            worksheet.columnCellFormats[row].ApplyRange(column, num);
                             changed = true;
                         }
                         cell = null;
@@ -204,7 +204,7 @@ internal partial class Worksheet2
                         // With no pending cell, a stored entry that is the same object as the
                         // inherited one also goes through ApplyRange. changed records that this row
                         // was touched, which blocks the skip below.
-                        worksheet.struct10_0[row].ApplyRange(column, num);
+                        worksheet.columnCellFormats[row].ApplyRange(column, num);
                         changed = true;
                     }
                     column = num + 1;
@@ -218,12 +218,12 @@ internal partial class Worksheet2
                     if (num2 <= struct96_0.LastColumn())
                     {
                         // If the finished row changed nothing, has no row store and shares its
-                        // struct10_1 entry with the next row, the walk jumps to NextBoundary(row),
+                        // columnFormatMap entry with the next row, the walk jumps to NextBoundary(row),
                         // which Rows2 treats as one past the run. Example: row 10 and NextBoundary
                         // returning 50 skip rows 10 to 49, so the next row is 50.
-                        if (!changed && row - 1 >= worksheet.struct10_0.Length && worksheet.struct10_1.method_1(row - 1) == worksheet.struct10_1.method_1(row))
+                        if (!changed && row - 1 >= worksheet.columnCellFormats.Length && worksheet.columnFormatMap.method_1(row - 1) == worksheet.columnFormatMap.method_1(row))
                         {
-                            num2 = worksheet.struct10_1.NextBoundary(row);
+                            num2 = worksheet.columnFormatMap.NextBoundary(row);
                             // In range mode no jump happens while row is within the first two rows
                             // of the area, and a jump is capped at LastColumn - 1, so the last two
                             // rows are still visited. Example: FirstColumn 0, LastColumn 100 and
@@ -257,7 +257,7 @@ internal partial class Worksheet2
                     // Clear run on it.
                     if (atEnd)
                     {
-                        worksheet.struct10_2.CopyRangeFrom(ref worksheet.parentWorkbook.formatRanges, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
+                        worksheet.rowFormatMap.CopyRangeFrom(ref worksheet.parentWorkbook.formatRanges, struct96_0.Top(), struct96_0.Bottom(), struct96_0.Top(), struct96_0.Bottom());
                         worksheet.parentWorkbook.formatRanges.Clear();
                     }
                     Begin();
@@ -284,12 +284,12 @@ internal partial class Worksheet2
                         if (atEnd)
                         {
                             enum136_0 = CellWalkState.Start;
-                            current = owner.worksheet.struct10_1.DefaultValue();
+                            current = owner.worksheet.columnFormatMap.DefaultValue();
                         }
                         else
                         {
                             enum136_0 = CellWalkState.Rows2;
-                            current = owner.worksheet.struct10_1.method_1(row);
+                            current = owner.worksheet.columnFormatMap.method_1(row);
                         }
                     }
                     else
@@ -817,9 +817,9 @@ internal partial class Worksheet2
                 if (displayText == null)
                 {
                     WorkbookContext context = range.worksheet.workbookSet;
-                    context.struct98_2.method_16(0);
-                    numberFormat.AppendSections(ref context.struct98_2, false);
-                    displayText = context.struct98_2.ToString();
+                    context.scratchBuffer.method_16(0);
+                    numberFormat.AppendSections(ref context.scratchBuffer, false);
+                    displayText = context.scratchBuffer.ToString();
                 }
                 return displayText;
             }
@@ -1069,11 +1069,11 @@ internal partial class Worksheet2
                 isShrunk = true;
                 int areaCount = range.GetAreaCount();
                 CellRange area;
-                RunStore[] stores = worksheet.class1256_0;
+                RunStore[] stores = worksheet.columnStores;
                 RunStore store = null;
                 // Beyond this column neither store has data, which is what allows whole column
                 // runs to be skipped once reachedEnd is set.
-                int lastStoredColumn = System.Math.Max(stores.Length, worksheet.struct10_0.Length) - 1;
+                int lastStoredColumn = System.Math.Max(stores.Length, worksheet.columnCellFormats.Length) - 1;
                 bool reachedEnd = false;
                 RunStore.RunCursor cursor = default(RunStore.RunCursor);
                 for (int i = 0; i < areaCount; i++)
@@ -1110,7 +1110,7 @@ internal partial class Worksheet2
                                 {
                                     case RunStore.RunKind.Formula:
                                     {
-                                        FormulaNodes.FormulaNode node = store.struct16_1.items[cursor.Index].GetNode(worksheet.GetWorkbookSet());
+                                        FormulaNodes.FormulaNode node = store.resultSlotStore.items[cursor.Index].GetNode(worksheet.GetWorkbookSet());
                                         if (isInitialized)
                                         {
                                             if (node.IsReference() != isHidden)
@@ -1132,7 +1132,7 @@ internal partial class Worksheet2
                                     case RunStore.RunKind.Text:
                                     {
                                         SharedStringTable strings = worksheet.SharedStrings;
-                                        int num6 = store.struct16_2[cursor.Index];
+                                        int num6 = store.integerStore[cursor.Index];
                                         runs = strings.GetSlots()[num6].GetRuns(strings, num6);
                                         break;
                                     }
@@ -1202,11 +1202,11 @@ internal partial class Worksheet2
                         if (column != area.LastColumn())
                         {
                             // Past the last stored column, columns are skipped to one past the end
-                            // of their struct10_1 run; if that passes LastColumn the area is
+                            // of their columnFormatMap run; if that passes LastColumn the area is
                             // finished.
                             if (column > lastStoredColumn && reachedEnd)
                             {
-                                worksheet.struct10_1.TryGetRange(column, out int _, out var last, out var _);
+                                worksheet.columnFormatMap.TryGetRange(column, out int _, out var last, out var _);
                                 if ((column = last + 1) > area.LastColumn())
                                 {
                                     break;
@@ -1284,13 +1284,13 @@ internal partial class Worksheet2
                             {
                                 throw new System.InvalidOperationException("Cell must be a text cell.");
                             }
-                            // The text lands in the workbook's shared struct98_2 buffer, so the
+                            // The text lands in the workbook's shared scratchBuffer buffer, so the
                             // substring is taken before anything else reuses it.
-                            range.worksheet.SharedStrings.GetSlots()[num].LoadInto(range.worksheet.SharedStrings, ref range.GetWorkbookData().struct98_2);
-                            int num2 = range.GetWorkbookData().struct98_2.method_15();
+                            range.worksheet.SharedStrings.GetSlots()[num].LoadInto(range.worksheet.SharedStrings, ref range.GetWorkbookData().scratchBuffer);
+                            int num2 = range.GetWorkbookData().scratchBuffer.method_15();
                             if (start < num2)
                             {
-                                return range.GetWorkbookData().struct98_2.method_107(start, System.Math.Min(length, num2 - start));
+                                return range.GetWorkbookData().scratchBuffer.method_107(start, System.Math.Min(length, num2 - start));
                             }
                         }
                         return "";
@@ -1324,9 +1324,9 @@ internal partial class Worksheet2
                         WorkbookContext context = range.worksheet.workbookSet;
                         // The new text is the prefix up to num2, then value, then the rest from
                         // num2 + num3.
-                        context.struct98_2.method_54(ref text, 0, num2);
-                        context.struct98_2.method_35(value);
-                        context.struct98_2.method_34(ref text, num2 + num3, text.Length() - (num2 + num3));
+                        context.scratchBuffer.method_54(ref text, 0, num2);
+                        context.scratchBuffer.method_35(value);
+                        context.scratchBuffer.method_34(ref text, num2 + num3, text.Length() - (num2 + num3));
                         int num5 = 0;
                         if (array != null)
                         {
@@ -1391,7 +1391,7 @@ internal partial class Worksheet2
                                 }
                             }
                         }
-                        StoreRuns(ref context.struct98_2, array, num5);
+                        StoreRuns(ref context.scratchBuffer, array, num5);
                         range.CommitChange(CalcRequest.Values);
                     }
                 }

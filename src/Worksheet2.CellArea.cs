@@ -36,16 +36,16 @@ internal partial class Worksheet2
 		internal CellArea(Worksheet2 A_0, CellPosition A_1)
 		{
 			this.worksheet = A_0;
-			this.struct96_0.struct95_0 = A_1;
-			this.struct96_0.struct95_1 = A_1;
+			this.struct96_0.startCell = A_1;
+			this.struct96_0.endCell = A_1;
 		}
 
 		internal CellArea(Worksheet2 A_0, int A_1, int A_2)
 		{
-			this.struct96_0.struct95_0.Row(A_1);
-			this.struct96_0.struct95_1.Row(A_1);
-			this.struct96_0.struct95_0.Column(A_2);
-			this.struct96_0.struct95_1.Column(A_2);
+			this.struct96_0.startCell.Row(A_1);
+			this.struct96_0.endCell.Row(A_1);
+			this.struct96_0.startCell.Column(A_2);
+			this.struct96_0.endCell.Column(A_2);
 
 			this.worksheet = A_0;
 		}
@@ -149,7 +149,7 @@ internal partial class Worksheet2
 
 			while (i < A_2.Length)
 			{
-				currentReusableParser.struct98_1.SetLength(0);
+				currentReusableParser.formulaBuffer.SetLength(0);
 
 				while (i < A_2.Length)
 				{
@@ -160,10 +160,10 @@ internal partial class Worksheet2
 					if (c2 == ' ')
 						break;
 
-					currentReusableParser.struct98_1.Append(c2);
+					currentReusableParser.formulaBuffer.Append(c2);
 				}
 
-				FormulaCursor @struct = new FormulaCursor(A_1, currentReusableParser.struct98_1);
+				FormulaCursor @struct = new FormulaCursor(A_1, currentReusableParser.formulaBuffer);
 
 				CellRange parsed;
 				if(@struct.TryParseReference(0, 0, out parsed, ReferenceStyle.A1, false, false))
@@ -557,12 +557,12 @@ internal partial class Worksheet2
 			// the requested direction and this throws.
 			if ((this.GetRangeFlags() & RangeKind.Primary) != 0)
 			{
-				flag = this.worksheet.AdjustIndent(ref this.worksheet.struct8_0, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), A_0);
+				flag = this.worksheet.AdjustIndent(ref this.worksheet.columnFlagMap, this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), A_0);
 				this.worksheet.OutlinePrefs.MarkColumnsDirty();
 			}
 			if ((this.GetRangeFlags() & RangeKind.Secondary) != 0)
 			{
-				flag |= this.worksheet.AdjustIndent(ref this.worksheet.struct8_2, this.struct96_0.Top(), this.struct96_0.Bottom(), A_0);
+				flag |= this.worksheet.AdjustIndent(ref this.worksheet.rowFlagMap, this.struct96_0.Top(), this.struct96_0.Bottom(), A_0);
 				this.worksheet.OutlinePrefs.MarkRowsDirty();
 			}
 
@@ -678,7 +678,7 @@ internal partial class Worksheet2
 									// The paste must run before the ClearCellRange calls below,
 									// which empty every cell except the top-left. The other order
 									// would lose the value.
-									this.worksheet.method_191(this.worksheet, row, num7, row, num7, @struct.Top(), @struct.FirstColumn(), @struct.Top(), @struct.FirstColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref affected, false, true, true, false, false);
+									this.worksheet.PasteRangeFrom(this.worksheet, row, num7, row, num7, @struct.Top(), @struct.FirstColumn(), @struct.Top(), @struct.FirstColumn(), true, false, false, true, true, false, false, PasteOperation.None, false, ref affected, false, true, true, false, false);
 								}
 								row = @struct.Bottom();
 							}
@@ -834,7 +834,7 @@ internal partial class Worksheet2
 			// returns false without touching the target.
 			if (this.worksheet.IsRecalcPending)
 			{
-				rows = this.worksheet.CountVisibleRunLength(ref this.worksheet.struct8_2, this.struct96_0.Top(), this.struct96_0.Bottom());
+				rows = this.worksheet.CountVisibleRunLength(ref this.worksheet.rowFlagMap, this.struct96_0.Top(), this.struct96_0.Bottom());
 				if (rows == 0)
 				{
 					A_2 = true;
@@ -907,11 +907,11 @@ internal partial class Worksheet2
 
 				// Same run walk as GetRowHeight, over columns. Bit 8 in the column attributes
 				// makes the width read as 0.
-				this.worksheet.struct8_1.GetRangeAt(i, out start, out end, out width);
+				this.worksheet.columnWidths.GetRangeAt(i, out start, out end, out width);
 				if (c > end + 1)
 					c = end + 1;
 
-				this.worksheet.struct8_0.GetRangeAt(i, out start, out end, out attribs);
+				this.worksheet.columnFlagMap.GetRangeAt(i, out start, out end, out attribs);
 				if ((attribs & 8) != 0)
 					width = 0;
 				if (c > end + 1)
@@ -1002,7 +1002,7 @@ internal partial class Worksheet2
 					}
 					num2 = this.struct96_0.FirstColumn();
 					num3 = this.struct96_0.LastColumn();
-					struct2 = this.worksheet.struct8_0;
+					struct2 = this.worksheet.columnFlagMap;
 				}
 				else
 				{
@@ -1012,7 +1012,7 @@ internal partial class Worksheet2
 					}
 					num2 = this.struct96_0.Top();
 					num3 = this.struct96_0.Bottom();
-					struct2 = this.worksheet.struct8_2;
+					struct2 = this.worksheet.rowFlagMap;
 				}
 				int num4 = 0;
 				while (true)
@@ -1077,7 +1077,7 @@ internal partial class Worksheet2
 				// Each pass covers one run where the row attributes and the stored height stay the
 				// same. tmp96 is clamped to the end of whichever run ends first, so a pass never
 				// crosses a change.
-				this.worksheet.struct8_2.GetRangeAt(left, out hidden, out outline, out attribs);
+				this.worksheet.rowFlagMap.GetRangeAt(left, out hidden, out outline, out attribs);
 
 				if (tmp96 > (outline + 1))
 				{
@@ -1094,7 +1094,7 @@ internal partial class Worksheet2
 						this.worksheet.AutoFitRows(left, Math.Min(right, outline), outline);
 					}
 
-					this.worksheet.struct8_3.GetRangeAt(left, out hidden, out outline, out height);
+					this.worksheet.rowHeights.GetRangeAt(left, out hidden, out outline, out height);
 
 					if (tmp96 > (outline + 1))
 					{
@@ -1160,7 +1160,7 @@ internal partial class Worksheet2
 				{
 					if (width != 0)
 					{
-						worksheet.struct8_1.SetRangeValue(row, column, width);
+						worksheet.columnWidths.SetRangeValue(row, column, width);
 					}
 				}
 				else
@@ -1170,13 +1170,13 @@ internal partial class Worksheet2
 					// in favour of the new default.
 					mask &= -33;
 					visibility &= -33;
-					worksheet.struct8_0.SetDefaultValue(worksheet.struct8_0.GetDefaultValue() & mask | visibility);
-					worksheet.struct8_1.Reset();
-					worksheet.struct8_1.SetDefaultValue(width);
+					worksheet.columnFlagMap.SetDefaultValue(worksheet.columnFlagMap.GetDefaultValue() & mask | visibility);
+					worksheet.columnWidths.Reset();
+					worksheet.columnWidths.SetDefaultValue(width);
 					worksheet.HasDefaultColWidth = true;
 				}
 
-				worksheet.struct8_0.ApplyMask(row, column, mask, visibility);
+				worksheet.columnFlagMap.ApplyMask(row, column, mask, visibility);
 
 				CellRange[] structs4 = GetAreaArray();
 
@@ -1199,12 +1199,12 @@ internal partial class Worksheet2
 			{
 				// -8 keeps every bit but the low three, the same bits GetOutlineLevel reads with &
 				// 7.
-				this.worksheet.struct8_0.ApplyMask(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), -8, A_0);
+				this.worksheet.columnFlagMap.ApplyMask(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), -8, A_0);
 				this.worksheet.OutlinePrefs.MarkColumnsDirty();
 			}
 			if ((this.GetRangeFlags() & RangeKind.Secondary) != 0)
 			{
-				this.worksheet.struct8_2.ApplyMask(this.struct96_0.Top(), this.struct96_0.Bottom(), -8, A_0);
+				this.worksheet.rowFlagMap.ApplyMask(this.struct96_0.Top(), this.struct96_0.Bottom(), -8, A_0);
 				this.worksheet.OutlinePrefs.MarkRowsDirty();
 			}
 		}
@@ -1269,10 +1269,10 @@ internal partial class Worksheet2
 
 			while (true)
 			{
-				// Both pane positions are worked out from struct8_2 before it is changed below. They
+				// Both pane positions are worked out from rowFlagMap before it is changed below. They
 				// are stored only after ApplyMask.
-				int scrollRow = worksheet.ExpandRange(ref worksheet.struct8_2, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetVisibleScrollRow());
-				int lastPaneRow = worksheet.ExpandRange(ref worksheet.struct8_2, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetLastPaneRow());
+				int scrollRow = worksheet.ExpandRange(ref worksheet.rowFlagMap, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetVisibleScrollRow());
+				int lastPaneRow = worksheet.ExpandRange(ref worksheet.rowFlagMap, top, bottom, rowHeight == 0, worksheet.OutlineSettings.GetLastPaneRow());
 
 				// A span covering every row, 0 to 1048575, changes the sheet defaults instead of a
 				// run. For a zero height the stored heights are left as they were, and only the
@@ -1281,20 +1281,20 @@ internal partial class Worksheet2
 				{
 					if (rowHeight != 0)
 					{
-						worksheet.struct8_3.SetRangeValue(top, bottom, rowHeight);
+						worksheet.rowHeights.SetRangeValue(top, bottom, rowHeight);
 					}
 				}
 				else
 				{
-					worksheet.struct8_2.SetDefaultValue(worksheet.struct8_2.GetDefaultValue() & mask | visibility);
+					worksheet.rowFlagMap.SetDefaultValue(worksheet.rowFlagMap.GetDefaultValue() & mask | visibility);
 					if (rowHeight != 0)
 					{
-						worksheet.struct8_3.Reset();
-						worksheet.struct8_3.SetDefaultValue(rowHeight);
+						worksheet.rowHeights.Reset();
+						worksheet.rowHeights.SetDefaultValue(rowHeight);
 					}
 				}
 
-				worksheet.struct8_2.ApplyMask(top, bottom, mask, visibility);
+				worksheet.rowFlagMap.ApplyMask(top, bottom, mask, visibility);
 				worksheet.OutlineSettings.SetVisibleScrollRow(scrollRow);
 				worksheet.OutlineSettings.SetLastPaneRow(lastPaneRow);
 
@@ -1316,13 +1316,13 @@ internal partial class Worksheet2
 			// The range kind is kept in the Tag byte of the first area's top-left cell. That is
 			// why every multi-area loop treats index 0 through struct96_0 and starts the array at
 			// 1.
-			return (RangeKind)this.struct96_0.struct95_0.Tag;
+			return (RangeKind)this.struct96_0.startCell.Tag;
 		}
 
 
 		private void SetRangeFlags(RangeKind A_0)
 		{
-			struct96_0.struct95_0.Tag = (byte)A_0;
+			struct96_0.startCell.Tag = (byte)A_0;
 		}
 
 
@@ -1405,7 +1405,7 @@ internal partial class Worksheet2
 
 			internal bool				Loaded;
 			private readonly Border[]	borderItems;
-			private ColorValue2			struct76_0;
+			private ColorValue2			borderColorValue;
 			private bool				colorDefined;
 			private LineStyle			lineStyle;
 			private bool				isInside;

@@ -26,13 +26,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private Worksheet2.CellArea cellsRange;
 
-	private RangeMap[] struct10_0;
+	private RangeMap[] columnCellFormats;
 
-	private RangeMap2 struct8_0;
+	private RangeMap2 columnFlagMap;
 
-	internal RangeMap2 struct8_1;
+	internal RangeMap2 columnWidths;
 
-	private RangeMap struct10_1;
+	private RangeMap columnFormatMap;
 
 	private Worksheet2.BorderCache ConditionalFormats;
 
@@ -70,13 +70,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private bool recalcPending;
 
-	private SlotPool<CharBuffer> class578_0;
+	private SlotPool<CharBuffer> stringSlots;
 
-	private RangeMap2 struct8_2;
+	private RangeMap2 rowFlagMap;
 
-	internal RangeMap2 struct8_3;
+	internal RangeMap2 rowHeights;
 
-	private RangeMap struct10_2;
+	private RangeMap rowFormatMap;
 
 	private DrawingTypes.ShapeImpl.ShapeCollection shapes;
 
@@ -181,17 +181,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		int position = state.stack.GetPosition();
 		state.stack.Reset();
-		if (column < this.class1256_0.Length)
+		if (column < this.columnStores.Length)
 		{
 			state.ReferenceDepth = top;
 			state.RowEnd = bottom;
 			// Pending calculation is run first when the rows include runs of that kind, so that
 			// current values are written.
-			if (this.class1256_0[column].HasRunOfKind(false, top, bottom, false))
+			if (this.columnStores[column].HasRunOfKind(false, top, bottom, false))
 			{
 				base.workbookSet.calcEngine.CalculateIfNeeded(false);
 			}
-			this.class1256_0[column].WriteRuns(ref state);
+			this.columnStores[column].WriteRuns(ref state);
 			state.stack.Restore(position);
 		}
 		return position;
@@ -222,13 +222,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	private void AccumulateNumericRange(int top, int firstColumn, int bottom, int lastColumn, ref double sum, ref int count)
 	{
-		if (lastColumn >= this.class1256_0.Length)
+		if (lastColumn >= this.columnStores.Length)
 		{
-			lastColumn = this.class1256_0.Length - 1;
+			lastColumn = this.columnStores.Length - 1;
 		}
 		while (firstColumn <= lastColumn)
 		{
-			this.class1256_0[firstColumn].ApplyToRange(top, bottom, ref sum, ref count);
+			this.columnStores[firstColumn].ApplyToRange(top, bottom, ref sum, ref count);
 			firstColumn++;
 		}
 	}
@@ -371,11 +371,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					while (current != 0)
 					{
 						int segmentIndex = block.FindSegmentIndex(current - 1);
-						if (current - 1 > block.struct18_0.Items[segmentIndex].EndIndex())
+						if (current - 1 > block.runSegments.Items[segmentIndex].EndIndex())
 						{
 							break;
 						}
-						current = block.struct18_0.Items[segmentIndex].startIndex;
+						current = block.runSegments.Items[segmentIndex].startIndex;
 					}
 				}
 				column++;
@@ -421,17 +421,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						// For formula runs the extent comes from the run bounds rather than the
 						// segment, so a formula spanning several rows is taken as a whole.
-						int boundsIndex = block.struct16_1.items[block.struct18_0.Items[segmentIndex].dataOffset + (current + 1 - block.struct18_0.Items[segmentIndex].startIndex)].GetNodeIndex();
+						int boundsIndex = block.resultSlotStore.items[block.runSegments.Items[segmentIndex].dataOffset + (current + 1 - block.runSegments.Items[segmentIndex].startIndex)].GetNodeIndex();
 						RunStore.RunBounds[] bounds = block.Lookups();
 						if (bounds[boundsIndex].method_37().IsEmpty())
 						{
 							break;
 						}
-						current = bounds[boundsIndex].int_8;
+						current = bounds[boundsIndex].lastRow;
 					}
 					else
 					{
-						current = block.struct18_0.Items[segmentIndex].EndIndex();
+						current = block.runSegments.Items[segmentIndex].EndIndex();
 					}
 				}
 				column++;
@@ -479,7 +479,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		bool needDown = true;
 		bool needLeft = extendSides;
 		bool needRight = extendSides;
-		RunStore[] blocks = this.class1256_0;
+		RunStore[] blocks = this.columnStores;
 		int top = range.Top();
 		int bottom = range.Bottom();
 		int left = range.FirstColumn();
@@ -746,13 +746,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.ForEachNumber(int row1, int column1, int row2, int column2, Action<double> action)
 	{
-		if (column2 >= this.class1256_0.Length)
+		if (column2 >= this.columnStores.Length)
 		{
-			column2 = this.class1256_0.Length - 1;
+			column2 = this.columnStores.Length - 1;
 		}
 		while (column1 <= column2)
 		{
-			this.class1256_0[column1++].ForEachNumber(row1, row2, action);
+			this.columnStores[column1++].ForEachNumber(row1, row2, action);
 		}
 	}
 
@@ -762,9 +762,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.Clear(int row, int column)
 	{
-		if (column < this.class1256_0.Length)
+		if (column < this.columnStores.Length)
 		{
-			RunStore block = this.class1256_0[column];
+			RunStore block = this.columnStores[column];
 			if (block.IsWithinSegment(row))
 			{
 				block.SplitAt(row, 1, true);
@@ -808,7 +808,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private void SetFormulaInternal(int row, int column)
 	{
-		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.formulaBuffer);
 		cursor.Accept('=');
 		if (!this.TrySetFormula(ref cursor, row, column, base.workbookSet.GetReferenceStyle()))
 		{
@@ -824,13 +824,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	void SpreadsheetGear.Advanced.Cells.IValues.SetFormula(int row, int column, string formula)
 	{
-		base.workbookSet.struct98_1.SetText(formula);
+		base.workbookSet.formulaBuffer.SetText(formula);
 		this.SetFormulaInternal(row, column);
 	}
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetFormula(int row, int column, StringBuilder formula)
 	{
-		base.workbookSet.struct98_1.SetText(formula.ToString());
+		base.workbookSet.formulaBuffer.SetText(formula.ToString());
 		this.SetFormulaInternal(row, column);
 	}
 
@@ -859,8 +859,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetText(int row, int column, string text)
 	{
-		base.workbookSet.struct98_1.SetText(text);
-		this.SetTextInternal(row, column, ref base.workbookSet.struct98_1);
+		base.workbookSet.formulaBuffer.SetText(text);
+		this.SetTextInternal(row, column, ref base.workbookSet.formulaBuffer);
 		this.SetRowFlag(column, false);
 		this.NotifyCellChange(row, column, false);
 	}
@@ -872,8 +872,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	void SpreadsheetGear.Advanced.Cells.IValues.SetText(int row, int column, StringBuilder text)
 	{
-		base.workbookSet.struct98_1.SetText(text.ToString());
-		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref base.workbookSet.struct98_1));
+		base.workbookSet.formulaBuffer.SetText(text.ToString());
+		this.SetCellText(row, column, base.parentWorkbook.GetVbaReaderState().GetOrAddIndexRef(ref base.workbookSet.formulaBuffer));
 		this.SetRowFlag(column, false);
 		this.NotifyCellChange(row, column, false);
 	}
@@ -1064,7 +1064,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	/// </summary>
 	internal void FixSheetNameForOpenXml()
 	{
-		this.workbookSet.struct98_1.SetLength(0);
+		this.workbookSet.formulaBuffer.SetLength(0);
 		int length = this.sheetName.Length();
 		bool changed = false;
 		for (int i = 0; i < length; i++)
@@ -1084,16 +1084,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				c = '(';
 				changed = true;
 			}
-			this.workbookSet.struct98_1.Append(c);
+			this.workbookSet.formulaBuffer.Append(c);
 		}
 		if (changed)
 		{
-			if (this.parentWorkbook.GetSheetByName(this.workbookSet.struct98_1) != null)
+			if (this.parentWorkbook.GetSheetByName(this.workbookSet.formulaBuffer) != null)
 			{
 				throw new InvalidOperationException("Cannot fix sheet name for Open XML.");
 			}
 			this.BeginCopy();
-			this.sheetName.Assign(ref this.workbookSet.struct98_1);
+			this.sheetName.Assign(ref this.workbookSet.formulaBuffer);
 			this.EndCopy();
 			this.GetCalcEngine().chain1.Refresh(true);
 			this.ApplyChange(SheetChangeKind.Renamed);
@@ -1223,7 +1223,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			else
 			{
 				ViewMetrics metrics = this.GetViewport();
-				int value = this.struct8_1.GetDefaultValue();
+				int value = this.columnWidths.GetDefaultValue();
 				result = metrics.GetOverflow(value);
 			}
 			return result;
@@ -1238,7 +1238,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				SpreadsheetLimits.ValidateColumnWidth(value);
 				int value2 = this.GetViewport().ToPixelsClamped(value);
-				this.struct8_1.SetDefaultValue(value2);
+				this.columnWidths.SetDefaultValue(value2);
 				this.HasDefaultColWidth = true;
 				this.ApplyChange(SheetChangeKind.ViewSettings);
 			}
@@ -1486,8 +1486,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		this.BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		base.workbookSet.struct98_1.SetText(formula);
-		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
+		base.workbookSet.formulaBuffer.SetText(formula);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.formulaBuffer);
 		List<SpreadsheetGear.IRange> list = new List<SpreadsheetGear.IRange>();
 		for (;;)
 		{
@@ -1516,8 +1516,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	{
 		this.BeginAccess();
 		SpreadsheetLimits.ValidateFormulaLength(formula.Length);
-		base.workbookSet.struct98_1.SetText(formula);
-		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.struct98_1);
+		base.workbookSet.formulaBuffer.SetText(formula);
+		FormulaCursor cursor = new FormulaCursor(this.GetFormatter(), base.workbookSet.formulaBuffer);
 		object result = this.EvaluateCellValue(ref cursor, CalcEngine.CellLocation.ParseMode.Suspended);
 		if (result != null)
 		{

@@ -1106,8 +1106,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             byte[] array = table.GetByteTable();
             // Uses the workbook's shared scratch buffer, so each call overwrites what the previous
             // one left there. Only the returned string survives.
-            table.GetWorkbook().struct98_2.method_16((int)this.Length);
-            char[] array2 = table.GetWorkbook().struct98_2.method_9();
+            table.GetWorkbook().scratchBuffer.method_16((int)this.Length);
+            char[] array2 = table.GetWorkbook().scratchBuffer.method_9();
             if (this.IsCompact)
             {
                 for (int i = 0; i < (int)this.Length; i++)
@@ -1124,7 +1124,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     array2[j + 1] = (char)(array[this.DataOffset + j * 2] | array[this.DataOffset + j * 2 + 1] << 8);
                 }
             }
-            return table.GetWorkbook().struct98_2.ToString();
+            return table.GetWorkbook().scratchBuffer.ToString();
         }
 
         internal void CopyTo(SharedStringTable table, StringBuilder builder)
@@ -1193,8 +1193,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // The string is built in the context's shared scratch buffer, which the next load into
             // it overwrites.
-            this.LoadInto(table, ref context.struct98_2);
-            return context.struct98_2.ToString();
+            this.LoadInto(table, ref context.scratchBuffer);
+            return context.scratchBuffer.ToString();
         }
 
         internal void WriteTo(SharedStringTable table, FormulaNodes.ResultSink sink)
