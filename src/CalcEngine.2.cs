@@ -472,7 +472,7 @@ internal sealed partial class CalcEngine : CalcBase
                         {
                             block.method_9(8);
                             top = top + 1;
-                            node = new FormulaNodes.Class776(kind);
+                            node = new FormulaNodes.AreaErrorNode(kind);
                             break;
                         }
                     case FormulaNodes.ArgumentTypes.FunctionKind.ReferenceN:
@@ -691,7 +691,7 @@ internal sealed partial class CalcEngine : CalcBase
                     case FormulaNodes.ArgumentTypes.FunctionKind.AreaError3DArray:
                         {
                             top = top + 1;
-                            node = new FormulaNodes.Class777(kind, block.method_1(reader));
+                            node = new FormulaNodes.SheetAreaErrorNode(kind, block.method_1(reader));
                             block.method_9(8);
                             break;
                         }
@@ -843,16 +843,16 @@ internal sealed partial class CalcEngine : CalcBase
         {
             if (!swapped)
             {
-                result = new FormulaNodes.Class746(left, right, constant);
+                result = new FormulaNodes.PlusConstantNode(left, right, constant);
             }
             else
             {
-                result = new FormulaNodes.Class745(left, right, constant);
+                result = new FormulaNodes.ConstantPlusNode(left, right, constant);
             }
         }
         else
         {
-            result = new FormulaNodes.Class744(left, right);
+            result = new FormulaNodes.AddNode(left, right);
         }
         return result;
     }

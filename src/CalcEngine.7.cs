@@ -643,7 +643,7 @@ internal sealed partial class CalcEngine : CalcBase
                         block = this.document.method_52().method_22(link, null, null, false);
                         this.compiler.struct89_0.method_1(block);
                         FormulaCursor nameText = new FormulaCursor(this.struct103_0.GetSymbols(), definedName.NameText());
-                        area = block.method_26().GetOrCreateCacheData().method_24(scope != null ? scope.Index : -1, nameText, null, definedName, FormulaNodes.AreaReference.Enum149.DefinedName);
+                        area = block.method_26().GetOrCreateCacheData().method_24(scope != null ? scope.Index : -1, nameText, null, definedName, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
                         this.compiler.struct89_0.method_1(area);
                         definedName = null;
                     }
@@ -653,7 +653,7 @@ internal sealed partial class CalcEngine : CalcBase
                     if (!this.struct97_0.struct103_1.IsUnquotedName(this.GetGraph()))
                         return false;
                     block = this.document.method_52().method_22(link, null, null, false);
-                    area = link.GetOrCreateCacheData().method_24(branch1 != null ? branch1.method_5() : -1, this.struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.DefinedName);
+                    area = link.GetOrCreateCacheData().method_24(branch1 != null ? branch1.method_5() : -1, this.struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
                     this.compiler.struct89_0.method_1(area);
                 }
             }
@@ -677,7 +677,7 @@ internal sealed partial class CalcEngine : CalcBase
             if (area == null)
             {
                 FormulaNodes.FormulaNode errorNode = engine.InternNode(this.GetEngine().GetError(SpreadsheetGear.ValueError.Ref));
-                area = cache.method_24(-1, nameText, errorNode, null, FormulaNodes.AreaReference.Enum149.DefinedName);
+                area = cache.method_24(-1, nameText, errorNode, null, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
             }
             engine.struct89_0.method_1(area);
             this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;

@@ -420,7 +420,7 @@ internal sealed partial class CalcEngine : CalcBase
             }
             else
             {
-                FormulaNodes.Class1243 key = new FormulaNodes.Class1243(struct97_0.BookPath, struct97_0.BookName);
+                FormulaNodes.DdeOleLinkSource key = new FormulaNodes.DdeOleLinkSource(struct97_0.BookPath, struct97_0.BookName);
                 link = document.GetSheetState().AddDdeLink(key);
             }
             FormulaNodes.ArrayFormulaBlock block = document.method_52().method_22(link, null, null, false);
@@ -433,7 +433,7 @@ internal sealed partial class CalcEngine : CalcBase
             // an unknown external name still yields a node.
             if (area == null)
             {
-                area = record.method_24(0, struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.Enum149.LinkItem);
+                area = record.method_24(0, struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.LinkedNameKind.LinkItem);
             }
             compiler.struct89_0.method_1(area);
             opStack[++argIndex] = new FormulaNodes.AreaReferenceNode(FunctionKind.NameX, block, area, null, null);

@@ -421,7 +421,7 @@ internal abstract class ChartLabelBase : DataLabel.IDataLabelSource
 	}
 	#endregion
 
-	#region Interface59
+	#region IDataLabelSource
 
 	bool DataLabel.IDataLabelSource.UseLegacyLayout()
 	{

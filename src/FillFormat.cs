@@ -93,9 +93,9 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
     // MARK: Private Methods
     private void ApplyGradient(
         SpreadsheetGear.Shapes.GradientStyle gradientStyle,
-        Delegate11<FillFormat2, ColorValue>
+        Getter<FillFormat2, ColorValue>
             firstColor,
-        Delegate11<FillFormat2, ColorValue>
+        Getter<FillFormat2, ColorValue>
             secondColor)
     {
         DecodeGradientStyle(

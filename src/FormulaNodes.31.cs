@@ -812,7 +812,7 @@ internal partial class FormulaNodes
 
 		private string comment;
 
-		private FormulaNodes.CellReference3.Enum160 nameFlags;
+		private FormulaNodes.CellReference3.NameFlags nameFlags;
 
 		private byte extraFlags;
 
@@ -1166,7 +1166,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsHidden()
 		{
-			return (this.nameFlags & FormulaNodes.CellReference3.Enum160.Hidden) > (FormulaNodes.CellReference3.Enum160)0;
+			return (this.nameFlags & FormulaNodes.CellReference3.NameFlags.Hidden) > (FormulaNodes.CellReference3.NameFlags)0;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1174,11 +1174,11 @@ internal partial class FormulaNodes
 		{
 			if (A_0)
 			{
-				this.nameFlags |= FormulaNodes.CellReference3.Enum160.Hidden;
+				this.nameFlags |= FormulaNodes.CellReference3.NameFlags.Hidden;
 			}
 			else
 			{
-				this.nameFlags &= (FormulaNodes.CellReference3.Enum160)254;
+				this.nameFlags &= (FormulaNodes.CellReference3.NameFlags)254;
 			}
 		}
 

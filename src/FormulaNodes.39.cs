@@ -89,7 +89,7 @@ internal partial class FormulaNodes
 
 			internal ExternalLink FindLink(FormulaCursor A_0)
 			{
-				Class1224 finder = new Class1224();
+				LinkFinder finder = new LinkFinder();
 				finder.struct103_0 = A_0;
 				finder.class733_0 = null;
 				finder.class733_1 = null;
@@ -105,7 +105,7 @@ internal partial class FormulaNodes
 
 			internal void InsertSheetInAll(Workbook2 book, int A_1)
 			{
-				Class1225 action = new Class1225();
+				InsertSheetAction action = new InsertSheetAction();
 				action.class720_0 = book;
 				action.int_0 = A_1;
 				this.ForEachUnordered(new Action<ExternalLink>(action.method_0));
@@ -113,7 +113,7 @@ internal partial class FormulaNodes
 
 			internal void MoveSheetInAll(Workbook2 book, int A_1, int A_2)
 			{
-				Class1226 action = new Class1226();
+				MoveSheetAction action = new MoveSheetAction();
 				action.class720_0 = book;
 				action.int_0 = A_1;
 				action.int_1 = A_2;
@@ -122,7 +122,7 @@ internal partial class FormulaNodes
 
 			internal void RemoveSheetInAll(Workbook2 book, int A_1, int A_2)
 			{
-				Class1227 action = new Class1227();
+				RemoveSheetsAction action = new RemoveSheetsAction();
 				action.class720_0 = book;
 				action.int_0 = A_1;
 				action.int_1 = A_2;
@@ -136,7 +136,7 @@ internal partial class FormulaNodes
 
 			internal bool AnyLinkNeedsUpdate()
 			{
-				Class1228 check = new Class1228();
+				OpenLinkedBookCheck check = new OpenLinkedBookCheck();
 				check.class1182_0 = this;
 				check.bool_0 = false;
 				this.ForEachUnordered(new Action<ExternalLink>(check.method_0));
@@ -156,7 +156,7 @@ internal partial class FormulaNodes
 				this.ForEachUnordered(be.ny ?? (be.ny = new Action<ExternalLink>(be.nv.method_2)));
 			}
 
-			internal ExternalLink AddDdeLink(Class1243 A_0)
+			internal ExternalLink AddDdeLink(DdeOleLinkSource A_0)
 			{
 				ExternalLink link = this.Take();
 				link.SetLinkSource(A_0);
@@ -235,7 +235,7 @@ internal partial class FormulaNodes
 
 			internal void LoadLinkCollection(ElementReader xmlReader)
 			{
-				Class1229 reader = new Class1229();
+				ExternalReferencesReader reader = new ExternalReferencesReader();
 				reader.class1182_0 = this;
 				reader.class2_0 = xmlReader;
 				reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
@@ -243,7 +243,7 @@ internal partial class FormulaNodes
 
 			internal void WriteAllLinks(ElementWriter2 xmlWriter)
 			{
-				Class1230 writer = new Class1230();
+				ExternalReferencesWriter writer = new ExternalReferencesWriter();
 				writer.class576_0 = xmlWriter;
 				// The counter starts at 1, and the closing element is written only when the
 				// callback changed it, so no end tag is written when nothing was opened.
@@ -257,7 +257,7 @@ internal partial class FormulaNodes
 
 			internal void LoadExternalLinks(ElementReader xmlReader)
 			{
-				Class1231 reader = new Class1231();
+				ExternalLinkPartReader reader = new ExternalLinkPartReader();
 				reader.class1182_0 = this;
 				reader.class2_0 = xmlReader;
 				reader.class2_0.MoveToRootElement();
@@ -266,9 +266,9 @@ internal partial class FormulaNodes
 
 			internal void LoadDdeLinks(ElementReader xmlReader)
 			{
-				Class1232 reader = new Class1232();
+				DdeLinkAttributeReader reader = new DdeLinkAttributeReader();
 				reader.class2_0 = xmlReader;
-				reader.class1243_0 = new Class1243();
+				reader.class1243_0 = new DdeOleLinkSource();
 				reader.class2_0.ReadAttributes(new ReaderCallback(reader.method_0));
 				ExternalLink link = this.Take();
 				link.SetLinkSource(reader.class1243_0);
@@ -280,9 +280,9 @@ internal partial class FormulaNodes
 
 			internal void LoadOleLinks(ElementReader xmlReader)
 			{
-				Class1233 reader = new Class1233();
+				OleLinkAttributeReader reader = new OleLinkAttributeReader();
 				reader.class2_0 = xmlReader;
-				reader.class1243_0 = new Class1243();
+				reader.class1243_0 = new DdeOleLinkSource();
 				reader.class1243_0.bool_0 = true;
 				reader.class2_0.ReadAttributes(new ReaderCallback(reader.method_0));
 				ExternalLink link = this.Take();
@@ -293,7 +293,7 @@ internal partial class FormulaNodes
 
 			internal void LoadExternalLinkPart(ElementReader xmlReader)
 			{
-				Class1234 reader = new Class1234();
+				ExternalBookReader reader = new ExternalBookReader();
 				reader.class2_0 = xmlReader;
 				string attribute = reader.class2_0.GetReader().GetAttribute("id", NameScope.RelationshipsNamespace);
 				SpreadsheetGear.IO.Packaging.IPackageRelationship packageRelationship = reader.class2_0.GetRelationship(attribute);
@@ -348,7 +348,7 @@ internal partial class FormulaNodes
 
 		private PathSplitter bookReference;
 
-		private Class1243 linkSource;
+		private DdeOleLinkSource linkSource;
 
 		private ExternalLink.SelectionItem[] sheetLinks;
 
@@ -408,7 +408,7 @@ internal partial class FormulaNodes
 			return array[count];
 		}
 
-		internal Class1243 LinkSource()
+		internal DdeOleLinkSource LinkSource()
 		{
 			return this.linkSource;
 		}
@@ -710,7 +710,7 @@ internal partial class FormulaNodes
 			return this.sheetLinks[sheet.Index];
 		}
 
-		internal void SetLinkSource(Class1243 A_0)
+		internal void SetLinkSource(DdeOleLinkSource A_0)
 		{
 			this.linkSource = A_0;
 			this.MarkDirty();
@@ -796,7 +796,7 @@ internal partial class FormulaNodes
 
 		internal void LoadSheetLinks(ElementReader xmlReader)
 		{
-			Class1241 reader = new Class1241();
+			SheetNamesReader reader = new SheetNamesReader();
 			reader.class733_0 = this;
 			reader.class2_0 = xmlReader;
 			reader.list_0 = new List<ExternalLink.SelectionItem>();
@@ -806,7 +806,7 @@ internal partial class FormulaNodes
 
 		internal void LoadLinkReferences(ElementReader xmlReader)
 		{
-			Class1242 reader = new Class1242();
+			SheetDataSetReader reader = new SheetDataSetReader();
 			reader.class733_0 = this;
 			reader.class2_0 = xmlReader;
 			reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));

@@ -15,7 +15,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// What a linked name stands for.
 		/// </summary>
-		internal enum Enum149
+		internal enum LinkedNameKind
 		{
 			/// <summary>A defined name of the linked workbook.</summary>
 			DefinedName,
@@ -31,7 +31,7 @@ internal partial class FormulaNodes
 
 		private CellReference3 definedName;
 
-		private Enum149 kind;
+		private LinkedNameKind kind;
 
 		/// <summary>The refersTo text read for the name, written back unchanged.</summary>
 		private string refersTo;
@@ -64,7 +64,7 @@ internal partial class FormulaNodes
 			this.sheetIndex = -1;
 			this.formula = null;
 			this.definedName = null;
-			this.kind = Enum149.DefinedName;
+			this.kind = LinkedNameKind.DefinedName;
 			this.refersTo = null;
 		}
 
@@ -108,7 +108,7 @@ internal partial class FormulaNodes
 			return this.sheetIndex;
 		}
 
-		internal Enum149 Kind()
+		internal LinkedNameKind Kind()
 		{
 			return this.kind;
 		}
@@ -239,7 +239,7 @@ internal partial class FormulaNodes
 			return FormulaNode.EvalResult.flag_1 | FormulaNode.EvalResult.flag_2;
 		}
 
-		internal void SetName(int sheetIndex, CharBuffer name, FormulaNode formula, CellReference3 definedName, Enum149 kind)
+		internal void SetName(int sheetIndex, CharBuffer name, FormulaNode formula, CellReference3 definedName, LinkedNameKind kind)
 		{
 			this.sheetIndex = sheetIndex;
 			this.name = name;
@@ -304,7 +304,7 @@ internal partial class FormulaNodes
 			{
 				AreaReference key = this.Take();
 				CharBuffer name = new CharBuffer(text.ToString());
-				key.SetName(sheetIndex, name, null, null, Enum149.DefinedName);
+				key.SetName(sheetIndex, name, null, null, LinkedNameKind.DefinedName);
 				AreaReference found = this[key];
 				this.Return(key);
 				return found;
@@ -328,7 +328,7 @@ internal partial class FormulaNodes
 			/// <summary>
 			/// The name of the given sheet with this text; a new entry is made when none is held.
 			/// </summary>
-			internal AreaReference method_24(int sheetIndex, FormulaCursor text, FormulaNode formula, CellReference3 definedName, Enum149 kind)
+			internal AreaReference method_24(int sheetIndex, FormulaCursor text, FormulaNode formula, CellReference3 definedName, LinkedNameKind kind)
 			{
 				AreaReference area = this.Take();
 				area.SetName(sheetIndex, new CharBuffer(text.ToString()), formula, definedName, kind);
@@ -353,7 +353,7 @@ internal partial class FormulaNodes
 				}
 				foreach (AreaReference area in this.ValuesUnordered)
 				{
-					if (area.kind != Enum149.DefinedName)
+					if (area.kind != LinkedNameKind.DefinedName)
 					{
 						continue;
 					}
@@ -405,7 +405,7 @@ internal partial class FormulaNodes
 				bool open = false;
 				foreach (AreaReference area in names)
 				{
-					if (area.kind != Enum149.DefinedName)
+					if (area.kind != LinkedNameKind.DefinedName)
 					{
 						continue;
 					}
@@ -445,7 +445,7 @@ internal partial class FormulaNodes
 						return;
 					}
 					XmlReaderAccess(reader, out string text, out string refers, out int sheet);
-					AreaReference area = this.method_24(sheet, new FormulaCursor(this.GetClock(), text ?? ""), null, null, Enum149.DefinedName);
+					AreaReference area = this.method_24(sheet, new FormulaCursor(this.GetClock(), text ?? ""), null, null, LinkedNameKind.DefinedName);
 					area.refersTo = refers;
 					this.Keep(area);
 					reader.SkipElement();
@@ -489,7 +489,7 @@ internal partial class FormulaNodes
 						{
 							reader.SkipElement();
 						}
-						this.Keep(this.method_24(0, new FormulaCursor(this.GetClock(), text), value, null, Enum149.LinkItem));
+						this.Keep(this.method_24(0, new FormulaCursor(this.GetClock(), text), value, null, LinkedNameKind.LinkItem));
 					});
 				});
 			}
@@ -566,7 +566,7 @@ internal partial class FormulaNodes
 				bool open = false;
 				foreach (AreaReference area in items)
 				{
-					if (area.kind != Enum149.LinkItem)
+					if (area.kind != LinkedNameKind.LinkItem)
 					{
 						continue;
 					}

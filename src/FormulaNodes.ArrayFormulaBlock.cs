@@ -336,7 +336,7 @@ internal partial class FormulaNodes
 		internal bool AppendQuotedPrefix(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 			CalculationSettings settings = state.GetActiveCalculator();
-			Class1243 source = this.link.LinkSource();
+			DdeOleLinkSource source = this.link.LinkSource();
 			int start = buffer.Length();
 			buffer.Append(source.Application ?? "");
 			if (FormulaNodes.IsValidNameSpan(settings, ref buffer, start, buffer.Length() - start, true))

@@ -90,10 +90,10 @@ internal partial class FormulaNodes
 				FormulaNodes.CellReference3 probe = this.Take();
 				probe.name = text;
 				probe.scope = scope;
-				probe.nameFlags = function ? FormulaNodes.CellReference3.Enum160.Function : (FormulaNodes.CellReference3.Enum160)0;
+				probe.nameFlags = function ? FormulaNodes.CellReference3.NameFlags.Function : (FormulaNodes.CellReference3.NameFlags)0;
 				FormulaNodes.CellReference3 found = this[probe];
 				probe.name = CharBuffer.Empty;
-				probe.nameFlags = (FormulaNodes.CellReference3.Enum160)0;
+				probe.nameFlags = (FormulaNodes.CellReference3.NameFlags)0;
 				this.Return(probe);
 				return found;
 			}
@@ -179,7 +179,7 @@ internal partial class FormulaNodes
 				FormulaNodes.CellReference3 name = this.Take();
 				name.comment = null;
 				name.extraFlags = 0;
-				name.nameFlags = (FormulaNodes.CellReference3.Enum160)0;
+				name.nameFlags = (FormulaNodes.CellReference3.NameFlags)0;
 				name.cachedIndex = -1;
 				return name;
 			}
@@ -353,7 +353,7 @@ internal partial class FormulaNodes
 				reader.ReadUInt16();
 				int sheetIndex = reader.ReadUInt16();
 				reader.SkipBytes(4);
-				bool builtIn = (flags & (int)FormulaNodes.CellReference3.Enum160.BuiltIn) != 0;
+				bool builtIn = (flags & (int)FormulaNodes.CellReference3.NameFlags.BuiltIn) != 0;
 				CharBuffer text = new CharBuffer(Math.Max(length, 1));
 				bool wide = (reader.ReadByte() & 1) != 0;
 				for (int i = 0; i < length; i++)
@@ -377,7 +377,7 @@ internal partial class FormulaNodes
 				}
 				this.namesRead++;
 				uint count = name.ReleaseAll();
-				name.method_63(text, scope, null, (flags & (int)FormulaNodes.CellReference3.Enum160.Hidden) != 0, (flags & (int)FormulaNodes.CellReference3.Enum160.Function) != 0);
+				name.method_63(text, scope, null, (flags & (int)FormulaNodes.CellReference3.NameFlags.Hidden) != 0, (flags & (int)FormulaNodes.CellReference3.NameFlags.Function) != 0);
 				name.SetBuiltIn(builtIn);
 				name.Restore(count);
 				((ICounterSource)name).Acquire();
@@ -424,10 +424,10 @@ internal partial class FormulaNodes
 						engine.EvaluateRelative(name.Formula(), false, false, out tokens, out extra);
 					}
 					int code = name.method_79() ? Array.IndexOf(BuiltInNames, name.NameText().ToString()) : -1;
-					int flags = (int)(name.nameFlags & (FormulaNodes.CellReference3.Enum160.Hidden | FormulaNodes.CellReference3.Enum160.Function));
+					int flags = (int)(name.nameFlags & (FormulaNodes.CellReference3.NameFlags.Hidden | FormulaNodes.CellReference3.NameFlags.Function));
 					if (code >= 0)
 					{
-						flags |= (int)FormulaNodes.CellReference3.Enum160.BuiltIn;
+						flags |= (int)FormulaNodes.CellReference3.NameFlags.BuiltIn;
 					}
 					string text = name.NameText().ToString();
 					bool wide = false;

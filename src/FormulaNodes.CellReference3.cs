@@ -187,18 +187,18 @@ internal partial class FormulaNodes
 		/// <summary>True for a built-in name such as Print_Area.</summary>
 		internal bool method_79()
 		{
-			return (this.nameFlags & FormulaNodes.CellReference3.Enum160.BuiltIn) != 0;
+			return (this.nameFlags & FormulaNodes.CellReference3.NameFlags.BuiltIn) != 0;
 		}
 
 		internal void SetBuiltIn(bool value)
 		{
 			if (value)
 			{
-				this.nameFlags |= FormulaNodes.CellReference3.Enum160.BuiltIn;
+				this.nameFlags |= FormulaNodes.CellReference3.NameFlags.BuiltIn;
 			}
 			else
 			{
-				this.nameFlags &= ~FormulaNodes.CellReference3.Enum160.BuiltIn;
+				this.nameFlags &= ~FormulaNodes.CellReference3.NameFlags.BuiltIn;
 			}
 		}
 
@@ -237,18 +237,18 @@ internal partial class FormulaNodes
 		/// <summary>True for a name that stands for a function (macro or add-in).</summary>
 		internal bool method_87()
 		{
-			return (this.nameFlags & FormulaNodes.CellReference3.Enum160.Function) != 0;
+			return (this.nameFlags & FormulaNodes.CellReference3.NameFlags.Function) != 0;
 		}
 
 		internal void method_88(bool value)
 		{
 			if (value)
 			{
-				this.nameFlags |= FormulaNodes.CellReference3.Enum160.Function;
+				this.nameFlags |= FormulaNodes.CellReference3.NameFlags.Function;
 			}
 			else
 			{
-				this.nameFlags &= ~FormulaNodes.CellReference3.Enum160.Function;
+				this.nameFlags &= ~FormulaNodes.CellReference3.NameFlags.Function;
 			}
 		}
 

@@ -73,7 +73,7 @@ internal partial class FormulaNodes
 						// A DDE or OLE link names the application and the topic, split by the
 						// sentinel; whether it is OLE is told by the names that follow.
 						int split = text.IndexOf(ExternalLink.SentinelChar);
-						Class1243 source = new Class1243();
+						DdeOleLinkSource source = new DdeOleLinkSource();
 						source.Application = text.Substring(0, split);
 						source.Topic = text.Substring(split + 1);
 						link.SetLinkSource(source);
@@ -110,11 +110,11 @@ internal partial class FormulaNodes
 				int length = reader.ReadByte();
 				CharBuffer name = new CharBuffer(length);
 				reader.ReadContinuedValues(length, reader.ReadByte(), ref name);
-				AreaReference.Enum149 kind = AreaReference.Enum149.DefinedName;
+				AreaReference.LinkedNameKind kind = AreaReference.LinkedNameKind.DefinedName;
 				int sheetIndex = sheet - 1;
 				if (link.HasLinkSource())
 				{
-					kind = AreaReference.Enum149.LinkItem;
+					kind = AreaReference.LinkedNameKind.LinkItem;
 					sheetIndex = 0;
 					if ((options & 8) != 0)
 					{
@@ -203,7 +203,7 @@ internal partial class FormulaNodes
 					area.method_2(i);
 					writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ExternName);
 					writer.WriteUInt16((link.HasLinkSource() && link.IsOleLink()) ? 8 : 0);
-					writer.WriteUInt16((area.Kind() == AreaReference.Enum149.DefinedName && area.SheetIndex() >= 0) ? area.SheetIndex() + 1 : 0);
+					writer.WriteUInt16((area.Kind() == AreaReference.LinkedNameKind.DefinedName && area.SheetIndex() >= 0) ? area.SheetIndex() + 1 : 0);
 					writer.WriteUInt16(0);
 					CharBuffer name = area.NameText();
 					writer.WriteByte(name.Length());

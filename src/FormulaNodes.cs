@@ -306,7 +306,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.F_TEST:
           return new FormulaNodes.FTest(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.FVSCHEDULE:
-          return new FormulaNodes.Class904(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.FvScheduleFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.GAMMA_DIST:
           return new FormulaNodes.QuadrupleArgumentFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.GAMMA_INV:
@@ -314,7 +314,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.GAMMALN_PRECISE:
           return new FormulaNodes.UnaryArgumentFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.GCD:
-          return new FormulaNodes.Class853(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.GcdFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.GESTEP:
           return new FormulaNodes.GreaterEqualFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.HEX2BIN:
@@ -368,7 +368,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.ISODD:
           return new FormulaNodes.IsOddFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.LCM:
-          return new FormulaNodes.Class854(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.LcmFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.LOGNORM_DIST:
           return new FormulaNodes.LogNormalFunction2(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.LOGNORM_INV:
@@ -382,11 +382,11 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.MROUND:
           return new FormulaNodes.RoundedDivisionFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.MULTINOMIAL:
-          return new FormulaNodes.Class855(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.MultinomialFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.NEGBINOM_DIST:
           return new FormulaNodes.ScaledFourArgumentFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.NETWORKDAYS:
-          return new FormulaNodes.Class848(engine, kind, arguments, formulaNode, workbook.Date1904);
+          return new FormulaNodes.NetworkDaysFixedWeekendFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.NETWORKDAYS_INTL:
           return new FormulaNodes.NetworkDaysIntlFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.NOMINAL:
@@ -444,7 +444,7 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.RECEIVED:
           return new FormulaNodes.BillEquivalentPrice(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.SERIESSUM:
-          return new FormulaNodes.Class857(engine, kind, arguments, formulaNode);
+          return new FormulaNodes.SeriesSumFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.SQL_REQUEST:
           return new FormulaNodes.LimitedNumericFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.SQRTPI:
@@ -482,13 +482,13 @@ internal partial class FormulaNodes
         case FormulaNodes.ATFuncNum.WEIBULL_DIST:
           return new FormulaNodes.FourParameterFunction(engine, kind, arguments, formulaNode);
         case FormulaNodes.ATFuncNum.WORKDAY:
-          return new FormulaNodes.Class849(engine, kind, arguments, formulaNode, workbook.Date1904);
+          return new FormulaNodes.WorkdayFixedWeekendFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.WORKDAY_INTL:
           return new FormulaNodes.NetworkDaysFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.XIRR:
           return new FormulaNodes.YearFrac(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.XNPV:
-          return new FormulaNodes.Class813(engine, kind, arguments, formulaNode, workbook.Date1904);
+          return new FormulaNodes.XnpvFunction(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.YEARFRAC:
           return new FormulaNodes.DaySpanAmount(engine, kind, arguments, formulaNode, workbook.Date1904);
         case FormulaNodes.ATFuncNum.YIELD:

@@ -37,7 +37,7 @@ class LineOptionsPanel : OptionsPanelBase
 
 	private System.Windows.Forms.NumericUpDown numericUpDownSolidWeight;
 
-	private Control16 dashStylePicker;
+	private DashStyleDropDown dashStylePicker;
 
 	private System.Windows.Forms.Label labelDashStyle;
 
@@ -234,7 +234,7 @@ class LineOptionsPanel : OptionsPanelBase
 		}
 	}
 
-	private void SetDashStyle(Control16 picker, LineDashStyle style, bool defined)
+	private void SetDashStyle(DashStyleDropDown picker, LineDashStyle style, bool defined)
 	{
 		if (defined)
 		{
@@ -332,7 +332,7 @@ class LineOptionsPanel : OptionsPanelBase
 		this.colorPickerSolid = new ColorDropDownControl();
 		this.labelSolidWeight = new System.Windows.Forms.Label();
 		this.numericUpDownSolidWeight = new System.Windows.Forms.NumericUpDown();
-		this.dashStylePicker = new Control16();
+		this.dashStylePicker = new DashStyleDropDown();
 		this.labelDashStyle = new System.Windows.Forms.Label();
 		this.tableLayoutPanelMain.SuspendLayout();
 		this.tableLayoutPanelLineType.SuspendLayout();

@@ -4,9 +4,9 @@
 internal class MeasuredValue
 {
     private double amount;
-    private Enum53 unit;
+    private ScrollEventKind unit;
 
-    internal MeasuredValue(Enum53 unit, double amount)
+    internal MeasuredValue(ScrollEventKind unit, double amount)
     {
         this.WriteUnit(unit);
         this.WriteAmount(amount);
@@ -20,11 +20,11 @@ internal class MeasuredValue
     {
         this.amount = value;
     }
-    internal Enum53 ReadUnit()
+    internal ScrollEventKind ReadUnit()
     {
         return this.unit;
     }
-    internal void WriteUnit(Enum53 value)
+    internal void WriteUnit(ScrollEventKind value)
     {
         this.unit = value;
     }

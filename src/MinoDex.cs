@@ -108,7 +108,7 @@ internal class ColorCell : PickerItem
 	}
 }
 
-internal class Control15 : DropDownPickerControl<ColorCell>
+internal class ColorPaletteDropDown : DropDownPickerControl<ColorCell>
 {
 	private ColorPaletteControl palette;
 

@@ -96,27 +96,27 @@ internal abstract class ScrollControllerBase
     internal void HandleScroll(object sender, MeasuredValue args, bool horizontal, bool primary)
     {
         int position = (int)Math.Round(args.ReadAmount());
-        Enum53  kind = args.ReadUnit();
+        ScrollEventKind  kind = args.ReadUnit();
         switch (kind)
         {
-            case Enum53.EndScroll:
+            case ScrollEventKind.EndScroll:
                 if (this.tracking)
                 {
                     this.tracking = false;
                     this.UpdateScrollEdge(horizontal, primary);
                 }
                 return;
-            case Enum53.LargeDecrement:
-            case Enum53.LargeIncrement:
-            case Enum53.SmallDecrement:
-            case Enum53.SmallIncrement:
+            case ScrollEventKind.LargeDecrement:
+            case ScrollEventKind.LargeIncrement:
+            case ScrollEventKind.SmallDecrement:
+            case ScrollEventKind.SmallIncrement:
                 {
                     // Reads the same unit as kind, so exactly one of the four flags is set here.
-                    Enum53  step = args.ReadUnit();
-                    bool   smallIncrement = step == Enum53.SmallIncrement;
-                    bool   smallDecrement = step == Enum53.SmallDecrement;
-                    bool   largeIncrement = step == Enum53.LargeIncrement;
-                    bool   largeDecrement = step == Enum53.LargeDecrement;
+                    ScrollEventKind  step = args.ReadUnit();
+                    bool   smallIncrement = step == ScrollEventKind.SmallIncrement;
+                    bool   smallDecrement = step == ScrollEventKind.SmallDecrement;
+                    bool   largeIncrement = step == ScrollEventKind.LargeIncrement;
+                    bool   largeDecrement = step == ScrollEventKind.LargeDecrement;
                     if ((smallIncrement | smallDecrement) || (largeIncrement | largeDecrement))
                     {
                         // Increments use Step mode and decrements use None, so the mode carries
@@ -125,21 +125,21 @@ internal abstract class ScrollControllerBase
                     }
                     return;
                 }
-            case Enum53.First:
-            case Enum53.Last:
+            case ScrollEventKind.First:
+            case ScrollEventKind.Last:
                 {
                     return;
                 }
             // A final thumb position ends tracking and updates the edge at once, the same as
             // EndScroll after a drag.
-            case Enum53.ThumbPosition:
+            case ScrollEventKind.ThumbPosition:
                 {
                     this.TryScrollTo(horizontal, primary, ScrollMode.Thumb, false, position);
                     this.tracking = false;
                     this.UpdateScrollEdge(horizontal, primary);
                     return;
                 }
-            case Enum53.ThumbTrack:
+            case ScrollEventKind.ThumbTrack:
                 {
                     this.TryScrollTo(horizontal, primary, ScrollMode.Thumb, false, position);
                     this.tracking = true;

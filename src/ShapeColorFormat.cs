@@ -10,7 +10,7 @@ internal class ShapeColorFormat : IShapeColor, SpreadsheetGear.Shapes.IColorForm
     private readonly IShapeLineFormat colorBinding;
 
     // MARK: Private Methods
-    private void EditColor(Delegate14<ColorValue.ColorBuilder> edit)
+    private void EditColor(RefAction<ColorValue.ColorBuilder> edit)
     {
         var value2 = ColorValue.ColorBuilder.From(colorBinding.GetColor());
         edit(ref value2);

@@ -1307,7 +1307,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	internal static int ComputePasswordHash(string password)
 	{
 		using (RecordSource key = RecordSource.FromPassword(ref password))
-			return RecordSource.NotEquals(key, null) ? Class1677.ComputeVerifier(key, false) : 0;
+			return RecordSource.NotEquals(key, null) ? PasswordVerifier.ComputeVerifier(key, false) : 0;
 	}
 
 	internal void InvalidateWorksheetCache()

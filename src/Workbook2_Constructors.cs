@@ -156,7 +156,7 @@ internal partial class Workbook2
 			reader.FlushReadAhead();
 		}
 		if (context.ReadVBA)
-			vbaProject = Class1692.Class1693.Read(compoundFile, VbaProjectStream);
+			vbaProject = VbaProject.VbaStorage.Read(compoundFile, VbaProjectStream);
 	}
 
 	/// <summary>

@@ -100,7 +100,7 @@ internal partial class Workbook2
 
 	internal RangeMap formatRanges;
 
-	private Class1692.Class1693 vbaProject;
+	private VbaProject.VbaStorage vbaProject;
 
 	private byte[] vbaProjectData;
 

@@ -1031,7 +1031,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 defaultFontTheme = SpreadsheetGear.Themes.ThemeFont.None;
                 break;
             case 1041:
-                defaultFontName = fallbackFontName = Class1345.JapaneseDefaultFont;
+                defaultFontName = fallbackFontName = NonAsciiFontNames.JapaneseDefaultFont;
                 defaultFontSizeTwips = 220;
                 defaultFontTheme = SpreadsheetGear.Themes.ThemeFont.None;
                 try

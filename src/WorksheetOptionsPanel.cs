@@ -25,7 +25,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     private Label labelZoom;
     private NumericUpDown numericUpDownZoom;
     private Label labelGridlineColor;
-    private Control15 colorPickerDropDownGridlines;
+    private ColorPaletteDropDown colorPickerDropDownGridlines;
     private TableLayoutPanel tableLayoutPanelGridlineColor;
     private RadioButton radioButtonZoom200;
     private RadioButton radioButtonZoom100;
@@ -267,7 +267,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
         this.tableLayoutPanelTabOptions = new TableLayoutPanel();
         this.labelTabColor = new Label();
         this.tableLayoutPanelGridlineColor = new TableLayoutPanel();
-        this.colorPickerDropDownGridlines = new Control15();
+        this.colorPickerDropDownGridlines = new ColorPaletteDropDown();
         this.labelGridlineColor = new Label();
         this.lineLabelWindowOptions = new LineLabel();
         this.colorPickerDropDownTabs = new ColorDropDownControl();

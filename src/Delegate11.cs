@@ -1,1 +1,0 @@
-internal delegate TResult Delegate11<T, TResult>(T arg);

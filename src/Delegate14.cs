@@ -1,1 +1,0 @@
-internal delegate void Delegate14<T>(ref T value);

@@ -1,0 +1,44 @@
+internal partial class FormulaNodes
+{
+	/// <summary>
+	/// NETWORKDAYS(start_date, end_date, [holidays]): the working days from one date to the other, both included. The third argument, when given, is the holidays; the weekend is always
+	/// Saturday and Sunday (pattern "0000011", five working days).
+	/// </summary>
+	internal sealed class NetworkDaysFixedWeekendFunction : FormulaNodes.NetworkDaysIntlFunction
+	{
+		internal NetworkDaysFixedWeekendFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode owner, bool useDate1904) : base(engine, kind, args, owner, useDate1904)
+		{
+		}
+
+		/// <summary>No argument is expanded element by element: the holidays are a list.</summary>
+		internal override bool AcceptsArgumentIndex(int index)
+		{
+			return false;
+		}
+
+		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
+		{
+			this.BindFixedWeekend(ref state, result, this.CountWorkdaysBetween);
+		}
+
+		internal override void StoreError(ref CalcEngine.EvalState state, int index, ResultSink sink)
+		{
+			this.StoreFixedWeekend(ref state, index, sink, this.CountWorkdaysBetween);
+		}
+
+		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
+		{
+			if (this.CheckCountRange(ref state, 2, 3))
+			{
+				slot.StoreNumberValue(ref state, this.ReadDouble(ref state));
+				return;
+			}
+			state.WriteResult(ref slot);
+		}
+
+		internal override double ReadDouble(ref CalcEngine.EvalState state)
+		{
+			return this.ReadFixedWeekend(ref state, this.CountWorkdaysBetween);
+		}
+	}
+}

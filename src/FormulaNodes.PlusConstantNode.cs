@@ -1,0 +1,56 @@
+internal partial class FormulaNodes
+{
+	/// <summary>
+	/// Addition whose right side is the stored constant, so only the left operand is evaluated. The constant is carried over when the node is cloned.
+	/// </summary>
+	internal sealed class PlusConstantNode : FormulaNodes.AddNode
+	{
+		private double constant;
+
+		internal PlusConstantNode(FormulaNode left, FormulaNode right, double constant) : base(left, right)
+		{
+			this.constant = constant;
+		}
+
+		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter result)
+		{
+			result.method_54(ref state, this.left.ReadDouble(ref state) + this.constant);
+		}
+
+		internal override void EvaluateWith(ref CalcEngine.EvalState state, ResultWriter input, ResultSink sink)
+		{
+			sink.method_54(ref state, input.EvaluateDouble(ref state) + this.constant);
+		}
+
+		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter result)
+		{
+			this.EvaluateSingle(ref state, result, this.left);
+		}
+
+		internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
+		{
+			slot.StoreCheckedNumber(ref state, this.left.ReadDouble(ref state) + this.constant);
+		}
+
+		internal override double ReadDouble(ref CalcEngine.EvalState state)
+		{
+			return state.ValidateNumber(this.left.ReadDouble(ref state) + this.constant);
+		}
+
+		internal override void StoreNumber(ref CalcEngine.EvalState state)
+		{
+			state.Accumulator.Add(this.left.ReadDouble(ref state) + this.constant);
+		}
+
+		internal override FormulaNode CloneWith(NodeVisitor visitor)
+		{
+			FormulaNode first = this.left;
+			FormulaNode second = this.right;
+			if (!visitor.VisitOperands(ref first, ref second))
+			{
+				return this;
+			}
+			return visitor.Intern(new PlusConstantNode(first, second, this.constant));
+		}
+	}
+}

@@ -1,0 +1,1 @@
+internal delegate TResult Getter<T, TResult>(T arg);

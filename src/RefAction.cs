@@ -1,0 +1,1 @@
+internal delegate void RefAction<T>(ref T value);
