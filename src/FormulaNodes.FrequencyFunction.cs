@@ -323,7 +323,7 @@ internal partial class FormulaNodes
 		{
 			int first = state.get_SlotIndex() + 1;
 			int count = this.ArgumentCount();
-			// As the array functions of FormulaNodes.34.cs do, references are taken element by
+			// As the array functions of FormulaNodes.DistributionFunctions.cs do, references are taken element by
 			// element while the arguments are evaluated.
 			bool wasIterating = state.TakeFlag();
 			for (int i = 0; i < count; i++)
