@@ -144,7 +144,7 @@ internal class AlignmentOptionsPanel : OptionsPanelBase
 		// 
 		// listBoxHorizontal
 		// 
-		this.listBoxHorizontal.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+		this.listBoxHorizontal.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
 		this.listBoxHorizontal.FormattingEnabled = true;
 		this.listBoxHorizontal.Location = new System.Drawing.Point(11, 24);
 		this.listBoxHorizontal.Name = "listBoxHorizontal";
@@ -154,7 +154,7 @@ internal class AlignmentOptionsPanel : OptionsPanelBase
 		// 
 		// listBoxVertical
 		// 
-		this.listBoxVertical.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+		this.listBoxVertical.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
 		this.listBoxVertical.FormattingEnabled = true;
 		this.listBoxVertical.Location = new System.Drawing.Point(245, 24);
 		this.listBoxVertical.Name = "listBoxVertical";

@@ -55,7 +55,7 @@ internal static class AngleMath
 
 		internal FloatPoint Vector()
 		{
-			return new FloatPoint((float)(Math.Cos(angle) * (double)radius), (float)(Math.Sin(angle) * (double)radius));
+			return new FloatPoint((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
 		}
 
 		internal void Vector(FloatPoint value)
@@ -69,7 +69,7 @@ internal static class AngleMath
 		/// </summary>
 		internal GridPoint IntegerVector()
 		{
-			return new GridPoint((int)(Math.Cos(angle) * (double)radius + 0.5), (int)(Math.Sin(angle) * (double)radius + 0.5));
+			return new GridPoint((int)(Math.Cos(angle) * radius + 0.5), (int)(Math.Sin(angle) * radius + 0.5));
 		}
 
 		internal void IntegerVector(GridPoint value)

@@ -824,7 +824,7 @@ internal class AxisAdapter : IAxis
 	internal void ReadXml(ElementReader reader, ChartBuilder2.AxisBuilder builder, string elementName)
 	{
 		bool isValueElement = elementName == "valAx";
-		AxisScale scale = isValueElement ? (AxisScale)valueScale : categoryScale;
+		AxisScale scale = isValueElement ? valueScale : categoryScale;
 		AxisScale.CategoryScaleBase.CategoryAxisScale dateScale = categoryScale as AxisScale.CategoryScaleBase.CategoryAxisScale;
 		if (dateScale != null && !isValueElement)
 		{

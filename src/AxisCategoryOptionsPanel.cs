@@ -110,23 +110,23 @@ internal class AxisCategoryOptionsPanel : OptionsPanelBase
 	/// </summary>
 	internal override void OnAction(object sender)
 	{
-		bool hasAxis  = (object)sender == (object)checkBoxHasAxis;
-		bool hasMajor = (object)sender == (object)checkBoxHasMajorGridlines;
-		bool hasMinor = (object)sender == (object)checkBoxHasMinorGridlines;
-		bool reversed = (object)sender == (object)checkBoxReversed;
-		bool major    = (object)sender == (object)comboBoxMajorTickMark;
-		bool minor    = (object)sender == (object)comboBoxMinorTickMark;
-		bool position = (object)sender == (object)comboBoxTickLabelPosition;
-		bool tickFreq = (object)sender == (object)textBoxTickMarkSpacing;
-		bool labelFreq = (object)sender == (object)this.radioButtonTickLabelSpacingAuto ||
-		                 (object)sender == (object)this.radioButtonTickLabelSpacingManual ||
-		                 (object)sender == (object)this.textBoxTickLabelSpacing;
-		bool crossesAt = (object)sender == (object)this.radioButtonCrossesAuto ||
-						 (object)sender == (object)this.radioButtonCrossesMax ||
-						 (object)sender == (object)this.radioButtonCrossesMin ||
-						 (object)sender == (object)this.radioButtonCrossesCustom ||
-						 (object)sender == (object)this.textBoxCrosses;
-		bool crossesBetween = (object)sender == (object)this.checkBoxCrossBetween;
+		bool hasAxis  = sender == checkBoxHasAxis;
+		bool hasMajor = sender == checkBoxHasMajorGridlines;
+		bool hasMinor = sender == checkBoxHasMinorGridlines;
+		bool reversed = sender == checkBoxReversed;
+		bool major    = sender == comboBoxMajorTickMark;
+		bool minor    = sender == comboBoxMinorTickMark;
+		bool position = sender == comboBoxTickLabelPosition;
+		bool tickFreq = sender == textBoxTickMarkSpacing;
+		bool labelFreq = sender == this.radioButtonTickLabelSpacingAuto ||
+		                 sender == this.radioButtonTickLabelSpacingManual ||
+		                 sender == this.textBoxTickLabelSpacing;
+		bool crossesAt = sender == this.radioButtonCrossesAuto ||
+						 sender == this.radioButtonCrossesMax ||
+						 sender == this.radioButtonCrossesMin ||
+						 sender == this.radioButtonCrossesCustom ||
+						 sender == this.textBoxCrosses;
+		bool crossesBetween = sender == this.checkBoxCrossBetween;
 		// Non-short-circuit ORs are used, but every flag is a plain bool, so the result is the
 		// same as with ||.
 		if (hasAxis | hasMajor | hasMinor | reversed | major | minor | position)

@@ -1509,8 +1509,8 @@ internal abstract class AxisLayout
         private void GetRadarLabelLayout(RenderContext renderer, AxisLabelStyle style, out TitleFlags flags, out double width, out double height)
         {
             flags = TitleFlags.AlignCenter | TitleFlags.AlignMiddle;
-            width = (double)(PlotWidth() / 4);
-            height = (double)(PlotHeight() / (RadarSeriesCount() / 2 + 1));
+            width = PlotWidth() / 4;
+            height = PlotHeight() / (RadarSeriesCount() / 2 + 1);
             if (style.IsTextRotated())
             {
                 int rotation = style.Rotation();
@@ -1546,12 +1546,12 @@ internal abstract class AxisLayout
         /// </summary>
         private ShapeRenderer CreateSpokeRenderer(RenderContext renderer, int spoke)
         {
-            float angle = (float)spoke * spokeAngle;
+            float angle = spoke * spokeAngle;
             int left = PlotLeft();
             int top = PlotTop();
             FloatRectangle bounds = new FloatRectangle(left, top, (AxisStartX() - left) * 2, (AxisEndY() - top) * 2);
             ShapeRenderer spokeRenderer = renderer.CreateLayoutSession(angle, bounds);
-            spokeRenderer.MoveTo((double)HostLeft(), (double)HostTop());
+            spokeRenderer.MoveTo(HostLeft(), HostTop());
             return spokeRenderer;
         }
 
@@ -2355,7 +2355,7 @@ internal abstract class AxisLayout
                 // and on a horizontal axis they are ceil(half × sin) and extent / sin. Example:
                 // extent 60 at 45° horizontal gives a split of ceil(21.21) = 22 and a span of 84.
                 // At 30° vertical it gives a split of 26 and a span of 34.
-                double radians = (double)Math.Abs(rotation) * 3.1415926535897931 / 180.0;
+                double radians = Math.Abs(rotation) * 3.1415926535897931 / 180.0;
                 double sine = Math.Sin(radians);
                 double cosine = Math.Cos(radians);
                 double tangent = Math.Tan(radians);
@@ -3051,13 +3051,13 @@ internal abstract class AxisLayout
                 // 50 each.
                 if (vertical = IsTickAligned())
                 {
-                    width = (double)(AxisLayoutOwner().PlotWidth() / 2);
-                    height = (double)(AxisLayoutOwner().AxisHeight() / count);
+                    width = AxisLayoutOwner().PlotWidth() / 2;
+                    height = AxisLayoutOwner().AxisHeight() / count;
                 }
                 else
                 {
-                    width = (double)(AxisLayoutOwner().AxisWidth() / count);
-                    height = (double)(AxisLayoutOwner().PlotHeight() / 2);
+                    width = AxisLayoutOwner().AxisWidth() / count;
+                    height = AxisLayoutOwner().PlotHeight() / 2;
                 }
                 if (LabelStyle().IsTextRotated())
                 {
@@ -3069,11 +3069,11 @@ internal abstract class AxisLayout
                     {
                         if (vertical)
                         {
-                            height = (double)AxisLayoutOwner().HostHeight();
+                            height = AxisLayoutOwner().HostHeight();
                         }
                         else
                         {
-                            width = (double)AxisLayoutOwner().HostWidth();
+                            width = AxisLayoutOwner().HostWidth();
                         }
                         width = renderer.ScaleValue(angle, width, height);
                         width -= LabelStyle().RotationOffset();
@@ -3125,10 +3125,10 @@ internal abstract class AxisLayout
                     case SpreadsheetGear.Charts.AxisCrosses.Custom:
                         crossingValue = source.GetCrossesAt();
                         crossingValue = Math.Max(crossingValue, 1.0);
-                        crossingValue = Math.Min(crossingValue, (double)(Intervals() + 1));
+                        crossingValue = Math.Min(crossingValue, Intervals() + 1);
                         break;
                     case SpreadsheetGear.Charts.AxisCrosses.Maximum:
-                        crossingValue = (double)(Intervals() + 1);
+                        crossingValue = Intervals() + 1;
                         break;
                     case SpreadsheetGear.Charts.AxisCrosses.Automatic:
                     case SpreadsheetGear.Charts.AxisCrosses.Minimum:
@@ -3150,12 +3150,12 @@ internal abstract class AxisLayout
                 {
                     value += 0.5;
                 }
-                return value / (double)Intervals();
+                return value / Intervals();
             }
 
             internal override double TickPosition(double value)
             {
-                return value / (double)Intervals();
+                return value / Intervals();
             }
 
             internal override double ValuePosition(double value)
@@ -3211,7 +3211,7 @@ internal abstract class AxisLayout
 
                 internal override double MajorValueAt(int index)
                 {
-                    return (double)index;
+                    return index;
                 }
 
                 protected override void GetLabelValue(int level, int index, out FormulaNodes.ResultSink value, out NumberFormat2 format)
@@ -3323,12 +3323,12 @@ internal abstract class AxisLayout
                 /// </summary>
                 internal override double MinorValueAt(int index)
                 {
-                    return (double)(index / 2) + (double)(index % 2) * 0.5;
+                    return index / 2 + index % 2 * 0.5;
                 }
 
                 internal override double MajorValueAt(int index)
                 {
-                    return (double)index;
+                    return index;
                 }
 
                 protected override void GetLabelValue(int level, int index, out FormulaNodes.ResultSink value, out NumberFormat2 format)
@@ -3508,7 +3508,7 @@ internal abstract class AxisLayout
                         index += 1.0;
                     }
                     index = Math.Max(index, 0.0);
-                    index = Math.Min(index, (double)Intervals());
+                    index = Math.Min(index, Intervals());
                     return index;
                 }
 
@@ -4118,8 +4118,8 @@ internal abstract class AxisLayout
                         // 1 that lands in the ≤10 bucket, giving 0.1 × 10 = 10. At density 2 it is
                         // 14.6, giving 20. At density 5 it is 36.5, giving 50.
                         double exponent = MathHelper.Log(Math.Abs(high - low)) / MathHelper.Log(10.0);
-                        major = MathHelper.Power(10.0, exponent - (double)((int)exponent));
-                        major *= (double)density;
+                        major = MathHelper.Power(10.0, exponent - (int)exponent);
+                        major *= density;
                         if (major <= 0.1)
                         {
                             major = 0.01;
@@ -4222,10 +4222,10 @@ internal abstract class AxisLayout
                     {
                         int steps = (int)((maximum - minimum) / majorUnit + 0.5);
                         steps = Math.Max(steps, 1);
-                        double start = MathHelper.RoundSignificant(maximum - (double)steps * majorUnit);
+                        double start = MathHelper.RoundSignificant(maximum - steps * majorUnit);
                         if (start > dataMin)
                         {
-                            start = MathHelper.RoundSignificant(maximum - (double)(++steps) * majorUnit);
+                            start = MathHelper.RoundSignificant(maximum - ++steps * majorUnit);
                         }
                         minimum = start;
                     }
@@ -4233,10 +4233,10 @@ internal abstract class AxisLayout
                     {
                         int steps = (int)((maximum - minimum) / majorUnit + 0.5);
                         steps = Math.Max(steps, 1);
-                        double end = MathHelper.RoundSignificant(minimum + (double)steps * majorUnit);
+                        double end = MathHelper.RoundSignificant(minimum + steps * majorUnit);
                         if (end < dataMax)
                         {
-                            end = MathHelper.RoundSignificant(minimum + (double)(++steps) * majorUnit);
+                            end = MathHelper.RoundSignificant(minimum + (++steps) * majorUnit);
                         }
                         maximum = end;
                     }
@@ -4427,7 +4427,7 @@ internal abstract class AxisLayout
                         major = density;
                         if (low + major > high)
                         {
-                            major = (double)Math.Max((int)(high - low), 1);
+                            major = Math.Max((int)(high - low), 1);
                         }
                     }
                     else

@@ -33,7 +33,7 @@ internal class BiffRecordWriter : BinaryBuffer {
         if (primaryCursor != null) {
             // A cached shape context that belongs to another context is cleared before the cursor
             // is used again.
-            if (primaryCursor.ShapeContext != null && (object)primaryCursor.ShapeContext.GetWorksheet() != (object)GetContext()) {
+            if (primaryCursor.ShapeContext != null && primaryCursor.ShapeContext.GetWorksheet() != GetContext()) {
                 primaryCursor.ShapeContext = null;
             }
             return primaryCursor;
@@ -49,7 +49,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     internal void BeginContinuation() {
         int start = ReadPos;
         positions = new Positions(start, Data, ReadPos, WritePos - ReadPos, Sync.openPassword, Sync.method_79());
-        if ((object)Book != null) {
+        if (Book != null) {
             Book.RestoreLinkState(Sync.openPassword, positions.Kind == Positions.ContinuationKind.Rc4);
         }
     }
@@ -266,7 +266,7 @@ internal class BiffRecordWriter : BinaryBuffer {
                 if (position > maxPosition) {
                     OnEndOfData();
                 }
-                if ((object)format != (object)previous) {
+                if (format != previous) {
                     runs[used++].Set(position, format);
                     previous = format;
                 }
@@ -356,11 +356,11 @@ internal class BiffRecordWriter : BinaryBuffer {
     /// </summary>
     internal void PatchBytes(byte[] buffer, int offset, int count, uint position) {
         int streamPos = (int)BaseStream.Position;
-        if ((long)position < streamPos) {
+        if (position < streamPos) {
             int written = System.Math.Min(count, streamPos - (int)position);
-            BaseStream.Position = (long)position;
+            BaseStream.Position = position;
             BaseStream.Write(buffer, offset, written);
-            BaseStream.Position = (long)streamPos;
+            BaseStream.Position = streamPos;
             count -= written;
             if (count == 0) {
                 return;
@@ -370,7 +370,7 @@ internal class BiffRecordWriter : BinaryBuffer {
         }
         // Here position is at or past the stream position, so the offset into Data is zero or
         // positive.
-        ArrayUtil.CopyBytesAt(buffer, offset, Data, (int)((long)position - streamPos), count);
+        ArrayUtil.CopyBytesAt(buffer, offset, Data, (int)(position - streamPos), count);
     }
     internal void WriteBof(BinaryBuffer.SheetKind kind) {
         WriteRecordHeader(BiffRecordWriter.RecordType2.Bof);

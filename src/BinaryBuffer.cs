@@ -251,7 +251,7 @@ internal abstract class BinaryBuffer
         {
             this.ReadAhead = new BinaryBuffer.ReadAheadCache(stream, BinaryBuffer.BlockCount, 0x4000, this.Capacity);
             this.Data = this.ReadAhead.GetBuffer();
-            if ((object) book != null)
+            if (book != null)
             {
                 this.Tracker = new TrackedListRegistry(book);
             }
@@ -726,7 +726,7 @@ internal abstract class BinaryBuffer
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal void WriteChar(char value)
     {
-        this.WriteShort((int) value);
+        this.WriteShort(value);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -35,12 +35,12 @@ internal struct BitBuffer
 
 	public static BitBuffer FromUInt16(ushort value)
 	{
-		return new BitBuffer((uint)value, 16);
+		return new BitBuffer(value, 16);
 	}
 
 	public static BitBuffer FromByte(byte value)
 	{
-		return new BitBuffer((uint)value, 8);
+		return new BitBuffer(value, 8);
 	}
 
 	public static uint ToUInt32(BitBuffer buffer)

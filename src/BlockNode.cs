@@ -1222,7 +1222,7 @@ internal class BlockNode
 
     private int Order()
     { // BlockNode.Order
-        return (int)order;
+        return order;
     } // BlockNode.Order
 
     private CalcLevel Level()

@@ -188,7 +188,7 @@ internal struct BorderEdge
 		{
 			// Style rank decides first; StyleRanks is indexed by the raw style byte, so every
 			// BorderStyle3 value must stay below the table length (16 entries).
-			result = (int)(BorderEdge.StyleRanks[(int)this.style] - BorderEdge.StyleRanks[(int)other.style]);
+			result = BorderEdge.StyleRanks[this.style] - BorderEdge.StyleRanks[other.style];
 			if (result == 0)
 			{
 				Color color = this.color.ToColor(workbook, true);
@@ -197,7 +197,7 @@ internal struct BorderEdge
 				// other alpha, so zero only when both are transparent.
 				if (color.A == 0)
 				{
-					result = (int)(-(int)color2.A);
+					result = -color2.A;
 				}
 				else
 				{
@@ -210,7 +210,7 @@ internal struct BorderEdge
 						// With equal rank and both colours visible, the darker colour wins.
 						// Example: black (0,0,0) against white (255,255,255) gives 765 - 0 = 765,
 						// so black is drawn.
-						result = (int)(color2.R + color2.G + color2.B - (color.R + color.G + color.B));
+						result = color2.R + color2.G + color2.B - (color.R + color.G + color.B);
 					}
 				}
 			}
@@ -245,14 +245,14 @@ internal struct BorderEdge
 
 	internal static int CompareStyles(BorderStyle3 firstStyle, Color firstColor, BorderStyle3 secondStyle, Color secondColor)
 	{
-		int num = (int)(BorderEdge.StyleRanks[(int)firstStyle] - BorderEdge.StyleRanks[(int)secondStyle]);
+		int num = BorderEdge.StyleRanks[(int)firstStyle] - BorderEdge.StyleRanks[(int)secondStyle];
 		if (num == 0)
 		{
 			// Alpha-weighted brightness, done in double because 255 * 765 would overflow nothing
 			// here but mixes byte arithmetic; a transparent colour scores 0 and so counts as the
 			// brightest and loses. The double difference is truncated toward zero when cast to
 			// int.
-			num = (int)((double)secondColor.A * (double)(secondColor.R + secondColor.G + secondColor.B) - (double)firstColor.A * (double)(firstColor.R + firstColor.G + firstColor.B));
+			num = (int)(secondColor.A * (double)(secondColor.R + secondColor.G + secondColor.B) - firstColor.A * (double)(firstColor.R + firstColor.G + firstColor.B));
 		}
 		return num;
 	}

@@ -118,7 +118,7 @@ internal class BufferedPipeStream : System.IO.Stream {
                             // loop without one more read. For example, 100 bytes left gives
                             // capacity 101; Read asks for 101, gets 100, and the state becomes
                             // Done.
-                            capacity = (int)System.Math.Min((long)BufferSize, remaining + 1L);
+                            capacity = (int)System.Math.Min(BufferSize, remaining + 1L);
                             this.ringBuffer = new byte[capacity];
                             this.state = BufferedPipeStream.PipeState.Active;
                             break;
@@ -424,7 +424,7 @@ internal class ChunkStream2 : System.IO.MemoryStream {
         byte[] array;
         try {
             long length = source.Length - source.Position;
-            if (length == (long)((int)length)) {
+            if (length == (int)length) {
                 array = new byte[length];
                 int total = 0;
                 int read;
@@ -626,7 +626,7 @@ internal class SubStream : System.IO.Stream {
     public override int Read(byte[] buffer, int offset, int count) {
         // The count is clamped to the rest of the window. For example, length 10, position 7 and
         // count 5 reads 3 bytes.
-        if ((long)count > this.length - this.position) {
+        if (count > this.length - this.position) {
             count = (int)(this.length - this.position);
         }
         int result;
@@ -634,7 +634,7 @@ internal class SubStream : System.IO.Stream {
             this.innerStream.Position = this.start + this.position;
             result = this.innerStream.Read(buffer, offset, count);
         }
-        this.position += (long)result;
+        this.position += result;
         return result;
     }
     
@@ -643,7 +643,7 @@ internal class SubStream : System.IO.Stream {
             this.innerStream.Position = this.start + this.position;
             this.innerStream.Write(buffer, offset, count);
         }
-        this.position += (long)count;
+        this.position += count;
         // Writing past the end grows the window.
         if (this.position > this.length) {
             this.length = this.position;
@@ -693,8 +693,8 @@ internal class CsvSource : System.IO.TextReader {
     private static char MapByte(char value) {
         // Each byte becomes the char with the same code, except 0x80 to 0x9F, which are replaced
         // by the 32 entries of HighChars.
-        if (value >= '\u0080' && (int)(value - '\u0080') < CsvSource.HighChars.Length) {
-            return CsvSource.HighChars[(int)(value - '\u0080')];
+        if (value >= '\u0080' && value - '\u0080' < CsvSource.HighChars.Length) {
+            return CsvSource.HighChars[value - '\u0080'];
         }
         return value;
     }
@@ -707,19 +707,19 @@ internal class CsvSource : System.IO.TextReader {
         if (this.peeked != -1) {
             char result = (char)this.peeked;
             this.peeked = -1;
-            return (int)result;
+            return result;
         }
         if (this.decoder == null) {
             if (this.bufferPos < this.bufferLength) {
-                return (int)CsvSource.MapByte((char)this.buffer[this.bufferPos++]);
+                return CsvSource.MapByte((char)this.buffer[this.bufferPos++]);
             }
             this.FillBuffer();
             if (this.bufferPos < this.bufferLength) {
-                return (int)CsvSource.MapByte((char)this.buffer[this.bufferPos++]);
+                return CsvSource.MapByte((char)this.buffer[this.bufferPos++]);
             }
         } else {
             if (this.charPos < this.charLength) {
-                return (int)CsvSource.MapChar(this.chars[this.charPos++]);
+                return CsvSource.MapChar(this.chars[this.charPos++]);
             }
             if (this.bufferPos == this.bufferLength) {
                 this.FillBuffer();
@@ -738,7 +738,7 @@ internal class CsvSource : System.IO.TextReader {
                     // charPos reaches charLength.
                     this.bufferPos = this.bufferLength;
                     this.charPos = 1;
-                    return (int)CsvSource.MapChar(this.chars[0]);
+                    return CsvSource.MapChar(this.chars[0]);
                 }
             }
         }
@@ -823,7 +823,7 @@ internal class CsvSource : System.IO.TextReader {
         // If the stream position still equals the number of bytes buffered, the buffer still holds
         // the first bytes and no seek is needed. Otherwise the stream must support seeking back to
         // 0.
-        if ((long)this.bufferLength != this.stream.Position) {
+        if (this.bufferLength != this.stream.Position) {
             this.stream.Seek(0L, System.IO.SeekOrigin.Begin);
             this.bufferLength = this.stream.Read(this.buffer, 0, this.buffer.Length);
         }

@@ -35,7 +35,7 @@ internal sealed class CachedFont : FontHolderBase
     FontStyle style,
     byte charSet)
   {
-    System.Drawing.Font font = (System.Drawing.Font) null;
+    System.Drawing.Font font = null;
     // Fallback chain: the requested font, then the listed script faces as italic, then Arial, then
     // the generic serif; construction errors are swallowed, so null comes back if all fail.
     for (int attempt = 0; font == null && attempt <= 4; ++attempt)

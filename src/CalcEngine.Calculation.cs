@@ -545,7 +545,7 @@ internal sealed partial class CalcEngine : CalcBase
 		/// </summary>
 		internal void VisitRange(ref CalcEngine.EvalState state, int A_1, int A_2)
 		{
-			this.Visits += (double)A_2;
+			this.Visits += A_2;
 			if (this.EndCell != null)
 			{
 				int referenceDepth = state.ReferenceDepth;
@@ -763,11 +763,11 @@ internal sealed partial class CalcEngine : CalcBase
 					double num = 0.0;
 					for (int i = 0; i < this.spanCount; i++)
 					{
-						num += (double)CalcEngine.SpanTracker.SpanSet.CountCells(ref this.rowSets[i]);
+						num += CalcEngine.SpanTracker.SpanSet.CountCells(ref this.rowSets[i]);
 					}
 					return num;
 				}
-				return (double)this.CountCellsBefore(ref this.current);
+				return this.CountCellsBefore(ref this.current);
 			}
 			internal void MarkRange(int A_0, int A_1, int A_2)
 			{
@@ -1367,7 +1367,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal int GetRuleArity()
 		{
-			return (int)this.functionInfo.functionId;
+			return this.functionInfo.functionId;
 		}
 		internal FormulaNodes.ArgumentTypes.FunctionKind GetCompareOp()
 		{

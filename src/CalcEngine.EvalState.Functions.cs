@@ -633,7 +633,7 @@ internal sealed partial class CalcEngine : CalcBase
 						// factors after n are n-2 and n-1.
 						while ((picked = picked - 1) != 0)
 						{
-							product *= (double)(total - picked);
+							product *= total - picked;
 						}
 						if (product <= 1.7976931348623157E+308)
 						{
@@ -1281,10 +1281,10 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (probability >= 0.0 && probability <= 1.0 && degrees > 0)
 			{
-				double result = BetaDistribution.Quantile(probability, (double)degrees * 0.5, 0.5);
+				double result = BetaDistribution.Quantile(probability, degrees * 0.5, 0.5);
 				// This turns a Beta quantile x into sqrt(d(1-x)/x). x=0 gives infinity, which is
 				// handled below.
-				result = System.Math.Sqrt((double)degrees - (double)degrees * result) / System.Math.Sqrt(result);
+				result = System.Math.Sqrt(degrees - degrees * result) / System.Math.Sqrt(result);
 				if (result <= 1.7976931348623157E+308)
 				{
 					if (result >= 2.2250738585072014E-308)

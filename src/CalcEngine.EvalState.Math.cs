@@ -488,7 +488,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (value >= 0 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.RegularizedUpperGamma(value * 0.5, (double)degrees * 0.5);
+				double num = GammaFunctions.RegularizedUpperGamma(value * 0.5, degrees * 0.5);
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -507,7 +507,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (value >= 0 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.RegularizedLowerGamma(value * 0.5, (double)degrees * 0.5);
+				double num = GammaFunctions.RegularizedLowerGamma(value * 0.5, degrees * 0.5);
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -530,7 +530,7 @@ internal sealed partial class CalcEngine : CalcBase
 				// The direct density formula is used only while the powers and gamma stay small
 				// enough not to overflow. Otherwise the same expression is evaluated in log space
 				// and exponentiated once.
-				if (degrees <= 100L && value <= 300 && Math.Log10(value) * (double)degrees <= 100)
+				if (degrees <= 100L && value <= 300 && Math.Log10(value) * degrees <= 100)
 				{
 					num = this.Exp(-value / 2) * this.SafePower(value, (double)degrees / 2 - 1) / (this.SafePower(2, (double)degrees / 2) * GammaFunctions.Gamma((double)degrees / 2));
 				}
@@ -557,7 +557,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (probability >= 0 && probability <= 1 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.InverseRegularizedGamma(1 - probability, (double)degrees * 0.5) * 2;
+				double num = GammaFunctions.InverseRegularizedGamma(1 - probability, degrees * 0.5) * 2;
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -576,7 +576,7 @@ internal sealed partial class CalcEngine : CalcBase
 		{
 			if (probability >= 0 && probability <= 1 && degrees > 0L && degrees <= 10000000000L)
 			{
-				double num = GammaFunctions.InverseRegularizedGamma(probability, (double)degrees * 0.5) * 2;
+				double num = GammaFunctions.InverseRegularizedGamma(probability, degrees * 0.5) * 2;
 				double magnitude = Math.Abs(num);
 				if (magnitude <= double.MaxValue)
 				{
@@ -701,7 +701,7 @@ internal sealed partial class CalcEngine : CalcBase
 				this.set_Error(ValueError.Value);
 				return 0;
 			}
-			return (int)b;
+			return b;
 		}
 
 		internal double ComputeSeries(int count, int chosen)
@@ -806,7 +806,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// If the cast is exact, the value is returned directly. Otherwise only values beyond
 			// the int range are errors, and in-range fractions are truncated toward zero.
 			int num = (int)value;
-			if ((double)num == value)
+			if (num == value)
 			{
 				return num;
 			}
@@ -825,7 +825,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal int ToIntInRange(double value, int minimum, int maximum)
 		{
-			if (value >= (double)minimum)
+			if (value >= minimum)
 			{
 				// On any failure the minimum is returned along with #VALUE, so callers always get
 				// an in-range index.
@@ -842,7 +842,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal int RoundToInt(double value)
 		{
 			int num = (int)value;
-			if ((double)num == value)
+			if (num == value)
 			{
 				return num;
 			}
@@ -873,11 +873,11 @@ internal sealed partial class CalcEngine : CalcBase
 		internal long ToLongChecked(double value)
 		{
 			long num = (long)value;
-			if ((double)num == value)
+			if (num == value)
 			{
 				return num;
 			}
-			if (value <= unchecked((double)-9223372036854775808L))
+			if (value <= unchecked(-9223372036854775808L))
 			{
 				this.set_Error(ValueError.Num);
 				return 0L;
@@ -892,7 +892,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal long ToLongInRange(double value, long minimum, long maximum)
 		{
-			if (value >= (double)minimum)
+			if (value >= minimum)
 			{
 				long num = (long)value;
 				if (num <= maximum)

@@ -792,7 +792,7 @@ internal sealed partial class CalcEngine : CalcBase
     private FormulaNodes.FunctionBase GetFunctionInfo(BiffRecordWriter reader, int index)
     {
         FormulaNodes.FunctionBase function = null;
-        if (index >= 0 && index < (int)CalcEngine.FunctionTable.Length)
+        if (index >= 0 && index < FunctionTable.Length)
         {
             function = CalcEngine.FunctionTable[index];
         }
@@ -904,7 +904,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 return new FormulaNodes.ReverseDivideNode(left, right, constant);
             }
-            if (constant != (double)0)
+            if (constant != 0)
             {
                 return new FormulaNodes.DivideByConstantNode(left, right, constant);
             }

@@ -493,7 +493,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 
 		internal bool IsTracked(FormulaNodes.FormulaNode node) { return !this.DisableSharing && this.FormulaCells.Contains(node); }
-		internal bool IsFormulaTracked(FormulaNodes.Formula formula) { return !this.DisableSharing && (object)this.NameCells[formula] == (object)formula; }
+		internal bool IsFormulaTracked(FormulaNodes.Formula formula) { return !this.DisableSharing && this.NameCells[formula] == formula; }
 
 		internal bool TryNormalizeOperands(ref FormulaNodes.FormulaNode left, ref FormulaNodes.FormulaNode right, int index, out bool leftOutOfLine, out bool rightOutOfLine, ref double value)
 		{
@@ -560,7 +560,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// Only whole values in 0..65535 go to GetInt; casting to ushort and comparing back
 			// rejects fractions, negatives and larger numbers, which get their own NumberNode.
 			ushort Value = (ushort)value;
-			if ((double)Value == value)
+			if (Value == value)
 				return this.GetInt(Value);
 			return new FormulaNodes.NumberNode(value);
 		}

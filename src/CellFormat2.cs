@@ -50,7 +50,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	{
 		if (this.IsStyleXf())
 			return this.GetBaseHashCode();
-		return Hashing.Mix2(Hashing.Mix4(Hashing.Mix4(Hashing.Mix4(this.font.GetBaseHashCode(), (int) this.numberFormat.GetIdentityHash(), this.border.GetBaseHashCode(), this.fill.GetBaseHashCode()), (int) this.flags, (int) this.horizontal, (int) this.vertical), (int) this.readingOrder, (int) this.indent, this.parent.GetBaseHashCode()), (int) this.rotation);
+		return Hashing.Mix2(Hashing.Mix4(Hashing.Mix4(Hashing.Mix4(this.font.GetBaseHashCode(), this.numberFormat.GetIdentityHash(), this.border.GetBaseHashCode(), this.fill.GetBaseHashCode()), (int) this.flags, this.horizontal, this.vertical), this.readingOrder, this.indent, this.parent.GetBaseHashCode()), this.rotation);
 	}
 
 	internal bool method_24()
@@ -67,8 +67,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	bool IKeyedSet<CellFormat2>.IsEquivalentTo(CellFormat2 other)
 	{
 		if (this.IsStyleXf())
-			return (object) this == (object) other;
-		if ((object) this.font == (object) other.font && (object) this.numberFormat == (object) other.numberFormat && (object) this.border == (object) other.border && (object) this.fill == (object) other.fill && (this.flags == other.flags && this.horizontal == other.horizontal) && ((int) this.vertical == (int) other.vertical && (int) this.readingOrder == (int) other.readingOrder && (int) this.rotation == (int) other.rotation) && ((int) this.indent == (int) other.indent && (object) this.parent == (object) other.parent))
+			return this == other;
+		if (this.font == other.font && this.numberFormat == other.numberFormat && this.border == other.border && this.fill == other.fill && (this.flags == other.flags && this.horizontal == other.horizontal) && (this.vertical == other.vertical && this.readingOrder == other.readingOrder && this.rotation == other.rotation) && (this.indent == other.indent && this.parent == other.parent))
 			return true;
 		return false;
 	}
@@ -109,7 +109,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetFont(CellFormat value)
 	{
-		if ((uint) this.CurrentCount() > 0U)
+		if (this.CurrentCount() > 0U)
 		{
 			if (value != null)
 				value.method_17();
@@ -202,7 +202,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	[System.Runtime.CompilerServices.SpecialName]
 	internal int Indent()
 	{
-		return (int) this.indent;
+		return this.indent;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -221,7 +221,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal void SetBorder(CellBorders value)
 	{
 		// Same reference rule as SetFont.
-		if ((uint) this.CurrentCount() > 0U)
+		if (this.CurrentCount() > 0U)
 		{
 			if (value != null)
 				value.method_17();
@@ -241,7 +241,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal void SetFill(Fill2 value)
 	{
 		// Same reference rule as SetFont.
-		if ((uint) this.CurrentCount() > 0U)
+		if (this.CurrentCount() > 0U)
 		{
 			if (value != null)
 				value.method_17();
@@ -259,11 +259,11 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal int TextRotation()
 	{
 		byte value = this.rotation;
-		if ((int) value <= 90)
-			return (int) value;
-		if ((int) value <= 180)
-			return 90 - (int) value;
-		return (int) byte.MaxValue;
+		if (value <= 90)
+			return value;
+		if (value <= 180)
+			return 90 - value;
+		return byte.MaxValue;
 	}
 
 	/// <summary>
@@ -295,7 +295,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	[System.Runtime.CompilerServices.SpecialName]
 	internal int ReadingOrder()
 	{
-		return (int) this.readingOrder;
+		return this.readingOrder;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -528,7 +528,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// </summary>
 	internal bool HasTextRotation()
 	{
-		return (int) this.rotation != 0;
+		return this.rotation != 0;
 	}
 
 	/// <summary>
@@ -577,12 +577,12 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal override void Reset()
 	{
 		base.Reset();
-		this.font = (CellFormat) null;
-		this.fill = (Fill2) null;
-		this.border = (CellBorders) null;
-		this.numberFormat = (NumberFormat2) null;
-		this.SetKey((ItemEta) null);
-		this.parent = (CellFormat2) null;
+		this.font = null;
+		this.fill = null;
+		this.border = null;
+		this.numberFormat = null;
+		this.SetKey(null);
+		this.parent = null;
 	}
 
 	/// <summary>
@@ -592,7 +592,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal override void Attach(CellFormat2 source)
 	{
 		this.font = this.Manager().GetStyleCollection().EnsureOwned(source.font);
-		this.numberFormat = (object) this.Manager() != (object) source.Manager() ? this.Manager().GetFontCollectionState().Intern(source.numberFormat) : source.numberFormat;
+		this.numberFormat = this.Manager() != source.Manager() ? this.Manager().GetFontCollectionState().Intern(source.numberFormat) : source.numberFormat;
 		this.border = this.Manager().GetFontsState().EnsureOwned(source.border);
 		this.fill = this.Manager().method_72().EnsureOwned(source.fill);
 		this.flags = source.flags;
@@ -611,7 +611,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				this.parent = source;
 			}
 		}
-		else if ((object) this.Owner2() == (object) source.Owner2())
+		else if (this.Owner2() == source.Owner2())
 			this.parent = source.parent;
 		else
 		{
@@ -649,7 +649,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal bool HasSameBorder(CellFormat2 other)
 	{
 		// Borders are pooled, so reference equality means equal borders.
-		return (object) this.border == (object) other.border;
+		return this.border == other.border;
 	}
 
 	/// <summary>
@@ -667,7 +667,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal CellFormat2 WithBorderColors(global::BorderEdge[] edges)
 	{
 		CellBorders mapped = this.border.WithEdges(edges);
-		if ((object) mapped != (object) this.border)
+		if (mapped != this.border)
 		{
 			CellFormat2.ItemThetaRecord owner = this.Owner2();
 			CellFormat2 copy = owner.TakeFor(this);
@@ -683,7 +683,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal CellFormat2 WithoutBordersOf(CellFormat2 other)
 	{
 		CellBorders mapped = this.border.WithoutEdgesOf(other.border);
-		if ((object) mapped != (object) this.border)
+		if (mapped != this.border)
 		{
 			CellFormat2.ItemThetaRecord owner = this.Owner2();
 			CellFormat2 copy = owner.TakeFor(this);
@@ -809,9 +809,9 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// </summary>
 	internal void ReadRecords(BiffRecordWriter reader, int count)
 	{
-		CellFormat newFont = (CellFormat) null;
-		Fill2 newFill = (Fill2) null;
-		CellBorders newBorder = (CellBorders) null;
+		CellFormat newFont = null;
+		Fill2 newFill = null;
+		CellBorders newBorder = null;
 		for (int index = 0; index < count; ++index)
 		{
 			CellFormat2.BorderEdge operation = (CellFormat2.BorderEdge) reader.ReadUInt16();
@@ -921,63 +921,63 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		this.SetFont(cellFont);
 		this.numberFormat = format;
 		CellFormat2.CellFlags newFlags = CellFormat2.CellFlags.None;
-		if (((int) protection & 1) != 0)
+		if ((protection & 1) != 0)
 			newFlags |= CellFormat2.CellFlags.Locked;
-		if (((int) protection & 2) != 0)
+		if ((protection & 2) != 0)
 			newFlags |= CellFormat2.CellFlags.Hidden;
-		if (((int) protection & 4) != 0)
+		if ((protection & 4) != 0)
 			newFlags |= CellFormat2.CellFlags.IsStyleXfFlag;
-		if (((int) protection & 8) != 0)
+		if ((protection & 8) != 0)
 			newFlags |= CellFormat2.CellFlags.QuotePrefixFlagBit;
-		this.horizontal = (byte) ((int) alignment & 7);
-		if (((int) alignment & 8) != 0)
+		this.horizontal = (byte) (alignment & 7);
+		if ((alignment & 8) != 0)
 			newFlags |= CellFormat2.CellFlags.WrapTextFlag;
 		// Worked example: alignment 0x2D1A gives horizontal 2, wrap on, vertical 1, justify off
 		// and rotation 45.
-		this.vertical = (byte) ((int) alignment >> 4 & 7);
-		if (((int) alignment & 128) != 0)
+		this.vertical = (byte) (alignment >> 4 & 7);
+		if ((alignment & 128) != 0)
 			newFlags |= CellFormat2.CellFlags.JustifyLastLineFlag;
-		this.rotation = (byte) ((int) alignment >> 8 & byte.MaxValue);
-		this.indent = (byte) ((int) indentFlags & CellFormat2.IndentMask);
-		if (((int) indentFlags & CellFormat2.ShrinkToFitBit) != 0)
+		this.rotation = (byte) (alignment >> 8 & byte.MaxValue);
+		this.indent = (byte) (indentFlags & CellFormat2.IndentMask);
+		if ((indentFlags & CellFormat2.ShrinkToFitBit) != 0)
 			newFlags |= CellFormat2.CellFlags.ShrinkToFitFlag;
-		this.readingOrder = (byte) (((int) indentFlags & 192) >> 6);
-		if (((int) indentFlags & 1024) != 0)
+		this.readingOrder = (byte) ((indentFlags & 192) >> 6);
+		if ((indentFlags & 1024) != 0)
 			newFlags |= CellFormat2.CellFlags.ApplyNumberFormatFlag;
-		if (((int) indentFlags & 2048) != 0)
+		if ((indentFlags & 2048) != 0)
 			newFlags |= CellFormat2.CellFlags.ApplyFontFlag;
-		if (((int) indentFlags & 4096) != 0)
+		if ((indentFlags & 4096) != 0)
 			newFlags |= CellFormat2.CellFlags.ApplyAlignmentFlag;
-		if (((int) indentFlags & 8192) != 0)
+		if ((indentFlags & 8192) != 0)
 			newFlags |= CellFormat2.CellFlags.ApplyBorderFlag;
-		if (((int) indentFlags & 16384) != 0)
+		if ((indentFlags & 16384) != 0)
 			newFlags |= CellFormat2.CellFlags.ApplyFillFlag;
-		if (((int) indentFlags & 32768) != 0)
+		if ((indentFlags & 32768) != 0)
 			newFlags |= CellFormat2.CellFlags.ApplyProtectionFlag;
-		if (((int) fillColors & 16384) != 0)
+		if ((fillColors & 16384) != 0)
 			newFlags |= CellFormat2.CellFlags.PivotButtonFlag;
 		this.flags = newFlags;
 		// Border styles are four-bit fields: left, right, top and bottom from the low end of
 		// borderStyles. IndentMask serves only as the mask 15 here. Colours are seven-bit fields:
 		// left and right are in borderColors, while top, bottom and diagonal are in
 		// borderAndPattern, with the diagonal style in bits 21-24.
-		global::BorderEdge bottomEdge = global::BorderEdge.Create((BorderStyle3) ((int) borderStyles >> 12 & CellFormat2.IndentMask), CodeMapper.NormalizeCode((int) borderAndPattern >> 7 & (int) sbyte.MaxValue));
-		global::BorderEdge diagonalEdge = global::BorderEdge.Create((BorderStyle3) (borderAndPattern >> 21 & 15U), CodeMapper.NormalizeCode((int) borderAndPattern >> 14 & (int) sbyte.MaxValue));
-		global::BorderEdge leftEdge = global::BorderEdge.Create((BorderStyle3) ((int) borderStyles & CellFormat2.IndentMask), CodeMapper.NormalizeCode((int) borderColors & (int) sbyte.MaxValue));
-		global::BorderEdge rightEdge = global::BorderEdge.Create((BorderStyle3) ((int) borderStyles >> 4 & CellFormat2.IndentMask), CodeMapper.NormalizeCode((int) borderColors >> 7 & (int) sbyte.MaxValue));
-		global::BorderEdge topEdge = global::BorderEdge.Create((BorderStyle3) ((int) borderStyles >> 8 & CellFormat2.IndentMask), CodeMapper.NormalizeCode((int) borderAndPattern & (int) sbyte.MaxValue));
+		global::BorderEdge bottomEdge = global::BorderEdge.Create((BorderStyle3) (borderStyles >> 12 & CellFormat2.IndentMask), CodeMapper.NormalizeCode((int) borderAndPattern >> 7 & sbyte.MaxValue));
+		global::BorderEdge diagonalEdge = global::BorderEdge.Create((BorderStyle3) (borderAndPattern >> 21 & 15U), CodeMapper.NormalizeCode((int) borderAndPattern >> 14 & sbyte.MaxValue));
+		global::BorderEdge leftEdge = global::BorderEdge.Create((BorderStyle3) (borderStyles & CellFormat2.IndentMask), CodeMapper.NormalizeCode(borderColors & sbyte.MaxValue));
+		global::BorderEdge rightEdge = global::BorderEdge.Create((BorderStyle3) (borderStyles >> 4 & CellFormat2.IndentMask), CodeMapper.NormalizeCode(borderColors >> 7 & sbyte.MaxValue));
+		global::BorderEdge topEdge = global::BorderEdge.Create((BorderStyle3) (borderStyles >> 8 & CellFormat2.IndentMask), CodeMapper.NormalizeCode((int) borderAndPattern & sbyte.MaxValue));
 		CellBorders.BorderFlags borderFlags = CellBorders.BorderFlags.NoFlags;
-		if (((int) borderColors & 16384) != 0)
+		if ((borderColors & 16384) != 0)
 			borderFlags |= CellBorders.BorderFlags.DiagonalDown;
-		if (((int) borderColors & 32768) != 0)
+		if ((borderColors & 32768) != 0)
 			borderFlags |= CellBorders.BorderFlags.DiagonalUp;
 		this.border = this.Manager().GetFontsState().CreateFromEdges(topEdge, leftEdge, bottomEdge, rightEdge, diagonalEdge, borderFlags);
 		// The pattern occupies bits 26 to 31.
 		Pattern pattern = (Pattern) (int) (borderAndPattern >> 26);
-		int foreground = (int) fillColors & (int) sbyte.MaxValue;
-		int background = (int) fillColors >> 7 & (int) sbyte.MaxValue;
+		int foreground = fillColors & sbyte.MaxValue;
+		int background = fillColors >> 7 & sbyte.MaxValue;
 		// With no pattern, both colours are set to index 82 whatever the record holds.
-		if ((int) pattern == 0)
+		if (pattern == 0)
 		{
 			foreground = 82;
 			background = 82;
@@ -1022,8 +1022,8 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		this.readingOrder = CellFormat2.DefaultReadingOrder;
 		this.rotation = CellFormat2.DefaultRotation;
 		this.indent = CellFormat2.DefaultIndent;
-		this.parent = (CellFormat2) null;
-		this.SetKey((ItemEta) null);
+		this.parent = null;
+		this.SetKey(null);
 		if (this.Owner2().IsCellStyles())
 			this.flags |= CellFormat2.CellFlags.IsStyleXfFlag;
 		else
@@ -1157,17 +1157,17 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	internal void WriteAlignment(ElementWriter2 writer)
 	{
 		// Nothing is written when every alignment setting is at its default.
-		if ((this.flags & CellFormat2.CellFlags.AlignmentMask) == 0 && (int) this.HorizontalAlignment() == 0 && (this.VerticalAlignment() == VAlign.Bottom && this.TextRotation() == 0) && (this.Indent() == 0 && this.ReadingOrder() == 0))
+		if ((this.flags & CellFormat2.CellFlags.AlignmentMask) == 0 && this.HorizontalAlignment() == 0 && (this.VerticalAlignment() == VAlign.Bottom && this.TextRotation() == 0) && (this.Indent() == 0 && this.ReadingOrder() == 0))
 			return;
 		writer.WriteStartElement("alignment");
-		if ((int) this.HorizontalAlignment() != 0)
+		if (this.HorizontalAlignment() != 0)
 			writer.WriteStringAttribute("horizontal", CellFormat2.FormatHorizontal(this.HorizontalAlignment()));
 		if (this.VerticalAlignment() != VAlign.Bottom)
 			writer.WriteStringAttribute("vertical", CellFormat2.FormatVertical(this.VerticalAlignment()));
 		// The stored byte is written, so -45 goes out as 135, matching what ReadAlignmentAttribute
 		// stores.
 		if (this.TextRotation() != 0)
-			writer.WriteIntAttribute("textRotation", (int) this.rotation);
+			writer.WriteIntAttribute("textRotation", this.rotation);
 		if (this.WrapText())
 			writer.WriteBoolAttribute("wrapText", true);
 		if (this.Indent() != 0)
@@ -1239,7 +1239,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		this.border = registry.Items734.method_0(formatReader.borderId);
 		// Style XFs have no parent.
 		if (this.IsStyleXf())
-			this.parent = (CellFormat2) null;
+			this.parent = null;
 		else if (formatReader.xfId >= 0 && formatReader.xfId < registry.Items739B.Count)
 			this.parent = registry.Items739B.method_0(formatReader.xfId);
 		else
@@ -1297,11 +1297,11 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			this.fill.Drop();
 		if (this.parent != null)
 			this.parent.Drop();
-		this.font = (CellFormat) null;
-		this.border = (CellBorders) null;
-		this.fill = (Fill2) null;
-		this.numberFormat = (NumberFormat2) null;
-		this.parent = (CellFormat2) null;
+		this.font = null;
+		this.border = null;
+		this.fill = null;
+		this.numberFormat = null;
+		this.parent = null;
 	}
 
 	internal void SetBorderSide(BordersIndex index, global::BorderEdge edge)
@@ -1349,7 +1349,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			protection |= this.parent.Index() << 4;
 		if (this.QuotePrefix())
 			protection |= 8;
-		alignment |= ((int) this.horizontal | (int) this.vertical << 4 | (int) this.rotation << 8);
+		alignment |= (this.horizontal | this.vertical << 4 | this.rotation << 8);
 		if (this.WrapText())
 			alignment |= 8;
 		if (this.JustifyLastLine())
@@ -1357,13 +1357,13 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		// The record keeps only four bits of indent. A larger value is written as 15, and the full
 		// value goes out as an EndRecord extension operation that ReadRecords restores. Indent 20
 		// is written as 15 plus an operation carrying 20.
-		int indentValue = (int) this.indent;
+		int indentValue = this.indent;
 		if (indentValue > CellFormat2.IndentMask)
 		{
 			state.AddGroupOperation(this, recordIndex, new CellFormat2.BorderSet(CellFormat2.BorderEdge.EndRecord, indentValue));
 			indentValue = CellFormat2.IndentMask;
 		}
-		indentFlags = indentFlags | indentValue | (int) this.readingOrder << 6;
+		indentFlags = indentFlags | indentValue | this.readingOrder << 6;
 		if (this.ShrinkToFit())
 			indentFlags |= CellFormat2.ShrinkToFitBit;
 		if (this.ApplyNumberFormat())
@@ -1444,7 +1444,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 	/// </summary>
 	internal bool IsSameAs(CellFormat2 style)
 	{
-		if ((object) this.parent == (object) style && this.MergeFlagsWith(style) == this.flags)
+		if (this.parent == style && this.MergeFlagsWith(style) == this.flags)
 			return true;
 		return false;
 	}
@@ -1567,16 +1567,16 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			CellFormat cellFont = reader.GetSheetReference();
 			NumberFormat2 format = reader.GetBook().GetFontCollectionState().GetCellEntry(reader);
 			ushort protection = reader.ReadUInt16();
-			CellFormat2 style = (CellFormat2) null;
+			CellFormat2 style = null;
 			CellFormat2.ItemThetaRecord owner = this;
 			int count = reader.Tracker.Items739A.Count;
 			CellFormat2 result;
-			if (((int) protection & 4) == 0)
+			if ((protection & 4) == 0)
 			{
 				// The parent index sits in bits 4-15. An index past the records read so far falls
 				// back to 0, and so does one that names a cell XF, so a cell XF's parent is always
 				// a style XF.
-				int index = (int) protection >> 4;
+				int index = protection >> 4;
 				if (index >= reader.Tracker.Items739A.Count)
 					index = 0;
 				style = reader.Tracker.Items739A.method_0(index);
@@ -1592,7 +1592,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			}
 			ushort alignment = reader.ReadUInt16();
 			// Bit 5 of the indent word is cleared before decoding.
-			ushort indentFlags = (ushort) ((uint) reader.ReadUInt16() & 4294967263U);
+			ushort indentFlags = (ushort) (reader.ReadUInt16() & 4294967263U);
 			ushort borderStyles = reader.ReadUInt16();
 			ushort borderColors = reader.ReadUInt16();
 			uint borderAndPattern = reader.ReadUInt32();
@@ -1656,7 +1656,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 			closure.slots[CellFormat2.IndentMask] = closure.defaultFormat;
 			closure.state = new CellFormat2.ApplyState();
 			this.GetManager().GetDrawingsState().ForEachValue(new Action<CellFormat2>(closure.ApplyStyleIndex));
-			CellFormat2 filler = (CellFormat2) null;
+			CellFormat2 filler = null;
 			closure.recordIndex = 0;
 			closure.position = 0U;
 			for (int index = 0; index < closure.slots.Length; ++index)
@@ -1692,7 +1692,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 			public void RemapCell(CellFormat2 format)
 			{
-				if ((object) format.Parent().Key() != (object) this.key)
+				if (format.Parent().Key() != this.key)
 					return;
 				format.MergeFrom(false);
 			}
@@ -1751,7 +1751,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 			internal void ApplyNodeOperations(CellFormat2 format)
 			{
-				if ((object) format == (object) this.defaultFormat)
+				if (format == this.defaultFormat)
 					return;
 				format.method_2(this.nextIndex++);
 				this.position = format.WriteXfRecord(this.writer, this.position, ref this.state, this.recordIndex++);
@@ -1795,14 +1795,14 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		{
 			this.operation = operation;
 			this.color = color;
-			this.value = (byte) 0;
+			this.value = 0;
 		}
 
 		internal BorderSet(CellFormat2.BorderEdge operation, ThemeFont font)
 		{
 			this.operation = operation;
 			this.color = new ColorValue2();
-			this.value = (byte) 0;
+			this.value = 0;
 			this.SetThemeFont(font);
 		}
 
@@ -1829,7 +1829,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				case CellFormat2.BorderEdge.EndRecord:
 					writer.WriteShort((int) this.operation);
 					writer.WriteShort(6);
-					writer.WriteShort((int) this.value);
+					writer.WriteShort(this.value);
 					return;
 				case CellFormat2.BorderEdge.SetFontScheme:
 					writer.WriteShort((int) this.operation);
@@ -1847,7 +1847,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 					writer.WritePadding(2);
 					Color rgb = this.color.GetRgb();
 					// Red goes in the low byte: R 0x10, G 0x20, B 0x30 gives 0x302010.
-					int packed = (int) rgb.R | (int) rgb.G << 8 | (int) rgb.B << 16;
+					int packed = rgb.R | rgb.G << 8 | rgb.B << 16;
 					writer.WriteInt32(packed);
 					break;
 				case ColorValue2.ColorKind.Automatic:
@@ -1918,7 +1918,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 
 			internal bool Matches(CellFormat2 cell, int index)
 			{
-				if ((object) this.cell == (object) this.Cell() && this.index == index)
+				if (this.cell == this.Cell() && this.index == index)
 					return true;
 				return false;
 			}
@@ -1991,7 +1991,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 				return;
 			if (this.groups == null)
 				this.groups = new List<CellFormat2.BorderSet.ApplyContext>();
-			CellFormat2.BorderSet.ApplyContext context = (CellFormat2.BorderSet.ApplyContext) null;
+			CellFormat2.BorderSet.ApplyContext context = null;
 			if (this.groups.Count == 0 || !(context = this.groups[this.groups.Count - 1]).Matches(cell, index))
 				this.groups.Add(context = new CellFormat2.BorderSet.ApplyContext(cell, index));
 			context.AddOperation(ref operation);
@@ -2299,7 +2299,7 @@ internal class CellFormat2 : PooledItem<CellFormat2, CellFormat2.ItemThetaRecord
 		/// </summary>
 		internal void ReplaceReference(ref CellFormat2 format)
 		{
-			if ((object) format != (object) this.target)
+			if (format != this.target)
 				return;
 			format = this.replacement;
 			this.replacement.method_17();

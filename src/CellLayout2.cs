@@ -627,7 +627,7 @@ internal class CellLayout2 : ShapeElement
                             int loc_27 = loc_16;
                             while (true) {
                                 double loc_28 = loc_23[loc_26];
-                                if ((loc_25 + loc_28) >= (double)loc_20) {
+                                if ((loc_25 + loc_28) >= loc_20) {
                                     break;
                                 }
                                 loc_16++;
@@ -745,7 +745,7 @@ internal class CellLayout2 : ShapeElement
                         float loc_4 = AngleMath.ToRadians(System.Math.Abs(this.get_Rotation()));
                         // The usable length of tilted text is height divided by the sine of the
                         // angle. For example, height 20 at 30 degrees gives 20 / 0.5 = 40.
-                        loc_3 = (double)this.Height() / System.Math.Sin((double)loc_4);
+                        loc_3 = this.Height() / System.Math.Sin((double)loc_4);
                     }
                     else {
                         loc_3 = 0;
@@ -816,8 +816,8 @@ internal class CellLayout2 : ShapeElement
     private void RepeatText(RenderState A_0, string A_1, bool A_2, bool A_3)
     {
         this.textFormat.Reset();
-        double loc_1 = (double)0;
-        double loc_2 = (double)0;
+        double loc_1 = 0;
+        double loc_2 = 0;
         while (this.textFormat.text.Length() + A_1.Length <= 65535) {
             this.textFormat.text.Append(A_1);
             this.SetText(this.textFormat.text.ToString(), false);

@@ -49,7 +49,7 @@ internal struct CellSortKey : System.IComparable<CellSortKey> {
             return -direction;
         }
         // Distinct workbooks sharing a name return 0 here, never reaching sheet, row or column.
-        if ((object)GetWorksheet().Workbook != (object)other.GetWorksheet().Workbook) {
+        if (GetWorksheet().Workbook != other.GetWorksheet().Workbook) {
             return GetWorksheet().Workbook.Name.CompareTo(other.GetWorksheet().Workbook.Name) * direction;
         }
         if (GetWorksheet().Index > other.GetWorksheet().Index) {

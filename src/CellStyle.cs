@@ -458,7 +458,7 @@ internal class CellStyle
 	{
 		string name = format.GetName();
 		// The stored size is divided by 20, so 220 gives 11.
-		float size = (float)format.GetSize() / 20f;
+		float size = format.GetSize() / 20f;
 		FontStyle2 fontStyle = ColorPalette.GetCellFontStyle(format);
 		Color color = ColorPalette.GetCellFontColor(format);
 		SetAll(name, size, fontStyle, color);

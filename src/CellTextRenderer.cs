@@ -104,7 +104,7 @@ internal class CellTextRenderer
 				lineCount = Math.Max(lineCount, minLines);
 				charCount = lineCount;
 				size.X(renderer.GetMaxCharWidth(text, lineCount, font));
-				size.Y(lineSpacing * (double)lineCount);
+				size.Y(lineSpacing * lineCount);
 			}
 			else
 			{
@@ -162,7 +162,7 @@ internal class CellTextRenderer
 			// Each character is its own line, so the line count equals the character count.
 			lineCount = (charCount = text.Length);
 			size.X(renderer.GetMaxCharWidth(text, lineCount, font));
-			size.Y(lineSpacing * (double)lineCount);
+			size.Y(lineSpacing * lineCount);
 		}
 		else
 		{

@@ -758,7 +758,7 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 				Refresh();
 				// Size is held in twentieths of a point; 2.5 twips per unit is not possible, so
 				// 11.5 points is stored as 230.
-				return (double)sizeTwips / 20.0;
+				return sizeTwips / 20.0;
 			}
 			set
 			{

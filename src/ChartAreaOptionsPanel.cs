@@ -4,7 +4,7 @@
 /// </summary>
 class ChartAreaOptionsPanel : HelpOptionsPanel
 {
-	public ChartAreaOptionsPanel() : this((WorkbookSetContext)null)
+	public ChartAreaOptionsPanel() : this(null)
 	{
 	}
 

@@ -3576,8 +3576,8 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         groups = A_0;
         seriesCollection = new SeriesCollection2(this);
         seriesStyle = new SeriesStyle(this, 65533, 0);
-        defaultDataLabel = new DataLabel(groups.GetChartModel(), (DataLabel.IDataLabelSource)this);
-        dataLabels = new DataLabel(groups.GetChartModel(), (DataLabel.IDataLabelSource)this);
+        defaultDataLabel = new DataLabel(groups.GetChartModel(), this);
+        dataLabels = new DataLabel(groups.GetChartModel(), this);
     }
 
     private class PieSettings

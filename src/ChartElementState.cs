@@ -236,7 +236,7 @@ internal class ChartElementState : ChartFormat.IChartLinesSource
 	{
 		// Any state that differs from the defaults forces a write. Run and Pause always write, and
 		// other kinds write only when their format differs from its default.
-		bool @bool = (int)this.mode != 0 || !this.IsManual() || !this.IsVisible();
+		bool @bool = this.mode != 0 || !this.IsManual() || !this.IsVisible();
 		bool result;
 		if (@bool)
 		{

@@ -130,7 +130,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	{
 		ResolveFill();
 		SpreadsheetGear.Color color = GetFill().GetPrimaryColorAt(GetWorkbook().GetThemeState());
-		return SpreadsheetGear.Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
+		return SpreadsheetGear.Color.FromArgb(color.R, color.G, color.B);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -145,7 +145,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	{
 		ResolveLine();
 		SpreadsheetGear.Color color = GetLine().GetFill().GetPrimaryColorAt(GetWorkbook().GetThemeState());
-		return SpreadsheetGear.Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
+		return SpreadsheetGear.Color.FromArgb(color.R, color.G, color.B);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

@@ -1418,10 +1418,10 @@ internal class ChartLayout
 								}
 							}
 							int degrees = visibleCount - 1;
-							this.stdDevX = System.Math.Sqrt(sumSquaresX / (double)degrees);
-							this.stdDevY = System.Math.Sqrt(sumSquaresY / (double)degrees);
-							this.stdErrorX = this.stdDevX / System.Math.Sqrt((double)visibleCount);
-							this.stdErrorY = this.stdDevY / System.Math.Sqrt((double)visibleCount);
+							this.stdDevX = System.Math.Sqrt(sumSquaresX / degrees);
+							this.stdDevY = System.Math.Sqrt(sumSquaresY / degrees);
+							this.stdErrorX = this.stdDevX / System.Math.Sqrt(visibleCount);
+							this.stdErrorY = this.stdDevY / System.Math.Sqrt(visibleCount);
 						}
 					}
 					int count = this.GetCount();
@@ -1888,7 +1888,7 @@ internal class ChartLayout
 						int power = this.coefficients.count;
 						while (power-- > 0)
 						{
-							double exponent = (double)(power + 1);
+							double exponent = power + 1;
 							double coefficient = this.coefficients[power];
 							if (coefficient != 0.0)
 							{
@@ -2070,7 +2070,7 @@ internal class ChartLayout
 							if (present > 0)
 							{
 								averageX = x;
-								averageY = sum / (double)present;
+								averageY = sum / present;
 								plotted++;
 							}
 							else
@@ -2295,7 +2295,7 @@ internal class ChartLayout
 				SpreadsheetGear.Charts.TrendlineType type = this.GetEffectiveType();
 				double span = System.Math.Abs(end - start);
 				int intervals = count - 1;
-				double step = span / (double)intervals;
+				double step = span / intervals;
 				bool shiftCategories = item.HasCustomCategories();
 				for (int i = 0; i < count; i++)
 				{
@@ -2306,7 +2306,7 @@ internal class ChartLayout
 					}
 					else
 					{
-						x = start + step * (double)i;
+						x = start + step * i;
 					}
 					double y;
 					switch (type)
@@ -2323,7 +2323,7 @@ internal class ChartLayout
 						int degree = this.coefficients.count;
 						for (int j = 0; j < degree; j++)
 						{
-							double exponent = (double)(j + 1);
+							double exponent = j + 1;
 							double coefficient = this.coefficients[j];
 							y += coefficient * MathHelper.Power(x, exponent);
 						}

@@ -467,14 +467,14 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 				// keeps its saved position but takes its measured size.
 				if (titleData.IsAutomatic())
 				{
-					titleRect = FloatRectangle.FromLTRB((float)titleLeft, (float)top, (float)titleRight, (float)titleBottom);
+					titleRect = FloatRectangle.FromLTRB(titleLeft, top, titleRight, titleBottom);
 					this.SaveLayout(titleData, titleRect);
 				}
 				else
 				{
 					titleRect = this.CreateRect(titleData);
-					titleRect.SetWidth((float)titleWidth);
-					titleRect.SetHeight((float)titleHeight);
+					titleRect.SetWidth(titleWidth);
+					titleRect.SetHeight(titleHeight);
 				}
 				this.ClampPlotBounds(ref titleRect);
 				this.GetTitleLayout().AssignBoundsFrom(titleRect);
@@ -563,7 +563,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 				FloatRectangle legendRect;
 				if (legendData.IsAutomatic())
 				{
-					legendRect = FloatRectangle.FromLTRB((float)legendLeft, (float)legendTop, (float)legendRight, (float)legendBottom);
+					legendRect = FloatRectangle.FromLTRB(legendLeft, legendTop, legendRight, legendBottom);
 				}
 				else
 				{
@@ -572,8 +572,8 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 					// case it takes the measured size.
 					if (legendData.IsAutoSize())
 					{
-						legendRect.SetWidth((float)legendWidth);
-						legendRect.SetHeight((float)legendHeight);
+						legendRect.SetWidth(legendWidth);
+						legendRect.SetHeight(legendHeight);
 					}
 				}
 				// Saved before clamping, so the stored fractions can lie outside the frame even
@@ -583,7 +583,7 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 				this.GetLegendLayout().SetBounds(legendRect);
 				this.GetLegendLayout().ApplyLayoutMode(updateContext, Orientation2.Landscape);
 			}
-			FloatRectangle plotRect = FloatRectangle.FromLTRB((float)plotLeft, (float)plotTop, (float)plotRight, (float)plotBottom);
+			FloatRectangle plotRect = FloatRectangle.FromLTRB(plotLeft, plotTop, plotRight, plotBottom);
 			updateContext.SetChartBounds(plotRect);
 			ElementLayout plotData = this.GetPlotAreaView().GetLayout();
 			plotData.LoadLayout();
@@ -626,8 +626,8 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 	internal FloatRectangle CreateRect(ElementLayout layout)
 	{
 		layout.LoadLayout();
-		double width = (double)this.PlotWidth();
-		double height = (double)this.BottomLimit();
+		double width = this.PlotWidth();
+		double height = this.BottomLimit();
 		float x = (float)((double)layout.GetLeft() * width);
 		float y = (float)((double)layout.GetTop() * height);
 		float rectWidth = (float)((double)layout.GetWidth() * width);
@@ -637,8 +637,8 @@ internal class ChartLayoutController : UIElement.ElementBase.ChartElementBase, I
 
 	internal void SaveLayout(ElementLayout layout, FloatRectangle rect)
 	{
-		double width = (double)this.PlotWidth();
-		double height = (double)this.BottomLimit();
+		double width = this.PlotWidth();
+		double height = this.BottomLimit();
 		// Skipped for an empty frame, which avoids a division by zero. The previously stored
 		// fractions are kept.
 		if (width > 0.0 && height > 0.0)

@@ -149,8 +149,8 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 			ushort num = a_0.ReadUInt16();
 			// Bit 0 marks the entry deleted. Bit 1 means formatting follows, so a label with
 			// defaults is created ready for the caller to fill.
-			this.isDeleted = ((int)num & 1) != 0;
-			bool flag = ((int)num & 2) != 0;
+			this.isDeleted = (num & 1) != 0;
+			bool flag = (num & 2) != 0;
 			if (flag)
 			{
 				this.EnsureLabel(true);
@@ -167,14 +167,14 @@ internal class ChartLegend : DataLabel.IDataLabelSource, ElementLayout.IChartHos
 			bool flag = this.isDeleted;
 			if (flag)
 			{
-				num = (ushort)((int)num | 1);
+				num = (ushort)(num | 1);
 			}
 			bool flag2 = this.HasFormatting();
 			if (flag2)
 			{
-				num = (ushort)((int)num | 2);
+				num = (ushort)(num | 2);
 			}
-			a_0.WriteShort((int)num);
+			a_0.WriteShort(num);
 			a_0.FinishRecord();
 			bool flag3 = this.HasFormatting();
 			if (flag3)

@@ -375,7 +375,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateAxisCrosses(AxisCrosses value)
 	{
-		if (value < (AxisCrosses)0 || value > (AxisCrosses)3)
+		if (value < 0 || value > (AxisCrosses)3)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("AxisCrosses");
 		}
@@ -383,7 +383,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateAxisGroup(AxisGroup value)
 	{
-		if (value < (AxisGroup)0 || value > (AxisGroup)1)
+		if (value < 0 || value > (AxisGroup)1)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("AxisGroup");
 		}
@@ -391,7 +391,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateAxisType(AxisType value)
 	{
-		if (value < (AxisType)0 || value > (AxisType)2)
+		if (value < 0 || value > (AxisType)2)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("AxisType");
 		}
@@ -399,7 +399,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateBarShape(BarShape value)
 	{
-		if (value < (BarShape)0 || value > (BarShape)5)
+		if (value < 0 || value > (BarShape)5)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("BarShape");
 		}
@@ -407,7 +407,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateCategoryType(CategoryType value)
 	{
-		if (value < (CategoryType)0 || value > (CategoryType)2)
+		if (value < 0 || value > (CategoryType)2)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("CategoryType");
 		}
@@ -421,7 +421,7 @@ internal class ChartPositionHelper
 		{
 			ChartPositionHelper.ThrowArgument("Custom chart element position is read only for manual positioned objects.");
 		}
-		if (value != (ChartElementPosition)0)
+		if (value != 0)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("ChartElementPosition");
 		}
@@ -444,7 +444,7 @@ internal class ChartPositionHelper
 			ChartPositionHelper.ThrowArgument("Combination charts are created by applying various chart types to individual series.");
 			break;
 		}
-		if (chartType < (ChartType)0 || chartType > (ChartType)73)
+		if (chartType < 0 || chartType > (ChartType)73)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("ChartType");
 		}
@@ -498,7 +498,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateChartSplitType(ChartSplitType value)
 	{
-		if (value < (ChartSplitType)0 || value > (ChartSplitType)3)
+		if (value < 0 || value > (ChartSplitType)3)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("ChartSplitType");
 		}
@@ -526,7 +526,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateDisplayBlanksAs(DisplayBlanksAs value)
 	{
-		if (value < (DisplayBlanksAs)0 || value > (DisplayBlanksAs)2)
+		if (value < 0 || value > (DisplayBlanksAs)2)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("DisplayBlanksAs");
 		}
@@ -534,7 +534,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateEndStyleCap(EndStyleCap value)
 	{
-		if (value < (EndStyleCap)0 || value > (EndStyleCap)1)
+		if (value < 0 || value > (EndStyleCap)1)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("EndStyleCap");
 		}
@@ -556,11 +556,11 @@ internal class ChartPositionHelper
 				ChartPositionHelper.ThrowArgument("This operation is not valid with custom error bar type.");
 			}
 		}
-		if (direction < (ErrorBarDirection)0 || direction > (ErrorBarDirection)1)
+		if (direction < 0 || direction > (ErrorBarDirection)1)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("ErrorBarDirection");
 		}
-		if (include < (ErrorBarInclude)0 || include > (ErrorBarInclude)3)
+		if (include < 0 || include > (ErrorBarInclude)3)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("ErrorBarInclude");
 		}
@@ -578,7 +578,7 @@ internal class ChartPositionHelper
 		{
 			ChartPositionHelper.ThrowArgument("Custom legend position is read only for manual positioned legends.");
 		}
-		if (value < (LegendPosition)0 || value > (LegendPosition)7)
+		if (value < 0 || value > (LegendPosition)7)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("LegendPosition");
 		}
@@ -595,7 +595,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateRowCol(RowCol value)
 	{
-		if (value < (RowCol)0 || value > (RowCol)1)
+		if (value < 0 || value > (RowCol)1)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("RowCol");
 		}
@@ -603,7 +603,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateScaleType(ScaleType value)
 	{
-		if (value < (ScaleType)0 || value > (ScaleType)1)
+		if (value < 0 || value > (ScaleType)1)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("ScaleType");
 		}
@@ -620,7 +620,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateTickLabelPosition(TickLabelPosition value)
 	{
-		if (value < (TickLabelPosition)0 || value > (TickLabelPosition)3)
+		if (value < 0 || value > (TickLabelPosition)3)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("TickLabelPosition");
 		}
@@ -628,7 +628,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateTickMark(TickMark value)
 	{
-		if (value < (TickMark)0 || value > (TickMark)3)
+		if (value < 0 || value > (TickMark)3)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("TickMark");
 		}
@@ -636,7 +636,7 @@ internal class ChartPositionHelper
 
 	internal static void ValidateTimeUnit(TimeUnit value)
 	{
-		if (value < (TimeUnit)0 || value > (TimeUnit)2)
+		if (value < 0 || value > (TimeUnit)2)
 		{
 			ChartPositionHelper.ThrowArgumentOutOfRange("TimeUnit");
 		}
@@ -716,19 +716,19 @@ internal class ChartPositionHelper
 	{
 		// Two references to the same object, including two nulls, count as equal. If exactly one
 		// of them is null, the result is false. Otherwise the comparison is passed to EqualsFont.
-		return (object)first == (object)second || (first != null && second != null && first.EqualsFont(second));
+		return first == second || (first != null && second != null && first.EqualsFont(second));
 	}
 
 	internal static bool AreEquivalentLayouts(TextBody first, TextBody second)
 	{
 		// Uses the same null rules as AreEquivalentAxes, with the comparison done by RunsEqual.
-		return (object)first == (object)second || (first != null && second != null && first.RunsEqual(second));
+		return first == second || (first != null && second != null && first.RunsEqual(second));
 	}
 
 	internal static bool AreEquivalentSeriesFormats(NumberFormat2 first, NumberFormat2 second)
 	{
 		// Uses the same null rules, with the comparison done by IsSameFormat.
-		return (object)first == (object)second || (first != null && second != null && first.IsSameFormat(second));
+		return first == second || (first != null && second != null && first.IsSameFormat(second));
 	}
 
 	internal static int ClampDoubleToRowLimit(double value)
@@ -768,7 +768,7 @@ internal class ChartPositionHelper
 		double num3 = MathHelper.Power(step, num2);
 		if (MathHelper.RoundSignificant(value) == num3)
 		{
-			num = (double)num2;
+			num = num2;
 		}
 		return num;
 	}
@@ -779,10 +779,10 @@ internal class ChartPositionHelper
 		// kept only when multiplying it back by left reproduces right as processed by RoundSignificant.
 		double num = MathHelper.Power(left, right);
 		int num2 = (int)Math.Round(num);
-		double num3 = MathHelper.Log((double)num2, left);
+		double num3 = MathHelper.Log(num2, left);
 		if (MathHelper.RoundSignificant(right) == num3)
 		{
-			num = (double)num2;
+			num = num2;
 		}
 		return num;
 	}

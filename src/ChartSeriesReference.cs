@@ -992,7 +992,7 @@ internal class ChartSeriesReference
     {
         ClearSeriesData();
         ReleaseFormula();
-        literalText             = (string)null;
+        literalText             = null;
         valueKind               = Stage.Review;
         dataMode                = Anchor.Page;
     }
@@ -1179,7 +1179,7 @@ internal class ChartSeriesReference
         string arrayText;
         arrayText = '{' + Convert.ToString(value) + '}';
         this.SetFormula(arrayText, false);
-        literalText             = (string)null;
+        literalText             = null;
         valueKind               = Stage.Review;
         dataMode                = Anchor.Page;
     }

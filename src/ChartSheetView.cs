@@ -13,7 +13,7 @@ internal class ChartSheetView : SheetBase, SpreadsheetGear.IPrintable, Spreadshe
     get
     {
       // The cast throws InvalidCastException if the adapter does not implement IChart.
-      return (SpreadsheetGear.Charts.IChart) this.chart;
+      return this.chart;
     }
   }
 }

@@ -771,7 +771,7 @@ internal class ColorPaletteControl : PickerControl<ColorCell> {
         set {
             // The comparison is by reference, so assigning the same colours object again neither
             // resets it nor repaints.
-            if ( ( object )Colors != ( object )value ) {
+            if (Colors != value) {
                 formatter.SetColors( value );
                 Invalidate();
             }

@@ -394,7 +394,7 @@ internal class ColorPalette {
                 maxY = point.GetY();
             }
         }
-        return new FloatRectangle((float)minX, (float)minY, (float)(maxX - minX), (float)(maxY - minY));
+        return new FloatRectangle(minX, minY, maxX - minX, maxY - minY);
     }
 
     internal static FloatPoint GetCenter(FloatRectangle bounds)
@@ -804,7 +804,7 @@ internal class ColorPalette {
     /// </summary>
     internal static bool AreEquivalentValues(LineStyle2 first, LineStyle2 second)
     {
-        return (object)first == (object)second || (first != null && second != null && first.IsSameAs(second));
+        return first == second || (first != null && second != null && first.IsSameAs(second));
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ internal class ColorPickerControl : PickerControl<ColorSwatch>, INamedNode
   {
     if (this.palette == null)
       this.palette = new ColorPalette2();
-    return (PickerGrid<ColorSwatch>) this.palette;
+    return this.palette;
   }
 
   [SpecialName]
@@ -43,7 +43,7 @@ internal class ColorPickerControl : PickerControl<ColorSwatch>, INamedNode
   {
     ColorSwatch swatch = this.GetSelectedSwatch();
     if (swatch == null)
-      return (PatternFill) null;
+      return null;
     return swatch.GetColor();
   }
 

@@ -60,7 +60,7 @@ internal class ColorSwatchControl : PickerControl<ColorSwatchItem>
 	/// </summary>
 	internal void SetSelection(Workbook2 workbook, bool isDocumentTheme)
 	{
-		if ((object)GetSelection() != (object)workbook || palette.GetIsDocumentTheme() != isDocumentTheme)
+		if (GetSelection() != workbook || palette.GetIsDocumentTheme() != isDocumentTheme)
 		{
 			palette.SetTheme(workbook, isDocumentTheme);
 			Invalidate();

@@ -67,7 +67,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			if ((this.GetScrollRowOrigin() | this.GetScrollColumnOrigin()) != 0) writer.WriteRangeAttribute("topLeftCell", new CellPosition(this.GetScrollRowOrigin(), this.GetScrollColumnOrigin()));
 		}
 		// Stored 0 means the default 100, so neither is written.
-		if (this.ZoomScale != 100 && this.ZoomScale != 0) writer.WriteIntAttribute("zoomScale", (Int32)this.ZoomScale);
+		if (this.ZoomScale != 100 && this.ZoomScale != 0) writer.WriteIntAttribute("zoomScale", this.ZoomScale);
 		writer.WriteIntAttribute("workbookViewId", 0);
 		if (sheet.SheetKind == SheetType.Chart) writer.WriteBoolAttribute("zoomToFit", true);
 		this.WritePane(writer, sheet);
@@ -493,7 +493,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				Int32 j;
 				return this.CountVisibleColumns(out i, out j);
 			}
-			return (Int32)this.paneSplit.SplitColumn;
+			return this.paneSplit.SplitColumn;
 		}
 		set {
 			this.CheckWorksheetState();
@@ -549,7 +549,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				Int32 j;
 				return this.CountVisibleRows(out i, out j);
 			}
-			return (Int32)this.paneSplit.SplitRow;
+			return this.paneSplit.SplitRow;
 		}
 		set {
 			this.CheckWorksheetState();
@@ -613,7 +613,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	public Int32 Zoom {
 		get {
-			if (this.ZoomScale != 0) return (Int32)this.ZoomScale;
+			if (this.ZoomScale != 0) return this.ZoomScale;
 			return 100;
 		}
 		set {
@@ -695,8 +695,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		this.CheckWorksheetState();
 		// With replace false, the new shapes are added to the current shape selection. Change is
 		// tested by reference.
-		if (!replace && this.Selection != null) selection = new ShapeRange((SpreadsheetGear.Shapes.IShapeRange)this.Selection, selection);
-		if ((Object)selection != (Object)this.Selection) {
+		if (!replace && this.Selection != null) selection = new ShapeRange(this.Selection, selection);
+		if (selection != this.Selection) {
 			this.Selection = (ShapeRange)selection;
 			this.NotifyChanged(ActivateKind.Selection);
 		}
@@ -858,7 +858,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal Int32 GetScrollColumnOrigin() {
-		return (Int32)this.frozenColumns;
+		return this.frozenColumns;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal void SetScrollColumnOrigin(Int32 column) {

@@ -428,13 +428,13 @@ internal class CommonHelpers
     internal static void AddAllConditionalItems(System.Collections.IList list, IControlItem[] items)
     {
         for (int index = 0; index < items.Length; ++index)
-            list.Add((object)items[index]);
+            list.Add(items[index]);
     }
 
     internal static void AddAllStrings(System.Collections.IList list, List<string> items)
     {
         for (int index = 0; index < items.Count; ++index)
-            list.Add((object)items[index]);
+            list.Add(items[index]);
     }
 
     /// <summary>
@@ -446,7 +446,7 @@ internal class CommonHelpers
         if (list.Count > 0)
             list.RemoveAt(0);
         for (int index = 0; index < items.Length; ++index)
-            list.Add((object)items[index]);
+            list.Add(items[index]);
     }
 
     /// <summary>

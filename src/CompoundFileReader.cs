@@ -446,7 +446,7 @@ internal class CompoundFileReader
 
 	private byte[] ReadSector(uint sector)
 	{
-		return this.ReadAt(((long)sector + 1L) * this.sectorSize, this.sectorSize);
+		return this.ReadAt((sector + 1L) * this.sectorSize, this.sectorSize);
 	}
 
 	private byte[] ReadAt(long offset, int count)

@@ -290,12 +290,12 @@ internal partial class Worksheet2
 				bool flag = false;
 				if (font != null)
 				{
-					flag = ((uint)font.GetOverrideBits() != 0u);
+					flag = (font.GetOverrideBits() != 0u);
 					if (flag)
 						num |= 67108864u;
 				}
 				Fill2 fill = this.GetPatternFormat();
-				bool flag2 = fill != null && (byte)fill.GetMaskedFlags() != 0;
+				bool flag2 = fill != null && fill.GetMaskedFlags() != 0;
 				if (flag2)
 				{
 					num |= 536870912u;
@@ -313,7 +313,7 @@ internal partial class Worksheet2
 					}
 				}
 				CellBorders border = this.GetBorderFormat();
-				bool flag3 = border != null && (ushort)border.GetMaskedFlags() != 0;
+				bool flag3 = border != null && border.GetMaskedFlags() != 0;
 				if (flag3)
 				{
 					num |= 268435456U;
@@ -505,7 +505,7 @@ internal partial class Worksheet2
 				if ((enum2 & flag) != 0)
 				{
 					style = border.GetEdge(index).GetStyle();
-					if ((int)style == 0)
+					if (style == 0)
 					{
 						style = BorderStyle3.Thin;
 					}

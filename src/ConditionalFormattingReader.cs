@@ -37,7 +37,7 @@ internal partial class BorderCache {
                         // The visitor returns the same node when nothing moved, so a reference
                         // comparison tells whether a rewrite is needed and keeps undo from
                         // recording a no-op.
-                        if ((object)shifted1 != (object)formula1 || (object)shifted2 != (object)formula2)
+                        if (shifted1 != formula1 || shifted2 != formula2)
                         {
                             // The undo copy is taken before the first Assign so it holds the
                             // old formulas; this path may record once per changed rule.
@@ -92,7 +92,7 @@ internal partial class BorderCache {
                                 FormulaNodes.FormulaNode formula2 = rule.secondFormula.GetNode();
                                 FormulaNodes.FormulaNode shifted1 = ShiftFormulaInArea(formula1, row, column, visitor);
                                 FormulaNodes.FormulaNode shifted2 = ShiftFormulaInArea(formula2, row, column, visitor);
-                                if ((object)shifted1 != (object)formula1 || (object)shifted2 != (object)formula2)
+                                if (shifted1 != formula1 || shifted2 != formula2)
                                 {
                                     // Undo is recorded at most once per call, before the first
                                     // change to this collection.

@@ -239,7 +239,7 @@ internal class ControlEnums {
 			if (A_0) {
 				this.EnsureCalcState(true, true);
 			}
-			result = (double)this.GetListRecord().GetSelectedIndex();
+			result = this.GetListRecord().GetSelectedIndex();
 			break;
 		case ControlEnums.ObjType.CheckBox: {
 				if (A_0) {
@@ -275,7 +275,7 @@ internal class ControlEnums {
 				return;
 			}
 		}
-		this.ApplyValue((double)A_0, true);
+		this.ApplyValue(A_0, true);
 	}
 	internal void ApplyValue(double A_0, bool A_1) {
 		bool flag = false;
@@ -481,7 +481,7 @@ internal class ControlEnums {
 								// The first item that matches the cell, by formula result or by
 								// text, becomes the selection.
 								if ((array2 != null && array2[i] != null && link.CompareDispatch(ref engine.Context.StateRef, array2[i]) == 0) || (array[i] != null && text.Equals(array[i]))) {
-									num = (double)i;
+									num = i;
 									break;
 								}
 							}
@@ -982,13 +982,13 @@ internal class ControlEnums {
 		}
 		private ushort ReadUInt16(int A_0) {
 			// Little-endian: bytes 44 and 1 read as 300.
-			return (ushort)((int)this.data[A_0] | (int)this.data[A_0 + 1] << 8);
+			return (ushort)(this.data[A_0] | this.data[A_0 + 1] << 8);
 		}
 		private void WriteUInt16(int A_0, double A_1) {
 			// Rejects anything that does not survive a round trip through ushort: fractions such
 			// as 3.5, negatives and values above 65535 all throw.
 			ushort num = (ushort)A_1;
-			if ((double)num != A_1) {
+			if (num != A_1) {
 				throw new ArgumentOutOfRangeException();
 			}
 			this.data[A_0] = (byte)num;
@@ -996,7 +996,7 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal double GetPrimaryValue() {
-			return (double)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetPrimaryValue(double A_0) {
@@ -1013,7 +1013,7 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal double GetValue() {
-			return (double)this.ReadUInt16(4);
+			return this.ReadUInt16(4);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetValue(double A_0) {
@@ -1026,7 +1026,7 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal double GetMinimum() {
-			return (double)this.ReadUInt16(6);
+			return this.ReadUInt16(6);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetMinimum(double A_0) {
@@ -1041,7 +1041,7 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal double GetMaximum() {
-			return (double)this.ReadUInt16(8);
+			return this.ReadUInt16(8);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetMaximum(double A_0) {
@@ -1056,7 +1056,7 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal double GetLargeChange() {
-			return (double)this.ReadUInt16(12);
+			return this.ReadUInt16(12);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetLargeChange(double A_0) {
@@ -1064,7 +1064,7 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal double GetSmallChange() {
-			return (double)this.ReadUInt16(10);
+			return this.ReadUInt16(10);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetSmallChange(double A_0) {
@@ -1107,7 +1107,7 @@ internal class ControlEnums {
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			internal int GetTotalLength() {
-				return 6 + (int)this.GetSize();
+				return 6 + this.GetSize();
 			}
 			internal FormulaSlot(BiffRecordWriter A_0, FormulaNodes.FormulaNode A_1) {
 				if (A_1 != null) {
@@ -1120,7 +1120,7 @@ internal class ControlEnums {
 				this.serialized = null;
 			}
 			internal void WriteTo(BiffRecordWriter A_0) {
-				A_0.WriteShort((int)(this.GetSize() & 32767));
+				A_0.WriteShort(this.GetSize() & 32767);
 				A_0.WritePadding(4);
 				if (this.serialized.HasValue) {
 					A_0.WriteBytes(this.serialized.Value.GetBuffer(), 0, this.serialized.Value.GetLength());
@@ -1142,7 +1142,7 @@ internal class ControlEnums {
 				}
 				// Skips whatever the declared field size leaves after the formula, such as the pad
 				// byte FormulaField.WriteTo adds.
-				A_0.SkipBytes((int)num - (int)num2);
+				A_0.SkipBytes(num - num2);
 			}
 			internal void Release(CalcEngine A_0) {
 				if (this.formula != null) {
@@ -1188,13 +1188,13 @@ internal class ControlEnums {
 				}
 				[System.Runtime.CompilerServices.SpecialName]
 				internal int GetTotalLength() {
-					return 2 + (int)this.GetPaddedSize();
+					return 2 + this.GetPaddedSize();
 				}
 				internal FormulaField(BiffRecordWriter A_0, ControlEnums.ControlRecord.ControlFormula A_1) {
 					this.slot = new ControlEnums.ControlRecord.FormulaSlot(A_0, A_1.formula);
 				}
 				internal void WriteTo(BiffRecordWriter A_0) {
-					A_0.WriteShort((int)this.GetPaddedSize());
+					A_0.WriteShort(this.GetPaddedSize());
 					if (this.GetPaddedSize() != 0) {
 						this.slot.WriteTo(A_0);
 						if ((this.slot.GetTotalLength() & 1) != 0) {
@@ -1273,7 +1273,7 @@ internal class ControlEnums {
 					// The declared size covers the 2-byte length, 4 reserved bytes, the formula
 					// and one trailing byte, so a 5-byte formula declares 12. The reading
 					// constructor skips the same 4 and 1 bytes.
-					A_0.WriteShort((int)(primary.GetLength() + 7));
+					A_0.WriteShort(primary.GetLength() + 7);
 					A_0.WriteShort(primary.GetLength());
 					A_0.WritePadding(4);
 					A_0.WriteBytes(primary.GetBuffer(), 0, primary.GetLength());
@@ -1379,12 +1379,12 @@ internal class ControlEnums {
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			internal int GetLineCount() {
-				return (int)this.lineCount;
+				return this.lineCount;
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			internal void SetLineCount(int A_0) {
 				// Accepts only values that fit in 16 bits.
-				if (A_0 != (int)((ushort)A_0)) {
+				if (A_0 != (ushort)A_0) {
 					throw new ArgumentOutOfRangeException("Value must be between 0 and 30000.");
 				}
 				this.lineCount = (ushort)A_0;
@@ -1410,7 +1410,7 @@ internal class ControlEnums {
 				this.items = A_0;
 				this.count = ((A_0 != null) ? A_0.Length : 0);
 				// Selection is 1-based, so a value equal to count still names the last item.
-				if ((int)this.selection > this.count) {
+				if (this.selection > this.count) {
 					this.selection = 0;
 				}
 				this.selectionFlags = null;
@@ -1443,7 +1443,7 @@ internal class ControlEnums {
 				}
 				// Converts back to 0-based and caps at the last item. With 3 items a stored 5
 				// gives 2 and a stored 0 gives -1.
-				return Math.Min(this.count, (int)this.selection) - 1;
+				return Math.Min(this.count, this.selection) - 1;
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			internal void SetSelectedIndex(int A_0) {
@@ -1512,7 +1512,7 @@ internal class ControlEnums {
 					this.count = num;
 					// A selection past the new end is cleared. One still in range keeps its number
 					// even if a different item now sits there.
-					if ((int)this.selection > this.count) {
+					if (this.selection > this.count) {
 						this.selection = 0;
 					}
 					// Per-item flags no longer line up with positions, so they are dropped.
@@ -1526,7 +1526,7 @@ internal class ControlEnums {
 				this.linkFormula.Release(this.worksheet.GetCalcEngine());
 			}
 			internal override ControlEnums.ControlRecord Clone(FormulaNodes.ChartEventArgs A_0, Worksheet2 A_1) {
-				return new ControlEnums.ControlRecord.ItemListRecord(A_1, this.linkFormula.Clone(A_0, A_1), (int)this.lineCount, this.count, (int)this.selection, this.items, this.style, this.selectionFlags, this.action);
+				return new ControlEnums.ControlRecord.ItemListRecord(A_1, this.linkFormula.Clone(A_0, A_1), this.lineCount, this.count, this.selection, this.items, this.style, this.selectionFlags, this.action);
 			}
 			internal override void Rebind(FormulaNodes.NodeVisitor A_0) {
 				this.linkFormula.Rebind(A_0, this.worksheet);
@@ -1577,7 +1577,7 @@ internal class ControlEnums {
 					this.items[i] = text;
 				}
 				this.count = rows;
-				if ((int)this.selection > rows) {
+				if (this.selection > rows) {
 					this.selection = 0;
 				}
 				// Flags recorded for a different row count are discarded.
@@ -1607,7 +1607,7 @@ internal class ControlEnums {
 					A_0.WriteShort(this.count);
 					// Non-plain styles write 0 here and carry the selection in the per-item flags
 					// below.
-					A_0.WriteShort((this.style == ControlEnums.ControlRecord.ItemListRecord.ListStyle.Plain) ? Math.Min((int)this.selection, this.count) : 0);
+					A_0.WriteShort((this.style == ControlEnums.ControlRecord.ItemListRecord.ListStyle.Plain) ? Math.Min(this.selection, this.count) : 0);
 					// Items are written only when they are not drawn from a linked range. Linked
 					// lists are refilled by LoadItemsFromCell.
 					bool writeItems = this.linkFormula.formula == null && this.count != 0;
@@ -1624,7 +1624,7 @@ internal class ControlEnums {
 					A_0.WriteShort(0);
 					if (A_1.GetObjType() == ControlEnums.ObjType.ComboBox) {
 						A_0.WritePadding(2);
-						A_0.WriteShort((int)this.lineCount);
+						A_0.WriteShort(this.lineCount);
 						A_0.WriteShort(0);
 						A_0.textBuffer.Clear();
 						// An odd-length range is followed by a pad byte, which the reader skips.
@@ -1643,7 +1643,7 @@ internal class ControlEnums {
 						// selection: selection 2 marks item index 1.
 						if (this.selectionFlags == null || this.selectionFlags.Length != this.count) {
 							for (int j = 0; j < this.count; j++) {
-								A_0.WriteByte((j == (int)this.selection - 1) ? (byte)1 : (byte)0);
+								A_0.WriteByte((j == this.selection - 1) ? (byte)1 : (byte)0);
 							}
 						} else {
 							for (int j = 0; j < this.count; j++) {

@@ -235,7 +235,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsAutoText()
 	{
-		return (flags & LabelFlags.flag_7) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_7) != 0;
 	}
 
 	[SpecialName]
@@ -254,7 +254,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsAutoColor()
 	{
-		return (flags & LabelFlags.flag_0) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_0) != 0;
 	}
 
 	[SpecialName]
@@ -273,7 +273,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool HasLeaderLines()
 	{
-		return (flags & LabelFlags.flag_4) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_4) != 0;
 	}
 
 	[SpecialName]
@@ -292,7 +292,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsTextFormatted()
 	{
-		return (flags & LabelFlags.flag_6) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_6) != 0;
 	}
 
 	[SpecialName]
@@ -311,7 +311,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsCustomLabel()
 	{
-		return (flags & LabelFlags.flag_5) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_5) != 0;
 	}
 
 	[SpecialName]
@@ -472,7 +472,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal int GetRotationDegrees()
 	{
-		int num = (int)rotation;
+		int num = rotation;
 		if (num > 90)
 		{
 			if (num <= 180)
@@ -500,7 +500,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsBubbleSizeShown()
 	{
-		return (flags & LabelFlags.flag_11) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_11) != 0;
 	}
 
 	[SpecialName]
@@ -519,7 +519,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsLegendKeyShown()
 	{
-		return (flags & LabelFlags.flag_1) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_1) != 0;
 	}
 
 	[SpecialName]
@@ -538,7 +538,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsCategoryNameShown()
 	{
-		return (flags & LabelFlags.flag_12) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_12) != 0;
 	}
 
 	[SpecialName]
@@ -557,7 +557,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsPercentShown()
 	{
-		return (flags & LabelFlags.flag_10) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_10) != 0;
 	}
 
 	[SpecialName]
@@ -576,7 +576,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	[SpecialName]
 	internal bool IsValueShown()
 	{
-		return (flags & LabelFlags.flag_2) != (LabelFlags)0;
+		return (flags & LabelFlags.flag_2) != 0;
 	}
 
 	[SpecialName]
@@ -763,7 +763,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 	{
 		if (textBody == null)
 		{
-			textBody = new TextBody((TextBody.ITextBodyHost)this, (string)null);
+			textBody = new TextBody(this, null);
 		}
 		return textBody;
 	}
@@ -812,7 +812,7 @@ internal class DataLabel : TextBody.ITextBodyHost, IItemCollection, ElementLayou
 		}
 		// A single run is written only when the source reports custom text or when that run is not
 		// the same instance as the source's default run format.
-		if (textBody != null && (force || flag || textBody.HorizontalAlignment != HAlign.Center || textBody.HasText || textBody.HasMultipleRuns || (textBody.HasRuns && (dataSource.ValidateText(false) || (object)textBody.FirstRun != (object)dataSource.GetTextBody(true)))))
+		if (textBody != null && (force || flag || textBody.HorizontalAlignment != HAlign.Center || textBody.HasText || textBody.HasMultipleRuns || (textBody.HasRuns && (dataSource.ValidateText(false) || textBody.FirstRun != dataSource.GetTextBody(true)))))
 		{
 			textBody.WriteLines(writer, "c", prefix);
 		}

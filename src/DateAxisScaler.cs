@@ -111,7 +111,7 @@ internal class DateAxisScaler
 	{
 		// A zero-width range maps every value to position 0 instead of dividing by zero.
 		double num = sys.Math.Abs(this.maximum - this.minimum);
-		return ((num > 0.0) ? ((a_0 - this.minimum) / num) : 0.0) * (double)this.unitCount;
+		return ((num > 0.0) ? ((a_0 - this.minimum) / num) : 0.0) * this.unitCount;
 	}
 
 	internal double GetValue(int a_0, out Alignment2 a_1)
@@ -164,7 +164,7 @@ internal class DateAxisScaler
 	internal void Initialize(SpreadsheetGear.Charts.TimeUnit a_0, double a_1, int a_2)
 	{
 		this.baseDate.SetSerial(a_1, this.date1904);
-		this.stepSize = (double)a_2;
+		this.stepSize = a_2;
 		this.stepIndex = 1.0;
 		this.stepScale = 1.0;
 		this.stepUnit = a_0;
@@ -173,17 +173,17 @@ internal class DateAxisScaler
 		{
 		case SpreadsheetGear.Charts.TimeUnit.Days:
 		default:
-			this.stepOffset = (double)this.baseDate.SerialDay() - this.stepScale;
+			this.stepOffset = this.baseDate.SerialDay() - this.stepScale;
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Months:
-			this.stepOffset = (double)DateAxisScaler.ToMonthIndex(ref this.baseDate) - this.stepScale;
+			this.stepOffset = DateAxisScaler.ToMonthIndex(ref this.baseDate) - this.stepScale;
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Years:
 			// Years step in months scaled by 12, so month and year stepping share one month-index
 			// arithmetic. Example: base month index 24 (year 2, January), step 1 year gives 2*12 +
 			// 24 = 48 minus 12 = 36.
 			this.stepScale *= 12.0;
-			this.stepOffset = (double)DateAxisScaler.ToMonthIndex(ref this.baseDate) - this.stepScale;
+			this.stepOffset = DateAxisScaler.ToMonthIndex(ref this.baseDate) - this.stepScale;
 			break;
 		}
 	}
@@ -200,7 +200,7 @@ internal class DateAxisScaler
 		{
 		case SpreadsheetGear.Charts.TimeUnit.Days:
 		default:
-			result = (double)((int)sys.Math.Round(num));
+			result = (int)sys.Math.Round(num);
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Months:
 		case SpreadsheetGear.Charts.TimeUnit.Years:
@@ -251,7 +251,7 @@ internal class DateAxisScaler
 		{
 		case SpreadsheetGear.Charts.TimeUnit.Days:
 		default:
-			result = (double)this.workDate.SerialDay();
+			result = this.workDate.SerialDay();
 			break;
 		case SpreadsheetGear.Charts.TimeUnit.Months:
 			result = DateHelper.ToSerial(this.workDate.Year(), this.workDate.Month(), 1, this.date1904, true);
@@ -365,7 +365,7 @@ internal class DateAxisScaler
 		if (flag6)
 		{
 			this.unitCount = 2147483646;
-			this.maximum = this.AddSteps(this.minimum, (double)this.unitCount);
+			this.maximum = this.AddSteps(this.minimum, this.unitCount);
 		}
 	}
 

@@ -242,18 +242,18 @@ internal struct DateHelper
         long serial;
         if (date1904)
         {
-            serial = (long)(first - Base1904).Days;
+            serial = (first - Base1904).Days;
         }
         else
         {
-            serial = (long)(first - Base1900).Days;
+            serial = (first - Base1900).Days;
             // Dates from 1 March 1900 on are one higher for the counted 29 February.
             if (serial >= 60L)
             {
                 serial++;
             }
         }
-        serial += (long)day - 1L;
+        serial += day - 1L;
         if (serial < 0L || serial >= (date1904 ? SerialLimit1904 : SerialLimit1900))
         {
             return -1;
@@ -292,7 +292,7 @@ internal struct DateHelper
                 days += 1.0;
             }
         }
-        return days + (double)date.TimeOfDay.Ticks / (double)TimeSpan.TicksPerDay;
+        return days + date.TimeOfDay.Ticks / (double)TimeSpan.TicksPerDay;
     }
 
     /// <summary>

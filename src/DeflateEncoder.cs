@@ -691,7 +691,7 @@ internal class DeflateEncoder
 		/// </summary>
 		internal void AddLiteral(byte value)
 		{
-			literalFrequencies[(int)value]++;
+			literalFrequencies[value]++;
 			if (value < 2)
 			{
 				symbols[symbolCount] = 0;
@@ -724,9 +724,9 @@ internal class DeflateEncoder
 		/// </summary>
 		internal void AddMatch(int distance, int length)
 		{
-			DeflateEncoder.CodeRange lengthRange = lengthCodes[(int)lengthCodeIndex[length]];
+			DeflateEncoder.CodeRange lengthRange = lengthCodes[lengthCodeIndex[length]];
 			literalFrequencies[lengthRange.Code()]++;
-			DeflateEncoder.CodeRange distanceRange = distanceCodes[(int)distanceCodeIndex[distance]];
+			DeflateEncoder.CodeRange distanceRange = distanceCodes[distanceCodeIndex[distance]];
 			distanceFrequencies[distanceRange.Code()]++;
 			symbols[symbolCount++] = 1;
 			matches[matchCount++] = new DeflateEncoder.MatchRecord(lengthRange.Code(), lengthRange.ExtraBits(), length - lengthRange.MinValue(), distanceRange.Code(), distanceRange.ExtraBits(), distance - distanceRange.MinValue());
@@ -755,7 +755,7 @@ internal class DeflateEncoder
 			// and can be trimmed. HCLEN keeps at least 4.
 			for (; codeLengthCount > 4; codeLengthCount--)
 			{
-				if (builder.CodeLengthTree.Lengths()[(int)codeLengthOrder[codeLengthCount - 1]] != 0)
+				if (builder.CodeLengthTree.Lengths()[codeLengthOrder[codeLengthCount - 1]] != 0)
 				{
 					break;
 				}
@@ -787,7 +787,7 @@ internal class DeflateEncoder
 				WriteBits((uint)(codeLengthCount - 4), 4);
 				for (int i = 0; i < codeLengthCount; i++)
 				{
-					WriteBits(builder.CodeLengthTree.Lengths()[(int)codeLengthOrder[i]], 3);
+					WriteBits(builder.CodeLengthTree.Lengths()[codeLengthOrder[i]], 3);
 				}
 				encoder.WriteTrees(this, literalCount, distanceCount);
 			}
@@ -806,8 +806,8 @@ internal class DeflateEncoder
 			for (int i = 0; i < frequencies.Length; i++)
 			{
 				int frequency = frequencies[i];
-				dynamicSum += (int)dynamicLengths[i] * frequency;
-				fixedSum += (int)fixedLengths[i] * frequency;
+				dynamicSum += dynamicLengths[i] * frequency;
+				fixedSum += fixedLengths[i] * frequency;
 			}
 			dynamicCost += dynamicSum;
 			fixedCost += fixedSum;
@@ -833,7 +833,7 @@ internal class DeflateEncoder
 				{
 				case DeflateEncoder.SymbolKind.Literal:
 					symbol = buffer[++i];
-					WriteBits((uint)literalCodes[(int)symbol], literalLengths[(int)symbol]);
+					WriteBits((uint)literalCodes[symbol], literalLengths[symbol]);
 					break;
 				case DeflateEncoder.SymbolKind.Match:
 				{
@@ -848,7 +848,7 @@ internal class DeflateEncoder
 					break;
 				}
 				default:
-					WriteBits((uint)literalCodes[(int)symbol], literalLengths[(int)symbol]);
+					WriteBits((uint)literalCodes[symbol], literalLengths[symbol]);
 					break;
 				}
 			}

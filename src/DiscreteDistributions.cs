@@ -20,7 +20,7 @@ internal class DiscreteDistributions
             {
                 // This is the starting index, with a relative weight of 1. When it is at or below
                 // successes, it is already inside the cumulative sum.
-                int mode = (int)(probability * (double)trials);
+                int mode = (int)(probability * trials);
                 double total = 1.0;
                 double cumulative = mode <= successes ? 1.0 : 0.0;
                 double failure = 1.0 - probability;
@@ -33,7 +33,7 @@ internal class DiscreteDistributions
                 while (i <= successes)
                 {
                     // This is the ratio P(i)/P(i-1) = (n-i+1)p / (i q).
-                    term *= (double)(trials - i + 1) * probability / (double)(i * failure);
+                    term *= (trials - i + 1) * probability / (double)(i * failure);
                     double sum = middleSum + term;
                     if (!(sum > middleSum))
                     {
@@ -48,7 +48,7 @@ internal class DiscreteDistributions
                 // Terms above successes count only toward the normalising total.
                 while (i <= trials)
                 {
-                    term *= (double)(trials - i + 1) * probability / (double)(i * failure);
+                    term *= (trials - i + 1) * probability / (double)(i * failure);
                     double sum = total + term;
                     if (!(sum > total))
                         break;
@@ -62,7 +62,7 @@ internal class DiscreteDistributions
                 // ((n-i)p). Indices still above successes add only to total.
                 while (i > successes)
                 {
-                    term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                    term *= (i + 1) * failure / (double)((trials - i) * probability);
                     --i;
                     double sum = total + term;
                     if (!(sum > total))
@@ -79,7 +79,7 @@ internal class DiscreteDistributions
                 {
                     while (i > successes)
                     {
-                        term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                        term *= (i + 1) * failure / (double)((trials - i) * probability);
                         if (!(term >= 2.2250738585072014E-308))
                             return cumulative / total;
                         --i;
@@ -89,7 +89,7 @@ internal class DiscreteDistributions
                 // underflows or no longer changes the cumulative sum.
                 while (i >= 0)
                 {
-                    term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                    term *= (i + 1) * failure / (double)((trials - i) * probability);
                     if (!(term >= 2.2250738585072014E-308))
                         break;
                     double sum = cumulative + term;
@@ -130,7 +130,7 @@ internal class DiscreteDistributions
                 {
                     if (count <= 8192)
                     {
-                        double result = (double)count;
+                        double result = count;
                         --count;
                         int divisor = 2;
                         // The factors are multiplied four at a time. Each group is a ratio of the
@@ -144,13 +144,13 @@ internal class DiscreteDistributions
                                 case -1:
                                     return result;
                                 case 0:
-                                    return (double)count / (double)divisor * result;
+                                    return count / (double)divisor * result;
                                 case 1:
-                                    return (double)count * (double)(count - 1) / ((double)divisor * (double)(divisor + 1)) * result;
+                                    return count * (double)(count - 1) / (divisor * (double)(divisor + 1)) * result;
                                 case 2:
-                                    return (double)count * (double)(count - 1) * (double)(count - 2) / ((double)divisor * (double)(divisor + 1) * (double)(divisor + 2)) * result;
+                                    return count * (double)(count - 1) * (count - 2) / (divisor * (double)(divisor + 1) * (divisor + 2)) * result;
                                 default:
-                                    result = (double)count * (double)(count - 1) * (double)(count - 2) * (double)(count - 3) / ((double)divisor * (double)(divisor + 1) * (double)(divisor + 2) * (double)(divisor + 3)) * result;
+                                    result = count * (double)(count - 1) * (count - 2) * (count - 3) / (divisor * (double)(divisor + 1) * (divisor + 2) * (divisor + 3)) * result;
                                     divisor += 4;
                                     count -= 4;
                                     break;
@@ -159,14 +159,14 @@ internal class DiscreteDistributions
                     }
                     // For count above 8192, one factor at a time is used: each step multiplies by
                     // (count-1)/index.
-                    double product = (double)count;
+                    double product = count;
                     for (int index = 2; index <= chosen; ++index)
-                        product *= (double)(count = count - 1) / (double)index;
+                        product *= (count = count - 1) / (double)index;
                     return product;
                 }
             }
             else if (chosen >= 0)
-                return chosen == 0 ? 1.0 : (double)count;
+                return chosen == 0 ? 1.0 : count;
         }
         else if (count == chosen && chosen >= 0)
             return 1.0;
@@ -193,14 +193,14 @@ internal class DiscreteDistributions
                 {
                     return term * DiscreteDistributions.Combinations(trials, successes);
                 }
-                int mode = (int)(probability * (double)trials);
+                int mode = (int)(probability * trials);
                 double total = 1.0;
                 double target = mode <= successes ? 1.0 : 0.0;
                 term = 1.0;
                 int i = mode;
                 while (++i < successes)
                 {
-                    term *= (double)(trials - i + 1) * probability / (double)(i * failure);
+                    term *= (trials - i + 1) * probability / (double)(i * failure);
                     // If a term underflows on the way up to successes, the requested term is
                     // smaller still, and that tiny value is returned.
                     if (!(term >= 2.2250738585072014E-308))
@@ -211,14 +211,14 @@ internal class DiscreteDistributions
                 // the final quotient.
                 if (i == successes)
                 {
-                    term *= (double)(trials - i + 1) * probability / (double)(i * failure);
+                    term *= (trials - i + 1) * probability / (double)(i * failure);
                     target = term;
                     total += term;
                     ++i;
                 }
                 while (i <= trials)
                 {
-                    term *= (double)(trials - i + 1) * probability / (double)(i * failure);
+                    term *= (trials - i + 1) * probability / (double)(i * failure);
                     ++i;
                     double sum = total + term;
                     if (!(sum > total))
@@ -230,7 +230,7 @@ internal class DiscreteDistributions
                 bool converged = false;
                 while (--i > successes)
                 {
-                    term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                    term *= (i + 1) * failure / (double)((trials - i) * probability);
                     double sum = total + term;
                     if (!(sum > total))
                     {
@@ -243,7 +243,7 @@ internal class DiscreteDistributions
                 {
                     while (i > successes)
                     {
-                        term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                        term *= (i + 1) * failure / (double)((trials - i) * probability);
                         if (!(term >= 2.2250738585072014E-308))
                             return term;
                         --i;
@@ -253,14 +253,14 @@ internal class DiscreteDistributions
                 // downward walk instead.
                 if (i == successes)
                 {
-                    term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                    term *= (i + 1) * failure / (double)((trials - i) * probability);
                     target = term;
                     total += term;
                     --i;
                 }
                 while (i >= 0)
                 {
-                    term *= (double)(i + 1) * failure / (double)((trials - i) * probability);
+                    term *= (i + 1) * failure / (double)((trials - i) * probability);
                     --i;
                     double sum = total + term;
                     if (!(sum > total))
@@ -283,10 +283,10 @@ internal class DiscreteDistributions
     {
         if (trials > 0 && probability >= 0.0 && probability <= 1.0 && (alpha > 0.0 && alpha < 1.0))
         {
-            int guess = (int)Math.Floor((double)trials * probability + NormalMath.InverseStandardNormalCdf(alpha) * Math.Sqrt((double)trials * probability * (1.0 - probability)));
+            int guess = (int)Math.Floor(trials * probability + NormalMath.InverseStandardNormalCdf(alpha) * Math.Sqrt(trials * probability * (1.0 - probability)));
             if (guess < 0)
                 guess = 0;
-            else if ((double)guess > (double)trials)
+            else if (guess > (double)trials)
                 guess = trials;
             double cumulative = DiscreteDistributions.BinomialCdf(guess, trials, probability);
             if (cumulative >= 0.0 && cumulative <= 1.0)
@@ -301,7 +301,7 @@ internal class DiscreteDistributions
                         else if (cumulative >= alpha)
                             break;
                     }
-                    return (double)guess;
+                    return guess;
                 }
                 // The step down continues while the next lower count still reaches alpha, so the
                 // value returned is the smallest such count.
@@ -315,7 +315,7 @@ internal class DiscreteDistributions
                     else
                         break;
                 }
-                return guess == 0 ? 0.0 : (double)guess;
+                return guess == 0 ? 0.0 : guess;
             }
         }
         return double.NaN;
@@ -354,15 +354,15 @@ internal class DiscreteDistributions
                 // The first factor of each coefficient is applied here. A count below 2 needs no
                 // more factors and is set to -1, which marks it finished for the loop.
                 if (successCount > 0)
-                    result *= (double)successTop;
+                    result *= successTop;
                 if (successCount < 2)
                     successCount = -1;
                 if (failureCount > 0)
-                    result *= (double)failureTop;
+                    result *= failureTop;
                 if (failureCount < 2)
                     failureCount = -1;
                 if (sampleCount > 0)
-                    result /= (double)populationTop;
+                    result /= populationTop;
                 if (sampleCount < 2)
                     sampleCount = -1;
                 --successTop;
@@ -382,19 +382,19 @@ internal class DiscreteDistributions
                         switch (successCount - successIndex)
                         {
                             case 0:
-                                result *= (double)successTop / (double)successIndex;
+                                result *= successTop / (double)successIndex;
                                 successCount = -1;
                                 break;
                             case 1:
-                                result *= (double)successTop * (double)(successTop - 1) / ((double)successIndex * (double)(successIndex + 1));
+                                result *= successTop * (double)(successTop - 1) / (successIndex * (double)(successIndex + 1));
                                 successCount = -1;
                                 break;
                             case 2:
-                                result *= (double)successTop * (double)(successTop - 1) * (double)(successTop - 2) / ((double)successIndex * (double)(successIndex + 1) * (double)(successIndex + 2));
+                                result *= successTop * (double)(successTop - 1) * (successTop - 2) / (successIndex * (double)(successIndex + 1) * (successIndex + 2));
                                 successCount = -1;
                                 break;
                             default:
-                                result *= (double)successTop * (double)(successTop - 1) * (double)(successTop - 2) * (double)(successTop - 3) / ((double)successIndex * (double)(successIndex + 1) * (double)(successIndex + 2) * (double)(successIndex + 3));
+                                result *= successTop * (double)(successTop - 1) * (successTop - 2) * (successTop - 3) / (successIndex * (double)(successIndex + 1) * (successIndex + 2) * (successIndex + 3));
                                 successIndex += 4;
                                 successTop -= 4;
                                 break;
@@ -405,19 +405,19 @@ internal class DiscreteDistributions
                         switch (failureCount - failureIndex)
                         {
                             case 0:
-                                result *= (double)failureTop / (double)failureIndex;
+                                result *= failureTop / (double)failureIndex;
                                 failureCount = -1;
                                 break;
                             case 1:
-                                result *= (double)failureTop * (double)(failureTop - 1) / ((double)failureIndex * (double)(failureIndex + 1));
+                                result *= failureTop * (double)(failureTop - 1) / (failureIndex * (double)(failureIndex + 1));
                                 failureCount = -1;
                                 break;
                             case 2:
-                                result *= (double)failureTop * (double)(failureTop - 1) * (double)(failureTop - 2) / ((double)failureIndex * (double)(failureIndex + 1) * (double)(failureIndex + 2));
+                                result *= failureTop * (double)(failureTop - 1) * (failureTop - 2) / (failureIndex * (double)(failureIndex + 1) * (failureIndex + 2));
                                 failureCount = -1;
                                 break;
                             default:
-                                result *= (double)failureTop * (double)(failureTop - 1) * (double)(failureTop - 2) * (double)(failureTop - 3) / ((double)failureIndex * (double)(failureIndex + 1) * (double)(failureIndex + 2) * (double)(failureIndex + 3));
+                                result *= failureTop * (double)(failureTop - 1) * (failureTop - 2) * (failureTop - 3) / (failureIndex * (double)(failureIndex + 1) * (failureIndex + 2) * (failureIndex + 3));
                                 failureIndex += 4;
                                 failureTop -= 4;
                                 break;
@@ -429,19 +429,19 @@ internal class DiscreteDistributions
                         switch (sampleCount - populationIndex)
                         {
                             case 0:
-                                result *= (double)populationIndex / (double)populationTop;
+                                result *= populationIndex / (double)populationTop;
                                 sampleCount = -1;
                                 break;
                             case 1:
-                                result *= (double)populationIndex * (double)(populationIndex + 1) / ((double)populationTop * (double)(populationTop - 1));
+                                result *= populationIndex * (double)(populationIndex + 1) / (populationTop * (double)(populationTop - 1));
                                 sampleCount = -1;
                                 break;
                             case 2:
-                                result *= (double)populationIndex * (double)(populationIndex + 1) * (double)(populationIndex + 2) / ((double)populationTop * (double)(populationTop - 1) * (double)(populationTop - 2));
+                                result *= populationIndex * (double)(populationIndex + 1) * (populationIndex + 2) / (populationTop * (double)(populationTop - 1) * (populationTop - 2));
                                 sampleCount = -1;
                                 break;
                             default:
-                                result *= (double)populationIndex * (double)(populationIndex + 1) * (double)(populationIndex + 2) * (double)(populationIndex + 3) / ((double)populationTop * (double)(populationTop - 1) * (double)(populationTop - 2) * (double)(populationTop - 3));
+                                result *= populationIndex * (double)(populationIndex + 1) * (populationIndex + 2) * (populationIndex + 3) / (populationTop * (double)(populationTop - 1) * (populationTop - 2) * (populationTop - 3));
                                 populationIndex += 4;
                                 populationTop -= 4;
                                 break;
@@ -530,7 +530,7 @@ internal class DiscreteDistributions
     /// </summary>
     private static double NextHypergeometricTerm(double term, int sampleSuccesses, int sampleSize, int populationSuccesses, int populationSize)
     {
-        return term * (double)(sampleSize - sampleSuccesses) * (double)(populationSuccesses - sampleSuccesses) / ((double)(sampleSuccesses + 1) * (double)(populationSize - sampleSize - populationSuccesses + sampleSuccesses + 1));
+        return term * (sampleSize - sampleSuccesses) * (populationSuccesses - sampleSuccesses) / ((sampleSuccesses + 1) * (double)(populationSize - sampleSize - populationSuccesses + sampleSuccesses + 1));
     }
 
     /// <summary>
@@ -539,7 +539,7 @@ internal class DiscreteDistributions
     /// </summary>
     private static double PreviousHypergeometricTerm(double term, int sampleSuccesses, int sampleSize, int populationSuccesses, int populationSize)
     {
-        return term * (sampleSuccesses > 0 ? (double)sampleSuccesses : 1.0) * (double)(populationSize - sampleSize - populationSuccesses + sampleSuccesses) / ((double)(sampleSize - sampleSuccesses + 1) * (double)(populationSuccesses - sampleSuccesses + 1));
+        return term * (sampleSuccesses > 0 ? sampleSuccesses : 1.0) * (populationSize - sampleSize - populationSuccesses + sampleSuccesses) / ((sampleSize - sampleSuccesses + 1) * (double)(populationSuccesses - sampleSuccesses + 1));
     }
 
     /// <summary>

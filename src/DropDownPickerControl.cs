@@ -139,7 +139,7 @@ internal abstract class DropDownPickerControl<T> : System.Windows.Forms.Control 
         DrawArrow(graphics, arrow, enabled);
         System.Drawing.Rectangle content = new System.Drawing.Rectangle(bounds.X + 2, bounds.Y + 2, bounds.Width - ArrowWidth - 4, bounds.Height - 4);
         T item = CloneSelected();
-        if ((object)item != null && content.Width > 0 && content.Height > 0) {
+        if (item != null && content.Width > 0 && content.Height > 0) {
             item.DrawContent(graphics, content, true, enabled);
         }
         if (enabled && Focused && !IsDroppedDown()) {

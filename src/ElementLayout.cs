@@ -425,20 +425,20 @@ internal class ElementLayout
           int num7 = data.GetY();
           int num8 = data.GetWidth();
           int num9 = data.GetHeight();
-          this.left = (double) num6 / 4000.0 + num4;
-          this.top = (double) num7 / 4000.0 + num5;
+          this.left = num6 / 4000.0 + num4;
+          this.top = num7 / 4000.0 + num5;
           // The record's y mode alone picks how both width and height are read. When the y mode is
           // Second, w and h count in area units: w = 200 over width 400 gives 0.5. Otherwise the
           // margins are taken off: w = 2000 gives 0.5 - 0.02 = 0.48.
           if (data.GetYMode() != Step2.Second)
           {
-            this.width = (double) num8 / 4000.0 - num4 * 2.0;
-            this.height = (double) num9 / 4000.0 - num5 * 2.0;
+            this.width = num8 / 4000.0 - num4 * 2.0;
+            this.height = num9 / 4000.0 - num5 * 2.0;
           }
           else
           {
-            this.width = (double) num8 / num1;
-            this.height = (double) num9 / num2;
+            this.width = num8 / num1;
+            this.height = num9 / num2;
           }
           this.ClampValues();
         }

@@ -418,12 +418,12 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 	/// </summary>
 	internal double ReadPointsValue()
 	{
-		return (double)GetReader().ReadContentAsInt() * 7.874015748031496E-05;
+		return GetReader().ReadContentAsInt() * 7.874015748031496E-05;
 	}
 
 	internal double ReadNonNegativePoints()
 	{
-		double num = (double)GetReader().ReadContentAsInt() * 7.874015748031496E-05;
+		double num = GetReader().ReadContentAsInt() * 7.874015748031496E-05;
 		if (num < 0.0)
 		{
 			ReportError();
@@ -810,7 +810,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 			ReportError();
 		}
 		// Scales by 1/100000, so 100000 becomes 1.0 and 50000 becomes 0.5.
-		return (float)((double)value * 0.00001);
+		return (float)(value * 0.00001);
 	}
 
 	internal float ReadFloatAttribute(string name)
@@ -824,7 +824,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		{
 			ReportError();
 		}
-		return (float)((double)value * 0.00001);
+		return (float)(value * 0.00001);
 	}
 
 	internal string ReadValue()

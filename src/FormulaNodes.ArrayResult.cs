@@ -586,13 +586,13 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal int Columns()
 		{
-			return (int)this.columnCount;
+			return this.columnCount;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		internal int Count()
 		{
-			return this.rowCount * (int)this.columnCount;
+			return this.rowCount * this.columnCount;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1166,7 +1166,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsHidden()
 		{
-			return (this.nameFlags & FormulaNodes.CellReference3.NameFlags.Hidden) > (FormulaNodes.CellReference3.NameFlags)0;
+			return (this.nameFlags & FormulaNodes.CellReference3.NameFlags.Hidden) > 0;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1185,7 +1185,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal int Index2()
 		{
-			return (int)(this.indexPlusOne - 1);
+			return this.indexPlusOne - 1;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]

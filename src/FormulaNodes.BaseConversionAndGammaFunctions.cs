@@ -37,7 +37,7 @@ internal partial class FormulaNodes
                     break;
                 }
                 position--;
-                int digit = (int)(remaining % (long)radix);
+                int digit = (int)(remaining % radix);
                 if (negative)
                 {
                     // Complement each digit so the negative value reads as radix^10 minus its
@@ -45,7 +45,7 @@ internal partial class FormulaNodes
                     digit = (radix - 1) - digit;
                 }
                 output.SetCharAt(position, UpperHexDigits.CharAt(digit));
-                remaining = remaining / (long)radix;
+                remaining = remaining / radix;
             }
             // Digits are left over, so the value needs more than the available positions.
             if (remaining > 0L)
@@ -503,7 +503,7 @@ internal partial class FormulaNodes
             // The scale is worked in logs to avoid overflow: order·ln(|x|/2) - x. The result is
             // then exponentiated and divided by Gamma(order + 1).
             double scale = order * System.Math.Log(0.5 * magnitude) - x;
-            scale = (double)sign * System.Math.Exp(scale) / Gamma(order + 1.0);
+            scale = sign * System.Math.Exp(scale) / Gamma(order + 1.0);
             double parameter = order + 0.5;
             // The series parameters are a = order + 1/2 and b = 2a = 2·order + 1, evaluated at 2x.
             // For example, order 1 gives a = 1.5, b = 3.
@@ -795,7 +795,7 @@ internal partial class FormulaNodes
                 {
                     result = GammaLarge(x);
                 }
-                return (double)sign * result;
+                return sign * result;
             }
             result = 1.0;
             // Uses Gamma(x) = (x - 1)·Gamma(x - 1) to bring x below 3 and record the product.

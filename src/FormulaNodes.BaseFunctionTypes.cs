@@ -844,7 +844,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal static double StandardDeviationFromSums(double sum, double sumOfSquares, int count)
 	{
-		return Math.Sqrt(Math.Abs((sumOfSquares - sum * sum / (double)count) / (double)(count - 1)));
+		return Math.Sqrt(Math.Abs((sumOfSquares - sum * sum / count) / (count - 1)));
 	}
 
 	internal static FormulaNodes.EvalMode MaxValueKind(FormulaNodes.EvalMode first, FormulaNodes.EvalMode second)

@@ -1155,7 +1155,7 @@ internal partial class FormulaNodes
 		private int ReadCacheKey(ref CalcEngine.EvalState state, bool asArray)
 		{
 			int active = this.activeFlags;
-			int sign = (int)this.pendingSign;
+			int sign = this.pendingSign;
 			BlockNode source = state.FormulaSource();
 			// The cache key is valid only when every OR-ed term is non-negative: the stamp is not
 			// older than the current calc id, the source row and group kinds are not below the

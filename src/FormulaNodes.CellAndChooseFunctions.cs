@@ -337,7 +337,7 @@ internal partial class FormulaNodes
                                 // A single cell carries Row/Column, while an area carries a start
                                 // corner. Either way the top-left cell is the one inspected.
                                 int row = (reference.GetKind() == FormulaNodes.ArgumentKind.SheetCell) ? reference.Row : reference.FirstRow;
-                                int column = (reference.GetKind() == FormulaNodes.ArgumentKind.SheetCell) ? (int)reference.Column : reference.ColStart;
+                                int column = (reference.GetKind() == FormulaNodes.ArgumentKind.SheetCell) ? reference.Column : reference.ColStart;
                                 // infoTypeNames must stay in the same order as InfoType, because
                                 // the index found here is used directly as the switch case.
                                 int infoIndex = infoTypeNames.Length;
@@ -382,7 +382,7 @@ internal partial class FormulaNodes
                                     case 1:
                                         // The engine uses 0-based columns and rows, while the
                                         // sheet functions report 1-based values.
-                                        sink.SetNumber((double)(column + 1));
+                                        sink.SetNumber(column + 1);
                                         return;
                                     case 2:
                                         sink.SetNumber(worksheet.FindCellAt(row, column).NumberFormat().FormatSecondSection(ref state.Render, worksheet.GetParentWorkbook()));
@@ -497,12 +497,12 @@ internal partial class FormulaNodes
                                         sink.SetNumber(worksheet.FindCellAt(row, column).Locked() ? 1.0 : 0.0);
                                         return;
                                     case 10:
-                                        sink.SetNumber((double)(row + 1));
+                                        sink.SetNumber(row + 1);
                                         return;
                                     case 11:
                                         // This reports the 1-based sheet position within the
                                         // workbook, not a name.
-                                        sink.SetNumber((double)(worksheet.Index + 1));
+                                        sink.SetNumber(worksheet.Index + 1);
                                         return;
                                     case 13:
                                         {
@@ -907,7 +907,7 @@ internal partial class FormulaNodes
             // measures it.
             for (int j = 1; j < count; j++)
             {
-                int skipPosition = (int)state.Scratch.CharAt(scratchStart + j - 1);
+                int skipPosition = state.Scratch.CharAt(scratchStart + j - 1);
                 state.Writer.WriteUInt16At(end - skipPosition - 3, skipPosition);
             }
             // Scratch is restored to its earlier length so that nested compiles sharing the buffer
@@ -970,7 +970,7 @@ internal partial class FormulaNodes
                     }
                     return;
                 }
-                result.SetNumber((double)(state.CurrentRow() + 1));
+                result.SetNumber(state.CurrentRow() + 1);
                 return;
             }
             else

@@ -1127,7 +1127,7 @@ using System.Threading;
 				}
 				// Cells are applied only in phase 0 and when calculation is not SemiAutomatic. In
 				// any other case nothing is written and the node is not attached.
-				if ((int)A_0.Compiler.GetCalcPhase() == 0 && A_0.Book.CalculationMode() != SpreadsheetGear.Calculation.SemiAutomatic)
+				if (A_0.Compiler.GetCalcPhase() == 0 && A_0.Book.CalculationMode() != SpreadsheetGear.Calculation.SemiAutomatic)
 				{
 					if (!A_0.IsLocked())
 					{

@@ -90,10 +90,10 @@ internal partial class FormulaNodes
 				FormulaNodes.CellReference3 probe = this.Take();
 				probe.name = text;
 				probe.scope = scope;
-				probe.nameFlags = function ? FormulaNodes.CellReference3.NameFlags.Function : (FormulaNodes.CellReference3.NameFlags)0;
+				probe.nameFlags = function ? FormulaNodes.CellReference3.NameFlags.Function : 0;
 				FormulaNodes.CellReference3 found = this[probe];
 				probe.name = CharBuffer.Empty;
-				probe.nameFlags = (FormulaNodes.CellReference3.NameFlags)0;
+				probe.nameFlags = 0;
 				this.Return(probe);
 				return found;
 			}
@@ -179,7 +179,7 @@ internal partial class FormulaNodes
 				FormulaNodes.CellReference3 name = this.Take();
 				name.comment = null;
 				name.extraFlags = 0;
-				name.nameFlags = (FormulaNodes.CellReference3.NameFlags)0;
+				name.nameFlags = 0;
 				name.cachedIndex = -1;
 				return name;
 			}

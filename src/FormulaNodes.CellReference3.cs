@@ -100,7 +100,7 @@ internal partial class FormulaNodes
 		internal bool RefersToArea(Worksheet2 sheet, ref CellRange range)
 		{
 			SpreadsheetGear.IRange cells = this.method_70(sheet);
-			return cells != null && (object)cells.Worksheet == sheet && cells.AreaCount == 1 && cells.Row == range.Top() && cells.Column == range.FirstColumn() && cells.RowCount == range.RowCount() && cells.ColumnCount == range.ColumnCount();
+			return cells != null && cells.Worksheet == sheet && cells.AreaCount == 1 && cells.Row == range.Top() && cells.Column == range.FirstColumn() && cells.RowCount == range.RowCount() && cells.ColumnCount == range.ColumnCount();
 		}
 
 		/// <summary>

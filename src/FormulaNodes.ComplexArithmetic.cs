@@ -1035,7 +1035,7 @@ internal partial class FormulaNodes
                         // inverted magnitude, and -(sum+1) completes two's complement. For
                         // 1111111111 the nine inverted ones add to 0, giving -1. For 1000000000
                         // the nine inverted zeros add to 511, giving -512.
-                        if ((position == 9) && (digit >= (((long) radix) / 2L)))
+                        if ((position == 9) && (digit >= (radix / 2L)))
                         {
                             // Radix 2 with a top digit of 1 makes this 0. The top digit adds
                             // nothing to the sum before negation.
@@ -1094,7 +1094,7 @@ internal partial class FormulaNodes
                         // Only a full ten-character string can be negative, and the sign is taken
                         // from its leftmost character. "1111111111" gives -1, while "111111111"
                         // (nine characters) gives 511.
-                        bool negative = (index == 10) && (digit >= (((long) radix) / 2L));
+                        bool negative = (index == 10) && (digit >= (radix / 2L));
                         // The loop walks from the rightmost character leftwards, so weight doubles
                         // (for radix 2) as it moves toward index 0. The sign digit at index 0 is
                         // handled last.

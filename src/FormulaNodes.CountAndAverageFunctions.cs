@@ -363,7 +363,7 @@ internal partial class FormulaNodes
 			FormulaNode first = First.CloneWith(visitor);
 			FormulaNode second = Second.CloneWith(visitor);
 
-			if ((object)first == (object)First && (object)second == (object)Second)
+			if (first == First && second == Second)
 				return this;
 
 			return visitor.Intern(visitor.method_0().CallFunctionTwoArgs(GetNodeType(), FunctionId(), first, second, visitor.Workbook()));
@@ -769,7 +769,7 @@ internal partial class FormulaNodes
 		{
 			// Equality is by the identity of the operand, which matches the hash built from the
 			// operand's hash.
-			return (object)operand == (object)((ReferenceNode)other).operand;
+			return operand == ((ReferenceNode)other).operand;
 		}
 
 		public override int GetHashCode()
@@ -843,7 +843,7 @@ internal partial class FormulaNodes
 		{
 			FormulaNode clone = operand.CloneWith(visitor);
 
-			if ((object)clone == (object)operand)
+			if (clone == operand)
 				return this;
 
 			return visitor.Intern(new ReferenceNode(clone));

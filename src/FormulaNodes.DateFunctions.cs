@@ -99,7 +99,7 @@ internal partial class FormulaNodes {
                 // A negative serial from ToSerial marks a date that cannot be represented. It
                 // becomes #NUM.
                 if (n >= 0)
-                    return (double)n;
+                    return n;
                 state.set_Error(ValueError.Num);
                 return 0;
             }
@@ -164,7 +164,7 @@ internal partial class FormulaNodes {
 				CharBuffer unit = unitWriter.GetText();
 				if (unit.Length() == 1)
 				{
-					char value = char.ToUpper((char)unit.CharAt(0));
+					char value = char.ToUpper(unit.CharAt(0));
 					switch(value)
 					{
 						case 'M':
@@ -192,9 +192,9 @@ internal partial class FormulaNodes {
 				}
 				else if (unit.Length() == 2)
 				{
-					if (char.ToUpper((char)unit.CharAt(0)) == 'Y')
+					if (char.ToUpper(unit.CharAt(0)) == 'Y')
 					{
-						if (char.ToUpper((char)unit.CharAt(1)) == 'M')
+						if (char.ToUpper(unit.CharAt(1)) == 'M')
 						{
 							if (end.Month() >= start.Month())
 							{
@@ -219,7 +219,7 @@ internal partial class FormulaNodes {
 								}
 							}
 						}
-						else if (char.ToUpper((char)unit.CharAt(1)) == 'D')
+						else if (char.ToUpper(unit.CharAt(1)) == 'D')
 						{
 							// "YD" ignores years. When the end month is earlier than the start
 							// month, the count wraps through December into the end's year. Leap
@@ -269,7 +269,7 @@ internal partial class FormulaNodes {
 							state.set_Error(ValueError.Num);
 						}
 					}
-					else if (char.ToUpper((char)unit.CharAt(0)) == 'M' && char.ToUpper((char)unit.CharAt(1)) == 'D')
+					else if (char.ToUpper(unit.CharAt(0)) == 'M' && char.ToUpper(unit.CharAt(1)) == 'D')
 					{
 						if (start.Day() <= end.Day())
 						{

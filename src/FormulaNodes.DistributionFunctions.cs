@@ -21,10 +21,10 @@ internal partial class FormulaNodes
                     // The shape parameters are deliberately swapped (denominator half first) and
                     // the quantile is taken on the lower tail of that beta. This makes the value u
                     // equal to d2 / (d2 + d1 * x) for the wanted x.
-                    double value = BetaDistribution.Quantile(probability, (double)denominatorDegrees * 0.5, (double)numeratorDegrees * 0.5);
+                    double value = BetaDistribution.Quantile(probability, denominatorDegrees * 0.5, numeratorDegrees * 0.5);
                     // This solves u = d2 / (d2 + d1 * x) for x, giving x = (d2 - d2 * u) / (d1 *
                     // u). For example, d1 = 2, d2 = 4 and u = 0.5 give (4 - 2) / (2 * 0.5) = 2.
-                    value = ((double)denominatorDegrees - (double)denominatorDegrees * value) / ((double)numeratorDegrees * value);
+                    value = (denominatorDegrees - denominatorDegrees * value) / (numeratorDegrees * value);
                     double magnitude = Math.Abs(value);
                     // This bound is double.MaxValue, so infinities and NaN fail the test and fall
                     // through to the Num error. NaN fails because every comparison with NaN is
@@ -211,7 +211,7 @@ internal partial class FormulaNodes
                 {
                     // This uses the identity F(x; d1, d2) = I_z(d1/2, d2/2) with z = d1*x / (d2 +
                     // d1*x). For example, d1 = 2, d2 = 4 and x = 2 give z = 4 / 8 = 0.5.
-                    double value = BetaDistribution.Cdf((double)numeratorDegrees * x / ((double)denominatorDegrees + (double)numeratorDegrees * x), (double)numeratorDegrees * 0.5, (double)denominatorDegrees * 0.5);
+                    double value = BetaDistribution.Cdf(numeratorDegrees * x / (denominatorDegrees + numeratorDegrees * x), numeratorDegrees * 0.5, denominatorDegrees * 0.5);
                     double magnitude = Math.Abs(value);
                     if (magnitude <= 1.7976931348623157E+308)
                     {
@@ -358,10 +358,10 @@ internal partial class FormulaNodes
             {
                 // Here the shapes are in natural order (d1/2, d2/2), unlike the right-tailed
                 // inverse, so u = d1*x / (d2 + d1*x).
-                double value = BetaDistribution.Quantile(probability, (double)numeratorDegrees * 0.5, (double)denominatorDegrees * 0.5);
+                double value = BetaDistribution.Quantile(probability, numeratorDegrees * 0.5, denominatorDegrees * 0.5);
                 // Solving that for x gives x = d2*u / (d1 - d1*u). For example, d1 = 2, d2 = 4 and
                 // u = 0.5 give 2 / 1 = 2.
-                value = (double)denominatorDegrees * value / ((double)numeratorDegrees - (double)numeratorDegrees * value);
+                value = denominatorDegrees * value / (numeratorDegrees - numeratorDegrees * value);
                 double magnitude = Math.Abs(value);
                 if (magnitude <= 1.7976931348623157E+308)
                 {

@@ -166,7 +166,7 @@ internal partial class FormulaNodes
 			ArgumentKind kind = argument.ResolveKind(ref state, out error, false);
 			state.ClearError();
 			if (kind == ArgumentKind.ErrorValue)
-				sink.SetNumber((double)(int)error);
+				sink.SetNumber((int)error);
 			else
 				sink.method_42(ref state, ValueError.NA);
 		}

@@ -727,7 +727,7 @@ internal partial class FormulaNodes
 				int factor = (int)number;
 				while (factor > 1)
 				{
-					product *= (double)factor;
+					product *= factor;
 					factor -= 2;
 				}
 				result = state.ValidateNumber(product);
@@ -1153,7 +1153,7 @@ internal partial class FormulaNodes
 				{
 					lastDayByte = FormulaNodes.ArgCountTableA[month];
 				}
-				int lastDay = (int)lastDayByte;
+				int lastDay = lastDayByte;
 				serial = DateHelper.ToSerial(year, month, lastDay, flag);
 				// Reported as #NUM when the result falls before 1900 or the serial is negative.
 				if (serial < 0.0 || year < 1900)

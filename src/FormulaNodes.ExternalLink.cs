@@ -652,7 +652,7 @@ internal partial class FormulaNodes
 			int num = 7;
 			if (this.linkedBook != null)
 			{
-				num = Hashing.Mix2(num, ((IdentifiedObject)this.linkedBook).GetBaseHashCode());
+				num = Hashing.Mix2(num, this.linkedBook.GetBaseHashCode());
 			}
 			else
 			{
@@ -763,7 +763,7 @@ internal partial class FormulaNodes
 			{
 				A_3.Flags = (byte)A_1;
 			}
-			while (this.GetSheetLinkAt((int)A_3.Flags).method_20(ref state, A_3))
+			while (this.GetSheetLinkAt(A_3.Flags).method_20(ref state, A_3))
 			{
 				if (A_3.Flags == A_2)
 				{

@@ -117,7 +117,7 @@ internal partial class FormulaNodes
                     {
                         double value = A_0.Iteration.GetValues()[l];
                         sum += value / divisor;
-                        derivative -= (double)period * value / (divisor *= factor);
+                        derivative -= period * value / (divisor *= factor);
                         period++;
                     }
                     double step = sum / derivative;
@@ -240,7 +240,7 @@ internal partial class FormulaNodes
                     this.Lower.IsSettled = (this.Upper.IsSettled = true);
                     return A_1;
                 }
-                this.SignOfSum = (double)Math.Sign(sum);
+                this.SignOfSum = Math.Sign(sum);
                 if (this.SignOfSum == 0.0)
                 {
                     this.Lower.IsSettled = (this.Upper.IsSettled = true);
@@ -267,7 +267,7 @@ internal partial class FormulaNodes
                     this.Lower.IsSettled = (this.Upper.IsSettled = true);
                     return 1.0;
                 }
-                double totalSign = (double)Math.Sign(total);
+                double totalSign = Math.Sign(total);
                 // If the sum at the guess and the plain total have different signs, a root already
                 // lies between the guess and a zero rate, so the guess is returned without a
                 // search.
@@ -281,7 +281,7 @@ internal partial class FormulaNodes
                 // never goes below a zero rate.
                 for (int j = A_2; j < A_0.Iteration.ValueCount(); j++)
                 {
-                    double sign = (double)Math.Sign(A_0.Iteration.GetValues()[j]);
+                    double sign = Math.Sign(A_0.Iteration.GetValues()[j]);
                     if (sign != 0.0)
                     {
                         if (sign != totalSign && this.CurrentStep >= 0.0)
@@ -374,7 +374,7 @@ internal partial class FormulaNodes
                     return false;
                 }
                 A_2.Result = A_2.Point;
-                double point = this.InitialGuess + this.CurrentStep * (double)A_3;
+                double point = this.InitialGuess + this.CurrentStep * A_3;
                 // The first probe below the floor is clamped to the floor. Any later probe below
                 // it settles the side, so the floor is tested only once.
                 if (point < this.MinStep)
@@ -397,7 +397,7 @@ internal partial class FormulaNodes
                 // On a sign change, the new point is used only if its sum is closer to zero than
                 // the last point on the same side. Otherwise the previous point is kept as the
                 // result.
-                if (this.SignOfSum != (double)Math.Sign(sum))
+                if (this.SignOfSum != Math.Sign(sum))
                 {
                     if (Math.Abs(sum) < Math.Abs(A_2.Value))
                     {
@@ -615,7 +615,7 @@ internal partial class FormulaNodes
 
         internal override int FunctionId()
         {
-            return (int)this.errorKind;
+            return this.errorKind;
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -813,7 +813,7 @@ internal partial class FormulaNodes
 
         internal override int FunctionId()
         {
-            return (int)this.code;
+            return this.code;
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)

@@ -145,7 +145,7 @@ internal partial class FormulaNodes
 
         internal override int FunctionId()
         {
-            return (int)this.functionCode;
+            return this.functionCode;
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -416,7 +416,7 @@ internal partial class FormulaNodes
 
         internal override int FunctionId()
         {
-            return (int)this.functionCode;
+            return this.functionCode;
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -489,12 +489,12 @@ internal partial class FormulaNodes
                 {
                     // Rows are stored zero-based, so 1 is added. For example, a range with Top 4
                     // and 3 rows yields 5, 6, 7.
-                    matrix.method_2(i, 0, (double)(range.Top() + i + 1));
+                    matrix.method_2(i, 0, range.Top() + i + 1);
                 }
                 return;
             }
             // RowBase is zero-based, and the result is the 1-based row number.
-            A_1.SetNumber((double)(A_0.RowBase() + 1));
+            A_1.SetNumber(A_0.RowBase() + 1);
         }
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
@@ -505,7 +505,7 @@ internal partial class FormulaNodes
             if (this.ArgumentCount() == 0)
             {
                 A_0.PushLevel();
-                A_0.CurrentNode2().SetNumber((double)(A_0.RowBase() + 1));
+                A_0.CurrentNode2().SetNumber(A_0.RowBase() + 1);
                 return;
             }
             A_0.CurrentNode2().FillSeries(ref A_0, true, this.ReturnsNumber());
@@ -523,7 +523,7 @@ internal partial class FormulaNodes
             {
                 return base.ReadDouble(ref A_0);
             }
-            return (double)(A_0.RowBase() + 1);
+            return A_0.RowBase() + 1;
         }
 
         internal override void Accept(CalcEngine A_0)
@@ -599,7 +599,7 @@ internal partial class FormulaNodes
                 case ArgumentKind.SheetArea:
                 case ArgumentKind.Reference:
                     // The row bounds are inclusive. For example, rows 2..6 give 5.
-                    return (double)(A_1.EndRow - A_1.FirstRow + 1);
+                    return A_1.EndRow - A_1.FirstRow + 1;
                 case ArgumentKind.Array2:
                     state.set_Error(ValueError.Ref);
                     return 0.0;
@@ -614,7 +614,7 @@ internal partial class FormulaNodes
                         // Only the row dimension of the maximum extent is returned, and the column
                         // count is ignored.
                         A_1.GetMaxDimensions(ref num, ref num2);
-                        return (double)num;
+                        return num;
                     }
             }
             return 1.0;
@@ -884,14 +884,14 @@ internal partial class FormulaNodes
                             // The trim fraction must be in [0, 1). Half of (fraction × count),
                             // truncated, is dropped from each end. For example, 10 values at 0.25
                             // give (int)2.5 / 2 = 1, so entries 1..8 are averaged over 8.
-                            int num5 = (int)(num3 * (double)num2) / 2;
+                            int num5 = (int)(num3 * num2) / 2;
                             num2 -= num5;
                             double num8 = 0.0;
                             for (int i = num5; i < num2; i++)
                             {
                                 num8 += array[num + i];
                             }
-                            sink.method_52(num8 / (double)(num2 - num5));
+                            sink.method_52(num8 / (num2 - num5));
                         }
                         else
                         {
@@ -903,7 +903,7 @@ internal partial class FormulaNodes
                             // The rank k is rounded. The k-th entry from the start of the block is
                             // returned, so k = 1 reads the first entry.
                             int num9 = state.RoundToInt(num3);
-                            if (num9 >= 1 && num3 <= (double)num2)
+                            if (num9 >= 1 && num3 <= num2)
                             {
                                 sink.SetNumber(array[num + num9 - 1]);
                             }
@@ -916,7 +916,7 @@ internal partial class FormulaNodes
                     case 325:
                         {
                             int num10 = state.RoundToInt(num3);
-                            if (num10 >= 1 && num3 <= (double)num2)
+                            if (num10 >= 1 && num3 <= num2)
                             {
                                 // The k-th entry counted from the end of the block, so k = 1 reads
                                 // the last entry.
@@ -941,7 +941,7 @@ internal partial class FormulaNodes
                             // neighbouring entries are linearly interpolated. For example, with 1,
                             // 2, 3, 4 and a fraction of 0.5, the position is 1.5 and the result is
                             // 2 + (3 − 2) × 0.5 = 2.5.
-                            num3 *= (double)(num2 - 1);
+                            num3 *= num2 - 1;
                             double num5 = Math.Floor(num3);
                             int num6 = (int)num5;
                             double num7 = num3 - num5;

@@ -239,19 +239,19 @@ internal partial class FormulaNodes
                     {
                         // Inclusive scale. With 5 values and 0.3, the position is 1.2: it
                         // interpolates 20% of the way from entry 1 to entry 2.
-                        position *= (double)(count - 1);
+                        position *= count - 1;
                     }
                     else
                     {
                         // Exclusive scale. With 5 values and 0.3, the position is 0.3*6-1 = 0.8.
                         // With 0.1 it is -0.4, whose floor is -1, which fails the range check
                         // below and gives #NUM!.
-                        position *= (double)(count + 1);
+                        position *= count + 1;
                         position -= 1.0;
                     }
                     double floor = Math.Floor(position);
                     int index = (int)floor;
-                    if (floor >= 0.0 && floor < (double)(count - 1))
+                    if (floor >= 0.0 && floor < count - 1)
                     {
                         double fraction = position - floor;
                         // A fraction within machine epsilon relative to the position counts as an
@@ -514,7 +514,7 @@ internal partial class FormulaNodes
                         {
                             // Inclusive rank is the zero-based position over n-1. For data 1,2,3,4
                             // and value 3, that is 2/3. A match on the final entry is exactly 1.
-                            value = (double)(mid - start) / (double)(count - 1);
+                            value = (mid - start) / (double)(count - 1);
                         }
                     }
                     else if (value < data[mid] && mid > start && value > data[mid - 1])
@@ -534,7 +534,7 @@ internal partial class FormulaNodes
                 {
                     // Exclusive rank is the one-based position over n+1. For data 1,2,3,4 and
                     // value 3, that is 3/5 = 0.6.
-                    value = (double)(mid - start) / (double)(count + 1) + 1.0 / (count + 1);
+                    value = (mid - start) / (double)(count + 1) + 1.0 / (count + 1);
                 }
                 else if (value < data[mid] && mid > start && value > data[mid - 1])
                 {
@@ -812,11 +812,11 @@ internal partial class FormulaNodes
                         }
                         // For kind 138, tied entries get the average of their ranks. With start 0
                         // and a tie at indexes 2..3, the result is (2+3)/2+1 = 3.5.
-                        sink.SetNumber(((double)match + (double)last) / 2.0 - (double)start + 1.0);
+                        sink.SetNumber((match + (double)last) / 2.0 - start + 1.0);
                     }
                     else
                     {
-                        sink.SetNumber((double)(match - start + 1));
+                        sink.SetNumber(match - start + 1);
                     }
                 }
                 else
@@ -830,13 +830,13 @@ internal partial class FormulaNodes
                         }
                         // For kind 138, the ranks of the tied run are averaged, counted from the
                         // end of the buffer.
-                        sink.SetNumber((double)state.Iteration.ValueCount() - ((double)match + (double)first) / 2.0);
+                        sink.SetNumber(state.Iteration.ValueCount() - (match + (double)first) / 2.0);
                     }
                     else
                     {
                         // A descending rank counts from the end of the buffer. With four entries
                         // from start 0, a match at index 3 ranks 1.
-                        sink.SetNumber((double)(state.Iteration.ValueCount() - match));
+                        sink.SetNumber(state.Iteration.ValueCount() - match);
                     }
                 }
             }

@@ -694,7 +694,7 @@ internal partial class FormulaNodes {
 		/// </summary>
 		protected override void FinishAggregate(ref CalcEngine.EvalState state) {
 			if (state.Iteration.Pass == 1) {
-				state.Iteration.Total = state.Iteration.Total / (double)state.Iteration.Count;
+				state.Iteration.Total = state.Iteration.Total / state.Iteration.Count;
 			}
 		}
 		/// <summary>
@@ -711,7 +711,7 @@ internal partial class FormulaNodes {
 						state.set_Error(SpreadsheetGear.ValueError.Div0);
 						return;
 					}
-					state.DateSerial = System.Math.Sqrt(state.Iteration.SecondarySum / (double)state.Iteration.Count);
+					state.DateSerial = System.Math.Sqrt(state.Iteration.SecondarySum / state.Iteration.Count);
 					state.ValidateDateSerial();
 					return;
 				case 145:
@@ -721,7 +721,7 @@ internal partial class FormulaNodes {
 						state.set_Error(SpreadsheetGear.ValueError.Div0);
 						return;
 					}
-					state.DateSerial = System.Math.Sqrt(state.Iteration.SecondarySum / (double)(state.Iteration.Count - 1));
+					state.DateSerial = System.Math.Sqrt(state.Iteration.SecondarySum / (state.Iteration.Count - 1));
 					state.ValidateDateSerial();
 					return;
 				}
@@ -733,7 +733,7 @@ internal partial class FormulaNodes {
 					state.set_Error(SpreadsheetGear.ValueError.Div0);
 					return;
 				}
-				state.DateSerial = state.Iteration.SecondarySum / (double)state.Iteration.Count;
+				state.DateSerial = state.Iteration.SecondarySum / state.Iteration.Count;
 				state.ValidateDateSerial();
 				return;
 			case 157:
@@ -741,7 +741,7 @@ internal partial class FormulaNodes {
 					state.set_Error(SpreadsheetGear.ValueError.Div0);
 					return;
 				}
-				state.DateSerial = state.Iteration.SecondarySum / (double)(state.Iteration.Count - 1);
+				state.DateSerial = state.Iteration.SecondarySum / (state.Iteration.Count - 1);
 				state.ValidateDateSerial();
 				return;
 			}

@@ -92,7 +92,7 @@ internal partial class FormulaNodes
             // The extended corner must still be a valid sheet address; otherwise nothing is
             // changed. The area only ever grows: an end that is already past the new corner is
             // kept.
-            if (!SpreadsheetLimits.IsValidRangeAddress(this.FirstRow, (int)this.ColStart, this.FirstRow + A_1, (int)this.ColStart + A_2))
+            if (!SpreadsheetLimits.IsValidRangeAddress(this.FirstRow, this.ColStart, this.FirstRow + A_1, this.ColStart + A_2))
             {
                 return false;
             }
@@ -100,9 +100,9 @@ internal partial class FormulaNodes
             {
                 this.EndRow = this.FirstRow + A_1;
             }
-            if ((int)this.ColStart + A_2 > (int)this.ColEnd)
+            if (this.ColStart + A_2 > this.ColEnd)
             {
-                this.ColEnd = (short)((int)this.ColStart + A_2);
+                this.ColEnd = (short)(this.ColStart + A_2);
             }
             return true;
         }
@@ -549,12 +549,12 @@ internal partial class FormulaNodes
                         }
                         if (num2 >= 0)
                         {
-                            if ((int)this.ColStart + num2 > (int)this.ColEnd)
+                            if (this.ColStart + num2 > this.ColEnd)
                             {
                                 this.method_42(ref state, ValueError.Ref);
                                 return;
                             }
-                            this.Column = (this.ColStart = (this.ColEnd = (short)((int)this.ColStart + num2)));
+                            this.Column = (this.ColStart = (this.ColEnd = (short)(this.ColStart + num2)));
                         }
                         if (num3 > 0)
                         {
@@ -565,7 +565,7 @@ internal partial class FormulaNodes
                         {
                             // When both dimensions collapsed to a single cell, the kind narrows to
                             // its single-cell form so callers see a cell rather than a 1x1 area.
-                            if (this.FirstRow == this.EndRow && (int)this.ColStart == (int)this.ColEnd)
+                            if (this.FirstRow == this.EndRow && this.ColStart == this.ColEnd)
                             {
                                 bool original = this.GetKind() == FormulaNodes.ArgumentKind.SheetArea;
                                 this.method_18(original ? FormulaNodes.ArgumentKind.SheetCell : FormulaNodes.ArgumentKind.Union2);
@@ -736,8 +736,8 @@ internal partial class FormulaNodes
                     // end on each axis. For example, rows 2-8 against rows 5-10 give rows 5-8.
                     state.ReferenceDepth = Math.Max(A_1.FirstRow, A_2.FirstRow);
                     state.RowEnd = Math.Min(A_1.EndRow, A_2.EndRow);
-                    state.ArgumentCount = Math.Max((int)A_1.ColStart, (int)A_2.ColStart);
-                    state.ColumnEnd = Math.Min((int)A_1.ColEnd, (int)A_2.ColEnd);
+                    state.ArgumentCount = Math.Max(A_1.ColStart, (int)A_2.ColStart);
+                    state.ColumnEnd = Math.Min(A_1.ColEnd, (int)A_2.ColEnd);
                     if (state.ReferenceDepth <= state.RowEnd && state.ArgumentCount <= state.ColumnEnd)
                     {
                         this.InitFromSheetArea(A_1.sheet, ref state);
@@ -986,13 +986,13 @@ internal partial class FormulaNodes
                     // gives #N/A.
                     if (this.FirstRow == this.EndRow)
                     {
-                        this.SetNumber((double)(this.FirstRow + 1));
+                        this.SetNumber(this.FirstRow + 1);
                         return;
                     }
                     int num = this.FirstRow + state.ParseDepth;
                     if (num <= this.EndRow)
                     {
-                        this.SetNumber((double)(num + 1));
+                        this.SetNumber(num + 1);
                         return;
                     }
                     this.method_42(ref state, ValueError.NA);
@@ -1005,21 +1005,21 @@ internal partial class FormulaNodes
                     this.EnsureNumberGrid(this.EndRow - this.FirstRow + 1, 1);
                     for (int i = this.FirstRow; i <= this.EndRow; i++)
                     {
-                        this.NameRangeValue.method_2(i - this.FirstRow, 0, (double)(i + 1));
+                        this.NameRangeValue.method_2(i - this.FirstRow, 0, i + 1);
                     }
                 }
             }
             else if (!A_2)
             {
-                if ((int)this.ColStart == (int)this.ColEnd)
+                if (this.ColStart == this.ColEnd)
                 {
-                    this.SetNumber((double)((int)this.ColStart + 1));
+                    this.SetNumber(this.ColStart + 1);
                     return;
                 }
-                int num2 = (int)this.ColStart + state.ColumnCursor;
-                if (num2 <= (int)this.ColEnd)
+                int num2 = this.ColStart + state.ColumnCursor;
+                if (num2 <= this.ColEnd)
                 {
-                    this.SetNumber((double)(num2 + 1));
+                    this.SetNumber(num2 + 1);
                     return;
                 }
                 this.method_42(ref state, ValueError.NA);
@@ -1029,10 +1029,10 @@ internal partial class FormulaNodes
             {
                 // In array form this produces a single row of 1-based column numbers, one for each
                 // column of the area.
-                this.EnsureNumberGrid(1, (int)this.ColEnd - (int)this.ColStart + 1);
-                for (int num3 = this.ColStart; num3 <= (int)this.ColEnd; num3++)
+                this.EnsureNumberGrid(1, this.ColEnd - this.ColStart + 1);
+                for (int num3 = this.ColStart; num3 <= this.ColEnd; num3++)
                 {
-                    this.NameRangeValue.method_2(0, num3 - (int)this.ColStart, (double)(num3 + 1));
+                    this.NameRangeValue.method_2(0, num3 - this.ColStart, num3 + 1);
                 }
             }
         }
@@ -1120,12 +1120,12 @@ internal partial class FormulaNodes
                 {
                     case FormulaNodes.ArgumentKind.SheetCell:
                         A_1 = this.Row;
-                        A_2 = (int)this.Column;
+                        A_2 = this.Column;
                         return true;
 
                     case FormulaNodes.ArgumentKind.SheetArea:
                         A_1 = this.Row;
-                        A_2 = (int)this.Column;
+                        A_2 = this.Column;
                         return true;
                 }
             }
@@ -1145,11 +1145,11 @@ internal partial class FormulaNodes
                     FormulaNodes.ArgumentKind @enum = this.GetKind();
                     if (@enum == FormulaNodes.ArgumentKind.SheetCell)
                     {
-                        return new Worksheet2.CellArea(@class, this.Row, (int)this.Column);
+                        return new Worksheet2.CellArea(@class, this.Row, this.Column);
                     }
                     if (@enum == FormulaNodes.ArgumentKind.SheetArea)
                     {
-                        return new Worksheet2.CellArea(@class, new CellRange(this.FirstRow, (int)this.ColStart, this.EndRow, (int)this.ColEnd));
+                        return new Worksheet2.CellArea(@class, new CellRange(this.FirstRow, this.ColStart, this.EndRow, this.ColEnd));
                     }
                     if (@enum == FormulaNodes.ArgumentKind.Array2 || @enum == FormulaNodes.ArgumentKind.ArrayArea)
                     {

@@ -206,13 +206,13 @@ internal partial class FormulaNodes
         {
             // The node type, the two relative flags packed as 0 to 3, the column and the row all
             // feed the hash. This matches the fields compared in MatchesNode, except the flags.
-            return Hashing.Mix2(Hashing.Mix2(Hashing.Mix2((int)this.GetNodeType(), (this.isRowRelative ? 1 : 0) + (this.isColumnRelative ? 2 : 0)), (int)this.column), this.row);
+            return Hashing.Mix2(Hashing.Mix2(Hashing.Mix2((int)this.GetNodeType(), (this.isRowRelative ? 1 : 0) + (this.isColumnRelative ? 2 : 0)), this.column), this.row);
         }
 
         [SpecialName]
         internal int Column()
         {
-            return (int)this.column;
+            return this.column;
         }
 
         [SpecialName]
@@ -409,13 +409,13 @@ internal partial class FormulaNodes
             int result;
             if (!this.isColumnRelative)
             {
-                result = (int)this.column;
+                result = this.column;
             }
             else
             {
                 // Relative columns wrap modulo 16384 in the same way: column 16380 plus 10 is
                 // 16390, and masking with 16383 gives 6. Absolute columns ignore the offset.
-                result = ((int)this.column + offset & 16383);
+                result = (this.column + offset & 16383);
             }
             return result;
         }
@@ -460,7 +460,7 @@ internal partial class FormulaNodes
         {
             ArgumentTypes.FunctionKind kind = this.GetNodeType();
             int rowValue = this.row;
-            int columnValue = (int)this.column;
+            int columnValue = this.column;
             // Both coordinates must pass ToTokenIndex against the 65535-row and 255-column limits
             // before anything is written. Otherwise nothing is written here and EmitPrologue runs
             // instead.
@@ -498,11 +498,11 @@ internal partial class FormulaNodes
             int result;
             if (!this.isColumnRelative)
             {
-                result = (int)this.column;
+                result = this.column;
             }
             else
             {
-                result = ((int)this.column + state.get_ColumnSeed() & 16383);
+                result = (this.column + state.get_ColumnSeed() & 16383);
             }
             return result;
         }
@@ -557,7 +557,7 @@ internal partial class FormulaNodes
 
         protected override FormulaNode CreateNode(ref CalcEngine.CellLocation location, ArgumentTypes.FunctionKind kind)
         {
-            return location.GetEngine().CreateReference(kind, location.GetCurrentRef(), this.row, this.isRowRelative, (int)this.column, this.isColumnRelative, location.IsComplete());
+            return location.GetEngine().CreateReference(kind, location.GetCurrentRef(), this.row, this.isRowRelative, this.column, this.isColumnRelative, location.IsComplete());
         }
 
         protected RunStore GetCellSource(ref CalcEngine.EvalState state)
@@ -719,11 +719,11 @@ internal partial class FormulaNodes
             int result;
             if (!this.isColumnRelative)
             {
-                result = (int)this.column;
+                result = this.column;
             }
             else
             {
-                result = ((int)this.column + state.get_ColumnSeed() & 16383);
+                result = (this.column + state.get_ColumnSeed() & 16383);
             }
             return result;
         }
@@ -857,7 +857,7 @@ internal partial class FormulaNodes
 
         protected int GetOffsetColumnIndex(ref CalcEngine.EvalState state)
         {
-            return ((int)this.column + state.get_ColumnSeed() & 16383);
+            return (this.column + state.get_ColumnSeed() & 16383);
         }
 
         protected int GetOffsetRowIndex(ref CalcEngine.EvalState state)
@@ -1176,7 +1176,7 @@ internal partial class FormulaNodes
         internal override void WriteBytecode(ref CalcEngine.EvalState state)
         {
             int rowValue = this.row;
-            int columnValue = (int)this.column;
+            int columnValue = this.column;
             // Unlike the cell form, deferred output is passed as false here, so a named reference
             // never gets its kind shifted by 8.
             if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), false))

@@ -73,10 +73,10 @@ internal partial class FormulaNodes
 			{
 				// The sum becomes the mean before the second pass, because that pass reads
 				// Total as the centre for each deviation.
-				state.Iteration.Total /= (double) firstCount;
+				state.Iteration.Total /= firstCount;
 				state.Iteration.Pass = 1;
 				first.PushToState(ref state);
-				double firstVariance = state.Iteration.SecondarySum / (double) (firstCount - 1);
+				double firstVariance = state.Iteration.SecondarySum / (firstCount - 1);
 				state.Iteration.Total = (state.Iteration.SecondarySum = 0.0);
 				state.Iteration.Count = 0;
 				state.Iteration.Pass = 0;
@@ -84,10 +84,10 @@ internal partial class FormulaNodes
 				int secondCount = state.Iteration.Count;
 				if (secondCount >= 2)
 				{
-					state.Iteration.Total /= (double) secondCount;
+					state.Iteration.Total /= secondCount;
 					state.Iteration.Pass = 1;
 					second.PushToState(ref state);
-					double secondVariance = state.Iteration.SecondarySum / (double) (secondCount - 1);
+					double secondVariance = state.Iteration.SecondarySum / (secondCount - 1);
 					// A zero variance on either side would give a zero or infinite ratio, so that
 					// case also yields #DIV/0!.
 					if (firstVariance > 0.0 && secondVariance > 0.0)
@@ -384,14 +384,14 @@ internal partial class FormulaNodes
 					}
 				}
 				state.PopTwoLevels();
-				double denominator = (double) pairCount * squaredDifferences - (firstSum - secondSum) * (firstSum - secondSum);
+				double denominator = pairCount * squaredDifferences - (firstSum - secondSum) * (firstSum - secondSum);
 				if (pairCount > 1 && denominator > 0.0)
 				{
 					// Let D be the sum of the differences, SS the sum of squared differences and n
 					// the number of pairs. Then t = sqrt(n-1)*|D| / sqrt(n*SS - D^2), which is
 					// mean / (sd / sqrt n). For differences 1, 2 and 3: D=6, SS=14, n=3, so t =
 					// sqrt2*6/sqrt6 ≈ 3.46 with 2 degrees of freedom.
-					sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt((double) (pairCount - 1)) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt((double) pairCount * squaredDifferences - (firstSum - secondSum) * (firstSum - secondSum)), pairCount - 1, tails));
+					sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt(pairCount - 1) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt(pairCount * squaredDifferences - (firstSum - secondSum) * (firstSum - secondSum)), pairCount - 1, tails));
 					return;
 				}
 			}
@@ -420,7 +420,7 @@ internal partial class FormulaNodes
 			bool computed = false;
 			if (firstCount >= 2)
 			{
-				state.Iteration.Total /= (double) firstCount;
+				state.Iteration.Total /= firstCount;
 				double firstMean = state.Iteration.Total;
 				state.Iteration.Pass = 1;
 				first.PushToState(ref state);
@@ -432,7 +432,7 @@ internal partial class FormulaNodes
 				int secondCount = state.Iteration.Count;
 				if (secondCount >= 2)
 				{
-					state.Iteration.Total /= (double) secondCount;
+					state.Iteration.Total /= secondCount;
 					double secondMean = state.Iteration.Total;
 					state.Iteration.Pass = 1;
 					second.PushToState(ref state);
@@ -447,17 +447,17 @@ internal partial class FormulaNodes
 						double statistic = 0.0;
 						if (testType == 2)
 						{
-							degrees = (double) (firstCount + secondCount - 2);
+							degrees = firstCount + secondCount - 2;
 							// Equal-variance t uses the pooled sums of squares with n1 + n2 - 2
 							// degrees of freedom. Example: n1 = n2 = 3 and SS = 2 each gives df 4
 							// and t = |m1-m2| / sqrt(4) * sqrt(9*4/6).
-							statistic = System.Math.Abs(firstMean - secondMean) / System.Math.Sqrt(firstSquares + secondSquares) * System.Math.Sqrt((double) firstCount * (double) secondCount * degrees / (double) (firstCount + secondCount));
+							statistic = System.Math.Abs(firstMean - secondMean) / System.Math.Sqrt(firstSquares + secondSquares) * System.Math.Sqrt(firstCount * (double) secondCount * degrees / (firstCount + secondCount));
 						}
 						else
 						{
 							// Each value is the squared standard error of a mean, SS / (n-1) / n.
-							double firstError = firstSquares / (double) (firstCount - 1) / (double) firstCount;
-							double secondError = secondSquares / (double) (secondCount - 1) / (double) secondCount;
+							double firstError = firstSquares / (firstCount - 1) / firstCount;
+							double secondError = secondSquares / (secondCount - 1) / secondCount;
 							if (firstError + secondError == 0.0)
 							{
 								// This branch writes its error to the sink itself. Computed is
@@ -473,7 +473,7 @@ internal partial class FormulaNodes
 								// of the first error: df = 1 / (w²/(n1-1) + (1-w)²/(n2-1)). The
 								// result can be fractional. With equal errors and n1 = n2 = 5, w =
 								// 0.5 and df = 8.
-								degrees = 1.0 / (weight * weight / (double) (firstCount - 1) + (1.0 - weight) * (1.0 - weight) / (double) (secondCount - 1));
+								degrees = 1.0 / (weight * weight / (firstCount - 1) + (1.0 - weight) * (1.0 - weight) / (secondCount - 1));
 							}
 						}
 						if (defined)
@@ -691,7 +691,7 @@ internal partial class FormulaNodes
 			{
 				// The mean is formed before the test value is read. The second pass is needed only
 				// when sigma is absent and must be estimated from the sample.
-				state.Iteration.Total /= (double) count;
+				state.Iteration.Total /= count;
 				double value = testValue.EvaluateDouble(ref state);
 				if (sigma == null)
 				{
@@ -703,13 +703,13 @@ internal partial class FormulaNodes
 					{
 						// The node returns the lower-tail normal probability of sqrt(n)*(x -
 						// mean)/s. For n=4, mean 10, x=12 and s=2 the argument is 2.
-						sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt((double) count) * (value - state.Iteration.Total) / System.Math.Sqrt(state.Iteration.SecondarySum / (double) (count - 1))));
+						sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt(count) * (value - state.Iteration.Total) / System.Math.Sqrt(state.Iteration.SecondarySum / (count - 1))));
 						computed = true;
 					}
 				}
 				else
 				{
-					sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt((double) count) * (value - state.Iteration.Total) / sigma.EvaluateDouble(ref state)));
+					sink.method_54(ref state, FormulaNodes.StandardNormalCdf(System.Math.Sqrt(count) * (value - state.Iteration.Total) / sigma.EvaluateDouble(ref state)));
 					computed = true;
 				}
 			}

@@ -553,7 +553,7 @@ internal partial class FormulaNodes
                             // Type 2 is the pooled equal-variance test with n1 + n2 - 2 degrees of
                             // freedom.
                             freedom = firstCount + secondCount - 2;
-                            statistic = System.Math.Abs(firstMean - secondMean) / System.Math.Sqrt(firstSquares + secondSquares) * System.Math.Sqrt((double)firstCount * (double)secondCount * freedom / (firstCount + secondCount));
+                            statistic = System.Math.Abs(firstMean - secondMean) / System.Math.Sqrt(firstSquares + secondSquares) * System.Math.Sqrt(firstCount * (double)secondCount * freedom / (firstCount + secondCount));
                         }
                         else
                         {

@@ -516,7 +516,7 @@ internal partial class FormulaNodes
   /// </summary>
   private static int ReadMinArgCount(int value, int index)
   {
-    return !DateHelper.IsLeapYear(value) ? (int) FormulaNodes.ArgCountTableA[index] : (int) FormulaNodes.ArgCountTableB[index];
+    return !DateHelper.IsLeapYear(value) ? FormulaNodes.ArgCountTableA[index] : FormulaNodes.ArgCountTableB[index];
   }
 
   /// <summary>
@@ -525,7 +525,7 @@ internal partial class FormulaNodes
   /// </summary>
   private static int ReadMaxArgCount(int value, int index)
   {
-    return !DateHelper.IsLeapYear1900(value) ? (int) FormulaNodes.ArgCountTableA[index] : (int) FormulaNodes.ArgCountTableB[index];
+    return !DateHelper.IsLeapYear1900(value) ? FormulaNodes.ArgCountTableA[index] : FormulaNodes.ArgCountTableB[index];
   }
 
   /// <summary>

@@ -116,7 +116,7 @@ internal class GammaFunctions
 		// overflow.
 		while (true)
 		{
-			term *= x / (a + (double)(++n));
+			term *= x / (a + (++n));
 			double next = sum + term;
 			if (next == sum)
 			{
@@ -406,7 +406,7 @@ internal class GammaFunctions
 	{
 		int n = (int)x;
 		// 171 is the largest integer whose gamma fits in a double.
-		if ((double)n == x && n >= 1 && n <= 171)
+		if (n == x && n >= 1 && n <= 171)
 		{
 			return MathHelper.Factorial(n - 1);
 		}
@@ -547,13 +547,13 @@ internal class GammaFunctions
 		else
 		{
 			int integerPart = (int)x;
-			if ((double)integerPart == x && integerPart >= 1 && integerPart <= 171)
+			if (integerPart == x && integerPart >= 1 && integerPart <= 171)
 			{
 				return Math.Log(MathHelper.Factorial(integerPart - 1));
 			}
 			if (magnitudeWord < 1075838976)
 			{
-				double fraction = x - (double)integerPart;
+				double fraction = x - integerPart;
 				double p = fraction * (S0 + fraction * (S1 + fraction * (S2 + fraction * (S3 + fraction * (S4 + fraction * (S5 + fraction * S6))))));
 				double q = 1.0 + fraction * (R1 + fraction * (R2 + fraction * (R3 + fraction * (R4 + fraction * (R5 + fraction * R6)))));
 				result = 0.5 * fraction + p / q;
@@ -564,7 +564,7 @@ internal class GammaFunctions
 					double product = 1.0;
 					for (int k = integerPart - 1; k >= 2; k--)
 					{
-						product *= fraction + (double)k;
+						product *= fraction + k;
 					}
 					result += Math.Log(product);
 				}
@@ -625,7 +625,7 @@ internal class GammaFunctions
 				floor = y + TwoPow52;
 			}
 			octant = ((int)MathHelper.DoubleToBits(floor) & 1);
-			y = (double)octant;
+			y = octant;
 			octant <<= 2;
 		}
 		double value;
@@ -709,7 +709,7 @@ internal class GammaFunctions
 			{
 				term *= ratioSquared;
 				j += 2;
-				double next = sum + term / (double)(j + 1);
+				double next = sum + term / (j + 1);
 				if (next == sum)
 				{
 					break;

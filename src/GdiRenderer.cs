@@ -51,7 +51,7 @@ internal class GdiRenderer : ViewMetrics
     }
   }
 
-  internal override ShapeRenderer CreateLayout() => (ShapeRenderer) new MatrixTransform();
+  internal override ShapeRenderer CreateLayout() => new MatrixTransform();
 
   internal override void Reset()
   {
@@ -61,11 +61,11 @@ internal class GdiRenderer : ViewMetrics
     if (this.bitmap == null)
       return;
     this.bitmap.Dispose();
-    this.bitmap = (Bitmap) null;
+    this.bitmap = null;
     if (this.graphics == null)
       return;
     this.graphics.Dispose();
-    this.graphics = (System.Drawing.Graphics) null;
+    this.graphics = null;
   }
 
   internal override int GetColorIndex(SpreadsheetGear.Color.KnownColor knownColor)
@@ -86,7 +86,7 @@ internal class GdiRenderer : ViewMetrics
       holder.Dispose();
     }
     CachedFont font = new CachedFont(this, format);
-    format.SetExtension((FontHolderBase) font);
+    format.SetExtension(font);
     return font;
   }
 
@@ -108,7 +108,7 @@ internal class GdiRenderer : ViewMetrics
   internal override PictureHandle CreatePictureHandle(SpreadsheetGear.Shapes.IPictureFormat pictureFormat)
   {
     System.Drawing.Image image = SpreadsheetGear.Drawing.Image.GetImage(pictureFormat);
-    return image == null ? (PictureHandle) null : (PictureHandle) new ImageHolder(image);
+    return image == null ? null : (PictureHandle) new ImageHolder(image);
   }
 
   internal override bool TryReadBounds(
@@ -122,7 +122,7 @@ internal class GdiRenderer : ViewMetrics
   {
     using (MemoryStream memoryStream = new MemoryStream(data))
     {
-      using (System.Drawing.Imaging.Metafile metafile = new System.Drawing.Imaging.Metafile((Stream) memoryStream))
+      using (System.Drawing.Imaging.Metafile metafile = new System.Drawing.Imaging.Metafile(memoryStream))
       {
         GraphicsUnit pageUnit = GraphicsUnit.Display;
         // Bounds are read in display units; the return value is always true, and bad data throws
@@ -168,8 +168,8 @@ internal class GdiRenderer : ViewMetrics
     // GetImage may return null, in which case this throws.
     using (System.Drawing.Image image = SpreadsheetGear.Drawing.Image.GetImage(pictureFormat))
     {
-      width = (float) image.Width;
-      height = (float) image.Height;
+      width = image.Width;
+      height = image.Height;
       horizontalResolution = image.HorizontalResolution;
       verticalResolution = image.VerticalResolution;
     }
@@ -178,10 +178,10 @@ internal class GdiRenderer : ViewMetrics
   internal override byte[] ConvertImage(byte[] data)
   {
     // The whole encoded image is re-saved as PNG regardless of the input format.
-    using (System.Drawing.Image image = System.Drawing.Image.FromStream((Stream) new MemoryStream(data)))
+    using (System.Drawing.Image image = System.Drawing.Image.FromStream(new MemoryStream(data)))
     {
       ChunkStream2 output = new ChunkStream2();
-      image.Save((Stream) output, ImageFormat.Png);
+      image.Save(output, ImageFormat.Png);
       return output.ToArray();
     }
   }
@@ -197,7 +197,7 @@ internal class GdiRenderer : ViewMetrics
       PrinterResolution printerResolution = defaultPageSettings.PrinterResolution;
       setup.HorizontalDpi = (ushort) printerResolution.X;
       // Vertical dpi is set only when it differs from horizontal.
-      if ((int) printerResolution.X == (int) printerResolution.Y)
+      if (printerResolution.X == printerResolution.Y)
         return;
       setup.VerticalDpi = (ushort) printerResolution.Y;
     }
@@ -220,7 +220,7 @@ internal class GdiRenderer : ViewMetrics
   {
     // A 1x1 bitmap is enough to provide a Graphics for measuring without a real device.
     this.bitmap = new Bitmap(1, 1);
-    System.Drawing.Graphics bitmapGraphics = System.Drawing.Graphics.FromImage((System.Drawing.Image) this.bitmap);
+    System.Drawing.Graphics bitmapGraphics = System.Drawing.Graphics.FromImage(this.bitmap);
     this.SetGraphics(workbook, bitmapGraphics, flag, value);
   }
 
@@ -234,12 +234,12 @@ internal class GdiRenderer : ViewMetrics
   internal void InitializeFor(Worksheet2 worksheet, System.Drawing.Graphics graphics, bool flag, int value)
   {
     this.SetGraphics(worksheet.parentWorkbook, graphics, flag, value);
-    worksheet.UpdateViewport((ViewMetrics) this);
+    worksheet.UpdateViewport(this);
   }
 
   internal override void RenderChart(IChart chart)
   {
-    new ChartRendererFactory(chart).Render((ViewMetrics) this);
+    new ChartRendererFactory(chart).Render(this);
   }
 
   internal override void MeasureText(ElementKind kind, string text, CellFormat format, out double width, out double height)
@@ -271,7 +271,7 @@ internal class GdiRenderer : ViewMetrics
   {
     DoublePoint size = DoublePoint.Empty;
     CellFormat cellFormat = format.Font();
-    int rotation = (int) format.TextRotation();
+    int rotation = format.TextRotation();
     int runIndex = 0;
     int start = 0;
     int end = buffer.Length();
@@ -285,7 +285,7 @@ internal class GdiRenderer : ViewMetrics
       double segmentHeight;
       // Rotation 255 means stacked text: widths take the maximum and heights add up; otherwise
       // the runs are laid out as the drawing lays them out, each in its own font.
-      if (rotation == (int) byte.MaxValue)
+      if (rotation == byte.MaxValue)
       {
         this.MeasureLabel(kind, segment, cellFormat, out segmentWidth, out segmentHeight);
         if (segmentWidth > size.X())
@@ -297,11 +297,11 @@ internal class GdiRenderer : ViewMetrics
         TextRenderingHint hint = this.graphics.TextRenderingHint;
         using (GraphicsContext context = new GraphicsContext())
         {
-          context.Initialize(this.graphics, (ViewMetrics) this, false, false, false);
+          context.Initialize(this.graphics, this, false, false, false);
           ShapeElement element = new ShapeElement();
           element.LoadRuns(ref buffer, runs, cellFormat);
           int lines;
-          size = new CellTextRenderer(context).LayRuns(element, FloatRectangle.Empty, (float) maxWidth, (BorderStyle2) null, out lines);
+          size = new CellTextRenderer(context).LayRuns(element, FloatRectangle.Empty, (float) maxWidth, null, out lines);
         }
         this.graphics.TextRenderingHint = hint;
       }
@@ -329,7 +329,7 @@ internal class GdiRenderer : ViewMetrics
     System.Drawing.Font font = this.GetFont(format);
     width = this.GetMaxCharWidth(text, length, font);
     // Stacked text is one line per character, so height is line height times character count.
-    height = (double) font.GetHeight(this.GetGraphics()) * (double) length;
+    height = (double) font.GetHeight(this.GetGraphics()) * length;
   }
 
   internal DoublePoint MeasureString2(string text, System.Drawing.Font font)
@@ -400,5 +400,5 @@ internal class GdiRenderer : ViewMetrics
     ShapeGeometry.ApplyTransform(path, rectangle, angle, flipX, flipY);
   }
 
-  private DrawingSurface CreatePathShape(GraphicsPath path) => (DrawingSurface) new PathShape(path);
+  private DrawingSurface CreatePathShape(GraphicsPath path) => new PathShape(path);
 }

@@ -368,20 +368,20 @@ class GoalSeeker
 							{
 							case ProbeDirection.Up:
 								this.direction = ProbeDirection.Down;
-								probeStep = -this.baseStep * (double)(1 << this.probeExponent);
+								probeStep = -this.baseStep * (1 << this.probeExponent);
 								break;
 							case ProbeDirection.Down:
 								this.probeExponent++;
 								this.direction = ProbeDirection.DownFine;
-								probeStep = -this.baseStep / (double)(1 << this.probeExponent);
+								probeStep = -this.baseStep / (1 << this.probeExponent);
 								break;
 							case ProbeDirection.UpFine:
 								this.direction = ProbeDirection.Up;
-								probeStep = this.baseStep * (double)(1 << this.probeExponent);
+								probeStep = this.baseStep * (1 << this.probeExponent);
 								break;
 							default:
 								this.direction = ProbeDirection.UpFine;
-								probeStep = this.baseStep / (double)(1 << this.probeExponent);
+								probeStep = this.baseStep / (1 << this.probeExponent);
 								break;
 							}
 							this.step = probeStep;

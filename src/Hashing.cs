@@ -19,17 +19,17 @@ class Hashing
 			// Four bytes are packed at shifts 16, 12, 8, 0; the 12-bit shift overlaps bits of
 			// neighbouring bytes, so this is not a plain big-endian word. Changing it changes
 			// every stored hash.
-			num = Hashing.Mix(num) + ((int)data[offset] << 16) + ((int)data[offset + 1] << 12) + ((int)data[offset + 2] << 8) + (int)data[offset + 3];
+			num = Hashing.Mix(num) + (data[offset] << 16) + (data[offset + 1] << 12) + (data[offset + 2] << 8) + data[offset + 3];
 			offset += 4;
 		}
 		switch (num2 - offset)
 		{
 		case 1:
-			return Hashing.Mix(Hashing.Mix(num) + (int)data[offset]);
+			return Hashing.Mix(Hashing.Mix(num) + data[offset]);
 		case 2:
-			return Hashing.Mix(Hashing.Mix(num) + ((int)data[offset] << 16) + (int)data[offset + 1]);
+			return Hashing.Mix(Hashing.Mix(num) + (data[offset] << 16) + data[offset + 1]);
 		case 3:
-			return Hashing.Mix(Hashing.Mix(num) + ((int)data[offset] << 16) + ((int)data[offset + 1] << 8) + (int)data[offset + 2]);
+			return Hashing.Mix(Hashing.Mix(num) + (data[offset] << 16) + (data[offset + 1] << 8) + data[offset + 2]);
 		default:
 			// Also reached for an empty range, returning Mix of the seed.
 			return Hashing.Mix(num);
@@ -47,17 +47,17 @@ class Hashing
 		int num2 = offset + count;
 		while (offset + 4 <= num2)
 		{
-			num = Hashing.Mix(Hashing.Mix(Hashing.Mix(Hashing.Mix(num + (int)data[offset]) + (int)data[offset + 1]) + (int)data[offset + 2]) + (int)data[offset + 3]);
+			num = Hashing.Mix(Hashing.Mix(Hashing.Mix(Hashing.Mix(num + data[offset]) + data[offset + 1]) + data[offset + 2]) + data[offset + 3]);
 			offset += 4;
 		}
 		switch (num2 - offset)
 		{
 		case 1:
-			return Hashing.Mix(num + (int)data[offset]);
+			return Hashing.Mix(num + data[offset]);
 		case 2:
-			return Hashing.Mix(Hashing.Mix(num + (int)data[offset]) + (int)data[offset + 1]);
+			return Hashing.Mix(Hashing.Mix(num + data[offset]) + data[offset + 1]);
 		case 3:
-			return Hashing.Mix(Hashing.Mix(Hashing.Mix(num + (int)data[offset]) + (int)data[offset + 1]) + (int)data[offset + 2]);
+			return Hashing.Mix(Hashing.Mix(Hashing.Mix(num + data[offset]) + data[offset + 1]) + data[offset + 2]);
 		default:
 			// No trailing element; unlike HashByteRange, the state is returned without an extra
 			// Mix.
@@ -71,17 +71,17 @@ class Hashing
 		int num2 = offset + count;
 		while (offset + 4 <= num2)
 		{
-			num = Hashing.Mix(Hashing.Mix(Hashing.Mix(Hashing.Mix(num + (int)data[offset]) + (int)data[offset + 1]) + (int)data[offset + 2]) + (int)data[offset + 3]);
+			num = Hashing.Mix(Hashing.Mix(Hashing.Mix(Hashing.Mix(num + data[offset]) + data[offset + 1]) + data[offset + 2]) + data[offset + 3]);
 			offset += 4;
 		}
 		switch (num2 - offset)
 		{
 		case 1:
-			return Hashing.Mix(num + (int)data[offset]);
+			return Hashing.Mix(num + data[offset]);
 		case 2:
-			return Hashing.Mix(Hashing.Mix(num + (int)data[offset]) + (int)data[offset + 1]);
+			return Hashing.Mix(Hashing.Mix(num + data[offset]) + data[offset + 1]);
 		case 3:
-			return Hashing.Mix(Hashing.Mix(Hashing.Mix(num + (int)data[offset]) + (int)data[offset + 1]) + (int)data[offset + 2]);
+			return Hashing.Mix(Hashing.Mix(Hashing.Mix(num + data[offset]) + data[offset + 1]) + data[offset + 2]);
 		default:
 			return num;
 		}
@@ -89,7 +89,7 @@ class Hashing
 
 	private static int ReadUInt16(byte[] data, int offset)
 	{
-		return (int)data[offset] | (int)data[offset + 1] << 8;
+		return data[offset] | data[offset + 1] << 8;
 	}
 
 	internal static int HashUInt16Range(byte[] data, int offset, int count)

@@ -147,13 +147,13 @@ internal struct HslColor
 
   internal SpreadsheetGear.Color ToOpaqueColor()
   {
-    return this.ToColorArgb((int) byte.MaxValue);
+    return this.ToColorArgb(byte.MaxValue);
   }
 
   internal SpreadsheetGear.Color ToColorWithAlpha(double alpha)
   {
     // Alpha is a 0..1 fraction. Example: 0.5 gives 128.
-    return this.ToColorArgb((int) Math.Round(alpha * (double) byte.MaxValue));
+    return this.ToColorArgb((int) Math.Round(alpha * byte.MaxValue));
   }
 
   /// <summary>
@@ -178,7 +178,7 @@ internal struct HslColor
     // amount must lie in [0, 1]. amount*255 is truncated to an index into the 256-entry table; 0.5
     // gives index 127. Amount 1 leaves lightness unchanged, since the last entry is 1.0, and 0
     // gives black.
-    double factor = HslColor.shadeTable[(int) (amount * (double) byte.MaxValue)];
+    double factor = HslColor.shadeTable[(int) (amount * byte.MaxValue)];
     this.lightness = this.lightness * factor;
   }
 

@@ -393,12 +393,12 @@ internal struct InlineString
 		int num = 7;
 		if (this.byte_0 != 0)
 		{
-			num = (int)((int)this.byte_3 * 35937 + (int)this.byte_2 * 1089 + (int)this.byte_1 * 33 + this.byte_0);
+			num = this.byte_3 * 35937 + this.byte_2 * 1089 + this.byte_1 * 33 + this.byte_0;
 			// When byte_4 is zero, bytes 5 to 7 are zero too under the packing rule, so the upper
 			// half would add nothing.
 			if (this.byte_4 != 0)
 			{
-				num += (int)((int)this.byte_7 * 1448009541 + (int)this.byte_6 * 1291467969 + (int)this.byte_5 * 39135393 + this.byte_4 * 1185921);
+				num += this.byte_7 * 1448009541 + this.byte_6 * 1291467969 + this.byte_5 * 39135393 + this.byte_4 * 1185921;
 			}
 		}
 		return num;

@@ -38,7 +38,7 @@ internal struct Insets
     /// <summary>
     /// Tests the stored fields, so right and bottom count as zero only when 1 was passed for them.
     /// </summary>
-    internal bool IsEmpty() => (double) this.leftInset == 0.0 && (double) this.topInset == 0.0 && (double) this.rightInset == 0.0 && (double) this.bottomInset == 0.0;
+    internal bool IsEmpty() => this.leftInset == 0.0 && this.topInset == 0.0 && this.rightInset == 0.0 && this.bottomInset == 0.0;
 
     internal float GetLeftInset() => this.leftInset;
 
@@ -59,5 +59,5 @@ internal struct Insets
     /// <summary>
     /// Prints the stored fields, so right and bottom appear in their 1 minus value form.
     /// </summary>
-    public override string ToString() => "leftInset = " + (object) this.leftInset + ", topInset = " + (object) this.topInset + ", rightInset = " + (object) this.rightInset + ", bottomInset = " + (object) this.bottomInset;
+    public override string ToString() => "this.leftInset = " + leftInset + ", this.topInset = " + topInset + ", this.rightInset = " + rightInset + ", this.bottomInset = " + bottomInset;
 }

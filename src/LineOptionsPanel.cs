@@ -141,7 +141,7 @@ class LineOptionsPanel : OptionsPanelBase
 			ColorValue color = this.colorPickerSolid.GetColor();
 			LineDashStyle lineDashStyle = this.dashStylePicker.GetDashStyle();
 			// The trackbar runs 0 to 100, so a value of 35 becomes a transparency of 0.35.
-			double value = (double)this.trackBarSolidTransparency.Value / 100.0;
+			double value = this.trackBarSolidTransparency.Value / 100.0;
 			double weight = this.weightInput.GetParsedValue();
 			// Choosing Solid resets transparency to 0 and weight to the default read in Apply, and
 			// marks both as changed, plus colour and dash style when their pickers report it.

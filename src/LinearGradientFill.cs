@@ -119,7 +119,7 @@ internal class LinearGradientFill : MatrixFillBase
 		fill.sweepAngle = sweepAngle;
 		// Pie and integer ellipse or rectangle fills go through ApplyTransform with float bounds
 		// rather than Apply.
-		this.ApplyTransform(new FloatRectangle((float)fill.left, (float)fill.top, (float)fill.width, (float)fill.height), new ReaderCallback(fill.Draw));
+		this.ApplyTransform(new FloatRectangle(fill.left, fill.top, fill.width, fill.height), new ReaderCallback(fill.Draw));
 	}
 
 	internal override void DrawPolygon(GraphicsContext graphics, Point[] points)
@@ -184,7 +184,7 @@ internal class LinearGradientFill : MatrixFillBase
 		fill.height = height;
 		// Despite its name, FillEllipse2 fills a rectangle; the helper it uses calls
 		// FillRectangle.
-		this.ApplyTransform(new FloatRectangle((float)fill.left, (float)fill.top, (float)fill.width, (float)fill.height), new ReaderCallback(fill.Draw));
+		this.ApplyTransform(new FloatRectangle(fill.left, fill.top, fill.width, fill.height), new ReaderCallback(fill.Draw));
 	}
 
 	/// <summary>
@@ -199,7 +199,7 @@ internal class LinearGradientFill : MatrixFillBase
 		fill.top = top;
 		fill.width = width;
 		fill.height = height;
-		this.ApplyTransform(new FloatRectangle((float)fill.left, (float)fill.top, (float)fill.width, (float)fill.height), new ReaderCallback(fill.Draw));
+		this.ApplyTransform(new FloatRectangle(fill.left, fill.top, fill.width, fill.height), new ReaderCallback(fill.Draw));
 	}
 
 	private readonly LinearGradientBrush brush;
@@ -256,7 +256,7 @@ internal class LinearGradientFill : MatrixFillBase
 
 		internal void Draw()
 		{
-			this.graphics.GetGraphics().FillPie(this.owner.brush, (float)this.left, (float)this.top, (float)this.width, (float)this.height, this.startAngle, this.sweepAngle);
+			this.graphics.GetGraphics().FillPie(this.owner.brush, this.left, this.top, this.width, this.height, this.startAngle, this.sweepAngle);
 		}
 	}
 

@@ -136,8 +136,8 @@ internal abstract class MatrixFillBase : ShapeRendererBase
           float[] blendPositions = new float[63];
           for (int index = 0; index < 32 /*0x20*/; ++index)
           {
-            blendPositions[index] = (float) index / 31f * midpoint;
-            blendPositions[62 - index] = 1f - (float) index / 31f * (1f - midpoint);
+            blendPositions[index] = index / 31f * midpoint;
+            blendPositions[62 - index] = 1f - index / 31f * (1f - midpoint);
           }
           blend = new Blend(63)
           {

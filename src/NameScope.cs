@@ -1074,7 +1074,7 @@ internal class NameScope : IDisposable
             // before Close. With a 16-byte block, 100 bytes gives 100 % 16 = 4 and 12 zero bytes
             // (112 total). A length that is already a multiple of 16 gives padding 16, which the
             // check below turns into no padding.
-            int padding = 16 - (int)(length % (long)encryptor.InputBlockSize);
+            int padding = 16 - (int)(length % encryptor.InputBlockSize);
             if (padding < 16)
             {
                 while (padding > 0)

@@ -632,7 +632,7 @@ internal class NumberFormat2 : IRunnable
             ushort id = reader.ReadUInt16();
             if (id < EntryCount())
             {
-                NumberFormat2 result = entries[(int)id];
+                NumberFormat2 result = entries[id];
                 if (result != null)
                 {
                     return result;
@@ -642,7 +642,7 @@ internal class NumberFormat2 : IRunnable
             {
                 id = 0;
             }
-            return GetEntry((int)id);
+            return GetEntry(id);
         }
         internal NumberFormat2 PeekEntry(int id)
         {
@@ -955,7 +955,7 @@ internal class NumberFormat2 : IRunnable
         [System.Runtime.CompilerServices.SpecialName]
         internal int GetSectionIndex()
         {
-            return (int)sectionIndex;
+            return sectionIndex;
         }
         [System.Runtime.CompilerServices.SpecialName]
         internal void SetSectionIndex(int value)
@@ -1184,7 +1184,7 @@ internal class NumberFormat2 : IRunnable
         }
         internal bool RenderScaled(Worksheet2 sheet, int row, int column, bool forDisplay)
         {
-            int maxDigits = (int)sectionIndex;
+            int maxDigits = sectionIndex;
             if (!scaled)
             {
                 return false;
@@ -1789,7 +1789,7 @@ internal class NumberFormat2 : IRunnable
         [System.Runtime.CompilerServices.SpecialName]
         internal int DecimalDigitCount()
         {
-            return (int)decimalDigits;
+            return decimalDigits;
         }
         [System.Runtime.CompilerServices.SpecialName]
         internal SectionKind Kind()
@@ -1934,7 +1934,7 @@ internal class NumberFormat2 : IRunnable
             {
                 output.Append('F');
             }
-            int digits = decimalDigits <= 15 ? (int)decimalDigits : 15;
+            int digits = decimalDigits <= 15 ? decimalDigits : 15;
             output.AppendInt(digits);
         }
         internal bool HasLeadingLiteral()
@@ -2346,7 +2346,7 @@ internal class NumberFormat2 : IRunnable
                         exponent = MathHelper.DecimalExponent(bits, ref value);
                         if (HasFractionFlag())
                         {
-                            int mantissaDigits = (int)integerDigits;
+                            int mantissaDigits = integerDigits;
                             if (mantissaDigits != 0)
                             {
                                 mantissaDigits = WrapIndex(mantissaDigits, exponent);
@@ -2361,7 +2361,7 @@ internal class NumberFormat2 : IRunnable
                                     exponent++;
                                     if (integerDigits != 0)
                                     {
-                                        mantissaDigits = WrapIndex((int)integerDigits, exponent);
+                                        mantissaDigits = WrapIndex(integerDigits, exponent);
                                     }
                                 }
                                 integerLength = Math.Min(mantissaDigits, available);
@@ -2374,7 +2374,7 @@ internal class NumberFormat2 : IRunnable
                         }
                         else if (exponent + decimalDigits < 15)
                         {
-                            long digits = ToBitsScaled(ref value, (int)decimalDigits);
+                            long digits = ToBitsScaled(ref value, decimalDigits);
                             if (digits != 0L)
                             {
                                 state.digits.AppendLong(digits);
@@ -2426,14 +2426,14 @@ internal class NumberFormat2 : IRunnable
                         state.digits.SetLength(available);
                         available = integerLength;
                     }
-                    if (available <= 0 && HasFractionFlag() && state.digits.Length() == 0 && ((int)integerDigits | (int)decimalDigits) != 0)
+                    if (available <= 0 && HasFractionFlag() && state.digits.Length() == 0 && (integerDigits | decimalDigits) != 0)
                     {
                         state.digits.Append('0');
                         integerLength = 1;
                         available = 1;
                     }
                 }
-                placesLeft = (int)integerDigits;
+                placesLeft = integerDigits;
                 if (negative && showSign)
                 {
                     output.Append('-');
@@ -2453,7 +2453,7 @@ internal class NumberFormat2 : IRunnable
                         else
                         {
                             value *= 86400.0;
-                            MathHelper.RoundToDecimals(ref value, (int)scale);
+                            MathHelper.RoundToDecimals(ref value, scale);
                             date.SetSerial(value / 86400.0, use1904);
                         }
                     }
@@ -2471,7 +2471,7 @@ internal class NumberFormat2 : IRunnable
                             return false;
                         }
                     }
-                    double unitsPerDay = 86400.0 * MathHelper.Pow10((int)scale);
+                    double unitsPerDay = 86400.0 * MathHelper.Pow10(scale);
                     value = Math.Floor(value * unitsPerDay + 0.5);
                     double elapsedUnits;
                     if ((dateFlags & DateFlags.HoursOnly) != DateFlags.None)
@@ -2602,7 +2602,7 @@ internal class NumberFormat2 : IRunnable
                                 output.Append(ref state.digits, digitIndex, available);
                                 digitIndex += available;
                             }
-                            placesLeft = (int)decimalDigits;
+                            placesLeft = decimalDigits;
                             available = state.digits.Length() - digitIndex;
                             padZero = false;
                             padPlaceholder = false;
@@ -2613,7 +2613,7 @@ internal class NumberFormat2 : IRunnable
                         break;
                     case FormatToken.FractionSlash:
                         output.Append('/');
-                        placesLeft = (int)decimalDigits;
+                        placesLeft = decimalDigits;
                         state.digits.SetLength(0);
                         state.digits.AppendWhole(denominatorValue);
                         available = state.digits.Length();
@@ -2663,7 +2663,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.MonthTwoDigit:
                     case FormatToken.MonthDigit:
                         {
-                            int number = ((int)tokens[i++] == 0) ? date.Month() : date.Minute();
+                            int number = (tokens[i++] == 0) ? date.Month() : date.Minute();
                             if (token == FormatToken.MonthTwoDigit && number < 10)
                             {
                                 output.Append('0');
@@ -2697,7 +2697,7 @@ internal class NumberFormat2 : IRunnable
                             {
                                 year += 543;
                             }
-                            if ((int)tokens[i++] != 0)
+                            if (tokens[i++] != 0)
                             {
                                 if (year == 0)
                                 {
@@ -3711,7 +3711,7 @@ internal class NumberFormat2 : IRunnable
                     }
                     if (denominator != 0)
                     {
-                        value = Math.Floor(value * (double)denominator + 0.5) / (double)denominator;
+                        value = Math.Floor(value * denominator + 0.5) / denominator;
                     }
                     else
                     {
@@ -3731,7 +3731,7 @@ internal class NumberFormat2 : IRunnable
                 }
                 else
                 {
-                    MathHelper.RoundToDecimals(ref value, (int)decimalDigits);
+                    MathHelper.RoundToDecimals(ref value, decimalDigits);
                 }
                 if (HasPercentFlag())
                 {
@@ -3897,7 +3897,7 @@ internal class NumberFormat2 : IRunnable
                 output.AppendNumber(conditionValue, context.method_79());
                 output.Append(']');
             }
-            int placesLeft = (int)integerDigits;
+            int placesLeft = integerDigits;
             int i = 0;
             while (i < tokens.Length)
             {
@@ -3907,7 +3907,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.DigitZero:
                     case FormatToken.DigitHash:
                     case FormatToken.DigitSpace:
-                        if (useThousands && placesLeft >= 3 && placesLeft % 3 == 0 && placesLeft < (int)integerDigits)
+                        if (useThousands && placesLeft >= 3 && placesLeft % 3 == 0 && placesLeft < integerDigits)
                         {
                             output.Append(invariant ? ',' : context.method_79().ThousandsSeparator());
                         }
@@ -3926,7 +3926,7 @@ internal class NumberFormat2 : IRunnable
                         placesLeft--;
                         if (placesLeft == 0 && scale != 0)
                         {
-                            output.Append(invariant ? ',' : context.method_79().ThousandsSeparator(), (int)scale);
+                            output.Append(invariant ? ',' : context.method_79().ThousandsSeparator(), scale);
                         }
                         break;
                     case FormatToken.DecimalPoint:
@@ -3992,7 +3992,7 @@ internal class NumberFormat2 : IRunnable
                     case FormatToken.YearFull:
                         {
                             char yearChar = (token == FormatToken.YearShort) ? 'y' : 'b';
-                            bool fourDigits = (int)tokens[i++] != 0;
+                            bool fourDigits = tokens[i++] != 0;
                             output.Append(yearChar, fourDigits ? 4 : 2);
                             break;
                         }

@@ -274,7 +274,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // tableLayoutPanelPrint
         // 
-        this.tableLayoutPanelPrint.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+        this.tableLayoutPanelPrint.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
         this.tableLayoutPanelPrint.AutoSize = true;
         this.tableLayoutPanelPrint.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.tableLayoutPanelPrint.ColumnCount = 1;
@@ -293,8 +293,8 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // buttonPrint
         // 
-        this.buttonPrint.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+        this.buttonPrint.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
         this.buttonPrint.AutoSize = true;
         this.buttonPrint.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.buttonPrint.Location = new System.Drawing.Point(3, 3);
@@ -307,8 +307,8 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // buttonPrintPreview
         // 
-        this.buttonPrintPreview.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+        this.buttonPrintPreview.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
         this.buttonPrintPreview.AutoSize = true;
         this.buttonPrintPreview.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.buttonPrintPreview.Location = new System.Drawing.Point(3, 37);
@@ -372,7 +372,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // labelTop
         // 
-        this.labelTop.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+        this.labelTop.Anchor = (System.Windows.Forms.AnchorStyles.Left);
         this.labelTop.AutoSize = true;
         this.labelTop.Location = new System.Drawing.Point(3, 6);
         this.labelTop.Name = "labelTop";
@@ -382,7 +382,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // labelLeft
         // 
-        this.labelLeft.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+        this.labelLeft.Anchor = (System.Windows.Forms.AnchorStyles.Left);
         this.labelLeft.AutoSize = true;
         this.labelLeft.Location = new System.Drawing.Point(3, 32);
         this.labelLeft.Name = "labelLeft";
@@ -392,7 +392,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // labelRight
         // 
-        this.labelRight.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+        this.labelRight.Anchor = (System.Windows.Forms.AnchorStyles.Left);
         this.labelRight.AutoSize = true;
         this.labelRight.Location = new System.Drawing.Point(135, 32);
         this.labelRight.Name = "labelRight";
@@ -402,7 +402,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // labelFooter
         // 
-        this.labelFooter.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+        this.labelFooter.Anchor = (System.Windows.Forms.AnchorStyles.Left);
         this.labelFooter.AutoSize = true;
         this.labelFooter.Location = new System.Drawing.Point(135, 58);
         this.labelFooter.Name = "labelFooter";
@@ -464,7 +464,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // labelHeader
         // 
-        this.labelHeader.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+        this.labelHeader.Anchor = (System.Windows.Forms.AnchorStyles.Left);
         this.labelHeader.AutoSize = true;
         this.labelHeader.Location = new System.Drawing.Point(135, 6);
         this.labelHeader.Name = "labelHeader";
@@ -487,7 +487,7 @@ class PageSetupMarginsView : OptionsPanelBase
         // 
         // labelBottom
         // 
-        this.labelBottom.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+        this.labelBottom.Anchor = (System.Windows.Forms.AnchorStyles.Left);
         this.labelBottom.AutoSize = true;
         this.labelBottom.Location = new System.Drawing.Point(3, 58);
         this.labelBottom.Name = "labelBottom";

@@ -4,7 +4,7 @@
 /// </summary>
 class PanelChartAreaFormat : HelpOptionsPanel
 {
-	public PanelChartAreaFormat() : this((WorkbookSetContext)null)
+	public PanelChartAreaFormat() : this(null)
 	{
 	}
 

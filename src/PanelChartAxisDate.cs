@@ -16,7 +16,7 @@ class PanelChartAxisDate : OptionsPanelBase
 
 	#region Constructor and InitializeComponent
 
-	public PanelChartAxisDate() : this((WorkbookSetContext)null)
+	public PanelChartAxisDate() : this(null)
 	{
 	}
 

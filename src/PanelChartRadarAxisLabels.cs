@@ -4,7 +4,7 @@
 /// </summary>
 class PanelChartRadarAxisLabels : HelpOptionsPanel
 {
-	public PanelChartRadarAxisLabels() : this((WorkbookSetContext)null)
+	public PanelChartRadarAxisLabels() : this(null)
 	{
 	}
 

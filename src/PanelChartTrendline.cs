@@ -276,7 +276,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// applies. This replaces the designer's 255, so the spinner never offers a period longer
 		// than the series.
 		if (canShowPeriod && enabled)
-			this.numericUpDownPeriod.Maximum = (decimal)this.Limits.GetMaxPeriod();
+			this.numericUpDownPeriod.Maximum = this.Limits.GetMaxPeriod();
 		this.labelForward.Enabled = this.textBoxForward.Enabled = canShowForward && enabled;
 		this.labelBackward.Enabled = this.textBoxBackward.Enabled = canShowForward && enabled;
 		this.labelName.Enabled = this.radioButtonNameAuto.Enabled = this.radioButtonNameManual.Enabled = canShowLookFeel && enabled;
@@ -429,7 +429,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// labelIntercept
 		// 
-		this.labelIntercept.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.labelIntercept.Anchor = AnchorStyles.Left;
 		this.labelIntercept.AutoSize = true;
 		this.labelIntercept.Location = new System.Drawing.Point(3, 28);
 		this.labelIntercept.Name = "labelIntercept";
@@ -439,7 +439,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// labelName
 		// 
-		this.labelName.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.labelName.Anchor = AnchorStyles.Left;
 		this.labelName.AutoSize = true;
 		this.labelName.Location = new System.Drawing.Point(3, 5);
 		this.labelName.Name = "labelName";
@@ -708,7 +708,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// labelOrder
 		// 
-		this.labelOrder.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.labelOrder.Anchor = AnchorStyles.Left;
 		this.labelOrder.AutoSize = true;
 		this.labelOrder.Location = new System.Drawing.Point(122, 97);
 		this.labelOrder.Name = "labelOrder";
@@ -718,7 +718,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// labelPeriod
 		// 
-		this.labelPeriod.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.labelPeriod.Anchor = AnchorStyles.Left;
 		this.labelPeriod.AutoSize = true;
 		this.labelPeriod.Location = new System.Drawing.Point(122, 121);
 		this.labelPeriod.Name = "labelPeriod";
@@ -728,7 +728,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// numericUpDownOrder
 		// 
-		this.numericUpDownOrder.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.numericUpDownOrder.Anchor = AnchorStyles.Left;
 		this.numericUpDownOrder.Location = new System.Drawing.Point(168, 95);
 		this.numericUpDownOrder.Margin = new System.Windows.Forms.Padding(3, 3, 3, 0);
 		this.numericUpDownOrder.Maximum = new decimal(new int[] {
@@ -752,7 +752,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// numericUpDownPeriod
 		// 
-		this.numericUpDownPeriod.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.numericUpDownPeriod.Anchor = AnchorStyles.Left;
 		this.numericUpDownPeriod.Location = new System.Drawing.Point(168, 118);
 		this.numericUpDownPeriod.Maximum = new decimal(new int[] {
 																	 255,
@@ -806,7 +806,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// labelForward
 		// 
-		this.labelForward.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.labelForward.Anchor = AnchorStyles.Left;
 		this.labelForward.AutoSize = true;
 		this.labelForward.Location = new System.Drawing.Point(3, 6);
 		this.labelForward.Name = "labelForward";
@@ -823,7 +823,7 @@ internal class PanelChartTrendline : OptionsPanelBase
 		// 
 		// labelBackward
 		// 
-		this.labelBackward.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left));
+		this.labelBackward.Anchor = AnchorStyles.Left;
 		this.labelBackward.AutoSize = true;
 		this.labelBackward.Location = new System.Drawing.Point(138, 6);
 		this.labelBackward.Name = "labelBackward";

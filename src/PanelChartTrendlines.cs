@@ -15,7 +15,7 @@ class PanelChartTrendlines : OptionsPanelBase
 	/// <summary>
 	/// Parameterless constructor passes a null context, which the base class receives as is.
 	/// </summary>
-	public PanelChartTrendlines() : this((WorkbookSetContext)null)
+	public PanelChartTrendlines() : this(null)
 	{
 	}
 

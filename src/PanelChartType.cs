@@ -18,7 +18,7 @@ class PanelChartType : OptionsPanelBase
 	LineLabel lineLabelChartType;
 	System.Windows.Forms.TableLayoutPanel tableLayoutPanelChartType;
 
-	public PanelChartType() : this((WorkbookSetContext)null, true)
+	public PanelChartType() : this(null, true)
 	{
 	}
 

@@ -29,7 +29,7 @@ class PanelConditionalFormat : OptionsPanelBase
 	System.Windows.Forms.ComboBox comboBoxType;
 	System.Windows.Forms.ComboBox comboBoxOperator;
 
-	public PanelConditionalFormat() : this((WorkbookSetContext)null)
+	public PanelConditionalFormat() : this(null)
 	{
 	}
 

@@ -15,7 +15,7 @@ class PanelConditionalFormats : OptionsPanelBase
 	/// <summary>
 	/// Parameterless constructor passes a null context, which the base class receives as is.
 	/// </summary>
-	public PanelConditionalFormats() : this((WorkbookSetContext)null)
+	public PanelConditionalFormats() : this(null)
 	{
 	}
 

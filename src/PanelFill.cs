@@ -10,7 +10,7 @@ using SpreadsheetGear.Commands;
 internal class PanelFill : OptionsPanelBase
 {
     public PanelFill()
-        : this((WorkbookSetContext)null)
+        : this(null)
     {
     }
 

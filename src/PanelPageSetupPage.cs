@@ -514,7 +514,7 @@ class PanelPageSetupPage : OptionsPanelBase
         // 
         // tableLayoutPanelPrint
         // 
-        this.tableLayoutPanelPrint.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+        this.tableLayoutPanelPrint.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
         this.tableLayoutPanelPrint.AutoSize = true;
         this.tableLayoutPanelPrint.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.tableLayoutPanelPrint.ColumnCount = 1;
@@ -533,8 +533,8 @@ class PanelPageSetupPage : OptionsPanelBase
         // 
         // buttonPrint
         // 
-        this.buttonPrint.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+        this.buttonPrint.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
         this.buttonPrint.AutoSize = true;
         this.buttonPrint.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.buttonPrint.Location = new System.Drawing.Point(3, 3);
@@ -547,8 +547,8 @@ class PanelPageSetupPage : OptionsPanelBase
         // 
         // buttonPrintPreview
         // 
-        this.buttonPrintPreview.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+        this.buttonPrintPreview.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
         this.buttonPrintPreview.AutoSize = true;
         this.buttonPrintPreview.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.buttonPrintPreview.Location = new System.Drawing.Point(3, 37);

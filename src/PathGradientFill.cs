@@ -79,7 +79,7 @@ internal abstract class PathGradientFill : MatrixFillBase
     fill.sweepAngle = sweepAngle;
     // Uses ApplyTransform with the full ellipse box, not the bounds of the pie slice, so the
     // gradient spans the whole ellipse whatever the sweep angle.
-    this.ApplyTransform(new FloatRectangle((float)(fill.x), (float)(fill.y), (float)(fill.width), (float)(fill.height)), new ReaderCallback(fill.Execute));
+    this.ApplyTransform(new FloatRectangle(fill.x, fill.y, fill.width, fill.height), new ReaderCallback(fill.Execute));
   }
 
   override internal void DrawPolygon(GraphicsContext context, global::System.Drawing.Point[] points)
@@ -144,7 +144,7 @@ internal abstract class PathGradientFill : MatrixFillBase
     fill.height = height;
     // Despite the name, this fills a rectangle. The float box is built from the ints before the
     // callback runs.
-    this.ApplyTransform(new FloatRectangle((float)(fill.x), (float)(fill.y), (float)(fill.width), (float)(fill.height)), new ReaderCallback(fill.Execute));
+    this.ApplyTransform(new FloatRectangle(fill.x, fill.y, fill.width, fill.height), new ReaderCallback(fill.Execute));
   }
 
   /// <summary>
@@ -159,7 +159,7 @@ internal abstract class PathGradientFill : MatrixFillBase
     fill.y = y;
     fill.width = width;
     fill.height = height;
-    this.ApplyTransform(new FloatRectangle((float)(fill.x), (float)(fill.y), (float)(fill.width), (float)(fill.height)), new ReaderCallback(fill.Execute));
+    this.ApplyTransform(new FloatRectangle(fill.x, fill.y, fill.width, fill.height), new ReaderCallback(fill.Execute));
   }
 
   /// <summary>
@@ -273,7 +273,7 @@ internal abstract class PathGradientFill : MatrixFillBase
 
     internal void Execute()
     {
-      this.target.GetGraphics().FillPie(this.owner.brush, (float)this.x, (float)this.y, (float)this.width, (float)this.height, this.startAngle, this.sweepAngle);
+      this.target.GetGraphics().FillPie(this.owner.brush, this.x, this.y, this.width, this.height, this.startAngle, this.sweepAngle);
     }
   }
 

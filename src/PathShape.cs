@@ -48,7 +48,7 @@ internal class PathShape : DrawingSurface
   /// </summary>
   internal override bool IsVisible2(int x, int y, int width)
   {
-    using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, (float) width))
+    using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, width))
     {
       return this.GetPath().IsOutlineVisible(x, y, pen);
     }

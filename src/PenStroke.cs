@@ -45,14 +45,14 @@ internal class PenStroke : LineStyle2
 		int y2 = span.GetY2();
 		int x1 = span.GetX1();
 		int y1 = span.GetY1();
-		double angle = Math.Atan2((double)(y2 - y1), (double)(x2 - x1));
+		double angle = Math.Atan2(y2 - y1, x2 - x1);
 		double sin = Math.Sin(angle);
 		double cos = Math.Cos(angle);
-		PointF tip = new PointF((float)x1, (float)y1);
+		PointF tip = new PointF(x1, y1);
 		// The two wings are the length and half-width offsets rotated by the line's angle, one on
 		// each side of the line.
-		PointF wing1 = new PointF((float)((double)x1 + ((double)length * cos - (double)halfWidth * sin)), (float)((double)y1 + ((double)length * sin + (double)halfWidth * cos)));
-		PointF wing2 = new PointF((float)((double)x1 + ((double)length * cos + (double)halfWidth * sin)), (float)((double)y1 - ((double)halfWidth * cos - (double)length * sin)));
+		PointF wing1 = new PointF((float)(x1 + ((double)length * cos - (double)halfWidth * sin)), (float)(y1 + ((double)length * sin + (double)halfWidth * cos)));
+		PointF wing2 = new PointF((float)(x1 + ((double)length * cos + (double)halfWidth * sin)), (float)(y1 - ((double)halfWidth * cos - (double)length * sin)));
 		this.DrawLine2(graphics, span);
 		PointF[] points = new PointF[]
 		{

@@ -50,11 +50,11 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
     }
     internal bool HasSelectedItem() {
         // The object cast compares references, so no == operator on T can change the result.
-        return (object)GetSelectedItem() != null;
+        return GetSelectedItem() != null;
     }
     internal int GetSelectedIndex() {
         T item = GetSelectedItem();
-        if ((object)item == null) {
+        if (item == null) {
             return NoIndex;
         }
         return item.GetIndex();
@@ -283,7 +283,7 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
     }
     private void UpdateToolTip(T previous, bool showToolTip) {
         T hovered = GetHoveredItem();
-        if (showToolTip && (object)hovered != null && !string.IsNullOrEmpty(hovered.GetDisplayName())) {
+        if (showToolTip && hovered != null && !string.IsNullOrEmpty(hovered.GetDisplayName())) {
             toolTip.SetToolTip(this, hovered.GetDisplayName());
         } else {
             toolTip.RemoveAll();
@@ -294,7 +294,7 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
     }
     private int GetHoveredIndex() {
         T item = GetHoveredItem();
-        if ((object)item == null) {
+        if (item == null) {
             return NoIndex;
         }
         return item.GetIndex();
@@ -309,7 +309,7 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
     }
     private void SelectAt(int x, int y) {
         // A click outside every item leaves the selection as it is.
-        if ((object)FindItemAt(x, y) != null) {
+        if (FindItemAt(x, y) != null) {
             T target = default(T);
             foreach (T item in GetItemList()) {
                 if (item.HitTest(x, y)) {
@@ -319,7 +319,7 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
                     break;
                 }
             }
-            ApplySelection(candidate => (object)candidate == (object)target);
+            ApplySelection(candidate => candidate == target);
         }
     }
     private bool SelectIndex(int index) {
@@ -330,7 +330,7 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
                 break;
             }
         }
-        return ApplySelection(candidate => (object)candidate == (object)target);
+        return ApplySelection(candidate => candidate == target);
     }
     private bool SelectHovered() {
         int index = GetHoveredIndex();
@@ -352,7 +352,7 @@ internal abstract class PickerControl<T> : System.Windows.Forms.Control where T 
     private bool CommitSelection(T previous) {
         // The event fires only when the checked item changes by reference. Re-selecting the
         // checked item returns false.
-        if ((object)previous != (object)GetSelectedItem()) {
+        if (previous != GetSelectedItem()) {
             // After a selection change, the hover is cleared.
             ClearSelection();
             RaiseSelectionChanged();

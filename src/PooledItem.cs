@@ -127,7 +127,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
             // Tracking is registered before the new value is counted; IRunnable.Run undoes this
             // later by releasing the value and clearing it.
             Registry().RegisterDeferred(this);
-            ((ICounterSource)value).Acquire();
+            value.Acquire();
         }
     }
 
@@ -285,7 +285,7 @@ internal abstract class PooledItem<T, U> : TrackedItem<T>, ICounterSource, IRunn
 
     void IRunnable.Run()
     {
-        ((ICounterSource)Owner).Release();
+        Owner.Release();
         // Clearing the field lets the next GetOrCreate build and look up a new pooled value.
         Owner = default(T);
     }

@@ -494,7 +494,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                         {
                                             if (char.IsDigit (text_ [i + 2]))
                                             {
-                                                int num4 = (int) text_[i + 2] - 48;
+                                                int num4 = text_[i + 2] - 48;
                                                 i += 2;
                                                 while (i + 1 < text_.Length)
                                                 {
@@ -502,7 +502,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                                     {
                                                         break;
                                                     }
-                                                    num4 = num4 * 10 + (int) (text_[++i] - '0');
+                                                    num4 = num4 * 10 + (text_[++i] - '0');
                                                 }
                                                 if (isPlus)
                                                 {
@@ -589,7 +589,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                                 // In "&12345" the size becomes 1234 and '5' is printed.
                                 if (char.IsDigit (char_))
                                 {
-                                    int num5 = (int) char_ - 48;
+                                    int num5 = char_ - 48;
                                     while (i + 1 < text_.Length)
                                     {
                                         if (num5 >= 1000)
@@ -601,11 +601,11 @@ internal abstract class PrintArea : UIElement.ElementBase
                                             break;
                                         }
                                         i++;
-                                        num5 = num5 * 10 + (int) (char_ - 48);
+                                        num5 = num5 * 10 + (char_ - 48);
                                     }
                                     if (stringBuilder_.Length == 0)
                                     {
-                                        fontSize = (float) num5;
+                                        fontSize = num5;
                                     }
                                 }
                                 else

@@ -437,7 +437,7 @@ internal class PropertyBag
     DrawingTypes.CatalogEntry entry = value as DrawingTypes.CatalogEntry;
     if (entry != null)
     {
-      if ((object) target != (object) source)
+      if (target != source)
       {
         entry = target.GetOrCreateChartState(true).GetBlipStore().Import(entry);
         value = entry;
@@ -505,7 +505,7 @@ internal class PropertyBag
         }
         else
         {
-          property.data = cursor.ReadBytes(ClampLength((long) property.rawValue + remaining, cursor));
+          property.data = cursor.ReadBytes(ClampLength(property.rawValue + remaining, cursor));
           remaining = 0;
         }
       }
@@ -513,7 +513,7 @@ internal class PropertyBag
 
     private static int ClampLength(long length, ChunkStream.ChunkCursor cursor)
     {
-      return (int) Math.Max(0L, Math.Min(length, (long) Math.Max(0, cursor.Available)));
+      return (int) Math.Max(0L, Math.Min(length, Math.Max(0, cursor.Available)));
     }
   }
 
@@ -1503,7 +1503,7 @@ internal class PropertyBag
 
     internal XlsRecordReader(byte[] bytes)
     {
-      this.reader = new BinaryReader((Stream) new MemoryStream(bytes ?? Empty, false));
+      this.reader = new BinaryReader(new MemoryStream(bytes ?? Empty, false));
       if (this.reader.BaseStream.Length < 6L)
       {
         this.elementSize = 0;
@@ -1520,7 +1520,7 @@ internal class PropertyBag
         if (this.elementSize == 0)
           this.end = this.start;
         else
-          this.end = this.start + this.elementSize * Math.Min((long) this.count, (this.reader.BaseStream.Length - this.start) / (long) this.elementSize);
+          this.end = this.start + this.elementSize * Math.Min(this.count, (this.reader.BaseStream.Length - this.start) / this.elementSize);
       }
     }
 
@@ -1570,7 +1570,7 @@ internal class PropertyBag
       {
         this.elementSize = item.GetSize();
         this.buffer = new byte[6 + (this.elementSize * this.capacity)];
-        this.writer = new BinaryWriter((Stream) new MemoryStream(this.buffer));
+        this.writer = new BinaryWriter(new MemoryStream(this.buffer));
         this.writer.Write(this.count);
         this.writer.Write(this.capacity);
         this.writer.Write(this.elementSize);
@@ -1583,7 +1583,7 @@ internal class PropertyBag
     {
       this.writer.BaseStream.Seek(0L, SeekOrigin.Begin);
       this.writer.Write(this.count);
-      this.writer.BaseStream.Seek((long) (6 + (this.elementSize * this.count)), SeekOrigin.Begin);
+      this.writer.BaseStream.Seek(6 + (this.elementSize * this.count), SeekOrigin.Begin);
       return this.buffer;
     }
   }
@@ -1620,7 +1620,7 @@ internal class PropertyBag
 
     public ushort GetSize()
     {
-      return (ushort) 8;
+      return 8;
     }
 
     void IRecordItem.Read(BinaryReader reader)

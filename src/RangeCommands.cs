@@ -532,7 +532,7 @@ internal abstract partial class RangeCommands : CommandRange
 		{
 			if (capturedState != null)
 			{
-				if ((object)capturedState != (object)_rangeState)
+				if (capturedState != _rangeState)
 				{
 					capturedState.Dispose();
 				}
@@ -749,7 +749,7 @@ internal abstract partial class RangeCommands : CommandRange
 				// longer needed.
 				if (validation.Value)
 				{
-					if ((object)capturedState != (object)_rangeState)
+					if (capturedState != _rangeState)
 					{
 						capturedState.Dispose();
 					}
@@ -794,7 +794,7 @@ internal abstract partial class RangeCommands : CommandRange
 					}
 					if (accepted)
 					{
-						if ((object)capturedState != (object)_rangeState)
+						if (capturedState != _rangeState)
 						{
 							capturedState.Dispose();
 						}
@@ -809,7 +809,7 @@ internal abstract partial class RangeCommands : CommandRange
 							capturedState.Commit();
 							// When the restored snapshot was the base's own, the base reference is
 							// cleared so it is not used again after restoring.
-							if ((object)capturedState == (object)_rangeState)
+							if (capturedState == _rangeState)
 							{ 
 								_rangeState = null;
 							}

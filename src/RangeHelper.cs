@@ -201,7 +201,7 @@ internal class RangeHelper : ColorPalette
 
     internal static bool NameRefersToSheet(SpreadsheetGear.IName name, SpreadsheetGear.IWorksheet worksheet)
     {
-        return (object)((FormulaNodes.CellReference3)name).Scope() == worksheet;
+        return ((FormulaNodes.CellReference3)name).Scope() == worksheet;
     }
 
     /// <summary>

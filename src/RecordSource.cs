@@ -36,11 +36,11 @@ internal class RecordSource : IDisposable
 	/// </summary>
 	internal static bool AreEqual(RecordSource first, RecordSource second)
 	{
-		if ((object)first == (object)second)
+		if (first == second)
 		{
 			return true;
 		}
-		if ((object)first == null || (object)second == null)
+		if (first == null || second == null)
 		{
 			return false;
 		}
@@ -71,7 +71,7 @@ internal class RecordSource : IDisposable
 	public override bool Equals(object obj)
 	{
 		RecordSource other = obj as RecordSource;
-		if ((object)other == null || other.key.Length != this.key.Length)
+		if (other == null || other.key.Length != this.key.Length)
 		{
 			return false;
 		}

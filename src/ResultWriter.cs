@@ -374,7 +374,7 @@ internal partial class FormulaNodes
 		internal int FindNextChangedColumn(int offset)
 		{
 			// The scan is clamped to the sheet's last column as well as to ColEnd.
-			int last = Math.Min(sheet.GetColumnCount() - 1, (int)ColEnd);
+			int last = Math.Min(sheet.GetColumnCount() - 1, ColEnd);
 			for (int index = ColStart + offset + 1; index <= last; index++)
 			{
 				if (FirstRow < sheet.GetColumnRuns(index).Length())
@@ -732,7 +732,7 @@ internal partial class FormulaNodes
 				case ArgumentKind.CellRangeRef:
 					// The data is only copied when Cells is not already the owned grid. The kind
 					// then becomes CellRef, meaning this writer owns the grid.
-					if ((object)Cells != (object)CellRange)
+					if (Cells != CellRange)
 						EnsureCellGrid(Cells.Rows(), Cells.Columns()).CopyFrom(Cells);
 					method_18(ArgumentKind.CellRef);
 					return;
@@ -813,7 +813,7 @@ internal partial class FormulaNodes
 				case ArgumentKind.NameRangeRef:
 					// The copy is made only when the view and the owned matrix differ. If they are
 					// the same object, only the kind is switched back to NameRef.
-					if ((object)NameValue != (object)NameRangeValue)
+					if (NameValue != NameRangeValue)
 						EnsureNumberGrid(NameValue.Rows, NameValue.Columns).CopyFrom(NameValue);
 					else
 						method_18(ArgumentKind.NameRef);

@@ -38,9 +38,9 @@ internal struct RgbColor
   internal RgbColor(SpreadsheetGear.Color color)
   {
     // 0.00392… is 1/255, so 255 maps to 1.0 and 128 to about 0.502.
-    this.red = (double) color.R * 0.00392156862745098;
-    this.green = (double) color.G * 0.00392156862745098;
-    this.blue = (double) color.B * 0.00392156862745098;
+    this.red = color.R * 0.00392156862745098;
+    this.green = color.G * 0.00392156862745098;
+    this.blue = color.B * 0.00392156862745098;
   }
 
   internal RgbColor(double red, double green, double blue)
@@ -97,24 +97,24 @@ internal struct RgbColor
   {
     // Reads red, green and blue from bits 16-23, 8-15 and 0-7, and ignores the top byte. Example:
     // 0x00FF8000 gives red 1.0, green about 0.502, blue 0.
-    this.red = (double) (argb >> 16 & (int) byte.MaxValue) * 0.00392156862745098;
-    this.green = (double) (argb >> 8 & (int) byte.MaxValue) * 0.00392156862745098;
-    this.blue = (double) (argb & (int) byte.MaxValue) * 0.00392156862745098;
+    this.red = (argb >> 16 & byte.MaxValue) * 0.00392156862745098;
+    this.green = (argb >> 8 & byte.MaxValue) * 0.00392156862745098;
+    this.blue = (argb & byte.MaxValue) * 0.00392156862745098;
   }
 
   internal SpreadsheetGear.Color ToColorArgb(int alpha)
   {
-    return SpreadsheetGear.Color.FromArgb(alpha, (int) Math.Round(this.red * (double) byte.MaxValue), (int) Math.Round(this.green * (double) byte.MaxValue), (int) Math.Round(this.blue * (double) byte.MaxValue));
+    return SpreadsheetGear.Color.FromArgb(alpha, (int) Math.Round(this.red * byte.MaxValue), (int) Math.Round(this.green * byte.MaxValue), (int) Math.Round(this.blue * byte.MaxValue));
   }
 
   internal SpreadsheetGear.Color ToOpaqueColor()
   {
-    return this.ToColorArgb((int) byte.MaxValue);
+    return this.ToColorArgb(byte.MaxValue);
   }
 
   internal SpreadsheetGear.Color ToColorWithAlpha(double alpha)
   {
-    return this.ToColorArgb((int) Math.Round(alpha * (double) byte.MaxValue));
+    return this.ToColorArgb((int) Math.Round(alpha * byte.MaxValue));
   }
 
   /// <summary>

@@ -1214,7 +1214,7 @@ internal partial class RunStore : IArraySearch
     /// </summary>
     internal int FindFirstMatch(ref CalcEngine.EvalState state, ref CharBuffer text)
     {
-        CalculationSettings.CompareMode compareMode = (CalculationSettings.CompareMode)0;
+        CalculationSettings.CompareMode compareMode = 0;
         CalculationSettings.AnalyzePattern(ref text, ref compareMode);
         for (int count = this.StartScan(ref state); count != 0; count = this.AdvanceScan(ref state))
         {

@@ -589,8 +589,8 @@ internal class SelectionCommands
 			IRange activeRange = this.GetRange();
 			left = windowInfo.ColumnToPoints(activeRange.Column);
 			top = windowInfo.RowToPoints(activeRange.Row);
-			left = left + (double)offset;
-			top = top + (double)offset;
+			left = left + offset;
+			top = top + offset;
 			return;
 		}
 		IShapeRange shapes = this.GetSelectedShapes();

@@ -470,9 +470,9 @@ internal abstract class SeriesRenderer
         // Each category is one axis unit wide. It holds seriesCount bars, one gap and (seriesCount
         // - 1) overlaps, all measured in bar widths. Example: 3 series, GapWidth 150, Overlap 0
         // gives total = 3 + 1.5 + 0 = 4.5, barWidth ≈ 0.222 and gapOffset ≈ 0.167.
-        double slots = (double)this.seriesCount;
+        double slots = this.seriesCount;
         double gaps = this.gapWidth;
-        double overlaps = this.overlap * (double)(this.seriesCount - 1);
+        double overlaps = this.overlap * (this.seriesCount - 1);
         double total = slots + gaps + overlaps;
         this.barWidth = 1.0 / total;
         // Half the gap goes before the first bar, so the bars sit centred in the category slot.
@@ -628,7 +628,7 @@ internal abstract class SeriesRenderer
         double slotStart = category - 0.5 + this.gapOffset;
         // Each earlier series shifts this bar by one bar width plus the signed overlap. With the
         // example numbers, series 1 starts at category - 0.5 + 0.167 + 0.222.
-        double offset = (this.barWidth + this.overlapOffset) * (double)this.seriesIndex;
+        double offset = (this.barWidth + this.overlapOffset) * this.seriesIndex;
         start = slotStart + offset;
         end = start + this.barWidth;
         // The last bar is clamped to the slot end, so rounding never pushes it into the next
@@ -648,7 +648,7 @@ internal abstract class SeriesRenderer
         {
           // Other bars end where the next series' bar begins when there is no overlap. This way
           // adjacent bars share an edge and leave no hairline gap from rounding.
-          double nextOffset = (this.barWidth + this.overlapOffset) * (double)(this.seriesIndex + 1);
+          double nextOffset = (this.barWidth + this.overlapOffset) * (this.seriesIndex + 1);
           double nextStart = slotStart + nextOffset;
           if (this.overlap == 0.0)
           {
@@ -986,7 +986,7 @@ internal abstract class SeriesRenderer
         double extra = explosion * 0.01;
         double total = whole + extra;
         double scale = 1.0 / total;
-        int pieRadius = (int)((double)radius * scale);
+        int pieRadius = (int)(radius * scale);
         int diameter = pieRadius * 2;
         int count = points.GetCount();
         double sum = 0.0;
@@ -1019,8 +1019,8 @@ internal abstract class SeriesRenderer
             // of the radius, scaled like the pie.
             if (explodePercent > 0)
             {
-              double distance = (double)explodePercent / 100.0 * scale;
-              this.GetPointOnArc(distance, (double)radius, angle, (double)sweep, centerX, centerY, out sliceX, out sliceY);
+              double distance = explodePercent / 100.0 * scale;
+              this.GetPointOnArc(distance, radius, angle, (double)sweep, centerX, centerY, out sliceX, out sliceY);
             }
             else
             {
@@ -1044,7 +1044,7 @@ internal abstract class SeriesRenderer
               int labelCenterY;
               // The label is centred halfway out along the slice's mid-angle, measured from the
               // slice's possibly exploded centre.
-              this.GetPointOnArc(labelDistance, (double)radius, (double)angle, (double)sweep, sliceX, sliceY, out labelCenterX, out labelCenterY);
+              this.GetPointOnArc(labelDistance, radius, (double)angle, (double)sweep, sliceX, sliceY, out labelCenterX, out labelCenterY);
               int labelX = labelCenterX - labelWidth / 2;
               int labelY = labelCenterY - labelHeight / 2;
               label.MoveTo(labelX, labelY);
@@ -2557,8 +2557,8 @@ internal abstract class SeriesRenderer
                 {
                   double left = layout.GetLeft();
                   double offsetTop = layout.GetTop();
-                  this.label.SetLeft(this.label.Left() + (int)(left * (double)controller.PlotWidth()));
-                  this.label.SetTop(this.label.Top() + (int)(offsetTop * (double)controller.BottomLimit()));
+                  this.label.SetLeft(this.label.Left() + (int)(left * controller.PlotWidth()));
+                  this.label.SetTop(this.label.Top() + (int)(offsetTop * controller.BottomLimit()));
                   controller.ApplyLayout(this.label);
                 }
               }

@@ -456,7 +456,7 @@ internal class Sha1Hasher : IDisposable
         uint dataOffset = 0;
         if ((bufferOffset + length) > 0x3f)
         {
-            ArrayUtil.CopyBytesAt(data, 0, this.buffer, (int)bufferOffset, (int)(dataOffset = (uint)(0x40 - bufferOffset)));
+            ArrayUtil.CopyBytesAt(data, 0, this.buffer, (int)bufferOffset, (int)(dataOffset = 0x40 - bufferOffset));
             this.ProcessBlock(this.buffer, 0);
             while ((dataOffset + 0x3f) < length)
             {

@@ -160,7 +160,7 @@ internal abstract class ShapeEditor : EditSession
                         int width = right - left;
                         int height = bottom - top;
                         base.GetChange().ResetBounds();
-                        base.GetChange().set_WidthLimit((double)width);
+                        base.GetChange().set_WidthLimit(width);
                         metrics.DrawShape(base.GetChange());
                         // The placed rectangle is the shape clipped to its container. x and y are
                         // zero or negative, giving the shape's offset when it starts above or left

@@ -563,7 +563,7 @@ internal class ShapeElement : TabBarElement
         // Only placed shapes can overflow. Selection or rotation is enough by itself; otherwise
         // the limit plus the effect offset must pass the element size, e.g. RightLimit 90 plus X
         // 15 against Width 100 overflows.
-        return this.get_IsPlaced() && (this.get_IsSelected() || this.get_IsRotated() || this.get_RightLimit() + this.get_Effects().GetX() > (double)this.Width() || this.get_Right() + this.get_Effects().GetY() > (double)this.Height());
+        return this.get_IsPlaced() && (this.get_IsSelected() || this.get_IsRotated() || this.get_RightLimit() + this.get_Effects().GetX() > this.Width() || this.get_Right() + this.get_Effects().GetY() > this.Height());
     }
 
     internal VAlign get_VerticalAlign()
@@ -594,9 +594,9 @@ internal class ShapeElement : TabBarElement
         // ResetDefaults runs first because it zeroes the points, which would otherwise wipe the
         // limits set next.
         this.ResetDefaults();
-        this.set_WidthLimit((double)this.Width());
+        this.set_WidthLimit(this.Width());
         // set_Width receives Height() here, while set_WidthLimit receives Width().
-        this.set_Width((double)this.Height());
+        this.set_Width(this.Height());
         this.AcceptVisitor(context);
     }
 

@@ -639,7 +639,7 @@ internal class ShapeGeometry : ColorPalette
 	{
 	  if (matrix2 != null)
 	  {
-	    ((global::System.IDisposable)matrix2).Dispose();
+	    matrix2.Dispose();
 	  }
 	}
       }
@@ -657,7 +657,7 @@ internal class ShapeGeometry : ColorPalette
 	{
 	  if (matrix3 != null)
 	  {
-	    ((global::System.IDisposable)matrix3).Dispose();
+	    matrix3.Dispose();
 	  }
 	}
       }

@@ -487,7 +487,7 @@ internal class SharedStringTable
 		A_0.SetIndexMap(array);
 		int num3 = (array != null) ? array.Length : num;
 		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Sst);
-		A_0.WriteUInt32((uint)num2);
+		A_0.WriteUInt32(num2);
 		A_0.WriteInt32(num);
 		// One block header per eight written strings, plus one spare; for example 20 strings need
 		// (20 + 7) / 8 + 1 = 4 entries, of which 3 are used.

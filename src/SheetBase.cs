@@ -31,7 +31,7 @@ internal class SheetBase : SpreadsheetGear.IPrintable, SpreadsheetGear.ISheet
     get
     {
       // The tab is the worksheet itself.
-      return (SpreadsheetGear.ITab) this.worksheet;
+      return this.worksheet;
     }
   }
 

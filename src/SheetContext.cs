@@ -2293,20 +2293,20 @@ bool IShapeEditor.MoveShapes(IShapeRange shapes, List<RecordedShape> recorded, i
 			for (int i = 0; i < shapes.Count; i++)
 			{
 				RecordedShape item = recorded[i];
-				double shapeTop = (double)(item.GetTopPixel() + offsetTop);
-				if (shapeTop < (double)minTop)
+				double shapeTop = item.GetTopPixel() + offsetTop;
+				if (shapeTop < minTop)
 				{
-					double shortfall = (double)minTop - shapeTop;
+					double shortfall = minTop - shapeTop;
 					// offsetBottom is forced equal to offsetTop, so a clamped drag keeps the
 					// shape's height. Math.Max only ever raises the offset, so after the loop the
 					// most constrained shape decides it for the whole group.
-					offsetTop = (offsetBottom = Math.Max(offsetTop, (int)((double)offsetTop + shortfall)));
+					offsetTop = (offsetBottom = Math.Max(offsetTop, (int)(offsetTop + shortfall)));
 				}
-				double shapeLeft = (double)(item.GetLeftPixel() + offsetLeft);
-				if (shapeLeft < (double)minLeft)
+				double shapeLeft = item.GetLeftPixel() + offsetLeft;
+				if (shapeLeft < minLeft)
 				{
-					double shortfall = (double)minLeft - shapeLeft;
-					offsetLeft = (offsetRight = Math.Max(offsetLeft, (int)((double)offsetLeft + shortfall)));
+					double shortfall = minLeft - shapeLeft;
+					offsetLeft = (offsetRight = Math.Max(offsetLeft, (int)(offsetLeft + shortfall)));
 				}
 			}
 		}
@@ -2318,8 +2318,8 @@ bool IShapeEditor.MoveShapes(IShapeRange shapes, List<RecordedShape> recorded, i
 			// A zero offset reuses the recorded point position instead of converting from pixels,
 			// so an edge that did not move keeps its exact position and is not shifted by pixel
 			// rounding.
-			double topRow = (double)((offsetTop != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.GetTopPixel() + offsetTop - container.GetBoundsTop())) : window.PointsToRow((double)item.GetTop()));
-			double bottomRow = (double)((offsetBottom != 0) ? metrics.GetRowY(sheet, firstRow, (double)(item.GetBottomPixel() + offsetBottom - container.GetBoundsTop())) : window.PointsToRow((double)item.GetBottom()));
+			double topRow = (double)((offsetTop != 0) ? metrics.GetRowY(sheet, firstRow, item.GetTopPixel() + offsetTop - container.GetBoundsTop()) : window.PointsToRow((double)item.GetTop()));
+			double bottomRow = (double)((offsetBottom != 0) ? metrics.GetRowY(sheet, firstRow, item.GetBottomPixel() + offsetBottom - container.GetBoundsTop()) : window.PointsToRow((double)item.GetBottom()));
 			bool verticalFlip = item.GetVerticalFlip();
 			// If an edge is dragged past the opposite edge, the edges are swapped so the height
 			// stays positive. The flip is toggled only for shapes that ShapeHelpers2.CanMove
@@ -2336,8 +2336,8 @@ bool IShapeEditor.MoveShapes(IShapeRange shapes, List<RecordedShape> recorded, i
 			}
 			double newTop = window.RowToPoints(topRow);
 			double newHeight = window.RowToPoints(bottomRow) - newTop;
-			double leftColumn = (double)((offsetLeft != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.GetLeftPixel() + offsetLeft - container.GetBoundsLeft())) : window.PointsToColumn((double)item.GetLeft()));
-			double rightColumn = (double)((offsetRight != 0) ? metrics.GetColumnX(sheet, firstColumn, (double)(item.GetRightPixel() + offsetRight - container.GetBoundsLeft())) : window.PointsToColumn((double)item.GetRight()));
+			double leftColumn = (double)((offsetLeft != 0) ? metrics.GetColumnX(sheet, firstColumn, item.GetLeftPixel() + offsetLeft - container.GetBoundsLeft()) : window.PointsToColumn((double)item.GetLeft()));
+			double rightColumn = (double)((offsetRight != 0) ? metrics.GetColumnX(sheet, firstColumn, item.GetRightPixel() + offsetRight - container.GetBoundsLeft()) : window.PointsToColumn((double)item.GetRight()));
 			bool horizontalFlip = item.GetHorizontalFlip();
 			if (rightColumn < leftColumn)
 			{

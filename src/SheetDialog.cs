@@ -74,7 +74,7 @@ internal class TrialDialog : RENNOTIA.Windows.Forms.DialogFormBase
         // 
         // tableLayoutPanelButtons
         // 
-        this.tableLayoutPanelButtons.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+        this.tableLayoutPanelButtons.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
         this.tableLayoutPanelButtons.AutoSize = true;
         this.tableLayoutPanelButtons.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.tableLayoutPanelButtons.ColumnCount = 3;

@@ -83,7 +83,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			{
 				// The tab strip takes tabRatio of the pane width; e.g. ratio 0.5 and right 800
 				// puts the bar at x=400 and ends the tabs there.
-				firstHorizontalX = (int)(tabRatio * (double)firstHorizontalPane.GetViewportRight());
+				firstHorizontalX = (int)(tabRatio * firstHorizontalPane.GetViewportRight());
 				tabsRight = firstHorizontalX;
 			}
 			else
@@ -109,7 +109,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			}
 			else if (showTabs)
 			{
-				secondHorizontalX = (int)(tabRatio * (double)this.GetSheet().GetWidth());
+				secondHorizontalX = (int)(tabRatio * this.GetSheet().GetWidth());
 				tabsRight = secondHorizontalX;
 			}
 			else

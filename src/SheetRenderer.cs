@@ -583,7 +583,7 @@ internal class SheetRenderer : IShapeLayout, IShapeSelector {
         ShapeLayer.ShapeItem current = this.shapeLayer.CurrentItem();
         // The owner is set only when the layer's current item wraps this same comment; otherwise
         // it is cleared to null.
-        if ((current != null) && (object)current.Shape() == (object)shape) {
+        if ((current != null) && current.Shape() == shape) {
           owner = current;
         }
       }

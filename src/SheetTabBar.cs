@@ -349,11 +349,11 @@ internal abstract class SheetTabBar : UIElement.ElementBase
 								// resolution, minus a margin. For example, a 20 px strip at 96 dpi
 								// gives 15 - 3 = 12 pt, or 11 pt in compact mode. It never goes
 								// below 1.
-								fontSize = (float)((double)height * 72.0 / (double)context.Width() - 4.0);
+								fontSize = (float)(height * 72.0 / (double)context.Width() - 4.0);
 							}
 							else
 							{
-								fontSize = (float)((double)height * 72.0 / (double)context.Width() - 3.0);
+								fontSize = (float)(height * 72.0 / (double)context.Width() - 3.0);
 							}
 							fontSize = System.Math.Max(1f, fontSize);
 							for (int i = 0; i + this.firstIndex < workbookTabs.TabCount(); i++)

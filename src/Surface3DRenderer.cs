@@ -271,7 +271,7 @@ internal abstract class SeriesRenderer2
 						double category = bar.GetPrice();
 						double start = bar.GetMargin();
 						double end = bar.GetLimit();
-						int width = (int)((double)categoryAxis.GetTickCount(category) / gapFactor);
+						int width = (int)(categoryAxis.GetTickCount(category) / gapFactor);
 						int left = categoryAxis.ValueToPosition(category) - width / 2;
 						int startY = valueAxis.ValueToPosition(start);
 						int endY = valueAxis.ValueToPosition(end);

@@ -40,9 +40,9 @@ internal class TextMetrics : IDisposable
 		int lineSpacing = fontFamily.GetLineSpacing(style);
 		int cellAscent = fontFamily.GetCellAscent(style);
 		int cellDescent = fontFamily.GetCellDescent(style);
-		lineHeight = emSize * (double)lineSpacing / (double)emHeight;
-		ascent = emSize * (double)cellAscent / (double)emHeight;
-		descent = emSize * (double)cellDescent / (double)emHeight;
+		lineHeight = emSize * lineSpacing / emHeight;
+		ascent = emSize * cellAscent / emHeight;
+		descent = emSize * cellDescent / emHeight;
 	}
 
 	internal Font Font()

@@ -31,15 +31,15 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 	[SpecialName]
 	internal void SetAt(int index, T item)
 	{
-		((ICounterSource)item).Acquire();
-		((ICounterSource)this[index]).Release();
+		item.Acquire();
+		this[index].Release();
 		base[index] = item;
 	}
 
 	internal void AddAndInit(T item)
 	{
 		base.Add(item);
-		((ICounterSource)item).Acquire();
+		item.Acquire();
 	}
 
 	/// <summary>
@@ -56,7 +56,7 @@ internal class TrackedList<T, U> : List<T> where T : TrackedItem<T>, ICounterSou
 		int count = base.Count;
 		for (int i = 0; i < count; i++)
 		{
-			((ICounterSource)method_0(i)).Release();
+			method_0(i).Release();
 		}
 	}
 }

@@ -106,7 +106,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     if (this.pendingNavigation != null)
     {
-      ExplorerNode node = (ExplorerNode) null;
+      ExplorerNode node = null;
       object target = this.pendingNavigation.GetTarget();
       bool isExpand = this.pendingNavigation.ShouldExpand();
       bool beginEdit = this.pendingNavigation.ShouldBeginEdit();
@@ -119,7 +119,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
         node = this.FindNodeByKey(this.TreeView.Nodes, target);
       // Restored tree state overrides the target unless the navigation was explicit. In that case
       // the restored selection wins and is not expanded.
-      TreeViewState state = (TreeViewState) this.pendingNavigation.GetTreeViewState();
+      TreeViewState state = this.pendingNavigation.GetTreeViewState();
       if (state != null)
       {
         state.ApplyTo(this.TreeView);
@@ -148,7 +148,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       // control once the form is visible.
       if (focusControl)
         this.FocusPendingControl();
-      this.pendingNavigation = (DialogArgs) null;
+      this.pendingNavigation = null;
       return true;
     }
     return false;
@@ -167,7 +167,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       if (controlArray != null && controlArray.Length == 1)
         controlArray[0].Focus();
     }
-    this.pendingFocusName = (string) null;
+    this.pendingFocusName = null;
   }
 
   /// <summary>
@@ -186,7 +186,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       if (child != null)
         return child;
     }
-    return (ExplorerNode) null;
+    return null;
   }
 
   private ExplorerNode FindNodeByName(TreeNodeCollection nodes, string name)
@@ -200,7 +200,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       if (child != null)
         return child;
     }
-    return (ExplorerNode) null;
+    return null;
   }
 
   /// <summary>
@@ -235,7 +235,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
 
   internal void OnNodeActivated(ExplorerNode node)
   {
-    this.GetContext().GetHostForPair((Form) this, node.GetKey());
+    this.GetContext().GetHostForPair(this, node.GetKey());
   }
 
   /// <summary>
@@ -249,13 +249,13 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     this.BeginSuspend();
     try
     {
-      IApplicationWindow window = (IApplicationWindow) this.GetContext().ActiveWorkbookState();
+      IApplicationWindow window = this.GetContext().ActiveWorkbookState();
       // Records whether the workbook window was active before the panel swap, so that focus taken
       // by the new controls can be handed back to it.
       bool flag = window != null && window.IsActive();
       ExplorerNode selectedNode = this.GetSelectedNode();
       OptionsPanelBase current = this.GetContentControl();
-      OptionsPanelBase control = selectedNode != null ? selectedNode.CreateValue(this.controlRegistry) : (OptionsPanelBase) null;
+      OptionsPanelBase control = selectedNode != null ? selectedNode.CreateValue(this.controlRegistry) : null;
       if (current != control)
       {
         this.MainPanel.Controls.Clear();
@@ -273,15 +273,15 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
               Padding = this.MainPanel.Padding,
               Size = this.MainPanel.Size,
               Controls = {
-                (Control) control
+                control
               }
             };
             layoutPanel.PerformLayout();
-            layoutPanel.Controls.Remove((Control) control);
+            layoutPanel.Controls.Remove(control);
             layoutPanel.Controls.Clear();
             layoutPanel.Dispose();
           }
-          this.MainPanel.Controls.Add((Control) control);
+          this.MainPanel.Controls.Add(control);
           // The panel's default button becomes the form's AcceptButton, so Enter triggers the
           // panel's own action.
           this.AcceptButton = control.GetDefaultButton();
@@ -289,7 +289,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       }
       if (flag && !window.IsActive())
         window.Activate();
-      this.GetContext().HandleExplorerEvent((object) control, new StatusEventArgs((string) null, Orientation22.Horizontal));
+      this.GetContext().HandleExplorerEvent(control, new StatusEventArgs(null, Orientation22.Horizontal));
     }
     finally
     {
@@ -368,7 +368,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     Control.ControlCollection controls = this.MainPanel.Controls;
     if (controls.Count > 0)
       return (OptionsPanelBase) controls[0];
-    return (OptionsPanelBase) null;
+    return null;
   }
 
   [SpecialName]
@@ -390,7 +390,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   internal void SelectNode(ExplorerNode node)
   {
     this.previousSelectedNode = this.GetSelectedNode();
-    this.TreeView.SelectedNode = (TreeNode) node;
+    this.TreeView.SelectedNode = node;
   }
 
   [SpecialName]
@@ -399,7 +399,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     ExplorerNode node = this.GetSelectedNode();
     if (node != null)
       return node.GetKey();
-    return (object) null;
+    return null;
   }
 
   [SpecialName]
@@ -412,7 +412,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     get
     {
-      return (Panel) null;
+      return null;
     }
   }
 
@@ -420,7 +420,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     get
     {
-      return (SplitContainer) null;
+      return null;
     }
   }
 
@@ -428,7 +428,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     get
     {
-      return (ToolStripStatusLabel) null;
+      return null;
     }
   }
 
@@ -436,7 +436,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     get
     {
-      return (TreeView) null;
+      return null;
     }
   }
 
@@ -448,7 +448,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     if (this.StatusLabel == null)
       return;
-    string status = (string) null;
+    string status = null;
     OptionsPanelBase panel = this.GetContentControl();
     if (panel != null && (sender == panel || (sender is Control && panel.Contains(sender as Control))))
     {
@@ -503,7 +503,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   {
     get
     {
-      return (string) null;
+      return null;
     }
     set
     {
@@ -551,7 +551,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     this.SplitContainer.SplitterDistance = this.SettingSplitterDistance;
     this.treeViewState = TreeViewState.FromXml(this.SettingTreeViewState);
     if (this.treeViewState != null && this.GetPendingNavigation() == null)
-      this.SetPendingNavigation(DialogArgs.Create((object) null, (string) null, false, false, false, false));
+      this.SetPendingNavigation(DialogArgs.Create(null, null, false, false, false, false));
     if (this.GetPendingNavigation() != null)
       this.GetPendingNavigation().SetTreeViewState(this.treeViewState);
   }
@@ -579,7 +579,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
 
   void IWindowBounds.Navigate(object target)
   {
-    ControlHelper.NavigateWindow(this.GetContext(), target, (Form) this, this.GetPendingNavigation());
+    ControlHelper.NavigateWindow(this.GetContext(), target, this, this.GetPendingNavigation());
   }
 
   void IWindowBounds.OnStatusChanged(object sender, StatusEventArgs e)
@@ -624,7 +624,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     foreach (TreeNode treeNode in nodes)
     {
       ExplorerNode node = (ExplorerNode) treeNode;
-      this.TreeView.SelectedNode = (TreeNode) node;
+      this.TreeView.SelectedNode = node;
       this.Refresh();
       Application.DoEvents();
       if (delay > 0)
@@ -709,7 +709,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       if (this.GetPendingNavigation() == null && this.treeViewState != null)
       {
         this.treeViewState = this.BeforeLoadTreeViewState(this.treeViewState);
-        this.SetPendingNavigation(DialogArgs.Create((object) null, (string) null, false, false, false, false));
+        this.SetPendingNavigation(DialogArgs.Create(null, null, false, false, false, false));
         this.GetPendingNavigation().SetTreeViewState(this.treeViewState);
         this.ApplyPendingNavigation(true);
       }
@@ -805,7 +805,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
     try
     {
       if ((e.Node as ExplorerNode).TryRename(e.Label))
-        this.GetContext().HandleExplorerEvent((object) this.GetContentControl(), new StatusEventArgs((string) null, Orientation22.Horizontal));
+        this.GetContext().HandleExplorerEvent(this.GetContentControl(), new StatusEventArgs(null, Orientation22.Horizontal));
       // The edit is always cancelled, so the tree never applies the typed label itself. TryRename
       // is responsible for any visible name change.
       e.CancelEdit = true;
@@ -829,7 +829,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
         DragDropEffects allowedEffects = flag || (Control.ModifierKeys & Keys.Control) != Keys.None ? DragDropEffects.Copy : DragDropEffects.Move;
         ExplorerNode node = e.Item as ExplorerNode;
         this.draggedNode = node;
-        this.DoDragDrop((object) this.draggedNode, allowedEffects);
+        this.DoDragDrop(this.draggedNode, allowedEffects);
       }
     }
     finally
@@ -871,8 +871,8 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
       ExplorerNode node = this.GetNodeAt(e.X, e.Y, true);
       node.DropNode(this.draggedNode, e.Effect);
       this.SetDropHighlight(node, true);
-      this.draggedNode = (ExplorerNode) null;
-      this.dropTargetNode = (ExplorerNode) null;
+      this.draggedNode = null;
+      this.dropTargetNode = null;
     }
     finally
     {
@@ -883,7 +883,7 @@ public class TreeNavigationForm : Form, IWindowBounds, IRowStore
   internal virtual void Form_Closed(object sender, FormClosedEventArgs e)
   {
     ControlHelper.OnWindowClosed(this.GetContext(), sender, e);
-    ControlHelper.ReleaseWindow((Form) this);
+    ControlHelper.ReleaseWindow(this);
   }
 
   internal virtual void Form_Closing(object sender, FormClosingEventArgs e)

@@ -54,7 +54,7 @@ internal class ValidationPanel : OptionsPanelBase
     private Button buttonApply;
     private Button buttonClear;
 
-    public ValidationPanel() : this((WorkbookSetContext)null)
+    public ValidationPanel() : this(null)
     {
     }
 
@@ -889,7 +889,7 @@ internal class ValidationPanel : OptionsPanelBase
         // 
         // tableLayoutPanelButtons
         // 
-        this.tableLayoutPanelButtons.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+        this.tableLayoutPanelButtons.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
         this.tableLayoutPanelButtons.AutoSize = true;
         this.tableLayoutPanelButtons.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.tableLayoutPanelButtons.ColumnCount = 2;

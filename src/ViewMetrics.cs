@@ -180,7 +180,7 @@ internal abstract class ViewMetrics
             // Without a default format, only the font fields get fallbacks. Digit width and the
             // width factors stay zero, so the width conversions that divide by them yield infinity
             // or NaN.
-            var format = (CellFormat)(workbook != null ? workbook.GetCellStyleHelper() : null);
+            var format = workbook != null ? workbook.GetCellStyleHelper() : null;
             if (format != null)
             {
                 fontFlag = format.IsBold();

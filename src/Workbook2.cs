@@ -604,7 +604,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	#endregion Save/Close
 
 	internal Workbook2(WorkbookContext context, string path, bool hasPath)
-		: this(context, path, hasPath, (CompoundFileReader) null, (CompoundStorage) null)
+		: this(context, path, hasPath, null, null)
 	{
 	}
 
@@ -1294,7 +1294,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			int length = 0;
 			while (length < text.Length)
 			{
-				int charValue = (int) text[length++];
+				int charValue = text[length++];
 				for (int index = 0; index < length; ++index)
 					charValue = (charValue & 16384) >> 14 | (charValue & 16383) << 1;
 				num ^= charValue;
@@ -1449,7 +1449,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void NotifyWindowChanged(IWorkbookWindowInfo info, WorkbookEventKind kind)
 	{
-		if ((object)info.Workbook.WindowInfo == (object)info && kind != WorkbookEventKind.Activate && kind != WorkbookEventKind.FirstTab)
+		if (info.Workbook.WindowInfo == info && kind != WorkbookEventKind.Activate && kind != WorkbookEventKind.FirstTab)
 			MarkDirty();
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
@@ -1459,7 +1459,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 
 	internal void NotifyWindowSheetChanged(IWorksheetWindowInfo info, ActivateKind kind)
 	{
-		if ((object)info.Worksheet.WindowInfo == (object)info && (kind == ActivateKind.Layout || kind == ActivateKind.Gridlines))
+		if (info.Worksheet.WindowInfo == info && (kind == ActivateKind.Layout || kind == ActivateKind.Gridlines))
 			MarkDirty();
 		IWorkbookNotifier notifier = owningSet.GetPendingCommandManager();
 		if (notifier == null)
@@ -1634,7 +1634,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 						case FileFormat.CSV:
 						case FileFormat.UnicodeText:
 							bool isUnicode;
-							Encoding encoding = (isUnicode = format == FileFormat.UnicodeText) ? Encoding.UTF8 : (Encoding) null;
+							Encoding encoding = (isUnicode = format == FileFormat.UnicodeText) ? Encoding.UTF8 : null;
 							char separator = format == FileFormat.CSV ? ',' : '\t';
 							if (sheet == null)
 								sheet = sheetArray[windowInfo.ActiveTabIndex()];
@@ -1703,7 +1703,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		System.Xml.XmlWriter xmlWriter = writer.Writer();
 		xmlWriter.WriteStartElement("workbook", NameScope.SpreadsheetMlNamespaceFour);
-		xmlWriter.WriteAttributeString("xmlns", "r", (string) null, NameScope.RelationshipsNamespace);
+		xmlWriter.WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
 		WriteFileVersion(writer);
 		WriteFileSharing(writer);
 		WriteWorkbookProperties(writer);
@@ -1734,7 +1734,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					writer.WriteStringAttribute("state", "veryHidden");
 					break;
 			}
-			xmlWriter.WriteAttributeString("r", "id", (string) null, isModule ? string.Empty : writer.PackageContext().CreateRelationshipId(index));
+			xmlWriter.WriteAttributeString("r", "id", null, isModule ? string.Empty : writer.PackageContext().CreateRelationshipId(index));
 			xmlWriter.WriteEndElement();
 		}
 		xmlWriter.WriteEndElement();
@@ -2702,7 +2702,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 				offset = 0;
 			else
 				offset = -1;
-			if ((long) useCount - (long) offset <= 0L)
+			if ((long) useCount - offset <= 0L)
 				return;
 			font.CollectInto(registry.Items737);
 		});
@@ -2795,7 +2795,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 					break;
 			}
 			writer.WriteStartElement("rgbColor");
-			writer.WriteStringAttribute("rgb", string.Format("{0:X8}", (object) num));
+			writer.WriteStringAttribute("rgb", string.Format("{0:X8}", num));
 			writer.CloseElement();
 		}
 		writer.CloseElement();
@@ -2864,7 +2864,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		{
 			writer.WriteRecordHeader(RecordType2.FileSharing);
 			writer.WriteBool16(readOnlyRecommended);
-			writer.WriteShort((int) writeReservation);
+			writer.WriteShort(writeReservation);
 			if (writeReservedBy.Length() != 0)
 				writer.WriteCellRange(ref writeReservedBy);
 			else
@@ -2902,7 +2902,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		writer.WriteBool16(structureProtected);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(RecordType2.Password);
-		writer.WriteShort((int)passwordHash);
+		writer.WriteShort(passwordHash);
 		writer.FinishRecord();
 		writer.WriteRecordHeader(RecordType2.Prot4Rev);
 		writer.WriteShort(0);
@@ -2939,7 +2939,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 			for (int index = 8; index < 64; ++index)
 			{
 				Color color = this.palette[index];
-				writer.WriteInt32((int) color.R | (int) color.G << 8 | (int) color.B << 16);
+				writer.WriteInt32(color.R | color.G << 8 | color.B << 16);
 			}
 			writer.FinishRecord();
 		}

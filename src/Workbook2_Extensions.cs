@@ -181,13 +181,13 @@ internal partial class Workbook2
 
 		internal int FirstTabIndex()
 		{
-			return (int)this.firstTab;
+			return this.firstTab;
 		}
 
 		internal void SetFirstTabIndex(int index)
 		{
 			this.EnsureNotClosed();
-			if ((int)this.firstTab == index)
+			if (this.firstTab == index)
 			{
 				return;
 			}
@@ -204,7 +204,7 @@ internal partial class Workbook2
 		{
 			get
 			{
-				return (double)this.tabRatio / 1000.0;
+				return this.tabRatio / 1000.0;
 			}
 			set
 			{
@@ -255,12 +255,12 @@ internal partial class Workbook2
 
 		internal int ActiveTabIndex()
 		{
-			return (int)this.activeTab;
+			return this.activeTab;
 		}
 
 		internal Worksheet2 ActiveSheetInternal()
 		{
-			return this.parentWorkbook.sheetArray[(int)this.activeTab];
+			return this.parentWorkbook.sheetArray[this.activeTab];
 		}
 
 		internal bool HasHorizontalScroll()
@@ -348,12 +348,12 @@ internal partial class Workbook2
 
 		internal void ValidateActiveTab()
 		{
-			this.activeTab = (ushort)this.FindVisibleSheet((int)this.activeTab, 1);
+			this.activeTab = (ushort)this.FindVisibleSheet(this.activeTab, 1);
 		}
 
 		internal void ValidateFirstTab()
 		{
-			this.firstTab = (ushort)this.FindVisibleSheet((int)this.firstTab, -1);
+			this.firstTab = (ushort)this.FindVisibleSheet(this.firstTab, -1);
 		}
 
 		internal void EnsureNotClosed()
@@ -380,7 +380,7 @@ internal partial class Workbook2
 
 		internal Worksheet2 CurrentSheet()
 		{
-			return this.parentWorkbook.sheetArray[(int)this.activeTab];
+			return this.parentWorkbook.sheetArray[this.activeTab];
 		}
 
 		internal void Notify(WorkbookEventKind kind)
@@ -548,16 +548,16 @@ internal partial class Workbook2
 
 		internal void WriteWindow1(BiffRecordWriter writer)
 		{
-			writer.WriteShort((int)this.xWindow);
-			writer.WriteShort((int)this.yWindow);
-			writer.WriteShort((int)this.windowWidth);
-			writer.WriteShort((int)this.windowHeight);
+			writer.WriteShort(this.xWindow);
+			writer.WriteShort(this.yWindow);
+			writer.WriteShort(this.windowWidth);
+			writer.WriteShort(this.windowHeight);
 			writer.WriteShort((ushort)this.flags);
-			writer.WriteShort((int)this.activeTab);
+			writer.WriteShort(this.activeTab);
 			this.ValidateFirstTab();
-			writer.WriteShort((int)this.firstTab);
-			writer.WriteShort((int)this.selectedTabCount);
-			writer.WriteShort((int)this.tabRatio);
+			writer.WriteShort(this.firstTab);
+			writer.WriteShort(this.selectedTabCount);
+			writer.WriteShort(this.tabRatio);
 		}
 
 		private ushort xWindow;
@@ -790,7 +790,7 @@ internal partial class Workbook2
 		public bool Contains(ISheet sheet)
 		{
 			this.EnsureNotClosed();
-			return this.parentWorkbook != null && sheet != null && (object)sheet.Workbook == this.parentWorkbook;
+			return this.parentWorkbook != null && sheet != null && sheet.Workbook == this.parentWorkbook;
 		}
 
 		public IEnumerator GetEnumerator()
@@ -912,7 +912,7 @@ internal partial class Workbook2
 		public bool Contains(IWorksheet worksheet)
 		{
 			this.EnsureNotClosed();
-			return this.parentWorkbook != null && worksheet != null && (object)this.parentWorkbook == worksheet.Workbook && this.IsWorksheet((Worksheet2)worksheet);
+			return this.parentWorkbook != null && worksheet != null && this.parentWorkbook == worksheet.Workbook && this.IsWorksheet((Worksheet2)worksheet);
 		}
 
 		public IEnumerator GetEnumerator()

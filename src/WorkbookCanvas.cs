@@ -176,7 +176,7 @@ internal class WorkbookCanvas : ViewControllerBase
 			{
 				// Shifts drawing so the canvas origin lands at the bitmap's top-left, matching the
 				// offset used when the bitmap is drawn back in SetDocument.
-				graphics.TranslateTransform((float)(-GetFirstRow()), (float)(-GetFirstColumn()));
+				graphics.TranslateTransform(-GetFirstRow(), -GetFirstColumn());
 				int num;
 				// num is 1 when no context was given. In that case a temporary context is built
 				// and owned here; otherwise the caller's graphics are swapped out and restored in

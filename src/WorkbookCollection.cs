@@ -62,7 +62,7 @@ internal partial class WorkbookContext
             CheckAlive();
             // Checks the workbook's set, not this list. A workbook that has already closed can
             // still match.
-            return workbookSet != null && (object)workbook.WorkbookSet == (object)workbookSet;
+            return workbookSet != null && workbook.WorkbookSet == workbookSet;
         }
 
         public IEnumerator GetEnumerator()

@@ -1267,7 +1267,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
     {
         for (int i = 0; i < GetWorkbookCount(); i++)
         {
-            if ((object)workbooks[i] == (object)workbook)
+            if (workbooks[i] == workbook)
                 return true;
         }
         return false;

@@ -147,7 +147,7 @@ internal class WorkbookWindow : Form, IWorkbookView
 	private bool IsWorkbookView
 	{
         // True when the view object is itself the hosted control.
-        get {return (object)this.GetView() == this.Control;}
+        get {return this.GetView() == this.Control;}
 	}
 
 	private Control Control

@@ -53,7 +53,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // is 0. Cell mode becomes NoFill when the fill has no pattern.
                     if (autoFilterOperator == AutoFilterOperator.FontColor)
                     {
-                        if ((byte)fill.GetBackground().GetKind() == 0)
+                        if (fill.GetBackground().GetKind() == 0)
                         {
                             autoFilterOperator = AutoFilterOperator.AutomaticFontColor;
                         }

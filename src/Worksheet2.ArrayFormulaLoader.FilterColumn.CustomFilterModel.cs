@@ -334,7 +334,7 @@ internal partial class Worksheet2
                             {
                                 int rk = reader.ReadInt32();
                                 reader.SkipBytes(4);
-                                double value = (rk & 2) != 0 ? (double)(rk >> 2) : BitConverter.Int64BitsToDouble((long)(rk & ~3) << 32);
+                                double value = (rk & 2) != 0 ? rk >> 2 : BitConverter.Int64BitsToDouble((long)(rk & ~3) << 32);
                                 operand = (rk & 1) != 0 ? value / 100.0 : value;
                                 break;
                             }

@@ -574,7 +574,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					}
 					ushort defaultRowOptions = reader.ReadUInt16();
 					int defaultRowHeight = reader.ReadUInt16();
-					RowFlags defaultRowFlags = (RowFlags) 0;
+					RowFlags defaultRowFlags = 0;
 					if ((defaultRowOptions & 1) != 0)
 					{
 						defaultRowFlags = RowFlags.CustomHeight;
@@ -814,7 +814,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						reader.EnsureAvailable(10);
 						reader.ReadCellReference(0);
-						if (((int) reader.ReadRkValue(6)) == 0)
+						if (reader.ReadRkValue(6) == 0)
 						{
 							this.SetCellNumber(reader.GetLength(), reader.GetMark(), reader.LastDouble, false);
 						}
@@ -1022,7 +1022,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						reader.ReadNameReference(rkOffset);
 						this.SetCellStyle(rkRow, rkColumn, reader.GetSink());
-						if (((int) reader.ReadRkValue(rkOffset + 2)) == 0)
+						if (reader.ReadRkValue(rkOffset + 2) == 0)
 						{
 							this.SetCellNumber(rkRow, rkColumn, reader.LastDouble, false);
 						}

@@ -462,7 +462,7 @@ internal partial class Worksheet2
 			int height = this.rowHeights.GetValue(row);
 			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)((ushort)this.rowFlagMap.GetValue(row) & 65279);
 			CellFormat2 rowFormat = this.rowFormatMap[row];
-			if (col > lastCol && (object)rowFormat == (object)this.columnFormatMap.DefaultValue() && this.columnFormatMap.IsEmpty())
+			if (col > lastCol && rowFormat == this.columnFormatMap.DefaultValue() && this.columnFormatMap.IsEmpty())
 			{
 				rowFormat = null;
 			}

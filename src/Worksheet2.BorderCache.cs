@@ -242,7 +242,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         ConditionalFormat.ConditionalFormatCollection target = sourceEntry;
                         // When copying within one cache, the entry itself is extended by
                         // InsertRange instead of being duplicated.
-                        if ((object)source != (object)this)
+                        if (source != this)
                         {
                             target = new ConditionalFormat.ConditionalFormatCollection(this.owner);
                             target.CopyFrom(context, sourceEntry, false);
@@ -274,7 +274,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // The search is bounded only by the array, so the entry must be one this cache holds.
             int i = 0;
-            while ((object)this.entries[i] != (object)entry)
+            while (this.entries[i] != entry)
             {
                 i++;
             }
@@ -672,7 +672,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 ConditionalFormat.ConditionalFormatCollection item = saved[i];
                 this.UpdateForChanges(item.GetRangeIndex());
                 ConditionalFormat.ConditionalFormatCollection existing = this.GetOrAddEntry(item);
-                if ((object)existing != (object)item)
+                if (existing != item)
                 {
                     existing.AddCollection(item);
                 }
@@ -740,7 +740,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 ConditionalFormat copy = new ConditionalFormat(target);
                 if (this.formatSet != null)
                 {
-                    if ((object)target == (object)this.ownerRange & shareFormat)
+                    if (target == this.ownerRange & shareFormat)
                     {
                         copy.formatSet = this.formatSet;
                         this.formatSet.method_17();
@@ -789,9 +789,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             /// </summary>
             internal bool IsSameAs(ConditionalFormat other)
             {
-                return (object)this.formatSet == (object)other.formatSet &&
-                       (object)other.firstFormula.GetNode() == (object)this.firstFormula.GetNode() &&
-                       (object)other.secondFormula.GetNode() == (object)this.secondFormula.GetNode() &&
+                return this.formatSet == other.formatSet &&
+                       other.firstFormula.GetNode() == this.firstFormula.GetNode() &&
+                       other.secondFormula.GetNode() == this.secondFormula.GetNode() &&
                        other.conditionOperator == this.conditionOperator &&
                        other.conditionType == this.conditionType;
             }
@@ -1216,8 +1216,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2)
             {
                 return this.ConditionType == conditionType && this.Operator == conditionOperator &&
-                       (object)this.firstFormula.GetNode() == (object)formula1 &&
-                       (object)this.secondFormula.GetNode() == (object)formula2;
+                       this.firstFormula.GetNode() == formula1 &&
+                       this.secondFormula.GetNode() == formula2;
             }
 
             internal void SetConditions(SpreadsheetGear.FormatConditionType conditionType, SpreadsheetGear.FormatConditionOperator conditionOperator, FormulaNodes.FormulaNode formula1, FormulaNodes.FormulaNode formula2)
@@ -1231,7 +1231,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             {
                 // The cache is invalidated and the nodes reassigned only when either node actually
                 // changes by identity. Setting the same nodes is a no-op.
-                if ((object)this.firstFormula.GetNode() != (object)formula1 || (object)this.secondFormula.GetNode() != (object)formula2)
+                if (this.firstFormula.GetNode() != formula1 || this.secondFormula.GetNode() != formula2)
                 {
                     this.ownerRange.InvalidateCache();
                     CalcEngine engine = this.ownerRange.Sheet().GetCalcEngine();

@@ -80,7 +80,7 @@ internal partial class Worksheet2
         [SpecialName]
         private void SetFillCount(int value)
         {
-          fillValue = (double) value;
+          fillValue = value;
         }
 
         [SpecialName]
@@ -93,7 +93,7 @@ internal partial class Worksheet2
         [SpecialName]
         private void SetFillOffset(int value)
         {
-          fillValue = (double) value;
+          fillValue = value;
         }
       }
 
@@ -123,7 +123,7 @@ internal partial class Worksheet2
           int nodeIndex = slots[slotIndex].GetNodeIndex();
           // Compares object identity, not equality. Rows whose node holds a different rowBlocks
           // instance are skipped without registering a dependent.
-          if ((object) cursor.method_15()[nodeIndex].rowBlocks != (object) this.Scope.Target)
+          if (cursor.method_15()[nodeIndex].rowBlocks != this.Scope.Target)
             return;
           // The dependent is registered on the slot before MarkCellDirty is given the cursor position,
           // and only for rows that passed the check above.
@@ -158,7 +158,7 @@ internal partial class Worksheet2
           // The index is checked against the current set, but a FormatCondition keeps only the
           // index, so every later member fetches the record again through GetRecord.
           this.GetConditionSet().ValidateIndex(index);
-          return (IFormatCondition) new Worksheet2.CellArea.FormatCondition(this, index);
+          return new Worksheet2.CellArea.FormatCondition(this, index);
         }
       }
 
@@ -318,8 +318,8 @@ internal partial class Worksheet2
         // inconsistent ones.
         this.GetRecord();
         ConditionEditor editor = new ConditionEditor(this);
-        FormulaNodes.FormulaNode formula1_0 = (FormulaNodes.FormulaNode) null;
-        FormulaNodes.FormulaNode formula2_0 = (FormulaNodes.FormulaNode) null;
+        FormulaNodes.FormulaNode formula1_0 = null;
+        FormulaNodes.FormulaNode formula2_0 = null;
         Worksheet2 sheet = this.GetRange().worksheet;
         try
         {
@@ -405,7 +405,7 @@ internal partial class Worksheet2
       {
         get
         {
-          return (IBorders) new ConditionBorders(this, ConditionBorders.BorderSides.All);
+          return new ConditionBorders(this, ConditionBorders.BorderSides.All);
         }
       }
 
@@ -413,7 +413,7 @@ internal partial class Worksheet2
       {
         get
         {
-          return (IFont) this;
+          return this;
         }
       }
 
@@ -421,7 +421,7 @@ internal partial class Worksheet2
       {
         get
         {
-          return (IInterior) this;
+          return this;
         }
       }
 
@@ -647,7 +647,7 @@ internal partial class Worksheet2
         get
         {
           this.ThrowUnsupported();
-          return (string) null;
+          return null;
         }
         set
         {
@@ -974,7 +974,7 @@ internal partial class Worksheet2
         {
           this.formatCondition = condition;
           this.original = condition.GetRecord();
-          this.working = (Worksheet2.BorderCache.ConditionalFormat) null;
+          this.working = null;
         }
 
         [SpecialName]
@@ -1012,7 +1012,7 @@ internal partial class Worksheet2
           // A different object means a clone was made. The range's current conditions are removed
           // and the cloned collection is attached to this range alone. An in-place edit needs only
           // the notification.
-          if ((object) this.working != (object) this.original)
+          if (this.working != this.original)
           {
             this.formatCondition.conditions.Delete();
             range.worksheet.ConditionalFormats.SetRanges(this.working.Range, range);
@@ -1038,17 +1038,17 @@ internal partial class Worksheet2
             switch (index)
             {
               case BordersIndex.EdgeBottom:
-                return (IBorder) new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Bottom);
+                return new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Bottom);
               case BordersIndex.EdgeLeft:
-                return (IBorder) new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Left);
+                return new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Left);
               case BordersIndex.EdgeRight:
-                return (IBorder) new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Right);
+                return new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Right);
               case BordersIndex.EdgeTop:
-                return (IBorder) new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Top);
+                return new Worksheet2.CellArea.FormatCondition.ConditionBorders(this.condition, BorderSides.Top);
               default:
                 // Diagonal and any other index throw; only the four edges exist for a conditional
                 // format.
-                throw new IndexOutOfRangeException("Invalid conditional format border: " + (object) index);
+                throw new IndexOutOfRangeException("Invalid conditional format border: " + index);
             }
           }
         }

@@ -634,7 +634,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						this.EnsureLoaded();
 						// The size is stored in twips, at 20 per point. For example, 11 pt is
 						// stored as 220.
-						return (double)this.sizeTwips / 20.0;
+						return this.sizeTwips / 20.0;
 					}
 					set
 					{

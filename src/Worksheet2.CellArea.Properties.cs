@@ -359,7 +359,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				CellEnumerator cells = new CellEnumerator(this, false); while(cells.Current() != null)
 				{
 					// The format is compared by object identity, not by text.
-					if((object)cells.Current().NumberFormat() != (object)numberFormat || !cells.Current().ApplyNumberFormat()){CellFormat2 format = cells.GetEditable(); format.SetNumberFormat(numberFormat); format.SetApplyNumberFormat(true); bHandled = true;}
+					if(cells.Current().NumberFormat() != numberFormat || !cells.Current().ApplyNumberFormat()){CellFormat2 format = cells.GetEditable(); format.SetNumberFormat(numberFormat); format.SetApplyNumberFormat(true); bHandled = true;}
 					cells.MoveNext();
 				}
 				// RefreshNumberFormat runs even when no cell changed; only the commit depends on

@@ -374,7 +374,7 @@ internal partial class Worksheet2
 			WorkbookContext settings = worksheet.workbookSet;
 			// Runs only when A_0 shares this workbook set, its workbook is in the context and
 			// changes are tracked on its sheet. Otherwise nothing happens.
-			if((object)A_0.GetWorkbookData() == (object)settings && settings.ContainsWorkbook(A_0.worksheet.parentWorkbook) && A_0.worksheet.parentWorkbook.IsOwnedBy(A_0.worksheet))
+			if(A_0.GetWorkbookData() == settings && settings.ContainsWorkbook(A_0.worksheet.parentWorkbook) && A_0.worksheet.parentWorkbook.IsOwnedBy(A_0.worksheet))
 			{
 				new FormulaNodes.MoveOperation(
 					A_0.worksheet, 
@@ -1131,7 +1131,7 @@ internal partial class Worksheet2
 			}
 
 			// Heights are kept in twentieths of a point: a stored 300 is returned as 15.0.
-			return ((double)lastWidth) / 20.0;
+			return lastWidth / 20.0;
 		}
 
 

@@ -179,7 +179,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      right = shapeRight;
     }
-    if ((int)GetPageSetup().PrintComments == 0)
+    if (GetPageSetup().PrintComments == 0)
     {
      struct96_1.GrowToIncludeArea(shapeTop, shapeLeft, shapeBottom, shapeRight);
     }
@@ -265,7 +265,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      CellFormat2 inherited = rowFormat ?? columnFormat;
      // A per-cell format that is the same object as the inherited row or column format counts as
      // unformatted, so callers skip it.
-     if ((object)result == inherited)
+     if (result == inherited)
      {
       result = null;
      }
@@ -278,14 +278,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
      // The run stops before the next column that holds a value in this row or that carries a
      // different format object.
-     while (current < last && !columnStores[current + 1].IsWithinSegment(row) && (object)format == columnCellFormats[current + 1].method_1(row))
+     while (current < last && !columnStores[current + 1].IsWithinSegment(row) && format == columnCellFormats[current + 1].method_1(row))
      {
       current++;
      }
     }
     else
     {
-     while (current < last && (object)format == columnCellFormats[current + 1].method_1(row))
+     while (current < last && format == columnCellFormats[current + 1].method_1(row))
      {
       current++;
      }
@@ -336,7 +336,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      inherited = columnFormatMap.method_1(column);
     }
-    if ((object)format != inherited)
+    if (format != inherited)
     {
      return format;
     }
@@ -734,7 +734,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   int rowCount = lastRow - firstRow + 1;
   int rowOffset = 0;
   int columnOffset = 0;
-  if ((int)direction == 0)
+  if (direction == 0)
   {
    ShiftDrawingObjects(firstRow, firstColumn, lastRow, lastColumn, false, columnCount);
    columnOffset = columnCount;
@@ -816,7 +816,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         CellFormat2 following = GetCellAndSpan(row, 1048575, lastColumn + 1, out followingEnd);
         spanEnd = Math.Min(spanEnd, followingEnd);
         CellFormat2 merged = current.WithoutBordersOf(following);
-        if ((object)merged != current)
+        if (merged != current)
         {
          columnCellFormats[column].SetRange(row, spanEnd, merged);
         }
@@ -869,7 +869,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       FindNearestBoundary(ref sourceEnd, column - columnCount);
       int next = Math.Min(targetEnd, sourceEnd);
       CellFormat2 format = GetCellAt(row, column - columnCount);
-      if ((object)GetCellAt(row, column) != format)
+      if (GetCellAt(row, column) != format)
       {
        EnsureColumn(column);
        columnCellFormats[column].SetRange(row, Math.Min(next - 1, lastRow), format);
@@ -904,7 +904,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
        // used.
        format = rowFormatMap.method_1(row) ?? columnFormatMap.DefaultValue();
       }
-      if ((object)GetCellAt(row, column) != format)
+      if (GetCellAt(row, column) != format)
       {
        EnsureColumn(column);
        columnCellFormats[column].method_2(row, format);
@@ -972,7 +972,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
       {
        CellFormat2 format = GetCellAt(row, column);
        columnCellFormats[column].method_2(row + rowCount, null);
-       if ((object)GetCellAt(row + rowCount, column) != format)
+       if (GetCellAt(row + rowCount, column) != format)
        {
         columnCellFormats[column].method_2(row + rowCount, format);
        }
@@ -989,7 +989,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
      for (row = firstRow; row <= lastRow; row++)
      {
-      if ((object)GetCellAt(row, column) != fill)
+      if (GetCellAt(row, column) != fill)
       {
        EnsureColumn(column);
        columnCellFormats[column].method_2(row, fill);

@@ -932,9 +932,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             // EF BB BF is the UTF-8 byte order mark.
             if (A_4)
             {
-                A_2.WriteByte((byte)239);
-                A_2.WriteByte((byte)187);
-                A_2.WriteByte((byte)191);
+                A_2.WriteByte(239);
+                A_2.WriteByte(187);
+                A_2.WriteByte(191);
             }
             // PushLevel is paired with PopLevel in the finally block, so it is undone even if
             // writing fails.
@@ -962,7 +962,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 char c = textChars[i];
                                 if (c == '\t' || c == '\n' || c == '\r' || c == '"' || c == ',' || c == '،')
                                 {
-                                    A_2.WriteByte((byte)34);
+                                    A_2.WriteByte(34);
                                     quoted = true;
                                     break;
                                 }
@@ -996,8 +996,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                                 else if (ch == '"')
                                 {
-                                    A_2.WriteByte((byte)34);
-                                    A_2.WriteByte((byte)34);
+                                    A_2.WriteByte(34);
+                                    A_2.WriteByte(34);
                                 }
                                 else
                                 {
@@ -1006,7 +1006,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             }
                             if (quoted)
                             {
-                                A_2.WriteByte((byte)34);
+                                A_2.WriteByte(34);
                             }
                         }
                         // The delimiter is written between cells, never after the last one. Each
@@ -1017,8 +1017,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         A_2.WriteByte((byte)A_5);
                     }
-                    A_2.WriteByte((byte)13);
-                    A_2.WriteByte((byte)10);
+                    A_2.WriteByte(13);
+                    A_2.WriteByte(10);
                     if (++row > lastRow)
                     {
                         break;

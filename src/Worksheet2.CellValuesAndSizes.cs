@@ -1325,7 +1325,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	/// </summary>
 	internal override bool AdvanceArea(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
 	{
-		int last = Math.Min((int)writer.ColEnd, this.columnStores.Length - 1);
+		int last = Math.Min(writer.ColEnd, this.columnStores.Length - 1);
 		for (int column = writer.Column; column <= last; column++)
 		{
 			state.ReferenceDepth = writer.Row;

@@ -504,13 +504,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	internal bool IsEntirelyOwnedBy(CellFormat2 format)
 	{
 		// The test is by reference: the default and every span must be this exact object.
-		if ((object)columnFormatMap.DefaultValue() != format)
+		if (columnFormatMap.DefaultValue() != format)
 		{
 			return false;
 		}
 		for (int i = 0; i < columnFormatMap.Count(); i++)
 		{
-			if ((object)columnFormatMap.Spans()[columnFormatMap.ToPhysicalIndex(i)].Value() != format)
+			if (columnFormatMap.Spans()[columnFormatMap.ToPhysicalIndex(i)].Value() != format)
 			{
 				return false;
 			}
@@ -741,13 +741,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			// rotate text, and that row is repainted. Without one, it is cleared unconditionally.
 			if (format.WrapText() || format.HasTextRotation())
 			{
-				rowFlagMap.SetValue(row, (ushort)((uint)(ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
+				rowFlagMap.SetValue(row, (ushort)((ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
 				notifier.OnActiveCellChanged(this, row, row);
 			}
 		}
 		else
 		{
-			rowFlagMap.SetValue(row, (ushort)((uint)(ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
+			rowFlagMap.SetValue(row, (ushort)((ushort)rowFlagMap.GetValue(row) & 0xFEFFu));
 		}
 	}
 
@@ -862,7 +862,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				columnFormatMap.Clear();
 				columnFormatMap.SetDefaultValue(format);
 			}
-			else if ((object)columnFormatMap.DefaultValue() == format)
+			else if (columnFormatMap.DefaultValue() == format)
 			{
 				columnFormatMap.ApplyRange(firstColumn, lastColumn);
 			}
@@ -876,7 +876,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// flag records that column styles still carry something other than the default, so row
 			// or cell formats must be written out explicitly.
-			flag = !columnFormatMap.CanFit(firstColumn, lastColumn) || (columnFormatMap.DefaultValue() != null && (object)columnFormatMap.DefaultValue() != parentWorkbook.GetChartsSubstream());
+			flag = !columnFormatMap.CanFit(firstColumn, lastColumn) || (columnFormatMap.DefaultValue() != null && columnFormatMap.DefaultValue() != parentWorkbook.GetChartsSubstream());
 		}
 		bool flag2 = false;
 		if (clearRowStyles)
@@ -912,7 +912,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					{
 						CellFormat2 cellFormat = GetCellAt(num, i);
 						int num2 = Math.Min(rowFormatMap.NextBoundary(num), lastRow + 1);
-						if ((object)cellFormat != format)
+						if (cellFormat != format)
 						{
 							EnsureColumn(i);
 							columnCellFormats[i].SetRange(num, num2 - 1, format);
@@ -920,7 +920,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						num = num2;
 					}
 				}
-				else if (!clearRowStyles && (object)columnFormatMap[i] != format)
+				else if (!clearRowStyles && columnFormatMap[i] != format)
 				{
 					EnsureColumn(i);
 					columnCellFormats[i].SetRange(firstRow, lastRow, format);

@@ -20,7 +20,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         // Only the low seven bits of the value at CollapsedFlag are used. Palette indices outside
         // 8 to 63 are ignored and leave the tab colour unchanged.
-        int num = record.PeekInt32(CollapsedFlag) & (int)sbyte.MaxValue;
+        int num = record.PeekInt32(CollapsedFlag) & sbyte.MaxValue;
         if (num < 8 || num > 63)
             return;
         tabColor = ColorValue2.FromIndex(num);
@@ -39,7 +39,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         System.Xml.XmlWriter xmlWriter = writer.Writer();
         xmlWriter.WriteStartElement("chartsheet", NameScope.SpreadsheetNamespace);
-        xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.RelationshipsNamespace);
+        xmlWriter.WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
         WriteSheetPr(writer);
         WriteSheetViewsSection(writer);
         WriteSheetProtectionSection(writer);
@@ -73,13 +73,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // Child elements are written in the order the worksheet schema fixes. Reordering them
         // yields a file that other readers may reject.
         xmlWriter.WriteStartElement("worksheet", NameScope.SpreadsheetMlNamespaceFive);
-        xmlWriter.WriteAttributeString("xmlns", "r", (string)null, NameScope.RelationshipsNamespace);
+        xmlWriter.WriteAttributeString("xmlns", "r", null, NameScope.RelationshipsNamespace);
         RecalculateUsedRange();
         WriteSheetProperties(writer);
         WriteDimension(writer);
         WriteSheetViews(writer);
         WriteSheetFormatPr(writer);
-        WriteCols(writer, (BiffRecordWriter)null);
+        WriteCols(writer, null);
         WriteSheetData(writer);
         WriteSheetProtection(writer);
         WriteProtectedRanges(writer);
@@ -225,7 +225,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             return;
         writer.WriteStartElement("sheetProtection");
         // The password attribute is written only for a non-zero hash.
-        if ((int)ProtectionPasswordHash != 0)
+        if (ProtectionPasswordHash != 0)
             writer.WriteStringAttribute("password", ElementWriter2.ToHex(ProtectionPasswordHash));
         // Chart sheets protect "content" and omit "scenarios"; worksheets protect "sheet" and
         // "scenarios".
@@ -317,7 +317,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             return;
         writer.WriteStartElement("drawing");
         string str = writer.NextRelationshipId();
-        writer.Writer().WriteAttributeString("r", "id", (string)null, str);
+        writer.Writer().WriteAttributeString("r", "id", null, str);
         writer.AddPart(writer.PackageContext().NextDrawingPartName(), "http://schemas.openxmlformats.org/officeDocument/2006/relationships/drawing", "application/vnd.openxmlformats-officedocument.drawing+xml", str, new System.Action<ElementWriter2>(RenderDrawingObjects));
         writer.CloseElement();
     }
@@ -424,7 +424,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // A run is emitted only where it differs from the sheet defaults (flags, width or
             // style). In the binary form, a run reaching column 255 is also emitted when its
             // format differs from parentWorkbook.GetChartsSubstream(), even if nothing else differs.
-            if (flags != (int)flag2 || columnWidth != width || format.Index() != style || record != null && lastColumn >= 255 && (object)format != (object)parentWorkbook.GetChartsSubstream())
+            if (flags != (int)flag2 || columnWidth != width || format.Index() != style || record != null && lastColumn >= 255 && format != parentWorkbook.GetChartsSubstream())
             {
                 if (writer != null)
                 {
@@ -459,9 +459,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     // The binary record format holds only columns 0 to 255. Runs starting above
                     // that are not written, and the loop stops once a run reaches column 255.
-                    if (column <= (int)byte.MaxValue)
+                    if (column <= byte.MaxValue)
                         WriteColumnBinary(record, column, lastColumn, flags, columnWidth, format.Index());
-                    if (lastColumn >= (int)byte.MaxValue)
+                    if (lastColumn >= byte.MaxValue)
                         break;
                 }
             }
@@ -478,8 +478,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     {
         record.WriteRecordHeader(BiffRecordWriter.RecordType2.ColInfo);
         // A binary run reaching column 255 is written with a last column of 256.
-        if (lastColumn >= (int)byte.MaxValue)
-            lastColumn = (int)byte.MaxValue + 1;
+        if (lastColumn >= byte.MaxValue)
+            lastColumn = byte.MaxValue + 1;
         record.WriteShort(firstColumn);
         record.WriteShort(lastColumn);
         record.WriteShort(width);

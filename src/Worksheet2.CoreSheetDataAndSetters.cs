@@ -848,7 +848,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				}
 				// Only the bits in mask 507 are compared. A Number cell format is never replaced.
 				// A conditional format with kind 0 is also kept.
-				if (((ushort)parsedKind & 507) != ((ushort)kind & 507) && kind != NumberFormat2.SectionKind.Number && ((ushort)kind != 0 || !numberFormat.HasSectionCondition()))
+				if (((ushort)parsedKind & 507) != ((ushort)kind & 507) && kind != NumberFormat2.SectionKind.Number && (kind != 0 || !numberFormat.HasSectionCondition()))
 				{
 					if (edited == null)
 					{

@@ -102,14 +102,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// bottom-aligned in a taller row. For a row at 30 that is 15 high, max(31, 26)
 					// = 31. For a row 40 high it is max(31, 51) = 51.
 					top = outline.RowToPoints(row);
-					matchedShape.Top = System.Math.Max(top + (double)1,
+					matchedShape.Top = System.Math.Max(top + 1,
 						top + (double)(rowHeight - height));
 
 					double width;
 					width = 15;
 					matchedShape.Width = width;
 					// The drop-down starts one point right of the active cell's right edge.
-					matchedShape.Left = outline.ColumnToPoints(column + 1) + (double)1;
+					matchedShape.Left = outline.ColumnToPoints(column + 1) + 1;
 
 					ControlEnums control;
 					control = matchedShape.Obj;
@@ -1082,13 +1082,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				SpreadsheetGear.ValidationAlertStyle validationAlertStyle;
 				validationAlertStyle = GetErrorStyle();
-				if ((int)validationAlertStyle != 0)
+				if (validationAlertStyle != 0)
 				{
 					writer.WriteStringAttribute("errorStyle", DataValidation.FormatErrorStyle(validationAlertStyle));
 				}
 				SpreadsheetGear.ValidationOperator validationOperator;
 				validationOperator = GetOperator();
-				if ((int)validationOperator != 0)
+				if (validationOperator != 0)
 				{
 					writer.WriteStringAttribute("operator", DataValidation.FormatOperator(validationOperator));
 				}
@@ -1173,7 +1173,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			{
 				// Zero maps to "stop" and Information maps to "information". Any other value is
 				// written as "warning".
-				if ((int)value != 0)
+				if (value != 0)
 				{
 					if (value == SpreadsheetGear.ValidationAlertStyle.Information)
 					{

@@ -122,7 +122,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // reordered. The margins are assigned only when ReadDoubleIfValid accepts the value.
             this.PaperKind = (SpreadsheetGear.PaperSize)A_0.ReadUInt16();
             this.Scale = A_0.ReadUInt16();
-            this.FirstPageNumber2 = (int)A_0.ReadUInt16();
+            this.FirstPageNumber2 = A_0.ReadUInt16();
             this.FitToWidth = A_0.ReadUInt16();
             this.FitToHeight = A_0.ReadUInt16();
             this.Zoom2 = A_0.ReadUInt16();
@@ -202,11 +202,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     if (this.FitToWidth != 1)
                     {
-                        A_0.WriteIntAttribute("fitToWidth", (int)this.FitToWidth);
+                        A_0.WriteIntAttribute("fitToWidth", this.FitToWidth);
                     }
                     if (this.FitToHeight != 1)
                     {
-                        A_0.WriteIntAttribute("fitToHeight", (int)this.FitToHeight);
+                        A_0.WriteIntAttribute("fitToHeight", this.FitToHeight);
                     }
                     if (this.GetOrder() != SpreadsheetGear.Order.DownThenOver)
                     {
@@ -259,15 +259,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // the DPI unset.
                     if ((this.HorizontalDpi != 0) && (this.HorizontalDpi != 600))
                     {
-                        A_0.WriteIntAttribute("horizontalDpi", (int)this.HorizontalDpi);
+                        A_0.WriteIntAttribute("horizontalDpi", this.HorizontalDpi);
                     }
                     if ((this.VerticalDpi != 0) && (this.VerticalDpi != 600))
                     {
-                        A_0.WriteIntAttribute("verticalDpi", (int)this.VerticalDpi);
+                        A_0.WriteIntAttribute("verticalDpi", this.VerticalDpi);
                     }
                     if (this.Copies > 1)
                     {
-                        A_0.WriteIntAttribute("copies", (int)this.Copies);
+                        A_0.WriteIntAttribute("copies", this.Copies);
                     }
                 }
                 A_0.CloseElement();

@@ -63,7 +63,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void PasteRangeFrom(Worksheet2 source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn, bool formats, bool numberFormats, bool keepBorders, bool adjustReferences, bool contents, bool skipBlanks, bool transpose, SpreadsheetGear.PasteOperation operation, bool isCut, ref CalcRequest calcRequest, bool contextOption, bool validations, bool shapes, bool excludeMergedAreas, bool excludeConditionalFormats)
 	{
-		PasteFlags pasteFlags = (PasteFlags)0;
+		PasteFlags pasteFlags = 0;
 		if (formats)
 		{
 			pasteFlags |= PasteFlags.Feature0;

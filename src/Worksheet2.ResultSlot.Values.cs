@@ -441,7 +441,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // This only acts when the run belongs to a different store. If the run lies wholly
             // inside [first, last], ownership just moves to this store. Otherwise the part that
             // overlaps is split off into a new node.
-            if (bounds[node].rowBlocks != (object)store)
+            if (bounds[node].rowBlocks != store)
             {
                 if (start >= first && end <= last)
                 {
@@ -492,7 +492,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // Copying a slot onto itself is a no-op. This matters because unbinding the
             // destination first would destroy the source.
-            if (source != (object)target || sourceIndex != targetIndex)
+            if (source != target || sourceIndex != targetIndex)
             {
                 WorkbookContext context = target.Tables();
                 // A destination still bound to a node is detached from it first, releasing its
@@ -1268,7 +1268,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // Nothing is evaluated when the calculation mode is 0 or the context never
             // recalculates. In those cases the cached result is read as it stands.
-            if (context.CalculationMode() != (SpreadsheetGear.Calculation)0 && !context.NeverRecalc)
+            if (context.CalculationMode() != 0 && !context.NeverRecalc)
             {
                 CalcEngine engine = context.calcEngine;
                 if (engine.Context.StateRef.evalCursor.method_45())

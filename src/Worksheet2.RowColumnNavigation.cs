@@ -44,7 +44,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				int count = next - row;
 				// Height times row count gives the run's total in twentieths; three rows of 300
 				// take 900 off the remaining offset.
-				double span = (double)height * (double)count;
+				double span = height * (double)count;
 				points -= span;
 				if (points <= 0.0)
 				{
@@ -52,7 +52,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					// negative and steps back inside the run.
 					int extra = (int)(points / height);
 					count += extra;
-					double extraSpan = (double)extra * (double)height;
+					double extraSpan = extra * (double)height;
 					span += extraSpan;
 					points -= extraSpan;
 					if (span != 0.0)
@@ -105,7 +105,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// Bit 8 marks the run as hidden, so it adds no height.
 			if ((flags & 8) == 0)
 			{
-				total += (double)height * (double)(end - firstRow);
+				total += height * (double)(end - firstRow);
 			}
 			firstRow = end;
 		}

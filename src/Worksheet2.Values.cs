@@ -484,7 +484,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             Worksheet2.FormulaValue other = obj as Worksheet2.FormulaValue;
             // Two wrappers are equal when method_54 returns the same object and method_55 matches.
             // The cursor's other state is not compared.
-            return other != null && (object)this.cursor.method_54() == (object)other.cursor.method_54() && this.cursor.method_55() == other.cursor.method_55();
+            return other != null && this.cursor.method_54() == other.cursor.method_54() && this.cursor.method_55() == other.cursor.method_55();
         }
 
         public override int GetHashCode()
@@ -811,7 +811,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         [SpecialName]
         internal int GetColumn()
         {
-            return (int)this.Column3;
+            return this.Column3;
         }
 
         internal CellAddress()
@@ -828,7 +828,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // The column is scaled by 2^20, so rows 0 to 1048575 never collide with the next
             // column. Row 5, column 2 gives 2 * 1048576 + 5 = 2097157. The product stays within
             // int for columns up to 2047.
-            return (int)this.Column3 * 1048576 + this.Row;
+            return this.Column3 * 1048576 + this.Row;
         }
 
         public bool IsEquivalentTo(Worksheet2.CellAddress other)
@@ -918,7 +918,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         [SpecialName]
         internal int GetLength()
         {
-            return (int)this.Length;
+            return this.Length;
         }
 
         /// <summary>
@@ -1054,7 +1054,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // Lengths are compared first, so the character comparison runs only on strings of
             // equal length.
-            return key.Length() == (int)this.Length && (this.IsCompact ? state.GetWorkbookCalculator().EqualsCompact(ref key, table.GetByteTable(), this.DataOffset) : state.GetWorkbookCalculator().EqualsWide(ref key, table.GetByteTable(), this.DataOffset));
+            return key.Length() == this.Length && (this.IsCompact ? state.GetWorkbookCalculator().EqualsCompact(ref key, table.GetByteTable(), this.DataOffset) : state.GetWorkbookCalculator().EqualsWide(ref key, table.GetByteTable(), this.DataOffset));
         }
 
         internal bool IsTrue(SharedStringTable table, ref CalcEngine.EvalState state)
@@ -1106,11 +1106,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             byte[] array = table.GetByteTable();
             // Uses the workbook's shared scratch buffer, so each call overwrites what the previous
             // one left there. Only the returned string survives.
-            table.GetWorkbook().scratchBuffer.method_16((int)this.Length);
+            table.GetWorkbook().scratchBuffer.method_16(this.Length);
             char[] array2 = table.GetWorkbook().scratchBuffer.method_9();
             if (this.IsCompact)
             {
-                for (int i = 0; i < (int)this.Length; i++)
+                for (int i = 0; i < this.Length; i++)
                 {
                     // Characters are written from index 1 onward in the scratch array. Index 0 is
                     // not written here, which matches LoadInto and AppendTo.
@@ -1119,7 +1119,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             }
             else
             {
-                for (int j = 0; j < (int)this.Length; j++)
+                for (int j = 0; j < this.Length; j++)
                 {
                     array2[j + 1] = (char)(array[this.DataOffset + j * 2] | array[this.DataOffset + j * 2 + 1] << 8);
                 }
@@ -1131,17 +1131,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         {
             // Setting Length first drops any earlier contents and makes every index written below
             // valid.
-            builder.Length = (int)this.Length;
+            builder.Length = this.Length;
             byte[] array = table.GetByteTable();
             if (this.IsCompact)
             {
-                for (int i = 0; i < (int)this.Length; i++)
+                for (int i = 0; i < this.Length; i++)
                 {
                     builder[i] = (char)array[this.DataOffset + i];
                 }
                 return;
             }
-            for (int j = 0; j < (int)this.Length; j++)
+            for (int j = 0; j < this.Length; j++)
             {
                 builder[j] = (char)(array[this.DataOffset + j * 2] | array[this.DataOffset + j * 2 + 1] << 8);
             }
@@ -1149,18 +1149,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void LoadInto(SharedStringTable table, ref CharBuffer buffer)
         {
-            buffer.SetLength((int)this.Length);
+            buffer.SetLength(this.Length);
             char[] array = buffer.GetStorage();
             byte[] array2 = table.GetByteTable();
             if (this.IsCompact)
             {
-                for (int i = 0; i < (int)this.Length; i++)
+                for (int i = 0; i < this.Length; i++)
                 {
                     array[i + 1] = (char)array2[this.DataOffset + i];
                 }
                 return;
             }
-            for (int j = 0; j < (int)this.Length; j++)
+            for (int j = 0; j < this.Length; j++)
             {
                 array[j + 1] = (char)(array2[this.DataOffset + j * 2] | array2[this.DataOffset + j * 2 + 1] << 8);
             }
@@ -1169,7 +1169,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         internal void AppendTo(SharedStringTable table, ref CharBuffer buffer)
         {
             int num = buffer.Length();
-            buffer.SetLength(num + (int)this.Length);
+            buffer.SetLength(num + this.Length);
             char[] array = buffer.GetStorage();
             byte[] array2 = table.GetByteTable();
             // The old length is advanced by one because characters start at index 1. A buffer
@@ -1177,13 +1177,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             num++;
             if (this.IsCompact)
             {
-                for (int i = 0; i < (int)this.Length; i++)
+                for (int i = 0; i < this.Length; i++)
                 {
                     array[num + i] = (char)array2[this.DataOffset + i];
                 }
                 return;
             }
-            for (int j = 0; j < (int)this.Length; j++)
+            for (int j = 0; j < this.Length; j++)
             {
                 array[num + j] = (char)(array2[this.DataOffset + j * 2] | array2[this.DataOffset + j * 2 + 1] << 8);
             }
@@ -1211,11 +1211,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 // Compact and wide strings use different hash functions, and dependent runs are
                 // mixed in. Two slots with equal characters but different runs or a different
                 // storage form can therefore hash differently.
-                num = Hashing.HashByteRangeMixed(table.GetByteTable(), this.DataOffset, (int)this.Length);
+                num = Hashing.HashByteRangeMixed(table.GetByteTable(), this.DataOffset, this.Length);
             }
             else
             {
-                num = Hashing.HashUInt16Range(table.GetByteTable(), this.DataOffset, (int)this.Length);
+                num = Hashing.HashUInt16Range(table.GetByteTable(), this.DataOffset, this.Length);
             }
             if (this.HasDependents)
             {
@@ -1254,7 +1254,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // Storage is handed back in bytes. Compact strings use one byte per character
                     // and wide ones use two, so a five-character wide string returns 10 bytes
                     // starting at DataOffset.
-                    table.StoreValue(this.DataOffset, this.IsCompact ? ((int)this.Length) : ((int)this.Length * 2));
+                    table.StoreValue(this.DataOffset, this.IsCompact ? this.Length : (this.Length * 2));
                     this.DataOffset = 0;
                 }
                 if (this.HasDependents)
@@ -1296,7 +1296,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     if (this.Length != 0)
                     {
-                        table.StoreValue(this.DataOffset, this.IsCompact ? ((int)this.Length) : ((int)this.Length * 2));
+                        table.StoreValue(this.DataOffset, this.IsCompact ? this.Length : (this.Length * 2));
                         this.DataOffset = 0;
                     }
                 }

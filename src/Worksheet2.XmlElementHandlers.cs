@@ -26,7 +26,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 {
                     if (_kind == SeriesKind.Weekdays)
                     {
-                        value = ((double)++stepCount) * stepValue;
+                        value = ++stepCount * stepValue;
                         if (value >= 0.0)
                         {
                             double weeks = Math.Floor(value / 5.0);
@@ -35,8 +35,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             // week. With stepValue 1, stepCount 7 and dayOffset 3 this gives weeks
                             // 1 and index 2 + 3 = 5. The carry below then turns that into one more
                             // week and index 0.
-                            value = (value - (weeks * 5.0)) + ((double)dayOffset);
-                            weeks += (double)startOffset;
+                            value = (value - (weeks * 5.0)) + dayOffset;
+                            weeks += startOffset;
                             if (value >= 5.0)
                             {
                                 weeks += 1.0;
@@ -56,8 +56,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                         // index can drop below zero and borrows a week below. With value -7 and
                         // dayOffset 1: weeksBack 1, index -2 + 1 = -1, which becomes index 4 in
                         // week startOffset - 2.
-                        value = -(value - (weeksBack * 5.0)) + ((double)dayOffset);
-                        weeksBack = ((double)startOffset) - weeksBack;
+                        value = -(value - (weeksBack * 5.0)) + dayOffset;
+                        weeksBack = startOffset - weeksBack;
                         if (value < 0.0)
                         {
                             weeksBack -= 1.0;
@@ -75,7 +75,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             // previous value, so rounding error does not build up along the
                             // series. With seedValue 10 and stepValue 2.5 the third call gives
                             // 17.5.
-                            value = ((double)step) * stepValue + seedValue;
+                            value = step * stepValue + seedValue;
                         }
                         else
                         {
@@ -118,7 +118,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                             }
                             if (serial >= 0)
                             {
-                                value = ((double)serial) + baseOffset;
+                                value = serial + baseOffset;
                                 break;
                             }
                         }

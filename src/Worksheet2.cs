@@ -213,7 +213,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			throw new InvalidOperationException("Dynamic averages require at least one numeric value.");
 		}
-		return sum / (double)count;
+		return sum / count;
 	}
 
 	/// <summary>
@@ -1216,7 +1216,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			this.BeginAccess();
 			double result;
-			if ((this.ColumnFlags2() & Worksheet2.ColumnFlags.Hidden) != (Worksheet2.ColumnFlags)0)
+			if ((this.ColumnFlags2() & Worksheet2.ColumnFlags.Hidden) != 0)
 			{
 				result = 0.0;
 			}

@@ -34,7 +34,7 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     private RadioButton radioButtonZoomCustom;
     private ColorDropDownControl colorPickerDropDownTabs;
 
-    public WorksheetOptionsPanel() : this((WorkbookSetContext)null) {
+    public WorksheetOptionsPanel() : this(null) {
     }
 
     internal WorksheetOptionsPanel(WorkbookSetContext context) : base(context) {
@@ -186,13 +186,13 @@ internal class WorksheetOptionsPanel : OptionsPanelBase {
     /// </summary>
     private void checkBoxProtectContents_CheckedChanged(object sender, EventArgs e) {
         if (((sender == this.radioButtonZoom200) && this.radioButtonZoom200.Checked)) {
-            this.numericUpDownZoom.Value = (decimal)200;
+            this.numericUpDownZoom.Value = 200;
         } else if (((sender == this.radioButtonZoom100) && this.radioButtonZoom100.Checked)) {
-            this.numericUpDownZoom.Value = (decimal)100;
+            this.numericUpDownZoom.Value = 100;
         } else if (((sender == this.radioButtonZoom75) && this.radioButtonZoom75.Checked)) {
-            this.numericUpDownZoom.Value = (decimal)75;
+            this.numericUpDownZoom.Value = 75;
         } else if (((sender == this.radioButtonZoom50) && this.radioButtonZoom50.Checked)) {
-            this.numericUpDownZoom.Value = (decimal)50;
+            this.numericUpDownZoom.Value = 50;
         } else if (((sender == this.radioButtonZoomCustom) && this.radioButtonZoomCustom.Checked)) {
             this.numericUpDownZoom.Focus();
         } else {

@@ -144,7 +144,7 @@ internal class WorksheetState
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasAnyBehaviorFlag()
     {
-        return this.viewSyncMode != (ViewSyncMode)0;
+        return this.viewSyncMode != 0;
     }
 
     /// <summary>
@@ -164,13 +164,13 @@ internal class WorksheetState
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasAnyMode()
     {
-        return this.sharing != (Sharing)0;
+        return this.sharing != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal bool HasAnyMainFlag()
     {
-        return this.access != (Access)0;
+        return this.access != 0;
     }
 
     [System.Runtime.CompilerServices.SpecialName]

@@ -69,8 +69,8 @@ internal class ZipWriter : ZipContainer
 		ArrayUtil.WriteInt64(buffer, 4, 44L);
 		ArrayUtil.WriteInt16(buffer, 12, 45);
 		ArrayUtil.WriteInt16(buffer, 14, 45);
-		ArrayUtil.WriteInt64(buffer, 24, (long)this.entries.Count);
-		ArrayUtil.WriteInt64(buffer, 32, (long)this.entries.Count);
+		ArrayUtil.WriteInt64(buffer, 24, this.entries.Count);
+		ArrayUtil.WriteInt64(buffer, 32, this.entries.Count);
 		ArrayUtil.WriteInt64(buffer, 40, end - start);
 		ArrayUtil.WriteInt64(buffer, 48, start);
 		ArrayUtil.WriteInt64(buffer, 56, 117853008L);

@@ -185,7 +185,7 @@ namespace SpreadsheetGear.ComponentModel
 			int num2 = stream.ReadByte( );
 			int num3 = stream.ReadByte( );
 			int num4 = stream.ReadByte( );
-			return( int )( ( num | ( num2 << 8 ) ) | ( num3 << 0x10 ) | ( num4 << 0x18 ) );
+			return (num | (num2 << 8)) | (num3 << 0x10) | (num4 << 0x18);
 		}
 
 		private static void WriteBytes( Stream stream, byte[] buffer )

@@ -347,8 +347,8 @@ namespace RENNOTIA.Windows.Forms
 			// 
 			// comboBoxFind
 			// 
-			this.comboBoxFind.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right));
+			this.comboBoxFind.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right;
 			this.tableLayoutPanelMain.SetColumnSpan(this.comboBoxFind, 3);
 			this.comboBoxFind.FormattingEnabled = true;
 			this.comboBoxFind.Location = new System.Drawing.Point(59, 3);
@@ -360,8 +360,8 @@ namespace RENNOTIA.Windows.Forms
 			// 
 			// comboBoxReplace
 			// 
-			this.comboBoxReplace.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right));
+			this.comboBoxReplace.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right;
 			this.tableLayoutPanelMain.SetColumnSpan(this.comboBoxReplace, 3);
 			this.comboBoxReplace.FormattingEnabled = true;
 			this.comboBoxReplace.Location = new System.Drawing.Point(59, 30);
@@ -423,8 +423,8 @@ namespace RENNOTIA.Windows.Forms
 			// 
 			// comboBoxSearchOrder
 			// 
-			this.comboBoxSearchOrder.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right));
+			this.comboBoxSearchOrder.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right;
 			this.comboBoxSearchOrder.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.comboBoxSearchOrder.FormattingEnabled = true;
 			this.comboBoxSearchOrder.Items.AddRange(new object[] {
@@ -448,8 +448,8 @@ namespace RENNOTIA.Windows.Forms
 			// 
 			// comboBoxLookIn
 			// 
-			this.comboBoxLookIn.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right));
+			this.comboBoxLookIn.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right;
 			this.comboBoxLookIn.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.comboBoxLookIn.FormattingEnabled = true;
 			this.comboBoxLookIn.Items.AddRange(new object[] {
@@ -1189,7 +1189,7 @@ namespace RENNOTIA.Windows.Forms
 
 				afterSheet = worksheets[index];
 				if (afterSheet.Visible == SheetVisibility.Visible)
-					range = FindNext(afterSheet.Cells, (IRange)null);
+					range = FindNext(afterSheet.Cells, null);
 				if (range != null || afterSheet == startSheet)
 					break;
 			}
@@ -1256,7 +1256,7 @@ namespace RENNOTIA.Windows.Forms
 				{
 					IRange cells = afterTab.GetCells();
 					if (cells != null)
-						range = FindNext(cells, (IRange)null);
+						range = FindNext(cells, null);
 				}
 				if (range != null || afterTab == startTab)
 					break;

@@ -207,7 +207,7 @@ internal class FactoryImpl : IntegrationFactory
 				}
 				else
 				{
-					((Form)designer).ShowDialog(parent);
+					designer.ShowDialog(parent);
 				}
 				return designer;
 			}
