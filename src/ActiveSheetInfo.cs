@@ -259,7 +259,7 @@ internal class ActiveSheetInfo
 		{
 			return new CellRange(this.range.Row, this.range.Column, this.range.Row + this.range.RowCount - 1, this.range.Column + this.range.ColumnCount - 1);
 		}
-		return new CellRange(0, 0, 1048575, SpreadsheetLimits.MaxColumnIndex);
+		return new CellRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex);
 	}
 
 	internal int GetFirstRow()

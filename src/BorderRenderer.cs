@@ -78,11 +78,11 @@ internal class BorderRenderer : UIElement.ElementBase
 					IRange area = state.ApplyCellRange(cell);
 					bool filled = IsFilled(cell);
 					// Right edge: only the last column of a merged area, and not beside a fill.
-					if (area.Column + area.ColumnCount - 1 == column && !filled && (column == 16383 || !IsFilled(range[row, column + 1])))
+					if (area.Column + area.ColumnCount - 1 == column && !filled && (column == SpreadsheetLimits.MaxColumnIndex || !IsFilled(range[row, column + 1])))
 					{
 						this.AddGridline(x + width, y, x + width, y + height);
 					}
-					if (area.Row + area.RowCount - 1 == row && !filled && (row == 1048575 || !IsFilled(range[row + 1, column])))
+					if (area.Row + area.RowCount - 1 == row && !filled && (row == SpreadsheetLimits.MaxRowIndex || !IsFilled(range[row + 1, column])))
 					{
 						this.AddGridline(x, y + height, x + width, y + height);
 					}

@@ -761,8 +761,8 @@ internal sealed partial class CalcEngine : CalcBase
 			// Evaluate with sheet bounds of 1048575 last row and 16383 last column (zero-based);
 			// the other branch uses 65535 and 255, so relative evaluation works within the smaller
 			// grid.
-			this.Context.StateRef.struct52_1.int_1 = 1048575;
-			this.Context.StateRef.struct52_1.short_0 = 16383;
+			this.Context.StateRef.struct52_1.int_1 = SpreadsheetLimits.MaxRowIndex;
+			this.Context.StateRef.struct52_1.short_0 = SpreadsheetLimits.MaxColumnIndex;
 		}
 		else
 		{

@@ -389,13 +389,13 @@ internal sealed partial class CalcEngine : CalcBase
                             // grid.
                             if (firstRow == 0 && lastRow == 65535)
                             {
-                                lastRow = 1048575;
+                                lastRow = SpreadsheetLimits.MaxRowIndex;
                             }
                             // In the same way, columns 0 to 255 become 0 to 16383, which is the
                             // full 2^14-column grid.
                             if (firstColumn == 0 && lastColumn == 255)
                             {
-                                lastColumn = 16383;
+                                lastColumn = SpreadsheetLimits.MaxColumnIndex;
                             }
                             if (firstRowRelative)
                             {
@@ -408,11 +408,11 @@ internal sealed partial class CalcEngine : CalcBase
                             // In a shared formula, a relative last row already widened to 1048575
                             // is left unclamped. This keeps a whole-column range whole instead of
                             // shifting its end.
-                            if (lastRowRelative && (!isShared || lastRow != 1048575))
+                            if (lastRowRelative && (!isShared || lastRow != SpreadsheetLimits.MaxRowIndex))
                             {
                                 lastRow = CalcEngine.ClampRow(isShared, lastRow, reader);
                             }
-                            if (lastColumnRelative && (!isShared || lastColumn != 16383))
+                            if (lastColumnRelative && (!isShared || lastColumn != SpreadsheetLimits.MaxColumnIndex))
                             {
                                 lastColumn = CalcEngine.ClampColumn(isShared, lastColumn, reader);
                             }
@@ -542,11 +542,11 @@ internal sealed partial class CalcEngine : CalcBase
                             }
                             if (firstRow == 0 && lastRow == 65535)
                             {
-                                lastRow = 1048575;
+                                lastRow = SpreadsheetLimits.MaxRowIndex;
                             }
                             if (firstColumn == 0 && lastColumn == 255)
                             {
-                                lastColumn = 16383;
+                                lastColumn = SpreadsheetLimits.MaxColumnIndex;
                             }
                             // Only after widening are the offsets taken back out, in the 20-bit
                             // and 14-bit spaces. The order of these three steps must stay as it
@@ -651,11 +651,11 @@ internal sealed partial class CalcEngine : CalcBase
                             lastColumn = lastColumn & 255;
                             if (firstRow == 0 && lastRow == 65535)
                             {
-                                lastRow = 1048575;
+                                lastRow = SpreadsheetLimits.MaxRowIndex;
                             }
                             if (firstColumn == 0 && lastColumn == 255)
                             {
-                                lastColumn = 16383;
+                                lastColumn = SpreadsheetLimits.MaxColumnIndex;
                             }
                             if (firstRowRelative)
                             {
@@ -665,11 +665,11 @@ internal sealed partial class CalcEngine : CalcBase
                             {
                                 firstColumn = CalcEngine.ClampColumn(isShared, firstColumn, reader);
                             }
-                            if (lastRowRelative && (!isShared || lastRow != 1048575))
+                            if (lastRowRelative && (!isShared || lastRow != SpreadsheetLimits.MaxRowIndex))
                             {
                                 lastRow = CalcEngine.ClampRow(isShared, lastRow, reader);
                             }
-                            if (lastColumnRelative && (!isShared || lastColumn != 16383))
+                            if (lastColumnRelative && (!isShared || lastColumn != SpreadsheetLimits.MaxColumnIndex))
                             {
                                 lastColumn = CalcEngine.ClampColumn(isShared, lastColumn, reader);
                             }

@@ -380,7 +380,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 if ((A_1 & UpdateOptions.Option12) != 0 && sheet.ProtectedRanges != null)
                 {
                     savedFilter = new ArrayFormulaLoader(sheet, sheet.ProtectedRanges);
-                    CopyMap(ref sheet.rowFlagMap, ref savedRows, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
+                    CopyMap(ref sheet.rowFlagMap, ref savedRows, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), SpreadsheetLimits.MaxRowIndex);
                 }
                 if ((A_1 & UpdateOptions.Option11) != 0)
                 {
@@ -420,7 +420,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // from the old array keep their content.
                                     while (count < grown.Length)
                                     {
-                                        grown[count++].Initialize(sheet.parentWorkbook.method_70(), null, 1048575);
+                                        grown[count++].Initialize(sheet.parentWorkbook.method_70(), null, SpreadsheetLimits.MaxRowIndex);
                                     }
                                     columnFormats = grown;
                                 }
@@ -431,8 +431,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         // Row and column format maps are copied only for whole rows or whole
                         // columns; CopyFormats checks this.
-                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref sheet.rowFormatMap, ref savedRowFormat, area.Top(), area.Bottom(), 1048575);
-                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref sheet.columnFormatMap, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref sheet.rowFormatMap, ref savedRowFormat, area.Top(), area.Bottom(), SpreadsheetLimits.MaxRowIndex);
+                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref sheet.columnFormatMap, ref savedColumnFormat, area.FirstColumn(), area.LastColumn(), SpreadsheetLimits.MaxColumnIndex);
                     }
                     if ((A_1 & UpdateOptions.Option10) != 0 && sheet.shapes != null)
                     {
@@ -446,13 +446,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if ((A_1 & UpdateOptions.Option5) != 0)
                     {
-                        CopyMap(ref sheet.rowFlagMap, ref savedRows, area.Top(), area.Bottom(), 1048575);
-                        CopyMap(ref sheet.rowHeights, ref savedRowsExtra, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref sheet.rowFlagMap, ref savedRows, area.Top(), area.Bottom(), SpreadsheetLimits.MaxRowIndex);
+                        CopyMap(ref sheet.rowHeights, ref savedRowsExtra, area.Top(), area.Bottom(), SpreadsheetLimits.MaxRowIndex);
                     }
                     if ((A_1 & UpdateOptions.Option6) != 0)
                     {
-                        CopyMap(ref sheet.columnFlagMap, ref savedColumns, area.FirstColumn(), area.LastColumn(), 16383);
-                        CopyMap(ref sheet.columnWidths, ref savedColumnsExtra, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref sheet.columnFlagMap, ref savedColumns, area.FirstColumn(), area.LastColumn(), SpreadsheetLimits.MaxColumnIndex);
+                        CopyMap(ref sheet.columnWidths, ref savedColumnsExtra, area.FirstColumn(), area.LastColumn(), SpreadsheetLimits.MaxColumnIndex);
                     }
                     if ((A_1 & UpdateOptions.Option4) != 0)
                     {
@@ -720,8 +720,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                             }
                         }
-                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.rowFormatMap, area.Top(), area.Bottom(), 1048575);
-                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.columnFormatMap, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyFormats(range.CoversEntireRows(), area.IsFullRow(), ref savedRowFormat, ref context.Worksheet.rowFormatMap, area.Top(), area.Bottom(), SpreadsheetLimits.MaxRowIndex);
+                        CopyFormats(range.CoversEntireColumns(), area.IsFullColumn(), ref savedColumnFormat, ref context.Worksheet.columnFormatMap, area.FirstColumn(), area.LastColumn(), SpreadsheetLimits.MaxColumnIndex);
                     }
                     // rowBlocks covers every area, so it is written back during the first area and
                     // then set to null, and later areas skip it.
@@ -749,15 +749,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                     if ((options & UpdateOptions.Option5) != 0)
                     {
-                        CopyMap(ref savedRows, ref context.Worksheet.rowFlagMap, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref savedRows, ref context.Worksheet.rowFlagMap, area.Top(), area.Bottom(), SpreadsheetLimits.MaxRowIndex);
                         context.Worksheet.OutlinePrefs.MarkRowsDirty();
-                        CopyMap(ref savedRowsExtra, ref context.Worksheet.rowHeights, area.Top(), area.Bottom(), 1048575);
+                        CopyMap(ref savedRowsExtra, ref context.Worksheet.rowHeights, area.Top(), area.Bottom(), SpreadsheetLimits.MaxRowIndex);
                     }
                     if ((options & UpdateOptions.Option6) != 0)
                     {
-                        CopyMap(ref savedColumns, ref context.Worksheet.columnFlagMap, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref savedColumns, ref context.Worksheet.columnFlagMap, area.FirstColumn(), area.LastColumn(), SpreadsheetLimits.MaxColumnIndex);
                         context.Worksheet.OutlinePrefs.MarkColumnsDirty();
-                        CopyMap(ref savedColumnsExtra, ref context.Worksheet.columnWidths, area.FirstColumn(), area.LastColumn(), 16383);
+                        CopyMap(ref savedColumnsExtra, ref context.Worksheet.columnWidths, area.FirstColumn(), area.LastColumn(), SpreadsheetLimits.MaxColumnIndex);
                     }
                     // Merges and links are only removed inside this loop and re-added after it, so
                     // a saved merge spanning two areas is not removed by the later area's pass.
@@ -837,7 +837,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     if (savedFilter != null)
                     {
-                        CopyMap(ref savedRows, ref context.Worksheet.rowFlagMap, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), 1048575);
+                        CopyMap(ref savedRows, ref context.Worksheet.rowFlagMap, savedFilter.GetFirstRow(), savedFilter.GetLastColumn(), SpreadsheetLimits.MaxRowIndex);
                         // The filter being replaced gets method_12 and then method_27, the same
                         // call Dispose makes on a saved filter that was never installed.
                         if (context.Worksheet.ProtectedRanges != null)

@@ -41,13 +41,13 @@ internal struct CellRange
         this.startCell.Column(0);
         // 16383 and 1048575 are the last column and last row index of the sheet; ResetColumns and
         // ResetRows make the range span the whole sheet in that direction.
-        this.endCell.Column(16383);
+        this.endCell.Column(SpreadsheetLimits.MaxColumnIndex);
     }
 
     internal void ResetRows()
     {
         this.startCell.Row(0);
-        this.endCell.Row(1048575);
+        this.endCell.Row(SpreadsheetLimits.MaxRowIndex);
     }
 
     internal void SetColumns(int firstColumn, int lastColumn)
@@ -96,9 +96,9 @@ internal struct CellRange
     internal bool IsSingleCell() => this.startCell.Row() == this.endCell.Row() &
                                   this.startCell.Column() == this.endCell.Column();
 
-    internal bool IsFullColumn() => this.endCell.Row() == 1048575 && this.startCell.Row() == 0;
+    internal bool IsFullColumn() => this.endCell.Row() == SpreadsheetLimits.MaxRowIndex && this.startCell.Row() == 0;
 
-    internal bool IsFullRow() => this.endCell.Column() == 16383 && this.startCell.Column() == 0;
+    internal bool IsFullRow() => this.endCell.Column() == SpreadsheetLimits.MaxColumnIndex && this.startCell.Column() == 0;
 
     internal int Top() => this.startCell.Row();
 
@@ -276,7 +276,7 @@ internal struct CellRange
             this.Top(this.Top() - 1);
         }
 
-        if (this.Bottom() < 1048575)
+        if (this.Bottom() < SpreadsheetLimits.MaxRowIndex)
         {
             this.Bottom(this.Bottom() + 1);
         }
@@ -286,7 +286,7 @@ internal struct CellRange
             this.FirstColumn(this.FirstColumn() - 1);
         }
 
-        if (this.LastColumn() < 16383)
+        if (this.LastColumn() < SpreadsheetLimits.MaxColumnIndex)
         {
             this.LastColumn(this.LastColumn() + 1);
         }
@@ -437,7 +437,7 @@ internal struct CellRange
                 if (newBottom >= top && newBottom <= bottom)
                 {
                     newBottom += rowShift;
-                    if (newBottom > 1048575) newBottom = 1048575;
+                    if (newBottom > SpreadsheetLimits.MaxRowIndex) newBottom = SpreadsheetLimits.MaxRowIndex;
                 }
 
                 if (newTop > newBottom) return false;
@@ -450,7 +450,7 @@ internal struct CellRange
             if (newLastColumn >= firstColumn && newLastColumn <= lastColumn)
             {
                 newLastColumn += columnShift;
-                if (newLastColumn > 16383) newLastColumn = 16383;
+                if (newLastColumn > SpreadsheetLimits.MaxColumnIndex) newLastColumn = SpreadsheetLimits.MaxColumnIndex;
             }
 
             if (newFirstColumn > newLastColumn) return false;

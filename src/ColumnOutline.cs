@@ -172,7 +172,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	internal void InsertRows(Int32 index, Int32 count) {
 		Int32 i = this.GetLastPaneRow();
-		if (i > index) this.SetLastPaneRow(Math.Min(i + count, 1048575));
+		if (i > index) this.SetLastPaneRow(Math.Min(i + count, SpreadsheetLimits.MaxRowIndex));
 		// The last frozen row is k = ScrollRow + SplitRow - 1. An insert at or above it enlarges
 		// the frozen block, capped so one row stays below. With ScrollRow 0 and SplitRow 3,
 		// inserting 2 at index 1 gives SplitRow 5.
@@ -204,7 +204,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 	}
 	internal void InsertColumns(Int32 index, Int32 count) {
 		Int32 i = this.GetSecondPaneColumn();
-		if (i > index) this.SetSecondPaneColumn(Math.Min(i + count, 16383));
+		if (i > index) this.SetSecondPaneColumn(Math.Min(i + count, SpreadsheetLimits.MaxColumnIndex));
 		if (this.GetFrozen() && this.paneSplit.SplitColumn != 0) {
 			Int32 j = this.ScrollColumn + this.paneSplit.SplitColumn - 1;
 			// Same rule as InsertRows, measured from the column scroll origin and capped so one
@@ -263,12 +263,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				// column or row.
 				if (this.paneSplit.SplitColumn != 0) {
 					Int32 k = this.GetScrollColumnOrigin() + this.paneSplit.SplitColumn;
-					if (k > 16383) k = 16383;
+					if (k > SpreadsheetLimits.MaxColumnIndex) k = SpreadsheetLimits.MaxColumnIndex;
 					if (k > this.paneSplit.GetScrollColumn()) this.paneSplit.SetScrollColumn(k);
 				}
 				if (this.paneSplit.SplitRow != 0) {
 					Int32 l = this.GetScrollRowOrigin() + this.paneSplit.SplitRow;
-					if (l > 1048575) l = 1048575;
+					if (l > SpreadsheetLimits.MaxRowIndex) l = SpreadsheetLimits.MaxRowIndex;
 					if (l > this.paneSplit.GetScrollRow()) this.paneSplit.SetScrollRow(l);
 				}
 				// Every pane gets the active pane's selection, so the switch to the new active

@@ -911,7 +911,7 @@ internal partial class Worksheet2
 					// The bounds are the largest zero-based column index, 16383, and row index,
 					// 1048575. RangeSet takes the column before the row, so the methods here swap
 					// the order.
-					this.ranges = new RangeSet(16383, 1048575);
+					this.ranges = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 					this.rules = emptyRules;
 				}
 
@@ -1104,7 +1104,7 @@ internal partial class Worksheet2
 				/// </summary>
 				internal void InsertRange(Worksheet2.BorderCache.ConditionalFormat.ConditionalFormatCollection source, int firstRow, int firstColumn, int lastRow, int lastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 				{
-					this.ranges.CopyArea(source.ranges, firstColumn, firstRow, lastColumn, lastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
+					this.ranges.CopyArea(source.ranges, firstColumn, firstRow, lastColumn, lastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 					this.NotifyRangeChanged();
 				}
 

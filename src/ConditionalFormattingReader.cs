@@ -50,15 +50,15 @@ internal partial class BorderCache {
                 }
                 // 16383 by 1048575 are the last column and row indexes, so the set spans the whole
                 // sheet, 16384 columns by 1048576 rows.
-                RangeSet area = new RangeSet(16383, 1048575);
+                RangeSet area = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
                 area.CopyFrom(ranges);
                 bool recorded = false;
                 // A null affected set means the caller has not limited the change, so the whole
                 // sheet is marked affected and the full area of this collection is walked.
                 if (affected == null)
                 {
-                    affected = new RangeSet(16383, 1048575);
-                    affected.Add(0, 0, 16383, 1048575);
+                    affected = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
+                    affected.Add(0, 0, SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
                 }
                 else
                 {

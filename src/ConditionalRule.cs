@@ -671,7 +671,7 @@ internal sealed class ConditionalRule : IHyperlink
 
         private static bool TryParseRange(string text, out CellRange range)
         {
-            RangeSet set = new RangeSet(16383, 1048575);
+            RangeSet set = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
             int row = 0;
             int column = 0;
             set.Parse(null, null, text, ref row, ref column, false);

@@ -88,7 +88,7 @@ internal partial class DataValidationSet {
         if (source.count != 0) {
             // Copies every item across the whole sheet. 1048575 and 16383 are the last row and
             // column indexes.
-            CellRange whole = new CellRange(0, 0, 1048575, 16383);
+            CellRange whole = new CellRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex);
             FormulaNodes.ChartEventArgs args = new FormulaNodes.ChartEventArgs(source.sheet, sheet, false, whole, whole, true, false);
             for (int index = 0; index < source.count; index++) {
                 items[index] = new DataValidation(sheet);

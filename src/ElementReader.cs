@@ -843,7 +843,7 @@ internal class ElementReader : XmlReaderWrapper, IDisposable
 		// huge number, so one check rejects it along with rows above 1048576. For example, "1"
 		// gives 0 and "0" is reported.
 		uint num = (uint)(ReadInt() - 1);
-		if (num <= 1048575)
+		if (num <= SpreadsheetLimits.MaxRowIndex)
 		{
 			return (int)num;
 		}

@@ -346,7 +346,7 @@ internal struct FormulaCursor
                         // longer name or a sheet prefix, so it is not taken as a reference.
                         if (SpreadsheetLimits.IsValidRowSpan(first, second) && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
                         {
-                            range = new CellRange(first, 0, second, 16383);
+                            range = new CellRange(first, 0, second, SpreadsheetLimits.MaxColumnIndex);
                             // Marked is set from row relativity, so a '$' in front of the number
                             // clears it. Whole-row ranges are never column-relative.
                             range.startCell.Marked(!firstAbsolute);
@@ -375,7 +375,7 @@ internal struct FormulaCursor
                     }
                     if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
                     {
-                        range = new CellRange(0, first, 1048575, last);
+                        range = new CellRange(0, first, SpreadsheetLimits.MaxRowIndex, last);
                         // For whole columns, Pinned holds column relativity and both Marked flags
                         // are cleared.
                         range.startCell.Pinned(!firstAbsolute);
@@ -429,7 +429,7 @@ internal struct FormulaCursor
                         // column.
                         if (!CalculationSettings.IsNameChar(Current()))
                         {
-                            range = new CellRange(first, 0, second, 16383);
+                            range = new CellRange(first, 0, second, SpreadsheetLimits.MaxColumnIndex);
                             range.startCell.Marked(firstRelative);
                             range.endCell.Marked(secondRelative);
                             range.endCell.Pinned(false);
@@ -460,7 +460,7 @@ internal struct FormulaCursor
                     }
                     if (!CalculationSettings.IsNameChar(Current()))
                     {
-                        range = new CellRange(first, 0, first, 16383);
+                        range = new CellRange(first, 0, first, SpreadsheetLimits.MaxColumnIndex);
                         range.startCell.Marked(firstRelative);
                         range.endCell.Marked(firstRelative);
                         range.endCell.Pinned(false);
@@ -501,7 +501,7 @@ internal struct FormulaCursor
                     }
                     if (SpreadsheetLimits.IsValidColumnSpan(first, last) && !CalculationSettings.IsNameChar(Current()))
                     {
-                        range = new CellRange(0, first, 1048575, last);
+                        range = new CellRange(0, first, SpreadsheetLimits.MaxRowIndex, last);
                         range.startCell.Pinned(firstRelative);
                         range.endCell.Pinned(lastRelative);
                         range.endCell.Marked(false);
@@ -517,7 +517,7 @@ internal struct FormulaCursor
                     }
                     if (!CalculationSettings.IsNameChar(Current()))
                     {
-                        range = new CellRange(0, first, 1048575, first);
+                        range = new CellRange(0, first, SpreadsheetLimits.MaxRowIndex, first);
                         range.startCell.Pinned(firstRelative);
                         range.endCell.Pinned(firstRelative);
                         range.endCell.Marked(false);
@@ -2383,7 +2383,7 @@ internal struct FormulaCursor
                 return false;
             }
         }
-        if (row >= 0 && row <= 1048575 && column >= 0 && column <= 16383 && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
+        if (row >= 0 && row <= SpreadsheetLimits.MaxRowIndex && column >= 0 && column <= SpreadsheetLimits.MaxColumnIndex && !CalculationSettings.IsNameChar(Current()) && !IsExclamation())
         {
             cell.Pinned(columnRelative);
             cell.Marked(rowRelative);
@@ -2425,7 +2425,7 @@ internal struct FormulaCursor
         ushort start = position;
         int parsedColumn = ReadColumnLetters();
         int parsedRow = ReadRowNumber();
-        if (parsedRow >= 0 && parsedRow <= 1048575 && parsedColumn >= 0 && parsedColumn <= 16383 && !CalculationSettings.IsNameChar(Current()))
+        if (parsedRow >= 0 && parsedRow <= SpreadsheetLimits.MaxRowIndex && parsedColumn >= 0 && parsedColumn <= SpreadsheetLimits.MaxColumnIndex && !CalculationSettings.IsNameChar(Current()))
         {
             row = parsedRow;
             column = parsedColumn;

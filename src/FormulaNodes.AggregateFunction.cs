@@ -369,7 +369,7 @@ internal partial class FormulaNodes
 					// A replacement that would take the text past 32767 characters stops the loop.
 					// Position is still non-negative at that point, so the code below reports
 					// Value and clears the text.
-					if(text.Length() - oldText.Length() + newText.Length() > 32767)
+					if(text.Length() - oldText.Length() + newText.Length() > SpreadsheetLimits.MaxTextLength)
 						break;
 					text.Replace(position, oldText.Length(), ref newText);
 					if(ArgumentCount() >= 4)

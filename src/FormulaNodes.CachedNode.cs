@@ -16,7 +16,7 @@ internal partial class FormulaNodes
 			right.EvaluateText(ref state, ref second.struct98_0);
 			// 32767 characters is the upper limit on the joined text. A longer result becomes a
 			// #VALUE! error.
-			if (first.struct98_0.Length() + second.struct98_0.Length() <= 32767)
+			if (first.struct98_0.Length() + second.struct98_0.Length() <= SpreadsheetLimits.MaxTextLength)
 			{
 				first.struct98_0.Append(ref second.struct98_0);
 				state.WriteCellResult(ref slot, ref first.struct98_0);
@@ -39,7 +39,7 @@ internal partial class FormulaNodes
 		{
 			first.WriteToBuffer(ref state);
 			second.WriteToBuffer(ref state);
-			if (first.struct98_0.Length() + second.struct98_0.Length() <= 32767)
+			if (first.struct98_0.Length() + second.struct98_0.Length() <= SpreadsheetLimits.MaxTextLength)
 			{
 				if (sink != first)
 				{
@@ -73,7 +73,7 @@ internal partial class FormulaNodes
 			state.PushLevel();
 			ResultWriter second = state.CurrentNode2();
 			right.EvaluateText(ref state, ref second.struct98_0);
-			if (buffer.Length() + second.struct98_0.Length() <= 32767)
+			if (buffer.Length() + second.struct98_0.Length() <= SpreadsheetLimits.MaxTextLength)
 			{
 				buffer.Append(ref second.struct98_0);
 			}

@@ -29,9 +29,9 @@ internal partial class FormulaNodes
 			int columnCount = range.ColEnd - range.ColStart + 1;
 			if (sumRange != null)
 			{
-				if (sumRange.ColStart + columnCount > 16384)
+				if (sumRange.ColStart + columnCount > SpreadsheetLimits.ColumnBoundary)
 				{
-					columnCount = 16384 - sumRange.ColStart;
+					columnCount = SpreadsheetLimits.ColumnBoundary - sumRange.ColStart;
 				}
 			}
 			CalcEngine.RangeVisitor visitor = default(CalcEngine.RangeVisitor);

@@ -274,14 +274,14 @@ internal partial class FormulaNodes
 				// The average range takes the shape of the criteria range starting at its own
 				// corner, clipped to the sheet edge. For example, FirstRow 1048570 with rowCount
 				// 10 becomes 1048576 - 1048570 = 6 rows.
-				if (averageRange.FirstRow + rowCount > 1048576)
+				if (averageRange.FirstRow + rowCount > SpreadsheetLimits.RowBoundary)
 				{
-					rowCount = 1048576 - averageRange.FirstRow;
+					rowCount = SpreadsheetLimits.RowBoundary - averageRange.FirstRow;
 				}
 				// Same clipping for columns against the 16384-column limit.
-				if (averageRange.ColStart + columnCount > 16384)
+				if (averageRange.ColStart + columnCount > SpreadsheetLimits.ColumnBoundary)
 				{
-					columnCount = 16384 - averageRange.ColStart;
+					columnCount = SpreadsheetLimits.ColumnBoundary - averageRange.ColStart;
 				}
 			}
 			if (state.IsErrorFree())

@@ -549,7 +549,7 @@ internal partial class FormulaNodes
 			{
 				// A relative row offset must stay within ±1048575, so that it never leaves a
 				// 1048576-row sheet.
-				if (A_1 < -1048575 || A_1 > 1048575)
+				if (A_1 < -SpreadsheetLimits.MaxRowIndex || A_1 > SpreadsheetLimits.MaxRowIndex)
 				{
 					A_0.set_Error(ValueError.Value);
 					return;
@@ -560,7 +560,7 @@ internal partial class FormulaNodes
 			{
 				// An absolute row is 1-based in the range 1..1048576 and is stored 0-based, so row
 				// 5 is stored as 4.
-				if (A_1 < 1 || A_1 > 1048576)
+				if (A_1 < 1 || A_1 > SpreadsheetLimits.RowBoundary)
 				{
 					A_0.set_Error(ValueError.Value);
 					return;
@@ -570,7 +570,7 @@ internal partial class FormulaNodes
 			if (!A_4 && (A_3 & 1) == 0)
 			{
 				// A relative column offset must stay within ±16383.
-				if (A_2 < -16383 || A_2 > 16383)
+				if (A_2 < -SpreadsheetLimits.MaxColumnIndex || A_2 > SpreadsheetLimits.MaxColumnIndex)
 				{
 					A_0.set_Error(ValueError.Value);
 					return;
@@ -580,7 +580,7 @@ internal partial class FormulaNodes
 			else
 			{
 				// An absolute column is 1-based in the range 1..16384 and is stored 0-based.
-				if (A_2 < 1 || A_2 > 16384)
+				if (A_2 < 1 || A_2 > SpreadsheetLimits.ColumnBoundary)
 				{
 					A_0.set_Error(ValueError.Value);
 					return;

@@ -452,7 +452,7 @@ internal partial class FormulaNodes
 			}
 			long bottom = top + rowCount - 1;
 			long right = left + columnCount - 1;
-			if (rowCount == 0 || columnCount == 0 || top < 0 || left < 0 || bottom > 1048575 || right > 16383)
+			if (rowCount == 0 || columnCount == 0 || top < 0 || left < 0 || bottom > SpreadsheetLimits.MaxRowIndex || right > SpreadsheetLimits.MaxColumnIndex)
 			{
 				state.set_Error(ValueError.Ref);
 				return;

@@ -463,7 +463,7 @@ internal partial class FormulaNodes
 						// Text results are limited to 32767 characters. If joining the next piece
 						// would pass that length, the whole result becomes #VALUE! and no
 						// truncated text is kept.
-						if (sink.struct98_0.Length() + slot.struct98_0.Length() > 32767)
+						if (sink.struct98_0.Length() + slot.struct98_0.Length() > SpreadsheetLimits.MaxTextLength)
 						{
 							sink.method_42(ref state, SpreadsheetGear.ValueError.Value);
 							return;
@@ -502,7 +502,7 @@ internal partial class FormulaNodes
 				arguments[i].EvaluateText(ref state, ref writer.struct98_0);
 				// Either an argument error or passing the 32767-character limit replaces the error
 				// with #VALUE! and empties the buffer. The caller then never sees partial text.
-				if (!state.IsErrorFree() || buffer.Length() + writer.struct98_0.Length() > 32767)
+				if (!state.IsErrorFree() || buffer.Length() + writer.struct98_0.Length() > SpreadsheetLimits.MaxTextLength)
 				{
 					state.set_Error(SpreadsheetGear.ValueError.Value);
 					buffer.SetLength(0);

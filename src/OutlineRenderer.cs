@@ -1059,7 +1059,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                         }
                         else
                         {
-                            limit = this.isRow ? 1048575 : 16383;
+                            limit = this.isRow ? SpreadsheetLimits.MaxRowIndex : SpreadsheetLimits.MaxColumnIndex;
                             current = sheet.FindNextRunIndex(itemIndex, limit, 1, true, this.isRow);
                         }
                         // When the search finds no earlier run boundary, the group is taken to
@@ -1114,7 +1114,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
             {
                 // end is one past the last valid index. In this pass, reaching end stands for a
                 // closing item at level 1.
-                end = this.isRow ? 1048576 : 16384;
+                end = this.isRow ? SpreadsheetLimits.RowBoundary : SpreadsheetLimits.ColumnBoundary;
                 first = lastIndex + 1;
             }
             else
@@ -1154,7 +1154,7 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
                 previousPosition = position;
                 if (summaryBefore)
                 {
-                    int limit = this.isRow ? 1048575 : 16383;
+                    int limit = this.isRow ? SpreadsheetLimits.MaxRowIndex : SpreadsheetLimits.MaxColumnIndex;
                     next = sheet.FindNextRunIndex(next, limit, nextLevel, false, this.isRow);
                     position += gap;
                 }

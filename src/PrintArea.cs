@@ -1179,7 +1179,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                     // one column at a time while IsItemVisible returns true for the body pane.
                     // pagesTall restarts at 1 on each push. Growth stops at column index 16383, or
                     // once growColumns is cleared.
-                    if (growColumns && printRange.LastColumn() < 16383)
+                    if (growColumns && printRange.LastColumn() < SpreadsheetLimits.MaxColumnIndex)
                     {
                         currentColumn = printRange.LastColumn();
 
@@ -1574,7 +1574,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // currentColumn, and never past the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesWide != 0 ? 
                     printRange.LastColumn() : 
-                    Math.Min (GetSheetInternal ().GetVPageBreaks ().FindBreakAfter (currentColumn, 16384) - 1, printRange.LastColumn());
+                    Math.Min (GetSheetInternal ().GetVPageBreaks ().FindBreakAfter (currentColumn, SpreadsheetLimits.ColumnBoundary) - 1, printRange.LastColumn());
             }
         }
 
@@ -1594,7 +1594,7 @@ internal abstract class PrintArea : UIElement.ElementBase
                 // the print range.
                 return get_PageSetup ().FitToPages && get_PageSetup ().FitToPagesTall != 0 ? 
                     printRange.Bottom() : 
-                    Math.Min (GetSheetInternal ().GetHPageBreaks ().FindBreakAfter (currentRow, 1048576) - 1, printRange.Bottom());
+                    Math.Min (GetSheetInternal ().GetHPageBreaks ().FindBreakAfter (currentRow, SpreadsheetLimits.RowBoundary) - 1, printRange.Bottom());
             }
         }
 

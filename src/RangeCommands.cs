@@ -1112,11 +1112,11 @@ internal abstract partial class RangeCommands : CommandRange
 					}
 					// 16383 and 1048575 are the last zero-based column and row of the grid, so
 					// there is no neighbour beyond them.
-					if ((edges & BorderEdges.Right) != 0 && lastColumn < 16383)
+					if ((edges & BorderEdges.Right) != 0 && lastColumn < SpreadsheetLimits.MaxColumnIndex)
 					{
 						ClearBorder(cells[firstRow, lastColumn + 1, lastRow, lastColumn + 1].Borders[BordersIndex.EdgeLeft]);
 					}
-					if ((edges & BorderEdges.Bottom) != 0 && lastRow < 1048575)
+					if ((edges & BorderEdges.Bottom) != 0 && lastRow < SpreadsheetLimits.MaxRowIndex)
 					{
 						ClearBorder(cells[lastRow + 1, firstColumn, lastRow + 1, lastColumn].Borders[BordersIndex.EdgeTop]);
 					}

@@ -431,7 +431,7 @@ internal class RenderState {
       GridParts.Track rows = this.GetCellModel().GetRowTrack();
       int firstRow = rows.GetFirst();
       int lastRow = rows.GetLast();
-      this.mergedRanges = this.GetSheet().GetRangesOverlapping(firstRow, 0, lastRow, 16383);
+      this.mergedRanges = this.GetSheet().GetRangesOverlapping(firstRow, 0, lastRow, SpreadsheetLimits.MaxColumnIndex);
       this.isEnabled = false;
     }
   }

@@ -381,7 +381,7 @@ internal partial class FormulaNodes
 					return index - ColStart;
 			}
 			// When no column is found, the result is 16384, not -1.
-			return 16384;
+			return SpreadsheetLimits.ColumnBoundary;
 		}
 
 		internal ArrayResult GetOrCreateRange(int rows, int columns) 

@@ -221,7 +221,7 @@ internal class RowRenderer : UIElement.ElementBase
 		int extraRight = 0;
 		if (toRight)
 		{
-			for (int c = last + 1; extraRight < need && c <= 16383 && !HasContent(state, row, c); c++)
+			for (int c = last + 1; extraRight < need && c <= SpreadsheetLimits.MaxColumnIndex && !HasContent(state, row, c); c++)
 			{
 				extraRight += sheet.GetColumnWidthPixels(metrics, c);
 			}
@@ -245,7 +245,7 @@ internal class RowRenderer : UIElement.ElementBase
 
 	private static bool HasContent(RenderState state, int row, int column)
 	{
-		if (column < 0 || column > 16383)
+		if (column < 0 || column > SpreadsheetLimits.MaxColumnIndex)
 		{
 			return false;
 		}

@@ -8,7 +8,7 @@ internal partial class RunStore : IArraySearch
 		[System.Runtime.CompilerServices.SpecialName]
 		public int GetLimit()
 		{
-			return 1048576;
+			return SpreadsheetLimits.RowBoundary;
 		}
 	}
 	internal struct RunCursor
@@ -424,7 +424,7 @@ internal partial class RunStore : IArraySearch
 		{
 			return this.runSegments.Items[index].startIndex - 1;
 		}
-		return 1048575;
+		return SpreadsheetLimits.MaxRowIndex;
 	}
 	internal int NextRunStart(int position)
 	{
@@ -439,7 +439,7 @@ internal partial class RunStore : IArraySearch
 			return this.runSegments.Items[index].startIndex;
 		}
 		// 1048576 is one past the last valid position and means there is no further run.
-		return 1048576;
+		return SpreadsheetLimits.RowBoundary;
 	}
 	internal int FindRunStart(int position)
 	{
@@ -532,7 +532,7 @@ internal partial class RunStore : IArraySearch
 				count -= occupied;
 			}
 			int next = this.runSegments.NextIndex(i);
-			int free = Math.Min(count, ((next < this.runSegments.Items.Length) ? this.runSegments.Items[next].startIndex : 1048576) - targetStart);
+			int free = Math.Min(count, ((next < this.runSegments.Items.Length) ? this.runSegments.Items[next].startIndex : SpreadsheetLimits.RowBoundary) - targetStart);
 			if (free > 0)
 			{
 				this.CopyRangeTo(source, sourceStart, targetStart, free, free, true, withFormulas, null, false, false, true);
@@ -631,7 +631,7 @@ internal partial class RunStore : IArraySearch
 				}
 			}
 			// 1048576 means no more data, so the gap runs to the end of the block.
-			int dataStart = 1048576;
+			int dataStart = SpreadsheetLimits.RowBoundary;
 			if (segmentIndex < source.runSegments.Items.Length)
 			{
 				@struct = source.runSegments.Items[segmentIndex];

@@ -182,7 +182,7 @@ internal partial class RunStore : IArraySearch
 		{
 			return position;
 		}
-		return (segment = runSegments.NextIndex(segment)) < runSegments.Items.Length ? runSegments.Items[segment].startIndex : 1048576;
+		return (segment = runSegments.NextIndex(segment)) < runSegments.Items.Length ? runSegments.Items[segment].startIndex : SpreadsheetLimits.RowBoundary;
 	}
 
 	/// <summary>
@@ -214,7 +214,7 @@ internal partial class RunStore : IArraySearch
 		}
 		int next = runSegments.NextIndex(segment);
 		segment = next;
-		boundary = ((next < runSegments.Items.Length) ? runSegments.Items[segment].startIndex : 1048576);
+		boundary = ((next < runSegments.Items.Length) ? runSegments.Items[segment].startIndex : SpreadsheetLimits.RowBoundary);
 		return false;
 	}
 
@@ -496,7 +496,7 @@ internal partial class RunStore : IArraySearch
 		// In a gap, the length runs up to the row before the next segment, or to 1048575 past the
 		// last one, and is still clamped to RowEnd. For example, cursor 12, next segment at 18 and
 		// RowEnd 30 give 6.
-		int stop = ((next < runSegments.Items.Length) ? (runSegments.Items[next].startIndex - 1) : 1048575);
+		int stop = ((next < runSegments.Items.Length) ? (runSegments.Items[next].startIndex - 1) : SpreadsheetLimits.MaxRowIndex);
 		return Math.Min(state.RowEnd, stop) - state.Cursor.Position + 1;
 	}
 
@@ -519,7 +519,7 @@ internal partial class RunStore : IArraySearch
 			return Math.Min(runSegments.Items[cursor.SegmentIndex].EndIndex(), end) - start + 1;
 		}
 		int next = runSegments.NextIndex(cursor.SegmentIndex);
-		int stop = ((next < runSegments.Items.Length) ? (runSegments.Items[next].startIndex - 1) : 1048575);
+		int stop = ((next < runSegments.Items.Length) ? (runSegments.Items[next].startIndex - 1) : SpreadsheetLimits.MaxRowIndex);
 		return Math.Min(end, stop) - start + 1;
 	}
 

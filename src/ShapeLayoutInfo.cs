@@ -17,7 +17,7 @@ internal class ShapeLayoutInfo
 
 	private bool highlighted;
 
-	private CellRange bounds = new CellRange(0, 0, 1048575, SpreadsheetLimits.MaxColumnIndex);
+	private CellRange bounds = new CellRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex);
 
 	internal CellRange GetActiveCell()
 	{

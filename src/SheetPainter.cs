@@ -10,7 +10,7 @@ internal class SheetPainter : UIElement.ElementBase
 		this.cellWriter = new RowCache(this);
 		// The limits match the largest zero-based column (16383) and row (1048575) indexes of a
 		// sheet.
-		this.rangeSet = new RangeSet(16383, 1048575);
+		this.rangeSet = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 	}
 	[System.Runtime.CompilerServices.SpecialName]
 	internal RowCache GetCellWriter()

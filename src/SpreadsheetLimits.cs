@@ -156,26 +156,26 @@ internal class SpreadsheetLimits
 
 	internal static void ValidateCellTextLength(int A_0)
 	{
-		if (A_0 < 0 || A_0 > 32767)
+		if (A_0 < 0 || A_0 > MaxTextLength)
 		{
-			throw new ArgumentOutOfRangeException("Cell text length cannot exceed " + 32767 + ".");
+			throw new ArgumentOutOfRangeException("Cell text length cannot exceed " + MaxTextLength + ".");
 		}
 	}
 
 	internal static void ValidateColumn(int A_0)
 	{
-		if (A_0 < 0 || A_0 > 16383)
+		if (A_0 < 0 || A_0 > MaxColumnIndex)
 		{
-			throw new ArgumentOutOfRangeException("Column must be between 0 and " + 16383 + ".");
+			throw new ArgumentOutOfRangeException("Column must be between 0 and " + MaxColumnIndex + ".");
 		}
 	}
 
 	internal static void ValidateColumnRange(int A_0, int A_1)
 	{
 		// A_0 must not exceed A_1, so a reversed range throws even when both are in bounds.
-		if (A_0 < 0 || A_0 > A_1 || A_1 > 16383)
+		if (A_0 < 0 || A_0 > A_1 || A_1 > MaxColumnIndex)
 		{
-			throw new ArgumentOutOfRangeException("Columns must be between 0 and " + 16383 + ".");
+			throw new ArgumentOutOfRangeException("Columns must be between 0 and " + MaxColumnIndex + ".");
 		}
 	}
 
@@ -214,9 +214,9 @@ internal class SpreadsheetLimits
 
 	internal static void ValidateFormulaLength(int A_0)
 	{
-		if (A_0 > 32767)
+		if (A_0 > MaxTextLength)
 		{
-			throw new ArgumentException(string.Format("Formula length cannot exceed {0} characters.", 32767));
+			throw new ArgumentException(string.Format("Formula length cannot exceed {0} characters.", MaxTextLength));
 		}
 	}
 
@@ -261,9 +261,9 @@ internal class SpreadsheetLimits
 
 	internal static void ValidateRow(int A_0)
 	{
-		if (A_0 < 0 || A_0 > 1048575)
+		if (A_0 < 0 || A_0 > MaxRowIndex)
 		{
-			throw new ArgumentOutOfRangeException("Row must be between 0 and " + 1048575 + ".");
+			throw new ArgumentOutOfRangeException("Row must be between 0 and " + MaxRowIndex + ".");
 		}
 	}
 
@@ -301,7 +301,7 @@ internal class SpreadsheetLimits
 
 	internal static bool IsFullColumnRange(int A_0, int A_1)
 	{
-		if (A_1 == 16383)
+		if (A_1 == MaxColumnIndex)
 		{
 			return A_0 == 0;
 		}
@@ -310,7 +310,7 @@ internal class SpreadsheetLimits
 
 	internal static bool IsFullRowRange(int A_0, int A_1)
 	{
-		if (A_1 == 1048575)
+		if (A_1 == MaxRowIndex)
 		{
 			return A_0 == 0;
 		}
@@ -339,21 +339,21 @@ internal class SpreadsheetLimits
 	{
 		// The cast to uint makes a negative value huge, so one compare checks both 0 and the upper
 		// bound.
-		return (uint)A_0 <= 16383u;
+		return (uint)A_0 <= MaxColumnIndex;
 	}
 
 	internal static bool IsValidColumnSpan(int A_0, int A_1)
 	{
 		if (A_0 <= A_1)
 		{
-			return (uint)A_1 <= 16383u;
+			return (uint)A_1 <= MaxColumnIndex;
 		}
 		return false;
 	}
 
 	internal static bool IsValidColumnBoundary(int A_0)
 	{
-		return (uint)A_0 <= 16384u;
+		return (uint)A_0 <= ColumnBoundary;
 	}
 
 	internal static bool IsValidHAlign(SpreadsheetGear.HAlign A_0)
@@ -411,9 +411,9 @@ internal class SpreadsheetLimits
 
 	internal static bool IsValidCellAddress(int A_0, int A_1)
 	{
-		if ((uint)A_0 <= 1048575u)
+		if ((uint)A_0 <= MaxRowIndex)
 		{
-			return (uint)A_1 <= 16383u;
+			return (uint)A_1 <= MaxColumnIndex;
 		}
 		return false;
 	}
@@ -421,29 +421,29 @@ internal class SpreadsheetLimits
 	internal static bool IsValidRangeAddress(int A_0, int A_1, int A_2, int A_3)
 	{
 		// Needs top <= bottom and left <= right, with both ends inside the sheet limits.
-		if ((uint)A_0 <= (uint)A_2 && (uint)A_2 <= 1048575u && (uint)A_1 <= (uint)A_3)
+		if ((uint)A_0 <= (uint)A_2 && (uint)A_2 <= MaxRowIndex && (uint)A_1 <= (uint)A_3)
 		{
-			return (uint)A_3 <= 16383u;
+			return (uint)A_3 <= MaxColumnIndex;
 		}
 		return false;
 	}
 
 	internal static bool IsValidRowPosition(int A_0)
 	{
-		return (uint)A_0 <= 1048575u;
+		return (uint)A_0 <= MaxRowIndex;
 	}
 
 	internal static bool IsValidRowSpan(int A_0, int A_1)
 	{
 		if (A_0 <= A_1)
 		{
-			return (uint)A_1 <= 1048575u;
+			return (uint)A_1 <= MaxRowIndex;
 		}
 		return false;
 	}
 
 	internal static bool IsValidRowBoundary(int A_0)
 	{
-		return (uint)A_0 <= 1048576u;
+		return (uint)A_0 <= RowBoundary;
 	}
 }

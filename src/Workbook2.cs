@@ -704,7 +704,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 	{
 		ReadPartsLayout(registry);
 		styles.method_22(false, true);
-		formatRanges.Initialize(cellFormats, null, 1048575);
+		formatRanges.Initialize(cellFormats, null, SpreadsheetLimits.MaxRowIndex);
 		ResetSheetStates(false);
 		isSaved = true;
 	}

@@ -454,7 +454,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     public int MaxColumns
     {
-        get { return 16384; }
+        get { return SpreadsheetLimits.ColumnBoundary; }
     }
 
     public int MaxIterations
@@ -497,7 +497,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     public int MaxRows
     {
-        get { return 1048576; }
+        get { return SpreadsheetLimits.RowBoundary; }
     }
 
     public int MaxWorksheets
@@ -1373,8 +1373,8 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         if (!plainCells)
         {
             // 16383 and 1048575 are the last indices allowed by MaxColumns and MaxRows.
-            entireRows = firstColumn == 0 && lastColumn == 16383 && firstColumnAbsolute == lastColumnAbsolute;
-            entireColumns = !entireRows && firstRow == 0 && lastRow == 1048575 && firstRowAbsolute == lastRowAbsolute;
+            entireRows = firstColumn == 0 && lastColumn == SpreadsheetLimits.MaxColumnIndex && firstColumnAbsolute == lastColumnAbsolute;
+            entireColumns = !entireRows && firstRow == 0 && lastRow == SpreadsheetLimits.MaxRowIndex && firstRowAbsolute == lastRowAbsolute;
         }
         AppendCellRange(firstRow, firstColumn, baseRow, baseColumn, firstRowAbsolute, firstColumnAbsolute, entireColumns, entireRows, referenceStyle, ref buffer);
         if (forceRange && (referenceStyle == SpreadsheetGear.ReferenceStyle.A1 || !(entireColumns | entireRows))

@@ -444,7 +444,7 @@ internal partial class Worksheet2
 		int firstCell = 1;
 		int lastCell = 0;
 		CellIndex cellIndex = default(CellIndex);
-		cellIndex.Reset(false, 16383);
+		cellIndex.Reset(false, SpreadsheetLimits.MaxColumnIndex);
 		// Rows cover the legacy limit of 65536. Sort and span state is refreshed only when a row
 		// crosses the next stored boundary.
 		for (int row = 0; row < 65536; row++)

@@ -207,7 +207,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 this.entries = new ConditionalFormat.ConditionalFormatCollection[count];
                 // Spans rows 0 to 1048575 and columns 0 to 16383, that is 1,048,576 rows by 16,384
                 // columns, so every entry is copied whatever its range.
-                CellRange wholeSheet = new CellRange(0, 0, 1048575, 16383);
+                CellRange wholeSheet = new CellRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex);
                 FormulaNodes.ChartEventArgs context = new FormulaNodes.ChartEventArgs(source.owner, this.owner, false, wholeSheet, wholeSheet, true, false);
                 for (int i = 0; i < count; i++)
                 {

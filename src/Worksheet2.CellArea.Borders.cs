@@ -614,7 +614,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 }
                                 // The column + 1 lookup is skipped at column 16383, just as the
                                 // column - 1 lookup is skipped at column 0.
-                                if (column == area.LastColumn() && column != 16383)
+                                if (column == area.LastColumn() && column != SpreadsheetLimits.MaxColumnIndex)
                                 {
                                     int rightNext = row;
                                     sheet.FindNearestBoundary(ref rightNext, column + 1);
@@ -669,7 +669,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.MergeEdge(bottom);
                     // The row + 1 lookup is skipped at row 1048575, just as the row - 1 lookup is
                     // skipped at row 0.
-                    if (row < 1048575)
+                    if (row < SpreadsheetLimits.MaxRowIndex)
                     {
                         this.ExtendEdge(ref bottom, row + 1, column, BordersIndex.EdgeTop);
                     }
@@ -687,7 +687,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 if (column == area.LastColumn())
                 {
                     this.MergeEdge(right);
-                    if (column < 16383)
+                    if (column < SpreadsheetLimits.MaxColumnIndex)
                     {
                         this.ExtendEdge(ref right, row, column + 1, BordersIndex.EdgeLeft);
                     }
@@ -1298,7 +1298,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 }
                 if (!this.shrinking)
                 {
-                    this.current = sheet.columnFormatMap.method_1(16383);
+                    this.current = sheet.columnFormatMap.method_1(SpreadsheetLimits.MaxColumnIndex);
                     return;
                 }
                 if (sheet.rowFormatMap.AdvanceTo(ref this.column))

@@ -233,7 +233,7 @@ internal partial class Worksheet2 {
             int last = this.struct96_0.LastColumn();
             // A single column fills from the column to its right. On the last column index, 16383,
             // nothing happens.
-            if (first == last && last < 16383)
+            if (first == last && last < SpreadsheetLimits.MaxColumnIndex)
                 ++last;
             if (first >= last)
                 return;
@@ -261,7 +261,7 @@ internal partial class Worksheet2 {
             int last = this.struct96_0.Bottom();
             // A single row fills from the row below it. On the last row index, 1048575, nothing
             // happens.
-            if (first == last && last < 1048575)
+            if (first == last && last < SpreadsheetLimits.MaxRowIndex)
                 ++last;
             if (first >= last)
                 return;
@@ -466,9 +466,9 @@ internal partial class Worksheet2 {
             this.EnsureValid();
             this.CheckSingleArea();
             int firstRow = 0;
-            int lastRow = 1048575;
+            int lastRow = SpreadsheetLimits.MaxRowIndex;
             int firstColumn = 0;
-            int lastColumn = 16383;
+            int lastColumn = SpreadsheetLimits.MaxColumnIndex;
             bool rows;
             // The non-short-circuit OR evaluates both checks. If the range is neither whole rows
             // nor whole columns, both row and column outlines are cleared over the whole sheet.
@@ -512,7 +512,7 @@ internal partial class Worksheet2 {
 
         internal RangeSet CreateRangeSet() {
             // The set is sized to the sheet's maximum column and row indexes.
-            RangeSet rangeSet = new RangeSet(16383, 1048575);
+            RangeSet rangeSet = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
             rangeSet.Add(this);
             return rangeSet;
         }

@@ -32,7 +32,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			bool wrap = (flags & (SpreadsheetGear.Data.SetDataFlags.WrapToNewWorksheet | SpreadsheetGear.Data.SetDataFlags.WrapToNewWorksheet64K)) != 0;
 			// Row limits are zero-based: 1048575 is the last of 1,048,576 rows, 65535 the last of
 			// 65,536 rows.
-			int maxRow = ((flags & SpreadsheetGear.Data.SetDataFlags.WrapToNewWorksheet64K) == 0) ? 1048575 : 65535;
+			int maxRow = ((flags & SpreadsheetGear.Data.SetDataFlags.WrapToNewWorksheet64K) == 0) ? SpreadsheetLimits.MaxRowIndex : 65535;
 			int firstRow = struct96_0.Top();
 			int lastRow = struct96_0.Bottom();
 			int firstColumn = struct96_0.FirstColumn();
@@ -64,9 +64,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			int overflowRows = 0;
 			// Column 16383 is the last of 16,384 columns; too many columns always throws, because
 			// only rows can wrap onto further sheets.
-			if (lastRow > maxRow || lastColumn > 16383)
+			if (lastRow > maxRow || lastColumn > SpreadsheetLimits.MaxColumnIndex)
 			{
-				if (!wrap || lastColumn > 16383)
+				if (!wrap || lastColumn > SpreadsheetLimits.MaxColumnIndex)
 				{
 					throw new System.InvalidOperationException("The DataTable contains too many rows or columns to fit on the worksheet.");
 				}
@@ -339,11 +339,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			int start = 0;
 			for (int end = struct96_0.Bottom(); worksheet.SearchRunBackward(ref map, end, struct96_0.Top(), ref start, ref end); end = start - 1)
 			{
-				list.Add(new CellRange(start, 0, end, 16383));
+				list.Add(new CellRange(start, 0, end, SpreadsheetLimits.MaxColumnIndex));
 			}
 			if (list.Count == 0)
 			{
-				list.Add(new CellRange(struct96_0.Top(), 0, struct96_0.Bottom(), 16383));
+				list.Add(new CellRange(struct96_0.Top(), 0, struct96_0.Bottom(), SpreadsheetLimits.MaxColumnIndex));
 			}
 			return list;
 		}
@@ -400,7 +400,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				if (!SpreadsheetLimits.IsFullRowRange(top, bottom))
 				{
 					whole = false;
-					worksheet.ApplyRangeAttributes(true, false, true, false, top, left, bottom, 16383);
+					worksheet.ApplyRangeAttributes(true, false, true, false, top, left, bottom, SpreadsheetLimits.MaxColumnIndex);
 				}
 				break;
 			// A partial-column delete moves cells below the range, so everything down to the last
@@ -409,7 +409,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				if (!SpreadsheetLimits.IsFullColumnRange(left, right))
 				{
 					whole = false;
-					worksheet.ApplyRangeAttributes(true, false, true, false, top, left, 1048575, right);
+					worksheet.ApplyRangeAttributes(true, false, true, false, top, left, SpreadsheetLimits.MaxRowIndex, right);
 				}
 				break;
 			default:
@@ -826,7 +826,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		public SpreadsheetGear.ICharacters GetCharacters(int start, int length)
 		{
 			// Character spans must lie within 0 to 32767 and have a length of at least 1.
-			if (start < 0 || length <= 0 || start + length > 32767)
+			if (start < 0 || length <= 0 || start + length > SpreadsheetLimits.MaxTextLength)
 			{
 				throw new System.ArgumentException("Invalid character range");
 			}
@@ -923,12 +923,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					int bottom = struct96_0.Bottom();
 					// The range is checked as if it ran to the sheet's last row, since every cell
 					// below moves down.
-					struct96_0.Bottom(1048575);
+					struct96_0.Bottom(SpreadsheetLimits.MaxRowIndex);
 					ValidateEdit(true, false, true, false);
 					struct96_0.Bottom(bottom);
 					// The insert fits only if the last RowCount rows of those columns are empty,
 					// because they would be pushed off the sheet.
-					fits = worksheet.IsRangeEmpty(1048576 - struct96_0.RowCount(), struct96_0.FirstColumn(), 1048575, struct96_0.LastColumn());
+					fits = worksheet.IsRangeEmpty(SpreadsheetLimits.RowBoundary - struct96_0.RowCount(), struct96_0.FirstColumn(), SpreadsheetLimits.MaxRowIndex, struct96_0.LastColumn());
 					break;
 				}
 				case SpreadsheetGear.InsertShiftDirection.Right:
@@ -936,12 +936,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					{
 						ThrowFilteredRowsError();
 					}
-					struct96_0.LastColumn(16383);
+					struct96_0.LastColumn(SpreadsheetLimits.MaxColumnIndex);
 					ValidateEdit(true, false, true, false);
 					struct96_0.LastColumn(saved.LastColumn());
 					// The insert fits only if the last ColumnCount columns of those rows are
 					// empty, because they would be pushed off the sheet.
-					fits = worksheet.IsRangeEmpty(struct96_0.Top(), 16384 - struct96_0.ColumnCount(), struct96_0.Bottom(), 16383);
+					fits = worksheet.IsRangeEmpty(struct96_0.Top(), SpreadsheetLimits.ColumnBoundary - struct96_0.ColumnCount(), struct96_0.Bottom(), SpreadsheetLimits.MaxColumnIndex);
 					break;
 				default:
 					throw new System.ArgumentOutOfRangeException("Invalid InsertShiftDirection");
@@ -979,9 +979,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				}
 				else
 				{
-					RangeSet first = new RangeSet(16383, 1048575);
+					RangeSet first = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 					first.Add(this);
-					RangeSet second = new RangeSet(16383, 1048575);
+					RangeSet second = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 					second.Add(other);
 					first.Intersect(second);
 					if (first.AreaCount() != 0)
@@ -1089,7 +1089,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 		{
 			if (worksheet == range2.Worksheet)
 			{
-				RangeSet set = new RangeSet(16383, 1048575);
+				RangeSet set = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 				set.Add(this);
 				set.Subtract((CellArea)range2);
 				if (!set.IsEmpty())

@@ -471,12 +471,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 				// columns. A column break is added only right of column 0 and only when the range
 				// is not whole rows. If neither applies, nothing is added and the call throws. For
 				// example, A1 fails, while B5 adds both breaks.
-				case PageBreak.Manual: bool bAdded = false; if(Row != 0 && !CoversEntireColumns()) {worksheet.EvenOddHeaderFooter.AddBreak(Row, 0, 16383); bAdded = true;} if(Column != 0 && !CoversEntireRows()) {worksheet.FirstPageHeaderFooter.AddBreak(Column, 0, 1048575); bAdded = true;} if(!bAdded)throw new InvalidOperationException("Unable to set manual page breaks."); return;
+				case PageBreak.Manual: bool bAdded = false; if(Row != 0 && !CoversEntireColumns()) {worksheet.EvenOddHeaderFooter.AddBreak(Row, 0, SpreadsheetLimits.MaxColumnIndex); bAdded = true;} if(Column != 0 && !CoversEntireRows()) {worksheet.FirstPageHeaderFooter.AddBreak(Column, 0, SpreadsheetLimits.MaxRowIndex); bAdded = true;} if(!bAdded)throw new InvalidOperationException("Unable to set manual page breaks."); return;
 				// A range spanning every column clears the row break at Row, and one spanning
 				// every row clears the column break at Column. A range spanning both resets both
 				// break sets. Any other range falls through to the line after the switch and
 				// clears both breaks at its top-left cell.
-				case PageBreak.None: bool bAllColumns = CoversEntireRows() || struct96_0.FirstColumn() == 0 && struct96_0.LastColumn() == 16383; bool bAllRows = CoversEntireColumns() || struct96_0.Top() == 0 && struct96_0.Bottom() == 1048575; if(bAllColumns) if(bAllRows) {worksheet.EvenOddHeaderFooter.Reset(); worksheet.FirstPageHeaderFooter.Reset(); return;} else {worksheet.EvenOddHeaderFooter.RemoveBreaksAt(Row);return;} else if(bAllRows) {worksheet.FirstPageHeaderFooter.RemoveBreaksAt(Column);return;} break;
+				case PageBreak.None: bool bAllColumns = CoversEntireRows() || struct96_0.FirstColumn() == 0 && struct96_0.LastColumn() == SpreadsheetLimits.MaxColumnIndex; bool bAllRows = CoversEntireColumns() || struct96_0.Top() == 0 && struct96_0.Bottom() == SpreadsheetLimits.MaxRowIndex; if(bAllColumns) if(bAllRows) {worksheet.EvenOddHeaderFooter.Reset(); worksheet.FirstPageHeaderFooter.Reset(); return;} else {worksheet.EvenOddHeaderFooter.RemoveBreaksAt(Row);return;} else if(bAllRows) {worksheet.FirstPageHeaderFooter.RemoveBreaksAt(Column);return;} break;
 				default: throw new ArgumentOutOfRangeException("Invalid PageBreak.");
 				}
 				// Reached only by PageBreak.None with a range that covers neither all rows nor all
@@ -570,7 +570,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				// Drawing objects are updated over the whole sheet before the outline changes. The
 				// rows flag is set for row outlines and the columns flag for column outlines.
-				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireRows = CoversEntireRows(); worksheet.UpdateDrawingObjects(0, 0, 1048575, 16383, bEntireRows, !bEntireRows, false);
+				EnsureValid(); CheckRowsOrColumns(); worksheet.ThrowIfProtected(); bool bEntireRows = CoversEntireRows(); worksheet.UpdateDrawingObjects(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex, bEntireRows, !bEntireRows, false);
 				if(bEntireRows) {CheckSingleRow(); worksheet.SetDetailHidden(ref worksheet.rowFlagMap, struct96_0.Top(), worksheet.OutlinePrefs.SummaryBelow, value);} else {CheckSingleColumn(); worksheet.SetDetailHidden(ref worksheet.columnFlagMap, struct96_0.FirstColumn(), worksheet.OutlinePrefs.SummaryRight, value);}
 				worksheet.ApplyChange(SheetChangeKind.Outline);
 			}

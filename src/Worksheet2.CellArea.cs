@@ -18,7 +18,7 @@ internal partial class Worksheet2
 			CheckSameSheet(range2);
 
 			// The limits are the last column and row indexes of a sheet.
-			RangeSet args = new RangeSet(16383, 1048575);
+			RangeSet args = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 			args.Add(this);
 			// CheckSameSheet runs first. The cast throws InvalidCastException if range2 is not a
 			// CellArea.
@@ -1156,7 +1156,7 @@ internal partial class Worksheet2
 			{
 				// A zero width writes no width run, so the earlier width stays and only the
 				// attribute bits change.
-				if (row != 0 || column != 16383)
+				if (row != 0 || column != SpreadsheetLimits.MaxColumnIndex)
 				{
 					if (width != 0)
 					{
@@ -1225,13 +1225,13 @@ internal partial class Worksheet2
 				if (this.CoversEntireRows())
 				{
 					column = 0;
-					width = 16383;
+					width = SpreadsheetLimits.MaxColumnIndex;
 				}
 
 				if (this.CoversEntireColumns())
 				{
 					left = 0;
-					right = 1048575;
+					right = SpreadsheetLimits.MaxRowIndex;
 				}
 
 				this.worksheet.UpdateDrawingObjects(left, column, right, width, A_0, A_1, A_2);
@@ -1277,7 +1277,7 @@ internal partial class Worksheet2
 				// A span covering every row, 0 to 1048575, changes the sheet defaults instead of a
 				// run. For a zero height the stored heights are left as they were, and only the
 				// attribute bits change.
-				if (top != 0 || bottom != 1048575)
+				if (top != 0 || bottom != SpreadsheetLimits.MaxRowIndex)
 				{
 					if (rowHeight != 0)
 					{

@@ -40,8 +40,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    usedRangeDirty = false;
    // The start values are one past the largest row and column index (1048576 rows, 16384 columns)
    // and -1, so any real cell pulls them inward. If top stays above bottom, the area was empty.
-   int top = 1048576;
-   int left = 16384;
+   int top = SpreadsheetLimits.RowBoundary;
+   int left = SpreadsheetLimits.ColumnBoundary;
    int bottom = -1;
    int right = -1;
    RunStore[] stores = columnStores;
@@ -158,8 +158,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // drawing objects are not hidden.
    if (shapes != null)
    {
-    int shapeTop = 1048576;
-    int shapeLeft = 16384;
+    int shapeTop = SpreadsheetLimits.RowBoundary;
+    int shapeLeft = SpreadsheetLimits.ColumnBoundary;
     int shapeBottom = -1;
     int shapeRight = -1;
     shapes.GetUsedBounds(ref shapeTop, ref shapeLeft, ref shapeBottom, ref shapeRight);
@@ -245,7 +245,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // first and last start at the whole column span 0..16383. When a column format exists,
    // TryGetRange narrows them to that format's run.
    first = 0;
-   last = 16383;
+   last = SpreadsheetLimits.MaxColumnIndex;
    CellFormat2 columnFormat = null;
    CellFormat2 rowFormat = rowFormatMap.method_1(row);
    if (rowFormat == null)
@@ -346,7 +346,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   {
    // Columns past the per-column maps have no own formats, so the whole remaining column is one
    // run.
-   nextRow = 1048576;
+   nextRow = SpreadsheetLimits.RowBoundary;
   }
   return null;
  }
@@ -454,7 +454,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   // The next row where either the column's cell format map or the row-format map changes. Columns
   // without a map count as unchanged to the sheet end (1048576).
-  row = Math.Min((column < columnCellFormats.Length) ? columnCellFormats[column].NextBoundary(row) : 1048576, rowFormatMap.NextBoundary(row));
+  row = Math.Min((column < columnCellFormats.Length) ? columnCellFormats[column].NextBoundary(row) : SpreadsheetLimits.RowBoundary, rowFormatMap.NextBoundary(row));
  }
 
  private static void UpdateExtents(RunStore store, ref int min, ref int max)
@@ -609,7 +609,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
  {
   if (shapes != null && shapes.HasShapes())
   {
-   AutoFitRowsInRange(0, 1048575);
+   AutoFitRowsInRange(0, SpreadsheetLimits.MaxRowIndex);
   }
  }
 
@@ -740,7 +740,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    columnOffset = columnCount;
    // A full-height insert is a whole-column insert. Column flags, column formats, outlines and
    // headers shift too, and the inserted columns lose the hidden bit (8).
-   if (rowCount == 1048576)
+   if (rowCount == SpreadsheetLimits.RowBoundary)
    {
     columnWidths.ShiftRanges(firstColumn, columnCount);
     columnFlagMap.ShiftRanges(firstColumn, columnCount);
@@ -782,9 +782,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     }
     int lastMoved = columnCellFormats.Length - 1;
     // Columns pushed past 16383 are dropped. Their maps are cleared rather than moved.
-    if (lastMoved + columnCount > 16383)
+    if (lastMoved + columnCount > SpreadsheetLimits.MaxColumnIndex)
     {
-     lastMoved = 16383 - columnCount;
+     lastMoved = SpreadsheetLimits.MaxColumnIndex - columnCount;
     }
     int cleared = lastMoved;
     while (++cleared < columnCellFormats.Length)
@@ -808,12 +808,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
        // The first inserted column keeps, run by run, the result of WithoutBordersOf applied to the left
        // neighbour's format and the format of the shifted column on its right.
        int row = 0;
-       while (row <= 1048575)
+       while (row <= SpreadsheetLimits.MaxRowIndex)
        {
         int spanEnd;
-        CellFormat2 current = GetCellAndSpan(row, 1048575, column, out spanEnd);
+        CellFormat2 current = GetCellAndSpan(row, SpreadsheetLimits.MaxRowIndex, column, out spanEnd);
         int followingEnd;
-        CellFormat2 following = GetCellAndSpan(row, 1048575, lastColumn + 1, out followingEnd);
+        CellFormat2 following = GetCellAndSpan(row, SpreadsheetLimits.MaxRowIndex, lastColumn + 1, out followingEnd);
         spanEnd = Math.Min(spanEnd, followingEnd);
         CellFormat2 merged = current.WithoutBordersOf(following);
         if (merged != current)
@@ -826,7 +826,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
      else
      {
-      columnCellFormats[column].Initialize(parentWorkbook.method_70(), null, 1048575);
+      columnCellFormats[column].Initialize(parentWorkbook.method_70(), null, SpreadsheetLimits.MaxRowIndex);
      }
     }
    }
@@ -834,7 +834,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    {
     // A partial-height right shift moves only rows firstRow..lastRow. Columns are walked from the
     // right so that each source is read before it is overwritten.
-    for (int column = Math.Min(columnStores.Length + columnCount - 1, 16383); column > lastColumn; column--)
+    for (int column = Math.Min(columnStores.Length + columnCount - 1, SpreadsheetLimits.MaxColumnIndex); column > lastColumn; column--)
     {
      int copied = 0;
      RunStore source = columnStores[column - columnCount];
@@ -854,7 +854,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     }
     // Target formats are rewritten only where they differ from the source. This avoids splitting
     // runs that are already equal.
-    for (int column = Math.Min(Math.Max(columnCellFormats.Length - 1, columnFormatMap.LastEnd()) + columnCount, 16383); column > lastColumn; column--)
+    for (int column = Math.Min(Math.Max(columnCellFormats.Length - 1, columnFormatMap.LastEnd()) + columnCount, SpreadsheetLimits.MaxColumnIndex); column > lastColumn; column--)
     {
      if (column < columnCellFormats.Length)
      {
@@ -912,9 +912,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
     }
    }
-   ConditionalFormats.ReplaceRanges(firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset);
-   DataValidations.AdjustItems(firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset);
-   new FormulaNodes.RangeAction(this, firstRow, firstColumn, lastRow, 16383, rowOffset, columnOffset).method_15();
+   ConditionalFormats.ReplaceRanges(firstRow, firstColumn, lastRow, SpreadsheetLimits.MaxColumnIndex, rowOffset, columnOffset);
+   DataValidations.AdjustItems(firstRow, firstColumn, lastRow, SpreadsheetLimits.MaxColumnIndex, rowOffset, columnOffset);
+   new FormulaNodes.RangeAction(this, firstRow, firstColumn, lastRow, SpreadsheetLimits.MaxColumnIndex, rowOffset, columnOffset).method_15();
    if (firstColumn > 0)
    {
     ConditionalFormats.UpdateRanges(firstRow, firstColumn, lastRow, lastColumn);
@@ -924,13 +924,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    }
    // Later adjustments must cover everything to the sheet's right edge, because every cell to the
    // right moved.
-   lastColumn = 16383;
+   lastColumn = SpreadsheetLimits.MaxColumnIndex;
   }
   else
   {
    ShiftDrawingObjects(firstRow, firstColumn, lastRow, lastColumn, true, rowCount);
    rowOffset = rowCount;
-   if (columnCount == 16384)
+   if (columnCount == SpreadsheetLimits.ColumnBoundary)
    {
     rowHeights.ShiftRanges(firstRow, rowCount);
     rowFlagMap.ShiftRanges(firstRow, rowCount);
@@ -945,7 +945,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // A plain row insert is enough when this is a full-width insert or when no row format reaches
    // firstRow. Otherwise rows are moved one by one below, so that row formats do not leak into
    // cells.
-   bool shiftWhole = columnCount == 16384 || lastRowFormat < 0 || lastRowFormat < firstRow - 1;
+   bool shiftWhole = columnCount == SpreadsheetLimits.ColumnBoundary || lastRowFormat < 0 || lastRowFormat < firstRow - 1;
    for (int column = firstColumn; column <= lastColumn; column++)
    {
     if (shiftWhole)
@@ -959,7 +959,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     {
      // Rows are copied from the bottom up, starting no lower than 1048575 - rowCount so that row +
      // rowCount stays within the sheet.
-     int row = 1048575 - rowCount;
+     int row = SpreadsheetLimits.MaxRowIndex - rowCount;
      int lastUsed = Math.Max((column < columnCellFormats.Length) ? columnCellFormats[column].LastEnd() : (-1), lastRowFormat);
      if (lastUsed < row)
      {
@@ -1001,9 +1001,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      columnStores[column].AssignRange(firstRow, rowOffset);
     }
    }
-   ConditionalFormats.ReplaceRanges(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
-   DataValidations.AdjustItems(firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset);
-   new FormulaNodes.RangeAction(this, firstRow, firstColumn, 1048575, lastColumn, rowOffset, columnOffset).method_15();
+   ConditionalFormats.ReplaceRanges(firstRow, firstColumn, SpreadsheetLimits.MaxRowIndex, lastColumn, rowOffset, columnOffset);
+   DataValidations.AdjustItems(firstRow, firstColumn, SpreadsheetLimits.MaxRowIndex, lastColumn, rowOffset, columnOffset);
+   new FormulaNodes.RangeAction(this, firstRow, firstColumn, SpreadsheetLimits.MaxRowIndex, lastColumn, rowOffset, columnOffset).method_15();
    if (firstRow > 0)
    {
     ConditionalFormats.UpdateRanges(firstRow, firstColumn, lastRow, lastColumn);
@@ -1012,7 +1012,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     DataValidations.CopyRange(null, DataValidations, firstRow - 1, firstColumn, firstRow - 1, lastColumn, firstRow, firstColumn, lastRow, lastColumn);
    }
    // Merges, hyperlinks and other adjustments below must cover down to the last row.
-   lastRow = 1048575;
+   lastRow = SpreadsheetLimits.MaxRowIndex;
   }
   // Merged areas that overlap the shifted region move by the same offsets.
   for (int i = 0; i < mergedAreaCount; i++)

@@ -147,9 +147,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         int dataFirstColumn = 1;
         int dataLastColumn = 0;
         CellIndex spans = default(CellIndex);
-        spans.Reset(false, 16383);
+        spans.Reset(false, SpreadsheetLimits.MaxColumnIndex);
         // Rows run 0 to 1048575, one past the largest row index.
-        for (int row = 0; row < 1048576; row++)
+        for (int row = 0; row < SpreadsheetLimits.RowBoundary; row++)
         {
             if (row >= nextDataRow)
             {
@@ -370,7 +370,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     int sharedLastColumn;
                                     // 1048575 is the last row index. 2 is the minimum block size
                                     // and 255 is the maximum, both measured in cells.
-                                    if (!rangeCursor.FormulaAtCursor().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, 1048575, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
+                                    if (!rangeCursor.FormulaAtCursor().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, SpreadsheetLimits.MaxRowIndex, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
                                     {
                                         A_0.WriteStringAttribute("t", "shared");
                                         A_0.WriteIntAttribute("si", sharedIndex);
@@ -461,7 +461,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     private void SortRowRange(ref int A_0, ref int A_1, ref int A_2, ref int A_3, ref int A_4, int A_5)
     {
-        A_2 = 1048576;
+        A_2 = SpreadsheetLimits.RowBoundary;
         A_3 = A_0;
         A_4 = A_1;
         while (true)
@@ -502,7 +502,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     private void MarkRowSpans(int A_0, int A_1, ref int A_2, ref CellIndex A_3, int A_4)
     {
         A_3.Clear();
-        A_2 = 1048576;
+        A_2 = SpreadsheetLimits.RowBoundary;
         int spanStart = int.MaxValue;
         // The scan stops at the last column that has any storage, or at A_1 + 1 if that comes
         // first.
@@ -661,11 +661,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         // The new length is computed by WorksheetBase.GrowLength from the requested column, the
         // current length and dimensionLastColumn, capped at 16384. New columns start with the
         // default style over rows 0 to 1048575.
-        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, columnCellFormats.Length, dimensionLastColumn, 16384)];
+        RangeMap[] columns = new RangeMap[WorksheetBase.GrowLength(A_0, columnCellFormats.Length, dimensionLastColumn, SpreadsheetLimits.ColumnBoundary)];
         ArrayUtil.CopyElements(columnCellFormats, columns, columnCellFormats.Length);
         for (int i = columnCellFormats.Length; i < columns.Length; i++)
         {
-            columns[i].Initialize(parentWorkbook.method_70(), null, 1048575);
+            columns[i].Initialize(parentWorkbook.method_70(), null, SpreadsheetLimits.MaxRowIndex);
         }
         columnCellFormats = columns;
     }
@@ -795,7 +795,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     // A non-empty field beyond the last row, any field two rows past it, or a
                     // column beyond 16383 aborts with an IOException.
-                    if (row > 1048575 && text.Length() != 0 || row > 1048576 || column > 16383)
+                    if (row > SpreadsheetLimits.MaxRowIndex && text.Length() != 0 || row > SpreadsheetLimits.RowBoundary || column > SpreadsheetLimits.MaxColumnIndex)
                     {
                         throw new IOException("File too big.");
                     }
@@ -846,7 +846,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         // Fields are truncated at 32767 characters. NUL characters are dropped,
                         // and so is CR inside quotes. The -1 that ends the input is also appended
                         // before the loop stops.
-                        if (text.Length() < 32767 && ch != 0 && ch != 13)
+                        if (text.Length() < SpreadsheetLimits.MaxTextLength && ch != 0 && ch != 13)
                         {
                             CharBuffer.ScanEntryChar((char)ch, ref atBeginning, ref atStart);
                             text.Append((char)ch);
@@ -857,7 +857,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                     }
                 }
-                else if (text.Length() < 32767 && ch != 0)
+                else if (text.Length() < SpreadsheetLimits.MaxTextLength && ch != 0)
                 {
                     CharBuffer.ScanEntryChar((char)ch, ref atBeginning, ref atStart);
                     text.Append((char)ch);
@@ -1126,8 +1126,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             // A non-zero A_4 or A_5 marks a row or column shift, whose effect extends to the sheet
             // edge.
-            int lastRow = (A_4 != 0) ? 1048575 : A_2;
-            int lastColumn = (A_5 != 0) ? 16383 : A_3;
+            int lastRow = (A_4 != 0) ? SpreadsheetLimits.MaxRowIndex : A_2;
+            int lastColumn = (A_5 != 0) ? SpreadsheetLimits.MaxColumnIndex : A_3;
             if (this.filterRange.Overlaps(A_0, A_1, lastRow, lastColumn))
             {
                 int index;

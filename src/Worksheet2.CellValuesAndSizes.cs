@@ -21,7 +21,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			num2 = -result;
 			// The block spans all 1048576 rows, so whole columns go. Column-level stores are
 			// truncated and shifted instead of moving cells one by one.
-			if (result2 == 1048576)
+			if (result2 == SpreadsheetLimits.RowBoundary)
 			{
 				this.columnWidths.TruncateRange(A_1, result);
 				this.columnFlagMap.TruncateRange(A_1, result);
@@ -80,7 +80,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				for (; i < this.columnCellFormats.Length; i++)
 				{
 					this.columnCellFormats[i] = default(RangeMap);
-					this.columnCellFormats[i].Initialize(this.parentWorkbook.method_70(), null, 1048575);
+					this.columnCellFormats[i].Initialize(this.parentWorkbook.method_70(), null, SpreadsheetLimits.MaxRowIndex);
 				}
 			}
 			else
@@ -124,7 +124,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					{
 						// Columns past the grid edge have no source, so they take the default
 						// format.
-						CellFormat2 class4 = (i <= 16383) ? this.GetCellAt(j, i + result) : this.ColumnRuns();
+						CellFormat2 class4 = (i <= SpreadsheetLimits.MaxColumnIndex) ? this.GetCellAt(j, i + result) : this.ColumnRuns();
 						// A format is only written when it differs. This avoids growing the
 						// per-column map for unchanged cells.
 						if (this.GetCellAt(j, i) != class4)
@@ -138,7 +138,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			// Widens the affected block to the last column, because a left shift moves every cell
 			// to the right of the block. The merged-area, hyperlink and formula adjustments below
 			// then see the whole shifted band.
-			A_3 = 16383;
+			A_3 = SpreadsheetLimits.MaxColumnIndex;
 		}
 		else
 		{
@@ -146,14 +146,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			num = -result2;
 			// Row-level stores are truncated only when whole rows go, or when the recalc flag is
 			// set and the block touches a protected range.
-			if (result == 16384 || (this.IsRecalcPending && this.ProtectedRanges.Intersects(A_0, A_1, A_2, A_3)))
+			if (result == SpreadsheetLimits.ColumnBoundary || (this.IsRecalcPending && this.ProtectedRanges.Intersects(A_0, A_1, A_2, A_3)))
 			{
 				this.rowHeights.TruncateRange(A_0, result2);
 				this.rowFlagMap.TruncateRange(A_0, result2);
 				this.OutlinePrefs.MarkRowsDirty();
 				this.rowFormatMap.InsertGap(A_0, result2);
 			}
-			if (result == 16384)
+			if (result == SpreadsheetLimits.ColumnBoundary)
 			{
 				this.OutlineSettings.DeleteRows(A_0, result2);
 				this.EvenOddHeaderFooter.ShiftVerticalBreaksBackward(A_0, result2);
@@ -169,13 +169,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				// Partial-width up shift: the run is rebuilt piece by piece between format
 				// boundaries, unless the row map can take the range directly. In that case the gap
 				// is inserted without walking.
-				if (result != 16384 && !this.rowFormatMap.CanFit(A_0, 1048575))
+				if (result != SpreadsheetLimits.ColumnBoundary && !this.rowFormatMap.CanFit(A_0, SpreadsheetLimits.MaxRowIndex))
 				{
 					this.EnsureColumn(i);
 					int num6 = A_0;
 					while (true)
 					{
-						CellFormat2 class5 = (num6 + result2 <= 1048575) ? this.GetCellAt(num6 + result2, i) : this.columnFormatMap[i];
+						CellFormat2 class5 = (num6 + result2 <= SpreadsheetLimits.MaxRowIndex) ? this.GetCellAt(num6 + result2, i) : this.columnFormatMap[i];
 						CellFormat2 class6 = this.rowFormatMap[num6];
 						if (class6 == null)
 						{
@@ -188,7 +188,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						// SetRange never crosses a change in either.
 						int num8 = num7 - num6;
 						int num9 = num6 + result2;
-						if (num9 < 1048576)
+						if (num9 < SpreadsheetLimits.RowBoundary)
 						{
 							this.FindNearestBoundary(ref num9, i);
 							if (num8 > num9 - (num6 + result2))
@@ -200,7 +200,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						// row format applies there instead of a copy.
 						this.columnCellFormats[i].SetRange(num6, num6 + num8 - 1, (class6 != class5) ? class5 : null);
 						// The walk stops once the boundary search reaches one past the last row.
-						if (num7 == 1048576)
+						if (num7 == SpreadsheetLimits.RowBoundary)
 						{
 							break;
 						}
@@ -224,7 +224,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			}
 			// Widens the affected block to the last row, because an up shift moves every cell
 			// below the block.
-			A_2 = 1048575;
+			A_2 = SpreadsheetLimits.MaxRowIndex;
 		}
 		int num10 = 0;
 		// Compacts merged areas in place: num10 is the write index and never passes k, so each
@@ -335,7 +335,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 		else
 		{
-			RangeSet @class = new RangeSet(16383, 1048575);
+			RangeSet @class = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 			@class.Add(A_1, A_0, A_3, A_2);
 			Array array = this.struct96_0;
 			for (int i = 0; i < this.mergedAreaCount; i++)
@@ -459,7 +459,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		bool flag4 = false;
 		// Index bounds are checked because the edge may lie past the last row or column, where
 		// there is no cell.
-		if (A_0 <= 1048575 && A_1 <= 16383)
+		if (A_0 <= SpreadsheetLimits.MaxRowIndex && A_1 <= SpreadsheetLimits.MaxColumnIndex)
 		{
 			CellFormat2 @class = this.GetCellAt(A_0, A_1);
 			Pattern pattern = @class.Fill().GetPattern();
@@ -473,7 +473,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				flag = flag5;
 			}
 		}
-		if (A_2 >= 0 && A_1 <= 16383)
+		if (A_2 >= 0 && A_1 <= SpreadsheetLimits.MaxColumnIndex)
 		{
 			CellFormat2 @class = this.GetCellAt(A_2, A_1);
 			Pattern pattern2 = @class.Fill().GetPattern();
@@ -491,7 +491,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				flag = false;
 			}
 		}
-		if (A_3 >= 0 && A_0 <= 1048575)
+		if (A_3 >= 0 && A_0 <= SpreadsheetLimits.MaxRowIndex)
 		{
 			CellFormat2 @class = this.GetCellAt(A_0, A_3);
 			Pattern pattern3 = @class.Fill().GetPattern();
@@ -572,7 +572,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetRowHeightPixels(ViewMetrics A_0, int A_1)
 	{
-		if (A_1 != 16384 && !this.IsRowHidden(A_1))
+		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsRowHidden(A_1))
 		{
 			return A_0.ToPixelsInt(this.columnWidths.GetValue(A_1));
 		}
@@ -614,7 +614,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal double GetRowHeightPoints(ViewMetrics A_0, int A_1)
 	{
-		if (A_1 != 16384 && !this.IsRowHidden(A_1))
+		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsRowHidden(A_1))
 		{
 			return A_0.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
@@ -623,7 +623,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal double GetRowHeightPointsRaw(ViewMetrics A_0, int A_1)
 	{
-		if (A_1 != 16384)
+		if (A_1 != SpreadsheetLimits.ColumnBoundary)
 		{
 			return A_0.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
@@ -952,7 +952,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetColumnWidthPixels(ViewMetrics A_0, int A_1)
 	{
-		if (A_1 != 1048576)
+		if (A_1 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_1, A_1);
 			if (!this.IsColumnHiddenFlag(A_1))
@@ -996,7 +996,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal double GetColumnWidthPoints(int A_0)
 	{
-		if (A_0 != 1048576)
+		if (A_0 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_0, A_0);
 			if (!this.IsColumnHiddenFlag(A_0))
@@ -1010,7 +1010,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal double GetColumnWidthPointsRaw(int A_0)
 	{
-		if (A_0 != 1048576)
+		if (A_0 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_0, A_0);
 			return this.rowHeights.GetValue(A_0) / 20.0;
@@ -1063,13 +1063,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					return num + num9;
 				}
 			}
-			else if (num8 > 16383 && !(num2 >= 16383.9990234375))
+			else if (num8 > SpreadsheetLimits.MaxColumnIndex && !(num2 >= 16383.9990234375))
 			{
 				return num2;
 			}
 			num = num8;
 		}
-		while (num <= 16383);
+		while (num <= SpreadsheetLimits.MaxColumnIndex);
 		return 16383.9990234375;
 	}
 
@@ -1115,13 +1115,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					return num + num9;
 				}
 			}
-			else if (num8 > 16383 && !(num2 >= 16383.9990234375))
+			else if (num8 > SpreadsheetLimits.MaxColumnIndex && !(num2 >= 16383.9990234375))
 			{
 				return num2;
 			}
 			num = num8;
 		}
-		while (num <= 16383);
+		while (num <= SpreadsheetLimits.MaxColumnIndex);
 		return 16383.9990234375;
 	}
 
@@ -1172,13 +1172,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					return num + num9;
 				}
 			}
-			else if (num8 > 1048575 && !(num2 >= 1048575.99609375))
+			else if (num8 > SpreadsheetLimits.MaxRowIndex && !(num2 >= 1048575.99609375))
 			{
 				return num2;
 			}
 			num = num8;
 		}
-		while (num <= 1048575);
+		while (num <= SpreadsheetLimits.MaxRowIndex);
 		return 1048575.99609375;
 	}
 

@@ -158,11 +158,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		cachedRowCount = rowCount;
 		columnCellFormats = emptyColumnMaps;
 		columnFlagMap = default(RangeMap2);
-		columnFlagMap.Initialize(0, 16383);
+		columnFlagMap.Initialize(0, SpreadsheetLimits.MaxColumnIndex);
 		columnWidths = default(RangeMap2);
-		columnWidths.Initialize(2340, 16383);
+		columnWidths.Initialize(2340, SpreadsheetLimits.MaxColumnIndex);
 		columnFormatMap = default(RangeMap);
-		columnFormatMap.Initialize(workbook.method_70(), workbook.GetChartsSubstream(), 16383);
+		columnFormatMap.Initialize(workbook.method_70(), workbook.GetChartsSubstream(), SpreadsheetLimits.MaxColumnIndex);
 		ConditionalFormats = new BorderCache(this);
 		DataValidations = new DataValidationSet(this);
 		AutoPageBreaks = true;
@@ -172,12 +172,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		OutlinePrefs = new OutlinePrefs2(this);
 		rowFlagMap = default(RangeMap2);
 		WorkbookContext.Touch();
-		rowFlagMap.Initialize(0, 1048575);
+		rowFlagMap.Initialize(0, SpreadsheetLimits.MaxRowIndex);
 		rowFlagMap.fastPathEnabled = true;
 		rowHeights = default(RangeMap2);
-		rowHeights.Initialize(255, 1048575);
+		rowHeights.Initialize(255, SpreadsheetLimits.MaxRowIndex);
 		rowFormatMap = default(RangeMap);
-		rowFormatMap.Initialize(workbook.method_70(), null, 1048575);
+		rowFormatMap.Initialize(workbook.method_70(), null, SpreadsheetLimits.MaxRowIndex);
 		codeName = CharBuffer.Empty;
 		FirstPageHeaderFooter = new ConditionalFormatList(this, true);
 		OutlineSettings = new ColumnOutline(this);
@@ -605,7 +605,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					}
 					// The last column is checked only if it was not clamped to the stored columns
 					// and is not column 16383, the right edge of the sheet.
-					if (j <= num2 && num2 == validator.LastColumn && num2 < 16383)
+					if (j <= num2 && num2 == validator.LastColumn && num2 < SpreadsheetLimits.MaxColumnIndex)
 					{
 						ApplyAction(columnStores[num2], validator.FirstRow, validator.LastRow, value);
 						num2--;
@@ -667,8 +667,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void ResetContent()
 	{
-		ClearCellRange(0, 0, 1048575, 16383, true);
-		ClearRange(0, 0, 1048575, 16383, true, true, true, true, true);
+		ClearCellRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex, true);
+		ClearRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex, true, true, true, true, true);
 		ConditionalFormats.Clear();
 		DataValidations.Clear2(this);
 		if (!(ProtectedRanges is null))
@@ -753,7 +753,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	internal void ClearRowFlags(int firstRow, int lastRow)
 	{
-		int num = 1048576;
+		int num = SpreadsheetLimits.RowBoundary;
 		int value = -1;
 		while (true)
 		{
@@ -857,7 +857,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// Clearing all 16384 columns resets the column styles outright instead of editing
 			// spans.
-			if (firstColumn == 0 && lastColumn == 16383)
+			if (firstColumn == 0 && lastColumn == SpreadsheetLimits.MaxColumnIndex)
 			{
 				columnFormatMap.Clear();
 				columnFormatMap.SetDefaultValue(format);
@@ -1159,7 +1159,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			CalcRequest request = CalcRequest.None;
 			HasDefaultColWidth = source.HasDefaultColWidth;
-			PasteRangeFrom(source, 0, 0, 1048575, 16383, 0, 0, 1048575, 16383, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, true, ref request, false, false, false, false, true);
+			PasteRangeFrom(source, 0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex, 0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex, true, false, false, true, true, false, false, SpreadsheetGear.PasteOperation.None, true, ref request, false, false, false, false, true);
 			ConditionalFormats.CopyFrom(source.ConditionalFormats);
 			DataValidations.CopyFrom(source.DataValidations);
 			AutoPageBreaks = source.AutoPageBreaks;

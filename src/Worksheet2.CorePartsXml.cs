@@ -7,13 +7,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // The flags of the last row (1048575) are compared to the default with bit 8 masked off
         // (65279 = 0xFEFF). Only a difference in the other bits rebases the default onto the last
         // row.
-        if ((rowFlagMap.GetValue(1048575) & 65279) != (rowFlagMap.GetDefaultValue() & 65279))
-            rowFlagMap.RebaseDefault(rowFlagMap.GetValue(1048575));
+        if ((rowFlagMap.GetValue(SpreadsheetLimits.MaxRowIndex) & 65279) != (rowFlagMap.GetDefaultValue() & 65279))
+            rowFlagMap.RebaseDefault(rowFlagMap.GetValue(SpreadsheetLimits.MaxRowIndex));
         // Row heights rebase onto the last row's value whenever it differs. This keeps
         // defaultRowHeight in step with the bulk of rows before writing.
-        if (rowHeights.GetValue(1048575) == rowHeights.GetDefaultValue())
+        if (rowHeights.GetValue(SpreadsheetLimits.MaxRowIndex) == rowHeights.GetDefaultValue())
             return;
-        rowHeights.RebaseDefault(rowHeights.GetValue(1048575));
+        rowHeights.RebaseDefault(rowHeights.GetValue(SpreadsheetLimits.MaxRowIndex));
     }
 
     internal void ReadTabColor(BiffRecordWriter record)
@@ -400,7 +400,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
         // The XML form compares run styles against 0, the binary form against 15, so runs carrying
         // only that base style are skipped.
         int style = writer != null ? 0 : 15;
-        while (column <= 16383)
+        while (column <= SpreadsheetLimits.MaxColumnIndex)
         {
             int flagsStart;
             int flagsEnd;

@@ -598,7 +598,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		int value = hidden ? 40 : CustomWidthFlag;
 		// Only a span covering every column, 0 to 16383, also updates the default flags. This lets
 		// columns beyond the stored runs follow the change.
-		if (firstColumn == 0 && lastColumn == 16383)
+		if (firstColumn == 0 && lastColumn == SpreadsheetLimits.MaxColumnIndex)
 		{
 			Worksheet2.ColumnFlags flags = (Worksheet2.ColumnFlags)(ushort)this.columnFlagMap.GetDefaultValue();
 			if (hidden)
@@ -936,7 +936,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
 	internal void ResetFormatting()
 	{
-		this.ApplyRowStyle(0, 0, 1048575, 16383);
+		this.ApplyRowStyle(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex);
 	}
 
 	internal void ApplyRowStyle(int firstRow, int firstColumn, int lastRow, int lastColumn)
@@ -1001,7 +1001,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			end = this.OutlineSettings.GetFrozenRowEnd();
 		}
 		// Only a span covering all rows, 0 to 1048575, updates the default row flags.
-		if (firstRow == 0 && lastRow == 1048575)
+		if (firstRow == 0 && lastRow == SpreadsheetLimits.MaxRowIndex)
 		{
 			Worksheet2.RowFlags flags = (Worksheet2.RowFlags)(ushort)this.rowFlagMap.GetDefaultValue();
 			if (hidden)
@@ -1110,7 +1110,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// </summary>
 	private void GrowRowBlocks(int column)
 	{
-		RunStore[] stores = new RunStore[WorksheetBase.GrowLength(column, this.columnStores.Length, this.dimensionLastColumn, 16384)];
+		RunStore[] stores = new RunStore[WorksheetBase.GrowLength(column, this.columnStores.Length, this.dimensionLastColumn, SpreadsheetLimits.ColumnBoundary)];
 		ArrayUtil.CopyElements(this.columnStores, stores, this.columnStores.Length);
 		for (int i = this.columnStores.Length; i < stores.Length; i++)
 		{

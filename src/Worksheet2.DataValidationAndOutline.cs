@@ -1113,7 +1113,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			InvalidateSheet();
 			// A horizontal break sits at a row and spans columns 0 to 16383. A vertical break sits
 			// at a column and spans rows 0 to 1048575.
-			PageBreak2 pageBreak = AddBreak(range.Row, 0, 16383);
+			PageBreak2 pageBreak = AddBreak(range.Row, 0, SpreadsheetLimits.MaxColumnIndex);
 			NotifyChanged();
 			return pageBreak;
 		}
@@ -1121,7 +1121,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		SpreadsheetGear.IVPageBreak SpreadsheetGear.IVPageBreaks.Add(SpreadsheetGear.IRange range)
 		{
 			InvalidateSheet();
-			PageBreak2 pageBreak = AddBreak(range.Column, 0, 1048575);
+			PageBreak2 pageBreak = AddBreak(range.Column, 0, SpreadsheetLimits.MaxRowIndex);
 			NotifyChanged();
 			return pageBreak;
 		}
@@ -1150,19 +1150,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if (!bool_0)
 			{
-				return AddBreak(range.Row, 0, 16383);
+				return AddBreak(range.Row, 0, SpreadsheetLimits.MaxColumnIndex);
 			}
-			return AddBreak(range.Column, 0, 1048575);
+			return AddBreak(range.Column, 0, SpreadsheetLimits.MaxRowIndex);
 		}
 
 		internal void ShiftVerticalBreaksForward(int position, int amount)
 		{
-			AdjustBreaks(position, amount, 1048575);
+			AdjustBreaks(position, amount, SpreadsheetLimits.MaxRowIndex);
 		}
 
 		internal void ShiftHorizontalBreaksForward(int position, int amount)
 		{
-			AdjustBreaks(position, amount, 16383);
+			AdjustBreaks(position, amount, SpreadsheetLimits.MaxColumnIndex);
 		}
 
 		/// <summary>
@@ -1170,12 +1170,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// </summary>
 		internal void ShiftVerticalBreaksBackward(int position, int amount)
 		{
-			AdjustBreaks(position, -amount, 1048575);
+			AdjustBreaks(position, -amount, SpreadsheetLimits.MaxRowIndex);
 		}
 
 		internal void ShiftHorizontalBreaksBackward(int position, int amount)
 		{
-			AdjustBreaks(position, -amount, 16383);
+			AdjustBreaks(position, -amount, SpreadsheetLimits.MaxColumnIndex);
 		}
 	}
 }

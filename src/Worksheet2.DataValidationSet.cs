@@ -302,7 +302,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				Owner = owner;
 				// The limits are the maximum column and row index, in the column-first order
 				// RangeSet uses throughout.
-				Ranges = new RangeSet(16383, 1048575);
+				Ranges = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 				// Strings start empty, never null, so the Length and Equals calls below are safe
 				// on a new rule.
 				ErrorMessage2 = (ErrorTitle2 = (Prompt = (PromptTitle = "")));
@@ -673,7 +673,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 			internal  void CopyRange(DataValidation source, int sourceFirstRow, int sourceFirstColumn, int sourceLastRow, int sourceLastColumn, int targetFirstRow, int targetFirstColumn, int targetLastRow, int targetLastColumn)
 			{
-				Ranges.CopyArea(source.Ranges, sourceFirstColumn, sourceFirstRow, sourceLastColumn, sourceLastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, 16383, 1048575);
+				Ranges.CopyArea(source.Ranges, sourceFirstColumn, sourceFirstRow, sourceLastColumn, sourceLastRow, targetFirstColumn, targetFirstRow, targetLastColumn, targetLastRow, SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 				RefreshPromptShape();
 			}
 
@@ -712,7 +712,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				if (((first != null && first.IsLazy()) || (second != null && second.IsLazy())))
 				{
 					RangeSet pending;
-					pending = new RangeSet(16383, 1048575);
+					pending = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 					pending.CopyFrom(this.Ranges);
 					bool saved;
 					saved = false;
@@ -720,8 +720,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					// limit first and then row limit.
 					if (coveredRanges == null)
 					{
-						coveredRanges = new RangeSet(16383, 1048575);
-						coveredRanges.Add(0, 0, 16383, 1048575);
+						coveredRanges = new RangeSet(SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
+						coveredRanges.Add(0, 0, SpreadsheetLimits.MaxColumnIndex, SpreadsheetLimits.MaxRowIndex);
 					}
 					else
 					{

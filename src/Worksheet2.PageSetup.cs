@@ -1266,7 +1266,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 					// Full only when the break spans from the first cell to the last row (1048575)
 					// or last column (16383).
-					if (minExtent == 0 && maxExtent == ((!owner.bool_0) ? 16383 : 1048575))
+					if (minExtent == 0 && maxExtent == ((!owner.bool_0) ? SpreadsheetLimits.MaxColumnIndex : SpreadsheetLimits.MaxRowIndex))
 					{
 						return SpreadsheetGear.PageBreakExtent.Full;
 					}
@@ -1630,7 +1630,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						}
 						if (num3 == 0 && num4 >= 65535)
 						{
-							num4 = 1048575;
+							num4 = SpreadsheetLimits.MaxRowIndex;
 						}
 						else if (num4 > 65535)
 						{
@@ -1647,7 +1647,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						// and reaching 255 is widened to the last column, 16383.
 						if (num3 == 0 && num4 >= 255)
 						{
-							num4 = 16383;
+							num4 = SpreadsheetLimits.MaxColumnIndex;
 						}
 						else if (num4 > 255)
 						{
@@ -1718,8 +1718,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			// A_1 selects the limits. True allows positions up to 16383 and extents up to 1048575;
 			// false is the reverse.
-			int extentLimit = ((!A_1) ? 16383 : 1048575);
-			int positionLimit = ((!A_1) ? 1048575 : 16383);
+			int extentLimit = ((!A_1) ? SpreadsheetLimits.MaxColumnIndex : SpreadsheetLimits.MaxRowIndex);
+			int positionLimit = ((!A_1) ? SpreadsheetLimits.MaxRowIndex : SpreadsheetLimits.MaxColumnIndex);
 			A_0.ReadAttributes(delegate
 			{
 				string attributeName = A_0.GetLocalName();

@@ -349,8 +349,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		// These differences are the full grid width (16384 columns) and the full grid height
 		// (1048576 rows).
-		bool entireRows = sourceLastColumn - sourceFirstColumn == 16383;
-		bool entireColumns = sourceLastRow - sourceFirstRow == 1048575;
+		bool entireRows = sourceLastColumn - sourceFirstColumn == SpreadsheetLimits.MaxColumnIndex;
+		bool entireColumns = sourceLastRow - sourceFirstRow == SpreadsheetLimits.MaxRowIndex;
 		if (entireRows)
 		{
 			if ((flags & PasteFlags.Feature0) != 0)

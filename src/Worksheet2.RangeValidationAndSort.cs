@@ -934,7 +934,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     else
                                     {
                                         RangeMap map = default(RangeMap);
-                                        map.Initialize(sheet.parentWorkbook.method_70(), sheet.columnCellFormats[column].DefaultValue(), 1048575);
+                                        map.Initialize(sheet.parentWorkbook.method_70(), sheet.columnCellFormats[column].DefaultValue(), SpreadsheetLimits.MaxRowIndex);
                                         for (int k = top + i; k <= this.range.Bottom(); ++k)
                                         {
                                             CellFormat2 source = sheet.GetCellAt(top + order[k - top].GetIndex(), column);

@@ -64,12 +64,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					return row + count;
 				}
 			}
-			else if (next > 1048575 && lastVisibleEnd <= 1048575)
+			else if (next > SpreadsheetLimits.MaxRowIndex && lastVisibleEnd <= SpreadsheetLimits.MaxRowIndex)
 			{
 				return lastVisibleEnd;
 			}
 			row = next;
-			if (row > 1048575)
+			if (row > SpreadsheetLimits.MaxRowIndex)
 			{
 				return 1048575.99609375;
 			}
@@ -235,7 +235,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				lastColumn--;
 			}
-			for (int column = 0; column <= 16383; column++)
+			for (int column = 0; column <= SpreadsheetLimits.MaxColumnIndex; column++)
 			{
 				bool merged = false;
 				if (hasMerged && TryGetMerged(row, column, out merged))
@@ -317,7 +317,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										{
 											columnWidth = 0;
 										}
-										while (column < 16383 && !GetColumnRuns(column + 1).IsWithinSegment(row) && GetCellAt(row, column + 1).HorizontalAlignment() == SpreadsheetGear.HAlign.CenterAcrossSelection)
+										while (column < SpreadsheetLimits.MaxColumnIndex && !GetColumnRuns(column + 1).IsWithinSegment(row) && GetCellAt(row, column + 1).HorizontalAlignment() == SpreadsheetGear.HAlign.CenterAcrossSelection)
 										{
 											column++;
 											if (!IsRowHidden(column))
@@ -394,10 +394,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			}
 			if (!IsRowAutoFitted(row, end, rowHeight))
 			{
-				UpdateDrawingObjects(row, 0, end, 16383, true, false, false);
+				UpdateDrawingObjects(row, 0, end, SpreadsheetLimits.MaxColumnIndex, true, false, false);
 				// A fit covering every row resets the height map to one default instead of storing
 				// a single range.
-				if (row == 0 && end == 1048575)
+				if (row == 0 && end == SpreadsheetLimits.MaxRowIndex)
 				{
 					rowHeights.Reset();
 					rowHeights.SetDefaultValue(rowHeight);
@@ -546,13 +546,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					left--;
 				}
 			}
-			while (bottom < 1048575 || right < lastColumn)
+			while (bottom < SpreadsheetLimits.MaxRowIndex || right < lastColumn)
 			{
-				if (!HasContent(Math.Min(bottom + 1, 1048575), Math.Min(right + 1, lastColumn)))
+				if (!HasContent(Math.Min(bottom + 1, SpreadsheetLimits.MaxRowIndex), Math.Min(right + 1, lastColumn)))
 				{
 					break;
 				}
-				if (bottom < 1048575)
+				if (bottom < SpreadsheetLimits.MaxRowIndex)
 				{
 					bottom++;
 				}
@@ -576,13 +576,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					right++;
 				}
 			}
-			while (bottom < 1048575 || left > 0)
+			while (bottom < SpreadsheetLimits.MaxRowIndex || left > 0)
 			{
-				if (!HasContent(Math.Min(bottom + 1, 1048575), Math.Max(left - 1, 0)))
+				if (!HasContent(Math.Min(bottom + 1, SpreadsheetLimits.MaxRowIndex), Math.Max(left - 1, 0)))
 				{
 					break;
 				}
-				if (bottom < 1048575)
+				if (bottom < SpreadsheetLimits.MaxRowIndex)
 				{
 					bottom++;
 				}
@@ -595,7 +595,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				top--;
 			}
-			if (bottom < 1048575 && ContainsInRange(bottom + 1, left, bottom + 1, right))
+			if (bottom < SpreadsheetLimits.MaxRowIndex && ContainsInRange(bottom + 1, left, bottom + 1, right))
 			{
 				bottom++;
 			}
@@ -1131,7 +1131,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				break;
 			}
-			if (next > 16383)
+			if (next > SpreadsheetLimits.MaxColumnIndex)
 			{
 				break;
 			}
@@ -1183,7 +1183,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int next = column + step;
 			if (next >= 0)
 			{
-				if (next > 16383)
+				if (next > SpreadsheetLimits.MaxColumnIndex)
 				{
 					break;
 				}
@@ -1206,7 +1206,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 					{
 						column -= step;
 					}
-					if (column != next && column > 0 && column < 16383)
+					if (column != next && column > 0 && column < SpreadsheetLimits.MaxColumnIndex)
 					{
 						int from;
 						int to;
@@ -1251,7 +1251,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			{
 				break;
 			}
-			if (next > 1048575)
+			if (next > SpreadsheetLimits.MaxRowIndex)
 			{
 				break;
 			}

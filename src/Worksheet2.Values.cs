@@ -828,7 +828,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             // The column is scaled by 2^20, so rows 0 to 1048575 never collide with the next
             // column. Row 5, column 2 gives 2 * 1048576 + 5 = 2097157. The product stays within
             // int for columns up to 2047.
-            return this.Column3 * 1048576 + this.Row;
+            return this.Column3 * SpreadsheetLimits.RowBoundary + this.Row;
         }
 
         public bool IsEquivalentTo(Worksheet2.CellAddress other)

@@ -722,7 +722,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			// is counted only if less than half of it is cut off. Example: origin 5, sizes 64,
 			// limit 150. Totals are 64, 128, 192, so the overflow is 42. Since 42 >= 32, value
 			// drops back to 6 and the count is 2. firstHidden becomes 8 and lastVisible becomes 7.
-			while (value < 16383)
+			while (value < SpreadsheetLimits.MaxColumnIndex)
 			{
 				total += (size = Owner.GetRowHeightPixels(metrics, value));
 				int overflow = total - limit;
@@ -757,7 +757,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 			int limit = metrics.ToTwips(Math.Max(paneSplit.SplitRow - GetLeftColumnOffset(), 20));
 			int size;
 			// Same rule as CountVisibleColumns, bounded at 1048575.
-			while (value < 1048575)
+			while (value < SpreadsheetLimits.MaxRowIndex)
 			{
 				total += (size = Owner.GetColumnWidthPixels(metrics, value));
 				int overflow = total - limit;
@@ -896,9 +896,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		private bool ScrollColumnsBy(int split)
 		{
 			int end = GetScrollColumnOrigin() + split;
-			if (end > 16383)
+			if (end > SpreadsheetLimits.MaxColumnIndex)
 			{
-				end = 16383;
+				end = SpreadsheetLimits.MaxColumnIndex;
 			}
 			if (split != 0)
 			{
@@ -932,9 +932,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		private bool ScrollRowsBy(int split)
 		{
 			int end = GetScrollRowOrigin() + split;
-			if (end > 1048575)
+			if (end > SpreadsheetLimits.MaxRowIndex)
 			{
-				end = 1048575;
+				end = SpreadsheetLimits.MaxRowIndex;
 			}
 			if (split != 0)
 			{

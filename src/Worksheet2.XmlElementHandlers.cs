@@ -865,7 +865,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                 }
                 // A range ending at column 16383 sets the format through SetDefaultValue instead of a
                 // ranged SetRange call.
-                if (parser.MaxColumn == 16383)
+                if (parser.MaxColumn == SpreadsheetLimits.MaxColumnIndex)
                 {
                     Worksheet.columnFormatMap.SetDefaultValue(format);
                 }

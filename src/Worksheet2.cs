@@ -980,7 +980,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		{
 			if (this.cellsRange == null && this.parentWorkbook != null)
 			{
-				this.cellsRange = new Worksheet2.CellArea(this, new CellRange(0, 0, 1048575, 16383));
+				this.cellsRange = new Worksheet2.CellArea(this, new CellRange(0, 0, SpreadsheetLimits.MaxRowIndex, SpreadsheetLimits.MaxColumnIndex));
 			}
 			return this.cellsRange;
 		}
@@ -1440,7 +1440,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private static bool IsFullColumnRange(ref RangeMap2 map)
 	{
-		return map.Length() == 1048575;
+		return map.Length() == SpreadsheetLimits.MaxRowIndex;
 	}
 
 	/// <summary>
