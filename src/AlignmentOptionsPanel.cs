@@ -11,7 +11,7 @@ internal class AlignmentOptionsPanel : OptionsPanelBase
 	{
 	}
 
-	internal AlignmentOptionsPanel (WorkbookSetContext A_0): base (A_0)
+	internal AlignmentOptionsPanel (WorkbookSetContext context): base (context)
 	{
 		InitializeComponent ();
 		// The binder is built after InitializeComponent because it takes the designer-created
@@ -22,26 +22,26 @@ internal class AlignmentOptionsPanel : OptionsPanelBase
 	#endregion
 
 	#region Methods
-	internal void UpdateVisibility (AlignmentFormatting.AlignmentSource A_0)
+	internal void UpdateVisibility (AlignmentFormatting.AlignmentSource source)
 	{
-		labelHorizontal.Visible = A_0.IsApplicable ();
-		labelVertical.Visible = A_0.IsApplicable ();
-		listBoxHorizontal.Visible = A_0.IsApplicable ();
-		listBoxVertical.Visible = A_0.IsApplicable ();
+		labelHorizontal.Visible = source.IsApplicable ();
+		labelVertical.Visible = source.IsApplicable ();
+		listBoxHorizontal.Visible = source.IsApplicable ();
+		listBoxVertical.Visible = source.IsApplicable ();
 
 		// Row 2 is the fixed 10-pixel spacer under the list boxes; setting it to 0 removes the gap
 		// when the alignment lists are hidden.
-		if (!A_0.IsApplicable ())
+		if (!source.IsApplicable ())
 			tableLayoutPanelMain.RowStyles[2].Height = 0;
 
-		tableLayoutPanelOrientCustom.Visible = A_0.CanSetOrientation ();
-		checkBoxMergeCells.Visible = A_0.CanMergeCells ();
-		checkBoxWrapText.Visible = A_0.CanWrapText ();
+		tableLayoutPanelOrientCustom.Visible = source.CanSetOrientation ();
+		checkBoxMergeCells.Visible = source.CanMergeCells ();
+		checkBoxWrapText.Visible = source.CanWrapText ();
 		// The "Text options" header shows when at least one of its two check boxes is visible.
-		lineLabelTextOptions.Visible = A_0.CanMergeCells () || A_0.CanWrapText ();
+		lineLabelTextOptions.Visible = source.CanMergeCells () || source.CanWrapText ();
 		// The source is handed to the binder after visibility is set, once the layout matches what
 		// the source allows.
-		alignmentBinder.SetSource (A_0);
+		alignmentBinder.SetSource (source);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -380,8 +380,8 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
     /// A null context is accepted here, but any member that goes through GetContext to reach the
     /// command manager or lock will then fail.
     /// </summary>
-    internal OptionsPanelBase(WorkbookSetContext A_0) {
-        this.context = A_0;
+    internal OptionsPanelBase(WorkbookSetContext setContext) {
+        this.context = setContext;
     }
     [System.Runtime.CompilerServices.SpecialName]
     internal SelectionState GetActiveValidator() {
@@ -412,8 +412,8 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
         return this.updating;
     }
     [System.Runtime.CompilerServices.SpecialName]
-    internal void SetUpdating(bool A_0) {
-        this.updating = A_0;
+    internal void SetUpdating(bool value) {
+        this.updating = value;
     }
     [System.Runtime.CompilerServices.SpecialName]
     internal virtual Bucket GetPanelMode() {
@@ -443,8 +443,8 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
     internal TextBoxBinding CreateValidatorPair(System.Windows.Forms.Control A_0, System.Windows.Forms.Control A_1, bool A_2) {
         return new TextBoxBinding(this.GetContext(), this.GetErrorProvider(), A_0, A_1, new CancelEventHandler(this.HandleValidating), new ActionHandler(this.HandleEvent), A_2);
     }
-    internal NumericInput CreateRangeValidator(System.Windows.Forms.Control A_0, Tone A_1, double A_2, double A_3) {
-        return new NumericInput(this.GetContext(), this.GetErrorProvider(), A_0, A_0, new ChangeHandler(this.HandleChange), new ActionHandler(this.HandleEvent), A_1, A_2, A_3);
+    internal NumericInput CreateRangeValidator(System.Windows.Forms.Control control, Tone tone, double minimum, double maximum) {
+        return new NumericInput(this.GetContext(), this.GetErrorProvider(), control, control, new ChangeHandler(this.HandleChange), new ActionHandler(this.HandleEvent), tone, minimum, maximum);
     }
     protected override void Dispose(bool disposing) {
         if (disposing && (this.errorProvider != null)) {
@@ -461,22 +461,22 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
         // again once there are none.
         base.Enabled = !this.GetContext().HasPendingNotifications();
     }
-    internal bool ExecuteCommand(SpreadsheetGear.Commands.Command A_0) {
+    internal bool ExecuteCommand(SpreadsheetGear.Commands.Command command) {
         // Commands whose type name lies in that namespace get UseIntegration set before execution;
         // all others run with whatever value they already carry.
-        if (A_0.GetType().FullName.Contains("SpreadsheetGear.Windows.Controls")) {
-            A_0.UseIntegration = true;
+        if (command.GetType().FullName.Contains("SpreadsheetGear.Windows.Controls")) {
+            command.UseIntegration = true;
         }
-        return this.GetCommandManager().Execute(A_0);
+        return this.GetCommandManager().Execute(command);
     }
     internal void BeginOperation() {
         this.GetContext().AcquireLock();
     }
-    internal void LimitDropDownItems(System.Windows.Forms.ListControl A_0, int A_1) {
+    internal void LimitDropDownItems(System.Windows.Forms.ListControl control, int maxItems) {
         // Controls that are not combo boxes are left untouched.
-        System.Windows.Forms.ComboBox box = A_0 as System.Windows.Forms.ComboBox;
+        System.Windows.Forms.ComboBox box = control as System.Windows.Forms.ComboBox;
         if (box != null) {
-            box.MaxDropDownItems = A_1;
+            box.MaxDropDownItems = maxItems;
             box.DropDown += new System.EventHandler(this.OnComboDropDown);
         }
     }
@@ -507,22 +507,22 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
     }
     internal virtual void Apply() {
     }
-    internal void PrintItem(SpreadsheetGear.IPrintable A_0, bool A_1, bool A_2) {
+    internal void PrintItem(SpreadsheetGear.IPrintable printable, bool A_1, bool A_2) {
         // A one-item list is built because the print command takes a collection.
         System.Collections.Generic.List<SpreadsheetGear.IPrintable> collection = new System.Collections.Generic.List<SpreadsheetGear.IPrintable>(1);
-        collection.Add(A_0);
+        collection.Add(printable);
         this.ExecuteCommand(this.GetCommandManager().CreateCommandPrint(collection, A_1, A_2));
     }
     internal void EndOperation() {
         this.GetContext().ReleaseLock5();
     }
-    internal void HandleAction(object A_0) {
+    internal void HandleAction(object sender) {
         // Events that arrive while RunGuarded is applying values are dropped, so programmatic
         // changes do not loop back as actions.
         if (!this.IsUpdating()) {
             this.BeginOperation();
             try {
-                this.OnAction(A_0);
+                this.OnAction(sender);
                 this.UpdateEnabled();
             }
             catch (System.Exception exception) {
@@ -533,7 +533,7 @@ internal class OptionsPanelBase : System.Windows.Forms.UserControl {
             }
         }
     }
-    internal virtual void OnAction(object A_0) {
+    internal virtual void OnAction(object sender) {
     }
     internal void HandleEvent(object sender, System.EventArgs e) {
         this.HandleAction(sender);
@@ -578,7 +578,7 @@ internal class BorderOptionsPanel : OptionsPanelBase
 	{
 	}
 
-	internal BorderOptionsPanel (WorkbookSetContext A_0) : base (A_0)
+	internal BorderOptionsPanel (WorkbookSetContext context) : base (context)
 	{
 		InitializeComponent();
         // Created after InitializeComponent because it needs the picker controls to exist.
@@ -590,9 +590,9 @@ internal class BorderOptionsPanel : OptionsPanelBase
 	/// <summary>
 	/// Replaces the binder's source and the set of edges it edits.
 	/// </summary>
-	internal void UpdateBorders (BorderFormatting.BorderSource A_0, BorderEdges A_1)
+	internal void UpdateBorders (BorderFormatting.BorderSource source, BorderEdges edges)
 	{
-		borderBinder.SetSource (A_0, A_1);
+		borderBinder.SetSource (source, edges);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

@@ -3,7 +3,7 @@
 /// </summary>
 internal abstract class AlwaysAllowedTool : InteractionTool
 {
-    internal AlwaysAllowedTool(SheetInputHandler A_0) : base(A_0)
+    internal AlwaysAllowedTool(SheetInputHandler handler) : base(handler)
     {
     }
 

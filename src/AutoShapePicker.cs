@@ -60,14 +60,14 @@ internal class AutoShapePicker : PickerGrid<AutoShapePickerItem>
     /// Maps a grid index to a shape for the current category; any index outside 0..11 falls back to
     /// the first shape of that category.
     /// </summary>
-    internal AutoShapeType GetShapeType(int A_0)
+    internal AutoShapeType GetShapeType(int index)
     {
         switch (this.GetCategory())
         {
             // Unrecognised categories share this branch, so they show basic shapes.
             case Hint.Prefer:
             default:
-                switch (A_0)
+                switch (index)
                 {
                     case 0:
                     default:
@@ -109,7 +109,7 @@ internal class AutoShapePicker : PickerGrid<AutoShapePickerItem>
 
             // Arrow and arrow-callout shapes.
             case Hint.None:
-                switch (A_0)
+                switch (index)
                 {
                     case 0:
                     default:
@@ -151,7 +151,7 @@ internal class AutoShapePicker : PickerGrid<AutoShapePickerItem>
 
             // Flowchart shapes.
             case Hint.Require:
-                switch (A_0)
+                switch (index)
                 {
                     case 0:
                     default:
@@ -197,9 +197,9 @@ internal class AutoShapePicker : PickerGrid<AutoShapePickerItem>
     /// Keyboard navigation over the 3-row by 4-column layout; the two flags are passed through
     /// unchanged.
     /// </summary>
-    internal override int NavigateIndex(int A_0, bool A_1, bool A_2)
+    internal override int NavigateIndex(int index, bool A_1, bool A_2)
     {
-        return ControlHelper.NavigateGrid(A_0, 3, 4, A_1, A_2);
+        return ControlHelper.NavigateGrid(index, 3, 4, A_1, A_2);
     }
 
     // Properties
@@ -208,9 +208,9 @@ internal class AutoShapePicker : PickerGrid<AutoShapePickerItem>
         return this.category;
     }
 
-    internal void SetCategory(Hint A_0)
+    internal void SetCategory(Hint hint)
     {
-        this.category = A_0;
+        this.category = hint;
     }
 }
 
@@ -237,11 +237,11 @@ internal abstract class PickerGrid<T> where T: PickerItem
         this.ResetItems();
     }
 
-    internal virtual void DrawItems(Graphics A_0, bool A_1)
+    internal virtual void DrawItems(Graphics graphics, bool A_1)
     {
         foreach (T local in this.GetItems())
         {
-            local.Draw(A_0, A_1);
+            local.Draw(graphics, A_1);
         }
     }
 

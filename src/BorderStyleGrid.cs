@@ -99,14 +99,14 @@ internal class BorderStyleGrid : PickerGrid<BorderStyleItem>
         return list;
     }
 
-    internal override int NavigateIndex(int A_0, bool A_1, bool A_2)
+    internal override int NavigateIndex(int index, bool A_1, bool A_2)
     {
         // A current index on a hidden item jumps back to the first cell.
-        if (A_0 > 5)
+        if (index > 5)
         {
             return 0;
         }
-        return ControlHelper.NavigateGrid(A_0, 3, 2, A_1, A_2);
+        return ControlHelper.NavigateGrid(index, 3, 2, A_1, A_2);
     }
 
     // Properties
@@ -115,8 +115,8 @@ internal class BorderStyleGrid : PickerGrid<BorderStyleItem>
         return this.lineColor;
     }
 
-    internal void SetColor(System.Drawing.Color A_0)
+    internal void SetColor(System.Drawing.Color color)
     {
-        this.lineColor = A_0;
+        this.lineColor = color;
     }
 }

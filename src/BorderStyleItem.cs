@@ -12,29 +12,29 @@ internal class BorderStyleItem : PickerItem
     private BorderStyle3 borderStyle;
 
     // Methods
-    internal BorderStyleItem(BorderStyleGrid A_0, int A_1, BorderStyle3 A_2) : base(A_1)
+    internal BorderStyleItem(BorderStyleGrid owner, int index, BorderStyle3 style) : base(index)
     {
-        this.grid = A_0;
-        this.borderStyle = A_2;
+        this.grid = owner;
+        this.borderStyle = style;
     }
 
-    internal override void DrawContent(Graphics A_0, Rectangle A_1, bool A_2, bool A_3)
+    internal override void DrawContent(Graphics graphics, Rectangle bounds, bool isHovered, bool isChecked)
     {
         Color windowText = this.grid.GetColor();
         // Sample lines stop 7px short of the left edge and 8px short of the right.
-        int x = A_1.X + 7;
-        int num2 = A_1.Right - 8;
-        int y = A_1.Y + (A_1.Height / 2);
+        int x = bounds.X + 7;
+        int num2 = bounds.Right - 8;
+        int y = bounds.Y + (bounds.Height / 2);
         switch (this.GetBorderStyle())
         {
             case BorderStyle3.None:
-                ControlHelper.DrawCenteredText(A_0, FontStyle.Regular, A_1, "None", A_3);
+                ControlHelper.DrawCenteredText(graphics, FontStyle.Regular, bounds, "None", isChecked);
                 break;
 
             case BorderStyle3.Thin:
                 using (Pen pen = new Pen(windowText, 1f))
                 {
-                    A_0.DrawLine(pen, x, y, num2, y);
+                    graphics.DrawLine(pen, x, y, num2, y);
                 }
                 break;
 
@@ -43,14 +43,14 @@ internal class BorderStyleItem : PickerItem
                 {
                     // Thicker pens extend one pixel further right so the line end reaches the same
                     // visual edge as the 1px line.
-                    A_0.DrawLine(pen2, x, y, num2 + 1, y);
+                    graphics.DrawLine(pen2, x, y, num2 + 1, y);
                 }
                 break;
 
             case BorderStyle3.Thick:
                 using (Pen pen3 = new Pen(windowText, 3f))
                 {
-                    A_0.DrawLine(pen3, x, y, num2 + 1, y);
+                    graphics.DrawLine(pen3, x, y, num2 + 1, y);
                 }
                 break;
 
@@ -58,8 +58,8 @@ internal class BorderStyleItem : PickerItem
                 using (Pen pen4 = new Pen(windowText, 1f))
                 {
                     // Double border: two 1px lines two pixels apart around the centre line.
-                    A_0.DrawLine(pen4, x, y - 1, num2, y - 1);
-                    A_0.DrawLine(pen4, x, y + 1, num2, y + 1);
+                    graphics.DrawLine(pen4, x, y - 1, num2, y - 1);
+                    graphics.DrawLine(pen4, x, y + 1, num2, y + 1);
                 }
                 break;
 
@@ -67,7 +67,7 @@ internal class BorderStyleItem : PickerItem
                 using (Pen pen5 = new Pen(windowText, 1f))
                 {
                     pen5.DashPattern = dashPattern;
-                    A_0.DrawLine(pen5, x, y, num2, y);
+                    graphics.DrawLine(pen5, x, y, num2, y);
                 }
                 break;
         }

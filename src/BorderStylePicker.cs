@@ -24,11 +24,11 @@ internal class BorderStylePicker : PickerControl<BorderStyleItem>
     /// <summary>
     /// Repaints only when the colour actually changes.
     /// </summary>
-    internal void SetLineColor(Color A_0)
+    internal void SetLineColor(Color color)
     {
-        if (this.grid.GetColor() != A_0)
+        if (this.grid.GetColor() != color)
         {
-            this.grid.SetColor(A_0);
+            this.grid.SetColor(color);
             this.Invalidate();
         }
     }
@@ -51,10 +51,10 @@ internal class BorderStylePicker : PickerControl<BorderStyleItem>
     /// Selection is by matching style: ApplySelection checks every matching item, and none when no
     /// item matches.
     /// </summary>
-    internal void SetBorderStyle(BorderStyle3 A_0)
+    internal void SetBorderStyle(BorderStyle3 style)
     {
         BorderStylePicker.BorderStyleFilter class2 = new BorderStylePicker.BorderStyleFilter();
-        class2.borderStyle = A_0;
+        class2.borderStyle = style;
         this.ApplySelection(new Predicate<BorderStyleItem>(class2.Matches));
     }
 
@@ -78,9 +78,9 @@ internal class BorderStylePicker : PickerControl<BorderStyleItem>
         public BorderStyle3 borderStyle;
 
         // Methods
-        internal bool Matches(BorderStyleItem A_0)
+        internal bool Matches(BorderStyleItem item)
         {
-            return (A_0.GetBorderStyle() == this.borderStyle);
+            return (item.GetBorderStyle() == this.borderStyle);
         }
     }
 }

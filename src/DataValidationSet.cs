@@ -195,9 +195,9 @@ internal partial class DataValidationSet {
     internal void ApplyItemPosition(DataValidation item, CellArea area) {
         GetOrAddItem(item).AddArea(area);
     }
-    internal void SetItemSpan(DataValidation item, int A_1, int A_2, int A_3) {
-        // Adds a single column span of A_3 rows starting at row A_1.
-        GetOrAddItem(item).AddArea(A_1, A_2, A_1 + A_3 - 1, A_2);
+    internal void SetItemSpan(DataValidation item, int row, int column, int count) {
+        // Adds a single column span of count rows starting at row row.
+        GetOrAddItem(item).AddArea(row, column, row + count - 1, column);
     }
     internal DataValidation GetOrAddItem(DataValidation item) {
         for (int index = 0; index != count; index++) {

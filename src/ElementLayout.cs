@@ -31,12 +31,12 @@ internal class ElementLayout
     /// Comparing first means nothing changes and no change is reported when the position already
     /// matches. GetPosition also applies any pending binary values before the comparison.
     /// </summary>
-    internal void SetPosition(ChartElementPosition A_0)
+    internal void SetPosition(ChartElementPosition position)
     {
-      if (this.GetPosition() == A_0)
+      if (this.GetPosition() == position)
         return;
-      ChartPositionHelper.ValidateChartElementPosition(A_0);
-      if (A_0 == ChartElementPosition.Automatic)
+      ChartPositionHelper.ValidateChartElementPosition(position);
+      if (position == ChartElementPosition.Automatic)
       {
         this.SetAutomatic(true);
         // Going automatic also drops the inner layout and sets the target back to outer.
@@ -53,12 +53,12 @@ internal class ElementLayout
       return this.height * this.GetAreaHeight();
     }
 
-    internal void SetScaledHeight(double A_0)
+    internal void SetScaledHeight(double value)
     {
       this.EnsureLayoutUpdated();
       // Dividing by the safe height keeps the divisor at least 1 for an empty area. The getter
       // multiplies by the raw height, so it gives 0 there.
-      this.height = A_0 / this.GetSafeAreaHeight();
+      this.height = value / this.GetSafeAreaHeight();
       this.autoSize = false;
       this.ResetInnerLayout();
       this.ClampValues();
@@ -70,10 +70,10 @@ internal class ElementLayout
       return this.OverlayFlag();
     }
 
-    internal void SetOverlay(bool A_0)
+    internal void SetOverlay(bool value)
     {
       this.EnsureChartUpdated();
-      this.SetOverlayFlag(A_0);
+      this.SetOverlayFlag(value);
       this.NotifyChanged(CellEventKind.const_9, EffectFlags.Blur | EffectFlags.Emboss);
     }
 
@@ -88,13 +88,13 @@ internal class ElementLayout
     /// width 400, offset 20 and value 80 give left 0.2 + 0.05 = 0.25. GetScaledLeft returns 0.25 *
     /// 400 - 20 = 80.
     /// </summary>
-    internal void SetScaledLeft(double A_0)
+    internal void SetScaledLeft(double value)
     {
       // Refreshes the chart first so area size and offset are current before converting.
       this.EnsureLayoutUpdated();
       double num = this.GetSafeAreaWidth();
       double x = this.GetPlotArea().GetInsetX();
-      this.left = A_0 / num;
+      this.left = value / num;
       this.left += x / num;
       // A manual value turns off auto positioning and drops any inner layout, so the outer layout
       // is the one written.
@@ -110,12 +110,12 @@ internal class ElementLayout
       return this.top * this.GetAreaHeight() - this.GetPlotArea().GetInsetY();
     }
 
-    internal void SetScaledTop(double A_0)
+    internal void SetScaledTop(double value)
     {
       this.EnsureLayoutUpdated();
       double num = this.GetSafeAreaHeight();
       double y = this.GetPlotArea().GetInsetY();
-      this.top = A_0 / num;
+      this.top = value / num;
       this.top += y / num;
       this.autoPosition = false;
       this.ResetInnerLayout();
@@ -129,10 +129,10 @@ internal class ElementLayout
       return this.width * this.GetAreaWidth();
     }
 
-    internal void SetScaledWidth(double A_0)
+    internal void SetScaledWidth(double value)
     {
       this.EnsureLayoutUpdated();
-      this.width = A_0 / this.GetSafeAreaWidth();
+      this.width = value / this.GetSafeAreaWidth();
       this.autoSize = false;
       this.ResetInnerLayout();
       this.ClampValues();
@@ -166,9 +166,9 @@ internal class ElementLayout
       return this.isEnabled;
     }
 
-    internal void SetOverlayFlag(bool A_0)
+    internal void SetOverlayFlag(bool value)
     {
-      this.isEnabled = A_0;
+      this.isEnabled = value;
     }
 
     /// <summary>
@@ -181,9 +181,9 @@ internal class ElementLayout
       return false;
     }
 
-    internal void SetAutomatic(bool A_0)
+    internal void SetAutomatic(bool value)
     {
-      this.autoPosition = this.autoSize = A_0;
+      this.autoPosition = this.autoSize = value;
     }
 
     internal bool IsAutoPosition()
@@ -191,9 +191,9 @@ internal class ElementLayout
       return this.autoPosition;
     }
 
-    internal void SetAutoPosition(bool A_0)
+    internal void SetAutoPosition(bool value)
     {
-      this.autoPosition = A_0;
+      this.autoPosition = value;
     }
 
     internal bool IsAutoSize()
@@ -201,9 +201,9 @@ internal class ElementLayout
       return this.autoSize;
     }
 
-    internal void SetAutoSize(bool A_0)
+    internal void SetAutoSize(bool value)
     {
-      this.autoSize = A_0;
+      this.autoSize = value;
     }
 
     internal bool IsPositionZero()
@@ -253,9 +253,9 @@ internal class ElementLayout
       return this.target;
     }
 
-    internal void SetTarget(Mark A_0)
+    internal void SetTarget(Mark value)
     {
-      this.target = A_0;
+      this.target = value;
     }
 
     internal double GetHeight()
@@ -263,9 +263,9 @@ internal class ElementLayout
       return this.height;
     }
 
-    internal void SetHeight(double A_0)
+    internal void SetHeight(double value)
     {
-      this.height = A_0;
+      this.height = value;
     }
 
     internal double GetLeft()
@@ -273,9 +273,9 @@ internal class ElementLayout
       return this.left;
     }
 
-    internal void SetLeft(double A_0)
+    internal void SetLeft(double value)
     {
-      this.left = A_0;
+      this.left = value;
     }
 
     internal double GetTop()
@@ -283,9 +283,9 @@ internal class ElementLayout
       return this.top;
     }
 
-    internal void SetTop(double A_0)
+    internal void SetTop(double value)
     {
-      this.top = A_0;
+      this.top = value;
     }
 
     internal double GetWidth()
@@ -293,9 +293,9 @@ internal class ElementLayout
       return this.width;
     }
 
-    internal void SetWidth(double A_0)
+    internal void SetWidth(double value)
     {
-      this.width = A_0;
+      this.width = value;
     }
 
     /// <summary>
@@ -513,9 +513,9 @@ internal class ElementLayout
         ElementLayout.WriteEmptyLayoutRecord(writer, Step2.Third, Step2.Third);
     }
 
-    internal void ResetSecondaryData(BiffRecordWriter A_0)
+    internal void ResetSecondaryData(BiffRecordWriter reader)
     {
-      this.GetOrCreateSecondaryData().ReadDefaults(A_0);
+      this.GetOrCreateSecondaryData().ReadDefaults(reader);
     }
 
     internal void WriteSecondaryRecord(BiffRecordWriter writer, bool A_1)
@@ -546,20 +546,20 @@ internal class ElementLayout
     /// Writes a full record: the two modes, then the four values. Passing true requires the host
     /// refresh before any value is computed.
     /// </summary>
-    private void WriteLayoutRecord(BiffRecordWriter writer, Step2 A_1, Step2 A_2, Unit A_3, Unit A_4, bool A_5, bool A_6)
+    private void WriteLayoutRecord(BiffRecordWriter writer, Step2 topLeftMode, Step2 bottomRightMode, Unit A_3, Unit A_4, bool A_5, bool A_6)
     {
       writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-      writer.WriteShort((int) A_1);
-      writer.WriteShort((int) A_2);
+      writer.WriteShort((int) topLeftMode);
+      writer.WriteShort((int) bottomRightMode);
       this.WriteValues(writer, A_3, A_4, A_5, A_6, true);
       writer.FinishRecord();
     }
 
-    private static void WriteEmptyLayoutRecord(BiffRecordWriter writer, Step2 A_1, Step2 A_2)
+    private static void WriteEmptyLayoutRecord(BiffRecordWriter writer, Step2 topLeftMode, Step2 bottomRightMode)
     {
       writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pos);
-      writer.WriteShort((int) A_1);
-      writer.WriteShort((int) A_2);
+      writer.WriteShort((int) topLeftMode);
+      writer.WriteShort((int) bottomRightMode);
       writer.WritePadding(16);
       writer.FinishRecord();
     }
@@ -725,11 +725,11 @@ internal class ElementLayout
     /// Back (factor) is left out when writing, and a missing mode reads back as Back, so the round
     /// trip keeps it.
     /// </summary>
-    private void WriteMode(ElementWriter2 writer, Side A_1, string A_2)
+    private void WriteMode(ElementWriter2 writer, Side side, string elementName)
     {
-      if (A_1 == Side.Back)
+      if (side == Side.Back)
         return;
-      writer.WriteNsValueElement("c", A_2, "edge");
+      writer.WriteNsValueElement("c", elementName, "edge");
     }
 
     private Mark ReadTarget(ElementReader reader)
@@ -752,9 +752,9 @@ internal class ElementLayout
     /// The outer target is left out, matching ReadTarget, which gives Set when the attribute is
     /// absent.
     /// </summary>
-    private void WriteTarget(ElementWriter2 writer, Mark A_1)
+    private void WriteTarget(ElementWriter2 writer, Mark target)
     {
-      if (A_1 == Mark.Set)
+      if (target == Mark.Set)
         return;
       writer.WriteNsValueElement("c", "layoutTarget", "inner");
     }
@@ -829,14 +829,14 @@ internal class ElementLayout
       return this.secondaryData;
     }
 
-    private void NotifyChanged(CellEventKind A_0, EffectFlags A_1)
+    private void NotifyChanged(CellEventKind kind, EffectFlags effects)
     {
-      this.GetChart().MarkDirty(A_0, A_1);
+      this.GetChart().MarkDirty(kind, effects);
     }
 
-    internal ElementLayout(ElementLayout.IChartHost A_0)
+    internal ElementLayout(ElementLayout.IChartHost chartHost)
     {
-      this.host = A_0;
+      this.host = chartHost;
     }
 
     /// <summary>
@@ -938,9 +938,9 @@ internal class ElementLayout
         writer.WriteInt32(this.height);
       }
 
-      internal ManualLayoutData(ElementLayout A_0)
+      internal ManualLayoutData(ElementLayout layout)
       {
-        this.owner = A_0;
+        this.owner = layout;
       }
     }
 

@@ -11,12 +11,12 @@ internal abstract class ExplorerNode : TreeNode
 {
 	internal abstract string GetNodeName();
 
-	internal ExplorerNode(TreeNavigationForm A_0)
+	internal ExplorerNode(TreeNavigationForm owner)
 	{
 		// Runs a virtual method from the base constructor, so an override sees its subclass fields
 		// not yet initialised.
 		this.Name = this.GetNodeName();
-		this.form = A_0;
+		this.form = owner;
 	}
 
 	internal virtual bool HasChildNodes()
@@ -139,13 +139,13 @@ internal abstract class ExplorerNode : TreeNode
 		}
 	}
 
-	internal ExplorerNode FindDescendant(object A_0)
+	internal ExplorerNode FindDescendant(object key)
 	{
 		int i = 0;
 		// Depth-first, first match wins; every child must be an ExplorerNode or the cast throws.
 		while (i < this.Nodes.Count)
 		{
-			ExplorerNode node = ((ExplorerNode)this.Nodes[i]).MatchKey(A_0);
+			ExplorerNode node = ((ExplorerNode)this.Nodes[i]).MatchKey(key);
 			if (node != null)
 			{
 				return node;
@@ -155,11 +155,11 @@ internal abstract class ExplorerNode : TreeNode
 		return null;
 	}
 
-	internal virtual ExplorerNode MatchKey(object A_0)
+	internal virtual ExplorerNode MatchKey(object key)
 	{
 		// Reference comparison on object, so boxed values or equal but distinct strings never
 		// match.
-		if (A_0 == this.GetKey())
+		if (key == this.GetKey())
 		{
 			return this;
 		}
@@ -228,9 +228,9 @@ internal abstract class ExplorerNode : TreeNode
 		return this.GetValidator().SelectionRange;
 	}
 
-	internal bool ExecuteCommand(Command A_0)
+	internal bool ExecuteCommand(Command command)
 	{
-		return this.GetCommandManager().Execute(A_0);
+		return this.GetCommandManager().Execute(command);
 	}
 
 	internal void RequestRecalc()

@@ -36,34 +36,34 @@ internal abstract class HyperlinkTool : InteractionTool
 		return this.GetSheetView().TabStrip();
 	}
 
-	internal override CursorKind GetDefaultResult(SlotLayout A_0)
+	internal override CursorKind GetDefaultResult(SlotLayout args)
 	{
 		// The scroll buttons are tested before the tabs, so where the two overlap the scroll
 		// cursor wins.
-		if (this.GetGridCells().ContainsPoint(A_0.ReadOffsetX(), A_0.ReadOffsetY()))
+		if (this.GetGridCells().ContainsPoint(args.ReadOffsetX(), args.ReadOffsetY()))
 		{
 			return CursorKind.TabScroll;
 		}
-		if (this.GetHyperlinks().ContainsPoint(A_0.ReadOffsetX(), A_0.ReadOffsetY()))
+		if (this.GetHyperlinks().ContainsPoint(args.ReadOffsetX(), args.ReadOffsetY()))
 		{
 			return CursorKind.TabSelect;
 		}
 		return CursorKind.Arrow;
 	}
 
-	internal override bool CanHandle(SlotLayout A_0)
+	internal override bool CanHandle(SlotLayout args)
 	{
 		// An inactive tab bar never claims input, even for points inside its bounds.
 		if (!this.GetSheetView().IsActive())
 		{
 			return false;
 		}
-		return this.GetSheetView().Bounds().Contains(A_0.ReadOffsetX(), A_0.ReadOffsetY());
+		return this.GetSheetView().Bounds().Contains(args.ReadOffsetX(), args.ReadOffsetY());
 	}
 
-	internal override void TryGetChildTool(SlotLayout A_0, out InteractionTool A_1)
+	internal override void TryGetChildTool(SlotLayout args, out InteractionTool tool)
 	{
-		base.TryGetChildTool(A_0, out A_1);
+		base.TryGetChildTool(args, out tool);
 		// Does nothing unless a selection drag or edit mode is in progress.
 		if (!this.IsSelectionActive() && !this.IsInEditMode())
 		{
@@ -94,7 +94,7 @@ internal abstract class HyperlinkTool : InteractionTool
 					// The explorer opens only when the tab was already selected before this press,
 					// the first index reads 2, a selection is still active and the host allows the
 					// workbook explorer.
-					if (wasSelected && A_0.ReadFirstIndex() == 2 && this.IsSelectionActive() && this.GetLockManager().AllowWorkbookExplorer)
+					if (wasSelected && args.ReadFirstIndex() == 2 && this.IsSelectionActive() && this.GetLockManager().AllowWorkbookExplorer)
 					{
 						this.GetLockManager().GetWorkbookSetContext().ShowWorkbookExplorer(this.GetLockManager().GetOwner(), tab.GetSheet(), null, false, true);
 					}
@@ -103,37 +103,37 @@ internal abstract class HyperlinkTool : InteractionTool
 		}
 	}
 
-	internal override void OnScroll(int A_0)
+	internal override void OnScroll(int ticks)
 	{
-		base.OnScroll(A_0);
+		base.OnScroll(ticks);
 		// Scroll values below 5 do not press the scroll buttons.
-		if (A_0 >= 5)
+		if (ticks >= 5)
 		{
 			this.GetGridCells().TryPress(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
 		}
 	}
 
-	internal override void OnRefresh(EventArgs A_0)
+	internal override void OnRefresh(EventArgs e)
 	{
-		base.OnRefresh(A_0);
+		base.OnRefresh(e);
 		this.GetGridCells().ResetHover();
 	}
 
-	internal override void OnSelectionChanged(SlotLayout A_0)
+	internal override void OnSelectionChanged(SlotLayout args)
 	{
 		// Calls the base pointer-move handler rather than the base selection handler; both are
 		// empty in the base class.
-		base.OnPointerMove(A_0);
+		base.OnPointerMove(args);
 		this.GetGridCells().SetHover(this.GetVisibleRowCount(), this.GetVisibleColumnCount());
 	}
 
-	internal override void TryGetNextTool(SlotLayout A_0, out InteractionTool A_1)
+	internal override void TryGetNextTool(SlotLayout args, out InteractionTool tool)
 	{
-		base.TryGetNextTool(A_0, out A_1);
+		base.TryGetNextTool(args, out tool);
 		// Hover is cleared before being set again, so only the point passed in stays highlighted.
 		this.GetGridCells().ResetHover();
-		this.GetGridCells().SetHover(A_0.ReadOffsetX(), A_0.ReadOffsetY());
-		A_0.WriteEnabled(true);
+		this.GetGridCells().SetHover(args.ReadOffsetX(), args.ReadOffsetY());
+		args.WriteEnabled(true);
 	}
 
 	internal override void OnDeactivate()
@@ -143,7 +143,7 @@ internal abstract class HyperlinkTool : InteractionTool
 		this.GetGridCells().ResetHover();
 	}
 
-	internal HyperlinkTool(SheetInputHandler A_0) : base(A_0)
+	internal HyperlinkTool(SheetInputHandler handler) : base(handler)
 	{
 	}
 }

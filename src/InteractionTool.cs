@@ -56,9 +56,9 @@ internal abstract class InteractionTool
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal void SetToolResult(CursorKind A_0)
+	internal void SetToolResult(CursorKind cursor)
 	{
-		this.GetContext().ApplyCommand(A_0);
+		this.GetContext().ApplyCommand(cursor);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -128,9 +128,9 @@ internal abstract class InteractionTool
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	internal void SetParentTool(InteractionTool A_0)
+	internal void SetParentTool(InteractionTool parent)
 	{
-		this.parentTool = A_0;
+		this.parentTool = parent;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -167,9 +167,9 @@ internal abstract class InteractionTool
 	/// Forwards to the cell editor; the bool is passed through unchanged and its meaning is set by
 	/// the editor.
 	/// </summary>
-	internal bool ExecuteCommand(Command A_0, bool A_1)
+	internal bool ExecuteCommand(Command command, bool A_1)
 	{
-		return this.GetCellEditor().ExecuteCommand(A_0, A_1);
+		return this.GetCellEditor().ExecuteCommand(command, A_1);
 	}
 
 	internal virtual CursorKind GetDefaultResult(SlotLayout A_0)
@@ -181,13 +181,13 @@ internal abstract class InteractionTool
 	/// Only the two bottom corners fall through to the tool-specific cursor; every other corner
 	/// gets the default cursor, whatever GetDefaultResult returns.
 	/// </summary>
-	internal virtual CursorKind ResolveResult(SlotLayout A_0, Corner2 A_1)
+	internal virtual CursorKind ResolveResult(SlotLayout args, Corner2 corner)
 	{
-		if (A_1 != Corner2.BottomLeft && A_1 != Corner2.BottomRight)
+		if (corner != Corner2.BottomLeft && corner != Corner2.BottomRight)
 		{
 			return CursorKind.Default;
 		}
-		return this.GetDefaultResult(A_0);
+		return this.GetDefaultResult(args);
 	}
 
 	/// <summary>
@@ -195,9 +195,9 @@ internal abstract class InteractionTool
 	/// </summary>
 	internal abstract bool CanHandle(SlotLayout A_0);
 
-	internal InteractionTool(SheetInputHandler A_0)
+	internal InteractionTool(SheetInputHandler handler)
 	{
-		this.inputHandler = A_0;
+		this.inputHandler = handler;
 	}
 
 	/// <summary>
@@ -230,9 +230,9 @@ internal abstract class InteractionTool
 	/// Default yields no child tool; overrides call this first so the out value is null unless they
 	/// assign it.
 	/// </summary>
-	internal virtual void TryGetChildTool(SlotLayout A_0, out InteractionTool A_1)
+	internal virtual void TryGetChildTool(SlotLayout args, out InteractionTool tool)
 	{
-		A_1 = null;
+		tool = null;
 	}
 
 	internal virtual void OnScroll(int A_0)
@@ -255,17 +255,17 @@ internal abstract class InteractionTool
 	{
 	}
 
-	internal virtual void TryGetNextTool(SlotLayout A_0, out InteractionTool A_1)
+	internal virtual void TryGetNextTool(SlotLayout args, out InteractionTool tool)
 	{
-		A_1 = null;
+		tool = null;
 	}
 
 	/// <summary>
 	/// Identity here; ObjectTool overrides it to shift coordinates into its source's frame.
 	/// </summary>
-	internal virtual SlotLayout TransformArgs(SlotLayout A_0)
+	internal virtual SlotLayout TransformArgs(SlotLayout args)
 	{
-		return A_0;
+		return args;
 	}
 
 	internal virtual void OnDeactivate()
@@ -281,8 +281,8 @@ internal abstract class InteractionTool
 	/// Opens the explorer owned by the lock manager's owner window, with the string passed through
 	/// unchanged.
 	/// </summary>
-	internal IWindowBounds FindNamedRange(string A_0)
+	internal IWindowBounds FindNamedRange(string name)
 	{
-		return this.GetSelectionTracker().ShowExplorer(this.GetLockManager().GetOwner(), A_0);
+		return this.GetSelectionTracker().ShowExplorer(this.GetLockManager().GetOwner(), name);
 	}
 }

@@ -17,7 +17,7 @@ internal abstract class LineFormatting
     internal abstract class LineFormatSource
     {
         private WorkbookSetContext context;
-        internal LineFormatSource(WorkbookSetContext A_0) { context = A_0; }
+        internal LineFormatSource(WorkbookSetContext setContext) { context = setContext; }
         [System.Runtime.CompilerServices.SpecialName]
         internal SelectionState GetActiveValidator() { return GetCommandManager().ActiveValidator; }
         [System.Runtime.CompilerServices.SpecialName]
@@ -34,12 +34,12 @@ internal abstract class LineFormatting
         /// Builds the undoable command and hands back the settings object that the command will
         /// apply, so the dialog fills in exactly the object the command uses.
         /// </summary>
-        internal abstract void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out LineFormatting.LineFormatSettings A_1);
+        internal abstract void CreateCommand(out SpreadsheetGear.Commands.Command command, out LineFormatting.LineFormatSettings settings);
         /// <summary>
         /// Outputs the current line, a number, two flags, and whether line visibility is defined.
         /// Shape sources always report 2 and false for the second and third outputs.
         /// </summary>
-        internal abstract void ReadLineFormat(out ILineFormat A_0, out double A_1, out bool A_2, out bool A_3);
+        internal abstract void ReadLineFormat(out ILineFormat lineFormat, out double weight, out bool lineNone, out bool visibleDefined);
         /// <summary>
         /// Line source for a chart element that is picked by a ChartElementSelector on the active
         /// chart.
@@ -47,18 +47,18 @@ internal abstract class LineFormatting
         internal class ChartLineSource : LineFormatting.LineFormatSource
         {
             private ChartElementSelector elementSelector;
-            internal ChartLineSource(WorkbookSetContext A_0, ChartElementSelector A_1) : base(A_0) { elementSelector = A_1; }
+            internal ChartLineSource(WorkbookSetContext context, ChartElementSelector selector) : base(context) { elementSelector = selector; }
             /// <summary>
             /// Shorthand that wraps a single element kind in a selector.
             /// </summary>
-            internal ChartLineSource(WorkbookSetContext A_0, ChartElementKind A_1) : this(A_0, ChartElementSelector.ForElement(A_1)) { }
+            internal ChartLineSource(WorkbookSetContext context, ChartElementKind elementKind) : this(context, ChartElementSelector.ForElement(elementKind)) { }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsApplicable() { return HasChartFormat(); }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsActive() { return ((GetActiveValidator().CanEditChartSheet && IsApplicable())); }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsChartSource() { return true; }
-            internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out LineFormatting.LineFormatSettings A_1) { ChartCommand.SeriesLineCommand command = new ChartCommand.SeriesLineCommand(GetChart(), GetChartFormat()); A_0 = command; A_1 = command.GetLineOptions(); }
+            internal override void CreateCommand(out SpreadsheetGear.Commands.Command result, out LineFormatting.LineFormatSettings settings) { ChartCommand.SeriesLineCommand command = new ChartCommand.SeriesLineCommand(GetChart(), GetChartFormat()); result = command; settings = command.GetLineOptions(); }
             [System.Runtime.CompilerServices.SpecialName]
             private SpreadsheetGear.Charts.IChartFormat GetChartFormat() { if (!IsChartActive()) return null; return (elementSelector.GetFormat(GetChart())); }
             [System.Runtime.CompilerServices.SpecialName]
@@ -73,11 +73,11 @@ internal abstract class LineFormatting
             /// In the fill-settings branch, visibility counts as defined only when that format's
             /// own flag and the line's VisibleDefined are both set.
             /// </summary>
-            internal override void ReadLineFormat(out SpreadsheetGear.Shapes.ILineFormat A_0, out double A_1, out bool A_2, out bool A_3) { SpreadsheetGear.Charts.IChartFormat chartFormat = GetChartFormat(); A_0 = chartFormat.Line; if (chartFormat is ChartFormat.ChartFillSettings) { ChartFormat.ChartFillSettings fillSettings = (ChartFormat.ChartFillSettings)chartFormat; A_1 = fillSettings.GetFirstLineWeight(); A_2 = fillSettings.GetFirstLineNone(); A_3 = ((fillSettings.AllLineNoneEqual() && A_0.VisibleDefined)); } else { ChartFormat format = (ChartFormat)chartFormat; A_1 = format.GetPendingLineWeight(); A_2 = format.get_LineNone(); A_3 = A_0.VisibleDefined; } }
+            internal override void ReadLineFormat(out SpreadsheetGear.Shapes.ILineFormat lineFormat, out double weight, out bool lineNone, out bool visibleDefined) { SpreadsheetGear.Charts.IChartFormat chartFormat = GetChartFormat(); lineFormat = chartFormat.Line; if (chartFormat is ChartFormat.ChartFillSettings) { ChartFormat.ChartFillSettings fillSettings = (ChartFormat.ChartFillSettings)chartFormat; weight = fillSettings.GetFirstLineWeight(); lineNone = fillSettings.GetFirstLineNone(); visibleDefined = ((fillSettings.AllLineNoneEqual() && lineFormat.VisibleDefined)); } else { ChartFormat format = (ChartFormat)chartFormat; weight = format.GetPendingLineWeight(); lineNone = format.get_LineNone(); visibleDefined = lineFormat.VisibleDefined; } }
         }
         internal class ShapeLineSource : LineFormatting.LineFormatSource
         {
-            internal ShapeLineSource(WorkbookSetContext A_0) : base(A_0) { }
+            internal ShapeLineSource(WorkbookSetContext context) : base(context) { }
             /// <summary>
             /// Applicable only when shapes are selected and the selection kind has the line-capable
             /// flag.
@@ -88,12 +88,12 @@ internal abstract class LineFormatting
             internal override bool IsActive() { return (GetActiveValidator().CanEditShapesCharts); }
             [System.Runtime.CompilerServices.SpecialName]
             private IShapeRange GetShapeRange() { return (GetActiveValidator().ShapeSelection); }
-            internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out LineFormatting.LineFormatSettings A_1) { ShapeRangeCommand.FormatLineCommand command = new ShapeRangeCommand.FormatLineCommand(GetShapeRange()); A_0 = command; A_1 = command.LineOptions(); }
+            internal override void CreateCommand(out SpreadsheetGear.Commands.Command result, out LineFormatting.LineFormatSettings settings) { ShapeRangeCommand.FormatLineCommand command = new ShapeRangeCommand.FormatLineCommand(GetShapeRange()); result = command; settings = command.LineOptions(); }
             /// <summary>
             /// Shapes have no counterpart for the chart-only values, so fixed values stand in for
             /// them.
             /// </summary>
-            internal override void ReadLineFormat(out ILineFormat A_0, out double A_1, out bool A_2, out bool A_3) { A_0 = GetShapeRange().Line; A_1 = 2; A_2 = false; A_3 = A_0.VisibleDefined; }
+            internal override void ReadLineFormat(out ILineFormat lineFormat, out double weight, out bool lineNone, out bool visibleDefined) { lineFormat = GetShapeRange().Line; weight = 2; lineNone = false; visibleDefined = lineFormat.VisibleDefined; }
         }
     }
     /// <summary>
@@ -122,25 +122,25 @@ internal abstract class LineFormatting
         /// Writes only what the mode and feature flags call for. Properties whose flag is clear
         /// keep their existing values on the target, which lets one dialog edit a mixed selection.
         /// </summary>
-        internal void ApplyTo(ILineFormat A_0)
+        internal void ApplyTo(ILineFormat lineFormat)
         {
             switch (progress)
             {
                 case Progress.Done:
                     // Visibility is set before the individual properties so that the line they
                     // style is shown.
-                    A_0.Visible = true;
+                    lineFormat.Visible = true;
                     if (HasColor())
-                        ((IShapeColor)A_0.ForeColor).SetSource(color);
+                        ((IShapeColor)lineFormat.ForeColor).SetSource(color);
                     if (HasDashStyle())
-                        A_0.DashStyle = dashStyle;
+                        lineFormat.DashStyle = dashStyle;
                     if (HasTransparency())
-                        A_0.Transparency = transparency;
+                        lineFormat.Transparency = transparency;
                     if (HasWeight())
-                        A_0.Weight = weight;
+                        lineFormat.Weight = weight;
                     break;
                 case Progress.Running:
-                    A_0.Visible = false;
+                    lineFormat.Visible = false;
                     break;
             }
         }
@@ -178,7 +178,7 @@ internal abstract class NumberFormatting
     internal abstract class NumberFormatSource
     {
         private WorkbookSetContext context;
-        internal NumberFormatSource(WorkbookSetContext A_0) { context = A_0; }
+        internal NumberFormatSource(WorkbookSetContext setContext) { context = setContext; }
         [System.Runtime.CompilerServices.SpecialName]
         internal SelectionState GetActiveValidator() { return GetCommandManager().ActiveValidator; }
         [System.Runtime.CompilerServices.SpecialName]
@@ -191,17 +191,17 @@ internal abstract class NumberFormatting
         internal virtual bool IsChartSource() { return false; }
         [System.Runtime.CompilerServices.SpecialName]
         internal WorkbookSetContext GetHost() { return context; }
-        internal abstract void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out NumberFormatting.NumberFormatSettings A_1);
+        internal abstract void CreateCommand(out SpreadsheetGear.Commands.Command command, out NumberFormatting.NumberFormatSettings settings);
         /// <summary>
         /// Outputs the format text, whether it is linked to the source, and whether it is defined.
         /// Ranges always report false for the link.
         /// </summary>
-        internal abstract void ReadNumberFormat(out string A_0, out bool A_1, out bool A_2);
+        internal abstract void ReadNumberFormat(out string formatText, out bool sourceLinked, out bool formatDefined);
         internal class ChartNumberFormatSource : NumberFormatting.NumberFormatSource
         {
             private ChartElementSelector elementSelector;
-            internal ChartNumberFormatSource(WorkbookSetContext A_0, ChartElementSelector A_1) : base(A_0) { elementSelector = A_1; }
-            internal ChartNumberFormatSource(WorkbookSetContext A_0, ChartElementKind A_1) : this(A_0, ChartElementSelector.ForElement(A_1)) { }
+            internal ChartNumberFormatSource(WorkbookSetContext context, ChartElementSelector selector) : base(context) { elementSelector = selector; }
+            internal ChartNumberFormatSource(WorkbookSetContext context, ChartElementKind elementKind) : this(context, ChartElementSelector.ForElement(elementKind)) { }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool HasNumberFormat() { return HasChartNumberFormat(); }
             [System.Runtime.CompilerServices.SpecialName]
@@ -212,29 +212,29 @@ internal abstract class NumberFormatting
             private SpreadsheetGear.Charts.IChart GetChart() { return GetActiveValidator().ActiveChart; }
             [System.Runtime.CompilerServices.SpecialName]
             private bool IsChartActive() { return (GetActiveValidator().HasActiveChart); }
-            internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out NumberFormatting.NumberFormatSettings A_1) { ChartCommand.DataLabelsCommand command = new ChartCommand.DataLabelsCommand(GetChart(), elementSelector); A_0 = command; A_1 = command.GetLabelOptions(); }
+            internal override void CreateCommand(out SpreadsheetGear.Commands.Command result, out NumberFormatting.NumberFormatSettings settings) { ChartCommand.DataLabelsCommand command = new ChartCommand.DataLabelsCommand(GetChart(), elementSelector); result = command; settings = command.GetLabelOptions(); }
             /// <summary>
             /// Without an active chart, null text is reported. HasChartNumberFormat treats that as
             /// no number format.
             /// </summary>
-            internal override void ReadNumberFormat(out string A_0, out bool A_1, out bool A_2) { if (IsChartActive()) elementSelector.GetNumberFormat(GetChart(), out A_0, out A_1, out A_2); else { A_0 = null; A_1 = false; A_2 = false; } }
+            internal override void ReadNumberFormat(out string formatText, out bool sourceLinked, out bool formatDefined) { if (IsChartActive()) elementSelector.GetNumberFormat(GetChart(), out formatText, out sourceLinked, out formatDefined); else { formatText = null; sourceLinked = false; formatDefined = false; } }
             [System.Runtime.CompilerServices.SpecialName]
             private bool HasChartNumberFormat() { string formatText; bool sourceLinked, formatDefined; ReadNumberFormat(out formatText, out sourceLinked, out formatDefined); return (formatText != null); }
         }
         internal class RangeNumberFormatSource : NumberFormatting.NumberFormatSource
         {
-            internal RangeNumberFormatSource(WorkbookSetContext A_0) : base(A_0) { }
+            internal RangeNumberFormatSource(WorkbookSetContext context) : base(context) { }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool HasNumberFormat() { return (GetActiveValidator().HasSelectionRange); }
             [System.Runtime.CompilerServices.SpecialName]
             internal override bool IsApplicable() { return (GetActiveValidator().CanEditSelectionContents); }
             [System.Runtime.CompilerServices.SpecialName]
             private IRange GetRange() { return (GetActiveValidator().SelectionRange); }
-            internal override void CreateCommand(out SpreadsheetGear.Commands.Command A_0, out NumberFormatting.NumberFormatSettings A_1) { RangeCommands.SetRangeNumberFormatCommand command = new RangeCommands.SetRangeNumberFormatCommand(GetRange()); A_0 = command; A_1 = command.GetNumberFormatOptions(); }
+            internal override void CreateCommand(out SpreadsheetGear.Commands.Command result, out NumberFormatting.NumberFormatSettings settings) { RangeCommands.SetRangeNumberFormatCommand command = new RangeCommands.SetRangeNumberFormatCommand(GetRange()); result = command; settings = command.GetNumberFormatOptions(); }
             /// <summary>
             /// Reads the selection twice. Both reads assume HasNumberFormat holds.
             /// </summary>
-            internal override void ReadNumberFormat(out string A_0, out bool A_1, out bool A_2) { A_0 = GetRange().NumberFormat; A_1 = false; A_2 = GetRange().NumberFormatDefined; }
+            internal override void ReadNumberFormat(out string formatText, out bool sourceLinked, out bool formatDefined) { formatText = GetRange().NumberFormat; sourceLinked = false; formatDefined = GetRange().NumberFormatDefined; }
         }
     }
     /// <summary>
@@ -256,7 +256,7 @@ internal abstract class NumberFormatting
         /// stored as empty.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetFormatText(string A_0) { if (A_0 == null || A_0.Length == 0) A_0 = "General"; formatText = A_0; flags |= (NumberFormatting.NumberFormatSettings.NumberFormatFlags.FormatTextSet); }
+        internal void SetFormatText(string value) { if (value == null || value.Length == 0) value = "General"; formatText = value; flags |= (NumberFormatting.NumberFormatSettings.NumberFormatFlags.FormatTextSet); }
         [System.Runtime.CompilerServices.SpecialName]
         internal bool IsSourceLinked() { return sourceLinked; }
         /// <summary>
@@ -264,7 +264,7 @@ internal abstract class NumberFormatting
         /// change.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetSourceLinked(bool A_0) { sourceLinked = A_0; flags |= (NumberFormatting.NumberFormatSettings.NumberFormatFlags.SourceLinkedSet); }
+        internal void SetSourceLinked(bool value) { sourceLinked = value; flags |= (NumberFormatting.NumberFormatSettings.NumberFormatFlags.SourceLinkedSet); }
         [System.Runtime.CompilerServices.SpecialName]
         internal bool HasFormatText() { return ((flags & (NumberFormatting.NumberFormatSettings.NumberFormatFlags.FormatTextSet)) != 0); }
         [System.Runtime.CompilerServices.SpecialName]
@@ -293,65 +293,65 @@ internal abstract class ValidationFormatting
         [System.Runtime.CompilerServices.SpecialName]
         internal ValidationAlertStyle GetAlertStyle() { return alertStyle; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetAlertStyle(ValidationAlertStyle A_0) { alertStyle = A_0; }
+        internal void SetAlertStyle(ValidationAlertStyle value) { alertStyle = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetName() { return "Validation"; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetErrorMessage() { return errorMessage; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetErrorMessage(string A_0) { errorMessage = A_0; }
+        internal void SetErrorMessage(string value) { errorMessage = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetErrorTitle() { return errorTitle; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetErrorTitle(string A_0) { errorTitle = A_0; }
+        internal void SetErrorTitle(string value) { errorTitle = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetFormula1() { return formula1; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetFormula1(string A_0) { formula1 = A_0; }
+        internal void SetFormula1(string value) { formula1 = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetFormula2() { return formula2; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetFormula2(string A_0) { formula2 = A_0; }
+        internal void SetFormula2(string value) { formula2 = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal bool GetIgnoreBlank() { return ignoreBlank; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetIgnoreBlank(bool A_0) { ignoreBlank = A_0; }
+        internal void SetIgnoreBlank(bool value) { ignoreBlank = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal bool GetInCellDropdown() { return inCellDropdown; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetInCellDropdown(bool A_0) { inCellDropdown = A_0; }
+        internal void SetInCellDropdown(bool value) { inCellDropdown = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetInputMessage() { return inputMessage; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetInputMessage(string A_0) { inputMessage = A_0; }
+        internal void SetInputMessage(string value) { inputMessage = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal string GetInputTitle() { return inputTitle; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetInputTitle(string A_0) { inputTitle = A_0; }
+        internal void SetInputTitle(string value) { inputTitle = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal ValidationOperator GetValidationOperator() { return validationOperator; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetValidationOperator(ValidationOperator A_0) { validationOperator = A_0; }
+        internal void SetValidationOperator(ValidationOperator value) { validationOperator = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal bool GetShowError() { return showError; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetShowError(bool A_0) { showError = A_0; }
+        internal void SetShowError(bool value) { showError = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal bool GetShowInputMessage() { return showInputMessage; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetShowInputMessage(bool A_0) { showInputMessage = A_0; }
+        internal void SetShowInputMessage(bool value) { showInputMessage = value; }
         [System.Runtime.CompilerServices.SpecialName]
         internal ValidationType GetValidationType() { return validationType; }
         [System.Runtime.CompilerServices.SpecialName]
-        internal void SetValidationType(ValidationType A_0) { validationType = A_0; }
+        internal void SetValidationType(ValidationType value) { validationType = value; }
         /// <summary>
         /// Refreshes these settings from the active cell's validation, or from the defaults of an
         /// unvalidated cell when nothing applies. Returns false and leaves the fields alone when
         /// nothing differs, so the caller can skip redrawing the dialog.
         /// </summary>
-        internal bool UpdateFromValidator(WorkbookSetContext A_0)
+        internal bool UpdateFromValidator(WorkbookSetContext context)
         {
-            SelectionState validator = A_0.GetCommandManager().ActiveValidator;
+            SelectionState validator = context.GetCommandManager().ActiveValidator;
             ValidationType currentType;
             ValidationOperator currentOperator;
             ValidationAlertStyle currentAlertStyle;
@@ -421,11 +421,11 @@ internal abstract class ValidationFormatting
         /// <summary>
         /// Replaces any existing rule, because Add is called on a range that has no validation.
         /// </summary>
-        internal void ApplyToRange(IRange A_0)
+        internal void ApplyToRange(IRange range)
         {
-            if (A_0.HasValidation)
-                A_0.Validation.Delete();
-            IValidation validation = A_0.Validation;
+            if (range.HasValidation)
+                range.Validation.Delete();
+            IValidation validation = range.Validation;
             // Add comes first because the message and flag properties belong to the rule that Add
             // creates.
             validation.Add(validationType, alertStyle, validationOperator, formula1, formula2);

@@ -31,9 +31,9 @@ internal partial class WorkbookContext
             ReferenceStyle = SpreadsheetGear.ReferenceStyle.A1;
         }
 
-        internal bool IsEquivalentTo(LoadSettings2 A_0)
+        internal bool IsEquivalentTo(LoadSettings2 other)
         {
-            return Enabled == A_0.Enabled && Mode == A_0.Mode && IterationEnabled == A_0.IterationEnabled && GetIterationCount() == A_0.GetIterationCount() && MaxChange2 == A_0.MaxChange2 && ReferenceStyle == A_0.ReferenceStyle;
+            return Enabled == other.Enabled && Mode == other.Mode && IterationEnabled == other.IterationEnabled && GetIterationCount() == other.GetIterationCount() && MaxChange2 == other.MaxChange2 && ReferenceStyle == other.ReferenceStyle;
         }
 
         internal int GetIterationCount()
@@ -41,9 +41,9 @@ internal partial class WorkbookContext
             return iterationCount;
         }
 
-        internal void SetIterationCount(int A_0)
+        internal void SetIterationCount(int count)
         {
-            iterationCount = (ushort)A_0;
+            iterationCount = (ushort)count;
         }
     }
     #endregion

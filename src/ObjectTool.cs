@@ -42,13 +42,13 @@ internal abstract class ObjectTool : InteractionTool
 	/// Pointer coordinates are offset by the chart builder before any handler sees them, so
 	/// overrides work in the builder's frame.
 	/// </summary>
-	internal override SlotLayout TransformArgs(SlotLayout A_0)
+	internal override SlotLayout TransformArgs(SlotLayout args)
 	{
-		return this.GetSource().Offset(A_0);
+		return this.GetSource().Offset(args);
 	}
 
-	internal ObjectTool(SheetInputHandler A_0, ChartBuilderBase A_1) : base(A_0)
+	internal ObjectTool(SheetInputHandler handler, ChartBuilderBase builder) : base(handler)
 	{
-		this.source = A_1;
+		this.source = builder;
 	}
 }

@@ -39,10 +39,10 @@ class PageSetupMarginsView : OptionsPanelBase
         this.tableLayoutPanelCenterOnPage.Enabled = this.Enabled && !(this.printable is SpreadsheetGear.Charts.IChart);
     }
 
-    internal void SetPrintable(SpreadsheetGear.IPrintable A_0)
+    internal void SetPrintable(SpreadsheetGear.IPrintable value)
     {
         // The field is set before RunGuarded so that anything it triggers sees the new printable.
-        this.printable = A_0;
+        this.printable = value;
         base.RunGuarded();
     }
 
@@ -92,25 +92,25 @@ class PageSetupMarginsView : OptionsPanelBase
     /// wrappers. A sender that matches nothing is ignored. Without a printable nothing is written,
     /// so the default margins shown in Apply never reach a page setup.
     /// </summary>
-    internal override void OnAction(object A_0)
+    internal override void OnAction(object sender)
     {
         if (this.HasPrintable())
         {
-            if (A_0 == this.numericUpDownTopMargin)
+            if (sender == this.numericUpDownTopMargin)
                 this.GetPageSetup().TopMargin = ControlHelper.FromDisplayUnits(this.topMarginInput.GetParsedValue());
-            else if (A_0 == this.numericUpDownLeftMargin)
+            else if (sender == this.numericUpDownLeftMargin)
                 this.GetPageSetup().LeftMargin = ControlHelper.FromDisplayUnits(this.leftMarginInput.GetParsedValue());
-            else if (A_0 == this.numericUpDownHeaderMargin)
+            else if (sender == this.numericUpDownHeaderMargin)
                 this.GetPageSetup().HeaderMargin = ControlHelper.FromDisplayUnits(this.headerMarginInput.GetParsedValue());
-            else if (A_0 == this.numericUpDownBottomMargin)
+            else if (sender == this.numericUpDownBottomMargin)
                 this.GetPageSetup().BottomMargin = ControlHelper.FromDisplayUnits(this.bottomMarginInput.GetParsedValue());
-            else if (A_0 == this.numericUpDownRightMargin)
+            else if (sender == this.numericUpDownRightMargin)
                 this.GetPageSetup().RightMargin = ControlHelper.FromDisplayUnits(this.rightMarginInput.GetParsedValue());
-            else if (A_0 == this.numericUpDownFooterMargin)
+            else if (sender == this.numericUpDownFooterMargin)
                 this.GetPageSetup().FooterMargin = ControlHelper.FromDisplayUnits(this.footerMarginInput.GetParsedValue());
-            else if (A_0 == this.checkBoxCenterHorizontal)
+            else if (sender == this.checkBoxCenterHorizontal)
                 this.GetPageSetup().CenterHorizontally = this.checkBoxCenterHorizontal.Checked;
-            else if (A_0 == this.checkBoxCenterVertical)
+            else if (sender == this.checkBoxCenterVertical)
                 this.GetPageSetup().CenterVertically = this.checkBoxCenterVertical.Checked;
         }
     }

@@ -18,12 +18,12 @@ internal abstract class PickerItem
     private Rectangle bounds = Rectangle.Empty;
 
     // Methods
-    internal PickerItem(int A_0)
+    internal PickerItem(int index)
     {
-        this.SetIndex(A_0);
+        this.SetIndex(index);
     }
 
-    internal abstract void DrawContent(Graphics A_0, Rectangle A_1, bool A_2, bool A_3);
+    internal abstract void DrawContent(Graphics graphics, Rectangle bounds, bool isHovered, bool isChecked);
 
     internal abstract string GetDisplayName();
 
@@ -52,9 +52,9 @@ internal abstract class PickerItem
         return this.index;
     }
 
-    internal void SetIndex(int A_0)
+    internal void SetIndex(int value)
     {
-        this.index = A_0;
+        this.index = value;
     }
 
     internal bool GetHovered()
@@ -62,9 +62,9 @@ internal abstract class PickerItem
         return this.isHovered;
     }
 
-    internal void SetHovered(bool A_0)
+    internal void SetHovered(bool hovered)
     {
-        this.isHovered = A_0;
+        this.isHovered = hovered;
     }
 
     internal bool GetChecked()
@@ -72,9 +72,9 @@ internal abstract class PickerItem
         return this.isChecked;
     }
 
-    internal void SetChecked(bool A_0)
+    internal void SetChecked(bool checkedState)
     {
-        this.isChecked = A_0;
+        this.isChecked = checkedState;
     }
 
     internal bool GetVisible()
@@ -82,9 +82,9 @@ internal abstract class PickerItem
         return this.isEnabled;
     }
 
-    internal void SetVisible(bool A_0)
+    internal void SetVisible(bool visible)
     {
-        this.isEnabled = A_0;
+        this.isEnabled = visible;
     }
 
     internal Rectangle GetBounds()
@@ -92,9 +92,9 @@ internal abstract class PickerItem
         return this.bounds;
     }
 
-    internal void SetBounds(Rectangle A_0)
+    internal void SetBounds(Rectangle rectangle)
     {
-        this.bounds = A_0;
+        this.bounds = rectangle;
     }
 
     internal int GetLeft()
@@ -102,16 +102,16 @@ internal abstract class PickerItem
         return this.bounds.X;
     }
 
-    internal void SetLeft(int A_0)
+    internal void SetLeft(int left)
     {
-        this.bounds.X = A_0;
+        this.bounds.X = left;
     }
 
     /// <summary>
     /// Items without an inset border have their frame drawn one pixel outside the bounds, so the
     /// hit area grows one pixel up and left to match.
     /// </summary>
-    internal bool HitTest(int A_0, int A_1)
+    internal bool HitTest(int x, int y)
     {
         if (!this.isEnabled)
         {
@@ -119,7 +119,7 @@ internal abstract class PickerItem
         }
         if (this.HasInsetBorder())
         {
-            return this.bounds.Contains(A_0, A_1);
+            return this.bounds.Contains(x, y);
         }
         Rectangle rectangle = this.bounds;
         // Contains excludes the right and bottom edges, so growing the width and height by one
@@ -128,10 +128,10 @@ internal abstract class PickerItem
         rectangle.Y--;
         rectangle.Width++;
         rectangle.Height++;
-        return rectangle.Contains(A_0, A_1);
+        return rectangle.Contains(x, y);
     }
 
-    internal void Draw(Graphics A_0, bool A_1)
+    internal void Draw(Graphics graphics, bool showChecked)
     {
         if (this.isEnabled)
         {
@@ -142,7 +142,7 @@ internal abstract class PickerItem
             {
                 rectangle.Inflate(-1, -1);
             }
-            this.DrawContent(A_0, rectangle, false, A_1);
+            this.DrawContent(graphics, rectangle, false, showChecked);
             int left = rectangle.Left;
             int top = rectangle.Top;
             int num3 = rectangle.Right - 1;
@@ -159,13 +159,13 @@ internal abstract class PickerItem
                 num7++;
                 num8++;
             }
-            A_0.DrawLine(SystemPens.ControlDark, x, y, x, num8);
-            A_0.DrawLine(SystemPens.ControlDark, num7, y, num7, num8);
-            A_0.DrawLine(SystemPens.ControlDark, x, y, num7, y);
-            A_0.DrawLine(SystemPens.ControlDark, x, num8, num7, num8);
+            graphics.DrawLine(SystemPens.ControlDark, x, y, x, num8);
+            graphics.DrawLine(SystemPens.ControlDark, num7, y, num7, num8);
+            graphics.DrawLine(SystemPens.ControlDark, x, y, num7, y);
+            graphics.DrawLine(SystemPens.ControlDark, x, num8, num7, num8);
             // The thick highlight shows for checked items that allow it, and for the hovered item
             // only when the hover flag passed by the caller is set.
-            if ((this.isChecked && this.IsEnabled()) || (A_1 && this.isHovered))
+            if ((this.isChecked && this.IsEnabled()) || (showChecked && this.isHovered))
             {
                 int num9 = left;
                 int num10 = top;
@@ -182,30 +182,30 @@ internal abstract class PickerItem
                 // two below so the corners are filled.
                 using (Pen pen = new Pen(SystemColors.WindowText, 3f))
                 {
-                    A_0.DrawLine(pen, num9, num10 - 1, num9, num12 + 2);
-                    A_0.DrawLine(pen, num11, num10 - 1, num11, num12 + 2);
-                    A_0.DrawLine(pen, num9, num10, num11, num10);
-                    A_0.DrawLine(pen, num9, num12, num11, num12);
+                    graphics.DrawLine(pen, num9, num10 - 1, num9, num12 + 2);
+                    graphics.DrawLine(pen, num11, num10 - 1, num11, num12 + 2);
+                    graphics.DrawLine(pen, num9, num10, num11, num10);
+                    graphics.DrawLine(pen, num9, num12, num11, num12);
                 }
                 // A one-pixel window-coloured line over the middle of the thick stroke leaves a
                 // dark-light-dark outline.
-                A_0.DrawLine(SystemPens.Window, num9, num10, num9, num12);
-                A_0.DrawLine(SystemPens.Window, num11, num10, num11, num12);
-                A_0.DrawLine(SystemPens.Window, num9, num10, num11, num10);
-                A_0.DrawLine(SystemPens.Window, num9, num12, num11, num12);
+                graphics.DrawLine(SystemPens.Window, num9, num10, num9, num12);
+                graphics.DrawLine(SystemPens.Window, num11, num10, num11, num12);
+                graphics.DrawLine(SystemPens.Window, num9, num10, num11, num10);
+                graphics.DrawLine(SystemPens.Window, num9, num12, num11, num12);
             }
         }
     }
 
-    protected void DrawOutline(Graphics A_0, Rectangle A_1, bool A_2, bool A_3)
+    protected void DrawOutline(Graphics graphics, Rectangle bounds, bool isHovered, bool isChecked)
     {
-        if (A_2)
+        if (isHovered)
         {
             // DrawRectangle paints one pixel past width and height, so shrink by one to stay
             // inside the given area.
-            A_1.Width--;
-            A_1.Height--;
-            A_0.DrawRectangle(SystemPens.ControlDark, A_1);
+            bounds.Width--;
+            bounds.Height--;
+            graphics.DrawRectangle(SystemPens.ControlDark, bounds);
         }
     }
 }

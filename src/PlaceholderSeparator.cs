@@ -36,9 +36,9 @@ internal class PlaceholderSeparator : System.Windows.Forms.ToolStripSeparator, I
 		return this.Visible;
 	}
 
-	void IControlItem.SetVisible(bool A_0)
+	void IControlItem.SetVisible(bool visible)
 	{
-		this.Visible = A_0;
+		this.Visible = visible;
 	}
 
 	string IControlItem.Name

@@ -5,7 +5,7 @@
 internal class ShapeFactory : ChartController
 {
     // Methods
-    internal ShapeFactory(ViewControllerBase A_0) : base(A_0)
+    internal ShapeFactory(ViewControllerBase controller) : base(controller)
     {
     }
 

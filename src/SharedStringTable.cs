@@ -104,9 +104,9 @@ internal class SharedStringTable
 		return this.workbookContext;
 	}
 
-	internal SharedStringTable(WorkbookContext A_0)
+	internal SharedStringTable(WorkbookContext context)
 	{
-		this.workbookContext = A_0;
+		this.workbookContext = context;
 		this.Initialize(3);
 		this.byteStore.Reset();
 	}
@@ -115,16 +115,16 @@ internal class SharedStringTable
 	/// Free slots form a chain through int_0, where slot i points to i + 1, and the chain ends at
 	/// slots.Length, which triggers Grow. Buckets hold -1 when empty.
 	/// </summary>
-	internal void Initialize(int A_0)
+	internal void Initialize(int capacity)
 	{
-		this.slots = new Worksheet2.RefBounds[A_0];
+		this.slots = new Worksheet2.RefBounds[capacity];
 		for (int i = 0; i < this.slots.Length; i++)
 		{
 			this.slots[i].int_0 = i + 1;
 		}
 		// With capacity below 3 this yields zero buckets; the lookups skip searching when no
 		// bucket exists.
-		this.buckets = new int[A_0 * 4 / 3];
+		this.buckets = new int[capacity * 4 / 3];
 		for (int j = 0; j < this.buckets.Length; j++)
 		{
 			this.buckets[j] = -1;
@@ -135,14 +135,14 @@ internal class SharedStringTable
 	/// Maps a string index from another workbook's table into this one, inserting the string when
 	/// needed. Within the same table the index is returned unchanged.
 	/// </summary>
-	internal int ImportIndex(Workbook2 A_0, Workbook2 A_1, int A_2)
+	internal int ImportIndex(Workbook2 targetBook, Workbook2 sourceBook, int index)
 	{
-		SharedStringTable table = A_1.GetVbaReaderState();
+		SharedStringTable table = sourceBook.GetVbaReaderState();
 		if (this != table)
 		{
-			return this.FindOrInsertSlot(A_0, A_1, ref table.GetSlots()[A_2], table, A_2);
+			return this.FindOrInsertSlot(targetBook, sourceBook, ref table.GetSlots()[index], table, index);
 		}
-		return A_2;
+		return index;
 	}
 
 	internal void ForEachString(System.Action<string> A_0)
@@ -157,20 +157,20 @@ internal class SharedStringTable
 		this.slots[A_0].AcquireFor(A_1, A_2, A_0);
 	}
 
-	internal int GetOrAddIndex(CharBuffer A_0)
+	internal int GetOrAddIndex(CharBuffer text)
 	{
-		return this.GetOrAddIndex(ref A_0, null);
+		return this.GetOrAddIndex(ref text, null);
 	}
 
-	internal int GetBucket(int A_0)
+	internal int GetBucket(int hash)
 	{
 		// The sign bit is masked off so a negative hash still gives a bucket index in range.
-		return (A_0 & 2147483647) % this.buckets.Length;
+		return (hash & 2147483647) % this.buckets.Length;
 	}
 
-	internal int GetOrAddIndexRef(ref CharBuffer A_0)
+	internal int GetOrAddIndexRef(ref CharBuffer text)
 	{
-		return this.GetOrAddIndex(ref A_0, null);
+		return this.GetOrAddIndex(ref text, null);
 	}
 
 	private void Grow()
@@ -189,18 +189,18 @@ internal class SharedStringTable
 		}
 	}
 
-	private void LinkSlot(int A_0)
+	private void LinkSlot(int index)
 	{
-		int num = this.slots[A_0].ComputeHash(this, A_0);
+		int num = this.slots[index].ComputeHash(this, index);
 		int num2 = this.GetBucket(num);
 		int num3 = this.buckets[num2];
-		this.buckets[num2] = A_0;
-		this.slots[A_0].int_0 = num3;
+		this.buckets[num2] = index;
+		this.slots[index].int_0 = num3;
 	}
 
-	private int[] CreateBuckets(int A_0)
+	private int[] CreateBuckets(int capacity)
 	{
-		int[] array = new int[A_0 + (A_0 >> 3)];
+		int[] array = new int[capacity + (capacity >> 3)];
 		for (int i = 0; i < array.Length; i++)
 		{
 			array[i] = -1;
@@ -208,9 +208,9 @@ internal class SharedStringTable
 		return array;
 	}
 
-	private Worksheet2.RefBounds[] CreateSlots(int A_0)
+	private Worksheet2.RefBounds[] CreateSlots(int capacity)
 	{
-		Worksheet2.RefBounds[] array = new Worksheet2.RefBounds[A_0];
+		Worksheet2.RefBounds[] array = new Worksheet2.RefBounds[capacity];
 		ArrayUtil.CopyElements(this.slots, array, this.slots.Length);
 		for (int i = this.slots.Length; i < array.Length; i++)
 		{
@@ -219,16 +219,16 @@ internal class SharedStringTable
 		return array;
 	}
 
-	internal int FindOrInsertSlot(Workbook2 A_0, Workbook2 A_1, ref Worksheet2.RefBounds A_2, SharedStringTable A_3, int A_4)
+	internal int FindOrInsertSlot(Workbook2 A_0, Workbook2 A_1, ref Worksheet2.RefBounds entry, SharedStringTable sourceTable, int sourceIndex)
 	{
-		int num = A_2.ComputeHash(A_3, A_4);
+		int num = entry.ComputeHash(sourceTable, sourceIndex);
 		int num2 = 0;
 		if (this.buckets.Length != 0)
 		{
 			num2 = this.GetBucket(num);
 			for (int i = this.buckets[num2]; i >= 0; i = this.slots[i].int_0)
 			{
-				if (this.slots[i].IsEqualTo(this, i, ref A_2, A_3, A_4))
+				if (this.slots[i].IsEqualTo(this, i, ref entry, sourceTable, sourceIndex))
 				{
 					return i;
 				}
@@ -243,22 +243,22 @@ internal class SharedStringTable
 			num2 = this.GetBucket(num);
 		}
 		this.freeSlot = this.slots[slot].int_0;
-		CharBuffer.TextRun[] array = A_2.GetRuns(A_3, A_4);
+		CharBuffer.TextRun[] array = entry.GetRuns(sourceTable, sourceIndex);
 		if (array != null)
 		{
 			// Runs from the source workbook are converted through the destination workbook before
 			// being stored.
 			array = A_0.GetStyleCollection().CloneRuns(array, A_1, false);
 		}
-		this.slots[slot].CopyFrom(this, slot, ref A_2, A_3, array, this.buckets[num2]);
+		this.slots[slot].CopyFrom(this, slot, ref entry, sourceTable, array, this.buckets[num2]);
 		this.buckets[num2] = slot;
 		return slot;
 	}
 
-	internal int GetOrAddIndex(ref CharBuffer A_0, CharBuffer.TextRun[] A_1)
+	internal int GetOrAddIndex(ref CharBuffer text, CharBuffer.TextRun[] textRuns)
 	{
-		bool flag = A_0.IsCompressible();
-		int num = Worksheet2.RefBounds.ComputeHashCode(ref A_0, A_1);
+		bool flag = text.IsCompressible();
+		int num = Worksheet2.RefBounds.ComputeHashCode(ref text, textRuns);
 		int num2 = 0;
 		int num3;
 		if (this.buckets.Length != 0)
@@ -266,7 +266,7 @@ internal class SharedStringTable
 			num2 = this.GetBucket(num);
 			for (num3 = this.buckets[num2]; num3 >= 0; num3 = this.slots[num3].int_0)
 			{
-				if (this.slots[num3].MatchesString(this, num3, ref A_0, flag, A_1))
+				if (this.slots[num3].MatchesString(this, num3, ref text, flag, textRuns))
 				{
 					return num3;
 				}
@@ -279,15 +279,15 @@ internal class SharedStringTable
 			num2 = this.GetBucket(num);
 		}
 		this.freeSlot = this.slots[num3].int_0;
-		this.slots[num3].Store(this, num3, ref A_0, flag, A_1, this.buckets[num2]);
+		this.slots[num3].Store(this, num3, ref text, flag, textRuns, this.buckets[num2]);
 		this.buckets[num2] = num3;
 		return num3;
 	}
 
-	internal int[] ReadEntries(BiffRecordWriter A_0)
+	internal int[] ReadEntries(BiffRecordWriter reader)
 	{
-		A_0.SkipBytes(4);
-		int num = A_0.ReadInt32();
+		reader.SkipBytes(4);
+		int num = reader.ReadInt32();
 		// The initial capacity is capped at 3 whatever count is declared, so a large or corrupt
 		// count cannot force a big allocation up front; the array grows as entries arrive.
 		int capacity = System.Math.Max(0, System.Math.Min(num, 3));
@@ -296,25 +296,25 @@ internal class SharedStringTable
 		CharBuffer buffer = CharBuffer.Empty;
 		for (int i = 0; i < num; i++)
 		{
-			int charCount = A_0.ReadUInt16();
-			int num2 = A_0.ReadByte();
+			int charCount = reader.ReadUInt16();
+			int num2 = reader.ReadByte();
 			int runCount = 0;
 			// Flag bit 8 means a run count follows and bit 4 means an extension byte size follows;
 			// the extension bytes are skipped after the runs.
 			if ((num2 & 8) != 0)
 			{
-				runCount = A_0.ReadUInt16();
+				runCount = reader.ReadUInt16();
 			}
 			int num3 = 0;
 			if ((num2 & 4) != 0)
 			{
-				num3 = A_0.ReadInt32();
+				num3 = reader.ReadInt32();
 			}
-			A_0.ReadContinuedFlags(charCount, num2, ref buffer);
-			CharBuffer.TextRun[] array2 = A_0.ReadCellRanges(ref runCount, charCount);
+			reader.ReadContinuedFlags(charCount, num2, ref buffer);
+			CharBuffer.TextRun[] array2 = reader.ReadCellRanges(ref runCount, charCount);
 			if (num3 != 0)
 			{
-				A_0.SkipBytes(num3);
+				reader.SkipBytes(num3);
 			}
 			int num4 = this.GetOrAddIndex(ref buffer, array2);
 			this.slots[num4].AcquireOn(this, num4);
@@ -347,11 +347,11 @@ internal class SharedStringTable
 		}
 	}
 
-	internal int[] ReadSharedStrings(ElementReader A_0)
+	internal int[] ReadSharedStrings(ElementReader reader)
 	{
 		SharedStringTable.ReadState @class = new SharedStringTable.ReadState();
 		@class.Table = this;
-		@class.Reader = A_0;
+		@class.Reader = reader;
 		@class.Indices = null;
 		if (@class.Reader.GetReader().ReadToFollowing("sst", NameScope.SpreadsheetMlNamespaceTwo))
 		{
@@ -384,20 +384,20 @@ internal class SharedStringTable
 	{
 	}
 
-	internal void WriteSharedStrings(ElementWriter2 A_0, int A_1, uint A_2)
+	internal void WriteSharedStrings(ElementWriter2 writer, int uniqueCount, uint totalCount)
 	{
-		System.Xml.XmlWriter xmlWriter_ = A_0.Writer();
+		System.Xml.XmlWriter xmlWriter_ = writer.Writer();
 		xmlWriter_.WriteStartElement("sst", NameScope.SpreadsheetMlNamespaceTwo);
-		xmlWriter_.WriteAttributeString("count", A_2.ToString());
-		xmlWriter_.WriteAttributeString("uniqueCount", A_1.ToString());
-		Workbook2 class_ = A_0.PackageContext().Workbook;
+		xmlWriter_.WriteAttributeString("count", totalCount.ToString());
+		xmlWriter_.WriteAttributeString("uniqueCount", uniqueCount.ToString());
+		Workbook2 class_ = writer.PackageContext().Workbook;
 		WorkbookContext @class = class_.owningSet;
 		for (int i = 0; i < this.slots.Length; i++)
 		{
 			if (this.slots[i].LockCount != 0u)
 			{
 				this.slots[i].LoadInto(this, ref @class.scratchBuffer);
-				class_.GetStyleCollection().WriteRichTextRuns(A_0, "si", ref @class.scratchBuffer, this.slots[i].GetRuns(this, i));
+				class_.GetStyleCollection().WriteRichTextRuns(writer, "si", ref @class.scratchBuffer, this.slots[i].GetRuns(this, i));
 			}
 		}
 		// Only slots whose usage count is non-zero are written, in slot order, so written
@@ -409,45 +409,45 @@ internal class SharedStringTable
 	/// Unlinks the slot from its bucket chain and pushes it onto the free chain. The slot must
 	/// currently be linked, or the chain walk runs off the end.
 	/// </summary>
-	internal void RemoveSlot(int A_0)
+	internal void RemoveSlot(int index)
 	{
-		int num = this.slots[A_0].ComputeHash(this, A_0);
+		int num = this.slots[index].ComputeHash(this, index);
 		int num2 = this.GetBucket(num);
 		int num3 = this.buckets[num2];
-		if (num3 == A_0)
+		if (num3 == index)
 		{
-			this.buckets[num2] = this.slots[A_0].int_0;
+			this.buckets[num2] = this.slots[index].int_0;
 		}
 		else
 		{
 			while (true)
 			{
 				int num4 = this.slots[num3].int_0;
-				if (num4 == A_0)
+				if (num4 == index)
 				{
 					break;
 				}
 				num3 = num4;
 			}
-			this.slots[num3].int_0 = this.slots[A_0].int_0;
+			this.slots[num3].int_0 = this.slots[index].int_0;
 		}
-		this.slots[A_0].int_0 = this.freeSlot;
-		this.freeSlot = A_0;
+		this.slots[index].int_0 = this.freeSlot;
+		this.freeSlot = index;
 	}
 
 	/// <summary>
-	/// Returns null when the used slots are already packed from index A_0 upward, so no remapping
+	/// Returns null when the used slots are already packed from index usedCount upward, so no remapping
 	/// is needed. Otherwise every slot maps to its new packed index or to -1 when unused. For
-	/// example, usage counts 2, 0, 1 with A_0 = 0 give 0, -1, 1.
+	/// example, usage counts 2, 0, 1 with usedCount = 0 give 0, -1, 1.
 	/// </summary>
-	internal int[] CollectUsedIndices(ref int A_0, ref uint A_1)
+	internal int[] CollectUsedIndices(ref int usedCount, ref uint totalUses)
 	{
 		int[] array = null;
 		for (int i = 0; i < this.slots.Length; i++)
 		{
 			if (this.slots[i].LockCount > 0u)
 			{
-				if (i != A_0)
+				if (i != usedCount)
 				{
 					if (array == null)
 					{
@@ -459,10 +459,10 @@ internal class SharedStringTable
 							array[j] = ((this.slots[j].LockCount > 0u) ? j : -1);
 						}
 					}
-					array[i] = A_0;
+					array[i] = usedCount;
 				}
-				A_0++;
-				A_1 += this.slots[i].LockCount;
+				usedCount++;
+				totalUses += this.slots[i].LockCount;
 			}
 			else if (array != null)
 			{
@@ -472,7 +472,7 @@ internal class SharedStringTable
 		return array;
 	}
 
-	internal void WriteSlotBlocks(BiffRecordWriter A_0)
+	internal void WriteSlotBlocks(BiffRecordWriter writer)
 	{
 		int num = 0;
 		uint num2 = 0u;
@@ -484,11 +484,11 @@ internal class SharedStringTable
 		{
 			return;
 		}
-		A_0.SetIndexMap(array);
+		writer.SetIndexMap(array);
 		int num3 = (array != null) ? array.Length : num;
-		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Sst);
-		A_0.WriteUInt32(num2);
-		A_0.WriteInt32(num);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Sst);
+		writer.WriteUInt32(num2);
+		writer.WriteInt32(num);
 		// One block header per eight written strings, plus one spare; for example 20 strings need
 		// (20 + 7) / 8 + 1 = 4 entries, of which 3 are used.
 		SharedStringTable.BlockHeader[] array2 = new SharedStringTable.BlockHeader[(num + 7) / 8 + 1];
@@ -502,53 +502,53 @@ internal class SharedStringTable
 				// position and the offset within the pending record, plus 4.
 				if ((num & 7) == 0)
 				{
-					array2[num4].Offset = A_0.GetStreamPosition();
-					array2[num4++].Length = (short)(A_0.PendingBytes() + 4);
+					array2[num4].Offset = writer.GetStreamPosition();
+					array2[num4++].Length = (short)(writer.PendingBytes() + 4);
 				}
 				int num5 = this.slots[i].GetLength();
-				this.slots[i].LoadInto(this, ref A_0.textBuffer);
-				CharBuffer buffer = A_0.textBuffer;
+				this.slots[i].LoadInto(this, ref writer.textBuffer);
+				CharBuffer buffer = writer.textBuffer;
 				CharBuffer.TextRun[] array3 = this.slots[i].GetRuns(this, i);
-				A_0.EnsureCapacity((array3 == null) ? 3 : 5);
-				A_0.WriteShort(buffer.Length());
+				writer.EnsureCapacity((array3 == null) ? 3 : 5);
+				writer.WriteShort(buffer.Length());
 				// Caps the characters written into the current record so the header, flag byte
 				// and, when runs exist, the 2-byte run count still fit within 8224 bytes, leaving
 				// the rest to the continuation writer.
-				int num6 = System.Math.Min(num5, 8224 - A_0.PendingBytes() - 1 - ((array3 != null) ? 2 : 0));
+				int num6 = System.Math.Min(num5, 8224 - writer.PendingBytes() - 1 - ((array3 != null) ? 2 : 0));
 				int num7 = buffer.IsCompressible(0, num6) ? 0 : 1;
 				if (array3 != null)
 				{
 					num7 |= 8;
 				}
-				A_0.WriteByte(num7);
+				writer.WriteByte(num7);
 				if (array3 != null)
 				{
-					A_0.WriteShort(array3.Length);
+					writer.WriteShort(array3.Length);
 				}
-				A_0.WriteCellValueBlocks(num5, num7, ref buffer);
+				writer.WriteCellValueBlocks(num5, num7, ref buffer);
 				if (array3 != null)
 				{
 					for (int j = 0; j < array3.Length; j++)
 					{
-						A_0.EnsureCapacity(4);
-						A_0.WriteShort(array3[j].Position());
-						A_0.WriteSheetReference(array3[j].Font());
+						writer.EnsureCapacity(4);
+						writer.WriteShort(array3[j].Position());
+						writer.WriteSheetReference(array3[j].Font());
 					}
 				}
 				num++;
 			}
 		}
-		A_0.FinishRecord();
-		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.ExtSst);
-		A_0.WriteShort(8);
+		writer.FinishRecord();
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ExtSst);
+		writer.WriteShort(8);
 		for (int k = 0; k < num4; k++)
 		{
 			SharedStringTable.BlockHeader struct2 = array2[k];
-			A_0.WriteUInt32(struct2.Offset);
-			A_0.WriteShort(struct2.Length);
-			A_0.WriteShort(0);
+			writer.WriteUInt32(struct2.Offset);
+			writer.WriteShort(struct2.Length);
+			writer.WriteShort(0);
 		}
-		A_0.FinishRecord();
+		writer.FinishRecord();
 	}
 
 	internal void StoreValue(int A_0, int A_1)
@@ -567,23 +567,23 @@ internal class SharedStringTable
 		return this.extraRuns != null && this.extraRuns.Count != 0;
 	}
 
-	internal CharBuffer.TextRun[] GetExtraRuns(int A_0)
+	internal CharBuffer.TextRun[] GetExtraRuns(int index)
 	{
-		return this.extraRuns[A_0];
+		return this.extraRuns[index];
 	}
 
-	internal void RemoveExtraRuns(int A_0)
+	internal void RemoveExtraRuns(int index)
 	{
-		this.extraRuns.Remove(A_0);
+		this.extraRuns.Remove(index);
 	}
 
-	internal void AddExtraRuns(int A_0, CharBuffer.TextRun[] A_1)
+	internal void AddExtraRuns(int index, CharBuffer.TextRun[] textRuns)
 	{
 		if (this.extraRuns == null)
 		{
 			this.extraRuns = new System.Collections.Generic.Dictionary<int, CharBuffer.TextRun[]>();
 		}
 		// Dictionary.Add throws if runs are already stored for this index.
-		this.extraRuns.Add(A_0, A_1);
+		this.extraRuns.Add(index, textRuns);
 	}
 }

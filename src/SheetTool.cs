@@ -32,9 +32,9 @@ internal abstract class SheetTool : InteractionTool
 		return !this.GetSheetContext().RequiresRefresh();
 	}
 
-	internal override void TryGetChildTool(SlotLayout A_0, out InteractionTool A_1)
+	internal override void TryGetChildTool(SlotLayout args, out InteractionTool tool)
 	{
-		base.TryGetChildTool(A_0, out A_1);
+		base.TryGetChildTool(args, out tool);
 		// Stores the secondary pane at that moment; GetHitResult then returns this stored value,
 		// which can differ from a fresh GetSecondaryLayout, and is null until this runs.
 		this.hitResult = this.GetSecondaryLayout();
@@ -143,8 +143,8 @@ internal abstract class SheetTool : InteractionTool
 		this.GetSheetContext().EndMetrics();
 	}
 
-	internal SheetTool(SheetInputHandler A_0, SheetContext A_1) : base(A_0)
+	internal SheetTool(SheetInputHandler handler, SheetContext context) : base(handler)
 	{
-		this.sheetContext = A_1;
+		this.sheetContext = context;
 	}
 }

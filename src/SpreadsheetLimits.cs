@@ -90,16 +90,16 @@ internal class SpreadsheetLimits
 
 	internal const int MaxRowsPerSheet = 1048575;
 
-	internal static void ValidateSheetName(string A_0)
+	internal static void ValidateSheetName(string name)
 	{
 		// The length check is done first so the character scan never runs on null.
-		bool flag = A_0 != null && A_0.Length >= 1 && A_0.Length <= 31;
+		bool flag = name != null && name.Length >= 1 && name.Length <= 31;
 		bool flag2 = flag;
 		if (flag)
 		{
-			for (int i = 0; i < A_0.Length && flag2; i++)
+			for (int i = 0; i < name.Length && flag2; i++)
 			{
-				switch (A_0[i])
+				switch (name[i])
 				{
 				case '\0':
 				case '\u0003':
@@ -128,156 +128,156 @@ internal class SpreadsheetLimits
 		}
 	}
 
-	internal static void ValidateBordersIndex(SpreadsheetGear.BordersIndex A_0, bool A_1)
+	internal static void ValidateBordersIndex(SpreadsheetGear.BordersIndex index, bool allowInside)
 	{
-		// The upper bound depends on A_1: with it the diagonal borders are accepted too, without
+		// The upper bound depends on allowInside: with it the diagonal borders are accepted too, without
 		// it InsideHorizontal is the last valid value.
-		if (A_0 < SpreadsheetGear.BordersIndex.EdgeTop || A_0 > ((!A_1) ? SpreadsheetGear.BordersIndex.InsideHorizontal : SpreadsheetGear.BordersIndex.DiagonalUp))
+		if (index < SpreadsheetGear.BordersIndex.EdgeTop || index > ((!allowInside) ? SpreadsheetGear.BordersIndex.InsideHorizontal : SpreadsheetGear.BordersIndex.DiagonalUp))
 		{
 			throw new ArgumentOutOfRangeException("BordersIndex");
 		}
 	}
 
-	internal static void ValidateColumnWidth(double A_0)
+	internal static void ValidateColumnWidth(double width)
 	{
-		if (A_0 < 0.0 || A_0 > 255.0)
+		if (width < 0.0 || width > 255.0)
 		{
 			throw new ArgumentOutOfRangeException("Width must be between 0.0 and 255.0");
 		}
 	}
 
-	internal static void ValidateRowHeight(double A_0)
+	internal static void ValidateRowHeight(double height)
 	{
-		if (A_0 < 0.0 || A_0 > 409.0)
+		if (height < 0.0 || height > 409.0)
 		{
 			throw new ArgumentOutOfRangeException("Height must be between 0.0 and 409.0");
 		}
 	}
 
-	internal static void ValidateCellTextLength(int A_0)
+	internal static void ValidateCellTextLength(int length)
 	{
-		if (A_0 < 0 || A_0 > MaxTextLength)
+		if (length < 0 || length > MaxTextLength)
 		{
 			throw new ArgumentOutOfRangeException("Cell text length cannot exceed " + MaxTextLength + ".");
 		}
 	}
 
-	internal static void ValidateColumn(int A_0)
+	internal static void ValidateColumn(int column)
 	{
-		if (A_0 < 0 || A_0 > MaxColumnIndex)
+		if (column < 0 || column > MaxColumnIndex)
 		{
 			throw new ArgumentOutOfRangeException("Column must be between 0 and " + MaxColumnIndex + ".");
 		}
 	}
 
-	internal static void ValidateColumnRange(int A_0, int A_1)
+	internal static void ValidateColumnRange(int firstColumn, int lastColumn)
 	{
-		// A_0 must not exceed A_1, so a reversed range throws even when both are in bounds.
-		if (A_0 < 0 || A_0 > A_1 || A_1 > MaxColumnIndex)
+		// firstColumn must not exceed lastColumn, so a reversed range throws even when both are in bounds.
+		if (firstColumn < 0 || firstColumn > lastColumn || lastColumn > MaxColumnIndex)
 		{
 			throw new ArgumentOutOfRangeException("Columns must be between 0 and " + MaxColumnIndex + ".");
 		}
 	}
 
-	internal static void ValidateColor(SpreadsheetGear.Color A_0)
+	internal static void ValidateColor(SpreadsheetGear.Color color)
 	{
-		if (A_0.A != byte.MaxValue)
+		if (color.A != byte.MaxValue)
 		{
 			throw new ArgumentOutOfRangeException("Color must have an alpha component of 255.");
 		}
 	}
 
-	internal static bool IsValidFontName(string A_0)
+	internal static bool IsValidFontName(string name)
 	{
-		if (A_0 != null && A_0.Length != 0)
+		if (name != null && name.Length != 0)
 		{
-			return A_0.Length <= 255;
+			return name.Length <= 255;
 		}
 		return false;
 	}
 
-	internal static void ValidateFontName(string A_0)
+	internal static void ValidateFontName(string name)
 	{
-		if (!IsValidFontName(A_0))
+		if (!IsValidFontName(name))
 		{
 			throw new ArgumentException("Invalid font name.");
 		}
 	}
 
-	internal static void ValidateFontSize(double A_0)
+	internal static void ValidateFontSize(double size)
 	{
-		if (A_0 < 1.0 || A_0 > 65535.0)
+		if (size < 1.0 || size > 65535.0)
 		{
 			throw new ArgumentOutOfRangeException("Color must have an alpha component of 255.");
 		}
 	}
 
-	internal static void ValidateFormulaLength(int A_0)
+	internal static void ValidateFormulaLength(int length)
 	{
-		if (A_0 > MaxTextLength)
+		if (length > MaxTextLength)
 		{
 			throw new ArgumentException(string.Format("Formula length cannot exceed {0} characters.", MaxTextLength));
 		}
 	}
 
-	internal static void ValidateIndentLevel(int A_0)
+	internal static void ValidateIndentLevel(int level)
 	{
-		if (A_0 < 0 || A_0 > 255)
+		if (level < 0 || level > 255)
 		{
 			throw new ArgumentException(string.Format("Indent level cannot be less than zero or greater than {0}.", 255));
 		}
 	}
 
-	internal static void ValidateNotNull(object A_0)
+	internal static void ValidateNotNull(object value)
 	{
-		if (A_0 == null)
+		if (value == null)
 		{
 			throw new ArgumentNullException();
 		}
 	}
 
-	internal static void ValidatePattern(SpreadsheetGear.Pattern A_0)
+	internal static void ValidatePattern(SpreadsheetGear.Pattern pattern)
 	{
 		// Any bit outside the low seven makes the pattern invalid.
-		if ((A_0 & (SpreadsheetGear.Pattern)127) != A_0)
+		if ((pattern & (SpreadsheetGear.Pattern)127) != pattern)
 		{
 			throw new ArgumentOutOfRangeException("Invalid pattern.");
 		}
 	}
 
-	internal static void ValidateRowColumn(int A_0, int A_1)
+	internal static void ValidateRowColumn(int row, int column)
 	{
-		ValidateRow(A_0);
-		ValidateColumn(A_1);
+		ValidateRow(row);
+		ValidateColumn(column);
 	}
 
-	internal static void ValidateRowColumnRange(int A_0, int A_1, int A_2, int A_3)
+	internal static void ValidateRowColumnRange(int row1, int column1, int row2, int column2)
 	{
-		ValidateRow(A_0);
-		ValidateRow(A_2);
-		ValidateColumn(A_1);
-		ValidateColumn(A_3);
+		ValidateRow(row1);
+		ValidateRow(row2);
+		ValidateColumn(column1);
+		ValidateColumn(column2);
 	}
 
-	internal static void ValidateRow(int A_0)
+	internal static void ValidateRow(int row)
 	{
-		if (A_0 < 0 || A_0 > MaxRowIndex)
+		if (row < 0 || row > MaxRowIndex)
 		{
 			throw new ArgumentOutOfRangeException("Row must be between 0 and " + MaxRowIndex + ".");
 		}
 	}
 
-	internal static void ValidateSheetIndex(int A_0)
+	internal static void ValidateSheetIndex(int index)
 	{
-		if (A_0 < 0 || A_0 > 65530)
+		if (index < 0 || index > 65530)
 		{
 			throw new ArgumentOutOfRangeException("Sheet index must be between 0 and " + 65530 + ".");
 		}
 	}
 
-	internal static void ValidateSheetCount(int A_0)
+	internal static void ValidateSheetCount(int count)
 	{
-		if (A_0 < 1 || A_0 > 65531)
+		if (count < 1 || count > 65531)
 		{
 			throw new ArgumentOutOfRangeException("Number of sheets must be between 1 and " + 65531 + ".");
 		}
@@ -286,106 +286,106 @@ internal class SpreadsheetLimits
 	/// <summary>
 	/// Null becomes an empty string, so callers always get a non-null result.
 	/// </summary>
-	internal static string ValidateStringLength(string A_0)
+	internal static string ValidateStringLength(string text)
 	{
-		if (A_0 != null)
+		if (text != null)
 		{
-			if (A_0.Length > 65535)
+			if (text.Length > 65535)
 			{
 				throw new ArgumentException("String is too long.");
 			}
-			return A_0;
+			return text;
 		}
 		return "";
 	}
 
-	internal static bool IsFullColumnRange(int A_0, int A_1)
+	internal static bool IsFullColumnRange(int firstColumn, int lastColumn)
 	{
-		if (A_1 == MaxColumnIndex)
+		if (lastColumn == MaxColumnIndex)
 		{
-			return A_0 == 0;
+			return firstColumn == 0;
 		}
 		return false;
 	}
 
-	internal static bool IsFullRowRange(int A_0, int A_1)
+	internal static bool IsFullRowRange(int firstRow, int lastRow)
 	{
-		if (A_1 == MaxRowIndex)
+		if (lastRow == MaxRowIndex)
 		{
-			return A_0 == 0;
+			return firstRow == 0;
 		}
 		return false;
 	}
 
-	internal static bool IsValidCalculation(SpreadsheetGear.Calculation A_0)
+	internal static bool IsValidCalculation(SpreadsheetGear.Calculation value)
 	{
-		if (A_0 >= SpreadsheetGear.Calculation.SemiAutomatic)
+		if (value >= SpreadsheetGear.Calculation.SemiAutomatic)
 		{
-			return A_0 <= SpreadsheetGear.Calculation.Automatic;
+			return value <= SpreadsheetGear.Calculation.Automatic;
 		}
 		return false;
 	}
 
-	internal static bool IsValidReferenceStyle(SpreadsheetGear.ReferenceStyle A_0)
+	internal static bool IsValidReferenceStyle(SpreadsheetGear.ReferenceStyle value)
 	{
-		if (A_0 != SpreadsheetGear.ReferenceStyle.A1)
+		if (value != SpreadsheetGear.ReferenceStyle.A1)
 		{
-			return A_0 == SpreadsheetGear.ReferenceStyle.R1C1;
+			return value == SpreadsheetGear.ReferenceStyle.R1C1;
 		}
 		return true;
 	}
 
-	internal static bool IsValidColumn(int A_0)
+	internal static bool IsValidColumn(int column)
 	{
 		// The cast to uint makes a negative value huge, so one compare checks both 0 and the upper
 		// bound.
-		return (uint)A_0 <= MaxColumnIndex;
+		return (uint)column <= MaxColumnIndex;
 	}
 
-	internal static bool IsValidColumnSpan(int A_0, int A_1)
+	internal static bool IsValidColumnSpan(int firstColumn, int lastColumn)
 	{
-		if (A_0 <= A_1)
+		if (firstColumn <= lastColumn)
 		{
-			return (uint)A_1 <= MaxColumnIndex;
+			return (uint)lastColumn <= MaxColumnIndex;
 		}
 		return false;
 	}
 
-	internal static bool IsValidColumnBoundary(int A_0)
+	internal static bool IsValidColumnBoundary(int column)
 	{
-		return (uint)A_0 <= ColumnBoundary;
+		return (uint)column <= ColumnBoundary;
 	}
 
-	internal static bool IsValidHAlign(SpreadsheetGear.HAlign A_0)
+	internal static bool IsValidHAlign(SpreadsheetGear.HAlign value)
 	{
-		if (A_0 >= SpreadsheetGear.HAlign.General)
+		if (value >= SpreadsheetGear.HAlign.General)
 		{
-			return A_0 <= SpreadsheetGear.HAlign.Distributed;
+			return value <= SpreadsheetGear.HAlign.Distributed;
 		}
 		return false;
 	}
 
-	internal static bool IsValidVAlign(SpreadsheetGear.VAlign A_0)
+	internal static bool IsValidVAlign(SpreadsheetGear.VAlign value)
 	{
-		if (A_0 >= SpreadsheetGear.VAlign.Top)
+		if (value >= SpreadsheetGear.VAlign.Top)
 		{
-			return A_0 <= SpreadsheetGear.VAlign.Distributed;
+			return value <= SpreadsheetGear.VAlign.Distributed;
 		}
 		return false;
 	}
 
-	internal static bool IsValidValueError(SpreadsheetGear.ValueError A_0)
+	internal static bool IsValidValueError(SpreadsheetGear.ValueError value)
 	{
-		if (A_0 >= SpreadsheetGear.ValueError.Null)
+		if (value >= SpreadsheetGear.ValueError.Null)
 		{
-			return A_0 <= SpreadsheetGear.ValueError.NA;
+			return value <= SpreadsheetGear.ValueError.NA;
 		}
 		return false;
 	}
 
-	internal static bool IsValidCellType(FormulaNodes.ArgumentKind A_0)
+	internal static bool IsValidCellType(FormulaNodes.ArgumentKind kind)
 	{
-		switch (A_0)
+		switch (kind)
 		{
 		case FormulaNodes.ArgumentKind.Empty2:
 		case FormulaNodes.ArgumentKind.Number2:
@@ -404,46 +404,46 @@ internal class SpreadsheetLimits
 		}
 	}
 
-	internal static bool IsValidRowIndex(int A_0)
+	internal static bool IsValidRowIndex(int row)
 	{
-		return CodeMapper.IsDefinedCode(A_0);
+		return CodeMapper.IsDefinedCode(row);
 	}
 
-	internal static bool IsValidCellAddress(int A_0, int A_1)
+	internal static bool IsValidCellAddress(int row, int column)
 	{
-		if ((uint)A_0 <= MaxRowIndex)
+		if ((uint)row <= MaxRowIndex)
 		{
-			return (uint)A_1 <= MaxColumnIndex;
+			return (uint)column <= MaxColumnIndex;
 		}
 		return false;
 	}
 
-	internal static bool IsValidRangeAddress(int A_0, int A_1, int A_2, int A_3)
+	internal static bool IsValidRangeAddress(int row1, int column1, int row2, int column2)
 	{
 		// Needs top <= bottom and left <= right, with both ends inside the sheet limits.
-		if ((uint)A_0 <= (uint)A_2 && (uint)A_2 <= MaxRowIndex && (uint)A_1 <= (uint)A_3)
+		if ((uint)row1 <= (uint)row2 && (uint)row2 <= MaxRowIndex && (uint)column1 <= (uint)column2)
 		{
-			return (uint)A_3 <= MaxColumnIndex;
+			return (uint)column2 <= MaxColumnIndex;
 		}
 		return false;
 	}
 
-	internal static bool IsValidRowPosition(int A_0)
+	internal static bool IsValidRowPosition(int row)
 	{
-		return (uint)A_0 <= MaxRowIndex;
+		return (uint)row <= MaxRowIndex;
 	}
 
-	internal static bool IsValidRowSpan(int A_0, int A_1)
+	internal static bool IsValidRowSpan(int firstRow, int lastRow)
 	{
-		if (A_0 <= A_1)
+		if (firstRow <= lastRow)
 		{
-			return (uint)A_1 <= MaxRowIndex;
+			return (uint)lastRow <= MaxRowIndex;
 		}
 		return false;
 	}
 
-	internal static bool IsValidRowBoundary(int A_0)
+	internal static bool IsValidRowBoundary(int row)
 	{
-		return (uint)A_0 <= RowBoundary;
+		return (uint)row <= RowBoundary;
 	}
 }

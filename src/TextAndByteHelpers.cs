@@ -11,14 +11,14 @@ internal class TextAndByteHelpers
 	/// Returns the input itself when it has no space before the first NUL or the end; otherwise
 	/// encoding starts at the first space.
 	/// </summary>
-	internal static string TruncateAtSpace(string A_0)
+	internal static string TruncateAtSpace(string text)
 	{
 		int by = 0;
 		while (true)
 		{
-			if (by < A_0.Length)
+			if (by < text.Length)
 			{
-				char c = A_0[by];
+				char c = text[by];
 				if (c != '\0')
 				{
 					if (c == ' ')
@@ -30,24 +30,24 @@ internal class TextAndByteHelpers
 				}
 				break;
 			}
-			return A_0;
+			return text;
 		}
-		return EncodeSpaces(A_0, by);
+		return EncodeSpaces(text, by);
 	}
 
 	/// <summary>
-	/// Copies the first A_1 chars unchanged, then turns each space into "%20" and stops at the
+	/// Copies the first start chars unchanged, then turns each space into "%20" and stops at the
 	/// first NUL, dropping it and all that follows.
 	/// </summary>
-	private static string EncodeSpaces(string A_0, int A_1)
+	private static string EncodeSpaces(string text, int start)
 	{
-		StringBuilder stringBuilder = new StringBuilder(A_0.Length + 2);
-		stringBuilder.Append(A_0, 0, A_1);
+		StringBuilder stringBuilder = new StringBuilder(text.Length + 2);
+		stringBuilder.Append(text, 0, start);
 		while (true)
 		{
-			if (A_1 < A_0.Length)
+			if (start < text.Length)
 			{
-				char c = A_0[A_1];
+				char c = text[start];
 				if (c != '\0')
 				{
 					if (c == ' ')
@@ -58,7 +58,7 @@ internal class TextAndByteHelpers
 					{
 						stringBuilder.Append(c);
 					}
-					A_1++;
+					start++;
 					continue;
 				}
 			}
@@ -71,39 +71,39 @@ internal class TextAndByteHelpers
 	/// Only acts when StripPaths is set. The scan starts one before the last char, so a separator
 	/// in the last position is not found; "a/b" gives "b".
 	/// </summary>
-	internal static string GetFileName(string A_0)
+	internal static string GetFileName(string path)
 	{
-		if (StripPaths && A_0.Length > 0)
+		if (StripPaths && path.Length > 0)
 		{
-			int num = A_0.Length - 1;
+			int num = path.Length - 1;
 			while (--num >= 0)
 			{
-				char c = A_0[num];
+				char c = path[num];
 				if (c == '/' || c == ':' || c == '\\')
 				{
-					return A_0.Substring(num + 1, A_0.Length - (num + 1));
+					return path.Substring(num + 1, path.Length - (num + 1));
 				}
 			}
 		}
-		return A_0;
+		return path;
 	}
 
 	/// <summary>
 	/// Scanning stops at the first '?', so "%20" after it stays as it is. A string with no "%20"
 	/// before any '?' comes back as the same instance.
 	/// </summary>
-	internal static string DecodeSpaces(string A_0)
+	internal static string DecodeSpaces(string text)
 	{
-		int num = A_0.Length;
+		int num = text.Length;
 		int num2 = 0;
 		while (num2 + 2 < num)
 		{
-			char c = A_0[num2];
+			char c = text[num2];
 			if (c == '?')
 			{
-				return A_0;
+				return text;
 			}
-			if (c == '%' && A_0[num2 + 1] == '2' && A_0[num2 + 2] == '0')
+			if (c == '%' && text[num2 + 1] == '2' && text[num2 + 2] == '0')
 			{
 				break;
 			}
@@ -111,19 +111,19 @@ internal class TextAndByteHelpers
 		}
 		if (num2 + 2 >= num)
 		{
-			return A_0;
+			return text;
 		}
 		// Each "%20" shrinks three chars to one, so the result is never longer than the input.
 		StringBuilder stringBuilder = new StringBuilder(num - 1);
-		stringBuilder.Append(A_0, 0, num2);
+		stringBuilder.Append(text, 0, num2);
 		for (; num2 < num; num2++)
 		{
-			char c = A_0[num2];
+			char c = text[num2];
 			if (c == '?')
 			{
 				break;
 			}
-			if (c == '%' && num2 + 2 < num && A_0[num2 + 1] == '2' && A_0[num2 + 2] == '0')
+			if (c == '%' && num2 + 2 < num && text[num2 + 1] == '2' && text[num2 + 2] == '0')
 			{
 				stringBuilder.Append(' ');
 				num2 += 2;
@@ -134,7 +134,7 @@ internal class TextAndByteHelpers
 			}
 		}
 		// Copies the tail from the '?' on, unchanged, or nothing if the loop reached the end.
-		stringBuilder.Append(A_0, num2, num - num2);
+		stringBuilder.Append(text, num2, num - num2);
 		return stringBuilder.ToString();
 	}
 
@@ -155,21 +155,21 @@ internal class TextAndByteHelpers
 	/// Maps "\r\n" and a lone "\r" to "\n". The builder is only made on the first '\r', so input
 	/// without one comes back as the same instance.
 	/// </summary>
-	internal static string NormalizeToLf(string A_0)
+	internal static string NormalizeToLf(string text)
 	{
 		StringBuilder stringBuilder = null;
-		for (int i = 0; i < A_0.Length; i++)
+		for (int i = 0; i < text.Length; i++)
 		{
-			char c = A_0[i];
+			char c = text[i];
 			if (c == '\r')
 			{
 				if (stringBuilder == null)
 				{
-					stringBuilder = new StringBuilder(A_0.Length);
-					stringBuilder.Append(A_0, 0, i);
+					stringBuilder = new StringBuilder(text.Length);
+					stringBuilder.Append(text, 0, i);
 				}
 				stringBuilder.Append('\n');
-				if (i + 1 < A_0.Length && A_0[i + 1] == '\n')
+				if (i + 1 < text.Length && text[i + 1] == '\n')
 				{
 					i++;
 				}
@@ -183,19 +183,19 @@ internal class TextAndByteHelpers
 		{
 			return stringBuilder.ToString();
 		}
-		return A_0;
+		return text;
 	}
 
 	/// <summary>
 	/// Maps "\r\n", a lone "\r" and a lone "\n" to "\r\n"; an existing "\r\n" is kept as one pair,
 	/// not doubled.
 	/// </summary>
-	internal static string NormalizeToCrLf(string A_0)
+	internal static string NormalizeToCrLf(string text)
 	{
 		StringBuilder stringBuilder = null;
-		for (int i = 0; i < A_0.Length; i++)
+		for (int i = 0; i < text.Length; i++)
 		{
-			char c = A_0[i];
+			char c = text[i];
 			if (c != '\n' && c != '\r')
 			{
 				if (stringBuilder != null)
@@ -206,11 +206,11 @@ internal class TextAndByteHelpers
 			}
 			if (stringBuilder == null)
 			{
-				stringBuilder = new StringBuilder(A_0.Length);
-				stringBuilder.Append(A_0, 0, i);
+				stringBuilder = new StringBuilder(text.Length);
+				stringBuilder.Append(text, 0, i);
 			}
 			stringBuilder.Append("\r\n");
-			if (c == '\r' && i + 1 < A_0.Length && A_0[i + 1] == '\n')
+			if (c == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
 			{
 				i++;
 			}
@@ -219,7 +219,7 @@ internal class TextAndByteHelpers
 		{
 			return stringBuilder.ToString();
 		}
-		return A_0;
+		return text;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -228,19 +228,19 @@ internal class TextAndByteHelpers
 		return Environment.TickCount;
 	}
 
-	internal static void WriteCharLe(byte[] A_0, int A_1, char A_2)
+	internal static void WriteCharLe(byte[] bytes, int offset, char value)
 	{
-		A_0[A_1] = (byte)A_2;
-		A_0[A_1 + 1] = (byte)(A_2 >> 8);
+		bytes[offset] = (byte)value;
+		bytes[offset + 1] = (byte)(value >> 8);
 	}
 
-	internal static int CompareBooleans(bool A_0, bool A_1)
+	internal static int CompareBooleans(bool first, bool second)
 	{
-		if (A_0 == A_1)
+		if (first == second)
 		{
 			return 0;
 		}
-		if (A_0)
+		if (first)
 		{
 			return 1;
 		}
@@ -250,24 +250,24 @@ internal class TextAndByteHelpers
 	/// <summary>
 	/// A null array counts as equal to an empty array or to another null.
 	/// </summary>
-	internal static bool BytesEqual(byte[] A_0, byte[] A_1)
+	internal static bool BytesEqual(byte[] first, byte[] second)
 	{
-		if (A_0 != null)
+		if (first != null)
 		{
-			if (A_1 == null)
+			if (second == null)
 			{
-				return A_0.Length == 0;
+				return first.Length == 0;
 			}
-			if (A_0.Length != A_1.Length)
+			if (first.Length != second.Length)
 			{
 				return false;
 			}
 			int i = 0;
 			while (true)
 			{
-				if (i < A_0.Length)
+				if (i < first.Length)
 				{
-					if (A_0[i] != A_1[i])
+					if (first[i] != second[i])
 					{
 						break;
 					}
@@ -278,21 +278,21 @@ internal class TextAndByteHelpers
 			}
 			return false;
 		}
-		if (A_1 != null)
+		if (second != null)
 		{
-			return A_1.Length == 0;
+			return second.Length == 0;
 		}
 		return true;
 	}
 
 	/// <summary>
-	/// No bounds checks; both ranges must hold A_4 bytes or indexing throws.
+	/// No bounds checks; both ranges must hold count bytes or indexing throws.
 	/// </summary>
-	internal static bool RangeBytesEqual(byte[] A_0, int A_1, byte[] A_2, int A_3, int A_4)
+	internal static bool RangeBytesEqual(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
 	{
-		for (int i = 0; i < A_4; i++)
+		for (int i = 0; i < count; i++)
 		{
-			if (A_0[A_1 + i] != A_2[A_3 + i])
+			if (first[firstOffset + i] != second[secondOffset + i])
 			{
 				return false;
 			}
@@ -300,11 +300,11 @@ internal class TextAndByteHelpers
 		return true;
 	}
 
-	internal static bool CharsEqual(char[] A_0, char[] A_1, int A_2)
+	internal static bool CharsEqual(char[] first, char[] second, int count)
 	{
-		for (int i = 0; i < A_2; i++)
+		for (int i = 0; i < count; i++)
 		{
-			if (A_0[i] != A_1[i])
+			if (first[i] != second[i])
 			{
 				return false;
 			}
@@ -312,11 +312,11 @@ internal class TextAndByteHelpers
 		return true;
 	}
 
-	internal static bool IntsEqual(int[] A_0, int[] A_1, int A_2)
+	internal static bool IntsEqual(int[] first, int[] second, int count)
 	{
-		for (int i = 0; i < A_2; i++)
+		for (int i = 0; i < count; i++)
 		{
-			if (A_0[i] != A_1[i])
+			if (first[i] != second[i])
 			{
 				return false;
 			}
@@ -324,55 +324,55 @@ internal class TextAndByteHelpers
 		return true;
 	}
 
-	internal static void WriteInt32Le(byte[] A_0, int A_1, int A_2)
+	internal static void WriteInt32Le(byte[] bytes, int offset, int value)
 	{
-		A_0[A_1] = (byte)A_2;
-		A_0[A_1 + 1] = (byte)(A_2 >> 8);
-		A_0[A_1 + 2] = (byte)(A_2 >> 16);
-		A_0[A_1 + 3] = (byte)(A_2 >> 24);
+		bytes[offset] = (byte)value;
+		bytes[offset + 1] = (byte)(value >> 8);
+		bytes[offset + 2] = (byte)(value >> 16);
+		bytes[offset + 3] = (byte)(value >> 24);
 	}
 
-	internal static void SwapBools(ref bool A_0, ref bool A_1)
+	internal static void SwapBools(ref bool first, ref bool second)
 	{
-		bool flag = A_0;
-		A_0 = A_1;
-		A_1 = flag;
+		bool flag = first;
+		first = second;
+		second = flag;
 	}
 
-	internal static void SwapInts(ref int A_0, ref int A_1)
+	internal static void SwapInts(ref int first, ref int second)
 	{
-		int num = A_0;
-		A_0 = A_1;
-		A_1 = num;
+		int num = first;
+		first = second;
+		second = num;
 	}
 
-	internal static void SwapDoubles(ref double A_0, ref double A_1)
+	internal static void SwapDoubles(ref double first, ref double second)
 	{
-		double num = A_0;
-		A_0 = A_1;
-		A_1 = num;
+		double num = first;
+		first = second;
+		second = num;
 	}
 
-	internal static void WriteUInt16Le(byte[] A_0, int A_1, ushort A_2)
+	internal static void WriteUInt16Le(byte[] bytes, int offset, ushort value)
 	{
-		A_0[A_1] = (byte)A_2;
-		A_0[A_1 + 1] = (byte)(A_2 >> 8);
+		bytes[offset] = (byte)value;
+		bytes[offset + 1] = (byte)(value >> 8);
 	}
 
-	internal static void WriteUInt32Le(byte[] A_0, int A_1, uint A_2)
+	internal static void WriteUInt32Le(byte[] bytes, int offset, uint value)
 	{
-		A_0[A_1] = (byte)A_2;
-		A_0[A_1 + 1] = (byte)(A_2 >> 8);
-		A_0[A_1 + 2] = (byte)(A_2 >> 16);
-		A_0[A_1 + 3] = (byte)(A_2 >> 24);
+		bytes[offset] = (byte)value;
+		bytes[offset + 1] = (byte)(value >> 8);
+		bytes[offset + 2] = (byte)(value >> 16);
+		bytes[offset + 3] = (byte)(value >> 24);
 	}
 
 	/// <summary>
 	/// Low 32 bits go first, so the whole value is little-endian across all 8 bytes.
 	/// </summary>
-	internal static void WriteUInt64Le(byte[] A_0, int A_1, ulong A_2)
+	internal static void WriteUInt64Le(byte[] bytes, int offset, ulong value)
 	{
-		WriteUInt32Le(A_0, A_1, (uint)A_2);
-		WriteUInt32Le(A_0, A_1 + 4, (uint)(A_2 >> 32));
+		WriteUInt32Le(bytes, offset, (uint)value);
+		WriteUInt32Le(bytes, offset + 4, (uint)(value >> 32));
 	}
 }

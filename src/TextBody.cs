@@ -10,8 +10,8 @@ using SpreadsheetGear.Shapes;
 /// </summary>
 internal class TextBody : IFileStream {
   internal class TextBodyWriter {
-    internal static void InitializeState(TextBody A_0, ChunkStream.ChunkCursor A_1) {
-      A_0.chunkRecord = new ChunkStream.ChunkRecord(A_1);
+    internal static void InitializeState(TextBody body, ChunkStream.ChunkCursor cursor) {
+      body.chunkRecord = new ChunkStream.ChunkRecord(cursor);
     }
 
     /// <summary>
@@ -19,51 +19,51 @@ internal class TextBody : IFileStream {
     /// then runs), each closed. The run block byte count in the header must
     /// match what the second Continue record actually writes.
     /// </summary>
-    internal static void WriteState(TextBody A_0, ChunkStream.ChunkCursor A_1) {
-      A_0.chunkRecord.WriteTo(A_1);
-      BiffRecordWriter xlbiff8Record_0 = A_1.Source;
+    internal static void WriteState(TextBody body, ChunkStream.ChunkCursor cursor) {
+      body.chunkRecord.WriteTo(cursor);
+      BiffRecordWriter xlbiff8Record_0 = cursor.Source;
       xlbiff8Record_0.FinishRecord();
       xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Txo);
-      xlbiff8Record_0.WriteShort((ushort) A_0.flags);
-      xlbiff8Record_0.WriteShort((ushort) A_0.orientationKind);
+      xlbiff8Record_0.WriteShort((ushort) body.flags);
+      xlbiff8Record_0.WriteShort((ushort) body.orientationKind);
       xlbiff8Record_0.WritePadding(6); // reserved
-      int num = A_0.content.Length();
+      int num = body.content.Length();
       xlbiff8Record_0.WriteShort(num);
       // Runs must exist before the run count is taken; with any text this leaves at least one run,
       // so runs[num2 - 1] below is never taken on an empty array.
-      A_0.EnsureRuns(false);
+      body.EnsureRuns(false);
       int num2 = 0;
       int num3 = 0;
-      if (A_0.runs != null) {
-        num2 = A_0.runs.Length;
+      if (body.runs != null) {
+        num2 = body.runs.Length;
         // If the last run starts before the end of the text, an extra terminator entry holding the
         // text length is appended, so the count grows by one.
-        if (A_0.runs[num2 - 1].Position() < A_0.content.Length()) {
+        if (body.runs[num2 - 1].Position() < body.content.Length()) {
           num3 = 1;
         }
       }
       // Each run entry takes 8 bytes (2 for the start, 2 for the format reference, 4 reserved).
       // Example: 3 runs plus a terminator gives (3 + 1) * 8 = 32. Empty text writes 0 even when
       // runs exist.
-      xlbiff8Record_0.WriteShort(num != 0 && A_0.runs != null ? (num2 + num3) * 8 : 0);
+      xlbiff8Record_0.WriteShort(num != 0 && body.runs != null ? (num2 + num3) * 8 : 0);
       xlbiff8Record_0.WritePadding(4); // reserved
       xlbiff8Record_0.FinishRecord();
       // Both Continue records are skipped for empty text, matching the zero byte count written
       // above.
       if (num != 0) {
         xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Continue);
-        xlbiff8Record_0.WriteCellValueBlocks(num, -1, ref A_0.content);
+        xlbiff8Record_0.WriteCellValueBlocks(num, -1, ref body.content);
         xlbiff8Record_0.FinishRecord();
         xlbiff8Record_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Continue);
         for(int num4 = 0; num4 < num2; num4++) {
-          xlbiff8Record_0.WriteShort(A_0.runs[num4].Position());
-          xlbiff8Record_0.WriteSheetReference(A_0.runs[num4].Font());
+          xlbiff8Record_0.WriteShort(body.runs[num4].Position());
+          xlbiff8Record_0.WriteSheetReference(body.runs[num4].Font());
           xlbiff8Record_0.WritePadding(4); // reserved
         }
         if (num3 != 0) {
           // The terminator entry has the text length as its start and 6 reserved bytes in place of
           // a format reference.
-          xlbiff8Record_0.WriteShort(A_0.content.Length());
+          xlbiff8Record_0.WriteShort(body.content.Length());
           xlbiff8Record_0.WritePadding(6); // reserved
         }
         xlbiff8Record_0.FinishRecord();
@@ -569,8 +569,8 @@ internal class TextBody : IFileStream {
     return chunkRecord != null;
   }
 
-  internal void SetChunkRecord(ChunkStream.ChunkRecord A_0) {
-    chunkRecord = A_0;
+  internal void SetChunkRecord(ChunkStream.ChunkRecord record) {
+    chunkRecord = record;
   }
 
   private TextOrientationKind orientationKind;
@@ -586,20 +586,20 @@ internal class TextBody : IFileStream {
   /// Leaves flags, orientation, runs and the chunk record unset; used by Clone, which fills them
   /// through CopyFrom.
   /// </summary>
-  internal TextBody(ITextBodyHost A_0) {
+  internal TextBody(ITextBodyHost textHost) {
     content = CharBuffer.Empty;
-    host = A_0;
+    host = textHost;
   }
 
-  internal TextBody(ITextBodyHost A_0, string A_1, ParagraphFlags A_2) {
-    flags = A_2;
-    host = A_0;
+  internal TextBody(ITextBodyHost textHost, string text, ParagraphFlags paragraphFlags) {
+    flags = paragraphFlags;
+    host = textHost;
     content = CharBuffer.Empty;
     // A fresh body carries an empty chunk record so WriteState always has one to write.
     chunkRecord = new ChunkStream.ChunkRecord(0, ChunkStream.ChunkKind.KindF00D, TextAndByteHelpers.EmptyBytes, 0);
 
-    if(A_1 != null && A_1.Length != 0) {
-      SetText(A_1);
+    if(text != null && text.Length != 0) {
+      SetText(text);
       EnsureRuns(false);
     }
   }
@@ -607,7 +607,7 @@ internal class TextBody : IFileStream {
   /// <summary>
   /// New bodies default to centered both ways with auto-fit on.
   /// </summary>
-  internal TextBody(ITextBodyHost A_0, string A_1) : this(A_0, A_1, ParagraphFlags.HorizontalCenter | ParagraphFlags.VerticalCenter | ParagraphFlags.AutoFit) { }
+  internal TextBody(ITextBodyHost host, string text) : this(host, text, ParagraphFlags.HorizontalCenter | ParagraphFlags.VerticalCenter | ParagraphFlags.AutoFit) { }
 
   internal ShapeNote AsRichText {
     get { return (this as ShapeNote); }
@@ -739,16 +739,16 @@ internal class TextBody : IFileStream {
   /// through the workbook's format table, and swapped in; the old format gets Drop, as
   /// DetachRuns does.
   /// </summary>
-  internal void ApplyRunFormatting(CellFormat A_0, CellFormat A_1) {
+  internal void ApplyRunFormatting(CellFormat baseFormat, CellFormat extraFormat) {
     if(runs != null) {
       for(int i = 0; i < runs.Length; i++) {
         CellFormat format = runs[i].Font();
         CellFormat.ItemZetaRecord formats = Worksheet2.GetParentWorkbook().GetStyleCollection();
         CellFormat updated = formats.TakeFor(format);
-        if(A_0 != null)
-          updated.MergeFrom(A_0);
-        if(A_1 != null)
-          updated.MergeFrom(A_1);
+        if(baseFormat != null)
+          updated.MergeFrom(baseFormat);
+        if(extraFormat != null)
+          updated.MergeFrom(extraFormat);
         updated.ClearAllButDefault();
         updated.ClearOverridesKeepDefault();
         updated = formats.Swap(updated);
@@ -760,14 +760,14 @@ internal class TextBody : IFileStream {
   }
 
   /// <summary>
-  /// Releases run formats; with A_0 true the first run is kept unreleased and left alone at
+  /// Releases run formats; with keepFirst true the first run is kept unreleased and left alone at
   /// position 0, so text stays formatted after a reset.
   /// </summary>
-  internal void TrimRuns(bool A_0) {
+  internal void TrimRuns(bool keepFirst) {
     if(runs != null) {
-      for(int i = A_0 ? 1 : 0; i < runs.Length; i++)
+      for(int i = keepFirst ? 1 : 0; i < runs.Length; i++)
         runs[i].Font().Drop();
-      if(A_0 && HasRuns) {
+      if(keepFirst && HasRuns) {
         CellFormat first = FirstRun;
         runs = new CharBuffer.TextRun[1];
         runs[0] = new CharBuffer.TextRun(0, first);
@@ -782,51 +782,51 @@ internal class TextBody : IFileStream {
     TrimRuns(true);
   }
 
-  internal void SetSingleRun(CellFormat A_0) {
+  internal void SetSingleRun(CellFormat format) {
     // Existing run formats are released before being replaced.
     DetachRuns();
     runs = new CharBuffer.TextRun[1];
-    runs[0] = new CharBuffer.TextRun(0, A_0);
+    runs[0] = new CharBuffer.TextRun(0, format);
   }
 
-  internal void GetContents(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {
+  internal void GetContents(out CharBuffer textBuffer, out CharBuffer.TextRun[] textRuns) {
     // The caller always gets at least one run, even for empty text.
     EnsureRuns(true);
-    A_0 = content;
+    textBuffer = content;
     // In the legacy layout, empty text falls back to the host's text without changing the stored
     // content.
-    if(A_0.IsEmpty() && UseLegacyLayout) {
+    if(textBuffer.IsEmpty() && UseLegacyLayout) {
       string text = host.GetFallbackText();
       if(!string.IsNullOrEmpty(text))
-        A_0 = new CharBuffer(text);
+        textBuffer = new CharBuffer(text);
     }
 
-    A_1 = runs;
+    textRuns = runs;
   }
 
   internal string GetPlainText() {
     return content.ToString();
   }
 
-  internal void SetText(string A_0) {
-    content = new CharBuffer(A_0);
+  internal void SetText(string text) {
+    content = new CharBuffer(text);
   }
 
-  internal void CopyFrom(TextBody A_0) {
-    flags = A_0.flags;
-    orientationKind = A_0.orientationKind;
+  internal void CopyFrom(TextBody source) {
+    flags = source.flags;
+    orientationKind = source.orientationKind;
 
     // Runs are mapped from the source workbook into this host's workbook, since their formats
     // belong to a workbook.
-    if(A_0.runs != null)
-      runs = host.Worksheet.parentWorkbook.GetStyleCollection().CloneRuns(A_0.runs, A_0.Worksheet2.parentWorkbook, true);
+    if(source.runs != null)
+      runs = host.Worksheet.parentWorkbook.GetStyleCollection().CloneRuns(source.runs, source.Worksheet2.parentWorkbook, true);
 
-    chunkRecord = A_0.chunkRecord;
-    content.Assign(ref A_0.content);
+    chunkRecord = source.chunkRecord;
+    content.Assign(ref source.content);
   }
 
-  internal virtual TextBody Clone(ITextBodyHost A_0) {
-    TextBody textBody = new TextBody(A_0);
+  internal virtual TextBody Clone(ITextBodyHost host) {
+    TextBody textBody = new TextBody(host);
     textBody.CopyFrom(this);
     return textBody;
   }
@@ -838,15 +838,15 @@ internal class TextBody : IFileStream {
     }
   }
 
-  internal bool RunsEqual(TextBody A_0) {
+  internal bool RunsEqual(TextBody other) {
     // The same array, or both null, counts as equal; one null array and one non-null do not.
-    if(runs == A_0.runs)
+    if(runs == other.runs)
       return true;
-    if(runs != null && A_0.runs != null) {
+    if(runs != null && other.runs != null) {
       int num = runs.Length;
-      if(num == A_0.runs.Length) {
+      if(num == other.runs.Length) {
         for(int i = 0; i < num; i++) {
-          if(!runs[i].Equals(ref A_0.runs[i]))
+          if(!runs[i].Equals(ref other.runs[i]))
             return false;
         }
         return true;
@@ -857,10 +857,10 @@ internal class TextBody : IFileStream {
 
   internal virtual void Render(FormulaNodes.NodeVisitor A_0, Worksheet2 A_1) { }
 
-  internal void BindToSource(ElementReader A_0) {
+  internal void BindToSource(ElementReader xmlReader) {
     RootElementHandler handler = new RootElementHandler();
     handler.owner = this;
-    handler.reader = A_0;
+    handler.reader = xmlReader;
     handler.paragraphState = handler.reader.StyleTable;
     handler.paragraphState.Initialize(UseLegacyLayout);
     handler.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(handler.HandleRootElement));
@@ -870,11 +870,11 @@ internal class TextBody : IFileStream {
   /// Writes the body element, then one paragraph per line; "\r\n" and "\n" both end a line. The run
   /// cursor is shared so each paragraph resumes from the last run used.
   /// </summary>
-  internal void WriteLines(ElementWriter2 A_0, string A_1, string A_2) {
-    A_0.WriteStartNsElement(A_1, A_2);
-    WriteBodyProperties(A_0);
-    A_0.WriteStartNsElement("a", "lstStyle");
-    A_0.CloseElement();
+  internal void WriteLines(ElementWriter2 writer, string prefix, string localName) {
+    writer.WriteStartNsElement(prefix, localName);
+    WriteBodyProperties(writer);
+    writer.WriteStartNsElement("a", "lstStyle");
+    writer.CloseElement();
     char c = '\r';
     char c2 = '\n';
     int num = 0;
@@ -888,20 +888,20 @@ internal class TextBody : IFileStream {
       bool flag2;
       if(flag2 = flag)
         num4--;
-      WriteParagraph(A_0, num, num4, ref num2);
+      WriteParagraph(writer, num, num4, ref num2);
       // Skips two characters after "\r\n" and one after a bare "\n". Example: "ab\r\ncd" gives
       // paragraphs [0,2) and [4,6).
       num = num4 + (flag2 ? 2 : 1);
     }
     // The text after the last newline, possibly empty, is always written as a final paragraph.
-    WriteParagraph(A_0, num, content.Length(), ref num2);
-    A_0.CloseElement();
+    WriteParagraph(writer, num, content.Length(), ref num2);
+    writer.CloseElement();
   }
 
-  private void ReadBodyProperties(ElementReader A_0) {
+  private void ReadBodyProperties(ElementReader xmlReader) {
     BodyPropertiesHandler handler = new BodyPropertiesHandler();
     handler.owner = this;
-    handler.reader = A_0;
+    handler.reader = xmlReader;
     handler.paragraphState = handler.reader.StyleTable;
     handler.hasRotation = false;
     handler.isWordArtVertical = false;
@@ -921,26 +921,26 @@ internal class TextBody : IFileStream {
       handler.reader.SkipElement();
   }
 
-  private void ReadInset(ElementReader A_0, PropertyBag.LinePropertyId A_1) {
+  private void ReadInset(ElementReader reader, PropertyBag.LinePropertyId propertyId) {
     PropertyBag.GradientStopOps properties = host.Properties;
     if(properties != null) {
-      int num = A_0.ReadInt();
+      int num = reader.ReadInt();
       // Insets are stored as unsigned values; a negative attribute is carried over through the
       // cast.
-      properties.SetValue(A_1, (uint) num);
+      properties.SetValue(propertyId, (uint) num);
       return;
     }
-    A_0.SkipAttribute();
+    reader.SkipAttribute();
   }
 
-  private void WriteInset(ElementWriter2 A_0, string A_1, PropertyBag.GradientStopOps A_2, PropertyBag.LinePropertyId A_3) {
-    PropertyBag value = A_2.Find(A_3);
+  private void WriteInset(ElementWriter2 writer, string attributeName, PropertyBag.GradientStopOps properties, PropertyBag.LinePropertyId propertyId) {
+    PropertyBag value = properties.Find(propertyId);
     if(value != null)
-      A_0.WriteStringAttribute(A_1, value.GetUInt().ToString());
+      writer.WriteStringAttribute(attributeName, value.GetUInt().ToString());
   }
 
-  private void WriteBodyProperties(ElementWriter2 A_0) {
-    A_0.WriteStartNsElement("a", "bodyPr");
+  private void WriteBodyProperties(ElementWriter2 writer) {
+    writer.WriteStartNsElement("a", "bodyPr");
     if(UseLegacyLayout) {
       double num;
       bool flag;
@@ -948,9 +948,9 @@ internal class TextBody : IFileStream {
       host.GetRotation(out num, out flag, out flag2);
       // In the legacy layout rotation is written only when the host's third flag is false.
       if(!flag2) {
-        A_0.WriteAngleAttribute("rot", num);
+        writer.WriteAngleAttribute("rot", num);
         string text = flag ? "wordArtVert" : "horz";
-        A_0.WriteStringAttribute("vert", text);
+        writer.WriteStringAttribute("vert", text);
       }
     }
     else {
@@ -974,15 +974,15 @@ internal class TextBody : IFileStream {
           break;
       }
       if(text != null)
-        A_0.WriteStringAttribute("vert", text);
+        writer.WriteStringAttribute("vert", text);
       if(properties != null) {
-        WriteInset(A_0, "lIns", properties, PropertyBag.LinePropertyId.Id0081);  // left
-        WriteInset(A_0, "tIns", properties, PropertyBag.LinePropertyId.Id0082);  // top
-        WriteInset(A_0, "rIns", properties, PropertyBag.LinePropertyId.Id0083);  // right
-        WriteInset(A_0, "bIns", properties, PropertyBag.LinePropertyId.Id0084);  // bottom
+        WriteInset(writer, "lIns", properties, PropertyBag.LinePropertyId.Id0081);  // left
+        WriteInset(writer, "tIns", properties, PropertyBag.LinePropertyId.Id0082);  // top
+        WriteInset(writer, "rIns", properties, PropertyBag.LinePropertyId.Id0083);  // right
+        WriteInset(writer, "bIns", properties, PropertyBag.LinePropertyId.Id0084);  // bottom
       }
       // Always written as false; the reader ignores it.
-      A_0.WriteBoolAttribute("rtlCol", false);
+      writer.WriteBoolAttribute("rtlCol", false);
       text = null;
       switch(VerticalAlignment) {
         case VAlign.Bottom:
@@ -995,17 +995,17 @@ internal class TextBody : IFileStream {
           break;
       }
       if(text != null)
-        A_0.WriteStringAttribute("anchor", text);
+        writer.WriteStringAttribute("anchor", text);
       if(properties != null && properties.GetAutoSize())
-        A_0.WriteToggleElementNs("a", "spAutoFit", true);
+        writer.WriteToggleElementNs("a", "spAutoFit", true);
     }
-    A_0.CloseElement();
+    writer.CloseElement();
   }
 
-  internal void BeginParagraphs(ElementReader A_0) {
+  internal void BeginParagraphs(ElementReader xmlReader) {
     ParagraphElementHandler handler = new ParagraphElementHandler();
     handler.owner = this;
-    handler.reader = A_0;
+    handler.reader = xmlReader;
     handler.paragraphState = handler.reader.StyleTable;
     handler.paragraphState.ResetState(GetDefaultRunFormat(true));
     handler.reader.ReadChildren(NameScope.DrawingNamespace, new ReaderCallback(handler.HandleParagraphElement));
@@ -1015,77 +1015,77 @@ internal class TextBody : IFileStream {
   /// Only acts when a format is pending; in the legacy layout the pending format is first copied
   /// and kept in the state, then runs past the first are dropped and both pending entries cleared.
   /// </summary>
-  private void FlushPendingFormat(LayoutState A_0) {
-    if(A_0.CachedNode != null) {
-      if(A_0.Active)
-        A_0.PendingNode = Worksheet2.GetParentWorkbook().GetStyleCollection().TakeFor(A_0.CachedNode);
+  private void FlushPendingFormat(LayoutState state) {
+    if(state.CachedNode != null) {
+      if(state.Active)
+        state.PendingNode = Worksheet2.GetParentWorkbook().GetStyleCollection().TakeFor(state.CachedNode);
       TrimRuns(false);
-      A_0.CachedNode = null;
-      A_0.SecondaryNode = null;
+      state.CachedNode = null;
+      state.SecondaryNode = null;
     }
   }
 
   /// <summary>
-  /// Writes one paragraph for characters [A_1, A_2). A_3 indexes the run to start from and is
+  /// Writes one paragraph for characters [start, end). runIndex indexes the run to start from and is
   /// advanced so the next paragraph does not rescan finished runs.
   /// </summary>
-  private void WriteParagraph(ElementWriter2 A_0, int A_1, int A_2, ref int A_3) {
-    A_0.WriteStartNsElement("a", "p");
+  private void WriteParagraph(ElementWriter2 writer, int start, int end, ref int runIndex) {
+    writer.WriteStartNsElement("a", "p");
     bool flag = UseLegacyLayout;
     CellFormat defaultFormat = GetDefaultRunFormat(true);
-    WriteParagraphProperties(A_0, defaultFormat, flag);
+    WriteParagraphProperties(writer, defaultFormat, flag);
     if(runs != null) {
-      int num = A_2 - A_1;
+      int num = end - start;
       int num2 = runs.Length;
-      for(int i = A_3; i < num2; i++) {
+      for(int i = runIndex; i < num2; i++) {
         int num3 = runs[i].Position();
         // Runs that start before the paragraph are skipped, except the last one, which is moved to
         // the paragraph start so it still formats it.
-        if(num3 < A_1) {
+        if(num3 < start) {
           if(i + 1 < num2)
             continue;
-          num3 = A_1;
+          num3 = start;
         }
-        else if(num3 > A_1) {
-          num3 = A_1;
+        else if(num3 > start) {
+          num3 = start;
           i--;
         }
-        if(num3 >= A_2) {
+        if(num3 >= end) {
           // A run that would start at or past the paragraph end becomes the end-of-paragraph
           // properties instead of a text run.
-          if(num == 0 || num3 >= A_2)
-            WriteRunProperties(A_0, "endParaRPr", runs[i].Font(), defaultFormat, flag);
+          if(num == 0 || num3 >= end)
+            WriteRunProperties(writer, "endParaRPr", runs[i].Font(), defaultFormat, flag);
           break;
         }
-        A_0.WriteStartNsElement("a", "r");
+        writer.WriteStartNsElement("a", "r");
         CellFormat runFormat = runs[i].Font();
-        WriteRunProperties(A_0, "rPr", runFormat, defaultFormat, flag);
+        WriteRunProperties(writer, "rPr", runFormat, defaultFormat, flag);
         int num4 = i + 1;
         int num5;
         if(num4 < num2) {
           num5 = runs[num4].Position();
           // The run's text is cut at the paragraph end even if the next run starts later.
-          num5 = Math.Min(num5, A_2);
-          A_3 = num4;
+          num5 = Math.Min(num5, end);
+          runIndex = num4;
         }
         else
-          num5 = A_2;
+          num5 = end;
 
-        if(num5 > A_1) {
-          A_0.WriteStartNsElement("a", "t");
-          A_0.WriteBufferRange(ref content, A_1, num5 - A_1);
-          A_1 = num5;
-          A_0.CloseElement();
+        if(num5 > start) {
+          writer.WriteStartNsElement("a", "t");
+          writer.WriteBufferRange(ref content, start, num5 - start);
+          start = num5;
+          writer.CloseElement();
         }
 
-        A_0.CloseElement();
+        writer.CloseElement();
       }
     }
-    A_0.CloseElement();
+    writer.CloseElement();
   }
 
-  private static string AlignmentToString(ParagraphFlags A_0) {
-    switch(A_0) {
+  private static string AlignmentToString(ParagraphFlags alignment) {
+    switch(alignment) {
       case ParagraphFlags.HorizontalDistributed:
         return "dist";
       case ParagraphFlags.HorizontalLeft:
@@ -1101,12 +1101,12 @@ internal class TextBody : IFileStream {
     return "l";
   }
 
-  private static ParagraphFlags ParseAlignment(string A_0) {
-    if(!(A_0 == "dist")) {
-      if(!(A_0 == "just")) {
-        if(!(A_0 == "ctr")) {
-          if(!(A_0 == "l")) {
-            if(A_0 == "r")
+  private static ParagraphFlags ParseAlignment(string value) {
+    if(!(value == "dist")) {
+      if(!(value == "just")) {
+        if(!(value == "ctr")) {
+          if(!(value == "l")) {
+            if(value == "r")
               return ParagraphFlags.HorizontalRight;
             // Unknown alignment values are read as left.
             return ParagraphFlags.HorizontalLeft;
@@ -1120,10 +1120,10 @@ internal class TextBody : IFileStream {
     return ParagraphFlags.HorizontalDistributed;
   }
 
-  private void ReadParagraphProperties(ElementReader A_0) {
+  private void ReadParagraphProperties(ElementReader xmlReader) {
     ParagraphPropertiesHandler handler = new ParagraphPropertiesHandler();
     handler.owner = this;
-    handler.reader = A_0;
+    handler.reader = xmlReader;
     // Clears the state's last run format before reading, so the first run of the paragraph is
     // always added.
     handler.reader.StyleTable.SecondaryNode = null;
@@ -1131,62 +1131,62 @@ internal class TextBody : IFileStream {
     handler.reader.ReadChildren(new ReaderCallback(handler.HandleDefaultRunProperties));
   }
 
-  private void WriteParagraphProperties(ElementWriter2 A_0, CellFormat A_1, bool A_2) {
-    A_0.WriteStartNsElement("a", "pPr");
-    if(A_2) {
+  private void WriteParagraphProperties(ElementWriter2 writer, CellFormat defaultFormat, bool legacyLayout) {
+    writer.WriteStartNsElement("a", "pPr");
+    if(legacyLayout) {
       // In the legacy layout centered text omits algn, and an empty body keeps the first run's
       // format in defRPr so it survives a round trip.
       if(HorizontalAlignment != HAlign.Center)
-        A_0.WriteStringAttribute("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
+        writer.WriteStringAttribute("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
       if(HasRuns && !HasText)
-        WriteRunProperties(A_0, "defRPr", FirstRun, A_1, A_2);
+        WriteRunProperties(writer, "defRPr", FirstRun, defaultFormat, legacyLayout);
       else {
-        A_0.WriteStartNsElement("a", "defRPr");
-        A_0.CloseElement();
+        writer.WriteStartNsElement("a", "defRPr");
+        writer.CloseElement();
       }
     }
     else
-      A_0.WriteStringAttribute("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
-    A_0.CloseElement();
+      writer.WriteStringAttribute("algn", TextBody.AlignmentToString(flags & ParagraphFlags.HorizontalDistributed));
+    writer.CloseElement();
   }
 
-  private void ReadRunProperties(ElementReader A_0, bool A_1) {
+  private void ReadRunProperties(ElementReader xmlReader, bool addRun) {
     RunPropertiesHandler handler = new RunPropertiesHandler();
     handler.owner = this;
-    handler.reader = A_0;
+    handler.reader = xmlReader;
     LayoutState paragraphState = handler.reader.StyleTable;
     handler.runFormat = CreateRunFormat(paragraphState);
     handler.reader.ReadAttributes(new ReaderCallback(handler.HandleRunProperty));
     handler.reader.ReadChildren(new ReaderCallback(handler.HandleRunFontOrFill));
     paragraphState.PrimaryNode = handler.runFormat;
-    if(A_1)
+    if(addRun)
       AddRun(paragraphState, handler.runFormat);
   }
 
-  private void WriteRunProperties(ElementWriter2 A_0, string A_1, CellFormat A_2, CellFormat A_3, bool A_4) {
+  private void WriteRunProperties(ElementWriter2 writer, string elementName, CellFormat runFormat, CellFormat defaultFormat, bool legacyLayout) {
     bool flag;
     // With no custom host format and a run equal to the default, an empty element is written.
-    if(!(flag = host.HasCustomRunFormat(false)) && A_3 == A_2) {
-      A_0.WriteStartNsElement("a", A_1);
-      A_0.CloseElement();
+    if(!(flag = host.HasCustomRunFormat(false)) && defaultFormat == runFormat) {
+      writer.WriteStartNsElement("a", elementName);
+      writer.CloseElement();
       return;
     }
 
-    A_0.WriteStartNsElement("a", A_1);
+    writer.WriteStartNsElement("a", elementName);
 
-    if(!A_4)
-      A_0.WriteStringAttribute("lang", "en-US");
-    if(flag || A_3.GetSize() != A_2.GetSize())
-      A_0.WriteIntAttribute("sz", A_2.GetSize() * 5);
-    if(flag || A_3.IsBold() != A_2.IsBold())
-      A_0.WriteBoolAttribute("b", A_2.IsBold());
+    if(!legacyLayout)
+      writer.WriteStringAttribute("lang", "en-US");
+    if(flag || defaultFormat.GetSize() != runFormat.GetSize())
+      writer.WriteIntAttribute("sz", runFormat.GetSize() * 5);
+    if(flag || defaultFormat.IsBold() != runFormat.IsBold())
+      writer.WriteBoolAttribute("b", runFormat.IsBold());
     // Italic, underline, strike and baseline are written only when set, since a run without them
     // matches the default.
-    if(A_2.IsItalic())
-      A_0.WriteBoolAttribute("i", A_2.IsItalic());
-    if(A_2.GetUnderlineStyle() != UnderlineStyle.None) {
+    if(runFormat.IsItalic())
+      writer.WriteBoolAttribute("i", runFormat.IsItalic());
+    if(runFormat.GetUnderlineStyle() != UnderlineStyle.None) {
       string text = null;
-      switch(A_2.GetUnderlineStyle()) {
+      switch(runFormat.GetUnderlineStyle()) {
         case UnderlineStyle.Single:
           text = "sng";
           break;
@@ -1195,111 +1195,111 @@ internal class TextBody : IFileStream {
           break;
       }
       if(text != null)
-        A_0.WriteStringAttribute("u", text);
+        writer.WriteStringAttribute("u", text);
     }
-    if(A_2.IsStrikethrough())
-      A_0.WriteStringAttribute("strike", "sngStrike");
+    if(runFormat.IsStrikethrough())
+      writer.WriteStringAttribute("strike", "sngStrike");
     int num = 0;
-    if(A_2.IsSubscript())
+    if(runFormat.IsSubscript())
       num = -25000;
-    else if(A_2.IsSuperscript())
+    else if(runFormat.IsSuperscript())
       num = 30000;
     if(num != 0)
-      A_0.WriteIntAttribute("baseline", num);
-    if(ColorValue2.AreDifferent(A_3.GetColor(), A_2.GetColor())) {
-      A_0.WriteStartNsElement("a", "solidFill");
-      ColorValue.ColorIo.Write(A_2.GetColor().ToShapeColor(Worksheet2.GetParentWorkbook(), true), A_0);
-      A_0.CloseElement();
+      writer.WriteIntAttribute("baseline", num);
+    if(ColorValue2.AreDifferent(defaultFormat.GetColor(), runFormat.GetColor())) {
+      writer.WriteStartNsElement("a", "solidFill");
+      ColorValue.ColorIo.Write(runFormat.GetColor().ToShapeColor(Worksheet2.GetParentWorkbook(), true), writer);
+      writer.CloseElement();
     }
-    if(A_3.GetName() != A_2.GetName()) {
-      A_0.WriteStartNsElement("a", "latin");
-      A_0.WriteStringAttribute("typeface", A_2.GetName());
-      A_0.CloseElement();
+    if(defaultFormat.GetName() != runFormat.GetName()) {
+      writer.WriteStartNsElement("a", "latin");
+      writer.WriteStringAttribute("typeface", runFormat.GetName());
+      writer.CloseElement();
     }
 
-    A_0.CloseElement();
+    writer.CloseElement();
   }
 
-  internal void ApplyColor(BiffRecordWriter A_0, int A_1, bool A_2) {
-    CellFormat format = A_0.GetSheetReference();
+  internal void ApplyColor(BiffRecordWriter reader, int rgb, bool A_2) {
+    CellFormat format = reader.GetSheetReference();
     CellFormat.ItemZetaRecord formats = Worksheet2.GetParentWorkbook().GetStyleCollection();
     CellFormat updated = formats.TakeFor(format);
-    // A_1 packs red, green and blue in bits 16-23, 8-15 and 0-7; for example 0x336699 gives 51,
+    // rgb packs red, green and blue in bits 16-23, 8-15 and 0-7; for example 0x336699 gives 51,
     // 102, 153.
-    updated.SetColor(ColorValue2.FromRgb((A_1 >> 16) & 255, (A_1 >> 8) & 255, A_1 & 255));
+    updated.SetColor(ColorValue2.FromRgb((rgb >> 16) & 255, (rgb >> 8) & 255, rgb & 255));
     format = formats.Swap(updated);
     if(A_2)
       format.method_17();
     SetSingleRun(format);
   }
 
-  internal void WriteDefaultRunProperties(BiffRecordWriter A_0) {
+  internal void WriteDefaultRunProperties(BiffRecordWriter writer) {
     if(HasRuns) {
       CellFormat format = FirstRun;
       // Written only when the first run's format differs from the default or the host forces
       // custom formats.
       if(host.HasCustomRunFormat(true) || format != GetDefaultRunFormat(false)) {
-        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.FontX);
-        A_0.WriteSheetReference(format);
-        A_0.FinishRecord();
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.FontX);
+        writer.WriteSheetReference(format);
+        writer.FinishRecord();
       }
     }
   }
 
-  internal void ReadRuns(BiffRecordWriter A_0) {
-    ushort num = A_0.ReadUInt16();
+  internal void ReadRuns(BiffRecordWriter reader) {
+    ushort num = reader.ReadUInt16();
     // The count is read as unsigned, so up to 65535 runs; an empty record gives an empty, non-null
     // array.
     runs = new CharBuffer.TextRun[num];
     for(int i = 0; i < num; i++) {
-      int num2 = A_0.ReadInt16();
-      CellFormat format = A_0.GetSheetReference();
+      int num2 = reader.ReadInt16();
+      CellFormat format = reader.GetSheetReference();
       runs[i] = new CharBuffer.TextRun(num2, format);
     }
   }
 
-  internal void WriteRuns(BiffRecordWriter A_0) {
+  internal void WriteRuns(BiffRecordWriter writer) {
     // A single run is already the default run, so the record is written only for two or more.
     if(HasMultipleRuns) {
-      A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.AlRuns);
+      writer.WriteRecordHeader(BiffRecordWriter.RecordType2.AlRuns);
       int num = runs.Length;
-      A_0.WriteShort(num);
+      writer.WriteShort(num);
       for(int i = 0; i < num; i++) {
-        A_0.WriteShort(runs[i].Position());
-        A_0.WriteSheetReference(runs[i].Font());
+        writer.WriteShort(runs[i].Position());
+        writer.WriteSheetReference(runs[i].Font());
       }
-      A_0.FinishRecord();
+      writer.FinishRecord();
     }
   }
 
-  internal void ReadBinary(BiffRecordWriter A_0) {
-    flags = (ParagraphFlags) A_0.ReadUInt16();
-    orientationKind = (TextOrientationKind) A_0.ReadUInt16();
-    A_0.SkipBytes(6); // reserved
-    int num = A_0.ReadUInt16();
+  internal void ReadBinary(BiffRecordWriter reader) {
+    flags = (ParagraphFlags) reader.ReadUInt16();
+    orientationKind = (TextOrientationKind) reader.ReadUInt16();
+    reader.SkipBytes(6); // reserved
+    int num = reader.ReadUInt16();
     // The run block size is stored in bytes; 8 bytes per entry gives the run count.
-    int num2 = A_0.ReadUInt16() / 8;
-    A_0.SkipBytes(4); // reserved
+    int num2 = reader.ReadUInt16() / 8;
+    reader.SkipBytes(4); // reserved
     // Any bytes left in the header record are skipped so reading starts at the continuation data.
-    if(A_0.AvailableBytes() != 0)
-      A_0.SkipBytes(A_0.AvailableBytes());
+    if(reader.AvailableBytes() != 0)
+      reader.SkipBytes(reader.AvailableBytes());
     if(num != 0 || num2 != 0) {
-      int num3 = A_0.ReadByte();
-      A_0.ReadContinuedFlags(num, num3, ref content);
+      int num3 = reader.ReadByte();
+      reader.ReadContinuedFlags(num, num3, ref content);
       runs = new CharBuffer.TextRun[num2];
       for(int i = 0; i < num2; i++) {
-        int num4 = A_0.ReadUInt16();
+        int num4 = reader.ReadUInt16();
         CellFormat format;
         if(i < num2 - 1) {
-          format = A_0.GetSheetReference();
+          format = reader.GetSheetReference();
         }
         else {
-          format = A_0.Tracker.Items737.method_0(0);
-          A_0.SkipBytes(2); // reserved
+          format = reader.Tracker.Items737.method_0(0);
+          reader.SkipBytes(2); // reserved
         }
         runs[i] = new CharBuffer.TextRun(num4, format);
         format.method_17();
-        A_0.SkipBytes(4); // reserved
+        reader.SkipBytes(4); // reserved
       }
     }
   }
@@ -1352,9 +1352,9 @@ internal class TextBody : IFileStream {
     }
   }
 
-  private void EnsureRuns(bool A_0) {
-    // Empty text gets a default run only when A_0 asks for one; otherwise runs stays null.
-    if(A_0 || content.Length() != 0) {
+  private void EnsureRuns(bool evenIfEmpty) {
+    // Empty text gets a default run only when evenIfEmpty asks for one; otherwise runs stays null.
+    if(evenIfEmpty || content.Length() != 0) {
       if(runs == null) {
         runs = new CharBuffer.TextRun[1];
         Workbook2 workbook = host.Worksheet.parentWorkbook;
@@ -1365,23 +1365,23 @@ internal class TextBody : IFileStream {
     }
   }
 
-  private void BeginRun(LayoutState A_0) {
-    CellFormat format = CreateRunFormat(A_0);
-    AddRun(A_0, format);
+  private void BeginRun(LayoutState state) {
+    CellFormat format = CreateRunFormat(state);
+    AddRun(state, format);
   }
 
-  private void AddRun(LayoutState A_0, CellFormat A_1) {
+  private void AddRun(LayoutState state, CellFormat format) {
     // The paragraph's pending format is merged in, the host adjusts it, and the result is passed
     // through the workbook's format table before comparing.
-    if(A_0.PendingNode != null)
-      A_1.MergeFrom(A_0.PendingNode);
-    host.ApplyRunFormat(A_1);
-    A_1 = Worksheet2.GetParentWorkbook().GetStyleCollection().Swap(A_1);
+    if(state.PendingNode != null)
+      format.MergeFrom(state.PendingNode);
+    host.ApplyRunFormat(format);
+    format = Worksheet2.GetParentWorkbook().GetStyleCollection().Swap(format);
     // A run is added only when the format differs from the last one, so repeated identical formats
     // do not split runs; the run starts at the current text end.
-    if(A_1 != A_0.SecondaryNode) {
-      runs = CharBuffer.TextRun.DependentHasher.Append(runs, content.Length(), A_1);
-      A_0.SecondaryNode = A_1;
+    if(format != state.SecondaryNode) {
+      runs = CharBuffer.TextRun.DependentHasher.Append(runs, content.Length(), format);
+      state.SecondaryNode = format;
     }
   }
 
@@ -1389,11 +1389,11 @@ internal class TextBody : IFileStream {
     return host.GetDefaultRunFormat(A_0);
   }
 
-  private CellFormat CreateRunFormat(LayoutState A_0) {
-    CellFormat format = Worksheet2.GetParentWorkbook().GetStyleCollection().TakeFor(A_0.CurrentNode);
+  private CellFormat CreateRunFormat(LayoutState state) {
+    CellFormat format = Worksheet2.GetParentWorkbook().GetStyleCollection().TakeFor(state.CurrentNode);
     // In the legacy layout the copied format has two properties reset before the run's own
     // attributes are applied.
-    if(A_0.Active) {
+    if(state.Active) {
       format.ClearOverridesKeepDefault();
       format.MarkDefault();
     }
@@ -1415,15 +1415,15 @@ internal class TextBody : IFileStream {
     return host.Worksheet.LastModifiedStamp();
   }
 
-  void IFileStream.Read(out CharBuffer A_0, out CharBuffer.TextRun[] A_1) {
-    GetContents(out A_0, out A_1);
+  void IFileStream.Read(out CharBuffer text, out CharBuffer.TextRun[] textRuns) {
+    GetContents(out text, out textRuns);
   }
 
-  void IFileStream.Write(ref CharBuffer A_0, CharBuffer.TextRun[] A_1) {
+  void IFileStream.Write(ref CharBuffer text, CharBuffer.TextRun[] textRuns) {
     // The incoming text replaces the current text only when it differs.
-    if(!content.Equals(ref A_0))
-      content.Assign(ref A_0);
-    runs = A_1;
+    if(!content.Equals(ref text))
+      content.Assign(ref text);
+    runs = textRuns;
     // Run formats from the caller are taken as given; a default run is added only if none exist
     // and text is present.
     EnsureRuns(false);

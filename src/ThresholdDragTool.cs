@@ -75,8 +75,8 @@ internal abstract class ThresholdDragTool : InteractionTool
 		this.GetLayer().MoveShapes(A_0, A_1, A_2, A_3, A_4);
 	}
 
-	internal ThresholdDragTool(SheetInputHandler A_0, ShapeEditorBase A_1) : base(A_0)
+	internal ThresholdDragTool(SheetInputHandler handler, ShapeEditorBase editor) : base(handler)
 	{
-		this.shapeEditor = A_1;
+		this.shapeEditor = editor;
 	}
 }

@@ -11,7 +11,7 @@ internal class TimedCursorMode : SheetInputHandler
 
 	private System.Windows.Forms.Timer timer_1;
 
-	internal TimedCursorMode(IApplicationWindow A_0) : base(A_0)
+	internal TimedCursorMode(IApplicationWindow window) : base(window)
 	{
 		timer_0 = new System.Windows.Forms.Timer();
 		timer_0.Interval = 50;

@@ -33,8 +33,8 @@ internal class TooltipManager : IQueryTable {
       workbookView = null;
     }
 
-    void IQueryTable.Hide(Rotation A_0) {
-      HideToolTip(A_0);
+    void IQueryTable.Hide(Rotation key) {
+      HideToolTip(key);
     }
 
     void IQueryTable.HideAll() {
@@ -59,20 +59,20 @@ internal class TooltipManager : IQueryTable {
       }
     }
 
-    void IQueryTable.Show(Rotation A_0, Precision A_1, string A_2, string A_3, int A_4, int A_5, int A_6, bool A_7) {
-      ToolTip toolTip = GetToolTip(A_0);
+    void IQueryTable.Show(Rotation key, Precision icon, string title, string text, int x, int y, int duration, bool fading) {
+      ToolTip toolTip = GetToolTip(key);
       if (toolTip == null) {
         toolTip = new ToolTip();
         if (toolTips == null) {
           toolTips = new Dictionary<Rotation, ToolTip>();
         }
-        toolTips.Add(A_0, toolTip);
+        toolTips.Add(key, toolTip);
       }
-      toolTip.UseFading = A_7;
+      toolTip.UseFading = fading;
       // The Precision value is cast directly to ToolTipIcon, so their numeric values must line up.
-      toolTip.ToolTipIcon = (ToolTipIcon)A_1;
-      toolTip.ToolTipTitle = A_2;
-      toolTip.Show(A_3, GetWorkbookView(), A_4, A_5, A_6);
+      toolTip.ToolTipIcon = (ToolTipIcon)icon;
+      toolTip.ToolTipTitle = title;
+      toolTip.Show(text, GetWorkbookView(), x, y, duration);
     }
 
     private bool HasToolTips() {
