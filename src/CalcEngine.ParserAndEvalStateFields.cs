@@ -416,7 +416,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 // Inside a frame the link is looked up by the current text alone. Otherwise it is
                 // keyed by the book text together with the name text.
-                link = document.method_101(struct97_0.BookName, false);
+                link = document.ResolveBookLink(struct97_0.BookName, false);
             }
             else
             {

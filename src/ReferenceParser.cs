@@ -300,7 +300,7 @@ internal struct ReferenceParser
                 this.BookName = new FormulaCursor(this.BookName.GetSymbols(), buffer);
             }
 
-            result = workbook.method_101(this.BookName, false);
+            result = workbook.ResolveBookLink(this.BookName, false);
             if (result == null) return null;
 
             workbook.owningSet.calcEngine.struct89_0.method_1(result);
@@ -348,7 +348,7 @@ internal struct ReferenceParser
                 // a sheet span has no such fallback.
                 if (this.LastSheet.GetEnd() != 0) return null;
 
-                result = workbook.method_101(this.FirstSheet, false);
+                result = workbook.ResolveBookLink(this.FirstSheet, false);
                 if (result == null) return null;
 
                 workbook.owningSet.calcEngine.struct89_0.method_1(result);

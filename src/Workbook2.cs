@@ -1317,7 +1317,7 @@ internal partial class Workbook2 : CalcBase, IWorkbook, IPrintable
 		this.worksheets.Invalidate();
 	}
 
-	internal FormulaNodes.ExternalLink method_101(FormulaCursor cursor, bool includeAll)
+	internal FormulaNodes.ExternalLink ResolveBookLink(FormulaCursor cursor, bool includeAll)
 	{
 		NameScope scope = this.owningSet.calcEngine.Context.StateRef.get_Parent();
 		Workbook2 workbook = null;

@@ -346,9 +346,9 @@ internal partial class WorkbookContext
             return null;
         }
 
-        private static Stream MakeSeekable(Stream A_0)
+        private static Stream MakeSeekable(Stream stream)
         {
-            return ChunkStream2.FromStream(A_0);
+            return ChunkStream2.FromStream(stream);
         }
 
     }

@@ -78,23 +78,23 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		validationEnabled = true;
 	}
 
-	internal static WorkbookSetContext GetForWorkbookSet(IWorkbookSet A_0)
+	internal static WorkbookSetContext GetForWorkbookSet(IWorkbookSet workbookSet)
 	{
-		if (A_0 == null)
+		if (workbookSet == null)
 		{
 			throw new ArgumentException("IWorkbookSet cannot be null.");
 		}
 		// The cast throws InvalidCastException for any IWorkbookSet that is not a WorkbookContext,
 		// so only sets of that concrete type can carry a context.
-		WorkbookContext context = (WorkbookContext)A_0;
+		WorkbookContext context = (WorkbookContext)workbookSet;
 		if (context.GetCommandManager() == null)
 		{
-			WorkbookSetContext setContext = new WorkbookSetContext(A_0);
+			WorkbookSetContext setContext = new WorkbookSetContext(workbookSet);
 			// The context is stored on the set before the command manager is created, so anything
 			// CreateCommandManager reaches through the set already finds this context rather than
 			// building a second one.
 			context.method_37(setContext);
-			setContext.commandManager = CommandManager.CreateCommandManager(A_0);
+			setContext.commandManager = CommandManager.CreateCommandManager(workbookSet);
 		}
 		return (WorkbookSetContext)context.GetCommandManager();
 	}
@@ -136,10 +136,10 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	void IWorkbookNotifier.OnCalculationStateChanged(CalculationState A_0)
+	void IWorkbookNotifier.OnCalculationStateChanged(CalculationState state)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.Calculate);
-		eventArgs.SetCalculationState(A_0);
+		eventArgs.SetCalculationState(state);
 		PostEvent(eventArgs);
 	}
 
@@ -149,27 +149,27 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnRangeChanged(IRange A_0, CalcRequest A_1)
+	void IWorkbookNotifier.OnRangeChanged(IRange range, CalcRequest request)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.RangeChanged);
-		eventArgs.SetRange(A_0);
-		eventArgs.SetCalcRequest(A_1);
+		eventArgs.SetRange(range);
+		eventArgs.SetCalcRequest(request);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnShapesChanged(IWorksheetShapes A_0, ObjectChangeKind A_1)
+	void IWorkbookNotifier.OnShapesChanged(IWorksheetShapes shapes, ObjectChangeKind kind)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.ShapesChanged);
-		eventArgs.SetShapes(A_0);
-		eventArgs.SetObjectChangeKind(A_1);
+		eventArgs.SetShapes(shapes);
+		eventArgs.SetObjectChangeKind(kind);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnChartChanged(IChart A_0, CellEventKind A_1)
+	void IWorkbookNotifier.OnChartChanged(IChart chart, CellEventKind kind)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.ChartChanged);
-		eventArgs.SetChart(A_0);
-		eventArgs.SetChartChange(A_1);
+		eventArgs.SetChart(chart);
+		eventArgs.SetChartChange(kind);
 		PostEvent(eventArgs);
 	}
 
@@ -189,28 +189,28 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	void IWorkbookNotifier.OnActiveCellChanged(IWorksheet A_0, int A_1, int A_2)
+	void IWorkbookNotifier.OnActiveCellChanged(IWorksheet worksheet, int A_1, int A_2)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.RowsChanged);
-		eventArgs.SetSheet(A_0);
+		eventArgs.SetSheet(worksheet);
 		eventArgs.SetCells(new CellRange(A_1, 0, A_2, 0));
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnSheetChanged(ISheet A_0, SheetChangeKind A_1)
+	void IWorkbookNotifier.OnSheetChanged(ISheet sheet, SheetChangeKind kind)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.SheetChanged);
-		eventArgs.SetSheet(A_0);
-		eventArgs.SetSheetChangeKind(A_1);
+		eventArgs.SetSheet(sheet);
+		eventArgs.SetSheetChangeKind(kind);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnHeadersChanged(IWorksheet A_0, int A_1, int A_2, bool A_3)
+	void IWorkbookNotifier.OnHeadersChanged(IWorksheet sheet, int A_1, int A_2, bool A_3)
 	{
 		// Cell changes on the same worksheet are merged into one growing rectangle. For example,
 		// cells (2,3) and then (5,1) become rows 2 to 5, columns 1 to 3. Only a change on a
 		// different worksheet, or a flush, raises the merged event.
-		if (pendingWorksheet == A_0)
+		if (pendingWorksheet == sheet)
 		{
 			pendingRange.GrowToIncludeCell(A_1, A_2);
 			// Once any merged change asks for a range change it stays flagged until it is raised,
@@ -225,15 +225,15 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			RaisePendingRangeEvent();
 		}
 		pendingRange = new CellRange(A_1, A_2);
-		pendingWorksheet = A_0;
+		pendingWorksheet = sheet;
 		pendingIsRangeChange = A_3;
 	}
 
-	void IWorkbookNotifier.OnCellsChanged(IWorksheet A_0, int A_1, int A_2, int A_3, int A_4, bool A_5)
+	void IWorkbookNotifier.OnCellsChanged(IWorksheet worksheet, int A_1, int A_2, int A_3, int A_4, bool A_5)
 	{
 		// This mirrors the single-cell overload, but the whole area passed in is added to the
 		// rectangle.
-		if (pendingWorksheet == A_0)
+		if (pendingWorksheet == worksheet)
 		{
 			pendingRange.GrowToIncludeArea(A_1, A_2, A_3, A_4);
 			pendingIsRangeChange = (pendingIsRangeChange || A_5);
@@ -244,7 +244,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			RaisePendingRangeEvent();
 		}
 		pendingRange = new CellRange(A_1, A_2, A_3, A_4);
-		pendingWorksheet = A_0;
+		pendingWorksheet = worksheet;
 		pendingIsRangeChange = A_5;
 	}
 
@@ -274,64 +274,64 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	void IWorkbookNotifier.OnWorkbookOpened(IWorkbook A_0)
+	void IWorkbookNotifier.OnWorkbookOpened(IWorkbook workbook)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_9);
-		eventArgs.SetWorkbook(A_0);
+		eventArgs.SetWorkbook(workbook);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnEditOperation(IWorkbook A_0, EditOperation A_1)
+	void IWorkbookNotifier.OnEditOperation(IWorkbook workbook, EditOperation operation)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookChanged);
-		eventArgs.SetWorkbook(A_0);
-		eventArgs.SetEditOperation(A_1);
+		eventArgs.SetWorkbook(workbook);
+		eventArgs.SetEditOperation(operation);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnWorkbookStateChanged(IWorkbook A_0, WorkbookEmptyKind A_1)
+	void IWorkbookNotifier.OnWorkbookStateChanged(IWorkbook workbook, WorkbookEmptyKind kind)
 	{
 	}
 
-	void IWorkbookNotifier.OnWorkbookClosing(IWorkbook A_0, ref bool A_1)
+	void IWorkbookNotifier.OnWorkbookClosing(IWorkbook workbook, ref bool A_1)
 	{
 	}
 
-	void IWorkbookNotifier.OnWorkbookClosed(IWorkbook A_0)
+	void IWorkbookNotifier.OnWorkbookClosed(IWorkbook workbook)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_11);
-		eventArgs.SetWorkbook(A_0);
+		eventArgs.SetWorkbook(workbook);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnWorkbookActivated(IWorkbook A_0)
+	void IWorkbookNotifier.OnWorkbookActivated(IWorkbook workbook)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.const_12);
-		eventArgs.SetWorkbook(A_0);
+		eventArgs.SetWorkbook(workbook);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnWorkbookSetChanged(WorkbookSetChangeKind A_0)
+	void IWorkbookNotifier.OnWorkbookSetChanged(WorkbookSetChangeKind kind)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookSetChanged);
 		eventArgs.SetWorkbookSet(GetWorkbookSet());
-		eventArgs.SetWorkbookSetChangeKind(A_0);
+		eventArgs.SetWorkbookSetChangeKind(kind);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnWorkbookWindowChanged(IWorkbookWindowInfo A_0, WorkbookEventKind A_1)
+	void IWorkbookNotifier.OnWorkbookWindowChanged(IWorkbookWindowInfo windowInfo, WorkbookEventKind kind)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorkbookWindowChanged);
-		eventArgs.SetWorkbookWindowInfo(A_0);
-		eventArgs.SetWorkbookEventKind(A_1);
+		eventArgs.SetWorkbookWindowInfo(windowInfo);
+		eventArgs.SetWorkbookEventKind(kind);
 		PostEvent(eventArgs);
 	}
 
-	void IWorkbookNotifier.OnWorksheetWindowChanged(IWorksheetWindowInfo A_0, ActivateKind A_1)
+	void IWorkbookNotifier.OnWorksheetWindowChanged(IWorksheetWindowInfo windowInfo, ActivateKind kind)
 	{
 		HostEventArgs eventArgs = CreateEventArgs(EventKind.WorksheetWindowChanged);
-		eventArgs.SetWorksheetWindowInfo(A_0);
-		eventArgs.SetActivateKind(A_1);
+		eventArgs.SetWorksheetWindowInfo(windowInfo);
+		eventArgs.SetActivateKind(kind);
 		PostEvent(eventArgs);
 	}
 
@@ -348,7 +348,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// thread. When there is neither an active workbook window nor a host, the event is dropped
 	/// without notice.
 	/// </summary>
-	private void PostEvent(HostEventArgs A_0)
+	private void PostEvent(HostEventArgs eventArgs)
 	{
 		ISynchronizedInvoke @interface = GetUiContext();
 		if (@interface != null)
@@ -358,18 +358,18 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				Delegate d = new EventArgsHandler(OnPostedEvent);
 				object[] args = new object[]
 				{
-					A_0
+					eventArgs
 				};
 				@interface.BeginInvoke(d, args);
 				return;
 			}
-			ProcessEvent(A_0);
+			ProcessEvent(eventArgs);
 		}
 	}
 
-	private void OnPostedEvent(HostEventArgs A_0)
+	private void OnPostedEvent(HostEventArgs args)
 	{
-		ProcessEvent(A_0);
+		ProcessEvent(args);
 	}
 
 	private void SetStatusText(string A_0)
@@ -377,10 +377,10 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		GetHost().SetStatusText(A_0);
 	}
 
-	private HostEventArgs CreateEventArgs(EventKind A_0)
+	private HostEventArgs CreateEventArgs(EventKind kind)
 	{
 		HostEventArgs eventArgs = new HostEventArgs();
-		eventArgs.SetKind(A_0);
+		eventArgs.SetKind(kind);
 		return eventArgs;
 	}
 
@@ -389,13 +389,13 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// event first, then the local bookkeeping runs, then the workbook state, cell editing,
 	/// explorers, host and chart window, in that order.
 	/// </summary>
-	private void ProcessEvent(HostEventArgs A_0)
+	private void ProcessEvent(HostEventArgs args)
 	{
 		AcquireLock();
 		try
 		{
-			GetCommandManager().UIStateChange(this, A_0);
-			switch (A_0.GetKind())
+			GetCommandManager().UIStateChange(this, args);
+			switch (args.GetKind())
 			{
 			case EventKind.const_19:
 				// The chart window is not refreshed while a cell edit session is active.
@@ -408,16 +408,16 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				GetWorkbookState().SetChangingWindow(null);
 				break;
 			case EventKind.WindowInfoChanging:
-				GetWorkbookState().SetChangingWindow(A_0.GetWindow());
+				GetWorkbookState().SetChangingWindow(args.GetWindow());
 				break;
 			case EventKind.SheetChanged:
-				if (A_0.GetSheetChangeKind() == SheetChangeKind.Renamed)
+				if (args.GetSheetChangeKind() == SheetChangeKind.Renamed)
 				{
 					MarkRangesStale();
 				}
 				break;
 			case EventKind.WorkbookChanged:
-				if (A_0.GetEditOperation() == EditOperation.SheetsChanged)
+				if (args.GetEditOperation() == EditOperation.SheetsChanged)
 				{
 					MarkRangesStale();
 				}
@@ -429,16 +429,16 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				ClearStaleRanges();
 				break;
 			}
-			GetWorkbookState().DispatchEvent(this, A_0);
-			GetNotifier().OnHostEvent(this, A_0);
-			GetExplorers().DispatchEvent2(this, A_0);
+			GetWorkbookState().DispatchEvent(this, args);
+			GetNotifier().OnHostEvent(this, args);
+			GetExplorers().DispatchEvent2(this, args);
 			if (IsHosted())
 			{
-				GetHost().OnHostChanged(this, A_0);
+				GetHost().OnHostChanged(this, args);
 			}
 			if (HasChartWindow())
 			{
-				GetChartWindow().OnHostChanged(this, A_0);
+				GetChartWindow().OnHostChanged(this, args);
 			}
 		}
 		finally
@@ -485,12 +485,12 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// These events are handled synchronously on the calling thread, with no marshalling. After
 	/// const_19 a const_4 event follows, so stale recent ranges are also cleared.
 	/// </summary>
-	internal void RaiseStateEvent(IApplicationWindow A_0, EventKind A_1)
+	internal void RaiseStateEvent(IApplicationWindow window, EventKind kind)
 	{
-		HostEventArgs eventArgs = CreateEventArgs(A_1);
-		eventArgs.SetWindow(A_0);
+		HostEventArgs eventArgs = CreateEventArgs(kind);
+		eventArgs.SetWindow(window);
 		ProcessEvent(eventArgs);
-		if (A_1 == EventKind.const_19)
+		if (kind == EventKind.const_19)
 		{
 			eventArgs = CreateEventArgs(EventKind.const_4);
 			ProcessEvent(eventArgs);
@@ -630,9 +630,9 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	}
 
 	[SpecialName]
-	internal void SetChartWindow(IEditSession A_0)
+	internal void SetChartWindow(IEditSession session)
 	{
-		chartWindow = A_0;
+		chartWindow = session;
 	}
 
 	[SpecialName]
@@ -762,9 +762,9 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	}
 
 	[SpecialName]
-	internal void SetShapeInspector(IShapeLabelProvider A_0)
+	internal void SetShapeInspector(IShapeLabelProvider provider)
 	{
-		shapeInspector = A_0;
+		shapeInspector = provider;
 	}
 
 	[SpecialName]
@@ -781,9 +781,9 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		return host;
 	}
 
-	internal object GetCustomControl(IShape A_0)
+	internal object GetCustomControl(IShape shape)
 	{
-		return ((UIManager)GetUIManager()).GetCustomControl(A_0);
+		return ((UIManager)GetUIManager()).GetCustomControl(shape);
 	}
 
 	[SpecialName]
@@ -822,13 +822,13 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		return workbookState;
 	}
 
-	internal IApplicationWindow ActivateWorkbook(IWorkbook A_0, bool A_1)
+	internal IApplicationWindow ActivateWorkbook(IWorkbook workbook, bool A_1)
 	{
 		if (IsHosted())
 		{
 			GetHost().Show();
 		}
-		IApplicationWindow @interface = GetWorkbookState().GetWindow(A_0);
+		IApplicationWindow @interface = GetWorkbookState().GetWindow(workbook);
 		if (@interface != null)
 		{
 			RegisterWorkbookState(@interface, A_1);
@@ -836,37 +836,37 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		return @interface;
 	}
 
-	internal void RegisterWorkbookState(IApplicationWindow A_0, bool A_1)
+	internal void RegisterWorkbookState(IApplicationWindow window, bool A_1)
 	{
-		GetWorkbookState().Activate(A_0);
-		AttachChartWindowOf(A_0);
+		GetWorkbookState().Activate(window);
+		AttachChartWindowOf(window);
 		if (A_1 && IsHosted())
 		{
-			GetHost().Attach(A_0);
+			GetHost().Attach(window);
 		}
 	}
 
-	internal void UnregisterWorkbookState(IApplicationWindow A_0)
+	internal void UnregisterWorkbookState(IApplicationWindow window)
 	{
-		GetWorkbookState().Deactivate(A_0);
+		GetWorkbookState().Deactivate(window);
 	}
 
-	internal void AttachChartWindow(IEditSession A_0)
+	internal void AttachChartWindow(IEditSession editSession)
 	{
 		// Nothing happens if the session is already this window, or if the session already reports
 		// this context as its owner. Any chart window attached before is detached first.
-		if (chartWindow != A_0 && A_0.GetWorkbookSetContext() != this)
+		if (chartWindow != editSession && editSession.GetWorkbookSetContext() != this)
 		{
 			DetachChartWindow();
-			A_0.SetWorkbookSetContext(this);
+			editSession.SetWorkbookSetContext(this);
 		}
 	}
 
-	internal void RemoveWorkbookState(IApplicationWindow A_0)
+	internal void RemoveWorkbookState(IApplicationWindow window)
 	{
-		GetWorkbookState().Remove(A_0);
+		GetWorkbookState().Remove(window);
 		ReleaseEmptyHost();
-		GetCommandManager().ClearCommands(A_0);
+		GetCommandManager().ClearCommands(window);
 	}
 
 	/// <summary>
@@ -890,11 +890,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	internal object GetShapeObject(IShape A_0)
+	internal object GetShapeObject(IShape shape)
 	{
 		if (HasShapeInspector())
 		{
-			return GetShapeInspector().GetLabel(A_0);
+			return GetShapeInspector().GetLabel(shape);
 		}
 		return null;
 	}
@@ -903,7 +903,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// This runs only once for each context, and only attaches the chart window of the active
 	/// workbook window if none is attached yet.
 	/// </summary>
-	internal void InitializeFirstActivation(IApplicationWindow A_0)
+	internal void InitializeFirstActivation(IApplicationWindow appWindow)
 	{
 		if (firstActivation)
 		{
@@ -915,11 +915,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	private void AttachChartWindowOf(IApplicationWindow A_0)
+	private void AttachChartWindowOf(IApplicationWindow window)
 	{
-		if (A_0 != null)
+		if (window != null)
 		{
-			IEditSession @interface = A_0.GetEditSession();
+			IEditSession @interface = window.GetEditSession();
 			if (@interface != null)
 			{
 				AttachChartWindow(@interface);
@@ -963,12 +963,12 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	internal ViewMetrics AttachWindowInfo(WindowInfo A_0, IWorksheetWindowInfo A_1)
+	internal ViewMetrics AttachWindowInfo(WindowInfo info, IWorksheetWindowInfo sheetWindow)
 	{
-		windowInfo = A_0;
-		if (A_1 is Worksheet2.ColumnOutline)
+		windowInfo = info;
+		if (sheetWindow is Worksheet2.ColumnOutline)
 		{
-			return ((Worksheet2.ColumnOutline)A_1).GetViewRange();
+			return ((Worksheet2.ColumnOutline)sheetWindow).GetViewRange();
 		}
 		return null;
 	}
@@ -1142,7 +1142,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	internal void ApplyValidationRange(IWorksheet A_0, string A_1, Speed A_2)
+	internal void ApplyValidationRange(IWorksheet worksheet, string A_1, Speed A_2)
 	{
 		AcquireLock();
 		try
@@ -1150,7 +1150,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 			SelectionState activeValidator = GetCommandManager().ActiveValidator;
 			// A reference that cannot be resolved throws ArgumentException before the current
 			// selection is recorded or any workbook is activated.
-			IRange range = RangeHelper.EvaluateRangeOnSheet(A_0, A_1);
+			IRange range = RangeHelper.EvaluateRangeOnSheet(worksheet, A_1);
 			if (range == null)
 			{
 				throw new System.ArgumentException("Invalid range reference or defined name.");
@@ -1178,11 +1178,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// Without a dialog service this returns Checkbox, the value that callers such as SaveWorkbook
 	/// treat as not confirmed.
 	/// </summary>
-	internal ShapeKind RequestValidation(WorkbookHolder A_0)
+	internal ShapeKind RequestValidation(WorkbookHolder holder)
 	{
 		if (HasDialogService())
 		{
-			return GetDialogService().ApplyStyle(A_0);
+			return GetDialogService().ApplyStyle(holder);
 		}
 		return ShapeKind.Checkbox;
 	}
@@ -1191,18 +1191,18 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// Without a dialog service this returns Button, which callers treat as consent, so closing
 	/// goes ahead without asking the user.
 	/// </summary>
-	internal ShapeKind PromptUser(string A_0, ResolveMode A_1)
+	internal ShapeKind PromptUser(string A_0, ResolveMode mode)
 	{
 		if (HasDialogService())
 		{
-			return GetDialogService().ResolveName(A_0, A_1);
+			return GetDialogService().ResolveName(A_0, mode);
 		}
 		return ShapeKind.Button;
 	}
 
-	internal void ShowException(System.Exception A_0)
+	internal void ShowException(System.Exception exception)
 	{
-		ShowMessage(A_0.Message);
+		ShowMessage(exception.Message);
 	}
 
 	internal void ShowMessage(string A_0)
@@ -1213,11 +1213,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		}
 	}
 
-	internal void ShowValidationException(DataValidationException A_0)
+	internal void ShowValidationException(DataValidationException exception)
 	{
 		if (HasDialogService())
 		{
-			GetDialogService().HandleError(A_0);
+			GetDialogService().HandleError(exception);
 		}
 	}
 
@@ -1225,11 +1225,11 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	/// Without a dialog service no password is asked for. A_3 is set to null and Checkbox is
 	/// returned.
 	/// </summary>
-	internal ShapeKind PromptPassword(PasswordRequestHandler A_0, string A_1, bool A_2, out string A_3)
+	internal ShapeKind PromptPassword(PasswordRequestHandler handler, string A_1, bool A_2, out string A_3)
 	{
 		if (HasDialogService())
 		{
-			return GetDialogService().Invoke(A_0, A_1, A_2, out A_3);
+			return GetDialogService().Invoke(handler, A_1, A_2, out A_3);
 		}
 		A_3 = null;
 		return ShapeKind.Checkbox;
@@ -1240,19 +1240,19 @@ internal class WorkbookSetContext : IWorkbookNotifier
 		return GetExplorers().CreateNamed(A_0, A_1, true);
 	}
 
-	internal IWindowBounds ShowExplorerForType(object A_0, System.Type A_1)
+	internal IWindowBounds ShowExplorerForType(object A_0, System.Type type)
 	{
-		return GetExplorers().CreateOfType(A_0, A_1);
+		return GetExplorers().CreateOfType(A_0, type);
 	}
 
-	internal IWindowBounds ShowExplorerWithOptions(object A_0, string A_1, DialogArgs A_2)
+	internal IWindowBounds ShowExplorerWithOptions(object A_0, string A_1, DialogArgs dialogArgs)
 	{
-		return GetExplorers().CreateNamedWith(A_0, A_1, A_2, true);
+		return GetExplorers().CreateNamedWith(A_0, A_1, dialogArgs, true);
 	}
 
-	internal IWindowBounds ShowExplorerTypeWithOptions(object A_0, System.Type A_1, DialogArgs A_2)
+	internal IWindowBounds ShowExplorerTypeWithOptions(object A_0, System.Type type, DialogArgs dialogArgs)
 	{
-		return GetExplorers().CreateOfTypeWith(A_0, A_1, A_2);
+		return GetExplorers().CreateOfTypeWith(A_0, type, dialogArgs);
 	}
 
 	internal IWindowBounds ShowChartExplorer(object A_0, object A_1, string A_2, bool A_3, bool A_4)
@@ -1298,18 +1298,18 @@ internal class WorkbookSetContext : IWorkbookNotifier
 	}
 
 	/// <summary>
-	/// Returns true when A_0 is not in the set, since there is nothing to close. In the save
+	/// Returns true when book is not in the set, since there is nothing to close. In the save
 	/// prompts, Checkbox cancels the close, Textbox saves first and closes only if the save
 	/// succeeds, and any other answer closes without saving.
 	/// </summary>
-	internal bool CloseWorkbook(IWorkbook A_0)
+	internal bool CloseWorkbook(IWorkbook book)
 	{
 		AcquireLock();
 		bool result;
 		try
 		{
 			bool flag = true;
-			if (GetWorkbooks().Contains(A_0))
+			if (GetWorkbooks().Contains(book))
 			{
 				if (IsValidationEnabled())
 				{
@@ -1317,16 +1317,16 @@ internal class WorkbookSetContext : IWorkbookNotifier
 					// Otherwise the user is always warned that the workbook will be removed.
 					if (IsSuppressed())
 					{
-						if (A_0.IsModified)
+						if (book.IsModified)
 						{
-							string text = "Do you want to save the changes to " + A_0.FullName + "?";
+							string text = "Do you want to save the changes to " + book.FullName + "?";
 							ShapeKind enum48 = PromptUser(text, ResolveMode.Partial);
 							ShapeKind enum49 = enum48;
 							if (enum49 != ShapeKind.Checkbox)
 							{
 								if (enum49 == ShapeKind.Textbox)
 								{
-									flag = SaveWorkbook(A_0, false, false);
+									flag = SaveWorkbook(book, false, false);
 								}
 							}
 							else
@@ -1335,16 +1335,16 @@ internal class WorkbookSetContext : IWorkbookNotifier
 							}
 						}
 					}
-					else if (A_0.IsModified)
+					else if (book.IsModified)
 					{
-						string text2 = "This workbook will be permanently removed from the workbook set.\r\nDo you want to save the changes to " + A_0.FullName + "?";
+						string text2 = "This workbook will be permanently removed from the workbook set.\r\nDo you want to save the changes to " + book.FullName + "?";
 						ShapeKind enum48 = PromptUser(text2, ResolveMode.Partial);
 						ShapeKind enum49 = enum48;
 						if (enum49 != ShapeKind.Checkbox)
 						{
 							if (enum49 == ShapeKind.Textbox)
 							{
-								flag = SaveWorkbook(A_0, false, false);
+								flag = SaveWorkbook(book, false, false);
 							}
 						}
 						else
@@ -1359,7 +1359,7 @@ internal class WorkbookSetContext : IWorkbookNotifier
 				}
 				if (flag)
 				{
-					flag = GetCommandManager().Execute(new WorkbookCommand.CloseWorkbookCommand(A_0));
+					flag = GetCommandManager().Execute(new WorkbookCommand.CloseWorkbookCommand(book));
 				}
 			}
 			result = flag;

@@ -35,7 +35,7 @@ internal partial class Worksheet2
                 internal CellColorFilter(FilterColumn owner, AutoFilterOperator filterOperator, Color color)
                     : base(owner)
                 {
-                    ItemIota.DxfCollection dxfs = owner.class626_0.worksheet.parentWorkbook.GetBordersState();
+                    ItemIota.DxfCollection dxfs = owner.parentFilter.worksheet.parentWorkbook.GetBordersState();
                     ItemIota format = dxfs.Take();
                     Fill2 fill = format.GetOrCreateFillObject();
                     switch (filterOperator)

@@ -10,11 +10,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         {
             internal partial class CellColorFilter : AutoFilterCriteria
             {
-                internal void LoadFromFormat(BiffRecordWriter A_0, bool A_1)
+                internal void LoadFromFormat(BiffRecordWriter reader, bool A_1)
                 {
-                    ItemIota.DxfCollection dxfs = A_0.GetBook().GetBordersState();
+                    ItemIota.DxfCollection dxfs = reader.GetBook().GetBordersState();
                     ItemIota format = dxfs.Take();
-                    format.ReadBinaryDxf(A_0);
+                    format.ReadBinaryDxf(reader);
                     cellFormat = dxfs.Swap(format);
                     Fill2 fill = cellFormat.GetFill();
                     // A_1 selects font mode. There a solid fill whose background satisfies
@@ -32,11 +32,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                 }
 
-                internal void ReadFilter(ElementReader A_0)
+                internal void ReadFilter(ElementReader xmlReader)
                 {
                     ColorFilterReader filterReader = new ColorFilterReader();
                     filterReader.owner = this;
-                    filterReader.reader = A_0;
+                    filterReader.reader = xmlReader;
                     // CellColor is the default when the cellColor attribute is absent.
                     autoFilterOperator = AutoFilterOperator.CellColor;
                     filterReader.reader.ReadAttributes(filterReader.HandleAttribute);
@@ -101,7 +101,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     return MatchesCell(A_0, A_1);
                 }
 
-                internal override bool IsMatch(int A_0, int A_1, CharBuffer A_2)
+                internal override bool IsMatch(int A_0, int A_1, CharBuffer text)
                 {
                     return MatchesCell(A_0, A_1);
                 }
@@ -116,14 +116,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     return MatchesCell(A_0, A_1);
                 }
 
-                internal override bool IsMatch(int A_0, int A_1, ValueError A_2)
+                internal override bool IsMatch(int A_0, int A_1, ValueError error)
                 {
                     return MatchesCell(A_0, A_1);
                 }
 
                 private bool MatchesCell(int A_0, int A_1)
                 {
-                    Worksheet2 worksheet = owner.class626_0.worksheet;
+                    Worksheet2 worksheet = owner.parentFilter.worksheet;
                     CellFormat2 cell = worksheet.GetCellAt(A_0, A_1);
                     bool fontMode = IsFontColorMode();
                     // In font mode the cell's font colour is tested, otherwise its fill
@@ -218,13 +218,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 private double maxValue;
 
-                internal DynamicFilter(FilterColumn A_0)
-                    : base(A_0)
+                internal DynamicFilter(FilterColumn filterColumn)
+                    : base(filterColumn)
                 {
                 }
 
-                internal DynamicFilter(FilterColumn A_0, DynamicFilterCriteria A_1)
-                    : this(A_0)
+                internal DynamicFilter(FilterColumn filterColumn, DynamicFilterCriteria A_1)
+                    : this(filterColumn)
                 {
                     criteria = A_1;
                     // NaN marks an unset bound. WriteXml omits NaN bounds, and IsMatch never
@@ -233,8 +233,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     maxValue = double.NaN;
                 }
 
-                internal DynamicFilter(FilterColumn A_0, DynamicFilterCriteria A_1, FormulaNodes.ResultSink A_2, FormulaNodes.ResultSink A_3)
-                    : this(A_0, A_1)
+                internal DynamicFilter(FilterColumn filterColumn, DynamicFilterCriteria criteria, FormulaNodes.ResultSink A_2, FormulaNodes.ResultSink A_3)
+                    : this(filterColumn, criteria)
                 {
                     // A bound is taken only when the sink is present and method_5 holds; otherwise
                     // it stays NaN.
@@ -252,20 +252,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 /// The computed bounds are copied, so the clone filters the same rows without
                 /// running ComputeRange again.
                 /// </summary>
-                internal override AutoFilterCriteria Clone(FilterColumn A_0)
+                internal override AutoFilterCriteria Clone(FilterColumn filterColumn)
                 {
-                    return new DynamicFilter(A_0, criteria)
+                    return new DynamicFilter(filterColumn, criteria)
                     {
                         minValue = minValue,
                         maxValue = maxValue
                     };
                 }
 
-                internal void ReadElement(ElementReader A_0)
+                internal void ReadElement(ElementReader reader)
                 {
                     DynamicFilterLoader loader = new DynamicFilterLoader();
                     loader.Filter = this;
-                    loader.Reader = A_0;
+                    loader.Reader = reader;
                     loader.Reader.ReadAttributes(loader.ReadAttributes);
                     loader.Reader.SkipElement();
                 }
@@ -346,10 +346,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Record087F);
                         A_0.WriteShort(2175);
                         A_0.WriteShort(1);
-                        A_0.WriteShort(owner.class626_0.filterRange.Top());
-                        A_0.WriteShort(owner.class626_0.filterRange.Bottom());
-                        A_0.WriteShort(owner.class626_0.filterRange.FirstColumn());
-                        A_0.WriteShort(owner.class626_0.filterRange.LastColumn());
+                        A_0.WriteShort(owner.parentFilter.filterRange.Top());
+                        A_0.WriteShort(owner.parentFilter.filterRange.Bottom());
+                        A_0.WriteShort(owner.parentFilter.filterRange.FirstColumn());
+                        A_0.WriteShort(owner.parentFilter.filterRange.LastColumn());
                         double value;
                         Top10Kind kind;
                         if (i == 0)
@@ -404,7 +404,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter3:
                         case DynamicFilterCriteria.AllDatesInPeriodQuarter4:
                             {
-                                bool date = owner.class626_0.worksheet.parentWorkbook.Date1904;
+                                bool date = owner.parentFilter.worksheet.parentWorkbook.Date1904;
                                 if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
@@ -431,7 +431,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         case DynamicFilterCriteria.AllDatesInPeriodNovember:
                         case DynamicFilterCriteria.AllDatesInPeriodDecember:
                             {
-                                bool date = owner.class626_0.worksheet.parentWorkbook.Date1904;
+                                bool date = owner.parentFilter.worksheet.parentWorkbook.Date1904;
                                 if (DateHelper.IsValidSerial(A_2, date))
                                 {
                                     DateHelper helper = default(DateHelper);
@@ -455,14 +455,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // default and average cases return earlier and skip this check.
                     if (matches)
                     {
-                        return owner.class626_0.worksheet.GetCellStyle(A_0, A_1).StartsWithNumberOrLiteral();
+                        return owner.parentFilter.worksheet.GetCellStyle(A_0, A_1).StartsWithNumberOrLiteral();
                     }
                     return false;
                 }
 
                 private double ToSerial(DateTime A_0)
                 {
-                    bool date = owner.class626_0.worksheet.parentWorkbook.Date1904;
+                    bool date = owner.parentFilter.worksheet.parentWorkbook.Date1904;
                     // Flooring drops the time of day, so every bound falls on a day boundary. The
                     // workbook's Date1904 flag is passed along with the ticks.
                     return Math.Floor(DateHelper.SerialFromTicks(A_0.Ticks, date));
@@ -556,7 +556,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
                 internal override void ComputeRange()
                 {
-                    ArrayFormulaLoader loader = owner.class626_0;
+                    ArrayFormulaLoader loader = owner.parentFilter;
                     Worksheet2 worksheet = loader.worksheet;
                     switch (criteria)
                     {
@@ -639,7 +639,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     A_0.CloseElement();
                 }
 
-                private static DynamicFilterCriteria ParseCriteria(ElementReader A_0, string A_1)
+                private static DynamicFilterCriteria ParseCriteria(ElementReader reader, string A_1)
                 {
                     switch (A_1)
                     {
@@ -716,7 +716,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             return DynamicFilterCriteria.AllDatesInPeriodDecember;
                     }
                     // An unknown type is reported and falls back to the default criterion.
-                    A_0.ReportError();
+                    reader.ReportError();
                     return default(DynamicFilterCriteria);
                 }
             }

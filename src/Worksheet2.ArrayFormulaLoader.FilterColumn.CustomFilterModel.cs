@@ -46,7 +46,7 @@ internal partial class Worksheet2
                     : base(owner)
                 {
                     this.filterOperator = filterOperator;
-                    CultureInfo culture = owner.class626_0.worksheet.GetFormatter().Culture();
+                    CultureInfo culture = owner.parentFilter.worksheet.GetFormatter().Culture();
                     this.Parse(0, criteria1, culture);
                     this.Parse(1, criteria2, culture);
                     if (this.signs[0] == 0)
@@ -131,7 +131,7 @@ internal partial class Worksheet2
                         return null;
                     }
                     object operand = this.operands[index];
-                    string value = operand is double ? ((double)operand).ToString(this.owner.class626_0.worksheet.GetFormatter().Culture()) : (string)operand;
+                    string value = operand is double ? ((double)operand).ToString(this.owner.parentFilter.worksheet.GetFormatter().Culture()) : (string)operand;
                     return OperatorTexts[this.signs[index]] + value;
                 }
 
@@ -195,7 +195,7 @@ internal partial class Worksheet2
                     }
                     else
                     {
-                        Worksheet2 sheet = this.owner.class626_0.worksheet;
+                        Worksheet2 sheet = this.owner.parentFilter.worksheet;
                         CalculationSettings settings = sheet.GetFormatter();
                         CharBuffer text = new CharBuffer(sheet.GetCellText(row, column));
                         CharBuffer pattern = new CharBuffer((string)operand);

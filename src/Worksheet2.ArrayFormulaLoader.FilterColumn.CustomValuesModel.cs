@@ -37,7 +37,7 @@ internal partial class Worksheet2
                 {
                     foreach (object item in AsList(criteria1))
                     {
-                        string text = Convert.ToString(item, owner.class626_0.worksheet.GetFormatter().Culture());
+                        string text = Convert.ToString(item, owner.parentFilter.worksheet.GetFormatter().Culture());
                         if (text.Length == 0 || text == "=")
                         {
                             this.blanks = true;
@@ -145,7 +145,7 @@ internal partial class Worksheet2
 
                 private bool MatchesText(int row, int column)
                 {
-                    return this.values.Count != 0 && this.values.ContainsKey(this.owner.class626_0.worksheet.GetCellText(row, column));
+                    return this.values.Count != 0 && this.values.ContainsKey(this.owner.parentFilter.worksheet.GetCellText(row, column));
                 }
 
                 /// <summary>
@@ -157,7 +157,7 @@ internal partial class Worksheet2
                     {
                         return false;
                     }
-                    Worksheet2 sheet = this.owner.class626_0.worksheet;
+                    Worksheet2 sheet = this.owner.parentFilter.worksheet;
                     bool date1904 = sheet.parentWorkbook.Date1904;
                     if (!DateHelper.IsValidSerial(number, date1904) || !sheet.GetCellStyle(row, column).FirstHasTime())
                     {
@@ -253,7 +253,7 @@ internal partial class Worksheet2
                         writer.WriteInt32(0);
                         writer.WriteUInt32(uint.MaxValue);
                         writer.WritePadding(16);
-                        CellRange range = this.owner.class626_0.filterRange;
+                        CellRange range = this.owner.parentFilter.filterRange;
                         for (int i = 0; i < count; i++)
                         {
                             writer.FinishRecord();

@@ -86,8 +86,8 @@ internal partial class Worksheet2
                 /// </summary>
                 internal override void ComputeRange()
                 {
-                    CellRange range = this.owner.class626_0.filterRange;
-                    Worksheet2 sheet = this.owner.class626_0.worksheet;
+                    CellRange range = this.owner.parentFilter.filterRange;
+                    Worksheet2 sheet = this.owner.parentFilter.worksheet;
                     int column = this.owner.GetSheetColumn();
                     List<double> numbers = new List<double>();
                     for (int row = range.Top() + 1; row <= range.Bottom(); row++)

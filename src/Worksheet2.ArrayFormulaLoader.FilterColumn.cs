@@ -15,7 +15,7 @@ internal partial class Worksheet2
             /// <summary>
             /// The AutoFilter this column belongs to.
             /// </summary>
-            internal ArrayFormulaLoader class626_0;
+            internal ArrayFormulaLoader parentFilter;
 
             /// <summary>
             /// The offset of the column from the first column of the filter range.
@@ -30,7 +30,7 @@ internal partial class Worksheet2
 
             internal FilterColumn(ArrayFormulaLoader owner, int index)
             {
-                this.class626_0 = owner;
+                this.parentFilter = owner;
                 this.int_0 = index;
                 this.showButton = true;
             }
@@ -124,10 +124,10 @@ internal partial class Worksheet2
                     return;
                 }
                 this.criteria.ComputeRange();
-                CellRange range = this.class626_0.filterRange;
+                CellRange range = this.parentFilter.filterRange;
                 if (range.Top() < range.Bottom())
                 {
-                    this.class626_0.worksheet.FilterColumn(range.Top() + 1, this.GetSheetColumn(), range.Bottom(), this.criteria);
+                    this.parentFilter.worksheet.FilterColumn(range.Top() + 1, this.GetSheetColumn(), range.Bottom(), this.criteria);
                 }
             }
 
@@ -140,7 +140,7 @@ internal partial class Worksheet2
                 this.criteria = null;
                 if (showRows && filtered)
                 {
-                    this.class626_0.ShowRows();
+                    this.parentFilter.ShowRows();
                 }
             }
 
@@ -192,7 +192,7 @@ internal partial class Worksheet2
 
             internal int GetSheetColumn()
             {
-                return this.class626_0.filterRange.FirstColumn() + this.int_0;
+                return this.parentFilter.filterRange.FirstColumn() + this.int_0;
             }
 
             internal void SetCriteria(AutoFilterCriteria value)
@@ -264,7 +264,7 @@ internal partial class Worksheet2
                     return true;
                 }
                 int column = this.GetSheetColumn();
-                object value = this.class626_0.worksheet.GetCellValue(row, column);
+                object value = this.parentFilter.worksheet.GetCellValue(row, column);
                 if (value == null)
                 {
                     return this.criteria.IsMatch(row, column);
@@ -300,7 +300,7 @@ internal partial class Worksheet2
                     this.DeleteButton();
                     return;
                 }
-                Worksheet2 sheet = this.class626_0.worksheet;
+                Worksheet2 sheet = this.parentFilter.worksheet;
                 if (this.button == null)
                 {
                     this.button = sheet.GetShapes().AddAutoFilterDropDown();
@@ -331,7 +331,7 @@ internal partial class Worksheet2
             /// </summary>
             internal void ForgetDeletedButton()
             {
-                if (this.button != null && this.class626_0.worksheet.GetShapes().IndexOf(this.button) < 0)
+                if (this.button != null && this.parentFilter.worksheet.GetShapes().IndexOf(this.button) < 0)
                 {
                     this.button = null;
                 }
@@ -369,7 +369,7 @@ internal partial class Worksheet2
                 }
                 if (this.criteria.UsesFutureRecord())
                 {
-                    CellRange range = this.class626_0.filterRange;
+                    CellRange range = this.parentFilter.filterRange;
                     writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Record087E);
                     writer.WriteShort(2174);
                     writer.WriteShort(1);

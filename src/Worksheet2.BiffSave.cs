@@ -405,7 +405,7 @@ internal partial class Worksheet2
 		}
 		this.RecalculateUsedRange();
 		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Dimensions);
-		CellRange dimensions = this.struct96_4;
+		CellRange dimensions = this.fullUsedRange;
 		// Ranges that fall outside the format's sheet limits collapse to an empty range instead of
 		// being written out of bounds.
 		if (!dimensions.ClipToSheetLimits())
@@ -414,11 +414,11 @@ internal partial class Worksheet2
 		}
 		// When clipping changed the dimensions, the writer is flagged so the header can be
 		// rewritten.
-		if (!dimensions.IsSameRangeRef(ref this.struct96_4))
+		if (!dimensions.IsSameRangeRef(ref this.fullUsedRange))
 		{
 			writer.NeedsRecordHeader = true;
 		}
-		CellRange usedRange = this.struct96_3;
+		CellRange usedRange = this.formattedRange;
 		if (!usedRange.ClipToSheetLimits())
 		{
 			usedRange = default(CellRange);

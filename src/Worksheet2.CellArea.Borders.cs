@@ -1170,7 +1170,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 this.column = (this.row = 0);
                 this.shrinking = (this.atEnd = false);
                 this.changed = false;
-                this.enum136_0 = CellArea.CellEnumerator.CellWalkState.Cells2;
+                this.walkState = CellArea.CellEnumerator.CellWalkState.Cells2;
                 this.struct96_0 = default(CellRange);
                 this.format = null;
                 this.cell = null;
@@ -1202,7 +1202,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             [SpecialName]
             internal CellArea.CellEnumerator.CellWalkState GetState()
             {
-                return this.enum136_0;
+                return this.walkState;
             }
 
             [SpecialName]
@@ -1316,7 +1316,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             private int column;
 
-            private CellArea.CellEnumerator.CellWalkState enum136_0;
+            private CellArea.CellEnumerator.CellWalkState walkState;
 
             private bool atEnd;
 

@@ -58,7 +58,7 @@ internal partial class Worksheet2
               // Text kinds keep an integer in the double field, read back through GetFillCount. It
               // is passed both to the cell and to SharedStrings together with this column's
               // GetColumnRuns value.
-              worksheet.method_46(row, column, this.GetFillCount());
+              worksheet.SetStringIndex(row, column, this.GetFillCount());
               worksheet.SharedStrings.ApplyFormat(this.GetFillCount(), worksheet.GetColumnRuns(column), row);
               break;
             case RunStore.RunKind.Boolean:

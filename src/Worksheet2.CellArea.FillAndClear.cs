@@ -60,11 +60,11 @@ internal partial class Worksheet2 {
             // source values.
             if (autoFillType != SpreadsheetGear.AutoFillType.GrowthTrend && autoFillType != SpreadsheetGear.AutoFillType.LinearTrend) {
                 this.worksheet.ApplyRangeAttributes(true, false, false, true, fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
-                this.worksheet.method_150(fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
+                this.worksheet.ThrowIfMergedIn(fillArea.Top(), fillArea.FirstColumn(), fillArea.Bottom(), fillArea.LastColumn());
             }
             else {
                 ValidateEdit(true, false, false, true);
-                this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
+                this.worksheet.ThrowIfMergedIn(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
             }
             SpreadsheetGear.DataSeriesType seriesType = SpreadsheetGear.DataSeriesType.AutoFill;
             SpreadsheetGear.DataSeriesDate seriesDate = SpreadsheetGear.DataSeriesDate.Day;
@@ -204,7 +204,7 @@ internal partial class Worksheet2 {
             this.CheckSingleArea();
             this.ThrowIfAutoFilterActive();
             this.ValidateEdit(true, false, false, true);
-            this.worksheet.method_150(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
+            this.worksheet.ThrowIfMergedIn(this.struct96_0.Top(), this.struct96_0.FirstColumn(), this.struct96_0.Bottom(), this.struct96_0.LastColumn());
             // True fills along rows, which is the down direction; false fills along columns.
             new Worksheet2.SeriesFiller().InitializeWithStep(this.worksheet, this.struct96_0, fillDown ? Worksheet2.SeriesFiller.FillDirection.FillDown : Worksheet2.SeriesFiller.FillDirection.FillRight, type, date, step, stop, trend);
             this.worksheet.SetRowsFlag(this.struct96_0.FirstColumn(), this.struct96_0.LastColumn(), false);

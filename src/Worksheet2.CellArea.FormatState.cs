@@ -29,7 +29,7 @@ internal partial class Worksheet2
                     // different instance from the one edited above.
                     cell = cells.Swap(cell);
                 }
-                switch (enum136_0)
+                switch (walkState)
                 {
                 default:
                 {
@@ -38,7 +38,7 @@ internal partial class Worksheet2
                         worksheet.columnFormatMap.SetDefaultValue(cell);
                         cell = null;
                     }
-                    enum136_0 = CellWalkState.Rows2;
+                    walkState = CellWalkState.Rows2;
                     current = owner.worksheet.columnFormatMap.method_1(row);
                     break;
                 }
@@ -80,14 +80,14 @@ internal partial class Worksheet2
                     // drops the walk straight to Cells2.
                     if (atEnd)
                     {
-                        enum136_0 = CellWalkState.Columns2;
+                        walkState = CellWalkState.Columns2;
                         LoadCurrent();
                         if (current != null)
                         {
                             break;
                         }
                     }
-                    enum136_0 = CellWalkState.Cells2;
+                    walkState = CellWalkState.Cells2;
                     current = worksheet.GetCellAt(column, row);
                     break;
                 }
@@ -131,7 +131,7 @@ internal partial class Worksheet2
                             break;
                         }
                     }
-                    enum136_0 = CellWalkState.Cells2;
+                    walkState = CellWalkState.Cells2;
                     column = struct96_0.Top();
                     current = worksheet.GetCellAt(column, row);
                     SkipToCell();
@@ -283,12 +283,12 @@ internal partial class Worksheet2
                     {
                         if (atEnd)
                         {
-                            enum136_0 = CellWalkState.Start;
+                            walkState = CellWalkState.Start;
                             current = owner.worksheet.columnFormatMap.DefaultValue();
                         }
                         else
                         {
-                            enum136_0 = CellWalkState.Rows2;
+                            walkState = CellWalkState.Rows2;
                             current = owner.worksheet.columnFormatMap.method_1(row);
                         }
                     }
@@ -296,14 +296,14 @@ internal partial class Worksheet2
                     {
                         if (atEnd)
                         {
-                            enum136_0 = CellWalkState.Columns2;
+                            walkState = CellWalkState.Columns2;
                             LoadCurrent();
                             if (current != null)
                             {
                                 return;
                             }
                         }
-                        enum136_0 = CellWalkState.Cells2;
+                        walkState = CellWalkState.Cells2;
                         current = owner.worksheet.GetCellAt(column, row);
                         SkipToCell();
                     }

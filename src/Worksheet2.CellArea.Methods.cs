@@ -497,7 +497,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				// comes back to its start cell.
 				areas.Looping = true;
 				worksheet.RecalculateUsedRange();
-				CellRange usedRange = worksheet.struct96_4;
+				CellRange usedRange = worksheet.fullUsedRange;
 				// Each area is widened over the used range when they overlap, or cut to its start
 				// cell when they don't.
 				MergeAreaInto(ref usedRange, ref area);

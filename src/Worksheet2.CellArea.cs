@@ -33,51 +33,51 @@ internal partial class Worksheet2
 			SetMerged(false);
 		}
 
-		internal CellArea(Worksheet2 A_0, CellPosition A_1)
+		internal CellArea(Worksheet2 sheet, CellPosition position)
 		{
-			this.worksheet = A_0;
-			this.struct96_0.startCell = A_1;
-			this.struct96_0.endCell = A_1;
+			this.worksheet = sheet;
+			this.struct96_0.startCell = position;
+			this.struct96_0.endCell = position;
 		}
 
-		internal CellArea(Worksheet2 A_0, int A_1, int A_2)
+		internal CellArea(Worksheet2 sheet, int A_1, int A_2)
 		{
 			this.struct96_0.startCell.Row(A_1);
 			this.struct96_0.endCell.Row(A_1);
 			this.struct96_0.startCell.Column(A_2);
 			this.struct96_0.endCell.Column(A_2);
 
-			this.worksheet = A_0;
+			this.worksheet = sheet;
 		}
 
-		internal CellArea(Worksheet2 A_0, CellRange A_1)
+		internal CellArea(Worksheet2 sheet, CellRange range)
 		{
-			this.struct96_0 = A_1;
-			this.worksheet = A_0;
+			this.struct96_0 = range;
+			this.worksheet = sheet;
 		}
 
-		internal CellArea(Worksheet2 A_0, CellRange A_1, RangeKind A_2)
+		internal CellArea(Worksheet2 sheet, CellRange range, RangeKind rangeKind)
 		{
-			this.worksheet = A_0;
-			this.struct96_0 = A_1;
-			SetRangeFlags(A_2);
+			this.worksheet = sheet;
+			this.struct96_0 = range;
+			SetRangeFlags(rangeKind);
 		}
 
 		/// <summary>
 		/// Semantic conversion.  I wish that C# functions took a super/derived argument
 		/// like Java.  Eliminates the need for this method.
 		/// </summary>
-		internal CellArea ForWorksheet(Worksheet2 A_0)
+		internal CellArea ForWorksheet(Worksheet2 sheet)
 		{
 			// A single area keeps its flags because the private constructor copies struct96_0, Tag
 			// included.
 			if(this.GetAreaCount() == 1)
 			{
-				return new CellArea(A_0, this);
+				return new CellArea(sheet, this);
 			}
 			else
 			{
-				return new CellAreaList(A_0, ((CellAreaList)this).GetAreaArray(), this.GetRangeFlags());
+				return new CellAreaList(sheet, ((CellAreaList)this).GetAreaArray(), this.GetRangeFlags());
 			}
 		}
 
@@ -85,28 +85,28 @@ internal partial class Worksheet2
 		/// Semantic conversion.  I wish that C# functions took a super/derived argument
 		/// like Java.  Eliminates the need for this method.
 		/// </summary>
-		private CellArea(Worksheet2 A_0, CellArea A_1)
+		private CellArea(Worksheet2 sheet, CellArea area)
 		{
-			worksheet	= A_0;
-			struct96_0	= A_1.struct96_0;
+			worksheet	= sheet;
+			struct96_0	= area.struct96_0;
 		}
 
-		internal static CellArea FromAreas(Worksheet2 A_0, List<CellRange> A_1)
+		internal static CellArea FromAreas(Worksheet2 sheet, List<CellRange> ranges)
 		{
-			CellRange[] struct96Array = A_1.ToArray();
+			CellRange[] struct96Array = ranges.ToArray();
 
-			return new CellAreaList(A_0, struct96Array);
+			return new CellAreaList(sheet, struct96Array);
 		}
 
 
 		/// <summary>
-		/// A_1 must hold at least one range, since the first MoveNext result is not checked. A
+		/// cellSet must hold at least one range, since the first MoveNext result is not checked. A
 		/// single range gives a plain CellArea with no array.
 		/// </summary>
-		internal static CellArea FromCellSet(Worksheet2 A_0, RangeSet A_1)
+		internal static CellArea FromCellSet(Worksheet2 sheet, RangeSet cellSet)
 		{
-			RangeSet.RangeEnumerator @struct = new RangeSet.RangeEnumerator(A_1);
-			int len = A_1.AreaCount();
+			RangeSet.RangeEnumerator @struct = new RangeSet.RangeEnumerator(cellSet);
+			int len = cellSet.AreaCount();
 
 			@struct.MoveNext();
 			CellRange a1;
@@ -115,7 +115,7 @@ internal partial class Worksheet2
 			if(len == 1)
 			{
 				// This is for making small allocations of 1 element in length
-				return new CellArea(A_0, a1);
+				return new CellArea(sheet, a1);
 			}
 
 			CellRange[] struct96Array = new CellRange[len];
@@ -128,7 +128,7 @@ internal partial class Worksheet2
 				++i;
 			}
 
-			return new CellAreaList(A_0, struct96Array);
+			return new CellAreaList(sheet, struct96Array);
 		}
 
 
@@ -137,7 +137,7 @@ internal partial class Worksheet2
 		/// an A1 reference, and one that fails ends in ThrowCorruptStream. The shared scratch
 		/// buffer is emptied for each token.
 		/// </summary>
-		internal static CellArea Parse(Worksheet2 A_0, CalculationSettings A_1, string A_2)
+		internal static CellArea Parse(Worksheet2 sheet, CalculationSettings settings, string A_2)
 		{
 			CellRange c; c = new CellRange();
 			List<CellRange> list = null;
@@ -145,7 +145,7 @@ internal partial class Worksheet2
 			int i = 0;
 			int num = 0;
 			
-			WorkbookContext currentReusableParser = A_0.workbookSet;
+			WorkbookContext currentReusableParser = sheet.workbookSet;
 
 			while (i < A_2.Length)
 			{
@@ -163,7 +163,7 @@ internal partial class Worksheet2
 					currentReusableParser.formulaBuffer.Append(c2);
 				}
 
-				FormulaCursor @struct = new FormulaCursor(A_1, currentReusableParser.formulaBuffer);
+				FormulaCursor @struct = new FormulaCursor(settings, currentReusableParser.formulaBuffer);
 
 				CellRange parsed;
 				if(@struct.TryParseReference(0, 0, out parsed, ReferenceStyle.A1, false, false))
@@ -194,10 +194,10 @@ internal partial class Worksheet2
 
 			if(num == 1)
 			{
-				return new CellArea(A_0, c);
+				return new CellArea(sheet, c);
 			}
 
-			return FromAreas(A_0, list);
+			return FromAreas(sheet, list);
 		}
 
 
@@ -246,9 +246,9 @@ internal partial class Worksheet2
 		}
 
 
-		internal void CheckSameSheet(IRange A_0)
+		internal void CheckSameSheet(IRange range)
 		{
-			if(this.worksheet != A_0.Worksheet)
+			if(this.worksheet != range.Worksheet)
 			{
 				throw new InvalidOperationException("Unable to perform operation on separate sheets.");
 			}
@@ -322,12 +322,12 @@ internal partial class Worksheet2
 		/// Equal only if the first area, the range flags, the sheet and every further area match in
 		/// order. A single area never equals a list.
 		/// </summary>
-		internal bool IsSameRange(CellArea A_0)
+		internal bool IsSameRange(CellArea other)
 		{
-			if (struct96_0.IsSameRangeRef(ref A_0.struct96_0) && GetRangeFlags() == A_0.GetRangeFlags() && worksheet == A_0.worksheet)
+			if (struct96_0.IsSameRangeRef(ref other.struct96_0) && GetRangeFlags() == other.GetRangeFlags() && worksheet == other.worksheet)
 			{
 				CellRange[] structs = GetAreaArray();
-				CellRange[] structsA = A_0.GetAreaArray();
+				CellRange[] structsA = other.GetAreaArray();
 				
 				if (structs != null)
 				{
@@ -369,19 +369,19 @@ internal partial class Worksheet2
 			return new CellAreaList(worksheet, structs2, GetRangeFlags());
 		}
 
-		internal void MoveTo(CellArea A_0)
+		internal void MoveTo(CellArea area)
 		{
 			WorkbookContext settings = worksheet.workbookSet;
-			// Runs only when A_0 shares this workbook set, its workbook is in the context and
+			// Runs only when area shares this workbook set, its workbook is in the context and
 			// changes are tracked on its sheet. Otherwise nothing happens.
-			if(A_0.GetWorkbookData() == settings && settings.ContainsWorkbook(A_0.worksheet.parentWorkbook) && A_0.worksheet.parentWorkbook.IsOwnedBy(A_0.worksheet))
+			if(area.GetWorkbookData() == settings && settings.ContainsWorkbook(area.worksheet.parentWorkbook) && area.worksheet.parentWorkbook.IsOwnedBy(area.worksheet))
 			{
 				new FormulaNodes.MoveOperation(
-					A_0.worksheet, 
-					A_0.struct96_0.Top(),
-					A_0.struct96_0.FirstColumn(),
-					A_0.struct96_0.Bottom(),
-					A_0.struct96_0.LastColumn(),
+					area.worksheet, 
+					area.struct96_0.Top(),
+					area.struct96_0.FirstColumn(),
+					area.struct96_0.Bottom(),
+					area.struct96_0.LastColumn(),
 					this.worksheet, 
 					this.struct96_0.Top(),
 					this.struct96_0.FirstColumn(),
@@ -419,18 +419,18 @@ internal partial class Worksheet2
 
 				if (@struct.IsFullColumn())
 				{
-					@struct.Bottom(worksheet.struct96_4.Bottom());
+					@struct.Bottom(worksheet.fullUsedRange.Bottom());
 				}
 				if (@struct.IsFullRow())
 				{
-					@struct.LastColumn(worksheet.struct96_4.LastColumn());
+					@struct.LastColumn(worksheet.fullUsedRange.LastColumn());
 				}
 			}
 
 			return worksheet.GetRangeText(@struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn());
 		}
 
-		internal DataTable ToDataTable(int A_0, GetDataFlags A_1)
+		internal DataTable ToDataTable(int A_0, GetDataFlags flags)
 		{
 			DataTable dataTable = new DataTable();
 
@@ -438,7 +438,7 @@ internal partial class Worksheet2
 			int method_ = struct2.Top();
 
 			// If we want column headers in the data
-			if ((A_1 & GetDataFlags.NoColumnHeaders) == GetDataFlags.None)
+			if ((flags & GetDataFlags.NoColumnHeaders) == GetDataFlags.None)
 			{
 				for(int j = struct2.FirstColumn(); j <= struct2.LastColumn(); j++)
 				{
@@ -461,7 +461,7 @@ internal partial class Worksheet2
 			}
 
 			// If we want types derived from the actual data
-			if (((A_1 & GetDataFlags.NoColumnTypes) == GetDataFlags.None) && method_ <= struct2.Bottom())
+			if (((flags & GetDataFlags.NoColumnTypes) == GetDataFlags.None) && method_ <= struct2.Bottom())
 			{
 				// Column types come from the first data row only. Cells that have no value there
 				// leave the default string type. Types are set before any row is added, since
@@ -474,7 +474,7 @@ internal partial class Worksheet2
 					if( class2.IsWithinSegment(method_) )
 					{
 						// If we want formatted text only
-						if( (A_1 & GetDataFlags.FormattedText) != GetDataFlags.None )
+						if( (flags & GetDataFlags.FormattedText) != GetDataFlags.None )
 						{
 							@struct.DataType = typeof(string);
 						}
@@ -492,7 +492,7 @@ internal partial class Worksheet2
 			}
 
 			// If we want formatted text only
-			if( (A_1 & GetDataFlags.FormattedText) != GetDataFlags.None )
+			if( (flags & GetDataFlags.FormattedText) != GetDataFlags.None )
 			{
 				string[] args = new string[struct2.ColumnCount()];
 
@@ -704,9 +704,9 @@ internal partial class Worksheet2
 		}
 
 
-		internal void CommitChange(CalcRequest A_0)
+		internal void CommitChange(CalcRequest request)
 		{
-			this.worksheet.NotifyRangeChanged(this, A_0);
+			this.worksheet.NotifyRangeChanged(this, request);
 		}
 
 
@@ -824,7 +824,7 @@ internal partial class Worksheet2
 			}
 		}
 
-		private bool AlignToMergeGrid(ref CellRange A_0, bool A_1, out bool A_2)
+		private bool AlignToMergeGrid(ref CellRange range, bool A_1, out bool A_2)
 		{
 			A_2 = false;
 			int rows = this.struct96_0.RowCount();
@@ -854,21 +854,21 @@ internal partial class Worksheet2
 			// If the target is already a whole multiple of the source size, it is left alone.
 			// Otherwise it is cut to exactly the source size from its top-left: with a 2x3 source,
 			// a 4x6 target stays, and a 5x6 target becomes 2x3.
-			if (A_0.RowCount() % rows == 0 && A_0.ColumnCount() % columns == 0)
+			if (range.RowCount() % rows == 0 && range.ColumnCount() % columns == 0)
 			{
 				return false;
 			}
 
-			int bottom = A_0.Top() + rows - 1;
-			int lastColumn = A_0.FirstColumn() + columns - 1;
-			// Checked before the new bounds are written into A_0.
+			int bottom = range.Top() + rows - 1;
+			int lastColumn = range.FirstColumn() + columns - 1;
+			// Checked before the new bounds are written into range.
 			SpreadsheetLimits.ValidateRowColumn(bottom, lastColumn);
-			A_0.Bottom(bottom);
-			A_0.LastColumn(lastColumn);
+			range.Bottom(bottom);
+			range.LastColumn(lastColumn);
 			return true;
 		}
 
-		internal void WriteAddress(ElementWriter2 A_0)
+		internal void WriteAddress(ElementWriter2 writer)
 		{
 			WorkbookContext setting = this.worksheet.GetWorkbookSet();
 			// Areas are written separated by single spaces, the form Parse reads back.
@@ -882,9 +882,9 @@ internal partial class Worksheet2
 				}
 				else
 				{
-					A_0.Writer().WriteString(" ");
+					writer.Writer().WriteString(" ");
 				}
-				A_0.WriteBufferValue(setting.GetAddressBuffer(@struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn()));
+				writer.WriteBufferValue(setting.GetAddressBuffer(@struct.Top(), @struct.FirstColumn(), @struct.Bottom(), @struct.LastColumn()));
 			}
 		}
 
@@ -943,7 +943,7 @@ internal partial class Worksheet2
 		}
 
 
-		private IRange WithRangeFlags(RangeKind A_0)
+		private IRange WithRangeFlags(RangeKind rangeKind)
 		{
 			CellRange[] structs = this.GetAreaArray();
 
@@ -953,16 +953,16 @@ internal partial class Worksheet2
 
 				// Secondary means entire rows, so the columns are reset. Primary means entire
 				// columns, so the rows are reset.
-				if ((A_0 & RangeKind.Secondary) != 0)
+				if ((rangeKind & RangeKind.Secondary) != 0)
 				{
 					@struct.ResetColumns();
 				}
-				if ((A_0 & RangeKind.Primary) != 0)
+				if ((rangeKind & RangeKind.Primary) != 0)
 				{
 					@struct.ResetRows();
 				}
 
-				return new CellArea(this.worksheet, @struct, A_0);
+				return new CellArea(this.worksheet, @struct, rangeKind);
 			}
 
 			CellRange[] structs2 = new CellRange[structs.Length];
@@ -970,16 +970,16 @@ internal partial class Worksheet2
 
 			for (int i = 0; i < structs2.Length; i++)
 			{
-				if ((A_0 & RangeKind.Secondary) != 0)
+				if ((rangeKind & RangeKind.Secondary) != 0)
 				{
 					structs2[i].ResetColumns();
 				}
-				if ((A_0 & RangeKind.Primary) != 0)
+				if ((rangeKind & RangeKind.Primary) != 0)
 				{
 					structs2[i].ResetRows();
 				}
 			}
-			return new CellAreaList(this.worksheet, structs2, A_0);
+			return new CellAreaList(this.worksheet, structs2, rangeKind);
 		}
 
 
@@ -1320,9 +1320,9 @@ internal partial class Worksheet2
 		}
 
 
-		private void SetRangeFlags(RangeKind A_0)
+		private void SetRangeFlags(RangeKind rangeKind)
 		{
-			struct96_0.startCell.Tag = (byte)A_0;
+			struct96_0.startCell.Tag = (byte)rangeKind;
 		}
 
 
@@ -1331,19 +1331,19 @@ internal partial class Worksheet2
 			private readonly CellRange[] areas;
 
 			/// <summary>
-			/// The first area becomes struct96_0 and also stays at areas[0]. A_1 must hold at least
+			/// The first area becomes struct96_0 and also stays at areas[0]. ranges must hold at least
 			/// one element.
 			/// </summary>
-			internal CellAreaList(Worksheet2 A_0, CellRange[] A_1)
-				: base(A_0, A_1[0])
+			internal CellAreaList(Worksheet2 sheet, CellRange[] ranges)
+				: base(sheet, ranges[0])
 			{
-				this.areas = A_1;
+				this.areas = ranges;
 			}
 
-			internal CellAreaList(Worksheet2 A_0, CellRange[] A_1, RangeKind A_2)
-				: base(A_0, A_1[0], A_2)
+			internal CellAreaList(Worksheet2 sheet, CellRange[] ranges, RangeKind rangeKind)
+				: base(sheet, ranges[0], rangeKind)
 			{
-				this.areas = A_1;
+				this.areas = ranges;
 			}
 
 			internal override CellRange[] GetAreaArray()
@@ -1390,9 +1390,9 @@ internal partial class Worksheet2
 				return aclass.GetEnumerator();
 			}
 
-			internal AreaCollection(CellArea A_0)
+			internal AreaCollection(CellArea area)
 			{
-				this.range = A_0;
+				this.range = area;
 			}
 		}
 

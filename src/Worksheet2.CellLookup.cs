@@ -16,20 +16,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   if (range.IsFullColumn() | range.IsFullRow())
   {
    RecalculateUsedRange();
-   if (range.IsFullColumn() && struct96_4.Bottom() < range.Bottom())
+   if (range.IsFullColumn() && fullUsedRange.Bottom() < range.Bottom())
    {
-    range.Bottom(Math.Max(range.Top(), struct96_4.Bottom()));
+    range.Bottom(Math.Max(range.Top(), fullUsedRange.Bottom()));
    }
-   if (range.IsFullRow() && struct96_4.LastColumn() < range.LastColumn())
+   if (range.IsFullRow() && fullUsedRange.LastColumn() < range.LastColumn())
    {
-    range.LastColumn(Math.Max(range.FirstColumn(), struct96_4.LastColumn()));
+    range.LastColumn(Math.Max(range.FirstColumn(), fullUsedRange.LastColumn()));
    }
   }
  }
 
  /// <summary>
  /// Recomputes the sheet's extents only while usedRangeDirty is set, otherwise returns the cached
- /// result. Returns false when nothing at all lies on the sheet, and in that case struct96_4 is
+ /// result. Returns false when nothing at all lies on the sheet, and in that case fullUsedRange is
  /// left empty.
  /// </summary>
  internal bool RecalculateUsedRange()
@@ -83,15 +83,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
      }
     }
    }
-   // struct96_2 covers stored cells only, before merged areas and formats widen the bounds. A
+   // storedCellRange covers stored cells only, before merged areas and formats widen the bounds. A
    // default range marks an empty result.
    if (top <= bottom)
    {
-    struct96_2 = new CellRange(top, left, bottom, right);
+    storedCellRange = new CellRange(top, left, bottom, right);
    }
    else
    {
-    struct96_2 = default(CellRange);
+    storedCellRange = default(CellRange);
    }
    // Merged areas widen the bounds before the copy to contentTop..contentRight below, so merges
    // count toward both the formatted range and the content range.
@@ -133,11 +133,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    }
    if (top <= bottom)
    {
-    struct96_3 = new CellRange(top, left, bottom, right);
+    formattedRange = new CellRange(top, left, bottom, right);
    }
    else
    {
-    struct96_3 = default(CellRange);
+    formattedRange = default(CellRange);
    }
    if (contentTop <= contentBottom)
    {
@@ -148,7 +148,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     struct96_1 = default(CellRange);
    }
    // Row-wide and column-wide formats and the masked bits of the row and column flags widen only
-   // the final used range (struct96_4). They do not affect struct96_1 or struct96_3, which were
+   // the final used range (fullUsedRange). They do not affect struct96_1 or formattedRange, which were
    // already fixed above.
    columnFormatMap.ExpandToValue(ref left, ref right);
    columnFlagMap.FindMaskedBounds(ref left, ref right, 23);
@@ -191,7 +191,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    // If no axis got any extent, the result is an empty range and the method returns false.
    if (bottom == -1 && right == -1)
    {
-    struct96_4 = default(CellRange);
+    fullUsedRange = default(CellRange);
     usedRangeValid = false;
     return false;
    }
@@ -207,7 +207,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
     right = 0;
     left = 0;
    }
-   struct96_4 = new CellRange(top, left, bottom, right);
+   fullUsedRange = new CellRange(top, left, bottom, right);
    usedRangeValid = true;
    return true;
   }

@@ -118,7 +118,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         return false;
     }
 
-    internal void WriteSheetData(ElementWriter2 A_0)
+    internal void WriteSheetData(ElementWriter2 xmlWriter)
     {
         RowState[] states = new RowState[columnStores.Length];
         // When workbookSet.isEnabled is set, the step is so large that lastRowWritten + addressStep never
@@ -131,18 +131,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             states[i].SharedLastRow = -1;
         }
         int sharedIndex = 0;
-        XmlWriter writer = A_0.Writer();
+        XmlWriter writer = xmlWriter.Writer();
         writer.WriteStartElement("sheetData");
         FormulaNodes.ResultWriter result = new FormulaNodes.ResultWriter();
         // Bit 0x100 is masked out of row flags before comparison, both here and for each row, so
         // that bit alone never forces a row to be written.
         RowFlags defaultRowFlags = (RowFlags)(ushort)(this.rowFlagMap.GetDefaultValue() & 0xFEFF);
         int lastRowWritten = -1;
-        int firstColumn = struct96_3.FirstColumn();
-        int lastColumn = struct96_3.LastColumn();
+        int firstColumn = formattedRange.FirstColumn();
+        int lastColumn = formattedRange.LastColumn();
         RunStore.RunCursor cursor = default(RunStore.RunCursor);
         RunStore.RangeCursor rangeCursor = RunStore.RangeCursor.smethod_0();
-        int nextDataRow = struct96_3.Top();
+        int nextDataRow = formattedRange.Top();
         int nextSpanRow = nextDataRow;
         int dataFirstColumn = 1;
         int dataLastColumn = 0;
@@ -181,39 +181,39 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             writer.WriteStartElement("row");
             if (lastRowWritten + addressStep != row)
             {
-                A_0.WriteIntAttribute("r", row + 1);
+                xmlWriter.WriteIntAttribute("r", row + 1);
             }
             lastRowWritten = row;
             // Height is written when it differs from the default, or when either flag set carries
             // CustomWidthFlag.
             if (height != rowHeights.GetDefaultValue() || ((int)(rowFlags | defaultRowFlags) & CustomWidthFlag) != 0)
             {
-                A_0.WriteDoubleAttribute("ht", height / 20d);
+                xmlWriter.WriteDoubleAttribute("ht", height / 20d);
             }
             if ((rowFlags & RowFlags.Hidden) != 0)
             {
-                A_0.WriteBoolAttribute("hidden", true);
+                xmlWriter.WriteBoolAttribute("hidden", true);
             }
             if ((rowFlags & RowFlags.CustomHeight) != 0)
             {
-                A_0.WriteBoolAttribute("customHeight", true);
+                xmlWriter.WriteBoolAttribute("customHeight", true);
             }
             if ((rowFlags & RowFlags.OutlineLevelMask) != 0)
             {
                 // The low three bits of the flags hold the outline level, 0 to 7.
-                A_0.WriteIntAttribute("outlineLevel", (int)rowFlags & 7);
+                xmlWriter.WriteIntAttribute("outlineLevel", (int)rowFlags & 7);
             }
             if ((rowFlags & RowFlags.Collapsed) != 0)
             {
-                A_0.WriteBoolAttribute("collapsed", true);
+                xmlWriter.WriteBoolAttribute("collapsed", true);
             }
             if ((rowFlags & RowFlags.ThickTop) != 0)
             {
-                A_0.WriteBoolAttribute("thickTop", true);
+                xmlWriter.WriteBoolAttribute("thickTop", true);
             }
             if ((rowFlags & RowFlags.ThickBottom) != 0)
             {
-                A_0.WriteBoolAttribute("thickBot", true);
+                xmlWriter.WriteBoolAttribute("thickBot", true);
             }
             if (rowStyle != null)
             {
@@ -221,9 +221,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 // row style.
                 if (rowStyle.GetIndex2() != 0)
                 {
-                    A_0.WriteIntAttribute("s", rowStyle.Index());
+                    xmlWriter.WriteIntAttribute("s", rowStyle.Index());
                 }
-                A_0.WriteBoolAttribute("customFormat", true);
+                xmlWriter.WriteBoolAttribute("customFormat", true);
             }
             int lastColumnWritten = -1;
             CellFormat2 cellStyle = null;
@@ -252,7 +252,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         int styleIndex = cellStyle.Index();
                         if (styleIndex != 0)
                         {
-                            A_0.WriteIntAttribute("s", styleIndex);
+                            xmlWriter.WriteIntAttribute("s", styleIndex);
                         }
                         store.runSegments.Items[cursor.SegmentIndex].VisitCell(store, row, result, false);
                         switch (result.GetKind())
@@ -289,27 +289,27 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 // nothing.
                                 if (arrayBounds.Top() == row && arrayBounds.FirstColumn() == column)
                                 {
-                                    A_0.WriteStartElement("f");
-                                    A_0.WriteStringAttribute("t", "array");
+                                    xmlWriter.WriteStartElement("f");
+                                    xmlWriter.WriteStringAttribute("t", "array");
                                     if (alwaysCalculate)
                                     {
-                                        A_0.WriteBoolAttribute("aca", true);
+                                        xmlWriter.WriteBoolAttribute("aca", true);
                                     }
-                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
+                                    xmlWriter.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(arrayBounds.Top(), arrayBounds.FirstColumn(), arrayBounds.Bottom(), arrayBounds.LastColumn()));
                                     if (alwaysCalculate)
                                     {
-                                        A_0.WriteBoolAttribute("ca", true);
+                                        xmlWriter.WriteBoolAttribute("ca", true);
                                     }
                                     workbookSet.formulaBuffer.SetLength(0);
                                     rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.formulaBuffer, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.formulaBuffer, 1);
-                                    A_0.CloseElement();
+                                    xmlWriter.WriteBufferFrom(ref workbookSet.formulaBuffer, 1);
+                                    xmlWriter.CloseElement();
                                 }
                                 else if (alwaysCalculate)
                                 {
-                                    A_0.WriteStartElement("f");
-                                    A_0.WriteBoolAttribute("ca", true);
-                                    A_0.CloseElement();
+                                    xmlWriter.WriteStartElement("f");
+                                    xmlWriter.WriteBoolAttribute("ca", true);
+                                    xmlWriter.CloseElement();
                                 }
                             }
                             else if (formula.IsMultiCell())
@@ -320,45 +320,45 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 int tableColumn = tableBounds.FirstColumn();
                                 if (tableRow == row && tableColumn == column)
                                 {
-                                    A_0.WriteStartElement("f");
-                                    A_0.WriteStringAttribute("t", "dataTable");
+                                    xmlWriter.WriteStartElement("f");
+                                    xmlWriter.WriteStringAttribute("t", "dataTable");
                                     if (alwaysCalculate)
                                     {
-                                        A_0.WriteBoolAttribute("aca", true);
+                                        xmlWriter.WriteBoolAttribute("aca", true);
                                     }
-                                    A_0.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
+                                    xmlWriter.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(tableRow, tableColumn, tableBounds.Bottom(), tableBounds.LastColumn()));
                                     // The table is treated as two-dimensional only when both
                                     // IsWholeRow and IsRightBounded hold, and only then is r2
                                     // written.
                                     bool twoDimensional = table.IsWholeRow() & table.IsRightBounded();
-                                    A_0.WriteBoolAttribute("dt2D", twoDimensional);
-                                    A_0.WriteBoolAttribute("dtr", table.IsWholeRow());
+                                    xmlWriter.WriteBoolAttribute("dt2D", twoDimensional);
+                                    xmlWriter.WriteBoolAttribute("dtr", table.IsWholeRow());
                                     if (table.startInvalid)
                                     {
-                                        A_0.WriteBoolAttribute("del1", true);
+                                        xmlWriter.WriteBoolAttribute("del1", true);
                                     }
                                     if (table.endInvalid)
                                     {
-                                        A_0.WriteBoolAttribute("del2", true);
+                                        xmlWriter.WriteBoolAttribute("del2", true);
                                     }
-                                    A_0.WriteRangeAttribute("r1", table.GetTopLeft());
+                                    xmlWriter.WriteRangeAttribute("r1", table.GetTopLeft());
                                     if (twoDimensional)
                                     {
-                                        A_0.WriteRangeAttribute("r2", table.GetBottomRight());
+                                        xmlWriter.WriteRangeAttribute("r2", table.GetBottomRight());
                                     }
                                     if (alwaysCalculate)
                                     {
-                                        A_0.WriteBoolAttribute("ca", true);
+                                        xmlWriter.WriteBoolAttribute("ca", true);
                                     }
-                                    A_0.CloseElement();
+                                    xmlWriter.CloseElement();
                                 }
                             }
                             else
                             {
-                                A_0.WriteStartElement("f");
+                                xmlWriter.WriteStartElement("f");
                                 if (alwaysCalculate)
                                 {
-                                    A_0.WriteBoolAttribute("ca", true);
+                                    xmlWriter.WriteBoolAttribute("ca", true);
                                 }
                                 // If the column is not covered by a shared block at this row, the
                                 // full formula text is written, possibly opening a new shared
@@ -372,29 +372,29 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     // and 255 is the maximum, both measured in cells.
                                     if (!rangeCursor.FormulaAtCursor().RequiresEvaluation() && TryExtendSharedFormula(rangeCursor, row, column, SpreadsheetLimits.MaxRowIndex, out sharedLastRow, out sharedLastColumn, states, sharedIndex, 2, 255))
                                     {
-                                        A_0.WriteStringAttribute("t", "shared");
-                                        A_0.WriteIntAttribute("si", sharedIndex);
-                                        A_0.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(row, column, sharedLastRow, sharedLastColumn));
+                                        xmlWriter.WriteStringAttribute("t", "shared");
+                                        xmlWriter.WriteIntAttribute("si", sharedIndex);
+                                        xmlWriter.WriteBufferAttributeByValue("ref", workbookSet.GetAddressBuffer(row, column, sharedLastRow, sharedLastColumn));
                                         // The index is incremented only after the value has been
                                         // used, so shared indexes run 0, 1, 2 in document order.
                                         sharedIndex++;
                                     }
                                     workbookSet.formulaBuffer.SetLength(0);
                                     rangeCursor.method_69(ref workbookSet.calcEngine.Context.State, ref workbookSet.formulaBuffer, ReferenceStyle.A1, false);
-                                    A_0.WriteBufferFrom(ref workbookSet.formulaBuffer, 1);
+                                    xmlWriter.WriteBufferFrom(ref workbookSet.formulaBuffer, 1);
                                 }
                                 else
                                 {
-                                    A_0.WriteStringAttribute("t", "shared");
-                                    A_0.WriteIntAttribute("si", states[column].SharedRow);
+                                    xmlWriter.WriteStringAttribute("t", "shared");
+                                    xmlWriter.WriteIntAttribute("si", states[column].SharedRow);
                                 }
-                                A_0.CloseElement();
+                                xmlWriter.CloseElement();
                             }
                         }
                         switch (result.GetKind())
                         {
                             case FormulaNodes.ArgumentKind.Number2:
-                                A_0.WriteRawDoubleElement("v", result.NumericValue);
+                                xmlWriter.WriteRawDoubleElement("v", result.NumericValue);
                                 break;
 
                             case FormulaNodes.ArgumentKind.Name2:
@@ -403,12 +403,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                     writer.WriteStartElement("v");
                                     // Constant strings are written as their shared-string table
                                     // index.
-                                    writer.WriteValue(A_0.PackageContext().MapSheetId(store.integerStore.items[cursor.Index]));
+                                    writer.WriteValue(xmlWriter.PackageContext().MapSheetId(store.integerStore.items[cursor.Index]));
                                     writer.WriteEndElement();
                                 }
                                 else
                                 {
-                                    A_0.WriteBufferElement("v", ref result.struct98_0);
+                                    xmlWriter.WriteBufferElement("v", ref result.struct98_0);
                                 }
                                 break;
 
@@ -441,7 +441,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         int styleIndex = cellStyle.Index();
                         if (styleIndex != 0)
                         {
-                            A_0.WriteIntAttribute("s", styleIndex);
+                            xmlWriter.WriteIntAttribute("s", styleIndex);
                         }
                         writer.WriteEndElement();
                         if (column == searchEnd)
@@ -559,37 +559,37 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         }
     }
 
-    internal void SetCellStyle(int A_0, int A_1, CellFormat2 A_2)
+    internal void SetCellStyle(int A_0, int A_1, CellFormat2 format)
     {
         if (A_1 >= columnCellFormats.Length)
         {
-            if (A_2 == null)
+            if (format == null)
             {
                 return;
             }
             GrowColumns(A_1);
         }
-        columnCellFormats[A_1][A_0] = A_2;
+        columnCellFormats[A_1][A_0] = format;
     }
 
-    internal void SetCellStyleRange(int A_0, int A_1, int A_2, CellFormat2 A_3)
+    internal void SetCellStyleRange(int A_0, int A_1, int A_2, CellFormat2 format)
     {
         if (A_1 >= columnCellFormats.Length)
         {
-            if (A_3 == null)
+            if (format == null)
             {
                 return;
             }
             GrowColumns(A_1);
         }
-        columnCellFormats[A_1].SetRange(A_0, A_2, A_3);
+        columnCellFormats[A_1].SetRange(A_0, A_2, format);
     }
 
-    internal void SetColumnStyleRange(int A_0, int A_1, int A_2, int A_3, CellFormat2 A_4)
+    internal void SetColumnStyleRange(int A_0, int A_1, int A_2, int A_3, CellFormat2 format)
     {
         if (A_3 >= columnCellFormats.Length)
         {
-            if (A_4 != null)
+            if (format != null)
             {
                 GrowColumns(A_3);
             }
@@ -601,18 +601,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         }
         for (; A_1 <= A_3; A_1++)
         {
-            columnCellFormats[A_1].SetRange(A_0, A_2, A_4);
+            columnCellFormats[A_1].SetRange(A_0, A_2, format);
         }
     }
 
-    internal void SetEffectiveCellStyle(int A_0, int A_1, CellFormat2 A_2)
+    internal void SetEffectiveCellStyle(int A_0, int A_1, CellFormat2 format)
     {
         CellFormat2 inherited = rowFormatMap[A_0];
         if (inherited == null)
         {
             inherited = columnFormatMap[A_1];
         }
-        SetCellStyle(A_0, A_1, !ReferenceEquals(A_2, inherited) ? A_2 : null);
+        SetCellStyle(A_0, A_1, !ReferenceEquals(format, inherited) ? format : null);
     }
 
     internal static ErrorCode ToErrorCode(ValueError A_0)
@@ -725,7 +725,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
     internal CellRange GetUsedRange()
     {
-        return struct96_2;
+        return storedCellRange;
     }
 
     internal int ObjectCount()
@@ -733,12 +733,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         return ConditionalFormats.Count;
     }
 
-    internal bool ContainsShape(DrawingTypes.ShapeImpl A_0)
+    internal bool ContainsShape(DrawingTypes.ShapeImpl shape)
     {
-        return DataValidations.TryMatchShape(A_0);
+        return DataValidations.TryMatchShape(shape);
     }
 
-    internal void RenderDrawings(IShapeLayout A_0, ViewMetrics A_1, ref CellRange A_2)
+    internal void RenderDrawings(IShapeLayout A_0, ViewMetrics metrics, ref CellRange A_2)
     {
         if (shapes != null)
         {
@@ -755,7 +755,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             // isLoading stays true only for the duration of the shapes call.
             isLoading = true;
             bool showDrawings = parentWorkbook.DisplayDrawingObjects != DisplayDrawingObjects.Hide;
-            shapes.LayOutShapes(A_0, A_1, showDrawings, ref A_2, ref bounds);
+            shapes.LayOutShapes(A_0, metrics, showDrawings, ref A_2, ref bounds);
             isLoading = false;
         }
     }
@@ -765,32 +765,32 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         return base.GetHashCode();
     }
 
-    bool IKeyedSet<Worksheet2>.IsEquivalentTo(Worksheet2 A_0)
+    bool IKeyedSet<Worksheet2>.IsEquivalentTo(Worksheet2 sheet)
     {
-        return IsSameSheet(A_0);
+        return IsSameSheet(sheet);
     }
 
-    private void RenderDrawingObjects(ElementWriter2 A_0)
+    private void RenderDrawingObjects(ElementWriter2 writer)
     {
-        DrawingTypes.ShapeImpl.ShapeCollection.DrawingPart.Write(shapes, A_0);
+        DrawingTypes.ShapeImpl.ShapeCollection.DrawingPart.Write(shapes, writer);
     }
 
     internal class CsvFile
     {
         private static System.Collections.Generic.Dictionary<char, byte> cp1252Map;
 
-        internal static void ParseCsv(Worksheet2 A_0, CsvSource A_1, char A_2)
+        internal static void ParseCsv(Worksheet2 sheet, CsvSource source, char A_2)
         {
             int row = 0;
             int column = 0;
-            CharBuffer text = A_0.workbookSet.formulaBuffer;
+            CharBuffer text = sheet.workbookSet.formulaBuffer;
             text.SetLength(0);
             bool atBeginning = false;
             bool atStart = false;
             int ch;
             do
             {
-                ch = A_1.Read();
+                ch = source.Read();
                 if (ch == -1 || ch == 10 || ch == 13 || ch == A_2)
                 {
                     // A non-empty field beyond the last row, any field two rows past it, or a
@@ -805,12 +805,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         // parsing.
                         if (text.CharAt(0) == '\'')
                         {
-                            A_0.SetTextInternal(row, column, ref text);
+                            sheet.SetTextInternal(row, column, ref text);
                         }
                         else
                         {
                             bool added;
-                            A_0.TrySetEntry(row, column, text, ReferenceStyle.A1, atBeginning, atStart, out added, false);
+                            sheet.TrySetEntry(row, column, text, ReferenceStyle.A1, atBeginning, atStart, out added, false);
                         }
                     }
                     text.SetLength(0);
@@ -824,9 +824,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     {
                         row++;
                         column = 0;
-                        if (ch == 13 && A_1.PeekNonZero() == 10)
+                        if (ch == 13 && source.PeekNonZero() == 10)
                         {
-                            A_1.Read();
+                            source.Read();
                         }
                     }
                 }
@@ -834,14 +834,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     while (true)
                     {
-                        ch = A_1.Read();
+                        ch = source.Read();
                         if (ch == 34)
                         {
-                            if (A_1.PeekNonZero() != 34)
+                            if (source.PeekNonZero() != 34)
                             {
                                 break;
                             }
-                            A_1.Read();
+                            source.Read();
                         }
                         // Fields are truncated at 32767 characters. NUL characters are dropped,
                         // and so is CR inside quotes. The -1 that ends the input is also appended
@@ -904,37 +904,37 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             return cp1252Map;
         }
 
-        internal static void SaveCsv(Worksheet2 A_0, CellArea A_1, Stream A_2, Encoding A_3, bool A_4, char A_5)
+        internal static void SaveCsv(Worksheet2 sheet, CellArea area, Stream stream, Encoding encoding, bool A_4, char A_5)
         {
             int firstRow;
             int firstColumn;
             int lastRow;
             int lastColumn;
-            if (A_1 == null)
+            if (area == null)
             {
-                A_0.RecalculateUsedRange();
-                firstRow = A_0.struct96_2.Top();
-                firstColumn = A_0.struct96_2.FirstColumn();
-                lastRow = A_0.struct96_2.Bottom();
-                lastColumn = A_0.struct96_2.LastColumn();
+                sheet.RecalculateUsedRange();
+                firstRow = sheet.storedCellRange.Top();
+                firstColumn = sheet.storedCellRange.FirstColumn();
+                lastRow = sheet.storedCellRange.Bottom();
+                lastColumn = sheet.storedCellRange.LastColumn();
             }
             else
             {
-                firstRow = A_1.Row;
-                firstColumn = A_1.Column;
-                lastRow = firstRow + A_1.RowCount - 1;
-                lastColumn = firstColumn + A_1.ColumnCount - 1;
+                firstRow = area.Row;
+                firstColumn = area.Column;
+                lastRow = firstRow + area.RowCount - 1;
+                lastColumn = firstColumn + area.ColumnCount - 1;
             }
-            CalcEngine engine = A_0.GetParentWorkbook().GetCalcEngine();
+            CalcEngine engine = sheet.GetParentWorkbook().GetCalcEngine();
             char[] chars = new char[1];
             byte[] buffer = new byte[4];
-            Encoder encoder = (A_3 != null) ? A_3.GetEncoder() : null;
+            Encoder encoder = (encoding != null) ? encoding.GetEncoder() : null;
             // EF BB BF is the UTF-8 byte order mark.
             if (A_4)
             {
-                A_2.WriteByte(239);
-                A_2.WriteByte(187);
-                A_2.WriteByte(191);
+                stream.WriteByte(239);
+                stream.WriteByte(187);
+                stream.WriteByte(191);
             }
             // PushLevel is paired with PopLevel in the finally block, so it is undone even if
             // writing fails.
@@ -948,10 +948,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     int column = firstColumn;
                     while (true)
                     {
-                        if (A_0.TryGetCellValue(row, column, value, true))
+                        if (sheet.TryGetCellValue(row, column, value, true))
                         {
-                            A_0.GetCellAt(row, column).NumberFormat().FormatValue(A_0.GetParentWorkbook(), value, ref A_0.GetWorkbookSet().renderState, 10, A_0.GetWindowInfo().DisplayZeros);
-                            CharBuffer text = A_0.workbookSet.renderState.GetText();
+                            sheet.GetCellAt(row, column).NumberFormat().FormatValue(sheet.GetParentWorkbook(), value, ref sheet.GetWorkbookSet().renderState, 10, sheet.GetWindowInfo().DisplayZeros);
+                            CharBuffer text = sheet.workbookSet.renderState.GetText();
                             char[] textChars = text.GetStorage();
                             int length = text.Length();
                             bool quoted = false;
@@ -962,7 +962,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                 char c = textChars[i];
                                 if (c == '\t' || c == '\n' || c == '\r' || c == '"' || c == ',' || c == '،')
                                 {
-                                    A_2.WriteByte(34);
+                                    stream.WriteByte(34);
                                     quoted = true;
                                     break;
                                 }
@@ -983,30 +983,30 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                                         {
                                             code = 0x3f;
                                         }
-                                        A_2.WriteByte(code);
+                                        stream.WriteByte(code);
                                     }
                                     else
                                     {
                                         chars[0] = ch;
                                         // A_4 true is the only path here that uses the encoder,
-                                        // which is null only when A_3 is null.
+                                        // which is null only when encoding is null.
                                         int count = encoder.GetBytes(chars, 0, 1, buffer, 0, true);
-                                        A_2.Write(buffer, 0, count);
+                                        stream.Write(buffer, 0, count);
                                     }
                                 }
                                 else if (ch == '"')
                                 {
-                                    A_2.WriteByte(34);
-                                    A_2.WriteByte(34);
+                                    stream.WriteByte(34);
+                                    stream.WriteByte(34);
                                 }
                                 else
                                 {
-                                    A_2.WriteByte((byte)ch);
+                                    stream.WriteByte((byte)ch);
                                 }
                             }
                             if (quoted)
                             {
-                                A_2.WriteByte(34);
+                                stream.WriteByte(34);
                             }
                         }
                         // The delimiter is written between cells, never after the last one. Each
@@ -1015,10 +1015,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         {
                             break;
                         }
-                        A_2.WriteByte((byte)A_5);
+                        stream.WriteByte((byte)A_5);
                     }
-                    A_2.WriteByte(13);
-                    A_2.WriteByte(10);
+                    stream.WriteByte(13);
+                    stream.WriteByte(10);
                     if (++row > lastRow)
                     {
                         break;
@@ -1038,11 +1038,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
         private CellRange filterRange;
         private FilterColumn.FilterColumnList filterColumns;
 
-        internal ArrayFormulaLoader(Worksheet2 A_0, CellRange A_1)
+        internal ArrayFormulaLoader(Worksheet2 sheet, CellRange range)
         {
-            this.worksheet = A_0;
-            this.filterRange = A_1;
-            int count = A_1.ColumnCount();
+            this.worksheet = sheet;
+            this.filterRange = range;
+            int count = range.ColumnCount();
             this.filterColumns = new FilterColumn.FilterColumnList(count);
             for (int i = 0; i < count; i++)
             {
@@ -1061,7 +1061,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             return this.filterRange.Bottom();
         }
 
-        internal ArrayFormulaLoader(Worksheet2 A_0, ArrayFormulaLoader A_1) : this(A_0, A_1.filterRange)
+        internal ArrayFormulaLoader(Worksheet2 sheet, ArrayFormulaLoader A_1) : this(sheet, A_1.filterRange)
         {
             for (int i = 0; i < this.filterColumns.Count; i++)
             {
@@ -1069,10 +1069,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
         }
 
-        internal bool IsShapeFiltered(DrawingTypes.ShapeImpl A_0)
+        internal bool IsShapeFiltered(DrawingTypes.ShapeImpl shape)
         {
-            FilterColumn column = GetColumn(A_0.GetAnchor().FirstColumn());
-            return column != null && column.method_0(A_0);
+            FilterColumn column = GetColumn(shape.GetAnchor().FirstColumn());
+            return column != null && column.method_0(shape);
         }
 
         private bool TryGetFilteredRange(int A_0, int A_1, int A_2, int A_3, out int A_4, out int A_5)

@@ -5,38 +5,38 @@ using SpreadsheetGear.Advanced.Cells;
 
 internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorksheet, ISheet, IPrintable, ITab, IValues, ITabStyle
 {
-	internal void DeleteCells(int A_0, int A_1, int A_2, int A_3, DeleteShiftDirection A_4)
+	internal void DeleteCells(int firstRow, int firstColumn, int lastRow, int lastColumn, DeleteShiftDirection direction)
 	{
-		int result = A_3 - A_1 + 1;
-		int result2 = A_2 - A_0 + 1;
+		int result = lastColumn - firstColumn + 1;
+		int result2 = lastRow - firstRow + 1;
 		int num = 0;
 		int num2 = 0;
-		this.ClearCellRange(A_0, A_1, A_2, A_3, false);
-		this.ResizeRows(A_0, A_1, A_2, A_3);
-		this.SetColumnWidths(A_0, A_1, A_2, A_3);
-		this.MoveShapes(A_0, A_1, A_2, A_3);
-		if (A_4 == 0)
+		this.ClearCellRange(firstRow, firstColumn, lastRow, lastColumn, false);
+		this.ResizeRows(firstRow, firstColumn, lastRow, lastColumn);
+		this.SetColumnWidths(firstRow, firstColumn, lastRow, lastColumn);
+		this.MoveShapes(firstRow, firstColumn, lastRow, lastColumn);
+		if (direction == 0)
 		{
-			this.ShiftDrawingObjects(A_0, A_1, A_2, A_3, false, -result);
+			this.ShiftDrawingObjects(firstRow, firstColumn, lastRow, lastColumn, false, -result);
 			num2 = -result;
 			// The block spans all 1048576 rows, so whole columns go. Column-level stores are
 			// truncated and shifted instead of moving cells one by one.
 			if (result2 == SpreadsheetLimits.RowBoundary)
 			{
-				this.columnWidths.TruncateRange(A_1, result);
-				this.columnFlagMap.TruncateRange(A_1, result);
+				this.columnWidths.TruncateRange(firstColumn, result);
+				this.columnFlagMap.TruncateRange(firstColumn, result);
 				this.OutlinePrefs.MarkColumnsDirty();
-				this.columnFormatMap.InsertGap(A_1, result);
-				this.OutlineSettings.DeleteColumns(A_1, result);
-				this.FirstPageHeaderFooter.ShiftHorizontalBreaksBackward(A_1, result);
+				this.columnFormatMap.InsertGap(firstColumn, result);
+				this.OutlineSettings.DeleteColumns(firstColumn, result);
+				this.FirstPageHeaderFooter.ShiftHorizontalBreaksBackward(firstColumn, result);
 				int i;
 				// num3 counts the columns to the right of the block that must slide left. Example:
-				// with 16384 stores, A_1 = 2 and A_3 = 4, the 16380 stores from index 5 onward
+				// with 16384 stores, firstColumn = 2 and lastColumn = 4, the 16380 stores from index 5 onward
 				// move to index 2 and onward.
-				int num3 = this.columnStores.Length - 1 - A_3;
+				int num3 = this.columnStores.Length - 1 - lastColumn;
 				if (num3 > 0)
 				{
-					for (i = A_1; i < A_1 + num3; i++)
+					for (i = firstColumn; i < firstColumn + num3; i++)
 					{
 						RunStore class2 = this.columnStores[i + result];
 						// The moved store is renumbered to its new column index before it is
@@ -51,7 +51,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						this.columnStores[i] = new RunStore(this, i);
 					}
 				}
-				for (i = A_1; i <= A_3; i++)
+				for (i = firstColumn; i <= lastColumn; i++)
 				{
 					if (i >= this.columnCellFormats.Length)
 					{
@@ -62,14 +62,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				// Per-column formats right of the block are copied left over the deleted columns.
 				// The tail is then cleared and re-initialized so it does not hold duplicates of
 				// shifted entries.
-				num3 = this.columnCellFormats.Length - (A_3 + 1);
+				num3 = this.columnCellFormats.Length - (lastColumn + 1);
 				if (num3 > 0)
 				{
-					ArrayUtil.CopyElementsAt(this.columnCellFormats, A_3 + 1, this.columnCellFormats, A_1, num3);
+					ArrayUtil.CopyElementsAt(this.columnCellFormats, lastColumn + 1, this.columnCellFormats, firstColumn, num3);
 				}
-				// Only slots at or after both the old tail start and A_1 still hold copied-from
+				// Only slots at or after both the old tail start and firstColumn still hold copied-from
 				// data. Those slots are cleared here.
-				for (i = Math.Max(this.columnCellFormats.Length - result, A_1); i <= A_3; i++)
+				for (i = Math.Max(this.columnCellFormats.Length - result, firstColumn); i <= lastColumn; i++)
 				{
 					if (i >= this.columnCellFormats.Length)
 					{
@@ -85,10 +85,10 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			}
 			else
 			{
-				// Partial-height delete: for each column from A_1 on, rows A_0..A_2 are pulled in
+				// Partial-height delete: for each column from firstColumn on, rows firstRow..lastRow are pulled in
 				// from the column result places to the right. Whatever part of the band has no
 				// source cells is removed.
-				for (int i = A_1; i < this.columnStores.Length; i++)
+				for (int i = firstColumn; i < this.columnStores.Length; i++)
 				{
 					int num3 = 0;
 					if (i + result < this.columnStores.Length)
@@ -96,31 +96,31 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 						RunStore class2 = this.columnStores[i + result];
 						// num4 caps the copy at the source's used length, so empty source tails
 						// are not copied.
-						int num4 = Math.Min(A_2, class2.Length() - 1);
-						if (num4 >= A_0 && class2.HasContiguousRun(A_0, num4))
+						int num4 = Math.Min(lastRow, class2.Length() - 1);
+						if (num4 >= firstRow && class2.HasContiguousRun(firstRow, num4))
 						{
-							num3 = num4 - A_0 + 1;
+							num3 = num4 - firstRow + 1;
 							RunStore class3 = this.columnStores[i];
-							class3.CopyRangeTo(class2, A_0, A_0, num3, num3, false, true, null, false, false, true);
-							class3.ScanRange(A_0, num4);
-							class3.AcquireTexts(A_0, num4);
+							class3.CopyRangeTo(class2, firstRow, firstRow, num3, num3, false, true, null, false, false, true);
+							class3.ScanRange(firstRow, num4);
+							class3.AcquireTexts(firstRow, num4);
 						}
 					}
 					// num3 is how many rows were filled from the source. The rest of the band,
 					// down to result2 rows, is emptied.
 					if (num3 < result2)
 					{
-						this.columnStores[i].SplitAt(A_0 + num3, result2 - num3, false);
+						this.columnStores[i].SplitAt(firstRow + num3, result2 - num3, false);
 					}
 				}
 				int num5 = Math.Max(this.columnCellFormats.Length - 1, this.columnFormatMap.LastEnd());
-				for (int i = A_1; i <= num5; i++)
+				for (int i = firstColumn; i <= num5; i++)
 				{
 					if (i < this.columnCellFormats.Length)
 					{
-						this.columnCellFormats[i].ApplyRange(A_0, A_2);
+						this.columnCellFormats[i].ApplyRange(firstRow, lastRow);
 					}
-					for (int j = A_0; j <= A_2; j++)
+					for (int j = firstRow; j <= lastRow; j++)
 					{
 						// Columns past the grid edge have no source, so they take the default
 						// format.
@@ -138,41 +138,41 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			// Widens the affected block to the last column, because a left shift moves every cell
 			// to the right of the block. The merged-area, hyperlink and formula adjustments below
 			// then see the whole shifted band.
-			A_3 = SpreadsheetLimits.MaxColumnIndex;
+			lastColumn = SpreadsheetLimits.MaxColumnIndex;
 		}
 		else
 		{
-			this.ShiftDrawingObjects(A_0, A_1, A_2, A_3, true, -result2);
+			this.ShiftDrawingObjects(firstRow, firstColumn, lastRow, lastColumn, true, -result2);
 			num = -result2;
 			// Row-level stores are truncated only when whole rows go, or when the recalc flag is
 			// set and the block touches a protected range.
-			if (result == SpreadsheetLimits.ColumnBoundary || (this.IsRecalcPending && this.ProtectedRanges.Intersects(A_0, A_1, A_2, A_3)))
+			if (result == SpreadsheetLimits.ColumnBoundary || (this.IsRecalcPending && this.ProtectedRanges.Intersects(firstRow, firstColumn, lastRow, lastColumn)))
 			{
-				this.rowHeights.TruncateRange(A_0, result2);
-				this.rowFlagMap.TruncateRange(A_0, result2);
+				this.rowHeights.TruncateRange(firstRow, result2);
+				this.rowFlagMap.TruncateRange(firstRow, result2);
 				this.OutlinePrefs.MarkRowsDirty();
-				this.rowFormatMap.InsertGap(A_0, result2);
+				this.rowFormatMap.InsertGap(firstRow, result2);
 			}
 			if (result == SpreadsheetLimits.ColumnBoundary)
 			{
-				this.OutlineSettings.DeleteRows(A_0, result2);
-				this.EvenOddHeaderFooter.ShiftVerticalBreaksBackward(A_0, result2);
+				this.OutlineSettings.DeleteRows(firstRow, result2);
+				this.EvenOddHeaderFooter.ShiftVerticalBreaksBackward(firstRow, result2);
 			}
 			int num5 = Math.Max(this.columnStores.Length, this.columnCellFormats.Length) - 1;
 			num5 = Math.Max(num5, this.columnFormatMap.LastEnd());
-			if (num5 > A_3)
+			if (num5 > lastColumn)
 			{
-				num5 = A_3;
+				num5 = lastColumn;
 			}
-			for (int i = A_1; i <= num5; i++)
+			for (int i = firstColumn; i <= num5; i++)
 			{
 				// Partial-width up shift: the run is rebuilt piece by piece between format
 				// boundaries, unless the row map can take the range directly. In that case the gap
 				// is inserted without walking.
-				if (result != SpreadsheetLimits.ColumnBoundary && !this.rowFormatMap.CanFit(A_0, SpreadsheetLimits.MaxRowIndex))
+				if (result != SpreadsheetLimits.ColumnBoundary && !this.rowFormatMap.CanFit(firstRow, SpreadsheetLimits.MaxRowIndex))
 				{
 					this.EnsureColumn(i);
-					int num6 = A_0;
+					int num6 = firstRow;
 					while (true)
 					{
 						CellFormat2 class5 = (num6 + result2 <= SpreadsheetLimits.MaxRowIndex) ? this.GetCellAt(num6 + result2, i) : this.columnFormatMap[i];
@@ -209,22 +209,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				}
 				else if (i < this.columnCellFormats.Length)
 				{
-					this.columnCellFormats[i].InsertGap(A_0, result2);
+					this.columnCellFormats[i].InsertGap(firstRow, result2);
 				}
 				if (i < this.columnStores.Length)
 				{
 					// Only rows that exist in the column store are deleted. Example: with a used
-					// length of 10, A_0 = 3 and A_2 = 20, 7 rows are removed.
-					int num6 = Math.Min(A_2 + 1, this.columnStores[i].Length()) - A_0;
+					// length of 10, firstRow = 3 and lastRow = 20, 7 rows are removed.
+					int num6 = Math.Min(lastRow + 1, this.columnStores[i].Length()) - firstRow;
 					if (num6 > 0)
 					{
-						this.columnStores[i].DeleteRows(A_0, num6);
+						this.columnStores[i].DeleteRows(firstRow, num6);
 					}
 				}
 			}
 			// Widens the affected block to the last row, because an up shift moves every cell
 			// below the block.
-			A_2 = SpreadsheetLimits.MaxRowIndex;
+			lastRow = SpreadsheetLimits.MaxRowIndex;
 		}
 		int num10 = 0;
 		// Compacts merged areas in place: num10 is the write index and never passes k, so each
@@ -234,11 +234,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		for (int k = 0; k < this.mergedAreaCount; k++)
 		{
 			CellRange @struct = this.struct96_0[k];
-			if (@struct.Overlaps(A_0, A_1, A_2, A_3))
+			if (@struct.Overlaps(firstRow, firstColumn, lastRow, lastColumn))
 			{
 				int int_ = @struct.Bottom() + num;
 				int int_2 = @struct.LastColumn() + num2;
-				if (int_ >= A_0 && int_2 >= A_1)
+				if (int_ >= firstRow && int_2 >= firstColumn)
 				{
 					this.struct96_0[num10++].SetBounds(@struct.Top() + num, @struct.FirstColumn() + num2, int_, int_2);
 					this.MarkMergeChanged();
@@ -252,40 +252,40 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		// The count shrinks by the number of dropped areas. Slots at and past num10 keep stale
 		// copies and are no longer read.
 		this.mergedAreaCount = num10;
-		this.Hyperlinks2.AdjustForDelete(A_0, A_1, A_2, A_3, num, num2);
-		this.ConditionalFormats.OffsetRanges(A_0, A_1, A_2, A_3, num, num2);
-		this.DataValidations.OffsetItems(A_0, A_1, A_2, A_3, num, num2);
+		this.Hyperlinks2.AdjustForDelete(firstRow, firstColumn, lastRow, lastColumn, num, num2);
+		this.ConditionalFormats.OffsetRanges(firstRow, firstColumn, lastRow, lastColumn, num, num2);
+		this.DataValidations.OffsetItems(firstRow, firstColumn, lastRow, lastColumn, num, num2);
 		if (this.ProtectedRanges != null)
 		{
-			// Protected ranges are adjusted using the original block size, not the widened A_2 or
-			// A_3.
-			this.ProtectedRanges.ApplyFilterChange(A_0, A_1, A_0 + result2 - 1, A_1 + result - 1, num, num2);
+			// Protected ranges are adjusted using the original block size, not the widened lastRow or
+			// lastColumn.
+			this.ProtectedRanges.ApplyFilterChange(firstRow, firstColumn, firstRow + result2 - 1, firstColumn + result - 1, num, num2);
 		}
 		// Formula references are rewritten after all structures have shifted, using the same
 		// deltas num and num2.
-		new FormulaNodes.RangeAction(this, A_0, A_1, A_2, A_3, num, num2).method_15();
-		this.ClearRowFlags(A_0, A_2);
-		this.SetRowsFlag(A_1, A_3, true);
+		new FormulaNodes.RangeAction(this, firstRow, firstColumn, lastRow, lastColumn, num, num2).method_15();
+		this.ClearRowFlags(firstRow, lastRow);
+		this.SetRowsFlag(firstColumn, lastColumn, true);
 	}
 
-	internal bool IsSameCellValue(ref CharBuffer A_0)
+	internal bool IsSameCellValue(ref CharBuffer text)
 	{
-		return this.workbookSet.method_79().TextEquals(ref this.sheetName, ref A_0);
+		return this.workbookSet.method_79().TextEquals(ref this.sheetName, ref text);
 	}
 
-	internal bool IsSameCellText(CharBuffer A_0)
+	internal bool IsSameCellText(CharBuffer text)
 	{
-		return this.workbookSet.method_79().TextEquals(ref this.sheetName, ref A_0);
+		return this.workbookSet.method_79().TextEquals(ref this.sheetName, ref text);
 	}
 
-	internal bool IsInSelection(FormulaCursor A_0)
+	internal bool IsInSelection(FormulaCursor cursor)
 	{
-		return A_0.TryMatchText(ref this.sheetName) && A_0.IsEnd();
+		return cursor.TryMatchText(ref this.sheetName) && cursor.IsEnd();
 	}
 
-	internal static ValueError ToValueError(ErrorCode A_0)
+	internal static ValueError ToValueError(ErrorCode code)
 	{
-		switch (A_0)
+		switch (code)
 		{
 		case ErrorCode.Null:
 			return ValueError.Null;
@@ -306,14 +306,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 	}
 
-	internal void AcceptFormatVisitor(FormulaNodes.NodeVisitor A_0)
+	internal void AcceptFormatVisitor(FormulaNodes.NodeVisitor visitor)
 	{
 		if (this.shapes != null)
 		{
-			this.shapes.UpdateFormulas(A_0);
+			this.shapes.UpdateFormulas(visitor);
 		}
-		this.ConditionalFormats.Refresh(A_0);
-		this.DataValidations.RecalculateItems(A_0);
+		this.ConditionalFormats.Refresh(visitor);
+		this.DataValidations.RecalculateItems(visitor);
 	}
 
 	internal void GetPanePosition(out int A_0, out int A_1)
@@ -385,17 +385,17 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return ilist;
 	}
 
-	internal IRange ResolveMergedRange(IRange A_0, List<CellRange> A_1)
+	internal IRange ResolveMergedRange(IRange range, List<CellRange> ranges)
 	{
-		if (A_1 != null)
+		if (ranges != null)
 		{
-			int row = A_0.Row;
-			int column = A_0.Column;
+			int row = range.Row;
+			int column = range.Column;
 			int i = 0;
-			int count = A_1.Count;
+			int count = ranges.Count;
 			while (i < count)
 			{
-				CellRange struct2 = A_1[i];
+				CellRange struct2 = ranges[i];
 				if (struct2.ContainsCell(row, column))
 				{
 					return new Worksheet2.CellArea(this, struct2);
@@ -403,18 +403,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 				i++;
 			}
 		}
-		return A_0;
+		return range;
 	}
 
-	internal void ResolveMergedCorner(ref int A_0, ref int A_1, List<CellRange> A_2)
+	internal void ResolveMergedCorner(ref int A_0, ref int A_1, List<CellRange> ranges)
 	{
-		if (A_2 != null)
+		if (ranges != null)
 		{
 			int i = 0;
-			int count = A_2.Count;
+			int count = ranges.Count;
 			while (i < count)
 			{
-				CellRange struct2 = A_2[i];
+				CellRange struct2 = ranges[i];
 				if (struct2.ContainsCell(A_0, A_1))
 				{
 					A_0 = struct2.Top();
@@ -426,15 +426,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		}
 	}
 
-	internal bool ContainsCellIn(int A_0, int A_1, List<CellRange> A_2)
+	internal bool ContainsCellIn(int A_0, int A_1, List<CellRange> ranges)
 	{
-		if (A_2 != null)
+		if (ranges != null)
 		{
 			int i = 0;
-			int count = A_2.Count;
+			int count = ranges.Count;
 			while (i < count)
 			{
-				if (A_2[i].ContainsCell(A_0, A_1))
+				if (ranges[i].ContainsCell(A_0, A_1))
 				{
 					return true;
 				}
@@ -555,13 +555,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return this.OutlinePrefs.GetColumnLevelCount();
 	}
 
-	internal int MeasureTextLength(ViewMetrics A_0, int A_1, int A_2, bool A_3)
+	internal int MeasureTextLength(ViewMetrics metrics, int A_1, int A_2, bool A_3)
 	{
-		int num = this.GetColumnWidthPixels(A_0, A_1);
-		int num2 = Math.Min(A_3 ? num : this.GetRowHeightPixels(A_0, A_2), num);
+		int num = this.GetColumnWidthPixels(metrics, A_1);
+		int num2 = Math.Min(A_3 ? num : this.GetRowHeightPixels(metrics, A_2), num);
 		CellFormat @class = this.columnFormatMap.DefaultValue().Font();
-		int index = A_0.MeasureWidth(ElementKind.ColumnWidth, @class);
-		int num3 = A_0.ToTwips(index);
+		int index = metrics.MeasureWidth(ElementKind.ColumnWidth, @class);
+		int num3 = metrics.ToTwips(index);
 		return Math.Max(Math.Min(num2, num3), 0);
 	}
 
@@ -570,16 +570,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return this.columnWidths.GetValue(A_0);
 	}
 
-	internal int GetRowHeightPixels(ViewMetrics A_0, int A_1)
+	internal int GetRowHeightPixels(ViewMetrics metrics, int A_1)
 	{
 		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsRowHidden(A_1))
 		{
-			return A_0.ToPixelsInt(this.columnWidths.GetValue(A_1));
+			return metrics.ToPixelsInt(this.columnWidths.GetValue(A_1));
 		}
 		return 0;
 	}
 
-	internal int SumColumnWidthPixelsInRange(ViewMetrics A_0, int A_1, int A_2)
+	internal int SumColumnWidthPixelsInRange(ViewMetrics metrics, int A_1, int A_2)
 	{
 		int num = 0;
 		// Walks runs of equal height, cutting each step at the nearer end of the height run or the
@@ -604,7 +604,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			}
 			if ((num6 & 8) == 0)
 			{
-				num += A_0.ToPixelsInt(num5) * (num2 - A_1);
+				num += metrics.ToPixelsInt(num5) * (num2 - A_1);
 			}
 			A_1 = num2;
 		}
@@ -612,25 +612,25 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return num;
 	}
 
-	internal double GetRowHeightPoints(ViewMetrics A_0, int A_1)
+	internal double GetRowHeightPoints(ViewMetrics metrics, int A_1)
 	{
 		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsRowHidden(A_1))
 		{
-			return A_0.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
+			return metrics.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
 		return 0.0;
 	}
 
-	internal double GetRowHeightPointsRaw(ViewMetrics A_0, int A_1)
+	internal double GetRowHeightPointsRaw(ViewMetrics metrics, int A_1)
 	{
 		if (A_1 != SpreadsheetLimits.ColumnBoundary)
 		{
-			return A_0.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
+			return metrics.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
 		return 0.0;
 	}
 
-	internal double SumRowHeightPointsInRange(ViewMetrics A_0, int A_1, int A_2)
+	internal double SumRowHeightPointsInRange(ViewMetrics metrics, int A_1, int A_2)
 	{
 		int num = 0;
 		do
@@ -659,14 +659,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			A_1 = num2;
 		}
 		while (A_1 <= A_2);
-		return A_0.ColumnWidthScaled(num);
+		return metrics.ColumnWidthScaled(num);
 	}
 
-	internal double SumRowHeightPointsBefore(ViewMetrics A_0, int A_1)
+	internal double SumRowHeightPointsBefore(ViewMetrics metrics, int A_1)
 	{
 		if (A_1 != 0)
 		{
-			return this.SumRowHeightPointsInRange(A_0, 0, A_1 - 1);
+			return this.SumRowHeightPointsInRange(metrics, 0, A_1 - 1);
 		}
 		return 0.0;
 	}
@@ -682,36 +682,36 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return struct2.ToString();
 	}
 
-	internal void GetCellValue(int A_0, int A_1, bool A_2, out CharBuffer A_3)
+	internal void GetCellValue(int A_0, int A_1, bool A_2, out CharBuffer text)
 	{
-		this.GetColumnRuns(A_1).GetStyle(A_0, A_2, out A_3);
+		this.GetColumnRuns(A_1).GetStyle(A_0, A_2, out text);
 	}
 
-	internal void FormatNumericCell(NumberFormat2 A_0, double A_1, out CharBuffer A_2)
+	internal void FormatNumericCell(NumberFormat2 numberFormat, double A_1, out CharBuffer A_2)
 	{
 		this.workbookSet.scratchBuffer.SetLength(0);
 		// Date-like values with a date-first format are shown with built-in format 22 when the
 		// format has a time part, otherwise 14.
-		if (A_0.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.parentWorkbook.Date1904))
+		if (numberFormat.StartsWithNumber() && DateHelper.IsDateValue(A_1, this.parentWorkbook.Date1904))
 		{
-			if (A_0.FirstHasTime())
+			if (numberFormat.FirstHasTime())
 			{
-				A_0 = this.parentWorkbook.GetFontCollectionState().GetEntry(22);
+				numberFormat = this.parentWorkbook.GetFontCollectionState().GetEntry(22);
 			}
 			else
 			{
-				A_0 = this.parentWorkbook.GetFontCollectionState().GetEntry(14);
+				numberFormat = this.parentWorkbook.GetFontCollectionState().GetEntry(14);
 			}
 		}
-		else if (A_0.FirstHasTime() && DateHelper.IsTimeValue(A_1, this.parentWorkbook.Date1904))
+		else if (numberFormat.FirstHasTime() && DateHelper.IsTimeValue(A_1, this.parentWorkbook.Date1904))
 		{
-			A_0 = this.parentWorkbook.GetFontCollectionState().GetEntry(19);
+			numberFormat = this.parentWorkbook.GetFontCollectionState().GetEntry(19);
 		}
 		else
 		{
 			// A percent format shows the value times 100 with a '%' suffix, but only when that
 			// product is whole. Example: 0.25 gives 25%. 0.255 falls through to plain number text.
-			if (A_0.StartsWithPercent() && MathHelper.IsWholeNumber(A_1 * 100.0))
+			if (numberFormat.StartsWithPercent() && MathHelper.IsWholeNumber(A_1 * 100.0))
 			{
 				A_1 *= 100.0;
 				this.workbookSet.scratchBuffer.AppendNumber(A_1, this.GetFormatter());
@@ -731,12 +731,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		class2.Context.State.PushLevel();
 		FormulaNodes.ResultSink @class = class2.Context.State.CurrentNode2();
 		@class.SetNumber(A_1);
-		A_0.FormatValue(this.parentWorkbook, @class, ref this.workbookSet.renderState, 10, true);
+		numberFormat.FormatValue(this.parentWorkbook, @class, ref this.workbookSet.renderState, 10, true);
 		class2.Context.State.PopLevel();
 		A_2 = this.workbookSet.renderState.GetText();
 	}
 
-	internal int CountVisibleIndices(ref RangeMap2 A_0, int A_1, int A_2)
+	internal int CountVisibleIndices(ref RangeMap2 map, int A_1, int A_2)
 	{
 		int num = 0;
 		do
@@ -744,7 +744,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			int num2;
 			int num3;
 			int num4;
-			A_0.GetRangeAt(A_1, out num2, out num3, out num4);
+			map.GetRangeAt(A_1, out num2, out num3, out num4);
 			if (num2 < A_1)
 			{
 				num2 = A_1;
@@ -763,18 +763,18 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return num;
 	}
 
-	internal void CopyVisibleRangeStyle(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+	internal void CopyVisibleRangeStyle(ref CalcEngine.EvalState evalState, FormulaNodes.ResultWriter A_1)
 	{
-		int int_ = A_0.ReferenceDepth;
-		int int_2 = A_0.RowEnd;
-		int int_3 = A_0.ArgumentCount;
-		int int_4 = A_0.ColumnEnd;
+		int int_ = evalState.ReferenceDepth;
+		int int_2 = evalState.RowEnd;
+		int int_3 = evalState.ArgumentCount;
+		int int_4 = evalState.ColumnEnd;
 		int num = this.CountVisibleIndices(ref this.rowFlagMap, int_, int_2);
 		int num2 = this.CountVisibleIndices(ref this.columnFlagMap, int_3, int_4);
 		// If nothing in the block is hidden, the plain copy is used.
 		if (num == int_2 - int_ + 1 && num2 == int_4 - int_3 + 1)
 		{
-			this.PrepareValue(ref A_0, A_1);
+			this.PrepareValue(ref evalState, A_1);
 			return;
 		}
 		A_1.EnsureCellGrid(num, num2);
@@ -822,11 +822,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 					{
 						// The eval state is narrowed to each visible sub-block in turn. It is left
 						// holding the last sub-block when the method returns.
-						A_0.ReferenceDepth = num4;
-						A_0.RowEnd = num6;
-						A_0.ArgumentCount = num10;
-						A_0.ColumnEnd = num12;
-						this.ReadArrayValues(ref A_0, A_1.GetSecondVector(), num3, num9);
+						evalState.ReferenceDepth = num4;
+						evalState.RowEnd = num6;
+						evalState.ArgumentCount = num10;
+						evalState.ColumnEnd = num12;
+						this.ReadArrayValues(ref evalState, A_1.GetSecondVector(), num3, num9);
 						// num9 and num3 are destination offsets that count only visible columns
 						// and rows, so hidden spans collapse out.
 						num9 += num12 - num10 + 1;
@@ -922,9 +922,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return this.FindCellAt(A_0, A_1).NumberFormat();
 	}
 
-	internal void GetSelectionRange(out FormulaCursor A_0)
+	internal void GetSelectionRange(out FormulaCursor cursor)
 	{
-		A_0 = new FormulaCursor(this.workbookSet.method_79(), this.sheetName);
+		cursor = new FormulaCursor(this.workbookSet.method_79(), this.sheetName);
 	}
 
 	internal int GetColumnFormatIndex(int A_0)
@@ -950,20 +950,20 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return 0;
 	}
 
-	internal int GetColumnWidthPixels(ViewMetrics A_0, int A_1)
+	internal int GetColumnWidthPixels(ViewMetrics metrics, int A_1)
 	{
 		if (A_1 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_1, A_1);
 			if (!this.IsColumnHiddenFlag(A_1))
 			{
-				return A_0.ToTwips(this.rowHeights.GetValue(A_1));
+				return metrics.ToTwips(this.rowHeights.GetValue(A_1));
 			}
 		}
 		return 0;
 	}
 
-	internal int SumRowHeightPixelsInRange(ViewMetrics A_0, int A_1, int A_2)
+	internal int SumRowHeightPixelsInRange(ViewMetrics metrics, int A_1, int A_2)
 	{
 		this.AutoFitRowsInRange(A_1, A_2);
 		int num = 0;
@@ -986,7 +986,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			}
 			if ((num6 & 8) == 0)
 			{
-				num += A_0.ToTwips(num5) * (num2 - A_1);
+				num += metrics.ToTwips(num5) * (num2 - A_1);
 			}
 			A_1 = num2;
 		}
@@ -1018,7 +1018,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return 0.0;
 	}
 
-	internal double FindColumnAtOffset(ViewMetrics A_0, double A_1)
+	internal double FindColumnAtOffset(ViewMetrics metrics, double A_1)
 	{
 		if (A_1 <= 0.0)
 		{
@@ -1042,7 +1042,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			if ((num6 & 8) == 0 && num5 != 0)
 			{
 				num2 = num8;
-				double num10 = A_0.ToPixelsInt(num5);
+				double num10 = metrics.ToPixelsInt(num5);
 				int num9 = num8 - num;
 				double num11 = num10 * num9;
 				A_1 -= num11;
@@ -1073,7 +1073,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return 16383.9990234375;
 	}
 
-	internal double FindRowAtOffset(ViewMetrics A_0, double A_1)
+	internal double FindRowAtOffset(ViewMetrics metrics, double A_1)
 	{
 		if (A_1 <= 0.0)
 		{
@@ -1097,7 +1097,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			if ((num6 & 8) == 0 && num5 != 0)
 			{
 				num2 = num8;
-				double num10 = A_0.ColumnWidthScaled(num5);
+				double num10 = metrics.ColumnWidthScaled(num5);
 				int num9 = num8 - num;
 				double num11 = num10 * num9;
 				A_1 -= num11;
@@ -1125,7 +1125,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return 16383.9990234375;
 	}
 
-	internal double FindColumnAtPoint(ViewMetrics A_0, double A_1)
+	internal double FindColumnAtPoint(ViewMetrics metrics, double A_1)
 	{
 		if (A_1 <= 0.0)
 		{
@@ -1155,7 +1155,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 			{
 				num2 = num8;
 				int num9 = num8 - num;
-				double num10 = A_0.ToTwips(num5);
+				double num10 = metrics.ToTwips(num5);
 				double num11 = num10 * num9;
 				A_1 -= num11;
 				if (A_1 <= 0.0)

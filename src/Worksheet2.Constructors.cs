@@ -484,7 +484,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 	}
 
-	internal void method_150(int firstRow, int firstColumn, int lastRow, int lastColumn)
+	internal void ThrowIfMergedIn(int firstRow, int firstColumn, int lastRow, int lastColumn)
 	{
 		CellRange[] array = struct96_0;
 		int num = mergedAreaCount;

@@ -277,7 +277,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     private void WriteDimension(ElementWriter2 writer)
     {
         writer.WriteStartElement("dimension");
-        writer.WriteReferenceAttribute("ref", ref struct96_4);
+        writer.WriteReferenceAttribute("ref", ref fullUsedRange);
         writer.CloseElement();
     }
 

@@ -1178,7 +1178,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	/// index is a slot of the shared string table. Unlike SetCellText the cell takes no reference
 	/// on it here; the caller gives it one.
 	/// </summary>
-	internal void method_46(int row, int column, int index)
+	internal void SetStringIndex(int row, int column, int index)
 	{
 		this.EnsureRowBlocks(column)[column].SetInt(row, index, true);
 	}

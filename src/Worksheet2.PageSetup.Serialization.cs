@@ -5,104 +5,104 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
     internal sealed partial class PageSetup2 : SpreadsheetGear.IPageSetup
     {
         // Methods
-        internal void CopyFrom(PageSetup2 A_0)
+        internal void CopyFrom(PageSetup2 source)
         {
             // Copies each field, but the header and footer arrays are cloned so that later section
             // edits on one sheet do not show up on the other. PrinterData is shared by reference.
-            this.Zoom2 = A_0.Zoom2;
-            this.HeaderMargin2 = A_0.HeaderMargin2;
-            this.CenterHorizontally2 = A_0.CenterHorizontally2;
-            this.CenterVertically2 = A_0.CenterVertically2;
-            this.ImageQuality = A_0.ImageQuality;
-            this.Copies = A_0.Copies;
-            this.GridLinesSet = A_0.GridLinesSet;
-            this.FirstPageNumber2 = A_0.FirstPageNumber2;
-            this.Draft2 = A_0.Draft2;
-            this.FitToHeight = A_0.FitToHeight;
-            this.FitToWidth = A_0.FitToWidth;
-            this.FooterTexts = new string[A_0.FooterTexts.Length];
+            this.Zoom2 = source.Zoom2;
+            this.HeaderMargin2 = source.HeaderMargin2;
+            this.CenterHorizontally2 = source.CenterHorizontally2;
+            this.CenterVertically2 = source.CenterVertically2;
+            this.ImageQuality = source.ImageQuality;
+            this.Copies = source.Copies;
+            this.GridLinesSet = source.GridLinesSet;
+            this.FirstPageNumber2 = source.FirstPageNumber2;
+            this.Draft2 = source.Draft2;
+            this.FitToHeight = source.FitToHeight;
+            this.FitToWidth = source.FitToWidth;
+            this.FooterTexts = new string[source.FooterTexts.Length];
             int index = 0;
             while (index < this.FooterTexts.Length)
             {
-                this.FooterTexts[index] = A_0.FooterTexts[index];
+                this.FooterTexts[index] = source.FooterTexts[index];
                 index = index + 1;
             }
-            this.FooterMargin = A_0.FooterMargin;
-            this.HeaderTexts = new string[A_0.HeaderTexts.Length];
+            this.FooterMargin = source.FooterMargin;
+            this.HeaderTexts = new string[source.HeaderTexts.Length];
             int headerIndex = 0;
             while (headerIndex < this.HeaderTexts.Length)
             {
-                this.HeaderTexts[headerIndex] = A_0.HeaderTexts[headerIndex];
+                this.HeaderTexts[headerIndex] = source.HeaderTexts[headerIndex];
                 headerIndex = headerIndex + 1;
             }
-            this.TopMargin2 = A_0.TopMargin2;
-            this.LeftMargin2 = A_0.LeftMargin2;
-            this.PaperKind = A_0.PaperKind;
-            this.PrinterData = A_0.PrinterData;
-            this.PrintGridLines = A_0.PrintGridLines;
-            this.PrintHeadings2 = A_0.PrintHeadings2;
-            this.HorizontalDpi = A_0.HorizontalDpi;
-            this.VerticalDpi = A_0.VerticalDpi;
-            this.RightMargin2 = A_0.RightMargin2;
-            this.PrintAreaMargin = A_0.PrintAreaMargin;
-            this.Scale = A_0.Scale;
+            this.TopMargin2 = source.TopMargin2;
+            this.LeftMargin2 = source.LeftMargin2;
+            this.PaperKind = source.PaperKind;
+            this.PrinterData = source.PrinterData;
+            this.PrintGridLines = source.PrintGridLines;
+            this.PrintHeadings2 = source.PrintHeadings2;
+            this.HorizontalDpi = source.HorizontalDpi;
+            this.VerticalDpi = source.VerticalDpi;
+            this.RightMargin2 = source.RightMargin2;
+            this.PrintAreaMargin = source.PrintAreaMargin;
+            this.Scale = source.Scale;
         }
 
-        internal void WriteFooter(ref CharBuffer A_0)
+        internal void WriteFooter(ref CharBuffer text)
         {
-            this.WriteSections(ref A_0, this.FooterTexts);
+            this.WriteSections(ref text, this.FooterTexts);
         }
 
-        internal void WriteHeader(ref CharBuffer A_0)
+        internal void WriteHeader(ref CharBuffer text)
         {
-            this.WriteSections(ref A_0, this.HeaderTexts);
+            this.WriteSections(ref text, this.HeaderTexts);
         }
 
-        internal void WriteSections(ref CharBuffer A_0, string[] A_1)
+        internal void WriteSections(ref CharBuffer text, string[] A_1)
         {
             // The buffer is reset before the sections are written, so the output holds only this
             // header or footer. Sections are written in left, centre, right order to match
             // SectionCodes.
-            A_0.SetLength(0);
+            text.SetLength(0);
             int index = 0;
             while (index < A_1.Length)
             {
-                WriteSection(ref A_0, A_1[index], SectionCodes[index][0]);
+                WriteSection(ref text, A_1[index], SectionCodes[index][0]);
                 index = index + 1;
             }
         }
 
-        internal void ReadImageQuality(BiffRecordWriter A_0)
+        internal void ReadImageQuality(BiffRecordWriter reader)
         {
-            this.ImageQuality = A_0.ReadUInt16();
+            this.ImageQuality = reader.ReadUInt16();
         }
 
-        internal void ReadHeader(BiffRecordWriter A_0)
+        internal void ReadHeader(BiffRecordWriter reader)
         {
             // An empty record means no header or footer, and the existing texts are left untouched
             // rather than cleared.
-            if (A_0.AvailableBytes() != 0)
+            if (reader.AvailableBytes() != 0)
             {
-                A_0.ReadRangeOperand(ref A_0.textBuffer);
-                this.ParseHeader(ref A_0.textBuffer);
+                reader.ReadRangeOperand(ref reader.textBuffer);
+                this.ParseHeader(ref reader.textBuffer);
             }
         }
 
-        internal void ReadFooter(BiffRecordWriter A_0)
+        internal void ReadFooter(BiffRecordWriter reader)
         {
-            if (A_0.AvailableBytes() != 0)
+            if (reader.AvailableBytes() != 0)
             {
-                A_0.ReadRangeOperand(ref A_0.textBuffer);
-                this.ParseFooter(ref A_0.textBuffer);
+                reader.ReadRangeOperand(ref reader.textBuffer);
+                this.ParseFooter(ref reader.textBuffer);
             }
         }
 
-        internal void ReadPrinterData(BiffRecordWriter A_0)
+        internal void ReadPrinterData(BiffRecordWriter reader)
         {
             // The whole rest of the record is taken as opaque printer data; a record with no bytes
             // left gives an empty array.
-            byte[] buffer = new byte[A_0.AvailableBytes()];
-            A_0.ReadBytes(buffer, 0, buffer.Length);
+            byte[] buffer = new byte[reader.AvailableBytes()];
+            reader.ReadBytes(buffer, 0, buffer.Length);
             this.PrinterData = buffer;
         }
 
@@ -116,53 +116,53 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             this.PrinterData = destinationArray;
         }
 
-        internal void ReadPageSetup(BiffRecordWriter A_0)
+        internal void ReadPageSetup(BiffRecordWriter reader)
         {
             // These fields are read in a fixed binary order, so the statements must not be
             // reordered. The margins are assigned only when ReadDoubleIfValid accepts the value.
-            this.PaperKind = (SpreadsheetGear.PaperSize)A_0.ReadUInt16();
-            this.Scale = A_0.ReadUInt16();
-            this.FirstPageNumber2 = A_0.ReadUInt16();
-            this.FitToWidth = A_0.ReadUInt16();
-            this.FitToHeight = A_0.ReadUInt16();
-            this.Zoom2 = A_0.ReadUInt16();
-            this.HorizontalDpi = A_0.ReadUInt16();
-            this.VerticalDpi = A_0.ReadUInt16();
-            A_0.ReadDoubleIfValid(ref this.TopMargin2);
-            A_0.ReadDoubleIfValid(ref this.BottomMargin2);
-            this.Copies = A_0.ReadUInt16();
+            this.PaperKind = (SpreadsheetGear.PaperSize)reader.ReadUInt16();
+            this.Scale = reader.ReadUInt16();
+            this.FirstPageNumber2 = reader.ReadUInt16();
+            this.FitToWidth = reader.ReadUInt16();
+            this.FitToHeight = reader.ReadUInt16();
+            this.Zoom2 = reader.ReadUInt16();
+            this.HorizontalDpi = reader.ReadUInt16();
+            this.VerticalDpi = reader.ReadUInt16();
+            reader.ReadDoubleIfValid(ref this.TopMargin2);
+            reader.ReadDoubleIfValid(ref this.BottomMargin2);
+            this.Copies = reader.ReadUInt16();
         }
 
-        internal void LoadOptions(ElementReader A_0)
+        internal void LoadOptions(ElementReader xmlReader)
         {
             Worksheet2.PageSetup2.PageSetupOptionReader reader = new Worksheet2.PageSetup2.PageSetupOptionReader();
             reader.PageSetup = this;
-            reader.Reader = A_0;
+            reader.Reader = xmlReader;
             reader.Reader.ReadAttributes(new ReaderCallback(reader.ReadOption));
             reader.Reader.SkipElement();
         }
 
-        internal void WriteOptions(ElementWriter2 A_0)
+        internal void WriteOptions(ElementWriter2 writer)
         {
             // printOptions is written only when something differs from the defaults. gridLinesSet
             // defaults to true, so it is the one flag that triggers output when false.
             if (((this.CenterHorizontally2 || this.CenterVertically2) || (this.PrintHeadings2 || this.PrintGridLines)) || !this.GridLinesSet)
             {
-                A_0.WriteStartElement("printOptions");
-                A_0.WriteTrueAttribute("horizontalCentered", this.CenterHorizontally2);
-                A_0.WriteTrueAttribute("verticalCentered", this.CenterVertically2);
-                A_0.WriteTrueAttribute("headings", this.PrintHeadings2);
-                A_0.WriteTrueAttribute("gridLines", this.PrintGridLines);
-                A_0.WriteFalseAttribute("gridLinesSet", this.GridLinesSet);
-                A_0.CloseElement();
+                writer.WriteStartElement("printOptions");
+                writer.WriteTrueAttribute("horizontalCentered", this.CenterHorizontally2);
+                writer.WriteTrueAttribute("verticalCentered", this.CenterVertically2);
+                writer.WriteTrueAttribute("headings", this.PrintHeadings2);
+                writer.WriteTrueAttribute("gridLines", this.PrintGridLines);
+                writer.WriteFalseAttribute("gridLinesSet", this.GridLinesSet);
+                writer.CloseElement();
             }
         }
 
-        internal void LoadAttributes(ElementReader A_0)
+        internal void LoadAttributes(ElementReader xmlReader)
         {
             Worksheet2.PageSetup2.PageSetupAttributeReader reader = new Worksheet2.PageSetup2.PageSetupAttributeReader();
             reader.PageSetup = this;
-            reader.Reader = A_0;
+            reader.Reader = xmlReader;
             // Defaults are applied before the attributes are read because absent attributes mean
             // their default values: Letter paper, portrait, 100% scale, 600 dpi and one copy. The
             // flag is cleared and then set again only by usePrinterDefaults.
@@ -172,65 +172,65 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             reader.Reader.SkipElement();
         }
 
-        internal void WritePageSetup(ElementWriter2 A_0, string A_1, bool A_2)
+        internal void WritePageSetup(ElementWriter2 writer, string A_1, bool A_2)
         {
             // The element is skipped when every value is at its default. When A_2 is true, the
             // fit, order, comment and error settings neither force the element nor get written.
             if ((!A_2 && ((this.FitToWidth != 1) || (this.FitToHeight != 1) || (this.GetOrder() != SpreadsheetGear.Order.DownThenOver) || (this.GetPrintComments() != SpreadsheetGear.PrintLocation.NoComments) || (this.GetPrintErrors() != SpreadsheetGear.PrintErrors.AsDisplayed))) || (!this.GetFlag4() || this.GetBlackAndWhite() || this.GetDraft() || this.HasFirstPageNumber() || (this.Copies > 1)))
             {
-                A_0.WriteStartElementOptionalNs(A_1, "pageSetup");
+                writer.WriteStartElementOptionalNs(A_1, "pageSetup");
                 if (!this.GetFlag4())
                 {
                     // Letter and 100% scale are the defaults that ApplyDefaults restores on load,
                     // so leaving them out round-trips correctly.
                     if (this.PaperKind != SpreadsheetGear.PaperSize.Letter)
                     {
-                        A_0.WriteIntAttribute("paperSize", (int)this.PaperKind);
+                        writer.WriteIntAttribute("paperSize", (int)this.PaperKind);
                     }
                     if ((this.Scale != 100) && !A_2)
                     {
-                        A_0.WriteIntAttribute("scale", this.Scale);
+                        writer.WriteIntAttribute("scale", this.Scale);
                     }
                 }
                 // A first page number of 1 is left out even when its use is enabled, because 1 is
                 // the default.
                 if (this.HasFirstPageNumber() && (this.FirstPageNumber2 != 1))
                 {
-                    A_0.WriteIntAttribute("firstPageNumber", this.FirstPageNumber2);
+                    writer.WriteIntAttribute("firstPageNumber", this.FirstPageNumber2);
                 }
                 if (!A_2)
                 {
                     if (this.FitToWidth != 1)
                     {
-                        A_0.WriteIntAttribute("fitToWidth", this.FitToWidth);
+                        writer.WriteIntAttribute("fitToWidth", this.FitToWidth);
                     }
                     if (this.FitToHeight != 1)
                     {
-                        A_0.WriteIntAttribute("fitToHeight", this.FitToHeight);
+                        writer.WriteIntAttribute("fitToHeight", this.FitToHeight);
                     }
                     if (this.GetOrder() != SpreadsheetGear.Order.DownThenOver)
                     {
-                        A_0.WriteStringAttribute("pageOrder", "overThenDown");
+                        writer.WriteStringAttribute("pageOrder", "overThenDown");
                     }
                 }
                 if (this.GetFlag4())
                 {
                     if (!A_2)
                     {
-                        A_0.WriteBoolAttribute("usePrinterDefaults", false);
+                        writer.WriteBoolAttribute("usePrinterDefaults", false);
                     }
                 }
                 else
                 {
-                    A_0.WriteStringAttribute("orientation", (this.GetOrientation() == SpreadsheetGear.PageOrientation.Portrait) ? "portrait" : "landscape");
+                    writer.WriteStringAttribute("orientation", (this.GetOrientation() == SpreadsheetGear.PageOrientation.Portrait) ? "portrait" : "landscape");
                 }
-                A_0.WriteTrueAttribute("blackAndWhite", this.GetBlackAndWhite());
-                A_0.WriteTrueAttribute("draft", this.GetDraft());
+                writer.WriteTrueAttribute("blackAndWhite", this.GetBlackAndWhite());
+                writer.WriteTrueAttribute("draft", this.GetDraft());
                 if ((this.GetPrintComments() != SpreadsheetGear.PrintLocation.NoComments) && !A_2)
                 {
-                    A_0.WriteStringAttribute("cellComments", (this.GetPrintComments() == SpreadsheetGear.PrintLocation.InPlace) ? "asDisplayed" : "atEnd");
+                    writer.WriteStringAttribute("cellComments", (this.GetPrintComments() == SpreadsheetGear.PrintLocation.InPlace) ? "asDisplayed" : "atEnd");
                 }
-                A_0.WriteTrueAttribute("useFirstPageNumber", this.HasFirstPageNumber());
+                writer.WriteTrueAttribute("useFirstPageNumber", this.HasFirstPageNumber());
                 if (!A_2)
                 {
                     string valueName = null;
@@ -250,7 +250,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     }
                     if (valueName != null)
                     {
-                        A_0.WriteStringAttribute("errors", valueName);
+                        writer.WriteStringAttribute("errors", valueName);
                     }
                 }
                 if (!this.GetFlag4())
@@ -259,31 +259,31 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // the DPI unset.
                     if ((this.HorizontalDpi != 0) && (this.HorizontalDpi != 600))
                     {
-                        A_0.WriteIntAttribute("horizontalDpi", this.HorizontalDpi);
+                        writer.WriteIntAttribute("horizontalDpi", this.HorizontalDpi);
                     }
                     if ((this.VerticalDpi != 0) && (this.VerticalDpi != 600))
                     {
-                        A_0.WriteIntAttribute("verticalDpi", this.VerticalDpi);
+                        writer.WriteIntAttribute("verticalDpi", this.VerticalDpi);
                     }
                     if (this.Copies > 1)
                     {
-                        A_0.WriteIntAttribute("copies", this.Copies);
+                        writer.WriteIntAttribute("copies", this.Copies);
                     }
                 }
-                A_0.CloseElement();
+                writer.CloseElement();
             }
         }
 
-        internal void LoadHeaderFooter(ElementReader A_0)
+        internal void LoadHeaderFooter(ElementReader xmlReader)
         {
             Worksheet2.PageSetup2.HeaderFooterReader reader = new Worksheet2.PageSetup2.HeaderFooterReader();
             reader.PageSetup = this;
-            reader.Reader = A_0;
+            reader.Reader = xmlReader;
             reader.Reader.ReadAttributes(new ReaderCallback(reader.ReadHeaderFooterOption));
             reader.Reader.ReadChildren(new ReaderCallback(reader.ReadHeaderFooterSection));
         }
 
-        internal void WriteHeaderFooter(ElementWriter2 A_0, string A_1)
+        internal void WriteHeaderFooter(ElementWriter2 writer, string A_1)
         {
             // The headerFooter element is written only when some section holds text. A null entry
             // and an empty string both count as no text.
@@ -291,16 +291,16 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             bool flag2 = this.HasAnyText(this.FooterTexts);
             if (flag || flag2)
             {
-                A_0.WriteStartElementOptionalNs(A_1, "headerFooter");
+                writer.WriteStartElementOptionalNs(A_1, "headerFooter");
                 if (flag)
                 {
-                    this.WriteHeaderFooterSection(A_0, A_1, "oddHeader", this.HeaderTexts);
+                    this.WriteHeaderFooterSection(writer, A_1, "oddHeader", this.HeaderTexts);
                 }
                 if (flag2)
                 {
-                    this.WriteHeaderFooterSection(A_0, A_1, "oddFooter", this.FooterTexts);
+                    this.WriteHeaderFooterSection(writer, A_1, "oddFooter", this.FooterTexts);
                 }
-                A_0.CloseElement();
+                writer.CloseElement();
             }
         }
 
@@ -318,9 +318,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             return false;
         }
 
-        private void WriteHeaderFooterSection(ElementWriter2 A_0, string A_1, string A_2, string[] A_3)
+        private void WriteHeaderFooterSection(ElementWriter2 writer, string A_1, string A_2, string[] A_3)
         {
-            A_0.WriteStartElementOptionalNs(A_1, A_2);
+            writer.WriteStartElementOptionalNs(A_1, A_2);
             int index = 0;
             while (index < A_3.Length)
             {
@@ -330,35 +330,35 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
                     // Each non-empty section gets an "&L", "&C" or "&R" prefix taken from
                     // SectionCodes by index, so the text arrays must stay ordered left, centre,
                     // right.
-                    A_0.Writer().WriteString("&");
-                    A_0.Writer().WriteString(SectionCodes[index]);
-                    A_0.WriteEscapedText(str);
+                    writer.Writer().WriteString("&");
+                    writer.Writer().WriteString(SectionCodes[index]);
+                    writer.WriteEscapedText(str);
                 }
                 index = index + 1;
             }
-            A_0.CloseElement();
+            writer.CloseElement();
         }
 
-        internal void ParseHeader(ref CharBuffer A_0)
+        internal void ParseHeader(ref CharBuffer buffer)
         {
             // Header parsing fills FooterTexts and footer parsing fills HeaderTexts, so the two
             // Parse methods and their callers must stay paired as written; swapping only one side
             // moves text between header and footer on load.
-            this.ParseSections(ref A_0, this.FooterTexts);
+            this.ParseSections(ref buffer, this.FooterTexts);
         }
 
-        internal void ParseFooter(ref CharBuffer A_0)
+        internal void ParseFooter(ref CharBuffer text)
         {
-            this.ParseSections(ref A_0, this.HeaderTexts);
+            this.ParseSections(ref text, this.HeaderTexts);
         }
 
-        internal void ParseSections(ref CharBuffer A_0, string[] A_1)
+        internal void ParseSections(ref CharBuffer buffer, string[] A_1)
         {
             // All three sections are reset to empty strings first, so AppendSectionText can
             // concatenate onto them and WriteSection can read Length without a null check. The
             // array must have at least three slots.
             A_1[0] = A_1[1] = A_1[2] = "";
-            FormulaCursor cursor = new FormulaCursor(this.class723_0.GetFormatter(), A_0);
+            FormulaCursor cursor = new FormulaCursor(this.class723_0.GetFormatter(), buffer);
             // Text before any &L, &C or &R code belongs to the centre section. For example,
             // "Title&RPage" gives centre "Title" and right "Page".
             int section = 1;
@@ -407,15 +407,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
             AppendSectionText(ref A_1[section], ref cursor, start);
         }
 
-        private static void WriteSection(ref CharBuffer A_0, string A_1, char A_2)
+        private static void WriteSection(ref CharBuffer buffer, string A_1, char A_2)
         {
             // Empty sections are left out completely, with no bare "&L", so a header that has only
             // centre text writes just "&C..." and parses back to the same text.
             if (A_1.Length != 0)
             {
-                A_0.Append('&');
-                A_0.Append(A_2);
-                A_0.Append(A_1);
+                buffer.Append('&');
+                buffer.Append(A_2);
+                buffer.Append(A_1);
             }
         }
 

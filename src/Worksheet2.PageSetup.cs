@@ -1326,9 +1326,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 			}
 
-			internal PageBreak2(ConditionalFormatList A_0, int A_1, int A_2, int A_3)
+			internal PageBreak2(ConditionalFormatList formats, int A_1, int A_2, int A_3)
 			{
-				owner = A_0;
+				owner = formats;
 				position = A_1;
 				minExtent = A_2;
 				maxExtent = A_3;
@@ -1379,15 +1379,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			/// <summary>
 			/// Converts this to an appropriate SpreadsheetGear.IRange
 			/// </summary>
-			/// <param name="A_0">Our parent</param>
+			/// <param name="formats">Our parent</param>
 			/// <returns>Fitting range</returns>
-			private SpreadsheetGear.IRange ToRange(ConditionalFormatList A_0)
+			private SpreadsheetGear.IRange ToRange(ConditionalFormatList formats)
 			{
-				if (A_0.bool_0)
+				if (formats.bool_0)
 				{
-					return new CellArea(A_0.class723_0, new CellRange(minExtent, position, maxExtent, position));
+					return new CellArea(formats.class723_0, new CellRange(minExtent, position, maxExtent, position));
 				}
-				return new CellArea(A_0.class723_0, new CellRange(position, minExtent, position, maxExtent));
+				return new CellArea(formats.class723_0, new CellRange(position, minExtent, position, maxExtent));
 			}
 
 			internal bool CoversSpan(int A_0, int A_1)
@@ -1712,22 +1712,22 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		/// <summary>
 		/// Reads the break collection from XML.
 		/// </summary>
-		/// <param name="A_0">Reader</param>
+		/// <param name="reader">Reader</param>
 		/// <param name="A_1">Limits selector</param>
-		internal void ReadXml(ElementReader A_0, bool A_1)
+		internal void ReadXml(ElementReader reader, bool A_1)
 		{
 			// A_1 selects the limits. True allows positions up to 16383 and extents up to 1048575;
 			// false is the reverse.
 			int extentLimit = ((!A_1) ? SpreadsheetLimits.MaxColumnIndex : SpreadsheetLimits.MaxRowIndex);
 			int positionLimit = ((!A_1) ? SpreadsheetLimits.MaxRowIndex : SpreadsheetLimits.MaxColumnIndex);
-			A_0.ReadAttributes(delegate
+			reader.ReadAttributes(delegate
 			{
-				string attributeName = A_0.GetLocalName();
+				string attributeName = reader.GetLocalName();
 				if (attributeName == "manualBreakCount")
 				{
 					// manualBreakCount only sizes the starting array and is clamped to 0 through
 					// positionLimit. AddBreak grows the array if more breaks follow.
-					int capacity = A_0.ReadInt();
+					int capacity = reader.ReadInt();
 					if (capacity < 0)
 					{
 						capacity = 0;
@@ -1740,12 +1740,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				else if (!(attributeName == "count"))
 				{
-					A_0.SkipAttribute();
+					reader.SkipAttribute();
 				}
 			});
-			A_0.ReadChildren(delegate
+			reader.ReadChildren(delegate
 			{
-				string elementName = A_0.GetLocalName();
+				string elementName = reader.GetLocalName();
 				if (elementName == "brk")
 				{
 					int position = 0;
@@ -1753,32 +1753,32 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					int maxExtent = 0;
 					bool isManual = false;
 					bool isPointBreak = false;
-					A_0.ReadAttributes(delegate
+					reader.ReadAttributes(delegate
 					{
-						string text = A_0.GetLocalName();
+						string text = reader.GetLocalName();
 						if (text == "id")
 						{
-							position = A_0.ReadInt();
+							position = reader.ReadInt();
 						}
 						else if (text == "min")
 						{
-							minExtent = A_0.ReadInt();
+							minExtent = reader.ReadInt();
 						}
 						else if (text == "max")
 						{
-							maxExtent = A_0.ReadInt();
+							maxExtent = reader.ReadInt();
 						}
 						else if (text == "man")
 						{
-							isManual = A_0.ReadBool();
+							isManual = reader.ReadBool();
 						}
 						else if (text == "pt")
 						{
-							isPointBreak = A_0.ReadBool();
+							isPointBreak = reader.ReadBool();
 						}
 						else
 						{
-							A_0.SkipAttribute();
+							reader.SkipAttribute();
 						}
 					});
 					// A break starting at 0 that runs past the limit is treated as full and
@@ -1796,7 +1796,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				}
 				else
 				{
-					A_0.SkipElement();
+					reader.SkipElement();
 				}
 			});
 		}

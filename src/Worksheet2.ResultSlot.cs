@@ -72,8 +72,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             return stringTable.GetExtraRuns(A_1);
         }
 
-        internal bool Relate(SharedStringTable stringTable, ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch A_2) {
-            return A_2.MatchesSheetValue(stringTable, ref state, ref this);
+        internal bool Relate(SharedStringTable stringTable, ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch match) {
+            return match.MatchesSheetValue(stringTable, ref state, ref this);
         }
 
         /// <summary>
@@ -145,8 +145,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
 
         private byte Extra;
 
-        internal SpreadsheetGear.ValueError GetError(ref RunStore.RangeCursor A_0) {
-            EnsureCalculated(A_0.method_63(), A_0.method_55());
+        internal SpreadsheetGear.ValueError GetError(ref RunStore.RangeCursor cursor) {
+            EnsureCalculated(cursor.method_63(), cursor.method_55());
             if (Kind() != FilterKind.Double) {
                 return SpreadsheetGear.ValueError.None;
             }
@@ -157,15 +157,15 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// The result is built in a buffer owned by the workbook and reset first. It must be copied
         /// out before another formatting call reuses it.
         /// </summary>
-        internal string GetFormula(ref RunStore.RangeCursor A_0) {
-            WorkbookContext workbook = A_0.method_76().workbookSet;
+        internal string GetFormula(ref RunStore.RangeCursor cursor) {
+            WorkbookContext workbook = cursor.method_76().workbookSet;
             workbook.scratchBuffer.method_16(0);
-            Format(workbook, ref workbook.calcEngine.Context.StateRef, A_0.method_55(), ref workbook.scratchBuffer, workbook.GetReferenceStyle(), false);
+            Format(workbook, ref workbook.calcEngine.Context.StateRef, cursor.method_55(), ref workbook.scratchBuffer, workbook.GetReferenceStyle(), false);
             return workbook.scratchBuffer.ToString();
         }
 
-        internal bool GetLogical(ref RunStore.RangeCursor A_0) {
-            EnsureCalculated(A_0.method_63(), A_0.method_55());
+        internal bool GetLogical(ref RunStore.RangeCursor cursor) {
+            EnsureCalculated(cursor.method_63(), cursor.method_55());
             if (Kind() != FilterKind.Thick) {
                 return false;
             }
@@ -176,8 +176,8 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// An empty cell reads as 0.0. Text, logical and error give NaN, so callers must test for
         /// NaN rather than compare with 0.
         /// </summary>
-        internal double GetNumber(ref RunStore.RangeCursor A_0) {
-            EnsureCalculated(A_0.method_63(), A_0.method_55());
+        internal double GetNumber(ref RunStore.RangeCursor cursor) {
+            EnsureCalculated(cursor.method_63(), cursor.method_55());
             switch (Kind()) {
                 case FilterKind.Thin:
                     return NumberValue();
@@ -192,11 +192,11 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
         /// Returns null for non-text kinds and "" for the empty-string kind, so the two can be told
         /// apart.
         /// </summary>
-        internal string GetTextValue(ref RunStore.RangeCursor A_0) {
-            EnsureCalculated(A_0.method_63(), A_0.method_55());
+        internal string GetTextValue(ref RunStore.RangeCursor cursor) {
+            EnsureCalculated(cursor.method_63(), cursor.method_55());
             switch (Kind()) {
                 case FilterKind.Medium:
-                    return GetStringTableOf(A_0.method_76())[get_IntegerValue()].ToString();
+                    return GetStringTableOf(cursor.method_76())[get_IntegerValue()].ToString();
                 case FilterKind.Dotted:
                     return "";
             }
@@ -257,22 +257,22 @@ internal partial class Worksheet2: WorksheetBase, IKeyedSet<Worksheet2>, Spreads
             }
         }
 
-        internal void GetFormulaInto(ref RunStore.RangeCursor A_0, StringBuilder A_1) {
-            WorkbookContext workbook = A_0.method_76().workbookSet;
+        internal void GetFormulaInto(ref RunStore.RangeCursor cursor, StringBuilder builder) {
+            WorkbookContext workbook = cursor.method_76().workbookSet;
             workbook.scratchBuffer.method_16(0);
-            Format(A_0.method_63(), ref workbook.calcEngine.Context.StateRef, A_0.method_55(), ref workbook.scratchBuffer, workbook.GetReferenceStyle(), false);
-            workbook.scratchBuffer.method_67(A_1);
+            Format(cursor.method_63(), ref workbook.calcEngine.Context.StateRef, cursor.method_55(), ref workbook.scratchBuffer, workbook.GetReferenceStyle(), false);
+            workbook.scratchBuffer.method_67(builder);
         }
 
         /// <summary>
         /// The builder is cleared first and stays empty for every kind but Medium, including the
         /// empty-string kind.
         /// </summary>
-        internal void GetTextInto(ref RunStore.RangeCursor A_0, StringBuilder A_1, int A_2) {
-            EnsureCalculated(A_0.method_63(), A_2);
+        internal void GetTextInto(ref RunStore.RangeCursor cursor, StringBuilder A_1, int A_2) {
+            EnsureCalculated(cursor.method_63(), A_2);
             A_1.Length = 0;
             if (Kind() == FilterKind.Medium) {
-                GetStringTableOf(A_0.method_76())[get_IntegerValue()].method_67(A_1);
+                GetStringTableOf(cursor.method_76())[get_IntegerValue()].method_67(A_1);
             }
         }
 

@@ -96,15 +96,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
 	private CellRange struct96_1;
 
-	private CellRange struct96_2;
+	private CellRange storedCellRange;
 
-	private CellRange struct96_3;
+	private CellRange formattedRange;
 
 	private bool usedRangeDirty;
 
 	private bool usedRangeValid;
 
-	private CellRange struct96_4;
+	private CellRange fullUsedRange;
 
 	private SpreadsheetGear.SheetVisibility sheetVisibility;
 
@@ -1278,7 +1278,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 			}
 			else
 			{
-				result = (this.cachedMergePlan = new Worksheet2.CellArea(this, this.struct96_4));
+				result = (this.cachedMergePlan = new Worksheet2.CellArea(this, this.fullUsedRange));
 			}
 			return result;
 		}
