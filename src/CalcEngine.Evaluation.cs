@@ -762,12 +762,12 @@ internal sealed partial class CalcEngine : CalcBase
 			// the other branch uses 65535 and 255, so relative evaluation works within the smaller
 			// grid.
 			this.Context.StateRef.struct52_1.int_1 = SpreadsheetLimits.MaxRowIndex;
-			this.Context.StateRef.struct52_1.short_0 = SpreadsheetLimits.MaxColumnIndex;
+			this.Context.StateRef.struct52_1.lastAddressableColumn = SpreadsheetLimits.MaxColumnIndex;
 		}
 		else
 		{
 			this.Context.StateRef.struct52_1.int_1 = 65535;
-			this.Context.StateRef.struct52_1.short_0 = 255;
+			this.Context.StateRef.struct52_1.lastAddressableColumn = 255;
 		}
 		this.Context.StateRef.SavedSerializer.method_2(false);
 		this.Context.StateRef.struct98_0.SetLength(0);

@@ -170,7 +170,7 @@ internal partial class FormulaNodes
 			int count = state.Iteration.Count;
 			// When isolated evaluation is not possible, the state is left untouched and nothing is
 			// written.
-			if(method_59(ref state, true))
+			if(PrepareArguments(ref state, true))
 			{
 				state.Iteration.SecondarySum = 0d;
 				state.Iteration.Total = 0d;

@@ -121,7 +121,7 @@ internal partial class FormulaNodes
 			int bottom = this.lastRow;
 			int left = this.firstColumn;
 			int right = this.lastColumn;
-			if (ToTokenIndex(ref top, 65535, state.Serializer.int_1, this.isFirstRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref bottom, 65535, state.Serializer.int_1, this.isLastRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref left, 255, state.Serializer.short_0, this.isFirstColumnRelative, state.get_ColumnSeed(), false) && ToTokenIndex(ref right, 255, state.Serializer.short_0, this.isLastColumnRelative, state.get_ColumnSeed(), false))
+			if (ToTokenIndex(ref top, 65535, state.Serializer.int_1, this.isFirstRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref bottom, 65535, state.Serializer.int_1, this.isLastRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref left, 255, state.Serializer.lastAddressableColumn, this.isFirstColumnRelative, state.get_ColumnSeed(), false) && ToTokenIndex(ref right, 255, state.Serializer.lastAddressableColumn, this.isLastColumnRelative, state.get_ColumnSeed(), false))
 			{
 				state.Serializer.WriteKind(this.GetNodeType());
 				state.Serializer.method_4(this.sheets);

@@ -6,26 +6,26 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class AreaErrorNode : ErrorValueNode
 	{
-		internal AreaErrorNode(FormulaNodes.ArgumentTypes.FunctionKind A_0)
-			: base(A_0)
+		internal AreaErrorNode(FormulaNodes.ArgumentTypes.FunctionKind kind)
+			: base(kind)
 		{
 		}
 
-		internal override FormulaNode CloneWith(NodeVisitor A_0)
+		internal override FormulaNode CloneWith(NodeVisitor visitor)
 		{
 			// A node with no sheet has nothing to remap, so it is copied only when the visitor
 			// asks for copies.
-			if (!A_0.AlwaysCopy())
+			if (!visitor.AlwaysCopy())
 			{
 				return this;
 			}
-			return A_0.Intern(new AreaErrorNode(this.GetNodeType()));
+			return visitor.Intern(new AreaErrorNode(this.GetNodeType()));
 		}
 
-		internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
-			A_0.struct52_1.WriteKind(this.GetNodeType());
-			A_0.struct52_1.WriteZeros(8);
+			state.struct52_1.WriteKind(this.GetNodeType());
+			state.struct52_1.WriteZeros(8);
 		}
 	}
 }

@@ -7,7 +7,7 @@ internal partial class FormulaNodes
 		/// <summary>
 		/// Growable little-endian byte writer for formula token streams (the token bytes, and the
 		/// extra data such as array constants that follows them). A default value is an empty
-		/// stream. int_1 and short_0 are the last row and column the tokens being written
+		/// stream. int_1 and lastAddressableColumn are the last row and column the tokens being written
 		/// may address.
 		/// </summary>
 		internal struct FormulaSerializer
@@ -20,7 +20,7 @@ internal partial class FormulaNodes
 			internal int int_1;
 
 			/// <summary>Last addressable column for relative references being written.</summary>
-			internal short short_0;
+			internal short lastAddressableColumn;
 
 			internal byte[] GetBuffer()
 			{

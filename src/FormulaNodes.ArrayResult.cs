@@ -2,9 +2,9 @@ internal partial class FormulaNodes
 {
 	internal partial class ResultWriter: FormulaNodes.ResultSink
 	{
-		internal void Evaluate(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+		internal void Evaluate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot A_1)
 		{
-			bool flag = A_0.IsErrorFree();
+			bool flag = state.IsErrorFree();
 			if (flag)
 			{
 				FormulaNodes.ArgumentKind kind = this.GetKind();
@@ -14,116 +14,116 @@ internal partial class FormulaNodes
 					break;
 				case FormulaNodes.ArgumentKind.Number2:
 				{
-					A_1.StoreNumberValue(ref A_0, this.method_14());
+					A_1.StoreNumberValue(ref state, this.method_14());
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Name2:
 				{
-					A_0.WriteCellResult(ref A_1, ref this.struct98_0);
+					state.WriteCellResult(ref A_1, ref this.struct98_0);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Boolean:
 				{
-					A_0.WriteBoolResult(ref A_1, this.method_12());
+					state.WriteBoolResult(ref A_1, this.method_12());
 					return;
 				}
 				case FormulaNodes.ArgumentKind.ErrorValue:
 				{
-					A_0.WriteResultOrError(ref A_1, this.method_0());
+					state.WriteResultOrError(ref A_1, this.method_0());
 					return;
 				}
 				case FormulaNodes.ArgumentKind.SheetCell:
 				{
-					this.ResolveCell(ref A_0).method_92(ref A_0, ref A_1);
+					this.ResolveCell(ref state).method_92(ref state, ref A_1);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Union2:
 				{
-					this.ResolveErrorReference(ref A_0).method_92(ref A_0, ref A_1);
+					this.ResolveErrorReference(ref state).method_92(ref state, ref A_1);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.SheetArea:
 				{
-					this.ResolveRange(ref A_0).method_92(ref A_0, ref A_1);
+					this.ResolveRange(ref state).method_92(ref state, ref A_1);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Reference:
 				{
-					A_0.set_Error(SpreadsheetGear.ValueError.Ref);
+					state.set_Error(SpreadsheetGear.ValueError.Ref);
 					break;
 				}
 				case FormulaNodes.ArgumentKind.Array2:
 				case FormulaNodes.ArgumentKind.ArrayArea:
 				{
-					A_0.set_Error(SpreadsheetGear.ValueError.Value);
+					state.set_Error(SpreadsheetGear.ValueError.Value);
 					break;
 				}
 				case FormulaNodes.ArgumentKind.CellRef:
 				{
-					FormulaNodes.ResultSink cell = A_0.ResolveCell(this.CellRange);
+					FormulaNodes.ResultSink cell = state.ResolveCell(this.CellRange);
 					bool flag2 = cell != null;
 					if (flag2)
 					{
-						cell.method_43(ref A_0, ref A_1);
+						cell.method_43(ref state, ref A_1);
 						return;
 					}
-					A_0.set_Error(SpreadsheetGear.ValueError.NA);
+					state.set_Error(SpreadsheetGear.ValueError.NA);
 					break;
 				}
 				case FormulaNodes.ArgumentKind.CellRangeRef:
 				{
-					FormulaNodes.ResultSink cell2 = A_0.ResolveCell(this.Cells);
+					FormulaNodes.ResultSink cell2 = state.ResolveCell(this.Cells);
 					bool flag3 = cell2 != null;
 					if (flag3)
 					{
-						cell2.method_43(ref A_0, ref A_1);
+						cell2.method_43(ref state, ref A_1);
 						return;
 					}
-					A_0.set_Error(SpreadsheetGear.ValueError.NA);
+					state.set_Error(SpreadsheetGear.ValueError.NA);
 					break;
 				}
 				case FormulaNodes.ArgumentKind.NameRef:
 				{
-					A_1.StoreNumberValue(ref A_0, A_0.ReadArrayNumber(this.NameRangeValue));
+					A_1.StoreNumberValue(ref state, state.ReadArrayNumber(this.NameRangeValue));
 					return;
 				}
 				case FormulaNodes.ArgumentKind.NameRangeRef:
 				{
-					A_1.StoreNumberValue(ref A_0, A_0.ReadArrayNumber(this.NameValue));
+					A_1.StoreNumberValue(ref state, state.ReadArrayNumber(this.NameValue));
 					return;
 				}
 				default:
 				{
-					A_0.set_Error(SpreadsheetGear.ValueError.Null);
+					state.set_Error(SpreadsheetGear.ValueError.Null);
 					break;
 				}
 				}
-				bool flag4 = A_0.IsErrorFree();
+				bool flag4 = state.IsErrorFree();
 				if (flag4)
 				{
-					A_1.ClearNumber(A_0.Book);
+					A_1.ClearNumber(state.Book);
 					return;
 				}
 			}
-			A_0.WriteResult(ref A_1);
+			state.WriteResult(ref A_1);
 		}
 
-		internal void InitFromSheetCell(WorksheetBase A_0, int A_1, int A_2)
+		internal void InitFromSheetCell(WorksheetBase worksheet, int A_1, int A_2)
 		{
 			this.Row = A_1;
 			this.Column = (short)A_2;
-			this.sheet = A_0;
+			this.sheet = worksheet;
 			this.IsDirty = false;
 			this.method_18(FormulaNodes.ArgumentKind.SheetCell);
 		}
 
-		internal void InitFromReference(FormulaNodes.ArrayFormulaBlock A_0, int A_1, int A_2)
+		internal void InitFromReference(FormulaNodes.ArrayFormulaBlock block, int A_1, int A_2)
 		{
 			this.Row = A_1;
 			this.Column = (short)A_2;
 			this.IsDirty = false;
-			FormulaNodes.ExternalLink.SelectionItem item = A_0.method_27();
-			bool flag = item != null && item == A_0.method_28();
+			FormulaNodes.ExternalLink.SelectionItem item = block.method_27();
+			bool flag = item != null && item == block.method_28();
 			if (flag)
 			{
 				this.sheet = item.method_3();
@@ -134,7 +134,7 @@ internal partial class FormulaNodes
 					return;
 				}
 			}
-			this.ReferenceSource = A_0;
+			this.ReferenceSource = block;
 			this.sheet = null;
 			this.Flags = 0;
 			this.FirstRow = (this.EndRow = this.Row);
@@ -142,37 +142,37 @@ internal partial class FormulaNodes
 			this.method_18(FormulaNodes.ArgumentKind.Union2);
 		}
 
-		internal void InitFromSheetArea(WorksheetBase A_0, ref CalcEngine.EvalState A_1)
+		internal void InitFromSheetArea(WorksheetBase worksheet, ref CalcEngine.EvalState state)
 		{
-			this.Row = (this.FirstRow = A_1.ReferenceDepth);
-			this.Column = (this.ColStart = (short)A_1.ArgumentCount);
-			this.EndRow = A_1.RowEnd;
-			this.ColEnd = (short)A_1.ColumnEnd;
-			this.sheet = A_0;
+			this.Row = (this.FirstRow = state.ReferenceDepth);
+			this.Column = (this.ColStart = (short)state.ArgumentCount);
+			this.EndRow = state.RowEnd;
+			this.ColEnd = (short)state.ColumnEnd;
+			this.sheet = worksheet;
 			this.IsDirty = false;
 			this.method_18(FormulaNodes.ArgumentKind.SheetArea);
 		}
 
-		internal void InitFromArea(WorksheetBase A_0, ref CellRange A_1)
+		internal void InitFromArea(WorksheetBase worksheet, ref CellRange A_1)
 		{
 			this.Row = (this.FirstRow = A_1.Top());
 			this.Column = (this.ColStart = (short)A_1.FirstColumn());
 			this.EndRow = A_1.Bottom();
 			this.ColEnd = (short)A_1.LastColumn();
-			this.sheet = A_0;
+			this.sheet = worksheet;
 			this.IsDirty = false;
 			this.method_18(FormulaNodes.ArgumentKind.SheetArea);
 		}
 
-		internal void InitFromReferenceArea(FormulaNodes.ArrayFormulaBlock A_0, ref CalcEngine.EvalState A_1)
+		internal void InitFromReferenceArea(FormulaNodes.ArrayFormulaBlock block, ref CalcEngine.EvalState state)
 		{
-			this.Row = (this.FirstRow = A_1.ReferenceDepth);
-			this.Column = (this.ColStart = (short)A_1.ArgumentCount);
-			this.EndRow = A_1.RowEnd;
-			this.ColEnd = (short)A_1.ColumnEnd;
+			this.Row = (this.FirstRow = state.ReferenceDepth);
+			this.Column = (this.ColStart = (short)state.ArgumentCount);
+			this.EndRow = state.RowEnd;
+			this.ColEnd = (short)state.ColumnEnd;
 			this.IsDirty = false;
-			FormulaNodes.ExternalLink.SelectionItem item = A_0.method_27();
-			bool flag = item != null && item == A_0.method_28();
+			FormulaNodes.ExternalLink.SelectionItem item = block.method_27();
+			bool flag = item != null && item == block.method_28();
 			if (flag)
 			{
 				this.sheet = item.method_3();
@@ -183,15 +183,15 @@ internal partial class FormulaNodes
 					return;
 				}
 			}
-			this.ReferenceSource = A_0;
+			this.ReferenceSource = block;
 			this.sheet = null;
 			this.Flags = 0;
 			this.method_18(FormulaNodes.ArgumentKind.Reference);
 		}
 
-		internal void InitFromArrayArea(WorksheetBase A_0, int A_1)
+		internal void InitFromArrayArea(WorksheetBase worksheet, int A_1)
 		{
-			this.sheet = A_0;
+			this.sheet = worksheet;
 			this.AreaCount = A_1;
 			this.method_18(FormulaNodes.ArgumentKind.Array2);
 			this.IsDirty = false;
@@ -202,7 +202,7 @@ internal partial class FormulaNodes
 			this.ColEnd = (short)this.struct96_0[0].LastColumn();
 		}
 
-		internal void InitFromArrayAreas(WorksheetBase A_0, CellRange[] A_1, int A_2)
+		internal void InitFromArrayAreas(WorksheetBase sheet, CellRange[] A_1, int A_2)
 		{
 			bool flag = this.struct96_0 == null || A_2 > this.struct96_0.Length;
 			if (flag)
@@ -210,7 +210,7 @@ internal partial class FormulaNodes
 				this.struct96_0 = new CellRange[A_2];
 			}
 			ArrayUtil.CopyElements(A_1, this.struct96_0, A_2);
-			this.InitFromArrayArea(A_0, A_2);
+			this.InitFromArrayArea(sheet, A_2);
 		}
 
 		[System.Diagnostics.Conditional("DEBUG")]
@@ -229,10 +229,10 @@ internal partial class FormulaNodes
 			this.method_18(FormulaNodes.ArgumentKind.ArrayArea);
 		}
 
-		internal void SwapCellRange(FormulaNodes.ResultWriter A_0)
+		internal void SwapCellRange(FormulaNodes.ResultWriter writer)
 		{
-			FormulaNodes.ArrayResult other = A_0.CellRange;
-			A_0.CellRange = this.CellRange;
+			FormulaNodes.ArrayResult other = writer.CellRange;
+			writer.CellRange = this.CellRange;
 			this.CellRange = other;
 			this.method_18(FormulaNodes.ArgumentKind.CellRef);
 		}
@@ -250,7 +250,7 @@ internal partial class FormulaNodes
 			this.method_18(FormulaNodes.ArgumentKind.NameRef);
 		}
 
-		internal void WriteResult(ref CalcEngine.EvalState A_0)
+		internal void WriteResult(ref CalcEngine.EvalState state)
 		{
 			FormulaNodes.ArgumentKind kind = this.GetKind();
 			switch (kind)
@@ -259,12 +259,12 @@ internal partial class FormulaNodes
 				return;
 			case FormulaNodes.ArgumentKind.Number2:
 			{
-				A_0.runningTotal.method_2(this.NumericValue);
+				state.runningTotal.method_2(this.NumericValue);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Name2:
 			{
-				A_0.runningTotal.method_2(A_0.GetNumericValue(ref this.struct98_0));
+				state.runningTotal.method_2(state.GetNumericValue(ref this.struct98_0));
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Boolean:
@@ -272,31 +272,31 @@ internal partial class FormulaNodes
 				bool flag = this.method_12();
 				if (flag)
 				{
-					A_0.runningTotal.method_2(1.0);
+					state.runningTotal.method_2(1.0);
 				}
 				return;
 			}
 			case FormulaNodes.ArgumentKind.ErrorValue:
 			{
-				A_0.set_Error(this.method_0());
+				state.set_Error(this.method_0());
 				return;
 			}
 			case FormulaNodes.ArgumentKind.SheetCell:
 			{
-				this.ResolveCell(ref A_0).method_66(ref A_0);
+				this.ResolveCell(ref state).method_66(ref state);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Union2:
 			case FormulaNodes.ArgumentKind.Reference:
 			{
-				this.LoadBounds(ref A_0);
-				this.ReferenceSource.method_41(ref A_0);
+				this.LoadBounds(ref state);
+				this.ReferenceSource.method_41(ref state);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.SheetArea:
 			{
-				this.LoadBounds(ref A_0);
-				this.sheet.WriteResult(ref A_0);
+				this.LoadBounds(ref state);
+				this.sheet.WriteResult(ref state);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.Array2:
@@ -304,41 +304,41 @@ internal partial class FormulaNodes
 			{
 				for (int i = 0; i < this.AreaCount; i++)
 				{
-					A_0.ReferenceDepth = this.struct96_0[i].Top();
-					A_0.ArgumentCount = this.struct96_0[i].FirstColumn();
-					A_0.RowEnd = this.struct96_0[i].Bottom();
-					A_0.ColumnEnd = this.struct96_0[i].LastColumn();
-					this.sheet.WriteResult(ref A_0);
+					state.ReferenceDepth = this.struct96_0[i].Top();
+					state.ArgumentCount = this.struct96_0[i].FirstColumn();
+					state.RowEnd = this.struct96_0[i].Bottom();
+					state.ColumnEnd = this.struct96_0[i].LastColumn();
+					this.sheet.WriteResult(ref state);
 				}
 				return;
 			}
 			case FormulaNodes.ArgumentKind.CellRef:
 			{
-				this.CellRange.ResetCells(ref A_0);
+				this.CellRange.ResetCells(ref state);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.CellRangeRef:
 			{
-				this.Cells.ResetCells(ref A_0);
+				this.Cells.ResetCells(ref state);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.NameRef:
 			{
-				A_0.FillValues(this.NameRangeValue.Data, this.NameRangeValue.ElementCount);
+				state.FillValues(this.NameRangeValue.Data, this.NameRangeValue.ElementCount);
 				return;
 			}
 			case FormulaNodes.ArgumentKind.NameRangeRef:
 			{
-				A_0.FillValues(this.NameValue.Data, this.NameValue.ElementCount);
+				state.FillValues(this.NameValue.Data, this.NameValue.ElementCount);
 				return;
 			}
 			}
-			A_0.set_Error(SpreadsheetGear.ValueError.Value);
+			state.set_Error(SpreadsheetGear.ValueError.Value);
 		}
 
-		internal void Recalculate(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+		internal void Recalculate(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
 		{
-			bool flag = A_0.IsErrorFree();
+			bool flag = state.IsErrorFree();
 			if (flag)
 			{
 				FormulaNodes.ArgumentKind kind = this.GetKind();
@@ -346,7 +346,7 @@ internal partial class FormulaNodes
 				{
 				case FormulaNodes.ArgumentKind.SheetCell:
 				{
-					this.ApplyValueTo(ref A_0);
+					this.ApplyValueTo(ref state);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Union2:
@@ -354,7 +354,7 @@ internal partial class FormulaNodes
 				case FormulaNodes.ArgumentKind.Array2:
 				case FormulaNodes.ArgumentKind.ArrayArea:
 				{
-					this.method_42(ref A_0, SpreadsheetGear.ValueError.Value);
+					this.method_42(ref state, SpreadsheetGear.ValueError.Value);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.SheetArea:
@@ -377,23 +377,23 @@ internal partial class FormulaNodes
 						for (int j = 0; j < rows; j++)
 						{
 							FormulaNodes.ResultSink cell = this.CellRange.GetCell(num++);
-							this.VisitAt(ref A_0, i, j, cell);
+							this.VisitAt(ref state, i, j, cell);
 						}
 					}
 					this.method_18(FormulaNodes.ArgumentKind.CellRef);
-					A_0.ClearError();
+					state.ClearError();
 					return;
 				}
 				case FormulaNodes.ArgumentKind.CellRef:
 				{
-					A_1.EnsureCellGrid(this.GetSecondVector().Columns(), this.GetSecondVector().Rows()).Transpose(this.GetSecondVector());
-					this.SwapCellRange(A_1);
+					writer.EnsureCellGrid(this.GetSecondVector().Columns(), this.GetSecondVector().Rows()).Transpose(this.GetSecondVector());
+					this.SwapCellRange(writer);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.CellRangeRef:
 				{
-					A_1.EnsureCellGrid(this.GetFirstVector().Columns(), this.GetFirstVector().Rows()).Transpose(this.GetFirstVector());
-					this.SwapCellRange(A_1);
+					writer.EnsureCellGrid(this.GetFirstVector().Columns(), this.GetFirstVector().Rows()).Transpose(this.GetFirstVector());
+					this.SwapCellRange(writer);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.NameRef:
@@ -405,8 +405,8 @@ internal partial class FormulaNodes
 					}
 					else
 					{
-						A_1.EnsureNumberGrid(this.GetSecondMatrix().Columns, this.GetSecondMatrix().Rows).AssignTransposeOf(this.GetSecondMatrix());
-						this.SwapNameRange(ref A_1.NameRangeValue);
+						writer.EnsureNumberGrid(this.GetSecondMatrix().Columns, this.GetSecondMatrix().Rows).AssignTransposeOf(this.GetSecondMatrix());
+						this.SwapNameRange(ref writer.NameRangeValue);
 					}
 					return;
 				}
@@ -421,8 +421,8 @@ internal partial class FormulaNodes
 					}
 					else
 					{
-						A_1.EnsureNumberGrid(this.GetFirstMatrix().Columns, this.GetFirstMatrix().Rows).AssignTransposeOf(this.GetFirstMatrix());
-						this.SwapNameRange(ref A_1.NameRangeValue);
+						writer.EnsureNumberGrid(this.GetFirstMatrix().Columns, this.GetFirstMatrix().Rows).AssignTransposeOf(this.GetFirstMatrix());
+						this.SwapNameRange(ref writer.NameRangeValue);
 					}
 					return;
 				}
@@ -430,25 +430,25 @@ internal partial class FormulaNodes
 					return;
 				}
 			}
-			this.method_1(A_0.get_Error());
+			this.method_1(state.get_Error());
 		}
 
-		internal void MergeWith(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+		internal void MergeWith(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
 		{
-			this.ResolveArea(ref A_0);
-			A_1.ResolveArea(ref A_0);
-			bool flag = A_0.HasError();
+			this.ResolveArea(ref state);
+			writer.ResolveArea(ref state);
+			bool flag = state.HasError();
 			if (flag)
 			{
-				this.method_41(ref A_0);
+				this.method_41(ref state);
 			}
 			else
 			{
-				bool flag2 = this.sheet == A_1.sheet;
+				bool flag2 = this.sheet == writer.sheet;
 				if (flag2)
 				{
 					int num = this.GetCount();
-					int num2 = A_1.GetCount();
+					int num2 = writer.GetCount();
 					int num3 = num + num2;
 					bool flag3 = this.struct96_0 == null || num3 > this.struct96_0.Length;
 					if (flag3)
@@ -469,11 +469,11 @@ internal partial class FormulaNodes
 					bool flag6 = num2 == 1;
 					if (flag6)
 					{
-						A_1.GetElement(out this.struct96_0[num], 0);
+						writer.GetElement(out this.struct96_0[num], 0);
 					}
 					else
 					{
-						ArrayUtil.CopyElementsAt(A_1.struct96_0, 0, this.struct96_0, num, num2);
+						ArrayUtil.CopyElementsAt(writer.struct96_0, 0, this.struct96_0, num, num2);
 					}
 					this.AreaCount = num3;
 					this.method_18(FormulaNodes.ArgumentKind.Array2);
@@ -481,17 +481,17 @@ internal partial class FormulaNodes
 				}
 				else
 				{
-					this.method_42(ref A_0, SpreadsheetGear.ValueError.Value);
+					this.method_42(ref state, SpreadsheetGear.ValueError.Value);
 				}
 			}
 		}
 
-		internal void InitFromValue(ref CalcEngine.EvalState A_0)
+		internal void InitFromValue(ref CalcEngine.EvalState state)
 		{
-			this.Row = (this.FirstRow = A_0.ReferenceDepth);
-			this.Column = (this.ColStart = (short)A_0.ArgumentCount);
-			this.EndRow = A_0.RowEnd;
-			this.ColEnd = (short)A_0.ColumnEnd;
+			this.Row = (this.FirstRow = state.ReferenceDepth);
+			this.Column = (this.ColStart = (short)state.ArgumentCount);
+			this.EndRow = state.RowEnd;
+			this.ColEnd = (short)state.ColumnEnd;
 			this.IsDirty = false;
 			bool flag = this.FirstRow == this.EndRow && this.ColStart == this.ColEnd;
 			if (flag)
@@ -621,14 +621,14 @@ internal partial class FormulaNodes
 			return this.rowCount;
 		}
 
-		internal void SetValues(ref CalcEngine.EvalState A_0, Matrix2 A_1)
+		internal void SetValues(ref CalcEngine.EvalState state, Matrix2 matrix)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
-			double[] array2 = A_1.Data;
+			double[] array2 = matrix.Data;
 			for (int i = 0; i < num; i++)
 			{
-				array[i].method_54(ref A_0, array2[i]);
+				array[i].method_54(ref state, array2[i]);
 			}
 		}
 
@@ -644,28 +644,28 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void PushValues(ref CalcEngine.EvalState A_0)
+		internal void PushValues(ref CalcEngine.EvalState state)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
 			for (int i = 0; i < num; i++)
 			{
-				array[i].method_21(ref A_0);
+				array[i].method_21(ref state);
 			}
 		}
 
-		internal void SetDoubles(ref CalcEngine.EvalState A_0, Matrix2 A_1)
+		internal void SetDoubles(ref CalcEngine.EvalState state, Matrix2 matrix)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
-			double[] array2 = A_1.Data;
+			double[] array2 = matrix.Data;
 			for (int i = 0; i < num; i++)
 			{
-				array[i].method_30(ref A_0, ref array2[i]);
+				array[i].method_30(ref state, ref array2[i]);
 			}
 		}
 
-		internal void FindFirstError(ref CalcEngine.EvalState A_0)
+		internal void FindFirstError(ref CalcEngine.EvalState state)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
@@ -682,11 +682,11 @@ internal partial class FormulaNodes
 			bool flag2 = i >= num;
 			if (!flag2)
 			{
-				A_0.set_Error(array[i].method_0());
+				state.set_Error(array[i].method_0());
 			}
 		}
 
-		internal bool AllNonEmpty(ref CalcEngine.EvalState A_0)
+		internal bool AllNonEmpty(ref CalcEngine.EvalState state)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
@@ -695,7 +695,7 @@ internal partial class FormulaNodes
 				bool flag = !array[i].method_5();
 				if (flag)
 				{
-					A_0.set_Error(SpreadsheetGear.ValueError.Value);
+					state.set_Error(SpreadsheetGear.ValueError.Value);
 					return false;
 				}
 			}
@@ -764,13 +764,13 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void ResetCells(ref CalcEngine.EvalState A_0)
+		internal void ResetCells(ref CalcEngine.EvalState state)
 		{
 			int num = this.Count();
 			FormulaNodes.ResultSink[] array = this.cells;
 			for (int i = 0; i < num; i++)
 			{
-				array[i].method_57(ref A_0);
+				array[i].method_57(ref state);
 			}
 		}
 
@@ -789,9 +789,9 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void EvaluateCell(ref CalcEngine.EvalState A_0, int A_1, int A_2, ref CharBuffer A_3)
+		internal void EvaluateCell(ref CalcEngine.EvalState state, int A_1, int A_2, ref CharBuffer text)
 		{
-			this.GetCell(A_1, A_2).WriteTo(ref A_0, ref A_3, true);
+			this.GetCell(A_1, A_2).WriteTo(ref state, ref text, true);
 		}
 
 		internal void SetCellFormat(int A_0, int A_1, ref FormulaNodes.ArgumentTypes.FormulaSerializer A_2)
@@ -1142,14 +1142,14 @@ internal partial class FormulaNodes
 			return this.Registry().calcEngine.FindFunction(this.FormatName(true));
 		}
 
-		internal FormulaNodes.FormulaNode.EvalResult EvaluateFormula(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.EvalMode A_2)
+		internal FormulaNodes.FormulaNode.EvalResult EvaluateFormula(ref CalcEngine.EvalState state, int A_1, FormulaNodes.EvalMode mode)
 		{
-			bool flag = this.formula != null && A_0.TryPushGuard(this.formula);
+			bool flag = this.formula != null && state.TryPushGuard(this.formula);
 			FormulaNodes.FormulaNode.EvalResult evalResult;
 			if (flag)
 			{
-				evalResult = this.formula.Resolve(ref A_0, A_1, A_2);
-				A_0.PopGuard(this.formula);
+				evalResult = this.formula.Resolve(ref state, A_1, mode);
+				state.PopGuard(this.formula);
 			}
 			else
 			{
@@ -1221,7 +1221,7 @@ internal partial class FormulaNodes
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsVolatile()
 		{
-			return this.method_87();
+			return this.IsFunctionName();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1297,31 +1297,31 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void AppendName(ref CharBuffer A_0, bool A_1, bool A_2)
+		internal void AppendName(ref CharBuffer text, bool A_1, bool A_2)
 		{
 			bool flag = this.scope != null & A_1;
 			if (flag)
 			{
-				int num = A_0.Length();
-				this.scope.ApplyStyle(ref A_0);
-				bool flag2 = FormulaNodes.IsValidNameSpan(this.Clock(), ref A_0, num, A_0.Length() - num, false);
+				int num = text.Length();
+				this.scope.ApplyStyle(ref text);
+				bool flag2 = FormulaNodes.IsValidNameSpan(this.Clock(), ref text, num, text.Length() - num, false);
 				if (flag2)
 				{
-					A_0.Quote(num, A_0.Length() - num, '\'');
+					text.Quote(num, text.Length() - num, '\'');
 				}
-				A_0.Append('!');
-				A_0.Append(ref this.name);
+				text.Append('!');
+				text.Append(ref this.name);
 			}
 			else
 			{
 				bool flag3 = !A_2;
 				if (flag3)
 				{
-					A_0.AppendWithoutXlfnPrefix(ref this.name);
+					text.AppendWithoutXlfnPrefix(ref this.name);
 				}
 				else
 				{
-					A_0.Append(ref this.name);
+					text.Append(ref this.name);
 				}
 			}
 		}
@@ -1354,7 +1354,7 @@ internal partial class FormulaNodes
 		}
 
 		[System.Diagnostics.Conditional("DEBUG")]
-		internal void AssertValid(ref CalcEngine.EvalState A_0)
+		internal void AssertValid(ref CalcEngine.EvalState state)
 		{
 		}
 
@@ -1385,7 +1385,7 @@ internal partial class FormulaNodes
 				}
 				else
 				{
-					bool flag3 = this.scope == A_0.scope && this.method_87() == A_0.method_87();
+					bool flag3 = this.scope == A_0.scope && this.IsFunctionName() == A_0.IsFunctionName();
 					if (flag3)
 					{
 						result = 0;
@@ -1438,7 +1438,7 @@ internal partial class FormulaNodes
 
 		public override int GetHashCode()
 		{
-			return Hashing.Mix3(this.name.GetHash(), (this.scope != null) ? this.scope.GetBaseHashCode() : 7, this.method_87() ? 11 : 13);
+			return Hashing.Mix3(this.name.GetHash(), (this.scope != null) ? this.scope.GetBaseHashCode() : 7, this.IsFunctionName() ? 11 : 13);
 		}
 	}
 }

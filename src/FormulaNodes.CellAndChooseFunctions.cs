@@ -623,7 +623,7 @@ internal partial class FormulaNodes
         }
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (method_59(ref state, false))
+            if (PrepareArguments(ref state, false))
             {
                 // The actual value is in the slot below the current one. The result overwrites it,
                 // and the expected slot is popped.

@@ -5,24 +5,24 @@ using System.Threading;
 	{
 		internal partial class NamedReference : CellReference2
 		{
-			protected override FormulaNode CreateNode(ref CalcEngine.CellLocation A_0, ArgumentTypes.FunctionKind A_1)
+			protected override FormulaNode CreateNode(ref CalcEngine.CellLocation A_0, ArgumentTypes.FunctionKind kind)
 			{
-				return A_0.GetEngine().CreateCellRef(A_1, nameTarget, base.Row(), base.isRowRelative, base.Column(), base.isColumnRelative, A_0.IsComplete());
+				return A_0.GetEngine().CreateCellRef(kind, nameTarget, base.Row(), base.isRowRelative, base.Column(), base.isColumnRelative, A_0.IsComplete());
 			}
 
-			private void SetCellBounds(ref CalcEngine.EvalState A_0)
+			private void SetCellBounds(ref CalcEngine.EvalState state)
 			{
 				// Collapses the row and column span to a single cell: both the start and the end
 				// take the same index.
-				A_0.ReferenceDepth = A_0.RowEnd = base.GetRowIndex(ref A_0);
-				A_0.ArgumentCount = A_0.ColumnEnd = base.GetColumnIndex(ref A_0);
+				state.ReferenceDepth = state.RowEnd = base.GetRowIndex(ref state);
+				state.ArgumentCount = state.ColumnEnd = base.GetColumnIndex(ref state);
 			}
 		}
 
 		internal sealed class AreaReferenceNode2 : FormulaNodes.NamedReference
 		{
-			internal AreaReferenceNode2(FormulaNodes.ArrayFormulaBlock A_0, int A_1, bool A_2, int A_3, bool A_4, bool A_5)
-				: base(ArgumentTypes.FunctionKind.Reference3DValue, A_0, A_1, A_2, A_3, A_4, A_5)
+			internal AreaReferenceNode2(FormulaNodes.ArrayFormulaBlock block, int A_1, bool A_2, int A_3, bool A_4, bool A_5)
+				: base(ArgumentTypes.FunctionKind.Reference3DValue, block, A_1, A_2, A_3, A_4, A_5)
 			{
 			}
 
@@ -45,8 +45,8 @@ using System.Threading;
 		/// </summary>
 		internal class ErrorValueNode : LeafNode
 		{
-			internal ErrorValueNode(FormulaNodes.ArgumentTypes.FunctionKind A_0)
-				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
+			internal ErrorValueNode(FormulaNodes.ArgumentTypes.FunctionKind kind)
+				: base(kind, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
 			{
 			}
 
@@ -102,7 +102,7 @@ using System.Threading;
 			{
 				FormulaNodes.FormulaNode.WritePrefix(A_1, ref A_2);
 				A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
-				base.method_60(ref A_0, ref A_2);
+				base.WriteOperandSuffix(ref A_0, ref A_2);
 				FormulaNodes.FormulaNode.WriteSuffix(A_1, ref A_2);
 			}
 
@@ -135,10 +135,10 @@ using System.Threading;
 				return Hashing.Mix2(base.GetHashCode(), this.sheet.GetBaseHashCode());
 			}
 
-			internal SheetErrorNode(FormulaNodes.ArgumentTypes.FunctionKind A_0, FormulaNodes.ArrayFormulaBlock A_1)
-				: base(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
+			internal SheetErrorNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.ArrayFormulaBlock block)
+				: base(kind, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error)
 			{
-				this.sheet = A_1;
+				this.sheet = block;
 			}
 
 			internal override void AddRef()
@@ -207,10 +207,10 @@ using System.Threading;
 				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.Constant | FormulaNodes.FunctionFlags.Error);
 			}
 
-			internal override void vmethod_49(CalcEngine A_0)
+			internal override void vmethod_49(CalcEngine engine)
 			{
 				// The base runs first so that the use count is already lowered when it is tested.
-				base.vmethod_49(A_0);
+				base.vmethod_49(engine);
 				if (this.GetUseCount() == 0u)
 				{
 					this.sheet.Drop();
@@ -226,7 +226,7 @@ using System.Threading;
 				{
 					A_2.Append(A_0.GetActiveCalculator().ErrorText(SpreadsheetGear.ValueError.Ref));
 				}
-				base.method_60(ref A_0, ref A_2);
+				base.WriteOperandSuffix(ref A_0, ref A_2);
 				FormulaNodes.FormulaNode.WriteSuffix(A_1, ref A_2);
 			}
 
@@ -257,24 +257,24 @@ using System.Threading;
 				return Hashing.Mix3((int)this.GetNodeType(), this.IsDate1904() ? 3 : 1, this.value.GetHashCode());
 			}
 
-			internal NumericConstantNode(CharBuffer A_0)
+			internal NumericConstantNode(CharBuffer text)
 				: base(ArgumentTypes.FunctionKind.String, (FormulaNodes.FunctionFlags)320, 0)
 			{
 				// Text longer than 255 characters is cut to its first 255. Equality and hashing
 				// then see only the kept part, so two texts that differ only after character 255
 				// match.
-				if (A_0.Length() <= 255)
+				if (text.Length() <= 255)
 				{
-					this.value = new CharBuffer(ref A_0);
+					this.value = new CharBuffer(ref text);
 					return;
 				}
-				this.value = new CharBuffer(ref A_0, 255);
+				this.value = new CharBuffer(ref text, 255);
 			}
 
-			internal NumericConstantNode(ref FormulaCursor A_0)
+			internal NumericConstantNode(ref FormulaCursor cursor)
 				: base(ArgumentTypes.FunctionKind.String, (FormulaNodes.FunctionFlags)320, 0)
 			{
-				A_0.GetBufferSlice(out this.value, A_0.GetPosition(), A_0.GetEnd() - A_0.GetPosition());
+				cursor.GetBufferSlice(out this.value, cursor.GetPosition(), cursor.GetEnd() - cursor.GetPosition());
 			}
 
 			[SpecialName]
@@ -301,7 +301,7 @@ using System.Threading;
 			/// <summary>
 			/// A text constant never counts here, which is why this returns -1 whatever the flag.
 			/// </summary>
-			internal override int ReadCountFlagged(ref CalcEngine.EvalState A_0, bool A_1)
+			internal override int ReadCountFlagged(ref CalcEngine.EvalState state, bool A_1)
 			{
 				return -1;
 			}
@@ -320,17 +320,17 @@ using System.Threading;
 			/// The comparison is made from the other node's side, so the result is negated to keep
 			/// it oriented as this-versus-other.
 			/// </summary>
-			internal override int ReadNodeInto(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1)
+			internal override int ReadNodeInto(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node)
 			{
-				return -A_1.ReadValueInto(ref A_0, ref this.value);
+				return -node.ReadValueInto(ref state, ref this.value);
 			}
 
 			/// <summary>
 			/// Negated for the same reason: CompareStringTo measures the writer against this value.
 			/// </summary>
-			internal override int ReadCell(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+			internal override int ReadCell(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
 			{
-				return -A_1.CompareStringTo(ref A_0, ref this.value);
+				return -writer.CompareStringTo(ref state, ref this.value);
 			}
 
 			internal override int ReadLength(ref CalcEngine.EvalState A_0)
@@ -457,13 +457,13 @@ using System.Threading;
 			/// </summary>
 			internal class Date1904NumericNode : NumericConstantNode
 			{
-				internal Date1904NumericNode(CharBuffer A_0)
-					: base(A_0)
+				internal Date1904NumericNode(CharBuffer text)
+					: base(text)
 				{
 				}
 
-				internal Date1904NumericNode(ref FormulaCursor A_0)
-					: base(ref A_0)
+				internal Date1904NumericNode(ref FormulaCursor cursor)
+					: base(ref cursor)
 				{
 				}
 
@@ -636,34 +636,34 @@ using System.Threading;
 			}
 
 			/// <summary>
-			/// Computes A_1 - A_2 into A_0.DateSerial and may replace it with 0. The test is
+			/// Computes A_1 - A_2 into state.DateSerial and may replace it with 0. The test is
 			/// written as MaxValue &gt;= |d| so that infinity and NaN both fail it and reach the
 			/// #NUM branch. For example, 1e308 - (-1e308) overflows to infinity and yields #NUM
 			/// with 0.
 			/// </summary>
-			private static void SubtractRounded(ref CalcEngine.EvalState A_0, double A_1, double A_2)
+			private static void SubtractRounded(ref CalcEngine.EvalState state, double A_1, double A_2)
 			{
-				A_0.DateSerial = A_1 - A_2;
-				double num = Math.Abs(A_0.DateSerial);
+				state.DateSerial = A_1 - A_2;
+				double num = Math.Abs(state.DateSerial);
 				if (double.MaxValue >= num)
 				{
 					// A nonzero result is kept only if it is at least the smallest normal double
 					// (2.2250738585072014E-308) and GetExponent of the result is no more than 49
 					// below GetExponent of A_1. The second test is waived when either operand is
 					// exactly 0. An exact 0 result falls through and stays 0.
-					if (num >= 2.2250738585072014E-308 && (global::MathHelper.GetExponent(ref A_0.DateSerial) - global::MathHelper.GetExponent(ref A_1) >= -49 || A_1 == 0.0 || A_2 == 0.0))
+					if (num >= 2.2250738585072014E-308 && (global::MathHelper.GetExponent(ref state.DateSerial) - global::MathHelper.GetExponent(ref A_1) >= -49 || A_1 == 0.0 || A_2 == 0.0))
 					{
 						return;
 					}
 				}
 				else
 				{
-					A_0.set_Error(SpreadsheetGear.ValueError.Num);
+					state.set_Error(SpreadsheetGear.ValueError.Num);
 				}
 				// Reached for a subnormal result, a result too small relative to A_1, or an
 				// overflow. In every case the stored value becomes 0, and only overflow also
 				// raises an error.
-				A_0.DateSerial = 0.0;
+				state.DateSerial = 0.0;
 			}
 		}
 
@@ -808,11 +808,11 @@ using System.Threading;
 
 			internal bool endInvalid;
 
-			internal CellRangeNode(Worksheet2 A_0, int A_1, int A_2, int A_3, int A_4, CellPosition A_5, CellPosition A_6, bool A_7, bool A_8, bool A_9, bool A_10)
+			internal CellRangeNode(Worksheet2 sheet, int A_1, int A_2, int A_3, int A_4, CellPosition A_5, CellPosition A_6, bool A_7, bool A_8, bool A_9, bool A_10)
 				: base(ArgumentTypes.FunctionKind.Table, (FormulaNodes.FunctionFlags)16408, 0)
 			{
 				// MarkDirty is called on the sheet before any field is set.
-				A_0.MarkDirty();
+				sheet.MarkDirty();
 				this.range = new CellRange(A_1, A_2, A_3, A_4);
 				this.start = A_5;
 				this.end = A_6;
@@ -918,27 +918,27 @@ using System.Threading;
 				return A_0.VisitCellRange(this);
 			}
 
-			internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.EvalMode A_2)
+			internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int A_1, FormulaNodes.EvalMode mode)
 			{
-				FormulaNode.EvalResult result = A_0.CompareNodeLevel(A_0.get_Formula().chain1);
+				FormulaNode.EvalResult result = state.CompareNodeLevel(state.get_Formula().chain1);
 				bool changed = false;
 				// Each ApplyCellFilter call sees a different cell set in the row and column fields. The
 				// whole-sheet case adds an extra pass at the first column. The last pass spans A_1
 				// rows from RowBase.
-				A_0.ReferenceDepth = (A_0.RowEnd = this.range.Top() - 1);
+				state.ReferenceDepth = (state.RowEnd = this.range.Top() - 1);
 				if (this.IsWholeSheet())
 				{
-					A_0.ArgumentCount = (A_0.ColumnEnd = this.range.FirstColumn() - 1);
-					changed = A_0.get_Formula().ApplyCellFilter(ref A_0, null, A_2);
+					state.ArgumentCount = (state.ColumnEnd = this.range.FirstColumn() - 1);
+					changed = state.get_Formula().ApplyCellFilter(ref state, null, mode);
 				}
-				A_0.ArgumentCount = (A_0.ColumnEnd = A_0.CurrentRow());
-				changed |= A_0.get_Formula().ApplyCellFilter(ref A_0, null, A_2);
-				A_0.ReferenceDepth = A_0.RowBase();
-				A_0.RowEnd = A_0.ReferenceDepth + A_1 - 1;
-				A_0.ColumnEnd = (A_0.ArgumentCount = this.range.FirstColumn() - 1);
+				state.ArgumentCount = (state.ColumnEnd = state.CurrentRow());
+				changed |= state.get_Formula().ApplyCellFilter(ref state, null, mode);
+				state.ReferenceDepth = state.RowBase();
+				state.RowEnd = state.ReferenceDepth + A_1 - 1;
+				state.ColumnEnd = (state.ArgumentCount = this.range.FirstColumn() - 1);
 				// When any pass reported a change, the mask is 0 and clears the result. Otherwise
 				// the result is ANDed with 3.
-				return result & (FormulaNode.EvalResult)(((changed |= A_0.get_Formula().ApplyCellFilter(ref A_0, null, A_2)) ? 0 : 3));
+				return result & (FormulaNode.EvalResult)(((changed |= state.get_Formula().ApplyCellFilter(ref state, null, mode)) ? 0 : 3));
 			}
 
 			internal override void Accept(CalcEngine A_0)
@@ -946,10 +946,10 @@ using System.Threading;
 				this.method_44(A_0, FormulaNodes.FunctionFlags.flag_4 | FormulaNodes.FunctionFlags.flag_5 | FormulaNodes.FunctionFlags.flag_15);
 			}
 
-			internal override void Visit(ref CalcEngine.EvalState A_0)
+			internal override void Visit(ref CalcEngine.EvalState state)
 			{
-				A_0.PopArgument();
-				A_0.PushArgument(this);
+				state.PopArgument();
+				state.PushArgument(this);
 			}
 
 			internal override void Reset()
@@ -1042,12 +1042,12 @@ using System.Threading;
 				return new CellPosition(A_0, A_1);
 			}
 
-			internal bool TryCalculate(ref CalcEngine.EvalState A_0, RunStore.RangeCursor A_1)
+			internal bool TryCalculate(ref CalcEngine.EvalState state, RunStore.RangeCursor A_1)
 			{
 				Worksheet2 sheet = A_1.method_76();
 				int row = A_1.method_55();
 				int column = A_1.method_58();
-				CalcEngine engine = A_0.Compiler;
+				CalcEngine engine = state.Compiler;
 				bool wholeSheet = this.IsWholeSheet();
 				// A table with an invalid input cell is never calculated here and reports false.
 				if (this.startInvalid || this.endInvalid)
@@ -1065,12 +1065,12 @@ using System.Threading;
 					{
 						sheet.SetRowFlag(this.end.Column(), false);
 					}
-					this.CreateLock(ref A_0, sheet, this.ClampStart(row, column), this.start, out engine.struct61_0);
+					this.CreateLock(ref state, sheet, this.ClampStart(row, column), this.start, out engine.struct61_0);
 					if (wholeSheet)
 					{
-						this.CreateLock(ref A_0, sheet, this.GetRightEdge(row, column), this.end, out engine.struct61_1);
+						this.CreateLock(ref state, sheet, this.GetRightEdge(row, column), this.end, out engine.struct61_1);
 					}
-					stopped = this.CalculateRange(ref A_0, sheet, this.ClampEnd(row, column), A_1);
+					stopped = this.CalculateRange(ref state, sheet, this.ClampEnd(row, column), A_1);
 				}
 				finally
 				{
@@ -1093,63 +1093,63 @@ using System.Threading;
 				return stopped;
 			}
 
-			private bool CalculateRange(ref CalcEngine.EvalState A_0, Worksheet2 A_1, CellPosition A_2, RunStore.RangeCursor A_3)
+			private bool CalculateRange(ref CalcEngine.EvalState state, Worksheet2 sheet, CellPosition position, RunStore.RangeCursor A_3)
 			{
-				RunStore.RangeCursor cursor = A_1.method_27(A_2.Row(), A_2.Column());
+				RunStore.RangeCursor cursor = sheet.method_27(position.Row(), position.Column());
 				// Pending work on the target cell is drained first. If a stop was requested
 				// meanwhile, true is returned and nothing is written.
 				if (!cursor.method_45() && cursor.method_70())
 				{
-					A_0.DrainChain(cursor);
-					if (A_0.Compiler.IsStopRequested())
+					state.DrainChain(cursor);
+					if (state.Compiler.IsStopRequested())
 					{
 						return true;
 					}
 				}
-				A_0.Cursor.WithPosition(A_1.GetColumnRuns(A_2.Column()), A_2.Row()).method_92(ref A_0, ref A_3.method_50()[A_3.method_53()]);
+				state.Cursor.WithPosition(sheet.GetColumnRuns(position.Column()), position.Row()).method_92(ref state, ref A_3.method_50()[A_3.method_53()]);
 				// Clears the flag for the cursor's column after its value is written.
-				A_1.SetRowFlag(A_3.method_58(), false);
+				sheet.SetRowFlag(A_3.method_58(), false);
 				return false;
 			}
 
-			private void CreateLock(ref CalcEngine.EvalState A_0, Worksheet2 A_1, CellPosition A_2, CellPosition A_3, out FormulaNodes.CellRangeNode.ArrayState A_4)
+			private void CreateLock(ref CalcEngine.EvalState state, Worksheet2 sheet, CellPosition A_2, CellPosition A_3, out FormulaNodes.CellRangeNode.ArrayState A_4)
 			{
-				A_4 = new CellRangeNode.ArrayState(A_1, A_2, A_3);
+				A_4 = new CellRangeNode.ArrayState(sheet, A_2, A_3);
 			}
 
-			private void WriteRangeToBuffer(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+			private void WriteRangeToBuffer(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot A_1)
 			{
 				// Either invalid end makes the whole result #REF! without touching any cells.
 				if (this.startInvalid || this.endInvalid)
 				{
-					A_0.WriteResultOrError(ref A_1, SpreadsheetGear.ValueError.Ref);
+					state.WriteResultOrError(ref A_1, SpreadsheetGear.ValueError.Ref);
 					return;
 				}
 				// Cells are applied only in phase 0 and when calculation is not SemiAutomatic. In
 				// any other case nothing is written and the node is not attached.
-				if (A_0.Compiler.GetCalcPhase() == 0 && A_0.Book.CalculationMode() != SpreadsheetGear.Calculation.SemiAutomatic)
+				if (state.Compiler.GetCalcPhase() == 0 && state.Book.CalculationMode() != SpreadsheetGear.Calculation.SemiAutomatic)
 				{
-					if (!A_0.IsLocked())
+					if (!state.IsLocked())
 					{
-						int row = A_0.RowBase();
-						int column = A_0.CurrentRow();
-						this.ApplyCell(ref A_0, this.ClampStart(row, column));
+						int row = state.RowBase();
+						int column = state.CurrentRow();
+						this.ApplyCell(ref state, this.ClampStart(row, column));
 						if (this.IsWholeSheet())
 						{
-							this.ApplyCell(ref A_0, this.GetRightEdge(row, column));
+							this.ApplyCell(ref state, this.GetRightEdge(row, column));
 						}
-						this.ApplyCell(ref A_0, this.ClampEnd(row, column));
-						A_0.Compiler.AttachNode(A_0.evalCursor);
+						this.ApplyCell(ref state, this.ClampEnd(row, column));
+						state.Compiler.AttachNode(state.evalCursor);
 						return;
 					}
 					object obj;
 					// When the state is locked, the cells are not applied and only the attach
 					// happens, under the pending-nodes lock so that concurrent attaches do not
 					// interleave.
-					Monitor.Enter(obj = A_0.Compiler.PendingNodes());
+					Monitor.Enter(obj = state.Compiler.PendingNodes());
 					try
 					{
-						A_0.Compiler.AttachNode(A_0.evalCursor);
+						state.Compiler.AttachNode(state.evalCursor);
 					}
 					finally
 					{
@@ -1158,23 +1158,23 @@ using System.Threading;
 				}
 			}
 
-			private void ApplyCell(ref CalcEngine.EvalState A_0, CellPosition A_1)
+			private void ApplyCell(ref CalcEngine.EvalState state, CellPosition position)
 			{
-				RunStore.RangeCursor cursor = A_0.get_Formula().method_27(A_1.Row(), A_1.Column());
+				RunStore.RangeCursor cursor = state.get_Formula().method_27(position.Row(), position.Column());
 				if (!cursor.method_45())
 				{
-					int count = A_0.get_RowCount();
+					int count = state.get_RowCount();
 					// With no rows on the stack the cursor handles itself through method_37.
 					// Otherwise a failed method_56 unwinds the ops back to the saved count.
 					if (count == 0)
 					{
-						cursor.method_37(ref A_0);
+						cursor.method_37(ref state);
 						return;
 					}
-					A_0.Cursor.SetPositionOn(cursor.method_54(), cursor.method_55());
-					if (!cursor.method_56(ref A_0))
+					state.Cursor.SetPositionOn(cursor.method_54(), cursor.method_55());
+					if (!cursor.method_56(ref state))
 					{
-						A_0.UnwindOpsTo(count);
+						state.UnwindOpsTo(count);
 					}
 				}
 			}

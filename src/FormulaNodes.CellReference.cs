@@ -182,7 +182,7 @@ internal partial class FormulaNodes {
 			// The name is qualified when the text is written inside a parent or directly after an
 			// array node.
 			this.WriteReferenceTo(ref buffer, hasParent || state.LastNode is FormulaNodes.ArrayNode);
-			this.method_60(ref state, ref buffer);
+			this.WriteOperandSuffix(ref state, ref buffer);
 			FormulaNodes.FormulaNode.WriteSuffix(parent, ref buffer);
 		}
 
@@ -478,7 +478,7 @@ internal partial class FormulaNodes {
 				bool quotePrefix = this.sheetReference.AppendQuotedPrefix(ref state, ref buffer);
 				int start = buffer.Length();
 				this.WriteAreaTo(ref buffer, true);
-				this.method_60(ref state, ref buffer);
+				this.WriteOperandSuffix(ref state, ref buffer);
 				bool needsQuotes = quotePrefix || FormulaNodes.IsValidNameSpan(state.GetActiveCalculator(), ref buffer, start, buffer.Length() - start, false);
 				if (needsQuotes) {
 					buffer.Quote(start, buffer.Length() - start, '\'');
@@ -499,7 +499,7 @@ internal partial class FormulaNodes {
 					bool hasParent = state.get_Parent() != null;
 					this.WriteAreaTo(ref buffer, hasParent || state.LastNode is FormulaNodes.ArrayNode);
 				}
-				this.method_60(ref state, ref buffer);
+				this.WriteOperandSuffix(ref state, ref buffer);
 			}
 			FormulaNodes.FormulaNode.WriteSuffix(parent, ref buffer);
 		}

@@ -583,7 +583,7 @@ internal partial class FormulaNodes
 					{
 						writer.WriteBoolAttribute("hidden", true);
 					}
-					if (name.method_87())
+					if (name.IsFunctionName())
 					{
 						writer.WriteBoolAttribute("function", true);
 					}

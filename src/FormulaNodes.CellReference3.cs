@@ -23,7 +23,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal bool method_50(FormulaNodes.CellReference3 other)
 		{
-			return other != null && this.scope == other.scope && this.method_87() == other.method_87() && CharBuffer.Compare(ref this.name, ref other.name, this.Clock()) == 0;
+			return other != null && this.scope == other.scope && this.IsFunctionName() == other.IsFunctionName() && CharBuffer.Compare(ref this.name, ref other.name, this.Clock()) == 0;
 		}
 
 		internal bool IsSameNameAs(FormulaNodes.CellReference3 other)
@@ -235,7 +235,7 @@ internal partial class FormulaNodes
 		}
 
 		/// <summary>True for a name that stands for a function (macro or add-in).</summary>
-		internal bool method_87()
+		internal bool IsFunctionName()
 		{
 			return (this.nameFlags & FormulaNodes.CellReference3.NameFlags.Function) != 0;
 		}

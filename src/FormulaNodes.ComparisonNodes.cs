@@ -22,7 +22,7 @@ internal partial class FormulaNodes
         /// returns 0. When x is 0, num stays 0, which is below the normal range, so the result is 0
         /// for both the cumulative and density forms.
         /// </summary>
-        internal static double ComputeWeibull(ref CalcEngine.EvalState A_0, double A_1, double A_2, double A_3, bool A_4)
+        internal static double ComputeWeibull(ref CalcEngine.EvalState state, double A_1, double A_2, double A_3, bool A_4)
         {
             if (A_2 > 0d && A_3 > 0d && A_1 >= 0d)
             {
@@ -61,7 +61,7 @@ internal partial class FormulaNodes
                     return 0d;
                 }
             }
-            A_0.set_Error(SpreadsheetGear.ValueError.Num);
+            state.set_Error(SpreadsheetGear.ValueError.Num);
             return 0d;
         }
 
@@ -80,26 +80,26 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class TStatisticFunction : ArrayFunction
     {
-        internal TStatisticFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, A_1, 324)
+        internal TStatisticFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] args) : base(kind, args, 324)
         {
         }
 
-        internal override void PutNumbers(ref CalcEngine.EvalState A_0, double[] A_1, int A_2, int A_3)
+        internal override void PutNumbers(ref CalcEngine.EvalState state, double[] A_1, int A_2, int A_3)
         {
             // In phase 1, Total already holds the mean, because ComputeTStatistic divides it by
             // Count between the passes.
-            double num = A_0.Iteration.Total;
-            if (A_0.Iteration.Pass == 0)
+            double num = state.Iteration.Total;
+            if (state.Iteration.Pass == 0)
             {
-                A_0.Iteration.Count += A_3;
+                state.Iteration.Count += A_3;
                 for (int num2 = 0; num2 < A_3; num2++)
                 {
                     num += A_1[A_2 + num2];
                 }
-                A_0.Iteration.Total = num;
+                state.Iteration.Total = num;
                 return;
             }
-            double num3 = A_0.Iteration.SecondarySum;
+            double num3 = state.Iteration.SecondarySum;
             int num5;
             for (int num4 = 0; num4 < A_3; num4 = num5)
             {
@@ -109,33 +109,33 @@ internal partial class FormulaNodes
                 num3 += num6 * num6;
                 num5 = num4 + 1;
             }
-            A_0.Iteration.SecondarySum = num3;
+            state.Iteration.SecondarySum = num3;
         }
 
-        internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
+        internal override void PutNumber(ref CalcEngine.EvalState state, double A_1)
         {
-            if (A_0.Iteration.Pass == 0)
+            if (state.Iteration.Pass == 0)
             {
-                A_0.Iteration.Count++;
-                A_0.Iteration.Total += A_1;
+                state.Iteration.Count++;
+                state.Iteration.Total += A_1;
                 return;
             }
-            double num = A_1 - A_0.Iteration.Total;
-            A_0.Iteration.SecondarySum += num * num;
+            double num = A_1 - state.Iteration.Total;
+            state.Iteration.SecondarySum += num * num;
         }
 
         /// <summary>
         /// An entry reported through Begin counts as one value in pass 0. In pass 1 it adds mean²,
         /// which is the squared deviation of a zero, so both passes treat it as the value 0.
         /// </summary>
-        internal override void Begin(ref CalcEngine.EvalState A_0)
+        internal override void Begin(ref CalcEngine.EvalState state)
         {
-            if (A_0.Iteration.Pass == 0)
+            if (state.Iteration.Pass == 0)
             {
-                A_0.Iteration.Count++;
+                state.Iteration.Count++;
                 return;
             }
-            A_0.Iteration.SecondarySum += A_0.Iteration.Total * A_0.Iteration.Total;
+            state.Iteration.SecondarySum += state.Iteration.Total * state.Iteration.Total;
         }
 
         internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -170,71 +170,71 @@ internal partial class FormulaNodes
             return A_0 != 0;
         }
 
-        private void ComputeTStatistic(ref CalcEngine.EvalState A_0, ResultWriter A_1, ResultWriter A_2, ResultWriter A_3, ResultSink A_4)
+        private void ComputeTStatistic(ref CalcEngine.EvalState state, ResultWriter A_1, ResultWriter A_2, ResultWriter A_3, ResultSink sink)
         {
             // The caller's iteration state is saved here and restored at the end. This lets the
             // test run while an enclosing aggregate is still iterating, and the enclosing totals
             // come out unchanged.
-            FormulaNode class_ = A_0.Iteration.Owner;
-            IterationState.AccumulatorMode enum_ = A_0.Iteration.Mode;
-            double num = A_0.Iteration.Total;
-            double num2 = A_0.Iteration.SecondarySum;
-            int int_ = A_0.Iteration.Count;
-            int int_2 = A_0.Iteration.Pass;
+            FormulaNode class_ = state.Iteration.Owner;
+            IterationState.AccumulatorMode enum_ = state.Iteration.Mode;
+            double num = state.Iteration.Total;
+            double num2 = state.Iteration.SecondarySum;
+            int int_ = state.Iteration.Count;
+            int savedPass = state.Iteration.Pass;
             // Counters are reset so that only this node's data is accumulated.
-            A_0.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-            A_0.Iteration.Owner = this;
-            double num3 = (A_0.Iteration.SecondarySum = 0d);
-            A_0.Iteration.Total = num3;
-            A_0.Iteration.Count = 0;
-            A_0.Iteration.Pass = 0;
-            A_1.PushToState(ref A_0);
-            int int_3 = A_0.Iteration.Count;
+            state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
+            state.Iteration.Owner = this;
+            double num3 = (state.Iteration.SecondarySum = 0d);
+            state.Iteration.Total = num3;
+            state.Iteration.Count = 0;
+            state.Iteration.Pass = 0;
+            A_1.PushToState(ref state);
+            int count = state.Iteration.Count;
             // Fewer than two values leaves no sample deviation. No values gives #N/A and exactly
             // one gives #DIV/0!.
-            if (int_3 >= 2)
+            if (count >= 2)
             {
                 // Total becomes the mean before the tested value is read and before pass 1 runs.
-                A_0.Iteration.Total /= int_3;
-                double num4 = A_2.EvaluateDouble(ref A_0);
+                state.Iteration.Total /= count;
+                double num4 = A_2.EvaluateDouble(ref state);
                 if (A_3 == null)
                 {
-                    A_0.Iteration.Pass = 1;
-                    A_1.PushToState(ref A_0);
+                    state.Iteration.Pass = 1;
+                    A_1.PushToState(ref state);
                     // A zero sum of squares means zero spread, which gives #DIV/0!. A denormal,
                     // infinite or NaN sum is treated the same way.
-                    if (A_0.Iteration.SecondarySum >= 2.2250738585072014E-308 && A_0.Iteration.SecondarySum <= double.MaxValue)
+                    if (state.Iteration.SecondarySum >= 2.2250738585072014E-308 && state.Iteration.SecondarySum <= double.MaxValue)
                     {
                         // z = sqrt(n) * (x - mean) / s, with s² = SS / (n - 1). Example: data 1,
                         // 2, 3 and x = 4 give mean 2, SS 2, s 1 and z = sqrt(3) * 2 ≈ 3.46, which
                         // is then passed to the normal CDF.
-                        double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(int_3) * (num4 - A_0.Iteration.Total) / Math.Sqrt(A_0.Iteration.SecondarySum / (int_3 - 1)));
-                        A_4.method_54(ref A_0, num5);
+                        double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(count) * (num4 - state.Iteration.Total) / Math.Sqrt(state.Iteration.SecondarySum / (count - 1)));
+                        sink.method_54(ref state, num5);
                     }
                     else
                     {
-                        A_0.set_Error(ValueError.Div0);
+                        state.set_Error(ValueError.Div0);
                     }
                 }
                 else
                 {
                     // With a given sigma the second pass is skipped and sigma replaces the sample
                     // deviation. No check for a zero sigma is made here.
-                    double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(int_3) * (num4 - A_0.Iteration.Total) / A_3.EvaluateDouble(ref A_0));
-                    A_4.method_54(ref A_0, num5);
+                    double num5 = FormulaNodes.StandardNormalCdf(Math.Sqrt(count) * (num4 - state.Iteration.Total) / A_3.EvaluateDouble(ref state));
+                    sink.method_54(ref state, num5);
                 }
             }
             else
             {
-                A_0.set_Error((int_3 == 0) ? ValueError.NA : ValueError.Div0);
+                state.set_Error((count == 0) ? ValueError.NA : ValueError.Div0);
             }
             // The restore happens on every path, including the error paths.
-            A_0.Iteration.Total = num;
-            A_0.Iteration.SecondarySum = num2;
-            A_0.Iteration.Count = int_;
-            A_0.Iteration.Pass = int_2;
-            A_0.Iteration.Mode = enum_;
-            A_0.Iteration.Owner = class_;
+            state.Iteration.Total = num;
+            state.Iteration.SecondarySum = num2;
+            state.Iteration.Count = int_;
+            state.Iteration.Pass = savedPass;
+            state.Iteration.Mode = enum_;
+            state.Iteration.Owner = class_;
         }
     }
 
@@ -248,9 +248,9 @@ internal partial class FormulaNodes
 
         private readonly ushort code;
 
-        internal override bool MatchesNode(FormulaNode A_0)
+        internal override bool MatchesNode(FormulaNode node)
         {
-            NumberConstant @class = (NumberConstant)A_0;
+            NumberConstant @class = (NumberConstant)node;
             return code == @class.code;
         }
 
@@ -294,16 +294,16 @@ internal partial class FormulaNodes
             return global::MathHelper.Compare(ref value, ref A_1);
         }
 
-        internal override int ReadNodeInto(ref CalcEngine.EvalState A_0, FormulaNode A_1)
+        internal override int ReadNodeInto(ref CalcEngine.EvalState state, FormulaNode node)
         {
             // The negation is needed because the other node compares itself against this value, so
             // the sign is flipped to give this-vs-other order.
-            return -A_1.ReadNumberCount(ref A_0, ref value);
+            return -node.ReadNumberCount(ref state, ref value);
         }
 
-        internal override int ReadCell(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+        internal override int ReadCell(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            return -A_1.CompareDouble(ref A_0, ref value);
+            return -writer.CompareDouble(ref state, ref value);
         }
 
         internal override int ReadLength(ref CalcEngine.EvalState A_0)
@@ -387,10 +387,10 @@ internal partial class FormulaNodes
             FormulaNode.WriteSuffix(A_1, ref A_2);
         }
 
-        internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
+        internal override void WriteBytecode(ref CalcEngine.EvalState state)
         {
-            A_0.Serializer.WriteKind(GetNodeType());
-            A_0.Serializer.WriteUInt16(code);
+            state.Serializer.WriteKind(GetNodeType());
+            state.Serializer.WriteUInt16(code);
         }
 
         internal override void Accept(CalcEngine A_0)
@@ -500,7 +500,7 @@ internal partial class FormulaNodes
     {
         private ArgumentTypes.FunctionKind operatorKind;
 
-        protected abstract string OperatorText(ref CalcEngine.EvalState A_0);
+        protected abstract string OperatorText(ref CalcEngine.EvalState state);
 
         [System.Runtime.CompilerServices.SpecialName]
         internal override int FunctionId()
@@ -531,42 +531,42 @@ internal partial class FormulaNodes
             Second.WriteFormulaText(ref A_0, null, ref A_2);
         }
 
-        internal override void Compile(ref CalcEngine.EvalState A_0, CodeSink A_1)
+        internal override void Compile(ref CalcEngine.EvalState state, CodeSink A_1)
         {
             // In non-compact form, the operator is wrapped in a header followed by a two-byte
             // length that is patched once the operands are written.
-            bool flag = A_0.Options.IsCompact();
+            bool flag = state.Options.IsCompact();
             int num = 0;
             if (!flag)
             {
-                A_0.Serializer.WriteKind(FormulaNode.CombineKind(ArgumentTypes.FunctionKind.MemoryFunction, FormulaNode.KindVariant(GetNodeType())));
-                num = A_0.Serializer.GetPosition();
+                state.Serializer.WriteKind(FormulaNode.CombineKind(ArgumentTypes.FunctionKind.MemoryFunction, FormulaNode.KindVariant(GetNodeType())));
+                num = state.Serializer.GetPosition();
                 // Two bytes are reserved for the length that is written back below.
-                A_0.Serializer.WriteZeros(2);
+                state.Serializer.WriteZeros(2);
             }
-            First.WriteBytecode(ref A_0);
-            Second.WriteBytecode(ref A_0);
+            First.WriteBytecode(ref state);
+            Second.WriteBytecode(ref state);
             if (A_1 != null)
             {
-                A_1.WriteAttribute(ref A_0);
+                A_1.WriteAttribute(ref state);
             }
             // The operator kind comes after both operands and any extra sink output, so operands
             // are written in postfix order.
-            A_0.Serializer.WriteKind(operatorKind);
+            state.Serializer.WriteKind(operatorKind);
             if (!flag)
             {
                 // The length counts only the bytes after the placeholder. Example: placeholder at
                 // 10 and end at 30 gives 30 - 10 - 2 = 18.
-                int num2 = A_0.Serializer.GetPosition() - num - 2;
-                A_0.Serializer.WriteUInt16At(num2, num);
+                int num2 = state.Serializer.GetPosition() - num - 2;
+                state.Serializer.WriteUInt16At(num2, num);
             }
         }
     }
 
     internal sealed class IntersectionOperator : BinaryNode
     {
-        internal IntersectionOperator(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2)
-            : base(A_0, ArgumentTypes.FunctionKind.Intersect, FunctionFlags.flag_12 | FunctionFlags.flag_4 | FunctionFlags.flag_15, A_1, A_2)
+        internal IntersectionOperator(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2)
+            : base(kind, ArgumentTypes.FunctionKind.Intersect, FunctionFlags.flag_12 | FunctionFlags.flag_4 | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -613,12 +613,12 @@ internal partial class FormulaNodes
             return A_0.Intern(new IntersectionOperator(GetNodeType(), class2, class3));
         }
 
-        internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState A_0, int A_1, EvalMode A_2)
+        internal override FormulaNode.EvalResult Resolve(ref CalcEngine.EvalState state, int A_1, EvalMode mode)
         {
             // Operands are always resolved as references whatever mode is asked for, because
             // intersection works on areas.
-            base.Resolve(ref A_0, A_1, EvalMode.Reference);
-            A_0.ResetFrame();
+            base.Resolve(ref state, A_1, EvalMode.Reference);
+            state.ResetFrame();
             return FormulaNode.EvalResult.None;
         }
 
@@ -690,7 +690,7 @@ internal partial class FormulaNodes
     {
         protected static T comparer;
 
-        internal ComparisonNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1, A_2)
+        internal ComparisonNode(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2) : base(kind, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -709,9 +709,9 @@ internal partial class FormulaNodes
             A_0.WriteBoolResult(ref A_1, ReadBool(ref A_0));
         }
 
-        internal override bool ReadBool(ref CalcEngine.EvalState A_0)
+        internal override bool ReadBool(ref CalcEngine.EvalState state)
         {
-            return Satisfies(left.ReadNodeInto(ref A_0, right));
+            return Satisfies(left.ReadNodeInto(ref state, right));
         }
 
         internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -798,7 +798,7 @@ internal partial class FormulaNodes
             return A_0.Intern(new RightConstantComparison<T>(GetNodeType(), class2, class3, constant));
         }
 
-        internal RightConstantComparison(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, double A_3) : base(A_0, A_1, A_2)
+        internal RightConstantComparison(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, double A_3) : base(kind, A_1, A_2)
         {
             constant = A_3;
         }
@@ -824,7 +824,7 @@ internal partial class FormulaNodes
             return A_0.Intern(new RightSignComparison<T>(GetNodeType(), class2, class3));
         }
 
-        internal RightSignComparison(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, A_1, A_2)
+        internal RightSignComparison(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2) : base(kind, A_1, A_2)
         {
         }
     }
@@ -850,7 +850,7 @@ internal partial class FormulaNodes
             return A_0.Intern(new LeftConstantComparison<T>(GetNodeType(), class2, class3, constant));
         }
 
-        internal LeftConstantComparison(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, double A_3) : base(A_0, A_1, A_2)
+        internal LeftConstantComparison(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, double A_3) : base(kind, A_1, A_2)
         {
             constant = A_3;
         }
@@ -874,7 +874,7 @@ internal partial class FormulaNodes
             return A_0.Intern(new LeftSignComparison<T>(GetNodeType(), class2, class3));
         }
 
-        internal LeftSignComparison(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, A_1, A_2)
+        internal LeftSignComparison(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2) : base(kind, A_1, A_2)
         {
         }
     }
@@ -935,7 +935,7 @@ internal partial class FormulaNodes
             return A_3;
         }
 
-        internal override bool ReadBoolFlagged(ref CalcEngine.EvalState A_0, bool A_1)
+        internal override bool ReadBoolFlagged(ref CalcEngine.EvalState state, bool A_1)
         {
             return A_1;
         }
@@ -945,7 +945,7 @@ internal partial class FormulaNodes
             return 0d;
         }
 
-        internal override double ReadDoubleInto(ref CalcEngine.EvalState A_0, ref double A_1)
+        internal override double ReadDoubleInto(ref CalcEngine.EvalState state, ref double A_1)
         {
             return A_1;
         }
@@ -961,11 +961,11 @@ internal partial class FormulaNodes
         {
         }
 
-        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             // A missing argument contributes no text, so any prefix already in the buffer is
             // cleared.
-            A_1.SetLength(0);
+            text.SetLength(0);
         }
 
         internal override FormulaNode CloneWith(NodeVisitor A_0)

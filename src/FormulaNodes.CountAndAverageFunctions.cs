@@ -539,7 +539,7 @@ internal partial class FormulaNodes
 
 		/// <summary>
 		/// The accumulator fields are saved and restored, so an enclosing aggregate that shares
-		/// state.Iteration keeps its partial totals. The restore happens only when method_59
+		/// state.Iteration keeps its partial totals. The restore happens only when PrepareArguments
 		/// succeeds.
 		/// </summary>
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
@@ -550,7 +550,7 @@ internal partial class FormulaNodes
 			double saveSecondarySum = state.Iteration.SecondarySum;
 			int saveCount = state.Iteration.Count;
 
-			if (method_59(ref state, true))
+			if (PrepareArguments(ref state, true))
 			{
 				state.Iteration.SecondarySum = 0d;
 				state.Iteration.Total = 0d;
@@ -693,7 +693,7 @@ internal partial class FormulaNodes
 			double saveSum = state.Iteration.Total;
 			int saveCount = state.Iteration.Count;
 
-			if (method_59(ref state, true))
+			if (PrepareArguments(ref state, true))
 			{
 				state.Iteration.Total = 0d;
 				state.Iteration.Count = 0;

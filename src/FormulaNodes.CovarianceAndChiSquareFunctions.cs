@@ -312,7 +312,7 @@ internal partial class FormulaNodes
 		/// </summary>
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, false))
+			if (PrepareArguments(ref state, false))
 			{
 				if (CheckExactCount(ref state, 2))
 				{
@@ -636,7 +636,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, false))
+			if (PrepareArguments(ref state, false))
 			{
 				if (CheckExactCount(ref state, 2))
 				{

@@ -26,13 +26,13 @@ internal partial class FormulaNodes
 
 	internal class LimitedNumericFunction : ArgumentCheckedFunctionBase
 	{
-		internal LimitedNumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal LimitedNumericFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 
-		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter A_1)
+		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			A_1.SetNumber(this.ReadDouble(ref state));
+			writer.SetNumber(this.ReadDouble(ref state));
 		}
 
 		internal override void StoreError(ref CalcEngine.EvalState state, int A_1, ResultSink sink)
@@ -87,18 +87,18 @@ internal partial class FormulaNodes
 				this.AllowDuplicates = true;
 			}
 
-			internal ExternalLink FindLink(FormulaCursor A_0)
+			internal ExternalLink FindLink(FormulaCursor cursor)
 			{
 				LinkFinder finder = new LinkFinder();
-				finder.struct103_0 = A_0;
+				finder.struct103_0 = cursor;
 				finder.class733_0 = null;
-				finder.class733_1 = null;
+				finder.fileNameMatch = null;
 				this.ForEachUnordered(new Action<ExternalLink>(finder.method_0));
 				// A match from the first slot wins over the second; when neither slot is set the
 				// result is null.
 				if (finder.class733_0 == null)
 				{
-					return finder.class733_1;
+					return finder.fileNameMatch;
 				}
 				return finder.class733_0;
 			}
@@ -174,15 +174,15 @@ internal partial class FormulaNodes
 			/// The link to the workbook that the text at the cursor names and that is not open: the
 			/// link already held for that path, or else a new one.
 			/// </summary>
-			internal ExternalLink AddPathLink(FormulaCursor A_0)
+			internal ExternalLink AddPathLink(FormulaCursor cursor)
 			{
-				ExternalLink found = this.FindLink(A_0);
+				ExternalLink found = this.FindLink(cursor);
 				if (found != null)
 				{
 					return found;
 				}
 				ExternalLink link = this.Take();
-				link.LoadLink(A_0.ToString(), null, false, false, false, false);
+				link.LoadLink(cursor.ToString(), null, false, false, false, false);
 				return this.Swap(link);
 			}
 
@@ -244,14 +244,14 @@ internal partial class FormulaNodes
 			internal void WriteAllLinks(ElementWriter2 xmlWriter)
 			{
 				ExternalReferencesWriter writer = new ExternalReferencesWriter();
-				writer.class576_0 = xmlWriter;
+				writer.partWriter = xmlWriter;
 				// The counter starts at 1, and the closing element is written only when the
 				// callback changed it, so no end tag is written when nothing was opened.
 				writer.int_0 = 1;
 				base.ForEachValue(new Action<ExternalLink>(writer.method_0));
 				if (writer.int_0 != 1)
 				{
-					writer.class576_0.CloseElement();
+					writer.partWriter.CloseElement();
 				}
 			}
 
@@ -356,7 +356,7 @@ internal partial class FormulaNodes
 
 		private static ExternalLink.SelectionItem[] emptySheetLinks = new ExternalLink.SelectionItem[0];
 
-		internal ExternalLink(ExternalLink.ExternalLinkCollection A_0) : base(A_0)
+		internal ExternalLink(ExternalLink.ExternalLinkCollection links) : base(links)
 		{
 			this.sheetLinks = ExternalLink.emptySheetLinks;
 		}
@@ -366,21 +366,21 @@ internal partial class FormulaNodes
 			return this.sheetLinks[A_0];
 		}
 
-		internal ExternalLink.SelectionItem FindSheetLink(FormulaCursor A_0)
+		internal ExternalLink.SelectionItem FindSheetLink(FormulaCursor cursor)
 		{
-			int position = A_0.GetPosition();
+			int position = cursor.GetPosition();
 			ExternalLink.SelectionItem[] items = this.sheetLinks;
 			for (int j = 0; j < items.Length; j++)
 			{
 				ExternalLink.SelectionItem item = items[j];
 				CharBuffer name = item.method_7();
-				if (A_0.TryMatchText(ref name))
+				if (cursor.TryMatchText(ref name))
 				{
-					if (A_0.IsEnd())
+					if (cursor.IsEnd())
 					{
 						return item;
 					}
-					A_0.SetPosition(position);
+					cursor.SetPosition(position);
 				}
 			}
 			return null;
@@ -391,19 +391,19 @@ internal partial class FormulaNodes
 		/// yet as its next sheet: the sheet reads #REF! until the book opens and RefreshSheetLinks
 		/// matches it by name.
 		/// </summary>
-		internal ExternalLink.SelectionItem FindOrAddSheetLink(FormulaCursor A_0)
+		internal ExternalLink.SelectionItem FindOrAddSheetLink(FormulaCursor cursor)
 		{
-			int position = A_0.GetPosition();
-			ExternalLink.SelectionItem item = this.FindSheetLink(A_0);
+			int position = cursor.GetPosition();
+			ExternalLink.SelectionItem item = this.FindSheetLink(cursor);
 			if (item != null || this.linkedBook != null || this.isAttached || !this.HasBookReference())
 			{
 				return item;
 			}
-			A_0.SetPosition(position);
+			cursor.SetPosition(position);
 			int count = this.sheetLinks.Length;
 			ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[count + 1];
 			ArrayUtil.CopyElements(this.sheetLinks, array, count);
-			array[count] = new ExternalLink.SelectionItem(this, new CharBuffer(A_0.ToString()), count);
+			array[count] = new ExternalLink.SelectionItem(this, new CharBuffer(cursor.ToString()), count);
 			this.sheetLinks = array;
 			return array[count];
 		}
@@ -583,7 +583,7 @@ internal partial class FormulaNodes
 			this.autoUpdate = (this.keepAlive = (this.isAttached = false));
 		}
 
-		internal override void Attach(ExternalLink A_0)
+		internal override void Attach(ExternalLink link)
 		{
 		}
 
@@ -613,9 +613,9 @@ internal partial class FormulaNodes
 		/// Links with a source never match a book reference. Attached links match on their flags
 		/// only, without comparing books.
 		/// </summary>
-		internal bool MatchesReference(PathSplitter A_0, Workbook2 book, bool A_2, bool A_3, bool A_4)
+		internal bool MatchesReference(PathSplitter path, Workbook2 book, bool A_2, bool A_3, bool A_4)
 		{
-			return !this.HasLinkSource() && this.isAttached == A_2 && (A_2 || this.SameBook(this.linkedBook, this.bookReference, book, A_0)) && this.autoUpdate == A_3 && this.KeepAlive() == A_4;
+			return !this.HasLinkSource() && this.isAttached == A_2 && (A_2 || this.SameBook(this.linkedBook, this.bookReference, book, path)) && this.autoUpdate == A_3 && this.KeepAlive() == A_4;
 		}
 
 		/// <summary>
@@ -666,18 +666,18 @@ internal partial class FormulaNodes
 			return Hashing.Mix4(num, this.isAttached ? 11 : 17, this.autoUpdate ? 19 : 23, this.keepAlive ? 29 : 31);
 		}
 
-		internal bool IsEquivalentTo(ExternalLink A_0)
+		internal bool IsEquivalentTo(ExternalLink link)
 		{
 			if (this.HasLinkSource())
 			{
-				return A_0.HasLinkSource() && this.linkSource.method_1(A_0.linkSource, this.Clock());
+				return link.HasLinkSource() && this.linkSource.method_1(link.linkSource, this.Clock());
 			}
-			return !A_0.HasLinkSource() && this.MatchesReference(A_0.bookReference, A_0.linkedBook, A_0.IsAttached(), A_0.autoUpdate, A_0.keepAlive);
+			return !link.HasLinkSource() && this.MatchesReference(link.bookReference, link.linkedBook, link.IsAttached(), link.autoUpdate, link.keepAlive);
 		}
 
-		bool IKeyedSet<ExternalLink>.IsEquivalentTo(ExternalLink A_0)
+		bool IKeyedSet<ExternalLink>.IsEquivalentTo(ExternalLink link)
 		{
-			return this.IsEquivalentTo(A_0);
+			return this.IsEquivalentTo(link);
 		}
 
 		internal void BeginUpdate()
@@ -757,21 +757,21 @@ internal partial class FormulaNodes
 		/// The flags byte is used as the sheet cursor, and it never starts below the first sheet.
 		/// On each next sheet the row and column go back to the start of the area.
 		/// </summary>
-		internal bool SearchSheets(ref CalcEngine.EvalState state, int A_1, int A_2, ResultWriter A_3)
+		internal bool SearchSheets(ref CalcEngine.EvalState state, int A_1, int A_2, ResultWriter writer)
 		{
-			if (A_3.Flags < A_1)
+			if (writer.Flags < A_1)
 			{
-				A_3.Flags = (byte)A_1;
+				writer.Flags = (byte)A_1;
 			}
-			while (this.GetSheetLinkAt(A_3.Flags).method_20(ref state, A_3))
+			while (this.GetSheetLinkAt(writer.Flags).method_20(ref state, writer))
 			{
-				if (A_3.Flags == A_2)
+				if (writer.Flags == A_2)
 				{
 					return true;
 				}
-				A_3.Flags += 1;
-				A_3.Row = A_3.FirstRow;
-				A_3.Column = A_3.ColStart;
+				writer.Flags += 1;
+				writer.Row = writer.FirstRow;
+				writer.Column = writer.ColStart;
 			}
 			return false;
 		}
@@ -799,9 +799,9 @@ internal partial class FormulaNodes
 			SheetNamesReader reader = new SheetNamesReader();
 			reader.class733_0 = this;
 			reader.class2_0 = xmlReader;
-			reader.list_0 = new List<ExternalLink.SelectionItem>();
+			reader.sheetItems = new List<ExternalLink.SelectionItem>();
 			reader.class2_0.ReadChildren(new ReaderCallback(reader.method_0));
-			this.sheetLinks = reader.list_0.ToArray();
+			this.sheetLinks = reader.sheetItems.ToArray();
 		}
 
 		internal void LoadLinkReferences(ElementReader xmlReader)
@@ -956,11 +956,11 @@ internal partial class FormulaNodes
 		/// Sheets are searched from the first to the last index, both included, and the search
 		/// stops at the first one that succeeds. A link with no open book always gives false.
 		/// </summary>
-		internal bool FindMatchingSheet(ref CalcEngine.EvalState state, int A_1, int A_2, FormulaNode A_3, EvalMode A_4)
+		internal bool FindMatchingSheet(ref CalcEngine.EvalState state, int A_1, int A_2, FormulaNode node, EvalMode mode)
 		{
 			if (this.LinkedBook() != null)
 			{
-				while (!this.GetSheetLinkAt(A_1).method_9().ApplyCellFilter(ref state, A_3, A_4))
+				while (!this.GetSheetLinkAt(A_1).method_9().ApplyCellFilter(ref state, node, mode))
 				{
 					if (++A_1 > A_2)
 					{
@@ -1132,18 +1132,18 @@ internal partial class FormulaNodes
 			}
 		}
 
-		internal void CopySheetLinks(ExternalLink A_0)
+		internal void CopySheetLinks(ExternalLink link)
 		{
 			if (this.HasBookReference())
 			{
 				this.RefreshSheetLinks();
 				if (sheetLinks.Length == 0)
 				{
-					int num = A_0.SheetCount();
+					int num = link.SheetCount();
 					ExternalLink.SelectionItem[] array = new ExternalLink.SelectionItem[num];
 					for (int i = 0; i < num; i++)
 					{
-						array[i] = new ExternalLink.SelectionItem(this, A_0.GetSheetLinkAt(i).method_7(), i);
+						array[i] = new ExternalLink.SelectionItem(this, link.GetSheetLinkAt(i).method_7(), i);
 					}
 					this.sheetLinks = array;
 				}

@@ -8,7 +8,7 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class ExternalReferencesWriter
 	{
-		internal ElementWriter2 class576_0;
+		internal ElementWriter2 partWriter;
 
 		internal int int_0;
 
@@ -21,14 +21,14 @@ internal partial class FormulaNodes
 			}
 			if (this.int_0 == 1)
 			{
-				this.class576_0.WriteStartElement("externalReferences");
+				this.partWriter.WriteStartElement("externalReferences");
 			}
 			link.method_2(this.int_0 - 1);
-			string relationshipId = this.class576_0.NextRelationshipId();
-			this.class576_0.AddPart(NameScope.WorkbookFolder + "externalLinks/externalLink" + this.int_0 + ".xml", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLink", "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml", relationshipId, new System.Action<ElementWriter2>(link.WriteExternalLink));
-			this.class576_0.WriteStartElement("externalReference");
-			this.class576_0.Writer().WriteAttributeString("r", "id", NameScope.RelationshipsNamespace, relationshipId);
-			this.class576_0.CloseElement();
+			string relationshipId = this.partWriter.NextRelationshipId();
+			this.partWriter.AddPart(NameScope.WorkbookFolder + "externalLinks/externalLink" + this.int_0 + ".xml", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/externalLink", "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml", relationshipId, new System.Action<ElementWriter2>(link.WriteExternalLink));
+			this.partWriter.WriteStartElement("externalReference");
+			this.partWriter.Writer().WriteAttributeString("r", "id", NameScope.RelationshipsNamespace, relationshipId);
+			this.partWriter.CloseElement();
 			this.int_0++;
 		}
 	}

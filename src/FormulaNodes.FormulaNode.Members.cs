@@ -231,7 +231,7 @@ internal partial class FormulaNodes
 		/// of a called function) is written. The notation the engine reads has nothing that
 		/// follows such a token (no spill operator), so nothing is written.
 		/// </summary>
-		internal void method_60(ref CalcEngine.EvalState state, ref CharBuffer buffer)
+		internal void WriteOperandSuffix(ref CalcEngine.EvalState state, ref CharBuffer buffer)
 		{
 		}
 
@@ -329,7 +329,7 @@ internal partial class FormulaNodes
 		/// When an argument is an array spread element by element, the result is worked out here
 		/// into the first argument's level and false is returned.
 		/// </summary>
-		internal bool method_59(ref CalcEngine.EvalState state, bool evaluateArguments)
+		internal bool PrepareArguments(ref CalcEngine.EvalState state, bool evaluateArguments)
 		{
 			state.PopArgument();
 			int count = ArgumentCount();

@@ -15,11 +15,11 @@ internal partial class FormulaNodes
 
         /// <summary>
         /// Children are compared by reference, so two nodes match only when they share the same
-        /// child instances. A_0 must be an ArgumentNode or the cast throws.
+        /// child instances. node must be an ArgumentNode or the cast throws.
         /// </summary>
-        internal override bool MatchesNode(FormulaNode A_0)
+        internal override bool MatchesNode(FormulaNode node)
         {
-            ArgumentNode Obj = (ArgumentNode)A_0;
+            ArgumentNode Obj = (ArgumentNode)node;
 
             if (FunctionId() == Obj.FunctionId())
             {
@@ -70,43 +70,43 @@ internal partial class FormulaNodes
         /// Writes the name, then "(", then the arguments joined by the active calculator's list
         /// separator, then ")". Children receive no parent node.
         /// </summary>
-        internal override void WriteFormulaText(ref CalcEngine.EvalState A_0, FormulaNode A_1, ref CharBuffer A_2)
+        internal override void WriteFormulaText(ref CalcEngine.EvalState state, FormulaNode node, ref CharBuffer text)
         {
-            FormulaNode.WritePrefix(A_1, ref A_2);
-            ApplyFunctionInfo(ref A_0, ref A_2);
-            method_60(ref A_0, ref A_2);
-            FormulaNode.WriteSuffix(A_1, ref A_2);
+            FormulaNode.WritePrefix(node, ref text);
+            ApplyFunctionInfo(ref state, ref text);
+            WriteOperandSuffix(ref state, ref text);
+            FormulaNode.WriteSuffix(node, ref text);
 
-            A_2.Append('(');
+            text.Append('(');
             int num = ArgumentCount();
             for (int i = 0; i < num; i++)
             {
                 if (i > 0)
-                    A_2.Append(A_0.GetActiveCalculator().ListSeparator());
-                GetChild(i).WriteFormulaText(ref A_0, null, ref A_2);
+                    text.Append(state.GetActiveCalculator().ListSeparator());
+                GetChild(i).WriteFormulaText(ref state, null, ref text);
             }
-            A_2.Append(')');
+            text.Append(')');
         }
 
-        internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
+        internal override void WriteBytecode(ref CalcEngine.EvalState state)
         {
-            Compile(ref A_0, null);
+            Compile(ref state, null);
         }
 
         /// <summary>
         /// Calls with more than 30 arguments are not encoded. A #VALUE! error constant is emitted
         /// in their place, and the children are then neither prepared nor compiled.
         /// </summary>
-        internal override void Compile(ref CalcEngine.EvalState A_0, CodeSink A_1)
+        internal override void Compile(ref CalcEngine.EvalState state, CodeSink A_1)
         {
             int num = ArgumentCount();
             if (num <= 30)
             {
                 for (int i = 0; i < num; i++)
-                    GetChild(i).WriteBytecode(ref A_0);
+                    GetChild(i).WriteBytecode(ref state);
                 if (A_1 != null)
-                    A_1.WriteAttribute(ref A_0);
-                A_0.struct52_1.WriteKind(this.GetNodeType());
+                    A_1.WriteAttribute(ref state);
+                state.struct52_1.WriteKind(this.GetNodeType());
                 // The FunctionKind of the call decides the encoding. One kind writes the argument
                 // count and then the id, another writes only the id, and all other kinds write
                 // fixed operands.
@@ -114,38 +114,38 @@ internal partial class FormulaNodes
                 {
                     case ArgumentTypes.FunctionKind.FunctionVar:
                     {
-                        A_0.struct52_1.WriteByte(this.ArgumentCount());
-                        A_0.struct52_1.WriteUInt16(this.FunctionId());
+                        state.struct52_1.WriteByte(this.ArgumentCount());
+                        state.struct52_1.WriteUInt16(this.FunctionId());
                         break;
                     }
                     case ArgumentTypes.FunctionKind.Function:
                     {
-                        A_0.struct52_1.WriteUInt16(this.FunctionId());
+                        state.struct52_1.WriteUInt16(this.FunctionId());
                         break;
                     }
                     default:
                     {
-                        A_0.struct52_1.WriteByte(16);
-                        A_0.struct52_1.WriteZeros(2);
+                        state.struct52_1.WriteByte(16);
+                        state.struct52_1.WriteZeros(2);
                         break;
                     }
                 }
             }
             else
             {
-                A_0.struct52_1.WriteKind(ArgumentTypes.FunctionKind.ErrorConstant);
-                A_0.struct52_1.WriteByte((int)Worksheet2.ToErrorCode(ValueError.Value));
+                state.struct52_1.WriteKind(ArgumentTypes.FunctionKind.ErrorConstant);
+                state.struct52_1.WriteByte((int)Worksheet2.ToErrorCode(ValueError.Value));
             }
         }
 
         [Conditional("DEBUG")]
-        protected void Trace(ref CalcEngine.EvalState A_0)
+        protected void Trace(ref CalcEngine.EvalState state)
         {
         }
-        protected virtual void ApplyFunctionInfo(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        protected virtual void ApplyFunctionInfo(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
             CharBuffer str = CalcEngine.FunctionTable[FunctionId()].Name();
-            A_1.Append(ref str);
+            text.Append(ref str);
         }
     }
 
@@ -194,12 +194,12 @@ internal partial class FormulaNodes
         /// <summary>
         /// Same as Resolve, but the argument at index A_3 resolves with mode A_4 instead of A_2.
         /// </summary>
-        internal FormulaNode.EvalResult GetFlagsOverridingArgument(ref CalcEngine.EvalState A_0, int A_1, EvalMode A_2, int A_3, EvalMode A_4)
+        internal FormulaNode.EvalResult GetFlagsOverridingArgument(ref CalcEngine.EvalState state, int A_1, EvalMode A_2, int A_3, EvalMode A_4)
         {
             FormulaNode.EvalResult fVarInfo =	FormulaNode.GetResultKind(this.GetFlags());
             int num = this.ArgumentCount();
             for (int i = 0; i < num; i++)
-                fVarInfo &= arguments[i].Resolve(ref A_0, A_1, i == A_3 ? A_4 : A_2);
+                fVarInfo &= arguments[i].Resolve(ref state, A_1, i == A_3 ? A_4 : A_2);
             return fVarInfo;
         }
 
@@ -260,9 +260,9 @@ internal partial class FormulaNodes
 		private Function customFunction;
 
 	
-		internal ArrayNode(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : base(A_0, A_1, ComputeFlagsFor(A_2, A_3), A_2, A_3)
+		internal ArrayNode(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : base(engine, kind, ComputeFlagsFor(args, node), args, node)
 		{
-			context = A_0;
+			context = engine;
 			LoadCustomFunction();
 		}
 
@@ -298,23 +298,23 @@ internal partial class FormulaNodes
 		/// Walks down through first children until a cell or area reference is reached, and takes
 		/// the function bound to that reference.
 		/// </summary>
-		internal void FindCustomFunction(FormulaNode A_0)
+		internal void FindCustomFunction(FormulaNode node)
 		{
 			for (;;)
 			{
 			    CellReference op;
-			    if ((op = A_0 as CellReference) != null)
+			    if ((op = node as CellReference) != null)
 			    {
 			        customFunction = op.Function();
 			        return;
 			    }
 
-			    if (A_0 is AreaReferenceNode)
+			    if (node is AreaReferenceNode)
 			    {
-			        customFunction = ((AreaReferenceNode)A_0).Function();
+			        customFunction = ((AreaReferenceNode)node).Function();
 			        return;
 			    }
-			    A_0 = A_0.GetChild(0);
+			    node = node.GetChild(0);
 			}
 		}
 		
@@ -416,59 +416,59 @@ internal partial class FormulaNodes
 		/// those slots. With pushReferences false, arguments are bound through BindTo; otherwise
 		/// they are emitted through Emit.
 		/// </summary>
-		private void EvaluateArguments(ref CalcEngine.EvalState A_0, ResultWriter A_1, bool pushReferences)
+		private void EvaluateArguments(ref CalcEngine.EvalState state, ResultWriter writer, bool pushReferences)
 		{
-			if (this.customFunction != null && !A_0.HasError())
+			if (this.customFunction != null && !state.HasError())
 			{
 				int operandsPushed = 0;
-				int engineParameterIndex = A_0.get_SlotIndex();
+				int engineParameterIndex = state.get_SlotIndex();
 				ValueError evalError = ValueError.None;
 				for (int i = 0; i < this.ArgumentCount(); i++)
 				{
-					// The first argument can write straight into A_1 when A_1 is already the
+					// The first argument can write straight into writer when writer is already the
 					// current node, so no level is pushed for it. operandsPushed can therefore be
 					// one less than ArgumentCount.
-					if (i != 0 || !object.ReferenceEquals(A_1, A_0.CurrentNode2()))
+					if (i != 0 || !object.ReferenceEquals(writer, state.CurrentNode2()))
 					{
-						A_0.PushLevel();
+						state.PushLevel();
 						operandsPushed++;
 					}
-					ResultWriter class1217 = A_0.CurrentNode2();
+					ResultWriter class1217 = state.CurrentNode2();
 					if (!pushReferences)
-					    this.arguments[i].BindTo(ref A_0, class1217);
+					    this.arguments[i].BindTo(ref state, class1217);
                     else
-					    this.arguments[i].Emit(ref A_0, class1217);
+					    this.arguments[i].Emit(ref state, class1217);
 					// Only the first argument error is remembered. Each failing slot is marked and
 					// the error cleared, so the remaining arguments still evaluate; the error is
 					// set again before the call.
-					if (A_0.HasError())
+					if (state.HasError())
 					{
 						if (evalError == ValueError.None)
-						    evalError = A_0.get_Error();
-						class1217.method_41(ref A_0);
-						A_0.ClearError();
+						    evalError = state.get_Error();
+						class1217.method_41(ref state);
+						state.ClearError();
 					}
 				}
 				if (evalError != ValueError.None)
-				    A_0.set_Error(evalError);
-				this.StoreError(ref A_0, engineParameterIndex, A_1);
+				    state.set_Error(evalError);
+				this.StoreError(ref state, engineParameterIndex, writer);
 				// The result sits in the first argument slot only when every argument got a level
-				// of its own. When the first argument reused A_1, the result is already there and
+				// of its own. When the first argument reused writer, the result is already there and
 				// must not be copied.
 				if (operandsPushed == this.ArgumentCount() && operandsPushed != 0)
-				    A_1.CopyFrom(ref A_0, A_0.get_Slots()[engineParameterIndex], false);
+				    writer.CopyFrom(ref state, state.get_Slots()[engineParameterIndex], false);
 				// Pops exactly the levels pushed above, keeping the stack balanced on both the
 				// error and success paths.
-				A_0.PopLevels(operandsPushed);
+				state.PopLevels(operandsPushed);
 				return;
 			}
-			A_1.method_42(ref A_0, ValueError.Name);
+			writer.method_42(ref state, ValueError.Name);
 		}
 	}
 	
 	internal sealed class AddressNode : VariadicFunction
 	{
-		internal AddressNode(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, 219)
+		internal AddressNode(ArgumentTypes.FunctionKind kind, FormulaNode[] args) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, args, 219)
 		{
 		}
 
@@ -509,24 +509,24 @@ internal partial class FormulaNodes
 		}
 
 
-		internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+		internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
 		{
-			int rowIndex = arguments[0].ReadIndex(ref A_0);
-			int colIndex = arguments[1].ReadIndex(ref A_0);
+			int rowIndex = arguments[0].ReadIndex(ref state);
+			int colIndex = arguments[1].ReadIndex(ref state);
 			int arefStyle = 1;
 			bool defaultAbsolute = true;
-			A_1.SetLength(0);
+			text.SetLength(0);
 			if (this.ArgumentCount() >= 3)
 			{
-				arefStyle = arguments[2].ReadIndexRange4(ref A_0, 1, 4, 1);
+				arefStyle = arguments[2].ReadIndexRange4(ref state, 1, 4, 1);
 				if (this.ArgumentCount() >= 4)
 				{
-					defaultAbsolute = arguments[3].ReadBoolFlagged(ref A_0, true);
+					defaultAbsolute = arguments[3].ReadBoolFlagged(ref state, true);
 					if (this.ArgumentCount() >= 5)
-						arguments[4].EvaluateText(ref A_0, ref A_1);
+						arguments[4].EvaluateText(ref state, ref text);
 				}
 			}
-			WriteReference(ref A_0, rowIndex, colIndex, arefStyle, defaultAbsolute, ref A_1);
+			WriteReference(ref state, rowIndex, colIndex, arefStyle, defaultAbsolute, ref text);
 		}
 
 		internal override void Accept(CalcEngine A_0)
@@ -540,7 +540,7 @@ internal partial class FormulaNodes
 		/// stored as a negated offset. For example, A_3=4, A_1=-3 with A_4 false gives a row offset
 		/// of 3.
 		/// </summary>
-		private static void WriteReference(ref CalcEngine.EvalState A_0, int A_1, int A_2, int A_3, bool A_4, ref CharBuffer A_5)
+		private static void WriteReference(ref CalcEngine.EvalState state, int A_1, int A_2, int A_3, bool A_4, ref CharBuffer text)
 		{
 			CellPosition str = new CellPosition(0, 0);
 			int num = 0;
@@ -551,7 +551,7 @@ internal partial class FormulaNodes
 				// 1048576-row sheet.
 				if (A_1 < -SpreadsheetLimits.MaxRowIndex || A_1 > SpreadsheetLimits.MaxRowIndex)
 				{
-					A_0.set_Error(ValueError.Value);
+					state.set_Error(ValueError.Value);
 					return;
 				}
 				num = -A_1;
@@ -562,7 +562,7 @@ internal partial class FormulaNodes
 				// 5 is stored as 4.
 				if (A_1 < 1 || A_1 > SpreadsheetLimits.RowBoundary)
 				{
-					A_0.set_Error(ValueError.Value);
+					state.set_Error(ValueError.Value);
 					return;
 				}
 				str.Row(A_1 - 1);
@@ -572,7 +572,7 @@ internal partial class FormulaNodes
 				// A relative column offset must stay within ±16383.
 				if (A_2 < -SpreadsheetLimits.MaxColumnIndex || A_2 > SpreadsheetLimits.MaxColumnIndex)
 				{
-					A_0.set_Error(ValueError.Value);
+					state.set_Error(ValueError.Value);
 					return;
 				}
 				num2 = -A_2;
@@ -582,26 +582,26 @@ internal partial class FormulaNodes
 				// An absolute column is 1-based in the range 1..16384 and is stored 0-based.
 				if (A_2 < 1 || A_2 > SpreadsheetLimits.ColumnBoundary)
 				{
-					A_0.set_Error(ValueError.Value);
+					state.set_Error(ValueError.Value);
 					return;
 				}
 				str.Column(A_2 - 1);
 			}
-			// A_5 may already hold a sheet name from the fifth argument. A leading "[...]" part is
+			// text may already hold a sheet name from the fifth argument. A leading "[...]" part is
 			// scanned separately: num4/num5 span the text inside the brackets and i ends just past
 			// ']'.
-			int num3 = A_5.Length();
+			int num3 = text.Length();
 			if (num3 != 0)
 			{
 				int num4 = 0;
 				int num5 = 0;
 				int i = 0;
-				if (A_5.CharAt(0) == '[')
+				if (text.CharAt(0) == '[')
 				{
 					num4 = 1;
 					while (++i < num3)
 					{
-						if (A_5.CharAt(i) == ']')
+						if (text.CharAt(i) == ']')
 						{
 							num5 = i - 1;
 							i++;
@@ -611,12 +611,12 @@ internal partial class FormulaNodes
 				}
 				// The whole prefix is quoted when either the bracketed part or the sheet part
 				// needs quoting. The separator character then follows it.
-				if (IsValidNameSpan(A_0.GetWorkbookCalculator(), ref A_5, num4, num5, true) || IsValidNameSpan(A_0.GetWorkbookCalculator(), ref A_5, i, num3 - i, false))
-				    A_5.Quote('\'');
+				if (IsValidNameSpan(state.GetWorkbookCalculator(), ref text, num4, num5, true) || IsValidNameSpan(state.GetWorkbookCalculator(), ref text, i, num3 - i, false))
+				    text.Quote('\'');
 
-				A_5.Append(A_0.GetWorkbookCalculator().SheetSeparator);
+				text.Append(state.GetWorkbookCalculator().SheetSeparator);
 			}
-			A_0.Book.AppendReference(str, num, num2, A_3 <= 2, (A_3 & 1) != 0, false, false, A_4 ? ReferenceStyle.A1 : ReferenceStyle.R1C1, ref A_5);
+			state.Book.AppendReference(str, num, num2, A_3 <= 2, (A_3 & 1) != 0, false, false, A_4 ? ReferenceStyle.A1 : ReferenceStyle.R1C1, ref text);
         }
 	}
 	
@@ -629,14 +629,14 @@ internal partial class FormulaNodes
 		private bool allArgumentsLogical;
 	
 
-		internal LogicalAndNode(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1, 36)
+		internal LogicalAndNode(ArgumentTypes.FunctionKind kind, FormulaNode[] args) : base(kind, FunctionFlags.Boolean | FunctionFlags.flag_15, args, 36)
 		{
 		    // When every argument is already logical, EvaluateAll can read them directly as
 		    // booleans.
 		    allArgumentsLogical = true;
 		    for (int i = 0; i < this.ArgumentCount(); i++)
 		    {
-		        if ((A_1[i].GetFlags() & FunctionFlags.Boolean) == 0)
+		        if ((args[i].GetFlags() & FunctionFlags.Boolean) == 0)
 		        {
 		            allArgumentsLogical = false;
 		            return;
@@ -645,14 +645,14 @@ internal partial class FormulaNodes
 		}
 
 		
-		internal override void PutBoolean(ref CalcEngine.EvalState A_0, bool A_1)
+		internal override void PutBoolean(ref CalcEngine.EvalState state, bool A_1)
 		{
-		    if (A_0.Iteration.Count != 0)
-		        A_0.Iteration.Flag &= A_1;
+		    if (state.Iteration.Count != 0)
+		        state.Iteration.Flag &= A_1;
 			else
 			{
-				A_0.Iteration.Count = 1;
-				A_0.Iteration.Flag = A_1;
+				state.Iteration.Count = 1;
+				state.Iteration.Flag = A_1;
 			}
 		}
 
@@ -660,13 +660,13 @@ internal partial class FormulaNodes
 		/// The first value seen seeds the result. Reading stops at the first zero, because the
 		/// result can then only stay false.
 		/// </summary>
-		internal override void PutNumbers(ref CalcEngine.EvalState A_0, double[] A_1, int A_2, int A_3)
+		internal override void PutNumbers(ref CalcEngine.EvalState state, double[] A_1, int A_2, int A_3)
 		{
-			bool bool_ = A_0.Iteration.Flag;
+			bool bool_ = state.Iteration.Flag;
 			int num = 0;
-			if (A_0.Iteration.Count == 0)
+			if (state.Iteration.Count == 0)
 			{
-				A_0.Iteration.Count = 1;
+				state.Iteration.Count = 1;
 				bool_ = (A_1[A_2 + num++] != 0.0);
 			}
 			while (bool_ && num < A_3)
@@ -674,16 +674,16 @@ internal partial class FormulaNodes
 				bool_ = (A_1[A_2 + num] != 0.0);
 				num++;
 			}
-			A_0.Iteration.Flag = bool_;
+			state.Iteration.Flag = bool_;
 		}
 
-		internal override void PutValues(ref CalcEngine.EvalState A_0, Worksheet2.ResultSlot[] A_1, int A_2, int A_3)
+		internal override void PutValues(ref CalcEngine.EvalState state, Worksheet2.ResultSlot[] A_1, int A_2, int A_3)
 		{
-			bool bool_ = A_0.Iteration.Flag;
+			bool bool_ = state.Iteration.Flag;
 			int num = 0;
-			if (A_0.Iteration.Count == 0)
+			if (state.Iteration.Count == 0)
 			{
-				A_0.Iteration.Count = 1;
+				state.Iteration.Count = 1;
 				bool_ = A_1[A_2 + num++].method_40();
 			}
 			while (bool_ && num < A_3)
@@ -691,20 +691,20 @@ internal partial class FormulaNodes
 				bool_ = A_1[A_2 + num].method_40();
 				num++;
 			}
-			A_0.Iteration.Flag = bool_;
+			state.Iteration.Flag = bool_;
 		}
 
-		internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
+		internal override void PutNumber(ref CalcEngine.EvalState state, double A_1)
 		{
-			if (A_0.Iteration.Count != 0)
+			if (state.Iteration.Count != 0)
 			{
-			    if (A_0.Iteration.Flag && A_1 == 0.0)
-			        A_0.Iteration.Flag = false;
+			    if (state.Iteration.Flag && A_1 == 0.0)
+			        state.Iteration.Flag = false;
 			}
 			else
 			{
-				A_0.Iteration.Count = 1;
-				A_0.Iteration.Flag = (A_1 != 0.0);
+				state.Iteration.Count = 1;
+				state.Iteration.Flag = (A_1 != 0.0);
 			}
 		}
 
@@ -712,12 +712,12 @@ internal partial class FormulaNodes
 		/// Begin on an accumulator that has already seen values forces the result to false. On an
 		/// empty one it only marks the accumulator as seen.
 		/// </summary>
-		internal override void Begin(ref CalcEngine.EvalState A_0)
+		internal override void Begin(ref CalcEngine.EvalState state)
 		{
-			if (A_0.Iteration.Count != 0)
-				A_0.Iteration.Flag = false;
+			if (state.Iteration.Count != 0)
+				state.Iteration.Flag = false;
 			else
-			    A_0.Iteration.Count = 1;
+			    state.Iteration.Count = 1;
 		}
 
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -735,9 +735,9 @@ internal partial class FormulaNodes
 			A_0.WriteBoolResult(ref A_1, EvaluateAll(ref A_0));
 		}
 
-		internal override bool ReadBool(ref CalcEngine.EvalState A_0)
+		internal override bool ReadBool(ref CalcEngine.EvalState state)
 		{
-			return EvaluateAll(ref A_0);
+			return EvaluateAll(ref state);
 		}
 
 		internal override double ReadDouble(ref CalcEngine.EvalState A_0)
@@ -752,35 +752,35 @@ internal partial class FormulaNodes
 		/// nested AND cannot disturb an outer aggregate. If no value is seen, the result becomes
 		/// #VALUE!.
 		/// </summary>
-		internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
+		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			EvaluateLogicals(this, ref A_0);
+			EvaluateLogicals(this, ref state);
 		}
 
 		/// <summary>
 		/// The in-place evaluation that AND and OR share: the accumulator counts the logicals of
 		/// the arguments under the node as owner.
 		/// </summary>
-		internal static void EvaluateLogicals(ArrayFunction node, ref CalcEngine.EvalState A_0)
+		internal static void EvaluateLogicals(ArrayFunction node, ref CalcEngine.EvalState state)
 		{
-			FormulaNode class742_2 = A_0.Iteration.Owner;
-			IterationState.AccumulatorMode enum148_ = A_0.Iteration.Mode;
-			int int_ = A_0.Iteration.Count;
-			bool bool_ = A_0.Iteration.Flag;
-			if (node.method_59(ref A_0, true))
+			FormulaNode savedOwner = state.Iteration.Owner;
+			IterationState.AccumulatorMode enum148_ = state.Iteration.Mode;
+			int int_ = state.Iteration.Count;
+			bool bool_ = state.Iteration.Flag;
+			if (node.PrepareArguments(ref state, true))
 			{
-				A_0.Iteration.Count = 0;
-				A_0.Iteration.Flag = false;
-				A_0.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
-				A_0.Iteration.Owner = node;
-				node.EvaluateRepeated(ref A_0, 1);
-				A_0.CurrentNode2().method_13(A_0.Iteration.Flag);
-				if (A_0.Iteration.Count == 0)
-				    A_0.CurrentNode2().method_42(ref A_0, ValueError.Value);
-				A_0.Iteration.Count = int_;
-				A_0.Iteration.Flag = bool_;
-				A_0.Iteration.Mode = enum148_;
-				A_0.Iteration.Owner = class742_2;
+				state.Iteration.Count = 0;
+				state.Iteration.Flag = false;
+				state.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
+				state.Iteration.Owner = node;
+				node.EvaluateRepeated(ref state, 1);
+				state.CurrentNode2().method_13(state.Iteration.Flag);
+				if (state.Iteration.Count == 0)
+				    state.CurrentNode2().method_42(ref state, ValueError.Value);
+				state.Iteration.Count = int_;
+				state.Iteration.Flag = bool_;
+				state.Iteration.Mode = enum148_;
+				state.Iteration.Owner = savedOwner;
 			}
 		}
 
@@ -806,57 +806,57 @@ internal partial class FormulaNodes
 		/// The fast path needs at least one argument and reads every argument without stopping
 		/// early.
 		/// </summary>
-		private bool EvaluateAll(ref CalcEngine.EvalState A_0)
+		private bool EvaluateAll(ref CalcEngine.EvalState state)
 		{
 			if (allArgumentsLogical)
 			{
-				bool flag = this.arguments[0].ReadBool(ref A_0);
+				bool flag = this.arguments[0].ReadBool(ref state);
 				for (int i = 1; i < this.ArgumentCount() ; i++)
-					flag &= this.arguments[i].ReadBool(ref A_0);
+					flag &= this.arguments[i].ReadBool(ref state);
 				return flag;
 			}
-			return this.EvaluateAllSlow(ref A_0, false);
+			return this.EvaluateAllSlow(ref state, false);
 		}
 
 		/// <summary>
 		/// An AND that receives no values at all yields #VALUE! rather than TRUE. The caller's
 		/// accumulator state is always restored before returning.
 		/// </summary>
-		private bool EvaluateAllSlow(ref CalcEngine.EvalState A_0, bool A_1)
+		private bool EvaluateAllSlow(ref CalcEngine.EvalState state, bool A_1)
 		{
-			FormulaNode class742_2 = A_0.Iteration.Owner;
-			IterationState.AccumulatorMode enum148_ = A_0.Iteration.Mode;
-			int int_ = A_0.Iteration.Count;
-			bool bool_ = A_0.Iteration.Flag;
-			A_0.Iteration.Count = 0;
-			A_0.Iteration.Flag = false;
-			A_0.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
-			A_0.Iteration.Owner = this;
+			FormulaNode savedOwner = state.Iteration.Owner;
+			IterationState.AccumulatorMode enum148_ = state.Iteration.Mode;
+			int int_ = state.Iteration.Count;
+			bool bool_ = state.Iteration.Flag;
+			state.Iteration.Count = 0;
+			state.Iteration.Flag = false;
+			state.Iteration.Mode = IterationState.AccumulatorMode.Logicals;
+			state.Iteration.Owner = this;
 			if (!A_1)
 			{
 				for (int i = 0; i < this.ArgumentCount() ; i++)
-					arguments[i].WriteBack(ref A_0);
+					arguments[i].WriteBack(ref state);
 			}
 			else
-				this.EvaluatePass(ref A_0, true, 1, false);
-			bool result = A_0.Iteration.Flag;
-			if (A_0.Iteration.Count == 0)
-				A_0.set_Error(ValueError.Value);
-			A_0.Iteration.Count = int_;
-			A_0.Iteration.Flag = bool_;
-			A_0.Iteration.Mode = enum148_;
-			A_0.Iteration.Owner = class742_2;
+				this.EvaluatePass(ref state, true, 1, false);
+			bool result = state.Iteration.Flag;
+			if (state.Iteration.Count == 0)
+				state.set_Error(ValueError.Value);
+			state.Iteration.Count = int_;
+			state.Iteration.Flag = bool_;
+			state.Iteration.Mode = enum148_;
+			state.Iteration.Owner = savedOwner;
 			return result;
 		}
 	}
 
 	internal abstract partial class ArrayFunction : VariadicFunction
 	{
-		internal ArrayFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
+		internal ArrayFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] args, int A_2) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, args, A_2)
 		{
 		}
 
-		internal ArrayFunction(ArgumentTypes.FunctionKind A_0, FunctionFlags A_1, FormulaNode[] A_2, int A_3) : base(A_0, A_1, A_2, A_3)
+		internal ArrayFunction(ArgumentTypes.FunctionKind kind, FunctionFlags A_1, FormulaNode[] args, int A_3) : base(kind, A_1, args, A_3)
 		{
 		}
 
@@ -883,7 +883,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class AbsNode : UnaryFunction
 	{
-		internal AbsNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+		internal AbsNode(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
 		{
 		}
 
@@ -903,9 +903,9 @@ internal partial class FormulaNodes
 			A_2.SetNumber(Math.Abs(A_1.EvaluateDouble(ref A_0)));
 		}
 
-		internal override int ReadNumberCount(ref CalcEngine.EvalState A_0, ref double A_1)
+		internal override int ReadNumberCount(ref CalcEngine.EvalState state, ref double A_1)
 		{
-			double num = Math.Abs(this.operand.ReadDouble(ref A_0));
+			double num = Math.Abs(this.operand.ReadDouble(ref state));
 			return global::MathHelper.CompareRounded(ref num, ref A_1);
 		}
 
@@ -927,7 +927,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class TruncateNode : UnaryFunction
 	{
-		internal TruncateNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+		internal TruncateNode(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
 		{
 		}
 
@@ -1023,7 +1023,7 @@ internal partial class FormulaNodes
 	
 	internal sealed class RoundNode : UnaryFunction
 	{
-		internal RoundNode(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+		internal RoundNode(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
 		{
 		}
 

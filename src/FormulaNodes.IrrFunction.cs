@@ -5,31 +5,31 @@ internal partial class FormulaNodes
 {
     internal sealed partial class IrrFunction : FormulaNodes.ArrayFunction
     {
-        private void SolveRate(ref CalcEngine.EvalState A_0, ResultWriter A_1, double A_2)
+        private void SolveRate(ref CalcEngine.EvalState state, ResultWriter A_1, double A_2)
         {
             // A rate guess of -1 or below makes every discount factor zero or negative, so it is
             // rejected with a value error before any iteration state is touched.
             if (A_2 <= -1.0)
             {
-                A_0.set_Error(ValueError.Value);
-                A_0.DateSerial = 0.0;
+                state.set_Error(ValueError.Value);
+                state.DateSerial = 0.0;
                 return;
             }
             // The outer collector's owner and mode are saved here and restored at the end, so this
             // solver can collect its own cash flows inside a wider accumulation without disturbing
             // it.
-            A_0.Iteration.Begin();
-            FormulaNode savedOwner = A_0.Iteration.Owner;
-            IterationState.AccumulatorMode savedMode = A_0.Iteration.Mode;
-            A_0.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
-            A_0.Iteration.Owner = this;
+            state.Iteration.Begin();
+            FormulaNode savedOwner = state.Iteration.Owner;
+            IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
+            state.Iteration.Mode = IterationState.AccumulatorMode.Numbers;
+            state.Iteration.Owner = this;
             int iterations = 0;
             // From here on the solver works with one plus the rate, not the rate itself. A guess
             // of 0.1 becomes 1.1, and one is subtracted again before the result is stored.
             double rate = A_2 + 1.0;
             // Values already in the collector belong to outer callers. Only the entries from index
             // start onward are this call's cash flows.
-            int start = A_0.Iteration.ValueCount();
+            int start = state.Iteration.ValueCount();
             int rows = 1;
             int columns = 1;
             A_1.GetMaxDimensions(ref rows, ref columns);
@@ -38,33 +38,33 @@ internal partial class FormulaNodes
             // one call instead.
             if (rows != 1 && columns != 1)
             {
-                A_0.PushLevel();
-                ResultWriter writer = A_0.CurrentNode2();
+                state.PushLevel();
+                ResultWriter writer = state.CurrentNode2();
                 for (int i = 0; i < rows; i++)
                 {
                     for (int j = 0; j < columns; j++)
                     {
-                        A_1.VisitAt(ref A_0, i, j, writer);
+                        A_1.VisitAt(ref state, i, j, writer);
                         if (writer.method_5())
                         {
-                            A_0.Iteration.AddNumber(writer.NumericValue);
+                            state.Iteration.AddNumber(writer.NumericValue);
                         }
                     }
                 }
-                A_0.PopLevel();
+                state.PopLevel();
             }
             else
             {
-                A_1.PushToState(ref A_0);
+                A_1.PushToState(ref state);
             }
             bool hasPositive = false;
             bool hasNegative = false;
             bool hasSignChange = false;
             // A return needs at least one positive and one negative cash flow. Zeros count as
             // neither, so the scan stops at the first opposite sign it meets.
-            for (int k = start; k != A_0.Iteration.ValueCount(); k++)
+            for (int k = start; k != state.Iteration.ValueCount(); k++)
             {
-                double value = A_0.Iteration.GetValues()[k];
+                double value = state.Iteration.GetValues()[k];
                 if (value > 0.0)
                 {
                     if (hasNegative)
@@ -88,11 +88,11 @@ internal partial class FormulaNodes
             {
                 // With no sign change the result is a number error, unless the argument is text
                 // that is not a number; then it is a value error.
-                A_0.set_Error((!A_1.method_9() || A_1.method_5()) ? ValueError.Num : ValueError.Value);
+                state.set_Error((!A_1.method_9() || A_1.method_5()) ? ValueError.Num : ValueError.Value);
             }
-            if (!A_0.IsErrorFree())
+            if (!state.IsErrorFree())
             {
-                A_0.DateSerial = 0.0;
+                state.DateSerial = 0.0;
             }
             else
             {
@@ -101,7 +101,7 @@ internal partial class FormulaNodes
                 // starts Newton iteration at zero.
                 if (rate != 1.0)
                 {
-                    rate = solver.Solve(ref A_0, rate, start);
+                    rate = solver.Solve(ref state, rate, start);
                 }
                 double startRate = rate;
                 // This is Newton iteration on the discounted sum. Each pass computes the sum and
@@ -113,9 +113,9 @@ internal partial class FormulaNodes
                     double sum = 0.0;
                     double derivative = 0.0;
                     int period = 0;
-                    for (int l = start; l < A_0.Iteration.ValueCount(); l++)
+                    for (int l = start; l < state.Iteration.ValueCount(); l++)
                     {
-                        double value = A_0.Iteration.GetValues()[l];
+                        double value = state.Iteration.GetValues()[l];
                         sum += value / divisor;
                         derivative -= period * value / (divisor *= factor);
                         period++;
@@ -157,14 +157,14 @@ internal partial class FormulaNodes
                             // rates never reach the cell.
                             if (!(magnitude >= 2.2250738585072014E-308))
                             {
-                                A_0.DateSerial = 0.0;
+                                state.DateSerial = 0.0;
                                 break;
                             }
                             // A converged rate at or below -100% is not accepted. Control falls
                             // through to the bracketing fallback.
                             if (!(rate <= -1.0))
                             {
-                                A_0.DateSerial = rate;
+                                state.DateSerial = rate;
                                 break;
                             }
                         }
@@ -174,7 +174,7 @@ internal partial class FormulaNodes
                     // last one.
                     if (!(solver.Upper.IsSettled & solver.Lower.IsSettled))
                     {
-                        rate = solver.Refine(ref A_0, start);
+                        rate = solver.Refine(ref state, start);
                         if (!double.IsNaN(rate) && rate != startRate)
                         {
                             iterations = 0;
@@ -185,37 +185,37 @@ internal partial class FormulaNodes
                     // form. If the 0.1 guess also fails, the result is a number error.
                     if (A_2 == 0.1)
                     {
-                        A_0.set_Error(ValueError.Num);
-                        A_0.DateSerial = 0.0;
+                        state.set_Error(ValueError.Num);
+                        state.DateSerial = 0.0;
                         break;
                     }
                     A_2 = 0.1;
                     iterations = 0;
                     solver = default(IrrFunction.SolverState);
-                    startRate = (rate = solver.Solve(ref A_0, 1.1, start));
+                    startRate = (rate = solver.Solve(ref state, 1.1, start));
                 }
             }
             // The collected cash flows are trimmed back to start before the mode and owner are
             // restored. The outer accumulation then sees exactly the values it had before the
             // call.
-            A_0.Iteration.Truncate(start);
-            A_0.Iteration.Mode = savedMode;
-            A_0.Iteration.Owner = savedOwner;
-            A_0.Iteration.End();
+            state.Iteration.Truncate(start);
+            state.Iteration.Mode = savedMode;
+            state.Iteration.Owner = savedOwner;
+            state.Iteration.End();
         }
 
         /// <summary>
         /// This sums value / A_1^(n+1) over the collected cash flows, where A_1 is one plus the
         /// rate. For flows -100 and 110 at A_1 = 1.1, it gives -90.91 + 90.91, which is zero.
         /// </summary>
-        private static double SumDiscounted(ref CalcEngine.EvalState A_0, double A_1, int A_2)
+        private static double SumDiscounted(ref CalcEngine.EvalState state, double A_1, int A_2)
         {
             double factor = A_1;
             double divisor = A_1;
             double sum = 0.0;
-            for (int i = A_2; i < A_0.Iteration.ValueCount(); i++)
+            for (int i = A_2; i < state.Iteration.ValueCount(); i++)
             {
-                double value = A_0.Iteration.GetValues()[i];
+                double value = state.Iteration.GetValues()[i];
                 sum += value / divisor;
                 divisor *= factor;
             }
@@ -228,11 +228,11 @@ internal partial class FormulaNodes
         /// </summary>
         private struct SolverState
         {
-            internal double Solve(ref CalcEngine.EvalState A_0, double A_1, int A_2)
+            internal double Solve(ref CalcEngine.EvalState state, double A_1, int A_2)
             {
                 this.InitialGuess = A_1;
                 this.MinStep = 0.001;
-                double sum = IrrFunction.SumDiscounted(ref A_0, A_1, A_2);
+                double sum = IrrFunction.SumDiscounted(ref state, A_1, A_2);
                 // An infinite or NaN sum at the guess leaves no sign to compare, so both sides are
                 // settled and the guess is returned unchanged.
                 if (!global::MathHelper.IsFinite(ref sum))
@@ -251,9 +251,9 @@ internal partial class FormulaNodes
                 this.Upper.Point = (this.Lower.Point = A_1);
                 this.Upper.Value = (this.Lower.Value = sum);
                 double total = 0.0;
-                for (int i = A_2; i < A_0.Iteration.ValueCount(); i++)
+                for (int i = A_2; i < state.Iteration.ValueCount(); i++)
                 {
-                    total += A_0.Iteration.GetValues()[i];
+                    total += state.Iteration.GetValues()[i];
                 }
                 if (!global::MathHelper.IsFinite(ref total))
                 {
@@ -279,9 +279,9 @@ internal partial class FormulaNodes
                 // If the first nonzero cash flow has the opposite sign to the total and the guess
                 // is at or above a zero rate, the floor is raised to 1.0. The downward probe then
                 // never goes below a zero rate.
-                for (int j = A_2; j < A_0.Iteration.ValueCount(); j++)
+                for (int j = A_2; j < state.Iteration.ValueCount(); j++)
                 {
-                    double sign = Math.Sign(A_0.Iteration.GetValues()[j]);
+                    double sign = Math.Sign(state.Iteration.GetValues()[j]);
                     if (sign != 0.0)
                     {
                         if (sign != totalSign && this.CurrentStep >= 0.0)
@@ -294,7 +294,7 @@ internal partial class FormulaNodes
                 }
                 // The upward side is probed once before any widening, at the guess plus one step.
                 this.Iteration = 1;
-                if (this.TryStep(ref A_0, A_2, ref this.Upper, 1, this.Iteration))
+                if (this.TryStep(ref state, A_2, ref this.Upper, 1, this.Iteration))
                 {
                     return this.Upper.Result;
                 }
@@ -303,11 +303,11 @@ internal partial class FormulaNodes
                 for (;;)
                 {
                     this.Widen();
-                    if (this.TryStep(ref A_0, A_2, ref this.Upper, 1, this.Iteration))
+                    if (this.TryStep(ref state, A_2, ref this.Upper, 1, this.Iteration))
                     {
                         return this.Upper.Result;
                     }
-                    if (this.TryStep(ref A_0, A_2, ref this.Lower, -1, this.Iteration))
+                    if (this.TryStep(ref state, A_2, ref this.Lower, -1, this.Iteration))
                     {
                         return this.Lower.Result;
                     }
@@ -323,7 +323,7 @@ internal partial class FormulaNodes
             /// both sides have been probed at the current width. NaN means both sides are
             /// exhausted.
             /// </summary>
-            internal double Refine(ref CalcEngine.EvalState A_0, int A_1)
+            internal double Refine(ref CalcEngine.EvalState state, int A_1)
             {
                 for (;;)
                 {
@@ -331,11 +331,11 @@ internal partial class FormulaNodes
                     {
                         this.Widen();
                     }
-                    if (this.TryStep(ref A_0, A_1, ref this.Upper, 1, this.Iteration))
+                    if (this.TryStep(ref state, A_1, ref this.Upper, 1, this.Iteration))
                     {
                         return this.Upper.Result;
                     }
-                    if (this.TryStep(ref A_0, A_1, ref this.Lower, -1, this.Iteration))
+                    if (this.TryStep(ref state, A_1, ref this.Lower, -1, this.Iteration))
                     {
                         return this.Lower.Result;
                     }
@@ -366,7 +366,7 @@ internal partial class FormulaNodes
             /// A_3 is +1 for the upper side and -1 for the lower side. This returns true only when
             /// this probe finds the sign change.
             /// </summary>
-            private bool TryStep(ref CalcEngine.EvalState A_0, int A_1, ref SolverBound A_2, int A_3, int A_4)
+            private bool TryStep(ref CalcEngine.EvalState state, int A_1, ref SolverBound A_2, int A_3, int A_4)
             {
                 A_2.Iteration = A_4;
                 if (A_2.IsSettled)
@@ -388,7 +388,7 @@ internal partial class FormulaNodes
                     point = this.MinStep;
                 }
                 A_2.Point = point;
-                double sum = IrrFunction.SumDiscounted(ref A_0, point, A_1);
+                double sum = IrrFunction.SumDiscounted(ref state, point, A_1);
                 if (!global::MathHelper.IsFinite(ref sum))
                 {
                     A_2.IsSettled = true;
@@ -446,7 +446,7 @@ internal partial class FormulaNodes
 
     internal sealed class ComputeRatioFunction : FormulaNodes.FourArgFunctionBase
     {
-        internal ComputeRatioFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
+        internal ComputeRatioFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
         {
         }
 
@@ -484,7 +484,7 @@ internal partial class FormulaNodes
         /// This computes A_4 * A_1 * (A_2 / A_3 - 1). For example, 1 * 100 * (110 / 100 - 1) gives
         /// 10.
         /// </summary>
-        private static double ComputeRatio(ref CalcEngine.EvalState A_0, double A_1, double A_2, double A_3, double A_4)
+        private static double ComputeRatio(ref CalcEngine.EvalState state, double A_1, double A_2, double A_3, double A_4)
         {
             double result = A_4 * A_1 * (A_2 / A_3 - 1.0);
             double magnitude = Math.Abs(result);
@@ -492,7 +492,7 @@ internal partial class FormulaNodes
             // otherwise.
             if (!(magnitude <= double.MaxValue))
             {
-                A_0.set_Error((A_3 != 0.0) ? ValueError.Num : ValueError.Div0);
+                state.set_Error((A_3 != 0.0) ? ValueError.Num : ValueError.Div0);
                 return 0.0;
             }
             // Subnormal results are flushed to zero.
@@ -510,7 +510,7 @@ internal partial class FormulaNodes
     /// </summary>
     internal sealed class BoolToNumberFunction : FormulaNodes.UnaryFunction
     {
-        internal BoolToNumberFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1)
+        internal BoolToNumberFunction(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Boolean | FunctionFlags.flag_15, node)
         {
         }
 
@@ -608,7 +608,7 @@ internal partial class FormulaNodes
     {
         private short errorKind;
 
-        internal ErrorTypeTestFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, int A_2) : base(A_0, FunctionFlags.Boolean | FunctionFlags.flag_15, A_1)
+        internal ErrorTypeTestFunction(ArgumentTypes.FunctionKind kind, FormulaNode node, int A_2) : base(kind, FunctionFlags.Boolean | FunctionFlags.flag_15, node)
         {
             this.errorKind = (short)A_2;
         }
@@ -737,7 +737,7 @@ internal partial class FormulaNodes
     {
         private readonly bool IsSpecialCode;
 
-        internal RangeAssignFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, A_2)
+        internal RangeAssignFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] args, int A_2) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, args, A_2)
         {
             this.IsSpecialCode = (A_2 == 115 || A_2 == 208);
         }
@@ -770,11 +770,11 @@ internal partial class FormulaNodes
             A_0.PopLevel();
         }
 
-        internal override void EvaluateText(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+        internal override void EvaluateText(ref CalcEngine.EvalState state, ref CharBuffer text)
         {
-            this.arguments[0].EvaluateText(ref A_0, ref A_1);
-            int count = (this.ArgumentCount() == 2) ? this.arguments[1].ReadIndexRange(ref A_0, 0, int.MaxValue) : 1;
-            this.ApplyDimension(ref A_1, count);
+            this.arguments[0].EvaluateText(ref state, ref text);
+            int count = (this.ArgumentCount() == 2) ? this.arguments[1].ReadIndexRange(ref state, 0, int.MaxValue) : 1;
+            this.ApplyDimension(ref text, count);
         }
 
         internal override void Accept(CalcEngine A_0)
@@ -782,20 +782,20 @@ internal partial class FormulaNodes
             this.method_50(A_0, FunctionFlags.Text | FunctionFlags.flag_15, this.arguments);
         }
 
-        private void ApplyDimension(ref CharBuffer A_0, int A_1)
+        private void ApplyDimension(ref CharBuffer text, int A_1)
         {
             // A count at or above the text length leaves the text unchanged. For "abcdef" with a
             // count of 2, the result is "ab" on the left-keeping codes and "ef" otherwise.
-            if (A_1 >= A_0.Length())
+            if (A_1 >= text.Length())
             {
                 return;
             }
             if (this.IsSpecialCode)
             {
-                A_0.KeepLeft(A_1);
+                text.KeepLeft(A_1);
                 return;
             }
-            A_0.KeepRight(A_1);
+            text.KeepRight(A_1);
         }
     }
 
@@ -806,7 +806,7 @@ internal partial class FormulaNodes
     {
         private short code;
 
-        internal CodedValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, int A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal CodedValueFunction(ArgumentTypes.FunctionKind kind, FormulaNode node, int A_2) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
             this.code = (short)A_2;
         }
@@ -847,7 +847,7 @@ internal partial class FormulaNodes
 
     internal sealed class UnaryMathFunction2 : FormulaNodes.UnaryFunction
     {
-        internal UnaryMathFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal UnaryMathFunction2(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 
@@ -884,7 +884,7 @@ internal partial class FormulaNodes
 
     internal sealed class OneOrTwoArgFunction : FormulaNodes.VariadicFunction
     {
-        internal OneOrTwoArgFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, 109)
+        internal OneOrTwoArgFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] args) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, args, 109)
         {
         }
 
@@ -939,7 +939,7 @@ internal partial class FormulaNodes
 
     internal sealed class UnaryTransformFunction : FormulaNodes.UnaryFunction
     {
-        internal UnaryTransformFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal UnaryTransformFunction(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 
@@ -976,7 +976,7 @@ internal partial class FormulaNodes
 
     internal sealed class LogNormalFunction : FormulaNodes.BaseNode
     {
-        internal LogNormalFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
+        internal LogNormalFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
         {
         }
 
@@ -1014,13 +1014,13 @@ internal partial class FormulaNodes
         /// This returns exp(A_2 + A_3 * z), where z is the standard normal quantile of A_1. At A_1
         /// = 0.5, z is 0, so the result is exp(A_2).
         /// </summary>
-        internal static double ComputeLogNormal(ref CalcEngine.EvalState A_0, double A_1, double A_2, double A_3)
+        internal static double ComputeLogNormal(ref CalcEngine.EvalState state, double A_1, double A_2, double A_3)
         {
             // A_1 must lie strictly between 0 and 1, and A_3 must be positive. Anything else is a
             // number error.
             if (!(A_1 > 0.0 && A_1 < 1.0 && A_3 > 0.0))
             {
-                A_0.set_Error(ValueError.Num);
+                state.set_Error(ValueError.Num);
                 return 0.0;
             }
             double result = Math.Exp(NormalMath.InverseStandardNormalCdf(A_1) * A_3 + A_2);
@@ -1028,7 +1028,7 @@ internal partial class FormulaNodes
             // Overflow to infinity is a number error. Subnormal results are flushed to zero.
             if (!(magnitude <= double.MaxValue))
             {
-                A_0.set_Error(ValueError.Num);
+                state.set_Error(ValueError.Num);
                 return 0.0;
             }
             if (magnitude < 2.2250738585072014E-308)
@@ -1041,7 +1041,7 @@ internal partial class FormulaNodes
 
     internal sealed partial class LogNormalInvFunction : FormulaNodes.BaseNode
     {
-        internal LogNormalInvFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
+        internal LogNormalInvFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
         {
         }
 

@@ -11,7 +11,7 @@ internal partial class FormulaNodes
 
 		internal ExternalLink class733_0;
 
-		internal ExternalLink class733_1;
+		internal ExternalLink fileNameMatch;
 
 		internal void method_0(ExternalLink link)
 		{
@@ -24,9 +24,9 @@ internal partial class FormulaNodes
 			{
 				this.class733_0 = link;
 			}
-			else if (this.class733_1 == null && Workbook2.CursorMatchesBuffer(this.struct103_0, path, false))
+			else if (this.fileNameMatch == null && Workbook2.CursorMatchesBuffer(this.struct103_0, path, false))
 			{
-				this.class733_1 = link;
+				this.fileNameMatch = link;
 			}
 		}
 	}

@@ -138,7 +138,7 @@ internal partial class FormulaNodes
     {
         private short functionCode;
 
-        internal MidFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4, int A_5) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
+        internal MidFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3, FormulaNode A_4, int A_5) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, A_1, A_2, A_3, A_4)
         {
             this.functionCode = (short)A_5;
         }
@@ -233,7 +233,7 @@ internal partial class FormulaNodes
 
     internal sealed class ReferencedValueFunction : BinaryFunction
     {
-        internal ReferencedValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
+        internal ReferencedValueFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -282,7 +282,7 @@ internal partial class FormulaNodes
 
     internal sealed class RomanFunction : VariadicFunction
     {
-        internal RomanFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.Text | FunctionFlags.flag_15, A_1, 354)
+        internal RomanFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] args) : base(kind, FunctionFlags.Text | FunctionFlags.flag_15, args, 354)
         {
         }
 
@@ -339,14 +339,14 @@ internal partial class FormulaNodes
         /// A numeric option is clamped to 0..4. For a non-numeric option, a true-like value maps to
         /// form 0 and any other value maps to form 4.
         /// </summary>
-        private static int ReadFormOption(ref CalcEngine.EvalState state, ResultWriter A_1)
+        private static int ReadFormOption(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            A_1.ApplyValueTo(ref state);
-            if (!A_1.method_6())
+            writer.ApplyValueTo(ref state);
+            if (!writer.method_6())
             {
-                return A_1.EvaluateIndexInRange(ref state, 0, 4);
+                return writer.EvaluateIndexInRange(ref state, 0, 4);
             }
-            if (!A_1.method_12())
+            if (!writer.method_12())
             {
                 return 4;
             }
@@ -356,7 +356,7 @@ internal partial class FormulaNodes
 
     internal sealed class PowerFunction2 : BinaryFunction
     {
-        internal PowerFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
+        internal PowerFunction2(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
         {
         }
 
@@ -397,7 +397,7 @@ internal partial class FormulaNodes
 
         private short functionCode;
 
-        internal RoundFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, int A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
+        internal RoundFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, int A_3) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2)
         {
             short num;
             this.functionCode = (num = (short)A_3);
@@ -447,7 +447,7 @@ internal partial class FormulaNodes
 
     internal sealed class RowFunction2 : VariadicFunction
     {
-        internal RowFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1) : base(A_0, FunctionFlags.flag_5 | FunctionFlags.Text | FunctionFlags.flag_15 | (A_1.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, A_1, 8)
+        internal RowFunction2(ArgumentTypes.FunctionKind kind, FormulaNode[] args) : base(kind, FunctionFlags.flag_5 | FunctionFlags.Text | FunctionFlags.flag_15 | (args.Length == 0 ? FunctionFlags.Number : FunctionFlags.None) | FunctionFlags.Volatile, args, 8)
         {
         }
 
@@ -534,7 +534,7 @@ internal partial class FormulaNodes
 
     internal sealed class CountFunction2 : UnaryFunction
     {
-        internal CountFunction2(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal CountFunction2(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 
@@ -585,21 +585,21 @@ internal partial class FormulaNodes
         /// Counts rows. Names and booleans give #VALUE!, error values propagate, and plain arrays
         /// give #REF!. Any other kind counts as a single row.
         /// </summary>
-        private static double CountCells(ref CalcEngine.EvalState state, ResultWriter A_1)
+        private static double CountCells(ref CalcEngine.EvalState state, ResultWriter writer)
         {
-            switch (A_1.GetKind())
+            switch (writer.GetKind())
             {
                 case ArgumentKind.Name2:
                 case ArgumentKind.Boolean:
                     state.set_Error(ValueError.Value);
                     return 0.0;
                 case ArgumentKind.ErrorValue:
-                    state.set_Error(A_1.method_0());
+                    state.set_Error(writer.method_0());
                     return 0.0;
                 case ArgumentKind.SheetArea:
                 case ArgumentKind.Reference:
                     // The row bounds are inclusive. For example, rows 2..6 give 5.
-                    return A_1.EndRow - A_1.FirstRow + 1;
+                    return writer.EndRow - writer.FirstRow + 1;
                 case ArgumentKind.Array2:
                     state.set_Error(ValueError.Ref);
                     return 0.0;
@@ -613,7 +613,7 @@ internal partial class FormulaNodes
                         int num2 = 1;
                         // Only the row dimension of the maximum extent is returned, and the column
                         // count is ignored.
-                        A_1.GetMaxDimensions(ref num, ref num2);
+                        writer.GetMaxDimensions(ref num, ref num2);
                         return num;
                     }
             }
@@ -623,7 +623,7 @@ internal partial class FormulaNodes
 
     internal sealed class AbsoluteValueFunction : UnaryFunction
     {
-        internal AbsoluteValueFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal AbsoluteValueFunction(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 
@@ -660,7 +660,7 @@ internal partial class FormulaNodes
 
     internal sealed class TrigonometricFunction : UnaryFunction
     {
-        internal TrigonometricFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal TrigonometricFunction(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 
@@ -697,7 +697,7 @@ internal partial class FormulaNodes
 
     internal sealed class UnaryMathFunction3 : UnaryFunction
     {
-        internal UnaryMathFunction3(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal UnaryMathFunction3(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 
@@ -734,7 +734,7 @@ internal partial class FormulaNodes
 
     internal sealed class RatioFunction : BaseNode
     {
-        internal RatioFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
+        internal RatioFunction(ArgumentTypes.FunctionKind kind, FormulaNode A_1, FormulaNode A_2, FormulaNode A_3) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, A_1, A_2, A_3)
         {
         }
 
@@ -793,7 +793,7 @@ internal partial class FormulaNodes
 
     internal sealed class RankedStatisticFunction : ArrayFunction
     {
-        internal RankedStatisticFunction(ArgumentTypes.FunctionKind A_0, FormulaNode[] A_1, int A_2) : base(A_0, A_1, A_2)
+        internal RankedStatisticFunction(ArgumentTypes.FunctionKind kind, FormulaNode[] args, int A_2) : base(kind, args, A_2)
         {
         }
 
@@ -839,7 +839,7 @@ internal partial class FormulaNodes
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState A_0)
         {
-            if (this.method_59(ref A_0, true))
+            if (this.PrepareArguments(ref A_0, true))
             {
                 ResultWriter writer = A_0.CurrentNode2();
                 this.ComputePercentile(ref A_0, writer, A_0.get_Slots()[A_0.get_SlotIndex() + 1], writer);
@@ -977,7 +977,7 @@ internal partial class FormulaNodes
 
     internal sealed class SquareRootFunction : UnaryFunction
     {
-        internal SquareRootFunction(ArgumentTypes.FunctionKind A_0, FormulaNode A_1) : base(A_0, FunctionFlags.Number | FunctionFlags.flag_15, A_1)
+        internal SquareRootFunction(ArgumentTypes.FunctionKind kind, FormulaNode node) : base(kind, FunctionFlags.Number | FunctionFlags.flag_15, node)
         {
         }
 

@@ -181,7 +181,7 @@ internal partial class FormulaNodes
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (method_59(ref state, true) && CheckExactCount(ref state, 2))
+            if (PrepareArguments(ref state, true) && CheckExactCount(ref state, 2))
             {
                 ResultWriter current = state.CurrentNode2();
                 ComputePercentile(ref state, current, state.get_Slots()[state.get_SlotIndex() + 1], current);
@@ -426,7 +426,7 @@ internal partial class FormulaNodes
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (method_59(ref state, true) && CheckCountRange(ref state, 2, 3))
+            if (PrepareArguments(ref state, true) && CheckCountRange(ref state, 2, 3))
             {
                 ComputePercentRank(ref state, state.CurrentNode2(), state.CurrentNode2(), state.get_Slots()[state.get_SlotIndex() + 1], (ArgumentCount() == 3) ? state.get_Slots()[state.get_SlotIndex() + 2] : null);
             }
@@ -707,7 +707,7 @@ internal partial class FormulaNodes
 
         internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
         {
-            if (method_59(ref state, true))
+            if (PrepareArguments(ref state, true))
             {
                 ComputeLookupRank(ref state, state.CurrentNode2(), state.CurrentNode2(), state.get_Slots()[state.get_SlotIndex() + 1], (ArgumentCount() == 3) ? state.get_Slots()[state.get_SlotIndex() + 2] : null);
             }

@@ -641,7 +641,7 @@ internal partial class FormulaNodes {
 		/// slots, so it pushes them for two passes without evaluating them again.
 		/// </summary>
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state) {
-			if (this.method_59(ref state, true) && this.CheckCountRange(ref state, 1, 254)) {
+			if (this.PrepareArguments(ref state, true) && this.CheckCountRange(ref state, 1, 254)) {
 				FormulaNodes.FormulaNode savedNode = state.Iteration.Owner;
 				FormulaNodes.IterationState.AccumulatorMode savedMode = state.Iteration.Mode;
 				double savedSum = state.Iteration.Total;

@@ -269,7 +269,7 @@ internal partial class FormulaNodes
 		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
 			int rowLimit = state.Serializer.int_1;
-			int columnLimit = state.Serializer.short_0;
+			int columnLimit = state.Serializer.lastAddressableColumn;
 			bool deferred = state.HasDeferred;
 			int top = this.firstRow;
 			int bottom = this.lastRow;

@@ -6,28 +6,28 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal sealed class SheetAreaErrorNode : SheetErrorNode
 	{
-		internal SheetAreaErrorNode(FormulaNodes.ArgumentTypes.FunctionKind A_0, FormulaNodes.ArrayFormulaBlock A_1)
-			: base(A_0, A_1)
+		internal SheetAreaErrorNode(FormulaNodes.ArgumentTypes.FunctionKind kind, FormulaNodes.ArrayFormulaBlock block)
+			: base(kind, block)
 		{
 		}
 
-		internal override FormulaNode CloneWith(NodeVisitor A_0)
+		internal override FormulaNode CloneWith(NodeVisitor visitor)
 		{
-			ArrayFormulaBlock target = A_0.MapSheet(this.GetSheet());
+			ArrayFormulaBlock target = visitor.MapSheet(this.GetSheet());
 			// Even without a forced copy, a new node is built when the visitor maps the sheet
 			// to a different one.
-			if (!A_0.AlwaysCopy() && target == this.GetSheet())
+			if (!visitor.AlwaysCopy() && target == this.GetSheet())
 			{
 				return this;
 			}
-			return A_0.Intern(new SheetAreaErrorNode(this.GetNodeType(), target));
+			return visitor.Intern(new SheetAreaErrorNode(this.GetNodeType(), target));
 		}
 
-		internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
+		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
-			A_0.struct52_1.WriteKind(this.GetNodeType());
-			A_0.struct52_1.method_4(this.GetSheet());
-			A_0.struct52_1.WriteZeros(8);
+			state.struct52_1.WriteKind(this.GetNodeType());
+			state.struct52_1.method_4(this.GetSheet());
+			state.struct52_1.WriteZeros(8);
 		}
 	}
 }

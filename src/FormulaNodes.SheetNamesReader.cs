@@ -12,7 +12,7 @@ internal partial class FormulaNodes
 
 		internal ElementReader class2_0;
 
-		internal List<ExternalLink.SelectionItem> list_0;
+		internal List<ExternalLink.SelectionItem> sheetItems;
 
 		internal void method_0()
 		{
@@ -21,7 +21,7 @@ internal partial class FormulaNodes
 				return;
 			}
 			string name = this.class2_0.GetReader().GetAttribute("val") ?? "";
-			this.list_0.Add(new ExternalLink.SelectionItem(this.class733_0, new CharBuffer(name), this.list_0.Count));
+			this.sheetItems.Add(new ExternalLink.SelectionItem(this.class733_0, new CharBuffer(name), this.sheetItems.Count));
 		}
 	}
 }

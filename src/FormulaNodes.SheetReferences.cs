@@ -452,7 +452,7 @@ internal partial class FormulaNodes
             // The absolute flags are passed negated because the writer takes "is absolute" where
             // this node stores "is relative".
             state.Book.AppendCellRange(this.GetRowIndex(ref state), this.GetColumnIndex(ref state), state.RowBase(), state.CurrentRow(), !this.isRowRelative, !this.isColumnRelative, false, false, state.ReferenceMode, ref buffer);
-            this.method_60(ref state, ref buffer);
+            this.WriteOperandSuffix(ref state, ref buffer);
             WriteSuffix(parent, ref buffer);
         }
 
@@ -464,7 +464,7 @@ internal partial class FormulaNodes
             // Both coordinates must pass ToTokenIndex against the 65535-row and 255-column limits
             // before anything is written. Otherwise nothing is written here and EmitPrologue runs
             // instead.
-            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && ToTokenIndex(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
+            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && ToTokenIndex(ref columnValue, 255, state.struct52_1.lastAddressableColumn, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
             {
                 // Relative references written while deferred output is pending are stored under
                 // the node kind shifted by 8. Absolute references keep their kind.
@@ -1179,7 +1179,7 @@ internal partial class FormulaNodes
             int columnValue = this.column;
             // Unlike the cell form, deferred output is passed as false here, so a named reference
             // never gets its kind shifted by 8.
-            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref columnValue, 255, state.struct52_1.short_0, this.isColumnRelative, state.get_ColumnSeed(), false))
+            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref columnValue, 255, state.struct52_1.lastAddressableColumn, this.isColumnRelative, state.get_ColumnSeed(), false))
             {
                 state.struct52_1.WriteKind(this.GetNodeType());
                 // The name target is written between the kind and the row, so readers expect kind,

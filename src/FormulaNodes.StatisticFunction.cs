@@ -552,7 +552,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, false))
+			if (PrepareArguments(ref state, false))
 			{
 				ResultWriter writer = state.Slots[state.SlotIndex - 1];
 				writer.SetNumber(ComputeStatistic(ref state, writer, state.Slots[state.SlotIndex]));
@@ -836,7 +836,7 @@ internal partial class FormulaNodes
 			int savedCount = state.Iteration.Count;
 			// If arguments fail or an error is pending, the saved iteration state is never
 			// changed, so nothing needs restoring.
-			if (method_59(ref state, true) && state.IsErrorFree())
+			if (PrepareArguments(ref state, true) && state.IsErrorFree())
 			{
 				state.Iteration.Count = 0;
 				// This compares argumentCount against 169, not the function id. The resulting mode
@@ -915,7 +915,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, true) && state.IsErrorFree())
+			if (PrepareArguments(ref state, true) && state.IsErrorFree())
 			{
 				ResultWriter writer = state.CurrentNode2();
 				writer.SetNumber(writer.EvaluateNumber(ref state));

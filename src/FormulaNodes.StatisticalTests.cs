@@ -36,7 +36,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, true) && CheckExactCount(ref state, 2))
+			if (PrepareArguments(ref state, true) && CheckExactCount(ref state, 2))
 			{
 				ComputeFStatistic(ref state, state.CurrentNode2(), state.get_Slots()[state.get_SlotIndex() + 1]);
 			}
@@ -815,7 +815,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, true))
+			if (PrepareArguments(ref state, true))
 			{
 				if (CheckCountRange(ref state, 1, 254))
 				{
@@ -966,7 +966,7 @@ internal partial class FormulaNodes
 
 		internal override void EvaluateInPlace(ref CalcEngine.EvalState state)
 		{
-			if (method_59(ref state, true))
+			if (PrepareArguments(ref state, true))
 			{
 				if (CheckCountRange(ref state, 1, 254))
 				{

@@ -3,7 +3,7 @@ internal partial class FormulaNodes
 {
 	internal partial class NetworkDaysFunction : WeekendFunctionBase
 	{
-		internal double AddWorkdays(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
+		internal double AddWorkdays(ref CalcEngine.EvalState state, double A_1, double A_2, CharBuffer text, int A_4, ResultWriter writer)
 		{
 			bool			fValue2							= UseDate1904;
 			int				day_strt						= (int)A_1;
@@ -11,7 +11,7 @@ internal partial class FormulaNodes
 			// Only the start date is checked with IsValidSerial; the day count is bounded to plus or
 			// minus 2958465 instead. Any failure here, or an error already pending, gives #NUM and
 			// 0.
-			if (DateHelper.IsValidSerial(A_1, fValue2) && !(A_2 > 2958465.0) && !(A_2 < -2958465.0) && !A_0.HasError())
+			if (DateHelper.IsValidSerial(A_1, fValue2) && !(A_2 > 2958465.0) && !(A_2 < -2958465.0) && !state.HasError())
 			{
 				// A count of zero returns the start day unchanged, so no holiday list is read and
 				// no weekday walk is done.
@@ -23,32 +23,32 @@ internal partial class FormulaNodes
 				// Begin here is paired with End below, and every field saved in this
 				// block is put back before returning, so that a caller using the same accumulator
 				// finds its state as it left it.
-				A_0.Iteration.Begin();
-				FormulaNode		savedNode						= A_0.Iteration.Owner;
-				IterationState.AccumulatorMode	savedMode		= A_0.Iteration.Mode;
-				int				holidayStart					= A_0.Iteration.ValueCount();
-				CharBuffer		savedPattern					= A_0.Iteration.Pattern;
-				bool			savedFlag						= A_0.Iteration.Flag;
-				if (A_5 != null && !A_5.method_3())
+				state.Iteration.Begin();
+				FormulaNode		savedNode						= state.Iteration.Owner;
+				IterationState.AccumulatorMode	savedMode		= state.Iteration.Mode;
+				int				holidayStart					= state.Iteration.ValueCount();
+				CharBuffer		savedPattern					= state.Iteration.Pattern;
+				bool			savedFlag						= state.Iteration.Flag;
+				if (writer != null && !writer.method_3())
 				{
 					// The weekend pattern, mode and owning node are installed before PushArgument
 					// so the holiday values it collects are taken with this function's settings.
-					A_0.Iteration.Pattern			= A_3;
-					A_0.Iteration.Mode			= IterationState.AccumulatorMode.Numbers;
-					A_0.Iteration.Owner			= this;
-					A_0.Iteration.Flag				= false;
-					PushArgument(ref A_0, A_5);
-					if (!A_0.HasError() && A_0.Iteration.ValueCount() > holidayStart)
+					state.Iteration.Pattern			= text;
+					state.Iteration.Mode			= IterationState.AccumulatorMode.Numbers;
+					state.Iteration.Owner			= this;
+					state.Iteration.Flag				= false;
+					PushArgument(ref state, writer);
+					if (!state.HasError() && state.Iteration.ValueCount() > holidayStart)
 					{
 						// Only the holiday segment appended by this call, from holidayStart to the
 						// current end, is sorted; entries below holidayStart belong to outer
 						// callers.
-						IntrospectiveSort.SortDoubleSegment(A_0.Iteration.GetValues(), holidayStart, A_0.Iteration.ValueCount() - holidayStart);
-						ptr								= A_0.Iteration.ValueCount();
+						IntrospectiveSort.SortDoubleSegment(state.Iteration.GetValues(), holidayStart, state.Iteration.ValueCount() - holidayStart);
+						ptr								= state.Iteration.ValueCount();
 						int				index			= holidayStart;
 						// This skips holidays that fall before the start day. In the backward
 						// direction count moves with index, starting at -1.
-						while (index < ptr && (int)A_0.Iteration.GetValues()[index] < day_strt)
+						while (index < ptr && (int)state.Iteration.GetValues()[index] < day_strt)
 						{
 							if (val_count < 0) 
 								count++;
@@ -64,7 +64,7 @@ internal partial class FormulaNodes
 							else
 							{
 								count			= index;
-								if ((int)A_0.Iteration.GetValues()[index] == day_strt)
+								if ((int)state.Iteration.GetValues()[index] == day_strt)
 									count++;
 							}
 						}
@@ -99,7 +99,7 @@ internal partial class FormulaNodes
 					intPtr						= day_strt + weeks * 7;
 					while (count < ptr)
 					{
-						if ((int)A_0.Iteration.GetValues()[count] > intPtr)
+						if ((int)state.Iteration.GetValues()[count] > intPtr)
 							break;
 						count++;
 						remaining++;
@@ -113,9 +113,9 @@ internal partial class FormulaNodes
 							// Only a day whose pattern character is '0' is a workday. A workday
 							// that matches the next holiday uses up that holiday instead of the
 							// remainder.
-							if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
+							if (text.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
 							{
-								if ((count < ptr) && ((int)A_0.Iteration.GetValues()[count] <= intPtr))
+								if ((count < ptr) && ((int)state.Iteration.GetValues()[count] <= intPtr))
 									count++;
 								else if (--remaining <= 0)
 									break;
@@ -146,7 +146,7 @@ internal partial class FormulaNodes
 					{
 						while (count >= holidayStart)
 						{
-							if ((int)A_0.Iteration.GetValues()[count] <= intPtr)
+							if ((int)state.Iteration.GetValues()[count] <= intPtr)
 								break;
 							count--;
 							remaining++;
@@ -158,9 +158,9 @@ internal partial class FormulaNodes
 					{
 						while (remaining > 0)
 						{
-							if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
+							if (text.CharAt(WeekendFunctionBase.weekendDayIndexes[DayOfWeek_Arg]) == '0')
 							{
-								if ((count >= 0) && ((int)A_0.Iteration.GetValues()[count] >= intPtr))
+								if ((count >= 0) && ((int)state.Iteration.GetValues()[count] >= intPtr))
 									count--;
 								else if (--remaining <= 0)
 									break;
@@ -173,28 +173,28 @@ internal partial class FormulaNodes
 				}
 				// The saved state is restored in the reverse order it was installed. Truncate
 				// trims the holiday values back to holidayStart.
-				A_0.Iteration.Flag			= savedFlag;
-				A_0.Iteration.Pattern		= savedPattern;
-				A_0.Iteration.Truncate(holidayStart);
-				A_0.Iteration.Mode		= savedMode;
-				A_0.Iteration.Owner		= savedNode;
-				A_0.Iteration.End();
+				state.Iteration.Flag			= savedFlag;
+				state.Iteration.Pattern		= savedPattern;
+				state.Iteration.Truncate(holidayStart);
+				state.Iteration.Mode		= savedMode;
+				state.Iteration.Owner		= savedNode;
+				state.Iteration.End();
 
 				// A result outside the valid date range becomes #NUM with 0.
 				if (DateHelper.IsValidSerial(intPtr, fValue2))
 					return							intPtr;
-				A_0.set_Error(SpreadsheetGear.ValueError.Num);
+				state.set_Error(SpreadsheetGear.ValueError.Num);
 				return								0;
 			}
-			A_0.set_Error(SpreadsheetGear.ValueError.Num);
+			state.set_Error(SpreadsheetGear.ValueError.Num);
 			return								0;
 		}
 	}
 
 	internal class NetworkDaysIntlFunction : WeekendFunctionBase
 	{
-		internal NetworkDaysIntlFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3, bool A_4) : 
-			base(A_0, A_1, A_2, A_3, A_4)
+		internal NetworkDaysIntlFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node, bool A_4) : 
+			base(engine, kind, args, node, A_4)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -235,52 +235,52 @@ internal partial class FormulaNodes
 					A_0.PopLevel();
 			}
 		}
-		internal override void Emit(ref CalcEngine.EvalState A_0, ResultWriter A_1)
+		internal override void Emit(ref CalcEngine.EvalState state, ResultWriter writer)
 		{
-			if (IsInline() || A_0.get_IsRecursive())
+			if (IsInline() || state.get_IsRecursive())
 			{
-				if (CheckCountRange(ref A_0, 2, 4))
+				if (CheckCountRange(ref state, 2, 4))
 				{
-					bool			savedIterating					= A_0.TakeFlag();
-					int				ptr								= A_0.get_SlotIndex();
+					bool			savedIterating					= state.TakeFlag();
+					int				ptr								= state.get_SlotIndex();
 					bool			hasReference					= false;
 					// Each argument is evaluated into its own slot above ptr. If the weekend
 					// argument (index 2) turns out to be a reference, the range path is used
 					// instead of the direct BindTo.
 					for (int i = 0; i < ArgumentCount(); i++)
 					{
-						A_0.PushLevel();
-						ResultWriter	result						= A_0.CurrentNode2();
+						state.PushLevel();
+						ResultWriter	result						= state.CurrentNode2();
 						FormulaNode		argument					= arguments[i];
 						if (argument.ReturnsNumber())
-							argument.Emit(ref A_0, result);
+							argument.Emit(ref state, result);
 						else
-							argument.BindTo(ref A_0, result);
-						if (AcceptsArgumentIndex(i) && method_58(ref A_0, argument, result))
+							argument.BindTo(ref state, result);
+						if (AcceptsArgumentIndex(i) && method_58(ref state, argument, result))
 							hasReference					= true;
 					}
-					if (A_0.IsErrorFree())
+					if (state.IsErrorFree())
 					{
 						if (hasReference)
 						{
-							EvaluateRangeArgs(ref A_0, ptr + 1);
-							A_1.CopyFrom(ref A_0, A_0.get_Slots()[ptr + 1], false);
+							EvaluateRangeArgs(ref state, ptr + 1);
+							writer.CopyFrom(ref state, state.get_Slots()[ptr + 1], false);
 						}
 						else
-							this.BindTo(ref A_0, A_1);
+							this.BindTo(ref state, writer);
 					}
 					else
-						A_1.method_1(A_0.get_Error());
+						writer.method_1(state.get_Error());
 					// All levels pushed in the loop are popped, whatever the outcome, and the
 					// iterating flag is put back.
-					A_0.PopLevels(A_0.get_SlotIndex() - ptr);
-					A_0.set_IsIterating(savedIterating);
+					state.PopLevels(state.get_SlotIndex() - ptr);
+					state.set_IsIterating(savedIterating);
 				}
 				else
-					A_1.method_42(ref A_0, A_0.get_Error());
+					writer.method_42(ref state, state.get_Error());
 			}
 			else
-				BindTo(ref A_0, A_1);
+				BindTo(ref state, writer);
 		}
 		internal override bool AcceptsArgumentIndex(int A_0)
 		{
@@ -375,17 +375,17 @@ internal partial class FormulaNodes
 			}
 			return 0;
 		}
-		private void StoreResult(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5, ResultSink A_6)
+		private void StoreResult(ref CalcEngine.EvalState state, double A_1, double A_2, CharBuffer text, int A_4, ResultWriter writer, ResultSink sink)
 		{
-			A_6.SetNumber(CountWorkdaysBetween(ref A_0, A_1, A_2, A_3, A_4, A_5));
+			sink.SetNumber(CountWorkdaysBetween(ref state, A_1, A_2, text, A_4, writer));
 		}
-		internal double CountWorkdaysBetween(ref CalcEngine.EvalState A_0, double A_1, double A_2, CharBuffer A_3, int A_4, ResultWriter A_5)
+		internal double CountWorkdaysBetween(ref CalcEngine.EvalState state, double A_1, double A_2, CharBuffer text, int A_4, ResultWriter writer)
 		{
 			bool			fValue2							= UseDate1904;
 			int				startDay						= (int)A_1;
 			int				endDay							= (int)A_2;
 			// Both dates must pass IsValidSerial, otherwise the result is #NUM with 0.
-			if (DateHelper.IsValidSerial(A_1, fValue2) && DateHelper.IsValidSerial(A_2, fValue2) && !A_0.HasError())
+			if (DateHelper.IsValidSerial(A_1, fValue2) && DateHelper.IsValidSerial(A_2, fValue2) && !state.HasError())
 			{
 				bool			flag							= false;
 				// The dates are swapped so the count always runs forward, and the sign is restored
@@ -404,73 +404,73 @@ internal partial class FormulaNodes
 				// Friday of the same week with the default pattern gives 0*5 + 1 + 4 = 5.
 				int				val								= (endDay - startDay) / 7;
 				int				val_count						= val * A_4;
-				if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[date.Weekday()]) == '0')
+				if (text.CharAt(WeekendFunctionBase.weekendDayIndexes[date.Weekday()]) == '0')
 					val_count++;
 				int				day								= startDay + val * 7;
 				while (endDay > day)
 				{
 					day++;
 					date.SetSerial(day, fValue2);
-					if (A_3.CharAt(WeekendFunctionBase.weekendDayIndexes[date.Weekday()]) == '0')
+					if (text.CharAt(WeekendFunctionBase.weekendDayIndexes[date.Weekday()]) == '0')
 						val_count++;
 				}
-				if (A_5 != null && !A_5.method_3())
+				if (writer != null && !writer.method_3())
 				{
-					A_0.Iteration.Begin();
-					FormulaNode		savedNode						= A_0.Iteration.Owner;
-					IterationState.AccumulatorMode	savedMode		= A_0.Iteration.Mode;
-					int				holidayStart					= A_0.Iteration.ValueCount();
-					int				savedStart						= A_0.Iteration.Count;
-					int				savedEnd						= A_0.Iteration.High;
-					CharBuffer		savedPattern					= A_0.Iteration.Pattern;
-					bool			savedFlag						= A_0.Iteration.Flag;
+					state.Iteration.Begin();
+					FormulaNode		savedNode						= state.Iteration.Owner;
+					IterationState.AccumulatorMode	savedMode		= state.Iteration.Mode;
+					int				holidayStart					= state.Iteration.ValueCount();
+					int				savedStart						= state.Iteration.Count;
+					int				savedEnd						= state.Iteration.High;
+					CharBuffer		savedPattern					= state.Iteration.Pattern;
+					bool			savedFlag						= state.Iteration.Flag;
 					// The date bounds and Flag = true are set before PushArgument so that the
 					// holiday values gathered can be limited to this range and pattern.
-					A_0.Iteration.Count						= startDay;
-					A_0.Iteration.High						= endDay;
-					A_0.Iteration.Flag						= true;
-					A_0.Iteration.Pattern					= A_3;
-					A_0.Iteration.Mode					= IterationState.AccumulatorMode.Numbers;
-					A_0.Iteration.Owner					= this;
-					PushArgument(ref A_0, A_5);
+					state.Iteration.Count						= startDay;
+					state.Iteration.High						= endDay;
+					state.Iteration.Flag						= true;
+					state.Iteration.Pattern					= text;
+					state.Iteration.Mode					= IterationState.AccumulatorMode.Numbers;
+					state.Iteration.Owner					= this;
+					PushArgument(ref state, writer);
 					
-					if (!A_0.HasError() && A_0.Iteration.ValueCount() > holidayStart)
+					if (!state.HasError() && state.Iteration.ValueCount() > holidayStart)
 					{
-						IntrospectiveSort.SortDoubleSegment(A_0.Iteration.GetValues(), holidayStart, A_0.Iteration.ValueCount() - holidayStart);
-						int				holidayEnd					= A_0.Iteration.ValueCount();
+						IntrospectiveSort.SortDoubleSegment(state.Iteration.GetValues(), holidayStart, state.Iteration.ValueCount() - holidayStart);
+						int				holidayEnd					= state.Iteration.ValueCount();
 						int				distinct					= 0;
 						// Equal values are adjacent after sorting, so each distinct holiday is
 						// subtracted only once.
 						for (int index = holidayStart; index < holidayEnd; index++)
 						{
-							if (index == holidayStart || A_0.Iteration.GetValues()[index] != A_0.Iteration.GetValues()[index - 1])
+							if (index == holidayStart || state.Iteration.GetValues()[index] != state.Iteration.GetValues()[index - 1])
 								distinct++;
 						}
 						val_count							-= distinct;
 					}
-					A_0.Iteration.Count						= savedStart;
-					A_0.Iteration.High						= savedEnd;
-					A_0.Iteration.Flag						= savedFlag;
-					A_0.Iteration.Pattern					= savedPattern;
-					A_0.Iteration.Truncate(holidayStart);
-					A_0.Iteration.Mode					= savedMode;
-					A_0.Iteration.Owner					= savedNode;
-					A_0.Iteration.End();
+					state.Iteration.Count						= savedStart;
+					state.Iteration.High						= savedEnd;
+					state.Iteration.Flag						= savedFlag;
+					state.Iteration.Pattern					= savedPattern;
+					state.Iteration.Truncate(holidayStart);
+					state.Iteration.Mode					= savedMode;
+					state.Iteration.Owner					= savedNode;
+					state.Iteration.End();
 				}
 				if (flag)
 					val_count							= -val_count;
 				// ValidateNumber is applied to the signed count before it is returned.
-				return							A_0.ValidateNumber(val_count);
+				return							state.ValidateNumber(val_count);
 			}
-			A_0.set_Error(SpreadsheetGear.ValueError.Num);
+			state.set_Error(SpreadsheetGear.ValueError.Num);
 			return							0;
 		}
 	}
 
 	internal class FloorFunction : ArgumentCheckedFunctionBase
 	{
-		internal FloorFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal FloorFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -500,9 +500,9 @@ internal partial class FormulaNodes
 		{
 			return CheckCountRange(ref A_0, 1, 2) ? RoundDownToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d) : 0;
 		}
-		private double RoundDownToMultiple(ref CalcEngine.EvalState A_0, double A_1, double A_2)
+		private double RoundDownToMultiple(ref CalcEngine.EvalState state, double A_1, double A_2)
 		{
-			if (!A_0.HasError())
+			if (!state.HasError())
 			{
 				// The sign of the divisor is ignored. Ceiling rounds the quotient, and the
 				// result is scaled back by the divisor. For example, 7.5 with divisor -2 gives
@@ -528,7 +528,7 @@ internal partial class FormulaNodes
 				// which is the case after an overflow. A zero number, or a zero divisor, returns 0
 				// with no error.
 				if (A_1 != 0 && A_2 != 0)
-					A_0.set_Error((SpreadsheetGear.ValueError)(A_2 == 0 ? 2 : 6));
+					state.set_Error((SpreadsheetGear.ValueError)(A_2 == 0 ? 2 : 6));
 			}
 			return							0;
 		}
@@ -536,11 +536,11 @@ internal partial class FormulaNodes
 
 	internal class CeilingFunction : ArgumentCheckedFunctionBase
 	{
-		internal CeilingFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal CeilingFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{ }
 
-		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1) => A_1.SetNumber(ReadDouble(ref A_0));
+		internal override void BindTo(ref CalcEngine.EvalState state, ResultWriter writer) => writer.SetNumber(ReadDouble(ref state));
 
 		internal override void StoreError(ref CalcEngine.EvalState A_0, int A_1, ResultSink A_2)
 		{
@@ -559,11 +559,11 @@ internal partial class FormulaNodes
 			else
 				A_0.WriteResult(ref A_1);
 		}
-		internal override double ReadDouble(ref CalcEngine.EvalState A_0) => CheckCountRange(ref A_0, 1, 2) ? RoundUpToMultiple(ref A_0, FormulaNodes.EvaluateNumber(ref A_0, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref A_0, arguments[1], 1d) : 1d) : 0;
+		internal override double ReadDouble(ref CalcEngine.EvalState state) => CheckCountRange(ref state, 1, 2) ? RoundUpToMultiple(ref state, FormulaNodes.EvaluateNumber(ref state, arguments[0]), ArgumentCount() == 2 ? FormulaNodes.EvaluateNumberWithDefault(ref state, arguments[1], 1d) : 1d) : 0;
 	
-		private double RoundUpToMultiple(ref CalcEngine.EvalState A_0, double A_1, double A_2)
+		private double RoundUpToMultiple(ref CalcEngine.EvalState state, double A_1, double A_2)
 		{
-			if (!A_0.HasError())
+			if (!state.HasError())
 			{
 				// This mirrors RoundDownToMultiple but uses Floor on the quotient. An overflow
 				// here returns 0 and sets no error.
@@ -591,17 +591,17 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class UnimplementedThreeOrMoreFunction : DateFunctionBase
 	{
-		internal UnimplementedThreeOrMoreFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedThreeOrMoreFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
-		internal override void PutNumber(ref CalcEngine.EvalState A_0, double A_1)
+		internal override void PutNumber(ref CalcEngine.EvalState state, double A_1)
 		{
 		}
-		internal override void Begin(ref CalcEngine.EvalState A_0)
+		internal override void Begin(ref CalcEngine.EvalState state)
 		{
 		}
-		internal override void PutBoolean(ref CalcEngine.EvalState A_0, bool A_1)
+		internal override void PutBoolean(ref CalcEngine.EvalState state, bool A_1)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -636,7 +636,7 @@ internal partial class FormulaNodes
 		{
 			return 0;
 		}
-		private double GetZeroOffset(ref CalcEngine.EvalState A_0, int A_1)
+		private double GetZeroOffset(ref CalcEngine.EvalState state, int A_1)
 		{
 			return 0;
 		}
@@ -648,8 +648,8 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class UnimplementedSingleArgFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedSingleArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedSingleArgFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -691,8 +691,8 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class UnimplementedThreeOrFourArgFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedThreeOrFourArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedThreeOrFourArgFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -734,8 +734,8 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class UnimplementedTwoToThreeArgFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedTwoToThreeArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedTwoToThreeArgFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -777,8 +777,8 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class UnimplementedThreeArgFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedThreeArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedThreeArgFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -817,8 +817,8 @@ internal partial class FormulaNodes
 
 	internal class UnimplementedThreeOrFourArgAltFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedThreeOrFourArgAltFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedThreeOrFourArgAltFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -860,8 +860,8 @@ internal partial class FormulaNodes
 	/// </summary>
 	internal class UnimplementedTwoToFiveArgFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedTwoToFiveArgFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedTwoToFiveArgFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -900,8 +900,8 @@ internal partial class FormulaNodes
 
 	internal class UnimplementedSingleArgAltFunction : ArgumentCheckedFunctionBase
 	{
-		internal UnimplementedSingleArgAltFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal UnimplementedSingleArgAltFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
@@ -940,8 +940,8 @@ internal partial class FormulaNodes
 
 	internal partial class NumericFunction : ArgumentCheckedFunctionBase
 	{
-		internal NumericFunction(CalcEngine A_0, ArgumentTypes.FunctionKind A_1, FormulaNode[] A_2, FormulaNode A_3) : 
-			base(A_0, A_1, FunctionFlags.Number | FunctionFlags.flag_15, A_2, A_3)
+		internal NumericFunction(CalcEngine engine, ArgumentTypes.FunctionKind kind, FormulaNode[] args, FormulaNode node) : 
+			base(engine, kind, FunctionFlags.Number | FunctionFlags.flag_15, args, node)
 		{
 		}
 		internal override void BindTo(ref CalcEngine.EvalState A_0, ResultWriter A_1)
