@@ -885,7 +885,7 @@ internal class BlockNode
             return;
         }
         item.method_41();
-        item.method_51(count - 1);
+        item.MoveDown(count - 1);
         Unlink(item.method_43());
     } // BlockNode.RemoveRange
 

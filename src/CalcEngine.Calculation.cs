@@ -10,7 +10,7 @@ internal sealed partial class CalcEngine : CalcBase
 		// shared list of all rules.
 		FormulaNodes.FunctionBase @class = new FormulaNodes.FunctionBase(A_0, A_1, A_2, A_3, A_4, A_5);
 		CalcEngine.FunctionTable[A_0] = @class;
-		CalcEngine.struct46_0.Add(@class);
+		CalcEngine.functionsByName.Add(@class);
 	}
 	internal RunStore.RunBounds[] GetEntries()
 	{
@@ -24,7 +24,7 @@ internal sealed partial class CalcEngine : CalcBase
 	{
 		this.EvaluateDependents(this, ref this.Context.StateRef);
 		this.Context.StateRef.ResetChainState();
-		this.Context.StateRef.struct69_2.method_47();
+		this.Context.StateRef.nextRunCursor.method_47();
 		return this.IsStopRequested();
 	}
 	internal bool IsStopRequested()
@@ -69,25 +69,25 @@ internal sealed partial class CalcEngine : CalcBase
 	/// The queue grows by doubling, so appends cost amortised constant time. Entries are packed
 	/// from index 0, and the cleanup in EvaluateDependents relies on that.
 	/// </summary>
-	private void QueueCell(BlockNode A_0)
+	private void QueueCell(BlockNode block)
 	{
 		if (this.DepthCounter == this.chains.Length)
 		{
 			System.Array.Resize<BlockNode>(ref this.chains, this.DepthCounter * 2);
 		}
-		this.chains[this.DepthCounter++] = A_0;
+		this.chains[this.DepthCounter++] = block;
 	}
 	/// <summary>
 	/// Uses the same doubling growth as QueueCell. Targets are packed from index 0, so the first
 	/// null targetNode marks the end of the used part.
 	/// </summary>
-	internal void PushDependency(BlockNode A_0, int A_1)
+	internal void PushDependency(BlockNode block, int A_1)
 	{
 		if (this.Budget == this.pendingCells.Length)
 		{
 			System.Array.Resize<CalcEngine.CellRef>(ref this.pendingCells, this.Budget * 2);
 		}
-		this.pendingCells[this.Budget].targetNode = A_0;
+		this.pendingCells[this.Budget].targetNode = block;
 		this.pendingCells[this.Budget++].targetIndex = A_1;
 	}
 	/// <summary>
@@ -306,19 +306,19 @@ internal sealed partial class CalcEngine : CalcBase
 	/// A head index of 0 means the node has no formula to run, so the node is only unlocked. The
 	/// node is also unlocked after a run that does not stop; a stopped run leaves it locked.
 	/// </summary>
-	private bool EvaluateCell(BlockNode A_0)
+	private bool EvaluateCell(BlockNode block)
 	{
-		int num = A_0.HeadIndex();
+		int num = block.HeadIndex();
 		if (num != 0)
 		{
-			A_0.ClearCollapsed();
-			this.Context.StateRef.SetFormulaSource(A_0);
+			block.ClearCollapsed();
+			this.Context.StateRef.SetFormulaSource(block);
 			if (this.Context.StateRef.EvaluateNextFormula(num))
 			{
 				return true;
 			}
 		}
-		A_0.ClearLocked();
+		block.ClearLocked();
 		return false;
 	}
 	/// <summary>
@@ -457,13 +457,13 @@ internal sealed partial class CalcEngine : CalcBase
 	internal bool HasDependencyAt(Worksheet2 sheet, int A_1, int A_2)
 	{
 		bool result;
-		if (this.struct61_0.method_0(sheet, A_1, A_2))
+		if (this.startLock.method_0(sheet, A_1, A_2))
 		{
 			result = true;
 		}
 		else
 		{
-			if (this.struct61_1.method_0(sheet, A_1, A_2))
+			if (this.endLock.method_0(sheet, A_1, A_2))
 			{
 				result = true;
 			}
@@ -867,29 +867,29 @@ internal sealed partial class CalcEngine : CalcBase
 		/// Resets every match field, then classifies the criterion. HasMatch is set only for an
 		/// empty criterion string after a blank-matching token.
 		/// </summary>
-		internal void Prepare(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter A_1, bool A_2, CalculationSettings.CompareMode A_3)
+		internal void Prepare(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer, bool A_2, CalculationSettings.CompareMode A_3)
 		{
-			this.Criterion = A_1;
+			this.Criterion = writer;
 			this.isText = A_2;
 			this.compareMode = A_3;
 			this.compareKind = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
-			this.IsFormula = A_1.method_9();
+			this.IsFormula = writer.method_9();
 			this.MatchesBlank = false;
 			this.HasMatch = false;
 			this.ResultRef = null;
 			if (this.IsFormula)
 			{
 				// TryReadFormulaToken's result is stored in MatchesBlank.
-				this.MatchesBlank = FormulaNodes.TryReadFormulaToken(state.GetWorkbookCalculator(), ref A_1.struct98_0, ref this.compareKind);
-				A_1.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
-				if (A_1.method_9())
+				this.MatchesBlank = FormulaNodes.TryReadFormulaToken(state.GetWorkbookCalculator(), ref writer.struct98_0, ref this.compareKind);
+				writer.method_58(ref state, FormulaNodes.ResultSink.ValueFlags.NonNumeric);
+				if (writer.method_9())
 				{
 					if (A_2 && this.compareKind == FormulaNodes.ArgumentTypes.FunctionKind.Equal && (this.Criterion.struct98_0.Length() == 0 || !this.MatchesBlank))
 					{
 						this.compareMode |= CalculationSettings.CompareMode.flag_0;
 					}
-					CalculationSettings.AnalyzePattern(ref A_1.struct98_0, ref this.compareMode);
-					if (this.MatchesBlank && A_1.struct98_0.Length() == 0)
+					CalculationSettings.AnalyzePattern(ref writer.struct98_0, ref this.compareMode);
+					if (this.MatchesBlank && writer.struct98_0.Length() == 0)
 					{
 						this.HasMatch = true;
 					}
@@ -897,14 +897,14 @@ internal sealed partial class CalcEngine : CalcBase
 			}
 			else
 			{
-				A_1.struct98_0.Clear();
-				if (A_1.method_3())
+				writer.struct98_0.Clear();
+				if (writer.method_3())
 				{
-					A_1.method_56();
+					writer.method_56();
 				}
 			}
-			this.isPrepared = A_1.method_9();
-			this.isNumericCrit = A_1.method_5();
+			this.isPrepared = writer.method_9();
+			this.isNumericCrit = writer.method_5();
 			this.Compile();
 		}
 		internal void Compile()
@@ -1312,10 +1312,10 @@ internal sealed partial class CalcEngine : CalcBase
 		private CalcEngine compiler;
 		private int columnOffset;
 		private bool hasRangeOperand;
-		private ArgumentKind enum182_0;
+		private ArgumentKind expectedArgKind;
 		private bool isVolatile;
 		private Worksheet2 fallbackContext;
-		private CalcEngine.CellLocation.ParseMode enum173_0;
+		private CalcEngine.CellLocation.ParseMode activeParseMode;
 		private bool hasResult;
 		private FormulaNodes.FormulaNode[] opStack;
 		private ValueError errorValue;
@@ -1324,26 +1324,26 @@ internal sealed partial class CalcEngine : CalcBase
 		private Workbook2 document;
 		private Worksheet2 contextCell;
 		private bool isArrayFormula;
-		private CalcMode2 enum181_0;
+		private CalcMode2 formulaMode;
 		private bool isArray;
 		private bool boolValue;
 		private FormulaNodes.FunctionBase functionInfo;
 		private int argIndex;
-		private FormulaNodes.ArgumentTypes.FunctionKind enum151_0;
+		private FormulaNodes.ArgumentTypes.FunctionKind operandKind;
 		private bool allowImplicit;
 		private int currentPrecedence;
-		private ReferenceParser struct97_0;
+		private ReferenceParser referenceParser;
 		private ReferenceStyle refStyle;
 		private int columnBase;
 		private int opCount;
 		private bool allowSpaces;
 		private double numberValue;
-		internal CellLocation(CalcEngine A_0)
+		internal CellLocation(CalcEngine engine)
 		{
 			// Zeroing the whole struct first is needed before a struct constructor can assign only
 			// one field.
 			this = default(CalcEngine.CellLocation);
-			this.compiler = A_0;
+			this.compiler = engine;
 		}
 		internal WorkbookContext GetGraph()
 		{
@@ -1351,7 +1351,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal ArgumentKind GetParamKind()
 		{
-			return this.enum182_0;
+			return this.expectedArgKind;
 		}
 		internal bool IsComplete()
 		{
@@ -1359,7 +1359,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal CalcMode2 GetResultKind()
 		{
-			return this.enum181_0;
+			return this.formulaMode;
 		}
 		internal CalcEngine GetEngine()
 		{
@@ -1371,7 +1371,7 @@ internal sealed partial class CalcEngine : CalcBase
 		}
 		internal FormulaNodes.ArgumentTypes.FunctionKind GetCompareOp()
 		{
-			return this.enum151_0;
+			return this.operandKind;
 		}
 		internal Worksheet2 GetCurrentRef()
 		{

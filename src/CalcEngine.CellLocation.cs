@@ -18,43 +18,43 @@ internal sealed partial class CalcEngine : CalcBase
                     nameEnd = this.struct103_0.GetPosition();
                     if (!hasPlus)
                     {
-                        if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D)
+                        if (this.operandKind != FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D)
                         {
                             if (this.struct103_0.Accept('('))
                             {
-                                if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Name)
+                                if (this.operandKind == FormulaNodes.ArgumentTypes.FunctionKind.Name)
                                 {
                                     if (this.TryResolveFunctionName())
                                         return true;
-                                    if (this.struct97_0.IsResolved() || !this.ReadOperand(true))
+                                    if (this.referenceParser.IsResolved() || !this.ReadOperand(true))
                                         return false;
                                 }
-                                else if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Reference)
+                                else if (this.operandKind == FormulaNodes.ArgumentTypes.FunctionKind.Reference)
                                 {
-                                    this.struct97_0.struct103_1 = new FormulaCursor(ref this.struct103_0, nameStart, nameEnd);
+                                    this.referenceParser.struct103_1 = new FormulaCursor(ref this.struct103_0, nameStart, nameEnd);
                                     if (this.TryResolveFunctionName())
                                         return true;
                                     return false;
                                 }
-                                else if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.NameX || !this.ReadOperand(true))
+                                else if (this.operandKind != FormulaNodes.ArgumentTypes.FunctionKind.NameX || !this.ReadOperand(true))
                                 {
                                     return false;
                                 }
-                                this.functionInfo = this.GetEngine().ReadFormula(ref this.struct97_0.struct103_1);
+                                this.functionInfo = this.GetEngine().ReadFormula(ref this.referenceParser.struct103_1);
                                 if (this.functionInfo == null)
                                     this.functionInfo = CalcEngine.FunctionTable[255];
-                                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.FunctionVar;
+                                this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.FunctionVar;
                             }
-                            else if (this.struct97_0.SuffixEmpty())
+                            else if (this.referenceParser.SuffixEmpty())
                             {
-                                if (this.struct97_0.struct103_1.TryParseBoolean(out this.boolValue))
+                                if (this.referenceParser.struct103_1.TryParseBoolean(out this.boolValue))
                                 {
-                                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Boolean;
+                                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Boolean;
                                     return true;
                                 }
                                 if (this.HasFrame() && this.struct103_0.TrySkipBrackets())
                                 {
-                                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
+                                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
                                     this.errorValue = SpreadsheetGear.ValueError.Ref;
                                     return true;
                                 }
@@ -65,9 +65,9 @@ internal sealed partial class CalcEngine : CalcBase
                 }
                 else if (this.struct103_0.TryParseDecimal(ref this.numberValue))
                 {
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Number;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Number;
                     if ((ushort)this.numberValue == this.numberValue)
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Integer;
+                        this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Integer;
                     return true;
                 }
             }
@@ -75,7 +75,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 this.struct103_0.SetPosition(start);
                 this.currentPrecedence = 1;
-                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.UnaryPlus;
+                this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.UnaryPlus;
                 return true;
             }
             char current = this.struct103_0.Current();
@@ -86,22 +86,22 @@ internal sealed partial class CalcEngine : CalcBase
                 case '#':
                     if (this.struct103_0.TryParseError(out this.errorValue))
                     {
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
+                        this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
                         return true;
                     }
                     return false;
                 case '(':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.OpenParenthesis;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.OpenParenthesis;
                     return true;
                 case ')':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis;
                     return true;
                 case '[':
                     if (this.HasFrame() && this.struct103_0.TrySkipBrackets())
                     {
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
+                        this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.ErrorConstant;
                         this.errorValue = SpreadsheetGear.ValueError.Ref;
                         return true;
                     }
@@ -109,28 +109,28 @@ internal sealed partial class CalcEngine : CalcBase
                 case '-':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 1;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.UnaryMinus;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.UnaryMinus;
                     return true;
                 case '{':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.OpenBrace;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.OpenBrace;
                     return true;
                 case '}':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.CloseBrace;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.CloseBrace;
                     return true;
             }
             CalculationSettings symbols = this.struct103_0.GetSymbols();
             if (current == symbols.ListSeparator())
             {
                 this.struct103_0.Advance();
-                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
+                this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
                 return true;
             }
             if (current != symbols.ArrayRowSeparator())
                 return false;
             this.struct103_0.Advance();
-            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.RowSeparator;
+            this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.RowSeparator;
             return true;
         }
 
@@ -138,7 +138,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             this.opCount = this.struct103_0.CountSpaces();
             this.currentPrecedence = -1;
-            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.None;
+            this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.None;
             char current = this.struct103_0.Current();
             if (current == char.MinValue)
                 return true;
@@ -147,94 +147,94 @@ internal sealed partial class CalcEngine : CalcBase
                 case '%':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 1;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Percent;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Percent;
                     return true;
                 case '&':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 6;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Concatenate;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Concatenate;
                     return true;
                 case ')':
                     this.struct103_0.Advance();
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis;
                     return true;
                 case '*':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 4;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Multiply;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Multiply;
                     return true;
                 case '+':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 5;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Add;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Add;
                     return true;
                 case '-':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 5;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Subtract;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Subtract;
                     return true;
                 case '/':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 4;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Divide;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Divide;
                     return true;
                 case ':':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 0;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Range;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Range;
                     return true;
                 case '<':
                     this.currentPrecedence = 7;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.LessThan;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.LessThan;
                     this.struct103_0.Advance();
                     switch (this.struct103_0.Current())
                     {
                         case '=':
-                            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual;
+                            this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.LessOrEqual;
                             this.struct103_0.Advance();
                             break;
                         case '>':
-                            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NotEqual;
+                            this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.NotEqual;
                             this.struct103_0.Advance();
                             break;
                     }
                     return true;
                 case '=':
                     this.currentPrecedence = 7;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Equal;
                     this.struct103_0.Advance();
                     return true;
                 case '>':
                     this.currentPrecedence = 7;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.GreaterThan;
                     this.struct103_0.Advance();
                     if (this.struct103_0.Current() == '=')
                     {
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual;
+                        this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.GreaterOrEqual;
                         this.struct103_0.Advance();
                     }
                     return true;
                 case '^':
                     this.struct103_0.Advance();
                     this.currentPrecedence = 3;
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Power;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Power;
                     return true;
             }
             if (current == this.struct103_0.GetSymbols().ListSeparator())
             {
-                switch (this.enum173_0)
+                switch (this.activeParseMode)
                 {
                     case ParseMode.None:
                         return false;
                     case ParseMode.Primed:
                         return true;
                     case ParseMode.Locked:
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
+                        this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator;
                         this.struct103_0.Advance();
                         return true;
                     default:
                         this.currentPrecedence = 0;
-                        this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Union;
+                        this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Union;
                         this.struct103_0.Advance();
                         return true;
                 }
@@ -245,14 +245,14 @@ internal sealed partial class CalcEngine : CalcBase
                     return false;
                 --this.opCount;
                 this.currentPrecedence = 0;
-                this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.Intersect;
+                this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.Intersect;
                 return true;
             }
         }
 
         internal NodeCategory ResolveSpaceOperator(NodeCategory category, FormulaNodes.FormulaNode node)
         {
-            switch (this.enum182_0)
+            switch (this.expectedArgKind)
             {
                 case ArgumentKind.const_0:
                 case ArgumentKind.const_2:
@@ -285,7 +285,7 @@ internal sealed partial class CalcEngine : CalcBase
                     }
                     break;
                 case ArgumentKind.const_8:
-                    if (!this.hasResult && !this.isVolatile && this.enum181_0 != CalcMode2.Array)
+                    if (!this.hasResult && !this.isVolatile && this.formulaMode != CalcMode2.Array)
                     {
                         if (category != NodeCategory.Array)
                         {
@@ -299,7 +299,7 @@ internal sealed partial class CalcEngine : CalcBase
                 case ArgumentKind.const_10:
                     if (category != NodeCategory.Array)
                     {
-                        category = this.enum181_0 == CalcMode2.Cell ? NodeCategory.Value : NodeCategory.Array;
+                        category = this.formulaMode == CalcMode2.Cell ? NodeCategory.Value : NodeCategory.Array;
                         break;
                     }
                     break;
@@ -364,17 +364,17 @@ internal sealed partial class CalcEngine : CalcBase
         internal bool TryAddReference(out FormulaNodes.ArrayFormulaBlock block)
         {
             block = null;
-            if (this.struct97_0.IsResolved())
+            if (this.referenceParser.IsResolved())
             {
                 FormulaNodes.ExternalLink.SelectionItem first;
                 FormulaNodes.ExternalLink.SelectionItem last;
-                FormulaNodes.ExternalLink link = this.struct97_0.ResolveBindings(this.document, out first, out last);
+                FormulaNodes.ExternalLink link = this.referenceParser.ResolveBindings(this.document, out first, out last);
                 if (link == null)
                     return false;
                 if (first == null)
                     first = last = link.GetSheetLinkAt(0);
                 block = this.document.method_52().method_22(link, first, last, false);
-                this.compiler.struct89_0.method_1(block);
+                this.compiler.parseReferences.method_1(block);
             }
             return true;
         }
@@ -399,23 +399,23 @@ internal sealed partial class CalcEngine : CalcBase
             this.document = sheet.parentWorkbook;
             this.columnBase = columnBase;
             this.columnOffset = columnOffset;
-            this.enum181_0 = mode;
+            this.formulaMode = mode;
             this.isArrayFormula = isArrayFormula;
             this.refStyle = style;
             this.fallbackContext = fallback;
             this.allowImplicit = allowImplicit;
-            this.enum173_0 = parseMode;
+            this.activeParseMode = parseMode;
             this.allowSpaces = allowSpaces;
             engine.Context.StateRef.set_Formula(sheet);
             this.isArray = false;
-            this.enum182_0 = (ArgumentKind)mode;
+            this.expectedArgKind = (ArgumentKind)mode;
             this.hasRangeOperand = false;
             this.isVolatile = false;
             this.hasResult = false;
             this.argIndex = -1;
             this.opStack = engine.Arguments;
             FormulaNodes.FormulaNode result = null;
-            if (this.ReadNextToken() && this.TryParseHighestPrecedence() && this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.None)
+            if (this.ReadNextToken() && this.TryParseHighestPrecedence() && this.operandKind == FormulaNodes.ArgumentTypes.FunctionKind.None)
             {
                 result = this.opStack[0];
                 switch (result.GetNodeType())
@@ -459,7 +459,7 @@ internal sealed partial class CalcEngine : CalcBase
                 FormulaNodes.ResultSink cell = values.GetCell(column, rows);
                 if (!this.ReadNextToken())
                     return false;
-                switch (this.enum151_0)
+                switch (this.operandKind)
                 {
                     case FormulaNodes.ArgumentTypes.FunctionKind.String:
                         this.struct103_1.CopyRangeTo(ref cell.struct98_0);
@@ -533,61 +533,61 @@ internal sealed partial class CalcEngine : CalcBase
             FormulaNodes.CellReference3 definedName = null;
             FormulaNodes.AreaReference area = null;
             bool ownerWorkbookSet = this.GetEngine().Context.StateRef.get_Parent() != null;
-            if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.Name)
+            if (this.operandKind == FormulaNodes.ArgumentTypes.FunctionKind.Name)
             {
                 Worksheet2 sheet = this.contextCell;
-                if (this.struct97_0.IsResolved() && (sheet = this.struct97_0.ResolveSheetOnly(sheet.parentWorkbook)) == null)
+                if (this.referenceParser.IsResolved() && (sheet = this.referenceParser.ResolveSheetOnly(sheet.parentWorkbook)) == null)
                     return false;
                 FormulaNodes.CellReference3.CellRecordInfo names = sheet.parentWorkbook.GetDefinedNamesState();
-                definedName = names.method_28(ref this.struct97_0.struct103_1, sheet, true);
+                definedName = names.method_28(ref this.referenceParser.struct103_1, sheet, true);
                 if (definedName == null)
                 {
-                    if ((definedName = names.method_28(ref this.struct97_0.struct103_1, null, false)) == null)
+                    if ((definedName = names.method_28(ref this.referenceParser.struct103_1, null, false)) == null)
                     {
-                        if (!this.struct97_0.struct103_1.IsUnquotedName(this.GetGraph()))
+                        if (!this.referenceParser.struct103_1.IsUnquotedName(this.GetGraph()))
                             return false;
                         FormulaNodes.FunctionDefinition function = null;
-                        if (allowFunctions && !this.struct97_0.IsResolved() && ((function = this.GetEngine().ReadFormula(ref this.struct97_0.struct103_1)) != null && function.isAddInFunction))
+                        if (allowFunctions && !this.referenceParser.IsResolved() && ((function = this.GetEngine().ReadFormula(ref this.referenceParser.struct103_1)) != null && function.isAddInFunction))
                         {
                             CharBuffer functionName = function.Name();
                             CharBuffer nameText = new CharBuffer(6 + functionName.Length());
                             nameText.SetText("");
                             nameText.Append(ref functionName);
-                            this.struct97_0.struct103_1 = new FormulaCursor(this.GetGraph().method_79(), nameText);
-                            if ((definedName = names.method_28(ref this.struct97_0.struct103_1, null, false)) == null)
+                            this.referenceParser.struct103_1 = new FormulaCursor(this.GetGraph().method_79(), nameText);
+                            if ((definedName = names.method_28(ref this.referenceParser.struct103_1, null, false)) == null)
                             {
                                 definedName = names.Take();
                                 FormulaNodes.FormulaNode errorNode = this.compiler.InternNode(this.GetEngine().GetError(SpreadsheetGear.ValueError.Name));
                                 definedName.method_63(nameText, null, errorNode, false, false);
                                 definedName.method_64();
-                                this.compiler.struct89_0.method_1(definedName);
+                                this.compiler.parseReferences.method_1(definedName);
                             }
                         }
                         else if (function != null)
                             this.CreateNameReference(ref block, ref area, new FormulaCursor(this.GetGraph().method_79(), function.Name()));
-                        else if (this.struct97_0.struct103_1.MatchesRemaining(""))
+                        else if (this.referenceParser.struct103_1.MatchesRemaining(""))
                         {
-                            this.CreateNameReference(ref block, ref area, this.struct97_0.struct103_1);
+                            this.CreateNameReference(ref block, ref area, this.referenceParser.struct103_1);
                         }
                         else
                         {
                             definedName = names.Take();
-                            definedName.method_65(ref this.struct97_0.struct103_1, this.struct97_0.IsResolved() ? sheet : null, true, true);
-                            this.compiler.struct89_0.method_1(definedName);
+                            definedName.method_65(ref this.referenceParser.struct103_1, this.referenceParser.IsResolved() ? sheet : null, true, true);
+                            this.compiler.parseReferences.method_1(definedName);
                         }
                     }
                 }
                 else if (this.allowImplicit && !ownerWorkbookSet)
                 {
                     block = sheet.parentWorkbook.method_52().method_23(sheet);
-                    this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
+                    this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
                 }
             }
             else
             {
                 FormulaNodes.ExternalLink.SelectionItem branch1;
                 FormulaNodes.ExternalLink.SelectionItem branch2;
-                FormulaNodes.ExternalLink link = this.struct97_0.ResolveBindings(this.document, out branch1, out branch2);
+                FormulaNodes.ExternalLink link = this.referenceParser.ResolveBindings(this.document, out branch1, out branch2);
                 if (link == null)
                     return false;
                 if (branch1 != branch2)
@@ -605,25 +605,25 @@ internal sealed partial class CalcEngine : CalcBase
                     FormulaNodes.CellReference3.CellRecordInfo names = linkedBook.GetDefinedNamesState();
                     if (sheet != null)
                     {
-                        definedName = names.method_28(ref this.struct97_0.struct103_1, sheet, false);
+                        definedName = names.method_28(ref this.referenceParser.struct103_1, sheet, false);
                         if (definedName != null && definedName.Formula() == null && !ownerWorkbookSet && !link.IsAttached())
                             definedName = null;
                     }
                     if (definedName == null)
                     {
                         if (branch1 == null || !ownerWorkbookSet)
-                            definedName = names.method_28(ref this.struct97_0.struct103_1, null, false);
+                            definedName = names.method_28(ref this.referenceParser.struct103_1, null, false);
                         if (definedName == null)
                         {
                             if (link.IsAttached())
                             {
-                                definedName = names.method_36(this.struct97_0.struct103_1, branch1 != null ? branch1.method_9() : null, true);
-                                this.compiler.struct89_0.method_1(definedName);
+                                definedName = names.method_36(this.referenceParser.struct103_1, branch1 != null ? branch1.method_9() : null, true);
+                                this.compiler.parseReferences.method_1(definedName);
                             }
                             else if (branch1 == null)
                             {
                                 branch1 = link.GetSheetLinkAt(0);
-                                if (branch1.method_9() != null && (definedName = names.method_28(ref this.struct97_0.struct103_1, branch1.method_9(), false)) == null)
+                                if (branch1.method_9() != null && (definedName = names.method_28(ref this.referenceParser.struct103_1, branch1.method_9(), false)) == null)
                                     branch1 = null;
                             }
                         }
@@ -636,31 +636,31 @@ internal sealed partial class CalcEngine : CalcBase
                     if (definedName.Manager() == this.document)
                     {
                         block = this.document.method_52().method_22(link, branch1, branch1, false);
-                        this.compiler.struct89_0.method_1(block);
+                        this.compiler.parseReferences.method_1(block);
                     }
                     else
                     {
                         block = this.document.method_52().method_22(link, null, null, false);
-                        this.compiler.struct89_0.method_1(block);
+                        this.compiler.parseReferences.method_1(block);
                         FormulaCursor nameText = new FormulaCursor(this.struct103_0.GetSymbols(), definedName.NameText());
                         area = block.method_26().GetOrCreateCacheData().method_24(scope != null ? scope.Index : -1, nameText, null, definedName, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
-                        this.compiler.struct89_0.method_1(area);
+                        this.compiler.parseReferences.method_1(area);
                         definedName = null;
                     }
                 }
                 else
                 {
-                    if (!this.struct97_0.struct103_1.IsUnquotedName(this.GetGraph()))
+                    if (!this.referenceParser.struct103_1.IsUnquotedName(this.GetGraph()))
                         return false;
                     block = this.document.method_52().method_22(link, null, null, false);
-                    area = link.GetOrCreateCacheData().method_24(branch1 != null ? branch1.method_5() : -1, this.struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
-                    this.compiler.struct89_0.method_1(area);
+                    area = link.GetOrCreateCacheData().method_24(branch1 != null ? branch1.method_5() : -1, this.referenceParser.struct103_1, null, null, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
+                    this.compiler.parseReferences.method_1(area);
                 }
             }
             if (block == null)
-                this.opStack[++this.argIndex] = new FormulaNodes.CellReference(this.enum151_0, definedName, this.fallbackContext);
+                this.opStack[++this.argIndex] = new FormulaNodes.CellReference(this.operandKind, definedName, this.fallbackContext);
             else
-                this.opStack[++this.argIndex] = new FormulaNodes.AreaReferenceNode(this.enum151_0, block, area, definedName, this.fallbackContext);
+                this.opStack[++this.argIndex] = new FormulaNodes.AreaReferenceNode(this.operandKind, block, area, definedName, this.fallbackContext);
             return true;
         }
 
@@ -671,16 +671,16 @@ internal sealed partial class CalcEngine : CalcBase
         {
             CalcEngine engine = this.GetEngine();
             block = this.document.method_52().method_26(true);
-            engine.struct89_0.method_1(block);
+            engine.parseReferences.method_1(block);
             FormulaNodes.AreaReference.ItemSetDeltaRecord cache = block.method_26().GetOrCreateCacheData();
-            area = cache.method_21(-1, this.struct97_0.struct103_1);
+            area = cache.method_21(-1, this.referenceParser.struct103_1);
             if (area == null)
             {
                 FormulaNodes.FormulaNode errorNode = engine.InternNode(this.GetEngine().GetError(SpreadsheetGear.ValueError.Ref));
                 area = cache.method_24(-1, nameText, errorNode, null, FormulaNodes.AreaReference.LinkedNameKind.DefinedName);
             }
-            engine.struct89_0.method_1(area);
-            this.enum151_0 = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
+            engine.parseReferences.method_1(area);
+            this.operandKind = FormulaNodes.ArgumentTypes.FunctionKind.NameX;
         }
 
         internal bool ParseExpression()
@@ -689,12 +689,12 @@ internal sealed partial class CalcEngine : CalcBase
             bool savedHasResult = this.hasResult;
             bool savedIsVolatile = this.isVolatile;
             bool savedHasRangeOperand = this.hasRangeOperand;
-            FormulaNodes.ArgumentTypes.FunctionKind kind = this.enum151_0;
+            FormulaNodes.ArgumentTypes.FunctionKind kind = this.operandKind;
             bool savedIsArray = this.isArray;
-            ParseMode savedMode = this.enum173_0;
+            ParseMode savedMode = this.activeParseMode;
             int savedCount = this.opCount;
             this.isArray = true;
-            this.enum173_0 = ParseMode.Locked;
+            this.activeParseMode = ParseMode.Locked;
             if (function.returnKind == ArgumentKind.Value)
                 kind += 32;
             else if (function.returnKind == ArgumentKind.Array)
@@ -702,10 +702,10 @@ internal sealed partial class CalcEngine : CalcBase
             FormulaNodes.FormulaNode node;
             if (function.maxArgs == 0)
             {
-                if (!this.ReadOperator() || this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
+                if (!this.ReadOperator() || this.operandKind != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                 {
                     this.isArray = savedIsArray;
-                    this.enum173_0 = savedMode;
+                    this.activeParseMode = savedMode;
                     return false;
                 }
                 node = this.compiler.CreateToken(kind, function.functionId, ++this.argIndex, 0, this.document);
@@ -715,16 +715,16 @@ internal sealed partial class CalcEngine : CalcBase
                 if (!this.ReadNextToken())
                 {
                     this.isArray = savedIsArray;
-                    this.enum173_0 = savedMode;
+                    this.activeParseMode = savedMode;
                     return false;
                 }
                 int count = 0;
-                while (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
+                while (this.operandKind != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                 {
-                    ArgumentKind previous = this.enum182_0;
-                    this.enum182_0 = function.GetArgType(count);
-                    if (previous == ArgumentKind.const_13 && this.enum182_0 == ArgumentKind.Value)
-                        this.enum182_0 = ArgumentKind.const_13;
+                    ArgumentKind previous = this.expectedArgKind;
+                    this.expectedArgKind = function.GetArgType(count);
+                    if (previous == ArgumentKind.const_13 && this.expectedArgKind == ArgumentKind.Value)
+                        this.expectedArgKind = ArgumentKind.const_13;
                     switch (function.functionId)
                     {
                         case 8:
@@ -751,8 +751,8 @@ internal sealed partial class CalcEngine : CalcBase
                                 this.hasRangeOperand = false;
                             break;
                         case 83:
-                            if (this.enum181_0 == CalcMode2.Array)
-                                this.enum182_0 = ArgumentKind.Array;
+                            if (this.formulaMode == CalcMode2.Array)
+                                this.expectedArgKind = ArgumentKind.Array;
                             break;
                         case 148:
                             if (previous != ArgumentKind.const_7 && previous != ArgumentKind.const_8)
@@ -763,48 +763,48 @@ internal sealed partial class CalcEngine : CalcBase
                                 this.hasRangeOperand = false;
                             break;
                     }
-                    switch (this.enum181_0)
+                    switch (this.formulaMode)
                     {
                         case CalcMode2.Array:
-                            if (this.enum182_0 == ArgumentKind.Array)
+                            if (this.expectedArgKind == ArgumentKind.Array)
                                 this.hasResult = true;
-                            else if (this.enum182_0 == ArgumentKind.Reference || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8)
+                            else if (this.expectedArgKind == ArgumentKind.Reference || this.expectedArgKind == ArgumentKind.const_11 || this.expectedArgKind == ArgumentKind.Any || this.expectedArgKind == ArgumentKind.const_7 || this.expectedArgKind == ArgumentKind.const_8)
                                 this.isVolatile = true;
-                            else if (this.enum182_0 == ArgumentKind.const_10)
+                            else if (this.expectedArgKind == ArgumentKind.const_10)
                                 this.hasRangeOperand = true;
                             break;
                         case CalcMode2.Cell:
-                            if (this.enum182_0 == ArgumentKind.Array)
+                            if (this.expectedArgKind == ArgumentKind.Array)
                                 this.hasResult = true;
-                            else if (this.enum182_0 == ArgumentKind.const_11)
+                            else if (this.expectedArgKind == ArgumentKind.const_11)
                                 this.isVolatile = true;
-                            else if (this.enum182_0 == ArgumentKind.const_10 || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8)
+                            else if (this.expectedArgKind == ArgumentKind.const_10 || this.expectedArgKind == ArgumentKind.Any || this.expectedArgKind == ArgumentKind.const_7 || this.expectedArgKind == ArgumentKind.const_8)
                                 this.hasRangeOperand = true;
                             break;
                         default:
-                            if (this.enum182_0 == ArgumentKind.Reference || this.enum182_0 == ArgumentKind.Array || this.enum182_0 == ArgumentKind.Any || this.enum182_0 == ArgumentKind.const_11 || this.enum182_0 == ArgumentKind.const_7 || this.enum182_0 == ArgumentKind.const_8 || this.enum182_0 == ArgumentKind.const_10 || (function.returnKind == ArgumentKind.Value && this.enum182_0 != ArgumentKind.const_13) || function.returnKind == ArgumentKind.Array)
+                            if (this.expectedArgKind == ArgumentKind.Reference || this.expectedArgKind == ArgumentKind.Array || this.expectedArgKind == ArgumentKind.Any || this.expectedArgKind == ArgumentKind.const_11 || this.expectedArgKind == ArgumentKind.const_7 || this.expectedArgKind == ArgumentKind.const_8 || this.expectedArgKind == ArgumentKind.const_10 || (function.returnKind == ArgumentKind.Value && this.expectedArgKind != ArgumentKind.const_13) || function.returnKind == ArgumentKind.Array)
                                 this.hasResult = true;
                             break;
                     }
                     if (!this.TryParseHighestPrecedence())
                         return false;
                     FormulaNodes.FormulaNode.smethod_2(ref this, ref this.opStack[this.argIndex]);
-                    this.enum182_0 = previous;
+                    this.expectedArgKind = previous;
                     this.hasResult = savedHasResult;
                     this.isVolatile = savedIsVolatile;
                     this.hasRangeOperand = savedHasRangeOperand;
                     ++count;
-                    if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator)
+                    if (this.operandKind == FormulaNodes.ArgumentTypes.FunctionKind.ListSeparator)
                     {
                         if (count == function.maxArgs || !this.ReadNextToken())
                             return false;
-                        if (this.enum151_0 == FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
+                        if (this.operandKind == FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                         {
                             this.opStack[++this.argIndex] = this.compiler.BlankNode;
                             ++count;
                         }
                     }
-                    else if (this.enum151_0 != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
+                    else if (this.operandKind != FormulaNodes.ArgumentTypes.FunctionKind.CloseParenthesis)
                         return false;
                 }
                 if (count < function.minArgs)
@@ -818,14 +818,14 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     if (function.functionId == 1 || function.functionId == 100 || function.functionId == 255)
                         kind = FormulaNodes.ArgumentTypes.FunctionKind.FunctionVar;
-                    node = this.compiler.CreateFunctionToken(kind, function.functionId, this.argIndex, count, this.enum181_0, this.document);
+                    node = this.compiler.CreateFunctionToken(kind, function.functionId, this.argIndex, count, this.formulaMode, this.document);
                     if (function.functionId == 255)
                         --this.argIndex;
                 }
             }
             this.opStack[this.argIndex] = node;
             this.isArray = savedIsArray;
-            this.enum173_0 = savedMode;
+            this.activeParseMode = savedMode;
             this.FlushShift(savedCount);
             this.FlushCurrentOp();
             return this.ReadOperator();

@@ -657,7 +657,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void PopFrame()
 		{
-			struct86_0[--frameCount].RestoreTo(ref this);
+			callFrames[--frameCount].RestoreTo(ref this);
 		}
 
 		internal void PopArgument()
@@ -728,14 +728,14 @@ internal sealed partial class CalcEngine : CalcBase
 				CallFrame[] frames = new CallFrame[System.Math.Max(frameCapacity * 2, 64)];
 				if (frameCount > 0)
 				{
-					ArrayUtil.CopyElements(struct86_0, frames, frameCount);
+					ArrayUtil.CopyElements(callFrames, frames, frameCount);
 				}
-				struct86_0 = frames;
+				callFrames = frames;
 				frameCapacity = frames.Length;
 			}
 			// The caller's state is saved before the per-frame fields below are reset. PopFrame
 			// restores them in reverse order.
-			struct86_0[frameCount++].SaveFrom(ref this);
+			callFrames[frameCount++].SaveFrom(ref this);
 			ParseDepth = 0;
 			ColumnCursor = 0;
 			IsFinal = false;
@@ -1342,15 +1342,15 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void EmitPrologue()
 		{
-			struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError);
-			struct52_1.WriteZeros(4);
+			TokenWriter.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError);
+			TokenWriter.WriteZeros(4);
 		}
 
 		internal void EmitConstant(FormulaNodes.ArrayFormulaBlock block)
 		{
-			struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D);
-			struct52_1.method_4(block);
-			struct52_1.WriteZeros(4);
+			TokenWriter.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.ReferenceError3D);
+			TokenWriter.method_4(block);
+			TokenWriter.WriteZeros(4);
 		}
 
 		internal bool FitsSmallRange()
@@ -1376,32 +1376,32 @@ internal sealed partial class CalcEngine : CalcBase
 				index = slots[slot].GetNodeIndex();
 				bounds = GetStyleTable();
 				bounds[index].method_21(RowBase());
-				if (!struct69_2.method_45())
+				if (!nextRunCursor.method_45())
 				{
-					struct69_2.method_57();
+					nextRunCursor.method_57();
 				}
 				// The run ends when the row leaves the bounds, when the next row is not
 				// contiguous, or when the sheet changes. In those cases the loop switches to the
 				// next run or stops.
-				if (RowBase() >= bounds[index].lastRow || RowBase() + 1 != struct69_2.method_55() || evalCursor.method_54() != struct69_2.method_54())
+				if (RowBase() >= bounds[index].lastRow || RowBase() + 1 != nextRunCursor.method_55() || evalCursor.method_54() != nextRunCursor.method_54())
 				{
 					int next = bounds[index].method_26();
 					index = next;
-					if (next != 0 && bounds[index].firstRow == struct69_2.method_55() && bounds[index].rowBlocks == struct69_2.method_54())
+					if (next != 0 && bounds[index].firstRow == nextRunCursor.method_55() && bounds[index].rowBlocks == nextRunCursor.method_54())
 					{
-						evalCursor = struct69_2;
+						evalCursor = nextRunCursor;
 						currentRow = (ColumnSeed = evalCursor.method_58());
 						activeSheet = evalCursor.method_76();
 					}
 					else
 					{
-						if (struct69_2.method_45())
+						if (nextRunCursor.method_45())
 						{
 							// No further run was found, so the loop exits with false while the
 							// workbook is still clean.
 							return false;
 						}
-						evalCursor = struct69_2;
+						evalCursor = nextRunCursor;
 						currentRow = (ColumnSeed = evalCursor.method_58());
 						activeSheet = evalCursor.method_76();
 						index = evalCursor.method_13();
@@ -1413,7 +1413,7 @@ internal sealed partial class CalcEngine : CalcBase
 					evalCursor.method_80();
 				}
 				lastRowIndex = (RowSeed = evalCursor.method_55());
-				struct69_2.method_21(struct69_2.method_13());
+				nextRunCursor.method_21(nextRunCursor.method_13());
 			}
 			return true;
 		}

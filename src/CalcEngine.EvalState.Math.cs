@@ -680,7 +680,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 		internal void ResetState2()
 		{
-			this.struct86_0 = null;
+			this.callFrames = null;
 			this.frameCount = 0;
 			this.frameCapacity = 0;
 			this.Writers = null;
@@ -1027,8 +1027,8 @@ internal sealed partial class CalcEngine : CalcBase
 			bool savedRecursive = this.get_IsRecursive();
 			bool savedIterating = this.get_IsIterating();
 			bool savedFinal = this.IsFinal;
-			this.struct69_1.method_7(store, ref this.Cursor);
-			int num3 = this.struct69_1.method_13();
+			this.conditionCursor.method_7(store, ref this.Cursor);
+			int num3 = this.conditionCursor.method_13();
 			BlockNode node = this.GetStyleTable()[num3].method_35();
 			// If the cell's block differs from the current source, the dependency chain is
 			// resolved or built first. The style index is then reread because linking can move it.
@@ -1038,18 +1038,18 @@ internal sealed partial class CalcEngine : CalcBase
 				{
 					node = this.ResolveNodeChain(node);
 					this.LinkNode(node);
-					num3 = this.struct69_1.method_13();
+					num3 = this.conditionCursor.method_13();
 				}
 				else if (this.FormulaSource().GroupKind() < node.GroupKind())
 				{
 					this.BuildDependencyChain(node.GroupKind());
-					num3 = this.struct69_1.method_13();
+					num3 = this.conditionCursor.method_13();
 				}
 			}
 			int start;
-			this.lastRowIndex = (start = this.struct69_1.method_55());
+			this.lastRowIndex = (start = this.conditionCursor.method_55());
 			this.set_RowSeed(start + rowOffset);
-			this.currentRow = (start = this.struct69_1.method_58());
+			this.currentRow = (start = this.conditionCursor.method_58());
 			this.set_ColumnSeed(start);
 			this.ColumnCursor = (this.ParseDepth = 0);
 			this.errorSet = (this.hasPendingFlag = false);
@@ -1080,7 +1080,7 @@ internal sealed partial class CalcEngine : CalcBase
 				return PassKind.Idle;
 			}
 			BlockNode node = book.GetStyleTables()[slot.GetNodeIndex()].method_35();
-			if (node.Kind() < this.FormulaSource().Kind() && book.GetStyleTables()[slot.GetNodeIndex()].method_65() && slot.method_47(book, this.struct69_1.method_55()))
+			if (node.Kind() < this.FormulaSource().Kind() && book.GetStyleTables()[slot.GetNodeIndex()].method_65() && slot.method_47(book, this.conditionCursor.method_55()))
 			{
 				node.Normalize(false);
 			}
@@ -1096,12 +1096,12 @@ internal sealed partial class CalcEngine : CalcBase
 				}
 				if ((flags & Worksheet2.ResultSlot.CellFlags.Primary) == 0)
 				{
-					this.struct69_2.method_20(ref this.struct69_1);
+					this.nextRunCursor.method_20(ref this.conditionCursor);
 					if (this.evalCursor.method_39())
 					{
 						slot.SetVolatile();
 					}
-					node.MoveItemFast(ref this.evalCursor, ref this.struct69_1);
+					node.MoveItemFast(ref this.evalCursor, ref this.conditionCursor);
 					return this.ContinueDependency(node);
 				}
 				node = node.GetLeafChild();
@@ -1122,7 +1122,7 @@ internal sealed partial class CalcEngine : CalcBase
 				node = this.ResolveNodeChain(node);
 				if (node == this.FormulaSource() && book.GetStyleTables()[slot.GetNodeIndex()].method_35().Kind() < node.Kind())
 				{
-					this.struct69_2.method_20(ref this.struct69_1);
+					this.nextRunCursor.method_20(ref this.conditionCursor);
 					return this.ContinueDependency(node);
 				}
 				this.LinkNode(node);
@@ -1137,7 +1137,7 @@ internal sealed partial class CalcEngine : CalcBase
 				node.SetLocked();
 				return PassKind.Idle;
 			}
-			if (!slot.method_47(book, this.struct69_1.method_55()))
+			if (!slot.method_47(book, this.conditionCursor.method_55()))
 			{
 				return PassKind.Idle;
 			}
@@ -1201,7 +1201,7 @@ internal sealed partial class CalcEngine : CalcBase
 			// The node is evaluated inside its own frame and then marked blocked, so the frame is
 			// popped only after the state change.
 			this.PushFrame();
-			this.Compiler.EvaluateNode(this.struct69_1, true);
+			this.Compiler.EvaluateNode(this.conditionCursor, true);
 			this.MarkBlocked();
 			this.PopFrame();
 		}

@@ -62,7 +62,7 @@ internal sealed partial class CalcEngine : CalcBase
             do
             {
                 runs[reset].bool_0 = false;
-                runs[reset].bool_1 = false;
+                runs[reset].handledInPass = false;
                 reset = runs[reset].method_26();
             } while (reset != 0);
 
@@ -71,7 +71,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 if (runs[index].byte_0 >= threshold)
                 {
-                    runs[index].bool_1 = true;
+                    runs[index].handledInPass = true;
                     index = runs[index].method_26();
                     if (index != 0)
                     {
@@ -101,7 +101,7 @@ internal sealed partial class CalcEngine : CalcBase
                 // mode and only below bucket 255.
                 if (result == (FormulaNodes.FormulaNode.EvalResult.flag_1 | FormulaNodes.FormulaNode.EvalResult.flag_2))
                 {
-                    runs[index].bool_1 = true;
+                    runs[index].handledInPass = true;
                     runs[index].byte_0++;
                     int next = runs[index].method_26();
                     if (PendingCount != 0)
@@ -148,7 +148,7 @@ internal sealed partial class CalcEngine : CalcBase
                         continue;
                     }
                     runs[index].byte_0++;
-                    runs[index].bool_1 = true;
+                    runs[index].handledInPass = true;
                     index = runs[index].method_26();
                     if (index != 0)
                     {
@@ -202,8 +202,8 @@ internal sealed partial class CalcEngine : CalcBase
                 if (first <= runs[index].lastRow)
                 {
                     InitializeFrom(runs[index].rowBlocks, first);
-                    struct69_2 = evalCursor;
-                    struct69_2.method_21(index);
+                    nextRunCursor = evalCursor;
+                    nextRunCursor.method_21(index);
                     return RunCursorLoop();
                 }
                 index = runs[index].method_26();
@@ -300,13 +300,13 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     return false;
                 }
-                struct69_2 = cursor.method_25();
+                nextRunCursor = cursor.method_25();
                 LoadCursor(cursor);
                 cursor.method_64();
                 cursor.FormulaAtCursor().ReadCoordinate(ref this, ref cursor.method_50()[cursor.method_53()]);
                 cursor.method_67();
                 cursor.method_65();
-                cursor = struct69_2;
+                cursor = nextRunCursor;
                 if (cursor.method_45())
                 {
                     return false;
@@ -316,7 +316,7 @@ internal sealed partial class CalcEngine : CalcBase
                     return true;
                 }
             }
-            struct69_2.method_47();
+            nextRunCursor.method_47();
             return false;
         }
 
@@ -331,10 +331,10 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 if (!cursor.method_57())
                 {
-                    struct69_2.method_47();
+                    nextRunCursor.method_47();
                     return false;
                 }
-                struct69_2 = cursor.method_25();
+                nextRunCursor = cursor.method_25();
                 if (cursor.method_73().IsLocked())
                 {
                     return FinishSweep(cursor);
@@ -359,7 +359,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     cursor.method_73().SetLocked();
                 }
-                cursor = struct69_2;
+                cursor = nextRunCursor;
                 if (cursor.method_45())
                 {
                     return false;
@@ -511,26 +511,26 @@ internal sealed partial class CalcEngine : CalcBase
         {
             FormulaSource().PropagateFrom(node, false);
             RunStore.RangeCursor previous;
-            if (node != struct69_1.method_73())
+            if (node != conditionCursor.method_73())
             {
                 previous = RunStore.RangeCursor.smethod_0();
-                if (!struct69_1.method_29())
+                if (!conditionCursor.method_29())
                 {
-                    struct69_2.method_20(ref struct69_1);
-                    node.PushItem(struct69_1);
+                    nextRunCursor.method_20(ref conditionCursor);
+                    node.PushItem(conditionCursor);
                     node.SetExpanded();
                 }
             }
             else
             {
-                previous = struct69_1;
+                previous = conditionCursor;
                 previous.method_19();
             }
             RunStore.RangeCursor frame = evalCursor;
             int i = frameCount - 1;
             while (true)
             {
-                struct69_2.method_20(ref frame);
+                nextRunCursor.method_20(ref frame);
                 if (node.Kind() < frame.method_73().Kind())
                 {
                     break;
@@ -540,7 +540,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     break;
                 }
-                frame = struct86_0[i--].GetCursor();
+                frame = callFrames[i--].GetCursor();
                 if (frame.method_45())
                 {
                     break;
@@ -561,7 +561,7 @@ internal sealed partial class CalcEngine : CalcBase
             RunStore.RangeCursor head = RunStore.RangeCursor.smethod_0();
             while (true)
             {
-                struct69_2.method_20(ref frame);
+                nextRunCursor.method_20(ref frame);
                 BlockNode node = frame.method_73().Owner().method_0(level);
                 frame.method_73().PropagateFrom(node, false);
                 if (head.method_45() || head.method_73() != node)
@@ -574,7 +574,7 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     break;
                 }
-                frame = struct86_0[i--].GetCursor();
+                frame = callFrames[i--].GetCursor();
                 if (frame.method_45() || frame.method_73().GroupKind() >= level)
                 {
                     break;
@@ -588,10 +588,10 @@ internal sealed partial class CalcEngine : CalcBase
             PrepareCursor();
             int rowCount = get_RowCount();
             PushArgument(FormulaNodes.BooleanNode.TrueValue);
-            struct69_1.FormulaAtCursor().Visit(ref this);
-            if (struct69_1.method_73().IsQueued())
+            conditionCursor.FormulaAtCursor().Visit(ref this);
+            if (conditionCursor.method_73().IsQueued())
             {
-                struct69_1.method_73().SetLocked();
+                conditionCursor.method_73().SetLocked();
             }
             if (rowCount == 0)
             {
@@ -610,7 +610,7 @@ internal sealed partial class CalcEngine : CalcBase
             int i = frameCount - 1;
             while (i >= 0)
             {
-                RunStore.RangeCursor frame = struct86_0[i--].GetCursor();
+                RunStore.RangeCursor frame = callFrames[i--].GetCursor();
                 if (frame.method_45())
                 {
                     break;
@@ -649,16 +649,16 @@ internal sealed partial class CalcEngine : CalcBase
 
         private void PrepareCursor()
         {
-            struct69_1.method_42();
+            conditionCursor.method_42();
             PushFrame();
             ClearError();
-            LoadCursor(struct69_1);
-            struct69_1.method_64();
+            LoadCursor(conditionCursor);
+            conditionCursor.method_64();
         }
 
         /// <summary>
         /// Walks back through the frames, starting from the live cursor, until one matches
-        /// struct69_1. One must match, or the index would go below 0.
+        /// conditionCursor. One must match, or the index would go below 0.
         /// </summary>
         private void RestoreStates()
         {
@@ -667,11 +667,11 @@ internal sealed partial class CalcEngine : CalcBase
             while (true)
             {
                 frame.method_38();
-                if (frame.method_11(ref struct69_1))
+                if (frame.method_11(ref conditionCursor))
                 {
                     break;
                 }
-                frame = struct86_0[--i].GetCursor();
+                frame = callFrames[--i].GetCursor();
             }
         }
 

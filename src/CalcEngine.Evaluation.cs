@@ -585,7 +585,7 @@ internal sealed partial class CalcEngine : CalcBase
 
 	internal void ReleaseCallStack()
 	{
-		this.struct89_0.method_2();
+		this.parseReferences.method_2();
 	}
 
 	/// <summary>
@@ -755,19 +755,19 @@ internal sealed partial class CalcEngine : CalcBase
 	private void EvaluateCore(FormulaNodes.FormulaNode node, bool flag, bool deferred, bool useLegacyLimits, out FormulaNodes.ArgumentTypes.FormulaSerializer primary, out FormulaNodes.ArgumentTypes.FormulaSerializer secondary)
 	{
 		this.Context.StateRef.HasDeferred = deferred;
-		this.Context.StateRef.struct52_1.method_2(flag);
+		this.Context.StateRef.TokenWriter.method_2(flag);
 		if (!useLegacyLimits)
 		{
 			// Evaluate with sheet bounds of 1048575 last row and 16383 last column (zero-based);
 			// the other branch uses 65535 and 255, so relative evaluation works within the smaller
 			// grid.
-			this.Context.StateRef.struct52_1.int_1 = SpreadsheetLimits.MaxRowIndex;
-			this.Context.StateRef.struct52_1.lastAddressableColumn = SpreadsheetLimits.MaxColumnIndex;
+			this.Context.StateRef.TokenWriter.int_1 = SpreadsheetLimits.MaxRowIndex;
+			this.Context.StateRef.TokenWriter.lastAddressableColumn = SpreadsheetLimits.MaxColumnIndex;
 		}
 		else
 		{
-			this.Context.StateRef.struct52_1.int_1 = 65535;
-			this.Context.StateRef.struct52_1.lastAddressableColumn = 255;
+			this.Context.StateRef.TokenWriter.int_1 = 65535;
+			this.Context.StateRef.TokenWriter.lastAddressableColumn = 255;
 		}
 		this.Context.StateRef.SavedSerializer.method_2(false);
 		this.Context.StateRef.struct98_0.SetLength(0);
@@ -775,12 +775,12 @@ internal sealed partial class CalcEngine : CalcBase
 		// WriteBytecode runs.
 		if (node.IsUnevaluated())
 		{
-			this.Context.StateRef.struct52_1.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
-			this.Context.StateRef.struct52_1.WriteByte(1);
-			this.Context.StateRef.struct52_1.WriteZeros(2);
+			this.Context.StateRef.TokenWriter.WriteKind(FormulaNodes.ArgumentTypes.FunctionKind.Attribute);
+			this.Context.StateRef.TokenWriter.WriteByte(1);
+			this.Context.StateRef.TokenWriter.WriteZeros(2);
 		}
 		node.WriteBytecode(ref this.Context.StateRef);
-		primary = this.Context.StateRef.struct52_1;
+		primary = this.Context.StateRef.TokenWriter;
 		secondary = this.Context.StateRef.SavedSerializer;
 	}
 }

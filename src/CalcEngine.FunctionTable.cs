@@ -27,7 +27,7 @@ internal sealed partial class CalcEngine : CalcBase
         // There are 383 slots, indices 0 through 382. The largest id passed to RegisterRule below
         // is 0x17e = 382, so a new rule with a higher id needs this size raised as well.
         FunctionTable = new FormulaNodes.FunctionBase[383];
-        struct46_0 = default(FormulaNodes.FunctionBase.FunctionBaseTable);
+        functionsByName = default(FormulaNodes.FunctionBase.FunctionBaseTable);
 
         // The arrays below are each shared by several rows. Because arrays are reference types,
         // editing an element in place would be seen by every row given the same instance. When one

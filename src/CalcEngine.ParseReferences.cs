@@ -7,7 +7,7 @@ internal sealed partial class CalcEngine : CalcBase
 	/// The pooled items (sheet references, linked names, defined names, links) taken while a
 	/// formula is parsed or read.
 	/// </summary>
-	internal ParseReferences struct89_0;
+	internal ParseReferences parseReferences;
 
 	/// <summary>
 	/// Pooled items taken as references while a formula is built, so they stay in their pools

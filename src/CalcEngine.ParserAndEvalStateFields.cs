@@ -8,7 +8,7 @@ internal sealed partial class CalcEngine : CalcBase
     {
         internal Boolean ReduceToken()
         {
-            switch (enum151_0)
+            switch (operandKind)
             {
                 case FunctionKind.OpenParenthesis:
                 {
@@ -16,15 +16,15 @@ internal sealed partial class CalcEngine : CalcBase
                     // saved values are put back whether or not the group closes, so a failed group
                     // leaves the outer state unchanged.
                     Boolean savedIsArray = isArray;
-                    ParseMode savedMode = enum173_0;
+                    ParseMode savedMode = activeParseMode;
                     Int32 savedOpCount = opCount;
                     isArray = false;
-                    enum173_0 = ParseMode.Suspended;
+                    activeParseMode = ParseMode.Suspended;
                     // This is true only when the inner expression parses and the next token is the
                     // closing kind. Anything else fails the whole reduction.
-                    Boolean closed = ReadNextToken() && TryParseHighestPrecedence() && enum151_0 == FunctionKind.CloseParenthesis;
+                    Boolean closed = ReadNextToken() && TryParseHighestPrecedence() && operandKind == FunctionKind.CloseParenthesis;
                     isArray = savedIsArray;
-                    enum173_0 = savedMode;
+                    activeParseMode = savedMode;
                     if (closed)
                     {
                         // The node is wrapped in place so that the grouping survives in the tree
@@ -125,53 +125,53 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 return false;
             }
-            if (enum151_0 != FunctionKind.ReferenceError3D)
+            if (operandKind != FunctionKind.ReferenceError3D)
             {
-                Int32 row = struct97_0.struct96_0.Top();
-                Int32 column = struct97_0.struct96_0.FirstColumn();
-                if (struct97_0.struct96_0.startCell.Marked())
+                Int32 row = referenceParser.struct96_0.Top();
+                Int32 column = referenceParser.struct96_0.FirstColumn();
+                if (referenceParser.struct96_0.startCell.Marked())
                 {
                     // Relative rows are stored as an offset from the base row, wrapped into the
                     // row range by the mask. For example, row 2 with a base of 5 gives (2 - 5) &
                     // 1048575 = 1048573, not a negative number.
                     row = (row - columnBase) & 1048575;
                 }
-                if (struct97_0.struct96_0.startCell.Pinned())
+                if (referenceParser.struct96_0.startCell.Pinned())
                 {
                     // Relative columns wrap the same way inside the column range. For example,
                     // column 1 with an offset of 3 gives (1 - 3) & 16383 = 16382.
                     column = (column - columnOffset) & 16383;
                 }
-                if (enum151_0 == FunctionKind.Reference)
+                if (operandKind == FunctionKind.Reference)
                 {
-                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateReference(FunctionKind.Reference, contextCell, row, referenceParser.struct96_0.startCell.Marked(), column, referenceParser.struct96_0.startCell.Pinned(), isArrayFormula);
                 }
-                else if (enum151_0 == FunctionKind.Reference3D)
+                else if (operandKind == FunctionKind.Reference3D)
                 {
-                    opStack[++argIndex] = compiler.CreateCellRef(enum151_0, block, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), isArrayFormula);
+                    opStack[++argIndex] = compiler.CreateCellRef(operandKind, block, row, referenceParser.struct96_0.startCell.Marked(), column, referenceParser.struct96_0.startCell.Pinned(), isArrayFormula);
                 }
                 else
                 {
-                    Int32 lastRow = struct97_0.struct96_0.Bottom();
-                    Int32 lastColumn = struct97_0.struct96_0.LastColumn();
+                    Int32 lastRow = referenceParser.struct96_0.Bottom();
+                    Int32 lastColumn = referenceParser.struct96_0.LastColumn();
                     // The far corner of an area carries its own relative flags, so it is wrapped
                     // on its own and may differ from the first corner.
-                    if (struct97_0.struct96_0.endCell.Marked())
+                    if (referenceParser.struct96_0.endCell.Marked())
                     {
                         lastRow = (lastRow - columnBase) & 1048575;
                     }
-                    if (struct97_0.struct96_0.endCell.Pinned())
+                    if (referenceParser.struct96_0.endCell.Pinned())
                     {
                         lastColumn = (lastColumn - columnOffset) & 16383;
                     }
-                    opStack[++argIndex] = enum151_0 == FunctionKind.Area
-                        ? compiler.MakeReferenceNode(enum151_0, contextCell, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), lastRow, struct97_0.struct96_0.endCell.Marked(), lastColumn, struct97_0.struct96_0.endCell.Pinned(), enum181_0)
-                        : compiler.MakeNameNode(enum151_0, block, row, struct97_0.struct96_0.startCell.Marked(), column, struct97_0.struct96_0.startCell.Pinned(), lastRow, struct97_0.struct96_0.endCell.Marked(), lastColumn, struct97_0.struct96_0.endCell.Pinned(), enum181_0);
+                    opStack[++argIndex] = operandKind == FunctionKind.Area
+                        ? compiler.MakeReferenceNode(operandKind, contextCell, row, referenceParser.struct96_0.startCell.Marked(), column, referenceParser.struct96_0.startCell.Pinned(), lastRow, referenceParser.struct96_0.endCell.Marked(), lastColumn, referenceParser.struct96_0.endCell.Pinned(), formulaMode)
+                        : compiler.MakeNameNode(operandKind, block, row, referenceParser.struct96_0.startCell.Marked(), column, referenceParser.struct96_0.startCell.Pinned(), lastRow, referenceParser.struct96_0.endCell.Marked(), lastColumn, referenceParser.struct96_0.endCell.Pinned(), formulaMode);
                 }
             }
             else
             {
-                opStack[++argIndex] = new FormulaNodes.SheetErrorNode(enum151_0, block);
+                opStack[++argIndex] = new FormulaNodes.SheetErrorNode(operandKind, block);
             }
             return true;
         }
@@ -199,13 +199,13 @@ internal sealed partial class CalcEngine : CalcBase
                     // is set to the reference argument kind. Other operators set the value kind
                     // unless the state is already const_13.
                     hasResult |= allowImplicit;
-                    enum182_0 = ArgumentKind.Reference;
+                    expectedArgKind = ArgumentKind.Reference;
                     break;
                 default:
-                    if (enum182_0 != ArgumentKind.const_13)
+                    if (expectedArgKind != ArgumentKind.const_13)
                     {
                         hasResult |= allowImplicit;
-                        enum182_0 = ArgumentKind.const_9;
+                        expectedArgKind = ArgumentKind.const_9;
                     }
                     break;
             }
@@ -221,7 +221,7 @@ internal sealed partial class CalcEngine : CalcBase
         {
             if (currentPrecedence == level)
             {
-                FunctionKind op = enum151_0;
+                FunctionKind op = operandKind;
                 Int32 count = opCount;
                 // The operator and the pending-operator count are captured before the token moves
                 // on, because reading the operand overwrites both.
@@ -229,12 +229,12 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     // The argument state is changed only while the operand is being converted,
                     // then restored so that the outer context keeps its own kind.
-                    ArgumentKind savedKind = enum182_0;
+                    ArgumentKind savedKind = expectedArgKind;
                     Boolean savedHasResult = hasResult;
                     UpdateStateFor(op);
                     FormulaNodes.FormulaNode.smethod_2(ref this, ref opStack[argIndex]);
                     hasResult = savedHasResult;
-                    enum182_0 = savedKind;
+                    expectedArgKind = savedKind;
                     FormulaNodes.FormulaNode operand = opStack[argIndex];
                     if (op == FunctionKind.UnaryMinus)
                     {
@@ -291,9 +291,9 @@ internal sealed partial class CalcEngine : CalcBase
                 {
                     // The percent operator is postfix. It takes no right operand, so it is handled
                     // in the branch below and reads the next operator at once.
-                    if (enum151_0 != FunctionKind.Percent)
+                    if (operandKind != FunctionKind.Percent)
                     {
-                        FunctionKind op = enum151_0;
+                        FunctionKind op = operandKind;
                         Int32 count = opCount;
                         // When the right operand fails, the whole parse fails. The left operand
                         // stays on the stack, so callers must discard the stack after a false
@@ -302,7 +302,7 @@ internal sealed partial class CalcEngine : CalcBase
                         {
                             return false;
                         }
-                        ArgumentKind savedKind = enum182_0;
+                        ArgumentKind savedKind = expectedArgKind;
                         Boolean savedHasResult = hasResult;
                         UpdateStateFor(op);
                         FormulaNodes.FormulaNode.smethod_2(ref this, ref opStack[argIndex]);
@@ -313,7 +313,7 @@ internal sealed partial class CalcEngine : CalcBase
                         argIndex--;
                         FormulaNodes.FormulaNode.smethod_2(ref this, ref opStack[argIndex]);
                         hasResult = savedHasResult;
-                        enum182_0 = savedKind;
+                        expectedArgKind = savedKind;
                         switch (op)
                         {
                             case FunctionKind.Add:
@@ -388,12 +388,12 @@ internal sealed partial class CalcEngine : CalcBase
                     }
                     else
                     {
-                        ArgumentKind savedKind = enum182_0;
+                        ArgumentKind savedKind = expectedArgKind;
                         Boolean savedHasResult = hasResult;
-                        UpdateStateFor(enum151_0);
+                        UpdateStateFor(operandKind);
                         FormulaNodes.FormulaNode.smethod_2(ref this, ref opStack[argIndex]);
                         hasResult = savedHasResult;
-                        enum182_0 = savedKind;
+                        expectedArgKind = savedKind;
                         opStack[argIndex] = new FormulaNodes.PercentNode(opStack[argIndex]);
                         FlushCurrentShift();
                         // After a percent operator, another operator must follow or the input must
@@ -416,32 +416,32 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 // Inside a frame the link is looked up by the current text alone. Otherwise it is
                 // keyed by the book text together with the name text.
-                link = document.ResolveBookLink(struct97_0.BookName, false);
+                link = document.ResolveBookLink(referenceParser.BookName, false);
             }
             else
             {
-                FormulaNodes.DdeOleLinkSource key = new FormulaNodes.DdeOleLinkSource(struct97_0.BookPath, struct97_0.BookName);
+                FormulaNodes.DdeOleLinkSource key = new FormulaNodes.DdeOleLinkSource(referenceParser.BookPath, referenceParser.BookName);
                 link = document.GetSheetState().AddDdeLink(key);
             }
             FormulaNodes.ArrayFormulaBlock block = document.method_52().method_22(link, null, null, false);
             // Both the block and the area are registered with the compiler before the node is
             // pushed.
-            compiler.struct89_0.method_1(block);
+            compiler.parseReferences.method_1(block);
             FormulaNodes.AreaReference.ItemSetDeltaRecord record = link.GetOrCreateCacheData();
-            FormulaNodes.AreaReference area = record.method_21(0, struct97_0.struct103_1);
+            FormulaNodes.AreaReference area = record.method_21(0, referenceParser.struct103_1);
             // When the name is not yet in the link's cache, an entry is created, so a reference to
             // an unknown external name still yields a node.
             if (area == null)
             {
-                area = record.method_24(0, struct97_0.struct103_1, null, null, FormulaNodes.AreaReference.LinkedNameKind.LinkItem);
+                area = record.method_24(0, referenceParser.struct103_1, null, null, FormulaNodes.AreaReference.LinkedNameKind.LinkItem);
             }
-            compiler.struct89_0.method_1(area);
+            compiler.parseReferences.method_1(area);
             opStack[++argIndex] = new FormulaNodes.AreaReferenceNode(FunctionKind.NameX, block, area, null, null);
         }
 
         private Boolean TryResolveFunctionName()
         {
-            FormulaNodes.FunctionBase function = CalcEngine.struct46_0.Find(struct97_0.struct103_1);
+            FormulaNodes.FunctionBase function = CalcEngine.functionsByName.Find(referenceParser.struct103_1);
             // Only functions with an id up to 379 are accepted here. Higher ids fall through as
             // unresolved.
             if (function != null && function.functionId <= 379)
@@ -449,7 +449,7 @@ internal sealed partial class CalcEngine : CalcBase
                 functionInfo = function;
                 // Functions with a fixed argument count map to kind 33, and those with a variable
                 // count map to kind 34.
-                enum151_0 = (FunctionKind)(function.minArgs == function.maxArgs ? 33 : 34);
+                operandKind = (FunctionKind)(function.minArgs == function.maxArgs ? 33 : 34);
                 return true;
             }
             return false;
@@ -459,23 +459,23 @@ internal sealed partial class CalcEngine : CalcBase
         {
             // The parser state is cleared before every token so that no flags from the previous
             // token carry over.
-            struct97_0 = default(ReferenceParser);
-            enum151_0 = struct97_0.ParseOutcome(GetGraph(), ref struct103_0, columnBase, columnOffset, refStyle, allowImplicit);
-            if (enum151_0 != 0)
+            referenceParser = default(ReferenceParser);
+            operandKind = referenceParser.ParseOutcome(GetGraph(), ref struct103_0, columnBase, columnOffset, refStyle, allowImplicit);
+            if (operandKind != 0)
             {
                 // A reference with a suffix that is not yet resolved is bound to the context
                 // cell's sheet in this result mode, unless spaces are allowed. Its kind is then
                 // switched to the sheet-qualified kind.
-                if (GetResultKind() == CalcMode2.Normal && struct97_0.SuffixPresent() && !struct97_0.Resolved && !allowSpaces)
+                if (GetResultKind() == CalcMode2.Normal && referenceParser.SuffixPresent() && !referenceParser.Resolved && !allowSpaces)
                 {
-                    struct97_0.BindSheet(contextCell);
-                    if (enum151_0 == FunctionKind.Reference)
+                    referenceParser.BindSheet(contextCell);
+                    if (operandKind == FunctionKind.Reference)
                     {
-                        enum151_0 = FunctionKind.Reference3D;
+                        operandKind = FunctionKind.Reference3D;
                     }
                     else
                     {
-                        enum151_0 = FunctionKind.Area3D;
+                        operandKind = FunctionKind.Area3D;
                     }
                 }
                 return true;
@@ -540,7 +540,7 @@ internal sealed partial class CalcEngine : CalcBase
             {
                 return false;
             }
-            enum151_0 = FunctionKind.String;
+            operandKind = FunctionKind.String;
             return true;
         }
 
@@ -723,9 +723,9 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal readonly WorkbookContext Book;
 
-        internal RunStore.RangeCursor struct69_1;
+        internal RunStore.RangeCursor conditionCursor;
 
-        internal DateHelper struct78_0;
+        internal DateHelper dateParts;
 
         internal CellRange struct96_0;
 
@@ -764,12 +764,12 @@ internal sealed partial class CalcEngine : CalcBase
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
         internal ref RunningTotal Statistics => ref this.runningTotal;
 
-        // The date parts of a serial are read through struct78_0 under these names as well.
+        // The date parts of a serial are read through dateParts under these names as well.
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref DateHelper DateParts => ref this.struct78_0;
+        internal ref DateHelper DateParts => ref this.dateParts;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref DateHelper dateHelper => ref this.struct78_0;
+        internal ref DateHelper dateHelper => ref this.dateParts;
 
         /// <summary>The text buffer (struct98_0), as the text functions name it.</summary>
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
@@ -784,7 +784,7 @@ internal sealed partial class CalcEngine : CalcBase
         internal ref FormulaNodes.ArgumentTypes.FormulaSerializer Writer => ref this.Serializer;
 
         [System.Diagnostics.CodeAnalysis.UnscopedRef]
-        internal ref FormulaNodes.ArgumentTypes.FormulaSerializer struct52_1 => ref this.Serializer;
+        internal ref FormulaNodes.ArgumentTypes.FormulaSerializer TokenWriter => ref this.Serializer;
 
         internal NumberFormat2.RenderState Render;
 
@@ -798,7 +798,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Int32 BufferCapacity;
 
-        internal RunStore.RangeCursor struct69_2;
+        internal RunStore.RangeCursor nextRunCursor;
 
         internal FormulaNodes.EvaluatorBase LastNode;
 
@@ -816,7 +816,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Boolean IsArrayMode;
 
-        internal FormulaNodes.ResultWriter class1215_0;
+        internal FormulaNodes.ResultWriter scratchWriter;
 
         internal FormulaNodes.ArgumentTypes.FormulaSerializer SavedSerializer;
 
@@ -834,7 +834,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         private NumberFormat2 cachedFormula;
 
-        private CallFrame[] struct86_0;
+        private CallFrame[] callFrames;
 
         private Int32 frameCount;
 
@@ -913,13 +913,13 @@ internal sealed partial class CalcEngine : CalcBase
             this.ParentIndex = 0;
             this.evalCursor = default(RunStore.RangeCursor);
             this.Cursor = default(RunStore.RunCursor);
-            this.struct69_1 = RunStore.RangeCursor.smethod_0();
+            this.conditionCursor = RunStore.RangeCursor.smethod_0();
             this.ColumnEnd = 0;
             this.ArgumentCount = 0;
             this.cachedFormula = null;
             this.IsFinal = false;
             this.currentRow = 0;
-            this.struct86_0 = null;
+            this.callFrames = null;
             this.frameCount = 0;
             this.frameCapacity = 0;
             this.currentReference = null;
@@ -930,7 +930,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.activeSheet = null;
             this.cachedContext = null;
             this.activeFormula = null;
-            this.struct78_0 = default(DateHelper);
+            this.dateParts = default(DateHelper);
             this.struct96_0 = default(CellRange);
             this.TargetSheet = null;
             this.changed = false;
@@ -955,7 +955,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.Tolerance = 0.0;
             // The buffer capacity starts at 1024.
             this.BufferCapacity = 1024;
-            this.struct69_2 = RunStore.RangeCursor.smethod_0();
+            this.nextRunCursor = RunStore.RangeCursor.smethod_0();
             this.FirstNumber = 0.0;
             this.PreviousNumber = 0.0;
             this.DateSerial = 0.0;
@@ -987,7 +987,7 @@ internal sealed partial class CalcEngine : CalcBase
             this.depthLimit = 0;
             this.struct98_0 = CharBuffer.Empty;
             this.IsArrayMode = false;
-            this.class1215_0 = new FormulaNodes.ResultWriter();
+            this.scratchWriter = new FormulaNodes.ResultWriter();
             this.Scope = null;
             this.SavedSerializer = default(FormulaNodes.ArgumentTypes.FormulaSerializer);
             this.HasDeferred = false;

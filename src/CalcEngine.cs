@@ -48,7 +48,7 @@ internal sealed partial class CalcEngine : CalcBase
 		internal BlockNode DirtyCells;
 		internal BlockNode CurrentCell;
 		internal static FormulaNodes.FunctionBase[] FunctionTable;
-		internal static FormulaNodes.FunctionBase.FunctionBaseTable struct46_0;
+		internal static FormulaNodes.FunctionBase.FunctionBaseTable functionsByName;
 		internal static FormulaNodes.FunctionDefinition.ArgumentTable argumentTable;
 		internal Snapshot snapshot;
 		internal CellLocation cellLocation;
@@ -59,8 +59,8 @@ internal sealed partial class CalcEngine : CalcBase
 		private SpreadsheetGear.CustomFunctions.Function lastFunction;
 		private bool isEvaluating;
 		private bool DisableSharing;
-		internal FormulaNodes.CellRangeNode.ArrayState struct61_0;
-		internal FormulaNodes.CellRangeNode.ArrayState struct61_1;
+		internal FormulaNodes.CellRangeNode.ArrayState startLock;
+		internal FormulaNodes.CellRangeNode.ArrayState endLock;
 
 		internal readonly FormulaNodes.NumericConstantNode BlankValue = new FormulaNodes.NumericConstantNode.BlankNode();
 

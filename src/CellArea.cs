@@ -233,9 +233,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     }
                 }
 
-                internal InteriorFormat(Workbook2 A_0, FormatState A_1)
+                internal InteriorFormat(Workbook2 book, FormatState A_1)
                 {
-                    workbook = A_0;
+                    workbook = book;
                     target = A_1;
                 }
 
@@ -928,42 +928,42 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             /// <summary>
             /// The AddRef taken here is paired with Release, which Dispose runs for every entry.
             /// </summary>
-            internal void AddPendingFormula(Worksheet2 A_0, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode A_4)
+            internal void AddPendingFormula(Worksheet2 sheet, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode node)
             {
                 if (pendingFormulas == null)
                 {
                     pendingFormulas = new List<PendingFormula>();
                 }
-                PendingFormula pending = new PendingFormula(A_0, A_1, A_2, A_3, A_4);
+                PendingFormula pending = new PendingFormula(sheet, A_1, A_2, A_3, node);
                 pendingFormulas.Add(pending);
-                A_4.AddRef();
+                node.AddRef();
             }
 
             /// <summary>
-            /// A_2 may be null; then no AddRef is taken and Release skips it, but Apply still
+            /// node may be null; then no AddRef is taken and Release skips it, but Apply still
             /// passes the null on.
             /// </summary>
-            internal void AddPendingSink(WorkbookContext A_0, FormulaNodes.IDataSeriesSink A_1, FormulaNodes.FormulaNode A_2)
+            internal void AddPendingSink(WorkbookContext context, FormulaNodes.IDataSeriesSink A_1, FormulaNodes.FormulaNode node)
             {
                 if (pendingSinks == null)
                 {
                     pendingSinks = new List<PendingSink>();
                 }
-                PendingSink pending = new PendingSink(A_0, A_1, A_2);
+                PendingSink pending = new PendingSink(context, A_1, node);
                 pendingSinks.Add(pending);
-                if (A_2 != null)
+                if (node != null)
                 {
-                    A_2.AddRef();
+                    node.AddRef();
                 }
             }
 
-            internal void AddPendingFill(Worksheet2 A_0, int A_1, int A_2, ref RunStore.RunFilter A_3)
+            internal void AddPendingFill(Worksheet2 sheet, int A_1, int A_2, ref RunStore.RunFilter filter)
             {
                 if (pendingFills == null)
                 {
                     pendingFills = new List<FillWriter>();
                 }
-                FillWriter pending = new FillWriter(A_0, A_1, A_2, ref A_3);
+                FillWriter pending = new FillWriter(sheet, A_1, A_2, ref filter);
                 pendingFills.Add(pending);
             }
 
@@ -1004,13 +1004,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 private Worksheet2 worksheet;
                 private FormulaNodes.FormulaNode formula;
 
-                internal PendingFormula(Worksheet2 A_0, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode A_4)
+                internal PendingFormula(Worksheet2 sheet, int A_1, int A_2, int A_3, FormulaNodes.FormulaNode node)
                 {
-                    worksheet = A_0;
+                    worksheet = sheet;
                     calcEngine = worksheet.GetCalcEngine();
                     position = new CellPosition(A_1, A_2);
                     rowCount = A_3;
-                    formula = A_4;
+                    formula = node;
                 }
 
                 internal void Release()
@@ -1064,11 +1064,11 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 private FormulaNodes.IDataSeriesSink sink;
                 private FormulaNodes.FormulaNode formula;
 
-                internal PendingSink(WorkbookContext A_0, FormulaNodes.IDataSeriesSink A_1, FormulaNodes.FormulaNode A_2)
+                internal PendingSink(WorkbookContext context, FormulaNodes.IDataSeriesSink A_1, FormulaNodes.FormulaNode node)
                 {
-                    workbookSet = A_0;
+                    workbookSet = context;
                     sink = A_1;
-                    formula = A_2;
+                    formula = node;
                 }
 
                 internal void Release()
@@ -1097,28 +1097,28 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 /// What is kept depends on kind; only Formula and Text take something that Release
                 /// must give back.
                 /// </summary>
-                internal FillWriter(Worksheet2 A_0, int A_1, int A_2, ref RunStore.RunFilter A_3)
+                internal FillWriter(Worksheet2 sheet, int A_1, int A_2, ref RunStore.RunFilter filter)
                 {
-                    worksheet = A_0;
+                    worksheet = sheet;
                     position = new CellPosition(A_1, A_2);
-                    RunStore store = A_0.GetColumnRuns(A_2);
-                    kind = A_3.Kind;
+                    RunStore store = sheet.GetColumnRuns(A_2);
+                    kind = filter.Kind;
                     switch (kind)
                     {
                         case RunStore.RunKind.Number:
-                            fillValue = A_3.Number;
+                            fillValue = filter.Number;
                             break;
                         case RunStore.RunKind.Formula:
-                            fillSource = A_3.method_7(A_0.method_69());
+                            fillSource = filter.method_7(sheet.method_69());
                             fillSource.AddRef();
                             break;
                         case RunStore.RunKind.Text:
-                            SetFillCount(A_3.Index);
+                            SetFillCount(filter.Index);
                             // Release passes this same count to ReleaseAndNotify.
                             store.Sheet().ApplyFormat(GetFillCount(), store, A_1);
                             break;
                         case RunStore.RunKind.Boolean:
-                            SetFillOffset(A_3.GetCode());
+                            SetFillOffset(filter.GetCode());
                             break;
                     }
                 }

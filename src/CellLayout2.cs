@@ -295,20 +295,20 @@ internal class CellLayout2 : ShapeElement
     /// The cell is laid out again into the shared draw cache and compared with the current layout.
     /// Only formula cells are checked, and only while the value still holds a formula.
     /// </summary>
-    internal bool HasDisplayChange(RenderState A_0)
+    internal bool HasDisplayChange(RenderState renderState)
     {
         if (this.HasFormula()) {
-            SpreadsheetGear.Advanced.Cells.IValue loc_2 = A_0.GetValues()[this.Row(), this.Column()];
+            SpreadsheetGear.Advanced.Cells.IValue loc_2 = renderState.GetValues()[this.Row(), this.Column()];
             if (loc_2 != null && loc_2.HasFormula) {
-                SpreadsheetGear.IRange loc_3 = A_0.GetRange()[this.Row(), this.Column()];
-                CellLayout2 loc_4 = A_0.GetDrawCache();
+                SpreadsheetGear.IRange loc_3 = renderState.GetRange()[this.Row(), this.Column()];
+                CellLayout2 loc_4 = renderState.GetDrawCache();
                 // SetStart receives ColumnStart first and RowStart second, and these return
                 // startRow and startColumn, so the start fields are restored as they are.
                 loc_4.SetStart(this.ColumnStart(), this.RowStart());
                 loc_4.SetPosition(this.Row(), this.Column());
                 loc_4.Place(this.Left(), this.Top(), this.Width(), this.Height());
-                loc_4.ApplyAlignment(A_0, loc_3, loc_2);
-                loc_4.LayoutText(A_0, loc_3);
+                loc_4.ApplyAlignment(renderState, loc_3, loc_2);
+                loc_4.LayoutText(renderState, loc_3);
                 // Plain content on both sides is compared as strings; anything else is compared
                 // through the full text format.
                 if (this.textFormat.GetText().IsEmpty()) {
@@ -336,12 +336,12 @@ internal class CellLayout2 : ShapeElement
         return;
     }
 
-    internal void ApplyAlignment(RenderState A_0, SpreadsheetGear.IRange A_1, SpreadsheetGear.Advanced.Cells.IValue A_2)
+    internal void ApplyAlignment(RenderState renderState, SpreadsheetGear.IRange A_1, SpreadsheetGear.Advanced.Cells.IValue A_2)
     {
         SpreadsheetGear.Advanced.Cells.ValueType loc_4 = A_2.Type;
         bool loc_5 = loc_4 == SpreadsheetGear.Advanced.Cells.ValueType.Text;
         bool loc_6 = A_2.HasFormula;
-        bool loc_1 = A_0.HasEmbeddedObjects();
+        bool loc_1 = renderState.HasEmbeddedObjects();
         bool loc_7 = false;
         bool loc_9 = false;
         bool loc_10 = false;
@@ -467,7 +467,7 @@ internal class CellLayout2 : ShapeElement
             }
             // A right-aligned or indented cell loses both edge marks when it shrinks to fit
             // without rotation, or when its cell is dirty in the render state.
-            if ((loc_16 || loc_17) && (loc_14 || loc_15) && ((this.IsShrinkToFit() && loc_11 == 0) || A_0.IsCellDirty(this.Row(), this.Column()))) {
+            if ((loc_16 || loc_17) && (loc_14 || loc_15) && ((this.IsShrinkToFit() && loc_11 == 0) || renderState.IsCellDirty(this.Row(), this.Column()))) {
                 loc_15 = false;
                 loc_14 = false;
             }
@@ -498,18 +498,18 @@ internal class CellLayout2 : ShapeElement
         return;
     }
 
-    internal void LayoutText(RenderState A_0, SpreadsheetGear.IRange A_1)
+    internal void LayoutText(RenderState renderState, SpreadsheetGear.IRange A_1)
     {
-        RenderContext loc_1 = A_0.GetItem();
-        Worksheet2 loc_2 = A_0.GetSheet();
+        RenderContext loc_1 = renderState.GetItem();
+        Worksheet2 loc_2 = renderState.GetSheet();
         this.ApplyFontToSelection(A_1.Font);
-        if (A_0.HasEmbeddedObjects()) {
+        if (renderState.HasEmbeddedObjects()) {
             // Under embedded objects the formula is shown unless it is hidden and the sheet
             // protects its contents.
             if (!A_1.FormulaHidden || !loc_2.ProtectContents) {
                 this.SetText(A_1.Formula, false);
             }
-            this.UpdateBounds(A_0);
+            this.UpdateBounds(renderState);
             return;
         }
         bool loc_3 = this.get_IsRotated();
@@ -518,7 +518,7 @@ internal class CellLayout2 : ShapeElement
             loc_3 = true;
         }
         bool loc_4 = this.IsText();
-        bool loc_5 = this.textFormat.RenderCell(loc_2, this.row, this.column, A_0.HasRowLinks(), loc_13);
+        bool loc_5 = this.textFormat.RenderCell(loc_2, this.row, this.column, renderState.HasRowLinks(), loc_13);
         if (loc_5) {
             if (this.HasOverlays()) {
                 CharBuffer.TextRun[] loc_6 = null;
@@ -528,7 +528,7 @@ internal class CellLayout2 : ShapeElement
                     // When text runs are applied and more than one style results, layout stops
                     // here. The run styling is kept and no fill or fit checks are done.
                     if (this.get_StyleIndex() > 1) {
-                        this.UpdateBounds(A_0);
+                        this.UpdateBounds(renderState);
                         return;
                     }
                 }
@@ -548,7 +548,7 @@ internal class CellLayout2 : ShapeElement
             if (loc_11) {
                 // When conditional formatting reports so, printing is suppressed for the whole
                 // render state.
-                A_0.SetPrintSuppressed(true);
+                renderState.SetPrintSuppressed(true);
             }
             loc_8 = (FontStyle2)(((int)loc_8 & ~11) | ((int)loc_9 & 11));
             if (loc_10 == SpreadsheetGear.UnderlineStyle.Single) {
@@ -569,7 +569,7 @@ internal class CellLayout2 : ShapeElement
             if (this.textFormat.GetCharCount() > 0) {
                 this.set_IsMultiline(false);
             }
-            this.UpdateBounds(A_0);
+            this.UpdateBounds(renderState);
             int loc_16 = 0;
             bool loc_17 = this.get_HorizontalAlign() == SpreadsheetGear.HAlign.Fill;
             if (this.textFormat.GetCharCount() > 0) {
@@ -582,7 +582,7 @@ internal class CellLayout2 : ShapeElement
                     this.textFormat.SetText(new CharBuffer(loc_12));
                     this.textFormat.AddChar(1, this.textFormat.GetText().CharAt(0));
                     this.SetText(loc_12, loc_15);
-                    this.UpdateBounds(A_0);
+                    this.UpdateBounds(renderState);
                 }
                 int loc_18 = this.textFormat.GetCharCount();
                 int loc_19 = 0;
@@ -590,7 +590,7 @@ internal class CellLayout2 : ShapeElement
                 // A locked cell with Fill alignment measures against the width returned by
                 // AdvanceRows for this column instead of its own width.
                 if (this.IsLocked() && loc_17) {
-                    loc_20 = A_0.AdvanceRows(this.column);
+                    loc_20 = renderState.AdvanceRows(this.column);
                 }
                 double loc_21 = this.get_LeftLimit();
                 double loc_22 = this.get_Left();
@@ -607,7 +607,7 @@ internal class CellLayout2 : ShapeElement
                     loc_16++;
                     loc_12 = this.textFormat.GetText().ToString();
                     this.SetText(loc_12, loc_15);
-                    this.UpdateBounds(A_0);
+                    this.UpdateBounds(renderState);
                     // A step that did not move the left edge means the text stopped growing, so
                     // the loop ends instead of spinning.
                     if (loc_13 ? this.get_Left() <= loc_22 : this.get_LeftLimit() <= loc_21) {
@@ -657,7 +657,7 @@ internal class CellLayout2 : ShapeElement
                             if (loc_27 != loc_16) {
                                 loc_12 = this.textFormat.GetText().ToString();
                                 this.SetText(loc_12, loc_15);
-                                this.UpdateBounds(A_0);
+                                this.UpdateBounds(renderState);
                             }
                         }
                     }
@@ -671,7 +671,7 @@ internal class CellLayout2 : ShapeElement
                     loc_16--;
                     loc_12 = this.textFormat.GetText().ToString();
                     this.SetText(loc_12, loc_15);
-                    this.UpdateBounds(A_0);
+                    this.UpdateBounds(renderState);
                 }
             }
             // Shortening is tried only when no fill was applied. A failed RenderScaled leaves loc_5
@@ -683,7 +683,7 @@ internal class CellLayout2 : ShapeElement
                     }
                     loc_12 = this.textFormat.GetText().ToString();
                     this.SetText(loc_12, loc_15);
-                    this.UpdateBounds(A_0);
+                    this.UpdateBounds(renderState);
                 }
             }
             if (loc_5 && this.get_IsAutoSized()) {
@@ -693,7 +693,7 @@ internal class CellLayout2 : ShapeElement
                         loc_12 = this.textFormat.GetText().ToString();
                         this.SetText(loc_12, loc_15);
                     }
-                    this.RepeatText(A_0, this.get_Content(), loc_3, loc_13);
+                    this.RepeatText(renderState, this.get_Content(), loc_3, loc_13);
                 }
                 else if (loc_15 && this.get_IsMultiline() && A_1.WrapText) {
                     this.ApplyWrapping(true, true);
@@ -708,12 +708,12 @@ internal class CellLayout2 : ShapeElement
             if (loc_13) {
                 this.set_VerticalAlign(SpreadsheetGear.VAlign.Center);
             }
-            this.RepeatText(A_0, "#", loc_3, loc_13);
+            this.RepeatText(renderState, "#", loc_3, loc_13);
         }
         return;
     }
 
-    internal void UpdateBounds(RenderState A_0)
+    internal void UpdateBounds(RenderState renderState)
     {
         if (this.get_IsFixedPosition()) {
             if (this.get_IsOutlined()) {
@@ -752,18 +752,18 @@ internal class CellLayout2 : ShapeElement
                     }
                 }
                 else {
-                    loc_3 = A_0.GetRotationAngle();
+                    loc_3 = renderState.GetRotationAngle();
                 }
                 this.set_WidthLimit(loc_3);
             }
         }
-        this.AcceptVisitor(A_0.GetItem());
+        this.AcceptVisitor(renderState.GetItem());
         return;
     }
 
-    internal void ClearPending(RenderState A_0)
+    internal void ClearPending(RenderState renderState)
     {
-        base.Remove(A_0.GetItem(), SortOrder2.Unsorted);
+        base.Remove(renderState.GetItem(), SortOrder2.Unsorted);
         this.IsPending(false);
         return;
     }
@@ -813,7 +813,7 @@ internal class CellLayout2 : ShapeElement
         return;
     }
 
-    private void RepeatText(RenderState A_0, string A_1, bool A_2, bool A_3)
+    private void RepeatText(RenderState renderState, string A_1, bool A_2, bool A_3)
     {
         this.textFormat.Reset();
         double loc_1 = 0;
@@ -821,7 +821,7 @@ internal class CellLayout2 : ShapeElement
         while (this.textFormat.text.Length() + A_1.Length <= 65535) {
             this.textFormat.text.Append(A_1);
             this.SetText(this.textFormat.text.ToString(), false);
-            this.UpdateBounds(A_0);
+            this.UpdateBounds(renderState);
             // The piece that made the text overflow is removed again, so the result always fits;
             // the 65535 cap bounds the content length.
             if (A_2 ? this.get_Width() > this.Height() : this.get_WidthLimit() > this.Width()) {
@@ -931,25 +931,25 @@ internal class CellLayout2 : ShapeElement
             return new CellLayout2();
         }
 
-        internal bool AnyDisplayChange(RenderState A_0)
+        internal bool AnyDisplayChange(RenderState renderState)
         {
             for (int loc_1 = 0; loc_1 < this.Count; loc_1 += 1) {
-                if (this[loc_1].HasDisplayChange(A_0)) {
+                if (this[loc_1].HasDisplayChange(renderState)) {
                     return true;
                 }
             }
             return false;
         }
 
-        internal void UpdateCells(RenderState A_0)
+        internal void UpdateCells(RenderState renderState)
         {
-            RenderContext loc_1 = A_0.GetItem();
-            SheetRenderer loc_2 = A_0.GetHost();
+            RenderContext loc_1 = renderState.GetItem();
+            SheetRenderer loc_2 = renderState.GetHost();
             PivotItemList loc_3 = loc_2.GetGridRenderer();
             BorderRenderer loc_4 = loc_2.GetCommentRenderer();
-            RangeIndex loc_5 = A_0.GetDirtyList();
-            bool loc_6 = A_0.IsBlocked();
-            DrawStatus loc_7 = A_0.GetCellState();
+            RangeIndex loc_5 = renderState.GetDirtyList();
+            bool loc_6 = renderState.IsBlocked();
+            DrawStatus loc_7 = renderState.GetCellState();
             bool loc_8 = false;
             bool loc_9 = false;
             bool loc_10 = false;
@@ -974,9 +974,9 @@ internal class CellLayout2 : ShapeElement
                 // the comment renderer; no other handling applies to them.
                 if (loc_12.IsBorderCell()) {
                     if (loc_6) {
-                        loc_12.ClearPending(A_0);
+                        loc_12.ClearPending(renderState);
                     }
-                    loc_4.ApplyBorderRange(A_0, loc_12.GetBounds());
+                    loc_4.ApplyBorderRange(renderState, loc_12.GetBounds());
                     continue;
                 }
                 if (loc_12.IsOverflowing2()) {
@@ -991,14 +991,14 @@ internal class CellLayout2 : ShapeElement
                                 loc_3.Add2(loc_12);
                             }
                         }
-                        loc_4.ApplyBorderRange(A_0, loc_12.GetBounds());
+                        loc_4.ApplyBorderRange(renderState, loc_12.GetBounds());
                     }
                     continue;
                 }
                 // A cell is cleared only while blocked, and then only when everything changed or
                 // its position is in the dirty list.
                 if (loc_6 && (loc_9 || loc_5.Contains(loc_12.ColumnStart(), loc_12.RowStart()))) {
-                    loc_12.ClearPending(A_0);
+                    loc_12.ClearPending(renderState);
                 }
             }
             return;

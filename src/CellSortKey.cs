@@ -4,8 +4,8 @@ internal struct CellSortKey : System.IComparable<CellSortKey> {
     /// <summary>
     /// Leaves the record null, so SetLayout must run before any getter or CompareTo.
     /// </summary>
-    internal CellSortKey(Worksheet2 A_0) {
-        worksheet = A_0;
+    internal CellSortKey(Worksheet2 sheet) {
+        worksheet = sheet;
         cellRecord = null;
     }
     internal void SetLayout(Worksheet2.CellRecord A_0) {

@@ -1191,7 +1191,7 @@ internal struct CharBuffer
         Insert(index, value, count);
     }
 
-    internal string method_107(int start, int count)
+    internal string SubstringAt(int start, int count)
     {
         return ToString(start, count);
     }

@@ -1009,11 +1009,11 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     /// Releases owned objects first and then drops every reference. GetChartModel depends on
     /// groups, so the group cannot be used afterwards.
     /// </summary>
-    internal void ReleaseResources(Worksheet2 A_0)
+    internal void ReleaseResources(Worksheet2 sheet)
     {
         seriesCollection.ReleaseSeries();
-        defaultDataLabel.Detach(A_0);
-        dataLabels.Detach(A_0);
+        defaultDataLabel.Detach(sheet);
+        dataLabels.Detach(sheet);
         RemovePieSettings();
         RemoveDropLines();
         RemoveHiLoLines();
@@ -2414,7 +2414,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     /// markup schema defines these children as an ordered sequence, so the order of the writes
     /// below must be kept.
     /// </summary>
-    private void WriteSeriesChart(ElementWriter2 A_0)
+    private void WriteSeriesChart(ElementWriter2 writer)
     {
         ChartAdapter chart = GetChartModel();
         ChartElementType element = GetChartKindFromModel();
@@ -2423,10 +2423,10 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         string elementName = GetChartElementName(element);
         bool is3D = chart.Is3D();
         bool isOfPie = (flags & SeriesFlags.OfPie) != 0;
-        A_0.WriteStartNsElement("c", elementName);
+        writer.WriteStartNsElement("c", elementName);
         if ((flags & SeriesFlags.BarDirection) != 0)
         {
-            A_0.WriteNsValueElement("c", "barDir", horizontal ? "bar" : "col");
+            writer.WriteNsValueElement("c", "barDir", horizontal ? "bar" : "col");
         }
         // Plain grouping (area, line) has only standard, stacked and percentStacked. Bar grouping
         // below adds clustered.
@@ -2448,7 +2448,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             {
                 grouping = "standard";
             }
-            A_0.WriteNsValueElement("c", "grouping", grouping);
+            writer.WriteNsValueElement("c", "grouping", grouping);
         }
         if ((flags & SeriesFlags.BarGrouping) != 0)
         {
@@ -2472,7 +2472,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             {
                 grouping = "clustered";
             }
-            A_0.WriteNsValueElement("c", "grouping", grouping);
+            writer.WriteNsValueElement("c", "grouping", grouping);
         }
         if ((flags & SeriesFlags.RadarStyle) != 0)
         {
@@ -2489,7 +2489,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     radarStyle = "standard";
                     break;
             }
-            A_0.WriteNsValueElement("c", "radarStyle", radarStyle);
+            writer.WriteNsValueElement("c", "radarStyle", radarStyle);
         }
         if ((flags & SeriesFlags.ScatterStyle) != 0)
         {
@@ -2515,38 +2515,38 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     scatterStyle = "smooth";
                     break;
             }
-            A_0.WriteNsValueElement("c", "scatterStyle", scatterStyle);
+            writer.WriteNsValueElement("c", "scatterStyle", scatterStyle);
         }
         if (isOfPie)
         {
-            pieSettings.WriteOfPieType(A_0);
+            pieSettings.WriteOfPieType(writer);
         }
         // Wireframe is written only when the surface is not filled; leaving it out means filled.
         if ((flags & SeriesFlags.Wireframe) != 0 && !filled)
         {
-            A_0.WriteBoolValueElementNs("c", "wireframe", true);
+            writer.WriteBoolValueElementNs("c", "wireframe", true);
         }
         if ((flags & SeriesFlags.VaryColors) != 0)
         {
-            A_0.WriteBoolValueElementNs("c", "varyColors", varyByCategories);
+            writer.WriteBoolValueElementNs("c", "varyColors", varyByCategories);
         }
-        GetSeriesCollection().WriteSeries(A_0, this, seriesKind);
+        GetSeriesCollection().WriteSeries(writer, this, seriesKind);
         if ((flags & SeriesFlags.DropLines) != 0 && dropLines != null)
         {
-            dropLines.WriteTo(A_0, "dropLines");
+            dropLines.WriteTo(writer, "dropLines");
         }
         if ((flags & SeriesFlags.HiLoLines) != 0 && hiLoLines != null)
         {
-            hiLoLines.WriteTo(A_0, "hiLowLines");
+            hiLoLines.WriteTo(writer, "hiLowLines");
         }
         if ((flags & SeriesFlags.UpDownBars) != 0 && upDownBars != null)
         {
-            upDownBars.WriteUpDownBars(A_0);
+            upDownBars.WriteUpDownBars(writer);
         }
         if ((flags & SeriesFlags.BandFormats) != 0)
         {
-            A_0.WriteStartNsElement("c", "bandFmts");
-            A_0.CloseElement();
+            writer.WriteStartNsElement("c", "bandFmts");
+            writer.CloseElement();
         }
         if ((flags & SeriesFlags.GapWidth) != 0)
         {
@@ -2554,7 +2554,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             // value.
             if (isOfPie || gapWidth != 150)
             {
-                A_0.WriteNsIntValue4("c", "gapWidth", gapWidth);
+                writer.WriteNsIntValue4("c", "gapWidth", gapWidth);
             }
         }
         if ((flags & SeriesFlags.GapDepth) != 0)
@@ -2563,67 +2563,67 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             // Same default-omission rule as gap width: 150 is the reader's default for gapDepth.
             if (gapDepth != 150)
             {
-                A_0.WriteNsIntValue4("c", "gapDepth", gapDepth);
+                writer.WriteNsIntValue4("c", "gapDepth", gapDepth);
             }
         }
         // Zero overlap is the reader's default and is not written.
         if ((flags & SeriesFlags.Overlap) != 0 && overlap != 0)
         {
-            A_0.WriteNsIntValue2("c", "overlap", overlap);
+            writer.WriteNsIntValue2("c", "overlap", overlap);
         }
         if ((flags & SeriesFlags.Shape) != 0)
         {
-            seriesStyle.GetBarShape().WriteShape(A_0);
+            seriesStyle.GetBarShape().WriteShape(writer);
         }
         if ((flags & SeriesFlags.Marker) != 0 && seriesStyle.GetMarker().IsVisible())
         {
-            A_0.WriteBoolValueElementNs("c", "marker", true);
+            writer.WriteBoolValueElementNs("c", "marker", true);
         }
         if ((flags & SeriesFlags.Smooth) != 0)
         {
-            seriesStyle.GetFlags3().WriteSmooth(A_0);
+            seriesStyle.GetFlags3().WriteSmooth(writer);
         }
         // Bubble groups always write scale and the negative-bubble flag. sizeRepresents is written
         // only for Width, because the reader defaults to area.
         if ((flags & SeriesFlags.Bubble) != 0)
         {
-            A_0.WriteNsIntValue3("c", "bubbleScale", bubbleScale);
-            A_0.WriteBoolValueElementNs("c", "showNegBubbles", showNegativeBubbles);
+            writer.WriteNsIntValue3("c", "bubbleScale", bubbleScale);
+            writer.WriteBoolValueElementNs("c", "showNegBubbles", showNegativeBubbles);
             if (sizeRepresents != SpreadsheetGear.Charts.SizeRepresents.Area)
             {
-                A_0.WriteNsValueElement("c", "sizeRepresents", "w");
+                writer.WriteNsValueElement("c", "sizeRepresents", "w");
             }
         }
         if (isOfPie)
         {
-            pieSettings.WriteSplitType(A_0);
-            pieSettings.WriteSecondPieSize(A_0);
+            pieSettings.WriteSplitType(writer);
+            pieSettings.WriteSecondPieSize(writer);
         }
         if ((flags & SeriesFlags.FirstSliceAngle) != 0)
         {
             // Always written for elements that carry it, even at 0.
-            A_0.WriteNsIntValue4("c", "firstSliceAng", firstSliceAngle);
+            writer.WriteNsIntValue4("c", "firstSliceAng", firstSliceAngle);
         }
         if ((flags & SeriesFlags.HoleSize) != 0)
         {
-            A_0.WriteNsIntValue1("c", "holeSize", holeSize);
+            writer.WriteNsIntValue1("c", "holeSize", holeSize);
         }
         if ((flags & SeriesFlags.SeriesLines) != 0 && seriesLines != null)
         {
-            seriesLines.WriteTo(A_0, "serLines");
+            seriesLines.WriteTo(writer, "serLines");
         }
         // Axis ids are written in order category, value, then the series axis for 3D charts. All
         // three come from this group's axis group.
         if ((flags & SeriesFlags.AxisIds) != 0)
         {
-            GetCategoryAxis().WriteAxisId(A_0);
-            GetValueAxis().WriteAxisId(A_0);
+            GetCategoryAxis().WriteAxisId(writer);
+            GetValueAxis().WriteAxisId(writer);
             if (is3D)
             {
-                GetAxis(AxisType.Series).WriteAxisId(A_0);
+                GetAxis(AxisType.Series).WriteAxisId(writer);
             }
         }
-        A_0.CloseElement();
+        writer.CloseElement();
     }
 
     /// <summary>
@@ -2661,23 +2661,23 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     /// showLeaderLines false does not remove existing leader lines; it only avoids creating them. A
     /// leaderLines element creates them even without showLeaderLines.
     /// </summary>
-    internal void ReadLeaderLines(ElementReader A_0)
+    internal void ReadLeaderLines(ElementReader reader)
     {
-        string name = A_0.GetLocalName();
+        string name = reader.GetLocalName();
         if (name == "showLeaderLines")
         {
-            if (A_0.ReadToggleElement())
+            if (reader.ReadToggleElement())
             {
                 GetOrCreateLeaderLines(true);
             }
         }
         else if (name == "leaderLines")
         {
-            GetOrCreateLeaderLines(true).AttachToElement(A_0);
+            GetOrCreateLeaderLines(true).AttachToElement(reader);
         }
         else
         {
-            A_0.ReportError();
+            reader.ReportError();
         }
     }
 
@@ -2685,7 +2685,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     /// Always writes showLeaderLines. It is true only for Pie and Pie3D kinds that own leader
     /// lines. The leaderLines formatting follows only when NeedsWrite reports something to write.
     /// </summary>
-    internal void WriteLeaderLines(ElementWriter2 A_0)
+    internal void WriteLeaderLines(ElementWriter2 writer)
     {
         bool written = false;
         if (leaderLines != null)
@@ -2694,22 +2694,22 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             if (kind == ChartKind.Pie || kind == ChartKind.Pie3D)
             {
                 written = true;
-                A_0.WriteBoolValueElementNs("c", "showLeaderLines", true);
+                writer.WriteBoolValueElementNs("c", "showLeaderLines", true);
                 if (leaderLines.GetChartFormat().NeedsWrite(true, false, true))
                 {
-                    leaderLines.WriteTo(A_0, "leaderLines");
+                    leaderLines.WriteTo(writer, "leaderLines");
                 }
             }
         }
         if (!written)
         {
-            A_0.WriteBoolValueElementNs("c", "showLeaderLines", false);
+            writer.WriteBoolValueElementNs("c", "showLeaderLines", false);
         }
     }
 
-    private void ReadGapWidth(ElementReader A_0)
+    private void ReadGapWidth(ElementReader reader)
     {
-        gapWidth = (ushort)A_0.ReadBoundedIntVal(0, 500, 150);
+        gapWidth = (ushort)reader.ReadBoundedIntVal(0, 500, 150);
     }
 
     /// <summary>
@@ -3055,24 +3055,24 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         return chartFamily;
     }
 
-    internal void LoadBarSettings(BiffRecordWriter A_0)
+    internal void LoadBarSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Area);
-        ushort flags = A_0.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         // Flags word: bit 0 stacked, bit 1 stacked100, bit 2 shadow.
         stacked = (flags & 1) != 0;
         stacked100 = (flags & 2) != 0;
         hasShadow = (flags & 4) != 0;
     }
 
-    internal void LoadColumnSettings(BiffRecordWriter A_0)
+    internal void LoadColumnSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Bar);
         // The binary record stores overlap negated. A stored -100 becomes overlap 100, and
         // SaveChartGroup negates again on write.
-        overlap = (short)(-A_0.ReadInt16());
-        gapWidth = A_0.ReadUInt16();
-        ushort flags = A_0.ReadUInt16();
+        overlap = (short)(-reader.ReadInt16());
+        gapWidth = reader.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         // Flags word: bit 0 horizontal, bit 1 stacked, bit 2 stacked100, bit 3 shadow.
         horizontal = (flags & 1) != 0;
         stacked = (flags & 2) != 0;
@@ -3086,9 +3086,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         GetOrCreatePieSettings(false).LoadPieSettings(A_0);
     }
 
-    internal void LoadSecondPieSettings(BiffRecordWriter A_0)
+    internal void LoadSecondPieSettings(BiffRecordWriter reader)
     {
-        pieSettings.LoadCustomSplit(A_0);
+        pieSettings.LoadCustomSplit(reader);
     }
 
     internal void LoadVaryColors(ushort A_0, int A_1)
@@ -3099,23 +3099,23 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         axisGroup = A_1;
     }
 
-    internal void LoadLineSettings(BiffRecordWriter A_0)
+    internal void LoadLineSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Line);
-        ushort flags = A_0.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         stacked = (flags & 1) != 0;
         stacked100 = (flags & 2) != 0;
         hasShadow = (flags & 4) != 0;
     }
 
-    internal void LoadDoughnutSettings(BiffRecordWriter A_0)
+    internal void LoadDoughnutSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Pie);
         // A hole size of 0 keeps the group a plain pie (HasHoleSize false). Flags bit 0 is shadow,
         // and bit 1 creates leader lines.
-        firstSliceAngle = A_0.ReadUInt16();
-        holeSize = A_0.ReadUInt16();
-        ushort flags = A_0.ReadUInt16();
+        firstSliceAngle = reader.ReadUInt16();
+        holeSize = reader.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         hasShadow = (flags & 1) != 0;
         if ((flags & 2) != 0)
         {
@@ -3123,42 +3123,42 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         }
     }
 
-    internal void LoadRadarSettings(BiffRecordWriter A_0)
+    internal void LoadRadarSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Radar);
         // filled is cleared here. LoadFilledRadarSettings sets it after calling this method, so
         // that order must stay.
         filled = false;
-        ushort flags = A_0.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         SetHasRadarAxisLabels((flags & 1) != 0);
         hasShadow = (flags & 2) != 0;
         // Kept only so SaveChartGroup can write the same value back into the radar record.
-        radarReserved = A_0.ReadUInt16();
+        radarReserved = reader.ReadUInt16();
     }
 
-    internal void LoadFilledRadarSettings(BiffRecordWriter A_0)
+    internal void LoadFilledRadarSettings(BiffRecordWriter reader)
     {
-        LoadRadarSettings(A_0);
+        LoadRadarSettings(reader);
         filled = true;
     }
 
-    internal void LoadBubbleSettings(BiffRecordWriter A_0)
+    internal void LoadBubbleSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Scatter);
-        bubbleScale = A_0.ReadUInt16();
+        bubbleScale = reader.ReadUInt16();
         // Cast straight from the stored word, with no range check.
-        sizeRepresents = (SpreadsheetGear.Charts.SizeRepresents)A_0.ReadUInt16();
-        ushort flags = A_0.ReadUInt16();
+        sizeRepresents = (SpreadsheetGear.Charts.SizeRepresents)reader.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         // Flags word: bit 0 bubble, bit 1 show negative bubbles, bit 2 shadow.
         isBubble = (flags & 1) != 0;
         showNegativeBubbles = (flags & 2) != 0;
         hasShadow = (flags & 4) != 0;
     }
 
-    internal void LoadSurfaceSettings(BiffRecordWriter A_0)
+    internal void LoadSurfaceSettings(BiffRecordWriter reader)
     {
         SetChartFamily(ChartFamily.Surface);
-        ushort flags = A_0.ReadUInt16();
+        ushort flags = reader.ReadUInt16();
         // Flags word: bit 0 filled, bit 1 3D shading.
         filled = (flags & 1) != 0;
         has3DShading = (flags & 2) != 0;
@@ -3173,20 +3173,20 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     /// legend (group 0 only), up/down bars, chart lines, optional series style record, end of
     /// block. The loaders read the family records with the same field order and bit layouts.
     /// </summary>
-    internal void SaveChartGroup(BiffRecordWriter A_0)
+    internal void SaveChartGroup(BiffRecordWriter writer)
     {
-        A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.ChartFormat);
+        writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ChartFormat);
         // Sixteen reserved bytes precede the flags word (bit 0 vary colors) and the group index.
-        A_0.WritePadding(16);
+        writer.WritePadding(16);
         ushort formatFlags = 0;
         if (varyByCategories)
         {
             formatFlags |= 1;
         }
-        A_0.WriteUInt16(formatFlags);
-        A_0.WriteUInt16(index);
-        A_0.FinishRecord();
-        A_0.WriteWindow2();
+        writer.WriteUInt16(formatFlags);
+        writer.WriteUInt16(index);
+        writer.FinishRecord();
+        writer.WriteWindow2();
         bool is3D = GetChartModel().Is3D();
         bool writeShape = false;
         bool writeExplosion = false;
@@ -3194,7 +3194,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         switch (family)
         {
             case ChartFamily.Area:
-                A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Area);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Area);
                 ushort areaFlags = 0;
                 if (stacked)
                 {
@@ -3208,15 +3208,15 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     areaFlags |= 4;
                 }
-                A_0.WriteUInt16(areaFlags);
-                A_0.FinishRecord();
+                writer.WriteUInt16(areaFlags);
+                writer.FinishRecord();
                 break;
             case ChartFamily.Bar:
-                A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Bar);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Bar);
                 // Overlap is written negated, mirroring LoadColumnSettings: overlap 100 is stored
                 // as -100.
-                A_0.WriteShort(-overlap);
-                A_0.WriteUInt16(gapWidth);
+                writer.WriteShort(-overlap);
+                writer.WriteUInt16(gapWidth);
                 ushort barFlags = 0;
                 if (horizontal)
                 {
@@ -3234,16 +3234,16 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     barFlags |= 8;
                 }
-                A_0.WriteUInt16(barFlags);
-                A_0.FinishRecord();
+                writer.WriteUInt16(barFlags);
+                writer.FinishRecord();
                 // A bar shape record is needed only for 3D bars with a non-default shape.
                 writeShape = is3D && seriesStyle.GetBarShape().GetShape() != default(BarShape);
                 break;
             case ChartFamily.OfPie:
-                pieSettings.SavePieSettings(A_0);
+                pieSettings.SavePieSettings(writer);
                 break;
             case ChartFamily.Line:
-                A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Line);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Line);
                 ushort lineFlags = 0;
                 if (stacked)
                 {
@@ -3257,14 +3257,14 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     lineFlags |= 4;
                 }
-                A_0.WriteUInt16(lineFlags);
-                A_0.FinishRecord();
+                writer.WriteUInt16(lineFlags);
+                writer.FinishRecord();
                 writeSmooth = !is3D && seriesStyle.GetFlags3().GetSmooth();
                 break;
             case ChartFamily.Pie:
-                A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Pie);
-                A_0.WriteUInt16(firstSliceAngle);
-                A_0.WriteUInt16(holeSize);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Pie);
+                writer.WriteUInt16(firstSliceAngle);
+                writer.WriteUInt16(holeSize);
                 ushort pieFlags = 0;
                 if (hasShadow)
                 {
@@ -3274,15 +3274,15 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     pieFlags |= 2;
                 }
-                A_0.WriteUInt16(pieFlags);
-                A_0.FinishRecord();
+                writer.WriteUInt16(pieFlags);
+                writer.FinishRecord();
                 // Explosion is taken from the group-level style here, not from a series.
                 writeExplosion = seriesStyle.GetExplosion().HasExplosion();
                 break;
             case ChartFamily.Radar:
                 // Filled and unfilled radar use different record types with the same body. Loading
                 // the filled one goes through LoadFilledRadarSettings.
-                A_0.WriteRecordHeader(filled ? BiffRecordWriter.RecordType2.RadarArea : BiffRecordWriter.RecordType2.Radar);
+                writer.WriteRecordHeader(filled ? BiffRecordWriter.RecordType2.RadarArea : BiffRecordWriter.RecordType2.Radar);
                 ushort radarFlags = 0;
                 if (GetHasRadarAxisLabels())
                 {
@@ -3292,14 +3292,14 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     radarFlags |= 2;
                 }
-                A_0.WriteUInt16(radarFlags);
-                A_0.WriteUInt16(radarReserved);
-                A_0.FinishRecord();
+                writer.WriteUInt16(radarFlags);
+                writer.WriteUInt16(radarReserved);
+                writer.FinishRecord();
                 break;
             case ChartFamily.Scatter:
-                A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Scatter);
-                A_0.WriteUInt16(bubbleScale);
-                A_0.WriteUInt16((int)sizeRepresents);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Scatter);
+                writer.WriteUInt16(bubbleScale);
+                writer.WriteUInt16((int)sizeRepresents);
                 ushort scatterFlags = 0;
                 if (isBubble)
                 {
@@ -3313,12 +3313,12 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     scatterFlags |= 4;
                 }
-                A_0.WriteUInt16(scatterFlags);
-                A_0.FinishRecord();
+                writer.WriteUInt16(scatterFlags);
+                writer.FinishRecord();
                 writeSmooth = !is3D && seriesStyle.GetFlags3().GetSmooth();
                 break;
             case ChartFamily.Surface:
-                A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Surface);
+                writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Surface);
                 ushort surfaceFlags = 0;
                 if (filled)
                 {
@@ -3328,43 +3328,43 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 {
                     surfaceFlags |= 2;
                 }
-                A_0.WriteUInt16(surfaceFlags);
-                A_0.FinishRecord();
+                writer.WriteUInt16(surfaceFlags);
+                writer.FinishRecord();
                 break;
         }
-        GetChartModel().GetView3DImpl().WriteBinary(A_0, this);
+        GetChartModel().GetView3DImpl().WriteBinary(writer, this);
         // Only the group at index 0 carries the legend records.
         if (index == 0 && GetChartModel().HasLegend)
         {
-            GetChartModel().GetLegend().WriteBinary(A_0);
+            GetChartModel().GetLegend().WriteBinary(writer);
         }
         if (upDownBars != null)
         {
-            upDownBars.SaveUpDownBars(A_0);
+            upDownBars.SaveUpDownBars(writer);
         }
         // The Tristate value tags the kind of line that follows: Unset drop lines, True hi-low
         // lines, False series lines, Mixed leader lines. Lines that do not exist write nothing.
-        SaveChartLine(A_0, Tristate.Unset, dropLines);
-        SaveChartLine(A_0, Tristate.True, hiLoLines);
-        SaveChartLine(A_0, Tristate.False, seriesLines);
-        SaveChartLine(A_0, Tristate.Mixed, leaderLines);
+        SaveChartLine(writer, Tristate.Unset, dropLines);
+        SaveChartLine(writer, Tristate.True, hiLoLines);
+        SaveChartLine(writer, Tristate.False, seriesLines);
+        SaveChartLine(writer, Tristate.Mixed, leaderLines);
         if (writeShape | writeExplosion | writeSmooth)
         {
             // One record covers shape, explosion and smoothing. The last argument is true when no
             // shape record is needed.
-            seriesStyle.WriteRecord(A_0, 0, !writeShape);
+            seriesStyle.WriteRecord(writer, 0, !writeShape);
         }
-        A_0.WriteEndOfBlock();
+        writer.WriteEndOfBlock();
     }
 
-    private void SaveChartLine(BiffRecordWriter A_0, Tristate A_1, ChartLinesFormat A_2)
+    private void SaveChartLine(BiffRecordWriter writer, Tristate A_1, ChartLinesFormat A_2)
     {
         if (A_2 != null)
         {
-            A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.ChartLine);
-            A_0.WriteUInt16((int)A_1);
-            A_0.FinishRecord();
-            A_2.Render(A_0);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.ChartLine);
+            writer.WriteUInt16((int)A_1);
+            writer.FinishRecord();
+            A_2.Render(writer);
         }
     }
 
@@ -3374,78 +3374,78 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
     /// Sub-objects missing in the source are removed here. Series are not copied; this group's list
     /// refilters from the chart by the copied index.
     /// </summary>
-    private void CopyFrom(ChartContext A_0, FormulaNodes.ChartEventArgs A_1)
+    private void CopyFrom(ChartContext source, FormulaNodes.ChartEventArgs args)
     {
-        has3DShading = A_0.has3DShading;
-        axisGroup = A_0.axisGroup;
-        if (A_0.pieSettings != null)
+        has3DShading = source.has3DShading;
+        axisGroup = source.axisGroup;
+        if (source.pieSettings != null)
         {
-            GetOrCreatePieSettings(false).CopyFrom(A_0.pieSettings);
+            GetOrCreatePieSettings(false).CopyFrom(source.pieSettings);
         }
         else
         {
             RemovePieSettings();
         }
-        bubbleScale = A_0.bubbleScale;
-        isBubble = A_0.isBubble;
-        showNegativeBubbles = A_0.showNegativeBubbles;
-        sizeRepresents = A_0.sizeRepresents;
-        family = A_0.family;
-        seriesStyle.CopyFrom(A_0.seriesStyle);
-        defaultDataLabel.CopyFrom(A_0.defaultDataLabel, A_1);
-        dataLabels.CopyFrom(A_0.dataLabels, A_1);
-        holeSize = A_0.holeSize;
-        if (A_0.dropLines != null)
+        bubbleScale = source.bubbleScale;
+        isBubble = source.isBubble;
+        showNegativeBubbles = source.showNegativeBubbles;
+        sizeRepresents = source.sizeRepresents;
+        family = source.family;
+        seriesStyle.CopyFrom(source.seriesStyle);
+        defaultDataLabel.CopyFrom(source.defaultDataLabel, args);
+        dataLabels.CopyFrom(source.dataLabels, args);
+        holeSize = source.holeSize;
+        if (source.dropLines != null)
         {
-            GetOrCreateDropLines(false).CopyFormatFrom(A_0.dropLines);
+            GetOrCreateDropLines(false).CopyFormatFrom(source.dropLines);
         }
         else
         {
             RemoveDropLines();
         }
-        filled = A_0.filled;
-        gapWidth = A_0.gapWidth;
-        if (A_0.hiLoLines != null)
+        filled = source.filled;
+        gapWidth = source.gapWidth;
+        if (source.hiLoLines != null)
         {
-            GetOrCreateHiLoLines(false).CopyFormatFrom(A_0.hiLoLines);
+            GetOrCreateHiLoLines(false).CopyFormatFrom(source.hiLoLines);
         }
         else
         {
             RemoveHiLoLines();
         }
-        index = A_0.index;
-        if (A_0.leaderLines != null)
+        index = source.index;
+        if (source.leaderLines != null)
         {
-            GetOrCreateLeaderLines(false).CopyFormatFrom(A_0.leaderLines);
+            GetOrCreateLeaderLines(false).CopyFormatFrom(source.leaderLines);
         }
         else
         {
             RemoveLeaderLines();
         }
-        overlap = A_0.overlap;
-        radarReserved = A_0.radarReserved;
-        if (A_0.seriesLines != null)
+        overlap = source.overlap;
+        radarReserved = source.radarReserved;
+        if (source.seriesLines != null)
         {
-            GetOrCreateSeriesLines(false).CopyFormatFrom(A_0.seriesLines);
+            GetOrCreateSeriesLines(false).CopyFormatFrom(source.seriesLines);
         }
         else
         {
             RemoveSeriesLines();
         }
-        hasShadow = A_0.hasShadow;
-        stacked = A_0.stacked;
-        stacked100 = A_0.stacked100;
-        firstSliceAngle = A_0.firstSliceAngle;
-        horizontal = A_0.horizontal;
-        if (A_0.upDownBars != null)
+        hasShadow = source.hasShadow;
+        stacked = source.stacked;
+        stacked100 = source.stacked100;
+        firstSliceAngle = source.firstSliceAngle;
+        horizontal = source.horizontal;
+        if (source.upDownBars != null)
         {
-            GetOrCreateUpDownBars(false).CopyPair(A_0.upDownBars);
+            GetOrCreateUpDownBars(false).CopyPair(source.upDownBars);
         }
         else
         {
             RemoveUpDownBars();
         }
-        varyByCategories = A_0.varyByCategories;
+        varyByCategories = source.varyByCategories;
         // Drops both caches so type info and the series list are rebuilt from the copied fields.
         ApplyChangeFlags(ShadowFlags.AllShadow);
     }
@@ -3675,15 +3675,15 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             owner = null;
         }
 
-        internal void CopyFrom(PieSettings A_0)
+        internal void CopyFrom(PieSettings source)
         {
-            useDefaultSplit = A_0.useDefaultSplit;
-            secondPieSize = A_0.secondPieSize;
-            splitPercent = A_0.splitPercent;
-            splitPosition = A_0.splitPosition;
-            splitType = A_0.splitType;
-            splitValue = A_0.splitValue;
-            ofPieKind = A_0.ofPieKind;
+            useDefaultSplit = source.useDefaultSplit;
+            secondPieSize = source.secondPieSize;
+            splitPercent = source.splitPercent;
+            splitPosition = source.splitPosition;
+            splitType = source.splitType;
+            splitValue = source.splitValue;
+            ofPieKind = source.ofPieKind;
         }
 
         internal void ResetDefaults()
@@ -3697,9 +3697,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             useDefaultSplit = true;
         }
 
-        internal void ReadOfPieType(ElementReader A_0)
+        internal void ReadOfPieType(ElementReader reader)
         {
-            switch (A_0.ReadStringVal("pie"))
+            switch (reader.ReadStringVal("pie"))
             {
                 case "bar":
                     ofPieKind = Justification.Right;
@@ -3708,12 +3708,12 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     ofPieKind = Justification.Centre;
                     break;
                 default:
-                    A_0.ReportError();
+                    reader.ReportError();
                     break;
             }
         }
 
-        internal void WriteOfPieType(ElementWriter2 A_0)
+        internal void WriteOfPieType(ElementWriter2 writer)
         {
             string type;
             if (ofPieKind == Justification.Right)
@@ -3724,7 +3724,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             {
                 type = "pie";
             }
-            A_0.WriteNsValueElement("c", "ofPieType", type);
+            writer.WriteNsValueElement("c", "ofPieType", type);
         }
 
         /// <summary>
@@ -3732,14 +3732,14 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// reported. The labels are stored on the group's first series, and nothing is read into an
         /// empty group.
         /// </summary>
-        internal void ReadCustomSplit(ElementReader A_0)
+        internal void ReadCustomSplit(ElementReader reader)
         {
-            A_0.SkipAttributes();
+            reader.SkipAttributes();
             if (splitType != ChartSplitType.Custom)
             {
-                A_0.ReportError();
+                reader.ReportError();
             }
-            owner.GetSeriesCollection().ReadSeriesLabels(A_0);
+            owner.GetSeriesCollection().ReadSeriesLabels(reader);
         }
 
         /// <summary>
@@ -3747,15 +3747,15 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// taken as a position. Position is checked against 0..32000 and percent against 0..100.
         /// Reading continues after a reported error.
         /// </summary>
-        internal void ReadSplitPosition(ElementReader A_0)
+        internal void ReadSplitPosition(ElementReader reader)
         {
-            double value = A_0.ReadDoubleVal();
+            double value = reader.ReadDoubleVal();
             switch (splitType)
             {
                 case ChartSplitType.Position:
                     if (value < 0d || value > 32000d)
                     {
-                        A_0.ReportError();
+                        reader.ReportError();
                     }
                     splitPosition = (ushort)value;
                     break;
@@ -3765,7 +3765,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                 case ChartSplitType.PercentValue:
                     if (value < 0d || value > 100d)
                     {
-                        A_0.ReportError();
+                        reader.ReportError();
                     }
                     splitPercent = (ushort)value;
                     break;
@@ -3776,9 +3776,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// "auto" restores the default split without SetSplitType, so the writer leaves splitType
         /// and splitPos out.
         /// </summary>
-        internal void ReadSplitType(ElementReader A_0)
+        internal void ReadSplitType(ElementReader reader)
         {
-            switch (A_0.ReadStringVal("auto"))
+            switch (reader.ReadStringVal("auto"))
             {
                 case "auto":
                     useDefaultSplit = true;
@@ -3797,7 +3797,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                     SetSplitType(ChartSplitType.Value);
                     break;
                 default:
-                    A_0.ReportError();
+                    reader.ReportError();
                     break;
             }
         }
@@ -3807,7 +3807,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// series' labels in place of splitPos. Any type other than Position, PercentValue or
         /// Custom is written as "val".
         /// </summary>
-        internal void WriteSplitType(ElementWriter2 A_0)
+        internal void WriteSplitType(ElementWriter2 writer)
         {
             if (!useDefaultSplit)
             {
@@ -3833,24 +3833,24 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
                         custom = true;
                         break;
                 }
-                A_0.WriteNsValueElement("c", "splitType", type);
+                writer.WriteNsValueElement("c", "splitType", type);
                 if (custom)
                 {
-                    owner.GetSeriesCollection().WriteSeriesLabels(A_0);
+                    owner.GetSeriesCollection().WriteSeriesLabels(writer);
                     return;
                 }
-                A_0.WriteNsDoubleValue("c", "splitPos", position);
+                writer.WriteNsDoubleValue("c", "splitPos", position);
             }
         }
 
-        internal void ReadSecondPieSize(ElementReader A_0)
+        internal void ReadSecondPieSize(ElementReader reader)
         {
-            SetSecondPieSize(A_0.ReadBoundedIntVal(5, 200, 75));
+            SetSecondPieSize(reader.ReadBoundedIntVal(5, 200, 75));
         }
 
-        internal void WriteSecondPieSize(ElementWriter2 A_0)
+        internal void WriteSecondPieSize(ElementWriter2 writer)
         {
-            A_0.WriteNsIntValue4("c", "secondPieSize", secondPieSize);
+            writer.WriteNsIntValue4("c", "secondPieSize", secondPieSize);
         }
 
         /// <summary>
@@ -3872,40 +3872,40 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             owner.hasShadow = (flags & 1) != 0;
         }
 
-        internal void SavePieSettings(BiffRecordWriter A_0)
+        internal void SavePieSettings(BiffRecordWriter writer)
         {
-            A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.BopPop);
-            A_0.WriteByte((int)ofPieKind);
-            A_0.WriteByte(useDefaultSplit ? 1 : 0);
-            A_0.WriteUInt16((int)splitType);
-            A_0.WriteUInt16(splitPosition);
-            A_0.WriteUInt16(splitPercent);
-            A_0.WriteUInt16(secondPieSize);
-            A_0.WriteUInt16(owner.gapWidth);
-            A_0.WriteDouble(splitValue);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BopPop);
+            writer.WriteByte((int)ofPieKind);
+            writer.WriteByte(useDefaultSplit ? 1 : 0);
+            writer.WriteUInt16((int)splitType);
+            writer.WriteUInt16(splitPosition);
+            writer.WriteUInt16(splitPercent);
+            writer.WriteUInt16(secondPieSize);
+            writer.WriteUInt16(owner.gapWidth);
+            writer.WriteDouble(splitValue);
             ushort flags = 0;
             if (owner.hasShadow)
             {
                 flags |= 1;
             }
-            A_0.WriteUInt16(flags);
-            A_0.FinishRecord();
+            writer.WriteUInt16(flags);
+            writer.FinishRecord();
             // Custom split labels follow the record only for Custom. LoadSecondPieSettings reads
             // them back.
             if (splitType == ChartSplitType.Custom)
             {
-                owner.GetSeriesCollection().SaveSeriesLabels(A_0);
+                owner.GetSeriesCollection().SaveSeriesLabels(writer);
             }
         }
 
-        internal void LoadCustomSplit(BiffRecordWriter A_0)
+        internal void LoadCustomSplit(BiffRecordWriter reader)
         {
-            owner.GetSeriesCollection().LoadSeriesLabels(A_0);
+            owner.GetSeriesCollection().LoadSeriesLabels(reader);
         }
 
-        internal PieSettings(ChartContext A_0)
+        internal PieSettings(ChartContext context)
         {
-            owner = A_0;
+            owner = context;
         }
     }
 
@@ -4002,9 +4002,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// from here may call GetChartTypeInfo, including ResolveChartType, IsCategorySeries and
         /// the series collection. If one did, it would construct another ChartTypeInfo and recurse.
         /// </summary>
-        internal ChartTypeInfo(ChartContext A_0)
+        internal ChartTypeInfo(ChartContext context)
         {
-            owner = A_0;
+            owner = context;
             dropLinesFlag = false;
             yErrorBars = false;
             xErrorBars = false;
@@ -4198,9 +4198,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// Releases every group and then the collection itself. The collection must not be used
         /// afterwards.
         /// </summary>
-        internal void ReleaseGroups(Worksheet2 A_0)
+        internal void ReleaseGroups(Worksheet2 sheet)
         {
-            ReleaseAll(A_0);
+            ReleaseAll(sheet);
             list = null;
             chartModel = null;
         }
@@ -4270,7 +4270,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// <summary>
         /// Builds fresh groups owned by this collection, one per source group, in the same order.
         /// </summary>
-        internal void CopyGroups(ChartGroupCollection A_0, FormulaNodes.ChartEventArgs A_1)
+        internal void CopyGroups(ChartGroupCollection A_0, FormulaNodes.ChartEventArgs args)
         {
             list.Clear();
             List<ChartContext> source = A_0.list;
@@ -4280,7 +4280,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             {
                 ChartContext sourceGroup = source[i];
                 ChartContext group = new ChartContext(this);
-                group.CopyFrom(sourceGroup, A_1);
+                group.CopyFrom(sourceGroup, args);
                 list.Add(group);
             }
         }
@@ -4511,40 +4511,40 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             }
         }
 
-        internal void WriteGroups(ElementWriter2 A_0)
+        internal void WriteGroups(ElementWriter2 writer)
         {
             for (int count = list.Count, i = 0; i < count; i++)
             {
-                list[i].WriteSeriesChart(A_0);
+                list[i].WriteSeriesChart(writer);
             }
         }
 
         /// <summary>
         /// Writes the binary block of every group on axis group A_1, in list order.
         /// </summary>
-        internal void LoadGroups(BiffRecordWriter A_0, int A_1)
+        internal void LoadGroups(BiffRecordWriter reader, int A_1)
         {
             for (int count = list.Count, i = 0; i < count; i++)
             {
                 ChartContext group = list[i];
                 if (group.axisGroup == A_1)
                 {
-                    group.SaveChartGroup(A_0);
+                    group.SaveChartGroup(reader);
                 }
             }
         }
 
-        private void RemoveGroup(ChartContext A_0)
+        private void RemoveGroup(ChartContext context)
         {
-            A_0.ReleaseResources(chartModel.GetWorksheet());
-            list.Remove(A_0);
+            context.ReleaseResources(chartModel.GetWorksheet());
+            list.Remove(context);
         }
 
-        private void ReleaseAll(Worksheet2 A_0)
+        private void ReleaseAll(Worksheet2 sheet)
         {
             for (int count = list.Count, i = 0; i < count; i++)
             {
-                list[i].ReleaseResources(A_0);
+                list[i].ReleaseResources(sheet);
             }
             list.Clear();
         }
@@ -4765,50 +4765,50 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// Custom split labels live on the group's first series. An empty group reads and writes
         /// nothing.
         /// </summary>
-        internal void ReadSeriesLabels(ElementReader A_0)
+        internal void ReadSeriesLabels(ElementReader reader)
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetPoints().LoadPointsCustomizer(A_0);
+                GetFirstSeries().GetPoints().LoadPointsCustomizer(reader);
             }
         }
 
-        internal void WriteSeriesLabels(ElementWriter2 A_0)
+        internal void WriteSeriesLabels(ElementWriter2 writer)
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetPoints().WriteCustomSplitPoints(A_0);
+                GetFirstSeries().GetPoints().WriteCustomSplitPoints(writer);
             }
         }
 
-        internal void WriteSeries(ElementWriter2 A_0, ChartContext A_1, SeriesChartGroup A_2)
+        internal void WriteSeries(ElementWriter2 writer, ChartContext context, SeriesChartGroup A_2)
         {
             List<ChartRecords> series = GetSeriesList();
             for (int count = series.Count, i = 0; i < count; i++)
             {
-                series[i].WriteSeriesXml(A_0, A_1, A_2);
+                series[i].WriteSeriesXml(writer, context, A_2);
             }
         }
 
-        internal void LoadSeriesLabels(BiffRecordWriter A_0)
+        internal void LoadSeriesLabels(BiffRecordWriter reader)
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetPoints().ReadDataLabelBits(A_0);
+                GetFirstSeries().GetPoints().ReadDataLabelBits(reader);
             }
         }
 
-        internal void SaveSeriesLabels(BiffRecordWriter A_0)
+        internal void SaveSeriesLabels(BiffRecordWriter writer)
         {
             if (HasSeries())
             {
-                GetFirstSeries().GetPoints().WriteDataLabelBits(A_0);
+                GetFirstSeries().GetPoints().WriteDataLabelBits(writer);
             }
         }
 
-        internal SeriesCollection2(ChartContext A_0)
+        internal SeriesCollection2(ChartContext context)
         {
-            owner = A_0;
+            owner = context;
         }
     }
 
@@ -4908,9 +4908,9 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             return kind;
         }
 
-        private void CopyFrom(UpDownBar A_0)
+        private void CopyFrom(UpDownBar source)
         {
-            format.CopyFrom(A_0.format);
+            format.CopyFrom(source.format);
         }
 
         private void Release()
@@ -4937,13 +4937,13 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             });
         }
 
-        private void WriteBars(ElementWriter2 A_0, string A_1)
+        private void WriteBars(ElementWriter2 writer, string A_1)
         {
             if (format.NeedsWriteDefault(true))
             {
-                A_0.WriteStartNsElement("c", A_1);
-                format.WriteShapeDefaults(A_0);
-                A_0.CloseElement();
+                writer.WriteStartNsElement("c", A_1);
+                format.WriteShapeDefaults(writer);
+                writer.CloseElement();
             }
         }
 
@@ -4951,14 +4951,14 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         /// Each bar record carries the group's gap width. Up and down bars share the group's single
         /// gapWidth field.
         /// </summary>
-        private void SaveBars(BiffRecordWriter A_0)
+        private void SaveBars(BiffRecordWriter writer)
         {
-            A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.DropBar);
-            A_0.WriteUInt16(GetChartGroup().gapWidth);
-            A_0.FinishRecord();
-            A_0.WriteWindow2();
-            format.WriteLine(A_0);
-            A_0.WriteEndOfBlock();
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.DropBar);
+            writer.WriteUInt16(GetChartGroup().gapWidth);
+            writer.FinishRecord();
+            writer.WriteWindow2();
+            format.WriteLine(writer);
+            writer.WriteEndOfBlock();
         }
 
         internal UpDownBar(UpDownBarPair A_0, Toggle2 A_1)
@@ -5042,40 +5042,40 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
             /// Gap width is left out at 150, the reader's default. Each bar element is written only
             /// when its format needs writing.
             /// </summary>
-            internal void WriteUpDownBars(ElementWriter2 A_0)
+            internal void WriteUpDownBars(ElementWriter2 writer)
             {
-                A_0.WriteStartNsElement("c", "upDownBars");
+                writer.WriteStartNsElement("c", "upDownBars");
                 if (chartGroup.gapWidth != 150)
                 {
-                    A_0.WriteNsIntValue4("c", "gapWidth", chartGroup.gapWidth);
+                    writer.WriteNsIntValue4("c", "gapWidth", chartGroup.gapWidth);
                 }
-                upBar.WriteBars(A_0, "upBars");
-                downBar.WriteBars(A_0, "downBars");
-                A_0.CloseElement();
+                upBar.WriteBars(writer, "upBars");
+                downBar.WriteBars(writer, "downBars");
+                writer.CloseElement();
             }
 
-            internal void LoadUpDownBars(BiffRecordWriter A_0)
+            internal void LoadUpDownBars(BiffRecordWriter reader)
             {
-                chartGroup.gapWidth = A_0.ReadUInt16();
+                chartGroup.gapWidth = reader.ReadUInt16();
             }
 
             /// <summary>
             /// The up bar is written before the down bar. A loader must read them in the same
             /// order.
             /// </summary>
-            internal void SaveUpDownBars(BiffRecordWriter A_0)
+            internal void SaveUpDownBars(BiffRecordWriter writer)
             {
-                upBar.SaveBars(A_0);
-                downBar.SaveBars(A_0);
+                upBar.SaveBars(writer);
+                downBar.SaveBars(writer);
             }
 
             /// <summary>
             /// The down bar is created Inactive and the up bar Active; the fill and line defaults
             /// depend on that kind.
             /// </summary>
-            internal UpDownBarPair(ChartContext A_0)
+            internal UpDownBarPair(ChartContext context)
             {
-                chartGroup = A_0;
+                chartGroup = context;
                 downBar = new UpDownBar(this, Toggle2.Inactive);
                 upBar = new UpDownBar(this, Toggle2.Active);
             }

@@ -869,9 +869,9 @@ internal class ControlEnums {
 			this.records[i].Release();
 		}
 	}
-	internal void RefreshRecords(FormulaNodes.NodeVisitor A_0) {
+	internal void RefreshRecords(FormulaNodes.NodeVisitor visitor) {
 		for (int i = 0; i < this.records.Count; i++) {
-			this.records[i].Rebind(A_0);
+			this.records[i].Rebind(visitor);
 		}
 	}
 	internal void RemoveRecord(ControlEnums.ControlRecord A_0) {
@@ -918,22 +918,22 @@ internal class ControlEnums {
 		}
 		return context.scratchBuffer.ToString();
 	}
-	internal void SaveTo(BiffRecordWriter A_0) {
+	internal void SaveTo(BiffRecordWriter writer) {
 		this.EnsureCalcState(true, true);
-		A_0.WriteRecordHeader(BiffRecordWriter.RecordType2.Obj);
+		writer.WriteRecordHeader(BiffRecordWriter.RecordType2.Obj);
 		// Flags sub-record: type 21 with length 18, made of three 16-bit words and 12 zero bytes.
 		// The reading constructor reads the three words and skips length - 6.
-		A_0.WriteShort(21);
-		A_0.WriteShort(18);
-		A_0.WriteShort((int)this.objType);
-		A_0.WriteShort(this.objectId);
-		A_0.WriteShort((int)this.flags);
-		A_0.WritePadding(12);
+		writer.WriteShort(21);
+		writer.WriteShort(18);
+		writer.WriteShort((int)this.objType);
+		writer.WriteShort(this.objectId);
+		writer.WriteShort((int)this.flags);
+		writer.WritePadding(12);
 		bool flag = true;
 		for (int i = 0; i < this.records.Count; i++) {
 			// A record that returns true has closed the sub-record stream itself, as ItemList
 			// always does. Later records are not written and no End marker is added.
-			if (this.records[i].Write(A_0, this)) {
+			if (this.records[i].Write(writer, this)) {
 				flag = false;
 				break;
 			}
@@ -941,14 +941,14 @@ internal class ControlEnums {
 		// Stored trailing data takes the place of the End marker.
 		if (this.trailingData == null) {
 			if (flag) {
-				A_0.WriteShort(0);
-				A_0.WritePadding(2);
+				writer.WriteShort(0);
+				writer.WritePadding(2);
 			}
 		} else {
-			A_0.WriteShort((int)this.trailingType);
-			A_0.WriteByteArray(this.trailingData);
+			writer.WriteShort((int)this.trailingType);
+			writer.WriteByteArray(this.trailingData);
 		}
-		A_0.FinishRecord();
+		writer.FinishRecord();
 	}
 	private ControlEnums(DrawingTypes.ShapeImpl A_0) {
 		this.shape = A_0;
@@ -1077,19 +1077,19 @@ internal class ControlEnums {
 		}
 		internal virtual void Rebind(FormulaNodes.NodeVisitor A_0) {
 		}
-		internal virtual bool Write(BiffRecordWriter A_0, ControlEnums A_1) {
-			A_0.WriteShort((int)this.recordType);
-			A_0.WriteShort(this.data.Length);
-			A_0.WriteByteArray(this.data);
+		internal virtual bool Write(BiffRecordWriter writer, ControlEnums A_1) {
+			writer.WriteShort((int)this.recordType);
+			writer.WriteShort(this.data.Length);
+			writer.WriteByteArray(this.data);
 			return false;
 		}
-		internal static int ReadFormula(BiffRecordWriter A_0, out FormulaNodes.FormulaNode A_1) {
+		internal static int ReadFormula(BiffRecordWriter reader, out FormulaNodes.FormulaNode A_1) {
 			// The top bit of the length word is masked off. The return counts the 2-byte length,
 			// the 4 skipped bytes and the formula, so a 9-byte formula gives 15.
-			int length = A_0.ReadUInt16() & 32767;
-			A_0.SkipBytes(4);
+			int length = reader.ReadUInt16() & 32767;
+			reader.SkipBytes(4);
 			if (length != 0) {
-				A_1 = A_0.GetSync().calcEngine.DecodeFormula(length, A_0, null, false, false, CalcMode2.Normal, A_0.GetContext(), true, false, false, false);
+				A_1 = reader.GetSync().calcEngine.DecodeFormula(length, reader, null, false, false, CalcMode2.Normal, reader.GetContext(), true, false, false, false);
 				A_1.AddRef();
 			} else {
 				A_1 = null;
@@ -1109,11 +1109,11 @@ internal class ControlEnums {
 			internal int GetTotalLength() {
 				return 6 + this.GetSize();
 			}
-			internal FormulaSlot(BiffRecordWriter A_0, FormulaNodes.FormulaNode A_1) {
-				if (A_1 != null) {
+			internal FormulaSlot(BiffRecordWriter A_0, FormulaNodes.FormulaNode node) {
+				if (node != null) {
 					FormulaNodes.ArgumentTypes.FormulaSerializer primary;
 					FormulaNodes.ArgumentTypes.FormulaSerializer secondary;
-					A_0.GetSync().calcEngine.EvaluateRelative(A_1, false, false, out primary, out secondary);
+					A_0.GetSync().calcEngine.EvaluateRelative(node, false, false, out primary, out secondary);
 					this.serialized = new Nullable<FormulaNodes.ArgumentTypes.FormulaSerializer>(primary);
 					return;
 				}
@@ -1129,8 +1129,8 @@ internal class ControlEnums {
 		}
 		internal struct ControlFormula {
 			internal FormulaNodes.FormulaNode formula;
-			internal ControlFormula(FormulaNodes.FormulaNode A_0) {
-				this.formula = A_0;
+			internal ControlFormula(FormulaNodes.FormulaNode node) {
+				this.formula = node;
 			}
 			internal ControlFormula(BiffRecordWriter A_0) {
 				int num = A_0.ReadUInt16();
@@ -1144,35 +1144,35 @@ internal class ControlEnums {
 				// byte FormulaField.WriteTo adds.
 				A_0.SkipBytes(num - num2);
 			}
-			internal void Release(CalcEngine A_0) {
+			internal void Release(CalcEngine engine) {
 				if (this.formula != null) {
-					this.formula.vmethod_49(A_0);
+					this.formula.vmethod_49(engine);
 				}
 				this.formula = null;
 			}
-			internal ControlEnums.ControlRecord.ControlFormula Clone(FormulaNodes.ChartEventArgs A_0, Worksheet2 A_1) {
+			internal ControlEnums.ControlRecord.ControlFormula Clone(FormulaNodes.ChartEventArgs args, Worksheet2 sheet) {
 				FormulaNodes.FormulaNode copy = null;
 				if (this.formula != null) {
-					copy = A_0.method_15(this.formula, 0, 0, 0, 0, CalcMode2.Normal, A_1, false);
+					copy = args.method_15(this.formula, 0, 0, 0, 0, CalcMode2.Normal, sheet, false);
 					copy.AddRef();
-					A_0.method_0().ReleaseCallStack();
+					args.method_0().ReleaseCallStack();
 				}
 				return new ControlEnums.ControlRecord.ControlFormula(copy);
 			}
-			internal void Rebind(FormulaNodes.NodeVisitor A_0, Worksheet2 A_1) {
+			internal void Rebind(FormulaNodes.NodeVisitor visitor, Worksheet2 sheet) {
 				if (this.formula != null) {
-					this.SetFormula(A_0.Visit(A_1, 0, 0, 1, false, CalcMode2.Normal, this.formula), A_1.GetCalcEngine());
+					this.SetFormula(visitor.Visit(sheet, 0, 0, 1, false, CalcMode2.Normal, this.formula), sheet.GetCalcEngine());
 				}
 			}
-			internal void SetFormula(FormulaNodes.FormulaNode A_0, CalcEngine A_1) {
-				if (this.formula != A_0) {
-					if (A_0 != null) {
-						A_0.AddRef();
+			internal void SetFormula(FormulaNodes.FormulaNode node, CalcEngine engine) {
+				if (this.formula != node) {
+					if (node != null) {
+						node.AddRef();
 					}
 					if (this.formula != null) {
-						this.formula.vmethod_49(A_1);
+						this.formula.vmethod_49(engine);
 					}
-					this.formula = A_0;
+					this.formula = node;
 				}
 			}
 			internal struct FormulaField {
@@ -1216,8 +1216,8 @@ internal class ControlEnums {
 					A_2.SkipBytes(1);
 				}
 			}
-			internal CellLinkRecord(ControlEnums.RecordType A_0, FormulaNodes.FormulaNode A_1, Worksheet2 A_2) : this(A_2, A_0) {
-				this.formula = A_1;
+			internal CellLinkRecord(ControlEnums.RecordType A_0, FormulaNodes.FormulaNode node, Worksheet2 sheet) : this(sheet, A_0) {
+				this.formula = node;
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			internal override FormulaNodes.FormulaNode GetFormula() {
@@ -1281,8 +1281,8 @@ internal class ControlEnums {
 				}
 				return false;
 			}
-			private CellLinkRecord(Worksheet2 A_0, ControlEnums.RecordType A_1) : base(A_1) {
-				this.worksheet = A_0;
+			private CellLinkRecord(Worksheet2 sheet, ControlEnums.RecordType A_1) : base(A_1) {
+				this.worksheet = sheet;
 			}
 		}
 		internal class ItemListRecord : ControlEnums.ControlRecord {
@@ -1359,7 +1359,7 @@ internal class ControlEnums {
 					throw;
 				}
 			}
-			internal ItemListRecord(Worksheet2 A_0, ControlEnums.ControlRecord.ControlFormula A_1, int A_2, int A_3, int A_4, string[] A_5, ControlEnums.ControlRecord.ItemListRecord.ListStyle A_6, byte[] A_7, ControlEnums.DropDownStyleKind A_8) : this(A_0, A_1, A_2, A_3, A_4, A_5) {
+			internal ItemListRecord(Worksheet2 sheet, ControlEnums.ControlRecord.ControlFormula A_1, int A_2, int A_3, int A_4, string[] A_5, ControlEnums.ControlRecord.ItemListRecord.ListStyle A_6, byte[] A_7, ControlEnums.DropDownStyleKind A_8) : this(sheet, A_1, A_2, A_3, A_4, A_5) {
 				this.style = A_6;
 				this.selectionFlags = ((A_7 == null) ? null : ((byte[])A_7.Clone()));
 				this.action = A_8;
@@ -1367,7 +1367,7 @@ internal class ControlEnums {
 			/// <summary>
 			/// The items array is copied, so the caller keeps its own.
 			/// </summary>
-			internal ItemListRecord(Worksheet2 A_0, ControlEnums.ControlRecord.ControlFormula A_1, int A_2, int A_3, int A_4, string[] A_5) : this(A_0) {
+			internal ItemListRecord(Worksheet2 sheet, ControlEnums.ControlRecord.ControlFormula A_1, int A_2, int A_3, int A_4, string[] A_5) : this(sheet) {
 				this.linkFormula = A_1;
 				this.lineCount = (ushort)A_2;
 				this.selection = (ushort)A_4;
@@ -1690,8 +1690,8 @@ internal class ControlEnums {
 				// Always true, because ItemList closes the sub-record stream in SaveTo.
 				return true;
 			}
-			private ItemListRecord(Worksheet2 A_0) : base(ControlEnums.RecordType.ItemList) {
-				this.worksheet = A_0;
+			private ItemListRecord(Worksheet2 sheet) : base(ControlEnums.RecordType.ItemList) {
+				this.worksheet = sheet;
 			}
 			internal enum ListStyle {
 				Plain,

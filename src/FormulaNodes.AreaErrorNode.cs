@@ -24,8 +24,8 @@ internal partial class FormulaNodes
 
 		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
-			state.struct52_1.WriteKind(this.GetNodeType());
-			state.struct52_1.WriteZeros(8);
+			state.TokenWriter.WriteKind(this.GetNodeType());
+			state.TokenWriter.WriteZeros(8);
 		}
 	}
 }

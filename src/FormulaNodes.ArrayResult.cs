@@ -34,17 +34,17 @@ internal partial class FormulaNodes
 				}
 				case FormulaNodes.ArgumentKind.SheetCell:
 				{
-					this.ResolveCell(ref state).method_92(ref state, ref A_1);
+					this.ResolveCell(ref state).StoreValueAtCursor(ref state, ref A_1);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Union2:
 				{
-					this.ResolveErrorReference(ref state).method_92(ref state, ref A_1);
+					this.ResolveErrorReference(ref state).StoreValueAtCursor(ref state, ref A_1);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.SheetArea:
 				{
-					this.ResolveRange(ref state).method_92(ref state, ref A_1);
+					this.ResolveRange(ref state).StoreValueAtCursor(ref state, ref A_1);
 					return;
 				}
 				case FormulaNodes.ArgumentKind.Reference:

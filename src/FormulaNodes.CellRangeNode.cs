@@ -108,10 +108,10 @@ using System.Threading;
 
 			internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct52_1.WriteKind(this.GetNodeType());
+				A_0.TokenWriter.WriteKind(this.GetNodeType());
 				// The 4 is written after the kind in the same way in SheetErrorNode.Encode, so the
 				// two encodings stay in one shape.
-				A_0.struct52_1.WriteZeros(4);
+				A_0.TokenWriter.WriteZeros(4);
 			}
 		}
 
@@ -232,9 +232,9 @@ using System.Threading;
 
 			internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct52_1.WriteKind(this.GetNodeType());
-				A_0.struct52_1.method_4(this.sheet);
-				A_0.struct52_1.WriteZeros(4);
+				A_0.TokenWriter.WriteKind(this.GetNodeType());
+				A_0.TokenWriter.method_4(this.sheet);
+				A_0.TokenWriter.WriteZeros(4);
 			}
 		}
 
@@ -401,8 +401,8 @@ using System.Threading;
 
 			internal override void WriteBytecode(ref CalcEngine.EvalState A_0)
 			{
-				A_0.struct52_1.WriteKind(this.GetNodeType());
-				A_0.struct52_1.WriteString(ref this.value, true);
+				A_0.TokenWriter.WriteKind(this.GetNodeType());
+				A_0.TokenWriter.WriteString(ref this.value, true);
 			}
 
 			/// <summary>
@@ -1065,10 +1065,10 @@ using System.Threading;
 					{
 						sheet.SetRowFlag(this.end.Column(), false);
 					}
-					this.CreateLock(ref state, sheet, this.ClampStart(row, column), this.start, out engine.struct61_0);
+					this.CreateLock(ref state, sheet, this.ClampStart(row, column), this.start, out engine.startLock);
 					if (wholeSheet)
 					{
-						this.CreateLock(ref state, sheet, this.GetRightEdge(row, column), this.end, out engine.struct61_1);
+						this.CreateLock(ref state, sheet, this.GetRightEdge(row, column), this.end, out engine.endLock);
 					}
 					stopped = this.CalculateRange(ref state, sheet, this.ClampEnd(row, column), A_1);
 				}
@@ -1076,13 +1076,13 @@ using System.Threading;
 				{
 					// The state is read through method_2 before method_1 is called on it, because
 					// the restored flag is taken from the state as it was before the call.
-					bool startFlag = engine.struct61_0.method_2();
+					bool startFlag = engine.startLock.method_2();
 					bool endFlag = false;
-					engine.struct61_0.method_1();
+					engine.startLock.method_1();
 					if (wholeSheet)
 					{
-						endFlag = engine.struct61_1.method_2();
-						engine.struct61_1.method_1();
+						endFlag = engine.endLock.method_2();
+						engine.endLock.method_1();
 					}
 					sheet.SetRowFlag(this.start.Column(), startFlag);
 					if (wholeSheet)
@@ -1106,7 +1106,7 @@ using System.Threading;
 						return true;
 					}
 				}
-				state.Cursor.WithPosition(sheet.GetColumnRuns(position.Column()), position.Row()).method_92(ref state, ref A_3.method_50()[A_3.method_53()]);
+				state.Cursor.WithPosition(sheet.GetColumnRuns(position.Column()), position.Row()).StoreValueAtCursor(ref state, ref A_3.method_50()[A_3.method_53()]);
 				// Clears the flag for the cursor's column after its value is written.
 				sheet.SetRowFlag(A_3.method_58(), false);
 				return false;

@@ -349,9 +349,9 @@ internal partial class FormulaNodes
 			{
 				codeSink.WriteAttribute(ref state);
 			}
-			state.struct52_1.WriteKind(this.GetNodeType());
-			state.struct52_1.WriteByte(this.ArgumentCount() + 1);
-			state.struct52_1.WriteUInt16(this.FunctionId());
+			state.TokenWriter.WriteKind(this.GetNodeType());
+			state.TokenWriter.WriteByte(this.ArgumentCount() + 1);
+			state.TokenWriter.WriteUInt16(this.FunctionId());
 		}
 
 		/// <summary>

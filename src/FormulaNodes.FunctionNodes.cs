@@ -106,7 +106,7 @@ internal partial class FormulaNodes
                     GetChild(i).WriteBytecode(ref state);
                 if (A_1 != null)
                     A_1.WriteAttribute(ref state);
-                state.struct52_1.WriteKind(this.GetNodeType());
+                state.TokenWriter.WriteKind(this.GetNodeType());
                 // The FunctionKind of the call decides the encoding. One kind writes the argument
                 // count and then the id, another writes only the id, and all other kinds write
                 // fixed operands.
@@ -114,27 +114,27 @@ internal partial class FormulaNodes
                 {
                     case ArgumentTypes.FunctionKind.FunctionVar:
                     {
-                        state.struct52_1.WriteByte(this.ArgumentCount());
-                        state.struct52_1.WriteUInt16(this.FunctionId());
+                        state.TokenWriter.WriteByte(this.ArgumentCount());
+                        state.TokenWriter.WriteUInt16(this.FunctionId());
                         break;
                     }
                     case ArgumentTypes.FunctionKind.Function:
                     {
-                        state.struct52_1.WriteUInt16(this.FunctionId());
+                        state.TokenWriter.WriteUInt16(this.FunctionId());
                         break;
                     }
                     default:
                     {
-                        state.struct52_1.WriteByte(16);
-                        state.struct52_1.WriteZeros(2);
+                        state.TokenWriter.WriteByte(16);
+                        state.TokenWriter.WriteZeros(2);
                         break;
                     }
                 }
             }
             else
             {
-                state.struct52_1.WriteKind(ArgumentTypes.FunctionKind.ErrorConstant);
-                state.struct52_1.WriteByte((int)Worksheet2.ToErrorCode(ValueError.Value));
+                state.TokenWriter.WriteKind(ArgumentTypes.FunctionKind.ErrorConstant);
+                state.TokenWriter.WriteByte((int)Worksheet2.ToErrorCode(ValueError.Value));
             }
         }
 

@@ -830,10 +830,10 @@ internal partial class FormulaNodes
                 switch (this.GetKind())
                 {
                     case FormulaNodes.ArgumentKind.SheetCell:
-                        return this.IsDirty = this.ResolveCell(ref state).method_134(ref state);
+                        return this.IsDirty = this.ResolveCell(ref state).IsUnchangedAtCursor(ref state);
 
                     case FormulaNodes.ArgumentKind.Union2:
-                        return this.IsDirty = this.ResolveErrorReference(ref state).method_134(ref state);
+                        return this.IsDirty = this.ResolveErrorReference(ref state).IsUnchangedAtCursor(ref state);
 
                     case FormulaNodes.ArgumentKind.SheetArea:
                         return this.IsDirty = this.sheet.AdvanceArea(ref state, this);

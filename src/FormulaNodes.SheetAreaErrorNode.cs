@@ -25,9 +25,9 @@ internal partial class FormulaNodes
 
 		internal override void WriteBytecode(ref CalcEngine.EvalState state)
 		{
-			state.struct52_1.WriteKind(this.GetNodeType());
-			state.struct52_1.method_4(this.GetSheet());
-			state.struct52_1.WriteZeros(8);
+			state.TokenWriter.WriteKind(this.GetNodeType());
+			state.TokenWriter.method_4(this.GetSheet());
+			state.TokenWriter.WriteZeros(8);
 		}
 	}
 }

@@ -260,7 +260,7 @@ internal partial class FormulaNodes
 
         internal override int ReadCount(ref CalcEngine.EvalState state)
         {
-            return this.GetCellSource(ref state).method_68(ref state);
+            return this.GetCellSource(ref state).SortRankAtCursor(ref state);
         }
 
         internal override int ReadCountFlagged(ref CalcEngine.EvalState state, bool flag)
@@ -295,7 +295,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            this.GetCellSource(ref state).method_92(ref state, ref slot);
+            this.GetCellSource(ref state).StoreValueAtCursor(ref state, ref slot);
         }
 
         internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -464,7 +464,7 @@ internal partial class FormulaNodes
             // Both coordinates must pass ToTokenIndex against the 65535-row and 255-column limits
             // before anything is written. Otherwise nothing is written here and EmitPrologue runs
             // instead.
-            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && ToTokenIndex(ref columnValue, 255, state.struct52_1.lastAddressableColumn, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
+            if (ToTokenIndex(ref rowValue, 65535, state.TokenWriter.int_1, this.isRowRelative, state.get_RowSeed(), state.HasDeferred) && ToTokenIndex(ref columnValue, 255, state.TokenWriter.lastAddressableColumn, this.isColumnRelative, state.get_ColumnSeed(), state.HasDeferred))
             {
                 // Relative references written while deferred output is pending are stored under
                 // the node kind shifted by 8. Absolute references keep their kind.
@@ -472,8 +472,8 @@ internal partial class FormulaNodes
                 {
                     kind += 8;
                 }
-                state.struct52_1.WriteKind(kind);
-                state.struct52_1.WriteUInt16(rowValue);
+                state.TokenWriter.WriteKind(kind);
+                state.TokenWriter.WriteUInt16(rowValue);
                 // The column word also carries the relative flags: bit 15 marks a relative row and
                 // bit 14 a relative column. For column 3 with both relative, 3 | 32768 | 16384
                 // gives 49155. The column must stay below 16384 or it collides with the flags.
@@ -487,7 +487,7 @@ internal partial class FormulaNodes
                 }
                 // The column word is written after the row value, so the order is kind, row, then
                 // column word.
-                state.struct52_1.WriteUInt16(columnValue);
+                state.TokenWriter.WriteUInt16(columnValue);
                 return;
             }
             state.EmitPrologue();
@@ -642,7 +642,7 @@ internal partial class FormulaNodes
 
         internal override int ReadCount(ref CalcEngine.EvalState state)
         {
-            return this.GetSheetCellSource(ref state).method_68(ref state);
+            return this.GetSheetCellSource(ref state).SortRankAtCursor(ref state);
         }
 
         internal override int ReadCountFlagged(ref CalcEngine.EvalState state, bool flag)
@@ -677,7 +677,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            this.GetSheetCellSource(ref state).method_92(ref state, ref slot);
+            this.GetSheetCellSource(ref state).StoreValueAtCursor(ref state, ref slot);
         }
 
         internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -787,7 +787,7 @@ internal partial class FormulaNodes
 
         internal override int ReadCount(ref CalcEngine.EvalState state)
         {
-            return this.GetOffsetCellSource(ref state).method_68(ref state);
+            return this.GetOffsetCellSource(ref state).SortRankAtCursor(ref state);
         }
 
         internal override int ReadCountFlagged(ref CalcEngine.EvalState state, bool flag)
@@ -822,7 +822,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            this.GetOffsetCellSource(ref state).method_92(ref state, ref slot);
+            this.GetOffsetCellSource(ref state).StoreValueAtCursor(ref state, ref slot);
         }
 
         internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -968,7 +968,7 @@ internal partial class FormulaNodes
 
         internal override int ReadCount(ref CalcEngine.EvalState state)
         {
-            return this.GetNameCellSource(ref state).method_68(ref state);
+            return this.GetNameCellSource(ref state).SortRankAtCursor(ref state);
         }
 
         internal override int ReadCountFlagged(ref CalcEngine.EvalState state, bool flag)
@@ -1003,7 +1003,7 @@ internal partial class FormulaNodes
 
         internal override void ReadCoordinate(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot slot)
         {
-            this.GetNameCellSource(ref state).method_92(ref state, ref slot);
+            this.GetNameCellSource(ref state).StoreValueAtCursor(ref state, ref slot);
         }
 
         internal override void WriteBack(ref CalcEngine.EvalState state)
@@ -1179,13 +1179,13 @@ internal partial class FormulaNodes
             int columnValue = this.column;
             // Unlike the cell form, deferred output is passed as false here, so a named reference
             // never gets its kind shifted by 8.
-            if (ToTokenIndex(ref rowValue, 65535, state.struct52_1.int_1, this.isRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref columnValue, 255, state.struct52_1.lastAddressableColumn, this.isColumnRelative, state.get_ColumnSeed(), false))
+            if (ToTokenIndex(ref rowValue, 65535, state.TokenWriter.int_1, this.isRowRelative, state.get_RowSeed(), false) && ToTokenIndex(ref columnValue, 255, state.TokenWriter.lastAddressableColumn, this.isColumnRelative, state.get_ColumnSeed(), false))
             {
-                state.struct52_1.WriteKind(this.GetNodeType());
+                state.TokenWriter.WriteKind(this.GetNodeType());
                 // The name target is written between the kind and the row, so readers expect kind,
                 // name, row, then column word.
-                state.struct52_1.method_4(this.nameTarget);
-                state.struct52_1.WriteUInt16(rowValue);
+                state.TokenWriter.method_4(this.nameTarget);
+                state.TokenWriter.WriteUInt16(rowValue);
                 if (this.isRowRelative)
                 {
                     columnValue |= 32768;
@@ -1194,7 +1194,7 @@ internal partial class FormulaNodes
                 {
                     columnValue |= 16384;
                 }
-                state.struct52_1.WriteUInt16(columnValue);
+                state.TokenWriter.WriteUInt16(columnValue);
                 return;
             }
             // When a coordinate fails the limit check, the name target alone is emitted as a

@@ -879,8 +879,8 @@ internal partial class FormulaNodes
             // A serial that fails the date-system check gives #NUM! and returns 0.
             if (DateHelper.IsValidSerial(serial, date1904))
             {
-                state.struct78_0.FromValue(serial, date1904);
-                int day = state.struct78_0.Weekday();
+                state.dateParts.FromValue(serial, date1904);
+                int day = state.dateParts.Weekday();
                 // Type 2 shifts the day from Weekday so that 1 becomes 7 and 2 becomes 1. Type 3
                 // shifts it to 0 to 6 in the same order. Example: a day of 2 gives 1 with type 2
                 // and 0 with type 3.

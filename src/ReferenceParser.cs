@@ -303,7 +303,7 @@ internal struct ReferenceParser
             result = workbook.ResolveBookLink(this.BookName, false);
             if (result == null) return null;
 
-            workbook.owningSet.calcEngine.struct89_0.method_1(result);
+            workbook.owningSet.calcEngine.parseReferences.method_1(result);
             if (!this.FirstSheet.IsEnd())
             {
                 first = result.FindOrAddSheetLink(this.FirstSheet);
@@ -329,7 +329,7 @@ internal struct ReferenceParser
             if (result == null)
             {
                 result = workbook.GetThisSheetEntry(false);
-                workbook.owningSet.calcEngine.struct89_0.method_1(result);
+                workbook.owningSet.calcEngine.parseReferences.method_1(result);
             }
 
             first = result.FindSheetLink(this.FirstSheet);
@@ -351,7 +351,7 @@ internal struct ReferenceParser
                 result = workbook.ResolveBookLink(this.FirstSheet, false);
                 if (result == null) return null;
 
-                workbook.owningSet.calcEngine.struct89_0.method_1(result);
+                workbook.owningSet.calcEngine.parseReferences.method_1(result);
             }
         }
 

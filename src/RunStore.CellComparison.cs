@@ -9,31 +9,31 @@ internal partial class RunStore : IArraySearch
     /// the int array. A text item is an index into Rows(). A logical item is either true/false or
     /// an error code, which IsTrueOrFalse tells apart.
     /// </summary>
-    internal int method_70(ref CalcEngine.EvalState A_0, ref double A_1)
+    internal int method_70(ref CalcEngine.EvalState state, ref double A_1)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                return MathHelper.Compare(ref this.numberStore.items[A_0.Cursor.Index], ref A_1);
+                return MathHelper.Compare(ref this.numberStore.items[state.Cursor.Index], ref A_1);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].CompareToDouble(ref A_0, ref A_1);
+                return this.resultSlotStore.items[state.Cursor.Index].CompareToDouble(ref state, ref A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareGreater(ref A_0, ref A_1);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].CompareGreater(ref state, ref A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 // An error code records the error on the state and returns 3; true or false
                 // returns 2. Neither is an ordering against A_1.
                 if (!RunStore.IsTrueOrFalse(code))
                 {
-                    A_0.set_Error(RunStore.ToValueError(code));
+                    state.set_Error(RunStore.ToValueError(code));
                     return 3;
                 }
                 return 2;
@@ -54,9 +54,9 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal int method_71(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+    internal int method_71(ref CalcEngine.EvalState state, ref CharBuffer text)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         // A number always compares as less than text here. A true or false value compares as
         // greater, and an error returns 2 after setting the error.
         if (kind == RunStore.RunKind.Number)
@@ -67,113 +67,113 @@ internal partial class RunStore : IArraySearch
         {
             if (kind == RunStore.RunKind.Text)
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Compare(this.Sheet(), ref A_0, ref A_1);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].Compare(this.Sheet(), ref state, ref text);
             }
             else if (kind == RunStore.RunKind.Boolean)
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 if (RunStore.IsTrueOrFalse(code))
                 {
                     return 1;
                 }
-                A_0.set_Error(RunStore.ToValueError(code));
+                state.set_Error(RunStore.ToValueError(code));
                 return 2;
             }
-            return CharBuffer.Empty.CompareTo(ref A_1);
+            return CharBuffer.Empty.CompareTo(ref text);
         }
-        return this.resultSlotStore.items[A_0.Cursor.Index].CompareToRef(ref A_0, ref A_1);
+        return this.resultSlotStore.items[state.Cursor.Index].CompareToRef(ref state, ref text);
     }
 
     /// <summary>
     /// Results are negated because the node does the comparison from its own side. The error branch
     /// is the exception: its 1 is returned as is.
     /// </summary>
-    internal int method_72(ref CalcEngine.EvalState A_0, FormulaNodes.FormulaNode A_1)
+    internal int method_72(ref CalcEngine.EvalState state, FormulaNodes.FormulaNode node)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                return -A_1.ReadNumberCount(ref A_0, ref this.numberStore.items[A_0.Cursor.Index]);
+                return -node.ReadNumberCount(ref state, ref this.numberStore.items[state.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].ApplyVisitorNegated(ref A_0, A_1);
+                return this.resultSlotStore.items[state.Cursor.Index].ApplyVisitorNegated(ref state, node);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareWithCalc(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].CompareWithCalc(this.Sheet(), ref state, node);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 if (!RunStore.IsTrueOrFalse(code))
                 {
-                    A_0.set_Error(RunStore.ToValueError(code));
+                    state.set_Error(RunStore.ToValueError(code));
                     return 1;
                 }
-                return -A_1.ReadCountFlagged(ref A_0, RunStore.IsNonZero(code));
+                return -node.ReadCountFlagged(ref state, RunStore.IsNonZero(code));
             }
             default:
             {
-                return -A_1.ReadCount(ref A_0);
+                return -node.ReadCount(ref state);
             }
         }
     }
 
-    internal int method_73(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+    internal int method_73(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                return -A_1.CompareDouble(ref A_0, ref this.numberStore.items[A_0.Cursor.Index]);
+                return -writer.CompareDouble(ref state, ref this.numberStore.items[state.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].ApplyCalculatorNegated(ref A_0, A_1);
+                return this.resultSlotStore.items[state.Cursor.Index].ApplyCalculatorNegated(ref state, writer);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].CompareToCell(this.Sheet(), ref state, writer);
             }
             case RunStore.RunKind.Boolean:
             {
-                return -A_1.CompareErrorCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
+                return -writer.CompareErrorCode(ref state, this.integerStore.items[state.Cursor.Index]);
             }
             default:
             {
-                return -A_1.CompareToValue(ref A_0);
+                return -writer.CompareToValue(ref state);
             }
         }
     }
 
-    internal int method_74(ref CalcEngine.EvalState A_0, FormulaNodes.ResultWriter A_1)
+    internal int method_74(ref CalcEngine.EvalState state, FormulaNodes.ResultWriter writer)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                return -A_1.CompareDoubleRounded(ref A_0, ref this.numberStore.items[A_0.Cursor.Index]);
+                return -writer.CompareDoubleRounded(ref state, ref this.numberStore.items[state.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].ApplyComparerNegated(ref A_0, A_1);
+                return this.resultSlotStore.items[state.Cursor.Index].ApplyComparerNegated(ref state, writer);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].CompareToCell(this.Sheet(), ref A_0, A_1);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].CompareToCell(this.Sheet(), ref state, writer);
             }
             case RunStore.RunKind.Boolean:
             {
-                return -A_1.CompareErrorCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
+                return -writer.CompareErrorCode(ref state, this.integerStore.items[state.Cursor.Index]);
             }
             default:
             {
-                return -A_1.CompareToValue(ref A_0);
+                return -writer.CompareToValue(ref state);
             }
         }
     }
@@ -182,14 +182,14 @@ internal partial class RunStore : IArraySearch
     /// NaN returns 0 because both tests fail. Logical values return 2 and error codes return 3, as
     /// in method_70.
     /// </summary>
-    internal int method_75(ref CalcEngine.EvalState A_0)
+    internal int method_75(ref CalcEngine.EvalState state)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                double number = this.numberStore.items[A_0.Cursor.Index];
+                double number = this.numberStore.items[state.Cursor.Index];
                 if (number > 0)
                 {
                     return 1;
@@ -205,18 +205,18 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].GetSign(ref A_0);
+                return this.resultSlotStore.items[state.Cursor.Index].GetSign(ref state);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].GetNonEmpty(ref A_0);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].GetNonEmpty(ref state);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 if (!RunStore.IsTrueOrFalse(code))
                 {
-                    A_0.set_Error(RunStore.ToValueError(code));
+                    state.set_Error(RunStore.ToValueError(code));
                     return 3;
                 }
                 return 2;
@@ -231,56 +231,56 @@ internal partial class RunStore : IArraySearch
     /// <summary>
     /// Error codes record the error and give false. Empty positions also give false.
     /// </summary>
-    internal bool method_76(ref CalcEngine.EvalState A_0)
+    internal bool method_76(ref CalcEngine.EvalState state)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         if (kind == RunStore.RunKind.Number)
         {
-            return !(this.numberStore.items[A_0.Cursor.Index] == 0);
+            return !(this.numberStore.items[state.Cursor.Index] == 0);
         }
         if (kind != RunStore.RunKind.Formula)
         {
             if (kind == RunStore.RunKind.Text)
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].IsTrue(this.Sheet(), ref state);
             }
             else if (kind == RunStore.RunKind.Boolean)
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 if (RunStore.IsTrueOrFalse(code))
                 {
                     return RunStore.IsNonZero(code);
                 }
-                A_0.set_Error(RunStore.ToValueError(code));
+                state.set_Error(RunStore.ToValueError(code));
             }
             return false;
         }
-        return this.resultSlotStore.items[A_0.Cursor.Index].TryGetBool(ref A_0);
+        return this.resultSlotStore.items[state.Cursor.Index].TryGetBool(ref state);
     }
 
-    internal double ReadNumber(ref CalcEngine.EvalState A_0)
+    internal double ReadNumber(ref CalcEngine.EvalState state)
     {
-        switch (this.GetKind(ref A_0.Cursor))
+        switch (this.GetKind(ref state.Cursor))
         {
             case RunStore.RunKind.Number:
             {
-                return this.numberStore.items[A_0.Cursor.Index];
+                return this.numberStore.items[state.Cursor.Index];
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].GetNumber(ref A_0);
+                return this.resultSlotStore.items[state.Cursor.Index].GetNumber(ref state);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].GetNumber(this.Sheet(), ref A_0);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].GetNumber(this.Sheet(), ref state);
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 // Errors set the state error and give 0. True gives 1 and false gives 0.
                 if (!RunStore.IsTrueOrFalse(code))
                 {
-                    A_0.set_Error(RunStore.ToValueError(code));
+                    state.set_Error(RunStore.ToValueError(code));
                 }
                 else
                 {
@@ -299,9 +299,9 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    internal FormulaNodes.ArgumentKind GetValueType(ref CalcEngine.EvalState A_0)
+    internal FormulaNodes.ArgumentKind GetValueType(ref CalcEngine.EvalState state)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
@@ -310,7 +310,7 @@ internal partial class RunStore : IArraySearch
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].GetResultKind(ref A_0);
+                return this.resultSlotStore.items[state.Cursor.Index].GetResultKind(ref state);
             }
             case RunStore.RunKind.Text:
             {
@@ -320,7 +320,7 @@ internal partial class RunStore : IArraySearch
             {
                 // Logical runs hold both booleans and error codes, so the stored code decides the
                 // reported type.
-                if (!RunStore.IsTrueOrFalse(this.integerStore.items[A_0.Cursor.Index]))
+                if (!RunStore.IsTrueOrFalse(this.integerStore.items[state.Cursor.Index]))
                 {
                     return FormulaNodes.ArgumentKind.ErrorValue;
                 }
@@ -337,48 +337,48 @@ internal partial class RunStore : IArraySearch
     /// Each branch pops the argument and pushes a level before writing into the new current node. A
     /// formula whose result has changed leaves the stack untouched.
     /// </summary>
-    internal void method_79(ref CalcEngine.EvalState A_0)
+    internal void method_79(ref CalcEngine.EvalState state)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                A_0.PopArgument();
-                A_0.PushLevel();
-                A_0.CurrentNode2().SetNumber(this.numberStore.items[A_0.Cursor.Index]);
+                state.PopArgument();
+                state.PushLevel();
+                state.CurrentNode2().SetNumber(this.numberStore.items[state.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                if (this.resultSlotStore.items[A_0.Cursor.Index].IsUnchanged(ref A_0))
+                if (this.resultSlotStore.items[state.Cursor.Index].IsUnchanged(ref state))
                 {
-                    A_0.PopArgument();
-                    A_0.PushLevel();
-                    this.resultSlotStore.items[A_0.Cursor.Index].WriteValue(ref A_0, A_0.CurrentNode2());
+                    state.PopArgument();
+                    state.PushLevel();
+                    this.resultSlotStore.items[state.Cursor.Index].WriteValue(ref state, state.CurrentNode2());
                     return;
                 }
                 break;
             }
             case RunStore.RunKind.Text:
             {
-                A_0.PopArgument();
-                A_0.PushLevel();
-                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_0.CurrentNode2());
+                state.PopArgument();
+                state.PushLevel();
+                this.Rows()[this.integerStore.items[state.Cursor.Index]].WriteTo(this.Sheet(), state.CurrentNode2());
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_0.PopArgument();
-                A_0.PushLevel();
-                A_0.CurrentNode2().method_10(this.integerStore.items[A_0.Cursor.Index]);
+                state.PopArgument();
+                state.PushLevel();
+                state.CurrentNode2().method_10(this.integerStore.items[state.Cursor.Index]);
                 return;
             }
             default:
             {
-                A_0.PopArgument();
-                A_0.PushLevel();
-                A_0.CurrentNode2().Reset();
+                state.PopArgument();
+                state.PushLevel();
+                state.CurrentNode2().Reset();
                 return;
             }
         }
@@ -388,115 +388,115 @@ internal partial class RunStore : IArraySearch
     /// Returns false only for a formula whose result has changed. Then nothing is written, and the
     /// caller must evaluate it instead.
     /// </summary>
-    internal bool method_80(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+    internal bool method_80(ref CalcEngine.EvalState state, FormulaNodes.ResultSink sink)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumber(this.numberStore.items[A_0.Cursor.Index]);
+                sink.SetNumber(this.numberStore.items[state.Cursor.Index]);
                 return true;
             }
             case RunStore.RunKind.Formula:
             {
-                if (!this.resultSlotStore.items[A_0.Cursor.Index].IsUnchanged(ref A_0))
+                if (!this.resultSlotStore.items[state.Cursor.Index].IsUnchanged(ref state))
                 {
                     return false;
                 }
-                this.resultSlotStore.items[A_0.Cursor.Index].WriteValue(ref A_0, A_1);
+                this.resultSlotStore.items[state.Cursor.Index].WriteValue(ref state, sink);
                 return true;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
+                this.Rows()[this.integerStore.items[state.Cursor.Index]].WriteTo(this.Sheet(), sink);
                 return true;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_1.SetCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
+                sink.SetCode(ref state, this.integerStore.items[state.Cursor.Index]);
                 return true;
             }
             default:
             {
-                A_0.CurrentNode2().Reset();
+                state.CurrentNode2().Reset();
                 return true;
             }
         }
     }
 
-    internal void method_81(ref CalcEngine.EvalState A_0, ref CharBuffer A_1)
+    internal void method_81(ref CalcEngine.EvalState state, ref CharBuffer text)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                A_1.Clear();
+                text.Clear();
                 // Numbers are formatted with 15 significant digits, using the workbook
                 // calculator's settings.
-                A_1.AppendNumber(this.numberStore.items[A_0.Cursor.Index], 15, A_0.GetWorkbookCalculator());
+                text.AppendNumber(this.numberStore.items[state.Cursor.Index], 15, state.GetWorkbookCalculator());
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.resultSlotStore.items[A_0.Cursor.Index].WriteText(ref A_0, ref A_1);
+                this.resultSlotStore.items[state.Cursor.Index].WriteText(ref state, ref text);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Load(this.Sheet(), ref A_1);
+                this.Rows()[this.integerStore.items[state.Cursor.Index]].Load(this.Sheet(), ref text);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                int code = this.integerStore.items[A_0.Cursor.Index];
+                int code = this.integerStore.items[state.Cursor.Index];
                 // An error leaves the buffer empty and records the error on the state.
                 if (!RunStore.IsTrueOrFalse(code))
                 {
-                    A_0.set_Error(RunStore.ToValueError(code));
-                    A_1.SetLength(0);
+                    state.set_Error(RunStore.ToValueError(code));
+                    text.SetLength(0);
                     return;
                 }
-                A_1.Append(A_0.GetWorkbookCalculator().BooleanText(RunStore.IsNonZero(code)));
+                text.Append(state.GetWorkbookCalculator().BooleanText(RunStore.IsNonZero(code)));
                 return;
             }
             default:
             {
-                A_1.Clear();
+                text.Clear();
                 return;
             }
         }
     }
 
-    internal void method_82(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+    internal void method_82(ref CalcEngine.EvalState state, FormulaNodes.ResultSink sink)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumber(this.numberStore.items[A_0.Cursor.Index]);
+                sink.SetNumber(this.numberStore.items[state.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.resultSlotStore.items[A_0.Cursor.Index].WriteValue(ref A_0, A_1);
+                this.resultSlotStore.items[state.Cursor.Index].WriteValue(ref state, sink);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
+                this.Rows()[this.integerStore.items[state.Cursor.Index]].WriteTo(this.Sheet(), sink);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_1.SetCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
+                sink.SetCode(ref state, this.integerStore.items[state.Cursor.Index]);
                 return;
             }
             default:
             {
-                A_1.method_39();
+                sink.method_39();
                 return;
             }
         }
@@ -505,47 +505,47 @@ internal partial class RunStore : IArraySearch
     /// <summary>
     /// Same as method_82 except that formulas are written through WriteValueDirect.
     /// </summary>
-    internal void method_83(ref CalcEngine.EvalState A_0, FormulaNodes.ResultSink A_1)
+    internal void method_83(ref CalcEngine.EvalState state, FormulaNodes.ResultSink sink)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumber(this.numberStore.items[A_0.Cursor.Index]);
+                sink.SetNumber(this.numberStore.items[state.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.resultSlotStore.items[A_0.Cursor.Index].WriteValueDirect(ref A_0, A_1);
+                this.resultSlotStore.items[state.Cursor.Index].WriteValueDirect(ref state, sink);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].WriteTo(this.Sheet(), A_1);
+                this.Rows()[this.integerStore.items[state.Cursor.Index]].WriteTo(this.Sheet(), sink);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                A_1.SetCode(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
+                sink.SetCode(ref state, this.integerStore.items[state.Cursor.Index]);
                 return;
             }
             default:
             {
-                A_1.method_39();
+                sink.method_39();
                 return;
             }
         }
     }
 
-    internal bool VisitCell(int A_0, FormulaNodes.ResultSink A_1, bool A_2)
+    internal bool VisitCell(int A_0, FormulaNodes.ResultSink sink, bool A_2)
     {
-        return this.runSegments.Items[this.FindSegmentIndex(A_0)].VisitCell(this, A_0, A_1, A_2);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].VisitCell(this, A_0, sink, A_2);
     }
 
-    internal void AcceptCell(int A_0, FormulaNodes.ResultSink A_1)
+    internal void AcceptCell(int A_0, FormulaNodes.ResultSink sink)
     {
-        this.runSegments.Items[this.FindSegmentIndex(A_0)].NotifyCell(this, A_0, A_1);
+        this.runSegments.Items[this.FindSegmentIndex(A_0)].NotifyCell(this, A_0, sink);
     }
 
     internal bool IsCellFlagged(int A_0)
@@ -558,31 +558,31 @@ internal partial class RunStore : IArraySearch
         return this.runSegments.Items[this.FindSegmentIndex(A_0)].TryGetNumber(this, A_0, ref A_1, A_2);
     }
 
-    internal CharBuffer GetStructValue(int A_0, ref CharBuffer A_1, bool A_2)
+    internal CharBuffer GetStructValue(int A_0, ref CharBuffer text, bool A_2)
     {
-        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetValueRef(this, A_0, ref A_1, A_2);
+        return this.runSegments.Items[this.FindSegmentIndex(A_0)].GetValueRef(this, A_0, ref text, A_2);
     }
 
-    internal bool CheckCriteria(ref CalcEngine.EvalState A_0, ref CalcEngine.CriteriaMatch A_1)
+    internal bool CheckCriteria(ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch A_1)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                return A_1.MatchesNumber(ref A_0, this.numberStore.items[A_0.Cursor.Index]);
+                return A_1.MatchesNumber(ref state, this.numberStore.items[state.Cursor.Index]);
             }
             case RunStore.RunKind.Formula:
             {
-                return this.resultSlotStore.items[A_0.Cursor.Index].Dispatch(ref A_0, ref A_1);
+                return this.resultSlotStore.items[state.Cursor.Index].Dispatch(ref state, ref A_1);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Relate(this.Sheet(), ref A_0, ref A_1);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].Relate(this.Sheet(), ref state, ref A_1);
             }
             case RunStore.RunKind.Boolean:
             {
-                return RunStore.CheckCriteriaStatic(ref A_0, ref A_1, this.integerStore.items[A_0.Cursor.Index]);
+                return RunStore.CheckCriteriaStatic(ref state, ref A_1, this.integerStore.items[state.Cursor.Index]);
             }
             default:
             {
@@ -596,39 +596,39 @@ internal partial class RunStore : IArraySearch
     /// Error codes are matched as errors. True and false are matched through MatchesNegation with
     /// their truth value.
     /// </summary>
-    private static bool CheckCriteriaStatic(ref CalcEngine.EvalState A_0, ref CalcEngine.CriteriaMatch A_1, int A_2)
+    private static bool CheckCriteriaStatic(ref CalcEngine.EvalState state, ref CalcEngine.CriteriaMatch A_1, int A_2)
     {
         if (!RunStore.IsTrueOrFalse(A_2))
         {
-            return A_1.MatchesError(ref A_0, RunStore.ToValueError(A_2));
+            return A_1.MatchesError(ref state, RunStore.ToValueError(A_2));
         }
-        return A_1.MatchesNegation(ref A_0, RunStore.IsNonZero(A_2));
+        return A_1.MatchesNegation(ref state, RunStore.IsNonZero(A_2));
     }
 
     /// <summary>
     /// Returns true for a nonzero number, a true logical, truthy text or an empty position. Zero,
     /// false and error codes return false, and an error code is recorded on the state.
     /// </summary>
-    internal bool IsEmpty(ref CalcEngine.EvalState A_0, int A_1, FormulaNodes.ResultWriter A_2)
+    internal bool IsEmpty(ref CalcEngine.EvalState state, int A_1, FormulaNodes.ResultWriter writer)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                return !(this.numberStore.items[A_0.Cursor.Index] == 0d);
+                return !(this.numberStore.items[state.Cursor.Index] == 0d);
             }
             case RunStore.RunKind.Formula:
             {
-                return A_0.TryEvaluateCell(this, A_1, A_2);
+                return state.TryEvaluateCell(this, A_1, writer);
             }
             case RunStore.RunKind.Text:
             {
-                return this.Rows()[this.integerStore.items[A_0.Cursor.Index]].IsTrue(this.Sheet(), ref A_0);
+                return this.Rows()[this.integerStore.items[state.Cursor.Index]].IsTrue(this.Sheet(), ref state);
             }
             case RunStore.RunKind.Boolean:
             {
-                return RunStore.IsEmptyStatic(ref A_0, this.integerStore.items[A_0.Cursor.Index]);
+                return RunStore.IsEmptyStatic(ref state, this.integerStore.items[state.Cursor.Index]);
             }
             default:
             {
@@ -637,13 +637,13 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    private static bool IsEmptyStatic(ref CalcEngine.EvalState A_0, int A_1)
+    private static bool IsEmptyStatic(ref CalcEngine.EvalState state, int A_1)
     {
         if (RunStore.IsTrueOrFalse(A_1))
         {
             return RunStore.IsNonZero(A_1);
         }
-        A_0.set_Error(RunStore.ToValueError(A_1));
+        state.set_Error(RunStore.ToValueError(A_1));
         return false;
     }
 
@@ -655,41 +655,41 @@ internal partial class RunStore : IArraySearch
     {
     }
 
-    internal void method_92(ref CalcEngine.EvalState A_0, ref Worksheet2.ResultSlot A_1)
+    internal void StoreValueAtCursor(ref CalcEngine.EvalState state, ref Worksheet2.ResultSlot A_1)
     {
-        RunStore.RunKind kind = this.GetKind(ref A_0.Cursor);
+        RunStore.RunKind kind = this.GetKind(ref state.Cursor);
         switch (kind)
         {
             case RunStore.RunKind.Number:
             {
-                A_1.SetNumberValue(ref A_0, this.numberStore.items[A_0.Cursor.Index]);
+                A_1.SetNumberValue(ref state, this.numberStore.items[state.Cursor.Index]);
                 return;
             }
             case RunStore.RunKind.Formula:
             {
-                this.resultSlotStore.items[A_0.Cursor.Index].ApplyTo(ref A_0, ref A_1);
+                this.resultSlotStore.items[state.Cursor.Index].ApplyTo(ref state, ref A_1);
                 return;
             }
             case RunStore.RunKind.Text:
             {
-                this.Rows()[this.integerStore.items[A_0.Cursor.Index]].Store(this.Sheet(), ref A_0, ref A_1);
+                this.Rows()[this.integerStore.items[state.Cursor.Index]].Store(this.Sheet(), ref state, ref A_1);
                 return;
             }
             case RunStore.RunKind.Boolean:
             {
-                RunStore.SetCellFromCode(A_0.Book, ref A_1, this.integerStore.items[A_0.Cursor.Index]);
+                RunStore.SetCellFromCode(state.Book, ref A_1, this.integerStore.items[state.Cursor.Index]);
                 return;
             }
             default:
             {
                 // The store that WorksheetBase.SetError hands back holds no cell: the error it
                 // set (#N/A past an array's end, #REF! for a sheet that is not there) is the value.
-                if (!A_0.IsErrorFree())
+                if (!state.IsErrorFree())
                 {
-                    A_0.WriteResult(ref A_1);
+                    state.WriteResult(ref A_1);
                     return;
                 }
-                A_1.ClearNumber(A_0.Book);
+                A_1.ClearNumber(state.Book);
                 return;
             }
         }
@@ -809,36 +809,36 @@ internal partial class RunStore : IArraySearch
     /// through SetReference. Text registers the position with the sheet only when A_3 is set. Any
     /// other kind clears the single position with SplitAt.
     /// </summary>
-    internal void SetCell(int A_0, ref RunStore.RunFilter A_1, bool A_2, bool A_3, bool A_4)
+    internal void SetCell(int A_0, ref RunStore.RunFilter filter, bool A_2, bool A_3, bool A_4)
     {
-        RunStore.RunKind kind = A_1.Kind;
+        RunStore.RunKind kind = filter.Kind;
         if (kind == RunStore.RunKind.Number)
         {
-            this.SetDouble(A_0, A_1.Number, A_2);
+            this.SetDouble(A_0, filter.Number, A_2);
             return;
         }
         if (kind == RunStore.RunKind.Formula)
         {
             if (!A_4)
             {
-                this.SetReference(A_0, A_1.Slot.GetNode(this.Tables()), A_2, A_3);
+                this.SetReference(A_0, filter.Slot.GetNode(this.Tables()), A_2, A_3);
                 return;
             }
-            this.resultSlotStore[this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2)] = A_1.Slot;
+            this.resultSlotStore[this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2)] = filter.Slot;
             return;
         }
         else if (kind == RunStore.RunKind.Text)
         {
             if (A_3)
             {
-                this.Sheet().ApplyFormat(A_1.Index, this, A_0);
+                this.Sheet().ApplyFormat(filter.Index, this, A_0);
             }
-            this.SetInt(A_0, A_1.Index, A_2);
+            this.SetInt(A_0, filter.Index, A_2);
             return;
         }
         else if (kind == RunStore.RunKind.Boolean)
         {
-            this.SetErrorCode(A_0, A_1.GetCode(), A_2);
+            this.SetErrorCode(A_0, filter.GetCode(), A_2);
             return;
         }
         this.SplitAt(A_0, 1, A_2);
@@ -849,7 +849,7 @@ internal partial class RunStore : IArraySearch
     /// The first cell of a run has no formula neighbour in the run, so it always gets a new entry.
     /// A new entry takes its own reference on the node.
     /// </summary>
-    internal int GetOrCreateIndex(int A_0, FormulaNodes.FormulaNode A_1)
+    internal int GetOrCreateIndex(int A_0, FormulaNodes.FormulaNode node)
     {
         int index;
         int segment;
@@ -864,14 +864,14 @@ internal partial class RunStore : IArraySearch
         if (offset != 0)
         {
             index = this.resultSlotStore.items[dataOffset + offset - 1].GetNodeIndex();
-            if (this.Lookups()[index].TryExtend(A_0, A_1))
+            if (this.Lookups()[index].TryExtend(A_0, node))
             {
                 return index;
             }
         }
         index = this.Tables().styleStore.method_0();
-        this.Lookups()[index].method_0(this, A_0, A_0, -1, A_1);
-        A_1.AddRef();
+        this.Lookups()[index].method_0(this, A_0, A_0, -1, node);
+        node.AddRef();
         return index;
     }
 
@@ -880,12 +880,12 @@ internal partial class RunStore : IArraySearch
     /// before this position within the same run, which only exists once the position is part of a
     /// formula run.
     /// </summary>
-    internal void SetFormula(int A_0, FormulaNodes.FormulaNode A_1, bool A_2)
+    internal void SetFormula(int A_0, FormulaNodes.FormulaNode node, bool A_2)
     {
-        A_1.AddRef();
+        node.AddRef();
         int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2);
-        int num = this.GetOrCreateIndex(A_0, A_1);
-        A_1.vmethod_49(this.Context());
+        int num = this.GetOrCreateIndex(A_0, node);
+        node.vmethod_49(this.Context());
         this.resultSlotStore.items[slot].Initialize(this.calculator, num);
         // Only a lookup entry with no owner marks the cell dirty. An entry that already has one is
         // not marked again here.
@@ -899,14 +899,14 @@ internal partial class RunStore : IArraySearch
     /// A_3 decides both whether the node gains a reference and whether the cell is marked dirty, so
     /// the two always go together.
     /// </summary>
-    internal void SetReference(int A_0, FormulaNodes.FormulaNode A_1, bool A_2, bool A_3)
+    internal void SetReference(int A_0, FormulaNodes.FormulaNode node, bool A_2, bool A_3)
     {
         if (A_3)
         {
-            A_1.AddRef();
+            node.AddRef();
         }
         int slot = this.GetOrAddSlot<Worksheet2.ResultSlot, RunStore.RunItem>(ref this.resultSlotStore, A_0, RunStore.RunKind.Formula, A_2);
-        this.resultSlotStore.items[slot].InitializeFrom(this, A_0, A_1);
+        this.resultSlotStore.items[slot].InitializeFrom(this, A_0, node);
         if (A_3)
         {
             this.Context().MarkCellDirty(this.resultSlotStore.items[slot].GetNodeIndex());
@@ -1195,7 +1195,7 @@ internal partial class RunStore : IArraySearch
     /// A_2 5 and A_9 2, chunks of 2, 2 and 1 all start at A_8. A_9 must be positive for A_2 to
     /// shrink.
     /// </summary>
-    private void CopyRange<T, U>(ref SharedStringStore<T, U> A_0, int A_1, int A_2, RunStore.RunKind A_3, bool A_4, RunStore A_5, ref SharedStringStore<T, U> A_6, int A_7, int A_8, int A_9)
+    private void CopyRange<T, U>(ref SharedStringStore<T, U> A_0, int A_1, int A_2, RunStore.RunKind A_3, bool A_4, RunStore store, ref SharedStringStore<T, U> A_6, int A_7, int A_8, int A_9)
     where U : struct, ICountable
     {
         int target;
@@ -1204,7 +1204,7 @@ internal partial class RunStore : IArraySearch
         // A negative source index means it is looked up from the position A_7 in the source store.
         if (A_8 < 0)
         {
-            A_8 = A_5.GetIndex(A_7);
+            A_8 = store.GetIndex(A_7);
         }
         while (A_2 > 0)
         {
@@ -1215,13 +1215,13 @@ internal partial class RunStore : IArraySearch
         }
     }
 
-    private void CopyRangeSimple<T, U>(ref SharedStringStore<T, U> A_0, int A_1, int A_2, RunStore.RunKind A_3, bool A_4, RunStore A_5, ref SharedStringStore<T, U> A_6, int A_7, int A_8)
+    private void CopyRangeSimple<T, U>(ref SharedStringStore<T, U> A_0, int A_1, int A_2, RunStore.RunKind A_3, bool A_4, RunStore store, ref SharedStringStore<T, U> A_6, int A_7, int A_8)
     where U : struct, ICountable
     {
         int target = this.ResolveRun<T, U>(ref A_0, A_1, A_2, A_3, A_4, A_4);
         if (A_8 < 0)
         {
-            A_8 = A_5.GetIndex(A_7);
+            A_8 = store.GetIndex(A_7);
         }
         A_0.CopyItems(A_6.items, A_8, A_0.items, target, A_2);
     }
@@ -1231,19 +1231,19 @@ internal partial class RunStore : IArraySearch
     /// and A_2 5, the source offsets are 0,1,0,1,0. Each entry is copied through the sheet and
     /// registered at its new position, so target references stay counted.
     /// </summary>
-    private void CopyIntRange(ref SharedStringStore<int, RunStore.RunItem> A_0, int A_1, int A_2, RunStore.RunKind A_3, bool A_4, RunStore A_5, ref SharedStringStore<int, RunStore.RunItem> A_6, int A_7, int A_8, int A_9, bool A_10, FormulaNodes.ChartEventArgs A_11)
+    private void CopyIntRange(ref SharedStringStore<int, RunStore.RunItem> A_0, int A_1, int A_2, RunStore.RunKind A_3, bool A_4, RunStore store, ref SharedStringStore<int, RunStore.RunItem> A_6, int A_7, int A_8, int A_9, bool A_10, FormulaNodes.ChartEventArgs args)
     {
         int target = this.ResolveRun<int, RunStore.RunItem>(ref A_0, A_1, A_2, A_3, A_4, A_4);
         if (A_8 < 0)
         {
-            A_8 = A_5.GetIndex(A_7);
+            A_8 = store.GetIndex(A_7);
         }
         int patternIndex = 0;
         int[] targetItems = A_0.items;
         int[] sourceItems = A_6.items;
         for (int i = 0; i < A_2; i++)
         {
-            int entry = this.Sheet().ImportIndex(this.Settings(), A_5.Settings(), sourceItems[A_8 + patternIndex]);
+            int entry = this.Sheet().ImportIndex(this.Settings(), store.Settings(), sourceItems[A_8 + patternIndex]);
             this.Sheet().ApplyFormat(entry, this, A_1 + i);
             targetItems[target + i] = entry;
             if ((patternIndex = patternIndex + 1) != A_9)

@@ -227,7 +227,7 @@ internal partial class RunStore
 		/// <summary>
 		/// Moves count rows down.
 		/// </summary>
-		internal void method_51(int count)
+		internal void MoveDown(int count)
 		{
 			this = new RunStore.RangeCursor(this.store, this.Index + count);
 		}

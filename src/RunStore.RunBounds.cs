@@ -7,7 +7,7 @@ internal partial class RunStore
 	/// the same formula node. Entries live in the workbook set's table (StyleStore) and are named
 	/// by their index there; index 0 is never used, so a link of 0 ends a chain. An entry sits in
 	/// one BlockNode, either in its main chain or in a bucket slot chain, whose ends carry the
-	/// marker -slot instead of a link. int_9 is the last row calculated since the entry was last
+	/// marker -slot instead of a link. lastCalculatedRow is the last row calculated since the entry was last
 	/// made dirty. A method that can allocate an entry takes the entry's own index, because the
 	/// table may be replaced by the allocation.
 	/// </summary>
@@ -22,7 +22,7 @@ internal partial class RunStore
 
 		internal int lastRow;
 
-		internal int int_9;
+		internal int lastCalculatedRow;
 
 		/// <summary>
 		/// How often the recalculation chain tried the entry in the current pass.
@@ -36,7 +36,7 @@ internal partial class RunStore
 
 		internal bool bool_0;
 
-		internal bool bool_1;
+		internal bool handledInPass;
 
 		private FormulaNodes.FormulaNode formula;
 
@@ -59,7 +59,7 @@ internal partial class RunStore
 			this.rowBlocks = store;
 			this.firstRow = first;
 			this.lastRow = last;
-			this.int_9 = Math.Max(calculated, first - 1);
+			this.lastCalculatedRow = Math.Max(calculated, first - 1);
 			this.formula = node;
 			this.block = null;
 			this.next = 0;
@@ -67,7 +67,7 @@ internal partial class RunStore
 			this.byte_0 = 0;
 			this.byte_1 = 0;
 			this.bool_0 = false;
-			this.bool_1 = false;
+			this.handledInPass = false;
 			this.hasStoredKinds = false;
 			this.inBucket = false;
 		}
@@ -78,11 +78,11 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_1(ref RunStore.RunBounds source, int index, int first, int last)
 		{
-			this.method_0(source.rowBlocks, first, last, Math.Min(source.int_9, last), source.formula);
+			this.method_0(source.rowBlocks, first, last, Math.Min(source.lastCalculatedRow, last), source.formula);
 			this.byte_0 = source.byte_0;
 			this.byte_1 = source.byte_1;
 			this.bool_0 = source.bool_0;
-			this.bool_1 = source.bool_1;
+			this.handledInPass = source.handledInPass;
 			this.hasStoredKinds = source.hasStoredKinds;
 			this.formula.AddRef();
 			RunStore store = this.rowBlocks;
@@ -114,7 +114,7 @@ internal partial class RunStore
 		/// </summary>
 		internal bool method_6(int row)
 		{
-			return row > this.int_9 && row <= this.lastRow && row >= this.firstRow;
+			return row > this.lastCalculatedRow && row <= this.lastRow && row >= this.firstRow;
 		}
 
 		internal RunStore.RangeCursor method_7()
@@ -135,7 +135,7 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_11()
 		{
-			this.int_9 = this.lastRow;
+			this.lastCalculatedRow = this.lastRow;
 		}
 
 		/// <summary>
@@ -189,9 +189,9 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_14(int index, int first, int last)
 		{
-			if (this.int_9 >= first && first <= this.lastRow)
+			if (this.lastCalculatedRow >= first && first <= this.lastRow)
 			{
-				this.int_9 = Math.Max(first, this.firstRow) - 1;
+				this.lastCalculatedRow = Math.Max(first, this.firstRow) - 1;
 			}
 		}
 
@@ -200,9 +200,9 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_21(int row)
 		{
-			if (row > this.int_9)
+			if (row > this.lastCalculatedRow)
 			{
-				this.int_9 = row;
+				this.lastCalculatedRow = row;
 			}
 		}
 
@@ -211,7 +211,7 @@ internal partial class RunStore
 		/// </summary>
 		internal void method_22()
 		{
-			this.int_9 = this.firstRow - 1;
+			this.lastCalculatedRow = this.firstRow - 1;
 			this.byte_0 = 0;
 		}
 
@@ -445,9 +445,9 @@ internal partial class RunStore
 		internal void method_64(int last)
 		{
 			this.lastRow = last;
-			if (this.int_9 > last)
+			if (this.lastCalculatedRow > last)
 			{
-				this.int_9 = last;
+				this.lastCalculatedRow = last;
 			}
 		}
 
@@ -480,7 +480,7 @@ internal partial class RunStore
 		/// </summary>
 		internal int method_71()
 		{
-			return Math.Max(this.firstRow, this.int_9 + 1);
+			return Math.Max(this.firstRow, this.lastCalculatedRow + 1);
 		}
 
 		internal bool Contains(int row)
@@ -497,9 +497,9 @@ internal partial class RunStore
 			if (store == this.rowBlocks && first <= this.lastRow && last >= this.firstRow)
 			{
 				int from = Math.Max(first, this.firstRow);
-				if (this.int_9 >= from)
+				if (this.lastCalculatedRow >= from)
 				{
-					this.int_9 = from - 1;
+					this.lastCalculatedRow = from - 1;
 				}
 				if (this.block != null)
 				{
@@ -561,7 +561,7 @@ internal partial class RunStore
 		/// </summary>
 		internal class StyleStore
 		{
-			internal RunStore.RunBounds[] struct70_0;
+			internal RunStore.RunBounds[] chainEntries;
 
 			private readonly WorkbookContext context;
 
@@ -572,7 +572,7 @@ internal partial class RunStore
 			internal StyleStore(WorkbookContext context)
 			{
 				this.context = context;
-				this.struct70_0 = new RunStore.RunBounds[16];
+				this.chainEntries = new RunStore.RunBounds[16];
 				this.count = 1;
 				this.freeHead = 0;
 			}
@@ -586,21 +586,21 @@ internal partial class RunStore
 				int index = this.freeHead;
 				if (index != 0)
 				{
-					this.freeHead = this.struct70_0[index].next;
-					this.struct70_0[index] = default(RunStore.RunBounds);
+					this.freeHead = this.chainEntries[index].next;
+					this.chainEntries[index] = default(RunStore.RunBounds);
 					return index;
 				}
-				if (this.count == this.struct70_0.Length)
+				if (this.count == this.chainEntries.Length)
 				{
-					Array.Resize(ref this.struct70_0, this.count * 2);
+					Array.Resize(ref this.chainEntries, this.count * 2);
 				}
 				return this.count++;
 			}
 
 			internal void Free(int index)
 			{
-				this.struct70_0[index] = default(RunStore.RunBounds);
-				this.struct70_0[index].next = this.freeHead;
+				this.chainEntries[index] = default(RunStore.RunBounds);
+				this.chainEntries[index].next = this.freeHead;
 				this.freeHead = index;
 			}
 		}

@@ -186,7 +186,7 @@ internal partial class RunStore : IArraySearch
 		[System.Runtime.CompilerServices.SpecialName]
 		internal bool IsFlag()
 		{
-			return this.method_15()[this.method_13()].bool_1;
+			return this.method_15()[this.method_13()].handledInPass;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal byte GetByte()
@@ -452,14 +452,14 @@ internal partial class RunStore : IArraySearch
 		// In a gap, returns the first empty cell after the preceding run.
 		return last + 1;
 	}
-	internal int method_133()
+	internal int FirstRunStart()
 	{
 		return this.runSegments.Items[this.runSegments.PhysicalIndex(1)].startIndex;
 	}
 	/// <summary>
 	/// Also true for cells that are not formulas.
 	/// </summary>
-	internal bool method_134(ref CalcEngine.EvalState state)
+	internal bool IsUnchangedAtCursor(ref CalcEngine.EvalState state)
 	{
 		return this.GetKind(ref state.Cursor) != RunStore.RunKind.Formula || this.resultSlotStore.items[state.Cursor.Index].IsUnchanged(ref state);
 	}

@@ -1010,7 +1010,7 @@ internal partial class RunStore : IArraySearch
 	/// Returns an ordering key for the cell at the cursor, and gaps give 0. Error codes also set
 	/// the state error.
 	/// </summary>
-	internal int method_68(ref CalcEngine.EvalState state)
+	internal int SortRankAtCursor(ref CalcEngine.EvalState state)
 	{
 		RunKind kind = GetKind(ref state.Cursor);
 		switch (kind)

@@ -558,9 +558,9 @@ internal partial class RunStore : IArraySearch
                 {
                     firstPending = scanned;
                 }
-                // Skips to the block's int_9 row. For example, with the cursor at row 5 and int_9
+                // Skips to the block's lastCalculatedRow row. For example, with the cursor at row 5 and lastCalculatedRow
                 // at 9 the step is 5 rows, and scanned can then overshoot count.
-                step = bounds[index].int_9 - state.Cursor.Position + 1;
+                step = bounds[index].lastCalculatedRow - state.Cursor.Position + 1;
             }
             else
             {
@@ -568,7 +568,7 @@ internal partial class RunStore : IArraySearch
                 {
                     firstPending = scanned;
                 }
-                // While the state is locked, blocks are skipped up to lastRow instead of int_9.
+                // While the state is locked, blocks are skipped up to lastRow instead of lastCalculatedRow.
                 step = bounds[index].lastRow - state.Cursor.Position + 1;
             }
             state.Cursor.Advance(step);
@@ -827,7 +827,7 @@ internal partial class RunStore : IArraySearch
                                         }
                                     }
                                 }
-                                else if (!bounds[index].bool_1)
+                                else if (!bounds[index].handledInPass)
                                 {
                                     int current = state.evalCursor.method_13();
                                     if (index != current)
@@ -946,7 +946,7 @@ internal partial class RunStore : IArraySearch
 
     /// <summary>
     /// With checkCells false, it reports true when any formula block reaching into the range
-    /// extends past int_9, optionally ignoring slots flagged Primary or Tertiary. With checkCells
+    /// extends past lastCalculatedRow, optionally ignoring slots flagged Primary or Tertiary. With checkCells
     /// true, only blocks whose method_37 passes are inspected, down to the cell level.
     /// </summary>
     internal bool HasRunOfKind(bool checkCells, int firstRow, int lastRow, bool skipFlagged)
@@ -965,7 +965,7 @@ internal partial class RunStore : IArraySearch
                     {
                         int index = this.resultSlotStore.items[cursor.Index + i].GetNodeIndex();
                         int end = System.Math.Min(lastRow, bounds[index].lastRow);
-                        if (end > bounds[index].int_9)
+                        if (end > bounds[index].lastCalculatedRow)
                         {
                             if (skipFlagged && (this.resultSlotStore.items[cursor.Index + i].GetFlags2() & (Worksheet2.ResultSlot.CellFlags.Primary | Worksheet2.ResultSlot.CellFlags.Tertiary)) != 0)
                             {
@@ -991,7 +991,7 @@ internal partial class RunStore : IArraySearch
                         int end = System.Math.Min(lastRow, bounds[index].lastRow);
                         if (bounds[index].method_37().IsMultiCell())
                         {
-                            if (end > bounds[index].int_9)
+                            if (end > bounds[index].lastCalculatedRow)
                             {
                                 return true;
                             }

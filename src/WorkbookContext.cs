@@ -1764,7 +1764,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
 
     internal RunStore.RunBounds[] GetStyleTables()
     {
-        return styleStore.struct70_0;
+        return styleStore.chainEntries;
     }
 
     internal CalculationSettings method_79()

@@ -1290,7 +1290,7 @@ internal partial class Worksheet2
                             int num2 = range.GetWorkbookData().scratchBuffer.method_15();
                             if (start < num2)
                             {
-                                return range.GetWorkbookData().scratchBuffer.method_107(start, System.Math.Min(length, num2 - start));
+                                return range.GetWorkbookData().scratchBuffer.SubstringAt(start, System.Math.Min(length, num2 - start));
                             }
                         }
                         return "";

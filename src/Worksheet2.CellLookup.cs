@@ -466,7 +466,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
    {
     max = last;
    }
-   int first = store.method_133();
+   int first = store.FirstRunStart();
    if (first < min)
    {
     min = first;

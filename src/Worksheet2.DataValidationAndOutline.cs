@@ -472,7 +472,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							}
 						}
 						CachedFormulas = new string[Math.Max(rowCount, columnCount)];
-						FormulaNodes.ResultSink current = engine.Context.StateRef.class1215_0;
+						FormulaNodes.ResultSink current = engine.Context.StateRef.scratchWriter;
 						int written = 0;
 						int visited = 0;
 						for (int i = 0; i < rowCount; i++)
@@ -572,7 +572,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 				{
 				case FormulaNodes.ArgumentKind.Number2:
 				{
-					FormulaNodes.ResultWriter writer = engine.Context.StateRef.class1215_0;
+					FormulaNodes.ResultWriter writer = engine.Context.StateRef.scratchWriter;
 					engine.Context.StateRef.set_Formula(Owner);
 					try
 					{

@@ -1321,7 +1321,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         private void UpdateDirtyState(ref CalcEngine.EvalState state)
         {
-            state.struct69_1.method_7(GetOwnerCell(state.Book), ref state.Cursor);
+            state.conditionCursor.method_7(GetOwnerCell(state.Book), ref state.Cursor);
         }
 
         [System.Diagnostics.Conditional("DEBUG")]
@@ -1337,7 +1337,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 
         internal void RecomputeState(ref CalcEngine.EvalState state)
         {
-            state.struct69_1.method_7(GetOwnerCell(state.Book), ref state.Cursor);
+            state.conditionCursor.method_7(GetOwnerCell(state.Book), ref state.Cursor);
             state.ProcessDependency(ref this);
         }
 

@@ -1076,7 +1076,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		if (last >= 0)
 		{
 			lastIndex = last;
-			value = store.method_133();
+			value = store.FirstRunStart();
 			return true;
 		}
 		return false;
