@@ -1,6 +1,4 @@
 using SpreadsheetGear;
-using System.IO;
-using System.IO.Compression;
 using Xunit;
 
 namespace Spreadsheet.Tests.IO
@@ -31,20 +29,10 @@ namespace Spreadsheet.Tests.IO
         {
             IWorkbook workbook = Factory.GetWorkbook();
             workbook.Worksheets[0].Cells["A1"].Interior.Color = Color.FromArgb(255, 204, 0);
-            var file = new MemoryStream();
-            byte[] saved = workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
-            file.Write(saved, 0, saved.Length);
-            using (var zip = new ZipArchive(file, ZipArchiveMode.Update, true))
-            using (Stream part = zip.GetEntry("xl/styles.xml").Open())
-            using (var writer = new StreamWriter(part))
-            {
-                // Other programs write the alpha byte of a file colour as 00.
-                string styles = new StreamReader(part).ReadToEnd().Replace("rgb=\"FFFFCC00\"", "rgb=\"00FFCC00\"");
-                part.SetLength(0);
-                writer.Write(styles);
-            }
+            // Other programs write the alpha byte of a file colour as 00.
+            byte[] file = ReaderRuleTests.SavedXlsxWithPartEdited(workbook, "xl/styles.xml", styles => styles.Replace("rgb=\"FFFFCC00\"", "rgb=\"00FFCC00\""));
 
-            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file.ToArray()).Worksheets[0].Cells;
+            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file).Worksheets[0].Cells;
 
             Assert.Equal(Color.FromArgb(255, 204, 0).ToArgb(), read["A1"].Interior.Color.ToArgb());
         }
@@ -54,20 +42,10 @@ namespace Spreadsheet.Tests.IO
         {
             IWorkbook workbook = Factory.GetWorkbook();
             workbook.Worksheets[0].Cells["A1"].Borders[BordersIndex.EdgeLeft].LineStyle = LineStyle.Continuous;
-            var file = new MemoryStream();
-            byte[] saved = workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
-            file.Write(saved, 0, saved.Length);
-            using (var zip = new ZipArchive(file, ZipArchiveMode.Update, true))
-            using (Stream part = zip.GetEntry("xl/styles.xml").Open())
-            using (var writer = new StreamWriter(part))
-            {
-                // Other programs write the start edge of the schema before left.
-                string styles = new StreamReader(part).ReadToEnd().Replace("<left style=\"thin\">", "<start style=\"thin\"/><left style=\"thin\">");
-                part.SetLength(0);
-                writer.Write(styles);
-            }
+            // Other programs write the start edge of the schema before left.
+            byte[] file = ReaderRuleTests.SavedXlsxWithPartEdited(workbook, "xl/styles.xml", styles => styles.Replace("<left style=\"thin\">", "<start style=\"thin\"/><left style=\"thin\">"));
 
-            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file.ToArray()).Worksheets[0].Cells;
+            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file).Worksheets[0].Cells;
 
             Assert.Equal(LineStyle.Continuous, read["A1"].Borders[BordersIndex.EdgeLeft].LineStyle);
         }

@@ -9,6 +9,23 @@ namespace Spreadsheet.Tests.IO
 {
     public class ReaderRuleTests
     {
+        /// <summary>The workbook saved as .xlsx, with the text of one part changed as another program writes it.</summary>
+        internal static byte[] SavedXlsxWithPartEdited(IWorkbook workbook, string partName, Func<string, string> edit)
+        {
+            var file = new MemoryStream();
+            byte[] saved = workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
+            file.Write(saved, 0, saved.Length);
+            using (var zip = new ZipArchive(file, ZipArchiveMode.Update, true))
+            using (Stream part = zip.GetEntry(partName).Open())
+            using (var writer = new StreamWriter(part))
+            {
+                string text = edit(new StreamReader(part).ReadToEnd());
+                part.SetLength(0);
+                writer.Write(text);
+            }
+            return file.ToArray();
+        }
+
         public ReaderRuleTests()
         {
             LicensedState.Ensure();
@@ -87,19 +104,9 @@ namespace Spreadsheet.Tests.IO
             IWorkbook workbook = Factory.GetWorkbook();
             workbook.Worksheets[0].HPageBreaks.Add(workbook.Worksheets[0].Cells["A10"]);
             workbook.Worksheets[0].HPageBreaks.Add(workbook.Worksheets[0].Cells["A20"]);
-            var file = new MemoryStream();
-            byte[] saved = workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
-            file.Write(saved, 0, saved.Length);
-            using (var zip = new ZipArchive(file, ZipArchiveMode.Update, true))
-            using (Stream part = zip.GetEntry("xl/worksheets/sheet1.xml").Open())
-            using (var writer = new StreamWriter(part))
-            {
-                string sheet = new StreamReader(part).ReadToEnd().Replace("<brk id=\"9\"", "<brk id=\"0\"");
-                part.SetLength(0);
-                writer.Write(sheet);
-            }
+            byte[] file = SavedXlsxWithPartEdited(workbook, "xl/worksheets/sheet1.xml", sheet => sheet.Replace("<brk id=\"9\"", "<brk id=\"0\""));
 
-            IWorksheet read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file.ToArray()).Worksheets[0];
+            IWorksheet read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file).Worksheets[0];
 
             Assert.Equal(1, read.HPageBreaks.Count);
             Assert.Equal(19, read.HPageBreaks[0].Location.Row);
