@@ -216,9 +216,9 @@ internal abstract class ExplorerNode : TreeNode
 	}
 
 	/// <summary>
-	/// Name and call differ; the result is whatever HasSelectionRange reports.
+	/// True when a range is selected (HasSelectionRange).
 	/// </summary>
-	internal bool IsSheetProtected()
+	internal bool IsRangeSelected()
 	{
 		return this.GetValidator().HasSelectionRange;
 	}

@@ -514,7 +514,7 @@ internal abstract class RangeCategoryNode : ExplorerNode
         /// </summary>
         private IFormatConditions GetFormatConditions()
         {
-            if (!this.IsSheetProtected())
+            if (!this.IsRangeSelected())
                 return null;
             return this.GetActiveRange().FormatConditions;
         }

@@ -162,13 +162,13 @@ internal class SelectionCommands
 	{
 		return this.GetValidator().HasFullMerge;
 	}
-	internal bool IsSheetProtected()
+	internal bool IsRangeSelected()
 	{
 		return this.GetValidator().HasSelectionRange;
 	}
 	internal bool CanEditObjects()
 	{
-		return this.IsSheetProtected() || this.IsChartOrShapeSelected();
+		return this.IsRangeSelected() || this.IsChartOrShapeSelected();
 	}
 	internal bool IsChartOrShapeSelected()
 	{
@@ -308,7 +308,7 @@ internal class SelectionCommands
 		{
 			return this.GetSelectedShapes().Sheet.Workbook;
 		}
-		if (this.IsSheetProtected())
+		if (this.IsRangeSelected())
 		{
 			return this.GetSelectedRange().Worksheet.Workbook;
 		}
@@ -583,7 +583,7 @@ internal class SelectionCommands
 	/// </summary>
 	private void GetInsertPosition(out double left, out double top, int offset)
 	{
-		if (this.IsSheetProtected())
+		if (this.IsRangeSelected())
 		{
 			IWorksheetWindowInfo windowInfo = this.GetWindowInfo();
 			IRange activeRange = this.GetRange();

@@ -205,9 +205,9 @@ internal abstract class SortNodeBase : ExplorerNode
 
         private void LoadSortSpec()
         {
-            // A remembered spec is looked up only for a protected sheet with a single-area range;
+            // A remembered spec is looked up only when a single-area range is selected;
             // every other case starts from a fresh spec with one key.
-            if (IsSheetProtected() && GetVisibleRange().AreaCount == 1)
+            if (IsRangeSelected() && GetVisibleRange().AreaCount == 1)
             {
                 string name = RangeHelper.GetSheetName(GetVisibleRange());
                 sortSpec = GetSortCache().FindSortByName(name);
