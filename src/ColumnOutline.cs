@@ -670,7 +670,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		}
 		if (row != 0) {
 			SpreadsheetLimits.ValidateRow(i);
-			j = j + this.Owner.GetColumnWidthPoints(i) * row;
+			j = j + this.Owner.GetRowHeightInPoints(i) * row;
 		}
 		return j;
 	}

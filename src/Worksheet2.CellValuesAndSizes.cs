@@ -994,14 +994,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		return num;
 	}
 
-	internal double GetColumnWidthPoints(int A_0)
+	internal double GetRowHeightInPoints(int A_0)
 	{
 		if (A_0 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_0, A_0);
 			if (!this.IsColumnHiddenFlag(A_0))
 			{
-				// Stored widths are divided by 20. Example: 300 gives 15.0.
+				// Stored heights are divided by 20. Example: 300 gives 15.0.
 				return this.rowHeights.GetValue(A_0) / 20.0;
 			}
 		}

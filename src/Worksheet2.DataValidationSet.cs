@@ -96,7 +96,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 					EnsurePromptShape();
 					height = 19;
 					matchedShape.Height = height;
-					rowHeight = sheet.GetColumnWidthPoints(row);
+					rowHeight = sheet.GetRowHeightInPoints(row);
 					double top;
 					// The drop-down is 19 points high, one point below the row top, or
 					// bottom-aligned in a taller row. For a row at 30 that is 15 high, max(31, 26)
