@@ -213,8 +213,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 CellEnumerator cursor = new CellEnumerator(area, true);
                 while (cursor.Current() != null)
                 {
-                    int column = cursor.GetRow();
-                    int row = cursor.GetColumn();
+                    int column = cursor.GetColumn();
+                    int row = cursor.GetRow();
                     if (cursor.struct96_0.ContainsRow(row))
                     {
                         // Cells at or before the first column take their left edge from the outer
@@ -1167,7 +1167,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 this.owner = area;
                 this.cellCount = area.GetAreaCount();
                 this.fromRange = rangeMode;
-                this.column = (this.row = 0);
+                this.row = (this.column = 0);
                 this.shrinking = (this.atEnd = false);
                 this.changed = false;
                 this.walkState = CellArea.CellEnumerator.CellWalkState.Cells2;
@@ -1188,15 +1188,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             [SpecialName]
-            internal int GetRow()
-            {
-                return this.row;
-            }
-
-            [SpecialName]
             internal int GetColumn()
             {
                 return this.column;
+            }
+
+            [SpecialName]
+            internal int GetRow()
+            {
+                return this.row;
             }
 
             [SpecialName]
@@ -1242,15 +1242,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             /// <summary>
-            /// Applies only when IsAtEnd is set, IsSkipped is not, and the row holds no entry for
-            /// this column. If the workbook-level columnCellFormats then has a format for the column that
+            /// Applies only when IsAtEnd is set, IsSkipped is not, and the column holds no entry for
+            /// this row. If the workbook-level formatRanges then has a format for the row that
             /// differs from current, a cell is loaded.
             /// </summary>
             internal void SkipToCell()
             {
-                if (this.IsAtEnd() && !this.IsSkipped() && (this.GetRow() >= this.GetSheet().columnCellFormats.Length || this.GetSheet().columnCellFormats[this.GetRow()].method_1(this.GetColumn()) == null))
+                if (this.IsAtEnd() && !this.IsSkipped() && (this.GetColumn() >= this.GetSheet().columnCellFormats.Length || this.GetSheet().columnCellFormats[this.GetColumn()].method_1(this.GetRow()) == null))
                 {
-                    CellFormat2 defaultFormat = this.GetSheet().parentWorkbook.formatRanges.method_1(this.GetColumn());
+                    CellFormat2 defaultFormat = this.GetSheet().parentWorkbook.formatRanges.method_1(this.GetRow());
                     if (defaultFormat != null && !object.ReferenceEquals(defaultFormat, this.current))
                     {
                         this.GetEditable();
@@ -1283,15 +1283,15 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             }
 
             /// <summary>
-            /// Looks up current in rowFormatMap for this column. If nothing is found, a walk that is
+            /// Looks up current in rowFormatMap for this row. If nothing is found, a walk that is
             /// not shrinking falls back to columnFormatMap at column 16383. A shrinking walk instead
-            /// lets AdvanceTo move the column and reloads there. If AdvanceTo fails, current stays
+            /// lets AdvanceTo move the row and reloads there. If AdvanceTo fails, current stays
             /// null.
             /// </summary>
             internal void LoadCurrent()
             {
                 Worksheet2 sheet = this.owner.worksheet;
-                this.current = sheet.rowFormatMap.method_1(this.column);
+                this.current = sheet.rowFormatMap.method_1(this.row);
                 if (this.current != null)
                 {
                     return;
@@ -1301,9 +1301,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     this.current = sheet.columnFormatMap.method_1(SpreadsheetLimits.MaxColumnIndex);
                     return;
                 }
-                if (sheet.rowFormatMap.AdvanceTo(ref this.column))
+                if (sheet.rowFormatMap.AdvanceTo(ref this.row))
                 {
-                    this.current = sheet.rowFormatMap.method_1(this.column);
+                    this.current = sheet.rowFormatMap.method_1(this.row);
                     return;
                 }
             }
@@ -1312,9 +1312,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
             private bool fromRange;
 
-            private int row;
-
             private int column;
+
+            private int row;
 
             private CellArea.CellEnumerator.CellWalkState walkState;
 

@@ -39,43 +39,43 @@ internal partial class Worksheet2
                         cell = null;
                     }
                     walkState = CellWalkState.Rows2;
-                    current = owner.worksheet.columnFormatMap.method_1(row);
+                    current = owner.worksheet.columnFormatMap.method_1(column);
                     break;
                 }
                 case CellWalkState.Rows2:
                 {
-                    // A columnFormatMap run ends at NextBoundary(row) - 1, clipped to the area. Example:
-                    // row 8, NextBoundary returning 30 and LastColumn 20 give num = min(29, 20) = 20.
-                    int num = System.Math.Min(worksheet.columnFormatMap.NextBoundary(row) - 1, struct96_0.LastColumn());
-                    // In range mode the first row of the area is written alone and the run stops
+                    // A columnFormatMap run ends at NextBoundary(column) - 1, clipped to the area. Example:
+                    // column 8, NextBoundary returning 30 and LastColumn 20 give num = min(29, 20) = 20.
+                    int num = System.Math.Min(worksheet.columnFormatMap.NextBoundary(column) - 1, struct96_0.LastColumn());
+                    // In range mode the first column of the area is written alone and the run stops
                     // one short of LastColumn, so both edges get their own step. Continuing with
                     // FirstColumn 5: 20 >= 20, so num = max(8, 19) = 19 and the next step starts
                     // at 20.
-                    if (IsRangeMode() && num > row)
+                    if (IsRangeMode() && num > column)
                     {
-                        if (row <= struct96_0.FirstColumn())
+                        if (column <= struct96_0.FirstColumn())
                         {
-                            num = row;
+                            num = column;
                         }
                         else if (num >= struct96_0.LastColumn())
                         {
-                            num = System.Math.Max(row, struct96_0.LastColumn() - 1);
+                            num = System.Math.Max(column, struct96_0.LastColumn() - 1);
                         }
                     }
                     if (cell != null)
                     {
-                        worksheet.columnFormatMap.SetRange(row, num, cell);
+                        worksheet.columnFormatMap.SetRange(column, num, cell);
                         cell = null;
                     }
-                    // row ends one past the written run; once it passes LastColumn the rows are
-                    // done and row is rewound for the column or cell pass.
-                    row = num + 1;
-                    if (row <= struct96_0.LastColumn())
+                    // column ends one past the written run; once it passes LastColumn the columns are
+                    // done and column is rewound for the Columns2 or Cells2 pass.
+                    column = num + 1;
+                    if (column <= struct96_0.LastColumn())
                     {
-                        current = worksheet.columnFormatMap.method_1(row);
+                        current = worksheet.columnFormatMap.method_1(column);
                         break;
                     }
-                    row = struct96_0.FirstColumn();
+                    column = struct96_0.FirstColumn();
                     // IsFullRow areas also get a column pass; LoadCurrent leaving current null
                     // drops the walk straight to Cells2.
                     if (atEnd)
@@ -88,28 +88,28 @@ internal partial class Worksheet2
                         }
                     }
                     walkState = CellWalkState.Cells2;
-                    current = worksheet.GetCellAt(column, row);
+                    current = worksheet.GetCellAt(row, column);
                     break;
                 }
                 case CellWalkState.Columns2:
                 {
-                    int num = worksheet.rowFormatMap.NextBoundary(column) - 1;
-                    if (IsRangeMode() && num > column)
+                    int num = worksheet.rowFormatMap.NextBoundary(row) - 1;
+                    if (IsRangeMode() && num > row)
                     {
-                        if (column <= struct96_0.Top())
+                        if (row <= struct96_0.Top())
                         {
-                            num = column;
+                            num = row;
                         }
                         else if (num >= struct96_0.Bottom())
                         {
-                            num = System.Math.Max(column, struct96_0.Bottom() - 1);
+                            num = System.Math.Max(row, struct96_0.Bottom() - 1);
                         }
                     }
-                    // With no pending cell the existing rowFormatMap entry is used, so the column
+                    // With no pending cell the existing rowFormatMap entry is used, so the row
                     // span is still handed to the workbook-level store.
                     if (cell == null)
                     {
-                        cell = worksheet.rowFormatMap.method_1(column);
+                        cell = worksheet.rowFormatMap.method_1(row);
                     }
                     if (cell != null)
                     {
@@ -118,12 +118,12 @@ internal partial class Worksheet2
                         // starts empty.
                         if (!worksheet.IsEntirelyOwnedBy(cell))
                         {
-                            owner.worksheet.parentWorkbook.formatRanges.SetRange(column, num, cell);
+                            owner.worksheet.parentWorkbook.formatRanges.SetRange(row, num, cell);
                         }
                         cell = null;
                     }
-                    column = num + 1;
-                    if (column <= struct96_0.Bottom())
+                    row = num + 1;
+                    if (row <= struct96_0.Bottom())
                     {
                         LoadCurrent();
                         if (current != null)
@@ -132,8 +132,8 @@ internal partial class Worksheet2
                         }
                     }
                     walkState = CellWalkState.Cells2;
-                    column = struct96_0.Top();
-                    current = worksheet.GetCellAt(column, row);
+                    row = struct96_0.Top();
+                    current = worksheet.GetCellAt(row, column);
                     SkipToCell();
                     break;
                 }
@@ -143,17 +143,17 @@ internal partial class Worksheet2
                     int last;
                     CellFormat2 inheritedCell;
                     CellFormat2 storedCell = null;
-                    // The inherited format comes from the column store, then from the
-                    // workbook-level store for IsFullRow areas, then from the row entry. Each
+                    // The inherited format comes from the row store, then from the
+                    // workbook-level store for IsFullRow areas, then from the column entry. Each
                     // source whose run ends sooner shortens num, so one span never crosses a
                     // change in any of them.
-                    worksheet.rowFormatMap.TryGetRange(column, out first, out last, out inheritedCell);
+                    worksheet.rowFormatMap.TryGetRange(row, out first, out last, out inheritedCell);
                     int num = System.Math.Min(last, struct96_0.Bottom());
-                    // Row-level storage exists only for rows below columnCellFormats.Length; beyond it
+                    // Column-level storage exists only for columns below columnCellFormats.Length; beyond it
                     // storedCell stays null.
-                    if (row < worksheet.columnCellFormats.Length)
+                    if (column < worksheet.columnCellFormats.Length)
                     {
-                        worksheet.columnCellFormats[row].TryGetRange(column, out first, out last, out storedCell);
+                        worksheet.columnCellFormats[column].TryGetRange(row, out first, out last, out storedCell);
                         if (last < num)
                         {
                             num = last;
@@ -161,7 +161,7 @@ internal partial class Worksheet2
                     }
                     if (atEnd)
                     {
-                        owner.worksheet.parentWorkbook.formatRanges.TryGetRange(column, out first, out last, out inheritedCell);
+                        owner.worksheet.parentWorkbook.formatRanges.TryGetRange(row, out first, out last, out inheritedCell);
                         if (last < num)
                         {
                             num = last;
@@ -169,32 +169,32 @@ internal partial class Worksheet2
                     }
                     if (inheritedCell == null)
                     {
-                        inheritedCell = worksheet.columnFormatMap.method_1(row);
+                        inheritedCell = worksheet.columnFormatMap.method_1(column);
                     }
-                    if (IsRangeMode() && num > column)
+                    if (IsRangeMode() && num > row)
                     {
-                        if (column <= struct96_0.Top())
+                        if (row <= struct96_0.Top())
                         {
-                            num = column;
+                            num = row;
                         }
                         else if (num >= struct96_0.Bottom())
                         {
-                            num = System.Math.Max(column, struct96_0.Bottom() - 1);
+                            num = System.Math.Max(row, struct96_0.Bottom() - 1);
                         }
                     }
-                    // A pending cell equal to the inherited one is not written. If the row store
+                    // A pending cell equal to the inherited one is not written. If the column store
                     // already holds an entry there, ApplyRange is applied to the span instead.
                     if (cell != null)
                     {
                         if (cell != inheritedCell)
                         {
-                            worksheet.EnsureColumn(row);
-                            worksheet.columnCellFormats[row].SetRange(column, num, cell);
+                            worksheet.EnsureColumn(column);
+                            worksheet.columnCellFormats[column].SetRange(row, num, cell);
                             changed = true;
                         }
                         else if (storedCell != null)
                         {
-                            worksheet.columnCellFormats[row].ApplyRange(column, num);
+                            worksheet.columnCellFormats[column].ApplyRange(row, num);
                             changed = true;
                         }
                         cell = null;
@@ -202,57 +202,57 @@ internal partial class Worksheet2
                     else if (storedCell == inheritedCell)
                     {
                         // With no pending cell, a stored entry that is the same object as the
-                        // inherited one also goes through ApplyRange. changed records that this row
+                        // inherited one also goes through ApplyRange. changed records that this column
                         // was touched, which blocks the skip below.
-                        worksheet.columnCellFormats[row].ApplyRange(column, num);
+                        worksheet.columnCellFormats[column].ApplyRange(row, num);
                         changed = true;
                     }
-                    column = num + 1;
-                    if (column <= struct96_0.Bottom())
+                    row = num + 1;
+                    if (row <= struct96_0.Bottom())
                     {
-                        current = worksheet.GetCellAt(column, row);
+                        current = worksheet.GetCellAt(row, column);
                         SkipToCell();
                         break;
                     }
-                    int num2 = ++row;
+                    int num2 = ++column;
                     if (num2 <= struct96_0.LastColumn())
                     {
-                        // If the finished row changed nothing, has no row store and shares its
-                        // columnFormatMap entry with the next row, the walk jumps to NextBoundary(row),
-                        // which Rows2 treats as one past the run. Example: row 10 and NextBoundary
-                        // returning 50 skip rows 10 to 49, so the next row is 50.
-                        if (!changed && row - 1 >= worksheet.columnCellFormats.Length && worksheet.columnFormatMap.method_1(row - 1) == worksheet.columnFormatMap.method_1(row))
+                        // If the finished column changed nothing, has no column store and shares its
+                        // columnFormatMap entry with the next column, the walk jumps to NextBoundary(column),
+                        // which Rows2 treats as one past the run. Example: column 10 and NextBoundary
+                        // returning 50 skip columns 10 to 49, so the next column is 50.
+                        if (!changed && column - 1 >= worksheet.columnCellFormats.Length && worksheet.columnFormatMap.method_1(column - 1) == worksheet.columnFormatMap.method_1(column))
                         {
-                            num2 = worksheet.columnFormatMap.NextBoundary(row);
-                            // In range mode no jump happens while row is within the first two rows
+                            num2 = worksheet.columnFormatMap.NextBoundary(column);
+                            // In range mode no jump happens while column is within the first two columns
                             // of the area, and a jump is capped at LastColumn - 1, so the last two
-                            // rows are still visited. Example: FirstColumn 0, LastColumn 100 and
-                            // NextBoundary returning 120 give row 99.
+                            // columns are still visited. Example: FirstColumn 0, LastColumn 100 and
+                            // NextBoundary returning 120 give column 99.
                             if (IsRangeMode())
                             {
-                                if (row <= struct96_0.FirstColumn() + 1)
+                                if (column <= struct96_0.FirstColumn() + 1)
                                 {
-                                    num2 = row;
+                                    num2 = column;
                                 }
                                 else if (num2 >= struct96_0.LastColumn() - 1)
                                 {
-                                    num2 = System.Math.Max(row, struct96_0.LastColumn() - 1);
+                                    num2 = System.Math.Max(column, struct96_0.LastColumn() - 1);
                                 }
                             }
-                            row = num2;
+                            column = num2;
                         }
                         // Without range mode the jump can go past LastColumn, which ends the area
-                        // the same way as finishing the last row.
+                        // the same way as finishing the last column.
                         if (num2 <= struct96_0.LastColumn())
                         {
                             changed = false;
-                            column = struct96_0.Top();
-                            current = worksheet.GetCellAt(column, row);
+                            row = struct96_0.Top();
+                            current = worksheet.GetCellAt(row, column);
                             SkipToCell();
                             break;
                         }
                     }
-                    // This runs only after every row of an IsFullRow area is done, so the Cells2
+                    // This runs only after every column of an IsFullRow area is done, so the Cells2
                     // reads of the workbook-level store above happen before CopyRangeFrom and
                     // Clear run on it.
                     if (atEnd)
@@ -277,8 +277,8 @@ internal partial class Worksheet2
                 {
                     atEnd = struct96_0.IsFullRow();
                     shrinking = struct96_0.IsFullColumn();
-                    column = struct96_0.Top();
-                    row = struct96_0.FirstColumn();
+                    row = struct96_0.Top();
+                    column = struct96_0.FirstColumn();
                     if (shrinking)
                     {
                         if (atEnd)
@@ -289,7 +289,7 @@ internal partial class Worksheet2
                         else
                         {
                             walkState = CellWalkState.Rows2;
-                            current = owner.worksheet.columnFormatMap.method_1(row);
+                            current = owner.worksheet.columnFormatMap.method_1(column);
                         }
                     }
                     else
@@ -304,7 +304,7 @@ internal partial class Worksheet2
                             }
                         }
                         walkState = CellWalkState.Cells2;
-                        current = owner.worksheet.GetCellAt(column, row);
+                        current = owner.worksheet.GetCellAt(row, column);
                         SkipToCell();
                     }
                 }
