@@ -1086,7 +1086,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
 
     /// <summary>
     /// Derives the concrete ChartType from a kind plus style flags. Values start from the
-    /// group-level style. If the group has series, the first series' get_LineHidden value, marker
+    /// group-level style. If the group has series, the first series' get_LineDrawn value, marker
     /// visibility, explosion and bubble 3D flag replace them. With no series, lines and markers
     /// count as true and bubble 3D as false.
     /// </summary>
@@ -1102,7 +1102,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         bool bubble3D = false;
         if (firstStyle != null)
         {
-            lines = firstStyle.GetShapeFormat().get_LineHidden();
+            lines = firstStyle.GetShapeFormat().get_LineDrawn();
             markers = firstStyle.GetMarker().IsVisible();
             exploded = firstStyle.GetExplosion().HasExplosion();
             bubble3D = firstStyle.GetFlags3().GetBubble3D();
@@ -1121,7 +1121,7 @@ internal class ChartContext : IComparable, DataLabel.IDataLabelSource, IChartGro
         BarShape barShape = style.GetBarShape().GetShape();
         bool smooth = style.GetFlags3().GetSmooth();
         bool exploded = GetSeriesCollection().GetFirstSeries().GetSeriesData().GetExplosion().HasExplosion();
-        bool lines = style.GetShapeFormat().get_LineHidden();
+        bool lines = style.GetShapeFormat().get_LineDrawn();
         bool markers = style.GetMarker().IsVisible();
         bool bubble3D = style.GetFlags3().GetBubble3D();
         return ResolveChartTypeFromFlags(GetChartTypeKind(), barShape, lines, markers, exploded, bubble3D, smooth);

@@ -160,7 +160,7 @@ internal class ChartFormat : PropertyBag.GradientStopOps, IWorkbookContext, IWor
 	/// filled); chart type resolution takes it as the lines flag.
 	/// </summary>
 	[System.Runtime.CompilerServices.SpecialName]
-	internal bool get_LineHidden()
+	internal bool get_LineDrawn()
 	{
 		return lineAuto || !IsLineNoFill();
 	}
