@@ -865,8 +865,8 @@ internal class PackageFactory : SpreadsheetGear.Extensions.Factory
 
 			void IPackagePart.CreateExternalRelationship(string target, string relationshipType, string id)
 			{
-				// External targets are stored only up to the first space.
-				target = TextAndByteHelpers.TruncateAtSpace(target);
+				// External targets are stored with each space as %20, up to the first NUL.
+				target = TextAndByteHelpers.EncodeSpacesUpToNul(target);
 				System.IO.Stream stream = this.package.stream;
 				lock (stream)
 				{

@@ -8,10 +8,10 @@ internal class TextAndByteHelpers
 	internal static readonly byte[] EmptyBytes = new byte[0];
 
 	/// <summary>
-	/// Returns the input itself when it has no space before the first NUL or the end; otherwise
-	/// encoding starts at the first space.
+	/// Returns the input itself when it has no space and no NUL; otherwise encoding starts at the
+	/// first space or NUL, whichever comes first.
 	/// </summary>
-	internal static string TruncateAtSpace(string text)
+	internal static string EncodeSpacesUpToNul(string text)
 	{
 		int by = 0;
 		while (true)
