@@ -878,7 +878,7 @@ internal sealed partial class CalcEngine : CalcBase
 
         internal Boolean TryParseReference(CalculationSettings settings, ref CharBuffer text, Int32 start, Int32 length)
         {
-            if (FormulaNodes.IsValidNameSpan(settings, ref text, start, length, false))
+            if (FormulaNodes.IsInvalidNameSpan(settings, ref text, start, length, false))
             {
                 return true;
             }

@@ -280,14 +280,14 @@ internal partial class FormulaNodes
 				int sheetStart = buffer.Length();
 				CharBuffer name = start.method_7();
 				buffer.Append(ref name);
-				quote |= FormulaNodes.IsValidNameSpan(settings, ref buffer, sheetStart, buffer.Length() - sheetStart, false);
+				quote |= FormulaNodes.IsInvalidNameSpan(settings, ref buffer, sheetStart, buffer.Length() - sheetStart, false);
 				if (end != start)
 				{
 					buffer.Append(settings.RangeSeparator);
 					int lastStart = buffer.Length();
 					name = end.method_7();
 					buffer.Append(ref name);
-					quote |= FormulaNodes.IsValidNameSpan(settings, ref buffer, lastStart, buffer.Length() - lastStart, false);
+					quote |= FormulaNodes.IsInvalidNameSpan(settings, ref buffer, lastStart, buffer.Length() - lastStart, false);
 				}
 			}
 			if (quote)
@@ -317,7 +317,7 @@ internal partial class FormulaNodes
 				int sheetStart = buffer.Length();
 				CharBuffer name = sheet.method_7();
 				buffer.Append(ref name);
-				needsQuotes |= FormulaNodes.IsValidNameSpan(settings, ref buffer, sheetStart, buffer.Length() - sheetStart, false);
+				needsQuotes |= FormulaNodes.IsInvalidNameSpan(settings, ref buffer, sheetStart, buffer.Length() - sheetStart, false);
 			}
 			if (quote && needsQuotes)
 			{
@@ -339,7 +339,7 @@ internal partial class FormulaNodes
 			DdeOleLinkSource source = this.link.LinkSource();
 			int start = buffer.Length();
 			buffer.Append(source.Application ?? "");
-			if (FormulaNodes.IsValidNameSpan(settings, ref buffer, start, buffer.Length() - start, true))
+			if (FormulaNodes.IsInvalidNameSpan(settings, ref buffer, start, buffer.Length() - start, true))
 			{
 				buffer.Quote(start, buffer.Length() - start, '\'');
 			}
@@ -397,11 +397,11 @@ internal partial class FormulaNodes
 				buffer.Append(fileName);
 				int nameLength = buffer.Length() - nameStart;
 				buffer.Append(']');
-				return buffer.Length() - start != nameLength + 2 || FormulaNodes.IsValidNameSpan(settings, ref buffer, nameStart, nameLength, true);
+				return buffer.Length() - start != nameLength + 2 || FormulaNodes.IsInvalidNameSpan(settings, ref buffer, nameStart, nameLength, true);
 			}
 			nameStart = buffer.Length();
 			buffer.Append(fileName);
-			return nameStart != start || FormulaNodes.IsValidNameSpan(settings, ref buffer, nameStart, buffer.Length() - nameStart, true);
+			return nameStart != start || FormulaNodes.IsInvalidNameSpan(settings, ref buffer, nameStart, buffer.Length() - nameStart, true);
 		}
 
 		internal void SetSpan(ExternalLink link, ExternalLink.SelectionItem first, ExternalLink.SelectionItem last, bool deleted)

@@ -969,7 +969,7 @@ internal partial class FormulaNodes
 					book.scratchBuffer.SetLength(0);
 					CharBuffer sheetName = this.scope.SheetName();
 					book.scratchBuffer.Append(ref sheetName);
-					bool flag2 = FormulaNodes.IsValidNameToken(this.Clock(), ref sheetName, false);
+					bool flag2 = FormulaNodes.IsInvalidNameToken(this.Clock(), ref sheetName, false);
 					if (flag2)
 					{
 						book.scratchBuffer.Quote('\'');
@@ -1304,7 +1304,7 @@ internal partial class FormulaNodes
 			{
 				int num = text.Length();
 				this.scope.ApplyStyle(ref text);
-				bool flag2 = FormulaNodes.IsValidNameSpan(this.Clock(), ref text, num, text.Length() - num, false);
+				bool flag2 = FormulaNodes.IsInvalidNameSpan(this.Clock(), ref text, num, text.Length() - num, false);
 				if (flag2)
 				{
 					text.Quote(num, text.Length() - num, '\'');

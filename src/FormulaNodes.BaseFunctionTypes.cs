@@ -725,9 +725,9 @@ internal partial class FormulaNodes
 		return 1.0 / Math.Sqrt(6.2831853071795862 * x * x * standardDeviation * standardDeviation) * Math.Exp(-0.5 * Math.Pow((Math.Log(x) - mean) / standardDeviation, 2.0));
 	}
 
-	internal static bool IsValidNameToken(CalculationSettings settings, ref CharBuffer text, bool allowLeadingDigit)
+	internal static bool IsInvalidNameToken(CalculationSettings settings, ref CharBuffer text, bool allowLeadingDigit)
 	{
-		return FormulaNodes.IsValidNameSpan(settings, ref text, 0, text.Length(), allowLeadingDigit);
+		return FormulaNodes.IsInvalidNameSpan(settings, ref text, 0, text.Length(), allowLeadingDigit);
 	}
 
 	/// <summary>
@@ -736,7 +736,7 @@ internal partial class FormulaNodes
 	/// contains a non-name character, or it parses as an A1 cell reference. An empty span, or one
 	/// that passes every check, returns false.
 	/// </summary>
-	internal static bool IsValidNameSpan(CalculationSettings settings, ref CharBuffer text, int start, int length, bool allowLeadingDigit)
+	internal static bool IsInvalidNameSpan(CalculationSettings settings, ref CharBuffer text, int start, int length, bool allowLeadingDigit)
 	{
 		if (length > 0)
 		{

@@ -365,7 +365,7 @@ internal partial class FormulaNodes
                                                 // the sheet name fails the plain name-token test.
                                                 // The test runs before the brackets are added, so
                                                 // the brackets do not affect it.
-                                                bool needsQuotes = FormulaNodes.IsValidNameToken(state.GetWorkbookCalculator(), ref prefix, true) || FormulaNodes.IsValidNameToken(state.GetWorkbookCalculator(), ref sheetName, false);
+                                                bool needsQuotes = FormulaNodes.IsInvalidNameToken(state.GetWorkbookCalculator(), ref prefix, true) || FormulaNodes.IsInvalidNameToken(state.GetWorkbookCalculator(), ref sheetName, false);
                                                 prefix.Insert(0, '[');
                                                 prefix.Append(']');
                                                 prefix.Append(ref sheetName);

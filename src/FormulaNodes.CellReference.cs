@@ -479,7 +479,7 @@ internal partial class FormulaNodes {
 				int start = buffer.Length();
 				this.WriteAreaTo(ref buffer, true);
 				this.WriteOperandSuffix(ref state, ref buffer);
-				bool needsQuotes = quotePrefix || FormulaNodes.IsValidNameSpan(state.GetActiveCalculator(), ref buffer, start, buffer.Length() - start, false);
+				bool needsQuotes = quotePrefix || FormulaNodes.IsInvalidNameSpan(state.GetActiveCalculator(), ref buffer, start, buffer.Length() - start, false);
 				if (needsQuotes) {
 					buffer.Quote(start, buffer.Length() - start, '\'');
 				}

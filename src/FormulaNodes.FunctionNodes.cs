@@ -611,7 +611,7 @@ internal partial class FormulaNodes
 				}
 				// The whole prefix is quoted when either the bracketed part or the sheet part
 				// needs quoting. The separator character then follows it.
-				if (IsValidNameSpan(state.GetWorkbookCalculator(), ref text, num4, num5, true) || IsValidNameSpan(state.GetWorkbookCalculator(), ref text, i, num3 - i, false))
+				if (IsInvalidNameSpan(state.GetWorkbookCalculator(), ref text, num4, num5, true) || IsInvalidNameSpan(state.GetWorkbookCalculator(), ref text, i, num3 - i, false))
 				    text.Quote('\'');
 
 				text.Append(state.GetWorkbookCalculator().SheetSeparator);

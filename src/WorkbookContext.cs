@@ -863,7 +863,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
         buffer.Append(sheet.Name);
         int sheetLength = buffer.Length() - sheetStart;
         // When either span check reports true, the whole written span is wrapped in single quotes.
-        if (FormulaNodes.IsValidNameSpan(method_79(), ref buffer, bookStart, bookLength, true) || FormulaNodes.IsValidNameSpan(method_79(), ref buffer, sheetStart, sheetLength, false))
+        if (FormulaNodes.IsInvalidNameSpan(method_79(), ref buffer, bookStart, bookLength, true) || FormulaNodes.IsInvalidNameSpan(method_79(), ref buffer, sheetStart, sheetLength, false))
             buffer.Quote(start, buffer.Length() - start, '\'');
         // The locale's sheet separator goes after any closing quote.
         buffer.Append(method_79().SheetSeparator);
