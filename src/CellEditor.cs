@@ -268,7 +268,7 @@ internal abstract class CellEditor : EditSession, FormulaEditor.IFormulaTextSink
                         int minLeft = wrap ? left : grid.GetLeft();
                         int minTop = grid.GetTop();
                         int maxRight = Math.Min(wrap ? right : grid.GetRight(), hitInfo.GetViewportLastRow());
-                        int maxBottom = Math.Min(grid.GetBottom(), hitInfo.GetViewportLastColumn());
+                        int maxBottom = Math.Min(grid.GetBottom(), hitInfo.GetViewportBottomEdge());
                         left = Math.Max(left, minLeft);
                         top = Math.Max(top, minTop);
                         right = Math.Min(right, maxRight);

@@ -60,12 +60,12 @@ internal abstract class CellHitInfo :
       return viewport.GetWidth();
     }
 
-    internal int GetViewportBottom()
+    internal int GetViewportHeight()
     {
       return viewport.GetHeight();
     }
 
-    internal int GetViewportLastColumn()
+    internal int GetViewportBottomEdge()
     {
       return viewport.GetBottom();
     }
@@ -657,13 +657,13 @@ internal abstract class CellHitInfo :
         int fillLeft  = GetRangeView().GetRight() + 1;
         int fillTop   = GetRangeView().GetBottom() + 1;
         int fillWidth  = this.GetViewportLastRow() - fillLeft;
-        int fillHeight = this.GetViewportLastColumn() - fillTop;
+        int fillHeight = this.GetViewportBottomEdge() - fillTop;
         if ((fillWidth > 0 || fillHeight > 0))
         {
           BorderStyle2 fill = context.GetFillForKind(BorderKind.const_13);
           if (fillWidth > 0)
           {
-            fillerElements.AddElement(context, fill, fillLeft, this.GetViewportTop(), fillWidth, this.GetViewportBottom());
+            fillerElements.AddElement(context, fill, fillLeft, this.GetViewportTop(), fillWidth, this.GetViewportHeight());
           }
           if (fillHeight > 0)
           {
@@ -1052,7 +1052,7 @@ internal abstract class CellHitInfo :
             for (int index = 0; index < this.Count; index++)
             {
                 CellHitInfo pane = this[index];
-                int edge = Math.Min(pane.GetRangeView().GetBottom(), pane.GetViewportLastColumn());
+                int edge = Math.Min(pane.GetRangeView().GetBottom(), pane.GetViewportBottomEdge());
                 maxEdge = Math.Max(maxEdge, edge);
             }
             return maxEdge;

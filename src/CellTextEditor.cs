@@ -157,7 +157,7 @@ internal class CellTextEditor : CellEditor
 				int clippedIntendedY = layout.GetTop();
 
 				int clippedIntendedRight = System.Math.Min(wrapText ? intendedRight : layout.GetRight(), hitInfo.GetViewportLastRow());
-				int clippedIntendedBottom = System.Math.Min(layout.GetBottom(), hitInfo.GetViewportLastColumn());
+				int clippedIntendedBottom = System.Math.Min(layout.GetBottom(), hitInfo.GetViewportBottomEdge());
 
 				// Bringing the cell area inside the clip limits keeps the control from extending
 				// past the visible pane.

@@ -39,7 +39,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			int firstVerticalX = verticalBarX;
 			int firstVerticalY = firstVerticalPane.GetViewportTop();
 			int firstVerticalWidth = scrollBarWidth;
-			int firstVerticalHeight = firstVerticalPane.GetViewportBottom();
+			int firstVerticalHeight = firstVerticalPane.GetViewportHeight();
 			this.SetScrollBar(true, true, true, firstVerticalX, firstVerticalY, firstVerticalWidth, firstVerticalHeight);
 		}
 		else
@@ -62,7 +62,7 @@ internal abstract class SheetLayoutBase : ScrollControllerBase
 			}
 			int secondVerticalWidth = scrollBarWidth;
 			// Negative heights are clamped to zero by SetScrollBar.
-			int secondVerticalHeight = secondVerticalPane.GetViewportLastColumn() - secondVerticalY;
+			int secondVerticalHeight = secondVerticalPane.GetViewportBottomEdge() - secondVerticalY;
 			this.SetScrollBar(false, true, true, secondVerticalX, secondVerticalY, secondVerticalWidth, secondVerticalHeight);
 		}
 		else
