@@ -166,9 +166,9 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 						if ((hostRow == reader.GetLength()) && (hostColumn == reader.GetMark()))
 						{
 							reader.ReadRecordHeader();
-							bool isShared = reader.RecordType() == BiffRecordWriter.RecordType2.Array;
+							bool isArray = reader.RecordType() == BiffRecordWriter.RecordType2.Array;
 							bool isTable = reader.RecordType() == BiffRecordWriter.RecordType2.Table;
-							if (!isShared && !isTable && (reader.RecordType() != BiffRecordWriter.RecordType2.ShrFmla))
+							if (!isArray && !isTable && (reader.RecordType() != BiffRecordWriter.RecordType2.ShrFmla))
 							{
 								reader.OnEndOfData();
 							}
@@ -186,7 +186,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							{
 								reader.OnEndOfData();
 							}
-							if (isShared)
+							if (isArray)
 							{
 								reader.EnsureAvailable(6);
 								reader.PeekIntFromBuffer(0);
@@ -247,7 +247,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 							if (!isTable)
 							{
 								FormulaNodes.FormulaNode formula;
-								if (isShared)
+								if (isArray)
 								{
 									formula = calcEngine.CreateRangeRef(formulaLength, reader, range);
 								}
