@@ -457,9 +457,9 @@ internal abstract class AlignmentFormatting
 
 		private VAlign verticalAlignment;
 
-		private bool mergeCells;
-
 		private bool wrapText;
+
+		private bool mergeCells;
 
 		private int orientation;
 
@@ -510,20 +510,20 @@ internal abstract class AlignmentFormatting
 			return (flags & AlignmentFlags.VerticalSet) != 0;
 		}
 
-		internal bool GetWrapText()
+		internal bool GetMergeCells()
 		{
-			return wrapText;
+			return mergeCells;
 		}
 
-		internal void SetWrapText(bool value)
+		internal void SetMergeCells(bool value)
 		{
-			wrapText = value;
-			flags |= AlignmentFlags.WrapTextSet;
+			mergeCells = value;
+			flags |= AlignmentFlags.MergeCellsSet;
 		}
 
-		internal bool HasWrapText()
+		internal bool HasMergeCells()
 		{
-			return (flags & AlignmentFlags.WrapTextSet) != 0;
+			return (flags & AlignmentFlags.MergeCellsSet) != 0;
 		}
 
 		internal int GetOrientation()
@@ -542,20 +542,20 @@ internal abstract class AlignmentFormatting
 			return (flags & AlignmentFlags.OrientationSet) != 0;
 		}
 
-		internal bool GetMergeCells()
+		internal bool GetWrapText()
 		{
-			return mergeCells;
+			return wrapText;
 		}
 
-		internal void SetMergeCells(bool value)
+		internal void SetWrapText(bool value)
 		{
-			mergeCells = value;
-			flags |= AlignmentFlags.MergeCellsSet;
+			wrapText = value;
+			flags |= AlignmentFlags.WrapTextSet;
 		}
 
-		internal bool HasMergeCells()
+		internal bool HasWrapText()
 		{
-			return (flags & AlignmentFlags.MergeCellsSet) != 0;
+			return (flags & AlignmentFlags.WrapTextSet) != 0;
 		}
 
 		/// <summary>
@@ -567,8 +567,8 @@ internal abstract class AlignmentFormatting
 			None = 0,
 			HorizontalSet = 1,
 			VerticalSet = 2,
-			MergeCellsSet = 4,
-			WrapTextSet = 8,
+			WrapTextSet = 4,
+			MergeCellsSet = 8,
 			OrientationSet = 16,
 			All = 65535
 		}

@@ -1000,11 +1000,11 @@ internal abstract partial class RangeCommands : CommandRange
 				// Only the options that are set add flags. With none set the command records no
 				// undo state.
 				CommandRangeUndoFlags commandRangeUndoFlags = CommandRangeUndoFlags.None;
-				if (GetAlignmentOptions().HasWrapText())
+				if (GetAlignmentOptions().HasMergeCells())
 				{
 					commandRangeUndoFlags |= CommandRangeUndoFlags.Values | CommandRangeUndoFlags.Hyperlinks | CommandRangeUndoFlags.MergeState;
 				}
-				if (GetAlignmentOptions().HasHorizontalAlignment() || GetAlignmentOptions().HasVerticalAlignment() || GetAlignmentOptions().HasOrientation() || GetAlignmentOptions().HasMergeCells())
+				if (GetAlignmentOptions().HasHorizontalAlignment() || GetAlignmentOptions().HasVerticalAlignment() || GetAlignmentOptions().HasOrientation() || GetAlignmentOptions().HasWrapText())
 				{
 					commandRangeUndoFlags |= CommandRangeUndoFlags.Formats;
 				}
@@ -1020,9 +1020,9 @@ internal abstract partial class RangeCommands : CommandRange
 
 		protected override bool Execute()
 		{
-			if (GetAlignmentOptions().HasWrapText())
+			if (GetAlignmentOptions().HasMergeCells())
 			{
-				Boolean merge = GetAlignmentOptions().GetWrapText();
+				Boolean merge = GetAlignmentOptions().GetMergeCells();
 				if (merge && RangeHelper.CountNonEmptyCells(Range) > 1 && ShowConfirmationWithEvent("Merging cells will cause all data to be lost except for the upper-left most cell.", ResolveMode.Exact) != ShapeKind.Button)
 				{
 					return false;
@@ -1041,9 +1041,9 @@ internal abstract partial class RangeCommands : CommandRange
 			{
 				Range.Orientation = GetAlignmentOptions().GetOrientation();
 			}
-			if (GetAlignmentOptions().HasMergeCells())
+			if (GetAlignmentOptions().HasWrapText())
 			{
-				Range.WrapText = GetAlignmentOptions().GetMergeCells();
+				Range.WrapText = GetAlignmentOptions().GetWrapText();
 			}
 			return true;
 		}

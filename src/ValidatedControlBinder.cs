@@ -418,9 +418,9 @@ internal abstract class ValidatedControlBinder
 				else if (sender == verticalList)
 					state.SetVerticalAlignment(ControlHelper.ParseVAlign(verticalList.Text));
 				else if (sender == firstOptionCheckBox)
-					state.SetMergeCells(firstOptionCheckBox.Checked);
+					state.SetWrapText(firstOptionCheckBox.Checked);
 				else if (sender == secondOptionCheckBox)
-					state.SetWrapText(secondOptionCheckBox.Checked);
+					state.SetMergeCells(secondOptionCheckBox.Checked);
 				else if (sender == horizontalTextRadio)
 					state.SetOrientation(0);
 				else if (sender == rotateUpRadio)
