@@ -292,7 +292,7 @@ internal struct DateHelper
                 days += 1.0;
             }
         }
-        return days + date.TimeOfDay.Ticks / (double)TimeSpan.TicksPerDay;
+        return days + (double)date.TimeOfDay.Ticks / (double)TimeSpan.TicksPerDay;
     }
 
     /// <summary>
