@@ -1183,8 +1183,8 @@ internal class OutlineRenderer : UIElement.ElementBase.ChartElementBase
         private static bool IsShown(Worksheet2 sheet, int itemIndex, bool rowAxis)
         {
             if (!rowAxis)
-                return sheet.IsRowShown(itemIndex);
-            return sheet.IsColumnVisible(itemIndex);
+                return sheet.IsColumnShown(itemIndex);
+            return sheet.IsRowVisible(itemIndex);
         }
 
         internal void DrawAxis(RenderContext context)

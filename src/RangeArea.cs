@@ -303,7 +303,7 @@ internal class RangeArea
 						row = extent.Top();
 						while (true)
 						{
-							if (sheet.IsColumnHiddenFlag(row))
+							if (sheet.IsRowHiddenFlag(row))
 							{
 								row++;
 								continue;
@@ -331,7 +331,7 @@ internal class RangeArea
 					column = extent.FirstColumn();
 					while (true)
 					{
-						if (sheet.IsRowHidden(column))
+						if (sheet.IsColumnHidden(column))
 						{
 							column++;
 							continue;

@@ -328,7 +328,7 @@ internal partial class Worksheet2 {
                         RunStore.RunCursor cursor = new RunStore.RunCursor();
                         for (int row = area.Top(); row <= lastRow; ++row) {
                             // Rows with the hidden flag set do not count toward the width.
-                            if (!this.worksheet.IsColumnHiddenFlag(row)) {
+                            if (!this.worksheet.IsRowHiddenFlag(row)) {
                                 CellFormat2 format = this.worksheet.GetCellAt(row, column);
                                 if (!hasMergedCells || !this.worksheet.IsMultiCellRange(row, column)) {
                                     if (format.HorizontalAlignment() != SpreadsheetGear.HAlign.CenterAcrossSelection) {

@@ -159,7 +159,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 		{
 			get
 			{
-				EnsureValid(); if((GetRangeFlags() & RangeKind.ColumnsOnly) != 0)return worksheet.IsRowHidden(struct96_0.FirstColumn()); if((GetRangeFlags() & RangeKind.RowsOnly) != 0)return worksheet.IsColumnHiddenFlag(struct96_0.Top()); throw new InvalidOperationException(GetFormulaContext().RowOrColumnRequired);
+				EnsureValid(); if((GetRangeFlags() & RangeKind.ColumnsOnly) != 0)return worksheet.IsColumnHidden(struct96_0.FirstColumn()); if((GetRangeFlags() & RangeKind.RowsOnly) != 0)return worksheet.IsRowHiddenFlag(struct96_0.Top()); throw new InvalidOperationException(GetFormulaContext().RowOrColumnRequired);
 			}
 
 			set

@@ -1054,21 +1054,19 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 
  internal bool IsRowEditable(int row, int column)
  {
-  // IsColumnVisible is given row and IsRowShown is given column, so the arguments go to the
-  // opposite axis from their names.
-  if (IsColumnVisible(row))
+  if (IsRowVisible(row))
   {
-   return IsRowShown(column);
+   return IsColumnShown(column);
   }
   return false;
  }
 
- internal bool IsRowHidden(int index)
+ internal bool IsColumnHidden(int index)
  {
   return ((ushort)columnFlagMap.GetValue(index) & 8) != 0;
  }
 
- internal bool IsRowShown(int index)
+ internal bool IsColumnShown(int index)
  {
   if (((ushort)columnFlagMap.GetValue(index) & 8) != 0)
   {
@@ -1176,12 +1174,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
   return false;
  }
 
- internal bool IsColumnHiddenFlag(int index)
+ internal bool IsRowHiddenFlag(int index)
  {
   return ((ushort)rowFlagMap.GetValue(index) & 8) != 0;
  }
 
- internal bool IsColumnVisible(int index)
+ internal bool IsRowVisible(int index)
  {
   return ((ushort)rowFlagMap.GetValue(index) & 8) == 0;
  }

@@ -572,7 +572,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal int GetRowHeightPixels(ViewMetrics metrics, int A_1)
 	{
-		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsRowHidden(A_1))
+		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsColumnHidden(A_1))
 		{
 			return metrics.ToPixelsInt(this.columnWidths.GetValue(A_1));
 		}
@@ -614,7 +614,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 
 	internal double GetRowHeightPoints(ViewMetrics metrics, int A_1)
 	{
-		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsRowHidden(A_1))
+		if (A_1 != SpreadsheetLimits.ColumnBoundary && !this.IsColumnHidden(A_1))
 		{
 			return metrics.ColumnWidthScaled(this.columnWidths.GetValue(A_1));
 		}
@@ -943,7 +943,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 	internal int GetColumnWidthUnits(int A_0)
 	{
 		this.AutoFitRowsInRange(A_0, A_0);
-		if (!this.IsColumnHiddenFlag(A_0))
+		if (!this.IsRowHiddenFlag(A_0))
 		{
 			return this.rowHeights.GetValue(A_0);
 		}
@@ -955,7 +955,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		if (A_1 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_1, A_1);
-			if (!this.IsColumnHiddenFlag(A_1))
+			if (!this.IsRowHiddenFlag(A_1))
 			{
 				return metrics.ToTwips(this.rowHeights.GetValue(A_1));
 			}
@@ -999,7 +999,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IWorks
 		if (A_0 != SpreadsheetLimits.RowBoundary)
 		{
 			this.AutoFitRowsInRange(A_0, A_0);
-			if (!this.IsColumnHiddenFlag(A_0))
+			if (!this.IsRowHiddenFlag(A_0))
 			{
 				// Stored heights are divided by 20. Example: 300 gives 15.0.
 				return this.rowHeights.GetValue(A_0) / 20.0;

@@ -258,26 +258,26 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 		return (ColumnFlags)(ushort)columnFlagMap.GetValue(column);
 	}
 
-	internal int FindNextUsedRow(int row, int limit)
+	internal int FindNextUsedColumn(int column, int limit)
 	{
-		// Searches strictly after row. Returns limit when no later row qualifies.
-		while (++row < limit)
+		// Searches strictly after column. Returns limit when no later column qualifies.
+		while (++column < limit)
 		{
-			if (IsRowShown(row))
+			if (IsColumnShown(column))
 			{
-				return row;
+				return column;
 			}
 		}
 		return limit;
 	}
 
-	internal int FindNextUsedColumn(int column, int limit)
+	internal int FindNextUsedRow(int row, int limit)
 	{
-		while (++column < limit)
+		while (++row < limit)
 		{
-			if (IsColumnVisible(column))
+			if (IsRowVisible(row))
 			{
-				return column;
+				return row;
 			}
 		}
 		return limit;

@@ -814,7 +814,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
             {
                 SortRow[] order = this.rows;
                 // With an active auto-filter, a row sort only reorders rows inside the runs
-                // returned by TryFindNextRowRunForward. Positions for which IsColumnHiddenFlag is
+                // returned by TryFindNextRowRunForward. Positions for which IsRowHiddenFlag is
                 // set keep their own index.
                 if (this.worksheet.IsAutoFilterActive() && this.orientation == SortOrientation.Rows)
                 {
@@ -836,7 +836,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     // takes order[0].
                     while (position-- > 0)
                     {
-                        if (this.worksheet.IsColumnHiddenFlag(this.range.Top() + position))
+                        if (this.worksheet.IsRowHiddenFlag(this.range.Top() + position))
                         {
                             this.rows[position].index = position;
                             continue;

@@ -117,7 +117,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 	internal int GetRowHeight(int row)
 	{
 		AutoFitRowsInRange(row, row);
-		if (!IsColumnHiddenFlag(row))
+		if (!IsRowHiddenFlag(row))
 		{
 			return rowHeights.GetValue(row);
 		}
@@ -295,7 +295,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									// so they are not measured again.
 									if (merged)
 									{
-										if (IsRowHidden(column))
+										if (IsColumnHidden(column))
 										{
 											columnWidth = 0;
 										}
@@ -305,7 +305,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 										while (column < mergedLast)
 										{
 											column++;
-											if (!IsRowHidden(column))
+											if (!IsColumnHidden(column))
 											{
 												columnWidth += metrics.ToPixelsInt(columnWidths.GetValue(column));
 											}
@@ -313,14 +313,14 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
 									}
 									else if (format.HorizontalAlignment() == SpreadsheetGear.HAlign.CenterAcrossSelection)
 									{
-										if (IsRowHidden(column))
+										if (IsColumnHidden(column))
 										{
 											columnWidth = 0;
 										}
 										while (column < SpreadsheetLimits.MaxColumnIndex && !GetColumnRuns(column + 1).IsWithinSegment(row) && GetCellAt(row, column + 1).HorizontalAlignment() == SpreadsheetGear.HAlign.CenterAcrossSelection)
 										{
 											column++;
-											if (!IsRowHidden(column))
+											if (!IsColumnHidden(column))
 											{
 												columnWidth += metrics.ToPixelsInt(columnWidths.GetValue(column));
 											}
