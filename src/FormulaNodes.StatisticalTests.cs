@@ -391,7 +391,7 @@ internal partial class FormulaNodes
 					// the number of pairs. Then t = sqrt(n-1)*|D| / sqrt(n*SS - D^2), which is
 					// mean / (sd / sqrt n). For differences 1, 2 and 3: D=6, SS=14, n=3, so t =
 					// sqrt2*6/sqrt6 ≈ 3.46 with 2 degrees of freedom.
-					sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt(pairCount - 1) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt(pairCount * squaredDifferences - (firstSum - secondSum) * (firstSum - secondSum)), pairCount - 1, tails));
+					sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt(pairCount - 1) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt(denominator), pairCount - 1, tails));
 					return;
 				}
 			}

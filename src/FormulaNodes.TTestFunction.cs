@@ -492,7 +492,7 @@ internal partial class FormulaNodes
                     // t = sqrt(n-1) * |sum of differences| / sqrt(n * sum of squared differences -
                     // (sum of differences)^2), with n - 1 degrees of freedom. A zero denominator
                     // (one pair or equal differences) gives #DIV/0!.
-                    sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt(count - 1) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt(count * squares - (firstSum - secondSum) * (firstSum - secondSum)), count - 1, tails));
+                    sink.method_54(ref state, BetaDistribution.StudentTailCdf(System.Math.Sqrt(count - 1) * System.Math.Abs(firstSum - secondSum) / System.Math.Sqrt(denominator), count - 1, tails));
                     return;
                 }
             }
