@@ -140,30 +140,20 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal("streamed", read.Worksheets[0].Cells["C300"].Value);
         }
 
-        private sealed class PieceStream : Stream
+        private sealed class PieceStream : ForwardOnlyStream
         {
-            private readonly Stream inner;
-
-            internal PieceStream(Stream inner)
+            internal PieceStream(Stream inner) : base(inner)
             {
-                this.inner = inner;
             }
 
-            public override bool CanRead => true;
-            public override bool CanSeek => false;
-            public override bool CanWrite => false;
             public override long Length => inner.Length;
             public override long Position { get => inner.Position; set => throw new NotSupportedException(); }
-            public override void Flush() { }
             public override int Read(byte[] buffer, int offset, int count) => inner.Read(buffer, offset, Math.Min(count, 1000));
-            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
-            public override void SetLength(long value) => throw new NotSupportedException();
-            public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
         }
 
-        private sealed class ForwardOnlyStream : Stream
+        private class ForwardOnlyStream : Stream
         {
-            private readonly Stream inner;
+            protected readonly Stream inner;
 
             internal ForwardOnlyStream(Stream inner)
             {
