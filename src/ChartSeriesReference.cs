@@ -624,7 +624,7 @@ internal class ChartSeriesReference
     {
         writer.WriteStartNsElement("c", "multiLvlStrRef");
         this.WriteFormula(writer);
-        this.WriteMultiLevelCache(writer, "");
+        this.WriteMultiLevelCache(writer, "multiLvlStrCache");
         writer.CloseElement();
     }
 

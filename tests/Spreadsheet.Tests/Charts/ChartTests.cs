@@ -132,6 +132,17 @@ namespace Spreadsheet.Tests.Charts
         }
 
         [Fact]
+        public void CategoriesOverTwoColumnsAreSavedAndReadBackFromXlsx()
+        {
+            IWorksheet sheet = Sheet();
+            AddChart(sheet, "A1:C4").SeriesCollection[0].XValues = "=Sheet1!$A$2:$B$4";
+
+            byte[] saved = sheet.Workbook.SaveToMemory(FileFormat.OpenXMLWorkbook);
+            IWorkbook read = sheet.Workbook.WorkbookSet.Workbooks.OpenFromMemory(saved);
+            Assert.Equal("=Sheet1!$A$2:$B$4", read.Worksheets[0].Shapes[0].Chart.SeriesCollection[0].XValues);
+        }
+
+        [Fact]
         public void TypesAndViewsThatDoNotFitTheChartAreRefused()
         {
             IChart chart = AddChart(Sheet(), "A1:C4");
