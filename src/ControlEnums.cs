@@ -1030,13 +1030,13 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetMinimum(double A_0) {
-			// Raising the minimum drags the value and then the maximum up to it.
+			// Raising the minimum drags the maximum and then the value up to it.
 			this.WriteUInt16(6, A_0);
-			if (this.GetMinimum() > (double)this.GetValue()) {
-				this.SetValue(this.GetMinimum());
-			}
 			if (this.GetMinimum() > this.GetMaximum()) {
 				this.SetMaximum(this.GetMinimum());
+			}
+			if (this.GetMinimum() > (double)this.GetValue()) {
+				this.SetValue(this.GetMinimum());
 			}
 		}
 		[System.Runtime.CompilerServices.SpecialName]
@@ -1045,13 +1045,13 @@ internal class ControlEnums {
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		internal void SetMaximum(double A_0) {
-			// Lowering the maximum pulls the value and then the minimum down to it.
+			// Lowering the maximum pulls the minimum and then the value down to it.
 			this.WriteUInt16(8, A_0);
-			if (this.GetMaximum() < (double)this.GetValue()) {
-				this.SetValue(this.GetMaximum());
-			}
 			if (this.GetMaximum() < this.GetMinimum()) {
 				this.SetMinimum(this.GetMaximum());
+			}
+			if (this.GetMaximum() < (double)this.GetValue()) {
+				this.SetValue(this.GetMaximum());
 			}
 		}
 		[System.Runtime.CompilerServices.SpecialName]

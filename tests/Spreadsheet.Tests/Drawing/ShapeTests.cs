@@ -189,6 +189,18 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
+        public void RaisingAScrollBarMinimumAboveItsMaximumRaisesTheMaximumAndValue()
+        {
+            IControlFormat control = Factory.GetWorkbook().Worksheets[0].Shapes.AddFormControl(FormControlType.ScrollBar, 0, 0, 100, 15).ControlFormat;
+            control.Max = 50;
+            control.Min = 80;
+
+            Assert.Equal(80, control.Min);
+            Assert.Equal(80, control.Max);
+            Assert.Equal(80, control.Value);
+        }
+
+        [Fact]
         public void OrderScaleAndAspectOfAShapeRange()
         {
             IWorksheet sheet = Factory.GetWorkbook().Worksheets[0];
