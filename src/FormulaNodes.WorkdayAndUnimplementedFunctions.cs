@@ -524,10 +524,10 @@ internal partial class FormulaNodes
 						return					0;
 					}
 				}
-				// A zero result is an error only when both the number and the divisor are nonzero,
-				// which is the case after an overflow. A zero number, or a zero divisor, returns 0
+				// A zero result is an error only when both the quotient and the divisor are nonzero,
+				// which is the case after an overflow. A zero quotient, or a zero divisor, returns 0
 				// with no error.
-				if (A_1 != 0 && A_2 != 0)
+				if (rounded != 0 && A_2 != 0)
 					state.set_Error((SpreadsheetGear.ValueError)(A_2 == 0 ? 2 : 6));
 			}
 			return							0;

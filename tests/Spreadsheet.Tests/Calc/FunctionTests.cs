@@ -29,6 +29,7 @@ namespace Spreadsheet.Tests.Calc
         [InlineData("analysis financial", "=EFFECT(0.12,12)+XNPV(0.1,{-100,110},{0,365})", 0.12682503013197)]
         [InlineData("information", "=TYPE(\"a\")+ISBLANK(Z99)+ISNUMBER(1)*10+ISERROR(1/0)*100+ERROR.TYPE(1/0)*1000+ISTEXT(A1)*10000", 12113.0)]
         [InlineData("logical", "=IF(AND(TRUE,NOT(FALSE),OR(FALSE,1)),\"y\",\"n\")&IFERROR(1/0,\"e\")&CHOOSE(2,\"a\",\"b\")&OR(0,1)", "yebTRUE")]
+        [InlineData("rounding up to a multiple", "=CEILING.PRECISE(-2.5,5)+CEILING.PRECISE(2.5,5)", 5.0)]
         [InlineData("logical argument", "=PRODUCT(FALSE,2)+PRODUCT(TRUE,3)", 3.0)]
         [InlineData("engineering", "=DEC2BIN(10)&\" \"&HEX2DEC(\"FF\")&\" \"&GCD(12,18)&\" \"&COMPLEX(3,4)&\" \"&IMABS(\"3+4i\")&\" \"&CONVERT(1,\"in\",\"cm\")&\" \"&IMSUM(\"1+i\",\"2\")", "1010 255 6 3+4i 5 2.54 3+i")]
         [InlineData("matrix", "=MDETERM({1,2;3,4})+MMULT({1,2},{3;4})+INDEX(MINVERSE({2,0;0,4}),2,2)+SUM(TRANSPOSE({1,2}))", 12.25)]
