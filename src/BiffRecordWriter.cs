@@ -414,7 +414,7 @@ internal class BiffRecordWriter : BinaryBuffer {
     }
     internal void WriteRange(int row, int column, CellFormat2 format) {
         WriteShort(row);
-        WriteByte(column);
+        WriteShort(column);
         WriteShort(format.Index());
     }
     /// <summary>

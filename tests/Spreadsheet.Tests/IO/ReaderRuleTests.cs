@@ -140,6 +140,20 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal("streamed", read.Worksheets[0].Cells["C300"].Value);
         }
 
+        [Fact]
+        public void CellReferenceIsWrittenWithTheFormatWhereTheReaderLooksForIt()
+        {
+            CellFormat2 format = ((Worksheet2)Factory.GetWorkbook().Worksheets[0]).GetCellAt(0, 0);
+            var writer = new BiffRecordWriter();
+            writer.Initialize(null, null, new MemoryStream(), false);
+            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BlankCell);
+
+            writer.WriteRange(3, 2, format);
+
+            Assert.Equal(6, writer.AvailableBytes());
+            Assert.Equal(format.Index(), writer.PeekInt16(4));
+        }
+
         private sealed class PieceStream : ForwardOnlyStream
         {
             internal PieceStream(Stream inner) : base(inner)
