@@ -1202,8 +1202,8 @@ internal abstract class BinaryBuffer
                             // When the current slot's data does not already end where the next
                             // slot begins, the bytes taken from the next slot are copied from the
                             // front of the buffer to just after the current data; the copy starts
-                            // at offset 0, which is where the slot after the last one begins.
-                            ArrayUtil.CopyBytesAt(this.buffer, 0, this.buffer, end, count);
+                            // at that slot's current start, which moves on with each extension.
+                            ArrayUtil.CopyBytesAt(this.buffer, start, this.buffer, end, count);
                         }
                         end += count;
                     }
