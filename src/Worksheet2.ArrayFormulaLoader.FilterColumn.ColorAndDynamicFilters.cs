@@ -84,7 +84,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                 {
                     // The filter colour is always read from the background of the dxf fill, in
                     // font mode as well as cell mode.
-                    return cellFormat.GetFill().GetBackground().ToColor(cellFormat.Manager(), IsFontColorMode());
+                    return cellFormat.GetOrCreateFillObject().GetBackground().ToColor(cellFormat.Manager(), IsFontColorMode());
                 }
 
                 internal override object GetValue()

@@ -100,5 +100,22 @@ namespace Spreadsheet.Tests.IO
             Check(read);
             Assert.Equal(FileFormat.Excel8, read.FileFormat);
         }
+
+        [Fact]
+        public void AFontColourFilterReadFromXlsFiltersItsRows()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1:A3"].Value = new object[,] { { "Item" }, { 1.0 }, { 2.0 } };
+            cells["A1:A3"].AutoFilter(0, Color.FromArgb(255, 0, 0), AutoFilterOperator.FontColor, null, true);
+            MemoryStream stream = new MemoryStream();
+            workbook.SaveToStream(stream, FileFormat.Excel8);
+            stream.Position = 0;
+            IAutoFilter filter = workbook.WorkbookSet.Workbooks.OpenFromStream(stream).Worksheets[0].AutoFilter;
+
+            filter.ApplyFilter();
+            Assert.Equal(AutoFilterOperator.FontColor, filter.Filters[0].Operator);
+            Assert.IsType<Color>(filter.Filters[0].Criteria1);
+        }
     }
 }
