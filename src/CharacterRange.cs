@@ -136,6 +136,9 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 						// the old run is released here.
 						run.Font().Drop();
 					}
+					// Dropped runs leave empty entries at the end, so the array is cut to the runs
+					// kept.
+					System.Array.Resize(ref newRuns, count);
 					runs = newRuns;
 				}
 			}

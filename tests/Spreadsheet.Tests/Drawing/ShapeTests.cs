@@ -81,6 +81,18 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
+        public void DeletingCharactersThatStartARunLeavesTheRestReadable()
+        {
+            IShape box = Factory.GetWorkbook().Worksheets[0].Shapes.AddTextBox(0, 0, 100, 50);
+            box.TextFrame.Characters.Text = "abcdefgh";
+            box.TextFrame.GetCharacters(4, 4).Font.Bold = true;
+            box.TextFrame.GetCharacters(2, 4).Delete();
+
+            Assert.Equal("abgh", box.TextFrame.Characters.Text);
+            Assert.False(box.TextFrame.GetCharacters(0, 2).Font.Bold);
+        }
+
+        [Fact]
         public void AShapeRangeMovesAndDeletesItsShapes()
         {
             IShapes shapes = Factory.GetWorkbook().Worksheets[0].Shapes;
