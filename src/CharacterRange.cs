@@ -115,10 +115,10 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 					{
 						CharBuffer.TextRun run = runs[index];
 						// Runs starting inside the replaced span keep their start if still within
-						// the new text; the first run of a text that was empty is kept as well.
+						// the new text; the first run is always kept, even of a text that was empty.
 						if (run.Position() < startIndex + removedLength || (index == 0 & wasEmpty))
 						{
-							if (run.Position() < removedLength + insertedLength)
+							if (run.Position() < startIndex + insertedLength || index == 0)
 							{
 								newRuns[count++] = new CharBuffer.TextRun(run.Position(), run.Font());
 								run.Font().method_17();

@@ -93,6 +93,19 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
+        public void ReplacingCharactersAfterTheStartKeepsTheRunsOfTheNewText()
+        {
+            IShape box = Factory.GetWorkbook().Worksheets[0].Shapes.AddTextBox(0, 0, 100, 50);
+            box.TextFrame.Characters.Text = "abcdefgh";
+            box.TextFrame.GetCharacters(6, 2).Font.Bold = true;
+            box.TextFrame.GetCharacters(5, 2).Text = "XYZ";
+
+            Assert.Equal("abcdeXYZh", box.TextFrame.Characters.Text);
+            Assert.False(box.TextFrame.GetCharacters(5, 1).Font.Bold);
+            Assert.True(box.TextFrame.GetCharacters(8, 1).Font.Bold);
+        }
+
+        [Fact]
         public void AShapeRangeMovesAndDeletesItsShapes()
         {
             IShapes shapes = Factory.GetWorkbook().Worksheets[0].Shapes;
