@@ -438,12 +438,11 @@ internal class CommonHelpers
     }
 
     /// <summary>
-    /// Removes only the first existing item, not all of them, and then appends every new node. Any
-    /// items after index 0 stay in the list.
+    /// Removes every existing item, and then appends every new node.
     /// </summary>
     internal static void ReplaceAllItems(System.Collections.IList list, ITreeNode[] items)
     {
-        if (list.Count > 0)
+        while (list.Count > 0)
             list.RemoveAt(0);
         for (int index = 0; index < items.Length; ++index)
             list.Add(items[index]);
