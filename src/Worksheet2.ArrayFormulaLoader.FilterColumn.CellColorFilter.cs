@@ -38,6 +38,7 @@ internal partial class Worksheet2
                     ItemIota.DxfCollection dxfs = owner.parentFilter.worksheet.parentWorkbook.GetBordersState();
                     ItemIota format = dxfs.Take();
                     Fill2 fill = format.GetOrCreateFillObject();
+                    fill.SetPatternFlag(true);
                     switch (filterOperator)
                     {
                         case AutoFilterOperator.NoFill:
@@ -50,9 +51,11 @@ internal partial class Worksheet2
                         default:
                             fill.SetPattern(Pattern.Solid);
                             fill.SetBackground(ColorValue2.FromColor(color));
+                            fill.SetBackgroundFlag(true);
                             break;
                     }
                     this.cellFormat = dxfs.Swap(format);
+                    this.cellFormat.method_17();
                     this.autoFilterOperator = filterOperator;
                 }
 

@@ -16,6 +16,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                     ItemIota format = dxfs.Take();
                     format.ReadBinaryDxf(reader);
                     cellFormat = dxfs.Swap(format);
+                    cellFormat.method_17();
                     Fill2 fill = cellFormat.GetFill();
                     // A_1 selects font mode. There a solid fill whose background satisfies
                     // IsAutomatic means automatic font colour. In cell mode, a null fill, no pattern,
@@ -195,6 +196,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                             // dxfId is resolved against the reader context's collection of
                             // differential formats.
                             owner.cellFormat = reader.Context.exportContext.Items735.method_0(reader.ReadInt());
+                            owner.cellFormat.method_17();
                         }
                         else if (name == "cellColor")
                         {

@@ -117,5 +117,23 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal(AutoFilterOperator.FontColor, filter.Filters[0].Operator);
             Assert.IsType<Color>(filter.Filters[0].Criteria1);
         }
+
+        [Theory]
+        [InlineData(FileFormat.OpenXMLWorkbook)]
+        [InlineData(FileFormat.Excel8)]
+        public void ACellColourFilterReopensWithItsOperatorAndColour(FileFormat format)
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1:A3"].Value = new object[,] { { "Item" }, { 1.0 }, { 2.0 } };
+            cells["A1:A3"].AutoFilter(0, Color.FromArgb(255, 0, 0), AutoFilterOperator.CellColor, null, true);
+            MemoryStream stream = new MemoryStream();
+            workbook.SaveToStream(stream, format);
+            stream.Position = 0;
+            IFilter filter = workbook.WorkbookSet.Workbooks.OpenFromStream(stream).Worksheets[0].AutoFilter.Filters[0];
+
+            Assert.Equal(AutoFilterOperator.CellColor, filter.Operator);
+            Assert.Equal(Color.FromArgb(255, 0, 0), filter.Criteria1);
+        }
     }
 }
