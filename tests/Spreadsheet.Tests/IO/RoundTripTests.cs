@@ -2,6 +2,7 @@ using SpreadsheetGear;
 using SpreadsheetGear.Shapes;
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Spreadsheet.Tests.IO
@@ -101,17 +102,22 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal(FileFormat.Excel8, read.FileFormat);
         }
 
-        [Fact]
-        public void AFontColourFilterReadFromXlsFiltersItsRows()
+        private static IWorkbook ColourFiltered(AutoFilterOperator filterOperator)
         {
             IWorkbook workbook = Factory.GetWorkbook();
             IRange cells = workbook.Worksheets[0].Cells;
             cells["A1:A3"].Value = new object[,] { { "Item" }, { 1.0 }, { 2.0 } };
-            cells["A1:A3"].AutoFilter(0, Color.FromArgb(255, 0, 0), AutoFilterOperator.FontColor, null, true);
-            MemoryStream stream = new MemoryStream();
-            workbook.SaveToStream(stream, FileFormat.Excel8);
-            stream.Position = 0;
-            IAutoFilter filter = workbook.WorkbookSet.Workbooks.OpenFromStream(stream).Worksheets[0].AutoFilter;
+            cells["A1:A3"].AutoFilter(0, Color.FromArgb(255, 0, 0), filterOperator, null, true);
+            return workbook;
+        }
+
+        [Fact]
+        public void AFontColourFilterWhoseFormatHasNoFillFiltersItsRowsAfterSavingAsXls()
+        {
+            IWorkbook workbook = ColourFiltered(AutoFilterOperator.FontColor);
+            byte[] file = ReaderRuleTests.SavedXlsxWithPartEdited(workbook, "xl/styles.xml", styles => Regex.Replace(styles, "<dxf><fill>.*</fill></dxf>", "<dxf><font><color rgb=\"FFFF0000\" /></font></dxf>"));
+            byte[] saved = workbook.WorkbookSet.Workbooks.OpenFromMemory(file).SaveToMemory(FileFormat.Excel8);
+            IAutoFilter filter = workbook.WorkbookSet.Workbooks.OpenFromMemory(saved).Worksheets[0].AutoFilter;
 
             filter.ApplyFilter();
             Assert.Equal(AutoFilterOperator.FontColor, filter.Filters[0].Operator);
@@ -123,14 +129,8 @@ namespace Spreadsheet.Tests.IO
         [InlineData(FileFormat.Excel8)]
         public void ACellColourFilterReopensWithItsOperatorAndColour(FileFormat format)
         {
-            IWorkbook workbook = Factory.GetWorkbook();
-            IRange cells = workbook.Worksheets[0].Cells;
-            cells["A1:A3"].Value = new object[,] { { "Item" }, { 1.0 }, { 2.0 } };
-            cells["A1:A3"].AutoFilter(0, Color.FromArgb(255, 0, 0), AutoFilterOperator.CellColor, null, true);
-            MemoryStream stream = new MemoryStream();
-            workbook.SaveToStream(stream, format);
-            stream.Position = 0;
-            IFilter filter = workbook.WorkbookSet.Workbooks.OpenFromStream(stream).Worksheets[0].AutoFilter.Filters[0];
+            IWorkbook workbook = ColourFiltered(AutoFilterOperator.CellColor);
+            IFilter filter = workbook.WorkbookSet.Workbooks.OpenFromMemory(workbook.SaveToMemory(format)).Worksheets[0].AutoFilter.Filters[0];
 
             Assert.Equal(AutoFilterOperator.CellColor, filter.Operator);
             Assert.Equal(Color.FromArgb(255, 0, 0), filter.Criteria1);
