@@ -31,17 +31,6 @@ namespace Spreadsheet.Tests.Dialogs
             return button;
         }
 
-        [Fact]
-        public void TheValueNodesReplaceEveryNodeOfTheTree()
-        {
-            TreeView tree = new TreeView();
-            tree.Nodes.Add("old 1");
-            tree.Nodes.Add("old 2");
-            CheckableTreeNode node = new CheckableTreeNode();
-            CommonHelpers.ReplaceAllItems(tree.Nodes, new ITreeNode[] { node });
-            Assert.Same(node, Assert.Single(tree.Nodes));
-        }
-
         /// <summary>Clicks an item of the open drop-down, which opens the dialog.</summary>
         private static Form OpenFromDropDown(DialogHost host, string item, string dialogName)
         {

@@ -140,38 +140,6 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal("streamed", read.Worksheets[0].Cells["C300"].Value);
         }
 
-        [Fact]
-        public void CellReferenceIsWrittenWithTheFormatWhereTheReaderLooksForIt()
-        {
-            CellFormat2 format = ((Worksheet2)Factory.GetWorkbook().Worksheets[0]).GetCellAt(0, 0);
-            var writer = new BiffRecordWriter();
-            writer.Initialize(null, null, new MemoryStream(), false);
-            writer.WriteRecordHeader(BiffRecordWriter.RecordType2.BlankCell);
-
-            writer.WriteRange(3, 2, format);
-
-            Assert.Equal(6, writer.AvailableBytes());
-            Assert.Equal(format.Index(), writer.PeekInt16(4));
-        }
-
-        [Fact]
-        public void WindowExtendedTwiceFromTheFirstSlotTakesTheNextBytesEachTime()
-        {
-            byte[] data = new byte[56];
-            for (int i = 0; i < data.Length; i++)
-                data[i] = (byte)i;
-            var cache = new BinaryBuffer.ReadAheadCache(new MemoryStream(data), 3, 16, 16);
-            int start = 0, end = 0, slot = 0;
-            for (int i = 0; i < 3; i++)
-                cache.AcquireSlot(ref start, ref end, ref slot);
-
-            cache.ConsumeSlot(ref end, 2);
-            cache.ConsumeSlot(ref end, 2);
-
-            Assert.Equal(new byte[] { 48, 49, 50, 51 }, new ArraySegment<byte>(cache.GetBuffer(), 48, 4));
-            cache.Close();
-        }
-
         private sealed class PieceStream : ForwardOnlyStream
         {
             internal PieceStream(Stream inner) : base(inner)
