@@ -439,12 +439,6 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 			CellRange arrayBounds = default(CellRange);
 			WorkbookContext context = worksheet.workbookSet;
 			CalcEngine calcEngine = context.calcEngine;
-			// Two result writers are pushed: one holds the search text, the other builds each
-			// replacement; one Release in finally pops them.
-			calcEngine.Context.State.PushLevel();
-			FormulaNodes.ResultWriter searchWriter = calcEngine.Context.State.CurrentNode2();
-			calcEngine.Context.State.PushLevel();
-			FormulaNodes.ResultWriter replaceWriter = calcEngine.Context.State.CurrentNode2();
 			CellRangeEnumerator areas = new CellRangeEnumerator(this);
 			// An empty or null search string finds nothing and returns 0.
 			if (what == null || what.Length == 0)
@@ -477,6 +471,12 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 				row = area.Top();
 				column = area.FirstColumn();
 			}
+			// Two result writers are pushed: one holds the search text, the other builds each
+			// replacement; one Release in finally pops them.
+			calcEngine.Context.State.PushLevel();
+			FormulaNodes.ResultWriter searchWriter = calcEngine.Context.State.CurrentNode2();
+			calcEngine.Context.State.PushLevel();
+			FormulaNodes.ResultWriter replaceWriter = calcEngine.Context.State.CurrentNode2();
 			try
 			{
 				int count = 0;

@@ -110,5 +110,21 @@ namespace Spreadsheet.Tests.Ranges
             Assert.Equal(4, cells["A1:A2"].Replace("p", "b", LookAt.Part, SearchOrder.ByRows, true));
             Assert.Equal(new object[] { "abble bie", "Apple", "bear" }, new[] { cells["A1"].Value, cells["B1"].Value, cells["A2"].Value });
         }
+
+        /// <summary>A search that ends before it starts leaves the calc engine's result levels as they were.</summary>
+        [Fact]
+        public void FindAndReplaceThatSearchNothingReleaseTheirResultWriters()
+        {
+            IRange cells = Table("h", 1.0, "x", 2.0, "x", 3.0);
+            cells["A1:A3"].AutoFilter(0, "y", AutoFilterOperator.Or, null, true);
+            CalcEngine.EvalContext context = ((Worksheet2)cells.Worksheet).workbookSet.calcEngine.Context;
+            int levels = context.State.SlotIndex;
+
+            Assert.Null(cells.Find("", null, FindLookIn.Values, LookAt.Part, SearchOrder.ByRows, SearchDirection.Next, false));
+            Assert.Equal(0, cells.Replace(null, "b", LookAt.Part, SearchOrder.ByRows, false));
+            Assert.Null(cells["A2:A3"].Find("x", null, FindLookIn.Values, LookAt.Part, SearchOrder.ByRows, SearchDirection.Previous, false));
+
+            Assert.Equal(levels, context.State.SlotIndex);
+        }
     }
 }
