@@ -32,6 +32,49 @@ namespace Spreadsheet.Tests.Dialogs
             }
         }
 
+        /// <summary>
+        /// Find All searches on its worker: while the workbook set is held elsewhere the dialog
+        /// offers Stop Find, and Stop ends the search; a new Find All then lists every match.
+        /// </summary>
+        [Fact]
+        public void FindAllCanBeStopped()
+        {
+            using (DialogHost host = new DialogHost())
+            {
+                host.Locked(() => { host.Sheet.Cells["A1:A3"].Value = "apple"; return 0; });
+                Form dialog = host.Open("FindReplaceDialog");
+                DialogHost.Find<ComboBox>(dialog, "comboBoxFind").Text = "apple";
+                Button findAll = DialogHost.Find<Button>(dialog, "buttonFindAll");
+                ListView list = DialogHost.Find<ListView>(dialog, "listViewRanges");
+                host.Workbook.WorkbookSet.GetLock();
+                try
+                {
+                    findAll.PerformClick();
+                    WaitFor(() => findAll.Text == "Stop Find");
+                    findAll.PerformClick();
+                }
+                finally
+                {
+                    host.Workbook.WorkbookSet.ReleaseLock();
+                }
+                WaitFor(() => findAll.Text == "Find All");
+                Assert.Equal(0, list.VirtualListSize);
+                findAll.PerformClick();
+                WaitFor(() => list.VirtualListSize == 3);
+            }
+        }
+
+        private static void WaitFor(System.Func<bool> done)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < 5000)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
         /// <summary>Find and Replace closed with Within set to Workbook and Match case ticked opens again with them.</summary>
         [Fact]
         public void FindAndReplaceOpensAgainWithTheOptionsLastUsed()

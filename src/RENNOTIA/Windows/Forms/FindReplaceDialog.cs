@@ -847,9 +847,9 @@ namespace RENNOTIA.Windows.Forms
 					List<IRange> searchRanges = GetAllRanges(false);
 					FindAll findAll = new FindAll(backgroundWorkerFindAll);
 					findAll.Init(searchRanges, FindText, SelectedWithin, SelectedLookIn, SelectedLookAt, SelectedSearchOrder, SelectedCaseSensitive);
-					_findAll = findAll;
-					_findAll.Find();
-					FinishFindAll();
+					_findAllCount = 0;
+					timerFindAll.Enabled = true;
+					backgroundWorkerFindAll.RunWorkerAsync(findAll);
 				}
 				finally
 				{
@@ -1777,7 +1777,7 @@ namespace RENNOTIA.Windows.Forms
 				{
 					_firstRange = null;
 					_lastTime = DateTime.Now;
-					for (int i = 0; i < _searchRanges.Count; i++)
+					for (int i = 0; i < _searchRanges.Count && !_worker.CancellationPending; i++)
 					{
 						IRange searchRange = _searchRanges[i];
 						IRange afterRange = RangeHelper.GetBottomRightCell(searchRange);
@@ -1795,19 +1795,24 @@ namespace RENNOTIA.Windows.Forms
 
 			/// <summary>
 			/// Collects every match in one range. Range.Find wraps at the end of the range, so the
-			/// loop stops when it comes back to the first match. That first match is added only
-			/// once.
+			/// loop stops when it comes back to the first match, or when Stop cancels the worker.
+			/// That first match is added only once. The count is reported at the timer interval.
 			/// </summary>
 			private IRange Find(IRange searchRange, IRange afterRange)
 			{
 				IRange firstRange = null;
-				for (IRange range = FindNext(searchRange, afterRange); range != null; range = FindNext(searchRange, range))
+				for (IRange range = FindNext(searchRange, afterRange); range != null && !_worker.CancellationPending; range = FindNext(searchRange, range))
 				{
 					if (firstRange == null)
 						firstRange = range;
 					else if (range.Equals(firstRange))
 						break;
 					_listRanges.Add(new RangeItem(range.Worksheet, range.Row, range.Column));
+					if ((DateTime.Now - _lastTime).TotalMilliseconds >= _findAllUpdateInterval)
+					{
+						_lastTime = DateTime.Now;
+						_worker.ReportProgress(_listRanges.Count);
+					}
 				}
 
 				return firstRange;
