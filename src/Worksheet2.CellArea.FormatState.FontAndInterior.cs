@@ -1218,7 +1218,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 							// The new color is built for each cell, because its form depends on
 							// whether that cell's pattern is non-solid.
 							ColorValue2 newColor = ColorValue2.FromCellColor(value, Fill2.HasNonSolidPattern(cellPattern));
-							if (ColorValue2.AreDifferent(cells.Current().Fill().GetForeground(), newColor) || !cells.Current().ApplyFill())
+							if (ColorValue2.AreDifferent(cells.Current().Fill().GetForeground(), newColor) || !cells.Current().ApplyFill() || cellPattern == SpreadsheetGear.Pattern.None)
 							{
 								CellFormat2 format = cells.GetEditable();
 								// The fill is copied, edited, and then passed back through

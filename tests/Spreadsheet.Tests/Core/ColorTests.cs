@@ -46,6 +46,23 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void AnInteriorColourFillsACellWhoseEmptyFillFromAFileAlreadyNamesIt()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["A1"].Value = 1.0;
+            // Another program wrote the empty fill with a colour, and the cell format applies it.
+            byte[] data = IO.ReaderRuleTests.SavedXlsxWithPartEdited(workbook, "xl/styles.xml", text => text
+                .Replace("<patternFill patternType=\"none\" />", "<patternFill patternType=\"none\"><fgColor rgb=\"FFFF0000\" /></patternFill>")
+                .Replace("xfId=\"0\" />", "xfId=\"0\" applyFill=\"1\" />"));
+            IRange cell = workbook.WorkbookSet.Workbooks.OpenFromMemory(data).Worksheets[0].Cells["A1"];
+
+            cell.Interior.Color = Color.FromArgb(255, 0, 0);
+
+            Assert.Equal(Pattern.Solid, cell.Interior.Pattern);
+            Assert.Equal(Color.FromArgb(255, 0, 0), cell.Interior.Color);
+        }
+
+        [Fact]
         public void ThemeColorsFollowTheWorkbookTheme()
         {
             IWorkbook workbook = Factory.GetWorkbook();
