@@ -277,9 +277,8 @@ internal class GdiRenderer : ViewMetrics
     int end = buffer.Length();
     while (start < end)
     {
-      // The length taken is at least the rest of the buffer, so the whole remaining text is
-      // measured as one segment.
-      int length = Math.Max((runIndex < runs.Length ? runs[runIndex].Position() : end) - start, end - start);
+      // A segment runs up to the next run's start, or to the end of the text after the last run.
+      int length = Math.Min((runIndex < runs.Length ? runs[runIndex].Position() : end) - start, end - start);
       string segment = buffer.ToString(start, length);
       double segmentWidth;
       double segmentHeight;
@@ -304,10 +303,13 @@ internal class GdiRenderer : ViewMetrics
           size = new CellTextRenderer(context).LayRuns(element, FloatRectangle.Empty, (float) maxWidth, null, out lines);
         }
         this.graphics.TextRenderingHint = hint;
+        // The layout covers the whole text, so no segment is left.
+        length = end - start;
       }
       start += length;
       // The next segment uses the format of the run just passed.
-      cellFormat = runs[runIndex].Font();
+      if (runIndex < runs.Length)
+        cellFormat = runs[runIndex].Font();
       ++runIndex;
     }
     this.RotateIfValid(rotation, ref size);
