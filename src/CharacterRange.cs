@@ -22,8 +22,8 @@ internal sealed class CharacterRange : SpreadsheetGear.ICharacters
 			CharBuffer.TextRun[] runs;
 			source.Read(out buffer, out runs);
 			// Count is clamped to the text still left after start, so a range reaching past the
-			// end reports only the existing characters.
-			return System.Math.Min(buffer.Length() - start, length);
+			// end reports only the existing characters, and one starting past it none.
+			return System.Math.Max(System.Math.Min(buffer.Length() - start, length), 0);
 		}
 	}
 

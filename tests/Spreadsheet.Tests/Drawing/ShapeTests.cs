@@ -106,6 +106,16 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
+        public void CharactersPastTheEndOfTheTextCountNone()
+        {
+            IShape box = Factory.GetWorkbook().Worksheets[0].Shapes.AddTextBox(0, 0, 100, 50);
+            box.TextFrame.Characters.Text = "abc";
+
+            Assert.Equal(2, box.TextFrame.GetCharacters(1, 5).Count);
+            Assert.Equal(0, box.TextFrame.GetCharacters(10, 5).Count);
+        }
+
+        [Fact]
         public void AShapeRangeMovesAndDeletesItsShapes()
         {
             IShapes shapes = Factory.GetWorkbook().Worksheets[0].Shapes;
