@@ -364,8 +364,8 @@ partial class Matrix2 {
 		return sum;
 	}
 	internal void AddProductOf(Matrix2 left, Matrix2 right) {
-		for (int i = 0; i < Columns; i++) {
-			for (int j = 0; j < Rows; j++) {
+		for (int i = 0; i < Rows; i++) {
+			for (int j = 0; j < Columns; j++) {
 				for (int k = 0; k < left.Columns; k++)
 					this[i, j] = left[i, k] * right[k, j] + this[i, j];
 			}
