@@ -990,11 +990,10 @@ internal partial class Worksheet2
           this.working = this.original;
           // When the record's collection also covers cells outside this range, it is cloned and
           // the rule at this index is edited in the clone, so the other cells keep their formats.
-          // Otherwise the record is detached from its format set and edited in place.
-          if (!this.working.Range.ContainsRange(this.formatCondition.GetRange()))
-            this.working = this.working.Range.Clone(false)[this.formatCondition.index];
-          else
-            this.working.DetachFormatSet();
+          // Either way the record is then detached from its format set and edited in place.
+          if (!this.working.Range.GetRangeIndex().IsWithin(this.formatCondition.GetRange()))
+            this.working = this.working.Range.Clone(true)[this.formatCondition.index];
+          this.working.DetachFormatSet();
           return this.working;
         }
 

@@ -38,6 +38,24 @@ namespace Spreadsheet.Tests.Ranges
         }
 
         [Fact]
+        public void EditingOneCellsConditionLeavesTheCellsSharingItAlone()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1:B1"].FormatConditions.Add(FormatConditionType.Expression, 0, "=TRUE", null).Font.Color = Colors.Red;
+            cells["A1:B1"].FormatConditions.Add(FormatConditionType.Expression, 0, "=FALSE", null).Font.Color = Colors.Blue;
+            cells["A1"].FormatConditions[0].Modify(FormatConditionType.Expression, 0, "=1>0", null);
+            cells["A1"].FormatConditions[0].Font.Color = Colors.Green;
+
+            Assert.Equal("=TRUE", cells["B1"].FormatConditions[0].Formula1);
+            Assert.Equal(Colors.Red.ToArgb(), cells["B1"].FormatConditions[0].Font.Color.ToArgb());
+            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(workbook.SaveToMemory(FileFormat.OpenXMLWorkbook)).Worksheets[0].Cells;
+            Assert.Equal(Colors.Green.ToArgb(), read["A1"].FormatConditions[0].Font.Color.ToArgb());
+            Assert.Equal(Colors.Blue.ToArgb(), read["A1"].FormatConditions[1].Font.Color.ToArgb());
+            Assert.Equal(Colors.Red.ToArgb(), read["B1"].FormatConditions[0].Font.Color.ToArgb());
+        }
+
+        [Fact]
         public void ValidationRulesCheckTheValuesOfTheirCells()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
