@@ -591,12 +591,11 @@ internal partial class Worksheet2
 			CellRange[] structs = this.worksheet.struct96_0;
 			int num = this.worksheet.mergedAreaCount;
 
-			bool flag = false;
-
 			int num4 = 0;
 			while (num4 < this.GetAreaCount())
 			{
 				CellRange @struct = this.GetArea(num4);
+				bool flag = false;
 				int num2 = 0;
 				int num5 = 0;
 				while (num5 < num)

@@ -89,6 +89,17 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void MergingSeveralAreasMergesEachOne()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:B1"].Merge();
+            cells["A1:B2,D1:E2"].Merge();
+
+            Assert.Equal("$A$1:$B$2", cells["B2"].MergeArea.Address);
+            Assert.Equal("$D$1:$E$2", cells["D1"].MergeArea.Address);
+        }
+
+        [Fact]
         public void MergeAndUnMergeCellsAndReadTheCurrentRegion()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
