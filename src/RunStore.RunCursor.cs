@@ -479,9 +479,9 @@ internal partial class RunStore : IArraySearch
 				while (j < count)
 				{
 					int node = this.resultSlotStore.items[state.Cursor.Index].GetNodeIndex();
-					// Cells up to the node's lastRow are skipped in one step. A cell is only
-					// recomputed once the cursor is past that position.
-					int skip = bounds[node].lastRow - state.Cursor.Position + 1;
+					// Cells up to the node's lastCalculatedRow are skipped in one step. A cell is
+					// only recomputed once the cursor is past that position.
+					int skip = bounds[node].lastCalculatedRow - state.Cursor.Position + 1;
 					if (skip > 0)
 					{
 						state.Cursor.Advance(skip);
