@@ -309,7 +309,7 @@ internal partial class RunStore : IArraySearch
 			}
 			if (first < last)
 			{
-				info = GetCellInfo(first);
+				info = GetCellInfo(last);
 				if (!info.method_45())
 				{
 					info.method_43();
