@@ -65,8 +65,8 @@ internal class WorkbookGroup
       {
         this.Host().RaiseEvent(EventKind.WindowInfoChanging);
         Workbook2.WindowInfoHelper.Apply(this.WindowInfo());
-        this.Host().RaiseEvent(EventKind.WindowInfoChanged);
         this.windowInfo = this.Workbook().WindowInfo;
+        this.Host().RaiseEvent(EventKind.WindowInfoChanged);
       }
     }
   } // UpdateWindowInfo
