@@ -78,12 +78,12 @@ internal struct ReferenceState
 
         internal void Start()
         {
-            this.state -= CurrentTimestamp();
+            this.state += CurrentTimestamp();
         }
 
         internal void Stop()
         {
-            this.state += CurrentTimestamp();
+            this.state -= CurrentTimestamp();
         }
 
         internal void Restart()
