@@ -419,7 +419,7 @@ internal partial class RunStore : IArraySearch
             }
             default:
             {
-                state.CurrentNode2().Reset();
+                sink.method_39();
                 return true;
             }
         }
