@@ -17,11 +17,13 @@ internal partial class RunStore
 
 		/// <summary>
 		/// Ends the cell's calculation (the counterpart of method_64 when a dependency was
-		/// calculated in its own frame), so that a later reference to it is not taken as circular.
+		/// calculated in its own frame) and records its row calculated in its entry, so that a
+		/// later reference to it is neither taken as circular nor calculated again.
 		/// </summary>
 		internal void method_2()
 		{
 			this.method_38();
+			this.method_15()[this.method_13()].method_21(this.Index);
 		}
 
 		internal void method_4(ref RunStore.RangeCursor other)

@@ -171,6 +171,15 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void ChainLongerThanTheRecursionLimitIsCalculated()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1:A1030"].Formula = "=A2+1";
+            cells["A1031"].Value = 1.0;
+            Assert.Equal(1031.0, cells["A1"].Value);
+        }
+
+        [Fact]
         public void CircularFormulasConvergeWhenIterationIsOn()
         {
             IWorkbook workbook = Factory.GetWorkbook();
