@@ -1037,13 +1037,13 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         for (int j = 0; j < columnCount; ++j)
                         {
-                            // A saved formula cell is released against the final target row before
-                            // it is written there.
+                            // A saved formula cell is written at the final target row and then
+                            // released against it, as MoveCell does.
+                            sheet.GetColumnRuns(left + j).SetCell(targetRow, ref saved[j], false, false, true);
                             if (saved[j].Kind == RunStore.RunKind.Formula)
                             {
                                 saved[j].Slot.ReleaseCell(sheet.GetColumnRuns(left + j), targetRow);
                             }
-                            sheet.GetColumnRuns(left + j).SetCell(targetRow, ref saved[j], false, false, true);
                         }
                         continue;
                     }
