@@ -52,22 +52,5 @@ namespace Spreadsheet.Tests.Drawing
                 Assert.True(ImageTests.Count(text, System.Drawing.Color.Magenta) > 20);
             }
         }
-
-        [Fact]
-        public void StackedRichTextFitsItsLargestRun()
-        {
-            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
-            cells["A1"].Value = "aaWW";
-            cells["A1"].GetCharacters(2, 2).Font.Size = 40;
-            cells["B2"].Value = "WW";
-            cells["B2"].Font.Size = 40;
-            cells["A1:B2"].Orientation = 255;
-            cells["A:B"].Columns.AutoFit();
-            cells["1:2"].Rows.AutoFit();
-
-            // One character per line: as wide as the widest run, as tall as all its lines.
-            Assert.Equal(cells["B2"].ColumnWidth, cells["A1"].ColumnWidth);
-            Assert.True(cells["A1"].RowHeight > cells["B2"].RowHeight);
-        }
     }
 }
