@@ -110,6 +110,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, Spread
 						if (!(text == "formula2"))
 						{
 							Reader.SkipElement();
+							return;
 						}
 						else
 						{

@@ -112,6 +112,18 @@ namespace Spreadsheet.Tests.IO
             Assert.Equal(19, read.HPageBreaks[0].Location.Row);
         }
 
+        [Fact]
+        public void XlsxValidationChildOtherThanAFormulaIsSkipped()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["F1"].Validation.Add(ValidationType.WholeNumber, ValidationAlertStyle.Stop, ValidationOperator.Between, "1", "10");
+            byte[] file = SavedXlsxWithPartEdited(workbook, "xl/worksheets/sheet1.xml", sheet => sheet.Replace("<formula1>", "<other>5</other><formula1>"));
+
+            IValidation read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file).Worksheets[0].Cells["F1"].Validation;
+
+            Assert.Equal(new[] { "1", "10" }, new[] { read.Formula1, read.Formula2 });
+        }
+
         [Theory]
         [InlineData(FileFormat.OpenXMLWorkbook)]
         [InlineData(FileFormat.Excel8)]
