@@ -458,7 +458,7 @@ internal partial class RunStore : IArraySearch
                     text.SetLength(0);
                     return;
                 }
-                text.Append(state.GetWorkbookCalculator().BooleanText(RunStore.IsNonZero(code)));
+                text.SetText(state.GetWorkbookCalculator().BooleanText(RunStore.IsNonZero(code)));
                 return;
             }
             default:

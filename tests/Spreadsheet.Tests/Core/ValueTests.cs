@@ -35,6 +35,17 @@ namespace Spreadsheet.Tests.Core
         }
 
         [Fact]
+        public void ALogicalCellReadAsTextAfterATextCellGivesOnlyItsOwnText()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1"].Value = "abc";
+            cells["B1"].Value = true;
+            cells["C1"].Formula = "=CONCATENATE(\"x\",A1,B1)";
+
+            Assert.Equal("xabcTRUE", cells["C1"].Value);
+        }
+
+        [Fact]
         public void TextIsEnteredAsItWouldBeTyped()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
