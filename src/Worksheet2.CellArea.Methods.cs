@@ -117,7 +117,7 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>,
 					switch (rowCount)
 					{
 					case 0:
-						sheet.DeleteCells(firstRow, firstColumn, lastRow, lastColumn, SpreadsheetGear.DeleteShiftDirection.Up);
+						sheet.DeleteCells(firstRow, firstColumn, firstRow + 1, lastColumn, SpreadsheetGear.DeleteShiftDirection.Up);
 						break;
 					case 1:
 						sheet.DeleteCells(firstRow, firstColumn, firstRow, lastColumn, SpreadsheetGear.DeleteShiftDirection.Up);

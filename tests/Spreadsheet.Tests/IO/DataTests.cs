@@ -68,6 +68,17 @@ namespace Spreadsheet.Tests.IO
         }
 
         [Fact]
+        public void InsertCellsWithAnEmptyTableDeletesBothTemplateRows()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A2:A3"].Value = "template";
+            cells["A4"].Value = "below";
+            cells["A1:C3"].CopyFromDataTable(Table().Clone(), SetDataFlags.InsertCells);
+            Assert.Equal("Name", cells["A1"].Value);
+            Assert.Equal("below", cells["A2"].Value);
+        }
+
+        [Fact]
         public void WorkbookDataSetHasATablePerSheet()
         {
             IWorkbook workbook = Factory.GetWorkbook();
