@@ -1313,9 +1313,9 @@ internal abstract class BinaryBuffer
 
         private void EnsureSlotFilled(int index)
         {
-            // A slot that someone still references cannot be overwritten, so this waits for one
-            // signal before going on. It waits once only and does not check again.
-            if (this.slots[index].RefCount != 0)
+            // A slot that someone still references cannot be overwritten, so this waits until it
+            // is released, checking again after each signal, as long as a worker can send one.
+            while (this.slots[index].RefCount != 0 && this.isThreaded)
             {
                 this.WaitForSignal();
             }
