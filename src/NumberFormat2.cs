@@ -3954,7 +3954,7 @@ internal class NumberFormat2 : IRunnable
                         output.Append('g');
                         break;
                     case FormatToken.MonthInitial:
-                        output.Append("");
+                        output.Append("mmmmm");
                         break;
                     case FormatToken.MonthFullName:
                         output.Append("mmmm");

@@ -25,6 +25,20 @@ namespace Spreadsheet.Tests.IO
         }
 
         [Fact]
+        public void AMonthInitialFormatSurvivesXlsx()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IRange cells = workbook.Worksheets[0].Cells;
+            cells["A1"].Value = new System.DateTime(2024, 3, 5);
+            cells["A1"].NumberFormat = "mmmmm yy";
+
+            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(workbook.SaveToMemory(FileFormat.OpenXMLWorkbook)).Worksheets[0].Cells;
+
+            Assert.Equal("mmmmm yy", read["A1"].NumberFormat);
+            Assert.Equal("M 24", read["A1"].Text);
+        }
+
+        [Fact]
         public void XlsxCellColourWithAZeroAlphaByteIsReadOpaque()
         {
             IWorkbook workbook = Factory.GetWorkbook();
