@@ -691,7 +691,7 @@ internal class NumberFormat2 : IRunnable
             for (int i = 0; i < count; i++)
             {
                 NumberFormat2 existing = GetEntry(i);
-                if (existing == TryPeekEntry(i) && existing != format && existing.IsSameFormat(format))
+                if (existing != null && existing == TryPeekEntry(i) && existing != format && existing.IsSameFormat(format))
                 {
                     if (count == slot + 1)
                     {
@@ -725,7 +725,7 @@ internal class NumberFormat2 : IRunnable
             for (int i = 0; i < slot; i++)
             {
                 NumberFormat2 existing = GetEntry(i);
-                if (existing == TryPeekEntry(i) && existing.IsSameFormat(format))
+                if (existing != null && existing == TryPeekEntry(i) && existing.IsSameFormat(format))
                 {
                     format.SetInterned(existing);
                     return existing;

@@ -25,6 +25,28 @@ namespace Spreadsheet.Tests.IO
         }
 
         [Fact]
+        public void AFormatCanBeAddedToAnXlsWhoseFormatIdsHaveAGap()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            workbook.Worksheets[0].Cells["A1"].NumberFormat = "0.000";
+            byte[] file = workbook.SaveToMemory(FileFormat.Excel8);
+            // Other programs keep the ids of deleted formats free: renumber format 164 (its FORMAT and XF records) to 170.
+            for (int i = 0; i + 8 < file.Length; i++)
+            {
+                if (file[i] == 0x1E && file[i + 1] == 0x04 && file[i + 4] == 164 && file[i + 5] == 0)
+                    file[i + 4] = 170;
+                if (file[i] == 0xE0 && file[i + 1] == 0 && file[i + 2] == 20 && file[i + 3] == 0 && file[i + 6] == 164 && file[i + 7] == 0)
+                    file[i + 6] = 170;
+            }
+            IRange read = workbook.WorkbookSet.Workbooks.OpenFromMemory(file).Worksheets[0].Cells;
+
+            read["B1"].NumberFormat = "0.0000";
+
+            Assert.Equal("0.000", read["A1"].NumberFormat);
+            Assert.Equal("0.0000", read["B1"].NumberFormat);
+        }
+
+        [Fact]
         public void AMonthInitialFormatSurvivesXlsx()
         {
             IWorkbook workbook = Factory.GetWorkbook();
