@@ -244,7 +244,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             // Mixed on the first fill short-circuits, so the all-match scan runs only for a
             // concrete type.
             if (first.ColorType != SpreadsheetGear.Shapes.GradientColorType.Mixed
-                && AllFillsMatch(val => first.Equals(val)))
+                && AllFillsMatch(val => val.ColorType == first.ColorType))
             {
                 return first.ColorType;
             }
@@ -300,7 +300,7 @@ internal class FillFormat : IShapeFillFormat, SpreadsheetGear.Shapes.IFillFormat
             Validate();
             var first = FirstFill();
             if (first.ShadeFlags() != FillFormat2.ShadeFlags2.Unknown
-                && AllFillsMatch(val => first.Equals(val)))
+                && AllFillsMatch(val => val.ShadeFlags() == first.ShadeFlags()))
             {
                 var flags = first.ShadeFlags();
                 // When Bit16 is set, the flags pass through ArrayUtil.SignExtend with 28 before

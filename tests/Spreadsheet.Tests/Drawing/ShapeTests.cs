@@ -137,6 +137,22 @@ namespace Spreadsheet.Tests.Drawing
         }
 
         [Fact]
+        public void AShapeRangeOfOneGradientStyleInOtherColorsReportsThatStyle()
+        {
+            IShapes shapes = Factory.GetWorkbook().Worksheets[0].Shapes;
+            IShape a = shapes.AddShape(AutoShapeType.Rectangle, 10, 10, 20, 20);
+            IShape b = shapes.AddShape(AutoShapeType.Oval, 50, 10, 20, 20);
+            a.Fill.ForeColor.RGB = Color.FromArgb(255, 0, 0);
+            b.Fill.ForeColor.RGB = Color.FromArgb(0, 0, 255);
+            IShapeRange range = shapes.GetShapeRange(new[] { a, b });
+            GradientStyle horizontal = (GradientStyle)6;
+            range.Fill.OneColorGradient(horizontal, 0.3);
+
+            Assert.Equal(horizontal, range.Fill.GradientStyle);
+            Assert.Equal(GradientColorType.OneColor, range.Fill.GradientColorType);
+        }
+
+        [Fact]
         public void AShapeIsDeletedAndAnotherBroughtToFront()
         {
             IShapes shapes = Factory.GetWorkbook().Worksheets[0].Shapes;
