@@ -1,4 +1,5 @@
 using SpreadsheetGear;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -29,6 +30,40 @@ namespace Spreadsheet.Tests.Dialogs
                 Assert.Equal("fig", host.Locked(() => host.Sheet.Cells["A1"].Text));
                 Assert.Equal("pear", host.Locked(() => host.Sheet.Cells["A2"].Text));
                 Assert.Equal("fig pie", host.Locked(() => host.Sheet.Cells["A3"].Text));
+            }
+        }
+
+        /// <summary>
+        /// Find Next with the dialog over the right of the view, leaving a strip on the left: the
+        /// view scrolls the match into that strip, not under the dialog.
+        /// </summary>
+        [Fact]
+        public void FindNextShowsTheMatchBesideTheDialog()
+        {
+            SpreadsheetGear.Windows.Forms.Properties.Settings settings = SpreadsheetGear.Windows.Forms.Properties.Settings.Default;
+            Point location = settings.FindReplaceDialogLocation;
+            try
+            {
+                using (DialogHost host = new DialogHost())
+                {
+                    host.Locked(() => { host.Sheet.Cells["F5"].Value = "needle"; return 0; });
+                    Form dialog = host.Open("FindReplaceDialog");
+                    Rectangle view = host.View.RectangleToScreen(host.View.ClientRectangle);
+                    dialog.Location = new Point(view.X + 221, view.Y + 22);
+                    DialogHost.Find<ComboBox>(dialog, "comboBoxFind").Text = "needle";
+                    DialogHost.Click(dialog, "buttonFindNext");
+                    Application.DoEvents();
+                    double x0, y0, x1, y1;
+                    ((IApplicationWindow)host.View).RangeToLocation(4, 5, out x0, out y0);
+                    ((IApplicationWindow)host.View).RangeToLocation(5, 6, out x1, out y1);
+                    Rectangle cell = host.View.RectangleToScreen(new Rectangle((int)x0, (int)y0, (int)(x1 - x0), (int)(y1 - y0)));
+                    Assert.True(view.Contains(cell) && !cell.IntersectsWith(dialog.Bounds), cell + " under " + dialog.Bounds);
+                    DialogHost.Click(dialog, "buttonClose");
+                }
+            }
+            finally
+            {
+                settings.FindReplaceDialogLocation = location;
             }
         }
 

@@ -1523,7 +1523,7 @@ namespace RENNOTIA.Windows.Forms
 						{
 							if (row >= firstRow && row <= lastRow)
 							{
-								int y = (visible.GetY() + visible.GetBottom()) / 2 + rowHeight;
+								int y = (visible.GetY() + visible.GetBottom()) / 2 - rowHeight / 2;
 								int scrollRow = layout.GetScrollRowAt(metrics, row, y);
 								if (context.IsSinglePane())
 									context.GetWindowInfo().ScrollRow = scrollRow;
@@ -1533,7 +1533,7 @@ namespace RENNOTIA.Windows.Forms
 
 							if (column >= firstColumn && column <= lastColumn)
 							{
-								int x = (visible.GetX() + visible.GetRight()) / 2 + columnWidth;
+								int x = (visible.GetX() + visible.GetRight()) / 2 - columnWidth / 2;
 								int scrollColumn = layout.GetScrollColumnAt(metrics, column, x);
 								if (context.IsSinglePane())
 									context.GetWindowInfo().ScrollColumn = scrollColumn;
