@@ -933,7 +933,7 @@ internal partial class WorkbookContext : IDisposable, IInitializable, Spreadshee
                 {
                     Monitor.Pulse(this);
                 }
-                else if (BackgroundCalculation && lockState == LockState.Idle && CalculationMode() != default(SpreadsheetGear.Calculation) && calcEngine.HasPendingWork() && !calcEngine.IsCalculating())
+                else if (requiresLock && lockState == LockState.Idle && CalculationMode() != default(SpreadsheetGear.Calculation) && calcEngine.HasPendingWork() && !calcEngine.IsCalculating())
                 {
                     QueueBackgroundWork(this);
                     // Pending stops the next release from queueing a second work item before Run

@@ -35,6 +35,26 @@ namespace Spreadsheet.Tests.Core
             Assert.Throws<InvalidOperationException>(() => set.ReleaseLock());
         }
 
+        /// <summary>
+        /// Without a view, calls need no lock, so releasing one queues no calculation on a pool
+        /// thread that would run beside the caller's next reads.
+        /// </summary>
+        [Fact]
+        public void WithoutAViewReleasingTheLockCalculatesNothingOnAPoolThread()
+        {
+            IWorkbook workbook = Factory.GetWorkbook();
+            IWorkbookSet set = workbook.WorkbookSet;
+            int background = 0;
+            set.EndCalculate += (sender, e) => { if (e == EndCalculateEventArgs.BackgroundThread) background++; };
+            set.GetLock();
+            workbook.Worksheets[0].Cells["A1"].Formula = "=2*3";
+            set.ReleaseLock();
+            Thread.Sleep(500);
+
+            Assert.Equal(0, background);
+            Assert.Equal(6.0, workbook.Worksheets[0].Cells["A1"].Value);
+        }
+
         [Fact]
         public void BeginUpdateHoldsTheLockUntilTheMatchingEndUpdate()
         {
