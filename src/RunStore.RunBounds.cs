@@ -340,20 +340,13 @@ internal partial class RunStore
 		}
 
 		/// <summary>
-		/// A copy of one of the entry's cells was put at row: that cell gets an entry of its own
-		/// with the same formula, to be calculated.
+		/// The entry's one cell was moved to row: the entry follows it and is calculated again.
 		/// </summary>
 		internal void method_41(int row)
 		{
-			RunStore store = this.rowBlocks;
-			FormulaNodes.FormulaNode node = this.formula;
-			WorkbookContext context = store.Tables();
-			int index = context.styleStore.method_0();
-			RunStore.RunBounds[] table = context.GetStyleTables();
-			table[index].method_0(store, row, row, -1, node);
-			node.AddRef();
-			store.resultSlotStore.items[store.GetIndex(row)].SetNodeIndex(table, index);
-			store.Context().MarkCellDirty(index);
+			this.firstRow = row;
+			this.lastRow = row;
+			this.method_25();
 		}
 
 		/// <summary>

@@ -562,8 +562,8 @@ internal partial class RunStore : IArraySearch
 				case RunStore.RunKind.Formula:
 				default:
 					this.resultSlotStore.items[@struct.dataOffset + (to - @struct.startIndex)] = this.resultSlotStore.items[@struct.dataOffset + (from - @struct.startIndex)];
-					// The copied formula slot is released at `to`, so the copy is not treated as
-					// the cell at `from`.
+					// The copied formula's calculation entry moves to `to` with it, so the copy is
+					// not treated as the cell at `from`.
 					this.resultSlotStore.items[@struct.dataOffset + (to - @struct.startIndex)].ReleaseCell(this, to);
 					return true;
 				case RunStore.RunKind.Text:

@@ -78,8 +78,9 @@ namespace Spreadsheet.Tests.Ranges
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
             cells["E1"].Value = 5.0;
+            cells["F1"].Formula = "=E1";
             cells["A1:A3"].Value = new object[,] { { 1.0 }, { 2.0 }, { 3.0 } };
-            cells["B1:B3"].Value = new object[,] { { "=$E$1*1" }, { "=$E$1*2" }, { "=$E$1*3" } };
+            cells["B1:B3"].Value = new object[,] { { "=$F$1*1" }, { "=$F$1*2" }, { "=$E$1*3" } };
 
             cells["A1:B3"].Sort(SortOrientation.Rows, false, new SortKey(0, SortOrder.Descending, SortDataOption.Normal));
             Assert.Equal(new object[] { 15.0, 10.0, 5.0 }, new[] { cells["B1"].Value, cells["B2"].Value, cells["B3"].Value });
