@@ -870,11 +870,11 @@ partial class Matrix2 {
 								removedColumns = new bool[columnCount];
 							// Pivot indices are 1-based, hence the -1. That position refers to the
 							// shrunk matrix, so earlier removals are counted to map it back to the
-							// caller's original column number. The mapping comes from a count over
-							// the first removed+1 flags only.
+							// caller's original column number. The count runs over the flags up to
+							// removed+skipped, so a removal it passes extends the scan.
 							int removed = pivotIndices[pivotStart + rank] - 1;
 							int skipped = 0;
-							for (int i = 0; i <= removed; i++) {
+							for (int i = 0; i <= removed + skipped; i++) {
 								if (removedColumns[i])
 									skipped++;
 							}

@@ -16,6 +16,7 @@ namespace Spreadsheet.Tests.Calc
         [Theory]
         [InlineData("math", "=SUMPRODUCT((A2:A4=\"a\")*B2:B4)+ROUND(PI(),2)+MOD(-7,3)+INT(-2.5)+SQRT(16)+ABS(-1)+POWER(2,3)", 19.14)]
         [InlineData("statistics", "=MEDIAN(1,5,3,8)+STDEV(2,4,4,4,5,5,7,9)^2*7/8+LARGE({3,9,4},2)+COUNTA(1,\"a\",)+LINEST({2,4,6},{1,2,3})", 17.0)]
+        [InlineData("regression over dependent columns", "=SUMPRODUCT(TREND({3;5;4;8;9;12},{3,2,1,4;6,4,2,8;9,6,3,12;12,8,4,16;15,10,5,20;18,12,6,24}),{1;2;3;4;5;6})", 174.0)]
         [InlineData("distributions", "=NORMSDIST(0)+NORM.S.INV(0.5)+BINOMDIST(1,2,0.5,FALSE)+T.DIST.2T(0,3)", 2.0)]
         [InlineData("paired t-test of equal differences", "=ERROR.TYPE(TTEST(B2:B4,{0;1;2},2,1))+ERROR.TYPE(T.TEST(B2:B4,{0;1;2},2,1))*10", 22.0)]
         [InlineData("conditional", "=SUMIF(A2:A4,\"a\",B2:B4)+COUNTIFS(A2:A4,\"a\",B2:B4,\">1\")*10+AVERAGEIF(A2:A4,\"b\",B2:B4)*100", 214.0)]
