@@ -463,7 +463,7 @@ internal partial class FormulaNodes
         {
             if (state.HasError())
             {
-                values.method_1(state.get_Error());
+                sink.method_1(state.get_Error());
                 return;
             }
             FormulaNode savedOwner = state.Iteration.Owner;

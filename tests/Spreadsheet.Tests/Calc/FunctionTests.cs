@@ -48,6 +48,14 @@ namespace Spreadsheet.Tests.Calc
         }
 
         [Fact]
+        public void PercentRankOverAnArrayKeepsItsDataPastAnErrorElement()
+        {
+            IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
+            cells["A1"].FormulaArray = "=INDEX(PERCENTRANK.INC({1,2,3,4},{3,#N/A,3}),1,3)";
+            Assert.Equal(0.666, cells["A1"].Value);
+        }
+
+        [Fact]
         public void RandBetweenGivesEachWholeNumberTheSameChance()
         {
             IRange cells = Factory.GetWorkbook().Worksheets[0].Cells;
