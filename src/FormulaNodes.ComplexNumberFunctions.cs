@@ -128,7 +128,7 @@ internal partial class FormulaNodes
 						// must stay last, because folding 10^scale in earlier could overflow or
 						// underflow again.
 						realPart = (a * c + b * d) / denominator;
-						realPart *= MathHelper.Pow10(scale);
+						MathHelper.ScaleByPowerOfTen(ref realPart, scale);
 					}
 					else if (realOverflow)
 					{
@@ -183,7 +183,7 @@ internal partial class FormulaNodes
 							scale -= 200;
 						}
 						realPart = (a * c + b * d) / denominator;
-						realPart *= MathHelper.Pow10(scale);
+						MathHelper.ScaleByPowerOfTen(ref realPart, scale);
 					}
 				}
 				// The imaginary part uses the same estimate and range gate as the real part, with
@@ -247,7 +247,7 @@ internal partial class FormulaNodes
 						// b·c - a·d with the same scaled components. 10^scale is applied only
 						// after the division, as in the real part.
 						imaginaryPart = (b * c - a * d) / denominator;
-						imaginaryPart *= MathHelper.Pow10(scale);
+						MathHelper.ScaleByPowerOfTen(ref imaginaryPart, scale);
 					}
 					else if (imaginaryOverflow)
 					{
@@ -299,7 +299,7 @@ internal partial class FormulaNodes
 							scale -= 200;
 						}
 						imaginaryPart = (b * c - a * d) / denominator;
-						imaginaryPart *= MathHelper.Pow10(scale);
+						MathHelper.ScaleByPowerOfTen(ref imaginaryPart, scale);
 					}
 				}
 			}
