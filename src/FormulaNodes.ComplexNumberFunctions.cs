@@ -72,7 +72,8 @@ internal partial class FormulaNodes
 						// A huge divisor has its components scaled down before squaring. Each
 						// component times 1e-200, squared, shrinks the denominator by 1e-400, so
 						// scale starts at -400 to undo it. In the example above, (1e250 × 1e-200)²
-						// = 1e100 and scale = -400.
+						// = 1e100 and scale = -400. A tiny one, as when both c² and ac underflowed,
+						// is scaled up as in the overflow branch.
 						if (denominatorExp > 400)
 						{
 							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-200), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-200), 2.0);
@@ -82,6 +83,16 @@ internal partial class FormulaNodes
 						{
 							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-100), 2.0);
 							scale = -200;
+						}
+						else if (denominatorExp < -400)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(200), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(200), 2.0);
+							scale = 400;
+						}
+						else if (denominatorExp < -200)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(100), 2.0);
+							scale = 200;
 						}
 						double a = dividend.real;
 						double b = dividend.imaginary;
@@ -135,7 +146,8 @@ internal partial class FormulaNodes
 						int scale = 0;
 						// This mirrors the underflow branch. A tiny divisor has its components
 						// scaled up by 1e200 or 1e100 so the squares stay nonzero, and scale
-						// starts positive to compensate.
+						// starts positive to compensate. A huge one, as when both c² and ac
+						// overflowed, is scaled down as in the underflow branch.
 						if (denominatorExp < -400)
 						{
 							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(200), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(200), 2.0);
@@ -145,6 +157,16 @@ internal partial class FormulaNodes
 						{
 							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(100), 2.0);
 							scale = 200;
+						}
+						else if (denominatorExp > 400)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-200), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-200), 2.0);
+							scale = -400;
+						}
+						else if (denominatorExp > 200)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-100), 2.0);
+							scale = -200;
 						}
 						double a = dividend.real;
 						double b = dividend.imaginary;
@@ -208,6 +230,16 @@ internal partial class FormulaNodes
 							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-100), 2.0);
 							scale = -200;
 						}
+						else if (denominatorExp < -400)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(200), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(200), 2.0);
+							scale = 400;
+						}
+						else if (denominatorExp < -200)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(100), 2.0);
+							scale = 200;
+						}
 						double a = dividend.real;
 						double b = dividend.imaginary;
 						double c = divisor.real;
@@ -261,6 +293,16 @@ internal partial class FormulaNodes
 						{
 							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(100), 2.0);
 							scale = 200;
+						}
+						else if (denominatorExp > 400)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-200), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-200), 2.0);
+							scale = -400;
+						}
+						else if (denominatorExp > 200)
+						{
+							denominator = MathHelper.Power(divisor.real * MathHelper.Pow10(-100), 2.0) + MathHelper.Power(divisor.imaginary * MathHelper.Pow10(-100), 2.0);
+							scale = -200;
 						}
 						double a = dividend.real;
 						double b = dividend.imaginary;
