@@ -244,7 +244,7 @@ internal partial class FormulaNodes
 						double b = dividend.imaginary;
 						double c = divisor.real;
 						double d = divisor.imaginary;
-						if (realExp > 400)
+						if (imaginaryExp > 400)
 						{
 							a *= MathHelper.Pow10(-200);
 							b *= MathHelper.Pow10(-200);
@@ -252,7 +252,7 @@ internal partial class FormulaNodes
 							d *= MathHelper.Pow10(-200);
 							scale += 400;
 						}
-						else if (realExp > 200)
+						else if (imaginaryExp > 200)
 						{
 							a *= MathHelper.Pow10(-100);
 							b *= MathHelper.Pow10(-100);
@@ -260,7 +260,7 @@ internal partial class FormulaNodes
 							d *= MathHelper.Pow10(-100);
 							scale += 200;
 						}
-						else if (realExp < -400)
+						else if (imaginaryExp < -400)
 						{
 							a *= MathHelper.Pow10(200);
 							b *= MathHelper.Pow10(200);
@@ -268,7 +268,7 @@ internal partial class FormulaNodes
 							d *= MathHelper.Pow10(200);
 							scale -= 400;
 						}
-						else if (realExp < -200)
+						else if (imaginaryExp < -200)
 						{
 							a *= MathHelper.Pow10(100);
 							b *= MathHelper.Pow10(100);
@@ -308,7 +308,7 @@ internal partial class FormulaNodes
 						double b = dividend.imaginary;
 						double c = divisor.real;
 						double d = divisor.imaginary;
-						if (realExp > 400)
+						if (imaginaryExp > 400)
 						{
 							a *= MathHelper.Pow10(-200);
 							b *= MathHelper.Pow10(-200);
@@ -316,7 +316,7 @@ internal partial class FormulaNodes
 							d *= MathHelper.Pow10(-200);
 							scale += 400;
 						}
-						else if (realExp > 200)
+						else if (imaginaryExp > 200)
 						{
 							a *= MathHelper.Pow10(-100);
 							b *= MathHelper.Pow10(-100);
@@ -324,7 +324,7 @@ internal partial class FormulaNodes
 							d *= MathHelper.Pow10(-100);
 							scale += 200;
 						}
-						else if (realExp < -400)
+						else if (imaginaryExp < -400)
 						{
 							a *= MathHelper.Pow10(200);
 							b *= MathHelper.Pow10(200);
@@ -332,7 +332,7 @@ internal partial class FormulaNodes
 							d *= MathHelper.Pow10(200);
 							scale -= 400;
 						}
-						else if (realExp < -200)
+						else if (imaginaryExp < -200)
 						{
 							a *= MathHelper.Pow10(100);
 							b *= MathHelper.Pow10(100);

@@ -35,6 +35,7 @@ namespace Spreadsheet.Tests.Calc
         [InlineData("engineering", "=DEC2BIN(10)&\" \"&HEX2DEC(\"FF\")&\" \"&GCD(12,18)&\" \"&COMPLEX(3,4)&\" \"&IMABS(\"3+4i\")&\" \"&CONVERT(1,\"in\",\"cm\")&\" \"&IMSUM(\"1+i\",\"2\")", "1010 255 6 3+4i 5 2.54 3+i")]
         [InlineData("complex division of huge parts", "=IMDIV(\"1E+300\",\"1E+150\")", "1E+150")]
         [InlineData("complex division whose squares leave the double range", "=IMDIV(\"1E+200\",\"1E+155\")&\" \"&IMDIV(\"1E-300\",\"1E-250\")", "1E+45 1E-50")]
+        [InlineData("complex division rescaling the imaginary part", "=IMDIV(\"1E+300i\",\"1E+306\")&\" \"&IMDIV(\"1+1E-200i\",\"1E-200\")&\" \"&IMDIV(\"1E+300i\",\"1E+200\")", "0.000001i 1E+200+i 1E+100i")]
         [InlineData("matrix", "=MDETERM({1,2;3,4})+MMULT({1,2},{3;4})+INDEX(MINVERSE({2,0;0,4}),2,2)+SUM(TRANSPOSE({1,2}))", 12.25)]
         public void FunctionFamiliesCalculate(string family, string formula, object expected)
         {
