@@ -463,7 +463,7 @@ internal partial class FormulaNodes {
 
         internal override void StoreError(ref CalcEngine.EvalState state, int index, FormulaNodes.ResultSink sink) {
             if (this.CheckCountRange(ref state, 3, 5) && !state.HasError()) {
-                double par = state.Slots[index + 3].method_3() ? 1000.0 : this.EvaluateNumber(ref state, state.Slots[index + 3]);
+                double par = (this.ArgumentCount() == 3 || state.Slots[index + 3].method_3()) ? 1000.0 : this.EvaluateNumber(ref state, state.Slots[index + 3]);
                 sink.SetNumber(this.ComputeAccruedInterest(ref state, this.CountCellsValue(ref state, state.Slots[index]), this.CountCellsValue(ref state, state.Slots[index + 1]), this.EvaluateNumber(ref state, state.Slots[index + 2]), par, (this.ArgumentCount() == 5) ? this.CountCellsValue(ref state, state.Slots[index + 4]) : 0));
             }
         }
