@@ -1037,8 +1037,8 @@ internal partial class Worksheet2 : WorksheetBase, IKeyedSet<Worksheet2>, IPrint
                         }
                         for (int j = 0; j < columnCount; ++j)
                         {
-                            // A saved formula cell is written at the final target row and then
-                            // released against it, as MoveCell does.
+                            // A saved formula cell is written at the final target row and its
+                            // calculation entry then moves there, as MoveCell does.
                             sheet.GetColumnRuns(left + j).SetCell(targetRow, ref saved[j], false, false, true);
                             if (saved[j].Kind == RunStore.RunKind.Formula)
                             {
