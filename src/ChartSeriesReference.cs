@@ -1177,7 +1177,7 @@ internal class ChartSeriesReference
     internal void SetNumber(double value)
     {
         string arrayText;
-        arrayText = '{' + Convert.ToString(value) + '}';
+        arrayText = '{' + Convert.ToString(value, this.FormulaContext().Context2.method_79().Culture()) + '}';
         this.SetFormula(arrayText, false);
         literalText             = null;
         valueKind               = Stage.Review;

@@ -1,6 +1,8 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Charts;
 using System;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 namespace Spreadsheet.Tests.Charts
@@ -78,6 +80,25 @@ namespace Spreadsheet.Tests.Charts
             Assert.Equal("South", chart.SeriesCollection[0].Name);
             Assert.Equal("Volume", chart.SeriesCollection[1].Name);
             Assert.Equal("=Sheet1!$G$2:$G$4", chart.SeriesCollection[1].Values);
+        }
+
+        [Fact]
+        public void ANumberGivenAsSeriesValuesIsWrittenInTheWorkbooksCultureNotTheThreads()
+        {
+            CultureInfo threadCulture = Thread.CurrentThread.CurrentCulture;
+            IWorksheet sheet = Factory.GetWorkbook(new CultureInfo("en-US")).Worksheets[0];
+            ISeries series = sheet.Shapes.AddChart(0, 0, 300, 200).Chart.SeriesCollection.Add();
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                series.Values = 1.5;
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = threadCulture;
+            }
+
+            Assert.Equal("=({1.5})", series.Values);
         }
 
         [Fact]
