@@ -429,8 +429,10 @@ partial class Matrix2 {
 	}
 	internal void ZeroData( ) {
 		double[ ] values = Data;
-		for (int end = offset + Rows * Columns, i = offset; i < end; i++)
-			values[i] = 0.0;
+		for (int column = 0; column < Columns; column++) {
+			for (int end = ColumnStartIndex(column) + Rows, i = ColumnStartIndex(column); i < end; i++)
+				values[i] = 0.0;
+		}
 	}
 	internal void ZeroRegion(int row, int column, int rowCount, int columnCount) {
 		double[ ] values = Data;
